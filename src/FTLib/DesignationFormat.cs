@@ -1,0 +1,137 @@
+namespace FTLib
+{
+    /// <summary>
+    /// Naming rules for component designations per domain, with flags and a bracket option; inherit
+    /// marks rules taken from elsewhere.
+    /// </summary>
+    public class DesignationFormat
+    {
+        public DesignationFormat Clone()
+        {
+            DesignationFormat clone = (DesignationFormat)MemberwiseClone();
+            return clone;
+        }
+        /// <summary>
+        /// Throws when str is null.
+        /// </summary>
+        public static bool ContainsComponentPlaceholder(string str)
+        {
+            bool exists = str.Contains("%CM%");
+            return exists;
+        }
+        public static string InvalidConventionMessage => SharedResources.TransProg("~MessageInvalidDesignationConvention").Replace("%COMPONENT%", SharedResources.TransProg("~TitleComponent"));
+
+        /// <summary>
+        /// True when all three domains share one format and one flag value; inherit, flag_free and
+        /// no_brackets are not compared.
+        /// </summary>
+        public bool IsUniform
+        {
+            get
+            {
+                try
+                {
+                    return fluidic == electric && electric == utility && flag_fluidic == flag_electric && flag_electric == flag_utility;
+                }
+                catch { }
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Compares every field, including inherit; throws when other is null.
+        /// </summary>
+        public bool Equals(DesignationFormat other)
+        {
+            if (inherit != other.inherit)
+            {
+                return false;
+            }
+            if (fluidic != other.fluidic)
+            {
+                return false;
+            }
+            if (electric != other.electric)
+            {
+                return false;
+            }
+            if (utility != other.utility)
+            {
+                return false;
+            }
+            if (flag_fluidic != other.flag_fluidic)
+            {
+                return false;
+            }
+            if (flag_electric != other.flag_electric)
+            {
+                return false;
+            }
+            if (flag_utility != other.flag_utility)
+            {
+                return false;
+            }
+            if (flag_free != other.flag_free)
+            {
+                return false;
+            }
+            if (no_brackets != other.no_brackets)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        public bool inherit = true;
+
+        public string fluidic = null;
+
+        public string electric = null;
+
+        public string utility = null;
+
+        public bool flag_fluidic = FTConst._f3ef4_;
+        public bool flag_electric = FTConst._f3ef5_;
+
+        public bool flag_utility = FTConst._f3ef6_;
+
+        public bool flag_free = FTConst._f3ef7_;
+        public bool no_brackets = false;
+
+        public DesignationFormat()
+        {
+        }
+
+        public DesignationFormat(string f, string e, string u, bool ffl, bool fel, bool fus, bool ffr, bool nbc)
+        {
+            inherit = false;
+            fluidic = f;
+            electric = e;
+            utility = u;
+            flag_fluidic = ffl;
+            flag_electric = fel;
+            flag_utility = fus;
+            flag_free = ffr;
+            no_brackets = nbc;
+        }
+
+        /// <summary>
+        /// With false, the fields keep their initializer values and inherit stays true.
+        /// </summary>
+        public DesignationFormat(bool set_to_user_defaults)
+        {
+            if (set_to_user_defaults)
+            {
+                inherit = false;
+                fluidic = SharedResources._f226f_;
+                electric = SharedResources._f2270_;
+                utility = SharedResources._f2271_;
+                flag_fluidic = SharedResources._f400_;
+                flag_electric = SharedResources._f401_;
+                flag_utility = SharedResources._f22d4_;
+                flag_free = SharedResources._f22d5_;
+                no_brackets = SharedResources._f254a_;
+            }
+        }
+    }
+}

@@ -1,0 +1,538 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+
+namespace FTLib
+{
+	/// <summary>
+	/// A FTComponent extension.
+	/// </summary>
+	public partial class FTComponent
+	{
+		#region Members and members as Properties
+		/// <summary>
+		/// Parameter set of one model, keyed by name. Lookups fall back to searching the parameter
+		/// labels.
+		/// </summary>
+		public class _c1ae_ // the component parameters collection defined in the modelica model
+		{
+			public string MoName;
+
+			/// <summary>
+			/// True when cls equals one whole dot-separated segment of MoName, e.g. "B" matches
+			/// "A.B.C" but "A.B" does not.
+			/// </summary>
+			public bool _f3843_(string cls)
+			{
+				try
+				{
+					if (!string.IsNullOrEmpty(MoName))
+					{
+						string[] words = MoName.Split('.');
+						if (words != null)
+							foreach (string c in words) if (c == cls) return true;
+					}
+				}
+				catch { }
+				return false;
+			}
+
+			/// <summary>
+			/// Deep-copies the parameter dictionary by cloning each entry; _f3849_ and the other
+			/// fields stay shared with the source.
+			/// </summary>
+			public _c1ae_ Clone()
+			{
+				_c1ae_ copy = (_c1ae_)MemberwiseClone();
+				if (Parameter != null)
+				{
+					Dictionary<string, FTKB._c1e1_._c210_> parameters = new Dictionary<string, FTKB._c1e1_._c210_>(Parameter.Count);
+					foreach (var key in Parameter.Keys) parameters.Add(key, Parameter[key].Clone());
+					copy.Parameter = parameters;
+				}
+				return copy;
+			}
+
+			/// <summary>
+			/// An exact key match wins; otherwise the first parameter whose _f1cae_ equals name is
+			/// returned. Dictionary order decides among duplicates. A null name throws inside the
+			/// try and yields null.
+			/// </summary>
+			public FTKB._c1e1_._c210_ _f1607_(string name)
+			{
+				try
+				{
+					if (Parameter != null)
+					{
+						if (Parameter.ContainsKey(name)) return Parameter[name];
+						foreach (FTKB._c1e1_._c210_ p in Parameter.Values)
+							if (p._f1cae_ == name) return p;
+					}
+				}
+				catch { }
+				return null;
+			}
+
+			public FTKB._c1e1_._c210_ _f386d_(string label)
+			{
+				try
+				{
+					if (Parameter != null)
+					{
+						foreach (FTKB._c1e1_._c210_ p in Parameter.Values)
+						{
+							if (p._f1cae_ == label) return p;
+						}
+					}
+				}
+				catch { }
+				return null;
+			}
+
+			public FTKB._c1e1_._c210_ _f386e_(string code)
+			{
+				try
+				{
+					if (Parameter != null)
+					{
+						foreach (FTKB._c1e1_._c210_ p in Parameter.Values)
+						{
+							if (p._f66a_ == code) return p;
+						}
+					}
+				}
+				catch { }
+				return null;
+			}
+
+			public FTKB._c1e1_._c210_ _f386f_(string @alias)
+			{
+				try
+				{
+					if (Parameter != null)
+					{
+						foreach (FTKB._c1e1_._c210_ p in Parameter.Values)
+						{
+							if (p._f1619_ == alias) return p;
+						}
+					}
+				}
+				catch { }
+				return null;
+			}
+
+			/// <summary>
+			/// Returns false both when the value is false and when the parameter is missing or is
+			/// not a bool, so the two cases cannot be told apart.
+			/// </summary>
+			public bool _f3870_(string name) // fetch a boolean parameter by name
+			{
+				FTKB._c1e1_._c210_ p = _f1607_(name);
+				if (p != null && p is FTKB._c1e1_.FTParameterBool)
+					return ((FTKB._c1e1_.FTParameterBool)p)._f3cfe_;
+				else
+					return default(bool);
+			}
+
+			/// <summary>
+			/// The value comes from GetMoUnitValue; the result is false when the parameter is
+			/// missing or not real.
+			/// </summary>
+			public bool _f3871_(string name, out double val) // fetch a real parameter by name
+			{
+				FTKB._c1e1_._c210_ p = _f1607_(name);
+				if (p != null && p is FTKB._c1e1_.FTParameterReal)
+				{
+					val = ((FTKB._c1e1_.FTParameterReal)p).GetMoUnitValue();
+					return true;
+				}
+				else
+				{
+					val = 0;
+					return false;
+				}
+			}
+
+			/// <summary>
+			/// A string parameter is accepted as well, when its text has an entry in
+			/// mo_value_mapping; the mapped integer is returned.
+			/// </summary>
+			public bool _f3872_(string name, out int val) // fetch an integer parameter by name
+			{
+				FTKB._c1e1_._c210_ p = _f1607_(name);
+				if (p != null && p is FTKB._c1e1_.FTParameterInt)
+				{
+					val = ((FTKB._c1e1_.FTParameterInt)p)._fa6d_;
+					return true;
+				}
+				else if (p != null && p is FTKB._c1e1_.FTParameterString)
+				{
+					string s = ((FTKB._c1e1_.FTParameterString)p)._f3d13_;
+					if (!string.IsNullOrEmpty(s) && p.mo_value_mapping != null && p.mo_value_mapping.ContainsKey(s))
+					{
+						val = p.mo_value_mapping[s];
+						return true;
+					}
+				}
+				val = 0;
+				return false;
+			}
+
+			public string _f3873_(string name) // fetch a string parameter by name
+			{
+				FTKB._c1e1_._c210_ p = _f1607_(name);
+				if (p != null && p is FTKB._c1e1_.FTParameterString)
+					return ((FTKB._c1e1_.FTParameterString)p)._f3d13_;
+				else
+					return null;
+			}
+
+			/// <summary>
+			/// Sets the display-enable flag on the first name or label match even when it is not
+			/// real. The search then continues, and null is returned when no real parameter is
+			/// found.
+			/// </summary>
+			public FTKB._c1e1_.FTParameterReal _f3874_(string name, bool val, double display_value) // update a real parameter by name
+			{
+				if (Parameter != null)
+				{
+					if (Parameter.ContainsKey(name))
+					{
+						FTKB._c1e1_._c210_ p = Parameter[name];
+						p._f3c9b_ = val; // display enable
+						if (p is FTKB._c1e1_.FTParameterReal)
+						{
+							FTKB._c1e1_.FTParameterReal real = (FTKB._c1e1_.FTParameterReal)p;
+							// Takes the value in display units, unlike the SetValue overloads
+							// below.
+							real._f3d07_(display_value); // display unit value
+							return real;
+						}
+					}
+					foreach (FTKB._c1e1_._c210_ item in Parameter.Values)
+					{
+						if (item._f1cae_ == name)
+						{
+							item._f3c9b_ = val; // display enable
+							if (item is FTKB._c1e1_.FTParameterReal)
+							{
+								FTKB._c1e1_.FTParameterReal real = (FTKB._c1e1_.FTParameterReal)item;
+								real._f3d07_(display_value); // display unit value
+								return real;
+							}
+						}
+					}
+				}
+				return null;
+			}
+
+			/// <summary>
+			/// Updates only bool parameters. A key match of another type falls through to the label
+			/// search, which can hit a different parameter.
+			/// </summary>
+			public FTKB._c1e1_._c210_ _f3875_(string name, bool val) // update a boolean parameter by name
+			{
+				if (Parameter != null)
+				{
+					if (Parameter.ContainsKey(name))
+					{
+						FTKB._c1e1_._c210_ p = Parameter[name];
+
+						if (p is FTKB._c1e1_.FTParameterBool)
+						{
+							p.SetValue(val);
+							return p;
+						}
+					}
+					foreach (FTKB._c1e1_._c210_ item in Parameter.Values)
+					{
+						if (item._f1cae_ == name)
+						{
+							if (item is FTKB._c1e1_.FTParameterBool)
+							{
+								item.SetValue(val);
+								return item;
+							}
+						}
+					}
+				}
+				return null;
+			}
+
+			public FTKB._c1e1_._c210_ _f3875_(string name, int val) // update an integer parameter by name
+			{
+				if (Parameter != null)
+				{
+					if (Parameter.ContainsKey(name))
+					{
+						FTKB._c1e1_._c210_ p = Parameter[name];
+
+						// Int and real parameters both accept an integer value; the empty string
+						// is passed as the second argument of SetValue.
+						if (p is FTKB._c1e1_.FTParameterInt || p is FTKB._c1e1_.FTParameterReal)
+						{
+							p.SetValue(val, @"");
+							return p;
+						}
+					}
+					foreach (FTKB._c1e1_._c210_ item in Parameter.Values)
+					{
+						if (item._f1cae_ == name)
+						{
+							if (item is FTKB._c1e1_.FTParameterInt || item is FTKB._c1e1_.FTParameterReal)
+							{
+								item.SetValue(val, @"");
+								return item;
+							}
+						}
+					}
+				}
+				return null;
+			}
+
+			public FTKB._c1e1_._c210_ _f3875_(string name, double val) // update a real parameter by name
+			{
+				if (Parameter != null)
+				{
+					if (Parameter.ContainsKey(name))
+					{
+						FTKB._c1e1_._c210_ p = Parameter[name];
+
+						if (p is FTKB._c1e1_.FTParameterInt || p is FTKB._c1e1_.FTParameterReal)
+						{
+							p.SetValue(val, @"");
+							return p;
+						}
+					}
+					foreach (FTKB._c1e1_._c210_ item in Parameter.Values)
+					{
+						if (item._f1cae_ == name)
+						{
+							if (item is FTKB._c1e1_.FTParameterInt || item is FTKB._c1e1_.FTParameterReal)
+							{
+								item.SetValue(val, @"");
+								return item;
+							}
+						}
+					}
+				}
+				return null;
+			}
+
+			public FTKB._c1e1_._c210_ _f3875_(string name, string val) // update a string parameter by name
+			{
+				if (Parameter != null)
+				{
+					if (Parameter.ContainsKey(name))
+					{
+						FTKB._c1e1_._c210_ p = Parameter[name];
+
+						if (p is FTKB._c1e1_.FTParameterString)
+						{
+							p.SetValue(val, @"");
+							return p;
+						}
+					}
+
+					foreach (FTKB._c1e1_._c210_ item in Parameter.Values)
+					{
+						if (item._f1cae_ == name)
+						{
+							if (item is FTKB._c1e1_.FTParameterString)
+							{
+								item.SetValue(val, "");
+								return item;
+							}
+						}
+					}
+				}
+				return null;
+			}
+
+			public bool _f1582_ = false;
+			public bool _f3844_ = true;
+			public bool _f1584_ = true;
+			public Dictionary<string, FTKB._c1e1_._c210_> Parameter = null;
+			public FTComponent._c1ae_._c1af_ _f3849_ = null;
+
+			public class _c1af_
+			{
+				public int version;
+				public string _f3845_;
+				public string _f3846_;
+				public string _f3847_;
+				public byte[] binary;
+
+				/// <summary>
+				/// Restores the stored bytes by XOR with masks derived from the array length, then
+				/// decompresses them with GZip. The input must hold at least 9 bytes, otherwise
+				/// indexing throws and the catch resets the fields. Bytes 5 to 7 are left
+				/// unchanged.
+				/// </summary>
+				public _c1af_(byte[] ori_bytes, int v)
+				{
+					try
+					{
+						// Works on a copy so that binary can keep the untouched input.
+						byte[] bytes = (byte[])ori_bytes.Clone();
+						int len = bytes.Length;
+						bytes[0] ^= (byte)(len % 255);
+						// Example: for a length of 300, this mask is 600 % 255 = 90; the cast then
+						// keeps the low byte.
+						bytes[1] ^= (byte)(len * 2 % 255);
+						bytes[2] ^= (byte)(len * 3 % 255);
+						bytes[3] ^= 125;
+						bytes[4] ^= 200;
+						bytes[8] ^= 88;
+						for (int i = 9; i < len; i++)
+							bytes[i] ^= (byte)(len * i % 255);
+
+						using (MemoryStream input = new MemoryStream(bytes))
+						using (GZipStream zip = new GZipStream(input, CompressionMode.Decompress, false))
+						using (MemoryStream output = new MemoryStream())
+						{
+							zip.CopyTo(output);
+							// The decompressed UTF-8 text holds NUL-separated fields. At least two
+							// fields are needed before anything is stored.
+							string[] parts = Encoding.UTF8.GetString(output.ToArray()).Split('\0');
+							if (parts.Length > 1)
+							{
+								_f3845_ = parts[0];
+								_f3846_ = parts[1];
+								version = v;
+								binary = ori_bytes;
+							}
+							if (parts.Length > 2)
+							{
+								// The third field is optional; when it is absent, _f3847_ stays
+								// null.
+								_f3847_ = parts[2];
+							}
+						}
+					}
+					catch
+					{
+						// Any failure while decoding leaves version 0 and null fields; callers can
+						// detect this from binary being null.
+						version = 0;
+						_f3845_ = _f3846_ = null;
+						binary = null;
+					}
+				}
+
+				/// <summary>
+				/// Expects exactly three NUL-separated fields: version, then two strings. Any other
+				/// count leaves the defaults in place, and a non-numeric version is caught and
+				/// resets the fields.
+				/// </summary>
+				public _c1af_(string embed_str)
+				{
+					try
+					{
+						if (!string.IsNullOrEmpty(embed_str))
+						{
+							string[] parts = embed_str.Split('\0');
+							if (parts.Length == 3)
+							{
+								version = int.Parse(parts[0]);
+								_f3845_ = parts[1];
+								_f3846_ = parts[2];
+							}
+						}
+					}
+					catch
+					{
+						version = 0;
+						_f3845_ = _f3846_ = null;
+					}
+				}
+			}
+		}
+		#endregion
+
+		/// <summary>
+		/// Compares the layout surfaces of the geometry of two terminals and returns an integer representing which one is furthest left
+		/// If the first geometry is furthest left a negative value is returned
+		/// ElseIf the second geometry is furthest left a positive value is returned
+		/// ElseIf the geometries are at the same position (sum of each geometries left and right position is the same) a value of 0 is retuned.
+		/// </summary>
+		public class _c1ad_ : IComparer<FTComponent._s30_>
+		{
+			/// <summary>
+			/// Compares by the sum of left and right, which sorts by horizontal centre without
+			/// dividing by two. The subtraction can overflow for extreme values.
+			/// </summary>
+			public int Compare(FTComponent._s30_ a, FTComponent._s30_ b)
+			{
+				int c = System.Math.Sign((a.left + a.right) - (b.left + b.right));
+				return c;
+			}
+		}
+
+		#region class MORelationship (struct)
+		public class _c1b0_
+		{
+			#region Methods
+			#endregion
+
+			#region Members and members as Properties
+			public string _f526_;	// modelica class name
+
+			public bool _f3876_ = false; // was manually selected in the KB or custom symbol editor
+			public bool _f3877_ = false; // is a super class, maybe not used anymore
+
+			public bool _f3878_;
+			public bool _f3879_ // does it have relationships declared in the KB
+			{
+				get
+				{
+					try
+					{
+						// The lookup key is the upper-cased class name, so matching ignores case.
+						// A spec that is present but has no relationship data still gives false.
+						if (_f526_ != null && SharedResources.SymbolSpecification != null && SharedResources.SymbolSpecification.ContainsKey(_f526_.ToUpper()))
+						{
+							_c21c_ ss = SharedResources.SymbolSpecification[_f526_.ToUpper()];
+							if (ss._f3d3a_ != null) return true;
+							return false;
+						}
+					}
+					catch { }
+					return false;
+				}
+			}
+
+			public bool _f387a_
+			{
+				get
+				{
+					try
+					{
+						// The "solenoid-coil" class always counts as user-placed, whatever the
+						// manual-selection flag says.
+						return _f3876_ || (_f526_ != null && _f526_ == @"solenoid-coil");
+					}
+					catch
+					{
+						return false;
+					}
+				}
+			} // is (partially) placed by the user
+			public List<_c219_> _f387b_; // list of relationships
+
+			/// <summary>
+			/// Shallow copy: the relationship list _f387b_ is shared with the original.
+			/// </summary>
+			public FTComponent._c1b0_ Clone()
+			{
+				FTComponent._c1b0_ copy = (FTComponent._c1b0_)MemberwiseClone();
+				return copy;
+			}
+
+			#endregion
+		}
+		#endregion
+	}
+}

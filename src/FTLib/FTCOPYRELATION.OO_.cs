@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace FTLib
+{
+  public partial class FTComponent: FTObject
+  {
+  }
+}

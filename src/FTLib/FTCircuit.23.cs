@@ -1,0 +1,655 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+
+namespace FTLib
+{
+	public partial class FTCircuit
+	{
+		/// <summary>
+		/// Records each designated tube or wire line into all_tubes or all_wires, keyed by line ID.
+		/// Dictionary.Add throws on a repeated ID. Components with at least one connection and
+		/// _f34ef_ set are grouped by their potential string, without duplicates.
+		/// </summary>
+		private static void FillPotentialList
+		(
+			Dictionary<long, FTCircuit> all_tubes, 
+			Dictionary<long, FTCircuit> all_wires,
+			Dictionary<long, long> all_wire_ids, 
+			Dictionary<string, List<FTComponent>> all_potentials,
+			List<FTConnector> connector_list, 
+			FTCircuit circ
+		)
+		{
+			foreach(FTComponent comp in circ.Components)
+			{
+				if(comp._f34c1_ == FTObject.ObjectType.Text)
+					continue;
+
+				bool comp_has_connection = false;
+
+				List<FTConnector> all_conns = comp.GetAllConnectors(connector_list);
+
+				foreach(FTConnector con in all_conns)
+				{
+					if( con.connection != null && con.line != null && con._f39ad_ )
+					{
+						comp_has_connection = true;
+						if( !string.IsNullOrEmpty(con.line.designation) && (con.line.display_in_tube_or_wiring_lists || all_wire_ids.ContainsKey(con.line.ID)) )
+							all_tubes.Add(con.line.ID, circ);
+					}
+					else
+					{
+						// A connection that lies on the far side still marks the component as
+						// connected, but only the connector that owns the line adds it to a list.
+						if( !comp_has_connection && con.connection != null && con.connection.line != null && con.connection._f39ad_ )
+						{
+							comp_has_connection = true;
+						}
+
+						if( con.connection != null && con.line != null && con._f39ae_ )
+						{
+							comp_has_connection = true;
+							if( !string.IsNullOrEmpty(con.line.designation) && (con.line.display_in_tube_or_wiring_lists || all_wire_ids.ContainsKey(con.line.ID)) )
+								all_wires.Add(con.line.ID, circ);
+						}
+						else if( !comp_has_connection && con.connection != null && con.connection.line != null && con.connection._f39ae_ )
+						{
+							comp_has_connection = true;
+						}
+					}
+				}
+				if( comp_has_connection && comp._f34ef_ )
+				{
+					string potential = comp._f344c_(FTConst._f3eee_);
+					if( !string.IsNullOrEmpty(potential) )
+					{
+						if( !all_potentials.ContainsKey(potential) )
+							 all_potentials.Add(potential, new List<FTComponent>( new FTComponent[] { comp } ));
+						else if( !all_potentials[potential].Contains(comp) )
+							all_potentials[potential].Add(comp);
+					}
+				}
+			}
+		}
+
+		public FTComponent[] _f2fed_()
+		{
+			_c15b_<FTComponent> comps = new _c15b_<FTComponent>();
+			foreach(FTComponent comp in Components)
+			{
+				if( comp._f34c1_ == FTObject.ObjectType.TerminalStrip )
+					comps.Add(comp);
+			}
+			return comps.ToArray();
+		}
+
+		/// <summary>
+		/// Returns null instead of a partial list if enumeration throws.
+		/// </summary>
+		public List<string> GetPositionSensorLabels()
+		{
+			try
+			{
+				List<string> position_sensor_designations = new List<string>();
+
+				lock( this )
+				{
+					foreach( FTComponent comp in Components )
+					{
+						if (comp._f38a0_ && !string.IsNullOrEmpty(comp.designation))
+						{
+							position_sensor_designations.Add(comp.designation);
+						}
+					}
+				}
+				return position_sensor_designations;
+			}
+			catch {}
+			return null;
+		}
+
+		/// <summary>
+		/// Maps strip ID to terminal ID to terminal. A strip's own terminal list is matched first,
+		/// and the strip designation is the fallback. Terminals that match no strip with a positive
+		/// ID are left out, and any exception quietly ends the pass.
+		/// </summary>
+		private static void SetTerminals
+		(
+			FTComponent[] terms, 
+			FTComponent[] strips, 
+			Hashtable designation_table, 
+			Dictionary<long, Dictionary<long, FTComponent>> terminals,
+			DesignationFormat designation_format,
+			string format_text,
+			string format_prefix,
+			string format_suffix,
+			BackgroundWorker worker
+		)
+		{
+			try
+			{
+				foreach( FTComponent comp in terms )
+				{
+					long strip_id = -1;
+					if( comp._f34c1_ == FTObject.ObjectType._e15a_ && comp._e15a_ != null )
+					{
+						if( worker != null && worker.CancellationPending )
+							return;
+						if( comp._e15a_._f1050_ != null )
+						{
+							foreach( FTComponent comp2 in strips )
+							{
+								if (comp2._f34c1_ == FTObject.ObjectType.TerminalStrip && comp2.TerminalStrip != null && comp2.TerminalStrip.terminals != null) {
+									foreach( FTComponent._c1b7_._c1b8_ term in comp2.TerminalStrip.terminals ) {
+										if( term._fd30_ == comp.ID ) {
+											strip_id = comp2.ID;
+											break;
+										}
+									}
+									if( strip_id > 0 )
+										break;
+								}
+							}
+
+							if( strip_id < 0 )
+							{
+								foreach( FTComponent comp2 in strips )
+								{
+									if( comp2._f34c1_ == FTObject.ObjectType.TerminalStrip && comp2.designation == comp._e15a_._f1050_ ) {
+										strip_id = comp2.ID;
+										break;
+									}
+								}
+							}
+
+						}
+
+						if( strip_id > 0 )
+						{
+							if( !terminals.ContainsKey(strip_id) )
+								terminals.Add(strip_id, new Dictionary<long, FTComponent>());
+							Dictionary<long, FTComponent> terminal = terminals[strip_id];
+							if( !terminal.ContainsKey(comp.ID) )
+								terminal.Add(comp.ID, comp);
+						}
+					}
+				}
+			}
+			catch {}
+		}
+
+		public FTComponent[] _f2fef_()
+		{
+			_c15b_<FTComponent> comps = new _c15b_<FTComponent>();
+			foreach(FTComponent comp in Components)
+			{
+				if( comp._f34c1_ == FTObject.ObjectType._e160_ )
+					comps.Add(comp);
+			}
+			return comps.ToArray();
+		}
+
+		public FTComponent[] _f2ff0_()
+		{
+			_c15b_<FTComponent> comps = new _c15b_<FTComponent>();
+			foreach(FTComponent comp in Components)
+			{
+				if( comp._f34c1_ == FTObject.ObjectType.Cable )
+					comps.Add(comp);
+			}
+			return comps.ToArray();
+		}
+		public FTComponent[] _f2ff1_()
+		{
+			_c15b_<FTComponent> comps = new _c15b_<FTComponent>();
+			foreach(FTComponent comp in Components)
+			{
+				if( comp._f34f4_ )
+					comps.Add(comp);
+			}
+			return comps.ToArray();
+		}
+
+		/// <summary>
+		/// Same grouping as SetTerminals, applied to cables and ducts. Cables with _f390b_ set are
+		/// skipped, and the inner tables are Hashtables keyed by cable ID.
+		/// </summary>
+		private static void SetCables
+		(
+			FTComponent[] cbls, 
+			FTComponent[] ducts, 
+			Hashtable designation_table, 
+			Hashtable cables,
+			DesignationFormat designation_format,
+			string format_text,
+			string format_prefix,
+			string format_suffix,
+			BackgroundWorker worker
+		)
+		{
+			try
+			{
+				foreach( FTComponent comp in cbls )
+				{
+					long duct_id = -1;
+					if( comp._f34c1_ == FTObject.ObjectType.Cable && comp.Cable != null && !comp.Cable._f390b_ )
+					{
+						if( worker != null && worker.CancellationPending )
+							return;
+						if( comp.Cable._f390c_ != null )
+						{
+							foreach( FTComponent comp2 in ducts )
+							{
+								if (comp2._f34c1_ == FTObject.ObjectType._e160_ && comp2._e160_ != null && comp2._e160_.cables != null) {
+									foreach( FTComponent._c1bc_._c1bd_ cbl in comp2._e160_.cables ) {
+										if( cbl._fd30_ == comp.ID ) {
+											duct_id = comp2.ID;
+											break;
+										}
+									}
+									if( duct_id > 0 )
+										break;
+								}
+							}
+
+							if( duct_id < 0 )
+							{
+								foreach( FTComponent comp2 in ducts )
+								{
+									if( comp2._f34c1_ == FTObject.ObjectType._e160_ && comp2.designation == comp.Cable._f390c_ ) {
+										duct_id = comp2.ID;
+										break;
+									}
+								}
+							}
+
+						}
+
+						if( duct_id > 0 )
+						{
+							Hashtable cable = (Hashtable)cables[duct_id];
+							if( cable  == null )
+							{
+								cable = new Hashtable();
+								cables.Add(duct_id, cable);
+							}
+							if( !cable.ContainsKey(comp.ID) )
+								cable.Add(comp.ID, comp);
+						}
+					}
+				}
+			}
+			catch {}
+		}
+
+		/// <summary>
+		/// Returns the _e159_ components other than comp_id that have _f34ef_ set. When type is NA
+		/// they are all taken; otherwise they are filtered by type or by sharing comp_id's
+		/// potential. With only_free, any whose potential occurs on more than one candidate is
+		/// dropped. Returns null on failure.
+		/// </summary>
+		public FTComponent[] _f1973_(FTObject._c2e5_ type, bool only_free, long comp_id, FTProject prj)
+		{
+			try
+			{
+				FTComponent[] comp_arr = null;
+				if( prj != null && prj._f4252_ != null && prj._f2dc7_(this) )
+					comp_arr = prj._f4252_._f4238_();
+				else
+					comp_arr = Components.ToArray();
+				if( comp_arr != null )
+				{
+					_c15b_<FTComponent> result = new _c15b_<FTComponent>(comp_arr.Length, 0d);
+					Dictionary<string, int> potential_counts = new Dictionary<string, int>(comp_arr.Length);
+					string own_potential = string.Empty;
+					foreach( FTComponent comp in comp_arr )
+					{
+						if( comp.ID == comp_id )
+						{
+							own_potential = comp._f344c_(FTConst._f3eee_);
+							break;
+						}
+					}
+
+					foreach( FTComponent comp in comp_arr )
+					{
+						if( comp.ID != comp_id && comp._f34c1_ == FTObject.ObjectType._e159_ )
+						{
+							if( comp._f34ef_ )
+							{
+								try
+								{
+									// A failing _f3976_ or potential lookup just leaves this
+									// component out and does not stop the scan.
+									if( type == FTObject._c2e5_.NA || comp._f3976_() == type || (!string.IsNullOrEmpty(own_potential) && own_potential == comp._f344c_(FTConst._f3eee_)))
+										result.Add(comp);
+								}
+								catch {}
+								if( only_free )
+								{
+									string potential = comp._f344c_(FTConst._f3eee_);
+									if( !string.IsNullOrEmpty(potential) )
+									{
+										if( !potential_counts.ContainsKey(potential) )
+											potential_counts.Add(potential, 1);
+										else
+											potential_counts[potential]++;
+									}
+								}
+							}
+						}
+					}
+
+					if( !only_free && type == FTObject._c2e5_.NA )
+						return result.ToArray();
+					
+					// This iterates over a snapshot, so removing from result during the loop is
+					// allowed. When only_free is false the counts stay empty and nothing is
+					// removed.
+					foreach( FTComponent comp in result.ToArray() )
+					{
+						string potential = comp._f344c_(FTConst._f3eee_);
+						if( !string.IsNullOrEmpty(potential) && potential_counts.ContainsKey(potential) && potential_counts[potential] > 1 )
+							result.Remove(comp);
+					}
+						
+					return result.ToArray();
+				}
+			}
+			catch {}
+			return null;
+		}
+
+		/// <summary>
+		/// Recursively collects terminal connectors reached from con along lines at the given
+		/// level; components of type _e159_ are passed through, and components that share their
+		/// potential string are joined in as well. Results are memoized in cache under
+		/// "id\tstrip\tlevel", so a later call with the same key returns the same list even if
+		/// found_level or visited differ.
+		/// </summary>
+		public static List<FTConnector> _f2ff5_(FTConnector con, Hashtable cache, Hashtable visited, string term_stip, int level, int found_level, Dictionary<string, List<FTComponent>> potentials)
+		{
+			string local_key = con.ID + "\t" + term_stip + "\t" + level.ToString();
+			if( cache.ContainsKey(local_key) )
+				return (List<FTConnector>) cache[local_key];
+
+			List<FTConnector> connectors = new List<FTConnector>();
+			try
+			{
+				if( con.connection != null && con.connection.component != null )
+				{
+					FTLine line = con.line != null ? con.line : con.connection.line;
+					// A line without a _f346d_ keeps the inherited found_level; -1 means no level
+					// is fixed yet, which lets any level pass the check below.
+					found_level = line._f346d_ == null ? found_level : line._f346d_.level;
+					if( level == found_level || found_level < 0 )
+					{
+						if( con.connection.component._f34c1_ == FTObject.ObjectType._e159_ )
+						{
+							// visited stops cycles through the same pass-through component; it is
+							// shared across every branch of one start connector, so a component
+							// reached first by one branch is skipped by all others.
+							if( !visited.Contains(con.connection.component) )
+							{
+								visited.Add(con.connection.component, true);
+								foreach( FTConnector other in con.connection.component.GetAllConnectors() )
+								{
+									if( other != con.connection && other.connection != null )
+									{
+										FTLine other_line = other.line != null ? other.line : other.connection.line;
+										if( line._f346d_ != null || (other_line._f346d_ != null && !(con.component._f34c1_ == FTObject.ObjectType._e159_)) ) {
+											connectors.AddRange(_f2ff5_(other, cache, visited, term_stip, level, found_level, potentials));
+										}
+									}
+								}
+
+								//add conductively potential-connected connectors
+								if( con.connection.component._f34ef_ && potentials != null )
+								{
+									try {
+										string potential = con.connection.component._f344c_(FTConst._f3eee_);
+										if( !string.IsNullOrEmpty(potential) && potentials.ContainsKey(potential) ) {
+											List<FTComponent> components = potentials[potential];
+											foreach( FTComponent connected_comp in components ) {
+												if( connected_comp.ID != con.connection.component.ID ) {
+													foreach( FTConnector connected_con in connected_comp.GetAllConnectors() ) {
+														if( !connected_con._f39b3_ ) {
+															connectors.AddRange(_f2ff5_(connected_con, cache, visited, term_stip, level, found_level, potentials));
+														}
+													}
+												}
+											}
+										}
+									}
+									catch {}
+								}
+							}
+						}
+						else if( con.connection.component._f34c1_ == FTObject.ObjectType._e15a_ && con.connection.component._e15a_ != null && con.connection.component._e15a_._f1050_ == term_stip && !(found_level < 0) )
+							connectors.Add(con.connection);
+					}
+				}
+				// The key is rebuilt from the same inputs, so it equals the one checked at entry;
+				// an exception above skips caching, and the partial list is still returned.
+				local_key = con.ID + "\t" + term_stip + "\t" + level.ToString();
+				if( !cache.ContainsKey(local_key) )
+					cache.Add(local_key, connectors);
+			}
+			catch {}
+			return connectors;
+		}
+
+
+		/// <summary>
+		/// Traces every terminal on levels 0 to 4 and writes "(level)--&gt; p1;p2;..." into _f38fe_
+		/// for each level that reaches more than one terminal. changed and comp.changed are set
+		/// only when the text differs from its prior value; on cancellation the input is returned
+		/// with the rest untouched.
+		/// </summary>
+		public static _c15b_<FTComponent> _f2ff7_(_c15b_<FTComponent> comps, FTCircuit circ, FTProject prj, FTComponent[] pot_tri_cons, BackgroundWorker worker, out bool changed)
+		{
+			changed = false;
+			// One cache is shared by all terminals and levels, because its keys hold connector,
+			// strip and level.
+			Hashtable cache = new Hashtable(comps.Count * 5);
+			List<FTConnector> connectors = new List<FTConnector>();
+			foreach( FTComponent comp in comps )
+			{
+				if( comp._f34c1_ == FTObject.ObjectType._e15a_ && comp._e15a_ != null )
+				{
+					if( worker != null && worker.CancellationPending )
+						return comps;
+
+					string old_positions = comp._e15a_._f38fe_;
+					comp._e15a_._f38fe_ = "";
+
+
+					for( int level = 0; level < 5; level++ )
+					{
+						Dictionary<FTComponent, string> positions = new Dictionary<FTComponent, string>();
+						positions.Add(comp, comp._e15a_.designation);
+						foreach( FTConnector con in comp.GetAllConnectors(connectors) )
+						{
+							if( con.connection != null )
+							{
+								Hashtable visited = new Hashtable(comps.Count);
+
+								Dictionary<string, List<FTComponent>> potentials = new Dictionary<string, List<FTComponent>>();
+
+								// Built at most once per call; a null result from _f1973_ leaves
+								// potentials empty, and the lookup is retried on later connectors.
+								if( pot_tri_cons == null )
+									pot_tri_cons = circ._f1973_(FTObject._c2e5_.NA, false, -1, prj);
+
+								if( pot_tri_cons != null ) {
+									foreach( FTComponent pot_comp in pot_tri_cons ) {
+										string potential = pot_comp._f344c_(FTConst._f3eee_);
+										if( !string.IsNullOrEmpty(potential) ) {
+											List<FTComponent> temp = null;
+											if( potentials.ContainsKey(potential) )
+												temp = potentials[potential];
+											else
+												potentials.Add(potential, temp = new List<FTComponent>(1));
+											temp.Add(pot_comp);
+										}
+									}
+								}
+
+
+								List<FTConnector> found = _f2ff5_(con, cache, visited, comp._e15a_._f1050_, level, -1, potentials);
+								if( found.Count > 0 )
+								{
+									foreach( FTConnector found_con in found )
+									{
+										if( found_con.component != null && found_con.component._e15a_ != null && !positions.ContainsKey(found_con.component) )
+											positions.Add(found_con.component, found_con.component._e15a_.designation);
+									}
+								}
+							}
+						}
+						long[] sorted_positions = new long[positions.Keys.Count];
+						long[] ids = new long[positions.Keys.Count];
+						int index = 0;
+						foreach( FTComponent comp_x in positions.Keys )
+						{
+							sorted_positions[index] = comp_x._e15a_.position;
+							ids[index++] = comp_x.ID;
+						}
+						Array.Sort(sorted_positions);
+						string position_text = "";
+						for( int i = 0; i < sorted_positions.Length; i++ )
+						{
+							long pos = sorted_positions[i];
+							// Positions below 1 print as 1, so 0 and -3 both show as "1;".
+							if( pos < 1 )
+								pos = 1;
+							position_text += pos.ToString() + ";";
+						}
+
+						if( sorted_positions.Length > 1 )
+						{
+							// At level 0 a path that reaches three or more terminals clears the
+							// text to null, and later levels append to that null. Two terminals at
+							// level 0 are kept, for example "(0)--> 1;2;".
+							if( level > 0 || sorted_positions.Length < 3 )
+								comp._e15a_._f38fe_ += "(" + level + ")--> " + position_text;
+							else
+								comp._e15a_._f38fe_ = null;
+						}
+
+
+
+					}
+					if( !FTCompare._f3f5e_(comp._e15a_._f38fe_, old_positions, true) )
+						comp.changed = changed = true;
+				}
+			}
+			return comps;
+		}
+
+		/// <summary>
+		/// Rebuilds the switching-element table of every component linked from a text box that
+		/// carries a SwitchingElementsTable. It first resets the table to empty, then fills it from
+		/// the symbol spec of every switch component that shares the designation.
+		/// </summary>
+		public static void _f2fff_(FTProject prj, FTCircuit ref_circ, _c15b_<FTComponent> comps, Dictionary<FTComponent, FTCircuit> switch_comps, Dictionary<long, FTCircuit> circuits, ref bool changed, BackgroundWorker worker)
+		{
+			Dictionary<string, _c21c_> symbol_specs = SharedResources.SymbolSpecification;
+			if( symbol_specs == null )
+				return;
+			try
+			{
+				Dictionary<string, _c15b_<FTComponent>> switches = new Dictionary<string, _c15b_<FTComponent>>();
+				if( switch_comps != null )
+				{
+					switches = new Dictionary<string, _c15b_<FTComponent>>(switch_comps.Count);
+					foreach( FTComponent comp in switch_comps.Keys )
+					{
+						if( !switches.ContainsKey(comp.designation) )
+						{
+							_c15b_<FTComponent> new_list = new _c15b_<FTComponent>();
+							switches.Add(comp.designation, new_list);
+						}
+						_c15b_<FTComponent> switch_list = switches[comp.designation];
+						switch_list.Add(comp);
+					}
+				}
+				foreach( FTComponent comp in comps )
+				{
+					if( comp.GraphProps.text_box != null && comp.GraphProps.text_box.SwitchingElementsTable != null )
+					{
+						FTObject linked = comp._f38d7_;
+						if( linked != null && (linked is FTConnector) )
+						{
+							FTComponent connected_comp = ((FTConnector) linked).component;
+							connected_comp._f3955_ = new FTComponent._c1b3_();
+							connected_comp._f3955_._f38f9_ = new FTComponent._c1b3_._c1b4_[0];
+							if( switches.ContainsKey(connected_comp.designation) )
+							{
+								_c15b_<FTComponent> switch_comps_local = switches[connected_comp.designation];
+								List<FTComponent._c1b3_._c1b4_> switching_elements = new List<FTComponent._c1b3_._c1b4_>();
+								if( symbol_specs != null )
+								{
+									foreach( FTComponent comp_local in switch_comps_local )
+									{
+										bool is_negated = comp_local.DKI != null && comp_local.DKI.sym_name != null && comp_local.DKI.sym_name.EndsWith("_N");
+										string key = comp_local._f394c_._f526_;
+										// A negated symbol, whose name ends in "_N", looks up its
+										// spec under key+"-n"; lookups are upper-case.
+										if( is_negated )
+											key += "-n";
+										if( symbol_specs.ContainsKey(key.ToUpper()) )
+										{
+											_c21c_ symbol_spec = symbol_specs[key.ToUpper()];
+											foreach( _c21a_ element_spec in symbol_spec._f3d3a_ )
+											{
+												FTComponent._c1b3_._c1b4_ elec = new FTComponent._c1b3_._c1b4_();
+												elec._f402_ = element_spec.type;
+												FTConnector[] pins = comp_local._f3977_(false, true, is_negated);
+												FTConnector con1 = null;
+												FTConnector con2 = null;
+												FTConnector con3 = null;
+												try
+												{
+													int pin_count = pins.Length;
+													int pin_no1 = 0;
+													int pin_no2 = 0;
+													int pin_no3 = 0;
+													// Spec pin numbers are 1-based; text that does not
+													// parse or is out of range leaves that pin empty.
+													if( int.TryParse(element_spec.pin1, out pin_no1) && pin_no1 > 0 && pin_no1 <= pin_count )
+														con1 = pins[pin_no1 - 1];
+													if( int.TryParse(element_spec.pin2, out pin_no2) && pin_no2 > 0 && pin_no2 <= pin_count )
+														con2 = pins[pin_no2 - 1];
+													if( int.TryParse(element_spec.pin3, out pin_no3) && pin_no3 > 0 && pin_no3 <= pin_count )
+														con3 = pins[pin_no3 - 1];
+												}
+												catch {}
+												elec.pin1 = elec.pin2 = elec.pin3 = "";
+												if( con1 != null && !string.IsNullOrEmpty(con1.designation) )
+													 elec.pin1 = con1.designation;
+												if( con2 != null && !string.IsNullOrEmpty(con2.designation) )
+													 elec.pin2 = con2.designation;
+												if( con3 != null && !string.IsNullOrEmpty(con3.designation) )
+													 elec.pin3 = con3.designation;
+												string name = _f318a_(prj, ref_circ, comp_local, true, circuits);
+												elec._f38f8_ = name != null ? name : "?";
+												elec._fd30_ = comp_local.ID;
+												switching_elements.Add(elec);
+											}
+										}
+									}
+								}
+								connected_comp._f3955_._f38f9_ = switching_elements.ToArray();
+							}
+						}
+					}
+				}
+			}
+			catch {}
+		}
+	}
+}

@@ -1,0 +1,1714 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using System.Text;
+using System.Data;
+using System.Text.RegularExpressions;
+using System.Linq;
+using ValdeVan.FluidTools.Table.Base;
+
+namespace FTLib
+{
+	public partial class FTCircuit
+	{
+        /// <summary>
+        ///   Refresh dynamic texts (E-Nr./Type.../Libraries.../Properties...) links, cable/cableconnection/terminal references ...</summary>
+        /// <param name="comps">
+        ///   Component list</param>
+        /// <param name="ref_circ">
+        ///   Circuit of component list</param>
+        /// <param name="prj">
+        ///   Project</param>
+        /// <param name="references">
+        ///   Reference list</param>
+        /// <param name="anyChanged">
+        ///   Did anything change</param>
+        /// <param name="textLinksChanged">
+        ///   Did text/cross-reference links change</param>
+        /// <param name="cableLinksChanged">
+        ///   Did cable/connector/terminal links change</param>
+        /// <param name="symbolReferenceChanged">
+        ///   Did symbol item reference change</param>
+        /// <param name="knowledgeBase">
+        ///   Knowledgebase</param>
+        public static _c15b_<FTComponent> UpdateTextLinks(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj,
+            FTObject._c1a0_ references, FTProject.ReferenceTree ref_tree,
+            System.Collections.Hashtable objectIds, Dictionary<long, FTCircuit> componentCircuits,
+            FTComponent[] pot_tri_cons, FTKB knowledgeBase, 
+            out bool anyChanged, out bool textLinksChanged,
+            out bool cableLinksChanged, ref bool symbolReferenceChanged, System.ComponentModel.BackgroundWorker worker)
+        {
+            // The three change flags start false and only ever move to true below; a null return
+            // means the worker cancelled and the flags then describe only the passes that
+            // finished.
+            anyChanged = false;
+            textLinksChanged = false;
+            cableLinksChanged = false;
+            string pathPrefix = null;
+            // Prefix of the circuit's project path plus a dot, used later when resolving text
+            // links; it stays null when there is no project tree, so the text resolver must accept
+            // a null prefix.
+            if (prj != null && prj._f4252_ != null)
+                pathPrefix = prj._f4252_._f4235_(ref_circ) + ".";
+            SharedResources._f33ac_("update dimension values", false);
+            // Dimension components are refreshed first so that texts bound to dimension values
+            // read the current figures later in this method.
+            foreach (FTComponent comp in comps)
+            {
+                // Cancellation is checked per component; returning null instead of the list tells
+                // the caller the refresh did not complete.
+                if (worker != null && worker.CancellationPending)
+                    return null;
+                if (comp._f34c1_ == FTObject.ObjectType._e161_)
+                    comp._f3924_(true);
+            }
+            SharedResources._f33ac_("update parameter text display attributes", false);
+            // Step activation lists are only built when the Grafcet feature is available;
+            // otherwise step slots keep whatever they held.
+            if (SharedResources._f32af_(SharedResources._f32a9_.Grafcet))
+            {
+                // Maps an enclosed step name to a comma-separated list of enclosing step names,
+                // e.g. "S3" -> "S1, G2.S5".
+                Dictionary<string, string> activatingSteps = new Dictionary<string, string>();
+                // Last step seen with a given name wins; duplicate step names therefore receive
+                // the activation list only once, on the later component.
+                Dictionary<string, FTComponent> stepsByName = new Dictionary<string, FTComponent>();
+                foreach (FTComponent comp in comps)
+                {
+                    if (worker != null && worker.CancellationPending)
+                        return null;
+                    try
+                    {
+                        // An enclosing step contributes its (possibly sub-grafcet qualified) name
+                        // to every step listed in its "enclosedSubs" parameter.
+                        if (comp._f34fd_)
+                        {
+                            string flags = comp._f3406_._f3873_("flags");
+                            // A plain substring test, so any flags value containing "enclosing"
+                            // counts, including longer words that contain it.
+                            if (!string.IsNullOrEmpty(flags) && flags.Contains("enclosing"))
+                            {
+                                string enclosedSubs = comp._f3406_._f3873_("enclosedSubs");
+                                if (!string.IsNullOrEmpty(enclosedSubs))
+                                {
+                                    string stepName = comp._f3406_._f3873_("name");
+                                    string subGrafcet = comp._f3406_._f3873_("subGrafcet");
+                                    if (!string.IsNullOrEmpty(subGrafcet))
+                                        stepName = "G" + subGrafcet + "." + stepName;
+                                    // Comma, semicolon and space all separate names; empty entries
+                                    // from doubled separators are dropped.
+                                    string[] subs = enclosedSubs.Split(",; ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                                    if (subs != null && subs.Length > 0)
+                                    {
+                                        foreach (string sub in subs)
+                                        {
+                                            if (activatingSteps.ContainsKey(sub))
+                                                activatingSteps[sub] += ", " + stepName;
+                                            else
+                                                activatingSteps[sub] = stepName;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        else if (comp._f3501_)
+                        {
+                            // Every step's old activation text is cleared first so that a step no
+                            // longer enclosed ends up empty instead of keeping a stale list.
+                            if (comp.Slots != null && comp.Slots.ContainsKey("ActivatedByStep"))
+                                comp.Slots["ActivatedByStep"] = "";
+                            string name = comp._f3406_._f3873_("name");
+                            if (!string.IsNullOrEmpty(name))
+                                stepsByName[name] = comp;
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+                // The second pass writes the lists; keys with no matching step name are ignored
+                // silently.
+                foreach (string sub in activatingSteps.Keys)
+                {
+                    if (worker != null && worker.CancellationPending)
+                        return null;
+                    try
+                    {
+                        if (stepsByName.ContainsKey(sub))
+                        {
+                            FTComponent step = stepsByName[sub];
+                            if (step.Slots == null)
+                                step.Slots = new Dictionary<string, string>();
+                            if (step.Slots.ContainsKey("ActivatedByStep"))
+                                step.Slots["ActivatedByStep"] = activatingSteps[sub];
+                            else
+                                step.Slots.Add("ActivatedByStep", activatingSteps[sub]);
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+            }
+
+            // Designation and reference formatting settings are read once here and reused by the
+            // cable, terminal and text passes below.
+            DesignationFormat designationFormat = ref_circ._f2e4b_(prj);
+            string designationPart1 = ref_circ._f2e52_(prj);
+            string designationPart2 = ref_circ._f2e53_(prj);
+            string designationPart3 = ref_circ._f2e54_(prj);
+            string referenceFormat = ref_circ._f2e47_(prj);
+            bool referenceOption = ref_circ._f2e48_(prj);
+
+            // The caller may pass precomputed circuit maps to avoid rebuilding them for every
+            // circuit; they are only built here when missing.
+            if (componentCircuits == null)
+            {
+                SharedResources._f33ac_("GetComponentCircuits", false);
+                if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ))
+                    componentCircuits = prj.GetComponentCircuits();
+            }
+            // Inside a project, references and object IDs are collected project-wide so links can
+            // point into other circuits; both are rebuilt together if either is missing.
+            if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ))
+            {
+                if (objectIds == null || references == null)
+                {
+                    SharedResources._f33ac_("CollectReferences start", false);
+                    prj.CollectReferences(ref_circ, out ref_tree, out references, true, true, true, true, true, false, false, true, false);
+                    SharedResources._f33ac_("CollectReferences end", false);
+                    SharedResources._f33ac_("CollectObjectIDs start", false);
+                    objectIds = prj.CollectObjectIDs(ref_circ);
+                    SharedResources._f33ac_("CollectObjectIDs end", false);
+                }
+            }
+            else
+            {
+                references = new FTObject._c1a0_();
+                ref_tree = new FTProject.ReferenceTree(SharedResources.TransProg("~AttributeTree"), 0, null, null);
+                ref_tree = FTTreeNode.AddCircuitReferences(ref_circ, null, "", references, ref_tree,
+                    true, true, true, true, true, true, false, false, null, false);
+                objectIds = ref_circ.CollectObjectIDs();
+            }
+            SharedResources._c197_ circuitSettings = null;
+            // Circuit-level text formatting settings, used as the default for every text component
+            // later on.
+            circuitSettings = SharedResources._f336e_(ref_circ, prj);
+
+            SharedResources._f33ac_("cables", false);
+            SharedResources._f33ac_("switches", false);
+            Dictionary<FTComponent, FTCircuit> switchComps;
+            // Within a project switch components are gathered from all circuits; otherwise only
+            // this circuit's components whose switch data flags it are used.
+            if (prj != null && prj._f2dc7_(ref_circ))
+                switchComps = prj._f4252_.GetSwitchComps(worker != null);
+            else
+            {
+                switchComps = new Dictionary<FTComponent, FTCircuit>();
+                foreach (FTComponent comp in comps)
+                {
+                    if (comp._f394c_ != null && comp._f394c_._f3879_)
+                        switchComps.Add(comp, ref_circ);
+                }
+            }
+            // Switch links are updated before cables because later passes read the component state
+            // this call may alter.
+            _f2fff_(prj, ref_circ, comps, switchComps, componentCircuits, ref anyChanged, worker);
+            SharedResources._f33ac_("cables", false);
+            // Filled by the cable matching calls below: connection ID -> table of cable ID ->
+            // cable component still to be attached.
+            Hashtable cablesByConnection = new Hashtable(comps.Count);
+            FTCircuit._c15b_<FTComponent> cableConnections = new FTCircuit._c15b_<FTComponent>();
+            foreach (FTComponent comp in comps)
+            {
+                if (comp._f34c1_ == FTObject.ObjectType._e160_)
+                    cableConnections.Add(comp);
+            }
+            FTCircuit._c15b_<FTComponent> cables = new FTCircuit._c15b_<FTComponent>();
+            foreach (FTComponent comp in comps)
+            {
+                // Cables whose cable data carries the excluded flag take no part in linking.
+                if (comp._f34c1_ == FTObject.ObjectType.Cable && comp.Cable != null &&
+                    !comp.Cable._f390b_)
+                    cables.Add(comp);
+            }
+            // Local cables are matched first, then project cables; both calls add to the same
+            // table, so a connection can collect cables from several circuits.
+            _f2ff2_(cables.ToArray(), cableConnections.ToArray(), objectIds, cablesByConnection,
+                designationFormat, designationPart1, designationPart2, designationPart3, worker);
+
+            if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ))
+            {
+                FTComponent[] projectCables = prj._f4252_._f2ff0_(null, worker != null);
+                if (projectCables != null && projectCables.Length > 0)
+                    _f2ff2_(projectCables, cableConnections.ToArray(), objectIds, cablesByConnection,
+                        designationFormat, designationPart1, designationPart2, designationPart3, worker);
+            }
+            // Each cable connection's stored cable list is reconciled with the matched cables:
+            // relinked, refreshed, extended and pruned.
+            foreach (FTComponent comp in comps)
+            {
+                try
+                {
+                    if (comp._f34c1_ == FTObject.ObjectType._e160_)
+                    {
+                        if (comp._e160_ == null)
+                            comp._e160_ = new FTComponent._c1bc_();
+                        // Null when no cable was matched to this connection; then no entry is
+                        // relinked, refreshed or added, only pruned.
+                        Hashtable pendingCables = (Hashtable)cablesByConnection[comp.ID];
+                        System.Collections.Generic.List<FTComponent._c1bc_._c1bd_> cableList = comp._e160_.cables;
+                        System.Collections.Generic.List<FTComponent._c1bc_._c1bd_> obsolete =
+                            new System.Collections.Generic.List<FTComponent._c1bc_._c1bd_>();
+                        foreach (FTComponent._c1bc_._c1bd_ entry in comp._e160_.cables)
+                        {
+                            // An entry whose stored ID is not among the matched cables is
+                            // re-resolved by its stored designation through the reference index,
+                            // taking the first candidate that is a cable.
+                            if (entry._fd30_ != 0 && pendingCables != null && !pendingCables.ContainsKey(entry._fd30_))
+                            {
+                                System.Collections.Generic.Dictionary<long, string> candidates =
+                                    references.GetValue(entry._fd3e_ + FTConst._f3ede_);
+                                if (candidates != null && candidates.Count > 0)
+                                {
+                                    foreach (long candidateId in candidates.Keys)
+                                    {
+                                        if (objectIds.ContainsKey(candidateId) && objectIds[candidateId] is FTComponent &&
+                                            ((FTComponent)objectIds[candidateId])._f34c1_ == FTObject.ObjectType.Cable)
+                                        {
+                                            entry._fd30_ = candidateId;
+                                            break;
+                                        }
+                                    }
+                                }
+                            }
+                            // A matched entry gets its display name rebuilt and is removed from
+                            // the pending table, so what remains afterwards are cables with no
+                            // entry yet.
+                            if (entry._fd30_ > 0 && pendingCables != null && pendingCables.ContainsKey(entry._fd30_))
+                            {
+                                FTComponent cable = (FTComponent)pendingCables[entry._fd30_];
+                                // Object IDs are keyed by the negated ID to find the circuit that
+                                // owns an object; this relies on the ID table holding that
+                                // mapping.
+                                FTCircuit cableCircuit = (FTCircuit)objectIds[-cable.ID];
+                                entry._fd3e_ = _f31a8_(ref_circ, prj, cable, cableCircuit, cable.designation);
+                                pendingCables.Remove(entry._fd30_);
+                            }
+                            // Entries are pruned when they have neither ID nor name, point to a
+                            // missing object, a non-component, a non-cable or an excluded cable.
+                            if (entry._fd30_ < 1 && string.IsNullOrEmpty(entry._fd3e_))
+                                obsolete.Add(entry);
+                            else if (entry._fd30_ > 0 && !objectIds.Contains(entry._fd30_))
+                                obsolete.Add(entry);
+                            else if (entry._fd30_ > 0 && objectIds.Contains(entry._fd30_))
+                            {
+                                object linked = objectIds[entry._fd30_];
+                                if (!(linked is FTComponent))
+                                    obsolete.Add(entry);
+                                else
+                                {
+                                    FTComponent linkedComp = (FTComponent)linked;
+                                    if (linkedComp._f34c1_ != FTObject.ObjectType.Cable || linkedComp.Cable == null ||
+                                        linkedComp.Cable._f390b_)
+                                        obsolete.Add(entry);
+                                }
+                            }
+                        }
+                        bool linksChanged = false;
+                        // Each cable left pending gets a fresh entry, so after this a connection
+                        // lists every cable matched to it exactly once.
+                        if (pendingCables != null && pendingCables.Count > 0)
+                        {
+                            foreach (FTComponent missing in pendingCables.Values)
+                            {
+                                FTComponent._c1bc_._c1bd_ newEntry = new FTComponent._c1bc_._c1bd_();
+                                newEntry._fd30_ = missing.ID;
+                                FTCircuit missingCircuit = (FTCircuit)objectIds[-missing.ID];
+                                newEntry._fd3e_ = _f31a8_(ref_circ, prj, missing, missingCircuit, missing.designation);
+                                cableList.Add(newEntry);
+                                cableLinksChanged = linksChanged = true;
+                                anyChanged = linksChanged;
+                            }
+                        }
+                        // Removal happens after the enumeration above finishes; removing inside
+                        // that loop would invalidate the enumerator.
+                        foreach (FTComponent._c1bc_._c1bd_ oldEntry in obsolete)
+                        {
+                            cableList.Remove(oldEntry);
+                            cableLinksChanged = linksChanged = true;
+                            anyChanged = linksChanged;
+                        }
+                    }
+                }
+                catch
+                {
+                }
+            }
+            SharedResources._f33ac_("terminals", false);
+            // Filled by the terminal matching calls: strip ID -> terminal ID -> terminal still to
+            // be placed.
+            Dictionary<long, Dictionary<long, FTComponent>> terminalsByStrip =
+                new Dictionary<long, Dictionary<long, FTComponent>>(comps.Count);
+            FTCircuit._c15b_<FTComponent> terminalStrips = new FTCircuit._c15b_<FTComponent>();
+            foreach (FTComponent comp in comps)
+            {
+                if (comp._f34c1_ == FTObject.ObjectType.TerminalStrip)
+                    terminalStrips.Add(comp);
+            }
+            FTCircuit._c15b_<FTComponent> terminals = new FTCircuit._c15b_<FTComponent>();
+            foreach (FTComponent comp in comps)
+            {
+                if (comp._f34c1_ == FTObject.ObjectType._e15a_)
+                    terminals.Add(comp);
+            }
+            // Same two-step pattern as cables: local terminals first, then project-wide terminals
+            // into the same table.
+            _f2fee_(terminals.ToArray(), terminalStrips.ToArray(), objectIds, terminalsByStrip,
+                designationFormat, designationPart1, designationPart2, designationPart3, worker);
+
+            if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ))
+            {
+                FTComponent[] projectTerminals = prj._f4252_._f4237_(null, worker != null);
+                if (projectTerminals != null && projectTerminals.Length > 0)
+                    _f2fee_(projectTerminals, terminalStrips.ToArray(), objectIds, terminalsByStrip,
+                        designationFormat, designationPart1, designationPart2, designationPart3, worker);
+            }
+
+            // This call runs between matching and slot assignment and receives the
+            // potential-triggering connectors supplied by the caller.
+            _f3023_(comps, ref_circ, prj, objectIds, references,
+                ref_circ._f2e2e_, pot_tri_cons, ref anyChanged, worker);
+            foreach (FTComponent strip in comps)
+            {
+                try
+                {
+                    if (strip._f34c1_ == FTObject.ObjectType.TerminalStrip)
+                    {
+                        if (strip.TerminalStrip == null)
+                            strip.TerminalStrip = new FTComponent._c1b7_();
+                        Dictionary<long, FTComponent> pendingTerminals =
+                            (terminalsByStrip.ContainsKey(strip.ID) ? terminalsByStrip[strip.ID] : null);
+                        foreach (FTComponent._c1b7_._c1b8_ slot in strip.TerminalStrip.terminals)
+                        {
+                            try
+                            {
+                                // Every slot starts marked unassigned; the mark is cleared only
+                                // when a pending terminal is bound to it.
+                                slot._f3900_ = true;
+                                string terminalName = null;
+                                if (!string.IsNullOrEmpty(slot._fd3e_) && !string.IsNullOrEmpty(strip.designation))
+                                {
+                                    // The terminal name is the tail of the slot text from the last
+                                    // occurrence of the strip designation; a match at index 0 is
+                                    // ignored, so the text must carry something before it.
+                                    int nameIndex = slot._fd3e_.LastIndexOf(strip.designation);
+                                    if (nameIndex > 0 && nameIndex < slot._fd3e_.Length)
+                                        terminalName = slot._fd3e_.Substring(nameIndex);
+                                }
+                                // A slot with no ID is first matched by that terminal name against
+                                // the pending terminals' designations.
+                                if (pendingTerminals != null && slot._fd30_ == 0 && !string.IsNullOrEmpty(terminalName))
+                                {
+                                    foreach (long terminalId in pendingTerminals.Keys)
+                                    {
+                                        FTComponent terminal = pendingTerminals[terminalId];
+                                        if (terminal.designation == terminalName)
+                                        {
+                                            slot._fd30_ = terminalId;
+                                            break;
+                                        }
+                                    }
+                                }
+                                // A slot pointing at a terminal not pending for this strip is
+                                // re-resolved by name through the reference index, taking the
+                                // first terminal candidate.
+                                if (slot._fd30_ != 0 && pendingTerminals != null && !pendingTerminals.ContainsKey(slot._fd30_))
+                                {
+                                    System.Collections.Generic.Dictionary<long, string> candidates =
+                                        references.GetValue(slot._fd3e_ + FTConst._f3ede_);
+                                    if (candidates != null && candidates.Count > 0)
+                                    {
+                                        foreach (long candidateId in candidates.Keys)
+                                        {
+                                            if (objectIds.ContainsKey(candidateId) && objectIds[candidateId] is FTComponent &&
+                                                ((FTComponent)objectIds[candidateId])._f34c1_ ==
+                                                FTObject.ObjectType._e15a_)
+                                            {
+                                                slot._fd30_ = candidateId;
+                                                break;
+                                            }
+                                        }
+                                    }
+                                }
+                                // A bound slot takes the terminal's current display name and
+                                // designation and the terminal leaves the pending table.
+                                if (slot._fd30_ != 0 && pendingTerminals != null && pendingTerminals.ContainsKey(slot._fd30_))
+                                {
+                                    FTComponent terminal = pendingTerminals[slot._fd30_];
+                                    FTCircuit terminalCircuit = (FTCircuit)objectIds[-terminal.ID];
+                                    slot._fd3e_ = _f31a8_(ref_circ, prj, terminal, terminalCircuit, terminal.designation);
+                                    slot._f38ff_ = terminal._e15a_.designation;
+                                    pendingTerminals.Remove(slot._fd30_);
+                                    slot._f3900_ = false;
+                                }
+                            }
+                            catch
+                            {
+                            }
+                        }
+                        // Terminals still unplaced are sorted, then each is given the slot
+                        // returned for it; a negative index means no slot and the terminal stays
+                        // unlisted.
+                        if (pendingTerminals != null && pendingTerminals.Count > 0)
+                        {
+                            System.Collections.Generic.List<FTComponent> remaining = new System.Collections.Generic.List<FTComponent>(pendingTerminals.Count);
+                            remaining.AddRange(pendingTerminals.Values);
+                            remaining.Sort(new FTCircuit._c178_());
+                            foreach (FTComponent terminal in remaining)
+                            {
+                                int slotIndex = strip.TerminalStrip._f3902_(terminal._e15a_);
+                                if (slotIndex >= 0)
+                                {
+                                    FTComponent._c1b7_._c1b8_ freeSlot = strip.TerminalStrip.terminals[slotIndex];
+                                    freeSlot._fd30_ = terminal.ID;
+                                    FTCircuit terminalCircuit = (FTCircuit)objectIds[-terminal.ID];
+                                    freeSlot._fd3e_ = _f31a8_(ref_circ, prj, terminal, terminalCircuit, terminal.designation);
+                                    freeSlot._f38ff_ = terminal._e15a_.designation;
+                                    freeSlot._f3900_ = false;
+                                    // Only this placement marks the strip changed; slots relinked
+                                    // in the loop above do not set the change flags.
+                                    strip.changed = cableLinksChanged = anyChanged = true;
+                                }
+                            }
+                        }
+                    }
+                }
+                catch
+                {
+                }
+            }
+            // Terminal-side texts are refreshed after all strips have been reconciled.
+            _f2f89_(terminals.ToArray(), ref_circ, prj, worker);
+            SharedResources._f33ac_("potentials", false);
+            FTComponent[] potentialComps = null;
+            // Potential components come from the whole project when inside one, otherwise from
+            // this circuit.
+            if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ))
+                potentialComps = prj._f4252_._f4239_(worker != null);
+            else
+                potentialComps = ref_circ.Components.ToArray();
+            if (potentialComps != null && potentialComps.Length > 0)
+            {
+                Dictionary<string, FTCircuit._c15b_<FTComponent>> potentialGroups = new Dictionary<string, FTCircuit._c15b_<FTComponent>>();
+                foreach (FTComponent comp in potentialComps)
+                {
+                    // A component with a non-zero potential attribute is flagged as a potential
+                    // component permanently; the flag is never cleared here.
+                    if (!comp._f34ef_ && comp._f344e_(FTConst._f3eec_) > 0)
+                        comp._f34ef_ = true;
+                    if (comp._f34ef_)
+                    {
+                        string key = comp._f344c_(FTConst._f3eee_);
+                        if (!string.IsNullOrEmpty(key))
+                        {
+                            // Components sharing the same potential key are grouped; a group of
+                            // exactly two forms a pair that names each other.
+                            if (!potentialGroups.ContainsKey(key))
+                                potentialGroups.Add(key, new FTCircuit._c15b_<FTComponent>(1, comps._fea7_));
+                            FTCircuit._c15b_<FTComponent> group = potentialGroups[key];
+                            group.Add(comp);
+                        }
+                    }
+                }
+                foreach (FTComponent comp in comps)
+                {
+                    if (worker != null && worker.CancellationPending)
+                        return null;
+                    if (comp._f34ef_)
+                    {
+                        FTComponent partnerComp = comp._f344d_(FTConst._f3eee_);
+                        string key = comp._f344c_(FTConst._f3eee_);
+                        string partnerText = "";
+                        if (!string.IsNullOrEmpty(key) && potentialGroups.ContainsKey(key))
+                        {
+                            // "<?>" marks a key with one, or more than two, holders; an empty key
+                            // gives an empty text.
+                            partnerText = "<?>";
+                            if (potentialGroups[key].Count == 2)
+                            {
+                                FTComponent partner = potentialGroups[key][0];
+                                // In a pair the partner is whichever of the two entries is not
+                                // this component.
+                                if (partner.ID == comp.ID)
+                                    partner = potentialGroups[key][1];
+                                partnerText = _f318a_(prj, ref_circ, partner, true, componentCircuits);
+                            }
+                        }
+                        string currentText = comp.GetAttributeValue(FTConst._f3eee_);
+                        // The attribute is only rewritten when the text differs, so unchanged
+                        // pairs do not raise the change flags.
+                        if (currentText != partnerText)
+                        {
+                            textLinksChanged = anyChanged = true;
+                            comp.SetAttribute(FTConst._f3eee_, partnerText, key);
+                        }
+                    }
+                }
+            }
+            SharedResources._f33ac_("ross references", false);
+            FTComponent[] crossRefComps = null;
+            if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ))
+                crossRefComps = prj._f4252_._f2db_(worker != null);
+            else
+                crossRefComps = ref_circ._f2db_();
+            if (crossRefComps != null && crossRefComps.Length > 0)
+            {
+                try
+                {
+                    Dictionary<string, FTCircuit._c15b_<FTComponent>> crossRefGroups = new Dictionary<string, FTCircuit._c15b_<FTComponent>>();
+                    // Cross-reference objects are grouped by their reference key, project-wide
+                    // when inside a project.
+                    foreach (FTComponent comp in crossRefComps)
+                    {
+                        if (!string.IsNullOrEmpty(comp._f34ed_))
+                        {
+                            if (!crossRefGroups.ContainsKey(comp._f34ed_))
+                                crossRefGroups.Add(comp._f34ed_, new FTCircuit._c15b_<FTComponent>(1, comps._fea7_));
+                            FTCircuit._c15b_<FTComponent> group = crossRefGroups[comp._f34ed_];
+                            group.Add(comp);
+                        }
+                    }
+                    foreach (FTComponent comp in comps)
+                    {
+                        if (worker != null && worker.CancellationPending)
+                            return null;
+                        if (comp.is_cross_reference_object)
+                        {
+                            FTComponent labelComp = comp._f3834_();
+                            string oldTarget = null;
+                            string[] oldTexts = null;
+                            // The label's old text and target are kept to decide whether the new
+                            // result counts as a change, then the label is cleared before
+                            // rebuilding.
+                            if (labelComp != null)
+                            {
+                                oldTexts = labelComp.GraphProps.text_box._f2f81_;
+                                if (labelComp.GraphProps.text_box._f35b6_)
+                                {
+                                    oldTarget = labelComp.GetAttributeValue("Target");
+                                    labelComp.SetAttribute("Target", "", "");
+                                }
+                                else
+                                {
+                                    labelComp.GraphProps.text_box._f2f81_ = new string[] { "" };
+                                    labelComp.GraphProps.text_box._f35a4_ = null;
+                                }
+                                if (!string.IsNullOrEmpty(comp._f34ed_) && comp._f34ee_)  // only connected reference objects
+                                {
+                                    if (crossRefGroups.ContainsKey(comp._f34ed_))
+                                    {
+                                        FTCircuit._c15b_<FTComponent> group =
+                                            crossRefGroups[comp._f34ed_];
+                                        // A reference with no partner only counts as changed if
+                                        // its label showed text and its source does not end with
+                                        // the reference-marker constant.
+                                        if (group == null || group.Count < 2)
+                                        {
+                                            if (oldTexts != null && oldTexts.Length > 0 &&
+                                                !string.IsNullOrEmpty(oldTexts[0]))
+                                            {
+                                                if (labelComp.GraphProps.text_box == null ||
+                                                    labelComp.GraphProps.text_box._f35a7_ == null ||
+                                                    labelComp.GraphProps.text_box._f35a7_.Length < 1 ||
+                                                    !labelComp.GraphProps.text_box._f35a7_[0].EndsWith(
+                                                        FTConst._f3ee1_)
+                                                    )
+                                                {
+                                                    textLinksChanged = anyChanged = true;
+                                                }
+                                            }
+                                        }
+                                        else
+                                        {
+                                            // The first other group member that yields a source
+                                            // determines the label; later members are ignored
+                                            // because of the break.
+                                            foreach (FTComponent other in group)
+                                            {
+                                                if (other.ID != comp.ID)
+                                                {
+                                                    FTComponent source = other._f3833_();
+                                                    // A member with no own label object but with a text
+                                                    // box acts as its own source.
+                                                    if (source == null && other.GraphProps.text_box != null)
+                                                        source = other;
+                                                    if (source != null)
+                                                    {
+                                                        if (labelComp.GraphProps.text_box._f35b6_)
+                                                        {
+                                                            string target;
+                                                            // Attribute references show the source's formatted
+                                                            // designation instead of its text.
+                                                            if (comp._f38a9_) // attr reference
+                                                            {
+                                                                labelComp.SetAttribute("Target", target = _f318a_(
+                                                                    prj, ref_circ, source, true, componentCircuits), "");
+                                                            }
+                                                            else if (source == other && !other.is_cross_reference_object)
+                                                            {
+                                                                labelComp.SetAttribute("Target",
+                                                                    target = source.GraphProps.text_box.
+                                                                        _f2f81_[0], "");
+                                                            }
+                                                            else if (source.GraphProps.text_box._f35b6_)
+                                                            {
+                                                                labelComp.SetAttribute("Target",
+                                                                    target = source.GetAttributeValue(
+                                                                        "Reference"), "");
+                                                                // A source with no "Reference" value falls back to
+                                                                // its "Label" attribute.
+                                                                if (string.IsNullOrEmpty(target))
+                                                                {
+                                                                    labelComp.SetAttribute("Target",
+                                                                        target =
+                                                                            source.GetAttributeValue(
+                                                                                "Label"), "");
+                                                                }
+                                                            }
+                                                            else
+                                                            {
+                                                                target =
+                                                                    source.GraphProps.text_box.
+                                                                        _f2f81_[0];
+                                                                // The source's alternate text, when present,
+                                                                // overrides its first display line.
+                                                                if (source.GraphProps.text_box.
+                                                                        _f35a4_ != null)
+                                                                    target =
+                                                                        source.GraphProps.text_box
+                                                                            ._f35a4_[0];
+                                                                labelComp.SetAttribute("Target", target,
+                                                                    "");
+                                                            }
+                                                            // Only linked labels compare against the old target;
+                                                            // unlinked labels are rewritten without raising the
+                                                            // change flags.
+                                                            if (target != oldTarget)
+                                                            {
+                                                                textLinksChanged = anyChanged = true;
+                                                            }
+                                                        }
+                                                        else
+                                                        {
+                                                            if (comp._f38a9_) // attr reference
+                                                            {
+                                                                labelComp.GraphProps.text_box._f2f81_ =
+                                                                    new string[]
+                                                                    {
+                                                                        _f318a_(prj, ref_circ, source,
+                                                                            true, componentCircuits)
+                                                                    };
+                                                            }
+                                                            else if (source.GraphProps.text_box._f35b6_)
+                                                            {
+                                                                labelComp.GraphProps.text_box._f2f81_ =
+                                                                    new string[]
+                                                                    {
+                                                                        source.GetAttributeValue(
+                                                                            "Reference")
+                                                                    };
+                                                            }
+                                                            else
+                                                            {
+                                                                labelComp.GraphProps.text_box._f2f81_ =
+                                                                    new string[]
+                                                                    {
+                                                                        source.GraphProps.text_box.
+                                                                            _f2f81_[0]
+                                                                    };
+                                                            }
+                                                        }
+                                                        break;
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                catch
+                {
+                }
+            }
+            SharedResources._f33ac_("connectors", false);
+            System.Collections.Generic.List<FTConnector> connectorBuffer = new System.Collections.Generic.List<FTConnector>();
+            Dictionary<long, FTConnector> connectors = new Dictionary<long, FTConnector>();
+            foreach (FTComponent comp in comps)
+            {
+                // Text components carry no connectors and are skipped.
+                if (comp._f34c1_ == FTObject.ObjectType.Text)
+                    continue;
+                foreach (FTConnector connector in comp._f396a_(connectorBuffer))
+                    connectors.Add(connector.ID, connector);
+            }
+            if (worker != null && worker.CancellationPending)
+                return null;
+            try
+            {
+                foreach (FTConnector connector in connectors.Values)
+                {
+                    FTComponent component = connector.component;
+                    // Local connectors are registered in the ID table so partner lookups below can
+                    // find connectors that were not there yet.
+                    objectIds[connector.ID] = connector;
+                    if (connector._f39a5_ != null)
+                    {
+                        // A connector whose partner ID is missing, unknown or not a connector is
+                        // re-resolved through its stored partner name.
+                        if (connector._f39a5_._f10db_ <= 0 || !objectIds.ContainsKey(connector._f39a5_._f10db_) ||
+                            !(objectIds[connector._f39a5_._f10db_] is FTConnector))
+                        {
+                            if (!string.IsNullOrEmpty(connector._f39a5_._f342d_))
+                            {
+                                System.Collections.Generic.Dictionary<long, string> candidates =
+                                    references.GetValue(connector._f39a5_._f342d_ + FTConst._f3ede_);
+                                if (candidates != null && candidates.Count > 0)
+                                {
+                                    foreach (long candidateId in candidates.Keys)
+                                    {
+                                        if (objectIds.ContainsKey(candidateId) && objectIds[candidateId] is FTComponent)
+                                        {
+                                            FTComponent candidate = (FTComponent)objectIds[candidateId];
+                                            FTConnector candidateConnector = candidate._f397c_();
+                                            if (candidateConnector != null && candidateConnector.ID != connector.ID)
+                                            {
+                                                // The first candidate with a different connector
+                                                // ends the search even if it fails the compatibility
+                                                // test.
+                                                if (candidateConnector != null && _f3179_(candidateConnector, connector))
+                                                {
+                                                    connector.component._f3388_ = SharedResources._f3386_;
+                                                    connector._f39a5_._f10db_ = candidateConnector.ID;
+                                                    connector._f39a5_._f3989_ = candidate.ID;
+                                                }
+                                                break;
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        {
+                            string oldDesignation = connector.designation;
+                            string oldDisplay = connector._f39b0_;
+                            // Display text is cleared first; if no partner resolves it stays null,
+                            // which registers as a change when it held text.
+                            connector._f39b0_ = null;
+                            if (objectIds.ContainsKey(connector._f39a5_._f10db_) &&
+                                objectIds[connector._f39a5_._f10db_] is FTConnector)
+                            {
+                                FTConnector partner = (FTConnector)objectIds[connector._f39a5_._f10db_];
+                                try
+                                {
+                                    FTCircuit partnerCircuit = ref_circ;
+                                    string partnerName = partner.component.designation;
+                                    // Unless the partner is flagged, its name is qualified with
+                                    // its connector designation, e.g. "A1" and "X2" give "A1.X2".
+                                    if (partner._f39a5_ == null || !partner._f39a5_._f3986_)
+                                        partnerName = partner.component.designation + "." + partner.designation;
+                                    if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ))
+                                    {
+                                        // Inside a project the partner's own circuit is looked up
+                                        // so the stored name can be made relative to this circuit.
+                                        FTObject partnerObject = prj._f2f34_(connector._f39a5_._f10db_, out partnerCircuit);
+                                        connector._f39a5_._f342d_ =
+                                            _f31a8_(ref_circ, prj, partner.component, partnerCircuit, partnerName);
+                                    }
+                                    else
+                                        connector._f39a5_._f342d_ = partnerName;
+
+                                    if (partner._f39a5_ != null && partner._f39a5_._f3986_ &&
+                                        partner.component._f340c_ != null && partner.component._f340c_._f38df_)
+                                    {
+                                        bool formatChanged;
+                                        connector.designation = partner.component._f341a_(
+                                            false, partnerCircuit, ref_circ, prj, out formatChanged);
+                                        bool showFull = connector._f39a5_._f319f_ || connector._f39a5_._f3987_;
+                                        if (showFull)
+                                        {
+                                            bool hasDesignation = partner.component._f340c_._f38df_ &&
+                                                           !string.IsNullOrEmpty(partner.component._f340c_._f38da_);
+                                            if (hasDesignation)
+                                            {
+                                                connector._f39b0_ = partner.component._f38f4_(
+                                                    connector._f39a5_._f3987_, partnerCircuit, ref_circ, prj,
+                                                    out formatChanged);
+                                            }
+                                            else
+                                            {
+                                                connector._f39b0_ = partner.component._f341a_(
+                                                    connector._f39a5_._f319f_, partnerCircuit, ref_circ, prj,
+                                                    out formatChanged);
+                                            }
+                                        }
+                                        else
+                                            connector._f39b0_ = connector.designation;
+                                    }
+                                    else
+                                        connector.designation = partner.designation;
+
+                                    // For this kind of connector component the partner's
+                                    // designation settings are cloned, keeping the local value and
+                                    // show-full flag and replacing inherited designation parts
+                                    // with the partner circuit's own.
+                                    if (connector.component._f3878_)
+                                    {
+                                        connector.component.designation = connector.designation;
+                                        bool oldShowFull = connector.component._f340c_._f319f_;
+                                        string oldValue = connector.component._f340c_._f1ca4_;
+                                        connector.component._f340c_ = partner.component._f340c_.Clone();
+                                        connector.component._f340c_._f1ca4_ = oldValue;
+                                        if (connector.component._f340c_._f38de_)
+                                        {
+                                            connector.component._f340c_._f38de_ = false;
+                                            connector.component._f340c_._f1260_ =
+                                                partnerCircuit._f2e53_(prj);
+                                        }
+                                        if (connector.component._f340c_._f38dd_)
+                                        {
+                                            connector.component._f340c_._f38dd_ = false;
+                                            connector.component._f340c_._f125f_ =
+                                                partnerCircuit._f2e54_(prj);
+                                        }
+                                        if (connector.component._f340c_._f38dc_)
+                                        {
+                                            connector.component._f340c_._f38dc_ = false;
+                                            connector.component._f340c_._f125e_ =
+                                                partnerCircuit._f2e52_(prj);
+                                        }
+                                        connector.component._f340c_._f319f_ = oldShowFull;
+                                    }
+                                }
+                                catch
+                                {
+                                }
+                            }
+
+                            // Change is judged on designation and display text only; a changed
+                            // stored partner name alone does not raise the flags.
+                            if (oldDesignation != connector.designation || oldDisplay != connector._f39b0_)
+                            {
+                                textLinksChanged = anyChanged = true;
+                                component._f3388_ = SharedResources._f3386_;
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+            if (prj != null && prj._f4252_ != null)
+            {
+                // Back-links: a connector anywhere in the project that points at a local connector
+                // gives that local connector a partner if it has none or an unknown one.
+                foreach (FTCircuit circuit in prj._f4252_)
+                {
+                    foreach (FTComponent comp in circuit.Components)
+                    {
+                        if (comp._f34c1_ == FTObject.ObjectType.Text)
+                            continue;
+                        if (worker != null && worker.CancellationPending)
+                            return null;
+                        foreach (FTConnector connector in comp._f396a_(connectorBuffer))
+                        {
+                            if (connector._f39a5_ != null && connector._f39a5_._f398a_ > 0 &&
+                                objectIds.ContainsKey(connector._f39a5_._f398a_))
+                            {
+                                if (objectIds[connector._f39a5_._f398a_] is FTConnector &&
+                                    connectors.ContainsKey(connector._f39a5_._f398a_))
+                                {
+                                    FTConnector linked = connectors[connector._f39a5_._f398a_];
+                                    if (linked._f39a5_ == null)
+                                        linked._f39a5_ = new FTConnector._c1c0_();
+                                    long oldPartnerId = linked._f39a5_._f10db_;
+                                    if (linked._f39a5_._f10db_ < 1 ||
+                                        !objectIds.ContainsKey(linked._f39a5_._f10db_))
+                                    {
+                                        linked._f39a5_._f10db_ = connector.ID;
+                                        linked._f39a5_._f3989_ = connector.component.ID;
+                                    }
+                                    // An existing valid partner is never overwritten, so only
+                                    // newly filled links count as changes.
+                                    if (linked._f39a5_._f10db_ != oldPartnerId)
+                                    {
+                                        textLinksChanged = anyChanged = true;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            SharedResources._f33ac_("parent object", false);
+            // Parent-object links are refreshed before general references, and both before text
+            // link resolution below.
+            _f3026_(comps, ref_circ, prj, objectIds, references, ref anyChanged, worker);
+            SharedResources._f33ac_("references", false);
+            _f3027_(comps, ref_circ, prj, objectIds, references, ref anyChanged, worker);
+            SharedResources._f33ac_("static tables", false);
+            // Static tables indexed by their group ID, so grouped texts can tell whether they sit
+            // inside a table cell.
+            Dictionary<long, _c164_> tablesByGroup = new Dictionary<long, FTCircuit._c164_>();
+            foreach (FTComponent comp in comps)
+            {
+                try
+                {
+                    if (comp._f34c1_ == FTObject.ObjectType.Table && comp.GraphProps.text_box != null &&
+                        comp.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType._e189_ &&
+                        comp.GraphProps.text_box._f35ad_ != null)
+                    {
+                        if (comp._f388b_ != null)
+                            tablesByGroup[comp._f388b_.ID] = comp.GraphProps.text_box._f35ad_;
+                    }
+                }
+                catch
+                {
+                }
+            }
+            
+            // Collects per table the links rewritten in its cells, applied to each table only
+            // after all texts are processed.
+            Dictionary<_c164_, UpdatedAttributeLinkInfoCollection> tableLinks = new Dictionary<_c164_, UpdatedAttributeLinkInfoCollection>();
+            
+            char separator = ref_circ._f2e60_(prj);
+            SharedResources._f33ac_("text references", false);
+            foreach (FTComponent textComp in comps)
+            {
+                char textSeparator = separator;
+                // Cross-reference texts use no separator, so their source text is treated as a
+                // single part.
+                if (textComp.is_cross_reference_object)
+                    textSeparator = '\0';
+
+                try
+                {
+                    if (textComp.GraphProps.text_box != null && textComp.GraphProps.text_box._f35b6_ &&
+                        textComp.GraphProps.text_box._f35a7_ != null)
+                    {
+                        string[] values = null;
+                        if (worker != null && worker.CancellationPending)
+                            return null;
+
+                        // Texts bound to a dimension value are left to the resolver without
+                        // precomputed values.
+                        if (textComp._f38d7_ != null &&
+                            textComp._f38d7_._f34c1_ == FTObject.ObjectType._e161_ &&
+                            textComp.GraphProps.text_box._f35a7_.Length > 0 &&
+                            textComp.GraphProps.text_box._f35a7_[0].EndsWith(".~DimensionValueString"))
+                        {
+                            values = null;
+                        }
+                        else
+                        {
+                            bool designationChanged = false;
+                            // When the per-line reference array is missing or out of length it is
+                            // rebuilt: lines ending in the reference marker point at the bound
+                            // object, others keep their old IDs by position.
+                            if (textComp._f38d7_ != null &&
+                                (textComp.GraphProps.text_box._f31a1_ == null ||
+                                 textComp.GraphProps.text_box._f31a1_.Length != textComp.GraphProps.text_box._f35a7_.Length
+                                )
+                            )
+                            {
+                                long[] refs = textComp.GraphProps.text_box._f31a1_;
+                                textComp.GraphProps.text_box._f31a1_ =
+                                    new long[textComp.GraphProps.text_box._f35a7_.Length];
+                                for (int i = 0; i < textComp.GraphProps.text_box._f31a1_.Length; ++i)
+                                {
+                                    if (textComp.GraphProps.text_box._f35a7_[i].EndsWith(FTConst._f3ede_))
+                                        textComp.GraphProps.text_box._f31a1_[i] = textComp._f38d7_.ID;
+                                    else if (refs != null && i < refs.Length)
+                                        textComp.GraphProps.text_box._f31a1_[i] = refs[i];
+                                }
+                            }
+                            if (textComp.GraphProps.text_box._f31a1_ != null &&
+                                textComp.GraphProps.text_box._f31a1_.Length ==
+                                textComp.GraphProps.text_box._f35a7_.Length)
+                            {
+                                values = new string[textComp.GraphProps.text_box._f31a1_.Length];
+                                if (textComp.GraphProps.text_box._f31a2_ != null)
+                                {
+                                    for (int i = 0;
+                                        i < textComp.GraphProps.text_box._f31a2_.Length;
+                                        ++i)
+                                    {
+                                        try
+                                        {
+                                            StringBuilder builder = new StringBuilder();
+                                            int partIndex = 0;
+                                            string oldText = textComp.GraphProps.text_box._f35a7_[i],
+                                                newText = oldText;
+                                            string[][] parts =
+                                                FTComponent.ComponentGraphics.FTTextBox._f35a1_(
+                                                    oldText, textSeparator);
+                                            // Part IDs are only applied when the parsed part count
+                                            // matches the stored ID count, so a text edited to a
+                                            // different number of links passes through unchanged.
+                                            if (textComp.GraphProps.text_box._f31a2_[i] != null &&
+                                                parts.Length == textComp.GraphProps.text_box._f31a2_[i].Length)
+                                            {
+                                                try
+                                                {
+                                                    // A single-link line keeps its part ID in step with
+                                                    // the line's reference ID.
+                                                    if (textComp.GraphProps.text_box._f31a2_[i].Length == 1)
+                                                    {
+                                                        textComp.GraphProps.text_box._f31a2_[i][0] =
+                                                            textComp.GraphProps.text_box._f31a1_[i];
+                                                    }
+                                                }
+                                                catch
+                                                {
+                                                }
+                                                foreach (string[] part in parts)
+                                                {
+                                                    string link = part[1];
+                                                    builder.Append(part[0]);
+                                                    long targetId = textComp.
+                                                        GraphProps.text_box._f31a2_[i][partIndex++];
+                                                    // Each part is [prefix, link, suffix]; the link is
+                                                    // rewritten from the object its stored ID now points
+                                                    // to, and left as is when that ID is unknown.
+                                                    object target = objectIds[targetId];
+                                                    string newLink = link;
+                                                    if (target != null)
+                                                    {
+                                                        string[] linkParts = link.Split('.');
+                                                        int linkPartCount = linkParts.Length;
+                                                        if (target is FTComponent)
+                                                        {
+                                                            FTCircuit targetCircuit = (FTCircuit)objectIds[-targetId];
+                                                            FTComponent targetComp = (FTComponent)target;
+                                                            string attributeName = linkParts[linkPartCount - 1];
+                                                            string fullName = targetComp.designation + "." + attributeName;
+                                                            newLink = _f31a8_(ref_circ, prj, targetComp, targetCircuit,
+                                                                fullName);
+                                                            // A position reference yields a formatted
+                                                            // page/column reference; when the helper reports it
+                                                            // handled the text, the remaining parts of the line
+                                                            // are skipped.
+                                                            if (attributeName == FTConst._f3ee0_)
+                                                            {
+                                                                FTComponent groupRoot = textComp._f38b0_();
+                                                                string potentialFrom = null;
+                                                                string potentialTo = null;
+                                                                values[i] = "";
+                                                                if (targetComp._f2f1_ != null)
+                                                                {
+                                                                    string[] position =
+                                                                        targetComp._f2f1_.Split("\t".ToCharArray());
+                                                                    if (position.Length == 2)
+                                                                    {
+                                                                        // Inside a cross-reference group the value is only
+                                                                        // filled when the group root is connected.
+                                                                        if (textComp.GroupParent == null ||
+                                                                            !groupRoot.is_cross_reference_object ||
+                                                                            groupRoot._f34ee_)
+                                                                        {
+                                                                            string refName =
+                                                                                targetComp.designation;
+                                                                            if (targetComp._f34ef_)
+                                                                            {
+                                                                                refName = targetComp.GetAttributeValue(
+                                                                                    FTConst._f3eec_);
+                                                                                targetComp._f352b_(out potentialFrom,
+                                                                                    out potentialTo);
+                                                                            }
+                                                                            bool shortForm = false;
+                                                                            // The short form applies only to targets in this
+                                                                            // circuit and only when the reference option is set.
+                                                                            if (targetCircuit == ref_circ)
+                                                                            {
+                                                                                if (referenceOption)
+                                                                                    shortForm = referenceOption;
+                                                                            }
+                                                                            values[i] = _f318a_(referenceFormat, shortForm, refName,
+                                                                                targetCircuit.description, targetCircuit.
+                                                                                    _f2d86_,
+                                                                                position[0], position[1], potentialFrom,
+                                                                                potentialTo);
+                                                                            if (_f31a5_(textComp, ref values,
+                                                                                values[i]))
+                                                                            {
+                                                                                builder.Append(newLink);
+                                                                                builder.Append(part[2]);
+                                                                                break;
+                                                                            }
+                                                                        }
+                                                                    }
+                                                                }
+                                                            }
+                                                            else if (attributeName == FTConst._f3ee2_)
+                                                            {
+                                                                FTComponent groupRoot = textComp._f38b0_();
+                                                                values[i] = "";
+                                                                if (targetComp.DKI.description != null)
+                                                                {
+                                                                    if (textComp.GroupParent == null ||
+                                                                        !groupRoot.is_cross_reference_object ||
+                                                                        groupRoot._f34ee_)
+                                                                    {
+                                                                        values[i] =
+                                                                            targetComp.DKI._f3912_(circuitSettings);
+                                                                    }
+                                                                }
+                                                            }
+                                                            else if (targetComp._f340c_._f38df_)
+                                                            {
+                                                                // Show-full defaults to the text's own setting, but
+                                                                // the bound component's setting wins, table cells
+                                                                // never show full, and a flagged text in a flagged
+                                                                // circuit uses the target's setting.
+                                                                bool showFull =
+                                                                    (textComp._f340c_ != null
+                                                                        ? textComp._f340c_._f319f_
+                                                                        : false);
+                                                                try
+                                                                {
+                                                                    if (textComp._f38d7_ != null &&
+                                                                        textComp._f38d7_.ID == targetComp.ID)
+                                                                    {
+                                                                        showFull = targetComp._f340c_._f319f_;
+                                                                    }
+                                                                    if (textComp.GroupParent != null && tablesByGroup.ContainsKey(textComp.GroupParent.ID))
+                                                                        showFull = false;
+                                                                    if (textComp._f35b6_ && targetCircuit._f2d06_)
+                                                                        showFull = targetComp._f340c_._f319f_;
+                                                                }
+                                                                catch
+                                                                {
+                                                                }
+                                                                values[i] = targetComp._f341a_(showFull, targetCircuit,
+                                                                    ref_circ, prj, out designationChanged);
+                                                            }
+                                                            else
+                                                            {
+                                                                DesignationFormat
+                                                                    targetFormat =
+                                                                        targetCircuit._f2e4b_(prj);
+                                                                values[i] = targetComp.designation;
+                                                                // Where the target's graphics flag is set, a
+                                                                // non-empty "number" parameter is appended, e.g.
+                                                                // "K1" with number 3 gives "K1-3".
+                                                                if (targetComp.GraphProps._f3ff_)
+                                                                {
+                                                                    try
+                                                                    {
+                                                                        if (targetComp._f3406_ != null &&
+                                                                            targetComp._f3406_.Parameter != null)
+                                                                        {
+                                                                            string number =
+                                                                                targetComp._f3406_._f3873_("number");
+                                                                            if (!string.IsNullOrEmpty(number))
+                                                                                values[i] += "-" + number;
+                                                                        }
+                                                                    }
+                                                                    catch
+                                                                    {
+                                                                    }
+                                                                }
+                                                            }
+                                                        }
+                                                        else if (target is FTComponent.ComponentAttribute)
+                                                        {
+                                                            object owner = objectIds[-targetId];
+                                                            FTComponent.ComponentAttribute attribute =
+                                                                (FTComponent.ComponentAttribute)target;
+                                                            string attributeId = attribute.id != null
+                                                                ? attribute.id
+                                                                : attribute.name;
+                                                            values[i] = attribute.value;
+                                                            // A potential attribute is handed to the same
+                                                            // handler as position references and can end the
+                                                            // line early.
+                                                            if (attributeId == FTConst._f3eee_)
+                                                            {
+                                                                if (_f31a5_(textComp, ref values, attribute.value))
+                                                                {
+                                                                    builder.Append(newLink);
+                                                                    builder.Append(part[2]);
+                                                                    break;
+                                                                }
+                                                            }
+
+                                                            if (owner is FTComponent)
+                                                            {
+                                                                FTComponent ownerComp =
+                                                                    (FTComponent)owner;
+                                                                try
+                                                                {
+                                                                    // A link starting with "." names the text's own
+                                                                    // attribute; the text then becomes the owner and its
+                                                                    // reference may be repointed.
+                                                                    if (textComp.ID != ownerComp.ID &&
+                                                                        link.StartsWith("."))
+                                                                    {
+                                                                        string localName = link.Substring(1);
+                                                                        foreach (
+                                                                            FTComponent.ComponentAttribute
+                                                                                ownAttribute in textComp._f344f_)
+                                                                        {
+                                                                            if ((ownAttribute.id != null &&
+                                                                                 ownAttribute.id == localName) ||
+                                                                                ownAttribute.name == localName)
+                                                                            {
+                                                                                if (textComp.GraphProps.text_box.
+                                                                                        _f31a1_ == null ||
+                                                                                    textComp.GraphProps.text_box.
+                                                                                        _f31a1_.Length < 1 ||
+                                                                                    !(textComp.GraphProps.text_box
+                                                                                        ._f31a1_[0] == ownAttribute.ID
+                                                                                        )
+                                                                                )
+                                                                                {
+                                                                                    textComp.GraphProps.text_box.
+                                                                                        _f31a1_[i] = ownAttribute.ID;
+                                                                                }
+                                                                                ownerComp = textComp;
+                                                                                break;
+                                                                            }
+                                                                        }
+                                                                    }
+                                                                }
+                                                                catch
+                                                                {
+                                                                }
+                                                                // Links into cross-reference objects keep a bare
+                                                                // attribute name for Reference and Target attributes
+                                                                // instead of a qualified path.
+                                                                if (!ownerComp.is_cross_reference_object &&
+                                                                    !ownerComp._f38b0_().is_cross_reference_object)
+                                                                {
+                                                                    FTCircuit ownerCircuit = (FTCircuit)objectIds[
+                                                                        -ownerComp.ID];
+                                                                    string fullName = ownerComp.designation + "." +
+                                                                                     attributeId;
+                                                                    newLink = _f31a8_(ref_circ, prj, ownerComp,
+                                                                        ownerCircuit, fullName);
+                                                                }
+                                                                else if (attributeId.EndsWith("Reference") ||
+                                                                         attributeId.EndsWith("Target"))
+                                                                {
+                                                                    newLink = attributeId;
+                                                                }
+                                                            }
+                                                            else if (owner is FTLine)
+                                                            {
+                                                                FTLine ownerLine = (FTLine)owner;
+                                                                FTComponent lineComp = ownerLine.connector.component;
+                                                                FTCircuit lineCircuit =
+                                                                    (FTCircuit)objectIds[-lineComp.ID];
+                                                                string fullName = ownerLine.designation + "." +
+                                                                                 attributeId;
+                                                                newLink = _f31a8_(ref_circ, prj, lineComp, lineCircuit,
+                                                                    fullName);
+                                                            }
+                                                            else if (owner is FTCircuit)
+                                                            {
+                                                                FTCircuit ownerCircuit = (FTCircuit)owner;
+                                                                // Attributes of this circuit are written without a
+                                                                // path; other circuits and tree nodes get their
+                                                                // project path as prefix.
+                                                                if (ownerCircuit == ref_circ)
+                                                                {
+                                                                    newLink = attributeId;
+                                                                }
+                                                                else
+                                                                {
+                                                                    string path = prj._f4252_._f4235_(ownerCircuit);
+                                                                    if (!string.IsNullOrEmpty(path))
+                                                                    {
+                                                                        newLink = path + "." + attributeId;
+                                                                    }
+                                                                }
+                                                            }
+                                                            else if (owner is
+                                                                     FTTreeNode)
+                                                            {
+                                                                FTTreeNode ownerNode = (FTTreeNode)owner;
+                                                                string path =
+                                                                    prj._f4252_._f4235_(ownerNode);
+                                                                if (!string.IsNullOrEmpty(path))
+                                                                {
+                                                                    newLink = path + "." + attributeId;
+                                                                }
+                                                            }
+                                                        }
+                                                        else if (target is FTConnector)
+                                                        {
+                                                            FTCircuit connectorCircuit =
+                                                                (FTCircuit)objectIds[-targetId];
+                                                            FTConnector targetConnector =
+                                                                (FTConnector)target;
+                                                            FTComponent connectorComp =
+                                                                targetConnector.component;
+                                                            if (connectorComp != null)
+                                                            {
+                                                                string attributeName = linkParts[linkPartCount - 1];
+                                                                string fullName = connectorComp.designation + "." +
+                                                                                 targetConnector.designation + "." +
+                                                                                 attributeName;
+                                                                newLink = _f31a8_(ref_circ, prj, connectorComp, connectorCircuit,
+                                                                    fullName);
+                                                                bool resolved = false;
+                                                                try
+                                                                {
+                                                                    // A connector link on an unbound text shows the
+                                                                    // flagged partner's formatted designation; otherwise
+                                                                    // the connector's own display text is used.
+                                                                    if (textComp._f38d7_ == null &&
+                                                                        targetConnector._f39a5_ != null &&
+                                                                        targetConnector._f39a5_._f10db_ > 0 &&
+                                                                        objectIds.ContainsKey(
+                                                                            targetConnector._f39a5_._f10db_))
+                                                                    {
+                                                                        FTObject partnerObject =
+                                                                            (FTObject)
+                                                                            objectIds[targetConnector._f39a5_._f10db_];
+                                                                        if (partnerObject is FTConnector)
+                                                                        {
+                                                                            FTConnector partner =
+                                                                                (FTConnector)partnerObject;
+                                                                            if (partner._f39a5_ != null &&
+                                                                                partner._f39a5_._f3986_)
+                                                                            {
+                                                                                FTComponent partnerComp =
+                                                                                    partner.component;
+                                                                                FTCircuit partnerCircuit =
+                                                                                    (FTCircuit)objectIds[
+                                                                                        -partner.ID];
+                                                                                if (partnerComp._f340c_._f38df_)
+                                                                                {
+                                                                                    bool showFull =
+                                                                                        (textComp._f340c_ != null
+                                                                                            ? textComp._f340c_
+                                                                                                ._f319f_
+                                                                                            : false);
+                                                                                    values[i] = partnerComp._f341a_(
+                                                                                        showFull, partnerCircuit, ref_circ,
+                                                                                        prj, out designationChanged);
+                                                                                    resolved = true;
+                                                                                }
+                                                                                else
+                                                                                {
+                                                                                    DesignationFormat partnerFormat =
+                                                                                        partnerCircuit._f2e4b_(prj);
+                                                                                }
+                                                                            }
+                                                                        }
+                                                                    }
+                                                                }
+                                                                catch
+                                                                {
+                                                                    resolved = false;
+                                                                }
+                                                                if (!resolved)
+                                                                    values[i] = targetConnector._f39b0_;
+                                                            }
+                                                        }
+                                                        else if (target is FTLine)
+                                                        {
+                                                            FTCircuit lineCircuit =
+                                                                (FTCircuit)objectIds[-targetId];
+                                                            FTLine targetLine = (FTLine)target;
+                                                            FTConnector lineConnector = targetLine.connector;
+                                                            if (lineConnector != null)
+                                                            {
+                                                                FTComponent lineComp =
+                                                                    lineConnector.component;
+                                                                if (lineComp != null)
+                                                                {
+                                                                    string attributeName = linkParts[linkPartCount - 1];
+                                                                    string fullName = targetLine.designation + "." +
+                                                                                     attributeName;
+                                                                    newLink = _f31a8_(ref_circ, prj, lineComp, lineCircuit,
+                                                                        fullName);
+                                                                }
+                                                            }
+                                                        }
+                                                        else if (target is FTCircuit)
+                                                        {
+                                                            FTCircuit selectedCircuit = (FTCircuit)target;
+                                                            if (selectedCircuit == ref_circ)
+                                                            {
+                                                                // With RightToLeft the pattern splits at the last
+                                                                // dot, so "Plant.Pump.Name" keeps "Name" for this
+                                                                // circuit and swaps the prefix for another circuit's
+                                                                // path.
+                                                                newLink =
+                                                                    Regex.Replace(link, @"^(.*?)\.(?<a>.*?)$",
+                                                                        "${a}",
+                                                                        RegexOptions.RightToLeft);
+                                                            }
+                                                            else
+                                                            {
+                                                                if (link.Contains("."))
+                                                                {
+                                                                    newLink = Regex.Replace(link,
+                                                                        @"^(.*?)\.(?<a>.*?)$",
+                                                                        prj._f4252_._f4235_(selectedCircuit) + ".${a}",
+                                                                        RegexOptions.RightToLeft);
+                                                                }
+                                                                else
+                                                                {
+                                                                    newLink =
+                                                                        prj._f4252_._f4235_(selectedCircuit) + "." +
+                                                                        link;
+                                                                }
+                                                            }
+                                                        }
+                                                        else if (target is
+                                                                 FTTreeNode)
+                                                        {
+                                                            FTTreeNode targetNode = (FTTreeNode)target;
+                                                            if (targetNode != null)
+                                                            {
+                                                                newLink = Regex.Replace(link,
+                                                                    @"^(.*?)(?<a>\..*?)$",
+                                                                    prj._f4252_._f4235_(targetNode) + "${a}",
+                                                                    RegexOptions.RightToLeft);
+                                                            }
+                                                        }
+                                                    }
+                                                    builder.Append(newLink);
+                                                    builder.Append(part[2]);
+                                                    // The separator is written between parts but not
+                                                    // after the last.
+                                                    if (partIndex < parts.Length)
+                                                        builder.Append(textSeparator);
+                                                    try
+                                                    {
+                                                        if (textComp.GroupParent != null && tablesByGroup.ContainsKey(textComp.GroupParent.ID))
+                                                        {
+                                                            if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV6))
+                                                            {
+                                                                _c164_ table = tablesByGroup[textComp.GroupParent.ID];
+                                                                // A table cell link is queued when it changed or
+                                                                // when its table is flagged, so flagged tables
+                                                                // receive every link once.
+                                                                if (link != newLink || table._f2db8_)
+                                                                {
+                                                                    UpdatedAttributeLinkInfo linkInfo = new UpdatedAttributeLinkInfo(link, newLink, targetId);
+                                                                    if (!tableLinks.ContainsKey(table))
+                                                                        tableLinks[table] = new UpdatedAttributeLinkInfoCollection();
+                                                                    UpdatedAttributeLinkInfoCollection tableLinkList = tableLinks[table];
+                                                                    tableLinkList.Add(linkInfo);
+                                                                }
+                                                            }
+                                                        }
+                                                    }
+                                                    catch
+                                                    {
+                                                    }
+                                                }
+                                                newText = builder.ToString();
+                                            }
+
+                                            // Only a real text change raises the change flags.
+                                            if (oldText != newText)
+                                            {
+                                                textComp.GraphProps.text_box._f35a7_[i] = newText;
+                                                textLinksChanged = anyChanged = true;
+                                            }
+                                        }
+                                        catch
+                                        {
+                                        }
+                                    }
+                                }
+                            }
+
+                            long[] refIds = textComp.GraphProps.text_box._f31a1_;
+                            long[][] partRefIds = textComp.GraphProps.text_box._f31a2_;
+                            // The resolver may replace the reference arrays, so they are passed by
+                            // ref and stored back on the text box.
+                            string[] texts =
+                                _f2f5b_(pathPrefix, references, textComp, textComp.GraphProps.text_box._f35a7_,
+                                    values, designationFormat, designationPart1, designationPart2, designationPart3, ref_circ._f2d86_, prj,
+                                    ref_circ.ID, textSeparator, ref refIds, ref partRefIds);
+                            textComp.GraphProps.text_box._f31a1_ = refIds;
+                            textComp.GraphProps.text_box._f31a2_ = partRefIds;
+
+                            if (texts != null && texts.Length > 0)
+                            {
+                                SharedResources._c197_ textSettings = circuitSettings;
+                                // A text with its own formatting overrides the circuit settings.
+                                if (textComp.GraphProps.text_box._f2276_ != null)
+                                    textSettings = SharedResources._f336e_(textComp, ref_circ, prj);
+
+                                if (textSettings != null)
+                                {
+                                    try
+                                    {
+                                        for (int i = 0; i < texts.Length; ++i)
+                                        {
+                                            // Lines ending in the reference marker are not
+                                            // formatted.
+                                            if (textComp.GraphProps.text_box._f35a7_[i] != null &&
+                                                !textComp.GraphProps.text_box._f35a7_[i].EndsWith(FTConst._f3ede_))
+                                            {
+                                                texts[i] = _f2e62_(textSettings, texts[i], textSeparator);
+                                            }
+                                        }
+                                    }
+                                    catch
+                                    {
+                                    }
+                                }
+                            }
+
+                            if (texts != null)
+                            {
+                                if (textComp.GraphProps.text_box._f2f81_ != null &&
+                                    !(texts.Length < textComp.GraphProps.text_box._f2f81_.Length))
+                                {
+                                    for (int i = 0; i < texts.Length; ++i)
+                                    {
+                                        if (texts[i] != null)
+                                        {
+                                            texts[i] = _f2e66_(texts[i], textSeparator);
+                                            // A tabbed result on a line containing the
+                                            // reference-marker constant keeps the previously
+                                            // displayed text and marks the component changed.
+                                            if (i < textComp.GraphProps.text_box._f2f81_.Length &&
+                                                texts[i].Contains("\t") &&
+                                                textComp.GraphProps.text_box._f2f81_[i] != null &&
+                                                textComp.GraphProps.text_box._f35a7_[i].Contains(FTConst
+                                                    ._f3ee1_))
+                                            {
+                                                texts[i] = textComp.GraphProps.text_box._f2f81_[i];
+                                                anyChanged = textComp.changed = true;
+                                            }
+                                        }
+                                    }
+                                }
+                                else
+                                {
+                                    for (int i = 0; i < texts.Length; ++i)
+                                    {
+                                        if (texts[i] != null)
+                                            texts[i] = _f2e66_(texts[i], textSeparator);
+                                    }
+                                }
+
+                                // Once anything has changed no more per-text comparison is needed;
+                                // this only checks while nothing has changed yet.
+                                if (!anyChanged)
+                                {
+                                    if (textComp.GraphProps.text_box._f2f81_ == null ||
+                                        texts.Length != textComp.GraphProps.text_box._f2f81_.Length)
+                                    {
+                                        anyChanged = textComp.changed = true;
+                                    }
+                                    else
+                                    {
+                                        for (int i = 0; i < texts.Length; ++i)
+                                        {
+                                            if (texts[i] !=
+                                                textComp.GraphProps.text_box._f2f81_[i])
+                                            {
+                                                anyChanged = true;
+                                                break;
+                                            }
+                                        }
+                                    }
+                                }
+
+                                textComp.GraphProps.text_box._f2f81_ = texts;
+                            }
+                            else
+                            {
+                                // An unresolved text on layer 0 is hidden with no frame; on other
+                                // layers each line shows its source in angle brackets so broken
+                                // links remain visible.
+                                if (textComp.GraphProps.layer == 0)
+                                {
+                                    textComp.GraphProps.text_box._f2f81_ = null;
+                                    textComp.GraphProps.text_box._f2d28_ =
+                                        FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
+                                }
+                                else
+                                {
+                                    int i, count = textComp.GraphProps.text_box._f35a7_.Length;
+                                    texts = new string[count];
+                                    for (i = 0; i < count; ++i)
+                                    {
+                                        texts[i] = "<" + textComp.GraphProps.text_box._f35a7_[i] +
+                                                     ">";
+                                    }
+                                    textComp.GraphProps.text_box._f2f81_ = texts;
+                                    if (textComp.is_cross_reference_object)
+                                    {
+                                        // Unresolved cross-references show a placeholder: "/?.?"
+                                        // for position references, "<?>" otherwise.
+                                        if (textComp.GraphProps.text_box._f35a7_[0].Contains(
+                                            FTConst._f3ee1_))
+                                        {
+                                            textComp.GraphProps.text_box._f2f81_ = new string[]
+                                            {
+                                                "/?.?"
+                                            };
+                                        }
+                                        else
+                                        {
+                                            textComp.GraphProps.text_box._f2f81_ = new string[]
+                                            {
+                                                "<?>"
+                                            };
+                                        }
+                                    }
+                                }
+                            }
+                        }
+
+                        // Texts inside cross-reference groups are not re-laid out here.
+                        if (textComp.GroupParent == null || !textComp.GroupParent.is_cross_reference_object)
+                        {
+                            if (textComp.GraphProps.text_box._f359d_)
+                                textComp.GraphProps._f356d_();
+                        }
+                    }
+                }
+                catch
+                {
+                }
+            }
+
+            try
+            {
+                if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV6))
+                {
+                    // Table cells are updated after all texts so each table gets its complete link
+                    // list in one call; the flag is then reset.
+                    foreach (_c164_ table in tableLinks.Keys)
+                    {
+                        if (table._f2db7_ != null)
+                            table._f2db7_.UpdateAttributeLinks(tableLinks[table], separator);
+                        table._f2db8_ = false;
+                    }
+                }
+            }
+            catch
+            {
+            }
+
+            // The same list that was passed in is returned when the run completes.
+            return comps;
+		}
+	}
+}

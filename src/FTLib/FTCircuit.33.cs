@@ -1,0 +1,769 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using ValdeVan.FluidTools;
+using ValdeVan.FluidTools.FTIdent;
+using System.Runtime.InteropServices;
+
+namespace FTLib
+{
+    public partial class FTCircuit
+    {
+        /// <summary>
+        /// Indexes the lines reached from a component's connected connectors under their line
+        /// designation. The caller's connectorBuffer is reused to avoid allocating for each
+        /// component. circ_lines is optional and also collects the line IDs.
+        /// </summary>
+        private static void _f3201_(FTComponent comp, Dictionary<string, List<FTLine>> designations, List<FTConnector> connectorBuffer, HashSet<long> circ_lines = null)
+        {
+            // Only visible components count, excluding type _e15b_ and any whose _f3960_ is zero
+            // or negative.
+            if ((comp.GraphProps.visible) && (comp._f34c1_ != FTObject.ObjectType._e15b_) && (comp._f3960_ > 0))
+            {
+                foreach (FTConnector conn in comp.GetAllConnectors(connectorBuffer))
+                {
+                    // A connector counts only if it is connected and has a line whose _f340c_
+                    // reports _f38df_. Every part of that chain is null-checked first.
+                    if ((conn.connection != null) && (conn.line != null) && (conn.line._f340c_ != null) && (conn.line._f340c_._f38df_))
+                    {
+                        if (circ_lines != null)
+                        {
+                            circ_lines.Add(conn.line.ID);
+                        }
+
+                        // Keys go through _f2d33_, so designations that _f2d33_ maps to the same
+                        // string share one list. There is no duplicate check, so a line reached
+                        // from several connectors appears once per connector.
+                        string key = _f2d33_(conn.line.designation);
+                        if (!designations.ContainsKey(key))
+                        {
+                            designations[key] = new List<FTLine>() { conn.line };
+                        }
+                        else
+                        {
+                            designations[key].Add(conn.line);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns true when the center of tri falls on any layer of comp. Only components of type
+        /// _e159_ are tested. Any exception gives false.
+        /// </summary>
+        private static bool _f3202_(FTComponent tri, FTComponent comp)
+        {
+            // Check if the triangle center hits the component body
+            try
+            {
+                if ((tri._f34c1_ == FTObject.ObjectType._e159_))
+                {
+                    FTComponent.ComponentGraphics._c1a8_._s2d_ rezult = new FTComponent.ComponentGraphics._c1a8_._s2d_(); ;
+                    List<PointD> points = new List<PointD>();
+                    FTComponent.ComponentGraphics._c1a8_._c1ab_ cache = new FTComponent.ComponentGraphics._c1a8_._c1ab_(false, false, false, false, false, false, false);
+                    // A tolerance of 5 drawing units around the center is passed to the layer hit
+                    // test.
+                    double search_distance = 5;
+
+                    {
+                        foreach (FTComponent.ComponentGraphics._c1a8_ lr in comp.GraphProps.Layers)
+                        {
+                            // The point is rebuilt from tri's center on every layer, so a
+                            // transform applied in one pass does not carry into the next.
+                            PointD p1 = new PointD(tri.GraphProps.center.X, tri.GraphProps.center.Y); ;
+                            // The point is transformed only when comp is rotated or scaled away
+                            // from 1 on either axis. An untransformed component needs no
+                            // conversion.
+                            if ((!FTCompare._f3f6b_(comp.GraphProps.rotation)) || (!FTCompare._f3afe_(comp.GraphProps._f247_, 1f)) || (!FTCompare._f3afe_(comp.GraphProps._f248_, 1f)))
+                            {
+                                p1._f3273_(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps._f247_, comp.GraphProps._f248_);
+                            }
+
+                            int unused;
+                            // Any result that differs from a default-constructed value counts as a
+                            // hit.
+                            FTComponent.ComponentGraphics._c1a8_._s2d_ rez = lr._f3579_(p1, comp.GraphProps.center, out _, out unused, search_distance, cache);
+                            if (!rez.Equals(rezult))
+                            {
+                                return true;
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Returns true when the segment l crosses any layer of comp, using the same transform rule
+        /// and 5-unit tolerance as the point test. Any exception gives false.
+        /// </summary>
+        private static bool _f3202_(_s20_ l, FTComponent comp)
+        {
+            // Check if the line intersects the component body       
+            try
+            {
+                {
+                    {
+                        List<PointD> points = new List<PointD>();
+                        FTComponent.ComponentGraphics._c1a8_._s2d_ rezult = new FTComponent.ComponentGraphics._c1a8_._s2d_(); ;
+                        FTComponent.ComponentGraphics._c1a8_._c1ab_ cache = new FTComponent.ComponentGraphics._c1a8_._c1ab_(false, false, false, false, false, false, false);
+                        double search_distance = 5;
+
+                        List<_s20_> lines = new List<_s20_>();
+
+                        foreach (FTComponent.ComponentGraphics._c1a8_ lr in comp.GraphProps.Layers)
+                        {
+                            // Both endpoints are taken fresh from l for each layer, so a transform
+                            // from one layer is never applied twice.
+                            PointD p1 = l.p1;
+                            PointD p2 = l.p2;
+                            if ((!FTCompare._f3f6b_(comp.GraphProps.rotation)) || (!FTCompare._f3afe_(comp.GraphProps._f247_, 1f)) || (!FTCompare._f3afe_(comp.GraphProps._f248_, 1f)))
+                            {
+                                p1._f3273_(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps._f247_, comp.GraphProps._f248_);
+                                p2._f3273_(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps._f247_, comp.GraphProps._f248_);
+                            }
+
+                            lines.Clear();
+                            _s20_ l2 = new _s20_(p1, p2);
+                            int unused;
+                            FTComponent.ComponentGraphics._c1a8_._s2d_ rez = lr._f3579_(l2, comp.GraphProps.center, out _, out unused, true, 1, search_distance, cache);
+                            // As in the point test, anything other than the default result counts
+                            // as an intersection.
+                            if (!rez.Equals(rezult))
+                            {
+                                return true;
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Indexes comp under its normalized designation and under each eligible connector
+        /// designation. Terminal strips are also indexed by terminal reference, and this happens
+        /// even when the designation is empty.
+        /// </summary>
+        private static void _f3204_(Dictionary<string, _c15b_<FTComponent>> designations, Dictionary<long, _c15b_<FTComponent>> terminal_references, FTComponent comp)
+        {
+            if (comp._f34c1_ == FTObject.ObjectType.TerminalStrip)
+            {
+                _f3205_(comp, terminal_references);
+            }
+
+
+            if (!string.IsNullOrEmpty(comp.designation))
+            {
+                string key = _f2d33_(comp.designation);
+                if (comp._f340c_._f38df_)
+                {
+                    // Only components for which _f1247_ holds, or _f3529_ does not, are indexed.
+                    if ((comp._f1247_) || (!comp._f3529_))
+                    {
+                        if (!designations.ContainsKey(key))
+                        {
+                            designations.Add(key, new _c15b_<FTComponent>());
+                        }
+                        _c15b_<FTComponent> ref_comps = designations[key];
+                        // The Contains check keeps each component at most once per key, even if it
+                        // is visited again.
+                        if (!ref_comps.Contains(comp))
+                        {
+                            ref_comps.Add(comp);
+                        }
+
+                        foreach (FTConnector conn in comp.GetAllConnectors())
+                        {
+                            if ((conn._f39a5_ != null) && (!string.IsNullOrEmpty(conn.designation)))
+                            {
+                                // Connectors whose _f39a5_ has _f3988_ set are left out of the
+                                // index.
+                                if (conn._f39a5_._f3988_)
+                                {
+                                    continue;
+                                }
+
+                                // Connector designations are used as keys exactly as they stand,
+                                // without passing through _f2d33_.
+                                if (!designations.ContainsKey(conn.designation))
+                                {
+                                    designations.Add(conn.designation, new _c15b_<FTComponent>());
+                                }
+                                ref_comps = designations[conn.designation];
+                                if (!ref_comps.Contains(comp))
+                                {
+                                    ref_comps.Add(comp);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Maps each terminal reference to the terminal strips that contain it. Only references
+        /// greater than zero are indexed. If an exception occurs, the entries added before it are
+        /// kept.
+        /// </summary>
+        private static void _f3205_(FTComponent comp, Dictionary<long, _c15b_<FTComponent>> terminal_references)
+        {
+            try
+            {
+                if ((comp._f34c1_ == FTObject.ObjectType.TerminalStrip) && (comp.TerminalStrip != null)
+                    && (comp.TerminalStrip.terminals != null))
+                {
+                    foreach (FTComponent._c1b7_._c1b8_ terminal in comp.TerminalStrip.terminals)
+                    {
+                        if (terminal._fd30_ > 0)
+                        {
+                            if (!terminal_references.ContainsKey(terminal._fd30_))
+                            {
+                                terminal_references.Add(terminal._fd30_, new _c15b_<FTComponent>());
+                            }
+                            _c15b_<FTComponent> ref_comps = terminal_references[terminal._fd30_];
+                            if (!ref_comps.Contains(comp))
+                            {
+                                ref_comps.Add(comp);
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Removes unconnected, non-mechanical connectors that lie outside the component's extent
+        /// on either axis, and records their IDs in comps._f2d00_. With extent width 20,
+        /// reference_x 5 and offset 18, the position 23 is greater than 20 and the connector is
+        /// removed. A position of -23 is removed too, because Math.Abs is used.
+        /// </summary>
+        public static _c15b_<FTComponent> _f3206_(_c15b_<FTComponent> comps, BackgroundWorker worker)
+        {
+            List<FTConnector> connectorBuffer = new List<FTConnector>();
+
+            foreach (FTComponent comp in comps)
+            {
+                try
+                {
+                    if ((worker != null) && (worker.CancellationPending))
+                    {
+                        // On cancellation the list is returned with only the earlier components
+                        // processed.
+                        return comps;
+                    }
+                    var remove_connectors = new List<FTConnector>(100);
+                    foreach (FTConnector conn in comp.GetAllConnectors(connectorBuffer))
+                        if ((conn.connection == null) && (conn._f2836_ != FTObject._c2e5_.Mechanical))
+                            if ((Math.Abs(conn.layer.reference_x + conn.GraphProps._f3997_.X) > comp.GraphProps.extent.Width) ||
+                                (Math.Abs(conn.layer.reference_y + conn.GraphProps._f3997_.Y) > comp.GraphProps.extent.Height))
+                                remove_connectors.Add(conn);
+                    // Removal happens after the scan, so the connector collection is never changed
+                    // while it is being enumerated.
+                    foreach (FTConnector conn in remove_connectors)
+                    {
+                        comp._f3968_(conn);
+                        comps._f2d00_.Add(conn.ID);
+                    }
+                }
+                catch
+                {
+                }
+            }
+            return comps;
+        }
+
+        /// <summary>
+        /// Creates a property text for each unconnected electric-label connector that has a
+        /// designation but no text yet. Sets changed when anything is created. Returns comps with
+        /// the new texts appended.
+        /// </summary>
+        public static _c15b_<FTComponent> _f3207_(_c15b_<FTComponent> comps, FTCircuit ref_circ, ref Boolean changed, BackgroundWorker worker, bool textOption1, bool textOption2)
+        {
+            try
+            {
+                _c15b_<FTComponent> new_comps = new _c15b_<FTComponent>();
+                List<FTConnector> connectorBuffer = new List<FTConnector>();
+
+                foreach (FTComponent comp in comps)
+                {
+                    try
+                    {
+                        if ((worker != null) && (worker.CancellationPending))
+                        {
+                            return comps;
+                        }
+                        foreach (FTConnector conn in comp.GetAllConnectors(connectorBuffer))
+                        {
+                            if (conn.connection == null)
+                            {
+                                if ((conn._f2836_ == FTObject._c2e5_.ElectricLabel || conn._f2836_ == FTObject._c2e5_.PropElectricLabel)
+                                    && (conn._f39a5_ != null) && (!conn._f39a5_._f3986_))
+                                {
+                                    if (!string.IsNullOrEmpty(conn.designation))
+                                    {
+                                        if (conn._f39a7_ == null)
+                                        {
+                                            // auto create property text
+                                            {
+                                                bool createFlag = true;
+                                                // A shallow clone lets _f380c_ work against a
+                                                // circuit holding the current components without
+                                                // replacing ref_circ's own fields.
+                                                FTCircuit circ = (FTCircuit)ref_circ.MemberwiseClone();
+                                                circ._f2e6c_ = null;
+                                                circ._f2da6_.bmp = null;
+                                                // The clone's component list is a new list built
+                                                // from comps, so _f380c_ sees every component in the
+                                                // drawing.
+                                                circ.Components = new _c15b_<FTComponent>(comps);
+                                                FTComponent newcomp = FTComponent._f380c_(circ, conn, conn.designation, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None, createFlag, textOption1, textOption2, 0);
+                                                if (newcomp != null)
+                                                {
+                                                    new_comps.Add(newcomp);
+                                                    // Both the ref flag and the new text's own flag are
+                                                    // set, so callers and later steps can tell the
+                                                    // drawing changed.
+                                                    changed = newcomp.changed = true;
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+
+                // New texts are appended only after the loop, because adding to comps while
+                // enumerating it would break the enumeration.
+                if ((new_comps != null) && (new_comps.Count > 0))
+                {
+                    comps.AddRange(new_comps);
+                }
+            }
+            catch
+            {
+            }
+            return comps;
+        }
+
+        /// <summary>
+        /// Removes each user attribute whose name matches an attribute id in the component's DKI
+        /// list. A DKI list with the same id twice makes the Add call throw. The outer catch then
+        /// ends processing for all remaining components.
+        /// </summary>
+        public static _c15b_<FTComponent> _f3209_(_c15b_<FTComponent> comps, BackgroundWorker worker)
+        {
+            try
+            {
+                foreach (FTComponent comp in comps)
+                {
+                    Dictionary<string, Boolean> propList = new Dictionary<string, Boolean>();
+                    if ((comp.DKI != null) && (comp.DKI._f3914_ != null))
+                    {
+                        foreach (FTComponent.ComponentAttribute attr in comp.DKI._f3914_)
+                        {
+                            propList.Add(attr.id, true);
+                        }
+                    }
+                    if (propList.Count > 0)
+                    {
+                        List<FTComponent.ComponentAttribute> removeAttributes = new List<FTComponent.ComponentAttribute>();
+                        if (comp.UserAttributes != null)
+                        {
+                            foreach (FTComponent.ComponentAttribute attrib in comp.UserAttributes)
+                            {
+                                if (propList.ContainsKey(attrib.name))
+                                {
+                                    removeAttributes.Add(attrib);
+                                }
+                            }
+                            // Attributes are removed in a second pass so UserAttributes is not
+                            // changed during its own enumeration.
+                            foreach (FTComponent.ComponentAttribute attr in removeAttributes)
+                            {
+                                comp.UserAttributes.Remove(attr);
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+            return comps;
+        }
+
+        // Remove hidden connector texts that sit at their automatic layout position
+        public static _c15b_<FTComponent> _f320a_(_c15b_<FTComponent> comps, FTKB kb, BackgroundWorker worker)
+        {
+            try
+            {
+                _c15b_<FTComponent> remove_texts = new _c15b_<FTComponent>();
+                List<FTConnector> connectorBuffer = new List<FTConnector>();
+
+                foreach (FTComponent comp in comps)
+                {
+                    try
+                    {
+                        // Only plain Component objects are examined. Texts and other types are
+                        // skipped before the cancellation check.
+                        if (comp._f34c1_ != FTObject.ObjectType.Component)
+                        {
+                            continue;
+                        }
+                        if ((worker != null) && (worker.CancellationPending))
+                        {
+                            return comps;
+                        }
+
+                        foreach (FTConnector conn in comp.GetAllConnectors(connectorBuffer))
+                        {
+                            // When _f34ff_ is set and the connector returned by _f3984_ is
+                            // unconnected, that connector is hidden.
+                            if ((comp._f34ff_) && (conn == comp._f3984_()) && (conn.connection == null))
+                            {
+                                conn.GraphProps.visible = false;
+                            }
+
+                            // Label connectors, and connectors whose _f39a5_ has _f3986_ set, keep
+                            // their texts.
+                            if ((conn._f2836_ == FTObject._c2e5_.ElectricLabel || conn._f2836_ == FTObject._c2e5_.PropElectricLabel)
+                                || ((conn._f39a5_ != null) && (conn._f39a5_._f3986_)))
+                            {
+                                continue;
+                            }
+
+                            // Only texts that are hidden and do not have _f3544_ set are
+                            // candidates for removal.
+                            if ((conn._f39a7_ != null) && (!conn._f39a7_.GraphProps.visible) && (!conn._f39a7_.GraphProps._f3544_))
+                            {
+
+                                FTComponent txt = conn._f39a7_;
+                                // txt x and y delta
+                                double txtxdelta = txt.GraphProps.origin.X - conn.Center.X;
+                                double txtydelta = txt.GraphProps.origin.Y - conn.Center.Y;
+                                // The deltas move from the text origin to its alignment anchor.
+                                // With Right alignment, an origin X of 100, a connector center X
+                                // of 90 and a width of 30, the delta is 10 + 30 = 40.
+                                if (txt.GraphProps.text_box._f35b3_ == FTComponent.ComponentGraphics._f354f_.Right)
+                                {
+                                    txtxdelta += txt.GraphProps.extent.Width;
+                                }
+                                if (txt.GraphProps.text_box._f35b3_ == FTComponent.ComponentGraphics._f354f_.Center)
+                                {
+                                    txtxdelta += (txt.GraphProps.extent.Width / 2);
+                                }
+                                if (txt.GraphProps.text_box._f35b4_ == FTComponent.ComponentGraphics._f3550_.Bottom)
+                                {
+                                    txtydelta += txt.GraphProps.extent.Height;
+                                }
+
+                                if (txt.GraphProps.text_box._f35b4_ == FTComponent.ComponentGraphics._f3550_.Center)
+                                {
+                                    txtydelta += (txt.GraphProps.extent.Height / 2);
+                                }
+
+                                FTComponent.ComponentGraphics._f354f_ horizontal_align = FTComponent.ComponentGraphics._f354f_.Right;
+                                FTComponent.ComponentGraphics._f3550_ vertical_align = FTComponent.ComponentGraphics._f3550_.Center;
+
+                                // automatic layout of text inserted connector texts will be exactly at the same position
+                                double xdelta = 10;
+                                // dt is a placeholder passed by reference to the layout call.
+                                string dt = "?";
+                                // This asks for the automatic layout position a new text for this
+                                // connector would receive.
+                                PointD p1 = comp._f346f_(kb, conn, out horizontal_align, out vertical_align, ref dt, false, comps._fea7_);
+                                // The 10-unit offset is applied in full for Right or Bottom
+                                // alignment and halved for Center. This puts the layout point on
+                                // the same anchor as the computed deltas.
+                                if (horizontal_align == FTComponent.ComponentGraphics._f354f_.Right)
+                                {
+                                    p1.X += xdelta;
+                                }
+                                else if (horizontal_align == FTComponent.ComponentGraphics._f354f_.Center)
+                                {
+                                    p1.X += xdelta / 2;
+                                }
+                                if (vertical_align == FTComponent.ComponentGraphics._f3550_.Bottom)
+                                {
+                                    p1.Y += xdelta;
+                                }
+                                else if (vertical_align == FTComponent.ComponentGraphics._f3550_.Center)
+                                {
+                                    p1.Y += xdelta / 2;
+                                }
+
+                                // Positions are compared after rounding, so differences under half
+                                // a unit still count as the automatic position.
+                                if ((Math.Round(p1.X) == Math.Round(txtxdelta + conn.Center.X))
+                                    && (Math.Round(p1.Y) == Math.Round(txtydelta + conn.Center.Y)))
+                                {
+                                    // The connector drops its link before the text is queued, so
+                                    // no connector points at a removed text.
+                                    conn._f39a7_ = null;
+                                    remove_texts.Add(txt);
+                                }
+                            }
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+
+                // Texts are removed after the scan so comps is not changed during enumeration.
+                if ((remove_texts != null) && (remove_texts.Count > 0))
+                {
+                    foreach (FTComponent txt in remove_texts)
+                    {
+                        comps.Remove(txt);
+                    }
+                }
+            }
+            catch
+            {
+            }
+
+            return comps;
+        }
+
+        // Remove references of not visible components from components
+        public static _c15b_<FTComponent> _f320b_(_c15b_<FTComponent> comps, BackgroundWorker worker)
+        {
+            try
+            {
+                _c15b_<FTComponent> remove_components = new _c15b_<FTComponent>();
+
+                // Both sets are built completely before any checks, so a reference to a component
+                // later in the list is still found.
+                var componentSet = new Hashtable(comps.Count);
+                var map_id_to_comps = new Dictionary<long, FTComponent>();
+                var lineSet = new Hashtable(comps.Count * 4);
+
+
+                List<FTConnector> connectorBuffer = new List<FTConnector>();
+
+                foreach (FTComponent comp in comps)
+                {
+                    map_id_to_comps[comp.ID] = comp;
+                    componentSet.Add(comp, true);
+
+                    foreach (FTConnector conn in comp.GetAllConnectors(connectorBuffer))
+                        if (conn.line != null)
+                            lineSet.Add(conn.line, true);
+                }
+
+                foreach (FTComponent comp in comps)
+                {
+                    if ((worker != null) && (worker.CancellationPending))
+                    {
+                        return comps;
+                    }
+
+                    Boolean removeRef = false;
+
+                    // An owner that is a missing component, an orphaned connector, a connector on
+                    // a missing component, or a missing line is cleared. The component is then
+                    // marked for removal.
+                    if (comp._f38d7_ != null)
+                    {
+                        if ((comp._f38d7_ is FTComponent) && (!componentSet.ContainsKey((FTComponent)comp._f38d7_)))
+                        {
+                            comp._f38d7_ = null;
+                        }
+                        else if ((comp._f38d7_ is FTConnector) && (((FTConnector)comp._f38d7_).component == null))
+                        {
+                            comp._f38d7_ = null;
+                        }
+                        else if ((comp._f38d7_ is FTConnector) && (!componentSet.ContainsKey(((FTConnector)comp._f38d7_).component)))
+                        {
+                            comp._f38d7_ = null;
+                        }
+                        else if ((comp._f38d7_ is FTLine) && (!lineSet.ContainsKey((FTLine)comp._f38d7_)))
+                        {
+                            comp._f38d7_ = null;
+                        }
+                        if (comp._f38d7_ == null)
+                        {
+                            removeRef = true;
+                        }
+                    }
+
+                    // References in _f388b_ and _f3891_ that point outside comps are cleared, but
+                    // the component is kept.
+                    if (comp._f388b_ != null)
+                    {
+                        if ((comp._f388b_ != null) && (!componentSet.ContainsKey(comp._f388b_)))
+                        {
+                            comp._f388b_ = null;
+                        }
+                    }
+
+                    if (comp._f3891_ != null)
+                    {
+                        if ((comp._f3891_ != null) && (!componentSet.ContainsKey(comp._f3891_)))
+                        {
+                            comp._f3891_ = null;
+                        }
+                    }
+
+                    if ((comp._f3423_ != null) && (!componentSet.ContainsKey(comp._f3423_)))
+                    {
+                        comp._f3423_ = null;
+                    }
+
+                    // Attribute texts that point at components no longer in comps are unlinked,
+                    // both on the component and on its connectors' lines.
+                    foreach (FTComponent.ComponentAttribute attribTxt in comp._f344f_)
+                    {
+                        if ((attribTxt._f3883_ != null) && (!componentSet.ContainsKey(attribTxt._f3883_)))
+                        {
+                            attribTxt._f3883_ = null;
+                        }
+                    }
+
+                    foreach (FTConnector conn in comp.GetAllConnectors(connectorBuffer))
+                    {
+                        if ((conn._f39a7_ != null) && (!componentSet.ContainsKey(conn._f39a7_)))
+                        {
+                            conn._f39a7_ = null;
+                        }
+
+                        if (conn.line != null)
+                        {
+                            foreach (FTComponent.ComponentAttribute attribTxt in conn.line._f344f_)
+                            {
+                                if ((attribTxt._f3883_ != null) && (!componentSet.ContainsKey(attribTxt._f3883_)))
+                                {
+                                    attribTxt._f3883_ = null;
+                                }
+                            }
+                        }
+                    }
+
+                    // Hidden components with no owner and no _f3891_ are removed. Terminal strips
+                    // and type _e160_ are always kept by this branch.
+                    if ((!comp.GraphProps.visible)
+                        && (comp._f38d7_ == null)
+                        && (comp._f34c1_ != FTObject.ObjectType.TerminalStrip)
+                        && (comp._f34c1_ != FTObject.ObjectType._e160_)
+                        && (comp._f3891_ == null))
+                    {
+                        remove_components.Add(comp);
+                    }
+                    else
+                    {
+                        if (removeRef)
+                        {
+                            remove_components.Add(comp);
+                        }
+                    }
+                }
+
+                // A removed component is first detached from its group parent and from the child
+                // list of the component named by _f388d_, so neither keeps a dangling entry.
+                foreach (FTComponent remove_comp in remove_components)
+                {
+                    if (remove_comp.GroupParent != null)
+                        remove_comp.GroupParent._f388a_.Remove(remove_comp);
+                    if ((remove_comp._f388d_ > 0) && (map_id_to_comps.ContainsKey(remove_comp._f388d_)))
+                    {
+                        FTComponent comp = map_id_to_comps[remove_comp._f388d_];
+                        if (comp._f388c_ != null)
+                            comp._f388c_.Remove(remove_comp);
+                    }
+                    comps.Remove(remove_comp);
+                }
+            }
+            catch
+            {
+            }
+
+            return comps;
+        }
+
+        /// <summary>
+        /// Collects the project's references and header info for a new circuit built from
+        /// ref_circ._f12fb_, then forwards to the full overload.
+        /// </summary>
+        public static _s19_ _f320c_(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, _c15e_[] Layers, bool option, BackgroundWorker worker)
+        {
+            FTProject.ReferenceTree prj_references;
+            FTObject._c1a0_ prj_headers_info;
+            prj.CollectReferences(new FTCircuit(ref_circ._f12fb_), out prj_references, out prj_headers_info, true, true, true, true, true, false, false, false, false);
+            _s19_ _result = _f320c_(comps, ref_circ, prj, prj_headers_info, prj_references, prj.GetComponentCircuits(), Layers, option, worker);
+            return _result;
+        }
+
+        /// <summary>
+        /// Joins the designations of non-_f3986_ label connectors with ", ". With no such
+        /// connectors, or after an exception, it returns a single space rather than an empty
+        /// string.
+        /// </summary>
+        private static string _f320d_(FTComponent c)
+        {
+            try
+            {
+                {
+                    // collect the designations of the connector labels
+                    {
+                        List<string> conn_designations = new List<string>();
+                        foreach (FTConnector conn in c.GetAllConnectors())
+                        {
+                            if ((conn._f39a5_ != null) && (!conn._f39a5_._f3986_))
+                            {
+                                conn_designations.Add(conn.designation);
+                            }
+                        }
+
+                        if (conn_designations.Count > 0)
+                        {
+                            return string.Join(", ", conn_designations.ToArray());
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+            return " ";
+        }
+
+        /// <summary>
+        /// Adds the entry and marks both its _f2d_ and its text as already added, so either string
+        /// can be recognized as a duplicate later. Null strings are not recorded.
+        /// </summary>
+        private static void _f320e_(_s18_ id_header_entry, List<_s18_> headerEntries, Dictionary<string, bool> added_header_strings)
+        {
+            headerEntries.Add(id_header_entry);
+            if (id_header_entry._f2d_ != null)
+            {
+                added_header_strings[id_header_entry._f2d_] = true;
+            }
+
+            if (id_header_entry.text != null)
+            {
+                added_header_strings[id_header_entry.text] = true;
+            }
+        }
+    }
+}

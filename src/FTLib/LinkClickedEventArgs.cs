@@ -1,0 +1,30 @@
+using System;
+
+namespace FTLib
+{
+    /// <summary>
+    /// Extended Eventargs
+    /// </summary>
+    public class LinkClickedEventArgs : EventArgs
+    {
+        private String url;
+
+        /// <summary>
+        /// extends the given param with the URL at the mouse 
+        /// </summary>
+        /// <param name="url">URL at Mousecoordinates</param>
+        public LinkClickedEventArgs(String url)
+        {
+            // The URL is stored as given and may be null.
+            this.url = url;
+        }
+
+        /// <summary>
+        /// takes the fixed URL
+        /// </summary>
+        public String URL
+        {
+            get { return url; }
+        }
+    }
+}

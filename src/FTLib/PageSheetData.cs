@@ -1,0 +1,266 @@
+namespace FTLib
+{
+	/// <summary>
+	/// Sheet size and margins; width and height are stored in portrait order, and GetSizePx swaps
+	/// them for landscape.
+	/// </summary>
+	public struct PageSheetData
+	{
+		public double margin_left;
+		public double margin_top;
+		public double margin_right;
+		public double margin_bottom;
+
+		public double width;
+		public double height;
+		public bool landscape;
+		public bool use_frame;
+
+		public FTUnitLength unit;
+		public _f33e8_ sheet_style;
+
+		public PageSheetData Clone()
+		{
+			PageSheetData c = (PageSheetData)MemberwiseClone();
+			return c;
+		}
+
+		public double Width
+		{
+			get
+			{
+				return FTConvert._f3f90_(width, unit);
+			}
+
+			set
+			{
+				width = FTConvert._f3f91_(value, unit);
+			}
+		}
+
+		public double WidthInch
+		{
+			get
+			{
+				return FTConvert._f3f92_(width, unit);
+			}
+		}
+
+		public double WidthPx
+		{
+			get
+			{
+				// Pixels are four per millimetre, e.g. a 210 mm width gives 840 px.
+				return WidthInch * 25.4 * 4;
+			}
+		}
+
+		public double Height
+		{
+			get
+			{
+				return FTConvert._f3f90_(height, unit);
+			}
+
+			set
+			{
+				height = FTConvert._f3f91_(value, unit);
+			}
+		}
+
+		public double HeightInch
+		{
+			get
+			{
+				return FTConvert._f3f92_(height, unit);
+			}
+		}
+
+		public double HeightPx
+		{
+			get
+			{
+				return HeightInch * 25.4 * 4;
+			}
+		}
+
+
+		/// <summary>
+		/// Returns the on-screen size with width and height exchanged when landscape is set.
+		/// </summary>
+		public _s22_ GetSizePx()
+		{
+			if (landscape)
+			{
+				return new _s22_(HeightPx, WidthPx);
+			}
+			else
+			{
+				return new _s22_(WidthPx, HeightPx);
+			}
+		}
+
+		/// <summary>
+		/// Resets to an A4-sized portrait sheet of 210 by 297 mm with 10 mm margins and a frame.
+		/// </summary>
+		public void SetDefault()
+		{
+			margin_left = 10;
+			margin_top = 10;
+			margin_right = 10;
+			margin_bottom = 10;
+
+			width = 210;
+			height = 297;
+			landscape = false;
+			use_frame = true;
+			unit = FTUnitLength.Unit_mm;
+		}
+	}
+
+	public struct PageMarginData
+	{
+		public double left;
+		public double top;
+		public double right;
+		public double bottom;
+
+		public FTUnitLength unit;
+
+		public double Left
+		{
+			get
+			{
+				return FTConvert._f3f90_(left, unit);
+			}
+
+			set
+			{
+				left = FTConvert._f3f91_(value, unit);
+			}
+		}
+
+		public double LeftInch
+		{
+			get
+			{
+				return FTConvert._f3f92_(left, unit);
+			}
+		}
+
+		/// <summary>
+		/// Multiplies the stored value directly, so the result is in pixels only when the stored
+		/// unit is inches.
+		/// </summary>
+		public double LeftPx
+		{
+			get
+			{
+				return left * 25.4 * 4;
+			}
+		}
+
+		public double Top
+		{
+			get
+			{
+				return FTConvert._f3f90_(top, unit);
+			}
+
+			set
+			{
+				top = FTConvert._f3f91_(value, unit);
+			}
+		}
+
+		public double TopInch
+		{
+			get
+			{
+				return FTConvert._f3f92_(top, unit);
+			}
+		}
+
+
+		public double TopPx
+		{
+			get
+			{
+				return top * 25.4 * 4;
+			}
+		}
+
+		public double Right
+		{
+			get
+			{
+				return FTConvert._f3f90_(right, unit);
+			}
+
+			set
+			{
+				right = FTConvert._f3f91_(value, unit);
+			}
+		}
+
+		public double RightInch
+		{
+			get
+			{
+				return FTConvert._f3f92_(right, unit);
+			}
+		}
+
+		public double RightPx
+		{
+			get
+			{
+				return right * 25.4 * 4;
+			}
+		}
+
+		public double Bottom
+		{
+			get
+			{
+				return FTConvert._f3f90_(bottom, unit);
+			}
+
+			set
+			{
+				bottom = FTConvert._f3f91_(value, unit);
+			}
+		}
+
+		public double BottomInch
+		{
+			get
+			{
+				return FTConvert._f3f92_(bottom, unit);
+			}
+		}
+
+		public double BottomPx
+		{
+			get
+			{
+				return bottom * 25.4 * 4;
+			}
+		}
+
+		public void SetDefault()
+		{
+			left = 0;
+			top = 0;
+			right = 0;
+			bottom = 0;
+			unit = FTUnitLength.Unit_mm;
+		}
+
+		public PageMarginData Clone()
+		{
+			PageMarginData newmgn = (PageMarginData)this.MemberwiseClone();
+			return newmgn;
+		}
+	}
+}

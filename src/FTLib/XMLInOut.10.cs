@@ -1,0 +1,778 @@
+using System.IO;
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using FTComponent;
+using FTCircuit;
+namespace FTLib
+{
+    public partial class XMLInOut
+    {
+        /// <summary>
+        /// Reads the symbol specification XML and returns the symbol table keyed by upper-cased
+        /// symbol name. Symbol file updates go into sym_update and keyed attribute maps into
+        /// _f1b69_; both are skipped when null. Part number mappings always go into
+        /// SharedResources.PartNoRemapping. A null stream gives null, and any exception during the
+        /// read also gives null.
+        /// </summary>
+        public Dictionary<string, _c21c_> XMLReadSymbolSpecs(Stream stream, Dictionary<string, string> sym_update, Dictionary<string, Dictionary<string, string>> _f1b69_)
+        {
+            // The whole read, including closing the reader, is guarded by this check, so input is
+            // always assigned before the Close call further down when the stream is given.
+            if (stream != null)
+            {
+                Dictionary<string, _c21c_> symbol_spec = new Dictionary<string, _c21c_>();
+                try
+                {
+                    if (stream != null)
+                    {
+                        // The reader is kept in the input field and not in a local variable,
+                        // because the _f47b9_ family of attribute helpers and _f2b80_ work on the
+                        // current node of that field.
+                        input = XmlReader.Create(stream);
+                        if (input == null)
+                            return null;
+                    }
+                    {
+                        // This tracks which part numbers this file has already named. An existing
+                        // remapping entry is dropped only the first time a part number appears in
+                        // this read, so later entries for the same part number in the same file
+                        // add to it and do not wipe it.
+                        HashSet<string> part_numbers = new HashSet<string>();
+                        while (input.Read())
+                        {
+                            if (input.NodeType == XmlNodeType.Element)
+                            {
+                                if (input.Name == _f459a_)
+                                {
+                                    if (!input.IsEmptyElement)
+                                    {
+                                        if (input.HasAttributes)
+                                        {
+                                            // The type attribute of each top-level section picks
+                                            // which of the section parsers below runs. A section
+                                            // of an unknown type is passed to _f2b80_.
+                                            String type = _f47b9_(_f4576_, "");
+
+                                            if (type == _f4578_)
+                                            {
+                                                // Each section loop ends at the first EndElement
+                                                // that is not consumed by an inner loop, which is
+                                                // normally the section's own closing tag.
+                                                while (input.Read())
+                                                {
+                                                    if (input.NodeType == XmlNodeType.Element)
+                                                    {
+                                                        if (input.Name == _f459b_)
+                                                        {
+                                                            if (input.HasAttributes)
+                                                            {
+                                                                _c21c_ row = new _c21c_();
+                                                                // Names are upper-cased here and in every other
+                                                                // section, so lookups between sections ignore case.
+                                                                row.name = _f47b9_(_f45ee_, "").ToUpper();
+                                                                string ds = _f47b9_(_f45f3_, "");
+                                                                // _e19e_ is the default. Only "E" and "A" are
+                                                                // recognised, and any other value falls back to it.
+                                                                row.designating_system = DesignatingSystem._e19e_;
+                                                                if (ds == "E")
+                                                                    row.designating_system = DesignatingSystem.Electric;
+                                                                if (ds == "A")
+                                                                    row.designating_system = DesignatingSystem.UserDefined;
+                                                                row._f526_ = _f47b9_(_f460f_, "");
+                                                                // designation and _f16b7_ start with the same value
+                                                                // read from the file.
+                                                                row.designation = row._f16b7_ = _f47b9_(_f45fe_, "");
+                                                                row._f3d38_ = _f47b9_("designation_us", "");
+
+                                                                // The rule attribute is a list of pairs such as
+                                                                // "1:P;2:T", which gives the mapping
+                                                                // {"1":"P","2":"T"}. A pair without exactly one
+                                                                // colon is skipped, and a key that repeats takes the
+                                                                // last value.
+                                                                string smap = _f47b9_("rule", "");
+                                                                if (!String.IsNullOrEmpty(smap))
+                                                                {
+                                                                    row.connector_mapping = new Dictionary<string, string>();
+                                                                    string[] mappings = smap.Split(";".ToCharArray());
+                                                                    foreach (string temp_map in mappings)
+                                                                    {
+                                                                        string[] map = temp_map.Split(":".ToCharArray());
+                                                                        if (map.Length == 2)
+                                                                            row.connector_mapping[map[0]] = map[1];
+                                                                    }
+                                                                }
+
+                                                                row._f3d39_ = _f47de_(_f460c_, false);
+                                                                row._f3954_ = _f47dd_(_f460e_, DesignationPos.NW);
+
+                                                                row.connectors = _f47b9_("connectors", "");
+
+                                                                // If a symbol name appears twice, the first
+                                                                // definition wins and later duplicates are silently
+                                                                // dropped.
+                                                                if (!symbol_spec.ContainsKey(row.name))
+                                                                    symbol_spec.Add(row.name, row);
+                                                            }
+                                                        }
+                                                        else
+                                                            _f2b80_();
+                                                    }
+                                                    else
+                                                    {
+                                                        if (input.NodeType == XmlNodeType.EndElement)
+                                                            break;
+                                                    }
+                                                }
+                                            }
+                                            else if (type == _f4579_)
+                                            {
+                                                while (input.Read())
+                                                {
+                                                    if (input.NodeType == XmlNodeType.Element)
+                                                    {
+                                                        if (input.Name == _f459b_)
+                                                        {
+                                                            if (input.HasAttributes)
+                                                            {
+                                                                // Requirements attach only to symbols already
+                                                                // defined by an earlier section. This relies on the
+                                                                // symbol section coming before the requirements
+                                                                // section in the file, and the writer below keeps
+                                                                // that order.
+                                                                String symbor = _f47b9_(_f45ee_, "").ToUpper();
+                                                                if (symbol_spec.ContainsKey(symbor))
+                                                                {
+                                                                    _c21c_ row = symbol_spec[symbor];
+                                                                    // A self-closing symbol element has no EndElement.
+                                                                    // Reading children from it would run on into the
+                                                                    // next sibling, so it is skipped.
+                                                                    if (!input.IsEmptyElement)
+                                                                    {
+                                                                        while (input.Read())
+                                                                        {
+                                                                            if (input.NodeType == XmlNodeType.Element)
+                                                                            {
+                                                                                if (input.Name == _f457a_)
+                                                                                {
+                                                                                    if (input.HasAttributes)
+                                                                                    {
+                                                                                        if (row.requirements == null)
+                                                                                            row.requirements = new List<_c219_>();
+
+                                                                                        _c219_ req = new _c219_();
+                                                                                        req.symbol = _f47b9_(_f45ee_, "").ToUpper();
+                                                                                        req.connector = _f47b9_(_f456f_, "").ToUpper();
+                                                                                        // The count defaults to 1 when the attribute is
+                                                                                        // absent, which matches the writer, since it leaves
+                                                                                        // the count out when it is 1.
+                                                                                        req.count = _f47d5_(_f4571_, 1);
+                                                                                        req._f3d36_ = _f47b9_(_f4572_, "L");
+
+                                                                                        row.requirements.Add(req);
+                                                                                    }
+                                                                                }
+                                                                                else
+                                                                                    _f2b80_();
+                                                                            }
+                                                                            else
+                                                                            {
+                                                                                if (input.NodeType == XmlNodeType.EndElement)
+                                                                                    break;
+                                                                            }
+                                                                        }
+                                                                    }
+                                                                }
+                                                                else
+                                                                {
+                                                                    // A requirement block for an unknown symbol is
+                                                                    // skipped as a whole, so its children are not read
+                                                                    // as top-level nodes.
+                                                                    _f2b80_();
+                                                                }
+                                                            }
+                                                        }
+                                                        else
+                                                            _f2b80_();
+                                                    }
+                                                    else
+                                                    {
+                                                        if (input.NodeType == XmlNodeType.EndElement)
+                                                            break;
+                                                    }
+                                                }
+                                            }
+                                            else if (type == _f457b_)
+                                            {
+                                                while (input.Read())
+                                                {
+                                                    if (input.NodeType == XmlNodeType.Element)
+                                                    {
+                                                        if (input.Name == _f457c_)
+                                                        {
+                                                            if (input.HasAttributes)
+                                                            {
+                                                                // In this section the symbol is named by the type
+                                                                // attribute and not by the name attribute. It is
+                                                                // upper-cased here, while the writer stores it in
+                                                                // lower case.
+                                                                String symbol = _f47b9_(_f4576_, "").ToUpper();
+
+                                                                if (!input.IsEmptyElement)
+                                                                {
+                                                                    _c21c_ row;
+                                                                    // A pin assignment may create a symbol entry that no
+                                                                    // symbol element defined. That entry has only its
+                                                                    // name set.
+                                                                    if (symbol_spec.ContainsKey(symbol))
+                                                                        row = symbol_spec[symbol];
+                                                                    else
+                                                                    {
+                                                                        row = new _c21c_();
+                                                                        row.name = symbol;
+                                                                        symbol_spec.Add(symbol, row);
+                                                                    }
+
+                                                                    while (input.Read())
+                                                                    {
+                                                                        if (input.NodeType == XmlNodeType.Element)
+                                                                        {
+                                                                            if (input.Name == _f457d_)
+                                                                            {
+                                                                                if (input.HasAttributes)
+                                                                                {
+                                                                                    if (row._f3d3a_ == null)
+                                                                                        row._f3d3a_ = new List<_c21a_>();
+
+                                                                                    _c21a_ item = new _c21a_();
+                                                                                    item.type = _f47b9_(_f4576_, "");
+                                                                                    item.pin1 = _f47b9_(_f457e_, "");
+                                                                                    item.pin2 = _f47b9_(_f457f_, "");
+                                                                                    item.pin3 = _f47b9_(_f4580_, "");
+
+                                                                                    row._f3d3a_.Add(item);
+                                                                                }
+                                                                            }
+                                                                            else
+                                                                                _f2b80_();
+                                                                        }
+                                                                        else
+                                                                        {
+                                                                            if (input.NodeType == XmlNodeType.EndElement)
+                                                                                break;
+                                                                        }
+                                                                    }
+                                                                }
+                                                            }
+                                                        }
+                                                        else
+                                                            _f2b80_();
+                                                    }
+                                                    else
+                                                    {
+                                                        if (input.NodeType == XmlNodeType.EndElement)
+                                                            break;
+                                                    }
+                                                }
+                                            }
+                                            else if (type == "symbol-files" && sym_update != null)
+                                            {
+                                                // Depth counter for nested non-empty elements. An
+                                                // EndElement at depth 0 is the section's own end tag
+                                                // and ends this loop. For example, one open symbol
+                                                // element brings the depth to 1, its end tag brings
+                                                // it back to 0, and the section end tag takes it to
+                                                // -1.
+                                                int curr_level = 0;
+                                                while (input.Read())
+                                                {
+                                                    if (input.NodeType == XmlNodeType.Element)
+                                                    {
+                                                        if (input.Name == _f459b_)
+                                                        {
+                                                            if (!input.IsEmptyElement)
+                                                                curr_level++;
+
+                                                            if (input.HasAttributes)
+                                                            {
+                                                                String symbol = _f47b9_(_f45ee_, "").ToUpper();
+                                                                String file = _f47b9_(_f467a_, "").ToUpper();
+                                                                // The path is upper-cased as well, so callers get it
+                                                                // without its original case.
+                                                                String path = _f47b9_("path", "").ToUpper();
+                                                                if (!String.IsNullOrEmpty(symbol) && !String.IsNullOrEmpty(file))
+                                                                {
+                                                                    // The key has the form "FILE:SYMBOL", both
+                                                                    // upper-cased, for example "VALVES:V1". The first
+                                                                    // path given for a key is kept.
+                                                                    String full_name = file + ":" + symbol;
+                                                                    if (!sym_update.ContainsKey(full_name))
+                                                                        sym_update.Add(full_name, path);
+                                                                }
+                                                            }
+                                                        }
+                                                        else
+                                                            _f2b80_();
+                                                    }
+                                                    else
+                                                    {
+                                                        if (input.NodeType == XmlNodeType.EndElement)
+                                                        {
+                                                            if (--curr_level < 0)
+                                                                break;
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                            else if (type == "part-number-mapping")
+                                            {
+                                                int curr_level = 0;
+                                                while (input.Read())
+                                                {
+                                                    if (input.NodeType == XmlNodeType.Element)
+                                                    {
+                                                        if (input.Name == "mapping")
+                                                        {
+                                                            if (!input.IsEmptyElement)
+                                                                curr_level++;
+
+                                                            if (input.HasAttributes)
+                                                            {
+                                                                string obj_id = _f47b9_(_f45fc_, "").ToUpper();
+                                                                string p_id = _f47b9_(_f45fd_, "").ToUpper();
+                                                                if (!String.IsNullOrEmpty(obj_id))
+                                                                {
+                                                                    // The global remapping table outlives this read.
+                                                                    // Entries for part numbers that the file does not
+                                                                    // mention stay in place, while the ones it mentions
+                                                                    // are reset once and then filled from the file.
+                                                                    if (!part_numbers.Contains(obj_id) && SharedResources.PartNoRemapping.ContainsKey(obj_id))
+                                                                    {
+                                                                        SharedResources.PartNoRemapping.Remove(obj_id);
+                                                                    }
+
+                                                                    // This is recorded even when p_id is empty, so an
+                                                                    // empty mapping still clears an older entry for that
+                                                                    // part number.
+                                                                    part_numbers.Add(obj_id);
+
+                                                                    if (!String.IsNullOrEmpty(p_id))
+                                                                    {
+                                                                        // An existing entry is updated in place, so any
+                                                                        // other state held on it is kept.
+                                                                        if (SharedResources.PartNoRemapping.ContainsKey(obj_id))
+                                                                            SharedResources.PartNoRemapping[obj_id].SymbolName = p_id;
+                                                                        else
+                                                                            SharedResources.PartNoRemapping[obj_id] = new SharedResources._c194_(p_id);
+                                                                    }
+                                                                }
+                                                            }
+                                                        }
+                                                        else
+                                                            _f2b80_();
+                                                    }
+                                                    else
+                                                    {
+                                                        if (input.NodeType == XmlNodeType.EndElement)
+                                                        {
+                                                            if (--curr_level < 0)
+                                                                break;
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                            else if (type == _f4513_ && _f1b69_ != null)
+                                            {
+                                                int curr_level = 0;
+                                                while (input.Read())
+                                                {
+                                                    if (input.NodeType == XmlNodeType.Element)
+                                                    {
+                                                        if (input.Name == _f4568_)
+                                                        {
+                                                            if (!input.IsEmptyElement)
+                                                                curr_level++;
+
+                                                            if (input.HasAttributes)
+                                                            {
+                                                                // Any earlier map for this key is replaced, not
+                                                                // merged. Every other attribute of the element
+                                                                // becomes a name and value pair in the new map.
+                                                                String key = _f47b9_(_f45cf_, "");
+                                                                Dictionary<string, string> mapping = new Dictionary<string, string>();
+                                                                if (_f1b69_.ContainsKey(key))
+                                                                    _f1b69_.Remove(key);
+                                                                _f1b69_.Add(key, mapping);
+
+                                                                // The reader is moved across the attributes
+                                                                // directly, to pick up names that are not known in
+                                                                // advance. The next step returns it to the element
+                                                                // so that IsEmptyElement and Read work as expected.
+                                                                input.MoveToFirstAttribute();
+
+                                                                do
+                                                                {
+                                                                    if (input.Name != _f45cf_)
+                                                                    {
+                                                                        if (!mapping.ContainsKey(input.Name))
+                                                                            mapping.Add(input.Name, input.Value);
+                                                                    }
+                                                                } while (input.MoveToNextAttribute());
+
+                                                                input.MoveToElement();
+                                                            }
+                                                        }
+                                                        else
+                                                            _f2b80_();
+                                                    }
+                                                    else
+                                                    {
+                                                        if (input.NodeType == XmlNodeType.EndElement)
+                                                        {
+                                                            if (--curr_level < 0)
+                                                                break;
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                            else
+                                                _f2b80_();
+                                        }
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                // The EndElement of the root ends the whole read.
+                                if (input.NodeType == XmlNodeType.EndElement)
+                                    break;
+                            }
+                        }
+                    }
+                }
+                catch
+                {
+                    // A failure partway through the read throws away the whole table. Changes
+                    // already made to sym_update, _f1b69_ and PartNoRemapping are not undone.
+                    symbol_spec = null;
+                }
+                input.Close();
+                input = null;
+                return symbol_spec;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Writes SharedResources.SymbolSpecification and PartNoRemapping to the file, with
+        /// sections in the order symbols, requirements, pin assignments, then part number mappings.
+        /// The reader depends on symbols coming before requirements. Returns false on any
+        /// exception.
+        /// </summary>
+        public bool _f48b5_(String filename)
+        {
+            try
+            {
+                XmlWriterSettings settings = new XmlWriterSettings();
+                settings.Indent = true;
+                output = XmlWriter.Create(filename, settings);
+                output.WriteStartDocument();
+                output.WriteStartElement(_f4593_);
+
+                output.WriteStartElement(_f459a_);
+                _f47ae_(_f4576_, _f4578_);
+                foreach (string symbol in SharedResources.SymbolSpecification.Keys)
+                {
+                    output.WriteStartElement(_f459b_);
+                    _c21c_ symbol_info = SharedResources.SymbolSpecification[symbol];
+                    _f47ae_(_f45ee_, symbol);
+                    // No attribute is written for the default designating system, and the reader
+                    // maps a missing attribute back to _e19e_.
+                    if (symbol_info.designating_system == DesignatingSystem.Electric)
+                        _f47af_(_f45f3_, "E");
+                    else if (symbol_info.designating_system == DesignatingSystem.UserDefined)
+                        _f47af_(_f45f3_, "A");
+                    _f47af_(_f460f_, symbol_info._f526_);
+                    _f47af_(_f45fe_, symbol_info.designation);
+                    // NW and false are the reader defaults, so these attributes are written only
+                    // when they differ from them.
+                    if (symbol_info._f3954_ != DesignationPos.NW)
+                        _f4782_(_f460e_, symbol_info._f3954_);
+                    _f47af_("connectors", symbol_info.connectors);
+                    if (symbol_info._f3d39_)
+                        _f4784_(_f460c_, symbol_info._f3d39_);
+                    output.WriteEndElement();
+                }
+                output.WriteEndElement();
+
+                output.WriteStartElement(_f459a_);
+                _f47ae_(_f4576_, _f4579_);
+                foreach (string symbol in SharedResources.SymbolSpecification.Keys)
+                {
+                    _c21c_ symbol_info = SharedResources.SymbolSpecification[symbol];
+                    // Symbols without requirements are left out, which keeps the requirements
+                    // section free of empty symbol elements.
+                    if (symbol_info.requirements != null && symbol_info.requirements.Count > 0)
+                    {
+                        output.WriteStartElement(_f459b_);
+                        _f47ae_(_f45ee_, symbol);
+                        _f48b6_(symbol_info.requirements);
+                        output.WriteEndElement();
+                    }
+                }
+                output.WriteEndElement();
+
+                output.WriteStartElement(_f459a_);
+                _f47ae_(_f4576_, _f457b_);
+                foreach (string symbol in SharedResources.SymbolSpecification.Keys)
+                {
+                    _c21c_ symbol_info = SharedResources.SymbolSpecification[symbol];
+                    if (symbol_info._f3d3a_ != null && symbol_info._f3d3a_.Count > 0)
+                    {
+                        output.WriteStartElement(_f457c_);
+                        // This is written in lower case, and the reader upper-cases it again.
+                        _f47ae_(_f4576_, symbol.ToLower());
+                        foreach (_c21a_ item in symbol_info._f3d3a_)
+                        {
+                            output.WriteStartElement(_f457d_);
+                            _f47ae_(_f4576_, item.type);
+                            _f47af_(_f457e_, item.pin1);
+                            _f47af_(_f457f_, item.pin2);
+                            _f47af_(_f4580_, item.pin3);
+                            output.WriteEndElement();
+                        }
+                        output.WriteEndElement();
+                    }
+                }   output.WriteEndElement();
+
+                output.WriteStartElement(_f459a_);
+                _f47ae_(_f4576_, "part-number-mapping");
+                foreach (string obj_id in SharedResources.PartNoRemapping.Keys)
+                {
+                    output.WriteStartElement("mapping");
+                    _f47ae_(_f45fc_, obj_id);
+                    _f47af_(_f45fd_, SharedResources.PartNoRemapping[obj_id].SymbolName);
+                    output.WriteEndElement();
+                }
+
+                output.WriteEndElement();
+
+                output.WriteEndElement();
+                output.WriteEndDocument();
+                // If an exception is thrown before this point, output is never closed, and the
+                // method returns false.
+                output.Flush();
+                output.Close();
+
+                return true;
+            }
+            catch
+            { }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Writes one element per requirement into the current element of output. Errors are
+        /// swallowed, so a failure here still lets the caller go on writing.
+        /// </summary>
+        void _f48b6_(List<_c219_> requirements)
+        {
+            try
+            {
+                if (requirements == null)
+                    return;
+
+                foreach (_c219_ requirement in requirements)
+                {
+                    output.WriteStartElement(_f457a_);
+                    _f47ae_(_f460f_, requirement._f526_);
+                    _f47ae_(_f45ee_, requirement.symbol);
+                    _f47ae_(_f456f_, requirement.connector);
+                    // A count of 1 is left out, because the reader defaults the count to 1.
+                    if (requirement.count != 1)
+                        _f4787_(_f4571_, requirement.count);
+                    if (!String.IsNullOrEmpty(requirement._f3d36_))
+                        _f47ae_(_f4572_, requirement._f3d36_);
+                    output.WriteEndElement();
+                }
+            }
+            catch
+            { }
+        }
+
+        /// <summary>
+        /// Builds the drawing and parts list options from the current element of input and its
+        /// children. It reads up to that element's end tag. Attributes that are absent keep the
+        /// defaults of _c16f_.
+        /// </summary>
+        FTCircuit._c16f_ _f48b7_()
+        {
+            List<string> cols_pl_order = new List<string>();
+            List<long> width = new List<long>();
+            List<string> part_lists_attributes = new List<string>();
+            Dictionary<string, int> parts_list_column_width = new Dictionary<string, int>();
+            string[] favorite_attribs = null;
+
+            FTCircuit._c16f_ options = new FTCircuit._c16f_();
+
+            if (input.HasAttributes)
+            {
+                options._f2dff_ = _f47de_(_f469d_, options._f2dff_);
+                options._f2e00_ = _f47b9_(_f469e_, "") == _f469f_;
+                options._f2dfc_ = _f47b9_(_f46a3_, options._f2dfc_);
+                options._f2dfd_ = _f47b9_(_f46a4_, "") == _f46a5_;
+                options.user_attribs_override_catalog_data = _f47de_(_f46ed_, options.user_attribs_override_catalog_data);
+                // The stored attribute has the opposite sense to _f2e02_, so both the default and
+                // the result are negated.
+                options._f2e02_ = !_f47de_(_f4725_, !options._f2e02_);
+            }
+
+            if (!input.IsEmptyElement)
+            {
+                while (input.Read())
+                {
+                    if (input.NodeType == XmlNodeType.Element)
+                    {
+                        if (input.Name == _f4613_)
+                        {
+                            if (input.HasAttributes)
+                            {
+                                String set = _f47b9_(_f465f_, "");
+                                if (set == _f4660_)
+                                    options._f2dc2_ = FTCircuit._c16f_._f2dc1_._ec3_;
+                            }
+                            // A set value equal to _f4660_ selects _ec3_ and skips the column
+                            // list. Any other non-empty element switches to _ec4_ and reads the
+                            // column order and widths.
+                            if (!input.IsEmptyElement && !(options._f2dc2_ == FTCircuit._c16f_._f2dc1_._ec3_))
+                            {
+                                options._f2dc2_ = FTCircuit._c16f_._f2dc1_._ec4_;
+                                _f48da_(cols_pl_order, width);
+                            }
+                        }
+                        else if (input.Name == _f45df_)
+                        {
+                            if (input.HasAttributes)
+                            {
+                                String set = _f47b9_(_f465f_, "");
+                                if (set == _f4661_)
+                                    options._f2df9_ = FTCircuit._c16f_._f2df8_.ListSelectedAttribs;
+                                else
+                                    options._f2df9_ = FTCircuit._c16f_._f2df8_._ec5_;
+                            }
+
+                            if (!input.IsEmptyElement)
+                            {
+                                while (input.Read())
+                                {
+                                    if (input.NodeType == XmlNodeType.Element)
+                                    {
+                                        if (input.Name == _f45de_)
+                                        {
+                                            if (input.HasAttributes)
+                                            {
+                                                // A null default makes a missing name fail the check
+                                                // below, so nameless entries are skipped.
+                                                String name = _f47b9_(_f45ee_, null);
+                                                Int32 col_width = _f47d5_(_f4554_, 0);
+                                                // An attribute entry counts as selected unless it is
+                                                // marked false.
+                                                Boolean selected = _f47de_(_f462f_, true);
+                                                if (name != null && name.Length > 0)
+                                                {
+                                                    if (selected)
+                                                        part_lists_attributes.Add(name);
+                                                    if (col_width > 0)
+                                                        parts_list_column_width.Add(name, col_width);
+                                                }
+                                            }
+                                        }
+                                        else
+                                            _f2b80_();
+                                    }
+                                    else
+                                    {
+                                        if (input.NodeType == XmlNodeType.EndElement)
+                                            break;
+                                    }
+                                }
+                            }
+                        }
+                        else if (input.Name == _f46a7_)
+                        {
+                            favorite_attribs = _f47ba_(_f4568_, null);
+                        }
+                        else if (input.Name == _f461f_)
+                        {
+                            if (input.HasAttributes)
+                            {
+                                options.font_name = _f47b9_(_f456a_, options.font_name);
+                                options._f241_ = _f47b3_(_f4555_, options._f241_);
+                                options._f242_ = _f47e5_(_f4550_, options._f242_);
+                                options._f243_ = _f47df_(_f4548_, options._f243_);
+                                options._f25ad_ = _f47df_(_f454f_, options._f25ad_);
+                                options.header_bg_color = _f47df_(_f4558_, options.header_bg_color);
+                                options._f25ab_ = _f47b3_(_f46a8_, options._f25ab_);
+                                options._f25ac_ = _f47b3_(_f46a9_, options._f25ac_);
+                                options._f25af_ = _f47de_(_f46aa_, options._f25af_);
+                                options._f2dfe_ = _f47de_(_f46ab_, options._f2dfe_);
+                                options._f11f3_ = _f47d5_(_f45e5_, options._f11f3_);
+                                String areas = _f47b9_(_f4521_, "");
+                                // The areas value is matched by substring, so both flags can be
+                                // set from one value. A flag that is absent leaves any earlier
+                                // true value in place.
+                                if (areas.Contains(_f4525_))
+                                    options._f245_ = true;
+                                if (areas.Contains(_f4528_))
+                                    options._f246_ = true;
+                            }
+                        }
+                        else
+                            _f2b80_();
+                    }
+                    else
+                    {
+                        if (input.NodeType == XmlNodeType.EndElement)
+                            break;
+                    }
+                }
+            }
+
+            // The column order and selected attributes replace the defaults only when at least one
+            // entry was read.
+            if (cols_pl_order.Count > 0)
+                options._f2dc4_ = cols_pl_order;
+            // Widths are taken only when there is exactly one width per column. When neither was
+            // read, both counts are 0 and an empty width list is assigned.
+            if (width.Count == cols_pl_order.Count)
+                options._f2dc3_ = width;
+            if (part_lists_attributes.Count > 0)
+                options._f2dfa_ = part_lists_attributes;
+            if (parts_list_column_width.Count > 0)
+                options.parts_list_column_width = parts_list_column_width;
+            if (favorite_attribs != null)
+                options._f25b0_ = favorite_attribs;
+
+            // For one exact version of each named application, user attributes never override
+            // catalog data, whatever the file says. The version must match exactly for this to
+            // apply.
+            if (_f32ec_ != null && _f1cba_ != null)
+            {
+                bool disable_user_attribs_override_catalog_data =
+                    _f32ec_.ToUpper().Contains("FLUIDDRAW") &&
+                    FTCompare._f3f4b_(_f1cba_, "5.3.387.0") == 0;
+                if (disable_user_attribs_override_catalog_data)
+                    options.user_attribs_override_catalog_data = false;
+
+                bool disable_for_fluidsim_version =
+                    _f32ec_.ToUpper().Contains("FLUIDSIM") &&
+                    FTCompare._f3f4b_(_f1cba_, "5.2.1.10") == 0;
+                if (disable_for_fluidsim_version)
+                    options.user_attribs_override_catalog_data = false;
+            }
+
+            return options;
+        }
+    }
+}

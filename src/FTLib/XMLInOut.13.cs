@@ -1,0 +1,2963 @@
+using System;
+using System.Text;
+using System.Xml;
+using System.IO;
+using System.IO.Compression;
+using System.Collections;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using System.Globalization;
+using System.Windows.Forms;
+using System.Drawing;
+using System.ComponentModel;
+using System.Diagnostics;
+using Microsoft.Win32;
+using System.Data.Common;
+
+namespace FTLib
+{
+    public partial class XMLInOut
+    {
+		//*******
+		//import
+		//*******
+        public FTCircuit Import_FT2(
+			string filename,
+			string base_directory,
+			Dictionary<string, FTCircuit> sym_lib_graphics,
+			bool is_lib_symbol,
+			BackgroundWorker worker)
+        {
+			// A cancelled shared token aborts before any file is opened, so nothing needs closing
+			// here.
+			if (cancellation_token.IsCancellationRequested)
+				return null;
+
+            // A null filename means the reader in input was set up by the caller; the method then
+            // never opens or closes it.
+            if (filename != null)
+            {
+                if (!File.Exists(filename))
+                    return null;
+
+                // The password callback runs before the file is opened, so the reader can use the
+                // password; it is kept on the circuit only when the file was read from disk.
+                if (FTFileEncrypted != null && IsEncryptedFluidFile(filename))
+                {
+                    password = FTFileEncrypted(this, filename);
+                }
+            }
+            else if (input == null || input.IsEmptyElement)
+            {
+                return null;
+            }
+
+            // The lists and maps below collect everything first; cross-references between
+            // components, lines, labels and connectors are only resolved after the whole document
+            // has been read, because a reference can point forward in the file.
+            List<FTComponent.ComponentGraphics> sym_list = new List<FTComponent.ComponentGraphics>();
+            FTCircuit.ObjectList<FTComponent> components = new FTCircuit.ObjectList<FTComponent>();
+            List<FTCircuit.AutoAttribDisplay> display_settings_list = new List<FTCircuit.AutoAttribDisplay>();
+            List<FTComponent.ComponentAttribute> user_attributes = new List<FTComponent.ComponentAttribute>();
+            List<FTCircuit.SymbolDefinition> symbol_definitions = new List<FTCircuit.SymbolDefinition>();
+
+            Dictionary<string, FTComponent.ComponentGraphics> list_sym_graphics = new Dictionary<string, FTComponent.ComponentGraphics>();
+            Dictionary<string, string> list_symbol_definitions = new Dictionary<string, string>();
+            Dictionary<string, string> list_subcircuit_definitions = new Dictionary<string, string>();
+            Dictionary<string, FTComponent.ComponentInclude.ComponentData> list_include_data = new Dictionary<string, FTComponent.ComponentInclude.ComponentData>();
+            Dictionary<long, long> group_parent_mapping = new Dictionary<long, long>();
+            Dictionary<string, string> local_graphics_files = new Dictionary<string, string>();
+            Dictionary<string, FTComponent> list_components = new Dictionary<string, FTComponent>();
+            Dictionary<string, FTLine> list_lines = new Dictionary<string, FTLine>();
+            Dictionary<string, string> graphics_cache = new Dictionary<string, string>();
+            // Lines are built in two steps: their attributes arrive under a line tag and are kept
+            // here by name, and the real FTLine is created later by a connection element that
+            // copies them over.
+            Hashtable line_hash = new Hashtable();
+            // Label, parent and connector-label links are recorded while parsing and resolved
+            // after all components exist, since a label can appear before its owner.
+            List<ComponentLabelLink> component_label_after_component_list = new List<ComponentLabelLink>();
+            List<ParentLink> parenting_after_component_list = new List<ParentLink>();
+            List<LineLabelLink> line_label_after_component_list = new List<LineLabelLink>();
+            List<ConnectorLabelLink> conn_label_after_component_list = new List<ConnectorLabelLink>();//for conns only: need to assign symbols to labels in second pass
+
+            FTCircuit.PartsListSettingsData parts_list_settings = null;
+            FTCircuit c = null;
+            FTCircuit.DefaultView dv = FTCircuit.DefaultView.Circuit;
+            FTCircuit.DimensionDisplay dimension_display = FTCircuit.DimensionDisplay.Individual;
+            FTCircuit.LabelDisplay label_display = FTCircuit.LabelDisplay.Individual;
+			bool show_description = false;
+            bool show_pin_numbers = false;
+            bool show_device_tags = true;
+            PageFormat sheet = new PageFormat();
+            PageExtent extent = new PageExtent();
+            DesignationFormat designation_format = new DesignationFormat();
+            PageDivisionData page_division_data = new PageDivisionData();
+            FaultData.Scenario fault_data = new FaultData.Scenario();
+            string evaluation_xml = null;
+
+            DateTime last_changed = DateTime.UtcNow;
+            Dictionary<FTConnector, List<FTConnector>> mating_connectors = new Dictionary<FTConnector, List<FTConnector>>();
+            // Dock joints are applied at the end by shifting the second component so its connector
+            // centre matches the first.
+            List<DockJoint> fluid_draw_V4_joints = new List<DockJoint>();
+
+            string project_path = null;
+            string project_name = null;
+            string project_page = null;
+            string style_name = null;
+            bool project_inherit = true;
+            bool project_locked = false;
+            bool use_style = FTConst.DEFAULT_USE_STYLE;
+
+            double line_scale = 1.0;
+            FTUnitLength line_unit = FTUnitLength.Unit_mm;
+            bool auto_line = false;
+            FTCircuit.SymbolLocation symbol_location = FTCircuit.SymbolLocation.None;
+
+            bool show_tube_labels = true;
+            bool auto_display = true;
+
+            // Reset gives the page format and extent their defaults, so attributes missing from
+            // the file keep those defaults.
+            sheet.Reset();
+            extent.Reset();
+
+            string standard_name = null;
+            string scheme_name = null;
+            string font_path = null;
+            string copyright_message = null;
+            string description = "";
+            string user_data = "";
+            string circuit_type = "";
+            string circuit_subtype = "";
+            long next_id = 0;
+            FTCircuit.DrawingLayerList drawing_layers = new FTCircuit.DrawingLayerList();
+            bool is_circuit_file = false;
+            PartsListSource parts_list = new PartsListSource();
+            List<FTConnector> connectors = new List<FTConnector>();
+
+            try
+            {
+                if (filename != null)
+                {
+                    if (!Open_Input(filename))
+                        return null;
+                }
+
+                try
+                {
+                    // The top level holds several sibling FT elements, each told apart by its
+                    // save-type attribute; one loop dispatches on that value.
+                    while (input.Read())
+                    {
+                        // Cancellation is checked per node and again after each costly parse; the
+                        // reader is closed only when this method opened it.
+                        if (worker != null && worker.CancellationPending)
+                        {
+                            if (filename != null)
+                            {
+                                input.Close();
+                                input = null;
+                            }
+                            return null;
+                        }
+
+                        if (input.NodeType == XmlNodeType.Element)
+                        {
+                            if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_XML)
+                            {
+                                if (!input.IsEmptyElement)
+                                {
+                                    // ReadOuterXml moves the reader past the element; if it
+                                    // already lands on the next element, the continue skips Read
+                                    // so that element is not lost.
+                                    parts_list.xml_content = input.ReadOuterXml();//workaround because inner stuff does not work in layered xml!
+                                    if (input.NodeType != XmlNodeType.Element)
+                                        continue;
+                                }
+                            }
+
+                            if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == "list-definition")
+                            {
+                                if (!input.IsEmptyElement)
+                                {
+                                    parts_list.xml_content = input.ReadOuterXml();
+                                    // Same positioning rule as above: after ReadOuterXml the
+                                    // reader may already stand on the next element.
+                                    if (input.NodeType != XmlNodeType.Element)
+                                        continue;
+                                }
+                            }
+
+							// Only this header marks the input as a circuit file; a file without
+							// it is still accepted when it yields components or symbols.
+							if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_FT)
+							{
+								//---------------
+								//CIRCUIT HEADER
+								//---------------
+								is_circuit_file = true;
+
+								if (input.HasAttributes)
+								{
+									description = GetAttr(XMLATT_DESCRIPTION, description);
+									copyright_message = GetAttr(XMLATT_COPYRIGHT, copyright_message);
+									user_data = GetAttr(XMLATT_USER_DATA, user_data);
+									circuit_type = GetAttr(XMLATT_TYPE, circuit_type);
+									circuit_subtype = GetAttr(XMLATT_SUBTYPE, circuit_subtype);
+
+									// The stored next id is used only when ids are read as-is;
+									// otherwise it stays 0.
+									if (read_ids)
+									{
+										next_id = GetAttr(XMLATT_NEXT_ID, next_id);
+									}
+								}
+
+                                if (!input.IsEmptyElement)
+                                {
+                                    while (input.Read())
+                                    {
+                                        if (input.NodeType == XmlNodeType.Element)
+                                        {
+                                            if (input.Name == XMLTAG_DISPLAY)
+                                            {
+                                                if (input.HasAttributes)
+                                                {
+                                                    // Only the draw value switches the view; any other
+                                                    // or missing value leaves the circuit view.
+                                                    string design_av = GetAttr(XMLATT_VIEW, null);
+                                                    if (design_av != null)
+                                                    {
+                                                        if (design_av == XMLVAL_DRAW)
+                                                        {
+                                                            dv = FTCircuit.DefaultView.Drawing;
+                                                        }
+                                                    }
+
+                                                    show_description = GetAttr(XMLATT_SHOW_DESCRIPTION, show_description);
+                                                    show_pin_numbers = GetAttr(XMLATT_PIN_NUMBERS, show_pin_numbers);
+                                                    show_device_tags = GetAttr(XMLATT_DEVICE_TAGS, show_device_tags);
+                                                    dimension_display = GetEnumAttr(XMLATT_DIMENSIONS, dimension_display);
+                                                    symbol_location = GetEnumAttr(XMLATT_SYMBOL_LOCATION, symbol_location);
+                                                    show_tube_labels = GetAttr(XMLATT_TUBE_LABELS, show_tube_labels);
+                                                }
+                                            }
+                                            else if (input.Name == XMLTAG_CIRCUIT)
+                                            {
+                                                if (input.HasAttributes)
+                                                {
+                                                    auto_display = GetAttr(XMLATT_AUTO, auto_display);
+                                                }
+
+                                                if (!input.IsEmptyElement)
+                                                {
+                                                    display_settings_list = XMLReadAutoAttribDisplay();
+                                                }
+                                            }
+                                            else if (input.Name == XMLTAG_PAGE_FORMAT)
+                                            {
+                                                sheet.width = GetAttr(XMLATT_WIDTH, sheet.width);
+                                                sheet.height = GetAttr(XMLATT_HEIGHT, sheet.height);
+                                                sheet.landscape = GetAttr(XMLATT_LANDSCAPE, sheet.landscape);
+                                                sheet.unit = GetEnumAttr(XMLATT_MEASUREMENT_UNIT, sheet.unit);
+                                                sheet.auto_size = GetAttr(XMLATT_AUTO_SIZE, sheet.auto_size);
+                                            }
+                                            else if (input.Name == XMLTAG_BOUNDARY)
+                                            {
+                                                extent.left = GetAttr(XMLATT_LEFT, extent.left);
+                                                extent.top = GetAttr(XMLATT_TOP, extent.top);
+                                                extent.right = GetAttr(XMLATT_RIGHT, extent.right);
+                                                extent.bottom = GetAttr(XMLATT_BOTTOM, extent.bottom);
+                                                extent.unit = GetEnumAttr(XMLATT_MEASUREMENT_UNIT, extent.unit);
+                                            }
+                                            else if (input.Name == XMLTAG_GR_BOUNDARY)
+                                            {
+                                                // The stored line width is relative to a 1.5 mm
+                                                // base, so line_scale is the factor against that
+                                                // base; for example 3 mm gives 3 / 1.5 = 2.0, and a
+                                                // missing attribute gives 1.0.
+                                                double width = GetAttr(XMLATT_SIZE, 1.5);
+                                                line_unit = GetEnumAttr(XMLATT_MEASUREMENT_UNIT, FTUnitLength.Unit_mm);
+
+                                                line_scale = FTConvert.ToMillimeters(width, line_unit) / 1.5;
+                                                auto_line = GetAttr(XMLATT_AUTO, auto_line);
+                                            }
+                                            else if (input.Name == XMLTAG_STANDARD)
+                                            {
+                                                standard_name = GetAttr(XMLATT_NAME, null);
+                                            }
+                                            else if (input.Name == XMLTAG_SCHEME)
+                                            {
+                                                scheme_name = GetAttr(XMLATT_NAME, null);
+                                            }
+                                            else if (input.Name == XMLTAG_FONT)
+                                            {
+                                                // The font path is first resolved against
+                                                // base_directory; if that file is missing, it falls
+                                                // back to the directory of the loaded file.
+                                                font_path = GetAbsPath(GetAttr(XMLATT_PATH, ""), base_directory);
+                                                bool not_exists = !File.Exists(font_path) && filename != null;
+
+                                                if (not_exists)
+                                                {
+                                                    font_path = GetAbsPath(GetAttr(XMLATT_PATH, ""), Path.GetDirectoryName(filename));
+                                                }
+                                            }
+                                            else if (input.Name == XMLTAG_USER_ATTRIBUTES)
+                                            {
+                                                if (!input.IsEmptyElement)
+                                                {
+                                                    user_attributes.AddRange(Parse_Attributes());
+                                                }
+                                            }
+                                            else if (input.Name == XMLTAG_PARTS_LIST)
+                                            {
+                                                parts_list.file_name = GetAbsPath(GetAttr(XMLATT_PATH, ""), base_directory);
+                                                try
+                                                {
+                                                    // FullPath may throw on a malformed path; the catch
+                                                    // keeps the path resolved against base_directory.
+                                                    bool not_exists = !File.Exists(parts_list.FullPath) && filename != null;
+                                                    if (not_exists)
+                                                    {
+                                                        parts_list.file_name =
+                                                            GetAbsPath(GetAttr(XMLATT_PATH, ""), Path.GetDirectoryName(filename));
+                                                    }
+                                                }
+                                                catch
+                                                {
+                                                }
+
+                                                parts_list.auto_update = GetAttr(XMLATT_AUTO, false);
+
+                                                if (!input.IsEmptyElement)
+                                                {
+                                                    Parse_Attributes(parts_list);
+                                                }
+                                            }
+                                            else if (input.Name == XMLTAG_DESIGNATION_FORMAT)
+                                            {
+                                                designation_format = Get_Designation_Format();
+                                            }
+                                            else if (input.Name == XMLTAG_PROJECT)
+                                            {
+                                                project_path = GetAttr(XMLATT_PROJECT_PATH, null);
+                                                project_name = GetAttr(XMLATT_PROJECT_NAME, null);
+                                                project_page = GetAttr(XMLATT_PROJECT_PAGE, null);
+                                                project_inherit = GetAttr(XMLATT_INHERIT, project_inherit);
+                                                project_locked = GetAttr(XMLATT_LOCKED, project_locked);
+                                            }
+                                            else if (input.Name == XMLTAG_DESIGNATION_STYLE)
+                                            {
+                                                style_name = GetAttr(XMLATT_STYLE_NAME, null);
+                                                use_style = GetAttr(XMLATT_USE_STYLE, FTConst.DEFAULT_USE_STYLE);
+                                            }
+                                            else if (input.Name == XMLTAG_PAGE_DIVISION)
+                                            {
+                                                page_division_data.columns = GetEnumAttr(XMLATT_COLUMNS, page_division_data.columns);
+                                                page_division_data.rows = GetEnumAttr(XMLATT_ROWS, page_division_data.rows);
+
+                                                // Inheriting from the library wins over inheriting
+                                                // from current paths when both flags are set; with
+                                                // neither, the default mode is kept.
+                                                bool inherit_from_library = GetAttr(XMLATT_AUTO, false);
+
+                                                if (inherit_from_library)
+                                                {
+                                                    page_division_data.inheritance = PageDivisionData.InheritMode.FromLibrary;
+                                                }
+                                                else if (GetAttr(string_inherit_from_current_paths, false))
+                                                {
+                                                    page_division_data.inheritance = PageDivisionData.InheritMode.FromCurrentPaths;
+                                                }
+
+                                                page_division_data.show_labels = GetAttr(XMLATT_SHOW_LABELS, page_division_data.show_labels);
+
+                                                if (!input.IsEmptyElement)
+                                                {
+                                                    // This inner loop stops at the first EndElement,
+                                                    // i.e. the end of the page-division element.
+                                                    while (input.Read())
+                                                    {
+                                                        if (input.NodeType == XmlNodeType.Element)
+                                                        {
+                                                            if (input.Name == XMLTAG_COLUMNS)
+                                                            {
+                                                                page_division_data.column_style = GetEnumAttr(XMLATT_VALUE, page_division_data.column_style);
+                                                            }
+                                                            else if (input.Name == XMLTAG_ROWS)
+                                                            {
+                                                                page_division_data.row_style = GetEnumAttr(XMLATT_VALUE, page_division_data.row_style);
+                                                            }
+                                                            else
+                                                            {
+                                                                TagNotFoundWarning();
+                                                            }
+                                                        }
+                                                        else if (input.NodeType == XmlNodeType.EndElement) break;
+                                                    }
+                                                }
+                                            }
+                                            else
+                                            {
+                                                TagNotFoundWarning();
+                                            }
+                                        }
+                                        else if (input.NodeType == XmlNodeType.EndElement)
+                                            break;
+                                    }
+                                }
+							}
+							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_DRAW)
+							{
+								parts_list_settings = Parse_Parts_List_Settings();
+							}
+							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_FAULTS)
+							{
+								fault_data = Parse_Fault_Data();
+							}
+							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_GRAPHICS)
+							{
+								if (!input.IsEmptyElement)
+								{
+									while (input.Read())
+									{
+										if (input.NodeType == XmlNodeType.Element)
+										{
+											if (input.Name == XMLTAG_GRAPHIC_FILE)
+											{
+												if (input.HasAttributes)
+												{
+													string tag = GetAttr(XMLATT_NAME, "");
+													if (tag.Length > 0)
+													{
+														// Embedded graphics are written to temp files;
+														// identical bytes already cached reuse the cached
+														// file, so the same image is not written twice.
+														byte[] drawing = Parse_Base64_Data();
+														if (drawing != null && drawing.Length != 0)
+														{
+															try
+															{
+																string graphics_file_name = null;
+																SharedResources.CachedGraphic cached = SharedResources.FindCachedGraphic(drawing);
+																if (cached != null)
+																{
+																	graphics_file_name = cached.file_name;
+																}
+																else
+																{
+																	graphics_file_name = SharedResources.GetTempFileName();
+																	if (graphics_file_name != null && graphics_file_name.Length > 0)
+																	{
+																		File.WriteAllBytes(graphics_file_name, drawing);
+																	}
+																}
+
+																// The tag maps to the file name, which symbols and
+																// the parts-list background images later look up;
+																// write failures are swallowed and the tag stays
+																// unmapped.
+																if (graphics_file_name != null)
+																{
+																	local_graphics_files[tag] = graphics_file_name;
+																}
+															}
+															catch
+															{
+															}
+														}
+													}
+												}
+											}
+											else TagNotFoundWarning();
+										}
+										else if (input.NodeType == XmlNodeType.EndElement)
+										{
+											break;
+										}
+									}
+								}
+							}
+							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_SYMBOLS)
+							{
+								if (!input.IsEmptyElement)
+								{
+									while (input.Read())
+									{
+										if (input.NodeType == XmlNodeType.Element)
+										{
+											if (input.Name == XMLTAG_SYMBOL)
+											{
+												if (!input.IsEmptyElement)
+												{
+													// Symbols without a name are skipped, because
+													// components find their graphics by this name.
+													string tag = GetAttr(XMLATT_NAME, "");
+													if (tag != null && tag.Length > 0)
+													{
+														FTComponent.ComponentGraphics graphics = Parse_Symbol_Graphics(
+															conn_label_after_component_list,
+															local_graphics_files,
+															graphics_cache);
+
+														if (worker != null && worker.CancellationPending)
+														{
+															if (filename != null)
+															{
+																input.Close();
+																input = null;
+															}
+															return null;
+														}
+
+														// A repeated symbol name replaces the earlier
+														// graphics in the map, but both remain in sym_list.
+														list_sym_graphics[tag] = graphics;
+														sym_list.Add(graphics);
+													}
+												}
+											}
+											else TagNotFoundWarning();
+										}
+										else if (input.NodeType == XmlNodeType.EndElement)
+										{
+											break;
+										}
+									}
+								}
+							}
+							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_SYMBOL_XML)
+							{
+								if (!input.IsEmptyElement)
+								{
+									while (input.Read())
+									{
+										if (input.NodeType == XmlNodeType.Element)
+										{
+											if (input.Name == XMLTAG_SYMBOL_XML)
+											{
+												if (!input.IsEmptyElement)
+												{
+													string tag = GetAttr(XMLATT_NAME, "");
+													// The definition is kept as raw XML and parsed later
+													// per component; a repeated name keeps the last one.
+													list_symbol_definitions[tag] = input.ReadOuterXml();
+												}
+											}
+											else TagNotFoundWarning();
+										}
+										else if (input.NodeType == XmlNodeType.EndElement)
+										{
+											break;
+										}
+									}
+								}
+							}
+							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_SUBCIRCUITS)
+							{
+								if (!input.IsEmptyElement)
+								{
+									while (input.Read())
+									{
+										if (input.NodeType == XmlNodeType.Element)
+										{
+											if (input.Name == XMLTAG_SUBCIRCUIT)
+											{
+												if (!input.IsEmptyElement)
+												{
+													string tag = GetAttr(XMLATT_NAME, "");
+													list_subcircuit_definitions[tag] = input.ReadOuterXml();
+												}
+											}
+											else TagNotFoundWarning();
+										}
+										else if (input.NodeType == XmlNodeType.EndElement)
+										{
+											break;
+										}
+									}
+								}
+							}
+							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_INCLUDES)
+							{
+								if (!input.IsEmptyElement)
+								{
+									while (input.Read())
+									{
+										if (input.NodeType == XmlNodeType.Element)
+										{
+											if (input.Name == XMLTAG_INCLUDE_DATA)
+											{
+												if (!input.IsEmptyElement)
+												{
+													string file = GetAttr(XMLATT_NAME, "");
+													// A missing version reads as 0.
+													int include_version = GetAttr(XMLATT_VERSION, 0);
+													if (file != null && file.Length > 0)
+													{
+														byte[] data = Parse_Base64_Data();
+														if (worker != null && worker.CancellationPending)
+														{
+															if (filename != null)
+															{
+																input.Close();
+																input = null;
+															}
+															return null;
+														}
+														list_include_data[file] = new FTComponent.ComponentInclude.ComponentData(data, include_version);
+													}
+												}
+											}
+											else TagNotFoundWarning();
+										}
+										else if (input.NodeType == XmlNodeType.EndElement)
+										{
+											break;
+										}
+									}
+								}
+							}
+							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_SYMBOL_DEFINITIONS)
+							{
+								if (!input.IsEmptyElement)
+								{
+									while (input.Read())
+									{
+										if (input.NodeType == XmlNodeType.Element)
+										{
+											if (input.Name == XMLTAG_SYMBOL_DEFINITION)
+											{
+												if (input.HasAttributes)
+												{
+													try
+													{
+														string name = GetAttr(XMLATT_NAME, null);
+														if (name != null && name.Length > 0)
+														{
+															FTCircuit.SymbolDefinition definition = new FTCircuit.SymbolDefinition(name);
+															definition.comment = GetAttr(XMLATT_COMMENT, "");
+															string group = GetAttr(XMLATT_GROUP, null);
+															if (group != null)
+															{
+																definition.group = group;
+															}
+															definition.visible = GetAttr(XMLATT_VISIBLE, true);
+															definition.offset_x = GetAttr(XMLATT_OFFSET_X, 0.0);
+															definition.offset_y = GetAttr(XMLATT_OFFSET_Y, 0.0);
+															definition.anchor_x = GetAttr(XMLATT_ANCHOR_X, 0.5);
+															definition.anchor_y = GetAttr(XMLATT_ANCHOR_Y, 0.5);
+															definition.text_height = GetAttr(XMLATT_TEXT_HEIGHT, 3.0);
+															definition.spacing = GetAttr(XMLATT_SPACING, 0.25);
+															definition.text_offset = GetAttr(XMLATT_TEXT_OFFSET, -2.0);
+
+															List<FTCircuit.SymbolDefinition.Variant> variants = new List<FTCircuit.SymbolDefinition.Variant>();
+															// Variant names must be unique within a definition;
+															// later variants with an already seen name are
+															// dropped.
+															Dictionary<string, bool> variant_names = new Dictionary<string, bool>();
+
+															if (!input.IsEmptyElement)
+															{
+																while (input.Read())
+																{
+																	if (input.NodeType == XmlNodeType.Element)
+																	{
+																		if (input.Name == XMLTAG_VARIANT)
+																		{
+																			if (input.HasAttributes)
+																			{
+																				FTCircuit.SymbolDefinition.Variant variant = new FTCircuit.SymbolDefinition.Variant();
+																				variant.name = GetAttr(XMLATT_DESCRIPTION, null);
+																				variant.scale_x = GetScaleAttr(XMLATT_SCALE_X, 1.0);
+																				variant.scale_y = GetScaleAttr(XMLATT_SCALE_Y, 1.0);
+																				variant.rotation = GetAttr(XMLATT_ROTATION, 0.0);
+																				variant.x = GetAttr(XMLATT_X, 0.0);
+																				variant.y = GetAttr(XMLATT_Y, 0.0);
+
+																				if (!input.IsEmptyElement)
+																				{
+																					while (input.Read())
+																					{
+																						if (input.NodeType == XmlNodeType.Element)
+																						{
+																							if (input.Name == XMLTAG_TEXT_MAPPING)
+																							{
+																								string key = GetAttr(XMLATT_PATH, "");
+																								if (key.Length > 0)
+																								{
+																									string value = GetAttr(XMLATT_TEXT, "");
+																									// A repeated mapping path keeps the last value.
+																									if (variant.TextMapping == null)
+																									{
+																										variant.TextMapping = new Dictionary<string, string>();
+																									}
+																									else if (variant.TextMapping.ContainsKey(key))
+																									{
+																										variant.TextMapping.Remove(key);
+																									}
+																									variant.TextMapping.Add(key, value);
+																								}
+																							}
+																						}
+																						else if (input.NodeType == XmlNodeType.EndElement)
+																						{
+																							break;
+																						}
+																					}
+																				}
+
+																				// A variant with no description has a null name, and
+																				// a null key throws here; the surrounding catch then
+																				// drops the whole symbol definition.
+																				if (!variant_names.ContainsKey(variant.name))
+																				{
+																					variant_names.Add(variant.name, true);
+																					variants.Add(variant);
+																				}
+																			}
+																		}
+																		else TagNotFoundWarning();
+																	}
+																	else if (input.NodeType == XmlNodeType.EndElement)
+																	{
+																		break;
+																	}
+																}
+															}
+
+															definition.variants = variants.ToArray();
+															symbol_definitions.Add(definition);
+														}
+													}
+													catch
+													{
+													}
+												}
+											}
+											else TagNotFoundWarning();
+										}
+										else if (input.NodeType == XmlNodeType.EndElement)
+										{
+											break;
+										}
+									}
+								}
+							}
+							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_LAYERS)
+							{
+								drawing_layers = Parse_Drawing_Layers();
+							}
+							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_CIRCUIT)
+							{
+								if (!input.IsEmptyElement)
+								{
+									while (input.Read())
+									{
+										if (input.NodeType == XmlNodeType.Element)
+										{
+											// All these element kinds share one parser;
+											// Parse_Component registers each result in
+											// list_components so that later references by name
+											// resolve.
+											if (input.Name == XMLTAG_COMPONENT
+												|| input.Name == XMLTAG_GROUP
+												|| input.Name == XMLTAG_TEXT
+												|| input.Name == XMLTAG_LINE_END
+												|| input.Name == XMLVAL_DRAW
+												|| input.Name == XMLTAG_SHAPE
+												|| input.Name == XMLTAG_IMAGE
+												|| input.Name == XMLTAG_LABEL
+												|| input.Name == XMLTAG_FRAME
+												|| input.Name == XMLTAG_TERMINAL_STRIP
+												|| input.Name == XMLVAL_PLUG
+												|| input.Name == XMLTAG_CABLE
+												|| input.Name == XMLTAG_COMMENT
+												|| input.Name == XMLTAG_CROSS_REFERENCE)
+											{
+												if (input.HasAttributes)
+												{
+													string tag = GetAttr(XMLATT_NAME, "");
+													if (tag != null && tag.Length > 0)
+													{
+														FTComponent comp = Parse_Component(
+															list_sym_graphics,
+															list_symbol_definitions,
+															list_subcircuit_definitions,
+															list_include_data,
+															list_components,
+															components,
+															component_label_after_component_list,
+															parenting_after_component_list,
+															group_parent_mapping,
+															sym_lib_graphics,
+															local_graphics_files,
+															graphics_cache);
+
+														if (worker != null && worker.CancellationPending)
+														{
+															if (filename != null)
+															{
+																input.Close();
+																input = null;
+															}
+															return null;
+														}
+
+														// When a component has no key attribute, it keeps
+														// the key set by the parser.
+														if (read_keys)
+														{
+															string key = GetAttr(XMLATT_KEY, null);
+															if (!String.IsNullOrEmpty(key))
+															{
+																comp.key = key;
+															}
+														}
+													}
+												}
+											}
+											else if (input.Name == XMLTAG_LINE)
+											{
+												if (input.HasAttributes)
+												{
+													string tag = GetAttr(XMLATT_NAME, "");
+													string line_type = GetAttr(XMLATT_TYPE, "");
+
+													if (!input.IsEmptyElement)
+													{
+														while (input.Read())
+														{
+															if (input.NodeType == XmlNodeType.Element)
+															{
+																if (input.Name == XMLTAG_LINE_ATTRIBUTES
+																	|| input.Name == XMLTAG_LINE_DATA
+																	|| input.Name == XMLTAG_USER_ATTRIBUTES)
+																{
+																	if (!input.IsEmptyElement)
+																	{
+																		// Attributes for one line tag may come in several
+																		// child elements; each adds to the same pending
+																		// FTLine.
+																		FTLine line = (FTLine)line_hash[tag];
+																		if (line == null)
+																		{
+																			line_hash.Add(tag, line = new FTLine(false, false));
+																		}
+																		Parse_Attributes(line, tag, line_label_after_component_list);
+																	}
+																}
+																else if (input.Name == XMLTAG_FLUID)
+																{
+																	FTLine line = (FTLine)line_hash[tag];
+																	if (line == null)
+																	{
+																		line_hash.Add(tag, line = new FTLine(false, false));
+																	}
+
+																	line.fluid = new FTLine.FluidProperties();
+																	if (input.HasAttributes)
+																	{
+																		// The fluid level defaults to 1; the plug type
+																		// forces level 0.
+																		line.fluid.level = GetAttr(XMLATT_LEVEL, 1);
+																		string fluid_type = GetAttr(XMLATT_SAVE_TYPE, "");
+																		if (fluid_type == XMLVAL_PLUG)
+																		{
+																			line.fluid.level = 0;
+																		}
+																	}
+																}
+																else if (input.Name == XMLTAG_PARAM_REAL
+																	|| input.Name == XMLTAG_PARAM_INT
+																	|| input.Name == XMLTAG_PARAM_BOOL
+																	|| input.Name == XMLTAG_PARAM_STRING)
+																{
+																	// Parameters need a line type to build the line's
+																	// model; without one they are ignored.
+																	if (!String.IsNullOrEmpty(line_type))
+																	{
+																		FTLine line = Get_Or_Create_Line(line_hash, tag, line_type);
+																		string param_name = GetAttr(XMLATT_NAME, "");
+																		FTKB.ModelicaModel.Parameter param = line.Model.FindParameter(param_name);
+																		if (param != null)
+																		{
+																			string variable = GetAttr(XMLATT_VARIABLE, null);
+																			if (!String.IsNullOrWhiteSpace(variable))
+																			{
+																				param.variable = variable;
+																				param.variable_min = GetAttr(XMLATT_VARIABLE_MIN, double.NaN);
+																				param.variable_max = GetAttr(XMLATT_VARIABLE_MAX, double.NaN);
+																				// variable_type is 1 for an integer variable and 0
+																				// otherwise.
+																				param.variable_type = GetAttr(XMLATT_VARIABLE_INTEGER, false) ? 1 : 0;
+																			}
+
+																			string formula = GetAttr(XMLATT_FORMULA, null);
+																			if (!String.IsNullOrWhiteSpace(formula))
+																			{
+																				param.formula = formula;
+																			}
+
+																			// The file stores editable, so read_only is its
+																			// negation and defaults to false.
+																			param.read_only = !GetAttr(XMLATT_EDITABLE, true);
+
+																			string unit = GetAttr(XMLATT_MEASUREMENT_UNIT, "");
+																			if (param is FTKB.ModelicaModel.FTParameterReal)
+																			{
+																				param.SetValue(GetAttr(XMLATT_VALUE, 0.0), unit);
+																				// Slider limits fall back to the parameter's
+																				// defaults in the stored unit, so the unit must be
+																				// read before them.
+																				param.SetSliderMinValue(GetAttr(XMLATT_MIN, param.GetDefaultMin(unit)), unit);
+																				param.SetSliderMaxValue(GetAttr(XMLATT_MAX, param.GetDefaultMax(unit)), unit);
+																			}
+
+																			if (param is FTKB.ModelicaModel.FTParameterInt)
+																			{
+																				param.SetValue(GetAttr(XMLATT_VALUE, 0), unit);
+																			}
+
+																			if (param is FTKB.ModelicaModel.FTParameterBool)
+																			{
+																				param.SetValue(GetAttr(XMLATT_VALUE, false));
+																			}
+
+																			if (param is FTKB.ModelicaModel.FTParameterString)
+																			{
+																				param.SetValue(GetAttr(XMLATT_VALUE, ""));
+																			}
+																		}
+																	}
+																}
+																else if (legacy_format && input.Name == "text-display")
+																{
+																	if (!input.IsEmptyElement)
+																	{
+																		FTLine line = (FTLine)line_hash[tag];
+																		if (line == null)
+																		{
+																			line_hash.Add(tag, line = new FTLine(false, false));
+																		}
+																		Parse_Text_Display(line, 8.0, 8.0);
+																	}
+																}
+																else if (input.Name == XMLTAG_DISPLAY)
+																{
+																	if (input.HasAttributes)
+																	{
+																		FTLine line = Get_Or_Create_Line(line_hash, tag, line_type);
+																		line.Model.show_name = GetAttr(XMLATT_DESCRIPTION, false);
+																		line.Model.show_values = GetAttr(XMLATT_VALUES, true);
+																		line.Model.show_units = GetAttr(XMLATT_MEASUREMENT_UNIT, true);
+																	}
+																}
+																else TagNotFoundWarning();
+															}
+															else if (input.NodeType == XmlNodeType.EndElement)
+															{
+																break;
+															}
+														}
+													}
+												}
+											}
+											else if (input.Name == "dock")
+											{
+												// Dock elements give "component.connector" pairs;
+												// only the first dot splits, so connector names may
+												// hold further dots.
+												string from = GetAttr(XMLATT_FROM, "");
+												string to = GetAttr(XMLATT_TO, "");
+												FTConnector con1 = null;
+												FTConnector con2 = null;
+
+												if (from != null && from.Length > 0 && to != null && to.Length > 0)
+												{
+													string[] from_parts = from.Split('.');
+													string[] to_parts = to.Split('.');
+
+													if (from_parts.Length > 1 && to_parts.Length > 1)
+													{
+														FTComponent comp1 = Find_Mapped_Component(list_components, from_parts[0]);
+														FTComponent comp2 = Find_Mapped_Component(list_components, to_parts[0]);
+
+														if (comp1 != null && comp2 != null)
+														{
+															string con1_name = from.Substring(from.IndexOf('.') + 1);
+															string con2_name = to.Substring(to.IndexOf('.') + 1);
+
+															// A junction has one logical connector, so its first
+															// connector is used whatever name the reference
+															// gives.
+															con1 = comp1.object_type == FTObject.ObjectType.Junction ? comp1.GetFirstConnector() : comp1.FindConnector(con1_name);
+															con2 = comp2.object_type == FTObject.ObjectType.Junction ? comp2.GetFirstConnector() : comp2.FindConnector(con2_name);
+
+															if (con1 != null && con2 != null)
+															{
+																fluid_draw_V4_joints.Add(new DockJoint(comp1, comp2, con1, con2));
+															}
+														}
+													}
+												}
+											}
+											else if (input.Name == XMLTAG_CONNECTION)
+											{
+												string from = GetAttr(XMLATT_FROM, "");
+												string to = GetAttr(XMLATT_TO, "");
+												string line_tag = GetAttr(XMLATT_LINE, null);
+												// Read before the points, because the line's
+												// properties are only applied once a connection is
+												// made.
+												bool transient = GetAttr("transient", false);
+												FTConnector con1 = null;
+												FTConnector con2 = null;
+
+												if (from != null && from.Length > 0 && to != null && to.Length > 0)
+												{
+													FTLine line = null;
+													string[] from_parts = from.Split('.');
+													string[] to_parts = to.Split('.');
+
+													if (from_parts.Length > 1 && to_parts.Length > 1)
+													{
+														FTComponent comp1 = Find_Mapped_Component(list_components, from_parts[0]);
+														FTComponent comp2 = Find_Mapped_Component(list_components, to_parts[0]);
+
+														if (comp1 != null && comp2 != null)
+														{
+															string con1_name = from.Substring(from.IndexOf('.') + 1);
+															string con2_name = to.Substring(to.IndexOf('.') + 1);
+
+															con1 = comp1.object_type == FTObject.ObjectType.Junction ? comp1.GetFirstConnector() : comp1.FindConnector(con1_name);
+															con2 = comp2.object_type == FTObject.ObjectType.Junction ? comp2.GetFirstConnector() : comp2.FindConnector(con2_name);
+
+															if (con1 != null && con2 != null)
+															{
+																// For legacy files, pairs where either connector is
+																// already connected are gathered for the
+																// LegacyConverter run at the end.
+																if (legacy_format)
+																{
+																	try
+																	{
+																		if (con1.connection != null || con2.connection != null)
+																		{
+																			if (mating_connectors.ContainsKey(con1))
+																			{
+																				mating_connectors[con1].Add(con2);
+																			}
+																			else
+																			{
+																				List<FTConnector> mates = new List<FTConnector>();
+																				mates.Add(con2);
+																				mating_connectors.Add(con1, mates);
+																			}
+																		}
+																	}
+																	catch
+																	{
+																	}
+																}
+
+																// Points are space-separated "x,y" pairs in the
+																// file's number format, e.g. "0,0 10,0 10,5" gives
+																// three points; a single point means Connect without
+																// a path.
+																string point_string = GetAttr(XMLATT_POINTS, "0,0");
+																if (point_string.Length > 0)
+																{
+																	string[] point_list = point_string.Split(' ');
+																	int count = point_list.Length;
+																	if (count > 1)
+																	{
+																		try
+																		{
+																			PointD[] points = new PointD[count];
+																			for (int n = 0; n < count; n++)
+																			{
+																				string[] xy = point_list[n].Split(',');
+																				if (xy.Length == 2)
+																				{
+																					// A pair without exactly one comma leaves that point
+																					// at (0,0); a parse error drops the whole connection
+																					// via the catch.
+																					points[n].X = double.Parse(xy[0], number_format);
+																					points[n].Y = double.Parse(xy[1], number_format);
+																				}
+																			}
+																			line = con1.Connect(con2, points, false, false);
+																		}
+																		catch
+																		{
+																		}
+																	}
+																	else
+																	{
+																		line = con1.Connect(con2, (PointD[])null, false, false);
+																	}
+
+																	if (line != null)
+																	{
+																		// The pending line stored under the same tag hands
+																		// its properties, attributes and model to the line
+																		// just created; only then is it findable in
+																		// list_lines for labels and faults.
+																		if (line_tag != null && line_hash.ContainsKey(line_tag))
+																		{
+																			FTLine source = (FTLine)line_hash[line_tag];
+																			line.properties = source.properties;
+																			line.UserAttributes = source.UserAttributes;
+																			line.DKI = source.DKI;
+																			if (SharedResources.IsEdition(SharedResources.Edition.FluidDrawV7))
+																			{
+																				line.link_info = source.link_info;
+																			}
+																			line.Wire = source.Wire;
+																			line.fluid = source.fluid;
+																			if (!String.IsNullOrEmpty(source.designation))
+																			{
+																				line.designation = source.designation;
+																			}
+																			list_lines.Add(line_tag, line);
+																			if (source.Model != null)
+																			{
+																				line.Model = source.Model;
+																			}
+
+																			if (legacy_format)
+																			{
+																				// Legacy connector lines that pointed to the pending
+																				// line are redirected to the real one; only the
+																				// first match is moved.
+																				foreach (ConnectorLineLink link in connector_lines)
+																				{
+																					if (link.line != null && link.line == source)
+																					{
+																						link.obj = line;
+																						break;
+																					}
+																				}
+																			}
+																		}
+
+																		if (read_ids)
+																		{
+																			line.ID = GetAttr(XMLATT_ID, line.ID);
+																		}
+
+																		line.transient = transient;
+																		line.drawing_only = GetAttr(XMLVAL_DRAW, false);
+																		// Whether the line shows in tube or wiring lists
+																		// defaults to its drawing-only flag.
+																		line.display_in_tube_or_wiring_lists = GetAttr(XMLATT_IN_LISTS, line.drawing_only);
+																		line.GraphProps.color = GetAttr(XMLATT_COLOR, Color.Black);
+																		line.GraphProps.show_flow_direction = GetAttr(XMLATT_FLOW_DIRECTION, false);
+																		line.GraphProps.show_crossing = GetAttr(XMLATT_CROSSING, false);
+																		// Flow direction is turned off for lines that do not
+																		// support it, whatever the file says.
+																		if (line.GraphProps.show_flow_direction && !line.supports_flow_direction)
+																		{
+																			line.GraphProps.show_flow_direction = false;
+																		}
+																		line.GraphProps.thickness = GetAttr(XMLATT_WIDTH, default_line_width);
+																		line.GraphProps.style = GetEnumAttr(XMLATT_STYLE, LineStyle.STY_STDLINE);
+																		line.GraphProps.layer = GetAttr(XMLATT_LAYER, 1);
+																		line.GraphProps.start_cap = GetEnumAttr(XMLATT_START_CAP, LineEndCap.CAP_NONE);
+																		line.GraphProps.end_cap = GetEnumAttr(XMLATT_END_CAP, LineEndCap.CAP_NONE);
+
+																		if (GetAttr(XMLATT_SELECTED, false))
+																		{
+																			line.GraphProps.state = FTLine.LineGraphics.State.Selected;
+																			int selected_point = GetAttr(XMLATT_SELECTED_POINT, -1);
+																			// The selected point is kept only if it is inside
+																			// the line's point list.
+																			if (selected_point >= 0 && selected_point < line.GraphProps.point.Count)
+																			{
+																				line.GraphProps.selected_point = selected_point;
+																			}
+																		}
+																	}
+																}
+															}
+															else
+															{
+																if (legacy_format)
+																{
+																	try
+																	{
+																		if (con1 == null)
+																		{
+																			// Missing connectors are logged by symbol and
+																			// connector name, for legacy files only.
+																			SharedResources.connectors_missing[comp1.DKI.sym_name + "." + con1_name] = true;
+																		}
+																		if (con2 == null)
+																		{
+																			SharedResources.connectors_missing[comp2.DKI.sym_name + "." + con2_name] = true;
+																		}
+																	}
+																	catch
+																	{
+																	}
+																}
+															}
+														}
+													}
+												}
+
+												if (!input.IsEmptyElement)
+												{
+													// con1-line and con2-line children only carry
+													// meaning in legacy files with both connectors
+													// found; anything else is reported as unknown.
+													if (legacy_format && con1 != null && con2 != null)
+													{
+														while (input.Read())
+														{
+															if (input.NodeType == XmlNodeType.Element)
+															{
+																if (input.Name == "con1-line")
+																{
+																	if (!input.IsEmptyElement)
+																	{
+																		Parse_Connector_Line(con1, connector_lines);
+																	}
+																}
+																else if (input.Name == "con2-line")
+																{
+																	if (!input.IsEmptyElement)
+																	{
+																		Parse_Connector_Line(con2, connector_lines);
+																	}
+																}
+																else TagNotFoundWarning();
+															}
+															else if (input.NodeType == XmlNodeType.EndElement)
+															{
+																break;
+															}
+														}
+													}
+													else
+													{
+														TagNotFoundWarning();
+													}
+												}
+											}
+											else TagNotFoundWarning();
+										}
+										else if (input.NodeType == XmlNodeType.EndElement)
+										{
+											break;
+										}
+									}
+								}
+							}
+							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_BACKGROUND)
+							{
+								if (!input.IsEmptyElement)
+								{
+									while (input.Read())
+									{
+										if (input.NodeType == XmlNodeType.Element)
+										{
+											if (input.Name == XMLTAG_COMPONENT)
+											{
+												if (input.HasAttributes)
+												{
+													string tag = GetAttr(XMLATT_NAME, "");
+													if (tag != null && tag.Length > 0)
+													{
+														FTComponent comp = Parse_Component(
+															list_sym_graphics,
+															list_symbol_definitions,
+															list_subcircuit_definitions,
+															list_include_data,
+															list_components,
+															components,
+															component_label_after_component_list,
+															parenting_after_component_list,
+															group_parent_mapping,
+															sym_lib_graphics,
+															local_graphics_files,
+															graphics_cache);
+
+														if (comp != null)
+														{
+															// Background components come from their own section
+															// and are flagged so they can be told apart from
+															// circuit content.
+															comp.is_background = true;
+														}
+
+														if (worker != null && worker.CancellationPending)
+														{
+															if (filename != null)
+															{
+																input.Close();
+																input = null;
+															}
+															return null;
+														}
+													}
+												}
+											}
+											else TagNotFoundWarning();
+										}
+										else if (input.NodeType == XmlNodeType.EndElement)
+										{
+											break;
+										}
+									}
+								}
+							}
+							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == "evaluation")
+							{
+								// The evaluation section is kept as raw inner XML.
+								evaluation_xml = input.ReadInnerXml();
+							}
+							else if (IsFT2Tag())
+							{
+								// The root tag is read only for files, not for a caller-supplied
+								// reader, so program name, version and legacy detection stay as
+								// they were in that case.
+								if (filename != null)
+								{
+									program_name = GetAttr(XMLATT_PROGRAM, "");
+									last_changed = GetAttr(XMLATT_LAST_CHANGED, DateTime.UtcNow);
+
+									// Symbol Editor files take their description from the file
+									// name with a "~" prefix, which the symbol-job recovery
+									// further down looks for.
+									if (program_name == "Symbol Editor")
+									{
+										description = "~" + Path.GetFileNameWithoutExtension(filename);
+									}
+									else if (FTFileInvalid != null && !program_name.StartsWith("Fluid"))
+									{
+										try
+										{
+											FTValidate.SchemaValidator validator = new FTValidate.SchemaValidator(SharedResources.SchemaSet);
+											byte[] file_bytes = File.ReadAllBytes(filename);
+											using (MemoryStream stream = new MemoryStream(file_bytes))
+											{
+												validation_errors = validator.Validate(stream);
+												if (validation_errors != null && validation_errors.Length != 0)
+												{
+													FTFileInvalid(this, filename);
+												}
+											}
+										}
+										catch
+										{
+										}
+									}
+
+									file_version = GetAttr(XMLATT_VERSION, "");
+
+									if (sym_lib_graphics != null)
+									{
+										format_version = GetAttr(XMLATT_FORMAT_VERSION, "");
+										double format_number;
+										// Legacy handling only applies when a symbol library is
+										// supplied; a format version below 1.1 (e.g. "1.0") turns
+										// it on, and an unparsable value leaves it off.
+										if (double.TryParse(format_version, NumberStyles.Float, number_format, out format_number) && format_number < 1.1)
+										{
+											legacy_format = true;
+										}
+									}
+								}
+							}
+							else
+							{
+								TagNotFoundWarning();
+							}
+						}
+					    else if (input.NodeType == XmlNodeType.EndElement)
+						{
+							break;
+						}
+					}
+				}
+				catch
+				{
+				}
+
+				if (filename != null)
+                {
+                    input.Close();
+                    input = null;
+                }
+            }
+            catch
+            {
+            }
+
+            // Without a circuit header, components or symbols there is nothing to build, and null
+            // is returned.
+            if (!is_circuit_file && components.Count < 1 && sym_list.Count < 1)//valid input?
+            {
+                c = null;
+            }
+            else
+            {
+                c = new FTCircuit(context);
+
+                c.file_version = file_version;
+                c.last_changed = last_changed;
+
+                // A file with symbols but no components is loaded as one component carrying the
+                // first symbol's graphics.
+                bool local_file_update = components.Count < 1 && sym_list.Count > 0;
+
+                if (local_file_update)
+                {
+                    FTComponent comp_update = new FTComponent(FTObject.ObjectType.Component);
+                    comp_update.GraphProps = sym_list[0];
+                    components.Add(comp_update);
+
+                    // GetAllConnectors fills the shared connectors list; connectors are pointed
+                    // back at their new component.
+                    foreach (FTConnector cc in comp_update.GetAllConnectors(connectors))
+                    {
+                        cc.component = comp_update;
+                    }
+                }
+
+                //assure connectors are parented
+                c.Components = components;
+                // Owners must be assigned before labels are resolved, because the reference
+                // strings below read owner designations.
+                FTCircuit.AssignOwners(components);
+
+                #region unlink_labels
+                try
+                {
+                    foreach (ComponentLabelLink o in component_label_after_component_list)
+                    {
+                        FTComponent comp_add = Find_Mapped_Component(list_components, o.label_tag);
+
+                        if (comp_add != null)
+                        {
+                            // An attribute label references "designation.id", or the attribute
+                            // name when the id is empty; a plain component label references the
+                            // designation plus LABEL_SUFFIX.
+                            comp_add.LabelOwner = o.comp;
+
+                            if (comp_add.GraphProps.text_box == null)
+                            {
+                                comp_add.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox();
+                            }
+
+                            if (o.attrib != null)
+                            {
+                                o.attrib.label = comp_add;
+
+                                try
+                                {
+                                    comp_add.GraphProps.text_box.references =
+                                        new string[]{
+                                            o.comp.designation + "." +
+                                            ((o.attrib.id != null && o.attrib.id.Length > 0)
+                                            ? o.attrib.id : o.attrib.name)};
+                                    comp_add.GraphProps.text_box.reference_ids = new long[] { o.attrib.ID };
+                                }
+                                catch
+                                {
+                                }
+                            }
+                            else
+                            {
+                                o.comp.Label = comp_add;
+                                try
+                                {
+                                    comp_add.GraphProps.text_box.references =
+                                        new string[] { o.comp.designation + FTConst.LABEL_SUFFIX };
+                                    comp_add.GraphProps.text_box.reference_ids = new long[] { o.comp.ID };
+                                }
+                                catch
+                                {
+                                }
+                            }
+                        }
+                    }
+                }
+                catch
+                {
+                }
+
+                try
+                {
+                    foreach (ConnectorLabelLink s in conn_label_after_component_list)
+                    {
+                        FTComponent comp_add = Find_Mapped_Component(list_components, s.label_tag);
+
+                        if (comp_add != null)
+                        {
+                            comp_add.LabelOwner = s.con;
+
+                            s.con.Label = comp_add;
+
+                            try
+                            {
+                                // A connector label's reference combines component, connector and
+                                // suffix, so it needs con.component set by AssignOwners above.
+                                comp_add.GraphProps.text_box.references =
+                                    new string[] { s.con.component.designation + "." + s.con.designation + FTConst.LABEL_SUFFIX };
+                                comp_add.GraphProps.text_box.reference_ids = new long[] { s.con.ID };
+                            }
+                            catch
+                            {
+                            }
+                        }
+                    }
+                }
+                catch
+                {
+                }
+
+                try
+                {
+                    foreach (LineLabelLink o in line_label_after_component_list)
+                    {
+                        FTComponent comp_add = Find_Mapped_Component(list_components, o.label_tag);
+                        // Line labels resolve only for lines created from a tagged connection;
+                        // others are skipped.
+                        if (comp_add != null && list_lines.ContainsKey(o.line_tag))
+                        {
+                            FTLine line = list_lines[o.line_tag];
+                            comp_add.LabelOwner = line;
+
+                            if (o.attrib != null)
+                            {
+                                o.attrib.label = comp_add;
+
+                                try
+                                {
+                                    comp_add.GraphProps.text_box.references =
+                                        new string[]{
+                                            line.designation + "." +
+                                            ((o.attrib.id != null && o.attrib.id.Length > 0)
+                                            ? o.attrib.id : o.attrib.name)};
+                                    comp_add.GraphProps.text_box.reference_ids = new long[] { o.attrib.ID };
+                                }
+                                catch
+                                {
+                                }
+                            }
+                            else
+                            {
+                                line.Label = comp_add;
+
+                                try
+                                {
+                                    comp_add.GraphProps.text_box.references =
+                                        new string[] { o.line.designation + FTConst.LABEL_SUFFIX };
+                                    comp_add.GraphProps.text_box.reference_ids = new long[] { o.line.ID };
+                                }
+                                catch
+                                {
+                                }
+                            }
+                        }
+                    }
+                }
+                catch
+                {
+                }
+
+                #endregion
+
+                #region update_parent
+                // Each parent link is wrapped on its own so that one bad link does not stop the
+                // rest.
+                foreach (ParentLink o in parenting_after_component_list)
+                {
+                    try
+                    {
+                        FTComponent comp_parent = Find_Mapped_Component(list_components, o.label_tag);
+
+                        if (comp_parent != null)
+                        {
+                            comp_parent.LabelOwner = o.comp;
+                            if (o.comp.labels == null)
+                            {
+                                o.comp.labels = new List<FTComponent>();
+                            }
+                            o.comp.labels.Add(comp_parent);
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+                #endregion
+
+				// When ids are remapped, stored reference ids, link targets and ctype parents
+				// still hold the file's ids and are translated to the new component ids.
+				if (remap_ids)
+				{
+					foreach (FTComponent group_to_clean in components)
+					{
+						try
+						{
+							if (group_to_clean.GraphProps.text_box != null &&
+								group_to_clean.GraphProps.text_box.reference_ids != null)
+							{
+								for (int i = 0; i < group_to_clean.GraphProps.text_box.reference_ids.Length; i++)
+								{
+									long group_ID = group_to_clean.GraphProps.text_box.reference_ids[i];
+									FTComponent group_ID_parent = Find_Mapped_Component(list_components, group_ID);
+									if (group_ID_parent != null)
+									{
+										group_to_clean.GraphProps.text_box.reference_ids[i] = group_ID_parent.ID;
+									}
+								}
+							}
+						}
+						catch
+						{
+						}
+
+						try
+						{
+							if (group_to_clean.link_info.target_id > 0)
+							{
+								long link_ID = group_to_clean.link_info.target_id;
+								FTComponent group_ID_parent = Find_Mapped_Component(list_components, link_ID);
+								if (group_ID_parent != null)
+								{
+									group_to_clean.link_info.target_id = group_ID_parent.ID;
+								}
+							}
+						}
+						catch
+						{
+						}
+
+						try
+						{
+							if (group_to_clean.ctype_parent_id > 0)
+							{
+								long ctype_parent_ID = group_to_clean.ctype_parent_id;
+								FTComponent group_ID_parent = Find_Mapped_Component(list_components, ctype_parent_ID);
+								if (group_ID_parent != null)
+								{
+									group_to_clean.ctype_parent_id = group_ID_parent.ID;
+								}
+							}
+						}
+						catch
+						{
+						}
+					}
+				}
+
+				#region de-link_connectors
+				foreach (FTComponent comp in components)
+                {
+                    double val = comp.GraphProps.rotation;
+
+                    //fix connector designations:
+                    foreach (FTConnector cc in comp.GetAllConnectors(connectors))
+                    {
+                        try
+                        {
+                            // Connector links are matched by designation on the mapped component;
+                            // when the target is gone and ids are neither read nor remapped, the
+                            // link is zeroed.
+                            if (cc.link != null && cc.link.component_id > 0)
+                            {
+                                FTComponent fix_parent = Find_Mapped_Component(list_components, cc.link.component_id);
+                                if (fix_parent != null)
+                                {
+                                    foreach (FTConnector cc1 in fix_parent.GetConnectors())
+                                    {
+                                        if (!String.IsNullOrEmpty(cc.designation) && !String.IsNullOrEmpty(cc1.designation)
+                                            && cc.designation == cc1.designation)
+                                        {
+                                            cc.link.component_id = fix_parent.ID;
+                                            cc.link.connector_id = cc1.ID;
+                                            break;
+                                        }
+                                    }
+                                }
+                                else
+                                {
+                                    if (!read_ids && !remap_ids)
+                                    {
+                                        cc.link.component_id = cc.link.connector_id = 0;
+                                    }
+                                }
+                            }
+
+                            //fix group text angles:
+                            try
+                            {
+                                // Only when both the component and the connector are unrotated
+                                // does the connector text take the rotation of its text label.
+                                if (FTCompare.IsZero(val) && FTCompare.IsZero(cc.GraphProps.text_rotation))
+                                {
+                                    if (cc.Label != null)
+                                    {
+                                        FTComponent parent = cc.Label;
+                                        if (parent.object_type == FTObject.ObjectType.Text)
+                                        {
+                                            cc.GraphProps.text_rotation = parent.GraphProps.rotation;
+                                        }
+                                    }
+                                }
+                            }
+                            catch
+                            {
+                            }
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
+                #endregion
+
+                #region relink_bridges
+                foreach (FTComponent bridge in components)
+                {
+                    if (bridge.object_type == FTObject.ObjectType.Bridge)
+                    {
+                        if (bridge.Bridge == null)
+                        {
+                            bridge.Bridge = new FTComponent.BridgeData();
+                        }
+
+                        // A bridge end reference is "component.connector"; the id is set only when
+                        // both are found, otherwise the stored id stays.
+                        string start_reference = bridge.Bridge.start.reference;
+                        if (!String.IsNullOrEmpty(start_reference))
+                        {
+                            string[] parts = start_reference.Split('.');
+                            if (parts.Length > 1)
+                            {
+                                FTComponent target = Find_Mapped_Component(list_components, parts[0]);
+                                if (target != null)
+                                {
+                                    string con_name = start_reference.Substring(start_reference.IndexOf('.') + 1);
+                                    FTConnector con = target.FindConnector(con_name);
+                                    if (con != null)
+                                    {
+                                        bridge.Bridge.start.connector_id = con.ID;
+                                    }
+                                }
+                            }
+                        }
+
+                        string end_reference = bridge.Bridge.end.reference;
+                        if (!String.IsNullOrEmpty(end_reference))
+                        {
+                            string[] parts = end_reference.Split('.');
+                            if (parts.Length > 1)
+                            {
+                                FTComponent target = Find_Mapped_Component(list_components, parts[0]);
+                                if (target != null)
+                                {
+                                    string con_name = end_reference.Substring(end_reference.IndexOf('.') + 1);
+                                    FTConnector con = target.FindConnector(con_name);
+                                    if (con != null)
+                                    {
+                                        bridge.Bridge.end.connector_id = con.ID;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                #endregion
+
+                #region fix_terminal_strip_connector_mapping
+                foreach (FTComponent t_strip in components)
+                {
+                    if (t_strip.object_type == FTObject.ObjectType.TerminalStrip
+                        && t_strip.TerminalStrip != null
+                        && t_strip.TerminalStrip.terminals != null)
+                    {
+                        foreach (FTComponent.TerminalStripData.Terminal terminal in t_strip.TerminalStrip.terminals)
+                        {
+                            FTComponent parent = Find_Mapped_Component(list_components, terminal.component_id);
+
+                            if (parent != null)
+                            {
+                                terminal.component_id = parent.ID;
+                            }
+                            else
+                            {
+                                if (!read_ids && !remap_ids)
+                                {
+                                    // A missing terminal component is made negative rather than
+                                    // zero, which keeps the old id recoverable as its absolute
+                                    // value.
+                                    terminal.component_id = -terminal.component_id; //can happen only with weird files
+                                }
+                            }
+                        }
+                    }
+                }
+                #endregion fix_terminal_strip_connector_mapping
+
+                #region relink_group_to_cables
+                foreach (FTComponent cable in components)
+                {
+                    if (cable.object_type == FTObject.ObjectType.Cable
+                        && cable.GraphProps.Cable != null
+                        && cable.GraphProps.Cable.components != null)
+                    {
+                        foreach (FTCircuit.CableData.Core cd
+                            in cable.GraphProps.Cable.components)
+                        {
+                            // Cable cores refer to components by "O" plus the numeric id.
+                            if ((cd.component_id) > 0 &&
+                                list_components.ContainsKey("O" + cd.component_id.ToString()))
+                            {
+                                FTComponent comp = Find_Mapped_Component(list_components, "O" + cd.component_id.ToString());
+                                if (comp != null)
+                                {
+                                    cd.component_id = comp.ID;
+                                }
+                            }
+                            else
+                            {
+                                if (!read_ids && !remap_ids)
+                                {
+                                    cd.component_id = 0;
+                                }
+                            }
+                        }
+                    }
+                }
+                #endregion relink_group_to_cables
+
+                #region relink_group parents
+                foreach (FTComponent comp in components)
+                {
+                    if (group_parent_mapping.ContainsKey(comp.ID))
+                    {
+                        long ID = group_parent_mapping[comp.ID];
+                        FTComponent pt = Find_Mapped_Component(list_components, ID);
+
+                        // Only containers and frames can become a parent; other mapped targets are
+                        // ignored.
+                        if (pt != null && (pt.IsContainer || pt.IsFrame))
+                        {
+                            comp.Container = pt;
+                            if (pt.contained == null)
+                            {
+                                pt.contained = new List<FTComponent>();
+                            }
+                            pt.contained.Add(comp);
+                        }
+                    }
+                }
+                #endregion
+
+                #region fix_labels
+                foreach (FTComponent loop_comp in components)
+                {
+                    try
+                    {
+                        if (loop_comp.symbol_info != null && !String.IsNullOrEmpty(loop_comp.symbol_info.kind))
+                        {
+                            string tag = loop_comp.symbol_info.kind;
+
+                            // For contacts, coils and sockets with two hidden electric label
+                            // connectors, if the earlier one is unlinked and the later one is
+                            // linked, the earlier one is removed.
+                            if (
+                                   tag.EndsWith("-contact")
+                                || tag.EndsWith("solenoid-coil")
+                                || tag.EndsWith("2d-socket")
+                                || tag.EndsWith("solenoid-valve-coil"))
+                            {
+                                FTConnector con_keep = null;
+                                foreach (FTConnector cc in loop_comp.GetAllConnectors(connectors))
+                                {
+                                    if (cc.connector_type == FTObject.ConnectorType.ElectricLabel)
+                                    {
+                                        if (cc.GraphProps.visible == false)
+                                        {
+                                            if (con_keep != null && con_keep.link == null && cc.link != null)
+                                            {
+                                                //found interchanged connectors which may overlay
+                                                loop_comp.RemoveConnector(con_keep);
+                                                break;
+                                            }
+                                            con_keep = cc;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+                #endregion
+
+                #region fix_skewed_data_mapping
+                foreach (FTComponent loop_comp in components)
+                {
+                    try
+                    {
+                        if (loop_comp.GraphProps.layer == 0
+                            && loop_comp.object_type == FTObject.ObjectType.Text
+                            && loop_comp.GraphProps.text_box != null
+                            && loop_comp.GraphProps.text_box.is_reference)
+                        {
+                            if (
+                                  loop_comp.GraphProps.text_box.references != null
+                               && loop_comp.GraphProps.text_box.references.Length == 1
+                               && !String.IsNullOrEmpty(loop_comp.GraphProps.text_box.references[0])
+                                )
+                            {
+                                // Page references on layer-0 reference texts drop the leading
+                                // owner; for example "K1.%Page" becomes "%Page".
+                                if (loop_comp.GraphProps.text_box.references[0].Contains(".%Page"))
+                                {
+                                    loop_comp.GraphProps.text_box.references[0] =
+                                        loop_comp.GraphProps.text_box.references[0].Substring(
+                                            loop_comp.GraphProps.text_box.references[0].IndexOf(".%Page") + 1);
+                                }
+                            }
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+                #endregion
+
+                #region relink_linked_components
+                foreach (FTComponent loop_comp in components)
+                {
+                    try
+                    {
+                        if (loop_comp.linked_to_id > 0)
+                        {
+                            long linked_ID = loop_comp.linked_to_id;
+                            FTComponent linked_parent = Find_Mapped_Component(list_components, linked_ID);
+
+                            if (linked_parent != null)
+                            {
+                                linked_parent.AddLinked(loop_comp);
+                            }
+                            else
+                            {
+                                // A link to a missing component is cleared so no dangling id
+                                // remains.
+                                loop_comp.linked_to_id = 0;
+                            }
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+                #endregion
+
+                #region relink_branches
+                foreach (FTComponent loop_comp in components)
+                {
+                    try
+                    {
+                        if (loop_comp.object_type == FTObject.ObjectType.Branch)
+                        {
+                            FTComponent.BranchData branch = loop_comp.Branch;
+                            if (branch != null)
+                            {
+                                // A branch must have three references; any that is unresolved gets
+                                // connector id 0.
+                                FTConnector con_a = Find_Connector_By_Reference(branch.references[0], list_components);
+                                FTConnector con_b = Find_Connector_By_Reference(branch.references[1], list_components);
+                                FTConnector con_c = Find_Connector_By_Reference(branch.references[2], list_components);
+                                long id_a = con_a != null ? con_a.ID : 0;
+                                long id_b = con_b != null ? con_b.ID : 0;
+                                long id_c = con_c != null ? con_c.ID : 0;
+                                branch.connector_ids = new long[] { id_a, id_b, id_c };
+                            }
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+                #endregion
+
+                #region relink_faults
+                // Fault targets may be a component or a line; targets that match neither get id 0
+                // and get no parameters.
+                if (fault_data != null && fault_data.faults != null)
+                {
+                    c.fault_key = fault_data.key;
+                    if (fault_data.ReadOnly)
+                    {
+                        c.read_only = true;
+                    }
+
+                    foreach (FaultData.Scenario.Fault fault in fault_data.faults)
+                    {
+                        foreach (FaultData.Scenario.Fault.Target target in fault.targets)
+                        {
+                            FTComponent target_comp = Find_Mapped_Component(list_components, target.ID);
+                            FTLine target_line = null;
+
+                            if (target_comp != null)
+                            {
+                                target.ID = target_comp.ID;
+                            }
+                            else
+                            {
+                                target_line = Find_Mapped_Line(list_lines, target.ID);
+                                if (target_line != null)
+                                {
+                                    target.ID = target_line.ID;
+                                }
+                                else
+                                {
+                                    target.ID = 0;
+                                }
+                            }
+
+                            if (target_comp != null || target_line != null)
+                            {
+                                try
+                                {
+                                    if (target_comp != null && target_comp.Model != null && target_comp.Model.Parameter != null)
+                                    {
+                                        foreach (FTKB.ModelicaModel.Parameter parameter in target_comp.Model.Parameter.Values)
+                                        {
+                                            // Every "_err" parameter is copied onto the target; a
+                                            // second target with the same name throws on Add and
+                                            // ends the copy for that target.
+                                            if (parameter.name.Contains("_err"))
+                                            {
+                                                if (target.parameters == null)
+                                                {
+                                                    target.parameters = new Dictionary<string, FTKB.ModelicaModel.Parameter>();
+                                                }
+                                                target.parameters.Add(parameter.name, parameter.Clone());
+                                            }
+                                        }
+                                    }
+
+                                    if (target_line != null && target_line.Model != null && target_line.Model.Parameter != null)
+                                    {
+                                        foreach (FTKB.ModelicaModel.Parameter parameter in target_line.Model.Parameter.Values)
+                                        {
+                                            if (parameter.name.Contains("_err"))
+                                            {
+                                                if (target.parameters == null)
+                                                {
+                                                    target.parameters = new Dictionary<string, FTKB.ModelicaModel.Parameter>();
+                                                }
+                                                target.parameters.Add(parameter.name, parameter.Clone());
+                                            }
+                                        }
+                                    }
+                                }
+                                catch
+                                {
+                                }
+
+                                if (target.settings != null && target.settings.Count > 0)
+                                {
+                                    foreach (FaultData.Scenario.Fault.Target.Setting setting in target.settings)
+                                    {
+                                        try
+                                        {
+                                            FTKB.ModelicaModel.Parameter found = target_comp != null
+                                                ? target_comp.Model.FindParameter(setting.ident)
+                                                : target_line.Model.FindParameter(setting.ident);
+
+                                            if (found != null)
+                                            {
+                                                FTKB.ModelicaModel.Parameter copy = found.Clone();
+
+                                                if (copy is FTKB.ModelicaModel.FTParameterReal)
+                                                {
+                                                    // Settings are stored as strings and parsed by type;
+                                                    // each setting has its own catch, so one bad value
+                                                    // skips only that setting.
+                                                    copy.SetValue(double.Parse(setting.value, number_format), setting.unit);
+                                                }
+
+                                                if (copy is FTKB.ModelicaModel.FTParameterInt)
+                                                {
+                                                    copy.SetValue(int.Parse(setting.value), setting.unit);
+                                                }
+
+                                                if (copy is FTKB.ModelicaModel.FTParameterBool)
+                                                {
+                                                    copy.SetValue(bool.Parse(setting.value));
+                                                }
+
+                                                if (copy is FTKB.ModelicaModel.FTParameterString)
+                                                {
+                                                    copy.SetValue(setting.value);
+                                                }
+
+                                                if (target.parameters == null)
+                                                {
+                                                    target.parameters = new Dictionary<string, FTKB.ModelicaModel.Parameter>();
+                                                }
+                                                target.parameters[copy.name] = copy;
+                                            }
+                                        }
+                                        catch
+                                        {
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                #endregion
+
+                if (!String.IsNullOrEmpty(parts_list.xml_content))
+                {
+                    // Background image tags in the parts-list XML are swapped for embedded data
+                    // using the graphics read from this file.
+                    parts_list.xml_content = Regex.Replace(
+                        parts_list.xml_content,
+                        "(?<pre>\\<text.*?background-image=\")(?<bin>.*?)\"",
+                        match => Embed_Background_Image(match, local_graphics_files));
+                }
+
+                #region relink_harness_cables
+                foreach (FTComponent harness in components)
+                {
+                    if (harness.object_type == FTObject.ObjectType.Harness && harness.Harness != null && harness.Harness.cables != null)
+                    {
+                        // The cable count attribute is derived from the harness data each load.
+                        harness.SetAttribute(FTConst.ATTR_CABLE_COUNT, harness.Harness.cable_count.ToString(), harness.GetAttributeDefinition(FTConst.ATTR_CABLE_COUNT));
+
+                        foreach (FTComponent.HarnessData.CableEntry entry in harness.Harness.cables)
+                        {
+                            FTComponent cable = Find_Mapped_Component(list_components, entry.component_id);
+                            if (cable != null)
+                            {
+                                entry.component_id = cable.ID;
+                            }
+                            else
+                            {
+                                if (!read_ids && !remap_ids)
+                                {
+                                    entry.component_id = -entry.component_id;
+                                }
+                            }
+                        }
+                    }
+                }
+                #endregion
+
+                #region relink_wire_ends
+                foreach (FTComponent comp in components)
+                {
+                    foreach (FTConnector con in comp.GetAllConnectors(connectors))
+                    {
+                        // Wire ends are resolved through connectors, so only wires attached to
+                        // some component are updated.
+                        if (con.line != null && con.line.Wire != null)
+                        {
+                            FTLine wire_line = con.line;
+
+                            string start_reference = wire_line.Wire.start.reference;
+                            if (!String.IsNullOrEmpty(start_reference))
+                            {
+                                string[] parts = start_reference.Split('.');
+                                if (parts.Length > 1)
+                                {
+                                    FTComponent target = Find_Mapped_Component(list_components, parts[0]);
+                                    if (target != null)
+                                    {
+                                        string con_name = start_reference.Substring(start_reference.IndexOf('.') + 1);
+                                        FTConnector target_con = target.FindConnector(con_name);
+                                        if (target_con != null)
+                                        {
+                                            wire_line.Wire.start.connector_id = target_con.ID;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (!read_ids && !remap_ids)
+                                        {
+                                            wire_line.Wire.start.connector_id = 0;
+                                        }
+                                    }
+                                }
+                            }
+
+                            string end_reference = wire_line.Wire.end.reference;
+                            if (!String.IsNullOrEmpty(end_reference))
+                            {
+                                string[] parts = end_reference.Split('.');
+                                if (parts.Length > 1)
+                                {
+                                    FTComponent target = Find_Mapped_Component(list_components, parts[0]);
+                                    if (target != null)
+                                    {
+                                        string con_name = end_reference.Substring(end_reference.IndexOf('.') + 1);
+                                        FTConnector target_con = target.FindConnector(con_name);
+                                        if (target_con != null)
+                                        {
+                                            wire_line.Wire.end.connector_id = target_con.ID;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (!read_ids && !remap_ids)
+                                        {
+                                            wire_line.Wire.end.connector_id = 0;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                #endregion
+
+                #region remove_invisible_text
+                FTCircuit.ObjectList<FTComponent> purge_list = new FTCircuit.ObjectList<FTComponent>();
+                foreach (FTComponent loop_comp in components)
+                {
+                    // Hidden components without a label owner are dropped, except terminal strips
+                    // and harnesses, which may be hidden yet needed.
+                    if (!loop_comp.GraphProps.visible
+                        && loop_comp.LabelOwner == null
+                        && loop_comp.object_type != FTObject.ObjectType.TerminalStrip
+                        && loop_comp.object_type != FTObject.ObjectType.Harness)
+                    {
+                        purge_list.Add(loop_comp);
+                    }
+                }
+
+                foreach (FTComponent delete_me in purge_list)
+                {
+                    if (delete_me.GroupParent != null
+                        && delete_me.GroupParent.group_members != null)
+                    {
+                        delete_me.GroupParent.group_members.Remove(delete_me);
+                    }
+
+                    if (delete_me.linked_to_id > 0)
+                    {
+                        // Deleting also takes the component out of its group and out of the linked
+                        // list of the component it links to.
+                        FTComponent delete_from = c.FindComponent(delete_me.linked_to_id);
+
+                        if (delete_from != null && delete_from.linked != null)
+                        {
+                            delete_from.linked.Remove(delete_me);
+                        }
+                    }
+
+                    components.Remove(delete_me);
+                }
+                #endregion
+
+                #region keep_linked_data_dependencies
+                if (FTCircuit.ContainsLinkedData(components))
+                {
+                    c.has_linked_data = true;
+                }
+
+                foreach (FTComponent comp in components)
+                {
+                    if (comp.object_type == FTObject.ObjectType.Junction && comp.GetLongAttribute(FTConst.ATTR_HIDDEN) > 0)
+                    {
+                        comp.hidden = true;
+                    }
+                }
+                #endregion
+
+                #region redefine_directional_valve
+                foreach (FTComponent loop_comp in components)
+                {
+                    if (
+                            loop_comp.Model != null
+                            && loop_comp.Model.MoName != null
+                            && (
+                                  loop_comp.Model.MoName.StartsWith("Pneu.DirectionalValve.")
+                               || loop_comp.Model.MoName.StartsWith("Hyd.DirectionalValve.")
+                               )
+                        )
+                    {
+                        // Directional valves from these model families are switched to a
+                        // configurable symbol, and their ARROW2 line caps become ARROW1.
+                        loop_comp.DKI.sym_name = "CONFDV";
+
+                        if (loop_comp.symbol_info == null)
+                        {
+                            loop_comp.symbol_info = new FTComponent.SymbolInfo();
+                        }
+
+                        loop_comp.symbol_info.kind = "directional-valve";
+
+                        foreach (FTConnector conn in loop_comp.GetAllConnectors(connectors))
+                        {
+                            conn.ResetOrientation();
+
+                            // This layer rewrite runs once per connector; after the first pass no
+                            // ARROW2 caps remain, so later passes change nothing.
+                            foreach (FTComponent.ComponentGraphics.Layer layer in loop_comp.GraphProps.Layers)
+                            {
+                                FTComponent.ComponentGraphics.Layer.Primitive[] symbol = layer.Primitives;
+                                if (symbol != null && symbol.Length > 0)
+                                {
+                                    FTComponent.ComponentGraphics.Layer.Primitive[] new_prim =
+                                        new FTComponent.ComponentGraphics.Layer.Primitive[symbol.Length];
+
+                                    bool changed = false;
+                                    for (int n = 0; n < symbol.Length; n++)
+                                    {
+                                        new_prim[n] = symbol[n];
+
+                                        if (
+                                             new_prim[n].kind == FTComponent.ComponentGraphics.Layer.Primitive.Kind.Line ||
+                                             new_prim[n].kind == FTComponent.ComponentGraphics.Layer.Primitive.Kind.Polyline)
+                                        {
+                                            if (new_prim[n].start_cap == LineEndCap.CAP_ARROW2)
+                                            {
+                                                new_prim[n].start_cap = LineEndCap.CAP_ARROW1;
+                                                changed = true;
+                                            }
+
+                                            if (new_prim[n].end_cap == LineEndCap.CAP_ARROW2)
+                                            {
+                                                new_prim[n].end_cap = LineEndCap.CAP_ARROW1;
+                                                changed = true;
+                                            }
+                                        }
+                                    }
+                                    if (changed)
+                                    {
+                                        layer.SetPrimitives(new_prim);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                #endregion
+
+                #region redefine_cylinder
+                foreach (FTComponent comp in components)
+                {
+                    // Areas come from diameters, A = d² / 4 · π; for example a 40 mm piston with a
+                    // 16 mm rod gives about 1256.6 and a ring area of about 1256.6 − 201.1 =
+                    // 1055.5 in the same squared unit.
+                    if (comp.IsCylinder || comp.IsSwivelCylinder)
+                    {
+                        if (String.IsNullOrEmpty(comp.DKI.sym_name))
+                        {
+                            comp.DKI.sym_name = "CONFCYL";
+                        }
+
+                        if (comp.symbol_info == null)
+                        {
+                            comp.symbol_info = new FTComponent.SymbolInfo();
+                        }
+                        comp.symbol_info.kind = "cylinder";
+                        try
+                        {
+                            double piston_diameter;
+                            if (comp.Model.TryGetParameterValue("d_piston",
+                                out piston_diameter)
+                                && comp.Model.TryGetParameterValue("d_rod",
+                                out double d))
+                            {
+                                double piston_area = piston_diameter * piston_diameter / 4 * Math.PI;
+                                double rod_area = d * d / 4 * Math.PI;
+
+                                comp.Model.SetParameterValue("A_piston", piston_area);
+                                comp.Model.SetParameterValue("A_ring", piston_area - rod_area);
+                            }
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
+                #endregion
+
+                #region update_connector_designations
+                if (program_name == "SwitchConfigurator")
+                {
+                    foreach (FTComponent comp in components)
+                    {
+                        foreach (FTConnector con in comp.GetAllConnectors())
+                        {
+                            // For SwitchConfigurator files the instance name is reset to the
+                            // connector name.
+                            con.instance_name = con.name;
+                        }
+                    }
+                }
+                #endregion
+
+                #region adjust directional valve position
+                try
+                {
+                    foreach (DockJoint o in fluid_draw_V4_joints)
+                    {
+                        PointD left = o.con1.Center;
+                        PointD right = o.con2.Center;
+
+                        // The second docked component is moved so its connector centre lies on the
+                        // first one's.
+                        if (left.X != right.X || left.Y != right.Y)
+                            o.comp2.Offset(left.X - right.X, left.Y - right.Y);
+                    }
+                }
+                catch
+                {
+                }
+                #endregion
+
+                c.file_name = filename;
+
+                if (filename != null && File.Exists(filename))
+                {
+                    DateTime lastChanged = File.GetLastWriteTimeUtc(filename);
+
+                    // The file time comes from the file on disk, not from the last-changed
+                    // attribute.
+                    c.file_time = lastChanged.ToFileTime();
+                }
+                c.line_scale = line_scale;
+                c.line_unit = line_unit;
+                c.auto_line = auto_line;
+                c.symbol_location = symbol_location;
+                c.show_tube_labels = show_tube_labels;
+                c.auto_display = auto_display;
+                c.auto_display_settings = display_settings_list;
+
+                c.standard_name = standard_name;
+                c.scheme_name = scheme_name;
+                c.font_path = font_path;
+                c.default_view = dv;
+                c.show_description = show_description;
+                c.show_pin_numbers = show_pin_numbers;
+                c.show_device_tags = show_device_tags;
+                c.dimension_display = dimension_display;
+                c.label_display = label_display;
+                c.page_format = sheet;
+                c.extent = extent;
+                c.parts_list = parts_list;
+                c.designation_format = designation_format;
+                c.project_path = project_path;
+                c.project_name = project_name;
+                c.project_page = project_page;
+                c.project_inherit = project_inherit;
+                c.project_locked = project_locked;
+                c.style_name = style_name;
+                c.use_style = use_style;
+                c.page_division = page_division_data;
+
+                // A page division still at its defaults is derived from the page size and
+                // orientation.
+                if (FTCompare.AreEqual(page_division_data, new PageDivisionData()))
+                {
+                    c.page_division.InitFromPage(sheet.WidthInMM, sheet.HeightInMM, sheet.landscape);
+                }
+
+                if (!String.IsNullOrEmpty(evaluation_xml))
+                {
+                    c.evaluation = evaluation_xml;
+                }
+
+                if (user_attributes.Count > 0)
+                {
+                    c.UserAttributes = user_attributes;
+                }
+
+                if (description != null)
+                {
+                    c.description = description;
+                }
+
+                if (!String.IsNullOrEmpty(copyright_message))
+                {
+                    c.copyright = copyright_message;
+                }
+
+                if (user_data != null)
+                {
+                    c.user_data = user_data;
+                }
+
+                if (!String.IsNullOrEmpty(circuit_type))
+                {
+                    c.circuit_type = circuit_type;
+                }
+
+                if (!String.IsNullOrEmpty(circuit_subtype))
+                {
+                    c.circuit_subtype = circuit_subtype;
+                }
+
+                c.next_id = next_id;
+                c.DrawingLayers = drawing_layers;
+
+                if (symbol_definitions.Count > 0)
+                {
+                    c.symbol_definitions = symbol_definitions;
+                }
+
+                if (parts_list_settings != null)
+                {
+                    c.PartsListSettings = parts_list_settings;
+                }
+
+                // Normalize and MergeJunctions replace the component list, so code after this
+                // point must use c.Components, not the local list.
+                c.Components = FTCircuit.Normalize(
+                    c.Components,
+                    worker);
+
+                // Symbol Editor files keep their junctions unmerged.
+                if (program_name != "Symbol Editor")
+                {
+                    c.Components = FTCircuit.MergeJunctions(
+                        c.Components,
+                        worker);
+                }
+
+                //make sure owner is assigned
+                FTCircuit.AssertConsistency(
+                    c.Components,
+                    null);
+
+                //remove empty groups
+                FTCircuit.ObjectList<FTComponent> ent_reading_deletion = new FTCircuit.ObjectList<FTComponent>();
+                foreach (FTComponent comp_remove in c.Components)
+                {
+                    // A zero-extent group whose members draw no primitives is deleted together
+                    // with its members.
+                    if (comp_remove.object_type == FTObject.ObjectType.Group
+                        && FTCompare.IsZero(comp_remove.GraphProps.extent))
+                    {
+                        bool level_check_passed = true;
+                        foreach (FTComponent comp_level_bounds in comp_remove.Members)
+                        {
+                            if (comp_level_bounds.GraphProps.Layers != null
+                                && comp_level_bounds.GraphProps.Layers.Length != 0)
+                            {
+                                foreach (FTComponent.ComponentGraphics.Layer layer
+                                    in comp_level_bounds.GraphProps.Layers)
+                                {
+                                    if (layer.get_prim_count > 0)
+                                    {
+                                        level_check_passed = false;
+                                        break;
+                                    }
+                                }
+                            }
+                        }
+
+                        if (level_check_passed)
+                        {
+                            ent_reading_deletion.Add(comp_remove);
+                            ent_reading_deletion.AddRange(comp_remove.Members);
+                        }
+                    }
+                }
+
+                foreach (FTComponent comp_remove in ent_reading_deletion)
+                {
+                    if (comp_remove.GroupParent != null
+                        && comp_remove.GroupParent.group_members != null)
+                    {
+                        comp_remove.GroupParent.group_members.Remove(comp_remove);
+                    }
+
+                    if (comp_remove.linked_to_id > 0)
+                    {
+                        FTComponent delete_from = c.FindComponent(comp_remove.linked_to_id);
+
+                        if (delete_from != null && delete_from.linked != null)
+                        {
+                            delete_from.linked.Remove(comp_remove);
+                        }
+                    }
+
+                    c.Components.Remove(comp_remove);
+                }
+
+                //recover from file with missing device data
+                try
+                {
+                    // Only for a caller-supplied reader: when the description carries a symbol-job
+                    // prefix and there is exactly one top-level unlabelled component or macro
+                    // without a symbol name, the description after "~" becomes its symbol name.
+                    if (filename == null
+                        && c.description != null
+                        && (
+                           c.description.StartsWith("~0099")
+                           || c.description.StartsWith("~EN_")
+                           || c.description.StartsWith("~2")
+                           )
+                        )
+                    {
+                        //this is a symbol job file
+                        FTComponent host = null;
+
+                        foreach (FTComponent comp_test in c.Components)
+                        {
+                            if (comp_test.GroupParent == null
+                                 && (
+                                comp_test.object_type == FTObject.ObjectType.Component
+                                 || comp_test.object_type == FTObject.ObjectType.Macro)
+                                && comp_test.LabelOwner == null
+                                )
+                            {
+                                if (host != null)
+                                {
+                                    host = null;
+                                    break;
+                                }
+                                else
+                                {
+                                    host = comp_test;
+                                }
+                            }
+                        }
+                        if (
+                                host != null
+                            && String.IsNullOrEmpty(host.DKI.sym_name)
+                        )
+                        {
+                            host.DKI.sym_name = c.description.Substring(1);
+
+                            host.object_type = FTObject.ObjectType.Component;
+                        }
+                    }
+                }
+                catch
+                {
+                }
+
+                try
+                {
+                    foreach (FTComponent comp_text in c.Components)
+                    {
+                        if (
+                            comp_text.GraphProps.text_box != null
+                            && comp_text.GraphProps.text_box.text_type == default
+                            && !comp_text.GetTextInfo().is_cross_reference_object
+                            && comp_text.GraphProps.text_box.is_parts_list_text
+                           )
+                        {
+                            try
+                            {
+                                if (comp_text.GraphProps.text_box.lines != null
+                                     && comp_text.GraphProps.text_box.lines.Length != 0
+                                     && comp_text.GraphProps.text_box.lines[0].Contains("FENRODEX Stiftung"))
+                                {
+                                    comp_text.GraphProps.text_box.is_parts_list_text = false;
+                                }
+                                else
+                                {
+                                    comp_text.GraphProps.UpdatePartsListText();
+                                }
+                            }
+                            catch
+                            {
+                            }
+                        }
+                    }
+                }
+                catch
+                {
+                }
+
+                //merge wire ends (line end pairs) if possible
+                try
+                {
+                    foreach (FTComponent comp_check in c.Components)
+                    {
+                        if (comp_check.object_type == FTObject.ObjectType.LineEnd)
+                        {
+                            try
+                            {
+                                foreach (FTConnector conn in comp_check.GetAllConnectors())
+                                {
+                                    if (conn.connection != null
+                                        && conn.connection.component != null
+                                         && conn.connection.component.Container != null)
+                                    {
+                                        // A line end takes the container of the first connected
+                                        // component that has one.
+                                        comp_check.Container = conn.connection.component.Container;
+                                        break;
+                                    }
+                                }
+                            }
+                            catch
+                            {
+                            }
+                        }
+                    }
+                }
+                catch
+                {
+                }
+
+                FTCircuit.DimensionDisplay dim_show_draw = c.dimension_display;
+
+                foreach (FTComponent comp in c.Components)
+                {
+                    // Connector labels remember their stored visibility in saved_visible; the
+                    // circuit's display mode decides what is shown (All shows all, Individual
+                    // keeps the stored value, others hide).
+                    if (comp.LabelOwner != null && comp.LabelOwner is FTConnector)
+                    {
+                        comp.GraphProps.saved_visible = comp.GraphProps.visible;
+                        comp.GraphProps.visible = (dim_show_draw == FTCircuit.DimensionDisplay.All ||
+                            (dim_show_draw == FTCircuit.DimensionDisplay.Individual
+                            && comp.GraphProps.saved_visible));
+                    }
+                }
+
+                if (update_symbols)
+                {
+                    Update_Symbols(c);
+                }
+
+                foreach (FTComponent comp in c.Components)
+                {
+                    //fix param format error:
+                    if (comp.IsSymbolGroup && comp.Container != null)
+                    {
+                        try
+                        {
+                            foreach (FTComponent helper in comp.Members)
+                            {
+                                // Symbol groups inside a container that hold these logic models
+                                // lose their symbol-group status, attributes and parameters.
+                                if (helper.Model != null
+                                    && (
+                                    helper.Model.MoName == "Digital.Logo.Switch"
+                                    || helper.Model.MoName == "Digital.Logo.OutputQ"))
+                                {
+                                    comp.IsSymbolGroup = false;
+                                    comp.UserAttributes = null;
+                                    comp.DKI.parameters = null;
+
+                                    break;
+                                }
+                            }
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
+
+                //fix param tags on comments
+                foreach (FTComponent comp in c.Components)
+                {
+                    // Reference texts owned by comments are cut loose and become plain texts.
+                    if (comp.IsReferenceText
+                        && comp.LabelOwner != null
+                        && (comp.LabelOwner is FTComponent)
+                        && ((FTComponent)comp.LabelOwner).IsComment)
+                    {
+                        try
+                        {
+                            ((FTComponent)comp.LabelOwner).Label = null;
+                            comp.GraphProps.text_box.is_reference = false;
+                            comp.GraphProps.text_box.references = null;
+                            comp.LabelOwner = null;
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
+
+                //transform part number and description to new style:
+                foreach (FTComponent comp in c.Components)
+                {
+                    // Part number and description are copied from the device data into attributes.
+                    if (!String.IsNullOrEmpty(comp.DKI.part_nr))
+                    {
+                        comp.SetAttribute(
+                            FTConst.ATTR_PART_NUMBER,
+                            comp.DKI.part_nr,
+                            comp.GetAttributeDefinition(FTConst.ATTR_PART_NUMBER));
+                    }
+
+                    if (!String.IsNullOrEmpty(comp.DKI.description))
+                    {
+                        comp.SetAttribute(
+                            FTConst.ATTR_DESCRIPTION,
+                            comp.DKI.description,
+                            comp.GetAttributeDefinition(FTConst.ATTR_DESCRIPTION));
+                    }
+                }
+
+                bool symbol_definitions_read_from_selected_file = false;
+
+                if (!skip_symbol_update)
+                {
+                    FTCircuit.UpdateSymbolDefinitions(c.Components, c,
+                       ref symbol_definitions_read_from_selected_file, null);
+                }
+
+                // The circuit starts as changed.
+                c.SetChangedFlag();
+
+                if (SharedResources.IsTrialVersion)
+                {
+                    DateTime now = DateTime.Now;
+                    TimeSpan diff_u = now.Subtract(c.last_changed);
+                    // In the trial version a circuit last changed over 120 days ago opens
+                    // read-only.
+                    if (diff_u.TotalDays > 120.0)
+                    {
+                        c.read_only = true;
+                    }
+                }
+
+                if (password != null && filename != null)
+                {
+                    c.password = password;
+                }
+
+                // Legacy conversion runs on the local list, which may still hold components
+                // dropped from c.Components by merging or group removal.
+                if (legacy_format)
+                {
+                    LegacyConverter converter = new LegacyConverter();
+                    converter.Convert(components, mating_connectors, c, connector_lines, line_texts, context);
+                }
+
+                if (program_name == "Symbol Editor" && FTCompare.CompareVersions(file_version, "1.6.21.0") < 0)
+                {
+                    foreach (FTComponent comp in c.Components)
+                    {
+                        foreach (FTComponent.ComponentGraphics.Layer layer in comp.GraphProps.Layers)
+                        {
+                            layer.reference_x *= c.line_scale;
+                            layer.reference_y *= c.line_scale;
+                        }
+                    }
+                }
+
+                try
+                {
+                    if (program_name == "FluidSIM" && FTCompare.CompareVersions(file_version, "5.1.0.3") < 0)
+                    {
+                        int legacy_port_limit = c.GetLegacyPortCount(context);
+
+                        if (legacy_port_limit > 6)
+                        {
+                            return null;
+                        }
+                    }
+                }
+                catch
+                {
+                }
+
+                #region FIX_V4_ROTATION
+                foreach (FTComponent comp in components)
+                {
+                    try
+                    {
+                        foreach (FTConnector loop_con in comp.GetAllConnectors(connectors))
+                        {
+                            // needs_transform is cleared before Transform so the scale is applied
+                            // once per connector.
+                            if (loop_con.needs_transform)
+                            {
+                                loop_con.needs_transform = false;
+                                loop_con.Transform(c.line_scale, false);
+                            }
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+                #endregion
+
+                #region FIX_ROTATED ANNOTATIONS
+                foreach (FTComponent comp_loop in components)
+                {
+                    try
+                    {
+                        // An unscaled symbol group takes its zoom from its non-text members when
+                        // they all share one scale; a mismatch in x or y sets both zooms to 1.0.
+                        if (
+                            comp_loop.IsSymbolGroup
+                            && comp_loop.GraphProps.zoom_x == 1 && comp_loop.GraphProps.zoom_y == 1)
+                        {
+                            if (comp_loop.group_members != null)
+                            {
+                                double scale_det_x = 0;
+                                double scale_det_y = 0;
+
+                                foreach (FTComponent comp_inner in comp_loop.Members)
+                                {
+                                    if (comp_inner.object_type == FTObject.ObjectType.Text)
+                                    {
+                                        continue;
+                                    }
+
+                                    if (FTCompare.IsZero(scale_det_x))
+                                    {
+                                        scale_det_x = comp_inner.GraphProps.scale_x;
+                                    }
+                                    else if (!FTCompare.IsClose(scale_det_x, comp_inner.GraphProps.scale_x))
+                                    {
+                                        scale_det_x = scale_det_y = 1.0;
+                                        break;
+                                    }
+
+                                    if (FTCompare.IsZero(scale_det_y))
+                                    {
+                                        scale_det_y = comp_inner.GraphProps.scale_y;
+                                    }
+                                    else if (!FTCompare.IsClose(scale_det_y, comp_inner.GraphProps.scale_y))
+                                    {
+                                        scale_det_x = scale_det_y = 1.0;
+                                        break;
+                                    }
+                                }
+
+                                comp_loop.GraphProps.zoom_x = scale_det_x;
+                                comp_loop.GraphProps.zoom_y = scale_det_y;
+                            }
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+                #endregion
+
+                // Editing is allowed exactly when the circuit is not protected.
+                c.allow_edit = !c.is_protected;
+            }
+
+            return c;
+        }
+	}
+}

@@ -1,0 +1,727 @@
+#region Using directives
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Xml;
+using System.Threading;
+using System.Threading.Tasks;
+
+using SM = System.Windows.Forms;
+using SD = System.Drawing;
+using WF = System.Windows.Forms;
+
+using ValdeVan.FluidTools.FlexList.Base;
+using ValdeVan.FluidTools.FlexList.Compatibility;
+using ValdeVan.FluidTools.FlexList.LogicalView;
+
+
+using FTComponentList = System.Collections.Generic.List<FTComponent>;
+using FTComponentAttributeList = System.Collections.Generic.List<FTComponent.ComponentAttribute>;
+using FTThreadList = System.Collections.Generic.List<System.Threading.Thread>;
+using FTTreeNodeList = System.Collections.Generic.List<FTTreeNode>;
+using StaticPosNoSerializer = ValdeVan.FluidTools.FlexList.Base._f4260_.StaticPosNoSerializer;
+using System.ComponentModel;
+using System.IO.Compression;
+#endregion
+
+namespace FTLib {
+    public partial class XMLInOut {
+
+        #region ------- XML INPUT ------
+        /// <summary>
+        /// Returns how many circuit elements are found inside the first circuit group of the root.
+        /// total_circuits gets the count declared in that group's attribute. Any failure returns 0,
+        /// and the reader is always closed and reset.
+        /// </summary>
+        public int XMLCountProjectCircuits(string filename, out int total_circuits) {
+            total_circuits = 0;
+            try {
+                if (filename != null && input == null) {
+                    if (!_f477e_(filename))
+                        return 0;
+                }
+                int current_circuit = 0;
+                while(input.Read()) {
+                    if (input.NodeType == XmlNodeType.Element && _f4766_()) {
+                        while (input.Read()) {
+                            if (input.NodeType == XmlNodeType.Element) {
+                                if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4613_) {
+                                    total_circuits = _f47d5_(_f4618_, total_circuits);
+                                    while (input.Read()) {
+                                        if (input.NodeType == XmlNodeType.Element) {
+                                            if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4613_) {
+                                                ++current_circuit;
+                                                _f2b80_();
+                                            }
+                                            else if (!input.IsEmptyElement) {
+                                                _f2b80_();
+                                            }
+                                        }
+                                        else if (input.NodeType == XmlNodeType.EndElement) {
+                                            break;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        // The method returns after the first root element, so content after it is
+                        // never read.
+                        return current_circuit;
+                    }
+                    else if(input.NodeType == XmlNodeType.EndElement)
+                        break;
+                }
+            }
+            catch {
+            }
+            finally {
+                //! close file
+                input.Close();
+                input = null;
+            }
+            return 0;
+        }
+        public FTProject XMLReadProject(string filename, FTCircuit[] currently_opened_cts, Dictionary<string, FTCircuit> sym_lib_graphics, _c249_.SetProgressBarValueDelegate set_progress_val, bool read_flag, int read_mode = 2, int read_level = 0, _c277_ read_options = null ) {
+            // A reader may already be open in input. In that case filename may be null and the
+            // file is not opened again.
+            if (input == null && (filename == null || !File.Exists(filename)))
+                return null;
+            FTProject project = new FTProject(filename);
+            try {
+                if (filename != null && input == null) {
+                    // The password is asked for before the file is opened, and only when a
+                    // callback is set and _f476c_ accepts the file.
+                    if (_f4760_ != null && _f476c_(filename)) {
+                        password = _f4760_(this, filename);
+                    }
+                    if (!_f477e_(filename))
+                        return null;
+                }
+                try {
+
+                    // The maps are cleared on every read, so ids from an earlier import cannot be
+                    // remapped into this project.
+                    comp_id_mapping.Clear();
+                    attrib_id_mapping.Clear();
+                    link_mapping.Clear();
+                    circuit_mapping.Clear();
+                    int current_cct = 0, time_left = 100;
+                    bool load_ok = true;
+                    while (input.Read()) {
+                        if (input.NodeType == XmlNodeType.Element && _f4766_()) {
+                            _f1cba_ = _f47b9_(_f4597_, "");
+                            _f32ec_ = _f47b9_(_f4596_, "");
+
+                            project._f4251_ = _f47de_(_f473f_, false);
+                            string fileornot = _f47b9_(_f4739_, null);
+                            // Only a value of exactly one character is taken. Any other value, or
+                            // a missing one, clears _f425d_.
+                            if (fileornot != null && fileornot.Length == 1) {
+                                project._f425c_ = fileornot[0];
+                                project._f425d_ = true;
+                            } else {
+                                project._f425d_ = false;
+                            }
+                            project._f4257_ = _f47de_(_f473a_, false);
+                            project._feab_ = _f47d5_(_f4748_, 1);
+                            project._feac_ = _f47d5_(_f4749_, 0);
+                            project._fead_ = _f47d5_(_f474a_, 1);
+                            project._f2e29_= _f47bf_(_f4724_, DateTime.UtcNow);
+
+                            if (sym_lib_graphics != null) {
+                                _f4759_ = _f47b9_(_f473b_, "");
+                                // Parsed with _f138_ so the decimal separator does not depend on
+                                // the user's locale. A version below 1.1 sets the flag on both the
+                                // reader and the project, and only when a symbol library is given.
+                                if (double.TryParse(_f4759_, NumberStyles.Float, _f138_, out double override_version) && override_version < 1.1) {
+                                    _f4259_ = project._f4259_ = true;
+                                }
+                            }
+                            project._f1cba_ = _f1cba_;
+                            project._f32ec_ = _f32ec_;
+
+                            while (input.Read()) {
+                                if (input.NodeType == XmlNodeType.Element) {
+                                    if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f472b_) {
+                                        //! component class
+                                        try {
+                                            // The component class element is read out as a string
+                                            // and deserialized separately. ReadOuterXml also moves
+                                            // the reader past that element.
+                                            string wtf = input.ReadOuterXml();
+                                            using (MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(wtf))) {
+                                                StaticPosNoSerializer comps = new StaticPosNoSerializer();
+                                                project._f4260_ = comps.LoadFromXmlStream(memoryStream, FTConst._f3eae_);
+                                            }
+                                        }
+                                        catch {
+                                        }
+                                    } else if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4613_) {
+                                        //! circuit data
+                                        time_left = _f47d5_(_f4618_, time_left);
+                                        // time_left is taken from the element's attribute, with
+                                        // the previous value as default. current_cct and load_ok
+                                        // are updated across all circuits read.
+                                        project._f4252_ = _f490d_(null, Path.GetDirectoryName(filename), currently_opened_cts, sym_lib_graphics, set_progress_val, time_left, ref current_cct, ref load_ok, read_flag, read_mode, read_level, read_options);
+                                    } else if (!_f4766_()) {
+                                        _f2b80_();
+                                    }
+                                } else if (input.NodeType == XmlNodeType.EndElement)
+                                    break;
+                            }
+                        } else if (input.NodeType == XmlNodeType.EndElement)
+                            break;
+                    }
+                    project._f1de1_ = load_ok;
+                    try {
+                        if (project._f4252_ != null) {
+                            // Rebuilds _f2dc3_ from the _f2dc4_ keys. A circuit is added when
+                            // either of its two keys, from _f4234_ or _f4235_, appears in the
+                            // list. A failing lookup skips only that circuit.
+                            foreach (FTCircuit ct in project._f4252_) {
+                                if (ct.PartsListSettings._f2dc4_ != null) {
+                                    ct.PartsListSettings._f2dc3_ = (new List<long>());
+                                    foreach (FTCircuit ctx in project._f4252_) {
+                                        try {
+                                            if (ct.PartsListSettings._f2dc4_.Contains(project._f4252_._f4234_(ctx))) {
+                                                ct.PartsListSettings._f2dc3_.Add(ctx.ID);
+                                            }
+                                            else if (ct.PartsListSettings._f2dc4_.Contains(project._f4252_._f4235_(ctx))) {
+                                                ct.PartsListSettings._f2dc3_.Add(ctx.ID);
+                                            }
+                                        }
+                                        catch {
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    } catch { }
+                    try {
+                        if (project._f4252_ != null) {
+                            foreach (FTCircuit hwlib in project._f4252_) {
+                                try {
+                                    // Computed once per circuit. It is the host name that text
+                                    // variables in this circuit are rewritten to.
+                                    string filename_relative = project._f4252_._f4235_(hwlib);
+                                    if (hwlib.UserAttributes != null && hwlib.UserAttributes.Count > 0) {
+                                        // Ids and names share one set, so a text variable may
+                                        // refer to an attribute by either.
+                                        HashSet<string> set_of_hw_attrib_names = new HashSet<string>();
+                                        foreach (FTComponent.ComponentAttribute attrib in hwlib.UserAttributes) {
+                                            if (!string.IsNullOrEmpty(attrib.id)) {
+                                                set_of_hw_attrib_names.Add(attrib.id);
+                                            }
+                                            if (!string.IsNullOrEmpty(attrib.name)) {
+                                                set_of_hw_attrib_names.Add(attrib.name);
+                                            }
+                                        }
+                                        foreach (FTComponent comp in hwlib.Components) {
+                                            try {
+                                                if (comp.GraphProps.layer == 0 && comp._f34c1_ == FTObject.ObjectType.Text && comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_) { // text variable
+                                                    if (comp.GraphProps.text_box._f35a7_ != null && comp.GraphProps.text_box._f35a7_.Length == 1 && !string.IsNullOrEmpty(comp.GraphProps.text_box._f35a7_[0])) { // single entry
+                                                        // A text variable entry has the form
+                                                        // "host.attribute". Only the text after the last dot
+                                                        // is compared with this circuit's attribute ids and
+                                                        // names. A dot at index 0 gives no host, so such
+                                                        // entries are skipped.
+                                                        int lastDot = comp.GraphProps.text_box._f35a7_[0].LastIndexOf('.');
+                                                        if (lastDot > 0) { // there is a dot not at the beginning
+                                                            string attribname = comp.GraphProps.text_box._f35a7_[0].Substring(lastDot + 1);
+                                                            if (set_of_hw_attrib_names.Contains(attribname)) {
+                                                                string attribhost = comp.GraphProps.text_box._f35a7_[0].Substring(0, lastDot);
+                                                                // Hosts that already equal this circuit's relative
+                                                                // name are left alone. Others are redirected only if
+                                                                // they still contain a dot and begin with the
+                                                                // project text plus a dot. Example:
+                                                                // "Proj.folder.ct1.Pressure" becomes
+                                                                // filename_relative + ".Pressure".
+                                                                if (attribhost != filename_relative) {
+                                                                    int lastOperatingDataDot = attribhost.LastIndexOf('.');
+                                                                    if (lastOperatingDataDot > 0) {
+                                                                        if (attribhost.StartsWith(project._f4252_.text + ".")) {
+                                                                            comp.GraphProps.text_box._f35a7_[0] = filename_relative + "." + attribname;
+                                                                        }
+                                                                    }
+                                                                }
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                            } catch {
+                                            }
+                                        }
+                                    }
+                                } catch {
+                                }
+                            }
+                        }
+                    } catch {
+                    }
+
+                    if (project._f4252_ == null) {
+                        return null;
+                    } else {
+                        // Circuits loaded by background tasks are attached to their tree nodes
+                        // here. WaitAll observes the cancellation token, and task.Result blocks
+                        // until each task has finished.
+                        if (_f4273_.Count > 0) {
+                            Task[] tasks = _f4273_.ToArray();
+                            Task.WaitAll(tasks, _f2aee_);
+                            foreach (Task<FTCircuit> task in _f4273_) {
+                                FTTreeNode node = _f4270_[task];
+                                node._f4247_(task.Result);
+                            }
+                        }
+                        // Project post-processing and id remapping run only when every circuit
+                        // loaded. Circuits with _f2d04_ set are left unmapped.
+                        if (load_ok) {
+                            project._f427f_();
+                        }
+                        if (load_ok) {
+                            try {
+                                foreach (FTCircuit circ in project._f4252_) {
+                                    if (!circ._f2d04_) {
+                                        RemapImportedIds(circ);
+                                    }
+                                }
+                            } catch { }
+                        }
+                        DateTime all_files = File.GetLastWriteTimeUtc(filename);
+                        project._f1de0_ = all_files.ToFileTime();
+                        if (password != null && project._f4252_ != null) {
+                            project._f4252_.password = password;
+                            // The password reaches every circuit only when it equals one of the
+                            // two shared values; for any other password only the tree root gets
+                            // it.
+                            if (password == SharedResources._f3307_ || password == SharedResources._f3308_) {
+                                foreach (FTCircuit circ in project._f4252_) {
+                                    circ.password = password;
+                                }
+                            }
+                            if (SharedResources._f2cff_) {
+                                DateTime now = DateTime.Now;
+                                TimeSpan te = now.Subtract(project._f2e29_);
+                                // Counted from the project's stored _f2e29_. When that attribute
+                                // is missing it defaults to the time of this read, so the 120-day
+                                // limit is not reached.
+                                if (te.TotalDays > 120) {
+                                    foreach (FTCircuit circ in project._f4252_) {
+                                        circ._f14_ = true;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                catch {
+                }
+                finally {
+                    //! close file
+                    input.Close();
+                    input = null;
+                }
+                // Checked after the reader is closed, so a cancelled load returns null even though
+                // a project was built.
+                if (_f2aee_.IsCancellationRequested)
+                    return null;
+                return project;
+            }
+            catch {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Rewrites ids stored in one imported circuit so they point at the ids given on import. It
+        /// relies on comp_id_mapping, attrib_id_mapping, link_mapping and circuit_mapping, which
+        /// the project read fills. Every component is handled in its own try, so one failure leaves
+        /// the others unchanged.
+        /// </summary>
+        void RemapImportedIds(FTCircuit circ) {
+            // The attribute map is checked before the component map, so an old id found in both
+            // resolves to the attribute. Without _f4757_ or _f4758_, a hit counts only if the text
+            // entry contains the attribute's id (its name when id is null) or the component's
+            // designation. An id found in neither map becomes -1 in that case, and otherwise keeps
+            // its old value.
+            long MapLinkedId(FTComponent comp, string str, long linked_id) {
+                try {
+                    if (attrib_id_mapping.TryGetValue(linked_id, out FTComponent.ComponentAttribute attr)) {
+                        if (_f4757_ || _f4758_ || str.Contains(attr.id ?? attr.name)) {
+                            return attr.ID;
+                        }
+                    } else if (comp_id_mapping.TryGetValue(linked_id, out FTComponent an_comp)) {
+                        if (_f4757_ || _f4758_ || str.Contains(an_comp.designation)) {
+                            return an_comp.ID;
+                        }
+                    } else if (!_f4757_ && !_f4758_) {
+                        return -1L;
+                    }
+                } catch {
+                }
+                return linked_id;
+            }
+            int i;
+            try {
+                foreach (FTComponent comp in circ.Components) {
+                    try {
+                        if (
+                               comp._f34c1_ == FTObject.ObjectType.Text
+                            && comp.GraphProps.text_box != null
+                            && comp.GraphProps.text_box._f35b6_
+                            && comp.GraphProps.text_box._f31a1_ != null
+                            && comp.GraphProps.text_box._f31a1_.Length != 0
+                            && link_mapping.ContainsKey(comp)
+                        ) {
+                            // The value list is replaced by the link_mapping entry first, so the
+                            // loop below rewrites that list and not the one read from the text
+                            // box.
+                            comp.GraphProps.text_box._f31a1_ = link_mapping[comp]; // fix value list
+                            // The bound is the shorter of the two arrays, so a text entry without
+                            // a value, or a value without a text entry, is left as it is.
+                            for (i = 0; i < Math.Min(comp.GraphProps.text_box._f35a7_.Length, comp.GraphProps.text_box._f31a1_.Length); i++) {
+                                long tmp = comp.GraphProps.text_box._f31a1_[i];
+                                comp.GraphProps.text_box._f31a1_[i] = MapLinkedId(comp, comp.GraphProps.text_box._f35a7_[i], tmp);
+                                try {
+                                    if (
+                                            comp.GraphProps.text_box._f31a2_ != null
+                                        &&  comp.GraphProps.text_box._f31a2_.Length > i
+                                        &&  comp.GraphProps.text_box._f31a2_[i].Length != 0
+                                    ) {
+                                        // Each nested id is mapped against the text entry at the
+                                        // same index i as its outer value.
+                                        for (int k = 0; k < comp.GraphProps.text_box._f31a2_[i].Length; k++) {
+                                            long tmp2 = comp.GraphProps.text_box._f31a2_[i][k];
+                                            comp.GraphProps.text_box._f31a2_[i][k] = MapLinkedId(comp, comp.GraphProps.text_box._f35a7_[i], tmp2);
+                                        }
+                                    }
+                                } catch {
+                                }
+                            }
+                        } else if (comp._f34c1_ == FTObject.ObjectType._ec8_ && comp.GraphProps.text_box != null && comp.GraphProps.text_box.PartsListSettings != null) {
+                            try {
+                                if (comp.GraphProps.text_box.PartsListSettings._f2dc4_ != null && comp.GraphProps.text_box.PartsListSettings._f2dc3_ != null) {
+                                    List<long> new_ids = new List<long>();
+                                    foreach (long old_id in comp.GraphProps.text_box.PartsListSettings._f2dc3_) {
+                                        // Only positive ids that have an entry in circuit_mapping
+                                        // are kept. Example: old list {5, 0, 9}, where only 5 and
+                                        // 9 are mapped, gives two new ids.
+                                        if (old_id > 0 && circuit_mapping.ContainsKey(old_id)) {
+                                            new_ids.Add(circuit_mapping[old_id]);
+                                        }
+                                    }
+                                    // All or nothing: if one selected circuit could not be mapped,
+                                    // the count no longer matches _f2dc4_ and the selection is
+                                    // cleared to null instead of being kept in part.
+                                    if (new_ids.Count == comp.GraphProps.text_box.PartsListSettings._f2dc4_.Count) {
+                                        comp.GraphProps.text_box.PartsListSettings._f2dc3_ = new_ids;
+                                    } else {
+                                        comp.GraphProps.text_box.PartsListSettings._f2dc3_ = null;
+                                    }
+                                }
+                            } catch {
+                                comp.GraphProps.text_box.PartsListSettings._f2dc3_ = null;
+                            }
+                        } else if (comp._f34c1_ == FTObject.ObjectType.Table && comp.GraphProps.text_box != null) {
+                            if (comp.GraphProps.text_box.CableList != null) {
+                                RemapDisplayFileList(comp.GraphProps.text_box.CableList._f2df5_);
+                            }
+                            if (comp.GraphProps.text_box.ConnectionList != null) {
+                                RemapDisplayFileList(comp.GraphProps.text_box.ConnectionList._f2df6_);
+                            }
+                            if (comp.GraphProps.text_box._f35ae_ != null) {
+                                RemapDisplayFileList(comp.GraphProps.text_box._f35ae_._f2dba_);
+                            }
+                        } else if (comp._f34c1_ == FTObject.ObjectType._e160_ && comp._e160_ != null && comp._e160_.cables != null) {
+                            foreach (FTComponent._c1bc_._c1bd_ cable_ref in comp._e160_.cables) {
+                                // A negative _fd30_ holds the old id with its sign flipped, so the
+                                // lookup uses -_fd30_. The new id is used only when the mapped
+                                // component is a Cable. Example: -42 becomes the new ID of the
+                                // cable that was old id 42.
+                                if (cable_ref._fd30_ < 0 && comp_id_mapping.ContainsKey(-cable_ref._fd30_) && comp_id_mapping[-cable_ref._fd30_]._f34c1_ == FTObject.ObjectType.Cable) {
+                                    cable_ref._fd30_ = comp_id_mapping[-cable_ref._fd30_].ID;
+                                }
+                            }
+                        } else if (comp._f34c1_ == FTObject.ObjectType.TerminalStrip && comp.TerminalStrip != null && comp.TerminalStrip.terminals != null) {
+                            foreach (FTComponent._c1b7_._c1b8_ t_ref in comp.TerminalStrip.terminals) {
+                                // Same negated-id rule as for cables, but the mapped component
+                                // must be of type _e15a_.
+                                if (t_ref._fd30_ < 0 && comp_id_mapping.ContainsKey(-t_ref._fd30_) && comp_id_mapping[-t_ref._fd30_]._f34c1_ == FTObject.ObjectType._e15a_) {
+                                    t_ref._fd30_ = comp_id_mapping[-t_ref._fd30_].ID;
+                                }
+                            }
+                        }
+                    } catch {
+                    }
+                }
+            } catch {
+            }
+        }
+
+        /// <summary>
+        /// Same all-or-nothing remap as the parts list branch above. An empty id list is left
+        /// alone, and any exception clears the list to null.
+        /// </summary>
+        void RemapDisplayFileList(FTCircuit._c168_ display_file_list) {
+            try {
+                if (display_file_list._f2dc4_ != null && display_file_list._f2dc3_ != null && display_file_list._f2dc3_.Count > 0) {
+                    List<long> new_ids = new List<long>();
+                    foreach (long old_id in display_file_list._f2dc3_) {
+                        if (old_id > 0 && circuit_mapping.ContainsKey(old_id)) {
+                            new_ids.Add(circuit_mapping[old_id]);
+                        }
+                    }
+                    if (new_ids.Count == display_file_list._f2dc4_.Count) {
+                        display_file_list._f2dc3_ = new_ids;
+                    } else {
+                        display_file_list._f2dc3_ = null;
+                    }
+                }
+            } catch {
+                display_file_list._f2dc3_ = null;
+            }
+        }
+
+        public FTProject XMLReadProject(string filename, FTCircuit[] currently_opened_cts, Dictionary<string, FTCircuit> sym_lib_graphics) {
+            return XMLReadProject(filename, currently_opened_cts, sym_lib_graphics, null, false);
+        }
+
+        public FTProject XMLReadProject(string filename, FTCircuit[] currently_opened_cts) {
+            return XMLReadProject(filename, currently_opened_cts, null, null, false);
+        }
+
+
+        /// <summary>
+        /// Builds one tree node per folder and recurses into subfolders. Unreadable files or
+        /// folders are skipped, not reported. Returns null when cancelled or when the path does not
+        /// exist.
+        /// </summary>
+        public FTTreeNode XMLReadCircuitTree(string path, _c249_.SetProgressBarValueDelegate set_progress_val, int total_files, ref int count, BackgroundWorker worker) {
+            try {
+                if (worker != null && worker.CancellationPending)
+                    return null;
+                if (_f2aee_.IsCancellationRequested)
+                    return null;
+                if (!Directory.Exists(path)) {
+                    return null;
+                }
+                FTTreeNode new_node = new FTTreeNode(null);
+                new_node.text = Path.GetFileName(path);
+                try {
+                    string[] files = Directory.GetFiles(path);
+                    new_node.Circuits = new List<FTCircuit>(files.Length);
+                    foreach (string file in files) {
+                        // Cleared for each file so header values from the previous file do not
+                        // carry over.
+                        _f32ec_ = null;
+                        _f1cba_ = null;
+                        if (worker != null && worker.CancellationPending)
+                            return null;
+                        if (set_progress_val != null) {
+                            // Progress is reported on every tenth file. count is shared across the
+                            // recursion. Example: 20 files done out of 200 gives 10.
+                            if ((count++) % 10 == 0) {
+                                int per_cent = (total_files < 1 ? 0 : (count * 100 / total_files));
+                                set_progress_val(per_cent);
+                            }
+                        }
+
+                        FTCircuit[] circuits = null;
+                        string extension = Path.GetExtension(file).ToUpperInvariant();
+                        if (extension == ".CT") {
+                            //! circuit file
+                            circuits = new FTCircuit[1];
+                            circuits[0] = new FTCircuit(file, _f12fb_);
+                        } else if (extension == ".FDPRJ") {
+                            FTProject proj = XMLReadProject(file, null);
+                            if (proj != null) {
+                                circuits = proj._f428c_();
+                            }
+                        } else if (extension == ".CIRC" || extension == ".XML") {
+                            FTCircuit circ = _f48e2_(file, null);
+                            if (circ != null) {
+                                circuits = new FTCircuit[1] { circ };
+                            }
+                        }
+                        if (circuits != null) {
+                            foreach (FTCircuit c in circuits) {
+                                // A file named dirinfo, of any case and extension, only supplies
+                                // the folder label from its description. It is never added as a
+                                // circuit.
+                                if (string.Compare(Path.GetFileNameWithoutExtension(file), "dirinfo", true) == 0) {
+                                    if (c.description != null && c.description.Length > 0) {
+                                        new_node.text = c.description;
+                                    }
+                                } else {
+                                    c._f2e56_(1.0, false);
+                                    new_node._f4247_(c);
+                                }
+                            }
+                        }
+                    }
+                } catch {
+                }
+                try {
+                    string[] sub_directories = Directory.GetDirectories(path);
+                    new_node.TreeNodes = new FTTreeNodeList(sub_directories.Length);
+                    foreach (string sub_dir in sub_directories) {
+                        // count is passed by reference so progress keeps rising across subfolders.
+                        FTTreeNode sub_node = XMLReadCircuitTree(sub_dir, set_progress_val, total_files, ref count, worker);
+                        if (sub_node != null) {
+                            new_node.TreeNodes.Add(sub_node);
+                            sub_node.Parent = new_node;
+                        }
+                    }
+                } catch {
+                }
+                return new_node;
+            } catch {
+            }
+            return null;
+        }
+        #endregion -------------------
+
+        #region ------- XML CLIPBOARD ------
+        public bool XMLClipboardHasData() {
+            try {
+                return System.Windows.Forms.Clipboard.ContainsData(FTClipBoardDataFormat);
+            } catch {
+            }
+            return false;
+        }
+
+        public List<FTCircuit._c15b_<FTComponent>> XMLReadClipboardComponents(double new_basic_scale) {
+            if (!XMLClipboardHasData())
+                return null;
+
+            List<FTCircuit._c15b_<FTComponent>> circ_list = new List<FTCircuit._c15b_<FTComponent>>();
+
+            try {
+                string push = (string)System.Windows.Forms.Clipboard.GetData(FTClipBoardDataFormat);
+                // Shorter text cannot even hold the "<?xml" declaration.
+                if (push == null || push.Length < 5)
+                    return null;
+                // A new reader is created only for text that begins with an XML declaration.
+                // Otherwise the existing input is used.
+                if (push.StartsWith("<?xml", StringComparison.OrdinalIgnoreCase)) {
+                    StringReader stringReader = new StringReader(push);
+                    input = XmlReader.Create(stringReader);
+                }
+                try { // close the reader on exit
+                    // children of root are circuits (biggest object saved to clipboard is complete circuit)
+                    while (input.Read()) {
+                        if (input.NodeType == XmlNodeType.Element && _f4766_()) {
+                            while (input.Read()) {
+                                if (input.NodeType == XmlNodeType.Element) {
+                                    if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f45ce_) {
+                                        // The flag set here also changes how MapLinkedId matches
+                                        // ids during the import.
+                                        _f4763_ = true; // clipboard import
+                                        _f4758_ = _f47d5_(_f4582_, 0) == SharedResources._f332c_;
+                                        // <Component ... />
+                                        if (push.Contains(_f458d_)) {
+                                            while (input.Read()) {
+                                                // This format may hold several circuit elements, and
+                                                // each one is read into its own list entry.
+                                                if (input.Name == _f4614_) {
+                                                    FTCircuit circuit = _f48e2_(null, null);
+                                                    if (circuit == null)
+                                                        return null;
+                                                    circuit._f2e56_(new_basic_scale, false);
+                                                    circ_list.Add(new FTCircuit._c15b_<FTComponent>(circuit.Components));
+                                                    circuit.file_name = ""; // so close document doesn't ask to save this :- (
+                                                }
+                                            }
+                                        }
+                                    }
+                                    else {
+                                        _f2b80_();
+                                    }
+                                }
+                                else if (input.NodeType == XmlNodeType.EndElement)
+                                    break;
+                            }
+                        }
+                        else if (input.NodeType == XmlNodeType.EndElement)
+                            break;
+                    }
+                }
+                finally {
+                    // close reader
+                    input.Close();
+                    input = null;
+                }
+            }
+            catch {
+            }
+            // An empty result from this format falls back to the older layout, which reads a
+            // single circuit.
+            if (circ_list.Count > 0) {
+                return circ_list;
+            } else {
+                return XMLReadClipboardComponentsBeforeV62(new_basic_scale);
+            }
+        }
+
+        /// <summary>
+        /// Older clipboard layout: exactly one circuit is read per clipboard group. Returns an
+        /// empty list, not null, when nothing matched after the data was read.
+        /// </summary>
+        public List<FTCircuit._c15b_<FTComponent>> XMLReadClipboardComponentsBeforeV62(double new_basic_scale) {
+            if (!XMLClipboardHasData())
+                return null;
+            List<FTCircuit._c15b_<FTComponent>> circ_list = new List<FTCircuit._c15b_<FTComponent>>();
+            try {
+                string push = (string)System.Windows.Forms.Clipboard.GetData(FTClipBoardDataFormat);
+                if (push == null || push.Length < 5)
+                    return null;
+                if (push.StartsWith("<?xml", StringComparison.OrdinalIgnoreCase)) {
+                    StringReader stringReader = new StringReader(push);
+                    input = XmlReader.Create(stringReader);
+                }
+                try { // close the reader on exit
+                    // children of root are circuits (biggest object saved to clipboard is complete circuit)
+                    while (input.Read()) {
+                        if (input.NodeType == XmlNodeType.Element && _f4766_()) {
+                            while (input.Read()) {
+                                if (input.NodeType == XmlNodeType.Element) {
+                                    if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f45ce_) {
+                                        _f4763_ = true; // clipboard import
+                                        _f4758_ = _f47d5_(_f4582_, 0) == SharedResources._f332c_;
+                                        // <Component ... />
+                                        if (push.Contains(_f458d_)) {
+                                            FTCircuit circuit = _f48e2_(null, null);
+                                            if (circuit == null)
+                                                return null;
+                                            circuit._f2e56_(new_basic_scale, false);
+                                            circ_list.Add(new FTCircuit._c15b_<FTComponent>(circuit.Components));
+                                            circuit.file_name = ""; // so close document doesn't ask to save this :- (
+                                        }
+                                    }
+                                    else {
+                                        _f2b80_();
+                                    }
+                                }
+                                else if (input.NodeType == XmlNodeType.EndElement)
+                                    break;
+                            }
+                        }
+                        else if (input.NodeType == XmlNodeType.EndElement)
+                            break;
+                    }
+                }
+                finally {
+                    // close reader
+                    input.Close();
+                    input = null;
+                }
+            }
+            catch {
+            }
+            return circ_list;
+        }
+        #endregion ---------------------
+    }
+}

@@ -1,0 +1,682 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Drawing;
+
+namespace FTLib
+{
+    public partial class XMLInOut
+    {
+        /// <summary>
+        /// Writes one component as an XML element and, unless _f475a_ is set, its child content,
+        /// then recurses into the sub-components in _f388a_. Exactly one element is opened at the
+        /// start and closed at the very end, so every nested write in between must close what it
+        /// opens. Only this element's own attributes may be written before the first child element
+        /// starts.
+        /// </summary>
+        private void _f4942_(FTComponent component, Dictionary<FTComponent,string> supply_map, Dictionary<FTComponent,string> mod_map, Dictionary<FTComponent,string> flext_list_map, Dictionary<FTComponent, string> static_table_map, Dictionary<long, int> connector_index_map, bool save_selection_flag)
+        {
+            // The element name is chosen by object type, but the text_box test sits between the
+            // type tests. So types checked after it (_e15b_, _e161_, _e162_, _e163_, _e164_) get
+            // the text-box element whenever they carry a text box. Reordering these branches
+            // changes which element name such components get.
+            if(component._f34c1_ == FTObject.ObjectType._ec8_)
+            {
+            this._f47b1_(this._f4645_);
+            }
+
+            else if (component._f34c1_ == FTObject.ObjectType.Table)
+            {
+            this._f47b1_(this._f4646_);
+            }
+            else if (component._f34c1_ == FTObject.ObjectType._e15a_)
+            {
+            this._f47b1_(this._f464c_);
+            }
+            else if (component._f34c1_ == FTObject.ObjectType.TerminalStrip)
+            {
+                this._f47b1_(this._f4650_);
+            }
+            else if (component._f34c1_ == FTObject.ObjectType._e160_)
+            {
+                this._f47b1_(this._f4652_);
+            }
+            else if (component._f34c1_ == FTObject.ObjectType.Cable)
+            {
+                this._f47b1_(this._f45aa_);
+            }
+            else if (component.GraphProps.text_box != null)
+            {
+            this._f47b1_(this._f4573_);
+            }
+            else if (component._f34c1_ == FTObject.ObjectType._e15b_)
+            {
+            // The flag _f4647_ is written only for _e15b_ components whose _f38aa_ is set, and
+            // only as true. An absent attribute therefore means false.
+            this._f47b1_(component._f38a6_ ? this._f4575_ : this._f4574_);
+            if (component._f38aa_) this._f4784_(this._f4647_, true);
+            }
+            else if (component._f34c1_ == FTObject.ObjectType._e161_)
+            {
+            this._f47b1_(this._f464b_);
+            }
+            else if (component._f34c1_ == FTObject.ObjectType._e162_)
+            {
+            this._f47b1_(this._f4649_);
+            }
+            else if (component._f34c1_ == FTObject.ObjectType._e163_)
+            {
+            this._f47b1_(_f464a_);
+            }
+            else if (component._f34c1_ == FTObject.ObjectType._e164_)
+            {
+            this._f47b1_(this._f46f5_);
+            }
+            else this._f47b1_(this._f4570_);
+            // The ID is written with an "O" prefix, for example ID 42 becomes "O42". The same
+            // prefix is used below for every referenced object ID, so a reader must strip it the
+            // same way everywhere.
+            this._f47ae_(this._f45cf_, "O" + component.ID.ToString());
+            this._f4783_(this._f4543_, component.GraphProps.origin.X);
+            this._f4783_(this._f4544_, component.GraphProps.origin.Y);
+            this._f4783_(this._f4554_, component.GraphProps.extent.Width);
+            this._f4783_(this._f4555_, component.GraphProps.extent.Height);
+            // For a component whose _f38d7_ is a connector, visibility comes from _f3544_ instead
+            // of visible. In both cases the attribute is written only when the value is false, so
+            // its absence means visible.
+            if (component._f38d7_ != null && component._f38d7_ is FTConnector)
+            {
+                if (!component.GraphProps._f3544_) this._f4784_(this._f462f_, false);
+            }
+            else
+            {
+                if (!component.GraphProps.visible) this._f4784_(this._f462f_, false);
+            }
+            if (component.GraphProps._f3ff_) this._f4784_(this._f46f0_, true);
+            // Selection state is saved only when the caller asks for it, so normal saves do not
+            // store the selection.
+            if (save_selection_flag && component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected) this._f4784_(this._f4630_, true);
+            // Attributes that hold their default value (Symbols z-location, 0, an empty string,
+            // scale 1, rotation 0, transparent colour) are left out. The reader must apply the
+            // same defaults when an attribute is missing.
+            if (component.GraphProps._f355b_ != FTComponent.ComponentGraphics.ZLocation.Symbols) this._f4790_(this._f4699_, component.GraphProps._f355b_);
+            if (component.GraphProps._f355c_ != 0) this._f4787_(this._f46d3_, (int)component.GraphProps._f355c_);
+            if (component._f9c3_ > 0) this._f47a0_(this._f45b0_, component._f9c3_);
+            if (!string.IsNullOrEmpty(component._f1ca5_)) this._f47ae_(this._f45af_, component._f1ca5_);
+            // Terminals are stored by ID only, as an array built in list order. An empty list
+            // still writes an empty array, and only null writes nothing.
+            if(component._f395a_ != null)
+            {
+                long[] TermList = new long[component._f395a_.Count];
+                for(int i=0; i< TermList.Length; i++) TermList[i] = component._f395a_[i].ID;
+                this._f47a1_(this._f46e8_, TermList);
+            }
+            if(component.is_cross_reference_object)
+            {
+                // A cross-reference object always gets this attribute, written as an empty string
+                // when there is no value. Its presence alone marks the object.
+                if (!string.IsNullOrEmpty(component._f34ed_)) this._f47ae_(this._f46a0_, component._f34ed_);
+                else this._f47ae_(this._f46a0_, "");
+                if (component._f34ee_) this._f4784_(this._f46a1_, true);
+                if(component._f38a9_) this._f4784_(this._f46a2_, true);
+            }
+            // This attribute name is a literal, unlike the field-held names used elsewhere.
+            if(!string.IsNullOrEmpty(component._f34c0_))this._f47ae_("fs4-name", component._f34c0_);
+            if (!string.IsNullOrEmpty(component._f3406_.MoName)) this._f47ae_(this._f45d2_, component._f3406_.MoName);
+            if (!FTCompare._f3afe_(component.GraphProps._f247_, 1f)) this._f4783_(this._f4588_, component.GraphProps._f247_);
+            if (!FTCompare._f3afe_(component.GraphProps._f248_, 1f)) this._f4783_(this._f4589_, component.GraphProps._f248_);
+            if (!FTCompare._f3afe_(component.GraphProps.rotation, 0f)) this._f4783_(this._f4564_, component.GraphProps.rotation);
+            if(component._f38a6_)
+            {
+                if (!FTCompare._f3afe_(component.GraphProps._f3540_, 1f)) this._f4783_(this._f474e_, component.GraphProps._f3540_);
+                if (!FTCompare._f3afe_(component.GraphProps._f3541_, 1f)) this._f4783_(this._f474f_, component.GraphProps._f3541_);
+            }
+            if(component._f3891_ != null)this._f47a0_(this._f45b2_, component._f3891_.ID);
+            if (!FTCompare._f3f6d_(component.GraphProps.color, System.Drawing.Color.Transparent)) this._f4789_(this._f4548_, component.GraphProps.color);
+            // A plain _e15b_ component (with _f38a6_ false) skips supply, module and text-box
+            // data. Any other kind of component gets them.
+            if (component._f34c1_ != FTObject.ObjectType._e15b_ || component._f38a6_)
+            {
+                // The maps are optional. A null map, a missing key or an empty value all write
+                // nothing.
+                if (supply_map != null && supply_map.ContainsKey(component))
+                {
+                    string supply = supply_map[component];
+                    if (!string.IsNullOrEmpty(supply)) this._f47ae_(this._f458e_, supply);
+                }
+                if (mod_map != null && mod_map.ContainsKey(component))
+                {
+                    string moName = mod_map[component];
+                    if (!string.IsNullOrEmpty(moName)) this._f47ae_(this._f46ef_, moName);
+                }
+                if (component.GraphProps.text_box != null)
+                {
+                    // Line data (_f31a1_, _f2f81_, _f31a2_) is written only when _f35b6_ is set.
+                    // _f2f81_ is joined with "\n", so a line that itself contains "\n" splits into
+                    // two lines when read back.
+                    if(component.GraphProps.text_box._f35b6_)
+                    {
+                        this._f4784_(this._f4620_, component.GraphProps.text_box._f35b6_);
+                        if (component.GraphProps.text_box._f31a1_ != null && component.GraphProps.text_box._f31a1_.Length != 0) this._f47a1_(this._f4590_, component.GraphProps.text_box._f31a1_);
+                        if (component.GraphProps.text_box._f2f81_ != null && component.GraphProps.text_box._f2f81_.Length != 0) this._f47ae_(this._f45e0_, string.Join("\n", component.GraphProps.text_box._f2f81_));
+                        if (component.GraphProps.text_box._f31a2_ != null && component.GraphProps.text_box._f31a2_.Length != 0) this._f47a2_(this._f4738_, component.GraphProps.text_box._f31a2_);
+                    }
+                    // This is written unconditionally, even when the text box flag _f35b6_ is not
+                    // set.
+                    this._f4944_(component.GraphProps.text_box._f2d28_);
+                    if (!component.GraphProps.text_box._f359d_) this._f4784_(this._f4689_, component.GraphProps.text_box._f359d_);
+                    if (component.GraphProps.text_box._f359e_) this._f4784_(this._f468a_, component.GraphProps.text_box._f359e_);
+                    if (component._f388d_ > 0) this._f47a0_(this._f4705_, component._f388d_);
+                }
+                
+                if (this._f475a_ && component._f34c0_ != null && component._f34c0_.Length > 0)this._f47ae_(this._f46a6_, component._f34c0_);
+            }
+            this._f4787_(this._f462d_, component.GraphProps.layer);
+            // When _f475a_ is set, only the attributes above are written: no tables,
+            // identification, connectors or sub-components.
+            if (!this._f475a_)
+            {
+                // This reuses the _f4645_ name as an attribute. It is written only when false.
+                if (!component._f1247_) this._f4784_(this._f4645_, component._f1247_);
+                if (component._f34c1_ == FTObject.ObjectType._e159_)
+                {
+                    if(component.GraphProps._f226d_ != 0)this._f478c_(_f4550_, component.GraphProps._f226d_);
+                }
+                else if (component._f34c1_ == FTObject.ObjectType._ec8_)
+                {
+                    if(component.GraphProps.text_box != null && component.GraphProps.text_box.PartsListSettings != null)
+                        this._f4934_(component.GraphProps.text_box.PartsListSettings, _f4641_);
+                }
+                else if (component._f34c1_ == FTObject.ObjectType.Table)
+                {
+                    if(component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.TerminalAssignmentDiagram && component.GraphProps.text_box.TerminalAssignmentDiagram != null)
+                        this._f493a_(component.GraphProps.text_box.TerminalAssignmentDiagram, this._f4642_);
+                    if(component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.CableMap && component.GraphProps.text_box.CableMap != null)
+                        this._f493b_(component.GraphProps.text_box.CableMap, this._f4657_);
+                    if (component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.CableList && component.GraphProps.text_box.CableList != null)
+                        this._f493c_(component.GraphProps.text_box.CableList, this._f4658_);
+                    if (component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType._e188_ && component.GraphProps.text_box.ConnectionList != null)
+                        this._f493e_(component.GraphProps.text_box.ConnectionList, this._f4659_);
+                    if (component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType._e187_ && component.GraphProps.text_box.ConnectionList != null)
+                        this._f493e_(component.GraphProps.text_box.ConnectionList, this._f465a_);
+                    if (component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.SwitchingElementsTable && component.GraphProps.text_box.SwitchingElementsTable != null)
+                        this._f493f_(component.GraphProps.text_box.SwitchingElementsTable, this._f4643_);
+                    // flext_list_map and static_table_map are dereferenced here without a null
+                    // check. This branch therefore needs both maps whenever a table carries that
+                    // kind of data.
+                    if (component.GraphProps.text_box != null && component.GraphProps.text_box._f35b9_ && component.GraphProps.text_box._f35ae_ != null && flext_list_map.ContainsKey(component))
+                        this._f4940_(component.GraphProps.text_box._f35ae_, flext_list_map[component], this._f4701_);
+                    if (component.GraphProps.text_box != null && component.GraphProps.text_box._f35ba_ && component.GraphProps.text_box._f35ad_ != null && static_table_map.ContainsKey(component))
+                        this._f4941_(component.GraphProps.text_box._f35ad_, static_table_map[component], this._f4708_);
+                }
+
+                // Written as a child element only when at least one flag differs from its default:
+                // _f1582_ true, _f3844_ false or _f1584_ false.
+                if (component._f3406_ != null)
+                {
+                    if (component._f3406_._f1582_ || !component._f3406_._f3844_ || !component._f3406_._f1584_)
+                    {
+                        this._f47b1_(this._f4667_);
+                        if (component._f3406_._f1582_) this._f4784_(this._f45ee_, component._f3406_._f1582_);
+                        if (!component._f3406_._f3844_) this._f4784_(this._f4686_, component._f3406_._f3844_);
+                        if (!component._f3406_._f1584_) this._f4784_(this._f4685_, component._f3406_._f1584_);
+                        this.output.WriteEndElement();
+                    }
+                }
+                // This line reads _f3406_ without the null check used above, and the same happens
+                // earlier at MoName. A null _f3406_ therefore throws here.
+                if (component._f3406_.Parameter != null)
+                {
+                    foreach (FTKB._c1e1_._c210_ p in component._f3406_.Parameter.Values) this._f492e_(p);
+                }
+                // The original text (_f35a4_) is stored only when it differs from the current text
+                // lines, to avoid storing duplicate text.
+                if (component.GraphProps.text_box != null && component.GraphProps.text_box._f35a4_ != null && !FTCompare._f3f5f_(component.GraphProps.text_box._f2f81_, component.GraphProps.text_box._f35a4_))
+                {
+                    this._f47b1_(this._f4569_);
+                    this._f47b0_(this._f4568_, component.GraphProps.text_box._f35a4_);
+                    this.output.WriteEndElement();
+                }
+                if (component.GraphProps.text_box != null && component.GraphProps.text_box._f2276_ != null)
+                {
+                    this._f47b1_(this._f4691_);
+                    this._f47ae_(this._f45cf_, component.GraphProps.text_box._f2276_);
+                    this.output.WriteEndElement();
+                }
+                // These component types always get an identification element, even when every
+                // field is empty. This keeps one present for the type-specific data that follows.
+                if (component.designation != null || component.DKI.sym_name != null || component.DKI.domain != null || component.DKI.part_nr != null || component.DKI.description != null || component.DKI._f3913_ > 0 || component._f34c1_ == FTObject.ObjectType._e161_ || component._f34c1_ == FTObject.ObjectType._e15a_ || component._f34c1_ == FTObject.ObjectType.TerminalStrip || component._f34c1_ == FTObject.ObjectType.Cable || component._f34c1_ == FTObject.ObjectType._e160_)
+                {
+                    this._f47b1_(this._f45fa_);
+                    if (!string.IsNullOrEmpty(component.DKI.sym_name))
+                    {
+                        this.output.WriteStartElement(_f45fd_);
+                        this.output.WriteAttributeString(this._f45e0_, component.DKI.sym_name);
+                        this.output.WriteEndElement();
+                    }
+                    if (!string.IsNullOrEmpty(component.DKI.domain))
+                    {
+                        this.output.WriteStartElement(_f45f3_);
+                        this.output.WriteAttributeString(this._f45e0_, component.DKI.domain);
+                        this.output.WriteEndElement();
+                    }
+                    if (!string.IsNullOrEmpty(component.DKI.part_nr))
+                    {
+                        this.output.WriteStartElement(_f45fc_);
+                        this.output.WriteAttributeString(this._f45e0_, component.DKI.part_nr);
+                        this.output.WriteEndElement();
+                    }
+                    // Unlike its siblings, this value is written when it is not null, so an empty
+                    // string is still saved.
+                    if (component.DKI._f1c1c_ != null)
+                    {
+                        this.output.WriteStartElement(_f45ab_);
+                        this.output.WriteAttributeString(this._f45e0_, component.DKI._f1c1c_);
+                        this.output.WriteEndElement();
+                    }
+                    if (component.designation != null)
+                    {
+                        this.output.WriteStartElement(_f45fe_);
+                        this.output.WriteAttributeString(this._f45e0_, component.designation);
+                        if (component._f3423_ != null)
+                            this.output.WriteAttributeString(this._f45d3_, "O" + component._f3423_.ID.ToString());
+                        if (component._f340c_._f38da_ != null)
+                        {
+                            if (component._f340c_._f38df_)
+                                this._f4784_(this._f4603_, true);
+                            if (!component._f340c_._f319f_)
+                                this._f4784_(this._f4602_, false);
+                            // Each of these parts is written as an empty string when it has no
+                            // value. That way "present but empty" stays distinct from "not
+                            // written", which is decided by the _f38dc_, _f38de_ and _f38dd_
+                            // flags.
+                            if (!component._f340c_._f38dc_)
+                            {
+                                if (!string.IsNullOrEmpty(component._f340c_._f125e_))
+                                    this.output.WriteAttributeString(_f4604_, component._f340c_._f125e_);
+                                else
+                                    this.output.WriteAttributeString(_f4604_, "");
+                            }
+                            if (!component._f340c_._f38de_)
+                            {
+                                if (!string.IsNullOrEmpty(component._f340c_._f1260_))
+                                    this.output.WriteAttributeString(_f4605_, component._f340c_._f1260_);
+                                else
+                                    this.output.WriteAttributeString(_f4605_, "");
+                            }
+                            if (component._f340c_._f38da_ != null)
+                                this.output.WriteAttributeString(_f4606_, component._f340c_._f38da_);
+                            // Here "\0" marks "unset", so only other values are written. A null
+                            // value would pass this test and reach WriteAttributeString.
+                            if (component._f340c_._f38d9_ != "\0")
+                                this.output.WriteAttributeString(_f4609_, component._f340c_._f38d9_);
+                            if (component._f340c_._f38db_ != "\0")
+                                this.output.WriteAttributeString(_f460a_, component._f340c_._f38db_);
+                            if (!component._f340c_._f38dd_)
+                            {
+                                if (!string.IsNullOrEmpty(component._f340c_._f125f_))
+                                    this.output.WriteAttributeString(_f4607_, component._f340c_._f125f_);
+                                else
+                                    this.output.WriteAttributeString(_f4607_, "");
+                            }
+                            if(component._f340c_.designating_system != FTComponent.DesignatingSystem._e19e_)
+                            {
+                                this._f47ac_(_f4608_, component._f340c_.designating_system);
+                            }
+                            if(component._f340c_._f14a5_ > 0)this._f47a0_(_f45ad_, component._f340c_._f14a5_);
+                            if (!string.IsNullOrEmpty(component._f340c_._f1ca4_)) this._f47ae_(this._f45ac_, component._f340c_._f1ca4_);
+                        }
+                        this.output.WriteEndElement();
+                    }
+                    if (!string.IsNullOrEmpty(component.DKI.description))
+                    {
+                        // Saving can rewrite the description on the component itself when _f329b_
+                        // is set. This save changes the model and does not only read it.
+                        if (SharedResources._f329b_)
+                            component.DKI.description = SharedResources._f337b_(component.DKI.description, SharedResources.language_program);
+                        this.output.WriteStartElement(_f4612_);
+                        this.output.WriteAttributeString(this._f45e0_, component.DKI.description);
+                        this.output.WriteEndElement();
+                    }
+                    // The DKI object is enumerated for its attributes. They are written inside the
+                    // identification element, after the fixed fields.
+                    foreach (FTComponent.ComponentAttribute user_attrib in component.DKI)
+                    {
+                        this._f4930_(user_attrib, save_selection_flag);
+                    }
+                    this.output.WriteEndElement();
+                }
+                if (component._f394c_ != null)
+                {
+                    this._f47b1_(this._f460b_);
+                    if (component._f394c_._f526_ != null)
+                    {
+                        this.output.WriteStartElement(_f4576_);
+                        this._f47ae_(this._f45e0_, component._f394c_._f526_);
+                        this.output.WriteEndElement();
+                    }
+                    if (component._f394c_._f3878_)
+                    {
+                        this.output.WriteStartElement(_f460c_);
+                        this._f4784_(this._f45e0_, component._f394c_._f3878_);
+                        this.output.WriteEndElement();
+                    }
+                    if (component._f394c_._f3876_)
+                    {
+                        this.output.WriteStartElement(_f460d_);
+                        this._f4784_(this._f45e0_, component._f394c_._f3876_);
+                        this.output.WriteEndElement();
+                    }
+                    if (component._f394c_._f3877_)
+                    {
+                        this.output.WriteStartElement(_f4750_);
+                        this._f4784_(this._f45e0_, component._f394c_._f3877_);
+                        this.output.WriteEndElement();
+                    }
+                    if (component._f394c_._f387b_ != null && component._f394c_._f387b_.Count > 0)
+                    {
+                        this.output.WriteStartElement(_f4744_);
+                        this._f48b6_(component._f394c_._f387b_);
+                        this.output.WriteEndElement();
+                    }
+                    this.output.WriteEndElement();
+                }
+                // The measuring block is written only when its kind has a mapped name. A kind with
+                // no mapping drops the whole block, parameters included.
+                if (component._e164_ != null && component._e164_.param != null && FTComponent._c1bf_.MeasuringStringMapping.ContainsKey(component._e164_._f3944_))
+                {
+                    this._f47b1_(this._f46f6_);
+                    this._f4784_(this._f454c_, component._e164_._f3942_);
+                    this._f4784_(this._f46f7_, component._e164_.ShowUnit);
+                    this._f4784_(this._f46f8_, component._e164_._f3943_);
+                    if (!component._e164_._f3948_)
+                    {
+                        this._f4784_(this._f4712_, component._e164_._f3948_);
+                        if (component._e164_._f3947_) this._f4784_(this._f4713_, component._e164_._f3947_);
+                    }
+                    this.output.WriteStartElement(_f4576_);
+                    this._f47ae_(this._f45e0_, FTComponent._c1bf_.MeasuringStringMapping[component._e164_._f3944_]);
+                    this.output.WriteEndElement();
+                    this.output.WriteStartElement(_f46f9_);
+                    // The value is written through a unit conversion, together with the unit
+                    // (_f394b_) needed to read it back.
+                    FTKB._c1e1_._c1ec_._c1ee_ unitValue = new FTKB._c1e1_._c1ec_._c1ee_("s");
+                    this._f4783_(this._f45e0_, unitValue.GetUnitValue(component._e164_._f394a_, FTConvert._f3f97_(component._e164_._f394b_)));
+                    this._f479c_(_f4685_, component._e164_._f394b_);
+                    this.output.WriteEndElement();
+                    // Connector references are written as con1, con2 and so on, indexed by
+                    // position in _f393d_ starting at 1, so skipped entries leave gaps. A value
+                    // looks like "O<component ID>.<connector _f2d74_>", for example "O12.3".
+                    if (component._e164_._f393f_ > 0)
+                    {
+                        this.output.WriteStartElement(_f45d4_);
+                        // Any exception in the lookup is swallowed so that the end tag below still
+                        // closes the element and the XML stays balanced.
+                        try
+                        {
+                            for (int i = 0; i < component._e164_._f393d_.Length; i++)
+                            {
+                                long fid = component._e164_._f393d_[i];
+                                if(fid > 0)
+                                {
+                                    // A reference is written only if the connector ID is in
+                                    // connector_index_map and is also found on a component in
+                                    // supply_map. A null supply_map is thrown and then swallowed
+                                    // by the empty catch, which leaves this element with no
+                                    // references.
+                                    foreach(long keyid in connector_index_map.Keys)
+                                    {
+                                        if(fid == keyid)
+                                        {
+                                            FTConnector con_test= null;
+                                            foreach (FTComponent name in supply_map.Keys)
+                                            {
+                                                foreach(FTConnector t in name.GetAllConnectors())
+                                                {
+                                                    if(t.ID == fid)
+                                                    {
+                                                        con_test = t;
+                                                        break;
+                                                    }
+                                                }
+                                                if (con_test != null) break;
+                                            }
+                                            if (con_test != null)
+                                            {
+                                                this._f47ae_("con" + (i + 1).ToString(), "O" + con_test.component.ID.ToString() + "." + con_test._f2d74_);
+                                            }
+                                            break;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        catch { }
+                        this.output.WriteEndElement();
+                    }
+                    this._f492e_(component._e164_.param);
+                    this.output.WriteEndElement();
+                }
+                if (component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null)
+                {
+                    this._f47b1_(this._f464f_);
+                    if (component._e15a_._f2858_)
+                    {
+                        this.output.WriteStartElement(_f46cd_);
+                        this._f4784_(this._f45e0_, component._e15a_._f2858_);
+                        this.output.WriteEndElement();
+                    }
+                    if (!component._e15a_._f1251_)
+                    {
+                        this.output.WriteStartElement(_f46cf_);
+                        this._f4784_(this._f45e0_, component._e15a_._f1251_);
+                        this.output.WriteEndElement();
+                    }
+                    if (component._e15a_._f38fd_)
+                    {
+                        this.output.WriteStartElement(_f4726_);
+                        this._f4784_(this._f45e0_, component._e15a_._f38fd_);
+                        this.output.WriteEndElement();
+                    }
+                    if (!string.IsNullOrEmpty(component._e15a_.designation))
+                    {
+                        this.output.WriteStartElement(_f4612_);
+                        this.output.WriteAttributeString(this._f45e0_, component._e15a_.designation);
+                        this.output.WriteEndElement();
+                    }
+                    if (component._e15a_._f3431_._f10db_ > 0)
+                    {
+                        this.output.WriteStartElement(_f46c9_);
+                        this.output.WriteAttributeString(this._f45d4_, component._e15a_._f3431_._f342d_);
+                        this.output.WriteEndElement();
+                    }
+                    if (component._e15a_._f3432_._f10db_ > 0)
+                    {
+                        this.output.WriteStartElement(_f46ca_);
+                        this.output.WriteAttributeString(this._f45d4_, component._e15a_._f3432_._f342d_);
+                        this.output.WriteEndElement();
+                    }
+                    if (!string.IsNullOrEmpty(component._e15a_._f1050_))
+                    {
+                        this.output.WriteStartElement(_f4650_);
+                        this.output.WriteAttributeString(this._f45e0_, component._e15a_._f1050_);
+                        this.output.WriteEndElement();
+                    }
+                    // Level 1 is the default and is not written.
+                    if (component._e15a_.level != 1)
+                    {
+                        this.output.WriteStartElement(_f4581_);
+                        this._f4787_(this._f45e0_, component._e15a_.level);
+                        this.output.WriteEndElement();
+                    }
+                    this.output.WriteEndElement();
+                }
+                if (component._f34c1_ == FTObject.ObjectType.TerminalStrip && component.TerminalStrip != null)
+                {
+                    this._f47b1_(this._f4651_);
+                    if (component.TerminalStrip.terminals != null)
+                    {
+                        foreach (FTComponent._c1b7_._c1b8_ t in component.TerminalStrip.terminals)
+                        {
+                            this.output.WriteStartElement(_f464c_);
+                            if (!string.IsNullOrEmpty(t._fd3e_))
+                            {
+                                this._f47ae_(_f45e0_, t._fd3e_);
+                            }
+                            if (t._fd30_ > 0) this._f47ae_(_f464d_, "O" + t._fd30_.ToString());
+                            if (!string.IsNullOrEmpty(t._f38ff_))
+                            {
+                                this._f47ae_(this._f4612_, t._f38ff_);
+                            }
+                            this.output.WriteEndElement();
+                        }
+                    }
+                    this.output.WriteEndElement();
+                }
+                if (component._f34c1_ == FTObject.ObjectType._e160_ && component._e160_ != null)
+                {
+                    this._f47b1_(this._f4653_);
+                    if(component._e160_._f2450_ > 1)this._f4787_(_f465c_, component._e160_._f2450_);
+                    if (component._e160_.cables != null)
+                    {
+                        foreach (FTComponent._c1bc_._c1bd_ c in component._e160_.cables)
+                        {
+                            // Cables with a non-positive reference are skipped, so the inner test
+                            // on the next lines is always true.
+                            if (c._fd30_ > 0)
+                            {
+                                this.output.WriteStartElement(_f45aa_);
+                                if (!string.IsNullOrEmpty(c._fd3e_))
+                                {
+                                    this._f47ae_(_f45e0_, c._fd3e_);
+                                }
+                                if (c._fd30_ > 0) this._f47ae_(_f4654_, "O" + c._fd30_.ToString());
+                                this.output.WriteEndElement();
+                            }
+                        }
+                    }
+                    this.output.WriteEndElement();
+                }
+                if (component._f34c1_ == FTObject.ObjectType.Cable && component.Cable != null)
+                {
+                    this._f47b1_(this._f4655_);
+                    if(!component.Cable._f390b_)this._f4784_(this._f46d2_, component.Cable._f390b_);
+                    if (!string.IsNullOrEmpty(component.Cable._f390c_))
+                    {
+                        this.output.WriteStartElement(_f4652_);
+                        this.output.WriteAttributeString(_f45e0_, component.Cable._f390c_);
+                        this.output.WriteEndElement();
+                    }
+                    if (component.Cable.wires != null)
+                    {
+                        foreach(FTComponent._c1ba_._c1bb_ w in component.Cable.wires)
+                        {
+                            // Each wire gets an element even when its reference is 0 or less, so
+                            // the position of each wire in the list is kept.
+                            this.output.WriteStartElement(_f465b_);
+                            if (w._f196b_ > 0) this._f47ae_(_f465d_, "O" + w._f196b_.ToString());
+                            this.output.WriteEndElement();
+                        }
+                    }
+                    this.output.WriteEndElement();
+                }
+                if (component._f34c1_ == FTObject.ObjectType._e163_ && component.GraphProps._e163_ != null)
+                {
+                    this._f47b1_(_f4656_);
+                    // Colour is always written for this type, unlike the component colour above,
+                    // which is left out when transparent.
+                    this._f4789_(_f4548_, component.GraphProps._e163_.color);
+                    if(!FTCompare._f3f6e_(component.GraphProps._e163_._f2dd5_))this._f4789_(_f4556_, component.GraphProps._e163_._f2dd5_);
+                    this._f4783_(this._f455f_, component.GraphProps._e163_.start);
+                    this._f4783_(this._f4560_, component.GraphProps._e163_.end);
+                    this._f4783_(this._f454a_, component.GraphProps._e163_._f2dd6_);
+                    this._f4783_(this._f4549_, component.GraphProps._e163_._f2ddb_);
+                    if (component.GraphProps._e163_._f2ddd_) this._f4784_(this._f46fd_, component.GraphProps._e163_._f2ddd_);
+                    if (component.GraphProps._e163_._f2dd8_) this._f4784_(this._f468b_, component.GraphProps._e163_._f2dd8_);
+                    if (component.GraphProps._e163_._f161_) this._f4784_(this._f454b_, component.GraphProps._e163_._f161_);
+                    if (component.GraphProps._e163_._f2dde_) this._f4784_(this._f454c_, component.GraphProps._e163_._f2dde_);
+                    if (!component.GraphProps._e163_._f13d4_) this._f4784_(this._f454d_, component.GraphProps._e163_._f13d4_);
+                    if (!component.GraphProps._e163_._f2ddf_) this._f4784_(this._f454e_, component.GraphProps._e163_._f2ddf_);
+                    if (!string.IsNullOrEmpty(component.GraphProps._e163_._f2dd9_)) this._f47ae_(_f4614_, component.GraphProps._e163_._f2dd9_);
+                    if(component.GraphProps._e163_.components != null && component.GraphProps._e163_.components.Count > 0)
+                    {
+                        foreach(FTCircuit._c169_._c16a_ i in component.GraphProps._e163_.components)
+                        {
+                            this._f47b1_(_f4570_);
+                            this._f47ae_(_f45e0_, i._f103f_);
+                            this._f47ae_(_f45d2_, "O" + i._f23d_.ToString());
+                            if (i.entries != null)
+                            {
+                                foreach(FTCircuit._c169_._c16a_._c16b_ c in i.entries)
+                                {
+                                    // Entries that are null or have no name are skipped. The
+                                    // defaults left out here are black, active, default thickness
+                                    // and the standard line style.
+                                    if(c != null && !string.IsNullOrEmpty(c._f529_))
+                                    {
+                                        this._f47b1_(_f45db_);
+                                        this._f47ae_(_f45cf_, c._f529_);
+                                        if (!FTCompare._f3f6d_(c.color, Color.Black)) this._f4789_(_f4548_, c.color);
+                                        if(!c.active)this._f4784_(_f462f_, c.active);
+                                        if(!FTCompare._f3f6b_(c.thickness))this._f4783_(_f4547_, c.thickness);
+                                        if(c.style != LineStyle.STY_STDLINE) this._f478a_(_f4550_, c.style);
+                                        this.output.WriteEndElement();
+                                    }
+                                }
+                            }
+                            this.output.WriteEndElement();
+                        }
+                    }
+                    
+                    this.output.WriteEndElement();
+                }
+                if (component.UserAttributes != null)
+                {
+                    this._f47b1_(this._f45fb_);
+                    foreach (FTComponent.ComponentAttribute user_attrib in component.UserAttributes)
+                    {
+                        this._f4930_(user_attrib, save_selection_flag);
+                    }
+                    this.output.WriteEndElement();
+                }
+                if (component.event_handlers != null && component.event_handlers.Count > 0)
+                {
+                    this._f47b1_(this._f4669_);
+                    foreach (FTComponent._c1b1_ e in component.event_handlers) this._f492f_(e);
+                    this.output.WriteEndElement();
+                }
+                // Notes are written as one CDATA block with one line per item, each ending in a
+                // newline including the last.
+                if (component.GraphProps._f353d_ != null && component.GraphProps._f353d_.Count > 0)
+                {
+                    this._f47b1_(this._f467b_);
+                    System.Text.StringBuilder lines = new System.Text.StringBuilder();
+                    foreach (string item in component.GraphProps._f353d_)
+                    {
+                        lines.AppendLine(item);
+                    }
+                    this.output.WriteCData(lines.ToString());
+                    this.output.WriteEndElement();
+                }
+                // A copy of the name map is passed to each connector write, so changes made during
+                // writing do not reach the component's own map.
+                Dictionary<string, FTConnector> connectors_by_name = new Dictionary<string, FTConnector>(component._f3960_);
+                foreach (FTConnector connector in component.GetAllConnectors())
+                {
+                    // Only connectors listed in connector_index_map are written. Their stored
+                    // index comes from that map, so the caller decides which connectors are saved
+                    // and how they are numbered.
+                    if(connector_index_map.ContainsKey(connector.ID))this._f492a_(connector,connector_index_map[connector.ID], connectors_by_name, save_selection_flag);
+                }
+                if (component._f388a_ != null && component._f388a_.Count > 0)
+                {
+                    // Sub-components are written as nested elements, inside this component's
+                    // element, with the same maps and flags.
+                    foreach (FTComponent shComponent in component._f388a_) this._f4942_(shComponent, supply_map, mod_map, flext_list_map,static_table_map, connector_index_map, save_selection_flag);
+                }
+            }
+            // Closes the element opened by the type switch at the top. This runs in both the full
+            // and the _f475a_-limited case.
+            this.output.WriteEndElement();
+        }
+    }
+}

@@ -1,0 +1,1116 @@
+using System;
+using System.Linq;
+
+using FTInterfaces;
+using FTInterfaces.V2.Symbols;
+
+namespace FTLib
+{
+    public partial class XMLInOut
+    {
+        private bool WriteCompGraphicAlignH(string internal_name, FTComponent.ComponentGraphics.FTAlignH value)
+        {
+            try
+            {
+                if (value == FTComponent.ComponentGraphics.FTAlignH.Left)
+                {
+                    output.WriteAttributeString(internal_name, ALIGN_HL);
+                }
+                else if (value == FTComponent.ComponentGraphics.FTAlignH.Center)
+                {
+                    output.WriteAttributeString(internal_name, ALIGN_HC);
+                }
+                else if (value == FTComponent.ComponentGraphics.FTAlignH.Right)
+                {
+                    output.WriteAttributeString(internal_name, ALIGN_HR);
+                }
+            }
+            catch { return false; }
+            return true;
+        }
+        private bool WriteCompGraphicAlignV(string internal_name, FTComponent.ComponentGraphics.FTAlignV value)
+        {
+            try
+            {
+                if (value == FTComponent.ComponentGraphics.FTAlignV.Top)
+                {
+                    output.WriteAttributeString(internal_name, ALIGN_VT);
+                }
+                else if (value == FTComponent.ComponentGraphics.FTAlignV.Center)
+                {
+                    // Vertical centre is written with the horizontal centre constant, so both axes
+                    // share one string for "centre".
+                    output.WriteAttributeString(internal_name, ALIGN_HC);
+                }
+                else if (value == FTComponent.ComponentGraphics.FTAlignV.Baseline)
+                {
+                    output.WriteAttributeString(internal_name, ALIGN_VB);
+                }
+                else if (value == FTComponent.ComponentGraphics.FTAlignV.Bottom)
+                {
+                    // Bottom is written as ALIGN_VL and Baseline as ALIGN_VB. Any value not listed
+                    // writes nothing and still returns true.
+                    output.WriteAttributeString(internal_name, ALIGN_VL);
+                }
+            }
+            catch { return false; }
+            return true;
+        }
+
+        /// <summary>
+        /// Maps a library kind to its file string, and returns null for any kind not listed, NA
+        /// among them. Electric and ElectricSinglePole both map to P_STR4, so CompLibStringToEnum
+        /// reads either back as Electric.
+        /// </summary>
+        public static string CompLibTextToString(FTObject.ComponentLibraryIdent value)
+        {
+            try
+            {
+                if (value == FTObject.ComponentLibraryIdent.Pneumatic)
+                {
+                    return P_STR1;
+                }
+                else if (value == FTObject.ComponentLibraryIdent.Hydraulic)
+                {
+                    return P_STR2;
+                }
+                else if (value == FTObject.ComponentLibraryIdent.Electric)
+                {
+                    return P_STR4;
+                }
+                else if (value == FTObject.ComponentLibraryIdent.ElectricSinglePole)
+                {
+                    return P_STR4;
+                }
+                else if (value == FTObject.ComponentLibraryIdent.ElectricLabel)
+                {
+                    return P_STR5;
+                }
+                else if (value == FTObject.ComponentLibraryIdent.PropElectricLabel)
+                {
+                    return P_STR6;
+                }
+                else if (value == FTObject.ComponentLibraryIdent.Digital)
+                {
+                    return P_STR7;
+                }
+                else if (value == FTObject.ComponentLibraryIdent.Grafcet)
+                {
+                    return P_STR8;
+                }
+                else if (value == FTObject.ComponentLibraryIdent.Mechanical)
+                {
+                    return P_STR9;
+                }
+                else if (value == FTObject.ComponentLibraryIdent.MechanicalLabel)
+                {
+                    return P_STR10;
+                }
+                else if (value == FTObject.ComponentLibraryIdent.Rotational)
+                {
+                    return STR_ROTATIONAL;
+                }
+                else if (value == FTObject.ComponentLibraryIdent.RotationalLabel)
+                {
+                    return STR_ROTATIONAL_LABEL;
+                }
+                else if (value == FTObject.ComponentLibraryIdent.ContactConnection)
+                {
+                    return STR_CONTACT_CONNECTION;
+                }
+                else if (value == FTObject.ComponentLibraryIdent.Mechanical1d)
+                {
+                    return STR_MECHANICAL1D;
+                }
+            }
+            catch { }
+            return null;
+        }
+        /// <summary>
+        /// Returns false without writing when the kind has no string, so the attribute is simply
+        /// left out.
+        /// </summary>
+        private bool WriteCompLibType(string internal_name, FTObject.ComponentLibraryIdent value)
+        {
+            try
+            {
+                string str = CompLibTextToString(value);
+                if (!string.IsNullOrEmpty(str))
+                {
+                    output.WriteAttributeString(internal_name, str);
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            catch { return false; }
+            return true;
+        }
+        private bool WriteLineEndCap(string internal_name, LineEndCap value)
+        {
+            try
+            {
+                if (value == LineEndCap.CAP_NONE)
+                {
+                    output.WriteAttributeString(internal_name, LE_NONE);
+                }
+                else if (value == LineEndCap.CAP_ARROW1)
+                {
+                    output.WriteAttributeString(internal_name, LE_CAP_ARROW1);
+                }
+                else if (value == LineEndCap.CAP_ARROW2)
+                {
+                    output.WriteAttributeString(internal_name, LE_CAP_ARROW2);
+                }
+                else if (value == LineEndCap.CAP_ARROW3)
+                {
+                    output.WriteAttributeString(internal_name, LE_CAP_ARROW3);
+                }
+                else if (value == LineEndCap.CAP_ARROW1R)
+                {
+                    output.WriteAttributeString(internal_name, LE_CAP_ARROW1R);
+                }
+                else if (value == LineEndCap.CAP_ARROW2R)
+                {
+                    output.WriteAttributeString(internal_name, LE_CAP_ARROW2R);
+                }
+                else if (value == LineEndCap.CAP_ARROW3R)
+                {
+                    output.WriteAttributeString(internal_name, LE_CAP_ARROW3R);
+                }
+                else if (value == LineEndCap.CAP_BLIND_PLUG0)
+                {
+                    output.WriteAttributeString(internal_name, LE_CAP_BLIND_PLUG0);
+                }
+                else if (value == LineEndCap.CAP_BLIND_PLUG1)
+                {
+                    output.WriteAttributeString(internal_name, LE_CAP_BLIND_PLUG1);
+                }
+                else if (value == LineEndCap.CAP_BLIND_PLUG2)
+                {
+                    output.WriteAttributeString(internal_name, LE_CAP_BLIND_PLUG2);
+                }
+            }
+            catch { return false; }
+            return true;
+        }
+        /// <summary>
+        /// Writes the database identifier attribute for a saved file. Nothing is written when there
+        /// is no file name or when SuppressDatabaseID is set. Any failure is swallowed, so a save
+        /// never fails because of this attribute.
+        /// </summary>
+        private void WriteDatabaseID(string filename)
+        {
+            try
+            {
+                if (filename != null && !SuppressDatabaseID)
+                {
+                    DateTime dt = DateTime.UtcNow;
+                    // ToBinary on a UTC DateTime keeps the Kind bits in the top of the long, so
+                    // the sixteen hex digits also carry the kind and not only the ticks.
+                    long ticks = dt.ToBinary();
+                    // The first part of the identifier hashes the shared locale string when one is
+                    // set and the file name only otherwise, so files saved under the same locale
+                    // share that part. String.GetHashCode is not stable across processes or
+                    // runtimes, so the value cannot be recomputed later and compared.
+                    int part1 = (SharedResources.fo_locale != null && SharedResources.fo_locale.Length > 0) ? SharedResources.fo_locale.GetHashCode() : filename.GetHashCode();
+                    // XOR with int.MaxValue flips the low 31 bits of the hash and leaves the sign
+                    // bit as it is. The result is eight hex digits of hash followed by sixteen of
+                    // the binary time, always 24 characters. For example a hash of 0x00000001
+                    // gives 7FFFFFFE as the first eight digits.
+                    string data = string.Format("{0:X8}{1:X16}", part1 ^= int.MaxValue, ticks);
+                    WriteStringAttribute(L_DATABASE_ID, data);
+                }
+            }
+            catch { }
+        }
+        /// <summary>
+        /// None writes P_STR3 and Electric writes P_STR4, the same string as the Electric library
+        /// kind; ReadCompDesignatingSystem reads the same pairs back.
+        /// </summary>
+        private bool WriteCompDesignatingSystem(string internal_name, FTComponent.DesignatingSystem value)
+        {
+            try
+            {
+                if (value == FTComponent.DesignatingSystem.None)
+                {
+                    output.WriteAttributeString(internal_name, P_STR3);
+                }
+                else if (value == FTComponent.DesignatingSystem.Electric)
+                {
+                    output.WriteAttributeString(internal_name, P_STR4);
+                }
+                else if (value == FTComponent.DesignatingSystem.UserDefined)
+                {
+                    output.WriteAttributeString(internal_name, DS_STR3);
+                }
+            }
+            catch { return false; }
+            return true;
+        }
+
+        /// <summary>
+        /// Stored as the binary form of the UTC time, so the Kind survives the round trip.
+        /// ReadDateTime restores it with DateTime.FromBinary.
+        /// </summary>
+        private bool WriteDateTime(string internal_name, DateTime value)
+        {
+            try
+            {
+                WriteLongAttribute(internal_name, value.ToUniversalTime().ToBinary());
+            }
+            catch { return false; }
+            return true;
+        }
+        /// <summary>
+        /// A null value writes no attribute but still reports success.
+        /// </summary>
+        private bool WriteStringAttribute(string internal_name, string value)
+        {
+            try
+            {
+                if (value != null)
+                {
+                    output.WriteAttributeString(internal_name, value);
+                }
+            }
+            catch { return false; }
+            return true;
+        }
+        /// <summary>
+        /// Like WriteStringAttribute, but an empty string is also left out, so on reading it comes
+        /// back as missing and the default applies rather than "".
+        /// </summary>
+        private bool WriteStringXAttribute(string internal_name, string value)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(value))
+                {
+                    output.WriteAttributeString(internal_name, value);
+                }
+            }
+            catch { return false; }
+            return true;
+        }
+        /// <summary>
+        /// Writes the lines as element text joined with '\n'; internal_name is not used. A null
+        /// array throws inside the try and gives false.
+        /// </summary>
+        private bool WriteString(string internal_name, string[] value)
+        {
+            try
+            {
+                string str = string.Join("\n", value);
+                output.WriteString(str);
+            }
+            catch { return false; }
+            return true;
+        }
+        private bool WriteStartElem(string internal_name)
+        {
+            try
+            {
+                output.WriteStartElement(internal_name);
+            }
+            catch
+            {
+                return false;
+            }
+            return true;
+        }
+        /// <summary>
+        /// Smooths out the small binary noise that decimal text in XML leaves on a double. This
+        /// only happens when UseXmlRounding is set; otherwise every value passes through unchanged.
+        /// </summary>
+        private double CorrectForXmlImprecision(double x)
+        {
+            if (!UseXmlRounding)
+                return x;
+            // Very close to zero -> 0.
+            if (Math.Abs(x) < 1e-8)
+            {
+                return 0.0;
+            }
+            // If the values are the same to 6 digits and to 10 digits,
+            // then round off at 9 digits
+            if (Math.Round(x, 6) == Math.Round(x, 10))
+            {
+                return Math.Round(x, 9);
+            }
+            return x;
+        }
+        /// <summary>
+        /// Reads a double with the shared number format. A missing or unparsable attribute gives
+        /// default_value. A parsed value goes through CorrectForXmlImprecision, and so does a
+        /// default that stood in for Infinity or NaN.
+        /// </summary>
+        private double ReadDoubleAttribute(string internal_name, double default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                try
+                {
+                    double value;
+                    if (double.TryParse(attribute, System.Globalization.NumberStyles.Float,
+                            DefaultDoubleNumberFormatInfo, out value))
+                    {
+                        // Infinity and NaN parse successfully but are replaced by the default, so
+                        // they never reach the model.
+                        if (double.IsInfinity(value)||double.IsNaN(value))
+                        {
+                            value = default_value;
+                        }
+                        return CorrectForXmlImprecision(value);
+                    }
+                    // Boolean text is accepted where a number is expected: "true" reads as 1 and
+                    // "false" as 0, ignoring case. Any other text that does not parse gives the
+                    // default.
+                    if (attribute.ToLower() == "true")
+                        return (1);
+                    if (attribute.ToLower() == "false")
+                        return (0);
+                }
+                catch
+                {
+                }
+            }
+            return default_value;
+        }
+        /// <summary>
+        /// Intended for factors that must not be zero: any result within 0.0001 of zero, including
+        /// a default of zero, becomes 1.0, so a missing attribute with a zero default still reads
+        /// as 1.
+        /// </summary>
+        private double ReadZeroDoubleAttribute(string internal_name, double default_value)
+        {
+            double value = ReadDoubleAttribute(internal_name, default_value);
+            if (Math.Abs(value) < 0.0001)
+            {
+                value = 1.0;
+            }
+            return value;
+        }
+        /// <summary>
+        /// Reads one entry of a numbered series, with the attribute name being internal_name
+        /// followed by num, for example "x" and 3 giving "x3". end is set when the entry is missing
+        /// or cannot be parsed, and 0 is returned then, so a caller stops at the first gap. Unlike
+        /// the single-value reader, this applies no rounding and does no Infinity or NaN check.
+        /// </summary>
+        private double ReadDoubleAttribute(string internal_name, int num, out bool end)
+        {
+            end = false;
+            string attribute = input.GetAttribute(internal_name + num.ToString());
+
+            if (attribute != null)
+            {
+                double f;
+                try
+                {
+                    f = double.Parse(attribute, DefaultDoubleNumberFormatInfo);
+                }
+                catch
+                {
+                    end = true;
+                    return (0);
+                }
+
+                return (f);
+            }
+            end = true;
+            return (0);
+        }
+        private PointD ReadPointD(string internal_name1, double default_value1, string internal_name2, double default_value2)
+        {
+            PointD p = new PointD(ReadDoubleAttribute(internal_name1, default_value1), ReadDoubleAttribute(internal_name2, default_value2));
+            return p;
+        }
+        private FPoint ReadPointF(string internal_name1, double default_value1, string internal_name2, double default_value2)
+        {
+            FPoint p = new FPoint(ReadDoubleAttribute(internal_name1, default_value1), ReadDoubleAttribute(internal_name2, default_value2));
+            return p;
+        }
+        /// <summary>
+        /// Reads a list of doubles separated by spaces or tabs. If any one entry fails to parse,
+        /// the whole default is returned rather than a partial array. An attribute that is empty or
+        /// holds only whitespace also gives the default.
+        /// </summary>
+        private double[] ReadDoubleArray(string internal_name, double[] default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+
+            try
+            {
+                if (attribute != null)
+                {
+                    string[] values = attribute.Split(" \t".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                    if (values.Length > 0)
+                    {
+                        double[] returns = new double[values.Length];
+                        for (int i = 0; i < values.Length; i++)
+                        {
+                            returns[i] = double.Parse(values[i], DefaultDoubleNumberFormatInfo);
+                        }
+                        return returns;
+                    }
+                }
+            }
+            catch { }
+
+            return default_value;
+        }
+        private string ReadString(string internal_name, string default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+
+            if (attribute != null)
+            {
+                return (attribute);
+            }
+
+            return default_value;
+        }
+        /// <summary>
+        /// Reads the text content of the current element, not an attribute; internal_name is not
+        /// used. Lines are split on both '\n' and '\r', so text with "\r\n" line ends produces an
+        /// empty entry between lines. With no text, the default is returned, or an empty array if
+        /// that default is null.
+        /// </summary>
+        private string[] ReadStringArray(string internal_name, string[] default_value)
+        {
+            string[] returns = new string[1];
+            string lines = input.ReadString();
+
+            if ((lines != null) && (lines.Length > 0))
+            {
+                returns = lines.Split(new char[] { '\n', '\r' });
+                return returns;
+            }
+            else
+            {
+                if (default_value != null)
+                {   //Set to default value set by application
+                    returns = default_value;
+                }
+                else
+                {   //Return empty array in case none is given
+                    returns = new string[0];
+                }
+                return returns;
+            }
+        }
+        /// <summary>
+        /// A missing or empty attribute gives the default. An unknown string gives NA, not the
+        /// default.
+        /// </summary>
+        private FTObject.ComponentLibraryIdent ReadCompLibType(string internal_name, FTObject.ComponentLibraryIdent default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (string.IsNullOrEmpty(attribute))
+            {
+                return default_value;
+            }
+            return FTLib.XMLInOut.CompLibStringToEnum(attribute);
+        }
+        /// <summary>
+        /// Exact, case-sensitive match. The none style shares the LE_NONE string with line end caps
+        /// and expand options.
+        /// </summary>
+        public static FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle StringToTextFrameStyle(string value,
+            FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle default_value)
+        {
+            if (value == STR_RECT)
+            {
+                return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect);
+            }
+            else if (value == STR_ELLIPSE)
+            {
+                return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Ellipse);
+            }
+            else if (value == STR_HEXAGON)
+            {
+                return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Hexagon);
+            }
+            else if (value == STR_STADIUM_SHAPE)
+            {
+                return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.StadiumShape);
+            }
+            else if (value == STR_DEFAULT)
+            {
+                return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default);
+            }
+            else if (value == LE_NONE)
+            {
+                return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None);
+            }
+            return default_value;
+        }
+        public FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle ReadTextFrameStyle(string internal_name, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (!string.IsNullOrEmpty(attribute))
+            {
+                return StringToTextFrameStyle(attribute, default_value);
+            }
+            return default_value;
+        }
+
+        /// <summary>
+        /// Reverse of CompLibTextToString. Matching is exact and case-sensitive. Null or unknown
+        /// text gives NA.
+        /// </summary>
+        public static FTObject.ComponentLibraryIdent CompLibStringToEnum(string value)
+        {
+            if (value != null)
+            {
+                if (value == P_STR1)
+                {
+                    return FTObject.ComponentLibraryIdent.Pneumatic;
+                }
+                else if (value == P_STR2)
+                {
+                    return FTObject.ComponentLibraryIdent.Hydraulic;
+                }
+                else if (value == P_STR4)
+                {
+                    return FTObject.ComponentLibraryIdent.Electric;
+                }
+                else if (value == P_STR5)
+                {
+                    return FTObject.ComponentLibraryIdent.ElectricLabel;
+                }
+                else if (value == P_STR6)
+                {
+                    return FTObject.ComponentLibraryIdent.PropElectricLabel;
+                }
+                else if (value == P_STR7)
+                {
+                    return FTObject.ComponentLibraryIdent.Digital;
+                }
+                else if (value == P_STR8)
+                {
+                    return FTObject.ComponentLibraryIdent.Grafcet;
+                }
+                else if (value == P_STR9)
+                {
+                    return FTObject.ComponentLibraryIdent.Mechanical;
+                }
+                else if (value == P_STR10)
+                {
+                    return FTObject.ComponentLibraryIdent.MechanicalLabel;
+                }
+                else if (value == STR_ROTATIONAL)
+                {
+                    return FTObject.ComponentLibraryIdent.Rotational;
+                }
+                else if (value == STR_ROTATIONAL_LABEL)
+                {
+                    return FTObject.ComponentLibraryIdent.RotationalLabel;
+                }
+                else if (value == STR_CONTACT_CONNECTION)
+                {
+                    return FTObject.ComponentLibraryIdent.ContactConnection;
+                }
+                else if (value == STR_MECHANICAL1D)
+                {
+                    return FTObject.ComponentLibraryIdent.Mechanical1d;
+                }
+            }
+            return FTObject.ComponentLibraryIdent.NA;
+        }
+        private FTComponent.DesignatingSystem ReadCompDesignatingSystem(string internal_name, FTComponent.DesignatingSystem default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                if (attribute == P_STR3)
+                {
+                    return FTComponent.DesignatingSystem.None;
+                }
+                else if (attribute == P_STR4)
+                {
+                    return FTComponent.DesignatingSystem.Electric;
+                }
+                else if (attribute == DS_STR3)
+                {
+                    return FTComponent.DesignatingSystem.UserDefined;
+                }
+            }
+            return default_value;
+        }
+        /// <summary>
+        /// The default is passed through ToBinary, so a missing attribute returns the default
+        /// unchanged. A stored value that FromBinary rejects also falls back to the default.
+        /// </summary>
+        private DateTime ReadDateTime(string internal_name, DateTime default_value)
+        {
+            try
+            {
+                long ticks = ReadLongAttribute(internal_name, default_value.ToBinary());
+                return DateTime.FromBinary(ticks);
+            }
+            catch { }
+
+            return default_value;
+        }
+        /// <summary>
+        /// Flat line ends and flat joins are read from the fixed attributes "line-end" and
+        /// "line-join" on the same element. They are OR-ed into the result whether the style itself
+        /// is known, unknown or missing, so they also apply on top of the default.
+        /// </summary>
+        private LineStyle ReadLineStyle(string internal_name, LineStyle default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            string attribute_lse = input.GetAttribute("line-end");
+            string attribute_ljs = input.GetAttribute("line-join");
+            LineStyle extra_squared = (attribute_lse != null && attribute_lse == "flat" ? XMLInOut.LineStyle.CAP_SQUARED : 0)
+                | (attribute_ljs != null && attribute_ljs == "flat" ? XMLInOut.LineStyle.JOIN_SQUARED : 0);
+            if (attribute != null)
+            {
+                if (attribute == STYLE_LISTSTR_0)
+                {
+                    return LineStyle.STY_STDLINE | extra_squared;
+                }
+                else if (attribute == STYLE_LISTSTR_1)
+                {
+                    return LineStyle.STY_DOT | extra_squared;
+                }
+                else if (attribute == STYLE_LISTSTR_2)
+                {
+                    return LineStyle.STY_DASH | extra_squared;
+                }
+                else if (attribute == STYLE_LISTSTR_3)
+                {
+                    return LineStyle.STY_DASHDOT | extra_squared;
+                }
+            }
+            return default_value | extra_squared;
+        }
+
+        private FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection ReadGratientDirection(string internal_name, FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                if (attribute == "0")
+                {
+                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.E;
+                }
+                else if (attribute == "45")
+                {
+                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.NE;
+                }
+                else if (attribute == "90")
+                {
+                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.N;
+                }
+                else if (attribute == "135")
+                {
+                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.NW;
+                }
+                else if (attribute == "180")
+                {
+                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.W;
+                }
+                else if (attribute == "225")
+                {
+                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.SW;
+                }
+                else if (attribute == "270")
+                {
+                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.S;
+                }
+                else if (attribute == "315")
+                {
+                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.SE;
+                }
+            }
+            return default_value;
+        }
+
+        /// <summary>
+        /// Matching ignores case. Only the all and none strings are recognised; any other present
+        /// value, even an empty one, reads as Individual.
+        /// </summary>
+        private FTCircuit.ExpandOptions ReadExpandOptions(string internal_name, FTCircuit.ExpandOptions default_value)
+        {
+            string value = input.GetAttribute(internal_name);
+            if (value != null)
+            {
+                value = value.ToLower();
+                if (value == XML_ATTR_EO_ALL)
+                {
+                    return FTCircuit.ExpandOptions.All;
+                }
+                else if (value == LE_NONE)
+                {
+                    return FTCircuit.ExpandOptions.None;
+                }
+                else
+                {
+                    return FTCircuit.ExpandOptions.Individual;
+                }
+            }
+            return default_value;
+        }
+
+        /// <summary>
+        /// Matching ignores case, and any unrecognised present value reads as Individual.
+        /// </summary>
+        private FTCircuit.MasterDescription ReadMasterDescription(string internal_name, FTCircuit.MasterDescription default_value)
+        {
+            string value = input.GetAttribute(internal_name);
+            if (value != null)
+            {
+                value = value.ToLower();
+                if (value == XML_ATTR_MD_D)
+                {
+                    return FTCircuit.MasterDescription.Description;
+                }
+                else if (value == XML_ATTR_MD_LP)
+                {
+                    return FTCircuit.MasterDescription.LikeProduct;
+                }
+                else
+                {
+                    return FTCircuit.MasterDescription.Individual;
+                }
+            }
+            return default_value;
+        }
+        /// <summary>
+        /// Matches the enum member names ignoring case, so the file holds the member name as text.
+        /// Renaming a member breaks reading files that used the old name.
+        /// </summary>
+        private FTComponent.ComponentGraphics.TriConStyle ReadTriConStyle(string internal_name, FTComponent.ComponentGraphics.TriConStyle default_value)
+        {
+            string value = input.GetAttribute(internal_name);
+            if (value == null)
+            {
+                return default_value;
+            }
+            value = value.ToLower();
+            foreach (FTComponent.ComponentGraphics.TriConStyle tri in
+                     (FTComponent.ComponentGraphics.TriConStyle[])Enum.GetValues(typeof(FTComponent.ComponentGraphics.TriConStyle)))
+            {
+                if (tri.ToString().ToLower() == value)
+                {
+                    return tri;
+                }
+            }
+            return default_value;
+        }
+        /// <summary>
+        /// Matching ignores case. Any present value other than the arc string reads as None.
+        /// </summary>
+        private FTCircuit.CircuitConnectionStyle ReadCircuitConnectionStyle(string internal_name, FTCircuit.CircuitConnectionStyle default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                attribute = attribute.ToLower();
+                if (attribute == XML_ATTR_CP_A)
+                {
+                    return FTCircuit.CircuitConnectionStyle.Arc;
+                }
+                else
+                {
+                    return FTCircuit.CircuitConnectionStyle.None;
+                }
+            }
+            return default_value;
+        }
+        /// <summary>
+        /// Any present value, even an empty one, is handed to FTConvert; only a missing attribute
+        /// uses the default. The other unit readers below work the same way.
+        /// </summary>
+        private FTUnitLength ReadFTUnitLength(string internal_name, FTUnitLength default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                return FTConvert.GetFTUnitLength(attribute);
+            }
+            return default_value;
+        }
+        private FTUnitAngle ReadFTUnitAngle(string internal_name, FTUnitAngle default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                return FTConvert.GetFTUnitAngle(attribute);
+            }
+            return default_value;
+        }
+        private FTUnitTime ReadFTUnitTime(string internal_name, FTUnitTime default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                return FTConvert.GetFTUnitTime(attribute);
+            }
+            return default_value;
+        }
+        private FTUnitPressure ReadFTUnitPressure(string internal_name, FTUnitPressure default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                return FTConvert.GetFTUnitPressure(attribute);
+            }
+            return default_value;
+        }
+        private FTUnitForce ReadFTUnitForce(string internal_name, FTUnitForce default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                return FTConvert.GetFTUnitForce(attribute);
+            }
+            return default_value;
+        }
+        private FTUnitFlow ReadFTUnitFlow(string internal_name, FTUnitFlow default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                return FTConvert.GetFTUnitFlow(attribute);
+            }
+            return default_value;
+        }
+        private FTUnitVolume ReadFTUnitVolume(string internal_name, FTUnitVolume default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                return FTConvert.GetFTUnitVolume(attribute);
+            }
+            return default_value;
+        }
+        private FTUnitTemperature ReadFTUnitTemperature(string internal_name, FTUnitTemperature default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                return FTConvert.GetFTUnitTemperature(attribute);
+            }
+            return default_value;
+        }
+        private FTUnitVelocity ReadFTUnitVelocity(string internal_name, FTUnitVelocity default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                return FTConvert.GetFTUnitVelocity(attribute);
+            }
+            return default_value;
+        }
+        private FTUnitMass ReadFTUnitMass(string internal_name, FTUnitMass default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                return FTConvert.GetFTUnitMass(attribute);
+            }
+            return default_value;
+        }
+        private FTUnitArea ReadFTUnitArea(string internal_name, FTUnitArea default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                return FTConvert.GetFTUnitArea(attribute);
+            }
+            return default_value;
+        }
+        private FTUnitVoltage ReadFTUnitVoltage(string internal_name, FTUnitVoltage default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                return FTConvert.GetFTUnitVoltage(attribute);
+            }
+            return default_value;
+        }
+        private LineEndCap ReadLineEndCap(string internal_name, LineEndCap default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                if (attribute == LE_NONE)
+                {
+                    return LineEndCap.CAP_NONE;
+                }
+                else if (attribute == LE_CAP_ARROW1)
+                {
+                    return LineEndCap.CAP_ARROW1;
+                }
+                else if (attribute == LE_CAP_ARROW2)
+                {
+                    return LineEndCap.CAP_ARROW2;
+                }
+                else if (attribute == LE_CAP_ARROW3)
+                {
+                    return LineEndCap.CAP_ARROW3;
+                }
+                else if (attribute == LE_CAP_ARROW1R)
+                {
+                    return LineEndCap.CAP_ARROW1R;
+                }
+                else if (attribute == LE_CAP_ARROW2R)
+                {
+                    return LineEndCap.CAP_ARROW2R;
+                }
+                else if (attribute == LE_CAP_ARROW3R)
+                {
+                    return LineEndCap.CAP_ARROW3R;
+                }
+                else if (attribute == LE_CAP_BLIND_PLUG0)
+                {
+                    return LineEndCap.CAP_BLIND_PLUG0;
+                }
+                else if (attribute == LE_CAP_BLIND_PLUG1)
+                {
+                    return LineEndCap.CAP_BLIND_PLUG1;
+                }
+                else if (attribute == LE_CAP_BLIND_PLUG2)
+                {
+                    return LineEndCap.CAP_BLIND_PLUG2;
+                }
+            }
+            return default_value;
+        }
+        private FTComponent.ComponentGraphics.ZLocation ReadCompZLocation(string internal_name, FTComponent.ComponentGraphics.ZLocation default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            if (attribute != null)
+            {
+                if (attribute == COMP_ZLOC_FORE)
+                {   // foreground
+                    return FTComponent.ComponentGraphics.ZLocation.Foreground;
+                }
+                else if (attribute == COMP_ZLOC_SYMBOL)
+                {   // symbols
+                    return FTComponent.ComponentGraphics.ZLocation.Symbols;
+                }
+                else if (attribute == COMP_ZLOC_BACK)
+                {   // background
+                    return FTComponent.ComponentGraphics.ZLocation.Background;
+                }
+            }
+            return default_value;
+        }
+        /// <summary>
+        /// A leading "#" means hexadecimal, so "#FF" reads as 255. A bad hex value throws and gives
+        /// the default through the catch, and a bad decimal value gives the default through
+        /// TryParse.
+        /// </summary>
+        private int ReadIntegerAttribute(string internal_name, int default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+            try
+            {
+                if (attribute != null)
+                {
+                    int value;
+                    if (attribute.StartsWith("#"))
+                    {
+                        value = int.Parse(attribute.Substring(1), System.Globalization.NumberStyles.HexNumber);
+                    }
+                    else
+                        if (!int.TryParse(attribute, out value))
+                    {
+                        value = default_value;
+                    }
+                    return value;
+                }
+            }
+            catch { }
+            return default_value;
+        }
+        /// <summary>
+        /// If any entry fails to parse, the whole default is returned, as for the double list.
+        /// </summary>
+        private int[] ReadIntegerArray(string internal_name, int[] default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+
+            try
+            {
+                if (attribute != null)
+                {
+                    string[] values = attribute.Split(" \t".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                    if (values.Length > 0)
+                    {
+                        int[] returns = new int[values.Length];
+                        for (int i = 0; i < values.Length; i++)
+                        {
+                            returns[i] = int.Parse(values[i]);
+                        }
+                        return returns;
+                    }
+                }
+            }
+            catch { }
+
+            return default_value;
+        }
+        /// <summary>
+        /// Same "#" hex rule as the integer reader. Decimal text uses long.Parse with the current
+        /// culture, and any failure gives the default.
+        /// </summary>
+        private long ReadLongAttribute(string internal_name, long default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+
+            try
+            {
+                if (attribute != null)
+                {
+                    long value;
+                    if (attribute.StartsWith("#"))
+                    {
+                        value = long.Parse(attribute.Substring(1), System.Globalization.NumberStyles.HexNumber);
+                    }
+                    else
+                    {
+                        value = long.Parse(attribute);
+                    }
+                    return value;
+                }
+            }
+            catch { }
+
+            return default_value;
+        }
+        /// <summary>
+        /// Entries are separated by spaces or tabs; any bad entry gives back the whole default.
+        /// </summary>
+        private long[] ReadLongArray(string internal_name, long[] default_value)
+        {
+            string attribute = input.GetAttribute(internal_name);
+
+            try
+            {
+                if (attribute != null)
+                {
+                    string[] values = attribute.Split(" \t".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                    if (values.Length > 0)
+                    {
+                        long[] returns = new long[values.Length];
+                        for (int i = 0; i < values.Length; i++)
+                        {
+                            returns[i] = long.Parse(values[i]);
+                        }
+                        return returns;
+                    }
+                }
+            }
+            catch { }
+
+            return default_value;
+        }
+    }
+}

@@ -1,0 +1,373 @@
+using System.Threading;
+
+
+namespace FTLib {
+
+  public partial class XMLInOut {
+    /// <summary>
+    /// A const is copied into each place in this assembly that uses it at compile time. Changing
+    /// the text only takes effect for code that is rebuilt.
+    /// </summary>
+    internal const string string_inherit_from_current_paths = "inherit-from-current-paths";
+    /// <summary>
+    /// This is also a const, so its text is compiled into each use site. Changing it means stored
+    /// or exchanged data tagged with the old text no longer matches the new one.
+    /// </summary>
+    internal const string FTClipBoardDataFormat = "FluidToolsXML";
+
+    /// <summary>
+    /// CancellationToken is a struct, so this field holds a copy. Work that has already read the
+    /// field keeps the token it read, and assigning a new token here does not reach it. If the
+    /// field is never assigned it holds the default token, which never signals cancellation.
+    /// </summary>
+    public CancellationToken _f2aee_;
+    /// <summary>
+    /// Each property maps to one stat_str slot. The slot is the hex part of the name minus 0x4511,
+    /// so _f4511_ reads slot 0, _f451a_ reads 0x451a - 0x4511 = 9, and _f465f_ reads 0x14e = 334.
+    /// This sequence must stay gap-free and in step with the table. Inserting, removing or
+    /// renumbering a property shifts which text every later name returns.
+    /// </summary>
+    public static string _f4511_ { get { string text = stat_str[0]; return text; } }
+    public static string _f4512_ { get { string text = stat_str[1]; return text; } }
+    public static string _f4513_ { get { string text = stat_str[2]; return text; } }
+    public static string _f4514_ { get { string text = stat_str[3]; return text; } }
+    public static string _f4515_ { get { string text = stat_str[4]; return text; } }
+    public static string _f4516_ { get { string text = stat_str[5]; return text; } }
+    public static string _f4517_ { get { string text = stat_str[6]; return text; } }
+    public static string _f4518_ { get { string text = stat_str[7]; return text; } }
+    public static string _f4519_ { get { string text = stat_str[8]; return text; } }
+    public static string _f451a_ { get { string text = stat_str[9]; return text; } }
+    public static string _f451b_ { get { string text = stat_str[10]; return text; } }
+    public static string _f451c_ { get { string text = stat_str[11]; return text; } }
+    public static string _f451d_ { get { string text = stat_str[12]; return text; } }
+    public static string _f451e_ { get { string text = stat_str[13]; return text; } }
+    public static string _f451f_ { get { string text = stat_str[14]; return text; } }
+    public static string _f4520_ { get { string text = stat_str[15]; return text; } }
+    public static string _f4521_ { get { string text = stat_str[16]; return text; } }
+    public static string _f4522_ { get { string text = stat_str[17]; return text; } }
+    public static string _f4523_ { get { string text = stat_str[18]; return text; } }
+    public static string _f4524_ { get { string text = stat_str[19]; return text; } }
+    public static string _f4525_ { get { string text = stat_str[20]; return text; } }
+    public static string _f4526_ { get { string text = stat_str[21]; return text; } }
+    public static string _f4527_ { get { string text = stat_str[22]; return text; } }
+    public static string _f4528_ { get { string text = stat_str[23]; return text; } }
+    public static string _f4529_ { get { string text = stat_str[24]; return text; } }
+    public static string _f452a_ { get { string text = stat_str[25]; return text; } }
+    public static string _f452b_ { get { string text = stat_str[26]; return text; } }
+    public static string _f452c_ { get { string text = stat_str[27]; return text; } }
+    public static string _f452d_ { get { string text = stat_str[28]; return text; } }
+    public static string _f452e_ { get { string text = stat_str[29]; return text; } }
+    public static string _f452f_ { get { string text = stat_str[30]; return text; } }
+    public static string _f4530_ { get { string text = stat_str[31]; return text; } }
+    public static string _f4531_ { get { string text = stat_str[32]; return text; } }
+    public static string _f4532_ { get { string text = stat_str[33]; return text; } }
+    public static string _f4533_ { get { string text = stat_str[34]; return text; } }
+    public static string _f4534_ { get { string text = stat_str[35]; return text; } }
+    public static string _f4535_ { get { string text = stat_str[36]; return text; } }
+    public static string _f4536_ { get { string text = stat_str[37]; return text; } }
+    public static string _f4537_ { get { string text = stat_str[38]; return text; } }
+    public static string _f4538_ { get { string text = stat_str[39]; return text; } }
+    public static string _f4539_ { get { string text = stat_str[40]; return text; } }
+    public static string _f453a_ { get { string text = stat_str[41]; return text; } }
+    public static string _f453b_ { get { string text = stat_str[42]; return text; } }
+    public static string _f453c_ { get { string text = stat_str[43]; return text; } }
+    public static string _f453d_ { get { string text = stat_str[44]; return text; } }
+    public static string _f453e_ { get { string text = stat_str[45]; return text; } }
+    public static string _f453f_ { get { string text = stat_str[46]; return text; } }
+    public static string _f4540_ { get { string text = stat_str[47]; return text; } }
+    public static string _f4541_ { get { string text = stat_str[48]; return text; } }
+    public static string _f4542_ { get { string text = stat_str[49]; return text; } }
+    public static string _f4543_ { get { string text = stat_str[50]; return text; } }
+    public static string _f4544_ { get { string text = stat_str[51]; return text; } }
+    public static string _f4545_ { get { string text = stat_str[52]; return text; } }
+    public static string _f4546_ { get { string text = stat_str[53]; return text; } }
+    public static string _f4547_ { get { string text = stat_str[54]; return text; } }
+    public static string _f4548_ { get { string text = stat_str[55]; return text; } }
+    public static string _f4549_ { get { string text = stat_str[56]; return text; } }
+    public static string _f454a_ { get { string text = stat_str[57]; return text; } }
+    public static string _f454b_ { get { string text = stat_str[58]; return text; } }
+    public static string _f454c_ { get { string text = stat_str[59]; return text; } }
+    public static string _f454d_ { get { string text = stat_str[60]; return text; } }
+    public static string _f454e_ { get { string text = stat_str[61]; return text; } }
+    public static string _f454f_ { get { string text = stat_str[62]; return text; } }
+    public static string _f4550_ { get { string text = stat_str[63]; return text; } }
+    public static string _f4551_ { get { string text = stat_str[64]; return text; } }
+    public static string _f4552_ { get { string text = stat_str[65]; return text; } }
+    public static string _f4553_ { get { string text = stat_str[66]; return text; } }
+    public static string _f4554_ { get { string text = stat_str[67]; return text; } }
+    public static string _f4555_ { get { string text = stat_str[68]; return text; } }
+    public static string _f4556_ { get { string text = stat_str[69]; return text; } }
+    public static string _f4557_ { get { string text = stat_str[70]; return text; } }
+    public static string _f4558_ { get { string text = stat_str[71]; return text; } }
+    public static string _f4559_ { get { string text = stat_str[72]; return text; } }
+    public static string _f455a_ { get { string text = stat_str[73]; return text; } }
+    public static string _f455b_ { get { string text = stat_str[74]; return text; } }
+    public static string _f455c_ { get { string text = stat_str[75]; return text; } }
+    public static string _f455d_ { get { string text = stat_str[76]; return text; } }
+    public static string _f455e_ { get { string text = stat_str[77]; return text; } }
+    public static string _f455f_ { get { string text = stat_str[78]; return text; } }
+    public static string _f4560_ { get { string text = stat_str[79]; return text; } }
+    public static string _f4561_ { get { string text = stat_str[80]; return text; } }
+    public static string _f4562_ { get { string text = stat_str[81]; return text; } }
+    public static string _f4563_ { get { string text = stat_str[82]; return text; } }
+    public static string _f4564_ { get { string text = stat_str[83]; return text; } }
+    public static string _f4565_ { get { string text = stat_str[84]; return text; } }
+    public static string _f4566_ { get { string text = stat_str[85]; return text; } }
+    public static string _f4567_ { get { string text = stat_str[86]; return text; } }
+    public static string _f4568_ { get { string text = stat_str[87]; return text; } }
+    public static string _f4569_ { get { string text = stat_str[88]; return text; } }
+    public static string _f456a_ { get { string text = stat_str[89]; return text; } }
+    public static string _f456b_ { get { string text = stat_str[90]; return text; } }
+    public static string _f456c_ { get { string text = stat_str[91]; return text; } }
+    public static string _f456d_ { get { string text = stat_str[92]; return text; } }
+    public static string _f456e_ { get { string text = stat_str[93]; return text; } }
+    public static string _f456f_ { get { string text = stat_str[94]; return text; } }
+    public static string _f4570_ { get { string text = stat_str[95]; return text; } }
+    public static string _f4571_ { get { string text = stat_str[96]; return text; } }
+    public static string _f4572_ { get { string text = stat_str[97]; return text; } }
+    public static string _f4573_ { get { string text = stat_str[98]; return text; } }
+    public static string _f4574_ { get { string text = stat_str[99]; return text; } }
+    public static string _f4575_ { get { string text = stat_str[100]; return text; } }
+    public static string _f4576_ { get { string text = stat_str[101]; return text; } }
+    public static string _f4577_ { get { string text = stat_str[102]; return text; } }
+    public static string _f4578_ { get { string text = stat_str[103]; return text; } }
+    public static string _f4579_ { get { string text = stat_str[104]; return text; } }
+    public static string _f457a_ { get { string text = stat_str[105]; return text; } }
+    public static string _f457b_ { get { string text = stat_str[106]; return text; } }
+    public static string _f457c_ { get { string text = stat_str[107]; return text; } }
+    public static string _f457d_ { get { string text = stat_str[108]; return text; } }
+    public static string _f457e_ { get { string text = stat_str[109]; return text; } }
+    public static string _f457f_ { get { string text = stat_str[110]; return text; } }
+    public static string _f4580_ { get { string text = stat_str[111]; return text; } }
+    public static string _f4581_ { get { string text = stat_str[112]; return text; } }
+    public static string _f4582_ { get { string text = stat_str[113]; return text; } }
+    public static string _f4583_ { get { string text = stat_str[114]; return text; } }
+    public static string _f4584_ { get { string text = stat_str[115]; return text; } }
+    public static string _f4585_ { get { string text = stat_str[116]; return text; } }
+    public static string _f4586_ { get { string text = stat_str[117]; return text; } }
+    public static string _f4587_ { get { string text = stat_str[118]; return text; } }
+    public static string _f4588_ { get { string text = stat_str[119]; return text; } }
+    public static string _f4589_ { get { string text = stat_str[120]; return text; } }
+    public static string _f458a_ { get { string text = stat_str[121]; return text; } }
+    public static string _f458b_ { get { string text = stat_str[122]; return text; } }
+    public static string _f458c_ { get { string text = stat_str[123]; return text; } }
+    public static string _f458d_ { get { string text = stat_str[124]; return text; } }
+    public static string _f458e_ { get { string text = stat_str[125]; return text; } }
+    public static string _f458f_ { get { string text = stat_str[126]; return text; } }
+    public static string _f4590_ { get { string text = stat_str[127]; return text; } }
+    public static string _f4591_ { get { string text = stat_str[128]; return text; } }
+    public static string _f4592_ { get { string text = stat_str[129]; return text; } }
+    public static string _f4593_ { get { string text = stat_str[130]; return text; } }
+    public static string _f4594_ { get { string text = stat_str[131]; return text; } }
+    public static string _f4595_ { get { string text = stat_str[132]; return text; } }
+    public static string _f4596_ { get { string text = stat_str[133]; return text; } }
+    public static string _f4597_ { get { string text = stat_str[134]; return text; } }
+    public static string _f4598_ { get { string text = stat_str[135]; return text; } }
+    public static string _f4599_ { get { string text = stat_str[136]; return text; } }
+    public static string _f459a_ { get { string text = stat_str[137]; return text; } }
+    public static string _f459b_ { get { string text = stat_str[138]; return text; } }
+    public static string _f459c_ { get { string text = stat_str[139]; return text; } }
+    public static string _f459d_ { get { string text = stat_str[140]; return text; } }
+    public static string _f459e_ { get { string text = stat_str[141]; return text; } }
+    public static string _f459f_ { get { string text = stat_str[142]; return text; } }
+    public static string _f45a0_ { get { string text = stat_str[143]; return text; } }
+    public static string _f45a1_ { get { string text = stat_str[144]; return text; } }
+    public static string _f45a2_ { get { string text = stat_str[145]; return text; } }
+    public static string _f45a3_ { get { string text = stat_str[146]; return text; } }
+    public static string _f45a4_ { get { string text = stat_str[147]; return text; } }
+    public static string _f45a5_ { get { string text = stat_str[148]; return text; } }
+    public static string _f45a6_ { get { string text = stat_str[149]; return text; } }
+    public static string _f45a7_ { get { string text = stat_str[150]; return text; } }
+    public static string _f45a8_ { get { string text = stat_str[151]; return text; } }
+    public static string _f45a9_ { get { string text = stat_str[152]; return text; } }
+    public static string _f45aa_ { get { string text = stat_str[153]; return text; } }
+    public static string _f45ab_ { get { string text = stat_str[154]; return text; } }
+    public static string _f45ac_ { get { string text = stat_str[155]; return text; } }
+    public static string _f45ad_ { get { string text = stat_str[156]; return text; } }
+    public static string _f45ae_ { get { string text = stat_str[157]; return text; } }
+    public static string _f45af_ { get { string text = stat_str[158]; return text; } }
+    public static string _f45b0_ { get { string text = stat_str[159]; return text; } }
+    public static string _f45b1_ { get { string text = stat_str[160]; return text; } }
+    public static string _f45b2_ { get { string text = stat_str[161]; return text; } }
+    public static string _f45b3_ { get { string text = stat_str[162]; return text; } }
+    public static string _f45b4_ { get { string text = stat_str[163]; return text; } }
+    public static string _f45b5_ { get { string text = stat_str[164]; return text; } }
+    public static string _f45b6_ { get { string text = stat_str[165]; return text; } }
+    public static string _f45b7_ { get { string text = stat_str[166]; return text; } }
+    public static string _f45b8_ { get { string text = stat_str[167]; return text; } }
+    public static string _f45b9_ { get { string text = stat_str[168]; return text; } }
+    public static string _f45ba_ { get { string text = stat_str[169]; return text; } }
+    public static string _f45bb_ { get { string text = stat_str[170]; return text; } }
+    public static string _f45bc_ { get { string text = stat_str[171]; return text; } }
+    public static string _f45bd_ { get { string text = stat_str[172]; return text; } }
+    public static string _f45be_ { get { string text = stat_str[173]; return text; } }
+    public static string _f45bf_ { get { string text = stat_str[174]; return text; } }
+    public static string _f45c0_ { get { string text = stat_str[175]; return text; } }
+    public static string _f45c1_ { get { string text = stat_str[176]; return text; } }
+    public static string _f45c2_ { get { string text = stat_str[177]; return text; } }
+    public static string _f45c3_ { get { string text = stat_str[178]; return text; } }
+    public static string _f45c4_ { get { string text = stat_str[179]; return text; } }
+    public static string _f45c5_ { get { string text = stat_str[180]; return text; } }
+    public static string _f45c6_ { get { string text = stat_str[181]; return text; } }
+    public static string _f45c7_ { get { string text = stat_str[182]; return text; } }
+    public static string _f45c8_ { get { string text = stat_str[183]; return text; } }
+    public static string _f45c9_ { get { string text = stat_str[184]; return text; } }
+    public static string _f45ca_ { get { string text = stat_str[185]; return text; } }
+    public static string _f45cb_ { get { string text = stat_str[186]; return text; } }
+    public static string _f45cc_ { get { string text = stat_str[187]; return text; } }
+    public static string _f45cd_ { get { string text = stat_str[188]; return text; } }
+    public static string _f45ce_ { get { string text = stat_str[189]; return text; } }
+    public static string _f45cf_ { get { string text = stat_str[190]; return text; } }
+    public static string _f45d0_ { get { string text = stat_str[191]; return text; } }
+    public static string _f45d1_ { get { string text = stat_str[192]; return text; } }
+    public static string _f45d2_ { get { string text = stat_str[193]; return text; } }
+    public static string _f45d3_ { get { string text = stat_str[194]; return text; } }
+    public static string _f45d4_ { get { string text = stat_str[195]; return text; } }
+    public static string _f45d5_ { get { string text = stat_str[196]; return text; } }
+    public static string _f45d6_ { get { string text = stat_str[197]; return text; } }
+    public static string _f45d7_ { get { string text = stat_str[198]; return text; } }
+    public static string _f45d8_ { get { string text = stat_str[199]; return text; } }
+    public static string _f45d9_ { get { string text = stat_str[200]; return text; } }
+    public static string _f45da_ { get { string text = stat_str[201]; return text; } }
+    public static string _f45db_ { get { string text = stat_str[202]; return text; } }
+    public static string _f45dc_ { get { string text = stat_str[203]; return text; } }
+    public static string _f45dd_ { get { string text = stat_str[204]; return text; } }
+    public static string _f45de_ { get { string text = stat_str[205]; return text; } }
+    public static string _f45df_ { get { string text = stat_str[206]; return text; } }
+    public static string _f45e0_ { get { string text = stat_str[207]; return text; } }
+    public static string _f45e1_ { get { string text = stat_str[208]; return text; } }
+    public static string _f45e2_ { get { string text = stat_str[209]; return text; } }
+    public static string _f45e3_ { get { string text = stat_str[210]; return text; } }
+    public static string _f45e4_ { get { string text = stat_str[211]; return text; } }
+    public static string _f45e5_ { get { string text = stat_str[212]; return text; } }
+    public static string _f45e6_ { get { string text = stat_str[213]; return text; } }
+    public static string _f45e7_ { get { string text = stat_str[214]; return text; } }
+    public static string _f45e8_ { get { string text = stat_str[215]; return text; } }
+    public static string _f45e9_ { get { string text = stat_str[216]; return text; } }
+    public static string _f45ea_ { get { string text = stat_str[217]; return text; } }
+    public static string _f45eb_ { get { string text = stat_str[218]; return text; } }
+    public static string _f45ec_ { get { string text = stat_str[219]; return text; } }
+    public static string _f45ed_ { get { string text = stat_str[220]; return text; } }
+    public static string _f45ee_ { get { string text = stat_str[221]; return text; } }
+    public static string _f45ef_ { get { string text = stat_str[222]; return text; } }
+    public static string _f45f0_ { get { string text = stat_str[223]; return text; } }
+    public static string _f45f1_ { get { string text = stat_str[224]; return text; } }
+    public static string _f45f2_ { get { string text = stat_str[225]; return text; } }
+    public static string _f45f3_ { get { string text = stat_str[226]; return text; } }
+    public static string _f45f4_ { get { string text = stat_str[227]; return text; } }
+    public static string _f45f5_ { get { string text = stat_str[228]; return text; } }
+    public static string _f45f6_ { get { string text = stat_str[229]; return text; } }
+    public static string _f45f7_ { get { string text = stat_str[230]; return text; } }
+    public static string _f45f8_ { get { string text = stat_str[231]; return text; } }
+    public static string _f45f9_ { get { string text = stat_str[232]; return text; } }
+    public static string _f45fa_ { get { string text = stat_str[233]; return text; } }
+    public static string _f45fb_ { get { string text = stat_str[234]; return text; } }
+    public static string _f45fc_ { get { string text = stat_str[235]; return text; } }
+    public static string _f45fd_ { get { string text = stat_str[236]; return text; } }
+    public static string _f45fe_ { get { string text = stat_str[237]; return text; } }
+    public static string _f45ff_ { get { string text = stat_str[238]; return text; } }
+    public static string _f4600_ { get { string text = stat_str[239]; return text; } }
+    public static string _f4601_ { get { string text = stat_str[240]; return text; } }
+    public static string _f4602_ { get { string text = stat_str[241]; return text; } }
+    public static string _f4603_ { get { string text = stat_str[242]; return text; } }
+    public static string _f4604_ { get { string text = stat_str[243]; return text; } }
+    public static string _f4605_ { get { string text = stat_str[244]; return text; } }
+    public static string _f4606_ { get { string text = stat_str[245]; return text; } }
+    public static string _f4607_ { get { string text = stat_str[246]; return text; } }
+    public static string _f4608_ { get { string text = stat_str[247]; return text; } }
+    public static string _f4609_ { get { string text = stat_str[248]; return text; } }
+    public static string _f460a_ { get { string text = stat_str[249]; return text; } }
+    public static string _f460b_ { get { string text = stat_str[250]; return text; } }
+    public static string _f460c_ { get { string text = stat_str[251]; return text; } }
+    public static string _f460d_ { get { string text = stat_str[252]; return text; } }
+    public static string _f460e_ { get { string text = stat_str[253]; return text; } }
+    public static string _f460f_ { get { string text = stat_str[254]; return text; } }
+    public static string _f4610_ { get { string text = stat_str[255]; return text; } }
+    public static string _f4611_ { get { string text = stat_str[256]; return text; } }
+    public static string _f4612_ { get { string text = stat_str[257]; return text; } }
+    public static string _f4613_ { get { string text = stat_str[258]; return text; } }
+    public static string _f4614_ { get { string text = stat_str[259]; return text; } }
+    public static string _f4615_ { get { string text = stat_str[260]; return text; } }
+    public static string _f4616_ { get { string text = stat_str[261]; return text; } }
+    public static string _f4617_ { get { string text = stat_str[262]; return text; } }
+    public static string _f4618_ { get { string text = stat_str[263]; return text; } }
+    public static string _f4619_ { get { string text = stat_str[264]; return text; } }
+    public static string _f461a_ { get { string text = stat_str[265]; return text; } }
+    public static string _f461b_ { get { string text = stat_str[266]; return text; } }
+    public static string _f461c_ { get { string text = stat_str[267]; return text; } }
+    public static string _f461d_ { get { string text = stat_str[268]; return text; } }
+    public static string _f461e_ { get { string text = stat_str[269]; return text; } }
+    public static string _f461f_ { get { string text = stat_str[270]; return text; } }
+    public static string _f4620_ { get { string text = stat_str[271]; return text; } }
+    public static string _f4621_ { get { string text = stat_str[272]; return text; } }
+    public static string _f4622_ { get { string text = stat_str[273]; return text; } }
+    public static string _f4623_ { get { string text = stat_str[274]; return text; } }
+    public static string _f4624_ { get { string text = stat_str[275]; return text; } }
+    public static string _f4625_ { get { string text = stat_str[276]; return text; } }
+    public static string _f4626_ { get { string text = stat_str[277]; return text; } }
+    public static string _f4627_ { get { string text = stat_str[278]; return text; } }
+    public static string _f4628_ { get { string text = stat_str[279]; return text; } }
+    public static string _f4629_ { get { string text = stat_str[280]; return text; } }
+    public static string _f462a_ { get { string text = stat_str[281]; return text; } }
+    public static string _f462b_ { get { string text = stat_str[282]; return text; } }
+    public static string _f462c_ { get { string text = stat_str[283]; return text; } }
+    public static string _f462d_ { get { string text = stat_str[284]; return text; } }
+    public static string _f462e_ { get { string text = stat_str[285]; return text; } }
+    public static string _f462f_ { get { string text = stat_str[286]; return text; } }
+    public static string _f4630_ { get { string text = stat_str[287]; return text; } }
+    public static string _f4631_ { get { string text = stat_str[288]; return text; } }
+    public static string _f4632_ { get { string text = stat_str[289]; return text; } }
+    public static string _f4633_ { get { string text = stat_str[290]; return text; } }
+    public static string _f4634_ { get { string text = stat_str[291]; return text; } }
+    public static string _f4635_ { get { string text = stat_str[292]; return text; } }
+    public static string _f4636_ { get { string text = stat_str[293]; return text; } }
+    public static string _f4637_ { get { string text = stat_str[294]; return text; } }
+    public static string _f4638_ { get { string text = stat_str[295]; return text; } }
+    public static string _f4639_ { get { string text = stat_str[296]; return text; } }
+    public static string _f463a_ { get { string text = stat_str[297]; return text; } }
+    public static string _f463b_ { get { string text = stat_str[298]; return text; } }
+    public static string _f463c_ { get { string text = stat_str[299]; return text; } }
+    public static string _f463d_ { get { string text = stat_str[300]; return text; } }
+    public static string _f463e_ { get { string text = stat_str[301]; return text; } }
+    public static string _f463f_ { get { string text = stat_str[302]; return text; } }
+    public static string _f4640_ { get { string text = stat_str[303]; return text; } }
+    public static string _f4641_ { get { string text = stat_str[304]; return text; } }
+    public static string _f4642_ { get { string text = stat_str[305]; return text; } }
+    public static string _f4643_ { get { string text = stat_str[306]; return text; } }
+    public static string _f4644_ { get { string text = stat_str[307]; return text; } }
+    public static string _f4645_ { get { string text = stat_str[308]; return text; } }
+    public static string _f4646_ { get { string text = stat_str[309]; return text; } }
+    public static string _f4647_ { get { string text = stat_str[310]; return text; } }
+    public static string _f4648_ { get { string text = stat_str[311]; return text; } }
+    public static string _f4649_ { get { string text = stat_str[312]; return text; } }
+    public static string _f464a_ { get { string text = stat_str[313]; return text; } }
+    public static string _f464b_ { get { string text = stat_str[314]; return text; } }
+    public static string _f464c_ { get { string text = stat_str[315]; return text; } }
+    public static string _f464d_ { get { string text = stat_str[316]; return text; } }
+    public static string _f464e_ { get { string text = stat_str[317]; return text; } }
+    public static string _f464f_ { get { string text = stat_str[318]; return text; } }
+    public static string _f4650_ { get { string text = stat_str[319]; return text; } }
+    public static string _f4651_ { get { string text = stat_str[320]; return text; } }
+    public static string _f4652_ { get { string text = stat_str[321]; return text; } }
+    public static string _f4653_ { get { string text = stat_str[322]; return text; } }
+    public static string _f4654_ { get { string text = stat_str[323]; return text; } }
+    public static string _f4655_ { get { string text = stat_str[324]; return text; } }
+    public static string _f4656_ { get { string text = stat_str[325]; return text; } }
+    public static string _f4657_ { get { string text = stat_str[326]; return text; } }
+    public static string _f4658_ { get { string text = stat_str[327]; return text; } }
+    public static string _f4659_ { get { string text = stat_str[328]; return text; } }
+    public static string _f465a_ { get { string text = stat_str[329]; return text; } }
+    public static string _f465b_ { get { string text = stat_str[330]; return text; } }
+    public static string _f465c_ { get { string text = stat_str[331]; return text; } }
+    public static string _f465d_ { get { string text = stat_str[332]; return text; } }
+    public static string _f465e_ { get { string text = stat_str[333]; return text; } }
+    /// <summary>
+    /// This is the highest slot read, 334, so stat_str must hold at least 335 entries for every
+    /// property here to be readable.
+    /// </summary>
+    public static string _f465f_ { get { string text = stat_str[334]; return text; } }
+
+
+  }
+
+}// namespace FTLib

@@ -1,0 +1,14 @@
+using System;
+using FTIdent;
+
+namespace FTLib
+{
+    public partial class _c25c_ : IDisposable
+    {
+        /// <summary>
+        /// Private constants compile into every use; changing them needs a rebuild.
+        /// </summary>
+        private const int _f4460_ = 8;
+        private const int _f4461_ = 0xFA0D;
+    }
+}

@@ -1,0 +1,3269 @@
+using System;
+using System.Drawing;
+using System.Runtime.Caching;
+using System.Collections;
+using System.Collections.Generic;
+using System.Xml;
+using System.IO;
+
+namespace FTTable
+{
+	/// <summary>
+	/// Represents a table object with edit functionality
+	/// </summary>
+	public class Table : _c42a_
+	{
+		/// <summary>
+		/// The specific type of the table
+		/// </summary>
+		public enum _f65fe_
+		{
+			Default=0,
+			_e21d_
+		}
+
+		#region Private variables
+		private int m_columns;
+
+		private int m_rows;
+
+		private _f65fe_ m_type = _f65fe_.Default;	//specific type
+		
+		private Border m_insideVertical;
+		private Border m_insideHorizontal;
+
+		private string m_id = "";
+		#endregion
+
+		#region Public exchange variables
+		/// <summary>
+		/// Scale factor for horizontal expansion caused by eg. updating the table's content. 
+		/// The initial computation of the table has no effect on this factor. Default is 1.0.
+		/// </summary>
+		public double _f6604_ = 1.0;
+
+		/// <summary>
+		/// Scale factor for vertical expansion caused by eg. updating the table's content. 
+		/// The initial computation of the table has no effect on this factor. Default is 1.0.
+		/// </summary>
+		public double _f6605_ = 1.0;
+
+		/// <summary>
+		/// Line spacing factor at table creation
+		/// </summary>
+		public double _f6606_ = 0.0;
+		/// <summary>
+		/// Cell spacing factor at table creation
+		/// </summary>
+		public double _f6607_ = 0.0;
+		#endregion
+
+		#region Temporary variables
+		private List<string> m_columnWidths = new List<string>();
+		private double m_defaultRowHeight = 20.0;
+		#endregion
+
+		/// <summary>
+		/// Reads in the table from an XML file
+		/// </summary>
+		/// <param name="filename">Source file</param>
+		/// <returns>A table object or null if reading failed</returns>
+		public static Table _f6610_(string filename)
+		{
+			Table table = null;
+			FileStream fs = null;
+			try
+			{
+				// Any failure, including a missing file or a parse error, ends in null through the
+				// empty catch.
+				fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
+				table = _f6610_(fs);
+				fs.Close();
+				fs = null;
+				if (table == null) return null;
+			}
+			catch {}
+			finally
+			{
+				if (fs != null) fs.Close();
+			}
+
+			return table;
+		}
+
+		private Table()
+		{
+			// The private constructor is used only by the stream reader. The width of 200 is a
+			// fallback that a width attribute on the table replaces.
+			_f6589_ = 200;
+		}
+
+		/// <summary>
+		/// Creates a new, empty table
+		/// </summary>
+		/// <param name="rows">Number of rows</param>
+		/// <param name="columns">Number of columns</param>
+		/// <param name="width">Overall width of the table</param>
+		/// <param name="height">Overall height of the table</param>
+		public Table(int rows, int columns, double width, double height)
+		{
+			m_rows = rows;
+			m_columns = columns;
+			_f6589_ = width;
+			m_height = height;
+
+			initCells();
+		}
+
+		/// <summary>
+		/// Creates a new table from an existing cell. This constructor is used
+		/// internally for cell merging. You should use cell manipulation methods
+		/// to create/alter cells.
+		/// </summary>
+		/// <param name="row">Row in the parent table</param>
+		/// <param name="column">Column in the parent table</param>
+		public Table(int row, int column, double height)
+		{
+			// This constructor creates no cells. The XML reader fills them in while it reads the
+			// subtable.
+			Row = row;
+			Column = column;
+			m_height = height;
+		}
+
+		/// <summary>
+		/// Creates a new (square) table with an overall size of 250x250.
+		/// </summary>
+		/// <param name="rows">Number of rows</param>
+		/// <param name="columns">Number of columns</param>
+		public Table(int rows, int columns) : this(rows, columns, 250, 250)
+		{
+		}
+
+		/// <summary>
+		/// Creates a new table from an existing cell. This constructor is used
+		/// internally for cell merging. You should use cell manipulation methods
+		/// to create/alter cells.
+		/// </summary>
+		/// <param name="rows">Number of subrows</param>
+		/// <param name="columns">Number of subcolumns</param>
+		/// <param name="parentTable">Table containing the cell</param>
+		/// <param name="row">Row in the parent table</param>
+		/// <param name="column">Column in the parent table</param>
+		public Table(int rows, int columns, Table parentTable, int row, int column)
+		{
+			m_rows = rows;
+			m_columns = columns;
+			_f6589_ = parentTable._f6622_(column);
+			m_height = parentTable._f6621_(row);
+
+			// The subtable takes over the parent cell's properties and position, then replaces
+			// that cell at the same row-major index before building its own cells.
+			_c42a_ prevcell = parentTable._f6620_(row, column);
+			Properties = prevcell.Properties;
+			X = prevcell.X;
+			Y = prevcell.Y;
+
+			int idx = row * parentTable.Columns + column;
+			parentTable._f659a_(idx);
+			parentTable._f6599_(idx, this);
+
+			initCells();
+		}
+
+		/// <summary>
+		/// Gets the type of the table.
+		/// </summary>
+		public _f65fe_ Type {get{return m_type;}}
+
+		/// <summary>
+		/// Returns the root of this table, ie. the top-level table object.
+		/// Primarily used internally.
+		/// </summary>
+		/// <returns>The topmost table object</returns>
+		public Table _f6611_()
+		{
+			Table current = this;
+			Table newParent;
+			while ((newParent = current._f6683_) != null) current = newParent;
+			return current;
+		}
+
+		private Hashtable m_styles = null;
+
+		/// <summary>
+		/// Gets or sets the dictonary of table styles, using the 
+		/// style name as a key. This member is valid only for a
+		/// root table object.
+		/// </summary>
+		public Hashtable _f58f0_
+		{
+			get {return m_styles;}
+			set {m_styles = value;}
+		}
+
+		/// <summary>
+		/// Gets a specific style.
+		/// </summary>
+		/// <param name="name">Name of the style</param>
+		/// <returns>The requested style object or null if the name does not exist</returns>
+		public Style _f6612_(string name)
+		{
+			Table root = _f6611_();
+			return root.m_styles == null || name == null ? (Style) null : (Style) root.m_styles[name];
+		}
+
+		/// <summary>
+		/// Adds or sets a style object to the root table's style hashtable.
+		/// </summary>
+		/// <param name="name">Name of the style</param>
+		/// <param name="style">Style object</param>
+		public void _f6613_(string name, Style style)
+		{
+			Table root = _f6611_();
+			if (root.m_styles == null) root.m_styles = new Hashtable();
+			// The old entry is removed first because Hashtable.Add throws on a duplicate key. The
+			// net effect is replace-or-insert.
+			root.m_styles.Remove(name);
+			root.m_styles.Add(name, style);
+		}
+
+		#region Link feature
+		List<_c426_>  m_links = null;
+
+		public List<_c426_> Links
+		{
+			// When no link was added, this returns a new empty list each time, so adding to it
+			// changes nothing.
+			get {return m_links == null ? (new List<_c426_>(0)) : m_links;}
+		}
+
+		public void _f6614_(_c426_ link)
+		{
+			if (m_links == null) m_links = new List<_c426_>();
+			m_links.Add(link);
+			// Plug links raise the highest plug level, which starts at 4 and never decreases.
+			// Every other link counts as a cable.
+			if (link._f5e3e_ == _c426_.Type._f5e65_)
+			{
+				if (link.Level > m_maxPlugLevel) m_maxPlugLevel = link.Level;
+			}
+			else
+				++m_cableCount;
+		}
+
+		private int m_maxPlugLevel = 4;
+		private int m_cableCount = 0;
+		public int _f5e8b_ {get {return m_maxPlugLevel;}}
+		public int _f6615_ {get {return m_cableCount;}}
+		#endregion
+
+		#region Contact feature
+		private List<_c427_> m_contacts = null;
+
+		private int m_contactCount = 0;
+
+		/// <summary>
+		/// Gets a list of contacts
+		/// </summary>
+		public List<_c427_> _f6616_ {get {return m_contacts;}}
+
+		/// <summary>
+		/// Adds a new contact. This method is primarily
+		/// used internally for reading in a new table file.
+		/// </summary>
+		/// <param name="contact">A contact entry</param>
+		public void _f6617_(_c427_ contact)
+		{
+			if (m_contacts == null) m_contacts = new List<_c427_>();
+			m_contacts.Add(contact);
+			++m_contactCount;
+		}
+
+		#endregion
+
+		#region Internal table management
+		/// <summary>
+		/// Initializes a new table with empty table cells
+		/// and standard cell dimensions
+		/// </summary>
+		private void initCells()
+		{
+			// All cells get an equal share. Example: 250 high with 5 rows gives rows of 50. A row
+			// or column count of 0 divides by zero here.
+			double height = Height / m_rows;
+			double width = Width / m_columns;
+			double x = 0, y = 0;
+
+			for (int row = 0; row < m_rows; ++row)
+			{
+				x = 0;
+				for (int column = 0; column < m_columns; ++column)
+				{
+					_c42a_ cell = new TextBoxCell(row, column);
+					_f6598_(cell);
+					cell.X = x;
+					cell.Y = y;
+					cell.Height = height;
+					cell.Width = width;
+					x += width;
+				}
+				y += height;
+			}
+
+			base._f65d5_();
+		}
+		#endregion
+
+		#region Table query methods
+		/// <summary>
+		/// Gets the number of columns of the table
+		/// </summary>
+		public int Columns {get {return m_columns;}}
+
+		/// <summary>
+		/// Gets the number of rows of the table
+		/// </summary>
+		public int Rows {get {return m_rows;}}
+
+		/// <summary>
+		/// Gets the Id for FullContact images
+		/// </summary>
+		public string Id {get {return m_id;}}
+
+		public string _f6619_(int row)
+		{
+			// Row properties live only on the cell in column 0. Any operation that moves column
+			// 0's cells must detach and reattach them.
+			_c42a_.RowProperties rowProps = _f6620_(row, 0)._f6682_;
+			return rowProps == null ? null : rowProps._f667a_;
+		}
+
+		public void _f661a_(int row, string value)
+		{
+			_c42a_.RowProperties rowProps = _f6620_(row, 0)._f6682_;
+			if (rowProps == null)
+			{
+				rowProps = new _c42a_.RowProperties();
+				_f6620_(row, 0)._f6682_ = rowProps;
+			}
+			rowProps._f667a_ = value;
+		}
+
+		public Style _f661b_(int row)
+		{
+			_c42a_.RowProperties rowProps = _f6620_(row, 0)._f6682_;
+			return rowProps == null ? null : rowProps._f667b_;
+		}
+
+		public void _f661c_(int row, Style style)
+		{
+			_c42a_.RowProperties rowProps = _f6620_(row, 0)._f6682_;
+			if (rowProps == null)
+			{
+				rowProps = new _c42a_.RowProperties();
+				_f6620_(row, 0)._f6682_ = rowProps;
+			}
+			rowProps._f667b_ = style;
+		}
+
+		public _c42a_.RowProperties _f661d_(int row)
+		{
+			_c42a_.RowProperties rowProps = _f6620_(row, 0)._f6682_;
+			return rowProps;
+		}
+
+		/// <summary>
+		/// Gets or sets styling information for interior vertical borders.
+		/// </summary>
+		public _c42a_.Border _f661e_
+		{
+			get {return m_insideVertical;}
+			set {m_insideVertical = value;}
+		}
+
+		/// <summary>
+		/// Gets or sets styling information for interior horizontal borders.
+		/// </summary>
+		public _c42a_.Border _f661f_
+		{
+			get {return m_insideHorizontal;}
+			set {m_insideHorizontal = value;}
+		}
+		#endregion;
+
+		#region Table manipulation methods
+		/// <summary>
+		/// Gets a cell at the given position.
+		/// </summary>
+		/// <param name="row">Zero-based row index</param>
+		/// <param name="column">Zero-based column index</param>
+		/// <returns>A reference to the table cell.</returns>
+		public _c42a_ _f6620_(int row, int column)
+		{
+			// Cells are stored row-major: index = row * m_columns + column. Example: in a 3-column
+			// table, (2, 1) is index 7. The column count must be updated together with any insert
+			// or remove.
+			return (_c42a_) m_succs[row * m_columns + column];
+		}
+
+		/// <summary>
+		/// Gets the height of a specific row.
+		/// </summary>
+		/// <param name="row">Zero-based row index</param>
+		/// <returns>The height in points.</returns>
+		public double _f6621_(int row)
+		{
+			// Hidden rows, whose visible flag is false, report a height of 0. Every layout sum
+			// therefore skips them while the cells keep their stored height.
+			_c42a_.RowProperties rp = _f661d_(row);
+			if (rp != null && !rp._f667c_) return 0;
+
+			return m_succs[row * m_columns].m_height;
+		}
+		
+		/// <summary>
+		/// Gets the width of a specific column.
+		/// </summary>
+		/// <param name="column">Zero-based column index</param>
+		/// <returns>The width in points.</returns>
+		public double _f6622_(int column)
+		{
+			// Column widths are read from row 0 and row heights from column 0. All setters write
+			// the whole row or column, so these cells represent it.
+			return m_succs[column]._f6589_;
+		}
+		#endregion
+
+		#region Private methods
+		private List<_c42a_> getRowCells(int row)
+		{
+			List<_c42a_> rowContent = new List<_c42a_>();
+
+			for (int i = 0; i < m_columns; ++i)
+				rowContent.Add(_f6620_(row, i));
+			return rowContent;
+		}
+
+		private List<_c42a_> getColumnCells(int column)
+		{
+			List<_c42a_> columnContent = new List<_c42a_>();
+
+			for (int i = 0; i < m_rows; ++i)
+				columnContent.Add(_f6620_(i, column));
+			return columnContent;
+		}
+
+		/// <summary>
+		/// Scales all columns, and then all rows, proportionally so that they sum to the table's
+		/// Width and Height. A scale within 0.001 of 1 is skipped to avoid rounding drift.
+		/// </summary>
+		private void fitToSize()
+		{
+			//compute current table width
+			double currWidth = 0;
+			for (int col = 0; col < Columns; ++col)
+				currWidth += _f6622_(col);
+
+			// If the columns sum to 0, this division gives infinity or NaN.
+			double scale = Width / currWidth;
+			if (Math.Abs(scale - 1.0f) > 0.001)
+			{
+				for (int col = 0; col < Columns; ++col)
+					setColumnWidth(col, scale * _f6622_(col));
+			}
+
+			double currHeight = 0.0;
+			for (int row = 0; row < Rows; ++row)
+				currHeight += _f6621_(row);
+
+			scale = Height / currHeight;
+
+			if (Math.Abs(scale - 1.0f) > 0.001)
+			{
+				for (int row = 0; row < Rows; ++row)
+					setRowHeight(row, scale * _f6621_(row));
+			}
+			fixTable(false);
+		}
+
+		/// <summary>
+		/// Recomputes offsets based on a fixed cell width and height
+		/// </summary>
+		public void fixTable(bool updatePrimitives)
+		{
+			double ypos = 0, xpos = 0;
+			_c42a_ cell = null;
+
+			for (int row = 0; row < Rows; ++row)
+			{
+				xpos = 0;
+				for (int column = 0; column < Columns; ++column)
+				{
+					cell = _f6620_(row, column);
+
+					//fix illegal subtable props
+					if(cell._f6156_ == 0)
+					{
+						cell._f6156_ = cell._f6157_ = 1;
+					}
+					else
+					{
+						if (cell._f6156_ > Rows - row) cell._f6156_ = Rows - row;
+						if (cell._f6157_ > Columns - column) cell._f6157_ = Columns - column;
+					}
+
+					cell.Row = row;
+					cell.Column = column;
+					cell.X = xpos;
+					cell.Y = ypos;
+					xpos += _f6622_(column);
+				}
+				ypos += _f6621_(row);
+			}
+
+			//modify own height and width if not in a subtable
+			if (_f6683_ == null)
+			{
+				_f6589_ = xpos;
+				m_height = ypos;
+			}
+			else
+			{
+				_f6589_ = _f6683_._f6622_(Column);
+				m_height = _f6683_._f6621_(Row);
+			}
+
+			//fix merged cells' properties to treat them as
+			//a single cell.
+			foreach (_c42a_ cell2 in _f658c_)
+			{
+				// Merges are reapplied after the offsets are recomputed, so spans and border flags
+				// stay consistent after rows or columns have been inserted, deleted or moved.
+				if (cell2._f6156_ > 1 || cell2._f6157_ > 1)
+					_f662c_(cell2.Row, cell2.Column, cell2._f6156_, cell2._f6157_, false);
+
+				if (cell2 is Table)
+				{
+					((Table) cell2).fitToSize();
+				}
+				else if (cell2 is TextBoxCell)
+				{
+                  	FTools._c31b_._c424_ textItem = ((TextBoxCell) cell2)._f6651_;
+					_c42a_.Style style = cell2._f667b_;
+					double w = cell2.Width, h = cell2.Height;
+					// A margin below -0.5 means "unset". The cell value is used first, then the
+					// style value, then 0.
+					double ytop = cell2._f3559_ > -0.5 ? cell2._f3559_ : style._f3559_ > -0.5 ? style._f3559_ : 0;
+					double xleft = cell2._f6677_ > -0.5 ? cell2._f6677_ : style._f6677_ > -0.5 ? style._f6677_ : 0;
+					double xright = cell2._f3558_ > -0.5 ? cell2._f3558_ : style._f3558_ > -0.5 ? style._f3558_ : 0;
+					double ybottom = cell2._f355a_ > -0.5 ? cell2._f355a_ : style._f355a_ > -0.5 ? style._f355a_ : 0;
+
+					// When the margins leave less than 5 units for text in either direction, the
+					// text item collapses to 1x1 at the origin instead of getting a zero or
+					// negative size.
+					if (ytop + ybottom > h - 5 || xleft + xright > w - 5)
+					{
+						textItem.X = 0;
+						textItem.Y = 0;
+						textItem.Width = textItem.Height = 1;
+					}
+					else
+					{
+						textItem.X = xleft;
+						textItem.Y = ytop;
+						textItem.Width = cell2.Width - xleft - xright;
+						textItem.Height = cell2.Height - ytop - ybottom;
+					}
+				}
+			}
+
+			if (updatePrimitives) _f65d5_();
+		}
+		
+		private void expandContacts()
+		{
+			// Contact expansion applies only to a single-row table with contacts. Every other case
+			// just prepares drawing.
+			if (m_contacts == null || m_contacts.Count == 0 || Rows != 1)
+			{
+				_f65d5_();
+				return;
+			}
+
+			int row = 0;
+			if (Type == _f65fe_._e21d_ && Columns == 3)
+			{
+				TextBoxCell refNoItem;
+				refNoItem = (TextBoxCell) _f6620_(0, 0);
+
+				// In a three-column full-contact table, the header cell's text decides the layout:
+				// if column 0 reads "link", links go to column 2 and pins to column 0; otherwise
+				// the reverse.
+				int linkCol = refNoItem._f65b3_ == "link" ? 2 : 0;
+				int pinCol = linkCol == 0 ? 2 : 0;
+
+				//first column is mandatory and will contain text "link" or empty
+				foreach (_c427_ contact in m_contacts)
+				{
+					// One row is inserted below the header per contact. The header row is deleted
+					// afterwards, leaving only the contact rows.
+					_f662f_(++row);
+					_f662b_(contact, row, linkCol, false);
+
+					refNoItem = (TextBoxCell) _f6620_(row, pinCol);
+					refNoItem._f65b3_ = contact.Link;
+					refNoItem._f6652_ = contact._f65fd_;
+					refNoItem._f65b6_ = true;
+				}
+
+				_f6635_(0, false);
+			}
+
+			_f65d5_();
+		}
+
+		/// <summary>
+		/// Creates and adds a subtable to this table at the given position to
+		/// another table cell.
+		/// </summary>
+		/// <param name="row">Parent row to merge</param>
+		/// <param name="column">Parent column to merge</param>
+		/// <param name="subRows">Number of subtable rows</param>
+		/// <param name="subColumns">Number of subtable columns</param>
+		/// <returns>The top table cell as new table object or null on error</returns>
+		public Table _f6629_(int row, int column, int subRows, int subColumns)
+		{
+			if(row < 0 || row >= m_rows ||
+				column >= m_columns || column < 0 )
+			{
+				return null;	//error, index out of bounds
+			}
+
+			Table subTable = new Table(subRows, subColumns, this, row, column);
+			_f65d5_();
+			return subTable;
+		}
+
+		/// <summary>
+		/// Insert a new cell with a text box cell, by extending the cell items' list.
+		/// Method does not rearrange table cells. returns -1 of indices are out of range
+		/// </summary>
+		/// <param name="row">Row, indexed from 0</param>
+		/// <param name="column">Column, indexed from 0</param>
+		/// <returns>0 on success</returns>
+		public int _f662a_(int row, int column)
+		{
+			if(row < 0 || row >= m_rows ||
+				column >= m_columns || column < 0 )
+				return -1;
+			
+			//get the cell to be substituted by the new one
+			_c42a_ previousCell = _f6620_(row, column);
+
+			//create new cell
+			TextBoxCell newCell = new TextBoxCell(row, column);
+			newCell.Properties = previousCell.Properties;
+			newCell.X = previousCell.X;
+			newCell.Y = previousCell.Y;
+			newCell.Height = _f6621_(row);
+			newCell.Width = _f6622_(column);
+
+			int index = row * Columns + column;
+			_f659a_(index);
+			_f6599_(index, newCell);
+			_f65d5_();
+			return 0;
+		}
+
+		/// <summary>
+		/// Set an existing table cell to a contact cell in place of the existing object,
+		/// optionally redrawing the table.
+		/// </summary>
+		/// <param name="row">Specifies the row, starting from 0 as the top row</param>
+		/// <param name="column">Specifies the column, starting from 0 as the left-most column</param>
+		/// <param name="updatePrimitives">Optionaly updates the primitive array</param>
+		/// <returns>The new cell, or null if the indices are out of range</returns>
+		public _c429_ _f662b_(_c427_ contact, int row, int column, bool updatePrimitives)
+		{
+			if(row < 0 || row >= m_rows ||
+				column >= m_columns || column < 0 )
+				return null;
+			//get the cell to be substituted by the new one
+			_c42a_ previousCell = _f6620_(row, column);
+
+			//create new cell
+			_c429_ newCell = new _c429_(contact);
+			newCell.Row = row;
+			newCell.Column = column;
+			newCell.Properties = previousCell.Properties;
+			newCell.X = previousCell.X;
+			newCell.Y = previousCell.Y;
+			newCell.Height = _f6621_(row);
+			newCell.Width = _f6622_(column);
+
+			int index = row * Columns + column;
+			_f659a_(index);
+			_f6599_(index, newCell);
+
+			if (updatePrimitives) _f65d5_();
+
+			return newCell;
+		}
+		
+		/// <summary>
+		/// Set an existing table cell to a cell that contains the boundaries of other cells and reorganizes
+		/// the other cells accordingly, optionally redrawing the table.
+		/// </summary>
+		/// <param name="row">Specifies the row, starting from 0 as the top row</param>
+		/// <param name="column">Specifies the column, starting from 0 as the left-most column</param>
+		/// <param name="colspan">Number of cells to span. Method fails if colspan/rowspan is larger than the table or equal to 0.</param>
+		/// <param name="rowspan">Number of cells to span. Method fails if colspan/rowspan is larger than the table or equal to 0.</param>
+		/// <param name="updatePrimitives">Whether to update the primitive list (extra cost)</param>
+		/// <returns>0 on success, -1 if cell indices are out of range, -2 if row span is too large, -3 if col span is too large, -4 if span cells are not single cells</returns>
+		public int _f662c_(int row, int column, int rowspan, int colspan, bool updatePrimitives)
+		{
+			// Merging marks the rows-by-columns block starting at (row, column). The top-left cell
+			// takes the spans, and every other cell gets spans of 0, which marks it as covered.
+			// Interior borders of the block are cleared through the flag masks, so the last row
+			// and column keep their outer lines.
+			if(row < 0 || row >= m_rows ||
+				column >= m_columns || column < 0 )
+
+				return -1;	//cell indices out of range
+
+			if(rowspan < 1 || rowspan > m_rows - row)
+				return -2;	//invalid row span
+
+			if(colspan < 1 || colspan > m_columns - column)
+				return -3;	//invalid col span
+
+			//do checks -- are neccessary cells present?
+			for(int r = 0; r < rowspan; ++r)
+				for(int c = 0; c < colspan; ++c)
+				{
+					_c42a_ cell = _f6620_(row + r, column + c);
+					cell.Properties._f6676_ = Flags.All;
+
+					if(r < rowspan - 1) cell.Properties._f6676_ &= Flags._f6648_;
+					if(c < colspan - 1) cell.Properties._f6676_ &= Flags._f664a_;
+
+					// A cell that already spans an area has its old span reset to 1x1 before being
+					// reused, so an earlier merge overlapping the new block is dissolved first.
+					if(cell._f6156_ > 1 || cell._f6157_ > 1)
+					{
+						int currRow = cell._f6156_;
+						int currCol =  cell._f6157_;
+						for(int r2 = 0; r2 < currRow; ++r2)
+							for(int c2 = 0; c2 < currCol; ++c2)
+							{
+								cell = _f6620_(row + r + r2, column + c + c2);
+								cell._f6156_ = cell._f6157_ = 1;
+							}
+
+						cell = _f6620_(row + r, column + c);
+					}
+
+					// A span of 0 here means the cell belongs to another merge whose anchor lies
+					// outside this block. The method then returns -4, with the cells already
+					// visited already changed.
+					if( cell._f6156_ == 0 || cell._f6157_ == 0)
+						//oh, oh! table odered in a wrong way!
+						return -4;	//spanned cell not a single or previous overlapping cell
+
+					if(r == 0 && c == 0)
+					{
+						cell._f6156_ = rowspan;
+						cell._f6157_ = colspan;
+					}
+					else
+					{
+						cell._f6156_ = cell._f6157_ = 0;
+					}
+				}
+
+			if (updatePrimitives) _f65d5_();
+
+			return 0;
+		}
+
+		/// <summary>
+		/// Insert another row at the given position of the table and redraw the table cells.
+		/// Currently no undo functionality present.
+		/// </summary>
+		/// <returns>0 on success</returns>
+		public int _f662f_(int row)
+		{
+			//create temp table and copy heights
+			List<_c42a_> rowContent = new List<_c42a_>();
+
+			// The new row copies the height of the row above it, or of row 0 when inserting at the
+			// top. Every cell takes the width of its column.
+			double height = _f6621_(Math.Max(row - 1, 0));
+			double width = Height;
+
+			for (int i = 0; i < Columns; ++i)
+			{
+				_c42a_ cell = new TextBoxCell(row, i);
+				cell.Height = height;
+				cell.Width = _f6622_(i);
+				rowContent.Add(cell);
+			}
+
+			//do insert, first increase number of rows
+			++m_rows;
+
+			int j = 0;
+			foreach (_c42a_ rowcell in rowContent)
+				_f6599_(row * Columns + j++, rowcell);
+
+			//fix table
+
+			Table t = _f6683_ == null ? this : _f6683_;
+			t.fixTable(true);
+
+			return 0;
+		}
+
+		/// <summary>
+		/// Detaches the row properties from the first column
+		/// and returns them.
+		/// </summary>
+		/// <returns>The row properties of all rows</returns>
+		private _c42a_.RowProperties[] detachRowProperties()
+		{
+			// Used around column insert, delete and move so that the row properties stay with the
+			// row rather than with whichever cell lands in column 0.
+			_c42a_.RowProperties[] rowProps = new _c42a_.RowProperties[Rows];
+			for (int i = 0; i < Rows; ++i)
+			{
+				_c42a_ cell = _f6620_(i, 0);
+				rowProps[i] = cell._f6682_;
+				cell._f6682_ = null;
+			}
+			return rowProps;
+		}
+
+		private void attachRowProperties(_c42a_.RowProperties[] props)
+		{
+			for (int i = 0; i < Rows; ++i)
+				_f6620_(i, 0)._f6682_ = props[i];
+		}
+
+		/// <summary>
+		/// Insert a table column at the given position and shift all further cells
+		/// to the right.
+		/// </summary>
+		/// <returns>0 on success</returns>
+		public int _f6634_(int column)
+		{
+			//create temp table and copy widths
+			_c42a_.RowProperties[] rp = detachRowProperties();
+			List<_c42a_> colContent = new List<_c42a_>();
+
+			double width = _f6622_(Math.Max(column - 1, 0));
+			double height = Width;
+			for (int i = 0; i < Rows; ++i)
+			{
+				_c42a_ cell = new TextBoxCell(i, column);
+				cell.Width = width;
+				cell.Height = _f6621_(i);
+				colContent.Add(cell);
+			}
+
+			//do insert, first increase number of columns
+			++m_columns;
+
+			int r = 0;
+			foreach (_c42a_ colcell in colContent)
+				_f6599_(r++ * Columns + column, colcell);
+
+			//fix table
+			Table t = _f6683_ == null ? this : _f6683_;
+			t.fixTable(true);
+			// The properties are reattached after fixTable. Any layout done inside fixTable
+			// therefore sees no row properties, and hidden rows measure at full height there.
+			attachRowProperties(rp);
+
+			return 0;
+		}
+
+		/// <summary>
+		/// Delete a row
+		/// </summary>
+		/// <returns>0 on success, -1 if last row</returns>
+		public int _f6635_(int row, bool updatePrimitives)
+		{
+			// A table always keeps at least one row; deleting the last one returns -1.
+			if (Rows < 2) return -1;
+
+			int cols = Columns;
+			int currPos = row * cols;
+
+			//delete given cells
+			for (int i = 0; i < cols; ++i) _f659a_(currPos);
+
+			//move other cells up
+			m_rows--;
+
+			Table t = _f6683_ == null ? this : _f6683_;
+			t.fixTable(updatePrimitives);
+
+			return 0;
+		}
+
+		/// <summary>
+		/// Delete a column
+		/// </summary>
+		/// <returns>0 on success, -1 if last column</returns>
+		public int _f6637_(int column, bool updatePrimitives)
+		{
+			// A table always keeps at least one column; deleting the last one returns -1.
+			if (Columns < 2) return -1;
+
+			_c42a_.RowProperties[] rp = detachRowProperties();
+
+			int cols = Columns;
+			int currPos = (Rows - 1) * cols + column;
+
+			//delete given cells from bottom to top
+			for (int i = Rows - 1; i >= 0; --i)
+			{
+				_f659a_(currPos);
+				currPos -= cols;
+			}
+
+			//move other cells to the left
+			m_columns--;
+			Table t = _f6683_ == null ? this : _f6683_;
+			t.fixTable(updatePrimitives);
+			attachRowProperties(rp);
+
+			return 0;
+		}
+
+		private void setColumnWidth(int column, double width)
+		{
+			for (int i = 0; i < m_rows; ++i)
+				_f6620_(i, column).Width = width;
+		}
+
+		public int setTableWidthRel(double scale, bool fixTable)
+		{
+			for (int column = 0; column < m_columns; ++column)
+				setColumnWidth(column, scale * _f6622_(column));
+			if (fixTable) this.fixTable(true);
+			return 0;
+		}
+
+		/// <summary>
+		/// Adds a fixed amount to every row, with each row kept at least 1, and applies the same
+		/// amount recursively to nested tables. Half of the added height goes to each of the top
+		/// and bottom text margins, clamped at 0, so the text stays centred.
+		/// </summary>
+		public void _f6639_(double addHeight)
+		{
+			foreach (_c42a_ cell in _f658c_)
+			{
+				if (cell is Table)
+					((Table) cell)._f6639_(addHeight);
+			}
+			for (int row = 0; row < m_rows; ++row)
+			{
+				double currHeight = _f6621_(row);
+				setRowHeight(row, Math.Max(1, currHeight + addHeight));
+				for (int column = 0; column < m_columns; ++column)
+				{
+					_c42a_ cell = _f6620_(row, column);
+					if (cell is TextBoxCell)
+					{
+						TextBoxCell cell2 = (TextBoxCell) cell;
+						cell2._f3559_ += 0.5 * addHeight; if (cell2._f3559_ < 0) cell2._f3559_ = 0;
+						cell2._f355a_ += 0.5 * addHeight; if (cell2._f355a_ < 0) cell2._f355a_ = 0;
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// Width counterpart of the height adjustment. Half of the added width goes to each of the
+		/// left and right margins.
+		/// </summary>
+		public void _f663a_(double addWidth)
+		{
+			foreach (_c42a_ cell in _f658c_)
+			{
+				if (cell is Table)
+					((Table) cell)._f663a_(addWidth);
+			}
+			for (int column = 0; column < m_columns; ++column)
+			{
+				double currWidth = _f6622_(column);
+				setColumnWidth(column, Math.Max(1, currWidth + addWidth));
+				for (int row = 0; row < m_rows; ++row)
+				{
+					_c42a_ cell = _f6620_(row, column);
+					if (cell is TextBoxCell)
+					{
+						TextBoxCell cell2 = (TextBoxCell) cell;
+						cell2._f6677_ += 0.5 * addWidth; if (cell2._f6677_ < 0) cell2._f6677_ = 0;
+						cell2._f3558_ += 0.5 * addWidth; if (cell2._f3558_ < 0) cell2._f3558_ = 0;
+					}
+				}
+			}
+		}
+
+		public int _f6638_(int column, double width, _c42a_._f6681_ resizeMode)
+		{
+			// In a subtable, resizing its last column is forwarded to the parent column at the
+			// right edge of this cell's span. ShiftNext falls back to Default because a nested
+			// table cannot grow on its own.
+			double delta = width - _f6622_(column);
+			if(_f6683_ != null)
+			{
+				//recursive call if not the root table
+				if (column == m_columns - 1)
+				{
+					return _f6683_._f6638_(Column + _f6157_ - 1, _f6683_._f6622_(Column + _f6157_ - 1) + delta, resizeMode);
+				}
+				else if(resizeMode == _c42a_._f6681_.ShiftNext)
+				{
+					//not the root, no column shift is possible without
+					//changing the overall dimensions. So use default :-(
+					resizeMode = _c42a_._f6681_.Default;
+				}
+			}
+
+			// In ResizeNextProp mode, resizing the last column rescales all columns by newWidth /
+			// Width. Example: columns 100, 100, 200 with the last set to 300 give a scale of
+			// 500/400, so the result is 125, 125, 250.
+			if (resizeMode == _c42a_._f6681_.ResizeNextProp && column == m_columns - 1)
+			{
+				//do scaling and fix table offsets
+				double currWidth = Width;
+				double newWidth = currWidth - _f6622_(column) + width;
+				double scale = newWidth / currWidth;
+				for (int col = 0; col < m_columns; ++col)
+					setColumnWidth(col, scale * _f6622_(col));
+				fixTable(true);
+				return 0;
+			}
+
+			if(width <= 0)
+				return -1;	//width <= 0 not allowed
+
+			//Get maximal width due to constraint table
+			double maxWidth = double.MaxValue;
+			if (column == m_columns - 1)
+			{
+				//last column can be only extended except for ResizeNextProp mode
+				resizeMode = _c42a_._f6681_.Default;
+			}
+			else if (resizeMode == _c42a_._f6681_.Default)
+			{
+				//shift markup between cell boundaries
+				maxWidth = _f6622_(column) + _f6622_(column + 1) - 1;
+			}
+			else if (resizeMode == _c42a_._f6681_.ResizeNextProp)
+			{
+				//shift markup between cell boundaries
+				maxWidth = -1;
+				for (int c = column; c < m_columns; ++c) maxWidth += _f6622_(c);
+			}
+
+			if(width > maxWidth)
+				return -2;	//width too large for offsetted cells
+
+			//do resize
+			if(resizeMode == _c42a_._f6681_.Default)
+			{
+				setColumnWidth(column, width);
+
+				if(column != m_columns - 1) setColumnWidth(column + 1, _f6622_(column + 1) - delta);
+			}
+			else if(resizeMode == _c42a_._f6681_.ShiftNext)
+			{
+				//only re-position column after shift further cells over to the right
+				setColumnWidth(column, width);
+			}
+			else if (resizeMode == _c42a_._f6681_.ResizeNextProp)
+			{
+				//resize columns from column .. n-1 proportionally
+				setColumnWidth(column, width);
+				double otherswidth = 0;
+				for (int col = column + 1; col < m_columns; ++col)
+					otherswidth += _f6622_(col);
+				for (int col = column + 1; col < m_columns; ++col)
+				{
+					double old = _f6622_(col);
+					// The later columns shrink by delta in proportion to their widths. Example:
+					// with delta 30 and columns 60 and 40, they lose 18 and 12.
+					double newWidth = old - old * delta / otherswidth;
+					setColumnWidth(col, newWidth);
+				}
+			}
+			fixTable(true);
+			return 0;
+		}
+
+		public void _f663c_(double addLineSpaceFactor)
+		{
+			foreach (_c42a_ cell in _f658c_)
+			{
+				if (cell is Table)
+					((Table) cell)._f663c_(addLineSpaceFactor);
+			}
+			for (int row = 0; row < m_rows; ++row)
+			{
+				double currHeight = _f6621_(row);
+				// The added height is relative to each row. Example: a factor of 0.1 adds 2 to a
+				// row of 20, and the top and bottom margins each get 1.
+				double addHeight = currHeight * addLineSpaceFactor;
+				setRowHeight(row, Math.Max(1, currHeight + addHeight));
+				for (int column = 0; column < m_columns; ++column)
+				{
+					TextBoxCell cell = _f6620_(row, column) as TextBoxCell;
+					if (cell == null) continue;
+
+					cell._f3559_ += 0.5 * addHeight; if (cell._f3559_ < 0) cell._f3559_ = 0;
+					cell._f355a_ += 0.5 * addHeight; if (cell._f355a_ < 0) cell._f355a_ = 0;
+				}
+			}
+		}
+
+		public void _f663e_(double addCellSpaceFactor)
+		{
+			foreach (_c42a_ cell in _f658c_)
+			{
+				if (cell is Table)
+					((Table) cell)._f663e_(addCellSpaceFactor);
+			}
+			for (int column = 0; column < m_columns; ++column)
+			{
+				double currWidth = _f6622_(column);
+				double addWidth = currWidth * addCellSpaceFactor;
+				setColumnWidth(column, Math.Max(1, currWidth + addWidth));
+				for (int row = 0; row < m_rows; ++row)
+				{
+					TextBoxCell cell = _f6620_(row, column) as TextBoxCell;
+					if (cell == null) continue;
+
+					cell._f6677_ += 0.5 * addWidth; if (cell._f6677_ < 0) cell._f6677_ = 0;
+					cell._f3558_ += 0.5 * addWidth; if (cell._f3558_ < 0) cell._f3558_ = 0;
+				}
+			}
+		}
+
+		public void _f6640_(double scale)
+		{
+			foreach (_c42a_ cell in _f658c_)
+			{
+				if (cell is Table)
+					((Table) cell)._f6640_(scale);
+				else if (cell is TextBoxCell)
+				{
+					TextBoxCell cell2 = (TextBoxCell) cell;
+					if (cell2._f6651_ == null) continue;
+
+					Style style = cell2._f667b_;
+					// When a cell has no font height (below -0.5), the style's height is scaled
+					// instead. If that is also unset, the default is used. The result is stored on
+					// the cell, so a style-inherited height becomes a per-cell one.
+					double fh = cell2.FontHeight > -0.5 ? cell2.FontHeight : style.FontHeight;
+					if (fh < 0) fh = FTools._c31b_._c424_.FONT_HEIGHT_DEFAULT;
+					cell2.FontHeight = fh * scale;
+				}
+			}
+		}
+
+		public int setTableHeightRel(double scale, bool fixTable)
+		{
+			for (int row = 0; row < m_rows; ++row)
+				setRowHeight(row, scale * _f6621_(row));
+			_f6640_(scale);
+
+			// Only the root scales the shared "conn-descr" style, creating it if missing. Scaling
+			// it in each subtable as well would compound the factor.
+			if (_f6683_ == null)
+			{
+				//also scale the table's default table font
+				Style s = _f6612_("conn-descr");
+				if (s == null)
+				{
+					s = new Style("conn-descr");
+					_f6613_("conn-descr", s);
+				}
+				if (s.FontHeight < 0) s.FontHeight = FTools._c31b_._c424_.FONT_HEIGHT_DEFAULT;
+				s.FontHeight *= scale;
+			}
+			if (fixTable) this.fixTable(true);
+			return 0;
+		}
+
+		private void setRowHeight(int row, double height)
+		{
+			for (int i = 0; i < m_columns; ++i)
+				_f6620_(row, i).Height = height;
+		}
+
+		public int _f6641_(int row, double height, _c42a_._f6681_ resizeMode)
+		{
+			double delta = height - _f6621_(row);
+			if(_f6683_ != null)
+			{
+				//recursive call if not the root table
+				if (row == m_rows - 1)
+				{
+					// Row counterpart of column resizing. The last row of a subtable forwards to
+					// the parent row at the bottom edge of this cell's span.
+					return _f6683_._f6641_(Row + _f6156_ - 1, _f6683_._f6621_(Row + _f6156_ - 1) + delta, resizeMode);
+				}
+				else if(resizeMode == _c42a_._f6681_.ShiftNext)
+				{
+					//not the root, no column shift is possible without
+					//changing the overall dimensions. So use default :-(
+					resizeMode = _c42a_._f6681_.Default;
+				}
+			}
+
+			if (resizeMode == _c42a_._f6681_.ResizeNextProp && row == m_rows - 1)
+			{
+				//do scaling and fix table offsets
+				double currHeight = Height;
+				double newHeight = currHeight - _f6621_(row) + height;
+				double scale = newHeight / currHeight;
+				for (int r = 0; r < m_rows; ++r)
+					setRowHeight(r, scale * _f6621_(r));
+				fixTable(true);
+				return 0;
+			}
+
+			if(height <= 0)
+				return -1;	//height <= 0 not allowed
+
+			//Get maximal height due to constraint table
+			double maxHeight = double.MaxValue;
+			if (row == m_rows - 1)
+			{
+				//last row can be only extended except for ResizeNextProp mode
+				resizeMode = _c42a_._f6681_.Default;
+			}
+			else if (resizeMode == _c42a_._f6681_.Default)
+			{
+				//shift markup between cell boundaries
+				maxHeight = _f6621_(row) + _f6621_(row + 1) - 1;
+			}
+			else if (resizeMode == _c42a_._f6681_.ResizeNextProp)
+			{
+				//shift markup between cell boundaries
+				maxHeight = -1;
+				for (int r = row; r < m_rows; ++r) maxHeight += _f6621_(r);
+			}
+
+			if(height > maxHeight)
+				return -2;	//height too large for offsetted cells
+
+			//do resize
+			if(resizeMode == _c42a_._f6681_.Default)
+			{
+				setRowHeight(row, height);
+
+				if(row != m_rows - 1) setRowHeight(row + 1, _f6621_(row + 1) - delta);
+			}
+			else if(resizeMode == _c42a_._f6681_.ShiftNext)
+			{
+				//only re-position row after shift further cells downwords
+				setRowHeight(row, height);
+			}
+			else if (resizeMode == _c42a_._f6681_.ResizeNextProp)
+			{
+				//resize rows from row .. n-1 proportionally
+				setRowHeight(row, height);
+				double othersheight = 0;
+				for (int r = row + 1; r < m_rows; ++r)
+					othersheight += _f6621_(r);
+				for (int r = row + 1; r < m_rows; ++r)
+				{
+					double old = _f6621_(r);
+					// The later rows shrink by delta in proportion to their heights.
+					double newHeight = old - old * delta / othersheight;
+					setRowHeight(r, newHeight);
+				}
+			}
+			fixTable(true);
+			return 0;
+		}
+		
+		public int _f6643_(int rowFrom, int offset, bool updatePrimitives)
+		{
+			// The target row wraps around. Example: with 4 rows, moving row 3 by +1 goes to row 0,
+			// and moving row 0 by -1 goes to row 3. After removal the insert index refers to the
+			// shortened list, so the row ends up at rowTo in the final order.
+			int rowTo = (rowFrom + offset + Rows) % Rows;
+			if(rowTo == rowFrom) return 0;
+
+			List<_c42a_> tmp = getRowCells(rowFrom);
+
+			int idxfrom = rowFrom * Columns;
+			for (int i = 0; i < Columns; ++i) _f659a_(idxfrom);
+
+			idxfrom = rowTo * Columns;		//inserted row
+			foreach (_c42a_ cell in tmp) _f6599_(idxfrom++, cell);
+
+			fixTable(updatePrimitives);
+
+			return 0;
+		}
+
+		public int _f6645_(int columnFrom, int offset, bool updatePrimitives)
+		{
+			_c42a_.RowProperties[] rp = detachRowProperties();
+			// Same wrapping as row moves. Column cells are removed bottom-up, then reinserted
+			// top-down with a stride of Columns.
+			int columnTo = (columnFrom + offset + Columns) % Columns;
+			if(columnTo == columnFrom) return 0;
+
+			List<_c42a_> tmp = getColumnCells(columnFrom);
+
+			int idxPos = (Rows - 1) * Columns + columnFrom;
+			for (int i = 0; i < Rows; ++i)
+			{
+				_f659a_(idxPos);
+				idxPos -= Columns;
+			}
+
+			idxPos = columnTo;
+			foreach (_c42a_ cell in tmp)
+			{
+				_f6599_(idxPos, cell);
+				idxPos += Columns;
+			}
+			// Offsets are recomputed only when updatePrimitives is set. Otherwise cell X and
+			// Column stay stale until the next fixTable.
+			if (updatePrimitives) fixTable(true);
+			attachRowProperties(rp);
+
+			return 0;
+		}
+		
+		private bool hasVerticalLine(int row, int column)
+		{
+			_c42a_ cell = _f6620_(row, column);
+			return (cell.Properties._f6676_ & Flags._f6648_) != 0;
+		}
+
+		/// <summary>
+		/// Advances row past cells without a vertical line, adding their heights to y1, then
+		/// extends y2 over the following run of cells that have one. It returns false when no
+		/// further run exists. On return, row points past the run, so repeated calls enumerate the
+		/// segments in order.
+		/// </summary>
+		private bool nextVerticalSegment(ref int row, int column, ref double y1, ref double y2)
+		{
+			while (row < m_rows)
+			{
+				if (hasVerticalLine(row, column)) break;
+				y1 += _f6621_(row++);
+			}
+			if (row == m_rows)
+				return false;
+
+			y2 = y1 + _f6621_(row++);
+			while (row < m_rows)
+			{
+				if (!hasVerticalLine(row, column))
+					break;
+				y2 += _f6621_(row++);
+			}
+			return true;
+		}
+
+		private bool hasHorizontalLine(int row, int column)
+		{
+			_c42a_ cell = _f6620_(row, column);
+			return (cell.Properties._f6676_ & Flags._f664a_) != 0;
+		}
+
+		/// <summary>
+		/// Horizontal counterpart of nextVerticalSegment: it scans columns in one row, using the
+		/// horizontal-line flag and the column widths.
+		/// </summary>
+		private bool nextHorizontalSegment(int row, ref int column, ref double x1, ref double x2)
+		{
+			while (column < m_columns)
+			{
+				if (hasHorizontalLine(row, column)) break;
+				x1 += _f6622_(column++);
+			}
+			if (column == m_columns)
+				return false;
+
+			x2 = x1 + _f6622_(column++);
+			while (column < m_columns)
+			{
+				if (!hasHorizontalLine(row, column))
+					break;
+				x2 += _f6622_(column++);
+			}
+			return true;
+		}
+		#endregion
+
+		#region Table drawing methods
+		/// <summary>
+		/// Prepares and initializes the drawing of the table
+		/// within a document.
+		/// </summary>
+		public override void _f65d5_()
+		{
+			// Merged-away cells, whose span is 0, stop after clearing and draw nothing. Their area
+			// belongs to the top-left cell of the merge.
+			_f659c_();
+
+			if(_f6156_ == 0 || _f6157_ == 0)
+			{
+				//is merged cell, does not need to draw contents
+				return;
+			}
+
+			//prepare borders around the table
+			base._f65d5_();
+
+			Style style = _f667b_;
+
+			//vertical borders
+			if (m_insideVertical != null)
+			{
+				// Black counts as "unset" and falls back to the style's grid colour. A transparent
+				// result suppresses the inside lines entirely.
+				Color c = m_insideVertical._f65f3_ != Color.Black ? m_insideVertical._f65f3_ : style.GridColor;
+				if (c != Color.Transparent)
+				{
+					double x = 0;
+					for (int column = 0; column < m_columns - 1; ++column)
+					{
+						int row = 0;
+						double y2, y1 = y2 = 0;
+						x += _f6622_(column);
+						// Each vertical grid line is split into segments. Rows whose cell left of
+						// the line lacks the vertical-line flag leave a gap, so merged cells are
+						// not crossed.
+						while (nextVerticalSegment(ref row, column, ref y1, ref y2))
+						{
+							_f659d_(x, y1, x, y2,
+								1,
+								System.Drawing.Drawing2D.DashStyle.Solid, c, 2);
+							y1 = y2;
+						}
+					}
+				}
+			}
+
+			//horizontal borders
+			if (m_insideHorizontal != null)
+			{
+				Color c = m_insideHorizontal._f65f3_ != Color.Black ? m_insideHorizontal._f65f3_ : style.GridColor;
+				if (c != Color.Transparent)
+				{
+					double y = 0;
+					for (int row = 0; row < m_rows - 1; ++row)
+					{
+						int column = 0;
+						double x2, x1 = x2 = 0;
+						y += _f6621_(row);
+						while (nextHorizontalSegment(row, ref column, ref x1, ref x2))
+						{
+							_f659d_(x1, y, x2, y,
+								1,
+								System.Drawing.Drawing2D.DashStyle.Solid, c, 2);
+							x1 = x2;
+						}
+					}
+				}
+			}
+
+			//do prepare for all rows
+			_f6684_(style);
+		}
+		#endregion
+
+		#region XML file reader methods
+		private int readBorder(ref Border border, XmlReader reader)
+		{
+			// Border elements must be empty. An element with children gives -1, which stops the
+			// whole read.
+			if (!reader.IsEmptyElement) return -1;
+
+			border = new Border();
+
+			string attrValue = reader.GetAttribute("color");
+			if (attrValue != null)
+			{
+				attrValue = attrValue.Trim();
+				if (attrValue != "") border._f65f3_ = FTools.Tools._f65d9_(attrValue);
+			}
+
+			return 0;
+		}
+
+		private int readBorders(XmlReader reader)
+		{
+			int retVal = 0;
+			if (reader.IsEmptyElement) return retVal;	//no children nodes
+			
+			int depth = reader.Depth;
+
+			while (true)
+			{
+				if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+					return 0;
+				
+				if(reader.NodeType == XmlNodeType.Element)
+				{
+					if(reader.Name == "top")
+					{
+						retVal = readBorder(ref Properties._f6672_, reader);
+						if (retVal != 0) return retVal;
+					}
+					else if(reader.Name == "left")
+					{
+						retVal = readBorder(ref Properties._f6674_, reader);
+						if (retVal != 0) return retVal;
+					}
+					else if(reader.Name == "bottom")
+					{
+						retVal = readBorder(ref Properties._f6673_, reader);
+						if (retVal != 0) return retVal;
+					}
+					else if(reader.Name == "right")
+					{
+						retVal = readBorder(ref Properties._f6675_, reader);
+						if (retVal != 0) return retVal;
+					}
+					else if(reader.Name == "inside-vertical")
+					{
+						retVal = readBorder(ref m_insideVertical, reader);
+						if (retVal != 0) return retVal;
+					}
+					else if(reader.Name == "inside-horizontal")
+					{
+						retVal = readBorder(ref m_insideHorizontal, reader);
+						if (retVal != 0) return retVal;
+					}
+				}
+				// Reaching the end of input before the closing tag counts as an error (-1).
+				if (!reader.Read()) return -1;
+			} //while(true)
+
+			//unreachable here
+		}
+		
+		private int readColumn(XmlReader reader)
+		{
+			if (!reader.IsEmptyElement) return -1;
+
+			// The column count grows with each column element. The cells are added later by the
+			// row reader, so the two counts must match for row-major indexing.
+			++m_columns;
+			string attrValue = reader.GetAttribute("width");
+			// A column without a width attribute counts as a relative share of 1, like "r1".
+			if (attrValue == null)
+				m_columnWidths.Add("r1");	//use relative sizes instead & fill 1
+			else
+				m_columnWidths.Add(attrValue);
+
+			return 0;
+		}
+
+		private int readColumns(XmlReader reader)
+		{
+			int retVal = 0;
+			if (reader.IsEmptyElement) return retVal;	//no children nodes
+			
+			int depth = reader.Depth;
+
+			while (true)
+			{
+				if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+					return 0;
+				
+				if(reader.NodeType == XmlNodeType.Element)
+				{
+					if(reader.Name == "column")
+					{
+						retVal = readColumn(reader);
+						if (retVal != 0) return retVal;
+					}
+				}
+				if (!reader.Read()) return -1;
+			} //while(true)
+
+			//unreachable here
+		}
+		
+		private int readTextCell(ref _c42a_ cell, int column, int row, double height, int colspan, int rowspan, XmlReader reader)
+		{
+			int depth = reader.Depth;
+
+            // The cell is added to the child list at once, in document order. This is why
+            // row-major order depends on the file listing every cell of every row.
+            cell = new TextBoxCell(row, column);
+			TextBoxCell tbc = (TextBoxCell) cell;
+			cell._f6156_ = rowspan;
+			cell._f6157_ = colspan;
+			_f6598_(cell);
+			cell.Height = height;
+
+			// An empty text element may still carry a background image. It then gets the
+			// placeholder text "." and an Arial font.
+			if (reader.IsEmptyElement)
+			{
+				string attrValue = reader.GetAttribute("background-image");
+				if (attrValue != null && !string.IsNullOrEmpty(attrValue))
+				{
+					tbc._f6651_._f65b7_ = attrValue;
+					tbc._f65b3_ = ".";
+					tbc.FontName = "Arial";
+				}
+				//no text available
+				return 0;
+			}
+
+			{
+				string attrValue = reader.GetAttribute("font");
+				if (attrValue != null)
+				{
+					attrValue = attrValue.Trim();
+					// A blank font name falls back to Arial.
+					if (attrValue == "") attrValue = "Arial";
+					tbc.FontName = attrValue;
+				}
+
+				attrValue = reader.GetAttribute("height");
+				if (attrValue != null)
+				{
+					double dheight = FTools.Tools._f53d0_(attrValue);
+					if (dheight > 0) tbc.FontHeight = dheight;
+				}
+					
+				attrValue = reader.GetAttribute("style");
+				if (attrValue != null)
+				{
+					attrValue = attrValue.Trim();
+					if (attrValue != "")
+						tbc.FontStyle = FTools.Tools._f65d7_(attrValue);
+				}
+
+				attrValue = reader.GetAttribute("color");
+				if (attrValue != null)
+				{
+					attrValue = attrValue.Trim();
+					if (attrValue != "")
+						tbc.FontColor = FTools.Tools._f65d9_(attrValue);
+				}
+
+				attrValue = reader.GetAttribute("fill-color");
+				if (attrValue != null)
+				{
+					attrValue = attrValue.Trim();
+					if (attrValue != "")
+						tbc.FillColor = FTools.Tools._f65d9_(attrValue);
+				}
+					
+				attrValue = reader.GetAttribute("halign");
+				if (attrValue != null)
+				{
+					attrValue = attrValue.Trim();
+					// Alignment flags are OR-ed in, so they add to any alignment the text item
+					// already has.
+					if (attrValue == "left")
+						tbc._f6651_._f65b4_ |= FTools._c31b_._c424_.Alignment.Left;
+					else if (attrValue == "center")
+						tbc._f6651_._f65b4_ |= FTools._c31b_._c424_.Alignment.CenterH;
+					else if (attrValue == "right")
+						tbc._f6651_._f65b4_ |= FTools._c31b_._c424_.Alignment.Right;
+				}
+
+				attrValue = reader.GetAttribute("valign");
+				if (attrValue != null)
+				{
+					attrValue = attrValue.Trim();
+					if (attrValue == "top")
+						tbc._f6651_._f65b4_ |= FTools._c31b_._c424_.Alignment.Top;
+					else if (attrValue == "center")
+						tbc._f6651_._f65b4_ |= FTools._c31b_._c424_.Alignment.CenterV;
+					else if (attrValue == "bottom")
+						tbc._f6651_._f65b4_ |= FTools._c31b_._c424_.Alignment.Bottom;
+				}
+
+				attrValue = reader.GetAttribute("auto-wrap");
+				if (attrValue != null && attrValue.ToLower() == "true")
+					tbc._f6651_._f65b5_ = true;
+
+				attrValue = reader.GetAttribute("auto-size");
+				if (attrValue != null && attrValue.ToLower() == "true")
+					tbc._f6651_._f65b6_ = true;
+
+				attrValue = reader.GetAttribute("is-link");
+				if (attrValue != null && attrValue.ToLower() == "true")
+					tbc._f6651_._f6155_ = true;
+
+				attrValue = reader.GetAttribute("background-image");
+				if (attrValue != null)
+				{
+					if (!string.IsNullOrEmpty(attrValue))
+					{
+						tbc._f6651_._f65b7_ = attrValue;
+					}
+				}
+
+				// A margin below -0.5 is left unset, so the style margin applies.
+				double d = FTools.Tools._f53d0_(reader.GetAttribute("margin-top"));
+				if (d > -0.5) tbc._f3559_ = d;
+				d = FTools.Tools._f53d0_(reader.GetAttribute("margin-left"));
+				if (d > -0.5) tbc._f6677_ = d;
+				d = FTools.Tools._f53d0_(reader.GetAttribute("margin-right"));
+				if(d > -0.5) tbc._f3558_ = d;
+				d = FTools.Tools._f53d0_(reader.GetAttribute("margin-bottom"));
+				if (d > -0.5) tbc._f355a_ = d;
+
+				attrValue = reader.GetAttribute("content");
+				if (attrValue != null) tbc._f664f_ = attrValue;
+
+				attrValue = reader.GetAttribute("var");
+				if (attrValue != null) tbc._f6650_ = attrValue;
+
+				attrValue = reader.GetAttribute("object-ids");
+				if (attrValue != null)
+				{
+					if(!string.IsNullOrEmpty(attrValue))
+					{
+						tbc._f6651_._f5e3d_ = attrValue;
+					}
+				}
+
+				attrValue = reader.GetAttribute("content-info");
+				if (attrValue != null)
+				{
+					if(!string.IsNullOrEmpty(attrValue))
+					{
+						tbc._f6651_._f5e06_ = attrValue;
+					}
+				}
+
+				// ReadString collects the element's text content. The loop below then skips to
+				// this element's end tag.
+				attrValue = reader.ReadString();
+				if (attrValue != null)
+					tbc._f65b3_ = attrValue;
+
+				while (true)
+				{
+					if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+						return 0;
+					if (!reader.Read()) return -1;
+				}
+			}
+		}
+
+		private int readSubTable(ref _c42a_ cell, int column, int row, double height, int colspan, int rowspan, XmlReader reader)
+		{
+			// The subtable is added to the parent's children at this row and column before its
+			// content is read. The column widths are computed from its own column list, and its
+			// width comes from its own width attribute.
+			Table subTable = new Table(row, column, height);
+			subTable._f6156_ = rowspan;
+			subTable._f6157_ = colspan;
+			_f6598_(subTable);
+			int retVal = subTable.readTable(reader);
+			if(retVal < 0) return retVal;
+
+			retVal = subTable.computeColumnWidths();
+			
+			//create cell after having read in the values in a temporary
+			//instance, since a 1x1 table causing a stack overflow
+			//while trying to cast an uninitialized cell (cell pointer not
+			//null in contrast to the standard constructor), e.g.
+			//        <table type="table" version="1.2" width="400">
+			//          <columns>
+			//             <column width="r1"/>
+			//          </columns>
+			//          <rows>
+			//             <row style="ok">
+			//                 <cell colspan="1" rowspan="1">
+			//                    <table width="400">
+			//                    <columns>
+			//                         <column width="400"/>
+			//                     </columns>
+			//                     </table>
+			//                 </cell>
+			//             </row>
+			//           </rows>
+			//        </table>
+			cell = subTable;
+            return retVal;
+		}
+
+		private int readCellBorders(XmlReader reader, _c42a_._c42b_ cellProps)
+		{
+			int retVal = 0;
+			if (reader.IsEmptyElement) return retVal;	//no children nodes
+			
+            int depth=reader.Depth;
+
+			while (true)
+			{
+				if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+					return 0;
+					
+				if(reader.NodeType == XmlNodeType.Element)
+				{
+					if(reader.Name == "top")
+					{
+						retVal = readBorder(ref cellProps._f6672_, reader);
+						if (retVal != 0) return retVal;
+					}
+					else if(reader.Name == "left")
+					{
+						retVal = readBorder(ref cellProps._f6674_, reader);
+						if (retVal != 0) return retVal;
+					}
+					else if(reader.Name == "bottom")
+					{
+						retVal = readBorder(ref cellProps._f6673_, reader);
+						if (retVal != 0) return retVal;
+					}
+					else if(reader.Name == "right")
+					{
+						retVal = readBorder(ref cellProps._f6675_, reader);
+						if (retVal != 0) return retVal;
+					}
+				}
+				if (!reader.Read()) return -1;
+			} //while(true)
+		}
+
+		private int readLinkCell(ref _c42a_ cell, int column, int row, double height, int colspan, int rowspan, XmlReader reader)
+		{
+			int retVal = 0;
+
+			string attrValue = reader.GetAttribute("type");
+			cell = new LinkCell(attrValue != null && attrValue.Trim() == "plug" ? _c426_.Type._f5e65_ : _c426_.Type.Cable);
+			cell.Row = row;
+			cell.Column = column;
+			cell._f6156_ = rowspan;
+			cell._f6157_ = colspan;
+			_f6598_(cell);
+			cell.Height = height;
+
+			if(reader.IsEmptyElement) return retVal;
+
+			int depth = reader.Depth;
+
+			while (true)
+			{
+				if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+					return 0;
+
+				if (!reader.Read()) return -1;
+			}
+		}
+
+		private int readContacts(XmlReader reader)
+		{
+			int retVal = 0;
+			if (reader.IsEmptyElement) return retVal;	//no children nodes
+			
+			int depth = reader.Depth;
+
+			while (true)
+			{
+				if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+					return 0;
+				
+				if(reader.NodeType == XmlNodeType.Element)
+				{
+					if(reader.Name == "contact")
+					{
+						retVal = readContact(reader);
+						if (retVal != 0) return retVal;
+					}
+				}
+				if (!reader.Read()) return -1;
+			} //while(true)
+		}
+
+		private int readContact(XmlReader reader)
+		{
+			int retVal = 0;
+
+			string type = reader.GetAttribute("type");
+
+			string pin1 = reader.GetAttribute("pin1");
+			// An empty pin or link attribute becomes a single NUL character rather than an empty
+			// string. An absent attribute stays null.
+			if (pin1 == "") pin1 = "" + '\0';
+
+			string pin2 = reader.GetAttribute("pin2");
+			if (pin2 == "") pin2 = "" + '\0';
+
+			string pin3 = reader.GetAttribute("pin3");
+			if (pin3 == "") pin3 = "" + '\0';
+
+			string link = reader.GetAttribute("link");
+			if (link == "") link = "" + '\0';
+
+			string refs = reader.GetAttribute("link-refs");
+
+			_c427_ c = new _c427_(
+				type == "make" ? _c427_.Type.Make :
+				type == "break" ? _c427_.Type.Break : _c427_.Type.Changeover,
+				pin1, pin2, pin3, link, refs);
+			_f6617_(c);
+
+			if (reader.IsEmptyElement) return retVal;	//no children nodes
+			int depth = reader.Depth;
+
+			while (true)
+			{
+				if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+					return 0;
+
+				if (!reader.Read()) return -1;
+			} //while(true)
+		}
+
+		private int readCell(int row, ref int column, double height, _c42a_.RowProperties rowProps, XmlReader reader)
+		{
+			//set default parameters
+			int colspan = 1, rowspan = 1;
+
+			string attrValue = reader.GetAttribute("colspan");
+			if (attrValue != null)
+			{
+				// Spans below 1 or unparsable spans keep the default of 1.
+				int v = FTools.Tools._f2bde_(attrValue);
+				if (v > 0) colspan = v;
+			}
+
+			attrValue = reader.GetAttribute("rowspan");
+			if (attrValue != null)
+			{
+				int v = FTools.Tools._f2bde_(attrValue);
+				if (v > 0) rowspan = v;
+			}
+
+			//if no child nodes available, create empty table cell
+			_c42a_ cell = null;
+			_c42a_._c42b_ cellProps = new _c42a_._c42b_();
+
+			if (!reader.IsEmptyElement)
+			{
+				int retVal, depth = reader.Depth;
+
+				while (true)
+				{
+					if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+						break;
+				
+					if(reader.NodeType == XmlNodeType.Element)
+					{
+						if(reader.Name == "text")
+						{
+							retVal = readTextCell(ref cell, column, row, height, colspan, rowspan, reader);
+						    if (retVal != 0) return retVal;
+						}
+						else if(reader.Name == "table")
+						{
+							retVal = readSubTable(ref cell, column, row, height, colspan, rowspan, reader);
+						    if (retVal != 0) return retVal;
+						}
+						else if(reader.Name == "borders")
+						{
+							retVal = readCellBorders(reader, cellProps);
+						    if (retVal != 0) return retVal;
+						}
+						else if(reader.Name == "link-cell")
+						{
+							retVal = readLinkCell(ref cell, column, row, height, colspan, rowspan, reader);
+						    if (retVal != 0) return retVal;
+						}
+					}
+					if (!reader.Read()) return -1;
+				} //while(true)
+			} //if(isEmptyElement)
+
+			// A cell element without a text, table or link-cell child becomes an empty text cell,
+			// so each cell element yields exactly one stored cell.
+			if (cell == null)
+			{
+				//create empty table cell
+				cell = new TextBoxCell(row, column);
+				cell._f6156_ = rowspan;
+				cell._f6157_ = colspan;
+				_f6598_(cell);
+				cell.Height = height;
+			}
+
+			//first set the per-cell options
+			if (cellProps._f6672_ != null) cell.Properties._f6672_ = cellProps._f6672_;
+			if (cellProps._f6674_ != null) cell.Properties._f6674_ = cellProps._f6674_;
+			if (cellProps._f6675_ != null) cell.Properties._f6675_ = cellProps._f6675_;
+			if (cellProps._f6673_ != null) cell.Properties._f6673_ = cellProps._f6673_;
+
+			//set the row options at the first element, only
+			if (column == 0)
+				cell._f6682_ = rowProps;
+
+			++column;
+			return 0;
+		}
+
+		private int readRow(ref int row, XmlReader reader)
+		{
+			if (reader.IsEmptyElement) return -1;
+
+			_c42a_.RowProperties rowProps = null;
+			Style style = null;
+
+			string attrValue = reader.GetAttribute("style");
+			if (attrValue != null)
+			{
+				attrValue = attrValue.Trim();
+				style = _f6612_(attrValue);
+				if (style != null)
+				{
+					rowProps = new _c42a_.RowProperties();
+					rowProps._f667b_ = style;
+				}
+			}
+
+			attrValue = reader.GetAttribute("visible");
+			if (attrValue != null)
+			{
+				attrValue = attrValue.Trim();
+				if (attrValue == "false")
+				{
+					if (rowProps == null) rowProps = new _c42a_.RowProperties();
+					rowProps._f667c_ = false;
+				}
+			}
+
+			double height = m_defaultRowHeight;
+			attrValue = reader.GetAttribute("height");
+			if (attrValue != null)
+			{
+				double d = FTools.Tools._f53d0_(attrValue);
+				// Row heights of 0.001 or less fall back to the default of 20.
+				if (d > 0.001) height = d;
+			}
+
+			attrValue = reader.GetAttribute("template");
+			if (attrValue != null)
+			{
+				if (rowProps == null) rowProps = new _c42a_.RowProperties();
+				rowProps._f667a_ = attrValue;
+			}
+
+			int retVal = 0;
+			int column = 0;
+			int depth = reader.Depth;
+			
+			while (true)
+			{
+				if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+					return 0;
+					
+				if(reader.NodeType == XmlNodeType.Element)
+				{
+                  	if(reader.Name == "cell")
+					{
+						retVal = readCell(row, ref column, height, rowProps, reader);
+						if (retVal != 0) return retVal;
+					}
+				}
+				// Running out of input inside a row returns 0 here, unlike the other readers,
+				// which return -1.
+				if (!reader.Read()) return 0;
+			}
+		}
+
+		private int readRows(XmlReader reader)
+		{
+			int retVal = 0;
+			if (reader.IsEmptyElement) return retVal;	//no children nodes
+
+			int row = 0;
+			int depth = reader.Depth;
+
+			while (true)
+			{
+				if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+					return 0;
+					
+				if(reader.NodeType == XmlNodeType.Element)
+				{
+					if(reader.Name == "row")
+					{
+						retVal = readRow(ref row, reader);
+						if (retVal != 0) return retVal;
+						// The row count is increased only after the row has been read
+						// successfully.
+						++m_rows;
+					}
+				}
+				if (!reader.Read()) return -1;
+			} //while(true)
+		}
+
+		private int readLink(XmlReader reader)
+		{
+			int retVal = 0;
+			_c426_.Type type = _c426_.Type.Cable;
+
+			int level = 0;
+			string attrValue = reader.GetAttribute("type");
+			if (attrValue != null && attrValue.Trim() == "plug") type = _c426_.Type._f5e65_;
+
+			attrValue = reader.GetAttribute("level");
+			if (attrValue != null && attrValue.Trim() != "")
+			{
+				level = FTools.Tools._f2bde_(attrValue);
+				// A negative level becomes 1. An unparsable level keeps whatever the parser
+				// returns.
+				if (level < 0) level = 1;
+			}
+
+			Color c = Color.Black;
+			attrValue = reader.GetAttribute("color");
+			if (attrValue != null && attrValue.Trim() != "")
+			{
+				c = FTools.Tools._f65d9_(attrValue);
+			}
+
+			attrValue = reader.GetAttribute("positions");
+			if (attrValue != null)
+			{
+				string[] positions = attrValue.Split(FTools.Tools._f53ce_, StringSplitOptions.RemoveEmptyEntries);
+				List<int> porder = null;
+				foreach (string column in positions)
+				{
+					if (porder == null) porder = new List<int>(positions.Length);
+					porder.Add(FTools.Tools._f2bde_(column));
+				}
+				if (porder != null)
+				{
+					_c426_ link =
+						type == _c426_.Type.Cable ? new _c426_(c, porder) :
+						new _c426_(level, c, porder);
+					// Links are always registered on the root table, even when they are read
+					// inside a subtable.
+					_f6611_()._f6614_(link);
+				}
+			}
+
+			if (reader.IsEmptyElement) return retVal;	//no children nodes
+			int depth = reader.Depth;
+
+			while (true)
+			{
+				if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+					return 0;
+
+				if (!reader.Read()) return -1;
+			} //while(true)
+		}
+
+		private int readLinks(XmlReader reader)
+		{
+			int retVal = 0;
+			if (reader.IsEmptyElement) return retVal;	//no children nodes
+			
+			int depth = reader.Depth;
+
+			while (true)
+			{
+				if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+					return 0;
+				
+				if(reader.NodeType == XmlNodeType.Element)
+				{
+					if(reader.Name == "link")
+					{
+						retVal = readLink(reader);
+						if (retVal != 0) return retVal;
+					}
+				}
+				if (!reader.Read()) return -1;
+			} //while(true)
+		}
+
+		private int readStyle(XmlReader reader)
+		{
+			Style style = null;
+			string attrValue = reader.GetAttribute("name");
+			if (attrValue != null)
+			{
+				attrValue = attrValue.Trim();
+                style = new Style(attrValue);
+				// The style is registered before its attributes are read. Any earlier style with
+				// the same name is replaced.
+				_f6613_(attrValue, style);
+
+				attrValue = reader.GetAttribute("font");
+				if (attrValue != null)
+				{
+					style.FontName = attrValue;
+				}
+				attrValue = reader.GetAttribute("height");
+				if (attrValue != null)
+				{
+					style.FontHeight = FTools.Tools._f53d0_(attrValue);
+				}
+				attrValue = reader.GetAttribute("style");
+				if (attrValue != null)
+				{
+					style.FontStyle = FTools.Tools._f65d7_(attrValue);
+				}
+				attrValue = reader.GetAttribute("color");
+				if (attrValue != null)
+				{
+					style.FontColor = FTools.Tools._f65d9_(attrValue);
+				}
+				attrValue = reader.GetAttribute("margin-top");
+				if (attrValue != null)
+				{
+					style._f3559_ = FTools.Tools._f53d0_(attrValue);
+				}
+				attrValue = reader.GetAttribute("margin-left");
+				if (attrValue != null)
+				{
+					style._f6677_ = FTools.Tools._f53d0_(attrValue);
+				}
+				attrValue = reader.GetAttribute("margin-right");
+				if (attrValue != null)
+				{
+					style._f3558_ = FTools.Tools._f53d0_(attrValue);
+				}
+				attrValue = reader.GetAttribute("margin-bottom");
+				if (attrValue != null)
+				{
+					style._f355a_ = FTools.Tools._f53d0_(attrValue);
+				}
+				attrValue = reader.GetAttribute("line-space");
+				if (attrValue != null)
+				{
+					style._f667e_ = FTools.Tools._f53d0_(attrValue);
+				}
+				attrValue = reader.GetAttribute("cell-space");
+				if (attrValue != null)
+				{
+					style._f667f_ = FTools.Tools._f53d0_(attrValue);
+				}
+				attrValue = reader.GetAttribute("grid-color");
+				if (attrValue != null)
+				{
+					style.GridColor = FTools.Tools._f65d9_(attrValue);
+				}
+				attrValue = reader.GetAttribute("fill-color");
+				if (attrValue != null)
+				{
+					style.FillColor = FTools.Tools._f65d9_(attrValue);
+				}
+				
+				attrValue = reader.GetAttribute("halign");
+				if (attrValue != null)
+				{
+					attrValue = attrValue.Trim();
+					if (attrValue == "left")
+						style.Alignment |= FTools._c31b_._c424_.Alignment.Left;
+					else if (attrValue == "center")
+						style.Alignment |= FTools._c31b_._c424_.Alignment.CenterH;
+					else if (attrValue == "right")
+						style.Alignment |= FTools._c31b_._c424_.Alignment.Right;
+				}
+
+				attrValue = reader.GetAttribute("valign");
+				if (attrValue != null)
+				{
+					attrValue = attrValue.Trim();
+					if (attrValue == "top")
+						style.Alignment |= FTools._c31b_._c424_.Alignment.Top;
+					else if (attrValue == "center")
+						style.Alignment |= FTools._c31b_._c424_.Alignment.CenterV;
+					else if (attrValue == "bottom")
+						style.Alignment |= FTools._c31b_._c424_.Alignment.Bottom;
+				}
+
+				attrValue = reader.GetAttribute("auto-wrap");
+				if (attrValue != null && attrValue.ToLower() == "true")
+					style._f65b5_ = true;
+			}
+
+			if (reader.IsEmptyElement) return 0;
+
+			int depth = reader.Depth;
+
+			while (true)
+			{
+				if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+					return 0;
+
+				if (!reader.Read()) return -1;
+			} //while(true)
+		}
+
+		private int readStyles(XmlReader reader)
+		{
+			int retVal = 0;
+			int depth = reader.Depth;
+
+			while (true)
+			{
+				if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+					return 0;
+				
+				if(reader.NodeType == XmlNodeType.Element)
+				{
+                  	if(reader.Name == "style")
+					{
+						retVal = readStyle(reader);
+						if (retVal != 0) return retVal;
+					}
+				}
+				if (!reader.Read()) return -1;
+			}
+		}
+
+		
+		private int readTable(XmlReader reader)
+		{
+			int retVal = 0;
+			string attrValue = reader.GetAttribute("style");
+			if (attrValue != null)
+			{
+				attrValue = attrValue.Trim();
+				_f667b_ = _f6612_(attrValue);
+			}
+
+			attrValue = reader.GetAttribute("id");
+			if (attrValue != null)
+				m_id = attrValue;
+
+			attrValue = reader.GetAttribute("type");
+			// Only the exact value "full-contact-image" selects the special type.
+			if (attrValue != null && attrValue == "full-contact-image")
+				m_type = _f65fe_._e21d_;
+
+			attrValue = reader.GetAttribute("width");
+			if (attrValue != null)
+			{
+				double w = FTools.Tools._f53d0_(attrValue);
+				if(!double.IsNaN(w))
+					_f6589_ = w;
+			}
+
+			attrValue = reader.GetAttribute("exp-scale-x");
+			if (attrValue != null)
+			{
+				double w = FTools.Tools._f53d0_(attrValue);
+				if (!double.IsNaN(w))
+					_f6604_ = w;
+			}
+
+			attrValue = reader.GetAttribute("exp-scale-y");
+			if (attrValue != null)
+			{
+				double w = FTools.Tools._f53d0_(attrValue);
+				if (!double.IsNaN(w))
+					_f6605_ = w;
+			}
+
+			attrValue = reader.GetAttribute("line-space");
+			if (attrValue != null)
+			{
+				double w = FTools.Tools._f53d0_(attrValue);
+				_f6606_ = w;
+			}
+
+			attrValue = reader.GetAttribute("cell-space");
+			if (attrValue != null)
+			{
+				double w = FTools.Tools._f53d0_(attrValue);
+				_f6607_ = w;
+			}
+
+			int depth = reader.Depth;
+
+			while (true)
+			{
+				if(reader.NodeType == XmlNodeType.EndElement && depth == reader.Depth)
+					return 0;
+
+				if(reader.NodeType == XmlNodeType.Element)
+				{
+					if(reader.Name == "borders")
+					{
+						retVal = readBorders(reader);
+						if (retVal != 0) return retVal;
+					}
+					else if(reader.Name == "columns")
+					{
+						retVal = readColumns(reader);
+						if (retVal != 0) return retVal;
+					}
+					else if(reader.Name == "rows")
+					{
+						retVal = readRows(reader);
+						if (retVal != 0) return retVal;
+					}
+					else if(reader.Name == "links")
+					{
+						retVal = readLinks(reader);
+						if (retVal != 0) return retVal;
+					}
+					else if(reader.Name == "contacts")
+					{
+						retVal = readContacts(reader);
+						if (retVal != 0) return retVal;
+					}
+				}
+				if (!reader.Read()) return -1;
+			}	//while(true)
+		}
+
+
+		private int computeColumnWidths()
+		{
+			double fixedWidth = 0;			//width of cells with absolute widths
+			double relSumWidth = 0;			//sum of relative widths (1r+2r+...)
+			double[] relWidths = new double[m_columns];
+
+			int col = 0;
+			// Widths starting with 'r' or 'R' are relative shares and are stored as negative
+			// numbers until resolved. Plain numbers above 0.1 are fixed. Anything else counts as
+			// one relative share.
+			foreach (string spos in m_columnWidths)
+			{
+				string sposTrim = spos.Trim();
+				if (sposTrim != null && sposTrim.Length > 0)
+				{
+					double rw;
+					if(sposTrim[0] == 'r' || sposTrim[0] == 'R')
+					{
+						rw = FTools.Tools._f53d0_(sposTrim.Substring(1));
+						rw = (rw > 0.01 ? rw : 1);
+						relWidths[col] = -rw;	//relative widths by negative value, in idx...
+						relSumWidth += rw;
+					}
+					else
+					{
+						rw = FTools.Tools._f53d0_(sposTrim);
+						if (rw > 0.1)
+						{
+							fixedWidth += rw;
+							relWidths[col] = rw;
+						}
+						else
+						{
+							//undefined absolute width is treated
+							//as relative width of 1
+							++relSumWidth;
+							relWidths[col] = -1;
+						}
+					}
+				}
+				else
+				{
+					++relSumWidth;
+					relWidths[col] = -1;
+				}
+
+				++col;
+			}
+
+			//set relative widths
+			if (relSumWidth > 0.001)
+			{
+				//clipping
+				if (_f6589_ < fixedWidth + 20) _f6589_ = fixedWidth + 20;
+
+				double relArea = _f6589_ - fixedWidth;
+				double relColWidth = relArea / relSumWidth;
+				for (col = 0; col < m_columns; ++col)
+				{
+					if (relWidths[col] < 0)
+						relWidths[col] = -relWidths[col] * relColWidth;	//re-adjust to absolute widths
+				}
+			}
+			else
+			{
+				// With only fixed columns, the table width becomes their sum.
+				_f6589_ = fixedWidth;
+			}
+
+			//set in real world
+			for (col = 0; col < m_columns; ++col)
+			{
+                setColumnWidth(col, relWidths[col]);
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// Reads a table file, used internally by _f6610_(Stream).
+		/// </summary>
+		/// <param name="reader">Active XML reader object</param>
+		/// <returns>0 on OK</returns>
+		private int readDocument(XmlReader reader)
+		{
+			int retVal = 0;
+					
+			// Style sections are read before the table, so row and table style names already
+			// resolve. Only the first table element is read.
+			while(!reader.EOF)
+			{
+				if(reader.MoveToContent() != XmlNodeType.Element)
+				{
+					reader.Read();
+					continue;
+				}
+				else if (reader.Name == "section")
+				{
+					string attrValue = reader.GetAttribute("type");
+					if (attrValue == null || attrValue.Trim() != "styles")
+					{
+						reader.Read();
+						continue;
+					}
+
+					retVal = readStyles(reader);
+					if (retVal != 0) return retVal;
+					continue;
+				}
+				else if(reader.Name == "table")
+				{
+					retVal = readTable(reader);
+					if (retVal != 0) return retVal;
+					retVal = computeColumnWidths();
+					return retVal;
+				}
+				reader.Read();
+			}
+
+			return 0;
+		}
+
+		/// <summary>
+		/// Reads a table from an XML stream
+		/// </summary>
+		/// <param name="stream">Data source</param>
+		/// <returns>A valid table object or null on error</returns>
+		public static Table _f6610_(Stream stream)
+		{
+			Table table = new Table();
+
+			XmlReader reader = null;
+			try
+			{
+				reader = XmlReader.Create(stream);
+
+				// Any exception while reading yields null. A nonzero return code from readDocument
+				// is not checked, so a partly read table still goes through layout.
+				table.readDocument(reader);
+				table.fixTable(false);
+				table.expandContacts();
+			}
+			catch
+			{
+				table = null;
+			}
+			finally
+			{
+				if (reader != null) reader.Close();
+			}
+
+			return table;
+		}
+		#endregion
+
+		#region XML output methods
+
+		private void writeBorder(XmlWriter writer, Border border, string pos)
+		{
+			if (border != null)
+			{
+				writer.WriteStartElement(pos);
+                  	// Black is the default border colour, so it is not written. The reader then
+                  	// leaves it at the default.
+                  	if(border._f65f3_ != Color.Black)
+                  	{
+                    	writer.WriteAttributeString("color", FTools.Tools._f65da_(border._f65f3_));
+                 	}
+				writer.WriteEndElement();
+			}
+		}
+
+		private void writeStyle(XmlWriter writer, Style style)
+		{
+			writer.WriteStartElement("style");
+				writer.WriteAttributeString("name", style.Name);
+				if (style.FontName != null)
+				{
+                    	writer.WriteAttributeString("font", style.FontName);
+				}
+				if(style.FontHeight > -0.5)
+				{
+					writer.WriteAttributeString("height", FTools.Tools._f65d6_(style.FontHeight));
+				}
+				if((uint) style.FontStyle != 0)
+				{
+					writer.WriteAttributeString("style",
+                                 FTools.Tools._f65d8_(style.FontStyle));
+				}
+				if(style.FontColor != Color.Transparent)
+				{
+                    writer.WriteAttributeString("color",
+                        FTools.Tools._f65da_(style.FontColor));
+				}
+				if(style._f3559_ > -0.5)
+				{
+					writer.WriteAttributeString("margin-top", FTools.Tools._f65d6_(style._f3559_));
+				}
+				if(style._f6677_ > -0.5)
+				{
+					writer.WriteAttributeString("margin-left", FTools.Tools._f65d6_(style._f6677_));
+				}
+				if(style._f3558_ > -0.5)
+				{
+					writer.WriteAttributeString("margin-right", FTools.Tools._f65d6_(style._f3558_));
+				}
+				if(style._f355a_ > -0.5)
+				{
+					writer.WriteAttributeString("margin-bottom", FTools.Tools._f65d6_(style._f355a_));
+				}
+				if(style._f667e_ > -0.5)
+				{
+					writer.WriteAttributeString("line-space", FTools.Tools._f65d6_(style._f667e_));
+				}
+				if(style._f667f_ > -0.5)
+				{
+					writer.WriteAttributeString("cell-space", FTools.Tools._f65d6_(style._f667f_));
+				}
+                	if(style.GridColor != Color.Transparent)
+				{
+                    writer.WriteAttributeString("grid-color",
+                        FTools.Tools._f65da_(style.GridColor));
+				}
+                	if(style.FillColor != Color.Transparent)
+				{
+                    writer.WriteAttributeString("fill-color",
+                        FTools.Tools._f65da_(style.FillColor));
+				}
+				// Each alignment flag that is set writes its own attribute. If several horizontal
+				// or vertical flags are set, the same attribute name would be written more than
+				// once.
+				if ((style.Alignment & FTools._c31b_._c424_.Alignment.Left) != 0)
+					writer.WriteAttributeString("halign", "left");
+				if ((style.Alignment & FTools._c31b_._c424_.Alignment.CenterH) != 0)
+					writer.WriteAttributeString("halign", "center");
+				if ((style.Alignment & FTools._c31b_._c424_.Alignment.Right) != 0)
+					writer.WriteAttributeString("halign", "right");
+				
+				if ((style.Alignment & FTools._c31b_._c424_.Alignment.Top) != 0)
+					writer.WriteAttributeString("valign", "top");
+				if ((style.Alignment & FTools._c31b_._c424_.Alignment.CenterV) != 0)
+					writer.WriteAttributeString("valign", "center");
+				if ((style.Alignment & FTools._c31b_._c424_.Alignment.Bottom) != 0)
+					writer.WriteAttributeString("valign", "bottom");
+
+				if (style._f65b5_)
+					writer.WriteAttributeString("auto-wrap", "true");
+
+			writer.WriteEndElement();
+		}
+		
+		private void writeStyles(XmlWriter writer)
+		{
+			writer.WriteStartElement("section");
+				writer.WriteAttributeString("type", "styles");
+
+				foreach (DictionaryEntry entry in m_styles)
+				{
+					writeStyle(writer, (Style) entry.Value);
+				}
+			writer.WriteEndElement();
+		}
+
+		private void writeLink(XmlWriter writer, _c426_ link)
+		{
+			writer.WriteStartElement("link");
+			if(link._f5e3e_ == _c426_.Type.Cable)
+			{
+				writer.WriteAttributeString("type", "cable");
+			}
+			else
+			{
+				writer.WriteAttributeString("type", "plug");
+				writer.WriteAttributeString("level", link.Level.ToString());
+			}
+
+			string pos = null;
+			foreach (int p in link._f65f4_)
+			{
+				if (pos == null) pos = "" + p;
+				else pos += (";" + p);
+			}
+			if (pos != null) writer.WriteAttributeString("positions", pos);
+
+			writer.WriteEndElement();
+		}
+
+		private void writeLinks(XmlWriter writer)
+		{
+			writer.WriteStartElement("links");
+			foreach (_c426_ link in m_links)
+			{
+				writeLink(writer, link);
+			}
+			writer.WriteEndElement();
+		}
+
+		private void writeContact(XmlWriter writer, _c427_ contact)
+		{
+			writer.WriteStartElement("contact");
+			writer.WriteAttributeString("type",
+				contact._f65f9_ == _c427_.Type.Break ? "break" : contact._f65f9_ == _c427_.Type.Make ? "make" : "changeover");
+			if (contact._f65fa_ != null) writer.WriteAttributeString("pin1", contact._f65fa_);
+			if (contact._f65fb_ != null) writer.WriteAttributeString("pin2", contact._f65fb_);
+			if (contact._f65fc_ != null) writer.WriteAttributeString("pin3", contact._f65fc_);
+			if (contact.Link != null) writer.WriteAttributeString("link", contact.Link);
+			if (contact._f65fd_ != null) writer.WriteAttributeString("link-refs", contact._f65fd_);
+
+			writer.WriteEndElement();
+		}
+
+		private void writeContacts(XmlWriter writer)
+		{
+			writer.WriteStartElement("contacts");
+			foreach (_c427_ contact in m_contacts)
+			{
+				writeContact(writer, contact);
+			}
+			writer.WriteEndElement();
+		}
+
+		public int _f66a7_(XmlWriter writer, string id, string parent, double width)
+		{
+			// Only the root writes the enclosing "fluidtools" element, the styles section and the
+			// "tables" section. Nested tables write only their table element inside the cell.
+			bool isroot = _f6683_ == null;
+
+			//if root table, create enclosing element
+			if(isroot)
+			{
+				writer.WriteStartElement("fluidtools");
+				if (m_styles != null && m_styles.Count > 0) writeStyles(writer);
+				writer.WriteStartElement("section");
+				writer.WriteAttributeString("type", "tables");
+			}
+
+			writer.WriteStartElement("table");
+			if (m_type == _f65fe_._e21d_)
+			{
+				writer.WriteAttributeString("type", "full-contact-image");
+			}
+			if(_f65a5_ != null && _f65a5_.Name != null)
+			{
+				writer.WriteAttributeString("style", _f65a5_.Name);
+			}
+			if(id != null)
+			{
+				writer.WriteAttributeString("id", id);
+			}
+			if(parent != null)
+			{
+				writer.WriteAttributeString("parent", parent);
+			}
+			if(width > 0)
+			{
+				writer.WriteAttributeString("width", FTools.Tools._f65d6_(width));
+			}
+
+			if (m_links != null)
+			{
+				writeLinks(writer);
+			}
+
+			if (m_contacts != null)
+			{
+				writeContacts(writer);
+			}
+
+			if (Properties._f6672_ != null || Properties._f6674_ != null || Properties._f6675_ != null || Properties._f6673_ != null ||
+				m_insideVertical != null || m_insideHorizontal != null)
+			{
+				writer.WriteStartElement("borders");
+					writeBorder(writer, Properties._f6672_, "top");
+					writeBorder(writer, Properties._f6674_, "left");
+					writeBorder(writer, Properties._f6673_, "bottom");
+					writeBorder(writer, Properties._f6675_, "right");
+					writeBorder(writer, m_insideVertical, "inside-vertical");
+					writeBorder(writer, m_insideHorizontal, "inside-horizontal");
+				writer.WriteEndElement();
+			}
+			writer.WriteStartElement("columns");
+
+			for (int column = 0; column < Columns; ++column)
+			{
+				writer.WriteStartElement("column");
+					writer.WriteAttributeString("width", FTools.Tools._f65d6_(_f6622_(column)));
+				writer.WriteEndElement();
+			}
+
+			writer.WriteEndElement();
+			writer.WriteStartElement("rows");
+			
+			for (int row = 0; row < Rows; ++row)
+			{
+				string template = _f6619_(row);
+				Style style = _f661b_(row);
+				_c42a_.RowProperties rowProps = _f661d_(row);
+
+				writer.WriteStartElement("row");
+					if(style != null)
+					{
+						writer.WriteAttributeString("style", style.Name);
+					}
+					writer.WriteAttributeString("height", FTools.Tools._f65d6_(_f6621_(row)));
+					if (template != null)
+					{
+						writer.WriteAttributeString("template", template);
+					}
+					if (rowProps != null && !rowProps._f667c_)
+						writer.WriteAttributeString("visible", "false");
+
+					for (int column = 0; column < Columns; ++column)
+					{
+						writer.WriteStartElement("cell");
+							_c42a_ cell = _f6620_(row, column);
+							// Spans of 1 are omitted because 1 is the reader's default. Covered
+							// cells write a span of 0, and the reader turns a 0 back into 1.
+							if (cell._f6157_ != 1)
+								writer.WriteAttributeString("colspan", cell._f6157_.ToString());
+							if (cell._f6156_ != 1)
+								writer.WriteAttributeString("rowspan", cell._f6156_.ToString());
+							
+							if (cell is Table)
+							{
+								((Table) cell)._f66a7_(writer, null, null, -1);
+							}
+							else if (cell is TextBoxCell)
+							{
+								TextBoxCell tb = (TextBoxCell) cell;
+
+								//output border, if it exists
+								_c42a_._c42b_ cprops = tb.Properties;
+								if (cprops._f6672_ != null || cprops._f6674_ != null || cprops._f6675_ != null || cprops._f6673_ != null)
+								{
+									writer.WriteStartElement("borders");
+										writeBorder(writer, cprops._f6672_, "top");
+										writeBorder(writer, cprops._f6674_, "left");
+										writeBorder(writer, cprops._f6673_, "bottom");
+										writeBorder(writer, cprops._f6675_, "right");
+									writer.WriteEndElement();
+								}
+
+								writer.WriteStartElement("text");
+
+								if(tb.FontName != null)
+								{
+                                    	writer.WriteAttributeString("font", tb.FontName);
+								}
+								if(tb.FontHeight > -0.5)
+								{
+									writer.WriteAttributeString("height", FTools.Tools._f65d6_(tb.FontHeight));
+								}
+								if((uint) tb.FontStyle != 0)
+								{
+									writer.WriteAttributeString("style",
+                                                 FTools.Tools._f65d8_(tb.FontStyle));
+								}
+							if(tb.FontColor != Color.Transparent)
+							{
+                                    writer.WriteAttributeString("color",
+                                        FTools.Tools._f65da_(tb.FontColor));
+							}
+							if(tb.FillColor != Color.Transparent)
+							{
+                                    writer.WriteAttributeString("fill-color",
+                                        FTools.Tools._f65da_(tb.FillColor));
+							}
+								if(tb._f664f_ != null && tb._f664f_ != "")
+								{
+									writer.WriteAttributeString("content", tb._f664f_);
+								}
+								if(tb._f6650_ != null && tb._f6650_ != "")
+								{
+									writer.WriteAttributeString("var", tb._f6650_);
+								}
+							FTools._c31b_._c424_.Alignment ta = tb.Alignment;
+							if ((ta & FTools._c31b_._c424_.Alignment.Left) != 0)
+								writer.WriteAttributeString("halign", "left");
+							else if ((ta & FTools._c31b_._c424_.Alignment.CenterH) != 0)
+								writer.WriteAttributeString("halign", "center");
+							else if ((ta & FTools._c31b_._c424_.Alignment.Right) != 0)
+								writer.WriteAttributeString("halign", "right");
+
+							if ((ta & FTools._c31b_._c424_.Alignment.Top) != 0)
+								writer.WriteAttributeString("valign", "top");
+							else if ((ta & FTools._c31b_._c424_.Alignment.CenterV) != 0)
+								writer.WriteAttributeString("valign", "center");
+							else if ((ta & FTools._c31b_._c424_.Alignment.Bottom) != 0)
+								writer.WriteAttributeString("valign", "bottom");
+
+							if (tb._f65b5_)
+								writer.WriteAttributeString("auto-wrap", "true");
+							if (tb._f65b6_)
+								writer.WriteAttributeString("auto-size", "true");
+							if (tb._f6155_)
+								writer.WriteAttributeString("is-link", "true");
+
+							if(tb._f3559_ > -0.5)
+							{
+								writer.WriteAttributeString("margin-top", FTools.Tools._f65d6_(tb._f3559_));
+							}
+							if(tb._f6677_ > -0.5)
+							{
+								writer.WriteAttributeString("margin-left", FTools.Tools._f65d6_(tb._f6677_));
+							}
+							if(tb._f3558_ > -0.5)
+							{
+								writer.WriteAttributeString("margin-right", FTools.Tools._f65d6_(tb._f3558_));
+							}
+							if(tb._f355a_ > -0.5)
+							{
+								writer.WriteAttributeString("margin-bottom", FTools.Tools._f65d6_(tb._f355a_));
+							}
+							if (tb._f65b7_ != null)
+							{
+								// The background image is written as "bg-image", while
+								// readTextCell reads "background-image", so it is not read back
+								// from this output.
+								writer.WriteAttributeString("bg-image", tb._f65b7_);
+							}
+								writer.WriteValue(tb._f65b3_);
+
+							writer.WriteEndElement();
+							}
+							else if (cell is LinkCell)
+							{
+								writer.WriteStartElement("link-cell");
+								writer.WriteAttributeString("type",
+									((LinkCell) cell).Type == _c426_.Type.Cable ? "cable" : "plug");
+								writer.WriteEndElement();
+							}
+							else if (cell is _c429_)
+							{
+								_c427_ specs = ((_c429_) cell)._f665c_;
+								writer.WriteStartElement("contact");
+									// The contact type is written as the lower-cased enum name.
+									writer.WriteAttributeString("type", specs._f65f9_.ToString().ToLower());
+									if (specs._f65fa_ != null && specs._f65fa_ != "")
+										writer.WriteAttributeString("pin1", specs._f65fa_);
+									if (specs._f65fb_ != null && specs._f65fb_ != "")
+										writer.WriteAttributeString("pin2", specs._f65fb_);
+									if (specs._f65fc_ != null && specs._f65fc_ != "")
+										writer.WriteAttributeString("pin3", specs._f65fc_);
+
+									if (specs._f65fd_ != null && specs._f65fd_ != "")
+										writer.WriteAttributeString("link-refs", specs._f65fd_);
+								writer.WriteEndElement();
+							}
+						writer.WriteEndElement();
+					}
+				writer.WriteEndElement();
+			}
+
+			writer.WriteEndElement();
+			writer.WriteEndElement();
+			if(isroot)
+			{
+				writer.WriteEndElement();
+				writer.WriteEndElement();
+			}
+			return 0;
+		}
+
+		public int _f66a7_(Stream stream)
+		{
+			int result = 0;
+			XmlWriter writer = null;
+			try
+			{
+				XmlWriterSettings settings = new XmlWriterSettings();
+				settings.Indent = true;
+				// Character checking is off, so values such as the NUL placeholder in contact pins
+				// can be written.
+				settings.CheckCharacters = false;
+				settings.CloseOutput = true;
+				writer = XmlWriter.Create(stream, settings);
+
+				result = _f66a7_(writer, null, null, Width);
+
+				writer.Close();
+			}
+			catch {}
+			finally
+			{
+				if (writer != null) writer.Close();
+			}
+
+			return result;
+		}
+
+		private static void writeSymbolStart(XmlWriter writer, double width, double height,
+			string symbolIdent)
+		{
+			writer.WriteStartElement("symbol");
+			writer.WriteAttributeString("ident", symbolIdent);
+			writer.WriteAttributeString("width", FTools.Tools._f65d6_(width));
+			writer.WriteAttributeString("height", FTools.Tools._f65d6_(height));
+		}
+
+		private static void writeSymbolEnd(XmlWriter writer)
+		{
+			writer.WriteEndElement();
+		}
+
+		/// <summary>
+		/// Walks child objects before the object's own primitives and adds each object's X and Y to
+		/// the offset on the way down. Text primitives are skipped here; they are exported
+		/// separately as text boxes.
+		/// </summary>
+		private static void writeLayerPrimitives(XmlWriter writer, FTools._c31b_ obj,
+			double offsetX, double offsetY, ref int layer, ref int nextLayer, ref int layerMax)
+		{
+			offsetX += obj.X;
+			offsetY += obj.Y;
+
+			foreach (FTools._c31b_ sub in obj._f658c_)
+				writeLayerPrimitives(writer, sub, offsetX, offsetY, ref layer, ref nextLayer, ref layerMax);
+
+			foreach (FTools._c31b_._c41f_ primitive in obj._f658d_)
+			{
+				if(!(primitive is FTools._c31b_._c424_))
+                {
+					if (layer == primitive._f3dad_)
+					{
+						primitive._f6591_(writer, offsetX, offsetY);
+					}
+					else
+					{
+						if (primitive._f3dad_ > layerMax) layerMax = primitive._f3dad_;
+						if (primitive._f3dad_ > layer && primitive._f3dad_ < nextLayer) nextLayer = primitive._f3dad_;
+					}
+				}
+			}
+		}
+
+		private static void writeTextSymbols(XmlWriter writer, FTools._c31b_ obj, ref int symbolNo,
+			bool outputEmptyText = false)
+		{
+			foreach (FTools._c31b_ sub in obj._f658c_)
+				writeTextSymbols(writer, sub, ref symbolNo, outputEmptyText);
+
+			foreach (FTools._c31b_._c41f_ primitive in obj._f658d_)
+			{
+				if (primitive is FTools._c31b_._c424_)
+				{
+					FTools._c31b_._c424_ textitem = (FTools._c31b_._c424_) primitive;
+					// Text items that are null or whitespace-only are skipped unless
+					// outputEmptyText is set. writeTextBoxes applies the same rule so that the
+					// symbol numbering stays aligned.
+					if (!outputEmptyText && (textitem._f65b3_ == null || textitem._f65b3_.Trim() == "")) continue;
+
+					writeSymbolStart(writer, obj.Width, obj.Height, "sym" + (symbolNo++));
+					{
+						writer.WriteStartElement("symbol-layer");
+						primitive._f6591_(writer, 0, 0);
+						writer.WriteEndElement();
+					}
+					writeSymbolEnd(writer);
+				}
+			}
+		}
+
+		private static void writeTextBoxes(XmlWriter writer, FTools._c31b_ obj,
+			double offsetX, double offsetY, ref int objectNo, ref int symbolNo, bool outputEmptyText = false)
+		{
+			offsetX += obj.X;
+			offsetY += obj.Y;
+
+			foreach (FTools._c31b_ sub in obj._f658c_)
+				writeTextBoxes(writer, sub, offsetX, offsetY, ref objectNo, ref symbolNo, outputEmptyText);
+
+			foreach (FTools._c31b_._c41f_ primitive in obj._f658d_)
+			{
+				if (primitive is FTools._c31b_._c424_)
+				{
+					FTools._c31b_._c424_ textitem = (FTools._c31b_._c424_) primitive;
+					if (!outputEmptyText && (textitem._f65b3_ == null || textitem._f65b3_.Trim() == "")) continue;
+
+					writer.WriteStartElement("text-box");
+					// Text box identifiers continue the object numbering, and "symbol-ref" uses
+					// the same counter sequence as writeTextSymbols.
+					writer.WriteAttributeString("ident", "O" + (objectNo++));
+					writer.WriteAttributeString("x1", FTools.Tools._f65d6_(offsetX + textitem.X));
+					writer.WriteAttributeString("y1", FTools.Tools._f65d6_(offsetY + textitem.Y));
+					writer.WriteAttributeString("width", FTools.Tools._f65d6_(textitem.Width));
+					writer.WriteAttributeString("height", FTools.Tools._f65d6_(textitem.Height));
+					writer.WriteAttributeString("symbol-ref", "sym" + (symbolNo++));
+					writer.WriteAttributeString("auto-size", textitem._f65b6_ ? "true" : "false");
+					writer.WriteAttributeString("is-link", textitem._f6155_ ? "true" : "false");
+					if (textitem._f65b5_)
+						writer.WriteAttributeString("auto-wrap", "true");
+					if (textitem._f65b7_ != null)
+						writer.WriteAttributeString("bg-image", textitem._f65b7_);
+					writer.WriteAttributeString("parts-list", "false");
+					if (textitem._f65b0_ != null && textitem._f65b0_ != "")
+						writer.WriteAttributeString("link-refs", textitem._f65b0_);
+
+					// Object ids and content info go into a user-data block only when at least one
+					// of them is non-empty.
+					if (!string.IsNullOrEmpty(textitem._f5e3d_) || !string.IsNullOrEmpty(textitem._f5e06_))
+					{
+						writer.WriteStartElement("user-data");
+						if (!string.IsNullOrEmpty(textitem._f5e3d_))
+						{
+							writer.WriteStartElement("attribute");
+							writer.WriteAttributeString("name", "link-refs");
+							writer.WriteAttributeString("value", textitem._f5e3d_);
+							writer.WriteEndElement();
+						}
+						if (!string.IsNullOrEmpty(textitem._f5e06_))
+						{
+							writer.WriteStartElement("attribute");
+							writer.WriteAttributeString("name", "content-info");
+							writer.WriteAttributeString("value", textitem._f5e06_);
+							writer.WriteEndElement();
+						}
+						writer.WriteEndElement();
+					}
+					writer.WriteEndElement();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Output a table as XML file.
+		/// </summary>
+		/// <returns>0 on success, -1 on error.</returns>
+		public int _f66af_(Stream stream, bool outputEmptyText = false)
+		{
+			int ret = 0;
+			XmlWriter writer = null;
+			try
+			{
+				_f65a2_();
+				_f65d5_();
+
+				XmlWriterSettings settings = new XmlWriterSettings();
+				settings.Indent = true;
+				settings.CheckCharacters = false;
+				writer = XmlWriter.Create(stream, settings);
+
+				writer.WriteStartElement("fluidtools");
+				writer.WriteAttributeString("creator", "FluidTools-Table-Module");
+				writer.WriteStartElement("section");
+				writer.WriteAttributeString("type", "symbol-graphics");
+
+				//first, calculate symbols from root, start with zero offset
+				double oldX = X, oldY = Y;
+				// The root is moved temporarily to (0,0) so that its own X and Y do not shift the
+				// accumulated offsets. The position is restored after the writer is closed.
+				X = Y = 0;
+
+				writeSymbolStart(writer, Width, Height, "sym0");
+
+				int nextLayer = int.MaxValue;
+				int currLayer = 1, layerMax = 1;
+
+				// Layers are written in ascending order, one "symbol-layer" element per distinct
+				// layer number found among the non-text primitives. Each pass writes only the
+				// primitives whose layer equals currLayer. It also records, in nextLayer, the
+				// smallest layer number above the current one and, in layerMax, the largest number
+				// seen. The loop stops once the current layer is the largest. Example: with
+				// primitives on layers 1, 3 and 7 the passes write layers 1, 3 and 7, so there are
+				// three passes.
+				for (;;)
+				{
+					nextLayer = int.MaxValue;
+					writer.WriteStartElement("symbol-layer");
+					writer.WriteAttributeString("ident", "l" + currLayer);
+						// The offset of minus half the width and height places the symbol's origin
+						// at the table centre. Example: a 400x200 table starts its primitives at
+						// (-200, -100).
+						writeLayerPrimitives(writer, this, -Width / 2, -Height / 2, ref currLayer, ref nextLayer, ref layerMax);
+					writer.WriteEndElement();
+	
+					if(currLayer == layerMax) break;
+					currLayer = nextLayer;
+				}
+
+				writeSymbolEnd(writer);
+			
+				// Text symbols are numbered from 1 because "sym0" is the table graphics symbol.
+				// writeTextBoxes restarts at 1 and walks the tree in the same order with the same
+				// empty-text filter, so each text box's "symbol-ref" matches the symbol written
+				// for it here.
+				int symbolno = 1;
+				writeTextSymbols(writer, this, ref symbolno, outputEmptyText);
+				
+				writer.WriteEndElement();
+				writer.WriteStartElement("section");
+				writer.WriteAttributeString("type", "circuit-objects");
+				writer.WriteStartElement("macro");
+				writer.WriteAttributeString("ident", "O1");
+				writer.WriteAttributeString("x1", "0");
+				writer.WriteAttributeString("y1", "0");
+				writer.WriteAttributeString("width", FTools.Tools._f65d6_(Width));
+				writer.WriteAttributeString("height", FTools.Tools._f65d6_(Height));
+
+				//first draw table graphics
+				writer.WriteStartElement("component");
+				writer.WriteAttributeString("ident", "O2");
+				writer.WriteAttributeString("x1", "0");
+				writer.WriteAttributeString("y1", "0");
+				writer.WriteAttributeString("width", FTools.Tools._f65d6_(Width));
+				writer.WriteAttributeString("height", FTools.Tools._f65d6_(Height));
+				writer.WriteAttributeString("symbol-ref", "sym0");
+				writer.WriteEndElement();
+
+				//draw text boxes next
+				int currobjno = 3;
+				symbolno = 1;
+				writeTextBoxes(writer, this, 0, 0, ref currobjno, ref symbolno, outputEmptyText);
+
+				writer.WriteEndElement();
+				writer.WriteEndElement();
+				writer.WriteEndElement();
+
+				writer.Close();
+
+				X = oldX; Y = oldY;
+			}
+			catch
+			{
+
+			}
+			finally
+			{
+				if (writer != null) writer.Close();
+			}
+
+			return ret;
+		}
+		#endregion
+
+	}
+}

@@ -1,0 +1,12 @@
+using ValdeVan.FluidTools.Config.Base.Options;
+
+namespace ValdeVan.FluidTools.Config.Base.IO
+{
+    /// <summary>
+    /// Visit overload for component library state list options.
+    /// </summary>
+    public interface IComponentLibraryStateListOptionVisitor : IGenericOptionVisitor, _f5889_
+    {
+        void Visit(ComponentLibraryStateListOption option);
+    }
+}

@@ -1,0 +1,12 @@
+using ValdeVan.FluidTools.Config.Base.Options;
+
+namespace ValdeVan.FluidTools.Config.Base.IO
+{
+    /// <summary>
+    /// Visit overload for floating-point options.
+    /// </summary>
+    public interface IDoubleOptionVisitor : IConstrainedGenericOptionVisitor, IGenericOptionVisitor, _f5889_
+    {
+        void Visit(DoubleOption option);
+    }
+}

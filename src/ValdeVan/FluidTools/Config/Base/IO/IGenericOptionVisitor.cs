@@ -1,0 +1,12 @@
+using ValdeVan.FluidTools.Config.Base.Options;
+
+namespace ValdeVan.FluidTools.Config.Base.IO
+{
+    /// <summary>
+    /// Fallback visit for any generic option type.
+    /// </summary>
+    public interface IGenericOptionVisitor : _f5889_
+    {
+        void Visit<T>(GenericOption<T> option);
+    }
+}

@@ -1,0 +1,12 @@
+using ValdeVan.FluidTools.Config.Base.Options;
+
+namespace ValdeVan.FluidTools.Config.Base.IO
+{
+    /// <summary>
+    /// Visit overload for integer options.
+    /// </summary>
+    public interface IIntegerOptionVisitor : IConstrainedGenericOptionVisitor, IGenericOptionVisitor, _f5889_
+    {
+        void Visit(IntegerOption option);
+    }
+}

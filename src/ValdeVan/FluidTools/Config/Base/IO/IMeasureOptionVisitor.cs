@@ -1,0 +1,12 @@
+using ValdeVan.FluidTools.Config.Base.Options;
+
+namespace ValdeVan.FluidTools.Config.Base.IO
+{
+    /// <summary>
+    /// Visit overload for measure options.
+    /// </summary>
+    public interface IMeasureOptionVisitor : IConstrainedGenericOptionVisitor, IGenericOptionVisitor, _f5889_
+    {
+        void Visit(MeasureOption option);
+    }
+}

@@ -1,0 +1,12 @@
+using ValdeVan.FluidTools.Config.Base.Options;
+
+namespace ValdeVan.FluidTools.Config.Base.IO
+{
+    /// <summary>
+    /// Visit overload for path options.
+    /// </summary>
+    public interface IPathOptionVisitor : IGenericOptionVisitor, _f5889_
+    {
+        void Visit(PathOption option);
+    }
+}

@@ -1,0 +1,12 @@
+using ValdeVan.FluidTools.Config.Base.Options;
+
+namespace ValdeVan.FluidTools.Config.Base.IO
+{
+    /// <summary>
+    /// Visit overload for template tree options.
+    /// </summary>
+    public interface ITemplateTreeOptionVisitor : IGenericOptionVisitor, _f5889_
+    {
+        void Visit(TemplateTreeOption option);
+    }
+}

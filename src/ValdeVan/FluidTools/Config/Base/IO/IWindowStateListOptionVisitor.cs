@@ -1,0 +1,12 @@
+using ValdeVan.FluidTools.Config.Base.Options;
+
+namespace ValdeVan.FluidTools.Config.Base.IO
+{
+    /// <summary>
+    /// Visit overload for window state list options.
+    /// </summary>
+    public interface IWindowStateListOptionVisitor : IGenericOptionVisitor, _f5889_
+    {
+        void Visit(WindowStateListOption option);
+    }
+}

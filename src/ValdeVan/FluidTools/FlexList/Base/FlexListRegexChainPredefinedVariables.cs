@@ -1,0 +1,37 @@
+using System.Text.RegularExpressions;
+
+namespace ValdeVan.FluidTools.FlexList.Base
+{
+    /// <summary>
+    /// Implementation which detects predefined variables (e.g. %name); just returns the variable text to display.
+    /// </summary>
+    internal class FlexListRegexChainPredefinedVariables : RegexChainItem
+    {
+        #region Fields
+
+        /// <summary>
+        /// The variable is kept verbatim, percent sign included, so it is substituted later as text
+        /// and never read as a property.
+        /// </summary>
+        private static readonly Regex m_PredefinedVariablesRegex = new Regex(
+            @"%\w+");
+
+        #endregion
+
+        #region Methods
+
+        protected override Regex GetRegex()
+        {
+            var regex = m_PredefinedVariablesRegex;
+            return regex;
+        }
+
+        protected override IFlexListLabelFragment CreateFragmentForMatch(Match match)
+        {
+            IFlexListLabelFragment retFragment = new FlexListCellFragmentStringData(match.Value);
+            return retFragment;
+        }
+
+        #endregion
+    }
+}
