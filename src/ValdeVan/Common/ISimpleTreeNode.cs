@@ -10,7 +10,7 @@ namespace ValdeVan.Common
     {
         T Data { get; set; }
         ISimpleTreeNode<T> Parent { get; set; }
-        ICollection<ISimpleTreeNode<T>> Childs { get; set; }
+        ICollection<ISimpleTreeNode<T>> Children { get; set; }
         bool IsRoot { get; }
         bool IsLeaf { get; }
         int Level { get; }        

@@ -29,7 +29,7 @@ namespace ValdeVan.Common
         }
 
         //------------------------------------------------------------------------------
-        public bool HasTranslations
+        public bool IsEnabled
         {
             get
             {
@@ -39,7 +39,7 @@ namespace ValdeVan.Common
         }
 
         //------------------------------------------------------------------------------
-        public string Language
+        public string TargetLanguage
         {
             get { return null; }
         }
@@ -72,7 +72,7 @@ namespace ValdeVan.Common
             return ret;
         }
 
-        public void Clear()
+        public void Refresh()
         {
         }
     }
