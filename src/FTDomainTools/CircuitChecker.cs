@@ -1,6 +1,5 @@
 namespace FTDomainTools
 {
-    using FTLib;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -105,18 +104,18 @@ namespace FTDomainTools
         /// among its rule connectors, each match adds one use to that rule connector, and no rule
         /// connector may be used more times than its limit.
         /// </summary>
-        private static int CheckConnectorGroup(_c307_ kb, List<Connector> connectors)
+        private static int CheckConnectorGroup(ConnectivityRules kb, List<Connector> connectors)
         {
             int count = connectors.Count;
             // Counts, per rule connection index, how many connectors of the group list that rule,
             // so a rule reached by all group members has a count equal to the group size.
-            int[] num2 = new int[kb._f53f3_];
+            int[] num2 = new int[kb.ConnectionCount];
             // These per-rule-connector usage counts are never reset between rules, so uses from
             // one tried rule carry over into the limit check of the next.
-            int[] num3 = new int[kb._f53ec_];
+            int[] num3 = new int[kb.ConnectorCount];
             foreach (Connector connector in connectors)
             {
-                List<Connection> list = (List<Connection>)kb._f53f1_[connector._f53e1_];
+                List<Connection> list = (List<Connection>)kb.ConnectorConnections[connector.Type];
                 if (list != null)
                 {
                     foreach (Connection connection in list)
@@ -127,7 +126,7 @@ namespace FTDomainTools
             }
             foreach (Connector connector2 in connectors)
             {
-                List<Connection> list2 = (List<Connection>)kb._f53f1_[connector2._f53e1_];
+                List<Connection> list2 = (List<Connection>)kb.ConnectorConnections[connector2.Type];
                 if (list2 != null)
                 {
                     foreach (Connection connection2 in list2)
@@ -151,7 +150,7 @@ namespace FTDomainTools
                                 while (true)
                                 {
                                     connector4 = connection2.Connectors[num6];
-                                    if (connector4._f53e1_ == connector3._f53e1_)
+                                    if (connector4.Type == connector3.Type)
                                     {
                                         flag = true;
                                         break;
@@ -176,7 +175,7 @@ namespace FTDomainTools
                             flag = true;
                             foreach (Connector connector5 in connection2.Connectors)
                             {
-                                if (num3[connector5.Index] > connector5._f53e9_)
+                                if (num3[connector5.Index] > connector5.MaxNum)
                                 {
                                     flag = false;
                                     break;
@@ -198,7 +197,7 @@ namespace FTDomainTools
         /// accepts. Returns null if any exception occurs, so callers must tell null apart from an
         /// empty array.
         /// </summary>
-        public long[] FindInvalidConnections(_c307_ kb)
+        public long[] FindInvalidConnections(ConnectivityRules kb)
         {
             try
             {
@@ -215,7 +214,7 @@ namespace FTDomainTools
                     {
                         foreach (Connector connector in connectors)
                         {
-                            list.Add(connector._f53e2_);
+                            list.Add(connector.InternalID);
                         }
                     }
                 }
@@ -231,7 +230,7 @@ namespace FTDomainTools
         /// Reports components that share a designation, skipping empty designations and components
         /// flagged secondary. Returns null on any exception.
         /// </summary>
-        public long[] FindDuplicateDesignations(_c307_ kb)
+        public long[] FindDuplicateDesignations(ConnectivityRules kb)
         {
             try
             {
@@ -239,7 +238,7 @@ namespace FTDomainTools
                 Hashtable hashtable = new Hashtable(10000);
                 foreach (Component component in this.Components)
                 {
-                    if ((component.Designation != "") && !component._f53e3_)
+                    if ((component.Designation != "") && !component.Marked)
                     {
                         object obj2 = hashtable[component.Designation];
                         if (obj2 == null)
@@ -253,22 +252,22 @@ namespace FTDomainTools
                             // alone.
                             if (obj2.GetType() == typeof(Component))
                             {
-                                List<string> list2 = (List<string>)kb._f53ef_[component._f53e1_];
+                                List<string> list2 = (List<string>)kb.ComponentGroups[component.Type];
                                 Component component2 = (Component)obj2;
-                                List<string> list3 = (List<string>)kb._f53ef_[component2._f53e1_];
+                                List<string> list3 = (List<string>)kb.ComponentGroups[component2.Type];
                                 // The pair is allowed only when both types map to the very same
                                 // list instance in the knowledge base, since this compares
                                 // references, not contents. When the pair is allowed, the first
                                 // component stays in the table.
                                 if ((list2 == null) || (list3 == null) || (list2 != list3))
                                 {
-                                    list.Add(((Component)obj2)._f53e2_);
-                                    list.Add(component._f53e2_);
+                                    list.Add(((Component)obj2).InternalID);
+                                    list.Add(component.InternalID);
                                     hashtable[component.Designation] = 1;
                                 }
                                 continue;
                             }
-                            list.Add(component._f53e2_);
+                            list.Add(component.InternalID);
                         }
                     }
                 }
@@ -285,12 +284,12 @@ namespace FTDomainTools
         /// connection with the given type. Returns null if there is no such rule or an exception
         /// occurs.
         /// </summary>
-        public long[] FindComponentsOfGroup(string groupType, _c307_ kb)
+        public long[] FindComponentsOfGroup(string groupType, ConnectivityRules kb)
         {
             try
             {
                 Connector[] connectorArray = null;
-                foreach (Connection connection in kb._f53f2_)
+                foreach (Connection connection in kb.Connections)
                 {
                     if (connection.Type == groupType)
                     {
@@ -305,17 +304,17 @@ namespace FTDomainTools
                 Hashtable hashtable = new Hashtable();
                 foreach (Connector connector in connectorArray)
                 {
-                    if (!String.IsNullOrWhiteSpace(connector._f53e1_))
+                    if (!String.IsNullOrWhiteSpace(connector.Type))
                     {
-                        hashtable[connector._f53e1_] = true;
+                        hashtable[connector.Type] = true;
                     }
                 }
                 List<long> list = new List<long>();
                 foreach (Component component in this.Components)
                 {
-                    if ((!String.IsNullOrWhiteSpace(component._f53e1_)) && (hashtable[component._f53e1_] != null))
+                    if ((!String.IsNullOrWhiteSpace(component.Type)) && (hashtable[component.Type] != null))
                     {
-                        list.Add(component._f53e2_);
+                        list.Add(component.InternalID);
                     }
                 }
                 return list.ToArray();
@@ -331,7 +330,7 @@ namespace FTDomainTools
         /// connector's type, excluding the connector itself. Returns an empty array when no rule
         /// lists its type, and null when the ID is unknown or not a connector.
         /// </summary>
-        public long[] FindConnectableConnectors(long connectorId, _c307_ kb)
+        public long[] FindConnectableConnectors(long connectorId, ConnectivityRules kb)
         {
             try
             {
@@ -341,8 +340,8 @@ namespace FTDomainTools
                 {
                     return null;
                 }
-                string key = ((Connector)obj2)._f53e1_;
-                List<Connection> list2 = (List<Connection>)kb._f53f1_[key];
+                string key = ((Connector)obj2).Type;
+                List<Connection> list2 = (List<Connection>)kb.ConnectorConnections[key];
                 if (list2 == null)
                 {
                     return list.ToArray();
@@ -353,11 +352,11 @@ namespace FTDomainTools
                     {
                         // A rule entry of the same type with limit 1 is the connector's own slot,
                         // so it does not yield partners of its own type.
-                        if ((connector2._f53e1_ == key) && (connector2._f53e9_ == 1))
+                        if ((connector2.Type == key) && (connector2.MaxNum == 1))
                         {
                             continue;
                         }
-                        List<Connector> list3 = (List<Connector>)this.connectorsByType[connector2._f53e1_];
+                        List<Connector> list3 = (List<Connector>)this.connectorsByType[connector2.Type];
                         if (list3 == null)
                         {
                             continue;
@@ -366,9 +365,9 @@ namespace FTDomainTools
                         {
                             // The list lookup keeps the result free of duplicates but costs O(n)
                             // per candidate.
-                            if ((connector3._f53e2_ != connectorId) && !list.Contains(connector3._f53e2_))
+                            if ((connector3.InternalID != connectorId) && !list.Contains(connector3.InternalID))
                             {
-                                list.Add(connector3._f53e2_);
+                                list.Add(connector3.InternalID);
                             }
                         }
                     }
@@ -428,18 +427,18 @@ namespace FTDomainTools
             string s = reader.GetAttribute("internal-ID");
             if (s != null)
             {
-                component = new Component(attribute, Tools._f2bdf_(s));
+                component = new Component(attribute, Tools.ParseLong(s));
                 this.components.Add(component);
             }
             else
             {
                 return -1;
             }
-            this.objectsById[component._f53e2_] = component;
+            this.objectsById[component.InternalID] = component;
             s = reader.GetAttribute("is-secondary-element");
             if ("true" == s)
             {
-                component._f53e3_ = true;
+                component.Marked = true;
             }
             s = reader.GetAttribute("designation");
             if (s != null)
@@ -481,7 +480,7 @@ namespace FTDomainTools
         private int parseConnector(XmlReader reader, ref Component comp)
         {
             string designation = comp.Designation;
-            string type = comp._f53e1_;
+            string type = comp.Type;
             string attribute = reader.GetAttribute("type");
             if (attribute != null)
             {
@@ -495,7 +494,7 @@ namespace FTDomainTools
             attribute = reader.GetAttribute("internal-ID");
             if (attribute != null)
             {
-                connector._f53e2_ = Tools._f2bdf_(attribute);
+                connector.InternalID = Tools.ParseLong(attribute);
             }
             else
             {
@@ -503,7 +502,7 @@ namespace FTDomainTools
             }
             // The connector is registered by ID and type before its designation is known, and both
             // happen even if a later step fails.
-            this.objectsById[connector._f53e2_] = connector;
+            this.objectsById[connector.InternalID] = connector;
             List<Connector> list = (List<Connector>)this.connectorsByType[type];
             if (list == null)
             {
@@ -521,8 +520,8 @@ namespace FTDomainTools
                 designation = "";
             }
             connector.Designation = designation;
-            comp._f53e4_(connector);
-            connector._f53eb_ = comp;
+            comp.AddConnector(connector);
+            connector.Owner = comp;
             list = (List<Connector>)this.connectorsByDesignation[designation];
             if (list == null)
             {

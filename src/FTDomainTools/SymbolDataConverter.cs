@@ -1,4 +1,3 @@
-using FTCodeTools;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -473,7 +473,7 @@ namespace FTPDFlib
 		/// <param name="color">System.Drawing.Color</param>
 		public void SetStrokeColor(System.Drawing.Color color)
 		{
-			CurrentPen.Color = color;
+			CurrentPen.Color = PdfSharp.Drawing.XColor.FromArgb(color.ToArgb());
 		}
 
 		
@@ -510,7 +510,7 @@ namespace FTPDFlib
 			try
 			{
 				var color = CreateColor(r, g, b, a);
-				SetFillColor(color.ToGdiColor(), useForLink);
+				SetFillColor(System.Drawing.Color.FromArgb((int)(color.A * 255), color.R, color.G, color.B), useForLink);
 			}
 			catch
 			{
@@ -553,7 +553,7 @@ namespace FTPDFlib
 			try
 			{
 				var color = CreateColor(r, g, b, a);
-				SetFillColor(color.ToGdiColor(), useForLink);
+				SetFillColor(System.Drawing.Color.FromArgb((int)(color.A * 255), color.R, color.G, color.B), useForLink);
 			}
 			catch
 			{
@@ -596,7 +596,7 @@ namespace FTPDFlib
 				{
 					CurrentLinkBrush = null;
 				}
-				CurrentLinkBrush.Color = PdfSharp.Drawing.XColor.FromArgb(color);
+				CurrentLinkBrush.Color = PdfSharp.Drawing.XColor.FromArgb(color.ToArgb());
 				useLinkFillColor = true;
 			}
 			else
@@ -605,7 +605,7 @@ namespace FTPDFlib
 				{
 					CurrentBrush = null;
 				}
-				CurrentBrush.Color = color;
+				CurrentBrush.Color = PdfSharp.Drawing.XColor.FromArgb(color.ToArgb());
 			}
 		}
 
@@ -1095,10 +1095,10 @@ namespace FTPDFlib
 			PdfSharp.Drawing.XGraphics gxf = getXGraphics(out gs);
 			try
 			{
-				// The rectangle is narrowed to float for the System.Drawing overload. Angles are
-				// passed as given, as start and end, to a call that takes a start and a sweep.
+				// The rectangle is narrowed to float. Angles are passed as given, as start and end,
+				// to a call that takes a start and a sweep.
 				gxf.DrawArc(CurrentPen,
-					new System.Drawing.RectangleF(
+					new PdfSharp.Drawing.XRect(
 					(float)(x * 72.0 / OldDPI),
 					(float)(y * 72.0 / OldDPI),
 					(float)((right - x) * 72.0 / OldDPI),
@@ -1172,7 +1172,7 @@ namespace FTPDFlib
 
 			{
 				var xfontStyle = font.Style;
-				// This cast relies on XFontStyle and System.Drawing.FontStyle using the same bit
+				// This cast relies on XFontStyleEx and System.Drawing.FontStyle using the same bit
 				// values for bold, italic, underline and strikeout.
 				var gdistyle = (System.Drawing.FontStyle)xfontStyle;
 				var system_font = new System.Drawing.Font(font.FontFamily.Name, (float)font.Size, gdistyle);
@@ -1399,7 +1399,7 @@ namespace FTPDFlib
 				// The Image is cloned so the XImage, which is disposed below, works on its own
 				// copy rather than the caller's image.
 				image = (System.Drawing.Image)image.Clone();
-				using (PdfSharp.Drawing.XImage xImage = PdfSharp.Drawing.XImage.FromGdiPlusImage(image))
+				using (PdfSharp.Drawing.XImage xImage = FromGdiPlusImage(image))
 				{
 					return DrawImage(xImage, x, y, width, height);
 				}
@@ -1564,7 +1564,7 @@ namespace FTPDFlib
 			PdfSharp.Drawing.XGraphics gxf = getXGraphics(out gs);
 			try
 			{
-				using (PdfSharp.Drawing.XImage image = PdfSharp.Drawing.XImage.FromGdiPlusImage(metafile))
+				using (PdfSharp.Drawing.XImage image = FromGdiPlusImage(metafile))
 				{
 					// x and y are passed without the 72 / OldDPI conversion used by the other
 					// drawing methods.
@@ -1885,22 +1885,22 @@ namespace FTPDFlib
 			}
 
 			// Only the value 1 turns a style on, so 0 or -1 leave it off for the general font.
-			var style = PdfSharp.Drawing.XFontStyle.Regular;
+			var style = PdfSharp.Drawing.XFontStyleEx.Regular;
 			if (bold == 1)
 			{
-				style |= PdfSharp.Drawing.XFontStyle.Bold;
+				style |= PdfSharp.Drawing.XFontStyleEx.Bold;
 			}
 			if (italic == 1)
 			{
-				style |= PdfSharp.Drawing.XFontStyle.Italic;
+				style |= PdfSharp.Drawing.XFontStyleEx.Italic;
 			}
 			if (underline == 1)
 			{
-				style |= PdfSharp.Drawing.XFontStyle.Underline;
+				style |= PdfSharp.Drawing.XFontStyleEx.Underline;
 			}
 			if (strikeout == 1)
 			{
-				style |= PdfSharp.Drawing.XFontStyle.Strikeout;
+				style |= PdfSharp.Drawing.XFontStyleEx.Strikeout;
 			}
 
 			if (useAsLink)
@@ -1915,38 +1915,38 @@ namespace FTPDFlib
 				// only if it was set; otherwise the general value is used.
 				var linkFontName = useLinkFontName ? currentLinkFont.FontFamily.Name : fontname;
 				var linkFontSize = useLinkFontSize ? CurrentLinkFont.Size : fontsize;
-				var linkStyle = PdfSharp.Drawing.XFontStyle.Regular;
+				var linkStyle = PdfSharp.Drawing.XFontStyleEx.Regular;
 				if (useLinkFontBold && CurrentLinkFont.Bold)
 				{
-					linkStyle |= PdfSharp.Drawing.XFontStyle.Bold;
+					linkStyle |= PdfSharp.Drawing.XFontStyleEx.Bold;
 				}
 				else if (bold == 1)
 				{
-					linkStyle |= PdfSharp.Drawing.XFontStyle.Bold;
+					linkStyle |= PdfSharp.Drawing.XFontStyleEx.Bold;
 				}
 				if (useLinkFontItalic && CurrentLinkFont.Italic)
 				{
-					linkStyle |= PdfSharp.Drawing.XFontStyle.Italic;
+					linkStyle |= PdfSharp.Drawing.XFontStyleEx.Italic;
 				}
 				else if (italic == 1)
 				{
-					linkStyle |= PdfSharp.Drawing.XFontStyle.Italic;
+					linkStyle |= PdfSharp.Drawing.XFontStyleEx.Italic;
 				}
 				if (useLinkFontUnderline && CurrentLinkFont.Underline)
 				{
-					linkStyle |= PdfSharp.Drawing.XFontStyle.Underline;
+					linkStyle |= PdfSharp.Drawing.XFontStyleEx.Underline;
 				}
 				else if (underline == 1)
 				{
-					linkStyle |= PdfSharp.Drawing.XFontStyle.Underline;
+					linkStyle |= PdfSharp.Drawing.XFontStyleEx.Underline;
 				}
 				if (useLinkFontStrikeout && CurrentLinkFont.Strikeout)
 				{
-					linkStyle |= PdfSharp.Drawing.XFontStyle.Strikeout;
+					linkStyle |= PdfSharp.Drawing.XFontStyleEx.Strikeout;
 				}
 				else if (strikeout == 1)
 				{
-					linkStyle |= PdfSharp.Drawing.XFontStyle.Strikeout;
+					linkStyle |= PdfSharp.Drawing.XFontStyleEx.Strikeout;
 				}
 				CurrentLinkFont = new PdfSharp.Drawing.XFont(linkFontName, (float)linkFontSize, linkStyle, new PdfSharp.Drawing.XPdfFontOptions(PdfSharp.Pdf.PdfFontEncoding.Unicode));
 			}
@@ -1966,11 +1966,21 @@ namespace FTPDFlib
 
 		private static PdfSharp.Drawing.XFont MakeDefaultFont()
 		{
-			// The default font is the system UI font, with its style flags cast into XFontStyle.
+			// The default font is the system UI font, with its style flags cast into XFontStyleEx.
 			var default_font = System.Drawing.SystemFonts.DefaultFont;
-			var style = (PdfSharp.Drawing.XFontStyle)default_font.Style;
+			var style = (PdfSharp.Drawing.XFontStyleEx)default_font.Style;
 			var font = new PdfSharp.Drawing.XFont(default_font.FontFamily.Name, default_font.Size, style, new PdfSharp.Drawing.XPdfFontOptions(PdfSharp.Pdf.PdfFontEncoding.Unicode));
 			return font;
+		}
+
+		/// <summary>Makes an XImage of a GDI+ image through a PNG stream, as the PDFsharp core build reads
+		/// images from streams only.</summary>
+		private static PdfSharp.Drawing.XImage FromGdiPlusImage(System.Drawing.Image image)
+		{
+			var ms = new System.IO.MemoryStream();
+			image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+			ms.Position = 0;
+			return PdfSharp.Drawing.XImage.FromStream(ms);
 		}
 
 		private static bool isFontResolverSet = false;
@@ -2076,7 +2086,7 @@ namespace FTPDFlib
 							return new PdfSharp.Drawing.XFont(
 							fallback_font_name,
 							wanted_font.Size,
-							PdfSharp.Drawing.XFontStyle.Regular);
+							PdfSharp.Drawing.XFontStyleEx.Regular);
 						}
 					}
 				}

@@ -157,8 +157,13 @@ namespace FTPDFlib
                 pinfo.FileName = make_font_data_path;
                 pinfo.UseShellExecute= false;
 
+                // Without the helper the GDI path is taken, as when the helper dies.
                 if (!File.Exists(pinfo.FileName))
-                    Directory.SetCurrentDirectory("F:\\CallIdentCodeTestIMX");
+                {
+                    rfont = ResolveFontGdi(font_desc);
+                    MemoryCache.Default[font_desc] = rfont;
+                    return rfont;
+                }
 
                 if (!string.IsNullOrEmpty(fontsDir))
                     pinfo.Arguments+= " \"" + fontsDir + "\"";
@@ -319,12 +324,110 @@ namespace FTPDFlib
                         if (is_bold) style |= FontStyle.Bold;
                         if (is_italic) style |= FontStyle.Italic;
                         byte[]  font_data=  GetFontDataGdi(in fam, in style);
+                        // Without GDI (Mono) the face is read from its file in the font folders.
+                        if (font_data == null)
+                            return ResolveFontFile(fn, is_bold, is_italic);
                         return new ResolvedFont(in font_data, in is_bold, in is_italic);
                     }
                 }
             }
             // A default struct with null Data marks a family that is not installed.
             return new ResolvedFont();
+        }
+
+        /// <summary>
+        /// Reads the face from a TrueType file of the font folders (the given one first): the file
+        /// with the wanted style, else the regular one of the family, else null Data.
+        /// </summary>
+        private ResolvedFont ResolveFontFile(string family_name, bool want_bold, bool want_italic)
+        {
+            string[] folders = { fontsDir, Environment.GetFolderPath(Environment.SpecialFolder.Fonts),
+                "/usr/share/fonts", "/usr/local/share/fonts" };
+            string regular_path = null;
+            foreach (string folder in folders.Where(f => !string.IsNullOrEmpty(f) && Directory.Exists(f)))
+            {
+                try
+                {
+                    foreach (string path in Directory.EnumerateFiles(folder, "*.*", SearchOption.AllDirectories)
+                        .Where(f => f.EndsWith(".ttf", StringComparison.OrdinalIgnoreCase) || f.EndsWith(".otf", StringComparison.OrdinalIgnoreCase)))
+                    {
+                        string face_family;
+                        bool is_bold, is_italic;
+                        if (!ReadFontFace(path, out face_family, out is_bold, out is_italic) ||
+                            string.Compare(family_name, face_family, StringComparison.OrdinalIgnoreCase) != 0)
+                            continue;
+                        if (is_bold == want_bold && is_italic == want_italic)
+                            return new ResolvedFont(File.ReadAllBytes(path), is_bold, is_italic);
+                        if (!is_bold && !is_italic && regular_path == null)
+                            regular_path = path;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // A folder that cannot be read is skipped.
+                    Trace.WriteLine("FontResolver.ResolveFontFile: " + folder + ": " + ex.Message);
+                }
+            }
+            return regular_path == null ? new ResolvedFont() : new ResolvedFont(File.ReadAllBytes(regular_path), false, false);
+        }
+
+        /// <summary>
+        /// Reads the Windows family name (name table, id 1) and the bold and italic bits of head's
+        /// macStyle from a TrueType-outline font file; false for other files.
+        /// </summary>
+        private static bool ReadFontFace(string path, out string family, out bool is_bold, out bool is_italic)
+        {
+            family = null;
+            is_bold = is_italic = false;
+            try
+            {
+                using (BinaryReader reader = new BinaryReader(File.OpenRead(path)))
+                {
+                    Func<long, int, long> read = (position, size) =>
+                    {
+                        reader.BaseStream.Position = position;
+                        long value = 0;
+                        foreach (byte b in reader.ReadBytes(size))
+                            value = (value << 8) | b;
+                        return value;
+                    };
+                    long name_table = -1, head_table = -1;
+                    bool has_glyf = false;
+                    long table_count = read(4, 2);
+                    for (int i = 0; i < table_count; i++)
+                    {
+                        long tag = read(12 + 16 * i, 4), offset = read(12 + 16 * i + 8, 4);
+                        if (tag == 0x6E616D65) name_table = offset;         // "name"
+                        else if (tag == 0x68656164) head_table = offset;    // "head"
+                        else if (tag == 0x676C7966) has_glyf = true;        // "glyf"
+                    }
+                    if (name_table < 0 || head_table < 0 || !has_glyf)
+                        return false;
+                    long mac_style = read(head_table + 44, 2);
+                    is_bold = (mac_style & 1) != 0;
+                    is_italic = (mac_style & 2) != 0;
+                    long record_count = read(name_table + 2, 2), strings = name_table + read(name_table + 4, 2);
+                    for (int i = 0; i < record_count; i++)
+                    {
+                        long record = name_table + 6 + 12 * i;
+                        // Platform 3 (Windows) names are UTF-16BE; US English is taken when present.
+                        if (read(record, 2) != 3 || read(record + 6, 2) != 1)
+                            continue;
+                        int length = (int)read(record + 8, 2);
+                        long offset = read(record + 10, 2), language = read(record + 4, 2);
+                        reader.BaseStream.Position = strings + offset;
+                        string name = Encoding.BigEndianUnicode.GetString(reader.ReadBytes(length));
+                        if (family == null || language == 0x409)
+                            family = name;
+                    }
+                    return family != null;
+                }
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine("FontResolver.ReadFontFace: " + path + ": " + ex.Message);
+                return false;
+            }
         }
         #endregion
     }
