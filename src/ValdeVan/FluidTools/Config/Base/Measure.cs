@@ -24,7 +24,7 @@ namespace ValdeVan.FluidTools.Config.Base
 					if (String.Equals(value, m_Unit, StringComparison.OrdinalIgnoreCase))
 						return;
 					// quit, if we're using a converter and the target unit is unknown
-					if (UnitConverter != null && !UnitConverter.UnitFrom(value))
+					if (UnitConverter != null && !UnitConverter.IsSupportedUnit(value))
 						return;
 					// convert to the new unit
 					if (UnitConverter != null && m_Unit != null)
@@ -46,9 +46,9 @@ namespace ValdeVan.FluidTools.Config.Base
 			}
 		}
 
-		public UnitConverter UnitConverter { get; protected set; }
+		public IUnitConverter UnitConverter { get; protected set; }
 
-		public Measure(double value, string unit, UnitConverter unitConverter)
+		public Measure(double value, string unit, IUnitConverter unitConverter)
 		{
 			// UnitConverter is still null at this point, so the unit is stored as given with no
 			// conversion or check.
@@ -164,12 +164,12 @@ namespace ValdeVan.FluidTools.Config.Base
 					return false;
 				}
 
-				if (!UnitConverter.UnitFrom(trimmedValue))
+				if (!UnitConverter.IsSupportedUnit(trimmedValue))
 				{ // a unit outside our unit scheme
 
 					// Try to find a known unit inside the string and parse the remainder as number
 
-					foreach (string unit in UnitConverter.Units())
+					foreach (string unit in UnitConverter.GetSupportedUnits())
 					{
 						// Example: for "10mm" with unit "mm", the copy is first set to unit "mm"
 						// and then to value "10".

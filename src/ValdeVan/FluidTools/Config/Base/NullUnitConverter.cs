@@ -3,9 +3,9 @@ using System;
 
 namespace ValdeVan.FluidTools.Config.Base
 {
-	public class NullUnitConverter : UnitConverter
+	public class NullUnitConverter : IUnitConverter
 	{
-		public bool UnitFrom(string unit)
+		public bool IsSupportedUnit(string unit)
 		{
 			// No unit is ever convertible, so a Measure using this converter rejects every unit
 			// change.
@@ -22,7 +22,7 @@ namespace ValdeVan.FluidTools.Config.Base
 			return result;
 		}
 
-		public string[] Units()
+		public string[] GetSupportedUnits()
 		{
 			string[] result = new string[0];
 

@@ -4,20 +4,20 @@ using System.Diagnostics;
 
 namespace ValdeVan.FluidTools.Config.Base
 {
-	public abstract class UnitConverterCollection : IEnumerable<UnitConverter>
+	public abstract class UnitConverterCollection : IEnumerable<IUnitConverter>
 	{
-		public static readonly UnitConverter Empty = new NullUnitConverter();
+		public static readonly IUnitConverter Empty = new NullUnitConverter();
 
-		protected List<UnitConverter> m_ConverterList = new List<UnitConverter>();
+		protected List<IUnitConverter> m_ConverterList = new List<IUnitConverter>();
 
-		public UnitConverter FindConverterFor(string unit)
+		public IUnitConverter FindConverterFor(string unit)
 		{
 			try
 			{
 				foreach (var conv in m_ConverterList)
 				{
 					// The first converter in list order that accepts the unit wins.
-					if (conv.UnitFrom(unit))
+					if (conv.IsSupportedUnit(unit))
 						return conv;
 				}
 			}
@@ -30,9 +30,9 @@ namespace ValdeVan.FluidTools.Config.Base
 			return Empty;
 		}
 
-		public IEnumerator<UnitConverter> GetEnumerator()
+		public IEnumerator<IUnitConverter> GetEnumerator()
 		{
-			var enu = (IEnumerator<UnitConverter>)m_ConverterList.GetEnumerator();
+			var enu = (IEnumerator<IUnitConverter>)m_ConverterList.GetEnumerator();
 			return enu;
 		}
 

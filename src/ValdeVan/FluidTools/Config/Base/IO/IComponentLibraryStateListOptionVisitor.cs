@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Visit overload for component library state list options.
     /// </summary>
-    public interface IComponentLibraryStateListOptionVisitor : IGenericOptionVisitor, _f5889_
+    public interface IComponentLibraryStateListOptionVisitor : IGenericOptionVisitor, IOptionVisitor
     {
         void Visit(ComponentLibraryStateListOption option);
     }

@@ -7,7 +7,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Visit for options whose value type is ordered, so they can carry bounds.
     /// </summary>
-    public interface IConstrainedGenericOptionVisitor : IGenericOptionVisitor, _f5889_
+    public interface IConstrainedGenericOptionVisitor : IGenericOptionVisitor, IOptionVisitor
     {
         void Visit<T>(ConstrainedGenericOption<T> option) where T : IComparable<T>;
     }

@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Visit overload for database state list options.
     /// </summary>
-    public interface IDatabaseStateListOptionVisitor : IGenericOptionVisitor, _f5889_
+    public interface IDatabaseStateListOptionVisitor : IGenericOptionVisitor, IOptionVisitor
     {
         void Visit(DatabaseStateListOption option);
     }

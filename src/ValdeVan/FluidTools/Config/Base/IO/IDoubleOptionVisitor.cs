@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Visit overload for floating-point options.
     /// </summary>
-    public interface IDoubleOptionVisitor : IConstrainedGenericOptionVisitor, IGenericOptionVisitor, _f5889_
+    public interface IDoubleOptionVisitor : IConstrainedGenericOptionVisitor, IGenericOptionVisitor, IOptionVisitor
     {
         void Visit(DoubleOption option);
     }

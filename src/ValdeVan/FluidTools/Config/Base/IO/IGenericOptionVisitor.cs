@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Fallback visit for any generic option type.
     /// </summary>
-    public interface IGenericOptionVisitor : _f5889_
+    public interface IGenericOptionVisitor : IOptionVisitor
     {
         void Visit<T>(GenericOption<T> option);
     }

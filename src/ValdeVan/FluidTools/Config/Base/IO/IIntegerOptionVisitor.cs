@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Visit overload for integer options.
     /// </summary>
-    public interface IIntegerOptionVisitor : IConstrainedGenericOptionVisitor, IGenericOptionVisitor, _f5889_
+    public interface IIntegerOptionVisitor : IConstrainedGenericOptionVisitor, IGenericOptionVisitor, IOptionVisitor
     {
         void Visit(IntegerOption option);
     }

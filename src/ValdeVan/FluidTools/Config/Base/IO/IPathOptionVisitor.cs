@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Visit overload for path options.
     /// </summary>
-    public interface IPathOptionVisitor : IGenericOptionVisitor, _f5889_
+    public interface IPathOptionVisitor : IGenericOptionVisitor, IOptionVisitor
     {
         void Visit(PathOption option);
     }

@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Visit overload for point options.
     /// </summary>
-    public interface IPointOptionVisitor : IGenericOptionVisitor, _f5889_
+    public interface IPointOptionVisitor : IGenericOptionVisitor, IOptionVisitor
     {
         void Visit(PointOption option);
     }

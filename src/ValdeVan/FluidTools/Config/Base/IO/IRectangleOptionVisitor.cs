@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Visit overload for rectangle options.
     /// </summary>
-    public interface IRectangleOptionVisitor : IGenericOptionVisitor, _f5889_
+    public interface IRectangleOptionVisitor : IGenericOptionVisitor, IOptionVisitor
     {
         void Visit(RectangleOption option);
     }

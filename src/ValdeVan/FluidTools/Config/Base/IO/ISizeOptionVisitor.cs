@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Visit overload for size options.
     /// </summary>
-    public interface ISizeOptionVisitor : IGenericOptionVisitor, _f5889_
+    public interface ISizeOptionVisitor : IGenericOptionVisitor, IOptionVisitor
     {
         void Visit(SizeOption option);
     }

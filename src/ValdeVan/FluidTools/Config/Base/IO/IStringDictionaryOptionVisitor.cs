@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Visit overload for string dictionary options.
     /// </summary>
-    public interface IStringDictionaryOptionVisitor : IGenericOptionVisitor, _f5889_
+    public interface IStringDictionaryOptionVisitor : IGenericOptionVisitor, IOptionVisitor
     {
         void Visit(StringDictionaryOption option);
     }

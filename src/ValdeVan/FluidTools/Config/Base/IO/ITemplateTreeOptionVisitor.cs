@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Visit overload for template tree options.
     /// </summary>
-    public interface ITemplateTreeOptionVisitor : IGenericOptionVisitor, _f5889_
+    public interface ITemplateTreeOptionVisitor : IGenericOptionVisitor, IOptionVisitor
     {
         void Visit(TemplateTreeOption option);
     }

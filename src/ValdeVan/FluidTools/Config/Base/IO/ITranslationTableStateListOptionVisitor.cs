@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Visit overload for translation table state list options.
     /// </summary>
-    public interface ITranslationTableStateListOptionVisitor : IGenericOptionVisitor, _f5889_
+    public interface ITranslationTableStateListOptionVisitor : IGenericOptionVisitor, IOptionVisitor
     {
         void Visit(TranslationTableStateListOption option);
     }

@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Visit overload for window state list options.
     /// </summary>
-    public interface IWindowStateListOptionVisitor : IGenericOptionVisitor, _f5889_
+    public interface IWindowStateListOptionVisitor : IGenericOptionVisitor, IOptionVisitor
     {
         void Visit(WindowStateListOption option);
     }

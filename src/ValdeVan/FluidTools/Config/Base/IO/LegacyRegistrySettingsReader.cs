@@ -14,7 +14,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     {
         /// <summary>
         /// The registry path is passed unchanged to the base class. Every lookup below builds on it
-        /// as _registryPath, either alone or with a subkey suffix.
+        /// as m_RegistryPath, either alone or with a subkey suffix.
         /// </summary>
         protected internal LegacyRegistrySettingsReader(string registryPath)
             : base(registryPath)
@@ -280,7 +280,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
                     // Every name in the group above is read from the "Default" subkey under the
                     // same value name. Adding a name here moves it out of the root key and into
                     // "Default".
-                    return GetRegistryValue(_registryPath + "\\Default", name);
+                    return GetRegistryValue(m_RegistryPath + "\\Default", name);
 
                 // This option is also read from "Default", but its stored value is normalised
                 // before it is returned.
@@ -288,7 +288,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
                     {
                         // The raw value may be a string or another registry type. It is converted
                         // with ToString before the replacement below.
-                        var tmp = GetRegistryValue(_registryPath + "\\Default", name);
+                        var tmp = GetRegistryValue(m_RegistryPath + "\\Default", name);
                         // A missing value stays null, so the caller can tell "absent" from an
                         // empty string.
                         if (tmp != null)
@@ -302,7 +302,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
                         // The "as string" cast turns a non-string registry value into null. That
                         // case then falls through to the default below, the same as a missing
                         // value.
-                        var tmp = GetRegistryValue(_registryPath + "\\Default", name) as string;
+                        var tmp = GetRegistryValue(m_RegistryPath + "\\Default", name) as string;
                         if (tmp != null)
                         {
                             // The older names lack the "UnitSystem" prefix. Each known name is
@@ -330,13 +330,13 @@ namespace ValdeVan.FluidTools.Config.Base.IO
                 // stored these four values without it: ComponentLibraryWindowX is read from
                 // ComponentLibraryX, and so on.
                 case "ComponentLibraryWindowX":
-                    return GetRegistryValue(_registryPath + "\\Default", "ComponentLibraryX");
+                    return GetRegistryValue(m_RegistryPath + "\\Default", "ComponentLibraryX");
                 case "ComponentLibraryWindowY":
-                    return GetRegistryValue(_registryPath + "\\Default", "ComponentLibraryY");
+                    return GetRegistryValue(m_RegistryPath + "\\Default", "ComponentLibraryY");
                 case "ComponentLibraryWindowWidth":
-                    return GetRegistryValue(_registryPath + "\\Default", "ComponentLibraryWidth");
+                    return GetRegistryValue(m_RegistryPath + "\\Default", "ComponentLibraryWidth");
                 case "ComponentLibraryWindowHeight":
-                    return GetRegistryValue(_registryPath + "\\Default", "ComponentLibraryHeight");
+                    return GetRegistryValue(m_RegistryPath + "\\Default", "ComponentLibraryHeight");
 
                     // Options page "Automatic updates"
                 case "AutomaticUpdates":
@@ -510,26 +510,26 @@ namespace ValdeVan.FluidTools.Config.Base.IO
                     // the same value name. A name placed in this group and also in the "Default"
                     // group would not compile, because a case label may appear only once in a
                     // switch.
-                    return GetRegistryValue(_registryPath + "\\Professional", name);
+                    return GetRegistryValue(m_RegistryPath + "\\Professional", name);
 
                 // The four options below live in their own subkeys under shorter value names. The
                 // option name is therefore not the registry value name.
                 case "ComponentLibrarySelectedTab":
-                    return GetRegistryValue(_registryPath + "\\ComponentLibrary", "SelectedTab");
+                    return GetRegistryValue(m_RegistryPath + "\\ComponentLibrary", "SelectedTab");
                 case "ComponentLibraryShowAllSymbols":
-                    return GetRegistryValue(_registryPath + "\\ComponentLibrary", "ShowAllSymbols");
+                    return GetRegistryValue(m_RegistryPath + "\\ComponentLibrary", "ShowAllSymbols");
                 case "LastSelectedDataBase":
                     // The database and the translation table selections share the "DataBase"
                     // subkey. They are kept apart only by their value names.
-                    return GetRegistryValue(_registryPath + "\\DataBase", "DataBase");
+                    return GetRegistryValue(m_RegistryPath + "\\DataBase", "DataBase");
                 case "LastSelectedTranslationTable":
-                    return GetRegistryValue(_registryPath + "\\DataBase", "TranslationTable");
+                    return GetRegistryValue(m_RegistryPath + "\\DataBase", "TranslationTable");
 
                 default:
                     // Any name not listed above is looked up directly under the root path with its
                     // own name. An option missing from every group still gets a lookup here rather
                     // than an error.
-                    return GetRegistryValue(_registryPath, name);
+                    return GetRegistryValue(m_RegistryPath, name);
             }
         }
 
@@ -549,7 +549,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
                 else
                     option.Value.Clear();
 
-                using (var key = OpenSubKeyForReading(_registryPath, option.Ident))
+                using (var key = OpenSubKeyForReading(m_RegistryPath, option.Ident))
                 {
                     if (key == null)
                          return;
@@ -596,7 +596,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
                                                     // A missing FolderK entry is skipped, so the folder
                                                     // list can be shorter than ValueCount.
                                                     if (folderValue != null) 
-                                                        state.Folders.Add(folderValue.ToString());
+                                                        state.m_RemoveCluster.Add(folderValue.ToString());
                                                 }
                                             }
                                         }
@@ -635,7 +635,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
 
                 // Databases and translation tables share this key. SubKeyCount therefore counts
                 // both "Db" and "Trans" subkeys.
-                using (var key = OpenSubKeyForReading(_registryPath, "DataBase"))
+                using (var key = OpenSubKeyForReading(m_RegistryPath, "DataBase"))
                 {
                     if (key == null)
                         return;
@@ -698,7 +698,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
 
                 // This opens the same key as the database reader. Its subkey count includes the
                 // "Db" entries too.
-                using (var key = OpenSubKeyForReading(_registryPath, "DataBase"))
+                using (var key = OpenSubKeyForReading(m_RegistryPath, "DataBase"))
                 {
                     if (key == null)
                         return;

@@ -12,8 +12,8 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// Reads settings from a path under HKEY_CURRENT_USER by visiting each option; every visit
     /// swallows and traces its own errors, so one bad value never stops the others loading.
     /// </summary>
-    public class RegistrySettingsReader : RegistrySettingsBase, _f3d4c_, _f588a_, _f5889_, _f588e_, _f588b_, _f588f_, _f5890_, _f5891_, _f5892_,
-        _f5893_, _f5894_, _f5895_, _f5896_
+    public class RegistrySettingsReader : RegistrySettingsBase, IOptionsReader, IGenericOptionVisitor, IOptionVisitor, IMeasureOptionVisitor, IConstrainedGenericOptionVisitor, IPointOptionVisitor, ISizeOptionVisitor, IRectangleOptionVisitor, IWindowStateListOptionVisitor,
+        IComponentLibraryStateListOptionVisitor, IDatabaseStateListOptionVisitor, ITranslationTableStateListOptionVisitor, IStringDictionaryOptionVisitor
     {
         protected string m_RegistryPath;
 
@@ -275,7 +275,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
 
                         if ((scrollXValue != null) && (scrollYValue != null))
                         {
-                            state._fe3d_ = new Point((int)scrollXValue, (int)scrollYValue);
+                            state.FocusPoint = new Point((int)scrollXValue, (int)scrollYValue);
                         }
 
                         object minimizedValue = optionListRoot.GetValue(prefix + MinimizedPostfix);
@@ -373,7 +373,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
 
                                 if (expdFolderValue != null)
                                 {
-                                    state._f5878_.Add(expdFolderValue.ToString());
+                                    state.m_RemoveCluster.Add(expdFolderValue.ToString());
                                 }
                             }
 

@@ -13,13 +13,13 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// Writes all options under one key that SaveValuesFrom creates and holds open only while the
     /// visits run.
     /// </summary>
-    public class RegistrySettingsWriter : RegistrySettingsBase, _f3d4d_, _f588a_, _f5889_, _f588b_, _f588c_, _f588d_, _f588e_, _f588f_, _f5890_, _f5891_, _f5892_,
-        _f5893_, _f5894_, _f5895_, _f5896_, _f5897_
+    public class RegistrySettingsWriter : RegistrySettingsBase, IOptionsWriter, IGenericOptionVisitor, IOptionVisitor, IConstrainedGenericOptionVisitor, IIntegerOptionVisitor, IDoubleOptionVisitor, IMeasureOptionVisitor, IPointOptionVisitor, ISizeOptionVisitor, IRectangleOptionVisitor, IWindowStateListOptionVisitor,
+        IComponentLibraryStateListOptionVisitor, IDatabaseStateListOptionVisitor, ITranslationTableStateListOptionVisitor, IStringDictionaryOptionVisitor, IPathOptionVisitor
     {
         protected string m_RegistryPath;
         protected RegistryKey m_OutputRootNode;
 
-        public bool _f5899_ { get; set; }
+        public bool SaveDefaultValues { get; set; }
 
         protected internal RegistrySettingsWriter(string registryPathWithinHKCU)
         {
@@ -28,7 +28,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
 
         public string AppName { get; set; }
 
-        public string _f19d5_ { get; set; }
+        public string FileName { get; set; }
 
         public virtual bool SaveValuesFrom(IEnumerable<IOption> options)
         {
@@ -244,8 +244,8 @@ namespace ValdeVan.FluidTools.Config.Base.IO
                     optionListRoot.SetValue(prefix + PointYPostfix, state.Location.Y);
                     optionListRoot.SetValue(prefix + SizeWidthPostfix, state.Size.Width);
                     optionListRoot.SetValue(prefix + SizeHeigntPostfix, state.Size.Height);
-                    optionListRoot.SetValue(prefix + ScrollXPostfix, state._fe3d_.X);
-                    optionListRoot.SetValue(prefix + ScrollYPostfix, state._fe3d_.Y);
+                    optionListRoot.SetValue(prefix + ScrollXPostfix, state.FocusPoint.X);
+                    optionListRoot.SetValue(prefix + ScrollYPostfix, state.FocusPoint.Y);
                     // Booleans go through SetValue's default kind and are stored as "True" or
                     // "False" text, which the reader parses.
                     optionListRoot.SetValue(prefix + MinimizedPostfix, state.Minimized);
@@ -286,13 +286,13 @@ namespace ValdeVan.FluidTools.Config.Base.IO
                     // A null file name is stored as empty text, since SetValue rejects null.
                     key.SetValue(FileName, state.FileName ?? "");
 
-                    if (state._f5878_ != null)
+                    if (state.m_RemoveCluster != null)
                     {
                         int j = 0;
 
                         // j counts only non-empty folders, so the stored names stay
                         // ExpandedFolder1, 2, 3 without gaps.
-                        foreach (string folder in state._f5878_)
+                        foreach (string folder in state.m_RemoveCluster)
                         {
                             if (string.IsNullOrEmpty(folder))
                             {

@@ -28,35 +28,35 @@ namespace ValdeVan.FluidTools.Config.Base.IO
         /// <summary>
         /// The reader gets the file name and no stream; the stream overload passes the reverse.
         /// </summary>
-        public virtual SettingsReader ReadFromXmlFile(string fileName)
+        public virtual IOptionsReader ReadFromXmlFile(string fileName)
         {
-            SettingsReader settingsReader =
+            IOptionsReader settingsReader =
                 new XmlSettingsReader(fileName, null);
 
             return settingsReader;
         }
 
 
-        public virtual SettingsReader ReadFromXmlStream(Stream stream)
+        public virtual IOptionsReader ReadFromXmlStream(Stream stream)
         {
-            SettingsReader settingsReader =
+            IOptionsReader settingsReader =
                 new XmlSettingsReader(null, stream);
 
             return settingsReader;
         }
 
 
-        public virtual SettingsReader ReadFromRegistry(string registryPath)
+        public virtual IOptionsReader ReadFromRegistry(string registryPath)
         {
-            SettingsReader settingsReader = new RegistrySettingsReader(registryPath);
+            IOptionsReader settingsReader = new RegistrySettingsReader(registryPath);
             return settingsReader;
         }
 
 
-        public virtual SettingsReader ReadLegacySettingsFromRegistry(
+        public virtual IOptionsReader ReadLegacySettingsFromRegistry(
             string registryPath)
         {
-            SettingsReader settingsReader =
+            IOptionsReader settingsReader =
                 new LegacyRegistrySettingsReader(registryPath);
 
             return settingsReader;
@@ -72,9 +72,9 @@ namespace ValdeVan.FluidTools.Config.Base.IO
         /// <summary>
         /// No file name and no overwrite flag here; the caller supplies the writer settings.
         /// </summary>
-        public virtual SettingsWriter WriteToXmlStream(Stream stream, XmlWriterSettings settings)
+        public virtual IOptionsWriter WriteToXmlStream(Stream stream, XmlWriterSettings settings)
         {
-            SettingsWriter settingsWriter =
+            IOptionsWriter settingsWriter =
                 new XmlSettingsWriter(null, stream, null, settings, false);
 
             return settingsWriter;
@@ -84,11 +84,11 @@ namespace ValdeVan.FluidTools.Config.Base.IO
         /// <summary>
         /// Uses indented output when the caller gives no settings.
         /// </summary>
-        public virtual SettingsWriter WriteToXmlStream(Stream stream)
+        public virtual IOptionsWriter WriteToXmlStream(Stream stream)
         {
             XmlWriterSettings settings = new XmlWriterSettings() { Indent = true };
 
-            SettingsWriter settingsWriter =
+            IOptionsWriter settingsWriter =
                 new XmlSettingsWriter(null, stream, null, settings, false);
 
             return settingsWriter;
@@ -98,9 +98,9 @@ namespace ValdeVan.FluidTools.Config.Base.IO
         /// <summary>
         /// Writes into the caller's existing XmlWriter, so no writer settings apply.
         /// </summary>
-        public virtual SettingsWriter WriteToXmlWriter(XmlWriter writer)
+        public virtual IOptionsWriter WriteToXmlWriter(XmlWriter writer)
         {
-            SettingsWriter settingsWriter =
+            IOptionsWriter settingsWriter =
                 new XmlSettingsWriter(null, null, writer, null, false);
 
             return settingsWriter;
@@ -110,9 +110,9 @@ namespace ValdeVan.FluidTools.Config.Base.IO
         /// <summary>
         /// Overwrite is passed on to the writer; it is false on every other path here.
         /// </summary>
-        public virtual SettingsWriter WriteToXmlFile(string fileName, bool overwrite)
+        public virtual IOptionsWriter WriteToXmlFile(string fileName, bool overwrite)
         {
-            SettingsWriter settingsWriter =
+            IOptionsWriter settingsWriter =
                 new XmlSettingsWriter(fileName, null, null, null, overwrite);
 
             return settingsWriter;
@@ -123,9 +123,9 @@ namespace ValdeVan.FluidTools.Config.Base.IO
         /// <summary>
         /// As the parameter name says, the path is taken within HKCU.
         /// </summary>
-        public virtual SettingsWriter WriteToRegistry(string registryPathWithinHKCU)
+        public virtual IOptionsWriter WriteToRegistry(string registryPathWithinHKCU)
         {
-            SettingsWriter settingsWriter =
+            IOptionsWriter settingsWriter =
                 new RegistrySettingsWriter(registryPathWithinHKCU);
 
             return settingsWriter;

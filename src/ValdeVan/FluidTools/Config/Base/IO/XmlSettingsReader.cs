@@ -26,6 +26,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
             public static string Creator = "creator";
             public static string CreatorVersion = "creator-version";
             public static string Version = "version";
+            public static string Format = "format";
 
             public static string CurrentVersion = "0.2";
 
@@ -81,8 +82,8 @@ namespace ValdeVan.FluidTools.Config.Base.IO
     /// <summary>
     /// Reads special fluidTools XMl settings-files.
     /// </summary>
-    public class XmlSettingsReader : XmlSettingsReaderAndWriter, ISettingsReader, IWindowStateOptionVisitor, IComponentLibraryStateOptionVisitor,
-                                     IDatabaseStateOptionVisitor, ITranslationTableStateOptionVisitor, IStringDictionaryOptionVisitor, ITemplateTreeOptionVisitor
+    public class XmlSettingsReader : XmlSettingsReaderAndWriter, IOptionsReader, IWindowStateListOptionVisitor, IComponentLibraryStateListOptionVisitor,
+                                     IDatabaseStateListOptionVisitor, ITranslationTableStateListOptionVisitor, IStringDictionaryOptionVisitor, ITemplateTreeOptionVisitor
     {
         #region m_InputFilename
         /// <summary>
@@ -324,7 +325,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
                 state.FileName = node.GetAttributeAsString(XmlTags.FileName, "");
                 state.Location = new System.Drawing.Point(node.GetAttributeAsInt(XmlTags.X, 0), node.GetAttributeAsInt(XmlTags.Y, 0));
                 state.Size = new System.Drawing.Size(node.GetAttributeAsInt(XmlTags.Width, 0), node.GetAttributeAsInt(XmlTags.Height, 0));
-                state.ScrollPos = new System.Drawing.Point(node.GetAttributeAsInt(XmlTags.ScrollX, 0), node.GetAttributeAsInt(XmlTags.ScrollY, 0));
+                state.FocusPoint = new System.Drawing.Point(node.GetAttributeAsInt(XmlTags.ScrollX, 0), node.GetAttributeAsInt(XmlTags.ScrollY, 0));
                 state.Minimized = node.GetAttributeAsBool(XmlTags.Minimized, false);
                 state.Maximized = node.GetAttributeAsBool(XmlTags.Maximized, false);
                 state.Zoom = node.GetAttributeAsInt(XmlTags.Zoom, 100);
@@ -386,7 +387,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
                         string folder = item.InnerText;
                         if (!string.IsNullOrEmpty(folder))
                         {
-                            state.Folders.Add(folder);
+                            state.m_RemoveCluster.Add(folder);
                         }
                     }
                 }
@@ -563,14 +564,14 @@ namespace ValdeVan.FluidTools.Config.Base.IO
                 // on the new one. If the old tree had no initialized service, the new tree gets
                 // null.
                 ITemplateItemService itemService = null;
-                if (option.Value != null && option.Value.IsServiceInitialized)
+                if (option.Value != null && option.Value.UsingDefaultService)
                 {
                     itemService = option.Value.ItemService;
                 }
                 // copy the additional file filter from the default tree
-                if (option.Value != null && option.Value.RootData != null && templateTree.RootData != null && templateTree.RootData.AdditionalFileFilter == null)
+                if (option.Value != null && option.Value.RootData != null && templateTree.RootData != null && templateTree.RootData.SearchDirectory == null)
                 {
-                    templateTree.RootData.AdditionalFileFilter = option.Value.RootData.AdditionalFileFilter;
+                    templateTree.RootData.SearchDirectory = option.Value.RootData.SearchDirectory;
                 }
                 option.Value = templateTree;
                 option.Value.ItemService = itemService;
@@ -721,7 +722,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
                             }
                         }
                     }
-                    templateDir.IncludeSubDirs = includeSubDirs;
+                    templateDir.SearchSubdirectories = includeSubDirs;
                     templateDir.DisplayName = displayName;
                     templateDir.Expanded = expanded;
                     templateDir.Available = available;

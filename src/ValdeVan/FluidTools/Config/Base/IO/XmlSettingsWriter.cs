@@ -14,7 +14,8 @@ namespace ValdeVan.FluidTools.Config.Base.IO
 	/// <summary>
 	/// Writer for a Xml formatted options data structure.
 	/// </summary>
-	public class XmlSettingsWriter : XmlSettingsReader, IOptionsListVisitor
+	public class XmlSettingsWriter : XmlSettingsReaderAndWriter, IOptionsWriter, IIntegerOptionVisitor, IDoubleOptionVisitor, IMeasureOptionVisitor, IPathOptionVisitor,
+		IWindowStateListOptionVisitor, IComponentLibraryStateListOptionVisitor, IDatabaseStateListOptionVisitor, ITranslationTableStateListOptionVisitor, IStringDictionaryOptionVisitor, ITemplateTreeOptionVisitor
 	{
 			//==========================================================================================
 			// Attributes
@@ -38,6 +39,10 @@ namespace ValdeVan.FluidTools.Config.Base.IO
 		public string Version { get; set; }
 
 		public bool Enabled { get; set; }
+
+		public string FileName { get { return m_FileName; } set { m_FileName = value; } }
+
+		public bool SaveDefaultValues { get; set; }
 
 		protected Stream m_Stream;
 
@@ -185,7 +190,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
 				}
 
 				var sectionNode = doc.CreateElement(XmlSettingsReader.XmlTags.Section);
-				sectionNode.AddAttribute(XmlSettingsReader.XmlTags.Type, XmlSettingsReader.XmlTags.OptionsSection);
+				sectionNode.AddAttribute(XmlSettingsReader.XmlTags.Type, XmlSettingsReader.XmlTags.OptionValues);
 
 				settingsNode.AppendChild(sectionNode);
 
@@ -377,8 +382,8 @@ namespace ValdeVan.FluidTools.Config.Base.IO
 					windowNode.AddAttribute(XmlSettingsReader.XmlTags.Y, state.Location.Y);
 					windowNode.AddAttribute(XmlSettingsReader.XmlTags.Width, state.Size.Width);
 					windowNode.AddAttribute(XmlSettingsReader.XmlTags.Height, state.Size.Height);
-					windowNode.AddAttribute(XmlSettingsReader.XmlTags.ScrollX, state.ScrollOffset.X);
-					windowNode.AddAttribute(XmlSettingsReader.XmlTags.ScrollY, state.ScrollOffset.Y);
+					windowNode.AddAttribute(XmlSettingsReader.XmlTags.ScrollX, state.FocusPoint.X);
+					windowNode.AddAttribute(XmlSettingsReader.XmlTags.ScrollY, state.FocusPoint.Y);
 					windowNode.AddAttribute(XmlSettingsReader.XmlTags.Minimized, state.Minimized);
 					windowNode.AddAttribute(XmlSettingsReader.XmlTags.Maximized, state.Maximized);
 					windowNode.AddAttribute(XmlSettingsReader.XmlTags.Zoom, state.Zoom);
@@ -414,9 +419,9 @@ namespace ValdeVan.FluidTools.Config.Base.IO
 
 					// A library with a null folder list is still written as an item holding only
 					// its file name.
-					if (state.Folders != null)
+					if (state.m_RemoveCluster != null)
 					{
-						foreach (var folderName in state.Folders)
+						foreach (var folderName in state.m_RemoveCluster)
 						{
 							// Null or empty folder names are skipped, so no empty folder elements
 							// are written.
@@ -591,7 +596,7 @@ namespace ValdeVan.FluidTools.Config.Base.IO
 				var fileNode = templateFile is TemplateSubFile ?
 					optionNode.OwnerDocument.CreateElement(XmlSettingsReader.XmlTags.SubFile) :
 					optionNode.OwnerDocument.CreateElement(XmlSettingsReader.XmlTags.File);
-				fileNode.AddAttribute(XmlSettingsReader.XmlTags.Path, templateFile.GetFilePath());
+				fileNode.AddAttribute(XmlSettingsReader.XmlTags.Path, templateFile.RestoreFolderVariables());
 				fileNode.AddAttribute(XmlSettingsReader.XmlTags.DisplayName, templateFile.DisplayName);
 				// Available is written only when includeAvailablility is set and the flag is true;
 				// a false value leaves the attribute out, so reading must treat a missing
@@ -640,11 +645,11 @@ namespace ValdeVan.FluidTools.Config.Base.IO
 				{
 					directoryNode = optionNode.OwnerDocument.CreateElement(XmlSettingsReader.XmlTags.Directory);
 				}
-				directoryNode.AddAttribute(XmlSettingsReader.XmlTags.Path, templateDirectory.GetDirectoryPath());
-				directoryNode.AddAttribute(XmlSettingsReader.XmlTags.CompleteDisplayName, templateDirectory.CompleteDisplayName);
-				if (templateDirectory.Loaded)
+				directoryNode.AddAttribute(XmlSettingsReader.XmlTags.Path, templateDirectory.RestoreFolderVariables());
+				directoryNode.AddAttribute(XmlSettingsReader.XmlTags.FilePattern, templateDirectory.FileMask);
+				if (templateDirectory.SearchSubdirectories)
 				{
-					directoryNode.AddAttribute(XmlSettingsReader.XmlTags.Loaded, templateDirectory.Loaded);
+					directoryNode.AddAttribute(XmlSettingsReader.XmlTags.IncludeSubDirs, templateDirectory.SearchSubdirectories);
 				}
 				directoryNode.AddAttribute(XmlSettingsReader.XmlTags.DisplayName, templateDirectory.DisplayName);
 				if (templateDirectory.Expanded)
@@ -689,10 +694,10 @@ namespace ValdeVan.FluidTools.Config.Base.IO
 				{
 					folderNode = optionNode.OwnerDocument.CreateElement(XmlSettingsReader.XmlTags.VirtualRootFolder);
 					folderNode.AddAttribute(XmlSettingsReader.XmlTags.DisplayName, rootFolder.DisplayName);
-					folderNode.AddAttribute(XmlSettingsReader.XmlTags.RootPath, rootFolder.RootPath);
-					if (includeAvailablility && !string.IsNullOrEmpty(rootFolder.RootPathUsed))
+					folderNode.AddAttribute(XmlSettingsReader.XmlTags.DefaultFilePattern, rootFolder.FilterText);
+					if (includeAvailablility && !string.IsNullOrEmpty(rootFolder.SearchDirectory))
 					{
-						folderNode.AddAttribute(XmlSettingsReader.XmlTags.RootPathUsed, rootFolder.RootPathUsed);
+						folderNode.AddAttribute(XmlSettingsReader.XmlTags.AdditionalFileFilter, rootFolder.SearchDirectory);
 					}
 					if (templateFolder.Expanded)
 					{

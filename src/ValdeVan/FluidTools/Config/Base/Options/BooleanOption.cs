@@ -35,11 +35,11 @@ namespace ValdeVan.FluidTools.Config.Base.Options
       return String.Empty;
     }
     /// <summary/>
-    public override bool IsInDefaultValue() { return (Value.Equals(DefaultValue)); }
+    public override bool IsDefault() { return (Value.Equals(DefaultValue)); }
     /// <summary/>
     public override void Reset() { Value = DefaultValue; }
     /// <summary/>
-    public override string GetOptionValueTypeName() { return TypeName; }
+    public override string GetTypeName() { return TypeName; }
     /// <summary/>
     protected override string ConvertToInvariantString(bool valueToConvert)
     {

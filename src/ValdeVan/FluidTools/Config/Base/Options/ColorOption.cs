@@ -37,7 +37,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             return copy;
         }
 
-        public override bool ValueIsDefault()
+        public override bool IsDefault()
         {
             // Compares ARGB only, so a named colour and an unnamed colour with the same channels
             // count as equal.
@@ -50,7 +50,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             Value = DefaultValue;
         }
 
-        public override string GetIdentifier()
+        public override string GetTypeName()
         {
             return Identifier;
         }

@@ -21,7 +21,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             // Registers the list converter globally for List<ComponentLibraryState>, so every
             // TypeDescriptor lookup of that type in the process uses it, not only this option; it
             // runs on each construction.
-            TypeDescriptor.AddAttributes( typeof(List<ComponentLibraryState> ), new TypeConverterAttribute( typeof( ComponentLibraryStateListConverter ) ) );
+            TypeDescriptor.AddAttributes( typeof(List<ComponentLibraryState> ), new TypeConverterAttribute( typeof( ComponentLibraryStateTypeConverter ) ) );
         }
         protected ComponentLibraryStateListOption( ComponentLibraryStateListOption copy )
             : base( copy )

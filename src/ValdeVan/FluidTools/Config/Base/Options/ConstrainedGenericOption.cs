@@ -10,7 +10,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// Base for options whose value may be bounded; the bounds are stored in the same type T and
     /// compared with IComparable&lt;T&gt;, so T must order consistently with its text form.
     /// </summary>
-    public abstract class ConstrainedGenericOption<T> : GenericOption<T>, IConstrainedOption where T : IComparable<T>
+    public abstract class ConstrainedGenericOption<T> : GenericOption<T>, IBoundedOption where T : IComparable<T>
     {
         protected static class XmlTags
         {
@@ -25,6 +25,13 @@ namespace ValdeVan.FluidTools.Config.Base.Options
         public abstract bool HasMinValue();
         public abstract double GetMinValueAsDouble();
         public abstract double GetMaxValueAsDouble();
+
+        public bool HasMinimum() { return this.HasMinValue(); }
+        public bool HasMaximum() { return this.HasMaxValue(); }
+        public double GetMinimum() { return this.GetMinValueAsDouble(); }
+        public double GetMaximum() { return this.GetMaxValueAsDouble(); }
+        public string GetMinimumAsString() { return this.GetMinValueAsString(); }
+        public string GetMaximumAsString() { return this.GetMaxValueAsString(); }
 
         public ConstrainedGenericOption( string ident, T value, T defaultValue, T minValue, T maxValue )
             : base( ident, value, defaultValue )
@@ -88,7 +95,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
         /// </summary>
         public override void Accept( IOptionVisitor visitor )
         {
-            var typedVisitor = visitor as IConstrainedOptionVisitor;
+            var typedVisitor = visitor as IConstrainedGenericOptionVisitor;
             if( typedVisitor != null )
                 typedVisitor.Visit<T>( this );
             else

@@ -22,7 +22,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             // every construction.
             TypeDescriptor.AddAttributes(
                 typeof( List<DatabaseState> ),
-                new System.Attribute[] { new System.ComponentModel.TypeConverterAttribute(typeof( DatabaseStateListEditorConverter )) });
+                new System.Attribute[] { new System.ComponentModel.TypeConverterAttribute(typeof( DatabaseStateTypeConverter )) });
         }
 
         protected DatabaseStateListOption( DatabaseStateListOption copy )
@@ -105,7 +105,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
                 return base.SetNewValue( newValue );
         }
 
-        public override string GetIdentifier()
+        public override string GetTypeName()
         {
             return Identifier;
         }

@@ -154,14 +154,14 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             return string.Empty;
         }
 
-        public override string GetIdentifier()
+        public override string GetTypeName()
         {
             return Identifier;
         }
 
         protected override string ConvertToInvariantString( DesignationFormatString valueToConvert )
         {
-            string str = valueToConvert.Value;
+            string str = valueToConvert.FormatString;
             return str;
         }
 
@@ -221,7 +221,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             else
             {
                 // Text without a part marker replaces the whole format string.
-                valueInT.Value = valueToConvert;
+                valueInT.FormatString = valueToConvert;
                 return true;
             }
 

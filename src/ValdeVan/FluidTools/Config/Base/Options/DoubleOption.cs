@@ -164,7 +164,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// A double option is NOT default, if anyone of its internal values differ from the default value.
     /// </summary>
     /// <returns>True, if option is default.</returns>
-    public override bool IsDefaultValue()
+    public override bool IsDefault()
     {
       // Exact double comparison, so a value that differs only in the last bit is not default.
       bool isDefault = ( Value == DefaultValue );
@@ -194,13 +194,13 @@ namespace ValdeVan.FluidTools.Config.Base.Options
         return hasMaxValue;
     }
 
-    public override double GetMinimumValueAsDouble()
+    public override double GetMinValueAsDouble()
     {
         double minimumValue = MinValue;
         return minimumValue;
     }
 
-    public override double GetMaximumValueAsDouble()
+    public override double GetMaxValueAsDouble()
     {
         double maximumValue = MaxValue;
         return maximumValue;
@@ -210,7 +210,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// Returns the type-specific string to be stored in xml-node.
     /// </summary>
     /// <returns>Type-specific string.</returns>
-    public override string GetOptionTypeSpecificString()
+    public override string GetTypeName()
     {
       string returnValue = TypeSpecificString;
       return returnValue;

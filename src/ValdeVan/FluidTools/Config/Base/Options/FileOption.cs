@@ -78,7 +78,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             return false;
         }
 
-        public override string GetIdentifier()
+        public override string GetTypeName()
         {
             return Identifier;
         }

@@ -8,13 +8,13 @@ using ValdeVan.FluidTools.Config.Base.IO;
 
 namespace ValdeVan.FluidTools.Config.Base.Options
 {
-	public abstract partial class GenericOption<T> : IOption , IValueOption , IValueRangeProvider
+	public abstract partial class GenericOption<T> : IOption , IListBasedOption
     {
         /// <summary>
         /// Shared placeholder used when a definition names an unknown type; it is one instance for
         /// all callers.
         /// </summary>
-        public static readonly EmptyOption Empty = new EmptyOption();
+        public static readonly NullOption Empty = new NullOption();
         protected static class XmlTags
         {
             public static string ValueRange = "value-range";
@@ -234,9 +234,9 @@ namespace ValdeVan.FluidTools.Config.Base.Options
                 {
                     return new List<string>( Enum.GetNames( typeof( T ) ) );
                 }
-                else if( this.Value is IValueRangeProvider )
+                else if( this.Value is IListBasedOption )
                 {
-                    return ( ( IValueRangeProvider )this.Value ).GetValueRange();
+                    return ( ( IListBasedOption )this.Value ).GetValueRange();
                 }
             }
             catch( Exception ex )
@@ -258,9 +258,9 @@ namespace ValdeVan.FluidTools.Config.Base.Options
                 {
                     return string.Join( ",", Enum.GetNames( typeof( T ) ) );
                 }
-                else if (this.Value is IValueRangeProvider)
+                else if (this.Value is IListBasedOption)
                 {
-                    return (( IValueRangeProvider )this.Value ).GetValueRangeAsCommaSeparatedString();
+                    return (( IListBasedOption )this.Value ).GetValueRangeAsCommaSeparatedString();
                 }
             }
             catch (Exception ex)
@@ -276,9 +276,9 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             {
                 return new List<string>( this.ValueNames );
             }
-            else if( this.Value is IValueRangeProvider )
+            else if( this.Value is IListBasedOption )
             {
-                return ( ( IValueRangeProvider )this.Value ).GetValueNames();
+                return ( ( IListBasedOption )this.Value ).GetValueNames();
             }
             
             return new List<string>();
@@ -292,9 +292,9 @@ namespace ValdeVan.FluidTools.Config.Base.Options
                 {
                     return string.Join(",", this.ValueNames.ToArray());
                 }
-                else if (this.Value is IValueRangeProvider)
+                else if (this.Value is IListBasedOption)
                 {
-                    return ((IValueRangeProvider)this.Value).GetValueNamesAsCommaSeparatedString();
+                    return ((IListBasedOption)this.Value).GetValueNamesAsCommaSeparatedString();
                 }
             }
             catch (Exception ex)

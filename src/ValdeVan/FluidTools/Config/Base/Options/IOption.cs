@@ -31,5 +31,9 @@ namespace ValdeVan.FluidTools.Config.Base.Options
         bool IsDefault();
         void Reset();
         string GetDescription();
+        string GetTypeName();
+        bool ShouldBeSaved { get; set; }
+        bool IsSerializable { get; }
+        bool HideAtRuntime();
     }
 }

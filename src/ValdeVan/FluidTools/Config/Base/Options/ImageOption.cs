@@ -7,7 +7,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// Owns its Image: copies clone it and Dispose releases it, so two options never share one
     /// bitmap.
     /// </summary>
-    public class ImageOption : BaseOption, IDisposable
+    public class ImageOption : BooleanOption, IDisposable
     {
         public Image Image { get; set; }
 

@@ -38,19 +38,19 @@ namespace ValdeVan.FluidTools.Config.Base.Options
       else { base.Accept(visitor); }
     }
     /// <summary/>
-    public override bool IsInDefaultValue() { return Value.Equals(DefaultValue); }
+    public override bool IsDefault() { return Value.Equals(DefaultValue); }
     /// <summary/>
     public override void Reset() { Value = DefaultValue; }
     /// <summary/>
     public override bool HasMinValue() { return (MinValue != Int32.MinValue); }
     /// <summary/>
-    public override bool HasMinMaxValueDefinition() { return (MinValue != Int32.MinValue); }
+    public override bool HasMaxValue() { return (MaxValue != Int32.MaxValue); }
     /// <summary/>
-    public override double GetMinValue() { return MinValue; }
+    public override double GetMinValueAsDouble() { return MinValue; }
     /// <summary/>
-    public override double GetMaxValue() { return MaxValue; }
+    public override double GetMaxValueAsDouble() { return MaxValue; }
     /// <summary/>
-    public override string GetOptionValueTypeName() { return TypeName; }
+    public override string GetTypeName() { return TypeName; }
     #endregion
 
     /// <summary/>

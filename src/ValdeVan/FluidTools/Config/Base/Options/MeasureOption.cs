@@ -70,7 +70,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// assigning the invariant value string.
     /// </summary>
     /// <param name="xmlNode">The xml-node to be read from.</param>
-    public override void ReadXml( XmlNode xmlNode )
+    public override void LoadValue( XmlNode xmlNode )
     {
       // A missing unit attribute yields an empty string.
       string unit = xmlNode.GetAttributeAsString( XmlTags.Unit, string.Empty );
@@ -79,7 +79,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
       // from the stored one.
       SetNewValue( unit );
 
-      base.ReadXml( xmlNode );
+      base.LoadValue( xmlNode );
     }
 
     public override bool SetNewValue( string valueToConvert )
@@ -174,7 +174,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// A measure option is NOT default, if anyone of its internal values differ from the default value.
     /// </summary>
     /// <returns>True, if option is default.</returns>
-    public override bool IsDefaultValue()
+    public override bool IsDefault()
     {
       if ( Value == null && DefaultValue != null )
       {                
@@ -228,19 +228,19 @@ namespace ValdeVan.FluidTools.Config.Base.Options
       return hasMaxValue;
     }
 
-    public override double GetMinimumValueAsDouble()
+    public override double GetMinValueAsDouble()
     {
         double minimumValue = MinValue.Value;
         return minimumValue;
     }
 
-    public override double GetMaximumValueAsDouble()
+    public override double GetMaxValueAsDouble()
     {
         double maximumValue = MaxValue.Value;
         return maximumValue;
     }
 
-    public override string GetMinimumValueAsInvariantString()
+    public override string GetMinValueAsString()
     {
         Measure minValue = this.MinValue.CreateCopy();
         minValue.Unit = this.Value.Unit;
@@ -248,7 +248,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
         return minimumValueString;
     }
 
-    public override string GetMaximumValueAsInvariantString()
+    public override string GetMaxValueAsString()
     {
         Measure maxValue = this.MaxValue.CreateCopy();
         maxValue.Unit = this.Value.Unit;
@@ -260,7 +260,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// Returns the type-specific string to be stored in xml-node.
     /// </summary>
     /// <returns>Type-specific string.</returns>
-    public override string GetOptionTypeSpecificString()
+    public override string GetTypeName()
     {
       string returnValue = TypeSpecificString;
       return returnValue;
@@ -280,7 +280,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
         if ( Value != null && Value.UnitConverter != null )
         {
           // An exception from the converter is logged and gives the list gathered so far.
-          valueNames.AddRange( Value.UnitConverter.SupportedUnits() );
+          valueNames.AddRange( Value.UnitConverter.GetSupportedUnits() );
         }
       }
       catch (Exception ex)
@@ -302,7 +302,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
       {
         if ( Value != null && Value.UnitConverter != null )
         {
-          return string.Join( ",", Value.UnitConverter.SupportedUnits() );
+          return string.Join( ",", Value.UnitConverter.GetSupportedUnits() );
         }
       }
       catch (Exception ex)

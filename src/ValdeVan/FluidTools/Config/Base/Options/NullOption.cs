@@ -98,7 +98,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// Reads from a given xml-node.
     /// </summary>
     /// <param name="xmlNode">The xml-node to be read from.</param>
-    public override void ReadXml( XmlNode xmlNode )
+    public override void LoadValue( XmlNode xmlNode )
     {
     }
 
@@ -127,7 +127,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// Returns the type-specific string to be stored in xml-node.
     /// </summary>
     /// <returns>Type-specific string.</returns>
-    public override string GetOptionTypeSpecificString()
+    public override string GetTypeName()
     {
       // Type tag written to the xml-node for this option.
       string returnValue = "null";

@@ -45,7 +45,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
                 {
                     option = new IntegerOption( ident );
                 }
-                else if( type == ColorOption.TypeName )
+                else if( type == ColorOption.Identifier )
                 {
                     option = new ColorOption( ident );
                 }
@@ -53,11 +53,11 @@ namespace ValdeVan.FluidTools.Config.Base.Options
                 {
                     option = new PathOption( ident );
                 }
-                else if( type == FileOption.TypeName )
+                else if( type == FileOption.Identifier )
                 {
                     option = new FileOption( ident );
                 }
-                else if( type == PointOption.TypeName )
+                else if( type == PointOption.TypeSpecificString )
                 {
                     option = new PointOption( ident );
                 }
@@ -69,13 +69,13 @@ namespace ValdeVan.FluidTools.Config.Base.Options
                 {
                     option = new RectangleOption( ident );
                 }
-                else if( type == DoubleOption.TypeName )
+                else if( type == DoubleOption.TypeSpecificString )
                 {
                     // A double with a unit that has a registered converter becomes a measure
                     // option; otherwise, or without a collection, it is a plain double.
                     string unit = xmlNode.GetAttributeAsString( XmlTags.Unit, string.Empty );
 
-                    UnitConverter converter = null;
+                    IUnitConverter converter = null;
                     if( !string.IsNullOrEmpty(unit) && unitConverterCollection != null )
                         converter = unitConverterCollection.FindConverterFor(unit);
 

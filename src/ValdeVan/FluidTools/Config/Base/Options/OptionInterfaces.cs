@@ -7,7 +7,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// </summary>
     public interface IVisitableByOptionVisitor
     {
-        void Accept(_f5889_ visitor);
+        void Accept(IOptionVisitor visitor);
     }
 
     /// <summary>

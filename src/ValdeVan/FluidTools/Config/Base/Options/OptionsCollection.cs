@@ -225,7 +225,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// </summary>
     /// <param name="settingsReader">The settings-reader.</param>
     /// <returns>True, if reading succeeds, false otherwise.</returns>
-    public bool LoadValues( ISettingsReader settingsReader )
+    public bool LoadValues( IOptionsReader settingsReader )
     {
       if (settingsReader == null)
       {
@@ -252,7 +252,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// will not be saved, so they must be initialized with the applicable default value on the next load.
     /// Otherwise if false, all options, default or not, will be saved.</param>
     /// <returns>True, if saving succeeds, false otherwise.</returns>
-    public bool SaveValues( ISettingsWriter settingsWriter, bool saveOnlyOptionsWithoutDefaultValue )
+    public bool SaveValues( IOptionsWriter settingsWriter, bool saveOnlyOptionsWithoutDefaultValue )
     {
       if (settingsWriter == null)
       {
@@ -262,7 +262,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
       try
       {
         // any option updated should be saved...
-        settingsWriter.SaveOnlyChangedValues = saveOnlyOptionsWithoutDefaultValue;
+        settingsWriter.SaveDefaultValues = !saveOnlyOptionsWithoutDefaultValue;
 
         // ..but only if either the _saveOnlyChangedValues flag is false or the option is changed
         IEnumerable<IOption> optionsToSave = this
@@ -271,7 +271,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
         if (saveOnlyOptionsWithoutDefaultValue)
         {
           // Lazily evaluated, so IsDefaultValue runs while the writer enumerates the options.
-          optionsToSave = optionsToSave.Where( option => !option.IsDefaultValue() );
+          optionsToSave = optionsToSave.Where( option => !option.IsDefault() );
         }
 
         return settingsWriter.SaveValuesFrom( optionsToSave );
@@ -289,7 +289,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// </summary>
     /// <param name="settingsWriter">The settings-writer defining the output destination.</param>
     /// <returns>True, if saving succeeds, false otherwise.</returns>
-    public bool SaveValues( ISettingsWriter settingsWriter )
+    public bool SaveValues( IOptionsWriter settingsWriter )
     {
       bool success = SaveValues( settingsWriter, false );
       return success;
@@ -634,7 +634,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
           IOption option = this[ident];
           // ReadXml sets the value read from the node on the option resolved from its ident, which
           // can be a parent option.
-          option.ReadXml( node );
+          option.LoadValue( node );
         }
 
         return true;

@@ -65,7 +65,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// A point option is NOT default, if anyone of its internal values differ from the default value.
     /// </summary>
     /// <returns>True, if option is default.</returns>
-    public override bool IsDefaultValue()
+    public override bool IsDefault()
     {
       Point current = Value;
       // Point.Equals compares X and Y, so the option is default only if both coordinates match.
@@ -87,7 +87,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// Returns the type-specific string to be stored in xml-node.
     /// </summary>
     /// <returns>Type-specific string.</returns>
-    public override string GetOptionTypeSpecificString()
+    public override string GetTypeName()
     {
       // This tag is written to the xml-node and must stay "point" for stored files to be read
       // back.

@@ -32,7 +32,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             // this option; each new instance adds the attribute again.
             TypeDescriptor.AddAttributes(
                 typeof( string[] ),
-                new Attribute [] { new TypeConverterAttribute( typeof( StringArrayEditorConverter ) ) } );
+                new Attribute [] { new TypeConverterAttribute( typeof( StringArrayTypeConverter ) ) } );
         }
 
         protected StringArrayOption( StringArrayOption copy )
@@ -99,7 +99,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
                 return base.SetNewValue( newValue );
         }
 
-        public override string GetIdentifier()
+        public override string GetTypeName()
         {
             return Identifier;
         }

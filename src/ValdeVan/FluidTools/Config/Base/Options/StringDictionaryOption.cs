@@ -22,7 +22,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             // process on every construction.
             TypeDescriptor.AddAttributes(
                 typeof( Dictionary<string, string> ),
-                new System.Attribute[] { new System.ComponentModel.TypeConverterAttribute(typeof( StringDictionaryEditorConverter )) });
+                new System.Attribute[] { new System.ComponentModel.TypeConverterAttribute(typeof( StringDictionaryConverter )) });
         }
 
         protected StringDictionaryOption( StringDictionaryOption copy )
@@ -106,7 +106,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
                 return base.SetNewValue( newValue );
         }
 
-        public override string GetIdentifier()
+        public override string GetTypeName()
         {
             return Identifier;
         }

@@ -22,7 +22,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
     /// <summary/>
     protected override String CreateCopyOf(String value) { return value; }
     /// <summary/>
-    public override string GetOptionValueTypeName() { return TypeName; }
+    public override string GetTypeName() { return TypeName; }
     /// <summary/>
     protected override string ConvertToInvariantString(String valueToConvert) { return valueToConvert; }
     /// <summary/>

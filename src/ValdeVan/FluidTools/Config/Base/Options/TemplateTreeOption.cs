@@ -83,21 +83,21 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             // Keeps a custom item service across parsing, because the tree built from the text
             // does not carry it.
             ITemplateItemService pendingService = null;
-            if ( Value != null && Value.HasCustomTemplateItemService )
-                pendingService = Value.TemplateItemService;
+            if ( Value != null && Value.UsingDefaultService )
+                pendingService = Value.ItemService;
 
             bool retVal = base.SetNewValue( newValue );
             if ( retVal )
             {
                 if ( Value != null )
-                    Value.TemplateItemService = pendingService;
+                    Value.ItemService = pendingService;
                 return true;
             }
             else
                 return false;
         }
 
-        public override bool ValueIsDefault()
+        public override bool IsDefault()
         {
             // Assumes Value is not null even though the option allows null.
             bool isDefault = Value.IsEqualTo( DefaultValue );
@@ -109,7 +109,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             Value = DefaultValue.CreateCopy();
         }
 
-        public override string GetIdentifier()
+        public override string GetTypeName()
         {
             return Identifier;
         }

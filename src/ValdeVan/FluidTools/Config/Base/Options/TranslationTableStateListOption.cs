@@ -22,7 +22,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             // process on every construction.
             TypeDescriptor.AddAttributes(
                 typeof( List<TranslationTableState> ),
-                new System.Attribute[] { new System.ComponentModel.TypeConverterAttribute(typeof( TranslationTableStateListEditorConverter )) });
+                new System.Attribute[] { new System.ComponentModel.TypeConverterAttribute(typeof( TranslationTableStateTypeConverter )) });
         }
 
         protected TranslationTableStateListOption( TranslationTableStateListOption copy )
@@ -106,7 +106,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
                 return base.SetNewValue( newValue );
         }
 
-        public override string GetIdentifier()
+        public override string GetTypeName()
         {
             return Identifier;
         }

@@ -83,7 +83,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
       else { return base.SetNewValue(newValueString); }
     }
     /// <summary/>
-    public override string GetOptionValueTypeName() { return TypeName; }
+    public override string GetTypeName() { return TypeName; }
     #endregion
 
     /// <summary/>

@@ -79,7 +79,7 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
         {
           // check if our left condition is fulfilled
           IOption left = options[LeftIdent];
-          string detail = OptionsPageInfo.GetDetailFromOptionIdent(LeftIdent);
+          string detail = OptionsPageInfo.ExtractOptionIdentLeaf(LeftIdent);
           // An indeterminate option always counts as "false", so it matches only an expected value
           // of false.
           String leftValue = left.Indeterminate ? @"false" : left.GetValue(detail);
@@ -95,7 +95,7 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
         {
           // check if our right condition is fulfilled
           IOption right = options[RightIdent];
-          string detail = OptionsPageInfo.GetDetailFromOptionIdent(RightIdent);
+          string detail = OptionsPageInfo.ExtractOptionIdentLeaf(RightIdent);
           String rightValue = right.Indeterminate ? @"false" : right.GetValue(detail);
           rightResult = String.Equals(RightValue, rightValue, StringComparison.OrdinalIgnoreCase);
           if (RightNegateResult)

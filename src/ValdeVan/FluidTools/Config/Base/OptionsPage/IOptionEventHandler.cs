@@ -6,12 +6,12 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
     /// </summary>
     public interface IOptionEventHandler
     {
-        void OptionCellCreated(object sender, _c354_ eventArgs);
+        void OptionCellCreated(object sender, OptionChangedEventArgs eventArgs);
 
-        void OptionClicked(object sender, _c354_ eventArgs);
+        void OptionClicked(object sender, OptionChangedEventArgs eventArgs);
 
-        void AfterOptionValueChanged(object sender, _c354_ eventArgs);
+        void AfterOptionValueChanged(object sender, OptionChangedEventArgs eventArgs);
 
-        void BeforeOptionValueChanged(object sender, _c354_ eventArgs);
+        void BeforeOptionValueChanged(object sender, OptionChangedEventArgs eventArgs);
     }
 }

@@ -13,11 +13,11 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
     /// <summary/>
     public OptionsCollection Options { get; protected set; }
     /// <summary/>
-    public OptionsDialogControl OptionsDialogControl { get; protected set; }
+    public System.Windows.Forms.Control OptionsDialogControl { get; protected set; }
 
     #region Constructors...
     /// <summary/>
-    public OptionChangedEventArgs(String ident, IOption option, OptionsCollection options, OptionsDialogControl optionsDialogControl)
+    public OptionChangedEventArgs(String ident, IOption option, OptionsCollection options, System.Windows.Forms.Control optionsDialogControl)
     {
       // Values are stored as given, with no null checks.
       Ident = ident;

@@ -5,13 +5,13 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
 {
     public interface IOptionsPageEventConsumer
     {
-        void OptionCellCreated(object sender, OptionDialogEventArgs eventArgs);
+        void OptionCellCreated(object sender, OptionChangedEventArgs eventArgs);
 
-        void OptionClicked(object sender, OptionDialogEventArgs eventArgs);
+        void OptionClicked(object sender, OptionChangedEventArgs eventArgs);
 
-        void AfterOptionValueChanged(object sender, OptionDialogEventArgs eventArgs);
+        void AfterOptionValueChanged(object sender, OptionChangedEventArgs eventArgs);
 
-        void BeforeOptionValueChanged (object sender, OptionDialogEventArgs eventArgs);
+        void BeforeOptionValueChanged (object sender, OptionChangedEventArgs eventArgs);
     }
 
 
@@ -60,16 +60,16 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
         /// <summary>
         /// Empty hooks so that subclasses override only the events they need.
         /// </summary>
-        public virtual void OptionCellCreated(object sender, OptionDialogEventArgs eventArgs) {
+        public virtual void OptionCellCreated(object sender, OptionChangedEventArgs eventArgs) {
         }
 
-        public virtual void OptionClicked(object sender, OptionDialogEventArgs eventArgs) {
+        public virtual void OptionClicked(object sender, OptionChangedEventArgs eventArgs) {
         }
 
-        public virtual void AfterOptionValueChanged (object sender, OptionDialogEventArgs eventArgs) {
+        public virtual void AfterOptionValueChanged (object sender, OptionChangedEventArgs eventArgs) {
         }
 
-        public virtual void BeforeOptionValueChanged(object sender, OptionDialogEventArgs eventArgs) {
+        public virtual void BeforeOptionValueChanged(object sender, OptionChangedEventArgs eventArgs) {
         }
     }
 }

@@ -174,7 +174,7 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
             }
             // Walks the whole tree through the root's enumerator, nested pages included.
             foreach (ISimpleTreeNode<IOptionsPage> node in _rootNode) {
-                if (node.IsRootNode == true) {
+                if (node.IsRoot == true) {
                     continue;
                 }
                 if (node.Data == null) {

@@ -125,16 +125,16 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
         {
           String ident = cellDefinition.GetAttributeAsString(@"option", String.Empty);
           IOption option = options[ident];
-          // Only constrained options get range and name lists, and an empty list adds no
+          // Only list-based options get range and name lists, and an empty list adds no
           // attribute.
-          IConstrainedOption constrained = option as IConstrainedOption;
+          IListBasedOption constrained = option as IListBasedOption;
           if (constrained != null)
           {
             // insert with TypeConverter
             var valueRange = constrained.GetValueRangeAsCommaSeparatedString();
             if (!String.IsNullOrEmpty(valueRange)) { cellDefinition.AddAttribute(@"value-range", valueRange); }
           }
-          constrained = option as IConstrainedOption;
+          constrained = option as IListBasedOption;
           if (constrained != null)
           {
             // insert with TypeConverter
@@ -163,7 +163,7 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
           IOption option = options[ident];
           // The detail from the ident picks which part of the value is shown; for booleans a
           // "Negate" detail gives the inverted value.
-          string detail = OptionsPageInfo.GetDetailFromOptionIdent(ident);
+          string detail = OptionsPageInfo.ExtractOptionIdentLeaf(ident);
           String value = option.GetValue(detail);
           // The value replaces any existing content of the cell.
           cellDefinition.InnerText = value;
@@ -202,8 +202,8 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
                 // any non-filtered attribute breaks the page.
                 IOption option = options[attrValue];
                 // Internal options keep the raw ident text in the attribute.
-                if (option is InternalOption) { continue; }
-                string detail = OptionsPageInfo.GetDetailFromOptionIdent(attrValue);
+                if (option is NullOption) { continue; }
+                string detail = OptionsPageInfo.ExtractOptionIdentLeaf(attrValue);
                 String value = option.GetValue(detail);
                 // if ident attribute is called enabled and if option is indeterminate always disable control
                 if (String.Equals(attr.Name, @"enabled", StringComparison.OrdinalIgnoreCase))
@@ -246,7 +246,7 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
           else
           {   // figure out if we need to go hide option - and in doing so it's group
             // Internal options stay in the page even when they are hidden.
-            if (option is InternalOption) { continue; }
+            if (option is NullOption) { continue; }
             optionNode.ParentNode.RemoveChild(optionNode);
           }
         }

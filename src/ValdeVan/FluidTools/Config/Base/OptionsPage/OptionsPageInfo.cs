@@ -73,9 +73,9 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
         /// &lt;cell option="Edit.ShowOptions.AddInfoOption1" enabled="OtherTab.OptionA"/&gt;
         /// has a key "Edit.ShowOptions" and stores the grabbed info as { "OtherTab.OptionA" }.
         /// </summary>
-        public static Dictionary<string, List<OptionMapping>> CollectOptionMappingForEnabledProperty (XmlNode pageXmlNode) {
+        public static Dictionary<string, List<EnabledMappingCriterion>> CollectOptionMappingForEnabledProperty (XmlNode pageXmlNode) {
             try {
-                var dict = new Dictionary<string, List<OptionMapping>>();
+                var dict = new Dictionary<string, List<EnabledMappingCriterion>>();
 
                 // Literal "true" and "false" are plain flags, not mappings, so only other values
                 // are parsed as references to other options.
@@ -91,30 +91,30 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
                     if (string.IsNullOrEmpty(mappingText)) {
                         continue;
                     }
-                    var mapping = OptionMapping.Create(sourceIdent, mappingText);
+                    var mapping = EnabledMappingCriterion.Create(sourceIdent, mappingText);
                     if (mapping == null) {
                         continue;
                     }
                     // The key drops the leaf, e.g. "Edit.ShowOptions.Value" maps to
                     // "Edit.ShowOptions"; a dotless ident is used whole.
-                    var key = mapping.MainIdent;
+                    var key = mapping.Ident;
                     if (key.Contains("."))
                         key = key.Substring(0, key.LastIndexOf('.'));
                     if (dict.ContainsKey(key))
                         dict[key].Add(mapping);
                     else
-                        dict.Add(key, new List<OptionMapping>() { mapping });
+                        dict.Add(key, new List<EnabledMappingCriterion>() { mapping });
 
                     // The same mapping is also filed under the slave's prefix so lookups from
                     // either side find it; when both prefixes match, the list holds it twice.
-                    var slaveKey = mapping.SlaveIdent;
-                    if (!string.IsNullOrEmpty(mapping.SlaveIdent)) {
+                    var slaveKey = mapping.LeftIdent;
+                    if (!string.IsNullOrEmpty(mapping.LeftIdent)) {
                         if (slaveKey.Contains("."))
                             slaveKey = slaveKey.Substring(0, slaveKey.LastIndexOf('.'));
                         if (dict.ContainsKey(slaveKey))
                             dict[slaveKey].Add(mapping);
                         else
-                            dict.Add(slaveKey, new List<OptionMapping>() { mapping });
+                            dict.Add(slaveKey, new List<EnabledMappingCriterion>() { mapping });
                     }
                 }
                 return dict;
@@ -130,9 +130,9 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
         /// Creates a two-dimensional dictionary of all 'option' elements taken from 'pageXmlNode' that
         /// have an 'ident' and 'visible' attribute set.
         /// </summary>
-        public static Dictionary<string, List<OptionMapping>> CollectOptionMappingForVisibleProperty (XmlNode pageXmlNode) {
+        public static Dictionary<string, List<EnabledMappingCriterion>> CollectOptionMappingForVisibleProperty (XmlNode pageXmlNode) {
             try {
-                var dict = new Dictionary<string, List<OptionMapping>>();
+                var dict = new Dictionary<string, List<EnabledMappingCriterion>>();
 
                 // Unlike the enabled variant, this reads option elements under option-mapping via
                 // their ident attribute, not cells.
@@ -148,26 +148,26 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
                     if (string.IsNullOrEmpty(mappingText)) {
                         continue;
                     }
-                    var mapping = OptionMapping.Create(sourceIdent, mappingText);
+                    var mapping = EnabledMappingCriterion.Create(sourceIdent, mappingText);
                     if (mapping == null) {
                         continue;
                     }
-                    var key = mapping.MainIdent;
+                    var key = mapping.Ident;
                     if (key.Contains("."))
                         key = key.Substring(0, key.LastIndexOf('.'));
                     if (dict.ContainsKey(key))
                         dict[key].Add(mapping);
                     else
-                        dict.Add(key, new List<OptionMapping>() { mapping });
+                        dict.Add(key, new List<EnabledMappingCriterion>() { mapping });
 
-                    var slaveKey = mapping.SlaveIdent;
-                    if (!string.IsNullOrEmpty(mapping.SlaveIdent)) {
+                    var slaveKey = mapping.LeftIdent;
+                    if (!string.IsNullOrEmpty(mapping.LeftIdent)) {
                         if (slaveKey.Contains("."))
                             slaveKey = slaveKey.Substring(0, slaveKey.LastIndexOf('.'));
                         if (dict.ContainsKey(slaveKey))
                             dict[slaveKey].Add(mapping);
                         else
-                            dict.Add(slaveKey, new List<OptionMapping>() { mapping });
+                            dict.Add(slaveKey, new List<EnabledMappingCriterion>() { mapping });
                     }
                 }
                 return dict;

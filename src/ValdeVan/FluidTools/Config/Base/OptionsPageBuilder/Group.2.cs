@@ -3,29 +3,14 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
 	/// <summary>
 	/// Represents a logical container of content.
 	/// </summary>
-	public class Group : GroupElement
+	public partial class Group : GroupElement
 	{
 
 		#region Public properties
     #endregion
 
 		#region Ctors
-    /// <summary>
-    /// The text and style arguments are not used here; only the element name reaches the base
-    /// class.
-    /// </summary>
-    protected Group(string xmlElementName, string text, string style) : base(xmlElementName)
-    {
-      
-    }
-    /// <summary>
-    /// A plain Group writes the same element name as Group_Body.
-    /// </summary>
-    public Group(string text, string style) : this("page-body", text, style)
-    {
-    }
-    public Group() : this(null, null){
-    }
+    // The constructors are in Group.cs.
 		#endregion
 
 		#region Public methods

@@ -8,7 +8,7 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
     /// <summary>
     /// The logical equivalent to all &lt;group&gt; tags in the view definition XML.
     /// </summary>
-    public class Group : XmlElementAttributes
+    public partial class Group : GroupElement
     {
         #region Constants and Enums
         protected static class XmlTags
@@ -51,7 +51,7 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
         #endregion
 
 
-        private List<XmlElementAttributes> _xmlElements = new List<XmlElementAttributes>();
+        private List<GroupElement> _xmlElements = new List<GroupElement>();
 
 
         /// <summary>
@@ -157,12 +157,12 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
         
 
         #region Internal methods
-        internal override void WriteChildrenTo (XmlWriter writer) {
+        internal override void WriteAdditioanlContent (XmlWriter writer) {
             if (writer == null) {
                 return;
             }
             // Children are written in insertion order, rows and groups interleaved.
-            foreach (XmlElementAttributes element in _xmlElements) {
+            foreach (GroupElement element in _xmlElements) {
                 element.WriteTo(writer);
             }
         }

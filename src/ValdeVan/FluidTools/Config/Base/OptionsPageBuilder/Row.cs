@@ -74,7 +74,7 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
     /// </summary>
     /// <param name="cell">The <see cref="RowCell"/> to add.</param>
     /// <returns>True on success, or false in case of any error.</returns>
-    public bool AddCell(RowCell cell)
+    public bool AddCell(OptionCellXml cell)
     {
       // Null is refused. Cells are kept in insertion order, which is also the order in which they
       // are written.
@@ -104,9 +104,9 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
     /// <param name="text">The text displaayed for this checkbox.</param>
     /// <param name="columnIndex">The index of the column to add the control to.</param>
     /// <returns>The new <see cref="CheckBox"/>, or null in case of an error.</returns>
-    public CheckBox AddCheckBox(string option, string text, int columnIndex)
+    public CheckboxCellXml AddCheckBox(string option, string text, int columnIndex)
     {
-      var check = new CheckBox(option, text, columnIndex);
+      var check = new CheckboxCellXml(option, text, columnIndex);
       return AddCell(check) ? check : null;
     }
 
@@ -118,11 +118,11 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
     /// <param name="option">The name of the option to set with the new checkbox. This can not be empty.</param>
     /// <param name="text">The text displaayed for this checkbox.</param>
     /// <returns>The new <see cref="CheckBox"/>, or null in case of an error.</returns>
-    public CheckBox AddCheckBox(string option, string text)
+    public CheckboxCellXml AddCheckBox(string option, string text)
     {
       // Passes column index 0, not a negative index, so the column placement depends on what the
       // cell does with 0.
-      CheckBox check = AddCheckBox(option, text, 0);
+      CheckboxCellXml check = AddCheckBox(option, text, 0);
       return check;
     }
 
@@ -135,9 +135,9 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
     /// <param name="option">The name of the option to set with the new button. This can not be empty.</param>
     /// <param name="columnIndex">The index of the column to add the control to.</param>
     /// <returns>The new <see cref="Button"/>, or null in case of an error.</returns>
-    public Button AddButton(string option, int columnIndex)
+    public ButtonCellXml AddButton(string option, int columnIndex)
     {
-      var button = new Button(option, columnIndex);
+      var button = new ButtonCellXml(option, null, columnIndex);
       return AddCell(button) ? button : null;
     }
 
@@ -149,9 +149,9 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
     /// </summary>
     /// <param name="option">The name of the option to set with the new button.</param>
     /// <returns>The new <see cref="Button"/>, or null in case of an error.</returns>
-    public Button AddButton(string option)
+    public ButtonCellXml AddButton(string option)
     {
-      Button button = AddButton(option, 0);
+      ButtonCellXml button = AddButton(option, 0);
       return button;
     }
 
@@ -164,9 +164,9 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
     /// <param name="option">The name of the option to set with the new button. This can not be empty.</param>
     /// <param name="columnIndex">The index of the column to add the control to.</param>
     /// <returns>The new <see cref="Button"/>, or null in case of an error.</returns>
-    public LocateButton AddLocateButton(string option, int columnIndex)
+    public PathTextBoxCellXml AddLocateButton(string option, int columnIndex)
     {
-      var button = new LocateButton(option, columnIndex);
+      var button = new PathTextBoxCellXml(option, columnIndex);
       return AddCell(button) ? button : null;
     }
 
@@ -178,9 +178,9 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
     /// </summary>
     /// <param name="option">The name of the option to set with the new button.</param>
     /// <returns>The new <see cref="Button"/>, or null in case of an error.</returns>
-    public LocateButton AddLocateButton(string option)
+    public PathTextBoxCellXml AddLocateButton(string option)
     {
-      LocateButton button = AddLocateButton(option, 0);
+      PathTextBoxCellXml button = AddLocateButton(option, 0);
       return button;
     }
 
@@ -194,9 +194,9 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
     /// <param name="text">The text to display in this drop down.</param>
     /// <param name="columnIndex">The index of the column to add the control to.</param>
     /// <returns>The new <see cref="DropDown"/>, or null in case of an error.</returns>
-    public DropDown AddDropDown(string option, string text, int columnIndex)
+    public ComboboxCellXml AddDropDown(string option, string text, int columnIndex)
     {
-      var combo = new DropDown(option, text, columnIndex);
+      var combo = new ComboboxCellXml(option, columnIndex);
       return AddCell(combo) ? combo : null;
     }
 
@@ -209,73 +209,73 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
     /// <param name="option">The name of the option to set with the new checkbox. This can not be empty.</param>
     /// <param name="text">The text to display in this drop down.</param>
     /// <returns>The new <see cref="DropDown"/>, or null in case of an error.</returns>
-    public DropDown AddDropDown(string option, string text)
+    public ComboboxCellXml AddDropDown(string option, string text)
     {
-      DropDown combo = AddDropDown(option, text, 0);
+      ComboboxCellXml combo = AddDropDown(option, text, 0);
       return combo;
     }
 
 
-    public EditBox AddEditBox(string option, string text, int columnIndex)
+    public TextCellXmlBase AddEditBox(string option, string text, int columnIndex)
     {
-      var edit = new EditBox(option, text, columnIndex);
+      var edit = new TextCellXmlBase(option, columnIndex);
       return AddCell(edit) ? edit : null;
     }
-    public EditBox AddEditBox(string option, string text)
+    public TextCellXmlBase AddEditBox(string option, string text)
     {
-      EditBox edit = AddEditBox(option, text, 0);
+      TextCellXmlBase edit = AddEditBox(option, text, 0);
       return edit;
     }
 
-    public EditBoxMultiline AddEditBoxMultiline(string option, int columnIndex)
+    public TextCellXmlBase AddEditBoxMultiline(string option, int columnIndex)
     {
-      var device = new EditBoxMultiline(option, columnIndex);
+      var device = new TextCellXmlBase(option, columnIndex);
       return AddCell(device) ? device : null;
     }
-    public EditBoxMultiline AddEditBoxMultiline(string option)
+    public TextCellXmlBase AddEditBoxMultiline(string option)
     {
-      EditBoxMultiline device = AddEditBoxMultiline(option, 0);
+      TextCellXmlBase device = AddEditBoxMultiline(option, 0);
       return device;
     }
 
-    public _Group AddGroupBox(string option, int columnIndex)
+    public CustomCellXml AddGroupBox(string option, int columnIndex)
     {
-      var device = new _Group(option, columnIndex);
+      var device = new CustomCellXml(option, columnIndex);
       return AddCell(device) ? device : null;
     }
-    public _Group AddGroupBox(string option)
+    public CustomCellXml AddGroupBox(string option)
     {
-      _Group device = AddGroupBox(option, 0);
+      CustomCellXml device = AddGroupBox(option, 0);
       return device;
     }
-    public Label AddLabel(string option, int columnIndex)
+    public LabelCellXml AddLabel(string option, int columnIndex)
     {
-      var device = new Label(option, columnIndex);
+      var device = new LabelCellXml(option, null, columnIndex);
       return AddCell(device) ? device : null;
     }
-    public Label AddLabel(string option)
+    public LabelCellXml AddLabel(string option)
     {
-      Label device = AddLabel(option, 0);
+      LabelCellXml device = AddLabel(option, 0);
       return device;
     }
-    public List AddEntryList(string option, int columnIndex)
+    public CustomCellXml AddEntryList(string option, int columnIndex)
     {
-      var device = new List(option, columnIndex);
+      var device = new CustomCellXml(option, columnIndex);
       return AddCell(device) ? device : null;
     }
-    public List AddEntryList(string option)
+    public CustomCellXml AddEntryList(string option)
     {
-      List device = AddEntryList(option, 0);
+      CustomCellXml device = AddEntryList(option, 0);
       return device;
     }
-    public NumericUpDown AddNumericUpDown(string option, int columnIndex)
+    public SpinCellXml AddNumericUpDown(string option, int columnIndex)
     {
-      var device = new NumericUpDown(option, columnIndex);
+      var device = new SpinCellXml(option, columnIndex);
       return AddCell(device) ? device : null;
     }
-    public NumericUpDown AddNumericUpDown(string option)
+    public SpinCellXml AddNumericUpDown(string option)
     {
-      NumericUpDown device = AddNumericUpDown(option, 0);
+      SpinCellXml device = AddNumericUpDown(option, 0);
       return device;
     }
 
@@ -295,7 +295,7 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder
         cell.WriteTo(writer);
     }
     #region Private fields
-    private readonly List<RowCell> _cells = new List<RowCell>();
+    private readonly List<OptionCellXml> _cells = new List<OptionCellXml>();
     #endregion
   }
 }

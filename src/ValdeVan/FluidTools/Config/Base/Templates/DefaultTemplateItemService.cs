@@ -131,7 +131,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
 		/// </summary>
 		/// <returns>True, falls die aktuelle Vorlage gespeichert werden kann, ansonsten
 		/// False.</returns>
-		public Boolean SaveCopyOfCurrentTemplateAvailable()
+		public Boolean CanCreateNewTemplate()
 		{
 			Boolean available = false;
 			return available;

@@ -414,7 +414,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
 
                                 foreach (SimpleTreeNode<ITemplateItem> subTemplateNodeItem in subList)
                                 {
-                                    templateSubDirectoryNode.children.Add(subTemplateNodeItem);
+                                    templateSubDirectoryNode.Children.Add(subTemplateNodeItem);
                                     // Parent and child links are both set so the tree can be
                                     // navigated in either direction.
                                     subTemplateNodeItem.Parent = templateSubDirectoryNode;

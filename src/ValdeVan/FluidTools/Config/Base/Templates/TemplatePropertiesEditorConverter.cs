@@ -81,7 +81,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
             XmlElement root = doc.CreateElement( "template-tree" );
             // The two flags are passed as true on every conversion; ConvertFrom expects whatever
             // this call writes under the root.
-            XmlSettingsWriter.PopulateXmlWithTemplateCategory( root, templateTree.Root, true, true );
+            XmlSettingsWriter.WriteTemplateTreeOption( root, templateTree.Root, true, true );
             doc.AppendChild( (XmlNode) root );
             return doc;
         }

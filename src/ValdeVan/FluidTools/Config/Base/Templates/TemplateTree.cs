@@ -9,7 +9,7 @@ using ValdeVan.Common;
 
 namespace ValdeVan.FluidTools.Config.Base.Templates
 {
-  [TypeConverter(typeof(ConfigBaseTemplatesTemplateTreeConverter))]
+  [TypeConverter(typeof(TemplatePropertiesEditorConverter))]
   public class TemplateTree
   {
     /// <summary>Optional service for additional control of items.
@@ -69,7 +69,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
       var newParentNode = parent.AddChild(treeNodeToCopy.Data.CreateCopy());
 
       // Recursively copy subitems:
-      foreach (var treeNodeToCopyFromFromOtherBranch in treeNodeToCopy.Child)
+      foreach (var treeNodeToCopyFromFromOtherBranch in treeNodeToCopy.Children)
       {
         AddTreeNodeRecFromOtherBranchRec(newParentNode, treeNodeToCopyFromFromOtherBranch);
       }
@@ -92,7 +92,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
     public TemplateRootFolder RootData { get { return m_RootNode.Data as TemplateRootFolder; } }
 
     // Child access
-    public ICollection<ISimpleTreeNode<ITemplateItem>> Child { get { return m_RootNode.Child; } set { m_RootNode.Child = value; } }
+    public ICollection<ISimpleTreeNode<ITemplateItem>> Child { get { return m_RootNode.Children; } set { m_RootNode.Children = value; } }
     public ISimpleTreeNode<ITemplateItem> AddChild(ITemplateItem data) { return m_RootNode.AddChild(data); }
 
     public IList<ISimpleTreeNode<ITemplateItem>> AllNodes
@@ -108,7 +108,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
             var res = new List<ISimpleTreeNode<ITemplateItem>>();
             foreach (var node in m_RootNode)
             {
-              if (node.Visible) { continue; }  // skip children of invisble parent node
+              if (node.Data != null && node.Data.Hidden) { continue; }  // skip hidden nodes
               res.Add(node);
             }
             return res;
@@ -232,12 +232,12 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
           lock (_treeNodeAccessLock)
           {
             // reset all subnodes
-            directoryTreeNode.Child.Clear();
+            directoryTreeNode.Children.Clear();
             var templateList = templateDirectory.FindTemplates(basePath, ItemService, backgroundWorker);
 
             foreach (var item in templateList)
             {
-              directoryTreeNode.Child.Add(item);
+              directoryTreeNode.Children.Add(item);
               // Nodes returned by FindTemplates are attached by hand, so their Parent link must be
               // set here.
               item.Parent = directoryTreeNode;
@@ -320,7 +320,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
                       if (string.IsNullOrEmpty(dirarr[i])) continue;
 
                       bool found = false;
-                      foreach (var node in tempTreeNode.Child)
+                      foreach (var node in tempTreeNode.Children)
                       {
                         var subdir = node.Data as TemplateSubDirectory;
                         // Existing subfolders are matched by display name with a case-sensitive
@@ -335,7 +335,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
                       if (!found) // Create subdirectory
                       {
                         // Attention: Recursion not possible, because nesting must be as long as the tree line of the path.
-                        tempTreeNode = tempTreeNode.AddChild(new TemplateSubDirectory(dirarr[i], userData.FileTypeFilter));
+                        tempTreeNode = tempTreeNode.AddChild(new TemplateSubDirectory(dirarr[i], userData.FileMask));
                       }
                       // Every folder on the path is expanded so the new file is visible in the
                       // tree.
@@ -469,7 +469,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
         // A root with DisplayName "X" and FileTypeFilter "*.a" yields "X
         // (*.a)|*.a|~FileTypeAllFiles (*.*)|*.*". The open filter later searches for that same
         // label text, so the two must stay identical.
-        return string.Format("{0} ({1})|{1}|{2} (*.*)|*.*", RootData.DisplayName, RootData.FileTypeFilter, "~FileTypeAllFiles");
+        return string.Format("{0} ({1})|{1}|{2} (*.*)|*.*", RootData.DisplayName, RootData.FilterText, "~FileTypeAllFiles");
       }
       catch (Exception ex)
       {
@@ -484,7 +484,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
       {
         var openFileFilterString = CreateSaveFileDialogFilterString();
 
-        if (!string.IsNullOrEmpty(RootData.FileTypesForOpen))
+        if (!string.IsNullOrEmpty(RootData.SearchDirectory))
         {
           // "SW Package (*.swpkg)|*.swpkg#...#SW Package (*.swpkg;*.ver.txt)|*.swpkg;*.ver.txt"
           //"Workcell (.wkc)|*.wkc|Best (.best)|*.best|GUI (.cfg)|*.cfg|All (.*)|*.*";
@@ -492,7 +492,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
           var sOpenFileTypesForOpen = "";
           // FileTypesForOpen holds entries separated by '#'. Each entry is "Name|pattern", and any
           // parts after the second are ignored.
-          var openFileTypesForOpenArray = RootData.FileTypesForOpen.Split('#');
+          var openFileTypesForOpenArray = RootData.SearchDirectory.Split('#');
           foreach (var openFileFilter in openFileTypesForOpenArray)
           {
             if (string.IsNullOrEmpty(openFileFilter)) { continue; }
@@ -528,8 +528,8 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
     {
       try
       {
-        if (string.IsNullOrEmpty(RootData.FileTypeFilter)) { return string.Empty; }
-        var filterArr = RootData.FileTypeFilter.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
+        if (string.IsNullOrEmpty(RootData.FilterText)) { return string.Empty; }
+        var filterArr = RootData.FilterText.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
         if (filterArr.Length > 0)
         {
           // The first pattern becomes the default extension, so "*.wkc;*.best" gives ".wkc".
@@ -581,7 +581,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
           }
           if (!string.IsNullOrWhiteSpace(fileTypeFilter))
           {
-            userTemplateDirectory.FileTypeFilter = fileTypeFilter;
+            userTemplateDirectory.FileMask = fileTypeFilter;
           }
           if (!string.IsNullOrWhiteSpace(displayName))
           {
@@ -599,7 +599,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
           // no longer part of this tree.
           var newRootNode = new SimpleTreeNode<ITemplateItem>(m_RootNode.Data.CreateCopy());
 
-          foreach (var childNode in m_RootNode.Child)
+          foreach (var childNode in m_RootNode.Children)
           {
             AddTreeNodeRecFromOtherBranchRec(newRootNode, childNode);
 
@@ -750,10 +750,10 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
       }
 
       // Recursively check children.
-      if (node.Child != null)
+      if (node.Children != null)
       {
         // Children
-        foreach (var childNode in node.Child)
+        foreach (var childNode in node.Children)
         {
           foreach (var child in CopyAllFiles(childNode))
           {

@@ -7,7 +7,7 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPageBuilder.Cells
     /// Base of all option cells. Each is written as a cell element whose type attribute selects the
     /// control.
     /// </summary>
-    public class OptionCellXml : CellBaseXml
+    public class OptionCellXml : GroupElement
     {
         int _colSpanValue = 0;
 
