@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using System.Threading;
+using Softing.OPCToolbox;
+using Softing.OPCToolbox.Client;
+using Xunit;
+
+namespace FluidTools.Tests.Opc
+{
+    // Each test uses servers of its own: cOPCDAReadWrite keeps its connections in static tables.
+    public class OpcReadWriteTests
+    {
+        [Fact]
+        public void ValueWrittenThroughOneSessionIsReadBackSyncAndAsync()
+        {
+            ItemStore.AddItem("Test.RoundTrip", "Level", 0.0, EnumAccessRights.READWRITEABLE);
+            using (var writer = new cOPCDAReadWrite("Test.RoundTrip", "Level", false))
+            using (var reader = new cOPCDAReadWrite("Test.RoundTrip", "Level", true))
+            {
+                Assert.Equal("2.5", writer.SetValueActive("2.5", true).Value);
+                Assert.Equal("2.5", reader.GetValue(false));
+
+                cOPCDAReadWrite.ItemValue read = null;
+                var done = new ManualResetEventSlim();
+                reader.EventReadCompleted += (sender, e) => { read = e.Item; done.Set(); };
+                reader.GetValueAsync();
+                Assert.True(done.Wait(5000));
+                Assert.Equal("2.5", read.Value);
+                Assert.Equal(EnumQuality.GOOD, read.Quality);
+            }
+        }
+
+        [Fact]
+        public void InstancesShareOneSessionPerUrlItemAndModeUntilTheLastIsDisposed()
+        {
+            ItemStore.AddItem("Test.Shared", "Speed", 0, EnumAccessRights.READWRITEABLE);
+            var first = new cOPCDAReadWrite("Test.Shared", "Speed", true);
+            var second = new cOPCDAReadWrite("opcda:///Test.Shared", "Speed", true);
+            var synchronous = new cOPCDAReadWrite("Test.Shared", "Speed", false);
+            DaSession session = first.Session;
+            Assert.Same(session, second.Session);
+            Assert.Same(first.ItemArray, second.ItemArray);
+            Assert.NotSame(session, synchronous.Session);
+            Assert.Same(first, cOPCDAReadWrite.ConnectionCache["opcda:///Test.Shared|Speed|AC"]);
+
+            // Disposing the first (twice) leaves the session to the second.
+            first.Dispose();
+            first.Dispose();
+            Assert.True(cOPCDAReadWrite.ConnectionCache.ContainsKey("opcda:///Test.Shared|Speed|AC"));
+            Assert.Equal("7", second.SetValueActive("7", true).Value);
+
+            second.Dispose();
+            Assert.False(cOPCDAReadWrite.ConnectionCache.ContainsKey("opcda:///Test.Shared|Speed|AC"));
+            Assert.Equal(EnumObjectState.DISCONNECTED, session.CurrentState);
+            Assert.Equal("7", synchronous.GetValue(false));
+            synchronous.Dispose();
+            Assert.False(cOPCDAReadWrite.ConnectionCache.ContainsKey("opcda:///Test.Shared|Speed|SC"));
+        }
+
+        [Fact]
+        public void NormalizeServerUrlDropsTheClassIdAndAddsOrRemovesThePrefixOnce()
+        {
+            Assert.Equal("opcda:///Demo.Server.1", cOPCDAReadWrite.NormalizeServerUrl("Demo.Server.1/{6E6170F0-FF2D-11D2-8087-00105AA8F840}", true));
+            Assert.Equal("opcda:///Demo.Server.1", cOPCDAReadWrite.NormalizeServerUrl("opcda:///Demo.Server.1", true));
+            Assert.Equal("Demo.Server.1", cOPCDAReadWrite.NormalizeServerUrl("opcda:///Demo.Server.1/{x}", false));
+            Assert.Null(cOPCDAReadWrite.NormalizeServerUrl(null, true));
+        }
+
+        [Fact]
+        public void ErrorsWaitForTheFirstHandlerWhenBufferedAndNameTheirFunction()
+        {
+            ItemStore.AddItem("Test.Errors", "Count", 0, EnumAccessRights.READWRITEABLE);
+            var errors = new List<string>();
+            using (var noServer = new cOPCDAReadWrite("Test.NoServer", "Count", true, true, false, true))
+            {
+                noServer.LogEnabled = false;
+                noServer.EventError += (sender, e) => errors.Add(e.FunctionName + ": " + e.Error.Message);
+                Assert.Null(noServer.GetValue(false));
+            }
+            Assert.Equal(new[] { "cOPCDAReadWrite: Failed creating connection: opcda:///Test.NoServer|Count|SC",
+                                 "GetValue: Trying reading with closed connection." }, errors);
+
+            errors.Clear();
+            using (var noItem = new cOPCDAReadWrite("Test.Errors", "Missing", false))
+            using (var count = new cOPCDAReadWrite("Test.Errors", "Count", false))
+            {
+                noItem.EventError += (sender, e) => errors.Add(e.FunctionName + ": " + e.Error.Message);
+                count.EventError += (sender, e) => errors.Add(e.FunctionName + ": " + e.Error.Message);
+                Assert.Null(noItem.GetValue(false));
+                Assert.Null(noItem.SetValueActive("1", true));
+                Assert.Null(count.SetValueActive("one", true));
+            }
+            Assert.Equal(new[] { "GetValue: Item is not readable.", "SetValueActive: Item is not writable.",
+                                 "GetTypedObject: Input string was not in a correct format.",
+                                 "SetValueActive: Value is not valide! Won't write value!" }, errors);
+        }
+    }
+}
