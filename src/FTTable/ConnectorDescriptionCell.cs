@@ -4,7 +4,7 @@ using System.Drawing.Drawing2D;
 
 using FTools;
 
-using TextItem = FTools.Painter.TextItem;
+using TextItem = FTools.Element.TextElement;
 
 namespace FTTable
 {
@@ -133,13 +133,13 @@ namespace FTTable
 			return y * scY;
 		}
 
-		public override void Draw()
+		public override void UpdateRenderings()
 		{
 			PrepareDraw();
 
 			// Without a "conn-descr" style, an empty style is used. A transparent font colour
 			// becomes black so that labels stay visible.
-			Style style = OwnerTable.GetStyle("conn-descr");
+			Style style = ParentTable.GetStyle("conn-descr");
 			if (style == null)
 				style = new Style("");
 
@@ -155,13 +155,13 @@ namespace FTTable
 			else if (Contact.ContactType == Contact.Type.Changeover)
 				DrawChangeoverContact(style, lineColor);
 
-			if ((Painter.RubberBandActive && !Marked && RubberMarked) || (!Painter.RubberBandActive && (Marked || RubberMarked)) || (Painter.RubberBandActive && Marked && !RubberMarked))
+			if ((Element.RubberBandActive && !Selected && RubberMarked) || (!Element.RubberBandActive && (Selected || RubberMarked)) || (Element.RubberBandActive && Selected && !RubberMarked))
 			{
 				Color markColor = Color.FromArgb(128, 128, 128, 128);
 				DrawRectangle(0, 0, Width, Height, DashStyle.Solid, Color.Transparent, markColor, 2);
 			}
 
-			Table table = OwnerTable;
+			Table table = ParentTable;
 
 			// dashed line is drawn in the first ConnDescr cell
 			if ((Row == 0) || !((table.GetCell(Row - 1, Column)) is ConnectorDescriptionCell))

@@ -56,7 +56,7 @@ namespace FTTable
 				Table table = ParentTable;
 				// Without a parent table only the local style is applied.
 				if (table != null) {
-					style.Merge(table.TableStyle);
+					style.Merge(table.CellStyle);
 					style.Merge(table.GetRowStyle(Row));
 				}
 				style.Merge(LocalStyle);
@@ -359,6 +359,12 @@ namespace FTTable
 			private double verticalPadding = -1d;
 			private Color gridColor = Color.Transparent;
 			private Color fillColor = Color.Transparent;
+			private double marginTop = -1d;
+			private double marginLeft = -1d;
+			private double marginRight = -1d;
+			private double marginBottom = -1d;
+			private double lineSpace = -1d;
+			private double cellSpace = -1d;
 
 			public Style(string name) {
 				this.name = name;
@@ -438,6 +444,36 @@ namespace FTTable
 				set { fillColor = value; }
 			}
 
+			public double MarginTop {
+				get { return marginTop; }
+				set { marginTop = value; }
+			}
+
+			public double MarginLeft {
+				get { return marginLeft; }
+				set { marginLeft = value; }
+			}
+
+			public double MarginRight {
+				get { return marginRight; }
+				set { marginRight = value; }
+			}
+
+			public double MarginBottom {
+				get { return marginBottom; }
+				set { marginBottom = value; }
+			}
+
+			public double LineSpace {
+				get { return lineSpace; }
+				set { lineSpace = value; }
+			}
+
+			public double CellSpace {
+				get { return cellSpace; }
+				set { cellSpace = value; }
+			}
+
 			/// <summary>
 			/// Takes over every value that is set in the given style.
 			/// </summary>
@@ -481,6 +517,18 @@ namespace FTTable
 					gridColor = styleToAdd.gridColor;
 				if (styleToAdd.fillColor != Color.Transparent)
 					fillColor = styleToAdd.fillColor;
+				if (styleToAdd.marginTop > -0.5)
+					marginTop = styleToAdd.marginTop;
+				if (styleToAdd.marginLeft > -0.5)
+					marginLeft = styleToAdd.marginLeft;
+				if (styleToAdd.marginRight > -0.5)
+					marginRight = styleToAdd.marginRight;
+				if (styleToAdd.marginBottom > -0.5)
+					marginBottom = styleToAdd.marginBottom;
+				if (styleToAdd.lineSpace > -0.5)
+					lineSpace = styleToAdd.lineSpace;
+				if (styleToAdd.cellSpace > -0.5)
+					cellSpace = styleToAdd.cellSpace;
 			}
 		}
 

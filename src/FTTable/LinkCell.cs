@@ -63,11 +63,11 @@ namespace FTTable
 			return y;
 		}
 		
-		public override void Draw()
+		public override void UpdateRenderings()
 		{
 			PrepareDraw();
 
-			Table table = OwnerTable;
+			Table table = ParentTable;
 
 			// Only the topmost link cell of a vertical run draws the links, across the whole run.
 			// The cells below it draw just their borders, so the links are not painted twice.

@@ -11,7 +11,7 @@ namespace FTTable
 	/// <summary>
 	/// Represents a table object with edit functionality
 	/// </summary>
-	public class Table : _c42a_
+	public class Table : Cell
 	{
 		/// <summary>
 		/// The specific type of the table
@@ -40,22 +40,22 @@ namespace FTTable
 		/// Scale factor for horizontal expansion caused by eg. updating the table's content. 
 		/// The initial computation of the table has no effect on this factor. Default is 1.0.
 		/// </summary>
-		public double _f6604_ = 1.0;
+		public double RelWidth = 1.0;
 
 		/// <summary>
 		/// Scale factor for vertical expansion caused by eg. updating the table's content. 
 		/// The initial computation of the table has no effect on this factor. Default is 1.0.
 		/// </summary>
-		public double _f6605_ = 1.0;
+		public double RelHeight = 1.0;
 
 		/// <summary>
 		/// Line spacing factor at table creation
 		/// </summary>
-		public double _f6606_ = 0.0;
+		public double OffsetY = 0.0;
 		/// <summary>
 		/// Cell spacing factor at table creation
 		/// </summary>
-		public double _f6607_ = 0.0;
+		public double OffsetX = 0.0;
 		#endregion
 
 		#region Temporary variables
@@ -68,7 +68,7 @@ namespace FTTable
 		/// </summary>
 		/// <param name="filename">Source file</param>
 		/// <returns>A table object or null if reading failed</returns>
-		public static Table _f6610_(string filename)
+		public static Table ReadFrom(string filename)
 		{
 			Table table = null;
 			FileStream fs = null;
@@ -77,7 +77,7 @@ namespace FTTable
 				// Any failure, including a missing file or a parse error, ends in null through the
 				// empty catch.
 				fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
-				table = _f6610_(fs);
+				table = ReadFrom(fs);
 				fs.Close();
 				fs = null;
 				if (table == null) return null;
@@ -95,7 +95,7 @@ namespace FTTable
 		{
 			// The private constructor is used only by the stream reader. The width of 200 is a
 			// fallback that a width attribute on the table replaces.
-			_f6589_ = 200;
+			m_width = 200;
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace FTTable
 		{
 			m_rows = rows;
 			m_columns = columns;
-			_f6589_ = width;
+			m_width = width;
 			m_height = height;
 
 			initCells();
@@ -154,12 +154,12 @@ namespace FTTable
 		{
 			m_rows = rows;
 			m_columns = columns;
-			_f6589_ = parentTable._f6622_(column);
-			m_height = parentTable._f6621_(row);
+			m_width = parentTable.GetColumnWidth(column);
+			m_height = parentTable.GetRowHeight(row);
 
 			// The subtable takes over the parent cell's properties and position, then replaces
 			// that cell at the same row-major index before building its own cells.
-			_c42a_ prevcell = parentTable._f6620_(row, column);
+			Cell prevcell = parentTable.GetCell(row, column);
 			Properties = prevcell.Properties;
 			X = prevcell.X;
 			Y = prevcell.Y;
@@ -181,11 +181,11 @@ namespace FTTable
 		/// Primarily used internally.
 		/// </summary>
 		/// <returns>The topmost table object</returns>
-		public Table _f6611_()
+		public Table GetLinkTable()
 		{
 			Table current = this;
 			Table newParent;
-			while ((newParent = current._f6683_) != null) current = newParent;
+			while ((newParent = current.ParentTable) != null) current = newParent;
 			return current;
 		}
 
@@ -207,9 +207,9 @@ namespace FTTable
 		/// </summary>
 		/// <param name="name">Name of the style</param>
 		/// <returns>The requested style object or null if the name does not exist</returns>
-		public Style _f6612_(string name)
+		public Style GetStyle(string name)
 		{
-			Table root = _f6611_();
+			Table root = GetLinkTable();
 			return root.m_styles == null || name == null ? (Style) null : (Style) root.m_styles[name];
 		}
 
@@ -220,7 +220,7 @@ namespace FTTable
 		/// <param name="style">Style object</param>
 		public void _f6613_(string name, Style style)
 		{
-			Table root = _f6611_();
+			Table root = GetLinkTable();
 			if (root.m_styles == null) root.m_styles = new Hashtable();
 			// The old entry is removed first because Hashtable.Add throws on a duplicate key. The
 			// net effect is replace-or-insert.
@@ -229,22 +229,22 @@ namespace FTTable
 		}
 
 		#region Link feature
-		List<_c426_>  m_links = null;
+		List<TerminalLink>  m_links = null;
 
-		public List<_c426_> Links
+		public List<TerminalLink> Links
 		{
 			// When no link was added, this returns a new empty list each time, so adding to it
 			// changes nothing.
-			get {return m_links == null ? (new List<_c426_>(0)) : m_links;}
+			get {return m_links == null ? (new List<TerminalLink>(0)) : m_links;}
 		}
 
-		public void _f6614_(_c426_ link)
+		public void _f6614_(TerminalLink link)
 		{
-			if (m_links == null) m_links = new List<_c426_>();
+			if (m_links == null) m_links = new List<TerminalLink>();
 			m_links.Add(link);
 			// Plug links raise the highest plug level, which starts at 4 and never decreases.
 			// Every other link counts as a cable.
-			if (link._f5e3e_ == _c426_.Type._f5e65_)
+			if (link.LinkType == TerminalLink.Type.Bridge)
 			{
 				if (link.Level > m_maxPlugLevel) m_maxPlugLevel = link.Level;
 			}
@@ -254,28 +254,28 @@ namespace FTTable
 
 		private int m_maxPlugLevel = 4;
 		private int m_cableCount = 0;
-		public int _f5e8b_ {get {return m_maxPlugLevel;}}
-		public int _f6615_ {get {return m_cableCount;}}
+		public int BridgeCount {get {return m_maxPlugLevel;}}
+		public int CableCount {get {return m_cableCount;}}
 		#endregion
 
 		#region Contact feature
-		private List<_c427_> m_contacts = null;
+		private List<Contact> m_contacts = null;
 
 		private int m_contactCount = 0;
 
 		/// <summary>
 		/// Gets a list of contacts
 		/// </summary>
-		public List<_c427_> _f6616_ {get {return m_contacts;}}
+		public List<Contact> _f6616_ {get {return m_contacts;}}
 
 		/// <summary>
 		/// Adds a new contact. This method is primarily
 		/// used internally for reading in a new table file.
 		/// </summary>
 		/// <param name="contact">A contact entry</param>
-		public void _f6617_(_c427_ contact)
+		public void _f6617_(Contact contact)
 		{
-			if (m_contacts == null) m_contacts = new List<_c427_>();
+			if (m_contacts == null) m_contacts = new List<Contact>();
 			m_contacts.Add(contact);
 			++m_contactCount;
 		}
@@ -300,7 +300,7 @@ namespace FTTable
 				x = 0;
 				for (int column = 0; column < m_columns; ++column)
 				{
-					_c42a_ cell = new TextBoxCell(row, column);
+					Cell cell = new TextBoxCell(row, column);
 					_f6598_(cell);
 					cell.X = x;
 					cell.Y = y;
@@ -311,7 +311,7 @@ namespace FTTable
 				y += height;
 			}
 
-			base._f65d5_();
+			base.UpdateRenderings();
 		}
 		#endregion
 
@@ -335,48 +335,48 @@ namespace FTTable
 		{
 			// Row properties live only on the cell in column 0. Any operation that moves column
 			// 0's cells must detach and reattach them.
-			_c42a_.RowProperties rowProps = _f6620_(row, 0)._f6682_;
-			return rowProps == null ? null : rowProps._f667a_;
+			Cell.RowProperties rowProps = GetCell(row, 0).RowSettings;
+			return rowProps == null ? null : rowProps.Label;
 		}
 
 		public void _f661a_(int row, string value)
 		{
-			_c42a_.RowProperties rowProps = _f6620_(row, 0)._f6682_;
+			Cell.RowProperties rowProps = GetCell(row, 0).RowSettings;
 			if (rowProps == null)
 			{
-				rowProps = new _c42a_.RowProperties();
-				_f6620_(row, 0)._f6682_ = rowProps;
+				rowProps = new Cell.RowProperties();
+				GetCell(row, 0).RowSettings = rowProps;
 			}
-			rowProps._f667a_ = value;
+			rowProps.Label = value;
 		}
 
-		public Style _f661b_(int row)
+		public Style GetRowStyle(int row)
 		{
-			_c42a_.RowProperties rowProps = _f6620_(row, 0)._f6682_;
-			return rowProps == null ? null : rowProps._f667b_;
+			Cell.RowProperties rowProps = GetCell(row, 0).RowSettings;
+			return rowProps == null ? null : rowProps.RowStyle;
 		}
 
 		public void _f661c_(int row, Style style)
 		{
-			_c42a_.RowProperties rowProps = _f6620_(row, 0)._f6682_;
+			Cell.RowProperties rowProps = GetCell(row, 0).RowSettings;
 			if (rowProps == null)
 			{
-				rowProps = new _c42a_.RowProperties();
-				_f6620_(row, 0)._f6682_ = rowProps;
+				rowProps = new Cell.RowProperties();
+				GetCell(row, 0).RowSettings = rowProps;
 			}
-			rowProps._f667b_ = style;
+			rowProps.RowStyle = style;
 		}
 
-		public _c42a_.RowProperties _f661d_(int row)
+		public Cell.RowProperties GetRowProperties(int row)
 		{
-			_c42a_.RowProperties rowProps = _f6620_(row, 0)._f6682_;
+			Cell.RowProperties rowProps = GetCell(row, 0).RowSettings;
 			return rowProps;
 		}
 
 		/// <summary>
 		/// Gets or sets styling information for interior vertical borders.
 		/// </summary>
-		public _c42a_.Border _f661e_
+		public Cell.Border _f661e_
 		{
 			get {return m_insideVertical;}
 			set {m_insideVertical = value;}
@@ -385,7 +385,7 @@ namespace FTTable
 		/// <summary>
 		/// Gets or sets styling information for interior horizontal borders.
 		/// </summary>
-		public _c42a_.Border _f661f_
+		public Cell.Border _f661f_
 		{
 			get {return m_insideHorizontal;}
 			set {m_insideHorizontal = value;}
@@ -399,12 +399,12 @@ namespace FTTable
 		/// <param name="row">Zero-based row index</param>
 		/// <param name="column">Zero-based column index</param>
 		/// <returns>A reference to the table cell.</returns>
-		public _c42a_ _f6620_(int row, int column)
+		public Cell GetCell(int row, int column)
 		{
 			// Cells are stored row-major: index = row * m_columns + column. Example: in a 3-column
 			// table, (2, 1) is index 7. The column count must be updated together with any insert
 			// or remove.
-			return (_c42a_) m_succs[row * m_columns + column];
+			return (Cell) m_succs[row * m_columns + column];
 		}
 
 		/// <summary>
@@ -412,12 +412,12 @@ namespace FTTable
 		/// </summary>
 		/// <param name="row">Zero-based row index</param>
 		/// <returns>The height in points.</returns>
-		public double _f6621_(int row)
+		public double GetRowHeight(int row)
 		{
 			// Hidden rows, whose visible flag is false, report a height of 0. Every layout sum
 			// therefore skips them while the cells keep their stored height.
-			_c42a_.RowProperties rp = _f661d_(row);
-			if (rp != null && !rp._f667c_) return 0;
+			Cell.RowProperties rp = GetRowProperties(row);
+			if (rp != null && !rp.Visible) return 0;
 
 			return m_succs[row * m_columns].m_height;
 		}
@@ -427,30 +427,30 @@ namespace FTTable
 		/// </summary>
 		/// <param name="column">Zero-based column index</param>
 		/// <returns>The width in points.</returns>
-		public double _f6622_(int column)
+		public double GetColumnWidth(int column)
 		{
 			// Column widths are read from row 0 and row heights from column 0. All setters write
 			// the whole row or column, so these cells represent it.
-			return m_succs[column]._f6589_;
+			return m_succs[column].m_width;
 		}
 		#endregion
 
 		#region Private methods
-		private List<_c42a_> getRowCells(int row)
+		private List<Cell> getRowCells(int row)
 		{
-			List<_c42a_> rowContent = new List<_c42a_>();
+			List<Cell> rowContent = new List<Cell>();
 
 			for (int i = 0; i < m_columns; ++i)
-				rowContent.Add(_f6620_(row, i));
+				rowContent.Add(GetCell(row, i));
 			return rowContent;
 		}
 
-		private List<_c42a_> getColumnCells(int column)
+		private List<Cell> getColumnCells(int column)
 		{
-			List<_c42a_> columnContent = new List<_c42a_>();
+			List<Cell> columnContent = new List<Cell>();
 
 			for (int i = 0; i < m_rows; ++i)
-				columnContent.Add(_f6620_(i, column));
+				columnContent.Add(GetCell(i, column));
 			return columnContent;
 		}
 
@@ -463,26 +463,26 @@ namespace FTTable
 			//compute current table width
 			double currWidth = 0;
 			for (int col = 0; col < Columns; ++col)
-				currWidth += _f6622_(col);
+				currWidth += GetColumnWidth(col);
 
 			// If the columns sum to 0, this division gives infinity or NaN.
 			double scale = Width / currWidth;
 			if (Math.Abs(scale - 1.0f) > 0.001)
 			{
 				for (int col = 0; col < Columns; ++col)
-					setColumnWidth(col, scale * _f6622_(col));
+					setColumnWidth(col, scale * GetColumnWidth(col));
 			}
 
 			double currHeight = 0.0;
 			for (int row = 0; row < Rows; ++row)
-				currHeight += _f6621_(row);
+				currHeight += GetRowHeight(row);
 
 			scale = Height / currHeight;
 
 			if (Math.Abs(scale - 1.0f) > 0.001)
 			{
 				for (int row = 0; row < Rows; ++row)
-					setRowHeight(row, scale * _f6621_(row));
+					setRowHeight(row, scale * GetRowHeight(row));
 			}
 			fixTable(false);
 		}
@@ -493,55 +493,55 @@ namespace FTTable
 		public void fixTable(bool updatePrimitives)
 		{
 			double ypos = 0, xpos = 0;
-			_c42a_ cell = null;
+			Cell cell = null;
 
 			for (int row = 0; row < Rows; ++row)
 			{
 				xpos = 0;
 				for (int column = 0; column < Columns; ++column)
 				{
-					cell = _f6620_(row, column);
+					cell = GetCell(row, column);
 
 					//fix illegal subtable props
-					if(cell._f6156_ == 0)
+					if(cell.RowSpan == 0)
 					{
-						cell._f6156_ = cell._f6157_ = 1;
+						cell.RowSpan = cell.ColumnSpan = 1;
 					}
 					else
 					{
-						if (cell._f6156_ > Rows - row) cell._f6156_ = Rows - row;
-						if (cell._f6157_ > Columns - column) cell._f6157_ = Columns - column;
+						if (cell.RowSpan > Rows - row) cell.RowSpan = Rows - row;
+						if (cell.ColumnSpan > Columns - column) cell.ColumnSpan = Columns - column;
 					}
 
 					cell.Row = row;
 					cell.Column = column;
 					cell.X = xpos;
 					cell.Y = ypos;
-					xpos += _f6622_(column);
+					xpos += GetColumnWidth(column);
 				}
-				ypos += _f6621_(row);
+				ypos += GetRowHeight(row);
 			}
 
 			//modify own height and width if not in a subtable
-			if (_f6683_ == null)
+			if (ParentTable == null)
 			{
-				_f6589_ = xpos;
+				m_width = xpos;
 				m_height = ypos;
 			}
 			else
 			{
-				_f6589_ = _f6683_._f6622_(Column);
-				m_height = _f6683_._f6621_(Row);
+				m_width = ParentTable.GetColumnWidth(Column);
+				m_height = ParentTable.GetRowHeight(Row);
 			}
 
 			//fix merged cells' properties to treat them as
 			//a single cell.
-			foreach (_c42a_ cell2 in _f658c_)
+			foreach (Cell cell2 in _f658c_)
 			{
 				// Merges are reapplied after the offsets are recomputed, so spans and border flags
 				// stay consistent after rows or columns have been inserted, deleted or moved.
-				if (cell2._f6156_ > 1 || cell2._f6157_ > 1)
-					_f662c_(cell2.Row, cell2.Column, cell2._f6156_, cell2._f6157_, false);
+				if (cell2.RowSpan > 1 || cell2.ColumnSpan > 1)
+					_f662c_(cell2.Row, cell2.Column, cell2.RowSpan, cell2.ColumnSpan, false);
 
 				if (cell2 is Table)
 				{
@@ -549,15 +549,15 @@ namespace FTTable
 				}
 				else if (cell2 is TextBoxCell)
 				{
-                  	FTools._c31b_._c424_ textItem = ((TextBoxCell) cell2)._f6651_;
-					_c42a_.Style style = cell2._f667b_;
+                  	FTools.Element.TextElement textItem = ((TextBoxCell) cell2).TextData;
+					Cell.Style style = cell2.CellStyle;
 					double w = cell2.Width, h = cell2.Height;
 					// A margin below -0.5 means "unset". The cell value is used first, then the
 					// style value, then 0.
-					double ytop = cell2._f3559_ > -0.5 ? cell2._f3559_ : style._f3559_ > -0.5 ? style._f3559_ : 0;
-					double xleft = cell2._f6677_ > -0.5 ? cell2._f6677_ : style._f6677_ > -0.5 ? style._f6677_ : 0;
-					double xright = cell2._f3558_ > -0.5 ? cell2._f3558_ : style._f3558_ > -0.5 ? style._f3558_ : 0;
-					double ybottom = cell2._f355a_ > -0.5 ? cell2._f355a_ : style._f355a_ > -0.5 ? style._f355a_ : 0;
+					double ytop = cell2.MarginTop > -0.5 ? cell2.MarginTop : style.MarginTop > -0.5 ? style.MarginTop : 0;
+					double xleft = cell2.MarginLeft > -0.5 ? cell2.MarginLeft : style.MarginLeft > -0.5 ? style.MarginLeft : 0;
+					double xright = cell2.MarginRight > -0.5 ? cell2.MarginRight : style.MarginRight > -0.5 ? style.MarginRight : 0;
+					double ybottom = cell2.MarginBottom > -0.5 ? cell2.MarginBottom : style.MarginBottom > -0.5 ? style.MarginBottom : 0;
 
 					// When the margins leave less than 5 units for text in either direction, the
 					// text item collapses to 1x1 at the origin instead of getting a zero or
@@ -578,7 +578,7 @@ namespace FTTable
 				}
 			}
 
-			if (updatePrimitives) _f65d5_();
+			if (updatePrimitives) UpdateRenderings();
 		}
 		
 		private void expandContacts()
@@ -587,7 +587,7 @@ namespace FTTable
 			// just prepares drawing.
 			if (m_contacts == null || m_contacts.Count == 0 || Rows != 1)
 			{
-				_f65d5_();
+				UpdateRenderings();
 				return;
 			}
 
@@ -595,32 +595,32 @@ namespace FTTable
 			if (Type == _f65fe_._e21d_ && Columns == 3)
 			{
 				TextBoxCell refNoItem;
-				refNoItem = (TextBoxCell) _f6620_(0, 0);
+				refNoItem = (TextBoxCell) GetCell(0, 0);
 
 				// In a three-column full-contact table, the header cell's text decides the layout:
 				// if column 0 reads "link", links go to column 2 and pins to column 0; otherwise
 				// the reverse.
-				int linkCol = refNoItem._f65b3_ == "link" ? 2 : 0;
+				int linkCol = refNoItem.Text == "link" ? 2 : 0;
 				int pinCol = linkCol == 0 ? 2 : 0;
 
 				//first column is mandatory and will contain text "link" or empty
-				foreach (_c427_ contact in m_contacts)
+				foreach (Contact contact in m_contacts)
 				{
 					// One row is inserted below the header per contact. The header row is deleted
 					// afterwards, leaving only the contact rows.
 					_f662f_(++row);
 					_f662b_(contact, row, linkCol, false);
 
-					refNoItem = (TextBoxCell) _f6620_(row, pinCol);
-					refNoItem._f65b3_ = contact.Link;
-					refNoItem._f6652_ = contact._f65fd_;
-					refNoItem._f65b6_ = true;
+					refNoItem = (TextBoxCell) GetCell(row, pinCol);
+					refNoItem.Text = contact.Link;
+					refNoItem.Format = contact.LinkReferences;
+					refNoItem.ClipText = true;
 				}
 
 				_f6635_(0, false);
 			}
 
-			_f65d5_();
+			UpdateRenderings();
 		}
 
 		/// <summary>
@@ -641,7 +641,7 @@ namespace FTTable
 			}
 
 			Table subTable = new Table(subRows, subColumns, this, row, column);
-			_f65d5_();
+			UpdateRenderings();
 			return subTable;
 		}
 
@@ -659,20 +659,20 @@ namespace FTTable
 				return -1;
 			
 			//get the cell to be substituted by the new one
-			_c42a_ previousCell = _f6620_(row, column);
+			Cell previousCell = GetCell(row, column);
 
 			//create new cell
 			TextBoxCell newCell = new TextBoxCell(row, column);
 			newCell.Properties = previousCell.Properties;
 			newCell.X = previousCell.X;
 			newCell.Y = previousCell.Y;
-			newCell.Height = _f6621_(row);
-			newCell.Width = _f6622_(column);
+			newCell.Height = GetRowHeight(row);
+			newCell.Width = GetColumnWidth(column);
 
 			int index = row * Columns + column;
 			_f659a_(index);
 			_f6599_(index, newCell);
-			_f65d5_();
+			UpdateRenderings();
 			return 0;
 		}
 
@@ -684,29 +684,29 @@ namespace FTTable
 		/// <param name="column">Specifies the column, starting from 0 as the left-most column</param>
 		/// <param name="updatePrimitives">Optionaly updates the primitive array</param>
 		/// <returns>The new cell, or null if the indices are out of range</returns>
-		public _c429_ _f662b_(_c427_ contact, int row, int column, bool updatePrimitives)
+		public ConnectorDescriptionCell _f662b_(Contact contact, int row, int column, bool updatePrimitives)
 		{
 			if(row < 0 || row >= m_rows ||
 				column >= m_columns || column < 0 )
 				return null;
 			//get the cell to be substituted by the new one
-			_c42a_ previousCell = _f6620_(row, column);
+			Cell previousCell = GetCell(row, column);
 
 			//create new cell
-			_c429_ newCell = new _c429_(contact);
+			ConnectorDescriptionCell newCell = new ConnectorDescriptionCell(contact);
 			newCell.Row = row;
 			newCell.Column = column;
 			newCell.Properties = previousCell.Properties;
 			newCell.X = previousCell.X;
 			newCell.Y = previousCell.Y;
-			newCell.Height = _f6621_(row);
-			newCell.Width = _f6622_(column);
+			newCell.Height = GetRowHeight(row);
+			newCell.Width = GetColumnWidth(column);
 
 			int index = row * Columns + column;
 			_f659a_(index);
 			_f6599_(index, newCell);
 
-			if (updatePrimitives) _f65d5_();
+			if (updatePrimitives) UpdateRenderings();
 
 			return newCell;
 		}
@@ -742,47 +742,47 @@ namespace FTTable
 			for(int r = 0; r < rowspan; ++r)
 				for(int c = 0; c < colspan; ++c)
 				{
-					_c42a_ cell = _f6620_(row + r, column + c);
-					cell.Properties._f6676_ = Flags.All;
+					Cell cell = GetCell(row + r, column + c);
+					cell.Properties.Options = Flags.All;
 
-					if(r < rowspan - 1) cell.Properties._f6676_ &= Flags._f6648_;
-					if(c < colspan - 1) cell.Properties._f6676_ &= Flags._f664a_;
+					if(r < rowspan - 1) cell.Properties.Options &= Flags.Vertical;
+					if(c < colspan - 1) cell.Properties.Options &= Flags.Horizontal;
 
 					// A cell that already spans an area has its old span reset to 1x1 before being
 					// reused, so an earlier merge overlapping the new block is dissolved first.
-					if(cell._f6156_ > 1 || cell._f6157_ > 1)
+					if(cell.RowSpan > 1 || cell.ColumnSpan > 1)
 					{
-						int currRow = cell._f6156_;
-						int currCol =  cell._f6157_;
+						int currRow = cell.RowSpan;
+						int currCol =  cell.ColumnSpan;
 						for(int r2 = 0; r2 < currRow; ++r2)
 							for(int c2 = 0; c2 < currCol; ++c2)
 							{
-								cell = _f6620_(row + r + r2, column + c + c2);
-								cell._f6156_ = cell._f6157_ = 1;
+								cell = GetCell(row + r + r2, column + c + c2);
+								cell.RowSpan = cell.ColumnSpan = 1;
 							}
 
-						cell = _f6620_(row + r, column + c);
+						cell = GetCell(row + r, column + c);
 					}
 
 					// A span of 0 here means the cell belongs to another merge whose anchor lies
 					// outside this block. The method then returns -4, with the cells already
 					// visited already changed.
-					if( cell._f6156_ == 0 || cell._f6157_ == 0)
+					if( cell.RowSpan == 0 || cell.ColumnSpan == 0)
 						//oh, oh! table odered in a wrong way!
 						return -4;	//spanned cell not a single or previous overlapping cell
 
 					if(r == 0 && c == 0)
 					{
-						cell._f6156_ = rowspan;
-						cell._f6157_ = colspan;
+						cell.RowSpan = rowspan;
+						cell.ColumnSpan = colspan;
 					}
 					else
 					{
-						cell._f6156_ = cell._f6157_ = 0;
+						cell.RowSpan = cell.ColumnSpan = 0;
 					}
 				}
 
-			if (updatePrimitives) _f65d5_();
+			if (updatePrimitives) UpdateRenderings();
 
 			return 0;
 		}
@@ -795,18 +795,18 @@ namespace FTTable
 		public int _f662f_(int row)
 		{
 			//create temp table and copy heights
-			List<_c42a_> rowContent = new List<_c42a_>();
+			List<Cell> rowContent = new List<Cell>();
 
 			// The new row copies the height of the row above it, or of row 0 when inserting at the
 			// top. Every cell takes the width of its column.
-			double height = _f6621_(Math.Max(row - 1, 0));
+			double height = GetRowHeight(Math.Max(row - 1, 0));
 			double width = Height;
 
 			for (int i = 0; i < Columns; ++i)
 			{
-				_c42a_ cell = new TextBoxCell(row, i);
+				Cell cell = new TextBoxCell(row, i);
 				cell.Height = height;
-				cell.Width = _f6622_(i);
+				cell.Width = GetColumnWidth(i);
 				rowContent.Add(cell);
 			}
 
@@ -814,12 +814,12 @@ namespace FTTable
 			++m_rows;
 
 			int j = 0;
-			foreach (_c42a_ rowcell in rowContent)
+			foreach (Cell rowcell in rowContent)
 				_f6599_(row * Columns + j++, rowcell);
 
 			//fix table
 
-			Table t = _f6683_ == null ? this : _f6683_;
+			Table t = ParentTable == null ? this : ParentTable;
 			t.fixTable(true);
 
 			return 0;
@@ -830,24 +830,24 @@ namespace FTTable
 		/// and returns them.
 		/// </summary>
 		/// <returns>The row properties of all rows</returns>
-		private _c42a_.RowProperties[] detachRowProperties()
+		private Cell.RowProperties[] detachRowProperties()
 		{
 			// Used around column insert, delete and move so that the row properties stay with the
 			// row rather than with whichever cell lands in column 0.
-			_c42a_.RowProperties[] rowProps = new _c42a_.RowProperties[Rows];
+			Cell.RowProperties[] rowProps = new Cell.RowProperties[Rows];
 			for (int i = 0; i < Rows; ++i)
 			{
-				_c42a_ cell = _f6620_(i, 0);
-				rowProps[i] = cell._f6682_;
-				cell._f6682_ = null;
+				Cell cell = GetCell(i, 0);
+				rowProps[i] = cell.RowSettings;
+				cell.RowSettings = null;
 			}
 			return rowProps;
 		}
 
-		private void attachRowProperties(_c42a_.RowProperties[] props)
+		private void attachRowProperties(Cell.RowProperties[] props)
 		{
 			for (int i = 0; i < Rows; ++i)
-				_f6620_(i, 0)._f6682_ = props[i];
+				GetCell(i, 0).RowSettings = props[i];
 		}
 
 		/// <summary>
@@ -858,16 +858,16 @@ namespace FTTable
 		public int _f6634_(int column)
 		{
 			//create temp table and copy widths
-			_c42a_.RowProperties[] rp = detachRowProperties();
-			List<_c42a_> colContent = new List<_c42a_>();
+			Cell.RowProperties[] rp = detachRowProperties();
+			List<Cell> colContent = new List<Cell>();
 
-			double width = _f6622_(Math.Max(column - 1, 0));
+			double width = GetColumnWidth(Math.Max(column - 1, 0));
 			double height = Width;
 			for (int i = 0; i < Rows; ++i)
 			{
-				_c42a_ cell = new TextBoxCell(i, column);
+				Cell cell = new TextBoxCell(i, column);
 				cell.Width = width;
-				cell.Height = _f6621_(i);
+				cell.Height = GetRowHeight(i);
 				colContent.Add(cell);
 			}
 
@@ -875,11 +875,11 @@ namespace FTTable
 			++m_columns;
 
 			int r = 0;
-			foreach (_c42a_ colcell in colContent)
+			foreach (Cell colcell in colContent)
 				_f6599_(r++ * Columns + column, colcell);
 
 			//fix table
-			Table t = _f6683_ == null ? this : _f6683_;
+			Table t = ParentTable == null ? this : ParentTable;
 			t.fixTable(true);
 			// The properties are reattached after fixTable. Any layout done inside fixTable
 			// therefore sees no row properties, and hidden rows measure at full height there.
@@ -906,7 +906,7 @@ namespace FTTable
 			//move other cells up
 			m_rows--;
 
-			Table t = _f6683_ == null ? this : _f6683_;
+			Table t = ParentTable == null ? this : ParentTable;
 			t.fixTable(updatePrimitives);
 
 			return 0;
@@ -921,7 +921,7 @@ namespace FTTable
 			// A table always keeps at least one column; deleting the last one returns -1.
 			if (Columns < 2) return -1;
 
-			_c42a_.RowProperties[] rp = detachRowProperties();
+			Cell.RowProperties[] rp = detachRowProperties();
 
 			int cols = Columns;
 			int currPos = (Rows - 1) * cols + column;
@@ -935,7 +935,7 @@ namespace FTTable
 
 			//move other cells to the left
 			m_columns--;
-			Table t = _f6683_ == null ? this : _f6683_;
+			Table t = ParentTable == null ? this : ParentTable;
 			t.fixTable(updatePrimitives);
 			attachRowProperties(rp);
 
@@ -945,13 +945,13 @@ namespace FTTable
 		private void setColumnWidth(int column, double width)
 		{
 			for (int i = 0; i < m_rows; ++i)
-				_f6620_(i, column).Width = width;
+				GetCell(i, column).Width = width;
 		}
 
 		public int setTableWidthRel(double scale, bool fixTable)
 		{
 			for (int column = 0; column < m_columns; ++column)
-				setColumnWidth(column, scale * _f6622_(column));
+				setColumnWidth(column, scale * GetColumnWidth(column));
 			if (fixTable) this.fixTable(true);
 			return 0;
 		}
@@ -963,23 +963,23 @@ namespace FTTable
 		/// </summary>
 		public void _f6639_(double addHeight)
 		{
-			foreach (_c42a_ cell in _f658c_)
+			foreach (Cell cell in _f658c_)
 			{
 				if (cell is Table)
 					((Table) cell)._f6639_(addHeight);
 			}
 			for (int row = 0; row < m_rows; ++row)
 			{
-				double currHeight = _f6621_(row);
+				double currHeight = GetRowHeight(row);
 				setRowHeight(row, Math.Max(1, currHeight + addHeight));
 				for (int column = 0; column < m_columns; ++column)
 				{
-					_c42a_ cell = _f6620_(row, column);
+					Cell cell = GetCell(row, column);
 					if (cell is TextBoxCell)
 					{
 						TextBoxCell cell2 = (TextBoxCell) cell;
-						cell2._f3559_ += 0.5 * addHeight; if (cell2._f3559_ < 0) cell2._f3559_ = 0;
-						cell2._f355a_ += 0.5 * addHeight; if (cell2._f355a_ < 0) cell2._f355a_ = 0;
+						cell2.MarginTop += 0.5 * addHeight; if (cell2.MarginTop < 0) cell2.MarginTop = 0;
+						cell2.MarginBottom += 0.5 * addHeight; if (cell2.MarginBottom < 0) cell2.MarginBottom = 0;
 					}
 				}
 			}
@@ -990,60 +990,60 @@ namespace FTTable
 		/// </summary>
 		public void _f663a_(double addWidth)
 		{
-			foreach (_c42a_ cell in _f658c_)
+			foreach (Cell cell in _f658c_)
 			{
 				if (cell is Table)
 					((Table) cell)._f663a_(addWidth);
 			}
 			for (int column = 0; column < m_columns; ++column)
 			{
-				double currWidth = _f6622_(column);
+				double currWidth = GetColumnWidth(column);
 				setColumnWidth(column, Math.Max(1, currWidth + addWidth));
 				for (int row = 0; row < m_rows; ++row)
 				{
-					_c42a_ cell = _f6620_(row, column);
+					Cell cell = GetCell(row, column);
 					if (cell is TextBoxCell)
 					{
 						TextBoxCell cell2 = (TextBoxCell) cell;
-						cell2._f6677_ += 0.5 * addWidth; if (cell2._f6677_ < 0) cell2._f6677_ = 0;
-						cell2._f3558_ += 0.5 * addWidth; if (cell2._f3558_ < 0) cell2._f3558_ = 0;
+						cell2.MarginLeft += 0.5 * addWidth; if (cell2.MarginLeft < 0) cell2.MarginLeft = 0;
+						cell2.MarginRight += 0.5 * addWidth; if (cell2.MarginRight < 0) cell2.MarginRight = 0;
 					}
 				}
 			}
 		}
 
-		public int _f6638_(int column, double width, _c42a_._f6681_ resizeMode)
+		public int _f6638_(int column, double width, Cell.NextCellBehavior resizeMode)
 		{
 			// In a subtable, resizing its last column is forwarded to the parent column at the
 			// right edge of this cell's span. ShiftNext falls back to Default because a nested
 			// table cannot grow on its own.
-			double delta = width - _f6622_(column);
-			if(_f6683_ != null)
+			double delta = width - GetColumnWidth(column);
+			if(ParentTable != null)
 			{
 				//recursive call if not the root table
 				if (column == m_columns - 1)
 				{
-					return _f6683_._f6638_(Column + _f6157_ - 1, _f6683_._f6622_(Column + _f6157_ - 1) + delta, resizeMode);
+					return ParentTable._f6638_(Column + ColumnSpan - 1, ParentTable.GetColumnWidth(Column + ColumnSpan - 1) + delta, resizeMode);
 				}
-				else if(resizeMode == _c42a_._f6681_.ShiftNext)
+				else if(resizeMode == Cell.NextCellBehavior.ShiftNext)
 				{
 					//not the root, no column shift is possible without
 					//changing the overall dimensions. So use default :-(
-					resizeMode = _c42a_._f6681_.Default;
+					resizeMode = Cell.NextCellBehavior.Default;
 				}
 			}
 
 			// In ResizeNextProp mode, resizing the last column rescales all columns by newWidth /
 			// Width. Example: columns 100, 100, 200 with the last set to 300 give a scale of
 			// 500/400, so the result is 125, 125, 250.
-			if (resizeMode == _c42a_._f6681_.ResizeNextProp && column == m_columns - 1)
+			if (resizeMode == Cell.NextCellBehavior.ResizeNextProp && column == m_columns - 1)
 			{
 				//do scaling and fix table offsets
 				double currWidth = Width;
-				double newWidth = currWidth - _f6622_(column) + width;
+				double newWidth = currWidth - GetColumnWidth(column) + width;
 				double scale = newWidth / currWidth;
 				for (int col = 0; col < m_columns; ++col)
-					setColumnWidth(col, scale * _f6622_(col));
+					setColumnWidth(col, scale * GetColumnWidth(col));
 				fixTable(true);
 				return 0;
 			}
@@ -1056,45 +1056,45 @@ namespace FTTable
 			if (column == m_columns - 1)
 			{
 				//last column can be only extended except for ResizeNextProp mode
-				resizeMode = _c42a_._f6681_.Default;
+				resizeMode = Cell.NextCellBehavior.Default;
 			}
-			else if (resizeMode == _c42a_._f6681_.Default)
+			else if (resizeMode == Cell.NextCellBehavior.Default)
 			{
 				//shift markup between cell boundaries
-				maxWidth = _f6622_(column) + _f6622_(column + 1) - 1;
+				maxWidth = GetColumnWidth(column) + GetColumnWidth(column + 1) - 1;
 			}
-			else if (resizeMode == _c42a_._f6681_.ResizeNextProp)
+			else if (resizeMode == Cell.NextCellBehavior.ResizeNextProp)
 			{
 				//shift markup between cell boundaries
 				maxWidth = -1;
-				for (int c = column; c < m_columns; ++c) maxWidth += _f6622_(c);
+				for (int c = column; c < m_columns; ++c) maxWidth += GetColumnWidth(c);
 			}
 
 			if(width > maxWidth)
 				return -2;	//width too large for offsetted cells
 
 			//do resize
-			if(resizeMode == _c42a_._f6681_.Default)
+			if(resizeMode == Cell.NextCellBehavior.Default)
 			{
 				setColumnWidth(column, width);
 
-				if(column != m_columns - 1) setColumnWidth(column + 1, _f6622_(column + 1) - delta);
+				if(column != m_columns - 1) setColumnWidth(column + 1, GetColumnWidth(column + 1) - delta);
 			}
-			else if(resizeMode == _c42a_._f6681_.ShiftNext)
+			else if(resizeMode == Cell.NextCellBehavior.ShiftNext)
 			{
 				//only re-position column after shift further cells over to the right
 				setColumnWidth(column, width);
 			}
-			else if (resizeMode == _c42a_._f6681_.ResizeNextProp)
+			else if (resizeMode == Cell.NextCellBehavior.ResizeNextProp)
 			{
 				//resize columns from column .. n-1 proportionally
 				setColumnWidth(column, width);
 				double otherswidth = 0;
 				for (int col = column + 1; col < m_columns; ++col)
-					otherswidth += _f6622_(col);
+					otherswidth += GetColumnWidth(col);
 				for (int col = column + 1; col < m_columns; ++col)
 				{
-					double old = _f6622_(col);
+					double old = GetColumnWidth(col);
 					// The later columns shrink by delta in proportion to their widths. Example:
 					// with delta 30 and columns 60 and 40, they lose 18 and 12.
 					double newWidth = old - old * delta / otherswidth;
@@ -1105,71 +1105,71 @@ namespace FTTable
 			return 0;
 		}
 
-		public void _f663c_(double addLineSpaceFactor)
+		public void SetAdditionVerSpaceFactor(double addLineSpaceFactor)
 		{
-			foreach (_c42a_ cell in _f658c_)
+			foreach (Cell cell in _f658c_)
 			{
 				if (cell is Table)
-					((Table) cell)._f663c_(addLineSpaceFactor);
+					((Table) cell).SetAdditionVerSpaceFactor(addLineSpaceFactor);
 			}
 			for (int row = 0; row < m_rows; ++row)
 			{
-				double currHeight = _f6621_(row);
+				double currHeight = GetRowHeight(row);
 				// The added height is relative to each row. Example: a factor of 0.1 adds 2 to a
 				// row of 20, and the top and bottom margins each get 1.
 				double addHeight = currHeight * addLineSpaceFactor;
 				setRowHeight(row, Math.Max(1, currHeight + addHeight));
 				for (int column = 0; column < m_columns; ++column)
 				{
-					TextBoxCell cell = _f6620_(row, column) as TextBoxCell;
+					TextBoxCell cell = GetCell(row, column) as TextBoxCell;
 					if (cell == null) continue;
 
-					cell._f3559_ += 0.5 * addHeight; if (cell._f3559_ < 0) cell._f3559_ = 0;
-					cell._f355a_ += 0.5 * addHeight; if (cell._f355a_ < 0) cell._f355a_ = 0;
+					cell.MarginTop += 0.5 * addHeight; if (cell.MarginTop < 0) cell.MarginTop = 0;
+					cell.MarginBottom += 0.5 * addHeight; if (cell.MarginBottom < 0) cell.MarginBottom = 0;
 				}
 			}
 		}
 
-		public void _f663e_(double addCellSpaceFactor)
+		public void SetAdditionHorSpaceFactor(double addCellSpaceFactor)
 		{
-			foreach (_c42a_ cell in _f658c_)
+			foreach (Cell cell in _f658c_)
 			{
 				if (cell is Table)
-					((Table) cell)._f663e_(addCellSpaceFactor);
+					((Table) cell).SetAdditionHorSpaceFactor(addCellSpaceFactor);
 			}
 			for (int column = 0; column < m_columns; ++column)
 			{
-				double currWidth = _f6622_(column);
+				double currWidth = GetColumnWidth(column);
 				double addWidth = currWidth * addCellSpaceFactor;
 				setColumnWidth(column, Math.Max(1, currWidth + addWidth));
 				for (int row = 0; row < m_rows; ++row)
 				{
-					TextBoxCell cell = _f6620_(row, column) as TextBoxCell;
+					TextBoxCell cell = GetCell(row, column) as TextBoxCell;
 					if (cell == null) continue;
 
-					cell._f6677_ += 0.5 * addWidth; if (cell._f6677_ < 0) cell._f6677_ = 0;
-					cell._f3558_ += 0.5 * addWidth; if (cell._f3558_ < 0) cell._f3558_ = 0;
+					cell.MarginLeft += 0.5 * addWidth; if (cell.MarginLeft < 0) cell.MarginLeft = 0;
+					cell.MarginRight += 0.5 * addWidth; if (cell.MarginRight < 0) cell.MarginRight = 0;
 				}
 			}
 		}
 
-		public void _f6640_(double scale)
+		public void SetFontSizeFactor(double scale)
 		{
-			foreach (_c42a_ cell in _f658c_)
+			foreach (Cell cell in _f658c_)
 			{
 				if (cell is Table)
-					((Table) cell)._f6640_(scale);
+					((Table) cell).SetFontSizeFactor(scale);
 				else if (cell is TextBoxCell)
 				{
 					TextBoxCell cell2 = (TextBoxCell) cell;
-					if (cell2._f6651_ == null) continue;
+					if (cell2.TextData == null) continue;
 
-					Style style = cell2._f667b_;
+					Style style = cell2.CellStyle;
 					// When a cell has no font height (below -0.5), the style's height is scaled
 					// instead. If that is also unset, the default is used. The result is stored on
 					// the cell, so a style-inherited height becomes a per-cell one.
 					double fh = cell2.FontHeight > -0.5 ? cell2.FontHeight : style.FontHeight;
-					if (fh < 0) fh = FTools._c31b_._c424_.FONT_HEIGHT_DEFAULT;
+					if (fh < 0) fh = FTools.Element.TextElement.FONT_HEIGHT_DEFAULT;
 					cell2.FontHeight = fh * scale;
 				}
 			}
@@ -1178,21 +1178,21 @@ namespace FTTable
 		public int setTableHeightRel(double scale, bool fixTable)
 		{
 			for (int row = 0; row < m_rows; ++row)
-				setRowHeight(row, scale * _f6621_(row));
-			_f6640_(scale);
+				setRowHeight(row, scale * GetRowHeight(row));
+			SetFontSizeFactor(scale);
 
 			// Only the root scales the shared "conn-descr" style, creating it if missing. Scaling
 			// it in each subtable as well would compound the factor.
-			if (_f6683_ == null)
+			if (ParentTable == null)
 			{
 				//also scale the table's default table font
-				Style s = _f6612_("conn-descr");
+				Style s = GetStyle("conn-descr");
 				if (s == null)
 				{
 					s = new Style("conn-descr");
 					_f6613_("conn-descr", s);
 				}
-				if (s.FontHeight < 0) s.FontHeight = FTools._c31b_._c424_.FONT_HEIGHT_DEFAULT;
+				if (s.FontHeight < 0) s.FontHeight = FTools.Element.TextElement.FONT_HEIGHT_DEFAULT;
 				s.FontHeight *= scale;
 			}
 			if (fixTable) this.fixTable(true);
@@ -1202,37 +1202,37 @@ namespace FTTable
 		private void setRowHeight(int row, double height)
 		{
 			for (int i = 0; i < m_columns; ++i)
-				_f6620_(row, i).Height = height;
+				GetCell(row, i).Height = height;
 		}
 
-		public int _f6641_(int row, double height, _c42a_._f6681_ resizeMode)
+		public int _f6641_(int row, double height, Cell.NextCellBehavior resizeMode)
 		{
-			double delta = height - _f6621_(row);
-			if(_f6683_ != null)
+			double delta = height - GetRowHeight(row);
+			if(ParentTable != null)
 			{
 				//recursive call if not the root table
 				if (row == m_rows - 1)
 				{
 					// Row counterpart of column resizing. The last row of a subtable forwards to
 					// the parent row at the bottom edge of this cell's span.
-					return _f6683_._f6641_(Row + _f6156_ - 1, _f6683_._f6621_(Row + _f6156_ - 1) + delta, resizeMode);
+					return ParentTable._f6641_(Row + RowSpan - 1, ParentTable.GetRowHeight(Row + RowSpan - 1) + delta, resizeMode);
 				}
-				else if(resizeMode == _c42a_._f6681_.ShiftNext)
+				else if(resizeMode == Cell.NextCellBehavior.ShiftNext)
 				{
 					//not the root, no column shift is possible without
 					//changing the overall dimensions. So use default :-(
-					resizeMode = _c42a_._f6681_.Default;
+					resizeMode = Cell.NextCellBehavior.Default;
 				}
 			}
 
-			if (resizeMode == _c42a_._f6681_.ResizeNextProp && row == m_rows - 1)
+			if (resizeMode == Cell.NextCellBehavior.ResizeNextProp && row == m_rows - 1)
 			{
 				//do scaling and fix table offsets
 				double currHeight = Height;
-				double newHeight = currHeight - _f6621_(row) + height;
+				double newHeight = currHeight - GetRowHeight(row) + height;
 				double scale = newHeight / currHeight;
 				for (int r = 0; r < m_rows; ++r)
-					setRowHeight(r, scale * _f6621_(r));
+					setRowHeight(r, scale * GetRowHeight(r));
 				fixTable(true);
 				return 0;
 			}
@@ -1245,45 +1245,45 @@ namespace FTTable
 			if (row == m_rows - 1)
 			{
 				//last row can be only extended except for ResizeNextProp mode
-				resizeMode = _c42a_._f6681_.Default;
+				resizeMode = Cell.NextCellBehavior.Default;
 			}
-			else if (resizeMode == _c42a_._f6681_.Default)
+			else if (resizeMode == Cell.NextCellBehavior.Default)
 			{
 				//shift markup between cell boundaries
-				maxHeight = _f6621_(row) + _f6621_(row + 1) - 1;
+				maxHeight = GetRowHeight(row) + GetRowHeight(row + 1) - 1;
 			}
-			else if (resizeMode == _c42a_._f6681_.ResizeNextProp)
+			else if (resizeMode == Cell.NextCellBehavior.ResizeNextProp)
 			{
 				//shift markup between cell boundaries
 				maxHeight = -1;
-				for (int r = row; r < m_rows; ++r) maxHeight += _f6621_(r);
+				for (int r = row; r < m_rows; ++r) maxHeight += GetRowHeight(r);
 			}
 
 			if(height > maxHeight)
 				return -2;	//height too large for offsetted cells
 
 			//do resize
-			if(resizeMode == _c42a_._f6681_.Default)
+			if(resizeMode == Cell.NextCellBehavior.Default)
 			{
 				setRowHeight(row, height);
 
-				if(row != m_rows - 1) setRowHeight(row + 1, _f6621_(row + 1) - delta);
+				if(row != m_rows - 1) setRowHeight(row + 1, GetRowHeight(row + 1) - delta);
 			}
-			else if(resizeMode == _c42a_._f6681_.ShiftNext)
+			else if(resizeMode == Cell.NextCellBehavior.ShiftNext)
 			{
 				//only re-position row after shift further cells downwords
 				setRowHeight(row, height);
 			}
-			else if (resizeMode == _c42a_._f6681_.ResizeNextProp)
+			else if (resizeMode == Cell.NextCellBehavior.ResizeNextProp)
 			{
 				//resize rows from row .. n-1 proportionally
 				setRowHeight(row, height);
 				double othersheight = 0;
 				for (int r = row + 1; r < m_rows; ++r)
-					othersheight += _f6621_(r);
+					othersheight += GetRowHeight(r);
 				for (int r = row + 1; r < m_rows; ++r)
 				{
-					double old = _f6621_(r);
+					double old = GetRowHeight(r);
 					// The later rows shrink by delta in proportion to their heights.
 					double newHeight = old - old * delta / othersheight;
 					setRowHeight(r, newHeight);
@@ -1301,13 +1301,13 @@ namespace FTTable
 			int rowTo = (rowFrom + offset + Rows) % Rows;
 			if(rowTo == rowFrom) return 0;
 
-			List<_c42a_> tmp = getRowCells(rowFrom);
+			List<Cell> tmp = getRowCells(rowFrom);
 
 			int idxfrom = rowFrom * Columns;
 			for (int i = 0; i < Columns; ++i) _f659a_(idxfrom);
 
 			idxfrom = rowTo * Columns;		//inserted row
-			foreach (_c42a_ cell in tmp) _f6599_(idxfrom++, cell);
+			foreach (Cell cell in tmp) _f6599_(idxfrom++, cell);
 
 			fixTable(updatePrimitives);
 
@@ -1316,13 +1316,13 @@ namespace FTTable
 
 		public int _f6645_(int columnFrom, int offset, bool updatePrimitives)
 		{
-			_c42a_.RowProperties[] rp = detachRowProperties();
+			Cell.RowProperties[] rp = detachRowProperties();
 			// Same wrapping as row moves. Column cells are removed bottom-up, then reinserted
 			// top-down with a stride of Columns.
 			int columnTo = (columnFrom + offset + Columns) % Columns;
 			if(columnTo == columnFrom) return 0;
 
-			List<_c42a_> tmp = getColumnCells(columnFrom);
+			List<Cell> tmp = getColumnCells(columnFrom);
 
 			int idxPos = (Rows - 1) * Columns + columnFrom;
 			for (int i = 0; i < Rows; ++i)
@@ -1332,7 +1332,7 @@ namespace FTTable
 			}
 
 			idxPos = columnTo;
-			foreach (_c42a_ cell in tmp)
+			foreach (Cell cell in tmp)
 			{
 				_f6599_(idxPos, cell);
 				idxPos += Columns;
@@ -1347,8 +1347,8 @@ namespace FTTable
 		
 		private bool hasVerticalLine(int row, int column)
 		{
-			_c42a_ cell = _f6620_(row, column);
-			return (cell.Properties._f6676_ & Flags._f6648_) != 0;
+			Cell cell = GetCell(row, column);
+			return (cell.Properties.Options & Flags.Vertical) != 0;
 		}
 
 		/// <summary>
@@ -1362,25 +1362,25 @@ namespace FTTable
 			while (row < m_rows)
 			{
 				if (hasVerticalLine(row, column)) break;
-				y1 += _f6621_(row++);
+				y1 += GetRowHeight(row++);
 			}
 			if (row == m_rows)
 				return false;
 
-			y2 = y1 + _f6621_(row++);
+			y2 = y1 + GetRowHeight(row++);
 			while (row < m_rows)
 			{
 				if (!hasVerticalLine(row, column))
 					break;
-				y2 += _f6621_(row++);
+				y2 += GetRowHeight(row++);
 			}
 			return true;
 		}
 
 		private bool hasHorizontalLine(int row, int column)
 		{
-			_c42a_ cell = _f6620_(row, column);
-			return (cell.Properties._f6676_ & Flags._f664a_) != 0;
+			Cell cell = GetCell(row, column);
+			return (cell.Properties.Options & Flags.Horizontal) != 0;
 		}
 
 		/// <summary>
@@ -1392,17 +1392,17 @@ namespace FTTable
 			while (column < m_columns)
 			{
 				if (hasHorizontalLine(row, column)) break;
-				x1 += _f6622_(column++);
+				x1 += GetColumnWidth(column++);
 			}
 			if (column == m_columns)
 				return false;
 
-			x2 = x1 + _f6622_(column++);
+			x2 = x1 + GetColumnWidth(column++);
 			while (column < m_columns)
 			{
 				if (!hasHorizontalLine(row, column))
 					break;
-				x2 += _f6622_(column++);
+				x2 += GetColumnWidth(column++);
 			}
 			return true;
 		}
@@ -1413,29 +1413,29 @@ namespace FTTable
 		/// Prepares and initializes the drawing of the table
 		/// within a document.
 		/// </summary>
-		public override void _f65d5_()
+		public override void UpdateRenderings()
 		{
 			// Merged-away cells, whose span is 0, stop after clearing and draw nothing. Their area
 			// belongs to the top-left cell of the merge.
-			_f659c_();
+			ClearRenderings();
 
-			if(_f6156_ == 0 || _f6157_ == 0)
+			if(RowSpan == 0 || ColumnSpan == 0)
 			{
 				//is merged cell, does not need to draw contents
 				return;
 			}
 
 			//prepare borders around the table
-			base._f65d5_();
+			base.UpdateRenderings();
 
-			Style style = _f667b_;
+			Style style = CellStyle;
 
 			//vertical borders
 			if (m_insideVertical != null)
 			{
 				// Black counts as "unset" and falls back to the style's grid colour. A transparent
 				// result suppresses the inside lines entirely.
-				Color c = m_insideVertical._f65f3_ != Color.Black ? m_insideVertical._f65f3_ : style.GridColor;
+				Color c = m_insideVertical.LineColor != Color.Black ? m_insideVertical.LineColor : style.GridColor;
 				if (c != Color.Transparent)
 				{
 					double x = 0;
@@ -1443,13 +1443,13 @@ namespace FTTable
 					{
 						int row = 0;
 						double y2, y1 = y2 = 0;
-						x += _f6622_(column);
+						x += GetColumnWidth(column);
 						// Each vertical grid line is split into segments. Rows whose cell left of
 						// the line lacks the vertical-line flag leave a gap, so merged cells are
 						// not crossed.
 						while (nextVerticalSegment(ref row, column, ref y1, ref y2))
 						{
-							_f659d_(x, y1, x, y2,
+							DrawLine(x, y1, x, y2,
 								1,
 								System.Drawing.Drawing2D.DashStyle.Solid, c, 2);
 							y1 = y2;
@@ -1461,7 +1461,7 @@ namespace FTTable
 			//horizontal borders
 			if (m_insideHorizontal != null)
 			{
-				Color c = m_insideHorizontal._f65f3_ != Color.Black ? m_insideHorizontal._f65f3_ : style.GridColor;
+				Color c = m_insideHorizontal.LineColor != Color.Black ? m_insideHorizontal.LineColor : style.GridColor;
 				if (c != Color.Transparent)
 				{
 					double y = 0;
@@ -1469,10 +1469,10 @@ namespace FTTable
 					{
 						int column = 0;
 						double x2, x1 = x2 = 0;
-						y += _f6621_(row);
+						y += GetRowHeight(row);
 						while (nextHorizontalSegment(row, ref column, ref x1, ref x2))
 						{
-							_f659d_(x1, y, x2, y,
+							DrawLine(x1, y, x2, y,
 								1,
 								System.Drawing.Drawing2D.DashStyle.Solid, c, 2);
 							x1 = x2;
@@ -1482,7 +1482,7 @@ namespace FTTable
 			}
 
 			//do prepare for all rows
-			_f6684_(style);
+			DrawBorders(style);
 		}
 		#endregion
 
@@ -1499,7 +1499,7 @@ namespace FTTable
 			if (attrValue != null)
 			{
 				attrValue = attrValue.Trim();
-				if (attrValue != "") border._f65f3_ = FTools.Tools._f65d9_(attrValue);
+				if (attrValue != "") border.LineColor = FTools.Tools.String2Color(attrValue);
 			}
 
 			return 0;
@@ -1521,22 +1521,22 @@ namespace FTTable
 				{
 					if(reader.Name == "top")
 					{
-						retVal = readBorder(ref Properties._f6672_, reader);
+						retVal = readBorder(ref Properties.TopBorder, reader);
 						if (retVal != 0) return retVal;
 					}
 					else if(reader.Name == "left")
 					{
-						retVal = readBorder(ref Properties._f6674_, reader);
+						retVal = readBorder(ref Properties.LeftBorder, reader);
 						if (retVal != 0) return retVal;
 					}
 					else if(reader.Name == "bottom")
 					{
-						retVal = readBorder(ref Properties._f6673_, reader);
+						retVal = readBorder(ref Properties.BottomBorder, reader);
 						if (retVal != 0) return retVal;
 					}
 					else if(reader.Name == "right")
 					{
-						retVal = readBorder(ref Properties._f6675_, reader);
+						retVal = readBorder(ref Properties.RightBorder, reader);
 						if (retVal != 0) return retVal;
 					}
 					else if(reader.Name == "inside-vertical")
@@ -1600,7 +1600,7 @@ namespace FTTable
 			//unreachable here
 		}
 		
-		private int readTextCell(ref _c42a_ cell, int column, int row, double height, int colspan, int rowspan, XmlReader reader)
+		private int readTextCell(ref Cell cell, int column, int row, double height, int colspan, int rowspan, XmlReader reader)
 		{
 			int depth = reader.Depth;
 
@@ -1608,8 +1608,8 @@ namespace FTTable
             // row-major order depends on the file listing every cell of every row.
             cell = new TextBoxCell(row, column);
 			TextBoxCell tbc = (TextBoxCell) cell;
-			cell._f6156_ = rowspan;
-			cell._f6157_ = colspan;
+			cell.RowSpan = rowspan;
+			cell.ColumnSpan = colspan;
 			_f6598_(cell);
 			cell.Height = height;
 
@@ -1620,8 +1620,8 @@ namespace FTTable
 				string attrValue = reader.GetAttribute("background-image");
 				if (attrValue != null && !string.IsNullOrEmpty(attrValue))
 				{
-					tbc._f6651_._f65b7_ = attrValue;
-					tbc._f65b3_ = ".";
+					tbc.TextData.LinkTarget = attrValue;
+					tbc.Text = ".";
 					tbc.FontName = "Arial";
 				}
 				//no text available
@@ -1641,7 +1641,7 @@ namespace FTTable
 				attrValue = reader.GetAttribute("height");
 				if (attrValue != null)
 				{
-					double dheight = FTools.Tools._f53d0_(attrValue);
+					double dheight = FTools.Tools.String2Double(attrValue);
 					if (dheight > 0) tbc.FontHeight = dheight;
 				}
 					
@@ -1650,7 +1650,7 @@ namespace FTTable
 				{
 					attrValue = attrValue.Trim();
 					if (attrValue != "")
-						tbc.FontStyle = FTools.Tools._f65d7_(attrValue);
+						tbc.FontStyle = FTools.Tools.String2FontStyle(attrValue);
 				}
 
 				attrValue = reader.GetAttribute("color");
@@ -1658,7 +1658,7 @@ namespace FTTable
 				{
 					attrValue = attrValue.Trim();
 					if (attrValue != "")
-						tbc.FontColor = FTools.Tools._f65d9_(attrValue);
+						tbc.FontColor = FTools.Tools.String2Color(attrValue);
 				}
 
 				attrValue = reader.GetAttribute("fill-color");
@@ -1666,7 +1666,7 @@ namespace FTTable
 				{
 					attrValue = attrValue.Trim();
 					if (attrValue != "")
-						tbc.FillColor = FTools.Tools._f65d9_(attrValue);
+						tbc.FillColor = FTools.Tools.String2Color(attrValue);
 				}
 					
 				attrValue = reader.GetAttribute("halign");
@@ -1676,11 +1676,11 @@ namespace FTTable
 					// Alignment flags are OR-ed in, so they add to any alignment the text item
 					// already has.
 					if (attrValue == "left")
-						tbc._f6651_._f65b4_ |= FTools._c31b_._c424_.Alignment.Left;
+						tbc.TextData.TextAlignment |= FTools.Element.TextElement.Alignment.Left;
 					else if (attrValue == "center")
-						tbc._f6651_._f65b4_ |= FTools._c31b_._c424_.Alignment.CenterH;
+						tbc.TextData.TextAlignment |= FTools.Element.TextElement.Alignment.CenterH;
 					else if (attrValue == "right")
-						tbc._f6651_._f65b4_ |= FTools._c31b_._c424_.Alignment.Right;
+						tbc.TextData.TextAlignment |= FTools.Element.TextElement.Alignment.Right;
 				}
 
 				attrValue = reader.GetAttribute("valign");
@@ -1688,56 +1688,56 @@ namespace FTTable
 				{
 					attrValue = attrValue.Trim();
 					if (attrValue == "top")
-						tbc._f6651_._f65b4_ |= FTools._c31b_._c424_.Alignment.Top;
+						tbc.TextData.TextAlignment |= FTools.Element.TextElement.Alignment.Top;
 					else if (attrValue == "center")
-						tbc._f6651_._f65b4_ |= FTools._c31b_._c424_.Alignment.CenterV;
+						tbc.TextData.TextAlignment |= FTools.Element.TextElement.Alignment.CenterV;
 					else if (attrValue == "bottom")
-						tbc._f6651_._f65b4_ |= FTools._c31b_._c424_.Alignment.Bottom;
+						tbc.TextData.TextAlignment |= FTools.Element.TextElement.Alignment.Bottom;
 				}
 
 				attrValue = reader.GetAttribute("auto-wrap");
 				if (attrValue != null && attrValue.ToLower() == "true")
-					tbc._f6651_._f65b5_ = true;
+					tbc.TextData.WordWrap = true;
 
 				attrValue = reader.GetAttribute("auto-size");
 				if (attrValue != null && attrValue.ToLower() == "true")
-					tbc._f6651_._f65b6_ = true;
+					tbc.TextData.ClipText = true;
 
 				attrValue = reader.GetAttribute("is-link");
 				if (attrValue != null && attrValue.ToLower() == "true")
-					tbc._f6651_._f6155_ = true;
+					tbc.TextData.IsLink = true;
 
 				attrValue = reader.GetAttribute("background-image");
 				if (attrValue != null)
 				{
 					if (!string.IsNullOrEmpty(attrValue))
 					{
-						tbc._f6651_._f65b7_ = attrValue;
+						tbc.TextData.LinkTarget = attrValue;
 					}
 				}
 
 				// A margin below -0.5 is left unset, so the style margin applies.
-				double d = FTools.Tools._f53d0_(reader.GetAttribute("margin-top"));
-				if (d > -0.5) tbc._f3559_ = d;
-				d = FTools.Tools._f53d0_(reader.GetAttribute("margin-left"));
-				if (d > -0.5) tbc._f6677_ = d;
-				d = FTools.Tools._f53d0_(reader.GetAttribute("margin-right"));
-				if(d > -0.5) tbc._f3558_ = d;
-				d = FTools.Tools._f53d0_(reader.GetAttribute("margin-bottom"));
-				if (d > -0.5) tbc._f355a_ = d;
+				double d = FTools.Tools.String2Double(reader.GetAttribute("margin-top"));
+				if (d > -0.5) tbc.MarginTop = d;
+				d = FTools.Tools.String2Double(reader.GetAttribute("margin-left"));
+				if (d > -0.5) tbc.MarginLeft = d;
+				d = FTools.Tools.String2Double(reader.GetAttribute("margin-right"));
+				if(d > -0.5) tbc.MarginRight = d;
+				d = FTools.Tools.String2Double(reader.GetAttribute("margin-bottom"));
+				if (d > -0.5) tbc.MarginBottom = d;
 
 				attrValue = reader.GetAttribute("content");
-				if (attrValue != null) tbc._f664f_ = attrValue;
+				if (attrValue != null) tbc.Content = attrValue;
 
 				attrValue = reader.GetAttribute("var");
-				if (attrValue != null) tbc._f6650_ = attrValue;
+				if (attrValue != null) tbc.Variable = attrValue;
 
 				attrValue = reader.GetAttribute("object-ids");
 				if (attrValue != null)
 				{
 					if(!string.IsNullOrEmpty(attrValue))
 					{
-						tbc._f6651_._f5e3d_ = attrValue;
+						tbc.TextData.DataField = attrValue;
 					}
 				}
 
@@ -1746,7 +1746,7 @@ namespace FTTable
 				{
 					if(!string.IsNullOrEmpty(attrValue))
 					{
-						tbc._f6651_._f5e06_ = attrValue;
+						tbc.TextData.DataSource = attrValue;
 					}
 				}
 
@@ -1754,7 +1754,7 @@ namespace FTTable
 				// this element's end tag.
 				attrValue = reader.ReadString();
 				if (attrValue != null)
-					tbc._f65b3_ = attrValue;
+					tbc.Text = attrValue;
 
 				while (true)
 				{
@@ -1765,14 +1765,14 @@ namespace FTTable
 			}
 		}
 
-		private int readSubTable(ref _c42a_ cell, int column, int row, double height, int colspan, int rowspan, XmlReader reader)
+		private int readSubTable(ref Cell cell, int column, int row, double height, int colspan, int rowspan, XmlReader reader)
 		{
 			// The subtable is added to the parent's children at this row and column before its
 			// content is read. The column widths are computed from its own column list, and its
 			// width comes from its own width attribute.
 			Table subTable = new Table(row, column, height);
-			subTable._f6156_ = rowspan;
-			subTable._f6157_ = colspan;
+			subTable.RowSpan = rowspan;
+			subTable.ColumnSpan = colspan;
 			_f6598_(subTable);
 			int retVal = subTable.readTable(reader);
 			if(retVal < 0) return retVal;
@@ -1803,7 +1803,7 @@ namespace FTTable
             return retVal;
 		}
 
-		private int readCellBorders(XmlReader reader, _c42a_._c42b_ cellProps)
+		private int readCellBorders(XmlReader reader, Cell.CellProperties cellProps)
 		{
 			int retVal = 0;
 			if (reader.IsEmptyElement) return retVal;	//no children nodes
@@ -1819,22 +1819,22 @@ namespace FTTable
 				{
 					if(reader.Name == "top")
 					{
-						retVal = readBorder(ref cellProps._f6672_, reader);
+						retVal = readBorder(ref cellProps.TopBorder, reader);
 						if (retVal != 0) return retVal;
 					}
 					else if(reader.Name == "left")
 					{
-						retVal = readBorder(ref cellProps._f6674_, reader);
+						retVal = readBorder(ref cellProps.LeftBorder, reader);
 						if (retVal != 0) return retVal;
 					}
 					else if(reader.Name == "bottom")
 					{
-						retVal = readBorder(ref cellProps._f6673_, reader);
+						retVal = readBorder(ref cellProps.BottomBorder, reader);
 						if (retVal != 0) return retVal;
 					}
 					else if(reader.Name == "right")
 					{
-						retVal = readBorder(ref cellProps._f6675_, reader);
+						retVal = readBorder(ref cellProps.RightBorder, reader);
 						if (retVal != 0) return retVal;
 					}
 				}
@@ -1842,16 +1842,16 @@ namespace FTTable
 			} //while(true)
 		}
 
-		private int readLinkCell(ref _c42a_ cell, int column, int row, double height, int colspan, int rowspan, XmlReader reader)
+		private int readLinkCell(ref Cell cell, int column, int row, double height, int colspan, int rowspan, XmlReader reader)
 		{
 			int retVal = 0;
 
 			string attrValue = reader.GetAttribute("type");
-			cell = new LinkCell(attrValue != null && attrValue.Trim() == "plug" ? _c426_.Type._f5e65_ : _c426_.Type.Cable);
+			cell = new LinkCell(attrValue != null && attrValue.Trim() == "plug" ? TerminalLink.Type.Bridge : TerminalLink.Type.Cable);
 			cell.Row = row;
 			cell.Column = column;
-			cell._f6156_ = rowspan;
-			cell._f6157_ = colspan;
+			cell.RowSpan = rowspan;
+			cell.ColumnSpan = colspan;
 			_f6598_(cell);
 			cell.Height = height;
 
@@ -1914,9 +1914,9 @@ namespace FTTable
 
 			string refs = reader.GetAttribute("link-refs");
 
-			_c427_ c = new _c427_(
-				type == "make" ? _c427_.Type.Make :
-				type == "break" ? _c427_.Type.Break : _c427_.Type.Changeover,
+			Contact c = new Contact(
+				type == "make" ? Contact.Type.Make :
+				type == "break" ? Contact.Type.Break : Contact.Type.Changeover,
 				pin1, pin2, pin3, link, refs);
 			_f6617_(c);
 
@@ -1932,7 +1932,7 @@ namespace FTTable
 			} //while(true)
 		}
 
-		private int readCell(int row, ref int column, double height, _c42a_.RowProperties rowProps, XmlReader reader)
+		private int readCell(int row, ref int column, double height, Cell.RowProperties rowProps, XmlReader reader)
 		{
 			//set default parameters
 			int colspan = 1, rowspan = 1;
@@ -1941,20 +1941,20 @@ namespace FTTable
 			if (attrValue != null)
 			{
 				// Spans below 1 or unparsable spans keep the default of 1.
-				int v = FTools.Tools._f2bde_(attrValue);
+				int v = FTools.Tools.String2Int(attrValue);
 				if (v > 0) colspan = v;
 			}
 
 			attrValue = reader.GetAttribute("rowspan");
 			if (attrValue != null)
 			{
-				int v = FTools.Tools._f2bde_(attrValue);
+				int v = FTools.Tools.String2Int(attrValue);
 				if (v > 0) rowspan = v;
 			}
 
 			//if no child nodes available, create empty table cell
-			_c42a_ cell = null;
-			_c42a_._c42b_ cellProps = new _c42a_._c42b_();
+			Cell cell = null;
+			Cell.CellProperties cellProps = new Cell.CellProperties();
 
 			if (!reader.IsEmptyElement)
 			{
@@ -1998,21 +1998,21 @@ namespace FTTable
 			{
 				//create empty table cell
 				cell = new TextBoxCell(row, column);
-				cell._f6156_ = rowspan;
-				cell._f6157_ = colspan;
+				cell.RowSpan = rowspan;
+				cell.ColumnSpan = colspan;
 				_f6598_(cell);
 				cell.Height = height;
 			}
 
 			//first set the per-cell options
-			if (cellProps._f6672_ != null) cell.Properties._f6672_ = cellProps._f6672_;
-			if (cellProps._f6674_ != null) cell.Properties._f6674_ = cellProps._f6674_;
-			if (cellProps._f6675_ != null) cell.Properties._f6675_ = cellProps._f6675_;
-			if (cellProps._f6673_ != null) cell.Properties._f6673_ = cellProps._f6673_;
+			if (cellProps.TopBorder != null) cell.Properties.TopBorder = cellProps.TopBorder;
+			if (cellProps.LeftBorder != null) cell.Properties.LeftBorder = cellProps.LeftBorder;
+			if (cellProps.RightBorder != null) cell.Properties.RightBorder = cellProps.RightBorder;
+			if (cellProps.BottomBorder != null) cell.Properties.BottomBorder = cellProps.BottomBorder;
 
 			//set the row options at the first element, only
 			if (column == 0)
-				cell._f6682_ = rowProps;
+				cell.RowSettings = rowProps;
 
 			++column;
 			return 0;
@@ -2022,18 +2022,18 @@ namespace FTTable
 		{
 			if (reader.IsEmptyElement) return -1;
 
-			_c42a_.RowProperties rowProps = null;
+			Cell.RowProperties rowProps = null;
 			Style style = null;
 
 			string attrValue = reader.GetAttribute("style");
 			if (attrValue != null)
 			{
 				attrValue = attrValue.Trim();
-				style = _f6612_(attrValue);
+				style = GetStyle(attrValue);
 				if (style != null)
 				{
-					rowProps = new _c42a_.RowProperties();
-					rowProps._f667b_ = style;
+					rowProps = new Cell.RowProperties();
+					rowProps.RowStyle = style;
 				}
 			}
 
@@ -2043,8 +2043,8 @@ namespace FTTable
 				attrValue = attrValue.Trim();
 				if (attrValue == "false")
 				{
-					if (rowProps == null) rowProps = new _c42a_.RowProperties();
-					rowProps._f667c_ = false;
+					if (rowProps == null) rowProps = new Cell.RowProperties();
+					rowProps.Visible = false;
 				}
 			}
 
@@ -2052,7 +2052,7 @@ namespace FTTable
 			attrValue = reader.GetAttribute("height");
 			if (attrValue != null)
 			{
-				double d = FTools.Tools._f53d0_(attrValue);
+				double d = FTools.Tools.String2Double(attrValue);
 				// Row heights of 0.001 or less fall back to the default of 20.
 				if (d > 0.001) height = d;
 			}
@@ -2060,8 +2060,8 @@ namespace FTTable
 			attrValue = reader.GetAttribute("template");
 			if (attrValue != null)
 			{
-				if (rowProps == null) rowProps = new _c42a_.RowProperties();
-				rowProps._f667a_ = attrValue;
+				if (rowProps == null) rowProps = new Cell.RowProperties();
+				rowProps.Label = attrValue;
 			}
 
 			int retVal = 0;
@@ -2118,16 +2118,16 @@ namespace FTTable
 		private int readLink(XmlReader reader)
 		{
 			int retVal = 0;
-			_c426_.Type type = _c426_.Type.Cable;
+			TerminalLink.Type type = TerminalLink.Type.Cable;
 
 			int level = 0;
 			string attrValue = reader.GetAttribute("type");
-			if (attrValue != null && attrValue.Trim() == "plug") type = _c426_.Type._f5e65_;
+			if (attrValue != null && attrValue.Trim() == "plug") type = TerminalLink.Type.Bridge;
 
 			attrValue = reader.GetAttribute("level");
 			if (attrValue != null && attrValue.Trim() != "")
 			{
-				level = FTools.Tools._f2bde_(attrValue);
+				level = FTools.Tools.String2Int(attrValue);
 				// A negative level becomes 1. An unparsable level keeps whatever the parser
 				// returns.
 				if (level < 0) level = 1;
@@ -2137,27 +2137,27 @@ namespace FTTable
 			attrValue = reader.GetAttribute("color");
 			if (attrValue != null && attrValue.Trim() != "")
 			{
-				c = FTools.Tools._f65d9_(attrValue);
+				c = FTools.Tools.String2Color(attrValue);
 			}
 
 			attrValue = reader.GetAttribute("positions");
 			if (attrValue != null)
 			{
-				string[] positions = attrValue.Split(FTools.Tools._f53ce_, StringSplitOptions.RemoveEmptyEntries);
+				string[] positions = attrValue.Split(FTools.Tools.STRING_DELIMITERS, StringSplitOptions.RemoveEmptyEntries);
 				List<int> porder = null;
 				foreach (string column in positions)
 				{
 					if (porder == null) porder = new List<int>(positions.Length);
-					porder.Add(FTools.Tools._f2bde_(column));
+					porder.Add(FTools.Tools.String2Int(column));
 				}
 				if (porder != null)
 				{
-					_c426_ link =
-						type == _c426_.Type.Cable ? new _c426_(c, porder) :
-						new _c426_(level, c, porder);
+					TerminalLink link =
+						type == TerminalLink.Type.Cable ? new TerminalLink(c, porder) :
+						new TerminalLink(level, c, porder);
 					// Links are always registered on the root table, even when they are read
 					// inside a subtable.
-					_f6611_()._f6614_(link);
+					GetLinkTable()._f6614_(link);
 				}
 			}
 
@@ -2217,57 +2217,57 @@ namespace FTTable
 				attrValue = reader.GetAttribute("height");
 				if (attrValue != null)
 				{
-					style.FontHeight = FTools.Tools._f53d0_(attrValue);
+					style.FontHeight = FTools.Tools.String2Double(attrValue);
 				}
 				attrValue = reader.GetAttribute("style");
 				if (attrValue != null)
 				{
-					style.FontStyle = FTools.Tools._f65d7_(attrValue);
+					style.FontStyle = FTools.Tools.String2FontStyle(attrValue);
 				}
 				attrValue = reader.GetAttribute("color");
 				if (attrValue != null)
 				{
-					style.FontColor = FTools.Tools._f65d9_(attrValue);
+					style.FontColor = FTools.Tools.String2Color(attrValue);
 				}
 				attrValue = reader.GetAttribute("margin-top");
 				if (attrValue != null)
 				{
-					style._f3559_ = FTools.Tools._f53d0_(attrValue);
+					style.MarginTop = FTools.Tools.String2Double(attrValue);
 				}
 				attrValue = reader.GetAttribute("margin-left");
 				if (attrValue != null)
 				{
-					style._f6677_ = FTools.Tools._f53d0_(attrValue);
+					style.MarginLeft = FTools.Tools.String2Double(attrValue);
 				}
 				attrValue = reader.GetAttribute("margin-right");
 				if (attrValue != null)
 				{
-					style._f3558_ = FTools.Tools._f53d0_(attrValue);
+					style.MarginRight = FTools.Tools.String2Double(attrValue);
 				}
 				attrValue = reader.GetAttribute("margin-bottom");
 				if (attrValue != null)
 				{
-					style._f355a_ = FTools.Tools._f53d0_(attrValue);
+					style.MarginBottom = FTools.Tools.String2Double(attrValue);
 				}
 				attrValue = reader.GetAttribute("line-space");
 				if (attrValue != null)
 				{
-					style._f667e_ = FTools.Tools._f53d0_(attrValue);
+					style.LineSpace = FTools.Tools.String2Double(attrValue);
 				}
 				attrValue = reader.GetAttribute("cell-space");
 				if (attrValue != null)
 				{
-					style._f667f_ = FTools.Tools._f53d0_(attrValue);
+					style.CellSpace = FTools.Tools.String2Double(attrValue);
 				}
 				attrValue = reader.GetAttribute("grid-color");
 				if (attrValue != null)
 				{
-					style.GridColor = FTools.Tools._f65d9_(attrValue);
+					style.GridColor = FTools.Tools.String2Color(attrValue);
 				}
 				attrValue = reader.GetAttribute("fill-color");
 				if (attrValue != null)
 				{
-					style.FillColor = FTools.Tools._f65d9_(attrValue);
+					style.FillColor = FTools.Tools.String2Color(attrValue);
 				}
 				
 				attrValue = reader.GetAttribute("halign");
@@ -2275,11 +2275,11 @@ namespace FTTable
 				{
 					attrValue = attrValue.Trim();
 					if (attrValue == "left")
-						style.Alignment |= FTools._c31b_._c424_.Alignment.Left;
+						style.Alignment |= FTools.Element.TextElement.Alignment.Left;
 					else if (attrValue == "center")
-						style.Alignment |= FTools._c31b_._c424_.Alignment.CenterH;
+						style.Alignment |= FTools.Element.TextElement.Alignment.CenterH;
 					else if (attrValue == "right")
-						style.Alignment |= FTools._c31b_._c424_.Alignment.Right;
+						style.Alignment |= FTools.Element.TextElement.Alignment.Right;
 				}
 
 				attrValue = reader.GetAttribute("valign");
@@ -2287,16 +2287,16 @@ namespace FTTable
 				{
 					attrValue = attrValue.Trim();
 					if (attrValue == "top")
-						style.Alignment |= FTools._c31b_._c424_.Alignment.Top;
+						style.Alignment |= FTools.Element.TextElement.Alignment.Top;
 					else if (attrValue == "center")
-						style.Alignment |= FTools._c31b_._c424_.Alignment.CenterV;
+						style.Alignment |= FTools.Element.TextElement.Alignment.CenterV;
 					else if (attrValue == "bottom")
-						style.Alignment |= FTools._c31b_._c424_.Alignment.Bottom;
+						style.Alignment |= FTools.Element.TextElement.Alignment.Bottom;
 				}
 
 				attrValue = reader.GetAttribute("auto-wrap");
 				if (attrValue != null && attrValue.ToLower() == "true")
-					style._f65b5_ = true;
+					style.WordWrap = true;
 			}
 
 			if (reader.IsEmptyElement) return 0;
@@ -2342,7 +2342,7 @@ namespace FTTable
 			if (attrValue != null)
 			{
 				attrValue = attrValue.Trim();
-				_f667b_ = _f6612_(attrValue);
+				CellStyle = GetStyle(attrValue);
 			}
 
 			attrValue = reader.GetAttribute("id");
@@ -2357,39 +2357,39 @@ namespace FTTable
 			attrValue = reader.GetAttribute("width");
 			if (attrValue != null)
 			{
-				double w = FTools.Tools._f53d0_(attrValue);
+				double w = FTools.Tools.String2Double(attrValue);
 				if(!double.IsNaN(w))
-					_f6589_ = w;
+					m_width = w;
 			}
 
 			attrValue = reader.GetAttribute("exp-scale-x");
 			if (attrValue != null)
 			{
-				double w = FTools.Tools._f53d0_(attrValue);
+				double w = FTools.Tools.String2Double(attrValue);
 				if (!double.IsNaN(w))
-					_f6604_ = w;
+					RelWidth = w;
 			}
 
 			attrValue = reader.GetAttribute("exp-scale-y");
 			if (attrValue != null)
 			{
-				double w = FTools.Tools._f53d0_(attrValue);
+				double w = FTools.Tools.String2Double(attrValue);
 				if (!double.IsNaN(w))
-					_f6605_ = w;
+					RelHeight = w;
 			}
 
 			attrValue = reader.GetAttribute("line-space");
 			if (attrValue != null)
 			{
-				double w = FTools.Tools._f53d0_(attrValue);
-				_f6606_ = w;
+				double w = FTools.Tools.String2Double(attrValue);
+				OffsetY = w;
 			}
 
 			attrValue = reader.GetAttribute("cell-space");
 			if (attrValue != null)
 			{
-				double w = FTools.Tools._f53d0_(attrValue);
-				_f6607_ = w;
+				double w = FTools.Tools.String2Double(attrValue);
+				OffsetX = w;
 			}
 
 			int depth = reader.Depth;
@@ -2450,14 +2450,14 @@ namespace FTTable
 					double rw;
 					if(sposTrim[0] == 'r' || sposTrim[0] == 'R')
 					{
-						rw = FTools.Tools._f53d0_(sposTrim.Substring(1));
+						rw = FTools.Tools.String2Double(sposTrim.Substring(1));
 						rw = (rw > 0.01 ? rw : 1);
 						relWidths[col] = -rw;	//relative widths by negative value, in idx...
 						relSumWidth += rw;
 					}
 					else
 					{
-						rw = FTools.Tools._f53d0_(sposTrim);
+						rw = FTools.Tools.String2Double(sposTrim);
 						if (rw > 0.1)
 						{
 							fixedWidth += rw;
@@ -2485,9 +2485,9 @@ namespace FTTable
 			if (relSumWidth > 0.001)
 			{
 				//clipping
-				if (_f6589_ < fixedWidth + 20) _f6589_ = fixedWidth + 20;
+				if (m_width < fixedWidth + 20) m_width = fixedWidth + 20;
 
-				double relArea = _f6589_ - fixedWidth;
+				double relArea = m_width - fixedWidth;
 				double relColWidth = relArea / relSumWidth;
 				for (col = 0; col < m_columns; ++col)
 				{
@@ -2498,7 +2498,7 @@ namespace FTTable
 			else
 			{
 				// With only fixed columns, the table width becomes their sum.
-				_f6589_ = fixedWidth;
+				m_width = fixedWidth;
 			}
 
 			//set in real world
@@ -2510,7 +2510,7 @@ namespace FTTable
 		}
 
 		/// <summary>
-		/// Reads a table file, used internally by _f6610_(Stream).
+		/// Reads a table file, used internally by ReadFrom(Stream).
 		/// </summary>
 		/// <param name="reader">Active XML reader object</param>
 		/// <returns>0 on OK</returns>
@@ -2558,7 +2558,7 @@ namespace FTTable
 		/// </summary>
 		/// <param name="stream">Data source</param>
 		/// <returns>A valid table object or null on error</returns>
-		public static Table _f6610_(Stream stream)
+		public static Table ReadFrom(Stream stream)
 		{
 			Table table = new Table();
 
@@ -2595,9 +2595,9 @@ namespace FTTable
 				writer.WriteStartElement(pos);
                   	// Black is the default border colour, so it is not written. The reader then
                   	// leaves it at the default.
-                  	if(border._f65f3_ != Color.Black)
+                  	if(border.LineColor != Color.Black)
                   	{
-                    	writer.WriteAttributeString("color", FTools.Tools._f65da_(border._f65f3_));
+                    	writer.WriteAttributeString("color", FTools.Tools.Color2String(border.LineColor));
                  	}
 				writer.WriteEndElement();
 			}
@@ -2613,70 +2613,70 @@ namespace FTTable
 				}
 				if(style.FontHeight > -0.5)
 				{
-					writer.WriteAttributeString("height", FTools.Tools._f65d6_(style.FontHeight));
+					writer.WriteAttributeString("height", FTools.Tools.Double2String(style.FontHeight));
 				}
 				if((uint) style.FontStyle != 0)
 				{
 					writer.WriteAttributeString("style",
-                                 FTools.Tools._f65d8_(style.FontStyle));
+                                 FTools.Tools.FontStyle2String(style.FontStyle));
 				}
 				if(style.FontColor != Color.Transparent)
 				{
                     writer.WriteAttributeString("color",
-                        FTools.Tools._f65da_(style.FontColor));
+                        FTools.Tools.Color2String(style.FontColor));
 				}
-				if(style._f3559_ > -0.5)
+				if(style.MarginTop > -0.5)
 				{
-					writer.WriteAttributeString("margin-top", FTools.Tools._f65d6_(style._f3559_));
+					writer.WriteAttributeString("margin-top", FTools.Tools.Double2String(style.MarginTop));
 				}
-				if(style._f6677_ > -0.5)
+				if(style.MarginLeft > -0.5)
 				{
-					writer.WriteAttributeString("margin-left", FTools.Tools._f65d6_(style._f6677_));
+					writer.WriteAttributeString("margin-left", FTools.Tools.Double2String(style.MarginLeft));
 				}
-				if(style._f3558_ > -0.5)
+				if(style.MarginRight > -0.5)
 				{
-					writer.WriteAttributeString("margin-right", FTools.Tools._f65d6_(style._f3558_));
+					writer.WriteAttributeString("margin-right", FTools.Tools.Double2String(style.MarginRight));
 				}
-				if(style._f355a_ > -0.5)
+				if(style.MarginBottom > -0.5)
 				{
-					writer.WriteAttributeString("margin-bottom", FTools.Tools._f65d6_(style._f355a_));
+					writer.WriteAttributeString("margin-bottom", FTools.Tools.Double2String(style.MarginBottom));
 				}
-				if(style._f667e_ > -0.5)
+				if(style.LineSpace > -0.5)
 				{
-					writer.WriteAttributeString("line-space", FTools.Tools._f65d6_(style._f667e_));
+					writer.WriteAttributeString("line-space", FTools.Tools.Double2String(style.LineSpace));
 				}
-				if(style._f667f_ > -0.5)
+				if(style.CellSpace > -0.5)
 				{
-					writer.WriteAttributeString("cell-space", FTools.Tools._f65d6_(style._f667f_));
+					writer.WriteAttributeString("cell-space", FTools.Tools.Double2String(style.CellSpace));
 				}
                 	if(style.GridColor != Color.Transparent)
 				{
                     writer.WriteAttributeString("grid-color",
-                        FTools.Tools._f65da_(style.GridColor));
+                        FTools.Tools.Color2String(style.GridColor));
 				}
                 	if(style.FillColor != Color.Transparent)
 				{
                     writer.WriteAttributeString("fill-color",
-                        FTools.Tools._f65da_(style.FillColor));
+                        FTools.Tools.Color2String(style.FillColor));
 				}
 				// Each alignment flag that is set writes its own attribute. If several horizontal
 				// or vertical flags are set, the same attribute name would be written more than
 				// once.
-				if ((style.Alignment & FTools._c31b_._c424_.Alignment.Left) != 0)
+				if ((style.Alignment & FTools.Element.TextElement.Alignment.Left) != 0)
 					writer.WriteAttributeString("halign", "left");
-				if ((style.Alignment & FTools._c31b_._c424_.Alignment.CenterH) != 0)
+				if ((style.Alignment & FTools.Element.TextElement.Alignment.CenterH) != 0)
 					writer.WriteAttributeString("halign", "center");
-				if ((style.Alignment & FTools._c31b_._c424_.Alignment.Right) != 0)
+				if ((style.Alignment & FTools.Element.TextElement.Alignment.Right) != 0)
 					writer.WriteAttributeString("halign", "right");
 				
-				if ((style.Alignment & FTools._c31b_._c424_.Alignment.Top) != 0)
+				if ((style.Alignment & FTools.Element.TextElement.Alignment.Top) != 0)
 					writer.WriteAttributeString("valign", "top");
-				if ((style.Alignment & FTools._c31b_._c424_.Alignment.CenterV) != 0)
+				if ((style.Alignment & FTools.Element.TextElement.Alignment.CenterV) != 0)
 					writer.WriteAttributeString("valign", "center");
-				if ((style.Alignment & FTools._c31b_._c424_.Alignment.Bottom) != 0)
+				if ((style.Alignment & FTools.Element.TextElement.Alignment.Bottom) != 0)
 					writer.WriteAttributeString("valign", "bottom");
 
-				if (style._f65b5_)
+				if (style.WordWrap)
 					writer.WriteAttributeString("auto-wrap", "true");
 
 			writer.WriteEndElement();
@@ -2694,10 +2694,10 @@ namespace FTTable
 			writer.WriteEndElement();
 		}
 
-		private void writeLink(XmlWriter writer, _c426_ link)
+		private void writeLink(XmlWriter writer, TerminalLink link)
 		{
 			writer.WriteStartElement("link");
-			if(link._f5e3e_ == _c426_.Type.Cable)
+			if(link.LinkType == TerminalLink.Type.Cable)
 			{
 				writer.WriteAttributeString("type", "cable");
 			}
@@ -2708,7 +2708,7 @@ namespace FTTable
 			}
 
 			string pos = null;
-			foreach (int p in link._f65f4_)
+			foreach (int p in link.Terminals)
 			{
 				if (pos == null) pos = "" + p;
 				else pos += (";" + p);
@@ -2721,23 +2721,23 @@ namespace FTTable
 		private void writeLinks(XmlWriter writer)
 		{
 			writer.WriteStartElement("links");
-			foreach (_c426_ link in m_links)
+			foreach (TerminalLink link in m_links)
 			{
 				writeLink(writer, link);
 			}
 			writer.WriteEndElement();
 		}
 
-		private void writeContact(XmlWriter writer, _c427_ contact)
+		private void writeContact(XmlWriter writer, Contact contact)
 		{
 			writer.WriteStartElement("contact");
 			writer.WriteAttributeString("type",
-				contact._f65f9_ == _c427_.Type.Break ? "break" : contact._f65f9_ == _c427_.Type.Make ? "make" : "changeover");
-			if (contact._f65fa_ != null) writer.WriteAttributeString("pin1", contact._f65fa_);
-			if (contact._f65fb_ != null) writer.WriteAttributeString("pin2", contact._f65fb_);
-			if (contact._f65fc_ != null) writer.WriteAttributeString("pin3", contact._f65fc_);
+				contact.ContactType == Contact.Type.Break ? "break" : contact.ContactType == Contact.Type.Make ? "make" : "changeover");
+			if (contact.Label1 != null) writer.WriteAttributeString("pin1", contact.Label1);
+			if (contact.Label2 != null) writer.WriteAttributeString("pin2", contact.Label2);
+			if (contact.Label3 != null) writer.WriteAttributeString("pin3", contact.Label3);
 			if (contact.Link != null) writer.WriteAttributeString("link", contact.Link);
-			if (contact._f65fd_ != null) writer.WriteAttributeString("link-refs", contact._f65fd_);
+			if (contact.LinkReferences != null) writer.WriteAttributeString("link-refs", contact.LinkReferences);
 
 			writer.WriteEndElement();
 		}
@@ -2745,7 +2745,7 @@ namespace FTTable
 		private void writeContacts(XmlWriter writer)
 		{
 			writer.WriteStartElement("contacts");
-			foreach (_c427_ contact in m_contacts)
+			foreach (Contact contact in m_contacts)
 			{
 				writeContact(writer, contact);
 			}
@@ -2756,7 +2756,7 @@ namespace FTTable
 		{
 			// Only the root writes the enclosing "fluidtools" element, the styles section and the
 			// "tables" section. Nested tables write only their table element inside the cell.
-			bool isroot = _f6683_ == null;
+			bool isroot = ParentTable == null;
 
 			//if root table, create enclosing element
 			if(isroot)
@@ -2772,9 +2772,9 @@ namespace FTTable
 			{
 				writer.WriteAttributeString("type", "full-contact-image");
 			}
-			if(_f65a5_ != null && _f65a5_.Name != null)
+			if(LocalStyle != null && LocalStyle.Name != null)
 			{
-				writer.WriteAttributeString("style", _f65a5_.Name);
+				writer.WriteAttributeString("style", LocalStyle.Name);
 			}
 			if(id != null)
 			{
@@ -2786,7 +2786,7 @@ namespace FTTable
 			}
 			if(width > 0)
 			{
-				writer.WriteAttributeString("width", FTools.Tools._f65d6_(width));
+				writer.WriteAttributeString("width", FTools.Tools.Double2String(width));
 			}
 
 			if (m_links != null)
@@ -2799,14 +2799,14 @@ namespace FTTable
 				writeContacts(writer);
 			}
 
-			if (Properties._f6672_ != null || Properties._f6674_ != null || Properties._f6675_ != null || Properties._f6673_ != null ||
+			if (Properties.TopBorder != null || Properties.LeftBorder != null || Properties.RightBorder != null || Properties.BottomBorder != null ||
 				m_insideVertical != null || m_insideHorizontal != null)
 			{
 				writer.WriteStartElement("borders");
-					writeBorder(writer, Properties._f6672_, "top");
-					writeBorder(writer, Properties._f6674_, "left");
-					writeBorder(writer, Properties._f6673_, "bottom");
-					writeBorder(writer, Properties._f6675_, "right");
+					writeBorder(writer, Properties.TopBorder, "top");
+					writeBorder(writer, Properties.LeftBorder, "left");
+					writeBorder(writer, Properties.BottomBorder, "bottom");
+					writeBorder(writer, Properties.RightBorder, "right");
 					writeBorder(writer, m_insideVertical, "inside-vertical");
 					writeBorder(writer, m_insideHorizontal, "inside-horizontal");
 				writer.WriteEndElement();
@@ -2816,7 +2816,7 @@ namespace FTTable
 			for (int column = 0; column < Columns; ++column)
 			{
 				writer.WriteStartElement("column");
-					writer.WriteAttributeString("width", FTools.Tools._f65d6_(_f6622_(column)));
+					writer.WriteAttributeString("width", FTools.Tools.Double2String(GetColumnWidth(column)));
 				writer.WriteEndElement();
 			}
 
@@ -2826,32 +2826,32 @@ namespace FTTable
 			for (int row = 0; row < Rows; ++row)
 			{
 				string template = _f6619_(row);
-				Style style = _f661b_(row);
-				_c42a_.RowProperties rowProps = _f661d_(row);
+				Style style = GetRowStyle(row);
+				Cell.RowProperties rowProps = GetRowProperties(row);
 
 				writer.WriteStartElement("row");
 					if(style != null)
 					{
 						writer.WriteAttributeString("style", style.Name);
 					}
-					writer.WriteAttributeString("height", FTools.Tools._f65d6_(_f6621_(row)));
+					writer.WriteAttributeString("height", FTools.Tools.Double2String(GetRowHeight(row)));
 					if (template != null)
 					{
 						writer.WriteAttributeString("template", template);
 					}
-					if (rowProps != null && !rowProps._f667c_)
+					if (rowProps != null && !rowProps.Visible)
 						writer.WriteAttributeString("visible", "false");
 
 					for (int column = 0; column < Columns; ++column)
 					{
 						writer.WriteStartElement("cell");
-							_c42a_ cell = _f6620_(row, column);
+							Cell cell = GetCell(row, column);
 							// Spans of 1 are omitted because 1 is the reader's default. Covered
 							// cells write a span of 0, and the reader turns a 0 back into 1.
-							if (cell._f6157_ != 1)
-								writer.WriteAttributeString("colspan", cell._f6157_.ToString());
-							if (cell._f6156_ != 1)
-								writer.WriteAttributeString("rowspan", cell._f6156_.ToString());
+							if (cell.ColumnSpan != 1)
+								writer.WriteAttributeString("colspan", cell.ColumnSpan.ToString());
+							if (cell.RowSpan != 1)
+								writer.WriteAttributeString("rowspan", cell.RowSpan.ToString());
 							
 							if (cell is Table)
 							{
@@ -2862,14 +2862,14 @@ namespace FTTable
 								TextBoxCell tb = (TextBoxCell) cell;
 
 								//output border, if it exists
-								_c42a_._c42b_ cprops = tb.Properties;
-								if (cprops._f6672_ != null || cprops._f6674_ != null || cprops._f6675_ != null || cprops._f6673_ != null)
+								Cell.CellProperties cprops = tb.Properties;
+								if (cprops.TopBorder != null || cprops.LeftBorder != null || cprops.RightBorder != null || cprops.BottomBorder != null)
 								{
 									writer.WriteStartElement("borders");
-										writeBorder(writer, cprops._f6672_, "top");
-										writeBorder(writer, cprops._f6674_, "left");
-										writeBorder(writer, cprops._f6673_, "bottom");
-										writeBorder(writer, cprops._f6675_, "right");
+										writeBorder(writer, cprops.TopBorder, "top");
+										writeBorder(writer, cprops.LeftBorder, "left");
+										writeBorder(writer, cprops.BottomBorder, "bottom");
+										writeBorder(writer, cprops.RightBorder, "right");
 									writer.WriteEndElement();
 								}
 
@@ -2881,77 +2881,77 @@ namespace FTTable
 								}
 								if(tb.FontHeight > -0.5)
 								{
-									writer.WriteAttributeString("height", FTools.Tools._f65d6_(tb.FontHeight));
+									writer.WriteAttributeString("height", FTools.Tools.Double2String(tb.FontHeight));
 								}
 								if((uint) tb.FontStyle != 0)
 								{
 									writer.WriteAttributeString("style",
-                                                 FTools.Tools._f65d8_(tb.FontStyle));
+                                                 FTools.Tools.FontStyle2String(tb.FontStyle));
 								}
 							if(tb.FontColor != Color.Transparent)
 							{
                                     writer.WriteAttributeString("color",
-                                        FTools.Tools._f65da_(tb.FontColor));
+                                        FTools.Tools.Color2String(tb.FontColor));
 							}
 							if(tb.FillColor != Color.Transparent)
 							{
                                     writer.WriteAttributeString("fill-color",
-                                        FTools.Tools._f65da_(tb.FillColor));
+                                        FTools.Tools.Color2String(tb.FillColor));
 							}
-								if(tb._f664f_ != null && tb._f664f_ != "")
+								if(tb.Content != null && tb.Content != "")
 								{
-									writer.WriteAttributeString("content", tb._f664f_);
+									writer.WriteAttributeString("content", tb.Content);
 								}
-								if(tb._f6650_ != null && tb._f6650_ != "")
+								if(tb.Variable != null && tb.Variable != "")
 								{
-									writer.WriteAttributeString("var", tb._f6650_);
+									writer.WriteAttributeString("var", tb.Variable);
 								}
-							FTools._c31b_._c424_.Alignment ta = tb.Alignment;
-							if ((ta & FTools._c31b_._c424_.Alignment.Left) != 0)
+							FTools.Element.TextElement.Alignment ta = tb.Alignment;
+							if ((ta & FTools.Element.TextElement.Alignment.Left) != 0)
 								writer.WriteAttributeString("halign", "left");
-							else if ((ta & FTools._c31b_._c424_.Alignment.CenterH) != 0)
+							else if ((ta & FTools.Element.TextElement.Alignment.CenterH) != 0)
 								writer.WriteAttributeString("halign", "center");
-							else if ((ta & FTools._c31b_._c424_.Alignment.Right) != 0)
+							else if ((ta & FTools.Element.TextElement.Alignment.Right) != 0)
 								writer.WriteAttributeString("halign", "right");
 
-							if ((ta & FTools._c31b_._c424_.Alignment.Top) != 0)
+							if ((ta & FTools.Element.TextElement.Alignment.Top) != 0)
 								writer.WriteAttributeString("valign", "top");
-							else if ((ta & FTools._c31b_._c424_.Alignment.CenterV) != 0)
+							else if ((ta & FTools.Element.TextElement.Alignment.CenterV) != 0)
 								writer.WriteAttributeString("valign", "center");
-							else if ((ta & FTools._c31b_._c424_.Alignment.Bottom) != 0)
+							else if ((ta & FTools.Element.TextElement.Alignment.Bottom) != 0)
 								writer.WriteAttributeString("valign", "bottom");
 
-							if (tb._f65b5_)
+							if (tb.WordWrap)
 								writer.WriteAttributeString("auto-wrap", "true");
-							if (tb._f65b6_)
+							if (tb.ClipText)
 								writer.WriteAttributeString("auto-size", "true");
-							if (tb._f6155_)
+							if (tb.IsLink)
 								writer.WriteAttributeString("is-link", "true");
 
-							if(tb._f3559_ > -0.5)
+							if(tb.MarginTop > -0.5)
 							{
-								writer.WriteAttributeString("margin-top", FTools.Tools._f65d6_(tb._f3559_));
+								writer.WriteAttributeString("margin-top", FTools.Tools.Double2String(tb.MarginTop));
 							}
-							if(tb._f6677_ > -0.5)
+							if(tb.MarginLeft > -0.5)
 							{
-								writer.WriteAttributeString("margin-left", FTools.Tools._f65d6_(tb._f6677_));
+								writer.WriteAttributeString("margin-left", FTools.Tools.Double2String(tb.MarginLeft));
 							}
-							if(tb._f3558_ > -0.5)
+							if(tb.MarginRight > -0.5)
 							{
-								writer.WriteAttributeString("margin-right", FTools.Tools._f65d6_(tb._f3558_));
+								writer.WriteAttributeString("margin-right", FTools.Tools.Double2String(tb.MarginRight));
 							}
-							if(tb._f355a_ > -0.5)
+							if(tb.MarginBottom > -0.5)
 							{
-								writer.WriteAttributeString("margin-bottom", FTools.Tools._f65d6_(tb._f355a_));
+								writer.WriteAttributeString("margin-bottom", FTools.Tools.Double2String(tb.MarginBottom));
 							}
-							if (tb._f65b7_ != null)
+							if (tb.LinkTarget != null)
 							{
 								// The background image is written as "bg-image", while
 								// readTextCell reads "background-image", so it is not read back
 								// from this output.
-								writer.WriteAttributeString("bg-image", tb._f65b7_);
+								writer.WriteAttributeString("bg-image", tb.LinkTarget);
 							}
-								writer.WriteValue(tb._f65b3_);
+								writer.WriteValue(tb.Text);
 
 							writer.WriteEndElement();
 							}
@@ -2959,24 +2959,24 @@ namespace FTTable
 							{
 								writer.WriteStartElement("link-cell");
 								writer.WriteAttributeString("type",
-									((LinkCell) cell).Type == _c426_.Type.Cable ? "cable" : "plug");
+									((LinkCell) cell).Type == TerminalLink.Type.Cable ? "cable" : "plug");
 								writer.WriteEndElement();
 							}
-							else if (cell is _c429_)
+							else if (cell is ConnectorDescriptionCell)
 							{
-								_c427_ specs = ((_c429_) cell)._f665c_;
+								Contact specs = ((ConnectorDescriptionCell) cell).Contact;
 								writer.WriteStartElement("contact");
 									// The contact type is written as the lower-cased enum name.
-									writer.WriteAttributeString("type", specs._f65f9_.ToString().ToLower());
-									if (specs._f65fa_ != null && specs._f65fa_ != "")
-										writer.WriteAttributeString("pin1", specs._f65fa_);
-									if (specs._f65fb_ != null && specs._f65fb_ != "")
-										writer.WriteAttributeString("pin2", specs._f65fb_);
-									if (specs._f65fc_ != null && specs._f65fc_ != "")
-										writer.WriteAttributeString("pin3", specs._f65fc_);
+									writer.WriteAttributeString("type", specs.ContactType.ToString().ToLower());
+									if (specs.Label1 != null && specs.Label1 != "")
+										writer.WriteAttributeString("pin1", specs.Label1);
+									if (specs.Label2 != null && specs.Label2 != "")
+										writer.WriteAttributeString("pin2", specs.Label2);
+									if (specs.Label3 != null && specs.Label3 != "")
+										writer.WriteAttributeString("pin3", specs.Label3);
 
-									if (specs._f65fd_ != null && specs._f65fd_ != "")
-										writer.WriteAttributeString("link-refs", specs._f65fd_);
+									if (specs.LinkReferences != null && specs.LinkReferences != "")
+										writer.WriteAttributeString("link-refs", specs.LinkReferences);
 								writer.WriteEndElement();
 							}
 						writer.WriteEndElement();
@@ -3026,8 +3026,8 @@ namespace FTTable
 		{
 			writer.WriteStartElement("symbol");
 			writer.WriteAttributeString("ident", symbolIdent);
-			writer.WriteAttributeString("width", FTools.Tools._f65d6_(width));
-			writer.WriteAttributeString("height", FTools.Tools._f65d6_(height));
+			writer.WriteAttributeString("width", FTools.Tools.Double2String(width));
+			writer.WriteAttributeString("height", FTools.Tools.Double2String(height));
 		}
 
 		private static void writeSymbolEnd(XmlWriter writer)
@@ -3040,47 +3040,47 @@ namespace FTTable
 		/// the offset on the way down. Text primitives are skipped here; they are exported
 		/// separately as text boxes.
 		/// </summary>
-		private static void writeLayerPrimitives(XmlWriter writer, FTools._c31b_ obj,
+		private static void writeLayerPrimitives(XmlWriter writer, FTools.Element obj,
 			double offsetX, double offsetY, ref int layer, ref int nextLayer, ref int layerMax)
 		{
 			offsetX += obj.X;
 			offsetY += obj.Y;
 
-			foreach (FTools._c31b_ sub in obj._f658c_)
+			foreach (FTools.Element sub in obj._f658c_)
 				writeLayerPrimitives(writer, sub, offsetX, offsetY, ref layer, ref nextLayer, ref layerMax);
 
-			foreach (FTools._c31b_._c41f_ primitive in obj._f658d_)
+			foreach (FTools.Element._c41f_ primitive in obj._f658d_)
 			{
-				if(!(primitive is FTools._c31b_._c424_))
+				if(!(primitive is FTools.Element.TextElement))
                 {
-					if (layer == primitive._f3dad_)
+					if (layer == primitive.Margin)
 					{
 						primitive._f6591_(writer, offsetX, offsetY);
 					}
 					else
 					{
-						if (primitive._f3dad_ > layerMax) layerMax = primitive._f3dad_;
-						if (primitive._f3dad_ > layer && primitive._f3dad_ < nextLayer) nextLayer = primitive._f3dad_;
+						if (primitive.Margin > layerMax) layerMax = primitive.Margin;
+						if (primitive.Margin > layer && primitive.Margin < nextLayer) nextLayer = primitive.Margin;
 					}
 				}
 			}
 		}
 
-		private static void writeTextSymbols(XmlWriter writer, FTools._c31b_ obj, ref int symbolNo,
+		private static void writeTextSymbols(XmlWriter writer, FTools.Element obj, ref int symbolNo,
 			bool outputEmptyText = false)
 		{
-			foreach (FTools._c31b_ sub in obj._f658c_)
+			foreach (FTools.Element sub in obj._f658c_)
 				writeTextSymbols(writer, sub, ref symbolNo, outputEmptyText);
 
-			foreach (FTools._c31b_._c41f_ primitive in obj._f658d_)
+			foreach (FTools.Element._c41f_ primitive in obj._f658d_)
 			{
-				if (primitive is FTools._c31b_._c424_)
+				if (primitive is FTools.Element.TextElement)
 				{
-					FTools._c31b_._c424_ textitem = (FTools._c31b_._c424_) primitive;
+					FTools.Element.TextElement textitem = (FTools.Element.TextElement) primitive;
 					// Text items that are null or whitespace-only are skipped unless
 					// outputEmptyText is set. writeTextBoxes applies the same rule so that the
 					// symbol numbering stays aligned.
-					if (!outputEmptyText && (textitem._f65b3_ == null || textitem._f65b3_.Trim() == "")) continue;
+					if (!outputEmptyText && (textitem.Text == null || textitem.Text.Trim() == "")) continue;
 
 					writeSymbolStart(writer, obj.Width, obj.Height, "sym" + (symbolNo++));
 					{
@@ -3093,58 +3093,58 @@ namespace FTTable
 			}
 		}
 
-		private static void writeTextBoxes(XmlWriter writer, FTools._c31b_ obj,
+		private static void writeTextBoxes(XmlWriter writer, FTools.Element obj,
 			double offsetX, double offsetY, ref int objectNo, ref int symbolNo, bool outputEmptyText = false)
 		{
 			offsetX += obj.X;
 			offsetY += obj.Y;
 
-			foreach (FTools._c31b_ sub in obj._f658c_)
+			foreach (FTools.Element sub in obj._f658c_)
 				writeTextBoxes(writer, sub, offsetX, offsetY, ref objectNo, ref symbolNo, outputEmptyText);
 
-			foreach (FTools._c31b_._c41f_ primitive in obj._f658d_)
+			foreach (FTools.Element._c41f_ primitive in obj._f658d_)
 			{
-				if (primitive is FTools._c31b_._c424_)
+				if (primitive is FTools.Element.TextElement)
 				{
-					FTools._c31b_._c424_ textitem = (FTools._c31b_._c424_) primitive;
-					if (!outputEmptyText && (textitem._f65b3_ == null || textitem._f65b3_.Trim() == "")) continue;
+					FTools.Element.TextElement textitem = (FTools.Element.TextElement) primitive;
+					if (!outputEmptyText && (textitem.Text == null || textitem.Text.Trim() == "")) continue;
 
 					writer.WriteStartElement("text-box");
 					// Text box identifiers continue the object numbering, and "symbol-ref" uses
 					// the same counter sequence as writeTextSymbols.
 					writer.WriteAttributeString("ident", "O" + (objectNo++));
-					writer.WriteAttributeString("x1", FTools.Tools._f65d6_(offsetX + textitem.X));
-					writer.WriteAttributeString("y1", FTools.Tools._f65d6_(offsetY + textitem.Y));
-					writer.WriteAttributeString("width", FTools.Tools._f65d6_(textitem.Width));
-					writer.WriteAttributeString("height", FTools.Tools._f65d6_(textitem.Height));
+					writer.WriteAttributeString("x1", FTools.Tools.Double2String(offsetX + textitem.X));
+					writer.WriteAttributeString("y1", FTools.Tools.Double2String(offsetY + textitem.Y));
+					writer.WriteAttributeString("width", FTools.Tools.Double2String(textitem.Width));
+					writer.WriteAttributeString("height", FTools.Tools.Double2String(textitem.Height));
 					writer.WriteAttributeString("symbol-ref", "sym" + (symbolNo++));
-					writer.WriteAttributeString("auto-size", textitem._f65b6_ ? "true" : "false");
-					writer.WriteAttributeString("is-link", textitem._f6155_ ? "true" : "false");
-					if (textitem._f65b5_)
+					writer.WriteAttributeString("auto-size", textitem.ClipText ? "true" : "false");
+					writer.WriteAttributeString("is-link", textitem.IsLink ? "true" : "false");
+					if (textitem.WordWrap)
 						writer.WriteAttributeString("auto-wrap", "true");
-					if (textitem._f65b7_ != null)
-						writer.WriteAttributeString("bg-image", textitem._f65b7_);
+					if (textitem.LinkTarget != null)
+						writer.WriteAttributeString("bg-image", textitem.LinkTarget);
 					writer.WriteAttributeString("parts-list", "false");
-					if (textitem._f65b0_ != null && textitem._f65b0_ != "")
-						writer.WriteAttributeString("link-refs", textitem._f65b0_);
+					if (textitem.Format != null && textitem.Format != "")
+						writer.WriteAttributeString("link-refs", textitem.Format);
 
 					// Object ids and content info go into a user-data block only when at least one
 					// of them is non-empty.
-					if (!string.IsNullOrEmpty(textitem._f5e3d_) || !string.IsNullOrEmpty(textitem._f5e06_))
+					if (!string.IsNullOrEmpty(textitem.DataField) || !string.IsNullOrEmpty(textitem.DataSource))
 					{
 						writer.WriteStartElement("user-data");
-						if (!string.IsNullOrEmpty(textitem._f5e3d_))
+						if (!string.IsNullOrEmpty(textitem.DataField))
 						{
 							writer.WriteStartElement("attribute");
 							writer.WriteAttributeString("name", "link-refs");
-							writer.WriteAttributeString("value", textitem._f5e3d_);
+							writer.WriteAttributeString("value", textitem.DataField);
 							writer.WriteEndElement();
 						}
-						if (!string.IsNullOrEmpty(textitem._f5e06_))
+						if (!string.IsNullOrEmpty(textitem.DataSource))
 						{
 							writer.WriteStartElement("attribute");
 							writer.WriteAttributeString("name", "content-info");
-							writer.WriteAttributeString("value", textitem._f5e06_);
+							writer.WriteAttributeString("value", textitem.DataSource);
 							writer.WriteEndElement();
 						}
 						writer.WriteEndElement();
@@ -3158,14 +3158,14 @@ namespace FTTable
 		/// Output a table as XML file.
 		/// </summary>
 		/// <returns>0 on success, -1 on error.</returns>
-		public int _f66af_(Stream stream, bool outputEmptyText = false)
+		public int WriteTo(Stream stream, bool outputEmptyText = false)
 		{
 			int ret = 0;
 			XmlWriter writer = null;
 			try
 			{
-				_f65a2_();
-				_f65d5_();
+				UnselectAll();
+				UpdateRenderings();
 
 				XmlWriterSettings settings = new XmlWriterSettings();
 				settings.Indent = true;
@@ -3226,16 +3226,16 @@ namespace FTTable
 				writer.WriteAttributeString("ident", "O1");
 				writer.WriteAttributeString("x1", "0");
 				writer.WriteAttributeString("y1", "0");
-				writer.WriteAttributeString("width", FTools.Tools._f65d6_(Width));
-				writer.WriteAttributeString("height", FTools.Tools._f65d6_(Height));
+				writer.WriteAttributeString("width", FTools.Tools.Double2String(Width));
+				writer.WriteAttributeString("height", FTools.Tools.Double2String(Height));
 
 				//first draw table graphics
 				writer.WriteStartElement("component");
 				writer.WriteAttributeString("ident", "O2");
 				writer.WriteAttributeString("x1", "0");
 				writer.WriteAttributeString("y1", "0");
-				writer.WriteAttributeString("width", FTools.Tools._f65d6_(Width));
-				writer.WriteAttributeString("height", FTools.Tools._f65d6_(Height));
+				writer.WriteAttributeString("width", FTools.Tools.Double2String(Width));
+				writer.WriteAttributeString("height", FTools.Tools.Double2String(Height));
 				writer.WriteAttributeString("symbol-ref", "sym0");
 				writer.WriteEndElement();
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
-using ValdeVan.FluidTools.HtmlTable;
 
 namespace FTTable
 {
@@ -50,7 +49,7 @@ namespace FTTable
         try
         {
           bool dirty;
-          Table myTable = Table.Load(InputTable);  // SILENT, without message-box
+          Table myTable = Table.ReadFrom(InputTable);  // SILENT, without message-box
           if (myTable == null)
             return tblResult;
 
@@ -70,12 +69,12 @@ namespace FTTable
 
           if (Math.Abs(myTable.OffsetX) > 1e-6)
           {
-            myTable.MoveX(myTable.OffsetX);
+            myTable.SetAdditionHorSpaceFactor(myTable.OffsetX);
             dirty = true;
           }
           if (Math.Abs(myTable.OffsetY) > 1e-6)
           {
-            myTable.MoveY(myTable.OffsetY);
+            myTable.SetAdditionVerSpaceFactor(myTable.OffsetY);
             dirty = true;
           }
 
@@ -85,7 +84,7 @@ namespace FTTable
           tblResult = new MemoryStream(100000);
           if (tblResult != null)
           {
-            myTable.Save(tblResult, false);
+            myTable.WriteTo(tblResult, false);
             // Rewound so the caller reads from the start.
             tblResult.Position = 0;
           }

@@ -6,7 +6,7 @@ using System.Drawing.Drawing2D;
 
 using FTools;
 
-using TextItem = FTools.Painter.TextItem;
+using TextItem = FTools.Element.TextElement;
 
 #endregion
 
@@ -45,6 +45,11 @@ namespace FTTable
 		public string DataSource { get { return m_textItem.DataSource; } set { m_textItem.DataSource = value; } }
 
 		public string Tag, ToolTip;
+		/// <summary>
+		/// The "content" and "var" attributes of the table file's text element, kept for writing
+		/// the table back.
+		/// </summary>
+		public string Content, Variable;
 
 		public TextBoxCell(int row, int column)
 		{
@@ -59,7 +64,20 @@ namespace FTTable
 			m_textItem = new TextItem(0, 0, 0, 0, "", null, -1, FontStyle.Regular, TextItem.Alignment.None, false, Color.Black, Color.Transparent, 1, false, false, null, "", null, null);
 		}
 
-		public override void Draw()
+		/// <summary>
+		/// True when drawing the cell shows anything: text, a background image, a fill, own
+		/// borders or a selection mark.
+		/// </summary>
+		public bool HasContent()
+		{
+			if (!string.IsNullOrEmpty(Text) || LinkTarget != null || Selected || RubberMarked)
+				return true;
+			if (FillColor != Color.Transparent || CellStyle.FillColor != Color.Transparent)
+				return true;
+			return Properties.TopBorder != null || Properties.LeftBorder != null || Properties.RightBorder != null || Properties.BottomBorder != null;
+		}
+
+		public override void UpdateRenderings()
 		{
 			PrepareDraw();
 			
@@ -92,15 +110,18 @@ namespace FTTable
 				FontStyle fontStyle = m_textItem.FontStyle != FontStyle.Regular ? m_textItem.FontStyle : style.FontStyle;
 				TextItem.Alignment alignment = m_textItem.TextAlignment != 0 ? m_textItem.TextAlignment : style.Alignment;
 				Color fontColor = m_textItem.FontColor != Color.Black ? m_textItem.FontColor : style.FontColor;
+				// Transparent is the style's "unset" marker: with no colour set anywhere the text is
+				// black, as in ConnectorDescriptionCell, not invisible.
+				if (fontColor == Color.Transparent) fontColor = Color.Black;
 				bool wordWrap = m_textItem.WordWrap ? m_textItem.WordWrap : style.WordWrap;
 				
 				DrawText(m_textItem.X, m_textItem.Y, m_textItem.Width, m_textItem.Height, m_textItem.Text, fontName, fontHeight, fontStyle, alignment, wordWrap, fontColor, fillColor, m_textItem.Margin, m_textItem.ClipText, m_textItem.IsLink, m_textItem.LinkTarget, m_textItem.Format, m_textItem.DataField, m_textItem.DataSource);
 			}
 
-			// While a rubber band is active, a cell is shaded when exactly one of Marked and
+			// While a rubber band is active, a cell is shaded when exactly one of Selected and
 			// RubberMarked is set, so dragging over an already marked cell unmarks it visually.
 			// Otherwise either flag shades it.
-			if ((Painter.RubberBandActive && !Marked && RubberMarked) || (!Painter.RubberBandActive && (Marked || RubberMarked)) || (Painter.RubberBandActive && Marked && !RubberMarked))
+			if ((Element.RubberBandActive && !Selected && RubberMarked) || (!Element.RubberBandActive && (Selected || RubberMarked)) || (Element.RubberBandActive && Selected && !RubberMarked))
 			{
 				// Half-transparent grey, so the text underneath stays readable.
 				Color markColor = Color.FromArgb(128, 128, 128, 128);

@@ -4,14 +4,14 @@ using System.Drawing;
 
 namespace FTTable
 {
-    public class CableLine // cable line
+    public class TerminalLink // cable line or bridge (plug) between terminals
     {
-      public enum Type {  Line, Cable  };
+      public enum Type {  Bridge, Cable  };
 
       /// <summary>
-      /// Cable form: level is always 0 and Positions holds levels.
+      /// Cable form: level is always 0 and Terminals holds levels.
       /// </summary>
-      public CableLine(Color color, List<int> positions)
+      public TerminalLink(Color color, List<int> positions)
       {
         m_type = Type.Cable;
         m_level = 0;
@@ -21,20 +21,20 @@ namespace FTTable
       }
 
       /// <summary>
-      /// Line form: Positions holds the positions on the given level.
+      /// Bridge form: Terminals holds the positions on the given level.
       /// </summary>
-      public CableLine(int level, Color color, List<int> positions)
+      public TerminalLink(int level, Color color, List<int> positions)
       {
-        m_type = Type.Line;
+        m_type = Type.Bridge;
         m_level = level;
         m_color = color;
         m_positions = positions;
       }
 
-      public Type LineType { get { return m_type; } }
-      public int Level { get { return m_level; } }  // position level for "type" Line
-      public Color LineColor { get { return m_color; } }  // Color
-      public List<int> Positions { get { return m_positions; } }  // position or levels
+      public Type LinkType { get { return m_type; } }
+      public int Level { get { return m_level; } }  // position level for "type" Bridge
+      public Color Color { get { return m_color; } }  // Color
+      public List<int> Terminals { get { return m_positions; } }  // position or levels
 
       private Type m_type;
       private int m_level;

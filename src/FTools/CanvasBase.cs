@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using GraphicObject = FTools.Element;
 
 namespace FTools
 {
@@ -157,6 +158,10 @@ namespace FTools
             mustRefresh = refresh;
         }
 
+      // A press that starts no drag of an object starts a rubber band there.
+      if (!GraphicObject.DragExists())
+        GraphicObject.StartRubberBand(args.X, args.Y);
+
       if (mustRefresh != 0)
         Invalidate();
     }
@@ -179,6 +184,12 @@ namespace FTools
 
       // Reset after all objects have handled the release, since each reads the same drag origin.
       GraphicObject.ResetDragState();
+      // The objects have taken their rubber-band marks over; the band ends with the release.
+      if (GraphicObject.CurrentMode == GraphicObject.Mode.RubberBanding)
+      {
+        GraphicObject.CurrentMode = GraphicObject.Mode.Default;
+        mustRefresh = 1;
+      }
 
       if (mustRefresh != 0)
       {

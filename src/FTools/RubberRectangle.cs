@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using FTools;
+using GraphicObject = FTools.Element;
 
 namespace FTools
 {
@@ -54,11 +55,11 @@ namespace FTools
          (GraphicObject.ControlPressed && !Selected && RubberMarked) ||
          (GraphicObject.ControlPressed && Selected && !RubberMarked))
       {
-        AddRectangleRendering(xOffset, yOffset, Width, Height, System.Drawing.Drawing2D.DashStyle.Solid, Color.Black, Color.Gray, 1); // Solid black, semi-transpraent interior
+        DrawRectangle(xOffset, yOffset, Width, Height, System.Drawing.Drawing2D.DashStyle.Solid, Color.Black, Color.Gray, 1); // Solid black, semi-transpraent interior
       }
       else
       {
-        AddRectangleRendering(xOffset, yOffset, Width, Height, System.Drawing.Drawing2D.DashStyle.Solid, Color.Black, Color.Transparent, 1); // solid black, transparent interior
+        DrawRectangle(xOffset, yOffset, Width, Height, System.Drawing.Drawing2D.DashStyle.Solid, Color.Black, Color.Transparent, 1); // solid black, transparent interior
       }
     }
 

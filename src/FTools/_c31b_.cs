@@ -9,16 +9,16 @@ using System.Xml;
 
 namespace FTools
 {
-	public class _c31b_
+	public class Element
 	{
 		public enum Mode 
 		{
-			Default, _e218_, _e219_, _e21a_
+			Default, RubberBanding, _e219_, _e21a_
 		}
 
 		public class _c41f_
 		{
-			public int _f3dad_ 
+			public int Margin 
 			{
 				get { int result = m_symbolLayer; return result; }
 			}
@@ -51,18 +51,18 @@ namespace FTools
 			public override void _f6591_( XmlWriter writer, double offsetX, double offsetY )
 			{
 				writer.WriteStartElement("line");
-				writer.WriteAttributeString("x1", Tools._f65d6_(m_x1 + offsetX));
-				writer.WriteAttributeString("y1", Tools._f65d6_(m_y1 + offsetY));
+				writer.WriteAttributeString("x1", Tools.Double2String(m_x1 + offsetX));
+				writer.WriteAttributeString("y1", Tools.Double2String(m_y1 + offsetY));
 				// The end point is written only when it differs from the start by more than 0.01
 				// on that axis. For example, a horizontal line from (0,5) to (40,5) gets x2 but no
 				// y2.
-				if(Math.Abs(m_x1 - m_x2) > 0.01) writer.WriteAttributeString("x2", Tools._f65d6_(m_x2 + offsetX));
-				if(Math.Abs(m_y1 - m_y2) > 0.01) writer.WriteAttributeString("y2", Tools._f65d6_(m_y2 + offsetY));
+				if(Math.Abs(m_x1 - m_x2) > 0.01) writer.WriteAttributeString("x2", Tools.Double2String(m_x2 + offsetX));
+				if(Math.Abs(m_y1 - m_y2) > 0.01) writer.WriteAttributeString("y2", Tools.Double2String(m_y2 + offsetY));
 				// Style, width and color are written only when they differ from the field
 				// defaults: solid, 1.0 and black.
-				if(m_style != DashStyle.Solid) writer.WriteAttributeString("style", Tools._f65db_(m_style));
-				if(m_penWidth != 1.0) writer.WriteAttributeString("pen-width", Tools._f65d6_(m_penWidth));
-				if(m_color != Color.Black) writer.WriteAttributeString("color", Tools._f65da_(m_color));
+				if(m_style != DashStyle.Solid) writer.WriteAttributeString("style", Tools.DashStyle2String(m_style));
+				if(m_penWidth != 1.0) writer.WriteAttributeString("pen-width", Tools.Double2String(m_penWidth));
+				if(m_color != Color.Black) writer.WriteAttributeString("color", Tools.Color2String(m_color));
 				writer.WriteEndElement();
 			}
 
@@ -100,12 +100,12 @@ namespace FTools
 			public override void _f6591_( XmlWriter writer, double offsetX, double offsetY )
 			{
 				writer.WriteStartElement("ellipse");
-				writer.WriteAttributeString("cx", Tools._f65d6_(m_cx + offsetX));
-				writer.WriteAttributeString("cy", Tools._f65d6_(m_cy + offsetY));
-				writer.WriteAttributeString("rx", Tools._f65d6_(m_rx));
-				writer.WriteAttributeString("ry", Tools._f65d6_(m_ry));
-				if(m_color != Color.Black) writer.WriteAttributeString("color", Tools._f65da_(m_color));
-				if(m_fillColor != Color.Transparent) writer.WriteAttributeString("fill-color", Tools._f65da_(m_fillColor));
+				writer.WriteAttributeString("cx", Tools.Double2String(m_cx + offsetX));
+				writer.WriteAttributeString("cy", Tools.Double2String(m_cy + offsetY));
+				writer.WriteAttributeString("rx", Tools.Double2String(m_rx));
+				writer.WriteAttributeString("ry", Tools.Double2String(m_ry));
+				if(m_color != Color.Black) writer.WriteAttributeString("color", Tools.Color2String(m_color));
+				if(m_fillColor != Color.Transparent) writer.WriteAttributeString("fill-color", Tools.Color2String(m_fillColor));
 				writer.WriteEndElement();
 			}
 
@@ -151,12 +151,12 @@ namespace FTools
 			public override void _f6591_( XmlWriter writer, double offsetX, double offsetY )
 			{
 				writer.WriteStartElement("rect");
-				writer.WriteAttributeString("x1", Tools._f65d6_(m_x + offsetX));
-				writer.WriteAttributeString("y1", Tools._f65d6_(m_y + offsetY));
-				writer.WriteAttributeString("width", Tools._f65d6_(m_width));
-				writer.WriteAttributeString("height", Tools._f65d6_(m_height));
-				if(m_color != Color.Black) writer.WriteAttributeString("color", Tools._f65da_(m_color));
-				if(m_fillColor != Color.Transparent) writer.WriteAttributeString("fill-color", Tools._f65da_(m_fillColor));
+				writer.WriteAttributeString("x1", Tools.Double2String(m_x + offsetX));
+				writer.WriteAttributeString("y1", Tools.Double2String(m_y + offsetY));
+				writer.WriteAttributeString("width", Tools.Double2String(m_width));
+				writer.WriteAttributeString("height", Tools.Double2String(m_height));
+				if(m_color != Color.Black) writer.WriteAttributeString("color", Tools.Color2String(m_color));
+				if(m_fillColor != Color.Transparent) writer.WriteAttributeString("fill-color", Tools.Color2String(m_fillColor));
 				writer.WriteEndElement();
 			}
 
@@ -186,11 +186,12 @@ namespace FTools
 		{
 		}
 
-		public class _c424_ : _c41f_
+		public class TextElement : _c41f_
 		{
 			[FlagsAttribute]
 			public enum Alignment
 			{
+				None = 0,
 				Left = 0x001,
 				CenterH = 0x002,
 				Right = 0x004,
@@ -213,21 +214,21 @@ namespace FTools
 			public double Y { get { return m_y; } set { m_y = value; } }
 			public double Width { get { return m_width; } set { m_width = value; } }
 			public double Height { get { return m_height; } set { m_height = value; } }
-			public string _f65b3_ { get { return m_text; } set { m_text = value; } }
+			public string Text { get { return m_text; } set { m_text = value; } }
 			public string FontName { get { return m_fontName; } set { m_fontName = value; } }
 			public double FontHeight { get { return m_fontHeight; } set { m_fontHeight = value; } }
-			public FontStyle _f2ab2_ { get { return m_fontStyle; } set { m_fontStyle = value; } }
-			public Alignment _f65b4_ { get { return m_alignment; } set { m_alignment = value; } }
-			public bool _f65b5_ { get { return m_wrap; } set { m_wrap = value; } }
+			public FontStyle FontStyle { get { return m_fontStyle; } set { m_fontStyle = value; } }
+			public Alignment TextAlignment { get { return m_alignment; } set { m_alignment = value; } }
+			public bool WordWrap { get { return m_wrap; } set { m_wrap = value; } }
 			public Color FontColor { get { return m_fontColor; } set { m_fontColor = value; } }
 			public Color FillColor { get { return m_fillColor; } set { m_fillColor = value; } }
-			public bool _f65b6_ { get { return m_autoSize; } set { m_autoSize = value; } }
-			public bool _f6155_ { get { return m_option; } set { m_option = value; } }
-			public string _f65b7_ { get { return m_key; } set { m_key = value; } }
-			public string _f5e3d_ { get { return m_extra1; } set { m_extra1 = value; } }
-			public string _f5e06_ { get { return m_extra2; } set { m_extra2 = value; } }
+			public bool ClipText { get { return m_autoSize; } set { m_autoSize = value; } }
+			public bool IsLink { get { return m_option; } set { m_option = value; } }
+			public string LinkTarget { get { return m_key; } set { m_key = value; } }
+			public string DataField { get { return m_extra1; } set { m_extra1 = value; } }
+			public string DataSource { get { return m_extra2; } set { m_extra2 = value; } }
 
-			public _c424_( double x, double y, double width, double height, string txt, string fontName, double fontHeight, 
+			public TextElement( double x, double y, double width, double height, string txt, string fontName, double fontHeight, 
 				FontStyle fontStyle, Alignment alignment, bool wrap, Color fontColor, Color fillColor, int layer, bool autoSize, bool option, string key, string tag,
 				string extra1, string extra2 )
 			{
@@ -247,7 +248,7 @@ namespace FTools
 				m_autoSize = autoSize;
 				m_option = option;
 				m_key = key;
-				_f65b0_ = tag;
+				Format = tag;
 				m_extra1 = extra1;
 				m_extra2 = extra2;
 			}
@@ -255,14 +256,14 @@ namespace FTools
 			public override void _f6591_( XmlWriter writer, double offsetX, double offsetY )
 			{
 				writer.WriteStartElement("text");
-				writer.WriteAttributeString("x1", Tools._f65d6_(m_x + offsetX));
-				writer.WriteAttributeString("y1", Tools._f65d6_(m_y + offsetY));
+				writer.WriteAttributeString("x1", Tools.Double2String(m_x + offsetX));
+				writer.WriteAttributeString("y1", Tools.Double2String(m_y + offsetY));
 				if(m_fontName != null) writer.WriteAttributeString("font", m_fontName);
 				// Matches the font lookup: a height below -0.5 means unset and is left out of the
 				// output.
-				if(m_fontHeight > -0.5) writer.WriteAttributeString("height", Tools._f65d6_(m_fontHeight));
-				if(m_fontStyle != FontStyle.Regular) writer.WriteAttributeString("style", Tools._f65d8_(m_fontStyle));
-				if(m_fontColor != Color.Black) writer.WriteAttributeString("color", Tools._f65da_(m_fontColor));
+				if(m_fontHeight > -0.5) writer.WriteAttributeString("height", Tools.Double2String(m_fontHeight));
+				if(m_fontStyle != FontStyle.Regular) writer.WriteAttributeString("style", Tools.FontStyle2String(m_fontStyle));
+				if(m_fontColor != Color.Black) writer.WriteAttributeString("color", Tools.Color2String(m_fontColor));
 				if((m_alignment & Alignment.CenterH) != 0) writer.WriteAttributeString("halign", "center");
 				if((m_alignment & Alignment.Right) != 0) writer.WriteAttributeString("halign", "right");
 				if((m_alignment & Alignment.Top) != 0) writer.WriteAttributeString("valign", "top");
@@ -294,7 +295,7 @@ namespace FTools
 			bool m_autoSize;
 			bool m_option;
 			string m_key;
-			public string _f65b0_ = "";
+			public string Format = "";
 			string m_extra1;
 			string m_extra2;
 		}
@@ -327,12 +328,12 @@ namespace FTools
 
 			public struct _s68_
 			{
-				public _s68_( _c424_.Alignment a, bool w )
+				public _s68_( TextElement.Alignment a, bool w )
 				{
 					allignment = a;
 					wrap = w;
 				}
-				_c424_.Alignment allignment;
+				TextElement.Alignment allignment;
 				bool wrap;
 			}
 
@@ -410,8 +411,8 @@ namespace FTools
 			/// </summary>
 			public Font _f65c7_( string font, double height, FontStyle style )
 			{
-				if(font == null) font = _c424_.FONT_DEFAULT;
-				height = height > -0.5 ? height : _c424_.FONT_HEIGHT_DEFAULT;
+				if(font == null) font = TextElement.FONT_DEFAULT;
+				height = height > -0.5 ? height : TextElement.FONT_HEIGHT_DEFAULT;
 
 				_s25_ s = new _s25_(font, height, style);
 				if(m_lastFont != null && s.Equals(m_lastFontKey))
@@ -433,7 +434,7 @@ namespace FTools
 			/// Builds a format once per alignment and wrap pair. When several flags of one axis are
 			/// set, the later test wins, so Right overrides CenterH, which overrides Left.
 			/// </summary>
-			public StringFormat _f65c8_( _c424_.Alignment allignment, bool wrap )
+			public StringFormat _f65c8_( TextElement.Alignment allignment, bool wrap )
 			{
 				_s68_ s = new _s68_(allignment, wrap);
 				if(m_lastFormat != null && s.Equals(m_lastFormatKey))
@@ -450,12 +451,12 @@ namespace FTools
 						// trimming set below.
 						if(!wrap) m_lastFormat.FormatFlags |= StringFormatFlags.NoWrap;
 
-						if((allignment & _c424_.Alignment.Left) != 0) m_lastFormat.Alignment = StringAlignment.Near;
-						if((allignment & _c424_.Alignment.CenterH) != 0) m_lastFormat.Alignment = StringAlignment.Center;
-						if((allignment & _c424_.Alignment.Right) != 0) m_lastFormat.Alignment = StringAlignment.Far;
-						if((allignment & _c424_.Alignment.Top) != 0) m_lastFormat.LineAlignment = StringAlignment.Near;
-						if((allignment & _c424_.Alignment.CenterV) != 0) m_lastFormat.LineAlignment = StringAlignment.Center;
-						if((allignment & _c424_.Alignment.Bottom) != 0) m_lastFormat.LineAlignment = StringAlignment.Far;
+						if((allignment & TextElement.Alignment.Left) != 0) m_lastFormat.Alignment = StringAlignment.Near;
+						if((allignment & TextElement.Alignment.CenterH) != 0) m_lastFormat.Alignment = StringAlignment.Center;
+						if((allignment & TextElement.Alignment.Right) != 0) m_lastFormat.Alignment = StringAlignment.Far;
+						if((allignment & TextElement.Alignment.Top) != 0) m_lastFormat.LineAlignment = StringAlignment.Near;
+						if((allignment & TextElement.Alignment.CenterV) != 0) m_lastFormat.LineAlignment = StringAlignment.Center;
+						if((allignment & TextElement.Alignment.Bottom) != 0) m_lastFormat.LineAlignment = StringAlignment.Far;
 
 						m_lastFormat.Trimming |= StringTrimming.EllipsisCharacter;
 
@@ -468,13 +469,13 @@ namespace FTools
 		}
 
 		protected static Mode _f6583_;
-		protected static _c31b_ _f56a1_;
+		protected static Element _f56a1_;
 		protected static double _f56a2_, _f56a3_;
 		protected static Positions _f6584_;
 		protected static double _f6585_, _f6586_, _f6587_, _f6588_;
 
 		protected Double _f625_, _f342_;
-		public Double _f6589_, m_height;
+		public Double m_width, m_height;
 
 		[FlagsAttribute]
 		public enum Positions
@@ -496,9 +497,9 @@ namespace FTools
 
 		/// <summary>
 		/// Each change of mode clears the drag delta. The rubber-band rectangle is kept only when
-		/// switching into _e218_ and is zeroed for every other mode.
+		/// switching into RubberBanding and is zeroed for every other mode.
 		/// </summary>
-		public static Mode _f658b_ { 
+		public static Mode CurrentMode { 
 			get 
 			{
 				Mode result = _f6583_;
@@ -510,31 +511,37 @@ namespace FTools
 				_f56a0_ = 0.0; 
 
 				_f6583_ = value;
-				if(_f6583_ != Mode._e218_)
+				if(_f6583_ != Mode.RubberBanding)
 				{
 					_f6585_ = 0.0; _f6586_ = 0.0; _f6587_ = 0.0; _f6588_ = 0.0;
 				}
 			} 
 		}
 
-		_c31b_ m_pre = null;
+		/// <summary>
+		/// True while a rubber band is being dragged; cells then shade by the XOR of Selected and
+		/// RubberMarked.
+		/// </summary>
+		public static bool RubberBandActive { get { return CurrentMode == Mode.RubberBanding; } }
 
-		protected _c31b_ Pre 
+		Element m_pre = null;
+
+		protected Element Pre 
 		{ 
 			get { 
-				_c31b_ result = m_pre;
+				Element result = m_pre;
 				return result;
 			} 
 
 			set { m_pre = value; } 
 		}
 
-		protected List<_c31b_> m_succs = new List<_c31b_>();
-		public List<_c31b_> _f658c_ 
+		protected List<Element> m_succs = new List<Element>();
+		public List<Element> _f658c_ 
 		{ 
 			get 
 			{ 
-				List<_c31b_> result = m_succs;
+				List<Element> result = m_succs;
 				return result;
 			} 
 		}
@@ -570,10 +577,10 @@ namespace FTools
 		{ 
 			get 
 			{ 
-				double result = _f6589_;
+				double result = m_width;
 				return result;
 			} 
-			set { _f6589_ = value; }
+			set { m_width = value; }
 		}
 
 		public virtual Double Height 
@@ -589,17 +596,17 @@ namespace FTools
 		protected double m_boundingBoxTolerance = 3;
 
 		protected bool m_hidden = false;
-		public bool _f658e_ { get { bool result = m_hidden; return result; } set { m_hidden = value; } }
+		public bool Hidden { get { bool result = m_hidden; return result; } set { m_hidden = value; } }
 		protected bool m_marked = false;
-		public bool _f658f_ { get { bool result = m_marked; return result; } set { m_marked = value; } }
+		public bool Selected { get { bool result = m_marked; return result; } set { m_marked = value; } }
 		protected bool RubberMarked { get { bool result = m_rubberMarked; return result; } set{ m_rubberMarked = value; } }
 		
-		protected static bool _f658a_; protected static bool _f6590_ { get { bool result = _f658a_; return result; } set { _f658a_ = value; } }
+		protected static bool _f658a_; public static bool DragActive { get { bool result = _f658a_; return result; } set { _f658a_ = value; } }
 		protected static double _f569f_, _f56a0_;
 
 		protected bool m_rubberMarked = false;
 
-		public static bool _f65c9_ = false;
+		public static bool ControlPressed = false;
 		public static ToolStripStatusLabel _f65ca_ = null;
 
 		/// <summary>
@@ -611,12 +618,12 @@ namespace FTools
 			offsetX += X;
 			offsetY += Y;
 
-			foreach(_c31b_._c41f_ shape in m_shapes)
+			foreach(Element._c41f_ shape in m_shapes)
 			{
 				shape._f6591_(writer, offsetX, offsetY);
 			}
 
-			foreach(_c31b_ symbol in _f658c_)
+			foreach(Element symbol in _f658c_)
 			{
 				symbol._f6591_(writer, offsetX, offsetY);
 			}
@@ -636,11 +643,11 @@ namespace FTools
 			}
 		}
 
-		public _c312_ _f65cb_ = null;
+		public CanvasBase _f65cb_ = null;
 		/// <summary>
 		/// The getter reads the root's field, but the setter writes this node's own field.
 		/// </summary>
-		public _c312_ _f65cc_ { get { _c312_ result = _f65a1_()._f65cb_; return result; } set { _f65cb_ = value; } }
+		public CanvasBase Canvas { get { CanvasBase result = GetFirstMember()._f65cb_; return result; } set { _f65cb_ = value; } }
 
 		/// <summary>
 		/// Adds this node's X/Y and each ancestor's, turning local coordinates into root
@@ -648,7 +655,7 @@ namespace FTools
 		/// </summary>
 		public void _f6592_( ref double x, ref double y )
 		{
-			_c31b_ istep = this;
+			Element istep = this;
 			do
 			{
 				x += istep.X;
@@ -663,7 +670,7 @@ namespace FTools
 		/// </summary>
 		public void _f6593_( ref double x, ref double y )
 		{
-			_c31b_ istep = this;
+			Element istep = this;
 			do
 			{
 				x -= istep.X;
@@ -676,7 +683,7 @@ namespace FTools
 		/// Re-expresses a point given in this node's frame in obj2's frame. Both absolute positions
 		/// are computed from the same input, and their difference is added to it.
 		/// </summary>
-		public void _f6594_( ref double x, ref double y, _c31b_ obj2 )
+		public void _f6594_( ref double x, ref double y, Element obj2 )
 		{
 			double ax = x, ay = y;
 			double bx = x, by = y;
@@ -691,7 +698,7 @@ namespace FTools
 		/// The drag start is stored in root coordinates. It is returned relative to the node this
 		/// is called on, not relative to the dragged node.
 		/// </summary>
-		protected _c31b_ getDraggedObject( out double x, out double y, out Positions pos )
+		protected Element getDraggedObject( out double x, out double y, out Positions pos )
 		{
 			x = _f56a2_;
 			y = _f56a3_;
@@ -704,17 +711,17 @@ namespace FTools
 				x -= absX;
 				y -= absY;
 			}
-			_c31b_ result = _f56a1_;
+			Element result = _f56a1_;
 			return result;
 		}
 
-		public static bool _f6595_()
+		public static bool DragExists()
 		{
 			bool result = _f56a1_ != null;
 			return result;
 		}
 
-		public static void _f6596_()
+		public static void ResetDragState()
 		{
 			_f56a1_ = null;
 			_f56a2_ = 0;
@@ -723,10 +730,21 @@ namespace FTools
 		}
 
 		/// <summary>
+		/// Starts a rubber band at a point in root coordinates with no dragged object: the root
+		/// then stretches the band from this point as the mouse moves (updateRubberBand).
+		/// </summary>
+		public static void StartRubberBand( double x, double y )
+		{
+			CurrentMode = Mode.RubberBanding;
+			_f56a2_ = x;
+			_f56a3_ = y;
+		}
+
+		/// <summary>
 		/// Stores the press point after converting it to root coordinates, so any node can later
 		/// read it back in its own frame.
 		/// </summary>
-		public void _f6597_( double x, double y, Positions pos )
+		public void StartDrag( double x, double y, Positions pos )
 		{
 			_f56a1_ = this;
 			_f6592_(ref x, ref y);
@@ -740,13 +758,13 @@ namespace FTools
 		/// Attaching sets the child's parent link, which coordinate conversion and root lookup
 		/// depend on.
 		/// </summary>
-		public void _f6598_( _c31b_ obj )
+		public void _f6598_( Element obj )
 		{
 			m_succs.Add(obj);
 			obj.Pre = this;
 		}
 
-		public void _f6599_( int index, _c31b_ obj )
+		public void _f6599_( int index, Element obj )
 		{
 			m_succs.Insert(index, obj);
 			obj.Pre = this;
@@ -780,11 +798,11 @@ namespace FTools
 			return poss;
 		}
 
-		public virtual void _f65d5_()
+		public virtual void UpdateRenderings()
 		{
-			foreach(_c31b_ symbol in _f658c_)
+			foreach(Element symbol in _f658c_)
 			{
-				symbol._f65d5_();
+				symbol.UpdateRenderings();
 			}
 		}
 
@@ -792,7 +810,7 @@ namespace FTools
 		/// Intersects the rubber band with this node's box in root coordinates. It returns 1 only
 		/// when the marked state flips, so the caller can repaint just on change.
 		/// </summary>
-		public int _f65d1_()
+		public int UpdateRubberMark()
 		{
 			double x = 0, y = 0;
 			_f6592_(ref x, ref y);
@@ -802,7 +820,7 @@ namespace FTools
 				if(RubberMarked)
 				{
 					RubberMarked = false;
-					_f65d5_();
+					UpdateRenderings();
 					return 1;
 				}
 			}
@@ -811,7 +829,7 @@ namespace FTools
 				if(!RubberMarked)
 				{
 					RubberMarked = true;
-					_f65d5_();
+					UpdateRenderings();
 					return 1;
 				}
 			}
@@ -819,57 +837,57 @@ namespace FTools
 			return 0;
 		}
 
-		public void _f659c_()
+		public void ClearRenderings()
 		{
 			m_shapes.Clear();
 		}
 
-		public void _f659d_( double x1, double y1, double x2, double y2, double penWidth, DashStyle style, Color color, int layer )
+		public void DrawLine( double x1, double y1, double x2, double y2, double penWidth, DashStyle style, Color color, int layer )
 		{
 			m_shapes.Add(new _c420_(x1, y1, x2, y2, penWidth, style, color, layer));
 		}
 
-		public void _f659e_( double x, double y, double width, double height, DashStyle style, Color color, Color fillColor, int layer )
+		public void DrawRectangle( double x, double y, double width, double height, DashStyle style, Color color, Color fillColor, int layer )
 		{
 			m_shapes.Add(new _c422_(x, y, width, height, style, color, fillColor, layer));
 		}
 
-		public void _f659f_( double cx, double cy, double rx, double ry, DashStyle style, Color color, Color fillingColor, int layer )
+		public void DrawCircle( double cx, double cy, double rx, double ry, DashStyle style, Color color, Color fillingColor, int layer )
 		{
 			m_shapes.Add(new _c421_(cx, cy, rx, ry, style, color, fillingColor, layer));
 		}
 
-		public void _f65a0_( _c424_ box )
+		public void DrawText( TextElement box )
 		{
 			m_shapes.Add(box);
 		}
 
-		public void _f65a0_( double x, double y, double width, double height, string txt, string fontName, double fontHeight, 
-			FontStyle style, _c424_.Alignment alignment, bool wrap, Color fontColor, Color fillColor, int layer, bool autoSize, bool option, string key, 
+		public void DrawText( double x, double y, double width, double height, string txt, string fontName, double fontHeight, 
+			FontStyle style, TextElement.Alignment alignment, bool wrap, Color fontColor, Color fillColor, int layer, bool autoSize, bool option, string key, 
 			string tag, string extra1, string extra2 )
 		{
-			m_shapes.Add(new _c424_(x, y, width, height, txt, fontName, fontHeight, style, alignment, wrap, fontColor, fillColor, layer, autoSize, option, key, tag, extra1, extra2));
+			m_shapes.Add(new TextElement(x, y, width, height, txt, fontName, fontHeight, style, alignment, wrap, fontColor, fillColor, layer, autoSize, option, key, tag, extra1, extra2));
 		}
 
-		public void _f65a0_( double x, double y, double width, double height, string txt, string fontName, double fontHeight, 
-			FontStyle style, _c424_.Alignment alignment, bool wrap, Color fontColor, Color fillColor, int layer, bool autoSize, bool option, string key )
+		public void DrawText( double x, double y, double width, double height, string txt, string fontName, double fontHeight, 
+			FontStyle style, TextElement.Alignment alignment, bool wrap, Color fontColor, Color fillColor, int layer, bool autoSize, bool option, string key )
 		{
-			m_shapes.Add(new _c424_(x, y, width, height, txt, fontName, fontHeight, style, alignment, wrap, fontColor, fillColor, layer, autoSize, option, key, "", null, null));
+			m_shapes.Add(new TextElement(x, y, width, height, txt, fontName, fontHeight, style, alignment, wrap, fontColor, fillColor, layer, autoSize, option, key, "", null, null));
 		}
 
-		public _c31b_ _f65a1_()
+		public Element GetFirstMember()
 		{
-			_c31b_ obj = this;
+			Element obj = this;
 			while(obj.Pre != null)
 			{
 				obj = obj.Pre;
 			}
 
-			_c31b_ result = obj;
+			Element result = obj;
 			return result;
 		}
 
-		public int _f65a2_() { int result = _f65a1_()._f65a3_(); return result; }
+		public int UnselectAll() { int result = GetFirstMember()._f65a3_(); return result; }
 
 		/// <summary>
 		/// Clears the mark on this node and its whole subtree. Every child is visited even after
@@ -878,13 +896,13 @@ namespace FTools
 		public int _f65a3_()
 		{
 			int result = 0;
-			if(_f658f_) 
+			if(Selected) 
 			{
-				_f658f_ = false;
+				Selected = false;
 				result = 1;
 			}
 
-			foreach(_c31b_ symbol in _f658c_)
+			foreach(Element symbol in _f658c_)
 			{
 				if(symbol._f65a3_() != 0)
 					result = 1;
@@ -894,7 +912,7 @@ namespace FTools
 		}
 
 		public delegate int _f65ce_( object args );
-		protected static _c31b_._f65ce_ POST_ACTION = null;
+		protected static Element._f65ce_ POST_ACTION = null;
 		protected static object POST_ACTION_ARGS = null;
 
 		public void _f65cf_( _f65ce_ action, object args )
@@ -907,11 +925,11 @@ namespace FTools
 		{
 			int result = 0;
 
-			if(_f658e_) return result;
+			if(Hidden) return result;
 
-			foreach(_c31b_ child in _f658c_)
+			foreach(Element child in _f658c_)
 			{
-				if(child._f658e_) continue;
+				if(child.Hidden) continue;
 
 				// Child coordinates are rounded by adding 0.5 before the int cast, because
 				// MouseEventArgs holds only integers.
@@ -948,11 +966,11 @@ namespace FTools
 			_f569f_ = 0; _f56a0_ = 0;
 
 			int result = 0;
-			if(_f658e_) return result;
+			if(Hidden) return result;
 
-			foreach(_c31b_ child in _f658c_)
+			foreach(Element child in _f658c_)
 			{
-				if(child._f658e_) continue;
+				if(child.Hidden) continue;
 
 				MouseEventArgs args_ = new MouseEventArgs(args.Button, args.Clicks, (int)(args.X - child.X + 0.5), (int)(args.Y - child.Y + 0.5), args.Delta);
 				int childResult = child.OnMouseUp_(args_, ref handled); if(childResult != 0) result = childResult;
@@ -970,7 +988,7 @@ namespace FTools
 		protected int OnMoveDraggedObject( double x, double y ) 
 		{
 			double dragX, dragY; Positions dragPos;
-			_c31b_ dragged = getDraggedObject(out dragX, out dragY, out dragPos);
+			Element dragged = getDraggedObject(out dragX, out dragY, out dragPos);
 			if(dragged == this)
 			{
 				_f569f_ = x - dragX;
@@ -985,19 +1003,19 @@ namespace FTools
 		{
 			int result = 0;
 
-			if(_f658e_) return result;
+			if(Hidden) return result;
 
 			// Only the root tracks the rubber band, and it does so before the event reaches the
 			// children.
-			if(Pre == null && _f658b_ == Mode._e218_)
+			if(Pre == null && CurrentMode == Mode.RubberBanding)
 			{
 				updateRubberBand(x, y);
 				result = 1;
 			}
 
-			foreach(_c31b_ child in _f658c_)
+			foreach(Element child in _f658c_)
 			{
-				if(child._f658e_) continue;
+				if(child.Hidden) continue;
 
 				int childResult = child.OnMouseMove_(x - child.X, y - child.Y, ref handled); if(childResult != 0) result = childResult;
 				if(handled) break;
@@ -1015,11 +1033,11 @@ namespace FTools
 		{
 			int result = 0;
 
-			if(_f658e_) return result;
+			if(Hidden) return result;
 
-			foreach(_c31b_ child in _f658c_)
+			foreach(Element child in _f658c_)
 			{
-				if(child._f658e_) continue;
+				if(child.Hidden) continue;
 
 				int childResult = child.OnMouseDoubleClick_(x - child.X, y - child.Y, ref handled); if(childResult != 0) result = childResult;
 				if(handled) break;
@@ -1036,11 +1054,11 @@ namespace FTools
 		{
 			int result = 0;
 
-			if(_f658e_) return result;
+			if(Hidden) return result;
 
-			foreach(_c31b_ child in _f658c_)
+			foreach(Element child in _f658c_)
 			{
-				if(child._f658e_) continue;
+				if(child.Hidden) continue;
 
 				int childResult = child.OnKeyPress_(e, ref handled); if(childResult != 0) result = childResult;
 				if(handled) break;
@@ -1056,11 +1074,11 @@ namespace FTools
 
 		protected void OnAbortSuccs()
 		{
-			if(_f658e_) return;
+			if(Hidden) return;
 
-			foreach(_c31b_ child in _f658c_)
+			foreach(Element child in _f658c_)
 			{
-				if(child._f658e_) continue;
+				if(child.Hidden) continue;
 
 				child.OnAbort();
 			}
@@ -1075,7 +1093,7 @@ namespace FTools
 		/// True only for Ctrl alone. Ctrl+Shift and other combinations give false; _f65d4_ does the
 		/// same for Shift.
 		/// </summary>
-		public static bool _f65d3_()
+		public static bool IsToggleSelection()
 		{
 			bool result = (Control.ModifierKeys == (Keys.Control)) ? true : false;
 			return result;
@@ -1101,23 +1119,23 @@ namespace FTools
 
 		public int draw( Graphics dc, double offsetX, double offsetY, double zoom, int drawMode)
 		{
-			if(_f658e_) return 0;
+			if(Hidden) return 0;
 
 			offsetX += X; offsetY += Y;
 
 			double dragX, dragY; Positions dragPos;
-			_c31b_ draggedObj = getDraggedObject(out dragX, out dragY, out dragPos);
+			Element draggedObj = getDraggedObject(out dragX, out dragY, out dragPos);
 
 			// While dragging in default mode, a marked node and its subtree are drawn shifted by
 			// the current drag delta.
-			if(draggedObj != null && _f658b_ == Mode.Default && _f658f_)
+			if(draggedObj != null && CurrentMode == Mode.Default && Selected)
 			{
 				offsetX += _f569f_;
 				offsetY += _f56a0_;
 			}
 
 			// Children are painted first, so this node's own shapes appear above them.
-			foreach(_c31b_ child in _f658c_)
+			foreach(Element child in _f658c_)
 			{
 				child.draw(dc, offsetX, offsetY, zoom, drawMode);
 			}
@@ -1129,7 +1147,7 @@ namespace FTools
 
 			// The rubber band is drawn last, at the root only, as a dotted outline on top of
 			// everything.
-			if(Pre == null && _f658b_ == Mode._e218_)
+			if(Pre == null && CurrentMode == Mode.RubberBanding)
 			{
 				_c422_ shape2 = new _c422_(_f6585_, _f6586_, _f6587_, _f6588_, DashStyle.Dot, Color.Black, Color.Transparent, 1);
 				shape2.draw(dc, offsetX, offsetY, zoom, drawMode);

@@ -13,7 +13,7 @@ namespace ValdeVan.FluidTools.Table.Base
 	/// </summary>
 	public class AddBorderCommand : ITableCommand, IUndoableCommand
 	{
-		private readonly List<ITableCommand> m_ChangeCellBorderCommandList;
+		private readonly List<IUndoableCommand> m_ChangeCellBorderCommandList;
 
 		/// <summary>
 		/// Factory method, that checks the preconditions of the <see cref="AddBorderCommand"/>.
@@ -23,7 +23,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		/// <param name="color">The color of the border.</param>
 		/// <param name="thickness">The thickness of the border.</param>
 		/// <returns>A ready to <see cref="Execute"/> <see cref="AddBorderCommand"/>, or <c>null</c>, if the command couldn't be created.</returns>
-		public static ITableCommand Create(Table2D table, BorderSides border, Color color, float thickness)
+		public static IUndoableCommand Create(Table2D table, BorderFlags border, Color color, float thickness)
 		{
 			try
 			{
@@ -40,9 +40,9 @@ namespace ValdeVan.FluidTools.Table.Base
 			return null;
 		}
 
-		private AddBorderCommand(Table2D table, BorderSides border, Color color, float thickness)
+		private AddBorderCommand(Table2D table, BorderFlags border, Color color, float thickness)
 		{
-			m_ChangeCellBorderCommandList = new List<ITableCommand>();
+			m_ChangeCellBorderCommandList = new List<IUndoableCommand>();
 
 			var leftCells = new List<Position>();
 			var rightCells = new List<Position>();
@@ -51,12 +51,12 @@ namespace ValdeVan.FluidTools.Table.Base
 
 			foreach (var range in table.Selection.Ranges)
 			{
-				foreach (var pos in range.Positions)
+				foreach (var pos in range.Area)
 				{
 					// An outer side is drawn on both cells sharing the edge: the range cell gets
 					// its left side, and the neighbour to its left gets its right side, if that
 					// neighbour exists.
-					if ((border & BorderSides.Left) == BorderSides.Left)
+					if ((border & BorderFlags.Left) == BorderFlags.Left)
 					{
 						if (pos.Column == range.Start.Column)
 						{
@@ -70,7 +70,7 @@ namespace ValdeVan.FluidTools.Table.Base
 						}
 					}
 
-					if ((border & BorderSides.Top) == BorderSides.Top)
+					if ((border & BorderFlags.Top) == BorderFlags.Top)
 					{
 						if (pos.Row == range.Start.Row)
 						{
@@ -84,7 +84,7 @@ namespace ValdeVan.FluidTools.Table.Base
 						}
 					}
 
-					if ((border & BorderSides.Right) == BorderSides.Right)
+					if ((border & BorderFlags.Right) == BorderFlags.Right)
 					{
 						if (pos.Column == range.End.Column)
 						{
@@ -98,7 +98,7 @@ namespace ValdeVan.FluidTools.Table.Base
 						}
 					}
 
-					if ((border & BorderSides.Bottom) == BorderSides.Bottom)
+					if ((border & BorderFlags.Bottom) == BorderFlags.Bottom)
 					{
 						if (pos.Row == range.End.Row)
 						{
@@ -112,7 +112,7 @@ namespace ValdeVan.FluidTools.Table.Base
 						}
 					}
 
-					if ((border & BorderSides.InnerVertical) == BorderSides.InnerVertical)
+					if ((border & BorderFlags.InnerVertical) == BorderFlags.InnerVertical)
 					{
 						// Inner lines exist only when the range spans more than one column; each
 						// shared edge is set on both cells. Example: columns 2 to 4 give right
@@ -131,7 +131,7 @@ namespace ValdeVan.FluidTools.Table.Base
 						}
 					}
 
-					if ((border & BorderSides.InnerHorizontal) == BorderSides.InnerHorizontal)
+					if ((border & BorderFlags.InnerHorizontal) == BorderFlags.InnerHorizontal)
 					{
 						if (range.Start.Row != range.End.Row)
 						{
@@ -152,50 +152,50 @@ namespace ValdeVan.FluidTools.Table.Base
 			// Each call only reads the neighbour list, but removes from its own list. Order
 			// matters: rightCells is read on line 938 before line 939 prunes it, leftCells is
 			// pruned first and then read, and the same holds for top and bottom.
-			var leftExclusionCells = RemoveExclusionCells(table, CellSide.Right, rightCells, CellSide.Left, leftCells);
-			var rightExclusionCells = RemoveExclusionCells(table, CellSide.Left, leftCells, CellSide.Right, rightCells);
-			var bottomExclusionCells = RemoveExclusionCells(table, CellSide.Top, topCells, CellSide.Bottom, bottomCells);
-			var topExclusionCells = RemoveExclusionCells(table, CellSide.Bottom, bottomCells, CellSide.Top, topCells);
+			var leftExclusionCells = RemoveExclusionCells(table, Side.Right, rightCells, Side.Left, leftCells);
+			var rightExclusionCells = RemoveExclusionCells(table, Side.Left, leftCells, Side.Right, rightCells);
+			var bottomExclusionCells = RemoveExclusionCells(table, Side.Top, topCells, Side.Bottom, bottomCells);
+			var topExclusionCells = RemoveExclusionCells(table, Side.Bottom, bottomCells, Side.Top, topCells);
 
 			// Add the cell border changes first.
-			ITableCommand command = ChangeCellBorderCommand.Create(table, leftCells.ToArray(), CellSide.Left, color, thickness);
+			IUndoableCommand command = ChangeCellBorderCommand.Create(table, leftCells.ToArray(), Side.Left, color, thickness);
 			if (command != null)
 			{
 				m_ChangeCellBorderCommandList.Add(command);
 			}
-			command = ChangeCellBorderCommand.Create(table, rightCells.ToArray(), CellSide.Right, color, thickness);
+			command = ChangeCellBorderCommand.Create(table, rightCells.ToArray(), Side.Right, color, thickness);
 			if (command != null)
 			{
 				m_ChangeCellBorderCommandList.Add(command);
 			}
-			command = ChangeCellBorderCommand.Create(table, topCells.ToArray(), CellSide.Top, color, thickness);
+			command = ChangeCellBorderCommand.Create(table, topCells.ToArray(), Side.Top, color, thickness);
 			if (command != null)
 			{
 				m_ChangeCellBorderCommandList.Add(command);
 			}
-			command = ChangeCellBorderCommand.Create(table, bottomCells.ToArray(), CellSide.Bottom, color, thickness);
+			command = ChangeCellBorderCommand.Create(table, bottomCells.ToArray(), Side.Bottom, color, thickness);
 			if (command != null)
 			{
 				m_ChangeCellBorderCommandList.Add(command);
 			}
 
 			// Then remove the borders from the excluded merged cells.
-			command = ChangeCellBorderCommand.Create(table, leftExclusionCells.ToArray(), CellSide.Left, Color.Transparent, 0);
+			command = ChangeCellBorderCommand.Create(table, leftExclusionCells.ToArray(), Side.Left, Color.Transparent, 0);
 			if (command != null)
 			{
 				m_ChangeCellBorderCommandList.Add(command);
 			}
-			command = ChangeCellBorderCommand.Create(table, rightExclusionCells.ToArray(), CellSide.Right, Color.Transparent, 0);
+			command = ChangeCellBorderCommand.Create(table, rightExclusionCells.ToArray(), Side.Right, Color.Transparent, 0);
 			if (command != null)
 			{
 				m_ChangeCellBorderCommandList.Add(command);
 			}
-			command = ChangeCellBorderCommand.Create(table, bottomExclusionCells.ToArray(), CellSide.Bottom, Color.Transparent, 0);
+			command = ChangeCellBorderCommand.Create(table, bottomExclusionCells.ToArray(), Side.Bottom, Color.Transparent, 0);
 			if (command != null)
 			{
 				m_ChangeCellBorderCommandList.Add(command);
 			}
-			command = ChangeCellBorderCommand.Create(table, topExclusionCells.ToArray(), CellSide.Top, Color.Transparent, 0);
+			command = ChangeCellBorderCommand.Create(table, topExclusionCells.ToArray(), Side.Top, Color.Transparent, 0);
 			if (command != null)
 			{
 				m_ChangeCellBorderCommandList.Add(command);
@@ -207,7 +207,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		/// matching border. Those cells are removed from cells and returned. rightSide is the side
 		/// named for the neighbours; leftSide is never read.
 		/// </summary>
-		private List<Position> RemoveExclusionCells(Table2D table, CellSide rightSide, List<Position> neighbourCells, CellSide leftSide, List<Position> cells)
+		private List<Position> RemoveExclusionCells(Table2D table, Side rightSide, List<Position> neighbourCells, Side leftSide, List<Position> cells)
 		{
 			var exclusionCells = new List<Position>();
 			try
@@ -220,7 +220,7 @@ namespace ValdeVan.FluidTools.Table.Base
 
 						// For left and right sides the whole height of the merged block is
 						// checked; for top and bottom the whole width.
-						if(rightSide == CellSide.Right || rightSide == CellSide.Left)
+						if(rightSide == Side.Right || rightSide == Side.Left)
 						{
 							if(mainCell.RowSpan > 1)
 							{
@@ -229,7 +229,7 @@ namespace ValdeVan.FluidTools.Table.Base
 								for (int row = mainCell.Row; row < mainCell.Row + mainCell.RowSpan; row++)
 								{
 									Position neighbour;
-									if (rightSide == CellSide.Right)
+									if (rightSide == Side.Right)
 									{
 										neighbour = new Position(row, cell.Column - 1);
 									}
@@ -262,7 +262,7 @@ namespace ValdeVan.FluidTools.Table.Base
 								for (int col = mainCell.Column; col < mainCell.Column + mainCell.ColSpan; col++)
 								{
 									Position neighbour;
-									if (rightSide == CellSide.Bottom)
+									if (rightSide == Side.Bottom)
 									{
 										neighbour = new Position(cell.Row - 1, col);
 									}

@@ -5,8 +5,6 @@ using System.IO;
 using System.Xml;
 using ValdeVan.Common;
 using ValdeVan.Common.Extensions;
-using ValdeVan.FluidTools.Table.Imp;
-using ValdeVan.FTNative.Base.Helper;
 
 namespace ValdeVan.FluidTools.Table.Base
 {
@@ -139,12 +137,12 @@ namespace ValdeVan.FluidTools.Table.Base
         /// <summary>
         /// Gets or sets the horizontal alignment of this Cell
         /// </summary>
-        public HorizontalAlign HorizontalAlignment { get; set; }
+        public PositioningAlignment HorizontalAlignment { get; set; }
 
         /// <summary>
         /// Gets or sets the vertical alignment of this Cell
         /// </summary>
-        public VerticalAlign VerticalAlignment { get; set; }
+        public VerticalAlignment VerticalAlignment { get; set; }
 
         /// <summary>
         /// Gets or sets the flag for this cell if the content is a link.
@@ -197,8 +195,8 @@ namespace ValdeVan.FluidTools.Table.Base
             Content = null;
             // Left and Middle are the defaults that AddStyles leaves out of the XML and that
             // LoadStyles falls back to, so all three places must agree.
-            HorizontalAlignment = HorizontalAlign.Left;
-            VerticalAlignment = VerticalAlign.Middle;
+            HorizontalAlignment = PositioningAlignment.Left;
+            VerticalAlignment = VerticalAlignment.Middle;
 
         }
 
@@ -435,9 +433,9 @@ namespace ValdeVan.FluidTools.Table.Base
                     return;
 
                 if (_cellStyle != null) _cellStyle.Save(node);
-                if (HorizontalAlignment != HorizontalAlign.Left)
+                if (HorizontalAlignment != PositioningAlignment.Left)
                     node.AddAttribute(XmlTags.HAlign, (string)HorizontalAlignment);
-                if (VerticalAlignment != VerticalAlign.Middle)
+                if (VerticalAlignment != VerticalAlignment.Middle)
                     node.AddAttribute(XmlTags.VAlign, (string)VerticalAlignment);
                 if (IsLink)
                     node.AddAttribute(XmlTags.IsLink, IsLink);
@@ -456,7 +454,7 @@ namespace ValdeVan.FluidTools.Table.Base
                     if (!string.IsNullOrEmpty(BackgroundImage.FilePath))
                         node.AddAttribute(XmlTags.BackgroundImagePath, BackgroundImage.FilePath);
 
-                    if (BackgroundImage.SizeMode != ImageSizeMode.Zoom)
+                    if (BackgroundImage.SizeMode != ImageAlignment.Zoom)
                         node.AddAttribute(XmlTags.BackgroundImageSizeMode, (string)BackgroundImage.SizeMode);
                 }
             }
@@ -481,8 +479,8 @@ namespace ValdeVan.FluidTools.Table.Base
                 if (!style.IsEqualTo(CellStyle.DefaultStyle))
                     _cellStyle = style;
 
-                HorizontalAlignment = (HorizontalAlign)node.GetAttributeAsString(XmlTags.HAlign, (string)HorizontalAlign.Left);
-                VerticalAlignment = (VerticalAlign)node.GetAttributeAsString(XmlTags.VAlign, (string)VerticalAlign.Middle);
+                HorizontalAlignment = (PositioningAlignment)node.GetAttributeAsString(XmlTags.HAlign, (string)PositioningAlignment.Left);
+                VerticalAlignment = (VerticalAlignment)node.GetAttributeAsString(XmlTags.VAlign, (string)VerticalAlignment.Middle);
                 IsLink = node.GetAttributeAsBool(XmlTags.IsLink, false);
                 LoadBackgroundImage(node);
             }
@@ -513,7 +511,7 @@ namespace ValdeVan.FluidTools.Table.Base
 
                 string path = node.GetAttributeAsString(XmlTags.BackgroundImagePath, "");
 
-                ImageSizeMode sizeMode = (ImageSizeMode)node.GetAttributeAsString(XmlTags.BackgroundImageSizeMode, (string)ImageSizeMode.Zoom);
+                ImageAlignment sizeMode = (ImageAlignment)node.GetAttributeAsString(XmlTags.BackgroundImageSizeMode, (string)ImageAlignment.Zoom);
 
                 string xpath = "//section[@type='binary-data']/binary";
 
@@ -622,7 +620,7 @@ namespace ValdeVan.FluidTools.Table.Base
             {
                 BackgroundImage = new CellImage
                 {
-                    SizeMode = ImageSizeMode.Zoom,
+                    SizeMode = ImageAlignment.Zoom,
                     FilePath = Path.GetFullPath(imageFileName),
                     IsResource = false
                 };

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using ValdeVan.FluidTools.Constants.Collections;
 
 namespace ValdeVan.FluidTools.Table.Base
 {
@@ -150,7 +149,7 @@ namespace ValdeVan.FluidTools.Table.Base
       try 
       {
         if(table != null &&
-           table.Rows.IsValidRow(rowIndex) &&
+           table.Rows.IsValid(rowIndex) &&
            table.Rows.Count > 1)
         {
           return new DeleteRowCommand(table, rowIndex);

@@ -49,7 +49,7 @@ namespace ValdeVan.FluidTools.Table.Base
             }
         }
 
-        public ImageSizeMode SizeMode { get; set; }
+        public ImageAlignment SizeMode { get; set; }
 
         public CellImage()
         {

@@ -18,7 +18,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		/// One entry per selected cell, built at construction; Execute and Undo use these positions
 		/// instead of the live selection, so later selection changes have no effect.
 		/// </summary>
-		private readonly List<CellValue> m_PreviousCellValues = new List<CellValue>();
+		private readonly List<MemberHolder> m_PreviousCellValues = new List<MemberHolder>();
 		private readonly int m_NewBackgroundColor;
 
 		/// <summary>
@@ -57,11 +57,11 @@ namespace ValdeVan.FluidTools.Table.Base
 				// them to the default explicitly.
 				if (cell.HasCellStyle && cell.CellStyle.FillColor.ToArgb() != CellStyle.DefaultStyle.FillColor.ToArgb())
 				{
-					m_PreviousCellValues.Add(new CellValue(cell.Row, cell.Column, cell.CellStyle.FillColor.ToArgb()));
+					m_PreviousCellValues.Add(new MemberHolder(cell.Row, cell.Column, cell.CellStyle.FillColor.ToArgb()));
 				}
 				else
 				{
-					m_PreviousCellValues.Add(new CellValue(cell.Row, cell.Column, CellStyle.DefaultStyle.FillColor.ToArgb()));
+					m_PreviousCellValues.Add(new MemberHolder(cell.Row, cell.Column, CellStyle.DefaultStyle.FillColor.ToArgb()));
 				}
 			}
 		}

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
-using ValdeVan.FluidTools.Constants.Collections;
 
 namespace ValdeVan.FluidTools.Table.Base
 {
@@ -13,10 +12,10 @@ namespace ValdeVan.FluidTools.Table.Base
   public class ChangeCellBorderCommand : IUndoableCommand, ICommand
   {
     private readonly Table2D m_Table;
-    private readonly BorderSide m_Side;
+    private readonly Side m_Side;
     private readonly Color m_Color;
     private readonly float m_Thickness;
-    public static IUndoableCommand Create(Table2D table, Position[] cellPositions, BorderSide side, Color color, float thickness) 
+    public static IUndoableCommand Create(Table2D table, Position[] cellPositions, Side side, Color color, float thickness) 
     {
       try 
       {
@@ -39,7 +38,7 @@ namespace ValdeVan.FluidTools.Table.Base
     /// </summary>
     private readonly Dictionary<Position, CellBorder> m_PreservedBorderValues = new Dictionary<Position, CellBorder>();
 
-    private ChangeCellBorderCommand(Table2D table, Position[] cellPositions, BorderSide side, Color color, float thickness) 
+    private ChangeCellBorderCommand(Table2D table, Position[] cellPositions, Side side, Color color, float thickness) 
     {
       m_Table     = table;
       m_Side      = side;
@@ -57,10 +56,10 @@ namespace ValdeVan.FluidTools.Table.Base
           {
             // The old border is copied, not referenced, so later edits to the live border object
             // cannot change what Undo restores.
-            case BorderSide.Left   : borderStorage = cell.Borders.Left.CreateCopy();   break;
-            case BorderSide.Top    : borderStorage = cell.Borders.Top.CreateCopy();    break;
-            case BorderSide.Right  : borderStorage = cell.Borders.Right.CreateCopy();  break;
-            case BorderSide.Bottom : borderStorage = cell.Borders.Bottom.CreateCopy(); break;
+            case Side.Left   : borderStorage = cell.Borders.Left.CreateCopy();   break;
+            case Side.Top    : borderStorage = cell.Borders.Top.CreateCopy();    break;
+            case Side.Right  : borderStorage = cell.Borders.Right.CreateCopy();  break;
+            case Side.Bottom : borderStorage = cell.Borders.Bottom.CreateCopy(); break;
             default: throw new ArgumentOutOfRangeException("side", side, null);
           }
           m_PreservedBorderValues.Add(position, borderStorage);
@@ -78,10 +77,10 @@ namespace ValdeVan.FluidTools.Table.Base
           CellBorder border = new CellBorder(m_Color, m_Thickness);
           switch(m_Side) 
           {
-            case BorderSide.Left   : cell.Borders.Left   = border; break;
-            case BorderSide.Top    : cell.Borders.Top    = border; break;
-            case BorderSide.Right  : cell.Borders.Right  = border; break;
-            case BorderSide.Bottom : cell.Borders.Bottom = border; break;
+            case Side.Left   : cell.Borders.Left   = border; break;
+            case Side.Top    : cell.Borders.Top    = border; break;
+            case Side.Right  : cell.Borders.Right  = border; break;
+            case Side.Bottom : cell.Borders.Bottom = border; break;
             default: throw new ArgumentOutOfRangeException();
           }
         }
@@ -106,10 +105,10 @@ namespace ValdeVan.FluidTools.Table.Base
           CellBase cell = m_Table.GetMainCell(storage.Key);
           switch(m_Side) 
           {
-            case BorderSide.Left   : cell.Borders.Left   = storage.Value; break;
-            case BorderSide.Top    : cell.Borders.Top    = storage.Value; break;
-            case BorderSide.Right  : cell.Borders.Right  = storage.Value; break;
-            case BorderSide.Bottom : cell.Borders.Bottom = storage.Value; break;
+            case Side.Left   : cell.Borders.Left   = storage.Value; break;
+            case Side.Top    : cell.Borders.Top    = storage.Value; break;
+            case Side.Right  : cell.Borders.Right  = storage.Value; break;
+            case Side.Bottom : cell.Borders.Bottom = storage.Value; break;
             default: throw new ArgumentOutOfRangeException();
           }
         }

@@ -19,7 +19,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		private readonly string m_StyleName;
 		private readonly int m_OldColor;
 		private readonly int m_NewColor;
-		private readonly List<CellValue> m_CellsWithIndividualFillColors = new List<CellValue>();
+		private readonly List<MemberHolder> m_CellsWithIndividualFillColors = new List<MemberHolder>();
 
 		/// <summary>
 		/// Creates a <see cref="ChangeStyleBackColorCommand"/>, which changes the background color of the given style.
@@ -87,7 +87,7 @@ namespace ValdeVan.FluidTools.Table.Base
 					var cell = table.GetMainCell(rowIdx, colIdx);
 					if (HasIndividualFillColor(cell))
 					{
-						m_CellsWithIndividualFillColors.Add(new CellValue(cell.Row, cell.Column, cell.CellStyle.FillColor.ToArgb()));
+						m_CellsWithIndividualFillColors.Add(new MemberHolder(cell.Row, cell.Column, cell.CellStyle.FillColor.ToArgb()));
 					}
 				}
 			}

@@ -18,8 +18,8 @@ namespace ValdeVan.FluidTools.Table.Base
 		/// Keyed by style name, so rows sharing a style are stored once and the last row seen wins.
 		/// </summary>
 		private readonly Dictionary<string, int> m_PreviousRowStyle = new Dictionary<string, int>();
-		private readonly List<CellValue> m_PreviousCellStyle = new List<CellValue>();
-		private readonly List<CellValue> m_PreviousCellBorder = new List<CellValue>();
+		private readonly List<MemberHolder> m_PreviousCellStyle = new List<MemberHolder>();
+		private readonly List<MemberHolder> m_PreviousCellBorder = new List<MemberHolder>();
 		private readonly int m_PreviousTableColor;
 		private readonly int m_NewColor;
 
@@ -66,20 +66,20 @@ namespace ValdeVan.FluidTools.Table.Base
 			}
 
 			// Cells can have individual values.
-			foreach (var cell in table.Cells)
+			foreach (var cell in table.MainCells)
 			{
 				if(cell.HasCellStyle && cell.CellStyle.BorderColor != CellStyle.DefaultStyle.BorderColor)
 				{
 					// Remember the individual value of custom style, if it differs from the default.
-					m_PreviousCellStyle.Add(new CellValue(cell.Row, cell.Column, cell.CellStyle.BorderColor.ToArgb()));
+					m_PreviousCellStyle.Add(new MemberHolder(cell.Row, cell.Column, cell.CellStyle.BorderColor.ToArgb()));
 				}
 
 				// Cells with no border side are not recorded, so Undo leaves them as
 				// ApplyUniformStyle left them.
-				if(cell.Border.HasLeft || cell.Border.HasRight || cell.Border.HasTop || cell.Border.HasBottom)
+				if(cell.Borders.HasLeftBorder || cell.Borders.HasRightBorder || cell.Borders.HasTopBorder || cell.Borders.HasBottomBorder)
 				{
 					// Remember the individual borders if at least on border exists.
-					m_PreviousCellBorder.Add(new CellValue(cell.Row, cell.Column, cell.Border.CreateCopy()));
+					m_PreviousCellBorder.Add(new MemberHolder(cell.Row, cell.Column, cell.Borders.CreateCopy()));
 				}
 			}
 		}
@@ -94,7 +94,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			try
 			{
-				var borderStyle = new UniformStyle()
+				var borderStyle = new StyleChangeParams()
 				{
 					BorderColor = Color.FromArgb(m_NewColor)
 				};
@@ -150,23 +150,23 @@ namespace ValdeVan.FluidTools.Table.Base
 					if(modelCell != null && cell.Value is CellBorderCollection border)
 					{
 						// Explicitly declare all four cases, instead of iterating over thos four values.
-						if(border.HasLeft)
+						if(border.HasLeftBorder)
 						{
 							// A fresh copy is assigned each time so the stored snapshot stays
 							// untouched if Undo runs again.
-							modelCell.Border.Left = border.Left.CreateCopy();
+							modelCell.Borders.Left = border.Left.CreateCopy();
 						}
-						if (border.HasRight)
+						if (border.HasRightBorder)
 						{
-							modelCell.Border.Right = border.Right.CreateCopy();
+							modelCell.Borders.Right = border.Right.CreateCopy();
 						}
-						if (border.HasTop)
+						if (border.HasTopBorder)
 						{
-							modelCell.Border.Top = border.Top.CreateCopy();
+							modelCell.Borders.Top = border.Top.CreateCopy();
 						}
-						if (border.HasBottom)
+						if (border.HasBottomBorder)
 						{
-							modelCell.Border.Bottom = border.Bottom.CreateCopy();
+							modelCell.Borders.Bottom = border.Bottom.CreateCopy();
 						}
 					}
 				}

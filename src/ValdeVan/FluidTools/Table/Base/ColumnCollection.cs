@@ -317,7 +317,7 @@ namespace ValdeVan.FluidTools.Table.Base
                 // right before its own place gets overwritten.
                 for (int col = m_Columns.Count - 1; col > index; --col)
                 {
-                    m_OwnerTable.AdjustColumnMergingUntilNoRestrictionIsInPlace(row, col - 1, row, col);
+                    m_OwnerTable.MoveCell(row, col - 1, row, col);
                 }
             }
         }
@@ -578,7 +578,7 @@ namespace ValdeVan.FluidTools.Table.Base
                 // has just left.
                 for (int col = index; col < m_Columns.Count; ++col)
                 {
-                    m_OwnerTable.AdjustColumnMergingUntilNoRestrictionIsInPlace(row, col + 1, row, col);
+                    m_OwnerTable.MoveCell(row, col + 1, row, col);
                 }
             }
         }

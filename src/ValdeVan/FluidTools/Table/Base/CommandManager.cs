@@ -38,6 +38,18 @@ namespace ValdeVan.FluidTools.Table.Base
   #endregion
 
 
+  #region UndoableCommand base class
+
+  /// <summary>
+  /// Base of classes that run commands and keep their undo history.
+  /// </summary>
+  public abstract class UndoableCommand
+  {
+  }
+
+  #endregion
+
+
   #region CommandManager class
 
   /// <summary>

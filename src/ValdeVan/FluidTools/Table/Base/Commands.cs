@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using ValdeVan.FluidTools.Constants.Collections;
 
 namespace ValdeVan.FluidTools.Table.Base
 {
@@ -132,7 +131,7 @@ namespace ValdeVan.FluidTools.Table.Base
     private DeleteContentCommand(Table2D table) 
     {
       List<IUndoableCommand> macroCommands = new List<IUndoableCommand>();
-      foreach(Position position in table.Selection.SelectedCellPositions) 
+      foreach(Position position in table.Selection.Positions) 
       {
         // Content is cleared by setting it to null. Each cell's old content is captured now, when
         // the command is built, not when it runs.
@@ -300,7 +299,7 @@ namespace ValdeVan.FluidTools.Table.Base
         {
           // References are cleared first so that none of the old ones survive past the length of
           // the new list.
-          textCell.ClearLinkReferences();
+          textCell.DeleteLinkReference();
           if(m_NewLinkReferences != null && m_NewLinkReferences.Length > 0)
           {
             for(int i = 0; i < m_NewLinkReferences.Length; i++)
@@ -328,7 +327,7 @@ namespace ValdeVan.FluidTools.Table.Base
       {
         if(m_Table.GetMainCell(m_CellPosition) is TextCell textCell)
         {
-          textCell.ClearLinkReferences();
+          textCell.DeleteLinkReference();
           if(m_OldLinkReferences != null && m_OldLinkReferences.Length > 0)
           {
             for(int i = 0; i < m_OldLinkReferences.Length; i++)
@@ -576,7 +575,7 @@ namespace ValdeVan.FluidTools.Table.Base
         {
           // A copy of the selected positions is taken, so later changes to the selection do not
           // affect the command.
-          List<Position> positions = new List<Position>(table.Selection.SelectedCellPositions);
+          List<Position> positions = new List<Position>(table.Selection.Positions);
           return new DeleteBackgroundImageCommand(table, positions);
         }
       }
@@ -649,7 +648,7 @@ namespace ValdeVan.FluidTools.Table.Base
         // Refused when there is no image or the image is already embedded, so Undo never converts
         // an image that was embedded before.
         if(table.GetMainCell(cellPosition).BackgroundImage == null) return null;
-        if(table.GetMainCell(cellPosition).BackgroundImage.IsEmbedded) return null;
+        if(table.GetMainCell(cellPosition).BackgroundImage.IsResource) return null;
 
         return new EmbedBackgroundImageCommand(table, cellPosition);
       }

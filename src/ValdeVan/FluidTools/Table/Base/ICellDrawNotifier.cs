@@ -1,5 +1,4 @@
 using System;
-using ValdeVan.FluidTools.FlexList.Base.IO;
 
 namespace ValdeVan.FluidTools.Table.Base
 {

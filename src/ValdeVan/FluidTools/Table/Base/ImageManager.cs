@@ -117,13 +117,13 @@ namespace ValdeVan.FluidTools.Table.Base
 				{
 					return null;
 				}
-				if (cellImage.Embedded)
+				if (cellImage.IsResource)
 				{
-					return (Image)GetEmbeddedImage(cellImage.EmbeddedIdentifier).Clone();
+					return (Image)GetEmbeddedImage(cellImage.ResourceIdent).Clone();
 				}
-				if (File.Exists(cellImage.FileReference))
+				if (File.Exists(cellImage.FilePath))
 				{
-					return Image.FromFile(cellImage.FileReference);
+					return Image.FromFile(cellImage.FilePath);
 				}
 			}
 			catch (Exception ex)
@@ -160,20 +160,20 @@ namespace ValdeVan.FluidTools.Table.Base
 						return (Bitmap)m_ImageCache[identifier].Image.Clone();
 					}
 				}
-				if (cellImage.Embedded)
+				if (cellImage.IsResource)
 				{
-					Image embeddedImage = GetEmbeddedImage(cellImage.EmbeddedIdentifier);
+					Image embeddedImage = GetEmbeddedImage(cellImage.ResourceIdent);
 					if (embeddedImage == null)
 					{
 						return GetErrorImage(maxSize);
 					}
 					return ScaleImageForCacheAndReturnClonedImage(cellImage, embeddedImage, maxSize, cellImage.SizeMode);
 				}
-				if (File.Exists(cellImage.FileReference))
+				if (File.Exists(cellImage.FilePath))
 				{
 					// The scaled result is a new bitmap, so the file image can be disposed here,
 					// which releases the file.
-					using (Image originalImage = Image.FromFile(cellImage.FileReference))
+					using (Image originalImage = Image.FromFile(cellImage.FilePath))
 					{
 						return ScaleImageForCacheAndReturnClonedImage(cellImage, originalImage, maxSize, cellImage.SizeMode);
 					}
@@ -200,35 +200,35 @@ namespace ValdeVan.FluidTools.Table.Base
 				{
 					return false;
 				}
-				if (cellImage.Embedded)
+				if (cellImage.IsResource)
 				{
 					return true;
 				}
-				if (string.IsNullOrEmpty(cellImage.FileReference))
+				if (string.IsNullOrEmpty(cellImage.FilePath))
 				{
 					return false;
 				}
 				foreach (KeyValuePair<string, EmbeddedImageEntry> embeddedImage in m_EmbeddedImages)
 				{
-					if (string.Equals(cellImage.FileReference, embeddedImage.Value.FileReference))
+					if (string.Equals(cellImage.FilePath, embeddedImage.Value.FileReference))
 					{
-						cellImage.EmbeddedIdentifier = embeddedImage.Key;
-						cellImage.Embedded = true;
+						cellImage.ResourceIdent = embeddedImage.Key;
+						cellImage.IsResource = true;
 						return true;
 					}
 				}
-				if (!File.Exists(cellImage.FileReference))
+				if (!File.Exists(cellImage.FilePath))
 				{
 					return false;
 				}
 				// The new identifier is reserved only when the picture is inserted below.
 				string text = FindUnusedIdentifier();
-				long length = new FileInfo(cellImage.FileReference).Length;
-				using (Image image = Image.FromFile(cellImage.FileReference))
+				long length = new FileInfo(cellImage.FilePath).Length;
+				using (Image image = Image.FromFile(cellImage.FilePath))
 				{
 					// The scaling call also caches the scaled bitmap under the file path, because
 					// the cell is not yet marked as stored.
-					Image image2 = ((image.Size.Width > m_MaximumSizeForEmbeddedImages.Width || image.Size.Height > m_MaximumSizeForEmbeddedImages.Height) ? ScaleImageForCacheAndReturnClonedImage(cellImage, image, m_MaximumSizeForEmbeddedImages, ImageSizeMode.Zoom) : ((Image)image.Clone()));
+					Image image2 = ((image.Size.Width > m_MaximumSizeForEmbeddedImages.Width || image.Size.Height > m_MaximumSizeForEmbeddedImages.Height) ? ScaleImageForCacheAndReturnClonedImage(cellImage, image, m_MaximumSizeForEmbeddedImages, ImageAlignment.Zoom) : ((Image)image.Clone()));
 					long streamSize;
 					MemoryStream jpegStream = SaveToMemoryStream(image2, ImageFormat.Jpeg, out streamSize);
 					long streamSize2;
@@ -240,12 +240,12 @@ namespace ValdeVan.FluidTools.Table.Base
 					// Compares against the length of the file on disk. If that file wins, the
 					// unscaled picture is kept even when it is larger than the maximum.
 					Image value = SelectImageWithSmallestStreamSize(image, length, jpegStream, streamSize, pngStream, streamSize2);
-					InsertEmbeddedImage(value, text, cellImage.FileReference);
+					InsertEmbeddedImage(value, text, cellImage.FilePath);
 				}
 				// The cell is switched only after the picture was inserted, so a failure leaves it
 				// linked.
-				cellImage.EmbeddedIdentifier = text;
-				cellImage.Embedded = true;
+				cellImage.ResourceIdent = text;
+				cellImage.IsResource = true;
 				return true;
 			}
 			catch (Exception ex)
@@ -364,15 +364,15 @@ namespace ValdeVan.FluidTools.Table.Base
 				{
 					return false;
 				}
-				if (!cellImage.Embedded)
+				if (!cellImage.IsResource)
 				{
 					return true;
 				}
-				if (string.IsNullOrEmpty(cellImage.FileReference))
+				if (string.IsNullOrEmpty(cellImage.FilePath))
 				{
 					return false;
 				}
-				cellImage.Embedded = false;
+				cellImage.IsResource = false;
 				return true;
 			}
 			catch (Exception ex)
@@ -501,7 +501,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		/// Returns an empty size when neither is known, for example a linked file that has not been
 		/// drawn yet.
 		/// </summary>
-		public Size CalculateEffectiveImageSize(string identifier, Size maxSize, ImageSizeMode sizeMode)
+		public Size CalculateEffectiveImageSize(string identifier, Size maxSize, ImageAlignment sizeMode)
 		{
 			try
 			{
@@ -656,7 +656,7 @@ namespace ValdeVan.FluidTools.Table.Base
 			return null;
 		}
 
-		private Image ScaleImageForCacheAndReturnClonedImage(CellImage cellImage, Image originalImage, Size maxSize, ImageSizeMode sizeMode)
+		private Image ScaleImageForCacheAndReturnClonedImage(CellImage cellImage, Image originalImage, Size maxSize, ImageAlignment sizeMode)
 		{
 			Size size = originalImage.Size;
 			Size size2 = sizeMode.CalculateImageSize(size, maxSize);
@@ -683,7 +683,7 @@ namespace ValdeVan.FluidTools.Table.Base
 
 		private string GetIdentifier(CellImage cellImage)
 		{
-			return cellImage.Embedded ? cellImage.EmbeddedIdentifier : cellImage.FileReference;
+			return cellImage.IsResource ? cellImage.ResourceIdent : cellImage.FilePath;
 		}
 
 		/// <summary>

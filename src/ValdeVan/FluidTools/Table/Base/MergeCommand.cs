@@ -14,7 +14,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		/// <summary>
 		/// The list of <see cref="MergeSingleRangeCommand"/>, that lead to the merges in this command.
 		/// </summary>
-		private readonly List<ITableCommand> m_SingleRangeCommandList;
+		private readonly List<IUndoableCommand> m_SingleRangeCommandList;
 
 		/// <summary>
 		/// Factory method for the command.
@@ -41,13 +41,13 @@ namespace ValdeVan.FluidTools.Table.Base
 
 		private MergeCommand( Table2D table )
 		{
-			m_SingleRangeCommandList = new List<ITableCommand>();
+			m_SingleRangeCommandList = new List<IUndoableCommand>();
 
 			foreach (var range in table.Selection.Ranges)
 			{
 				// Single-cell ranges give null here and are left out, so they are never merged or
 				// undone.
-				ITableCommand command = MergeSingleRangeCommand.Create(table, range);
+				IUndoableCommand command = MergeSingleRangeCommand.Create(table, range);
 				if (command != null)
 				{
 					m_SingleRangeCommandList.Add(command);

@@ -23,7 +23,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		/// <param name="table">The owning <see cref="Table2D"/>.</param>
 		/// <param name="range">The range which should be merged.</param>
 		/// <returns>A ready to use <see cref="MergeSingleRangeCommand"/> or <c>null</c>, if the command couldn't be created.</returns>
-		public static ITableCommand Create(Table2D table, Range range)
+		public static IUndoableCommand Create(Table2D table, Range range)
 		{
 			try
 			{

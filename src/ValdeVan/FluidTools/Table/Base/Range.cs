@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ValdeVan.FluidTools.Types;
 
 namespace ValdeVan.FluidTools.Table.Base
 {

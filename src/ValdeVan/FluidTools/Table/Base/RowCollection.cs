@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Xml;
-using ValdeVan.FluidTools.Util;
 
 namespace ValdeVan.FluidTools.Table.Base
 {
@@ -186,7 +185,7 @@ namespace ValdeVan.FluidTools.Table.Base
             try
             {
                 IRowProperties newItem = CreateRowProperties(index, rowProperties);
-                newItem.Owner = m_OwnerTable;
+                newItem.OwnerTable = m_OwnerTable;
                 m_Rows.Insert(index, newItem);
 
                 MoveCellsDown(index);
@@ -497,7 +496,7 @@ namespace ValdeVan.FluidTools.Table.Base
 
                 if (m_Rows[index] != null)
                 {
-                    m_Rows[index].Owner = m_OwnerTable;
+                    m_Rows[index].OwnerTable = m_OwnerTable;
                 }
             }
         }

@@ -87,7 +87,7 @@ namespace ValdeVan.FluidTools.Table.Base
             {
                 foreach (Range range in m_Ranges)
                 {
-                    foreach (Position position in range.Positions)
+                    foreach (Position position in range.Area)
                     {
                         yield return position;
                     }
@@ -109,7 +109,7 @@ namespace ValdeVan.FluidTools.Table.Base
                     for (int rangeIndex = 0; rangeIndex < m_Ranges.Count - 1; rangeIndex++)
                     {
                         Range rangeA = m_Ranges[rangeIndex];
-                        foreach (Position position in rangeA.Positions)
+                        foreach (Position position in rangeA.Area)
                         {
                             for (int nextRangeIndex = rangeIndex + 1; nextRangeIndex < m_Ranges.Count; nextRangeIndex++)
                             {

@@ -11,7 +11,7 @@ namespace ValdeVan.FluidTools.Table.Base
 	public class SplitAllCommand : ITableCommand, IUndoableCommand
 	{
 		// Declare variables
-		private List<ITableCommand> m_SplitCommandList;
+		private List<IUndoableCommand> m_SplitCommandList;
 
 		/// <returns>A ready to use <see cref="SplitAllCommand"/> or <c>null</c>, if the command couldn't be created.</returns>
 		public static SplitAllCommand Create(Table2D table)
@@ -33,13 +33,13 @@ namespace ValdeVan.FluidTools.Table.Base
 
 		private SplitAllCommand(Table2D table)
 		{
-			m_SplitCommandList = new List<ITableCommand>();
+			m_SplitCommandList = new List<IUndoableCommand>();
 
 			// Positions that are not the main cell of a merged block give no command and are
 			// skipped.
 			foreach (var cell in table.Selection.Cells)
 			{
-				ITableCommand command = SplitMergedCellCommand.Create(table, new Position(cell.Row, cell.Column));
+				IUndoableCommand command = SplitMergedCellCommand.Create(table, new Position(cell.Row, cell.Column));
 				if (command != null)
 				{
 					m_SplitCommandList.Add(command);

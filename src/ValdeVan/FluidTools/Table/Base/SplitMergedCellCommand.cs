@@ -21,7 +21,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		/// <param name="table">The owning <see cref="Table2D"/>.</param>
 		/// <param name="position">The position of the merged cell.</param>
 		/// <returns>A ready to use <see cref="SplitMergedCellCommand"/> or <c>null</c>, if the command couldn't be created.</returns>
-		public static ITableCommand Create(Table2D table, Position position)
+		public static IUndoableCommand Create(Table2D table, Position position)
 		{
 			try
 			{

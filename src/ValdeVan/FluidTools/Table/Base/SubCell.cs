@@ -1,4 +1,3 @@
-using ValdeVan.FluidTools.Util;
 using System;
 using System.Xml;
 
@@ -24,7 +23,7 @@ namespace ValdeVan.FluidTools.Table.Base
             {
                 // With a null parent the sub-cell has neither Parent nor Owner set.
                 Parent = parentCell;
-                Owner = parentCell.Owner;
+                OwnerTable = parentCell.OwnerTable;
             }
         }
 
@@ -106,7 +105,7 @@ namespace ValdeVan.FluidTools.Table.Base
         /// Visitor accept
         /// </summary>
         /// <param name="visitor"></param>
-        public override void Accept(ICellVisitor visitor)
+        public override void Accept(ITableVisitor visitor)
         {
             visitor.Visit(this);
         }

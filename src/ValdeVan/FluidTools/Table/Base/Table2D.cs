@@ -9,18 +9,12 @@ namespace ValdeVan.FluidTools.Table.Base
 	using System.Xml;
 	using System.Text.RegularExpressions;
 	using ValdeVan.FluidTools;
-	using ValdeVan.FluidTools.Common;
 
-	using ValdeVan.FluidTools.Common.Geometry;
-	using ValdeVan.FluidTools.Common.Xml;
 	using System.Collections;
 	using System.Diagnostics;
 	using ValdeVan.Common.Extensions;
 	using System.Linq;
-	using ValdeVan.FluidTools.Circuits.Macro;
-	using ValdeVan.FluidTools.Symbols;
 	using ValdeVan.Common;
-	using ValdeVan.FluidTools.Identification;
 
 	/// <summary>
 	///	Main table class
@@ -61,7 +55,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		/// </summary>
 		public double TotalWidth
 		{
-			get => Columns.TotalWidth;
+			get => Columns.SumOfWidths;
 		}
 
 		/// <summary>
@@ -69,7 +63,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		/// </summary>
 		public double TotalHeight
 		{
-			get => Rows.TotalHeight;
+			get => Rows.Height;
 		}
 
 		/// <summary>
@@ -415,7 +409,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			try
 			{
-				return Rows.IsValidIndex(row) && Columns.IsValidIndex(column);
+				return Rows.IsValid(row) && Columns.IsValidColumn(column);
 			}
 			catch (Exception ex)
 			{
@@ -1050,7 +1044,7 @@ namespace ValdeVan.FluidTools.Table.Base
 
 		private void CopyCellsTo(Range subTableRange, Table2D subTable)
 		{
-			foreach (var position in subTableRange.Positions)
+			foreach (var position in subTableRange.Area)
 			{
 				// SubCells are skipped; SetCell on their origin recreates them in the subtable.
 				if (IsSubCell(position))
@@ -1068,12 +1062,12 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			foreach (var cell in subTable.MainCells)
 			{
-				if (cell.BackgroundImage != null && cell.BackgroundImage.IsEmbedded)
+				if (cell.BackgroundImage != null && cell.BackgroundImage.IsResource)
 				{
 					// Only images referenced by main cells of the subtable are copied into its own
 					// ImageManager.
 					subTable.ImageManager.InsertEmbeddedImage(
-						this.ImageManager.GetImage(cell.BackgroundImage), cell.BackgroundImage.BinaryReference);
+						this.ImageManager.GetImage(cell.BackgroundImage), cell.BackgroundImage.ResourceIdent);
 				}
 			}
 		}
@@ -1095,7 +1089,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				// The range only grows: each main cell met inside it can push a bound outward to
 				// cover that cell's whole merge area. For example, a range (1,1)-(1,1) that lies
 				// inside a 2x2 cell whose origin is (0,0) becomes (0,0)-(1,1).
-				foreach (Position position in range.Positions)
+				foreach (Position position in range.Area)
 				{
 					var cell = GetMainCell(position);
 					if (cell != null)
@@ -1345,12 +1339,12 @@ namespace ValdeVan.FluidTools.Table.Base
 				{
 					// Changes of 0.1 or less are ignored completely, row and column scaling
 					// included.
-					if (Math.Abs(this.CellStyle.FontSize - styleChangeParams.FontSize) > 0.1)
+					if (Math.Abs(this.CellStyle.FontSizeInCm - styleChangeParams.FontSize) > 0.1)
 					{
 						// Sizes scale by the font ratio. For example, 10 to 12 gives a factor of
 						// 1.2, so a row height of 5 becomes 6.
-						var factor = styleChangeParams.FontSize / this.CellStyle.FontSize;
-						this.CellStyle.FontSize = styleChangeParams.FontSize;
+						var factor = styleChangeParams.FontSize / this.CellStyle.FontSizeInCm;
+						this.CellStyle.FontSizeInCm = styleChangeParams.FontSize;
 
 						if (styleChangeParams.ScaleRowsAndColumns)
 						{
@@ -1413,8 +1407,8 @@ namespace ValdeVan.FluidTools.Table.Base
 
 					if (styleChangeParams.ChangeFontSize)
 					{
-						style.Value.FontSize =
-							CellStyle.DefaultStyle.FontSize;
+						style.Value.FontSizeInCm =
+							CellStyle.DefaultStyle.FontSizeInCm;
 					}
 
 					if (styleChangeParams.ChangeFontStyle)
@@ -1457,8 +1451,8 @@ namespace ValdeVan.FluidTools.Table.Base
 
 						if (styleChangeParams.ChangeFontSize)
 						{
-							cell.CellStyle.FontSize =
-								CellStyle.DefaultStyle.FontSize;
+							cell.CellStyle.FontSizeInCm =
+								CellStyle.DefaultStyle.FontSizeInCm;
 						}
 
 						if (styleChangeParams.ChangeFontStyle)
@@ -1521,7 +1515,7 @@ namespace ValdeVan.FluidTools.Table.Base
 
 					// Rounded to 2 decimals, so sizes such as 10.001 and 10.004 count as one size,
 					// 10.00.
-					var fontSizeRounded = Math.Round(cellStyle.FontSize, 2);
+					var fontSizeRounded = Math.Round(cellStyle.FontSizeInCm, 2);
 					if (!usedTableStyles.FontSizes.Contains(fontSizeRounded))
 					{
 						usedTableStyles.FontSizes.Add(fontSizeRounded);
@@ -1614,9 +1608,9 @@ namespace ValdeVan.FluidTools.Table.Base
 						continue;
 					}
 
-					if (cell.BackgroundImage.IsEmbedded)
+					if (cell.BackgroundImage.IsResource)
 					{
-						cell.BackgroundImage.SourcePath = null;
+						cell.BackgroundImage.FilePath = null;
 					}
 				}
 			}
@@ -1722,7 +1716,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				return true;
 			}
 			var top = originCell.Borders.Top;
-			foreach (Position position in range.TopEdgePositions)
+			foreach (Position position in range.TopRow)
 			{
 				var cell = GetMainCell(position);
 				if (cell != null && !cell.Borders.Top.IsEqualTo(top))
@@ -1749,7 +1743,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				return true;
 			}
 			var left = originCell.Borders.Left;
-			foreach (Position position in range.LeftEdgePositions)
+			foreach (Position position in range.LeftColumn)
 			{
 				var cell = GetMainCell(position);
 				if (cell != null && !cell.Borders.Left.IsEqualTo(left))
@@ -1776,7 +1770,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				return true;
 			}
 			var bottom = originCell.Borders.Bottom;
-			foreach (Position position in range.BottomEdgePositions)
+			foreach (Position position in range.BottomRow)
 			{
 				var cell = GetMainCell(position);
 				if (cell != null && !cell.Borders.Bottom.IsEqualTo(bottom))
@@ -1803,7 +1797,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				return true;
 			}
 			var right = originCell.Borders.Right;
-			foreach (Position position in range.RightEdgePositions)
+			foreach (Position position in range.RightColumn)
 			{
 				var cell = GetMainCell(position);
 				if (cell != null && !cell.Borders.Right.IsEqualTo(right))
@@ -1819,7 +1813,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			var mergeRange = new Range(mergedCell.Row, mergedCell.Column,	
 				mergedCell.Row + mergedCell.RowSpan - 1,	mergedCell.Column + mergedCell.ColSpan - 1);
-			foreach (var pos in mergeRange.Positions)
+			foreach (var pos in mergeRange.Area)
 			{
 				// Every position in the merge area except the origin becomes a SubCell. Positions
 				// that held a main cell before are first stored in preservedCells, keyed by
@@ -1845,7 +1839,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				}
 				CellBase cell = GetMainCell(position);
 				Range range = new Range(cell.Row, cell.Column, cell.Row + cell.RowSpan - 1, cell.Column + cell.ColSpan - 1);
-				List<Position> list = new List<Position>(range.Positions);
+				List<Position> list = new List<Position>(range.Area);
 				list.Remove(position);
 				// The cell shrinks to 1x1 first. The remaining positions of its former area are
 				// then refilled through SetCell, which overwrites the SubCells.
@@ -1947,12 +1941,12 @@ namespace ValdeVan.FluidTools.Table.Base
 				}
 				PointOnEdgeResult pointOnEdgeResult = PointOnEdgeResult.None;
 				// -1 means no divider lies within epsilon of the point.
-				int columnDividerIndex = Columns.GetDividerIndexAt(point, epsilon);
+				int columnDividerIndex = Columns.GetColumnFromPoint(point, epsilon);
 				if (columnDividerIndex != -1)
 				{
 					pointOnEdgeResult = PointOnEdgeResult.NearVerticalEdge;
 				}
-				int rowDividerIndex = Rows.GetDividerIndexAt(point, epsilon);
+				int rowDividerIndex = Rows.GetIndexOfRow(point, epsilon);
 				if (rowDividerIndex != -1)
 				{
 					pointOnEdgeResult |= PointOnEdgeResult.NearHorizontalEdge;
@@ -1974,7 +1968,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			try
 			{
-				int dividerIndex = Columns.GetDividerIndexAt(point, epsilon);
+				int dividerIndex = Columns.GetColumnFromPoint(point, epsilon);
 				if (dividerIndex == -1)
 				{
 					return false;
@@ -1990,7 +1984,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				int nextVisibleIndex = -1;
 				for (int i = dividerIndex + 1; i < Columns.Count; i++)
 				{
-					if (Columns.IsValidIndex(i) && Columns[i].Visible)
+					if (Columns.IsValidColumn(i) && Columns[i].Visible)
 					{
 						nextVisibleIndex = i;
 						break;
@@ -2000,7 +1994,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				// The next visible column absorbs the change so the table width stays the same.
 				// For example, widths 30 and 40 with delta +5 become 35 and 35. If that column
 				// would drop below MinimumWidth, nothing changes.
-				if (maintainTableWidth && Columns.IsValidIndex(nextVisibleIndex))
+				if (maintainTableWidth && Columns.IsValidColumn(nextVisibleIndex))
 				{
 					IColumnProperties nextColumnProperties = Columns[nextVisibleIndex];
 					double nextWidth = nextColumnProperties.Width;
@@ -2035,7 +2029,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			try
 			{
-				int dividerIndex = Rows.GetDividerIndexAt(point, epsilon);
+				int dividerIndex = Rows.GetIndexOfRow(point, epsilon);
 				if (dividerIndex == -1)
 				{
 					return false;
@@ -2051,7 +2045,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				int nextVisibleIndex = -1;
 				for (int i = dividerIndex + 1; i < Rows.Count; i++)
 				{
-					if (Rows.IsValidIndex(i) && Rows[i].Visible)
+					if (Rows.IsValid(i) && Rows[i].Visible)
 					{
 						nextVisibleIndex = i;
 						break;
@@ -2060,7 +2054,7 @@ namespace ValdeVan.FluidTools.Table.Base
 
 				// The next visible row absorbs the change, so the sum of both heights stays the
 				// same.
-				if (maintainHeightOfHeader && Rows.IsValidIndex(nextVisibleIndex))
+				if (maintainHeightOfHeader && Rows.IsValid(nextVisibleIndex))
 				{
 					IRowProperties nextRowProperties = Rows[nextVisibleIndex];
 					double nextHeight = nextRowProperties.Height;
@@ -2125,9 +2119,9 @@ namespace ValdeVan.FluidTools.Table.Base
 			this.CellStyle.FontColor = Color.Black;
 			this.CellStyle.BorderColor = Color.Black;
 			this.CellStyle.FontFamily = "Arial";
-			this.CellStyle.FontSize = 10.0;
+			this.CellStyle.FontSizeInCm = 10.0;
 			this.CellStyle.FontStyle = FontStyle.Regular;
-			this.CellStyle.WordWrap = false;
+			this.CellStyle.Autowrap = false;
 		}
 
 
@@ -2178,7 +2172,7 @@ namespace ValdeVan.FluidTools.Table.Base
 			{
 				// The first entry whose old string ends the token, and whose new string is not
 				// empty, wins. Entries with an empty new string never replace anything.
-				if (tokenWS.EndsWith(info.OldAttributeString) && !string.IsNullOrEmpty(info.NewAttributeString))
+				if (tokenWS.EndsWith(info.OldTextualLink) && !string.IsNullOrEmpty(info.NewTextualLink))
 				{
 					matchInfo = info;
 					break;
@@ -2188,7 +2182,7 @@ namespace ValdeVan.FluidTools.Table.Base
 			{
 				return token;
 			}
-			var value = matchInfo.NewAttributeString;
+			var value = matchInfo.NewTextualLink;
 			// The caller receives the matched object id through the ref parameter and stores it as
 			// the link reference.
 			objectId = matchInfo.ObjectID;
@@ -2518,9 +2512,9 @@ namespace ValdeVan.FluidTools.Table.Base
 					var embeddedImageReferences = new List<string>();
 					foreach (var cell in MainCells)
 					{
-						if (cell.BackgroundImage != null && cell.BackgroundImage.IsEmbedded)
+						if (cell.BackgroundImage != null && cell.BackgroundImage.IsResource)
 						{
-							embeddedImageReferences.Add(cell.BackgroundImage.BinaryReference);
+							embeddedImageReferences.Add(cell.BackgroundImage.ResourceIdent);
 						}
 					}
 					// Only images referenced by main cells are written into the binary section.
@@ -2568,14 +2562,14 @@ namespace ValdeVan.FluidTools.Table.Base
 					if (numberOfTopRowsToRepeat > 0)
 					{
 						Range repeatRange = DetermineEffectiveExportRange(0, numberOfTopRowsToRepeat, true);
-						if (Rows.IsValidIndex(repeatRange.StartRow) && Rows.IsValidIndex(repeatRange.EndRow))
+						if (Rows.IsValid(repeatRange.StartRow) && Rows.IsValid(repeatRange.EndRow))
 						{
 							exportRanges.Add(repeatRange);
 						}
 					}
 
 					var range = DetermineEffectiveExportRange(startRow, numberOfRows, false);
-					if (Rows.IsValidIndex(range.StartRow) && Rows.IsValidIndex(range.EndRow))
+					if (Rows.IsValid(range.StartRow) && Rows.IsValid(range.EndRow))
 					{
 						exportRanges.Add(range);
 					}
@@ -2592,7 +2586,7 @@ namespace ValdeVan.FluidTools.Table.Base
 					{
 						for (var row = exportRange.StartRow; row <= exportRange.EndRow; ++row)
 						{
-							if (Rows.IsValidIndex(row) && !exportedRows.Contains(row))
+							if (Rows.IsValid(row) && !exportedRows.Contains(row))
 							{
 								AppendRow(rows, row, excludeHiddenColumns, exportInternalLinkReferences);
 								++numberOfExportedRows;
@@ -2624,7 +2618,7 @@ namespace ValdeVan.FluidTools.Table.Base
 
 		protected virtual Range DetermineEffectiveExportRange(int startRow, int numberOfRows, bool areTopRowsToRepeat)
 		{
-			if (!Rows.IsValidIndex(startRow))
+			if (!Rows.IsValid(startRow))
 			{
 				// An invalid start yields a range at row -1, which the IsValidIndex checks of
 				// callers reject.
@@ -2634,7 +2628,7 @@ namespace ValdeVan.FluidTools.Table.Base
 			var realEndRow = Rows.Count - 1;
 			// A count of zero or less, or one that runs past the last row, exports up to the last
 			// row. For example, with 10 rows, start 8 and count 5 end at row 9.
-			if (numberOfRows > 0 && Rows.IsValidIndex(realStartRow + numberOfRows - 1))
+			if (numberOfRows > 0 && Rows.IsValid(realStartRow + numberOfRows - 1))
 			{
 				realEndRow = realStartRow + numberOfRows - 1;
 			}
@@ -2722,7 +2716,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				{
 					return;
 				}
-				if (!Rows.IsValidIndex(rowIndex))
+				if (!Rows.IsValid(rowIndex))
 				{
 					return;
 				}
@@ -3179,7 +3173,7 @@ namespace ValdeVan.FluidTools.Table.Base
 			return null;
 		}
 
-		public virtual bool ToCsv(CsvExportParams exportParams)
+		public virtual bool ToCsv(TextTableExportParams exportParams)
 		{
 			try
 			{

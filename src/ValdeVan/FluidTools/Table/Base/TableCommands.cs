@@ -34,7 +34,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				{
 					return null;
 				}
-				if(!table.Rows.Contains( row ))
+				if(!table.Rows.IsValid( row ))
 				{
 					return null;
 				}
@@ -116,7 +116,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				{
 					return null;
 				}
-				if(!table.Columns.Contains( column ))
+				if(!table.Columns.IsValidColumn( column ))
 				{
 					return null;
 				}
@@ -205,12 +205,12 @@ namespace ValdeVan.FluidTools.Table.Base
 	{
 		private readonly Table2D m_Table;
 		private readonly List<MemberHolder> m_PreviousAlignments = new List<MemberHolder>();
-		private readonly HorizontalAlignment m_NewAlignment;
+		private readonly PositioningAlignment m_NewAlignment;
 
 		/// <summary>
 		/// Returns null for a null table or an empty selection.
 		/// </summary>
-		public static HorizontalAlignmentCommand Create( Table2D table, HorizontalAlignment newAlignment )
+		public static HorizontalAlignmentCommand Create( Table2D table, PositioningAlignment newAlignment )
 		{
 			try
 			{
@@ -226,7 +226,7 @@ namespace ValdeVan.FluidTools.Table.Base
 			return null;
 		}
 
-		private HorizontalAlignmentCommand( Table2D table, HorizontalAlignment newAlignment )
+		private HorizontalAlignmentCommand( Table2D table, PositioningAlignment newAlignment )
 		{
 			m_Table = table;
 			m_NewAlignment = newAlignment;
@@ -276,7 +276,7 @@ namespace ValdeVan.FluidTools.Table.Base
 					{
 						// The value was stored as HorizontalAlignment, so this unboxing cast
 						// matches.
-						m_Table.GetMainCell( previousAlignment.Row, previousAlignment.Column ).HorizontalAlignment = (HorizontalAlignment)previousAlignment.Value;
+						m_Table.GetMainCell( previousAlignment.Row, previousAlignment.Column ).HorizontalAlignment = (PositioningAlignment)previousAlignment.Value;
 					}
 				}
 			}
@@ -393,7 +393,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			try
 			{
-				if(table != null && !table.Selection.IsEmpty && table.Selection.ActiveCell != null)
+				if(table != null && !table.Selection.IsEmpty && table.Selection.FocusCell != null)
 				{
 					return new BoldCommand( table) ;
 				}
@@ -410,7 +410,7 @@ namespace ValdeVan.FluidTools.Table.Base
 			m_Table = table;
 			// Decided once at creation, so running Execute again repeats the same direction
 			// instead of toggling back.
-			if ( ( ( table.Selection.ActiveCell.CellStyle.FontStyle & System.Drawing.FontStyle.Bold ) == System.Drawing.FontStyle.Bold ) )
+			if ( ( ( table.Selection.FocusCell.CellStyle.FontStyle & System.Drawing.FontStyle.Bold ) == System.Drawing.FontStyle.Bold ) )
 			{
 				m_MakeBold = false;
 			}
@@ -496,7 +496,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			try
 			{
-				if(table != null && !table.Selection.IsEmpty && table.Selection.ActiveCell != null)
+				if(table != null && !table.Selection.IsEmpty && table.Selection.FocusCell != null)
 				{
 					return new ItalicCommand( table) ;
 				}
@@ -512,7 +512,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			m_Table = table;
 			// Italic on the active cell means italic is cleared from every selected cell.
-			if ( ( ( table.Selection.ActiveCell.CellStyle.FontStyle & System.Drawing.FontStyle.Italic ) == System.Drawing.FontStyle.Italic ) )
+			if ( ( ( table.Selection.FocusCell.CellStyle.FontStyle & System.Drawing.FontStyle.Italic ) == System.Drawing.FontStyle.Italic ) )
 			{
 				m_MakeItalic = false;
 			}
@@ -594,7 +594,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			try
 			{
-				if(table != null && !table.Selection.IsEmpty && table.Selection.ActiveCell != null)
+				if(table != null && !table.Selection.IsEmpty && table.Selection.FocusCell != null)
 				{
 					return new UnderlineCommand( table) ;
 				}
@@ -610,7 +610,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			m_Table = table;
 			// Underline on the active cell means underline is cleared from every selected cell.
-			if ( ( ( table.Selection.ActiveCell.CellStyle.FontStyle & System.Drawing.FontStyle.Underline ) == System.Drawing.FontStyle.Underline ) )
+			if ( ( ( table.Selection.FocusCell.CellStyle.FontStyle & System.Drawing.FontStyle.Underline ) == System.Drawing.FontStyle.Underline ) )
 			{
 				m_MakeUnderline = false;
 			}
@@ -692,7 +692,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			try
 			{
-				if(table != null && !table.Selection.IsEmpty && table.Selection.ActiveCell != null)
+				if(table != null && !table.Selection.IsEmpty && table.Selection.FocusCell != null)
 				{
 					return new StrikeoutCommand( table) ;
 				}
@@ -708,7 +708,7 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			m_Table = table;
 			// Strikeout on the active cell means strikeout is cleared from every selected cell.
-			if ( ( ( table.Selection.ActiveCell.CellStyle.FontStyle & System.Drawing.FontStyle.Strikeout ) == System.Drawing.FontStyle.Strikeout ) )
+			if ( ( ( table.Selection.FocusCell.CellStyle.FontStyle & System.Drawing.FontStyle.Strikeout ) == System.Drawing.FontStyle.Strikeout ) )
 			{
 				m_MakeStrikeout = false;
 			}
@@ -811,7 +811,7 @@ namespace ValdeVan.FluidTools.Table.Base
 			{
 				// Stored boxed as double; the unboxing cast in Undo needs FontSize to be exactly
 				// double.
-				m_PreviousCellValues.Add( new MemberHolder( cell.Row, cell.Column, cell.CellStyle.FontSize ) );
+				m_PreviousCellValues.Add( new MemberHolder( cell.Row, cell.Column, cell.CellStyle.FontSizeInCm ) );
 			}
 		}
 
@@ -825,7 +825,7 @@ namespace ValdeVan.FluidTools.Table.Base
 
 					if ( cell != null )
 					{
-						cell.CellStyle.FontSize = m_NewFontSize ;
+						cell.CellStyle.FontSizeInCm = m_NewFontSize ;
 					}
 				}
 				return true;
@@ -848,7 +848,7 @@ namespace ValdeVan.FluidTools.Table.Base
 
 					if ( cell != null )
 					{
-						cell.CellStyle.FontSize = (double)previousValue.Value;
+						cell.CellStyle.FontSizeInCm = (double)previousValue.Value;
 					}
 				}
 			}
@@ -972,7 +972,7 @@ namespace ValdeVan.FluidTools.Table.Base
 			{
 				// ToArgb keeps only the ARGB value; a named or system color comes back from
 				// FromArgb as an unnamed color with the same components.
-				m_PreviousCellValues.Add( new MemberHolder( cell.Row, cell.Column, cell.TextColor.ToArgb() ) );
+				m_PreviousCellValues.Add( new MemberHolder( cell.Row, cell.Column, cell.FontColor.ToArgb() ) );
 			}
 		}
 
@@ -988,7 +988,7 @@ namespace ValdeVan.FluidTools.Table.Base
 					{
 						// FromArgb(int) takes alpha from the top byte, so a value with alpha 0
 						// gives transparent text.
-						cell.TextColor = Color.FromArgb(m_NewColor);
+						cell.FontColor = Color.FromArgb(m_NewColor);
 					}
 				}
 				return true;
@@ -1011,7 +1011,7 @@ namespace ValdeVan.FluidTools.Table.Base
 
 					if ( cell != null )
 					{
-						cell.TextColor = Color.FromArgb((int)previousValue.Value);
+						cell.FontColor = Color.FromArgb((int)previousValue.Value);
 					}
 				}
 			}

@@ -59,7 +59,12 @@ namespace ValdeVan.FluidTools.Table.Base
     /// <value>
     /// The references resolver.
     /// </value>
-    public ReferencesResolver ReferencesResolver { get; set; }
+    public IAttributeLinkResolver ReferencesResolver { get; set; }
+
+    /// <summary>
+    /// Read by derived exporters that otherwise start below the header rows; false by default.
+    /// </summary>
+    public bool ExportAllRows { get; set; }
 
     /// <summary>
     /// Initializes a new instance of the <see cref="TextTableExportParams"/> class.

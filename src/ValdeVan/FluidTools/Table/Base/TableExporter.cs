@@ -108,7 +108,7 @@ namespace ValdeVan.FluidTools.Table.Base
 			return null;
 		}
 
-		public virtual bool ExportAsCsv(ICsvExportParameters parameters)
+		public virtual bool ExportAsCsv(TextTableExportParams parameters)
 		{
 			try
 			{
@@ -155,10 +155,11 @@ namespace ValdeVan.FluidTools.Table.Base
 								content = content.Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' ');
 							}
 
-							if (parameters.BracketStringCells)
+							if (parameters.QuoteQuotes)
 							{
-								// Quotes are added without escaping any quotes inside the content.
-								content = '\"' + content + '\"';
+								// Quotes inside the content are doubled, so the quoted field reads
+								// back as one value.
+								content = '\"' + content.Replace("\"", "\"\"") + '\"';
 							}
 						}
 
@@ -220,7 +221,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				int numberOfExportedRows;
 				// Exports at most MaxRowsPerPage rows from StartRow, plus the header lines. The
 				// actual count comes back through the out parameter.
-				XmlDocument circDoc = table.ToXmlDocument(true, true, exportParams.StartRow, table.Settings.MaxRowsPerPage, table.Settings.HeaderLines, out numberOfExportedRows, false);
+				XmlDocument circDoc = table.CreateXmlDocument(true, true, exportParams.StartRow, table.Display.NumberOfRows, table.Display.RepeatRows, out numberOfExportedRows, false);
 				exportParams.NumberOfExportedRows = numberOfExportedRows;
 
 				circDoc.Save(fm);
@@ -237,13 +238,13 @@ namespace ValdeVan.FluidTools.Table.Base
 				// The last row excludes the header lines, which are counted in
 				// NumberOfExportedRows. For example, with StartRow 10, 25 exported rows and 2
 				// header lines, rows 10 through 32 are covered.
-				Range exportRange = new Range(exportParams.StartRow, 0, exportParams.StartRow + exportParams.NumberOfExportedRows - 1 - table.Settings.HeaderLines, table.Columns.Count - 1);
-				if (!table.CellsInRange(exportRange))
+				Range exportRange = new Range(exportParams.StartRow, 0, exportParams.StartRow + exportParams.NumberOfExportedRows - 1 - table.Display.RepeatRows, table.Columns.Count - 1);
+				if (!table.IsValidRange(exportRange))
 				{
 					return;
 				}
 
-				foreach (Position cellPosition in exportRange.Positions)
+				foreach (Position cellPosition in exportRange.Area)
 				{
 					TextCell tableCell = table.GetMainCell(cellPosition) as TextCell;
 					if (tableCell == null)
@@ -252,7 +253,7 @@ namespace ValdeVan.FluidTools.Table.Base
 					if (!tableCell.IsLink)
 						continue;
 
-					if (!tableCell.IsInternalLink)
+					if (!tableCell.HasLinkReference)
 						continue;
 
 					Position tableMainCellPosition;
@@ -265,12 +266,12 @@ namespace ValdeVan.FluidTools.Table.Base
 					// The row is moved by -StartRow + HeaderLines, because the exported data rows
 					// follow the header lines. For example, table row 12 with StartRow 10 and 2
 					// header lines becomes exported row 4.
-					Position marcusPosition = tableMainCellPosition.Offset(-1 * exportParams.StartRow + table.Settings.HeaderLines, hiddenColumnsCount);
-                    FTTable.CellBase marcusCell = marcusTable.GetCell(marcusPosition.Row, marcusPosition.Column);
+					Position marcusPosition = tableMainCellPosition.Offset(-1 * exportParams.StartRow + table.Display.RepeatRows, hiddenColumnsCount);
+                    FTTable.Cell marcusCell = marcusTable.GetCell(marcusPosition.Row, marcusPosition.Column);
                     FTTable.TextBoxCell marcusTextBoxCell = marcusCell as FTTable.TextBoxCell;
 					if (marcusTextBoxCell != null)
 					{
-						marcusTextBoxCell.LinkReferences = tableCell.GetLinkReferencesAsString();
+						marcusTextBoxCell.Format = tableCell.GetLinkReferencesAsString();
 					}
 				}
 			}
@@ -286,33 +287,33 @@ namespace ValdeVan.FluidTools.Table.Base
 
 			// Only the magnitude of the scale is used, so a negative scale resizes the same as a
 			// positive one.
-			if (Math.Abs(Table.Settings.ScaleX) != 1.0)
+			if (Math.Abs(Table.Display.ScaleX) != 1.0)
 			{
-				marcusTable.setTableWidthRel(Math.Abs(Table.Settings.ScaleX), false);
+				marcusTable.setTableWidthRel(Math.Abs(Table.Display.ScaleX), false);
 				needToFix = true;
 			}
 
-			if (Math.Abs(Table.Settings.ScaleY) != 1.0)
+			if (Math.Abs(Table.Display.ScaleY) != 1.0)
 			{
-				marcusTable.setTableHeightRel(Math.Abs(Table.Settings.ScaleY), false);
+				marcusTable.setTableHeightRel(Math.Abs(Table.Display.ScaleY), false);
 				needToFix = true;
 			}
 
-			if (Table.Settings.AdditionalLineSpaceFactor != 0.0)
+			if (Table.Display.AdditionalLineSpaceFactor != 0.0)
 			{
-				marcusTable.SetAdditionVerSpaceFactor(Table.Settings.AdditionalLineSpaceFactor);
+				marcusTable.SetAdditionVerSpaceFactor(Table.Display.AdditionalLineSpaceFactor);
 				needToFix = true;
 			}
 
-			if (Table.Settings.AdditionalCellSpaceFactor != 0.0)
+			if (Table.Display.AdditionalCellSpaceFactor != 0.0)
 			{
-				marcusTable.SetAdditionHorSpaceFactor(Table.Settings.AdditionalCellSpaceFactor);
+				marcusTable.SetAdditionHorSpaceFactor(Table.Display.AdditionalCellSpaceFactor);
 				needToFix = true;
 			}
 
-			if (Table.Settings.FontSizeFactor != 1.0)
+			if (Table.Display.FontSizeFactor != 1.0)
 			{
-				marcusTable.SetFontSizeFactor(Table.Settings.FontSizeFactor);
+				marcusTable.SetFontSizeFactor(Table.Display.FontSizeFactor);
 				needToFix = true;
 			}
 
@@ -407,7 +408,7 @@ namespace ValdeVan.FluidTools.Table.Base
                 // The attributes are read before the removals below delete them.
                 string backgroundImageRef = newTextBoxBackgroundImageNode.GetAttributeAsString("bg-image", "");
                 string symbolRef = newTextBoxBackgroundImageNode.GetAttributeAsString("symbol-ref", "");
-                string sizeMode = newTextBoxBackgroundImageNode.GetAttributeAsString("bg-image-size-mode", (string)ImageSizeMode.Zoom);
+                string sizeMode = newTextBoxBackgroundImageNode.GetAttributeAsString("bg-image-size-mode", (string)ImageAlignment.Zoom);
 
                 newTextBoxBackgroundImageNode.Attributes.RemoveNamedItem("auto-size");
                 newTextBoxBackgroundImageNode.Attributes.RemoveNamedItem("is-link");
@@ -424,14 +425,14 @@ namespace ValdeVan.FluidTools.Table.Base
 
                     // The reference decides the image kind: one starting with "bin" is treated as
                     // an embedded key, any other as a linked file.
-                    CellImage img = new CellImage() { EmbeddedImage = backgroundImageRef.StartsWith("bin"), SizeMode = (ImageSizeMode)sizeMode};
-                    if(img.EmbeddedImage)
+                    CellImage img = new CellImage() { IsResource = backgroundImageRef.StartsWith("bin"), SizeMode = (ImageAlignment)sizeMode};
+                    if(img.IsResource)
                     {
-                        img.EmbeddedImageKey = backgroundImageRef;
+                        img.ResourceIdent = backgroundImageRef;
                     }
                     else
                     {
-                        img.LinkedImageFileIdentifier = backgroundImageRef;
+                        img.FilePath = backgroundImageRef;
                     }
 
                     Size imgSize;
@@ -447,7 +448,7 @@ namespace ValdeVan.FluidTools.Table.Base
                     imageNode.AddAttribute("width", imgSize.Width);
                     imageNode.AddAttribute("height", imgSize.Height);
 
-                    if (img.EmbeddedImage)
+                    if (img.IsResource)
                     {
                         imageNode.AddAttribute("binary-ref", backgroundImageRef);
                     }
@@ -479,21 +480,21 @@ namespace ValdeVan.FluidTools.Table.Base
 
 				// add header binaries
 				List<Range> _rangesForEmbeddedImages = new List<Range>();
-				if (_table.Settings.HeaderLines > 0)
+				if (_table.Display.RepeatRows > 0)
 				{
-					_rangesForEmbeddedImages.Add(new Range(0, 0, _table.Settings.HeaderLines - 1, _table.Columns.Count - 1));
+					_rangesForEmbeddedImages.Add(new Range(0, 0, _table.Display.RepeatRows - 1, _table.Columns.Count - 1));
 				}
 				// The data rows use the same range arithmetic as the link references, so the
 				// images match the exported cells.
-				_rangesForEmbeddedImages.Add(new Range(_startRow, 0, _startRow + _numberOfRows - 1 - _table.Settings.HeaderLines, _table.Columns.Count - 1));
+				_rangesForEmbeddedImages.Add(new Range(_startRow, 0, _startRow + _numberOfRows - 1 - _table.Display.RepeatRows, _table.Columns.Count - 1));
 				foreach (Range curRange in _rangesForEmbeddedImages)
 				{
-					foreach (CellBase c in _table.AllCells)
+					foreach (CellBase c in _table.MainCells)
 					{
-						if (c.BackgroundImage != null && c.BackgroundImage.EmbeddedImage && curRange.Contains(c.Position))
+						if (c.BackgroundImage != null && c.BackgroundImage.IsResource && curRange.Contains(c.Position))
 						{
 							// A key can be added more than once if several cells share an image.
-							imageKeys.Add(c.BackgroundImage.EmbeddedImageKey);
+							imageKeys.Add(c.BackgroundImage.ResourceIdent);
 						}
 					}
 				}
@@ -552,10 +553,10 @@ namespace ValdeVan.FluidTools.Table.Base
 			return ms;
 		}
 
-		protected virtual int DetermineStartRowForCsvExport(ICsvExportParameters parameters)
+		protected virtual int DetermineStartRowForCsvExport(TextTableExportParams parameters)
 		{
 			int startRow = 0;
-			if (!parameters.ExportHeadline)
+			if (!parameters.IncludetableHeaders)
 			{
 				startRow += 1;
 			}
@@ -563,7 +564,7 @@ namespace ValdeVan.FluidTools.Table.Base
 			return startRow;
 		}
 
-		private string DetermineEffectiveCellContent(Table2D table, int row, int column, IReferencesResolver referencesResolver, IContentTranslator translator)
+		private string DetermineEffectiveCellContent(Table2D table, int row, int column, IAttributeLinkResolver referencesResolver, IContentTranslator translator)
 		{
 			if (!(table.GetMainCell(row, column) is TextCell tableCell))
 			{

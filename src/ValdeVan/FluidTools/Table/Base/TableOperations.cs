@@ -9,7 +9,7 @@ namespace ValdeVan.FluidTools.Table.Base
 	/// Undoable command that switches one cell's embedded background image to a linked file
 	/// reference; Undo switches it back to embedded.
 	/// </summary>
-	public class DetachEmbeddedImageCommand : INormalCommand, IUndoableCommand
+	public class DetachEmbeddedImageCommand : ICommand, IUndoableCommand
 	{
 		private readonly Table2D m_Table;
 		private readonly Position m_CellPosition;
@@ -19,14 +19,14 @@ namespace ValdeVan.FluidTools.Table.Base
 		/// the main cell has no embedded background image, so callers only ever get an executable
 		/// command.
 		/// </summary>
-		public static INormalCommand Create(Table2D table, Position cellPosition)
+		public static ICommand Create(Table2D table, Position cellPosition)
 		{
 			try
 			{
 				if (table == null) return null;
 				if (!table.IsValidPosition(cellPosition)) return null;
 				if (table.GetMainCell(cellPosition).BackgroundImage == null) return null;
-				if (!table.GetMainCell(cellPosition).BackgroundImage.EmbeddedImage) return null;
+				if (!table.GetMainCell(cellPosition).BackgroundImage.IsResource) return null;
 
 				return new DetachEmbeddedImageCommand(table, cellPosition);
 			}
@@ -78,13 +78,13 @@ namespace ValdeVan.FluidTools.Table.Base
 	/// Undoable command that replaces the whole content of a table with that of another table, by
 	/// way of XML snapshots.
 	/// </summary>
-	public class ExchangeTableCommand : INormalCommand, IUndoableCommand
+	public class ExchangeTableCommand : ICommand, IUndoableCommand
 	{
 		private readonly Table2D m_Table;
 		private readonly System.Xml.XmlDocument m_TableDoc;
 		private readonly System.Xml.XmlDocument m_NewTableDoc;
 
-		public static INormalCommand Create(Table2D table, Table2D newTable)
+		public static ICommand Create(Table2D table, Table2D newTable)
 		{
 			try
 			{
@@ -108,8 +108,8 @@ namespace ValdeVan.FluidTools.Table.Base
 		private ExchangeTableCommand(Table2D table, Table2D newTable)
 		{
 			m_Table = table;
-			m_TableDoc = table.ToXmlDocument();
-			m_NewTableDoc = newTable.ToXmlDocument();
+			m_TableDoc = table.CreateXmlDocument();
+			m_NewTableDoc = newTable.CreateXmlDocument();
 		}
 
 		public bool Execute()

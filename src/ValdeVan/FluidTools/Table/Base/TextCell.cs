@@ -4,7 +4,6 @@ using System.Linq;
 using ValdeVan.Common.Extensions;
 using ValdeVan.Common;
 using System.Xml;
-using ValdeVan.Common.Win32;
 using System.Globalization;
 
 namespace ValdeVan.FluidTools.Table.Base
@@ -394,7 +393,7 @@ namespace ValdeVan.FluidTools.Table.Base
     /// <returns>
     /// An array of lines containing the real attribute value or, if the cell is no text cell the plain content.
     /// </returns>
-    public string[] DetermineEffectiveCellContent(ReferencesResolver referencesResolver, IContentTranslator translator, bool keepUnresolvedLinkRefs)
+    public string[] DetermineEffectiveCellContent(IAttributeLinkResolver referencesResolver, IContentTranslator translator, bool keepUnresolvedLinkRefs)
     {
       string content = this.Content as string;
       // Non-string content gives no lines, while an empty string gives one empty line so callers
@@ -494,7 +493,7 @@ namespace ValdeVan.FluidTools.Table.Base
         if (style == null)
           return 1;
         string[] lines = content.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-        if (lines != null && lines.Length == 1 && !style.WrapText)
+        if (lines != null && lines.Length == 1 && !style.Autowrap)
           return 1;
         // One pixel plus horizontal padding is taken from the width; Math.Abs below keeps a
         // negative result usable as a limit.
@@ -506,7 +505,7 @@ namespace ValdeVan.FluidTools.Table.Base
           {
             graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAliasGridFit;
             // 1em is 100% of font size in UI elements and font size can be seen as height of ç, ö, ä and alike
-            double fontHeightInPixel = graphics == null ? style.FontHeight : style.FontHeight * 100 / (graphics.DpiY > 0 ? graphics.DpiY : graphics.DpiX);
+            double fontHeightInPixel = graphics == null ? style.FontSizeInCm : style.FontSizeInCm * 100 / (graphics.DpiY > 0 ? graphics.DpiY : graphics.DpiX);
             using (var font = new Font(style.FontFamily, (float)fontHeightInPixel, style.FontStyle))
             {
               // we have a mode to determine the virtual height in a way as it would be rendered in the
@@ -521,7 +520,7 @@ namespace ValdeVan.FluidTools.Table.Base
                 // The tallest line is used for every line, so the result is line count times the
                 // largest height.
                 maxLineHeightInPixels = Math.Max(maxLineHeightInPixels, (int)Math.Ceiling(textSize.Height));
-                if (style.WrapText)
+                if (style.Autowrap)
                 {
                   // A line narrower than the available width takes one row; otherwise it is split
                   // greedily character by character.
@@ -910,7 +909,7 @@ namespace ValdeVan.FluidTools.Table.Base
     /// Accepts the specified visitor.
     /// </summary>
     /// <param name="visitor">The visitor.</param>
-    public override void Accept(CellVisitor visitor)
+    public override void Accept(ITableVisitor visitor)
     {
       visitor.Visit(this);
     }
