@@ -1,3 +1,4 @@
+using ValdeVan.FluidTools.FlexList.Base;
 using System;
 
 namespace ValdeVan.FluidTools.FlexList

@@ -1,7 +1,5 @@
 using ValdeVan.Common;
 using ValdeVan.FluidTools.FlexList.Base;
-using ValdeVan.FluidTools.FlexList.Settings;
-using ValdeVan.FluidTools.Shared.Helpers;
 using ValdeVan.FluidTools.Table.Base;
 
 using System;
@@ -96,7 +94,7 @@ namespace ValdeVan.FluidTools.FlexList
                     // The header row count is stored on the table right before exporting, so the
                     // export reads the table's current count. An empty table or an exception gives
                     // null.
-                    Table._f5dbb_._f622e_ = Table.GetNumberOfHeaderRows();
+                    Table.Display.RepeatRows = Table.GetNumberOfHeaderRows();
                     return Table.ToCirc(ref exportParams);
                 }
             }
@@ -120,7 +118,7 @@ namespace ValdeVan.FluidTools.FlexList
             {
                 // This stores the same header count as ToCirc before the start rows are computed.
                 // Without a table, the result is an empty array.
-                Table._f5dbb_._f622e_ = Table.GetNumberOfHeaderRows();
+                Table.Display.RepeatRows = Table.GetNumberOfHeaderRows();
                 startRows = Table.CalculateStartRowsForExportOf(rowCount);
             }
 

@@ -1,3 +1,4 @@
+using ValdeVan.FluidTools.FlexList.Base;
 using ValdeVan.Common;
 
 using System;
@@ -7,7 +8,7 @@ using System.Diagnostics;
 namespace ValdeVan.FluidTools.FlexList
 {
     /// <summary>
-    /// This is a typed value together with the model objects it was read from. ObjectIDs never
+    /// This is a typed value together with the model objects it was read from. ObjectIds never
     /// returns null: when no IDs are set, it returns an empty array.
     /// </summary>
     internal abstract class GenericPropertyValue<T> : IPropertyValue
@@ -20,7 +21,7 @@ namespace ValdeVan.FluidTools.FlexList
 
         private long[] _objectIDs;
 
-        public long[] ObjectIDs
+        public long[] ObjectIds
         {
             get
             {
@@ -42,11 +43,11 @@ namespace ValdeVan.FluidTools.FlexList
         public GenericPropertyValue(T value, long objectID, string propertyName)
         {
             Value = value;
-            // IDs of 0 or below mean no object, and ObjectIDs then stays empty.
+            // IDs of 0 or below mean no object, and ObjectIds then stays empty.
             bool hasObjectID = objectID > 0;
             if (hasObjectID)
             {
-                ObjectIDs = new long[]
+                ObjectIds = new long[]
                 {
                     objectID,
                 };
@@ -56,7 +57,7 @@ namespace ValdeVan.FluidTools.FlexList
         }
 
         /// <summary>
-        /// IDs of 0 or below are dropped. If none remain, ObjectIDs stays empty instead of holding
+        /// IDs of 0 or below are dropped. If none remain, ObjectIds stays empty instead of holding
         /// an empty stored array.
         /// </summary>
         public GenericPropertyValue(T value, long[] ftObjectIDs, string propertyName)
@@ -81,7 +82,7 @@ namespace ValdeVan.FluidTools.FlexList
                     bool hasValidObjectIDs = validObjectIDs.Count > 0;
                     if (hasValidObjectIDs)
                     {
-                        ObjectIDs = validObjectIDs.ToArray();
+                        ObjectIds = validObjectIDs.ToArray();
                     }
                 }
             }
@@ -94,7 +95,7 @@ namespace ValdeVan.FluidTools.FlexList
             // The value goes through CreateCopyOf so a derived type decides how deep the copy
             // goes. The ID array reference is shared with the source.
             Value = CreateCopyOf(copy.Value);
-            ObjectIDs = copy.ObjectIDs;
+            ObjectIds = copy.ObjectIds;
             PropertyName = copy.PropertyName;
         }
 
@@ -112,7 +113,7 @@ namespace ValdeVan.FluidTools.FlexList
             string contentInfo;
             try
             {
-                bool hasObjectIDs = ObjectIDs.Length != 0;
+                bool hasObjectIDs = ObjectIds.Length != 0;
                 if (hasObjectIDs)
                 {
                     contentInfo = string.Format("{0}{1}{2}", CreateObjectReference(), string.IsNullOrEmpty(PropertyName) ? "" : ".", PropertyName);
@@ -141,7 +142,7 @@ namespace ValdeVan.FluidTools.FlexList
         /// </summary>
         public string CreateObjectReference()
         {
-            bool noObjectIDs = ObjectIDs.Length == 0;
+            bool noObjectIDs = ObjectIds.Length == 0;
             string reference;
             if (noObjectIDs)
             {
@@ -149,17 +150,17 @@ namespace ValdeVan.FluidTools.FlexList
             }
             else
             {
-                bool singleObjectID = ObjectIDs.Length == 1;
+                bool singleObjectID = ObjectIds.Length == 1;
                 if (singleObjectID)
                 {
-                    reference = string.Format("O{0}", ObjectIDs[0]);
+                    reference = string.Format("O{0}", ObjectIds[0]);
                 }
                 else
                 {
                     reference = string.Concat(new object[]
                     {
                         "[O",
-                        string.Join(";O", Array.ConvertAll<long, string>(ObjectIDs, (item) => item.ToString())),
+                        string.Join(";O", Array.ConvertAll<long, string>(ObjectIds, (item) => item.ToString())),
                         "]",
                     });
                 }
@@ -169,6 +170,11 @@ namespace ValdeVan.FluidTools.FlexList
         }
 
         public abstract string GetValue();
+
+        string IPropertyValue.GetDisplayValue()
+        {
+            return CreateObjectReference();
+        }
 
         public abstract bool MeetsCriteria(FlexListFilterCriterion flexListFilterCriterion);
     }

@@ -1,3 +1,4 @@
+using ValdeVan.FluidTools.FlexList.Base;
 namespace ValdeVan.FluidTools.FlexList
 {
     /// <summary>

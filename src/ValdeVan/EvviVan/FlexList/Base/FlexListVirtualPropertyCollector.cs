@@ -1,3 +1,4 @@
+using ValdeVan.FluidTools.FlexList.Base;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,11 +9,11 @@ namespace ValdeVan.EvviVan.FlexList.Base
     /// Wraps another collector, passing object classes and properties through and adding a view of
     /// shared attribute properties.
     /// </summary>
-    internal class FlexListVirtualPropertyCollector : IFlexListPropertyCollector
+    internal class FlexListVirtualPropertyCollector : IFlexListClassProvider
     {
-        private IFlexListPropertyCollector _baseCollector;
+        private IFlexListClassProvider _baseCollector;
 
-        public FlexListVirtualPropertyCollector(IFlexListPropertyCollector baseCollector)
+        public FlexListVirtualPropertyCollector(IFlexListClassProvider baseCollector)
         {
             _baseCollector = baseCollector;
         }

@@ -1,3 +1,4 @@
+using ValdeVan.FluidTools.FlexList.Base.IO;
 using System;
 using System.Linq;
 using System.Diagnostics;
@@ -8,7 +9,7 @@ namespace ValdeVan.EvviVan.FlexList.Base
     /// Maps a 1-based position to a string of prefix, zero-padded numeral and postfix, and back;
     /// position 0 stands for "no number".
     /// </summary>
-    public class PrefixPostfixNumericNumberer : INumberer
+    public class PrefixPostfixNumericNumberer : INumeralSystem
     {
         public static readonly PrefixPostfixNumericNumberer Default = new PrefixPostfixNumericNumberer();
 
@@ -62,9 +63,9 @@ namespace ValdeVan.EvviVan.FlexList.Base
             Increment = copy.Increment;
             Digits = copy.Digits;
         }
-        public INumberer CreateCopy()
+        public INumeralSystem CreateCopy()
         {
-            INumberer numberer = new PrefixPostfixNumericNumberer(this);
+            INumeralSystem numberer = new PrefixPostfixNumericNumberer(this);
             return numberer;
         }
 
@@ -148,7 +149,12 @@ namespace ValdeVan.EvviVan.FlexList.Base
             return example;
         }
 
-        public bool IsEqualTo(INumberer other)
+        string INumeralSystem.GetName()
+        {
+            return GetExample();
+        }
+
+        public bool IsEqualTo(INumeralSystem other)
         {
             try
             {

@@ -8,7 +8,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// <summary>
     /// The combine function
     /// </summary>
-    internal class CombineParser : RegexChainItem
+    internal class CombineParser : FlexListCellFragmentParser
     {
         #region Methods
         /// <summary>
@@ -36,13 +36,13 @@ namespace ValdeVan.FluidTools.FlexList.Base
             return regex;
         }
 
-        protected override IFlexListLabelFragment CreateFragmentForMatch(Match match)
+        protected override IFlexListCellFragment CreateFragmentForMatch(Match match)
         {
             try
             {
                 //trim the one '(' at the start and the last ')'
-                var fragment = Root.CreateFragment(match.Value.Substring(FunctionName.Length + 1, match.Value.Length - (FunctionName.Length + 2)));
-                var fragments = new List<IFlexListLabelFragment>();
+                var fragment = Root.Parse(match.Value.Substring(FunctionName.Length + 1, match.Value.Length - (FunctionName.Length + 2)));
+                var fragments = new List<IFlexListCellFragment>();
                 foreach (var fr in fragment.SubFragments)
                 {
                     var result = new FlexListCellFragmentEvaluationResult();
@@ -55,14 +55,14 @@ namespace ValdeVan.FluidTools.FlexList.Base
                         fragments.Add(fr);
                     }
                 }
-                return new FlexListCellFragmentCombine(fragments);
+                return new FlexListCellFragmentCombination(fragments);
             }
             catch (Exception ex)
             {
                 Trace.WriteLine("Exception in CombineParser.CreateFragmentForMatch: " + ex.Message);
             }
             // Reached after an exception, so a malformed call shows as empty text.
-            return FlexListCellFragmentStringData.Empty;
+            return FlexListCellFragmentFixedText.Empty;
         }
         #endregion
     }

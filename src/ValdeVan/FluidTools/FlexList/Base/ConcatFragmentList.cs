@@ -13,16 +13,16 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// Appends each child's output to result in list order, with nothing between. A null or
         /// empty list leaves result unchanged.
         /// </summary>
-        public ConcatFragmentList(IEnumerable<ICellFragment> fragments) : base(fragments) { }
+        public ConcatFragmentList(IEnumerable<IFlexListCellFragment> fragments) : base(fragments) { }
 
-        public override void Evaluate(EvaluationContext param, ref FlexListCellFragmentEvaluationResult result)
+        public override void Evaluate(FlexListCellFragmentEvaluationParameters param, ref FlexListCellFragmentEvaluationResult result)
         {
             try
             {
                 bool hasFragments = m_Fragments != null && m_Fragments.Count > 0;
                 if (hasFragments)
                 {
-                    foreach (ICellFragment subFragment in m_Fragments)
+                    foreach (IFlexListCellFragment subFragment in m_Fragments)
                     {
                         // Each child writes into its own fresh result so that empty outputs can be
                         // dropped instead of appended.
@@ -43,7 +43,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// <summary>
         /// Yields only this list itself, not its children.
         /// </summary>
-        public override IEnumerable<ICellFragment> Fragments
+        public override IEnumerable<IFlexListCellFragment> SubFragments
         {
             get
             {

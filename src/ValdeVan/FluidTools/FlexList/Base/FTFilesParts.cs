@@ -37,9 +37,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 IEnumerable<ValdeVan.Common.ISimpleTreeNode<IFlexListObject[]>> flexListObjectEnumerator = GetResultObjectListEnumerator(param.ListDefinition, param.RootObject, param.circuitIDs);
                 // The header table is built from the first object node alone, so header
                 // placeholders always resolve against that node's objects.
-                FlexListView intermediateResultTable = CreateIntermediateResultTable(param.ListDefinition.View, flexListObjectEnumerator, param.Translator, param.DkiLanguage);
+                FlexListView intermediateResultTable = CreateIntermediateResultTable(param.ListDefinition.View, flexListObjectEnumerator, param.ContentTranslator, param.DkiLanguage);
 
-                ValdeVan.Common.SortableSimpleTreeNode<FlexListIntermediateResultRow> intermediateResultRowTreeRoot = BuildInitialIntermediateResult(param.ListDefinition.View, flexListObjectEnumerator, param.Translator, param.DkiLanguage);
+                ValdeVan.Common.SortableSimpleTreeNode<FlexListIntermediateResultRow> intermediateResultRowTreeRoot = BuildInitialIntermediateResult(param.ListDefinition.View, flexListObjectEnumerator, param.ContentTranslator, param.DkiLanguage);
                 // Grouping may replace the tree with a flat list of grouped rows. When grouping
                 // does not apply, the same root comes back unchanged.
                 ValdeVan.Common.SortableSimpleTreeNode<FlexListIntermediateResultRow> groupedIntermediateList = GroupIntermediateList(param.ListDefinition, intermediateResultRowTreeRoot);
@@ -52,7 +52,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 
 
                 // The position row height is set only after all rows are filled.
-                intermediateResultTable.PositionRowSettings.RowHeight = param.ListDefinition.View.GetPositionRowHeight();
+                intermediateResultTable.Display.RowHeightForExport = param.ListDefinition.View.GetPositionRowHeight();
                 result.Table = intermediateResultTable;
             }
             catch (Exception ex)
@@ -94,7 +94,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             // Columns are copied one by one so that the result table does not share column
             // instances with the definition.
             for (int column = 0; column < intermediateResult.Columns.Count; ++column)
-                intermediateResult.Columns[column] = (FlexListResultColumn)flexListDefinitionView.Columns[column].CreateCopy();
+                intermediateResult.Columns[column] = (FlexListColumnProperties)flexListDefinitionView.Columns[column].CreateCopy();
             InsertHeaderRows(intermediateResult, flexListDefinitionView);
 
             IFlexListObject[] headerObjects = null;
@@ -124,7 +124,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             {
                 string[] columnTemplate = flexListView.GetPositionRowTemplate();
                 FlexListCellFragmentFactory evaluator = new FlexListCellFragmentFactory();
-                FlexListCellFragment[] columnFragments = evaluator.CreateFragments(columnTemplate);
+                IFlexListCellFragment[] columnFragments = evaluator.CreateFragment(columnTemplate);
 
                 // If the position row template yields no fragments, no rows are built and an empty
                 // root is returned.
@@ -156,7 +156,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         private static void ProcessObjectNode(ValdeVan.Common.ISimpleTreeNode<FlexListIntermediateResultRow> iIntermediateListNode,
                                                 ValdeVan.Common.ISimpleTreeNode<IFlexListObject[]> flexListObjectNode,
                                                 FlexListView flexListView,
-                                                FlexListCellFragment[] positionRowCellFragments,
+                                                IFlexListCellFragment[] positionRowCellFragments,
                                                 ref int currentRowIndex,
                                                 ValdeVan.Common.IContentTranslator translator,
                                                 string dkiLanguage)
@@ -288,7 +288,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 // The position row of the definition view serves as the style pattern for every
                 // data row.
                 int positionRowIndex = smallFlexListView.GetPositionRowIndex();
-                ValdeVan.FluidTools.Table.Base.TableRow stylePatternPositionRow = smallFlexListView.Rows[positionRowIndex];
+                ValdeVan.FluidTools.Table.Base.IRowProperties stylePatternPositionRow = smallFlexListView.Rows[positionRowIndex];
                 FlexListResultCell[] stylePatternPositionRowCells = smallFlexListView.GetPositionRowCells();
                 // One dictionary is reused for every row and cleared at the start of each. It is
                 // filled with the cells of exactly one row before insertion.
@@ -321,9 +321,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
                             insertCell.Content = cellContent;
                             // Binding text properties are optional per row. Cell properties are
                             // expected for every column.
-                            if (intermediateNode.Data.UnifiedBindingTextProperties != null)
-                                insertCell.UnifiedBindingTextProperties = intermediateNode.Data.UnifiedBindingTextProperties[column];
-                            insertCell.CellProperties = intermediateNode.Data.CellProperties[column];
+                            if (intermediateNode.Data.ContentInfo != null)
+                                insertCell.ContentInfo = intermediateNode.Data.ContentInfo[column];
+                            insertCell.FtObjectIDs = intermediateNode.Data.ContentObjectIds[column];
 
                             // Wrapping must come after the content is set, because the decision
                             // depends on the final content.
@@ -335,7 +335,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     resultTable.Rows.Insert(resultTable.Rows.Count, stylePatternPositionRow, newRow);
                     // The style depends on the row's source objects, so it is applied after
                     // insertion, once the row index exists.
-                    SetRowStyle(flexListDefinition, resultTable, intermediateNode.Data.SourceObjects, row);
+                    SetRowStyle(flexListDefinition, resultTable, intermediateNode.Data.RowObjects, row);
                     // The height is measured after content and style are in place.
                     AdjustRowHeight(resultTable, row);
                 }
@@ -435,7 +435,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 // settings.
                 foreach (FlexListObjectSelection fselectobj in flexListDefinition.ObjectSelections)
                 {
-                    flexListObjectSelections.Add(fselectobj.SelectObjects(rootObject, flexListDefinition.GlobalObjects, false, circuitIDs, flexListDefinition.ExcludeGlobalObjects));
+                    flexListObjectSelections.Add(fselectobj.SelectObjects(rootObject, flexListDefinition.IncompleteSubSelections, false, circuitIDs, flexListDefinition.ExcludeGlobalObjects));
                 }
                 // Merge partial trees into one tree.
                 if (flexListObjectSelections.Count > 1)
@@ -475,8 +475,8 @@ namespace ValdeVan.FluidTools.FlexList.Base
         {
             // Side-by-side lists are walked left to right; all others are walked in portrait
             // order.
-            return (flexListDefinition != null && flexListDefinition.SideBySide) ? (IEnumerable<ValdeVan.Common.ISimpleTreeNode<IFlexListObject[]>>)new LeftToRightTreeIterator(flexListObjectTree) :
-                                                                                   (IEnumerable<ValdeVan.Common.ISimpleTreeNode<IFlexListObject[]>>)new PortraitTreeIterator(flexListObjectTree);
+            return (flexListDefinition != null && flexListDefinition.SideBySide) ? (IEnumerable<ValdeVan.Common.ISimpleTreeNode<IFlexListObject[]>>)new LeafNodesEnumerator(flexListObjectTree) :
+                                                                                   (IEnumerable<ValdeVan.Common.ISimpleTreeNode<IFlexListObject[]>>)new AllNodesEnumerator(flexListObjectTree);
         }
 
         #region Content and layout handling.
@@ -492,12 +492,12 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
             FlexListCellFragmentFactory fragmentFactory = new FlexListCellFragmentFactory();
             // Every cell of the header table is evaluated, including cells without placeholders.
-            foreach (ValdeVan.FluidTools.Table.Base.CellBase cell in intermediateResult.AllCells)
+            foreach (ValdeVan.FluidTools.Table.Base.CellBase cell in intermediateResult.MainCells)
             {
-                FlexListCellFragment cellEvaluator = fragmentFactory.CreateFragments(cell.Content as string);
+                IFlexListCellFragment cellEvaluator = fragmentFactory.CreateFragment(cell.Content as string);
                 // Each cell is evaluated as a one-fragment row, so index 0 of the result holds
                 // that cell's content.
-                FlexListIntermediateResultRow resultRow = FlexListCellContentEvaluator.ReplacePropertyNamesWithValues(new FlexListCellFragment[] { cellEvaluator }, headerObjects,
+                FlexListIntermediateResultRow resultRow = FlexListCellContentEvaluator.ReplacePropertyNamesWithValues(new IFlexListCellFragment[] { cellEvaluator }, headerObjects,
                                                                                                                         0, intermediateResult.Columns, false, translator, dkiLanguage);
                 cell.Content = resultRow.Content[0];
             }
@@ -517,7 +517,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             int firstIndex = 99999, lastIndex = 0;
             for (int row = 0; row < view.Rows.Count; row++)
             {
-                if (view.Rows[row].HasCellStyle(view.HeaderCellStyleName))
+                if (view.Rows[row].HasCellStyle(view.HeaderStyleName))
                 {
                     if (row < firstIndex)
                         firstIndex = row;
@@ -559,7 +559,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             // the same instance.
             if (text.Contains("%%LINKPLUG%%") || text.Contains("%%WIRELINK%%"))
             {
-                return new FlexListResultCellWithHyperlinkMode(flexListResultCell);
+                return new FlexListResultLinkPlugCell(flexListResultCell);
             }
             else
             {
@@ -588,17 +588,17 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// Stays null when the constructor receives null. Such a comparer treats every pair of
         /// equal-length arrays as equal.
         /// </summary>
-        private readonly List<SortColumnInfo> m_SortColumnInfo;
+        private readonly List<FlexListSortColumnInfo> m_SortColumnInfo;
         private readonly System.StringComparison m_StringComparisonOptions;
 
         /// <summary>
         /// Initializes a new instance of MultiColumnArrayComparer using the current culture for comparison.
         /// </summary>
         /// <param name="sortColumnInfo">Collection of sort column info.</param>
-        public MultiColumnArrayComparer(System.Collections.Generic.IEnumerable<SortColumnInfo> sortColumnInfo)
+        public MultiColumnArrayComparer(System.Collections.Generic.IEnumerable<FlexListSortColumnInfo> sortColumnInfo)
         {
             if (sortColumnInfo != null)
-                m_SortColumnInfo = new System.Collections.Generic.List<SortColumnInfo>(sortColumnInfo);
+                m_SortColumnInfo = new System.Collections.Generic.List<FlexListSortColumnInfo>(sortColumnInfo);
             // The culture setting is applied after the list is built. The overloaded constructor
             // then overrides it.
             m_StringComparisonOptions = System.StringComparison.CurrentCulture;
@@ -609,7 +609,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// </summary>
         /// <param name="sortColumnInfo"></param>
         /// <param name="options"></param>
-        public MultiColumnArrayComparer(System.Collections.Generic.IEnumerable<SortColumnInfo> sortColumnInfo, System.StringComparison options) : this(sortColumnInfo)
+        public MultiColumnArrayComparer(System.Collections.Generic.IEnumerable<FlexListSortColumnInfo> sortColumnInfo, System.StringComparison options) : this(sortColumnInfo)
         {
             m_StringComparisonOptions = options;
         }
@@ -635,7 +635,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
                 // Criteria are applied in list order. The first one that tells the arrays apart
                 // decides the result.
-                foreach (SortColumnInfo sortCi in m_SortColumnInfo)
+                foreach (FlexListSortColumnInfo sortCi in m_SortColumnInfo)
                 {
                     int column = sortCi.ColumnIndex;
                     // Column indices outside the array are skipped rather than failing.
@@ -682,7 +682,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// Initializes a new instance of MultiColumnTreeNodeComparer using the current culture for comparison.
         /// </summary>
         /// <param name="sortColumnInfo">Collection of sort column info.</param>
-        public MultiColumnTreeNodeComparer(System.Collections.Generic.IEnumerable<SortColumnInfo> sortColumnInfo)
+        public MultiColumnTreeNodeComparer(System.Collections.Generic.IEnumerable<FlexListSortColumnInfo> sortColumnInfo)
         {
             m_MultiArrayColumnComparer = new MultiColumnArrayComparer(sortColumnInfo);
         }
@@ -692,7 +692,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// </summary>
         /// <param name="sortColumnInfo"></param>
         /// <param name="options"></param>
-        public MultiColumnTreeNodeComparer(System.Collections.Generic.IEnumerable<SortColumnInfo> sortColumnInfo, System.StringComparison options)
+        public MultiColumnTreeNodeComparer(System.Collections.Generic.IEnumerable<FlexListSortColumnInfo> sortColumnInfo, System.StringComparison options)
         {
             m_MultiArrayColumnComparer = new MultiColumnArrayComparer(sortColumnInfo, options);
         }

@@ -20,7 +20,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// If this is null, then the filter list is empty, ie there are no criteria. Without a logic
         /// string, the criteria added to this filter are combined with an AND-conjunction
         /// </summary>
-        protected IFilterCriteria m_EffectiveFilterCriteria;
+        protected IFlexListFilter m_EffectiveFilterCriteria;
 
         /// <summary>
         /// Criteria are referred to by 1-based position, e.g. "3 AND (1 OR 2)". Null or empty means
@@ -238,7 +238,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 if (string.IsNullOrEmpty(m_Logic))
                 {
                     FlexListFilterCriteriaGroupAND filterCriteriaGroupAND = new();
-                    filterCriteriaGroupAND.Criteria.AddRange(Criteria);
+                    filterCriteriaGroupAND.Elements.AddRange(Criteria);
                     m_EffectiveFilterCriteria = filterCriteriaGroupAND;
                     OnPropertyChanged();
                     return true;

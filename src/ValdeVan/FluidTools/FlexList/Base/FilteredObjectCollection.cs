@@ -6,10 +6,10 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// A collection wrapper that passes through the classes of the original collection and
     /// prefixes property names with the level selector guessed from the object selection.
     /// </summary>
-    public class FilteredObjectCollection : IObjectCollection
+    public class FilteredObjectCollection : IFlexListClassProvider
     {
         #region member variables
-        private IObjectCollection m_OriginalCollection;
+        private IFlexListClassProvider m_OriginalCollection;
         private FlexListObjectSelectionCollection m_ObjectSelection;
         #endregion
 
@@ -18,7 +18,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// Both arguments may be null. Without an original collection nothing is yielded, and
         /// without a selection property names are left unchanged.
         /// </summary>
-        public FilteredObjectCollection(IObjectCollection originalCollection, FlexListObjectSelectionCollection objectSelection)
+        public FilteredObjectCollection(IFlexListClassProvider originalCollection, FlexListObjectSelectionCollection objectSelection)
         {
             m_OriginalCollection = originalCollection;
             m_ObjectSelection = objectSelection;
@@ -27,11 +27,11 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// <summary>
         /// Returns the classes of the original collection
         /// </summary>
-        public IEnumerable<FlexListObjectClass> EnumerateObjects()
+        public IEnumerable<FlexListObjectClass> GetObjectClasses()
         {
             if (m_OriginalCollection != null)
             {
-                foreach (FlexListObjectClass cls in m_OriginalCollection.EnumerateObjects())
+                foreach (FlexListObjectClass cls in m_OriginalCollection.GetObjectClasses())
                 {
                     yield return cls;
                 }
@@ -42,7 +42,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// <summary>
         /// Returns the list of properties for the given class
         /// </summary>
-        public IEnumerable<FlexListProperty> EnumerateProperties(string className)
+        public IEnumerable<FlexListProperty> GetProperties(string className)
         {
             // This is an iterator method, so this check and the lookup below run only when
             // enumeration starts, not at the call.
@@ -56,7 +56,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
             // Properties are copied before renaming so that the original collection's objects keep
             // their names. With level selector "L", "Width" is returned as "L.Width".
-            foreach (FlexListProperty property in m_OriginalCollection.EnumerateProperties(className))
+            foreach (FlexListProperty property in m_OriginalCollection.GetProperties(className))
             {
                 if (string.IsNullOrEmpty(levelSelectorName))
                 {

@@ -12,7 +12,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     internal class FlexListCellContentEvaluator
     {
         public static FlexListIntermediateResultRow ReplacePropertyNamesWithValues(
-            FlexListCellFragment[] positionRowCellFragments,
+            IFlexListCellFragment[] positionRowCellFragments,
             IFlexListObject[] currentRowObjectList,
             int currentObjectIndex,
             ValdeVan.FluidTools.Table.Base.ColumnCollection viewColumns,
@@ -38,13 +38,13 @@ namespace ValdeVan.FluidTools.FlexList.Base
             {
                 // One context is shared by every fragment of the row, so all cells see the same
                 // objects, current index and columns.
-                FlexListEvaluationContext owner = new FlexListEvaluationContext()
+                FlexListCellFragmentEvaluationParameters owner = new FlexListCellFragmentEvaluationParameters()
                 {
                     Objects = currentRowObjectList,
-                    CurrentObjectIndex = currentObjectIndex,
+                    ObjectIndex = currentObjectIndex,
                     ViewColumns = viewColumns,
-                    ReplaceUnknownPropertiesWithEmptyString = replaceUnknownPropertiesWithEmptyString,
-                    DkiLanguage = dkiLanguage
+                    Flag = replaceUnknownPropertiesWithEmptyString,
+                    Language = dkiLanguage
                 };
 
                 for (int i = 0; i < positionRowCellFragments.Length; i++)

@@ -32,7 +32,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 				return FlexListPropertyValue.Empty;
 			}
 
-			if ((viewColumns == null) || (!viewColumns._f6175_(ColumnIndex)))
+			if ((viewColumns == null) || (!viewColumns.IsValidColumn(ColumnIndex)))
 			{
 				return FlexListPropertyValue.Empty;
 			}

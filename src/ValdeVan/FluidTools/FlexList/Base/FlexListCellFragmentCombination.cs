@@ -12,7 +12,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
 		#region Constuctors
 
-		public FlexListCellFragmentCombination(IEnumerable<_f5ea0_> fragments) : base(fragments)
+		public FlexListCellFragmentCombination(IEnumerable<IFlexListCellFragment> fragments) : base(fragments)
 		{
 		}
 
@@ -52,7 +52,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 		/// Yields itself instead of its children, so the parser keeps the group as one unit when it
 		/// flattens.
 		/// </summary>
-		public override System.Collections.Generic.IEnumerable<_f5ea0_> _f5eb6_
+		public override System.Collections.Generic.IEnumerable<IFlexListCellFragment> SubFragments
 		{
 			get
 			{

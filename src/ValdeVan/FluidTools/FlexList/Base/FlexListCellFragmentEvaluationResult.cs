@@ -24,11 +24,11 @@ namespace ValdeVan.FluidTools.FlexList.Base
 					{
 						// A value with no IDs counts as fixed text. CreateContentInfo and
 						// CreateTemplateInfoFrom rely on the same test.
-						if (prop._f5e07_.Length == 0)
+						if (prop.ObjectIds.Length == 0)
 						{
 							continue;
 						}
-						foreach (var idStr in prop._f5e07_)
+						foreach (var idStr in prop.ObjectIds)
 						{
 							// Only fully qualified IDs can pass.
 							var id = idStr;
@@ -162,7 +162,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 				// From each part of this result, generate content info.
 				foreach (var prop in PropertyValues)
 				{
-					parts.Add(new ResultPart(prop.CreateContentInfo(translator), prop._f5e07_.Length == 0));
+					parts.Add(new ResultPart(prop.CreateContentInfo(translator), prop.ObjectIds.Length == 0));
 				}
 
 				// Now combine all consecutive fixed text result parts.
@@ -243,13 +243,13 @@ namespace ValdeVan.FluidTools.FlexList.Base
 				for (int i = 0; i < PropertyValues.Count; i++)
 				{
 					// Skip empty results.
-					if (PropertyValues[i]._f5e07_.Length == 0)
+					if (PropertyValues[i].ObjectIds.Length == 0)
 					{
 						continue;
 					}
 
 					var original = PropertyValues[i].CreateContentInfo(null);
-					var prepared = PropertyValues[i]._f5ec1_();
+					var prepared = PropertyValues[i].GetDisplayValue();
 					var newText = original.Replace(prepared, String.Format("|${0}$|", i));
 					// Only the first occurrence is replaced, so repeated identical values map to
 					// successive positions in order.

@@ -4,8 +4,8 @@ using System.Diagnostics;
 namespace ValdeVan.FluidTools.FlexList.Base
 {
     /// <summary>
-    /// The factory is responsible to setup the factory chain and to return an IFlexListLabelFragment based on the given input string.
-    /// If the string does not belong to a certain type, it must be wrapped into a default IFlexListLabelFragment (which gets returned).
+    /// The factory is responsible to setup the factory chain and to return an IFlexListCellFragment based on the given input string.
+    /// If the string does not belong to a certain type, it must be wrapped into a default IFlexListCellFragment (which gets returned).
     /// </summary>
     internal class FlexListCellFragmentFactory
     {
@@ -35,18 +35,18 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 // Order matters: each parser is tried before the next, so combine and concat claim
                 // function calls before quotes, variables or property paths can match parts of
                 // them, and the fallback comes last to take whatever remains.
-                var regexLiteral = regexParentMethod.ChildRegexChainParser(new ConcatParser());
-                var regexTextInQuotes = regexLiteral.ChildRegexChainParser(new FlexListRegexChainItemCellFragmentTextInQuotes());
-                var regexUserDefinedVariables = regexTextInQuotes.ChildRegexChainParser(new FlexListRegexChainPredefinedVariables());
-                var regexProperty = regexUserDefinedVariables.ChildRegexChainParser(new FlexListRegexChainItemCellFragmentProperties());
-                var itemLast = regexProperty.ChildRegexChainParser(new FlexListRegexChainItemFallbackCellFragmentOther());
+                var regexLiteral = regexParentMethod.SetNext(new ConcatParser());
+                var regexTextInQuotes = regexLiteral.SetNext(new FlexListRegexChainItemCellFragmentTextInQuotes());
+                var regexUserDefinedVariables = regexTextInQuotes.SetNext(new FlexListRegexChainPredefinedVariables());
+                var regexProperty = regexUserDefinedVariables.SetNext(new FlexListRegexChainItemCellFragmentProperties());
+                var itemLast = regexProperty.SetNext(new FlexListRegexChainItemFallbackCellFragmentOther());
 
                 // The chain's first item is its root, and the combine and concat parsers reparse
                 // their arguments through it.
                 m_FactoryChainRoot = regexParentMethod;
 
                 // append current chain to make it a circular list
-                m_FactoryChainRoot.SetRegexChainParser(m_FactoryChainRoot);
+                m_FactoryChainRoot.SetRoot(m_FactoryChainRoot);
             }
             catch (Exception ex)
             {
@@ -58,20 +58,20 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// </summary>
         /// <param name="param"></param>
         /// <returns></returns>
-        public IFlexListLabelFragment CreateFragment(string param)
+        public IFlexListCellFragment CreateFragment(string param)
         {
             // If chain setup threw, the root is null and this call throws a
             // NullReferenceException.
-            var retFragment = m_FactoryChainRoot.CreateFragment(param);
+            var retFragment = m_FactoryChainRoot.Parse(param);
             return retFragment;
         }
 
         /// <summary>
-        /// Creates from all parameter values a list <see cref="IFlexListLabelFragment"/>.
+        /// Creates from all parameter values a list <see cref="IFlexListCellFragment"/>.
         /// </summary>
         /// <param name="param"> collection of parameter strings </param>
         /// <returns> </returns>
-        public IFlexListLabelFragment[] CreateFragment(string[] param)
+        public IFlexListCellFragment[] CreateFragment(string[] param)
         {
             // Null input returns null while an empty array returns an empty array, so callers must
             // tell the two apart.
@@ -81,13 +81,13 @@ namespace ValdeVan.FluidTools.FlexList.Base
             }
             if (param.Length == 0)
             {
-                return new IFlexListLabelFragment[0];
+                return new IFlexListCellFragment[0];
             }
 
-            var ret = new IFlexListLabelFragment[param.Length];
+            var ret = new IFlexListCellFragment[param.Length];
             for (int i = 0; i < param.Length; ++i)
             {
-                ret[i] = m_FactoryChainRoot.CreateFragment(param[i]);
+                ret[i] = m_FactoryChainRoot.Parse(param[i]);
             }
             return ret;
         }
@@ -95,7 +95,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
         #region private Data
 
-        private RegexChainItem m_FactoryChainRoot;
+        private FlexListCellFragmentParser m_FactoryChainRoot;
 
         #endregion
     }

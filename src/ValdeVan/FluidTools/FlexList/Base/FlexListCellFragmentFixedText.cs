@@ -6,7 +6,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 	/// <summary>
 	/// Text is always appended as a value, even when it is empty.
 	/// </summary>
-	internal class FlexListCellFragmentFixedText : _f5ea0_
+	internal class FlexListCellFragmentFixedText : IFlexListCellFragment
 	{
 		#region Member constants
 
@@ -40,7 +40,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 			result.Append(FlexListPropertyValue.Create(Text));
 		}
 
-		public IEnumerable<_f5ea0_> _f5eb6_
+		public IEnumerable<IFlexListCellFragment> SubFragments
 		{
 			get
 			{

@@ -6,11 +6,11 @@ namespace ValdeVan.FluidTools.FlexList.Base
 	/// <summary>
 	/// Evaluates its fragments in order into the same result, so their values are concatenated.
 	/// </summary>
-	internal class FlexListCellFragmentList : _f5ea0_
+	internal class FlexListCellFragmentList : IFlexListCellFragment
 	{
 		#region Member variables
 
-		protected List<_f5ea0_> m_Fragments;
+		protected List<IFlexListCellFragment> m_Fragments;
 
 		#endregion
 
@@ -19,15 +19,15 @@ namespace ValdeVan.FluidTools.FlexList.Base
 		/// <summary>
 		/// A null input gives an empty list, so m_Fragments is never null after construction.
 		/// </summary>
-		public FlexListCellFragmentList(IEnumerable<_f5ea0_> fragments)
+		public FlexListCellFragmentList(IEnumerable<IFlexListCellFragment> fragments)
 		{
 			if (fragments != null)
 			{
-				m_Fragments = new List<_f5ea0_>(fragments);
+				m_Fragments = new List<IFlexListCellFragment>(fragments);
 			}
 			else
 			{
-				m_Fragments = new List<_f5ea0_>();
+				m_Fragments = new List<IFlexListCellFragment>();
 			}
 		}
 
@@ -53,7 +53,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 			}
 		}
 
-		public virtual IEnumerable<_f5ea0_> _f5eb6_
+		public virtual IEnumerable<IFlexListCellFragment> SubFragments
 		{
 			get
 			{

@@ -6,7 +6,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 	/// <summary>
 	/// Emits the object index from the parameters as text. A null parameter object appends nothing.
 	/// </summary>
-	internal class FlexListCellFragmentObjectIndex : _f5ea0_
+	internal class FlexListCellFragmentObjectIndex : IFlexListCellFragment
 	{
 		#region Overridden methods
 
@@ -27,7 +27,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 			}
 		}
 
-		public IEnumerable<_f5ea0_> _f5eb6_
+		public IEnumerable<IFlexListCellFragment> SubFragments
 		{
 			get
 			{

@@ -7,13 +7,13 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// <summary>
     /// Fragment which returns the class names of all objects of the current row, separated by comma.
     /// </summary>
-    internal class FlexListCellFragmentObjects : IFlexListLabelFragment
+    internal class FlexListCellFragmentObjects : IFlexListCellFragment
     {
         /// <summary>
         /// A null param returns without appending, which lets parsers probe fragments with a null
         /// param at parse time.
         /// </summary>
-        public void Evaluate(FlexListCellEvaluationParams param,
+        public void Evaluate(FlexListCellFragmentEvaluationParameters param,
             ref FlexListCellFragmentEvaluationResult result)
         {
             try
@@ -41,7 +41,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 Trace.WriteLine("Exception in FlexListCellFragmentObjects.Evaluate: " + ex.Message);
             }
         }
-        public IEnumerable<IFlexListLabelFragment> SubFragments
+        public IEnumerable<IFlexListCellFragment> SubFragments
         {
             // A fragment that is not composite yields only itself, so callers can iterate
             // sub-fragments uniformly.

@@ -25,7 +25,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
 		protected abstract Regex GetRegex();
 
-		protected abstract _f5ea0_ CreateFragmentForMatch(Match match);
+		protected abstract IFlexListCellFragment CreateFragmentForMatch(Match match);
 
 		#endregion
 
@@ -58,7 +58,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 		/// Returns a single fragment when only one results, otherwise a list. Null, empty text and
 		/// no match anywhere in the chain all give the shared empty fixed text.
 		/// </summary>
-		public virtual _f5ea0_ Parse(string text)
+		public virtual IFlexListCellFragment Parse(string text)
 		{
 			if (string.IsNullOrEmpty(text))
 			{
@@ -74,7 +74,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 			var match = regex.Match(text);
 			if (match.Success)
 			{
-				var fragments = new List<_f5ea0_>();
+				var fragments = new List<IFlexListCellFragment>();
 
 				// Without Root, the text before and after the match is dropped and only the
 				// matched fragment is returned.
@@ -86,7 +86,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 					var prevFrag = Root.Parse(prev);
 					// The result is flattened, so the returned list holds leaf fragments rather
 					// than nested lists.
-					foreach (var frag in prevFrag._f5eb6_)
+					foreach (var frag in prevFrag.SubFragments)
 					{
 						fragments.Add(frag);
 					}
@@ -98,7 +98,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 				{
 					var last = text.Substring(match.Index + match.Length);
 					var lastFrag = Root.Parse(last);
-					foreach (var frag in lastFrag._f5eb6_)
+					foreach (var frag in lastFrag.SubFragments)
 					{
 						fragments.Add(frag);
 					}

@@ -7,12 +7,12 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// <summary>
     /// Fragment for quantity cells that always returns a static value of 1.
     /// </summary>
-    class FlexListCellFragmentQuantity : ICellFragment
+    class FlexListCellFragmentQuantity : IFlexListCellFragment
     {
         /// <summary>
         /// Appends the number 1 whatever the context holds. A null context appends nothing.
         /// </summary>
-        public void Evaluate(EvaluationContext param, ref FlexListCellFragmentEvaluationResult result)
+        public void Evaluate(FlexListCellFragmentEvaluationParameters param, ref FlexListCellFragmentEvaluationResult result)
         {
             try
             {
@@ -30,7 +30,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// <summary>
         /// This fragment has no children, so it reports only itself.
         /// </summary>
-        public IEnumerable<ICellFragment> Fragments
+        public IEnumerable<IFlexListCellFragment> SubFragments
         {
             get
             {

@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using ValdeVan.Common;
 using ValdeVan.FluidTools.Table.Base;
-using imx;
 
 namespace ValdeVan.FluidTools.FlexList.Base
 {
     /// <summary>
     /// A simple property fragment just forwards the object call to the primary object in list.
     /// </summary>
-    internal class FlexListCellFragmentSimpleProperty : IFlexListLabelFragment
+    internal class FlexListCellFragmentSimpleProperty : IFlexListCellFragment
     {
         #region Construction
 
@@ -26,7 +25,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
         #region Methods
 
-        public void Evaluate(FlexListCellEvaluationParams param, ref FlexListCellFragmentEvaluationResult result)
+        public void Evaluate(FlexListCellFragmentEvaluationParameters param, ref FlexListCellFragmentEvaluationResult result)
         {
             try
             {
@@ -35,10 +34,10 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     return;
                 }
 
-                IPropertyValue value = GetPropertyValue(param.Objects, param.CurrentObjectIndex, param.ViewColumns, param.DkiLanguage);
+                IPropertyValue value = GetPropertyValue(param.Objects, param.ObjectIndex, param.ViewColumns, param.Language);
                 // An unknown property is shown as its own name unless the caller asked to skip it,
                 // in which case the not-found value itself is appended.
-                if (value == FlexListPropertyValue.PropertyNotFound && !param.SkipIfNotFound)
+                if (value == FlexListPropertyValue.PropertyNotFound && !param.Flag)
                 {
                     result.Append(FlexListPropertyValue.Create(PropertyName));
                 }
@@ -52,7 +51,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 System.Diagnostics.Trace.WriteLine("Exception in FlexListCellFragmentSimpleProperty.Evaluate: " + ex.Message);
             }
         }
-        public IEnumerable<IFlexListLabelFragment> SubFragments
+        public IEnumerable<IFlexListCellFragment> SubFragments
         {
             get { yield return this; }
         }

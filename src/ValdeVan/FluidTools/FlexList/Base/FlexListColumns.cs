@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Xml;
 
 using ValdeVan.Common;
-using ValdeVan.FluidIdent;
 
 namespace ValdeVan.FluidTools.FlexList.Base
 {
@@ -38,7 +37,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 			try
 			{
 				// Stops at the first criterion that passes; an empty group always returns false.
-				foreach (IFlexListFilterCriteria Criterion in m_FilterCriteriaList)
+				foreach (IFlexListFilter Criterion in Elements)
 					if (Criterion.MeetsCriteria(testSubject))
 						return true;
 			}
@@ -52,19 +51,19 @@ namespace ValdeVan.FluidTools.FlexList.Base
 		/// </summary>
 		/// <param name="criteriaCounter">Unique running index for named parameters</param>
 		/// <returns>String for transmission to FlexList server</returns>
-		public override string GetFlexListFilterDefinition(ref int criteriaCounter)
+		public override string CreateDescription(ref int criteriaCounter)
 		{
 			// Starts with "(" so Length > 1 marks that a criterion was already appended. Example:
 			// two criteria a and b give "(a OR b)"; an empty group gives "()".
 			string FilterDefinition = "(";
 
-			foreach (IFlexListFilterCriteria Criterion in m_FilterCriteriaList)
+			foreach (IFlexListFilter Criterion in Elements)
 			{
 				if (FilterDefinition.Length > 1)
 					FilterDefinition += " OR ";
 				// criteriaCounter is passed by ref so nested criteria keep numbering their named
 				// parameters without clashes.
-				FilterDefinition += Criterion.GetFlexListFilterDefinition(ref criteriaCounter);
+				FilterDefinition += Criterion.CreateDescription(ref criteriaCounter);
 			}
 
 			FilterDefinition += ")";
@@ -76,7 +75,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 		/// Returns a copy of this criteria group.
 		/// </summary>
 		/// <returns>new criteria</returns>
-		public override IFlexListFilterCriteria CreateCopy()
+		public override IFlexListFilter CreateCopy()
 		{
 			return new FlexListFilterCriteriaGroupOR(this);
 		}
@@ -98,7 +97,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 		/// </summary>
 		/// <param name="other"></param>
 		/// <returns></returns>
-		public override bool IsEqualTo(IFlexListFilterCriteria other)
+		public override bool IsEqualTo(IFlexListFilter other)
 		{
 			try
 			{
@@ -286,7 +285,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 	/// Collects all supported properties regarding the column definitions.<br/>
 	/// Its usage prevents the collection of all supported properties for each displayed object instance.
 	/// </summary>
-	public class FlexListPropertiesCollector : IFlexListPropertiesCollector
+	public class FlexListPropertiesCollector : IFlexListClassProvider
 	{
 		#region Constructor
 
@@ -342,7 +341,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 		/// <summary>
 		/// Retrieves a list of all collected FlexListProperties for the object class having the given name
 		/// </summary>
-		public IEnumerable<FlexListProperty> GetPropertiesForObjectClass(string objectClass)
+		public IEnumerable<FlexListProperty> GetProperties(string objectClass)
 		{
 			// A null or empty name yields nothing.
 			if (string.IsNullOrEmpty(objectClass))
@@ -396,7 +395,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 			{
 				// Classes with no dummy get no entry, so their objects are skipped in the object
 				// pass.
-				IFlexListObject ClassDummyObject = rootObject.GetDummyObjectFor(new FlexListObjectClassName(Class));
+				IFlexListObject ClassDummyObject = rootObject.GetDummyObjectFor(new FlexListObjectRequest(Class));
 				if (ClassDummyObject != null)
 					m_ObjectClassProperties.Add(ClassDummyObject.ObjectClass, new FlexListPropertiesCollection(ClassDummyObject.GetSupportedProperties()));
 			}

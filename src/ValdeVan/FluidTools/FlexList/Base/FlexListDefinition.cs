@@ -8,13 +8,7 @@ using System.Windows.Forms;
 using System.Xml;
 using ValdeVan.Common;
 using ValdeVan.Common.Extensions;
-using ValdeVan.FluidTools.Editor;
-using ValdeVan.FluidTools.FlexList.Base.Language;
-using ValdeVan.FluidTools.FlexList.Base.Properties;
-using ValdeVan.FluidTools.FlexList.Base.Reporting;
 using ValdeVan.FluidTools.Table.Base;
-using ValdeVan.FluidTools.Table.Base.Extensions;
-using imx;
 
 
 namespace ValdeVan.FluidTools.FlexList.Base
@@ -109,11 +103,11 @@ namespace ValdeVan.FluidTools.FlexList.Base
     public FlexListObjectSelectionCollection ObjectSelections { get; protected set; }
     public FlexListView View { get; set; }
     ///<summary>Returns the table (may be null at some point of the programm's lifecycle!).</summary>
-    public TableData Table
+    public Table2D Table
     {
       get
       {
-        var table = View?.Table;
+        var table = View;
         return table;
       }
     }
@@ -737,7 +731,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
           var level = new FlexListSortCriteriaList();
           // With no sort criteria yet, one criterion on column 0 is created so that enabling
           // sorting has a visible effect.
-          level.Add(new SortCriterion(0));
+          level.Add(new FlexListSortColumnInfo(0));
           View.Sorting.Levels[0] = level;
         }
       }
@@ -821,7 +815,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// - horizontal alignment of the text (left,center,right)
     /// - vertical alignment of the text (top,middle,bottom)
     /// </summary>
-    public bool ApplyUniformStyle(StyleChangeParameters styleChangeParams)
+    public bool ApplyUniformStyle(StyleChangeParams styleChangeParams)
     {
       if (View == null)
         return false;
@@ -995,7 +989,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         // name is rewritten, including dki- and user- prefixed forms.
         var query = $"attribute[{oldAttributeName}]";
         var replace = $"attribute[{newAttributeName}]";
-        foreach (var cell in View.AllCells)
+        foreach (var cell in View.MainCells)
         {
           var content = cell.Content as string;
           if (content != null)
@@ -1052,18 +1046,18 @@ namespace ValdeVan.FluidTools.FlexList.Base
         }
         // Only the placeholder values "-W1" and "-X1" are treated as the initial selection; any
         // other value is left unchanged.
-        if (!string.Equals(crit.Value, "-W1") && !string.Equals(crit.Value, "-X1"))
+        if (!string.Equals(crit.Value1, "-W1") && !string.Equals(crit.Value1, "-X1"))
         {
           // just not the initial selection, so it should be the user selection
           return;
         }
 
         // look up the device selection to retrieve the correct initial selection
-        var selectionList = new List<FlexListObjectSelection.TestResultEntry>(
-          ObjectSelections[0].GetTestResults(rootObject, null));
+        var selectionList = new List<FlexListObjectSelection.CriterionValues>(
+          ObjectSelections[0].EnumerateCriterionValues(rootObject, null));
         if (selectionList == null || selectionList.Count == 0)
           return;
-        if (selectionList[0].Results == null || selectionList[0].Results.Count == 0)
+        if (selectionList[0].Values == null || selectionList[0].Values.Count == 0)
           return;
 
         foreach (var entry in selectionList)
@@ -1076,11 +1070,11 @@ namespace ValdeVan.FluidTools.FlexList.Base
             continue;
           }
 
-          if (string.Equals(selectionList[0].Criterion.Value, "-W1")
-              || string.Equals(selectionList[0].Criterion.Value, "-X1"))
+          if (string.Equals(selectionList[0].Criterion.Value1, "-W1")
+              || string.Equals(selectionList[0].Criterion.Value1, "-X1"))
           {
             // user selection
-            ObjectSelections[0].Filter.Criteria[0].Value = selectionList[0].Results[0];
+            ObjectSelections[0].Filter.Criteria[0].Value1 = selectionList[0].Values[0];
           }
         }
 
@@ -1204,7 +1198,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
       // selection rather than a top-level one.
       foreach (var selection in ObjectSelections)
       {
-        var result = selection.FindSelection(selectionToSearch);
+        var result = selection.FindPathTo(selectionToSearch);
         if (result != null)
           return result;
       }

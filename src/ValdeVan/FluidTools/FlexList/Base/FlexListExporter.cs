@@ -1,7 +1,4 @@
 using ValdeVan.FluidTools.Table.Base;
-using ValdeVan.FluidTools.Table.Base.PropertyGridHelpers;
-using FTIdent;
-using imx;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
 
@@ -22,7 +19,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         {
         }
 
-        protected override int DetermineStartRowForCsvExport(TableExportParameters parameters)
+        protected override int DetermineStartRowForCsvExport(TextTableExportParams parameters)
         {
             // Start at row 0 when there is no FlexListView or all rows are requested; otherwise
             // begin at the list's current position row.

@@ -10,7 +10,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// A single filter criterion with up to two operators on one property; enumerating it yields
     /// just itself, so it can be treated like a group of one.
     /// </summary>
-    public class FlexListFilterCriterion : IFlexListFilterCriterion, IEnumerable<FlexListFilterCriterion>
+    public class FlexListFilterCriterion : IFlexListFilter, IEnumerable<FlexListFilterCriterion>
     {
         private static class XmlTags
         {
@@ -45,7 +45,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             set;
         }
 
-        public FlexListFilterOperator Operator1
+        public FilterOperator Operator1
         {
             get;
             set;
@@ -57,7 +57,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             set;
         }
 
-        public FlexListFilterOperator Operator2
+        public FilterOperator Operator2
         {
             get;
             set;
@@ -69,7 +69,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             set;
         }
 
-        public FlexListCompareAs CompareAs
+        public ComparisonMethod CompareAs
         {
             get;
             set;
@@ -88,6 +88,16 @@ namespace ValdeVan.FluidTools.FlexList.Base
         }
 
         /// <summary>
+        /// True when the criterion names a property to test.
+        /// </summary>
+        public bool IsProperty => !string.IsNullOrEmpty(Property);
+
+        /// <summary>
+        /// True when a first operator is set; with Undefined the criterion matches nothing.
+        /// </summary>
+        public bool IsActive => Operator1 != FilterOperator.Undefined;
+
+        /// <summary>
         /// Text and boolean comparisons ignore case and follow the current culture.
         /// </summary>
         readonly StringComparison m_EqualsStringComparison = StringComparison.CurrentCultureIgnoreCase;
@@ -98,11 +108,11 @@ namespace ValdeVan.FluidTools.FlexList.Base
             Ident = "";
             Property = "";
             DisplayName = "";
-            Operator1 = FlexListFilterOperator.Undefined;
+            Operator1 = FilterOperator.Undefined;
             Value1 = "";
-            Operator2 = FlexListFilterOperator.Undefined;
+            Operator2 = FilterOperator.Undefined;
             Value2 = "";
-            CompareAs = FlexListCompareAs.Natural;
+            CompareAs = ComparisonMethod.Natural;
 
             // New criteria start with locked operators, while a loaded criterion defaults to
             // unlocked when the attribute is absent.
@@ -126,9 +136,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
             LockedOperators = filterCriterion.LockedOperators;
         }
 
-        public IFlexListFilterCriterion CreateCopy()
+        public IFlexListFilter CreateCopy()
         {
-            IFlexListFilterCriterion copy = new FlexListFilterCriterion(this);
+            IFlexListFilter copy = new FlexListFilterCriterion(this);
             return copy;
         }
 
@@ -156,7 +166,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 {
                     // Eine Eigenschaft kann sogar einen leeren Referenz bekommen.
                     // Bei den folgenden Operanden gilt der Vergleich als "erfüllt"
-                    if (Operator1 == FlexListFilterOperator.EMPTY)
+                    if (Operator1 == FilterOperator.EMPTY)
                     {
                         return true;
                     }
@@ -180,7 +190,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// <summary>
         /// Ergibt true, wenn der Wert "Value" die Bedingung von diesem Kriterium erfüllt.
         /// </summary>
-        internal bool MeetsCriteria(TextPropertyValue value)
+        internal bool MeetsCriteria(StringPropertyValue value)
         {
             bool filterResult = CompareAs.Test(value.Value, Operator1, Value1, Operator2, Value2, m_EqualsStringComparison);
             return filterResult;
@@ -196,12 +206,12 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 // Both operators must hold, so two operators form a range, e.g. a first operator
                 // against 10 and a second against 20 keep only values between. An Undefined second
                 // operator means only the first is tested.
-                if (Operator1.CompareInteger(value.Value, Value1))
+                if (Operator1.DoIntegerComparison(value.Value, Value1))
                 {
                     // Prüfe, ob noch ein zweiter Operator berücksichtigt werden soll.
-                    if (Operator2 != FlexListFilterOperator.Undefined)
+                    if (Operator2 != FilterOperator.Undefined)
                     {
-                        if (Operator2.CompareInteger(value.Value, Value2))
+                        if (Operator2.DoIntegerComparison(value.Value, Value2))
                         {
                             return true;
                         }
@@ -228,12 +238,12 @@ namespace ValdeVan.FluidTools.FlexList.Base
         {
             try
             {
-                if (Operator1.CompareDouble(value.Value, Value1))
+                if (Operator1.DoDoubleComparison(value.Value, Value1))
                 {
                     // Prüfe, ob noch ein zweiter Operator berücksichtigt werden soll.
-                    if (Operator2 != FlexListFilterOperator.Undefined)
+                    if (Operator2 != FilterOperator.Undefined)
                     {
-                        if (Operator2.CompareDouble(value.Value, Value2))
+                        if (Operator2.DoDoubleComparison(value.Value, Value2))
                         {
                             return true;
                         }
@@ -264,7 +274,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 if (Operator1.DoStringComparison(value.GetValue(), Value1, m_EqualsStringComparison))
                 {
                     // Prüfe, ob noch ein zweiter Operator berücksichtigt werden soll.
-                    if (Operator2 != FlexListFilterOperator.Undefined)
+                    if (Operator2 != FilterOperator.Undefined)
                     {
                         if (Operator2.DoStringComparison(value.GetValue(), Value2, m_EqualsStringComparison))
                         {
@@ -289,7 +299,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// Returns the current counter as the id and advances the shared counter, e.g. 4 gives "4"
         /// and leaves 5.
         /// </summary>
-        public string CreateCriteriaId(ref int criteriaCounter)
+        public string CreateDescription(ref int criteriaCounter)
         {
             string criteriaId = criteriaCounter.ToString();
             criteriaCounter++;
@@ -318,7 +328,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     result.AddAttribute(FlexListFilterCriterion.XmlTags.display_name, DisplayName);
                 }
 
-                if (Operator1 != FlexListFilterOperator.Undefined)
+                if (Operator1 != FilterOperator.Undefined)
                 {
                     result.AddAttribute(FlexListFilterCriterion.XmlTags.op1, (string)Operator1);
                 }
@@ -327,7 +337,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     result.AddAttribute(FlexListFilterCriterion.XmlTags.value1, Value1);
                 }
 
-                if (Operator2 != FlexListFilterOperator.Undefined)
+                if (Operator2 != FilterOperator.Undefined)
                 {
                     result.AddAttribute(FlexListFilterCriterion.XmlTags.op2, (string)Operator2);
                 }
@@ -335,7 +345,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 {
                     result.AddAttribute(FlexListFilterCriterion.XmlTags.value2, Value2);
                 }
-                if (CompareAs != FlexListCompareAs.Natural)
+                if (CompareAs != ComparisonMethod.Natural)
                 {
                     result.AddAttribute(FlexListFilterCriterion.XmlTags.compare_as, (string)CompareAs);
                 }
@@ -372,11 +382,11 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     Ident = node.GetAttributeAsString(FlexListFilterCriterion.XmlTags.ident, "");
                     Property = node.GetAttributeAsString(FlexListFilterCriterion.XmlTags.property, "");
                     DisplayName = node.GetAttributeAsString(FlexListFilterCriterion.XmlTags.display_name, "");
-                    Operator1 = (FlexListFilterOperator)node.GetAttributeAsString(FlexListFilterCriterion.XmlTags.op1, (string)FlexListFilterOperator.Undefined);
+                    Operator1 = (FilterOperator)node.GetAttributeAsString(FlexListFilterCriterion.XmlTags.op1, (string)FilterOperator.Undefined);
                     Value1 = node.GetAttributeAsString(FlexListFilterCriterion.XmlTags.value1, "");
-                    Operator2 = (FlexListFilterOperator)node.GetAttributeAsString(FlexListFilterCriterion.XmlTags.op2, (string)FlexListFilterOperator.Undefined);
+                    Operator2 = (FilterOperator)node.GetAttributeAsString(FlexListFilterCriterion.XmlTags.op2, (string)FilterOperator.Undefined);
                     Value2 = node.GetAttributeAsString(FlexListFilterCriterion.XmlTags.value2, "");
-                    CompareAs = (FlexListCompareAs)node.GetAttributeAsString(FlexListFilterCriterion.XmlTags.compare_as, (string)FlexListCompareAs.Natural);
+                    CompareAs = (ComparisonMethod)node.GetAttributeAsString(FlexListFilterCriterion.XmlTags.compare_as, (string)ComparisonMethod.Natural);
 
                     FastChangeable = node.GetAttributeAsBool(FlexListFilterCriterion.XmlTags.fast_changeable, false);
                     LockedOperators = node.GetAttributeAsBool(FlexListFilterCriterion.XmlTags.locked_operators, false);
@@ -396,7 +406,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// Field-by-field value comparison; string comparisons here are ordinal and case-sensitive,
         /// unlike the filter test itself.
         /// </summary>
-        public bool IsEqualTo(IFlexListFilterCriterion other)
+        public bool IsEqualTo(IFlexListFilter other)
         {
             try
             {
@@ -484,7 +494,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// Groups are recognised by element name and loaded recursively; anything else is read as a
         /// single criterion.
         /// </summary>
-        public static IFlexListFilterCriterion LoadFromXml(XmlNode node)
+        public static IFlexListFilter LoadFromXml(XmlNode node)
         {
             try
             {
@@ -495,16 +505,16 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     // criterion, which matches everything.
                     foreach (var childNode in node.ChildNodes)
                     {
-                        criterion.Criteria.Add(LoadFromXml((System.Xml.XmlNode)childNode));
+                        criterion.Elements.Add(LoadFromXml((System.Xml.XmlNode)childNode));
                     }
                     return criterion;
                 }
-                else if (string.Equals(node.Name, FlexListFilterCriteriaGroupOR.XmlTag))
+                else if (string.Equals(node.Name, FlexListFilterCriteriaGroupOR.TypeDescriptor))
                 {
                     FlexListFilterCriteriaGroupOR criterion = new FlexListFilterCriteriaGroupOR();
                     foreach (var childNode in node.ChildNodes)
                     {
-                        criterion.Criteria.Add(LoadFromXml((System.Xml.XmlNode)childNode));
+                        criterion.Elements.Add(LoadFromXml((System.Xml.XmlNode)childNode));
                     }
                     return criterion;
                 }

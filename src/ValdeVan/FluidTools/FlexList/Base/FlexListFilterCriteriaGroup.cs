@@ -10,9 +10,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
   /// A filter node holding child filters; enumerating it yields the leaf criteria of the whole
   /// subtree, depth first.
   /// </summary>
-  public abstract class FlexListFilterCriteriaGroup : FlexListFilterBase, IEnumerable<FlexListFilterCriterion>
+  public abstract class FlexListFilterCriteriaGroup : IFlexListFilter, IEnumerable<FlexListFilterCriterion>
   {
-    public List<FlexListFilterBase> Elements;
+    public List<IFlexListFilter> Elements;
 
     public abstract bool MeetsCriteria(IFlexListObject testSubject);
 
@@ -23,7 +23,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
     public FlexListFilterCriteriaGroup()
     {
-      Elements = new List<FlexListFilterBase>();
+      Elements = new List<IFlexListFilter>();
     }
 
     /// <summary>
@@ -34,7 +34,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
       : this()
     {
       try {        
-        foreach (FlexListFilterBase element in filterGroup.Elements)
+        foreach (IFlexListFilter element in filterGroup.Elements)
         {
           Elements.Add(element.CreateCopy());
         }
@@ -60,7 +60,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
       try
       {
-        foreach (FlexListFilterBase criterion in Elements)
+        foreach (IFlexListFilter criterion in Elements)
         {
           XmlElement newChild = criterion.Save(tmpElem.OwnerDocument);
           tmpElem.AppendChild(newChild);
@@ -77,7 +77,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// <summary>
     /// Elements are compared in order, so the same children in a different order count as unequal.
     /// </summary>
-    public virtual bool IsEqualTo(FlexListFilterBase other)
+    public virtual bool IsEqualTo(IFlexListFilter other)
     {
       try
       {
@@ -109,9 +109,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
     #region Overridden members
 
-    public abstract string ToString(ref int criteriaCounter);
+    public abstract string CreateDescription(ref int criteriaCounter);
 
-    public abstract FlexListFilterBase CreateCopy();
+    public abstract IFlexListFilter CreateCopy();
 
     #endregion
 
@@ -121,7 +121,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// </summary>
     public virtual IEnumerator<FlexListFilterCriterion> GetEnumerator()
     {
-      foreach (FlexListFilterBase element in Elements) 
+      foreach (IFlexListFilter element in Elements) 
       {
         foreach (FlexListFilterCriterion criterion in element)
         {

@@ -29,7 +29,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     {
       try
       {
-        foreach (FlexListFilterBase curElem in this.Elements)
+        foreach (IFlexListFilter curElem in this.Elements)
         {
           // Stops at the first child that fails; later children are not evaluated.
           if (!curElem.MeetsCriteria(testSubject))
@@ -53,11 +53,11 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// The counter is passed by reference through all children so that numbering continues across
     /// nested groups; an empty group gives "()".
     /// </summary>
-    public override string ToString(ref int criteriaCounter)
+    public override string CreateDescription(ref int criteriaCounter)
     {
       string result = "(";
 
-      foreach (FlexListFilterBase curElem in this.Elements)
+      foreach (IFlexListFilter curElem in this.Elements)
       {
         // Any text beyond the opening "(" means a child has already been written and needs " AND "
         // before the next one.
@@ -65,7 +65,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         {
           result += " AND ";
         }
-        result += curElem.ToString(ref criteriaCounter);
+        result += curElem.CreateDescription(ref criteriaCounter);
       }
 
       result += ")";
@@ -73,9 +73,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
       return result;
     }
 
-    public override FlexListFilterBase CreateCopy()
+    public override IFlexListFilter CreateCopy()
     {
-      FlexListFilterBase result = new FlexListFilterCriteriaGroupAND(this);
+      IFlexListFilter result = new FlexListFilterCriteriaGroupAND(this);
       return result;
     }
 
@@ -88,7 +88,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// <summary>
     /// Returns 'true' is objects are of the same type and contain the same contained filters ( base.IsEqualTo(other) ), and 'false' otherwise.
     /// </summary>
-    public override bool IsEqualTo(FlexListFilterBase other)
+    public override bool IsEqualTo(IFlexListFilter other)
     {
       try
       {

@@ -24,7 +24,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
     /// <summary>
     /// Parses the tokens delivered by the scanner class and builds a tree of
-    /// IFilterCriteria objects. It internally uses a simple
+    /// IFlexListFilter objects. It internally uses a simple
     /// recursive descent parser.
     /// </summary>
     public class FilterParser
@@ -54,13 +54,13 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// group of three. Parsing stops at the first token that is not an operator, which lets a
         /// nested call return at a closing parenthesis.
         /// </summary>
-        public IFilterCriteria Parse()
+        public IFlexListFilter Parse()
         {
             // Current is null once the tokens are used up, or when there were none.
             if (m_Tokens.Current == null)
                 return null;
 
-            IFilterCriteria result = ParseOperand();
+            IFlexListFilter result = ParseOperand();
 
             while (true)
             {
@@ -73,19 +73,19 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 if (!m_Tokens.MoveNext())
                     throw new ParseException(operatorToken.Position, "~MessageMissingExpressionAfterOperator: " + operatorToken.Name);
 
-                IFilterCriteria rightOperand = ParseOperand();
+                IFlexListFilter rightOperand = ParseOperand();
 
                 if (operatorToken is AndToken)
                 {
                     if (result is FlexListFilterCriteriaGroupAND)
                     {
-                        ((FlexListFilterCriteriaGroupAND)result).Criteria.Add(rightOperand);
+                        ((FlexListFilterCriteriaGroupAND)result).Elements.Add(rightOperand);
                     }
                     else
                     {
                         FlexListFilterCriteriaGroupAND andGroup = new();
-                        andGroup.Criteria.Add(result);
-                        andGroup.Criteria.Add(rightOperand);
+                        andGroup.Elements.Add(result);
+                        andGroup.Elements.Add(rightOperand);
                         result = andGroup;
                     }
                 }
@@ -93,13 +93,13 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 {
                     if (result is FlexListFilterCriteriaGroupOR)
                     {
-                        ((FlexListFilterCriteriaGroupOR)result).Criteria.Add(rightOperand);
+                        ((FlexListFilterCriteriaGroupOR)result).Elements.Add(rightOperand);
                     }
                     else
                     {
                         FlexListFilterCriteriaGroupOR orGroup = new FlexListFilterCriteriaGroupOR();
-                        orGroup.Criteria.Add(result);
-                        orGroup.Criteria.Add(rightOperand);
+                        orGroup.Elements.Add(result);
+                        orGroup.Elements.Add(rightOperand);
                         result = orGroup;
                     }
                 }
@@ -112,9 +112,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// Consumes one criterion number or one parenthesised expression. Numbers are 1-based, so
         /// with 3 criteria both 0 and 4 throw.
         /// </summary>
-        private IFilterCriteria ParseOperand()
+        private IFlexListFilter ParseOperand()
         {
-            IFilterCriteria result = null;
+            IFlexListFilter result = null;
 
             NumberToken constant = m_Tokens.Current as NumberToken;
             if (constant != null)
@@ -132,7 +132,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             else if (m_Tokens.Current is OpenParenToken)
             {
                 m_Tokens.MoveNext();
-                IFilterCriteria subFilterCriterion = Parse();
+                IFlexListFilter subFilterCriterion = Parse();
 
                 if (!(m_Tokens.Current is CloseParenToken))
                 {

@@ -17,9 +17,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// </summary>
         IPropertyValue GetPropertyValue(string propertyName, string dkiLanguage);
         IEnumerable<FlexListProperty> GetSupportedProperties();
-        IEnumerable<IFlexListObject> GetAllSubObjectsOf(_c3ab_ selectParam);
+        IEnumerable<IFlexListObject> GetAllSubObjectsOf(FlexListObjectRequest selectParam);
         IEnumerable<FlexListObjectClass> GetSupportedSubClasses();
-        IFlexListObject GetDummyObjectFor(_c3ab_ selectParam);
+        IFlexListObject GetDummyObjectFor(FlexListObjectRequest selectParam);
         void Initialize();
     }
 

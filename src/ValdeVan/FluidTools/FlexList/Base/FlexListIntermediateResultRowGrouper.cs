@@ -155,22 +155,22 @@ namespace ValdeVan.FluidTools.FlexList.Base
             {
               // Key columns take their value from the group's first row, since all rows share it.
               newRow.Content[index] = group[0].Content[index];
-              newRow.InternalValues[index] = CreateGroupHintForColumn(index, group);
+              newRow.ContentInfo[index] = CreateGroupHintForColumn(index, group);
 
               // Aggregate objectIDs!
               List<long> distinctObjIDs = new List<long>();
               foreach (var groupedElement in group)
               {
-                AddObjectIDsToList(distinctObjIDs, groupedElement.FTObjectIDsForColumn(index));
+                AddObjectIDsToList(distinctObjIDs, groupedElement.GetContentObjectIds(index));
               }
-              newRow.FTObjectIDs[index] = distinctObjIDs.ToArray();
+              newRow.ContentObjectIds[index] = distinctObjIDs.ToArray();
             }
             else
             {
               var groupFuncResult = CalculateGroupFunctionResult(functionsTemplate[index], index, group);
               newRow.Content[index] = groupFuncResult.Content;
-              newRow.InternalValues[index] = groupFuncResult.InternalValue;
-              newRow.FTObjectIDs[index] = groupFuncResult.FTObjectIDs;
+              newRow.ContentInfo[index] = groupFuncResult.InternalValue;
+              newRow.ContentObjectIds[index] = groupFuncResult.FTObjectIDs;
             }            
           }
 
@@ -193,34 +193,34 @@ namespace ValdeVan.FluidTools.FlexList.Base
     {
       try
       {
-        string originalGroupHint = group[0].InternalValues[cellNo];
-        string result = group[0].CellInfos[cellNo].CreateTemplateInfoFrom(originalGroupHint);
+        string originalGroupHint = group[0].ContentInfo[cellNo];
+        string result = group[0].EvaluationResults[cellNo].CreateTemplateInfoFrom(originalGroupHint);
 
         // overwrite lazy loading hints with already calculated string
-        if (group[0].CellInfos[cellNo].LazyLoadProperties == null ||
-            group[0].CellInfos[cellNo].LazyLoadProperties.Count == 0)
+        if (group[0].EvaluationResults[cellNo].PropertyValues == null ||
+            group[0].EvaluationResults[cellNo].PropertyValues.Count == 0)
           return result;
 
         // Sized by the first row's property count, so a later row with more lazy-load properties
         // than the first throws here and gets null.
-        List<long>[] objectIDsPerPropertyIndex = new List<long>[group[0].CellInfos[cellNo].LazyLoadProperties.Count];
+        List<long>[] objectIDsPerPropertyIndex = new List<long>[group[0].EvaluationResults[cellNo].PropertyValues.Count];
 
         foreach (var row in group)
         {
-          var lazyLoadCellProperties = row.CellInfos[cellNo].LazyLoadProperties;
+          var lazyLoadCellProperties = row.EvaluationResults[cellNo].PropertyValues;
           if (lazyLoadCellProperties == null || lazyLoadCellProperties.Count == 0)
             continue;
 
           for (int propertyNo = 0; propertyNo < lazyLoadCellProperties.Count; propertyNo++)
           {
-            if (lazyLoadCellProperties[propertyNo].FTObjectIDs.Length > 0)
+            if (lazyLoadCellProperties[propertyNo].ObjectIds.Length > 0)
             {
               if (objectIDsPerPropertyIndex[propertyNo] == null)
               {
                 objectIDsPerPropertyIndex[propertyNo] = new List<long>();
               }
 
-              foreach (var id in lazyLoadCellProperties[propertyNo].FTObjectIDs)
+              foreach (var id in lazyLoadCellProperties[propertyNo].ObjectIds)
               {
                 if (!objectIDsPerPropertyIndex[propertyNo].Contains(id))
                 {
@@ -306,7 +306,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
       List<long> ftObjectIDs = new List<long>();
       foreach (var row in inputRows)
       {
-        AddObjectIDsToList(ftObjectIDs, row.FTObjectIDsForColumn(index));
+        AddObjectIDsToList(ftObjectIDs, row.GetContentObjectIds(index));
       }
 
       return new FunctionResult(numElements.ToString(), ftObjectIDs.ToArray());
@@ -326,7 +326,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
       foreach (var row in inputRows)
       {
-        if (!String.IsNullOrEmpty(row.ContentForColumn(index)))
+        if (!String.IsNullOrEmpty(row.GetContent(index)))
         {
           if (!String.IsNullOrEmpty(result))
           {
@@ -336,11 +336,11 @@ namespace ValdeVan.FluidTools.FlexList.Base
           {
             internalResult += ", ";
           }
-          result += row.ContentForColumn(index);
+          result += row.GetContent(index);
           // The internal text is joined only for rows whose displayed content is non-empty, so
           // both strings line up entry by entry.
-          internalResult += row.InternalContent(index);
-          AddObjectIDsToList(ftObjectIDs, row.FTObjectIDsForColumn(index));
+          internalResult += row.GetContentInfo(index);
+          AddObjectIDsToList(ftObjectIDs, row.GetContentObjectIds(index));
         }
       }
       return new FunctionResult(result, ftObjectIDs.ToArray(), internalResult);
@@ -359,15 +359,15 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
       foreach (var row in inputRows)
       {
-         if (!String.IsNullOrEmpty(row.ContentForColumn(index)))
+         if (!String.IsNullOrEmpty(row.GetContent(index)))
          {
            double dummy;
            // Parses with the current culture but formats with the invariant one. For example,
            // "1,5" parses as 1.5 under a comma-decimal culture and becomes "1.5".
-           if (Double.TryParse(row.ContentForColumn(index), out dummy))
+           if (Double.TryParse(row.GetContent(index), out dummy))
            {
              sum += dummy;
-             AddObjectIDsToList(ftObjectIDs, row.FTObjectIDsForColumn(index));
+             AddObjectIDsToList(ftObjectIDs, row.GetContentObjectIds(index));
            }
          }
       }
@@ -384,21 +384,21 @@ namespace ValdeVan.FluidTools.FlexList.Base
       if (inputRows == null || inputRows.Count == 0)
         return FunctionResult.EmptyString;
 
-      string result = inputRows[0].ContentForColumn(index);
-      string internalResult = inputRows[0].InternalContent(index);
-      long[] ftObjectIDs = inputRows[0].FTObjectIDsForColumn(index);
+      string result = inputRows[0].GetContent(index);
+      string internalResult = inputRows[0].GetContentInfo(index);
+      long[] ftObjectIDs = inputRows[0].GetContentObjectIds(index);
 
       for (int searchIndex = 1; searchIndex < inputRows.Count; searchIndex++)
       {
-        if (String.IsNullOrEmpty(inputRows[searchIndex].ContentForColumn(index)))
+        if (String.IsNullOrEmpty(inputRows[searchIndex].GetContent(index)))
           continue;
 
         // Natural order under the current culture; on a tie the earlier row is kept.
-        if (String.IsNullOrEmpty(result) || NaturalComparer.Compare(result, inputRows[searchIndex].ContentForColumn(index), m_Culture, m_Options) > 0)
+        if (String.IsNullOrEmpty(result) || NaturalComparer.Compare(result, inputRows[searchIndex].GetContent(index), m_Culture, m_Options) > 0)
         {
-          result = inputRows[searchIndex].ContentForColumn(index);
-          internalResult = inputRows[searchIndex].InternalContent(index);
-          ftObjectIDs = inputRows[searchIndex].FTObjectIDsForColumn(index);
+          result = inputRows[searchIndex].GetContent(index);
+          internalResult = inputRows[searchIndex].GetContentInfo(index);
+          ftObjectIDs = inputRows[searchIndex].GetContentObjectIds(index);
         }
       }
 
@@ -410,21 +410,21 @@ namespace ValdeVan.FluidTools.FlexList.Base
       if (inputRows == null || inputRows.Count == 0)
         return FunctionResult.EmptyString;
 
-      string result = inputRows[0].ContentForColumn(index);
-      string internalResult = inputRows[0].InternalContent(index);
-      long[] ftObjectIDs = inputRows[0].FTObjectIDsForColumn(index);
+      string result = inputRows[0].GetContent(index);
+      string internalResult = inputRows[0].GetContentInfo(index);
+      long[] ftObjectIDs = inputRows[0].GetContentObjectIds(index);
 
       for (int searchIndex = 1; searchIndex < inputRows.Count; searchIndex++)
       {
-        if (String.IsNullOrEmpty(inputRows[searchIndex].ContentForColumn(index)))
+        if (String.IsNullOrEmpty(inputRows[searchIndex].GetContent(index)))
           continue;
 
         // Same as Min, with the comparison reversed; on a tie the earlier row is kept.
-        if (String.IsNullOrEmpty(result) || NaturalComparer.Compare(result, inputRows[searchIndex].ContentForColumn(index), m_Culture, m_Options) < 0)
+        if (String.IsNullOrEmpty(result) || NaturalComparer.Compare(result, inputRows[searchIndex].GetContent(index), m_Culture, m_Options) < 0)
         {
-          result = inputRows[searchIndex].ContentForColumn(index);
-          internalResult = inputRows[searchIndex].InternalContent(index);
-          ftObjectIDs = inputRows[searchIndex].FTObjectIDsForColumn(index);
+          result = inputRows[searchIndex].GetContent(index);
+          internalResult = inputRows[searchIndex].GetContentInfo(index);
+          ftObjectIDs = inputRows[searchIndex].GetContentObjectIds(index);
         }
       }
 

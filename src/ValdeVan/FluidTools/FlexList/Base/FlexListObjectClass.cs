@@ -1,7 +1,5 @@
 using System;
 using ValdeVan.Common;
-using ValdeVan.FluidTools.Network;
-using Imx;
 
 namespace ValdeVan.FluidTools.FlexList.Base
 {

@@ -114,7 +114,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             try
             {
                 var objectClassInfo = GetObjectClassInfo(rootObject);
-                ISimpleTreeNode<FlexListObjectClass> result = new TreeNode<FlexListObjectClass>(objectClassInfo);
+                ISimpleTreeNode<FlexListObjectClass> result = new SimpleTreeNode<FlexListObjectClass>(objectClassInfo);
                 if (includeSubSelections)
                 {
                     foreach (var subSelection in SubSelections)
@@ -141,7 +141,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             {
                 if (rootObject != null)
                 {
-                    var dummy = rootObject.GetDummyObjectFor(new ObjectQuery(ObjectClass));
+                    var dummy = rootObject.GetDummyObjectFor(new FlexListObjectRequest(ObjectClass));
                     if (dummy != null) { return dummy.ObjectClass; }
                 }
             }
@@ -249,10 +249,10 @@ namespace ValdeVan.FluidTools.FlexList.Base
         public ISimpleTreeNode<IFlexListObject[]> SelectObjects(IFlexListObject rootObject, bool allowIncompleteSubSelections = false, bool ignoreFilter = false, long[] circuitIDs = null, bool excludeGlobalObjects = false)
         {
             if (rootObject == null) { return null; }
-            ISimpleTreeNode<IFlexListObject[]> result = new TreeNode<IFlexListObject[]>(new IFlexListObject[] { rootObject });
+            ISimpleTreeNode<IFlexListObject[]> result = new SimpleTreeNode<IFlexListObject[]>(new IFlexListObject[] { rootObject });
             try
             {
-                var objects = rootObject.GetAllSubObjectsOf(new ObjectQuery(ObjectClass, circuitIDs, excludeGlobalObjects));
+                var objects = rootObject.GetAllSubObjectsOf(new FlexListObjectRequest(ObjectClass, circuitIDs, excludeGlobalObjects));
                 foreach (var o in objects)
                 {
                     if (o == null) { continue; }
@@ -262,7 +262,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                         { result.AddChild(new IFlexListObject[] { o }); }
                         else
                         {
-                            ISimpleTreeNode<IFlexListObject[]> classObjectNode = new TreeNode<IFlexListObject[]>(new IFlexListObject[] { o });
+                            ISimpleTreeNode<IFlexListObject[]> classObjectNode = new SimpleTreeNode<IFlexListObject[]>(new IFlexListObject[] { o });
                             foreach (var subSelection in SubSelections)
                             {
                                 var subSelectionResult = subSelection.SelectObjects(o, allowIncompleteSubSelections, ignoreFilter, circuitIDs);

@@ -12,7 +12,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// member must be subscribed exactly once while it is in the list and unsubscribed when it
     /// leaves.
     /// </summary>
-    public class FlexListObjectSelectionCollection : IList<FlexListObjectSelection>, IObjectSelectionSet
+    public class FlexListObjectSelectionCollection : IList<FlexListObjectSelection>, INotifyFlexListCollectionChanged
     {
         IList<FlexListObjectSelection> m_ObjectSelections;
 
@@ -148,7 +148,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         public ISimpleTreeNode<FlexListObjectClass> GetObjectClassDefinitions(IFlexListObject rootObject)
         {
             // The root node holds null and only groups the trees of the top-level selections.
-            ISimpleTreeNode<FlexListObjectClass> result = new TreeNode<FlexListObjectClass>(null);
+            ISimpleTreeNode<FlexListObjectClass> result = new SimpleTreeNode<FlexListObjectClass>(null);
             try
             {
                 foreach (var selection in m_ObjectSelections)

@@ -29,7 +29,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 			{
 				// Yields the tree's own nodes, not copies, so callers see and can change the live
 				// nodes.
-				foreach (ISimpleTreeNode<IFlexListObject[]> Node in m_FlexListObjectTree.AllNodes)
+				foreach (ISimpleTreeNode<IFlexListObject[]> Node in m_FlexListObjectTree.Children)
 				{
 					yield return Node;
 				}

@@ -23,7 +23,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 		{
 			// The single-ID and ID-array overloads stay separate so a lone ID can be passed
 			// without building an array.
-			return new FlexListStringPropertyValue(value, ftObjectIDs, localizationKey);
+			return new StringPropertyValue(value, ftObjectIDs, localizationKey);
 		}
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 		/// <param name="localizationKey">The text localization key</param>
 		public static IPropertyValue Create(string value, long ftObjectID, string localizationKey)
 		{
-			return new FlexListStringPropertyValue(value, ftObjectID, localizationKey);
+			return new StringPropertyValue(value, ftObjectID, localizationKey);
 		}
 
 		/// <summary>

@@ -6,7 +6,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// <summary>
     /// Implementation which detects properties e.g. person.first-name; in property format: obj-1.obj-1-1.property (e.g. person.address[5].city)
     /// </summary>
-    internal class FlexListRegexChainItemCellFragmentProperties : RegexChainItem
+    internal class FlexListRegexChainItemCellFragmentProperties : FlexListCellFragmentParser
     {
         #region Construction
 
@@ -45,12 +45,12 @@ namespace ValdeVan.FluidTools.FlexList.Base
             return regex;
         }
 
-        protected override IFlexListLabelFragment CreateFragmentForMatch(Match match)
+        protected override IFlexListCellFragment CreateFragmentForMatch(Match match)
         {
-            IFlexListLabelFragment retFragment;
+            IFlexListCellFragment retFragment;
             if (String.IsNullOrEmpty(match.Value))
             {
-                retFragment = new FlexListCellFragmentStringData("");
+                retFragment = new FlexListCellFragmentFixedText("");
             }
             else
             {
@@ -58,7 +58,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 if (String.Equals(match.Value, "row-id", StringComparison.OrdinalIgnoreCase))
                 {
                     // The row number is emitted as a placeholder text that is replaced later.
-                    retFragment = new FlexListCellFragmentStringData("%%ROWID%%");
+                    retFragment = new FlexListCellFragmentFixedText("%%ROWID%%");
                 }
                 else if (String.Equals(match.Value, "quantity", StringComparison.OrdinalIgnoreCase))
                 {

@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// <summary>
     /// Implementation which detects strings in quote; just returns the content of the quotes to display.
     /// </summary>
-    internal class FlexListRegexChainItemCellFragmentTextInQuotes : RegexChainItem
+    internal class FlexListRegexChainItemCellFragmentTextInQuotes : FlexListCellFragmentParser
     {
         #region Fields
 
@@ -26,18 +26,18 @@ namespace ValdeVan.FluidTools.FlexList.Base
             return regex;
         }
 
-        protected override IFlexListLabelFragment CreateFragmentForMatch(Match match)
+        protected override IFlexListCellFragment CreateFragmentForMatch(Match match)
         {
-            IFlexListLabelFragment retFragment;
+            IFlexListCellFragment retFragment;
             // The pattern always has one capture group, so the quoted content without quotes is
             // what gets displayed.
             if (match.Groups.Count == 2)
             {
-                retFragment = new FlexListCellFragmentStringData(match.Groups[1].Value);
+                retFragment = new FlexListCellFragmentFixedText(match.Groups[1].Value);
             }
             else
             {
-                retFragment = new FlexListCellFragmentStringData(match.Value);
+                retFragment = new FlexListCellFragmentFixedText(match.Value);
             }
             return retFragment;
         }

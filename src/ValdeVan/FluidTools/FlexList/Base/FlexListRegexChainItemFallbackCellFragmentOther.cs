@@ -6,7 +6,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// <summary>
     /// This is the last parser which simply takes all strings, and wraps it into a  cell fragment, which returns that string for display.
     /// </summary>
-    internal class FlexListRegexChainItemFallbackCellFragmentOther : RegexChainItem
+    internal class FlexListRegexChainItemFallbackCellFragmentOther : FlexListCellFragmentParser
     {
         #region Methods
 
@@ -14,14 +14,14 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// Overrides the matching step entirely, so any string reaching this parser becomes literal
         /// text, including an empty one.
         /// </summary>
-        public override IFlexListLabelFragment CreateFragment(string value)
+        public override IFlexListCellFragment Parse(string value)
         {
-            var fragment = new FlexListCellFragmentStringData(value);
+            var fragment = new FlexListCellFragmentFixedText(value);
             return fragment;
         }
-        protected override IFlexListLabelFragment CreateFragmentForMatch(Match match)
+        protected override IFlexListCellFragment CreateFragmentForMatch(Match match)
         {
-            IFlexListLabelFragment ret = null;
+            IFlexListCellFragment ret = null;
             return ret;
         }
         /// <summary>

@@ -5,7 +5,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// <summary>
     /// Implementation which detects predefined variables (e.g. %name); just returns the variable text to display.
     /// </summary>
-    internal class FlexListRegexChainPredefinedVariables : RegexChainItem
+    internal class FlexListRegexChainPredefinedVariables : FlexListCellFragmentParser
     {
         #region Fields
 
@@ -26,9 +26,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
             return regex;
         }
 
-        protected override IFlexListLabelFragment CreateFragmentForMatch(Match match)
+        protected override IFlexListCellFragment CreateFragmentForMatch(Match match)
         {
-            IFlexListLabelFragment retFragment = new FlexListCellFragmentStringData(match.Value);
+            IFlexListCellFragment retFragment = new FlexListCellFragmentFixedText(match.Value);
             return retFragment;
         }
 

@@ -2,20 +2,18 @@ using System;
 using System.Collections.Generic;
 using ValdeVan.Common;
 using ValdeVan.FluidTools.FlexList.Base;
-using ValdeVan.FluidTools.Zykloramic.Base;
-using imx;
 
 namespace ValdeVan.FluidTools.FlexList.Base
 {
     /// <summary>
-    /// implementation of <see cref="IFlexListPathEnumerator"/> that adds rather static information instead of runtime evaluated information
+    /// implementation of <see cref="IFlexListClassProvider"/> that adds rather static information instead of runtime evaluated information
     /// to the original collection.
     /// </summary>
-    public class FlexListStaticPathEnumerator : IFlexListPathEnumerator
+    public class FlexListStaticPathEnumerator : IFlexListClassProvider
     {
         #region Construction
 
-        public FlexListStaticPathEnumerator(IFlexListPathEnumerator originalCollection)
+        public FlexListStaticPathEnumerator(IFlexListClassProvider originalCollection)
         {
             m_OriginalCollection = originalCollection;
         }
@@ -60,7 +58,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
         #region Fields
 
-        private IFlexListPathEnumerator m_OriginalCollection;
+        private IFlexListClassProvider m_OriginalCollection;
         /// <summary>
         /// Shared by all instances; names starting with "~" are display keys handled elsewhere.
         /// </summary>
@@ -72,9 +70,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// </summary>
         private static List<FlexListProperty> m_GeneralProperties = new List<FlexListProperty>()
         {
-            new FlexListProperty { Name = "row-id", DisplayName="~ColumnHeaderItemPos", Kind = FlexListProperty.PropertyType.Simple, ValueType = FlexListProperty.PropertyValueType.Int},
-            new FlexListProperty { Name = "quantity", DisplayName ="~ColumnHeaderNumberOfItems", Kind = FlexListProperty.PropertyType.Simple, ValueType = FlexListProperty.PropertyValueType.Int},
-            new FlexListProperty { Name = "object-type", DisplayName="~ObjectType", Kind = FlexListProperty.PropertyType.Simple, ValueType = FlexListProperty.PropertyValueType.String }
+            new FlexListProperty { Name = "row-id", DisplayName="~ColumnHeaderItemPos", Type = FlexListProperty.PropertyType.Simple, ValueType = FlexListProperty.DataType.Int},
+            new FlexListProperty { Name = "quantity", DisplayName ="~ColumnHeaderNumberOfItems", Type = FlexListProperty.PropertyType.Simple, ValueType = FlexListProperty.DataType.Int},
+            new FlexListProperty { Name = "object-type", DisplayName="~ObjectType", Type = FlexListProperty.PropertyType.Simple, ValueType = FlexListProperty.DataType.String }
         };
         #endregion
     }

@@ -9,9 +9,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// <summary>
     /// Decorator for a FlexList collection that filters out properties not used in the FlexList's view
     /// </summary>
-    public class FlexListUsedPropertiesFilter : IFlexListCollection
+    public class FlexListUsedPropertiesFilter : IFlexListClassProvider
     {
-        private readonly IFlexListCollection _originalCollection; // Original collection
+        private readonly IFlexListClassProvider _originalCollection; // Original collection
         private readonly FlexListDefinition _flexListDefinition; // Parent FlexList definition
         private string[] _positionRows; // Position rows from view
 
@@ -20,7 +20,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// </summary>
         /// <param name="originalCollection">Collection to filter</param>
         /// <param name="flexlistDefinition">Parent FlexList definition with view info</param>
-        public FlexListUsedPropertiesFilter(IFlexListCollection originalCollection, FlexListDefinition flexlistDefinition)
+        public FlexListUsedPropertiesFilter(IFlexListClassProvider originalCollection, FlexListDefinition flexlistDefinition)
         {
             _originalCollection = originalCollection;
             _flexListDefinition = flexlistDefinition;
@@ -53,13 +53,13 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// <summary>
         /// Enumerates FlexList objects (unchanged from original collection)
         /// </summary>
-        public IEnumerable<FlexListObjectClass> GetElements()
+        public IEnumerable<FlexListObjectClass> GetObjectClasses()
         {
             if (_originalCollection == null)
                 yield break;
 
             // Objects pass through unfiltered; only the property list is narrowed.
-            foreach (var @object in _originalCollection.GetElements())
+            foreach (var @object in _originalCollection.GetObjectClasses())
                 yield return @object;
         }
 

@@ -7,8 +7,6 @@ namespace ValdeVan.FluidTools.FlexList.Base
     using System.Linq;
     using System.Xml;
     using ValdeVan.Common.Extensions;
-    using ValdeVan.Common.Fluidtools.Helper;
-    using ValdeVan.FluidTools.Base.Document;
     using ValdeVan.FluidTools.Table.Base;
 
     /// <summary>
@@ -141,7 +139,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             {
                 // Header rows are marked only by the "head" style, not by their position. Any row
                 // carrying that style counts, wherever it sits.
-                return Rows != null && Rows.IsValidIndex(rowIndex) && Rows[rowIndex].HasCellStyle(HeaderStyleName);
+                return Rows != null && Rows.IsValid(rowIndex) && Rows[rowIndex].HasCellStyle(HeaderStyleName);
             }
             catch (Exception exc)
             {
@@ -276,7 +274,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
                                 if (Columns[columnIndex] is FlexListColumnProperties columnProperties)
                                 {
-                                    result[columnIndex].CellStyle.ValueFormat = columnProperties.ValueFormat;
+                                    result[columnIndex].CellStyle.Autowrap = columnProperties.AutoWrap;
                                 }
                             }
                         }
@@ -348,7 +346,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 {
                     if (Columns[columnIndex] is FlexListColumnProperties columnProperties)
                     {
-                        functions[columnIndex] = columnProperties.GroupFunction;
+                        functions[columnIndex] = columnProperties.SubentryFunction;
                     }
                 }
 
@@ -462,7 +460,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         {
             try
             {
-                Columns.AddAndCorrectMergedCellReferencesAround();
+                Columns.Add();
 
                 SetupPropertyColumn(Columns.Count - 1, columnLabel, axiomContent, templateFuction);
             }
@@ -508,7 +506,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// </summary>
         private void SetupPropertyColumn(int index, string columnLabel, string axiomContent, string templateFuction)
         {
-            if (!Columns.IsValidIndex(index))
+            if (!Columns.IsValidColumn(index))
             {
                 return;
             }
@@ -517,7 +515,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             // goes to the caller's catch after the column has already been added.
             FlexListColumnProperties columnProperties = (FlexListColumnProperties) Columns[index];
             columnProperties.Heading = columnLabel;
-            columnProperties.GroupFunction = templateFuction;
+            columnProperties.SubentryFunction = templateFuction;
             SetColumnContent(index, axiomContent);
         }
 
@@ -585,7 +583,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                         // Criteria above the changed column move by the shift. On insertion, a
                         // criterion at exactly the inserted index also moves up, because the old
                         // column now sits one place to the right.
-                        foreach (FlexListSortCriterion sortRule in sortCriteria)
+                        foreach (FlexListSortColumnInfo sortRule in sortCriteria)
                         {
                             if (sortRule.ColumnIndex > colummToCheck)
                             {
@@ -720,7 +718,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         {
             try
             {
-                if (!Columns.IsValidIndex(indexA) || !Columns.IsValidIndex(indexB))
+                if (!Columns.IsValidColumn(indexA) || !Columns.IsValidColumn(indexB))
                 {
                     return;
                 }
@@ -744,7 +742,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 {
                     foreach (FlexListSortCriteriaList sortCriteria in sorting.Levels.Values)
                     {
-                        foreach (FlexListSortCriterion sortRule in sortCriteria)
+                        foreach (FlexListSortColumnInfo sortRule in sortCriteria)
                         {
                             // The else branch keeps a rule that was just set to indexB from being
                             // swapped straight back.
@@ -866,7 +864,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         {
             try
             {
-                if (Columns == null || !Columns.IsValidIndex(columnIndex))
+                if (Columns == null || !Columns.IsValidColumn(columnIndex))
                 {
                     return null;
                 }
@@ -894,7 +892,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     return null;
                 }
 
-                if (!Columns.IsValidIndex(columnIndex))
+                if (!Columns.IsValidColumn(columnIndex))
                 {
                     return null;
                 }
@@ -941,11 +939,11 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// export class. We must keep the logic encapsulated in our own object to allow for simple
         /// changes.
         /// </summary>
-        public override bool ToCsv(CsvExportParameters exportParams)
+        public override bool ToCsv(TextTableExportParams exportParams)
         {
             try
             {
-                FlexListCsvExport flexListCsvExport = new FlexListCsvExport(this);
+                FlexListExporter flexListCsvExport = new FlexListExporter(this);
                 return flexListCsvExport.ExportAsCsv(exportParams);
             }
             catch (Exception exc)
@@ -964,7 +962,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         {
             try
             {
-                int rowDividerIndex = Rows.FindRowDividerIndex(point, epsilon);
+                int rowDividerIndex = Rows.GetIndexOfRow(point, epsilon);
 
                 if (rowDividerIndex == -1)
                 {
@@ -1002,7 +1000,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
                 // OK:
                 int rowIndex = rowDividerIndex;
-                RowProperties rowToGrow = Rows[rowIndex];
+                IRowProperties rowToGrow = Rows[rowIndex];
                 double height = rowToGrow.Height;
                 // Rows are never resized to a height of 10 or less.
                 if (height + effectiveDistance <= 10)
@@ -1013,7 +1011,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 int nextVisibleRow = -1;
                 for (int index = rowIndex + 1; index < Rows.Count; index++)
                 {
-                    if (Rows.IsValidIndex(index) && Rows[index].Visible)
+                    if (Rows.IsValid(index) && Rows[index].Visible)
                     {
                         nextVisibleRow = index;
                         break;
@@ -1024,10 +1022,10 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 // the next visible header row, which must stay at 10 or more. This only applies
                 // while that row's index is below the header count, so it assumes the header rows
                 // come first.
-                if (maintainHeightOfHeader && Rows.IsValidIndex(nextVisibleRow) && nextVisibleRow < GetNumberOfHeaderRows())
+                if (maintainHeightOfHeader && Rows.IsValid(nextVisibleRow) && nextVisibleRow < GetNumberOfHeaderRows())
                 {
                     int rowIndexToShrink = nextVisibleRow;
-                    RowProperties rowToShrink = Rows[rowIndexToShrink];
+                    IRowProperties rowToShrink = Rows[rowIndexToShrink];
                     double shrinkedRowHeightThenReachesMinimum = rowToShrink.Height - effectiveDistance;
 
                     if (shrinkedRowHeightThenReachesMinimum >= 10)
@@ -1078,7 +1076,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     return false;
                 }
 
-                if (!ExportSettings.IsEqualTo(other.ExportSettings))
+                if (!Display.IsEqualTo(other.Display))
                 {
                     return false;
                 }
@@ -1163,7 +1161,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 // Terminal links are collected per row, so a new helper is built for every cell.
                 helper.CollectTerminalLinkInformation(rowIndex);
 
-                XmlNode node = helper.CreateLinksNode(tableNode.OwnerDocument, rowIndex, columnIndex);
+                XmlNode node = helper.CreateTerminalLinksNode(tableNode.OwnerDocument, rowIndex, columnIndex);
                 if (node != null && node.HasChildNodes)
                 {
                     tableNode.AppendChild(node);
@@ -1225,9 +1223,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
         protected override Range DetermineEffectiveExportRange(int firstRow, int numRowsToExport, bool areTopRowsToRepeat)
         {
             // This modification to the export parameters is done only if there's a reference row height:
-            if (!areTopRowsToRepeat && numRowsToExport > 0 && ExportSettings.ReferenceRowHeight > 0)
+            if (!areTopRowsToRepeat && numRowsToExport > 0 && Display.RowHeightForExport > 0)
             {
-                if (!Rows.IsValidIndex(firstRow))
+                if (!Rows.IsValid(firstRow))
                 {
                     // An invalid first row yields an empty range marked with -1 rows.
                     return new Range(-1, 0, -1, 0);
@@ -1235,14 +1233,14 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
                 int startRow = firstRow;
                 int endRow = (Rows.Count - 1);
-                if (numRowsToExport > 0 && Rows.IsValidIndex(startRow + numRowsToExport - 1))
+                if (numRowsToExport > 0 && Rows.IsValid(startRow + numRowsToExport - 1))
                 {
                     endRow = (startRow + numRowsToExport - 1);
                 }
 
                 // Example: 10 rows with a reference height of 20 allow 200. Rows are dropped from
                 // the end until the range height fits, or until one row remains.
-                double maximum = (numRowsToExport * ExportSettings.ReferenceRowHeight);
+                double maximum = (numRowsToExport * Display.RowHeightForExport);
                 bool found = false;
                 Range newRange;
                 do
@@ -1285,7 +1283,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             double height = 0.0;
             for (int rowIndex = range.StartRow; rowIndex <= range.EndRow; rowIndex++)
             {
-                if (Rows.IsValidIndex(rowIndex))
+                if (Rows.IsValid(rowIndex))
                 {
                     height += Rows[rowIndex].Height;
                 }

@@ -8,7 +8,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// </summary>
     internal interface IFlexListCellFragment
     {
-        void Evaluate(_c3ca_ param, ref FlexListCellFragmentEvaluationResult result);
+        void Evaluate(FlexListCellFragmentEvaluationParameters param, ref FlexListCellFragmentEvaluationResult result);
 
         System.Collections.Generic.IEnumerable<IFlexListCellFragment> SubFragments { get; }
     }

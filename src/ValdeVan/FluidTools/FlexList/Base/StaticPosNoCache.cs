@@ -194,7 +194,6 @@ namespace ValdeVan.FluidTools.FlexList.Base
                             // The entry comes from the old table, so its stale cell data outside
                             // the criteria, position and user columns is cleared before it is
                             // copied in.
-                            entry.TestCompatibility();
                             entry.RemoveDataForCellsOutsideValidColumnRange();
                             newContent.AppendEntry(entry);
                         }
@@ -203,7 +202,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 // This swap happens only after the merge has finished, so an exception earlier in
                 // the method leaves the previous content untouched.
                 this.m_CacheContent = newContent.m_CacheContent;
-                Sort(m_ListDefinition.View.Sorting.GetCriteriaFor(SortCriteriaTarget.StaticPositions));
+                Sort(m_ListDefinition.View.Sorting.GetCriteriaFor(0));
             }
             catch (Exception E)
             {
@@ -271,7 +270,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             {
                 if (this.m_CacheContent == null)
                     return;
-                if (!cacheEntry.BelongsToTable(this.m_CacheContent))
+                if (!cacheEntry.IsCreatedFor(this.m_CacheContent))
                     return;
                 int row = cacheEntry.Row;
                 this.m_CacheContent.Rows.RemoveAt(row);
@@ -323,7 +322,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             }
             // The new row is appended after all existing rows. Each of its cells is then wrapped
             // in a FlexListResultCell built from the new row's text cell.
-            m_CacheContent.Rows.AddRow();
+            m_CacheContent.Rows.Add();
             int curEntry = m_CacheContent.Rows.Count - 1;
             for (int curCol = 0; curCol < m_CacheContent.Columns.Count; curCol++)
             {
@@ -366,7 +365,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 foreach (StaticPosNoCacheEntry entry in this)
                 {
                     if (entry.AllCellsStatic)
-                        result.AddRange(entry.GetContributionIds());
+                        result.AddRange(entry.GetPosNoAddresses());
                 }
                 return result;
             }
@@ -405,12 +404,12 @@ namespace ValdeVan.FluidTools.FlexList.Base
             {
                 // The rows written to are absolute table rows starting at 0, header rows included.
                 // Writing stops at the first row index that does not exist.
-                this.m_CacheContent.Columns.Insert(insertionIndex);
+                this.m_CacheContent.Columns.Insert(insertionIndex, null, null);
                 if (insertValue != null)
                 {
                     for (int r = 0; r < insertValue.Count; r++)
                     {
-                        if (!this.m_CacheContent.Rows.IsValidEntryIndex(r))
+                        if (!this.m_CacheContent.Rows.IsValid(r))
                             break;
                         CellBase cell = this.m_CacheContent.GetMainCell(r, insertionIndex);
                         cell.Content = insertValue[r];
@@ -533,7 +532,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     //copy header
                     for (int row = 0; row < this.m_CacheContent.GetNumberOfHeaderRows(); row++)
                     {
-                        newCacheContent.Rows[row].CellStyle = this.m_CacheContent.GetHeaderCellStyle();
+                        newCacheContent.Rows[row].CellStyle = this.m_CacheContent.CreateHeaderCellStyle();
                         for (int col = 0; col < this.m_CacheContent.Columns.Count; col++)
                         {
                             //no clone because of static values
@@ -546,7 +545,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     {
                         for (int col = 0; col < this.m_CacheContent.Columns.Count; col++)
                         {
-                            newCacheContent.SetCell(startCopyAtRow, col, entries[run].GetCellCopy(col));
+                            newCacheContent.SetCell(startCopyAtRow, col, entries[run].GetCell(col).CreateCopy());
                         }
                         startCopyAtRow++;
                     }
@@ -567,11 +566,11 @@ namespace ValdeVan.FluidTools.FlexList.Base
         {
             if (this.m_CacheContent == null || item == null)
                 return;
-            this.m_CacheContent.Rows.AddRow();
+            this.m_CacheContent.Rows.Add();
             int appendIndex = this.m_CacheContent.Rows.Count - 1;
             for (int col = 0; col < this.m_CacheContent.Columns.Count; col++)
             {
-                this.m_CacheContent.SetCell(appendIndex, col, item.GetCellCopy(col));
+                this.m_CacheContent.SetCell(appendIndex, col, item.GetCell(col).CreateCopy());
             }
         }
 
@@ -592,7 +591,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 {
                     if (entry.UserDefined || !entry.AllCellsStatic)
                     {
-                        string tmp = entry.AsStringWithSeparator();
+                        string tmp = entry.ToPersistString();
                         result.Add(tmp);
                     }
                 }

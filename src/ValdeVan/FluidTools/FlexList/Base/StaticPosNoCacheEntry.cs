@@ -7,7 +7,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// A view of a single row of a cache table. Its values are read through the column indexes it
     /// was created with.
     /// </summary>
-    public class StaticPosNoCacheEntry : CacheContentEntryBase
+    public class StaticPosNoCacheEntry : StaticPosNoCacheRow
     {
         private readonly int m_PosNoIndex;
         private readonly int[] m_MandatoryCriteriaIndexes;
@@ -15,12 +15,12 @@ namespace ValdeVan.FluidTools.FlexList.Base
         private readonly int m_UserDefIndex;
         public string m_PosNo { 
             get {
-                string temp = this.GetCellContent(m_PosNoIndex) ?? "";
+                string temp = this.GetContent(m_PosNoIndex) ?? "";
                 return temp;
             }
             set
             {
-                SetCellValue(m_PosNoIndex, value);
+                SetContent(m_PosNoIndex, value);
             }
         }
 
@@ -30,12 +30,12 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// </summary>
         public bool UserDefined { 
             get {
-                bool userDefined = !string.IsNullOrEmpty(GetCellContent(m_UserDefIndex));
+                bool userDefined = !string.IsNullOrEmpty(GetContent(m_UserDefIndex));
                 return userDefined;
             } 
             set
             {
-                SetCellValue(m_UserDefIndex, value ? "true" : "");
+                SetContent(m_UserDefIndex, value ? "true" : "");
             }
         }
 
@@ -52,7 +52,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     var c = tmpCell as FlexListResultCell;
                     if (c == null)
                         continue;
-                    if (c.m_ListContributions != null &&  c.m_ListContributions.Length > 0)
+                    if (c.FtObjectIDs != null &&  c.FtObjectIDs.Length > 0)
                     {
                         return true;
                     }
@@ -110,7 +110,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 bool atLeastOnEmpty = false;
                 foreach (var criteria in m_MandatoryCriteriaIndexes)
                 {
-                    bool empty = string.IsNullOrEmpty(GetCellContent(criteria));
+                    bool empty = string.IsNullOrEmpty(GetContent(criteria));
                     if (empty)
                     {
                         atLeastOnEmpty = true;
@@ -139,7 +139,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             {
                 foreach (var index in m_MandatoryCriteriaIndexes)
                 {
-                    if (!string.Equals(GetCellContent(index), other.GetCellContent(index), StringComparison.OrdinalIgnoreCase))
+                    if (!string.Equals(GetContent(index), other.GetContent(index), StringComparison.OrdinalIgnoreCase))
                     {
                         return false;
                     }
@@ -149,7 +149,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             {
                 foreach (var index in m_OptionalCriteriaIndexes)
                 {
-                    if (!string.Equals(GetCellContent(index), other.GetCellContent(index), StringComparison.OrdinalIgnoreCase))
+                    if (!string.Equals(GetContent(index), other.GetContent(index), StringComparison.OrdinalIgnoreCase))
                     {
                         return false;
                     }
@@ -178,7 +178,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     continue;
                 //column is out of range
                 //-> we have to remove the data!
-                SetCellValue(colIndex, null);
+                SetContent(colIndex, null);
             }
         }
 

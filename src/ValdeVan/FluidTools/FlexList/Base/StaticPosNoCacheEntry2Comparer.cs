@@ -10,18 +10,18 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// </summary>
     class StaticPosNoCacheEntry2Comparer : IComparer<StaticPosNoCacheEntry>
     {
-        private readonly List<FlexListSortCriteria> m_SortColumnInfo;
+        private readonly List<FlexListSortColumnInfo> m_SortColumnInfo;
         private readonly StringComparison m_StringComparison;
-        public StaticPosNoCacheEntry2Comparer(IEnumerable<FlexListSortCriteria> sortColumnInfo)
+        public StaticPosNoCacheEntry2Comparer(IEnumerable<FlexListSortColumnInfo> sortColumnInfo)
         {
             if (sortColumnInfo != null)
             {
-                m_SortColumnInfo = new List<FlexListSortCriteria>(sortColumnInfo);
+                m_SortColumnInfo = new List<FlexListSortColumnInfo>(sortColumnInfo);
             }
             m_StringComparison = StringComparison.CurrentCulture;
         }
 
-        public StaticPosNoCacheEntry2Comparer(IEnumerable<FlexListSortCriteria> sortColumnInfo, StringComparison options)
+        public StaticPosNoCacheEntry2Comparer(IEnumerable<FlexListSortColumnInfo> sortColumnInfo, StringComparison options)
             : this(sortColumnInfo)
         {
             m_StringComparison = options;
@@ -44,7 +44,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 // entries in any order.
                 if (m_SortColumnInfo == null || m_SortColumnInfo.Count == 0)
                     return 0;
-                foreach (FlexListSortCriteria criteriaToSortBy in m_SortColumnInfo)
+                foreach (FlexListSortColumnInfo criteriaToSortBy in m_SortColumnInfo)
                 {
                     int columnToSortBy = criteriaToSortBy.ColumnIndex;
                     // Criteria whose column does not exist in the entry are skipped and do not
@@ -56,9 +56,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     // For descending order the operands are swapped rather than the result
                     // negated. Missing content compares as an empty string.
                     if (criteriaToSortBy.Descending)
-                        stringCompare = criteriaToSortBy.SortOrder.Compare(y.GetCellContent(columnToSortBy) ?? "", x.GetCellContent(columnToSortBy) ?? "", this.m_StringComparison);
+                        stringCompare = criteriaToSortBy.SortOrder.Compare(y.GetContent(columnToSortBy) ?? "", x.GetContent(columnToSortBy) ?? "", this.m_StringComparison);
                     else
-                        stringCompare = criteriaToSortBy.SortOrder.Compare(x.GetCellContent(columnToSortBy) ?? "", y.GetCellContent(columnToSortBy) ?? "", this.m_StringComparison);
+                        stringCompare = criteriaToSortBy.SortOrder.Compare(x.GetContent(columnToSortBy) ?? "", y.GetContent(columnToSortBy) ?? "", this.m_StringComparison);
                     if (stringCompare != 0)
                         return stringCompare;
                 }

@@ -147,9 +147,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 var resultCell = cell as FlexListResultCell;
                 if (resultCell == null)
                     continue;
-                if (resultCell.PosNoAddresses == null || resultCell.PosNoAddresses.Length == 0)
+                if (resultCell.FtObjectIDs == null || resultCell.FtObjectIDs.Length == 0)
                     continue;
-                foreach (var address in resultCell.PosNoAddresses)
+                foreach (var address in resultCell.FtObjectIDs)
                 {
                     // List.Contains makes this quadratic in the number of addresses, which is
                     // acceptable only for short address lists.
@@ -171,8 +171,8 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 var resultCell = cell as FlexListResultCell;
                 if (resultCell == null)
                     continue;
-                if (resultCell.PosNoAddresses != null && resultCell.PosNoAddresses.Length > 0)
-                    resultCell.PosNoAddresses = new long[0];
+                if (resultCell.FtObjectIDs != null && resultCell.FtObjectIDs.Length > 0)
+                    resultCell.FtObjectIDs = new long[0];
             }
         }
 

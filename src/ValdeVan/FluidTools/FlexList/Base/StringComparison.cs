@@ -8,9 +8,9 @@ namespace ValdeVan.FluidTools.FlexList.Base
     /// Closed set of comparison modes, each created once as a static instance that registers itself
     /// in s_Items, so instances can be compared by reference.
     /// </summary>
-    public abstract class StringComparison
+    public abstract class ComparisonMethod
     {
-        public static IList<StringComparison> All => s_Items;
+        public static IList<ComparisonMethod> All => s_Items;
         private string m_Name;
 
         public string DisplayName { get; }
@@ -19,15 +19,15 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// Must be declared before the static fields below: static initializers run in text order,
         /// and the constructors add to this list.
         /// </summary>
-        static List<StringComparison> s_Items = new List<StringComparison>();
+        static List<ComparisonMethod> s_Items = new List<ComparisonMethod>();
 
         /// <summary>Natural is like alphabetic but considers numeric words to compare with mathematical logic.</summary>
-        public static readonly StringComparison Natural = new NaturalComparison();
+        public static readonly ComparisonMethod Natural = new NaturalComparison();
 
-        public static readonly StringComparison String = new AlphabeticComparison();
-        public static readonly StringComparison Decimal = new DecimalComparison();
+        public static readonly ComparisonMethod String = new AlphabeticComparison();
+        public static readonly ComparisonMethod Decimal = new DecimalComparison();
 
-        private StringComparison(string name, string displayName)
+        private ComparisonMethod(string name, string displayName)
         {
             m_Name = name;
             DisplayName = displayName;
@@ -38,7 +38,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// Matches the internal name or the display name, ignoring case; unknown or null input
         /// falls back to Natural instead of failing.
         /// </summary>
-        public static StringComparison Parse(string input)
+        public static ComparisonMethod Parse(string input)
         {
             foreach (var item in s_Items)
             {
@@ -59,12 +59,12 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// <summary>
         /// Throws on a null instance, since ToString is called on it.
         /// </summary>
-        public static implicit operator string(StringComparison alignment)
+        public static implicit operator string(ComparisonMethod alignment)
         {
             return alignment.ToString();
         }
 
-        public static implicit operator StringComparison(string input)
+        public static implicit operator ComparisonMethod(string input)
         {
             return Parse(input);
         }
@@ -75,8 +75,8 @@ namespace ValdeVan.FluidTools.FlexList.Base
         /// </summary>
         public abstract bool Test(
             string value,
-            ComparisonOperator op1, string value1,
-            ComparisonOperator op2, string value2,
+            FilterOperator op1, string value1,
+            FilterOperator op2, string value2,
             System.StringComparison stringComparison);
 
         public abstract int Compare(
@@ -84,7 +84,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             string y,
             System.StringComparison stringComparison);
 
-        public class NaturalComparison : StringComparison
+        public class NaturalComparison : ComparisonMethod
         {
             public NaturalComparison() : base("natural", "~ModeDefault")
             {
@@ -92,13 +92,13 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
             public override bool Test(
                 string value,
-                ComparisonOperator op1, string value1,
-                ComparisonOperator op2, string value2,
+                FilterOperator op1, string value1,
+                FilterOperator op2, string value2,
                 System.StringComparison stringComparison)
             {
                 if (op1.DoNaturalStringComparison(value, value1, stringComparison))
                 {
-                    if (op2 != ComparisonOperator.Undefined)
+                    if (op2 != FilterOperator.Undefined)
                     {
                         if (op2.DoNaturalStringComparison(value, value2, stringComparison))
                             return true;
@@ -117,7 +117,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             }
         }
 
-        public class AlphabeticComparison : StringComparison
+        public class AlphabeticComparison : ComparisonMethod
         {
             public AlphabeticComparison() : base("string", "~ModeAlphabetic")
             {
@@ -125,13 +125,13 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
             public override bool Test(
                 string value,
-                ComparisonOperator op1, string value1,
-                ComparisonOperator op2, string value2,
+                FilterOperator op1, string value1,
+                FilterOperator op2, string value2,
                 System.StringComparison stringComparison)
             {
                 if (op1.DoStringComparison(value, value1, stringComparison))
                 {
-                    if (op2 != ComparisonOperator.Undefined)
+                    if (op2 != FilterOperator.Undefined)
                     {
                         if (op2.DoStringComparison(value, value2, stringComparison))
                             return true;
@@ -150,7 +150,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
             }
         }
 
-        public class DecimalComparison : StringComparison
+        public class DecimalComparison : ComparisonMethod
         {
             public DecimalComparison() : base("decimal", "~ModeNumber")
             {
@@ -162,13 +162,13 @@ namespace ValdeVan.FluidTools.FlexList.Base
             /// </summary>
             public override bool Test(
                 string value,
-                ComparisonOperator op1, string value1,
-                ComparisonOperator op2, string value2,
+                FilterOperator op1, string value1,
+                FilterOperator op2, string value2,
                 System.StringComparison stringComparison)
             {
                 if (op1.DoDecimalStringComparison(value, value1))
                 {
-                    if (op2 != ComparisonOperator.Undefined)
+                    if (op2 != FilterOperator.Undefined)
                     {
                         if (op2.DoDecimalStringComparison(value, value2))
                             return true;

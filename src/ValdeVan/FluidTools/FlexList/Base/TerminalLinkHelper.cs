@@ -101,7 +101,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
                 foreach (var pos in View.MainCellPositions)
                 {
-                    var terminalCell = View.GetMainCell(pos) as TerminalCell;
+                    var terminalCell = View.GetMainCell(pos) as FlexListResultLinkPlugCell;
                     if (terminalCell == null)
                         continue;
 
@@ -117,7 +117,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     {
                         // Assumes LinkTerminals has at least MaxLevel + 1 entries; a shorter array
                         // throws, and the catch below leaves collection unfinished.
-                        var linkTerminal = terminalCell.LinkTerminals[level];
+                        var linkTerminal = terminalCell.PlugNames[level];
                         if (string.IsNullOrEmpty(linkTerminal))
                             continue;
 
@@ -266,7 +266,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 for (int j = 0; j < View.Columns.Count; j++)
                 {
                     var cell = View.GetMainCell(i, j);
-                    if (cell is TerminalCell)
+                    if (cell is FlexListResultLinkPlugCell)
                         return i;
                 }
             }

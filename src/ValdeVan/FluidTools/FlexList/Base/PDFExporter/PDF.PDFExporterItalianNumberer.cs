@@ -1,3 +1,4 @@
+using ValdeVan.FluidTools.FlexList.Base.IO;
 using System;
 
 namespace ValdeVan.FluidTools.FlexList.Base.PDFExporter
@@ -6,7 +7,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PDFExporter
     /// Bijective base-26 letter numbering: 1 is A, 26 is Z, 27 is AA, 52 is AZ, 53 is BA; 0 is the
     /// empty string.
     /// </summary>
-    public class AlphabeticNumberer : INumberer
+    public class AlphabeticNumberer : INumeralSystem
     {
         readonly string m_Base = "ABCDEFGHIJKLMNOPQRSTUVWXYZ"; //26 letters
 
@@ -18,7 +19,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PDFExporter
         {
         }
 
-        public INumberer CreateCopy()
+        public INumeralSystem CreateCopy()
         {
             return new AlphabeticNumberer(this);
         }
@@ -121,7 +122,12 @@ namespace ValdeVan.FluidTools.FlexList.Base.PDFExporter
             return str;
         }
 
-        public bool IsEqualTo(INumberer other)
+        string INumeralSystem.GetName()
+        {
+            return GetSample();
+        }
+
+        public bool IsEqualTo(INumeralSystem other)
         {
             try
             {

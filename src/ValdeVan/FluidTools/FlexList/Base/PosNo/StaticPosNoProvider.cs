@@ -6,6 +6,9 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
     using System.Diagnostics;
 
     using ValdeVan.FluidTools.Table.Base;
+    using ValdeVan.EvviVan.FlexList.Base;
+    using ValdeVan.FluidTools.FlexList.Base.IO;
+    using ValdeVan.FluidTools.FlexList.Base.PDFExporter;
 
 
     public class StaticPosNoProvider
@@ -80,7 +83,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
         private static readonly string UserDefinedHeader = "user-defined";
 
         readonly protected FlexListDefinition   m_ListDefinitionForPosNoGeneration;
-        PosNoGenerator                          m_NumberGenerator;
+        INumeralSystem                          m_NumberGenerator;
         Dictionary<string, List<string>>        m_PreservedCriteriaColumnContentsCache;
 
 
@@ -112,9 +115,9 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
 
         public bool ShowPositionNumbers { get; set; }
 
-        public Shared.Alignment LabelAlignment { get; set; } = Shared.Alignment.NorthWest;
+        public Alignment LabelAlignment { get; set; } = Alignment.NorthWest;
 
-        public FrameStyle LabelFrameStyle { get; set; } = FrameStyle.RoundedRectangle;
+        public FrameShape LabelFrameStyle { get; set; } = FrameShape.RoundedRectangle;
 
         public bool AutoNumberNewObjects { get; set; } = true;
 
@@ -122,7 +125,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
 
         public StaticPosNoCache Cache { get; protected set; }
 
-        public PosNoGenerator NumberGenerator
+        public INumeralSystem NumberGenerator
         {
             get
             {
@@ -130,9 +133,9 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                 {
                     // The default generator counts numerically from 10 in steps of 10, with no
                     // prefix or postfix.
-                    this.m_NumberGenerator = new NumericPosNoGenerator() { Prefix = "", Postfix = "", StartValue = 10, Increment = 10, Digits = 0 };
+                    this.m_NumberGenerator = new PrefixPostfixNumericNumberer() { Prefix = "", Postfix = "", StartValue = 10, Increment = 10, Digits = 0 };
                 }
-                PosNoGenerator  generator  = this.m_NumberGenerator;
+                INumeralSystem  generator  = this.m_NumberGenerator;
                 return generator;
             }
             set
@@ -294,11 +297,11 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                         // The user-defined helper column is internal only. If it is missing, the
                         // index is -1, RemoveAt throws, and null is returned.
                         temp.View.Columns.RemoveAt(this.UserDefinedColumnIndex);
-                        foreach (CellBase cell in temp.View.AllCells)
+                        foreach (CellBase cell in temp.View.MainCells)
                         {
-                            cell.Format.SetBorder(CellBorder.Default);
+                            cell.Borders.SetAllBorders(CellBorder.Default);
                         }
-                        temp.View.CellStyle.FontSize = 8;
+                        temp.View.CellStyle.FontSizeInCm = 8;
                         result = temp;
                     }
                     catch (Exception exc)
@@ -377,8 +380,8 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                                                   {
                                                       SideBySide            = true,
                                                       SortResult            = true,
-                                                      GroupEqualEntries     = true,
-                                                      IncludeSubObjects     = true,
+                                                      GroupResult     = true,
+                                                      IncompleteSubSelections     = true,
 
                                                       Ident                 = "static-pos-nr-list",
                                                       Name                  = "Internal list for pos.no. creation.",
@@ -389,8 +392,8 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                                                                        new FlexListFilterCriterion()
                                                                        {
                                                                            Property         = "display-in-parts-list",
-                                                                           Operator         = FilterOperator.EQ,
-                                                                           CompareValue     = "true",
+                                                                           Operator1         = FilterOperator.EQ,
+                                                                           Value1     = "true",
                                                                        },
                                                                    };
                 listDef.ObjectSelections.Add(new FlexListObjectSelection("main-component") { Filter = new Filter("", filterCriteria) });
@@ -407,15 +410,15 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                 // this index.
                 colProps = (FlexListColumnProperties) listDef.View.Columns[0];
                     colProps.Heading        = this.PosNoAttributeName;
-                    colProps.GroupingMethod = "min";
+                    colProps.SubentryFunction = "min";
                     colProps.Width          = StaticPosNoProvider.DefaultColumnWidth * 0.75;
                     listDef.View.SetColumnContent(0, "user-attribute[" + this.PosNoAttributeName + "]");
 
                 // The user-defined column has empty content. It is found by heading, and its "min"
                 // grouping keeps it from being a criterion.
-                colProps = (FlexListColumnProperties) listDef.View.Columns.AddNew();
+                colProps = (FlexListColumnProperties) listDef.View.Columns.Add();
                     colProps.Heading        = StaticPosNoProvider.UserDefinedHeader;
-                    colProps.GroupingMethod = "min";
+                    colProps.SubentryFunction = "min";
                     colProps.Width          = StaticPosNoProvider.DefaultColumnWidth / 4;
                     listDef.View.SetColumnContent(listDef.View.Columns.Count - 1, "");
 
@@ -427,21 +430,21 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                 this.AddProductCriterionColumn(listDef, "~DKIIdentCode2", false, StaticPosNoProvider.DefaultColumnWidth);
                 this.AddProductCriterionColumn(listDef, "~DKICustomPartNumber", false, StaticPosNoProvider.DefaultColumnWidth*1.1);
 
-                colProps = (FlexListColumnProperties) listDef.View.Columns.AddNew();
+                colProps = (FlexListColumnProperties) listDef.View.Columns.Add();
                     colProps.Heading        = "~ColumnHeaderNumberOfItems";
-                    colProps.GroupingMethod = "sum";
+                    colProps.SubentryFunction = "sum";
                     colProps.Width          = StaticPosNoProvider.DefaultColumnWidth / 2;
                     listDef.View.SetColumnContent(listDef.View.Columns.Count - 1, "quantity");
 
-                colProps = (FlexListColumnProperties) listDef.View.Columns.AddNew();
+                colProps = (FlexListColumnProperties) listDef.View.Columns.Add();
                     colProps.Heading        = "~ObjectID";
-                    colProps.GroupingMethod = "list";
+                    colProps.SubentryFunction = "list";
                     colProps.Width          = StaticPosNoProvider.DefaultColumnWidth*1.25;
                     listDef.View.SetColumnContent(listDef.View.Columns.Count - 1, "designation");
 
-                colProps = (FlexListColumnProperties) listDef.View.Columns.AddNew();
+                colProps = (FlexListColumnProperties) listDef.View.Columns.Add();
                     colProps.Heading        = "~TitleLocation";
-                    colProps.GroupingMethod = "list";
+                    colProps.SubentryFunction = "list";
                     colProps.Width          = StaticPosNoProvider.DefaultColumnWidth;
                     listDef.View.SetColumnContent(listDef.View.Columns.Count - 1, "location");
 
@@ -450,9 +453,9 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                 // indices.
                 listDef.View.Sorting.Levels.Add(0, new FlexListSortCriteriaList()
                                                     {
-                                                        new FlexListSortCriterion(2),
-                                                        new FlexListSortCriterion(3),
-                                                        new FlexListSortCriterion(listDef.View.Columns.Count - 2),
+                                                        new FlexListSortColumnInfo(2),
+                                                        new FlexListSortColumnInfo(3),
+                                                        new FlexListSortColumnInfo(listDef.View.Columns.Count - 2),
                                                     });
 
                 result = listDef;
@@ -473,16 +476,16 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
         {
             ProductCriterion    criterion   = new ProductCriterion()
                                               {
-                                                  Heading = heading,
+                                                  FieldName = heading,
                                                   IsRequired = required,
                                                   ColumnWidth = width,
                                               };
-            FlexListColumnProperties    colProps = (FlexListColumnProperties) flexListDefinition.View.Columns.AddNew();
-                colProps.Heading            = criterion.Heading;
-                colProps.GroupingMethod     = "group";
+            FlexListColumnProperties    colProps = (FlexListColumnProperties) flexListDefinition.View.Columns.Add();
+                colProps.Heading            = criterion.FieldName;
+                colProps.SubentryFunction     = "group";
                 colProps.Width              = criterion.ColumnWidth;
                 colProps.Tag                = criterion.IsRequired;
-                flexListDefinition.View.SetColumnContent(flexListDefinition.View.Columns.Count - 1, criterion.Content);
+                flexListDefinition.View.SetColumnContent(flexListDefinition.View.Columns.Count - 1, criterion.ColumnHeader);
         }
 
 
@@ -599,7 +602,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
 
                     foreach (StaticPosNoCacheEntry entryToModify in this.Cache)
                     {
-                        List<long>    ids         = entryToModify.GetObjectIDs();
+                        List<long>    ids         = entryToModify.GetPosNoAddresses();
                         if ((ids == null) || (ids.Count == 0))
                         {
                             continue;
@@ -610,7 +613,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                             continue;
                         }
 
-                        string   posNo           = entryToModify.PositionNumber;
+                        string   posNo           = entryToModify.m_PosNo;
                         bool     wasGeneratedNow = false;
                         // Only the requested objects trigger numbering. An entry whose objects are
                         // all outside ftObjectIDs keeps an empty number.
@@ -629,7 +632,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                                 posNo = this.GenerateNextPositionNumber(ref autoIndex);
                                 wasGeneratedNow = true;
 
-                                entryToModify.PositionNumber = posNo;
+                                entryToModify.m_PosNo = posNo;
                             }
 
                             // This throws if an id appears in more than one entry, and the
@@ -709,7 +712,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                             // Ignore m_UserDefined values ...
                             continue;
                         }
-                        else if ((settings.KeepExistingNumbers == true) && (string.IsNullOrEmpty(entryToModify.PositionNumber) == false))
+                        else if ((settings.KeepExistingNumbers == true) && (string.IsNullOrEmpty(entryToModify.m_PosNo) == false))
                         {
                             // If already numbered ignore this and keep it
                             continue;
@@ -738,9 +741,9 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                         }
                         // Entries without valid criteria get a null position number here, which
                         // clears any previous number on their objects.
-                        entryToModify.PositionNumber = posNo;
+                        entryToModify.m_PosNo = posNo;
 
-                        foreach (long id in entryToModify.GetObjectIDs())
+                        foreach (long id in entryToModify.GetPosNoAddresses())
                         {
                             // This throws if two cache entries share an object id. The exception
                             // is caught below and the whole renumbering then returns null.
@@ -786,7 +789,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
 
                     foreach (StaticPosNoCacheEntry entryToModify in this.Cache)
                     {
-                        List<long>    ids         = entryToModify.GetObjectIDs();
+                        List<long>    ids         = entryToModify.GetPosNoAddresses();
                         if ((ids == null) || (ids.Count == 0))
                         {
                             continue;
@@ -809,7 +812,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                             // RenumberUserDefined is set, and it puts its number into the reserved
                             // list.
                             entryToModify.UserDefined = true;
-                            entryToModify.PositionNumber = posNo;
+                            entryToModify.m_PosNo = posNo;
 
                             foreach (long id in ids)
                             {
@@ -858,7 +861,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                 try
                 {
                     FlexListDefinition   temp = this.m_ListDefinitionForPosNoGeneration.CreateCopy();
-                        ((FlexListColumnProperties) temp.View.Columns[this.PosNoColumnIndex]).GroupingMethod  = "group";        // MIMIC lists with special pos.nos.
+                        ((FlexListColumnProperties) temp.View.Columns[this.PosNoColumnIndex]).SubentryFunction  = "group";        // MIMIC lists with special pos.nos.
 
                     StaticPosNoCache         updatedCache   = this.Cache.EvaluateList(temp, rootObject);
                     Dictionary<long, PosNoValue>     deltaValues    = new Dictionary<long, PosNoValue>();
@@ -871,16 +874,16 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                         // counterpart are not reported.
                         if (this.Cache.TryGetEntry(newEntry, out oldEntry) == true)
                         {
-                            if (string.Equals(newEntry.PositionNumber, oldEntry.PositionNumber, StringComparison.Ordinal) == false)
+                            if (string.Equals(newEntry.m_PosNo, oldEntry.m_PosNo, StringComparison.Ordinal) == false)
                             {
-                                foreach (long id in newEntry.GetObjectIDs())
+                                foreach (long id in newEntry.GetPosNoAddresses())
                                 {
                                     // The delta restores the cached (old) number onto the objects,
                                     // rather than taking over the number found in the drawing.
-                                    deltaValues.Add(id, new PosNoValue(this.PosNoAttributeName, oldEntry.PositionNumber, this.AutoComment));
+                                    deltaValues.Add(id, new PosNoValue(this.PosNoAttributeName, oldEntry.m_PosNo, this.AutoComment));
                                 }
 
-                                changedEntries.Add(oldEntry.GetDescription());
+                                changedEntries.Add(oldEntry.ToString());
                             }
                         }
                     }
@@ -1021,9 +1024,9 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                         {
                             ++n;
                         }
-                        else if ((string.IsNullOrEmpty(colProps.GroupingMethod) == true) ||
-                                 (colProps.GroupingMethod == "group") ||
-                                 (colProps.GroupingMethod == "list"))
+                        else if ((string.IsNullOrEmpty(colProps.SubentryFunction) == true) ||
+                                 (colProps.SubentryFunction == "group") ||
+                                 (colProps.SubentryFunction == "list"))
                         {
                             ++n;
                         }
@@ -1107,7 +1110,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
 
                 if (rootObject != null)
                 {
-                    IFlexListPropertiesCollector  collector  = new FlexListPropertiesCollector(this.m_ListDefinitionForPosNoGeneration.ObjectSelections, rootObject);
+                    IFlexListClassProvider  collector  = new FlexListPropertiesCollector(this.m_ListDefinitionForPosNoGeneration.ObjectSelections, rootObject);
 
                     FlexListPropertyProvider   provider   = new FlexListPropertyProvider(collector);
                     foreach (string propName in provider.GetPropertyNames())
@@ -1200,7 +1203,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
 
                 if (rootObject != null)
                 {
-                    IFlexListPropertiesCollector      collector  = new FlexListPropertiesCollector(this.m_ListDefinitionForPosNoGeneration.ObjectSelections, rootObject);
+                    IFlexListClassProvider      collector  = new FlexListPropertiesCollector(this.m_ListDefinitionForPosNoGeneration.ObjectSelections, rootObject);
 
                     FlexListPropertyProvider       provider   = new FlexListPropertyProvider(collector);
                     foreach (FlexListProperty prop in provider.GetProperties())
@@ -1255,7 +1258,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
 
                 foreach (string propName in propNames)
                 {
-                    values.Add(new ProductCriterion() { Heading = propName });
+                    values.Add(new ProductCriterion() { FieldName = propName });
                 }
 
                 // Criteria in use are always offered, even if they were removed above as
@@ -1273,8 +1276,8 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                 if (translator != null)
                 {
                     values.Sort(delegate(ProductCriterion p1, ProductCriterion p2) {
-                        string v1 = translator.Translate(p1.Heading);
-                        string v2 = translator.Translate(p2.Heading);
+                        string v1 = translator.Translate(p1.FieldName);
+                        string v2 = translator.Translate(p2.FieldName);
 
                         if (v1 != null)
                             return v1.CompareTo(v2);
@@ -1326,8 +1329,8 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
 
                 ProductCriterion     criterion   = new ProductCriterion()
                                                    {
-                                                       Heading     = this.m_ListDefinitionForPosNoGeneration.View.GetColumnHeading(column),
-                                                       Content     = this.m_ListDefinitionForPosNoGeneration.View.GetColumnContent(column),
+                                                       FieldName     = this.m_ListDefinitionForPosNoGeneration.View.GetColumnHeading(column),
+                                                       ColumnHeader     = this.m_ListDefinitionForPosNoGeneration.View.GetColumnContent(column),
                                                        IsRequired  = this.IsRequiredProductCriterion(column),
 
                                                        ColumnWidth = this.m_ListDefinitionForPosNoGeneration.View.Columns[column].Width,
@@ -1349,7 +1352,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
 
         internal int    AppendProductCriterion(ProductCriterion criterion)
         {
-            int      result      = this.AppendProductCriterion(criterion.Heading, criterion.Content, criterion.IsRequired, criterion.ColumnWidth);
+            int      result      = this.AppendProductCriterion(criterion.FieldName, criterion.ColumnHeader, criterion.IsRequired, criterion.ColumnWidth);
             return result;
         }
 
@@ -1385,12 +1388,12 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
             try
             {
                 // REMARK: It is permitted to insert at column.Count by design!
-                if ((this.m_ListDefinitionForPosNoGeneration.View.Columns.IsValidIndex(index) == true)  ||
+                if ((this.m_ListDefinitionForPosNoGeneration.View.Columns.IsValidColumn(index) == true)  ||
                     (index == this.m_ListDefinitionForPosNoGeneration.View.Columns.Count))
                 {
-                    FlexListColumnProperties     colProps    = (FlexListColumnProperties) this.m_ListDefinitionForPosNoGeneration.View.Columns.Insert(index);
+                    FlexListColumnProperties     colProps    = (FlexListColumnProperties) this.m_ListDefinitionForPosNoGeneration.View.Columns.Insert(index, null, null);
                     colProps.Heading            = heading;
-                    colProps.GroupingMethod     = "group";
+                    colProps.SubentryFunction     = "group";
                     colProps.Tag                = mandatory;
                     colProps.Width              = width;
 
@@ -1410,10 +1413,10 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                     this.Cache.InsertColumnAt(index, oldColValues);   // INFO: If old values exist use them as "last known" content to preserved e.g. user defined setting!
                     // Inserting shifts the indices of later columns, so every index set cached
                     // from the list definition must be refreshed.
-                    this.Cache.PosNoColumnIndex = this.PosNoColumnIndex;
-                    this.Cache.UserDefinedColumnIndex = this.UserDefinedColumnIndex;
-                    this.Cache.RequiredCriteriaColumnIndices = this.RequiredCriteriaColumnIndices;
-                    this.Cache.OptionalCriteriaColumnIndices = this.OptionalCriteriaColumnIndices;
+                    this.Cache.m_PosNoIndex = this.PosNoColumnIndex;
+                    this.Cache.m_UserDefIndex = this.UserDefinedColumnIndex;
+                    this.Cache.m_MandatoryCriteriaIndexes = this.RequiredCriteriaColumnIndices;
+                    this.Cache.m_OptionalCriteriaIndexes = this.OptionalCriteriaColumnIndices;
                 }
             }
             catch (Exception exc)
@@ -1459,10 +1462,10 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                     this.SetProductCriterionRequired(newCount, true);
                 }
 
-                this.Cache.PosNoColumnIndex = this.PosNoColumnIndex;
-                this.Cache.UserDefinedColumnIndex = this.UserDefinedColumnIndex;
-                this.Cache.RequiredCriteriaColumnIndices = this.RequiredCriteriaColumnIndices;
-                this.Cache.OptionalCriteriaColumnIndices = this.OptionalCriteriaColumnIndices;
+                this.Cache.m_PosNoIndex = this.PosNoColumnIndex;
+                this.Cache.m_UserDefIndex = this.UserDefinedColumnIndex;
+                this.Cache.m_MandatoryCriteriaIndexes = this.RequiredCriteriaColumnIndices;
+                this.Cache.m_OptionalCriteriaIndexes = this.OptionalCriteriaColumnIndices;
 
                 if (string.IsNullOrEmpty(key) == false)
                 {
@@ -1493,7 +1496,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
 
         public void     ModifyProductCriterion(int index, ProductCriterion criterion)
         {
-            this.ModifyProductCriterion(index, criterion.Heading, criterion.Content, criterion.IsRequired, criterion.ColumnWidth);
+            this.ModifyProductCriterion(index, criterion.FieldName, criterion.ColumnHeader, criterion.IsRequired, criterion.ColumnWidth);
         }
 
 
@@ -1550,8 +1553,8 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
 
                 this.m_ListDefinitionForPosNoGeneration.View.ExchangeColumns(index1, index2);
                 this.Cache.ExchangeColumns(index1, index2);
-                this.Cache.RequiredCriteriaColumnIndices = this.RequiredCriteriaColumnIndices;
-                this.Cache.OptionalCriteriaColumnIndices = this.OptionalCriteriaColumnIndices;
+                this.Cache.m_MandatoryCriteriaIndexes = this.RequiredCriteriaColumnIndices;
+                this.Cache.m_OptionalCriteriaIndexes = this.OptionalCriteriaColumnIndices;
             }
             catch (Exception exc)
             {
@@ -1579,8 +1582,8 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
 
                 FlexListColumnProperties     colProps   = (FlexListColumnProperties) this.m_ListDefinitionForPosNoGeneration.View.Columns[index];
                 colProps.Tag                = required;
-                this.Cache.RequiredCriteriaColumnIndices = this.RequiredCriteriaColumnIndices;
-                this.Cache.OptionalCriteriaColumnIndices = this.OptionalCriteriaColumnIndices;
+                this.Cache.m_MandatoryCriteriaIndexes = this.RequiredCriteriaColumnIndices;
+                this.Cache.m_OptionalCriteriaIndexes = this.OptionalCriteriaColumnIndices;
                 result = true;
             }
             catch (Exception exc)
@@ -1636,7 +1639,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
 
             foreach (StaticPosNoCacheEntry entry in this.Cache)
             {
-                string   number  = entry.GetValue(this.PosNoColumnIndex);
+                string   number  = entry.GetContent(this.PosNoColumnIndex);
                 if (string.IsNullOrEmpty(number) == true)
                 {
                     continue;
@@ -1675,7 +1678,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
         /// <remarks>This method involves checking List.Columns!</remarks>
         bool        IsProductCriterionColumn(int index)
         {
-            if (this.m_ListDefinitionForPosNoGeneration.View.Columns.IsValidIndex(index) == false)
+            if (this.m_ListDefinitionForPosNoGeneration.View.Columns.IsValidColumn(index) == false)
             {
                 return false;
             }
@@ -1685,7 +1688,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
             }
             else
             {
-                string   method  = ((FlexListColumnProperties) this.m_ListDefinitionForPosNoGeneration.View.Columns[index]).GroupingMethod;
+                string   method  = ((FlexListColumnProperties) this.m_ListDefinitionForPosNoGeneration.View.Columns[index]).SubentryFunction;
                 // Criterion columns are recognised only by the "group" grouping method, so
                 // changing a column's method changes whether it counts as a criterion.
                 return string.Equals("group", method, StringComparison.Ordinal);
@@ -1739,20 +1742,20 @@ namespace ValdeVan.FluidTools.FlexList.Base.PosNo
                 if ((staticCache.UserDefined == true) && (settings.RenumberUserDefined == false))
                 {
                     // Ignore m_UserDefined values ...
-                    if (String.IsNullOrEmpty(staticCache.PositionNumber) == false)
+                    if (String.IsNullOrEmpty(staticCache.m_PosNo) == false)
                     {
-                        userNumbers.Add(staticCache.PositionNumber);
+                        userNumbers.Add(staticCache.m_PosNo);
                     }
                 }
                 // This is deliberately a separate if rather than an else-if. A user-defined entry
                 // that is also already numbered may be added twice, which only raises the retry
                 // limit in Renumber.
-                if ((settings.KeepExistingNumbers == true) && (string.IsNullOrEmpty(staticCache.PositionNumber) == false))
+                if ((settings.KeepExistingNumbers == true) && (string.IsNullOrEmpty(staticCache.m_PosNo) == false))
                 {
                     // If already numbered ignore this and keep it
-                    if (String.IsNullOrEmpty(staticCache.PositionNumber) == false)
+                    if (String.IsNullOrEmpty(staticCache.m_PosNo) == false)
                     {
-                        userNumbers.Add(staticCache.PositionNumber);
+                        userNumbers.Add(staticCache.m_PosNo);
                     }
                 }
             }

@@ -1,3 +1,7 @@
+using ValdeVan.FluidTools.FlexList.Base.PosNo;
+using ValdeVan.FluidTools.FlexList.Base.PDFExporter;
+using ValdeVan.FluidTools.FlexList.Base.IO;
+using ValdeVan.EvviVan.FlexList.Base;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -214,42 +218,42 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
 
             var optionsNode = parentNode.OwnerDocument.CreateElement(XmlTags.Options);
 
-            if (provider.Enabled)
+            if (provider.IsEnabled)
             {
                 optionsNode.AddAttribute(XmlTags.Enabled,
-                                         provider.Enabled);
+                                         provider.IsEnabled);
             }
             // The attribute name is written only when it is not the default one. On load, the name
             // then comes from the default given to the provider's constructor.
-            if (!provider.IsDefaultAttribute)
+            if (!provider.UsesDefaultAttributeName)
             {
                 optionsNode.AddAttribute(XmlTags.Attribute,
-                                         provider.AttributeName);
+                                         provider.PosNoAttributeName);
             }
-            if (provider.AssignAutomatically)
+            if (provider.AutoNumberNewObjects)
             {
                 optionsNode.AddAttribute(XmlTags.AssignAutomatically,
-                                         provider.AssignAutomatically);
+                                         provider.AutoNumberNewObjects);
             }
-            if (provider.KeepOldNumbers)
+            if (provider.KeepUnusedEntries)
             {
                 optionsNode.AddAttribute(XmlTags.KeepOldNumbers,
-                                         provider.KeepOldNumbers);
+                                         provider.KeepUnusedEntries);
             }
-            if (provider.DoDisplay)
+            if (provider.ShowPositionNumbers)
             {
                 optionsNode.AddAttribute(XmlTags.DoDisplay,
-                                         provider.DoDisplay);
+                                         provider.ShowPositionNumbers);
             }
-            if (provider.Alignment != Alignment.NorthWest)
+            if (provider.LabelAlignment != Alignment.NorthWest)
             {
                 optionsNode.AddAttribute(XmlTags.Alignment,
-                                         (string) provider.Alignment);
+                                         (string) provider.LabelAlignment);
             }
-            if (provider.FrameStyle != FrameStyle.Ellipse)
+            if (provider.LabelFrameStyle != FrameShape.Ellipse)
             {
                 optionsNode.AddAttribute(XmlTags.FrameStyle,
-                                         (string) provider.FrameStyle);
+                                         (string) provider.LabelFrameStyle);
             }
 
             if (optionsNode != null)
@@ -272,7 +276,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
             }
 
             var numbererNode = parentNode.OwnerDocument.CreateElement(XmlTags.Numberer);
-            var asAlpha = provider.Numberer as AlphabeticNumberer;
+            var asAlpha = provider.NumberGenerator as AlphabeticNumberer;
 
             if (asAlpha != null)
             {
@@ -280,7 +284,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
                                           XmlTags.Alphabetic);
             }
 
-            var asNum = provider.Numberer as NumericNumberer;
+            var asNum = provider.NumberGenerator as PrefixPostfixNumericNumberer;
 
             if (asNum != null)
             {
@@ -297,23 +301,23 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
                     numbererNode.AddAttribute(XmlTags.Postfix,
                                               asNum.Postfix);
                 }
-                // Numeric settings that equal NumericNumberer.Default are left out. LoadNumberer
+                // Numeric settings that equal PrefixPostfixNumericNumberer.Default are left out. LoadNumberer
                 // reads those same defaults back, so they survive a round trip. For example, a
                 // numberer whose settings are all default is saved as just type="numeric".
-                if (asNum.StartNumber != NumericNumberer.Default.StartNumber)
+                if (asNum.StartValue != PrefixPostfixNumericNumberer.Default.StartValue)
                 {
                     numbererNode.AddAttribute(XmlTags.StartNumber,
-                                              asNum.StartNumber);
+                                              asNum.StartValue);
                 }
-                if (asNum.StepSize != NumericNumberer.Default.StepSize)
+                if (asNum.Increment != PrefixPostfixNumericNumberer.Default.Increment)
                 {
                     numbererNode.AddAttribute(XmlTags.StepSize,
-                                              asNum.StepSize);
+                                              asNum.Increment);
                 }
-                if (asNum.NumberOfZeros != NumericNumberer.Default.NumberOfZeros)
+                if (asNum.Digits != PrefixPostfixNumericNumberer.Default.Digits)
                 {
                     numbererNode.AddAttribute(XmlTags.NumOfZeros,
-                                              asNum.NumberOfZeros);
+                                              asNum.Digits);
                 }
             }
 
@@ -361,17 +365,17 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
 
             var criterionNode = parentNode.OwnerDocument.CreateElement(XmlTags.Criterion);
 
-            if (!string.IsNullOrEmpty(criterion.AttributeName))
+            if (!string.IsNullOrEmpty(criterion.FieldName))
             {
                 criterionNode.AddAttribute(XmlTags.Attribute,
-                                           criterion.AttributeName);
+                                           criterion.FieldName);
             }
             // Content is written only when the criterion does not match any content. An absent
             // content attribute therefore stands for "match any".
-            if (!criterion.MatchesAnyContent)
+            if (!criterion.IsDefaultColumnHeader)
             {
                 criterionNode.AddAttribute(XmlTags.Content,
-                                           criterion.Content);
+                                           criterion.ColumnHeader);
             }
             if (criterion.IsRequired)
             {
@@ -431,7 +435,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
                     continue;
                 }
                 sb.Append(DelimitedString.Join(EntryDelimiter,
-                                               cachedEntry.GetValues()));
+                                               cachedEntry.GetContents()));
                 sb.Append(Environment.NewLine);
             }
 
@@ -459,27 +463,27 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
             // fallbacks used here must match the conditions in AppendOptions.
             if (optionsNode != null)
             {
-                provider.Enabled = optionsNode.GetAttributeAsBool(XmlTags.Enabled,
+                provider.IsEnabled = optionsNode.GetAttributeAsBool(XmlTags.Enabled,
                                                                   false);
 
-                provider.AttributeName = optionsNode.GetAttributeAsString(XmlTags.Attribute);
+                provider.PosNoAttributeName = optionsNode.GetAttributeAsString(XmlTags.Attribute, "");
 
-                provider.AssignAutomatically = optionsNode.GetAttributeAsBool(XmlTags.AssignAutomatically,
+                provider.AutoNumberNewObjects = optionsNode.GetAttributeAsBool(XmlTags.AssignAutomatically,
                                                                               false);
 
-                provider.KeepOldNumbers = optionsNode.GetAttributeAsBool(XmlTags.KeepOldNumbers,
+                provider.KeepUnusedEntries = optionsNode.GetAttributeAsBool(XmlTags.KeepOldNumbers,
                                                                          false);
 
-                provider.DoDisplay = optionsNode.GetAttributeAsBool(XmlTags.DoDisplay,
+                provider.ShowPositionNumbers = optionsNode.GetAttributeAsBool(XmlTags.DoDisplay,
                                                                     false);
 
                 // The alignment and frame style are stored as strings and converted through
                 // explicit string casts in both directions.
-                provider.Alignment = (Alignment) optionsNode.GetAttributeAsString(XmlTags.Alignment,
+                provider.LabelAlignment = (Alignment) optionsNode.GetAttributeAsString(XmlTags.Alignment,
                                                                                   (string) Alignment.NorthWest);
 
-                provider.FrameStyle = (FrameStyle) optionsNode.GetAttributeAsString(XmlTags.FrameStyle,
-                                                                                    (string) FrameStyle.Ellipse);
+                provider.LabelFrameStyle = (FrameShape) optionsNode.GetAttributeAsString(XmlTags.FrameStyle,
+                                                                                    (string) FrameShape.Ellipse);
             }
         }
 
@@ -499,9 +503,9 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
             {
                 // Only "alphabetic" selects the alphabetic numberer. Any other value, or no type
                 // attribute at all, builds a numeric numberer from the stored attributes.
-                var type = numbererNode.GetAttributeAsString(XmlTags.Type);
+                var type = numbererNode.GetAttributeAsString(XmlTags.Type, "");
 
-                NumbererBase numberer;
+                INumeralSystem numberer;
 
                 if (string.Equals(type,
                                   XmlTags.Alphabetic))
@@ -510,20 +514,20 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
                 }
                 else
                 {
-                    numberer = new NumericNumberer
+                    numberer = new PrefixPostfixNumericNumberer
                     {
-                        Prefix = numbererNode.GetAttributeAsString(XmlTags.Prefix),
-                        Postfix = numbererNode.GetAttributeAsString(XmlTags.Postfix),
-                        StartNumber = numbererNode.GetAttributeAsInt(XmlTags.StartNumber,
-                                                                     NumericNumberer.Default.StartNumber),
-                        StepSize = numbererNode.GetAttributeAsInt(XmlTags.StepSize,
-                                                                  NumericNumberer.Default.StepSize),
-                        NumberOfZeros = numbererNode.GetAttributeAsInt(XmlTags.NumOfZeros,
-                                                                       NumericNumberer.Default.NumberOfZeros),
+                        Prefix = numbererNode.GetAttributeAsString(XmlTags.Prefix, ""),
+                        Postfix = numbererNode.GetAttributeAsString(XmlTags.Postfix, ""),
+                        StartValue = numbererNode.GetAttributeAsInt(XmlTags.StartNumber,
+                                                                     PrefixPostfixNumericNumberer.Default.StartValue),
+                        Increment = numbererNode.GetAttributeAsInt(XmlTags.StepSize,
+                                                                  PrefixPostfixNumericNumberer.Default.Increment),
+                        Digits = numbererNode.GetAttributeAsInt(XmlTags.NumOfZeros,
+                                                                       PrefixPostfixNumericNumberer.Default.Digits),
                     };
                 }
 
-                provider.Numberer = numberer;
+                provider.NumberGenerator = numberer;
             }
         }
 
@@ -548,11 +552,11 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
                 && (prodCritNodes.Count > 0))
             {
                 // remove default criteria
-                while (provider.CriterionIds.Length > 1)
+                while (provider.ProductCriteriaColumnIndices.Length > 1)
                 {
                     // Removes from the end until only one id is left, so the loop below can reuse
                     // the id at index 0.
-                    provider.RemoveProductCriterion(provider.CriterionIds[provider.CriterionIds.Length - 1]);
+                    provider.RemoveProductCriterion(provider.ProductCriteriaColumnIndices[provider.ProductCriteriaColumnIndices.Length - 1]);
                 }
 
                 var optional = new List<int>();
@@ -561,9 +565,9 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
                     var prodCritNode = prodCritNodes[i];
                     var prodCrit = new ProductCriterion
                     {
-                        AttributeName = prodCritNode.GetAttributeAsString(XmlTags.Attribute),
-                        Content = prodCritNode.GetAttributeAsString(XmlTags.Content),
-                        IsRequired = prodCritNode.GetAttributeAsBool(XmlTags.Required),
+                        FieldName = prodCritNode.GetAttributeAsString(XmlTags.Attribute, ""),
+                        ColumnHeader = prodCritNode.GetAttributeAsString(XmlTags.Content, ""),
+                        IsRequired = prodCritNode.GetAttributeAsBool(XmlTags.Required, false),
 
                         ColumnWidth = prodCritNode.GetAttributeAsDouble(XmlTags.Width,
                                                                         StaticPosNoProvider.DefaultColumnWidth)
@@ -575,34 +579,34 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
                     var isOptionalCrit = !prodCrit.IsRequired;
                     if (i == 0)
                     {
-                        provider.ReplaceProductCriterion(provider.CriterionIds[0],
+                        provider.ModifyProductCriterion(provider.ProductCriteriaColumnIndices[0],
                                                          prodCrit);
                     }
                     else
                     {
-                        provider.AddProductCriterion(prodCrit);
+                        provider.AppendProductCriterion(prodCrit);
                     }
 
                     if (isOptionalCrit)
                     {
                         // A newly added criterion is taken to have the last id. When i is 0 and
                         // only one id exists, the last id is also the replaced first one.
-                        optional.Add(provider.CriterionIds[provider.CriterionIds.Length - 1]);
+                        optional.Add(provider.ProductCriteriaColumnIndices[provider.ProductCriteriaColumnIndices.Length - 1]);
                     }
                 }
 
                 foreach (var optionalId in optional)
                 {
-                    provider.SetRequired(optionalId,
+                    provider.SetProductCriterionRequired(optionalId,
                                          false);
                 }
 
                 // Copies the provider's column layout into the cache, so that user entries loaded
                 // next are set against the new columns.
-                provider.Cache.ColumnNames = provider.ColumnNames;
-                provider.Cache.ColumnWidths = provider.ColumnWidths;
-                provider.Cache.ColumnIds = provider.ColumnIds;
-                provider.Cache.RequiredColumns = provider.RequiredColumns;
+                provider.Cache.m_PosNoIndex = provider.PosNoColumnIndex;
+                provider.Cache.m_UserDefIndex = provider.UserDefinedColumnIndex;
+                provider.Cache.m_MandatoryCriteriaIndexes = provider.RequiredCriteriaColumnIndices;
+                provider.Cache.m_OptionalCriteriaIndexes = provider.OptionalCriteriaColumnIndices;
             }
         }
 
@@ -656,7 +660,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
                 return;
             }
 
-            provider.ClearCache();
+            provider.ResetCache();
             // Rows are split on Environment.NewLine, the same separator AppendUserDefAttr writes,
             // and blank lines are dropped. Every row loaded here becomes a new cache entry.
             var data = text.Trim()
@@ -667,14 +671,14 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
                                    StringSplitOptions.RemoveEmptyEntries);
             for (var i = 0; i < data.Length; ++i)
             {
-                var entry = provider.Cache.AddEntry();
+                var entry = provider.Cache.CreateEntryAfterCache();
                 // Each value is set at its own column index, so a row's values line up with the
                 // columns set up by LoadProdCrits.
                 var values = DelimitedString.Split(data[i],
                                                    EntryDelimiter);
                 for (var j = 0; j < values.Length; ++j)
                 {
-                    entry.SetValue(j,
+                    entry.SetContent(j,
                                    values[j]);
                 }
             }
