@@ -10,7 +10,8 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using XMLInOut;
+using static FTLib.XMLInOut;
+using AppRegistry = FTLib.Win32;
 
 namespace FTLib
 {
@@ -857,14 +858,14 @@ namespace FTLib
 
         #endregion
 
-        #region public List<DkiDbStruct.CustomerPartNo> ReadUserPartNumbers()
+        #region public List<DkiDbStruct._c274_> ReadUserPartNumbers()
         
-        public List<DkiDbStruct.CustomerPartNo> ReadUserPartNumbers()
+        public List<DkiDbStruct._c274_> ReadUserPartNumbers()
         {
             try
             {
 
-                List<DkiDbStruct.CustomerPartNo> result = new List<DkiDbStruct.CustomerPartNo>();
+                List<DkiDbStruct._c274_> result = new List<DkiDbStruct._c274_>();
                 string mdbPath = GetUserPartsFile();
 
                 if (OpenDatabase(null, mdbPath, @"select * from U_PROKT", "U_PROKT"))  
@@ -879,10 +880,10 @@ namespace FTLib
                                 // DBNull.
                                 if (table.Columns.Count > 0 && row["PARTNO_"] is string && row["CUSTNO_"] is string)
                                 {
-                                    DkiDbStruct.CustomerPartNo row_elem = new DkiDbStruct.CustomerPartNo();
-                                    row_elem.partno = row["PARTNO_"].ToString();
+                                    DkiDbStruct._c274_ row_elem = new DkiDbStruct._c274_();
+                                    row_elem._f4874_ = row["PARTNO_"].ToString();
 
-                                    row_elem.custno = FTConvert.ConvertText(row["CUSTNO_"].ToString());
+                                    row_elem._f4875_ = FTConvert.ConvertText(row["CUSTNO_"].ToString());
                                     // ID1_ and ID2_ are not checked. A table without them throws,
                                     // and the whole method returns null.
                                     row_elem.ident1 = row["ID1_"].ToString();
@@ -1056,15 +1057,15 @@ namespace FTLib
                                             DkiDbStruct entry = new DkiDbStruct();
                                             // Transparent marks a colour with no entry in the
                                             // U_PROGS table.
-                                            entry.bg_color = entry.bg_color_s = entry.color = entry.color_s = Color.Transparent;
-                                            entry.info_id = "";
+                                            entry._f2dd5_ = entry.bg_color_s = entry.color = entry.color_s = Color.Transparent;
+                                            entry._f48a1_ = "";
                                             entry.partno = row["PARTNO_"].ToString();
 
                                             if (normal_tooltip_text.Length > 0 && normal_tooltip_text != "-")
                                             {
                                                 try
                                                 {
-                                                    entry.info_id = normal_tooltip_text;
+                                                    entry._f48a1_ = normal_tooltip_text;
 
                                                     if (normalFontColors.ContainsKey(normal_tooltip_text))
                                                     {
@@ -1073,7 +1074,7 @@ namespace FTLib
 
                                                     if (normalBackColors.ContainsKey(normal_tooltip_text))
                                                     {
-                                                        entry.bg_color = normalBackColors[normal_tooltip_text];
+                                                        entry._f2dd5_ = normalBackColors[normal_tooltip_text];
                                                     }
                                                 }
                                                 catch
@@ -1175,7 +1176,7 @@ namespace FTLib
 
                                         item.Init();
 
-                                        item.entry_type = 1;  // part no
+                                        item._f489d_ = 1;  // part no
                                         item.partno = value;
                                         DkiList.Add(value, item);
                                     }
@@ -1194,62 +1195,62 @@ namespace FTLib
                                     // before invariant-style parsing, so "1,5" becomes 1.5.
                                     // Unparsable values fall back to 1 for factor, -1 for price,
                                     // and 0 for the other numeric fields.
-                                    try { item.factor = double.Parse(value.Replace(',', '.'), numberFormat); }
-                                    catch { item.factor = 1; }
+                                    try { item._f1e97_ = double.Parse(value.Replace(',', '.'), numberFormat); }
+                                    catch { item._f1e97_ = 1; }
                                 }
                                 else if (col == 4)
                                 {
-                                    try { item.price = double.Parse(value.Replace(',', '.'), numberFormat); }
-                                    catch { item.price = -1; }
+                                    try { item._f4883_ = double.Parse(value.Replace(',', '.'), numberFormat); }
+                                    catch { item._f4883_ = -1; }
                                 }
                                 else if (col == 5)
                                 {
-                                    item.extra_info = value;
+                                    item._f4885_ = value;
                                 }
                                 else if (col == 6)
                                 {
-                                    item.info1 = value;
+                                    item._f1e95_ = value;
                                 }
                                 else if (col == 7)
                                 {
-                                    item.info2 = value;
+                                    item._f1e96_ = value;
                                 }
                                 else if (col == 8)
                                 {
-                                    item.info3 = value;
+                                    item._f1e98_ = value;
                                 }
                                 else if (col == 9)
                                 {
-                                    try { item.xprice = double.Parse(value.Replace(',', '.'), numberFormat); }
-                                    catch { item.xprice = 0; }
+                                    try { item._f4884_ = double.Parse(value.Replace(',', '.'), numberFormat); }
+                                    catch { item._f4884_ = 0; }
                                 }
                                 else if (col == 10)
                                 {
-                                    item.value_name = value;    // Spannungsbereich
+                                    item._f4886_ = value;    // Spannungsbereich
                                 }
                                 else if (col == 11)
                                 {
-                                    try { item.value_min = double.Parse(value.Replace(',', '.'), numberFormat); }
-                                    catch { item.value_min = 0; }
+                                    try { item._f4887_ = double.Parse(value.Replace(',', '.'), numberFormat); }
+                                    catch { item._f4887_ = 0; }
                                 }
                                 else if (col == 12)
                                 {
-                                    try { item.value_max = double.Parse(value.Replace(',', '.'), numberFormat); }
-                                    catch { item.value_max = 0; }
+                                    try { item._f4888_ = double.Parse(value.Replace(',', '.'), numberFormat); }
+                                    catch { item._f4888_ = 0; }
                                 }
                                 else if (col == 13)
                                 {
-                                    try { item.value_step = double.Parse(value.Replace(',', '.'), numberFormat); }
-                                    catch { item.value_step = 0; }
+                                    try { item._f4889_ = double.Parse(value.Replace(',', '.'), numberFormat); }
+                                    catch { item._f4889_ = 0; }
                                 }
                                 else if (col == 14)
                                 {
-                                    item.value_unit = value;
+                                    item._f488a_ = value;
                                 }
                                 else if (col == 15)
                                 {
                                     // The flag is true only for that exact XYNO_ value.
-                                    item.unit_flag = (value == "ME_000005");
+                                    item._f1e91_ = (value == "ME_000005");
                                 }
                                 else if (col == 16)
                                 {
@@ -1259,11 +1260,11 @@ namespace FTLib
 
                                         // Repeated subset ids for a part are stored once. A value
                                         // that is not an integer is ignored.
-                                        if (item.subset_ids == null || !item.subset_ids.Contains(subset))
+                                        if (item._f48a0_ == null || !item._f48a0_.Contains(subset))
                                         {
-                                            if (item.subset_ids == null) item.subset_ids = new List<int>();
+                                            if (item._f48a0_ == null) item._f48a0_ = new List<int>();
 
-                                            item.subset_ids.Add(subset);
+                                            item._f48a0_.Add(subset);
                                         }
                                     }
                                     catch
@@ -1273,7 +1274,7 @@ namespace FTLib
 
                                 else if (col == 17) // Technologie
                                 {
-                                    if (value == "FACE") item.is_face = true;   // QP
+                                    if (value == "FACE") item._f489c_ = true;   // QP
                                 }
                                 else if (col == 18) // Image section
                                 {
@@ -1395,7 +1396,7 @@ namespace FTLib
 							// is finished here.
 							if (item != null && subpartnos.Count > 0)
 							{
-								item.info3 = "STK";
+								item._f1e98_ = "STK";
 
 								// Sorting makes the signature independent of row order. For
 								// example, {Y,X} and {X,Y} both give "X;Y".
@@ -1420,7 +1421,7 @@ namespace FTLib
 
 							item.Init();
 
-							item.entry_type = 1;  // part no
+							item._f489d_ = 1;  // part no
 							item.partno = r[0].ToString();
 
 							new_db.Add(item.partno, item);
@@ -1435,7 +1436,7 @@ namespace FTLib
 					// after the reader ends.
 					if (item != null && subpartnos.Count > 0)
 					{
-						item.info3 = "STK";
+						item._f1e98_ = "STK";
 
 						subpartnos.Sort();
 						string sig = String.Join(";", subpartnos.ToArray());

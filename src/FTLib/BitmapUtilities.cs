@@ -1,6 +1,5 @@
 using ValdeVan.FluidTools.Network;
 using FTIdent;
-using FTLib.Properties;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -150,7 +149,7 @@ namespace FTLib
             try
             {
                 //assure that the byte count matches the dimensions/pixel format
-                if ((pixels.Length * 8) == (width * height * SharedResources._f3375_(pixel_format)))
+                if ((pixels.Length * 8) == (width * height * SharedResources.GetBitsPerPixel(pixel_format)))
                 {
                     Bitmap bitmap = new Bitmap(width, height, pixel_format);
 
@@ -527,25 +526,25 @@ namespace FTLib
                 // must be further from the second-to-last point than the near point, so the chain
                 // does not fold back. A piece may be attached to more than one chain end.
                 if ((poly = FindPolygonEndingNear(p1, shape_polygons, null)) != null
-                    && FTCompare._f3f79_(poly[poly.Count - 2], p2) > FTCompare._f3f79_(poly[poly.Count - 2], p1))
+                    && FTCompare.Distance(poly[poly.Count - 2], p2) > FTCompare.Distance(poly[poly.Count - 2], p1))
                 {
                     poly.Add(p1);
                     poly.Add(p2);
                 }
                 if ((poly = FindPolygonStartingNear(p1, shape_polygons, null)) != null
-                    && FTCompare._f3f79_(poly[1], p2) > FTCompare._f3f79_(poly[1], p1))
+                    && FTCompare.Distance(poly[1], p2) > FTCompare.Distance(poly[1], p1))
                 {
                     poly.Insert(0, p1);
                     poly.Insert(0, p2);
                 }
                 if ((poly = FindPolygonEndingNear(p2, shape_polygons, null)) != null
-                    && FTCompare._f3f79_(poly[poly.Count - 2], p1) > FTCompare._f3f79_(poly[poly.Count - 2], p2))
+                    && FTCompare.Distance(poly[poly.Count - 2], p1) > FTCompare.Distance(poly[poly.Count - 2], p2))
                 {
                     poly.Add(p2);
                     poly.Add(p1);
                 }
                 if ((poly = FindPolygonStartingNear(p2, shape_polygons, null)) != null
-                    && FTCompare._f3f79_(poly[1], p1) > FTCompare._f3f79_(poly[1], p2))
+                    && FTCompare.Distance(poly[1], p1) > FTCompare.Distance(poly[1], p2))
                 {
                     poly.Insert(0, p2);
                     poly.Insert(0, p1);
@@ -834,7 +833,7 @@ namespace FTLib
                 return null;
             // Equal colours leave nothing to replace, so a copy is returned without scanning
             // pixels.
-            if (FTCompare._f3f6d_(col1, col2))
+            if (FTCompare.ColorEqual(col1, col2))
                 return (Bitmap)srcImage.Clone();
             // Other formats are returned as an unchanged copy so the caller always gets a new
             // bitmap to dispose.

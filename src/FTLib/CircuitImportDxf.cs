@@ -11,7 +11,7 @@ using System.Text;
 using System.Windows.Forms;
 namespace FTLib
 {
-	public partial class CircuitImport_DXFv12
+	public partial class DXF
 	{
 		public static class CircuitImportGeom
 		{
@@ -45,7 +45,7 @@ namespace FTLib
 				// for the call and restored afterwards; an exception from update leaves it
 				// changed.
 				string oricwd = System.IO.Directory.GetCurrentDirectory();
-				System.IO.Directory.SetCurrentDirectory(SharedResources._fa0b_);
+				System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
 				double retVal = update(x);
 				System.IO.Directory.SetCurrentDirectory(oricwd);
 				return retVal;
@@ -95,7 +95,7 @@ namespace FTLib
 					}
 					// A degenerate or collinear outline has no area to fill, so null is returned
 					// instead of triangles.
-					if (FTCompare._f3f6b_(doubleArea))
+					if (FTCompare.IsZero(doubleArea))
 						return null;
 					// A negative sum means clockwise order; the points are reversed in place so
 					// the triangulator always receives counter-clockwise input, which also mutates
@@ -103,10 +103,10 @@ namespace FTLib
 					if (doubleArea < 0)
 						points.Reverse(0, points.Count);
 
-					List<_c260_> list2 = new List<_c260_>();
+					List<CPoint> list2 = new List<CPoint>();
 					for (int i = 0; i < points.Count; i++)
-						list2.Add(new _c260_(points[i].X, points[i].Y));
-					List<_c260_> list3 = null;
+						list2.Add(new CPoint(points[i].X, points[i].Y));
+					List<CPoint> list3 = null;
 					FTTriangulate.Process(list2, out list3);
 
 					// The triangulator returns a flat list, three vertices per triangle; a
@@ -118,16 +118,16 @@ namespace FTLib
 						List<PointD[]> triangles = new List<PointD[]>(triangleCount);
 						for (int it = 0; it < triangleCount; it++)
 						{
-							_c260_ p1 = list3[it * 3];
-							_c260_ p2 = list3[it * 3 + 1];
-							_c260_ p3 = list3[it * 3 + 2];
+							CPoint p1 = list3[it * 3];
+							CPoint p2 = list3[it * 3 + 1];
+							CPoint p3 = list3[it * 3 + 2];
 							PointD[] triangle = new PointD[3];
-							triangle[0].X = p1._f4497_();
-							triangle[0].Y = p1._f4498_();
-							triangle[1].X = p2._f4497_();
-							triangle[1].Y = p2._f4498_();
-							triangle[2].X = p3._f4497_();
-							triangle[2].Y = p3._f4498_();
+							triangle[0].X = p1.x();
+							triangle[0].Y = p1.y();
+							triangle[1].X = p2.x();
+							triangle[1].Y = p2.y();
+							triangle[2].X = p3.x();
+							triangle[2].Y = p3.y();
 							triangles.Add(triangle);
 						}
 						return triangles;
@@ -263,14 +263,14 @@ namespace FTLib
 				//-----------------------
 				// Save options.
 				//-----------------------
-				_f3add_ = option1;
-				_f3ade_ = option2;
-				_f3adf_ = showHiddenLayers;
+				flagB = option1;
+				flagC = option2;
+				flagD = showHiddenLayers;
 
 				//-----------------------
 				// Открыть файл.
 				//-----------------------
-				System.Text.Encoding encoding = FTConvert._f3f8c_(SharedResources.language_program, Encoding.Default);
+				System.Text.Encoding encoding = FTConvert.GetEncodingFromLang(SharedResources.language_program, Encoding.Default);
 				string[] file_arr = File.ReadAllLines(filename, encoding);
 
 				int header;
@@ -293,12 +293,12 @@ namespace FTLib
 				ObjType obj = ObjType.OBJ_OTHER;
 				LineStyle LineStyle = LineStyle.STY_NOLINE;
 				TextType textstyle = TextType.TEXT_NORMAL;
-				_f3b44_ = 0;
+				countB = 0;
 				// Block 0 is the implicit top-level block collecting entities outside any BLOCK
 				// definition.
-				_f2c8f_ = new ArrayList(1000);
+				pendingItems = new ArrayList(1000);
 				cur_block = new id_block();
-				_f2c8f_.Add(cur_block);
+				pendingItems.Add(cur_block);
 				cur_block.pos = 0;
 				int point_index = 0;
 				int line_index = 0;
@@ -377,9 +377,9 @@ namespace FTLib
 						case 10:
 							// Coordinates are shifted by the current offsets as they are read. For
 							// LWPOLYLINE each code 10 stores an X at the current vertex slot.
-							x[0] = ParseDouble(value) - _f3b57_;
-							if (obj == ObjType.OBJ_LWPOLYLINE && point_index < _f3b45_.Length)
-								_f3b45_[point_index] = x[0];
+							x[0] = ParseDouble(value) - valueX;
+							if (obj == ObjType.OBJ_LWPOLYLINE && point_index < valuesA.Length)
+								valuesA[point_index] = x[0];
 							break;
 
 						case 11:
@@ -387,13 +387,13 @@ namespace FTLib
 						case 13:
 						case 14:
 						case 15:
-							x[gcode - 10] = ParseDouble(value) - _f3b57_;
+							x[gcode - 10] = ParseDouble(value) - valueX;
 							break;
 
 						case 20:
-							y[0] = ParseDouble(value) - _f3b58_;
-							if (obj == ObjType.OBJ_LWPOLYLINE && point_index < _f3b46_.Length)
-								_f3b46_[point_index++] = y[0];
+							y[0] = ParseDouble(value) - valueY;
+							if (obj == ObjType.OBJ_LWPOLYLINE && point_index < valuesB.Length)
+								valuesB[point_index++] = y[0];
 							break;
 
 						case 21:
@@ -401,7 +401,7 @@ namespace FTLib
 						case 23:
 						case 24:
 						case 25:
-							y[gcode - 20] = ParseDouble(value) - _f3b58_;
+							y[gcode - 20] = ParseDouble(value) - valueY;
 							break;
 
 						case 40:
@@ -421,7 +421,7 @@ namespace FTLib
 							// A negative colour number marks an object as hidden; it becomes
 							// transparent unless hidden layers are to be shown. A non-numeric
 							// value throws and aborts the import.
-							if (!_f3adf_ && int.Parse(value) < 0)
+							if (!flagD && int.Parse(value) < 0)
 								col = System.Drawing.Color.Transparent;
 							else
 								col = System.Drawing.Color.Black;
@@ -454,10 +454,10 @@ namespace FTLib
 								// configured maximum before the buffers are allocated.
 								if (count < 2)
 									count = 2;
-								if (count > _f3ae0_)
-									count = _f3ae0_;
-								_f3b45_ = new double[count];
-								_f3b46_ = new double[count];
+								if (count > EntityLimit)
+									count = EntityLimit;
+								valuesA = new double[count];
+								valuesB = new double[count];
 								point_index = 0;
 							}
 							break;

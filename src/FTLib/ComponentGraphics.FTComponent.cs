@@ -37,43 +37,43 @@ namespace FTLib {
                         double[] points_y = (double[])y_points.Clone();
 
                         // If scale
-                        if ((int)(l_scale_x * _f352d_) != 100) {
+                        if ((int)(l_scale_x * PrecisionFactor) != 100) {
                             for (int i = 0; i < points_x.Length; i++)
                                 points_x[i] *= l_scale_x;
                         }
-                        if ((int)(l_scale_y * _f352d_) != 100) {
+                        if ((int)(l_scale_y * PrecisionFactor) != 100) {
                             for (int i = 0; i < points_y.Length; i++)
                                 points_y[i] *= l_scale_y;
                         }
 
                         // If relative rotation:
-                        if ((int)(l_rotation * _f352d_) != 0) {
+                        if ((int)(l_rotation * PrecisionFactor) != 0) {
                             // The rotation reads from snapshots, because the y formula needs the x
                             // value from before it was overwritten.
                             double[] x2 = (double[])points_x.Clone();
                             double[] y2 = (double[])points_y.Clone();
 
                             for (int i = 0; i < points_x.Length; i++) {
-                                points_x[i] = _f34c7_(1, l_rotation, x2[i], y2[i]);
-                                points_y[i] = _f34c7_(0, l_rotation, x2[i], y2[i]);
+                                points_x[i] = RotateCoordinate(1, l_rotation, x2[i], y2[i]);
+                                points_y[i] = RotateCoordinate(0, l_rotation, x2[i], y2[i]);
                             }
                         }
 
                         // If scale with connection:
-                        if ((int)(c_scale_x * _f352d_) != 100) {
+                        if ((int)(c_scale_x * PrecisionFactor) != 100) {
                             for (int i = 0; i < points_x.Length; i++) {
                                 points_x[i] = (points_x[i] + con_point.X) * c_scale_x - con_point.X;
                             }
                         }
 
-                        if ((int)(c_scale_y * _f352d_) != 100) {
+                        if ((int)(c_scale_y * PrecisionFactor) != 100) {
                             for (int i = 0; i < points_y.Length; i++) {
                                 points_y[i] = (points_y[i] + con_point.Y) * c_scale_y - con_point.Y;
                             }
                         }
 
                         // If rotation with connection:
-                        if ((int)(c_rotation * _f352d_) != 0) {
+                        if ((int)(c_rotation * PrecisionFactor) != 0) {
                             double[] x2 = (double[])points_x.Clone();
                             double[] y2 = (double[])points_y.Clone();
 
@@ -82,8 +82,8 @@ namespace FTLib {
                                 // absolute coordinates made by adding con_point. The offset is
                                 // removed again because con_point is added back during the final
                                 // mapping.
-                                points_x[i] = _f34c7_(1, c_rotation, x2[i] + con_point.X, y2[i] + con_point.Y) - con_point.X;
-                                points_y[i] = _f34c7_(0, c_rotation, x2[i] + con_point.X, y2[i] + con_point.Y) - con_point.Y;
+                                points_x[i] = RotateCoordinate(1, c_rotation, x2[i] + con_point.X, y2[i] + con_point.Y) - con_point.X;
+                                points_y[i] = RotateCoordinate(0, c_rotation, x2[i] + con_point.X, y2[i] + con_point.Y) - con_point.Y;
                             }
                         }
 
@@ -98,18 +98,18 @@ namespace FTLib {
 
                         // A fill needs at least three points to enclose an area, and it is skipped
                         // when only the caps are wanted.
-                        if (!FTCompare._f3f6d_(fill_color, Color.Transparent) && points_x.Length > 2 && !draw_only_caps) {  // Fill the polygon
-                            System.Drawing.SolidBrush brush = SharedResources._f33a3_(fill_color);
+                        if (!FTCompare.ColorEqual(fill_color, Color.Transparent) && points_x.Length > 2 && !draw_only_caps) {  // Fill the polygon
+                            System.Drawing.SolidBrush brush = SharedResources.GetBrush(fill_color);
 
                             FillPolygon(g, brush, d_points_x, d_points_y);
                         }
 
                         // The border is also drawn at zero thickness when its color differs from
                         // the fill. This keeps the outline visible.
-                        if (FTCompare._f3f6d_(fill_color, color) == false || thickness > 0) {  // Draw border
+                        if (FTCompare.ColorEqual(fill_color, color) == false || thickness > 0) {  // Draw border
                             // Dash styles are used only when the options allow them. Otherwise the
                             // pen is solid.
-                            System.Drawing.Pen pen = SharedResources.GetPen(zoom, color, thickness, options._f14dc_ ? style : LineStyle.STY_SOLID);
+                            System.Drawing.Pen pen = SharedResources.GetPen(zoom, color, thickness, options._f14dc_ ? style : LineStyle.STY_STDLINE);
 
                             try {
                                 // Errors from the line drawing are swallowed so that one bad shape
@@ -134,18 +134,18 @@ namespace FTLib {
                         }
 
                         if (options._f36e2_ && (start_cap != LineEndCap.CAP_NONE || end_cap != LineEndCap.CAP_NONE)) {
-                            System.Drawing.Pen cap_pen = SharedResources.GetPen(zoom, color, thickness, options._f14dc_ ? style : LineStyle.STY_SOLID);
+                            System.Drawing.Pen cap_pen = SharedResources.GetPen(zoom, color, thickness, options._f14dc_ ? style : LineStyle.STY_STDLINE);
                             // The cap code reads indices len_-1 and 1, so it needs at least two
                             // points. A single point would index out of range.
                             int len_ = points_x.Length - 1;
                             double d_x0 = d_points_x[0], d_y0 = d_points_y[0], d_x2 = d_points_x[len_], d_y2 = d_points_y[points_y.Length - 1];
                             double end_angle = 0, start_angle = 0;
                             // Cap angles are in degrees!
-                            if (FTCompare._f3afe_(x_points[len_ - 1], x_points[len_]))
+                            if (FTCompare.IsEqual(x_points[len_ - 1], x_points[len_]))
                                 end_angle = y_points[len_ - 1] < y_points[len_] ? -90 : 90;
                             else
                                 end_angle = -Math.Atan2(y_points[len_] - y_points[len_ - 1], x_points[len_] - x_points[len_ - 1]) * 180 / Math.PI;
-                            if (FTCompare._f3afe_(x_points[0], x_points[1]))
+                            if (FTCompare.IsEqual(x_points[0], x_points[1]))
                                 start_angle = y_points[0] < y_points[1] ? -90 : 90;
                             else
                                 start_angle = -Math.Atan2(y_points[1] - y_points[0], x_points[1] - x_points[0]) * 180 / Math.PI;
@@ -167,12 +167,12 @@ namespace FTLib {
 
                         // Segments of length 3 or less get no stub, because the stub is 3 local
                         // units long and would run past the segment start.
-                        if (FTCompare._f3f79_(new PointD(x0, y0), new PointD(x1, y1)) > 3)
+                        if (FTCompare.Distance(new PointD(x0, y0), new PointD(x1, y1)) > 3)
                         {
                             double clip_x, clip_y;
 
                             // If it is vertical
-                            if (FTCompare._f3afe_(x1, x0))
+                            if (FTCompare.IsEqual(x1, x0))
                             {
                                 // Clip the line
                                 clip_x = x1;
@@ -180,7 +180,7 @@ namespace FTLib {
                                 // offset along y by 3 toward y0.
                                 clip_y = y1 + (y0 < y1 ? -3 : 3);
                             }
-                            else if (!FTCompare._f3afe_(y1, y0))
+                            else if (!FTCompare.IsEqual(y1, y0))
                             {
                                 // Line equation
                                 double m = (y1 - y0) / (x1 - x0);
@@ -227,8 +227,8 @@ namespace FTLib {
                         // When a shared recorder is active, output goes to it with the unrounded
                         // coordinates. Otherwise the points are rounded to whole pixels for crisp
                         // GDI+ lines.
-                        if (SharedResources._f32c8_ != null) {
-                            SharedResources._f32c8_.AddLine(pen, p1.X, p1.Y, p2.X, p2.Y);
+                        if (SharedResources.RenderContext != null) {
+                            SharedResources.RenderContext.AddLine(pen, p1.X, p1.Y, p2.X, p2.Y);
                         }
                         else {
                             // Try to make them integer-cordinates
@@ -238,8 +238,8 @@ namespace FTLib {
 
                     // DrawLine with PointD endpoints
                     public static void DrawLine(Graphics e, Pen pen, PointD p1, PointD p2) {
-                        if (SharedResources._f32c8_ != null) {
-                            SharedResources._f32c8_.AddLine(pen, p1.X, p1.Y, p2.X, p2.Y);
+                        if (SharedResources.RenderContext != null) {
+                            SharedResources.RenderContext.AddLine(pen, p1.X, p1.Y, p2.X, p2.Y);
                         }
                         else {
                             // Try to make them integer-cordinates
@@ -249,8 +249,8 @@ namespace FTLib {
 
                     // DrawLines with floating-point points
                     public static void DrawLines(Graphics e, Pen pen, PointF[] points) {
-                        if (SharedResources._f32c8_ != null) {
-                            SharedResources._f32c8_._f3a17_(pen, points);
+                        if (SharedResources.RenderContext != null) {
+                            SharedResources.RenderContext._f3a17_(pen, points);
                         }
                         else {
 
@@ -281,8 +281,8 @@ namespace FTLib {
 
                     // DrawLines with double x_points[] and double y_points[]
                     public static void DrawLines(Graphics e, Pen pen, double[] x_points, double[] y_points) {
-                        if (SharedResources._f32c8_ != null) {
-                            SharedResources._f32c8_._f3a17_(pen, x_points, y_points);
+                        if (SharedResources.RenderContext != null) {
+                            SharedResources.RenderContext._f3a17_(pen, x_points, y_points);
                         }
                         else {
                             // Construct the PointF structure
@@ -302,8 +302,8 @@ namespace FTLib {
                     // FillPolygon for a float points[] array
                     public static void FillPolygon(Graphics e, SolidBrush brush, PointF[] points) {
 
-                        if (SharedResources._f32c8_ != null) {
-                            SharedResources._f32c8_._f3a23_(brush, points);
+                        if (SharedResources.RenderContext != null) {
+                            SharedResources.RenderContext._f3a23_(brush, points);
                         }
                         else {
                             // Rounding here also changes the caller's array in place.
@@ -319,8 +319,8 @@ namespace FTLib {
                     // FillPolygon for a PointD point_ds[] array
                     public static void FillPolygon(Graphics e, SolidBrush brush, PointD[] points_d) {
 
-                        if (SharedResources._f32c8_ != null) {
-                            SharedResources._f32c8_._f3a23_(brush, points_d);
+                        if (SharedResources.RenderContext != null) {
+                            SharedResources.RenderContext._f3a23_(brush, points_d);
                         }
                         else {
                             PointF[] points = new PointF[points_d.Length];
@@ -335,8 +335,8 @@ namespace FTLib {
 
                     // FillPolygon for a double x_points[] and double y_points[] arrays
                     public static void FillPolygon(Graphics e, SolidBrush brush, double[] x_points, double[] y_points) {
-                        if (SharedResources._f32c8_ != null) {
-                            SharedResources._f32c8_._f3a23_(brush, x_points, y_points);
+                        if (SharedResources.RenderContext != null) {
+                            SharedResources.RenderContext._f3a23_(brush, x_points, y_points);
                         }
                         else {
                             PointF[] points = new PointF[x_points.Length];
@@ -398,7 +398,7 @@ namespace FTLib {
                             height = -height;
                         }
 
-                        if (SharedResources._f32c8_ != null) {
+                        if (SharedResources.RenderContext != null) {
                             // The recorder gets a minimum size of 1 for any positive fractional
                             // extent, so thin shapes do not round down to zero. Zero is kept as
                             // zero.
@@ -409,7 +409,7 @@ namespace FTLib {
 
                             // The recorder takes the corners (left, top, right, bottom), not a
                             // width and height.
-                            SharedResources._f32c8_._f3606_(pen, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x + width), (int)Math.Round(y + height));
+                            SharedResources.RenderContext._f3606_(pen, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x + width), (int)Math.Round(y + height));
                         }
                         else {
                             try {
@@ -439,14 +439,14 @@ namespace FTLib {
                             height = -height;
                         }
 
-                        if (SharedResources._f32c8_ != null) {
+                        if (SharedResources.RenderContext != null) {
                             if (width > 0 && width < 1)
                                 width = 1;
                             if (height > 0 && height < 1)
                                 height = 1;
                             // Fills pass the current world transform so the recorder can place
                             // them the same way as the screen.
-                            SharedResources._f32c8_._f3a1f_(brush, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x + width), (int)Math.Round(y + height), e.Transform);
+                            SharedResources.RenderContext._f3a1f_(brush, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x + width), (int)Math.Round(y + height), e.Transform);
                         }
                         else {
                             try {
@@ -468,13 +468,13 @@ namespace FTLib {
                             height = -height;
                         }
 
-                        if (SharedResources._f32c8_ != null) {
+                        if (SharedResources.RenderContext != null) {
                             if (width > 0 && width < 1)
                                 width = 1;
                             if (height > 0 && height < 1)
                                 height = 1;
 
-                            SharedResources._f32c8_._f3a1d_(fill_col1, fill_col2, mode, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x + width), (int)Math.Round(y + height), e.Transform);
+                            SharedResources.RenderContext._f3a1d_(fill_col1, fill_col2, mode, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x + width), (int)Math.Round(y + height), e.Transform);
 
                         }
                         else {
@@ -528,8 +528,8 @@ namespace FTLib {
                             // the same sense as the shape on a y-down screen.
                             rotation += p_rot;
                             // Return if we have to use a shared resource in the SharedResources class.
-                            if (SharedResources._f32c8_ != null) {
-                                SharedResources._f32c8_._f3a21_(fill_col1, fill_col2, points, r, -rotation);
+                            if (SharedResources.RenderContext != null) {
+                                SharedResources.RenderContext._f3a21_(fill_col1, fill_col2, points, r, -rotation);
                                 return;
                             }
 
@@ -566,7 +566,7 @@ namespace FTLib {
                             y += height;
                             height = -height;
                         }
-                        if (SharedResources._f32c8_ != null) {
+                        if (SharedResources.RenderContext != null) {
                             if (width > 0 && width < 1)
                                 width = 1;
                             if (height > 0 && height < 1)
@@ -574,7 +574,7 @@ namespace FTLib {
                             // The recorder takes (x, y, width, height) here, unlike the corners
                             // used for rectangles. The x * 0 and y * 0 terms leave the plain
                             // extents.
-                            SharedResources._f32c8_._f3609_(pen, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x * 0 + width), (int)Math.Round(y * 0 + height));
+                            SharedResources.RenderContext._f3609_(pen, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x * 0 + width), (int)Math.Round(y * 0 + height));
                         }
                         else {
                             try {
@@ -594,7 +594,7 @@ namespace FTLib {
                         // the center (x, y) with radii rx and ry. The last point repeats the first
                         // to close the curve. The extra rotation and scale arguments are not used
                         // in the shown body.
-                        int segments = SharedResources._f32dc_;
+                        int segments = SharedResources.GridSize;
                         double d_theta = 2d * Math.PI / segments;
                         PointF[] points = new PointF[segments + 1];
 
@@ -630,12 +630,12 @@ namespace FTLib {
                             height = -height;
                         }
 
-                        if (SharedResources._f32c8_ != null) {
+                        if (SharedResources.RenderContext != null) {
                             if (width > 0 && width < 1)
                                 width = 1;
                             if (height > 0 && height < 1)
                                 height = 1;
-                            SharedResources._f32c8_._f3a27_(brush, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x * 0 + width), (int)Math.Round(y * 0 + height));
+                            SharedResources.RenderContext._f3a27_(brush, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x * 0 + width), (int)Math.Round(y * 0 + height));
                         }
                         else {
                             try {
@@ -725,14 +725,14 @@ namespace FTLib {
                                 start_angle += 360;
                         }
 
-                        if (SharedResources._f32c8_ != null) {
+                        if (SharedResources.RenderContext != null) {
                             if (width > 0 && width < 1)
                                 width = 1;
                             if (height > 0 && height < 1)
                                 height = 1;
                             // Arcs are passed to the recorder with the normalized angles in
                             // degrees, the same as the screen path.
-                            SharedResources._f32c8_._f360b_(pen, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x * 0 + width), (int)Math.Round(y * 0 + height), start_angle, sweep_angle);
+                            SharedResources.RenderContext._f360b_(pen, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x * 0 + width), (int)Math.Round(y * 0 + height), start_angle, sweep_angle);
                         }
                         else {
                             try {
@@ -848,7 +848,7 @@ namespace FTLib {
                             // For example, w = 100, end_width = 10, max_width = 45 and zoom = 2
                             // give (100 - 10) / 45 / 2 = 1. When the advances sum to zero the zoom
                             // magnitude is returned instead, which avoids a division by zero.
-                            double total_scale = (FTCompare._f3f6b_(max_width)) ? Math.Abs(zoom) : (Math.Abs(w) - end_width) / max_width / Math.Abs(zoom);
+                            double total_scale = (FTCompare.IsZero(max_width)) ? Math.Abs(zoom) : (Math.Abs(w) - end_width) / max_width / Math.Abs(zoom);
 
                             return total_scale;
                         }

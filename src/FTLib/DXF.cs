@@ -89,16 +89,16 @@ namespace FTLib
 
 				// Write header
 
-				_f3ae2_(0, 0, r.Width, r.Height, circuit._f2624_._f1d20_, circuit._f2624_._f33ea_);
+				WriteHeader(0, 0, r.Width, r.Height, circuit._f2624_.width, circuit._f2624_.height);
 
-				_f3ae3_("7", current_layer); // Main Symbol Color
+				WriteTables("7", current_layer); // Main Symbol Color
 
 				// Define all block types
 
 				// *TRICON
 				a = "  0\nSECTION\n  2\nBLOCKS";
 				output.Add(a);
-				a = string.Format(_f138_, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
+				a = string.Format(numberFormat, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
 					"TRICON",
 					0,
 					0);
@@ -108,74 +108,74 @@ namespace FTLib
 				// vertices sit at x = ±0.5.
 				double semi_s = 2 * X_WEIGHT;
 				a = "  0\nPOLYLINE\n  8\n1\n 62\n7";
-				a += string.Format(_f138_, "\n 70\n1\n 66\n1\n 40\n{0}\n 41\n{1}\n  0\nVERTEX\n  8\n1\n 10\n{2}\n 20\n{3}\n 42\n1\n  0\nVERTEX\n  8\n1\n 10\n{4}\n 20\n{5}\n 42\n1\n  0\nSEQEND\n  8\n1",
+				a += string.Format(numberFormat, "\n 70\n1\n 66\n1\n 40\n{0}\n 41\n{1}\n  0\nVERTEX\n  8\n1\n 10\n{2}\n 20\n{3}\n 42\n1\n  0\nVERTEX\n  8\n1\n 10\n{4}\n 20\n{5}\n 42\n1\n  0\nSEQEND\n  8\n1",
 				  semi_s, semi_s, -semi_s / 2, 0, +semi_s / 2, 0);
 				output.Add(a);
 				a = "  0\nENDBLK\n  8\n0";
 				output.Add(a);
 
 				// *TRICONSMALL
-				a = string.Format(_f138_, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
+				a = string.Format(numberFormat, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
 					"TRICONSMALL",
 					0,
 					0);
 				output.Add(a);
 				semi_s = 1 * X_WEIGHT;
 				a = "  0\nPOLYLINE\n  8\n1\n 62\n7";
-				a += string.Format(_f138_, "\n 70\n1\n 66\n1\n 40\n{0}\n 41\n{1}\n  0\nVERTEX\n  8\n1\n 10\n{2}\n 20\n{3}\n 42\n1\n  0\nVERTEX\n  8\n1\n 10\n{4}\n 20\n{5}\n 42\n1\n  0\nSEQEND\n  8\n1",
+				a += string.Format(numberFormat, "\n 70\n1\n 66\n1\n 40\n{0}\n 41\n{1}\n  0\nVERTEX\n  8\n1\n 10\n{2}\n 20\n{3}\n 42\n1\n  0\nVERTEX\n  8\n1\n 10\n{4}\n 20\n{5}\n 42\n1\n  0\nSEQEND\n  8\n1",
 				  semi_s, semi_s, -semi_s / 2, 0, +semi_s / 2, 0);
 				output.Add(a);
 				a = "  0\nENDBLK\n  8\n0";
 				output.Add(a);
 
 				// *TRICONCIRCLE
-				a = string.Format(_f138_, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
+				a = string.Format(numberFormat, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
 					"TRICONCIRCLE",
 					0,
 					0);
 				output.Add(a);
 				double diamen = 2 * X_WEIGHT;
 				a = "  0\nCIRCLE\n  8\n1\n 62\n7";
-				a += string.Format(_f138_, "\n 10\n{0}\n 20\n{1}\n 40\n{2}",
+				a += string.Format(numberFormat, "\n 10\n{0}\n 20\n{1}\n 40\n{2}",
 				                   0, 0, diamen);
 				output.Add(a);
 				a = "  0\nENDBLK\n  8\n0";
 				output.Add(a);
 
 				// *LCBP0
-				a = string.Format(_f138_, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
+				a = string.Format(numberFormat, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
 					"LCBP0",
 					0,
 					0);
 				output.Add(a);
 				a = "  0\nLINE\n  8\n1\n 62\n7";
-				a += string.Format(_f138_, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
+				a += string.Format(numberFormat, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
 				                   0, -1.875 * X_WEIGHT*options._fea7_, 0, 1.875 * X_WEIGHT*options._fea7_);
 				output.Add(a);
 				a = "  0\nENDBLK\n  8\n0";
 				output.Add(a);
 
 				// *LCBP1
-				a = string.Format(_f138_, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
+				a = string.Format(numberFormat, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
 					"LCBP1",
 					0,
 					0);
 				output.Add(a);
 				a = "  0\nLINE\n  8\n1\n 62\n7";
-				a += string.Format(_f138_, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
+				a += string.Format(numberFormat, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
 				                   0, -2.5 * X_WEIGHT*options._fea7_, 0, 2.5 * X_WEIGHT*options._fea7_);
 				output.Add(a);
 				a = "  0\nENDBLK\n  8\n0";
 				output.Add(a);
 
 				// *LCBP2
-				a = string.Format(_f138_, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
+				a = string.Format(numberFormat, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
 					"LCBP2",
 					0,
 					0);
 				output.Add(a);
 				a = "  0\nLINE\n  8\n1\n 62\n7";
-				a += string.Format(_f138_, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
+				a += string.Format(numberFormat, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
 				                   0, -3.75 * X_WEIGHT*options._fea7_, 0, 3.75 * X_WEIGHT*options._fea7_);
 				output.Add(a);
 				a = "  0\nENDBLK\n  8\n0";
@@ -189,7 +189,7 @@ namespace FTLib
 				double wedge_size5 = 8 * X_WEIGHT*options._fea7_ + X_WEIGHT * 0.6;
 				double wedge_size6 = 4 * X_WEIGHT * options._fea7_ + X_WEIGHT * 0.6;
 
-				a = string.Format(_f138_, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
+				a = string.Format(numberFormat, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
 					"LCA1",
 					0,
 					0);
@@ -197,73 +197,73 @@ namespace FTLib
 				// The third and fourth corners are identical, so the SOLID is a triangle. Its tip
 				// is at the block origin and its base is at x = -wedge_size1.
 				a = "  0\nSOLID\n  8\n1\n 62\n7";
-				a += string.Format(_f138_, " \n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}\n 12\n{4}\n 22\n{5}\n 13\n{4}\n 23\n{5}",
+				a += string.Format(numberFormat, " \n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}\n 12\n{4}\n 22\n{5}\n 13\n{4}\n 23\n{5}",
 				                   0, 0, -wedge_size1, -wedge_size2, -wedge_size1, +wedge_size2);
 				output.Add(a);
 				a = "  0\nENDBLK\n  8\n0";
 				output.Add(a);
 
 				// *LCA2
-				a = string.Format(_f138_, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
+				a = string.Format(numberFormat, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
 					"LCA2",
 					0,
 					0);
 				output.Add(a);
 				a = "  0\nSOLID\n  8\n1\n 62\n7";
-				a += string.Format(_f138_, " \n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}\n 12\n{4}\n 22\n{5}\n 13\n{4}\n 23\n{5}",
+				a += string.Format(numberFormat, " \n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}\n 12\n{4}\n 22\n{5}\n 13\n{4}\n 23\n{5}",
 				                   0, 0, -wedge_size3, -wedge_size4, -wedge_size3, +wedge_size4);
 				output.Add(a);
 				a = "  0\nENDBLK\n  8\n0";
 				output.Add(a);
 
 				// *LCA3
-				a = string.Format(_f138_, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
+				a = string.Format(numberFormat, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
 					"LCA3",
 					0,
 					0);
 				output.Add(a);
 				a = "  0\nSOLID\n  8\n1\n 62\n7";
-				a += string.Format(_f138_, " \n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}\n 12\n{4}\n 22\n{5}\n 13\n{4}\n 23\n{5}",
+				a += string.Format(numberFormat, " \n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}\n 12\n{4}\n 22\n{5}\n 13\n{4}\n 23\n{5}",
 				                   0, 0, -wedge_size5, -wedge_size6, -wedge_size5, +wedge_size6);
 				output.Add(a);
 				a = "  0\nENDBLK\n  8\n0";
 				output.Add(a);
 
 				// *LCA1R
-				a = string.Format(_f138_, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
+				a = string.Format(numberFormat, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
 					"LCA1R",
 					0,
 					0);
 				output.Add(a);
 				// The R variants mirror the arrowheads, pointing along -x instead of +x.
 				a = "  0\nSOLID\n  8\n1\n 62\n7";
-				a += string.Format(_f138_, " \n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}\n 12\n{4}\n 22\n{5}\n 13\n{4}\n 23\n{5}",
+				a += string.Format(numberFormat, " \n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}\n 12\n{4}\n 22\n{5}\n 13\n{4}\n 23\n{5}",
 				                   0, 0, wedge_size1, -wedge_size2, wedge_size1, +wedge_size2);
 				output.Add(a);
 				a = "  0\nENDBLK\n  8\n0";
 				output.Add(a);
 
 				// *LCA2R
-				a = string.Format(_f138_, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
+				a = string.Format(numberFormat, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
 					"LCA2R",
 					0,
 					0);
 				output.Add(a);
 				a = "  0\nSOLID\n  8\n1\n 62\n7";
-				a += string.Format(_f138_, " \n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}\n 12\n{4}\n 22\n{5}\n 13\n{4}\n 23\n{5}",
+				a += string.Format(numberFormat, " \n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}\n 12\n{4}\n 22\n{5}\n 13\n{4}\n 23\n{5}",
 				                   0, 0, wedge_size3, -wedge_size4, wedge_size3, +wedge_size4);
 				output.Add(a);
 				a = "  0\nENDBLK\n  8\n0";
 				output.Add(a);
 
 				// *LCA3R
-				a = string.Format(_f138_, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
+				a = string.Format(numberFormat, "  0\nBLOCK\n  8\n0\n  2\n{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
 					"LCA3R",
 					0,
 					0);
 				output.Add(a);
 				a = "  0\nSOLID\n  8\n1\n 62\n7";
-				a += string.Format(_f138_, " \n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}\n 12\n{4}\n 22\n{5}\n 13\n{4}\n 23\n{5}",
+				a += string.Format(numberFormat, " \n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}\n 12\n{4}\n 22\n{5}\n 13\n{4}\n 23\n{5}",
 				                   0, 0, wedge_size5, -wedge_size6, wedge_size5, +wedge_size6);
 				output.Add(a);
 				a = "  0\nENDBLK\n  8\n0";
@@ -307,7 +307,7 @@ namespace FTLib
 
 						// The "B" prefix must match the INSERT written later, or the reference
 						// points to a block that does not exist.
-						a = string.Format(_f138_, "  0\nBLOCK\n  8\n0\n  2\n" + "B" + "{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
+						a = string.Format(numberFormat, "  0\nBLOCK\n  8\n0\n  2\n" + "B" + "{0}\n 70\n0\n 10\n{1}\n 20\n{2}",
 								name,
 								0,
 								0);
@@ -320,15 +320,15 @@ namespace FTLib
 						// the BLOCK opened above is always closed.
 						try { // Exception catcher for graphic portion
 
-							if (ftc.GraphProps.text_box != null && ftc.GraphProps.text_box._f2f81_ != null && ftc.GraphProps.text_box._f2f81_.Length > 0)
+							if (ftc.GraphProps.text_box != null && ftc.GraphProps.text_box.lines != null && ftc.GraphProps.text_box.lines.Length > 0)
 							{						
 								// This is a text box, special case, so do it and continue
 
 								if (!ftc._f38aa_ && (ftc._f38ad_ || ftc.GraphProps.text_box._f35b7_))
 								{
 
-									double box_x_abs_scale = Math.Abs(ftc.GraphProps._f247_);
-									double box_y_abs_scale = Math.Abs(ftc.GraphProps._f248_);
+									double box_x_abs_scale = Math.Abs(ftc.GraphProps.scale_x);
+									double box_y_abs_scale = Math.Abs(ftc.GraphProps.scale_y);
 
 									double xmin = -ftc.GraphProps.extent.Width / 2 * X_WEIGHT * box_x_abs_scale;
 									double ymax = +ftc.GraphProps.extent.Height / 2 * X_WEIGHT * box_y_abs_scale;
@@ -337,18 +337,18 @@ namespace FTLib
 
 									double f_sz = ftc.GraphProps.text_box.height * X_WEIGHT * box_y_abs_scale;
 
-									FTComponent.ComponentGraphics._f354f_ h_align = ftc.GraphProps.text_box._f35b3_;
-									FTComponent.ComponentGraphics._f3550_ v_align = ftc.GraphProps.text_box._f35b4_;
+									FTComponent.ComponentGraphics._f354f_ h_align = ftc.GraphProps.text_box.halign;
+									FTComponent.ComponentGraphics._f3550_ v_align = ftc.GraphProps.text_box.valign;
 
 									// Rows share the box height evenly. For example, a height of
 									// 40, a y scale of 1, 4 lines and X_WEIGHT 0.5 give a
 									// row_height of 5.
-									double row_height = ftc.GraphProps.extent.Height * box_y_abs_scale / ftc.GraphProps.text_box._f2f81_.Length * X_WEIGHT;
+									double row_height = ftc.GraphProps.extent.Height * box_y_abs_scale / ftc.GraphProps.text_box.lines.Length * X_WEIGHT;
 
-									bool mirror_x = ftc.GraphProps._f247_ < 0;
-									bool mirror_y = ftc.GraphProps._f248_ < 0;
+									bool mirror_x = ftc.GraphProps.scale_x < 0;
+									bool mirror_y = ftc.GraphProps.scale_y < 0;
 
-									List<String> lines = new List<string>(ftc.GraphProps.text_box._f2f81_);
+									List<String> lines = new List<string>(ftc.GraphProps.text_box.lines);
 						
 									if (mirror_y)
 									{
@@ -398,12 +398,12 @@ namespace FTLib
 
 									if (ftc.GraphProps.text_box._f35b7_ && ftc.GraphProps.text_box.PartsListSettings != null)
 									{
-										Tcol = ftc.GraphProps.text_box.PartsListSettings._f25ad_;
+										Tcol = ftc.GraphProps.text_box.PartsListSettings.frame_color;
 									}
 
 									// Grid lines between cells are drawn only when a
 									// non-transparent parts-list colour is set.
-									if (!FTCompare._f3f6d_(Tcol, Color.Transparent))
+									if (!FTCompare.ColorEqual(Tcol, Color.Transparent))
 									{ 
 										// draw horizontal lines
 										double ppx = ymax - row_height; // its sideways
@@ -413,7 +413,7 @@ namespace FTLib
 										for (int i2 = 1; i2 < nrows; ++i2) // no need to draw the last one
 										{
 											a = "  0\nLINE\n  8\n" + cur_layer + "\n 62\n7";
-											a += string.Format(_f138_, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
+											a += string.Format(numberFormat, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
 												xmin, ppx, xmax, ppx);
 											output.Add(a);
 											ppx -= row_height;
@@ -430,7 +430,7 @@ namespace FTLib
 										for (int i2 = 1; i2 < max_columns; ++i2) // no need to draw the last one
 										{
 											a = "  0\nLINE\n  8\n" + cur_layer + "\n 62\n7";
-											a += string.Format(_f138_, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
+											a += string.Format(numberFormat, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
 												ppy, ymax, ppy, ymin);
 											output.Add(a);
 											ppy += (mirror_x ? -colwidth[i2] : colwidth[i2]) / abssize * (xmax - xmin);
@@ -509,9 +509,9 @@ namespace FTLib
 												 {
 														 // The parts-list offsets are given in font-size
 														 // units and become drawing units here.
-														 var box_f_size = new _s22_(f_sz, f_sz);
-														  dx = ftc.GraphProps.text_box.PartsListSettings._f25ac_;
-														  dy = ftc.GraphProps.text_box.PartsListSettings._f25ab_;
+														 var box_f_size = new SizeD(f_sz, f_sz);
+														  dx = ftc.GraphProps.text_box.PartsListSettings.leading_below;
+														  dy = ftc.GraphProps.text_box.PartsListSettings.leading_above;
 														  dx *= box_f_size.Width;
 														  dy *= box_f_size.Height;
 												 }
@@ -544,7 +544,7 @@ namespace FTLib
 
 									// A frame is drawn for the Rect style and also whenever grid
 									// lines were drawn, so the grid always has an outline.
-									if (ftc.GraphProps.text_box._f2d28_ == FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect || (!FTCompare._f3f6d_(Tcol, Color.Transparent)))
+									if (ftc.GraphProps.text_box.FrameStyle == FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect || (!FTCompare.ColorEqual(Tcol, Color.Transparent)))
 									{
 										// draw box
 
@@ -745,7 +745,7 @@ namespace FTLib
 
 									// ellipse
 
-									if (ftc.GraphProps.text_box._f2d28_ == FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Ellipse)
+									if (ftc.GraphProps.text_box.FrameStyle == FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Ellipse)
 									{
 										_f3af6_(xmin + dh / 2,
 											-(ymax - dv / 2),
@@ -789,8 +789,8 @@ namespace FTLib
 
 										double offset_x = layer.reference_x;
 										double offset_y = layer.reference_y;
-										double xsc = layer._f247_;
-										double ysc = layer._f248_;
+										double xsc = layer.scale_x;
+										double ysc = layer.scale_y;
 
 										LineStyle override_linestyle = LineStyle.STY_NO_VALUE;
 										// A line style on the circuit drawing layer overrides each
@@ -829,12 +829,12 @@ namespace FTLib
 											double x = ftcon.GraphProps._f3997_.X * X_WEIGHT;
 											double y = -ftcon.GraphProps._f3997_.Y * X_WEIGHT;
 											// A zero-diameter circle marks the connector position
-											// on layer _f3ad9_ without drawing anything visible.
+											// on layer connectionLayer without drawing anything visible.
 											double diam = 0;
 											string ll = "7";
 
-											a = "  0\nCIRCLE\n  8\n" + _f3ad9_ + "\n 62\n" + ll;
-											a += string.Format(_f138_, "\n 10\n{0}\n 20\n{1}\n 40\n{2}",
+											a = "  0\nCIRCLE\n  8\n" + connectionLayer + "\n 62\n" + ll;
+											a += string.Format(numberFormat, "\n 10\n{0}\n 20\n{1}\n 40\n{2}",
 											                   x + COX, y - COY, diam);
 
 											output.Add(a);
@@ -874,8 +874,8 @@ namespace FTLib
 					// centre. For example, origin (10,20) with size 40×60 gives (30,50).
 					double CX = c.GraphProps.origin.X + c.GraphProps.extent.Width / 2;
 					double CY = c.GraphProps.origin.Y + c.GraphProps.extent.Height / 2;
-					double XSCALE = c.GraphProps._f247_;
-					double YSCALE = c.GraphProps._f248_;
+					double XSCALE = c.GraphProps.scale_x;
+					double YSCALE = c.GraphProps.scale_y;
 					int layer = c.GraphProps.layer;
 
 					string layer_name = current_layer[layer];
@@ -891,81 +891,81 @@ namespace FTLib
 					// A junction gets one of the shared TRICON blocks only when it has no drawn
 					// geometry of its own. Otherwise it falls through to its own B-prefixed block
 					// like any other component.
-					if(c._f34c1_ == FTObject.ObjectType._e159_ && (c.GraphProps.Layers.Length<1 || c.GraphProps.Layers[0]._f36f4_ == null))
+					if(c.ObjType == FTObject.ObjectType._e159_ && (c.GraphProps.Layers.Length<1 || c.GraphProps.Layers[0]._f36f4_ == null))
 					{
 						// Junction - special case treated separately
 
-						if (c.GraphProps._f226d_ == FTComponent.ComponentGraphics.TriConStyle.Normal)
+						if (c.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.Normal)
 						{
-							a = string.Format(_f138_,
+							a = string.Format(numberFormat,
 								"  0\nINSERT\n  8\n" + layer_name + "\n  2\n{0}\n 10\n{1}\n 20\n{2}",
 								"TRICON",
-								_f3ae7_(CX * X_WEIGHT),
-								_f3ae7_((MAX_Y - CY) * X_WEIGHT));
+								PassThrough(CX * X_WEIGHT),
+								PassThrough((MAX_Y - CY) * X_WEIGHT));
 						} else
-						if (c.GraphProps._f226d_ == FTComponent.ComponentGraphics.TriConStyle.Small)
+						if (c.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.Small)
 						{
-							a = string.Format(_f138_,
+							a = string.Format(numberFormat,
 								"  0\nINSERT\n  8\n" + layer_name + "\n  2\n{0}\n 10\n{1}\n 20\n{2}",
 								"TRICONSMALL",
-								_f3ae7_(CX * X_WEIGHT),
-								_f3ae7_((MAX_Y - CY) * X_WEIGHT));
+								PassThrough(CX * X_WEIGHT),
+								PassThrough((MAX_Y - CY) * X_WEIGHT));
 						} else
-						if (c.GraphProps._f226d_ == FTComponent.ComponentGraphics.TriConStyle.Circle)
+						if (c.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.Circle)
 						{
-							a = string.Format(_f138_,
+							a = string.Format(numberFormat,
 								"  0\nINSERT\n  8\n" + layer_name + "\n  2\n{0}\n 10\n{1}\n 20\n{2}",
 								"TRICONCIRCLE",
-								_f3ae7_(CX * X_WEIGHT),
-								_f3ae7_((MAX_Y - CY) * X_WEIGHT));
+								PassThrough(CX * X_WEIGHT),
+								PassThrough((MAX_Y - CY) * X_WEIGHT));
 						}
 					}
 					else
 					{
 						string nm = insertions[c];
 
-						a = string.Format(_f138_,
+						a = string.Format(numberFormat,
 							"  0\nINSERT\n  8\n" + layer_name + "\n  2\n" + "B" + "{0}\n 10\n{1}\n 20\n{2}",
 							nm,
-							_f3ae7_(CX * X_WEIGHT),
-							_f3ae7_((MAX_Y - CY) * X_WEIGHT));
+							PassThrough(CX * X_WEIGHT),
+							PassThrough((MAX_Y - CY) * X_WEIGHT));
 
 
 						// rotation must happen first or mirroring could get skewed
-						if (!FTCompare._f3f6b_(c.GraphProps.rotation))
+						if (!FTCompare.IsZero(c.GraphProps.rotation))
 						{
-							a += string.Format(_f138_, "\n 50\n{0}", c.GraphProps.rotation);
+							a += string.Format(numberFormat, "\n 50\n{0}", c.GraphProps.rotation);
 						}
 
-						if (!FTCompare._f3afe_(XSCALE, 1))
+						if (!FTCompare.IsEqual(XSCALE, 1))
 						{
-							a += string.Format(_f138_, "\n 41\n{0}", XSCALE);
+							a += string.Format(numberFormat, "\n 41\n{0}", XSCALE);
 						}
 
 						// The Y factor is tested on _f248_, but YSCALE is written. For text boxes,
 						// YSCALE is forced to 1.
-						if (!FTCompare._f3afe_(c.GraphProps._f248_, 1))
+						if (!FTCompare.IsEqual(c.GraphProps.scale_y, 1))
 						{
-							a += string.Format(_f138_, "\n 42\n{0}", YSCALE);
+							a += string.Format(numberFormat, "\n 42\n{0}", YSCALE);
 
 							// When the X and Y magnitudes are equal, a matching Z scale (group 43)
 							// is added as well.
 							if (DO_NOT_MIRROR_CIRCLES && Math.Abs(Math.Abs(XSCALE) - Math.Abs(YSCALE)) < 0.000001)
-								a += string.Format(_f138_, "\n 43\n{0}", Math.Abs(XSCALE));
+								a += string.Format(numberFormat, "\n 43\n{0}", Math.Abs(XSCALE));
 						}
 					}
 					output.Add(a);
 
 					// dotted simple transmission line handling:
 
-					if (c._f34c1_ == FTObject.ObjectType._e15a_ && c._e15a_ != null)
+					if (c.ObjType == FTObject.ObjectType._e15a_ && c._e15a_ != null)
 					{
 						PointF[] arrow;
 						PointF[] line;
 
 						// The flow arrow is written as a line plus a SOLID. Its fourth corner
 						// repeats the third, which makes the SOLID a triangle.
-						if (circuit._f2f3e_(c, 1, 0, 0, out arrow, out line))
+						if (circuit.GetArrowPoints(c, 1, 0, 0, out arrow, out line))
 						{
 							double ax1 = line[0].X * X_WEIGHT;
 							double ay1 = (MAX_Y - line[0].Y) * X_WEIGHT;
@@ -974,7 +974,7 @@ namespace FTLib
 							double ay2 = (MAX_Y - line[1].Y) * X_WEIGHT;
 
 							a = "  0\nLINE\n  8\n" + layer_name + "\n 62\n7";
-							a += string.Format(_f138_, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
+							a += string.Format(numberFormat, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
 								ax1, ay1, ax2, ay2);
 
 							output.Add(a);
@@ -993,7 +993,7 @@ namespace FTLib
 							double ax4 = ax3;
 							double ay4 = ay3;
 
-							a = string.Format(_f138_, "  0\nSOLID\n  8\n{0}\n 62\n{1}\n 10\n{2}\n 20\n{3}\n 11\n{4}\n 21\n{5}\n 12\n{6}\n 22\n{7}\n 13\n{8}\n 23\n{9}", 
+							a = string.Format(numberFormat, "  0\nSOLID\n  8\n{0}\n 62\n{1}\n 10\n{2}\n 20\n{3}\n 11\n{4}\n 21\n{5}\n 12\n{6}\n 22\n{7}\n 13\n{8}\n 23\n{9}", 
 												layer_name, "7", ax1, ay1, ax2, ay2, ax4, ay4, ax3, ay3);
 
 							output.Add(a);
@@ -1009,7 +1009,7 @@ namespace FTLib
 						// Double.MinValue marks a component with no label position. Only a text
 						// with exactly two tab-separated parts is labelled, and only the first
 						// part is written.
-						if (circuit._bLabels && c.GraphProps._f3532_.X > Double.MinValue && c._f2f1_ != null)
+						if (circuit._bLabels && c.GraphProps.label_origin.X > Double.MinValue && c._f2f1_ != null)
 						{
 							string[] split = c._f2f1_.Split('\t');
 
@@ -1019,9 +1019,9 @@ namespace FTLib
 
 								// The label is placed 8 units below the centre before the flip,
 								// with text height 8·X_WEIGHT.
-								double ppx = CX + c.GraphProps._f3532_.X; // DXF is upside down
+								double ppx = CX + c.GraphProps.label_origin.X; // DXF is upside down
 
-								_f3af4_(layer1, "7", ppx * X_WEIGHT, ppx * X_WEIGHT, (MAX_Y - CY + 8 - c.GraphProps._f3532_.Y) * X_WEIGHT, 8 * X_WEIGHT, 0, FTComponent.ComponentGraphics._f354f_.Center, FTComponent.ComponentGraphics._f3550_.Bottom, split[0], 0, 0, false, false, 1);
+								_f3af4_(layer1, "7", ppx * X_WEIGHT, ppx * X_WEIGHT, (MAX_Y - CY + 8 - c.GraphProps.label_origin.Y) * X_WEIGHT, 8 * X_WEIGHT, 0, FTComponent.ComponentGraphics._f354f_.Center, FTComponent.ComponentGraphics._f3550_.Bottom, split[0], 0, 0, false, false, 1);
 							}
 						}
 					}
@@ -1089,7 +1089,7 @@ namespace FTLib
 
 				// dos saving
 
-				var encode_target = FTConvert._f3f8c_(SharedResources.language_program, System.Text.Encoding.Default);
+				var encode_target = FTConvert.GetEncodingFromLang(SharedResources.language_program, System.Text.Encoding.Default);
 
 				// From the BLOCKS section onward, every colour-7 pair followed by a newline is
 				// removed. This covers block entities and all later entities alike. Header and

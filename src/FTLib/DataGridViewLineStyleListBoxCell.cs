@@ -98,7 +98,7 @@ namespace FTLib
 				}
 				else
 				{
-					Pen line_pen = SharedResources.GetPen(1, ((ComboBox)sender).ForeColor, 1, Util.GetLineStyle(strEntry, LineStyle.STY_STDLINE));
+					Pen line_pen = SharedResources.GetPen(1, ((ComboBox)sender).ForeColor, 1, FT.LineStyleParse(strEntry, LineStyle.STY_STDLINE));
 				e.Graphics.DrawLine(line_pen, e.Bounds.X + scale(4,dpi_scale), offsety + ((ComboBox)sender).Height / 2, ((ComboBox)sender).Width - scale(4,dpi_scale), offsety + ((ComboBox)sender).Height / 2);
 				}
 			}
@@ -161,7 +161,7 @@ namespace FTLib
 						}
 						else
 						{
-							Pen line_pen = SharedResources.GetPen(1, cellStyle.ForeColor, 1, Util.GetLineStyle(strEntry, LineStyle.STY_STDLINE));
+							Pen line_pen = SharedResources.GetPen(1, cellStyle.ForeColor, 1, FT.LineStyleParse(strEntry, LineStyle.STY_STDLINE));
 							graphics.DrawLine(line_pen, offsetx, offset_y, offsetx1, offset_y1);
 						}
 

@@ -90,12 +90,12 @@ namespace FTLib
 
         public string utility = null;
 
-        public bool flag_fluidic = FTConst._f3ef4_;
-        public bool flag_electric = FTConst._f3ef5_;
+        public bool flag_fluidic = FTConst.UseInstallation;
+        public bool flag_electric = FTConst.UseLocation;
 
-        public bool flag_utility = FTConst._f3ef6_;
+        public bool flag_utility = FTConst.UseComponent;
 
-        public bool flag_free = FTConst._f3ef7_;
+        public bool flag_free = FTConst.UseConnection;
         public bool no_brackets = false;
 
         public DesignationFormat()
@@ -123,14 +123,14 @@ namespace FTLib
             if (set_to_user_defaults)
             {
                 inherit = false;
-                fluidic = SharedResources._f226f_;
-                electric = SharedResources._f2270_;
-                utility = SharedResources._f2271_;
-                flag_fluidic = SharedResources._f400_;
-                flag_electric = SharedResources._f401_;
-                flag_utility = SharedResources._f22d4_;
-                flag_free = SharedResources._f22d5_;
-                no_brackets = SharedResources._f254a_;
+                fluidic = SharedResources.CustomLangFileName;
+                electric = SharedResources.CustomDbFileName;
+                utility = SharedResources.CustomTemplateFileName;
+                flag_fluidic = SharedResources.SymbolsMissingReport;
+                flag_electric = SharedResources.ConnectorsMissingReport;
+                flag_utility = SharedResources.FullTableOutput;
+                flag_free = SharedResources.ExtendedTableOutput;
+                no_brackets = SharedResources.OptionFlag16;
             }
         }
     }

@@ -178,13 +178,13 @@ public class DisplayList : IDisposable
         {
           // A copy of the matrix is kept only when _f3f88_ rejects it or the _f32c9_ offset is
           // non-zero. Otherwise pd.matrix stays null and replay draws the item untransformed.
-          if (!FTCompare._f3f88_(matrix) || SharedResources._f32c9_.X != 0 || SharedResources._f32c9_.Y != 0)
+          if (!FTCompare.IsIdentity(matrix) || SharedResources.ScrollOffset.X != 0 || SharedResources.ScrollOffset.Y != 0)
           {
               pd.matrix = matrix.Clone();
               // The matrix is cloned first so the caller's Matrix is not altered. The negative
               // _f32c9_ offset is prepended, which means it applies to the coordinates before the
               // caller's transform does.
-              pd.matrix.Translate(-SharedResources._f32c9_.X, -SharedResources._f32c9_.Y, System.Drawing.Drawing2D.MatrixOrder.Prepend);
+              pd.matrix.Translate(-SharedResources.ScrollOffset.X, -SharedResources.ScrollOffset.Y, System.Drawing.Drawing2D.MatrixOrder.Prepend);
           }
         }
         List<LineData> l;
@@ -438,10 +438,10 @@ public class DisplayList : IDisposable
 
         if (matrix != null)
         {
-          if (!FTCompare._f3f88_(matrix) || SharedResources._f32c9_.X != 0 || SharedResources._f32c9_.Y != 0)
+          if (!FTCompare.IsIdentity(matrix) || SharedResources.ScrollOffset.X != 0 || SharedResources.ScrollOffset.Y != 0)
           {
               pd.matrix = matrix.Clone();
-              pd.matrix.Translate(-SharedResources._f32c9_.X, -SharedResources._f32c9_.Y, System.Drawing.Drawing2D.MatrixOrder.Prepend);
+              pd.matrix.Translate(-SharedResources.ScrollOffset.X, -SharedResources.ScrollOffset.Y, System.Drawing.Drawing2D.MatrixOrder.Prepend);
           }
         }
 
@@ -504,10 +504,10 @@ public class DisplayList : IDisposable
         pd.color = brush.Color.ToArgb();
         if (matrix != null)
         {
-          if (!FTCompare._f3f88_(matrix) || SharedResources._f32c9_.X != 0 || SharedResources._f32c9_.Y != 0)
+          if (!FTCompare.IsIdentity(matrix) || SharedResources.ScrollOffset.X != 0 || SharedResources.ScrollOffset.Y != 0)
           {
               pd.matrix = matrix.Clone();
-              pd.matrix.Translate(-SharedResources._f32c9_.X, -SharedResources._f32c9_.Y, System.Drawing.Drawing2D.MatrixOrder.Prepend);
+              pd.matrix.Translate(-SharedResources.ScrollOffset.X, -SharedResources.ScrollOffset.Y, System.Drawing.Drawing2D.MatrixOrder.Prepend);
           }
         }
         List<FilledRectangleData> l;
@@ -648,7 +648,7 @@ public class DisplayList : IDisposable
         pd.h = h;
         pd.pen = pen;
         
-        if (SharedResources._f32bc_)
+        if (SharedResources.OptionFlag6)
         {
             // w / 2 is integer division done before the conversion to double, so odd sizes lose
             // half a unit. For example, w = 5 gives rh = 2 and the centre lands at x + 2.
@@ -659,7 +659,7 @@ public class DisplayList : IDisposable
             
             // The segment count grows with the larger radius but never drops below 16. For
             // example, if _f32dc_ is 10 and the radius is 50, then nr = 50.
-            int nr = (int)(SharedResources._f32dc_ * Math.Max(rh, rv) / 10);
+            int nr = (int)(SharedResources.GridSize * Math.Max(rh, rv) / 10);
             if (nr < 16)
                 nr = 16;
             double alpha = 2 * Math.PI / nr;
@@ -713,7 +713,7 @@ public class DisplayList : IDisposable
         pd.brush = brush;
         pd.color = brush.Color.ToArgb();
         
-        if (SharedResources._f32bc_)
+        if (SharedResources.OptionFlag6)
         {
             // Integer halving, as in AddEllipse. The point ring is built only when _f32bc_ is set.
             double rh = w / 2;
@@ -721,7 +721,7 @@ public class DisplayList : IDisposable
             double cx = x + rh;
             double cy = y + rv;
             
-            int nr = (int)(SharedResources._f32dc_ * Math.Max(rh, rv) / 10);
+            int nr = (int)(SharedResources.GridSize * Math.Max(rh, rv) / 10);
             if (nr < 16)
                 nr = 16;
             double alpha = 2 * Math.PI / nr;
@@ -752,8 +752,8 @@ public class DisplayList : IDisposable
         // The position is stored with the _f32c9_ offset added, and the matrix below prepends the
         // same offset negated. A point therefore reaches the caller's transform at its original
         // coordinates.
-        pd.x = (int)Math.Round(x) + SharedResources._f32c9_.X;
-        pd.y = (int)Math.Round(y) + SharedResources._f32c9_.Y;
+        pd.x = (int)Math.Round(x) + SharedResources.ScrollOffset.X;
+        pd.y = (int)Math.Round(y) + SharedResources.ScrollOffset.Y;
         pd.font = font;
         pd.brush = brush;
         pd.format = format;
@@ -762,12 +762,12 @@ public class DisplayList : IDisposable
         // again.
         pd.matrix = matrix.Clone();
         // The link targets are captured when the text is added, so later changes to
-        // SharedResources._f32c2_ and _f32c3_ do not affect text that was already recorded.
-        pd.linkPage = SharedResources._f32c2_;
-        pd.externalLink = SharedResources._f32c3_;
+        // SharedResources.ExportPageIndex and ExportFileName do not affect text that was already recorded.
+        pd.linkPage = SharedResources.ExportPageIndex;
+        pd.externalLink = SharedResources.ExportFileName;
         pd.isHtml = isHtml;
-        if (SharedResources._f32c9_.X != 0 || SharedResources._f32c9_.Y != 0)
-            pd.matrix.Translate(-SharedResources._f32c9_.X, -SharedResources._f32c9_.Y, System.Drawing.Drawing2D.MatrixOrder.Prepend);
+        if (SharedResources.ScrollOffset.X != 0 || SharedResources.ScrollOffset.Y != 0)
+            pd.matrix.Translate(-SharedResources.ScrollOffset.X, -SharedResources.ScrollOffset.Y, System.Drawing.Drawing2D.MatrixOrder.Prepend);
         List<TextData> l;
         if (lists.ContainsKey(typeof(List<TextData>)))
           l = (List<TextData>)lists[typeof(List<TextData>)];
@@ -842,7 +842,7 @@ public class DisplayList : IDisposable
     /// </summary>
     public void Clear(bool reset_params)
     {
-        lock(SharedResources._f32d9_)
+        lock(SharedResources.DrawLock)
         {
             foreach (Object l in lists.Values)
             {
@@ -886,22 +886,22 @@ public class DisplayList : IDisposable
 
     /// <summary>
     /// Each FTPDF helper below does nothing unless the _f32af_ check passes and
-    /// SharedResources._f32bf_ is non-null.
+    /// SharedResources.PdfDocument is non-null.
     /// </summary>
     private static void FTPDFresetGraphicsState()
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.ResetGraphics();
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.ResetGraphics();
         }
     }
     
     private static void FTPDFsetTransformationMatrix(double[,] M)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
+            if (SharedResources.PdfDocument != null)
             {
                 // The 3x3 matrix is flattened row by row. For example, M[1,0] goes to index 3.
                 double[] values = new double[9];
@@ -915,110 +915,110 @@ public class DisplayList : IDisposable
                 values[6] = M[2, 0];
                 values[7] = M[2, 1];
                 values[8] = M[2, 2];
-                SharedResources._f32bf_.SetTransformationMatrix(values);
+                SharedResources.PdfDocument.SetTransformationMatrix(values);
             }
         }
     }
     
     private static void FTPDFsetLineWidth(double width)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.SetLineWidth(width);
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.SetLineWidth(width);
         }
     }
     
     private static void FTPDFsetLineDash([MarshalAs(UnmanagedType.LPStr)]string dashString)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
         }
     }
     
     private static void FTPDFsetColorStroke(double r, double g, double b, double a)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.SetStrokeColor(r, g, b, a);
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.SetStrokeColor(r, g, b, a);
         }
     }
     
     private static void FTPDFsetColorFill(double r, double g, double b, double a)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.SetFillColor(r, g, b, a);
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.SetFillColor(r, g, b, a);
         }
     }
     
     private static void FTPDFuseFont(string tmpDir, string fontName, double fontsize, int bold, int italic, int underline, int strikeout)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.UseFont(fontName, fontsize, bold, italic, underline, strikeout);
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.UseFont(fontName, fontsize, bold, italic, underline, strikeout);
         }
     }
     
     private static void FTPDFplayMetaFile(string filename, double x, double y, double scaleX, double scaleY)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.DrawMetafile(filename, x, y, scaleX, scaleY);
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.DrawMetafile(filename, x, y, scaleX, scaleY);
         }
     }
     
     private static void FTPDFdrawLine(double x1, double y1, double x2, double y2)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.DrawLine(x1, y1, x2, y2);
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.DrawLine(x1, y1, x2, y2);
         }
     }
     
     private static void FTPDFdrawPolyline(double[] points, int count)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.DrawPolyline(points);
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.DrawPolyline(points);
         }
     }
     
     private static void FTPDFdrawPolygon(double[] points, int count)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
+            if (SharedResources.PdfDocument != null)
             {
                 // Filled shapes are stroked with a very thin line in the fill colour. This
                 // overrides any width set before the call.
-                SharedResources._f32bf_.SetLineWidth(0.01);
-                SharedResources._f32bf_.DrawPolygon(points);
+                SharedResources.PdfDocument.SetLineWidth(0.01);
+                SharedResources.PdfDocument.DrawPolygon(points);
             }
         }
     }
     
     private static bool FTPDFdrawImage(Bitmap bmp, double x, double y, double width, double height)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                return SharedResources._f32bf_.DrawImage(bmp, x, y, width, height);
+            if (SharedResources.PdfDocument != null)
+                return SharedResources.PdfDocument.DrawImage(bmp, x, y, width, height);
         }
         return false;
     }
 
     private static bool FTPDFdrawImage(string fileName, double x, double y, double width, double height)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
+            if (SharedResources.PdfDocument != null)
             {
                 string tempFile = null;
                 try
@@ -1043,7 +1043,7 @@ public class DisplayList : IDisposable
                 }
                 // Failures while checking or converting the file are swallowed, so drawing still
                 // goes ahead with whichever name was reached.
-                bool drawn = SharedResources._f32bf_.DrawImage(fileName, x, y, width, height);
+                bool drawn = SharedResources.PdfDocument.DrawImage(fileName, x, y, width, height);
                 try
                 {
                     // The temporary PNG is deleted after drawing, and a failed delete is ignored.
@@ -1061,46 +1061,46 @@ public class DisplayList : IDisposable
 
     private static void FTPDFdrawArc(double left, double top, double right, double bottom, double startAngle, double sweepAngle)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.DrawArc(left, top, right, bottom, startAngle, sweepAngle);
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.DrawArc(left, top, right, bottom, startAngle, sweepAngle);
         }
     }
     
     private static void FTPDFDrawEllipse(double left, double top, double right, double bottom)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.DrawEllipse(left, top, right, bottom);
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.DrawEllipse(left, top, right, bottom);
         }
     }
     
     private static void FTPDFwriteText(double x, double y, [MarshalAs(UnmanagedType.LPWStr)]string text, int valign, int halign)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.DrawText(x, y, text, valign, halign);
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.DrawText(x, y, text, valign, halign);
         }
     }
 
     private static void FTPDFwriteTextLink(double x, double y, [MarshalAs(UnmanagedType.LPWStr)] string text, int valign, int halign, int target_page)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.DrawTextLink(x, y, text, valign, halign, target_page);
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.DrawTextLink(x, y, text, valign, halign, target_page);
         }
     }
 
     private static void FTPDFwriteTextExternalLink(double x, double y, [MarshalAs(UnmanagedType.LPWStr)] string text, int valign, int halign, string external_link)
     {
-        if (SharedResources._f32af_(SharedResources._f32a9_._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
         {
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.DrawTextExternalLink(x, y, text, valign, halign, external_link);
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.DrawTextExternalLink(x, y, text, valign, halign, external_link);
         }
     }
     
@@ -1119,15 +1119,15 @@ public class DisplayList : IDisposable
             for (int i = 0; i < pen.DashPattern.Length; i++)
             {
                 float f = pen.DashPattern[i];
-                // Each dash length is scaled by the pen width, divided by SharedResources._f32cb_,
+                // Each dash length is scaled by the pen width, divided by SharedResources.ZoomFactor,
                 // multiplied by 0.96/1.34 and rounded to two decimals. For example, with a pattern
                 // value of 3, a width of 2 and a divisor of 1, the result is 3*2*0.96/1.34, which
                 // is 4.3. A thrown exception leaves the writer's current dash setting as it was.
-                pattern[i] = Math.Round(f * penWidth / SharedResources._f32cb_ * 0.96 / 1.34, 2);
+                pattern[i] = Math.Round(f * penWidth / SharedResources.ZoomFactor * 0.96 / 1.34, 2);
             }
             
-            if (SharedResources._f32bf_ != null)
-                SharedResources._f32bf_.SetCustomLineDash(pattern, 0.0);
+            if (SharedResources.PdfDocument != null)
+                SharedResources.PdfDocument.SetCustomLineDash(pattern, 0.0);
             }
             catch
             {
@@ -1146,13 +1146,13 @@ public class DisplayList : IDisposable
         {        
         if (round)
         {
-            SharedResources._f32bf_.SetLineCap(LineCap.Round);
-            SharedResources._f32bf_.SetLineJoin(LineJoin.Round);
+            SharedResources.PdfDocument.SetLineCap(LineCap.Round);
+            SharedResources.PdfDocument.SetLineJoin(LineJoin.Round);
         }
         else
         {
-            SharedResources._f32bf_.SetLineCap(LineCap.Flat);
-            SharedResources._f32bf_.SetLineJoin(LineJoin.Miter);
+            SharedResources.PdfDocument.SetLineCap(LineCap.Flat);
+            SharedResources.PdfDocument.SetLineJoin(LineJoin.Miter);
         }
         }
         catch
@@ -1228,15 +1228,15 @@ public class DisplayList : IDisposable
         {
             // Dashes scale with the stroke width after it is multiplied by _f32c0_, and that width
             // is clamped to at least 1.
-            double w = pen.Width * SharedResources._f32c0_;
+            double w = pen.Width * SharedResources.ExportScaleX;
             if (w < 1.0)
                 w = 1.0;
             StringBuilder f = new StringBuilder();
             f.Append("stroke-dasharray=\"");
             foreach (float l in pen.DashPattern)
             {
-                double dash = Math.Round(l * w / SharedResources._f32cb_);
-                f.Append(dash.ToString(SharedResources._f138_) + ",");
+                double dash = Math.Round(l * w / SharedResources.ZoomFactor);
+                f.Append(dash.ToString(SharedResources.NumberFormat) + ",");
             }
             // The trailing comma left by the loop is trimmed before the attribute is closed.
             return f.ToString().Trim(",".ToCharArray()) + "\" ";
@@ -1246,12 +1246,12 @@ public class DisplayList : IDisposable
 
     public static string SvgStrokeWidth(double width, bool flatCap)
     {
-        width *= SharedResources._f32c1_;
+        width *= SharedResources.ExportScaleY;
         string cap = flatCap ? "" : "stroke-linecap=\"round\" ";
-        width *= SharedResources._f32c0_;
+        width *= SharedResources.ExportScaleX;
         // Widths up to 1.001 after both scalings emit no stroke-width, so SVG's default of 1
         // applies. Only the round-cap attribute, if any, is kept.
-        return (width <= 1.001 ? cap : cap + "stroke-width=\"" + Math.Round(width, 3).ToString(SharedResources._f138_) + "\" ");
+        return (width <= 1.001 ? cap : cap + "stroke-width=\"" + Math.Round(width, 3).ToString(SharedResources.NumberFormat) + "\" ");
     }
 
     public static string SvgLineJoin()
@@ -1273,12 +1273,12 @@ public class DisplayList : IDisposable
     {
         // High-quality smoothing is turned on only when _f32e4_ is set and the DPI scale is below
         // 1.5.
-        if (SharedResources._f32e4_ && SharedResources.dpi_scale < 1.5)
+        if (SharedResources.OptionFlag13 && SharedResources.dpi_scale < 1.5)
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 
         // This shares the lock with Clear so items cannot change during a replay. Any exception
         // ends the whole replay silently.
-        lock (SharedResources._f32d9_)
+        lock (SharedResources.DrawLock)
         {
         try
         {
@@ -1300,60 +1300,60 @@ public class DisplayList : IDisposable
 					{
 						// Filled polygons are stored unscaled, unlike PolylineData, so they must
 						// not be divided by PointScale here.
-						points[2*i] = (x1 + l.points[i].X) * SharedResources._f32c0_;
-						points[2*i+1] = (y1 + l.points[i].Y) * SharedResources._f32c0_;
+						points[2*i] = (x1 + l.points[i].X) * SharedResources.ExportScaleX;
+						points[2*i+1] = (y1 + l.points[i].Y) * SharedResources.ExportScaleX;
 					}
 					StringBuilder s = new StringBuilder();
 					for (int i = 0; i < points.Length/2; i++)
 					{
-						s.Append(points[2*i].ToString(SharedResources._f138_) + " ");
-						s.Append(points[2*i+1].ToString(SharedResources._f138_) + " ");
+						s.Append(points[2*i].ToString(SharedResources.NumberFormat) + " ");
+						s.Append(points[2*i+1].ToString(SharedResources.NumberFormat) + " ");
 					}
 					// Fill and stroke use the same colour with zero stroke width, so the shape is
 					// filled only.
-					SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<polyline points=\"{0}\" stroke=\"{1}\" fill=\"{2}\" stroke-width=\"0\" />", s.ToString().Trim(" ".ToCharArray()), SvgColor(l.color), SvgColor(l.color)));
+					SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<polyline points=\"{0}\" stroke=\"{1}\" fill=\"{2}\" stroke-width=\"0\" />", s.ToString().Trim(" ".ToCharArray()), SvgColor(l.color), SvgColor(l.color)));
                 }
                 else if (o is FilledRectangleData)
                 {
 					FilledRectangleData l = (FilledRectangleData)o;
-					SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<rect x=\"{0}\" y=\"{1}\" width=\"{2}\" height=\"{3}\" stroke=\"{4}\" fill=\"{5}\" stroke-width=\"0\" />", (x1 + l.x1) * SharedResources._f32c0_, (y1 + l.y1) * SharedResources._f32c0_, (l.x2 - l.x1) * SharedResources._f32c0_, (l.y2 - l.y1) * SharedResources._f32c0_, SvgColor(l.color), SvgColor(l.color)));
+					SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<rect x=\"{0}\" y=\"{1}\" width=\"{2}\" height=\"{3}\" stroke=\"{4}\" fill=\"{5}\" stroke-width=\"0\" />", (x1 + l.x1) * SharedResources.ExportScaleX, (y1 + l.y1) * SharedResources.ExportScaleX, (l.x2 - l.x1) * SharedResources.ExportScaleX, (l.y2 - l.y1) * SharedResources.ExportScaleX, SvgColor(l.color), SvgColor(l.color)));
                 }
                 else if (o is TriangleData)	// filled triangle
                 {
 					TriangleData l = (TriangleData)o;
 					Color col = Color.FromArgb(l.color);
 					double[] points = new double[6];
-					points[0] = (x1 + l.x1) * SharedResources._f32c0_;
-					points[1] = (y1 + l.y1) * SharedResources._f32c0_;
-					points[2] = (x1 + l.x2) * SharedResources._f32c0_;
-					points[3] = (y1 + l.y2) * SharedResources._f32c0_;
-					points[4] = (x1 + l.x3) * SharedResources._f32c0_;
-					points[5] = (y1 + l.y3) * SharedResources._f32c0_;
+					points[0] = (x1 + l.x1) * SharedResources.ExportScaleX;
+					points[1] = (y1 + l.y1) * SharedResources.ExportScaleX;
+					points[2] = (x1 + l.x2) * SharedResources.ExportScaleX;
+					points[3] = (y1 + l.y2) * SharedResources.ExportScaleX;
+					points[4] = (x1 + l.x3) * SharedResources.ExportScaleX;
+					points[5] = (y1 + l.y3) * SharedResources.ExportScaleX;
 					StringBuilder s = new StringBuilder();
 					for (int i = 0; i < points.Length/2; i++)
 					{
-						s.Append(points[2*i].ToString(SharedResources._f138_) + " ");
-						s.Append(points[2*i+1].ToString(SharedResources._f138_) + " ");
+						s.Append(points[2*i].ToString(SharedResources.NumberFormat) + " ");
+						s.Append(points[2*i+1].ToString(SharedResources.NumberFormat) + " ");
 					}
-					SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<polyline points=\"{0}\" stroke=\"{1}\" fill=\"{2}\" stroke-width=\"0\" />", s.ToString().Trim(" ".ToCharArray()), SvgColor(col), SvgColor(col)));
+					SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<polyline points=\"{0}\" stroke=\"{1}\" fill=\"{2}\" stroke-width=\"0\" />", s.ToString().Trim(" ".ToCharArray()), SvgColor(col), SvgColor(col)));
                 }
                 else if (o is FilledEllipseData)
                 {
 					FilledEllipseData l = (FilledEllipseData)o;
 					Color col = Color.FromArgb(l.color);
-					double left = l.x * SharedResources._f32c0_;
-		            double top = l.y * SharedResources._f32c0_;
-		            double width = l.w * SharedResources._f32c0_;
-		            double height = l.h * SharedResources._f32c0_;
+					double left = l.x * SharedResources.ExportScaleX;
+		            double top = l.y * SharedResources.ExportScaleX;
+		            double width = l.w * SharedResources.ExportScaleX;
+		            double height = l.h * SharedResources.ExportScaleX;
 		            // Equal width and height produce a circle element. Otherwise an ellipse
 		            // element is written.
-		            if (FTCompare._f3afe_(width, height))
+		            if (FTCompare.IsEqual(width, height))
 		            {
 						double radiusX = width / 2;
 						double radiusY = height / 2;
 						double centerX = x1 + left + radiusX;
 				        double centerY = y1 + top + radiusY;
-						SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<circle cx=\"{0}\" cy=\"{1}\" r=\"{2}\" stroke=\"{3}\" fill=\"{4}\" stroke-width=\"0\" />", centerX, centerY, radiusX, SvgColor(col), SvgColor(col)));
+						SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<circle cx=\"{0}\" cy=\"{1}\" r=\"{2}\" stroke=\"{3}\" fill=\"{4}\" stroke-width=\"0\" />", centerX, centerY, radiusX, SvgColor(col), SvgColor(col)));
 					}
 					else
 					{
@@ -1361,30 +1361,30 @@ public class DisplayList : IDisposable
 						double radiusY = height / 2;
 						double centerX = x1 + left + radiusX;
 		        		double centerY = y1 + top + radiusY;
-						SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<ellipse cx=\"{0}\" cy=\"{1}\" rx=\"{2}\" ry=\"{3}\" stroke=\"{4}\" fill=\"{5}\" stroke-width=\"0\" />", centerX, centerY, radiusX, radiusY, SvgColor(col), SvgColor(col)));
+						SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<ellipse cx=\"{0}\" cy=\"{1}\" rx=\"{2}\" ry=\"{3}\" stroke=\"{4}\" fill=\"{5}\" stroke-width=\"0\" />", centerX, centerY, radiusX, radiusY, SvgColor(col), SvgColor(col)));
 					}
                 }
                 else if (o is RectangleData)	// rectangle
                 {
 					RectangleData l = (RectangleData)o;
 					Color col = l.pen.Color;
-					SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<rect x=\"{0}\" y=\"{1}\" width=\"{2}\" height=\"{3}\" stroke=\"{4}\" fill=\"none\" {5}{6}{7}/>", (x1 + l.x1) * SharedResources._f32c0_, (y1 + l.y1) * SharedResources._f32c0_, (l.x2 - l.x1) * SharedResources._f32c0_, (l.y2 - l.y1) * SharedResources._f32c0_, SvgColor(col), SvgStrokeWidth((double)l.pen.Width, false), SvgLineJoin(), SvgDashArray(l.pen)));
+					SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<rect x=\"{0}\" y=\"{1}\" width=\"{2}\" height=\"{3}\" stroke=\"{4}\" fill=\"none\" {5}{6}{7}/>", (x1 + l.x1) * SharedResources.ExportScaleX, (y1 + l.y1) * SharedResources.ExportScaleX, (l.x2 - l.x1) * SharedResources.ExportScaleX, (l.y2 - l.y1) * SharedResources.ExportScaleX, SvgColor(col), SvgStrokeWidth((double)l.pen.Width, false), SvgLineJoin(), SvgDashArray(l.pen)));
                 }
                 else if (o is EllipseData)	// ellipse
                 {
 					EllipseData l = (EllipseData)o;
 					Color col = l.pen.Color;
-					double left = l.x * SharedResources._f32c0_;
-		            double top = l.y * SharedResources._f32c0_;
-		            double width = l.w * SharedResources._f32c0_;
-		            double height = l.h * SharedResources._f32c0_;
-		            if (FTCompare._f3afe_(width, height))
+					double left = l.x * SharedResources.ExportScaleX;
+		            double top = l.y * SharedResources.ExportScaleX;
+		            double width = l.w * SharedResources.ExportScaleX;
+		            double height = l.h * SharedResources.ExportScaleX;
+		            if (FTCompare.IsEqual(width, height))
 		            {
 						double radiusX = width / 2;
 						double radiusY = height / 2;
 						double centerX = x1 + left + radiusX;
 				        double centerY = y1 + top + radiusY;
-						SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<circle cx=\"{0}\" cy=\"{1}\" r=\"{2}\" stroke=\"{3}\" fill=\"none\" {4}{5}/>", centerX, centerY, radiusX, SvgColor(col), SvgStrokeWidth((double)l.pen.Width, false), SvgDashArray(l.pen)));
+						SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<circle cx=\"{0}\" cy=\"{1}\" r=\"{2}\" stroke=\"{3}\" fill=\"none\" {4}{5}/>", centerX, centerY, radiusX, SvgColor(col), SvgStrokeWidth((double)l.pen.Width, false), SvgDashArray(l.pen)));
 					}
 					else
 					{
@@ -1392,7 +1392,7 @@ public class DisplayList : IDisposable
 						double radiusY = height / 2;
 						double centerX = x1 + left + radiusX;
 		        		double centerY = y1 + top + radiusY;
-						SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<ellipse cx=\"{0}\" cy=\"{1}\" rx=\"{2}\" ry=\"{3}\" stroke=\"{4}\" fill=\"none\" {5}{6}/>", centerX, centerY, radiusX, radiusY, SvgColor(col), SvgStrokeWidth((double)l.pen.Width, false), SvgDashArray(l.pen)));
+						SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<ellipse cx=\"{0}\" cy=\"{1}\" rx=\"{2}\" ry=\"{3}\" stroke=\"{4}\" fill=\"none\" {5}{6}/>", centerX, centerY, radiusX, radiusY, SvgColor(col), SvgStrokeWidth((double)l.pen.Width, false), SvgDashArray(l.pen)));
 					}
                 }
                 else if (o is ArcData)	// arc
@@ -1401,22 +1401,22 @@ public class DisplayList : IDisposable
 					Color col = l.pen.Color;
 					float sweep = l.sweepAngle;
 					float start = l.startAngle;
-					double left = l.x * SharedResources._f32c0_;
-		            double top = l.y * SharedResources._f32c0_;
-		            double width = l.w * SharedResources._f32c0_;
-		            double height = l.h * SharedResources._f32c0_;
+					double left = l.x * SharedResources.ExportScaleX;
+		            double top = l.y * SharedResources.ExportScaleX;
+		            double width = l.w * SharedResources.ExportScaleX;
+		            double height = l.h * SharedResources.ExportScaleX;
 					// The path starts at the angle start and ends at start+sweep; the variable
 					// names are the other way round. The large-arc flag is 1 whenever the sweep is
 					// positive, and the sweep flag is always 0.
 					PointD startPoint = PointOnEllipse(x1 + left + width / 2, y1 + top + height / 2, width / 2, height / 2, start + sweep);
 					PointD endPoint = PointOnEllipse(x1 + left + width / 2, y1 + top + height / 2, width / 2, height / 2, start);
-					SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<path d=\"M {0} {1} A {2} {3} 0 {4} 0 {5} {6}\" stroke=\"{7}\" fill=\"none\" {8}{9}/>", endPoint.X, endPoint.Y, width / 2, height / 2, sweep > 0 ? 1 : 0, startPoint.X, startPoint.Y, SvgColor(col), SvgStrokeWidth((double)l.pen.Width, false), SvgDashArray(l.pen)));
+					SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<path d=\"M {0} {1} A {2} {3} 0 {4} 0 {5} {6}\" stroke=\"{7}\" fill=\"none\" {8}{9}/>", endPoint.X, endPoint.Y, width / 2, height / 2, sweep > 0 ? 1 : 0, startPoint.X, startPoint.Y, SvgColor(col), SvgStrokeWidth((double)l.pen.Width, false), SvgDashArray(l.pen)));
                 }
                 else if (o is LineData)	// line
                 {
 					LineData l = (LineData)o;
 					// A round cap is written unless the pen's end cap is flat.
-					SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" {5}{6}/>", (x1 + l.x1) * SharedResources._f32c0_, (y1 + l.y1) * SharedResources._f32c0_, (x1 + l.x2) * SharedResources._f32c0_, (y1 + l.y2) * SharedResources._f32c0_, SvgColor(l.pen.Color), SvgStrokeWidth((double)l.pen.Width, l.pen.EndCap == System.Drawing.Drawing2D.LineCap.Flat), SvgDashArray(l.pen)));
+					SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" {5}{6}/>", (x1 + l.x1) * SharedResources.ExportScaleX, (y1 + l.y1) * SharedResources.ExportScaleX, (x1 + l.x2) * SharedResources.ExportScaleX, (y1 + l.y2) * SharedResources.ExportScaleX, SvgColor(l.pen.Color), SvgStrokeWidth((double)l.pen.Width, l.pen.EndCap == System.Drawing.Drawing2D.LineCap.Flat), SvgDashArray(l.pen)));
                 }
                 else if (o is PolylineData)	// polyline
                 {
@@ -1428,16 +1428,16 @@ public class DisplayList : IDisposable
 					{
 						// Dividing by 10.0 rather than PointScale keeps the stored tenth as a
 						// fraction instead of truncating it.
-						points[2*i] = (x1 + l.points[i].X / 10.0) * SharedResources._f32c0_;
-						points[2*i+1] = (y1 + l.points[i].Y/10.0) * SharedResources._f32c0_;
+						points[2*i] = (x1 + l.points[i].X / 10.0) * SharedResources.ExportScaleX;
+						points[2*i+1] = (y1 + l.points[i].Y/10.0) * SharedResources.ExportScaleX;
 					}
 					StringBuilder s = new StringBuilder();
 					for (int i = 0; i < points.Length/2; i++)
 					{
-						s.Append(points[2*i].ToString(SharedResources._f138_) + " ");
-						s.Append(points[2*i+1].ToString(SharedResources._f138_) + " ");
+						s.Append(points[2*i].ToString(SharedResources.NumberFormat) + " ");
+						s.Append(points[2*i+1].ToString(SharedResources.NumberFormat) + " ");
 					}
-					SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<polyline points=\"{0}\" stroke=\"{1}\" fill=\"none\" {2}{3}{4}/>", s.ToString().Trim(" ".ToCharArray()), SvgColor(col), SvgStrokeWidth(l.pen.Width, l.pen.EndCap == System.Drawing.Drawing2D.LineCap.Flat), SvgLineJoin(), SvgDashArray(l.pen)));
+					SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<polyline points=\"{0}\" stroke=\"{1}\" fill=\"none\" {2}{3}{4}/>", s.ToString().Trim(" ".ToCharArray()), SvgColor(col), SvgStrokeWidth(l.pen.Width, l.pen.EndCap == System.Drawing.Drawing2D.LineCap.Flat), SvgLineJoin(), SvgDashArray(l.pen)));
                 }
                 else if (o is TextData)	// string
                 {
@@ -1460,11 +1460,11 @@ public class DisplayList : IDisposable
 					points[0] = p;
 					// The font height is the point size times 100, times l_text_scale, divided by
 					// _f32ca_, times the DPI scale. The same formula sizes PDF text.
-					double fontHeight = l.font.Size * 100.0 * l_text_scale / SharedResources._f32ca_ * SharedResources.dpi_scale;
+					double fontHeight = l.font.Size * 100.0 * l_text_scale / SharedResources.ZoomPercent * SharedResources.dpi_scale;
 					
 					string s = "";
 					for (int k = 0; k < 6; k++)
-                        s += Math.Round(m.Elements[k], 4).ToString(SharedResources._f138_) + ",";
+                        s += Math.Round(m.Elements[k], 4).ToString(SharedResources.NumberFormat) + ",";
                     string matrix_str = "";
                     // An identity matrix, as printed with four decimals, is left out of the
                     // output, so no transform attribute is written for it.
@@ -1502,7 +1502,7 @@ public class DisplayList : IDisposable
 					
 					// The SVG font size is the computed height times 1.35 times _f32c0_, rounded
 					// to one decimal.
-					string style = string.Format(SharedResources._f138_, "font-size=\"{0:G}\" font-family=\"" + l.font.Name + "\" ", Math.Round(fontHeight * 1.35 * SharedResources._f32c0_, 1));
+					string style = string.Format(SharedResources.NumberFormat, "font-size=\"{0:G}\" font-family=\"" + l.font.Name + "\" ", Math.Round(fontHeight * 1.35 * SharedResources.ExportScaleX, 1));
 					if (l.font.Bold) style += "font-weight=\"bold\" ";
 					if (l.font.Italic) style += "font-style=\"italic\" ";
 					if (l.font.Underline && l.font.Strikeout)
@@ -1513,9 +1513,9 @@ public class DisplayList : IDisposable
 						style += "text-decoration=\"line-through\" ";
 						
 					if (l.isHtml)	// HTML text enabled
-					    FTComponent.ComponentGraphics._c1a8_._s2d_._f363f_(SharedResources.SVG, l.str, l.font, style, l.brush.Color, points[0].X, points[0].Y, anchor, baseline, l.format, (SharedResources._f32c8_.zoom), matrix_str, m);
+					    FTComponent.ComponentGraphics._c1a8_._s2d_.DrawSvgString(SharedResources.SVG, l.str, l.font, style, l.brush.Color, points[0].X, points[0].Y, anchor, baseline, l.format, (SharedResources.RenderContext.zoom), matrix_str, m);
 					else
-						SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<text x=\"{0:G}\" y=\"{1:G}\" {2}{3}{4}fill=\"{5}\"{6}>{7}</text>", (points[0].X + textDx) * SharedResources._f32c0_, (points[0].Y + textDy) * SharedResources._f32c0_, style, anchor, baseline, SvgColor(l.color), matrix_str, SvgEncode(l.str)));
+						SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<text x=\"{0:G}\" y=\"{1:G}\" {2}{3}{4}fill=\"{5}\"{6}>{7}</text>", (points[0].X + textDx) * SharedResources.ExportScaleX, (points[0].Y + textDy) * SharedResources.ExportScaleX, style, anchor, baseline, SvgColor(l.color), matrix_str, SvgEncode(l.str)));
                 }
                 else if (o is ImageData)
                 {
@@ -1539,7 +1539,7 @@ public class DisplayList : IDisposable
                             int imgW = f.w > 0 ? f.w : f.bmp.Width;
                             int imgH = f.h > 0 ? f.h : f.bmp.Height;
                             
-		                    SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<image x=\"{0:G}\" y=\"{1:G}\" width=\"{2:G}\" height=\"{3:G}\" xlink:href=\"data:image/png;base64,{4}\" />", (x1 + f.x) * SharedResources._f32c0_, (y1 + f.y) * SharedResources._f32c0_, imgW * SharedResources._f32c0_, imgH * SharedResources._f32c0_, base64string));
+		                    SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<image x=\"{0:G}\" y=\"{1:G}\" width=\"{2:G}\" height=\"{3:G}\" xlink:href=\"data:image/png;base64,{4}\" />", (x1 + f.x) * SharedResources.ExportScaleX, (y1 + f.y) * SharedResources.ExportScaleX, imgW * SharedResources.ExportScaleX, imgH * SharedResources.ExportScaleX, base64string));
 						}
 					}
 					}
@@ -1551,7 +1551,7 @@ public class DisplayList : IDisposable
 	            }
             }
             }
-            else if (SharedResources._f32bf_ != null)
+            else if (SharedResources.PdfDocument != null)
             {
                 // PDF output
                 int x1 = x - this.reference_x;
@@ -1645,7 +1645,7 @@ public class DisplayList : IDisposable
 						FTPDFsetColorStroke(col.R / 255.0, col.G / 255.0, col.B / 255.0, col.A / 255.0);
 						FTPDFsetLineWidth(l.pen.Width);
 						PdfSetDashPattern(l.pen);
-						PdfSetLineStyle(SharedResources._f328a_);
+						PdfSetLineStyle(SharedResources.RoundLineCaps);
 						double[] points = new double[10];
 						points[0] = x1 + l.x1;
 						points[1] = y1 + l.y1;
@@ -1671,7 +1671,7 @@ public class DisplayList : IDisposable
                         FTPDFsetColorFill(1.0, 1.0, 1.0, 0.0);
 						FTPDFsetLineWidth(l.pen.Width);
 						PdfSetDashPattern(l.pen);
-						PdfSetLineStyle(SharedResources._f328a_);
+						PdfSetLineStyle(SharedResources.RoundLineCaps);
 						FTPDFDrawEllipse(x1 + l.x, y1 + l.y, x1 + l.x + l.w, y1 + l.y + l.h);
 						FTPDFsetLineDash("[] 0");
 						FTPDFresetGraphicsState();
@@ -1684,7 +1684,7 @@ public class DisplayList : IDisposable
                         FTPDFsetColorFill(1.0, 1.0, 1.0, 0.0);
 						FTPDFsetLineWidth(l.pen.Width);
 						PdfSetDashPattern(l.pen);
-						PdfSetLineStyle(SharedResources._f328a_);
+						PdfSetLineStyle(SharedResources.RoundLineCaps);
 		                double left = l.x;
 		                double top = l.y;
 		                double width = l.w;
@@ -1714,7 +1714,7 @@ public class DisplayList : IDisposable
 						FTPDFsetColorStroke(col.R / 255.0, col.G / 255.0, col.B / 255.0, col.A / 255.0);
 						FTPDFsetLineWidth(l.pen.Width);
 						PdfSetDashPattern(l.pen);
-						PdfSetLineStyle(SharedResources._f328a_);
+						PdfSetLineStyle(SharedResources.RoundLineCaps);
 						FTPDFdrawLine(x1 + l.x1, y1 + l.y1, x1 + l.x2, y1 + l.y2);
 						FTPDFsetLineDash("[] 0");
 						FTPDFresetGraphicsState();
@@ -1726,7 +1726,7 @@ public class DisplayList : IDisposable
 						FTPDFsetColorStroke(col.R / 255.0, col.G / 255.0, col.B / 255.0, col.A / 255.0);
 						FTPDFsetLineWidth(l.pen.Width);
 						PdfSetDashPattern(l.pen);
-						PdfSetLineStyle(SharedResources._f328a_);
+						PdfSetLineStyle(SharedResources.RoundLineCaps);
 						int nr = l.points.Length;
 						double[] points = new double[nr * 2];
 						for (int i = 0; i < nr; i++)
@@ -1772,7 +1772,7 @@ public class DisplayList : IDisposable
 		                PointF p = new PointF(l.x + alignX, l.y + dy);
 		                PointF[] points = new PointF[1];
 		                points[0] = p;
-		                double fontHeight = l.font.Size * 100.0 * l_text_scale / SharedResources._f32ca_ * SharedResources.dpi_scale;
+		                double fontHeight = l.font.Size * 100.0 * l_text_scale / SharedResources.ZoomPercent * SharedResources.dpi_scale;
 
 		                // The reset comes before the font and matrix are chosen, so the text
 		                // matrix is not stacked on an earlier item's transform.
@@ -1786,7 +1786,7 @@ public class DisplayList : IDisposable
                         FTPDFsetTransformationMatrix(matrix);
                         
                         if (l.isHtml)	// HTML text
-						    FTComponent.ComponentGraphics._c1a8_._s2d_._f363e_(SharedResources._f32bf_, l.str, l.font, l.brush.Color, points[0].X, points[0].Y, a, b, l.format, (SharedResources._f32c8_.zoom), m);
+						    FTComponent.ComponentGraphics._c1a8_._s2d_.DrawPdfString(SharedResources.PdfDocument, l.str, l.font, l.brush.Color, points[0].X, points[0].Y, a, b, l.format, (SharedResources.RenderContext.zoom), m);
 						else
 						{
 						    FTPDFsetColorFill(col.R / 255.0, col.G / 255.0, col.B / 255.0, col.A / 255.0);
@@ -1842,7 +1842,7 @@ public class DisplayList : IDisposable
             {   // output to a graphics area
                 // In _f32bc_ mode only the recorded lines are handed to the _fe83_ delegate, and
                 // only if it is set. Other recorded items are not drawn in this branch.
-                if (SharedResources._f32bc_)
+                if (SharedResources.OptionFlag6)
                 {
                     foreach (Type t in types)
                     {
@@ -1850,8 +1850,8 @@ public class DisplayList : IDisposable
                         if (t == typeof(List<LineData>))
                         {   // lines
                             List<LineData> l = (List<LineData>)lists[t];
-                            if (SharedResources._fe83_ != null)
-					            SharedResources._fe83_(l, 0, 0);
+                            if (SharedResources.RenderLinesCache != null)
+					            SharedResources.RenderLinesCache(l, 0, 0);
                         }
                     }
                 }
@@ -2008,7 +2008,7 @@ public class DisplayList : IDisposable
 						        g.Transform = newTransform;
 					        }
                             if (l.isHtml)	// HTML text
-                                FTComponent.ComponentGraphics._c1a8_._s2d_._f3631_(g, l.str, l.font, l.brush, l.x, l.y, l.format);
+                                FTComponent.ComponentGraphics._c1a8_._s2d_.DrawGrafcetString(g, l.str, l.font, l.brush, l.x, l.y, l.format);
 						    else
                                 g.DrawString(l.str, l.font, l.brush, l.x, l.y, l.format);
                             if (state != null)
@@ -2022,7 +2022,7 @@ public class DisplayList : IDisposable
                             f.bmp.SetResolution(g.DpiX, g.DpiY);
                             // A zero width and height draw the bitmap at its own size after
                             // matching its DPI to the target. Otherwise it is stretched to w by h.
-                            if (FTCompare._f3f6b_(f.w) && FTCompare._f3f6b_(f.h))
+                            if (FTCompare.IsZero(f.w) && FTCompare.IsZero(f.h))
                                 g.DrawImage(f.bmp, x1 + f.x, y1 + f.y);
                             else
                                 g.DrawImage(f.bmp, x1 + f.x, y1 + f.y, f.w, f.h);

@@ -1,4 +1,3 @@
-using FluidTools.My.Resources;
 using System.Windows.Forms;
 
 namespace FTLib

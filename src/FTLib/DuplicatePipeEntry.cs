@@ -1,6 +1,5 @@
-using FluidTools.My.Resources;
 using System.Windows.Forms;
-using static FTComponent.ComponentGraphics;
+using static FTLib.FTComponent.ComponentGraphics;
 
 namespace FTLib
 {

@@ -317,11 +317,11 @@ namespace FTLib
                 {
                     lang_map = new Dictionary<int, Dictionary<string, string>>();
                     List<string> list = new List<string>();
-                    using (Stream stream = SharedResources._f1822_(Path.Combine(SharedResources._f3352_, "lang_map.txt")))
+                    using (Stream stream = SharedResources.OpenResourceStream(Path.Combine(SharedResources.KnowledgeBasePath, "lang_map.txt")))
                     {
                         if (stream != null)
                         {
-                            Encoding encoding = FTConvert._f3f8c_(SharedResources.language_program, _f3de2_);
+                            Encoding encoding = FTConvert.GetEncodingFromLang(SharedResources.language_program, _f3de2_);
                             using (StreamReader streamReader = new StreamReader(stream, encoding))
                             {
                                 if (streamReader != null)
@@ -450,7 +450,7 @@ namespace FTLib
                             }
                         }
                     }
-                    Encoding encoding = FTConvert._f3f8c_(SharedResources.language_program, _f3de2_);
+                    Encoding encoding = FTConvert.GetEncodingFromLang(SharedResources.language_program, _f3de2_);
                     fs.Seek(0L, SeekOrigin.Begin);
                     _c223_ decompress_buffer = new _c223_();
                     long length = binaryReader.BaseStream.Length;
@@ -505,7 +505,7 @@ namespace FTLib
                                 {
                                     Buffer.BlockCopy(array3, i * num3 * 3, array4, (num4 - i - 1) * num3 * 3, num3 * 3);
                                 }
-                                preview = _c1dc_.GetBitmap(array4, num3, num4, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                                preview = BitmapUtilities.GetBitmap(array4, num3, num4, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                                 break;
                             }
                             else if (array2[0] == "DESCR1")
@@ -550,7 +550,7 @@ namespace FTLib
                     outline_file = filename;
                 }
                 FTComponent.ComponentGraphics._c1a8_._s2d_[] array = new FTComponent.ComponentGraphics._c1a8_._s2d_[1];
-                System.Drawing.Size size = comp.GraphProps.extent._f326e_();
+                System.Drawing.Size size = comp.GraphProps.extent.ToSize();
                 try
                 {
                     if (Path.GetExtension(filename).ToUpper().EndsWith("SWF"))
@@ -575,15 +575,15 @@ namespace FTLib
                 }
                 catch
                 {
-                    size = comp.GraphProps.extent._f326e_();
+                    size = comp.GraphProps.extent.ToSize();
                 }
-                comp.GraphProps._f247_ = comp.GraphProps.extent.Width / (double)size.Width;
-                comp.GraphProps._f248_ = comp.GraphProps.extent.Height / (double)size.Height;
+                comp.GraphProps.scale_x = comp.GraphProps.extent.Width / (double)size.Width;
+                comp.GraphProps.scale_y = comp.GraphProps.extent.Height / (double)size.Height;
                 comp.GraphProps.origin.X = comp.GraphProps.origin.X + comp.GraphProps.extent.Width / 2.0 - size.Width / 2f;
                 comp.GraphProps.origin.Y = comp.GraphProps.origin.Y + comp.GraphProps.extent.Height / 2.0 - size.Height / 2f;
-                _s22_ rect = new _s22_(size);
+                SizeD rect = new SizeD(size);
                 array[0]._f3607_(outline_file, new PointD(-rect.Width / 2.0, -rect.Height / 2.0), rect, filename == outline_file, (string)null);
-                comp.GraphProps.extent = new _s22_(size);
+                comp.GraphProps.extent = new SizeD(size);
                 comp.GraphProps._f36f8_(array, 0, 1);
             }
             catch
@@ -633,8 +633,8 @@ namespace FTLib
             FTKB Kb, 
             FTCircuit._c15e_[] layers, 
             out FT._s42_ circ_props, 
-            out _s28_ binSize, 
-            out FTCircuit._c16f_ parts_list_options, 
+            out PageSheetData binSize, 
+            out FTCircuit.SelectedAttribsList parts_list_options, 
             Dictionary<string, FTComponent> part_dict)
         {
             try
@@ -652,8 +652,8 @@ namespace FTLib
             {
             }
             circ_props = default(FT._s42_);
-            binSize = default(_s28_);
-            parts_list_options = new FTCircuit._c16f_();
+            binSize = default(PageSheetData);
+            parts_list_options = new FTCircuit.SelectedAttribsList();
             return null;
         }
     }

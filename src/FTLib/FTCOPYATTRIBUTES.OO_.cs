@@ -60,7 +60,7 @@ namespace FTLib
 			{
 				get
 				{
-					bool res =name!=null&&comment != null&&name.StartsWith(FTConst._f3ea4_)&&comment.StartsWith(FTConst._f3ea5_);
+					bool res =name!=null&&comment != null&&name.StartsWith(FTConst.CaretHash)&&comment.StartsWith(FTConst.FTParam);
 					return res;
 				}
 			}
@@ -72,7 +72,7 @@ namespace FTLib
 			{
 				get
 				{
-					bool res = name != null && comment != null && comment.StartsWith(FTConst._f3ec9_);
+					bool res = name != null && comment != null && comment.StartsWith(FTConst.UriPrefixUpper);
 					return res;
 				}
 			}
@@ -80,7 +80,7 @@ namespace FTLib
 			/// Each instance takes its ID from SharedResources when it is created; Clone keeps that
 			/// ID unless new_id is set.
 			/// </summary>
-			public long ID = SharedResources._f3383_;
+			public long ID = SharedResources.NextObjectId;
 			/// <summary>
 			/// Shallow copy: owner, strings and flags are shared with the source. Original and copy
 			/// are linked to each other through _f34bf_, overwriting any earlier link on this
@@ -89,7 +89,7 @@ namespace FTLib
 			public FTComponent.ComponentAttribute Clone(bool new_id)
 			{
 				ComponentAttribute res = (FTComponent.ComponentAttribute)this.MemberwiseClone();
-				if (new_id) res.ID = SharedResources._f3383_;
+				if (new_id) res.ID = SharedResources.NextObjectId;
 				this._f34bf_ = res;
 				res._f34bf_ = this;
 				return res;

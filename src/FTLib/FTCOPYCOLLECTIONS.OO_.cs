@@ -48,7 +48,7 @@ namespace FTLib
 				_c1ae_ copy = (_c1ae_)MemberwiseClone();
 				if (Parameter != null)
 				{
-					Dictionary<string, FTKB._c1e1_._c210_> parameters = new Dictionary<string, FTKB._c1e1_._c210_>(Parameter.Count);
+					Dictionary<string, FTKB.FTClass.FTParameter> parameters = new Dictionary<string, FTKB.FTClass.FTParameter>(Parameter.Count);
 					foreach (var key in Parameter.Keys) parameters.Add(key, Parameter[key].Clone());
 					copy.Parameter = parameters;
 				}
@@ -60,14 +60,14 @@ namespace FTLib
 			/// returned. Dictionary order decides among duplicates. A null name throws inside the
 			/// try and yields null.
 			/// </summary>
-			public FTKB._c1e1_._c210_ _f1607_(string name)
+			public FTKB.FTClass.FTParameter _f1607_(string name)
 			{
 				try
 				{
 					if (Parameter != null)
 					{
 						if (Parameter.ContainsKey(name)) return Parameter[name];
-						foreach (FTKB._c1e1_._c210_ p in Parameter.Values)
+						foreach (FTKB.FTClass.FTParameter p in Parameter.Values)
 							if (p._f1cae_ == name) return p;
 					}
 				}
@@ -75,13 +75,13 @@ namespace FTLib
 				return null;
 			}
 
-			public FTKB._c1e1_._c210_ _f386d_(string label)
+			public FTKB.FTClass.FTParameter _f386d_(string label)
 			{
 				try
 				{
 					if (Parameter != null)
 					{
-						foreach (FTKB._c1e1_._c210_ p in Parameter.Values)
+						foreach (FTKB.FTClass.FTParameter p in Parameter.Values)
 						{
 							if (p._f1cae_ == label) return p;
 						}
@@ -91,13 +91,13 @@ namespace FTLib
 				return null;
 			}
 
-			public FTKB._c1e1_._c210_ _f386e_(string code)
+			public FTKB.FTClass.FTParameter _f386e_(string code)
 			{
 				try
 				{
 					if (Parameter != null)
 					{
-						foreach (FTKB._c1e1_._c210_ p in Parameter.Values)
+						foreach (FTKB.FTClass.FTParameter p in Parameter.Values)
 						{
 							if (p._f66a_ == code) return p;
 						}
@@ -107,13 +107,13 @@ namespace FTLib
 				return null;
 			}
 
-			public FTKB._c1e1_._c210_ _f386f_(string @alias)
+			public FTKB.FTClass.FTParameter _f386f_(string @alias)
 			{
 				try
 				{
 					if (Parameter != null)
 					{
-						foreach (FTKB._c1e1_._c210_ p in Parameter.Values)
+						foreach (FTKB.FTClass.FTParameter p in Parameter.Values)
 						{
 							if (p._f1619_ == alias) return p;
 						}
@@ -129,9 +129,9 @@ namespace FTLib
 			/// </summary>
 			public bool _f3870_(string name) // fetch a boolean parameter by name
 			{
-				FTKB._c1e1_._c210_ p = _f1607_(name);
-				if (p != null && p is FTKB._c1e1_.FTParameterBool)
-					return ((FTKB._c1e1_.FTParameterBool)p)._f3cfe_;
+				FTKB.FTClass.FTParameter p = _f1607_(name);
+				if (p != null && p is FTKB.FTClass.FTParameterBool)
+					return ((FTKB.FTClass.FTParameterBool)p)._f3cfe_;
 				else
 					return default(bool);
 			}
@@ -142,10 +142,10 @@ namespace FTLib
 			/// </summary>
 			public bool _f3871_(string name, out double val) // fetch a real parameter by name
 			{
-				FTKB._c1e1_._c210_ p = _f1607_(name);
-				if (p != null && p is FTKB._c1e1_.FTParameterReal)
+				FTKB.FTClass.FTParameter p = _f1607_(name);
+				if (p != null && p is FTKB.FTClass.FTParameterReal)
 				{
-					val = ((FTKB._c1e1_.FTParameterReal)p).GetMoUnitValue();
+					val = ((FTKB.FTClass.FTParameterReal)p).GetMoUnitValue();
 					return true;
 				}
 				else
@@ -161,15 +161,15 @@ namespace FTLib
 			/// </summary>
 			public bool _f3872_(string name, out int val) // fetch an integer parameter by name
 			{
-				FTKB._c1e1_._c210_ p = _f1607_(name);
-				if (p != null && p is FTKB._c1e1_.FTParameterInt)
+				FTKB.FTClass.FTParameter p = _f1607_(name);
+				if (p != null && p is FTKB.FTClass.FTParameterInt)
 				{
-					val = ((FTKB._c1e1_.FTParameterInt)p)._fa6d_;
+					val = ((FTKB.FTClass.FTParameterInt)p)._fa6d_;
 					return true;
 				}
-				else if (p != null && p is FTKB._c1e1_.FTParameterString)
+				else if (p != null && p is FTKB.FTClass.FTParameterString)
 				{
-					string s = ((FTKB._c1e1_.FTParameterString)p)._f3d13_;
+					string s = ((FTKB.FTClass.FTParameterString)p)._f3d13_;
 					if (!string.IsNullOrEmpty(s) && p.mo_value_mapping != null && p.mo_value_mapping.ContainsKey(s))
 					{
 						val = p.mo_value_mapping[s];
@@ -182,9 +182,9 @@ namespace FTLib
 
 			public string _f3873_(string name) // fetch a string parameter by name
 			{
-				FTKB._c1e1_._c210_ p = _f1607_(name);
-				if (p != null && p is FTKB._c1e1_.FTParameterString)
-					return ((FTKB._c1e1_.FTParameterString)p)._f3d13_;
+				FTKB.FTClass.FTParameter p = _f1607_(name);
+				if (p != null && p is FTKB.FTClass.FTParameterString)
+					return ((FTKB.FTClass.FTParameterString)p)._f3d13_;
 				else
 					return null;
 			}
@@ -194,31 +194,31 @@ namespace FTLib
 			/// real. The search then continues, and null is returned when no real parameter is
 			/// found.
 			/// </summary>
-			public FTKB._c1e1_.FTParameterReal _f3874_(string name, bool val, double display_value) // update a real parameter by name
+			public FTKB.FTClass.FTParameterReal _f3874_(string name, bool val, double display_value) // update a real parameter by name
 			{
 				if (Parameter != null)
 				{
 					if (Parameter.ContainsKey(name))
 					{
-						FTKB._c1e1_._c210_ p = Parameter[name];
+						FTKB.FTClass.FTParameter p = Parameter[name];
 						p._f3c9b_ = val; // display enable
-						if (p is FTKB._c1e1_.FTParameterReal)
+						if (p is FTKB.FTClass.FTParameterReal)
 						{
-							FTKB._c1e1_.FTParameterReal real = (FTKB._c1e1_.FTParameterReal)p;
+							FTKB.FTClass.FTParameterReal real = (FTKB.FTClass.FTParameterReal)p;
 							// Takes the value in display units, unlike the SetValue overloads
 							// below.
 							real._f3d07_(display_value); // display unit value
 							return real;
 						}
 					}
-					foreach (FTKB._c1e1_._c210_ item in Parameter.Values)
+					foreach (FTKB.FTClass.FTParameter item in Parameter.Values)
 					{
 						if (item._f1cae_ == name)
 						{
 							item._f3c9b_ = val; // display enable
-							if (item is FTKB._c1e1_.FTParameterReal)
+							if (item is FTKB.FTClass.FTParameterReal)
 							{
-								FTKB._c1e1_.FTParameterReal real = (FTKB._c1e1_.FTParameterReal)item;
+								FTKB.FTClass.FTParameterReal real = (FTKB.FTClass.FTParameterReal)item;
 								real._f3d07_(display_value); // display unit value
 								return real;
 							}
@@ -232,25 +232,25 @@ namespace FTLib
 			/// Updates only bool parameters. A key match of another type falls through to the label
 			/// search, which can hit a different parameter.
 			/// </summary>
-			public FTKB._c1e1_._c210_ _f3875_(string name, bool val) // update a boolean parameter by name
+			public FTKB.FTClass.FTParameter _f3875_(string name, bool val) // update a boolean parameter by name
 			{
 				if (Parameter != null)
 				{
 					if (Parameter.ContainsKey(name))
 					{
-						FTKB._c1e1_._c210_ p = Parameter[name];
+						FTKB.FTClass.FTParameter p = Parameter[name];
 
-						if (p is FTKB._c1e1_.FTParameterBool)
+						if (p is FTKB.FTClass.FTParameterBool)
 						{
 							p.SetValue(val);
 							return p;
 						}
 					}
-					foreach (FTKB._c1e1_._c210_ item in Parameter.Values)
+					foreach (FTKB.FTClass.FTParameter item in Parameter.Values)
 					{
 						if (item._f1cae_ == name)
 						{
-							if (item is FTKB._c1e1_.FTParameterBool)
+							if (item is FTKB.FTClass.FTParameterBool)
 							{
 								item.SetValue(val);
 								return item;
@@ -261,27 +261,27 @@ namespace FTLib
 				return null;
 			}
 
-			public FTKB._c1e1_._c210_ _f3875_(string name, int val) // update an integer parameter by name
+			public FTKB.FTClass.FTParameter _f3875_(string name, int val) // update an integer parameter by name
 			{
 				if (Parameter != null)
 				{
 					if (Parameter.ContainsKey(name))
 					{
-						FTKB._c1e1_._c210_ p = Parameter[name];
+						FTKB.FTClass.FTParameter p = Parameter[name];
 
 						// Int and real parameters both accept an integer value; the empty string
 						// is passed as the second argument of SetValue.
-						if (p is FTKB._c1e1_.FTParameterInt || p is FTKB._c1e1_.FTParameterReal)
+						if (p is FTKB.FTClass.FTParameterInt || p is FTKB.FTClass.FTParameterReal)
 						{
 							p.SetValue(val, @"");
 							return p;
 						}
 					}
-					foreach (FTKB._c1e1_._c210_ item in Parameter.Values)
+					foreach (FTKB.FTClass.FTParameter item in Parameter.Values)
 					{
 						if (item._f1cae_ == name)
 						{
-							if (item is FTKB._c1e1_.FTParameterInt || item is FTKB._c1e1_.FTParameterReal)
+							if (item is FTKB.FTClass.FTParameterInt || item is FTKB.FTClass.FTParameterReal)
 							{
 								item.SetValue(val, @"");
 								return item;
@@ -292,25 +292,25 @@ namespace FTLib
 				return null;
 			}
 
-			public FTKB._c1e1_._c210_ _f3875_(string name, double val) // update a real parameter by name
+			public FTKB.FTClass.FTParameter _f3875_(string name, double val) // update a real parameter by name
 			{
 				if (Parameter != null)
 				{
 					if (Parameter.ContainsKey(name))
 					{
-						FTKB._c1e1_._c210_ p = Parameter[name];
+						FTKB.FTClass.FTParameter p = Parameter[name];
 
-						if (p is FTKB._c1e1_.FTParameterInt || p is FTKB._c1e1_.FTParameterReal)
+						if (p is FTKB.FTClass.FTParameterInt || p is FTKB.FTClass.FTParameterReal)
 						{
 							p.SetValue(val, @"");
 							return p;
 						}
 					}
-					foreach (FTKB._c1e1_._c210_ item in Parameter.Values)
+					foreach (FTKB.FTClass.FTParameter item in Parameter.Values)
 					{
 						if (item._f1cae_ == name)
 						{
-							if (item is FTKB._c1e1_.FTParameterInt || item is FTKB._c1e1_.FTParameterReal)
+							if (item is FTKB.FTClass.FTParameterInt || item is FTKB.FTClass.FTParameterReal)
 							{
 								item.SetValue(val, @"");
 								return item;
@@ -321,26 +321,26 @@ namespace FTLib
 				return null;
 			}
 
-			public FTKB._c1e1_._c210_ _f3875_(string name, string val) // update a string parameter by name
+			public FTKB.FTClass.FTParameter _f3875_(string name, string val) // update a string parameter by name
 			{
 				if (Parameter != null)
 				{
 					if (Parameter.ContainsKey(name))
 					{
-						FTKB._c1e1_._c210_ p = Parameter[name];
+						FTKB.FTClass.FTParameter p = Parameter[name];
 
-						if (p is FTKB._c1e1_.FTParameterString)
+						if (p is FTKB.FTClass.FTParameterString)
 						{
 							p.SetValue(val, @"");
 							return p;
 						}
 					}
 
-					foreach (FTKB._c1e1_._c210_ item in Parameter.Values)
+					foreach (FTKB.FTClass.FTParameter item in Parameter.Values)
 					{
 						if (item._f1cae_ == name)
 						{
-							if (item is FTKB._c1e1_.FTParameterString)
+							if (item is FTKB.FTClass.FTParameterString)
 							{
 								item.SetValue(val, "");
 								return item;
@@ -354,7 +354,7 @@ namespace FTLib
 			public bool _f1582_ = false;
 			public bool _f3844_ = true;
 			public bool _f1584_ = true;
-			public Dictionary<string, FTKB._c1e1_._c210_> Parameter = null;
+			public Dictionary<string, FTKB.FTClass.FTParameter> Parameter = null;
 			public FTComponent._c1ae_._c1af_ _f3849_ = null;
 
 			public class _c1af_
@@ -458,13 +458,13 @@ namespace FTLib
 		/// ElseIf the second geometry is furthest left a positive value is returned
 		/// ElseIf the geometries are at the same position (sum of each geometries left and right position is the same) a value of 0 is retuned.
 		/// </summary>
-		public class _c1ad_ : IComparer<FTComponent._s30_>
+		public class _c1ad_ : IComparer<FTComponent.SecondLengthScaleBand>
 		{
 			/// <summary>
 			/// Compares by the sum of left and right, which sorts by horizontal centre without
 			/// dividing by two. The subtraction can overflow for extreme values.
 			/// </summary>
-			public int Compare(FTComponent._s30_ a, FTComponent._s30_ b)
+			public int Compare(FTComponent.SecondLengthScaleBand a, FTComponent.SecondLengthScaleBand b)
 			{
 				int c = System.Math.Sign((a.left + a.right) - (b.left + b.right));
 				return c;

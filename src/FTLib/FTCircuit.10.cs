@@ -128,7 +128,7 @@ namespace FTLib
 
         public void _f2f12_(FTLine _ffcd_, string copied_designation, FTProject prj, bool consider_project, HashSet<string> _f237e_ = null)
         {
-            if (!SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7)) return;
+            if (!SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7)) return;
             if (!FTLib.Options._c1de_.AutoDesignationEnumeration.Value ||
                 !FTLib.Options._c1de_.AutoDesignationEnumLinesV7.Value) return;
 
@@ -184,16 +184,16 @@ namespace FTLib
                             }
                         }
                     }
-                    if (_ffcd_._f340c_._f38df_)
+                    if (_ffcd_._f340c_.blueprint_object)
                     {
                         string project_part1 = _f2e52_(prj);
                         string project_part2 = _f2e53_(prj);
                         string project_part3 = _f2e54_(prj);
                         DesignationFormat designation_format = _f2e4b_(prj);
-                        if (_ffcd_._f340c_._f38dc_) _ffcd_._f340c_._f125e_ = project_part1;
-                        if (_ffcd_._f340c_._f38de_) _ffcd_._f340c_._f1260_ = project_part2;
-                        if (_ffcd_._f340c_._f38dd_) _ffcd_._f340c_._f125f_ = project_part3;
-                        string number_part = _ffcd_._f340c_._f38da_;
+                        if (_ffcd_._f340c_.inherited_in) _ffcd_._f340c_.in_id = project_part1;
+                        if (_ffcd_._f340c_.inherited_loc) _ffcd_._f340c_.loc_id = project_part2;
+                        if (_ffcd_._f340c_.inherited_circ) _ffcd_._f340c_.circ_id = project_part3;
+                        string number_part = _ffcd_._f340c_.cm_id;
                         string format_string = designation_format.fluidic;
                         if (_ffcd_._f340c_.designating_system == FTComponent.DesignatingSystem.Electric)
                         {
@@ -201,40 +201,40 @@ namespace FTLib
                         }
                         else if (_ffcd_._f340c_.designating_system == FTComponent.DesignatingSystem.UserDefined)
                         {
-                            format_string = designation_format._f33ff_;
+                            format_string = designation_format.utility;
                         }
                         
                         // With no format set in the project, the built-in default for the line's
                         // designating system is used.
                         if (format_string == null)
                         {
-                            format_string = SharedResources._f226f_;
+                            format_string = SharedResources.CustomLangFileName;
                             if (_ffcd_._f340c_.designating_system == FTComponent.DesignatingSystem.Electric)
                             {
-                                format_string = SharedResources._f2270_;
+                                format_string = SharedResources.CustomDbFileName;
                             }
                             else if (_ffcd_._f340c_.designating_system == FTComponent.DesignatingSystem.UserDefined)
                             {
-                                format_string = SharedResources._f2271_;
+                                format_string = SharedResources.CustomTemplateFileName;
                             }
                         }
-                        bool number_first = designation_format._f254a_;
+                        bool number_first = designation_format.no_brackets;
                         int count = 2;
-                        string new_designation = FTComponent.DetailedDesignation._f38e2_(format_string, _ffcd_._f340c_._f125e_, _ffcd_._f340c_._f1260_, _ffcd_._f340c_._f9de_, _ffcd_._f340c_._f38d8_, _ffcd_._f340c_._f38d9_, number_part, _ffcd_._f340c_._f38db_, _ffcd_._f340c_._f125f_, null, _f2d86_);
+                        string new_designation = FTComponent.DetailedDesignation._f38e2_(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.loc_id, _ffcd_._f340c_._f9de_, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_._f38d9_, number_part, _ffcd_._f340c_._f38db_, _ffcd_._f340c_.circ_id, null, _f2d86_);
                         // If the format holds %CM%, only the number part changes. The stripped
                         // prefix goes before or after the counter, depending on number_first.
                         if (format_string != null && format_string.Contains("%CM%"))
                         {
-                            prefix = Regex.Replace(_ffcd_._f340c_._f38da_, @"^[\d]*(?<pre>.*?)[\d_]*$", "${pre}", RegexOptions.RightToLeft);
+                            prefix = Regex.Replace(_ffcd_._f340c_.cm_id, @"^[\d]*(?<pre>.*?)[\d_]*$", "${pre}", RegexOptions.RightToLeft);
                             do
                             {
                                 if (number_first)
                                 {
-                                    new_designation = FTComponent.DetailedDesignation._f38e2_(format_string, _ffcd_._f340c_._f125e_, _ffcd_._f340c_._f1260_, _ffcd_._f340c_._f9de_, _ffcd_._f340c_._f38d8_, _ffcd_._f340c_._f38d9_, number_part = (count - 1).ToString() + prefix, _ffcd_._f340c_._f38db_, _ffcd_._f340c_._f125f_, null, _f2d86_);
+                                    new_designation = FTComponent.DetailedDesignation._f38e2_(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.loc_id, _ffcd_._f340c_._f9de_, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_._f38d9_, number_part = (count - 1).ToString() + prefix, _ffcd_._f340c_._f38db_, _ffcd_._f340c_.circ_id, null, _f2d86_);
                                 }
                                 else
                                 {
-                                    new_designation = FTComponent.DetailedDesignation._f38e2_(format_string, _ffcd_._f340c_._f125e_, _ffcd_._f340c_._f1260_, _ffcd_._f340c_._f9de_, _ffcd_._f340c_._f38d8_, _ffcd_._f340c_._f38d9_, number_part = prefix + (count - 1).ToString(), _ffcd_._f340c_._f38db_, _ffcd_._f340c_._f125f_, null, _f2d86_);
+                                    new_designation = FTComponent.DetailedDesignation._f38e2_(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.loc_id, _ffcd_._f340c_._f9de_, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_._f38d9_, number_part = prefix + (count - 1).ToString(), _ffcd_._f340c_._f38db_, _ffcd_._f340c_.circ_id, null, _f2d86_);
                                 }
                                 // Caps the search at about 100000 tries. After the break the last
                                 // candidate is used even if it is still taken.
@@ -248,14 +248,14 @@ namespace FTLib
                                 // The suffix starts at count 2, so a taken "K3" is tried as
                                 // "K3_2", then "K3_3". This branch uses the stored number part as
                                 // it is, not the stripped prefix.
-                                new_designation = number_part = _ffcd_._f340c_._f38da_ + "_" + count.ToString();
+                                new_designation = number_part = _ffcd_._f340c_.cm_id + "_" + count.ToString();
                                 if (count++ > 100000) break;
                             }
                         }
                         // The number part is saved with the designation, so the detailed parts and
                         // the shown text stay in step.
                         _ffcd_.designation = new_designation;
-                        _ffcd_._f340c_._f38da_ = number_part;
+                        _ffcd_._f340c_.cm_id = number_part;
                     }
                     else
                     {

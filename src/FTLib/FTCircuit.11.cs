@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Resources;
 using System.Xml.Serialization;
-using FTIdent;
 using System.ComponentModel;
 namespace FTLib
 {
@@ -18,7 +17,7 @@ namespace FTLib
             try
             {
                 DesignationFormat format = _f2e4b_(prj);
-                return format._f254a_;
+                return format.no_brackets;
             }
             catch
             {
@@ -35,7 +34,7 @@ namespace FTLib
 
                 foreach (_c15d_ item in displays)
                 {
-                    if (item._f2e_ == FTConst._f3edd_ && !item._f2d29_)
+                    if (item._f2e_ == FTConst.ObjectID && !item._f2d29_)
                     {
                         style = item._f2d28_;
                         // Reports whether the designation display uses the default position. With
@@ -59,7 +58,7 @@ namespace FTLib
 
                 foreach (_c15d_ item in displays)
                 {
-                    if (item._f2e_ == FTConst._f3edd_ && !item._f2d29_)
+                    if (item._f2e_ == FTConst.ObjectID && !item._f2d29_)
                     {
                         return item._f2d28_;
                     }
@@ -89,9 +88,9 @@ namespace FTLib
                         // agreement.
                         if (c._f38d7_ != null)
                             continue;
-                        if (c._f340c_._f38df_ && c._f340c_._f14a5_ > 0)
+                        if (c._f340c_.blueprint_object && c._f340c_.designation_id > 0)
                         {
-                            FTComponent candidate = v_circ.FindComponent(c._f340c_._f14a5_);
+                            FTComponent candidate = v_circ.FindComponent(c._f340c_.designation_id);
                             if (candidate != null)
                             {
                                 if (found == null)
@@ -155,7 +154,7 @@ namespace FTLib
                                         {
                                             FTComponent txt = null;
                                             FTComponent.ComponentAttribute v_attr;
-                                            if (comp._f34c1_ != FTObject.ObjectType.Component && !comp._f38a6_ && t._f2e_ == FTConst._f3edd_)
+                                            if (comp.ObjType != FTObject.ObjectType.Component && !comp._f38a6_ && t._f2e_ == FTConst.ObjectID)
                                             {
                                                 v_attr = comp._f395d_();
                                             }
@@ -173,7 +172,7 @@ namespace FTLib
                                                 else
                                                     txt = comp._f382a_(v_attr.ID);
                                             }
-                                            else if (t._f2e_ == FTConst._f3edd_)
+                                            else if (t._f2e_ == FTConst.ObjectID)
                                             {
                                                 if (v_grp == comp)
                                                     txt = comp._f3423_;
@@ -186,10 +185,10 @@ namespace FTLib
                                                 // extent marks the text for fresh auto-placement.
                                                 // The designation text of components with this flag
                                                 // set keeps its position.
-                                                if (t._f2e_ != FTConst._f3edd_ || !comp._f34ef_)
+                                                if (t._f2e_ != FTConst.ObjectID || !comp._f34ef_)
                                                 {
                                                     txt.GraphProps.origin = new PointD(-1, -1);
-                                                    txt.GraphProps.extent = new _s22_();
+                                                    txt.GraphProps.extent = new SizeD();
                                                 }
 
 
@@ -214,7 +213,7 @@ namespace FTLib
 
 
                             {
-                                if (comp._f34c1_ == FTObject.ObjectType.Text && comp._f35b6_ && comp._f388d_ > 0)
+                                if (comp.ObjType == FTObject.ObjectType.Text && comp._f35b6_ && comp._f388d_ > 0)
                                 {
                                     foreach (_c15d_ t in displays)
 
@@ -224,8 +223,8 @@ namespace FTLib
                                         // A text box bound to a single attribute only has its
                                         // frame style updated for the display whose name it ends
                                         // with.
-                                        if (comp.GraphProps.text_box._f35a7_.Length == 1 &&
-                                            !comp.GraphProps.text_box._f35a7_[0].EndsWith(t._f2e_))
+                                        if (comp.GraphProps.text_box.variableLines.Length == 1 &&
+                                            !comp.GraphProps.text_box.variableLines[0].EndsWith(t._f2e_))
                                             continue;
                                         FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle frame_style =
                                             t._f2d28_;
@@ -236,7 +235,7 @@ namespace FTLib
                                             else frame_style = FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
                                         }
 
-                                        comp.GraphProps.text_box._f2d28_ = frame_style;
+                                        comp.GraphProps.text_box.FrameStyle = frame_style;
                                     }
 
                                 }
@@ -261,8 +260,8 @@ namespace FTLib
                                         continue;
                                     // Text objects bound to exactly this attribute are styled in
                                     // the loop above and must not receive a second auto text here.
-                                    if (comp._f35b6_ && comp.GraphProps.text_box._f35a7_.Length == 1 &&
-                                        comp.GraphProps.text_box._f35a7_[0].EndsWith(t._f2e_))
+                                    if (comp._f35b6_ && comp.GraphProps.text_box.variableLines.Length == 1 &&
+                                        comp.GraphProps.text_box.variableLines[0].EndsWith(t._f2e_))
                                         continue;
                                     FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle frame_style = t._f2d28_;
                                     if (t._f2d28_ == FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default)
@@ -363,7 +362,7 @@ namespace FTLib
                                                 if (t._f2d28_ !=
                                                     FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default)
                                                 {
-                                                    v_txt.GraphProps.text_box._f2d28_ = t._f2d28_;
+                                                    v_txt.GraphProps.text_box.FrameStyle = t._f2d28_;
                                                 }
                                             }
                                             else if (remove_existing_text)
@@ -376,7 +375,7 @@ namespace FTLib
                                         }
                                     }
                                 }
-                                else if (t._f2e_ == FTConst._f3edd_)
+                                else if (t._f2e_ == FTConst.ObjectID)
                                 {
                                     // Only the designation fallback resolves frame style Default
                                     // via the format. Found attributes keep their existing frame
@@ -400,7 +399,7 @@ namespace FTLib
                                                 if (frame_type !=
                                                     FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default)
                                                 {
-                                                    v_txt.GraphProps.text_box._f2d28_ = frame_type;
+                                                    v_txt.GraphProps.text_box.FrameStyle = frame_type;
                                                 }
                                             }
                                             else if (remove_existing_text)
@@ -621,7 +620,7 @@ namespace FTLib
                     foreach (FTComponent comp in Components)
 
                     {
-                        if (comp._f34c1_ != FTObject.ObjectType.TerminalStrip) continue;
+                        if (comp.ObjType != FTObject.ObjectType.TerminalStrip) continue;
                         if (comp.TerminalStrip != null && comp.TerminalStrip.terminals != null)
 
                         {
@@ -646,8 +645,8 @@ namespace FTLib
             DesignationFormat format = _f2e4b_(prj);
             foreach (FTComponent c in Components)
             {
-                if (c._f34c1_ != FTObject.ObjectType.TerminalStrip) continue;
-                if (c._f340c_._f38df_)
+                if (c.ObjType != FTObject.ObjectType.TerminalStrip) continue;
+                if (c._f340c_.blueprint_object)
                 {
                     if (c.designation == designation)
                         return c;
@@ -673,7 +672,7 @@ namespace FTLib
                 var devices = new List<FTComponent>();
                 foreach (FTComponent c in Components)
                 {
-                    if (c._f34c1_ != FTObject.ObjectType._e160_) continue;
+                    if (c.ObjType != FTObject.ObjectType._e160_) continue;
                     if (c.designation == designation)
                         devices.Add(c);
                 }
@@ -696,7 +695,7 @@ namespace FTLib
                 foreach (FTComponent comp in Components)
 
                 {
-                    if (comp._f34c1_ != FTObject.ObjectType._e160_) continue;
+                    if (comp.ObjType != FTObject.ObjectType._e160_) continue;
                     if (comp._e160_ != null && comp._e160_.cables != null)
 
                     {
@@ -721,7 +720,7 @@ namespace FTLib
                 foreach (FTComponent comp in Components)
 
                 {
-                    if (comp._f34c1_ != FTObject.ObjectType.Cable) continue;
+                    if (comp.ObjType != FTObject.ObjectType.Cable) continue;
                     if (comp.Cable != null && comp.Cable.wires != null)
 
                     {
@@ -747,7 +746,7 @@ namespace FTLib
                 foreach (FTComponent comp in Components)
 
                 {
-                    if (comp._f34c1_ != FTObject.ObjectType.Cable) continue;
+                    if (comp.ObjType != FTObject.ObjectType.Cable) continue;
                     if (comp.Cable != null && comp.Cable.wires != null)
 
                     {
@@ -775,8 +774,8 @@ namespace FTLib
             DesignationFormat format = _f2e4b_(prj);
             foreach (FTComponent c in Components)
             {
-                if (c._f34c1_ != FTObject.ObjectType._e160_) continue;
-                if (c._f340c_._f38df_)
+                if (c.ObjType != FTObject.ObjectType._e160_) continue;
+                if (c._f340c_.blueprint_object)
                 {
                     if (c.designation == designation)
                         return c;
@@ -993,14 +992,14 @@ namespace FTLib
                     }
                     
                     // A format index below 1 uses the default pixel format of Bitmap.
-                    Bitmap bmp = format_index < 1 ? new Bitmap(width, height) : new Bitmap(width, height, SharedResources._f3374_(format_index));
+                    Bitmap bmp = format_index < 1 ? new Bitmap(width, height) : new Bitmap(width, height, SharedResources.GetPixelFormat(format_index));
                     using (Graphics g2 = Graphics.FromImage(bmp))
                     {
                         g2.Clear(Color.White);
                         // Shifts drawing so the scaled extent is centred in bitmap_rect. The
                         // extent origin is moved to zero and half of the spare width or height, in
                         // drawing units, is added.
-                        var pos = new _s22_(
+                        var pos = new SizeD(
                             -(border / scale - result.X +
                               (bitmap_rect.Width - result.Width * scale) / scale / 2),
                             -(border / scale - result.Y +
@@ -1030,12 +1029,12 @@ namespace FTLib
             return comp.GraphProps.visible && !comp._f3962_;
         }
 
-        public bool _f2f37_(Graphics g, long filter_id, _s22_ offset, double scale, bool show_selection, bool use_drawing_cache, BackgroundWorker worker)
+        public bool _f2f37_(Graphics g, long filter_id, SizeD offset, double scale, bool show_selection, bool use_drawing_cache, BackgroundWorker worker)
         {
             return _f2f37_(g, filter_id, offset, scale, show_selection, use_drawing_cache, null, null, worker);
         }
 
-        public bool _f2f37_(Graphics g, long filter_id, _s22_ offset, double scale, bool show_selection, bool use_drawing_cache, FTProject prj, bool draw_flag, BackgroundWorker worker)
+        public bool _f2f37_(Graphics g, long filter_id, SizeD offset, double scale, bool show_selection, bool use_drawing_cache, FTProject prj, bool draw_flag, BackgroundWorker worker)
         {
             return _f2f37_(g, filter_id, offset, scale, show_selection, use_drawing_cache, prj, null, worker);
         }

@@ -16,7 +16,7 @@ namespace FTLib
     /// Returns true only when the whole pass completes; a cancellation by worker or any swallowed
     /// exception yields false.
     /// </summary>
-    public bool _f2f37_(Graphics g, long view_id, _s22_ offset, double zoom, bool show_selection, bool use_drawing_cache, FTProject prj, object dummy_sp, System.ComponentModel.BackgroundWorker worker)
+    public bool _f2f37_(Graphics g, long view_id, SizeD offset, double zoom, bool show_selection, bool use_drawing_cache, FTProject prj, object dummy_sp, System.ComponentModel.BackgroundWorker worker)
     {
       bool rez = false;
 
@@ -24,7 +24,7 @@ namespace FTLib
       {
         // This shared flag is cleared for the whole pass and set back to true in the finally
         // block, so it is restored on every exit path, including cancellation and exceptions.
-        SharedResources._f329a_ = false;
+        SharedResources.UseStockPens = false;
 
         FTComponent.ComponentGraphics._c1a8_._c1ab_ default_draw_params = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
 
@@ -35,35 +35,35 @@ namespace FTLib
         // The shared force-white flag is captured here because a pass without the drawing cache
         // clears it. Every exit after this point, including cancellation, writes this value back
         // before returning.
-        bool old_force_white = SharedResources._f32bd_;
+        bool old_force_white = SharedResources.OptionFlag7;
 
         string page_root = _f2e4f_(prj);
 
         // Shared drawing state is mutated throughout the pass, so the whole page is drawn under
         // this lock. Two pages cannot interleave their changes to the shared flags and the PDF
         // page map.
-        lock (SharedResources._f32d9_)
+        lock (SharedResources.DrawLock)
         {
           // Collects the arrow nodes already drawn across all wires on this page. It is passed to
           // the line drawer only in chess-board dash mode.
           HashSet<Point> drawn_arrow_nodes = new HashSet<Point>();
 
           if (use_drawing_cache == false)
-            SharedResources._f32bd_ = false;
+            SharedResources.OptionFlag7 = false;
 
           // Für das PdfFont Characterizing muss der Drawing Engine Cache an den Canvas der FTCircuit Objekte gelegt werden, da hierfür eine Object/Page MAP verwendet wird,
           // wird für alle Komponenten diese ObjectRef als Referenz auf die Referenz des Cache-Canvas gelegt
           // alle weiteren Grafik-Objecte, die auf des DEng Cache-Canvas gezeichnet werden sind diesem Canvas selber als Referenz zugeordnet (DEng)
           try
           {
-            bool object_ref_mode = SharedResources._f32c4_;
+            bool object_ref_mode = SharedResources.OptionFlag8;
             // In object reference mode, the page itself is entered into the object-to-page map
             // under this circuit's ID, so links that target the circuit resolve to the current PDF
             // page.
             if (object_ref_mode)
             {
-              bool has_circuit_refs = SharedResources.PDFObjectRefPages != null && SharedResources._f32bf_ != null;
-              if (has_circuit_refs) SharedResources.PDFObjectRefPages[ID] = SharedResources._f32c5_;
+              bool has_circuit_refs = SharedResources.PDFObjectRefPages != null && SharedResources.PdfDocument != null;
+              if (has_circuit_refs) SharedResources.PDFObjectRefPages[ID] = SharedResources.ExportCounter;
             }
 
 
@@ -124,7 +124,7 @@ namespace FTLib
                 // returning, because this early return skips the restore at the end of the method.
                 if (worker != null && worker.CancellationPending)
                 {
-                  SharedResources._f32bd_ = old_force_white;
+                  SharedResources.OptionFlag7 = old_force_white;
                   _f2dae_();
                   return false;
                 }
@@ -132,29 +132,29 @@ namespace FTLib
                 // In object reference mode nothing is drawn for the component. The pass only
                 // records that the component, its connectors, their lines and all their attributes
                 // live on the current PDF page. A later pass uses these entries to resolve links.
-                bool use_opt = SharedResources._f32c4_ && SharedResources._f32bf_ != null;
+                bool use_opt = SharedResources.OptionFlag8 && SharedResources.PdfDocument != null;
                 if (use_opt)
                 {
-                  bool has_component_refs = SharedResources.PDFObjectRefPages != null && SharedResources._f32bf_ != null;
+                  bool has_component_refs = SharedResources.PDFObjectRefPages != null && SharedResources.PdfDocument != null;
                   if (has_component_refs)
                   {
-                    SharedResources.PDFObjectRefPages[component.ID] = SharedResources._f32c5_;
+                    SharedResources.PDFObjectRefPages[component.ID] = SharedResources.ExportCounter;
                     foreach (FTConnector conn in component.GetAllConnectors(conn_list))
                     {
-                      SharedResources.PDFObjectRefPages[conn.ID] = SharedResources._f32c5_;
+                      SharedResources.PDFObjectRefPages[conn.ID] = SharedResources.ExportCounter;
 
                       if (conn.line != null)
                       {
-                        SharedResources.PDFObjectRefPages[conn.line.ID] = SharedResources._f32c5_;
+                        SharedResources.PDFObjectRefPages[conn.line.ID] = SharedResources.ExportCounter;
                         foreach (FTComponent.ComponentAttribute attr in conn.line._f344f_)
                         {
-                          SharedResources.PDFObjectRefPages[attr.ID] = SharedResources._f32c5_;
+                          SharedResources.PDFObjectRefPages[attr.ID] = SharedResources.ExportCounter;
                         }
                       }
                     }
                     foreach (FTComponent.ComponentAttribute attr in component._f344f_)
                     {
-                      SharedResources.PDFObjectRefPages[attr.ID] = SharedResources._f32c5_;
+                      SharedResources.PDFObjectRefPages[attr.ID] = SharedResources.ExportCounter;
                     }
                   }
                 }
@@ -186,32 +186,32 @@ namespace FTLib
                     // listed object types is drawn as a bare node marker, and only for _e159_
                     // objects.
                     if ((component.GraphProps.Layers.Length < 1 || (component.GraphProps.Layers.Length < 2 && component.GraphProps.Layers[0]._f36f4_ == null)) &&
-                        (component.GraphProps.text_box == null && component._f34c1_ != FTObject.ObjectType._e15b_ && component._f34c1_ != FTObject.ObjectType._ec8_) &&
-                        !(component._f34c1_ == FTObject.ObjectType.Bitmap))
+                        (component.GraphProps.text_box == null && component.ObjType != FTObject.ObjectType._e15b_ && component.ObjType != FTObject.ObjectType._ec8_) &&
+                        !(component.ObjType == FTObject.ObjectType.Bitmap))
                     {
-                      if (component._f34c1_ == FTObject.ObjectType._e159_)
+                      if (component.ObjType == FTObject.ObjectType._e159_)
                       {
-                        if (component.GraphProps._f226d_ == FTComponent.ComponentGraphics.TriConStyle.Normal)
+                        if (component.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.Normal)
                         {
                           // The dot is centred inside the extent. For example, an extent width of
                           // 10 gives an inset of (10 - 5.0625) / 2 = 2.46875 on each side.
                           double d = 5.0625;
                           double center = (component.GraphProps.extent.Width - d) / 2;
 
-                          SolidBrush b = SharedResources._f33a3_(!FTCompare._f3f6d_(color_override, Color.Transparent) ? color_override : Color.Black);
+                          SolidBrush b = SharedResources.GetBrush(!FTCompare.ColorEqual(color_override, Color.Transparent) ? color_override : Color.Black);
                           FTComponent.ComponentGraphics._c1a8_._s2d_.FillEllipse(g, b, (float)((component.GraphProps.origin.X + center) * zoom), (float)((component.GraphProps.origin.Y + center) * zoom), (float)(d * zoom), (float)(d * zoom));
                         }
-                        else if (component.GraphProps._f226d_ == FTComponent.ComponentGraphics.TriConStyle.Small)
+                        else if (component.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.Small)
                         {
                           double d = 3;
                           double center = (component.GraphProps.extent.Width - d) / 2;
 
-                          SolidBrush b = SharedResources._f33a3_(!FTCompare._f3f6d_(color_override, Color.Transparent) ? color_override : Color.Black);
+                          SolidBrush b = SharedResources.GetBrush(!FTCompare.ColorEqual(color_override, Color.Transparent) ? color_override : Color.Black);
                           FTComponent.ComponentGraphics._c1a8_._s2d_.FillEllipse(g, b, (float)((component.GraphProps.origin.X + center) * zoom), (float)((component.GraphProps.origin.Y + center) * zoom), (float)(d * zoom), (float)(d * zoom));
                         }
-                        else if (component.GraphProps._f226d_ == FTComponent.ComponentGraphics.TriConStyle.Circle)
+                        else if (component.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.Circle)
                         {
-                          Pen pen = SharedResources.GetPen(!FTCompare._f3f6d_(color_override, Color.Transparent) ? color_override : Color.Black);
+                          Pen pen = SharedResources.GetPen(!FTCompare.ColorEqual(color_override, Color.Transparent) ? color_override : Color.Black);
                           // The circle style draws an outline inset by 3 units on each side, so it
                           // is 6 units smaller than the extent in width and height.
                           FTComponent.ComponentGraphics._c1a8_._s2d_.DrawEllipse(g, pen, (float)((component.GraphProps.origin.X + 3) * zoom), (float)((component.GraphProps.origin.Y + 3) * zoom), (float)((component.GraphProps.extent.Width - 6) * zoom), (float)((component.GraphProps.extent.Height - 6) * zoom));
@@ -232,21 +232,21 @@ namespace FTLib
                         // Link resolution runs only while a PDF writer is active and the project
                         // has circuits. The link target is reset to 0 first, so a stale page from
                         // an earlier export is not kept.
-                        bool resolve_links = SharedResources._f32bf_ != null && prj != null && prj._f4252_ != null && component.GraphProps.text_box != null;
+                        bool resolve_links = SharedResources.PdfDocument != null && prj != null && prj._f4252_ != null && component.GraphProps.text_box != null;
                         if (resolve_links)
                         {
                           component.GraphProps.text_box._f35b1_ = 0;
                           // The checks below run in sequence and each successful match overwrites
                           // the target page. The last rule that matches therefore decides which
                           // page the link points to.
-                          bool is_linked_text = SharedResources.PDFObjectRefPages != null && component._f34c1_ == FTObject.ObjectType.Text && component.GraphProps.text_box != null && component.GraphProps.text_box._f2f81_ != null;
+                          bool is_linked_text = SharedResources.PDFObjectRefPages != null && component.ObjType == FTObject.ObjectType.Text && component.GraphProps.text_box != null && component.GraphProps.text_box.lines != null;
                           if (is_linked_text)
                           {
-                            if (component.GraphProps.text_box._f31a1_ != null && component.GraphProps.text_box._f31a1_.Length == 1)
+                            if (component.GraphProps.text_box.attributeIds != null && component.GraphProps.text_box.attributeIds.Length == 1)
                             {
-                              if (SharedResources.PDFObjectRefPages.ContainsKey(component.GraphProps.text_box._f31a1_[0]))
+                              if (SharedResources.PDFObjectRefPages.ContainsKey(component.GraphProps.text_box.attributeIds[0]))
                               {
-                                component.GraphProps.text_box._f35b1_ = SharedResources.PDFObjectRefPages[component.GraphProps.text_box._f31a1_[0]];
+                                component.GraphProps.text_box._f35b1_ = SharedResources.PDFObjectRefPages[component.GraphProps.text_box.attributeIds[0]];
                               }
                             }
 
@@ -284,7 +284,7 @@ namespace FTLib
                                     FTObject linked_object = prj == null ? _f2f34_(rel_id) : prj._f2f34_(rel_id, out owner_circuit);
                                     if (linked_object != null)
                                     {
-                                      string content_text = linked_object._f34c3_(page_root, content_info);
+                                      string content_text = linked_object.GetUserAttributeText(page_root, content_info);
                                       if (!string.IsNullOrEmpty(content_text))
                                       {
                                         component.GraphProps.text_box._f35b0_ = content_text;
@@ -302,7 +302,7 @@ namespace FTLib
                             {
                               FTComponent hostComponent = (FTComponent)component._f38d7_;
 
-                              if (hostComponent._f34c1_ == FTObject.ObjectType._e15a_ && hostComponent._e15a_ != null)
+                              if (hostComponent.ObjType == FTObject.ObjectType._e15a_ && hostComponent.connlink != null)
                               {
                                 // The break exits only the inner loop over components. Later
                                 // circuits are still scanned and can overwrite the match found so
@@ -313,7 +313,7 @@ namespace FTLib
                                   {
                                     if (candidate.GraphProps.text_box != null && candidate.GraphProps.text_box._f35b8_ && candidate.GraphProps.text_box.TerminalAssignmentDiagram != null)
                                     {
-                                      if (hostComponent._e15a_._f1050_ == candidate.GraphProps.text_box.TerminalAssignmentDiagram._f1254_ && SharedResources.PDFObjectRefPages.ContainsKey(candidate.ID))
+                                      if (hostComponent.connlink._f1050_ == candidate.GraphProps.text_box.TerminalAssignmentDiagram.reference_name && SharedResources.PDFObjectRefPages.ContainsKey(candidate.ID))
                                       {
                                         component.GraphProps.text_box._f35b1_ = SharedResources.PDFObjectRefPages[candidate.ID];
                                         break;
@@ -322,7 +322,7 @@ namespace FTLib
                                   }
                                 }
                               }
-                              if (hostComponent._f34c1_ == FTObject.ObjectType.Cable && hostComponent.Cable != null)
+                              if (hostComponent.ObjType == FTObject.ObjectType.Cable && hostComponent.Cable != null)
                               {
                                 foreach (FTCircuit circuit in prj._f4252_)
                                 {
@@ -330,7 +330,7 @@ namespace FTLib
                                   {
                                     if (candidate.GraphProps.text_box != null && candidate.GraphProps.text_box._f35bb_ && candidate.GraphProps.text_box.CableMap != null)
                                     {
-                                      if (hostComponent.Cable._f390c_ == candidate.GraphProps.text_box.CableMap._f2dbf_ && SharedResources.PDFObjectRefPages.ContainsKey(candidate.ID))
+                                      if (hostComponent.Cable._f390c_ == candidate.GraphProps.text_box.CableMap.source_name && SharedResources.PDFObjectRefPages.ContainsKey(candidate.ID))
                                       {
                                         component.GraphProps.text_box._f35b1_ = SharedResources.PDFObjectRefPages[candidate.ID];
                                         break;
@@ -339,17 +339,17 @@ namespace FTLib
                                   }
                                 }
                               }
-                              if (hostComponent._f34c1_ == FTObject.ObjectType._e159_ && hostComponent._f34ef_)
+                              if (hostComponent.ObjType == FTObject.ObjectType._e159_ && hostComponent._f34ef_)
                               {
-                                string szpos = hostComponent._f344c_(FTConst._f3eee_);
+                                string szpos = hostComponent._f344c_(FTConst.PotentialTarget);
                                 if (string.IsNullOrEmpty(szpos) == false)
                                 {
-                                  FTComponent[] matched_jumpers = _f1973_(FTObject._c2e5_.NA, false, hostComponent.ID, prj);
+                                  FTComponent[] matched_jumpers = _f1973_(FTObject.Domain.NA, false, hostComponent.ID, prj);
                                   if (matched_jumpers != null)
                                   {
                                     foreach (FTComponent jumper in matched_jumpers)
                                     {
-                                      string szpos2 = jumper._f344c_(FTConst._f3eee_);
+                                      string szpos2 = jumper._f344c_(FTConst.PotentialTarget);
 
                                       if (!string.IsNullOrEmpty(szpos2) && szpos == szpos2 && SharedResources.PDFObjectRefPages.ContainsKey(jumper.ID))
                                       {
@@ -455,7 +455,7 @@ namespace FTLib
 
                       if (component._f34f1_)
                       {
-                        component._f373e_(g, null, SharedResources._f32c8_, zoom, _fea7_, new Point(0, 0), false, _f2d21_, _f2d11_, this, false);
+                        component._f373e_(g, null, SharedResources.RenderContext, zoom, _fea7_, new Point(0, 0), false, _f2d21_, _f2d11_, this, false);
                       }
                     }
 
@@ -463,18 +463,18 @@ namespace FTLib
 
                     if (show_selection && component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)
                     {
-                      SolidBrush b = SharedResources._feb9_;
-                      Pen pen = SharedResources._feba_;
+                      SolidBrush b = SharedResources.SelectionBrush;
+                      Pen pen = SharedResources.SelectionPen;
 
                       Rectangle bounds = component.GraphProps._f357c_(0, 0, zoom);
 
                       // At 0 or 180 degrees the bounds rectangle is used as is.
-                      if (FTCompare._f3afe_(component.GraphProps.rotation, 0) || FTCompare._f3afe_(component.GraphProps.rotation, 180))
+                      if (FTCompare.IsEqual(component.GraphProps.rotation, 0) || FTCompare.IsEqual(component.GraphProps.rotation, 180))
                       {
                         g.FillRectangle(b, bounds);
                         g.DrawRectangle(pen, bounds);
                       }
-                      else if (FTCompare._f3afe_(component.GraphProps.rotation, 90) || FTCompare._f3afe_(component.GraphProps.rotation, 270))
+                      else if (FTCompare.IsEqual(component.GraphProps.rotation, 90) || FTCompare.IsEqual(component.GraphProps.rotation, 270))
                       {
                         // At 90 or 270 degrees, width and height are swapped around the same
                         // centre. For example, a 40x10 box at (0,0) becomes a 10x40 box at
@@ -485,9 +485,9 @@ namespace FTLib
                       }
                       else
                       {
-                        Point[] points = FTObject._f34cb_(bounds, component.GraphProps.rotation);
+                        Point[] points = FTObject.RotateRectangle(bounds, component.GraphProps.rotation);
 
-                        points = FTObject._f34cb_(bounds, component.GraphProps.rotation);
+                        points = FTObject.RotateRectangle(bounds, component.GraphProps.rotation);
 
                         g.FillPolygon(b, points);
                         g.DrawPolygon(pen, points);
@@ -496,17 +496,17 @@ namespace FTLib
 
 
 
-                    if (component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null)
+                    if (component.ObjType == FTObject.ObjectType._e15a_ && component.connlink != null)
                     {
                       PointF[] arrow_head;
                       PointF[] arrow_shaft;
-                      if (_f2f3e_(component, zoom, 0, 0, out arrow_head, out arrow_shaft))
+                      if (GetArrowPoints(component, zoom, 0, 0, out arrow_head, out arrow_shaft))
                       {
                         Color arrow_color = Color.Black;
 
-                        Pen arrow_pen = SharedResources.GetPen(!FTCompare._f3f6d_(color_override, Color.Transparent) ? color_override : arrow_color, SharedResources._f32e7_ * zoom);
+                        Pen arrow_pen = SharedResources.GetPen(!FTCompare.ColorEqual(color_override, Color.Transparent) ? color_override : arrow_color, SharedResources.StandardLineWidth * zoom);
                         FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, arrow_pen, arrow_shaft[0], arrow_shaft[1]);
-                        FTComponent.ComponentGraphics._c1a8_._s2d_.FillPolygon(g, SharedResources._f33a3_(!FTCompare._f3f6d_(color_override, Color.Transparent) ? color_override : arrow_color), arrow_head);
+                        FTComponent.ComponentGraphics._c1a8_._s2d_.FillPolygon(g, SharedResources.GetBrush(!FTCompare.ColorEqual(color_override, Color.Transparent) ? color_override : arrow_color), arrow_head);
                       }
                     }
 
@@ -544,7 +544,7 @@ namespace FTLib
                           {
                             line_thickness = line_def._fecf_;
                           }
-                          if (!FTCompare._f3f6d_(line_def.color, Color.Transparent))
+                          if (!FTCompare.ColorEqual(line_def.color, Color.Transparent))
                           {
                             clr = line_def.color;
                           }
@@ -558,8 +558,8 @@ namespace FTLib
 
                         // The line is offset by 5 units from the connector origin, and the negated
                         // offset is applied in device units scaled by zoom.
-                        line.Draw(g, p, new _s22_(conn.Origin.X + 5, conn.Origin.Y + 5), 1, 1, zoom, _fea7_, new _s22_(offset.Width * -1 * zoom, offset.Height * -1 * zoom)._f3271_(), -1,
-                            show_selection && line.GraphProps.state == FTLine._c19d_.State.Selected ? SharedResources._feb9_ : null,
+                        line.Draw(g, p, new SizeD(conn.Origin.X + 5, conn.Origin.Y + 5), 1, 1, zoom, _fea7_, new SizeD(offset.Width * -1 * zoom, offset.Height * -1 * zoom).ToPointF(), -1,
+                            show_selection && line.GraphProps.state == FTLine._c19d_.State.Selected ? SharedResources.SelectionBrush : null,
                             interrupt_first_line_segment.ContainsKey(line.ID), interrupt_last_line_segment.ContainsKey(line.ID),
                             false, dashes_present_dl, dashes_present_lr, dashes_present_ur, dashes_present_ul, chess_board_dash ? drawn_arrow_nodes : null);
                       }
@@ -572,18 +572,18 @@ namespace FTLib
               }
 
 
-              if (SharedResources._f2cfe_ || _f2cfe_)
+              if (SharedResources.SaveMode1 || _f2cfe_)
               {
                 try
                 {
                   // The watermark is drawn once, after the foreground layer, and never during an
                   // object reference pass. Tiny clip areas and drawings of 400 units or less are
                   // skipped.
-                  if (z_location == FTComponent.ComponentGraphics.ZLocation.Foreground && (SharedResources._f32c4_ == false || SharedResources._f32bf_ == null))
+                  if (z_location == FTComponent.ComponentGraphics.ZLocation.Foreground && (SharedResources.OptionFlag8 == false || SharedResources.PdfDocument == null))
                   {
                     RectangleF clip = g.VisibleClipBounds;
                     // When writing a PDF, the page size replaces the graphics clip area.
-                    if (SharedResources._f32bf_ != null) clip = new RectangleF(0, 0, (float)SharedResources._f32bf_.CurrentPageWidth, (float)SharedResources._f32bf_.CurrentPageHeight);
+                    if (SharedResources.PdfDocument != null) clip = new RectangleF(0, 0, (float)SharedResources.PdfDocument.CurrentPageWidth, (float)SharedResources.PdfDocument.CurrentPageHeight);
                     if (clip.Width > 200 && clip.Height > 200)
                     {
                       RectangleD realext = this.GetRealExtent();
@@ -612,12 +612,12 @@ namespace FTLib
                             offset_x = (clip.Width - width) / 2;
                           }
 
-                          if (SharedResources._f32bf_ != null)
+                          if (SharedResources.PdfDocument != null)
                           {
                             // The PDF scale is derived from the writer's DPI and capped at 1.5
                             // times zoom. For example, a DPI of 200 gives 3.0, which at zoom 1 is
                             // capped to 1.5.
-                            double pdf_dpi = SharedResources._f32bf_.OldDPI * 1.5 / 100.0;
+                            double pdf_dpi = SharedResources.PdfDocument.OldDPI * 1.5 / 100.0;
 
                             if (pdf_dpi > zoom * 1.5)
                             {
@@ -627,7 +627,7 @@ namespace FTLib
                             using (Bitmap bmp = new Bitmap(src, src.Width, src.Height))
                             {
                               bmp.SetResolution(g.DpiX, g.DpiY);
-                              SharedResources._f32bf_.DrawImage(bmp, (offset_x * pdf_dpi), (offset_y * pdf_dpi), (int)(width * pdf_dpi), (int)(height * pdf_dpi));
+                              SharedResources.PdfDocument.DrawImage(bmp, (offset_x * pdf_dpi), (offset_y * pdf_dpi), (int)(width * pdf_dpi), (int)(height * pdf_dpi));
                             }
                           }
                           else
@@ -655,20 +655,20 @@ namespace FTLib
 
 
             // Drawn after all z-layers, so this output lies on top of every component.
-            _f2f3c_(g, new PointD(offset.Width * -1 * zoom, offset.Height * -1 * zoom), zoom);
+            DrawWireGuides(g, new PointD(offset.Width * -1 * zoom, offset.Height * -1 * zoom), zoom);
 
 
-            if (SharedResources._f32c8_ != null)
+            if (SharedResources.RenderContext != null)
             {
               // The shared deferred-drawing buffer is flushed and then cleared, so nothing it
               // holds carries over into the next page.
-              SharedResources._f32c8_.Draw(g, 0, 0, new RectangleD());
-              SharedResources._f32c8_.Clear(true);
+              SharedResources.RenderContext.Draw(g, 0, 0, new RectangleD());
+              SharedResources.RenderContext.Clear(true);
             }
 
 
 
-            SharedResources._f32bd_ = old_force_white;
+            SharedResources.OptionFlag7 = old_force_white;
             _f2dae_();
             return true;
 
@@ -677,14 +677,14 @@ namespace FTLib
 
           // Reached only after an exception in the inner block. The shared state is restored here
           // and rez stays false.
-          SharedResources._f32bd_ = old_force_white;
+          SharedResources.OptionFlag7 = old_force_white;
           _f2dae_();
         }
       }
       catch { }
       finally
       {
-        SharedResources._f329a_ = true;
+        SharedResources.UseStockPens = true;
       }
 
 
@@ -703,7 +703,7 @@ namespace FTLib
 
       try
       {
-        if (SharedResources._f32af_(SharedResources._f32a9_.Diagnosis))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Diagnosis))
         {
           Dictionary<long, FTConnector> connectorsById = new Dictionary<long, FTConnector>();
 
@@ -732,7 +732,7 @@ namespace FTLib
               FTConnector to_conn = connectorsById.ContainsKey(component._e164_._f393d_[0]) ? connectorsById[component._e164_._f393d_[0]] : null;
 
               // A target connector on an _e159_ object does not interrupt any line.
-              if (to_conn != null && to_conn.component != null && to_conn.component._f34c1_ != FTObject.ObjectType._e159_)
+              if (to_conn != null && to_conn.component != null && to_conn.component.ObjType != FTObject.ObjectType._e159_)
               {
                 FTConnector from_conn = connectorsById.ContainsKey(component._e164_._f393d_[1]) ? connectorsById[component._e164_._f393d_[1]] : null;
                 FTConnector via_conn = connectorsById.ContainsKey(component._e164_._f393d_[2]) ? connectorsById[component._e164_._f393d_[2]] : null;

@@ -14,7 +14,7 @@ public partial class FTCircuit
     {
         if (ShowWires)
         {
-            // Keyed by designation after SharedResources._f2d33_, so connectors mapping to the
+            // Keyed by designation after SharedResources.FormatLabel, so connectors mapping to the
             // same key share one guide line.
             Dictionary<string, List<PointF>> wireConnectors = [];
 
@@ -43,7 +43,7 @@ public partial class FTCircuit
                         string des = k.designation;
                         if (!string.IsNullOrEmpty(des))
                         {
-                            des = SharedResources._f2d33_(des);
+                            des = SharedResources.FormatLabel(des);
 
                             List<PointF> lst;
                             if (wireConnectors.ContainsKey(des))
@@ -96,7 +96,7 @@ public partial class FTCircuit
                             prev = pt;
                         }
                         // Pen width scales with zoom.
-                        FTComponent.ComponentGraphics.GraphicsContext._s2d_.DrawLines(g, SharedResources.GetPen(Color.Black, SharedResources._f32e7_ * zoom, LineStyle.STY_DOT), pts.ToArray());
+                        FTComponent.ComponentGraphics.GraphicsContext._s2d_.DrawLines(g, SharedResources.GetPen(Color.Black, SharedResources.StandardLineWidth * zoom, LineStyle.STY_DOT), pts.ToArray());
                     }
                 }
             }
@@ -119,11 +119,11 @@ public partial class FTCircuit
         {
             // && binds tighter than ||, so this is (flag && Individual) || All: with All every
             // component gets an arrow, otherwise only those whose _e15a_._f1251_ is set.
-            if (comp._e15a_._f1251_ && Selection == SelectionScope.Individual || Selection == SelectionScope.All)
+            if (comp.connlink._f1251_ && Selection == SelectionScope.Individual || Selection == SelectionScope.All)
             {
-                bool reversed = comp._e15a_._f2858_;
+                bool reversed = comp.connlink._f2858_;
                 // A negative _f248_ inverts the arrow direction.
-                if (comp.GraphProps._f248_ < 0)
+                if (comp.GraphProps.scale_y < 0)
                 {
                     reversed = !reversed;
                 }
@@ -132,32 +132,32 @@ public partial class FTCircuit
                 double arrHeight = reversed ? -8 : 8; // Vertical height(px) of arrow
                 double arrWidth = 2;                // Horizontal width(px) of arrow
 
-                arrHeight *= Scale;
-                arrWidth *= Scale;
+                arrHeight *= _fea7_;
+                arrWidth *= _fea7_;
 
                 Rectangle b = comp.GraphProps._f357c_(offsetX, offsetY, zoom);
                 RectangleD r = new RectangleD(b);
                 r.Inflate(0 * zoom, -5 * zoom); // Inset arrow in X for longer; outset for shorter
 
-                PointD[] pts = FTObject._f34cb_(r, comp.GraphProps.rotation);
+                PointD[] pts = FTObject.RotateRectangle(r, comp.GraphProps.rotation);
 
                 // Avoid Source/Drain labels
                 int top_left = 2, top_right = 3;
-                if (comp.GraphProps._f247_ < 0)
+                if (comp.GraphProps.scale_x < 0)
                 {
                     top_left = 1;   // left_right inverted
                     top_right = 0;
                 }
 
                 draw_arrow_points = new PointF[2];
-                draw_arrow_points[0] = pts[top_left]._f3271_();
-                draw_arrow_points[1] = pts[top_right]._f3271_();
+                draw_arrow_points[0] = pts[top_left].ToPointF();
+                draw_arrow_points[1] = pts[top_right].ToPointF();
 
                 // After the earlier -5 the net inset is 3 * zoom, so the head rests on a slightly
                 // taller rectangle than the shaft.
                 r.Inflate(0, 2 * zoom); // Reset inset to outset --- For polygon
 
-                pts = FTObject._f34cb_(r, comp.GraphProps.rotation);
+                pts = FTObject.RotateRectangle(r, comp.GraphProps.rotation);
 
                 // The tip sits at the left corner when reversed, otherwise at the right.
                 PointD top = new PointD(reversed ? pts[top_left] : pts[top_right]);
@@ -166,11 +166,11 @@ public partial class FTCircuit
                 PointD[] pa = new PointD[3]; pa[0] = pa[1] = pa[2] = top;
                 // Base corners lie 0.8 of the height back and arrWidth to each side, rotated with
                 // the component: at Scale 1 and zoom 1, offsets (-2, 6.4) and (2, 6.4).
-                pa[0].Offset(FTObject._f34c9_(comp.GraphProps.rotation, new PointD(-arrWidth * zoom, arrHeight * zoom * 0.8)));
-                pa[2].Offset(FTObject._f34c9_(comp.GraphProps.rotation, new PointD(arrWidth * zoom, arrHeight * zoom * 0.8)));
+                pa[0].Offset(FTObject.RotatePoint(comp.GraphProps.rotation, new PointD(-arrWidth * zoom, arrHeight * zoom * 0.8)));
+                pa[2].Offset(FTObject.RotatePoint(comp.GraphProps.rotation, new PointD(arrWidth * zoom, arrHeight * zoom * 0.8)));
 
                 // The fourth point repeats the first to close the outline.
-                arrowHead = new PointF[4]; arrowHead[0] = pa[0]._f3271_(); arrowHead[1] = pa[1]._f3271_(); arrowHead[2] = pa[2]._f3271_(); arrowHead[3] = arrowHead[0]; // Arrow head
+                arrowHead = new PointF[4]; arrowHead[0] = pa[0].ToPointF(); arrowHead[1] = pa[1].ToPointF(); arrowHead[2] = pa[2].ToPointF(); arrowHead[3] = arrowHead[0]; // Arrow head
                 return true;
             }
         }
@@ -188,15 +188,15 @@ public partial class FTCircuit
         PointF[] pa = new PointF[4];
         try
         {
-            double lineLength = 6 * comp.GraphProps._f247_;                             // SCH line length (px)
+            double lineLength = 6 * comp.GraphProps.scale_x;                             // SCH line length (px)
             // The shape spans from -lineLength to barLength, 12 * amplitude * _f247_ wide in
             // total; with _f247_ 1 and amplitude 0.5 it is 6 units of line and 0 of bar.
-            double barLength = 12 * amplitude * comp.GraphProps._f247_ - lineLength;    // SCH segment length (px)
-            double lineHeight = 6 * comp.GraphProps._f248_;                             // SCH vertical height (px)
+            double barLength = 12 * amplitude * comp.GraphProps.scale_x - lineLength;    // SCH segment length (px)
+            double lineHeight = 6 * comp.GraphProps.scale_y;                             // SCH vertical height (px)
 
-            lineHeight *= Scale * zoom;
-            lineLength *= Scale * zoom;
-            barLength *= Scale * zoom;
+            lineHeight *= _fea7_ * zoom;
+            lineLength *= _fea7_ * zoom;
+            barLength *= _fea7_ * zoom;
 
             Rectangle b = comp.GraphProps._f357c_(offsetX, offsetY, zoom);
             PointD center = new PointD(b.Left + b.Width / 2, b.Top + b.Height / 2);
@@ -205,18 +205,18 @@ public partial class FTCircuit
 
             // Bit slots are 18 units apart and centred on the component: bit 0 gives -63, bit 7
             // gives +63, before zoom, _f247_ and Scale.
-            double binOffset = (18 * bit - 72 + 9) * zoom * comp.GraphProps._f247_ * Scale;
-            double strOffset = 15 * row * zoom * comp.GraphProps._f248_ * Scale;
+            double binOffset = (18 * bit - 72 + 9) * zoom * comp.GraphProps.scale_x * _fea7_;
+            double strOffset = 15 * row * zoom * comp.GraphProps.scale_y * _fea7_;
             // Corners go around the rectangle in order so they draw as one polygon.
-            pt[0].Offset(FTObject._f34c9_(comp.GraphProps.rotation, new PointD(-lineLength + binOffset, lineHeight + strOffset)));
-            pt[1].Offset(FTObject._f34c9_(comp.GraphProps.rotation, new PointD(-lineLength + binOffset, -lineHeight + strOffset)));
-            pt[2].Offset(FTObject._f34c9_(comp.GraphProps.rotation, new PointD(barLength + binOffset, -lineHeight + strOffset)));
-            pt[3].Offset(FTObject._f34c9_(comp.GraphProps.rotation, new PointD(barLength + binOffset, lineHeight + strOffset)));
+            pt[0].Offset(FTObject.RotatePoint(comp.GraphProps.rotation, new PointD(-lineLength + binOffset, lineHeight + strOffset)));
+            pt[1].Offset(FTObject.RotatePoint(comp.GraphProps.rotation, new PointD(-lineLength + binOffset, -lineHeight + strOffset)));
+            pt[2].Offset(FTObject.RotatePoint(comp.GraphProps.rotation, new PointD(barLength + binOffset, -lineHeight + strOffset)));
+            pt[3].Offset(FTObject.RotatePoint(comp.GraphProps.rotation, new PointD(barLength + binOffset, lineHeight + strOffset)));
 
-            pa[0] = pt[0]._f3271_();
-            pa[1] = pt[1]._f3271_();
-            pa[2] = pt[2]._f3271_();
-            pa[3] = pt[3]._f3271_();
+            pa[0] = pt[0].ToPointF();
+            pa[1] = pt[1].ToPointF();
+            pa[2] = pt[2].ToPointF();
+            pa[3] = pt[3].ToPointF();
         }
         catch { }
         return pa;
@@ -272,7 +272,7 @@ public partial class FTCircuit
             _f2e45_(Components, ref conn_dists, ref conn_nodes);
             foreach (FTComponent c in Components)
             {
-                List<FTConnector> list = c.GetAllConnectors(conns);
+                FTConnector[] list = c.GetAllConnectors(conns);
                 foreach (FTConnector conn in list)
                 {
                     FTConnector con;
@@ -310,7 +310,7 @@ public partial class FTCircuit
                                             dl_.Add(con.component.GroupParent);
 
                                             con.component.GroupParent = null;
-                                            con.component.GraphProps._f352f_ = null;
+                                            con.component.GraphProps.parent_graphics = null;
                                         }
                                     }
                                 }
@@ -344,14 +344,14 @@ public partial class FTCircuit
             List<FTConnector> conns = new List<FTConnector>();
             foreach (FTComponent c in Components)
             {
-                List<FTConnector> list = c.GetAllConnectors(conns);
+                FTConnector[] list = c.GetAllConnectors(conns);
                 foreach (var conn in list)
                 {
                     FTConnector? con;
                     if ((con = conn) != null)
                     {
                         // Enable selecting first or second connector of a line end:
-                        if (con.component._f34c1_ == FTObject.ObjectType.LineEnd && con.GraphProps.state == FTConnector.ConnectorGraphState.State.Selected)
+                        if (con.component.ObjType == FTObject.ObjectType.LineEnd && con.GraphProps.state == FTConnector.ConnectorGraphState.State.Selected)
                         {
                             if (checkOnly) return true;
 
@@ -448,7 +448,7 @@ public partial class FTCircuit
 
                                 // An _e159_ component left with no _f396f_ entries, not _f38b5_
                                 // and not grouped is removed.
-                                if (fromComp != null && fromComp._f34c1_ == FTObject.ObjectType._e159_ && fromComp._f396f_().Count < 1 && !fromComp._f38b5_)
+                                if (fromComp != null && fromComp.ObjType == FTObject.ObjectType._e159_ && fromComp._f396f_().Count < 1 && !fromComp._f38b5_)
                                 {
                                     if (fromComp.GroupParent == null)
                                     {
@@ -456,7 +456,7 @@ public partial class FTCircuit
                                     }
                                 }
 
-                                if (toComp != null && toComp._f34c1_ == FTObject.ObjectType._e159_ && toComp._f396f_().Count < 1 && !toComp._f38b5_)
+                                if (toComp != null && toComp.ObjType == FTObject.ObjectType._e159_ && toComp._f396f_().Count < 1 && !toComp._f38b5_)
                                 {
                                     if (toComp.GroupParent == null)
                                     {
@@ -491,8 +491,8 @@ public partial class FTCircuit
             {
                 FTConnector c = line.connector;
                 // For _e159_ components the component ID stands in for the connector ID.
-                long a = c.component._f34c1_ == FTObject.ObjectType._e159_ ? c.component.ID : c.ID;
-                long b = c.connection.component._f34c1_ == FTObject.ObjectType._e159_ ? c.connection.component.ID : c.connection.ID;
+                long a = c.component.ObjType == FTObject.ObjectType._e159_ ? c.component.ID : c.ID;
+                long b = c.connection.component.ObjType == FTObject.ObjectType._e159_ ? c.connection.component.ID : c.connection.ID;
                 // The smaller ID comes first so both ends give the same key: IDs 42 and 7 give
                 // "7_42".
                 if (a < b)
@@ -623,7 +623,7 @@ public partial class FTCircuit
         {
             // Recording only happens in Core mode and needs pending_undo_data, which is consumed
             // below.
-            if (Mode != LockMode.Core)
+            if (_f2d21_ != _f2d20_.None)
                 return -1;
             if (History == null) History = new UndoState[MaxHistory];
             if (CurrentLevel < 0 || CurrentLevel >= History.Length || pending_undo_data == null)
@@ -642,7 +642,7 @@ public partial class FTCircuit
                 --CurrentLevel;
             }
 
-            History[CurrentLevel].timestamp = SharedResources._f338b_;
+            History[CurrentLevel].timestamp = SharedResources.NextSerialNumber;
             History[CurrentLevel]._f2e6a_ = linkedTimestamp;
             History[CurrentLevel].Components = pending_undo_data._f2f04_;
             History[CurrentLevel]._fea7_ = pending_undo_data._fea7_;
@@ -650,15 +650,15 @@ public partial class FTCircuit
             History[CurrentLevel]._f2e6b_ = pending_undo_data._f2e6b_;
             History[CurrentLevel]._f2da1_ = pending_undo_data._f2da1_;
             History[CurrentLevel]._f2e68_ = operation;
-            // IsDirty is stored before setDirty is applied, so the level keeps the flag as it was
+            // The dirty flag is stored before setDirty is applied, so the level keeps the flag as it was
             // before this change.
-            History[CurrentLevel]._f2037_ = IsDirty;
+            History[CurrentLevel]._f2037_ = _f2e9c_;
             History[CurrentLevel]._f1c74_ = undoFlag;
             History[CurrentLevel]._f1c75_ = restoreFlag;
             History[CurrentLevel]._f2e69_ = redoFlag;
             pending_undo_data = null;
             if (setDirty)
-                IsDirty = true;
+                _f2e9c_ = true;
 
             // Recording discards the redo branch: files of this and all later levels are deleted
             // and later levels are emptied.
@@ -718,14 +718,14 @@ public partial class FTCircuit
         return null;
     }
 
-    public void CollectEarlierStates(Dictionary<long, UndoEntry> entries, int count)
+    public void CollectEarlierStates(Dictionary<long, CircuitLevel> entries, int count)
     {
         try
         {
             for (int i = ValidCount - 1; i >= 0 && count-- > 0; i--)
             {
                 // Entries are keyed by timestamp, so equal timestamps overwrite each other.
-                entries[History![i].timestamp] = new UndoEntry(i, History[i]._f2e6a_, this);
+                entries[History![i].timestamp] = new CircuitLevel(i, History[i]._f2e6a_, this);
             }
         }
         catch { }
@@ -741,7 +741,7 @@ public partial class FTCircuit
         }
     }
 
-    public void CollectLaterStates(Dictionary<long, UndoEntry> entries, long min_timestamp, int count)
+    public void CollectLaterStates(Dictionary<long, CircuitLevel> entries, long min_timestamp, int count)
     {
         try
         {
@@ -750,7 +750,7 @@ public partial class FTCircuit
             for (int i = ValidCount; i < UsedCount && count-- > 0; i++)
             {
                 if (History![i].timestamp >= min_timestamp)
-                    entries[History[i].timestamp] = new UndoEntry(i, History[i]._f2e6a_, this);
+                    entries[History[i].timestamp] = new CircuitLevel(i, History[i]._f2e6a_, this);
             }
         }
         catch { }
@@ -807,23 +807,23 @@ public partial class FTCircuit
             return -1;
         lock (this)
         {
-            ComponentCollection<FTComponent> bak_Components = Components;
+            _c15b_<FTComponent> bak_Components = Components;
             try
             {
                 // The state being left is stored back into its slot so that redo can return to it.
                 History[CurrentLevel].Components = Components;
-                History[CurrentLevel]._fea7_ = Scale;
-                History[CurrentLevel]._f2037_ = IsDirty;
+                History[CurrentLevel]._fea7_ = _fea7_;
+                History[CurrentLevel]._f2037_ = _f2e9c_;
                 History[CurrentLevel]._f2e67_ = project;
-                History[CurrentLevel]._f2e3b_ = Description;
-                History[CurrentLevel]._f2e6b_ = IsReadOnly;
+                History[CurrentLevel]._f2e3b_ = _f2e3b_;
+                History[CurrentLevel]._f2e6b_ = _f2d07_;
                 History[CurrentLevel]._f2da1_ = DrawingLayers._f2da1_;
                 // CurrentLevel is assigned inside the index, so the lines below read the target
                 // level. new_level must lie within History.
                 Components = History[CurrentLevel = new_level].Components;
-                Description = History[CurrentLevel]._f2e3b_;
-                IsReadOnly = History[CurrentLevel]._f2e6b_;
-                LayersChanged = History[CurrentLevel]._f2da1_;
+                _f2e3b_ = History[CurrentLevel]._f2e3b_;
+                _f2d07_ = History[CurrentLevel]._f2e6b_;
+                _f2d08_ = History[CurrentLevel]._f2da1_;
                 undoFlag = History[CurrentLevel]._f1c74_;
                 restoreFlag = History[CurrentLevel]._f1c75_;
                 project = History[CurrentLevel]._f2e67_;
@@ -843,10 +843,10 @@ public partial class FTCircuit
                 {
                     Components = bak_Components;
                 }
-                SharedResources._f3387_(Components);
-                Scale = History[new_level]._fea7_;
+                SharedResources.AssignGroupId(Components);
+                _fea7_ = History[new_level]._fea7_;
                 // The diagram is dirty exactly when the level differs from SavedLevel.
-                IsDirty = CurrentLevel != SavedLevel;
+                _f2e9c_ = CurrentLevel != SavedLevel;
                 RequiresRedraw = true;
                 Components = _f1b45_(Components, this);
                 SetChangedFlag();
@@ -865,12 +865,12 @@ public partial class FTCircuit
         return RestoreLevel(new_level, null!, ref project, out bool undoFlag, out bool restoreFlag);
     }
 
-    public ComponentCollection<FTComponent> RevertPendingChanges()
+    public _c15b_<FTComponent> RevertPendingChanges()
     {
         if (pending_undo_data != null)
         {
             Components = pending_undo_data._f2f04_;
-            Scale = pending_undo_data._fea7_;
+            _fea7_ = pending_undo_data._fea7_;
             pending_undo_data = null;
             return Components;
         }
@@ -892,23 +892,23 @@ public partial class FTCircuit
             return -1;
         lock (this)
         {
-            ComponentCollection<FTComponent> bak_Components = Components;
+            _c15b_<FTComponent> bak_Components = Components;
             try
             {
                 History[CurrentLevel].Components = Components;
-                History[CurrentLevel]._fea7_ = Scale;
-                History[CurrentLevel]._f2037_ = IsDirty;
+                History[CurrentLevel]._fea7_ = _fea7_;
+                History[CurrentLevel]._f2037_ = _f2e9c_;
                 History[CurrentLevel]._f2e67_ = project;
-                History[CurrentLevel]._f2e3b_ = Description;
-                History[CurrentLevel]._f2e6b_ = IsReadOnly;
+                History[CurrentLevel]._f2e3b_ = _f2e3b_;
+                History[CurrentLevel]._f2e6b_ = _f2d07_;
                 History[CurrentLevel]._f2da1_ = DrawingLayers._f2da1_;
                 // redoFlag is read from the level being left, before CurrentLevel changes, while
                 // undoFlag below is read from the target level.
                 redoFlag = History[CurrentLevel]._f2e69_;
                 Components = History[CurrentLevel = new_level].Components;
-                Description = History[CurrentLevel]._f2e3b_;
-                IsReadOnly = History[CurrentLevel]._f2e6b_;
-                LayersChanged = History[CurrentLevel]._f2da1_;
+                _f2e3b_ = History[CurrentLevel]._f2e3b_;
+                _f2d07_ = History[CurrentLevel]._f2e6b_;
+                _f2d08_ = History[CurrentLevel]._f2da1_;
                 undoFlag = History[CurrentLevel]._f1c74_;
                 project = History[CurrentLevel]._f2e67_;
                 if (project == null && History[CurrentLevel]._f1ae4_ != null)
@@ -923,9 +923,9 @@ public partial class FTCircuit
                 {
                     Components = bak_Components;
                 }
-                SharedResources._f3387_(Components);
-                Scale = History[new_level]._fea7_;
-                IsDirty = CurrentLevel != SavedLevel;
+                SharedResources.AssignGroupId(Components);
+                _fea7_ = History[new_level]._fea7_;
+                _f2e9c_ = CurrentLevel != SavedLevel;
                 RequiresRedraw = true;
                 Components = _f1b45_(Components, this);
                 SetChangedFlag();

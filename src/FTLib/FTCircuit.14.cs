@@ -12,9 +12,7 @@ using Microsoft.Win32;
 using System.Runtime.Caching;
 using System.Security.Cryptography.X509Certificates;
 
-using Imx.Connect.Shared.Base;
 
-using FTIdent;
 
 namespace FTLib {
   public partial class FTCircuit {
@@ -186,7 +184,7 @@ namespace FTLib {
                   }
 
                   if(!value_found) {
-                    if(SharedResources.IsFeatureEnabled(SharedResources.FeatureFlag.FluidDrawV6)) {
+                    if(SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6)) {
                       // A quoted key is taken as literal text. Trim strips every leading and
                       // trailing quote, so "\"12 bar\"" gives 12 bar.
                       if(match_str.StartsWith("\"") && match_str.EndsWith("\"")) {
@@ -300,7 +298,7 @@ namespace FTLib {
           // the current language still finds its column.
           if(user_attribs_override_catalog_data) { // sign synonym mapping
             foreach(string user_attrib in column_indices.Keys) {
-              user_attribs[SharedResources.Translate(user_attrib, lang, false)] = column_indices[user_attrib];
+              user_attribs[SharedResources.TransDoc(user_attrib, lang, false)] = column_indices[user_attrib];
             }
           }
 
@@ -412,7 +410,7 @@ namespace FTLib {
                           else if(identifier == "~TitleLocation")
                             title_location_index = column_idx;
                           else
-                            user_values[column_target_index] = (identifier.StartsWith("~") ? SharedResources.Translate(identifier, lang, false) : identifier) + column;
+                            user_values[column_target_index] = (identifier.StartsWith("~") ? SharedResources.TransDoc(identifier, lang, false) : identifier) + column;
                         }
                       }
                     }
@@ -489,7 +487,7 @@ namespace FTLib {
     /// The same collection is always returned. change tells whether any update or translation
     /// altered it. On cancellation nothing runs and change stays false.
     /// </summary>
-    public static ComponentCollection<FTComponent> SyncComponentChanges(ComponentCollection<FTComponent> comps, FTCircuit ref_circ, FTProject prj, string catalog_name, List<XMLInOut.DkiDbStruct> catalog_entries, SharedResources.TranslationTable translations, out bool change, BackgroundWorker worker) {
+    public static _c15b_<FTComponent> SyncComponentChanges(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, string catalog_name, List<XMLInOut.DkiDbStruct> catalog_entries, SharedResources.TranslationTable translations, out bool change, BackgroundWorker worker) {
       change = false;
 
       if(comps == null || (worker != null && worker.CancellationPending)) {
@@ -498,7 +496,7 @@ namespace FTLib {
 
       change = UpdateComponents(comps, catalog_entries, catalog_name, worker);
       // Translation updates run only when custom languages are enabled.
-      if(SharedResources.IsFeatureEnabled(SharedResources.FeatureFlag.CustomLanguages)) {
+      if(SharedResources.IsFeatureEnabled(SharedResources.Features.CustomLanguages)) {
         change |= UpdateComponents(comps, ref_circ, prj, translations, worker);
         if(translations != null && ref_circ != null) {
           change |= ref_circ.ApplyTranslations(translations, prj);
@@ -507,7 +505,7 @@ namespace FTLib {
       return comps;
     }
 
-    public static ComponentCollection<FTComponent> ValidateComponents(ComponentCollection<FTComponent> comps, FTCircuit circ, FTKB FtKb, BackgroundWorker worker) {
+    public static _c15b_<FTComponent> ValidateComponents(_c15b_<FTComponent> comps, FTCircuit circ, FTKB FtKb, BackgroundWorker worker) {
       if(comps == null || (worker != null && worker.CancellationPending)) {
         return comps;
       } else {
@@ -515,7 +513,7 @@ namespace FTLib {
       }
     }
 
-    public static double[] ComputeLoads(ComponentCollection<FTComponent> comps, FTCircuit circ, BackgroundWorker worker) {
+    public static double[] ComputeLoads(_c15b_<FTComponent> comps, FTCircuit circ, BackgroundWorker worker) {
       double[] data = null;
       return data;
     }

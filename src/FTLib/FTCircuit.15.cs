@@ -7,7 +7,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Xml.XPath;
 using System.Xml.Serialization;
-using ValdeVan.FluidTools.Network;
 using FTLib.ListAndTables;
 using FTLib;
 
@@ -20,7 +19,7 @@ namespace FTLib
 			FTCircuit ref_circ,
 			FTProject prj,
 			List<XMLInOut.DkiDbStruct> _f1860_,
-			SharedResources._c197_ translations,
+			SharedResources.TranslationTable translations,
 			string _f3e_,
 			BackgroundWorker _f30eb_)
 		{
@@ -34,14 +33,14 @@ namespace FTLib
 
 						// D E S I G N A T I O N - S T R I N G
 
-						if (comp.GraphProps.text_box.PartsListSettings._f2dc3_ != null)
+						if (comp.GraphProps.text_box.PartsListSettings.circuit_ids != null)
 						{
 							// The designation list is rebuilt from the stored circuit ids, so ids
 							// take precedence whenever both lists are present.
-							if (comp.GraphProps.text_box.PartsListSettings._f2dc4_ == null)
-								comp.GraphProps.text_box.PartsListSettings._f2dc4_ = new List<string>();
+							if (comp.GraphProps.text_box.PartsListSettings.titles == null)
+								comp.GraphProps.text_box.PartsListSettings.titles = new List<string>();
 							else
-								comp.GraphProps.text_box.PartsListSettings._f2dc4_.Clear();
+								comp.GraphProps.text_box.PartsListSettings.titles.Clear();
 
 							if (prj != null && prj._f4252_ != null)
 							{
@@ -49,8 +48,8 @@ namespace FTLib
 								{
 									try
 									{
-										if (comp.GraphProps.text_box.PartsListSettings._f2dc3_.Contains(circ.ID))
-											comp.GraphProps.text_box.PartsListSettings._f2dc4_.Add(prj._f4252_._f4234_(circ));
+										if (comp.GraphProps.text_box.PartsListSettings.circuit_ids.Contains(circ.ID))
+											comp.GraphProps.text_box.PartsListSettings.titles.Add(prj._f4252_._f4234_(circ));
 									}
 									catch { }
 								}
@@ -60,16 +59,16 @@ namespace FTLib
 							{
 								// The reference circuit is added by its own designation when the
 								// project list does not cover it or no project list exists.
-								if ((prj == null || prj._f4252_ == null || !prj._f2dc7_(ref_circ)) && comp.GraphProps.text_box.PartsListSettings._f2dc3_.Contains(ref_circ.ID))
-									comp.GraphProps.text_box.PartsListSettings._f2dc4_.Add(ref_circ._f2e24_);
+								if ((prj == null || prj._f4252_ == null || !prj._f2dc7_(ref_circ)) && comp.GraphProps.text_box.PartsListSettings.circuit_ids.Contains(ref_circ.ID))
+									comp.GraphProps.text_box.PartsListSettings.titles.Add(ref_circ._f2e24_);
 							}
 							catch { }
 						}
-						else if (comp.GraphProps.text_box.PartsListSettings._f2dc4_ != null)
+						else if (comp.GraphProps.text_box.PartsListSettings.titles != null)
 						{
 							// Only designations are stored, so ids are recovered by matching each
 							// circuit's designation or the alternate string from _f4235_.
-							comp.GraphProps.text_box.PartsListSettings._f2dc3_ = new List<long>();
+							comp.GraphProps.text_box.PartsListSettings.circuit_ids = new List<long>();
 
 							if (prj != null && prj._f4252_ != null)
 							{
@@ -77,10 +76,10 @@ namespace FTLib
 								{
 									try
 									{
-										if (comp.GraphProps.text_box.PartsListSettings._f2dc4_.Contains(prj._f4252_._f4234_(circ)))
-											comp.GraphProps.text_box.PartsListSettings._f2dc3_.Add(circ.ID);
-										else if (comp.GraphProps.text_box.PartsListSettings._f2dc4_.Contains(prj._f4252_._f4235_(circ)))
-											comp.GraphProps.text_box.PartsListSettings._f2dc3_.Add(circ.ID);
+										if (comp.GraphProps.text_box.PartsListSettings.titles.Contains(prj._f4252_._f4234_(circ)))
+											comp.GraphProps.text_box.PartsListSettings.circuit_ids.Add(circ.ID);
+										else if (comp.GraphProps.text_box.PartsListSettings.titles.Contains(prj._f4252_._f4235_(circ)))
+											comp.GraphProps.text_box.PartsListSettings.circuit_ids.Add(circ.ID);
 									}
 									catch { }
 								}
@@ -89,9 +88,9 @@ namespace FTLib
 							try
 							{
 								if (prj != null && prj._f4252_ != null && !prj._f2dc7_(ref_circ) &&
-									(comp.GraphProps.text_box.PartsListSettings._f2dc4_.Contains(ref_circ._f2e24_) ||
-										 comp.GraphProps.text_box.PartsListSettings._f2dc4_.Contains(ref_circ.description)))
-									comp.GraphProps.text_box.PartsListSettings._f2dc3_.Add(ref_circ.ID);
+									(comp.GraphProps.text_box.PartsListSettings.titles.Contains(ref_circ._f2e24_) ||
+										 comp.GraphProps.text_box.PartsListSettings.titles.Contains(ref_circ.description)))
+									comp.GraphProps.text_box.PartsListSettings.circuit_ids.Add(ref_circ.ID);
 							}
 							catch { }
 						}
@@ -101,11 +100,11 @@ namespace FTLib
 						bool merge_columns = true;
 						string root_name = ref_circ._f2e4f_(prj);
 						List<FTCircuit> column_sources;
-						List<string> names = comp.GraphProps.text_box.PartsListSettings._f2e07_(ref_circ, prj, ref_circ._f2e4f_(prj),
+						List<string> names = comp.GraphProps.text_box.PartsListSettings.GetHeaders(ref_circ, prj, ref_circ._f2e4f_(prj),
 							out column_sources);
 						// The _f3ecc_ column is dropped before the layout is built and never
 						// appears in the table.
-						names.Remove(FTConst._f3ecc_);
+						names.Remove(FTConst.ColumnHeaderFindTarget);
 
 						Dictionary<string, bool> excluded_columns = new Dictionary<string, bool>();
 
@@ -133,10 +132,10 @@ namespace FTLib
 								// A duplicate name keeps the index assigned on its first
 								// occurrence and adds no header cell or width.
 								if (names_index.ContainsKey(name)) continue;
-								string output_name = SharedResources._f3379_(name, root_name, false);
+								string output_name = SharedResources.TransDoc(name, root_name, false);
 
-								if (translations != null && translations._f2466_.ContainsKey(name))
-									output_name = translations._f2466_[name].Trim('\t');
+								if (translations != null && translations.Texts.ContainsKey(name))
+									output_name = translations.Texts[name].Trim('\t');
 								// Columns whose output names match share one index, so two
 								// attribute names translating to the same heading fill one column;
 								// names listed in excluded_columns keep their own column.
@@ -164,14 +163,14 @@ namespace FTLib
 							}
 							// Widths line up with distinct output columns, not with names, because
 							// merged names add no width; a name without a stored width gets 0.
-							comp.GraphProps.text_box.PartsListSettings._f2dfb_ = column_widths.ToArray();
+							comp.GraphProps.text_box.PartsListSettings.column_indices = column_widths.ToArray();
 							lines.Add(sb.ToString().TrimEnd('\t'));
 							element_table = new Hashtable();
 							elements = new List<string[]>();
 							HashSet<long> getAttributeValueSharedVisitedCircuitIds = new HashSet<long>();
 							bool restart = false;
 							foreach (FTCircuit circ in column_sources)
-								if (!_f2f64_(circ, index, names_index, element_table, elements, _f1860_, _f3e_, comp.GraphProps.text_box.PartsListSettings._f2dff_, comp.GraphProps.text_box.PartsListSettings.user_attribs_override_catalog_data, translations, true, excluded_columns, comp.GraphProps.text_box.PartsListSettings._f2e02_, getAttributeValueSharedVisitedCircuitIds))
+								if (!_f2f64_(circ, index, names_index, element_table, elements, _f1860_, _f3e_, comp.GraphProps.text_box.PartsListSettings.show_first_column, comp.GraphProps.text_box.PartsListSettings.user_attribs_override_catalog_data, translations, true, excluded_columns, comp.GraphProps.text_box.PartsListSettings.auto_update, getAttributeValueSharedVisitedCircuitIds))
 									if (merge_columns)
 									{
 										restart = true;
@@ -185,12 +184,12 @@ namespace FTLib
 						int sort_index = -1;
 						// Sorting happens only when the configured sort column exists in
 						// names_index; a failing comparer leaves the list unsorted.
-						if (sort_index < 0 && comp.GraphProps.text_box.PartsListSettings._f2dfc_ != null && names_index.ContainsKey(comp.GraphProps.text_box.PartsListSettings._f2dfc_))
+						if (sort_index < 0 && comp.GraphProps.text_box.PartsListSettings.sort_column != null && names_index.ContainsKey(comp.GraphProps.text_box.PartsListSettings.sort_column))
 						{
 							try
 							{
-								sort_index = names_index[comp.GraphProps.text_box.PartsListSettings._f2dfc_];
-								IComparer<string[]> comparer = new _c173_(sort_index, comp.GraphProps.text_box.PartsListSettings._f2dfd_, comp.GraphProps.text_box.PartsListSettings._f2e00_);
+								sort_index = names_index[comp.GraphProps.text_box.PartsListSettings.sort_column];
+								IComparer<string[]> comparer = new RowComparer(sort_index, comp.GraphProps.text_box.PartsListSettings.sort_descending, comp.GraphProps.text_box.PartsListSettings.group_rows);
 								elements.Sort(comparer);
 							}
 							catch
@@ -203,9 +202,9 @@ namespace FTLib
 							{
 								// After sorting, the _f3ed6_ column is rewritten as 1, 2, 3… so
 								// numbering follows the sorted order.
-								if (names_index.ContainsKey(FTConst._f3ed6_))
+								if (names_index.ContainsKey(FTConst.ColumnHeaderItemPos))
 								{
-									int i1 = names_index[FTConst._f3ed6_];
+									int i1 = names_index[FTConst.ColumnHeaderItemPos];
 									if (i1 >= 0)
 									{
 										int p = 1;
@@ -300,20 +299,20 @@ namespace FTLib
 
 						//-- F I N I S H + A S S I G N !
 						if (split_tabulars && elements.Count < 1)
-							comp.GraphProps.text_box._f2f81_ = null; // remove empty tabulars!
+							comp.GraphProps.text_box.lines = null; // remove empty tabulars!
 						else
-							comp.GraphProps.text_box._f2f81_ = lines.ToArray();
+							comp.GraphProps.text_box.lines = lines.ToArray();
 						comp.GraphProps.text_box.font_name = comp.GraphProps.text_box.PartsListSettings.font_name;
-						comp.GraphProps.text_box._f242_ = comp.GraphProps.text_box.PartsListSettings._f242_;
-						comp.GraphProps.text_box.height = comp.GraphProps.text_box.PartsListSettings._f241_;
-						comp.GraphProps.text_box.color = comp.GraphProps.text_box.PartsListSettings._f243_;
+						comp.GraphProps.text_box.font_style = comp.GraphProps.text_box.PartsListSettings.font_style;
+						comp.GraphProps.text_box.height = comp.GraphProps.text_box.PartsListSettings.font_size;
+						comp.GraphProps.text_box.color = comp.GraphProps.text_box.PartsListSettings.fore_color;
 						// Alignment is set from the settings only while _f356d_ runs, then reset
 						// to left/top, so the stored text-box alignment stays left/top.
-						comp.GraphProps.text_box._f35b3_ = (FTComponent.ComponentGraphics._f354f_)(comp.GraphProps.text_box.PartsListSettings._f245_ ? 2 : 1);
-						comp.GraphProps.text_box._f35b4_ = (FTComponent.ComponentGraphics._f3550_)(comp.GraphProps.text_box.PartsListSettings._f246_ ? 2 : 1);
+						comp.GraphProps.text_box.halign = (FTComponent.ComponentGraphics._f354f_)(comp.GraphProps.text_box.PartsListSettings.header_visible ? 2 : 1);
+						comp.GraphProps.text_box.valign = (FTComponent.ComponentGraphics._f3550_)(comp.GraphProps.text_box.PartsListSettings.show_in_cc_fg ? 2 : 1);
 						comp.GraphProps._f356d_();
-						comp.GraphProps.text_box._f35b3_ = FTComponent.ComponentGraphics._f354f_.Left;
-						comp.GraphProps.text_box._f35b4_ = FTComponent.ComponentGraphics._f3550_.Top;
+						comp.GraphProps.text_box.halign = FTComponent.ComponentGraphics._f354f_.Left;
+						comp.GraphProps.text_box.valign = FTComponent.ComponentGraphics._f3550_.Top;
 					}
 				}
 				catch
@@ -336,14 +335,14 @@ namespace FTLib
 				foreach (FTComponent comp in comps)
 				{
 					if (_f30eb_ != null && _f30eb_.CancellationPending) return;
-					if (comp._f34c1_ == FTObject.ObjectType._e15a_ && comp._e15a_ != null)
+					if (comp.ObjType == FTObject.ObjectType._e15a_ && comp.connlink != null)
 					{
 						FTCircuit circ2 = circ;
 						// The extension target is searched in this circuit first, then
 						// project-wide, but only if the project contains this circuit.
-						FTComponent extension_comp = circ._f1f89_(comp._e15a_._f1050_, prj);
+						FTComponent extension_comp = circ._f1f89_(comp.connlink._f1050_, prj);
 						if (extension_comp == null && prj != null && prj._f4252_ != null && prj._f2dc7_(circ))
-							extension_comp = prj._f1f89_(comp._e15a_._f1050_, out circ2);
+							extension_comp = prj._f1f89_(comp.connlink._f1050_, out circ2);
 						if (extension_comp != null && circ2 != null)
 						{
 							if (extension_comp.TerminalStrip != null && extension_comp.TerminalStrip.terminals != null)
@@ -352,13 +351,13 @@ namespace FTLib
 								// A missing target or a non-positive position resets the stored
 								// position to 0.
 								if (position > 0)
-									comp._e15a_.position = position;
+									comp.connlink.position = position;
 								else
-									comp._e15a_.position = 0;
+									comp.connlink.position = 0;
 							}
 						}
 						else
-							comp._e15a_.position = 0;
+							comp.connlink.position = 0;
 					}
 				}
 			}
@@ -371,7 +370,7 @@ namespace FTLib
 			FTComponent[] _f2ff3_,
 			out bool _f251_,
 			System.Collections.Generic.Dictionary<string, List<XMLInOut.DkiDbStruct>> _f159c_,
-			SharedResources._c197_ translations,
+			SharedResources.TranslationTable translations,
 			Hashtable _f1c6e_,
 			double contact_image_font_size,
 			BackgroundWorker _f30eb_,
@@ -415,7 +414,7 @@ namespace FTLib
 				if ((comps = _f2f8d_(comps, ref_circ, prj, _f1c6e_, translations, _f30eb_)) == null) return null;
 				if ((comps = _f2fb9_(comps, ref_circ, prj, _f1c6e_, translations, _f30eb_)) == null) return null;
 				if ((comps = _f2fc2_(comps, ref_circ, prj, _f1c6e_, translations, _f30eb_)) == null) return null;
-				if ((comps = _f2fd3_(comps, ref_circ, prj, _f2ff3_, _f1c6e_, translations, _f30eb_)) == null) return null;
+				if ((comps = CVPostProcess(comps, ref_circ, prj, _f2ff3_, _f1c6e_, translations, _f30eb_)) == null) return null;
 				if ((comps = _f2f9c_(comps, ref_circ, prj, _f1c6e_, translations, contact_image_font_size, _f30eb_)) == null) return null;
 				if ((comps = _f2fb4_(comps, ref_circ, prj, _f159c_, _f1c6e_, translations, _f30eb_, flexListAdapterFactory)) == null) return null;
 				if ((comps = _f2fb0_(comps, ref_circ, prj, _f1c6e_, translations, ref _f251_, _f30eb_)) == null) return null;
@@ -444,7 +443,7 @@ namespace FTLib
 			foreach (FTComponent c in table_circ.Components)
 				if (c._f38a6_)
 					border_comp = c;
-				else if (c._f34c1_ == FTObject.ObjectType.Text && c.GraphProps.text_box != null)
+				else if (c.ObjType == FTObject.ObjectType.Text && c.GraphProps.text_box != null)
 				{
 					string content_info = c.GetAttributeValue("content-info");
 					// If there is no such placeholder or user doesn't want it to be the designation of the contact, then skip it
@@ -463,7 +462,7 @@ namespace FTLib
 								String attrName = parts[1].Substring("user-attribute[".Length);
 								attrName = attrName.Substring(0, attrName.Length - 1);
 								// If the attribute is not empty and refers not to void
-								if (attrName != FTConst._f3ebd_ && attrName != FTConst._f3ebe_ && attrName != FTConst._f3eb7_)
+								if (attrName != FTConst.DKIIdentCode1 && attrName != FTConst.DKIIdentCode2 && attrName != FTConst.DKIDescription)
 								{
 									// Extract @id from the string "[O2;O3;O5]"
 									String[] str_ids = null;
@@ -491,7 +490,7 @@ namespace FTLib
 													FTComponent.ComponentAttribute attr = contact._f3420_(attrName);
 													if ((null != attr && attr._f3884_)
 														||																								// Property dialog attribute value is not void
-													    (attr == null && FTConst._f3ecb_(attrName)))								// Default attribute value not void
+													    (attr == null && FTConst.IsWebLink(attrName)))								// Default attribute value not void
 													{
 														// One contact with a non-void attribute value is
 														// enough to flag the text box.
@@ -513,7 +512,7 @@ namespace FTLib
 			{
 				foreach (FTComponent c in table_circ.Components)
 				{
-					if (c._f34c1_ == FTObject.ObjectType.Text && c.GraphProps.text_box != null)
+					if (c.ObjType == FTObject.ObjectType.Text && c.GraphProps.text_box != null)
 						c.GraphProps.text_box.ellipsis = true;
 					if (comp.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)
 						c.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected; // select generated tables!
@@ -521,8 +520,8 @@ namespace FTLib
 					// is moved and resized.
 					c.GraphProps._f3530_ = c.GraphProps.origin; // remind default-origin!
 					c.GraphProps._f3531_ = c.GraphProps.extent;
-					c.GraphProps._f353e_ = c.GraphProps._f247_;
-					c.GraphProps._f353f_ = c.GraphProps._f248_;
+					c.GraphProps._f353e_ = c.GraphProps.scale_x;
+					c.GraphProps._f353f_ = c.GraphProps.scale_y;
 					c.GraphProps._f3543_ = c.GraphProps.rotation;
 					c.GraphProps.layer = comp.GraphProps.layer;
 				}
@@ -542,17 +541,17 @@ namespace FTLib
 				// The height is taken before the border is transformed, since the top-left
 				// placement below uses it.
 				double old_height = comp.GraphProps.extent.Height;
-				border_comp._f38b9_(border_comp, Math.Sign(comp.GraphProps._f247_), Math.Sign(comp.GraphProps._f248_), comp.GraphProps.rotation,
+				border_comp._f38b9_(border_comp, Math.Sign(comp.GraphProps.scale_x), Math.Sign(comp.GraphProps.scale_y), comp.GraphProps.rotation,
 					border_comp.GraphProps.center.X,
 					border_comp.GraphProps.center.Y,
 					true, true);
-				border_comp.GraphProps._f3576_(
+				border_comp.GraphProps.Offset(
 					comp.GraphProps.center.X - comp.GraphProps.extent.Width / 2 * scale_x,
 					comp.GraphProps.center.Y - old_height / 2 * scale_y);
 				border_comp.GraphProps.layer = comp.GraphProps.layer;
 				// A border under a transparent component takes a text colour other than black;
 				// otherwise it keeps its own colour.
-				if (FTCompare._f3f6d_(comp.GraphProps.color, Color.Transparent) && comp.GraphProps.text_box != null && !FTCompare._f3f6d_(comp.GraphProps.text_box.color, Color.Black))
+				if (FTCompare.ColorEqual(comp.GraphProps.color, Color.Transparent) && comp.GraphProps.text_box != null && !FTCompare.ColorEqual(comp.GraphProps.text_box.color, Color.Black))
 					border_comp.GraphProps.color = comp.GraphProps.text_box.color; //--> table_border_color = text_box_color
 				new_comps.AddRange(table_circ.Components);
 				comp._f388b_ = border_comp;

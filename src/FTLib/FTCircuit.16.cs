@@ -6,7 +6,6 @@ using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
-using SharedResources = FTIdent.SharedResources;
 
 namespace FTLib
 {
@@ -18,7 +17,7 @@ namespace FTLib
 		/// tables appended; any failure still returns comps, and a cancellation request returns
 		/// null.
 		/// </summary>
-		private static FTCircuit._c15b_<FTComponent> _f2f9c_(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Hashtable objectsById, SharedResources._c197_ translations, double textHeight, BackgroundWorker worker)
+		private static FTCircuit._c15b_<FTComponent> _f2f9c_(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Hashtable objectsById, SharedResources.TranslationTable translations, double textHeight, BackgroundWorker worker)
 		{
 			FTCircuit._c15b_<FTComponent> result;
 			try
@@ -39,7 +38,7 @@ namespace FTLib
 								if (flag)
 								{
 									FTConnector connector = comp._f397c_();
-									bool flag2 = connector != null && connector._f2836_ == FTObject._c2e5_.ElectricLabel;
+									bool flag2 = connector != null && connector._f2836_ == FTObject.Domain.ElectricLabel;
 									if (flag2)
 									{
 										FTComponent label = connector._f39a7_;
@@ -78,9 +77,9 @@ namespace FTLib
 												ftcomponent2.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[]
 												{
 													comp.designation + "SwitchingElementsTable"
-												}, SharedResources._f32e5_, textHeight, FontStyle.Regular, 0.0, Color.Black, FTComponent.ComponentGraphics._f354f_.Center, FTComponent.ComponentGraphics._f3550_.Top, FTComponent.ComponentGraphics.FTTextBox.TextType.SwitchingElementsTable);
-												ftcomponent2.GraphProps.text_box.SwitchingElementsTable._f241_ = textHeight;
-												ftcomponent2.GraphProps.text_box._f31a1_ = new long[]
+												}, SharedResources.FontName, textHeight, FontStyle.Regular, 0.0, Color.Black, FTComponent.ComponentGraphics._f354f_.Center, FTComponent.ComponentGraphics._f3550_.Top, FTComponent.ComponentGraphics.FTTextBox.TextType.SwitchingElementsTable);
+												ftcomponent2.GraphProps.text_box.SwitchingElementsTable.font_size = textHeight;
+												ftcomponent2.GraphProps.text_box.attributeIds = new long[]
 												{
 													connector.ID
 												};
@@ -116,7 +115,7 @@ namespace FTLib
 									{
 										return null;
 									}
-									FTCircuit._c16e_ st_swtbl = comp2.GraphProps.text_box.SwitchingElementsTable;
+									FTCircuit.SwitchingElementsTable st_swtbl = comp2.GraphProps.text_box.SwitchingElementsTable;
 									List<string> list = new List<string>();
 									object obj = comp2._f38d7_;
 									bool flag11 = obj is FTConnector;
@@ -183,7 +182,7 @@ namespace FTLib
 											bool flag14 = num < 1;
 											if (flag14)
 											{
-												list.Add("zzz\t" + component.designation + "\t" + FTConst._f3efa_ + "\t#\t#\t#\t#");
+												list.Add("zzz\t" + component.designation + "\t" + FTConst.ChangeoverState + "\t#\t#\t#\t#");
 												comp2.GraphProps.visible = false;
 												continue;
 											}
@@ -197,10 +196,10 @@ namespace FTLib
 									list.Sort();
 									// Absolute values are used so that a mirrored table still gets
 									// a positive scale.
-									double num3 = Math.Abs(comp2.GraphProps._f247_);
-									double num4 = Math.Abs(comp2.GraphProps._f248_);
-									string text8 = Path.Combine(SharedResources._f3351_, "contact-image.xml");
-									string[] array = SharedResources._f3365_(text8);
+									double num3 = Math.Abs(comp2.GraphProps.scale_x);
+									double num4 = Math.Abs(comp2.GraphProps.scale_y);
+									string text8 = Path.Combine(SharedResources.TemplatePath, "contact-image.xml");
+									string[] array = SharedResources.ReadTemplateLines(text8);
 									int num6 = 0;
 									FTCircuit ftcircuit = null;
 									using (MemoryStream memoryStream = new MemoryStream())
@@ -258,8 +257,8 @@ namespace FTLib
 															// to the real text height is done through the
 															// table's scale attributes instead.
 															stringBuilder.Append("height=\"" + 8.ToString() + "\" ");
-															stringBuilder.Append("style=\"" + XMLInOut._f47a3_(st_swtbl._f242_) + "\" ");
-															stringBuilder.Append("color=\"" + string.Format("#{0:X8}", st_swtbl._f243_.ToArgb()) + "\" ");
+															stringBuilder.Append("style=\"" + XMLInOut._f47a3_(st_swtbl.font_style) + "\" ");
+															stringBuilder.Append("color=\"" + string.Format("#{0:X8}", st_swtbl.fore_color.ToArgb()) + "\" ");
 															stringBuilder.Append("grid-color=\"" + string.Format("#{0:X8}", st_swtbl._f244_.ToArgb()) + "\" ");
 															streamWriter.Write(stringBuilder);
 															streamWriter.WriteLine("/>");
@@ -267,8 +266,8 @@ namespace FTLib
 															streamWriter.Write("<style name=\"conn-descr\" ");
 															stringBuilder.Append("font=\"" + st_swtbl.font_name + "\" ");
 															stringBuilder.Append("height=\"" + 8.ToString() + "\" ");
-															stringBuilder.Append("style=\"" + XMLInOut._f47a3_(st_swtbl._f242_) + "\" ");
-															stringBuilder.Append("color=\"" + string.Format("#{0:X8}", st_swtbl._f243_.ToArgb()) + "\" ");
+															stringBuilder.Append("style=\"" + XMLInOut._f47a3_(st_swtbl.font_style) + "\" ");
+															stringBuilder.Append("color=\"" + string.Format("#{0:X8}", st_swtbl.fore_color.ToArgb()) + "\" ");
 															stringBuilder.Append("grid-color=\"" + string.Format("#{0:X8}", st_swtbl._f244_.ToArgb()) + "\" ");
 															streamWriter.Write(stringBuilder);
 															streamWriter.WriteLine("/>");
@@ -286,11 +285,11 @@ namespace FTLib
 																// The scale is the text height divided by the base
 																// height of 8, so a text height of 4 with a table
 																// extent of 1 gives exp-scale 0.5.
-																double value = st_swtbl._f241_ / 8.0;
+																double value = st_swtbl.font_size / 8.0;
 																// A fixed format provider is used so that decimal
 																// separators in the XML stay the same under any
 																// culture.
-																text9 = text9.Replace("<table ", "<table " + string.Format(SharedResources._f138_, "exp-scale-x=\"{0}\" exp-scale-y=\"{1}\" line-space=\"{2}\" cell-space=\"{3}\" ", new object[]
+																text9 = text9.Replace("<table ", "<table " + string.Format(SharedResources.NumberFormat, "exp-scale-x=\"{0}\" exp-scale-y=\"{1}\" line-space=\"{2}\" cell-space=\"{3}\" ", new object[]
 																{
 																	num3 * value,
 																	num4 * value,
@@ -405,7 +404,7 @@ namespace FTLib
 		/// id through objectsById recursively, and returns an empty string if no description is
 		/// found or anything fails.
 		/// </summary>
-		private static string _f2fa3_(FTComponent comp, Hashtable objectsById, SharedResources._c197_ translations)
+		private static string _f2fa3_(FTComponent comp, Hashtable objectsById, SharedResources.TranslationTable translations)
 		{
 			string result;
 			try
@@ -417,10 +416,10 @@ namespace FTLib
 				}
 				else
 				{
-					bool flag2 = comp._f340c_._f14a5_ > 0L && objectsById.ContainsKey(comp._f340c_._f14a5_) && objectsById[comp._f340c_._f14a5_] is FTComponent;
+					bool flag2 = comp._f340c_.designation_id > 0L && objectsById.ContainsKey(comp._f340c_.designation_id) && objectsById[comp._f340c_.designation_id] is FTComponent;
 					if (flag2)
 					{
-						result = _f2fa3_((FTComponent)objectsById[comp._f340c_._f14a5_], objectsById, translations);
+						result = _f2fa3_((FTComponent)objectsById[comp._f340c_.designation_id], objectsById, translations);
 					}
 					else
 					{

@@ -13,7 +13,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Runtime.Caching;
-using FTIdent;
 
 namespace FTLib
 {
@@ -23,7 +22,7 @@ namespace FTLib
 
     /// <summary>
     /// Builds a terminal assignment table for each component that has a terminal assignment
-    /// diagram, using the terminal strip named by _f2dbe_ in uid_map. The rendered parts are
+    /// diagram, using the terminal strip named by reference_id in uid_map. The rendered parts are
     /// appended to comps, which is then returned.
     /// </summary>
     private static FTCircuit._c15b_<FTComponent> _f2f8d_(
@@ -31,7 +30,7 @@ namespace FTLib
       FTCircuit ref_circ,
       FTProject prj,
       Hashtable uid_map,
-      SharedResources._c197_ translations,
+      SharedResources.TranslationTable translations,
       BackgroundWorker worker)
     {
       /* Create new component to render the terminal assignment diagram */
@@ -49,13 +48,13 @@ namespace FTLib
               // added.
               if (worker != null && worker.CancellationPending) { return null; }
 
-              FTCircuit._c166_ tad = comp.GraphProps.text_box.TerminalAssignmentDiagram;
+              FTCircuit.GenericAttribs tad = comp.GraphProps.text_box.TerminalAssignmentDiagram;
               List<String> tat_content = new List<string>();
 
               /* iterate through all terminals of component's terminal strip */
-              if (uid_map.ContainsKey(comp.GraphProps.text_box.TerminalAssignmentDiagram._f2dbe_))
+              if (uid_map.ContainsKey(comp.GraphProps.text_box.TerminalAssignmentDiagram.reference_id))
               { /* find terminal strip for given component key */
-                Object ts = uid_map[comp.GraphProps.text_box.TerminalAssignmentDiagram._f2dbe_];
+                Object ts = uid_map[comp.GraphProps.text_box.TerminalAssignmentDiagram.reference_id];
                 if (ts is FTComponent)
                 {
                   FTComponent component = (FTComponent)ts;
@@ -70,9 +69,9 @@ namespace FTLib
                     if (term_comp == null && prj != null)
                     { term_comp = prj.FindComponent(term._fd30_, out circuit); }
 
-                    if (term_comp != null && term_comp._f34c1_ == FTObject.ObjectType._e15a_)
+                    if (term_comp != null && term_comp.ObjType == FTObject.ObjectType._e15a_)
                     {
-                      var term_term_id = term_comp._e15a_;
+                      var term_term_id = term_comp.connlink;
 
                       string int_comp_id = "";
                       string int_comp_descr = "";
@@ -127,15 +126,15 @@ namespace FTLib
                                 if (String.IsNullOrEmpty(term_term_id._f3431_._f342c_))
                                 { int_page_name = ""; }
 
-                                if (int_comp._f34c1_ == FTObject.ObjectType._e15a_ && int_comp._e15a_ != null)
+                                if (int_comp.ObjType == FTObject.ObjectType._e15a_ && int_comp.connlink != null)
                                 {
-                                  int_comp_id = int_comp._e15a_.designation;
-                                  int_comp_descr = int_comp._e15a_._f38fb_;
+                                  int_comp_id = int_comp.connlink.designation;
+                                  int_comp_descr = int_comp.connlink._f38fb_;
                                   // The extended description is only overwritten when it is
                                   // non-empty, so it otherwise stays "".
-                                  if (!String.IsNullOrEmpty(int_comp._e15a_._f38fc_))
+                                  if (!String.IsNullOrEmpty(int_comp.connlink._f38fc_))
                                   {
-                                    int_comp_ext_descr = int_comp._e15a_._f38fc_;
+                                    int_comp_ext_descr = int_comp.connlink._f38fc_;
                                   }
                                 }
                                 else
@@ -143,7 +142,7 @@ namespace FTLib
                                   int_comp_descr = int_comp.designation;
                                   if (int_comp._f34ef_)
                                   {
-                                    int_comp_descr = int_comp.GetAttributeValue(FTConst._f3eec_);
+                                    int_comp_descr = int_comp.GetAttributeValue(FTConst.PotentialDesignation);
                                   }
                                   // GetAttributeValue may return null, and the row builder must
                                   // not receive null.
@@ -196,15 +195,15 @@ namespace FTLib
                                 if (String.IsNullOrEmpty(term_term_id._f3432_._f342c_))
                                 { ext_page_name = ""; }
 
-                                if (ext_comp._f34c1_ == FTObject.ObjectType._e15a_ && ext_comp._e15a_ != null)
+                                if (ext_comp.ObjType == FTObject.ObjectType._e15a_ && ext_comp.connlink != null)
                                 {
-                                  ext_comp_id = ext_comp._e15a_.designation;
-                                  ext_comp_descr = ext_comp._e15a_._f38fb_;
+                                  ext_comp_id = ext_comp.connlink.designation;
+                                  ext_comp_descr = ext_comp.connlink._f38fb_;
                                   // The extended description is only overwritten when it is
                                   // non-empty, so it otherwise stays "".
-                                  if (!String.IsNullOrEmpty(ext_comp._e15a_._f38fc_))
+                                  if (!String.IsNullOrEmpty(ext_comp.connlink._f38fc_))
                                   {
-                                    ext_comp_ext_descr = ext_comp._e15a_._f38fc_;
+                                    ext_comp_ext_descr = ext_comp.connlink._f38fc_;
                                   }
                                 }
                                 else
@@ -212,7 +211,7 @@ namespace FTLib
                                   ext_comp_descr = ext_comp.designation;
                                   if (ext_comp._f34ef_)
                                   {
-                                    ext_comp_descr = ext_comp.GetAttributeValue(FTConst._f3eec_);
+                                    ext_comp_descr = ext_comp.GetAttributeValue(FTConst.PotentialDesignation);
                                   }
                                   // GetAttributeValue may return null, and the row builder must
                                   // not receive null.
@@ -301,14 +300,14 @@ namespace FTLib
 
               // The absolute values are taken, so a negative (mirrored) scale still produces a
               // positive table expansion.
-              double expansion_scale_x = Math.Abs(comp.GraphProps._f247_);
-              double expansion_scale_y = Math.Abs(comp.GraphProps._f248_);
+              double expansion_scale_x = Math.Abs(comp.GraphProps.scale_x);
+              double expansion_scale_y = Math.Abs(comp.GraphProps.scale_y);
 
-              string ct_filename = Path.Combine(SharedResources._f3351_, "terminal-assignment-diagram.xml");
+              string ct_filename = Path.Combine(SharedResources.TemplatePath, "terminal-assignment-diagram.xml");
               try
               {
                 if (comp.GraphProps.text_box.TerminalAssignmentDiagram.template != null)
-                { ct_filename = Path.Combine(SharedResources._f3351_, comp.GraphProps.text_box.TerminalAssignmentDiagram.template); }
+                { ct_filename = Path.Combine(SharedResources.TemplatePath, comp.GraphProps.text_box.TerminalAssignmentDiagram.template); }
               }
               catch { }
 
@@ -322,7 +321,7 @@ namespace FTLib
                 int ct_row_line = -1;
 
                 {
-                  string[] ctemp_lines = SharedResources._f3365_(ct_filename);
+                  string[] ctemp_lines = SharedResources.ReadTemplateLines(ct_filename);
 
                   using (MemoryStream ctemp_ms = new MemoryStream())
                   {
@@ -363,7 +362,7 @@ namespace FTLib
                               // Tilde variables are resolved against the project name before any
                               // other matching, so substituted text can itself contain the markers
                               // tested below.
-                              ctemp_line = ctemp_line.Replace(m.Groups[1].ToString(), SharedResources._f3379_(m.Groups[1].ToString(), tat_project_name, false));
+                              ctemp_line = ctemp_line.Replace(m.Groups[1].ToString(), SharedResources.TransDoc(m.Groups[1].ToString(), tat_project_name, false));
                             }
                           }
                         }
@@ -380,10 +379,10 @@ namespace FTLib
                           // The font height is fixed at 8. Size is applied instead through
                           // exp-scale, which is _f241_ / 8.0; a value of 10 gives 1.25.
                           sb.Append("height=\"" + 8 + "\" ");
-                          sb.Append("style=\"" + XMLInOut._f47a3_(comp.GraphProps.text_box.TerminalAssignmentDiagram._f242_) + "\" ");
-                          sb.Append("color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram._f243_.ToArgb()) + "\" ");
+                          sb.Append("style=\"" + XMLInOut._f47a3_(comp.GraphProps.text_box.TerminalAssignmentDiagram.font_style) + "\" ");
+                          sb.Append("color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram.fore_color.ToArgb()) + "\" ");
                           sb.Append("fill-color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram.header_bg_color.ToArgb()) + "\" ");
-                          sb.Append("grid-color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram._f25ad_.ToArgb()) + "\" ");
+                          sb.Append("grid-color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram.frame_color.ToArgb()) + "\" ");
                           sb.Append("auto-wrap=\"true\" ");
 
                           ctemp.Write(sb);
@@ -395,9 +394,9 @@ namespace FTLib
 
                           sb.Append("font=\"" + comp.GraphProps.text_box.TerminalAssignmentDiagram.font_name + "\" ");
                           sb.Append("height=\"" + 8 + "\" ");
-                          sb.Append("style=\"" + XMLInOut._f47a3_(comp.GraphProps.text_box.TerminalAssignmentDiagram._f242_) + "\" ");
-                          sb.Append("color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram._f243_.ToArgb()) + "\" ");
-                          sb.Append("grid-color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram._f25ad_.ToArgb()) + "\" ");
+                          sb.Append("style=\"" + XMLInOut._f47a3_(comp.GraphProps.text_box.TerminalAssignmentDiagram.font_style) + "\" ");
+                          sb.Append("color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram.fore_color.ToArgb()) + "\" ");
+                          sb.Append("grid-color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram.frame_color.ToArgb()) + "\" ");
                           sb.Append("auto-wrap=\"true\" ");
 
                           ctemp.Write(sb);
@@ -412,15 +411,15 @@ namespace FTLib
 
                         if (ctemp_line.Contains("<table "))
                         {
-                          SizeF ct_grid_size = new SizeF((float)comp.GraphProps.text_box.TerminalAssignmentDiagram._f241_, (float)comp.GraphProps.text_box.TerminalAssignmentDiagram._f241_);
+                          SizeF ct_grid_size = new SizeF((float)comp.GraphProps.text_box.TerminalAssignmentDiagram.font_size, (float)comp.GraphProps.text_box.TerminalAssignmentDiagram.font_size);
 
-                          double ct_grid_space_cell = comp.GraphProps.text_box.TerminalAssignmentDiagram._f25ac_ * ct_grid_size.Width;
-                          double ct_grid_space_line = comp.GraphProps.text_box.TerminalAssignmentDiagram._f25ab_ * ct_grid_size.Height;
-                          double expansion_scale = comp.GraphProps.text_box.TerminalAssignmentDiagram._f241_ / 8.0;
+                          double ct_grid_space_cell = comp.GraphProps.text_box.TerminalAssignmentDiagram.leading_below * ct_grid_size.Width;
+                          double ct_grid_space_line = comp.GraphProps.text_box.TerminalAssignmentDiagram.leading_above * ct_grid_size.Height;
+                          double expansion_scale = comp.GraphProps.text_box.TerminalAssignmentDiagram.font_size / 8.0;
 
                           // The numbers are formatted with the format provider
-                          // SharedResources._f138_ rather than the thread culture.
-                          ctemp_line = ctemp_line.Replace("<table ", "<table " + String.Format(SharedResources._f138_, "exp-scale-x=\"{0}\" exp-scale-y=\"{1}\" line-space=\"{2}\" cell-space=\"{3}\" ",
+                          // SharedResources.NumberFormat rather than the thread culture.
+                          ctemp_line = ctemp_line.Replace("<table ", "<table " + String.Format(SharedResources.NumberFormat, "exp-scale-x=\"{0}\" exp-scale-y=\"{1}\" line-space=\"{2}\" cell-space=\"{3}\" ",
                             expansion_scale_x * expansion_scale, expansion_scale_y * expansion_scale, ct_grid_space_line, ct_grid_space_cell));
                           ctemp.WriteLine(ctemp_line);
 
@@ -432,7 +431,7 @@ namespace FTLib
                             Hashtable link_done = new Hashtable();
 
                             {
-                              List<_c175_> linked = new List<_c175_>(tat_content.Count);
+                              List<LevelMap> linked = new List<LevelMap>(tat_content.Count);
 
                               bool need_overlap = false;
 
@@ -469,27 +468,27 @@ namespace FTLib
                                       }
                                       else
                                       {
-                                        _c175_ ctr = new _c175_();
+                                        LevelMap ctr = new LevelMap();
                                         ctr.level = track_level;
                                         foreach (string ltp_loop in track_pins.Split(";".ToCharArray(), StringSplitOptions.RemoveEmptyEntries))
                                         {
                                           int ltp_loop_val = Int32.Parse(ltp_loop);
 
-                                          if (!ctr._f2f8a_.Contains(ltp_loop_val))
+                                          if (!ctr.levels.Contains(ltp_loop_val))
                                           {
-                                            ctr._f2f8a_.Add(ltp_loop_val, true);
+                                            ctr.levels.Add(ltp_loop_val, true);
                                           }
                                           
                                           /* check if there are other links with same track level in range*/
-                                          foreach (_c175_ l in linked)
+                                          foreach (LevelMap l in linked)
                                           {
-                                            if (track_level == l.level && !l._f2f8a_.ContainsKey(ltp_loop_val))
+                                            if (track_level == l.level && !l.levels.ContainsKey(ltp_loop_val))
                                             {
                                               // An overlap is a pin of this link at the same level
                                               // that lies strictly between another link's bounds
                                               // but is not one of that link's own pins. The link
                                               // is then drawn in red.
-                                              if (ltp_loop_val > l._f2f8b_ && ltp_loop_val < l._f2d67_)
+                                              if (ltp_loop_val > l.MinLevel && ltp_loop_val < l.MaxLevel)
                                               { need_overlap = true; }
                                             }
                                           }
@@ -663,7 +662,7 @@ namespace FTLib
                           {
                             if (ctemp_line.Contains("content=\"term-strip-ident\""))
                             {
-                              ctemp_line = ctemp_line.Replace(ct_name, comp.GraphProps.text_box.TerminalAssignmentDiagram._f1254_);
+                              ctemp_line = ctemp_line.Replace(ct_name, comp.GraphProps.text_box.TerminalAssignmentDiagram.reference_name);
                             }
                             ctemp_line = Regex.Replace(ctemp_line, @"var\s*=\s*"".*?""", "");
                           }
@@ -749,7 +748,7 @@ namespace FTLib
       FTCircuit ref_circ,
       FTProject prj,
       Hashtable uid_map,
-      SharedResources._c197_ translations,
+      SharedResources.TranslationTable translations,
       ref bool updated,
       BackgroundWorker worker)
     {
@@ -765,7 +764,7 @@ namespace FTLib
             // A black text colour is tied to the master template background. When a
             // non-transparent master is present, an update is forced because that master may have
             // loaded after this template.
-            if (comp._f388b_ != null && FTCompare._f3f6d_(comp.GraphProps.text_box.color, Color.Black) && !FTCompare._f3f6d_(comp._f388b_.GraphProps.color, Color.Transparent))
+            if (comp._f388b_ != null && FTCompare.ColorEqual(comp.GraphProps.text_box.color, Color.Black) && !FTCompare.ColorEqual(comp._f388b_.GraphProps.color, Color.Transparent))
             { /* Black is dependent on the master-page-template background color */
               comp.GraphProps.text_box._f35ad_.update = true; /* enforce update if master-page-template was loaded after the page-template */
             }

@@ -18,14 +18,14 @@ namespace FTLib
         /// contents. Returns true only when a new or placeholder circuit was put in. Any exception
         /// yields false.
         /// </summary>
-        public static bool _f2fb1_(FTCircuit ref_circ, FTComponent comp, double _fea7_, FTCircuit._c15b_<FTComponent> new_comps, SharedResources._c197_ translations, FTProject prj)
+        public static bool _f2fb1_(FTCircuit ref_circ, FTComponent comp, double _fea7_, FTCircuit._c15b_<FTComponent> new_comps, SharedResources.TranslationTable translations, FTProject prj)
         {
             bool result = false;
             try
             {
-                Table2D tab = comp.GraphProps.text_box._f35ad_._f2db7_;
-                double w = Math.Abs(comp.GraphProps._f247_);
-                double h = Math.Abs(comp.GraphProps._f248_);
+                Table2D tab = comp.GraphProps.text_box._f35ad_.table;
+                double w = Math.Abs(comp.GraphProps.scale_x);
+                double h = Math.Abs(comp.GraphProps.scale_y);
                 ToCircExportParams tps = new ToCircExportParams();
                 if (comp.GraphProps.text_box._f35ad_._f11f3_ > 0)
                 {
@@ -85,7 +85,7 @@ namespace FTLib
                 if (cd != null)
                 {
                     // replace old contents with new
-                    _f2f9b_(ref_circ, new_comps, comp, w, h, cd, keep_cr: true);
+                    _f2f9b_(ref_circ, new_comps, comp, w, h, cd, true);
                     // split text
                     foreach (FTComponent cc in new_comps)
                     {
@@ -149,12 +149,12 @@ namespace FTLib
         /// Otherwise it returns the same comps collection, partly extended if errors were
         /// swallowed.
         /// </summary>
-        private static FTCircuit._c15b_<FTComponent> _f2fb4_(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Dictionary<string, List<XMLInOut.DkiDbStruct>> dbStructs, System.Collections.Hashtable circuitIds, SharedResources._c197_ translations, BackgroundWorker worker, IFlexListAdapterFactory flexListAdapterFactory)
+        private static FTCircuit._c15b_<FTComponent> _f2fb4_(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Dictionary<string, List<XMLInOut.DkiDbStruct>> dbStructs, System.Collections.Hashtable circuitIds, SharedResources.TranslationTable translations, BackgroundWorker worker, IFlexListAdapterFactory flexListAdapterFactory)
         {
             try
             {
                 FTCircuit._c15b_<FTComponent> tbds = new FTCircuit._c15b_<FTComponent>();
-                bool has_flex_prof = SharedResources._f32af_(SharedResources.MachineProfileEntries.FlexList);
+                bool has_flex_prof = SharedResources.IsFeatureEnabled(SharedResources.Features.FlexList);
                 if (has_flex_prof)
                 {
                     foreach (FTComponent comp in comps)
@@ -170,15 +170,15 @@ namespace FTLib
                                 // When IDs are present they are the source of truth, and the name
                                 // list is rebuilt from them, so renamed circuits pick up their
                                 // current names.
-                                if (comp.GraphProps.text_box._f35ae_._f2dba_._f2dc3_ != null)
+                                if (comp.GraphProps.text_box._f35ae_.flexList.circuit_ids != null)
                                 {
-                                    if (comp.GraphProps.text_box._f35ae_._f2dba_._f2dc4_ == null)
+                                    if (comp.GraphProps.text_box._f35ae_.flexList.titles == null)
                                     {
-                                        comp.GraphProps.text_box._f35ae_._f2dba_._f2dc4_ = new List<string>();
+                                        comp.GraphProps.text_box._f35ae_.flexList.titles = new List<string>();
                                     }
                                     else
                                     {
-                                        comp.GraphProps.text_box._f35ae_._f2dba_._f2dc4_.Clear();
+                                        comp.GraphProps.text_box._f35ae_.flexList.titles.Clear();
                                     }
                                     if (prj != null && prj._f4252_ != null)
                                     {
@@ -186,9 +186,9 @@ namespace FTLib
                                         {
                                             try
                                             {
-                                                if (comp.GraphProps.text_box._f35ae_._f2dba_._f2dc3_.Contains(cs.ID))
+                                                if (comp.GraphProps.text_box._f35ae_.flexList.circuit_ids.Contains(cs.ID))
                                                 {
-                                                    comp.GraphProps.text_box._f35ae_._f2dba_._f2dc4_.Add(prj._f4252_._f4234_((cs)));
+                                                    comp.GraphProps.text_box._f35ae_.flexList.titles.Add(prj._f4252_._f4234_((cs)));
                                                 }
                                             }
                                             catch
@@ -201,9 +201,9 @@ namespace FTLib
                                     // reports it.
                                     try //Trying to add the current root circuitwhen a module contains recursive references
                                     {
-                                        if (!(prj != null && prj._f2dc7_(ref_circ)) && (comp.GraphProps.text_box._f35ae_._f2dba_._f2dc3_.Contains(ref_circ.ID)))
+                                        if (!(prj != null && prj._f2dc7_(ref_circ)) && (comp.GraphProps.text_box._f35ae_.flexList.circuit_ids.Contains(ref_circ.ID)))
                                         {
-                                            comp.GraphProps.text_box._f35ae_._f2dba_._f2dc4_.Add(ref_circ._f2e24_);
+                                            comp.GraphProps.text_box._f35ae_.flexList.titles.Add(ref_circ._f2e24_);
                                         }
                                     }
                                     catch
@@ -215,22 +215,22 @@ namespace FTLib
                                     // Old-format lists only stored names. IDs are recovered by
                                     // matching either of the two name forms the project can give
                                     // for a circuit.
-                                    if (comp.GraphProps.text_box._f35ae_._f2dba_._f2dc4_ != null)
+                                    if (comp.GraphProps.text_box._f35ae_.flexList.titles != null)
                                     {
-                                        comp.GraphProps.text_box._f35ae_._f2dba_._f2dc3_ = new List<long>();
+                                        comp.GraphProps.text_box._f35ae_.flexList.circuit_ids = new List<long>();
                                         if (prj != null && prj._f4252_ != null)
                                         {
                                             foreach (FTCircuit cs in prj._f4252_)
                                             {
                                                 try
                                                 {
-                                                    if (comp.GraphProps.text_box._f35ae_._f2dba_._f2dc4_.Contains(prj._f4252_._f4234_((cs))))
+                                                    if (comp.GraphProps.text_box._f35ae_.flexList.titles.Contains(prj._f4252_._f4234_((cs))))
                                                     {
-                                                        comp.GraphProps.text_box._f35ae_._f2dba_._f2dc3_.Add(cs.ID);
+                                                        comp.GraphProps.text_box._f35ae_.flexList.circuit_ids.Add(cs.ID);
                                                     }
-                                                    else if (comp.GraphProps.text_box._f35ae_._f2dba_._f2dc4_.Contains(prj._f4252_._f4235_(cs)))
+                                                    else if (comp.GraphProps.text_box._f35ae_.flexList.titles.Contains(prj._f4252_._f4235_(cs)))
                                                     {
-                                                        comp.GraphProps.text_box._f35ae_._f2dba_._f2dc3_.Add(cs.ID);
+                                                        comp.GraphProps.text_box._f35ae_.flexList.circuit_ids.Add(cs.ID);
                                                     }
                                                 }
                                                 catch
@@ -240,9 +240,9 @@ namespace FTLib
                                         }
                                         try //Trying to add the current root circuitwhen a module contains recursive references
                                         {
-                                            if (!(prj != null && prj._f2dc7_(ref_circ)) && (comp.GraphProps.text_box._f35ae_._f2dba_._f2dc4_.Contains(ref_circ._f2e24_) || comp.GraphProps.text_box._f35ae_._f2dba_._f2dc4_.Contains(ref_circ.description)))
+                                            if (!(prj != null && prj._f2dc7_(ref_circ)) && (comp.GraphProps.text_box._f35ae_.flexList.titles.Contains(ref_circ._f2e24_) || comp.GraphProps.text_box._f35ae_.flexList.titles.Contains(ref_circ.description)))
                                             {
-                                                comp.GraphProps.text_box._f35ae_._f2dba_._f2dc3_.Add(ref_circ.ID);
+                                                comp.GraphProps.text_box._f35ae_.flexList.circuit_ids.Add(ref_circ.ID);
                                             }
                                         }
                                         catch
@@ -285,13 +285,13 @@ namespace FTLib
             {
                 FTCircuit cd = null;
 
-                flr = comp.GraphProps.text_box._f35ae_._f2dbc_(ref_circ, prj, _f159c_, (flexListAdapterFactory)); //new flexlist table (the "flexlist circuit") 
+                flr = comp.GraphProps.text_box._f35ae_.Evaluate(ref_circ, prj, _f159c_, (flexListAdapterFactory)); //new flexlist table (the "flexlist circuit") 
                 if (flr != null)
                 {
-                    double w = Math.Abs(comp.GraphProps._f247_);
-                    double h = Math.Abs(comp.GraphProps._f248_);
+                    double w = Math.Abs(comp.GraphProps.scale_x);
+                    double h = Math.Abs(comp.GraphProps.scale_y);
                     ToCircExportParams tps = new ToCircExportParams();
-                    int offSetRows = comp.GraphProps.text_box._f35ae_._f2dbb_._f5dbb_._f622c_;
+                    int offSetRows = comp.GraphProps.text_box._f35ae_.definition._f5dbb_._f622c_;
                     if (offSetRows > 0)
                     {
                         try
@@ -346,7 +346,7 @@ namespace FTLib
                     if (cd != null)
                     {
                         // replace old contents with new
-                        _f2f9b_(ref_circ, new_comps, comp, w, h, cd, keep_cr: true);
+                        _f2f9b_(ref_circ, new_comps, comp, w, h, cd, true);
                         return true;
                     }
                 }
@@ -407,11 +407,11 @@ namespace FTLib
                     // lies between boundaries z-1 and z. A point exactly on an inner boundary
                     // matches the left zone first. With fewer than two boundaries, or an x outside
                     // all of them, the empty string is returned.
-                    for (int z = 1; z < divider._f33b0_.Length; z++)
+                    for (int z = 1; z < divider.ColumnPositions.Length; z++)
                     {
-                        if (cp_x >= divider._f33b0_[z - 1] && cp_x <= divider._f33b0_[z])
+                        if (cp_x >= divider.ColumnPositions[z - 1] && cp_x <= divider.ColumnPositions[z])
                         {
-                            return divider._f33b1_[z - 1];
+                            return divider.ColumnLabels[z - 1];
                         }
                     }
                 }

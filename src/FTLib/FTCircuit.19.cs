@@ -17,11 +17,11 @@ namespace FTLib
         /// appends the rendered drawings to comps. Returns comps, or null when cancelled.
         /// </summary>
         private static FTCircuit._c15b_<FTComponent> _f2fb9_(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ,
-           FTProject prj, System.Collections.Hashtable objects_by_id, SharedResources._c197_ translations, System.ComponentModel.BackgroundWorker worker)
+           FTProject prj, System.Collections.Hashtable objects_by_id, SharedResources.TranslationTable translations, System.ComponentModel.BackgroundWorker worker)
         {
             try
             {
-                System.Drawing.Color warn_color = SharedResources._febb_.Color;
+                System.Drawing.Color warn_color = SharedResources.RedBrush.Color;
                 int warn_argb = warn_color.ToArgb();
                 FTCircuit._c15b_<FTComponent> comp_list_add = new FTCircuit._c15b_<FTComponent>();
 
@@ -37,7 +37,7 @@ namespace FTLib
                             // the normal result, which is the list itself.
                             if (worker != null && worker.CancellationPending)
                                 return null;
-                            FTCircuit._c167_ cableMap = comp.GraphProps.text_box.CableMap;
+                            FTCircuit.CircuitAttribs cableMap = comp.GraphProps.text_box.CableMap;
 
                             int _num_fields = 0;
                             string ctype = "";
@@ -48,19 +48,19 @@ namespace FTLib
                             FTComponent mpComponent = null;
                             // Only a positive id refers to a cable component; otherwise the table
                             // is built from an empty list with blank header values.
-                            if (comp.GraphProps.text_box.CableMap._f2dc0_ > 0)
+                            if (comp.GraphProps.text_box.CableMap.source_id > 0)
                             {
-                                object obj = objects_by_id[comp.GraphProps.text_box.CableMap._f2dc0_];
+                                object obj = objects_by_id[comp.GraphProps.text_box.CableMap.source_id];
                                 if (obj != null && obj is FTComponent) // A component with Cable
                                 {
                                     mpComponent = (FTComponent)obj;
 
-                                    cableMap._f2dbf_ = mpComponent.designation;
+                                    cableMap.source_name = mpComponent.designation;
                                     _num_fields = mpComponent._e160_._f2450_;
-                                    ctype = mpComponent._f395c_(FTConst._f3ed8_);
+                                    ctype = mpComponent._f395c_(FTConst.DKICableType);
                                     comp_desc = mpComponent.DKI._f3912_(translations);
-                                    _cable_len = mpComponent._f395c_(FTConst._f3eda_);
-                                    _c_size = mpComponent._f395c_(FTConst._f3ed9_);
+                                    _cable_len = mpComponent._f395c_(FTConst.DKICableLength);
+                                    _c_size = mpComponent._f395c_(FTConst.DKICableCrossSection);
                                     foreach (FTComponent._c1bc_._c1bd_ cpCab in mpComponent._e160_.cables)
                                     {
                                         long cid = cpCab._fd30_;
@@ -325,16 +325,16 @@ namespace FTLib
                             }
 
                             {
-                                double _scale_x = Math.Abs(comp.GraphProps._f247_);
-                                double _scale_y = Math.Abs(comp.GraphProps._f248_);
-                                string template_path = System.IO.Path.Combine(SharedResources._f3351_, "cable-map.xml");
+                                double _scale_x = Math.Abs(comp.GraphProps.scale_x);
+                                double _scale_y = Math.Abs(comp.GraphProps.scale_y);
+                                string template_path = System.IO.Path.Combine(SharedResources.TemplatePath, "cable-map.xml");
 
                                 FTCircuit ret_circ = null;
                                 string file_path = ref_circ._f2e4f_(prj);
                                 int templ_display_num = -1;
                                 int _next_temp_in_file = 0;
                                 int templ_line_start = -1;
-                                string[] file = SharedResources._f3365_(template_path);
+                                string[] file = SharedResources.ReadTemplateLines(template_path);
 
                                 using (System.IO.MemoryStream outMS = new System.IO.MemoryStream())
                                 using (System.IO.StreamWriter outfile = new System.IO.StreamWriter(outMS))
@@ -368,7 +368,7 @@ namespace FTLib
                                             Match mt = Regex.Match(line, @"(~\w*)");
                                             if (mt.Success && mt.Groups.Count > 1)
                                             {
-                                                line = line.Replace(mt.Groups[1].ToString(), SharedResources._f3379_(mt.Groups[1].ToString(), file_path, false));
+                                                line = line.Replace(mt.Groups[1].ToString(), SharedResources.TransDoc(mt.Groups[1].ToString(), file_path, false));
                                             }
                                         }
 
@@ -382,10 +382,10 @@ namespace FTLib
                                             System.Text.StringBuilder sb = new System.Text.StringBuilder();
                                             sb.Append("font=\"" + cableMap.font_name + "\" ");
                                             sb.Append("height=\"8\" ");
-                                            sb.Append("style=\"" + XMLInOut._f47a3_(cableMap._f242_) + "\" ");
-                                            sb.Append("color=\"" + string.Format("#{0:X8}", cableMap._f243_.ToArgb()) + "\" ");
+                                            sb.Append("style=\"" + XMLInOut._f47a3_(cableMap.font_style) + "\" ");
+                                            sb.Append("color=\"" + string.Format("#{0:X8}", cableMap.fore_color.ToArgb()) + "\" ");
                                             sb.Append("fill-color=\"" + string.Format("#{0:X8}", cableMap.header_bg_color.ToArgb()) + "\" ");
-                                            sb.Append("grid-color=\"" + string.Format("#{0:X8}", cableMap._f25ad_.ToArgb()) + "\" ");
+                                            sb.Append("grid-color=\"" + string.Format("#{0:X8}", cableMap.frame_color.ToArgb()) + "\" ");
                                             sb.Append("auto-wrap=\"true\" ");
 
                                             outfile.WriteLine("<style name=\"head\" " + sb.ToString() + "/>");
@@ -393,9 +393,9 @@ namespace FTLib
                                             sb = new System.Text.StringBuilder();
                                             sb.Append("font=\"" + cableMap.font_name + "\" ");
                                             sb.Append("height=\"8\" ");
-                                            sb.Append("style=\"" + XMLInOut._f47a3_(cableMap._f242_) + "\" ");
-                                            sb.Append("color=\"" + string.Format("#{0:X8}", cableMap._f243_.ToArgb()) + "\" ");
-                                            sb.Append("grid-color=\"" + string.Format("#{0:X8}", cableMap._f25ad_.ToArgb()) + "\" ");
+                                            sb.Append("style=\"" + XMLInOut._f47a3_(cableMap.font_style) + "\" ");
+                                            sb.Append("color=\"" + string.Format("#{0:X8}", cableMap.fore_color.ToArgb()) + "\" ");
+                                            sb.Append("grid-color=\"" + string.Format("#{0:X8}", cableMap.frame_color.ToArgb()) + "\" ");
                                             sb.Append("auto-wrap=\"true\" ");
                                             outfile.WriteLine("<style name=\"default\" " + sb.ToString() + "/>");
                                             outfile.WriteLine("</section>");
@@ -406,19 +406,19 @@ namespace FTLib
 
                                         if (line.Contains("<table "))
                                         {
-                                            System.Drawing.SizeF font_size = new System.Drawing.SizeF((float)cableMap._f241_, (float)cableMap._f241_);
+                                            System.Drawing.SizeF font_size = new System.Drawing.SizeF((float)cableMap.font_size, (float)cableMap.font_size);
 
-                                            double f_font_width = cableMap._f25ac_ * font_size.Width;
-                                            double f_font_height = cableMap._f25ab_ * font_size.Height;
+                                            double f_font_width = cableMap.leading_below * font_size.Width;
+                                            double f_font_height = cableMap.leading_above * font_size.Height;
                                             // Expansion scale is relative to a font height of 8,
                                             // the height the styles declare; a font size of 12
                                             // gives a factor of 1.5.
-                                            double _ex_scale = cableMap._f241_ / 8.0;
+                                            double _ex_scale = cableMap.font_size / 8.0;
 
                                             // The format provider from SharedResources keeps
                                             // decimal separators consistent regardless of the
                                             // current culture.
-                                            line = line.Replace("<table ", "<table " + string.Format(SharedResources._f138_,
+                                            line = line.Replace("<table ", "<table " + string.Format(SharedResources.NumberFormat,
                                                  "exp-scale-x=\"{0}\" exp-scale-y=\"{1}\" line-space=\"{2}\" cell-space=\"{3}\" ",
                                                       _scale_x * _ex_scale, _scale_y * _ex_scale, f_font_height, f_font_width));
                                             outfile.WriteLine(line);
@@ -539,7 +539,7 @@ namespace FTLib
                                             {
                                                 if (line.Contains("content=\"cable-ident\""))
                                                 {
-                                                    line = line.Replace(match_sub, cableMap._f2dbf_);
+                                                    line = line.Replace(match_sub, cableMap.source_name);
                                                 }
                                                 if (line.Contains("content=\"cable-type\""))
                                                 {

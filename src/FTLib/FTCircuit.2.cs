@@ -197,7 +197,7 @@ namespace FTLib
                 bool canSearch = !string.IsNullOrEmpty(part_nr) && SharedResources.DKIAccessoryDB != null;
                 if (canSearch)
                 {
-                    XMLInOut.DkiDbStruct[] DKIAccessoryDB = SharedResources.DKIAccessoryDB;
+                    XMLInOut.DkiDbStruct[] DKIAccessoryDB = SharedResources.DKIAccessoryDB.ToArray();
                     for (int i = 0; i < DKIAccessoryDB.Length; i++)
                     {
                         XMLInOut.DkiDbStruct dkiDbStruct = DKIAccessoryDB[i];
@@ -211,7 +211,7 @@ namespace FTLib
                                 if (isReference)
                                 {
                                     string refPartNo = dkiDbStruct.accessory_part_nos.Substring(1);
-                                    XMLInOut.DkiDbStruct[] DKIAccessoryDB2 = SharedResources.DKIAccessoryDB;
+                                    XMLInOut.DkiDbStruct[] DKIAccessoryDB2 = SharedResources.DKIAccessoryDB.ToArray();
                                     for (int j = 0; j < DKIAccessoryDB2.Length; j++)
                                     {
                                         XMLInOut.DkiDbStruct dkiDbStruct2 = DKIAccessoryDB2[j];
@@ -331,19 +331,19 @@ namespace FTLib
 					    l.Add(comp);
 				    else
 					    if ((types & _f3403_._f11f8_)==_f3403_._f11f8_ 
-						    && (comp._f34c1_==FTObject.ObjectType.TerminalStrip))
+						    && (comp.ObjType==FTObject.ObjectType.TerminalStrip))
 					    l.Add(comp);
 				    else
 					    if ((types & _f3403_.Terminals)==_f3403_.Terminals 
-						    && (comp._f34c1_ == FTObject.ObjectType._e15a_))
+						    && (comp.ObjType == FTObject.ObjectType._e15a_))
 					    l.Add(comp);
 				    else
 					    if ((types & _f3403_.CableBundles)==_f3403_.CableBundles 
-						    && (comp._f34c1_==FTObject.ObjectType._e160_))
+						    && (comp.ObjType==FTObject.ObjectType._e160_))
 					    l.Add(comp);
 				    else
 					    if ((types & _f3403_.CableSymbols)==_f3403_.CableSymbols 
-						    && (comp._f34c1_==FTObject.ObjectType.Cable))
+						    && (comp.ObjType==FTObject.ObjectType.Cable))
 					    l.Add(comp);
 				    else
 					    if ((types & _f3403_.CrossReferences)==_f3403_.CrossReferences 
@@ -384,7 +384,7 @@ namespace FTLib
 				// still count.
 				try
 				{
-					if (comp._f34c1_==FTObject.ObjectType._ec8_
+					if (comp.ObjType==FTObject.ObjectType._ec8_
 						&& comp.GraphProps.text_box!=null
 						&& comp.GraphProps.text_box.PartsListSettings!=null)
 					{
@@ -402,7 +402,7 @@ namespace FTLib
 						}
 					}
 					else
-						if (comp._f34c1_ == FTObject.ObjectType.Table
+						if (comp.ObjType == FTObject.ObjectType.Table
 							&& comp.GraphProps.text_box != null
 							&& comp.GraphProps.text_box.ConnectionList != null)
 					{
@@ -418,7 +418,7 @@ namespace FTLib
 						}
 					}
 					else
-						if (comp._f34c1_ == FTObject.ObjectType.Table
+						if (comp.ObjType == FTObject.ObjectType.Table
 							&& comp.GraphProps.text_box != null
 							&& comp.GraphProps.text_box.CableList != null)
 					{
@@ -434,7 +434,7 @@ namespace FTLib
 						}
 					}
 					else
-						if (comp._f34c1_ == FTObject.ObjectType.Table
+						if (comp.ObjType == FTObject.ObjectType.Table
 							&& comp.GraphProps.text_box != null
 							&& comp.GraphProps.text_box.CableMap != null)
 					{
@@ -450,7 +450,7 @@ namespace FTLib
 						}
 					}
 					else
-						if (comp._f34c1_ == FTObject.ObjectType.Table
+						if (comp.ObjType == FTObject.ObjectType.Table
 							&& comp.GraphProps.text_box != null
 							&& comp.GraphProps.text_box.TerminalAssignmentDiagram != null)
 					{
@@ -466,14 +466,14 @@ namespace FTLib
 						}
 					}
 					else
-						if (comp._f34c1_ == FTObject.ObjectType.Table
+						if (comp.ObjType == FTObject.ObjectType.Table
 							&& comp.GraphProps.text_box != null
 							&& comp.GraphProps.text_box._f35ae_ != null)
 					{
 						int stamp_pages = 0;
 						try
 						{
-                            _c165_ s = comp.GraphProps.text_box._f35ae_;
+                            FlexList s = comp.GraphProps.text_box._f35ae_;
 							
 							// This kind stores its page count directly, and it is used without the
 							// zero-based adjustment the other kinds get.
@@ -491,7 +491,7 @@ namespace FTLib
 					}
 				
 					else
-						if (comp._f34c1_ == FTObject.ObjectType.Table
+						if (comp.ObjType == FTObject.ObjectType.Table
 							&& comp.GraphProps.text_box != null
 							&& comp.GraphProps.text_box._f35ad_ != null)
 			        {
@@ -504,7 +504,7 @@ namespace FTLib
 
 							try
 							{
-								ValdeVan.FluidTools.Table.Base.Table2D table2d = comp.GraphProps.text_box._f35ad_._f2db7_;
+								ValdeVan.FluidTools.Table.Base.Table2D table2d = comp.GraphProps.text_box._f35ad_.table;
 					
 								// When the table can compute its export start rows, their count
 								// replaces the plain division, since each start row begins a page;
@@ -640,9 +640,9 @@ namespace FTLib
                     var dict = default(Dictionary<string, List<FTComponent>>);
                     foreach (FTComponent comp in this.Components)
                     {
-                        if (comp._f34c1_ == FTObject.ObjectType._e159_ && comp._f34ef_)
+                        if (comp.ObjType == FTObject.ObjectType._e159_ && comp._f34ef_)
                         {
-                            string text = comp._f344c_(FTConst._f3eee_);
+                            string text = comp._f344c_(FTConst.PotentialTarget);
                             if ( !string.IsNullOrEmpty(text) )
                             {
                                 if ( dict == null )
@@ -721,9 +721,9 @@ namespace FTLib
 
             try
             {
-                if (term._e15a_._f1050_ != refTermId)
+                if (term.connlink._f1050_ != refTermId)
                 {
-                    term._e15a_._f1050_ = refTermId;
+                    term.connlink._f1050_ = refTermId;
 
                     FTCircuit ref_circ = this;
                     FTComponent ref_comp = this._f2f2d_(term.ID);
@@ -779,14 +779,14 @@ namespace FTLib
 
                     if (link_comp != null && link_circ != null)
                     {
-                        int pos = link_comp.TerminalStrip._f3902_(term._e15a_);
+                        int pos = link_comp.TerminalStrip._f3902_(term.connlink);
 
                         // A negative pos means the strip has no slot for this terminal, so
                         // position and designation stay unchanged and only the changed flag is
                         // set.
                         if (pos >= 0)
                         {
-                            term._e15a_.position = (pos + 1);
+                            term.connlink.position = (pos + 1);
 
                             if (!autoNumber)
                             {
@@ -794,9 +794,9 @@ namespace FTLib
                                 // the one-based position so the terminal never gets an empty
                                 // designation.
                                 if ( string.IsNullOrEmpty(link_comp.TerminalStrip.terminals[pos]._f38ff_) )
-                                    link_comp.TerminalStrip.terminals[pos]._f38ff_ = term._e15a_.position.ToString();
+                                    link_comp.TerminalStrip.terminals[pos]._f38ff_ = term.connlink.position.ToString();
 
-                                term._e15a_.designation = link_comp.TerminalStrip.terminals[pos]._f38ff_;
+                                term.connlink.designation = link_comp.TerminalStrip.terminals[pos]._f38ff_;
                             }
 
                             link_comp.TerminalStrip.terminals[pos]._f3900_ = false;
@@ -834,14 +834,14 @@ namespace FTLib
                 {
                     // The attribute is written in every case so the stored value stays current
                     // even when its label is hidden or not created.
-                    FTComponent.ComponentAttribute at_num = term.SetAttribute(FTConst._f3ee4_, term._e15a_._f3405_, "");
+                    FTComponent.ComponentAttribute at_num = term.SetAttribute(FTConst.TerminalDesignation, term.connlink._f3405_, "");
 
 			        // showNumber, showInfo and showLevel: 1 shows or creates the label, 0 hides an
 			        // existing one, a negative value leaves the label unchanged.
 			        if (showNumber >= 0)
 				        if (showNumber == 1)
 				        {
-					        FTComponent symKlemmenText = term._f344d_(FTConst._f3ee4_); // Text hinter Klemmensymbol 
+					        FTComponent symKlemmenText = term._f344d_(FTConst.TerminalDesignation); // Text hinter Klemmensymbol 
 					        if (symKlemmenText == null)
 					        {
 						        symKlemmenText = new FTComponent(FTObject.ObjectType.Text, term._f3891_, false);
@@ -869,7 +869,7 @@ namespace FTLib
 
 						        symKlemmenText.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox
                                     (
-							                    new string[] { term.designation + FTConst._f3ee5_ },
+							                    new string[] { term.designation + FTConst.DotTerminalDesignation },
 							                    FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18c_,
 							                    0,
 							                    System.Drawing.Color.Black,
@@ -883,22 +883,22 @@ namespace FTLib
 					        // The label is bound to the attribute by ID, so later attribute
 					        // changes reach the text; the binding is refreshed for an existing
 					        // label too.
-					        symKlemmenText.GraphProps.text_box._f31a1_ = new long[] { at_num.ID };
-					        symKlemmenText.GraphProps.text_box._f2f81_ = new string[] { term._e15a_.designation };
+					        symKlemmenText.GraphProps.text_box.attributeIds = new long[] { at_num.ID };
+					        symKlemmenText.GraphProps.text_box.lines = new string[] { term.connlink.designation };
 
 					        // Avoids a second copy of a label that is already on the sheet when
 					        // only visibility changed.
 					        if (!Components.Contains(symKlemmenText))
 						        Components.Add(symKlemmenText);
 
-				        term._f3421_(FTConst._f3ee4_, symKlemmenText);
+				        term._f3421_(FTConst.TerminalDesignation, symKlemmenText);
 				        symKlemmenText.GraphProps._f356d_();
 
 
 				        }
 				        else
 				        {
-					        FTComponent symKlemmenText = term._f344d_(FTConst._f3ee4_); // Text hinter Klemmensymbol 
+					        FTComponent symKlemmenText = term._f344d_(FTConst.TerminalDesignation); // Text hinter Klemmensymbol 
 					        if (symKlemmenText != null)
 						        symKlemmenText.GraphProps.visible = false;
 				        }
@@ -909,12 +909,12 @@ namespace FTLib
 
                 try
                 {
-			        FTComponent.ComponentAttribute at_sec = term.SetAttribute(FTConst._f3ee6_, term._e15a_._f38fb_, "");
+			        FTComponent.ComponentAttribute at_sec = term.SetAttribute(FTConst.TerminalStripDesignation, term.connlink._f38fb_, "");
 
 			        if (showInfo >= 0)
 				        if (showInfo == 1)
 				        {
-					        FTComponent symInfoText = term._f344d_(FTConst._f3ee6_);
+					        FTComponent symInfoText = term._f344d_(FTConst.TerminalStripDesignation);
 					        if (symInfoText == null)
 					        {
 						        // The contact name label is not created when a display setting
@@ -923,7 +923,7 @@ namespace FTLib
 						        bool show_contact_name = true;
 						        foreach (_c15d_ pre in FindCircuitAutoAttributeDisplay(prj))
 						        {
-							        if (pre._f2e_ == FTConst._f3edd_ && !pre._f2d29_) //contact name (and NOT calculated)
+							        if (pre._f2e_ == FTConst.ObjectID && !pre._f2d29_) //contact name (and NOT calculated)
 							        {
 								        if (pre.show && pre.pos != 0)
 									        show_contact_name = false;
@@ -957,7 +957,7 @@ namespace FTLib
 
 							        symInfoText.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox
                                         (
-								                        new string[] { term.designation + FTConst._f3ee7_ },
+								                        new string[] { term.designation + FTConst.DotTerminalStripDesignation },
 								                        FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18d_, 
 								                        0,
 								                        System.Drawing.Color.Black,
@@ -974,20 +974,20 @@ namespace FTLib
 					        // nothing is bound or added then.
 					        if (symInfoText != null)
 					        {
-						        symInfoText.GraphProps.text_box._f31a1_ = new long[] { at_sec.ID };
-						        symInfoText.GraphProps.text_box._f2f81_ = new string[] { term._e15a_._f38fb_ };
+						        symInfoText.GraphProps.text_box.attributeIds = new long[] { at_sec.ID };
+						        symInfoText.GraphProps.text_box.lines = new string[] { term.connlink._f38fb_ };
 
 						        if (!Components.Contains(symInfoText))
 							        Components.Add(symInfoText);
 
-						        term._f3421_(FTConst._f3ee6_, symInfoText);
+						        term._f3421_(FTConst.TerminalStripDesignation, symInfoText);
 						        symInfoText.GraphProps._f356d_();
 					        }
 
                         }
 				        else
 				        {
-					        FTComponent symInfoText = term._f344d_(FTConst._f3ee6_);
+					        FTComponent symInfoText = term._f344d_(FTConst.TerminalStripDesignation);
 					        if (symInfoText != null)
 						        symInfoText.GraphProps.visible = false;
 				        }
@@ -998,12 +998,12 @@ namespace FTLib
 
                 try
                 {
-			         FTComponent.ComponentAttribute at_lev = term.SetAttribute(FTConst._f3ee8_, term._e15a_.level.ToString(), "");
+			         FTComponent.ComponentAttribute at_lev = term.SetAttribute(FTConst.TerminalLevel, term.connlink.level.ToString(), "");
 
 			        if (showLevel >= 0)
 				        if (showLevel == 1)
 				        {
-					        FTComponent symKlemmenPotentialText = term._f344d_(FTConst._f3ee8_);
+					        FTComponent symKlemmenPotentialText = term._f344d_(FTConst.TerminalLevel);
 					        if (symKlemmenPotentialText == null)
 					        {
 						        symKlemmenPotentialText = new FTComponent(FTObject.ObjectType.Text, term._f3891_, false);
@@ -1031,7 +1031,7 @@ namespace FTLib
 
 						        symKlemmenPotentialText.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox
                                     (
-							                    new string[] { term.designation + FTConst._f3ee9_ },
+							                    new string[] { term.designation + FTConst.DotTerminalLevel },
 							                    FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18d_, 
 							                    0,
 							                    System.Drawing.Color.Black,
@@ -1043,19 +1043,19 @@ namespace FTLib
 					        else
 						        symKlemmenPotentialText.GraphProps.visible = true;
 
-					        symKlemmenPotentialText.GraphProps.text_box._f31a1_ = new long[] { at_lev.ID };
-					        symKlemmenPotentialText.GraphProps.text_box._f2f81_ = new string[] { term._e15a_.level.ToString() };
+					        symKlemmenPotentialText.GraphProps.text_box.attributeIds = new long[] { at_lev.ID };
+					        symKlemmenPotentialText.GraphProps.text_box.lines = new string[] { term.connlink.level.ToString() };
 
 					        if (!Components.Contains(symKlemmenPotentialText))
 						        Components.Add(symKlemmenPotentialText);
 				        	
-					        term._f3421_(FTConst._f3ee8_, symKlemmenPotentialText);
+					        term._f3421_(FTConst.TerminalLevel, symKlemmenPotentialText);
 					        symKlemmenPotentialText.GraphProps._f356d_();
 
 				        }
 				        else
 				        {
-					        FTComponent symKlemmenPotentialText = term._f344d_(FTConst._f3ee8_);
+					        FTComponent symKlemmenPotentialText = term._f344d_(FTConst.TerminalLevel);
 					        if (symKlemmenPotentialText != null)
 						        symKlemmenPotentialText.GraphProps.visible = false;
 				        }

@@ -15,14 +15,14 @@ namespace FTLib {
         /// rendered components to comps. Returns null only when the worker asks to cancel; any
         /// other failure is swallowed and comps is returned as it stands.
         /// </summary>
-        private static _c15b_<FTComponent> _f2fc2_(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Hashtable objects, SharedResources._c197_ translations, BackgroundWorker worker) {
+        private static _c15b_<FTComponent> _f2fc2_(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Hashtable objects, SharedResources.TranslationTable translations, BackgroundWorker worker) {
             const string NO_IDENT = "-";
             const int LAST_SORT_INDEX = 99999999;
 
             try {
                 // Fill colour for the wire-count cells of a cable whose counted wires exceed its
                 // core count.
-                int argb = SharedResources._febb_.Color.ToArgb();
+                int argb = SharedResources.RedBrush.Color.ToArgb();
                 Dictionary<long, FTCircuit> circuits = new Dictionary<long, FTCircuit> ();
                 Dictionary<long, FTCircuit> maps = new Dictionary<long, FTCircuit>();
                 // Other pages of the project are only scanned when ref_circ itself belongs to the
@@ -34,17 +34,17 @@ namespace FTLib {
                         // scanning it twice would add its cable IDs to circuits a second time.
                         if (circ != ref_circ) {
                             foreach (FTComponent comp in circ.Components) {
-                                if (comp._f34c1_ == FTObject.ObjectType._e160_ && comp._e160_ != null) {
+                                if (comp.ObjType == FTObject.ObjectType._e160_ && comp._e160_ != null) {
                                     // Dictionary.Add throws on a duplicate component ID, which the
                                     // outer catch turns into returning comps with nothing
                                     // generated.
                                     circuits.Add(comp.ID, circ);
-                                } else if (comp._f34c1_ == FTObject.ObjectType.Table && comp.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.CableMap && comp.GraphProps.text_box.CableMap != null) {
+                                } else if (comp.ObjType == FTObject.ObjectType.Table && comp.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.CableMap && comp.GraphProps.text_box.CableMap != null) {
                                     // The first cable-map table found for a cable ID wins, so a
                                     // map on another page takes precedence over one on ref_circ.
                                     // IDs of zero or below are not recorded.
-                                    if (comp.GraphProps.text_box.CableMap._f2dc0_ > 0 && !maps.ContainsKey(comp.GraphProps.text_box.CableMap._f2dc0_)) {
-                                        maps.Add(comp.GraphProps.text_box.CableMap._f2dc0_, circ);
+                                    if (comp.GraphProps.text_box.CableMap.source_id > 0 && !maps.ContainsKey(comp.GraphProps.text_box.CableMap.source_id)) {
+                                        maps.Add(comp.GraphProps.text_box.CableMap.source_id, circ);
                                     }
                                 }
                             }
@@ -55,11 +55,11 @@ namespace FTLib {
                 // ref_circ is scanned last and unconditionally, so the active page counts even
                 // when it is not part of the project.
                 foreach (FTComponent comp in ref_circ.Components) {
-                    if (comp._f34c1_ == FTObject.ObjectType._e160_ && comp._e160_ != null) {
+                    if (comp.ObjType == FTObject.ObjectType._e160_ && comp._e160_ != null) {
                         circuits.Add(comp.ID, ref_circ);
-                    } else if (comp._f34c1_ == FTObject.ObjectType.Table && comp.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.CableMap && comp.GraphProps.text_box.CableMap != null) {
-                        if (comp.GraphProps.text_box.CableMap._f2dc0_ > 0 && !maps.ContainsKey(comp.GraphProps.text_box.CableMap._f2dc0_)) {
-                            maps.Add(comp.GraphProps.text_box.CableMap._f2dc0_, ref_circ);
+                    } else if (comp.ObjType == FTObject.ObjectType.Table && comp.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.CableMap && comp.GraphProps.text_box.CableMap != null) {
+                        if (comp.GraphProps.text_box.CableMap.source_id > 0 && !maps.ContainsKey(comp.GraphProps.text_box.CableMap.source_id)) {
+                            maps.Add(comp.GraphProps.text_box.CableMap.source_id, ref_circ);
                         }
                     }
                 }
@@ -77,22 +77,22 @@ namespace FTLib {
                             if (worker != null && worker.CancellationPending)
                                 return null;
 
-                            // When _f2dc3_ (circuit IDs) is set, _f2dc4_ is rebuilt from it as
-                            // page names; otherwise, if only _f2dc4_ is set, the IDs are recovered
+                            // When circuit_ids (circuit IDs) is set, titles is rebuilt from it as
+                            // page names; otherwise, if only titles is set, the IDs are recovered
                             // from the names below. The two lists are kept in step either way.
-                            if (comp.GraphProps.text_box.CableList._f2df5_._f2dc3_ != null) {
-                                if (comp.GraphProps.text_box.CableList._f2df5_._f2dc4_ == null) {
-                                    comp.GraphProps.text_box.CableList._f2df5_._f2dc4_ = new List<string>();
+                            if (comp.GraphProps.text_box.CableList._f2df5_.circuit_ids != null) {
+                                if (comp.GraphProps.text_box.CableList._f2df5_.titles == null) {
+                                    comp.GraphProps.text_box.CableList._f2df5_.titles = new List<string>();
                                 } else {
-                                    comp.GraphProps.text_box.CableList._f2df5_._f2dc4_.Clear();
+                                    comp.GraphProps.text_box.CableList._f2df5_.titles.Clear();
                                 }
                                 if (prj != null && prj._f4252_ != null) {
                                     foreach (FTCircuit circ in prj._f4252_) {
                                         try {
                                             // Errors from a single page are ignored so one bad
                                             // page does not drop the others from the list.
-                                            if (comp.GraphProps.text_box.CableList._f2df5_._f2dc3_.Contains(circ.ID)) {
-                                                comp.GraphProps.text_box.CableList._f2df5_._f2dc4_.Add(prj._f4252_._f4234_(circ));
+                                            if (comp.GraphProps.text_box.CableList._f2df5_.circuit_ids.Contains(circ.ID)) {
+                                                comp.GraphProps.text_box.CableList._f2df5_.titles.Add(prj._f4252_._f4234_(circ));
                                             }
                                         } catch { }
                                     }
@@ -101,22 +101,22 @@ namespace FTLib {
                                     // ref_circ is added by its own name only when it is outside
                                     // the project, since otherwise the loop above already covered
                                     // it.
-                                    if ((prj == null || !prj._f2dc7_(ref_circ)) && comp.GraphProps.text_box.CableList._f2df5_._f2dc3_.Contains(ref_circ.ID)) {
-                                        comp.GraphProps.text_box.CableList._f2df5_._f2dc4_.Add(ref_circ._f2e24_);
+                                    if ((prj == null || !prj._f2dc7_(ref_circ)) && comp.GraphProps.text_box.CableList._f2df5_.circuit_ids.Contains(ref_circ.ID)) {
+                                        comp.GraphProps.text_box.CableList._f2df5_.titles.Add(ref_circ._f2e24_);
                                     }
                                 } catch { }
-                            } else if (comp.GraphProps.text_box.CableList._f2df5_._f2dc4_ != null) {
-                                comp.GraphProps.text_box.CableList._f2df5_._f2dc3_ = new List<long>();
+                            } else if (comp.GraphProps.text_box.CableList._f2df5_.titles != null) {
+                                comp.GraphProps.text_box.CableList._f2df5_.circuit_ids = new List<long>();
                                 if (prj != null && prj._f4252_ != null) {
                                     foreach (FTCircuit circ in prj._f4252_) {
                                         try {
                                             // A page matches on either of the two names produced
                                             // by _f4234_ and _f4235_, so lists stored under either
                                             // form resolve.
-                                            if (comp.GraphProps.text_box.CableList._f2df5_._f2dc4_.Contains(prj._f4252_._f4234_(circ))) {
-                                                comp.GraphProps.text_box.CableList._f2df5_._f2dc3_.Add(circ.ID);
-                                            } else if (comp.GraphProps.text_box.CableList._f2df5_._f2dc4_.Contains(prj._f4252_._f4235_(circ))) {
-                                                comp.GraphProps.text_box.CableList._f2df5_._f2dc3_.Add(circ.ID);
+                                            if (comp.GraphProps.text_box.CableList._f2df5_.titles.Contains(prj._f4252_._f4234_(circ))) {
+                                                comp.GraphProps.text_box.CableList._f2df5_.circuit_ids.Add(circ.ID);
+                                            } else if (comp.GraphProps.text_box.CableList._f2df5_.titles.Contains(prj._f4252_._f4235_(circ))) {
+                                                comp.GraphProps.text_box.CableList._f2df5_.circuit_ids.Add(circ.ID);
                                             }
                                         } catch { }
                                     }
@@ -124,12 +124,12 @@ namespace FTLib {
                                 try {
                                     // Outside the project, ref_circ matches on _f2e24_ or on its
                                     // description.
-                                    if ((prj == null || !prj._f2dc7_(ref_circ)) && (comp.GraphProps.text_box.CableList._f2df5_._f2dc4_.Contains(ref_circ._f2e24_) || comp.GraphProps.text_box.CableList._f2df5_._f2dc4_.Contains(ref_circ.description))) {
-                                        comp.GraphProps.text_box.CableList._f2df5_._f2dc3_.Add(ref_circ.ID);
+                                    if ((prj == null || !prj._f2dc7_(ref_circ)) && (comp.GraphProps.text_box.CableList._f2df5_.titles.Contains(ref_circ._f2e24_) || comp.GraphProps.text_box.CableList._f2df5_.titles.Contains(ref_circ.description))) {
+                                        comp.GraphProps.text_box.CableList._f2df5_.circuit_ids.Add(ref_circ.ID);
                                     }
                                 } catch { }
                             }
-                            _c16c_ fT_CableList = comp.GraphProps.text_box.CableList;
+                            CableList fT_CableList = comp.GraphProps.text_box.CableList;
                             {
                                 List<string> rows = new List<string>();
                                 // rows, row_attributes and warning_ident run in parallel by index;
@@ -145,10 +145,10 @@ namespace FTLib {
                                     FTCircuit circuit = (FTCircuit)objects[-comp_key];
 
                                     // Filter: only the active page, or only pages selected in the
-                                    // list's settings, depending on _f2dc2_.
-                                    if (fT_CableList._f2df5_._f2dc2_ == _c168_._f2dc1_.ActiveCircuit && circuit != ref_circ)
+                                    // list's settings, depending on selection.
+                                    if (fT_CableList._f2df5_.selection == FlexListAttribs.CircuitSelection.this_circuit && circuit != ref_circ)
                                         continue;
-                                    else if (fT_CableList._f2df5_._f2dc2_ == _c168_._f2dc1_._ec4_ && !fT_CableList._f2df5_._f2dc7_(circuit, prj))
+                                    else if (fT_CableList._f2df5_.selection == FlexListAttribs.CircuitSelection.user_select && !fT_CableList._f2df5_.ContainsCircuit(circuit, prj))
                                         continue;
 
                                     Dictionary<string, string> dictionary = new Dictionary<string, string>();
@@ -409,16 +409,16 @@ namespace FTLib {
                                     }
                                 }
 
-                                double sx = Math.Abs(comp.GraphProps._f247_);
-                                double sy = Math.Abs(comp.GraphProps._f248_);
-                                string path = Path.Combine(SharedResources._f3351_, "cable-list.xml");
+                                double sx = Math.Abs(comp.GraphProps.scale_x);
+                                double sy = Math.Abs(comp.GraphProps.scale_y);
+                                string path = Path.Combine(SharedResources.TemplatePath, "cable-list.xml");
                                 FTCircuit temp_circ = null;
                                 string page_ident = ref_circ._f2e4f_(prj);
 
                                 int ref_num2 = -1;
                                 int sort = 0;
                                 int ref_num1 = -1;
-                                string[] contents = SharedResources._f3365_(path);
+                                string[] contents = SharedResources.ReadTemplateLines(path);
                                 using (MemoryStream stream = new MemoryStream())
                                 using (StreamWriter writer = new StreamWriter(stream)) {
                                     bool in_styles = false;
@@ -447,7 +447,7 @@ namespace FTLib {
                                         if (line_text.Contains("~") && !line_text.Contains("content=\"~")) {
                                             Match match = Regex.Match(line_text, @"(~\w*)");
                                             if (match.Success && match.Groups.Count > 1) {
-                                                line_text = line_text.Replace(match.Groups[1].ToString(), SharedResources._f3379_(match.Groups[1].ToString(), page_ident, false));
+                                                line_text = line_text.Replace(match.Groups[1].ToString(), SharedResources.TransDoc(match.Groups[1].ToString(), page_ident, false));
                                             }
                                         }
                                         if (line_text.Contains("<section type=\"tables\"")) {
@@ -456,10 +456,10 @@ namespace FTLib {
                                             writer.Write("<style name=\"head\" ");
                                             sb.Append("font=\"" + fT_CableList.font_name + "\" ");
                                             sb.Append("height=\"8\" ");
-                                            sb.Append("style=\"" + XMLInOut._f47a3_(fT_CableList._f242_) + "\" ");
-                                            sb.Append("color=\"" + string.Format("#{0:X8}", fT_CableList._f243_.ToArgb()) + "\" ");
+                                            sb.Append("style=\"" + XMLInOut._f47a3_(fT_CableList.font_style) + "\" ");
+                                            sb.Append("color=\"" + string.Format("#{0:X8}", fT_CableList.fore_color.ToArgb()) + "\" ");
                                             sb.Append("fill-color=\"" + string.Format("#{0:X8}", fT_CableList.header_bg_color.ToArgb()) + "\" ");
-                                            sb.Append("grid-color=\"" + string.Format("#{0:X8}", fT_CableList._f25ad_.ToArgb()) + "\" ");
+                                            sb.Append("grid-color=\"" + string.Format("#{0:X8}", fT_CableList.frame_color.ToArgb()) + "\" ");
                                             sb.Append("auto-wrap=\"true\" ");
                                             writer.Write(sb);
                                             writer.WriteLine("/>");
@@ -467,9 +467,9 @@ namespace FTLib {
                                             writer.Write("<style name=\"default\" ");
                                             sb.Append("font=\"" + fT_CableList.font_name + "\" ");
                                             sb.Append("height=\"8\" ");
-                                            sb.Append("style=\"" + XMLInOut._f47a3_(fT_CableList._f242_) + "\" ");
-                                            sb.Append("color=\"" + string.Format("#{0:X8}", fT_CableList._f243_.ToArgb()) + "\" ");
-                                            sb.Append("grid-color=\"" + string.Format("#{0:X8}", fT_CableList._f25ad_.ToArgb()) + "\" ");
+                                            sb.Append("style=\"" + XMLInOut._f47a3_(fT_CableList.font_style) + "\" ");
+                                            sb.Append("color=\"" + string.Format("#{0:X8}", fT_CableList.fore_color.ToArgb()) + "\" ");
+                                            sb.Append("grid-color=\"" + string.Format("#{0:X8}", fT_CableList.frame_color.ToArgb()) + "\" ");
                                             sb.Append("auto-wrap=\"true\" ");
                                             writer.Write(sb);
                                             writer.WriteLine("/>");
@@ -480,13 +480,13 @@ namespace FTLib {
                                         }
 
                                         if (line_text.Contains("<table ")) {
-                                            SizeF fontScale = new SizeF(fT_CableList._f241_, fT_CableList._f241_);
-                                            double cell_space = fT_CableList._f25ac_ * fontScale.Width;
-                                            double line_space = fT_CableList._f25ab_ * fontScale.Height;
+                                            SizeF fontScale = new SizeF(fT_CableList.font_size, fT_CableList.font_size);
+                                            double cell_space = fT_CableList.leading_below * fontScale.Width;
+                                            double line_space = fT_CableList.leading_above * fontScale.Height;
                                             // The template is designed at font height 8, so its
                                             // scale is the table font size divided by 8.
-                                            double scale = fT_CableList._f241_ / 8.0;
-                                            line_text = line_text.Replace("<table ", "<table " + string.Format(SharedResources._f138_, "exp-scale-x=\"{0}\" exp-scale-y=\"{1}\" line-space=\"{2}\" cell-space=\"{3}\" ", sx * scale, sy * scale, line_space, cell_space));
+                                            double scale = fT_CableList.font_size / 8.0;
+                                            line_text = line_text.Replace("<table ", "<table " + string.Format(SharedResources.NumberFormat, "exp-scale-x=\"{0}\" exp-scale-y=\"{1}\" line-space=\"{2}\" cell-space=\"{3}\" ", sx * scale, sy * scale, line_space, cell_space));
                                             writer.WriteLine(line_text);
                                             sort++;
                                             continue;

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace FTLib {
 
     public partial class FTCircuit {
-        private static ComponentList<FTComponent> CVPostProcess(ComponentList<FTComponent> comps, FTCircuit ref_circ, FTProject prj, FTComponent[] cables, Hashtable components, SharedResources.Translations translations, System.ComponentModel.BackgroundWorker bwRendering) {
+        private static _c15b_<FTComponent> CVPostProcess(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, FTComponent[] cables, Hashtable components, SharedResources.TranslationTable translations, System.ComponentModel.BackgroundWorker bwRendering) {
             try {
                 Dictionary<long, FTCircuit> attached = new Dictionary<long, FTCircuit>();
                 Dictionary<long, FTCircuit> subCircs = new Dictionary<long, FTCircuit>();
@@ -17,8 +17,8 @@ namespace FTLib {
 
                 try {
                     if (cables == null) {
-                        if (prj != null && prj.MainCircuits != null && prj.IsProjectCircuit(ref_circ)) {
-                            cables = prj.MainCircuits.GetCableComponents(excludeSubCircuits: null, includeWireTemplates: true);
+                        if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ)) {
+                            cables = prj._f4252_.GetCableComponents(excludeSubCircuits: null, includeWireTemplates: true);
                         }
                         else {
                             cables = ref_circ.GetCableComponents();
@@ -42,8 +42,8 @@ namespace FTLib {
 
                 // Other project circuits are gathered first and the reference circuit last, so
                 // shared dictionaries are filled in this order.
-                if (prj != null && prj.MainCircuits != null && prj.IsProjectCircuit(ref_circ)) {
-                    foreach (FTCircuit circ in prj.MainCircuits) {
+                if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ)) {
+                    foreach (FTCircuit circ in prj._f4252_) {
                         if (circ != ref_circ) {
                             AddEndPointsForCablesInCircuit(attached, subCircs, cablesID, nodes, nodeBlackList, circ);
                         }
@@ -57,7 +57,7 @@ namespace FTLib {
                 var circIdsS = new long[subCircs.Keys.Count];
                 subCircs.Keys.CopyTo(circIdsS, 0);
 
-                var newcomps = new ComponentList<FTComponent>();
+                var newcomps = new _c15b_<FTComponent>();
 
                 foreach (FTComponent comp in comps) {
                     try {
@@ -67,18 +67,18 @@ namespace FTLib {
                             if (bwRendering != null && bwRendering.CancellationPending) return null;
                             // The circuit-ID filter wins over the id filter. Whichever is set
                             // rebuilds the other, so both describe the same set.
-                            if (comp.GraphProps.text_box.ConnectionList.filterIn.circIDs != null) {
-                                if (comp.GraphProps.text_box.ConnectionList.filterIn.ids == null) {
-                                    comp.GraphProps.text_box.ConnectionList.filterIn.ids = new List<string>();
+                            if (comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids != null) {
+                                if (comp.GraphProps.text_box.ConnectionList._f2df6_.titles == null) {
+                                    comp.GraphProps.text_box.ConnectionList._f2df6_.titles = new List<string>();
                                 }
                                 else {
-                                    comp.GraphProps.text_box.ConnectionList.filterIn.ids.Clear();
+                                    comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Clear();
                                 }
-                                if (prj != null && prj.MainCircuits != null) {
-                                    foreach (FTCircuit circ in prj.MainCircuits) {
+                                if (prj != null && prj._f4252_ != null) {
+                                    foreach (FTCircuit circ in prj._f4252_) {
                                         try {
-                                            if (comp.GraphProps.text_box.ConnectionList.filterIn.circIDs.Contains(circ.ID)) {
-                                                comp.GraphProps.text_box.ConnectionList.filterIn.ids.Add(prj.MainCircuits.GetCircuitTag(circ));
+                                            if (comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids.Contains(circ.ID)) {
+                                                comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Add(prj._f4252_._f4234_(circ));
                                             }
                                         } catch {
                                         }
@@ -87,30 +87,30 @@ namespace FTLib {
                                 try {
                                     // A circuit outside the project is matched by its own unique
                                     // ID, since the project tags do not cover it.
-                                    if ((prj == null || prj.MainCircuits == null || !prj.IsProjectCircuit(ref_circ)) && comp.GraphProps.text_box.ConnectionList.filterIn.circIDs.Contains(ref_circ.ID)) {
-                                        comp.GraphProps.text_box.ConnectionList.filterIn.ids.Add(ref_circ.UniqueInternalID);
+                                    if ((prj == null || prj._f4252_ == null || !prj._f2dc7_(ref_circ)) && comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids.Contains(ref_circ.ID)) {
+                                        comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Add(ref_circ._f2e24_);
                                     }
                                 } catch {
                                 }
                             }
-                            else if (comp.GraphProps.text_box.ConnectionList.filterIn.ids != null) {
-                                comp.GraphProps.text_box.ConnectionList.filterIn.circIDs = new List<long>();
-                                if (prj != null && prj.MainCircuits != null) {
-                                    foreach (FTCircuit circ in prj.MainCircuits) {
+                            else if (comp.GraphProps.text_box.ConnectionList._f2df6_.titles != null) {
+                                comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids = new List<long>();
+                                if (prj != null && prj._f4252_ != null) {
+                                    foreach (FTCircuit circ in prj._f4252_) {
                                         try {
-                                            if (comp.GraphProps.text_box.ConnectionList.filterIn.ids.Contains(prj.MainCircuits.GetCircuitTag(circ))) {
-                                                comp.GraphProps.text_box.ConnectionList.filterIn.circIDs.Add(circ.ID);
+                                            if (comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Contains(prj._f4252_._f4234_(circ))) {
+                                                comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids.Add(circ.ID);
                                             }
-                                            else if (comp.GraphProps.text_box.ConnectionList.filterIn.ids.Contains(prj.MainCircuits.GetUniqueInternalCircuitID(circ))) {
-                                                comp.GraphProps.text_box.ConnectionList.filterIn.circIDs.Add(circ.ID);
+                                            else if (comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Contains(prj._f4252_._f4235_(circ))) {
+                                                comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids.Add(circ.ID);
                                             }
                                         } catch {
                                         }
                                     }
                                 }
                                 try {
-                                    if ((prj == null || prj.MainCircuits == null || !prj.IsProjectCircuit(ref_circ)) && (comp.GraphProps.text_box.ConnectionList.filterIn.ids.Contains(ref_circ.UniqueInternalID) || comp.GraphProps.text_box.ConnectionList.filterIn.ids.Contains(ref_circ.description))) {
-                                        comp.GraphProps.text_box.ConnectionList.filterIn.circIDs.Add(ref_circ.ID);
+                                    if ((prj == null || prj._f4252_ == null || !prj._f2dc7_(ref_circ)) && (comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Contains(ref_circ._f2e24_) || comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Contains(ref_circ.description))) {
+                                        comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids.Add(ref_circ.ID);
                                     }
                                 } catch {
                                 }
@@ -129,16 +129,16 @@ namespace FTLib {
                             int node_counter = 1;
                             // The -lineID key in components holds the circuit a line belongs to;
                             // line IDs and their circuits share one table with opposite signs.
-                            foreach (long lineID in GetOrderedCableIDs(circIds, components)) {
+                            foreach (long lineID in _f2fc8_(circIds, components)) {
                                 line = (FTLine)components[lineID];
                                 attached_circ = (FTCircuit)components[-lineID];
 
                                 // With no filter, only wires of the reference circuit are listed.
-                                if (comp.GraphProps.text_box.ConnectionList.filterIn.filter == FTCircuit.ConnectionFilter.t_Filters.None && attached_circ != ref_circ) {
+                                if (comp.GraphProps.text_box.ConnectionList._f2df6_.selection == FTCircuit.FlexListAttribs.CircuitSelection.this_circuit && attached_circ != ref_circ) {
                                     continue;
                                 }
 
-                                if (comp.GraphProps.text_box.ConnectionList.filterIn.filter == FTCircuit.ConnectionFilter.t_Filters.FilterIn && !comp.GraphProps.text_box.ConnectionList.filterIn.Filter(attached_circ, prj)) {
+                                if (comp.GraphProps.text_box.ConnectionList._f2df6_.selection == FTCircuit.FlexListAttribs.CircuitSelection.user_select && !comp.GraphProps.text_box.ConnectionList._f2df6_.ContainsCircuit(attached_circ, prj)) {
                                     continue;
                                 }
 
@@ -158,7 +158,7 @@ namespace FTLib {
                                         }
                                     }
 
-                                    string intCircID = attached_circ.unique_internal_id;
+                                    string intCircID = attached_circ._f2e24_;
                                     if (string.IsNullOrEmpty(intCircID)) {
                                         intCircID = attached_circ.description;
                                     }
@@ -179,7 +179,7 @@ namespace FTLib {
                                         sourceComp = sourceComp.FindGraphicComponent();
                                     }
                                     if (sourceComp.IsGroupComponent) {
-                                        AssignNodeStrings(nodes, ref start_con, ref sourceComp);
+                                        FollowPotentialLinks(nodes, ref start_con, ref sourceComp);
                                     }
                                     string circIDStart = "";
                                     // The -ID key of a component holds its circuit, and that
@@ -232,7 +232,7 @@ namespace FTLib {
                                         targetComp = targetComp.FindGraphicComponent();
                                     }
                                     if (targetComp.IsGroupComponent) {
-                                        AssignNodeStrings(nodes, ref end_con, ref targetComp);
+                                        FollowPotentialLinks(nodes, ref end_con, ref targetComp);
                                     }
                                     string circIDEnd = "";
                                     if (components.ContainsKey(-targetComp.ID) && components[-targetComp.ID] is FTCircuit) {
@@ -349,17 +349,17 @@ namespace FTLib {
                             }
 
                             bool change_count = false;
-                            // nodeCount holds the full row count before paging trims the list, so
+                            // _f2db9_ holds the full row count before paging trims the list, so
                             // the caller sees the total, not the size of the current page.
-                            comp.GraphProps.text_box.ConnectionList.nodeCount = connList.Count;
-                            if (comp.GraphProps.text_box.ConnectionList.actualPage > 0) {
-                                if (ref_circ.IntNodeCount > 0) {
-                                    // Drops the rows of the earlier pages: with IntNodeCount 20
-                                    // and actualPage 2, rows 0-39 are removed. If fewer rows exist
+                            comp.GraphProps.text_box.ConnectionList._f2db9_ = connList.Count;
+                            if (comp.GraphProps.text_box.ConnectionList._f11f3_ > 0) {
+                                if (ref_circ._fc7a_ > 0) {
+                                    // Drops the rows of the earlier pages: on page _fc7a_ 2
+                                    // with 20 rows per page (_f11f3_), rows 0-39 are removed. If fewer rows exist
                                     // the whole list is cleared. attrbuteLists is only trimmed in
                                     // the else branch, so after Clear it keeps its entries while
                                     // connList is empty.
-                                    int removeCount = ref_circ.IntNodeCount * comp.GraphProps.text_box.ConnectionList.actualPage;
+                                    int removeCount = ref_circ._fc7a_ * comp.GraphProps.text_box.ConnectionList._f11f3_;
                                     if (removeCount > connList.Count) {
                                         connList.Clear();
                                     }
@@ -369,13 +369,13 @@ namespace FTLib {
                                     }
                                     change_count = true;
                                 }
-                                // After the earlier pages are dropped, at most actualPage rows are
-                                // kept. Here actualPage works as the row limit, not as a page
-                                // number. Both lists are cut at the same index so they stay
+                                // After the earlier pages are dropped, at most _f11f3_ rows are
+                                // kept, one page.
+                                // Both lists are cut at the same index so they stay
                                 // aligned.
-                                if (connList.Count > comp.GraphProps.text_box.ConnectionList.actualPage) {
+                                if (connList.Count > comp.GraphProps.text_box.ConnectionList._f11f3_) {
                                     int end = connList.Count;
-                                    int start = comp.GraphProps.text_box.ConnectionList.actualPage;
+                                    int start = comp.GraphProps.text_box.ConnectionList._f11f3_;
                                     connList.RemoveRange(start, end - start);
                                     attrbuteLists.RemoveRange(start, end - start);
                                 }
@@ -383,17 +383,17 @@ namespace FTLib {
 
                             double dx = Math.Abs(comp.GraphProps.hor_dist_corr);
                             double dy = Math.Abs(comp.GraphProps.ver_dist_corr);
-                            string cl_filename = Path.Combine(SharedResources.exec_path, isAttached ? "tube-list.xml" : "wiring-list.xml");
+                            string cl_filename = Path.Combine(SharedResources.TemplatePath, isAttached ? "tube-list.xml" : "wiring-list.xml");
                             try {
                                 if (comp.GraphProps.text_box.ConnectionList.template != null) {
-                                    cl_filename = Path.Combine(SharedResources.exec_path, comp.GraphProps.text_box.ConnectionList.template);
+                                    cl_filename = Path.Combine(SharedResources.TemplatePath, comp.GraphProps.text_box.ConnectionList.template);
                                 }
                             } catch {
                             }
 
                             FTCircuit tbl = null;
 
-                            string tbl_inst_path = ref_circ.MakeInstancePath(prj);
+                            string tbl_inst_path = ref_circ._f2e4f_(prj);
                             string tbl_inst_tag = isAttached ? "template=\"tube-list\"" : "template=\"wiring-list\"";
                             string tbl_ident_tag = isAttached ? "content=\"tube-ident\"" : "content=\"wiring-ident\"";
                             int rect_index_cur = -1;
@@ -404,7 +404,7 @@ namespace FTLib {
                             string[][] spannedContentCells = new string[4][];
                             int header_col = 0;
                             int header_row = 0;
-                            string[] strs = SharedResources.ReadTextFile(cl_filename);
+                            string[] strs = SharedResources.ReadTemplateLines(cl_filename);
                             using (var stream = new MemoryStream()) {
 
                                 using (StreamWriter writer = new StreamWriter(stream)) {
@@ -499,9 +499,9 @@ namespace FTLib {
                                             sw.Append("style=\"" + XMLInOut.FontStyleToString(listSettings.font_style) + "\" ");
                                             // Colors are written as ARGB in 8 hex digits, for
                                             // example opaque red gives #FFFF0000.
-                                            sw.Append("color=\"" + string.Format("#{0:X8}", listSettings.font_color.ToArgb()) + "\" ");
+                                            sw.Append("color=\"" + string.Format("#{0:X8}", listSettings.fore_color.ToArgb()) + "\" ");
                                             sw.Append("fill-color=\"" + string.Format("#{0:X8}", listSettings.header_bg_color.ToArgb()) + "\" ");
-                                            sw.Append("grid-color=\"" + string.Format("#{0:X8}", listSettings.grid_color.ToArgb()) + "\" ");
+                                            sw.Append("grid-color=\"" + string.Format("#{0:X8}", listSettings.frame_color.ToArgb()) + "\" ");
                                             sw.Append("auto-wrap=\"true\" ");
                                             writer.Write(sw);
                                             writer.WriteLine("/>");
@@ -511,8 +511,8 @@ namespace FTLib {
                                             sw.Append("font=\"" + listSettings.font_name + "\" ");
                                             sw.Append("height=\"8\" ");
                                             sw.Append("style=\"" + XMLInOut.FontStyleToString(listSettings.font_style) + "\" ");
-                                            sw.Append("color=\"" + string.Format("#{0:X8}", listSettings.font_color.ToArgb()) + "\" ");
-                                            sw.Append("grid-color=\"" + string.Format("#{0:X8}", listSettings.grid_color.ToArgb()) + "\" ");
+                                            sw.Append("color=\"" + string.Format("#{0:X8}", listSettings.fore_color.ToArgb()) + "\" ");
+                                            sw.Append("grid-color=\"" + string.Format("#{0:X8}", listSettings.frame_color.ToArgb()) + "\" ");
                                             sw.Append("auto-wrap=\"true\" ");
                                             writer.Write(sw);
                                             writer.WriteLine("/>");
@@ -525,15 +525,15 @@ namespace FTLib {
                                             if (str.Contains("<table ")) {
                                                 // set table rendering properties
                                                 var sz = new System.Drawing.SizeF((float)listSettings.font_size, (float)listSettings.font_size);
-                                                double stretch_x = listSettings.line_spacing * sz.Width;
-                                                double stretch_y = listSettings.cell_margin * sz.Height;
+                                                double stretch_x = listSettings.leading_below * sz.Width;
+                                                double stretch_y = listSettings.leading_above * sz.Height;
                                                 // The template is laid out for 8-point text. A font
                                                 // size of 12 scales it by 1.5.
                                                 double default_scale = listSettings.font_size / 8.0;
-                                                // SharedResources.nfi fixes the number format so
+                                                // SharedResources.NumberFormat fixes the number format so
                                                 // that the decimal separator in the XML does not
                                                 // depend on the user's culture.
-                                                str = str.Replace("<table ", "<table " + string.Format(SharedResources.nfi, "exp-scale-x=\"{0}\" " + "exp-scale-y=\"{1}\" " + "line-space=\"{2}\" " + "cell-space=\"{3}\" ", dx * default_scale, dy * default_scale, stretch_y, stretch_x));
+                                                str = str.Replace("<table ", "<table " + string.Format(SharedResources.NumberFormat, "exp-scale-x=\"{0}\" " + "exp-scale-y=\"{1}\" " + "line-space=\"{2}\" " + "cell-space=\"{3}\" ", dx * default_scale, dy * default_scale, stretch_y, stretch_x));
                                                 writer.WriteLine(str);
                                                 cell_index_cur++;
                                             }
@@ -691,14 +691,14 @@ namespace FTLib {
                                     FTComponent compt = new FTComponent(FTObject.ObjectType.Terminal);
                                     compt.IsNEPComponent = true;
                                     FTComponent comp1 = new FTComponent(FTObject.ObjectType.Component);
-                                    compt.ChildComponents1 = new ComponentList<FTComponent>(1, comps.Owner);
+                                    compt.ChildComponents1 = new _c15b_<FTComponent>(1, comps._fea7_);
                                     compt.ChildComponents1.Add(comp1);
                                     comp1.GroupParent = compt;
-                                    tbl.Components = new ComponentList<FTComponent>(2, comps.Owner);
+                                    tbl.Components = new _c15b_<FTComponent>(2, comps._fea7_);
                                     tbl.Components.Add(comp1);
                                     tbl.Components.Add(compt);
                                 }
-                                AddGroupToComps(ref_circ, newcomps, comp, dx, dy, tbl, zoomPanel: false);
+                                _f2f9b_(ref_circ, newcomps, comp, dx, dy, tbl, false);
                             }
                         }
                     } catch {

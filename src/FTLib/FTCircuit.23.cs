@@ -25,12 +25,12 @@ namespace FTLib
 		{
 			foreach(FTComponent comp in circ.Components)
 			{
-				if(comp._f34c1_ == FTObject.ObjectType.Text)
+				if(comp.ObjType == FTObject.ObjectType.Text)
 					continue;
 
 				bool comp_has_connection = false;
 
-				List<FTConnector> all_conns = comp.GetAllConnectors(connector_list);
+				FTConnector[] all_conns = comp.GetAllConnectors(connector_list);
 
 				foreach(FTConnector con in all_conns)
 				{
@@ -63,7 +63,7 @@ namespace FTLib
 				}
 				if( comp_has_connection && comp._f34ef_ )
 				{
-					string potential = comp._f344c_(FTConst._f3eee_);
+					string potential = comp._f344c_(FTConst.PotentialTarget);
 					if( !string.IsNullOrEmpty(potential) )
 					{
 						if( !all_potentials.ContainsKey(potential) )
@@ -80,7 +80,7 @@ namespace FTLib
 			_c15b_<FTComponent> comps = new _c15b_<FTComponent>();
 			foreach(FTComponent comp in Components)
 			{
-				if( comp._f34c1_ == FTObject.ObjectType.TerminalStrip )
+				if( comp.ObjType == FTObject.ObjectType.TerminalStrip )
 					comps.Add(comp);
 			}
 			return comps.ToArray();
@@ -134,15 +134,15 @@ namespace FTLib
 				foreach( FTComponent comp in terms )
 				{
 					long strip_id = -1;
-					if( comp._f34c1_ == FTObject.ObjectType._e15a_ && comp._e15a_ != null )
+					if( comp.ObjType == FTObject.ObjectType._e15a_ && comp.connlink != null )
 					{
 						if( worker != null && worker.CancellationPending )
 							return;
-						if( comp._e15a_._f1050_ != null )
+						if( comp.connlink._f1050_ != null )
 						{
 							foreach( FTComponent comp2 in strips )
 							{
-								if (comp2._f34c1_ == FTObject.ObjectType.TerminalStrip && comp2.TerminalStrip != null && comp2.TerminalStrip.terminals != null) {
+								if (comp2.ObjType == FTObject.ObjectType.TerminalStrip && comp2.TerminalStrip != null && comp2.TerminalStrip.terminals != null) {
 									foreach( FTComponent._c1b7_._c1b8_ term in comp2.TerminalStrip.terminals ) {
 										if( term._fd30_ == comp.ID ) {
 											strip_id = comp2.ID;
@@ -158,7 +158,7 @@ namespace FTLib
 							{
 								foreach( FTComponent comp2 in strips )
 								{
-									if( comp2._f34c1_ == FTObject.ObjectType.TerminalStrip && comp2.designation == comp._e15a_._f1050_ ) {
+									if( comp2.ObjType == FTObject.ObjectType.TerminalStrip && comp2.designation == comp.connlink._f1050_ ) {
 										strip_id = comp2.ID;
 										break;
 									}
@@ -186,7 +186,7 @@ namespace FTLib
 			_c15b_<FTComponent> comps = new _c15b_<FTComponent>();
 			foreach(FTComponent comp in Components)
 			{
-				if( comp._f34c1_ == FTObject.ObjectType._e160_ )
+				if( comp.ObjType == FTObject.ObjectType._e160_ )
 					comps.Add(comp);
 			}
 			return comps.ToArray();
@@ -197,7 +197,7 @@ namespace FTLib
 			_c15b_<FTComponent> comps = new _c15b_<FTComponent>();
 			foreach(FTComponent comp in Components)
 			{
-				if( comp._f34c1_ == FTObject.ObjectType.Cable )
+				if( comp.ObjType == FTObject.ObjectType.Cable )
 					comps.Add(comp);
 			}
 			return comps.ToArray();
@@ -235,7 +235,7 @@ namespace FTLib
 				foreach( FTComponent comp in cbls )
 				{
 					long duct_id = -1;
-					if( comp._f34c1_ == FTObject.ObjectType.Cable && comp.Cable != null && !comp.Cable._f390b_ )
+					if( comp.ObjType == FTObject.ObjectType.Cable && comp.Cable != null && !comp.Cable._f390b_ )
 					{
 						if( worker != null && worker.CancellationPending )
 							return;
@@ -243,7 +243,7 @@ namespace FTLib
 						{
 							foreach( FTComponent comp2 in ducts )
 							{
-								if (comp2._f34c1_ == FTObject.ObjectType._e160_ && comp2._e160_ != null && comp2._e160_.cables != null) {
+								if (comp2.ObjType == FTObject.ObjectType._e160_ && comp2._e160_ != null && comp2._e160_.cables != null) {
 									foreach( FTComponent._c1bc_._c1bd_ cbl in comp2._e160_.cables ) {
 										if( cbl._fd30_ == comp.ID ) {
 											duct_id = comp2.ID;
@@ -259,7 +259,7 @@ namespace FTLib
 							{
 								foreach( FTComponent comp2 in ducts )
 								{
-									if( comp2._f34c1_ == FTObject.ObjectType._e160_ && comp2.designation == comp.Cable._f390c_ ) {
+									if( comp2.ObjType == FTObject.ObjectType._e160_ && comp2.designation == comp.Cable._f390c_ ) {
 										duct_id = comp2.ID;
 										break;
 									}
@@ -291,7 +291,7 @@ namespace FTLib
 		/// potential. With only_free, any whose potential occurs on more than one candidate is
 		/// dropped. Returns null on failure.
 		/// </summary>
-		public FTComponent[] _f1973_(FTObject._c2e5_ type, bool only_free, long comp_id, FTProject prj)
+		public FTComponent[] _f1973_(FTObject.Domain type, bool only_free, long comp_id, FTProject prj)
 		{
 			try
 			{
@@ -309,14 +309,14 @@ namespace FTLib
 					{
 						if( comp.ID == comp_id )
 						{
-							own_potential = comp._f344c_(FTConst._f3eee_);
+							own_potential = comp._f344c_(FTConst.PotentialTarget);
 							break;
 						}
 					}
 
 					foreach( FTComponent comp in comp_arr )
 					{
-						if( comp.ID != comp_id && comp._f34c1_ == FTObject.ObjectType._e159_ )
+						if( comp.ID != comp_id && comp.ObjType == FTObject.ObjectType._e159_ )
 						{
 							if( comp._f34ef_ )
 							{
@@ -324,13 +324,13 @@ namespace FTLib
 								{
 									// A failing _f3976_ or potential lookup just leaves this
 									// component out and does not stop the scan.
-									if( type == FTObject._c2e5_.NA || comp._f3976_() == type || (!string.IsNullOrEmpty(own_potential) && own_potential == comp._f344c_(FTConst._f3eee_)))
+									if( type == FTObject.Domain.NA || comp._f3976_() == type || (!string.IsNullOrEmpty(own_potential) && own_potential == comp._f344c_(FTConst.PotentialTarget)))
 										result.Add(comp);
 								}
 								catch {}
 								if( only_free )
 								{
-									string potential = comp._f344c_(FTConst._f3eee_);
+									string potential = comp._f344c_(FTConst.PotentialTarget);
 									if( !string.IsNullOrEmpty(potential) )
 									{
 										if( !potential_counts.ContainsKey(potential) )
@@ -343,7 +343,7 @@ namespace FTLib
 						}
 					}
 
-					if( !only_free && type == FTObject._c2e5_.NA )
+					if( !only_free && type == FTObject.Domain.NA )
 						return result.ToArray();
 					
 					// This iterates over a snapshot, so removing from result during the loop is
@@ -351,7 +351,7 @@ namespace FTLib
 					// removed.
 					foreach( FTComponent comp in result.ToArray() )
 					{
-						string potential = comp._f344c_(FTConst._f3eee_);
+						string potential = comp._f344c_(FTConst.PotentialTarget);
 						if( !string.IsNullOrEmpty(potential) && potential_counts.ContainsKey(potential) && potential_counts[potential] > 1 )
 							result.Remove(comp);
 					}
@@ -387,7 +387,7 @@ namespace FTLib
 					found_level = line._f346d_ == null ? found_level : line._f346d_.level;
 					if( level == found_level || found_level < 0 )
 					{
-						if( con.connection.component._f34c1_ == FTObject.ObjectType._e159_ )
+						if( con.connection.component.ObjType == FTObject.ObjectType._e159_ )
 						{
 							// visited stops cycles through the same pass-through component; it is
 							// shared across every branch of one start connector, so a component
@@ -400,7 +400,7 @@ namespace FTLib
 									if( other != con.connection && other.connection != null )
 									{
 										FTLine other_line = other.line != null ? other.line : other.connection.line;
-										if( line._f346d_ != null || (other_line._f346d_ != null && !(con.component._f34c1_ == FTObject.ObjectType._e159_)) ) {
+										if( line._f346d_ != null || (other_line._f346d_ != null && !(con.component.ObjType == FTObject.ObjectType._e159_)) ) {
 											connectors.AddRange(_f2ff5_(other, cache, visited, term_stip, level, found_level, potentials));
 										}
 									}
@@ -410,7 +410,7 @@ namespace FTLib
 								if( con.connection.component._f34ef_ && potentials != null )
 								{
 									try {
-										string potential = con.connection.component._f344c_(FTConst._f3eee_);
+										string potential = con.connection.component._f344c_(FTConst.PotentialTarget);
 										if( !string.IsNullOrEmpty(potential) && potentials.ContainsKey(potential) ) {
 											List<FTComponent> components = potentials[potential];
 											foreach( FTComponent connected_comp in components ) {
@@ -428,7 +428,7 @@ namespace FTLib
 								}
 							}
 						}
-						else if( con.connection.component._f34c1_ == FTObject.ObjectType._e15a_ && con.connection.component._e15a_ != null && con.connection.component._e15a_._f1050_ == term_stip && !(found_level < 0) )
+						else if( con.connection.component.ObjType == FTObject.ObjectType._e15a_ && con.connection.component.connlink != null && con.connection.component.connlink._f1050_ == term_stip && !(found_level < 0) )
 							connectors.Add(con.connection);
 					}
 				}
@@ -458,19 +458,19 @@ namespace FTLib
 			List<FTConnector> connectors = new List<FTConnector>();
 			foreach( FTComponent comp in comps )
 			{
-				if( comp._f34c1_ == FTObject.ObjectType._e15a_ && comp._e15a_ != null )
+				if( comp.ObjType == FTObject.ObjectType._e15a_ && comp.connlink != null )
 				{
 					if( worker != null && worker.CancellationPending )
 						return comps;
 
-					string old_positions = comp._e15a_._f38fe_;
-					comp._e15a_._f38fe_ = "";
+					string old_positions = comp.connlink._f38fe_;
+					comp.connlink._f38fe_ = "";
 
 
 					for( int level = 0; level < 5; level++ )
 					{
 						Dictionary<FTComponent, string> positions = new Dictionary<FTComponent, string>();
-						positions.Add(comp, comp._e15a_.designation);
+						positions.Add(comp, comp.connlink.designation);
 						foreach( FTConnector con in comp.GetAllConnectors(connectors) )
 						{
 							if( con.connection != null )
@@ -482,11 +482,11 @@ namespace FTLib
 								// Built at most once per call; a null result from _f1973_ leaves
 								// potentials empty, and the lookup is retried on later connectors.
 								if( pot_tri_cons == null )
-									pot_tri_cons = circ._f1973_(FTObject._c2e5_.NA, false, -1, prj);
+									pot_tri_cons = circ._f1973_(FTObject.Domain.NA, false, -1, prj);
 
 								if( pot_tri_cons != null ) {
 									foreach( FTComponent pot_comp in pot_tri_cons ) {
-										string potential = pot_comp._f344c_(FTConst._f3eee_);
+										string potential = pot_comp._f344c_(FTConst.PotentialTarget);
 										if( !string.IsNullOrEmpty(potential) ) {
 											List<FTComponent> temp = null;
 											if( potentials.ContainsKey(potential) )
@@ -499,13 +499,13 @@ namespace FTLib
 								}
 
 
-								List<FTConnector> found = _f2ff5_(con, cache, visited, comp._e15a_._f1050_, level, -1, potentials);
+								List<FTConnector> found = _f2ff5_(con, cache, visited, comp.connlink._f1050_, level, -1, potentials);
 								if( found.Count > 0 )
 								{
 									foreach( FTConnector found_con in found )
 									{
-										if( found_con.component != null && found_con.component._e15a_ != null && !positions.ContainsKey(found_con.component) )
-											positions.Add(found_con.component, found_con.component._e15a_.designation);
+										if( found_con.component != null && found_con.component.connlink != null && !positions.ContainsKey(found_con.component) )
+											positions.Add(found_con.component, found_con.component.connlink.designation);
 									}
 								}
 							}
@@ -515,7 +515,7 @@ namespace FTLib
 						int index = 0;
 						foreach( FTComponent comp_x in positions.Keys )
 						{
-							sorted_positions[index] = comp_x._e15a_.position;
+							sorted_positions[index] = comp_x.connlink.position;
 							ids[index++] = comp_x.ID;
 						}
 						Array.Sort(sorted_positions);
@@ -535,15 +535,15 @@ namespace FTLib
 							// text to null, and later levels append to that null. Two terminals at
 							// level 0 are kept, for example "(0)--> 1;2;".
 							if( level > 0 || sorted_positions.Length < 3 )
-								comp._e15a_._f38fe_ += "(" + level + ")--> " + position_text;
+								comp.connlink._f38fe_ += "(" + level + ")--> " + position_text;
 							else
-								comp._e15a_._f38fe_ = null;
+								comp.connlink._f38fe_ = null;
 						}
 
 
 
 					}
-					if( !FTCompare._f3f5e_(comp._e15a_._f38fe_, old_positions, true) )
+					if( !FTCompare.StringEqual(comp.connlink._f38fe_, old_positions, true) )
 						comp.changed = changed = true;
 				}
 			}
@@ -635,7 +635,7 @@ namespace FTLib
 													 elec.pin2 = con2.designation;
 												if( con3 != null && !string.IsNullOrEmpty(con3.designation) )
 													 elec.pin3 = con3.designation;
-												string name = _f318a_(prj, ref_circ, comp_local, true, circuits);
+												string name = GetItemReferenceText(prj, ref_circ, comp_local, true, circuits);
 												elec._f38f8_ = name != null ? name : "?";
 												elec._fd30_ = comp_local.ID;
 												switching_elements.Add(elec);

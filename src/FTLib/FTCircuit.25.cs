@@ -25,14 +25,14 @@ namespace FTLib
         /// rectangle, otherwise the lines actually created, which may be empty.
         /// </summary>
         public FTLine[] _f1039_ (bool pneu_hor, bool pneu_ver, bool el_hor, bool el_ver, bool hyd_hor, bool hyd_ver, bool digi_hor, bool digi_ver, bool gr_hor, bool gr_ver) {
-            List<_c177_> lines_to_connect = new List<_c177_> ();
+            List<ConnectionPath> lines_to_connect = new List<ConnectionPath> ();
             List<FTLine> lines_connected = new List<FTLine> ();
             try {
             List<RectangleD> inner_margins = new List<RectangleD> ();
             foreach ( FTComponent comp in Components ) {
                 // Only components that are not of type _e15b_, or that have _f38a6_ set, and that
                 // also have _f38d5_ set become obstacles for the path check.
-                if ( comp._f34c1_ != FTObject.ObjectType._e15b_ || comp._f38a6_ ) {
+                if ( comp.ObjType != FTObject.ObjectType._e15b_ || comp._f38a6_ ) {
                     if ( comp._f38d5_ ) {
                         RectangleD inner_margin = comp.GraphProps._f357e_ ();
                         // Shrinking each rectangle by 2 on every side keeps a component's own
@@ -58,7 +58,7 @@ namespace FTLib
                 Dictionary<int,List<FTConnector>> xsorter = new Dictionary<int,List<FTConnector>> ( Components.Count * 5 );
                 foreach ( FTComponent comp in Components ) {
                     foreach ( FTConnector con in comp._f396e_ () ) {
-                        if ( ( pneu_ver && con._f2836_ == FTObject._c2e5_.Pneumatic ) || ( el_ver && con._f2836_ == FTObject._c2e5_.Electric ) || ( el_ver && con._f2836_ == FTObject._c2e5_.ElectricSinglePole ) || ( hyd_ver && con._f2836_ == FTObject._c2e5_.Hydraulic ) || ( digi_ver && con._f2836_ == FTObject._c2e5_.Digital ) || ( gr_ver && con._f2836_ == FTObject._c2e5_.Grafcet ) ) {
+                        if ( ( pneu_ver && con._f2836_ == FTObject.Domain.Pneumatic ) || ( el_ver && con._f2836_ == FTObject.Domain.Electric ) || ( el_ver && con._f2836_ == FTObject.Domain.ElectricSinglePole ) || ( hyd_ver && con._f2836_ == FTObject.Domain.Hydraulic ) || ( digi_ver && con._f2836_ == FTObject.Domain.Digital ) || ( gr_ver && con._f2836_ == FTObject.Domain.Grafcet ) ) {
                             PointD center = con.Center;
                             int x = (int) Math.Round ( center.X );
                             if ( !xsorter.ContainsKey ( x ) ) {
@@ -71,19 +71,19 @@ namespace FTLib
                 {
                 List<RectangleD> xmin = new List<RectangleD> ( inner_margins );
                 List<RectangleD> xmax = new List<RectangleD> ( inner_margins );
-                // xmin is ordered by the _c18a_ comparer and xmax by _c18b_. The early break in
+                // xmin is ordered by LeftComparer and xmax by RightComparer. The early break in
                 // the scan below depends on these orders matching the Left and Right tests.
-                xmin.Sort ( new _c18a_ () );
-                xmax.Sort ( new _c18b_ () );
+                xmin.Sort ( new LeftComparer () );
+                xmax.Sort ( new RightComparer () );
                     // This is the X midpoint between the first rectangle of each sorted list.
                     // Columns left of it scan xmin and the rest scan xmax, so each scan starts
                     // from the nearer side and can stop early.
                     int middle = (int) ( ( xmin[0].Left + xmax[0].Right ) / 2 );
                     foreach ( int x in xsorter.Keys ) {
                         List<FTConnector> col = xsorter[x];
-                        // After _c189_ sorts the column, only neighbouring connectors are paired.
+                        // After ConnectorYComparer sorts the column, only neighbouring connectors are paired.
                         // A line never skips over a connector that lies between two others.
-                        col.Sort ( new _c189_ () );
+                        col.Sort ( new ConnectorYComparer () );
                         for ( int n = 1; n < col.Count; n++ ) {
                             FTConnector con1 = col[n - 1];
                             FTConnector con2 = col[n];
@@ -104,10 +104,10 @@ namespace FTLib
                             }
                             // The vertical pass also rejects pairs for which _f3013_ returns true.
                             // The horizontal pass has no such check.
-                            if ( con1.connection != null || con2.connection != null || con1.component == con2.component || _f3013_ ( con1.component, con2.component ) ) {
+                            if ( con1.connection != null || con2.connection != null || con1.component == con2.component || AreConnected ( con1.component, con2.component ) ) {
                                 continue;
                             }
-                            if ( con1.component._f34c1_ == FTObject.ObjectType._e159_ && con2.component._f34c1_ == FTObject.ObjectType._e159_ ) {
+                            if ( con1.component.ObjType == FTObject.ObjectType._e159_ && con2.component.ObjType == FTObject.ObjectType._e159_ ) {
                                 continue;
                             }
                             FTConnector.Pos con1_pos = con1._f39c9_ ();
@@ -149,14 +149,14 @@ namespace FTLib
                             }
                             if ( margin_valid ) {
                                 // When the X values differ within the tolerance of
-                                // FTCompare._f3afe_ but still round to the same column, the line
+                                // FTCompare.IsEqual but still round to the same column, the line
                                 // jogs sideways at half height. For a dx of 0.4 and a dy of 60,
                                 // the points are (0,0), (0,30), (0.4,30), (0.4,60).
-                                if ( !FTCompare._f3afe_ ( con1.Center.X, con2.Center.X ) ) {
+                                if ( !FTCompare.IsEqual ( con1.Center.X, con2.Center.X ) ) {
                                     double xdiff = con2.Center.X - con1.Center.X;
                                     double ydiff = con2.Center.Y - con1.Center.Y;
                                     // Line points are given relative to con1's center.
-                                    lines_to_connect.Add ( new _c177_ {
+                                    lines_to_connect.Add ( new ConnectionPath {
                                         con1 = con1,
                                         con2 = con2,
                                         points = new PointD[]
@@ -169,7 +169,7 @@ namespace FTLib
                                     }
                                     );
                                 } else {
-                                    lines_to_connect.Add ( new _c177_ {
+                                    lines_to_connect.Add ( new ConnectionPath {
                                         con1 = con1,
                                         con2 = con2,
                                         points = new PointD[]
@@ -192,7 +192,7 @@ namespace FTLib
                 Dictionary<int,List<FTConnector>> ysorter = new Dictionary<int,List<FTConnector>> ( Components.Count * 5 );
                 foreach ( FTComponent comp in Components ) {
                     foreach ( FTConnector con in comp._f396e_ () ) {
-                        if ( ( pneu_hor && con._f2836_ == FTObject._c2e5_.Pneumatic ) || ( el_hor && con._f2836_ == FTObject._c2e5_.Electric ) || ( el_hor && con._f2836_ == FTObject._c2e5_.ElectricSinglePole ) || ( hyd_hor && con._f2836_ == FTObject._c2e5_.Hydraulic ) || ( digi_hor && con._f2836_ == FTObject._c2e5_.Digital ) || ( gr_hor && con._f2836_ == FTObject._c2e5_.Grafcet ) ) {
+                        if ( ( pneu_hor && con._f2836_ == FTObject.Domain.Pneumatic ) || ( el_hor && con._f2836_ == FTObject.Domain.Electric ) || ( el_hor && con._f2836_ == FTObject.Domain.ElectricSinglePole ) || ( hyd_hor && con._f2836_ == FTObject.Domain.Hydraulic ) || ( digi_hor && con._f2836_ == FTObject.Domain.Digital ) || ( gr_hor && con._f2836_ == FTObject.Domain.Grafcet ) ) {
                             PointD center = con.Center;
                             int y = (int) Math.Round ( center.Y );
                             if ( !ysorter.ContainsKey ( y ) ) {
@@ -205,12 +205,12 @@ namespace FTLib
                 {
                 List<RectangleD> ymin = new List<RectangleD> ( inner_margins );
                 List<RectangleD> ymax = new List<RectangleD> ( inner_margins );
-                ymin.Sort ( new _c18c_ () );
-                ymax.Sort ( new _c18d_ () );
+                ymin.Sort ( new TopComparer () );
+                ymax.Sort ( new BottomComparer () );
                 int middle = (int) ( ( ymin[0].Top + ymax[0].Bottom ) / 2 );
                     foreach ( int y in ysorter.Keys ) {
                         List<FTConnector> row = ysorter[y];
-                        row.Sort ( new _c188_ () );
+                        row.Sort ( new ConnectorXComparer () );
 
                         for ( int n = 1; n < row.Count; n++ ) {
                             FTConnector con1 = row[n - 1];
@@ -230,7 +230,7 @@ namespace FTLib
                             if ( con1.connection != null || con2.connection != null || con1.component == con2.component ) {
                                 continue;
                             }
-                            if ( con1.component._f34c1_ == FTObject.ObjectType._e159_ && con2.component._f34c1_ == FTObject.ObjectType._e159_ ) {
+                            if ( con1.component.ObjType == FTObject.ObjectType._e159_ && con2.component.ObjType == FTObject.ObjectType._e159_ ) {
                                 continue;
                             }
                             FTConnector.Pos con1_pos = con1._f39c9_ ();
@@ -264,10 +264,10 @@ namespace FTLib
                                 }
                             }
                             if ( margin_valid ) {
-                                if ( !FTCompare._f3afe_ ( con1.Center.Y, con2.Center.Y ) ) {
+                                if ( !FTCompare.IsEqual ( con1.Center.Y, con2.Center.Y ) ) {
                                     double xdiff = con2.Center.X - con1.Center.X;
                                     double ydiff = con2.Center.Y - con1.Center.Y;
-                                    _c177_ new_conn = new _c177_ ();
+                                    ConnectionPath new_conn = new ConnectionPath ();
                                     new_conn.con1 = con1;
                                     new_conn.con2 = con2;
                                     // This is the horizontal counterpart of the jog: the line
@@ -276,7 +276,7 @@ namespace FTLib
                                     new_conn.points = new PointD[] { new PointD ( 0, 0 ), new PointD ( xdiff / 2, 0 ), new PointD ( xdiff / 2, ydiff ), new PointD ( xdiff, ydiff ) };
                                     lines_to_connect.Add ( new_conn );
                                 } else {
-                                    lines_to_connect.Add ( new _c177_ {
+                                    lines_to_connect.Add ( new ConnectionPath {
                                         con1 = con1,
                                         con2 = con2,
                                         points = new PointD[]
@@ -296,7 +296,7 @@ namespace FTLib
                     // Lines are created only when there are 1 to 4 candidates. With 5 or more,
                     // nothing is connected and an empty array is returned.
                     if ( lines_to_connect.Count < 5 ) {
-                        foreach ( _c177_ conn_data in lines_to_connect ) {
+                        foreach ( ConnectionPath conn_data in lines_to_connect ) {
                             FTLine new_line = conn_data.con1.Connect ( conn_data.con2, conn_data.points, true, true );
                             if ( new_line != null ) {
                                 // Sets _f3452_ when the line runs against the expected
@@ -332,7 +332,7 @@ namespace FTLib
                 // The clearing pass runs first so that the marking pass that follows can set the
                 // flag again. Lines that both passes touch end up marked.
                 foreach ( FTComponent component in comps ) {
-                    if ( component._f34c1_ == FTObject.ObjectType._e159_ ) {
+                    if ( component.ObjType == FTObject.ObjectType._e159_ ) {
                         foreach ( FTConnector connector in component.GetAllConnectors ( connectors ) ) {
                             if ( connector.connection != null ) {
                                 FTLine line = connector.line;
@@ -360,13 +360,13 @@ namespace FTLib
                                 // also exempts the one direction that matches its branch side.
                                 bool mark_line = ( direction != 5 );
                                 
-                                if ( component.GraphProps._f226d_ == FTComponent.ComponentGraphics.TriConStyle.BRW && direction == 6 ) {
+                                if ( component.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.BRW && direction == 6 ) {
                                     mark_line = false;
-                                } else if ( component.GraphProps._f226d_ == FTComponent.ComponentGraphics.TriConStyle.BRE && direction == 4 ) {
+                                } else if ( component.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.BRE && direction == 4 ) {
                                     mark_line = false;
-                                } else if ( component.GraphProps._f226d_ == FTComponent.ComponentGraphics.TriConStyle.BRN && direction == 2 ) {
+                                } else if ( component.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.BRN && direction == 2 ) {
                                     mark_line = false;
-                                } else if ( component.GraphProps._f226d_ == FTComponent.ComponentGraphics.TriConStyle.BRS && direction == 8 ) {
+                                } else if ( component.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.BRS && direction == 8 ) {
                                     mark_line = false;
                                 }
                                 if ( mark_line ) {
@@ -377,7 +377,7 @@ namespace FTLib
                                     if ( line != null ) {
                                         // Lines whose other end is on an _e15a_ component are left
                                         // unmarked.
-                                        if ( connector.connection.component._f34c1_ != FTObject.ObjectType._e15a_ ) {
+                                        if ( connector.connection.component.ObjType != FTObject.ObjectType._e15a_ ) {
                                             if ( line._f346d_ == null ) {
                                                 line._f346d_ = new FTLine._c19e_ ();
                                                 _f251_ = component.changed = true;
@@ -400,14 +400,14 @@ namespace FTLib
         /// reached from each connected connector, storing them in the component's first or second
         /// slot.
         /// </summary>
-        public static _c15b_<FTComponent> _f3023_ ( _c15b_<FTComponent> comps, FTCircuit circ, FTProject prj, Hashtable _f1c6e_, FTObject._c1a0_ references, PageDivisionData divider, FTComponent[] pot_tri_cons, ref bool _f251_, BackgroundWorker _f30eb_ ) {
+        public static _c15b_<FTComponent> _f3023_ ( _c15b_<FTComponent> comps, FTCircuit circ, FTProject prj, Hashtable _f1c6e_, FTObject.IdTextDictionary references, PageDivisionData divider, FTComponent[] pot_tri_cons, ref bool _f251_, BackgroundWorker _f30eb_ ) {
             try {
             // This map is cleared for each component, so path searches from one component do not
             // carry over to the next.
             Dictionary<long,List<FTConnector>> conSorter = new Dictionary<long,List<FTConnector>> ( comps.Count * 5 );
             List<FTConnector> connectors = new List<FTConnector> ();
             foreach ( FTComponent component in comps ) {
-                if ( component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null ) {
+                if ( component.ObjType == FTObject.ObjectType._e15a_ && component.connlink != null ) {
                     if ( _f30eb_ != null && _f30eb_.CancellationPending ) {
                         return comps;
                     }
@@ -416,12 +416,12 @@ namespace FTLib
                     // uses _f3432_. When _f2858_ is set, the start value is -1, so the first
                     // connector also uses _f3432_.
                     int safety_level = 0;
-                    if ( component._e15a_._f2858_ ) {
+                    if ( component.connlink._f2858_ ) {
                         safety_level = -1;
                     }
                     // The designation has the form "a:b:level". It is assigned only when it
                     // differs, which leaves the component untouched when nothing has changed.
-                    string designation = component._e15a_._f1050_ + ":" + component._e15a_.designation + ":" + component._e15a_.level.ToString ();
+                    string designation = component.connlink._f1050_ + ":" + component.connlink.designation + ":" + component.connlink.level.ToString ();
                     if ( component.designation != designation ) {
                         component.designation = designation;
                     }
@@ -433,11 +433,11 @@ namespace FTLib
                             // The list is computed lazily on first need and then reused for every
                             // later connector and component in this call.
                             if ( pot_tri_cons == null ) {
-                                pot_tri_cons = circ._f1973_ ( FTObject._c2e5_.NA, false, -1, prj );
+                                pot_tri_cons = circ._f1973_ ( FTObject.Domain.NA, false, -1, prj );
                             }
                             if ( pot_tri_cons != null ) {
                                 foreach ( FTComponent pot_tri_con in pot_tri_cons ) {
-                                    string oem = pot_tri_con._f344c_ ( FTConst._f3eee_ );
+                                    string oem = pot_tri_con._f344c_ ( FTConst.PotentialTarget );
                                     if ( !string.IsNullOrEmpty ( oem ) ) {
                                         List<FTComponent> tri_cons = null;
                                         if ( tri_cons_by_oem.ContainsKey ( oem ) ) {
@@ -455,7 +455,7 @@ namespace FTLib
                                 try {
                                     List<FTConnector> filtered = new List<FTConnector> ( safeties.Count );
                                     foreach ( FTConnector safetycon in safeties ) {
-                                        if ( safetycon.component != null && safetycon.component._f34c1_ == FTObject.ObjectType._e15a_ ) {
+                                        if ( safetycon.component != null && safetycon.component.ObjType == FTObject.ObjectType._e15a_ ) {
                                             // Safety connectors on other _e15a_ components are
                                             // dropped when either side's line carries _f346d_,
                                             // because those paths are already flagged.
@@ -476,78 +476,78 @@ namespace FTLib
                                         // The ID array is resized only when the count changes.
                                         // Each element is then compared, so changed is set only
                                         // for real differences.
-                                        if ( component._e15a_._f3431_._f342e_ == null || component._e15a_._f3431_._f342e_.Length != safeties.Count ) {
-                                            component._e15a_._f3431_._f342e_ = new long[safeties.Count];
+                                        if ( component.connlink._f3431_._f342e_ == null || component.connlink._f3431_._f342e_.Length != safeties.Count ) {
+                                            component.connlink._f3431_._f342e_ = new long[safeties.Count];
                                         }
                                         
-                                        for ( int n = 0; n < component._e15a_._f3431_._f342e_.Length; n++ ) {
-                                            if ( component._e15a_._f3431_._f342e_[n] != safeties[n].ID ) {
+                                        for ( int n = 0; n < component.connlink._f3431_._f342e_.Length; n++ ) {
+                                            if ( component.connlink._f3431_._f342e_[n] != safeties[n].ID ) {
                                                 component.changed = _f251_ = true;
-                                                component._e15a_._f3431_._f342e_[n] = safeties[n].ID;
+                                                component.connlink._f3431_._f342e_[n] = safeties[n].ID;
                                             }
                                             // An earlier chosen target ID takes priority when it
                                             // is still among the safeties. A single candidate is
                                             // always chosen. Otherwise the stored reference string
                                             // is resolved through _f3185_.
-                                            if ( component._e15a_._f3431_._f10db_ == safeties[n].ID ) {
+                                            if ( component.connlink._f3431_._f10db_ == safeties[n].ID ) {
                                                 target_con = safeties[n];
                                             }
                                         }
                                         if ( safeties.Count == 1 ) {
                                             target_con = safeties[0];
                                         }
-                                        if ( target_con == null && !string.IsNullOrEmpty ( component._e15a_._f3431_._f342d_ ) ) {
-                                            target_con = _f3185_ ( _f1c6e_, references, component._e15a_._f3431_._f342d_, safeties );
+                                        if ( target_con == null && !string.IsNullOrEmpty ( component.connlink._f3431_._f342d_ ) ) {
+                                            target_con = _f3185_ ( _f1c6e_, references, component.connlink._f3431_._f342d_, safeties );
                                         }
                                         if ( target_con != null ) {
-                                            component._e15a_._f3431_._f10db_ = target_con.ID;
-                                            component._e15a_._f3431_.target = target_con.designation;
+                                            component.connlink._f3431_._f10db_ = target_con.ID;
+                                            component.connlink._f3431_.target = target_con.designation;
                                             // Circuits are stored under the negated connector or
                                             // component ID. The "O" + component ID + "." + _f2d74_
                                             // form is used only for targets in the same circuit.
                                             if ( _f1c6e_.ContainsKey ( -target_con.ID ) && _f1c6e_[-target_con.ID] is FTCircuit ) {
                                                 FTCircuit target_circ = _f1c6e_[-target_con.ID] as FTCircuit;
                                                 if ( target_circ != circ ) {
-                                                    component._e15a_._f3431_._f342d_ = _f3184_ ( prj, target_con, target_circ );
+                                                    component.connlink._f3431_._f342d_ = _f3184_ ( prj, target_con, target_circ );
                                                 } else {
-                                                    component._e15a_._f3431_._f342d_ = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
+                                                    component.connlink._f3431_._f342d_ = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
                                                 }
-                                                component._e15a_._f3431_._f342b_ = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
-                                                component._e15a_._f3431_._f342c_ = target_circ._f2e25_;
+                                                component.connlink._f3431_._f342b_ = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
+                                                component.connlink._f3431_._f342c_ = target_circ._f2e25_;
                                             }
                                         }
                                     } else {
-                                        if ( component._e15a_._f3432_._f342e_ == null || component._e15a_._f3432_._f342e_.Length != safeties.Count ) {
-                                            component._e15a_._f3432_._f342e_ = new long[safeties.Count];
+                                        if ( component.connlink._f3432_._f342e_ == null || component.connlink._f3432_._f342e_.Length != safeties.Count ) {
+                                            component.connlink._f3432_._f342e_ = new long[safeties.Count];
                                         }
                                         
-                                        for ( int n = 0; n < component._e15a_._f3432_._f342e_.Length; n++ ) {
-                                            if ( component._e15a_._f3432_._f342e_[n] != safeties[n].ID ) {
+                                        for ( int n = 0; n < component.connlink._f3432_._f342e_.Length; n++ ) {
+                                            if ( component.connlink._f3432_._f342e_[n] != safeties[n].ID ) {
                                                 component.changed = _f251_ = true;
-                                                component._e15a_._f3432_._f342e_[n] = safeties[n].ID;
+                                                component.connlink._f3432_._f342e_[n] = safeties[n].ID;
                                             }
-                                            if ( component._e15a_._f3432_._f10db_ == safeties[n].ID ) {
+                                            if ( component.connlink._f3432_._f10db_ == safeties[n].ID ) {
                                                 target_con = safeties[n];
                                             }
                                         }
                                         if ( safeties.Count == 1 ) {
                                             target_con = safeties[0];
                                         }
-                                        if ( target_con == null && !string.IsNullOrEmpty ( component._e15a_._f3432_._f342d_ ) ) {
-                                            target_con = _f3185_ ( _f1c6e_, references, component._e15a_._f3432_._f342d_, safeties );
+                                        if ( target_con == null && !string.IsNullOrEmpty ( component.connlink._f3432_._f342d_ ) ) {
+                                            target_con = _f3185_ ( _f1c6e_, references, component.connlink._f3432_._f342d_, safeties );
                                         }
                                         if ( target_con != null ) {
-                                            component._e15a_._f3432_._f10db_ = target_con.ID;
-                                            component._e15a_._f3432_.target = target_con.designation;
+                                            component.connlink._f3432_._f10db_ = target_con.ID;
+                                            component.connlink._f3432_.target = target_con.designation;
                                             if ( _f1c6e_.ContainsKey ( -target_con.ID ) && _f1c6e_[-target_con.ID] is FTCircuit ) {
                                                 FTCircuit target_circ = _f1c6e_[-target_con.ID] as FTCircuit;
                                                 if ( target_circ != circ ) {
-                                                    component._e15a_._f3432_._f342d_ = _f3184_ ( prj, target_con, target_circ );
+                                                    component.connlink._f3432_._f342d_ = _f3184_ ( prj, target_con, target_circ );
                                                 } else {
-                                                    component._e15a_._f3432_._f342d_ = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
+                                                    component.connlink._f3432_._f342d_ = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
                                                 }
-                                                component._e15a_._f3432_._f342b_ = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
-                                                component._e15a_._f3432_._f342c_ = target_circ._f2e25_;
+                                                component.connlink._f3432_._f342b_ = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
+                                                component.connlink._f3432_._f342c_ = target_circ._f2e25_;
                                             }
                                         }
                                     }
@@ -559,11 +559,11 @@ namespace FTLib
                         // that falls into the same slot can still fill it again.
                         if ( unassigned ) {
                             if ( safety_level == 0 ) {
-                                component._e15a_._f3431_._f342e_ = null;
-                                component._e15a_._f3431_.target = null;
+                                component.connlink._f3431_._f342e_ = null;
+                                component.connlink._f3431_.target = null;
                             } else {
-                                component._e15a_._f3432_._f342e_ = null;
-                                component._e15a_._f3432_.target = null;
+                                component.connlink._f3432_._f342e_ = null;
+                                component.connlink._f3432_.target = null;
                             }
                         }
                         // The index advances once per connector, whether or not a safety was
@@ -581,14 +581,14 @@ namespace FTLib
         /// Resolves and refreshes _f1ca4_ for components flagged _f38df_, using the linked safety
         /// relay ID. If no valid ID is stored, it looks the relay up by designation.
         /// </summary>
-        public static _c15b_<FTComponent> _f3026_ ( _c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Hashtable _f1c6e_, FTObject._c1a0_ references, ref bool _f251_, BackgroundWorker _f30eb_ ) {
+        public static _c15b_<FTComponent> _f3026_ ( _c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Hashtable _f1c6e_, FTObject.IdTextDictionary references, ref bool _f251_, BackgroundWorker _f30eb_ ) {
             try {
             foreach ( FTComponent comp in comps ) {
-                if ( comp._f340c_._f38df_ ) {
+                if ( comp._f340c_.blueprint_object ) {
                     if ( _f30eb_ != null && _f30eb_.CancellationPending ) {
                         return comps;
                     }
-                    long safety_relay_id = comp._f340c_._f14a5_;
+                    long safety_relay_id = comp._f340c_.designation_id;
                     if ( safety_relay_id > 0 && _f1c6e_.ContainsKey ( safety_relay_id ) ) {
                         Object entry = _f1c6e_[safety_relay_id];
                         if ( entry is FTComponent ) {
@@ -607,7 +607,7 @@ namespace FTLib
                         }
                     } else {
                         if ( !string.IsNullOrEmpty ( comp._f340c_._f1ca4_ ) ) {
-                            Dictionary<long,string> safety_relays = references.GetValue ( comp._f340c_._f1ca4_ + FTConst._f3ede_ );
+                            Dictionary<long,string> safety_relays = references.GetValue ( comp._f340c_._f1ca4_ + FTConst.DotObjectID );
                             if ( safety_relays != null && safety_relays.Count > 0 ) {
                                 FTComponent safety_component = null;
                                 // The loop takes the first key whose component does not have
@@ -622,7 +622,7 @@ namespace FTLib
                                     }
                                 }
                                 if ( safety_component != null ) {
-                                    comp._f340c_._f14a5_ = safety_component.ID;
+                                    comp._f340c_.designation_id = safety_component.ID;
                                 }
                             }
                         }

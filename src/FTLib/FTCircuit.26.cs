@@ -1,4 +1,3 @@
-using ValdeVan.FluidTools.Network;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -11,10 +10,10 @@ namespace FTLib
     public partial class FTCircuit
     {
         // refresh attribute values of circuit components
-        public static FTCircuit._c15b_<FTComponent> RefreshContactDesignations(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, System.Collections.Hashtable objectIds, FTObject._c1a0_ references, ref bool changed, System.ComponentModel.BackgroundWorker worker)
+        public static FTCircuit._c15b_<FTComponent> RefreshContactDesignations(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, System.Collections.Hashtable objectIds, FTObject.IdTextDictionary references, ref bool changed, System.ComponentModel.BackgroundWorker worker)
         {
             try {
-                if (SharedResources._f32af_(SharedResources._f32a9_.DetailedDesignation)) {
+                if (SharedResources.IsFeatureEnabled(SharedResources.Features.DetailedDesignation)) {
                     foreach (FTComponent comp in comps) {
                         if ((worker != null) && worker.CancellationPending) {
                             // Cancellation returns the partly refreshed list, so callers cannot
@@ -53,7 +52,7 @@ namespace FTLib
                         else if (!string.IsNullOrEmpty(comp._f1ca5_))
                         {
                             // get all components with same designation
-                            Dictionary<long, string> refs = references.GetValue(comp._f1ca5_ + FTConst._f3ede_);
+                            Dictionary<long, string> refs = references.GetValue(comp._f1ca5_ + FTConst.DotObjectID);
                             if ((refs != null) && (refs.Count > 0))                            
                             {
                                 foreach (long refId in refs.Keys)
@@ -88,7 +87,7 @@ namespace FTLib
         }
 
         // refresh attribute values of circuit sub-components and components
-        public static FTCircuit._c15b_<FTComponent> RefreshTerminalReferences(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, bool force, FTProject prj, System.Collections.Hashtable objectIds, ref bool changed, SharedResources._c197_ translations, System.ComponentModel.BackgroundWorker worker)
+        public static FTCircuit._c15b_<FTComponent> RefreshTerminalReferences(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, bool force, FTProject prj, System.Collections.Hashtable objectIds, ref bool changed, SharedResources.TranslationTable translations, System.ComponentModel.BackgroundWorker worker)
         {
             try
             {
@@ -130,7 +129,7 @@ namespace FTLib
                             object[] terminalProps = null;
                             foreach (FTComponent comp in circ.Components)
                             {
-                                if (comp._f34c1_ == FTObject.ObjectType.TerminalStrip)
+                                if (comp.ObjType == FTObject.ObjectType.TerminalStrip)
                                 {
                                     // The designation properties are computed once per circuit and
                                     // the same array is shared by all of its strips.
@@ -156,7 +155,7 @@ namespace FTLib
                     object[] terminalProps = new object[] { ref_circ_df, ref_circ_sec, ref_circ_loc, ref_circ_func };
                     foreach (FTComponent comp in comps)
                     {
-                        if (comp._f34c1_ == FTObject.ObjectType.TerminalStrip)
+                        if (comp.ObjType == FTObject.ObjectType.TerminalStrip)
                         {
                             hTerminalStripProps.Add(comp, terminalProps);
                         }
@@ -201,7 +200,7 @@ namespace FTLib
                 {
                     // Only strips in comps are reset, even though duplicates were searched across
                     // the project.
-                    if (comp._f34c1_ == FTObject.ObjectType.TerminalStrip && comp.TerminalStrip != null && comp.TerminalStrip.terminals != null)
+                    if (comp.ObjType == FTObject.ObjectType.TerminalStrip && comp.TerminalStrip != null && comp.TerminalStrip.terminals != null)
                     {
                         if (terminalStripMapping.ContainsKey(comp.ID))
                         {
@@ -235,7 +234,7 @@ namespace FTLib
                 {
                     // Only components of this type get a strip reference; the first terminal whose
                     // id matches the component wins.
-                    if (comp2._f34c1_ == FTObject.ObjectType._e15a_)
+                    if (comp2.ObjType == FTObject.ObjectType._e15a_)
                     {
                         foreach (FTComponent stripCand in hTerminalStripProps.Keys)
                         {
@@ -250,13 +249,13 @@ namespace FTLib
                                 {
                                     if (term._fd30_ == comp2.ID)
                                     {
-                                        if (comp2._e15a_ == null)
+                                        if (comp2.connlink == null)
                                         {
-                                            comp2._e15a_ = new FTComponent._c1b5_();
+                                            comp2.connlink = new FTComponent._c1b5_();
                                         }
-                                        comp2._e15a_._f1050_ = terminalStrip.designation;
+                                        comp2.connlink._f1050_ = terminalStrip.designation;
 
-                                        if (terminalStrip._f340c_._f38df_)
+                                        if (terminalStrip._f340c_.blueprint_object)
                                         {
                                             // The properties are looked up with the original key,
                                             // because the substituted clone object may not be a
@@ -267,20 +266,20 @@ namespace FTLib
                                             string circ_loc = (string)terminalProps[2];
                                             string circ_funct = (string)terminalProps[3];
 
-                                            comp2._e15a_._f38fb_ = terminalStrip._f341a_(circ_df, terminalStrip._f340c_._f319f_, circ_sec, circ_loc, circ_funct, ref_circ_sec, ref_circ_loc, ref_circ_func, ref_circ._f2d86_);
+                                            comp2.connlink._f38fb_ = terminalStrip._f341a_(circ_df, terminalStrip._f340c_._f319f_, circ_sec, circ_loc, circ_funct, ref_circ_sec, ref_circ_loc, ref_circ_func, ref_circ._f2d86_);
                                         }
                                         else
                                         {
-                                            comp2._e15a_._f38fb_ = terminalStrip.designation;
+                                            comp2.connlink._f38fb_ = terminalStrip.designation;
                                         }
-                                        comp2._e15a_._f38fc_ = terminalStrip.DKI._f3912_(translations);
+                                        comp2.connlink._f38fc_ = terminalStrip.DKI._f3912_(translations);
                                         // update text box with new designation
-                                        string designation = comp2.GetAttributeValue(FTConst._f3ee6_);
+                                        string designation = comp2.GetAttributeValue(FTConst.TerminalStripDesignation);
                                         // Writing the attribute only on a difference keeps
                                         // unchanged components from being marked as changed.
-                                        if ((designation == null) || (designation != comp2._e15a_._f38fb_))
+                                        if ((designation == null) || (designation != comp2.connlink._f38fb_))
                                         {
-                                            comp2.SetAttribute(FTConst._f3ee6_, comp2._e15a_._f38fb_, "");
+                                            comp2.SetAttribute(FTConst.TerminalStripDesignation, comp2.connlink._f38fb_, "");
                                             comp2.changed = changed = true;
                                         }
                                         // The break leaves only the terminal loop; later strips
@@ -298,25 +297,25 @@ namespace FTLib
                 {
                     try
                     {
-                        if (comp2._f34c1_ == FTObject.ObjectType.Table && comp2.GraphProps.text_box != null && comp2.GraphProps.text_box.TerminalAssignmentDiagram != null)
+                        if (comp2.ObjType == FTObject.ObjectType.Table && comp2.GraphProps.text_box != null && comp2.GraphProps.text_box.TerminalAssignmentDiagram != null)
                         {
-                            FTCircuit._c166_ assignment = comp2.GraphProps.text_box.TerminalAssignmentDiagram;
+                            FTCircuit.GenericAttribs assignment = comp2.GraphProps.text_box.TerminalAssignmentDiagram;
                             // A stored id that resolves updates the shown designation; otherwise
                             // the first strip with a matching designation supplies the id.
-                            if ((assignment._f2dbe_ > 0) && objectIds.ContainsKey(assignment._f2dbe_))
+                            if ((assignment.reference_id > 0) && objectIds.ContainsKey(assignment.reference_id))
                             {
-                                if (objectIds[assignment._f2dbe_] is FTComponent)
+                                if (objectIds[assignment.reference_id] is FTComponent)
                                 {
-                                    assignment._f1254_ = ((FTComponent)objectIds[assignment._f2dbe_]).designation;
+                                    assignment.reference_name = ((FTComponent)objectIds[assignment.reference_id]).designation;
                                 }
                             }
-                            else if (!string.IsNullOrEmpty(assignment._f1254_))
+                            else if (!string.IsNullOrEmpty(assignment.reference_name))
                             {
                                 foreach (FTComponent comp3 in hTerminalStripProps.Keys)
                                 {
-                                    if (comp3.designation == assignment._f1254_)
+                                    if (comp3.designation == assignment.reference_name)
                                     {
-                                        assignment._f2dbe_ = comp3.ID;
+                                        assignment.reference_id = comp3.ID;
                                         break;
                                     }
                                 }                                    
@@ -330,7 +329,7 @@ namespace FTLib
             return comps;
         }
 
-        public static FTCircuit._c15b_<FTComponent> RefreshCableReferences(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, bool force, FTProject prj, System.Collections.Hashtable objectIds, ref bool changed, SharedResources._c197_ translations, System.ComponentModel.BackgroundWorker worker)
+        public static FTCircuit._c15b_<FTComponent> RefreshCableReferences(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, bool force, FTProject prj, System.Collections.Hashtable objectIds, ref bool changed, SharedResources.TranslationTable translations, System.ComponentModel.BackgroundWorker worker)
         {
             try
             {
@@ -367,7 +366,7 @@ namespace FTLib
                             object[] cableProps = null;
                             foreach (FTComponent comp in circ.Components)
                             {
-                                if (comp._f34c1_ == FTObject.ObjectType._e160_)
+                                if (comp.ObjType == FTObject.ObjectType._e160_)
                                 {
                                     if (cableProps == null)
                                     {
@@ -390,7 +389,7 @@ namespace FTLib
                     object[] cableProps = new object[] { ref_circ_df, ref_circ_sec, ref_circ_loc, ref_circ_func };
                     foreach (FTComponent comp in comps)
                     {
-                        if (comp._f34c1_ == FTObject.ObjectType._e160_)
+                        if (comp.ObjType == FTObject.ObjectType._e160_)
                         {
                             hCableProps.Add(comp, cableProps);
                         }
@@ -460,7 +459,7 @@ namespace FTLib
                 Dictionary<long, FTComponent> cableClones = new Dictionary<long, FTComponent>();
                 foreach (FTComponent comp in comps)
                 {
-                    if (comp._f34c1_ == FTObject.ObjectType._e160_ && comp._e160_ != null && comp._e160_.cables != null)
+                    if (comp.ObjType == FTObject.ObjectType._e160_ && comp._e160_ != null && comp._e160_.cables != null)
                     {
                         if (cablesStochMapping.ContainsKey(comp.ID))
                         {
@@ -485,7 +484,7 @@ namespace FTLib
 
                 foreach (FTComponent comp in comps)
                 {
-                    if (comp._f34c1_ == FTObject.ObjectType.Cable && comp.Cable != null)
+                    if (comp.ObjType == FTObject.ObjectType.Cable && comp.Cable != null)
                     {
                         // Cables with this flag set are skipped entirely, so their designation and
                         // attributes are left as they are.
@@ -510,7 +509,7 @@ namespace FTLib
                                         }
                                         comp.Cable._f390c_ = theoCable.designation;
 
-                                        if (theoCable._f340c_._f38df_)
+                                        if (theoCable._f340c_.blueprint_object)
                                         {
                                             // The key is the original component, which is the one
                                             // stored in hCableProps.
@@ -526,10 +525,10 @@ namespace FTLib
                                             comp.Cable._f390e_ = theoCable.designation;
                                         }
                                         // update text box with new designation
-                                        string designation = comp.GetAttributeValue(FTConst._f3eea_);
+                                        string designation = comp.GetAttributeValue(FTConst.CableBundleDesignation);
                                         if ((designation == null) || (designation != comp.Cable._f390e_))
                                         {
-                                            comp.SetAttribute(FTConst._f3eea_, comp.Cable._f390e_, "");
+                                            comp.SetAttribute(FTConst.CableBundleDesignation, comp.Cable._f390e_, "");
                                             comp.changed = changed = true;
                                         }
 
@@ -564,14 +563,14 @@ namespace FTLib
                 {
                     try
                     {
-                        if (comp._f34c1_ == FTObject.ObjectType.Table && comp.GraphProps.text_box != null && comp.GraphProps.text_box.CableMap != null)
+                        if (comp.ObjType == FTObject.ObjectType.Table && comp.GraphProps.text_box != null && comp.GraphProps.text_box.CableMap != null)
                         {
-                            FTCircuit._c167_ assignment = comp.GraphProps.text_box.CableMap;
-                            if ((assignment._f2dc0_ > 0) && objectIds.ContainsKey(assignment._f2dc0_))
+                            FTCircuit.CircuitAttribs assignment = comp.GraphProps.text_box.CableMap;
+                            if ((assignment.source_id > 0) && objectIds.ContainsKey(assignment.source_id))
                             {
-                                if (objectIds[assignment._f2dc0_] is FTComponent)
+                                if (objectIds[assignment.source_id] is FTComponent)
                                 {
-                                    assignment._f2dbf_ = ((FTComponent)objectIds[assignment._f2dc0_]).designation;
+                                    assignment.source_name = ((FTComponent)objectIds[assignment.source_id]).designation;
                                 }
                             }
                             else
@@ -581,9 +580,9 @@ namespace FTLib
                                 // also null.
                                 foreach (FTComponent comp2 in hCableProps.Keys)
                                 {
-                                    if (comp2.designation == assignment._f2dbf_)
+                                    if (comp2.designation == assignment.source_name)
                                     {
-                                        assignment._f2dc0_ = comp2.ID;
+                                        assignment.source_id = comp2.ID;
                                         break;
                                     }
                                 }
@@ -605,7 +604,7 @@ namespace FTLib
             // below.
             Dictionary<string, bool> dPersistentAttributes = new Dictionary<string, bool>
             {
-                { FTConst._f3eea_, true },
+                { FTConst.CableBundleDesignation, true },
             };
             if (theoCable != null)
             {
@@ -773,7 +772,7 @@ namespace FTLib
                 while (line_src_target_con.component._f34ef_)
                 {
                     FTComponent comp = line_src_target_con.component;
-                    string connectionBranchDesignation = comp._f344c_(FTConst._f3eee_);
+                    string connectionBranchDesignation = comp._f344c_(FTConst.PotentialTarget);
                     if (!string.IsNullOrEmpty(connectionBranchDesignation) && pot_comps.ContainsKey(connectionBranchDesignation))
                     {
                         // The chain jumps to the first other component with the same branch

@@ -44,8 +44,8 @@ namespace FTLib
                             hasDirectLines = true;
                             // Direct lines are stored as one straight segment from the connector
                             // centre to its partner's centre, with no trimming.
-                            _s20_ segment = new _s20_(connector.Center, connector.connection.Center);
-                            Line line = segment._f326e_();
+                            LineSegmentD segment = new LineSegmentD(connector.Center, connector.connection.Center);
+                            Line line = segment.ToLine();
                             int minX = Math.Min(line.p1.X, line.p2.X);
                             int maxX = Math.Max(line.p1.X, line.p2.X);
                             int minY = Math.Min(line.p1.Y, line.p2.Y);
@@ -73,9 +73,9 @@ namespace FTLib
                             // 1.
                             for (int index = 1; index < connector.line._f3473_; index++)
                             {
-                                _s20_ part = connector.line._f347e_(index);
-                                _s20_ segment = new _s20_(part.p1, part.p2);
-                                Line piece = segment._f326e_();
+                                LineSegmentD part = connector.line._f347e_(index);
+                                LineSegmentD segment = new LineSegmentD(part.p1, part.p2);
+                                Line piece = segment.ToLine();
                                 int width = Math.Abs(piece.p1.X - piece.p2.X);
                                 int height = Math.Abs(piece.p1.Y - piece.p2.Y);
                                 // Zero-length pieces are dropped; they cannot cross anything.
@@ -135,7 +135,7 @@ namespace FTLib
                             for (int second = first + 1; second < lines.Count; second++)
                             {
                                 Line secondLine = lines[second];
-                                PointD hit = _c232_._f3830_(firstLine, secondLine);
+                                PointD hit = GeometryMath.IntersectLines(firstLine, secondLine);
                                 // _f3830_ is treated as returning the crossing point of the two
                                 // infinite lines; the bounding-box checks keep only points that
                                 // lie within both segments.
@@ -160,18 +160,18 @@ namespace FTLib
                 }
                 if (crossings.Count > 0)
                 {
-                    // Three sorted copies plus crossings itself give four orderings. _c182_ and
-                    // _c183_ are constructed with signed direction pairs, and each order fills one
+                    // Three sorted copies plus crossings itself give four orderings. PointComparerX and
+                    // PointComparerY are constructed with signed direction pairs, and each order fills one
                     // of the four index dictionaries.
                     List<Point> byRowForward = new List<Point>(crossings);
                     List<Point> byRowBackward = new List<Point>(crossings);
                     List<Point> byColumnForward = new List<Point>(crossings);
-                    byRowForward.Sort(new _c182_(1, 1));
-                    byRowBackward.Sort(new _c182_(-1, 1));
-                    byColumnForward.Sort(new _c183_(1, 1));
+                    byRowForward.Sort(new PointComparerX(1, 1));
+                    byRowBackward.Sort(new PointComparerX(-1, 1));
+                    byColumnForward.Sort(new PointComparerY(1, 1));
                     // crossings is sorted in place last, since it is no longer needed in its
                     // original order.
-                    crossings.Sort(new _c183_(1, -1));
+                    crossings.Sort(new PointComparerY(1, -1));
                     if (rowsForward == null)
                     {
                         // All four dictionaries are allocated together, but only when rowsForward
@@ -305,7 +305,7 @@ namespace FTLib
             {
                 foreach (FTCircuit._c15d_ ee in ref_circ.FindCircuitAutoAttributeDisplay(prj))
                 {
-                    bool flag = ee._f2e_ == FTConst._f3edd_ && !ee._f2d29_;
+                    bool flag = ee._f2e_ == FTConst.ObjectID && !ee._f2d29_;
                     if (flag)
                     {
                         result = ee._f2d28_;

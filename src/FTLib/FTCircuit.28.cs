@@ -17,7 +17,7 @@ namespace FTLib
 		public static _c15b_<FTComponent> _f316d_(_c15b_<FTComponent> comps
 			, FTCircuit ref_circ, FTProject prj
 			, Hashtable _f1c6e_
-			, FTObject._c1a0_ references
+			, FTObject.IdTextDictionary references
 			, FTProject.ReferenceTree ref_tree, FTComponent[] pot_tri_cons, ref bool _f251_, System.ComponentModel.BackgroundWorker _f30eb_)
 		{
 			try
@@ -36,7 +36,7 @@ namespace FTLib
 				}
 				else
 				{
-					references = new FTObject._c1a0_();
+					references = new FTObject.IdTextDictionary();
 					ref_tree = new FTProject.ReferenceTree(SharedResources.TransProg("~AttributeTree"), 0, null, null);
 					ref_tree = FTTreeNode.AddCircuitReferences(ref_circ, null, "", references, ref_tree, true, true, true, true, true, true, false, false, null, false);
 
@@ -62,7 +62,7 @@ namespace FTLib
 							object[] def_parse_params = null;
 							foreach (FTComponent comp in circ.Components)
 							{
-								if (comp._f34c1_ == FTObject.ObjectType._e160_)
+								if (comp.ObjType == FTObject.ObjectType._e160_)
 								{
 									if (def_parse_params == null)
 									{
@@ -87,7 +87,7 @@ namespace FTLib
 					object[] def_parse_params = new object[] { df, format_a, format_b, format_c };
 					foreach (FTComponent comp in comps)
 					{
-						if (comp._f34c1_ == FTObject.ObjectType._e160_)
+						if (comp.ObjType == FTObject.ObjectType._e160_)
 						{
 							props.Add(comp, def_parse_params);
 						}
@@ -105,28 +105,28 @@ namespace FTLib
 					
 					try
 					{
-						if (comp._f34c1_ == FTObject.ObjectType.Table
+						if (comp.ObjType == FTObject.ObjectType.Table
 						  && comp.GraphProps.text_box != null
 						  && comp.GraphProps.text_box.CableMap != null)
 						{
-							_c167_ wiremap = comp.GraphProps.text_box.CableMap;
-							if (wiremap._f2dc0_ > 0 && _f1c6e_.ContainsKey(wiremap._f2dc0_))
+							CircuitAttribs wiremap = comp.GraphProps.text_box.CableMap;
+							if (wiremap.source_id > 0 && _f1c6e_.ContainsKey(wiremap.source_id))
 							{
 								// korrigiere Designation des Kabelverzeichnisses, falls die
 								// verknüpfte Komponente umbenannt wurde
-								if (_f1c6e_[wiremap._f2dc0_] is FTComponent)
-									wiremap._f2dbf_ = ((FTComponent)_f1c6e_[wiremap._f2dc0_]).designation;
+								if (_f1c6e_[wiremap.source_id] is FTComponent)
+									wiremap.source_name = ((FTComponent)_f1c6e_[wiremap.source_id]).designation;
 							}
 							else
 							{
 								// sonst die ID über die Designation ermitteln
-								if (!string.IsNullOrEmpty(wiremap._f2dbf_))
+								if (!string.IsNullOrEmpty(wiremap.source_name))
 								{
 									foreach (FTComponent comp2 in props.Keys)
 									{
-										if (comp2.designation == wiremap._f2dbf_)
+										if (comp2.designation == wiremap.source_name)
 										{
-											wiremap._f2dc0_ = comp2.ID;
+											wiremap.source_id = comp2.ID;
 											break;
 										}
 									}
@@ -156,9 +156,9 @@ namespace FTLib
 					{
 						if (con.line != null)
 						{
-							if (con._f2836_ == FTObject._c2e5_.Electric)
+							if (con._f2836_ == FTObject.Domain.Electric)
 								outer_lines.Add(con.line);
-							else if (con._f2836_ == FTObject._c2e5_.ElectricSinglePole)
+							else if (con._f2836_ == FTObject.Domain.ElectricSinglePole)
 								signal_lines.Add(con.line);
 						}
 					}
@@ -169,7 +169,7 @@ namespace FTLib
 					if (_f30eb_ != null && _f30eb_.CancellationPending)
 						return comps;
 
-					if (comp._f34c1_ == FTObject.ObjectType.Cable && comp.Cable != null)
+					if (comp.ObjType == FTObject.ObjectType.Cable && comp.Cable != null)
 					{
 						try
 						{
@@ -192,11 +192,11 @@ namespace FTLib
 							lines_cursor.Add(line); // ORIGINAL!!!!! (nicht clonen!)
 							double degree = comp.GraphProps.rotation;
 							PointD cc = comp.GraphProps.center;
-							double x1 = (cc.X + FTObject._f34c7_(1, degree, line.x1, line.y1));
-							double y1 = (cc.Y + FTObject._f34c7_(0, degree, line.x1, line.y1));
-							double x2 = (cc.X + FTObject._f34c7_(1, degree, line.x2, line.y2));
-							double y2 = (cc.Y + FTObject._f34c7_(0, degree, line.x2, line.y2));
-							_s20_ cc_rect = new _s20_(x1, y1, x2, y2);
+							double x1 = (cc.X + FTObject.RotateCoordinate(1, degree, line.x1, line.y1));
+							double y1 = (cc.Y + FTObject.RotateCoordinate(0, degree, line.x1, line.y1));
+							double x2 = (cc.X + FTObject.RotateCoordinate(1, degree, line.x2, line.y2));
+							double y2 = (cc.Y + FTObject.RotateCoordinate(0, degree, line.x2, line.y2));
+							LineSegmentD cc_rect = new LineSegmentD(x1, y1, x2, y2);
 							
 							// 2. Durchlaufe die einpoligen Leitungen und bestimme die erste,
 							// die den Cursor des Kabelverzeichnisses schneidet
@@ -210,7 +210,7 @@ namespace FTLib
 									PointD pline_connector = outer_line.connector.Origin;
 									PointD p1 = outer_line._f347d_(point_index - 1);
 									PointD p2 = outer_line._f347d_(point_index);
-									_s20_ outer_line_cursor = new _s20_(p1, p2);
+									LineSegmentD outer_line_cursor = new LineSegmentD(p1, p2);
 									if (cc_rect.IntersectsWith(outer_line_cursor))
 									{
 										if (comp.Cable._f3908_ == null)//wenn noch nichts festgelegt wurde erfolgt der neue Eintrag 
@@ -250,25 +250,25 @@ namespace FTLib
 									PointD pline_connector = outer_line.connector.Origin;
 									PointD p1 = outer_line._f347d_(point_index - 1);
 									PointD p2 = outer_line._f347d_(point_index);
-									_s20_ outer_line_cursor = new _s20_(p1, p2);
+									LineSegmentD outer_line_cursor = new LineSegmentD(p1, p2);
 									if (cc_rect.IntersectsWith(outer_line_cursor))
 									{
 										// Clipping ermöglicht die Angabe der exakten Anschlusspunkte an das Kabelverzeichnis
 										PointD intersection_point = new PointD();
 										try
 										{
-											intersection_point = _c232_._f3830_(outer_line_cursor, cc_rect);
+											intersection_point = GeometryMath.IntersectLines(outer_line_cursor, cc_rect);
 											// Schnittpunkt relativ zum Kabelverzeichnis
 											PointD center = comp.GraphProps.center;
 											intersection_point.Offset(-center.X, -center.Y);
-											double local_x = FTObject._f34c7_(1, -degree, intersection_point.X, intersection_point.Y);
-											double local_y = FTObject._f34c7_(0, -degree, intersection_point.X, intersection_point.Y);
+											double local_x = FTObject.RotateCoordinate(1, -degree, intersection_point.X, intersection_point.Y);
+											double local_y = FTObject.RotateCoordinate(0, -degree, intersection_point.X, intersection_point.Y);
 											FTComponent.ComponentGraphics._c1a8_._s2d_ mark_line = new FTComponent.ComponentGraphics._c1a8_._s2d_();
 											double half_size = 5.56777;
-											double start_x = FTObject._f34c7_(1, -degree, -half_size, -half_size);
-											double start_y = FTObject._f34c7_(0, -degree, -half_size, -half_size);
-											double end_x = FTObject._f34c7_(1, -degree, half_size, half_size);
-											double end_y = FTObject._f34c7_(0, -degree, half_size, half_size);
+											double start_x = FTObject.RotateCoordinate(1, -degree, -half_size, -half_size);
+											double start_y = FTObject.RotateCoordinate(0, -degree, -half_size, -half_size);
+											double end_x = FTObject.RotateCoordinate(1, -degree, half_size, half_size);
+											double end_y = FTObject.RotateCoordinate(0, -degree, half_size, half_size);
 											mark_line.AddLine(local_x + start_x, local_y + start_y, local_x + end_x, local_y + end_y, line.thickness, line.color, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 											lines_cursor.Add(mark_line);
 
@@ -355,9 +355,9 @@ namespace FTLib
 												label.GraphProps.layer = ref_circ.DrawingLayers._f2da1_ ? outer_line.GraphProps.layer : ref_circ.DrawingLayers._f2da0_;
 												if (outer_line_cursor.IsVertical)
 													label.GraphProps.rotation = 90;
-												label.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { outer_line.designation + "." + FTConst._f3edd_ }, FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18b_, 0, System.Drawing.Color.Black, text_alignment, FTComponent.ComponentGraphics._f3550_.Center, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-												label.GraphProps.text_box._f2d28_ = ref_circ._f316c_(ok, prj);
-												label.GraphProps.text_box._f31a1_ = new long[] { outer_line.ID };
+												label.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { outer_line.designation + "." + FTConst.ObjectID }, FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18b_, 0, System.Drawing.Color.Black, text_alignment, FTComponent.ComponentGraphics._f3550_.Center, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
+												label.GraphProps.text_box.FrameStyle = ref_circ._f316c_(ok, prj);
+												label.GraphProps.text_box.attributeIds = new long[] { outer_line.ID };
 												if (compcoll != null)
 													compcoll.Add(label);
 
@@ -385,7 +385,7 @@ namespace FTLib
 							// das Sortieren der Einträge stellt sicher, dass die Leitungen von oben nach unten angeordnet werden
 							bool is_vertical = (comp_rect.Width < comp_rect.Height);
 							List<FTLine> ordered_outer_line = new List<FTLine>(outer_lines2.Keys);
-							ordered_outer_line.Sort(new _c18e_(is_vertical));
+							ordered_outer_line.Sort(new LineComparer(is_vertical));
 
 							int pos = 0;
 							foreach (FTLine ordered_line in ordered_outer_line)
@@ -471,11 +471,11 @@ namespace FTLib
 					return true;
 
 				// legacy-Modus: einpolig -> label; label -> einpolig
-				if (con1._f2836_ == FTObject._c2e5_.ElectricLabel
-					&& con2._f2836_ == FTObject._c2e5_.ElectricSinglePole)
+				if (con1._f2836_ == FTObject.Domain.ElectricLabel
+					&& con2._f2836_ == FTObject.Domain.ElectricSinglePole)
 					return true;
-				if (con1._f2836_ == FTObject._c2e5_.ElectricSinglePole
-					&& con2._f2836_ == FTObject._c2e5_.ElectricLabel)
+				if (con1._f2836_ == FTObject.Domain.ElectricSinglePole
+					&& con2._f2836_ == FTObject.Domain.ElectricLabel)
 					return true;
 			}
 			catch
@@ -527,7 +527,7 @@ namespace FTLib
 							if (_f30eb_ != null && _f30eb_.CancellationPending)
 								return comps;
 
-							if (comp._f34c1_ == FTObject.ObjectType.Cable && comp.Cable != null)
+							if (comp.ObjType == FTObject.ObjectType.Cable && comp.Cable != null)
 							{
 								string groupname = comp.Cable._f390c_;
 								if (!string.IsNullOrEmpty(groupname))

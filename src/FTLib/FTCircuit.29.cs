@@ -5,12 +5,10 @@ using System.Windows.Forms;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using FTClasses;
 using Microsoft.Win32;
 using System.Media;
 using System.Runtime.Caching;
 using System.Drawing.Imaging;
-using ValdeVan.FluidTools.Network;
 using System.Linq;
 using System.Web;
 using System.IO.Compression;
@@ -105,12 +103,12 @@ namespace FTLib
 								// in on this path; otherwise both stay null.
 								if (comp._f34ef_)
 								{
-									main_desig = comp.GetAttributeValue(FTConst._f3eec_);
+									main_desig = comp.GetAttributeValue(FTConst.PotentialDesignation);
 									comp._f352b_(out diff_drawing, out diff_revision);
 								}
 
 								// Format main text.
-								var txt = _f318a_(koptxt, drawing_from_arch, main_desig, comp_circ.description,
+								var txt = ExpandDescriptionPattern(koptxt, drawing_from_arch, main_desig, comp_circ.description,
 									comp_circ._f2d86_, item_nrs[0], item_nrs[1], diff_drawing, diff_revision);
 
 								return txt;
@@ -142,13 +140,13 @@ namespace FTLib
 		/// <param name="add_local_references">Passed on to the project when collecting its references.</param>
 		/// <returns><code>true</code> on success, <code>false</code> otherwise.</returns>
 		public static bool CollectCircuitReferences (FTCircuit circ, FTProject prj, out FTProject.ReferenceTree ref_tree,
-			out FTObject._c1a0_ references, out Hashtable object_ids, out Dictionary<long, FTCircuit> comp_circuits,
+			out FTObject.IdTextDictionary references, out Hashtable object_ids, out Dictionary<long, FTCircuit> comp_circuits,
 			bool	add_local_references = true)
 		{
 			// Every out parameter is assigned before the try so callers get empty collections, not
 			// nulls, when collection fails.
 			ref_tree = new FTProject.ReferenceTree();
-			references = new FTObject._c1a0_();
+			references = new FTObject.IdTextDictionary();
 			object_ids = new Hashtable();
 			comp_circuits = new Dictionary<long, FTCircuit>();
 			try
@@ -200,7 +198,7 @@ namespace FTLib
 		{
 			bool result1 = false, result2 = false, result3 = false; bool state = true;
 			FTProject.ReferenceTree rt = new FTProject.ReferenceTree();
-			SharedResources._f33ac_("UpdateTextLinks", false);
+			SharedResources.ReleaseTempFile("UpdateTextLinks", false);
 			// The result flags and state are discarded; this overload is fire-and-forget for the
 			// whole circuit.
 			FTCircuit.UpdateTextLinks(circ.Components, circ, prj, null, rt, null, null, null, kb,

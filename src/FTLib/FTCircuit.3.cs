@@ -24,7 +24,7 @@ public partial class FTCircuit
 
 				// Project reference keys are the designation followed by a fixed suffix; with no
 				// entry the result is null rather than an empty array.
-				var refs = obj_map.GetValue(link + FTConst._f3ede_);
+				var refs = obj_map.GetValue(link + FTConst.DotObjectID);
 
 				if (refs != null && refs.Count > 0)
 					{
@@ -85,7 +85,7 @@ public partial class FTCircuit
 				prj.CollectReferences(circ, out tree, out obj_map, true, true
 					, true, true, true, false, false, true, false);
 
-				var refs = obj_map.GetValue(link + FTConst._f3ede_);
+				var refs = obj_map.GetValue(link + FTConst.DotObjectID);
 
 				if (refs != null && refs.Count > 0)
 					{
@@ -230,19 +230,19 @@ public partial class FTCircuit
 		return null;
 	}
 
-	public FTComponent _f2d75_(FTObject._c2e5_ owner, double x, double y, double rot, FTComponent parent)
+	public FTComponent _f2d75_(FTObject.Domain owner, double x, double y, double rot, FTComponent parent)
 	{
 		try
 			{
 			FTComponent gen_cut = new FTComponent(FTObject.ObjectType._e15a_, parent, true);
 
-			gen_cut._e15a_ = new FTComponent._c1b5_();
-			gen_cut._f3406_.MoName = FTObject._f34c5_(gen_cut._f34c1_, owner);
+			gen_cut.connlink = new FTComponent._c1b5_();
+			gen_cut._f3406_.MoName = FTObject.GetMultiPinName(gen_cut.ObjType, owner);
 			gen_cut._f1247_ = false;
 
 			FTComponent.ComponentGraphics._c1a8_._s2d_[] gz = new FTComponent.ComponentGraphics._c1a8_._s2d_[3];
 
-			double line_width = SharedResources._f32e7_;
+			double line_width = SharedResources.StandardLineWidth;
 
 			// A circle of radius 4 at the centre with short lines from 4 to 12 above and below;
 			// the connectors at y = -12 and 12 sit on the line ends.
@@ -273,7 +273,7 @@ public partial class FTCircuit
 			FTConnector con2 = new FTConnector(owner);
 
 			// AddConnector needs at least one layer, so one is created when none exists.
-			if (gen_cut.GraphProps.Layers.Length < 1) gen_cut.GraphProps._f3572_("connectors");
+			if (gen_cut.GraphProps.Layers.Length < 1) gen_cut.GraphProps.AddLayer("connectors");
 
 			gen_cut.AddConnector(gen_cut.GraphProps.Layers[0], con1);
 			gen_cut.AddConnector(gen_cut.GraphProps.Layers[0], con2);
@@ -301,7 +301,7 @@ public partial class FTCircuit
 	}
 
 	// Components
-	public static System.Collections.Generic.Dictionary<long, FTComponent> GetLogoBoxComponents(FTCollection<FTComponent> comps)
+	public static System.Collections.Generic.Dictionary<long, FTComponent> GetLogoBoxComponents(_c15b_<FTComponent> comps)
 	{
 		var box_comps = new System.Collections.Generic.Dictionary<long, FTComponent>();
 
@@ -322,7 +322,7 @@ public partial class FTCircuit
 
 	// scanning around component to find connectors, using a cheap and effective
 	// RectangleF hit test, with a small margin to text position below component.
-	public static PointD _f2d77_(FTCollection<FTComponent> comps, FTComponent c
+	public static PointD _f2d77_(_c15b_<FTComponent> comps, FTComponent c
 		, double scale, double resolution, double x_offset, double margin
 		, int page_width, int page_height)
 	{
@@ -343,7 +343,7 @@ public partial class FTCircuit
 
 		foreach (FTComponent o in comps)
 			{
-			if (o._f34c1_ == FTObject.ObjectType.Table) continue;
+			if (o.ObjType == FTObject.ObjectType.Table) continue;
 
 			// Layer 0 components are ignored as obstacles.
 			if (o.GraphProps.layer == 0) continue;
@@ -417,7 +417,7 @@ public partial class FTCircuit
 				{
 				foreach (FTComponent c in circ.Components)
 					{
-					if (c._f34c1_ == FTObject.ObjectType.TerminalStrip) comps.Add(c);
+					if (c.ObjType == FTObject.ObjectType.TerminalStrip) comps.Add(c);
 					}
 				}
 
@@ -466,7 +466,7 @@ public partial class FTCircuit
 				{
 				foreach (FTComponent c in circ.Components)
 					{
-					if (c._f34c1_ == FTObject.ObjectType._e160_) comps.Add(c);
+					if (c.ObjType == FTObject.ObjectType._e160_) comps.Add(c);
 					}
 				}
 
@@ -500,7 +500,7 @@ public partial class FTCircuit
 
 	// Signal and External functions
 	// read Components from a project or circuit (links already processed by contemporary designations)
-	public static FTCollection<FTComponent> _f2d7f_(FTCollection<FTComponent> comps
+	public static _c15b_<FTComponent> _f2d7f_(_c15b_<FTComponent> comps
 		, FTCircuit ref_circ, FTProject prj, out bool changed
 		, BackgroundWorker worker)
 	{
@@ -536,12 +536,12 @@ public partial class FTCircuit
 
 					if (org_c != null)
 						{
-						if (org_c._f340c_._f38df_)
+						if (org_c._f340c_.blueprint_object)
 							{
 							var link_circ = ref_circ;
 
-							var link_c = ref_circ.FindComponent(org_c._f340c_._f14a5_);
-							if (link_c == null && prj != null) link_c = prj.FindComponent(org_c._f340c_._f14a5_, out link_circ);
+							var link_c = ref_circ.FindComponent(org_c._f340c_.designation_id);
+							if (link_c == null && prj != null) link_c = prj.FindComponent(org_c._f340c_.designation_id, out link_circ);
 
 							String link_designation = org_c._f340c_._f1ca4_;
 
@@ -557,15 +557,15 @@ public partial class FTCircuit
 									// Walks the chain of links from the linked component; if it
 									// returns to org_c, or runs past about 33 steps, the link on
 									// org_c is cleared so the designation cannot recurse forever.
-									while (linked != null && linked._f340c_._f38df_ && linked._f340c_._f14a5_ > 0)
+									while (linked != null && linked._f340c_.blueprint_object && linked._f340c_.designation_id > 0)
 										{
 										// Lookup goes through the project only; prj is not checked
 										// for null here, so a null project lands in the
 										// surrounding catch and the link is kept.
-										linked = prj.FindComponent(linked._f340c_._f14a5_, out _);
+										linked = prj.FindComponent(linked._f340c_.designation_id, out _);
 										if (linked != null && (linked.ID == org_c.ID || cycles++ > 32))
 											{
-											org_c._f340c_._f14a5_ = 0; org_c._f340c_._f1ca4_ = null;
+											org_c._f340c_.designation_id = 0; org_c._f340c_._f1ca4_ = null;
 											link_c = null;
 
 											comp.changed = changed = true;
@@ -589,25 +589,25 @@ public partial class FTCircuit
 							// Copies the origin's designation details only when at least one
 							// differs, so comp.changed is set only on a real change; string fields
 							// compare through FTCompare with the flag true.
-							if (!FTCompare._f3f5e_(comp._f340c_._f38da_, org_c._f340c_._f38da_, true) ||
-									!FTCompare._f3f5e_(comp._f340c_._f125e_, org_c._f340c_._f125e_, true) ||
-									!FTCompare._f3f5e_(comp._f340c_._f125f_, org_c._f340c_._f125f_, true) ||
-									!FTCompare._f3f5e_(comp._f340c_._f1260_, org_c._f340c_._f1260_, true) ||
-									comp._f340c_._f38dc_ != org_c._f340c_._f38dc_ ||
-									comp._f340c_._f38dd_ != org_c._f340c_._f38dd_ ||
-									comp._f340c_._f38de_ != org_c._f340c_._f38de_ ||
-									comp._f340c_._f14a5_ != org_c._f340c_._f14a5_ ||
+							if (!FTCompare.StringEqual(comp._f340c_.cm_id, org_c._f340c_.cm_id, true) ||
+									!FTCompare.StringEqual(comp._f340c_.in_id, org_c._f340c_.in_id, true) ||
+									!FTCompare.StringEqual(comp._f340c_.circ_id, org_c._f340c_.circ_id, true) ||
+									!FTCompare.StringEqual(comp._f340c_.loc_id, org_c._f340c_.loc_id, true) ||
+									comp._f340c_.inherited_in != org_c._f340c_.inherited_in ||
+									comp._f340c_.inherited_circ != org_c._f340c_.inherited_circ ||
+									comp._f340c_.inherited_loc != org_c._f340c_.inherited_loc ||
+									comp._f340c_.designation_id != org_c._f340c_.designation_id ||
 									comp._f340c_._f1ca4_ != link_designation ||
 									comp._f340c_._f9de_ != org_c._f340c_._f9de_)
 								{
-								comp._f340c_._f38da_ = org_c._f340c_._f38da_;
-								comp._f340c_._f125e_ = org_c._f340c_._f125e_;
-								comp._f340c_._f125f_ = org_c._f340c_._f125f_;
-								comp._f340c_._f1260_ = org_c._f340c_._f1260_;
-								comp._f340c_._f38dc_ = org_c._f340c_._f38dc_;
-								comp._f340c_._f38dd_ = org_c._f340c_._f38dd_;
-								comp._f340c_._f38de_ = org_c._f340c_._f38de_;
-								comp._f340c_._f14a5_ = org_c._f340c_._f14a5_;
+								comp._f340c_.cm_id = org_c._f340c_.cm_id;
+								comp._f340c_.in_id = org_c._f340c_.in_id;
+								comp._f340c_.circ_id = org_c._f340c_.circ_id;
+								comp._f340c_.loc_id = org_c._f340c_.loc_id;
+								comp._f340c_.inherited_in = org_c._f340c_.inherited_in;
+								comp._f340c_.inherited_circ = org_c._f340c_.inherited_circ;
+								comp._f340c_.inherited_loc = org_c._f340c_.inherited_loc;
+								comp._f340c_.designation_id = org_c._f340c_.designation_id;
 								// Stores the origin's own link text, not link_designation computed
 								// above, while the compare uses link_designation; the two can
 								// differ and then report a change on every pass.
@@ -633,7 +633,7 @@ public partial class FTCircuit
 
             foreach (var comp in comps)
 				{
-				if (comp._f340c_._f38df_ && !comp._f3878_)
+				if (comp._f340c_.blueprint_object && !comp._f3878_)
 					{
 					if (worker != null && worker.CancellationPending)
 						return null; // user has cancelled request
@@ -644,34 +644,34 @@ public partial class FTCircuit
 
 					String link_kenn = null;
 
-					if (comp._f340c_._f14a5_ > 0 && !comp._f38f1_(ref_circ, prj))
+					if (comp._f340c_.designation_id > 0 && !comp._f38f1_(ref_circ, prj))
 						{
 						var link_circ = ref_circ;
 
-						var link_c = ref_circ.FindComponent(comp._f340c_._f14a5_);
-						if (link_c == null && prj != null) link_c = prj.FindComponent(comp._f340c_._f14a5_, out link_circ);
+						var link_c = ref_circ.FindComponent(comp._f340c_.designation_id);
+						if (link_c == null && prj != null) link_c = prj.FindComponent(comp._f340c_.designation_id, out link_circ);
 
-						if (link_c != null && link_c._f340c_._f38df_)
+						if (link_c != null && link_c._f340c_.blueprint_object)
 							{
 							// The link text is the target's designation followed by a tab.
 							link_kenn = link_c.designation + "\t";
 
-							if (comp._f340c_._f38dc_) // which are not overridden
+							if (comp._f340c_.inherited_in) // which are not overridden
 								circ_a_1 = link_c._f3417_(link_circ, prj);
 
-							if (comp._f340c_._f38de_)
+							if (comp._f340c_.inherited_loc)
 								circ_a_2 = link_c._f3418_(link_circ, prj);
 
-							if (comp._f340c_._f38dd_)
+							if (comp._f340c_.inherited_circ)
 								circ_a_3 = link_c._f3419_(link_circ, prj);
 
 							comp._f340c_._f9de_ = link_kenn;
-							comp._f340c_._f38d8_ = link_c._f340c_;
+							comp._f340c_.inherited_object = link_c._f340c_;
 							}
 						}
 					else
 						{
-						comp._f340c_._f9de_ = null; comp._f340c_._f38d8_ = null;
+						comp._f340c_._f9de_ = null; comp._f340c_.inherited_object = null;
 						}
 
 					var circ_b_4 = ref_circ._f2d86_;
@@ -685,13 +685,13 @@ public partial class FTCircuit
 
 						if (org_c != null)
 							{
-							if (comp._f340c_._f38dc_)
+							if (comp._f340c_.inherited_in)
 								circ_a_1 = org_c._f3417_(org_circ, prj);
 
-							if (comp._f340c_._f38de_)
+							if (comp._f340c_.inherited_loc)
 								circ_a_2 = org_c._f3418_(org_circ, prj);
 
-							if (comp._f340c_._f38dd_)
+							if (comp._f340c_.inherited_circ)
 								circ_a_3 = org_c._f3419_(org_circ, prj);
 
 							circ_b_4 = org_circ._f2d86_;
@@ -709,15 +709,15 @@ public partial class FTCircuit
 						// rename Gri.. with text fields,
 						try
 							{
-							if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35a7_ != null
-								&& comp.GraphProps.text_box._f35a7_.Length > 0)
+							if (comp.GraphProps.text_box != null && comp.GraphProps.text_box.variableLines != null
+								&& comp.GraphProps.text_box.variableLines.Length > 0)
 								{
-								var text_fields = new String[comp.GraphProps.text_box._f35a7_.Length];
+								var text_fields = new String[comp.GraphProps.text_box.variableLines.Length];
 
 								int t_field = 0;
 								bool changes = false;
 
-								foreach (var line in comp.GraphProps.text_box._f35a7_)
+								foreach (var line in comp.GraphProps.text_box.variableLines)
 									{
 									// Only text lines that start with the old designation followed
 									// by a dot are renamed; with designation "K1" and new "K2",
@@ -737,7 +737,7 @@ public partial class FTCircuit
 
 								if (changes)
 									{
-									comp.GraphProps.text_box._f35a7_ = text_fields;
+									comp.GraphProps.text_box.variableLines = text_fields;
 									}
 								}
 							}
@@ -767,9 +767,9 @@ public partial class FTCircuit
 							}
 						}
 
-					if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7))
+					if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7))
 						{
-						if (con.line != null && con.line._f340c_._f38df_)
+						if (con.line != null && con.line._f340c_.blueprint_object)
 							{
 							var circ_a_1 = connector_designation;
 							var circ_a_2 = connector_level;
@@ -810,25 +810,25 @@ public partial class FTCircuit
 				break;
 
 			case FTComponent.DesignatingSystem.UserDefined:
-				token_string = circuit_designation_format._f33ff_;
+				token_string = circuit_designation_format.utility;
 				break;
 			}
 
 		// A set flag means the default from circuit, link or origin is used; a clear flag keeps
 		// the value stored on the detail.
-		String circ_a_1 = detail._f38dc_ ? designation_default : detail._f125e_;
-		String circ_a_2 = detail._f38de_ ? level_default : detail._f1260_;
-		String circ_a_3 = detail._f38dd_ ? name_default : detail._f125f_;
+		String circ_a_1 = detail.inherited_in ? designation_default : detail.in_id;
+		String circ_a_2 = detail.inherited_loc ? level_default : detail.loc_id;
+		String circ_a_3 = detail.inherited_circ ? name_default : detail.circ_id;
 
 		// so that single components change, when circuit changes
-		detail._f125e_ = circ_a_1;
-		detail._f1260_ = circ_a_2;
-		detail._f125f_ = circ_a_3;
+		detail.in_id = circ_a_1;
+		detail.loc_id = circ_a_2;
+		detail.circ_id = circ_a_3;
 
 		string level = detail._f9de_;
-		string kennung = detail._f38da_;
+		string kennung = detail.cm_id;
 
-		var desc = FTComponent.DetailedDesignation._f38e2_(token_string, circ_a_1, circ_a_2, level, detail._f38d8_, detail._f38d9_, kennung
+		var desc = FTComponent.DetailedDesignation._f38e2_(token_string, circ_a_1, circ_a_2, level, detail.inherited_object, detail._f38d9_, kennung
 			, detail._f38db_, circ_a_3, null, circuit_name, suffix);
 
 		return desc;

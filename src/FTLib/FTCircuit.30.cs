@@ -32,7 +32,7 @@ namespace FTLib
         /// <param name="knowledgeBase">
         ///   Knowledgebase</param>
         public static _c15b_<FTComponent> UpdateTextLinks(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj,
-            FTObject._c1a0_ references, FTProject.ReferenceTree ref_tree,
+            FTObject.IdTextDictionary references, FTProject.ReferenceTree ref_tree,
             System.Collections.Hashtable objectIds, Dictionary<long, FTCircuit> componentCircuits,
             FTComponent[] pot_tri_cons, FTKB knowledgeBase, 
             out bool anyChanged, out bool textLinksChanged,
@@ -50,7 +50,7 @@ namespace FTLib
             // a null prefix.
             if (prj != null && prj._f4252_ != null)
                 pathPrefix = prj._f4252_._f4235_(ref_circ) + ".";
-            SharedResources._f33ac_("update dimension values", false);
+            SharedResources.ReleaseTempFile("update dimension values", false);
             // Dimension components are refreshed first so that texts bound to dimension values
             // read the current figures later in this method.
             foreach (FTComponent comp in comps)
@@ -59,13 +59,13 @@ namespace FTLib
                 // the caller the refresh did not complete.
                 if (worker != null && worker.CancellationPending)
                     return null;
-                if (comp._f34c1_ == FTObject.ObjectType._e161_)
+                if (comp.ObjType == FTObject.ObjectType._e161_)
                     comp._f3924_(true);
             }
-            SharedResources._f33ac_("update parameter text display attributes", false);
+            SharedResources.ReleaseTempFile("update parameter text display attributes", false);
             // Step activation lists are only built when the Grafcet feature is available;
             // otherwise step slots keep whatever they held.
-            if (SharedResources._f32af_(SharedResources._f32a9_.Grafcet))
+            if (SharedResources.IsFeatureEnabled(SharedResources.Features.Grafcet))
             {
                 // Maps an enclosed step name to a comma-separated list of enclosing step names,
                 // e.g. "S3" -> "S1, G2.S5".
@@ -164,7 +164,7 @@ namespace FTLib
             // circuit; they are only built here when missing.
             if (componentCircuits == null)
             {
-                SharedResources._f33ac_("GetComponentCircuits", false);
+                SharedResources.ReleaseTempFile("GetComponentCircuits", false);
                 if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ))
                     componentCircuits = prj.GetComponentCircuits();
             }
@@ -174,29 +174,29 @@ namespace FTLib
             {
                 if (objectIds == null || references == null)
                 {
-                    SharedResources._f33ac_("CollectReferences start", false);
+                    SharedResources.ReleaseTempFile("CollectReferences start", false);
                     prj.CollectReferences(ref_circ, out ref_tree, out references, true, true, true, true, true, false, false, true, false);
-                    SharedResources._f33ac_("CollectReferences end", false);
-                    SharedResources._f33ac_("CollectObjectIDs start", false);
+                    SharedResources.ReleaseTempFile("CollectReferences end", false);
+                    SharedResources.ReleaseTempFile("CollectObjectIDs start", false);
                     objectIds = prj.CollectObjectIDs(ref_circ);
-                    SharedResources._f33ac_("CollectObjectIDs end", false);
+                    SharedResources.ReleaseTempFile("CollectObjectIDs end", false);
                 }
             }
             else
             {
-                references = new FTObject._c1a0_();
+                references = new FTObject.IdTextDictionary();
                 ref_tree = new FTProject.ReferenceTree(SharedResources.TransProg("~AttributeTree"), 0, null, null);
                 ref_tree = FTTreeNode.AddCircuitReferences(ref_circ, null, "", references, ref_tree,
                     true, true, true, true, true, true, false, false, null, false);
                 objectIds = ref_circ.CollectObjectIDs();
             }
-            SharedResources._c197_ circuitSettings = null;
+            SharedResources.TranslationTable circuitSettings = null;
             // Circuit-level text formatting settings, used as the default for every text component
             // later on.
-            circuitSettings = SharedResources._f336e_(ref_circ, prj);
+            circuitSettings = SharedResources.GetTranslationTable(ref_circ, prj);
 
-            SharedResources._f33ac_("cables", false);
-            SharedResources._f33ac_("switches", false);
+            SharedResources.ReleaseTempFile("cables", false);
+            SharedResources.ReleaseTempFile("switches", false);
             Dictionary<FTComponent, FTCircuit> switchComps;
             // Within a project switch components are gathered from all circuits; otherwise only
             // this circuit's components whose switch data flags it are used.
@@ -214,21 +214,21 @@ namespace FTLib
             // Switch links are updated before cables because later passes read the component state
             // this call may alter.
             _f2fff_(prj, ref_circ, comps, switchComps, componentCircuits, ref anyChanged, worker);
-            SharedResources._f33ac_("cables", false);
+            SharedResources.ReleaseTempFile("cables", false);
             // Filled by the cable matching calls below: connection ID -> table of cable ID ->
             // cable component still to be attached.
             Hashtable cablesByConnection = new Hashtable(comps.Count);
             FTCircuit._c15b_<FTComponent> cableConnections = new FTCircuit._c15b_<FTComponent>();
             foreach (FTComponent comp in comps)
             {
-                if (comp._f34c1_ == FTObject.ObjectType._e160_)
+                if (comp.ObjType == FTObject.ObjectType._e160_)
                     cableConnections.Add(comp);
             }
             FTCircuit._c15b_<FTComponent> cables = new FTCircuit._c15b_<FTComponent>();
             foreach (FTComponent comp in comps)
             {
                 // Cables whose cable data carries the excluded flag take no part in linking.
-                if (comp._f34c1_ == FTObject.ObjectType.Cable && comp.Cable != null &&
+                if (comp.ObjType == FTObject.ObjectType.Cable && comp.Cable != null &&
                     !comp.Cable._f390b_)
                     cables.Add(comp);
             }
@@ -250,7 +250,7 @@ namespace FTLib
             {
                 try
                 {
-                    if (comp._f34c1_ == FTObject.ObjectType._e160_)
+                    if (comp.ObjType == FTObject.ObjectType._e160_)
                     {
                         if (comp._e160_ == null)
                             comp._e160_ = new FTComponent._c1bc_();
@@ -268,13 +268,13 @@ namespace FTLib
                             if (entry._fd30_ != 0 && pendingCables != null && !pendingCables.ContainsKey(entry._fd30_))
                             {
                                 System.Collections.Generic.Dictionary<long, string> candidates =
-                                    references.GetValue(entry._fd3e_ + FTConst._f3ede_);
+                                    references.GetValue(entry._fd3e_ + FTConst.DotObjectID);
                                 if (candidates != null && candidates.Count > 0)
                                 {
                                     foreach (long candidateId in candidates.Keys)
                                     {
                                         if (objectIds.ContainsKey(candidateId) && objectIds[candidateId] is FTComponent &&
-                                            ((FTComponent)objectIds[candidateId])._f34c1_ == FTObject.ObjectType.Cable)
+                                            ((FTComponent)objectIds[candidateId]).ObjType == FTObject.ObjectType.Cable)
                                         {
                                             entry._fd30_ = candidateId;
                                             break;
@@ -309,7 +309,7 @@ namespace FTLib
                                 else
                                 {
                                     FTComponent linkedComp = (FTComponent)linked;
-                                    if (linkedComp._f34c1_ != FTObject.ObjectType.Cable || linkedComp.Cable == null ||
+                                    if (linkedComp.ObjType != FTObject.ObjectType.Cable || linkedComp.Cable == null ||
                                         linkedComp.Cable._f390b_)
                                         obsolete.Add(entry);
                                 }
@@ -345,7 +345,7 @@ namespace FTLib
                 {
                 }
             }
-            SharedResources._f33ac_("terminals", false);
+            SharedResources.ReleaseTempFile("terminals", false);
             // Filled by the terminal matching calls: strip ID -> terminal ID -> terminal still to
             // be placed.
             Dictionary<long, Dictionary<long, FTComponent>> terminalsByStrip =
@@ -353,13 +353,13 @@ namespace FTLib
             FTCircuit._c15b_<FTComponent> terminalStrips = new FTCircuit._c15b_<FTComponent>();
             foreach (FTComponent comp in comps)
             {
-                if (comp._f34c1_ == FTObject.ObjectType.TerminalStrip)
+                if (comp.ObjType == FTObject.ObjectType.TerminalStrip)
                     terminalStrips.Add(comp);
             }
             FTCircuit._c15b_<FTComponent> terminals = new FTCircuit._c15b_<FTComponent>();
             foreach (FTComponent comp in comps)
             {
-                if (comp._f34c1_ == FTObject.ObjectType._e15a_)
+                if (comp.ObjType == FTObject.ObjectType._e15a_)
                     terminals.Add(comp);
             }
             // Same two-step pattern as cables: local terminals first, then project-wide terminals
@@ -383,13 +383,13 @@ namespace FTLib
             {
                 try
                 {
-                    if (strip._f34c1_ == FTObject.ObjectType.TerminalStrip)
+                    if (strip.ObjType == FTObject.ObjectType.TerminalStrip)
                     {
                         if (strip.TerminalStrip == null)
-                            strip.TerminalStrip = new FTComponent._c1b7_();
+                            strip.TerminalStrip = new FTComponent.Symbol();
                         Dictionary<long, FTComponent> pendingTerminals =
                             (terminalsByStrip.ContainsKey(strip.ID) ? terminalsByStrip[strip.ID] : null);
-                        foreach (FTComponent._c1b7_._c1b8_ slot in strip.TerminalStrip.terminals)
+                        foreach (FTComponent.Symbol._c1b8_ slot in strip.TerminalStrip.terminals)
                         {
                             try
                             {
@@ -426,13 +426,13 @@ namespace FTLib
                                 if (slot._fd30_ != 0 && pendingTerminals != null && !pendingTerminals.ContainsKey(slot._fd30_))
                                 {
                                     System.Collections.Generic.Dictionary<long, string> candidates =
-                                        references.GetValue(slot._fd3e_ + FTConst._f3ede_);
+                                        references.GetValue(slot._fd3e_ + FTConst.DotObjectID);
                                     if (candidates != null && candidates.Count > 0)
                                     {
                                         foreach (long candidateId in candidates.Keys)
                                         {
                                             if (objectIds.ContainsKey(candidateId) && objectIds[candidateId] is FTComponent &&
-                                                ((FTComponent)objectIds[candidateId])._f34c1_ ==
+                                                ((FTComponent)objectIds[candidateId]).ObjType ==
                                                 FTObject.ObjectType._e15a_)
                                             {
                                                 slot._fd30_ = candidateId;
@@ -448,7 +448,7 @@ namespace FTLib
                                     FTComponent terminal = pendingTerminals[slot._fd30_];
                                     FTCircuit terminalCircuit = (FTCircuit)objectIds[-terminal.ID];
                                     slot._fd3e_ = _f31a8_(ref_circ, prj, terminal, terminalCircuit, terminal.designation);
-                                    slot._f38ff_ = terminal._e15a_.designation;
+                                    slot._f38ff_ = terminal.connlink.designation;
                                     pendingTerminals.Remove(slot._fd30_);
                                     slot._f3900_ = false;
                                 }
@@ -464,17 +464,17 @@ namespace FTLib
                         {
                             System.Collections.Generic.List<FTComponent> remaining = new System.Collections.Generic.List<FTComponent>(pendingTerminals.Count);
                             remaining.AddRange(pendingTerminals.Values);
-                            remaining.Sort(new FTCircuit._c178_());
+                            remaining.Sort(new FTCircuit.ComponentOrderComparer());
                             foreach (FTComponent terminal in remaining)
                             {
-                                int slotIndex = strip.TerminalStrip._f3902_(terminal._e15a_);
+                                int slotIndex = strip.TerminalStrip.FindTerminal(terminal.connlink);
                                 if (slotIndex >= 0)
                                 {
-                                    FTComponent._c1b7_._c1b8_ freeSlot = strip.TerminalStrip.terminals[slotIndex];
+                                    FTComponent.Symbol._c1b8_ freeSlot = strip.TerminalStrip.terminals[slotIndex];
                                     freeSlot._fd30_ = terminal.ID;
                                     FTCircuit terminalCircuit = (FTCircuit)objectIds[-terminal.ID];
                                     freeSlot._fd3e_ = _f31a8_(ref_circ, prj, terminal, terminalCircuit, terminal.designation);
-                                    freeSlot._f38ff_ = terminal._e15a_.designation;
+                                    freeSlot._f38ff_ = terminal.connlink.designation;
                                     freeSlot._f3900_ = false;
                                     // Only this placement marks the strip changed; slots relinked
                                     // in the loop above do not set the change flags.
@@ -490,7 +490,7 @@ namespace FTLib
             }
             // Terminal-side texts are refreshed after all strips have been reconciled.
             _f2f89_(terminals.ToArray(), ref_circ, prj, worker);
-            SharedResources._f33ac_("potentials", false);
+            SharedResources.ReleaseTempFile("potentials", false);
             FTComponent[] potentialComps = null;
             // Potential components come from the whole project when inside one, otherwise from
             // this circuit.
@@ -505,11 +505,11 @@ namespace FTLib
                 {
                     // A component with a non-zero potential attribute is flagged as a potential
                     // component permanently; the flag is never cleared here.
-                    if (!comp._f34ef_ && comp._f344e_(FTConst._f3eec_) > 0)
+                    if (!comp._f34ef_ && comp._f344e_(FTConst.PotentialDesignation) > 0)
                         comp._f34ef_ = true;
                     if (comp._f34ef_)
                     {
-                        string key = comp._f344c_(FTConst._f3eee_);
+                        string key = comp._f344c_(FTConst.PotentialTarget);
                         if (!string.IsNullOrEmpty(key))
                         {
                             // Components sharing the same potential key are grouped; a group of
@@ -527,8 +527,8 @@ namespace FTLib
                         return null;
                     if (comp._f34ef_)
                     {
-                        FTComponent partnerComp = comp._f344d_(FTConst._f3eee_);
-                        string key = comp._f344c_(FTConst._f3eee_);
+                        FTComponent partnerComp = comp._f344d_(FTConst.PotentialTarget);
+                        string key = comp._f344c_(FTConst.PotentialTarget);
                         string partnerText = "";
                         if (!string.IsNullOrEmpty(key) && potentialGroups.ContainsKey(key))
                         {
@@ -542,26 +542,26 @@ namespace FTLib
                                 // this component.
                                 if (partner.ID == comp.ID)
                                     partner = potentialGroups[key][1];
-                                partnerText = _f318a_(prj, ref_circ, partner, true, componentCircuits);
+                                partnerText = GetItemReferenceText(prj, ref_circ, partner, true, componentCircuits);
                             }
                         }
-                        string currentText = comp.GetAttributeValue(FTConst._f3eee_);
+                        string currentText = comp.GetAttributeValue(FTConst.PotentialTarget);
                         // The attribute is only rewritten when the text differs, so unchanged
                         // pairs do not raise the change flags.
                         if (currentText != partnerText)
                         {
                             textLinksChanged = anyChanged = true;
-                            comp.SetAttribute(FTConst._f3eee_, partnerText, key);
+                            comp.SetAttribute(FTConst.PotentialTarget, partnerText, key);
                         }
                     }
                 }
             }
-            SharedResources._f33ac_("ross references", false);
+            SharedResources.ReleaseTempFile("ross references", false);
             FTComponent[] crossRefComps = null;
             if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ))
                 crossRefComps = prj._f4252_._f2db_(worker != null);
             else
-                crossRefComps = ref_circ._f2db_();
+                crossRefComps = ref_circ.GetCrossReferenceObjects();
             if (crossRefComps != null && crossRefComps.Length > 0)
             {
                 try
@@ -593,7 +593,7 @@ namespace FTLib
                             // rebuilding.
                             if (labelComp != null)
                             {
-                                oldTexts = labelComp.GraphProps.text_box._f2f81_;
+                                oldTexts = labelComp.GraphProps.text_box.lines;
                                 if (labelComp.GraphProps.text_box._f35b6_)
                                 {
                                     oldTarget = labelComp.GetAttributeValue("Target");
@@ -601,8 +601,8 @@ namespace FTLib
                                 }
                                 else
                                 {
-                                    labelComp.GraphProps.text_box._f2f81_ = new string[] { "" };
-                                    labelComp.GraphProps.text_box._f35a4_ = null;
+                                    labelComp.GraphProps.text_box.lines = new string[] { "" };
+                                    labelComp.GraphProps.text_box.displayLines = null;
                                 }
                                 if (!string.IsNullOrEmpty(comp._f34ed_) && comp._f34ee_)  // only connected reference objects
                                 {
@@ -619,10 +619,10 @@ namespace FTLib
                                                 !string.IsNullOrEmpty(oldTexts[0]))
                                             {
                                                 if (labelComp.GraphProps.text_box == null ||
-                                                    labelComp.GraphProps.text_box._f35a7_ == null ||
-                                                    labelComp.GraphProps.text_box._f35a7_.Length < 1 ||
-                                                    !labelComp.GraphProps.text_box._f35a7_[0].EndsWith(
-                                                        FTConst._f3ee1_)
+                                                    labelComp.GraphProps.text_box.variableLines == null ||
+                                                    labelComp.GraphProps.text_box.variableLines.Length < 1 ||
+                                                    !labelComp.GraphProps.text_box.variableLines[0].EndsWith(
+                                                        FTConst.DotRefLocation)
                                                     )
                                                 {
                                                     textLinksChanged = anyChanged = true;
@@ -652,14 +652,14 @@ namespace FTLib
                                                             // designation instead of its text.
                                                             if (comp._f38a9_) // attr reference
                                                             {
-                                                                labelComp.SetAttribute("Target", target = _f318a_(
+                                                                labelComp.SetAttribute("Target", target = GetItemReferenceText(
                                                                     prj, ref_circ, source, true, componentCircuits), "");
                                                             }
                                                             else if (source == other && !other.is_cross_reference_object)
                                                             {
                                                                 labelComp.SetAttribute("Target",
                                                                     target = source.GraphProps.text_box.
-                                                                        _f2f81_[0], "");
+                                                                        lines[0], "");
                                                             }
                                                             else if (source.GraphProps.text_box._f35b6_)
                                                             {
@@ -680,14 +680,14 @@ namespace FTLib
                                                             {
                                                                 target =
                                                                     source.GraphProps.text_box.
-                                                                        _f2f81_[0];
+                                                                        lines[0];
                                                                 // The source's alternate text, when present,
                                                                 // overrides its first display line.
                                                                 if (source.GraphProps.text_box.
-                                                                        _f35a4_ != null)
+                                                                        displayLines != null)
                                                                     target =
                                                                         source.GraphProps.text_box
-                                                                            ._f35a4_[0];
+                                                                            .displayLines[0];
                                                                 labelComp.SetAttribute("Target", target,
                                                                     "");
                                                             }
@@ -703,16 +703,16 @@ namespace FTLib
                                                         {
                                                             if (comp._f38a9_) // attr reference
                                                             {
-                                                                labelComp.GraphProps.text_box._f2f81_ =
+                                                                labelComp.GraphProps.text_box.lines =
                                                                     new string[]
                                                                     {
-                                                                        _f318a_(prj, ref_circ, source,
+                                                                        GetItemReferenceText(prj, ref_circ, source,
                                                                             true, componentCircuits)
                                                                     };
                                                             }
                                                             else if (source.GraphProps.text_box._f35b6_)
                                                             {
-                                                                labelComp.GraphProps.text_box._f2f81_ =
+                                                                labelComp.GraphProps.text_box.lines =
                                                                     new string[]
                                                                     {
                                                                         source.GetAttributeValue(
@@ -721,11 +721,11 @@ namespace FTLib
                                                             }
                                                             else
                                                             {
-                                                                labelComp.GraphProps.text_box._f2f81_ =
+                                                                labelComp.GraphProps.text_box.lines =
                                                                     new string[]
                                                                     {
                                                                         source.GraphProps.text_box.
-                                                                            _f2f81_[0]
+                                                                            lines[0]
                                                                     };
                                                             }
                                                         }
@@ -744,13 +744,13 @@ namespace FTLib
                 {
                 }
             }
-            SharedResources._f33ac_("connectors", false);
+            SharedResources.ReleaseTempFile("connectors", false);
             System.Collections.Generic.List<FTConnector> connectorBuffer = new System.Collections.Generic.List<FTConnector>();
             Dictionary<long, FTConnector> connectors = new Dictionary<long, FTConnector>();
             foreach (FTComponent comp in comps)
             {
                 // Text components carry no connectors and are skipped.
-                if (comp._f34c1_ == FTObject.ObjectType.Text)
+                if (comp.ObjType == FTObject.ObjectType.Text)
                     continue;
                 foreach (FTConnector connector in comp._f396a_(connectorBuffer))
                     connectors.Add(connector.ID, connector);
@@ -775,7 +775,7 @@ namespace FTLib
                             if (!string.IsNullOrEmpty(connector._f39a5_._f342d_))
                             {
                                 System.Collections.Generic.Dictionary<long, string> candidates =
-                                    references.GetValue(connector._f39a5_._f342d_ + FTConst._f3ede_);
+                                    references.GetValue(connector._f39a5_._f342d_ + FTConst.DotObjectID);
                                 if (candidates != null && candidates.Count > 0)
                                 {
                                     foreach (long candidateId in candidates.Keys)
@@ -791,7 +791,7 @@ namespace FTLib
                                                 // test.
                                                 if (candidateConnector != null && _f3179_(candidateConnector, connector))
                                                 {
-                                                    connector.component._f3388_ = SharedResources._f3386_;
+                                                    connector.component._f3388_ = SharedResources.NextGroupId;
                                                     connector._f39a5_._f10db_ = candidateConnector.ID;
                                                     connector._f39a5_._f3989_ = candidate.ID;
                                                 }
@@ -832,7 +832,7 @@ namespace FTLib
                                         connector._f39a5_._f342d_ = partnerName;
 
                                     if (partner._f39a5_ != null && partner._f39a5_._f3986_ &&
-                                        partner.component._f340c_ != null && partner.component._f340c_._f38df_)
+                                        partner.component._f340c_ != null && partner.component._f340c_.blueprint_object)
                                     {
                                         bool formatChanged;
                                         connector.designation = partner.component._f341a_(
@@ -840,8 +840,8 @@ namespace FTLib
                                         bool showFull = connector._f39a5_._f319f_ || connector._f39a5_._f3987_;
                                         if (showFull)
                                         {
-                                            bool hasDesignation = partner.component._f340c_._f38df_ &&
-                                                           !string.IsNullOrEmpty(partner.component._f340c_._f38da_);
+                                            bool hasDesignation = partner.component._f340c_.blueprint_object &&
+                                                           !string.IsNullOrEmpty(partner.component._f340c_.cm_id);
                                             if (hasDesignation)
                                             {
                                                 connector._f39b0_ = partner.component._f38f4_(
@@ -872,22 +872,22 @@ namespace FTLib
                                         string oldValue = connector.component._f340c_._f1ca4_;
                                         connector.component._f340c_ = partner.component._f340c_.Clone();
                                         connector.component._f340c_._f1ca4_ = oldValue;
-                                        if (connector.component._f340c_._f38de_)
+                                        if (connector.component._f340c_.inherited_loc)
                                         {
-                                            connector.component._f340c_._f38de_ = false;
-                                            connector.component._f340c_._f1260_ =
+                                            connector.component._f340c_.inherited_loc = false;
+                                            connector.component._f340c_.loc_id =
                                                 partnerCircuit._f2e53_(prj);
                                         }
-                                        if (connector.component._f340c_._f38dd_)
+                                        if (connector.component._f340c_.inherited_circ)
                                         {
-                                            connector.component._f340c_._f38dd_ = false;
-                                            connector.component._f340c_._f125f_ =
+                                            connector.component._f340c_.inherited_circ = false;
+                                            connector.component._f340c_.circ_id =
                                                 partnerCircuit._f2e54_(prj);
                                         }
-                                        if (connector.component._f340c_._f38dc_)
+                                        if (connector.component._f340c_.inherited_in)
                                         {
-                                            connector.component._f340c_._f38dc_ = false;
-                                            connector.component._f340c_._f125e_ =
+                                            connector.component._f340c_.inherited_in = false;
+                                            connector.component._f340c_.in_id =
                                                 partnerCircuit._f2e52_(prj);
                                         }
                                         connector.component._f340c_._f319f_ = oldShowFull;
@@ -903,7 +903,7 @@ namespace FTLib
                             if (oldDesignation != connector.designation || oldDisplay != connector._f39b0_)
                             {
                                 textLinksChanged = anyChanged = true;
-                                component._f3388_ = SharedResources._f3386_;
+                                component._f3388_ = SharedResources.NextGroupId;
                             }
                         }
                     }
@@ -920,7 +920,7 @@ namespace FTLib
                 {
                     foreach (FTComponent comp in circuit.Components)
                     {
-                        if (comp._f34c1_ == FTObject.ObjectType.Text)
+                        if (comp.ObjType == FTObject.ObjectType.Text)
                             continue;
                         if (worker != null && worker.CancellationPending)
                             return null;
@@ -954,21 +954,21 @@ namespace FTLib
                     }
                 }
             }
-            SharedResources._f33ac_("parent object", false);
+            SharedResources.ReleaseTempFile("parent object", false);
             // Parent-object links are refreshed before general references, and both before text
             // link resolution below.
             _f3026_(comps, ref_circ, prj, objectIds, references, ref anyChanged, worker);
-            SharedResources._f33ac_("references", false);
-            _f3027_(comps, ref_circ, prj, objectIds, references, ref anyChanged, worker);
-            SharedResources._f33ac_("static tables", false);
+            SharedResources.ReleaseTempFile("references", false);
+            RefreshContactDesignations(comps, ref_circ, prj, objectIds, references, ref anyChanged, worker);
+            SharedResources.ReleaseTempFile("static tables", false);
             // Static tables indexed by their group ID, so grouped texts can tell whether they sit
             // inside a table cell.
-            Dictionary<long, _c164_> tablesByGroup = new Dictionary<long, FTCircuit._c164_>();
+            Dictionary<long, Table> tablesByGroup = new Dictionary<long, FTCircuit.Table>();
             foreach (FTComponent comp in comps)
             {
                 try
                 {
-                    if (comp._f34c1_ == FTObject.ObjectType.Table && comp.GraphProps.text_box != null &&
+                    if (comp.ObjType == FTObject.ObjectType.Table && comp.GraphProps.text_box != null &&
                         comp.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType._e189_ &&
                         comp.GraphProps.text_box._f35ad_ != null)
                     {
@@ -983,10 +983,10 @@ namespace FTLib
             
             // Collects per table the links rewritten in its cells, applied to each table only
             // after all texts are processed.
-            Dictionary<_c164_, UpdatedAttributeLinkInfoCollection> tableLinks = new Dictionary<_c164_, UpdatedAttributeLinkInfoCollection>();
+            Dictionary<Table, UpdatedAttributeLinkInfoCollection> tableLinks = new Dictionary<Table, UpdatedAttributeLinkInfoCollection>();
             
             char separator = ref_circ._f2e60_(prj);
-            SharedResources._f33ac_("text references", false);
+            SharedResources.ReleaseTempFile("text references", false);
             foreach (FTComponent textComp in comps)
             {
                 char textSeparator = separator;
@@ -998,7 +998,7 @@ namespace FTLib
                 try
                 {
                     if (textComp.GraphProps.text_box != null && textComp.GraphProps.text_box._f35b6_ &&
-                        textComp.GraphProps.text_box._f35a7_ != null)
+                        textComp.GraphProps.text_box.variableLines != null)
                     {
                         string[] values = null;
                         if (worker != null && worker.CancellationPending)
@@ -1007,9 +1007,9 @@ namespace FTLib
                         // Texts bound to a dimension value are left to the resolver without
                         // precomputed values.
                         if (textComp._f38d7_ != null &&
-                            textComp._f38d7_._f34c1_ == FTObject.ObjectType._e161_ &&
-                            textComp.GraphProps.text_box._f35a7_.Length > 0 &&
-                            textComp.GraphProps.text_box._f35a7_[0].EndsWith(".~DimensionValueString"))
+                            textComp._f38d7_.ObjType == FTObject.ObjectType._e161_ &&
+                            textComp.GraphProps.text_box.variableLines.Length > 0 &&
+                            textComp.GraphProps.text_box.variableLines[0].EndsWith(".~DimensionValueString"))
                         {
                             values = null;
                         }
@@ -1020,38 +1020,38 @@ namespace FTLib
                             // rebuilt: lines ending in the reference marker point at the bound
                             // object, others keep their old IDs by position.
                             if (textComp._f38d7_ != null &&
-                                (textComp.GraphProps.text_box._f31a1_ == null ||
-                                 textComp.GraphProps.text_box._f31a1_.Length != textComp.GraphProps.text_box._f35a7_.Length
+                                (textComp.GraphProps.text_box.attributeIds == null ||
+                                 textComp.GraphProps.text_box.attributeIds.Length != textComp.GraphProps.text_box.variableLines.Length
                                 )
                             )
                             {
-                                long[] refs = textComp.GraphProps.text_box._f31a1_;
-                                textComp.GraphProps.text_box._f31a1_ =
-                                    new long[textComp.GraphProps.text_box._f35a7_.Length];
-                                for (int i = 0; i < textComp.GraphProps.text_box._f31a1_.Length; ++i)
+                                long[] refs = textComp.GraphProps.text_box.attributeIds;
+                                textComp.GraphProps.text_box.attributeIds =
+                                    new long[textComp.GraphProps.text_box.variableLines.Length];
+                                for (int i = 0; i < textComp.GraphProps.text_box.attributeIds.Length; ++i)
                                 {
-                                    if (textComp.GraphProps.text_box._f35a7_[i].EndsWith(FTConst._f3ede_))
-                                        textComp.GraphProps.text_box._f31a1_[i] = textComp._f38d7_.ID;
+                                    if (textComp.GraphProps.text_box.variableLines[i].EndsWith(FTConst.DotObjectID))
+                                        textComp.GraphProps.text_box.attributeIds[i] = textComp._f38d7_.ID;
                                     else if (refs != null && i < refs.Length)
-                                        textComp.GraphProps.text_box._f31a1_[i] = refs[i];
+                                        textComp.GraphProps.text_box.attributeIds[i] = refs[i];
                                 }
                             }
-                            if (textComp.GraphProps.text_box._f31a1_ != null &&
-                                textComp.GraphProps.text_box._f31a1_.Length ==
-                                textComp.GraphProps.text_box._f35a7_.Length)
+                            if (textComp.GraphProps.text_box.attributeIds != null &&
+                                textComp.GraphProps.text_box.attributeIds.Length ==
+                                textComp.GraphProps.text_box.variableLines.Length)
                             {
-                                values = new string[textComp.GraphProps.text_box._f31a1_.Length];
-                                if (textComp.GraphProps.text_box._f31a2_ != null)
+                                values = new string[textComp.GraphProps.text_box.attributeIds.Length];
+                                if (textComp.GraphProps.text_box.attributeIdLists != null)
                                 {
                                     for (int i = 0;
-                                        i < textComp.GraphProps.text_box._f31a2_.Length;
+                                        i < textComp.GraphProps.text_box.attributeIdLists.Length;
                                         ++i)
                                     {
                                         try
                                         {
                                             StringBuilder builder = new StringBuilder();
                                             int partIndex = 0;
-                                            string oldText = textComp.GraphProps.text_box._f35a7_[i],
+                                            string oldText = textComp.GraphProps.text_box.variableLines[i],
                                                 newText = oldText;
                                             string[][] parts =
                                                 FTComponent.ComponentGraphics.FTTextBox._f35a1_(
@@ -1059,17 +1059,17 @@ namespace FTLib
                                             // Part IDs are only applied when the parsed part count
                                             // matches the stored ID count, so a text edited to a
                                             // different number of links passes through unchanged.
-                                            if (textComp.GraphProps.text_box._f31a2_[i] != null &&
-                                                parts.Length == textComp.GraphProps.text_box._f31a2_[i].Length)
+                                            if (textComp.GraphProps.text_box.attributeIdLists[i] != null &&
+                                                parts.Length == textComp.GraphProps.text_box.attributeIdLists[i].Length)
                                             {
                                                 try
                                                 {
                                                     // A single-link line keeps its part ID in step with
                                                     // the line's reference ID.
-                                                    if (textComp.GraphProps.text_box._f31a2_[i].Length == 1)
+                                                    if (textComp.GraphProps.text_box.attributeIdLists[i].Length == 1)
                                                     {
-                                                        textComp.GraphProps.text_box._f31a2_[i][0] =
-                                                            textComp.GraphProps.text_box._f31a1_[i];
+                                                        textComp.GraphProps.text_box.attributeIdLists[i][0] =
+                                                            textComp.GraphProps.text_box.attributeIds[i];
                                                     }
                                                 }
                                                 catch
@@ -1080,7 +1080,7 @@ namespace FTLib
                                                     string link = part[1];
                                                     builder.Append(part[0]);
                                                     long targetId = textComp.
-                                                        GraphProps.text_box._f31a2_[i][partIndex++];
+                                                        GraphProps.text_box.attributeIdLists[i][partIndex++];
                                                     // Each part is [prefix, link, suffix]; the link is
                                                     // rewritten from the object its stored ID now points
                                                     // to, and left as is when that ID is unknown.
@@ -1102,7 +1102,7 @@ namespace FTLib
                                                             // page/column reference; when the helper reports it
                                                             // handled the text, the remaining parts of the line
                                                             // are skipped.
-                                                            if (attributeName == FTConst._f3ee0_)
+                                                            if (attributeName == FTConst.RefLocation)
                                                             {
                                                                 FTComponent groupRoot = textComp._f38b0_();
                                                                 string potentialFrom = null;
@@ -1125,7 +1125,7 @@ namespace FTLib
                                                                             if (targetComp._f34ef_)
                                                                             {
                                                                                 refName = targetComp.GetAttributeValue(
-                                                                                    FTConst._f3eec_);
+                                                                                    FTConst.PotentialDesignation);
                                                                                 targetComp._f352b_(out potentialFrom,
                                                                                     out potentialTo);
                                                                             }
@@ -1137,7 +1137,7 @@ namespace FTLib
                                                                                 if (referenceOption)
                                                                                     shortForm = referenceOption;
                                                                             }
-                                                                            values[i] = _f318a_(referenceFormat, shortForm, refName,
+                                                                            values[i] = ExpandDescriptionPattern(referenceFormat, shortForm, refName,
                                                                                 targetCircuit.description, targetCircuit.
                                                                                     _f2d86_,
                                                                                 position[0], position[1], potentialFrom,
@@ -1153,7 +1153,7 @@ namespace FTLib
                                                                     }
                                                                 }
                                                             }
-                                                            else if (attributeName == FTConst._f3ee2_)
+                                                            else if (attributeName == FTConst.RefDescription)
                                                             {
                                                                 FTComponent groupRoot = textComp._f38b0_();
                                                                 values[i] = "";
@@ -1168,7 +1168,7 @@ namespace FTLib
                                                                     }
                                                                 }
                                                             }
-                                                            else if (targetComp._f340c_._f38df_)
+                                                            else if (targetComp._f340c_.blueprint_object)
                                                             {
                                                                 // Show-full defaults to the text's own setting, but
                                                                 // the bound component's setting wins, table cells
@@ -1236,7 +1236,7 @@ namespace FTLib
                                                             // A potential attribute is handed to the same
                                                             // handler as position references and can end the
                                                             // line early.
-                                                            if (attributeId == FTConst._f3eee_)
+                                                            if (attributeId == FTConst.PotentialTarget)
                                                             {
                                                                 if (_f31a5_(textComp, ref values, attribute.value))
                                                                 {
@@ -1268,16 +1268,16 @@ namespace FTLib
                                                                                 ownAttribute.name == localName)
                                                                             {
                                                                                 if (textComp.GraphProps.text_box.
-                                                                                        _f31a1_ == null ||
+                                                                                        attributeIds == null ||
                                                                                     textComp.GraphProps.text_box.
-                                                                                        _f31a1_.Length < 1 ||
+                                                                                        attributeIds.Length < 1 ||
                                                                                     !(textComp.GraphProps.text_box
-                                                                                        ._f31a1_[0] == ownAttribute.ID
+                                                                                        .attributeIds[0] == ownAttribute.ID
                                                                                         )
                                                                                 )
                                                                                 {
                                                                                     textComp.GraphProps.text_box.
-                                                                                        _f31a1_[i] = ownAttribute.ID;
+                                                                                        attributeIds[i] = ownAttribute.ID;
                                                                                 }
                                                                                 ownerComp = textComp;
                                                                                 break;
@@ -1392,7 +1392,7 @@ namespace FTLib
                                                                                 FTCircuit partnerCircuit =
                                                                                     (FTCircuit)objectIds[
                                                                                         -partner.ID];
-                                                                                if (partnerComp._f340c_._f38df_)
+                                                                                if (partnerComp._f340c_.blueprint_object)
                                                                                 {
                                                                                     bool showFull =
                                                                                         (textComp._f340c_ != null
@@ -1495,9 +1495,9 @@ namespace FTLib
                                                     {
                                                         if (textComp.GroupParent != null && tablesByGroup.ContainsKey(textComp.GroupParent.ID))
                                                         {
-                                                            if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV6))
+                                                            if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6))
                                                             {
-                                                                _c164_ table = tablesByGroup[textComp.GroupParent.ID];
+                                                                Table table = tablesByGroup[textComp.GroupParent.ID];
                                                                 // A table cell link is queued when it changed or
                                                                 // when its table is flagged, so flagged tables
                                                                 // receive every link once.
@@ -1522,7 +1522,7 @@ namespace FTLib
                                             // Only a real text change raises the change flags.
                                             if (oldText != newText)
                                             {
-                                                textComp.GraphProps.text_box._f35a7_[i] = newText;
+                                                textComp.GraphProps.text_box.variableLines[i] = newText;
                                                 textLinksChanged = anyChanged = true;
                                             }
                                         }
@@ -1533,23 +1533,23 @@ namespace FTLib
                                 }
                             }
 
-                            long[] refIds = textComp.GraphProps.text_box._f31a1_;
-                            long[][] partRefIds = textComp.GraphProps.text_box._f31a2_;
+                            long[] refIds = textComp.GraphProps.text_box.attributeIds;
+                            long[][] partRefIds = textComp.GraphProps.text_box.attributeIdLists;
                             // The resolver may replace the reference arrays, so they are passed by
                             // ref and stored back on the text box.
                             string[] texts =
-                                _f2f5b_(pathPrefix, references, textComp, textComp.GraphProps.text_box._f35a7_,
+                                ResolveTextTokens(pathPrefix, references, textComp, textComp.GraphProps.text_box.variableLines,
                                     values, designationFormat, designationPart1, designationPart2, designationPart3, ref_circ._f2d86_, prj,
                                     ref_circ.ID, textSeparator, ref refIds, ref partRefIds);
-                            textComp.GraphProps.text_box._f31a1_ = refIds;
-                            textComp.GraphProps.text_box._f31a2_ = partRefIds;
+                            textComp.GraphProps.text_box.attributeIds = refIds;
+                            textComp.GraphProps.text_box.attributeIdLists = partRefIds;
 
                             if (texts != null && texts.Length > 0)
                             {
-                                SharedResources._c197_ textSettings = circuitSettings;
+                                SharedResources.TranslationTable textSettings = circuitSettings;
                                 // A text with its own formatting overrides the circuit settings.
                                 if (textComp.GraphProps.text_box._f2276_ != null)
-                                    textSettings = SharedResources._f336e_(textComp, ref_circ, prj);
+                                    textSettings = SharedResources.GetTranslationTable(textComp, ref_circ, prj);
 
                                 if (textSettings != null)
                                 {
@@ -1559,8 +1559,8 @@ namespace FTLib
                                         {
                                             // Lines ending in the reference marker are not
                                             // formatted.
-                                            if (textComp.GraphProps.text_box._f35a7_[i] != null &&
-                                                !textComp.GraphProps.text_box._f35a7_[i].EndsWith(FTConst._f3ede_))
+                                            if (textComp.GraphProps.text_box.variableLines[i] != null &&
+                                                !textComp.GraphProps.text_box.variableLines[i].EndsWith(FTConst.DotObjectID))
                                             {
                                                 texts[i] = _f2e62_(textSettings, texts[i], textSeparator);
                                             }
@@ -1574,8 +1574,8 @@ namespace FTLib
 
                             if (texts != null)
                             {
-                                if (textComp.GraphProps.text_box._f2f81_ != null &&
-                                    !(texts.Length < textComp.GraphProps.text_box._f2f81_.Length))
+                                if (textComp.GraphProps.text_box.lines != null &&
+                                    !(texts.Length < textComp.GraphProps.text_box.lines.Length))
                                 {
                                     for (int i = 0; i < texts.Length; ++i)
                                     {
@@ -1585,13 +1585,13 @@ namespace FTLib
                                             // A tabbed result on a line containing the
                                             // reference-marker constant keeps the previously
                                             // displayed text and marks the component changed.
-                                            if (i < textComp.GraphProps.text_box._f2f81_.Length &&
+                                            if (i < textComp.GraphProps.text_box.lines.Length &&
                                                 texts[i].Contains("\t") &&
-                                                textComp.GraphProps.text_box._f2f81_[i] != null &&
-                                                textComp.GraphProps.text_box._f35a7_[i].Contains(FTConst
-                                                    ._f3ee1_))
+                                                textComp.GraphProps.text_box.lines[i] != null &&
+                                                textComp.GraphProps.text_box.variableLines[i].Contains(FTConst
+                                                    .DotRefLocation))
                                             {
-                                                texts[i] = textComp.GraphProps.text_box._f2f81_[i];
+                                                texts[i] = textComp.GraphProps.text_box.lines[i];
                                                 anyChanged = textComp.changed = true;
                                             }
                                         }
@@ -1610,8 +1610,8 @@ namespace FTLib
                                 // this only checks while nothing has changed yet.
                                 if (!anyChanged)
                                 {
-                                    if (textComp.GraphProps.text_box._f2f81_ == null ||
-                                        texts.Length != textComp.GraphProps.text_box._f2f81_.Length)
+                                    if (textComp.GraphProps.text_box.lines == null ||
+                                        texts.Length != textComp.GraphProps.text_box.lines.Length)
                                     {
                                         anyChanged = textComp.changed = true;
                                     }
@@ -1620,7 +1620,7 @@ namespace FTLib
                                         for (int i = 0; i < texts.Length; ++i)
                                         {
                                             if (texts[i] !=
-                                                textComp.GraphProps.text_box._f2f81_[i])
+                                                textComp.GraphProps.text_box.lines[i])
                                             {
                                                 anyChanged = true;
                                                 break;
@@ -1629,7 +1629,7 @@ namespace FTLib
                                     }
                                 }
 
-                                textComp.GraphProps.text_box._f2f81_ = texts;
+                                textComp.GraphProps.text_box.lines = texts;
                             }
                             else
                             {
@@ -1638,35 +1638,35 @@ namespace FTLib
                                 // links remain visible.
                                 if (textComp.GraphProps.layer == 0)
                                 {
-                                    textComp.GraphProps.text_box._f2f81_ = null;
-                                    textComp.GraphProps.text_box._f2d28_ =
+                                    textComp.GraphProps.text_box.lines = null;
+                                    textComp.GraphProps.text_box.FrameStyle =
                                         FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
                                 }
                                 else
                                 {
-                                    int i, count = textComp.GraphProps.text_box._f35a7_.Length;
+                                    int i, count = textComp.GraphProps.text_box.variableLines.Length;
                                     texts = new string[count];
                                     for (i = 0; i < count; ++i)
                                     {
-                                        texts[i] = "<" + textComp.GraphProps.text_box._f35a7_[i] +
+                                        texts[i] = "<" + textComp.GraphProps.text_box.variableLines[i] +
                                                      ">";
                                     }
-                                    textComp.GraphProps.text_box._f2f81_ = texts;
+                                    textComp.GraphProps.text_box.lines = texts;
                                     if (textComp.is_cross_reference_object)
                                     {
                                         // Unresolved cross-references show a placeholder: "/?.?"
                                         // for position references, "<?>" otherwise.
-                                        if (textComp.GraphProps.text_box._f35a7_[0].Contains(
-                                            FTConst._f3ee1_))
+                                        if (textComp.GraphProps.text_box.variableLines[0].Contains(
+                                            FTConst.DotRefLocation))
                                         {
-                                            textComp.GraphProps.text_box._f2f81_ = new string[]
+                                            textComp.GraphProps.text_box.lines = new string[]
                                             {
                                                 "/?.?"
                                             };
                                         }
                                         else
                                         {
-                                            textComp.GraphProps.text_box._f2f81_ = new string[]
+                                            textComp.GraphProps.text_box.lines = new string[]
                                             {
                                                 "<?>"
                                             };
@@ -1691,14 +1691,14 @@ namespace FTLib
 
             try
             {
-                if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV6))
+                if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6))
                 {
                     // Table cells are updated after all texts so each table gets its complete link
                     // list in one call; the flag is then reset.
-                    foreach (_c164_ table in tableLinks.Keys)
+                    foreach (Table table in tableLinks.Keys)
                     {
-                        if (table._f2db7_ != null)
-                            table._f2db7_.UpdateAttributeLinks(tableLinks[table], separator);
+                        if (table.table != null)
+                            table.table.UpdateAttributeLinks(tableLinks[table], separator);
                         table._f2db8_ = false;
                     }
                 }

@@ -27,18 +27,18 @@ namespace FTLib
                     // Only entry 0 of each per-line array is copied to every new line, so earlier
                     // per-line settings beyond the first are lost. An empty array throws and the
                     // catch returns false.
-                    string fooText = comp.GraphProps.text_box._f35a7_[0];
+                    string fooText = comp.GraphProps.text_box.variableLines[0];
                     string[] foo2 = new string[fooTextArray.Length];
                     for (int i = 0; i < fooTextArray.Length; i++) {
                         foo2[i] = fooText;
                     }
-                    comp.GraphProps.text_box._f35a7_ = foo2;
-                    Int64 fooType = comp.GraphProps.text_box._f31a1_[0];
+                    comp.GraphProps.text_box.variableLines = foo2;
+                    Int64 fooType = comp.GraphProps.text_box.attributeIds[0];
                     Int64[] foo3 = new Int64[fooTextArray.Length];
                     for (int i = 0; i < fooTextArray.Length; i++) {
                         foo3[i] = fooType;
                     }
-                    comp.GraphProps.text_box._f31a1_ = foo3;
+                    comp.GraphProps.text_box.attributeIds = foo3;
                     text_change = true;
                 }
                 return text_change;
@@ -63,7 +63,7 @@ namespace FTLib
         public static _c15b_<FTComponent> _f31a9_(_c15b_<FTComponent> comps, System.ComponentModel.BackgroundWorker worker)
         {
             foreach (FTComponent c in comps) {
-                if (c._f34c1_ == FTObject.ObjectType._e15b_ && c._f388a_ != null) {
+                if (c.ObjType == FTObject.ObjectType._e15b_ && c._f388a_ != null) {
                     c._f38bf_();
                 }
                 if (worker != null && worker.CancellationPending) {
@@ -107,7 +107,7 @@ namespace FTLib
             if (style == FTComponent.ComponentGraphics.TriConStyle.INTT) { startY = 6; endY = -6; }
             if (style == FTComponent.ComponentGraphics.TriConStyle.INTB) { startY = -6; endY = 6; }
             FTComponent.ComponentGraphics._c1a8_._s2d_ shape = new FTComponent.ComponentGraphics._c1a8_._s2d_();
-            shape.AddLine(startX, startY, endX, endY, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_ARROW3);
+            shape.AddLine(startX, startY, endX, endY, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_ARROW3);
             shapes.Add(shape);
         }
         /// <summary>
@@ -132,12 +132,12 @@ namespace FTLib
                             return null;
                         }
                         try {
-                            if (comp._f34c1_ == FTObject.ObjectType._e159_) {
+                            if (comp.ObjType == FTObject.ObjectType._e159_) {
                                 trishape.Clear();
                                 // Layer 0 is read after the loop, so a layer must exist even when
                                 // no connector produces a shape.
                                 if (comp.GraphProps.Layers.Length < 1) {
-                                    comp.GraphProps._f3572_("default");
+                                    comp.GraphProps.AddLayer("default");
                                 }
                                 // alreadyConnected is shared across all components, so it carries
                                 // state from one component's connectors to the next.
@@ -150,12 +150,12 @@ namespace FTLib
                                     // center. fooX keeps the old offset for the change test and
                                     // the wire shift.
                                     conn.GraphProps._f3997_ = new PointD(0, 0);
-                                    FTComponent.ComponentGraphics.TriConStyle style = comp.GraphProps._f226d_;
+                                    FTComponent.ComponentGraphics.TriConStyle style = comp.GraphProps.tricon_style;
                                     // An unconnected connector still gets a zero offset and, for
                                     // the INT styles, a direction arrow, but no guide line and no
                                     // wire is moved.
                                     if (conn.connection == null) {
-                                        if (!FTCompare._f3afe_(fooX, conn.GraphProps._f3997_)) {
+                                        if (!FTCompare.IsEqual(fooX, conn.GraphProps._f3997_)) {
                                             comp.changed = modified = true;
                                         }
                                         if (style == FTComponent.ComponentGraphics.TriConStyle.INTL
@@ -281,9 +281,9 @@ namespace FTLib
                                         // which holds only when a directional style matched on the
                                         // connector's side; otherwise INT styles fall back to the
                                         // arrow.
-                                        if (!FTCompare._f3f6b_(p1_x) || !FTCompare._f3f6b_(p1_y) || !FTCompare._f3f6b_(p2_x) || !FTCompare._f3f6b_(p2_y)) {
+                                        if (!FTCompare.IsZero(p1_x) || !FTCompare.IsZero(p1_y) || !FTCompare.IsZero(p2_x) || !FTCompare.IsZero(p2_y)) {
                                             FTComponent.ComponentGraphics._c1a8_._s2d_ shape = new FTComponent.ComponentGraphics._c1a8_._s2d_();
-                                            shape.AddLine(p1_x, p1_y, p2_x, p2_y, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+                                            shape.AddLine(p1_x, p1_y, p2_x, p2_y, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
                                             trishape.Add(shape);
                                         } else {
                                             if (style == FTComponent.ComponentGraphics.TriConStyle.INTL
@@ -294,7 +294,7 @@ namespace FTLib
                                             }
                                         }
                                     }
-                                    if (!FTCompare._f3afe_(fooX, conn.GraphProps._f3997_)) {
+                                    if (!FTCompare.IsEqual(fooX, conn.GraphProps._f3997_)) {
                                         // Shift is old offset minus new offset. Example: old
                                         // (0,0), new X -6 gives connmove_x = 6; the connector's
                                         // own wire moves by +6 and a wire ending on it moves by -6
@@ -329,7 +329,7 @@ namespace FTLib
                                         changed = true;
                                     } else {
                                         for (int i = 0; i < trishape.Count; i++) {
-                                            if (!FTCompare._f3f5b_(trishape[i], comp.GraphProps.Layers[0]._f36f4_[i])) {
+                                            if (!FTCompare.PrimitiveEqual(trishape[i], comp.GraphProps.Layers[0]._f36f4_[i])) {
                                                 changed = true;
                                                 break;
                                             }

@@ -5,8 +5,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
-using ValdeVan.FluidTools.IdentTools;
-using imx;
 using Microsoft.Win32;
 
 namespace FTLib
@@ -19,7 +17,7 @@ namespace FTLib
         /// asks for cancellation. Any exception escaping a check ends the run, and comps is
         /// returned with only the marks set so far.
         /// </summary>
-        public static ObjectList<FTComponent> CheckWarnings( ObjectList<FTComponent> comps, FTCircuit ref_circ, FTDomainTools.FTProjectKnowledgebase kb, FTRectangle page_rect,
+        public static _c15b_<FTComponent> CheckWarnings( _c15b_<FTComponent> comps, FTCircuit ref_circ, FTDomainTools.FTProjectKnowledgebase kb, FTRectangle page_rect,
             FTProject prj, WarningSettings warnings, BackgroundWorker worker ) {
         // Builds a key for a line from the designations at both ends. A null designation counts as
         // an empty string.
@@ -56,7 +54,7 @@ namespace FTLib
           List<FTConnector> all_conns_crossing = new List<FTConnector>();
           List<FTConnector> all_conns_lines = new List<FTConnector>();
 
-          Dictionary<string, ObjectList<FTComponent>> comps_with_same_designation = new Dictionary<string, ObjectList<FTComponent>>();
+          Dictionary<string, _c15b_<FTComponent>> comps_with_same_designation = new Dictionary<string, _c15b_<FTComponent>>();
           Dictionary<string, List<FTLine>> lines_with_same_designation = new Dictionary<string, List<FTLine>>();
 
           foreach( FTComponent comp in comps )
@@ -76,8 +74,8 @@ namespace FTLib
               connector_to_pointd.Add( conn.ID, point );
               connector_to_point.Add( conn.ID, point2 );
 
-              if ( conn.GraphProps.visible && conn.connection == null && comp.object_type != FTObject.ObjectType.Plot &&
-                   ( conn.medium == FTObject.MediumType.Pneumatic || conn.medium == FTObject.MediumType.Hydraulic ) )
+              if ( conn.GraphProps.visible && conn.connection == null && comp.ObjType != FTObject.ObjectType.Plot &&
+                   ( conn._f2836_ == FTObject.Domain.Pneumatic || conn._f2836_ == FTObject.Domain.Hydraulic ) )
               {
                 // All connectors at one position share a single list, so a later lookup by
                 // position finds every one of them.
@@ -111,46 +109,46 @@ namespace FTLib
             if ( worker != null && worker.CancellationPending ) return null;
 
             // Update animated highlighted status
-            if ( comp1.GraphProps.HasMark( FTComponent.ComponentGraphics.Marks.AnimatedHighlighted ) )
+            if ( comp1.GraphProps.IsCompiled( FTComponent.ComponentGraphics._f3455_.AnimatedHighlighted ) )
             {
-              comp1.GraphProps.ClearMarks();
-              comp1.GraphProps.SetMark( FTComponent.ComponentGraphics.Marks.AnimatedHighlighted );
+              comp1.GraphProps.ResetCompiled();
+              comp1.GraphProps.SetCompiled( FTComponent.ComponentGraphics._f3455_.AnimatedHighlighted );
             }
             else
             {
-              comp1.GraphProps.ClearMarks();
+              comp1.GraphProps.ResetCompiled();
             }
 
             foreach ( FTConnector conn1 in comp1.GetAllConnectors( all_conns2 ) )
             {
-              if ( conn1.GraphProps.HasMark( FTConnector.ConnectorGraphics.Marks.AnimatedHighlighted ) )
+              if ( conn1.GraphProps._f3460_( FTConnector._c1c1_._f3455_.AnimatedHighlighted ) )
               {
-                conn1.GraphProps.ClearMarks();
-                conn1.GraphProps.SetMark( FTConnector.ConnectorGraphics.Marks.AnimatedHighlighted );
+                conn1.GraphProps._f3465_();
+                conn1.GraphProps._f3462_( FTConnector._c1c1_._f3455_.AnimatedHighlighted );
               }
               else
               {
-                conn1.GraphProps.ClearMarks();
+                conn1.GraphProps._f3465_();
               }
 
               if ( conn1.line != null )
               {
-                if ( conn1.line.GraphProps.HasMark( FTLine.LineGraphics.Marks.AnimatedHighlighted ) )
+                if ( conn1.line.GraphProps._f3460_( FTLine._c19d_._f3455_.AnimatedHighlighted ) )
                 {
-                  conn1.line.GraphProps.ClearMarks();
-                  conn1.line.GraphProps.SetMark( FTLine.LineGraphics.Marks.AnimatedHighlighted );
+                  conn1.line.GraphProps._f3465_();
+                  conn1.line.GraphProps._f3462_( FTLine._c19d_._f3455_.AnimatedHighlighted );
                 }
                 else
                 {
-                  conn1.line.GraphProps.ClearMarks();
+                  conn1.line.GraphProps._f3465_();
                 }
 
               }
 
               if ( warnings.pneu_connectors_crossing.enabled || warnings.hyd_connectors_crossing.enabled )
               {
-                if ( conn1.GraphProps.visible && conn1.connection == null && comp1.object_type != FTObject.ObjectType.Plot &&
-                     ( conn1.medium == FTObject.MediumType.Pneumatic || conn1.medium == FTObject.MediumType.Hydraulic ) )
+                if ( conn1.GraphProps.visible && conn1.connection == null && comp1.ObjType != FTObject.ObjectType.Plot &&
+                     ( conn1._f2836_ == FTObject.Domain.Pneumatic || conn1._f2836_ == FTObject.Domain.Hydraulic ) )
                 {
                   // Container connectors are never reported as open. Wire connectors are reported
                   // only when they sit at the border.
@@ -171,7 +169,7 @@ namespace FTLib
                       if ( conn2 == conn1 ) continue;
                       // One mismatching neighbour makes the whole position count as not joined,
                       // however many matching ones were seen before it.
-                      if ( conn2 == null || conn1.medium != conn2.medium || conn2.connection != null )
+                      if ( conn2 == null || conn1._f2836_ != conn2._f2836_ || conn2.connection != null )
                       {
                         free_with_conn = false;
                         break;
@@ -181,19 +179,19 @@ namespace FTLib
                   }
                   if ( !free_with_conn )
                   {
-                    if ( warnings.pneu_connectors_crossing.enabled && conn1.medium == FTObject.MediumType.Pneumatic )
-                      conn1.GraphProps.SetMark( warnings.pneu_connectors_crossing.color_updated );
+                    if ( warnings.pneu_connectors_crossing.enabled && conn1._f2836_ == FTObject.Domain.Pneumatic )
+                      conn1.GraphProps._f3462_( warnings.pneu_connectors_crossing.color_updated );
 
-                    if ( warnings.hyd_connectors_crossing.enabled && conn1.medium == FTObject.MediumType.Hydraulic )
-                      conn1.GraphProps.SetMark( warnings.hyd_connectors_crossing.color_updated );
+                    if ( warnings.hyd_connectors_crossing.enabled && conn1._f2836_ == FTObject.Domain.Hydraulic )
+                      conn1.GraphProps._f3462_( warnings.hyd_connectors_crossing.color_updated );
                   }
                 }
               }
 
               if ( warnings.elec_connectors_crossing.enabled || warnings.dig_connectors_crossing.enabled )
               {
-                if ( conn1.GraphProps.visible && conn1.connection == null && comp1.object_type != FTObject.ObjectType.Plot &&
-                     ( conn1.medium == FTObject.MediumType.Electric || conn1.medium == FTObject.MediumType.ElectricSinglePole || conn1.medium == FTObject.MediumType.Digital ) )
+                if ( conn1.GraphProps.visible && conn1.connection == null && comp1.ObjType != FTObject.ObjectType.Plot &&
+                     ( conn1._f2836_ == FTObject.Domain.Electric || conn1._f2836_ == FTObject.Domain.ElectricSinglePole || conn1._f2836_ == FTObject.Domain.Digital ) )
                 {
                   // The position map holds only pneumatic and hydraulic connectors. For electric
                   // and digital connectors the lookup finds no partner of their own medium, so
@@ -207,7 +205,7 @@ namespace FTLib
                     foreach ( FTConnector conn2 in all_conns_at_same_pos_lst )
                     {
                       if ( conn2 == conn1 ) continue;
-                      if ( conn2 == null || conn1.medium != conn2.medium || conn2.connection != null )
+                      if ( conn2 == null || conn1._f2836_ != conn2._f2836_ || conn2.connection != null )
                       {
                         free_with_conn = false;
                         break;
@@ -217,12 +215,12 @@ namespace FTLib
                   }
                   if ( !free_with_conn )
                   {
-                    if ( warnings.elec_connectors_crossing.enabled && conn1.medium == FTObject.MediumType.Electric )
-                      conn1.GraphProps.SetMark( warnings.elec_connectors_crossing.color_updated );
-                    if ( warnings.elec_connectors_crossing.enabled && conn1.medium == FTObject.MediumType.ElectricSinglePole )
-                      conn1.GraphProps.SetMark( warnings.elec_connectors_crossing.color_updated );
-                    if ( warnings.dig_connectors_crossing.enabled && conn1.medium == FTObject.MediumType.Digital )
-                      conn1.GraphProps.SetMark( warnings.dig_connectors_crossing.color_updated );
+                    if ( warnings.elec_connectors_crossing.enabled && conn1._f2836_ == FTObject.Domain.Electric )
+                      conn1.GraphProps._f3462_( warnings.elec_connectors_crossing.color_updated );
+                    if ( warnings.elec_connectors_crossing.enabled && conn1._f2836_ == FTObject.Domain.ElectricSinglePole )
+                      conn1.GraphProps._f3462_( warnings.elec_connectors_crossing.color_updated );
+                    if ( warnings.dig_connectors_crossing.enabled && conn1._f2836_ == FTObject.Domain.Digital )
+                      conn1.GraphProps._f3462_( warnings.dig_connectors_crossing.color_updated );
                   }
                 }
               }
@@ -232,7 +230,7 @@ namespace FTLib
                 bool conn_types_ok = true;
                 // A connected pair whose two ends have different media is a type mismatch. The
                 // connector, its line and the partner's line are marked.
-                if ( conn1.GraphProps.visible && conn1.connection != null && conn1.medium != conn1.connection.medium )
+                if ( conn1.GraphProps.visible && conn1.connection != null && conn1._f2836_ != conn1.connection._f2836_ )
                 {
                   conn_types_ok = false;
                 }
@@ -248,7 +246,7 @@ namespace FTLib
                     foreach ( FTConnector conn2 in all_conns_at_same_pos_lst )
                     {
                       if ( conn2 == conn1 ) continue;
-                      if ( conn2 != null && conn1.medium != conn2.medium )
+                      if ( conn2 != null && conn1._f2836_ != conn2._f2836_ )
                       {
                         conn_types_ok = false;
                         break;
@@ -258,14 +256,14 @@ namespace FTLib
                 }
                 if ( !conn_types_ok )
                 {
-                  conn1.GraphProps.SetMark( warnings.connectors_type.color_updated );
+                  conn1.GraphProps._f3462_( warnings.connectors_type.color_updated );
                   if ( conn1.line != null )
                   {
-                    conn1.line.GraphProps.SetMark( warnings.connectors_type.color_line_updated );
+                    conn1.line.GraphProps._f3462_( warnings.connectors_type.color_line_updated );
                   }
                   if ( conn1.connection != null && conn1.connection.line != null )
                   {
-                    conn1.connection.line.GraphProps.SetMark( warnings.connectors_type.color_line_updated );
+                    conn1.connection.line.GraphProps._f3462_( warnings.connectors_type.color_line_updated );
                   }
                 }
               }
@@ -310,9 +308,9 @@ namespace FTLib
                                 {
                                   // Plot connectors are not marked, but the plot component itself
                                   // still is.
-                                  if ( conn2.component.object_type != FTObject.ObjectType.Plot )
-                                    conn2.GraphProps.SetMark( warnings.components_covering_or_hidden.color_updated );
-                                  conn2.component.GraphProps.SetMark( warnings.components_covering_or_hidden.color_obj_updated );
+                                  if ( conn2.component.ObjType != FTObject.ObjectType.Plot )
+                                    conn2.GraphProps._f3462_( warnings.components_covering_or_hidden.color_updated );
+                                  conn2.component.GraphProps.SetCompiled( warnings.components_covering_or_hidden.color_obj_updated );
                                   geomety_ok = false;
                                 }
                               }
@@ -324,9 +322,9 @@ namespace FTLib
                     }
                     if ( !geomety_ok )
                     {
-                      if ( comp1.object_type != FTObject.ObjectType.Plot )
-                        conn1.GraphProps.SetMark( warnings.components_covering_or_hidden.color_updated );
-                      comp1.GraphProps.SetMark( warnings.components_covering_or_hidden.color_obj_updated );
+                      if ( comp1.ObjType != FTObject.ObjectType.Plot )
+                        conn1.GraphProps._f3462_( warnings.components_covering_or_hidden.color_updated );
+                      comp1.GraphProps.SetCompiled( warnings.components_covering_or_hidden.color_obj_updated );
                     }
                   }
                 }
@@ -360,9 +358,9 @@ namespace FTLib
                     {
                       comps_ids_list[comp.ID] = comp;
                     }
-                    if ( prj != null && prj.circuits != null )
+                    if ( prj != null && prj._f4252_ != null )
                     {
-                      var extended_circ_list = prj.circuits.GetComponents( ref_circ.ID );
+                      var extended_circ_list = prj._f4252_._f423a_( ref_circ.ID );
                       if ( extended_circ_list != null )
                         foreach ( FTComponent comp in extended_circ_list )
                         {
@@ -381,8 +379,8 @@ namespace FTLib
                     // positive owner.
                     if ( comp != null && comp.link.is_linked && comp.link.owner_id > 0 && comp.link.owner_id != id )
                     {
-                      coverer.GraphProps.SetMark( warnings.cross_wire_id.color_obj_updated );
-                      conn.GraphProps.SetMark( warnings.cross_wire_id.color_updated );
+                      coverer.GraphProps.SetCompiled( warnings.cross_wire_id.color_obj_updated );
+                      conn.GraphProps._f3462_( warnings.cross_wire_id.color_updated );
                     }
                   }
                 }
@@ -395,8 +393,8 @@ namespace FTLib
           if ( warnings.dbl_comp_designation.enabled || warnings.dbl_connector_designation.enabled )
           {
             Dictionary<long, FTComponent> comps_ids_dict = new Dictionary<long, FTComponent>( comps.Count );
-            ObjectList<FTComponent> comps_with_designation = new ObjectList<FTComponent>();
-            Dictionary<long, ObjectList<FTComponent>> comps_with_ids_for_text_matching = new Dictionary<long, ObjectList<FTComponent>>();
+            _c15b_<FTComponent> comps_with_designation = new _c15b_<FTComponent>();
+            Dictionary<long, _c15b_<FTComponent>> comps_with_ids_for_text_matching = new Dictionary<long, _c15b_<FTComponent>>();
             foreach ( FTComponent comp in comps )
             {
               comps_ids_dict.Add( comp.ID, comp );
@@ -405,7 +403,7 @@ namespace FTLib
               if ( comp.parent_component == null &&
                    !comp.is_cross_reference_object &&
                    !comp.is_copy &&
-                   comp.object_type != FTObject.ObjectType.TextBlock &&
+                   comp.ObjType != FTObject.ObjectType.TextBlock &&
                    !comp.is_locked )
               {
                 // Only components of this circuit go into comps_with_designation, and only they
@@ -415,9 +413,9 @@ namespace FTLib
               }
             }
 
-            if ( prj != null && prj.circuits != null )
+            if ( prj != null && prj._f4252_ != null )
             {
-              var extended_circ_list = prj.circuits.GetComponents();
+              var extended_circ_list = prj._f4252_._f423a_();
               if ( extended_circ_list != null )
                 foreach ( FTComponent comp in extended_circ_list )
                 {
@@ -428,7 +426,7 @@ namespace FTLib
                        comp.parent_component == null &&
                        !comp.is_cross_reference_object &&
                        !comp.is_copy &&
-                       comp.object_type != FTObject.ObjectType.TextBlock &&
+                       comp.ObjType != FTObject.ObjectType.TextBlock &&
                        !comp.is_locked )
                   {
                     AddDesignation( comps_with_same_designation, comps_with_ids_for_text_matching, comp );
@@ -544,9 +542,9 @@ namespace FTLib
                             // Duplicates on connectors that belong to their component mark the
                             // component. All others mark the connector itself.
                             if ( conn.wire_info != null && conn.wire_info.belongs_to_component )
-                              conn.component.GraphProps.SetMark( warnings.dbl_comp_designation.color_obj_updated );
+                              conn.component.GraphProps.SetCompiled( warnings.dbl_comp_designation.color_obj_updated );
                             else
-                              conn.GraphProps.SetMark( warnings.dbl_comp_designation.color_updated );
+                              conn.GraphProps._f3462_( warnings.dbl_comp_designation.color_updated );
                           }
                         }
                       }
@@ -569,7 +567,7 @@ namespace FTLib
                         {
                           var comp = found_comps_ids[id];
                           if ( comp != null )
-                            comp.GraphProps.SetMark( warnings.dbl_comp_designation.color_obj_updated );
+                            comp.GraphProps.SetCompiled( warnings.dbl_comp_designation.color_obj_updated );
                         }
                       }
                     }
@@ -595,13 +593,13 @@ namespace FTLib
                     if ( comps_ids_dict.ContainsKey( id ) )
                     {
                       var ele = comps_ids_dict[id];
-                      ele.GraphProps.SetMark( warnings.dbl_connector_designation.color_obj_updated );
+                      ele.GraphProps.SetCompiled( warnings.dbl_connector_designation.color_obj_updated );
                     }
                     foreach ( var industrial_ele in comps_with_same )
                     {
                       if ( comps_ids_dict.ContainsKey( industrial_ele.ID ) )
                       {
-                        industrial_ele.GraphProps.SetMark( warnings.dbl_connector_designation.color_obj_updated );
+                        industrial_ele.GraphProps.SetCompiled( warnings.dbl_connector_designation.color_obj_updated );
                       }
                     }
                   }
@@ -621,19 +619,19 @@ namespace FTLib
 
               try
               {
-                if ( comp.GraphProps.text_box != null && comp.GraphProps.text_box.texts != null &&
+                if ( comp.GraphProps.text_box != null && comp.GraphProps.text_box.lines != null &&
                      comp.GraphProps.visible &&
-                     comp.GraphProps.text_box.display_texts != null && comp.GraphProps.text_box.display_texts.Length == comp.GraphProps.text_box.texts.Length )
+                     comp.GraphProps.text_box.displayLines != null && comp.GraphProps.text_box.displayLines.Length == comp.GraphProps.text_box.lines.Length )
                 {
-                  for ( var i = 0; i < comp.GraphProps.text_box.display_texts.Length; i++ )
+                  for ( var i = 0; i < comp.GraphProps.text_box.displayLines.Length; i++ )
                   {
                     // A display text equal to its raw text plus trailing tabs marks the component
                     // with the empty text warning.
-                    if ( comp.GraphProps.text_box.display_texts[i] != null &&
-                         comp.GraphProps.text_box.display_texts[i].EndsWith( "\t" ) &&
-                         comp.GraphProps.text_box.display_texts[i].TrimEnd( '\t' ) == comp.GraphProps.text_box.texts[i] )
+                    if ( comp.GraphProps.text_box.displayLines[i] != null &&
+                         comp.GraphProps.text_box.displayLines[i].EndsWith( "\t" ) &&
+                         comp.GraphProps.text_box.displayLines[i].TrimEnd( '\t' ) == comp.GraphProps.text_box.lines[i] )
                     {
-                      comp.GraphProps.SetMark( warnings.text_empty.color_obj_updated );
+                      comp.GraphProps.SetCompiled( warnings.text_empty.color_obj_updated );
                       break;
                     }
                   }
@@ -652,19 +650,19 @@ namespace FTLib
 
               try
               {
-                if ( comp.GraphProps.text_box != null && comp.GraphProps.text_box.texts != null &&
+                if ( comp.GraphProps.text_box != null && comp.GraphProps.text_box.lines != null &&
                      comp.GraphProps.visible &&
-                     comp.GraphProps.text_box.display_texts != null && comp.GraphProps.text_box.display_texts.Length == comp.GraphProps.text_box.texts.Length )
+                     comp.GraphProps.text_box.displayLines != null && comp.GraphProps.text_box.displayLines.Length == comp.GraphProps.text_box.lines.Length )
                 {
-                  for ( var i = 0; i < comp.GraphProps.text_box.display_texts.Length; i++ )
+                  for ( var i = 0; i < comp.GraphProps.text_box.displayLines.Length; i++ )
                   {
-                    string text = comp.GraphProps.text_box.texts[i];
+                    string text = comp.GraphProps.text_box.lines[i];
                     // Placeholder texts and empty texts are expected to differ from what is
                     // displayed, so they never count as hidden.
-                    if ( comp.GraphProps.text_box.display_texts[i] != text &&
+                    if ( comp.GraphProps.text_box.displayLines[i] != text &&
                          !string.IsNullOrEmpty( text ) && !FTCompare.IsPlaceholder( text ) )
                     {
-                      comp.GraphProps.SetMark( warnings.text_hidden.color_obj_updated );
+                      comp.GraphProps.SetCompiled( warnings.text_hidden.color_obj_updated );
                       break;
                     }
                   }
@@ -686,22 +684,22 @@ namespace FTLib
               {
                 if ( comp.GraphProps.text_box != null && comp.GraphProps.text_box.is_protected )
                 {
-                  if ( comp.GraphProps.visible && comp.GraphProps.text_box.display_texts != null )
+                  if ( comp.GraphProps.visible && comp.GraphProps.text_box.displayLines != null )
                   {
-                    for ( var i = 0; i < comp.GraphProps.text_box.display_texts.Length; i++ )
+                    for ( var i = 0; i < comp.GraphProps.text_box.displayLines.Length; i++ )
                     {
                       // In a protected text box, a display text wrapped in angle brackets marks
                       // the component as having a missing link.
-                      if ( comp.GraphProps.text_box.display_texts[i] != null &&
-                        comp.GraphProps.text_box.display_texts[i].StartsWith( "<" ) &&
-                        comp.GraphProps.text_box.display_texts[i].EndsWith( ">" ) )
+                      if ( comp.GraphProps.text_box.displayLines[i] != null &&
+                        comp.GraphProps.text_box.displayLines[i].StartsWith( "<" ) &&
+                        comp.GraphProps.text_box.displayLines[i].EndsWith( ">" ) )
                       {
-                        comp.GraphProps.SetMark( warnings.missing_links.color_obj_updated );
+                        comp.GraphProps.SetCompiled( warnings.missing_links.color_obj_updated );
                       }
                     }
                   }
                 }
-                else if ( comp.object_type == FTObject.ObjectType.Bitmap )
+                else if ( comp.ObjType == FTObject.ObjectType.Bitmap )
                 {
                   if ( comp.GraphProps.Layers[0].get_prim_count > 0 && comp.GraphProps.Layers[0].primitives[0].is_image )
                   {
@@ -717,7 +715,7 @@ namespace FTLib
                       }
                       if ( !File.Exists( image_path ) )
                       {
-                        comp.GraphProps.SetMark( warnings.missing_links.color_obj_updated );
+                        comp.GraphProps.SetCompiled( warnings.missing_links.color_obj_updated );
                       }
                     }
                   }
@@ -739,7 +737,7 @@ namespace FTLib
               {
                 if ( (comp.IsGroupStateChanged( ref_circ, prj ) || comp.IsVariantStateChanged( ref_circ, prj )) )
                 {
-                  comp.GraphProps.SetMark( warnings.change_group_state.color_obj_updated );
+                  comp.GraphProps.SetCompiled( warnings.change_group_state.color_obj_updated );
                 }
               }
               catch
@@ -769,9 +767,9 @@ namespace FTLib
                   // A text box whose first display text is missing or empty has nothing drawn, so
                   // it is not tested.
                   if ( comp.GraphProps.text_box != null &&
-                     ( comp.GraphProps.text_box.display_texts == null ||
-                       comp.GraphProps.text_box.display_texts.Length < 1 ||
-                       string.IsNullOrEmpty( comp.GraphProps.text_box.display_texts[0] ) ) )
+                     ( comp.GraphProps.text_box.displayLines == null ||
+                       comp.GraphProps.text_box.displayLines.Length < 1 ||
+                       string.IsNullOrEmpty( comp.GraphProps.text_box.displayLines[0] ) ) )
                   {
                     continue;
                   }
@@ -803,7 +801,7 @@ namespace FTLib
                   // axis-aligned box.
                   if ( !FTCompare.IsEqual( comp.GraphProps.rotation, 0f ) )
                   {
-                    p1_rot = FTObject.RotateRect( geo, comp.GraphProps.rotation );
+                    p1_rot = FTObject.RotateRectangle( geo, comp.GraphProps.rotation );
                   }
 
                   bool outside = false;
@@ -842,13 +840,13 @@ namespace FTLib
             {
               if ( worker != null && worker.CancellationPending ) return null;
 
-              if ( hyd_pnu_comp.object_type == FTObject.ObjectType.HydraulicPneumaticPlug && hyd_pnu_comp.plug != null )
+              if ( hyd_pnu_comp.ObjType == FTObject.ObjectType.HydraulicPneumaticPlug && hyd_pnu_comp.plug != null )
               {
                 // A plug needs a position of at least 1 and a designation.
                 if ( hyd_pnu_comp.plug.position < 1 ||
                      string.IsNullOrEmpty( hyd_pnu_comp.plug.designation ) )
                 {
-                  hyd_pnu_comp.GraphProps.SetMark( warnings.hyd_pnu_port.color_obj_updated );
+                  hyd_pnu_comp.GraphProps.SetCompiled( warnings.hyd_pnu_port.color_obj_updated );
                 }
               }
             }
@@ -861,17 +859,17 @@ namespace FTLib
 
             // Project-wide cable entries and sockets are used only when the circuit belongs to
             // prj. Otherwise only this circuit's own are used.
-            if ( prj != null && prj.circuits != null && prj.Contains( ref_circ ) )
+            if ( prj != null && prj._f4252_ != null && prj._f2dc7_( ref_circ ) )
             {
-              cable_entries = prj.circuits.GetCableEntries();
+              cable_entries = prj._f4252_.GetCableEntries();
             }
             else
             {
               cable_entries = ref_circ.GetCableEntries();
             }
-            if ( prj != null && prj.circuits != null && prj.Contains( ref_circ ) )
+            if ( prj != null && prj._f4252_ != null && prj._f2dc7_( ref_circ ) )
             {
-              cable_mounting_sockets = prj.circuits.GetMountingSockets( null, true );
+              cable_mounting_sockets = prj._f4252_.GetMountingSockets( null, true );
             }
             else
             {
@@ -942,13 +940,13 @@ namespace FTLib
             {
               if ( worker != null && worker.CancellationPending ) return null;
 
-              if ( comp.object_type == FTObject.ObjectType.Cable && comp.Cable != null && !comp.Cable.is_external )
+              if ( comp.ObjType == FTObject.ObjectType.Cable && comp.Cable != null && !comp.Cable.is_external )
               {
                 // An internal cable is marked when it has no cable ID or its own ID is not among
                 // the socket IDs left in table2.
                 if ( string.IsNullOrEmpty( comp.Cable.cable_id ) || !table2.ContainsKey( comp.ID ) )
                 {
-                  comp.GraphProps.SetMark( warnings.cross_cable_id.color_obj_updated );
+                  comp.GraphProps.SetCompiled( warnings.cross_cable_id.color_obj_updated );
                 }
               }
             }
@@ -965,7 +963,7 @@ namespace FTLib
 
               if ( worker != null && worker.CancellationPending ) return null;
 
-              if ( ( comp1.object_type != FTObject.ObjectType.Graphic || comp1.has_body ) &&
+              if ( ( comp1.ObjType != FTObject.ObjectType.Graphic || comp1.has_body ) &&
                    !comp1.is_locked &&
                    comp1.is_collidable )
               {
@@ -981,7 +979,7 @@ namespace FTLib
 
                 // Plots shrink by 6 per side and other components by 1, so boxes that only touch
                 // do not count as overlapping.
-                if ( comp1.object_type == FTObject.ObjectType.Plot )
+                if ( comp1.ObjType == FTObject.ObjectType.Plot )
                 {
                   geo1.Inflate( -6, -6 );
                 }
@@ -993,7 +991,7 @@ namespace FTLib
                 PointD[] geo_p11 = null;
                 if ( !FTCompare.IsEqual( comp1.GraphProps.rotation, 0f ) )
                 {
-                  geo_p11 = FTObject.RotateRect( geo1, comp1.GraphProps.rotation );
+                  geo_p11 = FTObject.RotateRectangle( geo1, comp1.GraphProps.rotation );
                 }
 
                 for ( int j = i + 1; j < comps.Count; j++ )
@@ -1006,7 +1004,7 @@ namespace FTLib
 
                   if ( comp1.parent != comp2.parent ) continue;
 
-                  if ( ( comp2.object_type != FTObject.ObjectType.Graphic || comp2.has_body ) &&
+                  if ( ( comp2.ObjType != FTObject.ObjectType.Graphic || comp2.has_body ) &&
                        !comp2.is_locked &&
                        comp2.is_collidable )
                   {
@@ -1020,7 +1018,7 @@ namespace FTLib
                       comps_geo.Add( comp2.ID, geo2 = comp2.GraphProps.GetBounds() );
                     }
 
-                    if ( comp2.object_type == FTObject.ObjectType.Plot )
+                    if ( comp2.ObjType == FTObject.ObjectType.Plot )
                     {
                       geo2.Inflate( -6, -6 );
                     }
@@ -1032,7 +1030,7 @@ namespace FTLib
                     PointD[] geo_p22 = null;
                     if ( !FTCompare.IsEqual( comp2.GraphProps.rotation, 0f ) )
                     {
-                      geo_p22 = FTObject.RotateRect( geo2, comp2.GraphProps.rotation );
+                      geo_p22 = FTObject.RotateRectangle( geo2, comp2.GraphProps.rotation );
                     }
 
                     bool intersects = false;
@@ -1044,15 +1042,15 @@ namespace FTLib
                     }
                     else if ( geo_p11 != null && geo_p22 != null )
                     {
-                      intersects = FTCompare.PolygonsIntersect( geo_p11, geo_p22 );
+                      intersects = FTCompare.QuadsIntersect( geo_p11, geo_p22 );
                     }
                     else if ( geo_p11 != null && geo_p22 == null )
                     {
-                      intersects = FTCompare.PolygonIntersectsRect( geo_p11, geo2 );
+                      intersects = FTCompare.QuadIntersectsRect( geo_p11, geo2 );
                     }
                     else if ( geo_p11 == null && geo_p22 != null )
                     {
-                      intersects = FTCompare.PolygonIntersectsRect( geo_p22, geo1 );
+                      intersects = FTCompare.QuadIntersectsRect( geo_p22, geo1 );
                     }
 
                     if ( intersects )
@@ -1063,13 +1061,13 @@ namespace FTLib
                       {
                         // A plot overlapping a regular component is reported only if IsCovering
                         // confirms it against the component's layers.
-                        if ( comp1.object_type == FTObject.ObjectType.Plot && comp2.object_type == FTObject.ObjectType.Component && comp2.GraphProps.Layers != null )
+                        if ( comp1.ObjType == FTObject.ObjectType.Plot && comp2.ObjType == FTObject.ObjectType.Component && comp2.GraphProps.Layers != null )
                         {
                           intersects = IsCovering( comp1, comp2 );
                         }
                         else
                         {
-                          if ( comp2.object_type == FTObject.ObjectType.Plot && comp1.object_type == FTObject.ObjectType.Component && comp1.GraphProps.Layers != null )
+                          if ( comp2.ObjType == FTObject.ObjectType.Plot && comp1.ObjType == FTObject.ObjectType.Component && comp1.GraphProps.Layers != null )
                           {
                             intersects = IsCovering( comp2, comp1 );
                           }
@@ -1079,8 +1077,8 @@ namespace FTLib
                           // Two parts of the same top component may overlap.
                           if ( comp1.is_part && comp2.is_part && comp1.GetTopComponent() == comp2.GetTopComponent() ) continue;
 
-                          comp1.GraphProps.SetMark( warnings.components_covering_or_hidden.color_obj_updated );
-                          comp2.GraphProps.SetMark( warnings.components_covering_or_hidden.color_obj_updated );
+                          comp1.GraphProps.SetCompiled( warnings.components_covering_or_hidden.color_obj_updated );
+                          comp2.GraphProps.SetCompiled( warnings.components_covering_or_hidden.color_obj_updated );
                         }
                       }
                     }
@@ -1097,9 +1095,9 @@ namespace FTLib
               List<FTConnector> connected_connectors = new List<FTConnector>();
               HashSet<long> found_in_circuit_id_wires = new HashSet<long>();
 
-              if ( prj != null && prj.circuits != null )
+              if ( prj != null && prj._f4252_ != null )
               {
-                var extended_circ_list = prj.circuits.GetComponents( ref_circ.ID );
+                var extended_circ_list = prj._f4252_._f423a_( ref_circ.ID );
                 if ( extended_circ_list != null )
                   foreach ( FTComponent comp in extended_circ_list )
                   {
@@ -1153,7 +1151,7 @@ namespace FTLib
                       }
                       if ( not_same )
                       {
-                        line_.GraphProps.SetMark( warnings.dbl_comp_designation.color_line_updated );
+                        line_.GraphProps._f3462_( warnings.dbl_comp_designation.color_line_updated );
                       }
                     }
                   }
@@ -1166,7 +1164,7 @@ namespace FTLib
                   {
                     if ( found_in_circuit_id_wires.Contains( line_.ID ) )
                     {
-                      line_.GraphProps.SetMark( warnings.dbl_comp_designation.color_line_updated );
+                      line_.GraphProps._f3462_( warnings.dbl_comp_designation.color_line_updated );
                     }
                   }
                   foreach ( FTComponent comp in comps_with_same_designation[designation] )
@@ -1174,7 +1172,7 @@ namespace FTLib
                     // Only components found in ref_circ are marked, although the designation lists
                     // also hold project components.
                     if ( ref_circ.FindComponent( comp.ID ) != null )
-                      comp.GraphProps.SetMark( warnings.dbl_comp_designation.color_obj_updated );
+                      comp.GraphProps.SetCompiled( warnings.dbl_comp_designation.color_obj_updated );
                   }
                 }
               }
@@ -1193,7 +1191,7 @@ namespace FTLib
 
             // Graphics and components without connectors neither carry lines nor count as coverers
             // here.
-            if ( comp.object_type == FTObject.ObjectType.Graphic || comp.connector_count <= 0 )
+            if ( comp.ObjType == FTObject.ObjectType.Graphic || comp.connector_count <= 0 )
               continue;
 
             foreach ( FTConnector conn in comp.GetAllConnectors( all_connectors_on_branches ) )
@@ -1244,7 +1242,7 @@ namespace FTLib
                       if ( !coverer.GraphProps.visible )
                         continue;
 
-                      if ( coverer.object_type == FTObject.ObjectType.Graphic || coverer.connector_count <= 0 )
+                      if ( coverer.ObjType == FTObject.ObjectType.Graphic || coverer.connector_count <= 0 )
                         continue;
 
                       if ( comp.parent != coverer.parent )
@@ -1275,8 +1273,8 @@ namespace FTLib
                           if ( !FTCompare.IsEqual( coverer.GraphProps.rotation, 0f ) &&
                                !FTCompare.IsEqual( coverer.GraphProps.rotation, 180f ) )
                           {
-                            var p11 = FTObject.RotateRect( geo1, coverer.GraphProps.rotation );
-                            intersects = FTCompare.PolygonIntersectsRect( p11, line1_rect );
+                            var p11 = FTObject.RotateRectangle( geo1, coverer.GraphProps.rotation );
+                            intersects = FTCompare.QuadIntersectsRect( p11, line1_rect );
                           }
                           else
                           {
@@ -1290,7 +1288,7 @@ namespace FTLib
                             if ( !FTCompare.IsEqual( coverer.GraphProps.rotation, 0f ) &&
                                  !FTCompare.IsEqual( coverer.GraphProps.rotation, 180f ) )
                             {
-                              var p11 = FTObject.RotateRect( geo1, coverer.GraphProps.rotation );
+                              var p11 = FTObject.RotateRectangle( geo1, coverer.GraphProps.rotation );
                               intersects = line2_rect.IntersectsWith( p11 );
                             }
                             else
@@ -1301,14 +1299,14 @@ namespace FTLib
 
                           if ( intersects )
                           {
-                            if ( coverer.object_type == FTObject.ObjectType.Component && coverer.GraphProps.Layers != null )
+                            if ( coverer.ObjType == FTObject.ObjectType.Component && coverer.GraphProps.Layers != null )
                             {
                               intersects = IsCovering( conn.line.GetSegment( i ), coverer );
                             }
                             if ( intersects )
                             {
-                              conn.line.GraphProps.SetMark( warnings.components_covering_or_hidden.color_line_updated );
-                              coverer.GraphProps.SetMark( warnings.components_covering_or_hidden.color_obj_updated );
+                              conn.line.GraphProps._f3462_( warnings.components_covering_or_hidden.color_line_updated );
+                              coverer.GraphProps.SetCompiled( warnings.components_covering_or_hidden.color_obj_updated );
                             }
                           }
                         }
@@ -1320,7 +1318,7 @@ namespace FTLib
                         {
                           if ( conn != conn2 && conn2.GraphProps.visible &&
                                conn.connection != conn2 &&
-                               coverer.object_type != FTObject.ObjectType.Plot && coverer.object_type != FTObject.ObjectType.LineEnd )
+                               coverer.ObjType != FTObject.ObjectType.Plot && coverer.ObjType != FTObject.ObjectType.LineEnd )
                           {
                             // Connectors joined by position to either end of the line are not
                             // reported as crossed.
@@ -1346,8 +1344,8 @@ namespace FTLib
                                 }
                                 if ( intersects )
                                 {
-                                  conn.line.GraphProps.SetMark( warnings.cross_line_connector.color_line_updated );
-                                  conn2.GraphProps.SetMark( warnings.cross_line_connector.color_updated );
+                                  conn.line.GraphProps._f3462_( warnings.cross_line_connector.color_line_updated );
+                                  conn2.GraphProps._f3462_( warnings.cross_line_connector.color_updated );
                                 }
                               }
                             }
@@ -1381,8 +1379,8 @@ namespace FTLib
                                        System.Math.Abs( geoPos.Y + p1.Y - ( pos2.Y + p21.Y ) ) < 1.0 &&
                                        RangesOverlap( geoPos.X + p1.X, geoPos.X + p2.X, pos2.X + p21.X, pos2.X + p22.X ) ) )
                                 {
-                                  conn.line.GraphProps.SetMark( warnings.cross_line_line.color_line_updated );
-                                  conn2.line.GraphProps.SetMark( warnings.cross_line_line.color_line_updated );
+                                  conn.line.GraphProps._f3462_( warnings.cross_line_line.color_line_updated );
+                                  conn2.line.GraphProps._f3462_( warnings.cross_line_line.color_line_updated );
                                   // One overlap is enough for this segment pair, so the rest of
                                   // conn2's line is skipped.
                                   break;
@@ -1404,9 +1402,9 @@ namespace FTLib
           if ( warnings.cross_circuit_tab.enabled )
           {
             FTComponent[] devided_page_connections = null;
-            if ( prj != null && prj.circuits != null && prj.Contains( ref_circ ) )
+            if ( prj != null && prj._f4252_ != null && prj._f2dc7_( ref_circ ) )
             {
-              devided_page_connections = prj.circuits.GetDividedPageConnections( true );
+              devided_page_connections = prj._f4252_.GetDividedPageConnections( true );
             }
             else
             {
@@ -1444,7 +1442,7 @@ namespace FTLib
                 foreach ( long id in ids )
                 {
                   if ( comp_dict.ContainsKey( id ) )
-                    comp_dict[id].GraphProps.SetMark( warnings.cross_circuit_tab.color_obj_updated );
+                    comp_dict[id].GraphProps.SetCompiled( warnings.cross_circuit_tab.color_obj_updated );
                 }
               }
               else if ( ids.Count == 1 )
@@ -1452,7 +1450,7 @@ namespace FTLib
                 foreach ( long id in ids )
                 {
                   if ( comp_dict.ContainsKey( id ) )
-                    comp_dict[id].GraphProps.SetMark( FTComponent.ComponentGraphics.Marks.LostLink );
+                    comp_dict[id].GraphProps.SetCompiled( FTComponent.ComponentGraphics._f3455_.LostLink );
                 }
               }
             }
@@ -1460,8 +1458,8 @@ namespace FTLib
           if ( warnings.missing_links.enabled )
           {
             HashSet<long> lost_sub_prj_ids = new HashSet<long>();
-            if ( prj != null && prj.circuits != null && prj.Contains( ref_circ ) )
-              prj.circuits.CollectSubProjectIds( lost_sub_prj_ids );
+            if ( prj != null && prj._f4252_ != null && prj._f2dc7_( ref_circ ) )
+              prj._f4252_.CollectSubProjectIds( lost_sub_prj_ids );
             else
               ref_circ.CollectSubProjectIds( lost_sub_prj_ids );
             if ( lost_sub_prj_ids != null )
@@ -1471,7 +1469,7 @@ namespace FTLib
                 // A component pointing to a sub-project that is no longer found is marked as a
                 // lost link.
                 if ( comp_.sub_project_id > 0 && !lost_sub_prj_ids.Contains( comp_.sub_project_id ) )
-                  comp_.GraphProps.SetMark( FTComponent.ComponentGraphics.Marks.LostLink );
+                  comp_.GraphProps.SetCompiled( FTComponent.ComponentGraphics._f3455_.LostLink );
               }
             }
           }

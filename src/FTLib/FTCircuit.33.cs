@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using ValdeVan.FluidTools;
-using ValdeVan.FluidTools.FTIdent;
 using System.Runtime.InteropServices;
 
 namespace FTLib
@@ -19,13 +18,13 @@ namespace FTLib
         {
             // Only visible components count, excluding type _e15b_ and any whose _f3960_ is zero
             // or negative.
-            if ((comp.GraphProps.visible) && (comp._f34c1_ != FTObject.ObjectType._e15b_) && (comp._f3960_ > 0))
+            if ((comp.GraphProps.visible) && (comp.ObjType != FTObject.ObjectType._e15b_) && (comp._f3960_ > 0))
             {
                 foreach (FTConnector conn in comp.GetAllConnectors(connectorBuffer))
                 {
                     // A connector counts only if it is connected and has a line whose _f340c_
                     // reports _f38df_. Every part of that chain is null-checked first.
-                    if ((conn.connection != null) && (conn.line != null) && (conn.line._f340c_ != null) && (conn.line._f340c_._f38df_))
+                    if ((conn.connection != null) && (conn.line != null) && (conn.line._f340c_ != null) && (conn.line._f340c_.blueprint_object))
                     {
                         if (circ_lines != null)
                         {
@@ -58,7 +57,7 @@ namespace FTLib
             // Check if the triangle center hits the component body
             try
             {
-                if ((tri._f34c1_ == FTObject.ObjectType._e159_))
+                if ((tri.ObjType == FTObject.ObjectType._e159_))
                 {
                     FTComponent.ComponentGraphics._c1a8_._s2d_ rezult = new FTComponent.ComponentGraphics._c1a8_._s2d_(); ;
                     List<PointD> points = new List<PointD>();
@@ -76,9 +75,9 @@ namespace FTLib
                             // The point is transformed only when comp is rotated or scaled away
                             // from 1 on either axis. An untransformed component needs no
                             // conversion.
-                            if ((!FTCompare._f3f6b_(comp.GraphProps.rotation)) || (!FTCompare._f3afe_(comp.GraphProps._f247_, 1f)) || (!FTCompare._f3afe_(comp.GraphProps._f248_, 1f)))
+                            if ((!FTCompare.IsZero(comp.GraphProps.rotation)) || (!FTCompare.IsEqual(comp.GraphProps.scale_x, 1f)) || (!FTCompare.IsEqual(comp.GraphProps.scale_y, 1f)))
                             {
-                                p1._f3273_(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps._f247_, comp.GraphProps._f248_);
+                                p1._f3273_(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps.scale_x, comp.GraphProps.scale_y);
                             }
 
                             int unused;
@@ -103,7 +102,7 @@ namespace FTLib
         /// Returns true when the segment l crosses any layer of comp, using the same transform rule
         /// and 5-unit tolerance as the point test. Any exception gives false.
         /// </summary>
-        private static bool _f3202_(_s20_ l, FTComponent comp)
+        private static bool _f3202_(LineSegmentD l, FTComponent comp)
         {
             // Check if the line intersects the component body       
             try
@@ -115,7 +114,7 @@ namespace FTLib
                         FTComponent.ComponentGraphics._c1a8_._c1ab_ cache = new FTComponent.ComponentGraphics._c1a8_._c1ab_(false, false, false, false, false, false, false);
                         double search_distance = 5;
 
-                        List<_s20_> lines = new List<_s20_>();
+                        List<LineSegmentD> lines = new List<LineSegmentD>();
 
                         foreach (FTComponent.ComponentGraphics._c1a8_ lr in comp.GraphProps.Layers)
                         {
@@ -123,14 +122,14 @@ namespace FTLib
                             // from one layer is never applied twice.
                             PointD p1 = l.p1;
                             PointD p2 = l.p2;
-                            if ((!FTCompare._f3f6b_(comp.GraphProps.rotation)) || (!FTCompare._f3afe_(comp.GraphProps._f247_, 1f)) || (!FTCompare._f3afe_(comp.GraphProps._f248_, 1f)))
+                            if ((!FTCompare.IsZero(comp.GraphProps.rotation)) || (!FTCompare.IsEqual(comp.GraphProps.scale_x, 1f)) || (!FTCompare.IsEqual(comp.GraphProps.scale_y, 1f)))
                             {
-                                p1._f3273_(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps._f247_, comp.GraphProps._f248_);
-                                p2._f3273_(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps._f247_, comp.GraphProps._f248_);
+                                p1._f3273_(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps.scale_x, comp.GraphProps.scale_y);
+                                p2._f3273_(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps.scale_x, comp.GraphProps.scale_y);
                             }
 
                             lines.Clear();
-                            _s20_ l2 = new _s20_(p1, p2);
+                            LineSegmentD l2 = new LineSegmentD(p1, p2);
                             int unused;
                             FTComponent.ComponentGraphics._c1a8_._s2d_ rez = lr._f3579_(l2, comp.GraphProps.center, out _, out unused, true, 1, search_distance, cache);
                             // As in the point test, anything other than the default result counts
@@ -157,7 +156,7 @@ namespace FTLib
         /// </summary>
         private static void _f3204_(Dictionary<string, _c15b_<FTComponent>> designations, Dictionary<long, _c15b_<FTComponent>> terminal_references, FTComponent comp)
         {
-            if (comp._f34c1_ == FTObject.ObjectType.TerminalStrip)
+            if (comp.ObjType == FTObject.ObjectType.TerminalStrip)
             {
                 _f3205_(comp, terminal_references);
             }
@@ -166,7 +165,7 @@ namespace FTLib
             if (!string.IsNullOrEmpty(comp.designation))
             {
                 string key = _f2d33_(comp.designation);
-                if (comp._f340c_._f38df_)
+                if (comp._f340c_.blueprint_object)
                 {
                     // Only components for which _f1247_ holds, or _f3529_ does not, are indexed.
                     if ((comp._f1247_) || (!comp._f3529_))
@@ -221,10 +220,10 @@ namespace FTLib
         {
             try
             {
-                if ((comp._f34c1_ == FTObject.ObjectType.TerminalStrip) && (comp.TerminalStrip != null)
+                if ((comp.ObjType == FTObject.ObjectType.TerminalStrip) && (comp.TerminalStrip != null)
                     && (comp.TerminalStrip.terminals != null))
                 {
-                    foreach (FTComponent._c1b7_._c1b8_ terminal in comp.TerminalStrip.terminals)
+                    foreach (FTComponent.Symbol._c1b8_ terminal in comp.TerminalStrip.terminals)
                     {
                         if (terminal._fd30_ > 0)
                         {
@@ -268,7 +267,7 @@ namespace FTLib
                     }
                     var remove_connectors = new List<FTConnector>(100);
                     foreach (FTConnector conn in comp.GetAllConnectors(connectorBuffer))
-                        if ((conn.connection == null) && (conn._f2836_ != FTObject._c2e5_.Mechanical))
+                        if ((conn.connection == null) && (conn._f2836_ != FTObject.Domain.Mechanical))
                             if ((Math.Abs(conn.layer.reference_x + conn.GraphProps._f3997_.X) > comp.GraphProps.extent.Width) ||
                                 (Math.Abs(conn.layer.reference_y + conn.GraphProps._f3997_.Y) > comp.GraphProps.extent.Height))
                                 remove_connectors.Add(conn);
@@ -311,7 +310,7 @@ namespace FTLib
                         {
                             if (conn.connection == null)
                             {
-                                if ((conn._f2836_ == FTObject._c2e5_.ElectricLabel || conn._f2836_ == FTObject._c2e5_.PropElectricLabel)
+                                if ((conn._f2836_ == FTObject.Domain.ElectricLabel || conn._f2836_ == FTObject.Domain.PropElectricLabel)
                                     && (conn._f39a5_ != null) && (!conn._f39a5_._f3986_))
                                 {
                                     if (!string.IsNullOrEmpty(conn.designation))
@@ -325,7 +324,7 @@ namespace FTLib
                                                 // circuit holding the current components without
                                                 // replacing ref_circ's own fields.
                                                 FTCircuit circ = (FTCircuit)ref_circ.MemberwiseClone();
-                                                circ._f2e6c_ = null;
+                                                circ.History = null;
                                                 circ._f2da6_.bmp = null;
                                                 // The clone's component list is a new list built
                                                 // from comps, so _f380c_ sees every component in the
@@ -426,7 +425,7 @@ namespace FTLib
                     {
                         // Only plain Component objects are examined. Texts and other types are
                         // skipped before the cancellation check.
-                        if (comp._f34c1_ != FTObject.ObjectType.Component)
+                        if (comp.ObjType != FTObject.ObjectType.Component)
                         {
                             continue;
                         }
@@ -446,7 +445,7 @@ namespace FTLib
 
                             // Label connectors, and connectors whose _f39a5_ has _f3986_ set, keep
                             // their texts.
-                            if ((conn._f2836_ == FTObject._c2e5_.ElectricLabel || conn._f2836_ == FTObject._c2e5_.PropElectricLabel)
+                            if ((conn._f2836_ == FTObject.Domain.ElectricLabel || conn._f2836_ == FTObject.Domain.PropElectricLabel)
                                 || ((conn._f39a5_ != null) && (conn._f39a5_._f3986_)))
                             {
                                 continue;
@@ -464,20 +463,20 @@ namespace FTLib
                                 // The deltas move from the text origin to its alignment anchor.
                                 // With Right alignment, an origin X of 100, a connector center X
                                 // of 90 and a width of 30, the delta is 10 + 30 = 40.
-                                if (txt.GraphProps.text_box._f35b3_ == FTComponent.ComponentGraphics._f354f_.Right)
+                                if (txt.GraphProps.text_box.halign == FTComponent.ComponentGraphics._f354f_.Right)
                                 {
                                     txtxdelta += txt.GraphProps.extent.Width;
                                 }
-                                if (txt.GraphProps.text_box._f35b3_ == FTComponent.ComponentGraphics._f354f_.Center)
+                                if (txt.GraphProps.text_box.halign == FTComponent.ComponentGraphics._f354f_.Center)
                                 {
                                     txtxdelta += (txt.GraphProps.extent.Width / 2);
                                 }
-                                if (txt.GraphProps.text_box._f35b4_ == FTComponent.ComponentGraphics._f3550_.Bottom)
+                                if (txt.GraphProps.text_box.valign == FTComponent.ComponentGraphics._f3550_.Bottom)
                                 {
                                     txtydelta += txt.GraphProps.extent.Height;
                                 }
 
-                                if (txt.GraphProps.text_box._f35b4_ == FTComponent.ComponentGraphics._f3550_.Center)
+                                if (txt.GraphProps.text_box.valign == FTComponent.ComponentGraphics._f3550_.Center)
                                 {
                                     txtydelta += (txt.GraphProps.extent.Height / 2);
                                 }
@@ -664,8 +663,8 @@ namespace FTLib
                     // and type _e160_ are always kept by this branch.
                     if ((!comp.GraphProps.visible)
                         && (comp._f38d7_ == null)
-                        && (comp._f34c1_ != FTObject.ObjectType.TerminalStrip)
-                        && (comp._f34c1_ != FTObject.ObjectType._e160_)
+                        && (comp.ObjType != FTObject.ObjectType.TerminalStrip)
+                        && (comp.ObjType != FTObject.ObjectType._e160_)
                         && (comp._f3891_ == null))
                     {
                         remove_components.Add(comp);
@@ -705,12 +704,12 @@ namespace FTLib
         /// Collects the project's references and header info for a new circuit built from
         /// ref_circ._f12fb_, then forwards to the full overload.
         /// </summary>
-        public static _s19_ _f320c_(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, _c15e_[] Layers, bool option, BackgroundWorker worker)
+        public static LabelParts _f320c_(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, _c15e_[] Layers, bool option, BackgroundWorker worker)
         {
             FTProject.ReferenceTree prj_references;
-            FTObject._c1a0_ prj_headers_info;
+            FTObject.IdTextDictionary prj_headers_info;
             prj.CollectReferences(new FTCircuit(ref_circ._f12fb_), out prj_references, out prj_headers_info, true, true, true, true, true, false, false, false, false);
-            _s19_ _result = _f320c_(comps, ref_circ, prj, prj_headers_info, prj_references, prj.GetComponentCircuits(), Layers, option, worker);
+            LabelParts _result = ComputeBindingList(comps, ref_circ, prj, prj_headers_info, prj_references, prj.GetComponentCircuits(), Layers, option, worker);
             return _result;
         }
 
@@ -749,15 +748,15 @@ namespace FTLib
         }
 
         /// <summary>
-        /// Adds the entry and marks both its _f2d_ and its text as already added, so either string
+        /// Adds the entry and marks both its text_translation and its text as already added, so either string
         /// can be recognized as a duplicate later. Null strings are not recorded.
         /// </summary>
-        private static void _f320e_(_s18_ id_header_entry, List<_s18_> headerEntries, Dictionary<string, bool> added_header_strings)
+        private static void _f320e_(LabelJob id_header_entry, List<LabelJob> headerEntries, Dictionary<string, bool> added_header_strings)
         {
             headerEntries.Add(id_header_entry);
-            if (id_header_entry._f2d_ != null)
+            if (id_header_entry.text_translation != null)
             {
-                added_header_strings[id_header_entry._f2d_] = true;
+                added_header_strings[id_header_entry.text_translation] = true;
             }
 
             if (id_header_entry.text != null)

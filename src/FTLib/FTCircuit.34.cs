@@ -20,9 +20,9 @@ public partial class FTCircuit
   /// <param name="Layers">The Layers.</param>
   /// <param name="AllLayers">The AllLayers.</param>
   /// <param name="worker">The worker.</param>
-	public static ComputeBindingListResult ComputeBindingList(LibList<FTComponent> circ_comps, FTCircuit ref_circ, FTProject prj, FTObject.ReferenceCollection? references, FTProject.ReferenceTree? ref_tree, Dictionary<long, FTCircuit>? component_circuits, Layer[] Layers, bool AllLayers, BackgroundWorker? worker)
+	public static LabelParts ComputeBindingList(_c15b_<FTComponent> circ_comps, FTCircuit ref_circ, FTProject prj, FTObject.IdTextDictionary? references, FTProject.ReferenceTree? ref_tree, Dictionary<long, FTCircuit>? component_circuits, _c15e_[] Layers, bool AllLayers, BackgroundWorker? worker)
 	{
-		ComputeBindingListResult result = new();
+		LabelParts result = new();
 
 		// An excluded circuit returns an empty result with ready left unset, so callers must check
 		// ready rather than assume rows exist.
@@ -31,7 +31,7 @@ public partial class FTCircuit
 			return result;
 		}
 
-		LibList<FTComponent> component_list = circ_comps;
+		_c15b_<FTComponent> component_list = circ_comps;
 		HashSet<long> used_reference_ids = new();
 		if (references == null && prj != null && prj.package_info != null)
 		{
@@ -49,16 +49,16 @@ public partial class FTCircuit
 					// used_reference_ids keeps each referenced subcircuit component from being
 					// cloned into the list more than once, even when several components point at
 					// the same ID.
-					if (component._f340c_._f38df_ && component._f340c_._f14a5_ > 0 && !used_reference_ids.Contains(component._f340c_._f14a5_))
+					if (component._f340c_.blueprint_object && component._f340c_.designation_id > 0 && !used_reference_ids.Contains(component._f340c_.designation_id))
 					{
-						bool present = component_circuits.ContainsKey(component._f340c_._f14a5_);
+						bool present = component_circuits.ContainsKey(component._f340c_.designation_id);
 						if (present)
 						{
-							var circ = component_circuits[component._f340c_._f14a5_];
+							var circ = component_circuits[component._f340c_.designation_id];
 							bool is_subcircuit = circ is not null && circ._f2d06_;
 							if (is_subcircuit)
 							{
-								var subcirc_component = circ.FindComponent(component._f340c_._f14a5_);
+								var subcirc_component = circ.FindComponent(component._f340c_.designation_id);
 								bool is_deep_reference = subcirc_component is not null && subcirc_component.visible_on_diagram;
 								if (is_deep_reference)
 								{
@@ -77,12 +77,12 @@ public partial class FTCircuit
 		{
 		}
 		// The result of this call is not read further down in this method.
-		SharedResources._c197_? cref = SharedResources._f336e_(ref_circ, prj);
+		SharedResources.TranslationTable? cref = SharedResources.GetTranslationTable(ref_circ, prj);
 		// ready stays false until every row is filled, so an early return on cancellation leaves a
 		// partial result marked not ready.
-		result.ready = false;
-		List<BOMColumn> col_headings = new(100);
-		LibList<FTComponent> ex_comps = new(component_list.Count, component_list._fea7_);
+		result.something_selected = false;
+		List<LabelJob> col_headings = new(100);
+		_c15b_<FTComponent> ex_comps = new(component_list.Count, component_list._fea7_);
 		List<FTLine> lines = new(component_list.Count);
 
 		// col_check records which column keys already exist, so each attribute adds at most one
@@ -90,7 +90,7 @@ public partial class FTCircuit
 		Dictionary<string, bool> col_check = new();
 		// The fixed columns are added first so they always occupy the leading positions, in this
 		// order, before any attribute columns.
-		_f320e_(new() { text = FTConst.Designation, _f2d_ = FTConst.Designation, _f2da9_ = true }, col_headings, col_check);
+		_f320e_(new() { text = FTConst.Designation, text_translation = FTConst.Designation, is_translatable = true }, col_headings, col_check);
 		_f320e_(New(FTConst.Quantity, false), col_headings, col_check);
 		_f320e_(New(FTConst.Article, false), col_headings, col_check);
 		_f320e_(New(FTConst.Description, false), col_headings, col_check);
@@ -124,13 +124,13 @@ public partial class FTCircuit
 					continue;
 				}
 			}
-			if (comp.is_cross_reference_object || comp.ObjectType is FTObject.ObjectType._e162_ or FTObject.ObjectType.LineEnd)
+			if (comp.is_cross_reference_object || comp.ObjType is FTObject.ObjectType._e162_ or FTObject.ObjectType.LineEnd)
 			{
 				continue;
 			}
 			// Hidden terminal strips and _e160_ objects are still listed; every other hidden
 			// object is skipped.
-			if (!comp.GraphProps.visible && comp.ObjectType is not FTObject.ObjectType.TerminalStrip and not FTObject.ObjectType._e160_)
+			if (!comp.GraphProps.visible && comp.ObjType is not FTObject.ObjectType.TerminalStrip and not FTObject.ObjectType._e160_)
 			{
 				continue;
 			}
@@ -160,11 +160,11 @@ public partial class FTCircuit
 				{
 					if (!string.IsNullOrEmpty(component_attribute.value))
 					{
-						bool skip = ComputeBindingListResult._f2dac_(col_check, component_attribute.id);
+						bool skip = LabelParts.HeaderAdded(col_check, component_attribute.id);
 						if (!skip)
 						{
 							string col_name = component_attribute.name;
-							_f320e_(new() { _f2d_ = component_attribute.id, _f2da9_ = true }, col_headings, col_check);
+							_f320e_(new() { text_translation = component_attribute.id, is_translatable = true }, col_headings, col_check);
 						}
 					}
 				}
@@ -190,11 +190,11 @@ public partial class FTCircuit
 					continue;
 				}
 			}
-			if (comp.is_cross_reference_object || comp.ObjectType is FTObject.ObjectType._e162_ or FTObject.ObjectType.LineEnd)
+			if (comp.is_cross_reference_object || comp.ObjType is FTObject.ObjectType._e162_ or FTObject.ObjectType.LineEnd)
 			{
 				continue;
 			}
-			if (!comp.GraphProps.visible && comp.ObjectType is not FTObject.ObjectType.TerminalStrip and not FTObject.ObjectType._e160_)
+			if (!comp.GraphProps.visible && comp.ObjType is not FTObject.ObjectType.TerminalStrip and not FTObject.ObjectType._e160_)
 			{
 				continue;
 			}
@@ -219,11 +219,11 @@ public partial class FTCircuit
 					if (!uca._f3885_)
 					{
 						string col_name = uca.name;
-						bool skip = ComputeBindingListResult._f2dac_(col_check, col_name);
+						bool skip = LabelParts.HeaderAdded(col_check, col_name);
 						if (!skip)
 						{
 							// User attribute columns are keyed by display name (text), while DKI
-							// columns are keyed by id (_f2d_); column_index holds both kinds of
+							// columns are keyed by id (text_translation); column_index holds both kinds of
 							// key in one dictionary.
 							_f320e_(new() { text = col_name }, col_headings, col_check);
 						}
@@ -270,10 +270,10 @@ public partial class FTCircuit
 					{
 						if (!string.IsNullOrEmpty(component_attribute.value))
 						{
-							bool skip = ComputeBindingListResult._f2dac_(col_check, component_attribute.id);
+							bool skip = LabelParts.HeaderAdded(col_check, component_attribute.id);
 							if (!skip)
 							{
-								_f320e_(new() { _f2d_ = component_attribute.id, _f2da9_ = true }, col_headings, col_check);
+								_f320e_(new() { text_translation = component_attribute.id, is_translatable = true }, col_headings, col_check);
 							}
 						}
 					}
@@ -313,7 +313,7 @@ public partial class FTCircuit
 						if (!uca._f3885_)
 						{
 							string col_name = uca.name;
-							bool skip = ComputeBindingListResult._f2dac_(col_check, col_name);
+							bool skip = LabelParts.HeaderAdded(col_check, col_name);
 							if (!skip)
 							{
 								_f320e_(new() { text = col_name }, col_headings, col_check);
@@ -324,28 +324,28 @@ public partial class FTCircuit
 			}
 		}
 
-		result.columns = new BOMColumn[col_headings.Count];
-		col_headings.CopyTo(result.columns);
+		result.labels = new LabelJob[col_headings.Count];
+		col_headings.CopyTo(result.labels);
 		col_headings = null;
 
 		// Rows are sized once from both lists; a component is added to ex_comps at most once
 		// (Contains checks), and each line at most once, so line_index never exceeds this length.
 		// If cancellation returns early, trailing entries stay null.
-		result.lines = new BOMLine[ex_comps.Count + lines.Count];
+		result.lines = new ObjectRow[ex_comps.Count + lines.Count];
 
 		int line_index = 0;
 		Dictionary<string, int> column_index = new();
-		// When a column's text and _f2d_ are equal, both map to the same index. If two columns
+		// When a column's text and text_translation are equal, both map to the same index. If two columns
 		// share a key, the later one wins.
-		for (int c = 0; c < result.columns.Length; c++)
+		for (int c = 0; c < result.labels.Length; c++)
 		{
-			if (!string.IsNullOrEmpty(result.columns[c].text))
+			if (!string.IsNullOrEmpty(result.labels[c].text))
 			{
-				column_index[result.columns[c].text] = c;
+				column_index[result.labels[c].text] = c;
 			}
-			if (!string.IsNullOrEmpty(result.columns[c]._f2d_))
+			if (!string.IsNullOrEmpty(result.labels[c].text_translation))
 			{
-				column_index[result.columns[c]._f2d_] = c;
+				column_index[result.labels[c].text_translation] = c;
 			}
 		}
 		// Component circuits are fetched here only when the caller passed none, so the reference
@@ -360,13 +360,13 @@ public partial class FTCircuit
 			{
 				return result;
 			}
-			BOMLine bom_line = new();
+			ObjectRow bom_line = new();
 
-			bom_line.columns = new string[result.columns.Length];
-			bom_line._f2da7_ = comp;
+			bom_line.columns = new string[result.labels.Length];
+			bom_line.item = comp;
 			// Marks rows that came from subcircuit clones, using the IDs recorded during
 			// expansion.
-			bom_line._f2da8_ = used_reference_ids.Contains(comp.ID);
+			bom_line.marked = used_reference_ids.Contains(comp.ID);
 
 			if (column_index.ContainsKey(FTConst.Designation))
 			{
@@ -377,9 +377,9 @@ public partial class FTCircuit
 			}
 			if (_f2cfc_)
 			{
-				for (int c = 0; c < result.columns.Length; c++)
+				for (int c = 0; c < result.labels.Length; c++)
 				{
-					if (result.columns[c]._f2d_ == FTConst.Designation)
+					if (result.labels[c].text_translation == FTConst.Designation)
 					{
 						if (bom_line.columns[c] != "+" + comp.designation)
 						{
@@ -391,7 +391,7 @@ public partial class FTCircuit
 			}
 			if (column_index.ContainsKey(FTConst.DefaultArticle))
 			{
-				string article = _f318a_(prj, ref_circ, comp, false, component_circuits);
+				string article = GetItemReferenceText(prj, ref_circ, comp, false, component_circuits);
 
 				// "<?>" stands for an unresolved article and is shown as an empty cell, "-".
 				if (article == "<?>")
@@ -409,11 +409,11 @@ public partial class FTCircuit
 			}
 			if (_f2cfc_)
 			{
-				for (int c = 0; c < result.columns.Length; c++)
+				for (int c = 0; c < result.labels.Length; c++)
 				{
-					if (result.columns[c]._f2d_ == FTConst.DefaultArticle)
+					if (result.labels[c].text_translation == FTConst.DefaultArticle)
 					{
-						string article = _f318a_(prj, ref_circ, comp, false, component_circuits);
+						string article = GetItemReferenceText(prj, ref_circ, comp, false, component_circuits);
 
 						if (article == "<?>")
 						{
@@ -438,9 +438,9 @@ public partial class FTCircuit
 			}
 			if (_f2cfc_)
 			{
-				for (int c = 0; c < result.columns.Length; c++)
+				for (int c = 0; c < result.labels.Length; c++)
 				{
-					if (result.columns[c]._f2d_ == FTConst.DefaultDescription)
+					if (result.labels[c].text_translation == FTConst.DefaultDescription)
 					{
 						if (bom_line.columns[c] != "-" + _f320d_(comp))
 						{
@@ -466,9 +466,9 @@ public partial class FTCircuit
 				}
 				if (_f2cfc_)
 				{
-					for (int c = 0; c < result.columns.Length; c++)
+					for (int c = 0; c < result.labels.Length; c++)
 					{
-						if (result.columns[c]._f2d_ == component_attribute.id)
+						if (result.labels[c].text_translation == component_attribute.id)
 						{
 							if (bom_line.columns[c] != "-" + value)
 							{
@@ -495,12 +495,12 @@ public partial class FTCircuit
 						}
 						if (_f2cfc_)
 						{
-							for (int c = 0; c < result.columns.Length; c++)
+							for (int c = 0; c < result.labels.Length; c++)
 							{
-								// The rescan matches by text, or by _f2d_ only for names starting
+								// The rescan matches by text, or by text_translation only for names starting
 								// with "~".
-								bool name_match = result.columns[c].text == col_name
-									|| (col_name.StartsWith("~") && result.columns[c]._f2d_ != null && result.columns[c]._f2d_ == col_name);
+								bool name_match = result.labels[c].text == col_name
+									|| (col_name.StartsWith("~") && result.labels[c].text_translation != null && result.labels[c].text_translation == col_name);
 								if (name_match)
 								{
 									if (bom_line.columns[c] != (uca._f3884_ ? "-" : "+") + uca.value)
@@ -524,9 +524,9 @@ public partial class FTCircuit
 			{
 				return result;
 			}
-			BOMLine bom_line = new();
-			bom_line.columns = new string[result.columns.Length];
-			bom_line._f2da7_ = line;
+			ObjectRow bom_line = new();
+			bom_line.columns = new string[result.labels.Length];
+			bom_line.item = line;
 
 			if (column_index.ContainsKey(FTConst.Designation))
 			{
@@ -560,33 +560,33 @@ public partial class FTCircuit
 			}
 			if (_f2cfc_)
 			{
-				for (int c = 0; c < result.columns.Length; c++)
+				for (int c = 0; c < result.labels.Length; c++)
 				{
-					if (result.columns[c]._f2d_ == FTConst.Designation)
+					if (result.labels[c].text_translation == FTConst.Designation)
 					{
 						bom_line.columns[c] = "+" + line.designation;
 					}
-					else if (result.columns[c]._f2d_ == FTConst.Location)
+					else if (result.labels[c].text_translation == FTConst.Location)
 					{
 						bom_line.columns[c] = "-" + line._f3408_;
 					}
-					else if (result.columns[c]._f2d_ == FTConst.Function)
+					else if (result.labels[c].text_translation == FTConst.Function)
 					{
 						bom_line.columns[c] = "-" + line._f3409_;
 					}
-					else if (result.columns[c]._f2d_ == FTConst.DT)
+					else if (result.labels[c].text_translation == FTConst.DT)
 					{
 						bom_line.columns[c] = "-" + line._f340a_;
 					}
-					else if (result.columns[c]._f2d_ == FTConst.DI)
+					else if (result.labels[c].text_translation == FTConst.DI)
 					{
 						bom_line.columns[c] = "-" + line._f340b_;
 					}
-					else if (result.columns[c]._f2d_ == FTConst.LocFunc)
+					else if (result.labels[c].text_translation == FTConst.LocFunc)
 					{
 						bom_line.columns[c] = "-" + line._f3408_ + (string.IsNullOrEmpty(line._f3409_) ? "" : ":" + line._f3409_);
 					}
-					else if (result.columns[c]._f2d_ == FTConst.DTDI)
+					else if (result.labels[c].text_translation == FTConst.DTDI)
 					{
 						bom_line.columns[c] = "-" + line._f340a_ + (string.IsNullOrEmpty(line._f340b_) ? "" : ":" + line._f340b_);
 					}
@@ -602,9 +602,9 @@ public partial class FTCircuit
 					}
 					if (_f2cfc_)
 					{
-						for (int c = 0; c < result.columns.Length; c++)
+						for (int c = 0; c < result.labels.Length; c++)
 						{
-							if (result.columns[c]._f2d_ == component_attribute.id)
+							if (result.labels[c].text_translation == component_attribute.id)
 							{
 								if (bom_line.columns[c] != "-" + component_attribute.value)
 								{
@@ -630,10 +630,10 @@ public partial class FTCircuit
 						}
 						if (_f2cfc_)
 						{
-							for (int c = 0; c < result.columns.Length; c++)
+							for (int c = 0; c < result.labels.Length; c++)
 							{
-								bool name_match = result.columns[c].text == col_name
-									|| (col_name.StartsWith("~") && result.columns[c]._f2d_ != null && result.columns[c]._f2d_ == col_name);
+								bool name_match = result.labels[c].text == col_name
+									|| (col_name.StartsWith("~") && result.labels[c].text_translation != null && result.labels[c].text_translation == col_name);
 								if (name_match)
 								{
 									if (bom_line.columns[c] != (uca._f3884_ ? "-" : "+") + uca.value)
@@ -649,11 +649,11 @@ public partial class FTCircuit
 			}
 			result.lines[line_index++] = bom_line;
 		}
-		result.ready = true;
+		result.something_selected = true;
 		return result;
 	}
 
-	private static BOMColumn New(string name, bool flag) => new() { text = name, _f2d_ = name, _f2da9_ = flag };
+	private static LabelJob New(string name, bool flag) => new() { text = name, text_translation = name, is_translatable = flag };
 
 	#region serialization methods
 
@@ -661,7 +661,7 @@ public partial class FTCircuit
   /// Resolves the group containment relationships for the circuit elements by resolving the containeer IDs back to real Components or Lines.
   /// </summary>
   /// <param name="component_list">The component_list.</param>
-  public static void ResolveCircuitElements(LibList<FTComponent> component_list)
+  public static void ResolveCircuitElements(_c15b_<FTComponent> component_list)
 	{
 		if (component_list != null)
 		{
@@ -676,7 +676,7 @@ public partial class FTCircuit
 			{
 				lookup[component.ID] = component;
 
-				if (component.ObjectType == FTObject.ObjectType._e15b_)
+				if (component.ObjType == FTObject.ObjectType._e15b_)
 				{
 					component._f3212_();
 				}
@@ -709,12 +709,12 @@ public partial class FTCircuit
 						{
 							child.GroupParent._f388a_.Remove(child);
 
-							if (child.GroupParent.GraphProps._f352e_ != null)
+							if (child.GroupParent.GraphProps.sub_graphics != null)
 							{
-								child.GroupParent.GraphProps._f352e_.Remove(child.GraphProps);
+								child.GroupParent.GraphProps.sub_graphics.Remove(child.GraphProps);
 							}
 						}
-						child.GraphProps._f352f_ = component.GraphProps;
+						child.GraphProps.parent_graphics = component.GraphProps;
 						child.GroupParent = component;
 					}
 				}

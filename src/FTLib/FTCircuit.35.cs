@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using System.Linq;
-using FTLib.Network;
 
 namespace FTLib
 {
@@ -28,25 +27,25 @@ namespace FTLib
 			try
 			{
 				if (FTCircuit._f3213_ == null)
-					FTCircuit._f3213_ = FTCircuit._f3230_(1, FTConnector._f39a8_.BlindPlug, FTObject._c2e5_.NA, delta, false);
+					FTCircuit._f3213_ = FTCircuit._f3230_(1, FTConnector._f39a8_.BlindPlug, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3214_ == null)
-					FTCircuit._f3214_ = FTCircuit._f3230_(1, FTConnector._f39a8_._e1c4_, FTObject._c2e5_.NA, delta, false);
+					FTCircuit._f3214_ = FTCircuit._f3230_(1, FTConnector._f39a8_._e1c4_, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3215_ == null)
-					FTCircuit._f3215_ = FTCircuit._f3230_(1, FTConnector._f39a8_.Silencer, FTObject._c2e5_.NA, delta, false);
+					FTCircuit._f3215_ = FTCircuit._f3230_(1, FTConnector._f39a8_.Silencer, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3216_ == null)
-					FTCircuit._f3216_ = FTCircuit._f3230_(1, FTConnector._f39a8_._e1c5_, FTObject._c2e5_.NA, delta, false);
+					FTCircuit._f3216_ = FTCircuit._f3230_(1, FTConnector._f39a8_._e1c5_, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3217_ == null)
-					FTCircuit._f3217_ = FTCircuit._f3230_(1, FTConnector._f39a8_._e1c6_, FTObject._c2e5_.NA, delta, false);
+					FTCircuit._f3217_ = FTCircuit._f3230_(1, FTConnector._f39a8_._e1c6_, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3218_ == null)
-					FTCircuit._f3218_ = FTCircuit._f3230_(1, FTConnector._f39a8_.Fitting, FTObject._c2e5_.NA, delta, false);
+					FTCircuit._f3218_ = FTCircuit._f3230_(1, FTConnector._f39a8_.Fitting, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3219_ == null)
-					FTCircuit._f3219_ = FTCircuit._f3230_(1, FTConnector._f39a8_._f32f5_, FTObject._c2e5_.NA, delta, false);
+					FTCircuit._f3219_ = FTCircuit._f3230_(1, FTConnector._f39a8_._f32f5_, FTObject.Domain.NA, delta, false);
 			}
 			catch(Exception ex)
 			{ }
@@ -69,9 +68,9 @@ namespace FTLib
 							return null;
 
 					//not interested in circuits
-					if (comp._f34c1_ == FTObject.ObjectType.Component || comp._f34c1_ == FTObject.ObjectType.LineEnd)
+					if (comp.ObjType == FTObject.ObjectType.Component || comp.ObjType == FTObject.ObjectType.LineEnd)
 					{
-						List<FTConnector> l_cons = comp.GetAllConnectors(cons);
+						FTConnector[] l_cons = comp.GetAllConnectors(cons);
 						foreach (FTConnector conn in l_cons)
 						{
 							FTComponent con_comp = conn._f39bd_(component_list, ori_cons_on_prim_layer, conLocalPos);
@@ -85,15 +84,15 @@ namespace FTLib
 									// The templates are tested in a fixed order and the first
 									// match wins; a component with no name is taken as a blind
 									// plug.
-									if (_f3214_ != null && FTCompare._f3f78_(con_comp, _f3214_))
+									if (_f3214_ != null && FTCompare.ComponentGraphicsEqual(con_comp, _f3214_))
 										conn._f39a9_ = FTConnector._f39a8_._e1c4_;
-									else if (_f3215_ != null && FTCompare._f3f78_(con_comp, _f3215_))
+									else if (_f3215_ != null && FTCompare.ComponentGraphicsEqual(con_comp, _f3215_))
 										conn._f39a9_ = FTConnector._f39a8_.Silencer;
-									else if (_f3216_ != null && FTCompare._f3f78_(con_comp, _f3216_))
+									else if (_f3216_ != null && FTCompare.ComponentGraphicsEqual(con_comp, _f3216_))
 										conn._f39a9_ = FTConnector._f39a8_._e1c5_;
-									else if (_f3217_ != null && FTCompare._f3f78_(con_comp, _f3217_))
+									else if (_f3217_ != null && FTCompare.ComponentGraphicsEqual(con_comp, _f3217_))
 										conn._f39a9_ = FTConnector._f39a8_._e1c6_;
-									else if (_f3218_ != null && FTCompare._f3f78_(con_comp, _f3218_))
+									else if (_f3218_ != null && FTCompare.ComponentGraphicsEqual(con_comp, _f3218_))
 										conn._f39a9_ = FTConnector._f39a8_.Fitting;
 									else if (con_comp._f3406_.MoName != null && con_comp._f3406_.MoName.Contains("Silencer"))
 										conn._f39a9_ = FTConnector._f39a8_.Silencer;
@@ -128,9 +127,9 @@ namespace FTLib
 
 				foreach (FTComponent comp in component_list)
 				{
-					if (comp._f34c1_ == FTObject.ObjectType.Component)
+					if (comp.ObjType == FTObject.ObjectType.Component)
 					{
-						List<FTConnector> l_cons = comp.GetAllConnectors(cons);
+						FTConnector[] l_cons = comp.GetAllConnectors(cons);
 						foreach (FTConnector conn in l_cons)
 						{
 							// Only free connectors get a stopper: those with no direct link and
@@ -191,15 +190,15 @@ namespace FTLib
 				{
 					// Matches names starting with "WV_" or exactly "PVWPV_DXF"; with a null name
 					// the first test is false and the second is false too.
-					if (comp._f34c0_ != null && comp._f34c0_.StartsWith("WV_") || comp._f34c0_ == "PVWPV_DXF")
+					if (comp.Name != null && comp.Name.StartsWith("WV_") || comp.Name == "PVWPV_DXF")
 					{
 						List<FTComponent.ComponentGraphics._c1a8_._s2d_> temp_mos = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>();
-						List<FTConnector> l_cons = comp.GetAllConnectors(cons);
+						FTConnector[] l_cons = comp.GetAllConnectors(cons);
 						foreach (FTConnector conn in l_cons)
 						{
 							// By operator grouping, pneumatic connectors need to be visible but
 							// hydraulic ones get a line even when hidden.
-							if ((conn.GraphProps.visible && conn._f2836_ == FTObject._c2e5_.Pneumatic) || conn._f2836_ == FTObject._c2e5_.Hydraulic)
+							if ((conn.GraphProps.visible && conn._f2836_ == FTObject.Domain.Pneumatic) || conn._f2836_ == FTObject.Domain.Hydraulic)
 							{
 								FTComponent.ComponentGraphics._c1a8_._s2d_ mo = new FTComponent.ComponentGraphics._c1a8_._s2d_();
 								double x_extend = 0;
@@ -219,16 +218,16 @@ namespace FTLib
 								// A transparent symbol colour would make the pins invisible, so
 								// black is used instead.
 								Color color = comp.GraphProps.color;
-								if (FTCompare._f3f6d_(color, Color.Transparent))
+								if (FTCompare.ColorEqual(color, Color.Transparent))
 									color = Color.Black;
-								mo.AddLine(conn.GraphProps._f3997_.X, conn.GraphProps._f3997_.Y, conn.GraphProps._f3997_.X + x_extend, conn.GraphProps._f3997_.Y + y_extend, SharedResources._f32e7_, color, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+								mo.AddLine(conn.GraphProps._f3997_.X, conn.GraphProps._f3997_.Y, conn.GraphProps._f3997_.X + x_extend, conn.GraphProps._f3997_.Y + y_extend, SharedResources.StandardLineWidth, color, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 								temp_mos.Add(mo);
 							}
 						}
 
 						// The "pins" layer is filled with the new lines, and it is set even when
 						// no connector qualified.
-						FTComponent.ComponentGraphics._c1a8_ pins_layer = comp.GraphProps._f3572_("pins");
+						FTComponent.ComponentGraphics._c1a8_ pins_layer = comp.GraphProps.AddLayer("pins");
                         pins_layer._f36f8_(temp_mos.ToArray());
                     }
                 }
@@ -265,7 +264,7 @@ namespace FTLib
 					{
 						foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ gp in graphical_props)
 						{
-							if (gp._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Text)
+							if (gp._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
 							{
 								bool continue_flag = false;
 
@@ -379,7 +378,7 @@ namespace FTLib
 										else
 										{
 											//find physically closest connection
-											dist = FTCompare._f3f79_(con.GraphProps._f3997_, new PointD(layer_props.reference_x + gp_x, layer_props.reference_y + gp_y));
+											dist = FTCompare.Distance(con.GraphProps._f3997_, new PointD(layer_props.reference_x + gp_x, layer_props.reference_y + gp_y));
 										}
 
 										if (dist < minDist)
@@ -429,7 +428,7 @@ namespace FTLib
 						foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ prim in prims)
 						{
 							FTComponent.ComponentGraphics._c1a8_._s2d_ new_prim = prim.Clone();
-							if (new_prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Text)
+							if (new_prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
 							{
 								if (new_prim.text == "1" && new_prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Left)
 									new_prim._f35b3_ = FTComponent.ComponentGraphics._f354f_.Right;
@@ -458,7 +457,7 @@ namespace FTLib
 					{
 						FTComponent.ComponentGraphics._c1a8_._s2d_ toAdd = gp.Clone();
 
-						if (toAdd._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Text)
+						if (toAdd._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
 						{
 							toAdd.color = Color.LightGreen;
 						}
@@ -476,11 +475,11 @@ namespace FTLib
 		/// <param name="comp">Circuit component whose tags are reduced</param>
 		/// <param name="export_types">List which defines what connector types are left out.</param>
 		/// <param name="explicit_link">link by IDs</param>
-		public static void _f3225_(FTComponent comp, List<FTObject._c2e5_> export_types, bool explicit_link)
+		public static void _f3225_(FTComponent comp, List<FTObject.Domain> export_types, bool explicit_link)
 		{
 			List<FTConnector> cons = new List<FTConnector>();
 
-			if (comp._f34c1_ == FTObject.ObjectType.Component)
+			if (comp.ObjType == FTObject.ObjectType.Component)
 			{
 				// Connectors of types in export_types are kept out of matching, so their tags are
 				// dropped when the layers are rebuilt.
@@ -496,7 +495,7 @@ namespace FTLib
 						new_layers[layer] = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>(prims);
 					}
 
-					List<FTConnector> l_cons = comp.GetAllConnectors(cons);
+					FTConnector[] l_cons = comp.GetAllConnectors(cons);
 					foreach (FTConnector conn in l_cons)
 					{
 						//skip the excluded connection types
@@ -536,7 +535,7 @@ namespace FTLib
 		/// <param name="a">connection object</param>
 		/// <param name="b">connection object</param>
 		/// <returns>comparaison result</returns>
-		public static int _f322c_(FTCircuit._c191_ a, FTCircuit._c191_ b)
+		public static int _f322c_(FTCircuit.ConnectorDistance a, FTCircuit.ConnectorDistance b)
 		{
 			// Distances are scaled by 1000 before the cast, so gaps under 0.001 compare as equal;
 			// e.g. 2.5 against 1.2 gives 1300.
@@ -558,10 +557,10 @@ namespace FTLib
 			foreach (FTComponent comp in component_list) //find every component in the list
 			{
 				{
-					if (comp._f34c1_ == FTObject.ObjectType.Component)
+					if (comp.ObjType == FTObject.ObjectType.Component)
 					{
 						//drop DDE network mock up components
-						if (!string.IsNullOrEmpty(comp._f34c0_) && comp._f34c0_.StartsWith("DDE"))
+						if (!string.IsNullOrEmpty(comp.Name) && comp.Name.StartsWith("DDE"))
 							continue;
 
 						if (comp.GraphProps.Layers != null && comp.GraphProps.Layers.Length > 0) //check if it has graphical keys
@@ -576,9 +575,9 @@ namespace FTLib
 								new_layers[layer] = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>(prims);
 							}
 
-							List<FTCircuit._c191_> cons_sorted = new List<_c191_>();
+							List<FTCircuit.ConnectorDistance> cons_sorted = new List<ConnectorDistance>();
 
-							List<FTConnector> l_cons = comp.GetAllConnectors(cons);
+							FTConnector[] l_cons = comp.GetAllConnectors(cons);
 							foreach (FTConnector conn in l_cons)
 							{
 								//if connector is already connected continue
@@ -591,7 +590,7 @@ namespace FTLib
 								int match = FTCircuit.FindClosestTag(comp, layers, prims_done, conn, out layer, out dist, out rel_x, out rel_y, ori_cons_on_prim_layer, explicit_link);
 								if (match >= 0)
 								{
-									cons_sorted.Add(new _c191_(conn, dist));
+									cons_sorted.Add(new ConnectorDistance(conn, dist));
 								}
 							}
 
@@ -599,7 +598,7 @@ namespace FTLib
 							cons_sorted.Sort(FTCircuit._f322c_);
 
 							//create and join the new designation tags
-							foreach (_c191_ entry in cons_sorted)
+							foreach (ConnectorDistance entry in cons_sorted)
 							{
 								FTConnector connector = entry.con;
 
@@ -644,9 +643,9 @@ namespace FTLib
 									ltext.GraphProps.rotation = graphical_props[match]._f35fb_;
 									// Label text reads component designation, port designation and
 									// a fixed suffix.
-									string dev_desc = comp.designation + "." + connector.designation + "." + FTConst._f3edd_;
+									string dev_desc = comp.designation + "." + connector.designation + "." + FTConst.ObjectID;
 
-									string f_name = SharedResources._f32e5_;
+									string f_name = SharedResources.FontName;
 									FontStyle f_style = FontStyle.Regular;
 									Color f_color = Color.Black;
 
@@ -658,8 +657,8 @@ namespace FTLib
 										f_name, graphical_props[match]._f10d9_, f_style, 0, f_color, x_align, y_align, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
 									// Keeps the raw tag text and the connector ID with the label,
 									// linking text and connector both ways below.
-									ltext.GraphProps.text_box._f2f81_ = new string[] { graphical_props[match].text };
-									ltext.GraphProps.text_box._f31a1_ = new long[] { connector.ID };
+									ltext.GraphProps.text_box.lines = new string[] { graphical_props[match].text };
+									ltext.GraphProps.text_box.attributeIds = new long[] { connector.ID };
 
 									//add new designation
 									ltexts.Add(ltext);
@@ -696,10 +695,10 @@ namespace FTLib
 			foreach (FTComponent comp in component_list) //find every component in the list
 			{
 				{
-					if (comp._f34c1_ == FTObject.ObjectType.Component)
+					if (comp.ObjType == FTObject.ObjectType.Component)
 					{
 						//drop DDE network mock up components
-						if (!string.IsNullOrEmpty(comp._f34c0_) && comp._f34c0_.StartsWith("DDE"))
+						if (!string.IsNullOrEmpty(comp.Name) && comp.Name.StartsWith("DDE"))
 							continue;
 
 						if (comp.GraphProps.Layers != null && comp.GraphProps.Layers.Length > 0) //check if it has graphical keys
@@ -713,7 +712,7 @@ namespace FTLib
 								int match_i = 0;
 								foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ gp in l._f36f4_)
 								{
-									if (gp._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Text && gp._f35fe_)
+									if (gp._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text && gp._f35fe_)
 									{
 										prim_layer = l;
 										ind = match_i;
@@ -749,14 +748,14 @@ namespace FTLib
 
 								// The tag text goes either to the alternate designation or to the
 								// component designation, depending on the flag.
-								if (comp._f340c_._f38df_)
-									comp._f340c_._f38da_ = graphical_props[ind].text;
+								if (comp._f340c_.blueprint_object)
+									comp._f340c_.cm_id = graphical_props[ind].text;
 								else
 									comp.designation = graphical_props[ind].text;
 
-								string dev_desc = comp.designation + "." + FTConst._f3edd_;
+								string dev_desc = comp.designation + "." + FTConst.ObjectID;
 
-								string f_name = SharedResources._f32e5_;
+								string f_name = SharedResources.FontName;
 								FontStyle f_style = FontStyle.Regular;
 								Color f_color = Color.Black;
 
@@ -766,8 +765,8 @@ namespace FTLib
 
 								ltext.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { dev_desc },
 									f_name, graphical_props[ind]._f10d9_, f_style, 0, f_color, x_align, y_align, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-								ltext.GraphProps.text_box._f2f81_ = new string[] { graphical_props[ind].text };
-								ltext.GraphProps.text_box._f31a1_ = new long[] { comp.ID };
+								ltext.GraphProps.text_box.lines = new string[] { graphical_props[ind].text };
+								ltext.GraphProps.text_box.attributeIds = new long[] { comp.ID };
 
 								//add new designation
 								ltexts.Add(ltext);

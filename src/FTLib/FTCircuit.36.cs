@@ -7,27 +7,27 @@ using FTLib;
 
 namespace FTLib {
 	public partial class FTCircuit {
-		public static FTComponent _f3230_(int layer, FTConnector._f39a8_ type, FTObject._c2e5_ _f2836_, double _fea7_, bool create_connector_pin) {
+		public static FTComponent _f3230_(int layer, FTConnector._f39a8_ type, FTObject.Domain _f2836_, double _fea7_, bool create_connector_pin) {
 			FTComponent component = null;
 			try {
-				if (type == FTConnector._f39a8_.BlindPlug && SharedResources._f32f6_ != null) {
-					component = SharedResources._f32f6_.Clone(true, true, true);
+				if (type == FTConnector._f39a8_.BlindPlug && SharedResources.DefaultComponent10 != null) {
+					component = SharedResources.DefaultComponent10.Clone(true, true, true);
 				}
 
-				if (type == FTConnector._f39a8_._f32f5_ && SharedResources._f32f5_ != null) {
-					component = SharedResources._f32f5_.Clone(true, true, true);
+				if (type == FTConnector._f39a8_._f32f5_ && SharedResources.DefaultComponent9 != null) {
+					component = SharedResources.DefaultComponent9.Clone(true, true, true);
 				}
 
-				if (type == FTConnector._f39a8_.Silencer && SharedResources._f32f3_ != null) {
-					component = SharedResources._f32f3_.Clone(true, true, true);
+				if (type == FTConnector._f39a8_.Silencer && SharedResources.DefaultComponent7 != null) {
+					component = SharedResources.DefaultComponent7.Clone(true, true, true);
 				}
 
-				if (type == FTConnector._f39a8_._e1c5_ && SharedResources._f32f2_ != null) {
-					component = SharedResources._f32f2_.Clone(true, true, true);
+				if (type == FTConnector._f39a8_._e1c5_ && SharedResources.DefaultComponent6 != null) {
+					component = SharedResources.DefaultComponent6.Clone(true, true, true);
 				}
 
-				if (type == FTConnector._f39a8_._e1c6_ && SharedResources._f32f4_ != null) {
-					component = SharedResources._f32f4_.Clone(true, true, true);
+				if (type == FTConnector._f39a8_._e1c6_ && SharedResources.DefaultComponent8 != null) {
+					component = SharedResources.DefaultComponent8.Clone(true, true, true);
 				}
 
 				if (type == FTConnector._f39a8_.Fitting && SharedResources.Fitting != null) {
@@ -41,58 +41,58 @@ namespace FTLib {
 				component._f1247_ = false;
 				if (type == FTConnector._f39a8_.BlindPlug) {
 					c = new FTComponent.ComponentGraphics._c1a8_._s2d_[2];
-					component.GraphProps.extent = new _s22_(8, 5);
+					component.GraphProps.extent = new SizeD(8, 5);
 					double num = 0;
 					double num2 = -2.5;
 					PointD p = new PointD(num, num2);
 					PointD p2 = new PointD(num, num2 + 5);
 					PointD p3 = new PointD(num - 4, num2 + 5);
 					PointD p4 = new PointD(num + 4, num2 + 5);
-					c[0].AddLine(p, p2, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[1].AddLine(p3, p4, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					component.designation = (component._f340c_._f38da_ = "X");
-					component._f340c_._f38df_ = true;
+					c[0].AddLine(p, p2, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[1].AddLine(p3, p4, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					component.designation = (component._f340c_.cm_id = "X");
+					component._f340c_.blueprint_object = true;
 				} else if (type == FTConnector._f39a8_.Fitting) {
 					c = new FTComponent.ComponentGraphics._c1a8_._s2d_[2];
-					component.GraphProps.extent = new _s22_(8, 5);
+					component.GraphProps.extent = new SizeD(8, 5);
 					double num3 = 0;
 					double num4 = -3;
 					PointD p5 = new PointD(num3, num4);
 					PointD p6 = new PointD(num3, num4 + 6);
 					PointD p7 = new PointD(0, 0);
-					c[0].AddLine(p5, p6, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[1]._f3608_(p7, 1, SharedResources._f32e7_, System.Drawing.Color.Black, System.Drawing.Color.Black, LineStyle.STY_STDLINE, true);
-					component.designation = (component._f340c_._f38da_ = "X");
-					component._f340c_._f38df_ = true;
+					c[0].AddLine(p5, p6, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[1]._f3608_(p7, 1, SharedResources.StandardLineWidth, System.Drawing.Color.Black, System.Drawing.Color.Black, LineStyle.STY_STDLINE, true);
+					component.designation = (component._f340c_.cm_id = "X");
+					component._f340c_.blueprint_object = true;
 				} else if (type == FTConnector._f39a8_._e1c3_) {
 					c = new FTComponent.ComponentGraphics._c1a8_._s2d_[3];
-					component.GraphProps.extent = new _s22_(10, 8);
+					component.GraphProps.extent = new SizeD(10, 8);
 					double num5 = 0;
 					double num6 = -4;
 					PointD p8 = new PointD(num5, num6);
 					PointD p9 = new PointD(num5 - 5, num6);
 					PointD p10 = new PointD(num5 + 5, num6);
 					PointD p11 = new PointD(num5, num6 + 8);
-					c[0].AddLine(p9, p10, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[1].AddLine(p10, p11, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[2].AddLine(p11, p9, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					component.designation = (component._f340c_._f38da_ = "R");
-					component._f340c_._f38df_ = true;
+					c[0].AddLine(p9, p10, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[1].AddLine(p10, p11, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[2].AddLine(p11, p9, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					component.designation = (component._f340c_.cm_id = "R");
+					component._f340c_.blueprint_object = true;
 				} else if (type == FTConnector._f39a8_._e1c4_ && !create_connector_pin) {
 					c = new FTComponent.ComponentGraphics._c1a8_._s2d_[3];
-					component.GraphProps.extent = new _s22_(10, 8);
+					component.GraphProps.extent = new SizeD(10, 8);
 					double num7 = 0;
 					double num8 = -4;
 					PointD p12 = new PointD(num7, num8);
 					PointD p13 = new PointD(num7 - 5, num8);
 					PointD p14 = new PointD(num7 + 5, num8);
 					PointD p15 = new PointD(num7, num8 + 8);
-					c[0].AddLine(p13, p14, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[1].AddLine(p14, p15, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[2].AddLine(p15, p13, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[0].AddLine(p13, p14, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[1].AddLine(p14, p15, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[2].AddLine(p15, p13, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 				} else if (type == FTConnector._f39a8_._e1c4_ & create_connector_pin) {
 					c = new FTComponent.ComponentGraphics._c1a8_._s2d_[4];
-					component.GraphProps.extent = new _s22_(10, 8);
+					component.GraphProps.extent = new SizeD(10, 8);
 					double num9 = 0;
 					double num10 = -4;
 					PointD p16 = new PointD(num9, num10);
@@ -100,25 +100,25 @@ namespace FTLib {
 					PointD p18 = new PointD(num9 + 5, num10);
 					PointD p19 = new PointD(num9, num10 + 8);
 					PointD p20 = new PointD(num9, num10 - 8);
-					c[0].AddLine(p17, p18, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[1].AddLine(p18, p19, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[2].AddLine(p19, p17, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[3].AddLine(p16, p20, SharedResources._f32e7_, System.Drawing.Color.Red, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[0].AddLine(p17, p18, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[1].AddLine(p18, p19, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[2].AddLine(p19, p17, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[3].AddLine(p16, p20, SharedResources.StandardLineWidth, System.Drawing.Color.Red, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 				} else if (type == FTConnector._f39a8_._e1c7_) {
 					c = new FTComponent.ComponentGraphics._c1a8_._s2d_[3];
-					component.GraphProps.extent = new _s22_(10, 11);
+					component.GraphProps.extent = new SizeD(10, 11);
 					double num11 = 0;
 					double num12 = -7;
 					PointD p21 = new PointD(num11, num12);
 					PointD p22 = new PointD(num11 - 4, num12);
 					PointD p23 = new PointD(num11 + 4, num12);
 					PointD p24 = new PointD(num11, num12 + 8);
-					c[0].AddLine(p22, p23, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[1].AddLine(p23, p24, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[2].AddLine(p24, p22, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[0].AddLine(p22, p23, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[1].AddLine(p23, p24, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[2].AddLine(p24, p22, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 				} else if (type == FTConnector._f39a8_.Silencer) {
 					c = new FTComponent.ComponentGraphics._c1a8_._s2d_[9];
-					component.GraphProps.extent = new _s22_(6, 14.5);
+					component.GraphProps.extent = new SizeD(6, 14.5);
 					double num13 = 0;
 					double num14 = -7.25;
 					PointD p25 = new PointD(num13, num14);
@@ -135,20 +135,20 @@ namespace FTLib {
 					PointD p36 = new PointD(num13 - 1.5, num14 + 12);
 					PointD p37 = new PointD(num13 + 1.5, num14 + 12);
 					PointD p38 = new PointD(num13, num14 + 14.5);
-					c[0].AddLine(p26, p27, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[1].AddLine(p26, p28, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[2].AddLine(p27, p29, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[3].AddLine(p28, p29, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[4].AddLine(p30, p31, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[5].AddLine(p32, p33, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[6].AddLine(p34, p35, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[7].AddLine(p36, p38, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[8].AddLine(p37, p38, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					component.designation = (component._f340c_._f38da_ = "R");
-					component._f340c_._f38df_ = true;
+					c[0].AddLine(p26, p27, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[1].AddLine(p26, p28, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[2].AddLine(p27, p29, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[3].AddLine(p28, p29, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[4].AddLine(p30, p31, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[5].AddLine(p32, p33, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[6].AddLine(p34, p35, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[7].AddLine(p36, p38, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[8].AddLine(p37, p38, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					component.designation = (component._f340c_.cm_id = "R");
+					component._f340c_.blueprint_object = true;
 				} else if (type == FTConnector._f39a8_._e1c5_) {
 					c = new FTComponent.ComponentGraphics._c1a8_._s2d_[9];
-					component.GraphProps.extent = new _s22_(12, 29);
+					component.GraphProps.extent = new SizeD(12, 29);
 					double num15 = 0;
 					double num16 = -14.5;
 					PointD p39 = new PointD(num15, num16);
@@ -165,20 +165,20 @@ namespace FTLib {
 					PointD p50 = new PointD(num15 - 3, num16 + 24);
 					PointD p51 = new PointD(num15 + 3, num16 + 24);
 					PointD p52 = new PointD(num15, num16 + 29);
-					c[0].AddLine(p40, p41, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[1].AddLine(p40, p42, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[2].AddLine(p41, p43, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[3].AddLine(p42, p43, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[4].AddLine(p44, p45, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[5].AddLine(p46, p47, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[6].AddLine(p48, p49, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[7].AddLine(p50, p52, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[8].AddLine(p51, p52, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					component.designation = (component._f340c_._f38da_ = "R");
-					component._f340c_._f38df_ = true;
+					c[0].AddLine(p40, p41, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[1].AddLine(p40, p42, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[2].AddLine(p41, p43, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[3].AddLine(p42, p43, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[4].AddLine(p44, p45, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[5].AddLine(p46, p47, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[6].AddLine(p48, p49, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[7].AddLine(p50, p52, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[8].AddLine(p51, p52, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					component.designation = (component._f340c_.cm_id = "R");
+					component._f340c_.blueprint_object = true;
 				} else if (type == FTConnector._f39a8_._e1c6_) {
 					c = new FTComponent.ComponentGraphics._c1a8_._s2d_[10];
-					component.GraphProps.extent = new _s22_(12, 29);
+					component.GraphProps.extent = new SizeD(12, 29);
 					double num17 = 0;
 					double num18 = -14.5;
 					PointD p53 = new PointD(num17, num18);
@@ -197,22 +197,22 @@ namespace FTLib {
 					PointD p66 = new PointD(num17, num18 + 29);
 					PointD p67 = new PointD(num17, num18);
 					PointD p68 = new PointD(num17, num18 + 24);
-					c[0].AddLine(p54, p55, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[1].AddLine(p54, p56, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[2].AddLine(p55, p57, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[3].AddLine(p56, p57, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[4].AddLine(p58, p59, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[5].AddLine(p60, p61, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[6].AddLine(p62, p63, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[7].AddLine(p64, p66, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[8].AddLine(p65, p66, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					c[9].AddLine(p67, p68, SharedResources._f32e7_, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-					component.designation = (component._f340c_._f38da_ = "R");
-					component._f340c_._f38df_ = true;
+					c[0].AddLine(p54, p55, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[1].AddLine(p54, p56, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[2].AddLine(p55, p57, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[3].AddLine(p56, p57, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[4].AddLine(p58, p59, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[5].AddLine(p60, p61, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[6].AddLine(p62, p63, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[7].AddLine(p64, p66, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[8].AddLine(p65, p66, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					c[9].AddLine(p67, p68, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+					component.designation = (component._f340c_.cm_id = "R");
+					component._f340c_.blueprint_object = true;
 				}
 
 				if (c != null) {
-					component.GraphProps._f3572_("default");
+					component.GraphProps.AddLayer("default");
 					component.GraphProps._f36f8_(c, 0);
 					component.GraphProps.layer = layer;
 					if (_f2836_ != 0) {
@@ -231,20 +231,20 @@ namespace FTLib {
 
 			if (component != null) {
 				if (type != FTConnector._f39a8_.BlindPlug && !(type == FTConnector._f39a8_._f32f5_)) {
-					if (_f2836_ == FTObject._c2e5_.Pneumatic) {
+					if (_f2836_ == FTObject.Domain.Pneumatic) {
 						component._f3406_.MoName = "Pneu.Supply.Silencer";
-					} else if (_f2836_ == FTObject._c2e5_.Hydraulic) {
+					} else if (_f2836_ == FTObject.Domain.Hydraulic) {
 						component._f3406_.MoName = "Hyd.Supply.Silencer";
 					}
 				}
 
 				if (type == FTConnector._f39a8_._f32f5_) {
-					if (_f2836_ == FTObject._c2e5_.Pneumatic) {
+					if (_f2836_ == FTObject.Domain.Pneumatic) {
 						component._f3406_.MoName = "Pneu.Supply.AirSupply";
 					}
 				}
 
-				if (!FTCompare._f3afe_(_fea7_, 1f)) {
+				if (!FTCompare.IsEqual(_fea7_, 1f)) {
 					component.GraphProps._f3575_(_fea7_, false, true);
 				}
 
@@ -255,22 +255,22 @@ namespace FTLib {
 		}
 
 		public static Dictionary<FTConnector._f39a8_, FTComponent> CreatePneuTerminators(double _fea7_) {
-			FTComponent fTComponent = _f3230_(1, FTConnector._f39a8_._e1c7_, FTObject._c2e5_.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent fTComponent = _f3230_(1, FTConnector._f39a8_._e1c7_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
 			FTComponent.ComponentGraphics graphProps;
-			fTComponent.GraphProps._f248_ = (graphProps = fTComponent.GraphProps)._f247_ = 0.3;
-			FTComponent fTComponent2 = _f3230_(1, FTConnector._f39a8_.BlindPlug, FTObject._c2e5_.Pneumatic, _fea7_, create_connector_pin: false);
+			fTComponent.GraphProps.scale_y = (graphProps = fTComponent.GraphProps).scale_x = 0.3;
+			FTComponent fTComponent2 = _f3230_(1, FTConnector._f39a8_.BlindPlug, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
 			FTComponent.ComponentGraphics graphProps2;
-			fTComponent2.GraphProps._f248_ = (graphProps2 = fTComponent2.GraphProps)._f247_ = 0.3;
-			FTComponent fTComponent3 = _f3230_(1, FTConnector._f39a8_._e1c4_, FTObject._c2e5_.Pneumatic, _fea7_, create_connector_pin: true);
+			fTComponent2.GraphProps.scale_y = (graphProps2 = fTComponent2.GraphProps).scale_x = 0.3;
+			FTComponent fTComponent3 = _f3230_(1, FTConnector._f39a8_._e1c4_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: true);
 			FTComponent.ComponentGraphics graphProps3;
-			fTComponent3.GraphProps._f248_ = (graphProps3 = fTComponent3.GraphProps)._f247_ = 0.6;
-			FTComponent fTComponent4 = _f3230_(1, FTConnector._f39a8_.Silencer, FTObject._c2e5_.Pneumatic, _fea7_, create_connector_pin: false);
+			fTComponent3.GraphProps.scale_y = (graphProps3 = fTComponent3.GraphProps).scale_x = 0.6;
+			FTComponent fTComponent4 = _f3230_(1, FTConnector._f39a8_.Silencer, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
 			FTComponent.ComponentGraphics graphProps4;
-			fTComponent4.GraphProps._f248_ = (graphProps4 = fTComponent4.GraphProps)._f247_ = 0.7;
-			FTComponent value = _f3230_(1, FTConnector._f39a8_._e1c5_, FTObject._c2e5_.Pneumatic, _fea7_, create_connector_pin: false);
-			FTComponent value2 = _f3230_(1, FTConnector._f39a8_._e1c6_, FTObject._c2e5_.Pneumatic, _fea7_, create_connector_pin: false);
-			FTComponent value3 = _f3230_(1, FTConnector._f39a8_.Fitting, FTObject._c2e5_.Pneumatic, _fea7_, create_connector_pin: false);
-			FTComponent value4 = _f3230_(1, FTConnector._f39a8_._f32f5_, FTObject._c2e5_.Pneumatic, _fea7_, create_connector_pin: false);
+			fTComponent4.GraphProps.scale_y = (graphProps4 = fTComponent4.GraphProps).scale_x = 0.7;
+			FTComponent value = _f3230_(1, FTConnector._f39a8_._e1c5_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent value2 = _f3230_(1, FTConnector._f39a8_._e1c6_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent value3 = _f3230_(1, FTConnector._f39a8_.Fitting, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent value4 = _f3230_(1, FTConnector._f39a8_._f32f5_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
 			Dictionary<FTConnector._f39a8_, FTComponent> dictionary = new Dictionary<FTConnector._f39a8_, FTComponent> {
 				{
 					FTConnector._f39a8_._e1c7_,
@@ -309,8 +309,8 @@ namespace FTLib {
 		}
 
 		public static Dictionary<FTConnector._f39a8_, FTComponent> CreateHydTerminators(double _fea7_) {
-			FTComponent fTComponent = _f3230_(1, FTConnector._f39a8_.BlindPlug, FTObject._c2e5_.Hydraulic, _fea7_, create_connector_pin: false);
-			fTComponent.GraphProps._f247_ = (_f3213_.GraphProps._f248_ = 0.3);
+			FTComponent fTComponent = _f3230_(1, FTConnector._f39a8_.BlindPlug, FTObject.Domain.Hydraulic, _fea7_, create_connector_pin: false);
+			fTComponent.GraphProps.scale_x = (_f3213_.GraphProps.scale_y = 0.3);
 			Dictionary<FTConnector._f39a8_, FTComponent> result = new Dictionary<FTConnector._f39a8_, FTComponent> {
 				{
 					FTConnector._f39a8_.BlindPlug,
@@ -323,15 +323,15 @@ namespace FTLib {
 		public static void _f3233_(_c15b_<FTComponent> component_list) {
 			if (component_list != null) {
 				foreach (FTComponent item in component_list) {
-					if (item._f34c1_ == FTObject.ObjectType._e15c_ || item._f34c1_ == FTObject.ObjectType._e15e_) {
+					if (item.ObjType == FTObject.ObjectType._e15c_ || item.ObjType == FTObject.ObjectType._e15e_) {
 						RectangleD realExtent = item.GraphProps.GetRealExtent();
-						if (item._f34c1_ == FTObject.ObjectType._e15e_) {
+						if (item.ObjType == FTObject.ObjectType._e15e_) {
 							FTComponent.ComponentGraphics._c1a8_._s2d_[] lines = item.GraphProps.Layers[0]._f36f4_;
 							item.GraphProps.Layers[0]._f3721_(lines[0]);
 							double xDelta = item.GraphProps.origin.X + item.GraphProps.extent.Width / 2.0 - realExtent.Left - realExtent.Width / 2.0;
 							double yDelta = item.GraphProps.origin.Y + item.GraphProps.extent.Height / 2.0 - realExtent.Top - realExtent.Height / 2.0;
-							double num = FTObject._f34c7_(1, 180.0 - item.GraphProps.rotation, xDelta, yDelta);
-							double num2 = FTObject._f34c7_(0, 180.0 - item.GraphProps.rotation, xDelta, yDelta);
+							double num = FTObject.RotateCoordinate(1, 180.0 - item.GraphProps.rotation, xDelta, yDelta);
+							double num2 = FTObject.RotateCoordinate(0, 180.0 - item.GraphProps.rotation, xDelta, yDelta);
 							lines[0].x1 -= num;
 							lines[0].y1 -= num2;
 							item.GraphProps.Layers[0]._f36f8_(new FTComponent.ComponentGraphics._c1a8_._s2d_[1] {
@@ -339,12 +339,12 @@ namespace FTLib {
 							});
 						}
 
-						if (FTCompare._f3afe_(item.GraphProps.rotation, 90f) || FTCompare._f3afe_(item.GraphProps.rotation, 270f)) {
+						if (FTCompare.IsEqual(item.GraphProps.rotation, 90f) || FTCompare.IsEqual(item.GraphProps.rotation, 270f)) {
 							item.GraphProps.origin = new PointD(realExtent.Left + realExtent.Width / 2.0 - realExtent.Height / 2.0, realExtent.Top + realExtent.Height / 2.0 - realExtent.Width / 2.0);
-							item.GraphProps.extent = new _s22_(realExtent.Height, realExtent.Width);
+							item.GraphProps.extent = new SizeD(realExtent.Height, realExtent.Width);
 						} else {
 							item.GraphProps.origin = new PointD(realExtent.Left, realExtent.Top);
-							item.GraphProps.extent = new _s22_(realExtent.Width, realExtent.Height);
+							item.GraphProps.extent = new SizeD(realExtent.Width, realExtent.Height);
 						}
 					}
 				}
@@ -360,7 +360,7 @@ namespace FTLib {
 					continue;
 				}
 
-				if (component._f34c1_ == FTObject.ObjectType._e15b_ || component._f34c1_ == FTObject.ObjectType.World) {
+				if (component.ObjType == FTObject.ObjectType._e15b_ || component.ObjType == FTObject.ObjectType.World) {
 					continue;
 				}
 
@@ -416,7 +416,7 @@ namespace FTLib {
 			try {
 				FTComponent.ComponentGraphics comp_props = _f39a7_.GraphProps;
 				if (comp_props.text_box != null && comp_props.text_box._f35b6_ && comp_props.text_box._f35a6_ != null && comp_props.text_box._f35a6_.Length == 1) {
-					comp_props.text_box._f31a1_ = new long[1] {
+					comp_props.text_box.attributeIds = new long[1] {
 						ID
 					};
 				}

@@ -11,20 +11,20 @@ namespace FTLib
 		/// children, lists and attribute links rebound to the copies. References to objects outside
 		/// this circuit are cleared. Every counterpart field is reset to null before returning.
 		/// </summary>
-		public FTCircuit.CArrayList<FTComponent> Clone(bool copy_primitives, bool assign_new_ids, bool copy_attributes)
+		public FTCircuit._c15b_<FTComponent> Clone(bool copy_primitives, bool assign_new_ids, bool copy_attributes)
 		{
 			// The parameter is overwritten, so attributes are always copied and their links always
 			// remapped, whatever the caller passes.
 			copy_attributes = true;
-			CArrayList<FTComponent> CArrayList = null;
+			_c15b_<FTComponent> CArrayList = null;
 			List<FTConnector> list = new List<FTConnector>();
 			lock (this)
 			{
-				// The copy keeps the same order_ids list contents, but as a separate list so
+				// The copy keeps the same _f2d00_ list contents, but as a separate list so
 				// reordering one circuit does not affect the other.
-				CArrayList = new CArrayList<FTComponent>(this.Components.Count, this.Components._fea7_)
+				CArrayList = new _c15b_<FTComponent>(this.Components.Count, this.Components._fea7_)
 				{
-					order_ids = new List<long>(this.Components.order_ids)
+					_f2d00_ = new List<long>(this.Components._f2d00_)
 				};
 				Dictionary<long, FTComponent> dictionary = new Dictionary<long, FTComponent>(this.Components.Count);
 				foreach (FTComponent ftcomponent in this.Components)
@@ -40,14 +40,14 @@ namespace FTLib
 					// connector layout as the original.
 					for (int i = 0; i < ftcomponent.GraphProps.Layers.Length; i++)
 					{
-						FTComponent.ComponentGraphics.Layer layer = ftcomponent.GraphProps.Layers[i];
-						FTComponent.ComponentGraphics.Layer layer2 = ftcomponent2.GraphProps.Layers[i];
-						if (layer.connectors != null && layer.connectors.Length != 0)
+						FTComponent.ComponentGraphics._c1a8_ layer = ftcomponent.GraphProps.Layers[i];
+						FTComponent.ComponentGraphics._c1a8_ layer2 = ftcomponent2.GraphProps.Layers[i];
+						if (layer._f36d1_ != null && layer._f36d1_.Length != 0)
 						{
-							for (int j = 0; j < layer.connectors.Length; j++)
+							for (int j = 0; j < layer._f36d1_.Length; j++)
 							{
-								FTConnector ftconnector = layer.connectors[j];
-								FTConnector ftconnector2 = layer2.connectors[j];
+								FTConnector ftconnector = layer._f36d1_[j];
+								FTConnector ftconnector2 = layer2._f36d1_[j];
 								if (ftconnector.line != null)
 								{
 									FTLine ftline = ftconnector.line.Clone(assign_new_ids, copy_attributes, true);
@@ -69,11 +69,11 @@ namespace FTLib
 						// The original's connection, followed through its own counterpart, gives
 						// the cloned peer. A peer outside the set has no counterpart and leaves
 						// connection null.
-						FTConnector ftconnector4 = (FTConnector)ftconnector3.counterpart;
+						FTConnector ftconnector4 = (FTConnector)ftconnector3._f34bf_;
 						FTConnector connection = ftconnector4.connection;
 						if (connection != null)
 						{
-							ftconnector3.connection = (FTConnector)connection.counterpart;
+							ftconnector3.connection = (FTConnector)connection._f34bf_;
 							if (ftconnector3.connection != null)
 							{
 								// Sets both directions, so the link is symmetric even when the
@@ -81,24 +81,24 @@ namespace FTLib
 								ftconnector3.connection.connection = ftconnector3;
 							}
 						}
-						FTComponent attached_component = ftconnector3.attached_component;
+						FTComponent attached_component = ftconnector3._f39a7_;
 						if (attached_component != null)
 						{
-							if (attached_component.counterpart != null)
+							if (attached_component._f34bf_ != null)
 							{
 								// An attached component that has a counterpart but is not in this
 								// circuit is dropped rather than left pointing at the source
 								// circuit.
-								bool ftcomponent4 = dictionary.ContainsKey(ftconnector3.attached_component.ID);
+								bool ftcomponent4 = dictionary.ContainsKey(ftconnector3._f39a7_.ID);
 								if (ftcomponent4)
 								{
-									ftconnector3.attached_component = (FTComponent)ftconnector3.attached_component.counterpart;
-									this.SetOwnerId(ftconnector3.attached_component, ftconnector3.ID);
-									ftconnector3.attached_component.owner = ftconnector3;
+									ftconnector3._f39a7_ = (FTComponent)ftconnector3._f39a7_._f34bf_;
+									this.SetOwnerId(ftconnector3._f39a7_, ftconnector3.ID);
+									ftconnector3._f39a7_._f38d7_ = ftconnector3;
 								}
 								else
 								{
-									ftconnector3.attached_component = null;
+									ftconnector3._f39a7_ = null;
 								}
 							}
 						}
@@ -106,39 +106,39 @@ namespace FTLib
 						if (line2 != null)
 						{
 							FTLine line3 = line2;
-							if (line3.linked_to != null)
+							if (line3._f3423_ != null)
 							{
-								bool ftcomponent5 = dictionary.ContainsKey(line3.linked_to.ID);
+								bool ftcomponent5 = dictionary.ContainsKey(line3._f3423_.ID);
 								if (ftcomponent5)
 								{
-									line3.linked_to = (FTComponent)line3.linked_to.counterpart;
-									this.SetOwnerId(line3.linked_to, line3.ID);
-									line3.linked_to.owner = line3;
+									line3._f3423_ = (FTComponent)line3._f3423_._f34bf_;
+									this.SetOwnerId(line3._f3423_, line3.ID);
+									line3._f3423_._f38d7_ = line3;
 								}
 								else
 								{
-									line3.linked_to = null;
+									line3._f3423_ = null;
 								}
 							}
 							if (copy_attributes)
 							{
-								foreach (FTComponent.ComponentAttribute componentAttribute in line3.attributes)
+								foreach (FTComponent.ComponentAttribute componentAttribute in line3._f344f_)
 								{
-									if (componentAttribute.linked_component != null)
+									if (componentAttribute._f3883_ != null)
 									{
-										bool ftcomponent6 = dictionary.ContainsKey(componentAttribute.linked_component.ID);
+										bool ftcomponent6 = dictionary.ContainsKey(componentAttribute._f3883_.ID);
 										if (ftcomponent6)
 										{
-											if (componentAttribute.linked_component.counterpart != null)
+											if (componentAttribute._f3883_._f34bf_ != null)
 											{
-												componentAttribute.linked_component = (FTComponent)componentAttribute.linked_component.counterpart;
-												this.SetOwnerId(componentAttribute.linked_component, componentAttribute.ID);
-												componentAttribute.linked_component.owner = line3;
+												componentAttribute._f3883_ = (FTComponent)componentAttribute._f3883_._f34bf_;
+												this.SetOwnerId(componentAttribute._f3883_, componentAttribute.ID);
+												componentAttribute._f3883_._f38d7_ = line3;
 											}
 										}
 										else
 										{
-											componentAttribute.linked_component = null;
+											componentAttribute._f3883_ = null;
 										}
 									}
 								}
@@ -147,56 +147,56 @@ namespace FTLib
 					}
 					// Children without a clone are silently dropped, so a copy may have fewer
 					// children than its original.
-					if (ftcomponent3.children != null)
+					if (ftcomponent3._f395a_ != null)
 					{
-						List<FTComponent> list2 = new List<FTComponent>(ftcomponent3.children.Count);
-						foreach (FTComponent ftcomponent7 in ftcomponent3.children)
+						List<FTComponent> list2 = new List<FTComponent>(ftcomponent3._f395a_.Count);
+						foreach (FTComponent ftcomponent7 in ftcomponent3._f395a_)
 						{
-							if (ftcomponent7.counterpart != null)
+							if (ftcomponent7._f34bf_ != null)
 							{
-								list2.Add((FTComponent)ftcomponent7.counterpart);
-								((FTComponent)ftcomponent7.counterpart).owner = ftcomponent3;
+								list2.Add((FTComponent)ftcomponent7._f34bf_);
+								((FTComponent)ftcomponent7._f34bf_)._f38d7_ = ftcomponent3;
 							}
 						}
-						ftcomponent3.children = list2;
+						ftcomponent3._f395a_ = list2;
 					}
 					if (ftcomponent3.connector_list != null)
 					{
-						FTCircuit.CArrayList<FTComponent> CArrayList2 = new FTCircuit.CArrayList<FTComponent>(ftcomponent3.connector_list.Count, this._fea7_);
+						FTCircuit._c15b_<FTComponent> CArrayList2 = new FTCircuit._c15b_<FTComponent>(ftcomponent3.connector_list.Count, this._fea7_);
 						foreach (FTComponent cconnector in ftcomponent3.connector_list)
 						{
-							if (cconnector.counterpart != null)
+							if (cconnector._f34bf_ != null)
 							{
-								CArrayList2.Add((FTComponent)cconnector.counterpart);
+								CArrayList2.Add((FTComponent)cconnector._f34bf_);
 							}
 						}
 						ftcomponent3.connector_list = CArrayList2;
 					}
 					if (ftcomponent3.cable_list != null)
 					{
-						FTCircuit.CArrayList<FTComponent> CArrayList3 = new FTCircuit.CArrayList<FTComponent>(ftcomponent3.cable_list.Count, this._fea7_);
+						FTCircuit._c15b_<FTComponent> CArrayList3 = new FTCircuit._c15b_<FTComponent>(ftcomponent3.cable_list.Count, this._fea7_);
 						foreach (FTComponent ccable in ftcomponent3.cable_list)
 						{
-							if (ccable.counterpart != null)
+							if (ccable._f34bf_ != null)
 							{
-								CArrayList3.Add((FTComponent)ccable.counterpart);
+								CArrayList3.Add((FTComponent)ccable._f34bf_);
 							}
 						}
 						ftcomponent3.cable_list = CArrayList3;
 					}
-					FTComponent clinked_to = ftcomponent3.linked_to;
+					FTComponent clinked_to = ftcomponent3._f3423_;
 					if (clinked_to != null)
 					{
-						bool ftcomponent8 = dictionary.ContainsKey(ftcomponent3.linked_to.ID);
+						bool ftcomponent8 = dictionary.ContainsKey(ftcomponent3._f3423_.ID);
 						if (ftcomponent8)
 						{
-							ftcomponent3.linked_to = (FTComponent)ftcomponent3.linked_to.counterpart;
-							this.SetOwnerId(ftcomponent3.linked_to, ftcomponent3.ID);
-							ftcomponent3.linked_to.owner = ftcomponent3;
+							ftcomponent3._f3423_ = (FTComponent)ftcomponent3._f3423_._f34bf_;
+							this.SetOwnerId(ftcomponent3._f3423_, ftcomponent3.ID);
+							ftcomponent3._f3423_._f38d7_ = ftcomponent3;
 						}
 						else
 						{
-							ftcomponent3.linked_to = null;
+							ftcomponent3._f3423_ = null;
 						}
 					}
 					FTComponent cparent_component = ftcomponent3.parent_component;
@@ -216,12 +216,12 @@ namespace FTLib
 					}
 					if (ftcomponent3.connected_to != null)
 					{
-						FTCircuit.CArrayList<FTComponent> CArrayList4 = new FTCircuit.CArrayList<FTComponent>(ftcomponent3.connected_to.Count, this._fea7_);
+						FTCircuit._c15b_<FTComponent> CArrayList4 = new FTCircuit._c15b_<FTComponent>(ftcomponent3.connected_to.Count, this._fea7_);
 						foreach (FTComponent cconnected_to in ftcomponent3.connected_to)
 						{
-							if (cconnected_to.counterpart != null)
+							if (cconnected_to._f34bf_ != null)
 							{
-								CArrayList4.Add((FTComponent)cconnected_to.counterpart);
+								CArrayList4.Add((FTComponent)cconnected_to._f34bf_);
 							}
 						}
 						ftcomponent3.connected_to = CArrayList4;
@@ -241,23 +241,23 @@ namespace FTLib
 					}
 					if (copy_attributes)
 					{
-						foreach (FTComponent.ComponentAttribute componentAttribute2 in ftcomponent3.attributes)
+						foreach (FTComponent.ComponentAttribute componentAttribute2 in ftcomponent3._f344f_)
 						{
-							if (componentAttribute2.linked_component != null)
+							if (componentAttribute2._f3883_ != null)
 							{
-								bool ftcomponent11 = dictionary.ContainsKey(componentAttribute2.linked_component.ID);
+								bool ftcomponent11 = dictionary.ContainsKey(componentAttribute2._f3883_.ID);
 								if (ftcomponent11)
 								{
-									if (componentAttribute2.linked_component.counterpart != null)
+									if (componentAttribute2._f3883_._f34bf_ != null)
 									{
-										componentAttribute2.linked_component = (FTComponent)componentAttribute2.linked_component.counterpart;
-										this.SetOwnerId(componentAttribute2.linked_component, componentAttribute2.ID);
-										componentAttribute2.linked_component.owner = ftcomponent3;
+										componentAttribute2._f3883_ = (FTComponent)componentAttribute2._f3883_._f34bf_;
+										this.SetOwnerId(componentAttribute2._f3883_, componentAttribute2.ID);
+										componentAttribute2._f3883_._f38d7_ = ftcomponent3;
 									}
 								}
 								else
 								{
-									componentAttribute2.linked_component = null;
+									componentAttribute2._f3883_ = null;
 								}
 							}
 						}
@@ -282,17 +282,17 @@ namespace FTLib
 						{
 							try
 							{
-								if (ftcomponent12.GraphProps.text_box.linked_ids != null && ftcomponent12.GraphProps.text_box.linked_ids.Length != 0)
+								if (ftcomponent12.GraphProps.text_box.attributeIds != null && ftcomponent12.GraphProps.text_box.attributeIds.Length != 0)
 								{
-									long[] cc = new long[ftcomponent12.GraphProps.text_box.linked_ids.Length];
-									for (int k = 0; k < ftcomponent12.GraphProps.text_box.linked_ids.Length; k++)
+									long[] cc = new long[ftcomponent12.GraphProps.text_box.attributeIds.Length];
+									for (int k = 0; k < ftcomponent12.GraphProps.text_box.attributeIds.Length; k++)
 									{
-										long num2 = ftcomponent12.GraphProps.text_box.linked_ids[k];
+										long num2 = ftcomponent12.GraphProps.text_box.attributeIds[k];
 										// IDs that are not found are kept unchanged, so a text box
 										// may still refer to objects outside the copied set.
 										cc[k] = FTCircuit.MapToCloneId(hashtable, num2);
 									}
-									ftcomponent12.GraphProps.text_box.linked_ids = cc;
+									ftcomponent12.GraphProps.text_box.attributeIds = cc;
 								}
 							}
 							catch
@@ -300,19 +300,19 @@ namespace FTLib
 							}
 							try
 							{
-								if (ftcomponent12.GraphProps.text_box.linked_id_groups != null && ftcomponent12.GraphProps.text_box.linked_id_groups.Length != 0)
+								if (ftcomponent12.GraphProps.text_box.attributeIdLists != null && ftcomponent12.GraphProps.text_box.attributeIdLists.Length != 0)
 								{
-									long[][] cc2 = new long[ftcomponent12.GraphProps.text_box.linked_id_groups.Length][];
-									for (int l = 0; l < ftcomponent12.GraphProps.text_box.linked_id_groups.Length; l++)
+									long[][] cc2 = new long[ftcomponent12.GraphProps.text_box.attributeIdLists.Length][];
+									for (int l = 0; l < ftcomponent12.GraphProps.text_box.attributeIdLists.Length; l++)
 									{
-										cc2[l] = new long[ftcomponent12.GraphProps.text_box.linked_id_groups[l].Length];
-										for (int j2 = 0; j2 < ftcomponent12.GraphProps.text_box.linked_id_groups[l].Length; j2++)
+										cc2[l] = new long[ftcomponent12.GraphProps.text_box.attributeIdLists[l].Length];
+										for (int j2 = 0; j2 < ftcomponent12.GraphProps.text_box.attributeIdLists[l].Length; j2++)
 										{
-											long num3 = ftcomponent12.GraphProps.text_box.linked_id_groups[l][j2];
+											long num3 = ftcomponent12.GraphProps.text_box.attributeIdLists[l][j2];
 											cc2[l][j2] = FTCircuit.MapToCloneId(hashtable, num3);
 										}
 									}
-									ftcomponent12.GraphProps.text_box.linked_id_groups = cc2;
+									ftcomponent12.GraphProps.text_box.attributeIdLists = cc2;
 								}
 							}
 							catch
@@ -326,9 +326,9 @@ namespace FTLib
 							if (hashtable.ContainsKey(num4))
 							{
 								object obj = hashtable[num4];
-								if (obj is FTComponent && ((FTComponent)obj).counterpart != null)
+								if (obj is FTComponent && ((FTComponent)obj)._f34bf_ != null)
 								{
-									ftcomponent12.link_info.target_id = ((FTComponent)obj).counterpart.ID;
+									ftcomponent12.link_info.target_id = ((FTComponent)obj)._f34bf_.ID;
 								}
 							}
 						}
@@ -338,78 +338,78 @@ namespace FTLib
 							if (hashtable.ContainsKey(num5))
 							{
 								object obj2 = hashtable[num5];
-								if (obj2 is FTComponent && ((FTComponent)obj2).counterpart != null)
+								if (obj2 is FTComponent && ((FTComponent)obj2)._f34bf_ != null)
 								{
-									ftcomponent12.iid = ((FTComponent)obj2).counterpart.ID;
+									ftcomponent12.iid = ((FTComponent)obj2)._f34bf_.ID;
 								}
 							}
 						}
 						// These numeric references are remapped only for the matching object type;
 						// the same data on another type is left as it is.
-						if (ftcomponent12.object_type == FTObject.ObjectType.TerminalStrip && ftcomponent12.TerminalStrip != null && ftcomponent12.TerminalStrip.terminals != null)
+						if (ftcomponent12.ObjType == FTObject.ObjectType.TerminalStrip && ftcomponent12.TerminalStrip != null && ftcomponent12.TerminalStrip.terminals != null)
 						{
-							foreach (FTComponent.TerminalStripData.Terminal terminal in ftcomponent12.TerminalStrip.terminals)
+							foreach (FTComponent.Symbol._c1b8_ terminal in ftcomponent12.TerminalStrip.terminals)
 							{
-								long component_id = terminal.component_id;
+								long component_id = terminal._fd30_;
 								if (hashtable.ContainsKey(component_id))
 								{
 									object obj3 = hashtable[component_id];
-									if (obj3 is FTComponent && ((FTComponent)obj3).counterpart != null)
+									if (obj3 is FTComponent && ((FTComponent)obj3)._f34bf_ != null)
 									{
-										terminal.component_id = ((FTComponent)obj3).counterpart.ID;
+										terminal._fd30_ = ((FTComponent)obj3)._f34bf_.ID;
 									}
 								}
 							}
 						}
-						bool flag = ftcomponent12.object_type == FTObject.ObjectType.CableBundle && ftcomponent12.CableBundle != null && ftcomponent12.CableBundle.cables != null;
+						bool flag = ftcomponent12.ObjType == FTObject.ObjectType._e160_ && ftcomponent12._e160_ != null && ftcomponent12._e160_.cables != null;
 						if (flag)
 						{
-							foreach (FTComponent.CableBundleData.Entry entry in ftcomponent12.CableBundle.cables)
+							foreach (FTComponent._c1bc_._c1bd_ entry in ftcomponent12._e160_.cables)
 							{
-								long component_id2 = entry.component_id;
+								long component_id2 = entry._fd30_;
 								if (hashtable.ContainsKey(component_id2))
 								{
 									object obj4 = hashtable[component_id2];
-									if (obj4 is FTComponent && ((FTComponent)obj4).counterpart != null)
+									if (obj4 is FTComponent && ((FTComponent)obj4)._f34bf_ != null)
 									{
-										entry.component_id = ((FTComponent)obj4).counterpart.ID;
+										entry._fd30_ = ((FTComponent)obj4)._f34bf_.ID;
 									}
 								}
 							}
 						}
-						bool ftcomponent13 = ftcomponent12.object_type == FTObject.ObjectType.Cable && ftcomponent12.Cable != null && ftcomponent12.Cable.wires != null;
+						bool ftcomponent13 = ftcomponent12.ObjType == FTObject.ObjectType.Cable && ftcomponent12.Cable != null && ftcomponent12.Cable.wires != null;
 						if (ftcomponent13)
 						{
-							foreach (FTComponent.CableData.Wire wire in ftcomponent12.Cable.wires)
+							foreach (FTComponent._c1ba_._c1bb_ wire in ftcomponent12.Cable.wires)
 							{
-								long end1_id = wire.end1_id;
+								long end1_id = wire._f3905_;
 								if (hashtable.ContainsKey(end1_id))
 								{
 									object obj5 = hashtable[end1_id];
 									// Wire ends refer to connectors and wire lines refer to FTLine
 									// objects, so each type check differs from the component
 									// checks above.
-									if (obj5 is FTConnector && ((FTConnector)obj5).counterpart != null)
+									if (obj5 is FTConnector && ((FTConnector)obj5)._f34bf_ != null)
 									{
-										wire.end1_id = ((FTConnector)obj5).counterpart.ID;
+										wire._f3905_ = ((FTConnector)obj5)._f34bf_.ID;
 									}
 								}
-								long end2_id = wire.end2_id;
+								long end2_id = wire._f3906_;
 								if (hashtable.ContainsKey(end2_id))
 								{
 									object obj6 = hashtable[end2_id];
-									if (obj6 is FTConnector && ((FTConnector)obj6).counterpart != null)
+									if (obj6 is FTConnector && ((FTConnector)obj6)._f34bf_ != null)
 									{
-										wire.end2_id = ((FTConnector)obj6).counterpart.ID;
+										wire._f3906_ = ((FTConnector)obj6)._f34bf_.ID;
 									}
 								}
-								long line_id = wire.line_id;
+								long line_id = wire._f196b_;
 								if (hashtable.ContainsKey(line_id))
 								{
 									object obj7 = hashtable[line_id];
-									if (obj7 is FTLine && ((FTLine)obj7).counterpart != null)
+									if (obj7 is FTLine && ((FTLine)obj7)._f34bf_ != null)
 									{
-										wire.line_id = ((FTLine)obj7).counterpart.ID;
+										wire._f196b_ = ((FTLine)obj7)._f34bf_.ID;
 									}
 								}
 							}
@@ -424,20 +424,20 @@ namespace FTLib
 									if (hashtable.ContainsKey(num6))
 									{
 										object obj8 = hashtable[num6];
-										bool flag2 = obj8 is FTComponent && ((FTComponent)obj8).counterpart != null;
+										bool flag2 = obj8 is FTComponent && ((FTComponent)obj8)._f34bf_ != null;
 										if (flag2)
 										{
-											ftconnector5.link.component_id = ((FTComponent)obj8).counterpart.ID;
+											ftconnector5.link.component_id = ((FTComponent)obj8)._f34bf_.ID;
 										}
 									}
 									long num7 = ftconnector5.link.connector_id;
 									if (hashtable.ContainsKey(num7))
 									{
 										object obj9 = hashtable[num7];
-										bool flag3 = obj9 is FTConnector && ((FTConnector)obj9).counterpart != null;
+										bool flag3 = obj9 is FTConnector && ((FTConnector)obj9)._f34bf_ != null;
 										if (flag3)
 										{
-											ftconnector5.link.connector_id = ((FTConnector)obj9).counterpart.ID;
+											ftconnector5.link.connector_id = ((FTConnector)obj9)._f34bf_.ID;
 										}
 									}
 								}
@@ -462,9 +462,9 @@ namespace FTLib
 									if (flag5)
 									{
 										object obj10 = hashtable[num8];
-										if (obj10 is FTConnector && ((FTConnector)obj10).counterpart != null)
+										if (obj10 is FTConnector && ((FTConnector)obj10)._f34bf_ != null)
 										{
-											ftcomponent12.Jumper.connector_ids[m] = ((FTConnector)obj10).counterpart.ID;
+											ftcomponent12.Jumper.connector_ids[m] = ((FTConnector)obj10)._f34bf_.ID;
 										}
 									}
 								}
@@ -486,21 +486,21 @@ namespace FTLib
 			// references, used only during this copy. Stale values would mislead a later Clone.
 			foreach (FTComponent ftcomponent14 in CArrayList)
 			{
-				ftcomponent14.counterpart = null;
-				foreach (FTComponent.ComponentAttribute componentAttribute3 in ftcomponent14.attributes)
+				ftcomponent14._f34bf_ = null;
+				foreach (FTComponent.ComponentAttribute componentAttribute3 in ftcomponent14._f344f_)
 				{
-					componentAttribute3.counterpart = null;
+					componentAttribute3._f34bf_ = null;
 				}
 				foreach (FTConnector ftconnector6 in ftcomponent14.GetAllConnectors(list))
 				{
-					ftconnector6.counterpart = null;
+					ftconnector6._f34bf_ = null;
 					FTLine line4 = ftconnector6.line;
 					if (line4 != null)
 					{
-						line4.counterpart = null;
-						foreach (FTComponent.ComponentAttribute componentAttribute4 in ftconnector6.line.attributes)
+						line4._f34bf_ = null;
+						foreach (FTComponent.ComponentAttribute componentAttribute4 in ftconnector6.line._f344f_)
 						{
-							componentAttribute4.counterpart = null;
+							componentAttribute4._f34bf_ = null;
 						}
 					}
 				}
@@ -525,10 +525,10 @@ namespace FTLib
 					bool flag2 = obj is FTComponent;
 					if (flag2)
 					{
-						bool flag3 = ((FTComponent)obj).counterpart != null;
+						bool flag3 = ((FTComponent)obj)._f34bf_ != null;
 						if (flag3)
 						{
-							return ((FTComponent)obj).counterpart.ID;
+							return ((FTComponent)obj)._f34bf_.ID;
 						}
 					}
 					else
@@ -536,10 +536,10 @@ namespace FTLib
 						bool flag4 = obj is FTConnector;
 						if (flag4)
 						{
-							bool flag5 = ((FTConnector)obj).counterpart != null;
+							bool flag5 = ((FTConnector)obj)._f34bf_ != null;
 							if (flag5)
 							{
-								return ((FTConnector)obj).counterpart.ID;
+								return ((FTConnector)obj)._f34bf_.ID;
 							}
 						}
 						else
@@ -547,10 +547,10 @@ namespace FTLib
 							bool flag6 = obj is FTLine;
 							if (flag6)
 							{
-								bool flag7 = ((FTLine)obj).counterpart != null;
+								bool flag7 = ((FTLine)obj)._f34bf_ != null;
 								if (flag7)
 								{
-									return ((FTLine)obj).counterpart.ID;
+									return ((FTLine)obj)._f34bf_.ID;
 								}
 							}
 							else
@@ -558,10 +558,10 @@ namespace FTLib
 								bool flag8 = obj is FTComponent.ComponentAttribute;
 								if (flag8)
 								{
-									bool flag9 = ((FTComponent.ComponentAttribute)obj).counterpart != null;
+									bool flag9 = ((FTComponent.ComponentAttribute)obj)._f34bf_ != null;
 									if (flag9)
 									{
-										return ((FTComponent.ComponentAttribute)obj).counterpart.ID;
+										return ((FTComponent.ComponentAttribute)obj)._f34bf_.ID;
 									}
 								}
 							}
@@ -582,10 +582,10 @@ namespace FTLib
 		{
 			foreach (FTComponent ftcomponent in this.Components)
 			{
-				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.SelectionState.Selected && ftcomponent.GroupParent != null;
+				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && ftcomponent.GroupParent != null;
 				if (flag)
 				{
-					ftcomponent.GetGroupRoot().UpdateState(FTComponent.ComponentGraphics.SelectionState.Selected, FTCircuit.UpdateScope.All, false, 0, false);
+					ftcomponent.GetGroupRoot().UpdateState(FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.UpdateScope.All, false, 0, false);
 				}
 			}
 		}
@@ -599,7 +599,7 @@ namespace FTLib
 			List<FTConnector> list = new List<FTConnector>();
 			foreach (FTComponent ftcomponent in this.Components)
 			{
-				bool flag = ftcomponent.object_type == FTObject.ObjectType.Module;
+				bool flag = ftcomponent.ObjType == FTObject.ObjectType.Module;
 				if (flag)
 				{
 					foreach (FTConnector ftconnector in ftcomponent.GetAllConnectors(list))
@@ -624,15 +624,15 @@ namespace FTLib
 				flag4 = false;
 				foreach (FTComponent ftcomponent2 in this.Components)
 				{
-					bool flag5 = ftcomponent2.object_type == FTObject.ObjectType.LineEnd;
+					bool flag5 = ftcomponent2.ObjType == FTObject.ObjectType.LineEnd;
 					if (flag5)
 					{
 						try
 						{
 							// A line end is expected to have two connectors on layer 0. If either
 							// is missing, the catch block removes it.
-							FTConnector ftconnector2 = ftcomponent2.GraphProps.Layers[0].connectors[0];
-							FTConnector ftconnector3 = ftcomponent2.GraphProps.Layers[0].connectors[1];
+							FTConnector ftconnector2 = ftcomponent2.GraphProps.Layers[0]._f36d1_[0];
+							FTConnector ftconnector3 = ftcomponent2.GraphProps.Layers[0]._f36d1_[1];
 							FTConnector connection = ftconnector2.connection;
 							FTConnector connection2 = ftconnector3.connection;
 							bool flag6 = connection == null && connection2 == null;
@@ -735,7 +735,7 @@ namespace FTLib
 				{
 					foreach (FTConnector ftconnector in ftcomponent.GetAllConnectors(list2))
 					{
-						bool flag = ftconnector.line != null && ftconnector.line.GraphProps.state == FTLine.LineGraphics.State.Selected;
+						bool flag = ftconnector.line != null && ftconnector.line.GraphProps.state == FTLine._c19d_.State.Selected;
 						if (flag)
 						{
 							list.Add(ftconnector.line);
@@ -756,12 +756,12 @@ namespace FTLib
 			return list;
 		}
 
-		public FTCircuit.CArrayList<FTComponent> VisibleComponents(int max)
+		public FTCircuit._c15b_<FTComponent> VisibleComponents(int max)
 		{
-			CArrayList<FTComponent> CArrayList;
+			_c15b_<FTComponent> CArrayList;
 			try
 			{
-				CArrayList = new FTCircuit.CArrayList<FTComponent>(this.Components.Count, this._fea7_);
+				CArrayList = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
 				foreach (FTComponent ftcomponent in this.Components)
 				{
 					bool visible = ftcomponent.GraphProps.visible;
@@ -788,10 +788,10 @@ namespace FTLib
 			{
 			}
 			// On failure the partial result is discarded and an empty list is returned.
-			return new FTCircuit.CArrayList<FTComponent>();
+			return new FTCircuit._c15b_<FTComponent>();
 		}
 
-		public FTCircuit.CArrayList<FTComponent> VisibleComponents()
+		public FTCircuit._c15b_<FTComponent> VisibleComponents()
 		{
 			return this.VisibleComponents(-1);
 		}
@@ -856,7 +856,7 @@ namespace FTLib
 				{
 					foreach (FTConnector ftconnector in ftcomponent.GetAllConnectors(list2))
 					{
-						bool flag = ftconnector.GraphProps.state == FTConnector.ConnectorGraphics.State.Selected;
+						bool flag = ftconnector.GraphProps.state == FTConnector._c1c1_.State.Selected;
 						if (flag)
 						{
 							list.Add(ftconnector);
@@ -897,12 +897,12 @@ namespace FTLib
 			return list;
 		}
 
-		public CArrayList<FTComponent> SelectedComponents(int max)
+		public _c15b_<FTComponent> SelectedComponents(int max)
 		{
-			CArrayList<FTComponent> CArrayList = new FTCircuit.CArrayList<FTComponent>(this.Components.Count, this._fea7_);
+			_c15b_<FTComponent> CArrayList = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
 			foreach (FTComponent ftcomponent in this.Components)
 			{
-				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.SelectionState.Selected;
+				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected;
 				if (flag)
 				{
 					CArrayList.Add(ftcomponent);
@@ -916,17 +916,17 @@ namespace FTLib
 			return CArrayList;
 		}
 
-		public CArrayList<FTComponent> SelectedComponents()
+		public _c15b_<FTComponent> SelectedComponents()
 		{
 			return this.SelectedComponents(-1);
 		}
 
-		public CArrayList<FTComponent> SelectedVisibleComponents(int max)
+		public _c15b_<FTComponent> SelectedVisibleComponents(int max)
 		{
-			CArrayList<FTComponent> CArrayList = new FTCircuit.CArrayList<FTComponent>(this.Components.Count, this._fea7_);
+			_c15b_<FTComponent> CArrayList = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
 			foreach (FTComponent ftcomponent in this.Components)
 			{
-				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.SelectionState.Selected && !ftcomponent.hidden && !ftcomponent.suppressed;
+				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && !ftcomponent.hidden && !ftcomponent.suppressed;
 				if (flag)
 				{
 					CArrayList.Add(ftcomponent);
@@ -940,17 +940,17 @@ namespace FTLib
 			return CArrayList;
 		}
 
-		public CArrayList<FTComponent> SelectedVisibleComponents()
+		public _c15b_<FTComponent> SelectedVisibleComponents()
 		{
 			return this.SelectedVisibleComponents(-1);
 		}
 
-		public CArrayList<FTComponent> SelectedModules(int max)
+		public _c15b_<FTComponent> SelectedModules(int max)
 		{
-			CArrayList<FTComponent> CArrayList = new FTCircuit.CArrayList<FTComponent>(this.Components.Count, this._fea7_);
+			_c15b_<FTComponent> CArrayList = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
 			foreach (FTComponent ftcomponent in this.Components)
 			{
-				bool flag = ftcomponent.object_type == FTObject.ObjectType.Module && ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.SelectionState.Selected;
+				bool flag = ftcomponent.ObjType == FTObject.ObjectType.Module && ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected;
 				if (flag)
 				{
 					CArrayList.Add(ftcomponent);
@@ -964,7 +964,7 @@ namespace FTLib
 			return CArrayList;
 		}
 
-		public CArrayList<FTComponent> SelectedModules()
+		public _c15b_<FTComponent> SelectedModules()
 		{
 			return this.SelectedModules(-1);
 		}
@@ -974,7 +974,7 @@ namespace FTLib
 			ArrayList arrayList = new ArrayList(this.Components.Count);
 			foreach (FTComponent ftcomponent in this.Components)
 			{
-				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.SelectionState.Selected && ftcomponent.event_handlers != null && ftcomponent.event_handlers.Count > 0;
+				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && ftcomponent.event_handlers != null && ftcomponent.event_handlers.Count > 0;
 				if (flag)
 				{
 					arrayList.Add(ftcomponent);
@@ -983,16 +983,16 @@ namespace FTLib
 			return arrayList;
 		}
 
-		public FTCircuit.CArrayList<FTComponent> SelectedTextComponents(int max, bool only_if_owner_is_not_selected)
+		public FTCircuit._c15b_<FTComponent> SelectedTextComponents(int max, bool only_if_owner_is_not_selected)
 		{
-			CArrayList<FTComponent> CArrayList = new FTCircuit.CArrayList<FTComponent>(this.Components.Count, this._fea7_);
+			_c15b_<FTComponent> CArrayList = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
 			foreach (FTComponent ftcomponent in this.Components)
 			{
 				try
 				{
 					// Only text boxes that follow their owner are included. They are included when
 					// selected themselves or when their parent component is selected.
-					bool flag = ftcomponent.GraphProps.text_box != null && ftcomponent.GraphProps.text_box.follows_owner && (ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.SelectionState.Selected || (ftcomponent.parent_component != null && ftcomponent.parent_component.GraphProps.state == FTComponent.ComponentGraphics.SelectionState.Selected));
+					bool flag = ftcomponent.GraphProps.text_box != null && ftcomponent.GraphProps.text_box.follows_owner && (ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected || (ftcomponent.parent_component != null && ftcomponent.parent_component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected));
 					if (flag)
 					{
 						bool flag2 = true;
@@ -1001,11 +1001,11 @@ namespace FTLib
 						{
 							// With the flag set, text owned by a connector whose component is
 							// already selected is skipped, so it is not handled twice.
-							bool flag4 = ftcomponent.owner != null && ftcomponent.owner is FTConnector;
+							bool flag4 = ftcomponent._f38d7_ != null && ftcomponent._f38d7_ is FTConnector;
 							if (flag4)
 							{
-								FTConnector ftconnector = (FTConnector)ftcomponent.owner;
-								bool flag5 = ftconnector.component != null && ftconnector.component.GraphProps.state == FTComponent.ComponentGraphics.SelectionState.Selected;
+								FTConnector ftconnector = (FTConnector)ftcomponent._f38d7_;
+								bool flag5 = ftconnector.component != null && ftconnector.component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected;
 								if (flag5)
 								{
 									flag2 = false;
@@ -1031,17 +1031,17 @@ namespace FTLib
 			return CArrayList;
 		}
 
-		public FTCircuit.CArrayList<FTComponent> SelectedGroups(int max)
+		public FTCircuit._c15b_<FTComponent> SelectedGroups(int max)
 		{
-			FTCircuit.CArrayList<FTComponent> result;
+			FTCircuit._c15b_<FTComponent> result;
 			try
 			{
-				CArrayList<FTComponent> CArrayList = new FTCircuit.CArrayList<FTComponent>(this.Components.Count, this._fea7_);
+				_c15b_<FTComponent> CArrayList = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
 				foreach (FTComponent ftcomponent in this.Components)
 				{
 					// Only top-level components are returned, so grouped members are represented
 					// by their root.
-					bool flag = ftcomponent.GroupParent == null && ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.SelectionState.Selected;
+					bool flag = ftcomponent.GroupParent == null && ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected;
 					if (flag)
 					{
 						CArrayList.Add(ftcomponent);
@@ -1062,7 +1062,7 @@ namespace FTLib
 			return result;
 		}
 
-		public FTCircuit.CArrayList<FTComponent> SelectedGroups()
+		public FTCircuit._c15b_<FTComponent> SelectedGroups()
 		{
 			return this.SelectedGroups(-1);
 		}

@@ -20,14 +20,14 @@ namespace FTLib
             foreach (FTComponent component in Components)
             {
                 FTComponent.ComponentGraphics._f3548_ state = component.GraphProps.state;
-                if (component._f34c1_ == FTObject.ObjectType._e15b_ && component._f388a_ != null)
+                if (component.ObjType == FTObject.ObjectType._e15b_ && component._f388a_ != null)
                 {
                     foreach (FTComponent fc in component._f388a_)
                     {
                         fc._f38c2_(state);
                     }
                 }
-                else if (component._f34c1_ == FTObject.ObjectType.Table)
+                else if (component.ObjType == FTObject.ObjectType.Table)
                 {
                     if (component._f388b_ != null)
                     {
@@ -50,7 +50,7 @@ namespace FTLib
                 // not enough.
                 if ((!component._f38aa_ && component.GroupParent == null) && (((component._f388a_ != null) && (component._f388a_.Count > 0)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)))
                 {
-                    if (component._f34c1_ == FTObject.ObjectType._e15b_ && !component._f38ae_)
+                    if (component.ObjType == FTObject.ObjectType._e15b_ && !component._f38ae_)
                     {
                         lst.Add(component);
                         if ((max > 0) && (lst.Count >= max))
@@ -212,7 +212,7 @@ namespace FTLib
                 FTCircuit._c15b_<FTComponent> lst = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
                 foreach (FTComponent component in this.Components)
                 {
-                    if ((((component._f38d7_ == null) && (component._f34c1_ != FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected))
+                    if ((((component._f38d7_ == null) && (component.ObjType != FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected))
                     {
                         lst.Add(component);
                         if ((max > 0) && (lst.Count >= max))
@@ -238,7 +238,7 @@ namespace FTLib
             FTCircuit._c15b_<FTComponent> lst = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
             foreach (FTComponent component in this.Components)
             {
-                if (((((component._f38d7_ == null) || (component._f34c1_ == FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)))
+                if (((((component._f38d7_ == null) || (component.ObjType == FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)))
                 {
                     lst.Add(component);
                     if ((max > 0) && (lst.Count >= max))
@@ -284,22 +284,22 @@ namespace FTLib
         /// Creates a junction component with four connectors of the given medium, centred on the
         /// given point.
         /// </summary>
-        public FTComponent AddJunction(FTObject._c2e5_ medium, double cx, double cy, FTComponent.ComponentGraphics.TriConStyle style, bool marked, FTComponent parent)
+        public FTComponent AddJunction(FTObject.Domain medium, double cx, double cy, FTComponent.ComponentGraphics.TriConStyle style, bool marked, FTComponent parent)
         {
             FTComponent component = new FTComponent(FTObject.ObjectType._e159_, parent, true);
-            component.GraphProps._f226d_ = style;
+            component.GraphProps.tricon_style = style;
             if (marked)
             {
-                component.SetAttribute(FTConst._f3eec_, "", "");
+                component.SetAttribute(FTConst.PotentialDesignation, "", "");
                 component._f34ef_ = true;
             }
-            component._f3406_.MoName = FTObject._f34c5_(component._f34c1_, medium);
+            component._f3406_.MoName = FTObject.GetMultiPinName(component.ObjType, medium);
             component._f1247_ = false;
             this.Components.Add(component);
             // The 12 by 12 box is placed so its centre falls on the given point: for a centre of
             // (100, 50) the origin is (94, 44).
             component.GraphProps.origin = new PointD(cx - 6.0, cy - 6.0);
-            component.GraphProps.extent = new _s22_(12.0, 12.0);
+            component.GraphProps.extent = new SizeD(12.0, 12.0);
             FTConnector connector = new FTConnector(medium);
             FTConnector connector2 = new FTConnector(medium);
             FTConnector connector3 = new FTConnector(medium);
@@ -308,7 +308,7 @@ namespace FTLib
             // none; all four go on the first layer.
             if (component.GraphProps.Layers.Length < 1)
             {
-                component.GraphProps._f3572_("connectors");
+                component.GraphProps.AddLayer("connectors");
             }
             component.AddConnector(component.GraphProps.Layers[0], connector);
             component.AddConnector(component.GraphProps.Layers[0], connector2);
@@ -326,11 +326,11 @@ namespace FTLib
             // All four connectors sit at the same relative point with a 10 by 10 extent, so lines
             // from any side meet at one spot.
             connector.GraphProps._f3997_ = connector2.GraphProps._f3997_ = connector3.GraphProps._f3997_ = connector4.GraphProps._f3997_ = new PointD(0.0, 0.0);
-            connector.GraphProps.extent = connector2.GraphProps.extent = connector3.GraphProps.extent = connector4.GraphProps.extent = new _s22_(10.0, 10.0);
+            connector.GraphProps.extent = connector2.GraphProps.extent = connector3.GraphProps.extent = connector4.GraphProps.extent = new SizeD(10.0, 10.0);
             return component;
         }
 
-        public FTComponent AddJunction(FTObject._c2e5_ medium, PointD center, FTComponent.ComponentGraphics.TriConStyle style, bool marked, FTComponent parent)
+        public FTComponent AddJunction(FTObject.Domain medium, PointD center, FTComponent.ComponentGraphics.TriConStyle style, bool marked, FTComponent parent)
         {
             return this.AddJunction(medium, center.X, center.Y, style, marked, parent);
         }
@@ -490,8 +490,8 @@ namespace FTLib
                                             // The label text is rebuilt as designation plus name,
                                             // so a renamed attribute or component updates its
                                             // existing label.
-                                            labelComponent.GraphProps.text_box._f35a7_ = new string[] { designation + "." + name };
-                                            labelComponent.GraphProps.text_box._f31a1_ = new long[] { attribute2.ID };
+                                            labelComponent.GraphProps.text_box.variableLines = new string[] { designation + "." + name };
+                                            labelComponent.GraphProps.text_box.attributeIds = new long[] { attribute2.ID };
                                         }
                                         else
                                         {
@@ -613,13 +613,13 @@ namespace FTLib
                                     component2.GraphProps.layer = this.DrawingLayers._f2da1_ ? layer : this.DrawingLayers._f2da0_;
                                     component2._f1247_ = false;
                                     component2.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { designation + "." + name }, FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18e_, 0.0, Color.Black, halign, valign, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-                                    component2.GraphProps.text_box._f31a1_ = new long[] { attribute2.ID };
+                                    component2.GraphProps.text_box.attributeIds = new long[] { attribute2.ID };
                                     // The value replaces the first text entry only when it is
                                     // non-empty, so an empty value leaves the designation text
                                     // shown.
                                     if (!string.IsNullOrEmpty(attribute2.value))
                                     {
-                                        component2.GraphProps.text_box._f2f81_[0] = attribute2.value;
+                                        component2.GraphProps.text_box.lines[0] = attribute2.value;
                                     }
                                     if (display != null)
                                     {
@@ -627,7 +627,7 @@ namespace FTLib
                                         // style as the constructor set it.
                                         if (display._f2d28_ != FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default)
                                         {
-                                            component2.GraphProps.text_box._f2d28_ = display._f2d28_;
+                                            component2.GraphProps.text_box.FrameStyle = display._f2d28_;
                                         }
                                     }
                                     else
@@ -762,7 +762,7 @@ namespace FTLib
                                             // The label text uses the id when there is one and the
                                             // shown name otherwise; the same rule is used for new
                                             // labels below.
-                                            label.GraphProps.text_box._f35a7_ = new string[] { ((((id != null) && (id.Length > 0)) ? (designation + "." + id) : (designation + "." + str))) };
+                                            label.GraphProps.text_box.variableLines = new string[] { ((((id != null) && (id.Length > 0)) ? (designation + "." + id) : (designation + "." + str))) };
                                         }
                                         else
                                         {
@@ -852,16 +852,16 @@ namespace FTLib
                                     }
                                     component2.GraphProps.layer = this.DrawingLayers._f2da1_ ? layer : this.DrawingLayers._f2da0_;
                                     component2.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { ((((id != null) && (id.Length > 0)) ? (designation + "." + id) : (designation + "." + str))) }, FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18e_, 0.0, Color.Black, halign, valign, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-                                    component2.GraphProps.text_box._f31a1_ = new long[] { attribute2.ID };
+                                    component2.GraphProps.text_box.attributeIds = new long[] { attribute2.ID };
                                     if (!string.IsNullOrEmpty(attribute2.value))
                                     {
-                                        component2.GraphProps.text_box._f2f81_[0] = attribute2.value;
+                                        component2.GraphProps.text_box.lines[0] = attribute2.value;
                                     }
                                     if (display != null)
                                     {
                                         if (display._f2d28_ != FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default)
                                         {
-                                            component2.GraphProps.text_box._f2d28_ = display._f2d28_;
+                                            component2.GraphProps.text_box.FrameStyle = display._f2d28_;
                                         }
                                     }
                                     else

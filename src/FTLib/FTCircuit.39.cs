@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using imx;
-using ValdeVan.FluidTools.Network;
 
 #pragma warning disable 162
 
@@ -141,13 +139,13 @@ namespace FTLib
                                 // The controller keeps both the _e1da_ kind and State parameters.
                                 // Other components keep only _e1da_, or only State when _f34f0_ is
                                 // set.
-                                if (only_parameters && parameter._f3c96_ != FTKB._c1e1_._c210_._f3c95_._e1da_
-                                    && parameter._f3c96_ != FTKB._c1e1_._c210_._f3c95_.State) continue;
+                                if (only_parameters && parameter.Kind != FTKB.FTClass.FTParameter.ParameterKind._e1da_
+                                    && parameter.Kind != FTKB.FTClass.FTParameter.ParameterKind.State) continue;
                             }
                             else
                             {
-                                if (!comp._f34f0_ && only_parameters && parameter._f3c96_ != FTKB._c1e1_._c210_._f3c95_._e1da_) continue;
-                                if (comp._f34f0_ && only_parameters && parameter._f3c96_ != FTKB._c1e1_._c210_._f3c95_.State) continue;
+                                if (!comp._f34f0_ && only_parameters && parameter.Kind != FTKB.FTClass.FTParameter.ParameterKind._e1da_) continue;
+                                if (comp._f34f0_ && only_parameters && parameter.Kind != FTKB.FTClass.FTParameter.ParameterKind.State) continue;
                             }
 
                             // Needs a non-empty _f66a_ and _f153e_ in 1..state_offset. For
@@ -549,7 +547,7 @@ namespace FTLib
         {
             try
             {
-                List<FTComponent> list = _f325d_();
+                List<FTComponent> list = GetSelectedGroups();
                 if (list.Count > 0)
                 {
                     foreach (FTComponent comp in list)
@@ -570,31 +568,31 @@ namespace FTLib
                                         // The first line of the shown text becomes the "Reference"
                                         // attribute, or an empty string when there is none, and
                                         // the box then shows that attribute instead.
-                                        string reference = vcmp.GraphProps.text_box != null && vcmp.GraphProps.text_box._f2f81_ != null && vcmp.GraphProps.text_box._f2f81_.Length > 0 ? vcmp.GraphProps.text_box._f2f81_[0] : "";
-                                        vcmp.SetAttribute("Reference", reference);
-                                        vcmp.GraphProps.text_box._f35a7_ = new string[] { "Reference" };
+                                        string reference = vcmp.GraphProps.text_box != null && vcmp.GraphProps.text_box.lines != null && vcmp.GraphProps.text_box.lines.Length > 0 ? vcmp.GraphProps.text_box.lines[0] : "";
+                                        vcmp.SetAttribute("Reference", reference, "");
+                                        vcmp.GraphProps.text_box.variableLines = new string[] { "Reference" };
                                         vcmp.GraphProps.text_box._f35b6_ = true;
                                     }
                                     if (vcmp.GetAttributeValue("Label") == null)
-                                        vcmp.SetAttribute("Label", comp._f34ed_);
+                                        vcmp.SetAttribute("Label", comp._f34ed_, "");
                                 }
                                 if (tar != null)
                                 {
                                     if (!tar.GraphProps.text_box._f35b6_)
                                     {
-                                        string target = tar.GraphProps.text_box != null && tar.GraphProps.text_box._f2f81_ != null && tar.GraphProps.text_box._f2f81_.Length > 0 ? tar.GraphProps.text_box._f2f81_[0] : "";
-                                        tar.SetAttribute("Target", target);
-                                        tar.GraphProps.text_box._f35a7_ = new string[] { "Target" };
+                                        string target = tar.GraphProps.text_box != null && tar.GraphProps.text_box.lines != null && tar.GraphProps.text_box.lines.Length > 0 ? tar.GraphProps.text_box.lines[0] : "";
+                                        tar.SetAttribute("Target", target, "");
+                                        tar.GraphProps.text_box.variableLines = new string[] { "Target" };
                                         tar.GraphProps.text_box._f35b6_ = true;
                                     }
                                     if (tar.GetAttributeValue("Label") == null)
-                                        tar.SetAttribute("Label", comp._f34ed_);
+                                        tar.SetAttribute("Label", comp._f34ed_, "");
                                 }
                             }
                             foreach (FTComponent cmp in comp._f388a_)
                             {
                                 cmp.GroupParent = null;
-                                cmp.GraphProps._f352f_ = null;
+                                cmp.GraphProps.parent_graphics = null;
                                 if (comp.is_cross_reference_object)
                                 {
                                     if (cmp.GraphProps.text_box != null && cmp.GraphProps.text_box._f35b6_)
@@ -632,8 +630,8 @@ namespace FTLib
                                                 composite.UserAttributes = comp.UserAttributes;
                                                 composite._f1247_ = comp._f1247_;
                                                 composite.designation = comp.designation;
-                                                if (composite.GraphProps.text_box._f35a7_.Length == 1)
-                                                    composite.GraphProps.text_box._f35a7_[0] = composite.designation + FTConst._f3ede_;
+                                                if (composite.GraphProps.text_box.variableLines.Length == 1)
+                                                    composite.GraphProps.text_box.variableLines[0] = composite.designation + FTConst.DotObjectID;
                                                 composite._f38d7_ = null;
                                                 try
                                                 {
@@ -718,8 +716,8 @@ namespace FTLib
             {
                 // only for (pneumatic) "Components.Cylinder" have stacking pressure chambers
                 FTComponent comp = con.component;
-                if (comp._f394c_ != null && comp._f394c_._f3877_ && comp._f340c_._f38df_
-                    && comp._f340c_._f14a5_ > 0 && comp._f3960_ == 2)
+                if (comp._f394c_ != null && comp._f394c_._f3877_ && comp._f340c_.blueprint_object
+                    && comp._f340c_.designation_id > 0 && comp._f3960_ == 2)
                 {
                     // The visited set stops cycles. Meeting a connector twice ends the chain at
                     // that connector instead of recursing forever.
@@ -735,7 +733,7 @@ namespace FTLib
                         {
                             if (conn.connection != null)
                             {
-                                if (conn.connection.component.ID == comp._f340c_._f14a5_)
+                                if (conn.connection.component.ID == comp._f340c_.designation_id)
                                 {
                                     // Only the first matching connector is followed; the recursion
                                     // then continues from the far side.
@@ -744,8 +742,8 @@ namespace FTLib
                                 if (conn.connection.component._f34ef_ && pot_comps != null)
                                 {
                                     FTConnector other = conn.connection;
-                                    other = FTCircuit._f3152_(comps, pot_comps, other, prj);
-                                    if (other.component.ID == comp._f340c_._f14a5_)
+                                    other = FTCircuit.GetLastConnector(comps, pot_comps, other, prj);
+                                    if (other.component.ID == comp._f340c_.designation_id)
                                         return _f326d_(comps, other, pot_comps, prj, _f2ff8_);
                                 }
                             }
@@ -755,7 +753,7 @@ namespace FTLib
                                 // _f39b8_ pairs with it on this page, then on the page prj reports
                                 // for its ID.
                                 List<FTConnector> conns = conn._f39b8_(comps);
-                                FTConnector result = FindStackingConnector(comp._f340c_._f14a5_, conns);
+                                FTConnector result = FindStackingConnector(comp._f340c_.designation_id, conns);
                                 if (result != null)
                                     return _f326d_(comps, result, pot_comps, prj, _f2ff8_);
 
@@ -764,7 +762,7 @@ namespace FTLib
                                 if (prj != null && prj._ff33_(conn.ID, out circ) != null && circ != null)
                                 {
                                     conns = conn._f39b8_(circ.Components);
-                                    result = FindStackingConnector(comp._f340c_._f14a5_, conns);
+                                    result = FindStackingConnector(comp._f340c_.designation_id, conns);
                                     if (result != null)
                                         return _f326d_(comps, result, pot_comps, prj, _f2ff8_);
                                 }
@@ -818,9 +816,9 @@ namespace FTLib
             public static List<FTCircuit._c15d_> _f2d2a_()
             {
                 return new List<FTCircuit._c15d_>() {
-                    new FTCircuit._c15d_(true, FTConst._f3edd_, false, 
+                    new FTCircuit._c15d_(true, FTConst.ObjectID, false, 
                         FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default, DesignationPos.Default),
-                    new FTCircuit._c15d_(true, FTConst._f3eb4_, false, 
+                    new FTCircuit._c15d_(true, FTConst.DKIType, false, 
                         FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None, DesignationPos.Default)
             };
             }
@@ -906,25 +904,25 @@ namespace FTLib
                 // A new array on every call, so callers may change the entries freely.
                 return new FTCircuit._c15d_[]{ 
                 // standard
-                new FTCircuit._c15d_(true, FTConst._f3edd_, false, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default, DesignationPos.Default),
-                new FTCircuit._c15d_(true, FTConst._f3eb4_, false, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None, DesignationPos.Default),
+                new FTCircuit._c15d_(true, FTConst.ObjectID, false, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default, DesignationPos.Default),
+                new FTCircuit._c15d_(true, FTConst.DKIType, false, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None, DesignationPos.Default),
                 // invisible for backward compatibility
-                new FTCircuit._c15d_(FTConst._f3eba_, false),
-                new FTCircuit._c15d_(FTConst._f3ed9_, false),
-                new FTCircuit._c15d_(FTConst._f3eda_, false),
-                new FTCircuit._c15d_(FTConst._f3ed8_, false),
-                new FTCircuit._c15d_(FTConst._f3eb3_, false),
-                new FTCircuit._c15d_(FTConst._f3eb7_, false),
-                new FTCircuit._c15d_(FTConst._f3ebd_, false),
-                new FTCircuit._c15d_(FTConst._f3ebe_, false),
-                new FTCircuit._c15d_(FTConst._f3eb2_, false),
-                new FTCircuit._c15d_(FTConst._f3eb6_, false),
-                new FTCircuit._c15d_(FTConst._f3eaf_, false),
-                new FTCircuit._c15d_(FTConst._f3eb1_, false), 
+                new FTCircuit._c15d_(FTConst.DKIArticleDesignation, false),
+                new FTCircuit._c15d_(FTConst.DKICableCrossSection, false),
+                new FTCircuit._c15d_(FTConst.DKICableLength, false),
+                new FTCircuit._c15d_(FTConst.DKICableType, false),
+                new FTCircuit._c15d_(FTConst.DKICustomPartNumber, false),
+                new FTCircuit._c15d_(FTConst.DKIDescription, false),
+                new FTCircuit._c15d_(FTConst.DKIIdentCode1, false),
+                new FTCircuit._c15d_(FTConst.DKIIdentCode2, false),
+                new FTCircuit._c15d_(FTConst.DKIPartNumber, false),
+                new FTCircuit._c15d_(FTConst.DKIRemark, false),
+                new FTCircuit._c15d_(FTConst.DKISupplier, false),
+                new FTCircuit._c15d_(FTConst.DKISymbolName, false), 
                 // NAMUR labels
-                new FTCircuit._c15d_(true, FTConst._f3eae_, true, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.StadiumShape, DesignationPos.SW),
-                new FTCircuit._c15d_(FTConst._f3eda_, true),
-                new FTCircuit._c15d_(FTConst._f3ed8_, true)
+                new FTCircuit._c15d_(true, FTConst.PosNo, true, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.StadiumShape, DesignationPos.SW),
+                new FTCircuit._c15d_(FTConst.DKICableLength, true),
+                new FTCircuit._c15d_(FTConst.DKICableType, true)
             };
             }
         }

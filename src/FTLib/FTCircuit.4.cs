@@ -11,7 +11,7 @@ namespace FTLib
 {
     public partial class FTCircuit
     {
-        public bool _f2db0_(Color color, double thickness, LineStyle style, out List<_s1e_> cons)
+        public bool _f2db0_(Color color, double thickness, LineStyle style, out List<Connection> cons)
         {
             bool flag = false;
             cons = null;
@@ -62,7 +62,7 @@ namespace FTLib
                                     {
                                         PointD p1 = con1.Center, p2 = con2.Center;
                                         _s1d_ seg1  = default(_s1d_), seg2  = default(_s1d_);
-                                        foreach (_s20_ h in horiz_segs.Keys)
+                                        foreach (LineSegmentD h in horiz_segs.Keys)
                                         { 
                                             PointD p; 
                                             if (h.IsHorizontal) // Look for line segments  vertically aligned with the connectors 
@@ -71,16 +71,16 @@ namespace FTLib
                                                 // independently. seg1 and seg2 keep the last match
                                                 // found, so they may come from different keys until
                                                 // the check below requires the same line.
-                                                if (_f2daf_(p.Y, p1.Y) && p1.X >= Math.Min(h.p1.X, h.p2.X) && p1.X <= Math.Max(h.p2.X, h.p1.X)) seg1 = (_s1d_)horiz_segs[h];
+                                                if (IsNearlyEqual(p.Y, p1.Y) && p1.X >= Math.Min(h.p1.X, h.p2.X) && p1.X <= Math.Max(h.p2.X, h.p1.X)) seg1 = (_s1d_)horiz_segs[h];
                                                 p = h.p1; 
-                                                if (_f2daf_(p.Y, p2.Y) && p2.X >= Math.Min(h.p1.X, h.p2.X) && p2.X <= Math.Max(h.p2.X, h.p1.X)) seg2 = (_s1d_)horiz_segs[h]; 
+                                                if (IsNearlyEqual(p.Y, p2.Y) && p2.X >= Math.Min(h.p1.X, h.p2.X) && p2.X <= Math.Max(h.p2.X, h.p1.X)) seg2 = (_s1d_)horiz_segs[h]; 
                                             }
                                             else  // Look for horizontally aligned segments 
                                             {
                                                 p = h.p1; 
-                                                if (_f2daf_(p.X, p1.X) && p1.Y >= Math.Min(h.p1.Y, h.p2.Y) && p1.Y <= Math.Max(h.p2.Y, h.p1.Y)) seg1 = (_s1d_)horiz_segs[h];
+                                                if (IsNearlyEqual(p.X, p1.X) && p1.Y >= Math.Min(h.p1.Y, h.p2.Y) && p1.Y <= Math.Max(h.p2.Y, h.p1.Y)) seg1 = (_s1d_)horiz_segs[h];
                                                 p = h.p1; 
-                                                if (_f2daf_(p.X, p2.X) && p2.Y >= Math.Min(h.p1.Y, h.p2.Y) && p2.Y <= Math.Max(h.p2.Y, h.p1.Y)) seg2 = (_s1d_)horiz_segs[h];
+                                                if (IsNearlyEqual(p.X, p2.X) && p2.Y >= Math.Min(h.p1.Y, h.p2.Y) && p2.Y <= Math.Max(h.p2.Y, h.p1.Y)) seg2 = (_s1d_)horiz_segs[h];
                                             }
                                             // A join needs both connectors to lie on the same
                                             // foreign line. The line must not start or end at this
@@ -92,7 +92,7 @@ namespace FTLib
                                                     if (seg1.line._f34b2_(this, comp, con1, con2, seg1._fded_, seg2._fded_, color, thickness, style))
                                                     {
                                                         flag = true;
-                                                        if (null == cons) cons = new List<_s1e_>(); cons.Add(new _s1e_() { con1 = con1, con2 = con2, line = seg1.line });
+                                                        if (null == cons) cons = new List<Connection>(); cons.Add(new Connection() { con1 = con1, con2 = con2, line = seg1.line });
                                                     }
                                                     // Only the first matching line is used for this
                                                     // connector pair. The search stops even when the
@@ -109,7 +109,7 @@ namespace FTLib
             catch{;}
            
             // Connects any pipe and component
-            if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7)) try
+            if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7)) try
                 {
                     List<FTConnector> cons1 = new List<FTConnector>();
                     List<FTComponent> deletes = new List<FTComponent>();
@@ -128,7 +128,7 @@ namespace FTLib
                                         // the same connection type and is itself unselected. A
                                         // selected line end is being moved with the selection and
                                         // must stay in place.
-                                        if (c._f2836_ == pipe._f2836_ && FTObject.ObjectType.LineEnd == pipe.component._f34c1_ && FTComponent.ComponentGraphics._f3548_.Selected != pipe.component.GraphProps.state)
+                                        if (c._f2836_ == pipe._f2836_ && FTObject.ObjectType.LineEnd == pipe.component.ObjType && FTComponent.ComponentGraphics._f3548_.Selected != pipe.component.GraphProps.state)
                                             // Find out the other connector of the pipe
                                         {// and if it is not selected
                                             // The far connector is linked straight to the
@@ -195,7 +195,7 @@ namespace FTLib
             {
                 lock (this)
                 {
-                    _s20_ seg = line._f347e_(_fded_);
+                    LineSegmentD seg = line._f347e_(_fded_);
                     // Re-insertion is supported only into horizontal segments; a vertical segment
                     // returns false before anything is changed.
                     if (false == seg.IsHorizontal) return false;
@@ -240,7 +240,7 @@ namespace FTLib
             return false;
         }
         
-        public bool _f2e20_(SharedResources._c197_ translations, FTProject prj)
+        public bool _f2e20_(SharedResources.TranslationTable translations, FTProject prj)
         {
             try
             {
@@ -249,9 +249,9 @@ namespace FTLib
                 {
                     _f29b0_ = FTTreeNode._f4202_(prj, _f2e1f_, translations);
                 }
-                else if (!string.IsNullOrEmpty(_f2e1f_) && null != translations && translations._f2466_.ContainsKey(_f2e1f_))
+                else if (!string.IsNullOrEmpty(_f2e1f_) && null != translations && translations.Texts.ContainsKey(_f2e1f_))
                 {
-                    _f29b0_ = translations._f2466_[_f2e1f_];
+                    _f29b0_ = translations.Texts[_f2e1f_];
                 }
                 else
                 {
@@ -321,7 +321,7 @@ namespace FTLib
             {
                 // A new value is ignored while the current password equals that shared value, so
                 // it cannot be replaced from here.
-                if (password != SharedResources._f3307_) _f2e26_ = value;
+                if (password != SharedResources.DerivedKey1) _f2e26_ = value;
             }
         }
         public bool _f2e3c_ {
@@ -379,7 +379,7 @@ namespace FTLib
                         // The line is moved only when its last point, offset by the line's origin,
                         // does not already lie on the connected origin. This avoids redundant
                         // moves.
-                        if (!FTCompare._f3afe_(lp, line.connection.Origin))
+                        if (!FTCompare.IsEqual(lp, line.connection.Origin))
                             line._f39e3_(self, dx, dy);
                     }
                 }
@@ -394,7 +394,7 @@ namespace FTLib
                         double dx2 = -sc2.X + self2.Origin.X - (line2.Origin.X - cc2.X);
                         double dy2 = -sc2.Y + self2.Origin.Y - (line2.Origin.Y - cc2.Y);
                         lp2.Offset(line2.Origin);
-                        if (!FTCompare._f3afe_(lp2, self2.Origin))
+                        if (!FTCompare.IsEqual(lp2, self2.Origin))
                             line2._f39e3_(self2, dx2, dy2);
                     }
                 }
@@ -455,10 +455,10 @@ namespace FTLib
             if (!this.DrawingLayers._f2da2_)
                 return this.DrawingLayers;
             if (null == prj || null == prj._f4252_)
-                return SharedResources._f24fa_;
+                return SharedResources.CircuitSettings;
             FTTreeNode frprj = prj._f4252_._f2448_(this);
             if (null == frprj)
-                return SharedResources._f24fa_;
+                return SharedResources.CircuitSettings;
             return frprj._f421f_;
         }
         public string _f2e47_(FTProject prj) // Inherit
@@ -466,10 +466,10 @@ namespace FTLib
             if (!this._f2d24_)
                 return this._f2273_;
             if (null == prj || null == prj._f4252_)
-                return SharedResources._f2273_;
+                return SharedResources.CustomTemplateFileName2;
             FTTreeNode frprj = prj._f4252_._f2448_(this);
             if (null == frprj)
-                return SharedResources._f2273_;
+                return SharedResources.CustomTemplateFileName2;
             return frprj._f4220_;
         }
         public bool _f2e48_(FTProject prj) // Inherit
@@ -477,20 +477,20 @@ namespace FTLib
             if (!this._f2d24_)
                 return this._f24fb_;
             if (null == prj || null == prj._f4252_)
-                return SharedResources._f24fb_;
+                return SharedResources.InitialTemplateMode;
             FTTreeNode frprj = prj._f4252_._f2448_(this);
             if (null == frprj)
-                return SharedResources._f24fb_;
+                return SharedResources.InitialTemplateMode;
             return frprj._f4221_;
         }
         public string _f2e49_(FTProject prj, FTComponent.DesignatingSystem system) // Inherit
         {
             DesignationFormat fmt = this._f2e4b_(prj);
-            if (system == FTComponent.DesignatingSystem._e19e_)
+            if (system == FTComponent.DesignatingSystem.Standard)
                 return fmt.fluidic;
             else if (system == FTComponent.DesignatingSystem.Electric)
                 return fmt.electric;
-            return fmt._f33ff_;
+            return fmt.utility;
             
         }
         public FTTreeNode _f2e4a_(FTProject prj) // Inherit
@@ -533,10 +533,10 @@ namespace FTLib
             if (null != this._f2277_ || !this._f2e3c_)
                 return this._f2277_;
             if (null == prj || null == prj._f4252_)
-                return this._f2e3c_ ? SharedResources._f335f_ : "";
+                return this._f2e3c_ ? SharedResources.UserValue4 : "";
             FTTreeNode frprj = prj._f4252_._f2448_(this);
             if (null == frprj)
-                return this._f2e3c_ ? SharedResources._f335f_ : "";
+                return this._f2e3c_ ? SharedResources.UserValue4 : "";
             return frprj._f4224_();
         }
         public string _f2e4e_(FTProject prj) // Inherit
@@ -544,10 +544,10 @@ namespace FTLib
             if (null != this._f2276_ || !this._f2e3c_)
                 return this._f2276_;
             if (null == prj || null == prj._f4252_)
-                return this._f2e3c_ ? SharedResources._f335e_ : "";
+                return this._f2e3c_ ? SharedResources.UserValue3 : "";
             FTTreeNode frprj = prj._f4252_._f2448_(this);
             if (null == frprj)
-                return this._f2e3c_ ? SharedResources._f335e_ : "";
+                return this._f2e3c_ ? SharedResources.UserValue3 : "";
             return frprj._f4225_();
         }
         public string _f2e4f_(FTProject prj) // Inherit
@@ -555,10 +555,10 @@ namespace FTLib
             if (null != this._f2275_)
                 return this._f2275_;
             if (null == prj || null == prj._f4252_)
-                return SharedResources._f335c_;
+                return SharedResources.UserValue1;
             FTTreeNode frprj = prj._f4252_._f2448_(this);
             if (null == frprj)
-                return SharedResources._f335c_;
+                return SharedResources.UserValue1;
             return frprj._f4226_();
         }
         public List<FTCircuit._c15d_> FindCircuitAutoAttributeDisplay(FTProject prj) // Inherit
@@ -651,7 +651,7 @@ namespace FTLib
             double old_basic_unit = null != comps ? comps._fea7_ : 1.0;
             // When the unit is unchanged, nothing is rescaled. A null collection also returns
             // false.
-            if (null != comps && !FTCompare._f3afe_(new_basic_unit, old_basic_unit))
+            if (null != comps && !FTCompare.IsEqual(new_basic_unit, old_basic_unit))
             {
                 // The ratio of the new unit to the old one scales the parts. For example, going
                 // from 1.0 to 2.5 gives a scale of 2.5.
@@ -673,7 +673,7 @@ namespace FTLib
         }
         public bool _f2e56_(double new_basic_unit, bool scale_font_size = false)
         {
-            if (!FTCompare._f3afe_(new_basic_unit, _fea7_))
+            if (!FTCompare.IsEqual(new_basic_unit, _fea7_))
             {
                 // The static overload also stores the unit in the collection. The field is set
                 // again here so that it is updated even when Components is null.

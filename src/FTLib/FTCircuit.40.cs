@@ -5,8 +5,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using XMLInOut;
-using ExceptionReport;
+using static FTLib.XMLInOut;
 using System.Linq;
 
 // Naming rules:
@@ -123,7 +122,7 @@ namespace FTLib
 		{
 			public bool something_selected;
 			public LabelJob[] labels;
-			public _s17_[] lines;
+			public ObjectRow[] lines;
 
 			/// <summary>
 			/// added_headers must be non-null. A null text throws, as Dictionary keys cannot be
@@ -161,6 +160,8 @@ namespace FTLib
 			public bool update = true;
 			public int table_type = 0;
 			public ValdeVan.FluidTools.Table.Base.Table2D table = null;
+			public int _f2db6_;            // change count of the circuit the table was last built from
+			public bool _f2db8_;           // attribute links changed since the last update
 			public bool nav_bar_visible = true;
 			public bool header_visible = false;
 			public bool show_in_cc_fg = false;
@@ -169,6 +170,8 @@ namespace FTLib
 			/// </summary>
 			public int user_col_widths = 0; // bitfield, for each bit(column) if user changed the col width manually
 			public int user_layout_flags = 0;
+			public int _f2db9_ = 0;     // rows of the last evaluation
+			public int _f11f3_ = 0;     // rows per page (0: no paging)
 		}
 
 		public class FlexList
@@ -184,7 +187,7 @@ namespace FTLib
 			/// Any failure while building or evaluating the list is swallowed and gives null, so
 			/// callers must handle a missing result.
 			/// </summary>
-			public ValdeVan.FluidTools.FlexList.Base.FlexListResult Evaluate(
+			public ValdeVan.FluidTools.FlexList.FlexListResult Evaluate(
 				FTCircuit ref_circ, 
 				FTProject prj,
 				Dictionary<string, List<DkiDbStruct>> dki_structs,
@@ -194,7 +197,7 @@ namespace FTLib
 				{
 					// Return the filtered/sorted list
 					ValdeVan.FluidTools.FlexList.Base.FlexListEvaluationParams flexListEvaluationParams = (CreateEvaluationParams(ref_circ, prj, dki_structs, flexListAdapterFactory));
-					ValdeVan.FluidTools.FlexList.Base.FlexListResult flexListResult = (ValdeVan.FluidTools.FlexList.Base.FlexListEvaluator.Evaluate(flexListEvaluationParams));
+					ValdeVan.FluidTools.FlexList.FlexListResult flexListResult = (ValdeVan.FluidTools.FlexList.Base.FlexListEvaluator.Evaluate(flexListEvaluationParams));
 
 					return flexListResult;
 				}
@@ -319,7 +322,7 @@ namespace FTLib
 				if (user_attribs_override_catalog_data)
 				{
 					foreach (string attrib in selected_attribs)
-						if (SharedResources._f3379_(attrib, lang, false) == name) return true;
+						if (SharedResources.TransDoc(attrib, lang, false) == name) return true;
 				}
 
 				return false;
@@ -356,13 +359,13 @@ namespace FTLib
 				// from a label.
 				if (SelectedAttribCount() > 0 || list_mode == ListMode.ListAll)
 				{
-					headers.Insert(0, FTConst._f3ed6_);
-					headers.Add(FTConst._f3ecc_);
+					headers.Insert(0, FTConst.ColumnHeaderItemPos);
+					headers.Add(FTConst.ColumnHeaderFindTarget);
 
 					if (show_first_column)
-						headers.Insert(0, FTConst._f3ecf_);
-					else if (headers.Contains(FTConst._f3ecf_))
-						headers.Remove(FTConst._f3ecf_);
+						headers.Insert(0, FTConst.ColumnHeaderNumberOfItems);
+					else if (headers.Contains(FTConst.ColumnHeaderNumberOfItems))
+						headers.Remove(FTConst.ColumnHeaderNumberOfItems);
 				}
 
 				// Sorting puts the headers in the order of selected_attribs. Outside ListAll mode,
@@ -424,7 +427,7 @@ namespace FTLib
 					}
 					else
 					{
-						string translated = SharedResources._f3379_(attrib, lang, false);
+						string translated = SharedResources.TransDoc(attrib, lang, false);
 						if (Headers.Contains(translated))
 						{
 							sorted.Add(translated);
@@ -475,7 +478,7 @@ namespace FTLib
 			public int[] column_indices = null;
 			public string sort_column = null;
 			public bool sort_descending = false;
-			public string font_name = SharedResources._f32e5_;	// Schriftart
+			public string font_name = SharedResources.FontName;	// Schriftart
 			public double font_size = 10.0f;		// Schriftgrad
 			public System.Drawing.Color fore_color = Color.Black;	// Vordergrundfarbe
 			public System.Drawing.FontStyle font_style = FontStyle.Regular;	// Schriftstil
@@ -495,6 +498,8 @@ namespace FTLib
 			public int user_col_widths = 0;
 			public bool user_attribs_override_catalog_data = true;
 			public int user_layout_flags = 0;
+			public int _f2db9_ = 0;     // rows of the last evaluation
+			public int _f11f3_ = 0;     // rows per page (0: no paging)
 		}
 
 		public class CircuitAttribs
@@ -509,7 +514,7 @@ namespace FTLib
 				return clone;
 			}
 
-			public string font_name = SharedResources._f32e5_;	// Schriftart
+			public string font_name = SharedResources.FontName;	// Schriftart
 			public double font_size = 10.0f;		// Schriftgrad
 			public System.Drawing.Color fore_color = Color.Black;	// Vordergrundfarbe
 			public System.Drawing.FontStyle font_style = FontStyle.Regular;	// Schriftstil
@@ -522,6 +527,8 @@ namespace FTLib
 			public bool show_in_cc_fg = false;
 			public int user_col_widths = 0;
 			public int user_layout_flags = 0;
+			public int _f2db9_ = 0;     // rows of the last evaluation
+			public int _f11f3_ = 0;     // rows per page (0: no paging)
 		}
 
 		public class GenericAttribs
@@ -530,7 +537,7 @@ namespace FTLib
 			public long reference_id;
 
 			public string template = null;									// Vorlage zur Generierung des Textes
-			public string font_name = SharedResources._f32e5_;	// Schriftart
+			public string font_name = SharedResources.FontName;	// Schriftart
 			public double font_size = 10.0f;									// Schriftgrad
 			public System.Drawing.Color fore_color = Color.Black;				// Vordergrundfarbe
 			public System.Drawing.FontStyle font_style = FontStyle.Regular;		// Schriftstil
@@ -543,6 +550,8 @@ namespace FTLib
 			public bool show_in_cc_fg = false;
 			public int user_col_widths = 0;
 			public int user_layout_flags = 0;
+			public int _f2db9_ = 0;     // rows of the last evaluation
+			public int _f11f3_ = 0;     // rows per page (0: no paging)
 
 			public GenericAttribs Clone()
 			{
@@ -687,7 +696,7 @@ namespace FTLib
 					// cost is quadratic in the number of parameters.
 					for (int index = 0; index < comp._f3406_.Parameter.Values.Count; index++)
 					{
-						foreach (FTKB._c1e1_._c210_ parameter in comp._f3406_.Parameter.Values)
+						foreach (FTKB.FTClass.FTParameter parameter in comp._f3406_.Parameter.Values)
 						{
 							if (parameter._f3c9c_ != index) continue;
 
@@ -781,12 +790,12 @@ namespace FTLib
 				{
 					public bool active = false;
 
-					public FTKB._c1e1_._c210_._c213_ ParameterClass { get { return param == null ? null : param._f2dc8_; } }
+					public FTKB.FTClass.FTParameter._c213_ ParameterClass { get { return param == null ? null : param._f2dc8_; } }
 
 					public System.Drawing.Color color = System.Drawing.Color.Black;
 					public double thickness = 3.0f;
 					public LineStyle style = LineStyle.STY_STDLINE;
-					public FTKB._c1e1_._c210_ param = null;
+					public FTKB.FTClass.FTParameter param = null;
 					public string key_name = null;
 					public string unit = null;
 					public string name = null;
@@ -835,7 +844,7 @@ namespace FTLib
 				return clone;
 			}
 
-			public string font_name = SharedResources._f32e5_;	// Schriftart
+			public string font_name = SharedResources.FontName;	// Schriftart
 			public double font_size = 8.0f;									// Schriftgrad
 			public System.Drawing.Color fore_color = Color.Black;				// Vordergrundfarbe
 			public System.Drawing.FontStyle font_style = FontStyle.Regular;	// Schriftstil
@@ -859,7 +868,7 @@ namespace FTLib
 				return clone;
 			}
 			public FTCircuit.FlexListAttribs flexList = new FTCircuit.FlexListAttribs();
-			public string font_name = SharedResources._f32e5_;	// Schriftart
+			public string font_name = SharedResources.FontName;	// Schriftart
 			public double font_size = 10.0f;		// Schriftgrad
 			public System.Drawing.Color fore_color = Color.Black;	// Vordergrundfarbe
 			public System.Drawing.FontStyle font_style = FontStyle.Regular;	// Schriftstil
@@ -888,7 +897,7 @@ namespace FTLib
 			}
 			public FTCircuit.FlexListAttribs flexList = new FTCircuit.FlexListAttribs();
 			public string template = null;																						// Vorlage zur Generierung des Textes
-			public string font_name = SharedResources._f32e5_;	// Schriftart
+			public string font_name = SharedResources.FontName;	// Schriftart
 			public double font_size = 10.0f;		// Schriftgrad
 			public System.Drawing.Color fore_color = Color.Black;	// Vordergrundfarbe
 			public System.Drawing.FontStyle font_style = FontStyle.Regular;	// Schriftstil

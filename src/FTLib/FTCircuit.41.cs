@@ -15,15 +15,12 @@ using System.Web;
 using System.Net;
 using System.Security.Principal;
 
-using ValdeVan.FluidTools.Network;
-using FTIdent;
 
 namespace FTLib
 {
     public partial class FTCircuit
     {
 
-        public enum DefaultView { Circuit, Nodes };
         public enum ApplyScope { None, Individual, All };
 		public enum LabelSource { Individual, Description, Combined };
 		
@@ -216,9 +213,9 @@ namespace FTLib
             }
         }
 		
-		public class HorizontalCenterComparer : IComparer<_s21_>
+		public class HorizontalCenterComparer : IComparer<IntervalD>
 		{
-			public int Compare(_s21_ r1, _s21_ r2)
+			public int Compare(IntervalD r1, IntervalD r2)
 			{
 				int result = (int)Math.Round(r1.Right + r1.Left - (r2.Right + r2.Left));
 				return result;
@@ -338,17 +335,17 @@ namespace FTLib
                     {
                         return 1;
                     }
-                    if (a._e15a_ != null && b._e15a_ != null)
+                    if (a.connlink != null && b.connlink != null)
                     {
-                        if (a._e15a_.position > 0 && b._e15a_.position > 0)
+                        if (a.connlink.position > 0 && b.connlink.position > 0)
                         {
-                            if (a._e15a_.position == b._e15a_.position)
+                            if (a.connlink.position == b.connlink.position)
                             {
-                                return a._e15a_.level - b._e15a_.level;
+                                return a.connlink.level - b.connlink.level;
                             }
-                            return a._e15a_.position - b._e15a_.position;
+                            return a.connlink.position - b.connlink.position;
                         }
-                        else if (a._e15a_.position < 1 && b._e15a_.position < 1)
+                        else if (a.connlink.position < 1 && b.connlink.position < 1)
                         {
                             string text = a.designation;
                             string text2 = b.designation;
@@ -392,7 +389,7 @@ namespace FTLib
                         }
                         else
                         {
-                            return b._e15a_.position - a._e15a_.position;
+                            return b.connlink.position - a.connlink.position;
                         }
                     }
                 }
@@ -485,7 +482,7 @@ namespace FTLib
                 int num = (int)Math.Round(c1.Center.X / 24.0 - c2.Center.X / 24.0);
                 if (num != 0)
                 {
-                    if (!SharedResources._f3296_)
+                    if (!SharedResources.OptionFlag2)
                     {
                         return num;
                     }
@@ -862,7 +859,7 @@ namespace FTLib
         {
             get
             {
-                double result = FTCompare._f3f79_(this.p1, this.p2);
+                double result = FTCompare.Distance(this.p1, this.p2);
                 return result;
             }
         }
@@ -877,19 +874,19 @@ namespace FTLib
 		{
 			try
 			{
-				if (FTCompare._f3f7d_(this.p1, this.p2, new PointD(r.Left, r.Top), new PointD(r.Right, r.Top)))
+				if (FTCompare.SegmentsIntersect(this.p1, this.p2, new PointD(r.Left, r.Top), new PointD(r.Right, r.Top)))
 				{
 					return true;
 				}
-				if (FTCompare._f3f7d_(this.p1, this.p2, new PointD(r.Right, r.Top), new PointD(r.Right, r.Bottom)))
+				if (FTCompare.SegmentsIntersect(this.p1, this.p2, new PointD(r.Right, r.Top), new PointD(r.Right, r.Bottom)))
 				{
 					return true;
 				}
-				if (FTCompare._f3f7d_(this.p1, this.p2, new PointD(r.Right, r.Bottom), new PointD(r.Left, r.Bottom)))
+				if (FTCompare.SegmentsIntersect(this.p1, this.p2, new PointD(r.Right, r.Bottom), new PointD(r.Left, r.Bottom)))
 				{
 					return true;
 				}
-				if (FTCompare._f3f7d_(this.p1, this.p2, new PointD(r.Left, r.Bottom), new PointD(r.Left, r.Top)))
+				if (FTCompare.SegmentsIntersect(this.p1, this.p2, new PointD(r.Left, r.Bottom), new PointD(r.Left, r.Top)))
 				{
 					return true;
 				}
@@ -908,7 +905,7 @@ namespace FTLib
 				{
 					for (int i = 0; i < poly.Length - 1; i++)
 					{
-						if (FTCompare._f3f7d_(this.p1, this.p2, poly[i], poly[i + 1]))
+						if (FTCompare.SegmentsIntersect(this.p1, this.p2, poly[i], poly[i + 1]))
 						{
 							return true;
 						}
@@ -923,7 +920,7 @@ namespace FTLib
 		
         public bool IntersectsWith(LineSegmentD l)
         {
-            bool result = FTCompare._f3f7d_(this.p1, this.p2, l.p1, l.p2);
+            bool result = FTCompare.SegmentsIntersect(this.p1, this.p2, l.p1, l.p2);
             return result;
         }
 		
@@ -933,7 +930,7 @@ namespace FTLib
 			rectangleD.Inflate(tolerance / 2.0, tolerance / 2.0);
 			if (rectangleD.Contains(p))
 			{
-				if (FTCompare._f3afe_(this.end.X, this.start.X) || Math.Abs(this.end.X - this.start.X) < tolerance)
+				if (FTCompare.IsEqual(this.end.X, this.start.X) || Math.Abs(this.end.X - this.start.X) < tolerance)
 				{
 					return Math.Abs(this.end.X - p.X) < tolerance;
 				}
@@ -961,7 +958,7 @@ namespace FTLib
             {
                 foreach (PointD p in points)
                 {
-                    double num2 = real_distance ? FTCompare._f3f7c_(p, this) : FTCompare._f3f79_(p, this);
+                    double num2 = real_distance ? FTCompare.SegmentDistance(p, this) : FTCompare.Distance(p, this);
                     if (num2 < 1E-12)
                     {
                         return p;

@@ -23,7 +23,7 @@ namespace FTLib
         /// <returns>Etwas geändert (true), ansonsten (false).</returns>
         public static bool _f2e58_(_c15b_<FTComponent> comps, List<XMLInOut.DkiDbStruct> dkiDb, string language, BackgroundWorker worker)
         {
-            if (SharedResources._f32af_(SharedResources._f32a9_.DebugMenu)) return false;
+            if (SharedResources.IsFeatureEnabled(SharedResources.Features.DebugMenu)) return false;
             if (string.IsNullOrEmpty(language)) return false;
 
             var result = false;
@@ -62,8 +62,8 @@ namespace FTLib
                         {
                             // Exceptions from one component's description are swallowed so that a
                             // bad entry does not stop the translation of the rest of the drawing.
-                            complib.DKI.description = SharedResources._f3379_(complib.DKI.description.Trim(), language, false);
-                            complib.SetAttribute(FTConst._f3eb7_, complib.DKI.description, complib._f344c_(FTConst._f3eb7_));
+                            complib.DKI.description = SharedResources.TransDoc(complib.DKI.description.Trim(), language, false);
+                            complib.SetAttribute(FTConst.DKIDescription, complib.DKI.description, complib._f344c_(FTConst.DKIDescription));
                         }
                         catch
                         {
@@ -83,7 +83,7 @@ namespace FTLib
                                 att._f3880_ = null;
                                 if (!string.IsNullOrEmpty(att.name) && att.name.StartsWith("~"))
                                 {
-                                    var va = SharedResources._f3379_(att.name, language, false);
+                                    var va = SharedResources.TransDoc(att.name, language, false);
                                     // A result that still starts with "~" means no translation was
                                     // found, and the key is not shown as text.
                                     if (!va.StartsWith("~"))
@@ -106,7 +106,7 @@ namespace FTLib
                             // This field's label is always renamed here, but the result flag is
                             // not set, so a change of this label alone is not reported to the
                             // caller.
-                            complib.DKI._f3916_(FTConst._f3eb1_, SharedResources._f3379_(FTConst._f3eb1_, language, false));
+                            complib.DKI._f3916_(FTConst.DKISymbolName, SharedResources.TransDoc(FTConst.DKISymbolName, language, false));
 
                             // Nach DKI Bezeichnung suchen
                             if (complib.DKI.part_nr != null && complib.DKI.part_nr.Length > 0)
@@ -190,14 +190,14 @@ namespace FTLib
                     // with "~" take part. A box whose key sits in a later line is skipped.
                     if (complib.GraphProps.layer == 0 &&
                         complib.GraphProps.text_box != null && !complib.GraphProps.text_box._f35b6_ &&
-                        (complib.GraphProps.text_box._f2f81_ != null && complib.GraphProps.text_box._f2f81_.Length > 0 && complib.GraphProps.text_box._f2f81_[0].StartsWith("~") ||
-                        complib.GraphProps.text_box._f35a4_ != null && complib.GraphProps.text_box._f35a4_.Length > 0 && complib.GraphProps.text_box._f35a4_[0].StartsWith("~")))
+                        (complib.GraphProps.text_box.lines != null && complib.GraphProps.text_box.lines.Length > 0 && complib.GraphProps.text_box.lines[0].StartsWith("~") ||
+                        complib.GraphProps.text_box.displayLines != null && complib.GraphProps.text_box.displayLines.Length > 0 && complib.GraphProps.text_box.displayLines[0].StartsWith("~")))
                     {
                         // The source keys (starting with "~") are kept separately from the
                         // displayed text, so later runs translate from the original keys rather
                         // than from an already translated string. Cloning keeps the stored source
                         // independent of the array that gets replaced.
-                        var ltargs = complib.GraphProps.text_box._f35a4_ ?? (string[])complib.GraphProps.text_box._f2f81_.Clone();
+                        var ltargs = complib.GraphProps.text_box.displayLines ?? (string[])complib.GraphProps.text_box.lines.Clone();
                         var ltboxText = new string[ltargs.Length];
                         var updated = false;
 
@@ -207,7 +207,7 @@ namespace FTLib
 
                             if (t.StartsWith("~"))
                             {
-                                t = SharedResources._f3379_(t, language, false);
+                                t = SharedResources.TransDoc(t, language, false);
                             }
 
                             ltboxText[i] = t;
@@ -215,7 +215,7 @@ namespace FTLib
                             // the displayed array is at least as long as the source array; a
                             // shorter displayed array throws and the surrounding catch ends the
                             // whole text-box pass.
-                            if (complib.GraphProps.text_box._f2f81_[i] != t)
+                            if (complib.GraphProps.text_box.lines[i] != t)
                             {
                                 updated = true;
                             }
@@ -223,10 +223,10 @@ namespace FTLib
 
                         if (updated)
                         {
-                            complib.GraphProps.text_box._f2f81_ = ltboxText;
+                            complib.GraphProps.text_box.lines = ltboxText;
                             // The source array is stored only when something changed. On an
                             // unchanged box it is left as it was, which may still be null.
-                            complib.GraphProps.text_box._f35a4_ = ltargs;
+                            complib.GraphProps.text_box.displayLines = ltargs;
                             result = true;
                             // Boxes with this flag set need their graphics rebuilt after the text
                             // changes. Other boxes keep their cached layout.
@@ -265,23 +265,23 @@ namespace FTLib
                     // label actually changed.
                     var dkibak = dki.Clone(false);
 
-                    dki._f3916_(FTConst._f3eb2_, SharedResources._f3379_(FTConst._f3eb2_, language, false));
-                    dki._f3916_(FTConst._f3eb1_, SharedResources._f3379_(FTConst._f3eb1_, language, false));
+                    dki._f3916_(FTConst.DKIPartNumber, SharedResources.TransDoc(FTConst.DKIPartNumber, language, false));
+                    dki._f3916_(FTConst.DKISymbolName, SharedResources.TransDoc(FTConst.DKISymbolName, language, false));
                     // This field is relabelled only when it already exists, so no new attribute is
                     // created for records without one.
-                    if (dki.GetAttribute(FTConst._f3ed7_) != null)
-                        dki._f3916_(FTConst._f3ed7_, SharedResources._f3379_(FTConst._f3ed7_, language, false));
-                    dki._f3916_(FTConst._f3eb4_, SharedResources._f3379_(FTConst._f3eb4_, language, false));
-                    dki._f3916_(FTConst._f3eb9_, SharedResources._f3379_(FTConst._f3eb9_, language, false));
-                    dki._f3916_(FTConst._f3eba_, SharedResources._f3379_(FTConst._f3eba_, language, false));
-                    dki._f3916_(FTConst._f3ebb_, SharedResources._f3379_(FTConst._f3ebb_, language, false));
-                    dki._f3916_(FTConst._f3ebc_, SharedResources._f3379_(FTConst._f3ebc_, language, false));
-                    dki._f3916_(FTConst._f3ebd_, SharedResources._f3379_(FTConst._f3ebd_, language, false));
-                    dki._f3916_(FTConst._f3ebe_, SharedResources._f3379_(FTConst._f3ebe_, language, false));
+                    if (dki.GetAttribute(FTConst.DKIListPriceUnitEUR) != null)
+                        dki._f3916_(FTConst.DKIListPriceUnitEUR, SharedResources.TransDoc(FTConst.DKIListPriceUnitEUR, language, false));
+                    dki._f3916_(FTConst.DKIType, SharedResources.TransDoc(FTConst.DKIType, language, false));
+                    dki._f3916_(FTConst.DKIPackagingUnit, SharedResources.TransDoc(FTConst.DKIPackagingUnit, language, false));
+                    dki._f3916_(FTConst.DKIArticleDesignation, SharedResources.TransDoc(FTConst.DKIArticleDesignation, language, false));
+                    dki._f3916_(FTConst.DKIOther, SharedResources.TransDoc(FTConst.DKIOther, language, false));
+                    dki._f3916_(FTConst.DKIUnit, SharedResources.TransDoc(FTConst.DKIUnit, language, false));
+                    dki._f3916_(FTConst.DKIIdentCode1, SharedResources.TransDoc(FTConst.DKIIdentCode1, language, false));
+                    dki._f3916_(FTConst.DKIIdentCode2, SharedResources.TransDoc(FTConst.DKIIdentCode2, language, false));
 
                     // The returned flag reports only real differences, so relabelling to identical
                     // text counts as no change.
-                    if (!FTCompare._f3f76_(dkibak, dki))
+                    if (!FTCompare.DkiAttributesEqual(dkibak, dki))
                         result = true;
                 }
             }
@@ -306,36 +306,36 @@ namespace FTLib
                     var newdkirec = part_nr_mapping[dki.part_nr];
 
                     // Neue Referenznummer setzen
-                    dki._f3915_(FTConst._f3eb2_, SharedResources._f3379_(FTConst._f3eb2_, language, false), newdkirec.partno, "");
+                    dki._f3915_(FTConst.DKIPartNumber, SharedResources.TransDoc(FTConst.DKIPartNumber, language, false), newdkirec.partno, "");
 
                     // Schaltzeichenname ist doppelt, es wird der Wert der Komponente mit der Priorität des benutzerdefinierten Wertes verwendet, ansonsten der der Klassenbibliothek
                     if (! string.IsNullOrEmpty(dki.sym_name))
                     {
-                        dki._f3915_(FTConst._f3eb1_, SharedResources._f3379_(FTConst._f3eb1_, language, false), dki.sym_name, "");
+                        dki._f3915_(FTConst.DKISymbolName, SharedResources.TransDoc(FTConst.DKISymbolName, language, false), dki.sym_name, "");
                     }
                     else
                     {
-                        dki._f3915_(FTConst._f3eb1_, SharedResources._f3379_(FTConst._f3eb1_, language, false), newdkirec.sym, "");
+                        dki._f3915_(FTConst.DKISymbolName, SharedResources.TransDoc(FTConst.DKISymbolName, language, false), newdkirec.sym, "");
                     }
 
-                    if (dki.GetAttribute(FTConst._f3ed7_) != null)
-                        dki._f3915_(FTConst._f3ed7_, SharedResources._f3379_(FTConst._f3ed7_, language, false), _c22a_.Price(newdkirec._f4883_, SharedResources._f3379_("~DKIOnRequest", language, false)), "");
-                    var ltxt = dki.GetAttributeValue(FTConst._f3ebd_);
+                    if (dki.GetAttribute(FTConst.DKIListPriceUnitEUR) != null)
+                        dki._f3915_(FTConst.DKIListPriceUnitEUR, SharedResources.TransDoc(FTConst.DKIListPriceUnitEUR, language, false), _c22a_.Price(newdkirec._f4883_, SharedResources.TransDoc("~DKIOnRequest", language, false)), "");
+                    var ltxt = dki.GetAttributeValue(FTConst.DKIIdentCode1);
                     var typeName = newdkirec.type;
                     // When the shared flag is set and the existing value of the field read just
                     // above is not empty, that value is kept as the type text instead of the
                     // parts-list type.
-                    dki._f3915_(FTConst._f3eb4_, SharedResources._f3379_(FTConst._f3eb4_, language, false), SharedResources._f24f1_ && !string.IsNullOrEmpty(ltxt) ? ltxt : typeName, "");
-                    dki._f3915_(FTConst._f3eb9_, SharedResources._f3379_(FTConst._f3eb9_, language, false), newdkirec._f4891_, "");
-                    dki._f3915_(FTConst._f3eba_, SharedResources._f3379_(FTConst._f3eba_, language, false), newdkirec._f1e95_, "");
-                    dki._f3915_(FTConst._f3ebb_, SharedResources._f3379_(FTConst._f3ebb_, language, false), newdkirec._f1e96_, "");
-                    dki._f3915_(FTConst._f3ebc_, SharedResources._f3379_(FTConst._f3ebc_, language, false), newdkirec._f1e98_, "");
+                    dki._f3915_(FTConst.DKIType, SharedResources.TransDoc(FTConst.DKIType, language, false), SharedResources._f24f1_ && !string.IsNullOrEmpty(ltxt) ? ltxt : typeName, "");
+                    dki._f3915_(FTConst.DKIPackagingUnit, SharedResources.TransDoc(FTConst.DKIPackagingUnit, language, false), newdkirec._f4891_, "");
+                    dki._f3915_(FTConst.DKIArticleDesignation, SharedResources.TransDoc(FTConst.DKIArticleDesignation, language, false), newdkirec._f1e95_, "");
+                    dki._f3915_(FTConst.DKIOther, SharedResources.TransDoc(FTConst.DKIOther, language, false), newdkirec._f1e96_, "");
+                    dki._f3915_(FTConst.DKIUnit, SharedResources.TransDoc(FTConst.DKIUnit, language, false), newdkirec._f1e98_, "");
                     // These last two fields only get their labels translated; their values are not
                     // taken from the parts list.
-                    dki._f3916_(FTConst._f3ebd_, SharedResources._f3379_(FTConst._f3ebd_, language, false));
-                    dki._f3916_(FTConst._f3ebe_, SharedResources._f3379_(FTConst._f3ebe_, language, false));
+                    dki._f3916_(FTConst.DKIIdentCode1, SharedResources.TransDoc(FTConst.DKIIdentCode1, language, false));
+                    dki._f3916_(FTConst.DKIIdentCode2, SharedResources.TransDoc(FTConst.DKIIdentCode2, language, false));
 
-                    if (!FTCompare._f3f76_(dkibak, dki))
+                    if (!FTCompare.DkiAttributesEqual(dkibak, dki))
                         result = true;
                 }
             }
@@ -351,7 +351,7 @@ namespace FTLib
         /// </summary>
         /// <param name="translations">Schlüsselworte und Übersetzungen.</param>
         /// <param name="prj">Projektreferenz.</param>
-        public void _f12da_(SharedResources._c197_ translations, FTProject prj)
+        public void _f12da_(SharedResources.TranslationTable translations, FTProject prj)
         {
             if (translations != null)
             {
@@ -371,7 +371,7 @@ namespace FTLib
         /// <param name="prj">Projektreferenz.</param>
         /// <param name="translations">Schlüsselworte und Übersetzungen.</param>
         /// <param name="worker">Hintergrundprozess für Abbruchanforderungen (optional).</param>
-        public static bool _f2e58_(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, SharedResources._c197_ translations,
+        public static bool _f2e58_(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, SharedResources.TranslationTable translations,
             BackgroundWorker worker)
         {
             var result = false;
@@ -388,7 +388,7 @@ namespace FTLib
                         // Gruppierung und andere Textbox
                         continue;
                     }
-                    else if (complib._f38ab_ && complib.GraphProps.text_box._f2f81_ != null)
+                    else if (complib._f38ab_ && complib.GraphProps.text_box.lines != null)
                     {
                         if (worker != null && worker.CancellationPending)
                         {
@@ -399,8 +399,8 @@ namespace FTLib
                         // table-based pass leaves them alone.
                         if (complib.GraphProps.layer == 0 &&
                             complib.GraphProps.text_box != null && !complib.GraphProps.text_box._f35b6_ &&
-                            (complib.GraphProps.text_box._f2f81_ != null && complib.GraphProps.text_box._f2f81_.Length > 0 && complib.GraphProps.text_box._f2f81_[0].StartsWith("~") ||
-                            complib.GraphProps.text_box._f35a4_ != null && complib.GraphProps.text_box._f35a4_.Length > 0 && complib.GraphProps.text_box._f35a4_[0].StartsWith("~")))
+                            (complib.GraphProps.text_box.lines != null && complib.GraphProps.text_box.lines.Length > 0 && complib.GraphProps.text_box.lines[0].StartsWith("~") ||
+                            complib.GraphProps.text_box.displayLines != null && complib.GraphProps.text_box.displayLines.Length > 0 && complib.GraphProps.text_box.displayLines[0].StartsWith("~")))
                         {
                             continue;
                         }
@@ -411,23 +411,23 @@ namespace FTLib
                         {
                             // A box with this field set gets its own table from the component and
                             // drawing context in place of the table passed in.
-                            translations2 = SharedResources._f336e_(complib, ref_circ, prj);
+                            translations2 = SharedResources.GetTranslationTable(complib, ref_circ, prj);
                         }
 
                         // With no table at hand, the box is restored to its stored source text and
                         // the stored source is cleared.
                         if (translations2 == null)
                         {
-                            if (complib.GraphProps.text_box._f35a4_ != null)
+                            if (complib.GraphProps.text_box.displayLines != null)
                             {
-                                complib.GraphProps.text_box._f2f81_ = complib.GraphProps.text_box._f35a4_;
-                                complib.GraphProps.text_box._f35a4_ = null;
+                                complib.GraphProps.text_box.lines = complib.GraphProps.text_box.displayLines;
+                                complib.GraphProps.text_box.displayLines = null;
                                 changed = true;
                             }
                         }
                         else
                         {
-                            var ltargs = complib.GraphProps.text_box._f35a4_ ?? (string[])complib.GraphProps.text_box._f2f81_.Clone();
+                            var ltargs = complib.GraphProps.text_box.displayLines ?? (string[])complib.GraphProps.text_box.lines.Clone();
                             var ltboxText = new string[ltargs.Length];
                             for (int i = 0; i < ltargs.Length; i++)
                             {
@@ -436,7 +436,7 @@ namespace FTLib
                                 // yields '\0', which normally turns off splitting into parts.
                                 var u = _f2e62_(translations2, t, ref_circ._f2e60_(prj));
                                 ltboxText[i] = u;
-                                if (complib.GraphProps.text_box._f2f81_[i] != u)
+                                if (complib.GraphProps.text_box.lines[i] != u)
                                 {
                                     changed = true;
                                 }
@@ -444,8 +444,8 @@ namespace FTLib
 
                             if (changed)
                             {
-                                complib.GraphProps.text_box._f2f81_ = ltboxText;
-                                complib.GraphProps.text_box._f35a4_ = ltargs;
+                                complib.GraphProps.text_box.lines = ltboxText;
+                                complib.GraphProps.text_box.displayLines = ltargs;
                             }
                         }
 
@@ -533,17 +533,17 @@ namespace FTLib
         /// <param name="translations">Übersetzungsliste.</param>
         /// <param name="attrib">Attribut.</param>
         /// <param name="separator">Ersatztrennzeichen.</param>
-        private static void TranslateAttribute(SharedResources._c197_ translations, FTComponent.ComponentAttribute attrib, char separator)
+        private static void TranslateAttribute(SharedResources.TranslationTable translations, FTComponent.ComponentAttribute attrib, char separator)
         {
             if (translations != null)
             {
                 if (attrib.name != null)
                 {
-                    if (translations._f2466_.ContainsKey(attrib.name))
+                    if (translations.Texts.ContainsKey(attrib.name))
                     {
                         // The name translation is set only when the table has an entry; otherwise
                         // any earlier value of this field stays.
-                        attrib._f3882_ = translations._f2466_[attrib.name];
+                        attrib._f3882_ = translations.Texts[attrib.name];
                     }
                     if (attrib.value != null)
                     {
@@ -560,7 +560,7 @@ namespace FTLib
         /// <param name="translations">Übersetzungsliste.</param>
         /// <param name="str">Textpassage.</param>
         /// <param name="separator">Ersatztrennzeichen.</param>
-        public static string _f2e62_(SharedResources._c197_ translations, string str, char separator)
+        public static string _f2e62_(SharedResources.TranslationTable translations, string str, char separator)
         {
             try
             {
@@ -568,9 +568,9 @@ namespace FTLib
                 {
                     return str;
                 }
-                else if (translations._f2466_.ContainsKey(str))
+                else if (translations.Texts.ContainsKey(str))
                 {
-                    return translations._f2466_[str];
+                    return translations.Texts[str];
                 }
                 else if (str.Contains(separator))
                 {
@@ -584,7 +584,7 @@ namespace FTLib
                         var lvi = a[1];
                         var lvl = a[2];
                         sb.Append(lvr);
-                        sb.Append(translations._f2466_.ContainsKey(lvi) ? translations._f2466_[lvi] : lvi);
+                        sb.Append(translations.Texts.ContainsKey(lvi) ? translations.Texts[lvi] : lvi);
                         sb.Append(lvl);
                     }
                     return sb.ToString();
@@ -633,22 +633,22 @@ namespace FTLib
         /// <summary>
         /// Zahl der gültigen History-Einträge.
         /// </summary>
-        public int _f2e6f_
+        public int ValidCount
         {
             get
             {
-                return _f104e_;
+                return CurrentLevel;
             }
         }
 
 
         /// <summary>  H i s t o r y _ G e t L e v e l ( )
         /// </summary>
-        public int _f2e70_
+        public int UsedCount
         {
             get
             {
-                return _f2e6e_;
+                return MarkedLevel;
             }
         }
 
@@ -662,13 +662,13 @@ namespace FTLib
             circ._f2e97_(false);                          // Herumliegenden Speicherplatz löschen 
             // The array is cloned, but its elements are value-type records, so copying them keeps
             // the entry fields and any references they hold.
-            _f2e6c_ = (_s1f_[])circ._f2e6c_.Clone();       // Array kopieren 
-            _f2e6d_ = circ._f2e6d_;
-            _f104e_ = circ._f104e_;
-            _f2e6e_ = circ._f2e6e_;
+            History = (UndoState[])circ.History.Clone();       // Array kopieren 
+            SavedLevel = circ.SavedLevel;
+            CurrentLevel = circ.CurrentLevel;
+            MarkedLevel = circ.MarkedLevel;
 
             // Komplett entsorgen 
-            circ._f2e6c_ = null;
+            circ.History = null;
             circ._f2e99_();
         }
 
@@ -676,17 +676,17 @@ namespace FTLib
         //
         public _c170_ _f2e74_(string description)
         {
-            if (_f2e6c_ != null)
+            if (History != null)
             {
                 try
                 {
                     var lt = new List<_c170_>();
-                    for (int i = 0; i < _f104e_; i++)
+                    for (int i = 0; i < CurrentLevel; i++)
                     {
-                        if (_f2e6c_[i].Components != null)
+                        if (History[i].Components != null)
                         {
-                            var ph = new _c170_(_f2e6c_[i].Components, description, _f2e6c_[i]._f2e67_, i, _f2e6c_[i]._fea7_, _f2e6c_[i]._f2e3b_,
-                                _f2e6c_[i]._f2e6b_, _f2e6c_[i]._f2da1_);
+                            var ph = new _c170_(History[i].Components, description, History[i]._f2e67_, i, History[i]._fea7_, History[i]._f2e3b_,
+                                History[i]._f2e6b_, History[i]._f2da1_);
                             lt.Add(ph);
                             // The loop always stops at the first entry that has components, so the
                             // list never holds more than one item.
@@ -710,18 +710,18 @@ namespace FTLib
         {
             // Only entries that are still held in memory can be moved out. An index at or beyond
             // the count, or an entry already moved out, is ignored.
-            if (_f2e6c_ != null && _f104e_ > level && _f2e6c_[level].Components != null)
+            if (History != null && CurrentLevel > level && History[level].Components != null)
             {
-                _f2e6c_[level]._f1ae3_ = circuitFile;
-                _f2e6c_[level]._f1ae4_ = projectFile;
+                History[level]._f1ae3_ = circuitFile;
+                History[level]._f1ae4_ = projectFile;
 
                 // Zeitstempel
-                _f2e6c_[level]._fea7_ = timestamp;
+                History[level]._fea7_ = timestamp;
 
                 // Clearing the data is what marks the entry as moved out; loading it back later
                 // depends on the stored file name.
-                _f2e6c_[level].Components = null;
-                _f2e6c_[level]._f2e67_ = null;
+                History[level].Components = null;
+                History[level]._f2e67_ = null;
             }
         }
 
@@ -730,27 +730,27 @@ namespace FTLib
         private _c15b_<FTComponent> _f2e76_(int level)
         {
             var comps = default(_c15b_<FTComponent>);
-            if (_f2e6c_ != null)
+            if (History != null)
             {
                 string myFileName;
                 try
                 {
                     // Wenn noch nicht gemappt, suchen
-                    if (_f2e6c_[level].Components == null && _f2e6c_[level]._f1ae3_ != null && File.Exists(_f2e6c_[level]._f1ae3_))
+                    if (History[level].Components == null && History[level]._f1ae3_ != null && File.Exists(History[level]._f1ae3_))
                     {
-                        myFileName = _f2e6c_[level]._f1ae3_;
+                        myFileName = History[level]._f1ae3_;
                         if (myFileName != null && File.Exists(myFileName))
                         {
                             var xmlin = new XMLInOut(_f12fb_);
-                            xmlin._f32ec_ = SharedResources._f32ec_;
+                            xmlin.program_name = SharedResources.LastFileName;
                             xmlin._f4757_ = true;
                             FTCircuit cir = xmlin._f48e2_(myFileName, null);
                             if (cir != null)
-                                _f2e6c_[level].Components = cir.Components;
+                                History[level].Components = cir.Components;
                             // Deletion happens even when reading returned null, so an unreadable
                             // snapshot is lost, and the entry stays without components.
                             File.Delete(myFileName);
-                            _f2e6c_[level]._f1ae3_ = null;
+                            History[level]._f1ae3_ = null;
                         }
                     }
                 }
@@ -759,14 +759,14 @@ namespace FTLib
                 }
 
                 // Alles Comps mit passendem Zeitstempel ausstatten
-                if (_f2e6c_[level].Components != null)
+                if (History[level].Components != null)
                 {
                     // The components get the time stamp of the entry on every call, whether they
                     // were just loaded or already held.
-                    _f2e6c_[level].Components._fea7_ = _f2e6c_[level]._fea7_;
+                    History[level].Components._fea7_ = History[level]._fea7_;
                 }
 
-                comps = _f2e6c_[level].Components;
+                comps = History[level].Components;
             }
 
             return comps;
@@ -776,14 +776,14 @@ namespace FTLib
         //
         private FTProject _f2e77_(int level, string folder)
         {
-            if (_f2e6c_ != null)
+            if (History != null)
             {
                 try
                 {
                     // Wenn noch nicht gemappt, suchen
-                    if (_f2e6c_[level]._f2e67_ == null && _f2e6c_[level]._f1ae4_ != null && File.Exists(_f2e6c_[level]._f1ae4_))
+                    if (History[level]._f2e67_ == null && History[level]._f1ae4_ != null && File.Exists(History[level]._f1ae4_))
                     {
-                        var myFileName = _f2e6c_[level]._f1ae4_;
+                        var myFileName = History[level]._f1ae4_;
                         if (myFileName != null && File.Exists(myFileName))
                         {
                             var myXMLInOut = new XMLInOut(_f12fb_);
@@ -815,11 +815,11 @@ namespace FTLib
                                     }
                                 }
 
-                                _f2e6c_[level]._f2e67_ = prj;
+                                History[level]._f2e67_ = prj;
                             }
 
                             File.Delete(myFileName);
-                            _f2e6c_[level]._f1ae4_ = null;
+                            History[level]._f1ae4_ = null;
                         }
                     }
                 }
@@ -830,10 +830,10 @@ namespace FTLib
                 // Zeichnung mit passendem Zeitstempel ausstatten
                 if (Components != null)
                 {
-                    _fea7_ = _f2e6c_[level]._fea7_;
+                    _fea7_ = History[level]._fea7_;
                 }
 
-                return _f2e6c_[level]._f2e67_;
+                return History[level]._f2e67_;
             }
 
             return null;
@@ -845,7 +845,7 @@ namespace FTLib
         /// <param name="direction">Richtung auf der Netzliste (Output oder Input).</param>
         /// <param name="n">Anschluss (Rückgabewert) aufsteigend beginnend mit 0.</param>
         /// <returns>Connector-Identifikator oder null.</returns>
-        public string _f2e78_(FTObject._c2e5_ direction, int n)
+        public string _f2e78_(FTObject.Domain direction, int n)
         {
             return null;
         }
@@ -881,7 +881,7 @@ namespace FTLib
                                     {
                                         a._f3883_ = null;
                                         com._f38d7_ = null;
-                                        com.GraphProps.text_box._f31a1_ = null;
+                                        com.GraphProps.text_box.attributeIds = null;
                                         result = true;
                                         break;
                                     }
@@ -912,19 +912,19 @@ namespace FTLib
                     if (lc.GroupParent == null && lc.GraphProps.text_box != null && 
                         (lc._f3423_ == null || !lc._f3423_.GraphProps.visible) &&
                         lc._f3957_ < 1 && lc.DKI._f3913_ < 1 &&
-                        lc._f34c1_ != FTObject.ObjectType.Table && lc._f34c1_ != FTObject.ObjectType.TerminalStrip)
+                        lc.ObjType != FTObject.ObjectType.Table && lc.ObjType != FTObject.ObjectType.TerminalStrip)
                     {
                         // Linked boxes count as empty when their link data is empty; plain boxes
                         // count as empty when they have no lines or a single empty line.
                         if (!lc.GraphProps.text_box._f35b6_ &&
-                            (lc.GraphProps.text_box._f2f81_ == null || lc.GraphProps.text_box._f2f81_.Length < 1 ||
-                            lc.GraphProps.text_box._f2f81_.Length  == 1 && string.IsNullOrEmpty(lc.GraphProps.text_box._f2f81_[0])))
+                            (lc.GraphProps.text_box.lines == null || lc.GraphProps.text_box.lines.Length < 1 ||
+                            lc.GraphProps.text_box.lines.Length  == 1 && string.IsNullOrEmpty(lc.GraphProps.text_box.lines[0])))
                         {
                             lcl.Add(lc);
                         }
                         else
                             if (lc.GraphProps.text_box._f35b6_ &&
-                            (lc.GraphProps.text_box._f35a7_ == null || lc.GraphProps.text_box._f35a7_.Length < 1))
+                            (lc.GraphProps.text_box.variableLines == null || lc.GraphProps.text_box.variableLines.Length < 1))
                         {
                             lcl.Add(lc);
                         }
@@ -994,7 +994,7 @@ namespace FTLib
                             // reused across components here.
                             foreach (var i in lo.GetAllConnectors(lc))
                             {
-                                if (i._f2836_  == FTObject._c2e5_.Rotational)
+                                if (i._f2836_  == FTObject.Domain.Rotational)
                                 {
                                     return true;
                                 }
@@ -1026,7 +1026,7 @@ namespace FTLib
                         {
                             foreach (var i in lo.GetAllConnectors(lc))
                             {
-                                if (i._f2836_  == FTObject._c2e5_.Electric)
+                                if (i._f2836_  == FTObject.Domain.Electric)
                                 {
                                     return true;
                                 }
@@ -1139,7 +1139,7 @@ namespace FTLib
                     {
                         foreach (var lc in Components)
                         {
-                            if (lc._e15a_ != null && lc._e15a_.level != FTLib.FTComponent.ComponentGraphics.GraphicalLevel.Fluid)
+                            if (lc.connlink != null && lc.connlink.level != FTLib.FTComponent.ComponentGraphics.GraphicalLevel.Fluid)
                             {
                                 return true;
                             }
@@ -1257,7 +1257,7 @@ namespace FTLib
                     {
                         foreach (var lc in Components)
                         {
-                            if (lc._f34c1_ == FTObject.ObjectType.tfNet)
+                            if (lc.ObjType == FTObject.ObjectType.tfNet)
                             {
                                 var vac = lc.GraphProps.Layers[0]._f36f4_;
                                 // Only the first element is examined, and only when layer 0 holds

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using System.Drawing;
-using imx;
 using System.IO;
 using System.Web;
 using System.Security.Cryptography;
@@ -41,7 +40,7 @@ namespace FTLib
 				try {
 					if (Components != null) {
 						foreach (FTComponent comp in Components) {
-							if (comp._f34c1_ == FTObject.ObjectType._e164_) {
+							if (comp.ObjType == FTObject.ObjectType._e164_) {
 								return true;
 							}
 						}
@@ -67,7 +66,7 @@ namespace FTLib
 			try {
 				if (Components != null && kb != null && kb._f3d30_) {
 					foreach (FTComponent comp in Components) {
-						FTKB._c1e1_ def = kb._f3d23_(comp);
+						FTKB.FTClass def = kb._f3d23_(comp);
 						if (def != null && def._f3c20_ > res) {
 							res = def._f3c20_;
 						}
@@ -88,7 +87,7 @@ namespace FTLib
 					if (Components != null) {
 						foreach (FTComponent comp in Components) {
 							foreach (FTConnector conn in comp.GetAllConnectors()) {
-								if (conn._f2836_ == FTObject._c2e5_.ElectricSinglePole) {
+								if (conn._f2836_ == FTObject.Domain.ElectricSinglePole) {
 									return true;
 								}
 							}
@@ -106,7 +105,7 @@ namespace FTLib
 					if (Components != null) {
 						foreach (FTComponent comp in Components) {
 							foreach (FTConnector conn in comp.GetAllConnectors()) {
-								if (conn._f2836_ == FTObject._c2e5_.ContactConnection) {
+								if (conn._f2836_ == FTObject.Domain.ContactConnection) {
 									return true;
 								}
 							}
@@ -124,7 +123,7 @@ namespace FTLib
 					if (Components != null) {
 						foreach (FTComponent comp in Components) {
 							foreach (FTConnector conn in comp.GetAllConnectors()) {
-								if (conn.line != null && conn.line._f340c_ != null && conn.line._f340c_._f38df_) {
+								if (conn.line != null && conn.line._f340c_ != null && conn.line._f340c_.blueprint_object) {
 									return true;
 								}
 							}
@@ -162,15 +161,15 @@ namespace FTLib
 							if (comp.GraphProps.text_box != null) {
 								// When _f35b6_ is set and its list is non-empty, only _f35a7_ is
 								// searched. Otherwise _f2f81_ is used.
-								if (comp.GraphProps.text_box._f35b6_ && comp.GraphProps.text_box._f35a7_ != null && comp.GraphProps.text_box._f35a7_.Length > 0) {
-									foreach (string text in comp.GraphProps.text_box._f35a7_) {
+								if (comp.GraphProps.text_box._f35b6_ && comp.GraphProps.text_box.variableLines != null && comp.GraphProps.text_box.variableLines.Length > 0) {
+									foreach (string text in comp.GraphProps.text_box.variableLines) {
 										if (!String.IsNullOrEmpty(text) && text.Contains(character)) {
 											return true;
 										}
 									}
 
-								} else if (comp.GraphProps.text_box._f2f81_ != null && comp.GraphProps.text_box._f2f81_.Length > 0) {
-									foreach (string text in comp.GraphProps.text_box._f2f81_) {
+								} else if (comp.GraphProps.text_box.lines != null && comp.GraphProps.text_box.lines.Length > 0) {
+									foreach (string text in comp.GraphProps.text_box.lines) {
 										if (!String.IsNullOrEmpty(text) && text.Contains(character)) {
 											return true;
 										}
@@ -205,7 +204,7 @@ namespace FTLib
 				try {
 					if (Components != null) {
 						foreach (FTComponent comp in Components) {
-							if (comp._f34c1_ == FTObject.ObjectType._e15a_ && comp._e15a_ != null && comp._e15a_._f38fd_) {
+							if (comp.ObjType == FTObject.ObjectType._e15a_ && comp.connlink != null && comp.connlink._f38fd_) {
 								return true;
 							}
 						}
@@ -249,7 +248,7 @@ namespace FTLib
 		/// </summary>
 		public long _f2e93_() {
 			try {
-				long ref_val = SharedResources._f3386_;
+				long ref_val = SharedResources.NextGroupId;
 
 				// Set reference values of components
 				foreach (FTComponent comp in Components) {
@@ -347,13 +346,13 @@ namespace FTLib
 			}
 			set {
 				// Circuits with the no-save flag ignore this setter entirely.
-				if ((_f2624_._f33ed_ & _f33e8_.WBT_NOSAVE) != 0) {
+				if ((_f2624_.sheet_style & WriteBackToken.WBT_NOSAVE) != 0) {
 					return;
 				}
 				_f2e2f_ = value;
 				// Clearing the flag records the current change number as the saved state.
 				if (_f2e2f_ == false) {
-					_f2e6d_ = _f104e_;
+					SavedLevel = CurrentLevel;
 				}
 				_f2e32_ = true;
 			}
@@ -385,7 +384,7 @@ namespace FTLib
 		}
 
 		public string _f2cfd_ = "";
-		public long ID = SharedResources._f3383_; // Every circuit gets an unique ID when constructed, but only during the program run-time..
+		public long ID = SharedResources.NextObjectId; // Every circuit gets an unique ID when constructed, but only during the program run-time..
 		public long _f2d01_ = 0;
 		public string _f2d02_ = null;
 		public string _f2d03_ = null;
@@ -416,8 +415,8 @@ namespace FTLib
 
 		public _f2d10_ _f2d11_ = _f2d10_.Individual;
 
-		public _s28_ _f2624_ = new _s28_();
-		public _s29_ _f2d12_ = new _s29_();
+		public PageSheetData _f2624_ = new PageSheetData();
+		public PageMarginData _f2d12_ = new PageMarginData();
 		public string _f2d13_ = null;
 
 		public bool _f2d1a_ = false;
@@ -440,7 +439,7 @@ namespace FTLib
 
 		public string _f2273_ = null;
 
-		public bool _f24fb_ = FTConst._f3ef9_;
+		public bool _f24fb_ = FTConst.UseCrossReference;
 		public string _f125e_ = null;
 		public string _f125f_ = null;
 		public string _f1260_ = "";
@@ -450,45 +449,27 @@ namespace FTLib
 
 		public string template = "";
 
-		public class _c15d_  // Inter-circuit linkage
-		{
-			public string _f2048_;                                           // The linked component designation
-			public Rectangle _f2049_ = new Rectangle();       // Rectangle of the linked component at the time it was last seen
-			public string _f1150_;                                           // The linked circuit file name
-			public FTCircuit _f204b_;                                    // The linked circuit
-			public long _f204c_;
-		}
 		public List<_c15d_> _f2d2e_ = new List<_c15d_>();
 		public bool _f2d2f_ = true;
 
-		public class _c160_
-		{
-			public bool _f2243_;
-			public bool _f2244_;
-
-			public bool _f2245_;
-			public bool _f2246_;
-
-			public List<_c15f_> _f2247_ = new List<_c15f_>();
-		}
 		public List<_c160_> _f2d9e_ = null;
 		
-		public class _c162_  // Circuit drawing layers
+		public partial class _c162_  // Circuit drawing layers
 		{
-			public _c161_[] Layers;
+			public _c15e_[] Layers;
 			
-			public _c162_(int layerCount = 1) {
-				Layers = new _c161_[layerCount];
+			public _c162_(int layerCount = _f2d9f_) {
+				Layers = new _c15e_[layerCount];
 			}
 			
-			public _c162_(_c161_[] layers) {
+			public _c162_(_c15e_[] layers) {
 				Layers = layers;
 			}
 		}
 
 		public _c162_ DrawingLayers = new _c162_();
 		
-		public class _c163_
+		public partial class _c163_
 		{
 			public double _f2279_ = -1e100;
 			public double _f227a_ = -1e100;
@@ -514,7 +495,7 @@ namespace FTLib
 		public FTCircuit._c15b_<FTComponent> Components = null;
 		public string _f1cba_ = null;
 		public DateTime _f2e29_ = DateTime.UtcNow;
-		public _c16f_ PartsListSettings = new _c16f_();
+		public SelectedAttribsList PartsListSettings = new SelectedAttribsList();
 		public enum DefaultView {
 			Circuit = 0,
 			PartsList = 1,
@@ -524,7 +505,7 @@ namespace FTLib
 
 		public List<FTComponent.ComponentAttribute> UserAttributes = null;
 
-		public _c19a_ _f2e2d_ = new _c19a_();
+		public LayoutData _f2e2d_ = new LayoutData();
 
 		public PageDivisionData _f2e2e_ = new PageDivisionData();
 
@@ -562,11 +543,11 @@ namespace FTLib
 		public bool _f2e3e_ = false;
 
 		// Undo stack, holding paths to undo and redo data files
-		private _s1f_[] _f2e6c_ = null;
+		private UndoState[] History = null;
 
-		private int _f2e6d_ = -1;          // Circuit change state last saved at
-		private int _f104e_ = 0;          // Circuit change state number
-		private int _f2e6e_ = -1;          // Circuit undo stack size
+		private int SavedLevel = -1;          // Circuit change state last saved at
+		private int CurrentLevel = 0;          // Circuit change state number
+		private int MarkedLevel = -1;          // Circuit undo stack size
 
 		// Other data
 		public FTKB _f12fb_ = null;
@@ -581,10 +562,10 @@ namespace FTLib
 			_f2e9f_();
 			
 			if (ct_file_name != null) {
-				_c222_._s42_ DummyCircuitProps;
-				_c16f_ partsList;
+				FT._s42_ DummyCircuitProps;
+				SelectedAttribsList partsList;
 				
-				Components = _c222_._f3df5_(file_name = ct_file_name, _f12fb_, DrawingLayers.Layers, out DummyCircuitProps, out _f2624_, out partsList, Kb != null ? Kb._f2265_ : null);
+				Components = FT.LoadCircuit(file_name = ct_file_name, _f12fb_, DrawingLayers.Layers, out DummyCircuitProps, out _f2624_, out partsList, Kb != null ? Kb._f2265_ : null);
 				
 				if (file_name != null && File.Exists(file_name) ) {
 					DateTime fmt = File.GetLastWriteTimeUtc( file_name );
@@ -615,10 +596,10 @@ namespace FTLib
 						
 			_f2e9f_();
 			if (fs != null) {
-				_c222_._s42_ circuitProps;
-				_c16f_ partsList;
+				FT._s42_ circuitProps;
+				SelectedAttribsList partsList;
 				
-				Components = _c222_._f3df5_(fs, _f12fb_, DrawingLayers.Layers, out circuitProps, out _f2624_, out partsList, Kb != null ? Kb._f2265_ : null, packedData);
+				Components = FT.LoadCircuit(fs, _f12fb_, DrawingLayers.Layers, out circuitProps, out _f2624_, out partsList, Kb != null ? Kb._f2265_ : null, packedData);
 				
 				PartsListSettings = partsList;
 
@@ -642,8 +623,8 @@ namespace FTLib
 			_f12fb_ = Kb;
 				
 			_f2e9f_();
-			_f2624_._f33f3_();
-			_f2e2e_._f33b5_( _f2624_._f1841_, _f2624_._f1842_, _f2624_._f33eb_ );
+			_f2624_.SetDefault();
+			_f2e2e_.AutoDivide( _f2624_.WidthPx, _f2624_.HeightPx, _f2624_.landscape );
 			Components = new _c15b_<FTComponent>(100, 1.0d);
 			file_name = "";
 		}
@@ -652,8 +633,8 @@ namespace FTLib
 			_f12fb_ = Kb;
 			
 			_f2e9f_();
-			_f2624_._f33f3_();
-			_f2e2e_._f33b5_(_f2624_._f1841_, _f2624_._f1842_, _f2624_._f33eb_);
+			_f2624_.SetDefault();
+			_f2e2e_.AutoDivide(_f2624_.WidthPx, _f2624_.HeightPx, _f2624_.landscape);
 			Components = comps;
 			file_name = "";
 		}
@@ -672,17 +653,17 @@ namespace FTLib
 			}
 
 			// Destructor.
-			if (_f2e6c_ != null) {
-				// Only the first _f2e6e_ slots are treated as used.
-				for (int i = 0; i < _f2e6e_; i++) {
-					if (_f2e6c_[i]._f1ae3_ != null && File.Exists(_f2e6c_[i]._f1ae3_)) {
+			if (History != null) {
+				// Only the first MarkedLevel slots are treated as used.
+				for (int i = 0; i < MarkedLevel; i++) {
+					if (History[i]._f1ae3_ != null && File.Exists(History[i]._f1ae3_)) {
 						try {
-							File.Delete(_f2e6c_[i]._f1ae3_);
+							File.Delete(History[i]._f1ae3_);
 						} catch { }
 					}
-					if (_f2e6c_[i]._f1ae4_ != null && File.Exists(_f2e6c_[i]._f1ae4_)) {
+					if (History[i]._f1ae4_ != null && File.Exists(History[i]._f1ae4_)) {
 						try {
-							File.Delete(_f2e6c_[i]._f1ae4_);
+							File.Delete(History[i]._f1ae4_);
 						} catch { }
 					}
 				}
@@ -694,7 +675,7 @@ namespace FTLib
 		/// </summary>
 		public bool _f2ea0_(int layer) {
 			if (layer == 0) {
-				_f2e2d_._f33c2_ = null;
+				_f2e2d_.layout_options = null;
 			}
 			bool removed = false;
 			if (Components != null && Components.Count > 0) {
@@ -764,9 +745,9 @@ namespace FTLib
 				_c15b_<FTComponent> res = new _c15b_<FTComponent>(Components.Count, _fea7_);
 				int count = 0;
 				foreach (FTComponent comp in Components) {
-					if (comp._f34c1_ == FTObject.ObjectType.Component &&
+					if (comp.ObjType == FTObject.ObjectType.Component &&
 						comp._f3960_ > 0 &&
-						(!comp._f340c_._f38df_ || comp._f340c_._f14a5_ < 1)) {
+						(!comp._f340c_.blueprint_object || comp._f340c_.designation_id < 1)) {
 						res.Add(comp);
 						if (max_comps > 0 && ++count > max_comps) {
 							break;
@@ -820,7 +801,7 @@ namespace FTLib
 									// Line segments are relative to their connector, so they are
 									// shifted by the connector origin and then by a fixed 5,5
 									// before they widen the bounds.
-									foreach (_s20_ segment in conn.line) {
+									foreach (LineSegmentD segment in conn.line) {
 										segment.Offset(conn.Origin);
 										segment.Offset(5, 5);
 										left_pos = Math.Min(left_pos, Math.Min(segment.p1.X, segment.p2.X));
@@ -867,11 +848,11 @@ namespace FTLib
 		
 		public RectangleD GetRealExtent(long filter, FTComponent.ComponentGraphics._c1a8_._c1ab_ options) {
 			// With _f36ef_ set the whole collection is measured. Otherwise the set returned by
-			// _f3250_ is measured.
+			// VisibleComponents is measured.
 			if ( options._f36ef_ ) {
 				return GetRealExtent(Components, filter, options);
 			}
-			return GetRealExtent(_f3250_(), filter, options);
+			return GetRealExtent(VisibleComponents(), filter, options);
 		}
 		public RectangleD GetRealExtent() {
 			FTComponent.ComponentGraphics._c1a8_._c1ab_ options = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
@@ -938,18 +919,18 @@ namespace FTLib
 
 		public void _f2eb1_() { // Set drawing frame based on extent
 			try {
-				// A frame that has a URI and is not flagged by _f33c4_ takes its size from the
+				// A frame that has a URI and is not flagged by use_border_margin takes its size from the
 				// lookup. The extent of layer 0 is used only when that lookup fails.
-				if (_f2e2d_._f33c2_ != null && !_f2e2d_._f33c4_) {
+				if (_f2e2d_.layout_options != null && !_f2e2d_.use_border_margin) {
 					FTUnitLength unit;
-					_s22_ size;
+					SizeD size;
 					bool landscape;
-					bool found = _f2ebb_(_f2e2d_._f33c2_, out size, out unit, out landscape);
+					bool found = _f2ebb_(_f2e2d_.layout_options, out size, out unit, out landscape);
 					if (found) {
 						_f2624_.unit = unit;
-						_f2624_._f1d20_ = size.Width;
-						_f2624_._f33ea_ = size.Height;
-						_f2624_._f33eb_ = landscape;
+						_f2624_.width = size.Width;
+						_f2624_.height = size.Height;
+						_f2624_.landscape = landscape;
 						return;
 					}
 				}
@@ -967,17 +948,17 @@ namespace FTLib
 
 					// The right and bottom edges of the frame are scaled by 2.5/10. For example, a
 					// right edge at 400 gives 100.
-					_f2624_._f33ee_ = ((double)(extent_rect.Left + extent_rect.Width) * 2.5 / 10.0);
-					_f2624_._f33f0_ = ((double)(extent_rect.Top + extent_rect.Height) * 2.5 / 10.0);
+					_f2624_.Width = ((double)(extent_rect.Left + extent_rect.Width) * 2.5 / 10.0);
+					_f2624_.Height = ((double)(extent_rect.Top + extent_rect.Height) * 2.5 / 10.0);
 					// The page counts as landscape when the stored width exceeds the height. The
 					// two are then swapped so the width always holds the smaller side; for example
 					// 297 x 210 becomes 210 x 297 with landscape set.
-					_f2624_._f33eb_ = _f2624_._f1d20_ > _f2624_._f33ea_;
-					if (_f2624_._f33eb_) {
+					_f2624_.landscape = _f2624_.width > _f2624_.height;
+					if (_f2624_.landscape) {
 						// Swap width and height
-						double temp = _f2624_._f1d20_;
-						_f2624_._f1d20_ = _f2624_._f33ea_;
-						_f2624_._f33ea_ = temp;
+						double temp = _f2624_.width;
+						_f2624_.width = _f2624_.height;
+						_f2624_.height = temp;
 					}
 				}
 			} catch {
@@ -990,13 +971,13 @@ namespace FTLib
 			bool reset_layer_0 = _f2ea0_(0);
 
 			// Set frame URI
-			_f2e2d_._f33c2_ = frameUri;
+			_f2e2d_.layout_options = frameUri;
 			try {
 				if (!reset_layer_0) {
-					_f2e2e_._f33b3_ = PageDivisionData._f33b2_._ec9_;
+					_f2e2e_.Mode = PageDivisionData.DivisionMode.Automatic;
 				}
 
-				bool keep_position = !_f2e2d_._f33c4_;
+				bool keep_position = !_f2e2d_.use_border_margin;
 
 				// Remove DIV ruler comps and calculate real extent
 				_c15b_<FTComponent> extent_comps = new _c15b_<FTComponent>(frame_comps.Count, _fea7_);
@@ -1046,7 +1027,7 @@ namespace FTLib
 				}
 				// When _f33ec_ is set, the page size is derived from the new frame right after it
 				// is placed.
-				if (_f2624_._f33ec_) {
+				if (_f2624_.use_frame) {
 					_f2eb1_();
 				}
 			} catch {

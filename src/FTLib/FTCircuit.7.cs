@@ -5,11 +5,6 @@ using System.Drawing;
 using System.Globalization;
 using System.Text;
 using System.Xml;
-using FTCo;
-using FTGDSl;
-using FTIdent;
-using FTM2PDFSharp;
-using FTMathStuff;
 
 namespace FTLib;
 
@@ -33,7 +28,7 @@ public partial class FTCircuit
         // Only text boxes with _f35b6_ set and no _f38d7_ contribute attribute names.
         if (frameComp.GraphProps.text_box != null && frameComp.GraphProps.text_box._f35b6_ && frameComp._f38d7_ == null)
         {
-          foreach (string attrib in frameComp.GraphProps.text_box._f35a7_)
+          foreach (string attrib in frameComp.GraphProps.text_box.variableLines)
           {
             // Names starting with '%' are skipped. The dictionary also stops duplicates within
             // frame_comps from being added twice.
@@ -52,26 +47,26 @@ public partial class FTCircuit
     }
   }
 
-  public void _f2eb7_(PageDivisionData pd, _c19a_ fd, double offsetX, double offsetY)
+  public void _f2eb7_(PageDivisionData pd, LayoutData fd, double offsetX, double offsetY)
   {
     if (pd == null)
       return;
-    // The offset is dropped when fd is given with _f33c4_ false.
-    if (fd != null && !fd._f33c4_)
+    // The offset is dropped when fd is given with use_border_margin false.
+    if (fd != null && !fd.use_border_margin)
       offsetX = offsetY = 0.0;
-    // _f33b3_ is kept across the clone, so the previous value survives replacement from pd.
-    PageDivisionData._f33b2_ savedValue = this._f2e2e_._f33b3_;
+    // Mode is kept across the clone, so the previous value survives replacement from pd.
+    PageDivisionData.DivisionMode savedValue = this._f2e2e_.Mode;
     this._f2e2e_ = pd.Clone();
-    this._f2e2e_._f33b3_ = savedValue;
-    for (int index = 0; index < this._f2e2e_._f33b0_.Length; ++index)
-      this._f2e2e_._f33b0_[index] += offsetX;
-    for (int index = 0; index < this._f2e2e_._f33ae_.Length; ++index)
-      this._f2e2e_._f33ae_[index] += offsetY;
+    this._f2e2e_.Mode = savedValue;
+    for (int index = 0; index < this._f2e2e_.ColumnPositions.Length; ++index)
+      this._f2e2e_.ColumnPositions[index] += offsetX;
+    for (int index = 0; index < this._f2e2e_.RowPositions.Length; ++index)
+      this._f2e2e_.RowPositions[index] += offsetY;
   }
 
   public static string _f1b45_(string text)
   {
-    string str = SharedResources._f1b45_(text);
+    string str = SharedResources.TransProgText(text);
     return str;
   }
 
@@ -92,7 +87,7 @@ public partial class FTCircuit
       // The count written is tabs.Length - 1, since the tabs mark the boundaries of the fields,
       // one more than the number of fields.
       xmlElement.SetAttribute("fixed-number", (tabs.Length - 1).ToString());
-      xmlElement.SetAttribute("numbering-scheme", PageDivisionData._f33b4_(descriptions));
+      xmlElement.SetAttribute("numbering-scheme", PageDivisionData.GetCountModeString(descriptions));
       // first-item is the last description in descending order, otherwise the first. An empty
       // descriptions array throws here, and the catch returns the element partly filled.
       xmlElement.SetAttribute("first-item", IsDescendingOrder ? descriptions[descriptions.Length - 1] : descriptions[0]);
@@ -101,7 +96,7 @@ public partial class FTCircuit
       foreach (double tab in tabs)
         stringBuilder.Append(tab.ToString("G", nfo) + " ");
       xmlElement.SetAttribute("tab-stops", stringBuilder.ToString().Trim());
-      xmlElement.SetAttribute("font", SharedResources._f32e5_);
+      xmlElement.SetAttribute("font", SharedResources.FontName);
       xmlElement.SetAttribute("height", height);
     }
     catch
@@ -152,11 +147,11 @@ public partial class FTCircuit
 
   public static bool _f2ebb_(
     string settingsXml,
-    out _s22_ size,
+    out SizeD size,
     out FTUnitLength unit,
     out bool landscape)
   {
-    size = new _s22_();
+    size = new SizeD();
     unit = FTUnitLength.Unit_mm;
     landscape = false;
     try
@@ -172,8 +167,8 @@ public partial class FTCircuit
       string unitStr = elementsByTagName[0].Attributes["unit"].Value;
       double width = 0.0;
       double height = 0.0;
-      if (double.TryParse(widthStr, NumberStyles.Float, SharedResources._f138_, out width) && double.TryParse(heightStr, NumberStyles.Float, SharedResources._f138_, out height))
-        size = new _s22_(width, height);
+      if (double.TryParse(widthStr, NumberStyles.Float, SharedResources.NumberFormat, out width) && double.TryParse(heightStr, NumberStyles.Float, SharedResources.NumberFormat, out height))
+        size = new SizeD(width, height);
       else
         return false;
       try
@@ -203,7 +198,7 @@ public partial class FTCircuit
       // Operator precedence: && binds tighter than ||, so this reads (feature off AND no frame
       // settings) OR ref_circ null OR flag false. Because ref_circ._f2e2d_ is dereferenced before
       // the null check, a null ref_circ throws there and the outer catch returns comps unchanged.
-      if (!SharedResources._f32af_(SharedResources._f32a9_.AutoDrawingFrameBorders) && string.IsNullOrEmpty(ref_circ._f2e2d_._f33c2_) || ref_circ == null || !ref_circ._f2e34_)
+      if (!SharedResources.IsFeatureEnabled(SharedResources.Features.AutoDrawingFrameBorders) && string.IsNullOrEmpty(ref_circ._f2e2d_.layout_options) || ref_circ == null || !ref_circ._f2e34_)
         return comps;
       try
       {
@@ -248,7 +243,7 @@ public partial class FTCircuit
         bool foundInner = false;
         foreach (FTComponent comp in comps)
         {
-          if (comp.GraphProps.layer == 0 && comp._f34c1_ == FTObject.ObjectType._e15c_)
+          if (comp.GraphProps.layer == 0 && comp.ObjType == FTObject.ObjectType._e15c_)
           {
             string attributeValue = comp.GetAttributeValue("$DRAWINGFRAME_BORDER");
             if (!string.IsNullOrEmpty(attributeValue))
@@ -321,13 +316,13 @@ public partial class FTCircuit
                 innerTop = extent.Top;
               if (extent.Bottom < outerBottom - 5.0 && extent.Bottom > innerBottom)
                 innerBottom = extent.Bottom;
-              if (FTCompare._f3f6b_(comp.GraphProps.rotation) && FTCompare._f3afe_(comp.GraphProps._f247_, 1f) && FTCompare._f3afe_(comp.GraphProps._f248_, 1f))
+              if (FTCompare.IsZero(comp.GraphProps.rotation) && FTCompare.IsEqual(comp.GraphProps.scale_x, 1f) && FTCompare.IsEqual(comp.GraphProps.scale_y, 1f))
               {
                 foreach (FTComponent.ComponentGraphics._c1a8_ layer in comp.GraphProps.Layers)
                 {
                   foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ prim in layer._f36f4_)
                   {
-                    if (prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line && FTCompare._f3afe_(prim.y1, prim.y2))
+                    if (prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line && FTCompare.IsEqual(prim.y1, prim.y2))
                     {
                       // Primitive coordinates are relative to the component centre plus the layer
                       // reference. Adding origin and half the extent turns them into drawing
@@ -351,13 +346,13 @@ public partial class FTCircuit
                 innerLeft = extent.Left;
               if (extent.Right < outerRight - 5.0 && extent.Right > innerRight)
                 innerRight = extent.Right;
-              if (FTCompare._f3f6b_(comp.GraphProps.rotation) && FTCompare._f3afe_(comp.GraphProps._f247_, 1f) && FTCompare._f3afe_(comp.GraphProps._f248_, 1f))
+              if (FTCompare.IsZero(comp.GraphProps.rotation) && FTCompare.IsEqual(comp.GraphProps.scale_x, 1f) && FTCompare.IsEqual(comp.GraphProps.scale_y, 1f))
               {
                 foreach (FTComponent.ComponentGraphics._c1a8_ layer in comp.GraphProps.Layers)
                 {
                   foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ prim in layer._f36f4_)
                   {
-                    if (prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line && FTCompare._f3afe_(prim.x1, prim.x2))
+                    if (prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line && FTCompare.IsEqual(prim.x1, prim.x2))
                     {
                       double lineX = comp.GraphProps.origin.X + comp.GraphProps.extent.Width / 2.0 + layer.reference_x + prim.x1;
                       if (lineX > outerLeft + 5.0 && lineX < innerLeft)
@@ -376,7 +371,7 @@ public partial class FTCircuit
                 RectangleD extent = comp.GraphProps._f357e_();
                 // Text boxes reaching more than 20 units below the inner bottom border suggest a
                 // title block there, so the bottom strip is then never treated as a label band.
-                if (extent.Bottom - 20.0 > innerBottom && comp._f34c1_ == FTObject.ObjectType.Text && comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_)
+                if (extent.Bottom - 20.0 > innerBottom && comp.ObjType == FTObject.ObjectType.Text && comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_)
                 {
                   autoFolding = true;
                   break;
@@ -414,7 +409,7 @@ public partial class FTCircuit
                     else if (hasBottom && extent.Top + extent.Height / 2.0 >= innerBottom)
                       removable.Add(comp);
                   }
-                  else if (FTCompare._f3f6b_(comp.GraphProps.rotation) && FTCompare._f3afe_(comp.GraphProps._f247_, 1f) && FTCompare._f3afe_(comp.GraphProps._f248_, 1f))
+                  else if (FTCompare.IsZero(comp.GraphProps.rotation) && FTCompare.IsEqual(comp.GraphProps.scale_x, 1f) && FTCompare.IsEqual(comp.GraphProps.scale_y, 1f))
                   {
                     foreach (FTComponent.ComponentGraphics._c1a8_ layer in comp.GraphProps.Layers)
                     {
@@ -475,23 +470,23 @@ public partial class FTCircuit
         }
         if (hasTop | hasLeft | hasBottom | hasRight)
         {
-          FTComponent.ComponentGraphics._c1a8_ rulerLayer = rulerComp.GraphProps._f3577_("$DIV_RULER");
+          FTComponent.ComponentGraphics._c1a8_ rulerLayer = rulerComp.GraphProps.FindLayer("$DIV_RULER");
           if (rulerLayer == null)
-            rulerLayer = rulerComp.GraphProps._f3572_("$DIV_RULER");
+            rulerLayer = rulerComp.GraphProps.AddLayer("$DIV_RULER");
           rulerComp.GraphProps.origin = new PointD(0.0, 0.0);
           // The ruler extent covers both the last grid tab and the outer border, so labels placed
           // relative to the extent centre line up with absolute grid positions.
-          double rulerHeight = Math.Max(pageDivision._f33ae_[pageDivision._f33ae_.Length - 1], outerBottom);
-          double rulerWidth = Math.Max(pageDivision._f33b0_[pageDivision._f33b0_.Length - 1], outerRight);
-          rulerComp.GraphProps.extent = new _s22_(rulerWidth, rulerHeight);
+          double rulerHeight = Math.Max(pageDivision.RowPositions[pageDivision.RowPositions.Length - 1], outerBottom);
+          double rulerWidth = Math.Max(pageDivision.ColumnPositions[pageDivision.ColumnPositions.Length - 1], outerRight);
+          rulerComp.GraphProps.extent = new SizeD(rulerWidth, rulerHeight);
           rulerComp.GraphProps.layer = 0;
-          if (!string.IsNullOrEmpty(ref_circ._f2e2d_._f33c2_))
+          if (!string.IsNullOrEmpty(ref_circ._f2e2d_.layout_options))
           {
             try
             {
               // The settings fragment is wrapped in a root element so it parses as a complete
               // document. The same wrapping is done in _f2ebb_.
-              string xml = $"<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<fluidtools2>\n{ref_circ._f2e2d_._f33c2_}</fluidtools2>";
+              string xml = $"<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<fluidtools2>\n{ref_circ._f2e2d_.layout_options}</fluidtools2>";
               XmlDocument xmlDocument = new XmlDocument();
               xmlDocument.LoadXml(xml);
               XmlNodeList pageDivisionNodes = xmlDocument.GetElementsByTagName("page-division");
@@ -519,8 +514,8 @@ public partial class FTCircuit
               // The page-division children are rebuilt from the current grid so the rendered ruler
               // follows the shifted tab positions, not the saved ones.
               pageDivisionNodes[0].RemoveAll();
-              pageDivisionNodes[0].AppendChild(FTCircuit.CreateDivisionElement(xmlDocument, "rows", rowHeight, pageDivision._f33af_, pageDivision._f33b9_, pageDivision._f33ae_));
-              pageDivisionNodes[0].AppendChild(FTCircuit.CreateDivisionElement(xmlDocument, "columns", columnHeight, pageDivision._f33b1_, pageDivision._f33b8_, pageDivision._f33b0_));
+              pageDivisionNodes[0].AppendChild(FTCircuit.CreateDivisionElement(xmlDocument, "rows", rowHeight, pageDivision.RowLabels, pageDivision.RowsDescending, pageDivision.RowPositions));
+              pageDivisionNodes[0].AppendChild(FTCircuit.CreateDivisionElement(xmlDocument, "columns", columnHeight, pageDivision.ColumnLabels, pageDivision.ColumnsDescending, pageDivision.ColumnPositions));
               XmlNodeList drawingSizeNodes = xmlDocument.GetElementsByTagName("drawing-size");
               string widthStr = drawingSizeNodes[0].Attributes["width"].Value;
               string heightStr = drawingSizeNodes[0].Attributes["height"].Value;
@@ -528,8 +523,8 @@ public partial class FTCircuit
               string landscapeStr = drawingSizeNodes[0].Attributes["landscape"].Value;
               // Width and height are converted through FTConvert before use. For a landscape page
               // they are swapped, so pageWidth is always the horizontal size.
-              double pageWidth = FTConvert._f3f90_(double.Parse(widthStr, SharedResources._f138_), FTConvert.GetFTUnitLength(unitStr));
-              double pageHeight = FTConvert._f3f90_(double.Parse(heightStr, SharedResources._f138_), FTConvert.GetFTUnitLength(unitStr));
+              double pageWidth = FTConvert.LengthValue2mm(double.Parse(widthStr, SharedResources.NumberFormat), FTConvert.GetFTUnitLength(unitStr));
+              double pageHeight = FTConvert.LengthValue2mm(double.Parse(heightStr, SharedResources.NumberFormat), FTConvert.GetFTUnitLength(unitStr));
               bool landscape = landscapeStr.ToUpper() == "TRUE";
               if (landscape)
               {
@@ -544,17 +539,17 @@ public partial class FTCircuit
                 // Outer coordinates are divided by 4 before being subtracted from the page size.
                 // When folding marks are not shown, the frame span (outer right minus outer left)
                 // is used and the left and top margins are forced to 0.
-                outerMarginNodes[0].Attributes["right"].Value = string.Format(SharedResources._f138_, "{0:G}", pageWidth - outerRight / 4.0);
-                outerMarginNodes[0].Attributes["bottom"].Value = string.Format(SharedResources._f138_, "{0:G}", pageHeight - outerBottom / 4.0);
+                outerMarginNodes[0].Attributes["right"].Value = string.Format(SharedResources.NumberFormat, "{0:G}", pageWidth - outerRight / 4.0);
+                outerMarginNodes[0].Attributes["bottom"].Value = string.Format(SharedResources.NumberFormat, "{0:G}", pageHeight - outerBottom / 4.0);
               }
               else
               {
-                outerMarginNodes[0].Attributes["left"].Value = string.Format(SharedResources._f138_, "{0:G}", 0);
-                outerMarginNodes[0].Attributes["top"].Value = string.Format(SharedResources._f138_, "{0:G}", 0);
-                outerMarginNodes[0].Attributes["right"].Value = string.Format(SharedResources._f138_, "{0:G}", pageWidth - (outerRight - outerLeft) / 4.0);
-                outerMarginNodes[0].Attributes["bottom"].Value = string.Format(SharedResources._f138_, "{0:G}", pageHeight - (outerBottom - outerTop) / 4.0);
+                outerMarginNodes[0].Attributes["left"].Value = string.Format(SharedResources.NumberFormat, "{0:G}", 0);
+                outerMarginNodes[0].Attributes["top"].Value = string.Format(SharedResources.NumberFormat, "{0:G}", 0);
+                outerMarginNodes[0].Attributes["right"].Value = string.Format(SharedResources.NumberFormat, "{0:G}", pageWidth - (outerRight - outerLeft) / 4.0);
+                outerMarginNodes[0].Attributes["bottom"].Value = string.Format(SharedResources.NumberFormat, "{0:G}", pageHeight - (outerBottom - outerTop) / 4.0);
               }
-              if (pageDivision._f298f_)
+              if (pageDivision.CADLCompatibility)
               {
                 XmlAttribute skipAttribute = xmlDocument.CreateAttribute("skip-i-o");
                 bool skip = true;
@@ -603,19 +598,19 @@ public partial class FTCircuit
           // next call.
           rulerComp.DKI.description = divisionKey;
           if (hasTop)
-            rulerComp.SetAttribute("pd-top", string.Format(SharedResources._f138_, "{0}:{1}", outerTop, innerTop), (string) null);
+            rulerComp.SetAttribute("pd-top", string.Format(SharedResources.NumberFormat, "{0}:{1}", outerTop, innerTop), (string) null);
           else
             rulerComp._f3449_("pd-top");
           if (hasLeft)
-            rulerComp.SetAttribute("pd-left", string.Format(SharedResources._f138_, "{0}:{1}", outerLeft, innerLeft), (string) null);
+            rulerComp.SetAttribute("pd-left", string.Format(SharedResources.NumberFormat, "{0}:{1}", outerLeft, innerLeft), (string) null);
           else
             rulerComp._f3449_("pd-left");
           if (hasBottom)
-            rulerComp.SetAttribute("pd-bottom", string.Format(SharedResources._f138_, "{0}:{1}", outerBottom, innerBottom), (string) null);
+            rulerComp.SetAttribute("pd-bottom", string.Format(SharedResources.NumberFormat, "{0}:{1}", outerBottom, innerBottom), (string) null);
           else
             rulerComp._f3449_("pd-bottom");
           if (hasRight)
-            rulerComp.SetAttribute("pd-right", string.Format(SharedResources._f138_, "{0}:{1}", outerRight, innerRight), (string) null);
+            rulerComp.SetAttribute("pd-right", string.Format(SharedResources.NumberFormat, "{0}:{1}", outerRight, innerRight), (string) null);
           else
             rulerComp._f3449_("pd-right");
         }
@@ -640,7 +635,7 @@ public partial class FTCircuit
         // Needs exactly two parts that parse as numbers. On a partial parse, ext1 may already be
         // overwritten while false is returned.
         string[] strArray = attributeValue.Split(':');
-        if (strArray != null && strArray.Length == 2 && double.TryParse(strArray[0], NumberStyles.Float, SharedResources._f138_, out ext1) && double.TryParse(strArray[1], NumberStyles.Float, SharedResources._f138_, out ext2))
+        if (strArray != null && strArray.Length == 2 && double.TryParse(strArray[0], NumberStyles.Float, SharedResources.NumberFormat, out ext1) && double.TryParse(strArray[1], NumberStyles.Float, SharedResources.NumberFormat, out ext2))
           return true;
       }
     }
@@ -665,20 +660,20 @@ public partial class FTCircuit
       // n tab stops define n-1 rows. Row i's text sits at the midpoint of tabs i and i+1. A
       // divider is drawn at each inner tab stop; none is drawn at tab 0, which lies on the frame
       // edge.
-      while (index < pd._f33ae_.Length - 1)
+      while (index < pd.RowPositions.Length - 1)
       {
-        double y1 = -new_comp.GraphProps.extent.Height / 2.0 + pd._f33ae_[index];
-        double y2 = -new_comp.GraphProps.extent.Height / 2.0 + (pd._f33ae_[index] + pd._f33ae_[index + 1]) / 2.0;
+        double y1 = -new_comp.GraphProps.extent.Height / 2.0 + pd.RowPositions[index];
+        double y2 = -new_comp.GraphProps.extent.Height / 2.0 + (pd.RowPositions[index] + pd.RowPositions[index + 1]) / 2.0;
         if (index > 0)
         {
           FTComponent.ComponentGraphics._c1a8_._s2d_ line = new FTComponent.ComponentGraphics._c1a8_._s2d_();
-          line.AddLine(x, y1, x + (ext2 - ext1), y1, SharedResources._f32e7_, Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+          line.AddLine(x, y1, x + (ext2 - ext1), y1, SharedResources.StandardLineWidth, Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
           prims.Add(line);
         }
         FTComponent.ComponentGraphics._c1a8_._s2d_ label = new FTComponent.ComponentGraphics._c1a8_._s2d_();
-        label.AddText(new PointD(x + (ext2 - ext1) / 2.0, y2), SharedResources._f32e5_, FontStyle.Regular, textHeight, ADJUSTMENTTYPE.ADJ_CENTER, ADJUSTMENTTYPE.ADJ_CENTER, 0.0, Color.Black, Color.Transparent, new string[1]
+        label.AddText(new PointD(x + (ext2 - ext1) / 2.0, y2), SharedResources.FontName, FontStyle.Regular, textHeight, ADJUSTMENTTYPE.ADJ_CENTER, ADJUSTMENTTYPE.ADJ_CENTER, 0.0, Color.Black, Color.Transparent, new string[1]
         {
-          pd._f33af_[index]
+          pd.RowLabels[index]
         });
         prims.Add(label);
         ++index;
@@ -701,20 +696,20 @@ public partial class FTCircuit
     try
     {
       int index = 0;
-      while (index < pd._f33b0_.Length - 1)
+      while (index < pd.ColumnPositions.Length - 1)
       {
-        double x1 = -new_comp.GraphProps.extent.Width / 2.0 + pd._f33b0_[index];
-        double x2 = -new_comp.GraphProps.extent.Width / 2.0 + (pd._f33b0_[index] + pd._f33b0_[index + 1]) / 2.0;
+        double x1 = -new_comp.GraphProps.extent.Width / 2.0 + pd.ColumnPositions[index];
+        double x2 = -new_comp.GraphProps.extent.Width / 2.0 + (pd.ColumnPositions[index] + pd.ColumnPositions[index + 1]) / 2.0;
         if (index > 0)
         {
           FTComponent.ComponentGraphics._c1a8_._s2d_ line = new FTComponent.ComponentGraphics._c1a8_._s2d_();
-          line.AddLine(x1, y, x1, y + (ext2 - ext1), SharedResources._f32e7_, Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+          line.AddLine(x1, y, x1, y + (ext2 - ext1), SharedResources.StandardLineWidth, Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
           prims.Add(line);
         }
         FTComponent.ComponentGraphics._c1a8_._s2d_ label = new FTComponent.ComponentGraphics._c1a8_._s2d_();
-        label.AddText(new PointD(x2, y + (ext2 - ext1) / 2.0), SharedResources._f32e5_, FontStyle.Regular, textHeight, ADJUSTMENTTYPE.ADJ_CENTER, ADJUSTMENTTYPE.ADJ_CENTER, 0.0, Color.Black, Color.Transparent, new string[1]
+        label.AddText(new PointD(x2, y + (ext2 - ext1) / 2.0), SharedResources.FontName, FontStyle.Regular, textHeight, ADJUSTMENTTYPE.ADJ_CENTER, ADJUSTMENTTYPE.ADJ_CENTER, 0.0, Color.Black, Color.Transparent, new string[1]
         {
-          pd._f33b1_[index]
+          pd.ColumnLabels[index]
         });
         prims.Add(label);
         ++index;

@@ -32,12 +32,12 @@ namespace FTLib {
           List<FTComponent> comp_list,
           ref double off_x,
           ref double off_y,
-          out _s20_[] h_adjacent,
-          out _s20_[] v_adjacent,
+          out LineSegmentD[] h_adjacent,
+          out LineSegmentD[] v_adjacent,
           double g,
           double border,
           out bool origin_on_grid,
-          _f2d1e_ highlight,
+          SnapModes highlight,
           long active_page_id,
           List<PointD> additional_points = null)
         {
@@ -51,7 +51,7 @@ namespace FTLib {
                 // The snap window is the grid step when Grid highlighting is on and otherwise the
                 // border value; minh/minv start at that window in 1/10000 units, so only a
                 // distance smaller than it counts as a snap.
-                double display_g = ((highlight & _f2d1e_.Grid) == _f2d1e_.Grid) ? g : border;
+                double display_g = ((highlight & SnapModes.Grid) == SnapModes.Grid) ? g : border;
                 double minh = display_g * 10000;
                 double minv = display_g * 10000;
                 double off_h = 0.0;
@@ -79,7 +79,7 @@ namespace FTLib {
                     if (_source_cmp._f3960_ == 1) {
                         FTConnector pin = _source_cmp._f3969_();
                         if (pin != null) {
-                            PointD p = pin._f39c7_ + new _s22_(off_x, off_y);
+                            PointD p = pin._f39c7_ + new SizeD(off_x, off_y);
                             int p1 = (int)(p.X * 10000.0);
                             int p2 = (int)(p.Y * 10000.0);
                             h0 = p1;
@@ -102,8 +102,8 @@ namespace FTLib {
                     if (comp._f3891_==null && active_page_id>0) continue;
 
                     // The moved components are excluded so that they do not snap to themselves.
-                    if (comp._f34c1_ != FTObject.ObjectType._e164_ && !comp_list.Contains(comp)) {
-                        if ((highlight & _f2d1e_.Connector) != 0) {
+                    if (comp.ObjType != FTObject.ObjectType._e164_ && !comp_list.Contains(comp)) {
+                        if ((highlight & SnapModes.Connector) != 0) {
                             foreach (FTConnector pin in comp.GetAllConnectors(conn_buffer)) {
                                 if (!pin.GraphProps.visible) continue;
                                 int gx = (int)(pin.Origin.X * 10000);
@@ -112,7 +112,7 @@ namespace FTLib {
                                 if (!h_comp_pos.ContainsKey(gx)) h_comp_pos.Add(gx, true);
                                 if (!v_comp_pos.ContainsKey(gy)) v_comp_pos.Add(gy, true);
                                 if (pin.line != null && pin.connection != null && pin.connection.component != null && !comp_list.Contains(pin.connection.component)) {
-                                    foreach (_s20_ v in pin.line) {
+                                    foreach (LineSegmentD v in pin.line) {
                                         // v is a copy of the stored segment, so Offset only moves
                                         // this local copy into page coordinates.
                                         v.Offset(pin.Origin);
@@ -124,7 +124,7 @@ namespace FTLib {
                                         // when the line test at that coordinate plus 5.0 passes.
                                         // The +5.0 undoes the -5.0 shift applied to stored snap
                                         // points.
-                                        if (FTCompare._f3afe_(v.p1.X, v.p2.X)) {
+                                        if (FTCompare.IsEqual(v.p1.X, v.p2.X)) {
                                             if (pin.line._f3480_(v.p1.X + 5.0)) {
                                               gx = (int)(v.p1.X * 10000);
                                               if (!h_comp_pos.ContainsKey(gx)) h_comp_pos.Add(gx, true);
@@ -141,7 +141,7 @@ namespace FTLib {
                             }
                             // For this object type the snap point is its center, shifted by -5.0
                             // on both axes to match the other stored points.
-                            if (comp._f34c1_ == FTObject.ObjectType._e15a_) {
+                            if (comp.ObjType == FTObject.ObjectType._e15a_) {
                                 PointD point = new PointD(comp.GraphProps.center.X - 5.0, comp.GraphProps.center.Y - 5.0);
                                 int gx = (int)(point.X * 10000);
                                 int gy = (int)(point.Y * 10000);
@@ -156,10 +156,10 @@ namespace FTLib {
                                 // Each branch indexes Layers[0] and _f36f4_[0] and may throw on
                                 // empty data. The surrounding empty catch then drops the rest of
                                 // this component's snap targets without stopping the loop.
-                                if (comp._f34c2_) _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], comp.GraphProps.Layers[0]._f36f4_[0]);
-                                if (comp._f34c1_ == FTObject.ObjectType._e15d_) _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], comp.GraphProps.Layers[0]._f36f4_[0]);
-                                if (comp._f34c1_ == FTObject.ObjectType._e161_) {
-                                    if (comp.GraphProps.Layers[0].get_prim_count > 1 && (highlight & _f2d1e_.EndPoint) != 0) {
+                                if (comp.IsConnectionLine) _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], comp.GraphProps.Layers[0]._f36f4_[0]);
+                                if (comp.ObjType == FTObject.ObjectType._e15d_) _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], comp.GraphProps.Layers[0]._f36f4_[0]);
+                                if (comp.ObjType == FTObject.ObjectType._e161_) {
+                                    if (comp.GraphProps.Layers[0].get_prim_count > 1 && (highlight & SnapModes.EndPoint) != 0) {
                                         FTComponent.ComponentGraphics._c1a8_._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                         _f2eeb_(comp, pr.x1, pr.y1, h_comp_pos, v_comp_pos, static_comp_points);
                                         FTComponent.ComponentGraphics._c1a8_._s2d_ pr2 = comp.GraphProps.Layers[0]._f36f4_[1];
@@ -167,7 +167,7 @@ namespace FTLib {
                                     }
                                 }
                                 
-                                if (comp._f34c1_ == FTObject.ObjectType.Component && !comp._f38a8_) {
+                                if (comp.ObjType == FTObject.ObjectType.Component && !comp._f38a8_) {
                                     foreach (FTComponent.ComponentGraphics._c1a8_ lyr in comp.GraphProps.Layers) {
                                         if (lyr.get_prim_count > 0) {
                                             foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ pr in lyr._f36f4_) {
@@ -177,14 +177,14 @@ namespace FTLib {
                                         }
                                     }
                                 }
-                                if (comp._f34c1_ == FTObject.ObjectType._e15c_ || comp._f34c1_ == FTObject.ObjectType.Bitmap) {
+                                if (comp.ObjType == FTObject.ObjectType._e15c_ || comp.ObjType == FTObject.ObjectType.Bitmap) {
                                     FTComponent.ComponentGraphics._c1a8_._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                     _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], pr);
                                 }
-                                if (comp._f34c1_ == FTObject.ObjectType.Text || comp.GraphProps.text_box!=null) {
+                                if (comp.ObjType == FTObject.ObjectType.Text || comp.GraphProps.text_box!=null) {
                                     _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, null, new FTComponent.ComponentGraphics._c1a8_._s2d_());
                                 }
-                                if (comp._f34c1_ == FTObject.ObjectType._e15e_) {
+                                if (comp.ObjType == FTObject.ObjectType._e15e_) {
                                     FTComponent.ComponentGraphics._c1a8_._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                     _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], pr);
                                 }
@@ -204,23 +204,23 @@ namespace FTLib {
                             // of (0,0) and (4,2) is (2,1).
                             for (int j = 0; j < additional_points.Count; j++) {
                                 PointD v = additional_points[j];
-                                if ((highlight & _f2d1e_.EndPoint) != 0) AddSnapPoint(h_comp_pos, v_comp_pos, static_comp_points, v);
-                                if ((highlight & _f2d1e_.MidPoint) != 0 && j < additional_points.Count - 1) {
+                                if ((highlight & SnapModes.EndPoint) != 0) AddSnapPoint(h_comp_pos, v_comp_pos, static_comp_points, v);
+                                if ((highlight & SnapModes.MidPoint) != 0 && j < additional_points.Count - 1) {
                                     PointD v2 = additional_points[j + 1];
                                     AddSnapPoint(h_comp_pos, v_comp_pos, static_comp_points, new PointD((v.X + v2.X) / 2, (v.Y + v2.Y) / 2));
                                 }
-                                if ((highlight & _f2d1e_.Intersection) != 0 && j < additional_points.Count - 1) {
+                                if ((highlight & SnapModes.Intersection) != 0 && j < additional_points.Count - 1) {
                                     PointD v2 = additional_points[j + 1];
-                                    _s20_ z = new _s20_(v, v2);
+                                    LineSegmentD z = new LineSegmentD(v, v2);
                                     // The search starts at k = j, so the segment is also tested
                                     // against itself. Only pairs that report IntersectsWith give a
                                     // point.
                                     for (int k = j; k < additional_points.Count - 1; k++) {
                                         PointD v3 = additional_points[k];
                                         PointD v4 = additional_points[k + 1];
-                                        _s20_ z2 = new _s20_(v3, v4);
+                                        LineSegmentD z2 = new LineSegmentD(v3, v4);
                                         if (z.IntersectsWith(z2)) {
-                                            PointD pop = _c232_._f3830_(z, z2);
+                                            PointD pop = GeometryMath.IntersectLines(z, z2);
                                             AddSnapPoint(h_comp_pos, v_comp_pos, static_comp_points, new PointD(pop));
                                         }
                                     }
@@ -234,11 +234,11 @@ namespace FTLib {
                 // The collected primitive samples are loaded into a temporary component so that
                 // its layer search can find an intersection nearest the reference origin. A hit is
                 // stored with +5.0 because _f2eeb_ receives page coordinates.
-                if ((highlight & _f2d1e_.Intersection) != 0) {
+                if ((highlight & SnapModes.Intersection) != 0) {
                     if (samples.Count > 1) {
                         List<PointD> intersect_list = new List<PointD>();
                         FTComponent samples1 = new FTComponent(FTObject.ObjectType.Component);
-                        samples1.GraphProps._f3572_("default");
+                        samples1.GraphProps.AddLayer("default");
                         samples1.GraphProps.Layers[0]._f36f8_(samples.ToArray());
 
                         PointD point;
@@ -260,7 +260,7 @@ namespace FTLib {
                 foreach (FTComponent comp in comp_list) {
                     foreach (FTConnector con in comp.GetAllConnectors(conn_buffer)) {
                         if (!con.GraphProps.visible) continue;
-                        PointD point = con._f39c7_ + new _s22_(off_x, off_y);
+                        PointD point = con._f39c7_ + new SizeD(off_x, off_y);
                         // Pin positions are stored without the offset, because the final offset is
                         // added after snapping.
                         if (!edit_comp_points.ContainsKey(con._f39c7_)) edit_comp_points.Add(con._f39c7_, true);
@@ -268,13 +268,13 @@ namespace FTLib {
                         int gy = (int)(point.Y * 10000);
                         FindNearestOffset(ref minh, ref off_h, h_pos_coords, gx);
                         FindNearestOffset(ref minv, ref off_v, v_pos_coords, gy);
-                        if ((highlight & _f2d1e_.Grid) == _f2d1e_.Grid) _f2ee7_(new PointD(point.X + con.GraphProps.extent.Width / 2, point.Y + con.GraphProps.extent.Height / 2), g, ref off_h, ref off_v, ref minh, ref minv, ref origin_on_grid);
+                        if ((highlight & SnapModes.Grid) == SnapModes.Grid) _f2ee7_(new PointD(point.X + con.GraphProps.extent.Width / 2, point.Y + con.GraphProps.extent.Height / 2), g, ref off_h, ref off_v, ref minh, ref minv, ref origin_on_grid);
                     }
 
                     // Grouped children are skipped here so that only top-level components add
                     // their shape corners for grid snapping.
-                    if ((highlight & _f2d1e_.Grid) == _f2d1e_.Grid && comp.GroupParent == null) {
-                        if (comp._f34c1_ == FTObject.ObjectType._e15b_) {
+                    if ((highlight & SnapModes.Grid) == SnapModes.Grid && comp.GroupParent == null) {
+                        if (comp.ObjType == FTObject.ObjectType._e15b_) {
                             double bz = comp.GraphProps._f3531_.Width / 2.0;
                             double cb = comp.GraphProps._f3531_.Height / 2.0;
                             _f2ee9_(comp, -bz, -cb, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
@@ -284,12 +284,12 @@ namespace FTLib {
                         }
                         else {
                             try {
-                                if (comp._f34c2_) {
+                                if (comp.IsConnectionLine) {
                                     FTComponent.ComponentGraphics._c1a8_._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                     _f2ee9_(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     _f2ee9_(comp, pr.x2, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                 }
-                                if (comp._f34c1_ == FTObject.ObjectType._e161_) {
+                                if (comp.ObjType == FTObject.ObjectType._e161_) {
                                     if (comp.GraphProps.Layers[0].get_prim_count > 1) {
                                         FTComponent.ComponentGraphics._c1a8_._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                         _f2ee9_(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
@@ -297,20 +297,20 @@ namespace FTLib {
                                         _f2ee9_(comp, pr2.x1, pr2.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     }
                                 }
-                                if (comp._f34c1_ == FTObject.ObjectType._e15c_ || comp._f34c1_ == FTObject.ObjectType.Bitmap) {
+                                if (comp.ObjType == FTObject.ObjectType._e15c_ || comp.ObjType == FTObject.ObjectType.Bitmap) {
                                     FTComponent.ComponentGraphics._c1a8_._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                     _f2ee9_(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     _f2ee9_(comp, pr.x2, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     _f2ee9_(comp, pr.x1, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     _f2ee9_(comp, pr.x2, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                 }
-                                if (comp._f34c1_ == FTObject.ObjectType.Text || comp.GraphProps.text_box!=null || comp._f34c1_ == FTObject.ObjectType._e163_ || comp._f34c1_ == FTObject.ObjectType._e162_) {
+                                if (comp.ObjType == FTObject.ObjectType.Text || comp.GraphProps.text_box!=null || comp.ObjType == FTObject.ObjectType._e163_ || comp.ObjType == FTObject.ObjectType._e162_) {
                                     _f2ee9_(comp, -comp.GraphProps.extent.Width / 2, -comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     _f2ee9_(comp, comp.GraphProps.extent.Width / 2, comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     _f2ee9_(comp, -comp.GraphProps.extent.Width / 2, +comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     _f2ee9_(comp, +comp.GraphProps.extent.Width / 2, -comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                 }
-                                if (comp._f34c1_ == FTObject.ObjectType._e15e_) {
+                                if (comp.ObjType == FTObject.ObjectType._e15e_) {
                                     FTComponent.ComponentGraphics._c1a8_._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                     _f2ee9_(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     _f2ee9_(comp, pr.x1, pr.y1 + pr._f35f9_, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
@@ -335,7 +335,7 @@ namespace FTLib {
                         off_y += off_v;
                     }
                     foreach (PointD v in edit_comp_points.Keys) {
-                        PointD point = v + new _s22_(off_x, off_y);
+                        PointD point = v + new SizeD(off_x, off_y);
                         // Guide lines are keyed at 0.1 resolution by rounding coordinate*10, which
                         // is coarser than the 1/10000 keys used for snapping. Points whose values
                         // round together share one guide line.
@@ -382,21 +382,21 @@ namespace FTLib {
                         }
                     }
                     if (v_pos.Count > 0) {
-                        v_adjacent = new _s20_[v_pos.Count];
+                        v_adjacent = new LineSegmentD[v_pos.Count];
                         int ix = 0;
                         foreach (int gx in v_pos.Keys) {
                             double x = gx / 10.0;
                             // The +5.0 undoes the stored -5.0 shift, so guides are returned in
                             // page coordinates.
-                            v_adjacent[ix++] = new _s20_(new PointD(x + 5.0, (double)v_pos[gx] + 5.0), new PointD(x + 5.0, (double)v_pos_max[gx] + 5.0));
+                            v_adjacent[ix++] = new LineSegmentD(new PointD(x + 5.0, (double)v_pos[gx] + 5.0), new PointD(x + 5.0, (double)v_pos_max[gx] + 5.0));
                         }
                     }
                     if (h_pos.Count > 0) {
-                        h_adjacent = new _s20_[h_pos.Count];
+                        h_adjacent = new LineSegmentD[h_pos.Count];
                         int ix = 0;
                         foreach (int gx in h_pos.Keys) {
                             double x = gx / 10.0;
-                            h_adjacent[ix++] = new _s20_(new PointD((double)h_pos[gx] + 5.0, x + 5.0), new PointD((double)h_pos_max[gx] + 5.0, x + 5.0));
+                            h_adjacent[ix++] = new LineSegmentD(new PointD((double)h_pos[gx] + 5.0, x + 5.0), new PointD((double)h_pos_max[gx] + 5.0, x + 5.0));
                         }
                     }
                 }

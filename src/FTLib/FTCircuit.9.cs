@@ -20,7 +20,7 @@ namespace FTLib
         /// </param>
         /// <param name="onGridMode">Used to determine the on grid mode to update the starting point</param>
         /// <returns>Returns true if anything is found</returns>
-        public bool _f2ef0_(_s20_ line, ref double ident_width, ref double ident_height, out _s20_[] left_callout, out _s20_[] right_callout, double grid_spacing, double detect_dist, out bool ends_out_of_alignment, _f2d1e_ onGridMode)
+        public bool _f2ef0_(LineSegmentD line, ref double ident_width, ref double ident_height, out LineSegmentD[] left_callout, out LineSegmentD[] right_callout, double grid_spacing, double detect_dist, out bool ends_out_of_alignment, SnapModes onGridMode)
         {
             // Both outputs are set before the try block because any exception is swallowed below
             // and the method must still return with them assigned.
@@ -33,7 +33,7 @@ namespace FTLib
             {
                 List<FTConnector> connectors = new List<FTConnector>();
                 double ref_dist = detect_dist;
-                bool follow_grid = (onGridMode & _f2d1e_.Grid) == _f2d1e_.Grid;
+                bool follow_grid = (onGridMode & SnapModes.Grid) == SnapModes.Grid;
                 // If following the grid change detection distance to grid spacing
                 if (follow_grid)
                     ref_dist = grid_spacing;
@@ -45,7 +45,7 @@ namespace FTLib
                 double grid_y_delta_line = 0;
 
                 // If the line is vertical find connectors for the top or bottom of the line
-                if (FTCompare._f3afe_(line.p1.X, line.p2.X))
+                if (FTCompare.IsEqual(line.p1.X, line.p2.X))
                 {
                     // Use a dictionary to prevent duplicates
                     Dictionary<double, double> top_edges = new Dictionary<double, double>();
@@ -70,7 +70,7 @@ namespace FTLib
                             continue;
 
                         // If the component is just drawing annotation then skip it
-                        if (component._f34c1_ == FTObject.ObjectType.NA)
+                        if (component.ObjType == FTObject.ObjectType.NA)
                             continue;
 
                         // Get the distance from the reference
@@ -91,13 +91,13 @@ namespace FTLib
                             if (connector.line != null)
                             {
                                 // Find the closest segment
-                                foreach (_s20_ seg in connector.line)
+                                foreach (LineSegmentD seg in connector.line)
                                 {
                                     // Normalize the point
-                                    seg.Offset(connector.Origin + new _s22_(5, 5));
+                                    seg.Offset(connector.Origin + new SizeD(5, 5));
 
                                     // If its vertical - only valid for vertical lines
-                                    if (FTCompare._f3afe_(seg.p1.X, seg.p2.X))
+                                    if (FTCompare.IsEqual(seg.p1.X, seg.p2.X))
                                     {
                                         // Only segments that this line reports for this X take
                                         // part, so a vertical run belonging to another line is not
@@ -119,7 +119,7 @@ namespace FTLib
 
 
                     // If on grid mode calculate how far off grid the line is
-                    if ((onGridMode & _f2d1e_.Grid) == _f2d1e_.Grid)
+                    if ((onGridMode & SnapModes.Grid) == SnapModes.Grid)
                     {
                         if (grid_spacing > 0)
                         {
@@ -165,7 +165,7 @@ namespace FTLib
                                 continue;
 
                             // If the component is just drawing annotation then skip it
-                            if (component._f34c1_ == FTObject.ObjectType.NA)
+                            if (component.ObjType == FTObject.ObjectType.NA)
                                 continue;
 
                             // Get all the available connectors
@@ -197,13 +197,13 @@ namespace FTLib
                                     double dist2 = Math.Round(connector.Origin.Y, 15);
 
                                     // Find the closest segment
-                                    foreach (_s20_ seg in connector.line)
+                                    foreach (LineSegmentD seg in connector.line)
                                     {
                                         // Normalize the point
-                                        seg.Offset(connector.Origin + new _s22_(5, 5));
+                                        seg.Offset(connector.Origin + new SizeD(5, 5));
 
                                         // If its vertical - only valid for vertical lines
-                                        if (FTCompare._f3afe_(seg.p1.X, seg.p2.X))
+                                        if (FTCompare.IsEqual(seg.p1.X, seg.p2.X))
                                         {
                                             if (connector.line._f3480_(seg.p1.X))
                                             {
@@ -240,11 +240,11 @@ namespace FTLib
                         {
                             // There is one vertical guide for each distinct X. The +5 converts
                             // back to drawn centre coordinates.
-                            right_callout = new _s20_[top_edges.Count];
+                            right_callout = new LineSegmentD[top_edges.Count];
                             int i = 0;
                             foreach (double key in top_edges.Keys)
                             {
-                                right_callout[i++] = new _s20_(
+                                right_callout[i++] = new LineSegmentD(
                                     new PointD(key + 5, top_edges[key] + 5),
                                     new PointD(key + 5, bottom_edges[key] + 5)
                                     );
@@ -258,7 +258,7 @@ namespace FTLib
 
                 // This is not an else-if. A zero-length line passes both tests and gets snapped on
                 // both axes.
-                if (FTCompare._f3afe_(line.p1.Y, line.p2.Y))
+                if (FTCompare.IsEqual(line.p1.Y, line.p2.Y))
                 {
                     // Use a dictionary to prevent duplicates
                     Dictionary<double, double> left_edges = new Dictionary<double, double>();
@@ -280,7 +280,7 @@ namespace FTLib
                             continue;
 
                         // If the component is just drawing annotation then skip it
-                        if (component._f34c1_ == FTObject.ObjectType.NA)
+                        if (component.ObjType == FTObject.ObjectType.NA)
                             continue;
 
                         // Get the distance from the reference
@@ -301,13 +301,13 @@ namespace FTLib
                             if (connector.line != null)
                             {
                                 // Find the closest segment
-                                foreach (_s20_ seg in connector.line)
+                                foreach (LineSegmentD seg in connector.line)
                                 {
                                     // Normalize the point
-                                    seg.Offset(connector.Origin + new _s22_(5, 5));
+                                    seg.Offset(connector.Origin + new SizeD(5, 5));
 
                                     // If its horizontal - only valid for horizontal lines
-                                    if (FTCompare._f3afe_(seg.p1.Y, seg.p2.Y))
+                                    if (FTCompare.IsEqual(seg.p1.Y, seg.p2.Y))
                                     {
                                         if (connector.line._f3481_(seg.p1.Y))
                                         {
@@ -327,7 +327,7 @@ namespace FTLib
 
 
                     // If on grid mode calculate how far off grid the line is
-                    if ((onGridMode & _f2d1e_.Grid) == _f2d1e_.Grid)
+                    if ((onGridMode & SnapModes.Grid) == SnapModes.Grid)
                     {
                         if (grid_spacing > 0)
                         {
@@ -366,7 +366,7 @@ namespace FTLib
                                 continue;
 
                             // If the component is just drawing annotation then skip it
-                            if (component._f34c1_ == FTObject.ObjectType.NA)
+                            if (component.ObjType == FTObject.ObjectType.NA)
                                 continue;
 
                             // Get all the available connectors
@@ -398,13 +398,13 @@ namespace FTLib
                                     double dist2 = Math.Round(connector.Origin.Y, 15);
 
                                     // Find the closest segment
-                                    foreach (_s20_ seg in connector.line)
+                                    foreach (LineSegmentD seg in connector.line)
                                     {
                                         // Normalize the point
-                                        seg.Offset(connector.Origin + new _s22_(5, 5));
+                                        seg.Offset(connector.Origin + new SizeD(5, 5));
 
                                         // If its horizontal - only valid for horizontal lines
-                                        if (FTCompare._f3afe_(seg.p1.Y, seg.p2.Y))
+                                        if (FTCompare.IsEqual(seg.p1.Y, seg.p2.Y))
                                         {
                                             if (connector.line._f3481_(seg.p1.Y))
                                             {
@@ -441,13 +441,13 @@ namespace FTLib
                         {
                             // The horizontal guides are stored in left_callout, one per distinct
                             // Y, shifted by +5 back to drawn centres.
-                            left_callout = new _s20_[left_edges.Count];
+                            left_callout = new LineSegmentD[left_edges.Count];
                             int i = 0;
                             foreach (double key in left_edges.Keys)
                             {
                                 // left_edges and right_edges always receive the same keys, so the
                                 // lookup on right_edges cannot miss.
-                                left_callout[i++] = new _s20_(
+                                left_callout[i++] = new LineSegmentD(
                                     new PointD(left_edges[key] + 5, key + 5),
                                     new PointD(right_edges[key] + 5, key + 5)
                                     );
@@ -489,26 +489,26 @@ namespace FTLib
         /// <param name="parent_id">ID passed on to the hit testing of the components</param>
         /// <param name="points">Optional points passed on to the hit testing of the components</param>
         /// <returns>Returns true if anything is found</returns>
-        public bool _f2ef0_(double x, double y, double zoom, ref double ident_width, ref double ident_height, out _s20_[] left_callout, out _s20_[] right_callout, double grid_spacing, double detect_dist, out bool ends_out_of_alignment, _f2d1e_ onGridMode, long parent_id, List<PointD> points = null)
+        public bool _f2ef0_(double x, double y, double zoom, ref double ident_width, ref double ident_height, out LineSegmentD[] left_callout, out LineSegmentD[] right_callout, double grid_spacing, double detect_dist, out bool ends_out_of_alignment, SnapModes onGridMode, long parent_id, List<PointD> points = null)
         {
             // Get zoomless point
             PointD reference = new PointD(x / zoom, y / zoom);
 
             // Find height and width values
             FTComponent dummy = new FTComponent(FTObject.ObjectType.NA);
-            dummy.GraphProps._f3572_("default");
+            dummy.GraphProps.AddLayer("default");
 
             dummy.GraphProps.Layers[0]._f36d1_ = new FTConnector[1];
-            dummy.GraphProps.Layers[0]._f36d1_[0] = new FTConnector(FTObject._c2e5_.NA);
+            dummy.GraphProps.Layers[0]._f36d1_[0] = new FTConnector(FTObject.Domain.NA);
             dummy.GraphProps.Layers[0]._f36d1_[0].component = dummy;
             dummy.GraphProps.Layers[0]._f36d1_[0].layer = dummy.GraphProps.Layers[0];
             dummy.GraphProps.Layers[0]._f36d1_[0].GraphProps._f3997_ = new PointD(0, 0);
-            dummy.GraphProps.Layers[0]._f36d1_[0].GraphProps.extent = new _s22_(10, 10);
+            dummy.GraphProps.Layers[0]._f36d1_[0].GraphProps.extent = new SizeD(10, 10);
 
             dummy.GraphProps.origin = reference;
             // The 12x12 box is centred on the point. With a reference of (50, 50), the origin
             // becomes (44, 44).
-            dummy.GraphProps.extent = new _s22_(12, 12);
+            dummy.GraphProps.extent = new SizeD(12, 12);
             dummy.GraphProps.origin.Offset(-dummy.GraphProps.extent.Width / 2, -dummy.GraphProps.extent.Height / 2);
 
             // The current and the saved origin and extent are set alike, so either one gives the
@@ -516,8 +516,8 @@ namespace FTLib
             dummy.GraphProps._f3530_ = dummy.GraphProps.origin;
             dummy.GraphProps._f3531_ = dummy.GraphProps.extent;
 
-            dummy.GraphProps._f353e_ = dummy.GraphProps._f247_;
-            dummy.GraphProps._f353f_ = dummy.GraphProps._f248_;
+            dummy.GraphProps._f353e_ = dummy.GraphProps.scale_x;
+            dummy.GraphProps._f353f_ = dummy.GraphProps.scale_y;
 
             // Pass a dummy component
             List<FTComponent> dummies = new List<FTComponent>(1);
@@ -682,7 +682,7 @@ namespace FTLib
                 PointD pts_1 = l.Point(num_pts - 1);
 
                 // Drop a duplicated last point
-                if (FTCompare._f3afe_(pts_0, pts_1) && num_pts > 2)
+                if (FTCompare.IsEqual(pts_0, pts_1) && num_pts > 2)
                 {
                     // Remove the extra point (and reference the line again)
                     l.GraphProps.point.RemoveAt(num_pts - 1);
@@ -737,7 +737,7 @@ namespace FTLib
                 l.GraphProps.point.Add(new PointD(end.GraphProps.origin.X - connector.Origin.X + 1, end.GraphProps.origin.Y - connector.Origin.Y + 1));
 
                 // Arbitrary values for the END
-                end.GraphProps.extent = new _s22_(12, 12);
+                end.GraphProps.extent = new SizeD(12, 12);
 
                 // Create the connectors for the END
                 FTConnector start = new FTConnector(connector._f2836_);
@@ -746,7 +746,7 @@ namespace FTLib
                 // Set the END layer
                 if (end.GraphProps.Layers.Length < 1)
                 {
-                    end.GraphProps._f3572_("connectors");
+                    end.GraphProps.AddLayer("connectors");
                 }
 
                 // Create the connections for this END
@@ -760,7 +760,7 @@ namespace FTLib
                     final._f2d74_ = this._f2e78_(connector._f2836_, 1);
                 }
                 start.GraphProps._f3997_ = final.GraphProps._f3997_ = new PointD(0, 0);
-                start.GraphProps.extent = final.GraphProps.extent = new _s22_(10, 10);
+                start.GraphProps.extent = final.GraphProps.extent = new SizeD(10, 10);
 
                 // The link is set on both sides. Only the start connector is joined, and the final
                 // connector is left open.
@@ -789,7 +789,7 @@ namespace FTLib
         public _c15b_<FTComponent> _f2f0a_(bool combine_tri_lines, bool keep_lines, bool include_logo_box_comps)
         {
             // Obtain the highlights
-            _c15b_<FTComponent> goners = this._f3254_();
+            _c15b_<FTComponent> goners = this.SelectedVisibleComponents();
 
             // Nothing to free
             if (goners.Count < 1)
@@ -817,7 +817,7 @@ namespace FTLib
             // Keep the lines of the deleted components in place
             try
             {
-                if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7))
+                if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7))
                 {
                     if (keep_lines && FTLib.Options._c1de_.KeepLinesOnDeleteComponentV7.Value)
                     {
@@ -825,7 +825,7 @@ namespace FTLib
                         foreach (FTComponent component in goners)
                         {
                             // Only regular components
-                            if (component._f34c1_ != FTObject.ObjectType.Component)
+                            if (component.ObjType != FTObject.ObjectType.Component)
                                 continue;
 
                             // Get existing connectors
@@ -944,9 +944,9 @@ namespace FTLib
                                         try
                                         {
                                             // Skip when only both connected components are instruments
-                                            if (component._f34c1_ == FTObject.ObjectType._e159_ ||
-                                                start.connection.component._f34c1_ != FTObject.ObjectType._e159_ ||
-                                                final.connection.component._f34c1_ != FTObject.ObjectType._e159_)
+                                            if (component.ObjType == FTObject.ObjectType._e159_ ||
+                                                start.connection.component.ObjType != FTObject.ObjectType._e159_ ||
+                                                final.connection.component.ObjType != FTObject.ObjectType._e159_)
                                             {
                                                 // A ref component
                                                 if (!fast_ids.ContainsKey(start.connection.component) &&

@@ -6,25 +6,24 @@ using System.IO.Compression;
 using System.Text.RegularExpressions;
 using ValdeVan;
 using System.ComponentModel;
-using ValdeVan.FluidTools.Components;
 
 namespace FTLib {
     public partial class FTCircuit {
         public bool _f2cfe_ {
             get {
-                bool result = this.password != null && this.password == SharedResources._f3307_;
+                bool result = this.password != null && this.password == SharedResources.DerivedKey1;
                 return result;
             }
         }
         public bool _f2cff_ {
             get {
-                bool result = this.password != null && this.password == SharedResources._f3308_;
+                bool result = this.password != null && this.password == SharedResources.DerivedKey2;
                 return result;
             }
         }
         public bool _f2d06_ {
             get {
-                bool result = this._f2e1f_ == FTConst._f3edf_;
+                bool result = this._f2e1f_ == FTConst.VirtualObjects;
                 return result;
             }
         }
@@ -45,10 +44,10 @@ namespace FTLib {
         }
         private static string _f2d33_(string label)
         {
-            string result = SharedResources._f2d33_(label);
+            string result = SharedResources.FormatLabel(label);
             return result;
         }
-        public static bool _f19ff_(FTCircuit._f2d1f_ flags, FTCircuit._f2d1f_ types) {
+        public static bool _f19ff_(FTCircuit.ObjectTypes flags, FTCircuit.ObjectTypes types) {
             bool result = (flags & types) == types;
             return result;
         }
@@ -59,24 +58,24 @@ namespace FTLib {
         /// <param name="type">The selection flags according to which the selection of the element is determined. If multiple properties are set, the element is deemed to be selected if it is selected by either of the selection criteria.</param>
         /// <param name="SelectionActiverLayerOnly">If set to 'true', the check does not return 'true' if the element type is selected by a criterion, rather the element is also located on the current active drawing layer.</param>
         /// <param name="activeLayer">The currently selected drawing layer</param>
-        public static bool _f2d34_(FTObject obj, FTCircuit._f2d1f_ type, bool SelectionActiverLayerOnly, int activeLayer) {
+        public static bool _f2d34_(FTObject obj, FTCircuit.ObjectTypes type, bool SelectionActiverLayerOnly, int activeLayer) {
             // Without the FluidDrawV6 capability the check is skipped and every element counts as
             // selected.
-            if (!SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV6)) {
+            if (!SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6)) {
                 return true;
             }
             try {
                 // With the All flag set and no active-layer restriction the element is selected
                 // without looking at its type; under a layer restriction the per-type checks below
                 // still run.
-                bool flag = FTCircuit._f19ff_(type, FTCircuit._f2d1f_.All) && !SelectionActiverLayerOnly;
+                bool flag = FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.All) && !SelectionActiverLayerOnly;
                 if (flag) {
                     return true;
                 }
                 bool flag2 = obj is FTComponent;
                 if (flag2) {
                     FTComponent ftcomponent = (FTComponent)obj;
-                    bool flag3 = ftcomponent._f34c1_ == FTObject.ObjectType.Group;
+                    bool flag3 = ftcomponent.ObjType == FTObject.ObjectType.Group;
                     // A group is judged through the object returned by _f38b0_, so the layer and
                     // visibility tests below read that object and not the group wrapper itself.
                     if (flag3) {
@@ -95,88 +94,88 @@ namespace FTLib {
                     // Components, cable tops and _f1247_ elements count as main components only
                     // when they have no owner in _f38d7_; owned ones fall through to the later
                     // tests.
-                    bool flag6 = (ftcomponent._f34c1_ == FTObject.ObjectType.Component || ftcomponent._f34c1_ == FTObject.ObjectType.CabTop || ftcomponent._f1247_) && ftcomponent._f34d8_ && ftcomponent._f38d7_ == null;
+                    bool flag6 = (ftcomponent.ObjType == FTObject.ObjectType.Component || ftcomponent.ObjType == FTObject.ObjectType.CabTop || ftcomponent._f1247_) && ftcomponent._f34d8_ && ftcomponent._f38d7_ == null;
                     if (flag6) {
-                        return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.MainComponents);
+                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.MainComponents);
                     }
-                    bool flag7 = ftcomponent._f34c1_ == FTObject.ObjectType.Group && ftcomponent._f38d7_ == null && ftcomponent._f38a6_;
+                    bool flag7 = ftcomponent.ObjType == FTObject.ObjectType.Group && ftcomponent._f38d7_ == null && ftcomponent._f38a6_;
                     if (flag7) {
-                        return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.MainComponents);
+                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.MainComponents);
                     }
-                    bool flag8 = ftcomponent._f34c1_ == FTObject.ObjectType.Component && !ftcomponent._f38aa_ && ftcomponent._f34da_;
+                    bool flag8 = ftcomponent.ObjType == FTObject.ObjectType.Component && !ftcomponent._f38aa_ && ftcomponent._f34da_;
                     if (flag8) {
-                        return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.SubComponents);
+                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.SubComponents);
                     }
-                    bool flag9 = ftcomponent._f34c1_ == FTObject.ObjectType.Terminal;
+                    bool flag9 = ftcomponent.ObjType == FTObject.ObjectType.Terminal;
                     if (flag9) {
-                        return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.Terminals);
+                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.Terminals);
                     }
-                    bool flag10 = ftcomponent._f34c1_ == FTObject.ObjectType.CADLine;
+                    bool flag10 = ftcomponent.ObjType == FTObject.ObjectType.CADLine;
                     if (flag10) {
-                        return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.CADLines);
+                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.CADLines);
                     }
-                    bool flag11 = ftcomponent._f34c1_ == FTObject.ObjectType.CADRectangle;
+                    bool flag11 = ftcomponent.ObjType == FTObject.ObjectType.CADRectangle;
                     if (flag11) {
-                        return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.CADRectangles);
+                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.CADRectangles);
                     }
-                    bool flag12 = ftcomponent._f34c1_ == FTObject.ObjectType.CADEllipse;
+                    bool flag12 = ftcomponent.ObjType == FTObject.ObjectType.CADEllipse;
                     if (flag12) {
-                        return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.CADEllipses);
+                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.CADEllipses);
                     }
-                    bool flag13 = ftcomponent._f34c1_ == FTObject.ObjectType.Bitmap;
+                    bool flag13 = ftcomponent.ObjType == FTObject.ObjectType.Bitmap;
                     if (flag13) {
-                        return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.Bitmaps);
+                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.Bitmaps);
                     }
-                    bool flag14 = ftcomponent._f34c1_ == FTObject.ObjectType.CADPolyline;
+                    bool flag14 = ftcomponent.ObjType == FTObject.ObjectType.CADPolyline;
                     if (flag14) {
-                        return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.CADPolylines);
+                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.CADPolylines);
                     }
-                    bool flag15 = ftcomponent._f34c1_ == FTObject.ObjectType.CADPolygon;
+                    bool flag15 = ftcomponent.ObjType == FTObject.ObjectType.CADPolygon;
                     if (flag15) {
-                        return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.CADPolygons);
+                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.CADPolygons);
                     }
-                    bool flag16 = ftcomponent._f34c1_ == FTObject.ObjectType.Cable;
+                    bool flag16 = ftcomponent.ObjType == FTObject.ObjectType.Cable;
                     if (flag16) {
-                        return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.Cables);
+                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.Cables);
                     }
-                    bool flag17 = ftcomponent._f34c1_ == FTObject.ObjectType.Text && ftcomponent._f38d7_ == null;
+                    bool flag17 = ftcomponent.ObjType == FTObject.ObjectType.Text && ftcomponent._f38d7_ == null;
                     if (flag17) {
-                        return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.TextBoxes);
+                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.TextBoxes);
                     }
                     // Only a linked text whose box holds exactly one non-empty reference string is
                     // classed by its owner; any other attached text falls through and ends as not
                     // selected.
-                    bool flag18 = ftcomponent._f34c1_ == FTObject.ObjectType.Text && !ftcomponent._f38aa_ && ftcomponent._f38d7_ != null && ftcomponent.GraphProps.text_box != null && ftcomponent.GraphProps.text_box._f35b6_ && ftcomponent.GraphProps.text_box._f35a7_ != null && ftcomponent.GraphProps.text_box._f35a7_.Length == 1 && !string.IsNullOrEmpty(ftcomponent.GraphProps.text_box._f35a7_[0]);
+                    bool flag18 = ftcomponent.ObjType == FTObject.ObjectType.Text && !ftcomponent._f38aa_ && ftcomponent._f38d7_ != null && ftcomponent.GraphProps.text_box != null && ftcomponent.GraphProps.text_box._f35b6_ && ftcomponent.GraphProps.text_box.variableLines != null && ftcomponent.GraphProps.text_box.variableLines.Length == 1 && !string.IsNullOrEmpty(ftcomponent.GraphProps.text_box.variableLines[0]);
                     if (flag18) {
                         // The three suffix tests classify a linked text by the ending of its
                         // single reference string, and they apply only when the owner is a
                         // component.
-                        bool flag19 = ftcomponent._f38d7_ is FTComponent && ftcomponent.GraphProps.text_box._f35a7_[0].EndsWith(FTConst._f3edd_);
-                        bool flag20 = ftcomponent._f38d7_ is FTComponent && ftcomponent.GraphProps.text_box._f35a7_[0].EndsWith(FTConst._f3eea_);
-                        bool flag21 = ftcomponent._f38d7_ is FTComponent && ftcomponent.GraphProps.text_box._f35a7_[0].EndsWith(FTConst._f3eec_);
+                        bool flag19 = ftcomponent._f38d7_ is FTComponent && ftcomponent.GraphProps.text_box.variableLines[0].EndsWith(FTConst.ObjectID);
+                        bool flag20 = ftcomponent._f38d7_ is FTComponent && ftcomponent.GraphProps.text_box.variableLines[0].EndsWith(FTConst.CableBundleDesignation);
+                        bool flag21 = ftcomponent._f38d7_ is FTComponent && ftcomponent.GraphProps.text_box.variableLines[0].EndsWith(FTConst.PotentialDesignation);
                         // Texts whose reference ends in either of the two component suffixes are
                         // treated as component designations.
                         bool flag22 = flag19 || flag21;
                         if (flag22) {
-                            return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.ComponentDesignations);
+                            return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.ComponentDesignations);
                         }
                         bool flag23 = flag20;
                         if (flag23) {
-                            return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.CableDesignations);
+                            return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.CableDesignations);
                         }
                         bool flag24 = ftcomponent._f38d7_ is FTConnector;
                         if (flag24) {
-                            return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.ConnectorDesignations);
+                            return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.ConnectorDesignations);
                         }
                         bool flag25 = ftcomponent._f38d7_ is FTLine;
                         if (flag25) {
-                            return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.LineDesignations);
+                            return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.LineDesignations);
                         }
                         // A component-owned text matching none of the three suffixes counts as an
                         // attribute link.
                         bool flag26 = ftcomponent._f38d7_ is FTComponent && !flag19 && !flag20 && !flag21;
                         if (flag26) {
-                            return FTCircuit._f19ff_(type, FTCircuit._f2d1f_.AttributeLinks);
+                            return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.AttributeLinks);
                         }
                     }
                 }
@@ -188,7 +187,7 @@ namespace FTLib {
                         return false;
                     }
                     // Mechanical connectors are never selectable.
-                    bool flag29 = ftconnector._f2836_ == FTObject._c2e5_.Mechanical;
+                    bool flag29 = ftconnector._f2836_ == FTObject.Domain.Mechanical;
                     if (flag29) {
                         return false;
                     }
@@ -200,11 +199,11 @@ namespace FTLib {
                     }
                     // Only connectors on plain components are selectable; connectors on groups,
                     // texts or other symbols are excluded.
-                    bool flag31 = !(ftconnector.component._f34c1_ == FTObject.ObjectType.Component);
+                    bool flag31 = !(ftconnector.component.ObjType == FTObject.ObjectType.Component);
                     if (flag31) {
                         return false;
                     }
-                    bool flag32 = FTCircuit._f19ff_(type, FTCircuit._f2d1f_.Connectors);
+                    bool flag32 = FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.Connectors);
                     if (flag32) {
                         return true;
                     }
@@ -218,16 +217,16 @@ namespace FTLib {
                     if (flag34) {
                         return false;
                     }
-                    bool flag35 = FTCircuit._f19ff_(type, FTCircuit._f2d1f_.ConnectionLines);
+                    bool flag35 = FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.ConnectionLines);
                     if (flag35) {
                         return true;
                     }
                 }
                 // Tables and reports are tested on the base object, so they are reached whatever
                 // the concrete type, after the component, connector and line branches.
-                bool flag36 = obj._f34c1_ == FTObject.ObjectType.Table || obj._f34c1_ == FTObject.ObjectType.Report;
+                bool flag36 = obj.ObjType == FTObject.ObjectType.Table || obj.ObjType == FTObject.ObjectType.Report;
                 if (flag36) {
-                    bool flag37 = FTCircuit._f19ff_(type, FTCircuit._f2d1f_.TablesAndReports);
+                    bool flag37 = FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.TablesAndReports);
                     if (flag37) {
                         return true;
                     }
@@ -256,7 +255,7 @@ namespace FTLib {
                     // the scan from the beginning.
                     foreach (FTComponent ftcomponent in comps)
                     {
-                        bool flag = ftcomponent._f34c1_ == FTObject.ObjectType.Group && !ftcomponent._f38a6_ && (ftcomponent._f388a_ == null || ftcomponent._f388a_.Count < 1);
+                        bool flag = ftcomponent.ObjType == FTObject.ObjectType.Group && !ftcomponent._f38a6_ && (ftcomponent._f388a_ == null || ftcomponent._f388a_.Count < 1);
                         if (flag)
                         {
                             comps.Remove(ftcomponent);
@@ -304,7 +303,7 @@ namespace FTLib {
             bool result = false;
             try {
                 // Only connectors belonging to a plain component are handled.
-                bool flag = con.component == null || con.component._f34c1_ != FTObject.ObjectType.Component;
+                bool flag = con.component == null || con.component.ObjType != FTObject.ObjectType.Component;
                 if (flag) {
                     result = false;
                 } else {
@@ -314,7 +313,7 @@ namespace FTLib {
                     if (flag2) {
                         result = false;
                     } else {
-                        bool flag3 = con._f2836_ == FTObject._c2e5_.Pneumatic || con._f2836_ == FTObject._c2e5_.Hydraulic;
+                        bool flag3 = con._f2836_ == FTObject.Domain.Pneumatic || con._f2836_ == FTObject.Domain.Hydraulic;
                         if (flag3) {
                             // The new terminal is built first, and its pneumatic or hydraulic
                             // variant is chosen from the connector's medium.
@@ -333,7 +332,7 @@ namespace FTLib {
                             }
                             // Nothing changes when the old terminal matches the new one according
                             // to _f3f78_, so repeated calls do not pile up undo steps.
-                            bool flag6 = ftcomponent2 != null && FTCompare._f3f78_(ftcomponent, ftcomponent2);
+                            bool flag6 = ftcomponent2 != null && FTCompare.ComponentGraphicsEqual(ftcomponent, ftcomponent2);
                             if (flag6) {
                                 flag4 = false;
                             }
@@ -378,7 +377,7 @@ namespace FTLib {
                                                 if (flag15) {
                                                     this.Delete(con.component.GroupParent);
                                                     con.component.GroupParent = null;
-                                                    con.component.GraphProps._f352f_ = null;
+                                                    con.component.GraphProps.parent_graphics = null;
                                                 }
                                             }
                                         }
@@ -454,11 +453,11 @@ namespace FTLib {
         public bool _f2d3d_(FTComponent comp, FTProject prj) {
             try {
                 foreach (FTCircuit._c15d_ display in this.FindCircuitAutoAttributeDisplay(prj)) {
-                    bool flag = display._f2e_ == FTConst._f3edd_ && !display._f2d29_;
+                    bool flag = display._f2e_ == FTConst.ObjectID && !display._f2d29_;
                     if (flag) {
                         // An existing text is removed and recreated for anything that is not a
                         // plain component, or for a component that has a _f395d_ attribute.
-                        bool flag2 = comp._f34c1_ != FTObject.ObjectType.Component || comp._f395d_() != null;
+                        bool flag2 = comp.ObjType != FTObject.ObjectType.Component || comp._f395d_() != null;
                         // attrib_comp is passed as null, but the overload below reads attrib_comp
                         // when userAttribute is true. The resulting exception is caught there, so
                         // for this call the result is always false.
@@ -472,7 +471,7 @@ namespace FTLib {
             }            
             return false;
         }
-        public FTComponent _f2d3e_(FTComponent comp, string attribName, bool userAttribute, bool show, bool show_only_if_not_hidden, bool remove_existing_text, bool keep_text_pos, bool suppress_questionmark, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle frameStyle, FTCircuit.DesignationPos pos, FTComponent attrib_comp) {
+        public FTComponent _f2d3e_(FTComponent comp, string attribName, bool userAttribute, bool show, bool show_only_if_not_hidden, bool remove_existing_text, bool keep_text_pos, bool suppress_questionmark, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle frameStyle, DesignationPos pos, FTComponent attrib_comp) {
             try {                
                 FTComponent.ComponentAttribute attribute;
                 if (userAttribute) {
@@ -483,7 +482,7 @@ namespace FTLib {
                 }
                 // A missing attribute is still passed on when the designation name is asked for;
                 // null then selects the designation branch of the main overload.
-                bool flag2 = attribute != null || attribName == FTConst._f3edd_;
+                bool flag2 = attribute != null || attribName == FTConst.ObjectID;
                 if (flag2)
                 {
                     return this._f2d3e_(comp, attribute, show, show_only_if_not_hidden, remove_existing_text, keep_text_pos, suppress_questionmark, frameStyle, pos, attrib_comp);
@@ -505,11 +504,11 @@ namespace FTLib {
                 {
                     attribute = line.DKI?._f3919_(attribName);
                 }
-                bool flag2 = attribute != null || attribName == FTConst._f3edd_;
+                bool flag2 = attribute != null || attribName == FTConst.ObjectID;
                 if (flag2)
                 {
                     // Line labels always use position N.
-                    return this._f2d3e_(line, attribute, show, show_only_if_not_hidden, remove_existing_text, keep_text_pos, suppress_questionmark, frameStyle, FTCircuit.DesignationPos.N);
+                    return this._f2d3e_(line, attribute, show, show_only_if_not_hidden, remove_existing_text, keep_text_pos, suppress_questionmark, frameStyle, DesignationPos.N);
                 }
             }
             catch
@@ -521,11 +520,11 @@ namespace FTLib {
         /// Creates, updates or reveals the label text for an attribute, or for the designation when
         /// attrib is null. Returns the label, or null when nothing is to be shown.
         /// </summary>
-        public FTComponent _f2d3e_(FTObject obj, FTComponent.ComponentAttribute attrib, bool show, bool show_only_if_not_hidden, bool remove_existing_text, bool keep_text_pos, bool suppress_questionmark, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle frameStyle, FTCircuit.DesignationPos pos, FTComponent attrib_comp = null)
+        public FTComponent _f2d3e_(FTObject obj, FTComponent.ComponentAttribute attrib, bool show, bool show_only_if_not_hidden, bool remove_existing_text, bool keep_text_pos, bool suppress_questionmark, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle frameStyle, DesignationPos pos, FTComponent attrib_comp = null)
         {
             try
             {
-                string name = (attrib != null) ? attrib.name : FTConst._f3edd_;
+                string name = (attrib != null) ? attrib.name : FTConst.ObjectID;
                 string text = "";
                 FTComponent ftcomponent = null;
                 bool flag2 = false;
@@ -537,10 +536,10 @@ namespace FTLib {
                     // none, no label is made.
                     flag2 = ftcomponent2 != null
                         && !ftcomponent2._f34d7_
-                        && ftcomponent2._f34c1_ != FTObject.ObjectType.Component
-                        && (ftcomponent2._f34c1_ != FTObject.ObjectType.CabTop || ftcomponent2._f34ef_)
-                        && ftcomponent2._f34c1_ != FTObject.ObjectType.Text
-                        && ftcomponent2._f34c1_ != FTObject.ObjectType.Group;
+                        && ftcomponent2.ObjType != FTObject.ObjectType.Component
+                        && (ftcomponent2.ObjType != FTObject.ObjectType.CabTop || ftcomponent2._f34ef_)
+                        && ftcomponent2.ObjType != FTObject.ObjectType.Text
+                        && ftcomponent2.ObjType != FTObject.ObjectType.Group;
                 }
                 bool flag5 = flag2;
                 if (flag5)
@@ -561,10 +560,10 @@ namespace FTLib {
                     {
                         // No label is created when the target text already ends with "." followed
                         // by the attribute id, so a text is never labelled with its own attribute.
-                        bool flag9 = ftcomponent3._f34c1_ == FTObject.ObjectType.Text && !string.IsNullOrEmpty(attrib.id) && ftcomponent3.GraphProps.text_box != null && ftcomponent3.GraphProps.text_box._f35b6_ && ftcomponent3.GraphProps.text_box._f35a7_.Length == 1;
+                        bool flag9 = ftcomponent3.ObjType == FTObject.ObjectType.Text && !string.IsNullOrEmpty(attrib.id) && ftcomponent3.GraphProps.text_box != null && ftcomponent3.GraphProps.text_box._f35b6_ && ftcomponent3.GraphProps.text_box.variableLines.Length == 1;
                         if (flag9)
                         {
-                            bool flag10 = ftcomponent3.GraphProps.text_box._f35a7_[0].EndsWith("." + attrib.id);
+                            bool flag10 = ftcomponent3.GraphProps.text_box.variableLines[0].EndsWith("." + attrib.id);
                             if (flag10)
                             {
                                 return null;
@@ -598,7 +597,7 @@ namespace FTLib {
                         FTComponent ftcomponent6 = (attrib_comp != null) ? attrib_comp : ftcomponent5;
                         // A designation held in _f340c_ overrides the plain designation when
                         // _f38df_ is set and the text is not empty.
-                        string text2 = (ftcomponent6._f340c_ != null && ftcomponent6._f340c_._f38df_ && !string.IsNullOrEmpty(ftcomponent6._f340c_._f38da_)) ? ftcomponent6._f340c_._f38da_ : ftcomponent6.designation;
+                        string text2 = (ftcomponent6._f340c_ != null && ftcomponent6._f340c_.blueprint_object && !string.IsNullOrEmpty(ftcomponent6._f340c_.cm_id)) ? ftcomponent6._f340c_.cm_id : ftcomponent6.designation;
                         text = text2;
                         bool flag14 = attrib_comp == null || attrib_comp == ftcomponent5;
                         if (flag14)
@@ -674,7 +673,7 @@ namespace FTLib {
                             bool flag24 = attrib == null || attrib.name != "~PotentialDesignation";
                             if (flag24)
                             {
-                                ftcomponent7.GraphProps.text_box._f2d28_ = frameStyle;
+                                ftcomponent7.GraphProps.text_box.FrameStyle = frameStyle;
                             }
                         }
                         return ftcomponent7;
@@ -719,19 +718,19 @@ namespace FTLib {
                                 }
                             }
                         }
-                        bool flag30 = pos == FTCircuit.DesignationPos.Default;
+                        bool flag30 = pos == DesignationPos.Default;
                         if (flag30)
                         {
                             hAlign = FTComponent.ComponentGraphics._f354f_.Right;
                             vAlign = FTComponent.ComponentGraphics._f3550_.Center;
-                            bool flag31 = ftcomponent10._f34c1_ == FTObject.ObjectType.Cable;
+                            bool flag31 = ftcomponent10.ObjType == FTObject.ObjectType.Cable;
                             if (flag31)
                             {
                                 this._f2d40_(ftcomponent10, ftcomponent9);
                             }
                             else
                             {
-                                bool flag32 = name == FTConst._f3edd_;
+                                bool flag32 = name == FTConst.ObjectID;
                                 if (flag32)
                                 {
                                     string text3 = "?";
@@ -808,14 +807,14 @@ namespace FTLib {
                         bool flag39 = attrib != null;
                         if (flag39)
                         {
-                            bool flag40 = attrib.name == FTConst._f3eec_;
+                            bool flag40 = attrib.name == FTConst.PotentialDesignation;
                             if (flag40)
                             {
                                 textStyle = FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18b_;
                             }
                             else
                             {
-                                bool flag41 = attrib.name == FTConst._f3ee6_;
+                                bool flag41 = attrib.name == FTConst.TerminalStripDesignation;
                                 if (flag41)
                                 {
                                     textStyle = FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18d_;
@@ -833,23 +832,23 @@ namespace FTLib {
                     }
                     else
                     {
-                        ftcomponent9.GraphProps.text_box._f35b3_ = hAlign;
-                        ftcomponent9.GraphProps.text_box._f35b4_ = vAlign;
+                        ftcomponent9.GraphProps.text_box.halign = hAlign;
+                        ftcomponent9.GraphProps.text_box.valign = vAlign;
                     }
                     // The text box records the ID of the source attribute, falling back to the
                     // attribute owner and then the object.
-                    ftcomponent9.GraphProps.text_box._f31a1_ = new long[]
+                    ftcomponent9.GraphProps.text_box.attributeIds = new long[]
 					{
                     ((attrib != null) ? attrib.ID : ((attrib_comp != null) ? attrib_comp.ID : obj.ID))
 					};
-                    ftcomponent9.GraphProps.text_box._f2f81_ = new string[]
+                    ftcomponent9.GraphProps.text_box.lines = new string[]
                     {
                         text
                     };
                     bool flag42 = frameStyle != FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default;
                     if (flag42)
                     {
-                        ftcomponent9.GraphProps.text_box._f2d28_ = frameStyle;
+                        ftcomponent9.GraphProps.text_box.FrameStyle = frameStyle;
                     }
                     bool flag43 = ftcomponent7 == null;
                     if (flag43)
@@ -879,7 +878,7 @@ namespace FTLib {
         public FTComponent _f2d40_(FTComponent cable_symbol, FTComponent old_text_comp = null) {
             try {
                 FTCircuit ftcircuit = this;
-                FTComponent.ComponentAttribute attribute = cable_symbol._f3420_(FTConst._f3eea_);
+                FTComponent.ComponentAttribute attribute = cable_symbol._f3420_(FTConst.CableBundleDesignation);
                 FTComponent.ComponentGraphics._f354f_ hAlign = FTComponent.ComponentGraphics._f354f_.Center;
                 FTComponent.ComponentGraphics._f3550_ vAlign = FTComponent.ComponentGraphics._f3550_.Center;
                 FTComponent ftcomponent = (old_text_comp != null) ? old_text_comp : new FTComponent(FTObject.ObjectType.Text, cable_symbol._f3891_, false);
@@ -891,7 +890,7 @@ namespace FTLib {
                 ftcomponent.GraphProps.extent.Height = 10.0;
                 string[] array = new string[]
 				{
-                cable_symbol.designation + FTConst._f3eeb_
+                cable_symbol.designation + FTConst.DotCableBundleDesignation
 				};
                 bool flag = ftcomponent.GraphProps.text_box == null;
                 if (flag) {
@@ -899,14 +898,14 @@ namespace FTLib {
                     ftcomponent.GraphProps.layer = (ftcircuit.DrawingLayers._f2da1_ ? cable_symbol.GraphProps.layer : ftcircuit.DrawingLayers._f2da0_);
                 }
                 else {
-                    ftcomponent.GraphProps.text_box._f35b3_ = hAlign;
-                    ftcomponent.GraphProps.text_box._f35b4_ = vAlign;
+                    ftcomponent.GraphProps.text_box.halign = hAlign;
+                    ftcomponent.GraphProps.text_box.valign = vAlign;
                 }
-                ftcomponent.GraphProps.text_box._f31a1_ = new long[]
+                ftcomponent.GraphProps.text_box.attributeIds = new long[]
 				{
                 attribute.ID
 				};
-                cable_symbol._f3421_(FTConst._f3eea_, ftcomponent);
+                cable_symbol._f3421_(FTConst.CableBundleDesignation, ftcomponent);
                 cable_symbol.GraphProps._f353a_();
                 ftcomponent.GraphProps._f353a_();
                 // The symbol is first reset to rotation 0 and scale 1, and the label is then laid
@@ -916,12 +915,12 @@ namespace FTLib {
                 cable_symbol.GraphProps._f353f_ = 1.0;
                 double num = cable_symbol.GraphProps.origin.X + cable_symbol.GraphProps.extent.Width / 2.0;
                 double num2 = cable_symbol.GraphProps.origin.Y + cable_symbol.GraphProps.extent.Height / 2.0;
-                ftcomponent._f38b9_(cable_symbol, cable_symbol.GraphProps._f247_, cable_symbol.GraphProps._f248_, cable_symbol.GraphProps.rotation, num, num2, false, false);
+                ftcomponent._f38b9_(cable_symbol, cable_symbol.GraphProps.scale_x, cable_symbol.GraphProps.scale_y, cable_symbol.GraphProps.rotation, num, num2, false, false);
                 // A label that ends up right of the centre is left-aligned so the text runs away
                 // from the cable.
                 bool flag2 = ftcomponent.GraphProps.origin.X > num;
                 if (flag2) {
-                    ftcomponent.GraphProps.text_box._f35b3_ = FTComponent.ComponentGraphics._f354f_.Left;
+                    ftcomponent.GraphProps.text_box.halign = FTComponent.ComponentGraphics._f354f_.Left;
                 }
                 return ftcomponent;
             }
@@ -983,7 +982,7 @@ namespace FTLib {
                     // Mechanical connectors are collected first and removed afterwards, because
                     // the connector list cannot be changed while it is being enumerated.
                     foreach (FTConnector ftconnector in ftcomponent.GetAllConnectors(list)) {
-                        bool flag = ftconnector._f2836_ == FTObject._c2e5_.Mechanical;
+                        bool flag = ftconnector._f2836_ == FTObject.Domain.Mechanical;
                         if (flag) {
                             list2.Add(ftconnector);
                         }
@@ -1005,8 +1004,8 @@ namespace FTLib {
         private static FTComponent _f3217_;
         private static FTComponent _f3218_;
         private static FTComponent _f3219_;
-        public FTCircuit._s19_ _f2e2a_;
-        public FTCircuit._s1c_ _f2e2b_;
+        public FTCircuit.LabelParts _f2e2a_;
+        public FTCircuit.RowTable _f2e2b_;
         public const int _f2e1d_ = 1000;
         public const int _f2e44_ = 16;
         private static bool _f2cfc_;

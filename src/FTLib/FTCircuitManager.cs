@@ -17,7 +17,7 @@ namespace FTLib
             // the caller passed it.
             try
             {
-                if (!FTLib.Options._c1de_.AddQuotationMarkForFreeInput.Value)
+                if (!FTLib.Options.Settings.AddQuotationMarkForFreeInput.Value)
                     mark_undesignated = false;
                 // free components first, then those with an owner, then the rest
                 List<FTComponent> free_comps = new List<FTComponent>(new_comps.Count);
@@ -26,7 +26,7 @@ namespace FTLib
                 foreach (FTComponent comp in new_comps)
                     if (comp._f388a_ != null)
                         other_comps.Add(comp);
-                    else if (!comp._f340c_._f38df_ || comp._f340c_._f14a5_ < 1)
+                    else if (!comp._f340c_.blueprint_object || comp._f340c_.designation_id < 1)
                         free_comps.Add(comp);
                     else
                         owned_comps.Add(comp);
@@ -58,7 +58,7 @@ namespace FTLib
                     List<_c15d_> cols = FindCircuitAutoAttributeDisplay(prj);
                     if (cols != null)
                         foreach (_c15d_ col in cols)
-                            if (col._f2e_ == FTConst._f3edd_ && !col._f2d29_)
+                            if (col._f2e_ == FTConst.ObjectID && !col._f2d29_)
                                 second_auto_designation_atr = false;
                 }
                 catch { }
@@ -87,7 +87,7 @@ namespace FTLib
                 foreach (FTComponent comp in new_comps)
                 {
                     // Components equal to the shared Fitting never take an owner from a neighbour.
-                    if (FTCompare._f3f78_(comp, SharedResources.Fitting))
+                    if (FTCompare.ComponentGraphicsEqual(comp, SharedResources.Fitting))
                         continue;
                     // all_conns is passed in and reused by every GetAllConnectors call in this
                     // method, so each call may hand back the same list; do not hold a result
@@ -98,10 +98,10 @@ namespace FTLib
                         // component as its owner, unless that would make the two own each other.
                         FTComponent near_comp = conn._f39bd_(new_comps, sections, conn_origins);
                         if (near_comp != null
-                            && near_comp._f340c_._f14a5_ < 1 &&
+                            && near_comp._f340c_.designation_id < 1 &&
                             new_comps.Contains(near_comp))
-                            if (conn.component._f340c_._f14a5_ != near_comp.ID)
-                                near_comp._f340c_._f14a5_ = conn.component.ID;
+                            if (conn.component._f340c_.designation_id != near_comp.ID)
+                                near_comp._f340c_.designation_id = conn.component.ID;
                     }
                 }
                 // add the components of the project to comps
@@ -165,9 +165,9 @@ namespace FTLib
                             if (comp.is_cross_reference_object)
                                 if (comp.GraphProps.text_box != null)
                                 {
-                                    comp.GraphProps.text_box.font_name = FTLib.Options._c1de_.CrossReferenceFont.Value;
-                                    comp.GraphProps.text_box.height = FTLib.Options._c1de_.CrossReferenceFontSize.Value;
-                                    comp.GraphProps.text_box._f242_ = (System.Drawing.FontStyle)FTLib.Options._c1de_.CrossReferenceFontStyle.Value;
+                                    comp.GraphProps.text_box.font_name = FTLib.Options.Settings.CrossReferenceFont.Value;
+                                    comp.GraphProps.text_box.height = FTLib.Options.Settings.CrossReferenceFontSize.Value;
+                                    comp.GraphProps.text_box.font_style = (System.Drawing.FontStyle)FTLib.Options.Settings.CrossReferenceFontStyle.Value;
                                     if (comp.GraphProps.text_box._f359d_)
                                         comp.GraphProps._f356d_();
                                 }
@@ -182,9 +182,9 @@ namespace FTLib
                             if (comp._f3423_ != null && new_comps.Contains(comp._f3423_))
                                 if (comp._f3423_ != null)
                                 {
-                                    comp._f3423_.GraphProps.text_box.font_name = FTLib.Options._c1de_.ComponentIDFont.Value;
-                                    comp._f3423_.GraphProps.text_box.height = FTLib.Options._c1de_.ComponentIDFontSize.Value;
-                                    comp._f3423_.GraphProps.text_box._f242_ = (System.Drawing.FontStyle)FTLib.Options._c1de_.ComponentIDFontStyle.Value;
+                                    comp._f3423_.GraphProps.text_box.font_name = FTLib.Options.Settings.ComponentIDFont.Value;
+                                    comp._f3423_.GraphProps.text_box.height = FTLib.Options.Settings.ComponentIDFontSize.Value;
+                                    comp._f3423_.GraphProps.text_box.font_style = (System.Drawing.FontStyle)FTLib.Options.Settings.ComponentIDFontStyle.Value;
                                     if (comp._f3423_.GraphProps.text_box._f359d_)
                                         comp._f3423_.GraphProps._f356d_();
                                 }
@@ -196,9 +196,9 @@ namespace FTLib
                                 if (comp_conn._f39a7_ != null && new_comps.Contains(comp_conn._f39a7_))
                                     if (comp_conn._f39a7_.GraphProps.text_box != null)
                                     {
-                                        comp_conn._f39a7_.GraphProps.text_box.font_name = FTLib.Options._c1de_.ConnectorIDFont.Value;
-                                        comp_conn._f39a7_.GraphProps.text_box.height = FTLib.Options._c1de_.ConnectorIDFontSize.Value;
-                                        comp_conn._f39a7_.GraphProps.text_box._f242_ = (System.Drawing.FontStyle)FTLib.Options._c1de_.ConnectorIDFontStyle.Value;
+                                        comp_conn._f39a7_.GraphProps.text_box.font_name = FTLib.Options.Settings.ConnectorIDFont.Value;
+                                        comp_conn._f39a7_.GraphProps.text_box.height = FTLib.Options.Settings.ConnectorIDFontSize.Value;
+                                        comp_conn._f39a7_.GraphProps.text_box.font_style = (System.Drawing.FontStyle)FTLib.Options.Settings.ConnectorIDFontStyle.Value;
                                         // The connector label is refreshed before the check below
                                         // decides whether the graphics need updating.
                                         comp_conn._f39a7_.GraphProps.text_box._f359f_();
@@ -237,7 +237,7 @@ namespace FTLib
                             try
                             {
                                 if (conn._f39a5_ != null && !conn._f39a5_._f3986_)
-                                    if (conn._f2836_ == FTObject._c2e5_.ElectricLabel
+                                    if (conn._f2836_ == FTObject.Domain.ElectricLabel
                                         && conn._f39a5_._f154a_ == "electric-plug"
                                         )
                                         conn.designation = "X" + (++cnt);
@@ -249,7 +249,7 @@ namespace FTLib
                                         // reference designations are switched on; a symbol
                                         // requirement that matches this connector replaces them
                                         // with the required symbol's own designation.
-                                        string sym_elec = FTLib.Options._c1de_.ReferenceDesignationEN81346_2.Value ? "MB" : "M";
+                                        string sym_elec = FTLib.Options.Settings.ReferenceDesignationEN81346_2.Value ? "MB" : "M";
                                         try
                                         {
                                             string sym_name = comp.DKI?.sym_name?.ToUpper();
@@ -268,12 +268,12 @@ namespace FTLib
                                                 }
                                         }
                                         catch { }
-                                        if (conn._f2836_ == FTObject._c2e5_.ElectricLabel)
+                                        if (conn._f2836_ == FTObject.Domain.ElectricLabel)
                                             if (numbers_first)
                                                 conn.designation = (++cnt) + sym_elec;
                                             else
                                                 conn.designation = sym_elec + (++cnt);
-                                        else if (conn._f2836_ == FTObject._c2e5_.PropElectricLabel)
+                                        else if (conn._f2836_ == FTObject.Domain.PropElectricLabel)
                                             if (numbers_first)
                                                 conn.designation = (++cnt) + sym_elec;
                                             else
@@ -287,14 +287,14 @@ namespace FTLib
                     // designation, already starts with "?"; such components are not marked again
                     // and are handled differently further on.
                     bool is_marked = comp.designation.StartsWith("?")
-                        || (comp._f340c_ != null && comp._f340c_._f38df_
-                        && !string.IsNullOrEmpty(comp._f340c_._f38da_) && comp._f340c_._f38da_.StartsWith("?"));
+                        || (comp._f340c_ != null && comp._f340c_.blueprint_object
+                        && !string.IsNullOrEmpty(comp._f340c_.cm_id) && comp._f340c_.cm_id.StartsWith("?"));
                     // The "?" label is only added for components with a designation, no existing
                     // label, no _f38b5_ flag and a type other than _e162_.
                     if (mark_undesignated && !string.IsNullOrEmpty(comp.designation) && !is_marked
-                        && comp._f3423_ == null && !comp._f38b5_ && comp._f34c1_ != FTObject.ObjectType._e162_)
+                        && comp._f3423_ == null && !comp._f38b5_ && comp.ObjType != FTObject.ObjectType._e162_)
                     {
-                        if (comp._f340c_._f14a5_ < 1 || comp._f38cd_)
+                        if (comp._f340c_.designation_id < 1 || comp._f38cd_)
                         {
                             if (second_auto_designation_atr)
                             {
@@ -308,7 +308,7 @@ namespace FTLib
                                 comp_des.GraphProps.extent.Height = 10;
                                 direction = FTComponent.ComponentGraphics._f354f_.Right;
                                 position = FTComponent.ComponentGraphics._f3550_.Center;
-                                if (comp._f34c1_ == FTObject.ObjectType.Cable)
+                                if (comp.ObjType == FTObject.ObjectType.Cable)
                                 {
                                     // For cables the label sits 5 units above the anchor point and
                                     // extends away from the cable centre: to the right when the
@@ -333,8 +333,8 @@ namespace FTLib
                                 // with it, so both move as one when placed.
                                 comp_des.GraphProps.layer = comp.GraphProps.layer;
                                 comp_des.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
-                                comp_des.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { comp.designation + FTConst._f3ede_ }, FTComponent.ComponentGraphics.FTTextBox._f35b5_._f65d_, 0, Color.Black, direction, position, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-                                comp_des.GraphProps.text_box._f2d28_ = comp._f34b8_(fmt) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle._f2d2a_ : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
+                                comp_des.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { comp.designation + FTConst.DotObjectID }, FTComponent.ComponentGraphics.FTTextBox._f35b5_._f65d_, 0, Color.Black, direction, position, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
+                                comp_des.GraphProps.text_box.FrameStyle = comp._f34b8_(fmt) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle._f2d2a_ : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
                                 Components.Add(comp_des);
                                 // The two links point both ways: comp._f3423_ goes to the label
                                 // and comp_des._f38d7_ goes back to the component; both must be
@@ -373,24 +373,24 @@ namespace FTLib
                             string old_designation = comp.designation;
                             string designation;
                             // these are already Designated
-                            bool designated = comp._f340c_._f38df_
-                                && (comp._f34c1_ != FTObject.ObjectType.Text || !comp._f340c_._f38da_.StartsWith("?"));
+                            bool designated = comp._f340c_.blueprint_object
+                                && (comp.ObjType != FTObject.ObjectType.Text || !comp._f340c_.cm_id.StartsWith("?"));
                             if (designated)
                             {
                                 #region Designate Already
                                 bool auto_designate = do_auto_designation;
                                 // Each flagged part takes the current base of the circuit or
                                 // project.
-                                if (comp._f340c_._f38dc_)
-                                    comp._f340c_._f125e_ = cm_base;
-                                if (comp._f340c_._f38de_)
-                                    comp._f340c_._f1260_ = pr_base;
-                                if (comp._f340c_._f38dd_)
-                                    comp._f340c_._f125f_ = co_base;
-                                if (mark_undesignated && !do_auto_designation && !comp._f340c_._f38da_.StartsWith("?"))
-                                    comp._f340c_._f38da_ = "?" + comp._f340c_._f38da_;
+                                if (comp._f340c_.inherited_in)
+                                    comp._f340c_.in_id = cm_base;
+                                if (comp._f340c_.inherited_loc)
+                                    comp._f340c_.loc_id = pr_base;
+                                if (comp._f340c_.inherited_circ)
+                                    comp._f340c_.circ_id = co_base;
+                                if (mark_undesignated && !do_auto_designation && !comp._f340c_.cm_id.StartsWith("?"))
+                                    comp._f340c_.cm_id = "?" + comp._f340c_.cm_id;
                                 // format of designation
-                                string modified_designation = comp._f340c_._f38da_;
+                                string modified_designation = comp._f340c_.cm_id;
                                 var designationFormat = fmt.fluidic;
                                 if (comp._f340c_.designating_system == FTComponent.DesignatingSystem.Electric)
                                 {
@@ -398,27 +398,27 @@ namespace FTLib
                                 }
                                 else if (comp._f340c_.designating_system == FTComponent.DesignatingSystem.UserDefined)
                                 {
-                                    designationFormat = fmt._f33ff_;
+                                    designationFormat = fmt.utility;
                                 }
                                 // When the circuit gives no format for this designating system,
                                 // the shared default for the same system is used.
                                 if (designationFormat == null)
                                 {
-                                    designationFormat = SharedResources._f226f_;
+                                    designationFormat = SharedResources.CustomLangFileName;
                                     if (comp._f340c_.designating_system == FTComponent.DesignatingSystem.Electric)
                                     {
-                                        designationFormat = SharedResources._f2270_;
+                                        designationFormat = SharedResources.CustomDbFileName;
                                     }
                                     else if (comp._f340c_.designating_system == FTComponent.DesignatingSystem.UserDefined)
                                     {
-                                        designationFormat = SharedResources._f2271_;
+                                        designationFormat = SharedResources.CustomTemplateFileName;
                                     }
                                 }
                                 designation = FTComponent.DetailedDesignation._f38e2_(designationFormat
                                 , cm_base,
                                     pr_base,
                                     comp._f340c_._f9de_,
-                                    comp._f340c_._f38d8_,
+                                    comp._f340c_.inherited_object,
                                     comp._f340c_._f38d9_,
                                     modified_designation,
                                     comp._f340c_._f38db_,
@@ -435,7 +435,7 @@ namespace FTLib
                                     while (comps.ContainsKey(designation))
                                     {
                                         designation = modified_designation =
-                                            comp._f340c_._f38da_
+                                            comp._f340c_.cm_id
                                             + "_" + i;
                                         if (i++ > 100000)
                                             break;
@@ -451,11 +451,11 @@ namespace FTLib
                                             // end otherwise; for example "12K3_" becomes "K" when
                                             // numbers come first, and "K3_" becomes "K".
                                             if (numbers_first)
-                                                cf = System.Text.RegularExpressions.Regex.Replace(comp._f340c_._f38da_,
+                                                cf = System.Text.RegularExpressions.Regex.Replace(comp._f340c_.cm_id,
                                                     "^[\\d]*(?<pre>.*?)[\\d_]*$", "${pre}",
                                                     System.Text.RegularExpressions.RegexOptions.RightToLeft);
                                             else
-                                                cf = System.Text.RegularExpressions.Regex.Replace(comp._f340c_._f38da_,
+                                                cf = System.Text.RegularExpressions.Regex.Replace(comp._f340c_.cm_id,
                                                             "^(?<pre>.*?)[\\d_]*$", "${pre}",
                                                             System.Text.RegularExpressions.RegexOptions.RightToLeft);
                                         }
@@ -469,10 +469,10 @@ namespace FTLib
                                         try
                                         {
                                             // remove a numbering suffix such as _0
-                                            cf = System.Text.RegularExpressions.Regex.Replace(comp._f340c_._f38da_, "_\\d*$",
+                                            cf = System.Text.RegularExpressions.Regex.Replace(comp._f340c_.cm_id, "_\\d*$",
                                                     "", System.Text.RegularExpressions.RegexOptions.RightToLeft) + "_";
 
-                                            System.Text.RegularExpressions.Match mtch = System.Text.RegularExpressions.Regex.Match(comp._f340c_._f38da_,
+                                            System.Text.RegularExpressions.Match mtch = System.Text.RegularExpressions.Regex.Match(comp._f340c_.cm_id,
                                                 "\\d+$",
                                                 System.Text.RegularExpressions.RegexOptions.RightToLeft);
                                             if (mtch.Groups.Count > 0)
@@ -499,10 +499,10 @@ namespace FTLib
                                                 linked_conn = prj._ff33_(new_C_id);
                                             if (linked_conn != null)
                                             {
-                                                if (SharedResources._f32af_(SharedResources._f32a9_.DetailedDesignation))
+                                                if (SharedResources.IsFeatureEnabled(SharedResources.Features.DetailedDesignation))
                                                 {
-                                                    comp._f340c_._f14a5_ = linked_conn.component.ID;
-                                                    if (linked_conn.component._f340c_._f38df_)
+                                                    comp._f340c_.designation_id = linked_conn.component.ID;
+                                                    if (linked_conn.component._f340c_.blueprint_object)
                                                         comp._f340c_._f319f_ = linked_conn.component._f340c_._f319f_;
                                                     else
                                                         comp._f340c_._f319f_ = false;
@@ -531,14 +531,14 @@ namespace FTLib
                                                             modified_designation = temp_par;
                                                     }
                                                     designation = FTComponent.DetailedDesignation._f38e2_(designationFormat,
-                                                        comp._f340c_._f125e_,
-                                                        comp._f340c_._f1260_,
+                                                        comp._f340c_.in_id,
+                                                        comp._f340c_.loc_id,
                                                         comp._f340c_._f9de_,
-                                                        comp._f340c_._f38d8_,
+                                                        comp._f340c_.inherited_object,
                                                         comp._f340c_._f38d9_,
                                                         modified_designation,
                                                         comp._f340c_._f38db_,
-                                                        comp._f340c_._f125f_
+                                                        comp._f340c_.circ_id
                                                         , null,
                                                         _f2d86_
                                                         ,
@@ -555,18 +555,18 @@ namespace FTLib
                                         // A component that does not own its designation, and whose
                                         // owner was inserted in the same batch, is renamed under
                                         // that owner using cf plus i-1.
-                                        if (!is_own_designation && comps_by_id.TryGetValue(comp._f340c_._f14a5_, out FTComponent fam))
+                                        if (!is_own_designation && comps_by_id.TryGetValue(comp._f340c_.designation_id, out FTComponent fam))
                                         {
-                                            comp._f340c_._f38d8_ = fam._f340c_;
+                                            comp._f340c_.inherited_object = fam._f340c_;
                                             designation = FTComponent.DetailedDesignation._f38e2_(designationFormat
-                                            , comp._f340c_._f125e_,
-                                                comp._f340c_._f1260_,
+                                            , comp._f340c_.in_id,
+                                                comp._f340c_.loc_id,
                                                 comp._f340c_._f9de_,
-                                                comp._f340c_._f38d8_,
+                                                comp._f340c_.inherited_object,
                                                 comp._f340c_._f38d9_,
                                                 modified_designation = cf + (i - 1),
                                                 comp._f340c_._f38db_,
-                                                comp._f340c_._f125f_
+                                                comp._f340c_.circ_id
                                                 , null,
                                                 _f2d86_, comp._f2f1_);
                                         }
@@ -576,7 +576,7 @@ namespace FTLib
                                     // numbering when its detailed designation already has a digit,
                                     // or when its owner is new, as long as the result is free or
                                     // owned by the component itself.
-                                    if (comp._f340c_._f14a5_ > 0 && (comp._f340c_._f38da_?.IndexOfAny("0123456789".ToCharArray()) >= 0 || comps_by_id.ContainsKey(comp._f340c_._f14a5_))
+                                    if (comp._f340c_.designation_id > 0 && (comp._f340c_.cm_id?.IndexOfAny("0123456789".ToCharArray()) >= 0 || comps_by_id.ContainsKey(comp._f340c_.designation_id))
                                         && (is_own_designation || !comps.ContainsKey(designation)))
                                         auto_number = false;
                                     // perform an automatic naming if the connection with other objects has failed
@@ -589,28 +589,28 @@ namespace FTLib
                                         {
                                             if (numbers_first)
                                                 designation = FTComponent.DetailedDesignation._f38e2_(designationFormat,
-                                                comp._f340c_._f125e_,
-                                                    comp._f340c_._f1260_,
+                                                comp._f340c_.in_id,
+                                                    comp._f340c_.loc_id,
                                                     comp._f340c_._f9de_,
-                                                    comp._f340c_._f38d8_,
+                                                    comp._f340c_.inherited_object,
                                                     comp._f340c_._f38d9_,
                                                     modified_designation = (i - 1) + cf,
                                                     comp._f340c_._f38db_,
-                                                    comp._f340c_._f125f_
+                                                    comp._f340c_.circ_id
                                                     , null,
                                                     _f2d86_
                                                     ,
                                                     comp._f2f1_);
                                             else
                                                 designation = FTComponent.DetailedDesignation._f38e2_(designationFormat,
-                                                comp._f340c_._f125e_,
-                                                    comp._f340c_._f1260_,
+                                                comp._f340c_.in_id,
+                                                    comp._f340c_.loc_id,
                                                     comp._f340c_._f9de_,
-                                                    comp._f340c_._f38d8_,
+                                                    comp._f340c_.inherited_object,
                                                     comp._f340c_._f38d9_,
                                                     modified_designation = cf + (i - 1),
                                                     comp._f340c_._f38db_,
-                                                    comp._f340c_._f125f_
+                                                    comp._f340c_.circ_id
                                                     , null,
                                                     _f2d86_
                                                     ,
@@ -624,7 +624,7 @@ namespace FTLib
                                 }
                                 // modified_designation holds whatever was last built above, so the
                                 // detailed designation matches the chosen designation.
-                                comp._f340c_._f38da_ = modified_designation;
+                                comp._f340c_.cm_id = modified_designation;
                                 #endregion
                             }
                             else
@@ -635,8 +635,8 @@ namespace FTLib
                                     {
                                         // Marking is skipped when the text box has exactly one
                                         // line that begins with the designation followed by a dot.
-                                        if (comp.GraphProps.text_box == null || comp.GraphProps.text_box._f35a7_ == null || comp.GraphProps.text_box._f35a7_.Length != 1
-                                        || !comp.GraphProps.text_box._f35a7_[0].StartsWith(comp.designation + "."))
+                                        if (comp.GraphProps.text_box == null || comp.GraphProps.text_box.variableLines == null || comp.GraphProps.text_box.variableLines.Length != 1
+                                        || !comp.GraphProps.text_box.variableLines[0].StartsWith(comp.designation + "."))
                                             comp.designation = "?" + comp.designation;
                                     }
                                     catch
@@ -670,21 +670,21 @@ namespace FTLib
                                 changed_designations.Add(old_designation, designation);
                             if (old_designation != designation)
                             {
-                                if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_ && comp.GraphProps.text_box._f35a7_ != null)
+                                if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_ && comp.GraphProps.text_box.variableLines != null)
                                 {
-                                    for (int i = 0; i < comp.GraphProps.text_box._f35a7_.Length; i++)
+                                    for (int i = 0; i < comp.GraphProps.text_box.variableLines.Length; i++)
                                     {
-                                        string value = comp.GraphProps.text_box._f35a7_[i];
+                                        string value = comp.GraphProps.text_box.variableLines[i];
                                         // Text lines of the form "old.x" are rewritten only when
                                         // _f344e_ is positive for the part after the dot.
                                         if (value.StartsWith(old_designation + ".") && comp._f344e_(value.Substring(old_designation.Length + 1)) > 0)
-                                            comp.GraphProps.text_box._f35a7_[i] = value.Replace(old_designation + ".", designation + ".");
+                                            comp.GraphProps.text_box.variableLines[i] = value.Replace(old_designation + ".", designation + ".");
                                     }
                                 }
                                 comp.designation = designation;
-                                if (is_marked && comp._f340c_._f38df_
+                                if (is_marked && comp._f340c_.blueprint_object
                                     && designation.IndexOf('?') >= 0)
-                                    comp._f340c_._f38da_ = designation.Substring(designation.IndexOf('?'));
+                                    comp._f340c_.cm_id = designation.Substring(designation.IndexOf('?'));
                                 foreach (FTConnector comp_conn in comp.GetAllConnectors(all_conns))
                                 {
                                     if (comp_conn._f39a5_ != null && comp_conn._f39a5_._f3986_)
@@ -692,7 +692,7 @@ namespace FTLib
                                         comp_conn.designation = comp.designation;
                                         // Electric label connectors also have their connection
                                         // data reset to -1 after a rename.
-                                        if (comp_conn._f2836_ == FTObject._c2e5_.ElectricLabel)
+                                        if (comp_conn._f2836_ == FTObject.Domain.ElectricLabel)
                                         {
                                             comp_conn._f39a5_._f342d_ = null;
                                             comp_conn._f39a5_._f3989_ = -1;
@@ -711,7 +711,7 @@ namespace FTLib
                     // Refreshes the text of small labels, below 11 wide, such as those made above.
                     if (comp._f3423_ != null && comp._f3423_.GraphProps.extent.Width < 11)
                     {
-                        comp._f3423_.GraphProps.text_box._f2f81_ = new string[] { comp.designation };
+                        comp._f3423_.GraphProps.text_box.lines = new string[] { comp.designation };
                         comp._f3423_.GraphProps._f356d_();
                     }
 
@@ -720,7 +720,7 @@ namespace FTLib
                         if (comp._f3406_ != null && comp._f3406_.MoName != null)
                         {
 
-                            if (SharedResources._f32af_(SharedResources._f32a9_.Grafcet))
+                            if (SharedResources.IsFeatureEnabled(SharedResources.Features.Grafcet))
                                 if (comp._f34fd_)
                                 {
                                     //تشکیل مجموعه آدرسها
@@ -767,14 +767,14 @@ namespace FTLib
                 // for example two under the same owner become K1 and K2, and one without an owner
                 // gets 1.
                 foreach (FTComponent comp in new_comps)
-                    if (comp._f34da_ && comp._f340c_._f38df_
-                        && comp._f340c_._f38da_ != null
-                        && !comp._f340c_._f38da_.StartsWith("?")
+                    if (comp._f34da_ && comp._f340c_.blueprint_object
+                        && comp._f340c_.cm_id != null
+                        && !comp._f340c_.cm_id.StartsWith("?")
                         )
-                        if (comp._f340c_._f38da_.IndexOfAny("0123456789".ToCharArray()) < 0)
+                        if (comp._f340c_.cm_id.IndexOfAny("0123456789".ToCharArray()) < 0)
                             if (!comp._f3828_)
                             {
-                                long id = comp._f340c_._f14a5_;
+                                long id = comp._f340c_.designation_id;
                                 if (id > 0)
                                 {
                                     int last_num = 1;
@@ -782,15 +782,15 @@ namespace FTLib
                                         last_num = nums[id] + 1;
                                     nums[id] = last_num;
                                     if (numbers_first)
-                                        comp._f340c_._f38da_ = last_num
-                                                + comp._f340c_._f38da_;
+                                        comp._f340c_.cm_id = last_num
+                                                + comp._f340c_.cm_id;
                                     else
-                                        comp._f340c_._f38da_ += last_num;
+                                        comp._f340c_.cm_id += last_num;
                                 }
                                 else if (numbers_first)
-                                    comp._f340c_._f38da_ = "1" + comp._f340c_._f38da_;
+                                    comp._f340c_.cm_id = "1" + comp._f340c_.cm_id;
                                 else
-                                    comp._f340c_._f38da_ += "1";
+                                    comp._f340c_.cm_id += "1";
                             }
                 // Update connector designations that refer to renamed components
                 foreach (FTComponent comp in new_comps)
@@ -802,7 +802,7 @@ namespace FTLib
                 {
                     // Each valid cable designation is checked against the cables already seen in
                     // this batch, which are collected in new_item_cables.
-                    if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7))
+                    if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7))
                     {
                         var new_item_cables = new HashSet<string>();
                         foreach (FTComponent comp in new_comps)

@@ -26,7 +26,7 @@ namespace FTLib
         public bool deconstruct = false;
         public bool outlineText = false;
         public bool mergeLayers = false;
-        public double joint = SharedResources.SnapCoord;
+        public double joint = SharedResources.StandardLineWidth;
 
         public bool export_con_d = true;
         public bool export_con_e = true;
@@ -163,7 +163,7 @@ namespace FTLib
                 if (pageSize != conf.pageSize)
                     return false;
 
-                if (!FTCompare.IsEqual(color, conf.color))
+                if (!FTCompare.ColorEqual(color, conf.color))
                     return false;
 
                 if ((font == null && conf.font != null) || (font != null && conf.font == null))
@@ -232,7 +232,7 @@ namespace FTLib
         public Color color = Color.Black;
         public Color bg_color = Color.Transparent;
         public Color bg_color2 = Color.Transparent;
-        public double thickness = SharedResources.SnapCoord;
+        public double thickness = SharedResources.StandardLineWidth;
         public LineStyle style = LineStyle.STY_STDLINE;
 
         public LineEndCap start_linecap = LineEndCap.CAP_NONE;

@@ -150,8 +150,8 @@ namespace FTLib
                 // the original position.
                 double xx = x - c.X;
                 double yy = y - c.Y;
-                x = FTObject.rot(1, angle, xx, yy) + c.X;
-                y = FTObject.rot(0, angle, xx, yy) + c.Y;
+                x = FTObject.RotateCoordinate(1, angle, xx, yy) + c.X;
+                y = FTObject.RotateCoordinate(0, angle, xx, yy) + c.Y;
             }
             catch { }
         }
@@ -167,8 +167,8 @@ namespace FTLib
                 double xx = (x - c.X) * scaleX;
                 double yy = (y - c.Y) * scaleY;
 
-                x = FTObject.rot(1, angle, xx, yy) + c.X;
-                y = FTObject.rot(0, angle, xx, yy) + c.Y;
+                x = FTObject.RotateCoordinate(1, angle, xx, yy) + c.X;
+                y = FTObject.RotateCoordinate(0, angle, xx, yy) + c.Y;
             }
             catch { }
         }
@@ -182,13 +182,13 @@ namespace FTLib
         {
             try
             {
-                if(!FTCompare.IsNull(scaleX) && !FTCompare.IsNull(scaleY))
+                if(!FTCompare.IsZero(scaleX) && !FTCompare.IsZero(scaleY))
                 {
                     double xx = x - c.X;
                     double yy = y - c.Y;
 
-                    x = FTObject.rot(1, -angle, xx, yy) / scaleX + c.X;
-                    y = FTObject.rot(0, -angle, xx, yy) / scaleY + c.Y;
+                    x = FTObject.RotateCoordinate(1, -angle, xx, yy) / scaleX + c.X;
+                    y = FTObject.RotateCoordinate(0, -angle, xx, yy) / scaleY + c.Y;
                 }
             }
             catch { }
@@ -208,7 +208,7 @@ namespace FTLib
 
                 foreach (PointD p in points)
                 {
-                    double dist = FTCompare.DistBetweenTwoPoints(this, p);
+                    double dist = FTCompare.Distance(this, p);
                     if (dist < 1e-12)
                     {
                         return p;
@@ -517,7 +517,7 @@ namespace FTLib
 
         public double IntersectsWith(Line l)
         {
-            return IntersectsWith(new SegmentD(l));
+            return IntersectsWith(new LineSegmentD(l));
         }
 
         /// <summary>
@@ -525,7 +525,7 @@ namespace FTLib
         /// or horizontal segments only. A degenerate segment whose point is inside returns 1, and
         /// any other segment returns 0.
         /// </summary>
-        public double IntersectsWith(SegmentD l)
+        public double IntersectsWith(LineSegmentD l)
         {
             if (FTCompare.IsEqual(l.p1.X, l.p2.X))
             {

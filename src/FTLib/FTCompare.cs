@@ -415,7 +415,7 @@ namespace FTLib
                     v1._f393d_[1] != v2._f393d_[1] ||
                     v1._f393d_[2] != v2._f393d_[2])
                     return false;
-                if (v1._c2e5_ != v2._c2e5_ ||
+                if (v1.Domain != v2.Domain ||
                     v1._f3944_ != v2._f3944_)
                     return false;
                 if (!IsEqual(v1._f394a_, v2._f394a_))
@@ -607,49 +607,49 @@ namespace FTLib
         {
             try
             {
-                if (pd1._f33b3_ != pd2._f33b3_)
+                if (pd1.Mode != pd2.Mode)
                     return false;
-                if (pd1._f298f_ != pd2._f298f_)
+                if (pd1.CADLCompatibility != pd2.CADLCompatibility)
                     return false;
                 // Unlike the other comparers, arrays here are compared only when both are
                 // non-null; one null and the other set still counts as equal.
-                if (pd1._f33b1_ != null && pd2._f33b1_ != null)
+                if (pd1.ColumnLabels != null && pd2.ColumnLabels != null)
                 {
-                    if (pd1._f33b1_.Length != pd2._f33b1_.Length)
+                    if (pd1.ColumnLabels.Length != pd2.ColumnLabels.Length)
                         return false;
-                    for (int i = 0; i < pd1._f33b1_.Length;i++)
+                    for (int i = 0; i < pd1.ColumnLabels.Length;i++)
                     {
-                        if (pd1._f33b1_[i] != pd2._f33b1_[i])
+                        if (pd1.ColumnLabels[i] != pd2.ColumnLabels[i])
                             return false;
                     }
                 }
-                if (pd1._f33af_ != null && pd2._f33af_ != null)
+                if (pd1.RowLabels != null && pd2.RowLabels != null)
                 {
-                    if (pd1._f33af_.Length != pd2._f33af_.Length)
+                    if (pd1.RowLabels.Length != pd2.RowLabels.Length)
                         return false;
-                    for (int i = 0; i < pd1._f33af_.Length; i++)
+                    for (int i = 0; i < pd1.RowLabels.Length; i++)
                     {
-                        if (pd1._f33af_[i] != pd2._f33af_[i])
+                        if (pd1.RowLabels[i] != pd2.RowLabels[i])
                             return false;
                     }
                 }
-                if (pd1._f33b0_ != null && pd2._f33b0_ != null)
+                if (pd1.ColumnPositions != null && pd2.ColumnPositions != null)
                 {
-                    if (pd1._f33b0_.Length != pd2._f33b0_.Length)
+                    if (pd1.ColumnPositions.Length != pd2.ColumnPositions.Length)
                         return false;
-                    for (int i = 0; i < pd1._f33b0_.Length; i++)
+                    for (int i = 0; i < pd1.ColumnPositions.Length; i++)
                     {
-                        if (!IsEqual(pd1._f33b0_[i], pd2._f33b0_[i]))
+                        if (!IsEqual(pd1.ColumnPositions[i], pd2.ColumnPositions[i]))
                             return false;
                     }
                 }
-                if (pd1._f33ae_ != null && pd2._f33ae_ != null)
+                if (pd1.RowPositions != null && pd2.RowPositions != null)
                 {
-                    if (pd1._f33ae_.Length != pd2._f33ae_.Length)
+                    if (pd1.RowPositions.Length != pd2.RowPositions.Length)
                         return false;
-                    for (int i = 0; i < pd1._f33ae_.Length; i++)
+                    for (int i = 0; i < pd1.RowPositions.Length; i++)
                     {
-                        if (!IsEqual(pd1._f33ae_[i], pd2._f33ae_[i]))
+                        if (!IsEqual(pd1.RowPositions[i], pd2.RowPositions[i]))
                             return false;
                     }
                 }
@@ -832,6 +832,30 @@ namespace FTLib
         }
 
         /// <summary>
+        /// Compares two byte arrays 8 bytes at a time, then the remaining bytes. Two null arrays
+        /// are equal; one null array or different lengths are not.
+        /// </summary>
+        private static bool BufferEqual64(byte[] buffer1, byte[] buffer2)
+        {
+            if (buffer1 == buffer2)
+                return true;
+            if (buffer1 == null || buffer2 == null || buffer1.Length != buffer2.Length)
+                return false;
+            int i = 0;
+            for (; i + 8 <= buffer1.Length; i += 8)
+            {
+                if (BitConverter.ToInt64(buffer1, i) != BitConverter.ToInt64(buffer2, i))
+                    return false;
+            }
+            for (; i < buffer1.Length; i++)
+            {
+                if (buffer1[i] != buffer2[i])
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Compares the file date of 2 files
         /// </summary>
         /// <param name="file1"></param>
@@ -974,7 +998,7 @@ namespace FTLib
             return Math.Abs(a.X - b.X) < 0.0001 && Math.Abs(a.Y - b.Y) < 0.0001;
         }
 
-        public static bool IsEqual(_s22_ a, _s22_ b)
+        public static bool IsEqual(SizeD a, SizeD b)
         {
             return Math.Abs(a.Width - b.Width) < 0.0001 && Math.Abs(a.Height - b.Height) < 0.0001;
         }
@@ -1004,7 +1028,7 @@ namespace FTLib
         /// </summary>
         /// <param name="s"></param>
         /// <returns></returns>
-        public static bool IsZero(_s22_ s)
+        public static bool IsZero(SizeD s)
         {
             return Math.Abs(s.Width) < 0.000001 && Math.Abs(s.Height) < 0.000001;
         }
@@ -1045,7 +1069,7 @@ namespace FTLib
             return Distance(a, b) <= precision;
         }
 
-        public static bool NearlyEqual(_s22_ a, _s22_ b, double precision)
+        public static bool NearlyEqual(SizeD a, SizeD b, double precision)
         {
             // Unlike the point overload, this check is strict and per axis.
             return Math.Abs(a.Width - b.Width) < precision && Math.Abs(a.Height - b.Height) < precision;
@@ -1109,53 +1133,53 @@ namespace FTLib
         /// <param name="tb1"></param>
         /// <param name="tb2"></param>
         /// <returns></returns>
-        public static bool TitleBlockEqual(FTCircuit._c16f_ tb1, FTCircuit._c16f_ tb2)
+        public static bool TitleBlockEqual(FTCircuit.SelectedAttribsList tb1, FTCircuit.SelectedAttribsList tb2)
         {
             // Fields are read without a null check and without a try, so a null title block throws
             // to the caller.
-            if (!ColorEqual(tb1._f25ad_, tb2._f25ad_))
+            if (!ColorEqual(tb1.frame_color, tb2.frame_color))
                 return false;
             if (!ColorEqual(tb1.header_bg_color, tb2.header_bg_color))
                 return false;
-            if (!ColorEqual(tb1._f243_, tb2._f243_))
+            if (!ColorEqual(tb1.fore_color, tb2.fore_color))
                 return false;
-            if (tb1._f2dff_ != tb2._f2dff_)
+            if (tb1.show_first_column != tb2.show_first_column)
                 return false;
-            if (tb1._f25ac_ != tb2._f25ac_)
+            if (tb1.leading_below != tb2.leading_below)
                 return false;
-            if (tb1._f25ab_ != tb2._f25ab_)
+            if (tb1.leading_above != tb2.leading_above)
                 return false;
-            if (tb1._f2df9_ != tb2._f2df9_)
+            if (tb1.list_mode != tb2.list_mode)
                 return false;
-            if (tb1._f2dc2_ != tb2._f2dc2_)
+            if (tb1.selection != tb2.selection)
                 return false;
             if (tb1.font_name != tb2.font_name)
                 return false;
-            if (tb1._f241_ != tb2._f241_)
+            if (tb1.font_size != tb2.font_size)
                 return false;
-            if (tb1._f242_ != tb2._f242_)
+            if (tb1.font_style != tb2.font_style)
                 return false;
-            if (tb1._f2dfa_ != tb2._f2dfa_)
+            if (tb1.selected_attribs != tb2.selected_attribs)
                 return false;
-            if (tb1._f2dc3_ != tb2._f2dc3_)
+            if (tb1.circuit_ids != tb2.circuit_ids)
                 return false;
-            if (tb1._f25b0_ != tb2._f25b0_)
+            if (tb1.header_texts != tb2.header_texts)
                 return false;
             if (tb1.parts_list_column_width != tb2.parts_list_column_width)
                 return false;
-            if (tb1._f25af_ != tb2._f25af_)
+            if (tb1.header_on != tb2.header_on)
                 return false;
-            if (tb1._f2dfe_ != tb2._f2dfe_)
+            if (tb1.wrap_text != tb2.wrap_text)
                 return false;
-            if (tb1._f2e00_ != tb2._f2e00_)
+            if (tb1.group_rows != tb2.group_rows)
                 return false;
-            if (tb1._f2dfc_ != tb2._f2dfc_)
+            if (tb1.sort_column != tb2.sort_column)
                 return false;
-            if (tb1._f2dfd_ != tb2._f2dfd_)
+            if (tb1.sort_descending != tb2.sort_descending)
                 return false;
-            if (tb1._f246_ != tb2._f246_)
+            if (tb1.show_in_cc_fg != tb2.show_in_cc_fg)
                 return false;
-            if (tb1._f245_ != tb2._f245_)
+            if (tb1.header_visible != tb2.header_visible)
                 return false;
             if (tb1._f11f3_ != tb2._f11f3_)
                 return false;
@@ -1201,11 +1225,11 @@ namespace FTLib
 
                     // Properties are matched by name, so their order in the collection does not
                     // matter.
-                    foreach (FTKB._c1e1_._c210_ prop1 in c1._f49d8_.Values)
+                    foreach (FTKB.FTClass.FTParameter prop1 in c1._f49d8_.Values)
                     {
                         if (!c2._f49d8_.ContainsKey(prop1.name))
                             return false;
-                        FTKB._c1e1_._c210_ prop2 = c2._f49d8_[prop1.name];
+                        FTKB.FTClass.FTParameter prop2 = c2._f49d8_[prop1.name];
                         // Properties are compared only through the value of this call on each
                         // side.
                         if (prop1._f3d0a_() != prop2._f3d0a_())
@@ -1555,7 +1579,7 @@ namespace FTLib
         /// <param name="p"></param>
         /// <param name="l"></param>
         /// <returns></returns>
-        public static double Distance(PointD p, _s20_ l)
+        public static double Distance(PointD p, LineSegmentD l)
         {
             double x1 = l.p1.X; double y1 = l.p1.Y;
             double x2 = l.p2.X; double y2 = l.p2.Y;
@@ -1574,7 +1598,7 @@ namespace FTLib
         /// <param name="p"></param>
         /// <param name="l"></param>
         /// <returns></returns>
-        public static double SegmentDistance(PointD p, _s20_ l)
+        public static double SegmentDistance(PointD p, LineSegmentD l)
         {
             double d1 = Distance(p, l.p1);
             double d2 = Distance(p, l.p2);

@@ -16,9 +16,6 @@ using System.Xml.Serialization;
 
 using System.Runtime;
 
-using ValdeVan.FTIdent.RenderKnowledgeEngine;
-using ValdeVan.FTIdent;
-using FTChart2;
 using System.IO.Compression;
 using System.Diagnostics;
 
@@ -52,7 +49,7 @@ namespace FTLib
         public bool _f38ac_ { get { bool result = GraphProps.text_box != null && GraphProps.text_box._f35af_ != null; return result; } }
         public bool _f35b6_ { get { bool result = GraphProps.text_box != null && GraphProps.text_box.text_type == ComponentGraphics.FTTextBox.TextType._e186_; return result; } }
         public bool _f38ad_ { get { bool result = GraphProps.text_box != null && (GraphProps.text_box.text_type == ComponentGraphics.FTTextBox.TextType.Normal || GraphProps.text_box.text_type == ComponentGraphics.FTTextBox.TextType._e186_); return result; } }
-        public bool _f38ae_ { get { bool result = false; if (_f388a_ != null) foreach (FTComponent comp in _f388a_) if (comp._f34c1_ == FTObject.ObjectType._e162_) { result = true; break; } return result; } }
+        public bool _f38ae_ { get { bool result = false; if (_f388a_ != null) foreach (FTComponent comp in _f388a_) if (comp.ObjType == FTObject.ObjectType._e162_) { result = true; break; } return result; } }
         /// <summary>
         /// Produces the display designation along with the id it belongs to. For _e15a_ objects the
         /// id is 0; otherwise the id comes from the owning component. Any exception results in an
@@ -63,14 +60,14 @@ namespace FTLib
             id = ID;
             try
             {
-                if (_f34c1_ == ObjectType._e15a_ && _e15a_ != null)
+                if (ObjType == ObjectType.connlink && connlink != null)
                 {
                     id = 0;
-                    return _e15a_._f38fb_ + "";
+                    return connlink._f38fb_ + "";
                 }
                 else if (_f34ef_)
                 {
-                    return GetAttributeValue(FTConst._f3eec_) + "";
+                    return GetAttributeValue(FTConst.PotentialDesignation) + "";
                 }
                 else
                 {
@@ -184,8 +181,8 @@ namespace FTLib
             double child_center_y = c.GraphProps.origin.Y + c.GraphProps.extent.Height / 2;
             double dy = center_y - child_center_y;
 
-            double dx2 = _f34c7_(1, -GraphProps.rotation, dx, dy);
-            double dy2 = _f34c7_(0, -GraphProps.rotation, dx, dy);
+            double dx2 = RotateCoordinate(1, -GraphProps.rotation, dx, dy);
+            double dy2 = RotateCoordinate(0, -GraphProps.rotation, dx, dy);
 
             c.GraphProps.rotation = c.GraphProps.rotation + _ff89_;
             c.GraphProps.origin.X = center_x - dx2 - c.GraphProps.extent.Width / 2;
@@ -213,27 +210,27 @@ namespace FTLib
 
             // The offset is taken into comp's unrotated frame with its old rotation, scaled, then
             // turned back with comp's current rotation.
-            double dx2 = _f34c7_(1, -comp.GraphProps._f3543_, dx, dy);
-            double dy2 = _f34c7_(0, -comp.GraphProps._f3543_, dx, dy);
+            double dx2 = RotateCoordinate(1, -comp.GraphProps._f3543_, dx, dy);
+            double dy2 = RotateCoordinate(0, -comp.GraphProps._f3543_, dx, dy);
 
             // Offset from the reference center is divided by the old scale and multiplied by the
             // new one. For example, with _f353e_ 2 and _f247_ 3, an offset of 10 becomes 15.
             double sin_rotation = dx2 / comp.GraphProps._f353e_;
             double cos_rotation = dy2 / comp.GraphProps._f353f_;
 
-            double dxx = sin_rotation * comp.GraphProps._f247_;
-            double dyy = cos_rotation * comp.GraphProps._f248_;
+            double dxx = sin_rotation * comp.GraphProps.scale_x;
+            double dyy = cos_rotation * comp.GraphProps.scale_y;
 
-            dx2 = _f34c7_(1, comp.GraphProps.rotation, dxx, dyy);
-            dy2 = _f34c7_(0, comp.GraphProps.rotation, dxx, dyy);
+            dx2 = RotateCoordinate(1, comp.GraphProps.rotation, dxx, dyy);
+            dy2 = RotateCoordinate(0, comp.GraphProps.rotation, dxx, dyy);
 
 
             // When scale_object is set, the object's own size factors follow the scale; otherwise
             // only its position is moved by _f3820_ and its size is kept.
             if (scale_object)
             {
-                GraphProps._f247_ = GraphProps._f353e_ * _ff82_;
-                GraphProps._f248_ = GraphProps._f353f_ * _ff83_;
+                GraphProps.scale_x = GraphProps._f353e_ * _ff82_;
+                GraphProps.scale_y = GraphProps._f353f_ * _ff83_;
             }
             else
             {
@@ -270,7 +267,7 @@ namespace FTLib
         /// </summary>
         public void _f38bf_()
         {
-            if (_f34c1_ == FTObject.ObjectType._e15b_ && _f388a_ != null && _f388a_.Count > 0)
+            if (ObjType == FTObject.ObjectType._e15b_ && _f388a_ != null && _f388a_.Count > 0)
             {
                 double center_x = GraphProps.origin.X + GraphProps.extent.Width / 2;
                 double center_y = GraphProps.origin.Y + GraphProps.extent.Height / 2;
@@ -278,25 +275,25 @@ namespace FTLib
                 // The group is rotated back to zero first so that GetRealExtent measures an
                 // axis-aligned box; the same rotation is reapplied afterwards about the same saved
                 // center.
-                if (!FTCompare._f3afe_(rotation, 0))
+                if (!FTCompare.IsEqual(rotation, 0))
                     _f3824_(-rotation, center_x, center_y, true);
                 ComponentGraphics._c1a8_._c1ab_ mask = new ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
                 RectangleD components_rect = GraphProps.GetRealExtent(mask);
                 GraphProps.origin = new PointD(components_rect.X, components_rect.Y);
-                GraphProps.extent = new _s22_(components_rect.Width, components_rect.Height);
+                GraphProps.extent = new SizeD(components_rect.Width, components_rect.Height);
                 try
                 {
                     if (GraphProps.Layers != null && GraphProps.Layers.Length > 0)
                     {
-                        _s22_ old_extent = GraphProps._f3531_;
+                        SizeD old_extent = GraphProps._f3531_;
                         // A zero old width or height would divide by zero in the ratio below, so
                         // rescaling is skipped in that case.
-                        if ((!FTCompare._f3f6b_(old_extent.Width)) && (!FTCompare._f3f6b_(old_extent.Height)))
+                        if ((!FTCompare.IsZero(old_extent.Width)) && (!FTCompare.IsZero(old_extent.Height)))
                         {
                             // Connector offsets are rescaled only when the group's size changed or
                             // either scale factor flipped sign relative to _f353e_/_f353f_; an
                             // unchanged group keeps its connectors as they are.
-                            bool rescale_connectors = GraphProps.Layers[0]._f36d1_ != null && (!FTCompare._f3afe_(GraphProps._f3531_, GraphProps.extent) || Math.Sign(GraphProps._f247_) != Math.Sign(GraphProps._f353e_) || !(Math.Sign(GraphProps._f248_) == Math.Sign(GraphProps._f353f_)));
+                            bool rescale_connectors = GraphProps.Layers[0]._f36d1_ != null && (!FTCompare.IsEqual(GraphProps._f3531_, GraphProps.extent) || Math.Sign(GraphProps.scale_x) != Math.Sign(GraphProps._f353e_) || !(Math.Sign(GraphProps.scale_y) == Math.Sign(GraphProps._f353f_)));
                             if (rescale_connectors)
                                 foreach (FTConnector c2 in GraphProps.Layers[0]._f36d1_)
                                 {
@@ -304,8 +301,8 @@ namespace FTLib
                                     // mirrors the offset. For example, a width going from 20 to 40
                                     // with both signs positive doubles X, and a positive _f247_
                                     // with a negative _f353e_ negates it.
-                                    c2.GraphProps._f3997_.X *= (components_rect.Width / old_extent.Width) * Math.Sign(GraphProps._f247_) * Math.Sign(GraphProps._f353e_);
-                                    c2.GraphProps._f3997_.Y *= (components_rect.Height / old_extent.Height) * Math.Sign(GraphProps._f248_) * Math.Sign(GraphProps._f353f_);
+                                    c2.GraphProps._f3997_.X *= (components_rect.Width / old_extent.Width) * Math.Sign(GraphProps.scale_x) * Math.Sign(GraphProps._f353e_);
+                                    c2.GraphProps._f3997_.Y *= (components_rect.Height / old_extent.Height) * Math.Sign(GraphProps.scale_y) * Math.Sign(GraphProps._f353f_);
                                 }
                         }
                     }
@@ -313,17 +310,17 @@ namespace FTLib
                 catch { }
                 // Reapplied only after origin, extent and connector offsets have been rebuilt in
                 // the unrotated frame.
-                if (!FTCompare._f3afe_(rotation, 0))
+                if (!FTCompare.IsEqual(rotation, 0))
                     _f3824_(rotation, center_x, center_y, true);
                 if (_f38a6_)
                 {
-                    GraphProps._f3540_ *= GraphProps._f247_;
-                    GraphProps._f3541_ *= GraphProps._f248_;
+                    GraphProps._f3540_ *= GraphProps.scale_x;
+                    GraphProps._f3541_ *= GraphProps.scale_y;
                 }
 
                 // The scale is folded into the new extent, so the factors reset to 1 and _f3531_
                 // becomes the baseline for the next rescale.
-                GraphProps._f247_ = GraphProps._f248_ = 1;
+                GraphProps.scale_x = GraphProps.scale_y = 1;
                 GraphProps._f3531_ = GraphProps.extent;
             }
         }
@@ -332,13 +329,13 @@ namespace FTLib
         /// Static objects never change state. Under FluidDrawV6, selecting an object that fails the
         /// type filter stops the whole call, including the cascade to its members.
         /// </summary>
-        public void _f38c1_(ComponentGraphics._f3548_ state, FTCircuit._f2d1f_ sel_types,bool selection_active_layer_only, int _f2da0_,bool select_objects_of_anchored = false)
+        public void _f38c1_(ComponentGraphics._f3548_ state, FTCircuit.ObjectTypes sel_types,bool selection_active_layer_only, int _f2da0_,bool select_objects_of_anchored = false)
         {
             if ((GraphProps._f355c_ & ComponentGraphics._f3551_.Static) == 0)
             {
 
                 // The type filter is applied before any state is written.
-                if ( SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV6) && (state == ComponentGraphics._f3548_.Selected ||state == ComponentGraphics._f3548_._f12ab_) && !FTCircuit._f2d34_(this, sel_types, false,0)) return;
+                if ( SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6) && (state == ComponentGraphics._f3548_.Selected ||state == ComponentGraphics._f3548_._f12ab_) && !FTCircuit._f2d34_(this, sel_types, false,0)) return;
 
                 GraphProps.state = state;
 
@@ -353,10 +350,10 @@ namespace FTLib
 
                 // Only the outer call forwards select_objects_of_anchored; nested members take the
                 // default value.
-                if (_f34c1_ == ObjectType._e15b_ && _f388a_ != null)
+                if (ObjType == ObjectType._e15b_ && _f388a_ != null)
                     foreach (FTComponent c in _f388a_)
                         c._f38c1_(state, sel_types, selection_active_layer_only, _f2da0_);
-                else if (_f34c1_ == ObjectType.Table)
+                else if (ObjType == ObjectType.Table)
                 {
                     if (_f388b_ != null)
                         _f388b_._f38c1_(state, sel_types,selection_active_layer_only,_f2da0_);
@@ -372,10 +369,10 @@ namespace FTLib
         public void _f38c2_(ComponentGraphics._f3548_ state)
         {
             GraphProps.state = state;
-            if (_f34c1_ == ObjectType._e15b_ && _f388a_ != null)
+            if (ObjType == ObjectType._e15b_ && _f388a_ != null)
                 foreach (FTComponent c in _f388a_)
                     c._f38c2_(state);
-            else if (_f34c1_ == ObjectType.Table)
+            else if (ObjType == ObjectType.Table)
             {
                 if (_f388b_ != null)
                     _f388b_._f38c2_(state);
@@ -385,7 +382,7 @@ namespace FTLib
             if (_f388c_ != null)
                 if (state != ComponentGraphics._f3548_.Normal)
                 foreach (FTComponent c in _f388c_)
-                    c._f38c1_(state, FTCircuit._f2d1f_.All, false,0);
+                    c._f38c1_(state, FTCircuit.ObjectTypes.All, false,0);
         }
 
         /// <summary>
@@ -425,7 +422,7 @@ namespace FTLib
             {
                 if (_f388c_ != null)
                     foreach (FTComponent c in _f388c_)
-                        if (c._f34c1_ == ObjectType.Text)
+                        if (c.ObjType == ObjectType.Text)
                             c._f38b9_(this, _ff82_, _ff83_, _ff89_, _ff84_, _ff85_, false, false);
             }
             catch { }
@@ -445,7 +442,7 @@ namespace FTLib
                 c.GraphProps.origin = c.GraphProps._f3530_;
                 c.GraphProps.extent = c.GraphProps._f3531_;
             }
-            if (!FTCompare._f3f6b_(_ff89_)) _f388b_._f3824_(_ff89_, _ff84_, _ff85_, false);
+            if (!FTCompare.IsZero(_ff89_)) _f388b_._f3824_(_ff89_, _ff84_, _ff85_, false);
         }
 
         /// <summary>
@@ -460,17 +457,17 @@ namespace FTLib
             double rotation = GraphProps.rotation;
             foreach (FTComponent c in _f388b_._f38b4_)
             {
-                if (!FTCompare._f3afe_(_f356f_, c.GraphProps._f247_) || !FTCompare._f3afe_(_f3570_, c.GraphProps._f248_))
+                if (!FTCompare.IsEqual(_f356f_, c.GraphProps.scale_x) || !FTCompare.IsEqual(_f3570_, c.GraphProps.scale_y))
                 {
-                    c.GraphProps._f247_ = Math.Sign(c.GraphProps._f353e_) * _f356f_;
-                    c.GraphProps._f248_ = Math.Sign(c.GraphProps._f353f_) * _f3570_;
+                    c.GraphProps.scale_x = Math.Sign(c.GraphProps._f353e_) * _f356f_;
+                    c.GraphProps.scale_y = Math.Sign(c.GraphProps._f353f_) * _f3570_;
                     double dx = c.GraphProps._f3539_.X - GraphProps._f3539_.X;
                     double dy = c.GraphProps._f3539_.Y - GraphProps._f3539_.Y;
-                    double ndx = _f34c7_(1, -rotation, dx, dy) * _f356f_;
-                    double ndy = _f34c7_(0, -rotation, dx, dy) * _f3570_;
+                    double ndx = RotateCoordinate(1, -rotation, dx, dy) * _f356f_;
+                    double ndy = RotateCoordinate(0, -rotation, dx, dy) * _f3570_;
 
-                    c.GraphProps.origin.X = GraphProps.center.X + _f34c7_(1, rotation, ndx, ndy) - c.GraphProps.extent.Width / 2;
-                    c.GraphProps.origin.Y = GraphProps.center.Y + _f34c7_(0, rotation, ndx, ndy) - c.GraphProps.extent.Height / 2;
+                    c.GraphProps.origin.X = GraphProps.center.X + RotateCoordinate(1, rotation, ndx, ndy) - c.GraphProps.extent.Width / 2;
+                    c.GraphProps.origin.Y = GraphProps.center.Y + RotateCoordinate(0, rotation, ndx, ndy) - c.GraphProps.extent.Height / 2;
                     
                     c._f2dae_();
                 }
@@ -489,7 +486,7 @@ namespace FTLib
                     if (c._f39a7_ != null)
                     {
                         FTComponent cn = c._f39a7_;
-                        cn.GraphProps._f3576_(_f3928_, _f3929_);
+                        cn.GraphProps.Offset(_f3928_, _f3929_);
                     }
                 }
                 foreach (ComponentAttribute a in _f344f_)
@@ -497,12 +494,12 @@ namespace FTLib
                     if (a._f3883_ != null)
                     {
                         FTComponent c = a._f3883_;
-                        c.GraphProps._f3576_(_f3928_, _f3929_);
+                        c.GraphProps.Offset(_f3928_, _f3929_);
                     }
                 }
                 if (_f3423_ != null)
                 {
-                    _f3423_.GraphProps._f3576_(_f3928_, _f3929_);
+                    _f3423_.GraphProps.Offset(_f3928_, _f3929_);
                 }
             }
             catch { }
@@ -546,7 +543,7 @@ namespace FTLib
                 foreach (FTConnector c in GetAllConnectors(_fed0_))
                     if (c.GraphProps.visible)
                         foreach (FTConnector c2 in comp.GetAllConnectors())
-                            if (c2.GraphProps.visible && FTCompare._f3f79_(c.Origin, c2.Origin) < 1) return true;
+                            if (c2.GraphProps.visible && FTCompare.Distance(c.Origin, c2.Origin) < 1) return true;
             return false;
         }
 
@@ -585,12 +582,12 @@ namespace FTLib
                     Dictionary<Point, FTConnector> dictionary2 = new Dictionary<Point, FTConnector>(comps.Count * 4);
                     foreach (FTComponent obj in comps)
                     {
-                        if (obj._f34c1_ != FTObject.ObjectType._e159_)
+                        if (obj.ObjType != FTObject.ObjectType._e159_)
                             foreach (FTConnector obj2 in obj.GetAllConnectors(list))
                             {
                                 if (obj2.GraphProps.visible)
                                 {
-                                    Point point = obj2.Origin._f326e_();
+                                    Point point = obj2.Origin.ToPoint();
                                     dictionary[obj2] = point;
                                     if (dictionary2.ContainsKey(point))
                                     {
@@ -636,7 +633,7 @@ namespace FTLib
                                         break;
                                     }
                                 }
-                                if (connected_count < obj._f3967_(_c2e5_.Pneumatic))
+                                if (connected_count < obj._f3967_(Domain.Pneumatic))
                                     unconnected_count++;
 
                                 if (unconnected_count > 1)
@@ -659,13 +656,13 @@ namespace FTLib
         {
             get
             {
-                if (_f34c1_ != FTObject.ObjectType._e15b_ && _f3960_ > 0)
+                if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
-                        if (c._f2836_ == _c2e5_.ElectricLabel || c._f2836_ == _c2e5_.PropElectricLabel)
+                        if (c._f2836_ == Domain.ElectricLabel || c._f2836_ == Domain.PropElectricLabel)
                             return true;
                 }
-                else if (_f34c1_ == FTObject.ObjectType._e15b_ && _f388a_ != null)
+                else if (ObjType == FTObject.ObjectType._e15b_ && _f388a_ != null)
                     foreach (FTComponent c in _f388a_)
                         if (c._f38cd_)
                             return true;
@@ -677,13 +674,13 @@ namespace FTLib
         {
             get
             {
-                if (_f34c1_ != FTObject.ObjectType._e15b_ && _f3960_ > 0)
+                if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
-                        if (c._f2836_ == _c2e5_.RotationalLabel)
+                        if (c._f2836_ == Domain.RotationalLabel)
                             return true;
                 }
-                else if (_f34c1_ == FTObject.ObjectType._e15b_ && _f388a_ != null)
+                else if (ObjType == FTObject.ObjectType._e15b_ && _f388a_ != null)
                     foreach (FTComponent c in _f388a_)
                         if (c._f38ce_)
                             return true;
@@ -695,13 +692,13 @@ namespace FTLib
         {
             get
             {
-                if (_f34c1_ != FTObject.ObjectType._e15b_ && _f3960_ > 0)
+                if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
-                        if (c._f2836_ == _c2e5_.Hydraulic)
+                        if (c._f2836_ == Domain.Hydraulic)
                             return true;
                 }
-                else if (_f34c1_ == FTObject.ObjectType._e15b_ && _f388a_ != null)
+                else if (ObjType == FTObject.ObjectType._e15b_ && _f388a_ != null)
                     foreach (FTComponent c in _f388a_)
                         if (c._f38cf_)
                             return true;
@@ -713,13 +710,13 @@ namespace FTLib
         {
             get
             {
-                if (_f34c1_ != FTObject.ObjectType._e15b_ && _f3960_ > 0)
+                if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
-                        if (c._f2836_ == _c2e5_.Pneumatic)
+                        if (c._f2836_ == Domain.Pneumatic)
                             return true;
                 }
-                else if (_f34c1_ == FTObject.ObjectType._e15b_ && _f388a_ != null)
+                else if (ObjType == FTObject.ObjectType._e15b_ && _f388a_ != null)
                     foreach (FTComponent c in _f388a_)
                         if (c._f38d0_)
                             return true;
@@ -731,13 +728,13 @@ namespace FTLib
         {
             get
             {
-                if (_f34c1_ != FTObject.ObjectType._e15b_ && _f3960_ > 0)
+                if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
-                        if (c._f2836_ == _c2e5_.Pneumatic || c._f2836_ == _c2e5_.Hydraulic)
+                        if (c._f2836_ == Domain.Pneumatic || c._f2836_ == Domain.Hydraulic)
                             return true;
                 }
-                else if (_f34c1_ == FTObject.ObjectType._e15b_ && _f388a_ != null)
+                else if (ObjType == FTObject.ObjectType._e15b_ && _f388a_ != null)
                     foreach (FTComponent c in _f388a_)
                         if (c._f38d1_)
                             return true;

@@ -18,15 +18,15 @@ namespace FTLib
 				// Groups derive the answer from their members; plain components from their
 				// connectors. A component with no connectors counts as fluid only, as does an
 				// empty group.
-				if (this._f34c1_ != FTObject.ObjectType._e15b_ && this._f3960_ > 0)
+				if (this.ObjType != FTObject.ObjectType._e15b_ && this._f3960_ > 0)
 				{
 					foreach (FTConnector allConnector in this.GetAllConnectors())
 					{
-						if (allConnector._f2836_ != FTObject._c2e5_.Pneumatic && allConnector._f2836_ != FTObject._c2e5_.Hydraulic)
+						if (allConnector._f2836_ != FTObject.Domain.Pneumatic && allConnector._f2836_ != FTObject.Domain.Hydraulic)
 							return false;
 					}
 				}
-				else if (this._f34c1_ == FTObject.ObjectType._e15b_ && this._f388a_ != null)
+				else if (this.ObjType == FTObject.ObjectType._e15b_ && this._f388a_ != null)
 				{
 					foreach (FTComponent componentA in this._f388a_)
 					{
@@ -44,15 +44,15 @@ namespace FTLib
 			{
 				// True if any connector, or any member of a group, is digital; a group without
 				// members is false.
-				if (this._f34c1_ != FTObject.ObjectType._e15b_ && this._f3960_ > 0)
+				if (this.ObjType != FTObject.ObjectType._e15b_ && this._f3960_ > 0)
 				{
 					foreach (FTConnector allConnector in this.GetAllConnectors())
 					{
-						if (allConnector._f2836_ == FTObject._c2e5_.Digital)
+						if (allConnector._f2836_ == FTObject.Domain.Digital)
 							return true;
 					}
 				}
-				else if (this._f34c1_ == FTObject.ObjectType._e15b_ && this._f388a_ != null)
+				else if (this.ObjType == FTObject.ObjectType._e15b_ && this._f388a_ != null)
 				{
 					foreach (FTComponent componentA in this._f388a_)
 					{
@@ -70,15 +70,15 @@ namespace FTLib
 			{
 				try
 				{
-					if (this._f34c1_ != FTObject.ObjectType._e15b_ && this._f3960_ > 0)
+					if (this.ObjType != FTObject.ObjectType._e15b_ && this._f3960_ > 0)
 					{
 						foreach (FTConnector allConnector in this.GetAllConnectors())
 						{
-							if (allConnector._f2836_ == FTObject._c2e5_.Grafcet)
+							if (allConnector._f2836_ == FTObject.Domain.Grafcet)
 								return true;
 						}
 					}
-					else if (this._f34c1_ == FTObject.ObjectType._e15b_ && this._f388a_ != null)
+					else if (this.ObjType == FTObject.ObjectType._e15b_ && this._f388a_ != null)
 					{
 						foreach (FTComponent componentA in this._f388a_)
 						{
@@ -104,7 +104,7 @@ namespace FTLib
 					// any member that has one.
 					if (this._f3960_ > 0)
 						return true;
-					if (this._f34c1_ == FTObject.ObjectType._e15b_ && this._f388a_ != null)
+					if (this.ObjType == FTObject.ObjectType._e15b_ && this._f388a_ != null)
 					{
 						foreach (FTComponent componentA in this._f388a_)
 						{
@@ -145,22 +145,22 @@ namespace FTLib
 		/// </summary>
 		public void _f3212_()
 		{
-			if (this._f34c1_ == FTObject.ObjectType._e15b_)
+			if (this.ObjType == FTObject.ObjectType._e15b_)
 			{
-				this.GraphProps._f352e_ = new ArrayList();
+				this.GraphProps.sub_graphics = new ArrayList();
 				if (this._f388a_ != null)
 				{
 					
 					foreach (FTComponent componentA in this._f388a_)
 					{
-						this.GraphProps._f352e_.Add((object)componentA.GraphProps);
-						componentA.GraphProps._f352f_ = this.GraphProps;
+						this.GraphProps.sub_graphics.Add((object)componentA.GraphProps);
+						componentA.GraphProps.parent_graphics = this.GraphProps;
 						componentA.GroupParent = this;
 					}
 				}
 			}
 			else
-				this.GraphProps._f352e_ = (ArrayList)null;
+				this.GraphProps.sub_graphics = (ArrayList)null;
 		}
 
 		public FTComponent.ComponentAttribute[] _f344f_
@@ -188,18 +188,18 @@ namespace FTLib
 		{
 			try
 			{
-				if (this._f340c_._f14a5_ > 0L)
+				if (this._f340c_.designation_id > 0L)
 				{
 					// An id already seen means the reference chain loops; true is reported as the
 					// cycle signal rather than recursing forever.
-					if (visited.ContainsKey(this._f340c_._f14a5_))
+					if (visited.ContainsKey(this._f340c_.designation_id))
 						return true;
 					FTCircuit target = ref_circ;
-					FTComponent ftComponent = ref_circ.FindComponent(this._f340c_._f14a5_);
+					FTComponent ftComponent = ref_circ.FindComponent(this._f340c_.designation_id);
 					// The circuit passed in is searched first; only when that misses is the whole
 					// project searched, and target then names the circuit that holds the match.
 					if (ftComponent == null && prj != null)
-						ftComponent = prj.FindComponent(this._f340c_._f14a5_, out target);
+						ftComponent = prj.FindComponent(this._f340c_.designation_id, out target);
 					if (ftComponent != null)
 					{
 						visited.Add(ftComponent.ID, true);
@@ -281,14 +281,14 @@ namespace FTLib
 							return true;
 					}
 				}
-				if (this._f340c_._f14a5_ > 0L)
+				if (this._f340c_.designation_id > 0L)
 				{
-					if (visited.ContainsKey(this._f340c_._f14a5_))
+					if (visited.ContainsKey(this._f340c_.designation_id))
 						return true;
 					FTCircuit target = ref_circ;
-					FTComponent ftComponent = ref_circ.FindComponent(this._f340c_._f14a5_);
+					FTComponent ftComponent = ref_circ.FindComponent(this._f340c_.designation_id);
 					if (ftComponent == null && prj != null)
-						ftComponent = prj.FindComponent(this._f340c_._f14a5_, out target);
+						ftComponent = prj.FindComponent(this._f340c_.designation_id, out target);
 					if (ftComponent != null)
 					{
 						visited.Add(ftComponent.ID, true);
@@ -315,23 +315,23 @@ namespace FTLib
 			// A cycle in the link or reference chain makes every inherited value unresolvable, so
 			// the component falls back to its own stored value instead of following the chain.
 			if (this._f38f3_(ref_circ, prj))
-				return this._f340c_._f125e_;
+				return this._f340c_.in_id;
 			try
 			{
-				if (this._f340c_._f38df_)
+				if (this._f340c_.blueprint_object)
 				{
-					if (!this._f340c_._f38dc_)
-						return this._f340c_._f125e_;
+					if (!this._f340c_.inherited_in)
+						return this._f340c_.in_id;
 					// When a link id is set the link target wins over the reference id; a link
 					// back to itself is ignored so the lookup cannot recurse on this component.
-					long num = this._f9c3_ > 0L ? this._f9c3_ : this._f340c_._f14a5_;
+					long num = this._f9c3_ > 0L ? this._f9c3_ : this._f340c_.designation_id;
 					if (num > 0L && num != this.ID)
 					{
 						FTCircuit target = ref_circ;
 						FTComponent ftComponent = ref_circ.FindComponent(num);
 						if (ftComponent == null && prj != null)
 							ftComponent = prj.FindComponent(num, out target);
-						if (ftComponent != null && ftComponent._f340c_._f38df_)
+						if (ftComponent != null && ftComponent._f340c_.blueprint_object)
 							return ftComponent._f3417_(target, prj);
 					}
 				}
@@ -345,21 +345,21 @@ namespace FTLib
 		public string _f3418_(FTCircuit ref_circ, FTProject prj)
 		{
 			if (this._f38f3_(ref_circ, prj))
-				return this._f340c_._f1260_;
+				return this._f340c_.loc_id;
 			try
 			{
-				if (this._f340c_._f38df_)
+				if (this._f340c_.blueprint_object)
 				{
-					if (!this._f340c_._f38de_)
-						return this._f340c_._f1260_;
-					long num = this._f9c3_ > 0L ? this._f9c3_ : this._f340c_._f14a5_;
+					if (!this._f340c_.inherited_loc)
+						return this._f340c_.loc_id;
+					long num = this._f9c3_ > 0L ? this._f9c3_ : this._f340c_.designation_id;
 					if (num > 0L && num != this.ID)
 					{
 						FTCircuit target = ref_circ;
 						FTComponent ftComponent = ref_circ.FindComponent(num);
 						if (ftComponent == null && prj != null)
 							ftComponent = prj.FindComponent(num, out target);
-						if (ftComponent != null && ftComponent._f340c_._f38df_)
+						if (ftComponent != null && ftComponent._f340c_.blueprint_object)
 							return ftComponent._f3418_(target, prj);
 					}
 				}
@@ -373,21 +373,21 @@ namespace FTLib
 		public string _f3419_(FTCircuit ref_circ, FTProject prj)
 		{
 			if (this._f38f3_(ref_circ, prj))
-				return this._f340c_._f125f_;
+				return this._f340c_.circ_id;
 			try
 			{
-				if (this._f340c_._f38df_)
+				if (this._f340c_.blueprint_object)
 				{
-					if (!this._f340c_._f38dd_)
-						return this._f340c_._f125f_;
-					long num = this._f9c3_ > 0L ? this._f9c3_ : this._f340c_._f14a5_;
+					if (!this._f340c_.inherited_circ)
+						return this._f340c_.circ_id;
+					long num = this._f9c3_ > 0L ? this._f9c3_ : this._f340c_.designation_id;
 					if (num > 0L && num != this.ID)
 					{
 						FTCircuit target = ref_circ;
 						FTComponent ftComponent = ref_circ.FindComponent(num);
 						if (ftComponent == null && prj != null)
 							ftComponent = prj.FindComponent(num, out target);
-						if (ftComponent != null && ftComponent._f340c_._f38df_)
+						if (ftComponent != null && ftComponent._f340c_.blueprint_object)
 							return ftComponent._f3419_(target, prj);
 					}
 				}
@@ -409,7 +409,7 @@ namespace FTLib
 		  string disp_inherited_loc_id,
 		  string _f2d86_)
 		{
-			return _f340c_._f38e0_(_f3188_, _f319f_, ref _f341b_, ref src_inherited_circ_id, ref src_inherited_loc_id, _f341c_, disp_inherited_circ_id, disp_inherited_loc_id, _f2d86_, _f2f1_);
+			return _f340c_.FormatDesignation(_f3188_, _f319f_, ref _f341b_, ref src_inherited_circ_id, ref src_inherited_loc_id, _f341c_, disp_inherited_circ_id, disp_inherited_loc_id, _f2d86_, _f2f1_);
 		}
 
 		public string _f341a_(
@@ -452,7 +452,7 @@ namespace FTLib
 				}
 				// An explicit prefix on the designation overrides both the source circuit's prefix
 				// and the linked component's circuit prefix, so this check must stay last.
-				if (this._f3878_ && this._f340c_._f38df_)
+				if (this._f3878_ && this._f340c_.blueprint_object)
 					prefix = this._f340c_._f54c_;
 				str = this._f341a_(format, _f319f_, str1, str2, str3, dispId, dispCircId, dispLocId, prefix);
 			}
@@ -483,14 +483,14 @@ namespace FTLib
 			// designation is built from this component alone; they and the detailed designation
 			// are restored afterwards even when building fails, because the catch swallows the
 			// error.
-			long savedRefId = this._f340c_._f14a5_;
+			long savedRefId = this._f340c_.designation_id;
 			string savedRefText = this._f340c_._f9de_;
-			this._f340c_._f14a5_ = 0L;
+			this._f340c_.designation_id = 0L;
 			this._f340c_._f9de_ = "";
-			string result = this._f340c_._f38da_;
-			FTComponent.DetailedDesignation detailedDesignation = this._f340c_._f38d8_;
+			string result = this._f340c_.cm_id;
+			FTComponent.DetailedDesignation detailedDesignation = this._f340c_.inherited_object;
 			if (show_only_con_designation)
-				this._f340c_._f38d8_ = (FTComponent.DetailedDesignation)null;
+				this._f340c_.inherited_object = (FTComponent.DetailedDesignation)null;
 			try
 			{
 				result = this._f341a_(format, true, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, src_circ._f2d86_);
@@ -498,8 +498,8 @@ namespace FTLib
 			catch
 			{
 			}
-			this._f340c_._f38d8_ = detailedDesignation;
-			this._f340c_._f14a5_ = savedRefId;
+			this._f340c_.inherited_object = detailedDesignation;
+			this._f340c_.designation_id = savedRefId;
 			this._f340c_._f9de_ = savedRefText;
 			return result;
 		}
@@ -537,11 +537,11 @@ namespace FTLib
 					// A designation is missing when it is empty or still starts with the "?"
 					// placeholder; components with a separate designation record check that record
 					// instead of the plain designation.
-					if (!this._f340c_._f38df_ && (string.IsNullOrEmpty(this.designation) || this.designation.StartsWith("?")))
+					if (!this._f340c_.blueprint_object && (string.IsNullOrEmpty(this.designation) || this.designation.StartsWith("?")))
 						return true;
-					if (this._f340c_._f38df_)
+					if (this._f340c_.blueprint_object)
 					{
-						if (string.IsNullOrEmpty(this._f340c_._f38da_) || this._f340c_._f38da_.StartsWith("?"))
+						if (string.IsNullOrEmpty(this._f340c_.cm_id) || this._f340c_.cm_id.StartsWith("?"))
 							return true;
 					}
 				}
@@ -625,16 +625,16 @@ namespace FTLib
 					// Default length is the drawn width scaled by the horizontal factor; when the
 					// third primitive is a rectangle, the distance between the endpoints of the
 					// first primitive, scaled on both axes, is used instead.
-					double num2 = this.GraphProps.extent.Width * Math.Abs(this.GraphProps._f247_);
+					double num2 = this.GraphProps.extent.Width * Math.Abs(this.GraphProps.scale_x);
 					if (this.GraphProps.Layers != null && this.GraphProps.Layers.Length != 0 && this.GraphProps.Layers[0].get_prim_count > 2)
 					{
 						FTComponent.ComponentGraphics._c1a8_._s2d_ componentGraphics = this.GraphProps.Layers[0]._f36f4_[2];
-						if (componentGraphics._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Rectangle)
+						if (componentGraphics._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle)
 						{
-							double num3 = Math.Abs(this.GraphProps._f247_);
-							double num4 = Math.Abs(this.GraphProps._f248_);
+							double num3 = Math.Abs(this.GraphProps.scale_x);
+							double num4 = Math.Abs(this.GraphProps.scale_y);
 							FTComponent.ComponentGraphics._c1a8_._s2d_ primitive = this.GraphProps.Layers[0]._f36f4_[0];
-							num2 = FTCompare._f3f79_(new PointD(primitive.x1 * num3, primitive.y1 * num4), new PointD(primitive.x2 * num3, primitive.y2 * num4));
+							num2 = FTCompare.Distance(new PointD(primitive.x1 * num3, primitive.y1 * num4), new PointD(primitive.x2 * num3, primitive.y2 * num4));
 						}
 					}
 					// Drawing units convert as 1 mm = 4 units, so 100 units give 25 mm, 2.5 cm or
@@ -652,7 +652,7 @@ namespace FTLib
 					// Commas are turned into points so a value stored with a decimal comma still
 					// parses; a parse failure leaves the result at 0.
 					if (str.Length > 0)
-						num1 = double.Parse(str.Replace(',', '.'), (IFormatProvider)SharedResources._f138_);
+						num1 = double.Parse(str.Replace(',', '.'), (IFormatProvider)SharedResources.NumberFormat);
 				}
 				catch
 				{
@@ -664,7 +664,7 @@ namespace FTLib
 			return num1;
 		}
 
-		public double _f391f_(bool real_extent, _f33cd_ unit)
+		public double _f391f_(bool real_extent, FTUnitAngle unit)
 		{
 			double num1 = 0.0;
 			try
@@ -676,18 +676,18 @@ namespace FTLib
 					// The angle is read from the last primitive and only when it is an arc;
 					// otherwise the result stays 0.
 					FTComponent.ComponentGraphics._c1a8_._s2d_ primitive = this.GraphProps.Layers[0]._f36f4_[this.GraphProps.Layers[0].get_prim_count - 1];
-					if (primitive._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Arc)
+					if (primitive._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Arc)
 					{
-						double num2 = Math.Abs(this.GraphProps._f247_);
-						double num3 = Math.Abs(this.GraphProps._f248_);
-						double num4 = _c232_._f40a0_(primitive._f2eef_, num2 * 1.0, num3 * 1.0);
-						double num5 = _c232_._f40a0_(primitive.end, num2 * 1.0, num3 * 1.0);
+						double num2 = Math.Abs(this.GraphProps.scale_x);
+						double num3 = Math.Abs(this.GraphProps.scale_y);
+						double num4 = GeometryMath.AngleFromRatio(primitive._f2eef_, num2 * 1.0, num3 * 1.0);
+						double num5 = GeometryMath.AngleFromRatio(primitive.end, num2 * 1.0, num3 * 1.0);
 						double d = num5 - num4;
 						// A sweep that crosses zero is wrapped: start 300, end 30 gives -270, then
 						// 90 degrees.
 						if (d < 0.0)
 							d += 360.0;
-						if (unit == _f33cd_._eeb_)
+						if (unit == FTUnitAngle.Unit_rad)
 							d *= Math.PI / 180.0;
 						str = d.ToString();
 					}
@@ -695,7 +695,7 @@ namespace FTLib
 				try
 				{
 					if (!string.IsNullOrEmpty(str))
-						num1 = double.Parse(str.Replace(',', '.'), (IFormatProvider)SharedResources._f138_);
+						num1 = double.Parse(str.Replace(',', '.'), (IFormatProvider)SharedResources.NumberFormat);
 				}
 				catch
 				{
@@ -714,10 +714,10 @@ namespace FTLib
 		{
 			try
 			{
-				if (FTConvert._f3f8e_(unit_str))
+				if (FTConvert.ContainsInUnitLength(unit_str))
 					return this._f391f_(real_extent, FTConvert.GetFTUnitLength(unit_str));
-				if (FTConvert._f3fa7_(unit_str))
-					return this._f391f_(real_extent, FTConvert._f3fa8_(unit_str));
+				if (FTConvert.ContainsInUnitAngle(unit_str))
+					return this._f391f_(real_extent, FTConvert.GetFTUnitAngle(unit_str));
 			}
 			catch
 			{
@@ -738,13 +738,13 @@ namespace FTLib
 				string attributeValue1 = this.GetAttributeValue("~DimensionScale");
 				if (attributeValue1 != null)
 				{
-					double scale = double.Parse(attributeValue1.Replace(',', '.'), (IFormatProvider)SharedResources._f138_);
+					double scale = double.Parse(attributeValue1.Replace(',', '.'), (IFormatProvider)SharedResources.NumberFormat);
 					string attributeValue2 = this.GetAttributeValue("~DimensionDecimals");
 					string attributeValue3 = this.GetAttributeValue("~DimensionUnit");
-					if (FTConvert._f3f8e_(attributeValue3))
+					if (FTConvert.ContainsInUnitLength(attributeValue3))
 						valueString = string.Format("{0:F" + attributeValue2 + "}", (object)(this._f391f_(false, FTConvert.GetFTUnitLength(attributeValue3)) * scale), (object)0);
-					else if (FTConvert._f3fa7_(attributeValue3))
-						valueString = string.Format("{0:F" + attributeValue2 + "}", (object)(this._f391f_(false, FTConvert._f3fa8_(attributeValue3)) * scale), (object)0);
+					else if (FTConvert.ContainsInUnitAngle(attributeValue3))
+						valueString = string.Format("{0:F" + attributeValue2 + "}", (object)(this._f391f_(false, FTConvert.GetFTUnitAngle(attributeValue3)) * scale), (object)0);
 					if (this.GetAttributeValue("~ShowUnit") != null)
 						valueString = valueString + " " + attributeValue3;
 					this.SetAttribute("~DimensionValueString", valueString, "");
@@ -761,7 +761,7 @@ namespace FTLib
 			FTComponent ftComponent = this._f344d_("~DimensionValueString");
 			if (ftComponent == null || ftComponent.GraphProps.text_box == null)
 				return;
-			ftComponent.GraphProps.text_box._f2f81_ = new string[] { valueString };
+			ftComponent.GraphProps.text_box.lines = new string[] { valueString };
 		}
 	}
 }

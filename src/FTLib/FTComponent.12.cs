@@ -14,8 +14,8 @@ namespace FTLib
             {
                 if (GraphProps.Layers != null && GraphProps.Layers.Length > 0)
                 {
-                    double scale_x = (GraphProps._f247_) / (GraphProps._f353e_);
-                    double scale_y = (GraphProps._f248_) / (GraphProps._f353f_);
+                    double scale_x = (GraphProps.scale_x) / (GraphProps._f353e_);
+                    double scale_y = (GraphProps.scale_y) / (GraphProps._f353f_);
 
                     double abs_diff_x = Math.Abs(scale_x);
                     double abs_diff_y = Math.Abs(scale_y);
@@ -27,11 +27,11 @@ namespace FTLib
                     {
                         int last_index = graph_prim.Length - 1;
 
-                        if (graph_prim[last_index]._f35f6_ == ComponentGraphics._c1a8_._s2d_._f35f2_.Arc)
+                        if (graph_prim[last_index]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Arc)
                         {
                             double sign_y = Math.Sign(scale_y);
                             //new points
-                            if (graph_prim.Length > 1 && graph_prim[0]._f35f6_ == ComponentGraphics._c1a8_._s2d_._f35f2_.Line)
+                            if (graph_prim.Length > 1 && graph_prim[0]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Line)
                             {
                                 //points
                                 graph_prim[0].x1 = graph_prim[0].x1 * scale_x;
@@ -39,7 +39,7 @@ namespace FTLib
                                 graph_prim[0].x2 = (graph_prim[0].x2 * scale_x);
                                 graph_prim[0].y2 = (graph_prim[0].y2 * scale_y);
                             }
-                            if (graph_prim.Length > 2 && graph_prim[1]._f35f6_ == ComponentGraphics._c1a8_._s2d_._f35f2_.Line)
+                            if (graph_prim.Length > 2 && graph_prim[1]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Line)
                             {
                                 //points
                                 graph_prim[1].x1 = (graph_prim[1].x1 * scale_x);
@@ -50,8 +50,8 @@ namespace FTLib
 
                             // Arc angles are remapped with the absolute factors; a mirrored Y axis
                             // is handled separately below by reflecting the angle range.
-                            graph_prim[last_index]._f2eef_ = FTCompare._f40a0_(graph_prim[last_index]._f2eef_, abs_diff_x * 1.0, abs_diff_y * 1.0);
-                            graph_prim[last_index].end = FTCompare._f40a0_(graph_prim[last_index].end, abs_diff_x * 1.0, abs_diff_y * 1.0);
+                            graph_prim[last_index]._f2eef_ = GeometryMath.AngleFromRatio(graph_prim[last_index]._f2eef_, abs_diff_x * 1.0, abs_diff_y * 1.0);
+                            graph_prim[last_index].end = GeometryMath.AngleFromRatio(graph_prim[last_index].end, abs_diff_x * 1.0, abs_diff_y * 1.0);
 
                             // A negative Y factor mirrors the arc, so the start and end swap and
                             // each is reflected: a 30..120 arc becomes 240..330.
@@ -79,12 +79,12 @@ namespace FTLib
                                                 graph_prim[0].y2);
                                 }
                                 else
-                                    mid = FTCompare._f3830_(new _s20_(graph_prim[0].x1, graph_prim[0].y1, graph_prim[0].x2, graph_prim[0].y2),
-                                                new _s20_(graph_prim[1].x1, graph_prim[1].y1, graph_prim[1].x2, graph_prim[1].y2));
+                                    mid = GeometryMath.IntersectLines(new LineSegmentD(graph_prim[0].x1, graph_prim[0].y1, graph_prim[0].x2, graph_prim[0].y2),
+                                                new LineSegmentD(graph_prim[1].x1, graph_prim[1].y1, graph_prim[1].x2, graph_prim[1].y2));
                                 // The radius is taken from the new centre to the first line's end
                                 // point, so the arc keeps touching that line after the lines were
                                 // rescaled.
-                                graph_prim[last_index].r1 = graph_prim[last_index]._f35f9_ = FTCompare._f3f79_(mid, new PointD(graph_prim[0].x2, graph_prim[0].y2));
+                                graph_prim[last_index].r1 = graph_prim[last_index]._f35f9_ = FTCompare.Distance(mid, new PointD(graph_prim[0].x2, graph_prim[0].y2));
                                 //draw
                                 graph_prim[last_index].x1 = mid.X;
                                 graph_prim[last_index].y1 = mid.Y;
@@ -98,7 +98,7 @@ namespace FTLib
                                 graph_prim[last_index]._f35f9_ = graph_prim[last_index]._f35f9_ * abs_diff_y;
                             }
                         }
-                        else if (graph_prim[2]._f35f6_ == ComponentGraphics._c1a8_._s2d_._f35f2_.Line) //końcówki prefabrykowane
+                        else if (graph_prim[2]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Line) //końcówki prefabrykowane
                         {
                             {
                                 {
@@ -148,14 +148,14 @@ namespace FTLib
 
                         // The scale is now baked into the primitives, so the component's own
                         // factors are set to the reference values and must not be applied again.
-                        GraphProps._f247_ = GraphProps._f353e_;
-                        GraphProps._f248_ = GraphProps._f353f_;
+                        GraphProps.scale_x = GraphProps._f353e_;
+                        GraphProps.scale_y = GraphProps._f353f_;
                         GraphProps.Layers[0]._f359f_();
 
                         // The origin and extent from before rescaling are kept to reposition the
                         // dimension label relative to its old place.
                         PointD __loc_origin__ = GraphProps.origin;
-                        _s22_ __loc_extent__ = GraphProps.extent;
+                        SizeD __loc_extent__ = GraphProps.extent;
 
                         // The extent is scaled about its centre: origin moves by half the size
                         // change, so a 20-wide symbol scaled by 0.5 shifts origin.X by +5 and ends
@@ -170,16 +170,16 @@ namespace FTLib
                         // reflects only the baked primitives; the real values are restored right
                         // after, and the order matters because GetRealExtent reads them.
                         double realRot = GraphProps.rotation;
-                        double realSx = GraphProps._f247_;
-                        double realSy = GraphProps._f248_;
+                        double realSx = GraphProps.scale_x;
+                        double realSy = GraphProps.scale_y;
 
                         GraphProps.rotation = 0.0;
-                        GraphProps._f247_ = 1.0;
-                        GraphProps._f248_ = 1.0;
+                        GraphProps.scale_x = 1.0;
+                        GraphProps.scale_y = 1.0;
                         RectangleD takenSpace = GraphProps.GetRealExtent();
 
-                        GraphProps._f247_ = realSx;
-                        GraphProps._f248_ = realSy;
+                        GraphProps.scale_x = realSx;
+                        GraphProps.scale_y = realSy;
                         GraphProps.rotation = realRot;
 
                         double extentWidthDiff = GraphProps.extent.Width - takenSpace.Width;
@@ -188,7 +188,7 @@ namespace FTLib
                         // If the primitives no longer fill the scaled extent, the graphics are
                         // shifted and the extent shrunk to the space they actually take, keeping
                         // them centred.
-                        if (!FTCompare._f3f6b_(extentWidthDiff) || !FTCompare._f3f6b_(extentHeightDiff))
+                        if (!FTCompare.IsZero(extentWidthDiff) || !FTCompare.IsZero(extentHeightDiff))
                         {
                             double originShiftX = GraphProps.origin.X - takenSpace.X, originShiftY = GraphProps.origin.Y - takenSpace.Y;
                             GraphProps._f357a_(extentWidthDiff / 2.0 + originShiftX, extentHeightDiff / 2.0 + originShiftY, false);
@@ -248,22 +248,22 @@ namespace FTLib
                     double middleX = comp.GraphProps.origin.X + comp.GraphProps.extent.Width / 2.0;
                     // For texts the reference point follows the text alignment, so a left-aligned
                     // text is zoned by its left edge, not its centre.
-                    if (comp._f34c1_ == ObjectType.Text && comp.GraphProps.text_box != null)
+                    if (comp.ObjType == ObjectType.Text && comp.GraphProps.text_box != null)
                     {
-                        if (comp.GraphProps.text_box._f35b3_ == ComponentGraphics._f354f_.Left)
+                        if (comp.GraphProps.text_box.halign == ComponentGraphics._f354f_.Left)
                             middleX = comp.GraphProps.origin.X;
-                        else if (comp.GraphProps.text_box._f35b3_ == ComponentGraphics._f354f_.Right)
+                        else if (comp.GraphProps.text_box.halign == ComponentGraphics._f354f_.Right)
                             middleX = comp.GraphProps.origin.X + comp.GraphProps.extent.Width;
                     }
 
                     // The boundary arrays hold band edges, so band i-1 spans boundaries i-1 to i;
                     // a point exactly on a shared edge goes to the lower band because the loop
                     // stops at the first match.
-                    for (int i = 1; i < divider._f33b0_.Length; i++)
+                    for (int i = 1; i < divider.ColumnPositions.Length; i++)
                     {
-                        if (middleX >= divider._f33b0_[i - 1] && middleX <= divider._f33b0_[i])
+                        if (middleX >= divider.ColumnPositions[i - 1] && middleX <= divider.ColumnPositions[i])
                         {
-                            horizontal = divider._f33b1_[i - 1];
+                            horizontal = divider.ColumnLabels[i - 1];
                             break;
                         }
                     }
@@ -274,19 +274,19 @@ namespace FTLib
                 try
                 {
                     double middleY = comp.GraphProps.origin.Y + comp.GraphProps.extent.Height / 2.0;
-                    if (comp._f34c1_ == ObjectType.Text && comp.GraphProps.text_box != null)
+                    if (comp.ObjType == ObjectType.Text && comp.GraphProps.text_box != null)
                     {
-                        if (comp.GraphProps.text_box._f35b4_ == ComponentGraphics._f3550_.Top)
+                        if (comp.GraphProps.text_box.valign == ComponentGraphics._f3550_.Top)
                             middleY = comp.GraphProps.origin.Y;
-                        else if (comp.GraphProps.text_box._f35b4_ == ComponentGraphics._f3550_.Bottom)
+                        else if (comp.GraphProps.text_box.valign == ComponentGraphics._f3550_.Bottom)
                             middleY = comp.GraphProps.origin.Y + comp.GraphProps.extent.Height;
                     }
 
-                    for (int i = 1; i < divider._f33ae_.Length; i++)
+                    for (int i = 1; i < divider.RowPositions.Length; i++)
                     {
-                        if (middleY >= divider._f33ae_[i - 1] && middleY <= divider._f33ae_[i])
+                        if (middleY >= divider.RowPositions[i - 1] && middleY <= divider.RowPositions[i])
                         {
-                            vertical = divider._f33af_[i - 1];
+                            vertical = divider.RowLabels[i - 1];
                             break;
                         }
                     }
@@ -388,9 +388,9 @@ namespace FTLib
             {
                 if (_f3406_ != null && _f3406_.Parameter != null)
                 {
-                    foreach (FTKB._c1e1_._c210_ param in _f3406_.Parameter.Values)
+                    foreach (FTKB.FTClass.FTParameter param in _f3406_.Parameter.Values)
                     {
-                        if (param.popup != null && (param.popup == "slider" || param.popup == "wheel" || param.popup == "scope") && param is FTKB._c1e1_.FTParameterReal)
+                        if (param.popup != null && (param.popup == "slider" || param.popup == "wheel" || param.popup == "scope") && param is FTKB.FTClass.FTParameterReal)
                         {
                             if (!_f3406_.Parameter.ContainsKey("use_F_const") || _f3406_._f3870_("use_F_const"))
                                 return true;
@@ -529,12 +529,12 @@ namespace FTLib
         {
             try
             {
-                if (_f34c1_ == ObjectType.Cable)
-                    return _f3420_(FTConst._f3eea_);
-                else if (_f34c1_ == ObjectType._e15a_)
-                    return _f3420_(FTConst._f3ee6_);
-                else if (_f34c1_ == ObjectType._e159_ && _f34ef_)
-                    return _f3420_(FTConst._f3eec_);
+                if (ObjType == ObjectType.Cable)
+                    return _f3420_(FTConst.CableBundleDesignation);
+                else if (ObjType == ObjectType.connlink)
+                    return _f3420_(FTConst.TerminalStripDesignation);
+                else if (ObjType == ObjectType._e159_ && _f34ef_)
+                    return _f3420_(FTConst.PotentialDesignation);
             }
             catch
             { }
@@ -601,14 +601,14 @@ namespace FTLib
 
             double middle_x = _ret_.GraphProps.origin.X + _ret_.GraphProps.extent.Width / 2.0;
             double middle_y = _ret_.GraphProps.origin.Y + _ret_.GraphProps.extent.Height / 2.0;
-            double _s_y = Math.Sign(_ret_.GraphProps._f248_);
+            double _s_y = Math.Sign(_ret_.GraphProps.scale_y);
             double dx = 0.0, dy = 0.0;
             if (_ret_.GraphProps.Layers != null && _ret_.GraphProps.Layers.Length > 0)
             {
                 ComponentGraphics._c1a8_._s2d_[] prims = _ret_.GraphProps.Layers[0]._f36f4_;
                 // This reads index 2 before the length check below; fewer than three primitives
                 // throws here.
-                if (prims[2]._f35f6_ == ComponentGraphics._c1a8_._s2d_._f35f2_.Line)
+                if (prims[2]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Line)
                 {
                     dy = prims[2].y1 * _s_y;
                     if (prims.Length > 2 && prims[2].y1 < 0.0)
@@ -693,10 +693,10 @@ namespace FTLib
         /// The state is set first, so an anchored text still changes state even though its linked
         /// objects are left alone.
         /// </summary>
-        public void _f346e_(ComponentGraphics._f3548_ new_state, FTCircuit._f2d1f_ sel_types, bool selection_active_layer_only, int _f2da0_, bool select_objects_of_anchored = false)
+        public void _f346e_(ComponentGraphics._f3548_ new_state, FTCircuit.ObjectTypes sel_types, bool selection_active_layer_only, int _f2da0_, bool select_objects_of_anchored = false)
         {
             GraphProps.state = new_state;
-            if (!select_objects_of_anchored && _f34c1_ == ObjectType.Text && _f388d_ > 0)
+            if (!select_objects_of_anchored && ObjType == ObjectType.Text && _f388d_ > 0)
                 return; // dont select anchored texts
             else
             {
@@ -849,7 +849,7 @@ namespace FTLib
 
             if (_f52ee_)
             {
-                _result_.ID = SharedResources._f3383_;
+                _result_.ID = SharedResources.NextObjectId;
                 if (_f350c_ != null)
                     _result_._f350c_ = new TableInfo();
             }
@@ -862,8 +862,8 @@ namespace FTLib
             {
                 _result_.DKI = DKI.Clone(_f52ee_);
                 _result_._f3406_ = _f3406_.Clone();
-                if (_e15a_ != null)
-                    _result_._e15a_ = _e15a_.Clone();
+                if (connlink != null)
+                    _result_.connlink = connlink.Clone();
                 if (TerminalStrip != null)
                     _result_.TerminalStrip = TerminalStrip.Clone();
                 if (_e160_ != null)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using static FTLib.ImageBasedLibrary;
 
 namespace FTLib
 {
@@ -29,10 +28,20 @@ namespace FTLib
             public const double STRETCH_MAXIMUM = 100; // maximum 10000 % of original size
             public PointD origin;
             public PointD originBeforeMove; // origin saved before movement
-            public _s22_ extent;
-            public _s22_ extentBeforeMove; // size saved before movement
+            public SizeD extent;
+            public SizeD extentBeforeMove; // size saved before movement
+            public double _f353e_ = 1.0; // scale_x saved before movement
+            public double _f353f_ = 1.0; // scale_y saved before movement
+            public double _f3543_ = 0.0; // rotation saved before movement
+            public PointD _f3530_; // default origin, remembered when the symbol is set up
+            public SizeD _f3531_; // default extent, remembered with _f3530_
             private RectangleD elementBounds;
             public const int DefaultSize = 18;
+            /// <summary>
+            /// Factors are multiplied by this and cast to int before they are compared, so a scale
+            /// of 1.0 gives 100 and a rotation under 0.01 degree gives 0.
+            /// </summary>
+            public const int PrecisionFactor = 100;
 
             /// <summary>
             /// Unknown or null names fall back to Regular. Combined flag names never match.
@@ -101,8 +110,8 @@ namespace FTLib
             {
                 originBeforeMove = origin;
                 extentBeforeMove = extent;
-                _f353e_ = _f247_;
-                _f353f_ = _f248_;
+                _f353e_ = scale_x;
+                _f353f_ = scale_y;
                 _f3454_ = state;
                 _f3543_ = rotation;
                 foreach (ComponentGraphics._c1a8_ layer in Layers)
@@ -129,8 +138,8 @@ namespace FTLib
                 // geometry of attached lines is restored.
                 extent = extentBeforeMove;
                 origin = originBeforeMove;
-                _f247_ = _f353e_;
-                _f248_ = _f353f_;
+                scale_x = _f353e_;
+                scale_y = _f353f_;
                 rotation = _f3543_;
                 foreach (ComponentGraphics._c1a8_ layer in Layers)
                 {
@@ -167,20 +176,34 @@ namespace FTLib
 
             public _f354b_ DisplayMode
             {
-                get { return _f354c_; }
+                get { return connector_mode; }
                 set
                 {
-                    if (_f354c_ != value)
+                    if (connector_mode != value)
                     {
-                        _f354c_ = value;
+                        connector_mode = value;
                         // Layers are refreshed only on a change into this one mode.
-                        if (_f354c_ == _f354b_._e167_)
+                        if (connector_mode == _f354b_._e167_)
                             if (Layers != null && Layers.Length > 0)
                                 foreach (_c1a8_ layer in Layers)
                                    layer._f359f_();
                     }
                 }
             }
+
+            /// <summary>
+            /// Joint data of the graphics, made on the first write of a Joint property.
+            /// </summary>
+            public class _c1a4_
+            {
+                public bool _f3552_;   // JointActive
+                public double _f3553_; // JointValue1
+                public double _f3554_; // JointValue2
+                public double _f3555_; // JointValue3
+                public double _f3556_; // JointValue4
+            }
+
+            private _c1a4_ _f355d_ = null;
 
             public bool JointActive { get { return _f355d_ != null && _f355d_._f3552_; } set { if (_f355d_ == null) _f355d_ = new _c1a4_(); _f355d_._f3552_ = value; } }
             /// <summary>
@@ -197,9 +220,9 @@ namespace FTLib
             /// </summary>
             public ComponentGraphics GetRootGraphics()
             {
-                if (_f352f_ == null)
+                if (parent_graphics == null)
                     return this;
-                return _f352f_.GetRootGraphics();
+                return parent_graphics.GetRootGraphics();
             }
         }
     
@@ -225,7 +248,7 @@ namespace FTLib
             {
                 // Text objects never carry connectors. An empty array is cached for them so later
                 // calls skip the layer walk.
-                if (_f34c1_ == ObjectType.Text)
+                if (ObjType == ObjectType.Text)
                     return (_f3574_ = list.ToArray());
                 if (GraphProps != null && GraphProps.Layers != null)
                     foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
@@ -251,7 +274,7 @@ namespace FTLib
                 list = new List<FTConnector>();
             try
             {
-                if (_f34c1_ == ObjectType.Text)
+                if (ObjType == ObjectType.Text)
                     return (_f3958_ = list.ToArray());
                 if (GraphProps != null && GraphProps.Layers != null)
                     foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
@@ -275,7 +298,7 @@ namespace FTLib
                 list = new List<FTConnector>();
             try
             {
-                if (_f34c1_ == ObjectType.Text)
+                if (ObjType == ObjectType.Text)
                     return list;
                 if (GraphProps != null && GraphProps.Layers != null)
                 {
@@ -396,11 +419,11 @@ namespace FTLib
         /// <summary>
         /// Uses the first connector in cache order, or NA when there are none.
         /// </summary>
-        public _c2e5_ GetFirstConnectorType()
+        public Domain GetFirstConnectorType()
         {
             foreach (FTConnector con in GetAllConnectors())
                 return con._f2836_;
-            return _c2e5_.NA;
+            return Domain.NA;
         }
 
         /// <summary>
@@ -411,12 +434,12 @@ namespace FTLib
         public FTConnector[] GetConnectorsInOrder(bool list_also_virtual_inherited_cons, bool normal_position, bool american_standard = false)
         {
             double store_rotation = GraphProps.rotation;
-            double store_orientation_x = GraphProps._f247_;
-            double store_orientation_y = GraphProps._f248_;
+            double store_orientation_x = GraphProps.scale_x;
+            double store_orientation_y = GraphProps.scale_y;
             if (normal_position)
             {
                 GraphProps.rotation = 0;
-                GraphProps._f247_ = GraphProps._f248_ = 1;
+                GraphProps.scale_x = GraphProps.scale_y = 1;
             }
             List<FTConnector> result = new List<FTConnector>();
             try
@@ -434,8 +457,8 @@ namespace FTLib
             if (normal_position)
             {
                 GraphProps.rotation = store_rotation;
-                GraphProps._f247_ = store_orientation_x;
-                GraphProps._f248_ = store_orientation_y;
+                GraphProps.scale_x = store_orientation_x;
+                GraphProps.scale_y = store_orientation_y;
             }
             return result.ToArray();
         }
@@ -545,7 +568,7 @@ namespace FTLib
         public FTConnector FindHiddenLabelConnector()
         {
             foreach (FTConnector con in GetAllConnectors())
-                if (con._f39a5_ == null && !con.GraphProps.visible && con._f2836_ == _c2e5_.ElectricLabel)
+                if (con._f39a5_ == null && !con.GraphProps.visible && con._f2836_ == Domain.ElectricLabel)
                     return con;
             return null;
         }
@@ -571,14 +594,14 @@ namespace FTLib
                 // A mirrored or roughly upside-down component swaps left and right, so dir is
                 // flipped for each case. A component both mirrored and rotated between 90 and 270
                 // degrees flips twice and keeps the caller's side.
-                if (GraphProps._f247_ < 0)
+                if (GraphProps.scale_x < 0)
                     dir = -dir;
                 if (GraphProps.rotation > 90 && GraphProps.rotation < 270)
                     dir = -dir;
                 FTConnector left = null, right = null;
                 bool hasPorts = false;
                 foreach (FTConnector port in GetAllConnectors())
-                    if (port._f2836_ == _c2e5_.ContactConnection && !port.GraphProps.visible)
+                    if (port._f2836_ == Domain.ContactConnection && !port.GraphProps.visible)
                     {
                         if (port.connection == null)
                         {
@@ -607,15 +630,15 @@ namespace FTLib
                 if (!hasPorts) // no ports => create hidden standard ports
                 {
                     var con = FindVirtualConnector();
-                    var bodyg = GraphProps._f3577_(con.ID);
+                    var bodyg = GraphProps.FindLayer(con.ID);
                     if (bodyg != null)
                     {
                         // Both connector caches must be cleared before adding ports. Otherwise
                         // GetAllConnectors would return the old array and the recursive call would
                         // not see M1 and M2.
                         this._f3958_ = this._f3574_ = null;
-                        var m1 = new FTConnector(_c2e5_.ContactConnection);
-                        var m2 = new FTConnector(_c2e5_.ContactConnection);
+                        var m1 = new FTConnector(Domain.ContactConnection);
+                        var m2 = new FTConnector(Domain.ContactConnection);
                         bodyg.AddConnector(m1);
                         bodyg.AddConnector(m2);
                         if (this._f394c_ != null && this._f394c_._f387a_)
@@ -630,7 +653,7 @@ namespace FTLib
                         else
                             m1.GraphProps._f3997_ =m2.GraphProps._f3997_ =new PointD(-bodyg.reference_x, -bodyg.reference_y);
                         m1.component =m2.component =this;
-                        m1.GraphProps.extent =m2.GraphProps.extent =new _s22_(10, 10);
+                        m1.GraphProps.extent =m2.GraphProps.extent =new SizeD(10, 10);
                         m1.GraphProps.visible =m2.GraphProps.visible =false;
                         m1._f2d74_ = "M1";
                         m2._f2d74_ = "M2";
@@ -649,7 +672,7 @@ namespace FTLib
             // Runs only for components that have a virtual connector, and only disconnects
             // invisible contact ports.
             foreach (FTConnector con in GetAllConnectors())
-                if (con._f2836_ == _c2e5_.ContactConnection && con.connection != null && !con.GraphProps.visible)
+                if (con._f2836_ == Domain.ContactConnection && con.connection != null && !con.GraphProps.visible)
                     con._f39d1_();
         }
 
@@ -688,31 +711,31 @@ namespace FTLib
                 switch (type)
                 {
                     case ObjectType._e160_:
-                        if (SharedResources._f33a8_)
+                        if (SharedResources.OptionFlag19)
                             ret = Options._c1de_.DefaultCableDesignationUS.Value;
                         else
                             ret = Options._c1de_.DefaultCableDesignation.Value;
                         break;
                     case ObjectType.Cable:
-                        if (SharedResources._f33a8_)
+                        if (SharedResources.OptionFlag19)
                             ret = Options._c1de_.DefaultCableDesignationUS.Value;
                         else
                             ret = Options._c1de_.DefaultCableDesignation.Value;
                         break;
                     case ObjectType.TerminalStrip:
-                        if (SharedResources._f33a8_)
+                        if (SharedResources.OptionFlag19)
                             ret = Options._c1de_.DefaultTerminalStripDesignationUS.Value;
                         else
                             ret = Options._c1de_.DefaultTerminalStripDesignation.Value;
                         break;
                     case ObjectType._e159_:
-                        if (SharedResources._f33a8_)
+                        if (SharedResources.OptionFlag19)
                             ret = Options._c1de_.DefaultPneumaticDistributorDesignationUS.Value;
                         else
                             ret = Options._c1de_.DefaultPneumaticDistributorDesignation.Value;
                         break;
                     default: // symbols
-                        if (SharedResources._f33a8_)
+                        if (SharedResources.OptionFlag19)
                             ret = Options._c1de_.DefaultSymbolGroupDesignationUS.Value;
                         else
                             ret = Options._c1de_.DefaultSymbolGroupDesignation.Value;
@@ -735,7 +758,7 @@ namespace FTLib
             try
             {
                 // Falls back to the symbol designation if reading the type throws.
-                return GetDefaultDesignation(_f34c1_);
+                return GetDefaultDesignation(ObjType);
             }
             catch { }
             return GetDefaultDesignation(ObjectType.Component);

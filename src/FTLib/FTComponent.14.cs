@@ -2,14 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
-using FTLib._c226_;
-using FTLib._c16a_;
-using FTLib.Interfaces;
-using FTLib.Interfaces.FuncLocView;
-using FTLib.Primitives;
-using FTLib.PropIO;
-using FTLib.Types;
-using IMXWrapper;
 
 namespace FTLib
 {
@@ -155,7 +147,7 @@ namespace FTLib
                 try
                 {
                     // This returns the unchanged component rectangle without moving anything.
-                    if (!text_box._f359d_ && text_box._f35a4_ != null)
+                    if (!text_box._f359d_ && text_box.displayLines != null)
                     {
                         return new RectangleD(origin, extent);
                     }
@@ -181,12 +173,12 @@ namespace FTLib
                     double ya = 0.0;
 
                     // adjust the y origin per the y-alignment setting. top = move up, bottom = move down, center = don't move
-                    if (text_box._f35b4_ == _f3550_.Center)
+                    if (text_box.valign == _f3550_.Center)
                     {
                         yo = y0;
                         ya = t_o_y;
                     }
-                    else if (text_box._f35b4_ == _f3550_.Top)
+                    else if (text_box.valign == _f3550_.Top)
                     {
                         // For top alignment the reference point sits half a scaled height above
                         // the center, offset by `y`. The component and the text box use the same
@@ -194,7 +186,7 @@ namespace FTLib
                         yo = y + y0 - extent.Height / 2.0 * sy;
                         ya = y + t_o_y - t_ext.Height / 2.0 * sy;
                     }
-                    else if (text_box._f35b4_ == _f3550_.Bottom)
+                    else if (text_box.valign == _f3550_.Bottom)
                     {
                         yo = y + y0 + extent.Height / 2.0 * sy;
                         ya = y + t_o_y + t_ext.Height / 2.0 * sy;
@@ -204,24 +196,24 @@ namespace FTLib
                     double xa = 0.0;
 
                     // adjust the x origin per the x-alignment setting. left = move left, right = move right, center = don't move
-                    if (text_box._f35b3_ == _f354f_.Center)
+                    if (text_box.halign == _f354f_.Center)
                     {
                         xo = x0;
                         xa = t_o_x;
                     }
-                    else if (text_box._f35b3_ == _f354f_.Right)
+                    else if (text_box.halign == _f354f_.Right)
                     {
                         xo = x + x0 + extent.Width / 2.0 * sx;
                         xa = x + t_o_x + t_ext.Width / 2.0 * sx;
                     }
-                    else if (text_box._f35b3_ == _f354f_.Left)
+                    else if (text_box.halign == _f354f_.Left)
                     {
                         xo = x + x0 - extent.Width / 2.0 * sx;
                         xa = x + t_o_x - t_ext.Width / 2.0 * sx;
                     }
 
                     // adjust the origin for rotation...
-                    if (FTCompare._f3f6b_(rotation))
+                    if (FTCompare.IsZero(rotation))
                     {
                         // no rotation we're done - move via translation
                         origin.X = origin.X - (xa - xo);
@@ -230,10 +222,10 @@ namespace FTLib
                     else
                     {
                         // rotate both reference points about their own centers, then move by the difference
-                        double dxe = FTObject._f34c7_(1, rotation, xo - x0, yo - y0) + x0;
-                        double dye = FTObject._f34c7_(0, rotation, xo - x0, yo - y0) + y0;
-                        double dxa = FTObject._f34c7_(1, rotation, xa - t_o_x, ya - t_o_y) + t_o_x;
-                        double dya = FTObject._f34c7_(0, rotation, xa - t_o_x, ya - t_o_y) + t_o_y;
+                        double dxe = FTObject.RotateCoordinate(1, rotation, xo - x0, yo - y0) + x0;
+                        double dye = FTObject.RotateCoordinate(0, rotation, xo - x0, yo - y0) + y0;
+                        double dxa = FTObject.RotateCoordinate(1, rotation, xa - t_o_x, ya - t_o_y) + t_o_x;
+                        double dya = FTObject.RotateCoordinate(0, rotation, xa - t_o_x, ya - t_o_y) + t_o_y;
                         origin.X = origin.X - (dxa - dxe);
                         origin.Y = origin.Y - (dya - dye);
                     }
@@ -273,13 +265,13 @@ namespace FTLib
                     // bottom edge. An exception, for example while `text_box` is null, falls back
                     // to the top edge.
                     bool LabelOut130 =
-                        (this.text_box.TerminalAssignmentDiagram != null && this.text_box.TerminalAssignmentDiagram._f246_)
+                        (this.text_box.TerminalAssignmentDiagram != null && this.text_box.TerminalAssignmentDiagram.show_in_cc_fg)
                         || (this.text_box.CableList != null && this.text_box.CableList._f246_)
-                        || (this.text_box.CableMap != null && this.text_box.CableMap._f246_)
+                        || (this.text_box.CableMap != null && this.text_box.CableMap.show_in_cc_fg)
                         || (this.text_box.SwitchingElementsTable != null && this.text_box.SwitchingElementsTable._f246_)
                         || (this.text_box.ConnectionList != null && this.text_box.ConnectionList._f246_)
-                        || (this.text_box._f35ae_ != null && this.text_box._f35ae_._f2dbb_._f5dbb_._f622a_)
-                        || (this.text_box._f35ad_ != null && this.text_box._f35ad_._f246_);
+                        || (this.text_box._f35ae_ != null && this.text_box._f35ae_.definition._f5dbb_._f622a_)
+                        || (this.text_box._f35ad_ != null && this.text_box._f35ad_.show_in_cc_fg);
                     SmLabel = LabelOut130;
                 }
                 catch
@@ -309,13 +301,13 @@ namespace FTLib
                     // This is the same check as above with the second flag, and it chooses right
                     // alignment over left for the x axis.
                     bool LabelOut130 =
-                        (this.text_box.TerminalAssignmentDiagram != null && this.text_box.TerminalAssignmentDiagram._f245_)
+                        (this.text_box.TerminalAssignmentDiagram != null && this.text_box.TerminalAssignmentDiagram.header_visible)
                         || (this.text_box.CableList != null && this.text_box.CableList._f245_)
-                        || (this.text_box.CableMap != null && this.text_box.CableMap._f245_)
+                        || (this.text_box.CableMap != null && this.text_box.CableMap.header_visible)
                         || (this.text_box.SwitchingElementsTable != null && this.text_box.SwitchingElementsTable._f245_)
                         || (this.text_box.ConnectionList != null && this.text_box.ConnectionList._f245_)
-                        || (this.text_box._f35ae_ != null && this.text_box._f35ae_._f2dbb_._f5dbb_._f6229_)
-                        || (this.text_box._f35ad_ != null && this.text_box._f35ad_._f245_);
+                        || (this.text_box._f35ae_ != null && this.text_box._f35ae_.definition._f5dbb_._f6229_)
+                        || (this.text_box._f35ad_ != null && this.text_box._f35ad_.header_visible);
                     LabelOut130Dn = LabelOut130;
                 }
                 catch
@@ -336,7 +328,7 @@ namespace FTLib
                 // This works like `GetTextBounds`. When there is no rotation the origin is
                 // translated by the gap, and otherwise both points are rotated about their own
                 // centers before the gap is taken.
-                if (FTCompare._f3f6b_(rotation))
+                if (FTCompare.IsZero(rotation))
                 {
                     // no rotation we're done - move via translation
                     origin.X = origin.X - (x_tr - x_hat);
@@ -345,10 +337,10 @@ namespace FTLib
                 else
                 {
                     // rotate both reference points about their own centers, then move by the difference
-                    double dxe = FTObject._f34c7_(1, rotation, x_hat - left_t, y_hat - top_t) + left_t;
-                    double dye = FTObject._f34c7_(0, rotation, x_hat - left_t, y_hat - top_t) + top_t;
-                    double dxa = FTObject._f34c7_(1, rotation, x_tr - left_tr, y_tr - top_tr) + left_tr;
-                    double dya = FTObject._f34c7_(0, rotation, x_tr - left_tr, y_tr - top_tr) + top_tr;
+                    double dxe = FTObject.RotateCoordinate(1, rotation, x_hat - left_t, y_hat - top_t) + left_t;
+                    double dye = FTObject.RotateCoordinate(0, rotation, x_hat - left_t, y_hat - top_t) + top_t;
+                    double dxa = FTObject.RotateCoordinate(1, rotation, x_tr - left_tr, y_tr - top_tr) + left_tr;
+                    double dya = FTObject.RotateCoordinate(0, rotation, x_tr - left_tr, y_tr - top_tr) + top_tr;
 
                     origin.X = origin.X - (dxa - dxe);
                     origin.Y = origin.Y - (dya - dye);
@@ -463,9 +455,9 @@ namespace FTLib
                     PointD pt = con.GraphProps._f3997_;
                     List<_c1a8_._s2d_> found = new List<_c1a8_._s2d_>();
                     _c1a8_ layer = Layers[0];
-                    _c1a8_._s2d_._f35f2_ poly = _c1a8_._s2d_._f35f2_._e191_;
-                    _c1a8_._s2d_._f35f2_ line = _c1a8_._s2d_._f35f2_.Line;
-                    _c1a8_._s2d_._f35f2_ rect = _c1a8_._s2d_._f35f2_.Rectangle;
+                    _c1a8_._s2d_.ShapeType poly = _c1a8_._s2d_.ShapeType.Polyline;
+                    _c1a8_._s2d_.ShapeType line = _c1a8_._s2d_.ShapeType.Line;
+                    _c1a8_._s2d_.ShapeType rect = _c1a8_._s2d_.ShapeType.Rectangle;
 
                     for (int i = 0; i < layer.get_prim_count; i++)
                     {
@@ -630,7 +622,7 @@ namespace FTLib
             /// The caller must make sure that `start + kinds.Length - 1` is a valid primitive
             /// index.
             /// </summary>
-            private static bool PrimitivesMatch(_c1a8_ layer, int start, params _c1a8_._s2d_._f35f2_[] kinds)
+            private static bool PrimitivesMatch(_c1a8_ layer, int start, params _c1a8_._s2d_.ShapeType[] kinds)
             {
                 for (int k = 0; k < kinds.Length; k++)
                     if (layer._f36f4_[start + k]._f35f6_ != kinds[k])
@@ -713,7 +705,7 @@ namespace FTLib
                 {
                     if (scale_font_size)
                         text_box.height *= scale;
-                    text_box._f359f_();
+                    text_box.invalidateCache();
                 }
                 origin.X *= scale;
                 origin.Y *= scale;

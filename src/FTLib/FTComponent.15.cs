@@ -31,7 +31,7 @@ namespace FTLib
             prims[n] = p.Clone();
             switch (p._f35f6_)
             {
-              case _c1a8_._s2d_._f35f2_.Line:
+              case _c1a8_._s2d_.ShapeType.Line:
                 {
                   prims[n].x1 += offsetX;
                   if (flip)
@@ -46,7 +46,7 @@ namespace FTLib
                   break;
                 }
 
-              case _c1a8_._s2d_._f35f2_.Text:
+              case _c1a8_._s2d_.ShapeType.Text:
                 {
                   prims[n].x1 += offsetX;
                   if (flip)
@@ -70,13 +70,13 @@ namespace FTLib
                   break;
                 }
 
-              case _c1a8_._s2d_._f35f2_.Rectangle:
-              case _c1a8_._s2d_._f35f2_.FilledRectangle:
-              case _c1a8_._s2d_._f35f2_.Circle:
-              case _c1a8_._s2d_._f35f2_.Arc:
-              case _c1a8_._s2d_._f35f2_.Ellipse:
-              case _c1a8_._s2d_._f35f2_.FilledEllipse:
-              case _c1a8_._s2d_._f35f2_.Marker:
+              case _c1a8_._s2d_.ShapeType.Rectangle:
+              case _c1a8_._s2d_.ShapeType.FilledRectangle:
+              case _c1a8_._s2d_.ShapeType.Circle:
+              case _c1a8_._s2d_.ShapeType.Arc:
+              case _c1a8_._s2d_.ShapeType.Ellipse:
+              case _c1a8_._s2d_.ShapeType.EllipticArc:
+              case _c1a8_._s2d_.ShapeType.Marker:
                 {
                   prims[n].x1 += offsetX;
                   // Shapes with a single reference point move only x1 and y1; their size fields
@@ -88,7 +88,7 @@ namespace FTLib
                   break;
                 }
 
-              case _c1a8_._s2d_._f35f2_.Polygon:
+              case _c1a8_._s2d_.ShapeType.Polyline:
                 for (int i = 0; i < prims[n]._f3600_.Length; i++)
                 {
                   prims[n]._f3600_[i] += offsetX;
@@ -111,12 +111,12 @@ namespace FTLib
       public RectangleD _f357b_(double offsetX, double offsetY, double zoom)
       {
         RectangleD rect;
-        if (FTCompare._f3afe_(_f247_, 1) && FTCompare._f3afe_(_f248_, 1))
+        if (FTCompare.IsEqual(scale_x, 1) && FTCompare.IsEqual(scale_y, 1))
           rect = new RectangleD(origin.X * zoom + offsetX, origin.Y * zoom + offsetY, extent.Width * zoom, extent.Height * zoom);
         else
         {
-          double scalex = Math.Abs(_f247_);
-          double scaley = Math.Abs(_f248_);
+          double scalex = Math.Abs(scale_x);
+          double scaley = Math.Abs(scale_y);
           // A scale other than 1 keeps the box centered on the unscaled extent; e.g. width 100 at
           // scale 0.5 starts 25 to the right and is 50 wide. Negative scales (mirroring) give the
           // same box as their absolute value.
@@ -150,7 +150,7 @@ namespace FTLib
       public RectangleD _f357d_(double offsetX, double offsetY, double zoom)
       {
         RectangleD rect;
-        if (FTCompare._f3afe_(_f353e_, 1) && FTCompare._f3afe_(_f353f_, 1))
+        if (FTCompare.IsEqual(_f353e_, 1) && FTCompare.IsEqual(_f353f_, 1))
           rect = new RectangleD(_f3530_.X * zoom + offsetX, _f3530_.Y * zoom + offsetY, _f3531_.Width * zoom, _f3531_.Height * zoom);
         else
         {
@@ -209,17 +209,17 @@ namespace FTLib
           // Rotation and both scale factors are cleared so the layers and GetRealExtent work in
           // the unscaled, unrotated frame; they are restored before the anchor arithmetic below,
           // which uses the real scale.
-          double savedRotation = rotation, savedScaleX = _f247_, savedScaleY = _f248_;
+          double savedRotation = rotation, savedScaleX = scale_x, savedScaleY = scale_y;
           rotation = 0.0;
-          _f247_ = 1.0;
-          _f248_ = 1.0;
+          scale_x = 1.0;
+          scale_y = 1.0;
           foreach (_c1a8_ l in Layers)
             l._f359f_();
 
           var r = GetRealExtent();
 
-          _f247_ = savedScaleX;
-          _f248_ = savedScaleY;
+          scale_x = savedScaleX;
+          scale_y = savedScaleY;
           rotation = savedRotation;
 
           // Signs of d1..d4 show which side of the declared box the real extent sits; d5 and d6
@@ -230,9 +230,9 @@ namespace FTLib
           double d5 = Math.Abs(d1) < Math.Abs(d2) ? -1 : 1, d6 = Math.Abs(d3) < Math.Abs(d4) ? -1 : 1;
 
           PointD p = center;
-          double x1 = p.X + d5 * extent.Width / 2 * _f247_, y1 = p.Y + d6 * extent.Height / 2 * _f248_;
+          double x1 = p.X + d5 * extent.Width / 2 * scale_x, y1 = p.Y + d6 * extent.Height / 2 * scale_y;
 
-          double dx = x1 - (r.X + r.Width / 2 + d5 * r.Width / 2 * _f247_), dy = y1 - (r.Y + r.Height / 2 + d6 * r.Height / 2 * _f248_);
+          double dx = x1 - (r.X + r.Width / 2 + d5 * r.Width / 2 * scale_x), dy = y1 - (r.Y + r.Height / 2 + d6 * r.Height / 2 * scale_y);
 
           p = center;
           extent = r.Extent;
@@ -244,11 +244,11 @@ namespace FTLib
           // When the shape is rotated and the rebuild moved its center, the origin is shifted by
           // the rotated center offset so the rotated picture does not jump. Any exception leaves
           // the graphics partly updated and is swallowed.
-          if (!FTCompare._f3f6b_(rotation) && !FTCompare._f3afe_(p, center))
+          if (!FTCompare.IsZero(rotation) && !FTCompare.IsEqual(p, center))
           {
             double dx1 = center.X - p.X, dy1 = center.Y - p.Y;
-            double dx2 = _f34c7_(1, rotation, dx1, dy1),
-                   dy2 = _f34c7_(0, rotation, dx1, dy1);
+            double dx2 = RotateCoordinate(1, rotation, dx1, dy1),
+                   dy2 = RotateCoordinate(0, rotation, dx1, dy1);
 
             origin.Offset(-dx1 + dx2, -dy1 + dy2);
 
@@ -272,7 +272,7 @@ namespace FTLib
             return _f36f8_(primitives, n, add_count);
         }
 
-        _f3572_(layerName);
+        AddLayer(layerName);
 
         return _f36f8_(primitives, Layers.Length - 1, add_count);
       }
@@ -342,8 +342,8 @@ namespace FTLib
         ComponentGraphics copy = (ComponentGraphics)MemberwiseClone();
         // The copy shares no reference with these two fields; layers, the text box and _e163_ get
         // their own clones, and every other field is copied shallowly.
-        copy._f352e_ = null;
-        copy._f352f_ = null;
+        copy.sub_graphics = null;
+        copy.parent_graphics = null;
 
         if (text_box != null)
           copy.text_box = text_box.Clone(copy_primitives);
@@ -367,14 +367,14 @@ namespace FTLib
       public bool _f3725_(Graphics g, _c1a8_ layer, _c1a8_._s2d_ prim, Color color, double zoom, PointF offset, _c1a8_._c1ab_ options)
       {
         if (text_box != null)
-          text_box.Draw(g, origin, new _s22_(extent.Width, extent.Height), _f247_, _f248_, rotation, zoom, offset, color, options._f36eb_, options._f36ec_);
+          text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, color, options._f36eb_, options._f36ec_);
         else
         {
           // The primitive's color is swapped only for the duration of the draw and then restored;
           // an exception in Draw would leave it changed.
           Color col = prim._f3292_;
           prim._f3292_ = color;
-          layer.Draw(g, prim, origin, new PointD(extent.Width / 2, extent.Height / 2), _f247_, _f248_, rotation, zoom, offset, options);
+          layer.Draw(g, prim, origin, new PointD(extent.Width / 2, extent.Height / 2), scale_x, scale_y, rotation, zoom, offset, options);
           prim._f3292_ = col;
         }
 
@@ -384,9 +384,9 @@ namespace FTLib
       public bool _f3726_(Graphics g, _c1a8_ layer, double zoom, PointF offset, _c1a8_._c1ab_ options)
       {
         if (text_box != null)
-          text_box.Draw(g, origin, new _s22_(extent.Width, extent.Height), _f247_, _f248_, rotation, zoom, offset, color, options._f36eb_, options._f36ec_);
+          text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, color, options._f36eb_, options._f36ec_);
         else
-          layer.Draw(g, origin, new PointD(extent.Width / 2, extent.Height / 2), _f247_, _f248_, rotation, zoom, offset, options, color);
+          layer.Draw(g, origin, new PointD(extent.Width / 2, extent.Height / 2), scale_x, scale_y, rotation, zoom, offset, options, color);
 
         return true;
       }
@@ -411,18 +411,18 @@ namespace FTLib
         try
         {
           Color fill_color = color;
-          if (_f352f_ != null && !FTCompare._f3f6d_(_f352f_.color, Color.Transparent))
+          if (parent_graphics != null && !FTCompare.ColorEqual(parent_graphics.color, Color.Transparent))
             fill_color = _f3538_().color;
 
           if (text_box != null)
           {
             // textbox background:
-            if (!FTCompare._f3f6e_(text_box._f2dd5_))
+            if (!FTCompare.IsTransparent(text_box._f2dd5_))
             {
-              SolidBrush bk = SharedResources._f33a3_(text_box._f2dd5_);
-              RectangleD f = new RectangleD(origin.X + extent.Width / 2 - extent.Width / 2 * _f247_, origin.Y + extent.Height / 2 - extent.Height / 2 * _f248_,
-                                            extent.Width * _f247_, extent.Height * _f248_) * zoom;
-              f._f2b7d_();
+              SolidBrush bk = SharedResources.GetBrush(text_box._f2dd5_);
+              RectangleD f = new RectangleD(origin.X + extent.Width / 2 - extent.Width / 2 * scale_x, origin.Y + extent.Height / 2 - extent.Height / 2 * scale_y,
+                                            extent.Width * scale_x, extent.Height * scale_y) * zoom;
+              f.CorrectSize();
               f.Offset(offset.X, offset.Y);
 
               // A pill with both ends rounded fits only when width is at least height; otherwise
@@ -430,25 +430,25 @@ namespace FTLib
               // side.
               bool double_size = Math.Abs(f.Width) >= Math.Abs(f.Height);
 
-              if (text_box._f35c0_)
+              if (text_box.IsEllipseFrame)
               {
-                if (FTCompare._f3afe_(rotation % 360, 0) || FTCompare._f3afe_(rotation, 180))
+                if (FTCompare.IsEqual(rotation % 360, 0) || FTCompare.IsEqual(rotation, 180))
                   _c1a8_._s2d_.FillEllipse(g, bk, f.X, f.Y, f.Width, f.Height);
                 else
                 {
-                  PointD[] p = _c232_._f40a4_(zoom, f, _f247_, _f248_, rotation);
+                  PointD[] p = GeometryMath.GetEllipsePoints(zoom, f, scale_x, scale_y, rotation);
                   _c1a8_._s2d_.FillPolygon(g, bk, p);
                 }
               }
               else
-              if (text_box._f35c1_ || (text_box._f35c2_ && !double_size))
+              if (text_box.IsStyledText || (text_box.IsStadiumShape && !double_size))
               {
                 var r = f;
                 double radius = Math.Min(r.Width / 2, r.Height / 2);
-                if (text_box._f35c1_) // rounded corners
+                if (text_box.IsStyledText) // rounded corners
                   radius = Math.Min(radius, 8 * zoom);
 
-                if (FTCompare._f3afe_(rotation % 360, 0) || FTCompare._f3afe_(rotation, 180))
+                if (FTCompare.IsEqual(rotation % 360, 0) || FTCompare.IsEqual(rotation, 180))
                 {
                   _c1a8_._s2d_.FillPie(g, bk, r.X, r.Y, 2 * radius, 2 * radius, 180, 90);
                   _c1a8_._s2d_.FillPie(g, bk, r.X, r.Bottom - 2 * radius, 2 * radius, 2 * radius, 90, 90);
@@ -461,7 +461,7 @@ namespace FTLib
                 }
                 else
                 {
-                  PointD[] p = _c232_._f40a3_(f, r, radius, rotation);
+                  PointD[] p = GeometryMath.GetBevelRectPoints(f, r, radius, rotation);
 
                   double x1 = p[0].X, y1 = p[0].Y, x2 = p[1].X, y2 = p[1].Y;
                   double x3 = p[2].X, y3 = p[2].Y, x4 = p[3].X, y4 = p[3].Y;
@@ -477,11 +477,11 @@ namespace FTLib
                 }
               }
               else
-              if (text_box._f35c2_ && double_size)
+              if (text_box.IsStadiumShape && double_size)
               {
                 var r = f;
                 double radius = r.Height / 2;
-                if (FTCompare._f3afe_(rotation % 360, 0) || FTCompare._f3afe_(rotation, 180))
+                if (FTCompare.IsEqual(rotation % 360, 0) || FTCompare.IsEqual(rotation, 180))
                 {
                   _c1a8_._s2d_.FillPie(g, bk, r.X, r.Y, r.Height, r.Height, 90, 180);
                   _c1a8_._s2d_.FillPie(g, bk, r.Right - 2 * radius, r.Y, r.Height, r.Height, 270, 180);
@@ -489,7 +489,7 @@ namespace FTLib
                 }
                 else
                 {
-                  PointD[] p = _c232_._f40a2_(f, r, radius, rotation);
+                  PointD[] p = GeometryMath.GetSlantedRectPoints(f, r, radius, rotation);
                   double x1 = p[0].X, y1 = p[0].Y, x2 = p[1].X, y2 = p[1].Y;
 
                   _c1a8_._s2d_.FillPie(g, bk, x1 - radius, y1 - radius, 2 * radius, 2 * radius, 90 - rotation, 180);
@@ -498,25 +498,25 @@ namespace FTLib
                 }
               }
               else
-              if (FTCompare._f3f6b_(rotation) || FTCompare._f3f6a_(rotation, 180))
+              if (FTCompare.IsZero(rotation) || FTCompare.AngleEqual(rotation, 180))
                 _c1a8_._s2d_.FillRectangle(g, bk, f);
               else
               {
-                PointD[] p = FTObject._f34cb_(f, f.Center, rotation);
+                PointD[] p = FTObject.RotateRectangle(f, f.Center, rotation);
                 _c1a8_._s2d_.FillPolygon(g, bk, p);
               }
             }
 
             // a custom text color takes precedence;
             // otherwise black text may be switched to white
-            if (!FTCompare._f3f6d_(options._f2268_, Color.Transparent))
+            if (!FTCompare.ColorEqual(options._f2268_, Color.Transparent))
               fill_color = options._f2268_;
             else
-            if (options._fea9_ && FTCompare._f3f6d_(text_box.color, Color.Black))
+            if (options._fea9_ && FTCompare.ColorEqual(text_box.color, Color.Black))
               fill_color = Color.White;
 
             // text_box overrides fill settings:
-            text_box.Draw(g, origin, new _s22_(extent.Width, extent.Height), _f247_, _f248_, rotation, zoom, offset, fill_color, options._f36eb_, options._f36ec_);
+            text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, fill_color, options._f36eb_, options._f36ec_);
           }
           else
           if (Layers != null)
@@ -526,7 +526,7 @@ namespace FTLib
               if (layer == null || !layer.visible)
                 continue;
 
-              double scx = _f247_, scy = _f248_, rot = rotation;
+              double scx = scale_x, scy = scale_y, rot = rotation;
 
               // mappings override
               if (options.TextMappings != null)

@@ -16,7 +16,7 @@ namespace FTLib
 	{
 		public partial class ComponentGraphics
 		{
-			public RectangleD GetRealExtent(Layer.ExtentOptions options)
+			public RectangleD GetRealExtent(_c1a8_._c1ab_ options)
 			{
 				RectangleD rect = default(RectangleD);
 				// The sentinels start inverted (left/bottom high, right/top low) so the first
@@ -27,9 +27,9 @@ namespace FTLib
 				double top = -1e+12;
 				// Grouped graphics return the union of their children at once. Their own scale,
 				// rotation, ident offset and margins are not applied on this path.
-				if (_f352e_ != null)
+				if (sub_graphics != null)
 				{
-					foreach (ComponentGraphics group in _f352e_)
+					foreach (ComponentGraphics group in sub_graphics)
 					{
 						RectangleD groupRect = group.GetRealExtent(options);
 						// A zero-size accumulator is treated as empty and replaced rather than
@@ -57,30 +57,30 @@ namespace FTLib
 					top = bottom + height;
 					// Fit-text narrows the box to the measured text width. This is skipped when
 					// the X scale is zero, because the measured width is divided by it.
-					if (options.FitText && !FTCompare.IsZero(_f247_))
+					if (options.FitText && !FTCompare.IsZero(scale_x))
 					{
 						// Height is scaled by |Y scale| only while measuring and then restored, so
 						// the stored font height stays unchanged.
 						double savedHeight = text_box.height;
-						text_box.height *= Math.Abs(_f248_);
+						text_box.height *= Math.Abs(scale_y);
 						RectangleD textRect = text_box.MeasureText(new PointD(left, bottom));
 						text_box.height = savedHeight;
 						// The measured width is in scaled units. Dividing by |X scale| brings it
 						// back to unscaled units, because the scale is applied again further down.
-						textRect.Width /= Math.Abs(_f247_);
+						textRect.Width /= Math.Abs(scale_x);
 						// Only shrinking is done. Text wider than the extent keeps the full extent
 						// width.
 						if (textRect.Width < width)
 						{
-							if (text_box.halign == Alignment.Left)
+							if (text_box.halign == _f354f_.Left)
 							{
 								right = left + textRect.Width;
 							}
-							else if (text_box.halign == Alignment.Right)
+							else if (text_box.halign == _f354f_.Right)
 							{
 								left = right - textRect.Width;
 							}
-							else if (text_box.halign == Alignment.Center)
+							else if (text_box.halign == _f354f_.Center)
 							{
 								// Centered text is trimmed equally on both sides. Example: width
 								// 100, text 60, each side moves in by 20.
@@ -134,13 +134,13 @@ namespace FTLib
 					}
 				}
 
-				left *= _f247_;
-				bottom *= _f248_;
-				right *= _f247_;
-				top *= _f248_;
-				// Rotation is skipped when rotation times _f352d_ truncates to zero, so a very
+				left *= scale_x;
+				bottom *= scale_y;
+				right *= scale_x;
+				top *= scale_y;
+				// Rotation is skipped when rotation times PrecisionFactor truncates to zero, so a very
 				// small product leaves the box unrotated.
-				if ((int)(rotation * _f352d_) != 0)
+				if ((int)(rotation * PrecisionFactor) != 0)
 				{
 					// All four corners are rotated and the min/max of their coordinates gives the
 					// enclosing axis-aligned box. Rotating only two opposite corners would give a
@@ -158,7 +158,7 @@ namespace FTLib
 					bottom = Math.Min(Math.Min(y1, y2), Math.Min(y3, y4));
 					top = Math.Max(Math.Max(y1, y2), Math.Max(y3, y4));
 				}
-				else if (_f247_ < 0.0 || _f248_ < 0.0)
+				else if (scale_x < 0.0 || scale_y < 0.0)
 				{
 					double minX = Math.Min(left, right);
 					right = Math.Max(left, right);
@@ -169,7 +169,7 @@ namespace FTLib
 				}
 				// The ident adds a fixed 25 units below the part. An ident X of double.MinValue
 				// means there is no ident.
-				if (options.IncludeIdent && _f3532_.X > double.MinValue)
+				if (options.IncludeIdent && label_origin.X > double.MinValue)
 				{
 					bottom -= 25.0;
 				}
@@ -192,13 +192,13 @@ namespace FTLib
 			{
 				// All seven flags are on here; margins are still off unless IncludeMargins is set,
 				// as in GetRealExtentWithMargins.
-				var options = new Layer.ExtentOptions(true, true, true, true, true, true, true);
+				var options = new _c1a8_._c1ab_(true, true, true, true, true, true, true);
 				return GetRealExtent(options);
 			}
 
 			public RectangleD GetRealExtentWithMargins()
 			{
-				var options = new Layer.ExtentOptions(true, true, true, true, true, true, true);
+				var options = new _c1a8_._c1ab_(true, true, true, true, true, true, true);
 				options.IncludeMargins = true;
 				return GetRealExtent(options);
 			}
@@ -292,10 +292,14 @@ namespace FTLib
 			{
 				public FontStyle font_style;
 				/// <summary>
-				/// The text cache exists only when SharedResources.UseTextBoxCache is set; with no
+				/// The text cache exists only when SharedResources.OptionFlag7 is set; with no
 				/// cache, matchCache always returns false.
 				/// </summary>
-				private TextCache text_cache = SharedResources.UseTextBoxCache ? new TextCache() : null;
+				/// <summary>
+				/// Drawing cache of the box, as for the layers (_c1a8_); made only when SharedResources.OptionFlag7 is set.
+				/// </summary>
+				private DisplayList _fe7c_ = SharedResources.OptionFlag7 ? new DisplayList() : null;
+				private TextCache text_cache = SharedResources.OptionFlag7 ? new TextCache() : null;
 				public bool formula_mode = true;
 				public bool WordWrap = false;
 				public bool ellipsis = false;
@@ -308,9 +312,11 @@ namespace FTLib
 				public string[] displayLines = null;
 				public bool display = false;
 				public FTCircuit.Connection conn = null;
-				public FTCircuit.FlexList PartsListSettings = null;
-				public FTCircuit.TerminalAssignmentDiagram TerminalAssignmentDiagram = null;
-				public FTCircuit.CableMap CableMap = null;
+				public FTCircuit.SelectedAttribsList PartsListSettings = null;
+				public FTCircuit.GenericAttribs TerminalAssignmentDiagram = null;
+				public FTCircuit.CircuitAttribs CableMap = null;
+				public FTCircuit.FlexList _f35ae_ = null;
+				public FTCircuit.Table _f35ad_ = null;
 				public FTCircuit.CableList CableList = null;
 				public FTCircuit.ConnectionList ConnectionList = null;
 				public FTCircuit.SwitchingElementsTable SwitchingElementsTable = null;
@@ -318,13 +324,13 @@ namespace FTLib
 				public AttributeReference variableAttribute = null;
 				public string variableName = null;
 				public int variableIndex = 0;
-				public string font_name = SharedResources.DefaultFontName;
+				public string font_name = SharedResources.FontName;
 				public double height = 12.0;
 				public Color color = Color.Black;
 				public Color backColor = Color.Transparent;
 				public bool italic = false;
-				public Alignment halign = Alignment.Left;
-				public VerticalAlignment valign = VerticalAlignment.Top;
+				public _f354f_ halign = _f354f_.Left;
+				public _f3550_ valign = _f3550_.Top;
 				public FTTextBox.TextType text_type = FTTextBox.TextType.Normal;
 
 				public FTTextBox.TextFrameStyle FrameStyle { get; set; } = FTTextBox.TextFrameStyle.None;
@@ -348,7 +354,7 @@ namespace FTLib
 				{
 					// A hit needs a cache, a valid render, and the same zoom, both mirror values,
 					// rotation and colour; any difference forces a new render.
-					var rv = (text_cache != null && cache.valid && FTCompare.AreEqual(text_cache.zoom, zoom) && FTCompare.AreEqual(text_cache.mx, mx) && FTCompare.AreEqual(text_cache.my, my) && FTCompare.ColorsEqual(text_cache.color, color) && FTCompare.AreEqual(text_cache.rot, rot));
+					var rv = (text_cache != null && cache.valid && FTCompare.IsEqual(text_cache.zoom, zoom) && FTCompare.IsEqual(text_cache.mx, mx) && FTCompare.IsEqual(text_cache.my, my) && FTCompare.ColorEqual(text_cache.color, color) && FTCompare.IsEqual(text_cache.rot, rot));
 					return rv;
 				}
 				public FTTextBox()
@@ -359,52 +365,52 @@ namespace FTLib
 				/// The defaults are applied first, then the font type overrides the name, size and
 				/// style. A font type not listed keeps the default text font.
 				/// </summary>
-				public FTTextBox(string[] lines, FTTextBox.FontType font, double rot, Color col, Alignment hadj, VerticalAlignment vadj, FTTextBox.TextType type)
+				public FTTextBox(string[] lines, FTTextBox._f35b5_ font, double rot, Color col, _f354f_ hadj, _f3550_ vadj, FTTextBox.TextType type)
 					: this(lines, FTLib.Options.Settings.DefaultTextFont.Value, FTLib.Options.Settings.DefaultTextFontSize.Value, (System.Drawing.FontStyle)FTLib.Options.Settings.DefaultTextFontStyle.Value, rot, col, hadj, vadj, type)
 				{
 					switch (font)
 					{
-						case FontType.ConnectorId:
+						case _f35b5_._f65d_:
 							this.font_name = FTLib.Options.Settings.ConnectorIDFont.Value;
 							this.height = FTLib.Options.Settings.ConnectorIDFontSize.Value;
 							this.font_style = (FontStyle)FTLib.Options.Settings.ConnectorIDFontStyle.Value;
 							break;
-						case FontType.LineId:
+						case _f35b5_._e18b_:
 							this.font_name = FTLib.Options.Settings.LineIDFont.Value;
 							this.height = FTLib.Options.Settings.LineIDFontSize.Value;
 							this.font_style = (FontStyle)FTLib.Options.Settings.LineIDFontStyle.Value;
 							break;
-						case FontType.Ident:
+						case _f35b5_._e18c_:
 							this.font_name = FTLib.Options.Settings.ComponentIDFont.Value;
 							this.height = FTLib.Options.Settings.ComponentIDFontSize.Value;
 							this.font_style = (FontStyle)FTLib.Options.Settings.ComponentIDFontStyle.Value;
 							break;
-						case FontType.TerminalId:
+						case _f35b5_._e18d_:
 							this.font_name = FTLib.Options.Settings.TerminalIDFont.Value;
 							this.height = FTLib.Options.Settings.TerminalIDFontSize.Value;
 							this.font_style = (FontStyle)FTLib.Options.Settings.TerminalIDFontStyle.Value;
 							break;
-						case FontType.AutoInsert:
+						case _f35b5_._e18e_:
 							this.font_name = FTLib.Options.Settings.AutoInsertFont.Value;
 							this.height = FTLib.Options.Settings.AutoInsertFontSize.Value;
 							this.font_style = (FontStyle)FTLib.Options.Settings.AutoInsertFontStyle.Value;
 							break;
-						case FontType.Text:
+						case _f35b5_._e18f_:
 							this.font_name = FTLib.Options.Settings.DefaultTextFont.Value;
 							this.height = FTLib.Options.Settings.DefaultTextFontSize.Value;
 							this.font_style = (FontStyle)FTLib.Options.Settings.DefaultTextFontStyle.Value;
 							break;
-						case FontType.CrossReference:
+						case _f35b5_._e190_:
 							this.font_name = FTLib.Options.Settings.CrossReferenceFont.Value;
 							this.height = FTLib.Options.Settings.CrossReferenceFontSize.Value;
 							this.font_style = (FontStyle)FTLib.Options.Settings.CrossReferenceFontStyle.Value;
 							break;
-						case FontType.Dimension:
+						case _f35b5_.Dimension:
 							this.font_name = FTLib.Options.Settings.DimensionFont.Value;
 							this.height = FTLib.Options.Settings.DimensionFontSize.Value;
 							this.font_style = (FontStyle)FTLib.Options.Settings.DimensionFontStyle.Value;
 							break;
-						case FontType.CableId:
+						case _f35b5_._e160_:
 							this.font_name = FTLib.Options.Settings.CableIDFont.Value;
 							this.height = FTLib.Options.Settings.CableIDFontSize.Value;
 							this.font_style = (FontStyle)FTLib.Options.Settings.CableIDFontStyle.Value;
@@ -415,7 +421,7 @@ namespace FTLib
 				/// The adjustment-type constructor is called with ADJ_NONE, and then the given
 				/// alignments replace the ones it set.
 				/// </summary>
-				public FTTextBox(string[] lines, string font_name, double h, FontStyle style, double rot, Color col, Alignment hadj, VerticalAlignment vadj, FTTextBox.TextType type)
+				public FTTextBox(string[] lines, string font_name, double h, FontStyle style, double rot, Color col, _f354f_ hadj, _f3550_ vadj, FTTextBox.TextType type)
 					: this(lines, font_name, h, style, rot, col, ADJUSTMENTTYPE.ADJ_NONE, ADJUSTMENTTYPE.ADJ_NONE, type)
 				{
 					this.halign = hadj;

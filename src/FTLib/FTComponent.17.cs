@@ -1,4 +1,3 @@
-using ValdeVan.FluidTools.Network;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections;
@@ -29,7 +28,9 @@ namespace FTLib
                     Rect = 2,
                     Ellipse = 3,
                     _e18a_ = 4,
-                    StadiumShape = 5
+                    StadiumShape = 5,
+                    // Readable name used by FTComponent.16 (IsStyledText: the rounded-corner frame of FTComponent.15).
+                    StyledText = _e18a_
                 }
 
                 public enum TextType
@@ -44,7 +45,9 @@ namespace FTLib
                     _e188_ = 7,
                     SwitchingElementsTable = 8,
                     FlexList = 9,
-                    _e189_ = 10
+                    _e189_ = 10,
+                    // Readable name used by FTComponent.16 (one identifier: ObjectType._ec8_ is the parts list object too).
+                    PartsList = _ec8_
                 }
 
                 public enum _f35b5_
@@ -79,17 +82,17 @@ namespace FTLib
                 /// Transparent override_color means the text's own color is used, and a negative
                 /// line_width means the shared default pen width is used.
                 /// </summary>
-                public void Draw(System.Drawing.Graphics g, PointD ori_point, _s22_ box_size,
+                public void Draw(System.Drawing.Graphics g, PointD ori_point, SizeD box_size,
                     double scale_x, double scale_y, double rotation, double zoom, PointF offset,
                     Color override_color, double line_width, bool use_cache)
                 {
                     // Nothing is drawn when there are no text lines. This also ensures _f2f81_[0]
                     // exists for the formatted-text path below.
-                    if (_f2f81_ == null || _f2f81_.Length < 1)
+                    if (lines == null || lines.Length < 1)
                         return;
 
-                    Pen pen = SharedResources._feaf_;
-                    SolidBrush brush = SharedResources._feb4_;
+                    Pen pen = SharedResources.BlackPen;
+                    SolidBrush brush = SharedResources.BlackBrush;
                     double left = ori_point.X;
                     double top = ori_point.Y;
                     double right = ori_point.X + box_size.Width;
@@ -112,17 +115,17 @@ namespace FTLib
 
                     // This page value is left in SharedResources only for the duration of this
                     // call and is reset to 0 at the end of the method.
-                    if (_f35b1_ >= 0 && SharedResources._f32bf_ != null && _f35b1_ != SharedResources._f32bf_.PageCount)
-                        SharedResources._f32c2_ = _f35b1_;
+                    if (_f35b1_ >= 0 && SharedResources.PdfDocument != null && _f35b1_ != SharedResources.PdfDocument.PageCount)
+                        SharedResources.ExportPageIndex = _f35b1_;
                     
                     // This value is likewise reset to null at the end of the method.
-                    if (_f35b0_ != null && SharedResources._f32bf_ != null)
-                        SharedResources._f32c3_ = _f35b0_;
+                    if (_f35b0_ != null && SharedResources.PdfDocument != null)
+                        SharedResources.ExportFileName = _f35b0_;
 
                     // Redrawing is skipped only when the cache is used and _f35a0_ reports that
                     // the cached bitmap still matches these parameters. Otherwise the stale bitmap
                     // is cleared first.
-                    if (direct_draw || !_f35a0_(zoom, scale_x, scale_y, rotation, color))
+                    if (direct_draw || !matchCache(zoom, scale_x, scale_y, rotation, color))
                     {
                         if (_fe7c_ != null)
                         {
@@ -130,17 +133,17 @@ namespace FTLib
                         }
 
                         // The truncation to int means a scale only counts as 100 once it is
-                        // multiplied by _f352d_, so tiny deviations do not trigger rescaling. The
+                        // multiplied by PrecisionFactor, so tiny deviations do not trigger rescaling. The
                         // box is scaled about its centre; for example, left 10, right 30 and scale
                         // 2 become -0 and 40.
-                        if ((int)(scale_x * _f352d_) != 100)
+                        if ((int)(scale_x * PrecisionFactor) != 100)
                         {
                             double center_x = (left + right) / 2.0;
                             left = center_x - (center_x - left) * scale_x;
                             right = center_x - (center_x - right) * scale_x;
                         }
 
-                        if ((int)(scale_y * _f352d_) != 100)
+                        if ((int)(scale_y * PrecisionFactor) != 100)
                         {
                             double center_y = (top + bottom) / 2.0;
                             top = center_y - (center_y - top) * scale_y;
@@ -150,7 +153,7 @@ namespace FTLib
                             height *= scale_y;
                         }
 
-                        SolidBrush brush2 = SharedResources._f33a3_(override_color.FT_Are_Equal(Color.Transparent, 0) ? color : override_color);
+                        SolidBrush brush2 = SharedResources.GetBrush(FTCompare.ColorEqual(override_color, Color.Transparent) ? color : override_color);
 
                         double box_width = right - left;
                         double box_height = bottom - top;
@@ -166,11 +169,11 @@ namespace FTLib
                         // A rotated or mirrored box needs a transform, and its drawing size
                         // becomes the axis-aligned extent of its four rotated corners. For
                         // example, a 20 x 10 box rotated 90 degrees gives width 10 and height2 20.
-                        if (rotation.FT_Are_Equal(0) == false || box_width < 0 || box_height < 0)
+                        if (FTCompare.IsEqual(rotation, 0) == false || box_width < 0 || box_height < 0)
                         {
                             matrix = new Matrix();
 
-                            PointD[] points = _f34cb_(new RectangleD(left, top, box_width, box_height), rotation);
+                            PointD[] points = RotateRectangle(new RectangleD(left, top, box_width, box_height), rotation);
 
                             double min_x = Math.Min(Math.Min(points[0].X, points[1].X),
                                 Math.Min(points[2].X, points[3].X));
@@ -212,12 +215,12 @@ namespace FTLib
 
                         // Parts lists get cell padding from PartsListSettings. All other text
                         // types use zero padding.
-                        bool is_list = _f35b7_;
+                        bool is_list = IsPartsList;
 
                         if (is_list)
                         {
-                            x_frame_size = PartsListSettings._f25ac_;
-                            y_frame_size = PartsListSettings._f25ab_;
+                            x_frame_size = PartsListSettings.leading_below;
+                            y_frame_size = PartsListSettings.leading_above;
                         }
 
                         bool table_text = text_type == TextType.TerminalAssignmentDiagram ||
@@ -238,7 +241,7 @@ namespace FTLib
                                 // The text is rotated around the box centre in device pixels. The
                                 // negative angle turns the counter-clockwise degrees used here
                                 // into the clockwise angles of GDI+.
-                                if (!rotation.FT_Are_Equal(0))
+                                if (!FTCompare.IsEqual(rotation, 0))
                                     matrix.RotateAt((float)-rotation, new PointF(
                                         (float)((left + box_width / 2.0) * zoom + offset.X),
                                         (float)((top + box_height / 2.0) * zoom + offset.Y)),
@@ -247,8 +250,8 @@ namespace FTLib
                                 // The matrix replaces g.Transform rather than combining with it,
                                 // so the shared origin shift _f32c9_ is applied explicitly.
                                 matrix.Translate(
-                                    (float)(-SharedResources._f32c9_.X),
-                                    (float)(-SharedResources._f32c9_.Y),
+                                    (float)(-SharedResources.ScrollOffset.X),
+                                    (float)(-SharedResources.ScrollOffset.Y),
                                     MatrixOrder.Append);
 
                                 state = g.Save();
@@ -261,9 +264,9 @@ namespace FTLib
                             double text_x = width / 2.0;
                             double text_y = height2 / 2.0 - box_height / 2.0;
 
-                            if (_f35b3_ == _f354f_.Left)
+                            if (halign == _f354f_.Left)
                                 text_x = width / 2.0 - box_width / 2.0;
-                            else if (_f35b3_ == _f354f_.Right)
+                            else if (halign == _f354f_.Right)
                                 text_x = box_width + (width / 2.0 - box_width / 2.0);
 
                             if (_f35ab_)
@@ -273,9 +276,9 @@ namespace FTLib
                                 // the source switches on cell borders.
                                 if (_f35af_ == null)
                                 {
-                                    bool has_borders = _f2f81_[0].Contains(@"\brdrs\cellx");
+                                    bool has_borders = lines[0].Contains(@"\brdrs\cellx");
                                     _f35af_ = new _c24d_((int)box_width, (int)box_height, has_borders);
-                                    _f35af_._f42ad_(_f2f81_[0]);
+                                    _f35af_._f42ad_(lines[0]);
                                 }
 
                                 // Below 96 dpi the last argument is true; otherwise it is false.
@@ -316,10 +319,10 @@ namespace FTLib
                                         (left + box_width / 2.0 - width / 2.0 + text_x) * zoom + offset.X,
                                         (top + box_height / 2.0 - height2 / 2.0 + text_y) * zoom + offset.Y,
                                         box_width * zoom, box_height * zoom, font_name, height * zoom,
-                                        _f35b3_, _f35b4_, _f242_, _f2f81_, ref _f35c3_, false, true, _f359e_,
+                                        halign, valign, font_style, lines, ref _f35c3_, false, true, _f359e_,
                                         x_frame_size, y_frame_size,
-                                        _f35b7_ ? override_color.FT_Are_Equal(Color.Transparent, 0) ? PartsListSettings._f25ad_ : override_color : Color.Transparent,
-                                        _f35b7_ ? PartsListSettings.header_bg_color : Color.Transparent,
+                                        IsPartsList ? FTCompare.ColorEqual(override_color, Color.Transparent) ? PartsListSettings.frame_color : override_color : Color.Transparent,
+                                        IsPartsList ? PartsListSettings.header_bg_color : Color.Transparent,
                                         line_width,
                                         new int[]{ (int)(box_width * zoom) });
                                 else
@@ -327,12 +330,12 @@ namespace FTLib
                                         (left + box_width / 2.0 - width / 2.0 + text_x) * zoom + offset.X,
                                         (top + box_height / 2.0 - height2 / 2.0 + text_y) * zoom + offset.Y,
                                         box_width * zoom, box_height * zoom, font_name, height * zoom,
-                                        _f35b3_, _f35b4_, _f242_, _f2f81_, ref _f35c3_, false, _f35b7_ ? PartsListSettings._f2dfe_: false, _f359e_,
+                                        halign, valign, font_style, lines, ref _f35c3_, false, IsPartsList ? PartsListSettings.wrap_text: false, _f359e_,
                                         x_frame_size, y_frame_size,
-                                        _f35b7_ ? override_color.FT_Are_Equal(Color.Transparent, 0) ? PartsListSettings._f25ad_ : override_color : Color.Transparent,
-                                        _f35b7_ ? PartsListSettings.header_bg_color : Color.Transparent,
+                                        IsPartsList ? FTCompare.ColorEqual(override_color, Color.Transparent) ? PartsListSettings.frame_color : override_color : Color.Transparent,
+                                        IsPartsList ? PartsListSettings.header_bg_color : Color.Transparent,
                                         line_width,
-                                        _f35b7_ ? PartsListSettings._f2dfb_ : null);
+                                        IsPartsList ? PartsListSettings.column_indices : null);
                             }
 
                             // The saved state is restored so that the transform does not leak into
@@ -344,7 +347,7 @@ namespace FTLib
                         {
                             // This is cleared before rendering into the private bitmap, so that
                             // shared drawing is not redirected elsewhere.
-                            SharedResources._f32c8_ = null;
+                            SharedResources.RenderContext = null;
                             // The +1 keeps the bitmap at least 1 x 1 and covers truncation of
                             // fractional pixels.
                             Bitmap bitmap = new Bitmap((int)(width * zoom) + 1, (int)(height2 * zoom) + 1);
@@ -369,9 +372,9 @@ namespace FTLib
                                 double text_x = width / 2.0;
                                 double text_y = height2 / 2.0 - box_height / 2.0;
 
-                                if (_f35b3_ == _f354f_.Left)
+                                if (halign == _f354f_.Left)
                                     text_x = width / 2.0 - box_width / 2.0;
-                                else if (_f35b3_ == _f354f_.Right)
+                                else if (halign == _f354f_.Right)
                                     text_x = box_width + (width / 2.0 - box_width / 2.0);
 
                                 if (_f35b2_)
@@ -380,32 +383,32 @@ namespace FTLib
                                     // filled, so that the corners of the bitmap stay transparent.
                                     // Without rotation, the whole bitmap is the box, so clearing
                                     // it is enough.
-                                    if (!rotation.FT_Are_Equal(0))
+                                    if (!FTCompare.IsEqual(rotation, 0))
                                     {
-                                        if (!_f2dd5_.FT_Are_Equal(Color.Transparent))
-                                            g2.FillRectangle(SharedResources._f33a3_(_f2dd5_),
+                                        if (!FTCompare.ColorEqual(backColor, Color.Transparent))
+                                            g2.FillRectangle(SharedResources.GetBrush(backColor),
                                                 (int)((width / 2.0 - box_width / 2.0) * zoom),
                                                 (int)((height2 / 2.0 - box_height / 2.0) * zoom),
                                                 (int)(box_width * zoom), (int)(box_height * zoom));
-                                        else if (_f35b2_ && SharedResources._f3295_)
-                                            g2.FillRectangle(SharedResources._f33a3_(SharedResources._f3297_),
+                                        else if (_f35b2_ && SharedResources.OptionFlag1)
+                                            g2.FillRectangle(SharedResources.GetBrush(SharedResources.OverlayColor),
                                                 (int)((width / 2.0 - box_width / 2.0) * zoom),
                                                 (int)((height2 / 2.0 - box_height / 2.0) * zoom),
                                                 (int)(box_width * zoom), (int)(box_height * zoom));
                                     }
-                                    else if (!_f2dd5_.FT_Are_Equal(Color.Transparent))
-                                        g2.Clear(_f2dd5_);
-                                    else if (_f35b2_ && SharedResources._f3295_)
-                                        g2.Clear(SharedResources._f3297_);
+                                    else if (!FTCompare.ColorEqual(backColor, Color.Transparent))
+                                        g2.Clear(backColor);
+                                    else if (_f35b2_ && SharedResources.OptionFlag1)
+                                        g2.Clear(SharedResources.OverlayColor);
                                 }
 
                                 if (_f35ab_)
                                 {
                                     if (_f35af_ == null)
                                     {
-                                        bool has_borders = _f2f81_[0].Contains(@"\brdrs\cellx");
+                                        bool has_borders = lines[0].Contains(@"\brdrs\cellx");
                                         _f35af_ = new _c24d_((int)box_width, (int)box_height, has_borders);
-                                        _f35af_._f42ad_(_f2f81_[0]);
+                                        _f35af_._f42ad_(lines[0]);
                                     }
 
                                     _f35af_.zoom(zoom, false);
@@ -436,10 +439,10 @@ namespace FTLib
                                              text_x * zoom,
                                              text_y * zoom,
                                              box_width * zoom, box_height * zoom, font_name, height * zoom,
-                                             _f35b3_, _f35b4_, _f242_, _f2f81_, ref _f35c3_, false, true, _f359e_,
+                                             halign, valign, font_style, lines, ref _f35c3_, false, true, _f359e_,
                                              x_frame_size, y_frame_size,
-                                             _f35b7_ ? PartsListSettings._f25ad_ : col_trans,
-                                             _f35b7_ ? override_color.FT_Are_Equal(Color.Transparent, 0) ? PartsListSettings._f25ad_ : override_color : Color.Transparent,
+                                             IsPartsList ? PartsListSettings.frame_color : col_trans,
+                                             IsPartsList ? FTCompare.ColorEqual(override_color, Color.Transparent) ? PartsListSettings.frame_color : override_color : Color.Transparent,
                                              line_width,
                                              new int[] { (int)(box_width * zoom) });
                                     }
@@ -450,12 +453,12 @@ namespace FTLib
                                              text_x * zoom,
                                              text_y * zoom,
                                              box_width * zoom, box_height * zoom, font_name, height * zoom,
-                                             _f35b3_, _f35b4_, _f242_, _f2f81_, ref _f35c3_, false, _f35b7_ ? PartsListSettings._f2dfe_ : false, _f359e_,
+                                             halign, valign, font_style, lines, ref _f35c3_, false, IsPartsList ? PartsListSettings.wrap_text : false, _f359e_,
                                              x_frame_size, y_frame_size,
-                                             _f35b7_ ? override_color.FT_Are_Equal(Color.Transparent, 0) ? PartsListSettings._f25ad_ : override_color : Color.Transparent,
-                                             _f35b7_ ? PartsListSettings.header_bg_color : col_trans,
+                                             IsPartsList ? FTCompare.ColorEqual(override_color, Color.Transparent) ? PartsListSettings.frame_color : override_color : Color.Transparent,
+                                             IsPartsList ? PartsListSettings.header_bg_color : col_trans,
                                              line_width,
-                                             _f35b7_ ? PartsListSettings._f2dfb_ : null);
+                                             IsPartsList ? PartsListSettings.column_indices : null);
                                     }
                                 }
 
@@ -502,22 +505,22 @@ namespace FTLib
                         // A frame is drawn when the line thickness is not THIN, or when a parts
                         // list has a visible line colour. Tables never get a frame. Any exception
                         // while drawing the frame is swallowed, so that the text still shows.
-                        if (!table_text && (_f2d28_ != LineThickness.THIN || (_f35b7_ && !PartsListSettings._f25ad_.FT_Are_Equal(Color.Transparent))))
+                        if (!table_text && (FrameStyle != LineThickness.THIN || (IsPartsList && !FTCompare.ColorEqual(PartsListSettings.frame_color, Color.Transparent))))
                         {
                             try
                             {
                                 double pen_width = (line_width < 0 ? SharedResources._f32e7_ : line_width) * zoom;
 
-                                Pen myPen = _f35b7_ ?
-                                    SharedResources.GetPen(zoom, override_color.FT_Are_Equal(Color.Transparent, 0) ? PartsListSettings._f25ad_ : override_color, pen_width) :
-                                    SharedResources.GetPen(zoom, override_color.FT_Are_Equal(Color.Transparent, 0) ? color : override_color, pen_width);
+                                Pen myPen = IsPartsList ?
+                                    SharedResources.GetPen(zoom, FTCompare.ColorEqual(override_color, Color.Transparent) ? PartsListSettings.frame_color : override_color, pen_width) :
+                                    SharedResources.GetPen(zoom, FTCompare.ColorEqual(override_color, Color.Transparent) ? color : override_color, pen_width);
 
                                 if (!direct_draw)
                                 {
                                     // While caching is enabled, frame drawing is routed into the
                                     // cache object, so the frame is replayed together with the
                                     // text.
-                                    SharedResources._f32c8_ = SharedResources._f32bd_ ? _fe7c_ : null;
+                                    SharedResources.RenderContext = SharedResources.OptionFlag7 ? _fe7c_ : null;
                                 }
 
                                 double frame_width = box_size.Width * scale_x;
@@ -534,29 +537,29 @@ namespace FTLib
                                 // corners with the largest possible radius.
                                 bool landscape = Math.Abs(frame.Width) >= Math.Abs(frame.Height);
 
-                                if (_f35c0_)
+                                if (IsEllipseFrame)
                                 {
                                     PointD[] ellipse_points;
                                     // Only 0 (modulo 360) and 180 degrees are treated as
                                     // axis-aligned and drawn with plain primitives. A symmetric
                                     // frame looks the same after a half-turn. Other angles use
                                     // precomputed point sets.
-                                    if ((rotation % 360).FT_Are_Equal(0) || rotation.FT_Are_Equal(180))
+                                    if (FTCompare.IsEqual((rotation % 360), 0) || FTCompare.IsEqual(rotation, 180))
                                     {
                                         _c1a8_._s2d_.DrawEllipse(g, myPen, frame.X, frame.Y, frame.Width, frame.Height);
                                     }
                                     else
                                     {
-                                        ellipse_points = _c232_._f40a4_(zoom, frame, scale_x, scale_y, rotation);
+                                        ellipse_points = GeometryMath.GetEllipsePoints(zoom, frame, scale_x, scale_y, rotation);
                                         _c1a8_._s2d_.DrawLines(g, myPen, ellipse_points);
                                     }
                                 }
-                                else if (_f35c1_ || (_f35c2_ && !landscape))
+                                else if (IsStyledText || (IsStadiumShape && !landscape))
                                 {
                                     RectangleD rect = frame;
                                     // The copy is normalised with _f2b7d_ before the radius and
                                     // the arcs are computed from it.
-                                    rect._f2b7d_();
+                                    rect.CorrectSize();
 
                                     double radius;
 
@@ -566,10 +569,10 @@ namespace FTLib
                                     // zoom 1. For example, a 100 x 30 frame at zoom 2 gives
                                     // min(15, 16), which is 15.
                                     radius = Math.Min(rect.Width / 2, rect.Height / 2);
-                                    if (_f35c1_)
+                                    if (IsStyledText)
                                         radius = Math.Min(radius, 8 * zoom);
 
-                                    if ((rotation % 360).FT_Are_Equal(0) || rotation.FT_Are_Equal(180))
+                                    if (FTCompare.IsEqual((rotation % 360), 0) || FTCompare.IsEqual(rotation, 180))
                                     {
                                         _c1a8_._s2d_.DrawArc(g, myPen, rect.X, rect.Y, 2 * radius, 2 * radius, 180, 90);
                                         _c1a8_._s2d_.DrawArc(g, myPen, rect.X, rect.Bottom - 2 * radius, 2 * radius, 2 * radius, 90, 90);
@@ -582,7 +585,7 @@ namespace FTLib
                                     }
                                     else
                                     {
-                                        corners = _c232_._f40a3_(frame, rect, radius, rotation);
+                                        corners = GeometryMath.GetBevelRectPoints(frame, rect, radius, rotation);
 
                                         double corner1_x = corners[0].X;
                                         double corner1_y = corners[0].Y;
@@ -604,15 +607,15 @@ namespace FTLib
                                         _c1a8_._s2d_.DrawLine(g, myPen, corners[10].X, corners[10].Y, corners[11].X, corners[11].Y);
                                     }
                                 }
-                                else if (_f35c2_ && landscape)
+                                else if (IsStadiumShape && landscape)
                                 {
                                     RectangleD rect = frame;
-                                    rect._f2b7d_();
+                                    rect.CorrectSize();
                                     // The radius is half the height, so the two 180-degree end
                                     // arcs meet the top and bottom lines.
                                     double radius = rect.Height / 2;
 
-                                    if ((rotation % 360).FT_Are_Equal(0) || rotation.FT_Are_Equal(180))
+                                    if (FTCompare.IsEqual((rotation % 360), 0) || FTCompare.IsEqual(rotation, 180))
                                     {
                                         _c1a8_._s2d_.DrawArc(g, myPen, rect.X, rect.Y, rect.Height, rect.Height, 90, 180);
                                         _c1a8_._s2d_.DrawArc(g, myPen, rect.Right - 2 * radius, rect.Y, rect.Height, rect.Height, 270, 180);
@@ -621,7 +624,7 @@ namespace FTLib
                                     }
                                     else
                                     {
-                                        PointD[] corners = _c232_._f40a2_(frame, rect, radius, rotation);
+                                        PointD[] corners = GeometryMath.GetSlantedRectPoints(frame, rect, radius, rotation);
 
                                         double arc1_x = corners[0].X;
                                         double arc1_y = corners[0].Y;
@@ -637,17 +640,17 @@ namespace FTLib
                                 }
                                 else
                                 {
-                                    if ((rotation % 360).FT_Are_Equal(0) || rotation.FT_Are_Equal(180))
+                                    if (FTCompare.IsEqual((rotation % 360), 0) || FTCompare.IsEqual(rotation, 180))
                                     {
                                         _c1a8_._s2d_.DrawRectangle(g, myPen, frame);
                                     }
                                     else
                                     {
-                                        PointD[] corners = _f34cb_(frame, rotation);
+                                        PointD[] corners = RotateRectangle(frame, rotation);
                                         PointF[] outline = new PointF[] {
-                                            corners[0]._f3271_(), corners[1]._f3271_(),
-                                            corners[2]._f3271_(), corners[3]._f3271_(),
-                                            corners[0]._f3271_() };
+                                            corners[0].ToPointF(), corners[1].ToPointF(),
+                                            corners[2].ToPointF(), corners[3].ToPointF(),
+                                            corners[0].ToPointF() };
                                         _c1a8_._s2d_.DrawLines(g, myPen, outline);
                                     }
                                 }
@@ -655,9 +658,9 @@ namespace FTLib
                                 // The redirect stays set only when exporting to a page or to SVG.
                                 // On screen it is dropped here and the normal drawing below is
                                 // used.
-                                if (SharedResources._f32bf_ == null && SharedResources.SVG == null)
+                                if (SharedResources.PdfDocument == null && SharedResources.SVG == null)
                                 {
-                                    SharedResources._f32c8_ = null;
+                                    SharedResources.RenderContext = null;
                                 }
                             }
                             catch
@@ -671,16 +674,16 @@ namespace FTLib
                     {
                         _fe7c_.Draw(g, (int)(ori_point.X * zoom + offset.X), (int)(ori_point.Y * zoom + offset.Y));
                     }
-                    else if (SharedResources._f32c8_ != null)
+                    else if (SharedResources.RenderContext != null)
                     {
                         // Drawing collected during the frame pass is played back once and then
                         // cleared, so it is never drawn twice.
-                        SharedResources._f32c8_.Draw(g, 0, 0);
-                        SharedResources._f32c8_.Clear();
+                        SharedResources.RenderContext.Draw(g, 0, 0);
+                        SharedResources.RenderContext.Clear();
                     }
 
-                    SharedResources._f32c2_ = 0;
-                    SharedResources._f32c3_ = null;
+                    SharedResources.ExportPageIndex = 0;
+                    SharedResources.ExportFileName = null;
                 }
 
             }
@@ -734,14 +737,14 @@ namespace FTLib
                 /// </summary>
                 public bool _f35a0_(double zoom, double parent_scale_x, double parent_scale_y, double parent_rotation)
                 {
-                    return _fe7c_ != null && SharedResources._f32bd_ &&
-                        _fe7c_.zoom.FT_Are_Equal(zoom) &&
-                        _fe7c_._f3a16_.FT_Are_Equal(_f247_) &&
-                        _fe7c_.l_scale_y.FT_Are_Equal(_f248_) &&
-                        _fe7c_._f14e2_.FT_Are_Equal(parent_scale_x) &&
-                        _fe7c_._f14e3_.FT_Are_Equal(parent_scale_y) &&
-                        _fe7c_.l_rot.FT_Are_Equal(rotation) &&
-                        _fe7c_._f14e1_.FT_Are_Equal(parent_rotation);
+                    return _fe7c_ != null && SharedResources.OptionFlag7 &&
+                        FTCompare.IsEqual(_fe7c_.zoom, zoom) &&
+                        FTCompare.IsEqual(_fe7c_.l_scale_x, _f247_) &&
+                        FTCompare.IsEqual(_fe7c_.l_scale_y, _f248_) &&
+                        FTCompare.IsEqual(_fe7c_.l_trans_x, parent_scale_x) &&
+                        FTCompare.IsEqual(_fe7c_.l_text_scale, parent_scale_y) &&
+                        FTCompare.IsEqual(_fe7c_.l_rot, rotation) &&
+                        FTCompare.IsEqual(_fe7c_.l_trans_y, parent_rotation);
                 }
 
                 /// <summary>
@@ -784,8 +787,8 @@ namespace FTLib
                         // orientation and spacing.
                         if (Hatching._f1213_)
                         {
-                            comp.GraphProps._f247_ = sx;
-                            comp.GraphProps._f248_ = sy;
+                            comp.GraphProps.scale_x = sx;
+                            comp.GraphProps.scale_y = sy;
                         }
 
                         if (Hatching._f1214_)
@@ -804,8 +807,8 @@ namespace FTLib
                         // Spacing is multiplied by 4 and by unit_scale before it is passed on. The
                         // second pass, with its own angle, spacing and pen, is added only when
                         // cross-hatching is enabled.
-                        _s20_[] lines1 = hatching.CreateHatching(str, Hatching.angle, Hatching.spacing * 4 * unit_scale, fill_pie);
-                        _s20_[] lines2 = Hatching._f35f0_ ? hatching.CreateHatching(str, Hatching._f35ec_, Hatching._f35eb_ * 4 * unit_scale, fill_pie) : null;
+                        LineSegmentD[] lines1 = hatching.CreateHatching(str, Hatching.angle, Hatching.spacing * 4 * unit_scale, fill_pie);
+                        LineSegmentD[] lines2 = Hatching._f35f0_ ? hatching.CreateHatching(str, Hatching._f35ec_, Hatching._f35eb_ * 4 * unit_scale, fill_pie) : null;
 
                         int hatching_count = lines1.Length;
 

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
-using FTLib.CS;
-using IMX;
 
 namespace FTLib
 {
@@ -18,7 +16,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 		{
 			public partial class _c1a8_
 			{
-				public void _f36db_(_c221_ new_hatching_settings, double sx, double sy, double r, double _f52c7_, bool fill_pie,
+				public void _f36db_(HatchingSettings new_hatching_settings, double sx, double sy, double r, double _f52c7_, bool fill_pie,
 					bool scale_hatching, bool rotate_hatching)
 				{
 					if (new_hatching_settings == null)
@@ -33,18 +31,18 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 						this.Hatching.angle = new_hatching_settings.Angle;
 						// Spacing is converted from its own unit and divided by _f52c7_, so a
 						// spacing of 10 with _f52c7_ of 2 is stored as 5.
-						this.Hatching.spacing = FTConvert._f3f90_(new_hatching_settings.Spacing,
-							FTConvert.GetFTUnitLength(new_hatching_settings._f3dbe_)) / _f52c7_;
+						this.Hatching.spacing = FTConvert.LengthValue2mm(new_hatching_settings.Spacing,
+							FTConvert.GetFTUnitLength(new_hatching_settings.SpacingUnit)) / _f52c7_;
 						this.Hatching.style = new_hatching_settings.LineStyle;
-						this.Hatching.thickness = new_hatching_settings._f3dba_;
+						this.Hatching.thickness = new_hatching_settings.LineWidth;
 						this.Hatching.col = new_hatching_settings.LineColor;
-						this.Hatching._f35f0_ = new_hatching_settings._f3dc0_;
-						this.Hatching._f35ec_ = new_hatching_settings._f3dbc_;
-						this.Hatching._f35eb_ = FTConvert._f3f90_(new_hatching_settings._f3dbd_,
-							FTConvert.GetFTUnitLength(new_hatching_settings._f3dbf_)) / _f52c7_;
-						this.Hatching._f35ee_ = new_hatching_settings._f3db9_;
-						this.Hatching._f35ef_ = new_hatching_settings._f3dbb_;
-						this.Hatching._f35ed_ = new_hatching_settings._f3db8_;
+						this.Hatching._f35f0_ = new_hatching_settings.ConnectEndPointsViaCenter;
+						this.Hatching._f35ec_ = new_hatching_settings.OutlineAngle;
+						this.Hatching._f35eb_ = FTConvert.LengthValue2mm(new_hatching_settings.OutlineSpacing,
+							FTConvert.GetFTUnitLength(new_hatching_settings.OutlineSpacingUnit)) / _f52c7_;
+						this.Hatching._f35ee_ = new_hatching_settings.OutlineStyle;
+						this.Hatching._f35ef_ = new_hatching_settings.OutlineWidth;
+						this.Hatching._f35ed_ = new_hatching_settings.OutlineColor;
 						// The stored flags hold the inverse of the scale and rotate arguments.
 						this.Hatching._f1213_ = !scale_hatching;
 						this.Hatching._f1214_ = !rotate_hatching;
@@ -71,7 +69,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 						{
 							// Counts every primitive except lines that have _f35f7_ set; a
 							// single-primitive layer counts as 1 whatever its kind.
-							if (prim._f35f6_ != _s2d_._f35f2_.Line || !prim._f35f7_)
+							if (prim._f35f6_ != _s2d_.ShapeType.Line || !prim._f35f7_)
 								count++;
 						}
 						return count;
@@ -195,7 +193,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 					Dictionary<long, int> textIDs = null;
 					if (copy_primitives)
 					{
-						clone._fe7c_ = SharedResources._f32bd_ ? new _c1c7_() : null;
+						clone._fe7c_ = SharedResources.OptionFlag7 ? new DisplayList() : null;
 
 						if (_f36cf_ != null)
 						{
@@ -208,7 +206,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 								clone._f36cf_[i] = this._f36cf_[i].Clone();
 								if (textIDs != null && clone._f36cf_[i]._f3fc_ > 0)
 								{
-									if (!textIDs.ContainsKey(clone._f36cf_[i]._f3fc_) && clone._f36cf_[i]._f35f6_ == _s2d_._f35f2_.Text)
+									if (!textIDs.ContainsKey(clone._f36cf_[i]._f3fc_) && clone._f36cf_[i]._f35f6_ == _s2d_.ShapeType.Text)
 										textIDs.Add(clone._f36cf_[i]._f3fc_, i);
 								}
 							}
@@ -303,7 +301,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 						// Only edits the points of the first primitive, and only when it is of
 						// kind _e191_; the new point goes right after index, so index 0 inserts
 						// between points 0 and 1.
-						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics._c1a8_._s2d_._f35f2_._e191_)
+						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline)
 						{
 							double[] x = this._f36cf_[0]._f3600_;
 							double[] y = this._f36cf_[0]._f3601_;
@@ -334,7 +332,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				{
 					try
 					{
-						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics._c1a8_._s2d_._f35f2_._e191_)
+						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline)
 						{
 							double[] x = this._f36cf_[0]._f3600_;
 							double[] y = this._f36cf_[0]._f3601_;
@@ -504,20 +502,20 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 								this._fe7c_.Clear(true);
 								this._fe7c_.reference_x = (int)(ori_point.X * zoom + _fe36_.X);
 								this._fe7c_.reference_y = (int)(ori_point.Y * zoom + _fe36_.Y);
-								this._fe7c_._f3a16_ = _f247_;
+								this._fe7c_.l_scale_x = _f247_;
 								this._fe7c_.l_scale_y = _f248_;
-								this._fe7c_._f14e2_ = _f14e2_;
-								this._fe7c_._f14e3_ = _f14e3_;
+								this._fe7c_.l_trans_x = _f14e2_;
+								this._fe7c_.l_text_scale = _f14e3_;
 								this._fe7c_.l_rot = rotation;
-								this._fe7c_._f14e1_ = c_rotation;
+								this._fe7c_.l_trans_y = c_rotation;
 								this._fe7c_.color = _f2268_;
 								this._fe7c_.zoom = zoom;
 							}
 
-							if (SharedResources._f32bf_ == null && SharedResources.SVG == null)
-								SharedResources._f32c8_ = SharedResources._f32bd_ ? _fe7c_ : null;
+							if (SharedResources.PdfDocument == null && SharedResources.SVG == null)
+								SharedResources.RenderContext = SharedResources.OptionFlag7 ? _fe7c_ : null;
 
-							bool smoothing = SharedResources._f32e4_ && SharedResources.dpi_scale < 1.5;
+							bool smoothing = SharedResources.OptionFlag13 && SharedResources.dpi_scale < 1.5;
 
 							if (smoothing)
 							{
@@ -529,7 +527,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 							double use_line_width = options._f36eb_;
 							LineStyle use_line_style = options._f2267_;
 
-							if (!FTCompare._f3f6d_(options._f2268_, Color.Transparent))
+							if (!FTCompare.ColorEqual(options._f2268_, Color.Transparent))
 							{
 								_f2268_ = options._f2268_;
 							}
@@ -540,12 +538,12 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 								// Markers are skipped entirely unless _f36e6_ is set; a skipped
 								// marker still leaves prim_vis false and so clears
 								// is_totally_visble.
-								if (!(!options._f36e6_ && this._f36cf_[i]._f35f6_ == ComponentGraphics._c1a8_._s2d_._f35f2_.Marker))
+								if (!(!options._f36e6_ && this._f36cf_[i]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Marker))
 								{
 									// The save, override and restore path is only taken when at
 									// least one override is active: a colour, a non-negative
 									// width, a line style or display mode.
-									if (!FTCompare._f3f6d_(_f2268_, Color.Transparent) || use_line_width >= 0 ||
+									if (!FTCompare.ColorEqual(_f2268_, Color.Transparent) || use_line_width >= 0 ||
 										use_line_style != LineStyle.STY_NO_VALUE || options._fea9_)
 									{
 										Color col = this._f36cf_[i].color;
@@ -557,10 +555,10 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 										// make color and fill the highlight color when in display mode
 										if (options._fea9_)
 										{
-											if (FTCompare._f3f6d_(col, Color.Black))
+											if (FTCompare.ColorEqual(col, Color.Black))
 												col_2 = Color.White;
 
-											if (FTCompare._f3f6d_(fill, Color.Black))
+											if (FTCompare.ColorEqual(fill, Color.Black))
 												fill_2 = Color.White;
 										}
 
@@ -569,13 +567,13 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 										// so the stored colour, fill, thickness and style never
 										// keep the override. An early exit between here and the
 										// restore would leave the override in place.
-										this._f36cf_[i].color = (!FTCompare._f3f6d_(_f2268_, Color.Transparent) &&
-											!FTCompare._f3f6d_(col, Color.Transparent)) ? _f2268_ : col_2;
+										this._f36cf_[i].color = (!FTCompare.ColorEqual(_f2268_, Color.Transparent) &&
+											!FTCompare.ColorEqual(col, Color.Transparent)) ? _f2268_ : col_2;
 										// Fill takes the override colour only when it is neither
 										// transparent nor white, so white fills stay white.
-										this._f36cf_[i]._f2dd5_ = !FTCompare._f3f6d_(fill_2, Color.Transparent) &&
-											!FTCompare._f3f6d_(fill_2, Color.White) &&
-											!FTCompare._f3f6d_(_f2268_, Color.Transparent) ? _f2268_ : fill_2;
+										this._f36cf_[i]._f2dd5_ = !FTCompare.ColorEqual(fill_2, Color.Transparent) &&
+											!FTCompare.ColorEqual(fill_2, Color.White) &&
+											!FTCompare.ColorEqual(_f2268_, Color.Transparent) ? _f2268_ : fill_2;
 
 										double temp_thickness = this._f36cf_[i].thickness;
 										LineStyle temp_style = this._f36cf_[i].style;
@@ -618,7 +616,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 
 							}
 
-                            if (SharedResources._f32bf_ == null && SharedResources.SVG == null)
+                            if (SharedResources.PdfDocument == null && SharedResources.SVG == null)
                             {
                                 // A zoom of 0 marks the _fe7c_ cache as unusable when any
                                 // primitive reported itself not fully visible.
@@ -626,19 +624,19 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
                                 {
                                     this._fe7c_.zoom = 0;
                                 }
-                                SharedResources._f32c8_ = null;
+                                SharedResources.RenderContext = null;
                             }
                             else
                             {
                                 // When _f32bf_ or SVG is set, the shared _f32c8_ is drawn and
                                 // emptied at once, because it collects primitives from every layer
                                 // drawn in between.
-                                SharedResources._f32c8_?.Draw(g, 0, 0, new RectangleD());                                
-                                SharedResources._f32c8_?.Clear(false);                                
+                                SharedResources.RenderContext?.Draw(g, 0, 0, new RectangleD());                                
+                                SharedResources.RenderContext?.Clear(false);                                
                             }
 
 						}
-						if (this._fe7c_ != null && SharedResources._f32bf_ == null && SharedResources.SVG == null)
+						if (this._fe7c_ != null && SharedResources.PdfDocument == null && SharedResources.SVG == null)
 						{
 							RectangleD c = new RectangleD();
 							if (this._fea8_.Width > 0 && this._fea8_.Height > 0)
@@ -706,7 +704,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 							{
 								// Unless _f32de_ is set, primitives with _f3fc_ of 1 or more, or
 								// with _f35fe_ set, are left out of the extent.
-								if (SharedResources._f32de_ || (this._f36cf_[i]._f3fc_ < 1 && 
+								if (SharedResources.OptionFlag11 || (this._f36cf_[i]._f3fc_ < 1 && 
 									!this._f36cf_[i]._f35fe_))
 								{
 									RectangleD bbox = this._f36cf_[i].GetRealExtent(c_rot, c_scale_x, c_scale_y, this.Hatching != null);
@@ -732,7 +730,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 							if (ex_ymax > this._fea8_.Bottom) ex_ymax = this._fea8_.Bottom;
 						}
 
-						if (SharedResources._f32dd_ || this._f36cf_ == null)
+						if (SharedResources.OptionFlag10 || this._f36cf_ == null)
 						{
 							if (this._f36d1_ != null)
 							{
@@ -782,7 +780,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				{
 					// A scale equal to 1 within FTCompare tolerance is a no-op that returns false
 					// and keeps the cache.
-					if (FTCompare._f3afe_(scale, 1))
+					if (FTCompare.IsEqual(scale, 1))
 						return false;
 
 					reference_x *= scale;
@@ -819,7 +817,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 
 				public bool _f3700_(double _f247_, double _f248_, bool scale_reference, bool scale_line_segments)
 				{
-					if (FTCompare._f3afe_(_f247_, 1) && FTCompare._f3afe_(_f248_, 1))
+					if (FTCompare.IsEqual(_f247_, 1) && FTCompare.IsEqual(_f248_, 1))
 						return false;
 
 					if (scale_reference)
@@ -856,7 +854,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				{
 					// Rotating by 0 or 360 is skipped. Primitives and connector points are
 					// rotated, and the layer's own rotation value is not changed.
-					if (FTCompare._f3afe_(rotation, 0) || FTCompare._f3afe_(rotation, 360))
+					if (FTCompare.IsEqual(rotation, 0) || FTCompare.IsEqual(rotation, 360))
 						return false;
 
 					for (int i = 0; i < this.get_prim_count; i++)
@@ -868,8 +866,8 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 					{
 						foreach (FTConnector con in this._f36d1_)
 						{
-							double nX = FTObject._f34c7_(1, rotation, con.GraphProps._f3997_.X, con.GraphProps._f3997_.Y);
-							double nY = FTObject._f34c7_(0, rotation, con.GraphProps._f3997_.X, con.GraphProps._f3997_.Y);
+							double nX = FTObject.RotateCoordinate(1, rotation, con.GraphProps._f3997_.X, con.GraphProps._f3997_.Y);
+							double nY = FTObject.RotateCoordinate(0, rotation, con.GraphProps._f3997_.X, con.GraphProps._f3997_.Y);
 
 							con.GraphProps._f3997_.X = nX;
 							con.GraphProps._f3997_.Y = nY;

@@ -6,8 +6,6 @@ using System.Xml.Serialization;
 using System.CodeDom;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using FTLib.imx;
-using ValdeVan.FluidTools.Network;
 
 namespace FTLib {
     public partial class FTComponent : FTObject, System.Collections.IEnumerable {
@@ -23,7 +21,7 @@ namespace FTLib {
 
                     if (_f36d1_ != null)
                         foreach (FTConnector connector in _f36d1_)
-                            connector.GraphProps._f3997_ += new _s22_(dx, dy);
+                            connector.GraphProps._f3997_ += new SizeD(dx, dy);
                     _f36d6_ = false;
                     return get_prim_count > 0;
                 }
@@ -32,7 +30,7 @@ namespace FTLib {
                 /// Returns the first connector of the given type, or null. Any exception during the
                 /// search also yields null.
                 /// </summary>
-                public FTConnector _f3702_(FTObject._c2e5_ type) {
+                public FTConnector _f3702_(FTObject.Domain type) {
                     try {
                         if (_f36d1_ != null)
                             foreach (FTConnector connector in _f36d1_)
@@ -72,7 +70,7 @@ namespace FTLib {
                             // The connector centre is its origin plus half its extent. For
                             // example, origin (10, 20) with extent 4 by 6 gives (12, 23).
                             hit_point = new PointD(connector.Origin.X + connector.GraphProps.extent.Width / 2, connector.Origin.Y + connector.GraphProps.extent.Height / 2);
-                            if (FTCompare._f3f6c_(hit_point, point, tolerance)) {
+                            if (FTCompare.NearlyEqual(hit_point, point, tolerance)) {
                                 found = connector;
                                 break;
                             }
@@ -120,7 +118,7 @@ namespace FTLib {
                 /// default part with hit_point (0, 0) and index 0, so callers cannot tell a miss by
                 /// null.
                 /// </summary>
-                public _s2d_ _f3579_(_s20_ line, PointD o, out PointD hit_point, out int index,
+                public _s2d_ _f3579_(LineSegmentD line, PointD o, out PointD hit_point, out int index,
                     bool allow_line_crossing,
                     int max_allowed_poly_intersections, double tolerance, _c1ab_ options) {
                     if (_f36cf_ != null && visible)
@@ -188,7 +186,7 @@ namespace FTLib {
                                 rotation, _fdcd_, _fdce_, _f247_, _f248_,
                                 consider_bounding_box, out hit_point, out bool dummy2, out test_index,
                                 tolerance, options)) {
-                                double test_distance = FTCompare._f3f79_(point, hit_point);
+                                double test_distance = FTCompare.Distance(point, hit_point);
                                 if (test_distance < best_distance) {
                                     best_distance = test_distance;
                                     result = prim;
@@ -240,7 +238,7 @@ namespace FTLib {
                         for (int i = 0; i < _f36cf_.Length; i++) {
                             _s2d_ prim1 = _f36cf_[i];
                             // Text parts never take part in intersection snapping.
-                            if (prim1._f35f6_ == _s2d_._f35f2_.Text)
+                            if (prim1._f35f6_ == _s2d_.ShapeType.Text)
                                 continue;
                             if (prim1._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y),
                                 rotation, _fdcd_, _fdce_, _f247_, _f248_, false,
@@ -253,7 +251,7 @@ namespace FTLib {
                                     // it is reset to prim1's hit before every pair.
                                     hit_point = temp_hit_point;
                                     _s2d_ prim2 = _f36cf_[j];
-                                    if (prim2._f35f6_ == _s2d_._f35f2_.Text)
+                                    if (prim2._f35f6_ == _s2d_.ShapeType.Text)
                                         continue;
                                     PointD hit_point2 = point;
                                     if (!prim1.Equals(prim2) &&
@@ -263,11 +261,11 @@ namespace FTLib {
                                             out hit_point2, out dummy1, out index2, tolerance, options)) {
                                         // Two line parts with equal direction angles never give a
                                         // single crossing, so such pairs are skipped.
-                                        if (!((prim1._f35f6_ == _s2d_._f35f2_.Line) &&
+                                        if (!((prim1._f35f6_ == _s2d_.ShapeType.Line) &&
                                               (prim1._f35f6_ == prim2._f35f6_) &&
-                                              FTCompare._f3afe_(Math.Atan2(prim1.y1 - prim1.y2, prim1.x1 - prim1.x2),
+                                              FTCompare.IsEqual(Math.Atan2(prim1.y1 - prim1.y2, prim1.x1 - prim1.x2),
                                                   Math.Atan2(prim2.y1 - prim2.y2, prim2.x1 - prim2.x2)))) {
-                                            double d1 = FTCompare._f3f79_(hit_point, hit_point2);
+                                            double d1 = FTCompare.Distance(hit_point, hit_point2);
                                             double next_x = hit_point.X, temp_x;
                                             PointD upper = hit_point, lower = hit_point;
                                             double delta_h = 0.001, delta_d, prev_distance;
@@ -294,28 +292,28 @@ namespace FTLib {
                                                 // can differ. Retry once through prim2, and stop if
                                                 // they still differ, because the vertical-gap model
                                                 // below assumes both points share one x.
-                                                if (!FTCompare._f3afe_(hit_point.X, hit_point2.X)) {
+                                                if (!FTCompare.IsEqual(hit_point.X, hit_point2.X)) {
                                                     prim2.GetYPoint(hit_point2,
                                                         new PointD(o.X + reference_x, o.Y + reference_y),
                                                         rotation, _fdcd_, _fdce_, _f247_, _f248_, false,
                                                         out hit_point, index2, options);
-                                                    if (!FTCompare._f3afe_(hit_point.X, hit_point2.X))
+                                                    if (!FTCompare.IsEqual(hit_point.X, hit_point2.X))
                                                         break;
                                                     temp_x = hit_point2.X = hit_point.X;
                                                 }
 
                                                 double vert_line_h = hit_point.Y - hit_point2.Y;
-                                                double distance0 = FTCompare._f3f79_(hit_point, hit_point2);
+                                                double distance0 = FTCompare.Distance(hit_point, hit_point2);
                                                 // The two points coincide, so the crossing has been
                                                 // found.
-                                                if (FTCompare._f3afe_(hit_point, hit_point2))
+                                                if (FTCompare.IsEqual(hit_point, hit_point2))
                                                     break;
                                                 // The gap is already within tolerance, but the
                                                 // pointer is farther from this crossing than the
                                                 // best one found so far, so further refinement
                                                 // cannot change the result.
                                                 if ((distance0 < tolerance) &&
-                                                    (FTCompare._f3f79_(point, hit_point) > best_distance))
+                                                    (FTCompare.Distance(point, hit_point) > best_distance))
                                                     break; //this corner was not necessary for the snap
                                                 // Sample the gap at x + delta_h into delta_d and at
                                                 // x - delta_h into prev_distance. The two steps of
@@ -393,7 +391,7 @@ namespace FTLib {
                                                 // meeting point or the two projections separate,
                                                 // which distinguishes a real crossing from the parts
                                                 // running together.
-                                                if (FTCompare._f3afe_(hit_point, hit_point2)) {
+                                                if (FTCompare.IsEqual(hit_point, hit_point2)) {
                                                     PointD tr1 = new PointD(hit_point.X + _f352c_, hit_point.Y), tr2 = new PointD(tr1);
                                                     prim2.GetYPoint(tr1,
                                                         new PointD(o.X + reference_x, o.Y + reference_y),
@@ -403,14 +401,14 @@ namespace FTLib {
                                                         new PointD(o.X + reference_x, o.Y + reference_y),
                                                         rotation, _fdcd_, _fdce_,
                                                         _f247_, _f248_, false, out tr1, index1, options);
-                                                    if (FTCompare._f3afe_(tr1, hit_point)
-                                                        || FTCompare._f3afe_(tr2, hit_point)
-                                                        || !FTCompare._f3afe_(tr1, tr2)) {
+                                                    if (FTCompare.IsEqual(tr1, hit_point)
+                                                        || FTCompare.IsEqual(tr2, hit_point)
+                                                        || !FTCompare.IsEqual(tr1, tr2)) {
                                                         // Keep only the crossing nearest to the pointer.
                                                         // Every improvement is also appended to snap_points,
                                                         // so that list may hold earlier, farther candidates
                                                         // as well.
-                                                        double distance1 = FTCompare._f3f79_(point, hit_point);
+                                                        double distance1 = FTCompare.Distance(point, hit_point);
                                                         if (distance1 < best_distance) {
                                                             best_distance = distance1;
                                                             result.Clear();
@@ -460,7 +458,7 @@ namespace FTLib {
                                 prim._f36a0_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y),
                                     rotation, _fdcd_, _fdce_,
                                     _f247_, _f248_, false, out hit_point, snap_points, index, tolerance, options);
-                                double distance = FTCompare._f3f79_(point, hit_point);
+                                double distance = FTCompare.Distance(point, hit_point);
                                 if (distance < best_distance) {
                                     best_distance = distance;
                                     result.Clear();
@@ -495,13 +493,13 @@ namespace FTLib {
                                 out _, tolerance, options);
                             // Parts that are not of kind _e191_ are snapped even without a direct
                             // hit, starting from the pointer itself.
-                            if (hit || (prim._f35f6_ != _s2d_._f35f2_._e191_)) {
+                            if (hit || (prim._f35f6_ != _s2d_.ShapeType.Polyline)) {
                                 if (!hit)
                                     hit_point = point;
                                 prim._f36a2_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y),
                                     rotation,
                                     _fdcd_, _fdce_, _f247_, _f248_, out hit_point, tolerance, options);
-                                double distance = FTCompare._f3f79_(point, hit_point);
+                                double distance = FTCompare.Distance(point, hit_point);
                                 if (distance < best_distance) {
                                     best_distance = distance;
                                     result.Clear();
@@ -540,7 +538,7 @@ namespace FTLib {
                             bool hit = prim._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y), rotation,
                                 _fdcd_, _fdce_, _f247_, _f248_, false, out hit_point, out _,
                                 out index, tolerance, options);
-                            if (hit || (prim._f35f6_ != _s2d_._f35f2_._e191_)) {
+                            if (hit || (prim._f35f6_ != _s2d_.ShapeType.Polyline)) {
                                 if (!hit)
                                     hit_point = point;
                                 prim._f36a3_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y),
@@ -555,7 +553,7 @@ namespace FTLib {
                                     has_points = true;
                                 }
 
-                                double distance = FTCompare._f3f79_(point, hit_point);
+                                double distance = FTCompare.Distance(point, hit_point);
                                 if (distance < best_distance) {
                                     good_points.Clear();
                                     good_points.AddRange(temp_points);
@@ -603,7 +601,7 @@ namespace FTLib {
                             bool hit = prim._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_,
                                 _fdce_, _f247_, _f248_, true, out hit_point, out _,
                                 out index, tolerance, options);
-                            if (hit || (prim._f35f6_ != _s2d_._f35f2_._e191_)) {
+                            if (hit || (prim._f35f6_ != _s2d_.ShapeType.Polyline)) {
                                 if (!hit)
                                     hit_point = point;
                                 prim._f36a6_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y),
@@ -615,7 +613,7 @@ namespace FTLib {
                                     has_points = true;
                                 }
 
-                                double distance = FTCompare._f3f79_(point, hit_point);
+                                double distance = FTCompare.Distance(point, hit_point);
                                 if (distance < best_distance) {
                                     good_points.Clear();
                                     good_points.AddRange(temp_points);

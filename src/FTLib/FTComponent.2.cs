@@ -57,7 +57,7 @@ namespace FTLib
                         // looks for code 8.
                         if(rotation > 45 && rotation < 135)
                         {
-                            if(GraphProps._f248_ >= 0)
+                            if(GraphProps.scale_y >= 0)
                             {
                                 if(connector._f3991_ && connector._f39bc_() == 2)
                                 {
@@ -75,7 +75,7 @@ namespace FTLib
                         else
                         if(rotation >= 135 && rotation < 225)
                         {
-                            if(GraphProps._f247_ >= 0)
+                            if(GraphProps.scale_x >= 0)
                             {
                                 if(connector._f3991_ && connector._f39bc_() == 6)
                                 {
@@ -93,7 +93,7 @@ namespace FTLib
                         else
                         if(rotation >= 225 && rotation < 315)
                         {
-                            if(GraphProps._f248_ >= 0)
+                            if(GraphProps.scale_y >= 0)
                             {
                                 if(connector._f3991_ && connector._f39bc_() == 8)
                                 {
@@ -110,7 +110,7 @@ namespace FTLib
                         }
                         else
                         {
-                            if(GraphProps._f247_ >= 0)
+                            if(GraphProps.scale_x >= 0)
                             {
                                 if(connector._f3991_ && connector._f39bc_() == 4)
                                 {
@@ -234,7 +234,7 @@ namespace FTLib
         {
             get
             {
-                return (_f34c1_ != ObjectType._e159_ && _f3406_.MoName != null &&
+                return (ObjType != ObjectType._e159_ && _f3406_.MoName != null &&
                     _f3406_.MoName.StartsWith("Grafcet."));
             }
         }
@@ -430,21 +430,21 @@ namespace FTLib
         /// Convenience overloads use a 7-point font scaled by zoom and black text unless a colour
         /// is given.
         /// </summary>
-        private void _f3730_(Graphics g, _c1c7_ renderer, double zoom, double scale, Point origin, string text,
+        private void _f3730_(Graphics g, DisplayList renderer, double zoom, double scale, Point origin, string text,
             PointD offset, ComponentGraphics._f354f_ hAlign, ComponentGraphics._f3550_ vAlign, Color backColor)
         {
             _f3730_(g, renderer, zoom, scale, 7 * zoom, origin, text, offset, hAlign, vAlign, backColor,
                 Color.Black, true, false, false);
         }
 
-        private void _f3730_(Graphics g, _c1c7_ renderer, double zoom, double scale, Point origin, string text,
+        private void _f3730_(Graphics g, DisplayList renderer, double zoom, double scale, Point origin, string text,
             PointD offset, ComponentGraphics._f354f_ hAlign, ComponentGraphics._f3550_ vAlign, Color backColor, Color foreColor)
         {
             _f3730_(g, renderer, zoom, scale, 7 * zoom, origin, text, offset, hAlign, vAlign, backColor, foreColor,
                 true, false, false);
         }
 
-        private void _f3730_(Graphics g, _c1c7_ renderer, double zoom, double scale, Point origin, string text,
+        private void _f3730_(Graphics g, DisplayList renderer, double zoom, double scale, Point origin, string text,
             PointD offset, ComponentGraphics._f354f_ hAlign, ComponentGraphics._f3550_ vAlign, Color backColor,
             bool flip_text_pos, bool styled)
         {
@@ -456,7 +456,7 @@ namespace FTLib
         /// Draws text at an absolute offset from origin. The offset is scaled, and the alignment is
         /// mirrored but not rotated.
         /// </summary>
-        private void _f3731_(Graphics g, _c1c7_ renderer, double zoom, double scale, double fontSize, Point origin,
+        private void _f3731_(Graphics g, DisplayList renderer, double zoom, double scale, double fontSize, Point origin,
             string text, PointD offset, ComponentGraphics._f354f_ hAlign, ComponentGraphics._f3550_ vAlign,
             Color backColor, Color foreColor)
         {
@@ -471,7 +471,7 @@ namespace FTLib
             {
                 offset = new PointD(offset.X * scale, offset.Y * scale);
                 StringFormat format = new StringFormat();
-                if(GraphProps._f247_ < 0)
+                if(GraphProps.scale_x < 0)
                 {
                     if(hAlign == ComponentGraphics._f354f_.Left)
                     {
@@ -483,7 +483,7 @@ namespace FTLib
                         hAlign = ComponentGraphics._f354f_.Left;
                     }
                 }
-                if(GraphProps._f248_ < 0)
+                if(GraphProps.scale_y < 0)
                 {
                     if(vAlign == ComponentGraphics._f3550_.Top)
                     {
@@ -522,11 +522,11 @@ namespace FTLib
                 PointD position = new PointD(offset.X * zoom + origin.X, offset.Y * zoom + origin.Y);
                 // Shift the text down 1 unit (times zoom).
                 position.Offset(0, 1*zoom);
-                Font font = SharedResources.GetFont(g, SharedResources._f32e5_, fontSize, FontStyle.Regular);
-                SolidBrush brush = SharedResources._f33a3_(foreColor);
+                Font font = SharedResources.GetFont(g, SharedResources.FontName, fontSize, FontStyle.Regular);
+                SolidBrush brush = SharedResources.GetBrush(foreColor);
                 System.Drawing.Drawing2D.Matrix matrix = new System.Drawing.Drawing2D.Matrix();
-                SizeF textSize = g.MeasureString(text, font, position._f3271_(), format);
-                PointF topLeft = position._f3271_();
+                SizeF textSize = g.MeasureString(text, font, position.ToPointF(), format);
+                PointF topLeft = position.ToPointF();
                 // The background box is placed from the final alignment, because this overload
                 // does not mirror the offsets.
                 if(hAlign == ComponentGraphics._f354f_.Center)
@@ -549,10 +549,10 @@ namespace FTLib
                 }
                 if(renderer != null)
                 {
-                    if(!FTCompare._f3f6e_(backColor))
+                    if(!FTCompare.IsTransparent(backColor))
                     {
                         Rectangle rect = new Rectangle((int)topLeft.X, (int)topLeft.Y, (int)textSize.Width, (int)textSize.Height);
-                        renderer._f3a1f_(SharedResources._f33a3_(backColor), rect, matrix);
+                        renderer.AddFilledRectangle(SharedResources.GetBrush(backColor), rect, matrix);
                     }
                     renderer.AddText(text, font, brush, position.X, position.Y, format, matrix, false);
                 }
@@ -568,12 +568,12 @@ namespace FTLib
                     }
                     try
                     {
-                        if(!FTCompare._f3f6e_(backColor))
+                        if(!FTCompare.IsTransparent(backColor))
                         {
-                            g.FillRectangle(SharedResources._f33a3_(backColor), topLeft.X, topLeft.Y,
+                            g.FillRectangle(SharedResources.GetBrush(backColor), topLeft.X, topLeft.Y,
                                 textSize.Width, textSize.Height);
                         }
-                        g.DrawString(text, font, brush, position._f3271_(), format);
+                        g.DrawString(text, font, brush, position.ToPointF(), format);
                     }
                     catch
                     {
@@ -589,7 +589,7 @@ namespace FTLib
             }
         }
 
-        private void _f3730_(Graphics g, _c1c7_ renderer, double zoom, double scale, double fontSize, Point origin,
+        private void _f3730_(Graphics g, DisplayList renderer, double zoom, double scale, double fontSize, Point origin,
             string text, PointD offset, ComponentGraphics._f354f_ hAlign, ComponentGraphics._f3550_ vAlign,
             Color backColor, Color foreColor, bool flip_text_pos, bool styled, bool draw_border)
         {
@@ -610,7 +610,7 @@ namespace FTLib
                 offset = new PointD(offset.X * scale, offset.Y * scale);
                 StringFormat format = new StringFormat();
                 // Mirroring swaps left/right and top/bottom alignment. Center is left unchanged.
-                if(GraphProps._f247_ < 0)
+                if(GraphProps.scale_x < 0)
                 {
                     if(hAlign == ComponentGraphics._f354f_.Left)
                     {
@@ -622,7 +622,7 @@ namespace FTLib
                         hAlign = ComponentGraphics._f354f_.Left;
                     }
                 }
-                if(GraphProps._f248_ < 0)
+                if(GraphProps.scale_y < 0)
                 {
                     if(vAlign == ComponentGraphics._f3550_.Top)
                     {
@@ -651,12 +651,12 @@ namespace FTLib
                         vAlign = ComponentGraphics._f3550_.Center;
                         if(rotation > 45 && rotation < 135)
                         {
-                            hAlign = (GraphProps._f248_ > 0 ?
+                            hAlign = (GraphProps.scale_y > 0 ?
                                 ComponentGraphics._f354f_.Left : ComponentGraphics._f354f_.Right);
                         }
                         else
                         {
-                            hAlign = (GraphProps._f248_ > 0 ?
+                            hAlign = (GraphProps.scale_y > 0 ?
                                 ComponentGraphics._f354f_.Right : ComponentGraphics._f354f_.Left);
                         }
                     }
@@ -743,12 +743,12 @@ namespace FTLib
                 // Offsets are in component units. They are mirrored by the scale factors, zoomed,
                 // and then rotated about the centre. Example: offset (10, 0), scale -1, zoom 2, no
                 // rotation puts the anchor 20 px left of the centre.
-                anchor.Offset(offset.X * GraphProps._f247_ * zoom, offset.Y * GraphProps._f248_ * zoom);
+                anchor.Offset(offset.X * GraphProps.scale_x * zoom, offset.Y * GraphProps.scale_y * zoom);
                 anchor.RotateAt(center, rotation);
                 // Same 1-unit downward nudge as the simpler overload uses, applied after rotation
                 // so it stays vertical on screen.
                 anchor.Offset(0, 1*zoom);
-                Font font = SharedResources.GetFont(g, SharedResources._f32e5_, fontSize, FontStyle.Regular);
+                Font font = SharedResources.GetFont(g, SharedResources.FontName, fontSize, FontStyle.Regular);
                 Color textColor;
                 int enabledState;
                 SolidBrush brush;
@@ -762,21 +762,21 @@ namespace FTLib
                     {
                         textColor = _f372f_(enabledState, textColor);
                     }
-                    brush = SharedResources._f33a3_(textColor);
+                    brush = SharedResources.GetBrush(textColor);
                 }
                 else
                 {
-                    brush = SharedResources._f33a3_(foreColor);
+                    brush = SharedResources.GetBrush(foreColor);
                 }
                 System.Drawing.Drawing2D.Matrix matrix = new System.Drawing.Drawing2D.Matrix();
                 // Skip the transform when the rotation is a multiple of 360, so the identity
                 // matrix lets the Graphics state stay untouched below.
-                if(!FTCompare._f3f6b_(textRotation % 360))
+                if(!FTCompare.IsZero(textRotation % 360))
                 {
-                    matrix.RotateAt(-(float)textRotation, anchor._f3271_(), System.Drawing.Drawing2D.MatrixOrder.Append);
+                    matrix.RotateAt(-(float)textRotation, anchor.ToPointF(), System.Drawing.Drawing2D.MatrixOrder.Append);
                 }
-                SizeF textSize = g.MeasureString(text, font, anchor._f3271_(), format);
-                PointF topLeft = anchor._f3271_();
+                SizeF textSize = g.MeasureString(text, font, anchor.ToPointF(), format);
+                PointF topLeft = anchor.ToPointF();
                 double dx = 0, dy = 0;
                 if(origHAlign == ComponentGraphics._f354f_.Center)
                 {
@@ -799,26 +799,26 @@ namespace FTLib
                 // With a negative mirror scale, the sign flips the offset. Example: width 40,
                 // requested Right, scale -1 gives dx = -40, times -1 = +40, so the box grows to
                 // the other side of the anchor.
-                topLeft.X += (int)(Math.Sign(GraphProps._f247_) * dx);
-                topLeft.Y += (int)(Math.Sign(GraphProps._f248_) * dy);
+                topLeft.X += (int)(Math.Sign(GraphProps.scale_x) * dx);
+                topLeft.Y += (int)(Math.Sign(GraphProps.scale_y) * dy);
                 // Width and height carry the mirror sign and can be negative here. The unrotated
                 // branches normalise them before filling.
                 Rectangle textRect = new Rectangle((int)topLeft.X, (int)topLeft.Y,
-                    (int)(Math.Sign(GraphProps._f247_) * textSize.Width),
-                    (int)(Math.Sign(GraphProps._f248_) * textSize.Height));
+                    (int)(Math.Sign(GraphProps.scale_x) * textSize.Width),
+                    (int)(Math.Sign(GraphProps.scale_y) * textSize.Height));
                 if(renderer != null)
                 {
-                    if(!FTCompare._f3f6e_(backColor))
+                    if(!FTCompare.IsTransparent(backColor))
                     {
                         // Rotated labels get their background as a rotated polygon, because a
                         // rectangle cannot express the turn.
-                        if(!FTCompare._f3f6b_(rotation % 360))
+                        if(!FTCompare.IsZero(rotation % 360))
                         {
-                            Point[] corners = _f34cb_(textRect, anchor, rotation);
-                            renderer._f3a23_(SharedResources._f33a3_(backColor), corners);
+                            Point[] corners = RotateRectangle(textRect, anchor, rotation);
+                            renderer.AddFilledPolygon(SharedResources.GetBrush(backColor), corners);
                             if(draw_border)
                             {
-                                renderer._f3a19_(Pens.Black, corners);
+                                renderer.AddPolygon(Pens.Black, corners);
                             }
                         }
                         else
@@ -835,10 +835,10 @@ namespace FTLib
                                 textRect.Offset(0, textRect.Height);
                                 textRect.Height = -textRect.Height;
                             }
-                            renderer._f3a1f_(SharedResources._f33a3_(backColor), textRect, matrix);
+                            renderer.AddFilledRectangle(SharedResources.GetBrush(backColor), textRect, matrix);
                             if(draw_border)
                             {
-                                renderer._f3606_(Pens.Black, textRect);
+                                renderer.AddRectangle(Pens.Black, textRect);
                             }
                         }
                     }
@@ -846,12 +846,12 @@ namespace FTLib
                 }
                 else
                 {
-                    if(!FTCompare._f3f6e_(backColor))
+                    if(!FTCompare.IsTransparent(backColor))
                     {
-                        if(!FTCompare._f3f6b_(rotation % 360))
+                        if(!FTCompare.IsZero(rotation % 360))
                         {
-                            Point[] corners = _f34cb_(textRect, anchor, rotation);
-                            g.FillPolygon(SharedResources._f33a3_(backColor), corners);
+                            Point[] corners = RotateRectangle(textRect, anchor, rotation);
+                            g.FillPolygon(SharedResources.GetBrush(backColor), corners);
                             if(draw_border)
                             {
                                 g.DrawPolygon(Pens.Black, corners);
@@ -869,7 +869,7 @@ namespace FTLib
                                 textRect.Offset(0, textRect.Height);
                                 textRect.Height = -textRect.Height;
                             }
-                            g.FillRectangle(SharedResources._f33a3_(backColor), textRect);
+                            g.FillRectangle(SharedResources.GetBrush(backColor), textRect);
                             if(draw_border)
                             {
                                 g.DrawRectangle(Pens.Black, textRect);
@@ -893,7 +893,7 @@ namespace FTLib
                         }
                         else
                         {
-                            g.DrawString(text, font, brush, anchor._f3271_(), format);
+                            g.DrawString(text, font, brush, anchor.ToPointF(), format);
                         }
                     }
                     catch
@@ -913,7 +913,7 @@ namespace FTLib
         /// <summary>
         /// Defaults to centred text on the window background colour.
         /// </summary>
-        private void _f3730_(Graphics g, _c1c7_ renderer, double zoom, double scale, Point origin, string text, PointD offset)
+        private void _f3730_(Graphics g, DisplayList renderer, double zoom, double scale, Point origin, string text, PointD offset)
         {
             _f3730_(g, renderer, zoom, scale, origin, text, offset, ComponentGraphics._f354f_.Center, ComponentGraphics._f3550_.Center,
                 Color.FromKnownColor(KnownColor.Window));
@@ -924,19 +924,19 @@ namespace FTLib
         /// moved by abs_x_offset, at direction times the height from the centre. t1–t3 are the
         /// triangle corners relative to that start, mirrored by the scale signs.
         /// </summary>
-        public void _f3734_(Graphics g, _c1c7_ renderer, RectangleD rect, double abs_x_offset, double direction,
+        public void _f3734_(Graphics g, DisplayList renderer, RectangleD rect, double abs_x_offset, double direction,
             PointD t1, PointD t2, PointD t3, double zoom, Point origin, bool is_screen, bool option)
         {
             double rotation = GraphProps.rotation;
-            double scaleX = GraphProps._f247_;
+            double scaleX = GraphProps.scale_x;
             double signX = Math.Sign(scaleX);
-            double scaleY = GraphProps._f248_;
+            double scaleY = GraphProps.scale_y;
             double signY = Math.Sign(scaleY);
             double centerX = rect.Center.X;
             double centerY = rect.Center.Y;
-            bool rotated = !FTCompare._f3f6b_(rotation);
+            bool rotated = !FTCompare.IsZero(rotation);
             Pen pen = SharedResources.GetPen(Color.Black, SharedResources._f32e7_ * zoom);
-            SolidBrush brush = SharedResources._f33a3_(Color.Black);
+            SolidBrush brush = SharedResources.GetBrush(Color.Black);
             // Only the sign of direction sets the stem's way. Its magnitude only moves the start
             // point.
             double sign = (direction < 0 ? -1 : 1);
@@ -956,22 +956,22 @@ namespace FTLib
             // Triangle and stem are rotated about the rect centre only when rotation is non-zero.
             if(rotated)
             {
-                triangle = _f34ca_(triangle, rect.Center, rotation);
+                triangle = RotatePoints(triangle, rect.Center, rotation);
                 PointD[] rotatedLine = _f34cc_(start, end, rect.Center, rotation);
                 start = rotatedLine[0];
                 end = rotatedLine[1];
             }
             if(renderer != null)
             {
-                renderer.AddLine(pen, start._f326e_(), end._f326e_());
+                renderer.AddLine(pen, start.ToPoint(), end.ToPoint());
             }
             else
             {
-                g.DrawLine(pen, start._f326e_(), end._f326e_());
+                g.DrawLine(pen, start.ToPoint(), end.ToPoint());
             }
             if(renderer != null)
             {
-                renderer._f3a1a_(brush, (int)Math.Round(triangle[0].X), (int)Math.Round(triangle[0].Y),
+                renderer.AddFilledTriangle(brush, (int)Math.Round(triangle[0].X), (int)Math.Round(triangle[0].Y),
                     (int)Math.Round(triangle[1].X), (int)Math.Round(triangle[1].Y),
                     (int)Math.Round(triangle[2].X), (int)Math.Round(triangle[2].Y));
             }
@@ -980,10 +980,10 @@ namespace FTLib
                 // The first corner is repeated to close the polygon explicitly.
                 var points = new Point[4]
                 {
-                        triangle[0]._f326e_(),
-                        triangle[1]._f326e_(),
-                        triangle[2]._f326e_(),
-                        triangle[0]._f326e_()
+                        triangle[0].ToPoint(),
+                        triangle[1].ToPoint(),
+                        triangle[2].ToPoint(),
+                        triangle[0].ToPoint()
                 };
                 g.FillPolygon(brush, points);
             }
@@ -993,34 +993,34 @@ namespace FTLib
         /// Draws a filled dot of radius r (times zoom). Its centre is at fractions rel_x1_offset
         /// and rel_y1_offset of rect, measured from the centre and mirrored by the scale.
         /// </summary>
-        public void _f373d_(Graphics g, _c1c7_ renderer, RectangleD rect, double rel_x1_offset, double rel_y1_offset,
+        public void _f373d_(Graphics g, DisplayList renderer, RectangleD rect, double rel_x1_offset, double rel_y1_offset,
             double r, double zoom, Point origin, bool is_screen, bool option)
         {
             double rotation = GraphProps.rotation;
-            double scaleX = GraphProps._f247_;
-            double scaleY = GraphProps._f248_;
+            double scaleX = GraphProps.scale_x;
+            double scaleY = GraphProps.scale_y;
             double centerX = rect.Center.X;
             double centerY = rect.Center.Y;
-            bool rotated = !FTCompare._f3f6b_(rotation);
-            SolidBrush brush = SharedResources._f33a3_(Color.Black);
+            bool rotated = !FTCompare.IsZero(rotation);
+            SolidBrush brush = SharedResources.GetBrush(Color.Black);
             // Subtracting r gives the top-left of the ellipse's bounding box. That corner, not the
             // dot centre, is what gets rotated.
             PointD position = new PointD(centerX + rect.Width * rel_x1_offset * scaleX - r * zoom,
                 centerY + rect.Height * rel_y1_offset * scaleY - r * zoom);
             if(rotated)
             {
-                PointD[] rotatedPoints = _f34ca_(new PointD[] { position }, rect.Center, rotation);
+                PointD[] rotatedPoints = RotatePoints(new PointD[] { position }, rect.Center, rotation);
                 position = rotatedPoints[0];
             }
             if(renderer != null)
             {
                 // Diameter 2r times zoom is truncated to whole pixels. Example: r 1.5, zoom 1.5
                 // gives 4.
-                renderer._f3a27_(brush, position._f326e_().X, position._f326e_().Y, (int)(2 * r * zoom), (int)(2 * r * zoom));
+                renderer.AddFilledEllipse(brush, position.ToPoint().X, position.ToPoint().Y, (int)(2 * r * zoom), (int)(2 * r * zoom));
             }
             else
             {
-                g.FillEllipse(brush, position._f326e_().X, position._f326e_().Y, (int)(2 * r * zoom), (int)(2 * r * zoom));
+                g.FillEllipse(brush, position.ToPoint().X, position.ToPoint().Y, (int)(2 * r * zoom), (int)(2 * r * zoom));
             }
         }
     }

@@ -21,7 +21,7 @@ namespace FTLib
                     public bool _f3605_(double[] x, double[] y, double line_width, Color fg_color,
                         Color fill_color, LineStyle line_style, LineEndCap start, LineEndCap end)
                     {
-                        type = _f35f2_._e191_;
+                        type = ShapeType.Polyline;
                         int num = x.Length;
                         _f3600_ = x;
                         _f3601_ = y;
@@ -30,7 +30,7 @@ namespace FTLib
                         // The fill colour is passed through SharedResources before storing, as it
                         // is for every fill in this struct, so all primitives hold their fill in
                         // the same form.
-                        _f2dd5_ = SharedResources._f339d_(fill_color);
+                        _f2dd5_ = SharedResources.NormalizeColor(fill_color);
                         style = line_style;
                         _f345a_ = start;
                         _f345b_ = end;
@@ -41,7 +41,7 @@ namespace FTLib
                     /// Single-colour rectangle: the fill colour is also used as the second
                     /// background colour, and no gradient is set.
                     /// </summary>
-                    public bool _f3606_(PointD p, _s22_ s, double line_width,
+                    public bool _f3606_(PointD p, SizeD s, double line_width,
                         Color fg_color, Color fill_color, LineStyle line_style) => _f3606_(p, s, line_width, fg_color, fill_color, fill_color, line_style, GratientDirection.None);
 
                     /// <summary>
@@ -50,10 +50,10 @@ namespace FTLib
                     /// amount and flips the sign. Example: p = (10, 5) with size (-4, 3) gives x1 =
                     /// 6, w = 4.
                     /// </summary>
-                    public bool _f3606_(PointD p, _s22_ s, double line_width,
+                    public bool _f3606_(PointD p, SizeD s, double line_width,
                         Color fg_color, Color fill_color, Color bg_col2, LineStyle line_style, GratientDirection lin_grad = GratientDirection.None)
                     {
-                        type = _f35f2_.Rectangle;
+                        type = ShapeType.Rectangle;
                         x1 = p.X;
                         y1 = p.Y;
                         w = s.Width;
@@ -70,10 +70,10 @@ namespace FTLib
                         }
                         thickness = line_width;
                         _f3292_ = fg_color;
-                        _f2dd5_ = SharedResources._f339d_(fill_color);
+                        _f2dd5_ = SharedResources.NormalizeColor(fill_color);
                         // The second background colour only takes effect when a gradient direction
                         // other than None is given.
-                        bg_color2 = SharedResources._f339d_(bg_col2);
+                        bg_color2 = SharedResources.NormalizeColor(bg_col2);
                         style = line_style;
                         _f35f8_ = lin_grad;
                         return true;
@@ -85,7 +85,7 @@ namespace FTLib
                     /// </summary>
                     public bool _f3606_(PointD p1, PointD p2, double line_width, Color fg_color,
                         Color fill_color, LineStyle line_style) =>
-                        _f3606_(p1, new _s22_(p2.X - p1.X, p2.Y - p1.Y), line_width, fg_color, fill_color, fill_color, line_style, GratientDirection.None);
+                        _f3606_(p1, new SizeD(p2.X - p1.X, p2.Y - p1.Y), line_width, fg_color, fill_color, fill_color, line_style, GratientDirection.None);
 
                     public bool _f3606_(RectangleD r, double line_width, Color fg_color, Color fill_color,
                         LineStyle line_style) =>
@@ -96,9 +96,9 @@ namespace FTLib
                     /// x1,y1 is the minimum corner. The link flag and the file name are kept as
                     /// given.
                     /// </summary>
-                    public bool _f3607_(string image_file, PointD p, _s22_ s, bool link, string source_path = null)
+                    public bool _f3607_(string image_file, PointD p, SizeD s, bool link, string source_path = null)
                     {
-                        type = _f35f2_._e192_;
+                        type = ShapeType.FilledRectangle;
                         x1 = p.X;
                         y1 = p.Y;
                         w = s.Width;
@@ -128,7 +128,7 @@ namespace FTLib
                         return true;
                     }
 
-                    public bool _f3607_(string image_file, PointD p1, PointD p2, bool link, string source_path = null) => _f3607_(image_file, p1, new _s22_(p2.X - p1.X, p2.Y - p1.Y), link, source_path);
+                    public bool _f3607_(string image_file, PointD p1, PointD p2, bool link, string source_path = null) => _f3607_(image_file, p1, new SizeD(p2.X - p1.X, p2.Y - p1.Y), link, source_path);
 
                     /// <summary>
                     /// Stores a circle. The radius is made positive, and both radius fields get the
@@ -137,14 +137,14 @@ namespace FTLib
                     public bool _f3608_(PointD p, double rad, double line_width, Color fg_color,
                         Color fill_color, LineStyle line_style, bool visible = true)
                     {
-                        type = _f35f2_.Circle;
+                        type = ShapeType.Circle;
                         x1 = p.X;
                         y1 = p.Y;
                         r1 = Math.Abs(rad);
                         _f35f9_ = r1;
                         thickness = line_width;
                         _f3292_ = fg_color;
-                        _f2dd5_ = SharedResources._f339d_(fill_color);
+                        _f2dd5_ = SharedResources.NormalizeColor(fill_color);
                         style = line_style;
                         // Closed shapes always get round caps at both ends; the caps from the
                         // arguments only matter for open shapes.
@@ -161,19 +161,19 @@ namespace FTLib
                     public bool _f3609_(PointD p, double rad1, double rad2, double rot_ang, double line_width,
                         Color fg_color, Color fill_color, LineStyle line_style, bool visible = true)
                     {
-                        type = _f35f2_.Ellipse;
+                        type = ShapeType.Ellipse;
                         x1 = p.X;
                         y1 = p.Y;
                         r1 = Math.Abs(rad1);
                         _f35f9_ = Math.Abs(rad2);
-                        if (FTCompare._f3f6a_(r1, _f35f9_))
+                        if (FTCompare.AngleEqual(r1, _f35f9_))
                         {
-                            type = _f35f2_.Circle;
+                            type = ShapeType.Circle;
                         }
                         _f35fb_ = rot_ang;
                         thickness = line_width;
                         _f3292_ = fg_color;
-                        _f2dd5_ = SharedResources._f339d_(fill_color);
+                        _f2dd5_ = SharedResources.NormalizeColor(fill_color);
                         style = line_style;
                         _f345a_ = _f345b_ = LineEndCap.CAP_ROUND;
                         _f35fc_ = !visible;
@@ -191,7 +191,7 @@ namespace FTLib
                         Color fg_color, Color fill_color, LineStyle line_style, LineEndCap start, LineEndCap end_c,
                         bool visible = true)
                     {
-                        type = _f35f2_.Arc;
+                        type = ShapeType.Arc;
                         x1 = p.X;
                         y1 = p.Y;
                         r1 = rad;
@@ -207,7 +207,7 @@ namespace FTLib
                         }
                         thickness = line_width;
                         _f3292_ = fg_color;
-                        _f2dd5_ = SharedResources._f339d_(fill_color);
+                        _f2dd5_ = SharedResources.NormalizeColor(fill_color);
                         style = line_style;
                         _f345a_ = start;
                         _f345b_ = end_c;
@@ -228,7 +228,7 @@ namespace FTLib
                         Color fill_color, LineStyle line_style, LineEndCap start, LineEndCap end_c,
                         bool visible = true)
                     {
-                        type = _f35f2_._e193_;
+                        type = ShapeType.EllipticArc;
                         x1 = p.X;
                         y1 = p.Y;
                         r1 = rad1;
@@ -256,9 +256,9 @@ namespace FTLib
                         // When both radii compare equal under FTCompare, the shape is saved as a
                         // circular arc. Any rotation is added into the start and end angles and
                         // then cleared, because a circle has no axis for it to turn.
-                        if (FTCompare._f3afe_(r1, _f35f9_))
+                        if (FTCompare.IsEqual(r1, _f35f9_))
                         {
-                            bool flag = FTCompare._f3f6b_(rot_ang);
+                            bool flag = FTCompare.IsZero(rot_ang);
                             if (!flag)
                             {
                                 _f2eef_ += rot_ang;
@@ -275,12 +275,12 @@ namespace FTLib
                                 }
                                 rot_ang = 0.0;
                             }
-                            type = _f35f2_.Arc;
+                            type = ShapeType.Arc;
                         }
                         _f35fb_ = rot_ang;
                         thickness = line_width;
                         _f3292_ = fg_color;
-                        _f2dd5_ = SharedResources._f339d_(fill_color);
+                        _f2dd5_ = SharedResources.NormalizeColor(fill_color);
                         style = line_style;
                         _f345a_ = start;
                         _f345b_ = end_c;
@@ -297,7 +297,7 @@ namespace FTLib
                         _f354f_ hadj, _f3550_ vadj, double rot_ang, double t_stretch, double l_stretch,
                         Color fg_color, Color fill_color, string[] txt, long text_flags)
                     {
-                        type = _f35f2_.Text;
+                        type = ShapeType.Text;
                         font_name = fnt_name;
                         _f242_ = f_attribs;
                         _f10d9_ = height;
@@ -307,8 +307,8 @@ namespace FTLib
                         _f35fb_ = rot_ang;
                         _f35c9_ = t_stretch;
                         _f35ff_ = l_stretch;
-                        _f3292_ = SharedResources._f339d_(fg_color);
-                        _f2dd5_ = SharedResources._f339d_(fill_color);
+                        _f3292_ = SharedResources.NormalizeColor(fg_color);
+                        _f2dd5_ = SharedResources.NormalizeColor(fill_color);
                         _f3fc_ = text_flags;
                         _f364d_(p);
                         return true;
@@ -328,7 +328,7 @@ namespace FTLib
                     /// </summary>
                     public bool _f360c_(PointD p, Color col, string str)
                     {
-                        type = _f35f2_.Marker;
+                        type = ShapeType.Marker;
                         x1 = p.X;
                         y1 = p.Y;
                         color = col;
@@ -353,7 +353,7 @@ namespace FTLib
                         // so the cap keeps its shape under a non-uniform drawing scale.
                         if (!non_uniform)
                         {
-                            arrow_rot = _c232_._f40a0_(arrow_rot, Math.Abs(scale_x), Math.Abs(scale_y));
+                            arrow_rot = GeometryMath.AngleFromRatio(arrow_rot, Math.Abs(scale_x), Math.Abs(scale_y));
                             double num = Math.Max(Math.Abs(scale_x), Math.Abs(scale_y));
                             scale_x = Math.Sign(scale_x) * num;
                             scale_y = Math.Sign(scale_y) * num;
@@ -377,7 +377,7 @@ namespace FTLib
                         // With the FluidDrawV6 setting on, the reversed arrow kinds are drawn as
                         // the normal kind with the shape flipped, so the tip sits back at the
                         // point and the base is at the point.
-                        if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV6))
+                        if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6))
                         {
                             switch (cap)
                             {
@@ -451,22 +451,22 @@ namespace FTLib
                                 // Each angle is checked after being scaled and cast to int; an
                                 // angle that truncates to zero skips the rotation and uses the
                                 // cheaper plain scaling branch.
-                                if ((int)(arrow_rot * _f352d_) != 0)
+                                if ((int)(arrow_rot * PrecisionFactor) != 0)
                                 {
                                     if (reverse2)
                                     {
-                                        array[0].X = FTObject._f34c7_(1, arrow_rot, 0.0, (0.0 - num7) * num5) * l_scale_x;
-                                        array[0].Y = FTObject._f34c7_(0, arrow_rot, 0.0, (0.0 - num7) * num5) * l_scale_y;
-                                        array[1].X = FTObject._f34c7_(1, arrow_rot, (0.0 - num6) * num4, 0.0) * l_scale_x;
-                                        array[1].Y = FTObject._f34c7_(0, arrow_rot, (0.0 - num6) * num4, 0.0) * l_scale_y;
-                                        array[2].X = FTObject._f34c7_(1, arrow_rot, 0.0, num7 * num5) * l_scale_x;
-                                        array[2].Y = FTObject._f34c7_(0, arrow_rot, 0.0, num7 * num5) * l_scale_y;
+                                        array[0].X = FTObject.RotateCoordinate(1, arrow_rot, 0.0, (0.0 - num7) * num5) * l_scale_x;
+                                        array[0].Y = FTObject.RotateCoordinate(0, arrow_rot, 0.0, (0.0 - num7) * num5) * l_scale_y;
+                                        array[1].X = FTObject.RotateCoordinate(1, arrow_rot, (0.0 - num6) * num4, 0.0) * l_scale_x;
+                                        array[1].Y = FTObject.RotateCoordinate(0, arrow_rot, (0.0 - num6) * num4, 0.0) * l_scale_y;
+                                        array[2].X = FTObject.RotateCoordinate(1, arrow_rot, 0.0, num7 * num5) * l_scale_x;
+                                        array[2].Y = FTObject.RotateCoordinate(0, arrow_rot, 0.0, num7 * num5) * l_scale_y;
                                     } else
                                     {
-                                        array[0].X = FTObject._f34c7_(1, arrow_rot, (0.0 - num6) * num4, (0.0 - num7) * num5) * l_scale_x;
-                                        array[0].Y = FTObject._f34c7_(0, arrow_rot, (0.0 - num6) * num4, (0.0 - num7) * num5) * l_scale_y;
-                                        array[2].X = FTObject._f34c7_(1, arrow_rot, (0.0 - num6) * num4, num7 * num5) * l_scale_x;
-                                        array[2].Y = FTObject._f34c7_(0, arrow_rot, (0.0 - num6) * num4, num7 * num5) * l_scale_y;
+                                        array[0].X = FTObject.RotateCoordinate(1, arrow_rot, (0.0 - num6) * num4, (0.0 - num7) * num5) * l_scale_x;
+                                        array[0].Y = FTObject.RotateCoordinate(0, arrow_rot, (0.0 - num6) * num4, (0.0 - num7) * num5) * l_scale_y;
+                                        array[2].X = FTObject.RotateCoordinate(1, arrow_rot, (0.0 - num6) * num4, num7 * num5) * l_scale_x;
+                                        array[2].Y = FTObject.RotateCoordinate(0, arrow_rot, (0.0 - num6) * num4, num7 * num5) * l_scale_y;
                                     }
                                 } else if (reverse2)
                                 {
@@ -481,14 +481,14 @@ namespace FTLib
                                     array[2].Y = num7 * num5 * l_scale_y;
                                 }
                                 PointD[] array2 = new PointD[4];
-                                if ((int)(l_rot * _f352d_) != 0)
+                                if ((int)(l_rot * PrecisionFactor) != 0)
                                 {
-                                    array2[0].X = FTObject._f34c7_(1, l_rot, array[0].X, array[0].Y) * scale_x;
-                                    array2[0].Y = FTObject._f34c7_(0, l_rot, array[0].X, array[0].Y) * scale_y;
-                                    array2[1].X = FTObject._f34c7_(1, l_rot, array[1].X, array[1].Y) * scale_x;
-                                    array2[1].Y = FTObject._f34c7_(0, l_rot, array[1].X, array[1].Y) * scale_y;
-                                    array2[2].X = FTObject._f34c7_(1, l_rot, array[2].X, array[2].Y) * scale_x;
-                                    array2[2].Y = FTObject._f34c7_(0, l_rot, array[2].X, array[2].Y) * scale_y;
+                                    array2[0].X = FTObject.RotateCoordinate(1, l_rot, array[0].X, array[0].Y) * scale_x;
+                                    array2[0].Y = FTObject.RotateCoordinate(0, l_rot, array[0].X, array[0].Y) * scale_y;
+                                    array2[1].X = FTObject.RotateCoordinate(1, l_rot, array[1].X, array[1].Y) * scale_x;
+                                    array2[1].Y = FTObject.RotateCoordinate(0, l_rot, array[1].X, array[1].Y) * scale_y;
+                                    array2[2].X = FTObject.RotateCoordinate(1, l_rot, array[2].X, array[2].Y) * scale_x;
+                                    array2[2].Y = FTObject.RotateCoordinate(0, l_rot, array[2].X, array[2].Y) * scale_y;
                                 } else
                                 {
                                     array2[0].X = array[0].X * scale_x;
@@ -499,14 +499,14 @@ namespace FTLib
                                     array2[2].Y = array[2].Y * scale_y;
                                 }
                                 PointF[] array3 = new PointF[4];
-                                if ((int)(rot * _f352d_) != 0)
+                                if ((int)(rot * PrecisionFactor) != 0)
                                 {
-                                    array3[0].X = (float)(x + FTObject._f34c7_(1, rot, array2[0].X, array2[0].Y));
-                                    array3[0].Y = (float)(y + FTObject._f34c7_(0, rot, array2[0].X, array2[0].Y));
-                                    array3[1].X = (float)(x + FTObject._f34c7_(1, rot, array2[1].X, array2[1].Y));
-                                    array3[1].Y = (float)(y + FTObject._f34c7_(0, rot, array2[1].X, array2[1].Y));
-                                    array3[2].X = (float)(x + FTObject._f34c7_(1, rot, array2[2].X, array2[2].Y));
-                                    array3[2].Y = (float)(y + FTObject._f34c7_(0, rot, array2[2].X, array2[2].Y));
+                                    array3[0].X = (float)(x + FTObject.RotateCoordinate(1, rot, array2[0].X, array2[0].Y));
+                                    array3[0].Y = (float)(y + FTObject.RotateCoordinate(0, rot, array2[0].X, array2[0].Y));
+                                    array3[1].X = (float)(x + FTObject.RotateCoordinate(1, rot, array2[1].X, array2[1].Y));
+                                    array3[1].Y = (float)(y + FTObject.RotateCoordinate(0, rot, array2[1].X, array2[1].Y));
+                                    array3[2].X = (float)(x + FTObject.RotateCoordinate(1, rot, array2[2].X, array2[2].Y));
+                                    array3[2].Y = (float)(y + FTObject.RotateCoordinate(0, rot, array2[2].X, array2[2].Y));
                                 } else
                                 {
                                     array3[0].X = (float)(x + array2[0].X);
@@ -519,36 +519,36 @@ namespace FTLib
                                 // The polygon is closed by repeating its first point as the last
                                 // one.
                                 array3[3] = array3[0];
-                                FillPolygon(e, SharedResources._f33a3_(color), array3);
+                                FillPolygon(e, SharedResources.GetBrush(color), array3);
                             } else
                             {
                                 PointD[] array4 = new PointD[5];
-                                if ((int)(arrow_rot * _f352d_) != 0)
+                                if ((int)(arrow_rot * PrecisionFactor) != 0)
                                 {
                                     if (reverse2)
                                     {
-                                        array4[0].X = FTObject._f34c7_(1, arrow_rot, 0.0, (0.0 - num7) * num5) * l_scale_x;
-                                        array4[0].Y = FTObject._f34c7_(0, arrow_rot, 0.0, (0.0 - num7) * num5) * l_scale_y;
+                                        array4[0].X = FTObject.RotateCoordinate(1, arrow_rot, 0.0, (0.0 - num7) * num5) * l_scale_x;
+                                        array4[0].Y = FTObject.RotateCoordinate(0, arrow_rot, 0.0, (0.0 - num7) * num5) * l_scale_y;
                                         // In the thick-line case the tip is opened to thickness /
                                         // scale_x / 2.5 on each side, so it is about as wide as
                                         // the line. The branches with no rotation use 2.48 in
                                         // place of 2.5.
-                                        array4[1].X = FTObject._f34c7_(1, arrow_rot, (0.0 - num6) * num4, 0.0 - thickness / scale_x / 2.5 * num5) * l_scale_x;
-                                        array4[1].Y = FTObject._f34c7_(0, arrow_rot, (0.0 - num6) * num4, 0.0 - thickness / scale_x / 2.5 * num5) * l_scale_y;
-                                        array4[2].X = FTObject._f34c7_(1, arrow_rot, (0.0 - num6) * num4, thickness / scale_x / 2.5 * num5) * l_scale_x;
-                                        array4[2].Y = FTObject._f34c7_(0, arrow_rot, (0.0 - num6) * num4, thickness / scale_x / 2.5 * num5) * l_scale_y;
-                                        array4[3].X = FTObject._f34c7_(1, arrow_rot, 0.0, num7 * num5) * l_scale_x;
-                                        array4[3].Y = FTObject._f34c7_(0, arrow_rot, 0.0, num7 * num5) * l_scale_y;
+                                        array4[1].X = FTObject.RotateCoordinate(1, arrow_rot, (0.0 - num6) * num4, 0.0 - thickness / scale_x / 2.5 * num5) * l_scale_x;
+                                        array4[1].Y = FTObject.RotateCoordinate(0, arrow_rot, (0.0 - num6) * num4, 0.0 - thickness / scale_x / 2.5 * num5) * l_scale_y;
+                                        array4[2].X = FTObject.RotateCoordinate(1, arrow_rot, (0.0 - num6) * num4, thickness / scale_x / 2.5 * num5) * l_scale_x;
+                                        array4[2].Y = FTObject.RotateCoordinate(0, arrow_rot, (0.0 - num6) * num4, thickness / scale_x / 2.5 * num5) * l_scale_y;
+                                        array4[3].X = FTObject.RotateCoordinate(1, arrow_rot, 0.0, num7 * num5) * l_scale_x;
+                                        array4[3].Y = FTObject.RotateCoordinate(0, arrow_rot, 0.0, num7 * num5) * l_scale_y;
                                     } else
                                     {
-                                        array4[0].X = FTObject._f34c7_(1, arrow_rot, (0.0 - num6) * num4, (0.0 - num7) * num5) * l_scale_x;
-                                        array4[0].Y = FTObject._f34c7_(0, arrow_rot, (0.0 - num6) * num4, (0.0 - num7) * num5) * l_scale_y;
-                                        array4[1].X = FTObject._f34c7_(1, arrow_rot, 0.0, 0.0 - thickness / scale_x / 2.5 * num5) * l_scale_x;
-                                        array4[1].Y = FTObject._f34c7_(0, arrow_rot, 0.0, 0.0 - thickness / scale_x / 2.5 * num5) * l_scale_y;
-                                        array4[2].X = FTObject._f34c7_(1, arrow_rot, 0.0, thickness / scale_x / 2.5 * num5) * l_scale_x;
-                                        array4[2].Y = FTObject._f34c7_(0, arrow_rot, 0.0, thickness / scale_x / 2.5 * num5) * l_scale_y;
-                                        array4[3].X = FTObject._f34c7_(1, arrow_rot, (0.0 - num6) * num4, num7 * num5) * l_scale_x;
-                                        array4[3].Y = FTObject._f34c7_(0, arrow_rot, (0.0 - num6) * num4, num7 * num5) * l_scale_y;
+                                        array4[0].X = FTObject.RotateCoordinate(1, arrow_rot, (0.0 - num6) * num4, (0.0 - num7) * num5) * l_scale_x;
+                                        array4[0].Y = FTObject.RotateCoordinate(0, arrow_rot, (0.0 - num6) * num4, (0.0 - num7) * num5) * l_scale_y;
+                                        array4[1].X = FTObject.RotateCoordinate(1, arrow_rot, 0.0, 0.0 - thickness / scale_x / 2.5 * num5) * l_scale_x;
+                                        array4[1].Y = FTObject.RotateCoordinate(0, arrow_rot, 0.0, 0.0 - thickness / scale_x / 2.5 * num5) * l_scale_y;
+                                        array4[2].X = FTObject.RotateCoordinate(1, arrow_rot, 0.0, thickness / scale_x / 2.5 * num5) * l_scale_x;
+                                        array4[2].Y = FTObject.RotateCoordinate(0, arrow_rot, 0.0, thickness / scale_x / 2.5 * num5) * l_scale_y;
+                                        array4[3].X = FTObject.RotateCoordinate(1, arrow_rot, (0.0 - num6) * num4, num7 * num5) * l_scale_x;
+                                        array4[3].Y = FTObject.RotateCoordinate(0, arrow_rot, (0.0 - num6) * num4, num7 * num5) * l_scale_y;
                                     }
                                 } else if (reverse2)
                                 {
@@ -570,16 +570,16 @@ namespace FTLib
                                     array4[3].Y = num7 * num5 * l_scale_y;
                                 }
                                 PointD[] array5 = new PointD[5];
-                                if ((int)(l_rot * _f352d_) != 0)
+                                if ((int)(l_rot * PrecisionFactor) != 0)
                                 {
-                                    array5[0].X = FTObject._f34c7_(1, l_rot, array4[0].X, array4[0].Y) * scale_x;
-                                    array5[0].Y = FTObject._f34c7_(0, l_rot, array4[0].X, array4[0].Y) * scale_y;
-                                    array5[1].X = FTObject._f34c7_(1, l_rot, array4[1].X, array4[1].Y) * scale_x;
-                                    array5[1].Y = FTObject._f34c7_(0, l_rot, array4[1].X, array4[1].Y) * scale_y;
-                                    array5[2].X = FTObject._f34c7_(1, l_rot, array4[2].X, array4[2].Y) * scale_x;
-                                    array5[2].Y = FTObject._f34c7_(0, l_rot, array4[2].X, array4[2].Y) * scale_y;
-                                    array5[3].X = FTObject._f34c7_(1, l_rot, array4[3].X, array4[3].Y) * scale_x;
-                                    array5[3].Y = FTObject._f34c7_(0, l_rot, array4[3].X, array4[3].Y) * scale_y;
+                                    array5[0].X = FTObject.RotateCoordinate(1, l_rot, array4[0].X, array4[0].Y) * scale_x;
+                                    array5[0].Y = FTObject.RotateCoordinate(0, l_rot, array4[0].X, array4[0].Y) * scale_y;
+                                    array5[1].X = FTObject.RotateCoordinate(1, l_rot, array4[1].X, array4[1].Y) * scale_x;
+                                    array5[1].Y = FTObject.RotateCoordinate(0, l_rot, array4[1].X, array4[1].Y) * scale_y;
+                                    array5[2].X = FTObject.RotateCoordinate(1, l_rot, array4[2].X, array4[2].Y) * scale_x;
+                                    array5[2].Y = FTObject.RotateCoordinate(0, l_rot, array4[2].X, array4[2].Y) * scale_y;
+                                    array5[3].X = FTObject.RotateCoordinate(1, l_rot, array4[3].X, array4[3].Y) * scale_x;
+                                    array5[3].Y = FTObject.RotateCoordinate(0, l_rot, array4[3].X, array4[3].Y) * scale_y;
                                 } else
                                 {
                                     array5[0].X = array4[0].X * scale_x;
@@ -592,16 +592,16 @@ namespace FTLib
                                     array5[3].Y = array4[3].Y * scale_y;
                                 }
                                 PointF[] array6 = new PointF[5];
-                                if ((int)(rot * _f352d_) != 0)
+                                if ((int)(rot * PrecisionFactor) != 0)
                                 {
-                                    array6[0].X = (float)(x + FTObject._f34c7_(1, rot, array5[0].X, array5[0].Y));
-                                    array6[0].Y = (float)(y + FTObject._f34c7_(0, rot, array5[0].X, array5[0].Y));
-                                    array6[1].X = (float)(x + FTObject._f34c7_(1, rot, array5[1].X, array5[1].Y));
-                                    array6[1].Y = (float)(y + FTObject._f34c7_(0, rot, array5[1].X, array5[1].Y));
-                                    array6[2].X = (float)(x + FTObject._f34c7_(1, rot, array5[2].X, array5[2].Y));
-                                    array6[2].Y = (float)(y + FTObject._f34c7_(0, rot, array5[2].X, array5[2].Y));
-                                    array6[3].X = (float)(x + FTObject._f34c7_(1, rot, array5[3].X, array5[3].Y));
-                                    array6[3].Y = (float)(y + FTObject._f34c7_(0, rot, array5[3].X, array5[3].Y));
+                                    array6[0].X = (float)(x + FTObject.RotateCoordinate(1, rot, array5[0].X, array5[0].Y));
+                                    array6[0].Y = (float)(y + FTObject.RotateCoordinate(0, rot, array5[0].X, array5[0].Y));
+                                    array6[1].X = (float)(x + FTObject.RotateCoordinate(1, rot, array5[1].X, array5[1].Y));
+                                    array6[1].Y = (float)(y + FTObject.RotateCoordinate(0, rot, array5[1].X, array5[1].Y));
+                                    array6[2].X = (float)(x + FTObject.RotateCoordinate(1, rot, array5[2].X, array5[2].Y));
+                                    array6[2].Y = (float)(y + FTObject.RotateCoordinate(0, rot, array5[2].X, array5[2].Y));
+                                    array6[3].X = (float)(x + FTObject.RotateCoordinate(1, rot, array5[3].X, array5[3].Y));
+                                    array6[3].Y = (float)(y + FTObject.RotateCoordinate(0, rot, array5[3].X, array5[3].Y));
                                 } else
                                 {
                                     array6[0].X = (float)(x + array5[0].X);
@@ -614,7 +614,7 @@ namespace FTLib
                                     array6[3].Y = (float)(y + array5[3].Y);
                                 }
                                 array6[4] = array6[0];
-                                FillPolygon(e, SharedResources._f33a3_(color), array6);
+                                FillPolygon(e, SharedResources.GetBrush(color), array6);
                                 // The outline goes from one back corner, through the midpoint of
                                 // the blunt tip, to the other back corner and back to the first,
                                 // tracing the arrow over the filled shape.
@@ -641,17 +641,17 @@ namespace FTLib
                             num8 *= cap_scale;
                             // Half the line thickness is added only when the shared factor
                             // compares equal to 1.
-                            if (FTCompare._f3afe_(SharedResources._f32df_, 1f))
+                            if (FTCompare.IsEqual(SharedResources.LineWidthFactor, 1f))
                             {
                                 num8 += thickness / num2 / 2.0;
                             }
                             PointD[] array8 = new PointD[2];
-                            if ((int)(arrow_rot * _f352d_) != 0)
+                            if ((int)(arrow_rot * PrecisionFactor) != 0)
                             {
-                                array8[0].X = FTObject._f34c7_(1, arrow_rot, 0.0, (0.0 - num8) * zoom) * l_scale_x;
-                                array8[0].Y = FTObject._f34c7_(0, arrow_rot, 0.0, (0.0 - num8) * zoom) * l_scale_y;
-                                array8[1].X = FTObject._f34c7_(1, arrow_rot, 0.0, num8 * zoom) * l_scale_x;
-                                array8[1].Y = FTObject._f34c7_(0, arrow_rot, 0.0, num8 * zoom) * l_scale_y;
+                                array8[0].X = FTObject.RotateCoordinate(1, arrow_rot, 0.0, (0.0 - num8) * zoom) * l_scale_x;
+                                array8[0].Y = FTObject.RotateCoordinate(0, arrow_rot, 0.0, (0.0 - num8) * zoom) * l_scale_y;
+                                array8[1].X = FTObject.RotateCoordinate(1, arrow_rot, 0.0, num8 * zoom) * l_scale_x;
+                                array8[1].Y = FTObject.RotateCoordinate(0, arrow_rot, 0.0, num8 * zoom) * l_scale_y;
                             } else
                             {
                                 array8[0].X = 0.0;
@@ -660,12 +660,12 @@ namespace FTLib
                                 array8[1].Y = num8 * zoom * l_scale_y;
                             }
                             PointD[] array9 = new PointD[2];
-                            if ((int)(l_rot * _f352d_) != 0)
+                            if ((int)(l_rot * PrecisionFactor) != 0)
                             {
-                                array9[0].X = FTObject._f34c7_(1, l_rot, array8[0].X, array8[0].Y) * scale_x;
-                                array9[0].Y = FTObject._f34c7_(0, l_rot, array8[0].X, array8[0].Y) * scale_y;
-                                array9[1].X = FTObject._f34c7_(1, l_rot, array8[1].X, array8[1].Y) * scale_x;
-                                array9[1].Y = FTObject._f34c7_(0, l_rot, array8[1].X, array8[1].Y) * scale_y;
+                                array9[0].X = FTObject.RotateCoordinate(1, l_rot, array8[0].X, array8[0].Y) * scale_x;
+                                array9[0].Y = FTObject.RotateCoordinate(0, l_rot, array8[0].X, array8[0].Y) * scale_y;
+                                array9[1].X = FTObject.RotateCoordinate(1, l_rot, array8[1].X, array8[1].Y) * scale_x;
+                                array9[1].Y = FTObject.RotateCoordinate(0, l_rot, array8[1].X, array8[1].Y) * scale_y;
                             } else
                             {
                                 array9[0].X = array8[0].X * scale_x;
@@ -674,12 +674,12 @@ namespace FTLib
                                 array9[1].Y = array8[1].Y * scale_y;
                             }
                             PointF[] array10 = new PointF[2];
-                            if ((int)(rot * _f352d_) != 0)
+                            if ((int)(rot * PrecisionFactor) != 0)
                             {
-                                array10[0].X = (float)(x + FTObject._f34c7_(1, rot, array9[0].X, array9[0].Y));
-                                array10[0].Y = (float)(y + FTObject._f34c7_(0, rot, array9[0].X, array9[0].Y));
-                                array10[1].X = (float)(x + FTObject._f34c7_(1, rot, array9[1].X, array9[1].Y));
-                                array10[1].Y = (float)(y + FTObject._f34c7_(0, rot, array9[1].X, array9[1].Y));
+                                array10[0].X = (float)(x + FTObject.RotateCoordinate(1, rot, array9[0].X, array9[0].Y));
+                                array10[0].Y = (float)(y + FTObject.RotateCoordinate(0, rot, array9[0].X, array9[0].Y));
+                                array10[1].X = (float)(x + FTObject.RotateCoordinate(1, rot, array9[1].X, array9[1].Y));
+                                array10[1].Y = (float)(y + FTObject.RotateCoordinate(0, rot, array9[1].X, array9[1].Y));
                             } else
                             {
                                 array10[0].X = (float)(x + array9[0].X);
@@ -700,9 +700,9 @@ namespace FTLib
                     public static void DrawLine(Graphics e, Pen pen, double x1, double y1,
                         double x2, double y2)
                     {
-                        if (SharedResources._f32c8_ != null)
+                        if (SharedResources.RenderContext != null)
                         {
-                            SharedResources._f32c8_.AddLine(pen, (int)Math.Round(x1), (int)Math.Round(y1),
+                            SharedResources.RenderContext.AddLine(pen, (int)Math.Round(x1), (int)Math.Round(y1),
                                 (int)Math.Round(x2), (int)Math.Round(y2), e.Transform);
                         } else
                         {

@@ -34,36 +34,36 @@ namespace FTLib
 						index = 0;
 						switch (type)
 						{
-							case _f35f2_.Marker:
+							case ShapeType.Marker:
 							{
 								// The rotation is scaled and truncated to int, so only rotations
 								// that stay nonzero after truncation are undone. A smaller
 								// rotation is treated as none.
-								if ((int)(activeRotation * _f352d_) != 0)
+								if ((int)(activeRotation * PrecisionFactor) != 0)
 								{
 									// The click is rotated back by -activeRotation about ref +
 									// offset, so the test can use unrotated shape coordinates.
-									double rotatedX = _f34c7_(1, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refX + offsetX;
-									double rotatedY = _f34c7_(0, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refY + offsetY;
+									double rotatedX = RotateCoordinate(1, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refX + offsetX;
+									double rotatedY = RotateCoordinate(0, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refY + offsetY;
 									pointX = rotatedX;
 									pointY = rotatedY;
 								}
 								double markerX = refX + x1 * scaleX + offsetX;
 								double markerY = refY + y1 * scaleY + offsetY;
-								if (FTCompare._f3f79_(new PointD(pointX, pointY), new PointD(markerX, markerY)) < _f2edf_)
+								if (FTCompare.Distance(new PointD(pointX, pointY), new PointD(markerX, markerY)) < _f2edf_)
 								{
 									hit_point = new PointD(markerX, markerY);
 									return true;
 								}
 								break;
 							}
-							case _f35f2_.Line:
-							case _f35f2_._e191_:
+							case ShapeType.Line:
+							case ShapeType.Polyline:
 							{
-								if ((int)(activeRotation * _f352d_) != 0)
+								if ((int)(activeRotation * PrecisionFactor) != 0)
 								{
-									double rotatedX = _f34c7_(1, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refX + offsetX;
-									double rotatedY = _f34c7_(0, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refY + offsetY;
+									double rotatedX = RotateCoordinate(1, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refX + offsetX;
+									double rotatedY = RotateCoordinate(0, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refY + offsetY;
 									pointX = rotatedX;
 									pointY = rotatedY;
 								}
@@ -79,7 +79,7 @@ namespace FTLib
 									// This flag is cleared for each segment, so after the loop it
 									// reflects only the last segment that was tested.
 									_f368d_ = false;
-									if (type == _f35f2_._e191_)
+									if (type == ShapeType.Polyline)
 									{
 										// The shared x1..y2 fields are loaded with segment
 										// index-1..index and cleared again below, so polyline
@@ -93,7 +93,7 @@ namespace FTLib
 									double startY = refY + y1 * scaleY + offsetY;
 									double endX = refX + x2 * scaleX + offsetX;
 									double endY = refY + y2 * scaleY + offsetY;
-									if (type == _f35f2_._e191_)
+									if (type == ShapeType.Polyline)
 									{
 										x1 = (y1 = (x2 = (y2 = 0.0)));
 									}
@@ -109,26 +109,26 @@ namespace FTLib
 										// Vertical and horizontal segments are handled first
 										// because the slope and 1/slope below would divide by zero
 										// for them.
-										if (FTCompare._f3afe_(startX, endX))
+										if (FTCompare.IsEqual(startX, endX))
 										{
 											// These return at once with the click projected onto
 											// the segment's axis. They skip the best-distance
 											// search, so bestIndex is never updated for them.
-											if (FTCompare._f3f6c_(pointX, startX, _f2edf_))
+											if (FTCompare.NearlyEqual(pointX, startX, _f2edf_))
 											{
 												hit_point = new PointD(startX, pointY);
 												return true;
 											}
 										}
-										else if (FTCompare._f3afe_(startY, endY))
+										else if (FTCompare.IsEqual(startY, endY))
 										{
-											if (FTCompare._f3f6c_(pointY, startY, _f2edf_))
+											if (FTCompare.NearlyEqual(pointY, startY, _f2edf_))
 											{
 												hit_point = new PointD(pointX, startY);
 												return true;
 											}
 										}
-										else if (FTCompare._f3f6c_(pointY, startY + (pointX - startX) * (endY - startY) / (endX - startX), _f2edf_) || FTCompare._f3f6c_(pointX, startX + (pointY - startY) * (endX - startX) / (endY - startY), _f2edf_))
+										else if (FTCompare.NearlyEqual(pointY, startY + (pointX - startX) * (endY - startY) / (endX - startX), _f2edf_) || FTCompare.NearlyEqual(pointX, startX + (pointY - startY) * (endX - startX) / (endY - startY), _f2edf_))
 										{
 											double slope = (endY - startY) / (endX - startX);
 											double intercept = startY - slope * startX;
@@ -154,7 +154,7 @@ namespace FTLib
 												}
 											}
 											double footY = intercept + slope * footX;
-											double distance = FTCompare._f3f79_(new PointD(pointX, pointY), new PointD(footX, footY));
+											double distance = FTCompare.Distance(new PointD(pointX, pointY), new PointD(footX, footY));
 											if (distance < bestDistance)
 											{
 												bestPoint = new PointD(footX, footY);
@@ -166,7 +166,7 @@ namespace FTLib
 									// A Line runs once. A polyline advances index until it reaches
 									// the last vertex, which assumes _f3600_ has at least two
 									// entries.
-									if (type == _f35f2_.Line || (type == _f35f2_._e191_ && ++index >= _f3600_.Length))
+									if (type == ShapeType.Line || (type == ShapeType.Polyline && ++index >= _f3600_.Length))
 									{
 										break;
 									}
@@ -179,24 +179,24 @@ namespace FTLib
 								}
 								break;
 							}
-							case _f35f2_.Rectangle:
-							case _f35f2_._e192_:
-							case _f35f2_.Text:
+							case ShapeType.Rectangle:
+							case ShapeType.FilledRectangle:
+							case ShapeType.Text:
 							{
 								// The shape's own rotation _f35fb_ is undone about its origin
 								// (_f1167_, _f1175_) before the shared rotation. Below, the hit is
 								// rotated forward about originX/originY.
-								if ((int)(_f35fb_ * _f352d_) != 0)
+								if ((int)(_f35fb_ * PrecisionFactor) != 0)
 								{
-									double unrotatedX = _f34c7_(1, -_f35fb_, pointX - refX - _f1167_ - offsetX, pointY - refY - _f1175_ - offsetY) + refX + _f1167_ + offsetX;
-									double unrotatedY = _f34c7_(0, -_f35fb_, pointX - refX - _f1167_ - offsetX, pointY - refY - _f1175_ - offsetY) + refY + _f1175_ + offsetY;
+									double unrotatedX = RotateCoordinate(1, -_f35fb_, pointX - refX - _f1167_ - offsetX, pointY - refY - _f1175_ - offsetY) + refX + _f1167_ + offsetX;
+									double unrotatedY = RotateCoordinate(0, -_f35fb_, pointX - refX - _f1167_ - offsetX, pointY - refY - _f1175_ - offsetY) + refY + _f1175_ + offsetY;
 									pointX = unrotatedX;
 									pointY = unrotatedY;
 								}
-								if ((int)(activeRotation * _f352d_) != 0)
+								if ((int)(activeRotation * PrecisionFactor) != 0)
 								{
-									double rotatedX = _f34c7_(1, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refX + offsetX;
-									double rotatedY = _f34c7_(0, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refY + offsetY;
+									double rotatedX = RotateCoordinate(1, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refX + offsetX;
+									double rotatedY = RotateCoordinate(0, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refY + offsetY;
 									pointX = rotatedX;
 									pointY = rotatedY;
 								}
@@ -211,12 +211,12 @@ namespace FTLib
 								// The edges are tested in the order top, bottom, left, right, then
 								// centre. When tolerance bands overlap near a corner, the first
 								// matching edge wins.
-								if (FTCompare._f3f6c_(pointY, top, _f2edf_) && pointX >= left - _f2edf_ && pointX <= right + _f2edf_)
+								if (FTCompare.NearlyEqual(pointY, top, _f2edf_) && pointX >= left - _f2edf_ && pointX <= right + _f2edf_)
 								{
 									// A click that lies exactly on a vertical edge inside the box
 									// keeps its own position. Any other click snaps to the nearer
 									// horizontal edge.
-									if ((FTCompare._f3afe_(pointX, left) || FTCompare._f3afe_(pointX, right)) && pointY >= top && pointY <= bottom)
+									if ((FTCompare.IsEqual(pointX, left) || FTCompare.IsEqual(pointX, right)) && pointY >= top && pointY <= bottom)
 									{
 										hit_point = new PointD(pointX, pointY);
 									}
@@ -226,9 +226,9 @@ namespace FTLib
 									}
 									result = true;
 								}
-								else if (FTCompare._f3f6c_(pointY, bottom, _f2edf_) && pointX >= left - _f2edf_ && pointX <= right + _f2edf_)
+								else if (FTCompare.NearlyEqual(pointY, bottom, _f2edf_) && pointX >= left - _f2edf_ && pointX <= right + _f2edf_)
 								{
-									if ((FTCompare._f3afe_(pointX, left) || FTCompare._f3afe_(pointX, right)) && pointY >= top && pointY <= bottom)
+									if ((FTCompare.IsEqual(pointX, left) || FTCompare.IsEqual(pointX, right)) && pointY >= top && pointY <= bottom)
 									{
 										hit_point = new PointD(pointX, pointY);
 									}
@@ -238,9 +238,9 @@ namespace FTLib
 									}
 									result = true;
 								}
-								else if (FTCompare._f3f6c_(pointX, left, _f2edf_) && pointY >= top - _f2edf_ && pointY <= bottom + _f2edf_)
+								else if (FTCompare.NearlyEqual(pointX, left, _f2edf_) && pointY >= top - _f2edf_ && pointY <= bottom + _f2edf_)
 								{
-									if ((FTCompare._f3afe_(pointY, top) || FTCompare._f3afe_(pointY, bottom)) && pointX >= left && pointX <= right)
+									if ((FTCompare.IsEqual(pointY, top) || FTCompare.IsEqual(pointY, bottom)) && pointX >= left && pointX <= right)
 									{
 										hit_point = new PointD(pointX, pointY);
 									}
@@ -250,9 +250,9 @@ namespace FTLib
 									}
 									result = true;
 								}
-								else if (FTCompare._f3f6c_(pointX, right, _f2edf_) && pointY >= top - _f2edf_ && pointY <= bottom + _f2edf_)
+								else if (FTCompare.NearlyEqual(pointX, right, _f2edf_) && pointY >= top - _f2edf_ && pointY <= bottom + _f2edf_)
 								{
-									if ((FTCompare._f3afe_(pointY, top) || FTCompare._f3afe_(pointY, bottom)) && pointX >= left && pointX <= right)
+									if ((FTCompare.IsEqual(pointY, top) || FTCompare.IsEqual(pointY, bottom)) && pointX >= left && pointX <= right)
 									{
 										hit_point = new PointD(pointX, pointY);
 									}
@@ -262,12 +262,12 @@ namespace FTLib
 									}
 									result = true;
 								}
-								else if (FTCompare._f3f6c_(pointX, (left + right) / 2.0, _f2edf_) && FTCompare._f3f6c_(pointY, (top + bottom) / 2.0, _f2edf_))
+								else if (FTCompare.NearlyEqual(pointX, (left + right) / 2.0, _f2edf_) && FTCompare.NearlyEqual(pointY, (top + bottom) / 2.0, _f2edf_))
 								{
 									hit_point = new PointD((left + right) / 2.0, (top + bottom) / 2.0);
 									result = true;
 								}
-								else if (type == _f35f2_.Text)
+								else if (type == ShapeType.Text)
 								{
 									RectangleD bounds = new RectangleD(left, top, right - left, bottom - top);
 									if (bounds.Contains(new PointD(pointX, pointY)))
@@ -280,10 +280,10 @@ namespace FTLib
 								{
 									double x = hit_point.X - originX;
 									double y = hit_point.Y - originY;
-									if ((int)(_f35fb_ * _f352d_) != 0)
+									if ((int)(_f35fb_ * PrecisionFactor) != 0)
 									{
-										double turnedX = _f34c7_(1, _f35fb_, x, y);
-										double turnedY = _f34c7_(0, _f35fb_, x, y);
+										double turnedX = RotateCoordinate(1, _f35fb_, x, y);
+										double turnedY = RotateCoordinate(0, _f35fb_, x, y);
 										x = turnedX;
 										y = turnedY;
 									}
@@ -292,13 +292,13 @@ namespace FTLib
 								}
 								break;
 							}
-							case _f35f2_.Circle:
-							case _f35f2_.Arc:
+							case ShapeType.Circle:
+							case ShapeType.Arc:
 							{
-								if ((int)(activeRotation * _f352d_) != 0)
+								if ((int)(activeRotation * PrecisionFactor) != 0)
 								{
-									double rotatedX = _f34c7_(1, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refX + offsetX;
-									double rotatedY = _f34c7_(0, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refY + offsetY;
+									double rotatedX = RotateCoordinate(1, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refX + offsetX;
+									double rotatedY = RotateCoordinate(0, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refY + offsetY;
 									pointX = rotatedX;
 									pointY = rotatedY;
 								}
@@ -307,7 +307,7 @@ namespace FTLib
 								// The radius is scaled by scaleX only, so a non-uniform scale
 								// keeps the circle round.
 								double radius = r1 * scaleX;
-								if (FTCompare._f3f6c_(FTCompare._f3f79_(new PointD(pointX, pointY), new PointD(centerX, centerY)), radius, _f2edf_))
+								if (FTCompare.NearlyEqual(FTCompare.Distance(new PointD(pointX, pointY), new PointD(centerX, centerY)), radius, _f2edf_))
 								{
 									double startAngle = _f2eef_;
 									double endAngle = end;
@@ -315,7 +315,7 @@ namespace FTLib
 									// counter-clockwise on screen, where y points down. It is then
 									// normalised to 0..360 for arcs.
 									double angle = -Math.Atan2(pointY - centerY, pointX - centerX) * 360.0 / 2.0 / Math.PI;
-									if (type == _f35f2_.Circle)
+									if (type == ShapeType.Circle)
 									{
 										_f368d_ = true;
 									}
@@ -347,12 +347,12 @@ namespace FTLib
 									{
 										double dx;
 										double dy;
-										if (FTCompare._f3afe_(pointX, centerX))
+										if (FTCompare.IsEqual(pointX, centerX))
 										{
 											dx = 0.0;
 											dy = ((pointY < centerY) ? (-radius) : radius);
 										}
-										else if (FTCompare._f3afe_(pointY, centerY))
+										else if (FTCompare.IsEqual(pointY, centerY))
 										{
 											dx = ((pointX < centerX) ? (-radius) : radius);
 											dy = 0.0;
@@ -375,13 +375,13 @@ namespace FTLib
 										// When the click is within the tolerance band but past the
 										// arc's exact span, the snap moves to the nearer arc
 										// endpoint.
-										if (!check_outside && type != _f35f2_.Circle && !(angle >= startAngle && angle <= endAngle) && (!(startAngle > endAngle) || (angle < startAngle && angle > endAngle)))
+										if (!check_outside && type != ShapeType.Circle && !(angle >= startAngle && angle <= endAngle) && (!(startAngle > endAngle) || (angle < startAngle && angle > endAngle)))
 										{
 											double arcStartX = Math.Cos(_f2eef_ * Math.PI / 180.0) * radius;
 											double arcStartY = -Math.Sin(_f2eef_ * Math.PI / 180.0) * radius;
 											double arcEndX = Math.Cos(end * Math.PI / 180.0) * radius;
 											double arcEndY = -Math.Sin(end * Math.PI / 180.0) * radius;
-											if (FTCompare._f3f79_(new PointD(arcStartX + centerX, arcStartY + centerY), new PointD(pointX, pointY)) < FTCompare._f3f79_(new PointD(arcEndX + centerX, arcEndY + centerY), new PointD(pointX, pointY)))
+											if (FTCompare.Distance(new PointD(arcStartX + centerX, arcStartY + centerY), new PointD(pointX, pointY)) < FTCompare.Distance(new PointD(arcEndX + centerX, arcEndY + centerY), new PointD(pointX, pointY)))
 											{
 												dx = arcStartX;
 												dy = arcStartY;
@@ -400,22 +400,22 @@ namespace FTLib
 								// the circle also act as snap targets.
 								if (check_outside)
 								{
-									if (FTCompare._f3f6c_(pointX, centerX + radius, _f2edf_) && FTCompare._f3f6c_(pointY, centerY + radius, _f2edf_))
+									if (FTCompare.NearlyEqual(pointX, centerX + radius, _f2edf_) && FTCompare.NearlyEqual(pointY, centerY + radius, _f2edf_))
 									{
 										hit_point = new PointD(centerX + radius, centerY + radius);
 										return true;
 									}
-									if (FTCompare._f3f6c_(pointX, centerX - radius, _f2edf_) && FTCompare._f3f6c_(pointY, centerY + radius, _f2edf_))
+									if (FTCompare.NearlyEqual(pointX, centerX - radius, _f2edf_) && FTCompare.NearlyEqual(pointY, centerY + radius, _f2edf_))
 									{
 										hit_point = new PointD(centerX - radius, centerY + radius);
 										return true;
 									}
-									if (FTCompare._f3f6c_(pointX, centerX + radius, _f2edf_) && FTCompare._f3f6c_(pointY, centerY - radius, _f2edf_))
+									if (FTCompare.NearlyEqual(pointX, centerX + radius, _f2edf_) && FTCompare.NearlyEqual(pointY, centerY - radius, _f2edf_))
 									{
 										hit_point = new PointD(centerX + radius, centerY - radius);
 										return true;
 									}
-									if (FTCompare._f3f6c_(pointX, centerX - radius, _f2edf_) && FTCompare._f3f6c_(pointY, centerY - radius, _f2edf_))
+									if (FTCompare.NearlyEqual(pointX, centerX - radius, _f2edf_) && FTCompare.NearlyEqual(pointY, centerY - radius, _f2edf_))
 									{
 										hit_point = new PointD(centerX - radius, centerY - radius);
 										return true;
@@ -423,23 +423,23 @@ namespace FTLib
 								}
 								break;
 							}
-							case _f35f2_.Ellipse:
-							case _f35f2_._e193_:
+							case ShapeType.Ellipse:
+							case ShapeType.EllipticArc:
 							{
-								if ((int)(_f35fb_ * _f352d_) != 0)
+								if ((int)(_f35fb_ * PrecisionFactor) != 0)
 								{
 									// The ellipse's own rotation is undone about (refX + x1, refY
 									// + y1), using unscaled x1 and y1. This differs from
 									// centerX/centerY whenever the scale is not 1.
-									double unrotatedX = _f34c7_(1, -_f35fb_, pointX - refX - x1 - offsetX, pointY - refY - y1 - offsetY) + refX + x1 + offsetX;
-									double unrotatedY = _f34c7_(0, -_f35fb_, pointX - refX - x1 - offsetX, pointY - refY - y1 - offsetY) + refY + y1 + offsetY;
+									double unrotatedX = RotateCoordinate(1, -_f35fb_, pointX - refX - x1 - offsetX, pointY - refY - y1 - offsetY) + refX + x1 + offsetX;
+									double unrotatedY = RotateCoordinate(0, -_f35fb_, pointX - refX - x1 - offsetX, pointY - refY - y1 - offsetY) + refY + y1 + offsetY;
 									pointX = unrotatedX;
 									pointY = unrotatedY;
 								}
-								if ((int)(activeRotation * _f352d_) != 0)
+								if ((int)(activeRotation * PrecisionFactor) != 0)
 								{
-									double rotatedX = _f34c7_(1, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refX + offsetX;
-									double rotatedY = _f34c7_(0, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refY + offsetY;
+									double rotatedX = RotateCoordinate(1, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refX + offsetX;
+									double rotatedY = RotateCoordinate(0, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refY + offsetY;
 									pointX = rotatedX;
 									pointY = rotatedY;
 								}
@@ -455,12 +455,12 @@ namespace FTLib
 								double focus2X = (radiusX >= radiusY) ? (centerX + focalDistance) : centerX;
 								double focus1Y = (radiusX >= radiusY) ? centerY : (centerY - focalDistance);
 								double focus2Y = (radiusX >= radiusY) ? centerY : (centerY + focalDistance);
-								if (FTCompare._f3f6c_(2.0 * Math.Max(radiusX, radiusY), FTCompare._f3f79_(new PointD(pointX, pointY), new PointD(focus1X, focus1Y)) + FTCompare._f3f79_(new PointD(pointX, pointY), new PointD(focus2X, focus2Y)), _f2edf_))
+								if (FTCompare.NearlyEqual(2.0 * Math.Max(radiusX, radiusY), FTCompare.Distance(new PointD(pointX, pointY), new PointD(focus1X, focus1Y)) + FTCompare.Distance(new PointD(pointX, pointY), new PointD(focus2X, focus2Y)), _f2edf_))
 								{
 									double startAngle = _f2eef_;
 									double endAngle = end;
 									double angle = -Math.Atan2(pointY - centerY, pointX - centerX) * 360.0 / 2.0 / Math.PI;
-									if (type == _f35f2_.Ellipse)
+									if (type == ShapeType.Ellipse)
 									{
 										_f368d_ = true;
 									}
@@ -487,12 +487,12 @@ namespace FTLib
 									{
 										double dx;
 										double dy;
-										if (FTCompare._f3afe_(pointX, centerX))
+										if (FTCompare.IsEqual(pointX, centerX))
 										{
 											dx = 0.0;
 											dy = ((pointY < centerY) ? (-radiusY) : radiusY);
 										}
-										else if (FTCompare._f3afe_(pointY, centerY))
+										else if (FTCompare.IsEqual(pointY, centerY))
 										{
 											dx = ((pointX < centerX) ? (-radiusX) : radiusX);
 											dy = 0.0;
@@ -512,7 +512,7 @@ namespace FTLib
 												dy = -dy;
 											}
 										}
-										if (!check_outside && type != _f35f2_.Ellipse && !(angle >= startAngle && angle <= endAngle) && (!(startAngle > endAngle) || (angle < startAngle && angle > endAngle)))
+										if (!check_outside && type != ShapeType.Ellipse && !(angle >= startAngle && angle <= endAngle) && (!(startAngle > endAngle) || (angle < startAngle && angle > endAngle)))
 										{
 											PointD arcStart = _f3674_(_f2eef_, scaleX, scaleY, false);
 											// The endpoint from _f3674_ is multiplied by scaleX
@@ -523,7 +523,7 @@ namespace FTLib
 											PointD arcEnd = _f3674_(end, scaleX, scaleY, false);
 											double arcEndX = arcEnd.X * scaleX;
 											double arcEndY = arcEnd.Y * scaleY;
-											if (FTCompare._f3f79_(new PointD(arcStartX + centerX, arcStartY + centerY), new PointD(pointX, pointY)) < FTCompare._f3f79_(new PointD(arcEndX + centerX, arcEndY + centerY), new PointD(pointX, pointY)))
+											if (FTCompare.Distance(new PointD(arcStartX + centerX, arcStartY + centerY), new PointD(pointX, pointY)) < FTCompare.Distance(new PointD(arcEndX + centerX, arcEndY + centerY), new PointD(pointX, pointY)))
 											{
 												dx = arcStartX;
 												dy = arcStartY;
@@ -536,10 +536,10 @@ namespace FTLib
 										}
 										// The snap offset is rotated back by _f35fb_ so that the
 										// returned point lies on the drawn, rotated ellipse.
-										if ((int)(_f35fb_ * _f352d_) != 0)
+										if ((int)(_f35fb_ * PrecisionFactor) != 0)
 										{
-											double turnedX = _f34c7_(1, _f35fb_, dx, dy);
-											double turnedY = _f34c7_(0, _f35fb_, dx, dy);
+											double turnedX = RotateCoordinate(1, _f35fb_, dx, dy);
+											double turnedY = RotateCoordinate(0, _f35fb_, dx, dy);
 											dx = turnedX;
 											dy = turnedY;
 										}
@@ -549,22 +549,22 @@ namespace FTLib
 								}
 								if (check_outside)
 								{
-									if (FTCompare._f3f6c_(pointX, centerX + radiusX, _f2edf_) && FTCompare._f3f6c_(pointY, centerY + radiusY, _f2edf_))
+									if (FTCompare.NearlyEqual(pointX, centerX + radiusX, _f2edf_) && FTCompare.NearlyEqual(pointY, centerY + radiusY, _f2edf_))
 									{
 										hit_point = new PointD(centerX + radiusX, centerY + radiusY);
 										return true;
 									}
-									if (FTCompare._f3f6c_(pointX, centerX - radiusX, _f2edf_) && FTCompare._f3f6c_(pointY, centerY + radiusY, _f2edf_))
+									if (FTCompare.NearlyEqual(pointX, centerX - radiusX, _f2edf_) && FTCompare.NearlyEqual(pointY, centerY + radiusY, _f2edf_))
 									{
 										hit_point = new PointD(centerX - radiusX, centerY + radiusY);
 										return true;
 									}
-									if (FTCompare._f3f6c_(pointX, centerX + radiusX, _f2edf_) && FTCompare._f3f6c_(pointY, centerY - radiusY, _f2edf_))
+									if (FTCompare.NearlyEqual(pointX, centerX + radiusX, _f2edf_) && FTCompare.NearlyEqual(pointY, centerY - radiusY, _f2edf_))
 									{
 										hit_point = new PointD(centerX + radiusX, centerY - radiusY);
 										return true;
 									}
-									if (FTCompare._f3f6c_(pointX, centerX - radiusX, _f2edf_) && FTCompare._f3f6c_(pointY, centerY - radiusY, _f2edf_))
+									if (FTCompare.NearlyEqual(pointX, centerX - radiusX, _f2edf_) && FTCompare.NearlyEqual(pointY, centerY - radiusY, _f2edf_))
 									{
 										hit_point = new PointD(centerX - radiusX, centerY - radiusY);
 										return true;

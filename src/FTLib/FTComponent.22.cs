@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Plugins.Common.ExtensionMethods;
-using ValdeVan.FluidTools.Imaging;
 using ValdeVan.FluidTools;
-using FluidView2.Reports;
 
 namespace FTLib
 {
@@ -36,32 +33,32 @@ namespace FTLib
                             double origin_y = options._f36e5_ ? offset_y : 0;
                             switch (type)
                             {
-                                case _f35f2_.Line:
-                                case _f35f2_._e191_:
+                                case ShapeType.Line:
+                                case ShapeType.Polyline:
                                     {
                                         // For _e191_ the index picks the segment from vertex
                                         // index-1 to vertex index, so it must be between 1 and the
                                         // vertex count minus one; otherwise there is no segment
                                         // and the method returns false with an empty point.
-                                        if (type == _f35f2_._e191_ && (index < 1 || index >= _f3600_.Length))
+                                        if (type == ShapeType.Polyline && (index < 1 || index >= _f3600_.Length))
                                         {
                                             hit_point = new PointD();
                                             return false;
                                         }
 
-                                        // The check truncates to int, so angle times _f352d_ must
+                                        // The check truncates to int, so angle times PrecisionFactor must
                                         // reach at least one in magnitude before the cursor is
                                         // moved by the negated angle; smaller angles leave the
                                         // cursor as given.
-                                        if ((int)(angle * _f352d_) != 0)
+                                        if ((int)(angle * PrecisionFactor) != 0)
                                         {
-                                            double temp_px = FTObject._f34c7_(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
-                                            double temp_py = FTObject._f34c7_(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
+                                            double temp_px = FTObject.RotateCoordinate(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
+                                            double temp_py = FTObject.RotateCoordinate(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
                                             px = temp_px;
                                             py = temp_py;
                                         }
 
-                                        if (type == _f35f2_._e191_)
+                                        if (type == ShapeType.Polyline)
                                         {
                                             // For _e191_ the segment's ends are written into the
                                             // x1, y1, x2 and y2 fields, so the shared line code
@@ -75,7 +72,7 @@ namespace FTLib
                                         double type_y1 = cy + y1 * scale_y + origin_y;
                                         double type_x2 = cx + x2 * scale_x + origin_x;
                                         double type_y2 = cy + y2 * scale_y + origin_y;
-                                        if (type == _f35f2_._e191_)
+                                        if (type == ShapeType.Polyline)
                                         {
                                             // The fields borrowed for the _e191_ segment are
                                             // zeroed again once the end points have been computed,
@@ -101,7 +98,7 @@ namespace FTLib
                                         double y3;
                                         // Vertical segments have no finite slope, so here the
                                         // cursor's y is clamped to the segment's y span instead.
-                                        if (FTCompare._f3afe_(type_x1, type_x2))
+                                        if (FTCompare.IsEqual(type_x1, type_x2))
                                         {
                                             x3 = type_x1;
                                             y3 = py > System.Math.Min(type_y1, type_y2) ? (py < System.Math.Max(type_y1, type_y2) ? py : type_y2) : type_y1;
@@ -118,14 +115,14 @@ namespace FTLib
                                         hit_point = new PointD(x3, y3);
                                         return true;
                                     }
-                                case _f35f2_.Rectangle:
-                                case _f35f2_._e192_:
-                                case _f35f2_.Text:
+                                case ShapeType.Rectangle:
+                                case ShapeType.FilledRectangle:
+                                case ShapeType.Text:
                                     {
-                                        if ((int)(angle * _f352d_) != 0)
+                                        if ((int)(angle * PrecisionFactor) != 0)
                                         {
-                                            double temp_px = FTObject._f34c7_(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
-                                            double temp_py = FTObject._f34c7_(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
+                                            double temp_px = FTObject.RotateCoordinate(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
+                                            double temp_py = FTObject.RotateCoordinate(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
                                             px = temp_px;
                                             py = temp_py;
                                         }
@@ -139,12 +136,12 @@ namespace FTLib
                                         // nearer of the top and bottom edges at x3 is taken.
                                         double x3 = px > type_x1 ? (px < type_x2 ? px : type_x2) : type_x1;
                                         double y3;
-                                        if (FTCompare._f3afe_(x3, type_x1))
+                                        if (FTCompare.IsEqual(x3, type_x1))
                                         {
                                             x3 = type_x1;
                                             y3 = py > type_y1 ? (py < type_y2 ? py : type_y2) : type_y1;
                                         }
-                                        else if (FTCompare._f3afe_(x3, type_x2))
+                                        else if (FTCompare.IsEqual(x3, type_x2))
                                         {
                                             x3 = type_x2;
                                             y3 = py > type_y1 ? (py < type_y2 ? py : type_y2) : type_y1;
@@ -154,19 +151,19 @@ namespace FTLib
                                             // The distances here use the raw point, not the px and
                                             // py values that may have been moved by the negated
                                             // angle.
-                                            y3 = FTCompare._f3f79_(point, new PointD(x3, type_y1)) < FTCompare._f3f79_(point, new PointD(x3, type_y2)) ? type_y1 : type_y2;
+                                            y3 = FTCompare.Distance(point, new PointD(x3, type_y1)) < FTCompare.Distance(point, new PointD(x3, type_y2)) ? type_y1 : type_y2;
                                         }
 
                                         hit_point = new PointD(x3, y3);
                                         return true;
                                     }
-                                case _f35f2_.Circle:
-                                case _f35f2_.Arc:
+                                case ShapeType.Circle:
+                                case ShapeType.Arc:
                                     {
-                                        if ((int)(angle * _f352d_) != 0)
+                                        if ((int)(angle * PrecisionFactor) != 0)
                                         {
-                                            double temp_px = FTObject._f34c7_(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
-                                            double temp_py = FTObject._f34c7_(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
+                                            double temp_px = FTObject.RotateCoordinate(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
+                                            double temp_py = FTObject.RotateCoordinate(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
                                             px = temp_px;
                                             py = temp_py;
                                         }
@@ -178,7 +175,7 @@ namespace FTLib
                                         // A cursor directly above or below the centre has no
                                         // unique x offset, so the result is put at the top or
                                         // bottom of the shape.
-                                        if (FTCompare._f3afe_(px, type_x1))
+                                        if (FTCompare.IsEqual(px, type_x1))
                                         {
                                             x3 = 0;
                                             y3 = py < type_y1 ? -rx : rx;
@@ -200,7 +197,7 @@ namespace FTLib
                                             y3 = System.Math.Sqrt(rx * rx * (1 - x3 * x3 / (rx * rx)));
                                             double x1t = x3 - point.X + type_x1, y1t = y3 - point.Y + type_y1;
                                             double x2t = x3 - point.X + type_x1, y2t = -y3 - point.Y + type_y1;
-                                            if (FTCompare._f3f79_(new PointD(x2t + type_x1, y2t + type_y1), point) < FTCompare._f3f79_(new PointD(x1t + type_x1, y1t + type_y1), point))
+                                            if (FTCompare.Distance(new PointD(x2t + type_x1, y2t + type_y1), point) < FTCompare.Distance(new PointD(x1t + type_x1, y1t + type_y1), point))
                                             {
                                                 x1t = x2t;
                                                 y3 = -y3;
@@ -210,27 +207,27 @@ namespace FTLib
                                         hit_point = new PointD(x3 + type_x1, y3 + type_y1);
                                         return true;
                                     }
-                                case _f35f2_.Ellipse:
-                                case _f35f2_._e193_:
+                                case ShapeType.Ellipse:
+                                case ShapeType.EllipticArc:
                                     {
                                         // The cursor goes through two steps in this order: first
                                         // the negated _f35fb_ about the centre that includes x1
                                         // and y1, then the negated angle about the reference point
                                         // and origin.
-                                        if ((int)(_f35fb_ * _f352d_) != 0)
+                                        if ((int)(_f35fb_ * PrecisionFactor) != 0)
                                         {
-                                            double temp_px = FTObject._f34c7_(1, -_f35fb_, px - cx - x1 - origin_x, py - cy - y1 - origin_y) + cx + x1 + origin_x;
-                                            double temp_py = FTObject._f34c7_(0, -_f35fb_, px - cx - x1 - origin_x, py - cy - y1 - origin_y) + cy + y1 + origin_y;
+                                            double temp_px = FTObject.RotateCoordinate(1, -_f35fb_, px - cx - x1 - origin_x, py - cy - y1 - origin_y) + cx + x1 + origin_x;
+                                            double temp_py = FTObject.RotateCoordinate(0, -_f35fb_, px - cx - x1 - origin_x, py - cy - y1 - origin_y) + cy + y1 + origin_y;
                                             px = temp_px;
                                             py = temp_py;
                                         }
-                                        // Both checks truncate the angle times _f352d_ to an int,
+                                        // Both checks truncate the angle times PrecisionFactor to an int,
                                         // so values that scale to less than one in magnitude skip
                                         // this step.
-                                        if ((int)(angle * _f352d_) != 0)
+                                        if ((int)(angle * PrecisionFactor) != 0)
                                         {
-                                            double temp_px = FTObject._f34c7_(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
-                                            double temp_py = FTObject._f34c7_(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
+                                            double temp_px = FTObject.RotateCoordinate(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
+                                            double temp_py = FTObject.RotateCoordinate(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
                                             px = temp_px;
                                             py = temp_py;
                                         }
@@ -240,7 +237,7 @@ namespace FTLib
                                         double rx = r1 * scale_x;
                                         double ry = _f35f9_ * scale_y;
                                         double x3, y3;
-                                        if (FTCompare._f3afe_(px, type_x1))
+                                        if (FTCompare.IsEqual(px, type_x1))
                                         {
                                             x3 = 0;
                                             y3 = py < type_y1 ? -ry : ry;
@@ -273,12 +270,12 @@ namespace FTLib
                                                 // Candidate offsets are passed through _f34c7_ with
                                                 // _f35fb_ and then compared with the raw point, not
                                                 // with the adjusted px and py.
-                                                double x1t = FTObject._f34c7_(1, _f35fb_, x3, y3) - point.X + type_x1;
-                                                double y1t = FTObject._f34c7_(0, _f35fb_, x3, y3) - point.Y + type_y1;
-                                                double x2t = FTObject._f34c7_(1, _f35fb_, x3, -y3) - point.X + type_x1;
-                                                double y2t = FTObject._f34c7_(0, _f35fb_, x3, -y3) - point.Y + type_y1;
+                                                double x1t = FTObject.RotateCoordinate(1, _f35fb_, x3, y3) - point.X + type_x1;
+                                                double y1t = FTObject.RotateCoordinate(0, _f35fb_, x3, y3) - point.Y + type_y1;
+                                                double x2t = FTObject.RotateCoordinate(1, _f35fb_, x3, -y3) - point.X + type_x1;
+                                                double y2t = FTObject.RotateCoordinate(0, _f35fb_, x3, -y3) - point.Y + type_y1;
 
-                                                if (FTCompare._f3f79_(new PointD(x2t + type_x1, y2t + type_y1), point) < FTCompare._f3f79_(new PointD(x1t + type_x1, y1t + type_y1), point))
+                                                if (FTCompare.Distance(new PointD(x2t + type_x1, y2t + type_y1), point) < FTCompare.Distance(new PointD(x1t + type_x1, y1t + type_y1), point))
                                                 {
                                                     x1t = x2t;
                                                     y3 = -y3;
@@ -297,11 +294,11 @@ namespace FTLib
                                                     break;
                                                 }
                                                 var y3_1 = System.Math.Sqrt(ry * ry * (1 - dx * dx / (rx * rx)));
-                                                var x1s = FTObject._f34c7_(1, _f35fb_, dx, y3_1) - point.X + type_x1;
-                                                var y1s = FTObject._f34c7_(0, _f35fb_, dx, y3_1) - point.Y + type_y1;
-                                                var x2s = FTObject._f34c7_(1, _f35fb_, dx, -y3_1) - point.X + type_x1;
-                                                var y2s = FTObject._f34c7_(0, _f35fb_, dx, -y3_1) - point.Y + type_y1;
-                                                if (FTCompare._f3f79_(new PointD(x2s + type_x1, y2s + type_y1), point) < FTCompare._f3f79_(new PointD(x1s + type_x1, y1s + type_y1), point))
+                                                var x1s = FTObject.RotateCoordinate(1, _f35fb_, dx, y3_1) - point.X + type_x1;
+                                                var y1s = FTObject.RotateCoordinate(0, _f35fb_, dx, y3_1) - point.Y + type_y1;
+                                                var x2s = FTObject.RotateCoordinate(1, _f35fb_, dx, -y3_1) - point.X + type_x1;
+                                                var y2s = FTObject.RotateCoordinate(0, _f35fb_, dx, -y3_1) - point.Y + type_y1;
+                                                if (FTCompare.Distance(new PointD(x2s + type_x1, y2s + type_y1), point) < FTCompare.Distance(new PointD(x1s + type_x1, y1s + type_y1), point))
                                                 {
                                                     x1s = x2s;
                                                     y3_1 = -y3_1;
@@ -327,10 +324,10 @@ namespace FTLib
                                         // The local result is passed through _f34c7_ with _f35fb_,
                                         // the reverse sign of the one applied to the cursor at the
                                         // start of this case, before the centre is added back.
-                                        if ((int)(_f35fb_ * _f352d_) != 0)
+                                        if ((int)(_f35fb_ * PrecisionFactor) != 0)
                                         {
-                                            double temp_x3 = FTObject._f34c7_(1, _f35fb_, x3, y3);
-                                            double temp_y3 = FTObject._f34c7_(0, _f35fb_, x3, y3);
+                                            double temp_x3 = FTObject.RotateCoordinate(1, _f35fb_, x3, y3);
+                                            double temp_y3 = FTObject.RotateCoordinate(0, _f35fb_, x3, y3);
                                             x3 = temp_x3;
                                             y3 = temp_y3;
                                         }
@@ -362,24 +359,24 @@ namespace FTLib
                         double origin_y = options._f36e5_ ? offset_y : 0;
                         switch (type)
                         {
-                            case _f35f2_.Line:
-                            case _f35f2_._e191_:
+                            case ShapeType.Line:
+                            case ShapeType.Polyline:
                                 {
-                                    if (type == _f35f2_._e191_ && (index < 1 || index >= _f3600_.Length))
+                                    if (type == ShapeType.Polyline && (index < 1 || index >= _f3600_.Length))
                                     {
                                         hit_point = new PointD();
                                         return false;
                                     }
 
-                                    if ((int)(angle * _f352d_) != 0)
+                                    if ((int)(angle * PrecisionFactor) != 0)
                                     {
-                                        double temp_px = FTObject._f34c7_(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
-                                        double temp_py = FTObject._f34c7_(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
+                                        double temp_px = FTObject.RotateCoordinate(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
+                                        double temp_py = FTObject.RotateCoordinate(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
                                         px = temp_px;
                                         py = temp_py;
                                     }
 
-                                    if (type == _f35f2_._e191_)
+                                    if (type == ShapeType.Polyline)
                                     {
                                         x1 = _f3600_[index - 1];
                                         y1 = _f3601_[index - 1];
@@ -390,7 +387,7 @@ namespace FTLib
                                     double type_y1 = cy + y1 * scale_y + origin_y;
                                     double type_x2 = cx + x2 * scale_x + origin_x;
                                     double type_y2 = cy + y2 * scale_y + origin_y;
-                                    if (type == _f35f2_._e191_)
+                                    if (type == ShapeType.Polyline)
                                     {
                                         y2 = x2 = y1 = x1 = 0;
                                     }
@@ -402,7 +399,7 @@ namespace FTLib
                                     double x3, y3;
                                     // The nearer of the two end points wins; on a tie, the
                                     // right-hand end is taken.
-                                    if (FTCompare._f3f79_(new PointD(px, py), new PointD(type_x1, type_y1)) < FTCompare._f3f79_(new PointD(px, py), new PointD(type_x2, type_y2)))
+                                    if (FTCompare.Distance(new PointD(px, py), new PointD(type_x1, type_y1)) < FTCompare.Distance(new PointD(px, py), new PointD(type_x2, type_y2)))
                                     {
                                         x3 = type_x1;
                                         y3 = type_y1;
@@ -418,25 +415,25 @@ namespace FTLib
                                     hit_point = new PointD(x3, y3);
                                     return true;
                                 }
-                            case _f35f2_.Rectangle:
-                            case _f35f2_._e192_:
-                            case _f35f2_.Text:
+                            case ShapeType.Rectangle:
+                            case ShapeType.FilledRectangle:
+                            case ShapeType.Text:
                                 {
                                     // The cursor is first moved by the negated _f35fb_ about the
                                     // pivot given by _f1167_ and _f1175_, then by the negated
                                     // angle about the reference point, so that corners can be
                                     // picked on the unrotated box.
-                                    if ((int)(_f35fb_ * _f352d_) != 0)
+                                    if ((int)(_f35fb_ * PrecisionFactor) != 0)
                                     {
-                                        double temp_px = FTObject._f34c7_(1, -_f35fb_, px - cx - _f1167_ - origin_x, py - cy - _f1175_ - origin_y) + cx + _f1167_ + origin_x;
-                                        double temp_py = FTObject._f34c7_(0, -_f35fb_, px - cx - _f1167_ - origin_x, py - cy - _f1175_ - origin_y) + cy + _f1175_ + origin_y;
+                                        double temp_px = FTObject.RotateCoordinate(1, -_f35fb_, px - cx - _f1167_ - origin_x, py - cy - _f1175_ - origin_y) + cx + _f1167_ + origin_x;
+                                        double temp_py = FTObject.RotateCoordinate(0, -_f35fb_, px - cx - _f1167_ - origin_x, py - cy - _f1175_ - origin_y) + cy + _f1175_ + origin_y;
                                         px = temp_px;
                                         py = temp_py;
                                     }
-                                    if ((int)(angle * _f352d_) != 0)
+                                    if ((int)(angle * PrecisionFactor) != 0)
                                     {
-                                        double temp_px = FTObject._f34c7_(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
-                                        double temp_py = FTObject._f34c7_(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
+                                        double temp_px = FTObject.RotateCoordinate(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
+                                        double temp_py = FTObject.RotateCoordinate(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
                                         px = temp_px;
                                         py = temp_py;
                                     }
@@ -454,19 +451,19 @@ namespace FTLib
                                     double x3 = type_x1;
                                     double y3 = type_y1;
                                     int corner = 1;
-                                    if (FTCompare._f3f79_(new PointD(px, py), new PointD(type_x2, type_y2)) < FTCompare._f3f79_(new PointD(px, py), new PointD(x3, y3)))
+                                    if (FTCompare.Distance(new PointD(px, py), new PointD(type_x2, type_y2)) < FTCompare.Distance(new PointD(px, py), new PointD(x3, y3)))
                                     {
                                         x3 = type_x2;
                                         y3 = type_y2;
                                         corner = 2;
                                     }
-                                    if (FTCompare._f3f79_(new PointD(px, py), new PointD(type_x1, type_y2)) < FTCompare._f3f79_(new PointD(px, py), new PointD(x3, y3)))
+                                    if (FTCompare.Distance(new PointD(px, py), new PointD(type_x1, type_y2)) < FTCompare.Distance(new PointD(px, py), new PointD(x3, y3)))
                                     {
                                         x3 = type_x1;
                                         y3 = type_y2;
                                         corner = 3;
                                     }
-                                    if (FTCompare._f3f79_(new PointD(px, py), new PointD(type_x2, type_y1)) < FTCompare._f3f79_(new PointD(px, py), new PointD(x3, y3)))
+                                    if (FTCompare.Distance(new PointD(px, py), new PointD(type_x2, type_y1)) < FTCompare.Distance(new PointD(px, py), new PointD(x3, y3)))
                                     {
                                         x3 = type_x2;
                                         y3 = type_y1;
@@ -479,25 +476,25 @@ namespace FTLib
                                     // All four corners are moved by _f35fb_ about the pivot
                                     // type_x3 and type_y3, so the snap points and the result are
                                     // in the same frame as the drawn shape.
-                                    if ((int)(_f35fb_ * _f352d_) != 0)
+                                    if ((int)(_f35fb_ * PrecisionFactor) != 0)
                                     {
-                                        double temp_x = FTObject._f34c7_(1, _f35fb_, type_x1 - type_x3, type_y1 - type_y3);
-                                        double temp_y = FTObject._f34c7_(0, _f35fb_, type_x1 - type_x3, type_y1 - type_y3);
+                                        double temp_x = FTObject.RotateCoordinate(1, _f35fb_, type_x1 - type_x3, type_y1 - type_y3);
+                                        double temp_y = FTObject.RotateCoordinate(0, _f35fb_, type_x1 - type_x3, type_y1 - type_y3);
                                         type_x1 = temp_x + type_x3;
                                         type_y1 = temp_y + type_y3;
 
-                                        temp_x = FTObject._f34c7_(1, _f35fb_, type_x2 - type_x3, type_y2 - type_y3);
-                                        temp_y = FTObject._f34c7_(0, _f35fb_, type_x2 - type_x3, type_y2 - type_y3);
+                                        temp_x = FTObject.RotateCoordinate(1, _f35fb_, type_x2 - type_x3, type_y2 - type_y3);
+                                        temp_y = FTObject.RotateCoordinate(0, _f35fb_, type_x2 - type_x3, type_y2 - type_y3);
                                         type_x2 = temp_x + type_x3;
                                         type_y2 = temp_y + type_y3;
 
-                                        temp_x = FTObject._f34c7_(1, _f35fb_, _1x - type_x3, _1y - type_y3);
-                                        temp_y = FTObject._f34c7_(0, _f35fb_, _1x - type_x3, _1y - type_y3);
+                                        temp_x = FTObject.RotateCoordinate(1, _f35fb_, _1x - type_x3, _1y - type_y3);
+                                        temp_y = FTObject.RotateCoordinate(0, _f35fb_, _1x - type_x3, _1y - type_y3);
                                         _1x = temp_x + type_x3;
                                         _1y = temp_y + type_y3;
 
-                                        temp_x = FTObject._f34c7_(1, _f35fb_, _2x - type_x3, _2y - type_y3);
-                                        temp_y = FTObject._f34c7_(0, _f35fb_, _2x - type_x3, _2y - type_y3);
+                                        temp_x = FTObject.RotateCoordinate(1, _f35fb_, _2x - type_x3, _2y - type_y3);
+                                        temp_y = FTObject.RotateCoordinate(0, _f35fb_, _2x - type_x3, _2y - type_y3);
                                         _2x = temp_x + type_x3;
                                         _2y = temp_y + type_y3;
                                     }
@@ -531,12 +528,12 @@ namespace FTLib
                                     hit_point = new PointD(x3, y3);
                                     return true;
                                 }
-                            case _f35f2_.Arc:
+                            case ShapeType.Arc:
                                 {
-                                    if ((int)(angle * _f352d_) != 0)
+                                    if ((int)(angle * PrecisionFactor) != 0)
                                     {
-                                        double temp_px = FTObject._f34c7_(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
-                                        double temp_py = FTObject._f34c7_(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
+                                        double temp_px = FTObject.RotateCoordinate(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
+                                        double temp_py = FTObject.RotateCoordinate(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
                                         px = temp_px;
                                         py = temp_py;
                                     }
@@ -557,11 +554,11 @@ namespace FTLib
 
                                     // The nearer end replaces _st, so only that end is tested
                                     // against the tolerance; on a tie the start is kept.
-                                    if (FTCompare._f3f79_(new PointD(px, py), _en) < FTCompare._f3f79_(new PointD(px, py), _st)) _st = _en;
+                                    if (FTCompare.Distance(new PointD(px, py), _en) < FTCompare.Distance(new PointD(px, py), _st)) _st = _en;
 
                                     // The comparison is strict, so a cursor exactly at tolerance
                                     // distance is not a hit and the method falls through to false.
-                                    if (FTCompare._f3f79_(new PointD(px, py), _st) < tolerance)
+                                    if (FTCompare.Distance(new PointD(px, py), _st) < tolerance)
                                     {
                                         var x3 = _st.X;
                                         var y3 = _st.Y;
@@ -571,19 +568,19 @@ namespace FTLib
 
                                     break;
                                 }
-                            case _f35f2_._e193_:
+                            case ShapeType.EllipticArc:
                                 {
-                                    if ((int)(_f35fb_ * _f352d_) != 0)
+                                    if ((int)(_f35fb_ * PrecisionFactor) != 0)
                                     {
-                                        double temp_px = FTObject._f34c7_(1, -_f35fb_, px - cx - x1 - origin_x, py - cy - y1 - origin_y) + cx + x1 + origin_x;
-                                        double temp_py = FTObject._f34c7_(0, -_f35fb_, px - cx - x1 - origin_x, py - cy - y1 - origin_y) + cy + y1 + origin_y;
+                                        double temp_px = FTObject.RotateCoordinate(1, -_f35fb_, px - cx - x1 - origin_x, py - cy - y1 - origin_y) + cx + x1 + origin_x;
+                                        double temp_py = FTObject.RotateCoordinate(0, -_f35fb_, px - cx - x1 - origin_x, py - cy - y1 - origin_y) + cy + y1 + origin_y;
                                         px = temp_px;
                                         py = temp_py;
                                     }
-                                    if ((int)(angle * _f352d_) != 0)
+                                    if ((int)(angle * PrecisionFactor) != 0)
                                     {
-                                        double temp_px = FTObject._f34c7_(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
-                                        double temp_py = FTObject._f34c7_(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
+                                        double temp_px = FTObject.RotateCoordinate(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
+                                        double temp_py = FTObject.RotateCoordinate(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
                                         px = temp_px;
                                         py = temp_py;
                                     }
@@ -602,12 +599,12 @@ namespace FTLib
                                     var _2x = _en.X;
                                     var _2y = _en.Y;
 
-                                    if ((int)(_f35fb_ * _f352d_) != 0)
+                                    if ((int)(_f35fb_ * PrecisionFactor) != 0)
                                     {
-                                        _1x = FTObject._f34c7_(1, _f35fb_, _st.X, _st.Y);
-                                        _1y = FTObject._f34c7_(0, _f35fb_, _st.X, _st.Y);
-                                        _2x = FTObject._f34c7_(1, _f35fb_, _en.X, _en.Y);
-                                        _2y = FTObject._f34c7_(0, _f35fb_, _en.X, _en.Y);
+                                        _1x = FTObject.RotateCoordinate(1, _f35fb_, _st.X, _st.Y);
+                                        _1y = FTObject.RotateCoordinate(0, _f35fb_, _st.X, _st.Y);
+                                        _2x = FTObject.RotateCoordinate(1, _f35fb_, _en.X, _en.Y);
+                                        _2y = FTObject.RotateCoordinate(0, _f35fb_, _en.X, _en.Y);
                                     }
 
                                     snap_points.Add(new PointD(_1x + type_x1, _1y + type_y1));
@@ -616,7 +613,7 @@ namespace FTLib
                                     // When the end is nearer, both the local end point and its
                                     // moved copy are switched together, so the hit test and the
                                     // returned point refer to the same end.
-                                    if (FTCompare._f3f79_(new PointD(px, py), new PointD(_en.X + type_x1, _en.Y + type_y1)) < FTCompare._f3f79_(new PointD(px, py), new PointD(_st.X + type_x1, _st.Y + type_y1)))
+                                    if (FTCompare.Distance(new PointD(px, py), new PointD(_en.X + type_x1, _en.Y + type_y1)) < FTCompare.Distance(new PointD(px, py), new PointD(_st.X + type_x1, _st.Y + type_y1)))
                                     {
                                         _st = _en;
                                         _1x = _2x;
@@ -625,7 +622,7 @@ namespace FTLib
 
                                     // The tolerance is measured in the local frame, but the
                                     // returned point is the moved copy.
-                                    if (FTCompare._f3f79_(new PointD(px, py), new PointD(_st.X + type_x1, _st.Y + type_y1)) < tolerance)
+                                    if (FTCompare.Distance(new PointD(px, py), new PointD(_st.X + type_x1, _st.Y + type_y1)) < tolerance)
                                     {
                                         hit_point = new PointD(_1x + type_x1, _1y + type_y1);
                                         return true;
@@ -652,12 +649,12 @@ namespace FTLib
                         double origin_y = options._f36e5_ ? offset_y : 0;
                         switch (type)
                         {
-                            case _f35f2_.Marker:
+                            case ShapeType.Marker:
                                 {
-                                    if ((int)(angle * _f352d_) != 0)
+                                    if ((int)(angle * PrecisionFactor) != 0)
                                     {
-                                        double temp_px = FTObject._f34c7_(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
-                                        double temp_py = FTObject._f34c7_(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
+                                        double temp_px = FTObject.RotateCoordinate(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
+                                        double temp_py = FTObject.RotateCoordinate(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
                                         px = temp_px;
                                         py = temp_py;
                                     }
@@ -665,7 +662,7 @@ namespace FTLib
                                     var type_y1 = cy + y1 * scale_y + origin_y;
                                     // A hit needs a distance strictly below tolerance; the
                                     // returned point is the marker position, not the cursor.
-                                    if (FTCompare._f3f79_(new PointD(px, py), new PointD(type_x1, type_y1)) < tolerance)
+                                    if (FTCompare.Distance(new PointD(px, py), new PointD(type_x1, type_y1)) < tolerance)
                                     {
                                         hit_point = new PointD(type_x1, type_y1);
                                         return true;

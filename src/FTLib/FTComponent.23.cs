@@ -29,25 +29,25 @@ namespace FTLib {
 						double offsetX = options._f36e5_ ? _fdcd_ : 0;
 						double offsetY = options._f36e5_ ? _fdce_ : 0;
 						switch (type) {
-						case _f35f2_.Line:
-						case _f35f2_.Polyline:
+						case ShapeType.Line:
+						case ShapeType.Polyline:
 							{
-								// The rotation is skipped when theta times _f352d_ truncates to
+								// The rotation is skipped when theta times PrecisionFactor truncates to
 								// zero, so angles whose scaled value has magnitude below one count
 								// as no rotation.
-								if ((int)(theta * _f352d_) != 0) {
+								if ((int)(theta * PrecisionFactor) != 0) {
 									// The cursor is turned by -theta about pref plus offset, so
 									// the test below can compare it against unrotated shape
 									// coordinates instead of rotating every shape point.
-									var rotX = FTObject._f34c7_(1, -theta, x - refX - offsetX, y - refY - offsetY);
-									var rotY = FTObject._f34c7_(0, -theta, x - refX - offsetX, y - refY - offsetY);
+									var rotX = FTObject.RotateCoordinate(1, -theta, x - refX - offsetX, y - refY - offsetY);
+									var rotY = FTObject.RotateCoordinate(0, -theta, x - refX - offsetX, y - refY - offsetY);
 									x = rotX + refX + offsetX;
 									y = rotY + refY + offsetY;
 								}
 								// For a polyline, index picks the segment ending at vertex index,
 								// so index must be at least 1 and below the vertex count; 0 reads
 								// element -1 and throws.
-								if (type == _f35f2_.Polyline) {
+								if (type == ShapeType.Polyline) {
 									this.x1 = _f3600_[index - 1];
 									this.y1 = _f3601_[index - 1];
 									this.x2 = _f3600_[index];
@@ -60,7 +60,7 @@ namespace FTLib {
 								// The endpoint fields were borrowed for this one segment and are
 								// reset to zero here, so a later call never sees the previous
 								// segment's endpoints.
-								if (type == _f35f2_.Polyline) {
+								if (type == ShapeType.Polyline) {
 									this.y2 = 0;
 									this.x2 = 0;
 									this.y1 = 0;
@@ -72,28 +72,28 @@ namespace FTLib {
 								_f2ef6_.Add(new PointD(hit_x, hit_y));
 								// The midpoint is tested against the cursor after it has been
 								// rotated back, so both are in the same unrotated frame.
-								if (FTCompare._f3f79_(new PointD(x, y), new PointD(hit_x, hit_y)) < _f2edf_) {
+								if (FTCompare.Distance(new PointD(x, y), new PointD(hit_x, hit_y)) < _f2edf_) {
 									hit_point = new PointD(hit_x, hit_y);
 									return true;
 								}
 								break;
 							}
-						case _f35f2_.Rectangle:
-						case _f35f2_.Parallelogram:
-						case _f35f2_.Text:
+						case ShapeType.Rectangle:
+						case ShapeType.FilledRectangle:
+						case ShapeType.Text:
 							{
 								// The shape's own rotation _f35fb_ is undone first about the pivot
 								// _f1167_, _f1175_, then the placement rotation theta about pref,
 								// which reverses the order in which they were applied.
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, -_f35fb_, x - refX - _f1167_ - offsetX, y - refY - _f1175_ - offsetY);
-									var rotY = FTObject._f34c7_(0, -_f35fb_, x - refX - _f1167_ - offsetX, y - refY - _f1175_ - offsetY);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, -_f35fb_, x - refX - _f1167_ - offsetX, y - refY - _f1175_ - offsetY);
+									var rotY = FTObject.RotateCoordinate(0, -_f35fb_, x - refX - _f1167_ - offsetX, y - refY - _f1175_ - offsetY);
 									x = rotX + refX + _f1167_ + offsetX;
 									y = rotY + refY + _f1175_ + offsetY;
 								}
-								if ((int)(theta * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, -theta, x - refX - offsetX, y - refY - offsetY);
-									var rotY = FTObject._f34c7_(0, -theta, x - refX - offsetX, y - refY - offsetY);
+								if ((int)(theta * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, -theta, x - refX - offsetX, y - refY - offsetY);
+									var rotY = FTObject.RotateCoordinate(0, -theta, x - refX - offsetX, y - refY - offsetY);
 									x = rotX + refX + offsetX;
 									y = rotY + refY + offsetY;
 								}
@@ -116,57 +116,57 @@ namespace FTLib {
 								// Points in the list are rotated back into screen space, while the
 								// distance test below uses the unrotated candidate against the
 								// unrotated cursor.
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
-									var rotY = FTObject._f34c7_(0, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
+									var rotY = FTObject.RotateCoordinate(0, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
 									_f2ef6_.Add(new PointD(rotX + pivotX, rotY + pivotY));
 								}
 								else _f2ef6_.Add(candidate);
-								if (FTCompare._f3f79_(cursor, candidate) < _f2edf_) {
+								if (FTCompare.Distance(cursor, candidate) < _f2edf_) {
 									hit_point = candidate;
 									found = true;
 								}
 								candidate = new PointD((x1 + x2) / 2, y1);
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
-									var rotY = FTObject._f34c7_(0, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
+									var rotY = FTObject.RotateCoordinate(0, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
 									_f2ef6_.Add(new PointD(rotX + pivotX, rotY + pivotY));
 								}
 								else _f2ef6_.Add(candidate);
-								if (FTCompare._f3f79_(cursor, candidate) < _f2edf_) {
+								if (FTCompare.Distance(cursor, candidate) < _f2edf_) {
 									hit_point = candidate;
 									found = true;
 								}
 								candidate = new PointD((x1 + x2) / 2, y2);
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
-									var rotY = FTObject._f34c7_(0, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
+									var rotY = FTObject.RotateCoordinate(0, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
 									_f2ef6_.Add(new PointD(rotX + pivotX, rotY + pivotY));
 								}
 								else _f2ef6_.Add(candidate);
-								if (FTCompare._f3f79_(cursor, candidate) < _f2edf_) {
+								if (FTCompare.Distance(cursor, candidate) < _f2edf_) {
 									hit_point = candidate;
 									found = true;
 								}
 								candidate = new PointD(x1, (y1 + y2) / 2);
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
-									var rotY = FTObject._f34c7_(0, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
+									var rotY = FTObject.RotateCoordinate(0, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
 									_f2ef6_.Add(new PointD(rotX + pivotX, rotY + pivotY));
 								}
 								else _f2ef6_.Add(candidate);
-								if (FTCompare._f3f79_(cursor, candidate) < _f2edf_) {
+								if (FTCompare.Distance(cursor, candidate) < _f2edf_) {
 									hit_point = candidate;
 									found = true;
 								}
 								candidate = new PointD(x2, (y1 + y2) / 2);
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
-									var rotY = FTObject._f34c7_(0, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
+									var rotY = FTObject.RotateCoordinate(0, _f35fb_, candidate.X - pivotX, candidate.Y - pivotY);
 									_f2ef6_.Add(new PointD(rotX + pivotX, rotY + pivotY));
 								}
 								else _f2ef6_.Add(candidate);
-								if (FTCompare._f3f79_(cursor, candidate) < _f2edf_) {
+								if (FTCompare.Distance(cursor, candidate) < _f2edf_) {
 									hit_point = candidate;
 									found = true;
 								}
@@ -176,9 +176,9 @@ namespace FTLib {
 								if (found) {
 									double dx = hit_point.X - pivotX;
 									double dy = hit_point.Y - pivotY;
-									if ((int)(_f35fb_ * _f352d_) != 0) {
-										var rotX = FTObject._f34c7_(1, _f35fb_, dx, dy);
-										var rotY = FTObject._f34c7_(0, _f35fb_, dx, dy);
+									if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+										var rotX = FTObject.RotateCoordinate(1, _f35fb_, dx, dy);
+										var rotY = FTObject.RotateCoordinate(0, _f35fb_, dx, dy);
 										dx = rotX;
 										dy = rotY;
 									}
@@ -187,23 +187,23 @@ namespace FTLib {
 								}
 								break;
 							}
-						case _f35f2_.Circle:
-						case _f35f2_.Arc:
-						case _f35f2_.Ellipse:
-						case _f35f2_.Note:
+						case ShapeType.Circle:
+						case ShapeType.Arc:
+						case ShapeType.Ellipse:
+						case ShapeType.EllipticArc:
 							{
-								if ((int)(theta * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, -theta, x - refX - offsetX, y - refY - offsetY);
-									var rotY = FTObject._f34c7_(0, -theta, x - refX - offsetX, y - refY - offsetY);
+								if ((int)(theta * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, -theta, x - refX - offsetX, y - refY - offsetY);
+									var rotY = FTObject.RotateCoordinate(0, -theta, x - refX - offsetX, y - refY - offsetY);
 									x = rotX + refX + offsetX;
 									y = rotY + refY + offsetY;
 								}
 								// The shape rotation is undone about the unscaled centre x1, y1,
 								// whereas centerX below uses the scaled x1, so the two pivots
 								// agree only when scaleX and scaleY are 1.
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, -_f35fb_, x - refX - x1 - offsetX, y - refY - y1 - offsetY);
-									var rotY = FTObject._f34c7_(0, -_f35fb_, x - refX - x1 - offsetX, y - refY - y1 - offsetY);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, -_f35fb_, x - refX - x1 - offsetX, y - refY - y1 - offsetY);
+									var rotY = FTObject.RotateCoordinate(0, -_f35fb_, x - refX - x1 - offsetX, y - refY - y1 - offsetY);
 									x = rotX + refX + x1 + offsetX;
 									y = rotY + refY + y1 + offsetY;
 								}
@@ -221,16 +221,16 @@ namespace FTLib {
 								// offset from the centre, so the returned point is the centre
 								// itself.
 								_f2ef6_.Add(new PointD(centerX, centerY));
-								if (FTCompare._f3f79_(cursor, new PointD(centerX, centerY)) < _f2edf_) {
+								if (FTCompare.Distance(cursor, new PointD(centerX, centerY)) < _f2edf_) {
 									snapX = 0;
 									snapY = 0;
 									found = true;
 								}
 								double X = -a;
 								double Y = 0;
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, _f35fb_, X, Y);
-									var rotY = FTObject._f34c7_(0, _f35fb_, X, Y);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, _f35fb_, X, Y);
+									var rotY = FTObject.RotateCoordinate(0, _f35fb_, X, Y);
 									X = rotX;
 									Y = rotY;
 								}
@@ -240,12 +240,12 @@ namespace FTLib {
 								// quadrants that are not on the drawn part of an arc. The call
 								// also overwrites hit_point, and the final value is set only on
 								// success.
-								if (_f368e_(candidateLeft, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare._f3afe_(hit_point, candidateLeft)) {
+								if (_f368e_(candidateLeft, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare.IsEqual(hit_point, candidateLeft)) {
 									_f2ef6_.Add(candidateLeft);
 									// This test uses the raw point, not the cursor rotated back,
 									// because the candidate has already been rotated into screen
 									// space.
-									if (FTCompare._f3f79_(point, candidateLeft) < _f2edf_) {
+									if (FTCompare.Distance(point, candidateLeft) < _f2edf_) {
 										snapX = X;
 										snapY = Y;
 										found = true;
@@ -253,16 +253,16 @@ namespace FTLib {
 								}
 								X = a;
 								Y = 0;
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, _f35fb_, X, Y);
-									var rotY = FTObject._f34c7_(0, _f35fb_, X, Y);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, _f35fb_, X, Y);
+									var rotY = FTObject.RotateCoordinate(0, _f35fb_, X, Y);
 									X = rotX;
 									Y = rotY;
 								}
 								var candidateRight = new PointD(X + centerX, Y + centerY);
-								if (_f368e_(candidateRight, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare._f3afe_(hit_point, candidateRight)) {
+								if (_f368e_(candidateRight, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare.IsEqual(hit_point, candidateRight)) {
 									_f2ef6_.Add(candidateRight);
-									if (FTCompare._f3f79_(point, candidateRight) < _f2edf_) {
+									if (FTCompare.Distance(point, candidateRight) < _f2edf_) {
 										snapX = X;
 										snapY = Y;
 										found = true;
@@ -270,16 +270,16 @@ namespace FTLib {
 								}
 								X = 0;
 								Y = -b;
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, _f35fb_, X, Y);
-									var rotY = FTObject._f34c7_(0, _f35fb_, X, Y);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, _f35fb_, X, Y);
+									var rotY = FTObject.RotateCoordinate(0, _f35fb_, X, Y);
 									X = rotX;
 									Y = rotY;
 								}
 								var candidateTop = new PointD(X + centerX, Y + centerY);
-								if (_f368e_(candidateTop, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare._f3afe_(hit_point, candidateTop)) {
+								if (_f368e_(candidateTop, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare.IsEqual(hit_point, candidateTop)) {
 									_f2ef6_.Add(candidateTop);
-									if (FTCompare._f3f79_(point, candidateTop) < _f2edf_) {
+									if (FTCompare.Distance(point, candidateTop) < _f2edf_) {
 										snapX = X;
 										snapY = Y;
 										found = true;
@@ -287,16 +287,16 @@ namespace FTLib {
 								}
 								X = 0;
 								Y = b;
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, _f35fb_, X, Y);
-									var rotY = FTObject._f34c7_(0, _f35fb_, X, Y);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, _f35fb_, X, Y);
+									var rotY = FTObject.RotateCoordinate(0, _f35fb_, X, Y);
 									X = rotX;
 									Y = rotY;
 								}
 								var candidateBottom = new PointD(X + centerX, Y + centerY);
-								if (_f368e_(candidateBottom, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare._f3afe_(hit_point, candidateBottom)) {
+								if (_f368e_(candidateBottom, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare.IsEqual(hit_point, candidateBottom)) {
 									_f2ef6_.Add(candidateBottom);
-									if (FTCompare._f3f79_(point, candidateBottom) < _f2edf_) {
+									if (FTCompare.Distance(point, candidateBottom) < _f2edf_) {
 										snapX = X;
 										snapY = Y;
 										found = true;
@@ -332,20 +332,20 @@ namespace FTLib {
 						double offsetX = options._f36e5_ ? _fdcd_ : 0;
 						double offsetY = options._f36e5_ ? _fdce_ : 0;
 						switch (type) {
-						case _f35f2_.Circle:
-						case _f35f2_.Arc:
-						case _f35f2_.Ellipse:
-						case _f35f2_.Note:
+						case ShapeType.Circle:
+						case ShapeType.Arc:
+						case ShapeType.Ellipse:
+						case ShapeType.EllipticArc:
 							{
-								if ((int)(theta * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, -theta, x - refX - offsetX, y - refY - offsetY);
-									var rotY = FTObject._f34c7_(0, -theta, x - refX - offsetX, y - refY - offsetY);
+								if ((int)(theta * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, -theta, x - refX - offsetX, y - refY - offsetY);
+									var rotY = FTObject.RotateCoordinate(0, -theta, x - refX - offsetX, y - refY - offsetY);
 									x = rotX + refX + offsetX;
 									y = rotY + refY + offsetY;
 								}
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, -_f35fb_, x - refX - x1 - offsetX, y - refY - y1 - offsetY);
-									var rotY = FTObject._f34c7_(0, -_f35fb_, x - refX - x1 - offsetX, y - refY - y1 - offsetY);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, -_f35fb_, x - refX - x1 - offsetX, y - refY - y1 - offsetY);
+									var rotY = FTObject.RotateCoordinate(0, -_f35fb_, x - refX - x1 - offsetX, y - refY - y1 - offsetY);
 									x = rotX + refX + x1 + offsetX;
 									y = rotY + refY + y1 + offsetY;
 								}
@@ -358,9 +358,9 @@ namespace FTLib {
 								bool found = false;
 								double X = a;
 								double Y = b;
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, _f35fb_, X, Y);
-									var rotY = FTObject._f34c7_(0, _f35fb_, X, Y);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, _f35fb_, X, Y);
+									var rotY = FTObject.RotateCoordinate(0, _f35fb_, X, Y);
 									X = rotX;
 									Y = rotY;
 								}
@@ -368,49 +368,49 @@ namespace FTLib {
 								// The distance test uses the unrotated corner against the raw
 								// point while the list gets the rotated corner, so with a nonzero
 								// _f35fb_ the point tested is not the point shown.
-								if (FTCompare._f3f79_(point, new PointD(centerX + a, centerY + b)) < _f2edf_) {
+								if (FTCompare.Distance(point, new PointD(centerX + a, centerY + b)) < _f2edf_) {
 									snapX = X;
 									snapY = Y;
 									found = true;
 								}
 								X = a;
 								Y = -b;
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, _f35fb_, X, Y);
-									var rotY = FTObject._f34c7_(0, _f35fb_, X, Y);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, _f35fb_, X, Y);
+									var rotY = FTObject.RotateCoordinate(0, _f35fb_, X, Y);
 									X = rotX;
 									Y = rotY;
 								}
 								_f2ef6_.Add(new PointD(centerX + X, centerY + Y));
-								if (FTCompare._f3f79_(point, new PointD(centerX + a, centerY - b)) < _f2edf_) {
+								if (FTCompare.Distance(point, new PointD(centerX + a, centerY - b)) < _f2edf_) {
 									snapX = X;
 									snapY = Y;
 									found = true;
 								}
 								X = -a;
 								Y = b;
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, _f35fb_, X, Y);
-									var rotY = FTObject._f34c7_(0, _f35fb_, X, Y);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, _f35fb_, X, Y);
+									var rotY = FTObject.RotateCoordinate(0, _f35fb_, X, Y);
 									X = rotX;
 									Y = rotY;
 								}
 								_f2ef6_.Add(new PointD(centerX + X, centerY + Y));
-								if (FTCompare._f3f79_(point, new PointD(centerX - a, centerY + b)) < _f2edf_) {
+								if (FTCompare.Distance(point, new PointD(centerX - a, centerY + b)) < _f2edf_) {
 									snapX = X;
 									snapY = Y;
 									found = true;
 								}
 								X = -a;
 								Y = -b;
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, _f35fb_, X, Y);
-									var rotY = FTObject._f34c7_(0, _f35fb_, X, Y);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, _f35fb_, X, Y);
+									var rotY = FTObject.RotateCoordinate(0, _f35fb_, X, Y);
 									X = rotX;
 									Y = rotY;
 								}
 								_f2ef6_.Add(new PointD(centerX + X, centerY + Y));
-								if (FTCompare._f3f79_(point, new PointD(centerX - a, centerY - b)) < _f2edf_) {
+								if (FTCompare.Distance(point, new PointD(centerX - a, centerY - b)) < _f2edf_) {
 									snapX = X;
 									snapY = Y;
 									found = true;
@@ -442,12 +442,12 @@ namespace FTLib {
 						double offsetX = options._f36e5_ ? _fdcd_ : 0;
 						double offsetY = options._f36e5_ ? _fdce_ : 0;
 						switch (type) {
-						case _f35f2_.Circle:
-						case _f35f2_.Arc:
+						case ShapeType.Circle:
+						case ShapeType.Arc:
 							{
-								if ((int)(theta * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, -theta, x - refX - offsetX, y - refY - offsetY);
-									var rotY = FTObject._f34c7_(0, -theta, x - refX - offsetX, y - refY - offsetY);
+								if ((int)(theta * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, -theta, x - refX - offsetX, y - refY - offsetY);
+									var rotY = FTObject.RotateCoordinate(0, -theta, x - refX - offsetX, y - refY - offsetY);
 									x = rotX + refX + offsetX;
 									y = rotY + refY + offsetY;
 								}
@@ -463,28 +463,28 @@ namespace FTLib {
 								// When the source is level with the centre the polar line is
 								// vertical at x = a²/cv_x, and it cannot be solved for y in the
 								// general branch because that branch divides by cv_y.
-								if (FTCompare._f3afe_(cv_y, 0)) {
-									if (!FTCompare._f3afe_(cv_x, 0)) {
+								if (FTCompare.IsEqual(cv_y, 0)) {
+									if (!FTCompare.IsEqual(cv_x, 0)) {
 										// For example, with a = 5 and the source at (10, 0): hx =
 										// 2.5, o = 18.75 and hy is about 4.33.
 										double hx = a * a / cv_x;
 										double o = a * a - hx * hx;
 										if (o >= 0) {
-											double hy = FTCompare._f3afe_(o, 0) ? 0 : System.Math.Sqrt(o);
+											double hy = FTCompare.IsEqual(o, 0) ? 0 : System.Math.Sqrt(o);
 											double upperY = hy;
 											double lowerY = -hy;
 											var candidate = new PointD(hx + centerX, upperY + centerY);
-											if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare._f3afe_(hit_point, candidate)) {
+											if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare.IsEqual(hit_point, candidate)) {
 												_f2ef6_.Add(candidate);
 											}
 											candidate = new PointD(hx + centerX, lowerY + centerY);
-											if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare._f3afe_(hit_point, candidate)) {
+											if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare.IsEqual(hit_point, candidate)) {
 												_f2ef6_.Add(candidate);
 											}
 											// Between the two touch points, the lower one is
 											// chosen only when it is strictly nearer the cursor,
 											// so a tie keeps the upper one.
-											if (FTCompare._f3f79_(new PointD(x, y), new PointD(hx + centerX, lowerY + centerY)) < FTCompare._f3f79_(new PointD(x, y), new PointD(hx + centerX, upperY + centerY))) {
+											if (FTCompare.Distance(new PointD(x, y), new PointD(hx + centerX, lowerY + centerY)) < FTCompare.Distance(new PointD(x, y), new PointD(hx + centerX, upperY + centerY))) {
 												upperY = lowerY;
 											}
 											// The nearer touch point is returned even if _f368e_
@@ -501,7 +501,7 @@ namespace FTLib {
 									// circle.
 									double dd = -a * a * cv_y * cv_y + cv_y * cv_y * cv_y * cv_y + cv_x * cv_x * cv_y * cv_y;
 									if (dd >= 0) {
-										double s2 = FTCompare._f3afe_(dd, 0) ? 0 : 2 * System.Math.Sqrt(dd);
+										double s2 = FTCompare.IsEqual(dd, 0) ? 0 : 2 * System.Math.Sqrt(dd);
 										// These are the two roots of the polar line meeting the
 										// circle. For example, with a = 5 and the source at (0,
 										// 10): cx0 and cx1 are about ∓4.33, and cy is 2.5.
@@ -510,14 +510,14 @@ namespace FTLib {
 										double cx1 = a * (2 * cv_x * a + s2) / (2 * (cv_y * cv_y + cv_x * cv_x));
 										double cy1 = (a * a - cx1 * cv_x) / cv_y;
 										var candidate = new PointD(cx0 + centerX, cy0 + centerY);
-										if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare._f3afe_(hit_point, candidate)) {
+										if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare.IsEqual(hit_point, candidate)) {
 											_f2ef6_.Add(candidate);
 										}
 										candidate = new PointD(cx1 + centerX, cy1 + centerY);
-										if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare._f3afe_(hit_point, candidate)) {
+										if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare.IsEqual(hit_point, candidate)) {
 											_f2ef6_.Add(candidate);
 										}
-										if (FTCompare._f3f79_(new PointD(x, y), new PointD(cx1 + centerX, cy1 + centerY)) < FTCompare._f3f79_(new PointD(x, y), new PointD(cx0 + centerX, cy0 + centerY))) {
+										if (FTCompare.Distance(new PointD(x, y), new PointD(cx1 + centerX, cy1 + centerY)) < FTCompare.Distance(new PointD(x, y), new PointD(cx0 + centerX, cy0 + centerY))) {
 											cx0 = cx1;
 											cy0 = cy1;
 										}
@@ -527,25 +527,25 @@ namespace FTLib {
 								}
 								break;
 							}
-						case _f35f2_.Ellipse:
-						case _f35f2_.Note:
+						case ShapeType.Ellipse:
+						case ShapeType.EllipticArc:
 							{
-								if ((int)(theta * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, -theta, x - refX - offsetX, y - refY - offsetY);
-									var rotY = FTObject._f34c7_(0, -theta, x - refX - offsetX, y - refY - offsetY);
+								if ((int)(theta * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, -theta, x - refX - offsetX, y - refY - offsetY);
+									var rotY = FTObject.RotateCoordinate(0, -theta, x - refX - offsetX, y - refY - offsetY);
 									x = rotX + refX + offsetX;
 									y = rotY + refY + offsetY;
 								}
-								if ((int)(_f35fb_ * _f352d_) != 0) {
-									var rotX = FTObject._f34c7_(1, -_f35fb_, x - refX - x1 - offsetX, y - refY - y1 - offsetY);
-									var rotY = FTObject._f34c7_(0, -_f35fb_, x - refX - x1 - offsetX, y - refY - y1 - offsetY);
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, -_f35fb_, x - refX - x1 - offsetX, y - refY - y1 - offsetY);
+									var rotY = FTObject.RotateCoordinate(0, -_f35fb_, x - refX - x1 - offsetX, y - refY - y1 - offsetY);
 									x = rotX + refX + x1 + offsetX;
 									y = rotY + refY + y1 + offsetY;
 									// The tangent source is turned by -_f35fb_ into the ellipse's
 									// own frame, just like the cursor, so the axis-aligned
 									// formulas below apply.
-									var targetX = FTObject._f34c7_(1, -_f35fb_, _f23a5_.X - refX - x1 - offsetX, _f23a5_.Y - refY - y1 - offsetY) + refX + x1 + offsetX;
-									var targetY = FTObject._f34c7_(0, -_f35fb_, _f23a5_.X - refX - x1 - offsetX, _f23a5_.Y - refY - y1 - offsetY) + refY + y1 + offsetY;
+									var targetX = FTObject.RotateCoordinate(1, -_f35fb_, _f23a5_.X - refX - x1 - offsetX, _f23a5_.Y - refY - y1 - offsetY) + refX + x1 + offsetX;
+									var targetY = FTObject.RotateCoordinate(0, -_f35fb_, _f23a5_.X - refX - x1 - offsetX, _f23a5_.Y - refY - y1 - offsetY) + refY + y1 + offsetY;
 									// This writes to the parameter's copy, so the caller's _f23a5_
 									// keeps its value.
 									_f23a5_.X = targetX;
@@ -558,8 +558,8 @@ namespace FTLib {
 								var toTarget = new PointD(_f23a5_.X - centerX, _f23a5_.Y - centerY);
 								double cv_x = toTarget.X;
 								double cv_y = toTarget.Y;
-								if (FTCompare._f3afe_(cv_y, 0)) {
-									if (!FTCompare._f3afe_(cv_x, 0)) {
+								if (FTCompare.IsEqual(cv_y, 0)) {
+									if (!FTCompare.IsEqual(cv_x, 0)) {
 										double hx = a * a / cv_x;
 										// The source lies outside the ellipse only when |cv_x| ≥
 										// a. Then hy = b·√(cv_x² − a²)/cv_x, which is negative for
@@ -567,41 +567,41 @@ namespace FTLib {
 										// swaps which point is called upper.
 										double o = -a * a + cv_x * cv_x;
 										if (o >= 0) {
-											double hy = FTCompare._f3afe_(o, 0) ? 0 : b * System.Math.Sqrt(o) / cv_x;
+											double hy = FTCompare.IsEqual(o, 0) ? 0 : b * System.Math.Sqrt(o) / cv_x;
 											double upperY = hy;
 											double lowerY = -hy;
 											double X = hx;
 											double Y = upperY;
 											double otherX = hx, otherY = lowerY;
-											if ((int)(_f35fb_ * _f352d_) != 0) {
-												var rotX = FTObject._f34c7_(1, _f35fb_, X, Y);
-												var rotY = FTObject._f34c7_(0, _f35fb_, X, Y);
+											if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+												var rotX = FTObject.RotateCoordinate(1, _f35fb_, X, Y);
+												var rotY = FTObject.RotateCoordinate(0, _f35fb_, X, Y);
 												X = rotX;
 												Y = rotY;
 											}
 											var candidate = new PointD(X + centerX, Y + centerY);
-											if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare._f3afe_(hit_point, candidate)) {
+											if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare.IsEqual(hit_point, candidate)) {
 												_f2ef6_.Add(candidate);
 											}
-											if ((int)(_f35fb_ * _f352d_) != 0) {
-												var rotX = FTObject._f34c7_(1, _f35fb_, otherX, otherY);
-												var rotY = FTObject._f34c7_(0, _f35fb_, otherX, otherY);
+											if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+												var rotX = FTObject.RotateCoordinate(1, _f35fb_, otherX, otherY);
+												var rotY = FTObject.RotateCoordinate(0, _f35fb_, otherX, otherY);
 												otherX = rotX;
 												otherY = rotY;
 											}
 											candidate = new PointD(otherX + centerX, otherY + centerY);
-											if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare._f3afe_(hit_point, candidate)) {
+											if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare.IsEqual(hit_point, candidate)) {
 												_f2ef6_.Add(candidate);
 											}
 											// The nearer point is chosen in the ellipse's own
 											// frame and only then rotated back, which agrees with
 											// the cursor having been rotated into that frame.
-											if (FTCompare._f3f79_(new PointD(x, y), new PointD(hx + centerX, lowerY + centerY)) < FTCompare._f3f79_(new PointD(x, y), new PointD(hx + centerX, upperY + centerY))) {
+											if (FTCompare.Distance(new PointD(x, y), new PointD(hx + centerX, lowerY + centerY)) < FTCompare.Distance(new PointD(x, y), new PointD(hx + centerX, upperY + centerY))) {
 												upperY = lowerY;
 											}
-											if ((int)(_f35fb_ * _f352d_) != 0) {
-												var rotX = FTObject._f34c7_(1, _f35fb_, hx, upperY);
-												var rotY = FTObject._f34c7_(0, _f35fb_, hx, upperY);
+											if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+												var rotX = FTObject.RotateCoordinate(1, _f35fb_, hx, upperY);
+												var rotY = FTObject.RotateCoordinate(0, _f35fb_, hx, upperY);
 												hx = rotX;
 												upperY = rotY;
 											}
@@ -615,7 +615,7 @@ namespace FTLib {
 									// the circle's case when a equals b.
 									double dd = -a * a * cv_y * cv_y * b * b + a * a * cv_y * cv_y * cv_y * cv_y + b * b * cv_x * cv_x * cv_y * cv_y;
 									if (dd >= 0) {
-										double s2 = FTCompare._f3afe_(dd, 0) ? 0 : 2 * System.Math.Sqrt(dd);
+										double s2 = FTCompare.IsEqual(dd, 0) ? 0 : 2 * System.Math.Sqrt(dd);
 										double cx0 = a * a * (2 * b * b * cv_x - s2) / (2 * (a * a * cv_y * cv_y + b * b * cv_x * cv_x));
 										// Each cy comes from the polar line cx·cv_x/a² +
 										// cy·cv_y/b² = 1.
@@ -626,33 +626,33 @@ namespace FTLib {
 										double firstY = cy0;
 										double secondX = cx1;
 										double secondY = cy1;
-										if ((int)(_f35fb_ * _f352d_) != 0) {
-											var rotX = FTObject._f34c7_(1, _f35fb_, firstX, firstY);
-											var rotY = FTObject._f34c7_(0, _f35fb_, firstX, firstY);
+										if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+											var rotX = FTObject.RotateCoordinate(1, _f35fb_, firstX, firstY);
+											var rotY = FTObject.RotateCoordinate(0, _f35fb_, firstX, firstY);
 											firstX = rotX;
 											firstY = rotY;
 										}
 										var candidate = new PointD(firstX + centerX, firstY + centerY);
-										if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare._f3afe_(hit_point, candidate)) {
+										if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare.IsEqual(hit_point, candidate)) {
 											_f2ef6_.Add(candidate);
 										}
-										if ((int)(_f35fb_ * _f352d_) != 0) {
-											var rotX = FTObject._f34c7_(1, _f35fb_, secondX, secondY);
-											var rotY = FTObject._f34c7_(0, _f35fb_, secondX, secondY);
+										if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+											var rotX = FTObject.RotateCoordinate(1, _f35fb_, secondX, secondY);
+											var rotY = FTObject.RotateCoordinate(0, _f35fb_, secondX, secondY);
 											secondX = rotX;
 											secondY = rotY;
 										}
 										candidate = new PointD(secondX + centerX, secondY + centerY);
-										if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare._f3afe_(hit_point, candidate)) {
+										if (_f368e_(candidate, pref, rotation, _fdcd_, _fdce_, _f247_, _f248_, check_outside, out hit_point, out _, out _, _f2edf_, options) && FTCompare.IsEqual(hit_point, candidate)) {
 											_f2ef6_.Add(candidate);
 										}
-										if (FTCompare._f3f79_(new PointD(x, y), new PointD(cx1 + centerX, cy1 + centerY)) < FTCompare._f3f79_(new PointD(x, y), new PointD(cx0 + centerX, cy0 + centerY))) {
+										if (FTCompare.Distance(new PointD(x, y), new PointD(cx1 + centerX, cy1 + centerY)) < FTCompare.Distance(new PointD(x, y), new PointD(cx0 + centerX, cy0 + centerY))) {
 											cx0 = cx1;
 											cy0 = cy1;
 										}
-										if ((int)(_f35fb_ * _f352d_) != 0) {
-											var rotX = FTObject._f34c7_(1, _f35fb_, cx0, cy0);
-											var rotY = FTObject._f34c7_(0, _f35fb_, cx0, cy0);
+										if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+											var rotX = FTObject.RotateCoordinate(1, _f35fb_, cx0, cy0);
+											var rotY = FTObject.RotateCoordinate(0, _f35fb_, cx0, cy0);
 											cx0 = rotX;
 											cy0 = rotY;
 										}

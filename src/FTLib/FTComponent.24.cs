@@ -50,11 +50,11 @@ namespace FTLib
                         PointD hit;
                         bool hitFlag;
                         int hitSegment;
-                        if (!(_f368e_(candidate, pref, rotation, offsetX, offsetY, scaleX, scaleY, check_outside, out hit, out hitFlag, out hitSegment, tolerance, options) && FTCompare._f3afe_(hit, candidate))) {
+                        if (!(_f368e_(candidate, pref, rotation, offsetX, offsetY, scaleX, scaleY, check_outside, out hit, out hitFlag, out hitSegment, tolerance, options) && FTCompare.IsEqual(hit, candidate))) {
                             return false;
                         }
                         candidates.Add(candidate);
-                        double dist = FTCompare._f3f79_(point, candidate);
+                        double dist = FTCompare.Distance(point, candidate);
                         if (dist < mindist) {
                             mindist = dist;
                             best = candidate;
@@ -65,13 +65,13 @@ namespace FTLib
 
                     /// <summary>
                     /// Applies the component's own rotation _f35fb_ to an offset measured from the
-                    /// centre. It does nothing when (int)(_f35fb_ * _f352d_) is zero, the same test
+                    /// centre. It does nothing when (int)(_f35fb_ * PrecisionFactor) is zero, the same test
                     /// used elsewhere before rotating.
                     /// </summary>
                     private void RotateOffset(ref double x, ref double y) {
-                        if ((int)(_f35fb_ * _f352d_) != 0) {
-                            double rotX = FTObject._f34c7_(1, _f35fb_, x, y);
-                            double rotY = FTObject._f34c7_(0, _f35fb_, x, y);
+                        if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+                            double rotX = FTObject.RotateCoordinate(1, _f35fb_, x, y);
+                            double rotY = FTObject.RotateCoordinate(0, _f35fb_, x, y);
                             x = rotX;
                             y = rotY;
                         }
@@ -98,17 +98,17 @@ namespace FTLib
                         d = options._f36e5_ ? offsetX : 0.0;
                         e = options._f36e5_ ? offsetY : 0.0;
                         switch (type) {
-                            case ComponentGraphics._c1a8_._s2d_._f35f2_.Line:
-                            case ComponentGraphics._c1a8_._s2d_._f35f2_._e191_: {
+                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Line:
+                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline: {
                                 // Undo the caller's rotation about pref plus offset, so the cursor
                                 // is in the same frame as the unrotated shape.
-                                if ((int)(a * _f352d_) != 0) {
-                                    double rotX = FTObject._f34c7_(1, -a, i - refX - d, j - refY - e) + refX + d;
-                                    double rotY = FTObject._f34c7_(0, -a, i - refX - d, j - refY - e) + refY + e;
+                                if ((int)(a * PrecisionFactor) != 0) {
+                                    double rotX = FTObject.RotateCoordinate(1, -a, i - refX - d, j - refY - e) + refX + d;
+                                    double rotY = FTObject.RotateCoordinate(0, -a, i - refX - d, j - refY - e) + refY + e;
                                     i = rotX;
                                     j = rotY;
                                 }
-                                if (type == ComponentGraphics._c1a8_._s2d_._f35f2_._e191_) {
+                                if (type == ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline) {
                                     // Polyline segments load their endpoints into the shared
                                     // x1..y2 fields. They are zeroed again once the scaled copies
                                     // below exist, so this branch must read them before the reset.
@@ -124,7 +124,7 @@ namespace FTLib
                                 PointD p = new PointD(target.X, target.Y);
                                 double x = p.X;
                                 double y = p.Y;
-                                if (type == ComponentGraphics._c1a8_._s2d_._f35f2_._e191_) {
+                                if (type == ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline) {
                                     double zero = 0.0;
                                     y2 = zero;
                                     x2 = zero;
@@ -133,9 +133,9 @@ namespace FTLib
                                 }
                                 // The vertical and horizontal cases avoid dividing by a zero or
                                 // infinite slope.
-                                if (FTCompare._f3afe_(lx1, lx2)) {        // Vertical
+                                if (FTCompare.IsEqual(lx1, lx2)) {        // Vertical
                                     x = lx1;
-                                } else if (FTCompare._f3afe_(ly1, ly2)) { // Horizontal
+                                } else if (FTCompare.IsEqual(ly1, ly2)) { // Horizontal
                                     y = ly1;
                                 } else {
                                     // Foot of the perpendicular from the target. The line is y =
@@ -158,9 +158,9 @@ namespace FTLib
                                 }
                                 break;
                             }
-                            case ComponentGraphics._c1a8_._s2d_._f35f2_.Rectangle:
-                            case ComponentGraphics._c1a8_._s2d_._f35f2_._e192_:
-                            case ComponentGraphics._c1a8_._s2d_._f35f2_.Text: {
+                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle:
+                            case ComponentGraphics._c1a8_._s2d_.ShapeType.FilledRectangle:
+                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Text: {
                                 PointD tp = new PointD(target.X, target.Y);
                                 double tx = tp.X;
                                 double ty = tp.Y;
@@ -168,21 +168,21 @@ namespace FTLib
                                 double ay;
                                 // The shape's own rotation _f35fb_ is removed from both the cursor
                                 // and the target, so the edges below are axis-aligned.
-                                if ((int)(_f35fb_ * _f352d_) != 0) {
-                                    ax = FTObject._f34c7_(1, -_f35fb_, i - refX - _f1167_ - d, j - refY - _f1175_ - e) + refX + _f1167_ + d;
-                                    ay = FTObject._f34c7_(0, -_f35fb_, i - refX - _f1167_ - d, j - refY - _f1175_ - e) + refY + _f1175_ + e;
+                                if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+                                    ax = FTObject.RotateCoordinate(1, -_f35fb_, i - refX - _f1167_ - d, j - refY - _f1175_ - e) + refX + _f1167_ + d;
+                                    ay = FTObject.RotateCoordinate(0, -_f35fb_, i - refX - _f1167_ - d, j - refY - _f1175_ - e) + refY + _f1175_ + e;
                                     i = ax;
                                     j = ay;
                                     double ax4;
                                     double ay4;
-                                    ax4 = FTObject._f34c7_(1, -_f35fb_, tx - refX - _f1167_ - d, ty - refY - _f1175_ - e) + refX + _f1167_ + d;
-                                    ay4 = FTObject._f34c7_(0, -_f35fb_, tx - refX - _f1167_ - d, ty - refY - _f1175_ - e) + refY + _f1175_ + e;
+                                    ax4 = FTObject.RotateCoordinate(1, -_f35fb_, tx - refX - _f1167_ - d, ty - refY - _f1175_ - e) + refX + _f1167_ + d;
+                                    ay4 = FTObject.RotateCoordinate(0, -_f35fb_, tx - refX - _f1167_ - d, ty - refY - _f1175_ - e) + refY + _f1175_ + e;
                                     tx = ax4;
                                     ty = ay4;
                                 }
-                                if ((int)(a * _f352d_) != 0) {
-                                    double ax1 = FTObject._f34c7_(1, -a, i - refX - d, j - refY - e) + refX + d;
-                                    double ay2 = FTObject._f34c7_(0, -a, i - refX - d, j - refY - e) + refY + e;
+                                if ((int)(a * PrecisionFactor) != 0) {
+                                    double ax1 = FTObject.RotateCoordinate(1, -a, i - refX - d, j - refY - e) + refX + d;
+                                    double ay2 = FTObject.RotateCoordinate(0, -a, i - refX - d, j - refY - e) + refY + e;
                                     i = ax1;
                                     j = ay2;
                                 }
@@ -212,14 +212,14 @@ namespace FTLib
                                         // Candidates are recorded rotated back about the scaled
                                         // centre, in the frame the caller sees. Distances are
                                         // still measured in the unrotated frame.
-                                        if ((int)(_f35fb_ * _f352d_) != 0) {
-                                            double rotCornX = FTObject._f34c7_(1, _f35fb_, cx - centerX, cy - centerY);
-                                            double rotCornY = FTObject._f34c7_(0, _f35fb_, cx - centerX, cy - centerY);
+                                        if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+                                            double rotCornX = FTObject.RotateCoordinate(1, _f35fb_, cx - centerX, cy - centerY);
+                                            double rotCornY = FTObject.RotateCoordinate(0, _f35fb_, cx - centerX, cy - centerY);
                                             candidates.Add(new PointD(rotCornX + centerX, rotCornY + centerY));
                                         } else {
                                             candidates.Add(new PointD(cx, cy));
                                         }
-                                        double dist = FTCompare._f3f79_(new PointD(i, j), new PointD(cx, cy));
+                                        double dist = FTCompare.Distance(new PointD(i, j), new PointD(cx, cy));
                                         if (dist < mindist) {
                                             bestX = cx;
                                             bestY = cy;
@@ -231,9 +231,9 @@ namespace FTLib
                                 if (found) {
                                     // The winning point is rotated back the same way as the
                                     // recorded candidates.
-                                    if ((int)(_f35fb_ * _f352d_) != 0) {
-                                        double x = FTObject._f34c7_(1, _f35fb_, bestX - centerX, bestY - centerY);
-                                        double y = FTObject._f34c7_(0, _f35fb_, bestX - centerX, bestY - centerY);
+                                    if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+                                        double x = FTObject.RotateCoordinate(1, _f35fb_, bestX - centerX, bestY - centerY);
+                                        double y = FTObject.RotateCoordinate(0, _f35fb_, bestX - centerX, bestY - centerY);
                                         hit_point = new PointD(x + centerX, y + centerY);
                                     } else {
                                         hit_point = new PointD(bestX, bestY);
@@ -242,11 +242,11 @@ namespace FTLib
                                 }
                                 break;
                             }
-                            case ComponentGraphics._c1a8_._s2d_._f35f2_.Circle:
-                            case ComponentGraphics._c1a8_._s2d_._f35f2_.Arc: {
-                                if ((int)(a * _f352d_) != 0) {
-                                    double rotX = FTObject._f34c7_(1, -a, i - refX - d, j - refY - e) + refX + d;
-                                    double rotY = FTObject._f34c7_(0, -a, i - refX - d, j - refY - e) + refY + e;
+                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Circle:
+                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Arc: {
+                                if ((int)(a * PrecisionFactor) != 0) {
+                                    double rotX = FTObject.RotateCoordinate(1, -a, i - refX - d, j - refY - e) + refX + d;
+                                    double rotY = FTObject.RotateCoordinate(0, -a, i - refX - d, j - refY - e) + refY + e;
                                     i = rotX;
                                     j = rotY;
                                 }
@@ -267,7 +267,7 @@ namespace FTLib
                                 // When the target lies on the vertical line through the centre,
                                 // the top and bottom points are tried. The one on the cursor's
                                 // side is tried first, but both are tested.
-                                if (FTCompare._f3afe_(relX, 0f)) {
+                                if (FTCompare.IsEqual(relX, 0f)) {
                                     // Intersection with vertical axis
                                     offX = 0.0;
                                     offY = (j < centerY) ? -axisY : axisY;
@@ -276,7 +276,7 @@ namespace FTLib
                                 }
                                 // This is the same for the horizontal axis, using the left and
                                 // right points.
-                                if (FTCompare._f3afe_(relY, 0f)) {
+                                if (FTCompare.IsEqual(relY, 0f)) {
                                     // Intersection with horizontal axis
                                     offX = (i < centerX) ? -axisX : axisX;
                                     offY = 0.0;
@@ -289,7 +289,7 @@ namespace FTLib
                                     hit_point = best;
                                     return true;
                                 }
-                                if (!FTCompare._f3afe_(relX, 0f) && !FTCompare._f3afe_(relY, 0f)) {
+                                if (!FTCompare.IsEqual(relX, 0f) && !FTCompare.IsEqual(relY, 0f)) {
                                     // This is the point at radius axisX in the direction of the
                                     // target, so only axisX is used. Example: axisX=5, slope=0.75
                                     // gives sqrt(25*1.5625)=6.25, so offX=6.25/1.5625=4 and
@@ -312,24 +312,24 @@ namespace FTLib
                                 }
                                 break;
                             }
-                            case ComponentGraphics._c1a8_._s2d_._f35f2_.Ellipse:
-                            case ComponentGraphics._c1a8_._s2d_._f35f2_._e193_: {
-                                if ((int)(a * _f352d_) != 0) {
-                                    double x = FTObject._f34c7_(1, -a, i - refX - d, j - refY - e) + refX + d;
-                                    double y2 = FTObject._f34c7_(0, -a, i - refX - d, j - refY - e) + refY + e;
+                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Ellipse:
+                            case ComponentGraphics._c1a8_._s2d_.ShapeType.EllipticArc: {
+                                if ((int)(a * PrecisionFactor) != 0) {
+                                    double x = FTObject.RotateCoordinate(1, -a, i - refX - d, j - refY - e) + refX + d;
+                                    double y2 = FTObject.RotateCoordinate(0, -a, i - refX - d, j - refY - e) + refY + e;
                                     i = x;
                                     j = y2;
                                 }
                                 // Here the shape rotation is taken about x1, y1 and removed from
                                 // the cursor and target, so the axis tests below work on an
                                 // upright ellipse.
-                                if ((int)(_f35fb_ * _f352d_) != 0) {
-                                    double x3 = FTObject._f34c7_(1, -_f35fb_, i - refX - x1 - d, j - refY - y1 - e) + refX + x1 + d;
-                                    double y3 = FTObject._f34c7_(0, -_f35fb_, i - refX - x1 - d, j - refY - y1 - e) + refY + y1 + e;
+                                if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+                                    double x3 = FTObject.RotateCoordinate(1, -_f35fb_, i - refX - x1 - d, j - refY - y1 - e) + refX + x1 + d;
+                                    double y3 = FTObject.RotateCoordinate(0, -_f35fb_, i - refX - x1 - d, j - refY - y1 - e) + refY + y1 + e;
                                     i = x3;
                                     j = y3;
-                                    double x4 = FTObject._f34c7_(1, -_f35fb_, target.X - refX - x1 - d, target.Y - refY - y1 - e) + refX + x1 + d;
-                                    double y4 = FTObject._f34c7_(0, -_f35fb_, target.X - refX - x1 - d, target.Y - refY - y1 - e) + refY + y1 + e;
+                                    double x4 = FTObject.RotateCoordinate(1, -_f35fb_, target.X - refX - x1 - d, target.Y - refY - y1 - e) + refX + x1 + d;
+                                    double y4 = FTObject.RotateCoordinate(0, -_f35fb_, target.X - refX - x1 - d, target.Y - refY - y1 - e) + refY + y1 + e;
                                     target.X = x4;
                                     target.Y = y4;
                                 }
@@ -343,7 +343,7 @@ namespace FTLib
                                 double mindist = 2.0 * tolerance;
                                 PointD best = default(PointD);
                                 bool found = false;
-                                if (FTCompare._f3afe_(relX, 0f)) {
+                                if (FTCompare.IsEqual(relX, 0f)) {
                                     // Intersection with vertical axis
                                     for (int n = 0; n < 2; n++) {
                                         double offX = 0.0;
@@ -355,7 +355,7 @@ namespace FTLib
                                         found |= TestCandidate(new PointD(offX + centerX, offY + centerY), point, pref, rotation, offsetX, offsetY, scaleX, scaleY, check_outside, candidates, tolerance, options, ref mindist, ref best);
                                     }
                                 }
-                                if (FTCompare._f3afe_(relY, 0f)) {
+                                if (FTCompare.IsEqual(relY, 0f)) {
                                     // Intersection with horizontal axis
                                     for (int n = 0; n < 2; n++) {
                                         double offX = (n == 0) ? -axisX : axisX;
@@ -368,7 +368,7 @@ namespace FTLib
                                     hit_point = best;
                                     return true;
                                 }
-                                if (!FTCompare._f3afe_(relX, 0f) && !FTCompare._f3afe_(relY, 0f)) {
+                                if (!FTCompare.IsEqual(relX, 0f) && !FTCompare.IsEqual(relY, 0f)) {
                                     // General case. The real roots of the quartic in ci, scaled by
                                     // axisX, give x offsets of the ellipse points whose normal
                                     // passes through the target. There are at most four of them.
@@ -389,7 +389,7 @@ namespace FTLib
                                         ci[0] = -axisX * axisX * relX * relX;
                                         // If the root solver throws, the whole lookup reports no
                                         // hit instead of passing the exception on.
-                                        _c232_._f408e_(deg, ci, ref real, ref imag);
+                                        GeometryMath.SolvePolynomialRoots(deg, ci, ref real, ref imag);
                                     } catch {
                                         hit_point = default(PointD);
                                         return false;
@@ -398,19 +398,19 @@ namespace FTLib
                                         // Complex roots have no point on the ellipse. Only roots
                                         // for which FTCompare._f3afe_ holds between the imaginary
                                         // part and zero are used.
-                                        if (!FTCompare._f3afe_(imag[k], 0f)) {
+                                        if (!FTCompare.IsEqual(imag[k], 0f)) {
                                             continue;
                                         }
                                         double rootX = axisX * real[k];
                                         // Repeated roots are skipped, whether they match the
                                         // previous one or any kept so far, so each point is tested
                                         // once.
-                                        if (FTCompare._f3afe_(last, rootX)) {
+                                        if (FTCompare.IsEqual(last, rootX)) {
                                             continue;
                                         }
                                         bool duplicate = false;
                                         for (int m = 0; m < count; m++) {
-                                            if (FTCompare._f3afe_(rootX, roots[m])) {
+                                            if (FTCompare.IsEqual(rootX, roots[m])) {
                                                 duplicate = true;
                                                 break;
                                             }

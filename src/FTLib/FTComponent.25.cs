@@ -60,13 +60,13 @@ namespace FTLib
 						// Ellipse-like shapes turn only their centre by the drawing rotation; the
 						// shape's own orientation is added to their angle separately.
 						if ( type == ShapeType.Circle || type == ShapeType.Arc || type == ShapeType.Ellipse || type == ShapeType.EllipticArc ) {
-							double x = FTObject._f34c7_( 1, rotation, x1, y1 );
-							double y = FTObject._f34c7_( 0, rotation, x1, y1 );
+							double x = FTObject.RotateCoordinate( 1, rotation, x1, y1 );
+							double y = FTObject.RotateCoordinate( 0, rotation, x1, y1 );
 							
 							if ( type == ShapeType.Circle || type == ShapeType.Ellipse ) {
 								// Equal radii are drawn as a true circle or arc; otherwise the
 								// ellipse is drawn with its tilt.
-								if ( FTCompare._f3afe_( r1, _f35f9_ )) {
+								if ( FTCompare.IsEqual( r1, _f35f9_ )) {
 									_f3608_( new PointD( x, y ), r1, thickness, _f3292_, _f2dd5_, style, true );
 								} else {
 									// The angle is only brought below 360 from above, so negative
@@ -80,7 +80,7 @@ namespace FTLib
 							}
 							
 							if ( type == ShapeType.Arc || type == ShapeType.EllipticArc ) {
-								if ( FTCompare._f3afe_( r1, _f35f9_ )) {
+								if ( FTCompare.IsEqual( r1, _f35f9_ )) {
 									// The drawn start and end are s and e, taken before the wrap
 									// below. That wrap changes only the stored angles, so the
 									// rotated values sent to the arc call can still reach or pass
@@ -106,17 +106,17 @@ namespace FTLib
 						}
 						
 						if ( type == ShapeType.Marker ) {
-							double x1n = FTObject._f34c7_( 1, rotation, x1, y1 );
-							double y1n = FTObject._f34c7_( 0, rotation, x1, y1 );
+							double x1n = FTObject.RotateCoordinate( 1, rotation, x1, y1 );
+							double y1n = FTObject.RotateCoordinate( 0, rotation, x1, y1 );
 							
 							_f360c_( new PointD( x1n, y1n ), color, comment );
 						}
 						
 						if ( type == ShapeType.Line ) {
-							double x1n = FTObject._f34c7_( 1, rotation, x1, y1 );
-							double y1n = FTObject._f34c7_( 0, rotation, x1, y1 );
-							double x2n = FTObject._f34c7_( 1, rotation, x2, y2 );
-							double y2n = FTObject._f34c7_( 0, rotation, x2, y2 );
+							double x1n = FTObject.RotateCoordinate( 1, rotation, x1, y1 );
+							double y1n = FTObject.RotateCoordinate( 0, rotation, x1, y1 );
+							double x2n = FTObject.RotateCoordinate( 1, rotation, x2, y2 );
+							double y2n = FTObject.RotateCoordinate( 0, rotation, x2, y2 );
 							
 							AddLine( new PointD( x1n, y1n ), new PointD( x2n, y2n ), thickness, _f3292_, style, _f345a_, _f345b_ );
 						}
@@ -129,8 +129,8 @@ namespace FTLib
 								double px = _f3600_[i];
 								double py = _f3601_[i];
 								
-								points[i].X = FTObject._f34c7_( 1, rotation, px, py );
-								points[i].Y = FTObject._f34c7_( 0, rotation, px, py );
+								points[i].X = FTObject.RotateCoordinate( 1, rotation, px, py );
+								points[i].Y = FTObject.RotateCoordinate( 0, rotation, px, py );
 							}
 							
 							_f3605_( points, thickness, _f3292_, _f2dd5_, style, _f345a_, _f345b_ );
@@ -141,14 +141,14 @@ namespace FTLib
 							// outline; there are no end caps, so the corner joins stay clean.
 							PointD[] corners = new PointD[5];
 							
-							corners[0].X = FTObject._f34c7_( 1, rotation, x1, y1 );
-							corners[0].Y = FTObject._f34c7_( 0, rotation, x1, y1 );
-							corners[1].X = FTObject._f34c7_( 1, rotation, x1, y2 );
-							corners[1].Y = FTObject._f34c7_( 0, rotation, x1, y2 );
-							corners[2].X = FTObject._f34c7_( 1, rotation, x2, y2 );
-							corners[2].Y = FTObject._f34c7_( 0, rotation, x2, y2 );
-							corners[3].X = FTObject._f34c7_( 1, rotation, x2, y1 );
-							corners[3].Y = FTObject._f34c7_( 0, rotation, x2, y1 );
+							corners[0].X = FTObject.RotateCoordinate( 1, rotation, x1, y1 );
+							corners[0].Y = FTObject.RotateCoordinate( 0, rotation, x1, y1 );
+							corners[1].X = FTObject.RotateCoordinate( 1, rotation, x1, y2 );
+							corners[1].Y = FTObject.RotateCoordinate( 0, rotation, x1, y2 );
+							corners[2].X = FTObject.RotateCoordinate( 1, rotation, x2, y2 );
+							corners[2].Y = FTObject.RotateCoordinate( 0, rotation, x2, y2 );
+							corners[3].X = FTObject.RotateCoordinate( 1, rotation, x2, y1 );
+							corners[3].Y = FTObject.RotateCoordinate( 0, rotation, x2, y1 );
 							corners[4].X = corners[0].X;
 							corners[4].Y = corners[0].Y;
 							
@@ -159,8 +159,8 @@ namespace FTLib
 							double ox = _f1167_;
 							double oy = _f1175_;
 							
-							double tx = FTObject._f34c7_( 1, rotation, ox, oy );
-							double ty = FTObject._f34c7_( 0, rotation, ox, oy );
+							double tx = FTObject.RotateCoordinate( 1, rotation, ox, oy );
+							double ty = FTObject.RotateCoordinate( 0, rotation, ox, oy );
 							
 							double angle = _f35fb_ + rotation;
 							while ( angle >= 360 )
@@ -178,7 +178,7 @@ namespace FTLib
 						
 						// A unit scale on both axes changes nothing and returns false, so callers
 						// can tell no edit took place.
-						if ( FTCompare._f3afe_( scaleX, 1 ) && FTCompare._f3afe_( scaleY, 1 ) )
+						if ( FTCompare.IsEqual( scaleX, 1 ) && FTCompare.IsEqual( scaleY, 1 ) )
 							return false;
 							
 						switch ( type ) {
@@ -220,7 +220,7 @@ namespace FTLib
 								
 								// Unequal scaling turns a circle into an ellipse, and the Ellipse
 								// case turns it back once the radii are equal again.
-								if ( !FTCompare._f3f6a_( r1, _f35f9_ ) )
+								if ( !FTCompare.AngleEqual( r1, _f35f9_ ) )
 									type = ShapeType.Ellipse;
 								break;
 							
@@ -231,7 +231,7 @@ namespace FTLib
 								r1 = Math.Abs( r1 * scaleX );
 								_f35f9_ = Math.Abs( _f35f9_ * scaleY );
 								
-								if ( FTCompare._f3f6a_( r1, _f35f9_ ) )
+								if ( FTCompare.AngleEqual( r1, _f35f9_ ) )
 									type = ShapeType.Circle;
 								break;
 							
@@ -247,7 +247,7 @@ namespace FTLib
 								// counter-clockwise.
 								MirrorArcAngles( scaleX, scaleY );
 								
-								if ( !FTCompare._f3afe_( r1, _f35f9_ ) )
+								if ( !FTCompare.IsEqual( r1, _f35f9_ ) )
 									type = ShapeType.EllipticArc;
 								break;
 							
@@ -262,8 +262,8 @@ namespace FTLib
 								
 								// On becoming a plain arc, the ellipse tilt is folded into the
 								// start and end angles, because Arc drawing ignores _f35fb_.
-								if ( FTCompare._f3afe_( r1, _f35f9_ ) ) {
-									if ( !FTCompare._f3f6b_( _f35fb_ ) ) {
+								if ( FTCompare.IsEqual( r1, _f35f9_ ) ) {
+									if ( !FTCompare.IsZero( _f35fb_ ) ) {
 										_f2eef_ += _f35fb_;
 										while ( _f2eef_ >= 360 )
 											_f2eef_ -= 360;
@@ -341,7 +341,7 @@ namespace FTLib
 					public bool Move( double dx, double dy )
 					{
 						// A zero offset is reported as no change.
-						if ( FTCompare._f3afe_( dx, 0 ) && FTCompare._f3afe_( dy, 0 ) )
+						if ( FTCompare.IsEqual( dx, 0 ) && FTCompare.IsEqual( dy, 0 ) )
 							return false;
 						
 						switch ( type ) {
@@ -395,11 +395,11 @@ namespace FTLib
 								{
 									double ox = x1 * scaleX;
 									double oy = y1 * scaleY;
-									// Rotations that round to zero after scaling by _f352d_ count
+									// Rotations that round to zero after scaling by PrecisionFactor count
 									// as none, which skips the trigonometry for tiny angles.
-									if ( (int)( rotation * _f352d_ ) != 0 ) {
-										double ox1 = FTObject._f34c7_( 1, rotation, ox, oy );
-										double oy1 = FTObject._f34c7_( 0, rotation, ox, oy );
+									if ( (int)( rotation * PrecisionFactor ) != 0 ) {
+										double ox1 = FTObject.RotateCoordinate( 1, rotation, ox, oy );
+										double oy1 = FTObject.RotateCoordinate( 0, rotation, ox, oy );
 										return new RectangleD( ox1, oy1, 1, 1 );
 									} else
 										return new RectangleD( ox, oy, 1, 1 );
@@ -411,11 +411,11 @@ namespace FTLib
 									double oy = y1 * scaleY;
 									double px = x2 * scaleX;
 									double py = y2 * scaleY;
-									if ( (int)( rotation * _f352d_ ) != 0 ) {
-										double ox1 = FTObject._f34c7_( 1, rotation, ox, oy );
-										double oy1 = FTObject._f34c7_( 0, rotation, ox, oy );
-										double px1 = FTObject._f34c7_( 1, rotation, px, py );
-										double py1 = FTObject._f34c7_( 0, rotation, px, py );
+									if ( (int)( rotation * PrecisionFactor ) != 0 ) {
+										double ox1 = FTObject.RotateCoordinate( 1, rotation, ox, oy );
+										double oy1 = FTObject.RotateCoordinate( 0, rotation, ox, oy );
+										double px1 = FTObject.RotateCoordinate( 1, rotation, px, py );
+										double py1 = FTObject.RotateCoordinate( 0, rotation, px, py );
 										double t1 = Math.Min( ox1, px1 );
 										double t2 = Math.Max( ox1, px1 );
 										double t3 = Math.Min( oy1, py1 );
@@ -431,9 +431,9 @@ namespace FTLib
 									// here.
 									double px = _f3600_[0] * scaleX;
 									double py = _f3601_[0] * scaleY;
-									if ( (int)( rotation * _f352d_ ) != 0 ) {
-										px = FTObject._f34c7_( 1, rotation, _f3600_[0] * scaleX, _f3601_[0] * scaleY );
-										py = FTObject._f34c7_( 0, rotation, _f3600_[0] * scaleX, _f3601_[0] * scaleY );
+									if ( (int)( rotation * PrecisionFactor ) != 0 ) {
+										px = FTObject.RotateCoordinate( 1, rotation, _f3600_[0] * scaleX, _f3601_[0] * scaleY );
+										py = FTObject.RotateCoordinate( 0, rotation, _f3600_[0] * scaleX, _f3601_[0] * scaleY );
 									}
 									
 									double minx = px, maxx = px;
@@ -443,9 +443,9 @@ namespace FTLib
 										double qx = _f3600_[i] * scaleX;
 										double qy = _f3601_[i] * scaleY;
 										
-										if ( (int)( rotation * _f352d_ ) != 0 ) {
-											qx = FTObject._f34c7_( 1, rotation, _f3600_[i] * scaleX, _f3601_[i] * scaleY );
-											qy = FTObject._f34c7_( 0, rotation, _f3600_[i] * scaleX, _f3601_[i] * scaleY );
+										if ( (int)( rotation * PrecisionFactor ) != 0 ) {
+											qx = FTObject.RotateCoordinate( 1, rotation, _f3600_[i] * scaleX, _f3601_[i] * scaleY );
+											qy = FTObject.RotateCoordinate( 0, rotation, _f3600_[i] * scaleX, _f3601_[i] * scaleY );
 										}
 										
 										// The else-if is safe only because min and max both start
@@ -478,18 +478,18 @@ namespace FTLib
 									// pivot (_f1167_, _f1175_). Their four corners are turned
 									// about that pivot first, and their axis-aligned box is then
 									// turned by the outer rotation.
-									if ( (int)( _f35fb_ * _f352d_ ) != 0 ) {
-										double firstx = FTObject._f34c7_( 1, _f35fb_, ax1 - _f1167_, ay1 - _f1175_ ) + _f1167_;
-										double firsty = FTObject._f34c7_( 0, _f35fb_, ax1 - _f1167_, ay1 - _f1175_ ) + _f1175_;
+									if ( (int)( _f35fb_ * PrecisionFactor ) != 0 ) {
+										double firstx = FTObject.RotateCoordinate( 1, _f35fb_, ax1 - _f1167_, ay1 - _f1175_ ) + _f1167_;
+										double firsty = FTObject.RotateCoordinate( 0, _f35fb_, ax1 - _f1167_, ay1 - _f1175_ ) + _f1175_;
 										
-										double secondx = FTObject._f34c7_( 1, _f35fb_, ax2 - _f1167_, ay2 - _f1175_ ) + _f1167_;
-										double secondy = FTObject._f34c7_( 0, _f35fb_, ax2 - _f1167_, ay2 - _f1175_ ) + _f1175_;
+										double secondx = FTObject.RotateCoordinate( 1, _f35fb_, ax2 - _f1167_, ay2 - _f1175_ ) + _f1167_;
+										double secondy = FTObject.RotateCoordinate( 0, _f35fb_, ax2 - _f1167_, ay2 - _f1175_ ) + _f1175_;
 										
-										double thirdx = FTObject._f34c7_( 1, _f35fb_, ax2 - _f1167_, ay1 - _f1175_ ) + _f1167_;
-										double thirdy = FTObject._f34c7_( 0, _f35fb_, ax2 - _f1167_, ay1 - _f1175_ ) + _f1175_;
+										double thirdx = FTObject.RotateCoordinate( 1, _f35fb_, ax2 - _f1167_, ay1 - _f1175_ ) + _f1167_;
+										double thirdy = FTObject.RotateCoordinate( 0, _f35fb_, ax2 - _f1167_, ay1 - _f1175_ ) + _f1175_;
 										
-										double fourthx = FTObject._f34c7_( 1, _f35fb_, ax1 - _f1167_, ay2 - _f1175_ ) + _f1167_;
-										double fourthy = FTObject._f34c7_( 0, _f35fb_, ax1 - _f1167_, ay2 - _f1175_ ) + _f1175_;
+										double fourthx = FTObject.RotateCoordinate( 1, _f35fb_, ax1 - _f1167_, ay2 - _f1175_ ) + _f1167_;
+										double fourthy = FTObject.RotateCoordinate( 0, _f35fb_, ax1 - _f1167_, ay2 - _f1175_ ) + _f1175_;
 										
 										ax1 = Math.Min( Math.Min( firstx, secondx ), Math.Min( thirdx, fourthx ) );
 										ax2 = Math.Max( Math.Max( firstx, secondx ), Math.Max( thirdx, fourthx ) );
@@ -501,15 +501,15 @@ namespace FTLib
 									// Turning the box corners again gives a box that contains the
 									// shape but may be larger than it, since the already
 									// axis-aligned box is turned instead of the original corners.
-									if ( (int)( rotation * _f352d_ ) != 0 ) {
-										double ax1n = FTObject._f34c7_( 1, rotation, ax1, ay1 );
-										double ay1n = FTObject._f34c7_( 0, rotation, ax1, ay1 );
-										double ax2n = FTObject._f34c7_( 1, rotation, ax2, ay2 );
-										double ay2n = FTObject._f34c7_( 0, rotation, ax2, ay2 );
-										double bx2n = FTObject._f34c7_( 1, rotation, ax2, ay1 );
-										double by2n = FTObject._f34c7_( 0, rotation, ax2, ay1 );
-										double bx1n = FTObject._f34c7_( 1, rotation, ax1, ay2 );
-										double by1n = FTObject._f34c7_( 0, rotation, ax1, ay2 );
+									if ( (int)( rotation * PrecisionFactor ) != 0 ) {
+										double ax1n = FTObject.RotateCoordinate( 1, rotation, ax1, ay1 );
+										double ay1n = FTObject.RotateCoordinate( 0, rotation, ax1, ay1 );
+										double ax2n = FTObject.RotateCoordinate( 1, rotation, ax2, ay2 );
+										double ay2n = FTObject.RotateCoordinate( 0, rotation, ax2, ay2 );
+										double bx2n = FTObject.RotateCoordinate( 1, rotation, ax2, ay1 );
+										double by2n = FTObject.RotateCoordinate( 0, rotation, ax2, ay1 );
+										double bx1n = FTObject.RotateCoordinate( 1, rotation, ax1, ay2 );
+										double by1n = FTObject.RotateCoordinate( 0, rotation, ax1, ay2 );
 										
 										double t11 = Math.Min( Math.Min( ax1n, ax2n ), Math.Min( bx2n, bx1n ) );
 										double t12 = Math.Max( Math.Max( ax1n, ax2n ), Math.Max( bx2n, bx1n ) );
@@ -527,9 +527,9 @@ namespace FTLib
 								{
 									double ox = x1 * scaleX;
 									double oy = y1 * scaleY;
-									if ( (int)( rotation * _f352d_ ) != 0 || (int)( _f35fb_ * _f352d_ ) != 0 ) {
-										double ox1 = FTObject._f34c7_( 1, rotation, ox, oy );
-										double oy1 = FTObject._f34c7_( 0, rotation, ox, oy );
+									if ( (int)( rotation * PrecisionFactor ) != 0 || (int)( _f35fb_ * PrecisionFactor ) != 0 ) {
+										double ox1 = FTObject.RotateCoordinate( 1, rotation, ox, oy );
+										double oy1 = FTObject.RotateCoordinate( 0, rotation, ox, oy );
 										double px1 = ox1;
 										double py1 = oy1;
 										
@@ -542,10 +542,10 @@ namespace FTLib
 											// The ellipse tilt _f35fb_ is applied before scaling
 											// and the outer rotation after it; changing this order
 											// changes the box when the scale is not uniform.
-											double rx1 = ox + FTObject._f34c7_( 1, _f35fb_, rx, ry ) * scaleX;
-											double ry1 = oy + FTObject._f34c7_( 0, _f35fb_, rx, ry ) * scaleY;
-											double rx2 = FTObject._f34c7_( 1, rotation, rx1, ry1 );
-											double ry2 = FTObject._f34c7_( 0, rotation, rx1, ry1 );
+											double rx1 = ox + FTObject.RotateCoordinate( 1, _f35fb_, rx, ry ) * scaleX;
+											double ry1 = oy + FTObject.RotateCoordinate( 0, _f35fb_, rx, ry ) * scaleY;
+											double rx2 = FTObject.RotateCoordinate( 1, rotation, rx1, ry1 );
+											double ry2 = FTObject.RotateCoordinate( 0, rotation, rx1, ry1 );
 											
 											if ( rx2 < ox1 )
 												ox1 = rx2;
@@ -579,13 +579,13 @@ namespace FTLib
 									double pr1 = r1 * scaleX;
 									double pr2 = _f35f9_ * scaleY;
 									
-									PointD startPoint = FTCompare._f3afe_( pr1, pr2 ) ? _f367d_( _f2eef_, 1, 1 ) : _f3674_( _f2eef_, 1, 1, false );
-									PointD endPoint = FTCompare._f3afe_( pr1, pr2 ) ? _f367d_( end, 1, 1 ) : _f3674_( end, 1, 1, false );
+									PointD startPoint = FTCompare.IsEqual( pr1, pr2 ) ? _f367d_( _f2eef_, 1, 1 ) : _f3674_( _f2eef_, 1, 1, false );
+									PointD endPoint = FTCompare.IsEqual( pr1, pr2 ) ? _f367d_( end, 1, 1 ) : _f3674_( end, 1, 1, false );
 									
 									// Rotation, a tilted ellipse or any mirroring breaks the
 									// quadrant reasoning below, so the extent is found by sampling
 									// the arc instead.
-									if ( (int)( rotation * _f352d_ ) != 0 || (int)( _f35fb_ * _f352d_ ) != 0 || scaleX < 0 || scaleY < 0 ) {
+									if ( (int)( rotation * PrecisionFactor ) != 0 || (int)( _f35fb_ * PrecisionFactor ) != 0 || scaleX < 0 || scaleY < 0 ) {
 										// Angles are recovered from unit-scale points divided by
 										// r1, so a zero r1 leaves these as NaN and the sampling
 										// loop never runs.
@@ -614,9 +614,9 @@ namespace FTLib
 										// A filled or hatched arc that is not flagged by _f35fc_
 										// also covers its centre, so the box is seeded with the
 										// centre point.
-										if ( ( !FTCompare._f3f6d_( _f2dd5_, Color.Transparent ) || hatching ) && !_f35fc_ ) {
-											px1 = px2 = FTObject._f34c7_( 1, rotation, ox, oy );
-											py1 = py2 = FTObject._f34c7_( 0, rotation, ox, oy );
+										if ( ( !FTCompare.ColorEqual( _f2dd5_, Color.Transparent ) || hatching ) && !_f35fc_ ) {
+											px1 = px2 = FTObject.RotateCoordinate( 1, rotation, ox, oy );
+											py1 = py2 = FTObject.RotateCoordinate( 0, rotation, ox, oy );
 										}
 										
 										// The arc is sampled every pi/1000 radians, so the box can
@@ -624,10 +624,10 @@ namespace FTLib
 										for ( double angle = catm; angle <= caem; angle += Math.PI / 1000 ) {
 											double ex = r1 * Math.Cos( angle );
 											double ey = -_f35f9_ * Math.Sin( angle );
-											double sx = ox + FTObject._f34c7_( 1, _f35fb_, ex, ey ) * scaleX;
-											double sy = oy + FTObject._f34c7_( 0, _f35fb_, ex, ey ) * scaleY;
-											double rx = FTObject._f34c7_( 1, rotation, sx, sy );
-											double ry = FTObject._f34c7_( 0, rotation, sx, sy );
+											double sx = ox + FTObject.RotateCoordinate( 1, _f35fb_, ex, ey ) * scaleX;
+											double sy = oy + FTObject.RotateCoordinate( 0, _f35fb_, ex, ey ) * scaleY;
+											double rx = FTObject.RotateCoordinate( 1, rotation, sx, sy );
+											double ry = FTObject.RotateCoordinate( 0, rotation, sx, sy );
 											if ( rx < px1 )
 												px1 = rx;
 											
@@ -688,7 +688,7 @@ namespace FTLib
 										
 										// Same centre inclusion as in the sampled branch, so
 										// filled arcs report the same extent either way.
-										if ( ( !FTCompare._f3f6d_( _f2dd5_, Color.Transparent ) || hatching ) && !_f35fc_ ) {
+										if ( ( !FTCompare.ColorEqual( _f2dd5_, Color.Transparent ) || hatching ) && !_f35fc_ ) {
 											left = Math.Min( left, ox );
 											top = Math.Min( top, oy );
 											right = Math.Max( right, ox );

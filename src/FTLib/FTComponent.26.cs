@@ -129,7 +129,7 @@ public partial class FTComponent : FTObject, IEnumerable {
 		public bool inherited_loc = true;
 		public bool inherited_circ = false;
 
-		public DesignatingSystem designating_system = DesignatingSystem.Fluidic;
+		public DesignatingSystem designating_system = DesignatingSystem.Standard;
 
 		public bool blueprint_object = false;
 		public bool show_blueprint_object = true;
@@ -156,7 +156,7 @@ public partial class FTComponent : FTObject, IEnumerable {
 			String		format;
 			if (designating_system == DesignatingSystem.Electric)
 				format = formatStrings.electric;
-			else if (designating_system == DesignatingSystem.Fluidic)
+			else if (designating_system == DesignatingSystem.Standard)
 				format = formatStrings.fluidic;
 			else
 				format = formatStrings.electromechanic;

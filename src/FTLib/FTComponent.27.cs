@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using ValdeVan.FluidTools.Network;
-using FTKB;
-using FTKB._c1e1_;
+using static FTLib.FTKB;
+using static FTLib.FTKB.FTClass;
 
 
 namespace FTLib
@@ -118,7 +117,7 @@ namespace FTLib
             /// Returns the description untranslated when there is no table or no entry for it. Any
             /// exception from the lookup also falls back to the untranslated text.
             /// </summary>
-            public string _f3912_(SharedResources._c197_ translations)
+            public string _f3912_(SharedResources.TranslationTable translations)
             {
                 string text = descriptionText;
                 try {
@@ -464,7 +463,7 @@ namespace FTLib
             {
                 get
                 {
-                    var isSym = _f3919_(FTConst._f3ebd_) != null || _f3919_(FTConst._f3ebe_) != null;
+                    var isSym = _f3919_(FTConst.DKIIdentCode1) != null || _f3919_(FTConst.DKIIdentCode2) != null;
                     return isSym;
                 }
             }
@@ -501,20 +500,20 @@ namespace FTLib
         public partial class _c1bf_
         {
             public int _f3941_;
-            public _c13b_ _f3944_;
+            public MeasuringMappings.MeasuringKind _f3944_;
             public string ErrorText;
 
             /// <summary>
             /// Returns the text before the first ':' of the mapped string, because Split is limited
             /// to 2 parts. A string without ':' is returned whole, and an unmapped type gives "".
             /// </summary>
-            public static string _f3936_(_c13b_ type)
+            public static string _f3936_(MeasuringMappings.MeasuringKind type)
             {
                 try
                 {
-                    if (MeasuringStringMapping.ContainsKey(type))
+                    if (MeasuringMappings.MeasuringStringMapping.ContainsKey(type))
                     {
-                        var temp = MeasuringStringMapping[type];
+                        var temp = MeasuringMappings.MeasuringStringMapping[type];
                         var part = temp.Split(":".ToCharArray(), 2);
                         return part[0];
                     }
@@ -530,27 +529,27 @@ namespace FTLib
             /// These are the fluid measuring types. _f3939_ treats every other type except None as
             /// electric, so a new fluid type must be added here or it will be classed as electric.
             /// </summary>
-            public static bool _f3938_(_c13b_ type) => type == _c13b_.AbsolutePressure || type == _c13b_.RelativePressure || type == _c13b_.PressureDifference || type == _c13b_.HydraulicFlow || 
-                                                       type == _c13b_.HydraulicVolume || type == _c13b_.PneumaticMassFlow || type == _c13b_.PneumaticMass;
+            public static bool _f3938_(MeasuringMappings.MeasuringKind type) => type == MeasuringMappings.MeasuringKind.AbsolutePressure || type == MeasuringMappings.MeasuringKind.RelativePressure || type == MeasuringMappings.MeasuringKind.PressureDifference || type == MeasuringMappings.MeasuringKind.HydraulicFlow || 
+                                                       type == MeasuringMappings.MeasuringKind.HydraulicVolume || type == MeasuringMappings.MeasuringKind.PneumaticMassFlow || type == MeasuringMappings.MeasuringKind.PneumaticMass;
 
-            public static bool _f3939_(_c13b_ type) => type != _c13b_.None && !_f3938_(type);
+            public static bool _f3939_(MeasuringMappings.MeasuringKind type) => type != MeasuringMappings.MeasuringKind.None && !_f3938_(type);
 
             /// <summary>
             /// This set mixes voltage and pressure kinds, so it is not split by domain.
             /// </summary>
-            public static bool _f393a_(_c13b_ type) => type == _c13b_.CurrentVoltage || type == _c13b_.RMSVoltageWithDC || type == _c13b_.RMSVoltageWithoutDC || type == _c13b_.AverageVoltage ||
-                                                       type == _c13b_.AbsolutePressure || type == _c13b_.RelativePressure || type == _c13b_.PressureDifference;
+            public static bool _f393a_(MeasuringMappings.MeasuringKind type) => type == MeasuringMappings.MeasuringKind.CurrentVoltage || type == MeasuringMappings.MeasuringKind.RMSVoltageWithDC || type == MeasuringMappings.MeasuringKind.RMSVoltageWithoutDC || type == MeasuringMappings.MeasuringKind.AverageVoltage ||
+                                                       type == MeasuringMappings.MeasuringKind.AbsolutePressure || type == MeasuringMappings.MeasuringKind.RelativePressure || type == MeasuringMappings.MeasuringKind.PressureDifference;
 
             /// <summary>
             /// Returns true when fewer connectors are set than the measuring type needs. Example: a
             /// type that needs 2 with only con1ID &gt; 0 gives 2 &gt; 1, true. A type missing from
-            /// usedConnectorsMapping throws inside the try, and the method then returns false.
+            /// MeasuringMappings.usedConnectorsMapping throws inside the try, and the method then returns false.
             /// </summary>
-            public static bool _f393b_(_c13b_ type, long con1ID, long con2ID, long con3ID)
+            public static bool _f393b_(MeasuringMappings.MeasuringKind type, long con1ID, long con2ID, long con3ID)
             {
                 try
                 {
-                    var abc = usedConnectorsMapping[type];
+                    var abc = MeasuringMappings.usedConnectorsMapping[type];
                     var num = 0;
 
                     if (con1ID > 0)
@@ -619,17 +618,17 @@ namespace FTLib
             /// The domain follows the measuring type: electric types give Electric, fluid types
             /// give _e19e_, and None gives NA.
             /// </summary>
-            public FTObject._c2e5_ _c2e5_
+            public FTObject.Domain Domain
             {
                 get
                 {
                     if (_f3939_(_f3944_))
-                        return FTObject._c2e5_.Electric;
+                        return FTObject.Domain.Electric;
 
                     if (_f3938_(_f3944_))
-                        return FTObject._c2e5_._e19e_;
+                        return FTObject.Domain.Fluid;
 
-                    return FTObject._c2e5_.NA;
+                    return FTObject.Domain.NA;
                 }
             }
 
@@ -641,7 +640,7 @@ namespace FTLib
             /// zero or below are skipped. Any exception, for example a lookup that yields null,
             /// ends the check with false.
             /// </summary>
-            public bool _f3940_(FTCircuit circ, FTObject._c2e5_ type)
+            public bool _f3940_(FTCircuit circ, FTObject.Domain type)
             {
                 try
                 {
@@ -652,10 +651,10 @@ namespace FTLib
                         if (conn._f2836_ == type)
                             return true;
 
-                        if (type == FTObject._c2e5_._e19e_ && conn._f2836_ == FTObject._c2e5_.Pneumatic)
+                        if (type == FTObject.Domain.Fluid && conn._f2836_ == FTObject.Domain.Pneumatic)
                             return true;
 
-                        if (type == FTObject._c2e5_._e19e_ && conn._f2836_ == FTObject._c2e5_.Hydraulic)
+                        if (type == FTObject.Domain.Fluid && conn._f2836_ == FTObject.Domain.Hydraulic)
                             return true;
                     }
 
@@ -666,10 +665,10 @@ namespace FTLib
                         if (conn._f2836_ == type)
                             return true;
 
-                        if (type == FTObject._c2e5_._e19e_ && conn._f2836_ == FTObject._c2e5_.Pneumatic)
+                        if (type == FTObject.Domain.Fluid && conn._f2836_ == FTObject.Domain.Pneumatic)
                             return true;
 
-                        if (type == FTObject._c2e5_._e19e_ && conn._f2836_ == FTObject._c2e5_.Hydraulic)
+                        if (type == FTObject.Domain.Fluid && conn._f2836_ == FTObject.Domain.Hydraulic)
                             return true;
                     }
 
@@ -680,10 +679,10 @@ namespace FTLib
                         if (conn._f2836_ == type)
                             return true;
 
-                        if (type == FTObject._c2e5_._e19e_ && conn._f2836_ == FTObject._c2e5_.Pneumatic)
+                        if (type == FTObject.Domain.Fluid && conn._f2836_ == FTObject.Domain.Pneumatic)
                             return true;
 
-                        if (type == FTObject._c2e5_._e19e_ && conn._f2836_ == FTObject._c2e5_.Hydraulic)
+                        if (type == FTObject.Domain.Fluid && conn._f2836_ == FTObject.Domain.Hydraulic)
                             return true;
                     }
                 }
@@ -700,15 +699,15 @@ namespace FTLib
             public bool _f3947_ = false;
             public bool _f3948_ = true;
             public double _f394a_ = 0.1;
-            public _f33cc_ _f394b_ = _f33cc_._ee6_;
+            public FTUnitTime _f394b_ = FTUnitTime.Unit_s;
 
-            public string _f3945_ => MeasuringTypeString.ContainsKey(_f3944_) ? MeasuringTypeString[_f3944_] : "";
+            public string _f3945_ => MeasuringMappings.MeasuringTypeString.ContainsKey(_f3944_) ? MeasuringMappings.MeasuringTypeString[_f3944_] : "";
 
             /// <summary>
             /// Gives 0 for a type with no mapping, so callers get 0 here where _f393b_ returns
             /// false.
             /// </summary>
-            public int _f3949_ => usedConnectorsMapping.ContainsKey(_f3944_) ? usedConnectorsMapping[_f3944_] : 0;
+            public int _f3949_ => MeasuringMappings.usedConnectorsMapping.ContainsKey(_f3944_) ? MeasuringMappings.usedConnectorsMapping[_f3944_] : 0;
 
             public FTParameterReal param = new FTParameterReal("param", null, 0, 0, 0);
 
@@ -717,7 +716,7 @@ namespace FTLib
             /// shorter array leaves the remaining slots at zero. The type argument is not used
             /// here. The parameter is always set to Variable, even if copying fails.
             /// </summary>
-            public _c1bf_(long[] _f2d72_, FTObject._c2e5_ type)
+            public _c1bf_(long[] _f2d72_, FTObject.Domain type)
             {
                 try
                 {
@@ -747,7 +746,7 @@ namespace FTLib
                 {
                 }
 
-                param._f3c96_ = _c210_._f3c95_.Variable;
+                param.Kind = FTKB.FTClass.FTParameter.ParameterKind.Variable;
             }
 
             public _c1bf_ Clone()

@@ -18,7 +18,7 @@ namespace FTLib
 			public string label;
 			public double left;
 			public double right;
-			public FTUnitValue unit;
+			public FTUnitAngle unit;
 		}
 
 		public struct LengthScaleBand

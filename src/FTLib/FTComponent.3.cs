@@ -1,4 +1,3 @@
-using FTKB = FTLib.FTKnowledgeBase;
 
 using System;
 using System.Runtime.InteropServices;
@@ -9,7 +8,6 @@ using System.Windows.Forms;
 using System.IO.Compression;
 using System.Linq;
 
-using FTLib.Parser;
 
 namespace FTLib {
   public partial class FTComponent : FTObject, IEnumerable {
@@ -62,9 +60,9 @@ namespace FTLib {
     /// Draws the chart marks and labels for one element. Every failure is swallowed, so a broken
     /// element leaves only what was already drawn and never stops the rest of the drawing.
     /// </summary>
-    public void _f373e_(Graphics g, FTKB._c1e1_ _f1378_, _c1c7_ _fe7c_, double zoom, double _f1c62_, System.Drawing.Point _fe36_, bool is_screen, FTCircuit._f2d20_ _f2d21_, FTCircuit._f2d10_ gfc_display, FTCircuit circ, bool _ff21_) {
+    public void _f373e_(Graphics g, FTKB.FTClass _f1378_, DisplayList _fe7c_, double zoom, double _f1c62_, System.Drawing.Point _fe36_, bool is_screen, FTCircuit._f2d20_ _f2d21_, FTCircuit._f2d10_ gfc_display, FTCircuit circ, bool _ff21_) {
       try {
-        if(SharedResources._f32af_(SharedResources._f32a9_.Grafcet) && _f34f1_) {
+        if(SharedResources.IsFeatureEnabled(SharedResources.Features.Grafcet) && _f34f1_) {
           // Screen rectangle of the element: model origin and size scaled by zoom, then shifted by
           // the drawing offset.
           RectangleD b = new RectangleD(
@@ -81,11 +79,11 @@ namespace FTLib {
             _f3406_._f3872_("active", out active);
             Pen pen = SharedResources.GetPen(_f372f_(active, Color.Black), SharedResources._f32e7_ * zoom);
             double rotation = GraphProps.rotation;
-            double scale_x = GraphProps._f247_;
-            double scale_y = GraphProps._f248_;
+            double scale_x = GraphProps.scale_x;
+            double scale_y = GraphProps.scale_y;
             double center_x = b.Center.X;
             double center_y = b.Center.Y;
-            bool use_transform = !FTCompare._f3f6b_(rotation);
+            bool use_transform = !FTCompare.IsZero(rotation);
             if(actionType == 6) {
               // The frame is 4 units larger than the element, divided by the absolute scale so a
               // mirrored or stretched element still gets an even margin; multiplying by the signed
@@ -97,20 +95,20 @@ namespace FTLib {
               // fifth point repeats the first to close it. Without rotation a plain rectangle
               // suffices.
               if(use_transform) {
-                PointD[] corners = _f34cb_(r, rotation);
+                PointD[] corners = RotateRectangle(r, rotation);
                 PointF[] pt_polygon = new PointF[]{
-                  corners[0]._f3271_(),
-                  corners[1]._f3271_(),
-                  corners[2]._f3271_(),
-                  corners[3]._f3271_(),
-                  corners[0]._f3271_(),
+                  corners[0].ToPointF(),
+                  corners[1].ToPointF(),
+                  corners[2].ToPointF(),
+                  corners[3].ToPointF(),
+                  corners[0].ToPointF(),
                 };
                 // When the second output target is set, drawing goes there instead of the Graphics
                 // object.
-                if(_fe7c_ != null)  _fe7c_._f3a17_(pen, pt_polygon);
+                if(_fe7c_ != null)  _fe7c_.AddPolyline(pen, pt_polygon);
                 else  g.DrawLines(pen, pt_polygon);
               } else {
-                if(_fe7c_ != null)  _fe7c_._f3606_(pen, r.ToRectangle());
+                if(_fe7c_ != null)  _fe7c_.AddRectangle(pen, r.ToRectangle());
                 else  g.DrawRectangle(pen, r.ToRectangle());
               }
             }
@@ -182,9 +180,9 @@ namespace FTLib {
                 string suffix = "";
                 // In live mode the current value is appended, marked FALSE at 0 and TRUE at 1,
                 // e.g. 1 becomes " (1 / TRUE)".
-                if(FTCompare._f3f6b_(value))  suffix = " / FALSE";
-                if(FTCompare._f3afe_(value, 1.0f))  suffix = " / TRUE";
-                variable += string.Format(SharedResources._f138_, " ({0:G3}" + suffix + ")", value);
+                if(FTCompare.IsZero(value))  suffix = " / FALSE";
+                if(FTCompare.IsEqual(value, 1.0f))  suffix = " / TRUE";
+                variable += string.Format(SharedResources.NumberFormat, " ({0:G3}" + suffix + ")", value);
               }
             }
             if(!string.IsNullOrEmpty(variable)) {
@@ -199,11 +197,11 @@ namespace FTLib {
             _f3406_._f3872_("active", out active);
             Pen pen = SharedResources.GetPen(_f372f_(active, Color.Black), SharedResources._f32e7_ * zoom);
             double rotation = GraphProps.rotation;
-            double scale_x = GraphProps._f247_;
-            double scale_y = GraphProps._f248_;
+            double scale_x = GraphProps.scale_x;
+            double scale_y = GraphProps.scale_y;
             double center_x = b.Center.X;
             double center_y = b.Center.Y;
-            bool use_transform = !FTCompare._f3f6b_(rotation);
+            bool use_transform = !FTCompare.IsZero(rotation);
 
             string symbol = _f3406_._f3873_("name");
             // Null name and flags are turned into empty strings so the Contains checks and the
@@ -235,18 +233,18 @@ namespace FTLib {
               double h = b.Height + 4.0 / Math.Abs(scale_y) * zoom;
               RectangleD r = new RectangleD(center_x - (w / 2) * scale_x, center_y - (h / 2) * scale_y, w * scale_x, h * scale_y);
               if(use_transform) {
-                PointD[] corners = _f34cb_(r, rotation);
+                PointD[] corners = RotateRectangle(r, rotation);
                 PointF[] pt_polygon = new PointF[]{
-                  corners[0]._f3271_(),
-                  corners[1]._f3271_(),
-                  corners[2]._f3271_(),
-                  corners[3]._f3271_(),
-                  corners[0]._f3271_(),
+                  corners[0].ToPointF(),
+                  corners[1].ToPointF(),
+                  corners[2].ToPointF(),
+                  corners[3].ToPointF(),
+                  corners[0].ToPointF(),
                 };
-                if(_fe7c_ != null)  _fe7c_._f3a17_(pen, pt_polygon);
+                if(_fe7c_ != null)  _fe7c_.AddPolyline(pen, pt_polygon);
                 else  g.DrawLines(pen, pt_polygon);
               } else {
-                if(_fe7c_ != null)  _fe7c_._f3606_(pen, r.ToRectangle());
+                if(_fe7c_ != null)  _fe7c_.AddRectangle(pen, r.ToRectangle());
                 else  g.DrawRectangle(pen, r.ToRectangle());
               }
             }
@@ -310,7 +308,7 @@ namespace FTLib {
       // get generic picture from the knowledge base
       try {
         // A component needs at least one layer because later steps write into layer 0.
-        if(GraphProps.Layers.Length < 1)  GraphProps._f3572_("default");
+        if(GraphProps.Layers.Length < 1)  GraphProps.AddLayer("default");
 
         string picture = _f3406_._f3873_("picture");
 
@@ -322,7 +320,7 @@ namespace FTLib {
         }
 
         if(_f12fb_ != null)  {
-          FTKB._c1e1_ comp = _f12fb_._f3d32_(_f34c0_);
+          FTKB.FTClass comp = _f12fb_._f3d32_(Name);
           if(comp != null) {
             // An empty own picture falls back to the knowledge base default.
             if(string.IsNullOrEmpty(picture))  picture = comp._f3c1e_;
@@ -349,20 +347,20 @@ namespace FTLib {
                 }
               }
 
-              var t = GraphProps._f3572_("TRI");
-              FTComponent s = SharedResources._f32f1_;
+              var t = GraphProps.AddLayer("TRI");
+              FTComponent s = SharedResources.DefaultComponent5;
               if(s != null) {
-                var st = s.GraphProps._f3577_("TRI");
+                var st = s.GraphProps.FindLayer("TRI");
                 if(st != null)  t._f36f7_(st.Clone(true, true)._f36f4_);
               }
               // The copied symbol layer starts hidden and is turned on elsewhere.
               t.reference_x = -4;
               t.visible = false;
             } else if(_f3406_.MoName != null && _f3406_.MoName == "Pneu.Sensor.Flowmeter") {
-              var t = GraphProps._f3572_("VOLM");
-              FTComponent s = SharedResources._f32f1_;
+              var t = GraphProps.AddLayer("VOLM");
+              FTComponent s = SharedResources.DefaultComponent5;
               if(s != null) {
-                var st = s.GraphProps._f3577_("VOLM");
+                var st = s.GraphProps.FindLayer("VOLM");
                 if(st != null)  t._f36f7_(st.Clone(true, true)._f36f4_);
               }
               string m = this._f394d_("MEASURE_VOL");
@@ -382,7 +380,7 @@ namespace FTLib {
               // Picture lookup is by upper-case key, so names match regardless of case.
               if(_f12fb_._f2265_.ContainsKey(picture.ToUpper())) {
                 var t = _f12fb_._f2265_[picture.ToUpper()].Clone(true, true, false);
-                if(!FTCompare._f3afe_(_f1c62_, 1))  t.GraphProps._f3575_(_f1c62_, true, false);
+                if(!FTCompare.IsEqual(_f1c62_, 1))  t.GraphProps._f3575_(_f1c62_, true, false);
                 double dx = (t.GraphProps.extent.Width - GraphProps.extent.Width) / 2;
                 double dy = (t.GraphProps.extent.Height - GraphProps.extent.Height) / 2;
                 // With a connector on layer 0, the picture is placed so its centre lines up with
@@ -393,27 +391,27 @@ namespace FTLib {
                   dy = t.GraphProps.origin.Y - t.GraphProps.extent.Height / 2 - c.GraphProps._f3997_.Y;
                 }
                 ComponentGraphics._c1a8_ layer = t.GraphProps.Layers[0]; layer._f36ba_(-dx, -dy); GraphProps.Layers[0]._f36f7_(layer._f36f4_);
-                GraphProps._f354d_ = ComponentGraphics._f354b_.Normal;
+                GraphProps.DisplayMode = ComponentGraphics._f354b_.Normal;
               }
-            } else GraphProps._f354d_ = ComponentGraphics._f354b_._e166_;
+            } else GraphProps.DisplayMode = ComponentGraphics._f354b_._e166_;
             if(GraphProps.Layers != null && GraphProps.Layers.Length > 0) {
               // The actuation symbol is added only once; an existing "CAM" layer stops a second
               // copy.
-              if(_f3406_._f1607_("actuated") != null && GraphProps._f3577_("CAM") == null) {
+              if(_f3406_._f1607_("actuated") != null && GraphProps.FindLayer("CAM") == null) {
                 double ref_x = -GraphProps.extent.Width / 2;
                 double ref_factor = -0.5;
                 string symbol_layer = "ARROW";
                 // For "hupe" the sound symbol sits on the right edge instead of the arrow on the
                 // left.
-                if(_f34c0_ != null && _f34c0_ == "hupe") {
+                if(Name != null && Name == "hupe") {
                   symbol_layer = "SND";
                   ref_x = GraphProps.extent.Width / 2;
                   ref_factor = -0.5;
                 }
-                var t = GraphProps._f3572_("CAM");
-                FTComponent s = SharedResources._f32f1_;
+                var t = GraphProps.AddLayer("CAM");
+                FTComponent s = SharedResources.DefaultComponent5;
                 if(s != null) {
-                  var st = s.GraphProps._f3577_(symbol_layer);
+                  var st = s.GraphProps.FindLayer(symbol_layer);
                   if(st != null)  t._f36f7_(st.Clone(true, true)._f36f4_);
                 }
                 t.reference_x = ref_x + ref_factor * t.GetRealExtent().Width;
@@ -421,10 +419,10 @@ namespace FTLib {
               }
             }
           }
-        } else GraphProps._f354d_ = ComponentGraphics._f354b_._e166_;
+        } else GraphProps.DisplayMode = ComponentGraphics._f354b_._e166_;
       } catch {
         // Any failure while loading the picture leaves the component in the fallback drawing mode.
-        GraphProps._f354d_ = ComponentGraphics._f354b_._e166_;
+        GraphProps.DisplayMode = ComponentGraphics._f354b_._e166_;
       }
     }
   }

@@ -35,17 +35,17 @@ namespace FTLib
 										  FTComponent piston_rod)
 		{
 			FTComponent cyl
-				= _f389a_ ? SharedResources._f32ee_ : SharedResources._f32ed_;	// Vorlage Einkolbenzylinder oder Doppelkolbenzylinder
+				= _f389a_ ? SharedResources.DefaultComponent2 : SharedResources.DefaultComponent1;	// Vorlage Einkolbenzylinder oder Doppelkolbenzylinder
 
 			double rotation = GraphProps.rotation;
-			double size_x = GraphProps._f247_;
-			double size_y = GraphProps._f248_;
+			double size_x = GraphProps.scale_x;
+			double size_y = GraphProps.scale_y;
 			double hfactor = 1.0;
 
 			// Layers and connectors are placed in unrotated, unscaled template units; the saved
 			// rotation and sizes are put back after the try.
 			GraphProps.rotation = 0.0f;
-			GraphProps._f247_ = GraphProps._f248_ = 1.0f;
+			GraphProps.scale_x = GraphProps.scale_y = 1.0f;
 			try
 			{
 				// Remembers each connector's position so it can be restored after the rescale;
@@ -138,7 +138,7 @@ namespace FTLib
 						new_graphics.reference_y = 0.0;
 
 						RectangleD re = new_graphics.GetRealExtent ();
-						new_layer.GraphProps.extent = new _s22_ (re.Width, re.Height);
+						new_layer.GraphProps.extent = new SizeD (re.Width, re.Height);
 
 						hashtab.Add (layer.name, new_layer);
 
@@ -255,17 +255,17 @@ namespace FTLib
 
 								// The medium of the first connector decides which configuration
 								// object and which left/right connector flags are written.
-								if (g._f36d1_ [0]._f2836_ == FTObject._c2e5_.Pneumatic)
+								if (g._f36d1_ [0]._f2836_ == FTObject.Domain.Pneumatic)
 								{
 									_f3406_.MoName = "Pneu.Actuator.CYL_CONF";
-									_c22c_.Verify (_f3406_._f3875_ ("connector_left", conleft) != null);
-									_c22c_.Verify (_f3406_._f3875_ ("connector_right", conright) != null);
+									FTAssert.Verify (_f3406_._f3875_ ("connector_left", conleft) != null);
+									FTAssert.Verify (_f3406_._f3875_ ("connector_right", conright) != null);
 								}
-								else if (g._f36d1_ [0]._f2836_ == FTObject._c2e5_.Hydraulic)
+								else if (g._f36d1_ [0]._f2836_ == FTObject.Domain.Hydraulic)
 								{
 									_f3406_.MoName = "Hyd.Actuator.CYL_CONF";
-									_c22c_.Verify (_f3406_._f3875_ ("connector_left", conleft) != null);
-									_c22c_.Verify (_f3406_._f3875_ ("connector_right", conright) != null);
+									FTAssert.Verify (_f3406_._f3875_ ("connector_left", conleft) != null);
+									FTAssert.Verify (_f3406_._f3875_ ("connector_right", conright) != null);
 								}
 							}
 
@@ -283,7 +283,7 @@ namespace FTLib
 							new_list.Add (g);
 						}
 
-						_c22c_.Verify (_f3406_._f3875_ ("cylNumber", is_tandem ? 2 : 1) != null);
+						FTAssert.Verify (_f3406_._f3875_ ("cylNumber", is_tandem ? 2 : 1) != null);
 
 						if (piston != null)		// Das Kolbenlayer
 						{
@@ -336,8 +336,8 @@ namespace FTLib
 							new_list.Add (g);
 						}
 
-						_c22c_.Verify (_f3406_._f3875_ ("damping_left", cc != null) != null);
-						_c22c_.Verify (_f3406_._f3875_ ("damping_right", cc != null) != null);
+						FTAssert.Verify (_f3406_._f3875_ ("damping_left", cc != null) != null);
+						FTAssert.Verify (_f3406_._f3875_ ("damping_right", cc != null) != null);
 
 						if (piston_rod != null)		// Die Staebe
 						{
@@ -443,8 +443,8 @@ namespace FTLib
 							new_list.Add (g);
 						}
 
-						_c22c_.Verify (_f3406_._f3875_ ("rod_right", piston_rod != null) != null);
-						_c22c_.Verify (_f3406_._f3875_ ("rod_left", piston_rod != null & is_double) != null);
+						FTAssert.Verify (_f3406_._f3875_ ("rod_right", piston_rod != null) != null);
+						FTAssert.Verify (_f3406_._f3875_ ("rod_left", piston_rod != null & is_double) != null);
 
 						if (ls != null)		// Feder links
 						{
@@ -470,7 +470,7 @@ namespace FTLib
 							new_list.Add (g);
 						}
 
-						_c22c_.Verify (_f3406_._f3875_ ("spring_left", ls != null) != null);
+						FTAssert.Verify (_f3406_._f3875_ ("spring_left", ls != null) != null);
 
 						if (cu != null)		// Feder rechts
 						{
@@ -496,7 +496,7 @@ namespace FTLib
 							new_list.Add (g);
 						}
 
-						_c22c_.Verify (_f3406_._f3875_ ("spring_right", cu != null) != null);
+						FTAssert.Verify (_f3406_._f3875_ ("spring_right", cu != null) != null);
 
 						if (new_list.Count > 0)
 						{
@@ -658,15 +658,15 @@ namespace FTLib
 									// der Zylinder kann aus dem Symbol entfernt werden
 									FTCircuit._f2ea2_ (circ_comps, GroupParent);
 									GroupParent = null;
-									GraphProps._f352f_ = null;
+									GraphProps.parent_graphics = null;
 								}
 							}
 
 							// trick 17 mit dem Skalieren und Verschieben
 							PointD pd_org = GraphProps.origin;
-							_s22_ s22_ext = GraphProps.extent;
+							SizeD s22_ext = GraphProps.extent;
 							PointD pd_con = GraphProps._f3530_;
-							_s22_ s22_scn = GraphProps._f3531_;
+							SizeD s22_scn = GraphProps._f3531_;
 
 							// Scales by the height ratio, then restores origin, extent and the two
 							// other saved values, so only the layer geometry changes size.
@@ -749,14 +749,14 @@ namespace FTLib
 																GraphProps.origin.Y + GraphProps.extent.Height/2.0 - mid_re.Height/2.0);
 							else
 							{
-								double x = FTObject._f34c7_ (1, rotation, mid_con * size_x, 0.0);
-								double y = FTObject._f34c7_ (0, rotation, mid_con * size_x, 0.0);
+								double x = FTObject.RotateCoordinate(1, rotation, mid_con * size_x, 0.0);
+								double y = FTObject.RotateCoordinate(0, rotation, mid_con * size_x, 0.0);
 
 								GraphProps.origin = new PointD (GraphProps.origin.X - x + GraphProps.extent.Width/2.0 - mid_re.Width/2.0,
 																GraphProps.origin.Y - y + GraphProps.extent.Height/2.0 - mid_re.Height/2.0);
 							}
 
-							GraphProps.extent = new _s22_ (mid_re.Width, mid_re.Height);
+							GraphProps.extent = new SizeD (mid_re.Width, mid_re.Height);
 
 							foreach (FTConnector con in GetAllConnectors ())
 							{
@@ -779,8 +779,8 @@ namespace FTLib
 			catch { }
 
 			GraphProps.rotation = rotation;
-			GraphProps._f247_ = size_x;
-			GraphProps._f248_ = size_y;
+			GraphProps.scale_x = size_x;
+			GraphProps.scale_y = size_y;
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace FTLib
     {
         /// <summary>Rebuild the graphic layers of this component from the reference valve bodies.</summary>
         /// <param name="pins">Quantity of connectors.</param>
-        public void ComposeGraphics(FTCircuit.ComponentList<FTComponent> circ_comps, int pins, bool remove_lost_connector_obects,
+        public void ComposeGraphics(FTCircuit.FTCircuit._c15b_<FTComponent> circ_comps, int pins, bool remove_lost_connector_obects,
             bool contact1, bool contact2,
             bool contact3, bool contact4,
             bool supplyL, bool supplyR, bool dome, bool domeL, bool domeR, bool leftSide, bool rightSide,
@@ -36,7 +36,7 @@ namespace FTLib
             // Which reference set is used depends on useAlternateBodies. Every layer looked up by
             // name below ("CON" + pins, "SPLB", "EXTSUPL" and so on) must exist in that set, or
             // the matching local stays null.
-            var ref_comp_bodies = useAlternateBodies ? SharedResources.AlternateValveBodies : SharedResources.ValveBodies;
+            var ref_comp_bodies = useAlternateBodies ? SharedResources.DefaultComponent4 : SharedResources.DefaultComponent3;
 
             // Rotation, scale and line scale are saved here and forced to neutral so the layers
             // are composed in unrotated, unscaled coordinates. They are written back only after
@@ -63,7 +63,7 @@ namespace FTLib
                         c.ClearLineConnection();
                         c.onGroup = true;
                     }
-                    cloned_cons_pos.Add(c, c.GraphProps.position);
+                    cloned_cons_pos.Add(c, c.GraphProps._f3997_);
                 }
 
                 {
@@ -71,9 +71,9 @@ namespace FTLib
                     // ref_extent stays an empty rectangle when the reference set has no "CON" +
                     // pins layer. The division below then uses a height of zero and yields
                     // infinity or NaN, which is then passed to ResetTransform.
-                    foreach (FTComponent.ComponentGraphics.GraphicLayer layer in ref_comp_bodies.GraphProps.Layers) if (layer.name.Equals("CON" + pins)) { ref_extent = layer.GetRealExtent(); break; }
+                    foreach (FTComponent.ComponentGraphics._c1a8_ layer in ref_comp_bodies.GraphProps.Layers) if (layer.name.Equals("CON" + pins)) { ref_extent = layer.GetRealExtent(); break; }
 
-                    foreach (FTComponent.ComponentGraphics.GraphicLayer layer in GraphProps.Layers)
+                    foreach (FTComponent.ComponentGraphics._c1a8_ layer in GraphProps.Layers)
                         if (layer.name.Equals("CON" + pins))
                         {
                             var extent = layer.GetRealExtent();
@@ -124,11 +124,11 @@ namespace FTLib
                     // Wraps every reference layer in a one-layer throwaway component at reference
                     // point 0,0, with its extent taken from the layer itself. The name tests that
                     // follow choose which of these wrappers fill the slots.
-                    foreach (FTComponent.ComponentGraphics.GraphicLayer layer in ref_comp_bodies.GraphProps.Layers)
+                    foreach (FTComponent.ComponentGraphics._c1a8_ layer in ref_comp_bodies.GraphProps.Layers)
                     {
                         FTComponent fd = new FTComponent(FTObject.ObjectType.Component);
-                        fd.GraphProps.Layers = new ComponentGraphics.GraphicLayer[1];
-                        ComponentGraphics.GraphicLayer layer1 = layer.Clone(true, true);
+                        fd.GraphProps.Layers = new ComponentGraphics._c1a8_[1];
+                        ComponentGraphics._c1a8_ layer1 = layer.Clone(true, true);
                         fd.GraphProps.Layers[0] = layer1;
                         layer1.reference_x = layer1.reference_y = 0;
                         var extent = layer1.GetRealExtent();
@@ -229,7 +229,7 @@ namespace FTLib
                     SymbolParams.SetParam("aFL", dome && domeR ? 5 : 10);
                     SymbolParams.SetParam("aFR", dome && domeL ? 5 : 10);
 
-                    List<FTComponent.ComponentGraphics.GraphicLayer> layers = new List<ComponentGraphics.GraphicLayer>();
+                    List<FTComponent.ComponentGraphics._c1a8_> layers = new List<ComponentGraphics._c1a8_>();
                     double x_aligned = 0;
                     FTConnector mILx = null, pILx = null, eILx = null, hILx = null;
                     FTConnector mIRx = null, pIRx = null, eIRx = null, hIRx = null;
@@ -255,7 +255,7 @@ namespace FTLib
                         {
                             var clone_L = symLeftMechAct_selected_comp.GraphProps.Layers[0].Clone(true, true);
                             layers.Add(clone_L);
-                            mILx = clone_L.FindConnector(FTObject.ConnectorType.MechanicalLabel);
+                            mILx = clone_L.FindConnector(FTObject.Domain.MechanicalLabel);
                             if (symLeftManualAct_selected_comp != null || symLeftElPneuAct_selected_comp != null)
                             {
                                 clone_L.scale = .7;  //scale
@@ -300,9 +300,9 @@ namespace FTLib
                         {
                             var clone_L = symLeftElPneuAct_selected_comp.GraphProps.Layers[0].Clone(true, true);
                             layers.Add(clone_L);
-                            pILx = clone_L.FindConnector(FTObject.ConnectorType.ElectricLabel);
-                            eILx = clone_L.FindConnector(FTObject.ConnectorType.Pneumatic);
-                            hILx = clone_L.FindConnector(FTObject.ConnectorType.Hydraulic);
+                            pILx = clone_L.FindConnector(FTObject.Domain.ElectricLabel);
+                            eILx = clone_L.FindConnector(FTObject.Domain.Pneumatic);
+                            hILx = clone_L.FindConnector(FTObject.Domain.Hydraulic);
                             if (comPilotL != null)
                                 clone_L.reference_x -= (_15h * 3 / 4);
                         }
@@ -369,7 +369,7 @@ namespace FTLib
                             if (symRightMechAct_selected_comp != null)
                             {
                                 var clone_R = AppendAligned(layers, symRightMechAct_selected_comp, x_aligned);
-                                mIRx = clone_R.FindConnector(FTObject.ConnectorType.MechanicalLabel);
+                                mIRx = clone_R.FindConnector(FTObject.Domain.MechanicalLabel);
                                 if (symRightManualAct_selected_comp != null || symRightElPneuAct_selected_comp != null)
                                 {
                                     clone_R.scale = .7;  //scale
@@ -409,9 +409,9 @@ namespace FTLib
                             if (symRightElPneuAct_selected_comp != null)
                             {
                                 var clone_R = AppendAligned(layers, symRightElPneuAct_selected_comp, x_aligned);
-                                pIRx = clone_R.FindConnector(FTObject.ConnectorType.ElectricLabel);
-                                eIRx = clone_R.FindConnector(FTObject.ConnectorType.Pneumatic);
-                                hIRx = clone_R.FindConnector(FTObject.ConnectorType.Hydraulic);
+                                pIRx = clone_R.FindConnector(FTObject.Domain.ElectricLabel);
+                                eIRx = clone_R.FindConnector(FTObject.Domain.Pneumatic);
+                                hIRx = clone_R.FindConnector(FTObject.Domain.Hydraulic);
                                 if (comPilotR != null)
                                     clone_R.reference_x += (_15h * 3 / 4);
                             }
@@ -427,34 +427,34 @@ namespace FTLib
                         // connector's origin keyed by ID. This lets new layers with the same name
                         // inherit the existing connector objects, which keeps pipe and label links
                         // attached.
-                        Dictionary<string, ComponentGraphics.GraphicLayer> gDelta = new Dictionary<string, ComponentGraphics.GraphicLayer>();
+                        Dictionary<string, ComponentGraphics._c1a8_> gDelta = new Dictionary<string, ComponentGraphics._c1a8_>();
                         Dictionary<long, PointD> gPosConsDelta = new Dictionary<long, PointD>();
                         PointD real_ox = new PointD();
 
-                        foreach (ComponentGraphics.GraphicLayer layer in GraphProps.Layers)
+                        foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
                         {
-                            if (layer.connectors != null && layer.connectors.Length > 0)
+                            if (layer._f36d1_ != null && layer._f36d1_.Length > 0)
                             {
                                 gDelta.Add(layer.name, layer);
 
                                 // When several old layers start with "CON", the last one scanned
                                 // sets real_ox. That origin is later compared with the new CON
                                 // origin to measure how far the ports moved sideways.
-                                if (layer.name.StartsWith("CON")) real_ox = layer.connectors[0].Origin;
+                                if (layer.name.StartsWith("CON")) real_ox = layer._f36d1_[0].Origin;
 
-                                foreach (FTConnector c in layer.connectors)
+                                foreach (FTConnector c in layer._f36d1_)
                                     gPosConsDelta.Add(c.ID, c.Origin);
                             }
                         }
 
                         int indx = 0;
-                        GraphProps.Layers = new ComponentGraphics.GraphicLayer[layers.Count];
-                        foreach (ComponentGraphics.GraphicLayer l in layers)
+                        GraphProps.Layers = new ComponentGraphics._c1a8_[layers.Count];
+                        foreach (ComponentGraphics._c1a8_ l in layers)
                         {
                             GraphProps.Layers[indx++] = l;
                             if (gDelta.ContainsKey(l.name))
                             {
-                                ComponentGraphics.GraphicLayer old_layer = gDelta[l.name];
+                                ComponentGraphics._c1a8_ old_layer = gDelta[l.name];
                                 l.connectorState = old_layer.connectorState;
                                 l.reference_y_before_move = old_layer.reference_y_before_move;
                                 try
@@ -466,11 +466,11 @@ namespace FTLib
                                     // swallowed on purpose so the connector handover below still
                                     // happens.
                                     if ((l.name == "EXTSUPL" || l.name == "EXTSUPR") &&
-                                        l.connectors != null && l.connectors.Length == 1 &&
-                                        old_layer.connectors != null && old_layer.connectors.Length == 1)
+                                        l._f36d1_ != null && l._f36d1_.Length == 1 &&
+                                        old_layer._f36d1_ != null && old_layer._f36d1_.Length == 1)
                                     {
-                                        if (cloned_cons_pos.ContainsKey(old_layer.connectors[0]))
-                                            cloned_cons_pos[old_layer.connectors[0]] = l.connectors[0].GraphProps.position;
+                                        if (cloned_cons_pos.ContainsKey(old_layer._f36d1_[0]))
+                                            cloned_cons_pos[old_layer._f36d1_[0]] = l._f36d1_[0].GraphProps.position;
                                     }
                                 }
                                 catch { }
@@ -478,13 +478,13 @@ namespace FTLib
                                 // and the name is removed from gDelta. Whatever remains in gDelta
                                 // afterwards is an old layer with no counterpart in the new
                                 // drawing.
-                                l.connectors = old_layer.connectors;
+                                l._f36d1_ = old_layer._f36d1_;
                                 gDelta.Remove(l.name);
                             }
                             else
                             {
                                 //Connectors from wrapped component.
-                                if (l.connectors != null) foreach (FTConnector c in l.connectors) c.component = this;
+                                if (l._f36d1_ != null) foreach (FTConnector c in l._f36d1_) c.component = this;
                             }
                         }
 
@@ -495,19 +495,19 @@ namespace FTLib
                         // from the circuit.
                         if (remove_lost_connector_obects && gDelta.Count > 0)
                         {
-                            foreach (ComponentGraphics.GraphicLayer l in gDelta.Values)
-                                foreach (FTConnector c in l.connectors)
+                            foreach (ComponentGraphics._c1a8_ l in gDelta.Values)
+                                foreach (FTConnector c in l._f36d1_)
                                 {
                                     //connector missing!
-                                    if (c.connectorType == FTObject.ConnectorType.Pneumatic || c.connectorType == FTObject.ConnectorType.Hydraulic)
+                                    if (c._f2836_ == FTObject.Domain.Pneumatic || c._f2836_ == FTObject.Domain.Hydraulic)
                                     {
                                         // Side is inferred from the layer name. A name ending in
                                         // "R" maps to the right actuator's connectors, and
                                         // anything else maps to the left.
                                         FTConnector to_label_pneumatic = l.name.ToUpper().EndsWith("R") ? eIRx : eILx;
                                         FTConnector to_label_hydraulic = l.name.ToUpper().EndsWith("R") ? hIRx : hILx;
-                                        FTConnector my_label = c.connectorType == FTObject.ConnectorType.Pneumatic ? to_label_pneumatic : to_label_hydraulic;
-                                        if (my_label != null && my_label.portIndex == c.portIndex)
+                                        FTConnector my_label = c._f2836_ == FTObject.Domain.Pneumatic ? to_label_pneumatic : to_label_hydraulic;
+                                        if (my_label != null && my_label._f39ab_ == c._f39ab_)
                                         {
                                             my_label.designation = c.designation;
 
@@ -526,29 +526,29 @@ namespace FTLib
                                                     // Moving the connection by the difference between
                                                     // the new and old connector positions drags the pipe
                                                     // end onto the new port.
-                                                    my_label.MoveConnection(my_label, my_label.GraphProps.position.X - c.GraphProps.position.X,
-                                                        my_label.GraphProps.position.Y - c.GraphProps.position.Y);
+                                                    my_label._f39e3_(my_label, my_label.GraphProps._f3997_.X - c.GraphProps._f3997_.X,
+                                                        my_label.GraphProps._f3997_.Y - c.GraphProps._f3997_.Y);
                                                 }
-                                                else my_label.connection.MoveConnection(my_label, my_label.GraphProps.position.X - c.GraphProps.position.X, my_label.GraphProps.position.Y - c.GraphProps.position.Y);
+                                                else my_label.connection._f39e3_(my_label, my_label.GraphProps._f3997_.X - c.GraphProps._f3997_.X, my_label.GraphProps._f3997_.Y - c.GraphProps._f3997_.Y);
                                             }
 
-                                            if (c.floater != null)
+                                            if (c._f39a7_ != null)
                                             {
-                                                my_label.floater = c.floater;
-                                                my_label.floater.connector = my_label;
-                                                c.floater = null;
+                                                my_label._f39a7_ = c._f39a7_;
+                                                my_label._f39a7_.connector = my_label;
+                                                c._f39a7_ = null;
                                             }
                                         }
                                         else
                                         {
                                             if (c.connection != null) c.Disconnect();
 
-                                            if (c.floater != null)
+                                            if (c._f39a7_ != null)
                                             {
-                                                if (c.floater.GroupParent != null && c.floater.GroupParent.members.Contains(c.floater))
-                                                    c.floater.GroupParent.members.Remove(c.floater);
+                                                if (c._f39a7_.GroupParent != null && c._f39a7_.GroupParent.members.Contains(c._f39a7_))
+                                                    c._f39a7_.GroupParent.members.Remove(c._f39a7_);
 
-                                                FTCircuit.RemoveObject(circ_comps, c.floater);
+                                                FTCircuit.RemoveObject(circ_comps, c._f39a7_);
                                             }
 
                                             FTComponent c_component = c.FindLinkedComponent(circ_comps);
@@ -564,7 +564,7 @@ namespace FTLib
                                             }
                                         }
                                     }
-                                    else if (c.connectorType == FTObject.ConnectorType.MechanicalLabel || c.connectorType == FTObject.ConnectorType.ElectricLabel)
+                                    else if (c._f2836_ == FTObject.Domain.MechanicalLabel || c._f2836_ == FTObject.Domain.ElectricLabel)
                                     {
                                         // Mechanical labels pick a side by "MECHR" appearing
                                         // anywhere in the layer name, while electric labels use a
@@ -573,16 +573,16 @@ namespace FTLib
                                         FTConnector to_label_mechanic = l.name.ToUpper().Contains("MECHR") ? mIRx : mILx;
                                         FTConnector to_label_electric = l.name.ToUpper().EndsWith("R") ? pIRx : pILx;
 
-                                        FTConnector my_label = c.connectorType == FTObject.ConnectorType.MechanicalLabel ? to_label_mechanic : to_label_electric;
+                                        FTConnector my_label = c._f2836_ == FTObject.Domain.MechanicalLabel ? to_label_mechanic : to_label_electric;
                                         if (my_label != null)
                                         {
                                             my_label.designation = c.designation;
-                                            if (c.floater != null)
+                                            if (c._f39a7_ != null)
                                             {
-                                                my_label.floater = c.floater;
-                                                my_label.floater.connector = my_label;
+                                                my_label._f39a7_ = c._f39a7_;
+                                                my_label._f39a7_.connector = my_label;
 
-                                                c.floater = null;
+                                                c._f39a7_ = null;
                                             }
                                         }
                                     }
@@ -616,13 +616,13 @@ namespace FTLib
 
                         foreach (FTConnector c in GetAllConnectors())
                             if (cloned_cons_pos.ContainsKey(c))
-                                c.GraphProps.position = cloned_cons_pos[c];
+                                c.GraphProps._f3997_ = cloned_cons_pos[c];
 
                         // The bounds start at 0 in every direction, so the box always contains the
                         // origin even when every layer lies to one side of it.
                         double left = 0, right = 0, top = 0, bottom = 0;
                         double con_offset = 0;
-                        foreach (ComponentGraphics.GraphicLayer layer in GraphProps.Layers)
+                        foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
                         {
                             RectangleD r = layer.GetRealExtent();
 
@@ -636,14 +636,14 @@ namespace FTLib
                         // X/Y shift to realign component origin with connector offset.
                         double shiftX = (left + right) / 2, shiftY = (top + bottom) / 2;
 
-                        foreach (ComponentGraphics.GraphicLayer layer in GraphProps.Layers)
+                        foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
                         {
                             layer.reference_x -= shiftX;
                             layer.reference_y -= shiftY;
                             if (layer.name.StartsWith("CON"))
-                                if (layer.connectors != null && layer.connectors.Length > 0)
+                                if (layer._f36d1_ != null && layer._f36d1_.Length > 0)
                                 {
-                                    var oCon = layer.connectors[0].Origin;
+                                    var oCon = layer._f36d1_[0].Origin;
                                     // con_offset is how far the connector template's first port
                                     // moved horizontally after recentring, compared with the old
                                     // drawing.
@@ -675,8 +675,8 @@ namespace FTLib
                         // the same relative placement next to their ports.
                         if (remove_lost_connector_obects)
                             foreach (FTConnector c in GetAllConnectors())
-                                if (c.floater != null && gPosConsDelta.ContainsKey(c.ID))
-                                    c.floater.GraphProps.origin.Offset(c.Origin.X - gPosConsDelta[c.ID].X, c.Origin.Y - gPosConsDelta[c.ID].Y);
+                                if (c._f39a7_ != null && gPosConsDelta.ContainsKey(c.ID))
+                                    c._f39a7_.GraphProps.origin.Offset(c.Origin.X - gPosConsDelta[c.ID].X, c.Origin.Y - gPosConsDelta[c.ID].Y);
 
                         foreach (FTConnector c in GetAllConnectors())
                             if (c.onGroup)

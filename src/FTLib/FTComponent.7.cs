@@ -12,7 +12,6 @@ using System.Xml.Serialization;
 using System.Web;
 using System.Drawing;
 using Microsoft.Win32;
-using ValdeVan.FluidTools.Network;
 
 namespace FTLib
 
@@ -130,9 +129,9 @@ namespace FTLib
             if (act_elpneu != null)
             {
                 ComponentGraphics._c1a8_ elpneu_layer = _f14ee_(layers, act_elpneu, x);
-                el = elpneu_layer._f3702_(_c2e5_.ElectricLabel);
-                pneu = elpneu_layer._f3702_(_c2e5_.Pneumatic);
-                hyd = elpneu_layer._f3702_(_c2e5_.Hydraulic);
+                el = elpneu_layer._f3702_(Domain.ElectricLabel);
+                pneu = elpneu_layer._f3702_(Domain.Pneumatic);
+                hyd = elpneu_layer._f3702_(Domain.Hydraulic);
                 // Example: with height 20 and y_pos 2, the layer moves up by 20.
                 elpneu_layer.reference_y -= (height / 2.0) * act_elpneu_y_pos;
                 elpneu_layer.reference_x += dir * ((width * 3.0 / 4.0) * act_elpneu_x_pos);
@@ -141,7 +140,7 @@ namespace FTLib
             if (act_mech != null)
             {
                 ComponentGraphics._c1a8_ mech_layer = _f14ee_(layers, act_mech, x);
-                mech = mech_layer._f3702_(_c2e5_.MechanicalLabel);
+                mech = mech_layer._f3702_(Domain.MechanicalLabel);
                 mech_layer.reference_y -= (height / 2.0) * act_mech_y_pos;
                 mech_layer.reference_x += dir * ((width * 3.0 / 4.0) * act_mech_x_pos);
                 _f380b_(act_mech_xy_scal, mech_layer);
@@ -181,7 +180,7 @@ namespace FTLib
                 // Only the supply layer is added here; the connector looked up from it is not used
                 // in this method.
                 supply_layer = _f14ee_(layers, extsup, x);
-                supply_con = supply_layer._f3702_(_c2e5_.Pneumatic);
+                supply_con = supply_layer._f3702_(Domain.Pneumatic);
             }
 
             if (pl_air_ex != null)
@@ -218,7 +217,7 @@ namespace FTLib
             layer._f248_ = act_xy_scal;
 
             // At scale 1 the primitives are left unchanged, which also avoids a useless copy.
-            if (!FTCompare._f3afe_(act_xy_scal, 1.0f))
+            if (!FTCompare.IsEqual(act_xy_scal, 1.0f))
             {
 
                 // Primitives are cloned into a new array and written back as a whole, so the
@@ -228,7 +227,7 @@ namespace FTLib
                 foreach (ComponentGraphics._c1a8_._s2d_ current in layer._f36f4_)
                 {
                     prims[index] = current.Clone();
-                    if (current._f35f6_ == ComponentGraphics._c1a8_._s2d_._f35f2_.Line && FTCompare._f3afe_(prims[index].x1, prims[index].x2) && FTCompare._f3f6b_(prims[index].x1) && FTCompare._f3f6b_(prims[index].y1))
+                    if (current._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Line && FTCompare.IsEqual(prims[index].x1, prims[index].x2) && FTCompare.IsZero(prims[index].x1) && FTCompare.IsZero(prims[index].y1))
                     {
                         prims[index].y2 /= act_xy_scal;
                     }
@@ -328,8 +327,8 @@ namespace FTLib
             double y2 = con.Origin.Y;
             // The pin offset is rotated back by the component rotation so that its sign tells
             // which half of the unrotated symbol the port sits on.
-            double temp_x = FTObject._f34c7_(1, -comp.GraphProps.rotation, con.GraphProps._f3997_.X, con.GraphProps._f3997_.Y);
-            double temp_y = FTObject._f34c7_(0, -comp.GraphProps.rotation, con.GraphProps._f3997_.X, con.GraphProps._f3997_.Y);
+            double temp_x = FTObject.RotateCoordinate(1, -comp.GraphProps.rotation, con.GraphProps._f3997_.X, con.GraphProps._f3997_.Y);
+            double temp_y = FTObject.RotateCoordinate(0, -comp.GraphProps.rotation, con.GraphProps._f3997_.X, con.GraphProps._f3997_.Y);
             if (pos == FTConnector.Pos.Left)
             {
                 // Place Label to the Left
@@ -436,15 +435,15 @@ namespace FTLib
                 if (is_component_label)
                 {
                     con.component.designation = new_designation;
-                    con.component._f340c_._f38df_ = false;
+                    con.component._f340c_.blueprint_object = false;
 
                     // Label only contains component designation
-                    label_text[0] = con.component.designation + FTConst._f3ede_;
+                    label_text[0] = con.component.designation + FTConst.DotObjectID;
                 }
                 else
                 {
                     // Label is connection
-                    label_text[0] = con.component.designation + "." + con.designation + FTConst._f3ede_;
+                    label_text[0] = con.component.designation + "." + con.designation + FTConst.DotObjectID;
                 }
 
                 // Resolve reference FTComponent.
@@ -454,7 +453,7 @@ namespace FTLib
                     FTComponent t2 = circ.FindComponent(t_orig.ID);
                     if (t2 != null)
                     {
-                        t2.GraphProps.text_box._f35a7_ = label_text;
+                        t2.GraphProps.text_box.variableLines = label_text;
 
                         // Visibility of the label object is changed only in Individual display
                         // mode; in other modes only the display flag is set.
@@ -518,7 +517,7 @@ namespace FTLib
                             }
                         }
 
-                        t.GraphProps.text_box._f2d28_ = frame_style;
+                        t.GraphProps.text_box.FrameStyle = frame_style;
                     }
                     else
                     {
@@ -545,9 +544,9 @@ namespace FTLib
 
                     double centerX = con.component.GraphProps.origin.X + con.component.GraphProps.extent.Width / 2.0;
                     double centerY = con.component.GraphProps.origin.Y + con.component.GraphProps.extent.Height / 2.0;
-                    t._f38b9_(con.component, con.component.GraphProps._f247_, con.component.GraphProps._f248_, con.component.GraphProps.rotation, centerX, centerY, false, false);
+                    t._f38b9_(con.component, con.component.GraphProps.scale_x, con.component.GraphProps.scale_y, con.component.GraphProps.rotation, centerX, centerY, false, false);
 
-                    t.GraphProps.text_box._f2f81_ = new string[] { con.designation };
+                    t.GraphProps.text_box.lines = new string[] { con.designation };
                     t.GraphProps._f356d_();
                 }
 
@@ -587,10 +586,10 @@ namespace FTLib
                             PointD label_pos = connector.Center;
 
                             bool custom_position = true;
-                            // When a model name and _f34c0_ are both set, the label is centered on
+                            // When a model name and Name are both set, the label is centered on
                             // the pin, offset by −5,−5 so a 10-unit box sits centered. In that
                             // case the host transform is not applied below.
-                            if (!string.IsNullOrEmpty(_f3406_.MoName) && !string.IsNullOrEmpty(this._f34c0_))
+                            if (!string.IsNullOrEmpty(_f3406_.MoName) && !string.IsNullOrEmpty(this.Name))
                             {
                                 // Do custom 'default' name positioning.
                                 label_pos.Offset(-5, -5);
@@ -621,7 +620,7 @@ namespace FTLib
                                 connector_label.GraphProps.state = this.GraphProps.state;
                                 connector_label.GraphProps._f3544_ = display;
 
-                                string[] label_text = new string[] { this.designation + "." + connector.designation + FTConst._f3ede_ };
+                                string[] label_text = new string[] { this.designation + "." + connector.designation + FTConst.DotObjectID };
 
                                 connector_label.GraphProps.text_box = new ComponentGraphics.FTTextBox(label_text, ComponentGraphics.FTTextBox._f35b5_._e18c_, 0.0, Color.Black, h_align, v_align, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
 
@@ -641,10 +640,10 @@ namespace FTLib
 
                                     double centerX = GraphProps.origin.X + GraphProps.extent.Width / 2.0;
                                     double centerY = GraphProps.origin.Y + GraphProps.extent.Height / 2.0;
-                                    connector_label._f38b9_(this, GraphProps._f247_, GraphProps._f248_, GraphProps.rotation, centerX, centerY, false, false);
+                                    connector_label._f38b9_(this, GraphProps.scale_x, GraphProps.scale_y, GraphProps.rotation, centerX, centerY, false, false);
 
                                 }
-                                connector_label.GraphProps.text_box._f2f81_ = new string[] { connector.designation };
+                                connector_label.GraphProps.text_box.lines = new string[] { connector.designation };
                                 connector_label.GraphProps._f356d_();
                                 connector_label.GraphProps.visible = GraphProps.visible;
    
@@ -677,10 +676,10 @@ namespace FTLib
                     {
                         // Only the first matching attribute entry is used; the method returns at
                         // once.
-                        if (auto_attr._f2e_ == FTConst._f3edd_ && !auto_attr._f2d29_)
+                        if (auto_attr._f2e_ == FTConst.ObjectID && !auto_attr._f2d29_)
                         {
                             FTComponent attr_label = circ._f2d3e_(insert_comp, auto_attr._f2e_, auto_attr._f2d29_, true, true, false, true, false, frame_style, auto_attr.pos, insert_comp);
-                            if (SharedResources._f32af_(SharedResources._f32a9_.DetailedDesignation))
+                            if (SharedResources.IsFeatureEnabled(SharedResources.Features.DetailedDesignation))
                             {
                                 if (circ._f2d06_)
                                 {
@@ -704,10 +703,10 @@ namespace FTLib
                 string[] label_text = new string[1];
                 // The text is the designation of this object, not of insert_comp, followed by the
                 // designation constant, with its ID stored as the source reference.
-                label_text[0] = designation + "." + FTConst._f3edd_;
+                label_text[0] = designation + "." + FTConst.ObjectID;
                 label.GraphProps.text_box = new ComponentGraphics.FTTextBox(label_text, ComponentGraphics.FTTextBox._f35b5_._f65d_, 0.0, Color.Black, h_align, v_align, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-                label.GraphProps.text_box._f2d28_ = frame_style;
-                label.GraphProps.text_box._f31a1_ = new long[] { ID };
+                label.GraphProps.text_box.FrameStyle = frame_style;
+                label.GraphProps.text_box.attributeIds = new long[] { ID };
                 circ.Components.Add(label);
 
                 // The back link is set only when labeling this object itself, so a label inserted
@@ -724,7 +723,7 @@ namespace FTLib
 
                 double centerX = insert_comp.GraphProps.origin.X + insert_comp.GraphProps.extent.Width / 2.0;
                 double centerY = insert_comp.GraphProps.origin.Y + insert_comp.GraphProps.extent.Height / 2.0;
-                label._f38b9_(insert_comp, insert_comp.GraphProps._f247_, insert_comp.GraphProps._f248_, insert_comp.GraphProps.rotation, centerX, centerY, false, false);
+                label._f38b9_(insert_comp, insert_comp.GraphProps.scale_x, insert_comp.GraphProps.scale_y, insert_comp.GraphProps.rotation, centerX, centerY, false, false);
 
                 result = label;
             }
@@ -741,8 +740,8 @@ namespace FTLib
         {
             get
             {
-                FTComponent.ComponentGraphics.TriConStyle style = GraphProps._f226d_;
-                return this._f34c1_ == FTComponent.ObjectType._e159_ && (style == FTComponent.ComponentGraphics.TriConStyle.SNW || style == FTComponent.ComponentGraphics.TriConStyle.SNE || style == FTComponent.ComponentGraphics.TriConStyle.SWE || style == FTComponent.ComponentGraphics.TriConStyle.SEW || style == FTComponent.ComponentGraphics.TriConStyle.NSW || style == FTComponent.ComponentGraphics.TriConStyle.NSE || style == FTComponent.ComponentGraphics.TriConStyle.NWE || style == FTComponent.ComponentGraphics.TriConStyle.NEW || style == FTComponent.ComponentGraphics.TriConStyle.WES || style == FTComponent.ComponentGraphics.TriConStyle.WEN || style == FTComponent.ComponentGraphics.TriConStyle.WSN || style == FTComponent.ComponentGraphics.TriConStyle.WNS || style == FTComponent.ComponentGraphics.TriConStyle.EWS || style == FTComponent.ComponentGraphics.TriConStyle.EWN || style == FTComponent.ComponentGraphics.TriConStyle.ESN || style == FTComponent.ComponentGraphics.TriConStyle.ENS);
+                FTComponent.ComponentGraphics.TriConStyle style = GraphProps.tricon_style;
+                return this.ObjType == FTComponent.ObjectType._e159_ && (style == FTComponent.ComponentGraphics.TriConStyle.SNW || style == FTComponent.ComponentGraphics.TriConStyle.SNE || style == FTComponent.ComponentGraphics.TriConStyle.SWE || style == FTComponent.ComponentGraphics.TriConStyle.SEW || style == FTComponent.ComponentGraphics.TriConStyle.NSW || style == FTComponent.ComponentGraphics.TriConStyle.NSE || style == FTComponent.ComponentGraphics.TriConStyle.NWE || style == FTComponent.ComponentGraphics.TriConStyle.NEW || style == FTComponent.ComponentGraphics.TriConStyle.WES || style == FTComponent.ComponentGraphics.TriConStyle.WEN || style == FTComponent.ComponentGraphics.TriConStyle.WSN || style == FTComponent.ComponentGraphics.TriConStyle.WNS || style == FTComponent.ComponentGraphics.TriConStyle.EWS || style == FTComponent.ComponentGraphics.TriConStyle.EWN || style == FTComponent.ComponentGraphics.TriConStyle.ESN || style == FTComponent.ComponentGraphics.TriConStyle.ENS);
             }
         }
 
@@ -754,8 +753,8 @@ namespace FTLib
         {
             get
             {
-                FTComponent.ComponentGraphics.TriConStyle style = GraphProps._f226d_;
-                return this._f34c1_ == FTComponent.ObjectType._e159_ && (style == FTComponent.ComponentGraphics.TriConStyle.BRE || style == FTComponent.ComponentGraphics.TriConStyle.BRN || style == FTComponent.ComponentGraphics.TriConStyle.BRS || style == FTComponent.ComponentGraphics.TriConStyle.BRW);
+                FTComponent.ComponentGraphics.TriConStyle style = GraphProps.tricon_style;
+                return this.ObjType == FTComponent.ObjectType._e159_ && (style == FTComponent.ComponentGraphics.TriConStyle.BRE || style == FTComponent.ComponentGraphics.TriConStyle.BRN || style == FTComponent.ComponentGraphics.TriConStyle.BRS || style == FTComponent.ComponentGraphics.TriConStyle.BRW);
             }
         }
 

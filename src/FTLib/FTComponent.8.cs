@@ -9,7 +9,7 @@ namespace FTLib
 	using System.Web;
 	using System.IO.Compression;
 
-	using FTLib.XMLInOut;
+	using static FTLib.XMLInOut;
 	using FTLib;
 
 	public partial class FTComponent : FTObject, IEnumerable
@@ -61,12 +61,12 @@ namespace FTLib
 						foreach (ComponentGraphics._c1a8_._s2d_ prim in layer._f36f4_)
 						{
 							// Markers are left out of the flattened graphics.
-							if (prim._f35f6_ != ComponentGraphics._c1a8_._s2d_._f35f2_.Marker)
+							if (prim._f35f6_ != ComponentGraphics._c1a8_._s2d_.ShapeType.Marker)
 							{
 								ComponentGraphics._c1a8_._s2d_ copy = prim.Clone();
 								// Text's extent is also recorded, so a later primitive equal to
 								// that extent is treated as a duplicate.
-								if (copy._f35f6_ == ComponentGraphics._c1a8_._s2d_._f35f2_.Text)
+								if (copy._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
 								{
 									copy._f10d9_ = prim._f10d9_;
 									copy._f35c9_ = prim._f35c9_;
@@ -101,7 +101,7 @@ namespace FTLib
 					Hashtable verticalLines = new Hashtable();
 					Hashtable horizontalLines = new Hashtable();
 					foreach (ComponentGraphics._c1a8_._s2d_ item in new2Dlist)
-						if ((item._f35f6_ == ComponentGraphics._c1a8_._s2d_._f35f2_.Line) &&
+						if ((item._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Line) &&
 							(item._f345a_ == LineEndCap.CAP_NONE) && (item._f345b_ == LineEndCap.CAP_NONE))
 						{
 							// Coordinates are scaled by 10000 and rounded to whole numbers so
@@ -142,7 +142,7 @@ namespace FTLib
 										// way), style and colour all match; otherwise they stay
 										// separate entries under the same key.
 										if ((long)(Math.Round(item.thickness * mult)) == existing._f3811_ &&
-											item.style == existing.style && FTCompare._f3f6d_(item.color, existing.color))
+											item.style == existing.style && FTCompare.ColorEqual(item.color, existing.color))
 										{
 											// The new line lies wholly inside an existing segment,
 											// so it is dropped and nothing is added.
@@ -217,7 +217,7 @@ namespace FTLib
 									foreach (_c1ac_ existing in line_brs_list)
 									{
 										if ((long)(Math.Round(item.thickness * mult)) == existing._f3811_ &&
-											item.style == existing.style && FTCompare._f3f6d_(item.color, existing.color))
+											item.style == existing.style && FTCompare.ColorEqual(item.color, existing.color))
 										{
 											if ((minX >= existing._f2eef_) && (!(maxX > existing.end)))
 											{
@@ -303,9 +303,9 @@ namespace FTLib
 
 			// Layers are discarded and rebuilt as a single default layer that holds the merged
 			// primitives and every connector collected above.
-			component.GraphProps.extent = new _s22_(Math.Abs(r.Extent.Width), Math.Abs(r.Extent.Height));
+			component.GraphProps.extent = new SizeD(Math.Abs(r.Extent.Width), Math.Abs(r.Extent.Height));
 			component.GraphProps.Layers = null;
-			component.GraphProps._f3572_("default");
+			component.GraphProps.AddLayer("default");
 			component.GraphProps.Layers[0]._f36f7_(optimized);
 			component.GraphProps.Layers[0]._f36d1_ = connectors.ToArray();
 			r = component.GraphProps.GetRealExtent();
@@ -319,7 +319,7 @@ namespace FTLib
 			ids[-ID] = containing_circ;
 
 			// Text objects have no connectors of their own to collect.
-			if (_f34c1_ != ObjectType.Text)
+			if (ObjType != ObjectType.Text)
 			{
 				if ((GraphProps != null) && (GraphProps.Layers != null))
 					foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
@@ -358,8 +358,8 @@ namespace FTLib
 		public bool _f34b8_(bool do_frame_fluidic, bool do_frame_electric, bool do_frame_user_defined, bool do_frame_free_input)
 		{
 			return
-				(_f340c_._f38df_
-				? (_f340c_.designating_system == FTComponent.DesignatingSystem._e19e_
+				(_f340c_.blueprint_object
+				? (_f340c_.designating_system == FTComponent.DesignatingSystem.Standard
 				? do_frame_fluidic
 				: (_f340c_.designating_system == FTComponent.DesignatingSystem.Electric
 				? do_frame_electric
@@ -373,7 +373,7 @@ namespace FTLib
 
 		public bool _f34b8_(DesignationFormat format)
 		{
-			bool framing = _f34b8_(format._f400_, format._f401_, format._f1ae7_, format._f1ae8_);
+			bool framing = _f34b8_(format.flag_fluidic, format.flag_electric, format.flag_utility, format.flag_free);
 			return framing;
 		}
 
@@ -427,10 +427,10 @@ namespace FTLib
 						PointD c1 = GraphProps._f3539_;
 						double dx = connectorPoint.X - c1.X;
 						double dy = connectorPoint.Y - c1.Y;
-						double localX = FTObject._f34c7_(1, -owner.GraphProps._f3543_, dx, dy) * Math.Sign(owner.GraphProps._f353e_ * scaleX);
-						double localY = FTObject._f34c7_(0, -owner.GraphProps._f3543_, dx, dy) * Math.Sign(owner.GraphProps._f353f_ * scaleY);
-						dx = FTObject._f34c7_(1, owner.GraphProps.rotation, localX, localY);
-						dy = FTObject._f34c7_(0, owner.GraphProps.rotation, localX, localY);
+						double localX = FTObject.RotateCoordinate(1, -owner.GraphProps._f3543_, dx, dy) * Math.Sign(owner.GraphProps._f353e_ * scaleX);
+						double localY = FTObject.RotateCoordinate(0, -owner.GraphProps._f3543_, dx, dy) * Math.Sign(owner.GraphProps._f353f_ * scaleY);
+						dx = FTObject.RotateCoordinate(1, owner.GraphProps.rotation, localX, localY);
+						dy = FTObject.RotateCoordinate(0, owner.GraphProps.rotation, localX, localY);
 						PointD center = connector.Center;
 
 						return new PointD(center.X - dx - GraphProps.extent.Width / 2,
@@ -452,7 +452,7 @@ namespace FTLib
 				if ((_f38d7_ != null) && ((object)_f38d7_ is FTComponent))
 				{
 					// Text owned by a component of another kind gets zero rotation.
-					if (!(_f38d7_._f34c1_ == ObjectType._e161_))
+					if (!(_f38d7_.ObjType == ObjectType._e161_))
 						return 0;
 
 					FTComponent owner = (FTComponent)((object)_f38d7_);
@@ -483,10 +483,10 @@ namespace FTLib
 		public void _f3824_(double deg, double centerX,
 			double centerY, bool rotate_owned_text)
 		{
-			double newX = FTObject._f34c7_(1, deg, GraphProps.origin.X + (GraphProps.extent.Width / 2) -
+			double newX = FTObject.RotateCoordinate(1, deg, GraphProps.origin.X + (GraphProps.extent.Width / 2) -
 				centerX, GraphProps.origin.Y + (GraphProps.extent.Height / 2) - centerY)
 				+ centerX - GraphProps.extent.Width / 2;
-			double newY = FTObject._f34c7_(0, deg, GraphProps.origin.X + (GraphProps.extent.Width / 2) -
+			double newY = FTObject.RotateCoordinate(0, deg, GraphProps.origin.X + (GraphProps.extent.Width / 2) -
 				centerX, GraphProps.origin.Y + (GraphProps.extent.Height / 2) - centerY)
 				+ centerY - GraphProps.extent.Height / 2;
 			GraphProps.origin.X = newX;
@@ -516,12 +516,12 @@ namespace FTLib
 			{
 				// Text attached to a connector writes its angle back to the connector, but only
 				// while the connector's component is in the normal state.
-				if ((_f34c1_ == ObjectType.Text) &&
+				if ((ObjType == ObjectType.Text) &&
 					(_f38d7_ != null) && ((object)_f38d7_ is FTConnector))
 				{
 					FTConnector connector = (FTConnector)((object)_f38d7_);
 					if ((connector.component != null) && (connector.component.GraphProps.state == ComponentGraphics._f3548_.Normal) &&
-						FTCompare._f3f6b_(connector.component.GraphProps._f3542_))
+						FTCompare.IsZero(connector.component.GraphProps._f3542_))
 						connector.GraphProps._f3999_ = GraphProps._f3542_;
 				}
 			}
@@ -538,34 +538,34 @@ namespace FTLib
 			{
 				// A designation is derived only when the component has no symbol name and no
 				// designation is set yet.
-				if (string.IsNullOrEmpty(component.DKI.sym_name) && !component._f340c_._f38df_)
+				if (string.IsNullOrEmpty(component.DKI.sym_name) && !component._f340c_.blueprint_object)
 				{
-					SharedResources._c194_ part;
+					SharedResources.PartNoMapping part;
 					if (SharedResources.PartNoRemapping.TryGetValue(dbs._f2831_, out part))
 					{
 						// If several devices match, the last one whose symbol specification is
 						// found decides the designation.
-						foreach (SharedResources._c194_._c195_ device in part._f32ff_)
+						foreach (SharedResources.PartNoMapping.MappingEntry device in part.Mappings)
 						{
 							_c21c_ spec;
 							if (SharedResources.SymbolSpecification.TryGetValue(device.SymbolName, out spec))
 							{
-								component.designation = component._f340c_._f38da_ = spec.designation;
+								component.designation = component._f340c_.cm_id = spec.designation;
 								component._f340c_.designating_system = spec.designating_system;
 								component._f3954_ = spec._f3954_;
-								component._f340c_._f38df_ = true;
+								component._f340c_.blueprint_object = true;
 							}
 						}
 					}
 
-					if (!component._f340c_._f38df_ && component._f38d5_)
+					if (!component._f340c_.blueprint_object && component._f38d5_)
 					{
-						component.designation = component._f340c_._f38da_ = component._f340d_();
+						component.designation = component._f340c_.cm_id = component._f340d_();
 						if (component._f38d1_)
-							component._f340c_.designating_system = DesignatingSystem._e19e_;
+							component._f340c_.designating_system = DesignatingSystem.Standard;
 						else
 							component._f340c_.designating_system = DesignatingSystem.Electric;
-						component._f340c_._f38df_ = true;
+						component._f340c_.blueprint_object = true;
 					}
 
 					try
@@ -574,9 +574,9 @@ namespace FTLib
 						{
 							// The text is bound to the ID of the segment after its last dot; with
 							// no dot the whole text is used.
-							string text = component.GraphProps.text_box._f35a7_[0];
+							string text = component.GraphProps.text_box.variableLines[0];
 							long id = component._f344e_(text.Substring(text.LastIndexOf('.') + 1));
-							component.GraphProps.text_box._f31a1_ = new long[] { id };
+							component.GraphProps.text_box.attributeIds = new long[] { id };
 						}
 					}
 					catch
@@ -597,50 +597,50 @@ namespace FTLib
 				component.DKI._f1c1c_ = dbs._f3911_;
 				component.DKI.part_nr = dbs.partno;
 
-				component.DKI.SetAttribute(FTConst._f3eb2_, SharedResources._f3379_(FTConst._f3eb2_, lang, false), dbs.partno, "");
-				if (!string.IsNullOrEmpty(dbs.partno)) component._f3449_(FTConst._f3eb2_);
+				component.DKI.SetAttribute(FTConst.DKIPartNumber, SharedResources._f3379_(FTConst.DKIPartNumber, lang, false), dbs.partno, "");
+				if (!string.IsNullOrEmpty(dbs.partno)) component._f3449_(FTConst.DKIPartNumber);
 
 				// The single-value attribute is written only when there is exactly one entry.
 				if ((dbs._f16f7_ != null) && (dbs._f16f7_.Count == 1))
-					component.DKI.SetAttribute(FTConst._f3eb3_, SharedResources._f3379_(FTConst._f3eb3_, lang, false),
+					component.DKI.SetAttribute(FTConst.DKICustomPartNumber, SharedResources._f3379_(FTConst.DKICustomPartNumber, lang, false),
 						dbs._f16f7_[0].ToString(), "");
 
 				if ((dbs.sym != null) && (dbs.sym.Length > 0))
-					component.DKI.SetAttribute(FTConst._f3eb1_, SharedResources._f3379_(FTConst._f3eb1_, lang, false), dbs.sym, "");
+					component.DKI.SetAttribute(FTConst.DKISymbolName, SharedResources._f3379_(FTConst.DKISymbolName, lang, false), dbs.sym, "");
 
 				if (!dbs._f1e91_)
 					component.DKI.SetAttribute("~DKIAmountOfItems", SharedResources._f3379_("~DKIAmountOfItems", lang, false),
 						dbs.count.ToString(), "");
 
 				if (!string.IsNullOrEmpty(dbs.ident1))
-					component.DKI.SetAttribute(FTConst._f3ebd_, SharedResources._f3379_(FTConst._f3ebd_, lang, false), dbs.ident1, "");
+					component.DKI.SetAttribute(FTConst.DKIIdentCode1, SharedResources._f3379_(FTConst.DKIIdentCode1, lang, false), dbs.ident1, "");
 				if (!string.IsNullOrEmpty(dbs.ident2))
-					component.DKI.SetAttribute(FTConst._f3ebe_, SharedResources._f3379_(FTConst._f3ebe_, lang, false), dbs.ident2, "");
+					component.DKI.SetAttribute(FTConst.DKIIdentCode2, SharedResources._f3379_(FTConst.DKIIdentCode2, lang, false), dbs.ident2, "");
 
 				if (withPrice)
-					component.DKI.SetAttribute(FTConst._f3ed7_, SharedResources._f3379_(FTConst._f3ed7_, lang, false),
+					component.DKI.SetAttribute(FTConst.DKIListPriceUnitEUR, SharedResources._f3379_(FTConst.DKIListPriceUnitEUR, lang, false),
 						_c22a_.Price(dbs._f4883_, SharedResources._f3379_("~DKIOnRequest", lang, false)), "");
 
 				// If the global flag is set, no catalogue value is given and ident1 is present,
 				// ident1 takes the place of the type.
-				component.DKI.SetAttribute(FTConst._f3eb4_, SharedResources._f3379_(FTConst._f3eb4_, lang, false),
+				component.DKI.SetAttribute(FTConst.DKIType, SharedResources._f3379_(FTConst.DKIType, lang, false),
 					SharedResources._f24f1_ && string.IsNullOrEmpty(dbs._f3911_)
 					&& !string.IsNullOrEmpty(dbs.ident1) ? dbs.ident1 : dbs.type, "");
-				if (!string.IsNullOrEmpty(dbs.type)) component._f3449_(FTConst._f3eb4_);
+				if (!string.IsNullOrEmpty(dbs.type)) component._f3449_(FTConst.DKIType);
 
-				component.DKI.SetAttribute(FTConst._f3eb9_, SharedResources._f3379_(FTConst._f3eb9_, lang, false),
+				component.DKI.SetAttribute(FTConst.DKIPackagingUnit, SharedResources._f3379_(FTConst.DKIPackagingUnit, lang, false),
 					dbs._f4891_, "");
-				component.DKI.SetAttribute(FTConst._f3eba_, SharedResources._f3379_(FTConst._f3eba_, lang, false),
+				component.DKI.SetAttribute(FTConst.DKIArticleDesignation, SharedResources._f3379_(FTConst.DKIArticleDesignation, lang, false),
 					dbs._f1e95_, "");
-				component.DKI.SetAttribute(FTConst._f3ebb_, SharedResources._f3379_(FTConst._f3ebb_, lang, false),
+				component.DKI.SetAttribute(FTConst.DKIOther, SharedResources._f3379_(FTConst.DKIOther, lang, false),
 					dbs._f1e96_, "");
-				component.DKI.SetAttribute(FTConst._f3ebc_, SharedResources._f3379_(FTConst._f3ebc_, lang, false),
+				component.DKI.SetAttribute(FTConst.DKIUnit, SharedResources._f3379_(FTConst.DKIUnit, lang, false),
 					dbs._f1e98_, "");
 				if ((dbs._f18c8_ != null) && (dbs._f18c8_.Length > 0))
-					component.DKI.SetAttribute(FTConst._f3ebf_, SharedResources._f3379_(FTConst._f3ebf_, lang, false), dbs._f18c8_, "");
+					component.DKI.SetAttribute(FTConst.DKIxStroke, SharedResources._f3379_(FTConst.DKIxStroke, lang, false), dbs._f18c8_, "");
 
 				if (component.DKI._f1c1c_ == null)
-					component.SetAttribute(FTConst._f3eaf_, "Zallevia", "");
+					component.SetAttribute(FTConst.DKISupplier, "Zallevia", "");
 
 				if ((dbs._f1e99_ != null) && (dbs._f1e99_.Count > 0))
 				{
@@ -654,13 +654,13 @@ namespace FTLib
 								// are locked only when a catalogue is set, except for two names.
 								// Special names are stored under the special category, with a
 								// known prefix removed.
-								if (!FTConst._f3ecb_(entry[0]))
+								if (!FTConst.IsWebLink(entry[0]))
 									component.SetAttribute(entry[0], entry[1], "",
-										component.DKI._f1c1c_ != null && entry[0] != FTConst._f3eaf_ && entry[0] != FTConst._f3eb7_);
-								else if (entry[0].StartsWith(FTConst._f3ec8_))
-									component.SetAttribute(entry[0].Substring(FTConst._f3ec8_.Length), entry[1], FTConst._f3ec9_, true);
+										component.DKI._f1c1c_ != null && entry[0] != FTConst.DKISupplier && entry[0] != FTConst.DKIDescription);
+								else if (entry[0].StartsWith(FTConst.UriPrefix))
+									component.SetAttribute(entry[0].Substring(FTConst.UriPrefix.Length), entry[1], FTConst.UriPrefixUpper, true);
 								else
-									component.SetAttribute(entry[0], entry[1], FTConst._f3ec9_, true);
+									component.SetAttribute(entry[0], entry[1], FTConst.UriPrefixUpper, true);
 							}
 							catch
 							{
@@ -686,7 +686,7 @@ namespace FTLib
 
 					if ((part_no != null) && (symbol_name != null) && SharedResources.PartNoRemapping.ContainsKey(part_no))
 					{
-						foreach (SharedResources._c194_._c195_ device in SharedResources.PartNoRemapping[part_no]._f32ff_)
+						foreach (SharedResources.PartNoMapping.MappingEntry device in SharedResources.PartNoRemapping[part_no].Mappings)
 							if (device.SymbolName.ToUpper() == symbol_name)
 							{
 								if (device.Designation != null)
@@ -695,9 +695,9 @@ namespace FTLib
 									// the EN 81346-2 option is on; otherwise only its first letter
 									// is used.
 									if (device._f32f8_ || FTLib.Options._c1de_.ReferenceDesignationEN81346_2.Value)
-										designation = _f340c_._f38da_ = device.Designation;
+										designation = _f340c_.cm_id = device.Designation;
 									else
-										designation = _f340c_._f38da_ = device.Designation.Substring(0, 1);
+										designation = _f340c_.cm_id = device.Designation.Substring(0, 1);
 								}
 								break;
 							}
@@ -722,9 +722,9 @@ namespace FTLib
 
 						if ((part_no != null) && (symbol_name != null) && SharedResources.PartNoRemapping.ContainsKey(part_no))
 						{
-							SharedResources._c194_ part_group = SharedResources.PartNoRemapping[part_no];
+							SharedResources.PartNoMapping part_group = SharedResources.PartNoRemapping[part_no];
 
-							foreach (SharedResources._c194_._c195_ device in part_group._f32ff_)
+							foreach (SharedResources.PartNoMapping.MappingEntry device in part_group.Mappings)
 								if ((device.SymbolName.ToUpper() == symbol_name) && device._f32f8_)
 									return true;
 						}
@@ -746,7 +746,7 @@ namespace FTLib
 					layer._f359f_();
 
 				if (GraphProps.text_box != null)
-					GraphProps.text_box._f359f_();
+					GraphProps.text_box.invalidateCache();
 
 				if (GraphProps._e163_ != null)
 					GraphProps._e163_._f2de2_ = 0;
@@ -761,7 +761,7 @@ namespace FTLib
 			try
 			{
 				foreach (FTComponent child in _f38b4_)
-					if ((child._f34c1_ == ObjectType.Component) && (!child._f38a8_))
+					if ((child.ObjType == ObjectType.Component) && (!child._f38a8_))
 						return child;
 			}
 			catch
@@ -783,12 +783,12 @@ namespace FTLib
 					{
 						// A text matches when its single bound ID equals ID, or when its owner ID
 						// equals ID and its first line ends with the marker suffix.
-						if (text._f35b6_ && (text.GraphProps.text_box._f31a1_.Length == 1))
+						if (text._f35b6_ && (text.GraphProps.text_box.attributeIds.Length == 1))
 						{
-							if (text.GraphProps.text_box._f31a1_[0] == ID)
+							if (text.GraphProps.text_box.attributeIds[0] == ID)
 								return text;
-							else if ((text._f9c3_ == ID) && (text.GraphProps.text_box._f35a7_ != null) &&
-								(text.GraphProps.text_box._f35a7_.Length > 0) && text.GraphProps.text_box._f35a7_[0].EndsWith(FTConst._f3edd_))
+							else if ((text._f9c3_ == ID) && (text.GraphProps.text_box.variableLines != null) &&
+								(text.GraphProps.text_box.variableLines.Length > 0) && text.GraphProps.text_box.variableLines[0].EndsWith(FTConst.ObjectID))
 								return text;
 						}
 					}

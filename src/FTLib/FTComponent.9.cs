@@ -221,23 +221,23 @@ namespace FTLib
                 // so it is read from the start, and rewound again afterwards for its next reader.
                 lock (_f3831_)
                 {
-                    if (FTLib.SharedResources._f3364_ != null)
+                    if (FTLib.SharedResources.BufferStream != null)
                     {
-                        FTLib.SharedResources._f3364_.Position = 0L;
+                        FTLib.SharedResources.BufferStream.Position = 0L;
                     }
                     if (idp == null)
                     {
-                        idp = new FTDomainTools._c300_(FTLib.SharedResources._f3364_);
+                        idp = new FTDomainTools._c300_(FTLib.SharedResources.BufferStream);
                     }
-                    if (FTLib.SharedResources._f3364_ != null)
+                    if (FTLib.SharedResources.BufferStream != null)
                     {
-                        FTLib.SharedResources._f3364_.Position = 0L;
+                        FTLib.SharedResources.BufferStream.Position = 0L;
                     }
                 }
 
                 FTDomainTools._c300_.FTComponent ftComponent = new FTDomainTools._c300_.FTComponent();
                 ftComponent.domain = 0;
-                if (_f340c_ != null && _f340c_._f38df_ && _f340c_.designating_system == DesignatingSystem.Electric)
+                if (_f340c_ != null && _f340c_.blueprint_object && _f340c_.designating_system == DesignatingSystem.Electric)
                 {
                     ftComponent.domain = FTDomainTools._c300_._f53b2_.E;
                 }
@@ -268,19 +268,19 @@ namespace FTLib
                                 {
                                     FTDomainTools._c300_.FTConnector ident_connector = new FTDomainTools._c300_.FTConnector();
                                     ident_connector.ID = connector.ID;
-                                    if (connector._f2836_ == FTLib.FTObject._c2e5_.Electric)
+                                    if (connector._f2836_ == FTLib.FTObject.Domain.Electric)
                                     {
                                         ident_connector.domain = FTDomainTools._c300_._f53b2_.E;
                                     }
-                                    else if (connector._f2836_ == FTLib.FTObject._c2e5_.ElectricLabel)
+                                    else if (connector._f2836_ == FTLib.FTObject.Domain.ElectricLabel)
                                     {
                                         ident_connector.domain = FTDomainTools._c300_._f53b2_._e217_;
                                     }
-                                    else if (connector._f2836_ == FTLib.FTObject._c2e5_.PropElectricLabel)
+                                    else if (connector._f2836_ == FTLib.FTObject.Domain.PropElectricLabel)
                                     {
                                         ident_connector.domain = FTDomainTools._c300_._f53b2_._e217_;
                                     }
-                                    else if (connector._f2836_ == FTLib.FTObject._c2e5_.Hydraulic)
+                                    else if (connector._f2836_ == FTLib.FTObject.Domain.Hydraulic)
                                     {
                                         ident_connector.domain = FTDomainTools._c300_._f53b2_.H;
                                     }
@@ -500,7 +500,7 @@ namespace FTLib
                                 // When symbol specifications are enabled, the gate name is
                                 // translated through the symbol's connector mapping. Any failure
                                 // keeps the service name unchanged.
-                                if (FTLib.SharedResources._f33a8_ && !string.IsNullOrEmpty(gate_name) && _f3959_ != null && FTLib.SharedResources.SymbolSpecification.TryGetValue(_f3959_, out _c21c_ sym_spec) && sym_spec.connector_mapping != null && sym_spec.connector_mapping.TryGetValue(gate_name, out string mapped_name))
+                                if (FTLib.SharedResources.OptionFlag19 && !string.IsNullOrEmpty(gate_name) && _f3959_ != null && FTLib.SharedResources.SymbolSpecification.TryGetValue(_f3959_, out _c21c_ sym_spec) && sym_spec.connector_mapping != null && sym_spec.connector_mapping.TryGetValue(gate_name, out string mapped_name))
                                 {
                                     gate_name = mapped_name;
                                 }
@@ -527,16 +527,16 @@ namespace FTLib
         /// </summary>
         private FTLib.FTComponent FindCrossReferencePart(bool get_target)
         {
-            if (this.GraphProps.text_box != null && this.GraphProps.text_box._f35b6_ && this.GraphProps.text_box._f35a7_ != null && this.GraphProps.text_box._f35a7_.Length != 0)
+            if (this.GraphProps.text_box != null && this.GraphProps.text_box._f35b6_ && this.GraphProps.text_box.variableLines != null && this.GraphProps.text_box.variableLines.Length != 0)
             {
                 if (get_target)
                 {
-                    if (this.GraphProps.text_box._f35a7_[0] == "Target" || this.GraphProps.text_box._f35a7_[0].EndsWith(FTConst._f3ee1_) || this.GraphProps.text_box._f35a7_[0].EndsWith(FTConst._f3ee3_))
+                    if (this.GraphProps.text_box.variableLines[0] == "Target" || this.GraphProps.text_box.variableLines[0].EndsWith(FTConst.DotRefLocation) || this.GraphProps.text_box.variableLines[0].EndsWith(FTConst.DotRefDescription))
                     {
                         return this;
                     }
                 }
-                else if (this.GraphProps.text_box._f35a7_[0] == "Reference")
+                else if (this.GraphProps.text_box.variableLines[0] == "Reference")
                 {
                     return this;
                 }
@@ -582,9 +582,9 @@ namespace FTLib
         /// Collects labelled ranges from parameters label1..label6 and from slots. Returns an empty
         /// array unless _f389f_ is set, and sorts the result with _c1ad_.
         /// </summary>
-        public FTLib.FTComponent._s30_[] _f3835_(bool mo_units)
+        public FTLib.FTComponent.SecondLengthScaleBand[] _f3835_(bool mo_units)
         {
-            List<FTLib.FTComponent._s30_> list = new List<FTLib.FTComponent._s30_>();
+            List<FTLib.FTComponent.SecondLengthScaleBand> list = new List<FTLib.FTComponent.SecondLengthScaleBand>();
             if (!this._f389f_)
             {
                 return list.ToArray();
@@ -604,23 +604,23 @@ namespace FTLib
                         double left = 0.0;
                         double right = 0.0;
                         FTLib.FTUnitLength unit_length = FTLib.FTUnitLength.Unit_mm;
-                        FTLib.FTKB._c1e1_._c210_ left_param = this._f3406_._f1607_(left_key);
-                        if (left_param != null && left_param is FTLib.FTKB._c1e1_.FTParameterReal)
+                        FTLib.FTKB.FTClass.FTParameter left_param = this._f3406_._f1607_(left_key);
+                        if (left_param != null && left_param is FTLib.FTKB.FTClass.FTParameterReal)
                         {
                             if (mo_units)
                             {
-                                left = ((FTLib.FTKB._c1e1_.FTParameterReal)left_param).GetMoUnitValue();
-                                unit_length = FTConvert.GetFTUnitLength(left_param._f1045_.GetUnitString());
+                                left = ((FTLib.FTKB.FTClass.FTParameterReal)left_param).GetMoUnitValue();
+                                unit_length = FTConvert.GetFTUnitLength(left_param.MoUnit.GetUnitString());
                             }
                             else
                             {
-                                left = ((FTLib.FTKB._c1e1_.FTParameterReal)left_param).GetValue(left_param.unit.GetUnitString());
+                                left = ((FTLib.FTKB.FTClass.FTParameterReal)left_param).GetValue(left_param.unit.GetUnitString());
                                 unit_length = FTConvert.GetFTUnitLength(left_param.unit.GetUnitString());
                             }
-                            FTLib.FTKB._c1e1_._c210_ right_param = this._f3406_._f1607_(right_key);
-                            if (right_param != null && right_param is FTLib.FTKB._c1e1_.FTParameterReal)
+                            FTLib.FTKB.FTClass.FTParameter right_param = this._f3406_._f1607_(right_key);
+                            if (right_param != null && right_param is FTLib.FTKB.FTClass.FTParameterReal)
                             {
-                                right = ((FTLib.FTKB._c1e1_.FTParameterReal)right_param).GetValue(FTConvert.GetUnitLengthStr(unit_length));
+                                right = ((FTLib.FTKB.FTClass.FTParameterReal)right_param).GetValue(FTConvert.GetUnitLengthStr(unit_length));
                                 // The ends are swapped only when both are non-negative. A negative
                                 // end is kept as it is.
                                 if (left >= 0.0 && right >= 0.0 && right < left)
@@ -629,7 +629,7 @@ namespace FTLib
                                     right = left;
                                     left = swap;
                                 }
-                                list.Add(new FTLib.FTComponent._s30_
+                                list.Add(new FTLib.FTComponent.SecondLengthScaleBand
                                 {
                                     number = i,
                                     label = label_text,
@@ -694,7 +694,7 @@ namespace FTLib
                                 }
                                 // When the two ends compare equal, both snap to the mid position,
                                 // provided the mid position is non-negative.
-                                if (FTCompare._f3afe_(slot_left_pos, slot_right_pos) && slot_mid_pos >= 0.0)
+                                if (FTCompare.IsEqual(slot_left_pos, slot_right_pos) && slot_mid_pos >= 0.0)
                                 {
                                     slot_left_pos = (slot_right_pos = slot_mid_pos);
                                 }
@@ -704,7 +704,7 @@ namespace FTLib
                                     slot_right_pos = slot_left_pos;
                                     slot_left_pos = swap;
                                 }
-                                list.Add(new FTLib.FTComponent._s30_
+                                list.Add(new FTLib.FTComponent.SecondLengthScaleBand
                                 {
                                     number = j,
                                     label = slot_text,
@@ -724,9 +724,9 @@ namespace FTLib
                 }
             }
 
-            FTLib.FTComponent._s30_[] array = new FTLib.FTComponent._s30_[list.Count];
+            FTLib.FTComponent.SecondLengthScaleBand[] array = new FTLib.FTComponent.SecondLengthScaleBand[list.Count];
             list.CopyTo(array);
-            Array.Sort<FTLib.FTComponent._s30_>(array, new FTLib.FTComponent._c1ad_());
+            Array.Sort<FTLib.FTComponent.SecondLengthScaleBand>(array, new FTLib.FTComponent._c1ad_());
             return array;
         }
 
@@ -761,12 +761,12 @@ namespace FTLib
         }
 
         /// <summary>
-        /// Same range reading as _f3835_ but up to the counted number of labels and with _f33cd_
+        /// Same range reading as _f3835_ but up to the counted number of labels and with FTUnitAngle
         /// units. Returns empty unless _f3895_ is set.
         /// </summary>
-        public FTLib.FTComponent._s2e_[] _f383c_(bool mo_units)
+        public FTLib.FTComponent.ScaleBand[] _f383c_(bool mo_units)
         {
-            List<FTLib.FTComponent._s2e_> list = new List<FTLib.FTComponent._s2e_>();
+            List<FTLib.FTComponent.ScaleBand> list = new List<FTLib.FTComponent.ScaleBand>();
             if (!this._f3895_)
             {
                 return list.ToArray();
@@ -785,31 +785,31 @@ namespace FTLib
                         string right_key = "x" + i.ToString() + "2";
                         double left = 0.0;
                         double right = 0.0;
-                        FTLib._f33cd_ unit = FTLib._f33cd_._eea_;
-                        FTLib.FTKB._c1e1_._c210_ left_param = this._f3406_._f1607_(left_key);
-                        if (left_param != null && left_param is FTLib.FTKB._c1e1_.FTParameterReal)
+                        FTLib.FTUnitAngle unit = FTLib.FTUnitAngle.Unit_deg;
+                        FTLib.FTKB.FTClass.FTParameter left_param = this._f3406_._f1607_(left_key);
+                        if (left_param != null && left_param is FTLib.FTKB.FTClass.FTParameterReal)
                         {
                             if (mo_units)
                             {
-                                left = ((FTLib.FTKB._c1e1_.FTParameterReal)left_param).GetMoUnitValue();
-                                unit = FTConvert._f3fa8_(left_param._f1045_.GetUnitString());
+                                left = ((FTLib.FTKB.FTClass.FTParameterReal)left_param).GetMoUnitValue();
+                                unit = FTConvert.GetFTUnitAngle(left_param.MoUnit.GetUnitString());
                             }
                             else
                             {
-                                left = ((FTLib.FTKB._c1e1_.FTParameterReal)left_param).GetValue(left_param.unit.GetUnitString());
-                                unit = FTConvert._f3fa8_(left_param.unit.GetUnitString());
+                                left = ((FTLib.FTKB.FTClass.FTParameterReal)left_param).GetValue(left_param.unit.GetUnitString());
+                                unit = FTConvert.GetFTUnitAngle(left_param.unit.GetUnitString());
                             }
-                            FTLib.FTKB._c1e1_._c210_ right_param = this._f3406_._f1607_(right_key);
-                            if (right_param != null && right_param is FTLib.FTKB._c1e1_.FTParameterReal)
+                            FTLib.FTKB.FTClass.FTParameter right_param = this._f3406_._f1607_(right_key);
+                            if (right_param != null && right_param is FTLib.FTKB.FTClass.FTParameterReal)
                             {
-                                right = ((FTLib.FTKB._c1e1_.FTParameterReal)right_param).GetValue(FTConvert._f3fa9_(unit));
+                                right = ((FTLib.FTKB.FTClass.FTParameterReal)right_param).GetValue(FTConvert.GetUnitAngleStr(unit));
                                 if (left >= 0.0 && right >= 0.0 && right < left)
                                 {
                                     double swap = right;
                                     right = left;
                                     left = swap;
                                 }
-                                list.Add(new FTLib.FTComponent._s2e_
+                                list.Add(new FTLib.FTComponent.ScaleBand
                                 {
                                     number = i,
                                     label = label_text,
@@ -829,9 +829,9 @@ namespace FTLib
         /// <summary>
         /// Same as _f383c_ but with length units. Returns empty unless _f3894_ is set.
         /// </summary>
-        public FTLib.FTComponent._s2f_[] _f383d_(bool mo_units)
+        public FTLib.FTComponent.LengthScaleBand[] _f383d_(bool mo_units)
         {
-            List<FTLib.FTComponent._s2f_> list = new List<FTLib.FTComponent._s2f_>();
+            List<FTLib.FTComponent.LengthScaleBand> list = new List<FTLib.FTComponent.LengthScaleBand>();
             if (!this._f3894_)
             {
                 return list.ToArray();
@@ -849,30 +849,30 @@ namespace FTLib
                         double left = 0.0;
                         double right = 0.0;
                         FTLib.FTUnitLength unit_length = FTLib.FTUnitLength.Unit_mm;
-                        FTLib.FTKB._c1e1_._c210_ left_param = this._f3406_._f1607_(left_key);
-                        if (left_param != null && left_param is FTLib.FTKB._c1e1_.FTParameterReal)
+                        FTLib.FTKB.FTClass.FTParameter left_param = this._f3406_._f1607_(left_key);
+                        if (left_param != null && left_param is FTLib.FTKB.FTClass.FTParameterReal)
                         {
                             if (mo_units)
                             {
-                                left = ((FTLib.FTKB._c1e1_.FTParameterReal)left_param).GetMoUnitValue();
-                                unit_length = FTConvert.GetFTUnitLength(left_param._f1045_.GetUnitString());
+                                left = ((FTLib.FTKB.FTClass.FTParameterReal)left_param).GetMoUnitValue();
+                                unit_length = FTConvert.GetFTUnitLength(left_param.MoUnit.GetUnitString());
                             }
                             else
                             {
-                                left = ((FTLib.FTKB._c1e1_.FTParameterReal)left_param).GetValue(left_param.unit.GetUnitString());
+                                left = ((FTLib.FTKB.FTClass.FTParameterReal)left_param).GetValue(left_param.unit.GetUnitString());
                                 unit_length = FTConvert.GetFTUnitLength(left_param.unit.GetUnitString());
                             }
-                            FTLib.FTKB._c1e1_._c210_ right_param = this._f3406_._f1607_(right_key);
-                            if (right_param != null && right_param is FTLib.FTKB._c1e1_.FTParameterReal)
+                            FTLib.FTKB.FTClass.FTParameter right_param = this._f3406_._f1607_(right_key);
+                            if (right_param != null && right_param is FTLib.FTKB.FTClass.FTParameterReal)
                             {
-                                right = ((FTLib.FTKB._c1e1_.FTParameterReal)right_param).GetValue(FTConvert.GetUnitLengthStr(unit_length));
+                                right = ((FTLib.FTKB.FTClass.FTParameterReal)right_param).GetValue(FTConvert.GetUnitLengthStr(unit_length));
                                 if (left >= 0.0 && right >= 0.0 && right < left)
                                 {
                                     double swap = right;
                                     right = left;
                                     left = swap;
                                 }
-                                list.Add(new FTLib.FTComponent._s2f_
+                                list.Add(new FTLib.FTComponent.LengthScaleBand
                                 {
                                     number = i,
                                     label = label_text,

@@ -23,48 +23,48 @@ namespace FTLib
 						// reusing the source's.
 						gfttb._f35af_ = null;
 						gfttb.font_name = font_name;
-						if (_f2f81_ != null)
+						if (lines != null)
 						{
-							gfttb._f2f81_ = new string[_f2f81_.Length];
+							gfttb.lines = new string[lines.Length];
 							// Strings are immutable, so copying references into a new array is
 							// enough to keep edits to one box's lines out of the other.
-							for (var cnt = 0; cnt < _f2f81_.Length; cnt++)
-								gfttb._f2f81_[cnt] = _f2f81_[cnt];
+							for (var cnt = 0; cnt < lines.Length; cnt++)
+								gfttb.lines[cnt] = lines[cnt];
 						}
-						if (_f35a7_ != null)
+						if (variableLines != null)
 						{
-							gfttb._f35a7_ = new string[_f35a7_.Length];
-							for (var cnt = 0; cnt < _f35a7_.Length; cnt++)
-								gfttb._f35a7_[cnt] = _f35a7_[cnt];
+							gfttb.variableLines = new string[variableLines.Length];
+							for (var cnt = 0; cnt < variableLines.Length; cnt++)
+								gfttb.variableLines[cnt] = variableLines[cnt];
 
 							// added Jul 31, 2023
-							if (_f31a1_ != null)
+							if (attributeIds != null)
 							{
-								gfttb._f31a1_ = new long[_f31a1_.Length];
-								for (var cnt = 0; cnt < _f31a1_.Length; cnt++)
-									gfttb._f31a1_[cnt] = _f31a1_[cnt];
+								gfttb.attributeIds = new long[attributeIds.Length];
+								for (var cnt = 0; cnt < attributeIds.Length; cnt++)
+									gfttb.attributeIds[cnt] = attributeIds[cnt];
 							}
-							if (_f31a2_ != null)
+							if (attributeIdLists != null)
 							{
 								// Jagged array: each inner row is copied separately, and a null
 								// row stays null in the clone.
-								gfttb._f31a2_ = new long[_f31a2_.Length][];
-								for (var cnt = 0; cnt < _f31a2_.Length; cnt++)
+								gfttb.attributeIdLists = new long[attributeIdLists.Length][];
+								for (var cnt = 0; cnt < attributeIdLists.Length; cnt++)
 								{
-									if (_f31a2_[cnt] != null)
+									if (attributeIdLists[cnt] != null)
 									{
-										gfttb._f31a2_[cnt] = new long[_f31a2_[cnt].Length];
-										for (var cnt2 = 0; cnt2 < _f31a2_[cnt].Length; cnt2++)
-											gfttb._f31a2_[cnt][cnt2] = _f31a2_[cnt][cnt2];
+										gfttb.attributeIdLists[cnt] = new long[attributeIdLists[cnt].Length];
+										for (var cnt2 = 0; cnt2 < attributeIdLists[cnt].Length; cnt2++)
+											gfttb.attributeIdLists[cnt][cnt2] = attributeIdLists[cnt][cnt2];
 									}
 								}
 							}
 						}
-						if (_f35a4_ != null)
+						if (displayLines != null)
 						{
-							gfttb._f35a4_ = new string[_f35a4_.Length];
-							for (var cnt = 0; cnt < _f35a4_.Length; cnt++)
-								gfttb._f35a4_[cnt] = _f35a4_[cnt];
+							gfttb.displayLines = new string[displayLines.Length];
+							for (var cnt = 0; cnt < displayLines.Length; cnt++)
+								gfttb.displayLines[cnt] = displayLines[cnt];
 						}
 
 						if (PartsListSettings != null)
@@ -92,7 +92,7 @@ namespace FTLib
 							gfttb._f35ad_ = _f35ad_.Clone();
 
 						// The clone gets fresh instances here instead of sharing the source's.
-						gfttb._fe7c_ = SharedResources._f32bd_ ? new _c1c7_() : null;
+						gfttb._fe7c_ = SharedResources.OptionFlag7 ? new DisplayList() : null;
 						gfttb._f35c3_ = new _s2b_();
 					}
 					return gfttb;
@@ -104,40 +104,40 @@ namespace FTLib
 				/// </summary>
 				public RectangleD _f35c5_(PointD point)
 				{
-					if (_f2f81_ == null)
+					if (lines == null)
 						return new RectangleD();
 					try
 					{
 						// Without a reference device, a shared bitmap is created once and reused
 						// only to obtain a Graphics for measuring.
-						if (SharedResources.reference_device == null && SharedResources._f32db_ == null)
-							SharedResources._f32db_ = new System.Drawing.Bitmap(1000, 100);
-						using (var g = SharedResources.reference_device == null ? System.Drawing.Graphics.FromImage(SharedResources._f32db_) : SharedResources.reference_device.CreateGraphics())
+						if (SharedResources.reference_device == null && SharedResources.BackgroundImage == null)
+							SharedResources.BackgroundImage = new System.Drawing.Bitmap(1000, 100);
+						using (var g = SharedResources.reference_device == null ? System.Drawing.Graphics.FromImage(SharedResources.BackgroundImage) : SharedResources.reference_device.CreateGraphics())
 						{
 							var x = point.X;
 							var y = point.Y;
 							// A negative height only flips alignment below; the font size uses its
 							// magnitude.
-							var font = SharedResources.GetFont(g, font_name, Math.Abs(height), _f242_);
+							var font = SharedResources.GetFont(g, font_name, Math.Abs(height), font_style);
 							double realw = 0, realh = 0;
 							if (font != null)
 							{
 								var sf = new System.Drawing.StringFormat();
-								if (_f35b3_ == _f354f_.Left)
+								if (halign == _f354f_.Left)
 									sf.Alignment = System.Drawing.StringAlignment.Near;
-								else if (_f35b3_ == _f354f_.Right)
+								else if (halign == _f354f_.Right)
 									sf.Alignment = System.Drawing.StringAlignment.Far;
 								else
 									sf.Alignment = System.Drawing.StringAlignment.Center;
-								if (_f35b4_ == _f3550_.Top)
+								if (valign == _f3550_.Top)
 									sf.LineAlignment = System.Drawing.StringAlignment.Near;
-								else if (_f35b4_ == _f3550_.Center)
+								else if (valign == _f3550_.Center)
 									sf.LineAlignment = System.Drawing.StringAlignment.Center;
-								else if (_f35b4_ == _f3550_.Bottom)
+								else if (valign == _f3550_.Bottom)
 									sf.LineAlignment = System.Drawing.StringAlignment.Far;
 
-								var @lines = _f2f81_.Length;
-								if (_f35b7_)
+								var @lines = lines.Length;
+								if (IsPartsList)
 								{
 									// "Wg" gives one line's height and a typical glyph width, used
 									// as the unit for row and column padding.
@@ -149,7 +149,7 @@ namespace FTLib
 										// Rows may have different token counts; maxlen is the
 										// widest row, so shorter rows leave trailing columns
 										// unmeasured for that row.
-										var token = _f2f81_[i].Split('\t');
+										var token = lines[i].Split('\t');
 										atokens.Add(token); // save this for later
 										if (token.Length > maxlen)
 											maxlen = token.Length;
@@ -179,11 +179,11 @@ namespace FTLib
 
 									try
 									{
-										if (PartsListSettings._f2dfe_)
+										if (PartsListSettings.wrap_text)
 										{
 											// use minimum column width
 											// eg. 115.0	380.0	150.0
-											var mindef = PartsListSettings._f2dfb_;
+											var mindef = PartsListSettings.column_indices;
 											// Minimum widths apply only when their count equals
 											// the column count, and a positive entry replaces the
 											// measured width even when it is narrower.
@@ -202,14 +202,14 @@ namespace FTLib
 
 									// Padding scales with the reference size, e.g. 3 lines with
 									// factor 0.5 and a 14-unit line add 21 to the height.
-									realh += lines * PartsListSettings._f25ab_ * size.Height; // adjust R-padding
-									realw += maxlen * PartsListSettings._f25ac_ * size.Width; // adjust C-padding late 181113
+									realh += lines * PartsListSettings.leading_above * size.Height; // adjust R-padding
+									realw += maxlen * PartsListSettings.leading_below * size.Width; // adjust C-padding late 181113
 								}
 								else
 								{
 									for (int i = 0; i < lines; i++)
 									{
-										var T = _f2f81_[i];
+										var T = lines[i];
 										if (string.IsNullOrEmpty(T)) T = " ";
 										var size = g.MeasureString(T, font);
 										var sw = size.Width;
@@ -226,22 +226,22 @@ namespace FTLib
 								// paralel is fixed at 1, so only the height >= 0 checks decide the
 								// horizontal branch.
 								var paralel = 1;
-								if ((height >= 0 && _f35b3_ == _f354f_.Left) || (paralel < 0 && _f35b3_ == _f354f_.Right))
+								if ((height >= 0 && halign == _f354f_.Left) || (paralel < 0 && halign == _f354f_.Right))
 									x = px;
-								else if ((height >= 0 && _f35b3_ == _f354f_.Right) || (paralel < 0 && _f35b3_ == _f354f_.Left))
+								else if ((height >= 0 && halign == _f354f_.Right) || (paralel < 0 && halign == _f354f_.Left))
 									x = px - wd;
 								else
 									x = px - wd / 2;
 
 								// A negative height swaps Top and Bottom anchoring; Baseline puts
 								// the point 70% down the text, or 30% when flipped.
-								if ((height >= 0 && _f35b4_ == _f3550_.Top) || (height < 0 && _f35b4_ == _f3550_.Bottom))
+								if ((height >= 0 && valign == _f3550_.Top) || (height < 0 && valign == _f3550_.Bottom))
 									y = py;
-								else if ((height >= 0 && _f35b4_ == _f3550_.Bottom) || (height < 0 && _f35b4_ == _f3550_.Top))
+								else if ((height >= 0 && valign == _f3550_.Bottom) || (height < 0 && valign == _f3550_.Top))
 									y = py - ht;
-								else if (height >= 0 && _f35b4_ == _f3550_.Baseline)
+								else if (height >= 0 && valign == _f3550_.Baseline)
 									y = (py - ht * 0.7);
-								else if (height < 0 && _f35b4_ == _f3550_.Baseline)
+								else if (height < 0 && valign == _f3550_.Baseline)
 									y = (py - ht * 0.3);
 								else
 									y = py - ht / 2;
@@ -255,7 +255,7 @@ namespace FTLib
 					return new RectangleD();
 				}
 
-				public void Draw(System.Drawing.Graphics g, PointD ori_point, _s22_ box_size, double _f247_, double _f248_, double rotation, double zoom, System.Drawing.PointF _fe36_, System.Drawing.Color _f2268_, bool _f36ec_)
+				public void Draw(System.Drawing.Graphics g, PointD ori_point, SizeD box_size, double _f247_, double _f248_, double rotation, double zoom, System.Drawing.PointF _fe36_, System.Drawing.Color _f2268_, bool _f36ec_)
 				{
 					// Forwards to the overload that takes the shared default from SharedResources.
 					Draw(g, ori_point, box_size, _f247_, _f248_, rotation, zoom, _fe36_, _f2268_, SharedResources._f32e7_, _f36ec_);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Windows.Forms;
 using System.IO.Compression;
-using FTIdent;
 
 namespace FTLib
 {
@@ -38,30 +37,30 @@ namespace FTLib
                 public class _c1aa_
                 {
                     /// <summary>
-                    /// Builds a _c221_ from these settings at the given scale. Only the two
+                    /// Builds a HatchingSettings from these settings at the given scale. Only the two
                     /// spacings are multiplied by _f1c62_. Angles, colours, styles and thicknesses
                     /// are copied unchanged. For example, spacing 5 with _f1c62_ 2 gives a hatch
                     /// spacing of 10.
                     /// </summary>
-                    public _c221_ _f35f1_(double _f1c62_)
+                    public HatchingSettings _f35f1_(double _f1c62_)
                     {
-                        _c221_ hatch = new _c221_();
+                        HatchingSettings hatch = new HatchingSettings();
 
                         hatch.Angle = angle;
                         hatch.LineColor = col;
                         hatch.Spacing = (spacing * _f1c62_);
                         hatch.LineStyle = style;
-                        hatch._f3dba_ = thickness;
+                        hatch.LineWidth = thickness;
 
-                        hatch._f3dbc_ = _f35ec_;
-                        hatch._f3db8_ = _f35ed_;
+                        hatch.OutlineAngle = _f35ec_;
+                        hatch.OutlineColor = _f35ed_;
                         // The second spacing is scaled by the same factor as the first, so both
                         // line sets keep their ratio when zoomed.
-                        hatch._f3dbd_ = (_f35eb_ * _f1c62_);
-                        hatch._f3db9_ = _f35ee_;
-                        hatch._f3dbb_ = _f35ef_;
+                        hatch.OutlineSpacing = (_f35eb_ * _f1c62_);
+                        hatch.OutlineStyle = _f35ee_;
+                        hatch.OutlineWidth = _f35ef_;
 
-                        hatch._f3dc0_ = _f35f0_;
+                        hatch.ConnectEndPointsViaCenter = _f35f0_;
                         return hatch;
                     }
                     public double spacing = 5.0f;
@@ -114,10 +113,10 @@ namespace FTLib
                 private bool _f36d6_ = false;
 
                 /// <summary>
-                /// A _c1c7_ is created only when SharedResources._f32bd_ is set when the instance
+                /// A DisplayList is created only when SharedResources.OptionFlag7 is set when the instance
                 /// is built, so this field may be null.
                 /// </summary>
-                private _c1c7_ _fe7c_ = SharedResources._f32bd_ ? new _c1c7_() : null;
+                private DisplayList _fe7c_ = SharedResources.OptionFlag7 ? new DisplayList() : null;
 
                 private double _f36d7_ = 0.0f, _f36d8_ = 1.0f, _f36d9_ = 1.0f;
 
@@ -165,9 +164,9 @@ namespace FTLib
                                 // The re-test discards snaps that move the point off the
                                 // primitive. For example, a snap target outside the tolerance
                                 // would otherwise be reported as a hit.
-                                if (prim._f368e_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_, _fdce_, _f247_, _f248_, false, out check_point, out ignored, out index, _f2edf_, options) && FTCompare._f3afe_(hit_point, check_point))
+                                if (prim._f368e_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_, _fdce_, _f247_, _f248_, false, out check_point, out ignored, out index, _f2edf_, options) && FTCompare.IsEqual(hit_point, check_point))
                                 {
-                                    double distance = FTCompare._f3f79_(point, hit_point);
+                                    double distance = FTCompare.Distance(point, hit_point);
                                     // Strict less-than means that, of two primitives at equal
                                     // distance, the earlier one in the array is kept.
                                     if (distance < best_distance)
@@ -213,9 +212,9 @@ namespace FTLib
                                 prim._f36ac_(hit_point, _f23a5_, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_, _fdce_, _f247_, _f248_, false, out hit_point, _f2ef6_, index, _f2edf_, options);
 
                                 PointD check_point;
-                                if (prim._f368e_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_, _fdce_, _f247_, _f248_, false, out check_point, out ignored, out index, _f2edf_, options) && FTCompare._f3afe_(hit_point, check_point))
+                                if (prim._f368e_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_, _fdce_, _f247_, _f248_, false, out check_point, out ignored, out index, _f2edf_, options) && FTCompare.IsEqual(hit_point, check_point))
                                 {
-                                    double distance = FTCompare._f3f79_(point, hit_point);
+                                    double distance = FTCompare.Distance(point, hit_point);
                                     if (distance < best_distance)
                                     {
                                         best_distance = distance;
@@ -297,7 +296,7 @@ namespace FTLib
                         prim_list.AddRange(_f36cf_);
                         foreach (_s2d_ prim in _f36f4_)
                         {
-                            if (prim._f35f6_ == _s2d_._f35f2_.Line && prim._f35f7_)
+                            if (prim._f35f6_ == _s2d_.ShapeType.Line && prim._f35f7_)
                             {
                                 prim_list.Remove(prim);
                             }
@@ -316,6 +315,11 @@ namespace FTLib
 
                 public partial struct _s2d_
                 {
+                    /// <summary>
+                    /// Kind of a graphic primitive. The setters store Line, Rectangle, Image, Polyline,
+                    /// Circle, Arc, Ellipse, Ellarc (elliptic arc with two radii), Text and Marker;
+                    /// the file writer (XMLInOut.17) has one element for each of these.
+                    /// </summary>
                     private double _f311d_;
                     private double _f305f_;
                     private double _f3060_;
@@ -330,7 +334,7 @@ namespace FTLib
                     public Color _f3292_;
                     public Color _f2dd5_;
                     public Color bg_color2;
-                    private _f35f2_ type;
+                    private ShapeType type;
                     public LineStyle style;
                     public LineEndCap _f345a_;
                     public LineEndCap _f345b_;
@@ -341,7 +345,7 @@ namespace FTLib
                     public string font_name;
                     public FontStyle _f242_;
                     public long _f3fc_;
-                    private SharedResources._c199_ _f35f4_;
+                    private SharedResources.ImageBuffer _f35f4_;
                     public bool _f35fc_;
                     public double thickness;
 
@@ -409,13 +413,13 @@ namespace FTLib
                             if (f_letter)
                                 _f2f81_ = new string[] { value, value };
                             else
-                                _f35f4_ = SharedResources._f33aa_(value, true);
+                                _f35f4_ = SharedResources.GetImageBuffer(value, true);
                         }
                     }
-                    public static bool _f32bc_ { get { return SharedResources._f32bc_; } }
+                    public static bool _f32bc_ { get { return SharedResources.OptionFlag6; } }
                     #region Properties
 
-                    public _f35f2_ _f35f6_ { get { return type; } }
+                    public ShapeType _f35f6_ { get { return type; } }
 
                     public double x1 { get { return _f311d_; } set { _f311d_ = value; } }
 
@@ -429,7 +433,7 @@ namespace FTLib
                             // width and height, so the far corner is origin plus size. For other
                             // types, it stores the end point directly. For example, a rectangle at
                             // x1=10 with stored 30 gives x2=40, while a line stores x2=30 as is.
-                            return (type == _f35f2_.Rectangle || type == _f35f2_.Text || type == _f35f2_._e192_ ? _f311d_ + _f3060_ : _f3060_);
+                            return (type == ShapeType.Rectangle || type == ShapeType.Text || type == ShapeType.FilledRectangle ? _f311d_ + _f3060_ : _f3060_);
                         }
                         // The setter writes the raw field without the type adjustment. For sized
                         // types, assigning x2 therefore sets the width, not the far corner.
@@ -440,7 +444,7 @@ namespace FTLib
                     {
                         get
                         {
-                            return (type == _f35f2_.Rectangle || type == _f35f2_.Text || type == _f35f2_._e192_ ? _f305f_ + f4 : f4);
+                            return (type == ShapeType.Rectangle || type == ShapeType.Text || type == ShapeType.FilledRectangle ? _f305f_ + f4 : f4);
                         }
                         set { f4 = value; }
                     }
@@ -451,7 +455,7 @@ namespace FTLib
                         {
                             // This is the mirror of x2. For sized types the stored value is the
                             // width. For a line from x1=10 to x2=30, w is 20.
-                            return (type == _f35f2_.Rectangle || type == _f35f2_.Text || type == _f35f2_._e192_ ? _f3060_ : (_f3060_ - _f311d_));
+                            return (type == ShapeType.Rectangle || type == ShapeType.Text || type == ShapeType.FilledRectangle ? _f3060_ : (_f3060_ - _f311d_));
                         }
                         set { _f3060_ = value; }
                     }
@@ -481,7 +485,7 @@ namespace FTLib
                         get
                         {
                             double result = x1;
-                            if (type == _f35f2_.Text)
+                            if (type == ShapeType.Text)
                             {
                                 if ((_f35c9_ >= 0 && _f35b3_ == _f354f_.Left)
                                      || (_f35c9_ < 0 && _f35b3_ == _f354f_.Right))
@@ -512,7 +516,7 @@ namespace FTLib
                         get
                         {
                             double result = y1;
-                            if (type == _f35f2_.Text)
+                            if (type == ShapeType.Text)
                             {
                                 if (_f35b4_ == _f3550_.Top)
                                 {
@@ -541,7 +545,7 @@ namespace FTLib
                         {
                             // The flag is read by rounding f5 and applies only to Line primitives.
                             // The same f5 value on another type reads as false.
-                            return type == _f35f2_.Line &&
+                            return type == ShapeType.Line &&
                                             !Math.Round(f5).Equals(0.0f);
                         }
                         set
@@ -559,7 +563,7 @@ namespace FTLib
                     {
                         get
                         {
-                            if (type == _f35f2_.Rectangle)
+                            if (type == ShapeType.Rectangle)
                             {
                                 if (Math.Round(f5).Equals(6.0f))
                                 {
@@ -645,7 +649,7 @@ namespace FTLib
                         {
                             // True when f6 is not treated as zero by FTCompare._f3f6b_. Any
                             // non-zero _f35c9_ value therefore also turns this on.
-                            return !FTCompare._f3f6b_(f6);
+                            return !FTCompare.IsZero(f6);
                         }
                         set
                         {
@@ -657,7 +661,7 @@ namespace FTLib
                     {
                         get
                         {
-                            return type == _f35f2_.Line &&
+                            return type == ShapeType.Line &&
                                             !Math.Round(f6).Equals(0.0f);
                         }
                         set
@@ -756,7 +760,7 @@ namespace FTLib
                     {
                         get
                         {
-                            return !FTCompare._f3f6b_(f8);
+                            return !FTCompare.IsZero(f8);
                         }
                         set
                         {
@@ -813,19 +817,19 @@ namespace FTLib
                     public static PointD _f3602_(double rx, double ry, double _f2eef_, double end)
                     {
                         double start_angle = 0;
-                        if (FTCompare._f3afe_(_f2eef_, 0))
+                        if (FTCompare.IsEqual(_f2eef_, 0))
                         {
                             start_angle = 0;
                         }
-                        if (FTCompare._f3afe_(_f2eef_, 90))
+                        if (FTCompare.IsEqual(_f2eef_, 90))
                         {
                             start_angle = Math.PI / 2;
                         }
-                        else if (FTCompare._f3afe_(_f2eef_, 180))
+                        else if (FTCompare.IsEqual(_f2eef_, 180))
                         {
                             start_angle = Math.PI;
                         }
-                        else if (FTCompare._f3afe_(_f2eef_, 270))
+                        else if (FTCompare.IsEqual(_f2eef_, 270))
                         {
                             start_angle = 3 * Math.PI / 2;
                         }
@@ -851,19 +855,19 @@ namespace FTLib
                         }
 
                         double end_angle = 0;
-                        if (FTCompare._f3afe_(end, 0))
+                        if (FTCompare.IsEqual(end, 0))
                         {
                             end_angle = 0;
                         }
-                        if (FTCompare._f3afe_(end, 90))
+                        if (FTCompare.IsEqual(end, 90))
                         {
                             end_angle = Math.PI / 2;
                         }
-                        else if (FTCompare._f3afe_(end, 180))
+                        else if (FTCompare.IsEqual(end, 180))
                         {
                             end_angle = Math.PI;
                         }
-                        else if (FTCompare._f3afe_(end, 270))
+                        else if (FTCompare.IsEqual(end, 270))
                         {
                             end_angle = 3 * Math.PI / 2;
                         }
@@ -895,7 +899,7 @@ namespace FTLib
                     /// </summary>
                     public bool AddLine(PointD p1, PointD p2, double _f74c_, Color col, LineStyle _f2b19_, LineEndCap start, LineEndCap end, bool hatch_line)
                     {
-                        type = _f35f2_.Line;
+                        type = ShapeType.Line;
                         x1 = p1.X;
                         y1 = p1.Y;
                         x2 = p2.X;
@@ -926,7 +930,7 @@ namespace FTLib
                     public bool AddLine(double _f294_, double _f295_, double _f296_, double _f297_,
                                         double _f74c_, Color col, LineStyle _f2b19_, LineEndCap start, LineEndCap end, bool hatch_line)
                     {
-                        type = _f35f2_.Line;
+                        type = ShapeType.Line;
                         x1 = _f294_;
                         y1 = _f295_;
                         x2 = _f296_;
@@ -957,12 +961,12 @@ namespace FTLib
                     /// Sets this primitive up as a _e191_ path whose x and y coordinates go into
                     /// two parallel arrays of the same length as points. points must not be null.
                     /// An empty array gives empty coordinate arrays. Unlike AddLine, the thickness
-                    /// is not clamped. The second colour is passed through SharedResources._f339d_
+                    /// is not clamped. The second colour is passed through SharedResources.NormalizeColor
                     /// before it is stored.
                     /// </summary>
                     public bool _f3605_(PointD[] points, double _f74c_, Color _f49ae_, Color _f49b0_, LineStyle _f2b19_, LineEndCap start, LineEndCap end)
                     {
-                        type = _f35f2_._e191_;
+                        type = ShapeType.Polyline;
                         int count = points.Length;
                         _f3600_ = new double[count];
                         _f3601_ = new double[count];
@@ -974,7 +978,7 @@ namespace FTLib
 
                         thickness = _f74c_;
                         _f3292_ = _f49ae_;
-                        _f2dd5_ = SharedResources._f339d_(_f49b0_);
+                        _f2dd5_ = SharedResources.NormalizeColor(_f49b0_);
                         style = _f2b19_;
                         _f345a_ = start;
                         _f345b_ = end;

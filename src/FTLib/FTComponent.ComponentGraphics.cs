@@ -13,10 +13,10 @@ public partial class FTComponent: FTObject , IEnumerable
 {
 public partial class  ComponentGraphics
 	{
-	public partial class Sketch
+	public partial class _c1a8_
 	{
 		#region sketch structure
-		public partial struct SketchStructure
+		public partial struct _s2d_
 		{
 			//____________________________________________________________________________
 			/// <summary>
@@ -54,8 +54,8 @@ public partial class  ComponentGraphics
 				// quarter-turn check further down swaps them when needed.
 				if ((int)(axisRotation * PrecisionFactor) != 0){
 					tmp = x;
-					x = FTObject.Rotate(1, axisRotation, tmp, y);
-					y = FTObject.Rotate(0, axisRotation, tmp, y);
+					x = FTObject.RotateCoordinate(1, axisRotation, tmp, y);
+					y = FTObject.RotateCoordinate(0, axisRotation, tmp, y);
 				}
 				if ((int)(hStretch * PrecisionFactor) != 100)
 				{
@@ -74,8 +74,8 @@ public partial class  ComponentGraphics
 					tmp = x;
 					// tmp keeps the x from before this step so the new y is computed from the same
 					// point as the new x.
-					x = FTObject.Rotate(1, c_rotation, x + stretchOrigin.X, y + stretchOrigin.Y) - stretchOrigin.X;
-					y = FTObject.Rotate(0, c_rotation, tmp + stretchOrigin.X, y + stretchOrigin.Y) - stretchOrigin.Y;
+					x = FTObject.RotateCoordinate(1, c_rotation, x + stretchOrigin.X, y + stretchOrigin.Y) - stretchOrigin.X;
+					y = FTObject.RotateCoordinate(0, c_rotation, tmp + stretchOrigin.X, y + stretchOrigin.Y) - stretchOrigin.Y;
 				}
 				// Start angle and sweep share the frame of the drawn shape, so both rotations are
 				// added to the start angle.
@@ -90,7 +90,7 @@ public partial class  ComponentGraphics
 				// GDI+ can only draw ellipses that are aligned with the axes, so the shape is
 				// drawn only when it is a circle or the total rotation is a multiple of 90;
 				// otherwise false is returned and the caller has to draw it.
-				if(FTCompare.Compare(rx, ry) || FTCompare.Compare((c_rotation + axisRotation) %90, 0))
+				if(FTCompare.IsEqual(rx, ry) || FTCompare.IsEqual((c_rotation + axisRotation) %90, 0))
 				{
 					Pen pen = SharedResources.GetPen(zoom, color, thickness, LineStyle.STY_STDLINE);
 					// Offsets are added up in sketch units first and then multiplied by zoom, with
@@ -103,7 +103,7 @@ public partial class  ComponentGraphics
 					double y_width = ry* zoom;
 					// An odd quarter turn (90 or 270) swaps the two half axes, so a wide ellipse
 					// turned by 90 becomes a tall one.
-					if (!FTCompare.Compare((c_rotation + axisRotation) %180, 0))
+					if (!FTCompare.IsEqual((c_rotation + axisRotation) %180, 0))
 					{
 						double tmp_width = y_width;
 						y_width = y_height;
@@ -111,11 +111,11 @@ public partial class  ComponentGraphics
 					}
 
 					//painting end
-					if (FTCompare.Compare(endA, 360))
+					if (FTCompare.IsEqual(endA, 360))
 					{
 						// A full sweep is drawn as a closed ellipse, filled first so the outline
 						// is painted over the fill.
-						if (!FTCompare.CompareColor(_f2dd5_, Color.Transparent))
+						if (!FTCompare.ColorEqual(_f2dd5_, Color.Transparent))
 						{
 							Brush brush = SharedResources.GetBrush(_f2dd5_);
 							FillEllipse(g, brush,
@@ -132,7 +132,7 @@ public partial class  ComponentGraphics
 							y_width * 2d);
 						return true;
 					}
-					else if (FTCompare.Compare(rx, ry) && FTCompare.CompareColor(_f2dd5_, Color.Transparent))
+					else if (FTCompare.IsEqual(rx, ry) && FTCompare.ColorEqual(_f2dd5_, Color.Transparent))
 					{
 							// Only an unfilled circle is drawn as an arc. The start angle is
 							// mirrored to 360 - beg_a and the sweep is negated, because GDI+
@@ -176,24 +176,24 @@ public partial class  ComponentGraphics
 				double y;
 				// The four cardinal angles are handled exactly, because tan is undefined at 90 and
 				// 270 and loses precision near them. Screen y points down, so 90 gives -vDim.
-				if (FTCompare.Compare(angle,0))
+				if (FTCompare.IsEqual(angle,0))
 				{
 					x = hDim;
 					y = 0;
 				}
 				/* Handle 90 degrees */
-				else if ( FTCompare.Compare(angle, 90) )
+				else if ( FTCompare.IsEqual(angle, 90) )
 				{
 					x = 0;
 					y = -vDim;
 				}
-				else if ( FTCompare.Compare(angle, 180) )
+				else if ( FTCompare.IsEqual(angle, 180) )
 				{
 					x = -hDim;
 					y = 0;
 				}
 				// Handle 270 degrees 
-				else if (FTCompare.Compare(angle, 270))
+				else if (FTCompare.IsEqual(angle, 270))
 				{
 					x = 0;
 					y = vDim;
@@ -231,10 +231,10 @@ public partial class  ComponentGraphics
 				}
 				// Rotates about the ellipse centre because x and y are still relative to it; pass
 				// false to get the point without this rotation.
-				if(consider_axis_rot && !FTCompare.Compare(_f35fb_,0))
+				if(consider_axis_rot && !FTCompare.IsEqual(_f35fb_,0))
 				{
-					double new_x = FTObject.Rotate(1, _f35fb_, x, y);
-					double new_y = FTObject.Rotate(0, _f35fb_, x, y);
+					double new_x = FTObject.RotateCoordinate(1, _f35fb_, x, y);
+					double new_y = FTObject.RotateCoordinate(0, _f35fb_, x, y);
 
 					x = new_x;
 					y = new_y;
@@ -258,25 +258,25 @@ public partial class  ComponentGraphics
 
 				double x;
 				double y;
-				if ( FTCompare.Compare(angle, 0) )
+				if ( FTCompare.IsEqual(angle, 0) )
 				{
 					x = hDim;
 					y = 0;
 				}
 				/* Handle 90 degrees */
-				else if (FTCompare.Compare(angle, 90))
+				else if (FTCompare.IsEqual(angle, 90))
 				{
 					x = 0;
 					y = -vDim;
 				}
 				/* Handle 180 degrees */
-				else if (FTCompare.Compare(angle, 180))
+				else if (FTCompare.IsEqual(angle, 180))
 				{
 					x = -hDim;
 					y = 0;
 				}
 				/* Handle 270 degrees */
-				else if (FTCompare.Compare(angle, 270))
+				else if (FTCompare.IsEqual(angle, 270))
 				{
 					x = 0;
 					y = vDim;
@@ -302,7 +302,7 @@ public partial class  ComponentGraphics
 			/// placed at pref plus its scaled coordinates and the marker displacement. index is
 			/// only meaningful for polylines.
 			/// </summary>
-			public bool HitTest(Segment line, PointD pref, double rotation, double hx, double hy, double hScale, double vScale, out PointD hit_point, out int index, bool allow_line_crossing, int max_allowed_poly_intersections, double hitDelta, ContainsOptions options)
+			public bool HitTest(LineSegmentD line, PointD pref, double rotation, double hx, double hy, double hScale, double vScale, out PointD hit_point, out int index, bool allow_line_crossing, int max_allowed_poly_intersections, double hitDelta, ContainsOptions options)
 			{
 				double lineX1 = line.p1.X;
 				double lineY1 = line.p1.Y;
@@ -323,15 +323,15 @@ public partial class  ComponentGraphics
 
 				switch (type)
 				{
-					case ObjectType.Marker:
+					case ShapeType.Marker:
 						if ((int)(compRot * PrecisionFactor) != 0)
 						{
 							// Turns the segment by -compRot about pref plus the displacement,
 							// which is the inverse of the component rotation.
-							double new_x1A = FTObject.Rotate(1, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_x + extensionX;
-							double new_y1A = FTObject.Rotate(0, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_y + extensionY;
-							double new_x2A = FTObject.Rotate(1, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_x + extensionX;
-							double new_y2A = FTObject.Rotate(0, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_y + extensionY;
+							double new_x1A = FTObject.RotateCoordinate(1, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_x + extensionX;
+							double new_y1A = FTObject.RotateCoordinate(0, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_y + extensionY;
+							double new_x2A = FTObject.RotateCoordinate(1, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_x + extensionX;
+							double new_y2A = FTObject.RotateCoordinate(0, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_y + extensionY;
 
 							lineX1 = new_x1A;
 							lineY1 = new_y1A;
@@ -342,7 +342,7 @@ public partial class  ComponentGraphics
 						double btnX = ref_x + x1 * scaleX + extensionX;
 						double btnY = ref_y + y1 * scaleY + extensionY;
 
-						var lineBounds = new Segment(lineX1, lineY1, lineX2, lineY2);
+						var lineBounds = new LineSegmentD(lineX1, lineY1, lineX2, lineY2);
 						// A marker counts as hit when its anchor lies on the segment within
 						// hitDelta.
 						if (lineBounds.Contains(new PointD(btnX, btnY), hitDelta))
@@ -351,15 +351,15 @@ public partial class  ComponentGraphics
 							return true;
 						}
 						break;
-					case ObjectType.Line:
-					case ObjectType.Polyline:
+					case ShapeType.Line:
+					case ShapeType.Polyline:
 						{
 							if ((int)(compRot * PrecisionFactor) != 0)
 							{
-								double new_x1A = FTObject.Rotate(1, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_x + extensionX;
-								double new_y1A = FTObject.Rotate(0, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_y + extensionY;
-								double new_x2A = FTObject.Rotate(1, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_x + extensionX;
-								double new_y2A = FTObject.Rotate(0, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_y + extensionY;
+								double new_x1A = FTObject.RotateCoordinate(1, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_x + extensionX;
+								double new_y1A = FTObject.RotateCoordinate(0, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_y + extensionY;
+								double new_x2A = FTObject.RotateCoordinate(1, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_x + extensionX;
+								double new_y2A = FTObject.RotateCoordinate(0, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_y + extensionY;
 
 								lineX1 = new_x1A;
 								lineY1 = new_y1A;
@@ -372,7 +372,7 @@ public partial class  ComponentGraphics
 							int intersections = 0;
 							do
 							{
-								if (type == ObjectType.Polyline)
+								if (type == ShapeType.Polyline)
 								{
 									// The polyline loop writes each edge into x1..y2 and resets
 									// them to zero afterwards, so these fields are scratch storage
@@ -388,13 +388,13 @@ public partial class  ComponentGraphics
 								var _x2 = ref_x + x2 * scaleX + extensionX;
 								var _y2 = ref_y + y2 * scaleY + extensionY;
 								
-								if (type == ObjectType.Polyline)
+								if (type == ShapeType.Polyline)
 								{
 									x1 = y1 = x2 = y2 = 0;
 								}
 
-								var backgroundLine = new Segment(lineX1, lineY1, lineX2, lineY2);
-								var sketchLine = new Segment(_x1, _y1, _x2, _y2);
+								var backgroundLine = new LineSegmentD(lineX1, lineY1, lineX2, lineY2);
+								var sketchLine = new LineSegmentD(_x1, _y1, _x2, _y2);
 								if (backgroundLine.IntersectsWith(sketchLine))
 								{
 									hit_point = Geometry.Intersection(backgroundLine, sketchLine);
@@ -410,7 +410,7 @@ public partial class  ComponentGraphics
 									// after it has crossed more than
 									// max_allowed_poly_intersections times, and hit_point keeps
 									// the last crossing.
-									if (type == ObjectType.Polyline)
+									if (type == ShapeType.Polyline)
 									{
 										//Push out of tolerable region
 										if (++intersections > max_allowed_poly_intersections)
@@ -418,23 +418,23 @@ public partial class  ComponentGraphics
 									}
 								}
 
-							} while (type == ObjectType.Polyline && ++index < _f3600_.Length);
+							} while (type == ShapeType.Polyline && ++index < _f3600_.Length);
 
 							break;
 						}
-					case ObjectType.Rectangle:
-					case ObjectType.RoundedRectangle:
-					case ObjectType.Text:
+					case ShapeType.Rectangle:
+					case ShapeType.FilledRectangle:
+					case ShapeType.Text:
 						{
 							// The axis rotation is undone first and the component rotation second,
 							// which is the reverse of the order in which they are applied to the
 							// shape. _f1167_ and _f1175_ offset the rotation centre.
 							if ((int)(_f35fb_ * PrecisionFactor) != 0)
 							{
-								double new_x1A = FTObject.Rotate(1, -_f35fb_, lineX1 - ref_x - _f1167_ - extensionX, lineY1 - ref_y - _f1175_ - extensionY) + ref_x + _f1167_ + extensionX;
-								double new_y1A = FTObject.Rotate(0, -_f35fb_, lineX1 - ref_x - _f1167_ - extensionX, lineY1 - ref_y - _f1175_ - extensionY) + ref_y + _f1175_ + extensionY;
-								double new_x2A = FTObject.Rotate(1, -_f35fb_, lineX2 - ref_x - _f1167_ - extensionX, lineY2 - ref_y - _f1175_ - extensionY) + ref_x + _f1167_ + extensionX;
-								double new_y2A = FTObject.Rotate(0, -_f35fb_, lineX2 - ref_x - _f1167_ - extensionX, lineY2 - ref_y - _f1175_ - extensionY) + ref_y + _f1175_ + extensionY;
+								double new_x1A = FTObject.RotateCoordinate(1, -_f35fb_, lineX1 - ref_x - _f1167_ - extensionX, lineY1 - ref_y - _f1175_ - extensionY) + ref_x + _f1167_ + extensionX;
+								double new_y1A = FTObject.RotateCoordinate(0, -_f35fb_, lineX1 - ref_x - _f1167_ - extensionX, lineY1 - ref_y - _f1175_ - extensionY) + ref_y + _f1175_ + extensionY;
+								double new_x2A = FTObject.RotateCoordinate(1, -_f35fb_, lineX2 - ref_x - _f1167_ - extensionX, lineY2 - ref_y - _f1175_ - extensionY) + ref_x + _f1167_ + extensionX;
+								double new_y2A = FTObject.RotateCoordinate(0, -_f35fb_, lineX2 - ref_x - _f1167_ - extensionX, lineY2 - ref_y - _f1175_ - extensionY) + ref_y + _f1175_ + extensionY;
 
 
 								lineX1 = new_x1A;
@@ -444,10 +444,10 @@ public partial class  ComponentGraphics
 							}
 							if ((int)(compRot * PrecisionFactor) != 0)
 							{
-								double new_x1A = FTObject.Rotate(1, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_x + extensionX;
-								double new_y1A = FTObject.Rotate(0, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_y + extensionY;
-								double new_x2A = FTObject.Rotate(1, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_x + extensionX;
-								double new_y2A = FTObject.Rotate(0, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_y + extensionY;
+								double new_x1A = FTObject.RotateCoordinate(1, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_x + extensionX;
+								double new_y1A = FTObject.RotateCoordinate(0, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_y + extensionY;
+								double new_x2A = FTObject.RotateCoordinate(1, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_x + extensionX;
+								double new_y2A = FTObject.RotateCoordinate(0, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_y + extensionY;
 
 								lineX1 = new_x1A;
 								lineY1 = new_y1A;
@@ -463,11 +463,11 @@ public partial class  ComponentGraphics
 							double dx = _x + w * scaleX;
 							double dy = _y + h * scaleY;
 
-							var lineBounds = new Segment(lineX1, lineY1, lineX2, lineY2);
-							var rect_left = new Segment(_x, _y, _x, dy);
-							var rect_right = new Segment(_x, dy, dx, dy);
-							var rect_bottom = new Segment(dx, dy, dx, _y);
-							var rect_top = new Segment(dx, _y, _x, _y);
+							var lineBounds = new LineSegmentD(lineX1, lineY1, lineX2, lineY2);
+							var rect_left = new LineSegmentD(_x, _y, _x, dy);
+							var rect_right = new LineSegmentD(_x, dy, dx, dy);
+							var rect_bottom = new LineSegmentD(dx, dy, dx, _y);
+							var rect_top = new LineSegmentD(dx, _y, _x, _y);
 							if (lineBounds.IntersectsWith(rect_left))
 							{
 								hit_point = Geometry.Intersection(lineBounds, rect_left);
@@ -491,15 +491,15 @@ public partial class  ComponentGraphics
 
 							break;
 						}
-					case ObjectType.Circle:
-					case ObjectType.Arc:
+					case ShapeType.Circle:
+					case ShapeType.Arc:
 						{
 							if ((int)(compRot * PrecisionFactor) != 0)
 							{
-								double new_x1A = FTObject.Rotate(1, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_x + extensionX;
-								double new_y1A = FTObject.Rotate(0, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_y + extensionY;
-								double new_x2A = FTObject.Rotate(1, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_x + extensionX;
-								double new_y2A = FTObject.Rotate(0, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_y + extensionY;
+								double new_x1A = FTObject.RotateCoordinate(1, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_x + extensionX;
+								double new_y1A = FTObject.RotateCoordinate(0, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_y + extensionY;
+								double new_x2A = FTObject.RotateCoordinate(1, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_x + extensionX;
+								double new_y2A = FTObject.RotateCoordinate(0, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_y + extensionY;
 
 								lineX1 = new_x1A;
 								lineY1 = new_y1A;
@@ -514,7 +514,7 @@ public partial class  ComponentGraphics
 							// Both half axes come from r1, so circles and arcs are tested as true
 							// circles scaled by scaleX and scaleY.
 							double vDim = r1 * scaleY;
-							var circleBounds = new Segment(lineX1, lineY1, lineX2, lineY2);
+							var circleBounds = new LineSegmentD(lineX1, lineY1, lineX2, lineY2);
 							PointD hitPointLeft, hitPointRight;
 							var intersections = Geometry.Intersection(circleBounds, new PointD(_x, _y), hDim, vDim, out hitPointLeft, out hitPointRight);
 							if (intersections > 0)
@@ -525,16 +525,16 @@ public partial class  ComponentGraphics
 								if ((int)(_f35fb_ * PrecisionFactor) != 0)
 								{
 									//undo the axis_rotation
-									double new_x = FTObject.Rotate(1, _f35fb_, hitPointLeft.X - ref_x - x1 - extensionX, hitPointLeft.Y - ref_y - y1 - extensionY) + ref_x + x1 + extensionX;
-									double new_y = FTObject.Rotate(0, _f35fb_, hitPointLeft.X - ref_x - x1 - extensionX, hitPointLeft.Y - ref_y - y1 - extensionY) + ref_y + y1 + extensionY;
+									double new_x = FTObject.RotateCoordinate(1, _f35fb_, hitPointLeft.X - ref_x - x1 - extensionX, hitPointLeft.Y - ref_y - y1 - extensionY) + ref_x + x1 + extensionX;
+									double new_y = FTObject.RotateCoordinate(0, _f35fb_, hitPointLeft.X - ref_x - x1 - extensionX, hitPointLeft.Y - ref_y - y1 - extensionY) + ref_y + y1 + extensionY;
 									hitPointLeft.X = new_x;
 									hitPointLeft.Y = new_y;
 								}
 								if ((int)(compRot * PrecisionFactor) != 0)
 								{
 									//undo the component_rotation
-									double new_x = FTObject.Rotate(1, compRot, hitPointLeft.X - ref_x - extensionX, hitPointLeft.Y - ref_y - extensionY) + ref_x + extensionX;
-									double new_y = FTObject.Rotate(0, compRot, hitPointLeft.X - ref_x - extensionX, hitPointLeft.Y - ref_y - extensionY) + ref_y + extensionY;
+									double new_x = FTObject.RotateCoordinate(1, compRot, hitPointLeft.X - ref_x - extensionX, hitPointLeft.Y - ref_y - extensionY) + ref_x + extensionX;
+									double new_y = FTObject.RotateCoordinate(0, compRot, hitPointLeft.X - ref_x - extensionX, hitPointLeft.Y - ref_y - extensionY) + ref_y + extensionY;
 									hitPointLeft.X = new_x;
 									hitPointLeft.Y = new_y;
 								}
@@ -550,16 +550,16 @@ public partial class  ComponentGraphics
 									if ((int)(_f35fb_ * PrecisionFactor) != 0)
 									{
 										//undo the axis_rotation
-										double new_x = FTObject.Rotate(1, _f35fb_, hitPointRight.X - ref_x - x1 - extensionX, hitPointRight.Y - ref_y - y1 - extensionY) + ref_x + x1 + extensionX;
-										double new_y = FTObject.Rotate(0, _f35fb_, hitPointRight.X - ref_x - x1 - extensionX, hitPointRight.Y - ref_y - y1 - extensionY) + ref_y + y1 + extensionY;
+										double new_x = FTObject.RotateCoordinate(1, _f35fb_, hitPointRight.X - ref_x - x1 - extensionX, hitPointRight.Y - ref_y - y1 - extensionY) + ref_x + x1 + extensionX;
+										double new_y = FTObject.RotateCoordinate(0, _f35fb_, hitPointRight.X - ref_x - x1 - extensionX, hitPointRight.Y - ref_y - y1 - extensionY) + ref_y + y1 + extensionY;
 										hitPointRight.X = new_x;
 										hitPointRight.Y = new_y;
 									}
 									if ((int)(compRot * PrecisionFactor) != 0)
 									{
 										//undo the component_rotation
-										double new_x = FTObject.Rotate(1, compRot, hitPointRight.X - ref_x - extensionX, hitPointRight.Y - ref_y - extensionY) + ref_x + extensionX;
-										double new_y = FTObject.Rotate(0, compRot, hitPointRight.X - ref_x - extensionX, hitPointRight.Y - ref_y - extensionY) + ref_y + extensionY;
+										double new_x = FTObject.RotateCoordinate(1, compRot, hitPointRight.X - ref_x - extensionX, hitPointRight.Y - ref_y - extensionY) + ref_x + extensionX;
+										double new_y = FTObject.RotateCoordinate(0, compRot, hitPointRight.X - ref_x - extensionX, hitPointRight.Y - ref_y - extensionY) + ref_y + extensionY;
 										hitPointRight.X = new_x;
 										hitPointRight.Y = new_y;
 									}
@@ -569,17 +569,17 @@ public partial class  ComponentGraphics
 							}
 							break;
 						}
-					case ObjectType.Ellipse:
-					case ObjectType.RoundedEllipse:
+					case ShapeType.Ellipse:
+					case ShapeType.EllipticArc:
 						{
 							if ((int)(_f35fb_ * PrecisionFactor) != 0)
 							{
 								// Ellipses rotate about their own centre (x1, y1 plus pref and the
 								// displacement), not about the rectangle offset used above.
-								double new_x1A = FTObject.Rotate(1, -_f35fb_, lineX1 - ref_x - x1 - extensionX, lineY1 - ref_y - y1 - extensionY) + ref_x + x1 + extensionX;
-								double new_y1A = FTObject.Rotate(0, -_f35fb_, lineX1 - ref_x - x1 - extensionX, lineY1 - ref_y - y1 - extensionY) + ref_y + y1 + extensionY;
-								double new_x2A = FTObject.Rotate(1, -_f35fb_, lineX2 - ref_x - x1 - extensionX, lineY2 - ref_y - y1 - extensionY) + ref_x + x1 + extensionX;
-								double new_y2A = FTObject.Rotate(0, -_f35fb_, lineX2 - ref_x - x1 - extensionX, lineY2 - ref_y - y1 - extensionY) + ref_y + y1 + extensionY;
+								double new_x1A = FTObject.RotateCoordinate(1, -_f35fb_, lineX1 - ref_x - x1 - extensionX, lineY1 - ref_y - y1 - extensionY) + ref_x + x1 + extensionX;
+								double new_y1A = FTObject.RotateCoordinate(0, -_f35fb_, lineX1 - ref_x - x1 - extensionX, lineY1 - ref_y - y1 - extensionY) + ref_y + y1 + extensionY;
+								double new_x2A = FTObject.RotateCoordinate(1, -_f35fb_, lineX2 - ref_x - x1 - extensionX, lineY2 - ref_y - y1 - extensionY) + ref_x + x1 + extensionX;
+								double new_y2A = FTObject.RotateCoordinate(0, -_f35fb_, lineX2 - ref_x - x1 - extensionX, lineY2 - ref_y - y1 - extensionY) + ref_y + y1 + extensionY;
 
 
 								lineX1 = new_x1A;
@@ -590,10 +590,10 @@ public partial class  ComponentGraphics
 							}
 							if ((int)(compRot * PrecisionFactor) != 0)
 							{
-								double new_x1B = FTObject.Rotate(1, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_x + extensionX;
-								double new_y1B = FTObject.Rotate(0, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_y + extensionY;
-								double new_x2B = FTObject.Rotate(1, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_x + extensionX;
-								double new_y2B = FTObject.Rotate(0, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_y + extensionY;
+								double new_x1B = FTObject.RotateCoordinate(1, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_x + extensionX;
+								double new_y1B = FTObject.RotateCoordinate(0, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_y + extensionY;
+								double new_x2B = FTObject.RotateCoordinate(1, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_x + extensionX;
+								double new_y2B = FTObject.RotateCoordinate(0, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_y + extensionY;
 
 								lineX1 = new_x1B;
 								lineY1 = new_y1B;
@@ -606,7 +606,7 @@ public partial class  ComponentGraphics
 
 							double hDim = r1 * scaleX;
 							double vDim = _f35f9_ * scaleY;
-							var ellipseBounds = new Segment(lineX1, lineY1, lineX2, lineY2);
+							var ellipseBounds = new LineSegmentD(lineX1, lineY1, lineX2, lineY2);
 							PointD hitPointLeft, hitPointRight;
 							var intersections = Geometry.Intersection(ellipseBounds, new PointD(_x, _y), hDim, vDim, out hitPointLeft, out hitPointRight);
 							if (intersections > 0)
@@ -614,16 +614,16 @@ public partial class  ComponentGraphics
 								if ((int)(_f35fb_ * PrecisionFactor) != 0)
 								{
 									//undo the axis_rotation
-									double new_x = FTObject.Rotate(1, _f35fb_, hitPointLeft.X - ref_x - x1 - extensionX, hitPointLeft.Y - ref_y - y1 - extensionY) + ref_x + x1 + extensionX;
-									double new_y = FTObject.Rotate(0, _f35fb_, hitPointLeft.X - ref_x - x1 - extensionX, hitPointLeft.Y - ref_y - y1 - extensionY) + ref_y + y1 + extensionY;
+									double new_x = FTObject.RotateCoordinate(1, _f35fb_, hitPointLeft.X - ref_x - x1 - extensionX, hitPointLeft.Y - ref_y - y1 - extensionY) + ref_x + x1 + extensionX;
+									double new_y = FTObject.RotateCoordinate(0, _f35fb_, hitPointLeft.X - ref_x - x1 - extensionX, hitPointLeft.Y - ref_y - y1 - extensionY) + ref_y + y1 + extensionY;
 									hitPointLeft.X = new_x;
 									hitPointLeft.Y = new_y;
 								}
 								if ((int)(compRot * PrecisionFactor) != 0)
 								{
 									//undo the component_rotation
-									double new_x = FTObject.Rotate(1, compRot, hitPointLeft.X - ref_x - extensionX, hitPointLeft.Y - ref_y - extensionY) + ref_x + extensionX;
-									double new_y = FTObject.Rotate(0, compRot, hitPointLeft.X - ref_x - extensionX, hitPointLeft.Y - ref_y - extensionY) + ref_y + extensionY;
+									double new_x = FTObject.RotateCoordinate(1, compRot, hitPointLeft.X - ref_x - extensionX, hitPointLeft.Y - ref_y - extensionY) + ref_x + extensionX;
+									double new_y = FTObject.RotateCoordinate(0, compRot, hitPointLeft.X - ref_x - extensionX, hitPointLeft.Y - ref_y - extensionY) + ref_y + extensionY;
 									hitPointLeft.X = new_x;
 									hitPointLeft.Y = new_y;
 								}
@@ -637,16 +637,16 @@ public partial class  ComponentGraphics
 									if ((int)(_f35fb_ * PrecisionFactor) != 0)
 									{
 										//undo the axis_rotation
-										double new_x = FTObject.Rotate(1, _f35fb_, hitPointRight.X - ref_x - x1 - extensionX, hitPointRight.Y - ref_y - y1 - extensionY) + ref_x + x1 + extensionX;
-										double new_y = FTObject.Rotate(0, _f35fb_, hitPointRight.X - ref_x - x1 - extensionX, hitPointRight.Y - ref_y - y1 - extensionY) + ref_y + y1 + extensionY;
+										double new_x = FTObject.RotateCoordinate(1, _f35fb_, hitPointRight.X - ref_x - x1 - extensionX, hitPointRight.Y - ref_y - y1 - extensionY) + ref_x + x1 + extensionX;
+										double new_y = FTObject.RotateCoordinate(0, _f35fb_, hitPointRight.X - ref_x - x1 - extensionX, hitPointRight.Y - ref_y - y1 - extensionY) + ref_y + y1 + extensionY;
 										hitPointRight.X = new_x;
 										hitPointRight.Y = new_y;
 									}
 									if ((int)(compRot * PrecisionFactor) != 0)
 									{
 										//undo the component_rotation
-										double new_x = FTObject.Rotate(1, compRot, hitPointRight.X - ref_x - extensionX, hitPointRight.Y - ref_y - extensionY) + ref_x + extensionX;
-										double new_y = FTObject.Rotate(0, compRot, hitPointRight.X - ref_x - extensionX, hitPointRight.Y - ref_y - extensionY) + ref_y + extensionY;
+										double new_x = FTObject.RotateCoordinate(1, compRot, hitPointRight.X - ref_x - extensionX, hitPointRight.Y - ref_y - extensionY) + ref_x + extensionX;
+										double new_y = FTObject.RotateCoordinate(0, compRot, hitPointRight.X - ref_x - extensionX, hitPointRight.Y - ref_y - extensionY) + ref_y + extensionY;
 										hitPointRight.X = new_x;
 										hitPointRight.Y = new_y;
 									}

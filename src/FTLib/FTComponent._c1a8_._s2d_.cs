@@ -8,7 +8,6 @@ using System.Linq;
 using System.Runtime.Caching;
 
 using FTPDFlib;
-using FTIdent;
 
 namespace FTLib
 {
@@ -16,9 +15,9 @@ namespace FTLib
   {
     public partial class ComponentGraphics
     {
-      public partial class ComponentGraphicsList
+      public partial class _c1a8_
       {
-        public partial struct TextRecord
+        public partial struct _s2d_
         {
           /// <summary>
           /// Draws one label with step-chart marks for PDF, SVG or both. A null pdf or svg_line
@@ -74,7 +73,7 @@ namespace FTLib
                   // that keeps the caller's anchor.
                   if (before_indices.Count < 1 && forcing0_indices.Count < 1 && forcing1_indices.Count < 1)
                   {
-                    svg_line.AppendLine(string.Format(SharedResources.FormatCulture, "<text x=\"{0:G}\" y=\"{1:G}\" {2}{3}dominant-baseline=\"{4}\" fill=\"{5}\"{6}>{7}</text>", x * SharedResources.SvgScale, y * SharedResources.SvgScale, svg_font, svg_anchor, svg_baseline, SvgFormatter.ColorToSvg(col), svg_transform, SvgFormatter.EscapeXml(text)));
+                    svg_line.AppendLine(string.Format(SharedResources.NumberFormat, "<text x=\"{0:G}\" y=\"{1:G}\" {2}{3}dominant-baseline=\"{4}\" fill=\"{5}\"{6}>{7}</text>", x * SharedResources.ExportScaleX, y * SharedResources.ExportScaleX, svg_font, svg_anchor, svg_baseline, DisplayList.SvgColor(col), svg_transform, DisplayList.SvgEncode(text)));
                   }
                   else
                   {
@@ -91,8 +90,8 @@ namespace FTLib
                       // This maps the six-times measurement back to drawing units. For example,
                       // with xx = 100 and a measured Left of 160, the result is 100 + 60 / 6 =
                       // 110.
-                      cr1 = new RectangleD(xx + (cr1.Left - xx) / scale, yy + (cr1.Top - yy) / scale, cr1.Width / scale, cr1.Height / scale).getRectangleF();
-                      svg_line.AppendLine(string.Format(SharedResources.FormatCulture, "<text x=\"{0:G}\" y=\"{1:G}\" {2}{3}dominant-baseline=\"{4}\" fill=\"{5}\"{6}>{7}</text>", cr1.X * SharedResources.SvgScale, y * SharedResources.SvgScale, svg_font, svg_anchor, svg_baseline, SvgFormatter.ColorToSvg(col), svg_transform, SvgFormatter.EscapeXml(strChar1)));
+                      cr1 = new RectangleD(xx + (cr1.Left - xx) / scale, yy + (cr1.Top - yy) / scale, cr1.Width / scale, cr1.Height / scale).ToRectangleF();
+                      svg_line.AppendLine(string.Format(SharedResources.NumberFormat, "<text x=\"{0:G}\" y=\"{1:G}\" {2}{3}dominant-baseline=\"{4}\" fill=\"{5}\"{6}>{7}</text>", cr1.X * SharedResources.ExportScaleX, y * SharedResources.ExportScaleX, svg_font, svg_anchor, svg_baseline, DisplayList.SvgColor(col), svg_transform, DisplayList.SvgEncode(strChar1)));
                     }
                   }
                 }
@@ -113,10 +112,10 @@ namespace FTLib
                     if (start_i <= end_i && text.Length > start_i && text.Length > end_i)
                     {
                       RectangleF rin = measure_character_range(g, text, font, xx, yy, string_format, max_height, start_i, end_i);
-                      rin = new RectangleD(xx + (rin.Left - xx) / scale, yy + (rin.Top - yy) / scale, rin.Width / scale, rin.Height / scale).getRectangleF();
+                      rin = new RectangleD(xx + (rin.Left - xx) / scale, yy + (rin.Top - yy) / scale, rin.Width / scale, rin.Height / scale).ToRectangleF();
                       // offset a bit upwards
                       double off_setter = rin.Height * (1.3 + 0.333 * after_indices[before_index_index]);
-                      PointF[] ps = new PointF[2] { new PointD(rin.X, rin.Y - off_setter / 2).getPointF(), new PointD(rin.X + rin.Width, rin.Y - off_setter / 2).getPointF() };
+                      PointF[] ps = new PointF[2] { new PointD(rin.X, rin.Y - off_setter / 2).ToPointF(), new PointD(rin.X + rin.Width, rin.Y - off_setter / 2).ToPointF() };
                       // The points are computed unrotated and then mapped through o_matrix, so
                       // marks follow a rotated or scaled label.
                       o_matrix.TransformPoints(ps);
@@ -129,7 +128,7 @@ namespace FTLib
                       {
                         // Mark lines go to SharedResources.SVG, not to svg_line. svg_line only
                         // decides whether they are written.
-                        SharedResources.SVG.AppendLine(string.Format(SharedResources.FormatCulture, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[0].X * SharedResources.SvgScale, ps[0].Y * SharedResources.SvgScale, ps[1].X * SharedResources.SvgScale, ps[1].Y * SharedResources.SvgScale, SvgFormatter.ColorToSvg(col)));
+                        SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[0].X * SharedResources.ExportScaleX, ps[0].Y * SharedResources.ExportScaleX, ps[1].X * SharedResources.ExportScaleX, ps[1].Y * SharedResources.ExportScaleX, DisplayList.SvgColor(col)));
                       }
                     }
                   }
@@ -148,7 +147,7 @@ namespace FTLib
                       RectangleF rin = measure_character_range(g, text, font, xx, yy, string_format, max_height, start_i, start_i);
                       // This is the same six-times-to-drawing-units mapping used for the overline
                       // range.
-                      rin = new RectangleD(xx + (rin.Left - xx) / scale, yy + (rin.Top - yy) / scale, rin.Width / scale, rin.Height / scale).getRectangleF();
+                      rin = new RectangleD(xx + (rin.Left - xx) / scale, yy + (rin.Top - yy) / scale, rin.Width / scale, rin.Height / scale).ToRectangleF();
                       double mid_x = rin.X + rin.Width / 2f;
                       // The arrow shaft is 0.8 of a character high and centred on the character's
                       // top edge. The head is 1.6 character widths across.
@@ -158,12 +157,12 @@ namespace FTLib
                       // The points are in pairs: the shaft, then the left head stroke, then the
                       // right head stroke. Both head strokes end at the shaft's upper end, which
                       // makes the arrow point up.
-                      PointF[] ps = new PointF[6] { new PointD(mid_x, rin.Y - height_off / 2).getPointF(),
-                          new PointD(mid_x, rin.Y + height_off / 2).getPointF(),
-                          new PointD(mid_x - (width_off / 2), rin.Y - height_off / 6).getPointF(),
-                          new PointD(mid_x, rin.Y - height_off / 2).getPointF(),
-                          new PointD(mid_x + (width_off / 2), rin.Y - height_off / 6).getPointF(),
-                          new PointD(mid_x, rin.Y - height_off / 2).getPointF()
+                      PointF[] ps = new PointF[6] { new PointD(mid_x, rin.Y - height_off / 2).ToPointF(),
+                          new PointD(mid_x, rin.Y + height_off / 2).ToPointF(),
+                          new PointD(mid_x - (width_off / 2), rin.Y - height_off / 6).ToPointF(),
+                          new PointD(mid_x, rin.Y - height_off / 2).ToPointF(),
+                          new PointD(mid_x + (width_off / 2), rin.Y - height_off / 6).ToPointF(),
+                          new PointD(mid_x, rin.Y - height_off / 2).ToPointF()
                         };
                       o_matrix.TransformPoints(ps);
 
@@ -175,9 +174,9 @@ namespace FTLib
                       }
                       if (svg_line != null)
                       {
-                        SharedResources.SVG.AppendLine(string.Format(SharedResources.FormatCulture, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[0].X * SharedResources.SvgScale, ps[0].Y * SharedResources.SvgScale, ps[1].X * SharedResources.SvgScale, ps[1].Y * SharedResources.SvgScale, SvgFormatter.ColorToSvg(col)));
-                        SharedResources.SVG.AppendLine(string.Format(SharedResources.FormatCulture, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[2].X * SharedResources.SvgScale, ps[2].Y * SharedResources.SvgScale, ps[3].X * SharedResources.SvgScale, ps[3].Y * SharedResources.SvgScale, SvgFormatter.ColorToSvg(col)));
-                        SharedResources.SVG.AppendLine(string.Format(SharedResources.FormatCulture, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[4].X * SharedResources.SvgScale, ps[4].Y * SharedResources.SvgScale, ps[5].X * SharedResources.SvgScale, ps[5].Y * SharedResources.SvgScale, SvgFormatter.ColorToSvg(col)));
+                        SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[0].X * SharedResources.ExportScaleX, ps[0].Y * SharedResources.ExportScaleX, ps[1].X * SharedResources.ExportScaleX, ps[1].Y * SharedResources.ExportScaleX, DisplayList.SvgColor(col)));
+                        SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[2].X * SharedResources.ExportScaleX, ps[2].Y * SharedResources.ExportScaleX, ps[3].X * SharedResources.ExportScaleX, ps[3].Y * SharedResources.ExportScaleX, DisplayList.SvgColor(col)));
+                        SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[4].X * SharedResources.ExportScaleX, ps[4].Y * SharedResources.ExportScaleX, ps[5].X * SharedResources.ExportScaleX, ps[5].Y * SharedResources.ExportScaleX, DisplayList.SvgColor(col)));
                       }
                     }
                   }
@@ -193,19 +192,19 @@ namespace FTLib
                     {
                       // Forcing 1 could be handled with before - dimension I guess but at the mo we just handle the start index
                       RectangleF rin = measure_character_range(g, text, font, xx, yy, string_format, max_height, start_i, start_i);
-                      rin = new RectangleD(xx + (rin.Left - xx) / scale, yy + (rin.Top - yy) / scale, rin.Width / scale, rin.Height / scale).getRectangleF();
+                      rin = new RectangleD(xx + (rin.Left - xx) / scale, yy + (rin.Top - yy) / scale, rin.Width / scale, rin.Height / scale).ToRectangleF();
                       double mid_x = rin.X + rin.Width / 2f;
                       double height_off = rin.Height * 0.8;
                       double width_off = rin.Width * 1.6;
 
                       // This arrow uses the same shaft as forcing 0, but the head strokes meet at
                       // the lower end at rin.Y + height_off / 2, so it points down.
-                      PointF[] ps = new PointF[6] { new PointD(mid_x, rin.Y - height_off / 2).getPointF(),
-                          new PointD(mid_x, rin.Y + height_off / 2).getPointF(),
-                          new PointD(mid_x - (width_off / 2), rin.Y + height_off / 6).getPointF(),
-                          new PointD(mid_x, rin.Y + height_off / 2).getPointF(),
-                          new PointD(mid_x + (width_off / 2), rin.Y + height_off / 6).getPointF(),
-                          new PointD(mid_x, rin.Y + height_off / 2).getPointF()
+                      PointF[] ps = new PointF[6] { new PointD(mid_x, rin.Y - height_off / 2).ToPointF(),
+                          new PointD(mid_x, rin.Y + height_off / 2).ToPointF(),
+                          new PointD(mid_x - (width_off / 2), rin.Y + height_off / 6).ToPointF(),
+                          new PointD(mid_x, rin.Y + height_off / 2).ToPointF(),
+                          new PointD(mid_x + (width_off / 2), rin.Y + height_off / 6).ToPointF(),
+                          new PointD(mid_x, rin.Y + height_off / 2).ToPointF()
                         };
                       o_matrix.TransformPoints(ps);
 
@@ -217,9 +216,9 @@ namespace FTLib
                       }
                       if (svg_line != null)
                       {
-                        SharedResources.SVG.AppendLine(string.Format(SharedResources.FormatCulture, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[0].X * SharedResources.SvgScale, ps[0].Y * SharedResources.SvgScale, ps[1].X * SharedResources.SvgScale, ps[1].Y * SharedResources.SvgScale, SvgFormatter.ColorToSvg(col)));
-                        SharedResources.SVG.AppendLine(string.Format(SharedResources.FormatCulture, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[2].X * SharedResources.SvgScale, ps[2].Y * SharedResources.SvgScale, ps[3].X * SharedResources.SvgScale, ps[3].Y * SharedResources.SvgScale, SvgFormatter.ColorToSvg(col)));
-                        SharedResources.SVG.AppendLine(string.Format(SharedResources.FormatCulture, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[4].X * SharedResources.SvgScale, ps[4].Y * SharedResources.SvgScale, ps[5].X * SharedResources.SvgScale, ps[5].Y * SharedResources.SvgScale, SvgFormatter.ColorToSvg(col)));
+                        SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[0].X * SharedResources.ExportScaleX, ps[0].Y * SharedResources.ExportScaleX, ps[1].X * SharedResources.ExportScaleX, ps[1].Y * SharedResources.ExportScaleX, DisplayList.SvgColor(col)));
+                        SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[2].X * SharedResources.ExportScaleX, ps[2].Y * SharedResources.ExportScaleX, ps[3].X * SharedResources.ExportScaleX, ps[3].Y * SharedResources.ExportScaleX, DisplayList.SvgColor(col)));
+                        SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<line x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\" stroke=\"{4}\" />", ps[4].X * SharedResources.ExportScaleX, ps[4].Y * SharedResources.ExportScaleX, ps[5].X * SharedResources.ExportScaleX, ps[5].Y * SharedResources.ExportScaleX, DisplayList.SvgColor(col)));
                       }
                     }
                   }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using FTLib.Tables;
 
 using static FTLib.FTConst;
 
@@ -36,11 +35,11 @@ namespace FTLib
     { 
       get 
       { 
-         // A non-empty _f34c0_ takes priority over MoName. In both cases '.' and '+' become '_',
+         // A non-empty Name takes priority over MoName. In both cases '.' and '+' become '_',
          // so ID 12 with MoName "ET.Relay.K1" gives "O12_ET_Relay_K1". With neither set the result
          // is just "O12".
-         if(!string.IsNullOrEmpty(_f34c0_))
-            return "O" + ID.ToString() + "_" + _f34c0_.Replace(".", "_").Replace("+", "_");
+         if(!string.IsNullOrEmpty(Name))
+            return "O" + ID.ToString() + "_" + Name.Replace(".", "_").Replace("+", "_");
         if(!string.IsNullOrEmpty(_f3406_.MoName))
             return "O" + ID.ToString() + "_" + _f3406_.MoName.Replace(".", "_").Replace("+", "_");
         return "O" + ID.ToString();
@@ -87,8 +86,8 @@ namespace FTLib
     public Dictionary<string, string> Slots = null;
     public DesignationPos _f3954_ = DesignationPos.NW;
     public _c1be_ DKI = null;
-    public _c1b5_ connlink = null;
-    public _c1b7_ TerminalStrip = null;
+    public TargetDesignation connlink = null;
+    public Symbol TerminalStrip = null;
     public _c1bc_ _e160_ = null;
     public _c1b3_ _f3955_ = null;
     public _c1ba_ Cable = null;
@@ -102,7 +101,7 @@ namespace FTLib
     /// </summary>
     public FTComponent(ObjectType type)
     {
-      _f34c1_ = type;
+      ObjType = type;
       designation = "?" + ID.ToString();
       DKI = new _c1be_();
     }
@@ -113,7 +112,7 @@ namespace FTLib
     /// </summary>
     public FTComponent(ObjectType type, FTComponent template, bool display_in_lists = true)
     {
-      _f34c1_ = type;
+      ObjType = type;
       _f1247_ = display_in_lists;
       designation = "?" + ID.ToString();
       DKI = new _c1be_();
@@ -167,14 +166,14 @@ namespace FTLib
               }
             }
           }
-          if(_f34d6_ || _f38a6_ || _f34c1_ == ObjectType.Cable || _f34c1_ == ObjectType.connlink || _f34c1_ == ObjectType.Connector || _f34c1_ == ObjectType.Text)
+          if(_f34d6_ || _f38a6_ || ObjType == ObjectType.Cable || ObjType == ObjectType.connlink || ObjType == ObjectType.Connector || ObjType == ObjectType.Text)
           {
             // Nesting of fewer than three group levels always reaches the return. At three levels
             // the return is reached only when _f38cd_ is set and one of the ancestor groups is a
             // terminator group.
             if(GroupParent == null || GroupParent.GroupParent == null || GroupParent.GroupParent.GroupParent == null ||
               (_f38cd_ && (in_tcv_grp || in_subgroup)))
-              return (_f340c_._f14a5_ < 1 || _f38cd_ || GroupParent == null) || in_tcv_grp || DKI._f391c_;
+              return (_f340c_.designation_id < 1 || _f38cd_ || GroupParent == null) || in_tcv_grp || DKI._f391c_;
           }
         }
         catch { }
@@ -190,16 +189,16 @@ namespace FTLib
     /// </summary>
     public bool _f34d6_ => _f38d7_ == null &&
       GraphProps.visible && GraphProps.layer > 0 && !_f395b_ && !_f34ef_ && !_f38aa_ && (
-      _f34c1_ == ObjectType.Component || _f38a6_ || _f34c1_ == ObjectType.Text ||
-      _f34c1_ == ObjectType.Connector || _f34d7_) && (!_f35b6_ || _f1247_) && !is_cross_reference_object && !_f38b5_;
-    public bool _f34d7_ => _f34c1_ == ObjectType.rectangle || _f34c1_ == ObjectType.ellipse || _f34c1_ == ObjectType.polyline || _f34c1_ == ObjectType.ole || _f34c1_ == ObjectType.Bitmap;
+      ObjType == ObjectType.Component || _f38a6_ || ObjType == ObjectType.Text ||
+      ObjType == ObjectType.Connector || _f34d7_) && (!_f35b6_ || _f1247_) && !is_cross_reference_object && !_f38b5_;
+    public bool _f34d7_ => ObjType == ObjectType.Rectangle || ObjType == ObjectType.Ellipse || ObjType == ObjectType.Polygon || ObjType == ObjectType.ole || ObjType == ObjectType.Bitmap;
     /// <summary>
     /// Master devices and non-instance objects with no valid index must be shown even with an empty
     /// designation.
     /// </summary>
-    public bool _f34d8_ => _f9c3_ < 1 && (!_f340c_._f38df_ || _f340c_._f14a5_ < 1) && _f34d6_; // If true, this component must be displayed even if its designation is empty
+    public bool _f34d8_ => _f9c3_ < 1 && (!_f340c_.blueprint_object || _f340c_.designation_id < 1) && _f34d6_; // If true, this component must be displayed even if its designation is empty
     public bool _f34d9_ => _f34d6_ && _f3529_ && _f9c3_ > 0; // Actual device referenced by schematics device, master device
-    public bool _f34da_ => _f34d6_ && _f340c_._f38df_ && _f340c_._f14a5_ > 0; // Schematics device, virtual instance of master device
+    public bool _f34da_ => _f34d6_ && _f340c_.blueprint_object && _f340c_.designation_id > 0; // Schematics device, virtual instance of master device
     /// <summary>
     /// Adds obj to this group with duplicates ignored, and points obj back to this component
     /// through its ID. The list is created on first use.
@@ -243,7 +242,7 @@ namespace FTLib
       {
         foreach(FTConnector con in this.GetAllConnectors())
         {
-          if(con._f2836_ == _c2e5_.Electric && con.connection != null && (opp = con.connection.component) != null && opp._f34c1_ == ObjectType.connlink)
+          if(con._f2836_ == Domain.Electric && con.connection != null && (opp = con.connection.component) != null && opp.ObjType == ObjectType.connlink)
           {
             if(comp == null || comp._f34dc_(opp))
             {
@@ -301,11 +300,11 @@ namespace FTLib
         FTComponent my_comp = this;
         bool single_contact = false;
         List<FTConnector> all_cons = my_comp._f396f_();
-        if(all_cons != null && all_cons.Count > 0 && all_cons[0]._f2836_ == _c2e5_.Electric)
+        if(all_cons != null && all_cons.Count > 0 && all_cons[0]._f2836_ == Domain.Electric)
         {
           if((my_comp._f394c_ != null && my_comp._f394c_._f3879_) || (my_comp._f3406_ != null && my_comp._f3406_.MoName != null && my_comp._f3406_.MoName.StartsWith("ET.Relay.")))
             single_contact = true;
-          else if(my_comp._f34c1_ == ObjectType.connlink)
+          else if(my_comp.ObjType == ObjectType.connlink)
             single_contact = true;
           else
           {
@@ -325,7 +324,7 @@ namespace FTLib
               }
               // For Connector objects a single side is enough. The side is picked by reversed:
               // bottom when false, top when true.
-              if(my_comp._f34c1_ == ObjectType.Connector && ((!reversed && has_no) || (reversed && has_nc))) // Intentionally reversed logic
+              if(my_comp.ObjType == ObjectType.Connector && ((!reversed && has_no) || (reversed && has_nc))) // Intentionally reversed logic
               {
                 single_contact = true;
                 break;
@@ -436,12 +435,12 @@ namespace FTLib
           // When the two ends differ in both X and Y, one corner is added to keep segments
           // orthogonal. The bend continues the direction of the last segment: vertical if the
           // previous point shares X, otherwise horizontal.
-          if(!FTCompare._f3afe_(finpos1.X, finpos2.X) && !FTCompare._f3afe_(finpos1.Y, finpos2.Y))
+          if(!FTCompare.IsEqual(finpos1.X, finpos2.X) && !FTCompare.IsEqual(finpos1.Y, finpos2.Y))
           {
             if(corners.Count > 1)
             {
               var prepfinpos1 = corners[corners.Count - 2];
-              if(FTCompare._f3afe_(prepfinpos1.X, finpos1.X))
+              if(FTCompare.IsEqual(prepfinpos1.X, finpos1.X))
                 corners.Add(new PointD(finpos1.X, finpos2.Y));
               else
                 corners.Add(new PointD(finpos2.X, finpos1.Y));
@@ -517,7 +516,7 @@ namespace FTLib
       {
         if(con._f39bc_() == line_dir)
         {
-          if(GraphProps._f226d_ == tri_style_l)
+          if(GraphProps.tricon_style == tri_style_l)
           {
             bool is_inv = con2 == line_con;
             // Lines flagged _f3437_ keep inversion in their graphics. Other lines keep it on their
@@ -533,7 +532,7 @@ namespace FTLib
               line_con.line.Wire._f342a_(is_inv);
             }
           }
-          if(GraphProps._f226d_ == tri_style_r)
+          if(GraphProps.tricon_style == tri_style_r)
           {
             bool is_inv = con == line_con;
             if(line_con.line._f3437_)
@@ -583,18 +582,18 @@ namespace FTLib
                 bool changed = false;
                 // Only styles on the same axis are copied across: left/right with left/right, and
                 // top/bottom with top/bottom.
-                if((GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTL || GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTR) &&
-                  (opp_con .component .GraphProps ._f226d_ == ComponentGraphics.TriConStyle.INTL || opp_con.component.GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTR))
+                if((GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTL || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTR) &&
+                  (opp_con .component .GraphProps .tricon_style == ComponentGraphics.TriConStyle.INTL || opp_con.component.GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTR))
                   changed = true;
-                if((GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTT || GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTB) &&
-                  (opp_con .component .GraphProps ._f226d_ == ComponentGraphics.TriConStyle.INTT || opp_con.component.GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTB))
+                if((GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTT || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTB) &&
+                  (opp_con .component .GraphProps .tricon_style == ComponentGraphics.TriConStyle.INTT || opp_con.component.GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTB))
                   changed = true;
 
                 if(changed)
                 {
-                  if(_f34e4_(opp_con.component.GraphProps._f226d_ != this.GraphProps._f226d_, line_con.component, touched_circuits, circ, prj))
+                  if(_f34e4_(opp_con.component.GraphProps.tricon_style != this.GraphProps.tricon_style, line_con.component, touched_circuits, circ, prj))
                   {
-                    opp_con.component.GraphProps._f226d_ = this.GraphProps._f226d_;
+                    opp_con.component.GraphProps.tricon_style = this.GraphProps.tricon_style;
                     opp_con.component._f34e6_(all_pots, visited_pots, touched_circuits, circ, prj);
                     circ.SetChangedFlag();
                   }
@@ -603,7 +602,7 @@ namespace FTLib
             }
           }
 
-          if(GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTL || GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTR || GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTT || GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTB)
+          if(GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTL || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTR || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTT || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTB)
           {
             // Now look for terminal twins -- the same symbol with different polarity
             string my_dess = _f344c_(_f3eee_);
@@ -616,18 +615,18 @@ namespace FTLib
                 if(coco != this && my_dess == coco._f344c_(_f3eee_))
                 {
                   bool changed = false;
-                  if((GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTL || GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTR) &&
-                    (coco.GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTL || coco.GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTR))
+                  if((GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTL || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTR) &&
+                    (coco.GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTL || coco.GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTR))
                     changed = true;
-                  if((GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTT || GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTB) &&
-                    (coco.GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTT || coco.GraphProps._f226d_ == ComponentGraphics.TriConStyle.INTB))
+                  if((GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTT || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTB) &&
+                    (coco.GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTT || coco.GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTB))
                       changed = true;
 
                   if(changed)
                   {
-                    if(_f34e4_(coco.GraphProps._f226d_ != this.GraphProps._f226d_, coco, touched_circuits, circ, prj))
+                    if(_f34e4_(coco.GraphProps.tricon_style != this.GraphProps.tricon_style, coco, touched_circuits, circ, prj))
                     {
-                      coco.GraphProps._f226d_ = this.GraphProps._f226d_;
+                      coco.GraphProps.tricon_style = this.GraphProps.tricon_style;
                       coco._f34e6_(all_pots, visited_pots, touched_circuits, circ, prj);
                     }
                   }
@@ -654,7 +653,7 @@ namespace FTLib
       {
         // Attributes are copied only when the comparison reports a difference, with attribute
         // _f3eb1_ excluded. The designation fields and _f3388_ below are handled regardless.
-        if(!FTCompare._f3f77_(my_comp, src_comp, _f3eb1_))
+        if(!FTCompare.ComponentAttributesEqual(my_comp, src_comp, _f3eb1_))
         {
           mod = true;
 
@@ -750,11 +749,11 @@ namespace FTLib
           }
         }
         if(my_comp._f340c_.designating_system != src_comp._f340c_.designating_system ||
-        my_comp._f340c_._f38df_ != src_comp._f340c_._f38df_)
+        my_comp._f340c_.blueprint_object != src_comp._f340c_.blueprint_object)
         {
           mod = true;
           my_comp._f340c_.designating_system = src_comp._f340c_.designating_system;
-          my_comp._f340c_._f38df_ = src_comp._f340c_._f38df_;
+          my_comp._f340c_.blueprint_object = src_comp._f340c_.blueprint_object;
         }
         // The target index is always taken from the source, even when nothing else changed, and
         // does not affect mod.
@@ -770,7 +769,7 @@ namespace FTLib
               var my_con = my_comp._f397b_(opp_con._f2d74_);
               if(my_con != null && opp_con._f39a5_ != null)
               {
-                if(!FTCompare._f3f75_(my_con, opp_con))
+                if(!FTCompare.ConnectorEqual(my_con, opp_con))
                 {
                   mod = true;
                   my_con._f39a5_ = opp_con._f39a5_.Clone();
@@ -793,23 +792,23 @@ namespace FTLib
     public string _f34ec_()
     {
       FTComponent my_comp = this;
-      if(my_comp._f34c1_ == ObjectType.Table)
+      if(my_comp.ObjType == ObjectType.Table)
         return "compTerminalDiagram";
-      else if(my_comp._f34c1_ == ObjectType.SimDiagram)
+      else if(my_comp.ObjType == ObjectType.SimDiagram)
         return "compSimDiagram";
-      else if(my_comp._f34c1_ == ObjectType.FuncDiagram)
+      else if(my_comp.ObjType == ObjectType.FuncDiagram)
         return "compFunctionalDiagram";
-      else if(my_comp._f34c1_ == ObjectType.PartsList)
+      else if(my_comp.ObjType == ObjectType.PartsList)
         return "compPartsList";
-      else if(my_comp._f34c1_ == ObjectType.rectangle)
+      else if(my_comp.ObjType == ObjectType.Rectangle)
         return "compRectangle";
-      else if(my_comp._f34c1_ == ObjectType.ellipse)
+      else if(my_comp.ObjType == ObjectType.Ellipse)
         return "compEllipse";
-      else if(my_comp._f34c1_ == ObjectType.Text)
+      else if(my_comp.ObjType == ObjectType.Text)
         return "compText";
-      else if(my_comp._f34c1_ == ObjectType.Bitmap)
+      else if(my_comp.ObjType == ObjectType.Bitmap)
         return "compBitmap";
-      else if(my_comp._f34c1_ == ObjectType.polyline)
+      else if(my_comp.ObjType == ObjectType.Polygon)
         return "dlg-polyline";
       return null;
     }

@@ -1,5 +1,4 @@
 using ValdeVan.FluidTools;
-using FTIdent;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,7 +43,7 @@ public partial class FTComponent : FTObject, IEnumerable
                             return;
                         // A zero font height, width or box height would divide by zero later on (h
                         // / lines and w / fdims.Width), so the method returns before any drawing.
-                        if (FTCompare._f3afe_(height, 0) || FTCompare._f3afe_(w, 0) || FTCompare._f3afe_(h, 0))
+                        if (FTCompare.IsEqual(height, 0) || FTCompare.IsEqual(w, 0) || FTCompare.IsEqual(h, 0))
                             return;
 
                         // Wrapping rewrites text itself, so every later step, including the line
@@ -266,7 +265,7 @@ public partial class FTComponent : FTObject, IEnumerable
                             double scale_factor = Math.Sign(w / fdims.Width);
                             // A transform is needed only when mirroring or flipping. Upright text
                             // draws straight through the current transform.
-                            if (!FTCompare._f3afe_(scale_factor, 1) || !FTCompare._f3afe_(izoom, 1))
+                            if (!FTCompare.IsEqual(scale_factor, 1) || !FTCompare.IsEqual(izoom, 1))
                             {
                                 Matrix mx;
                                 // With no caller matrix, the graphics state is saved and restored
@@ -295,9 +294,9 @@ public partial class FTComponent : FTObject, IEnumerable
                                 // The background is filled only when the row height is under four
                                 // font heights. Its height is one row, h / lines, not the whole
                                 // box.
-                                if (!FTCompare._f3f6d_(fill_colour, Color.Transparent) && Math.Abs(h / lines) < height * 4.0)
+                                if (!FTCompare.ColorEqual(fill_colour, Color.Transparent) && Math.Abs(h / lines) < height * 4.0)
                                 {
-                                    SolidBrush ib = SharedResources._f33a3_(fill_colour);
+                                    SolidBrush ib = SharedResources.GetBrush(fill_colour);
                                     double vx = x1, vy = y1;
                                     if (halign == ComponentGraphics._f354f_.Center)
                                         vx -= w / 2.0;
@@ -308,7 +307,7 @@ public partial class FTComponent : FTObject, IEnumerable
                                     // text.
                                     FillRectangle(e, ib, (float)vx, (float)vy, (float)Math.Abs(w), (float)Math.Abs(h / lines));
                                 }
-                                if (!FTCompare._f3f6d_(lattice_colour, Color.Transparent))
+                                if (!FTCompare.ColorEqual(lattice_colour, Color.Transparent))
                                 {
                                     System.Drawing.Pen ipen = SharedResources.GetPen(lattice_colour, lattice_thickness);
                                     double vy = y1 + (izoom * (h / lines));
@@ -334,7 +333,7 @@ public partial class FTComponent : FTObject, IEnumerable
                                 // x_offset and y_offset are given in units of half the size of
                                 // "Wg" in the current font. For example, an x_offset of 1 moves
                                 // the text right by half the width of "Wg".
-                                if (!FTCompare._f3f6b_(x_offset) || !FTCompare._f3f6b_(y_offset))
+                                if (!FTCompare.IsZero(x_offset) || !FTCompare.IsZero(y_offset))
                                 {
                                     // font is still null here when the cached path skipped
                                     // GetFont. MeasureString then throws, and the outer catch
@@ -571,9 +570,9 @@ public partial class FTComponent : FTObject, IEnumerable
                         try
                         {
                             // If no visible printer/drawingarea is available find another way to derive the font dimensions.
-                            if (SharedResources.reference_device == null && SharedResources._f32db_ == null)
-                                SharedResources._f32db_ = new Bitmap(1000, 100);
-                            using (Graphics ographics = SharedResources.reference_device == null ? Graphics.FromImage(SharedResources._f32db_) : SharedResources.reference_device.CreateGraphics())
+                            if (SharedResources.reference_device == null && SharedResources.BackgroundImage == null)
+                                SharedResources.BackgroundImage = new Bitmap(1000, 100);
+                            using (Graphics ographics = SharedResources.reference_device == null ? Graphics.FromImage(SharedResources.BackgroundImage) : SharedResources.reference_device.CreateGraphics())
                             {
 
                                 Font font = SharedResources.GetFont(ographics, font_name, Math.Abs(_f10d9_), _f242_);

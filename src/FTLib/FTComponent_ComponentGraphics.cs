@@ -11,16 +11,16 @@ namespace FTLib
 	{
 		public partial class ComponentGraphics
 		{
-			public partial class TextDrawing
+			public partial class _c1a8_
 			{
-				public partial struct FTDrawString
+				public partial struct _s2d_
 				{
 					/// <summary>
 					/// Draws text one character at a time so its total width matches w; char_widths
 					/// must hold at least text.Length entries. An empty text throws on
 					/// char_widths[0] and the catch swallows it, so nothing is drawn.
 					/// </summary>
-					private static void DrawStringSpaced(Graphics e, SolidBrush brush, double x1, double y1, double w, TextHAlign h_align, string text, Font drawFont, StringFormat format, double[] char_widths, double scale)
+					private static void DrawStringSpaced(Graphics e, SolidBrush brush, double x1, double y1, double w, _f354f_ h_align, string text, Font drawFont, StringFormat format, double[] char_widths, double scale)
 					{
 						try
 						{
@@ -50,33 +50,33 @@ namespace FTLib
 							// per-character placement would reverse or garble right-to-left runs.
 							if (Math.Abs(delta * len) < 1 || FTCharacterMap.IsAnyCharacterRightToLeft(text))
 							{
-								if (SharedResources.TextExporter != null)
-									SharedResources.TextExporter.AddText(text, drawFont, brush, (float)draw_pos, (float)y1, format, e.Transform);
+								if (SharedResources.RenderContext != null)
+									SharedResources.RenderContext.AddText(text, drawFont, brush, (float)draw_pos, (float)y1, format, e.Transform);
 								else
 									e.DrawString(text, drawFont, brush, (float)draw_pos, (float)y1, format);
 							}
 							else
 							{
-								if (h_align == TextHAlign.Left)
+								if (h_align == _f354f_.Left)
 								{
 									for (i = 0; i < len; ++i)
 									{
-										if (SharedResources.TextExporter != null)
-											SharedResources.TextExporter.AddText(text.Substring(i, 1), drawFont, brush, (float)draw_pos, (float)y1, format, e.Transform);
+										if (SharedResources.RenderContext != null)
+											SharedResources.RenderContext.AddText(text.Substring(i, 1), drawFont, brush, (float)draw_pos, (float)y1, format, e.Transform);
 										else
 											e.DrawString(text.Substring(i, 1), drawFont, brush, (float)draw_pos, (float)y1, format);
 										draw_pos += char_widths[i] - delta;
 									}
 								}
-								else if (h_align == TextHAlign.Right)
+								else if (h_align == _f354f_.Right)
 								{
 									// Right alignment walks from the last character backwards, so
 									// draw_pos starts at the right edge and moves left by each
 									// width.
 									for (i = len - 1; i >= 0; --i)
 									{
-										if (SharedResources.TextExporter != null)
-											SharedResources.TextExporter.AddText(text.Substring(i, 1), drawFont, brush, (float)draw_pos, (float)y1, format, e.Transform);
+										if (SharedResources.RenderContext != null)
+											SharedResources.RenderContext.AddText(text.Substring(i, 1), drawFont, brush, (float)draw_pos, (float)y1, format, e.Transform);
 										else
 											e.DrawString(text.Substring(i, 1), drawFont, brush, (float)draw_pos, (float)y1, format);
 										draw_pos -= char_widths[i] - delta;
@@ -90,8 +90,8 @@ namespace FTLib
 									draw_pos -= Math.Abs(full_len * scale) / 2 - char_widths[0] / 2 * scale;
 									for (i = 0; i < len; ++i)
 									{
-										if (SharedResources.TextExporter != null)
-											SharedResources.TextExporter.AddText(text.Substring(i, 1), drawFont, brush, (float)draw_pos, (float)y1, format, e.Transform);
+										if (SharedResources.RenderContext != null)
+											SharedResources.RenderContext.AddText(text.Substring(i, 1), drawFont, brush, (float)draw_pos, (float)y1, format, e.Transform);
 										else
 											e.DrawString(text.Substring(i, 1), drawFont, brush, (float)draw_pos, (float)y1, format);
 										// Step by half of this character plus half of the next,
@@ -108,12 +108,12 @@ namespace FTLib
 					/// A negative height flips the text upside down and a negative w mirrors it
 					/// horizontally. Zero height, w or h, or null text draws nothing.
 					/// </summary>
-					public static void DrawString(Graphics e, System.Drawing.Drawing2D.Matrix myMatrix, SolidBrush brush, double x1, double y1, double w, double h, string font_name, double height, TextHAlign h_align, TextVAlign v_align, FontStyle attribs, string text, bool is_boxtext, bool ldots)
+					public static void DrawString(Graphics e, System.Drawing.Drawing2D.Matrix myMatrix, SolidBrush brush, double x1, double y1, double w, double h, string font_name, double height, _f354f_ h_align, _f3550_ v_align, FontStyle attribs, string text, bool is_boxtext, bool ldots)
 					{
 						if (_f32bc_)
 							return;
 
-						if (FTCompare.AreEqual(height, 0) || FTCompare.AreEqual(w, 0) || FTCompare.AreEqual(h, 0) || text == null)
+						if (FTCompare.IsEqual(height, 0) || FTCompare.IsEqual(w, 0) || FTCompare.IsEqual(h, 0) || text == null)
 							return;
 
 						float yvert_flip = 1;		// used to flip the characters upside down to make them look proper
@@ -131,16 +131,16 @@ namespace FTLib
 							if (FTCharacterMap.IsAnyCharacterRightToLeft(text))
 								format.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
 
-							if (h_align == TextHAlign.Left)
+							if (h_align == _f354f_.Left)
 								format.Alignment = StringAlignment.Near;
-							else if (h_align == TextHAlign.Right)
+							else if (h_align == _f354f_.Right)
 								format.Alignment = StringAlignment.Far;
 							else
 								format.Alignment = StringAlignment.Center;
 
-							if (v_align == TextVAlign.Top)
+							if (v_align == _f3550_.Top)
 								format.LineAlignment = StringAlignment.Near;
-							else if (v_align == TextVAlign.Bottom)
+							else if (v_align == _f3550_.Bottom)
 								format.LineAlignment = StringAlignment.Far;
 							else
 								format.LineAlignment = StringAlignment.Center;
@@ -203,12 +203,12 @@ namespace FTLib
 								// regardless of what the space character width on the current
 								// system font.
 								double sign_multiplier = Math.Sign(w / str_sz.Width);
-								if (!FTCompare.AreEqual(SharedResources.TextScaleFactor, 1))
-									sign_multiplier *= SharedResources.TextScaleFactor;
+								if (!FTCompare.IsEqual(SharedResources.LineWidthFactor, 1))
+									sign_multiplier *= SharedResources.LineWidthFactor;
 								// A transform is only installed when there is a mirror, a text
 								// scale or a vertical flip; otherwise drawing uses the current
 								// transform.
-								if (!FTCompare.AreEqual(sign_multiplier, 1) || !FTCompare.AreEqual(yvert_flip, 1))
+								if (!FTCompare.IsEqual(sign_multiplier, 1) || !FTCompare.IsEqual(yvert_flip, 1))
 								{
 									System.Drawing.Drawing2D.Matrix oVerticalFVFlipRotMatrix;
 									if (myMatrix == null)
@@ -222,15 +222,15 @@ namespace FTLib
 									// Flip the horizontal width of a string if the rectangle width (w)
 									// is negative.
 									sign_multiplier = Math.Sign(w / str_sz.Width);
-									if (!FTCompare.AreEqual(SharedResources.TextScaleFactor, 1))
-										sign_multiplier *= SharedResources.TextScaleFactor;
+									if (!FTCompare.IsEqual(SharedResources.LineWidthFactor, 1))
+										sign_multiplier *= SharedResources.LineWidthFactor;
 
 									// Translate, scale, translate back, all prepended, so the flip
 									// and scale happen around (x1, y1) in pixels and not around
 									// the origin.
-									oVerticalFVFlipRotMatrix.Translate((float)(x1 * SharedResources.PixelScale), (float)(y1 * SharedResources.PixelScale), System.Drawing.Drawing2D.MatrixOrder.Prepend);
+									oVerticalFVFlipRotMatrix.Translate((float)(x1 * SharedResources.ExportScaleX), (float)(y1 * SharedResources.ExportScaleX), System.Drawing.Drawing2D.MatrixOrder.Prepend);
 									oVerticalFVFlipRotMatrix.Scale((float)sign_multiplier, yvert_flip, System.Drawing.Drawing2D.MatrixOrder.Prepend);
-									oVerticalFVFlipRotMatrix.Translate((float)(-x1 * SharedResources.PixelScale), (float)(-y1 * SharedResources.PixelScale), System.Drawing.Drawing2D.MatrixOrder.Prepend);
+									oVerticalFVFlipRotMatrix.Translate((float)(-x1 * SharedResources.ExportScaleX), (float)(-y1 * SharedResources.ExportScaleX), System.Drawing.Drawing2D.MatrixOrder.Prepend);
 
 									// Without a caller matrix, the graphics state is saved so the
 									// finally block can restore it; with one, the finally block
@@ -244,14 +244,14 @@ namespace FTLib
 								{
 									double pixel_scale = MeasureCharWidths(e, w, h_align, text, drawFont, format, sz, sign_multiplier, out double[] char_widths);
 
-									if (!FTCompare.AreEqual(SharedResources.TextScaleFactor, 1))
+									if (!FTCompare.IsEqual(SharedResources.LineWidthFactor, 1))
 									{
 										// With a text scale factor, w and all widths are divided
 										// by it so spacing is computed in unscaled units, matching
 										// the scale in the transform.
-										w /= SharedResources.TextScaleFactor;
+										w /= SharedResources.LineWidthFactor;
 										for (int i = 0; i < char_widths.Length; ++i)
-											char_widths[i] /= SharedResources.TextScaleFactor;
+											char_widths[i] /= SharedResources.LineWidthFactor;
 
 										DrawStringSpaced(e, brush, x1, y1, w, h_align, text, drawFont, format, char_widths, 0.9);
 									}
@@ -452,12 +452,12 @@ namespace FTLib
 					}
 					public static void DrawPdfString(FTPDFlib.FTPdfDoc pdf, string text, Font font, System.Drawing.Color col, double x, double y, int x_offset, int y_offset, StringFormat string_format, double rotation, System.Drawing.Drawing2D.Matrix o_matrix)
 					{
-						DrawPdfSvgString(pdf, null, text, font, null, col, x, y, x_offset, y_offset, null, null, string_format, rotation, null, o_matrix);
+						draw_grafcet_text(pdf, null, text, font, null, col, x, y, x_offset, y_offset, null, null, string_format, rotation, null, o_matrix);
 					}
 
 					public static void DrawSvgString(StringBuilder svg_line, string text, Font font, string font_family, System.Drawing.Color col, double x, double y, string svg_id, string svg_class, StringFormat string_format, double rotation, string svg_style, System.Drawing.Drawing2D.Matrix o_matrix)
 					{
-						DrawPdfSvgString(null, svg_line, text, font, font_family, col, x, y, 0, 0, svg_id, svg_class, string_format, rotation, svg_style, o_matrix);
+						draw_grafcet_text(null, svg_line, text, font, font_family, col, x, y, 0, 0, svg_id, svg_class, string_format, rotation, svg_style, o_matrix);
 					}
 				}
 			}

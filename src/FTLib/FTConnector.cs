@@ -62,7 +62,7 @@ namespace FTLib {
 			public PointD _f3997_;
 			public PointD _f3998_;
 			public double _f3999_ = 0;//Rotation of the terminal relative to the components rotation in degrees (clockwise)
-			public _s22_ extent;	///< Size in pixels
+			public SizeD extent;	///< Size in pixels
 			public int Layer; /// Layer number for PLEX features 
 			public State state	{get{return(_f3549_);} set{_f3549_ = value;}}
 			public bool visible = true;		///< True if visible on screen
@@ -86,7 +86,7 @@ namespace FTLib {
 			public void _f3464_(int _f1b54_) {flags &= _f1b54_;}
 			public void _f3465_() {flags = 0;}
 			public _c1c1_ Clone() {
-				// This is a shallow copy. The PointD and _s22_ fields are copied by value only if
+				// This is a shallow copy. The PointD and SizeD fields are copied by value only if
 				// they are structs.
 				_c1c1_ new_gp = (_c1c1_)MemberwiseClone();
 				return(new_gp);
@@ -116,7 +116,7 @@ namespace FTLib {
 			_f32f5_,
 		}
 		public const double _f39b1_ = 1;	///< Maximum distance in pixel in the original size of a term to connect to this term
-		public FTObject._c2e5_ _f2836_ = _c2e5_.NA;
+		public FTObject.Domain _f2836_ = Domain.NA;
 		public FTConnector._c1c1_ GraphProps = new FTConnector._c1c1_();
 		public FTConnector._c1c0_ _f39a5_ = null;
 		public List<FTComponent.ComponentAttribute> UserAttributes = null;
@@ -127,8 +127,8 @@ namespace FTLib {
 		public bool _f3994_		{get{return(showP);} set{showP = value;}}
 		public bool _f3995_		{get{return(showQ);} set{showQ = value;}}
 		public bool _f3996_		{get{return(showP);} set{showP = value;}}
-		public bool _f3990_ { get { return((_f2836_ == _c2e5_.Pneumatic) || (_f2836_ == _c2e5_.Hydraulic) || (_f2836_ == _c2e5_.Electric) || (_f2836_ == _c2e5_.ElectricSinglePole) ||  (_f2836_ == _c2e5_.Digital) || (_f2836_ == _c2e5_.Grafcet) || (_f2836_ == _c2e5_.Rotational) || (_f2836_ == _c2e5_.Mechanical1d)); } }
-		public bool _f3988_(FTKB._c1e1_ _f1378_) {
+		public bool _f3990_ { get { return((_f2836_ == Domain.Pneumatic) || (_f2836_ == Domain.Hydraulic) || (_f2836_ == Domain.Electric) || (_f2836_ == Domain.ElectricSinglePole) ||  (_f2836_ == Domain.Digital) || (_f2836_ == Domain.Grafcet) || (_f2836_ == Domain.Rotational) || (_f2836_ == Domain.Mechanical1d)); } }
+		public bool _f3988_(FTKB.FTClass _f1378_) {
 			string hide_terms_str;
 			try {
 				if(_f1378_ != null && !GraphProps.visible && _f2d74_ != null) {
@@ -140,7 +140,7 @@ namespace FTLib {
 			} // try
 			return(false);
 		} // public bool _f3988_()
-		public bool _f3991_ {get{return((_f2836_ == _c2e5_.ContactConnection) && (connection != null));}}
+		public bool _f3991_ {get{return((_f2836_ == Domain.ContactConnection) && (connection != null));}}
 		public string name = null;		///< Belongs to data level and never to appear level
 		public string label = null;		///< Belongs to data level and never to appear level
 		public int _f39ab_;		///< Belongs to data level and never to appear level
@@ -163,19 +163,19 @@ namespace FTLib {
 		/// Without an alternate value, the normal designation is returned.
 		/// </summary>
 		public string _f39b0_ { get { return(alternateDesignation == null ? designation : alternateDesignation); } set { alternateDesignation = value; } }
-		public bool _f39ad_ { get { return((_f2836_ == _c2e5_.Pneumatic) || (_f2836_ == _c2e5_.Hydraulic)); } }
-		public bool _f39ae_ { get { return(_f2836_ == _c2e5_.Electric); } }
-		public bool _f39b2_ { get { return((_f2836_ == _c2e5_.DigitalLabel) || (_f2836_ == _c2e5_.ElectricLabel) || (_f2836_ == _c2e5_.MechanicalLabel) || (_f2836_ == _c2e5_.PropElectricLabel) || (_f2836_ == _c2e5_.RotationalLabel)); } }
+		public bool _f39ad_ { get { return((_f2836_ == Domain.Pneumatic) || (_f2836_ == Domain.Hydraulic)); } }
+		public bool _f39ae_ { get { return(_f2836_ == Domain.Electric); } }
+		public bool _f39b2_ { get { return((_f2836_ == Domain.DigitalLabel) || (_f2836_ == Domain.ElectricLabel) || (_f2836_ == Domain.MechanicalLabel) || (_f2836_ == Domain.PropElectricLabel) || (_f2836_ == Domain.RotationalLabel)); } }
 		public string _f2d74_ = null;
 		/// <summary>
 		/// A connector is free when it is unconnected, has no terminator, is not displaced onto a
 		/// bus, and is visible, or is a ContactConnection.
 		/// </summary>
-		public bool _f39b3_ { get { return(connection == null && _f39a9_ == _f39a8_.None && !_f39aa_ && (GraphProps.visible || _f2836_ == _c2e5_.ContactConnection)); } }
+		public bool _f39b3_ { get { return(connection == null && _f39a9_ == _f39a8_.None && !_f39aa_ && (GraphProps.visible || _f2836_ == Domain.ContactConnection)); } }
 		public string MoGateMapping {
 			get {
 				// This property throws if component is null.
-				if(component._f34c1_ == FTObject.ObjectType._e159_ || component._f34c1_ == FTObject.ObjectType._e15a_) return("A");
+				if(component.ObjType == FTObject.ObjectType._e159_ || component.ObjType == FTObject.ObjectType.connlink) return("A");
 				if(component._f394c_ != null && component._f394c_._f526_ == "directional-valve") {
 					if(_f2d74_ == "Y1") return("EL");
 					if(_f2d74_ == "Y2") return("ER");
@@ -185,12 +185,12 @@ namespace FTLib {
 				return(_f2d74_);
 			} // get
 		} // public string MoGateMapping
-		public FTConnector(FTObject._c2e5_ type) {
-			_f34c1_ = FTObject.ObjectType.Connector;
+		public FTConnector(FTObject.Domain type) {
+			ObjType = FTObject.ObjectType.Connector;
 			_f2836_ = type;
 			// New connectors default to a 10×10 box, which the ±5 offsets elsewhere depend on.
-			GraphProps.extent = new _s22_(10, 10);
-		} // public FTConnector(FTObject._c2e5_ type)
+			GraphProps.extent = new SizeD(10, 10);
+		} // public FTConnector(FTObject.Domain type)
 		public override string ToString() {
 			// This throws when no component is attached.
 			string res = ID.ToString() + " (" + component.ID.ToString() + ")";
@@ -203,7 +203,7 @@ namespace FTLib {
 		/// </summary>
 		public void _f39b5_() {
 			try {
-				if(this._f2836_ == FTObject._c2e5_.ElectricLabel) {
+				if(this._f2836_ == FTObject.Domain.ElectricLabel) {
 					if(_f39a5_ == null) _f39a5_ = new _c1c0_();
 					_f39a5_._f154a_ = "solenoid-valve-coil-target";
 					// Labels on the named left coil layers become Y1 and those on right coil
@@ -236,7 +236,7 @@ namespace FTLib {
 						_f39a5_.description = "~ElectricValveActuation";
 						_f39a5_._f398b_ = false;
 					} // if(_f2d74_ == "Y1") else if(_f2d74_ == "Y2")
-				} else if(this._f2836_ == FTObject._c2e5_.Pneumatic) {
+				} else if(this._f2836_ == FTObject.Domain.Pneumatic) {
 					if(layer.name.ToUpper() == "EXTSUPL") this._f2d74_ = "SEL";
 					else if(layer.name.ToUpper() == "EXTSUPR") this._f2d74_ = "SER";
 					else if(layer.name.ToUpper() == "APNEUL") this._f2d74_ = "PL";
@@ -245,21 +245,21 @@ namespace FTLib {
 					else if(layer.name.ToUpper() == "APNEUEMR") this._f2d74_ = "PR";
 					else if(layer.name.ToUpper() == "PLAIREXL") this._f2d74_ = "PLE";
 					else if(layer.name.ToUpper() == "PLAIREXR") this._f2d74_ = "PRE";
-				} else if(this._f2836_ == FTObject._c2e5_.Hydraulic) {
+				} else if(this._f2836_ == FTObject.Domain.Hydraulic) {
 					if(layer.name.ToUpper() == "EXTSUPL") this._f2d74_ = "SEL";
 					else if(layer.name.ToUpper() == "EXTSUPR") this._f2d74_ = "SER";
 					else if(layer.name.ToUpper() == "AHYDL") this._f2d74_ = "HL";
 					else if(layer.name.ToUpper() == "AHYDR") this._f2d74_ = "HR";
 					else if(layer.name.ToUpper() == "AHYDEML") this._f2d74_ = "HL";
 					else if(layer.name.ToUpper() == "AHYDEMR") this._f2d74_ = "HR";
-				} else if(this._f2836_ == FTObject._c2e5_.MechanicalLabel) {
+				} else if(this._f2836_ == FTObject.Domain.MechanicalLabel) {
 					// Mechanical labels keep an existing name and are named from their layer only
 					// when empty.
 					if(string.IsNullOrEmpty(this._f2d74_)) {
 						if(layer.name.ToUpper().StartsWith("AMECHL")) this._f2d74_ = "ML";
 						else if(layer.name.ToUpper().StartsWith("AMECHR")) this._f2d74_ = "MR";
 					} // if(string.IsNullOrEmpty(this._f2d74_))
-				} //if(this._f2836_ == FTObject._c2e5_.ElectricLabel) else if(this._f2836_ == FTObject._c2e5_.Pneumatic) else if(this._f2836_ == FTObject._c2e5_.Hydraulic) else if
+				} //if(this._f2836_ == FTObject.Domain.ElectricLabel) else if(this._f2836_ == FTObject.Domain.Pneumatic) else if(this._f2836_ == FTObject.Domain.Hydraulic) else if
 			} catch {
 			} // try
 		} // public void _f39b5_()
@@ -273,7 +273,7 @@ namespace FTLib {
 					des.GraphProps.extent.Height = 10.0;
 					// The label sits half the term's height plus 8 below its centre, rotated with
 					// the term. Example: height 20 gives an offset of 18.
-					PointD des_origin = FTObject._f34c9_(term.GraphProps.rotation, new PointD(0, term.GraphProps.extent.Height / 2 + 8));
+					PointD des_origin = FTObject.RotatePoint(term.GraphProps.rotation, new PointD(0, term.GraphProps.extent.Height / 2 + 8));
 					FTComponent.ComponentGraphics._f354f_ text_alignment_horizontal = FTComponent.ComponentGraphics._f354f_.Center;
 					FTComponent.ComponentGraphics._f3550_ text_alignnment_vertical = FTComponent.ComponentGraphics._f3550_.Center;
 					// Alignment follows the offset. Beyond ±10 on an axis, the text is anchored on
@@ -285,16 +285,16 @@ namespace FTLib {
 					des_origin.Offset(term.GraphProps.center);
 					des.GraphProps.origin = des_origin;
 					des.GraphProps.layer = term.GraphProps.layer;
-					string[] tl = new string[] {term.designation + FTConst._f3ede_};
+					string[] tl = new string[] {term.designation + FTConst.DotObjectID};
 					des.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(tl, FTComponent.ComponentGraphics.FTTextBox._f35b5_._f65d_, 0, System.Drawing.Color.Black, text_alignment_horizontal, text_alignnment_vertical, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-					des.GraphProps.text_box._f2d28_ = term._f34b8_(circ._f2e4b_(prj)) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle._f67d_ : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
+					des.GraphProps.text_box.FrameStyle = term._f34b8_(circ._f2e4b_(prj)) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle._f67d_ : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
 					circ.Components.Add(des);
 					term._f3423_ = des;
 					des._f38d7_ = term;
 					// For a narrow text box (width < 11), the text lines are reset to the bare
 					// designation and the graphics are refreshed.
 					if(term._f3423_ != null && term._f3423_.GraphProps.extent.Width < 11) {
-						term._f3423_.GraphProps.text_box._f2f81_ = new string[] {term.designation};
+						term._f3423_.GraphProps.text_box.lines = new string[] {term.designation};
 						term._f3423_.GraphProps._f356d_();
 					} // if(term._f3423_ != null)
 					des.GraphProps.visible = false;
@@ -306,8 +306,8 @@ namespace FTLib {
 			try {
 				FTConnector self = this;
 				double comp_rotation = self.component.GraphProps._f3542_;
-				double scale_x = self.component.GraphProps._f247_;
-				double scale_y = self.component.GraphProps._f248_;
+				double scale_x = self.component.GraphProps.scale_x;
+				double scale_y = self.component.GraphProps.scale_y;
 				// The side is rotated to match the component's rotation band. Roughly 90° maps
 				// Bottom→Left and Top→Right, 180° mirrors, and 270° maps Right→Top. Angles outside
 				// these bands, including values ≥ 315, leave it unchanged. scale_x and scale_y are
@@ -337,26 +337,26 @@ namespace FTLib {
 		private bool FindLineEnd(FTComponent.ComponentGraphics._c1a8_._s2d_ p, out double x, out double y, out double bx, out double by, out bool vertical, double bus) {
 			x = y = bx = by = 0; vertical = false;
 			try {
-				if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line) {
+				if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line) {
 					PointD pos = GraphProps._f3997_;
 					// Only short lines, under 15×bus on both axes, are treated as connector stubs.
 					// bx and by are the stub's far end, and x or y is the ±6×bus step toward the
 					// connector.
 					if(Math.Abs(p.x1 - p.x2) < 15 * bus && Math.Abs(p.y1 - p.y2) < 15 * bus) {
-						if(FTCompare._f3afe_(p.x1, p.x2) && FTCompare._f3afe_(p.x1, pos.X)) {
+						if(FTCompare.IsEqual(p.x1, p.x2) && FTCompare.IsEqual(p.x1, pos.X)) {
 							vertical = true; bx = p.x1;
-							if(FTCompare._f3afe_(p.y2, pos.Y) && p.y1 < p.y2) {y = 6 * bus; by = p.y1; return(true);}
-							if(FTCompare._f3afe_(p.y2, pos.Y) && p.y1 > p.y2) {y = -6 * bus; by = p.y1; return(true);}
-							if(FTCompare._f3afe_(p.y1, pos.Y) && p.y1 < p.y2) {y = -6 * bus; by = p.y2; return(true);}
-							if(FTCompare._f3afe_(p.y1, pos.Y) && p.y1 > p.y2) {y = 6 * bus; by = p.y2; return(true);}
-						} // if(FTCompare._f3afe_(p.x1, p.x2) && FTCompare._f3afe_(p.x1, pos.X))
-						if(FTCompare._f3afe_(p.y1, p.y2) && FTCompare._f3afe_(p.y1, pos.Y)) {
+							if(FTCompare.IsEqual(p.y2, pos.Y) && p.y1 < p.y2) {y = 6 * bus; by = p.y1; return(true);}
+							if(FTCompare.IsEqual(p.y2, pos.Y) && p.y1 > p.y2) {y = -6 * bus; by = p.y1; return(true);}
+							if(FTCompare.IsEqual(p.y1, pos.Y) && p.y1 < p.y2) {y = -6 * bus; by = p.y2; return(true);}
+							if(FTCompare.IsEqual(p.y1, pos.Y) && p.y1 > p.y2) {y = 6 * bus; by = p.y2; return(true);}
+						} // if(FTCompare.IsEqual(p.x1, p.x2) && FTCompare.IsEqual(p.x1, pos.X))
+						if(FTCompare.IsEqual(p.y1, p.y2) && FTCompare.IsEqual(p.y1, pos.Y)) {
 							by = p.y1;
-							if(FTCompare._f3afe_(p.x2, pos.X) && p.y1 < p.x2) {x = 6 * bus; bx = p.x1; return(true);}
-							if(FTCompare._f3afe_(p.x2, pos.X) && p.y1 > p.x2) {x = -6 * bus; bx = p.x1; return(true);}
-							if(FTCompare._f3afe_(p.x1, pos.X) && p.x1 < p.x2) {x = -6 * bus; bx = p.x2; return(true);}
-							if(FTCompare._f3afe_(p.x1, pos.X) && p.x1 > p.x2) {x = 6 * bus; bx = p.x2; return(true);}
-						} // if(FTCompare._f3afe_(p.y1, p.y2) && FTCompare._f3afe_(p.y1, pos.Y))
+							if(FTCompare.IsEqual(p.x2, pos.X) && p.y1 < p.x2) {x = 6 * bus; bx = p.x1; return(true);}
+							if(FTCompare.IsEqual(p.x2, pos.X) && p.y1 > p.x2) {x = -6 * bus; bx = p.x1; return(true);}
+							if(FTCompare.IsEqual(p.x1, pos.X) && p.x1 < p.x2) {x = -6 * bus; bx = p.x2; return(true);}
+							if(FTCompare.IsEqual(p.x1, pos.X) && p.x1 > p.x2) {x = 6 * bus; bx = p.x2; return(true);}
+						} // if(FTCompare.IsEqual(p.y1, p.y2) && FTCompare.IsEqual(p.y1, pos.Y))
 					} // if(Math.Abs(p.x1 - p.x2) < 15 * bus && Math.Abs(p.y1 - p.y2) < 15 * bus)
 				} // if(p._f35f6_ == Line)
 			} catch {
@@ -372,23 +372,23 @@ namespace FTLib {
 				pt.Offset(dx, dy);
 				double top_margin = bus * 1.0;
 				double nb_margin = bus * 0.2;
-				if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line) {
-					if(vertical && FTCompare._f3afe_(p.y1, p.y2) && Math.Abs(p.y1 - pt.Y) < nb_margin) {
+				if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line) {
+					if(vertical && FTCompare.IsEqual(p.y1, p.y2) && Math.Abs(p.y1 - pt.Y) < nb_margin) {
 						if((p.x1 <= pt.X - top_margin && p.x2 >= pt.X + top_margin || p.x2 <= pt.X - top_margin && p.x1 >= pt.X + top_margin) && Math.Abs(p.x1 - p.x2) > 15 * bus) return(true);
 					} // if(vertical && ...)
 				} else {
-					if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Rectangle) {
+					if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle) {
 						if(vertical && (Math.Abs(p.y1 - pt.Y) < nb_margin || Math.Abs(p.y1 + p.h - pt.Y) < nb_margin)) {
 							if((p.x1 <= pt.X - top_margin && p.x1 + p.w >= pt.X + top_margin || p.x1 + p.w <= pt.X - top_margin && p.x1 >= pt.X + top_margin) && Math.Abs(p.w) > 15 * bus) return(true);
 						} // if(vertical && ...)
 					} // if(p._f35f6_ == Rectangle)
 				} // if(p._f35f6_ == Line) else
-				if(!vertical && p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line) {
-					if(FTCompare._f3afe_(p.x1, p.x2) && Math.Abs(p.x1 - pt.X) < nb_margin) {
+				if(!vertical && p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line) {
+					if(FTCompare.IsEqual(p.x1, p.x2) && Math.Abs(p.x1 - pt.X) < nb_margin) {
 						if((p.x1 <= pt.X - top_margin && p.x2 >= pt.X + top_margin || p.x2 <= pt.X - top_margin && p.x1 >= pt.X + top_margin) && Math.Abs(p.x1 - p.x2) > 15 * bus) return(true);
-					} // if(FTCompare._f3afe_(p.x1, p.x2) && ...)
+					} // if(FTCompare.IsEqual(p.x1, p.x2) && ...)
 				} else {
-					if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Rectangle) {
+					if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle) {
 						if(!vertical && (Math.Abs(p.x1 - pt.X) < nb_margin || Math.Abs(p.x1 + p.w - pt.X) < nb_margin)) {
 							if((p.y1 <= pt.Y - top_margin && p.y1 + p.h >= pt.Y + top_margin || p.y1 + p.h <= pt.Y - top_margin && p.y1 >= pt.Y + top_margin) && Math.Abs(p.h) > 15 * bus) return(true);
 						} // if(!vertical && ...)
@@ -400,9 +400,9 @@ namespace FTLib {
 		} // private bool IsOnBus(...)
 		private bool TouchesPoint(FTComponent.ComponentGraphics._c1a8_._s2d_ p, PointD pt) {
 			try {
-				if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line) {
-					if(FTCompare._f3afe_(p.x1, pt.X) && FTCompare._f3afe_(p.y1, pt.Y)) return(true);
-					if(FTCompare._f3afe_(p.x2, pt.X) && FTCompare._f3afe_(p.y2, pt.Y)) return(true);
+				if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line) {
+					if(FTCompare.IsEqual(p.x1, pt.X) && FTCompare.IsEqual(p.y1, pt.Y)) return(true);
+					if(FTCompare.IsEqual(p.x2, pt.X) && FTCompare.IsEqual(p.y2, pt.Y)) return(true);
 				} // if(p._f35f6_ == Line)
 			} catch {
 			}// try
@@ -419,14 +419,14 @@ namespace FTLib {
 						if(l.get_prim_count > 0) {
 							List<FTComponent.ComponentGraphics._c1a8_._s2d_> ret_lines = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>();
 							foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ p in l._f36f4_) {
-								if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line) {
+								if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line) {
 									double x, y, bx, by;
 									bool vertical = false;
 									if(FindLineEnd(p, out x, out y, out bx, out by, out vertical, _fea7_)) {
 										foreach(FTComponent.ComponentGraphics._c1a8_ l2 in component.GraphProps.Layers) {
 											if(l2.get_prim_count > 0)
 												foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ p2 in l2._f36f4_)
-													if(p2._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line || p2._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Rectangle)
+													if(p2._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line || p2._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle)
 														if(IsOnBus(p2, new PointD(bx, by), l.reference_x - l2.reference_x, l.reference_y - l2.reference_y, vertical, _fea7_))
 															return(true);
 										} // foreach(FTComponent.ComponentGraphics._c1a8_ l2 in component.GraphProps.Layers)
@@ -446,14 +446,14 @@ namespace FTLib {
 							List<FTComponent.ComponentGraphics._c1a8_._s2d_> ret_lines = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>();
 							foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ p in l._f36f4_) {
 								FTComponent.ComponentGraphics._c1a8_._s2d_ new_p = p;
-								if(!_f39aa_ && p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line) {
+								if(!_f39aa_ && p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line) {
 									double x, y, bx, by;
 									bool vertical = false;
 									if(FindLineEnd(p, out x, out y, out bx, out by, out vertical, _fea7_)) {
 										foreach(FTComponent.ComponentGraphics._c1a8_ l2 in component.GraphProps.Layers) {
 											if(l2.get_prim_count > 0)
 												foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ p2 in l2._f36f4_)
-													if(p2._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line || p2._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Rectangle)
+													if(p2._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line || p2._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle)
 														if(IsOnBus(p2, new PointD(bx, by), l.reference_x - l2.reference_x, l.reference_y - l2.reference_y, vertical, _fea7_)) {
 															_f39a9_ = _f39a8_.None;
 															_f39aa_ = true;
@@ -519,7 +519,7 @@ namespace FTLib {
 							// transparent original, which is restored to black.
 							if((p._f35fa_ && TouchesPoint(p, GraphProps._f3997_)) || TouchesPoint(p, GraphProps._f3998_)) {
 								res = true;
-								if(FTCompare._f3f6d_(p.color, Color.Transparent)) {
+								if(FTCompare.ColorEqual(p.color, Color.Transparent)) {
 									new_p = p.Clone();
 									new_p._f35fa_ = false;
 									new_p.color = Color.Black;
@@ -555,10 +555,10 @@ namespace FTLib {
 		public string _f398f_(out long id) {
 			id = ID;
 			try {
-				if(component != null && component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null) {
+				if(component != null && component.ObjType == FTObject.ObjectType.connlink && component.connlink != null) {
 					id = component.ID;
-					return(component._e15a_.designation == null ? "" : component._e15a_.designation);
-				} // if(component != null && component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null)
+					return(component.connlink.designation == null ? "" : component.connlink.designation);
+				} // if(component != null && component.ObjType == FTObject.ObjectType.connlink && component._e15a_ != null)
 				return(designation == null ? "" : designation);
 			} catch {
 			} // try
@@ -570,7 +570,7 @@ namespace FTLib {
 			try {
 				// For a fitting, this reports whether any connector lying on one of its connectors
 				// is selected.
-				if(FTCompare._f3f78_(component, SharedResources.Fitting)) {
+				if(FTCompare.ComponentGraphicsEqual(component, SharedResources.Fitting)) {
 					foreach(FTConnector term in component.GetAllConnectors()) {
 						List<FTConnector> cs = term._f39b8_(components);
 						if(cs != null) {
@@ -582,7 +582,7 @@ namespace FTLib {
 							} // foreach(FTConnector c in cs)
 						} // if(cs != null)
 					} // foreach(FTConnector term in component.GetAllConnectors())
-				} // if(FTCompare._f3f78_(component, SharedResources.Fitting))
+				} // if(FTCompare.ComponentGraphicsEqual(component, SharedResources.Fitting))
 			} catch {
 			} // try
 			return(res);
@@ -597,19 +597,19 @@ namespace FTLib {
 				if(term == null || component == null) return;
 				// If the term was already numbered against this component, it is not numbered
 				// again.
-				if(component._f340c_._f38df_ && component._f340c_._f14a5_ == term.ID) return; // Already exists!
-				if(!component._f340c_._f38df_
-						|| (component._f340c_.designating_system != FTComponent.DesignatingSystem._e19e_
+				if(component._f340c_.blueprint_object && component._f340c_.designation_id == term.ID) return; // Already exists!
+				if(!component._f340c_.blueprint_object
+						|| (component._f340c_.designating_system != FTComponent.DesignatingSystem.Standard
 						&& (component._f340c_.designating_system != FTComponent.DesignatingSystem.UserDefined))) {
-					term._f340c_._f38df_ = false;
+					term._f340c_.blueprint_object = false;
 					// When the component uses no automatic or user-defined designating system, the
 					// term is marked with a leading "?" and left unnumbered.
 					term.designation = "?" + term.designation;
 					return;
 				} // if(!component._f340c_._f38df_ || ...)
-				term._f340c_._f38df_ = true;
+				term._f340c_.blueprint_object = true;
 				// An empty base name falls back to "X" for both the base name and the designation.
-				if(String.IsNullOrEmpty(term._f340c_._f38da_)) term._f340c_._f38da_ = term.designation = "X";
+				if(String.IsNullOrEmpty(term._f340c_.cm_id)) term._f340c_.cm_id = term.designation = "X";
 				if(comps != null && term.designation != null && !term._f3489_) {
 					List<FTConnector> ccg = new List<FTConnector>();
 					// Column and origin caches are built here only when the caller did not pass
@@ -625,21 +625,21 @@ namespace FTLib {
 							FTComponent connected = c._f39bd_(comps, con_cols, con_origins);
 							if(connected != null) {
 								existing_designations.Add(connected.designation);
-								if(connected._f340c_._f38df_) existing_designations.Add(connected._f340c_._f38da_);
+								if(connected._f340c_.blueprint_object) existing_designations.Add(connected._f340c_.cm_id);
 							} // if(connected != null)
 						} // if(c != this)
 					} // foreach(FTConnector c in component.GetAllConnectors(ccg))
 					// Numbering runs from 1 upward until the candidate is not already used by a
 					// neighbour. A number is only added when the name is taken or has no digit at
 					// that end. Example: "X" with "1X" used becomes "2X" in prefix mode.
-					if(_f1145_) {if(existing_designations.Contains(term.designation) || !Char.IsDigit(term.designation[0])) {for(int i = 1; true; i++) {if(term._f340c_._f38df_) {if(!existing_designations.Contains(i.ToString() + term._f340c_._f38da_)) {term._f340c_._f38da_ = i.ToString() + term._f340c_._f38da_; break;}} else {if(!existing_designations.Contains(i.ToString() + term.designation)) {term.designation = i.ToString() + term.designation; break;}}}} // if(existing_designations.Contains(term.designation) || !Char.IsDigit(term.designation[0]))
-					} else {if(existing_designations.Contains(term.designation) || !Char.IsDigit(term.designation[term.designation.Length - 1])) {for(int i = 1; true; i++) {if(term._f340c_._f38df_) {if(!existing_designations.Contains(term._f340c_._f38da_ + i.ToString())) {term._f340c_._f38da_ = term._f340c_._f38da_ + i.ToString(); break;}} else {if(!existing_designations.Contains(term.designation + i.ToString())) {term.designation = term.designation + i.ToString(); break;}}}} // if(existing_designations.Contains(term.designation) || !Char.IsDigit(term.designation[term.designation.Length - 1]))
+					if(_f1145_) {if(existing_designations.Contains(term.designation) || !Char.IsDigit(term.designation[0])) {for(int i = 1; true; i++) {if(term._f340c_.blueprint_object) {if(!existing_designations.Contains(i.ToString() + term._f340c_.cm_id)) {term._f340c_.cm_id = i.ToString() + term._f340c_.cm_id; break;}} else {if(!existing_designations.Contains(i.ToString() + term.designation)) {term.designation = i.ToString() + term.designation; break;}}}} // if(existing_designations.Contains(term.designation) || !Char.IsDigit(term.designation[0]))
+					} else {if(existing_designations.Contains(term.designation) || !Char.IsDigit(term.designation[term.designation.Length - 1])) {for(int i = 1; true; i++) {if(term._f340c_.blueprint_object) {if(!existing_designations.Contains(term._f340c_.cm_id + i.ToString())) {term._f340c_.cm_id = term._f340c_.cm_id + i.ToString(); break;}} else {if(!existing_designations.Contains(term.designation + i.ToString())) {term.designation = term.designation + i.ToString(); break;}}}} // if(existing_designations.Contains(term.designation) || !Char.IsDigit(term.designation[term.designation.Length - 1]))
 					} // if(_f1145_) else
 				} // if(comps != null && term.designation != null && !term._f3489_)
 				// The term records which system and which component it was numbered against, which
 				// the early return above relies on.
 				term._f340c_.designating_system = component._f340c_.designating_system;
-				term._f340c_._f14a5_ = component.ID;
+				term._f340c_.designation_id = component.ID;
 				//If an option is set we don't want to consider this a branch for automatic line designation.
 				try {
 					if(FTLib.Options._c1de_.SkipSubObjectsForAutoLineDesignation.Value && term._f395b_) {
@@ -662,7 +662,7 @@ namespace FTLib {
 							foreach(FTConnector term in comp.GetAllConnectors()) {
 								// Unlike _f39b8_, this search accepts any object type and uses the
 								// _f3f79_ distance.
-								if(term.GraphProps.visible && FTCompare._f3f79_(orig, term.Origin) < 1) {
+								if(term.GraphProps.visible && FTCompare.Distance(orig, term.Origin) < 1) {
 									if(ccg == null) ccg = new List<FTConnector>();
 									ccg.Add(term);
 								} // if (term.GraphProps.visible... )
@@ -690,14 +690,14 @@ namespace FTLib {
 					foreach(FTComponent comp in comps) {
 					// Only components of type Component and LineEnd are considered, and only on
 					// the same sheet (_f3891_).
-					if((comp._f34c1_ == FTObject.ObjectType.Component || comp._f34c1_ == FTObject.ObjectType.LineEnd) && (comp != component) && (component._f3891_ == comp._f3891_)) {
+					if((comp.ObjType == FTObject.ObjectType.Component || comp.ObjType == FTObject.ObjectType.LineEnd) && (comp != component) && (component._f3891_ == comp._f3891_)) {
 							foreach(FTConnector term in comp.GetAllConnectors()) {
-								if(term.GraphProps.visible && FTCompare._f3f7a_(origin, term.Origin) < tol) {
+								if(term.GraphProps.visible && FTCompare.DistanceSquared(origin, term.Origin) < tol) {
 									if(ccg == null) ccg = new List<FTConnector>();
 									ccg.Add(term);
 								} // if (term.GraphProps.visible...
 							} // foreach(FTConnector term in comp.GetAllConnectors())
-						} // if((comp._f34c1_ == Component || comp._f34c1_ == LineEnd) && (comp != component) && (component._f3891_ == comp._f3891_))
+						} // if((comp.ObjType == Component || comp.ObjType == LineEnd) && (comp != component) && (component._f3891_ == comp._f3891_))
 					} // foreach(FTComponent comp in comps)
 				} catch {
 				} // try
@@ -723,10 +723,10 @@ namespace FTLib {
 							if(term.GraphProps.visible && (term.component != component) && (component._f3891_ == term.component._f3891_)) {
 								// origins_list must contain every connector in con_cols. A missing
 								// key throws and ends the search through the empty catch.
-								if(FTCompare._f3f7a_(origin, origins_list[term]) < tol) {
+								if(FTCompare.DistanceSquared(origin, origins_list[term]) < tol) {
 									if(ccg == null) ccg = new List<FTConnector>();
 									ccg.Add(term);
-								} // if(FTCompare._f3f7a_(origin, origins_list[term]) < tol)
+								} // if(FTCompare.DistanceSquared(origin, origins_list[term]) < tol)
 							} // if(term.GraphProps.visible && ...)
 						} // foreach(FTConnector term in con_cols[i_col])
 					} // for(int i_col = i_origin - 1; i_col <= i_origin + 1; i_col++)
@@ -743,18 +743,18 @@ namespace FTLib {
 				try {
 					// Fittings are ignored on both sides, because they sit on other connectors by
 					// design.
-					if(component._f34c1_ != FTObject.ObjectType.Fitting) {
+					if(component.ObjType != FTObject.ObjectType.Fitting) {
 						PointD orig = Origin;
 						foreach(FTComponent comp in comps) {
-							if((comp != component) && (comp._f34c1_ != ObjectType.Fitting) && (component._f3891_ == comp._f3891_)) {
+							if((comp != component) && (comp.ObjType != ObjectType.Fitting) && (component._f3891_ == comp._f3891_)) {
 								foreach(FTConnector term in comp.GetAllConnectors()) {
-									if(term.GraphProps.visible && FTCompare._f3f79_(orig, term.Origin) < 1) {
+									if(term.GraphProps.visible && FTCompare.Distance(orig, term.Origin) < 1) {
 										return(true);
 									} // if (term.GraphProps.visible... )
 								} // foreach(FTConnector term in comp.GetAllConnectors())
 							} // if((comp != component) && ...)
 						} // foreach(FTComponent comp in comps)
-					} // if(component._f34c1_ != Fitting)
+					} // if(component.ObjType != Fitting)
 				} catch {
 				} // try
 			} // if(GraphProps.visible)
@@ -763,13 +763,13 @@ namespace FTLib {
 		public bool _f38c9_(Dictionary<FTConnector, FTComponent> _fed0_, Dictionary<FTConnector, PointD> origins_list) {
 			if(GraphProps.visible) {
 				try {
-					if(component._f34c1_ != ObjectType.Fitting) {
+					if(component.ObjType != ObjectType.Fitting) {
 						PointD orig = Origin;
 						foreach(FTConnector con in _fed0_.Keys) {
-							if((con.GraphProps.visible) && (con.component != component) && (con.component._f34c1_ != ObjectType.Fitting) && (component._f3891_ == con.component._f3891_) && FTCompare._f3f79_(orig, origins_list[con]) < 1)
+							if((con.GraphProps.visible) && (con.component != component) && (con.component.ObjType != ObjectType.Fitting) && (component._f3891_ == con.component._f3891_) && FTCompare.Distance(orig, origins_list[con]) < 1)
 								return(true);
 						} // foreach(FTConnector con in _fed0_.Keys)
-					} // if(component._f34c1_ != Fitting)
+					} // if(component.ObjType != Fitting)
 				} catch {
 				} // try
 			} // if(GraphProps.visible)
@@ -779,7 +779,7 @@ namespace FTLib {
 		 */
 		public bool _f39b9_(FTConnector c_con) {
 			try {
-				return(c_con.GraphProps.visible && component._f3891_ == c_con.component._f3891_ && FTCompare._f3f79_(Origin, c_con.Origin) < 1);
+				return(c_con.GraphProps.visible && component._f3891_ == c_con.component._f3891_ && FTCompare.Distance(Origin, c_con.Origin) < 1);
 			} catch {
 			} // try
 			return(false);
@@ -794,16 +794,16 @@ namespace FTLib {
 				PointD pos2 = component.GraphProps.center;
 				if(line != null) {
 					int index = 1;
-					while((index < line.GraphProps.point.Count - 1) && FTCompare._f3afe_(line._f347d_(index), line._f347d_(index - 1))) index++; // Get the most outer position of this line if this connected is connected to the origin of a line that does doubles back along it self
+					while((index < line.GraphProps.point.Count - 1) && FTCompare.IsEqual(line._f347d_(index), line._f347d_(index - 1))) index++; // Get the most outer position of this line if this connected is connected to the origin of a line that does doubles back along it self
 					pos2 = line._f347d_(index);
 					// If that point is within 1.5 of the component's centre, it is too close to
 					// show a direction, so the following point is used.
-					if(FTCompare._f3f6c_(component.GraphProps.center, pos2, 1.5) && (line.GraphProps.point.Count > (index + 1))) pos2 = line._f347d_(index + 1);
+					if(FTCompare.NearlyEqual(component.GraphProps.center, pos2, 1.5) && (line.GraphProps.point.Count > (index + 1))) pos2 = line._f347d_(index + 1);
 				} else if(connection.line != null) {
 					int index = connection.line.GraphProps.point.Count - 1;
-					while((index > 1) && FTCompare._f3afe_(connection.line._f347d_(index), connection.line._f347d_(index - 1))) index--; // Get the most outer position of this line if this connected is connected to the origin of a line that does doubles back along it self
+					while((index > 1) && FTCompare.IsEqual(connection.line._f347d_(index), connection.line._f347d_(index - 1))) index--; // Get the most outer position of this line if this connected is connected to the origin of a line that does doubles back along it self
 					pos2 = connection.line._f347d_(index - 1);
-					if(FTCompare._f3f6c_(component.GraphProps.center, pos2, 1.5) && (index > 1)) pos2 = connection.line._f347d_(index - 2);
+					if(FTCompare.NearlyEqual(component.GraphProps.center, pos2, 1.5) && (index > 1)) pos2 = connection.line._f347d_(index - 2);
 				} // if(line != null) else if(connection.line != null)
 				return(pos2);
 			} catch {
@@ -841,7 +841,7 @@ namespace FTLib {
 				if(!component._f3890_(other.component.GroupParent)) return(null);
 				// Connected components with several connectors are rejected unless they are
 				// fittings.
-				if(other.component._f3960_ != 1 && !FTCompare._f3f78_(other.component, SharedResources.Fitting)) return(null); // The _f39d1_ function can't handle shifting for combined connections.
+				if(other.component._f3960_ != 1 && !FTCompare.ComponentGraphicsEqual(other.component, SharedResources.Fitting)) return(null); // The _f39d1_ function can't handle shifting for combined connections.
 				return(other.component);
 			} catch {
 			} // try
@@ -855,7 +855,7 @@ namespace FTLib {
 				if(comps == null || comps.Count != 1) return(null);
 				FTConnector other = comps[0];
 				if(!component._f3890_(other.component.GroupParent)) return(null);
-				if(other.component._f3960_ != 1 && !FTCompare._f3f78_(other.component, SharedResources.Fitting)) return(null); // The _f39d1_ function can't handle shifting for combined connections.
+				if(other.component._f3960_ != 1 && !FTCompare.ComponentGraphicsEqual(other.component, SharedResources.Fitting)) return(null); // The _f39d1_ function can't handle shifting for combined connections.
 				return(other.component);
 			} catch {
 			} // try
@@ -897,15 +897,15 @@ namespace FTLib {
 				PointD con_origin = connected.GraphProps._f3997_;
 				// The connector position is scaled by this component's scale before being rotated
 				// into place. The new component takes the same scale, so both match.
-				double t_x = con_origin.X * self.GraphProps._f247_;
-				double t_y = con_origin.Y * self.GraphProps._f248_;
-				double t_fx = FTObject._f34c7_(1, new_rot, t_x, t_y);
-				double t_fy = FTObject._f34c7_(0, new_rot, t_x, t_y);
-				term.GraphProps._f247_ = self.GraphProps._f247_;
-				term.GraphProps._f248_ = self.GraphProps._f248_;
+				double t_x = con_origin.X * self.GraphProps.scale_x;
+				double t_y = con_origin.Y * self.GraphProps.scale_y;
+				double t_fx = FTObject.RotateCoordinate(1, new_rot, t_x, t_y);
+				double t_fy = FTObject.RotateCoordinate(0, new_rot, t_x, t_y);
+				term.GraphProps.scale_x = self.GraphProps.scale_x;
+				term.GraphProps.scale_y = self.GraphProps.scale_y;
 				// The +5 offsets undo the half-size of the 10×10 connector box in Origin. The
 				// half-extent of the term centres it on this connector.
-				term.GraphProps.origin = Origin + new _s22_(-t_fx - term.GraphProps.extent.Width / 2 + 5, -t_fy - term.GraphProps.extent.Height / 2 + 5);
+				term.GraphProps.origin = Origin + new SizeD(-t_fx - term.GraphProps.extent.Width / 2 + 5, -t_fy - term.GraphProps.extent.Height / 2 + 5);
 			} // if(connected != null)
 			term.GraphProps.rotation = new_rot;
 			new_comps.Add(term);
@@ -956,19 +956,19 @@ namespace FTLib {
 				} // if(dir == TOP) else if(dir == LEFT) else if(dir == RIGHT)
 				if(connected != null) {
 					PointD posn = connected.GraphProps._f3997_;
-					double t_x = posn.X * self.GraphProps._f247_;
-					double t_y = posn.Y * self.GraphProps._f248_;
-					bool mirrored = self.GraphProps._f248_ < 0;
+					double t_x = posn.X * self.GraphProps.scale_x;
+					double t_y = posn.Y * self.GraphProps.scale_y;
+					bool mirrored = self.GraphProps.scale_y < 0;
 					// A negative Y scale means the component is mirrored. The rotation is turned
 					// by 180 so the attached part faces the right way, and is then wrapped back
 					// below 360.
 					if(mirrored) new_rot += 180;
 					while(new_rot >= 360) new_rot -= 360;
-					double t_fx = FTObject._f34c7_(1, new_rot, t_x, t_y);
-					double t_fy = FTObject._f34c7_(0, new_rot, t_x, t_y);
-					term.GraphProps._f247_ = self.GraphProps._f247_;
-					term.GraphProps._f248_ = self.GraphProps._f248_;
-					term.GraphProps.origin = Origin + new _s22_(-t_fx - term.GraphProps.extent.Width / 2 + 5, -t_fy - term.GraphProps.extent.Height / 2 + 5);
+					double t_fx = FTObject.RotateCoordinate(1, new_rot, t_x, t_y);
+					double t_fy = FTObject.RotateCoordinate(0, new_rot, t_x, t_y);
+					term.GraphProps.scale_x = self.GraphProps.scale_x;
+					term.GraphProps.scale_y = self.GraphProps.scale_y;
+					term.GraphProps.origin = Origin + new SizeD(-t_fx - term.GraphProps.extent.Width / 2 + 5, -t_fy - term.GraphProps.extent.Height / 2 + 5);
 				} // if(connected != null)
 				term.GraphProps.rotation = new_rot;
 				new_comps.Add(term);
@@ -987,8 +987,8 @@ namespace FTLib {
 				term.GroupParent = par;
 				par._f388a_.Add(term);
 				par._f3212_();
-				par.GraphProps._f247_ = self.GraphProps._f247_;
-				par.GraphProps._f248_ = self.GraphProps._f248_;
+				par.GraphProps.scale_x = self.GraphProps.scale_x;
+				par.GraphProps.scale_y = self.GraphProps.scale_y;
 			} catch {
 			} // try
 		} // public void _f39bf_(FTCircuit._c15b_<FTComponent> new_comps, FTComponent term, FTConnector.Pos con_pos)
@@ -1006,8 +1006,8 @@ namespace FTLib {
 						 pt4 = new PointD((t.X + 5) * zoom + _fe36_.X + 4 * zoom, (t.Y + 5) * zoom + 5 * zoom + _fe36_.Y);
 			// The scaled transform is used when there is any rotation or a scale other than 1.
 			// Otherwise a plain rotation is enough.
-			if(!FTCompare._f3f6b_(rotation) || !FTCompare._f3afe_(_f356f_, 1) || !FTCompare._f3afe_(_f3570_, 1)) {
-				pt2._f3272_(pt1, rotation, _f356f_, _f3570_); pt3._f3272_(pt1, rotation, _f356f_, _f3570_); pt4._f3272_(pt1, rotation, _f356f_, _f3570_);
+			if(!FTCompare.IsZero(rotation) || !FTCompare.IsEqual(_f356f_, 1) || !FTCompare.IsEqual(_f3570_, 1)) {
+				pt2.RotateAt(pt1, rotation, _f356f_, _f3570_); pt3.RotateAt(pt1, rotation, _f356f_, _f3570_); pt4.RotateAt(pt1, rotation, _f356f_, _f3570_);
 			} else {
 				pt2.RotateAt(pt1, rotation); pt3.RotateAt(pt1, rotation); pt4.RotateAt(pt1, rotation);
 			}
@@ -1021,8 +1021,8 @@ namespace FTLib {
 						 pt2 = new PointD((t.X + 5) * zoom + _fe36_.X - 5 * zoom, (t.Y + 5) * zoom + _fe36_.Y),
 						 pt3 = new PointD((t.X + 5) * zoom + _fe36_.X + 5 * zoom, (t.Y + 5) * zoom + _fe36_.Y),
 						 pt4 = new PointD((t.X + 5) * zoom + _fe36_.X, (t.Y + 5) * zoom + 8 * zoom + _fe36_.Y);
-			if(!FTCompare._f3f6b_(rotation) || !FTCompare._f3afe_(_f356f_, 1) || !FTCompare._f3afe_(_f3570_, 1)) {
-				pt2._f3272_(pt1, rotation, _f356f_, _f3570_); pt3._f3272_(pt1, rotation, _f356f_, _f3570_); pt4._f3272_(pt1, rotation, _f356f_, _f3570_);
+			if(!FTCompare.IsZero(rotation) || !FTCompare.IsEqual(_f356f_, 1) || !FTCompare.IsEqual(_f3570_, 1)) {
+				pt2.RotateAt(pt1, rotation, _f356f_, _f3570_); pt3.RotateAt(pt1, rotation, _f356f_, _f3570_); pt4.RotateAt(pt1, rotation, _f356f_, _f3570_);
 			} else {
 				pt2.RotateAt(pt1, rotation); pt3.RotateAt(pt1, rotation); pt4.RotateAt(pt1, rotation);
 			}
@@ -1047,11 +1047,11 @@ namespace FTLib {
 						 pt12 = new PointD((t.X + 5) * zoom + _fe36_.X - 1.5 * zoom, (t.Y + 5) * zoom + 12 * zoom + _fe36_.Y),
 						 pt13 = new PointD((t.X + 5) * zoom + _fe36_.X + 1.5 * zoom, (t.Y + 5) * zoom + 12 * zoom + _fe36_.Y),
 						 pt14 = new PointD((t.X + 5) * zoom + _fe36_.X, (t.Y + 5) * zoom + 14.5 * zoom + _fe36_.Y);
-			if(!FTCompare._f3f6b_(rotation) || !FTCompare._f3afe_(_f356f_, 1) || !FTCompare._f3afe_(_f3570_, 1)) {
-				pt2._f3272_(pt1, rotation, _f356f_, _f3570_); pt3._f3272_(pt1, rotation, _f356f_, _f3570_); pt4._f3272_(pt1, rotation, _f356f_, _f3570_); pt5._f3272_(pt1, rotation, _f356f_, _f3570_); pt6._f3272_(pt1, rotation, _f356f_, _f3570_); pt7._f3272_(pt1, rotation, _f356f_, _f3570_); pt8._f3272_(pt1, rotation, _f356f_, _f3570_); pt9._f3272_(pt1, rotation, _f356f_, _f3570_); pt10._f3272_(pt1, rotation, _f356f_, _f3570_); pt11._f3272_(pt1, rotation, _f356f_, _f3570_); pt12._f3272_(pt1, rotation, _f356f_, _f3570_); pt13._f3272_(pt1, rotation, _f356f_, _f3570_); pt14._f3272_(pt1, rotation, _f356f_, _f3570_);
+			if(!FTCompare.IsZero(rotation) || !FTCompare.IsEqual(_f356f_, 1) || !FTCompare.IsEqual(_f3570_, 1)) {
+				pt2.RotateAt(pt1, rotation, _f356f_, _f3570_); pt3.RotateAt(pt1, rotation, _f356f_, _f3570_); pt4.RotateAt(pt1, rotation, _f356f_, _f3570_); pt5.RotateAt(pt1, rotation, _f356f_, _f3570_); pt6.RotateAt(pt1, rotation, _f356f_, _f3570_); pt7.RotateAt(pt1, rotation, _f356f_, _f3570_); pt8.RotateAt(pt1, rotation, _f356f_, _f3570_); pt9.RotateAt(pt1, rotation, _f356f_, _f3570_); pt10.RotateAt(pt1, rotation, _f356f_, _f3570_); pt11.RotateAt(pt1, rotation, _f356f_, _f3570_); pt12.RotateAt(pt1, rotation, _f356f_, _f3570_); pt13.RotateAt(pt1, rotation, _f356f_, _f3570_); pt14.RotateAt(pt1, rotation, _f356f_, _f3570_);
 			} else {
 				pt2.RotateAt(pt1, rotation); pt3.RotateAt(pt1, rotation); pt4.RotateAt(pt1, rotation); pt5.RotateAt(pt1, rotation); pt6.RotateAt(pt1, rotation); pt7.RotateAt(pt1, rotation); pt8.RotateAt(pt1, rotation); pt9.RotateAt(pt1, rotation); pt10.RotateAt(pt1, rotation); pt11.RotateAt(pt1, rotation); pt12.RotateAt(pt1, rotation); pt13.RotateAt(pt1, rotation); pt14.RotateAt(pt1, rotation);
-			} // if(!FTCompare._f3f6b_(rotation) || ...)
+			} // if(!FTCompare.IsZero(rotation) || ...)
 			FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt2, pt3); FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt2, pt4); FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt3, pt5); FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt4, pt5);
 			FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt6, pt7);	FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt8, pt9);	FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt10, pt11);
 			FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt12, pt14); FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt13, pt14);
@@ -1063,7 +1063,7 @@ namespace FTLib {
 		/// </summary>
 		public FTConnector Clone(bool _f52ee_) {
 			FTConnector n_t = (FTConnector )this.MemberwiseClone();
-			if(_f52ee_) n_t.ID = SharedResources._f3383_; //Clone methods work with 'MemberwiseClone()' which will copy the value for 'ID' as well, so create a new ID here.
+			if(_f52ee_) n_t.ID = SharedResources.NextObjectId; //Clone methods work with 'MemberwiseClone()' which will copy the value for 'ID' as well, so create a new ID here.
 			// The graphics properties and _f39a5_ are cloned separately, so the copy does not
 			// share them with the original.
 			n_t.GraphProps = this.GraphProps.Clone();
@@ -1083,22 +1083,22 @@ namespace FTLib {
 			// reference, component scale, component rotation, box centre. The final -5 turns the
 			// centre into the top-left of the 10×10 connector box.
 			double t_x2 = (GraphProps._f3997_.X + _f1125_) * _f3a16_, t_y2 = (GraphProps._f3997_.Y + _f1126_) * l_scale_y;
-			double t_fx = FTObject._f34c7_(1, l_rot, t_x2, t_y2), t_fy = FTObject._f34c7_(0, l_rot, t_x2, t_y2);
+			double t_fx = FTObject.RotateCoordinate(1, l_rot, t_x2, t_y2), t_fy = FTObject.RotateCoordinate(0, l_rot, t_x2, t_y2);
 			t_x2 = (t_fx + l_ref_x) * _f14e2_; t_y2 = (t_fy + l_ref_y) * _f14e3_;
-			double t_fx1 = FTObject._f34c7_(1, _f14e1_, t_x2, t_y2), t_fy1 = FTObject._f34c7_(0, _f14e1_, t_x2, t_y2);
+			double t_fx1 = FTObject.RotateCoordinate(1, _f14e1_, t_x2, t_y2), t_fy1 = FTObject.RotateCoordinate(0, _f14e1_, t_x2, t_y2);
 			PointD res = new PointD(_fde1_.X + _fde1_.Width / 2 + (t_fx1) - 5, _fde1_.Y + _fde1_.Height / 2 + (t_fy1) - 5);
 			return(res);
 		} // public PointD _f39c4_(double _f14e1_, double l_rot, double _f14e2_, double _f14e3_, double _f3a16_, double l_scale_y, double l_ref_x, double l_ref_y, double _f1125_, double _f1126_, RectangleD _fde1_)
 		/** Returns the absolute coordinate relative to the document's origin (~(0,0) top left corner). */
 		public PointD Origin {
 			get {
-				return(_f39c4_(component.GraphProps.rotation, layer.rotation, component.GraphProps._f247_, component.GraphProps._f248_, layer._f247_, layer._f248_, layer.reference_x, layer.reference_y, layer._fdcd_, layer._fdce_, component.GraphProps._f357b_()));
+				return(_f39c4_(component.GraphProps.rotation, layer.rotation, component.GraphProps.scale_x, component.GraphProps.scale_y, layer.scale_x, layer.scale_y, layer.reference_x, layer.reference_y, layer._fdcd_, layer._fdce_, component.GraphProps._f357b_()));
 			} // get
 		} // public PointD Origin
 		/** Returns the absolute coordinate relative to the document's origin (~(0,0) top left corner). */
 		public PointD Center {
 			get {
-				PointD res = _f39c4_(component.GraphProps.rotation, layer.rotation, component.GraphProps._f247_, component.GraphProps._f248_, layer._f247_, layer._f248_, layer.reference_x, layer.reference_y, layer._fdcd_, layer._fdce_, component.GraphProps._f357b_());
+				PointD res = _f39c4_(component.GraphProps.rotation, layer.rotation, component.GraphProps.scale_x, component.GraphProps.scale_y, layer.scale_x, layer.scale_y, layer.reference_x, layer.reference_y, layer._fdcd_, layer._fdce_, component.GraphProps._f357b_());
 				res.Offset(GraphProps.extent.Width / 2, GraphProps.extent.Height / 2);
 				return(res);
 			} // get
@@ -1123,8 +1123,8 @@ namespace FTLib {
 		 */
 		public FTConnector.Pos _f39c9_(bool exact_edge, bool consider_macro_parent, double delta) {
 			// Components of type NA and _e159_ have no meaningful sides and always report Center.
-			if(component._f34c1_ == FTObject.ObjectType.NA) return(Pos.Center);
-			if(component._f34c1_ == FTObject.ObjectType._e159_ || component._f34c1_ == FTObject.ObjectType.NA) return(Pos.Center);
+			if(component.ObjType == FTObject.ObjectType.NA) return(Pos.Center);
+			if(component.ObjType == FTObject.ObjectType._e159_ || component.ObjType == FTObject.ObjectType.NA) return(Pos.Center);
 			FTComponent.ComponentGraphics._c1a8_._c1ab_ ignored = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
 			ignored._f36dd_ = false;
 			RectangleD comp_ext = component.GraphProps.GetRealExtent(ignored);
@@ -1161,7 +1161,7 @@ namespace FTLib {
 						if(component.GraphProps.Layers[0]._f36f4_ != null) {
 							double x_ = GraphProps._f3997_.X;
 							foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ s in component.GraphProps.Layers[0]._f36f4_)
-								if(s._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line && FTCompare._f3afe_(s.y1, s.y2) && (FTCompare._f3afe_(s.x1, x_) || FTCompare._f3afe_(s.x2, x_))) det_line = true;
+								if(s._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line && FTCompare.IsEqual(s.y1, s.y2) && (FTCompare.IsEqual(s.x1, x_) || FTCompare.IsEqual(s.x2, x_))) det_line = true;
 						} // if(component.GraphProps.Layers[0]._f36f4_ != null)
 					} catch {
 					} // try
@@ -1179,12 +1179,12 @@ namespace FTLib {
 		public FTConnector.Pos _f39c9_(bool exact_edge, bool consider_macro_parent) {return(_f39c9_(exact_edge, consider_macro_parent, 5));}
 		public FTConnector.Pos _f39c9_() {return(_f39c9_(false, true));}
 		public FTConnector.Pos _f39d0_(bool consider_macro_parent) {
-			double comp_rot = component.GraphProps.rotation, scale_x = component.GraphProps._f247_, scale_y = component.GraphProps._f248_;
+			double comp_rot = component.GraphProps.rotation, scale_x = component.GraphProps.scale_x, scale_y = component.GraphProps.scale_y;
 			// The side is taken in the component's unrotated, unscaled frame. The state is
 			// restored right after the call.
-			component.GraphProps.rotation = 0; component.GraphProps._f247_ = 1; component.GraphProps._f248_ = 1;
+			component.GraphProps.rotation = 0; component.GraphProps.scale_x = 1; component.GraphProps.scale_y = 1;
 			FTConnector.Pos res = _f39c9_(false, consider_macro_parent);
-			component.GraphProps.rotation = comp_rot; component.GraphProps._f247_ = scale_x; component.GraphProps._f248_ = scale_y;
+			component.GraphProps.rotation = comp_rot; component.GraphProps.scale_x = scale_x; component.GraphProps.scale_y = scale_y;
 			return(res);
 		} // public FTConnector.Pos _f39d0_()
 		/**
@@ -1245,16 +1245,16 @@ namespace FTLib {
 					// Only a free target (_f39b3_) is accepted. Its component must either be of
 					// type _e159_ or not already sit on another component's connector, so an
 					// occupied point is not connected twice.
-					if(drop_con != null && this != drop_con && drop_con._f39b3_ && (drop_con.component._f34c1_ == FTObject.ObjectType._e159_ || !drop_con._f38c9_(circ.Components))) {
+					if(drop_con != null && this != drop_con && drop_con._f39b3_ && (drop_con.component.ObjType == FTObject.ObjectType._e159_ || !drop_con._f38c9_(circ.Components))) {
 						FTComponent comp1 = component, comp2 = drop_con.component;
-						comp1.GraphProps._f3573_(this, false);
-						comp2.GraphProps._f3573_(drop_con, false);
+						comp1.GraphProps.RemoveConnectorGraphics(this, false);
+						comp2.GraphProps.RemoveConnectorGraphics(drop_con, false);
 						FTComponent split_comp = null;
 						FTConnector split_con = null, split_partner = null, original_drop = null;
 						// When dropping onto a fitting while a line (_f3780_) is given, that line
 						// is temporarily split at the fitting's centre. Routing then targets the
 						// split component's connector, and the split is undone after routing.
-						if(comp2._f34c1_ == FTObject.ObjectType.Fitting && _f3780_ != null && drop_con.component == comp2) {
+						if(comp2.ObjType == FTObject.ObjectType.Fitting && _f3780_ != null && drop_con.component == comp2) {
 							original_drop = drop_con;
 							PointD drop_center = drop_con.Center;
 							split_con = _f3780_.connector;
@@ -1270,7 +1270,7 @@ namespace FTLib {
 								// The route now starts at the first point of the split piece.
 								sindex2 = 0;
 							} // if(split_comp != null)
-						} // if(comp2._f34c1_ == Fitting && _f3780_ != null ...)
+						} // if(comp2.ObjType == Fitting && _f3780_ != null ...)
 						// pos1 and pos2 are the sides of each component where the connectors sit.
 						// Center means no single side could be determined.
 						FTConnector.Pos pos1 = _f39c9_(), pos2 = drop_con._f39c9_();
@@ -1336,7 +1336,7 @@ namespace FTLib {
 							// components' boxes lie relative to each other. Later rules override
 							// earlier ones, so the diagonal cases at the end win when several
 							// apply.
-							if(comp2._f34c1_ != FTObject.ObjectType.Fitting && comp2._f34c1_ != FTObject.ObjectType._e159_) {
+							if(comp2.ObjType != FTObject.ObjectType.Fitting && comp2.ObjType != FTObject.ObjectType._e159_) {
 								if(o1.X + comp1.GraphProps.extent.Width < o2.X && right_free && drop_left_free) {pos1 = Pos.Right; pos2 = Pos.Left;}
 								if(o1.X > o2.X + comp2.GraphProps.extent.Width && left_free && drop_right_free) {pos1 = Pos.Left; pos2 = Pos.Right;}
 								if(o1.Y + comp1.GraphProps.extent.Height < o2.Y && bottom_free && drop_top_free) {pos1 = Pos.Bottom; pos2 = Pos.Top;}
@@ -1369,21 +1369,21 @@ namespace FTLib {
 						FTLine new_line = null;
 						List<RectangleD> obstacles = null;
 						while(true) {
-							if(_fdec_ != null && SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7)) {
+							if(_fdec_ != null && SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7)) {
 								new_line = _fdec_.Clone(true, true, false);
 							} else {
 								bool in_line_list = false, in_parts_list = false;
-								if(SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7)) {
+								if(SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7)) {
 									in_parts_list = FTLib.Options._c1de_.DisplayLinesInPartsListsV7.Value;
-									if(_f2836_ == FTObject._c2e5_.Pneumatic && FTLib.Options._c1de_.DisplayLinesInTubeListsV7.Value) in_line_list = true;
-									else if(_f2836_ == FTObject._c2e5_.Electric && FTLib.Options._c1de_.DisplayLinesInWiringListsV7.Value) in_line_list = true;
+									if(_f2836_ == FTObject.Domain.Pneumatic && FTLib.Options._c1de_.DisplayLinesInTubeListsV7.Value) in_line_list = true;
+									else if(_f2836_ == FTObject.Domain.Electric && FTLib.Options._c1de_.DisplayLinesInWiringListsV7.Value) in_line_list = true;
 								} // if(FluidDrawV7)
 								new_line = new FTLine(in_parts_list, in_line_list);
 								new_line.GraphProps.color = color;
 								new_line.GraphProps.thickness = thickness;
 								new_line.GraphProps.style = style;
 								new_line.GraphProps.layer = _fef8_;
-								if(SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV6)) {
+								if(SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6)) {
 									new_line.GraphProps._f345a_ = _f345a_;
 									new_line.GraphProps._f345b_ = _f345b_;
 								} // if(FluidDrawV6)
@@ -1397,7 +1397,7 @@ namespace FTLib {
 							List<PointD> pts;
 							// When dropping onto an existing fitting without a preview, the line
 							// is a simple L: one bend, turning on the axis given by pos1.
-							if(split_comp == null && drop_con.component._f34c1_ == FTObject.ObjectType.Fitting && !drop_preview) {
+							if(split_comp == null && drop_con.component.ObjType == FTObject.ObjectType.Fitting && !drop_preview) {
 								pts = new List<PointD>(4);
 								pts.Add(new PointD(0, 0));
 								if(pos1 == Pos.Top || pos1 == Pos.Bottom) pts.Add(new PointD(0, dy));
@@ -1570,7 +1570,7 @@ namespace FTLib {
 								pts.Add(new PointD(dx + off_x, off_y));
 								pts.Add(new PointD(dx + off_x, dy));
 								pts.Add(new PointD(dx, dy));
-							} else if(!FTCompare._f3afe_(ox, px)) {
+							} else if(!FTCompare.IsEqual(ox, px)) {
 								pts = new List<PointD>(4);
 								pts.Add(new PointD(0, 0));
 								if(pos1 == Pos.Top && py > oy) {
@@ -1600,7 +1600,7 @@ namespace FTLib {
 							connection = drop_con;
 							drop_con.connection = this;
 							// For two _e159_ components, the new line gets _f34a1_ applied.
-							if(comp1._f34c1_ == FTObject.ObjectType._e159_ && comp2._f34c1_ == FTObject.ObjectType._e159_) new_line._f34a1_();
+							if(comp1.ObjType == FTObject.ObjectType._e159_ && comp2.ObjType == FTObject.ObjectType._e159_) new_line._f34a1_();
 							long sheet_id = component == null || component._f3891_ == null ? 0 : component._f3891_.ID;
 							obstacles = circ._f3236_(this, true, true, sheet_id);
 							// Routing runs at most twice. The first pass uses the simple
@@ -1651,11 +1651,11 @@ namespace FTLib {
 							// With the "only if no fixed terminator" option, a connector that
 							// already has a fixed terminator aborts the call before any state is
 							// changed.
-							if(comp1.GraphProps._f3573_(this, true)) return(null);
-							if(comp2.GraphProps._f3573_(drop_con, true)) return(null);
+							if(comp1.GraphProps.RemoveConnectorGraphics(this, true)) return(null);
+							if(comp2.GraphProps.RemoveConnectorGraphics(drop_con, true)) return(null);
 						} // if(connect_only_if_no_fixed_terminator)
-						comp1.GraphProps._f3573_(this, false);
-						comp2.GraphProps._f3573_(drop_con, false);
+						comp1.GraphProps.RemoveConnectorGraphics(this, false);
+						comp2.GraphProps.RemoveConnectorGraphics(drop_con, false);
 					} // if(check_for_fixed_terminator)
 					line = new FTLine(false, false);
 					line.connector = this;
@@ -1694,7 +1694,7 @@ namespace FTLib {
 										// After the first horizontal segment is found, every later
 										// point moves in X, so the sideways shift is absorbed at
 										// that bend.
-										if(FTCompare._f3afe_(pts[i - 1].Y, pts[i].Y)) found = true;
+										if(FTCompare.IsEqual(pts[i - 1].Y, pts[i].Y)) found = true;
 										if(found) pts[i].X -= _fdcd_;
 									} // for(int i = 1; i < n; i++)
 									// If the line has no horizontal segment, two points are
@@ -1718,7 +1718,7 @@ namespace FTLib {
 								if(_fdce_ != 0) {
 									bool found = false;
 									for(int i = 1; i < n; i++) {
-										if(FTCompare._f3afe_(pts[i - 1].X, pts[i].X)) found = true;
+										if(FTCompare.IsEqual(pts[i - 1].X, pts[i].X)) found = true;
 										if(found) pts[i].Y -= _fdce_;
 									} // for(int i = 1; i < n; i++)
 									if(!found) {
@@ -1746,7 +1746,7 @@ namespace FTLib {
 									bool found = false;
 									int found_index = -1;
 									for(int i = n - 1; i > 0; i--) {
-										if(FTCompare._f3afe_(pts[i - 1].Y, pts[i].Y)) {found = true; found_index = i; break;}
+										if(FTCompare.IsEqual(pts[i - 1].Y, pts[i].Y)) {found = true; found_index = i; break;}
 									} // for(int i = n - 1; i > 0; i--)
 									// Only the points from the last horizontal segment to the end
 									// move, so the part near the start stays where it is.
@@ -1769,7 +1769,7 @@ namespace FTLib {
 									bool found = false;
 									int found_index = -1;
 									for(int i = n - 1; i > 0; i--) {
-										if(FTCompare._f3afe_(pts[i - 1].X, pts[i].X)) {found = true; found_index = i; break;}
+										if(FTCompare.IsEqual(pts[i - 1].X, pts[i].X)) {found = true; found_index = i; break;}
 									} // for(int i = n - 1; i > 0; i--)
 									if(found) for(int i = n - 1; i >= found_index; i--) pts[i].Y += _fdce_;
 									if(!found) {
@@ -1824,16 +1824,16 @@ namespace FTLib {
 			for(int i = 0; i < len; i++) hash ^= _f39ef_(darray[i].X, darray[i].Y, i);
 			return(hash);
 		} // static int _f39f0_(PointD* darray, int len)
-		private static unsafe double _f39f1_(_s20_ line, RectangleD* rects, int rect_count) {
+		private static unsafe double _f39f1_(LineSegmentD line, RectangleD* rects, int rect_count) {
 			// One segment's length is measured along its own axis. Each unit of overlap with an
 			// obstacle adds 1000, so avoiding a 1-unit overlap is worth a 1000-unit detour.
-			double res = FTCompare._f3afe_(line.p1.Y, line.p2.Y) ? Math.Abs(line.p1.X - line.p2.X) : Math.Abs(line.p1.Y - line.p2.Y);
+			double res = FTCompare.IsEqual(line.p1.Y, line.p2.Y) ? Math.Abs(line.p1.X - line.p2.X) : Math.Abs(line.p1.Y - line.p2.Y);
 			for(int i = 0; i < rect_count; i++) {
 				RectangleD rect = rects[i];
 				res += IntersectsWith(rect, line) * 1000;
 			} // for(int i = 0; i < rect_count; i++)
 			return(res);
-		} // static double _f39f1_(_s20_ line, RectangleD* rects, int rect_count)
+		} // static double _f39f1_(LineSegmentD line, RectangleD* rects, int rect_count)
 		/// <summary>
 		/// This variant works on raw arrays with the same cost rule: path length plus 1000 per unit
 		/// of overlap.
@@ -1843,8 +1843,8 @@ namespace FTLib {
 			double lx = p_array[0].X, ly = p_array[0].Y;
 			for(int i = 1; i < array_len; i++) {
 				double rx = p_array[i].X, ry = p_array[i].Y;
-				_s20_ line = new _s20_(new PointD(lx, ly), new PointD(rx, ry));
-				res += FTCompare._f3afe_(ly, ry) ? Math.Abs(lx - rx) : Math.Abs(ly - ry);
+				LineSegmentD line = new LineSegmentD(new PointD(lx, ly), new PointD(rx, ry));
+				res += FTCompare.IsEqual(ly, ry) ? Math.Abs(lx - rx) : Math.Abs(ly - ry);
 				for(int j = 0; j < rect_count; j++) {
 					RectangleD rect = rects[j];
 					res += IntersectsWith(rect, line) * 1000;
@@ -1860,8 +1860,8 @@ namespace FTLib {
 			double lx = offset.X + p_array[0].X, ly = offset.Y + p_array[0].Y;
 			for(int i = 1; i < p_array.Count; i++) {
 				double rx = offset.X + p_array[i].X, ry = offset.Y + p_array[i].Y;
-				_s20_ line = new _s20_(new PointD(lx, ly), new PointD(rx, ry));
-				res += FTCompare._f3afe_(ly, ry) ? Math.Abs(lx - rx) : Math.Abs(ly - ry);
+				LineSegmentD line = new LineSegmentD(new PointD(lx, ly), new PointD(rx, ry));
+				res += FTCompare.IsEqual(ly, ry) ? Math.Abs(lx - rx) : Math.Abs(ly - ry);
 				for(int j = 0; j < rects.Count; j++) {
 					RectangleD rect = rects[j];
 					res += IntersectsWith(rect, line) * 1000;
@@ -1875,17 +1875,17 @@ namespace FTLib {
 			if(y < rect.Y || y > rect.Y + rect.Height) return(false);
 			return(true);
 		} // static bool Contains(RectangleD rect, double x, double y)
-		private static double IntersectsWith(RectangleD rect, _s20_ l) {return(IntersectsWith(rect, l.p1.X, l.p1.Y, l.p2.X, l.p2.Y));}
+		private static double IntersectsWith(RectangleD rect, LineSegmentD l) {return(IntersectsWith(rect, l.p1.X, l.p1.Y, l.p2.X, l.p2.Y));}
 		/// <summary>
 		/// The return value is the length of a segment's overlap with the rectangle interior, not a
 		/// yes/no answer. Touching an edge scores 0, because the comparisons are strict on the
 		/// perpendicular axis.
 		/// </summary>
 		private static double IntersectsWith(RectangleD rect, double x1, double y1, double x2, double y2) {
-			if(FTCompare._f3afe_(x1, x2)) {
+			if(FTCompare.IsEqual(x1, x2)) {
 				// A zero-length segment (a single point) strictly inside the rectangle scores 1,
 				// so degenerate segments still count as a collision.
-				if(FTCompare._f3afe_(y1, y2) && x1 - 0 > rect.X && x1 + 0 < rect.X + rect.Width && y1 + 0 > rect.Y && y1 + 0 < rect.Y + rect.Height) return(1);
+				if(FTCompare.IsEqual(y1, y2) && x1 - 0 > rect.X && x1 + 0 < rect.X + rect.Width && y1 + 0 > rect.Y && y1 + 0 < rect.Y + rect.Height) return(1);
 				if(x1 - 0 > rect.X && x1 + 0 < rect.X + rect.Width) {
 					double min = Math.Min(y1, y2);
 					double max = Math.Max(y1, y2);
@@ -1902,7 +1902,7 @@ namespace FTLib {
 					return(max - min);
 				} // if(x1 - 0 > rect.X && x1 + 0 < rect.X + rect.Width)
 			} else {
-				if(FTCompare._f3afe_(x1, x2) && x1 - 0 > rect.X && x1 + 0 < rect.X + rect.Width && y1 + 0 > rect.Y && y1 + 0 < rect.Y + rect.Height) return(1);
+				if(FTCompare.IsEqual(x1, x2) && x1 - 0 > rect.X && x1 + 0 < rect.X + rect.Width && y1 + 0 > rect.Y && y1 + 0 < rect.Y + rect.Height) return(1);
 				// A horizontal segment is tested only when its Y lies strictly inside the
 				// rectangle's vertical range.
 				if(y1 - 0 > rect.Y && y1 + 0 < rect.Y + rect.Height) {
@@ -1914,7 +1914,7 @@ namespace FTLib {
 					if(min <= rect.X + rect.Width && max >= rect.X + rect.Width) return(rect.X + rect.Width - min);
 					return(max - min);
 				} // if(y1 - 0 > rect.Y && y1 + 0 < rect.Y + rect.Height)
-			} // if(FTCompare._f3afe_(x1, x2)) else
+			} // if(FTCompare.IsEqual(x1, x2)) else
 			return(0);
 		} // static double IntersectsWith(RectangleD rect, double x1, double y1, double x2, double y2)
 		private static unsafe double _f39f4_(RectangleD* rects, int rect_count, double x, double y) {
@@ -2066,9 +2066,9 @@ namespace FTLib {
 			// This is an incremental cost update. The cost of the two segments that touch point i
 			// is removed, the point is moved, and the cost of the same two segments is added
 			// again. The rest of the path is not rescanned.
-			double new_res = cost - _f39f1_(new _s20_(p_array[i], p_array[i - 1]), rects, rect_count) - _f39f1_(new _s20_(p_array[i], p_array[i + 1]), rects, rect_count);
+			double new_res = cost - _f39f1_(new LineSegmentD(p_array[i], p_array[i - 1]), rects, rect_count) - _f39f1_(new LineSegmentD(p_array[i], p_array[i + 1]), rects, rect_count);
 			p_array[i].X = new_x;
-			return(new_res + _f39f1_(new _s20_(p_array[i], p_array[i - 1]), rects, rect_count) + _f39f1_(new _s20_(p_array[i], p_array[i + 1]), rects, rect_count));
+			return(new_res + _f39f1_(new LineSegmentD(p_array[i], p_array[i - 1]), rects, rect_count) + _f39f1_(new LineSegmentD(p_array[i], p_array[i + 1]), rects, rect_count));
 		} // static double _f39f8_(PointD* p_array, RectangleD* rects, int rect_count, double cost, int i, double new_x)
 		private static unsafe int _f39f9_(PointD* p_array, int i, double new_x, int hash) {
 			// The old point's term is XORed out and the term for the moved position is XORed in,
@@ -2078,9 +2078,9 @@ namespace FTLib {
 			return(hash);
 		} // static int _f39f9_(PointD* p_array, int i, double new_x, int hash)
 		private static unsafe double _f39fa_(PointD* p_array, RectangleD* rects, int rect_count, double cost, int i, double new_y) {
-			double new_res = cost - _f39f1_(new _s20_(p_array[i], p_array[i - 1]), rects, rect_count) - _f39f1_(new _s20_(p_array[i], p_array[i + 1]), rects, rect_count);
+			double new_res = cost - _f39f1_(new LineSegmentD(p_array[i], p_array[i - 1]), rects, rect_count) - _f39f1_(new LineSegmentD(p_array[i], p_array[i + 1]), rects, rect_count);
 			p_array[i].Y = new_y;
-			return(new_res + _f39f1_(new _s20_(p_array[i], p_array[i - 1]), rects, rect_count) + _f39f1_(new _s20_(p_array[i], p_array[i + 1]), rects, rect_count));
+			return(new_res + _f39f1_(new LineSegmentD(p_array[i], p_array[i - 1]), rects, rect_count) + _f39f1_(new LineSegmentD(p_array[i], p_array[i + 1]), rects, rect_count));
 		} // static double _f39fa_(PointD* p_array, RectangleD* rects, int rect_count, double cost, int i, double new_y)
 		private static unsafe int _f39fb_(PointD* p_array, int i, double new_y, int hash) {
 			hash ^= _f39ef_(p_array[i].X, p_array[i].Y, i);
@@ -2090,9 +2090,9 @@ namespace FTLib {
 		private static unsafe double _f39fc_(PointD* p_array, RectangleD* rects, int rect_count, double cost, int i, double new_x) {
 			// Moving two adjacent points touches three segments: (i-2,i-1), (i-1,i) and (i,i+1).
 			// All three are subtracted before the move and added again after it.
-			double new_res = cost - _f39f1_(new _s20_(p_array[i], p_array[i - 1]), rects, rect_count) - _f39f1_(new _s20_(p_array[i - 1], p_array[i - 2]), rects, rect_count) - _f39f1_(new _s20_(p_array[i], p_array[i + 1]), rects, rect_count);
+			double new_res = cost - _f39f1_(new LineSegmentD(p_array[i], p_array[i - 1]), rects, rect_count) - _f39f1_(new LineSegmentD(p_array[i - 1], p_array[i - 2]), rects, rect_count) - _f39f1_(new LineSegmentD(p_array[i], p_array[i + 1]), rects, rect_count);
 			p_array[i].X = p_array[i - 1].X = new_x;
-			return(new_res + _f39f1_(new _s20_(p_array[i], p_array[i - 1]), rects, rect_count) + _f39f1_(new _s20_(p_array[i - 1], p_array[i - 2]), rects, rect_count) + _f39f1_(new _s20_(p_array[i], p_array[i + 1]), rects, rect_count));
+			return(new_res + _f39f1_(new LineSegmentD(p_array[i], p_array[i - 1]), rects, rect_count) + _f39f1_(new LineSegmentD(p_array[i - 1], p_array[i - 2]), rects, rect_count) + _f39f1_(new LineSegmentD(p_array[i], p_array[i + 1]), rects, rect_count));
 		} // static double _f39fc_(PointD* p_array, RectangleD* rects, int rect_count, double cost, int i, double new_x)
 		private static unsafe int _f39fd_(PointD* p_array, int i, double new_x, int hash) {
 			hash ^= _f39ef_(p_array[i].X, p_array[i].Y, i);
@@ -2102,9 +2102,9 @@ namespace FTLib {
 			return(hash);
 		} // static int _f39fd_(PointD* p_array, int i, double new_x, int hash)
 		private static unsafe double _f39fe_(PointD* p_array, RectangleD* rects, int rect_count, double cost, int i, double new_y) {
-			double new_res = cost - _f39f1_(new _s20_(p_array[i], p_array[i - 1]), rects, rect_count) - _f39f1_(new _s20_(p_array[i - 1], p_array[i - 2]), rects, rect_count) - _f39f1_(new _s20_(p_array[i], p_array[i + 1]), rects, rect_count);
+			double new_res = cost - _f39f1_(new LineSegmentD(p_array[i], p_array[i - 1]), rects, rect_count) - _f39f1_(new LineSegmentD(p_array[i - 1], p_array[i - 2]), rects, rect_count) - _f39f1_(new LineSegmentD(p_array[i], p_array[i + 1]), rects, rect_count);
 			p_array[i].Y = p_array[i - 1].Y = new_y;
-			return(new_res + _f39f1_(new _s20_(p_array[i], p_array[i - 1]), rects, rect_count) + _f39f1_(new _s20_(p_array[i - 1], p_array[i - 2]), rects, rect_count) + _f39f1_(new _s20_(p_array[i], p_array[i + 1]), rects, rect_count));
+			return(new_res + _f39f1_(new LineSegmentD(p_array[i], p_array[i - 1]), rects, rect_count) + _f39f1_(new LineSegmentD(p_array[i - 1], p_array[i - 2]), rects, rect_count) + _f39f1_(new LineSegmentD(p_array[i], p_array[i + 1]), rects, rect_count));
 		} // static double _f39fe_(PointD* p_array, RectangleD* rects, int rect_count, double cost, int i, double new_y)
 		private static unsafe int _f39ff_(PointD* p_array, int i, double new_y, int hash) {
 			hash ^= _f39ef_(p_array[i].X, p_array[i].Y, i);
@@ -2113,7 +2113,7 @@ namespace FTLib {
 			hash ^= _f39ef_(p_array[i - 1].X, new_y, i - 1);
 			return(hash);
 		} // static int _f39ff_(PointD* p_array, int i, double new_y, int hash)
-		private static unsafe void _f3a00_(_s20_ line, RectangleD** rect_grid, bool* rects_flag) {
+		private static unsafe void _f3a00_(LineSegmentD line, RectangleD** rect_grid, bool* rects_flag) {
 			int res_sqrt = 16;
 			// The collision grid covers 16×16 cells over a 40000×40000 area, so each cell is 2500
 			// units wide. Cells are widened by 2 on every side, so segments on a cell edge are
@@ -2130,7 +2130,7 @@ namespace FTLib {
 					cur_index++;
 				} //  for(int j = 0; j < res_sqrt; j++)
 			} //  for(int i = 0; i < res_sqrt; i++)
-		} // private static void _f3a00_(_s20_ line, RectangleD** rect_grid, bool* rects_flag)
+		} // private static void _f3a00_(LineSegmentD line, RectangleD** rect_grid, bool* rects_flag)
 		private static unsafe double _f3a01_(PointD* p_array, int array_len, int start, RectangleD* rects, int rect_count, int rek, _c1c2_ done, bool try_swap, ref double best_res, PointD* p_best_points, double cost, int p_hash, RectangleD** rect_grid, RectangleD* p_sorted_rects_left, RectangleD* p_sorted_rects_right, int lr_rect_count, RectangleD* p_sorted_rects_top, RectangleD* p_sorted_rects_bottom, int tb_rect_count) {
 			// A cost below 1 means the path has no length and no overlap left to improve. The
 			// search stops at once and passes the value up, so callers see "< 1" as "perfect, stop
@@ -2159,7 +2159,7 @@ namespace FTLib {
 				bool had_horizontal = index1 > 1 && prevp.Y == prevprevp.Y, had_vertical = index1 > 1 && prevp.X == prevprevp.X;
 				bool is_horizontal = p.Y == prevp.Y, is_vertical = p.X == prevp.X;
 				bool next_is_horizontal = p.Y == nextp.Y, next_is_vertical = p.X == nextp.X;
-				_s20_ cur_line = new _s20_(p, prevp);
+				LineSegmentD cur_line = new LineSegmentD(p, prevp);
 				// Create a grid to speed up the line collission detection
 				const int grid_res = 16;bool* has_lines = stackalloc bool[grid_res * grid_res];
 				_f3a00_(cur_line, rect_grid, has_lines);

@@ -2,6 +2,33 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using __FTUnitAngle = FTLib.FTUnitAngle;
+using __FTUnitApparentPower = FTLib.FTUnitApparentPower;
+using __FTUnitArea = FTLib.FTUnitArea;
+using __FTUnitCapacitance = FTLib.FTUnitCapacitance;
+using __FTUnitCompressibility = FTLib.FTUnitCompressibility;
+using __FTUnitCurrent = FTLib.FTUnitCurrent;
+using __FTUnitDensity = FTLib.FTUnitDensity;
+using __FTUnitDragCoefficient = FTLib.FTUnitDragCoefficient;
+using __FTUnitDynamic = FTLib.FTUnitDynamic;
+using __FTUnitDynamicViscosity = FTLib.FTUnitDynamicViscosity;
+using __FTUnitEfficiency = FTLib.FTUnitEfficiency;
+using __FTUnitForce = FTLib.FTUnitForce;
+using __FTUnitFrequency = FTLib.FTUnitFrequency;
+using __FTUnitGravityAcceleration = FTLib.FTUnitGravityAcceleration;
+using __FTUnitInductance = FTLib.FTUnitInductance;
+using __FTUnitInertia = FTLib.FTUnitInertia;
+using __FTUnitKinematicViscosity = FTLib.FTUnitKinematicViscosity;
+using __FTUnitPower = FTLib.FTUnitPower;
+using __FTUnitPressure = FTLib.FTUnitPressure;
+using __FTUnitReactivePower = FTLib.FTUnitReactivePower;
+using __FTUnitResistivity = FTLib.FTUnitResistivity;
+using __FTUnitSpecificHeat = FTLib.FTUnitSpecificHeat;
+using __FTUnitSpeed = FTLib.FTUnitSpeed;
+using __FTUnitTemperature = FTLib.FTUnitTemperature;
+using __FTUnitTorque = FTLib.FTUnitTorque;
+using __FTUnitValveLeakageCoefficient = FTLib.FTUnitValveLeakageCoefficient;
+using __FTUnitVoltage = FTLib.FTUnitVoltage;
 namespace FTLib
 {
 	/// <summary>
@@ -83,7 +110,7 @@ namespace FTLib
 				// afterwards. The change affects the whole process during that window.
 				string tmpPath = System.IO.Directory.GetCurrentDirectory();
 				try {
-					System.IO.Directory.SetCurrentDirectory(SharedResources.corePath);
+					System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
 
 					IntPtr ptrFn = GetMoFnHandle("ASLIB.Functions.StribeckFriction");
 					if (ptrFn != IntPtr.Zero) {
@@ -117,7 +144,7 @@ namespace FTLib
 			if (StribeckFrictionFV == null) {
 				string tmpPath = System.IO.Directory.GetCurrentDirectory();
 				try {
-					System.IO.Directory.SetCurrentDirectory(SharedResources.corePath);
+					System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
 
 					IntPtr ptrFn = GetMoFnHandle("ASLIB.Functions.StribeckFrictionF_V");
 					if (ptrFn != IntPtr.Zero) {
@@ -148,7 +175,7 @@ namespace FTLib
 			if (F_B_heur == null) {
 				string tmpPath = System.IO.Directory.GetCurrentDirectory();
 				try {
-					System.IO.Directory.SetCurrentDirectory(SharedResources.corePath);
+					System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
 
 					IntPtr ptrFn = GetMoFnHandle("ASLIB.Functions.F_B_heur");
 					if (ptrFn != IntPtr.Zero) {
@@ -177,7 +204,7 @@ namespace FTLib
 			if (F_M_heur == null) {
 				string tmpPath = System.IO.Directory.GetCurrentDirectory();
 				try {
-					System.IO.Directory.SetCurrentDirectory(SharedResources.corePath);
+					System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
 
 					IntPtr ptrFn = GetMoFnHandle("ASLIB.Functions.F_M_heur");
 					if (ptrFn != IntPtr.Zero) {
@@ -205,7 +232,7 @@ namespace FTLib
 			if (F_V_heur == null) {
 				string tmpPath = System.IO.Directory.GetCurrentDirectory();
 				try {
-					System.IO.Directory.SetCurrentDirectory(SharedResources.corePath);
+					System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
 
 					IntPtr ptrFn = GetMoFnHandle("ASLIB.Functions.F_V_heur");
 					if (ptrFn != IntPtr.Zero) {
@@ -236,7 +263,7 @@ namespace FTLib
 			if (mass_cyl_hyd == null) {
 				string tmpPath = System.IO.Directory.GetCurrentDirectory();
 				try {
-					System.IO.Directory.SetCurrentDirectory(SharedResources.corePath);
+					System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
 
 					IntPtr ptrFn = GetMoFnHandle("ASLIB.Functions.mass_cyl_hyd");
 					if (ptrFn != IntPtr.Zero) {
@@ -268,7 +295,7 @@ namespace FTLib
 			if (F_Friction_pneu == null) {
 				string tmpPath = System.IO.Directory.GetCurrentDirectory();
 				try {
-					System.IO.Directory.SetCurrentDirectory(SharedResources.corePath);
+					System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
 
 					IntPtr ptrFn = GetMoFnHandle("ASLIB.Functions.F_Friction_pneu");
 					if (ptrFn != IntPtr.Zero) {
@@ -296,7 +323,7 @@ namespace FTLib
 			if (F_Friction_pneu_dp_refFn == null) {
 				string tmpPath = System.IO.Directory.GetCurrentDirectory();
 				try {
-					System.IO.Directory.SetCurrentDirectory(SharedResources.corePath);
+					System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
 
 					IntPtr ptrFn = GetMoFnHandle("ASLIB.Functions.F_Friction_pneu_dp_ref");
 					if (ptrFn != IntPtr.Zero) {
@@ -325,7 +352,7 @@ namespace FTLib
 			if (F_Friction_pneu_F_statFn == null) {
 				string tmpPath = System.IO.Directory.GetCurrentDirectory();
 				try {
-					System.IO.Directory.SetCurrentDirectory(SharedResources.corePath);
+					System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
 
 					IntPtr ptrFn = GetMoFnHandle("ASLIB.Functions.F_Friction_pneu_F_stat");
 					if (ptrFn != IntPtr.Zero) {
@@ -354,7 +381,7 @@ namespace FTLib
 			if (F_Friction_pneu_v_refFn == null) {
 				string tmpPath = System.IO.Directory.GetCurrentDirectory();
 				try {
-					System.IO.Directory.SetCurrentDirectory(SharedResources.corePath);
+					System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
 
 					IntPtr ptrFn = GetMoFnHandle("ASLIB.Functions.F_Friction_pneu_v_ref");
 					if (ptrFn != IntPtr.Zero) {
@@ -383,7 +410,7 @@ namespace FTLib
 			if (F_Friction_pneu_F_refFn == null) {
 				string tmpPath = System.IO.Directory.GetCurrentDirectory();
 				try {
-					System.IO.Directory.SetCurrentDirectory(SharedResources.corePath);
+					System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
 
 					IntPtr ptrFn = GetMoFnHandle("ASLIB.Functions.F_Friction_pneu_F_ref");
 					if (ptrFn != IntPtr.Zero) {
@@ -414,7 +441,7 @@ namespace FTLib
 			if (mass_cyl_pneu == null) {
 				string tmpPath = System.IO.Directory.GetCurrentDirectory();
 				try {
-					System.IO.Directory.SetCurrentDirectory(SharedResources.corePath);
+					System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
 
 					IntPtr ptrFn = GetMoFnHandle("ASLIB.Functions.mass_cyl_pneu");
 					if (ptrFn != IntPtr.Zero) {
@@ -520,7 +547,7 @@ namespace FTLib
 		}
 
 		/// <summary>
-		/// When rot is zero or CompareSingle treats it as equal to zero, the point is returned
+		/// When rot is zero or IsEqual treats it as equal to zero, the point is returned
 		/// unchanged. Otherwise it is rotated by -rot about center. Any exception leaves x and y at
 		/// whatever was last assigned.
 		/// </summary>
@@ -529,7 +556,7 @@ namespace FTLib
 			x = px; y = py;
 			try {
 
-				if (! FTCompare.CompareSingle( rot,  0)) {
+				if (! FTCompare.IsEqual( rot,  0)) {
 					double cx = center.X;
 					double cy = center.Y;
 					// The point is shifted to be relative to the centre before rotating and
@@ -537,8 +564,8 @@ namespace FTLib
 					x = x - cx;
 					y = y - cy;
 
-					double rx = FTObject.CoTransY(1, -rot, x, y) + cx;
-					double ry = FTObject.CoTransY(0, -rot, x, y) + cy;
+					double rx = FTObject.RotateCoordinate(1, -rot, x, y) + cx;
+					double ry = FTObject.RotateCoordinate(0, -rot, x, y) + cy;
 
 					x = rx;
 					y = ry;

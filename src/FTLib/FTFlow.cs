@@ -5,8 +5,6 @@ using System.Drawing;
 using System.IO.Compression;
 using System.Linq;
 using System.Windows.Forms;
-using BackEnd;
-using FTIdent;
 using System.Collections.Concurrent;
 
 namespace FTLib
@@ -169,7 +167,7 @@ namespace FTLib
 						FTComponent other_component = null;
 						Dictionary<FTConnector, FTConnector> pins = new Dictionary<FTConnector, FTConnector>();
 						bool is_pin_overlap = true;
-						_s22_ pin_offset = default(_s22_);
+						SizeD pin_offset = default(SizeD);
 						foreach (FTConnector connector in component.GetAllConnectors())
 						{
 							if (connector.connection != null && connector.component != null)
@@ -191,7 +189,7 @@ namespace FTLib
 										is_pin_overlap = false;
 										break;
 									}
-									pin_offset = new _s22_(connector.Center.X - con_ent.Center.X, connector.Center.Y - con_ent.Center.Y);
+									pin_offset = new SizeD(connector.Center.X - con_ent.Center.X, connector.Center.Y - con_ent.Center.Y);
 									other_component = con_ent.component;
 									pins[connector] = con_ent;
 								}
@@ -230,7 +228,7 @@ namespace FTLib
 						FTComponent other_component = null;
 						Dictionary<FTConnector, FTConnector> rows = new Dictionary<FTConnector, FTConnector>();
 						bool is_row_overlap = true;
-						_s22_ row_offset = default(_s22_);
+						SizeD row_offset = default(SizeD);
 						foreach (FTConnector connector in component.GetAllConnectors())
 						{
 							if (connector.connection != null && connector.component != null)
@@ -243,7 +241,7 @@ namespace FTLib
 										is_row_overlap = false;
 										break;
 									}
-									row_offset = new _s22_(connector.Center.X - con_ent.Center.X, connector.Center.Y - con_ent.Center.Y);
+									row_offset = new SizeD(connector.Center.X - con_ent.Center.X, connector.Center.Y - con_ent.Center.Y);
 									other_component = con_ent.component;
 									rows[connector] = con_ent;
 								}
@@ -272,7 +270,7 @@ namespace FTLib
 					bool moved_any = false;
 					foreach (FTComponent component in overlaps.Keys)
 					{
-						if (!FTCompare._f3f6b_(overlaps[component].X) || !FTCompare._f3f6b_(overlaps[component].Y))
+						if (!FTCompare.IsZero(overlaps[component].X) || !FTCompare.IsZero(overlaps[component].Y))
 						{
 							moved_any = true;
 							component._f38b0_()._f38c7_(overlaps[component].X, overlaps[component].Y);
@@ -309,14 +307,14 @@ namespace FTLib
 				foreach (FTComponent text_comp in components)
 				{
 					FTComponent owner = text_comp._f38d7_ as FTComponent;
-					if (owner != null && text_comp._f34c1_ == FTObject.ObjectType.Text && components_moved.Contains(owner))
+					if (owner != null && text_comp.ObjType == FTObject.ObjectType.Text && components_moved.Contains(owner))
 					{
-						if (text_comp.GraphProps.text_box._f35a7_ != null)
+						if (text_comp.GraphProps.text_box.variableLines != null)
 						{
-							if (text_comp.GraphProps.text_box._f35a7_[0].EndsWith("." + FTConst._f3edd_))
+							if (text_comp.GraphProps.text_box.variableLines[0].EndsWith("." + FTConst.ObjectID))
 							{
-								text_comp.GraphProps.text_box._f35a7_[0] = owner.designation + "." + FTConst._f3edd_;
-								text_comp.GraphProps.text_box._f31a1_ = new long[]
+								text_comp.GraphProps.text_box.variableLines[0] = owner.designation + "." + FTConst.ObjectID;
+								text_comp.GraphProps.text_box.attributeIds = new long[]
 								{
 									owner.ID
 								};
@@ -326,10 +324,10 @@ namespace FTLib
 							{
 								foreach (FTComponent.ComponentAttribute attribute in owner.UserAttributes)
 								{
-									if (text_comp.GraphProps.text_box._f35a7_[0].EndsWith("." + attribute.name))
+									if (text_comp.GraphProps.text_box.variableLines[0].EndsWith("." + attribute.name))
 									{
-										text_comp.GraphProps.text_box._f35a7_[0] = owner.designation + "." + attribute.name;
-										text_comp.GraphProps.text_box._f31a1_ = new long[]
+										text_comp.GraphProps.text_box.variableLines[0] = owner.designation + "." + attribute.name;
+										text_comp.GraphProps.text_box.attributeIds = new long[]
 										{
 											attribute.ID
 										};
@@ -418,7 +416,7 @@ namespace FTLib
 										rescan = false;
 										foreach (RectangleD box in perp_occupied)
 										{
-											if (box.IntersectsWith(new _s20_(connector.Center.X, hop_height, other_conn.Center.X, hop_height)) > 0.0)
+											if (box.IntersectsWith(new LineSegmentD(connector.Center.X, hop_height, other_conn.Center.X, hop_height)) > 0.0)
 											{
 												hop_height += 18.0;
 												if (hop_count++ < 100)
@@ -434,7 +432,7 @@ namespace FTLib
 										}
 										foreach (RectangleD box in bounding_boxes)
 										{
-											if (box.Height > 8.0 && box.IntersectsWith(new _s20_(to_x, other_conn.Center.Y + 6.0, to_x, hop_height)) > 0.0)
+											if (box.Height > 8.0 && box.IntersectsWith(new LineSegmentD(to_x, other_conn.Center.Y + 6.0, to_x, hop_height)) > 0.0)
 											{
 												if (to_x - box.Left > box.Right - to_x)
 												{
@@ -503,7 +501,7 @@ namespace FTLib
 										rescan = false;
 										foreach (RectangleD box in perp_occupied)
 										{
-											if (box.IntersectsWith(new _s20_(connector.Center.X, hop_height, other_conn.Center.X, hop_height)) > 0.0)
+											if (box.IntersectsWith(new LineSegmentD(connector.Center.X, hop_height, other_conn.Center.X, hop_height)) > 0.0)
 											{
 												hop_height += 18.0;
 												if (hop_tries++ < 100)
@@ -606,12 +604,12 @@ namespace FTLib
 								double best_dist = double.MaxValue;
 								foreach (FTConnector test_connection in track_overlaps[to_connector])
 								{
-									_s20_ test_seg = new _s20_(test_connection.Center, test_connection.connection.Center);
+									LineSegmentD test_seg = new LineSegmentD(test_connection.Center, test_connection.connection.Center);
 									// As a fallback, the nearest leg at least 32 away on one axis
 									// is chosen, and only if the source lies within that leg's
 									// span.
 									bool is_far = (Math.Abs(from_connector.Center.Y - test_seg.p1.Y) > 32.0 && Math.Abs(from_connector.Center.Y - test_seg.p2.Y) > 32.0) || (Math.Abs(from_connector.Center.X - test_seg.p1.X) > 32.0 && Math.Abs(from_connector.Center.X - test_seg.p2.X) > 32.0);
-									if (is_far && FTCompare._f3f7c_(from_connector.Center, test_seg) < best_dist)
+									if (is_far && FTCompare.SegmentDistance(from_connector.Center, test_seg) < best_dist)
 									{
 										bool inside_segment = false;
 										FTLine test_line = test_connection.line;
@@ -621,7 +619,7 @@ namespace FTLib
 										}
 										for (int n = 1; n < test_line.GraphProps.point.Count; n++)
 										{
-											_s20_ line_seg = test_line._f347e_(n);
+											LineSegmentD line_seg = test_line._f347e_(n);
 											double seg_x1 = Math.Min(line_seg.p1.X, line_seg.p2.X);
 											double seg_x2 = Math.Max(line_seg.p1.X, line_seg.p2.X);
 											if (from_connector.Center.X > seg_x1 && from_connector.Center.X < seg_x2 && Math.Abs(test_connection.Center.X - from_connector.Center.X) > 12.0 && Math.Abs(test_connection.connection.Center.X - from_connector.Center.X) > 12.0)
@@ -639,7 +637,7 @@ namespace FTLib
 										}
 										if (inside_segment)
 										{
-											best_dist = FTCompare._f3f7c_(from_connector.Center, test_seg);
+											best_dist = FTCompare.SegmentDistance(from_connector.Center, test_seg);
 											best_connection = test_connection;
 										}
 									}
@@ -665,7 +663,7 @@ namespace FTLib
 						{
 							for (int m = 1; m < inserted_point_line.GraphProps.point.Count; m++)
 							{
-								_s20_ line_seg = inserted_point_line._f347e_(m);
+								LineSegmentD line_seg = inserted_point_line._f347e_(m);
 								double seg_y1 = Math.Min(line_seg.p1.Y, line_seg.p2.Y);
 								double seg_y2 = Math.Max(line_seg.p1.Y, line_seg.p2.Y);
 								// On a vertical trunk the tee sits a quarter of the way along the
@@ -686,7 +684,7 @@ namespace FTLib
 						}
 						for (int n = 1; n < inserted_point_line.GraphProps.point.Count; n++)
 						{
-							_s20_ line_seg = inserted_point_line._f347e_(n);
+							LineSegmentD line_seg = inserted_point_line._f347e_(n);
 							double seg_x1 = Math.Min(line_seg.p1.X, line_seg.p2.X);
 							double seg_x2 = Math.Max(line_seg.p1.X, line_seg.p2.X);
 							if (from_connector.Center.X > seg_x1 && from_connector.Center.X < seg_x2 && Math.Abs(best_connection.Center.X - from_connector.Center.X) > 12.0 && Math.Abs(best_connection.connection.Center.X - from_connector.Center.X) > 12.0)
@@ -779,7 +777,7 @@ namespace FTLib
 															PointD pp2 = _connector.line._f347d_(j3);
 															if (Math.Abs(pp1.Y - pp2.Y) < 1.0)
 															{
-																_s20_ seg = new _s20_(pp1, pp2);
+																LineSegmentD seg = new LineSegmentD(pp1, pp2);
 																if (seg.IntersectsWith(new RectangleD(point_pair_x - 6.0, point_pair_y - 6.0, Math.Abs(point_pair_x - from_connector.Center.X), 12.0)))
 																{
 																	point_pair_y += y_step;
@@ -828,7 +826,7 @@ namespace FTLib
 										{
 											for (int j4 = 1; j4 < _connector.line.GraphProps.point.Count; j4++)
 											{
-												_s20_ seg = new _s20_(_connector.line._f347d_(j4 - 1), _connector.line._f347d_(j4));
+												LineSegmentD seg = new LineSegmentD(_connector.line._f347d_(j4 - 1), _connector.line._f347d_(j4));
 												if (seg.IntersectsWith(new RectangleD(point_pair_x - 3.0, point_pair_y - 3.0, 6.0, 6.0)))
 												{
 													point_pair_y += 12.0;
@@ -869,7 +867,7 @@ namespace FTLib
 									{
 										for (int j5 = 1; j5 < _connector.line.GraphProps.point.Count; j5++)
 										{
-											_s20_ test_seg = _connector.line._f347e_(j5);
+											LineSegmentD test_seg = _connector.line._f347e_(j5);
 											if (test_seg.IntersectsWith(new RectangleD(point_pair_x - 3.0, point_pair_y - 3.0, 6.0, 6.0)))
 											{
 												if (test_seg.IsHorizontal && splice_line._f347e_(point_pair).IsVertical)
@@ -1040,7 +1038,7 @@ namespace FTLib
 							{
 								for (int j5 = 1; j5 < connector.line.GraphProps.point.Count; j5++)
 								{
-									_s20_ seg = connector.line._f347e_(j5);
+									LineSegmentD seg = connector.line._f347e_(j5);
 									if (seg.IsHorizontal && seg.Length > 8.0)
 									{
 										line_extents.Add(new RectangleD(Math.Min(seg.p1.X, seg.p2.X), seg.p1.Y - 3.0, seg.Length, 6.0));
@@ -1290,9 +1288,9 @@ namespace FTLib
 						vertical_style = FTComponent.ComponentGraphics._f3550_.Top;
 					}
 					text_comp.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(tokens, "Arial", flow_info_text.height, FontStyle.Regular, 0.0, Color.Black, horiz_align, vertical_style, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-					text_comp.GraphProps.text_box._f2d28_ = flow_info_text._f2d28_;
+					text_comp.GraphProps.text_box.FrameStyle = flow_info_text.FrameStyle;
 					circuit.Components.Add(text_comp);
-					if (flow_info_text.attrib.EndsWith(FTConst._f3edd_))
+					if (flow_info_text.attrib.EndsWith(FTConst.ObjectID))
 					{
 						text_comp._f38d7_ = fromdiff;
 						fromdiff._f3423_ = text_comp;
@@ -1325,7 +1323,7 @@ namespace FTLib
 							{
 								for (int j6 = 1; j6 < connector.line.GraphProps.point.Count; j6++)
 								{
-									_s20_ connector_seg = connector.line._f347e_(j6);
+									LineSegmentD connector_seg = connector.line._f347e_(j6);
 									if (connector_seg.IsVertical && connector_seg.Length > 8.0)
 									{
 										vertical_overlaps.Add(new RectangleD(connector_seg.p1.X - 3.0, Math.Min(connector_seg.p1.Y, connector_seg.p2.Y), 6.0, connector_seg.Length));
@@ -1570,7 +1568,7 @@ namespace FTLib
 									FTComponent.ComponentGraphics._f3550_ vertical_align = FTComponent.ComponentGraphics._f3550_.Top;
 									text_comp.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(tokens, "Arial", flow_info_text.height, FontStyle.Regular, 0.0, Color.Black, horiz_align, vertical_align, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
 									circuit.Components.Add(text_comp);
-									if (flow_info_text.attrib.EndsWith(FTConst._f3edd_))
+									if (flow_info_text.attrib.EndsWith(FTConst.ObjectID))
 									{
 										text_comp._f38d7_ = comp;
 										the_line._f3423_ = text_comp;
@@ -1608,7 +1606,7 @@ namespace FTLib
 					restructured = false;
 					foreach (FTComponent node in components)
 					{
-						if (node._f34c1_ != FTObject.ObjectType._e159_)
+						if (node.ObjType != FTObject.ObjectType._e159_)
 						{
 							continue;
 						}
@@ -1625,11 +1623,11 @@ namespace FTLib
 									FTConnector c1 = con1.connection;
 									FTConnector c2 = con2.connection;
 									FTConnector c3 = con3.connection;
-									if (c3.component._f34c1_ == FTObject.ObjectType._e159_)
+									if (c3.component.ObjType == FTObject.ObjectType._e159_)
 									{
 										foreach (FTConnector fc in c3.component._f396f_())
 										{
-											if (fc.connection.component._f34c1_ != FTObject.ObjectType._e159_ && fc.connection._f39c9_() == FTConnector.Pos.Left)
+											if (fc.connection.component.ObjType != FTObject.ObjectType._e159_ && fc.connection._f39c9_() == FTConnector.Pos.Left)
 											{
 												c3 = fc.connection;
 												break;
@@ -1637,9 +1635,9 @@ namespace FTLib
 										}
 									}
 									FTLine line_becomes_tee = (con1.line != null) ? con1.line : con1.connection.line;
-									double dist_c1_c2 = FTCompare._f3f79_(c1.Center, c2.Center);
-									double dist_c1_c3 = FTCompare._f3f79_(c1.Center, c3.Center);
-									double dist_c2_c3 = FTCompare._f3f79_(c2.Center, c3.Center);
+									double dist_c1_c2 = FTCompare.Distance(c1.Center, c2.Center);
+									double dist_c1_c3 = FTCompare.Distance(c1.Center, c3.Center);
+									double dist_c2_c3 = FTCompare.Distance(c2.Center, c3.Center);
 									if (c3._f39c9_() != FTConnector.Pos.Left)
 									{
 										continue;
@@ -1654,7 +1652,7 @@ namespace FTLib
 									{
 										for (int m = 1; m < line_becomes_tee.GraphProps.point.Count; m++)
 										{
-											_s20_ seg = line_becomes_tee._f347e_(m);
+											LineSegmentD seg = line_becomes_tee._f347e_(m);
 											if (!seg.IsVertical)
 											{
 												continue;
@@ -1675,7 +1673,7 @@ namespace FTLib
 														new PointD(tee.GraphProps.center.X - c3.Center.X, tee.GraphProps.center.Y - c3.Center.Y)
 													};
 													c3.Connect(tee._f3969_(), points, true, false);
-													if (diff_pair._f34c1_ == FTObject.ObjectType._e159_)
+													if (diff_pair.ObjType == FTObject.ObjectType._e159_)
 													{
 														List<FTConnector> diff_con = diff_pair._f396f_();
 														if (diff_con.Count == 2)
@@ -1803,7 +1801,7 @@ namespace FTLib
 				{
 					try
 					{
-						if (text_comp._f34c1_ == FTObject.ObjectType.Text && text_comp.GroupParent == null)
+						if (text_comp.ObjType == FTObject.ObjectType.Text && text_comp.GroupParent == null)
 						{
 							RectangleD box_r = text_comp.GraphProps.GetRealExtent();
 							PointD box_current_pos = new PointD(box_r.Left, box_r.Top);
@@ -1815,7 +1813,7 @@ namespace FTLib
 									{
 										for (int j10 = 1; j10 < connector.line.GraphProps.point.Count; j10++)
 										{
-											_s20_ test_seg = connector.line._f347e_(j10);
+											LineSegmentD test_seg = connector.line._f347e_(j10);
 											// Text boxes are trimmed away from the lines they
 											// cross, 2 past each line, and the text moves with the
 											// box's top left corner.
@@ -1872,7 +1870,7 @@ namespace FTLib
 						{
 							foreach (FTComponent comp in circuit.Components)
 							{
-								if (comp._f34c1_ == FTObject.ObjectType.Text)
+								if (comp.ObjType == FTObject.ObjectType.Text)
 								{
 									continue;
 								}
@@ -1913,9 +1911,9 @@ namespace FTLib
 				{
 					// Unrotated line labels move to the centre height of the first free room they
 					// overlap.
-					if (component._f34c1_ == FTObject.ObjectType.Text && component._f38d7_ != null && component._f38d7_ is FTLine)
+					if (component.ObjType == FTObject.ObjectType.Text && component._f38d7_ != null && component._f38d7_ is FTLine)
 					{
-						if (FTCompare._f3f6b_(component.GraphProps.rotation))
+						if (FTCompare.IsZero(component.GraphProps.rotation))
 						{
 							continue;
 						}
@@ -2010,7 +2008,7 @@ namespace FTLib
 			{
 				for (int i = 1; i < points.Count; i++)
 				{
-					_s20_ segment = new _s20_(points[i - 1], points[i]);
+					LineSegmentD segment = new LineSegmentD(points[i - 1], points[i]);
 					foreach (RectangleD r in boxes)
 					{
 						if (r.IntersectsWith(segment) > 0.0)
@@ -2054,7 +2052,7 @@ namespace FTLib
 				{
 					PointD p1 = points[i - 1];
 					PointD p2 = points[i];
-					dist += FTCompare._f3f79_(p1, p2);
+					dist += FTCompare.Distance(p1, p2);
 				}
 			}
 			catch
@@ -2096,7 +2094,7 @@ namespace FTLib
 					}
 					for (int i = 1; i < points.Count && !restart; i++)
 					{
-						_s20_ segment = new _s20_(points[i - 1], points[i]);
+						LineSegmentD segment = new LineSegmentD(points[i - 1], points[i]);
 						foreach (RectangleD r in boxes)
 						{
 							RectangleD smaller_r = r;
@@ -2247,7 +2245,7 @@ namespace FTLib
 									// the whole scan starts again.
 									if (i + 1 < points.Count && segment.p1.Y <= r.Top && segment.p1.Y < segment.p2.Y && segment.p2.Y <= r.Bottom)
 									{
-										_s20_ sub_seg = new _s20_(points[i], points[i + 1]);
+										LineSegmentD sub_seg = new LineSegmentD(points[i], points[i + 1]);
 										if (sub_seg.IsHorizontal)
 										{
 											if (sub_seg.p2.X <= r.Left)

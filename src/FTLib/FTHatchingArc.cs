@@ -15,7 +15,7 @@ namespace FTLib
         public const string XmlTag = "arc";
 
         // In textbox coordinates
-        public FTVector Center { get; set; }
+        public Vector3D Center { get; set; }
 
         public double Radius { get; set; }
 
@@ -36,7 +36,7 @@ namespace FTLib
         /// Angles arrive in degrees and are stored in radians. UseAngleRange stays false here, so
         /// only the bare arc is intersected unless a caller sets it.
         /// </summary>
-        public FTHatchingArc(FTVector center, double radius, double startAngleDegrees, double endAngleDegrees)
+        public FTHatchingArc(Vector3D center, double radius, double startAngleDegrees, double endAngleDegrees)
         {
             this.Center = center;
             this.Radius = radius;
@@ -67,7 +67,7 @@ namespace FTLib
             if (!GetAttributeValue(circNode, "end", out end))
                 end = 0.0;
 
-            this.Center = new FTVector(cx, cy);
+            this.Center = new Vector3D(cx, cy);
             this.Radius = r;
 
             this.StartAngle = Math.PI * (start / 180.0);
@@ -78,14 +78,14 @@ namespace FTLib
             this.UseAngleRange = true;
         }
 
-        public override FTVector Origin()
+        public override Vector3D GetCenter()
         {
             // The origin corresponds to the startAngle point on the circle
-            FTVector point = GetCirclePoint(this.StartAngle);
+            Vector3D point = GetCirclePoint(this.StartAngle);
             return point;
         }
 
-        public override FTHatchingShape.HatchIntersectionStatus CalculateIntersectionPoints(FTHatchingLine line, List<FTVector> intersectionPoints)
+        public override FTHatchingShape.HatchIntersectionStatus CalculateIntersectionPoints(FTHatchingLine line, List<Vector3D> intersectionPoints)
         {
             if (line == null)
                 return FTHatchingShape.HatchIntersectionStatus.InvalidArguments;
@@ -96,11 +96,11 @@ namespace FTLib
             try
             {
                 // Uses the intersection solution here: http://mathworld.wolfram.com/Circle-LineIntersection.html
-                FTVector c = this.Center;
+                Vector3D c = this.Center;
                 double r = this.Radius;
 
-                FTVector p = line.Start;
-                FTVector d = line.Direction;
+                Vector3D p = line.StartPoint;
+                Vector3D d = line.Direction;
 
                 // The line is p + s*d, and t is the foot of the perpendicular from c. This assumes
                 // d has unit length; otherwise s1 and s2 are not the crossing parameters.
@@ -120,12 +120,12 @@ namespace FTLib
                 // Line intersect solutions
                 double s1 = t + Math.Sqrt(product);
                 double s2 = t - Math.Sqrt(product);
-                FTVector lineIntersect1 = p + s1 * d;
-                FTVector lineIntersect2 = p + s2 * d;
+                Vector3D lineIntersect1 = p + s1 * d;
+                Vector3D lineIntersect2 = p + s2 * d;
 
                 // Now we apply the angle range condition
-                FTVector ray1 = lineIntersect1 - c;
-                FTVector ray2 = lineIntersect2 - c;
+                Vector3D ray1 = lineIntersect1 - c;
+                Vector3D ray2 = lineIntersect2 - c;
                 // Atan2 returns values in (-pi, pi]. Shifting negative results into [0, 2pi) lets
                 // them be compared with StartAngle and EndAngle, which is only correct when those
                 // angles also lie in [0, 2pi].
@@ -156,8 +156,8 @@ namespace FTLib
                 if (true == this.UseAngleRange)
                 {
                     // Test arc endpoints
-                    FTVector arcStart = this.GetCirclePoint(this.StartAngle);
-                    FTVector arcEnd = this.GetCirclePoint(this.EndAngle);
+                    Vector3D arcStart = this.GetCirclePoint(this.StartAngle);
+                    Vector3D arcEnd = this.GetCirclePoint(this.EndAngle);
                     // With a shared center, both radii can report the center as a crossing;
                     // EraseDuplicates below merges such points.
                     if (this.CountCenterIntersections)
@@ -165,9 +165,9 @@ namespace FTLib
                         // Close the arc through its center
                         FTHatchingLineSegment startRadius = new FTHatchingLineSegment(arcStart, this.Center);
                         FTHatchingLineSegment endRadius = new FTHatchingLineSegment(this.Center, arcEnd);
-                        List<FTVector> startRadiusPoints = new List<FTVector>();
+                        List<Vector3D> startRadiusPoints = new List<Vector3D>();
                         FTHatchingShape.HatchIntersectionStatus startRadiusStatus = startRadius.CalculateIntersectionPoints(line, startRadiusPoints);
-                        List<FTVector> endRadiusPoints = new List<FTVector>();
+                        List<Vector3D> endRadiusPoints = new List<Vector3D>();
                         FTHatchingShape.HatchIntersectionStatus endRadiusStatus = endRadius.CalculateIntersectionPoints(line, endRadiusPoints);
                         // If the line runs along either radius, neither radius contributes a
                         // point, since an overlap gives no single crossing.
@@ -240,11 +240,11 @@ namespace FTLib
             return circleElement;
         }
 
-        private FTVector GetCirclePoint(double angle)
+        private Vector3D GetCirclePoint(double angle)
         {
             // Parametric circle point, e.g. r = 2, angle = pi/2 gives Center + (0, 2).
-            FTVector polarPoint = this.Radius * new FTVector(Math.Cos(angle), Math.Sin(angle));
-            FTVector point = polarPoint + this.Center;
+            Vector3D polarPoint = this.Radius * new Vector3D(Math.Cos(angle), Math.Sin(angle));
+            Vector3D point = polarPoint + this.Center;
             return point;
         }
     }

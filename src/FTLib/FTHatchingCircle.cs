@@ -17,12 +17,12 @@ namespace FTLib
         public const string ElementName = "circle";
 
         
-        public _s10_ Center { get; set; }
+        public Vector3D Center { get; set; }
 
        
         public double Radius { get; set; }
 
-        public FTHatchingCircle(_s10_ center, double radius)
+        public FTHatchingCircle(Vector3D center, double radius)
         {
             Center = center;
             Radius = radius;
@@ -37,24 +37,24 @@ namespace FTLib
             double x; GetAttributeValue(circNode, "cx", out x);
             double y; if (GetAttributeValue(circNode, "cy", out y)) y *= -1.0;
             double radius; if (!GetAttributeValue(circNode, "r", out radius)) radius = 1.0;
-            Center = new _s10_(x, y);
+            Center = new Vector3D(x, y);
             this.Radius = radius;
         }
 
-        public override _s10_ GetCenter()
+        public override Vector3D GetCenter()
         {
             return this.Center;
         }
 
         #region Custom classes
 
-        public override _f2b5b_ CalculateIntersectionPoints(FTHatchingLine line, List<_s10_> intersections)
+        public override HatchIntersectionStatus CalculateIntersectionPoints(FTHatchingLine line, List<Vector3D> intersections)
         {
             if (line == null)
-                return _f2b5b_.InvalidArguments;
+                return HatchIntersectionStatus.InvalidArguments;
 
             if (intersections == null)
-                return _f2b5b_.InvalidArguments;
+                return HatchIntersectionStatus.InvalidArguments;
 
             try
             {
@@ -64,7 +64,7 @@ namespace FTLib
             catch (Exception ex)
             {
                 Trace.WriteLine("Exception in FTHatchingCircle.CalculateIntersectionPoints: " + ex.Message);
-                return _f2b5b_.ExceptionOccurred;
+                return HatchIntersectionStatus.ExceptionOccurred;
             }
         }
 

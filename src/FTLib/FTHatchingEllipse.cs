@@ -13,13 +13,13 @@ namespace FTLib
     {
         public const string XmlTag = "ellipse";
 
-        public FTVector Center { get; set; }
+        public Vector3D Center { get; set; }
 
         public double XRadius { get; set; }
 
         public double YRadius { get; set; }
 
-        public FTHatchingEllipse(FTVector center, double xRadius, double yRadius)
+        public FTHatchingEllipse(Vector3D center, double xRadius, double yRadius)
         {
             Center = center;
             XRadius = xRadius;
@@ -43,18 +43,18 @@ namespace FTLib
             if (!GetAttributeValue(circNode, "ry", out ry))
                 ry = 1;
 
-            this.Center = new FTVector(cx, cy);
+            this.Center = new Vector3D(cx, cy);
             this.XRadius = rx;
             this.YRadius = ry;
         }
 
-        public override FTVector Origin()
+        public override Vector3D GetCenter()
         {
             // The center is returned rather than a point on the curve.
             return this.Center;
         }
 
-        public override FTHatchingShape.HatchIntersectionStatus CalculateIntersectionPoints(FTHatchingLine line, List<FTVector> intersectionPoints)
+        public override FTHatchingShape.HatchIntersectionStatus CalculateIntersectionPoints(FTHatchingLine line, List<Vector3D> intersectionPoints)
         {
             try
             {

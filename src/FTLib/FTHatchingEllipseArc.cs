@@ -15,7 +15,7 @@ namespace FTLib
         public const string XmlTag = "ellipse-arc";
 
         // In textbox coordinates
-        public FTVector Center { get; set; }
+        public Vector3D Center { get; set; }
 
         public double XRadius { get; set; }
 
@@ -38,7 +38,7 @@ namespace FTLib
         /// Angles arrive in degrees and are stored in radians. UseAngleRange stays false, as in
         /// FTHatchingArc.
         /// </summary>
-        public FTHatchingEllipseArc(FTVector center, double xRadius, double yRadius, double startAngleDegrees, double endAngleDegrees)
+        public FTHatchingEllipseArc(Vector3D center, double xRadius, double yRadius, double startAngleDegrees, double endAngleDegrees)
         {
             this.Center = center;
             this.XRadius = xRadius;
@@ -68,7 +68,7 @@ namespace FTLib
             if (!GetAttributeValue(circNode, "end", out end))
                 end = 0.0;
 
-            this.Center = new FTVector(cx, cy);
+            this.Center = new Vector3D(cx, cy);
             this.XRadius = rx;
             this.YRadius = ry;
 
@@ -79,14 +79,14 @@ namespace FTLib
             this.UseAngleRange = true;
         }
 
-        public override FTVector Origin()
+        public override Vector3D GetCenter()
         {
             // The origin corresponds to the startAngle point on the ellipse
-            FTVector point = GetEllipsePoint(this.StartAngle);
+            Vector3D point = GetEllipsePoint(this.StartAngle);
             return point;
         }
 
-        public override FTHatchingShape.HatchIntersectionStatus CalculateIntersectionPoints(FTHatchingLine line, List<FTVector> intersectionPoints)
+        public override FTHatchingShape.HatchIntersectionStatus CalculateIntersectionPoints(FTHatchingLine line, List<Vector3D> intersectionPoints)
         {
             if (line == null)
                 return FTHatchingShape.HatchIntersectionStatus.InvalidArguments;
@@ -108,7 +108,7 @@ namespace FTLib
                 {
                     lineSlope = line.Direction.Y / line.Direction.X;
                     // b is the line's y-intercept after moving the center to the origin.
-                    b = (line.Start.Y - this.Center.Y) - (line.Start.X - this.Center.X) * lineSlope;
+                    b = (line.StartPoint.Y - this.Center.Y) - (line.StartPoint.X - this.Center.X) * lineSlope;
                     c = this.YRadius * this.YRadius + this.XRadius * this.XRadius * lineSlope * lineSlope;
                     // d = ry^2 + rx^2*m^2 - b^2. Zero or below means a miss or a tangent, and both
                     // add no point.
@@ -128,7 +128,7 @@ namespace FTLib
                 }
                 else
                 {
-                    b = (line.Start.X - this.Center.X);
+                    b = (line.StartPoint.X - this.Center.X);
                     // d = ry^2*(1 - b^2/rx^2), the squared y at x = b. Example: rx = 2, ry = 1, b
                     // = 1 gives d = 0.75.
                     d = ((this.XRadius * this.XRadius * this.YRadius * this.YRadius) - (this.YRadius * this.YRadius * b * b)) / (this.XRadius * this.XRadius);
@@ -154,31 +154,31 @@ namespace FTLib
                 if (this.StartAngle <= this.EndAngle)
                 {
                     if (polar1 >= this.StartAngle && polar1 <= this.EndAngle)
-                        intersectionPoints.Add(new FTVector(xi_1 + this.Center.X, yi_1 + this.Center.Y));
+                        intersectionPoints.Add(new Vector3D(xi_1 + this.Center.X, yi_1 + this.Center.Y));
                     if (polar2 >= this.StartAngle && polar2 <= this.EndAngle)
-                        intersectionPoints.Add(new FTVector(xi_2 + this.Center.X, yi_2 + this.Center.Y));
+                        intersectionPoints.Add(new Vector3D(xi_2 + this.Center.X, yi_2 + this.Center.Y));
                 }
                 else
                 {
                     if (polar1 >= this.StartAngle || polar1 <= this.EndAngle)
-                        intersectionPoints.Add(new FTVector(xi_1 + this.Center.X, yi_1 + this.Center.Y));
+                        intersectionPoints.Add(new Vector3D(xi_1 + this.Center.X, yi_1 + this.Center.Y));
                     if (polar2 >= this.StartAngle || polar2 <= this.EndAngle)
-                        intersectionPoints.Add(new FTVector(xi_2 + this.Center.X, yi_2 + this.Center.Y));
+                        intersectionPoints.Add(new Vector3D(xi_2 + this.Center.X, yi_2 + this.Center.Y));
                 }
 
                 if (true == this.UseAngleRange)
                 {
                     // Test arc endpoints
-                    FTVector arcStart = this.GetEllipsePoint(this.StartAngle);
-                    FTVector arcEnd = this.GetEllipsePoint(this.EndAngle);
+                    Vector3D arcStart = this.GetEllipsePoint(this.StartAngle);
+                    Vector3D arcEnd = this.GetEllipsePoint(this.EndAngle);
                     if (this.CountCenterIntersections)
                     {
                         // Close the arc through its center
                         FTHatchingLineSegment startRadius = new FTHatchingLineSegment(arcStart, this.Center);
                         FTHatchingLineSegment endRadius = new FTHatchingLineSegment(this.Center, arcEnd);
-                        List<FTVector> startRadiusPoints = new List<FTVector>();
+                        List<Vector3D> startRadiusPoints = new List<Vector3D>();
                         FTHatchingShape.HatchIntersectionStatus startRadiusStatus = startRadius.CalculateIntersectionPoints(line, startRadiusPoints);
-                        List<FTVector> endRadiusPoints = new List<FTVector>();
+                        List<Vector3D> endRadiusPoints = new List<Vector3D>();
                         FTHatchingShape.HatchIntersectionStatus endRadiusStatus = endRadius.CalculateIntersectionPoints(line, endRadiusPoints);
                         // If the line runs along either radius, neither radius contributes a
                         // point.
@@ -253,15 +253,15 @@ namespace FTLib
         /// the ray at that angle and not at the parametric angle. Example: rx = 2, ry = 1, angle 0
         /// gives e^2 = 0.75, radius = 1/sqrt(0.25) = 2.
         /// </summary>
-        private FTVector GetEllipsePoint(double polarAngle)
+        private Vector3D GetEllipsePoint(double polarAngle)
         {
             if (this.XRadius >= this.YRadius)
             {
                 // X radius is the major axis, Y is the minor
                 double eccentricity = Math.Sqrt(this.XRadius * this.XRadius - this.YRadius * this.YRadius) / this.XRadius;
                 double radius = this.YRadius / Math.Sqrt(1 - Math.Pow(eccentricity, 2) * Math.Pow(Math.Cos(polarAngle), 2));
-                FTVector polarPoint = new FTVector(radius * Math.Cos(polarAngle), radius * Math.Sin(polarAngle));
-                FTVector point = polarPoint + this.Center;
+                Vector3D polarPoint = new Vector3D(radius * Math.Cos(polarAngle), radius * Math.Sin(polarAngle));
+                Vector3D point = polarPoint + this.Center;
                 return point;
             }
             else
@@ -271,8 +271,8 @@ namespace FTLib
                 // With Y as the major axis, the cosine is replaced by the sine. Example: rx = 1,
                 // ry = 2, angle pi/2 gives radius 2.
                 double radius = this.XRadius / Math.Sqrt(1 - Math.Pow(eccentricity, 2) * Math.Pow(Math.Sin(polarAngle), 2));
-                FTVector polarPoint = new FTVector(radius * Math.Cos(polarAngle), radius * Math.Sin(polarAngle));
-                FTVector point = polarPoint + this.Center;
+                Vector3D polarPoint = new Vector3D(radius * Math.Cos(polarAngle), radius * Math.Sin(polarAngle));
+                Vector3D point = polarPoint + this.Center;
                 return point;
             }
         }

@@ -14,41 +14,41 @@ namespace FTLib
     {
         public const string ElementName = "line";
 
-        public FTHatchingLine(_s10_ startVector, double degrees)
+        public FTHatchingLine(Vector3D startVector, double degrees)
         {
             StartPoint = startVector;
             // The exact right angles are set directly so that cos and sin rounding gives exact 0
             // and ±1 components, which keeps the parallel test clean.
             if (degrees == 0.0)
             {
-                Direction = new _s10_(1.0, 0.0);
+                Direction = new Vector3D(1.0, 0.0);
                 return;
             }
             if (degrees == 90.0)
             {
-                Direction = new _s10_(0.0, 1.0);
+                Direction = new Vector3D(0.0, 1.0);
                 return;
             }
             if (degrees == 180.0)
             {
-                Direction = new _s10_(-1.0, 0.0);
+                Direction = new Vector3D(-1.0, 0.0);
                 return;
             }
             if (degrees == 270.0)
             {
-                Direction = new _s10_(0.0, -1.0);
+                Direction = new Vector3D(0.0, -1.0);
                 return;
             }
             // For example, 45 degrees gives a direction of about (0.7071, 0.7071).
             double num = 3.141592653589793 * degrees / 180.0;
-            Direction = new _s10_(Math.Cos(num), Math.Sin(num));
+            Direction = new Vector3D(Math.Cos(num), Math.Sin(num));
         }
 
-        public _s10_ StartPoint { get; set; }
+        public Vector3D StartPoint { get; set; }
 
-        public _s10_ Direction { get; set; }
+        public Vector3D Direction { get; set; }
 
-        public override _s10_ GetCenter()
+        public override Vector3D GetCenter()
         {
             return StartPoint;
         }
@@ -56,27 +56,27 @@ namespace FTLib
         /// <summary>
         /// There is no parameter bound: any non-parallel line adds exactly one point.
         /// </summary>
-        public override _f2b5b_ CalculateIntersectionPoints(FTHatchingLine line, List<_s10_> intersections)
+        public override HatchIntersectionStatus CalculateIntersectionPoints(FTHatchingLine line, List<Vector3D> intersections)
         {
             if (line == null)
-                return _f2b5b_.InvalidArguments;
+                return HatchIntersectionStatus.InvalidArguments;
 
             if (intersections == null)
-                return _f2b5b_.InvalidArguments;
+                return HatchIntersectionStatus.InvalidArguments;
 
             try
             {
                 // point on the line
-                _s10_ a = StartPoint;
+                Vector3D a = StartPoint;
 
                 // unary vector in direction of the line
-                _s10_ b = Direction;
+                Vector3D b = Direction;
 
                 // point on the other line
-                _s10_ c = line.StartPoint;
+                Vector3D c = line.StartPoint;
 
                 // unary vector in direction of the other line
-                _s10_ d = line.Direction;
+                Vector3D d = line.Direction;
 
                 // calculate cross product of the two direction vectors
                 double denominator = b.Y * d.X - b.X * d.Y;
@@ -89,25 +89,25 @@ namespace FTLib
                     // calculate cross product of line's direction vector with connection of the two points
                     double scalar = (a - c).X * b.Y - (a - c).Y * b.X;
                     if (Math.Abs(scalar) < 0.01)
-                        return _f2b5b_.UnlimitedIntersections;
+                        return HatchIntersectionStatus.UnlimitedIntersections;
                     else
-                        return _f2b5b_.OK;
+                        return HatchIntersectionStatus.OK;
                 }
 
-                _s10_ e = c - a;
+                Vector3D e = c - a;
                 double nominator = e.Y * d.X - e.X * d.Y;
 
                 // calculate the intersection point
                 double scalar1 = nominator / denominator;
-                _s10_ intersection = a + scalar1 * b;
+                Vector3D intersection = a + scalar1 * b;
                 intersections.Add(intersection);
 
-                return _f2b5b_.OK;
+                return HatchIntersectionStatus.OK;
             }
             catch (Exception ex)
             {
                 Trace.WriteLine("Exception in FTHatchingLine.CalculateIntersectionPoints: " + ex.Message);
-                return _f2b5b_.ExceptionOccurred;
+                return HatchIntersectionStatus.ExceptionOccurred;
             }
         }
 

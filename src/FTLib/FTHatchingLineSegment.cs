@@ -11,11 +11,11 @@ namespace FTLib
     {
         public const string ElementName = "line";
 
-        public _s10_ A { get; set; }
+        public Vector3D A { get; set; }
 
-        public _s10_ B { get; set; }
+        public Vector3D B { get; set; }
 
-        public FTHatchingLineSegment(_s10_ a, _s10_ b)
+        public FTHatchingLineSegment(Vector3D a, Vector3D b)
         {
             A = a;
             B = b;
@@ -31,13 +31,13 @@ namespace FTLib
             double b; if (GetAttributeValue(circNode, "y1", out b)) b *= -1.0;
             double c; if (!GetAttributeValue(circNode, "x2", out c)) c = a;
             double d; if (!GetAttributeValue(circNode, "y2", out d)) d = b; else d *= -1.0;
-            A = new _s10_(a, b);
-            B = new _s10_(c, d);
+            A = new Vector3D(a, b);
+            B = new Vector3D(c, d);
         }
 
-        public override _s10_ GetCenter()
+        public override Vector3D GetCenter()
         {
-            return new _s10_(A.X + (B.X - A.X) / 2.0, A.Y + (B.Y - A.Y) / 2.0);
+            return new Vector3D(A.X + (B.X - A.X) / 2.0, A.Y + (B.Y - A.Y) / 2.0);
         }
 
         #region Custom classes
@@ -45,27 +45,27 @@ namespace FTLib
         /// <summary>
         /// Solves A + t(B - A) = line point. Only t is bounded, because the hatch line is infinite.
         /// </summary>
-        public override _f2b5b_ CalculateIntersectionPoints(FTHatchingLine line, List<_s10_> intersections)
+        public override HatchIntersectionStatus CalculateIntersectionPoints(FTHatchingLine line, List<Vector3D> intersections)
         {
             if (line == null)
-                return _f2b5b_.InvalidArguments;
+                return HatchIntersectionStatus.InvalidArguments;
 
             if (intersections == null)
-                return _f2b5b_.InvalidArguments;
+                return HatchIntersectionStatus.InvalidArguments;
 
             try
             {
                 // point on the line
-                _s10_ a = A;
+                Vector3D a = A;
 
                 // vector in direction of the line
-                _s10_ b = B - A;
+                Vector3D b = B - A;
 
                 // point on the other line
-                _s10_ c = line.StartPoint;
+                Vector3D c = line.StartPoint;
 
                 // unary vector in direction of the other line
-                _s10_ d = line.Direction;
+                Vector3D d = line.Direction;
 
                 // calculate cross product of the two direction vectors
                 double denominator = b.Y * d.X - b.X * d.Y;
@@ -79,12 +79,12 @@ namespace FTLib
                     double scalar = (a - c).X * b.Y - (a - c).Y * b.X;
                     // A collinear overlap returns UnlimitedIntersections and adds no points.
                     if (Math.Abs(scalar) < 0.01)
-                        return _f2b5b_.UnlimitedIntersections;
+                        return HatchIntersectionStatus.UnlimitedIntersections;
                     else
-                        return _f2b5b_.OK;
+                        return HatchIntersectionStatus.OK;
                 }
 
-                _s10_ e = c - a;
+                Vector3D e = c - a;
                 double nominator = e.Y * d.X - e.X * d.Y;
 
                 // calculate the intersection point
@@ -94,16 +94,16 @@ namespace FTLib
                 // through a corner is reported by both edges that meet there.
                 if (scalar1 >= -1e-5 && scalar1 <= 1.00001)
                 {
-                    _s10_ intersection = a + scalar1 * b;
+                    Vector3D intersection = a + scalar1 * b;
                     intersections.Add(intersection);
                 }
 
-                return _f2b5b_.OK;
+                return HatchIntersectionStatus.OK;
             }
             catch (Exception ex)
             {
                 Trace.WriteLine("Exception in FTHatchingLineSegment.CalculateIntersectionPoints: " + ex.Message);
-                return _f2b5b_.ExceptionOccurred;
+                return HatchIntersectionStatus.ExceptionOccurred;
             }
         }
 
@@ -111,27 +111,27 @@ namespace FTLib
         /// Segment-segment version: t on this segment and u on the other must both fall in [0,1]
         /// within 1e-4.
         /// </summary>
-        public _f2b5b_ CalculateIntersectionPoints(FTHatchingLineSegment line, List<_s10_> intersections)
+        public HatchIntersectionStatus CalculateIntersectionPoints(FTHatchingLineSegment line, List<Vector3D> intersections)
         {
             if (line == null)
-                return _f2b5b_.InvalidArguments;
+                return HatchIntersectionStatus.InvalidArguments;
 
             if (intersections == null)
-                return _f2b5b_.InvalidArguments;
+                return HatchIntersectionStatus.InvalidArguments;
 
             try
             {
                 // point on the line
-                _s10_ a = A;
+                Vector3D a = A;
 
                 // vector in direction of the line
-                _s10_ b = B - A;
+                Vector3D b = B - A;
 
                 // point on the other line
-                _s10_ c = line.A;
+                Vector3D c = line.A;
 
                 // vector in direction of the other line
-                _s10_ d = line.B - line.A;
+                Vector3D d = line.B - line.A;
 
                 // calculate cross product of the two direction vectors
                 double denominator = b.Y * d.X - b.X * d.Y;
@@ -142,12 +142,12 @@ namespace FTLib
                     // calculate cross product of line's direction vector with connection of the two points
                     double scalar = (a - c).X * b.Y - (a - c).Y * b.X;
                     if (Math.Abs(scalar) < 0.01)
-                        return _f2b5b_.UnlimitedIntersections;
+                        return HatchIntersectionStatus.UnlimitedIntersections;
                     else
-                        return _f2b5b_.OK;
+                        return HatchIntersectionStatus.OK;
                 }
 
-                _s10_ e = c - a;
+                Vector3D e = c - a;
                 double nominator = e.Y * d.X - e.X * d.Y;
 
                 // calculate the intersection point
@@ -158,16 +158,16 @@ namespace FTLib
 
                 if ((scalar1 >= -0.0001 && scalar1 <= 1.0001) && (scalar2 >= -0.0001 && scalar2 <= 1.0001))
                 {
-                    _s10_ intersection = a + scalar1 * b;
+                    Vector3D intersection = a + scalar1 * b;
                     intersections.Add(intersection);
                 }
 
-                return _f2b5b_.OK;
+                return HatchIntersectionStatus.OK;
             }
             catch (Exception ex)
             {
                 Trace.WriteLine("Exception in FTHatchingLine.CalculateIntersectionPoints: " + ex.Message);
-                return _f2b5b_.ExceptionOccurred;
+                return HatchIntersectionStatus.ExceptionOccurred;
             }
         }
         #endregion

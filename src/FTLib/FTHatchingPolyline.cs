@@ -12,7 +12,7 @@ namespace FTLib
     /// <summary>
     /// List of polygon points.
     /// </summary>
-    private List<ShPoint2D> _polygonPoints;
+    private List<Vector3D> _polygonPoints;
 
     /// <summary>
     /// XML element name
@@ -22,12 +22,12 @@ namespace FTLib
     /// <summary>
     /// Gets polygon points array
     /// </summary>
-    public ShPoint2D[] PolygonPoints
+    public Vector3D[] PolygonPoints
     {
       get
       {
         // A copy is returned, so callers cannot change the outline through this array.
-        ShPoint2D[] result = _polygonPoints.ToArray();
+        Vector3D[] result = _polygonPoints.ToArray();
         return result;
       }
     }
@@ -45,9 +45,9 @@ namespace FTLib
     /// Initializes a new instance of the FTHatchingPolyline class.
     /// </summary>
     /// <param name="polygonPoints">The points of the new polyline.</param>
-    public FTHatchingPolyline(ShPoint2D[] polygonPoints)
+    public FTHatchingPolyline(Vector3D[] polygonPoints)
     {
-      this._polygonPoints = new List<ShPoint2D>();
+      this._polygonPoints = new List<Vector3D>();
 
       if (polygonPoints != null)
       {
@@ -77,7 +77,7 @@ namespace FTLib
     /// <param name="circNode"></param>
     public FTHatchingPolyline(XmlNode circNode)
     {
-      this._polygonPoints = new List<ShPoint2D>();
+      this._polygonPoints = new List<Vector3D>();
 
       string pointsStr = this.GetAttributeValue(circNode, "points");
       string[] pointsVal = pointsStr.Split(' ');
@@ -110,7 +110,7 @@ namespace FTLib
             {
               py = 0;
             }
-            this._polygonPoints.Add(new ShPoint2D(px, py));
+            this._polygonPoints.Add(new Vector3D(px, py));
           }
         }
       }
@@ -122,7 +122,7 @@ namespace FTLib
     /// <summary>
     /// An index out of range gives a default point instead of throwing.
     /// </summary>
-    public ShPoint2D GetPolygonPoint(int index)
+    public Vector3D GetPolygonPoint(int index)
     {
       if (this._polygonPoints != null && index >= 0 && index < this._polygonPoints.Count)
       {
@@ -130,11 +130,11 @@ namespace FTLib
         return result;
       }
 
-      var result1 = new ShPoint2D();
+      var result1 = new Vector3D();
       return result1;
     }
 
-    public override ShPoint2D GetStartingPoint()
+    public override Vector3D GetCenter()
     {
       if (this._polygonPoints != null && this._polygonPoints.Count > 0)
       {
@@ -142,7 +142,7 @@ namespace FTLib
         return result;
       }
 
-      var result1 = new ShPoint2D();
+      var result1 = new Vector3D();
       return result1;
     }
 
@@ -150,16 +150,16 @@ namespace FTLib
     /// Calculate intersection points for Line and Polyline
     /// </summary>
     /// <returns>a flag indicating intersection status</returns>
-    public override IntersectionStatus CalculateIntersectionPoints(FTHatchingLine line, List<ShPoint2D> intersections)
+    public override HatchIntersectionStatus CalculateIntersectionPoints(FTHatchingLine line, List<Vector3D> intersections)
     {
       if (line == null)
       {
-        return IntersectionStatus.InvalidArguments;
+        return HatchIntersectionStatus.InvalidArguments;
       }
 
       if (intersections == null)
       {
-        return IntersectionStatus.InvalidArguments;
+        return HatchIntersectionStatus.InvalidArguments;
       }
 
       try
@@ -179,20 +179,20 @@ namespace FTLib
 
         // Crossings are gathered locally and copied at the end. If an edge throws, the caller's
         // list gets nothing from this polyline.
-        List<ShPoint2D> localIntersections = new List<ShPoint2D>();
+        List<Vector3D> localIntersections = new List<Vector3D>();
 
-        IntersectionStatus result = IntersectionStatus.OK;
+        HatchIntersectionStatus result = HatchIntersectionStatus.OK;
         foreach (FTHatchingLineSegment edge in edges)
         {
           // Collinear overlap with any edge marks the whole result as unlimited. The crossings
           // found on other edges are still returned.
-          if (edge.CalculateIntersectionPoints(line, localIntersections) == IntersectionStatus.UnlimitedIntersections)
+          if (edge.CalculateIntersectionPoints(line, localIntersections) == HatchIntersectionStatus.UnlimitedIntersections)
           {
-            result = IntersectionStatus.UnlimitedIntersections;
+            result = HatchIntersectionStatus.UnlimitedIntersections;
           }
         }
 
-        foreach (ShPoint2D intersection in localIntersections)
+        foreach (Vector3D intersection in localIntersections)
         {
           intersections.Add(intersection);
         }
@@ -202,7 +202,7 @@ namespace FTLib
       catch (System.Exception ex)
       {
         System.Diagnostics.Trace.WriteLine("Exception in FTHatchingPolyline.CalculateIntersectionPoints : " + ex.Message);
-        return IntersectionStatus.ExceptionOccurred;
+        return HatchIntersectionStatus.ExceptionOccurred;
       }
     }
 
@@ -228,7 +228,7 @@ namespace FTLib
         if (this._polygonPoints != null && this._polygonPoints.Count > 0)
         {
           bool isFirst = true;
-          foreach (ShPoint2D p in this._polygonPoints)
+          foreach (Vector3D p in this._polygonPoints)
           {
             if (!isFirst)
             {
@@ -305,9 +305,9 @@ namespace FTLib
             // edge later in the outline.
             if (this.CalculateIntersection(line, polygonIndex, out secondEdgeStart, out secondEdgeEnd, out intersectionPoint))
             {
-              ShPoint2D PointS = line.GetStartingPoint();
-              ShPoint2D PointAL1 = this._polygonPoints[firstEdgeStart];
-              ShPoint2D PointAL2 = this._polygonPoints[firstEdgeEnd];
+              Vector3D PointS = line.A;
+              Vector3D PointAL1 = this._polygonPoints[firstEdgeStart];
+              Vector3D PointAL2 = this._polygonPoints[firstEdgeEnd];
 
               // This is the 2D cross product of the edge with the vector from the edge start to
               // the hatch segment's start point. A positive value means that point lies to the
@@ -362,7 +362,7 @@ namespace FTLib
         int secondIndexInInters;
         int firstIndex;
         int secondIndex;
-        ShPoint2D intersectionPoint;
+        Vector3D intersectionPoint;
         if (this.GetNextInnerIntersection(out firstIndexInInters, out secondIndexInInters, out firstIndex, out secondIndex, out intersectionPoint))
         {
           int addedPoints = 0;
@@ -407,10 +407,10 @@ namespace FTLib
       }
     }
 
-    private bool GetNextInnerIntersection(out int firstIndexInInters, out int secondIndexInInters, out int firstIndex, out int secondIndex, out ShPoint2D intersectionPoint)
+    private bool GetNextInnerIntersection(out int firstIndexInInters, out int secondIndexInInters, out int firstIndex, out int secondIndex, out Vector3D intersectionPoint)
     {
       firstIndexInInters = secondIndexInInters = firstIndex = secondIndex = 0;
-      intersectionPoint = new ShPoint2D();
+      intersectionPoint = new Vector3D();
       // With fewer than four points no two non-adjacent edges exist, so the outline cannot cross
       // itself.
       if (this._polygonPoints.Count < 4)
@@ -446,10 +446,10 @@ namespace FTLib
       return false;
     }
 
-    private bool CalculateIntersection(FTHatchingLineSegment line, int startingPolygonIndex, out int edgeStartIndex, out int edgeEndIndex, out ShPoint2D intersectionPoint)
+    private bool CalculateIntersection(FTHatchingLineSegment line, int startingPolygonIndex, out int edgeStartIndex, out int edgeEndIndex, out Vector3D intersectionPoint)
     {
       edgeStartIndex = edgeEndIndex = 0;
-      intersectionPoint = new ShPoint2D();
+      intersectionPoint = new Vector3D();
       try
       {
         for (int i = startingPolygonIndex; i < this._polygonPoints.Count; ++i)
@@ -479,9 +479,9 @@ namespace FTLib
 
           if (polyEdge != null)
           {
-            List<ShPoint2D> intersections = new List<ShPoint2D>();
+            List<Vector3D> intersections = new List<Vector3D>();
 
-            if (line.CalculateIntersectionPoints(polyEdge, intersections) == IntersectionStatus.OK)
+            if (line.CalculateIntersectionPoints(polyEdge, intersections) == HatchIntersectionStatus.OK)
             {
               // Only single-point crossings count. Overlapping collinear edges, which give no
               // status of OK with one point, are skipped.
@@ -491,7 +491,7 @@ namespace FTLib
                 // Otherwise vertices shared by adjacent edges would be reported endlessly.
                 bool isOnPolygon = false;
                 ShPoint2DComparer comparer = new ShPoint2DComparer(3);
-                foreach (ShPoint2D point in this._polygonPoints)
+                foreach (Vector3D point in this._polygonPoints)
                 {
                   if (comparer.Compare(point, intersections[0]) == 0)
                   {

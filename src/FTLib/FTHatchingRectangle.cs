@@ -16,13 +16,13 @@ namespace FTLib
     {
         public const string ElementName = "rect";
 
-        public _s10_ TopLeft { get; set; }
+        public Vector3D TopLeft { get; set; }
 
         public double Width { get; set; }
 
         public double Height { get; set; }
 
-        public FTHatchingRectangle(_s10_ topLeft, double width, double height)
+        public FTHatchingRectangle(Vector3D topLeft, double width, double height)
         {
             TopLeft = topLeft;
             Width = width;
@@ -38,57 +38,57 @@ namespace FTLib
             double y; if (GetAttributeValue(circNode, "y1", out y)) y *= -1.0;
             double width; if (!GetAttributeValue(circNode, "width", out width)) width = 1.0;
             double height; if (!GetAttributeValue(circNode, "height", out height)) height = 1.0;
-            TopLeft = new _s10_(x, y);
+            TopLeft = new Vector3D(x, y);
             Width = width;
             Height = height;
         }
 
-        public override _s10_ GetCenter()
+        public override Vector3D GetCenter()
         {
-            return new _s10_(TopLeft.X + Width / 2.0, TopLeft.Y - Height / 2.0);
+            return new Vector3D(TopLeft.X + Width / 2.0, TopLeft.Y - Height / 2.0);
         }
 
         #region Custom classes
 
-        public override _f2b5b_ CalculateIntersectionPoints(FTHatchingLine line, List<_s10_> intersections)
+        public override HatchIntersectionStatus CalculateIntersectionPoints(FTHatchingLine line, List<Vector3D> intersections)
         {
             if (line == null)
-                return _f2b5b_.InvalidArguments;
+                return HatchIntersectionStatus.InvalidArguments;
 
             if (intersections == null)
-                return _f2b5b_.InvalidArguments;
+                return HatchIntersectionStatus.InvalidArguments;
 
             try
             {
                 List<FTHatchingLineSegment> boxLines = new List<FTHatchingLineSegment>();
                 // The edges are bottom, right, top and left, so together they close the outline.
-                boxLines.Add(new FTHatchingLineSegment(new _s10_(TopLeft.X, TopLeft.Y - Height), new _s10_(TopLeft.X + Width, TopLeft.Y - Height)));
-				boxLines.Add(new FTHatchingLineSegment(new _s10_(TopLeft.X + Width, TopLeft.Y - Height), new _s10_(TopLeft.X + Width, TopLeft.Y)));
-				boxLines.Add(new FTHatchingLineSegment(new _s10_(TopLeft.X + Width, TopLeft.Y), new _s10_(TopLeft.X, TopLeft.Y)));
-				boxLines.Add(new FTHatchingLineSegment(new _s10_(TopLeft.X, TopLeft.Y), new _s10_(TopLeft.X, TopLeft.Y - Height)));
+                boxLines.Add(new FTHatchingLineSegment(new Vector3D(TopLeft.X, TopLeft.Y - Height), new Vector3D(TopLeft.X + Width, TopLeft.Y - Height)));
+				boxLines.Add(new FTHatchingLineSegment(new Vector3D(TopLeft.X + Width, TopLeft.Y - Height), new Vector3D(TopLeft.X + Width, TopLeft.Y)));
+				boxLines.Add(new FTHatchingLineSegment(new Vector3D(TopLeft.X + Width, TopLeft.Y), new Vector3D(TopLeft.X, TopLeft.Y)));
+				boxLines.Add(new FTHatchingLineSegment(new Vector3D(TopLeft.X, TopLeft.Y), new Vector3D(TopLeft.X, TopLeft.Y - Height)));
 
                 // Points are gathered separately so that nothing reaches the caller's list if an
                 // edge overlaps the line.
-                List<_s10_> boxPoints = new List<_s10_>();
+                List<Vector3D> boxPoints = new List<Vector3D>();
                 foreach (FTHatchingLineSegment boxLine in boxLines)
 				{
 					// A hatch line lying along an edge stops at once with UnlimitedIntersections.
 					// Corner hits may appear twice because EraseDuplicates is not called here.
-					if (boxLine.CalculateIntersectionPoints(line, boxPoints) == _f2b5b_.UnlimitedIntersections)
-                        return _f2b5b_.UnlimitedIntersections;
+					if (boxLine.CalculateIntersectionPoints(line, boxPoints) == HatchIntersectionStatus.UnlimitedIntersections)
+                        return HatchIntersectionStatus.UnlimitedIntersections;
                 }
 
-                foreach (_s10_ boxPoint in boxPoints)
+                foreach (Vector3D boxPoint in boxPoints)
                 {
                     intersections.Add(boxPoint);
                 }
 
-                return _f2b5b_.OK;
+                return HatchIntersectionStatus.OK;
             }
             catch (Exception ex)
             {
                 Trace.WriteLine("Exception in FTHatchingRectangle.CalculateIntersectionPoints: " + ex.Message);
-                return _f2b5b_.ExceptionOccurred;
+                return HatchIntersectionStatus.ExceptionOccurred;
             }
         }
 

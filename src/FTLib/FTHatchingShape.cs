@@ -16,10 +16,21 @@ namespace FTLib
 	public abstract class FTHatchingShape
 	{
         /// <summary>
+        /// Result of intersecting a shape with a hatching line.
+        /// </summary>
+        public enum HatchIntersectionStatus
+        {
+            OK,
+            InvalidArguments,
+            UnlimitedIntersections,
+            ExceptionOccurred
+        }
+
+        /// <summary>
         /// Keeps the first point of each cluster and removes later points within threshold on both
         /// X and Y. The list is changed in place, which is O(n²).
         /// </summary>
-        static public void EraseDuplicates(List<_s10_> listWithDuplicates, double threshold)
+        static public void EraseDuplicates(List<Vector3D> listWithDuplicates, double threshold)
         {
             if (listWithDuplicates == null ||
                 listWithDuplicates.Count == 0)
@@ -92,7 +103,7 @@ namespace FTLib
             return "";
         }
 
-        public abstract _s10_ GetCenter();
+        public abstract Vector3D GetCenter();
           
         public abstract XmlElement ToXmlElement(XmlDocument doc);
 
@@ -100,7 +111,7 @@ namespace FTLib
         /// Adds the points found to intersections and does not clear the list first, so the caller
         /// can collect points across several shapes.
         /// </summary>
-        public abstract _f2b5b_ CalculateIntersectionPoints(FTHatchingLine line, List<_s10_> intersections);
+        public abstract HatchIntersectionStatus CalculateIntersectionPoints(FTHatchingLine line, List<Vector3D> intersections);
        
     }
 }

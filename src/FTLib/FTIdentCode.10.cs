@@ -22,9 +22,9 @@ namespace FTLib
                     // The first component child that has a positive count and either a false flag
                     // or a value below 1 wins; its attributes are cloned so the new component does
                     // not share the object with the child.
-                    if ((comp2._f34c1_ == FTObject.ObjectType.Component) &&
+                    if ((comp2.ObjType == FTObject.ObjectType.Component) &&
                         (comp2._f3960_ > 0) &&
-                        ((comp2._f340c_._f38df_ == false) || (comp2._f340c_._f14a5_ < 1)))
+                        ((comp2._f340c_.blueprint_object == false) || (comp2._f340c_.designation_id < 1)))
                     {
                         comp._f340c_ = comp2._f340c_.Clone();
                         break;
@@ -48,29 +48,20 @@ namespace FTLib
                 comp2.GraphProps.origin.Offset(-comp2.GraphProps.extent.Width, -comp2.GraphProps.extent.Height);
                 comp2.GraphProps.layer = comp.GraphProps.layer;
                 comp2.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
-                var essen = new string[] { comp.designation + FTConst._f3ede_ };
+                var essen = new string[] { comp.designation + FTConst.DotObjectID };
                 comp2.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(essen,
                     FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18e_, 0,
                     Color.Black, halign, valign, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
                 // The text box keeps the component ID as its only reference, and the two objects
                 // are linked both ways before the label joins the inserted list.
-                comp2.GraphProps.text_box._f31a1_ = new long[] { comp.ID };
+                comp2.GraphProps.text_box.attributeIds = new long[] { comp.ID };
                 // Frame style is Once when a framed designation is asked for, otherwise None.
-                comp2.GraphProps.text_box._f2d28_ = frame_designation ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Once : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
+                comp2.GraphProps.text_box.FrameStyle = frame_designation ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Once : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
                 comp._f3423_ = comp2;
                 comp2._f38d7_ = comp;
                 all_inserted_comps_and_texts.Add(comp2);
             }
         }
-
-        private delegate int GetLicenseInfo1_delegate(int product,
-            int featureId, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPStr)]
-            string serverNameOrIp, out int totalLicenses, out int usedLicenses,
-            out UInt32 expires, out UInt32 Serial);
-        private delegate int GetLicenseInfo2_delegate(int product,
-            int featureId, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPStr)]
-            string serverNameOrIp, out int totalLicenses, out int usedLicenses,
-            out UInt32 expires, out UInt32 Serial);
 
         private async Task<( FTCircuit._c15b_<FTComponent>, string, string )> GetSymbolComponents(string symbol_name,
             string part_number, string ident_cat, string ident_cat2, string plan_type)
@@ -110,7 +101,7 @@ namespace FTLib
                 {
                     // The table is keyed by part number; a duplicate key simply overwrites the
                     // earlier entry, so the last one wins.
-                    foreach (XMLInOut.DkiDbStruct db in _f1860_)
+                    foreach (XMLInOut.DkiDbStruct db in dbList)
                         DbsCache[db._f2831_] = db;
                 }
 
@@ -160,8 +151,8 @@ namespace FTLib
                 // part number in remapping table -> one or more symbols
                 if (!string.IsNullOrEmpty(part_number) && SharedResources.PartNoRemapping.ContainsKey(part_number))
                 {
-                    SharedResources._c194_ map = SharedResources.PartNoRemapping[part_number];
-                    if (map._f32fe_) // any symbol defined?
+                    SharedResources.PartNoMapping map = SharedResources.PartNoRemapping[part_number];
+                    if (map.HasMappings) // any symbol defined?
                     {
                         FTCircuit._c15b_<FTComponent> mapped_comps = new FTCircuit._c15b_<FTComponent>();
                         // Set before any symbol matches, so even a mapping that yields nothing
@@ -169,7 +160,7 @@ namespace FTLib
                         overwritten_in_mapping = true;
 
                         double symbol_turn = 0;
-                        foreach (SharedResources._c194_._c195_ sym in map._f32ff_)
+                        foreach (SharedResources.PartNoMapping.MappingEntry sym in map.Mappings)
                         {
                             // Only entries for the current plan type with a positive sort order
                             // and a symbol name count; the rest are ignored without logging.

@@ -44,10 +44,10 @@ namespace FTLib
                     }
                     // Projects are walked directly only when the warm-up left the selected cache
                     // empty; a non-empty cache that lacks the key gives null.
-                    if (_f3bdf_ != null
+                    if (symbolTrees != null
                         && ((useFdCache && PartNoCacheFD.Count < 1) || (!useFdCache && PartNoCacheDKI.Count < 1)))
                     {
-                        foreach (FTProject prj in _f3bdf_)
+                        foreach (FTProject prj in symbolTrees)
                         {
                             FTCircuit found = _f3bf4_(part_nr, prj._f4252_, useFdCache);
 
@@ -162,10 +162,10 @@ namespace FTLib
                         }
                     }
 
-                    if (_f3bdf_ != null
+                    if (symbolTrees != null
                         && ((useFdCache && TypeCacheFD.Count < 1) || (!useFdCache && TypeCacheDKI.Count < 1)))
                     {
-                        foreach (FTProject prj in _f3bdf_)
+                        foreach (FTProject prj in symbolTrees)
                         {
                             FTCircuit found = _f135a_(type, prj._f4252_, useFdCache);
 
@@ -255,9 +255,9 @@ namespace FTLib
                     // The full tree walk runs only while the cache is still empty, i.e. when the
                     // warm-up found no symbol files at all; once anything is cached, a miss
                     // returns null without searching.
-                    if (_f3bdf_ != null && SymNameCache.Count < 1)
+                    if (symbolTrees != null && SymNameCache.Count < 1)
                     {
-                        List<FTProject> projects = new List<FTProject>(_f3bdf_);
+                        List<FTProject> projects = new List<FTProject>(symbolTrees);
                         projects.Reverse();
                         foreach (FTProject prj in projects)
                         {
@@ -288,9 +288,9 @@ namespace FTLib
             int n = 0;
             foreach (FTComponent component in comp_copy)
             {
-                if (component._f34c1_ == FTObject.ObjectType.Component
+                if (component.ObjType == FTObject.ObjectType.Component
                         && component._f3960_ > 0
-                        && (!component._f340c_._f38df_ || component._f340c_._f14a5_ < 1L))
+                        && (!component._f340c_.blueprint_object || component._f340c_.designation_id < 1L))
                 {
                     if (component.DKI == null || component.DKI.build != 2)
                     {
@@ -332,25 +332,25 @@ namespace FTLib
                         // A global object that is not yet designated takes over the component's
                         // designation data and becomes designated. Note that _f340c_ is shared by
                         // reference, not copied, before it is changed.
-                        if (global_object != null && !global_object._f340c_._f38df_)
+                        if (global_object != null && !global_object._f340c_.blueprint_object)
                         {
                             owner.DKI = comp.DKI;
                             owner.UserAttributes = comp.UserAttributes;
                             owner._f1247_ = comp._f1247_;
                             owner.designation = comp.designation;
                             owner._f340c_ = comp._f340c_;
-                            owner._f340c_._f38df_ = true;
-                            owner._f340c_._f38da_ = owner._f340d_();
-                            owner._f340c_.designating_system = FTComponent.DesignatingSystem._e19e_;
+                            owner._f340c_.blueprint_object = true;
+                            owner._f340c_.cm_id = owner._f340d_();
+                            owner._f340c_.designating_system = FTComponent.DesignatingSystem.Standard;
                         }
                         attributeText._f38d7_ = null;
                         attributeText._f1247_ = false;
                         if (global_object != null)
                         {
-                            attributeText._f340c_._f14a5_ = 0L;
+                            attributeText._f340c_.designation_id = 0L;
                             attributeText._f340c_._f1ca4_ = null;
                             attributeText._f340c_._f9de_ = null;
-                            attributeText._f340c_._f38d8_ = null;
+                            attributeText._f340c_.inherited_object = null;
                             attributeText._f9c3_ = global_object.ID;
                             attributeText._f34e9_(global_object, false);
                             try
@@ -358,8 +358,8 @@ namespace FTLib
                                 FTComponent.ComponentAttribute globalAttribute = global_object.DKI.GetAttribute(attribute.id);
                                 if (globalAttribute != null)
                                 {
-                                    attributeText.GraphProps.text_box._f35a7_[0] = global_object.designation + "." + globalAttribute.id;
-                                    attributeText.GraphProps.text_box._f31a1_[0] = globalAttribute.ID;
+                                    attributeText.GraphProps.text_box.variableLines[0] = global_object.designation + "." + globalAttribute.id;
+                                    attributeText.GraphProps.text_box.attributeIds[0] = globalAttribute.ID;
                                 }
                             }
                             catch
@@ -377,14 +377,14 @@ namespace FTLib
                             idText.GraphProps.origin = comp._f346f_(comp._f3954_);
                             idText.GraphProps.layer = comp.GraphProps.layer;
                             idText.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
-                            string[] lines = new string[] { owner.designation + FTConst._f3ede_ };
+                            string[] lines = new string[] { owner.designation + FTConst.DotObjectID };
                             idText.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(lines,
                                 FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18e_, 0d, Color.Black,
                                 FTComponent.ComponentGraphics._f354f_.Right,
                                 FTComponent.ComponentGraphics._f3550_.Bottom,
                                 FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-                            idText.GraphProps.text_box._f31a1_ = new long[] { owner.ID };
-                            idText.GraphProps.text_box._f2d28_ = comp._f34b8_(c_fmt)
+                            idText.GraphProps.text_box.attributeIds = new long[] { owner.ID };
+                            idText.GraphProps.text_box.FrameStyle = comp._f34b8_(c_fmt)
                                 ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Frame
                                 : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
                             idText._f1247_ = false;
@@ -416,30 +416,30 @@ namespace FTLib
                                 foreach (FTComponent member in members)
                                 {
                                     member._f1247_ = false;
-                                    if (member._f340c_._f14a5_ < 1L)
+                                    if (member._f340c_.designation_id < 1L)
                                     {
                                         // A member that is not yet bound to anything is bound to
                                         // the owner.
-                                        member._f340c_._f14a5_ = owner.ID;
+                                        member._f340c_.designation_id = owner.ID;
                                     }
-                                    if (!member._f3529_ && !string.IsNullOrEmpty(member._f340c_._f38da_))
+                                    if (!member._f3529_ && !string.IsNullOrEmpty(member._f340c_.cm_id))
                                     {
-                                        if (!counters.ContainsKey(member._f340c_._f38da_))
+                                        if (!counters.ContainsKey(member._f340c_.cm_id))
                                         {
-                                            counters.Add(member._f340c_._f38da_, 0);
+                                            counters.Add(member._f340c_.cm_id, 0);
                                         }
-                                        int count = counters[member._f340c_._f38da_];
+                                        int count = counters[member._f340c_.cm_id];
                                         count++;
-                                        counters[member._f340c_._f38da_] = count;
-                                        member._f340c_._f38da_ += count.ToString();
-                                        numbered[member.ID] = member._f340c_._f38da_;
+                                        counters[member._f340c_.cm_id] = count;
+                                        member._f340c_.cm_id += count.ToString();
+                                        numbered[member.ID] = member._f340c_.cm_id;
                                     }
                                 }
                                 foreach (FTComponent member in members)
                                 {
                                     if (member._f3529_ && numbered.ContainsKey(member._f9c3_))
                                     {
-                                        member._f340c_._f38da_ = numbered[member._f9c3_];
+                                        member._f340c_.cm_id = numbered[member._f9c3_];
                                     }
                                 }
                                 // After the group is distributed to its members, the component
@@ -486,7 +486,7 @@ namespace FTLib
                 List<FTComponent> designated = new List<FTComponent>();
                 foreach (FTComponent candidate in comp_copy)
                 {
-                    if (candidate._f34c1_ == FTObject.ObjectType.Component
+                    if (candidate.ObjType == FTObject.ObjectType.Component
                             && candidate._f38d7_ == null
                             && !string.IsNullOrEmpty(candidate.designation))
                     {
@@ -521,7 +521,7 @@ namespace FTLib
                             designated[0].DKI = global_object.DKI.Clone(true);
                         }
                         global_object = null;
-                        designated[0]._f340c_._f14a5_ = 0L;
+                        designated[0]._f340c_.designation_id = 0L;
                         designated[0]._f340c_._f1ca4_ = null;
                     }
                     pendingComps.Remove(pendingComps[0]);
@@ -535,9 +535,9 @@ namespace FTLib
                     // set to null.
                     foreach (FTComponent item in all_inserted_comps_and_texts)
                     {
-                        if (item._f340c_._f14a5_ == previousId)
+                        if (item._f340c_.designation_id == previousId)
                         {
-                            item._f340c_._f14a5_ = designated[0].ID;
+                            item._f340c_.designation_id = designated[0].ID;
                         }
                     }
                 }
@@ -567,7 +567,7 @@ namespace FTLib
                             comp.designation = SharedResources.SymbolSpecification[comp.DKI.sym_name].designation;
                             if (comp._f3423_ != null)
                             {
-                                comp._f3423_.GraphProps.text_box._f2f81_ = new string[] { comp.designation };
+                                comp._f3423_.GraphProps.text_box.lines = new string[] { comp.designation };
                             }
                         }
                     }
@@ -579,7 +579,7 @@ namespace FTLib
                 {
                     try
                     {
-                        if (comp._f34c1_ == FTObject.ObjectType.Text)
+                        if (comp.ObjType == FTObject.ObjectType.Text)
                         {
                             comp.GraphProps._f356d_();
                         }
@@ -627,7 +627,7 @@ namespace FTLib
                                 foreach (var prim in l._f36f4_)
                                 {
                                     var cprim = prim.Clone();
-                                    if (prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Text)
+                                    if (prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
                                     {
                                         FTConnector textConnection = null;
                                         var designation = prim.text;
@@ -667,36 +667,36 @@ namespace FTLib
                                                         textConnection.designation = designations[0];
                                                         textConnection._f39ac_ = new PointD(prim.x1 - textConnection.GraphProps._f3997_.X, prim.y1 - textConnection.GraphProps._f3997_.Y);
 
-                                                            if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Left
-                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Top)
+                                                            if (prim.halign == FTComponent.ComponentGraphics._f354f_.Left
+                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Top)
                                                             textConnection._f39ab_ = 7;
-                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Center
-                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Top)
+                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Center
+                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Top)
                                                             textConnection._f39ab_ = 8;
-                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Right
-                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Top)
+                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Right
+                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Top)
                                                             textConnection._f39ab_ = 9;
 
-                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Left
-                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Center)
+                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Left
+                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Center)
                                                             textConnection._f39ab_ = 4;
-                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Center
-                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Center)
+                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Center
+                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Center)
                                                             textConnection._f39ab_ = 5;
-                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Right
-                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Center)
+                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Right
+                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Center)
                                                             textConnection._f39ab_ = 6;
 
-                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Left
-                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Bottom)
+                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Left
+                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Bottom)
                                                             textConnection._f39ab_ = 1;
-                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Center
-                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Bottom)
+                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Center
+                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Bottom)
                                                             textConnection._f39ab_ = 2;
-                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Right
-                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Bottom)
+                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Right
+                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Bottom)
                                                             textConnection._f39ab_ = 3;
-                                                        if (textConnection._f2836_ == FTObject._c2e5_.ElectricLabel)
+                                                        if (textConnection._f2836_ == FTObject.Domain.ElectricLabel)
                                                         {
                                                             textConnection._f39a5_ = new FTConnector._c1c0_();
                                                             textConnection._f39a5_ = new FTConnector._c1c0_();
@@ -707,7 +707,7 @@ namespace FTLib
                                                     }
                                                     else
                                                     {
-                                                        cprim._f2f81_ = designations;
+                                                        cprim.lines = designations;
                                                         cprim._f364d_(new PointD(cprim._f1167_, cprim._f1175_));
                                                     }
                                                 }
@@ -782,7 +782,7 @@ namespace FTLib
                                     }
                                 }
                             }
-                            comp._f340c_._f14a5_ = value2.ID;
+                            comp._f340c_.designation_id = value2.ID;
                         }
                         // Each reference is resolved only once: it is cleared whether or not its
                         // target was found.
@@ -813,9 +813,9 @@ namespace FTLib
                                 {
                                     FTConnector ftConnector5 = null;
                                     ftConnector5 = comp._f397b_("E");
-                                    if (ftConnector5 == null || ftConnector3._f2836_ != FTObject._c2e5_.ElectricLabel || ftConnector3._f39a5_ != null)
+                                    if (ftConnector5 == null || ftConnector3._f2836_ != FTObject.Domain.ElectricLabel || ftConnector3._f39a5_ != null)
                                     {
-                                        ftConnector5 = new FTConnector(FTObject._c2e5_.ElectricLabel);
+                                        ftConnector5 = new FTConnector(FTObject.Domain.ElectricLabel);
                                         ftConnector5._f2d74_ = "E";
                                         ftConnector5.GraphProps._f3997_ = new PointD(0.0, 0.0);
                                         comp.AddConnector(comp.GraphProps.Layers[0], ftConnector5);
@@ -857,7 +857,7 @@ namespace FTLib
                                     ftConnector3._f39a5_._f10db_ = ftConnector4.ID;
                                 }
                             }
-                            comp._f340c_._f14a5_ = value3.ID;
+                            comp._f340c_.designation_id = value3.ID;
                         }
                         else
                         {
@@ -885,9 +885,9 @@ namespace FTLib
                 // changes are not picked up while the index is non-empty.
                 if (sym_lib_graphics.Count < 1)
                 {
-                    if (_f3bdf_ != null)
+                    if (symbolTrees != null)
                     {
-                        foreach (FTProject prj in _f3bdf_)
+                        foreach (FTProject prj in symbolTrees)
                         {
                             foreach (FTCircuit circuit in prj._f4252_)
                             {

@@ -14,36 +14,6 @@ using FTIdent;
 namespace FTLib {
   public partial class FTIdentCode {
 
-    private async Task<Stream> _f13a4_( string file ) {
-      try {
-        if( file == null ) {
-          return null;
-        }
-        // Every pass either returns the copied stream or throws into the outer catch, so the loop
-        // runs its body at most once.
-        for( int index = 0; index < 3; index++ ) {
-          // FileShare.None fails while any other handle holds the file open; the error lands in
-          // the catch and the method returns null.
-          FileStream file_stream = File.Open( file, FileMode.Open, FileAccess.ReadWrite, FileShare.None );
-          try {
-            // The content is copied into memory so the caller can read it after the file handle is
-            // closed.
-            MemoryStream mem_stream = new MemoryStream();
-            file_stream.CopyTo( mem_stream );
-            mem_stream.Seek( 0, SeekOrigin.Begin );
-            return mem_stream;
-          }
-          finally {
-            file_stream.Close();
-          }
-        }
-        return null;
-      }
-      catch {
-      }
-      return null;
-    }
-
     /// <summary>
     /// Returns null when anything throws, so a caller never gets a partial document.
     /// </summary>
@@ -52,7 +22,7 @@ namespace FTLib {
         StringBuilder str = new StringBuilder();
         str.AppendLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
         str.AppendLine("<symbol-infos>");
-        foreach( var project in _f3bdf_ ) {
+        foreach( var project in symbolTrees ) {
           if( project._f4252_ != null ) {
             _f134d_( project._f4252_, str );
           }
@@ -90,7 +60,7 @@ namespace FTLib {
                   comp._f38d5_ &&
                   comp._f38d7_ == null &&
                   !comp._f38a8_ &&
-                  comp._f34c1_ != FTObject.ObjectType.Table &&
+                  comp.ObjType != FTObject.ObjectType.Table &&
                   !comp._f38aa_;
                 if( is_symbol_1 ) {
                   // A component inside a group is written only when its DKI symbol name equals the
@@ -102,7 +72,7 @@ namespace FTLib {
                     // quotes or angle brackets.
                     str.AppendLine(string.Format("<symbol-info name=\"{0}\" width=\"{1}\" height=\"{2}\">",name, r.ToRectangle().Width, r.ToRectangle().Height));
                     foreach( var connector in comp.GetAllConnectors() ) {
-                      str.AppendLine(string.Format("<connector ident=\"{0}\" type=\"{1}\" x=\"{2}\" y=\"{3}\"/>", connector._f2d74_, connector._f2836_.ToString(), connector.Center._f326e_().X, connector.Center._f326e_().Y));
+                      str.AppendLine(string.Format("<connector ident=\"{0}\" type=\"{1}\" x=\"{2}\" y=\"{3}\"/>", connector._f2d74_, connector._f2836_.ToString(), connector.Center.ToPoint().X, connector.Center.ToPoint().Y));
                     }
                     str.AppendLine("</symbol-info>");
                   }
@@ -153,8 +123,8 @@ namespace FTLib {
                       comp.DKI.sym_name = sym_name;
                       if( des_sys != FTComponent.DesignatingSystem.Default ) {
                         comp._f340c_.designating_system = des_sys;
-                        comp._f340c_._f38df_ = true;
-                        comp.designation = comp._f340c_._f38da_ = sym_spec.designation;
+                        comp._f340c_.blueprint_object = true;
+                        comp.designation = comp._f340c_.cm_id = sym_spec.designation;
                       }
                     }
                   }
@@ -163,8 +133,8 @@ namespace FTLib {
                 }
                 // A designation that is required but empty becomes "?" plus the ID, so component
                 // 17 shows "?17".
-                if( ( comp._f340c_._f38df_ ) && String.IsNullOrEmpty( comp._f340c_._f38da_ ) ) {
-                  comp._f340c_._f38da_ = "?" + comp.ID;
+                if( ( comp._f340c_.blueprint_object ) && String.IsNullOrEmpty( comp._f340c_.cm_id ) ) {
+                  comp._f340c_.cm_id = "?" + comp.ID;
                 }
                 if( String.IsNullOrEmpty( comp.designation ) ) {
                   comp.designation = "?" + comp.ID;
@@ -182,7 +152,7 @@ namespace FTLib {
               // component is drawn on its own and no group object is built.
               if( (num_ets == 1) || ( build != 1 ) ) {
                 foreach( var comp in comp_list ) {
-                  comp._f38c1_( FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit._f2d1f_.All, false, 0, false );
+                  comp._f38c1_( FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.ObjectTypes.All, false, 0, false );
                 }
               }
               else {
@@ -197,9 +167,9 @@ namespace FTLib {
                 }
                 // A group is only worth building for two or more top-level elements, or for a
                 // single one that is not already a group itself.
-                if( group_elements.Count > 1 || ( ( group_elements.Count > 0 ) && ( group_elements[0]._f34c1_ != FTComponent.ObjectType._e15b_ ) ) ) {
+                if( group_elements.Count > 1 || ( ( group_elements.Count > 0 ) && ( group_elements[0].ObjType != FTComponent.ObjectType._e15b_ ) ) ) {
                   gg._f388a_ = group_elements;
-                  gg._f38c1_( FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit._f2d1f_.All, false, 0, false );
+                  gg._f38c1_( FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.ObjectTypes.All, false, 0, false );
                   // The group must be added to the list before _f3212_ runs on the list and before
                   // _f38bf_ and the origin shift are applied to it.
                   comp_list.Add( gg );
@@ -207,11 +177,11 @@ namespace FTLib {
                   gg._f38bf_();
                   // Shifting by the negated origin puts the group's origin at zero; for an origin
                   // of (40, 15) the shift is (-40, -15).
-                  gg.GraphProps._f3576_( -gg.GraphProps.origin.X, -gg.GraphProps.origin.Y );
+                  gg.GraphProps.Offset( -gg.GraphProps.origin.X, -gg.GraphProps.origin.Y );
                 }
               }
 
-              ++SharedResources._f32d2_;
+              ++SharedResources.StyleIndex;
               bounding_box = circuit.GetRealExtent();
 
               // Each origin moves by the offset that brings the extent's top to _f50e_; with Top =
@@ -257,26 +227,6 @@ namespace FTLib {
       return null;
     }
 
-    private async Task<IMX> InitializeIMX() {
-      try {
-        IMX imx_instance = null;
-        // The catalogue object is built and registered on a pool thread so the caller's thread is
-        // not blocked.
-        await System.Threading.Tasks.Task.Run(() => {
-          imx_instance = new imx.IMX();
-          FTIdent.Main._f3821_( imx_instance );
-        } );
-        return imx_instance;
-      }
-      catch {
-      }
-      return null;
-    }
-    
-
-    public async Task<string[]> FindDomainsOfPartNumber( string partNumber ) {
-      return await System.Threading.Tasks.Task.Run(() => { return _f4253_( partNumber ); });
-    }
 
 
     public async Task<(Dictionary<string, FTCircuit._c15b_<FTComponent>>, string)> _f13ae_( string _f13b0_, string _f13b1_, string part_number ) {
@@ -290,7 +240,7 @@ namespace FTLib {
           string first_sym_name = null;
           if (SoftwareConfigurationManager.SymbolLibraryFileLookupTable != null) {
             foreach (FTSettings._c1656_ entry in SoftwareConfigurationManager.SymbolLibraryFileLookupTable) {
-              string lib_file = Path.Combine(SharedResources._f34bf_, entry.file_name);
+              string lib_file = Path.Combine(SharedResources.SymbolPath, entry.file_name);
               if (File.Exists(lib_file)) {
                 FTCircuit lib_circuit = Main._f3606_(lib_file, null, false);
                 int num_components = 0;

@@ -179,7 +179,7 @@ namespace FTLib
                                                         // from it (blocking on .Result) and copied to a temp
                                                         // file, which is deleted after loading. The local
                                                         // install path is then not used.
-                                                        if (GetFileStreamAsync != null) { Task<Stream> cs_t = GetFileStreamAsync(symbol_designation + ".sym"); Stream fstream = cs_t.Result; symfile = StreamToTempFile(fstream, "sym"); }
+                                                        if (GetFileStreamAsync != null) { Task<Stream> cs_t = GetFileStreamAsync(symbol_designation + ".sym"); Stream fstream = cs_t.Result; symfile = SaveStreamToTempFile(fstream, "sym"); }
                                                         if (File.Exists(symfile))
                                                         {
                                                             XMLInOut sym_io = new XMLInOut(Options);
@@ -475,7 +475,7 @@ namespace FTLib
                                                             {
                                                                 // mechanical connectors count only when named ...R or ...L
                                                                 bool mech_stick = false;
-                                                                if (f.Medium == FTObject.MediumType.Mechanical && !string.IsNullOrEmpty(f.ConnectorName))
+                                                                if (f.Medium == FTObject.Domain.Mechanical && !string.IsNullOrEmpty(f.ConnectorName))
                                                                 {
                                                                     if (f.ConnectorName.EndsWith("R")) mech_stick = true;
                                                                     if (f.ConnectorName.EndsWith("L")) mech_stick = true;
@@ -484,7 +484,7 @@ namespace FTLib
                                                                 // mechanical ones whose name ends in R or L, set the
                                                                 // footprint. A centred connector that stays centred
                                                                 // counts as Bottom.
-                                                                if (f.Medium != FTObject.MediumType.Pneumatic && f.Medium != FTObject.MediumType.Hydraulic && !mech_stick) continue;
+                                                                if (f.Medium != FTObject.Domain.Pneumatic && f.Medium != FTObject.Domain.Hydraulic && !mech_stick) continue;
 
                                                                 FTConnector.Pos p2 = f.GetPosition(true, true);
                                                                 if (p2 == FTConnector.Pos.Center && left_space > 5) p2 = f.GetPosition(true, true, left_space);
@@ -522,7 +522,7 @@ namespace FTLib
                                                                     foreach (FTConnector f in c.GetAllConnectors())
                                                                     {
                                                                         // actuator cylinder designation
-                                                                        if ((symbol_count > 0) && (f.Medium == FTObject.MediumType.Mechanical) && !string.IsNullOrEmpty(f.designation))
+                                                                        if ((symbol_count > 0) && (f.Medium == FTObject.Domain.Mechanical) && !string.IsNullOrEmpty(f.designation))
                                                                         {
                                                                             if (mode == 0)
                                                                             {
@@ -548,7 +548,7 @@ namespace FTLib
                                                                         }
 
                                                                         // build mechanical cross-reference connector designator list
-                                                                        if ((symbol_count > 0) && (f.Medium == FTObject.MediumType.Mechanical) && !string.IsNullOrEmpty(f.ConnectorName))
+                                                                        if ((symbol_count > 0) && (f.Medium == FTObject.Domain.Mechanical) && !string.IsNullOrEmpty(f.ConnectorName))
                                                                         {
                                                                             if (f.ConnectorName.EndsWith("T"))
                                                                             {
@@ -727,7 +727,7 @@ namespace FTLib
                                     // When the drawn extent differs from the stored one, the box
                                     // is reset and the layers are shifted back, so the first
                                     // connector keeps its absolute position.
-                                    if (!FTCompare.AreEqual(rde.Width, c.GraphProps.extent.Width) || (!FTCompare.AreEqual(rde.Height, c.GraphProps.extent.Height)))
+                                    if (!FTCompare.IsEqual(rde.Width, c.GraphProps.extent.Width) || (!FTCompare.IsEqual(rde.Height, c.GraphProps.extent.Height)))
                                     {
                                         FTConnector[] cons = c.GetAllConnectors();
                                         foreach (FTConnector f in cons)
@@ -763,7 +763,7 @@ namespace FTLib
                             };
                         }
 
-                        SharedResources.SymbolSetCount++;
+                        SharedResources.StyleIndex++;
                         return symbol_set;
                     };
                 }

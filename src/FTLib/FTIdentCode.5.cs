@@ -33,7 +33,7 @@ namespace FTLib
 				identcode = identcode.Trim("\n\r\t ".ToCharArray());
 				// When _f3be0_ is set, every code is given a leading "%" before the length check,
 				// so "A" becomes "%A" and passes the minimum length of 2.
-				if (_f3be0_ && !identcode.StartsWith("%"))
+				if (oldSymbols && !identcode.StartsWith("%"))
 				{
 					identcode = "%" + identcode;
 				}
@@ -54,7 +54,7 @@ namespace FTLib
 						// second key.
 						if (!string.IsNullOrEmpty(domain) && domain != "P")
 						{
-							string db_filename = Path.Combine(SharedResources._f2cba_, "X_VARIANTS2D.db");
+							string db_filename = Path.Combine(SharedResources.DatabasePath, "X_VARIANTS2D.db");
 							// The reader is rebuilt when the database file is missing, not only on
 							// first use, so a deleted file is opened again on the next call.
 							if (ident2D is null || !File.Exists(db_filename))
@@ -76,7 +76,7 @@ namespace FTLib
 						}
 						else
 						{
-							string db_filename = Path.Combine(SharedResources._f2cba_, "X_VARIANTS.db");
+							string db_filename = Path.Combine(SharedResources.DatabasePath, "X_VARIANTS.db");
 							// With a stream provider set, the database is copied to a temporary
 							// file, opened, and then deleted at line 80. The reader is therefore
 							// recreated on every call, because the File.Exists check below then
@@ -140,11 +140,11 @@ namespace FTLib
 														if (designating_system != 0)
 														{
 															symbol_comp._f340c_.designating_system = designating_system;
-															symbol_comp._f340c_._f38df_ = true;
+															symbol_comp._f340c_.blueprint_object = true;
 															// The designation is written both to the component
 															// and to its stored designation, so the two stay
 															// equal after assignment.
-															symbol_comp.designation = symbol_comp._f340c_._f38da_ = spec.designation;
+															symbol_comp.designation = symbol_comp._f340c_.cm_id = spec.designation;
 														}
 													}
 												}
@@ -180,15 +180,15 @@ namespace FTLib
 			// a 64-bit library cannot be mixed in one process.
 			if (Environment.Is64BitProcess)
 			{
-				_f3bff_ = new GetLicenseInfo1_delegate(GetLicenseInfo1_64);
-				_f3c00_ = new GetLicenseInfo2_delegate(GetLicenseInfo2_64);
+				getLicenseInfo1 = new GetLicenseInfo1_delegate(GetLicenseInfo1_64);
+				getLicenseInfo2 = new GetLicenseInfo2_delegate(GetLicenseInfo2_64);
 			}
 			else
 			{
-				_f3bff_ = new GetLicenseInfo1_delegate(GetLicenseInfo1_32);
-				_f3c00_ = new GetLicenseInfo2_delegate(GetLicenseInfo2_32);
+				getLicenseInfo1 = new GetLicenseInfo1_delegate(GetLicenseInfo1_32);
+				getLicenseInfo2 = new GetLicenseInfo2_delegate(GetLicenseInfo2_32);
 			}
-			int res = _f3bff_(product, version, serverNameOrIp, out totalLicenses, out usedLicenses, out todayDate, out serial);
+			int res = getLicenseInfo1(product, version, serverNameOrIp, out totalLicenses, out usedLicenses, out todayDate, out serial);
 			return res;
 		}
 
@@ -252,7 +252,7 @@ namespace FTLib
 			FTCircuit._c15b_<FTComponent> label_comps = new FTCircuit._c15b_<FTComponent>();
 			FTCircuit._c15b_<FTComponent> comps = circ.Components;
 			int count = FTIdentCode._f2130_(comps);
-			string label_template = FTConst._f3eb4_;
+			string label_template = FTConst.DKIType;
 			FTCircuit overview_circ = null;
 			FTComponent overview_comp = null;
 			FTComponent designation_comp = null;
@@ -291,11 +291,11 @@ namespace FTLib
 						{
 							if (comp_.DKI._f13a6_ == 1)
 							{
-								label_template = FTConst._f3ebd_;
+								label_template = FTConst.DKIIdentCode1;
 							}
 							else if (comp_.DKI._f13a6_ == 2)
 							{
-								label_template = FTConst._f3ebe_;
+								label_template = FTConst.DKIIdentCode2;
 							}
 						}
 						await _f1eb6_(label_comps, comp_, 1, label_template, circ._f2275_, null);
@@ -304,7 +304,7 @@ namespace FTLib
 					// single component is handled by _f212f_ instead.
 					if (count > 1)
 					{
-						if (SharedResources._f32af_(SharedResources._f32a9_.ObjectBrowser))
+						if (SharedResources.IsFeatureEnabled(SharedResources.Features.ObjectBrowser))
 						{
 							if (prj != null)
 							{
@@ -351,7 +351,7 @@ namespace FTLib
 			circ.Components.AddRange(new_comps);
 			circ.Components = FTCircuit._f2d7f_(circ.Components, circ, prj, out bool _, null);
 			circ.SetChangedFlag();
-			FTCircuit.UpdateTextLinks(circ, prj, _f12fb_);
+			FTCircuit.UpdateTextLinks(circ, prj, ftkb);
 			return prj;
 		}
 

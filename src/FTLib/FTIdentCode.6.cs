@@ -1,10 +1,7 @@
 using System;
-using FTTypes_imx;
 using System.Drawing;
-using FTCircuit.FTCollections;
 using imx;
 using System.Drawing.Imaging;
-using FTFileIO;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml.Linq;
@@ -15,7 +12,6 @@ using System.Runtime.CompilerServices;
 using ValdeVan.FluidTools.Network;
 using System.Threading.Tasks;
 using FTPDFlib;
-using ValdeVan.FluidTools.Licensing;
 using System.Security.Policy;
 using System.Runtime.InteropServices.ComTypes;
 
@@ -122,12 +118,12 @@ namespace FTLib
                 // positions.
                 tmp = circuit.GetRealExtent();
 
-                _c1d5_ dxf = new _c1d5_(null, null);
+                DXF dxf = new DXF(null, null);
                 string sfilename = SharedResources.GetTempFileName();
                 // The temporary name is given a .dxf extension before writing.
                 sfilename = Path.ChangeExtension(sfilename, "dxf");
                 // The path is returned only when the writer reports success.
-                if (dxf._f3b29_(sfilename, circuit, 1.0, GraphSettings, -1, false))
+                if (dxf.ExportToDXF(sfilename, circuit, 1.0, GraphSettings, -1, false))
                     return (sfilename, result.ErrorMessage);
 
                 // Internal error while saving DXF file
@@ -211,60 +207,60 @@ namespace FTLib
                         var w = circuitExtent.Width * 3 / 13 / 9;  // [mm], to match the max size of a component in the schematic of 13mm
                         var h = circuitExtent.Height * 3 / 13 / 9;  // [mm] , to match the max size of a component in the schematic of 13mm
                         string[] projectTextAllLines = new[] { prj._f4252_.text };
-                        SharedResources._f32bf_ = new FTPdfDoc(w, h, b_vertical_pages, AppName + " " + AppVersion, prj._f4252_.text,
+                        SharedResources.PdfDocument = new FTPdfDoc(w, h, b_vertical_pages, AppName + " " + AppVersion, prj._f4252_.text,
                                                                 null
                                                                 );
 
-                        SharedResources._f32bf_.OldDPI = dpi;
-                        SharedResources._f32bf_.SetLineCap(System.Drawing.Drawing2D.LineCap.Round);
-                        if (!SharedResources._f32c6_.Equals(Color.Transparent))
-                            SharedResources._f32bf_.SetFillColor(SharedResources._f32c6_, true);
+                        SharedResources.PdfDocument.OldDPI = dpi;
+                        SharedResources.PdfDocument.SetLineCap(System.Drawing.Drawing2D.LineCap.Round);
+                        if (!SharedResources.ExportBackColor.Equals(Color.Transparent))
+                            SharedResources.PdfDocument.SetFillColor(SharedResources.ExportBackColor, true);
                         else  // default: print with background by copy color
-                            SharedResources._f32bf_.SetFillColor(-1, -1, -1, -1, true);  // from color
+                            SharedResources.PdfDocument.SetFillColor(-1, -1, -1, -1, true);  // from color
 
                         // In continuous print no page is added; only the shared counter advances.
-                        if (SharedResources._f32c4_) // continuous print: don't render any page at all
-                            SharedResources._f32c5_++;
+                        if (SharedResources.OptionFlag8) // continuous print: don't render any page at all
+                            SharedResources.ExportCounter++;
                         else
-                            SharedResources._f32bf_.AddPage(projectTextAllLines);
+                            SharedResources.PdfDocument.AddPage(projectTextAllLines);
 
                         // This shared flag is forced on for the rendering pass and put back to its
                         // old value afterwards.
-                        bool old__global_res__f32bd_ = SharedResources._f32bd_;
+                        bool old__global_res__f32bd_ = SharedResources.OptionFlag7;
 
-                        SharedResources._f32bd_ = true;
+                        SharedResources.OptionFlag7 = true;
                         // The shared render state is created on demand and set back to null after
                         // the page is drawn.
-                        if (SharedResources._f32c8_ == null) SharedResources._f32c8_ = new _c1c7_();
+                        if (SharedResources.RenderContext == null) SharedResources.RenderContext = new DisplayList();
 
                         // Without a reference device, a small bitmap supplies a Graphics for
                         // measuring text, created only once.
-                        if (SharedResources.reference_device == null && SharedResources._f32db_ == null)
+                        if (SharedResources.reference_device == null && SharedResources.BackgroundImage == null)
                         {
-                            SharedResources._f32db_ = new Bitmap(1000, 100);
+                            SharedResources.BackgroundImage = new Bitmap(1000, 100);
                         }
-                        using (Graphics gr = SharedResources.reference_device == null ? Graphics.FromImage(SharedResources._f32db_) :
+                        using (Graphics gr = SharedResources.reference_device == null ? Graphics.FromImage(SharedResources.BackgroundImage) :
                                                                             SharedResources.reference_device.CreateGraphics())  // for text width  with graphics unit world
                         {
                             circuit._f2dae_();  // update the selection
 
-                            SharedResources._f32c8_._f14e2_ = 1;
+                            SharedResources.RenderContext.l_trans_x = 1;
 
-                            SharedResources._f32c8_._f14e3_ = 1;
-                            SharedResources._f32ca_ = dpi;
+                            SharedResources.RenderContext.l_text_scale = 1;
+                            SharedResources.ZoomPercent = dpi;
                             // The zoom is divided by the caller's scale. For example, zoom 6 with
                             // scale 2 gives 3.
-                            SharedResources._f32cb_ = zoom / scale;  // if the circuit was scaled always zoom by default.
-                            SharedResources._f32c8_.zoom = zoom;
-                            circuit._f2f37_(gr, -1, new _s22_(0, 0), SharedResources._f32c8_.zoom, false, true, null, null, null);
-                            if (SharedResources._f32c8_ != null)
-                                SharedResources._f32c8_.Clear(true);
+                            SharedResources.ZoomFactor = zoom / scale;  // if the circuit was scaled always zoom by default.
+                            SharedResources.RenderContext.zoom = zoom;
+                            circuit._f2f37_(gr, -1, new SizeD(0, 0), SharedResources.RenderContext.zoom, false, true, null, null, null);
+                            if (SharedResources.RenderContext != null)
+                                SharedResources.RenderContext.Clear(true);
                         }
-                        SharedResources._f32bd_ = old__global_res__f32bd_;
-                        SharedResources._f32c8_ = null;
+                        SharedResources.OptionFlag7 = old__global_res__f32bd_;
+                        SharedResources.RenderContext = null;
 
-                        bool b = SharedResources._f32bf_.Save(sfilename, false);
-                        SharedResources._f32bf_ = null;
+                        bool b = SharedResources.PdfDocument.Save(sfilename, false);
+                        SharedResources.PdfDocument = null;
 
                         return (sfilename, circuit, prj, result.ErrorMessage);
                     }
@@ -275,7 +271,7 @@ namespace FTLib
                     {
                         // Clears the shared PDF document on every exit from this block, so a later
                         // call never finds one left over.
-                        SharedResources._f32bf_ = null;
+                        SharedResources.PdfDocument = null;
                     }
                 }
                 else

@@ -20,7 +20,7 @@ namespace FTLib
         {
             try
             {
-                if (!_f3c03_())
+                if (!CheckT2R_())
                 {
                     return (null, null, null, "Missing license!");
                 }
@@ -39,7 +39,7 @@ namespace FTLib
 
                 string current_prj_file = null;
 
-                FTCircuit circ = new FTCircuit(_f12fb_, clist);
+                FTCircuit circ = new FTCircuit(ftkb, clist);
                 // Components are replaced by a clone before any layout change.
                 circ.Components = circ.Clone(true, true, true);
                 circ.description = "";
@@ -56,7 +56,7 @@ namespace FTLib
                     string plt = plan_types[pt];
                     if (DomainStringText.TryGetValue(plt, out string ptv))
                     {
-                        circ.description += SharedResources.TraAny(ptv, lang) + ", ";
+                        circ.description += SharedResources.TransLang(ptv, lang) + ", ";
                     }
                 }
                 // Removes the trailing separator; if no type was known, the raw plan type string
@@ -67,8 +67,8 @@ namespace FTLib
                     circ.description = plan_type;
                 }
 
-                circ._f2624_._f33f3_();
-                circ._f2624_._f33eb_ = true;
+                circ._f2624_.SetDefault();
+                circ._f2624_.landscape = true;
                 _f3bf6_(circ);
 
                 circ.file_name = "sym.circ";
@@ -91,7 +91,7 @@ namespace FTLib
                         // The template is copied to a temporary file for the reader and deleted
                         // right after reading.
                         string sprj = _f3be6_(stprj, "fsprj");
-                        XMLInOut xio = new XMLInOut(_f12fb_);
+                        XMLInOut xio = new XMLInOut(ftkb);
                         proj = xio.XMLReadProject(sprj, null);
                         File.Delete(sprj);
                         proj._f4252_._f2275_ = lang;
@@ -117,7 +117,7 @@ namespace FTLib
                         {
                             current_prj_file = _f3be6_(stfrm, "frm");
 
-                            var proj_frm = FTProject._f4299_(current_prj_file, _f12fb_);
+                            var proj_frm = FTProject._f4299_(current_prj_file, ftkb);
                             if (proj_frm != null)
                             {
                                 // The frame file is kept as a temporary copy until the project is
@@ -145,9 +145,9 @@ namespace FTLib
                     double component_block_pitch = 250;
                     // Centers the symbol vertically on the sheet; symbols taller than 100 are
                     // instead placed one block pitch of 250 above the bottom edge.
-                    double shift_y = ((circ._f2624_._f33eb_ ? circ._f2624_._f1841_ : circ._f2624_._f1842_) / 2) - bbox.Height / 2 - bbox.Top;
+                    double shift_y = ((circ._f2624_.landscape ? circ._f2624_.WidthPx : circ._f2624_.HeightPx) / 2) - bbox.Height / 2 - bbox.Top;
                     if (bbox.Height > 100)
-                        shift_y = ((circ._f2624_._f33eb_ ? circ._f2624_._f1841_ : circ._f2624_._f1842_)) - bbox.Height - bbox.Top - component_block_pitch;
+                        shift_y = ((circ._f2624_.landscape ? circ._f2624_.WidthPx : circ._f2624_.HeightPx)) - bbox.Height - bbox.Top - component_block_pitch;
 
                    
                     // Components on layer 0 or below are never moved.
@@ -177,7 +177,7 @@ namespace FTLib
                 // calculate the part number designation and component id
                 await AssignReferenceDesignations(circ, func, submodule, part_number, proj);
 
-                proj.UpdateProjectISOReferences(_f12fb_);
+                proj.UpdateProjectISOReferences(ftkb);
                 // Circuit ids start at 1 and skip isometry and internal symbols, so numbering has
                 // no gaps for those.
                 int c_id = 1;
@@ -196,7 +196,7 @@ namespace FTLib
                     // we rebuild the project so clear the undo/redo grid
                     proj._f4295_();
 
-                    XMLInOut xio = new XMLInOut(_f12fb_);
+                    XMLInOut xio = new XMLInOut(ftkb);
                     xio._f32ec_ = AppName; // artnam
                     xio._f1cba_ = remark; // remark
                     xio._f495c_(shead, proj, false, null);
@@ -222,7 +222,7 @@ namespace FTLib
         {
             try
             {
-                if (!_f3c03_())
+                if (!CheckT2R_())
                 {
                     return (null, "Missing license!");
                 }
@@ -262,39 +262,39 @@ namespace FTLib
                     var svg_scale = scale;
 
                     SharedResources.SVG = new StringBuilder();
-                    SharedResources._f32c0_ = thin_lw;
+                    SharedResources.ExportScaleX = thin_lw;
                     SharedResources.SVG.AppendLine("<?xml version=\"1.0\" standalone=\"no\" ?>");
                     SharedResources.SVG.AppendLine("<!-- Creator: " + AppName + " " + remark + " -->");
-                    SharedResources.SVG.AppendLine(string.Format(SharedResources._f138_, "<svg width=\"{0:G}\" height=\"{1:G}\" version=\"1.1\" xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\">", (int)(((rect.X + rect.Width) * scale * SharedResources._f32c0_) + defScale), (int)(((rect.Y + rect.Height) * scale * SharedResources._f32c0_) + defScale)));
+                    SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<svg width=\"{0:G}\" height=\"{1:G}\" version=\"1.1\" xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\">", (int)(((rect.X + rect.Width) * scale * SharedResources.ExportScaleX) + defScale), (int)(((rect.Y + rect.Height) * scale * SharedResources.ExportScaleX) + defScale)));
 
                     // The SVG output flag is global and is restored after drawing so later screen
                     // drawing is unaffected.
-                    var saved_svg_flag = SharedResources._f32bd_;
-                    SharedResources._f32bd_ = true;
-                    if (SharedResources._f32c8_ == null)
+                    var saved_svg_flag = SharedResources.OptionFlag7;
+                    SharedResources.OptionFlag7 = true;
+                    if (SharedResources.RenderContext == null)
                     {
-                        SharedResources._f32c8_ = new _c1c7_();
+                        SharedResources.RenderContext = new DisplayList();
                     }
                     // A small bitmap provides a Graphics when no reference device exists; it is
                     // created once and reused.
-                    if (SharedResources.reference_device == null && SharedResources._f32db_ == null)
-                        SharedResources._f32db_ = new Bitmap(1000, 100);
+                    if (SharedResources.reference_device == null && SharedResources.BackgroundImage == null)
+                        SharedResources.BackgroundImage = new Bitmap(1000, 100);
 
-                    using (var graphics = SharedResources.reference_device == null ? Graphics.FromImage(SharedResources._f32db_) : SharedResources.reference_device.CreateGraphics())
+                    using (var graphics = SharedResources.reference_device == null ? Graphics.FromImage(SharedResources.BackgroundImage) : SharedResources.reference_device.CreateGraphics())
                     {
                         circ._f2dae_();
-                        SharedResources._f32c8_._f14e2_ = SharedResources._f32c8_._f14e3_ = 1;
-                        SharedResources._f32ca_ = 100;
+                        SharedResources.RenderContext.l_trans_x = SharedResources.RenderContext.l_text_scale = 1;
+                        SharedResources.ZoomPercent = 100;
                         // Both values are equal here, so this ratio is always 1.
-                        SharedResources._f32cb_ = svg_scale / scale;
-                        SharedResources._f32c8_.zoom = svg_scale;
-                        circ._f2f37_(graphics, -1, new _s22_(0, 0), SharedResources._f32c8_.zoom, false, true);
-                        if (SharedResources._f32c8_ != null)
-                            SharedResources._f32c8_.Clear(true);
+                        SharedResources.ZoomFactor = svg_scale / scale;
+                        SharedResources.RenderContext.zoom = svg_scale;
+                        circ._f2f37_(graphics, -1, new SizeD(0, 0), SharedResources.RenderContext.zoom, false, true);
+                        if (SharedResources.RenderContext != null)
+                            SharedResources.RenderContext.Clear(true);
                     }
-                    SharedResources._f32bd_ = saved_svg_flag;
+                    SharedResources.OptionFlag7 = saved_svg_flag;
                     // The render state is dropped so the next call creates a fresh one.
-                    SharedResources._f32c8_ = null;
+                    SharedResources.RenderContext = null;
 
                     SharedResources.SVG.AppendLine("</svg>");
                     var str = SharedResources.SVG.ToString();

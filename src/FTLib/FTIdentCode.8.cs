@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Linq;
 using FTIdent;
-using FTIdent.Resources;
 using ValdeVan.FluidTools.Network;
 
 namespace FTLib
@@ -25,12 +24,12 @@ namespace FTLib
 
             try
             {
-                // Populate DbsCache from _f1860_ if it is empty
+                // Populate DbsCache from dbList if it is empty
                 if (DbsCache == null || DbsCache.Count < 1)
                 {
                     // A later entry with the same key overwrites an earlier one, so the last
                     // database row for a part number wins.
-                    foreach (var db in _f1860_)
+                    foreach (var db in dbList)
                     {
                         DbsCache[db._f2831_] = db;
                     }
@@ -81,9 +80,9 @@ namespace FTLib
                 if (!String.IsNullOrEmpty(part_number) && SharedResources.PartNoRemapping.ContainsKey(part_number))
                 {
                     var PartNoWorker = SharedResources.PartNoRemapping[part_number];
-                    if (PartNoWorker._f32fe_)
+                    if (PartNoWorker.HasMappings)
                     { 
-                        foreach (var ns in PartNoWorker._f32ff_)
+                        foreach (var ns in PartNoWorker.Mappings)
                         {
                             if (ns.SortOrder > 0 && !String.IsNullOrEmpty(ns.SymbolName))
                             {
@@ -195,7 +194,7 @@ namespace FTLib
                     string hydFile = _f3be6_(hydStream, "lib");
 
                     XMLInOut xmlInOut = new XMLInOut(null);
-                    // The three libraries go into _f3bdf_ in this order, and _f130c_ later uses
+                    // The three libraries go into symbolTrees in this order, and _f130c_ later uses
                     // the first two.
                     FTProject hydLib = xmlInOut.XMLReadProject(libFile);
                     FTProject hydSym = xmlInOut.XMLReadProject(symFile);
@@ -205,7 +204,7 @@ namespace FTLib
                     File.Delete(libFile);
                     File.Delete(symFile);
                     File.Delete(hydFile);
-                    _f3bdf_ = new List<FTProject>() { hydLib, hydSym, projHyd };
+                    symbolTrees = new List<FTProject>() { hydLib, hydSym, projHyd };
                     
                     Stream langStream = await GetFileStreamAsync.Invoke("lang.db");
                     string strDB = _f3be6_(langStream, "db");
@@ -215,9 +214,9 @@ namespace FTLib
 
                     Stream form_variants_dbStream = await GetFileStreamAsync.Invoke("xdki_xx.db");
                     string form_variants_db = _f3be6_(form_variants_dbStream, "db");
-                    // _f1860_ is the source SetAggregatorFiles_from_LibraryAsync uses to fill
+                    // dbList is the source SetAggregatorFiles_from_LibraryAsync uses to fill
                     // DbsCache when the cache is empty.
-                    _f1860_ = xmlInOut.XMLReadDkiDb(form_variants_db, true, false);
+                    dbList = xmlInOut.XMLReadDkiDb(form_variants_db, true, false);
                     File.Delete(form_variants_db);
 
                     Stream pno_replaceStream = await GetFileStreamAsync.Invoke("X_PART_NUMBER_MAPPING.db");
@@ -225,7 +224,7 @@ namespace FTLib
                     xmlInOut._f48ae_(pno_replace_db, true);
                     File.Delete(pno_replace_db);
 
-                    XMLInOut specReader = new XMLInOut(_f12fb_);
+                    XMLInOut specReader = new XMLInOut(ftkb);
                     Dictionary<string, _c21c_> symbolSpecs = new Dictionary<string, _c21c_>();
 
                     // Symbol specs have their own try block, so if they fail the outer load still
@@ -248,12 +247,12 @@ namespace FTLib
                             using (MemoryStream fdDataMemory = new MemoryStream(fdData))
                             using (MemoryStream unplacedMemory = new MemoryStream(unplacedData))
                             {
-                                SharedResources._f3364_ = FTDomainTools._c2fd_._f53a1_(fdDataMemory, unplacedMemory, null, null);
+                                SharedResources.BufferStream = FTDomainTools._c2fd_._f53a1_(fdDataMemory, unplacedMemory, null, null);
 
-                                Dictionary<string, _c21c_> readSpecs = specReader.XMLReadSymbolSpecs(SharedResources._f3364_);
+                                Dictionary<string, _c21c_> readSpecs = specReader.XMLReadSymbolSpecs(SharedResources.BufferStream);
                                 // The shared stream is put back to the start so the next reader
                                 // does not begin at the end of the stream.
-                                SharedResources._f3364_.Position = 0;
+                                SharedResources.BufferStream.Position = 0;
                                 if (readSpecs != null)
                                 {
                                     foreach (_c21c_ sym in readSpecs.Values)

@@ -41,7 +41,7 @@ namespace FTLib
                 // either way the name is given a "db" extension.
                 if (GetFileStreamAsync != null)
                     return await GetFileStreamAsync(Path.ChangeExtension(file, "db"));
-                var path = Path.ChangeExtension(Path.Combine(SharedResources._f2cba_, file), "db");
+                var path = Path.ChangeExtension(Path.Combine(SharedResources.DatabasePath, file), "db");
                 if (File.Exists(path))
                 {
                     var data = XMLInOut._f4779_(path);
@@ -69,7 +69,7 @@ namespace FTLib
                 var parameters = new Dictionary<string, string>();
                 parameters["caller-name"] = AppName;
                 parameters["caller-version"] = _f19d5_;
-                parameters["db-version"] = SharedResources._f3298_;
+                parameters["db-version"] = SharedResources.StatusText;
                 // Without a caller-supplied part number, one is looked up from the two identifiers
                 // before the request parameters are built.
                 if (string.IsNullOrEmpty(part_number))
@@ -97,7 +97,7 @@ namespace FTLib
                         // Each circuit starts 144 units below the previous circuit's bottom edge,
                         // so circuits stack vertically; e.g. a first circuit ending at Bottom 500
                         // puts the next one's origin at 644.
-                        var components = _f13aa_(_f12fb_, sym_lib_graphics, circuitFiles[circuitName], pp.Item1, pp.Item2, pp.Item3, pp.Item4, y + 144, out rect);
+                        var components = _f13aa_(ftkb, sym_lib_graphics, circuitFiles[circuitName], pp.Item1, pp.Item2, pp.Item3, pp.Item4, y + 144, out rect);
                         if (components != null && components.Count > 0)
                         {
                             allComponents.AddRange(components);
@@ -143,21 +143,21 @@ namespace FTLib
                         if (d.show && !d._f2d29_)
                             shown.Add(d._f2e_, d);
                 var attrName = _f1e16_;
-                var identValue = comp.DKI.GetAttributeValue(FTConst._f3ebd_);
+                var identValue = comp.DKI.GetAttributeValue(FTConst.DKIIdentCode1);
                 if (!string.IsNullOrEmpty(identValue))
-                    comp.DKI.SetAttribute(FTConst._f3eb4_, SharedResources._f3379_(FTConst._f3eb4_, lang), identValue, comp.DKI._f344c_(FTConst._f3eb4_));
+                    comp.DKI.SetAttribute(FTConst.DKIType, SharedResources.TransDoc(FTConst.DKIType, lang), identValue, comp.DKI._f344c_(FTConst.DKIType));
                 // The label attribute falls back in a fixed order: the requested name, then
                 // _f3eb4_, _f3ebe_, _f3ebd_; _f3eb2_ is tried only if the chosen attribute is
                 // missing or empty.
                 var attr = comp.DKI.GetAttribute(attrName);
                 if (attr == null)
-                    attr = comp.DKI.GetAttribute(attrName = FTConst._f3eb4_);
+                    attr = comp.DKI.GetAttribute(attrName = FTConst.DKIType);
                 if (attr == null)
-                    attr = comp.DKI.GetAttribute(attrName = FTConst._f3ebe_);
+                    attr = comp.DKI.GetAttribute(attrName = FTConst.DKIIdentCode2);
                 if (attr == null)
-                    attr = comp.DKI.GetAttribute(attrName = FTConst._f3ebd_);
+                    attr = comp.DKI.GetAttribute(attrName = FTConst.DKIIdentCode1);
                 if (attr == null || attr.value == null || attr.value.Length < 1)
-                    attr = comp.DKI.GetAttribute(attrName = FTConst._f3eb2_);
+                    attr = comp.DKI.GetAttribute(attrName = FTConst.DKIPartNumber);
                 if (attr != null)
                 {
                     var rpno = new FTComponent(FTObject.ObjectType.Text, null, true);
@@ -185,7 +185,7 @@ namespace FTLib
                     rpno.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(text, FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18e_, 0, Color.Black, ftvAlign, fthAlign, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
                     // The text box is bound to the attribute's ID, and attribute and label
                     // reference each other so either can find the other.
-                    rpno.GraphProps.text_box._f31a1_ = new long[] { attr.ID };
+                    rpno.GraphProps.text_box.attributeIds = new long[] { attr.ID };
                     _fd40_.Add(rpno);
                     attr._f3883_ = rpno;
                     rpno._f38d7_ = comp;
@@ -194,8 +194,8 @@ namespace FTLib
                 // when it is empty and a label attribute was found.
                 if (string.IsNullOrEmpty(comp.DKI.part_nr))
                 {
-                    var ident1 = comp.DKI.GetAttributeValue(FTConst._f3ebd_);
-                    var ident2 = comp.DKI.GetAttributeValue(FTConst._f3ebe_);
+                    var ident1 = comp.DKI.GetAttributeValue(FTConst.DKIIdentCode1);
+                    var ident2 = comp.DKI.GetAttributeValue(FTConst.DKIIdentCode2);
                     string partNumber = "";
                     string altPartNumber = "";
                     if (attr != null)

@@ -108,8 +108,8 @@ namespace FTLib
 
         public string ErrorMessage { get; private set; }
 
-        public AdoDb._s15_[] _f11be_ = null;
-        AdoDb._s15_[] tableRows = null;
+        public AdoDb.LanguageInfo[] _f11be_ = null;
+        AdoDb.LanguageInfo[] tableRows = null;
 
         internal System.Collections.Generic.Dictionary<string, FTCircuit> PartNoCacheDKI = new System.Collections.Generic.Dictionary<string, FTCircuit>();
         internal System.Collections.Generic.Dictionary<string, FTCircuit> PartNoCacheFD = new System.Collections.Generic.Dictionary<string, FTCircuit>();
@@ -206,7 +206,7 @@ namespace FTLib
                                                 {
                                                     try
                                                     {
-                                                        if (con._f2836_ == FTObject._c2e5_.ElectricSinglePole)
+                                                        if (con._f2836_ == FTObject.Domain.ElectricSinglePole)
                                                         {
                                                             setup.Add(design_number);
                                                             if (con._f39a5_ == null)
@@ -246,10 +246,10 @@ namespace FTLib
                     // set has been seen, each later sub-document with ParentID other than "0" and
                     // no type yet gets "universal-interface". Sub-documents that come before the
                     // match are left as they are.
-                    foreach (SharedResources._c194_ val in SharedResources.PartNoRemapping.Values)
+                    foreach (SharedResources.PartNoMapping val in SharedResources.PartNoRemapping.Values)
                     {
                         bool found = false;
-                        foreach (SharedResources._c194_._c195_ sub_doc in val._f32ff_)
+                        foreach (SharedResources.PartNoMapping.MappingEntry sub_doc in val.Mappings)
                         {
                             if (!string.IsNullOrEmpty(sub_doc.SymbolName))
                             {
@@ -366,16 +366,16 @@ namespace FTLib
                                                             con_descr._f3d37_ = new PointD(text.GraphProps.origin.X - abs_org.X, text.GraphProps.origin.Y - abs_org.Y);
 
                                                             FTComponent.ComponentGraphics.FTTextBox txtbox = text.GraphProps.text_box;
-                                                            con_descr._f35b3_ = txtbox._f35b3_;
-                                                            if (con_descr._f35b3_ == FTComponent.ComponentGraphics._f354f_.Right)
+                                                            con_descr.halign = txtbox.halign;
+                                                            if (con_descr.halign == FTComponent.ComponentGraphics._f354f_.Right)
                                                             { con_descr._f3d37_.X += text.GraphProps.extent.Width; }
-                                                            else if (con_descr._f35b3_ == FTComponent.ComponentGraphics._f354f_.Center)
+                                                            else if (con_descr.halign == FTComponent.ComponentGraphics._f354f_.Center)
                                                             { con_descr._f3d37_.X += text.GraphProps.extent.Width / 2; }
 
-                                                            con_descr._f35b4_ = txtbox._f35b4_;
-                                                            if (con_descr._f35b4_ == FTComponent.ComponentGraphics._f3550_.Bottom)
+                                                            con_descr.valign = txtbox.valign;
+                                                            if (con_descr.valign == FTComponent.ComponentGraphics._f3550_.Bottom)
                                                             { con_descr._f3d37_.Y += text.GraphProps.extent.Height; }
-                                                            else if (con_descr._f35b4_ == FTComponent.ComponentGraphics._f3550_.Center)
+                                                            else if (con_descr.valign == FTComponent.ComponentGraphics._f3550_.Center)
                                                             { con_descr._f3d37_.Y += text.GraphProps.extent.Height / 2; }
 
                                                             if (doctype.con_descr_pos == null)
@@ -418,7 +418,7 @@ namespace FTLib
                                                     {
                                                         // The connector's text label is kept in step with
                                                         // the new designation through the first text line.
-                                                        con._f39a7_.GraphProps.text_box._f2f81_[0] = con.designation;
+                                                        con._f39a7_.GraphProps.text_box.lines[0] = con.designation;
                                                     }
                                                 }
                                             }
@@ -432,7 +432,7 @@ namespace FTLib
                                                     con.designation = old_designation;
                                                     if (con._f39a7_ != null)
                                                     {
-                                                        con._f39a7_.GraphProps.text_box._f2f81_[0] = con.designation;
+                                                        con._f39a7_.GraphProps.text_box.lines[0] = con.designation;
                                                     }
                                                 }
                                             }
@@ -459,9 +459,9 @@ namespace FTLib
                                         {
                                             comp.designation = doctype.designation;
                                         }
-                                        comp._f340c_._f38da_ = comp.designation;
+                                        comp._f340c_.cm_id = comp.designation;
                                         comp._f340c_.designating_system = doctype.designating_system;
-                                        comp._f340c_._f38df_ = true;
+                                        comp._f340c_.blueprint_object = true;
 
                                         // When _f3878_ is set from the spec, _f1247_ is always
                                         // cleared.
@@ -496,7 +496,7 @@ namespace FTLib
                                             {
                                                 FTConnector new_label = null;
                                                 FTConnector check = comp._f397b_("E");
-                                                if (check != null && check._f2836_ == FTObject._c2e5_.ElectricLabel && check._f39a5_ == null)
+                                                if (check != null && check._f2836_ == FTObject.Domain.ElectricLabel && check._f39a5_ == null)
                                                 {
                                                     new_label = check;
                                                 }
@@ -510,7 +510,7 @@ namespace FTLib
                                                 }
                                                 if (new_label == null)
                                                 {
-                                                    new_label = new FTConnector(FTObject._c2e5_.ElectricLabel);
+                                                    new_label = new FTConnector(FTObject.Domain.ElectricLabel);
                                                     new_label._f2d74_ = "E";
                                                     new_label.GraphProps._f3997_ = new PointD(0, 0);
                                                     comp.AddConnector(comp.GraphProps.Layers[0], new_label);
@@ -535,7 +535,7 @@ namespace FTLib
                                             {
                                                 try
                                                 {
-                                                    if (con._f2836_ == FTObject._c2e5_.ElectricLabel)
+                                                    if (con._f2836_ == FTObject.Domain.ElectricLabel)
                                                     {
                                                         con._f39a5_ = new FTConnector._c1c0_();
                                                         con._f39a5_._f154a_ = "electric-plug";
@@ -562,7 +562,7 @@ namespace FTLib
                                             {
                                                 try
                                                 {
-                                                    if (con._f2836_ == FTObject._c2e5_.ElectricLabel && (doctype._f526_.EndsWith("-valve") || con.component._f38d1_ == true))
+                                                    if (con._f2836_ == FTObject.Domain.ElectricLabel && (doctype._f526_.EndsWith("-valve") || con.component._f38d1_ == true))
                                                     {
                                                         con._f39a5_ = new FTConnector._c1c0_();
                                                         con._f39a5_._f154a_ = "solenoid-valve-coil-target";
@@ -622,27 +622,27 @@ namespace FTLib
                                                             error_list += _exe.Message + " | ";
                                                         }
                                                     }
-                                                    else if (con._f2836_ == FTObject._c2e5_.ElectricLabel && doctype._f526_.StartsWith("motor-controller"))
+                                                    else if (con._f2836_ == FTObject.Domain.ElectricLabel && doctype._f526_.StartsWith("motor-controller"))
                                                     {
                                                         con._f39a5_ = new FTConnector._c1c0_();
                                                         con._f39a5_._f154a_ = "controller-interface-target";
                                                     }
-                                                    else if (con._f2836_ == FTObject._c2e5_.ElectricSinglePole && doctype._f526_.StartsWith("motor-controller"))
+                                                    else if (con._f2836_ == FTObject.Domain.ElectricSinglePole && doctype._f526_.StartsWith("motor-controller"))
                                                     {
                                                         con._f39a5_ = new FTConnector._c1c0_();
                                                         con._f39a5_._f154a_ = "controller-interface-target";
                                                     }
-                                                    else if (con._f2836_ == FTObject._c2e5_.ElectricLabel && doctype._f526_.EndsWith("-motor"))
+                                                    else if (con._f2836_ == FTObject.Domain.ElectricLabel && doctype._f526_.EndsWith("-motor"))
                                                     {
                                                         con._f39a5_ = new FTConnector._c1c0_();
                                                         con._f39a5_._f154a_ = "motor-interface-target";
                                                     }
-                                                    else if (con._f2836_ == FTObject._c2e5_.ElectricSinglePole && doctype._f526_.EndsWith("-motor"))
+                                                    else if (con._f2836_ == FTObject.Domain.ElectricSinglePole && doctype._f526_.EndsWith("-motor"))
                                                     {
                                                         con._f39a5_ = new FTConnector._c1c0_();
                                                         con._f39a5_._f154a_ = "motor-interface-target";
                                                     }
-                                                    else if (con._f2836_ == FTObject._c2e5_.Pneumatic)
+                                                    else if (con._f2836_ == FTObject.Domain.Pneumatic)
                                                     {
                                                         FTConnector.Pos con_pos = con._f39c9_();
                                                         // Ports at Up or Right count as right-hand ports.
@@ -748,7 +748,7 @@ namespace FTLib
         {
             try
             {
-                string db_path = System.IO.Path.Combine(SharedResources._f2cba_, "X_VARIANTS.db");
+                string db_path = System.IO.Path.Combine(SharedResources.DatabasePath, "X_VARIANTS.db");
                 // The store is opened again whenever the db file is missing. This is besides the
                 // first use.
                 if (Ident == null || !System.IO.File.Exists(db_path))

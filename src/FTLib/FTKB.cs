@@ -130,7 +130,7 @@ public class FTKB
 		try {
 			// Components with no alias are resolved by their model name; otherwise the alias
 			// lookup is used.
-			return string.IsNullOrEmpty(comp._f34c0_) && comp._f3406_ != null ? GetClass(comp._f3406_.MoName) : GetClassByAlias(comp._f34c0_);
+			return string.IsNullOrEmpty(comp.Name) && comp._f3406_ != null ? GetClass(comp._f3406_.MoName) : GetClassByAlias(comp.Name);
 		} catch {
 			return null;
 		}
@@ -481,41 +481,41 @@ public class FTKB
 			/// than one kind. An unknown string gives a plain FTUnit, which does not convert.
 			/// </summary>
 			public static FTUnit GetParameterUnit(string unit_str) {
-				if (FTConvert._f3f8e_(unit_str)) return new LengthUnit(unit_str);
-				if (FTConvert._f3f95_(unit_str)) return new UnitKind02(unit_str);
-				if (FTConvert._f3fa7_(unit_str)) return new UnitKind03(unit_str);
-				if (FTConvert._f3f9b_(unit_str)) return new UnitKind04(unit_str);
-				if (FTConvert._f3fa1_(unit_str)) return new UnitKind05(unit_str);
-				if (FTConvert._f3fad_(unit_str)) return new UnitKind06(unit_str);
-				if (FTConvert._f3fb3_(unit_str)) return new UnitKind07(unit_str);
-				if (FTConvert._f3fb9_(unit_str)) return new UnitKind08(unit_str);
-				if (FTConvert._f3fbf_(unit_str)) return new UnitKind09(unit_str);
-				if (FTConvert._f3fc5_(unit_str)) return new PressureUnit(unit_str);
-				if (FTConvert._f3fcb_(unit_str)) return new FlowUnit(unit_str);
-				if (FTConvert._f3fd1_(unit_str)) return new UnitKind12(unit_str);
-				if (FTConvert._f4019_(unit_str)) return new UnitKind33(unit_str);
-				if (FTConvert._f3fd7_(unit_str)) return new UnitKind13(unit_str);
-				if (FTConvert._f3fdd_(unit_str)) return new UnitKind14(unit_str);
-				if (FTConvert._f3fe3_(unit_str)) return new UnitKind15(unit_str);
-				if (FTConvert._f3fe9_(unit_str)) return new UnitKind16(unit_str);
-				if (FTConvert._f3fef_(unit_str)) return new UnitKind17(unit_str);
-				if (FTConvert._f3ff5_(unit_str)) return new UnitKind18(unit_str);
-				if (FTConvert._f3ffb_(unit_str)) return new UnitKind20(unit_str);
-				if (FTConvert._f4001_(unit_str)) return new UnitKind21(unit_str);
-				if (FTConvert._f4007_(unit_str)) return new UnitKind22(unit_str);
-				if (FTConvert._f4013_(unit_str)) return new UnitKind23(unit_str);
-				if (FTConvert._f400d_(unit_str)) return new UnitKind19(unit_str);
-				if (FTConvert._f401f_(unit_str)) return new UnitKind24(unit_str);
-				if (FTConvert._f4025_(unit_str)) return new UnitKind25(unit_str);
-				if (FTConvert._f402b_(unit_str)) return new UnitKind26(unit_str);
-				if (FTConvert._f4031_(unit_str)) return new UnitKind27(unit_str);
-				if (FTConvert._f4037_(unit_str)) return new UnitKind28(unit_str);
-				if (FTConvert._f403d_(unit_str)) return new UnitKind29(unit_str);
-				if (FTConvert._f4043_(unit_str)) return new UnitKind30(unit_str);
-				if (FTConvert._f4049_(unit_str)) return new UnitKind31(unit_str);
-				if (FTConvert._f404f_(unit_str)) return new UnitKind32(unit_str);
-				if (FTConvert._f4055_(unit_str)) return new UnitKind34(unit_str);
-				if (FTConvert._f405b_(unit_str)) return new UnitKind35(unit_str);
+				if (FTConvert.ContainsInUnitLength(unit_str)) return new LengthUnit(unit_str);
+				if (FTConvert.ContainsInUnitTime(unit_str)) return new UnitKind02(unit_str);
+				if (FTConvert.ContainsInUnitAngle(unit_str)) return new UnitKind03(unit_str);
+				if (FTConvert.ContainsInUnitArea(unit_str)) return new UnitKind04(unit_str);
+				if (FTConvert.ContainsInUnitVolume(unit_str)) return new UnitKind05(unit_str);
+				if (FTConvert.ContainsInUnitSpeed(unit_str)) return new UnitKind06(unit_str);
+				if (FTConvert.ContainsInUnitDynamic(unit_str)) return new UnitKind07(unit_str);
+				if (FTConvert.ContainsInUnitForce(unit_str)) return new UnitKind08(unit_str);
+				if (FTConvert.ContainsInUnitMass(unit_str)) return new UnitKind09(unit_str);
+				if (FTConvert.ContainsInUnitPressure(unit_str)) return new PressureUnit(unit_str);
+				if (FTConvert.ContainsInUnitFlow(unit_str)) return new FlowUnit(unit_str);
+				if (FTConvert.ContainsInUnitRot(unit_str)) return new UnitKind12(unit_str);
+				if (FTConvert.ContainsInUnitEfficiency(unit_str)) return new UnitKind33(unit_str);
+				if (FTConvert.ContainsInUnitCurrent(unit_str)) return new UnitKind13(unit_str);
+				if (FTConvert.ContainsInUnitVoltage(unit_str)) return new UnitKind14(unit_str);
+				if (FTConvert.ContainsInUnitResistance(unit_str)) return new UnitKind15(unit_str);
+				if (FTConvert.ContainsInUnitCapacitance(unit_str)) return new UnitKind16(unit_str);
+				if (FTConvert.ContainsInUnitInductance(unit_str)) return new UnitKind17(unit_str);
+				if (FTConvert.ContainsInUnitFrequency(unit_str)) return new UnitKind18(unit_str);
+				if (FTConvert.ContainsInUnitPower(unit_str)) return new UnitKind20(unit_str);
+				if (FTConvert.ContainsInUnitApparentPower(unit_str)) return new UnitKind21(unit_str);
+				if (FTConvert.ContainsInUnitReactivePower(unit_str)) return new UnitKind22(unit_str);
+				if (FTConvert.ContainsInUnitTemperature(unit_str)) return new UnitKind23(unit_str);
+				if (FTConvert.ContainsInUnitTorque(unit_str)) return new UnitKind19(unit_str);
+				if (FTConvert.ContainsInUnitDensity(unit_str)) return new UnitKind24(unit_str);
+				if (FTConvert.ContainsInUnitKinematicViscosity(unit_str)) return new UnitKind25(unit_str);
+				if (FTConvert.ContainsInUnitSpecificHeat(unit_str)) return new UnitKind26(unit_str);
+				if (FTConvert.ContainsInUnitCompressibility(unit_str)) return new UnitKind27(unit_str);
+				if (FTConvert.ContainsInUnitDragCoefficient(unit_str)) return new UnitKind28(unit_str);
+				if (FTConvert.ContainsInUnitValveLeakageCoefficient(unit_str)) return new UnitKind29(unit_str);
+				if (FTConvert.ContainsInUnitDynamicViscosity(unit_str)) return new UnitKind30(unit_str);
+				if (FTConvert.ContainsInUnitInertia(unit_str)) return new UnitKind31(unit_str);
+				if (FTConvert.ContainsInUnitGravityAcceleration(unit_str)) return new UnitKind32(unit_str);
+				if (FTConvert.ContainsInUnitResistivity(unit_str)) return new UnitKind34(unit_str);
+				if (FTConvert.ContainsInUnitVoltageContactRate(unit_str)) return new UnitKind35(unit_str);
 				return new FTUnit();
 			}
 			public virtual double Convert(double val, FTUnit unit) { return GetUnitValue(val, unit.GetUnitString()); }
@@ -552,343 +552,343 @@ public class FTKB
 				public FTUnitLength SelectedUnit = FTUnitLength.Unit_m;
 				public LengthUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitLength(unit_str); }
 				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitLength(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3f8d_(); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitLengthList(); }
 				public override string GetUnitString() { return FTConvert.GetUnitLengthStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind02 : FTUnit
 			{
-				public _f33cc_ SelectedUnit = _f33cc_._ee6_;
-				public UnitKind02(string unit_str) { SelectedUnit = FTConvert._f3f96_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3f96_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3f94_(); }
-				public override string GetUnitString() { return FTConvert._f3f97_(SelectedUnit); }
+				public FTUnitTime SelectedUnit = FTUnitTime.Unit_s;
+				public UnitKind02(string unit_str) { SelectedUnit = FTConvert.GetFTUnitTime(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitTime(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitTimeList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitTimeStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind03 : FTUnit
 			{
-				public _f33cd_ SelectedUnit = _f33cd_._eea_;
-				public UnitKind03(string unit_str) { SelectedUnit = FTConvert._f3fa8_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3fa8_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fa6_(); }
-				public override string GetUnitString() { return FTConvert._f3fa9_(SelectedUnit); }
+				public FTUnitAngle SelectedUnit = FTUnitAngle.Unit_deg;
+				public UnitKind03(string unit_str) { SelectedUnit = FTConvert.GetFTUnitAngle(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitAngle(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitAngleList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitAngleStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind04 : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33ce_._eee_; } }
-				public _f33ce_ SelectedUnit = _f33ce_._eed_;
-				public UnitKind04(string unit_str) { SelectedUnit = FTConvert._f3f9c_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3f9c_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3f9a_(); }
-				public override string GetUnitString() { return FTConvert._f3f9d_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitArea.Unit_in2; } }
+				public FTUnitArea SelectedUnit = FTUnitArea.Unit_cm2;
+				public UnitKind04(string unit_str) { SelectedUnit = FTConvert.GetFTUnitArea(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitArea(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitAreaList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitAreaStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind05 : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33cf_._ef3_ && SelectedUnit != _f33cf_._ef2_ && SelectedUnit != _f33cf_._ef4_ && SelectedUnit != _f33cf_._ef5_; } }
-				public _f33cf_ SelectedUnit = _f33cf_._eef_;
-				public UnitKind05(string unit_str) { SelectedUnit = FTConvert._f3fa2_(unit_str); }
-				public UnitKind05(_f33cf_ unit) { SelectedUnit = unit; }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3fa2_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fa0_(); }
-				public override string GetUnitString() { return FTConvert._f3fa3_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitVolume.Unit_UK_gal && SelectedUnit != FTUnitVolume.Unit_US_gal && SelectedUnit != FTUnitVolume.Unit_in3 && SelectedUnit != FTUnitVolume.Unit_ft3; } }
+				public FTUnitVolume SelectedUnit = FTUnitVolume.Unit_l;
+				public UnitKind05(string unit_str) { SelectedUnit = FTConvert.GetFTUnitVolume(unit_str); }
+				public UnitKind05(FTUnitVolume unit) { SelectedUnit = unit; }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitVolume(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitVolumeList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitVolumeStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind06 : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33c6_._ece_ && SelectedUnit != _f33c6_._ecd_ && SelectedUnit != _f33c6_._ecf_; } }
-				public _f33c6_ SelectedUnit = _f33c6_._ecb_;
-				public UnitKind06(string unit_str) { SelectedUnit = FTConvert._f3fae_(unit_str); }
-				public UnitKind06(_f33c6_ unit) { SelectedUnit = unit; }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3fae_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fac_(); }
-				public override string GetUnitString() { return FTConvert._f3faf_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitSpeed.Unit_ft_s && SelectedUnit != FTUnitSpeed.Unit_in_s && SelectedUnit != FTUnitSpeed.Unit_mph; } }
+				public FTUnitSpeed SelectedUnit = FTUnitSpeed.Unit_m_s;
+				public UnitKind06(string unit_str) { SelectedUnit = FTConvert.GetFTUnitSpeed(unit_str); }
+				public UnitKind06(FTUnitSpeed unit) { SelectedUnit = unit; }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitSpeed(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitSpeedList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitSpeedStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind07 : FTUnit
 			{
-				public _f33c7_ SelectedUnit = _f33c7_._ed0_;
-				public UnitKind07(string unit_str) { SelectedUnit = FTConvert._f3fb4_(unit_str); }
-				public UnitKind07(_f33c7_ unit) { SelectedUnit = unit; }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3fb4_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fb2_(); }
-				public override string GetUnitString() { return FTConvert._f3fb5_(SelectedUnit); }
+				public FTUnitDynamic SelectedUnit = FTUnitDynamic.Unit_m_ss;
+				public UnitKind07(string unit_str) { SelectedUnit = FTConvert.GetFTUnitDynamic(unit_str); }
+				public UnitKind07(FTUnitDynamic unit) { SelectedUnit = unit; }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitDynamic(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitDynamicm_ss(); }
+				public override string GetUnitString() { return FTConvert.GetUnitDynamicStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
-				public override bool IsMetric { get { return SelectedUnit != _f33c7_._ed1_ && SelectedUnit != _f33c7_._ed2_; } }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitDynamic.Unit_in_ss && SelectedUnit != FTUnitDynamic.Unit_ft_ss; } }
 			}
 			public class UnitKind08 : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33c8_._ed4_; } }
-				public _f33c8_ SelectedUnit = _f33c8_._ed3_;
-				public UnitKind08(string unit_str) { SelectedUnit = FTConvert._f3fba_(unit_str); }
-				public UnitKind08(_f33c8_ unit) { SelectedUnit = unit; }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3fba_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fb8_(); }
-				public override string GetUnitString() { return FTConvert._f3fbb_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitForce.Unit_lbf; } }
+				public FTUnitForce SelectedUnit = FTUnitForce.Unit_N;
+				public UnitKind08(string unit_str) { SelectedUnit = FTConvert.GetFTUnitForce(unit_str); }
+				public UnitKind08(FTUnitForce unit) { SelectedUnit = unit; }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitForce(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitForceList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitForceStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind09 : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33c9_._ed8_; } }
-				public _f33c9_ SelectedUnit = _f33c9_._ed6_;
-				public UnitKind09(string unit_str) { SelectedUnit = FTConvert._f3fc0_(unit_str); }
-				public UnitKind09(_f33c9_ unit) { SelectedUnit = unit; }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3fc0_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fbe_(); }
-				public override string GetUnitString() { return FTConvert._f3fc1_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitMass.Unit_lbs; } }
+				public FTUnitMass SelectedUnit = FTUnitMass.Unit_kg;
+				public UnitKind09(string unit_str) { SelectedUnit = FTConvert.GetFTUnitMass(unit_str); }
+				public UnitKind09(FTUnitMass unit) { SelectedUnit = unit; }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitMass(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitMassList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitMassStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class PressureUnit : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33ca_._edd_ && SelectedUnit != _f33ca_._ede_; } }
-				public _f33ca_ SelectedUnit = _f33ca_._edc_;
-				public PressureUnit(string unit_str) { SelectedUnit = FTConvert._f3fc6_(unit_str); }
-				public PressureUnit(_f33ca_ unit) { SelectedUnit = unit; }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3fc6_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fc4_(); }
-				public override string GetUnitString() { return FTConvert._f3fc7_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitPressure.Unit_psi && SelectedUnit != FTUnitPressure.Unit_inHg; } }
+				public FTUnitPressure SelectedUnit = FTUnitPressure.Unit_MPa;
+				public PressureUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitPressure(unit_str); }
+				public PressureUnit(FTUnitPressure unit) { SelectedUnit = unit; }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitPressure(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitPressureList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitPressureStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class FlowUnit : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33cb_._ee2_ && SelectedUnit != _f33cb_._ee1_ && SelectedUnit != _f33cb_.Unit_cfm && SelectedUnit != _f33cb_.Unit_scfm; } }
-				public _f33cb_ SelectedUnit = _f33cb_._ee0_;
-				public FlowUnit(string unit_str) { SelectedUnit = FTConvert._f3fcc_(unit_str); }
-				public FlowUnit(_f33cb_ unit) { SelectedUnit = unit; }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3fcc_(unit_str); }
-				public override string[] GetUnitStrings(bool pneu_units) { return FTConvert._f3fca_(pneu_units); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fca_(false); }
-				public override string GetUnitString() { return FTConvert._f3fcd_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitFlow.Unit_uk_gal_min && SelectedUnit != FTUnitFlow.Unit_us_gal_min && SelectedUnit != FTUnitFlow.Unit_cfm && SelectedUnit != FTUnitFlow.Unit_scfm; } }
+				public FTUnitFlow SelectedUnit = FTUnitFlow.Unit_l_min;
+				public FlowUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitFlow(unit_str); }
+				public FlowUnit(FTUnitFlow unit) { SelectedUnit = unit; }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitFlow(unit_str); }
+				public override string[] GetUnitStrings(bool pneu_units) { return FTConvert.GetUnitFlowList(pneu_units); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitFlowList(false); }
+				public override string GetUnitString() { return FTConvert.GetUnitFlowStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind12 : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33d0_._ef7_; } }
-				public _f33d0_ SelectedUnit = _f33d0_._ef6_;
-				public UnitKind12(string unit_str) { SelectedUnit = FTConvert._f3fd2_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3fd2_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fd0_(); }
-				public override string GetUnitString() { return FTConvert._f3fd3_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitRot.Unit_rpm; } }
+				public FTUnitRot SelectedUnit = FTUnitRot.Unit_Rot;
+				public UnitKind12(string unit_str) { SelectedUnit = FTConvert.GetFTUnitRot(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitRot(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitRotList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitRotStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind13 : FTUnit
 			{
-				public _f33d1_ SelectedUnit = _f33d1_._efa_;
-				public UnitKind13(string unit_str) { SelectedUnit = FTConvert._f3fd8_(unit_str); }
-				public UnitKind13(_f33d1_ unit) { SelectedUnit = unit; }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3fd8_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fd6_(); }
-				public override string GetUnitString() { return FTConvert._f3fd9_(SelectedUnit); }
+				public FTUnitCurrent SelectedUnit = FTUnitCurrent.Unit_A;
+				public UnitKind13(string unit_str) { SelectedUnit = FTConvert.GetFTUnitCurrent(unit_str); }
+				public UnitKind13(FTUnitCurrent unit) { SelectedUnit = unit; }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitCurrent(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitCurrentList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitCurrentStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind14 : FTUnit
 			{
-				public _f33d2_ SelectedUnit = _f33d2_._efd_;
-				public UnitKind14(string unit_str) { SelectedUnit = FTConvert._f3fde_(unit_str); }
-				public UnitKind14(_f33d2_ unit) { SelectedUnit = unit; }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3fde_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fdc_(); }
-				public override string GetUnitString() { return FTConvert._f3fdf_(SelectedUnit); }
+				public FTUnitVoltage SelectedUnit = FTUnitVoltage.Unit_V;
+				public UnitKind14(string unit_str) { SelectedUnit = FTConvert.GetFTUnitVoltage(unit_str); }
+				public UnitKind14(FTUnitVoltage unit) { SelectedUnit = unit; }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitVoltage(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitVoltageList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitVoltageStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind15 : FTUnit
 			{
-				public _f33d3_ SelectedUnit = _f33d3_._e100_;
-				public UnitKind15(string unit_str) { SelectedUnit = FTConvert._f3fe4_(unit_str); }
-				public UnitKind15(_f33d3_ unit) { SelectedUnit = unit; }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3fe4_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fe2_(); }
-				public override string GetUnitString() { return FTConvert._f3fe5_(SelectedUnit); }
+				public FTUnitResistance SelectedUnit = FTUnitResistance.Unit_Ohm;
+				public UnitKind15(string unit_str) { SelectedUnit = FTConvert.GetFTUnitResistance(unit_str); }
+				public UnitKind15(FTUnitResistance unit) { SelectedUnit = unit; }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitResistance(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitResistanceList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitResistanceStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind16 : FTUnit
 			{
-				public _f33d4_ SelectedUnit = _f33d4_._e105_;
-				public UnitKind16(string unit_str) { SelectedUnit = FTConvert._f3fea_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3fea_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fe8_(); }
-				public override string GetUnitString() { return FTConvert._f3feb_(SelectedUnit); }
+				public FTUnitCapacitance SelectedUnit = FTUnitCapacitance.Unit_uF;
+				public UnitKind16(string unit_str) { SelectedUnit = FTConvert.GetFTUnitCapacitance(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitCapacitance(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitCapacitanceList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitCapacitanceStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind17 : FTUnit
 			{
-				public _f33d5_ SelectedUnit = _f33d5_._e107_;
-				public UnitKind17(string unit_str) { SelectedUnit = FTConvert._f3ff0_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3ff0_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3fee_(); }
-				public override string GetUnitString() { return FTConvert._f3ff1_(SelectedUnit); }
+				public FTUnitInductance SelectedUnit = FTUnitInductance.Unit_H;
+				public UnitKind17(string unit_str) { SelectedUnit = FTConvert.GetFTUnitInductance(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitInductance(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitInductanceList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitInductanceStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind18 : FTUnit
 			{
-				public _f33d9_ SelectedUnit = _f33d9_._e111_;
-				public UnitKind18(string unit_str) { SelectedUnit = FTConvert._f3ff6_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3ff6_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3ff4_(); }
-				public override string GetUnitString() { return FTConvert._f3ff7_(SelectedUnit); }
+				public FTUnitFrequency SelectedUnit = FTUnitFrequency.Unit_Hz;
+				public UnitKind18(string unit_str) { SelectedUnit = FTConvert.GetFTUnitFrequency(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitFrequency(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitFrequencyList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitFrequencyStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind19 : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33db_._e119_ && SelectedUnit != _f33db_._e118_; } }
-				public _f33db_ SelectedUnit = _f33db_._e116_;
-				public UnitKind19(string unit_str) { SelectedUnit = FTConvert._f400e_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f400e_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f400c_(); }
-				public override string GetUnitString() { return FTConvert._f400f_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitTorque.Unit_ft_lb && SelectedUnit != FTUnitTorque.Unit_in_lb; } }
+				public FTUnitTorque SelectedUnit = FTUnitTorque.Unit_N_m;
+				public UnitKind19(string unit_str) { SelectedUnit = FTConvert.GetFTUnitTorque(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitTorque(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitTorqueList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitTorqueStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind20 : FTUnit
 			{
-				public _f33d6_ SelectedUnit = _f33d6_._e10a_;
-				public UnitKind20(string unit_str) { SelectedUnit = FTConvert._f3ffc_(unit_str); }
-				public UnitKind20(_f33d6_ unit) { SelectedUnit = unit; }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f3ffc_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f3ffa_(); }
-				public override string GetUnitString() { return FTConvert._f3ffd_(SelectedUnit); }
+				public FTUnitPower SelectedUnit = FTUnitPower.Unit_w;
+				public UnitKind20(string unit_str) { SelectedUnit = FTConvert.GetFTUnitPower(unit_str); }
+				public UnitKind20(FTUnitPower unit) { SelectedUnit = unit; }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitPower(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitPowerList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitPowerStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind21 : FTUnit
 			{
-				public _f33d7_ SelectedUnit = _f33d7_._e10d_;
-				public UnitKind21(string unit_str) { SelectedUnit = FTConvert._f4002_(unit_str); }
-				public UnitKind21(_f33d7_ unit) { SelectedUnit = unit; }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f4002_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f4000_(); }
-				public override string GetUnitString() { return FTConvert._f4003_(SelectedUnit); }
+				public FTUnitApparentPower SelectedUnit = FTUnitApparentPower.Unit_va;
+				public UnitKind21(string unit_str) { SelectedUnit = FTConvert.GetFTUnitApparentPower(unit_str); }
+				public UnitKind21(FTUnitApparentPower unit) { SelectedUnit = unit; }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitApparentPower(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitApparentPowerList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitApparentPowerStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind22 : FTUnit
 			{
-				public _f33d8_ SelectedUnit = _f33d8_._e110_;
-				public UnitKind22(string unit_str) { SelectedUnit = FTConvert._f4008_(unit_str); }
-				public UnitKind22(_f33d8_ unit) { SelectedUnit = unit; }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f4008_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f4006_(); }
-				public override string GetUnitString() { return FTConvert._f4009_(SelectedUnit); }
+				public FTUnitReactivePower SelectedUnit = FTUnitReactivePower.Unit_kvar;
+				public UnitKind22(string unit_str) { SelectedUnit = FTConvert.GetFTUnitReactivePower(unit_str); }
+				public UnitKind22(FTUnitReactivePower unit) { SelectedUnit = unit; }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitReactivePower(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitReactivePowerList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitReactivePowerStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind23 : FTUnit
 			{
-				public _f33da_ SelectedUnit = _f33da_._e114_;
-				public UnitKind23(string unit_str) { SelectedUnit = FTConvert._f4014_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f4014_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f4012_(); }
-				public override string GetUnitString() { return FTConvert._f4015_(SelectedUnit); }
+				public FTUnitTemperature SelectedUnit = FTUnitTemperature.Unit_F;
+				public UnitKind23(string unit_str) { SelectedUnit = FTConvert.GetFTUnitTemperature(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitTemperature(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitTemperatureList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitTemperatureStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind24 : FTUnit
 			{
-				public _f33dc_ SelectedUnit = _f33dc_._e11a_;
-				public UnitKind24(string unit_str) { SelectedUnit = FTConvert._f4020_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f4020_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f401e_(); }
-				public override string GetUnitString() { return FTConvert._f4021_(SelectedUnit); }
+				public FTUnitDensity SelectedUnit = FTUnitDensity.Unit_kg_m3;
+				public UnitKind24(string unit_str) { SelectedUnit = FTConvert.GetFTUnitDensity(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitDensity(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitDensityList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitDensityStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind25 : FTUnit
 			{
-				public _f33dd_ SelectedUnit = _f33dd_._e120_;
-				public UnitKind25(string unit_str) { SelectedUnit = FTConvert._f4026_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f4026_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f4024_(); }
-				public override string GetUnitString() { return FTConvert._f4027_(SelectedUnit); }
+				public FTUnitKinematicViscosity SelectedUnit = FTUnitKinematicViscosity.Unit_cSt;
+				public UnitKind25(string unit_str) { SelectedUnit = FTConvert.GetFTUnitKinematicViscosity(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitKinematicViscosity(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitKinematicViscosityList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitKinematicViscosityStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind26 : FTUnit
 			{
-				public _f33de_ SelectedUnit = _f33de_._e122_;
-				public UnitKind26(string unit_str) { SelectedUnit = FTConvert._f402c_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f402c_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f402a_(); }
-				public override string GetUnitString() { return FTConvert._f402d_(SelectedUnit); }
+				public FTUnitSpecificHeat SelectedUnit = FTUnitSpecificHeat.Unit_kJ_kg_K;
+				public UnitKind26(string unit_str) { SelectedUnit = FTConvert.GetFTUnitSpecificHeat(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitSpecificHeat(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitSpecificHeatList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitSpecificHeatStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind27 : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33df_._e125_ && SelectedUnit != _f33df_._e127_; } }
-				public _f33df_ SelectedUnit = _f33df_._e124_;
-				public UnitKind27(string unit_str) { SelectedUnit = FTConvert._f4032_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f4032_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f4030_(); }
-				public override string GetUnitString() { return FTConvert._f4033_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitCompressibility.Unit_bar_min2_l2 && SelectedUnit != FTUnitCompressibility.Unit_psi_min2_ukgal2; } }
+				public FTUnitCompressibility SelectedUnit = FTUnitCompressibility.Unit_MPa_min2_l2;
+				public UnitKind27(string unit_str) { SelectedUnit = FTConvert.GetFTUnitCompressibility(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitCompressibility(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitCompressibilityList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitCompressibilityStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind28 : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33e0_._e129_ && SelectedUnit != _f33e0_._e12a_; } }
-				public _f33e0_ SelectedUnit = _f33e0_._e128_;
-				public UnitKind28(string unit_str) { SelectedUnit = FTConvert._f4038_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f4038_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f4036_(); }
-				public override string GetUnitString() { return FTConvert._f4039_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitDragCoefficient.Unit_lbf_s_in && SelectedUnit != FTUnitDragCoefficient.Unit_lbf_s_ft; } }
+				public FTUnitDragCoefficient SelectedUnit = FTUnitDragCoefficient.Unit_N_s_m;
+				public UnitKind28(string unit_str) { SelectedUnit = FTConvert.GetFTUnitDragCoefficient(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitDragCoefficient(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitDragCoefficientList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitDragCoefficientStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind29 : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33e1_._e12d_ && SelectedUnit != _f33e1_._e12c_; } }
-				public _f33e1_ SelectedUnit = _f33e1_._e12b_;
-				public UnitKind29(string unit_str) { SelectedUnit = FTConvert._f403e_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f403e_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f403c_(); }
-				public override string GetUnitString() { return FTConvert._f403f_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitValveLeakageCoefficient.Unit_uk_gal_min_psi && SelectedUnit != FTUnitValveLeakageCoefficient.Unit_us_gal_min_psi; } }
+				public FTUnitValveLeakageCoefficient SelectedUnit = FTUnitValveLeakageCoefficient.Unit_l_min_bar;
+				public UnitKind29(string unit_str) { SelectedUnit = FTConvert.GetFTUnitValveLeakageCoefficient(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitValveLeakageCoefficient(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitValveLeakageCoefficientList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitValveLeakageCoefficientStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind30 : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33e2_._e131_ && SelectedUnit != _f33e2_._e130_; } }
-				public _f33e2_ SelectedUnit = _f33e2_._e12e_;
-				public UnitKind30(string unit_str) { SelectedUnit = FTConvert._f4044_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f4044_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f4042_(); }
-				public override string GetUnitString() { return FTConvert._f4045_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitDynamicViscosity.Unit_ft_lb_s_rad && SelectedUnit != FTUnitDynamicViscosity.Unit_in_lb_s_rad; } }
+				public FTUnitDynamicViscosity SelectedUnit = FTUnitDynamicViscosity.Unit_N_m_s_rad;
+				public UnitKind30(string unit_str) { SelectedUnit = FTConvert.GetFTUnitDynamicViscosity(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitDynamicViscosity(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitDynamicViscosityList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitDynamicViscosityStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind31 : FTUnit
 			{
-				public override bool IsMetric { get { return SelectedUnit != _f33e3_._e133_; } }
-				public _f33e3_ SelectedUnit = _f33e3_._e132_;
-				public UnitKind31(string unit_str) { SelectedUnit = FTConvert._f404a_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f404a_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f4048_(); }
-				public override string GetUnitString() { return FTConvert._f404b_(SelectedUnit); }
+				public override bool IsMetric { get { return SelectedUnit != FTUnitInertia.Unit_lb_ft2; } }
+				public FTUnitInertia SelectedUnit = FTUnitInertia.Unit_kg_m2;
+				public UnitKind31(string unit_str) { SelectedUnit = FTConvert.GetFTUnitInertia(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitInertia(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitInertiaList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitInertiaStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind32 : FTUnit
 			{
-				public _f33e4_ SelectedUnit = _f33e4_._e134_;
-				public UnitKind32(string unit_str) { SelectedUnit = FTConvert._f4050_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f4050_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f404e_(); }
-				public override string GetUnitString() { return FTConvert._f4051_(SelectedUnit); }
+				public FTUnitGravityAcceleration SelectedUnit = FTUnitGravityAcceleration.Unit_ms2;
+				public UnitKind32(string unit_str) { SelectedUnit = FTConvert.GetFTUnitGravityAcceleration(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitGravityAcceleration(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitGravityAccelerationList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitGravityAccelerationStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind33 : FTUnit
 			{
-				public _f33e5_ SelectedUnit = _f33e5_._e135_;
-				public UnitKind33(string unit_str) { SelectedUnit = FTConvert._f401a_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f401a_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f4018_(); }
-				public override string GetUnitString() { return FTConvert._f401b_(SelectedUnit); }
+				public FTUnitEfficiency SelectedUnit = FTUnitEfficiency.Unit_precent;
+				public UnitKind33(string unit_str) { SelectedUnit = FTConvert.GetFTUnitEfficiency(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitEfficiency(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitEfficiencyList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitEfficiencyStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind34 : FTUnit
 			{
-				public _f33e6_ SelectedUnit = _f33e6_._e136_;
-				public UnitKind34(string unit_str) { SelectedUnit = FTConvert._f4056_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f4056_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f4054_(); }
-				public override string GetUnitString() { return FTConvert._f4057_(SelectedUnit); }
+				public FTUnitResistivity SelectedUnit = FTUnitResistivity.Unit_Ohm_mm2_m;
+				public UnitKind34(string unit_str) { SelectedUnit = FTConvert.GetFTUnitResistivity(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitResistivity(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitResistivityList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitResistivityStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 			public class UnitKind35 : FTUnit
 			{
-				public _f33e7_ SelectedUnit = _f33e7_._e138_;
-				public UnitKind35(string unit_str) { SelectedUnit = FTConvert._f405c_(unit_str); }
-				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert._f405c_(unit_str); }
-				public override string[] GetUnitStrings() { return FTConvert._f405a_(); }
-				public override string GetUnitString() { return FTConvert._f405d_(SelectedUnit); }
+				public FTUnitVoltageContactRate SelectedUnit = FTUnitVoltageContactRate.Unit_V_us;
+				public UnitKind35(string unit_str) { SelectedUnit = FTConvert.GetFTUnitVoltageContactRate(unit_str); }
+				public override void SetUnit(string unit_str) { SelectedUnit = FTConvert.GetFTUnitVoltageContactRate(unit_str); }
+				public override string[] GetUnitStrings() { return FTConvert.GetUnitVoltageContactRateList(); }
+				public override string GetUnitString() { return FTConvert.GetUnitVoltageContactRateStr(SelectedUnit); }
 				public override double GetUnitValue(double val, string unit_str) { return FTConvert.Value2Value(val, SelectedUnit, unit_str); }
 			}
 		}
@@ -1083,73 +1083,73 @@ public class FTKB
 				// currently imperial.
 				if (unit is FTUnit.PressureUnit) {
 					if (unitSystem == _f33c5_.UnitSystemMetricBar) {
-						ChangeUnit(FTConvert._f3fc7_(_f33ca_._ed9_));
+						ChangeUnit(FTConvert.GetUnitPressureStr(FTUnitPressure.Unit_bar));
 					} else {
-						ChangeUnit(FTConvert._f3fc7_(_f33ca_._edc_));
+						ChangeUnit(FTConvert.GetUnitPressureStr(FTUnitPressure.Unit_MPa));
 					}
 				}
 				if (unit is FTUnit.UnitKind27) {
 					if (unitSystem == _f33c5_.UnitSystemMetricBar) {
-						ChangeUnit(FTConvert._f4033_(_f33df_._e126_));
+						ChangeUnit(FTConvert.GetUnitCompressibilityStr(FTUnitCompressibility.Unit_psi_min2_usgal2));
 					} else {
-						ChangeUnit(FTConvert._f4033_(_f33df_._e124_));
+						ChangeUnit(FTConvert.GetUnitCompressibilityStr(FTUnitCompressibility.Unit_MPa_min2_l2));
 					}
 				}
 				if (!unit.IsMetric) {
 					if (unit is FTUnit.LengthUnit) ChangeUnit(FTConvert.GetUnitLengthStr(FTUnitLength.Unit_cm));
-					if (unit is FTUnit.UnitKind09) ChangeUnit(FTConvert._f3fc1_(_f33c9_._ed6_));
-					if (unit is FTUnit.UnitKind04) ChangeUnit(FTConvert._f3f9d_(_f33ce_._eed_));
-					if (unit is FTUnit.FlowUnit) ChangeUnit(FTConvert._f3fcd_(_f33cb_._ee0_));
-					if (unit is FTUnit.UnitKind08) ChangeUnit(FTConvert._f3fbb_(_f33c8_._ed3_));
-					if (unit is FTUnit.UnitKind06) ChangeUnit(FTConvert._f3faf_(_f33c6_._ecb_));
-					if (unit is FTUnit.UnitKind05) ChangeUnit(FTConvert._f3fa3_(_f33cf_._eef_));
-					if (unit is FTUnit.UnitKind19) ChangeUnit(FTConvert._f400f_(_f33db_._e116_));
-					if (unit is FTUnit.UnitKind28) ChangeUnit(FTConvert._f4039_(_f33e0_._e128_));
-					if (unit is FTUnit.UnitKind29) ChangeUnit(FTConvert._f403f_(_f33e1_._e12b_));
-					if (unit is FTUnit.UnitKind30) ChangeUnit(FTConvert._f4045_(_f33e2_._e12e_));
-					if (unit is FTUnit.UnitKind31) ChangeUnit(FTConvert._f404b_(_f33e3_._e132_));
-					if (unit is FTUnit.UnitKind12) ChangeUnit(FTConvert._f3fd3_(_f33d0_._ef6_));
+					if (unit is FTUnit.UnitKind09) ChangeUnit(FTConvert.GetUnitMassStr(FTUnitMass.Unit_kg));
+					if (unit is FTUnit.UnitKind04) ChangeUnit(FTConvert.GetUnitAreaStr(FTUnitArea.Unit_cm2));
+					if (unit is FTUnit.FlowUnit) ChangeUnit(FTConvert.GetUnitFlowStr(FTUnitFlow.Unit_l_min));
+					if (unit is FTUnit.UnitKind08) ChangeUnit(FTConvert.GetUnitForceStr(FTUnitForce.Unit_N));
+					if (unit is FTUnit.UnitKind06) ChangeUnit(FTConvert.GetUnitSpeedStr(FTUnitSpeed.Unit_m_s));
+					if (unit is FTUnit.UnitKind05) ChangeUnit(FTConvert.GetUnitVolumeStr(FTUnitVolume.Unit_l));
+					if (unit is FTUnit.UnitKind19) ChangeUnit(FTConvert.GetUnitTorqueStr(FTUnitTorque.Unit_N_m));
+					if (unit is FTUnit.UnitKind28) ChangeUnit(FTConvert.GetUnitDragCoefficientStr(FTUnitDragCoefficient.Unit_N_s_m));
+					if (unit is FTUnit.UnitKind29) ChangeUnit(FTConvert.GetUnitValveLeakageCoefficientStr(FTUnitValveLeakageCoefficient.Unit_l_min_bar));
+					if (unit is FTUnit.UnitKind30) ChangeUnit(FTConvert.GetUnitDynamicViscosityStr(FTUnitDynamicViscosity.Unit_N_m_s_rad));
+					if (unit is FTUnit.UnitKind31) ChangeUnit(FTConvert.GetUnitInertiaStr(FTUnitInertia.Unit_kg_m2));
+					if (unit is FTUnit.UnitKind12) ChangeUnit(FTConvert.GetUnitRotStr(FTUnitRot.Unit_Rot));
 				}
 			}
 
 			private void ApplyImperialUnits(_f33c5_ unitSystem, bool pneumatic) {
 				if (unit is FTUnit.UnitKind27) {
 					if (unitSystem == _f33c5_.UnitSystemImperialUS) {
-						ChangeUnit(FTConvert._f4033_(_f33df_._e127_));
+						ChangeUnit(FTConvert.GetUnitCompressibilityStr(FTUnitCompressibility.Unit_psi_min2_ukgal2));
 					} else {
-						ChangeUnit(FTConvert._f4033_(_f33df_._e125_));
+						ChangeUnit(FTConvert.GetUnitCompressibilityStr(FTUnitCompressibility.Unit_bar_min2_l2));
 					}
 				}
 				// Pneumatic flow gets the scfm unit and other flow gets cfm.
 				if (unit is FTUnit.FlowUnit) {
 					if (pneumatic) {
-						ChangeUnit(FTConvert._f3fcd_(_f33cb_.Unit_scfm));
+						ChangeUnit(FTConvert.GetUnitFlowStr(FTUnitFlow.Unit_scfm));
 					} else {
-						ChangeUnit(FTConvert._f3fcd_(_f33cb_.Unit_cfm));
+						ChangeUnit(FTConvert.GetUnitFlowStr(FTUnitFlow.Unit_cfm));
 					}
 				}
 				if (unit is FTUnit.UnitKind05) {
-					ChangeUnit(FTConvert._f3fa3_(_f33cf_._ef4_));
+					ChangeUnit(FTConvert.GetUnitVolumeStr(FTUnitVolume.Unit_in3));
 				}
 				if (unit is FTUnit.UnitKind29) {
 					if (unitSystem == _f33c5_.UnitSystemImperialUS) {
-						ChangeUnit(FTConvert._f403f_(_f33e1_._e12c_));
+						ChangeUnit(FTConvert.GetUnitValveLeakageCoefficientStr(FTUnitValveLeakageCoefficient.Unit_us_gal_min_psi));
 					} else {
-						ChangeUnit(FTConvert._f403f_(_f33e1_._e12d_));
+						ChangeUnit(FTConvert.GetUnitValveLeakageCoefficientStr(FTUnitValveLeakageCoefficient.Unit_uk_gal_min_psi));
 					}
 				}
 				if (unit.IsMetric) {
-					if (unit is FTUnit.PressureUnit) ChangeUnit(FTConvert._f3fc7_(_f33ca_._edd_));
+					if (unit is FTUnit.PressureUnit) ChangeUnit(FTConvert.GetUnitPressureStr(FTUnitPressure.Unit_psi));
 					if (unit is FTUnit.LengthUnit) ChangeUnit(FTConvert.GetUnitLengthStr(FTUnitLength.Unit_in));
-					if (unit is FTUnit.UnitKind09) ChangeUnit(FTConvert._f3fc1_(_f33c9_._ed8_));
-					if (unit is FTUnit.UnitKind04) ChangeUnit(FTConvert._f3f9d_(_f33ce_._eee_));
-					if (unit is FTUnit.UnitKind08) ChangeUnit(FTConvert._f3fbb_(_f33c8_._ed4_));
-					if (unit is FTUnit.UnitKind06) ChangeUnit(FTConvert._f3faf_(_f33c6_._ece_));
-					if (unit is FTUnit.UnitKind19) ChangeUnit(FTConvert._f400f_(_f33db_._e119_));
-					if (unit is FTUnit.UnitKind28) ChangeUnit(FTConvert._f4039_(_f33e0_._e12a_));
-					if (unit is FTUnit.UnitKind30) ChangeUnit(FTConvert._f4045_(_f33e2_._e130_));
-					if (unit is FTUnit.UnitKind31) ChangeUnit(FTConvert._f404b_(_f33e3_._e133_));
-					if (unit is FTUnit.UnitKind12) ChangeUnit(FTConvert._f3fd3_(_f33d0_._ef7_));
+					if (unit is FTUnit.UnitKind09) ChangeUnit(FTConvert.GetUnitMassStr(FTUnitMass.Unit_lbs));
+					if (unit is FTUnit.UnitKind04) ChangeUnit(FTConvert.GetUnitAreaStr(FTUnitArea.Unit_in2));
+					if (unit is FTUnit.UnitKind08) ChangeUnit(FTConvert.GetUnitForceStr(FTUnitForce.Unit_lbf));
+					if (unit is FTUnit.UnitKind06) ChangeUnit(FTConvert.GetUnitSpeedStr(FTUnitSpeed.Unit_ft_s));
+					if (unit is FTUnit.UnitKind19) ChangeUnit(FTConvert.GetUnitTorqueStr(FTUnitTorque.Unit_ft_lb));
+					if (unit is FTUnit.UnitKind28) ChangeUnit(FTConvert.GetUnitDragCoefficientStr(FTUnitDragCoefficient.Unit_lbf_s_ft));
+					if (unit is FTUnit.UnitKind30) ChangeUnit(FTConvert.GetUnitDynamicViscosityStr(FTUnitDynamicViscosity.Unit_in_lb_s_rad));
+					if (unit is FTUnit.UnitKind31) ChangeUnit(FTConvert.GetUnitInertiaStr(FTUnitInertia.Unit_lb_ft2));
+					if (unit is FTUnit.UnitKind12) ChangeUnit(FTConvert.GetUnitRotStr(FTUnitRot.Unit_rpm));
 				}
 			}
 
@@ -2061,7 +2061,7 @@ public class FTKB
 			}
 
 			public override void RefreshValue(double time) {
-				bool changed = !FTCompare._f3afe_(previous_real_val, realValue);
+				bool changed = !FTCompare.IsEqual(previous_real_val, realValue);
 				previous_real_val = realValue;
 				if (History != null) {
 					// A point is recorded on change, on an empty history, when there is no
@@ -2077,7 +2077,7 @@ public class FTKB
 			}
 
 			public override bool SetValue(double val) {
-				bool changed = !FTCompare._f3afe_(realValue, val);
+				bool changed = !FTCompare.IsEqual(realValue, val);
 				previous_real_val = realValue;
 				realValue = val;
 				return changed;
@@ -2087,7 +2087,7 @@ public class FTKB
 				// A time below 0.01 always counts as a change, so the first samples of a run are
 				// always recorded. Change is measured against the last changed value, not the
 				// previous one, so slow drift still gets caught.
-				bool changed = time < 0.01 || !FTCompare._f3afe_(last_changed_val, val);
+				bool changed = time < 0.01 || !FTCompare.IsEqual(last_changed_val, val);
 				if (changed) {
 					last_changed_val = val;
 				}
@@ -2113,7 +2113,7 @@ public class FTKB
 					unit.SetUnit(unit_str);
 					val = unit.Convert(val, MoUnit);
 				}
-				bool changed = !FTCompare._f3afe_(realValue, val);
+				bool changed = !FTCompare.IsEqual(realValue, val);
 				previous_real_val = realValue;
 				realValue = val;
 				return changed;
@@ -2144,7 +2144,7 @@ public class FTKB
 			}
 
 			public override bool SetMinValue(double val) {
-				bool changed = !FTCompare._f3afe_(min, val);
+				bool changed = !FTCompare.IsEqual(min, val);
 				min = val;
 				return changed;
 			}
@@ -2154,7 +2154,7 @@ public class FTKB
 					unit.SetUnit(unit_str);
 					val = unit.Convert(val, MoUnit);
 				}
-				bool changed = !FTCompare._f3afe_(min, val);
+				bool changed = !FTCompare.IsEqual(min, val);
 				min = val;
 				return changed;
 			}
@@ -2164,13 +2164,13 @@ public class FTKB
 					unit.SetUnit(unit_str);
 					val = unit.Convert(val, MoUnit);
 				}
-				bool changed = !FTCompare._f3afe_(slider_min, val);
+				bool changed = !FTCompare.IsEqual(slider_min, val);
 				slider_min = val;
 				return changed;
 			}
 
 			public override bool SetMaxValue(double val) {
-				bool changed = !FTCompare._f3afe_(max, val);
+				bool changed = !FTCompare.IsEqual(max, val);
 				max = val;
 				return changed;
 			}
@@ -2180,7 +2180,7 @@ public class FTKB
 					unit.SetUnit(unit_str);
 					val = unit.Convert(val, MoUnit);
 				}
-				bool changed = !FTCompare._f3afe_(max, val);
+				bool changed = !FTCompare.IsEqual(max, val);
 				max = val;
 				return changed;
 			}
@@ -2190,13 +2190,13 @@ public class FTKB
 					unit.SetUnit(unit_str);
 					val = unit.Convert(val, MoUnit);
 				}
-				bool changed = !FTCompare._f3afe_(slider_max, val);
+				bool changed = !FTCompare.IsEqual(slider_max, val);
 				slider_max = val;
 				return changed;
 			}
 
 			public override bool SetStartValue(double val) {
-				bool changed = !FTCompare._f3afe_(real_start_val, val);
+				bool changed = !FTCompare.IsEqual(real_start_val, val);
 				real_start_val = val;
 				return changed;
 			}
@@ -2206,7 +2206,7 @@ public class FTKB
 					unit.SetUnit(unit_str);
 					val = unit.Convert(val, MoUnit);
 				}
-				bool changed = !FTCompare._f3afe_(real_start_val, val);
+				bool changed = !FTCompare.IsEqual(real_start_val, val);
 				real_start_val = val;
 				return changed;
 			}
@@ -2426,17 +2426,17 @@ public class FTKB
 				try {
 					// SI prefixes are chosen from the size of the value. Zero and negative values
 					// match no branch and return default_val_str.
-					if (realValue >= 1e+15) return string.Format(SharedResources._f138_, "{0:G5}", realValue / 1e+15) + "P";
-					if (realValue >= 1e+12) return string.Format(SharedResources._f138_, "{0:G5}", realValue / 1e+12) + "T";
-					if (realValue >= 1e+09) return string.Format(SharedResources._f138_, "{0:G5}", realValue / 1e+09) + "G";
-					if (realValue >= 1e+06) return string.Format(SharedResources._f138_, "{0:G5}", realValue / 1e+06) + "M";
-					if (realValue >= 1000.0) return string.Format(SharedResources._f138_, "{0:G5}", realValue / 1000.0) + "k";
-					if (realValue >= 1.0) return string.Format(SharedResources._f138_, "{0:G5}", realValue);
-					if (realValue >= 0.001) return string.Format(SharedResources._f138_, "{0:G5}", realValue * 1000.0) + "m";
-					if (realValue >= 1e-06) return string.Format(SharedResources._f138_, "{0:G5}", realValue * 1e+06) + Encoding.Unicode.GetString(new byte[] { 0xBC, 0x03 });
-					if (realValue >= 1e-09) return string.Format(SharedResources._f138_, "{0:G5}", realValue * 1e+09) + "n";
-					if (realValue >= 1e-12) return string.Format(SharedResources._f138_, "{0:G5}", realValue * 1e+12) + "p";
-					if (realValue >= 1e-15) return string.Format(SharedResources._f138_, "{0:G5}", realValue * 1e+15) + "f";
+					if (realValue >= 1e+15) return string.Format(SharedResources.NumberFormat, "{0:G5}", realValue / 1e+15) + "P";
+					if (realValue >= 1e+12) return string.Format(SharedResources.NumberFormat, "{0:G5}", realValue / 1e+12) + "T";
+					if (realValue >= 1e+09) return string.Format(SharedResources.NumberFormat, "{0:G5}", realValue / 1e+09) + "G";
+					if (realValue >= 1e+06) return string.Format(SharedResources.NumberFormat, "{0:G5}", realValue / 1e+06) + "M";
+					if (realValue >= 1000.0) return string.Format(SharedResources.NumberFormat, "{0:G5}", realValue / 1000.0) + "k";
+					if (realValue >= 1.0) return string.Format(SharedResources.NumberFormat, "{0:G5}", realValue);
+					if (realValue >= 0.001) return string.Format(SharedResources.NumberFormat, "{0:G5}", realValue * 1000.0) + "m";
+					if (realValue >= 1e-06) return string.Format(SharedResources.NumberFormat, "{0:G5}", realValue * 1e+06) + Encoding.Unicode.GetString(new byte[] { 0xBC, 0x03 });
+					if (realValue >= 1e-09) return string.Format(SharedResources.NumberFormat, "{0:G5}", realValue * 1e+09) + "n";
+					if (realValue >= 1e-12) return string.Format(SharedResources.NumberFormat, "{0:G5}", realValue * 1e+12) + "p";
+					if (realValue >= 1e-15) return string.Format(SharedResources.NumberFormat, "{0:G5}", realValue * 1e+15) + "f";
 				} catch { }
 				return default_val_str;
 			}

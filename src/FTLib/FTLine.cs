@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using Ft;
 
 namespace FTLib
 {
@@ -12,7 +11,7 @@ namespace FTLib
             : base()
         {
 
-            if (!SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7))
+            if (!SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7))
             {
                 pl = tlwl = false;
             }
@@ -20,7 +19,7 @@ namespace FTLib
             _f1247_ = pl;
             display_in_tube_or_wiring_lists = tlwl;
             designation_str = "?" + ID.ToString();
-            _f34c1_ = ObjectType.Line;
+            ObjType = ObjectType.Line;
 
 
             DKI = new FTComponent._c1be_();
@@ -90,7 +89,7 @@ namespace FTLib
 
         public string _f340d_()
         {            
-            string des = _f340d_(connector != null ? connector._f2836_ : default(_c2e5_));            
+            string des = _f340d_(connector != null ? connector._f2836_ : default(Domain));            
             return (des);
         }
 
@@ -99,27 +98,27 @@ namespace FTLib
         /// 81346-2 option is on, only the first character is kept. Any exception or blank result
         /// falls back to "W".
         /// </summary>
-        public static string _f340d_(_c2e5_ _f2081_)
+        public static string _f340d_(Domain _f2081_)
         {
             string des = "W";
             try
             {                
                 switch (_f2081_)
                 {
-                    case _c2e5_.Pneumatic:
-                        if (SharedResources._f33a8_) des = Options._c1de_.DefaultPneumaticLineDesignationUS.Value;
+                    case Domain.Pneumatic:
+                        if (SharedResources.OptionFlag19) des = Options._c1de_.DefaultPneumaticLineDesignationUS.Value;
                         else des = Options._c1de_.DefaultPneumaticLineDesignation.Value;
                         break;
-                    case _c2e5_.Hydraulic:
-                        if (SharedResources._f33a8_) des = Options._c1de_.DefaultHydraulicLineDesignationUS.Value;
+                    case Domain.Hydraulic:
+                        if (SharedResources.OptionFlag19) des = Options._c1de_.DefaultHydraulicLineDesignationUS.Value;
                         else des = Options._c1de_.DefaultHydraulicLineDesignation.Value;
                         break;
-                    case _c2e5_.Electric:
-                        if (SharedResources._f33a8_) des = Options._c1de_.DefaultElectricLineDesignationUS.Value;
+                    case Domain.Electric:
+                        if (SharedResources.OptionFlag19) des = Options._c1de_.DefaultElectricLineDesignationUS.Value;
                         else des = Options._c1de_.DefaultElectricLineDesignation.Value;
                         break;
                     default:
-                        if (SharedResources._f33a8_) des = "W"; //we should never get here with EU white cables!
+                        if (SharedResources.OptionFlag19) des = "W"; //we should never get here with EU white cables!
                         else des = "WP";
                         break;
                 }                
@@ -170,9 +169,9 @@ namespace FTLib
                     }
 
                     bool display_directly;
-                    string comp_des1 = _f340c_ != null && cmp1._f340c_._f38df_ ?
+                    string comp_des1 = _f340c_ != null && cmp1._f340c_.blueprint_object ?
                         cmp1._f341a_(_f340c_._f319f_, con1_cir, circ, prj, out display_directly) : cmp1.designation;
-                    string comp_des2 = _f340c_ != null && cmp2._f340c_._f38df_ ?
+                    string comp_des2 = _f340c_ != null && cmp2._f340c_.blueprint_object ?
                         cmp2._f341a_(_f340c_._f319f_, con2_cir, circ, prj, out display_directly) : cmp2.designation;
                     
                     string con_des1 = con1.designation;
@@ -182,11 +181,11 @@ namespace FTLib
                     // computed designation.
                     if (cmp1._f34ef_)
                     {
-                        comp_des1 = cmp1.GetAttributeValue(FTConst._f3eec_);
+                        comp_des1 = cmp1.GetAttributeValue(FTConst.PotentialDesignation);
                     }
                     if (cmp2._f34ef_)
                     {
-                        comp_des2 = cmp2.GetAttributeValue(FTConst._f3eec_);
+                        comp_des2 = cmp2.GetAttributeValue(FTConst.PotentialDesignation);
                     }                     
 
                     string old_loc = _f3408_;
@@ -241,7 +240,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == _c2e5_.Electric);
+                return (connector != null && connector._f2836_ == Domain.Electric);
             }
         }
 
@@ -252,7 +251,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == _c2e5_.ElectricSinglePole);
+                return (connector != null && connector._f2836_ == Domain.ElectricSinglePole);
             }
         }
 
@@ -263,7 +262,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == _c2e5_.Pneumatic);
+                return (connector != null && connector._f2836_ == Domain.Pneumatic);
             }
         }
 
@@ -274,7 +273,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == _c2e5_.Hydraulic);
+                return (connector != null && connector._f2836_ == Domain.Hydraulic);
             }
         }
 
@@ -296,7 +295,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == _c2e5_.Digital);
+                return (connector != null && connector._f2836_ == Domain.Digital);
             }
         }
 
@@ -307,7 +306,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == _c2e5_.Grafcet);
+                return (connector != null && connector._f2836_ == Domain.Grafcet);
             }
         }
 
@@ -318,7 +317,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == _c2e5_.Rotational);
+                return (connector != null && connector._f2836_ == Domain.Rotational);
             }
         }
 
@@ -329,7 +328,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == _c2e5_.Mechanical);
+                return (connector != null && connector._f2836_ == Domain.Mechanical);
             }
         }
 
@@ -340,7 +339,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == _c2e5_.Mechanical1d);
+                return (connector != null && connector._f2836_ == Domain.Mechanical1d);
             }
         }
 
@@ -351,7 +350,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == _c2e5_.ContactConnection);
+                return (connector != null && connector._f2836_ == Domain.ContactConnection);
             }
         }
 
@@ -370,7 +369,7 @@ namespace FTLib
                         && !visited.ContainsKey(con.connection.ID)
                         && ReachesDigitalTerminal(con.connection, visited)) return true;
 
-                    if (con.component._f34c1_ == ObjectType._e159_) //mixer
+                    if (con.component.ObjType == ObjectType._e159_) //mixer
                     {
                         foreach (FTConnector mixer_con in con.component.GetAllConnectors())
                         {
@@ -405,7 +404,7 @@ namespace FTLib
                         && !visited.ContainsKey(con.connection.ID)
                         && ReachesGrafcetTerminal(con.connection, visited)) return true;
 
-                    if (con.component._f34c1_ == ObjectType._e159_) //mixer
+                    if (con.component.ObjType == ObjectType._e159_) //mixer
                     {
                         foreach (FTConnector mixer_con in con.component.GetAllConnectors())
                         {
@@ -437,26 +436,26 @@ namespace FTLib
                 {
                     // Missing ends, mixers and pairs of terminals never count as wrong direction.
                     if (connector == null || connector.connection == null || connector.component == null) return false;
-                    if (connector.component._f34c1_ == ObjectType._e159_
+                    if (connector.component.ObjType == ObjectType._e159_
                         && connector.component._f34f5_) return false; //Digital::Mixer
-                    if (connector.connection.component._f34c1_ == ObjectType._e159_
+                    if (connector.connection.component.ObjType == ObjectType._e159_
                         && connector.connection.component._f34f5_) return false; //Digital::Mixer
                     if (connector.component._f34fd_
                         && connector.connection.component._f34fd_) return false; //Digital::Terminate
                     if (connector.component._f34ff_
                         && connector.connection.component._f34ff_) return false; //Grafcet::Terminate
 
-                    bool db = connector._f2836_ == _c2e5_.Grafcet
+                    bool db = connector._f2836_ == Domain.Grafcet
                         && (connector.component._f34f2_
-                        || (connector.component._f34c1_ == ObjectType._e159_)); //mixer
+                        || (connector.component.ObjType == ObjectType._e159_)); //mixer
 
-                    bool dc = connector.connection._f2836_ == _c2e5_.Grafcet
+                    bool dc = connector.connection._f2836_ == Domain.Grafcet
                         && (connector.connection.component._f34f3_
-                        || (connector.connection.component._f34c1_ == ObjectType._e159_)); //mixer
+                        || (connector.connection.component.ObjType == ObjectType._e159_)); //mixer
 
                     // part of digital loop?
-                    bool in_loop = (connector._f39bc_() != 2 || connector.component._f34c1_ == ObjectType._e159_) //mixer
-                        && (connector.connection._f39bc_() != 8 || connector.connection.component._f34c1_ == ObjectType._e159_); //mixer
+                    bool in_loop = (connector._f39bc_() != 2 || connector.component.ObjType == ObjectType._e159_) //mixer
+                        && (connector.connection._f39bc_() != 8 || connector.connection.component.ObjType == ObjectType._e159_); //mixer
 
                     // Wrong upward direction: the start component lies above the end component
                     // (smaller Y) and the chain reaches a Grafcet start or terminate.
@@ -481,26 +480,26 @@ namespace FTLib
                 try
                 {
                     if (connector == null || connector.connection == null || connector.component == null) return false;
-                    if (connector.component._f34c1_ == ObjectType._e159_
+                    if (connector.component.ObjType == ObjectType._e159_
                         && connector.component._f34f5_) return false; //Digital::Mixer
-                    if (connector.connection.component._f34c1_ == ObjectType._e159_
+                    if (connector.connection.component.ObjType == ObjectType._e159_
                         && connector.connection.component._f34f5_) return false; //Digital::Mixer
                     if (connector.component._f34fd_
                         && connector.connection.component._f34fd_) return false; //Digital::Terminate
                     if (connector.component._f34ff_
                         && connector.connection.component._f34ff_) return false; //Grafcet::Terminate
 
-                    bool dq = (connector._f2836_ == _c2e5_.Grafcet
+                    bool dq = (connector._f2836_ == Domain.Grafcet
                         && (connector.component._f34f3_
-                        || (connector.component._f34c1_ == ObjectType._e159_))); //mixer
+                        || (connector.component.ObjType == ObjectType._e159_))); //mixer
 
-                    bool dr = connector.connection._f2836_ == _c2e5_.Grafcet
+                    bool dr = connector.connection._f2836_ == Domain.Grafcet
                         && (connector.connection.component._f34f2_
-                        || (connector.connection.component._f34c1_ == ObjectType._e159_)); //mixer
+                        || (connector.connection.component.ObjType == ObjectType._e159_)); //mixer
 
                     // part of digital loop?
-                    bool in_loop = (connector._f39bc_() != 8 || connector.component._f34c1_ == ObjectType._e159_) //mixer
-                        && (connector.connection._f39bc_() != 2 || connector.connection.component._f34c1_ == ObjectType._e159_); //mixer
+                    bool in_loop = (connector._f39bc_() != 8 || connector.component.ObjType == ObjectType._e159_) //mixer
+                        && (connector.connection._f39bc_() != 2 || connector.connection.component.ObjType == ObjectType._e159_); //mixer
 
                     // Mirror of _f3440_: the start component lies below the end component, and the
                     // chain reaches a digital terminal.
@@ -527,11 +526,11 @@ namespace FTLib
             line.DKI._f1c1c_ = dbs._f3911_;
 
             line.DKI.part_nr = dbs.partno;
-            line.DKI.SetAttribute(FTConst._f3eb2_, SharedResources._f3379_(FTConst._f3eb2_, lang, false), dbs.partno, "");
-            if (!string.IsNullOrEmpty(dbs.partno)) line._f3449_(FTConst._f3eb2_);
+            line.DKI.SetAttribute(FTConst.DKIPartNumber, SharedResources._f3379_(FTConst.DKIPartNumber, lang, false), dbs.partno, "");
+            if (!string.IsNullOrEmpty(dbs.partno)) line._f3449_(FTConst.DKIPartNumber);
             if (dbs._f16f7_ != null && dbs._f16f7_.Count == 1)
             {
-                line.DKI.SetAttribute(FTConst._f3eb3_, SharedResources._f3379_(FTConst._f3eb3_, lang, false), dbs._f16f7_[0].ToString(), "");
+                line.DKI.SetAttribute(FTConst.DKICustomPartNumber, SharedResources._f3379_(FTConst.DKICustomPartNumber, lang, false), dbs._f16f7_[0].ToString(), "");
             }
             // The amount is only written when the _f1e91_ flag of the record is false.
             if (!dbs._f1e91_)
@@ -540,22 +539,22 @@ namespace FTLib
             }
             if (dbs.ident1 != null && dbs.ident1.Length > 0)
             {
-                line.DKI.SetAttribute(FTConst._f3ebd_, SharedResources._f3379_(FTConst._f3ebd_, lang, false), dbs.ident1, "");
+                line.DKI.SetAttribute(FTConst.DKIIdentCode1, SharedResources._f3379_(FTConst.DKIIdentCode1, lang, false), dbs.ident1, "");
             }
             if (_f2278_)
             {
-                line.DKI.SetAttribute(FTConst._f3ed7_, SharedResources._f3379_(FTConst._f3ed7_, lang, false), FTLib._c22a_.Price(dbs._f4883_, SharedResources._f3379_("~DKIOnRequest", lang, false)), "");
+                line.DKI.SetAttribute(FTConst.DKIListPriceUnitEUR, SharedResources._f3379_(FTConst.DKIListPriceUnitEUR, lang, false), FTLib._c22a_.Price(dbs._f4883_, SharedResources._f3379_("~DKIOnRequest", lang, false)), "");
             }
-            line.DKI.SetAttribute(FTConst._f3eb4_, SharedResources._f3379_(FTConst._f3eb4_, lang, false), dbs.type, "");
-            if (!string.IsNullOrEmpty(dbs.type)) line._f3449_(FTConst._f3eb4_);
+            line.DKI.SetAttribute(FTConst.DKIType, SharedResources._f3379_(FTConst.DKIType, lang, false), dbs.type, "");
+            if (!string.IsNullOrEmpty(dbs.type)) line._f3449_(FTConst.DKIType);
 
 
-            line.DKI.SetAttribute(FTConst._f3eba_, SharedResources._f3379_(FTConst._f3eba_, lang, false), dbs._f1e95_, "");
-            line.DKI.SetAttribute(FTConst._f3ebb_, SharedResources._f3379_(FTConst._f3ebb_, lang, false), dbs._f1e96_, "");
+            line.DKI.SetAttribute(FTConst.DKIArticleDesignation, SharedResources._f3379_(FTConst.DKIArticleDesignation, lang, false), dbs._f1e95_, "");
+            line.DKI.SetAttribute(FTConst.DKIOther, SharedResources._f3379_(FTConst.DKIOther, lang, false), dbs._f1e96_, "");
 
             if (line.DKI._f1c1c_ == null)
             {
-                line.SetAttribute(FTConst._f3eaf_, "Zallevia", "");
+                line.SetAttribute(FTConst.DKISupplier, "Zallevia", "");
             }
             if (dbs._f1e99_ != null && dbs._f1e99_.Count > 0)
             {
@@ -569,25 +568,25 @@ namespace FTLib
                             // _f3ec9_ comment with the flag set, and their prefix _f3ec8_ is
                             // stripped. All other items get the flag unless their name is one of
                             // the listed names.
-                            if (!FTConst._f3ecb_(item[0]))
+                            if (!FTConst.IsWebLink(item[0]))
                             {
-                                line.SetAttribute(item[0], item[1], "", item[0] != FTConst._f3eaf_
-                                    && item[0] != FTConst._f3eb7_
-                                    && item[0] != FTConst._f3ed9_
-                                    && item[0] != FTConst._f3eda_
-                                    && item[0] != FTConst._f3ed8_
-                                    && item[0] != FTConst._f3edb_
-                                    && item[0] != FTConst._f3edc_);
+                                line.SetAttribute(item[0], item[1], "", item[0] != FTConst.DKISupplier
+                                    && item[0] != FTConst.DKIDescription
+                                    && item[0] != FTConst.DKICableCrossSection
+                                    && item[0] != FTConst.DKICableLength
+                                    && item[0] != FTConst.DKICableType
+                                    && item[0] != FTConst.DKITubeCrossSection
+                                    && item[0] != FTConst.DKITubeLength);
                             }
                             else
                             {
-                                if (item[0].StartsWith(FTConst._f3ec8_))
+                                if (item[0].StartsWith(FTConst.UriPrefix))
                                 {
-                                    line.SetAttribute(item[0].Substring(FTConst._f3ec8_.Length), item[1], FTConst._f3ec9_, true);
+                                    line.SetAttribute(item[0].Substring(FTConst.UriPrefix.Length), item[1], FTConst.UriPrefixUpper, true);
                                 }
                                 else
                                 {
-                                    line.SetAttribute(item[0], item[1], FTConst._f3ec9_, true);
+                                    line.SetAttribute(item[0], item[1], FTConst.UriPrefixUpper, true);
                                 }
                             }
                         }
@@ -1130,7 +1129,7 @@ namespace FTLib
         /// </summary>
         public string _f340b_ = "";
 
-        public FTComponent.DetailedDesignation _f340c_ = SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7) ? new FTComponent.DetailedDesignation() : null;
+        public FTComponent.DetailedDesignation _f340c_ = SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7) ? new FTComponent.DetailedDesignation() : null;
 
         public List<FTComponent.ComponentAttribute> UserAttributes = null;
 
@@ -1145,9 +1144,9 @@ namespace FTLib
         {
             try
             {
-                if (_f340c_ != null && _f340c_._f38df_ && !_f340c_._f38dc_)
+                if (_f340c_ != null && _f340c_.blueprint_object && !_f340c_.inherited_in)
                 {
-                    return (_f340c_._f125e_);                    
+                    return (_f340c_.in_id);                    
                 }
             }
             catch
@@ -1159,9 +1158,9 @@ namespace FTLib
         {            
             try
             {
-                if (_f340c_ != null && _f340c_._f38df_ && !_f340c_._f38de_)
+                if (_f340c_ != null && _f340c_.blueprint_object && !_f340c_.inherited_loc)
                 {
-                    return (_f340c_._f1260_);                    
+                    return (_f340c_.loc_id);                    
                 }                    
             }            
             catch
@@ -1173,9 +1172,9 @@ namespace FTLib
         {          
             try
             {
-                if (_f340c_ != null && _f340c_._f38df_ && !_f340c_._f38dd_)
+                if (_f340c_ != null && _f340c_.blueprint_object && !_f340c_.inherited_circ)
                 {                    
-                    return (_f340c_._f125f_);
+                    return (_f340c_.circ_id);
                 }
             }
             catch
@@ -1193,7 +1192,7 @@ namespace FTLib
             string disp_inherited_loc_id,
             string _f2d86_)
         {
-            string des = this._f340c_._f38e0_(_f3188_,
+            string des = this._f340c_.FormatDesignation(_f3188_,
                 this._f340c_._f319f_,
                 ref _f341b_,
                 ref src_inherited_circ_id,
@@ -1215,7 +1214,7 @@ namespace FTLib
         {
 
             // Without FluidDrawV7 the plain designation is returned.
-            if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7))
+            if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7))
             {
                 return (this._f341a_(_f3188_,
                     _f238e_,
@@ -1271,8 +1270,8 @@ namespace FTLib
                 {
                     if (ca._f3883_ != null && ca._f3883_.GraphProps.visible)
                     {
-                        FTComponent.ComponentGraphics._f354f_ adjX = ca._f3883_.GraphProps.text_box._f35b3_;
-                        FTComponent.ComponentGraphics._f3550_ adjY = ca._f3883_.GraphProps.text_box._f35b4_;
+                        FTComponent.ComponentGraphics._f354f_ adjX = ca._f3883_.GraphProps.text_box.halign;
+                        FTComponent.ComponentGraphics._f3550_ adjY = ca._f3883_.GraphProps.text_box.valign;
                         DesignationPos pos = DesignationPos.Default;
                         if (adjX == FTComponent.ComponentGraphics._f354f_.Left && adjY == FTComponent.ComponentGraphics._f3550_.Bottom)
                         {
@@ -1309,11 +1308,11 @@ namespace FTLib
                         FTCircuit._c15d_ curr = null;
                         if (ca.id != null)
                         {
-                            curr = new FTCircuit._c15d_(true, ca.id, false, ca._f3883_.GraphProps.text_box._f2d28_, pos);
+                            curr = new FTCircuit._c15d_(true, ca.id, false, ca._f3883_.GraphProps.text_box.FrameStyle, pos);
                         }
                         else if (ca.name != null)
                         {
-                            curr = new FTCircuit._c15d_(true, ca.name, true, ca._f3883_.GraphProps.text_box._f2d28_, pos);
+                            curr = new FTCircuit._c15d_(true, ca.name, true, ca._f3883_.GraphProps.text_box.FrameStyle, pos);
                         }
 
 
@@ -1445,12 +1444,12 @@ namespace FTLib
                     text_comp.GraphProps.extent.Width = 10;
                     text_comp.GraphProps.extent.Height = 10;
                     text_comp.GraphProps.layer = circ.DrawingLayers._f2da1_ ? this.GraphProps.layer : circ.DrawingLayers._f2da0_;
-                    text_comp.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { designation + "." + FTConst._f3edd_},
+                    text_comp.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { designation + "." + FTConst.ObjectID},
                     FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18b_, 0, Color.Black, text_pos,
                     FTComponent.ComponentGraphics._f3550_.Top, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-                    text_comp.GraphProps.text_box._f2d28_ = frame_style;
-                    text_comp.GraphProps.text_box._f31a1_ = new long[] { this.ID };
-                    text_comp.GraphProps.text_box._f31a2_ = new long[][] { new long[] { this.ID } };
+                    text_comp.GraphProps.text_box.FrameStyle = frame_style;
+                    text_comp.GraphProps.text_box.attributeIds = new long[] { this.ID };
+                    text_comp.GraphProps.text_box.attributeIdLists = new long[][] { new long[] { this.ID } };
                     circ.Components.Add(text_comp);
                     this._f3423_ = text_comp;
                     text_comp._f38d7_ = this;
@@ -1496,11 +1495,11 @@ namespace FTLib
                 if (this._f3423_ != null)
                 {
                     bool horizontal = false, vertical = false;
-                    if (FTCompare._f3afe_(con.Center.Y, con.connection.Center.Y))
+                    if (FTCompare.IsEqual(con.Center.Y, con.connection.Center.Y))
                     {
                         horizontal = true;
                     }
-                    else if (FTCompare._f3afe_(con.Center.X, con.connection.Center.X))
+                    else if (FTCompare.IsEqual(con.Center.X, con.connection.Center.X))
                     {
                         vertical = true;
                     }
@@ -1509,7 +1508,7 @@ namespace FTLib
                         PointD center = _f3423_.GraphProps.center;
                         for (int i = 1; i < GraphProps.point.Count; i++)
                         {
-                            _s20_ l = _f347e_(i);
+                            LineSegmentD l = _f347e_(i);
                             // A segment counts if it is flat within 1 unit, spans the label
                             // center, and passes within 10 units of it.
                             if (Math.Abs(l.p1.Y - l.p2.Y) < 1
@@ -1531,17 +1530,17 @@ namespace FTLib
                     if (horizontal || vertical)
                     {
                         double rotation = _f3423_.GraphProps.rotation;
-                        if ((horizontal && (FTCompare._f3f6b_(rotation)
-                            || FTCompare._f3afe_(rotation, 180f))))
+                        if ((horizontal && (FTCompare.IsZero(rotation)
+                            || FTCompare.IsEqual(rotation, 180f))))
                         {
                             _f3423_.GraphProps.origin.Y -= _f3423_.GraphProps.extent.Height - 2;
                         }
-                        else if ((vertical && (FTCompare._f3afe_(rotation, 90f)
-                        || FTCompare._f3afe_(rotation, 270f))))
+                        else if ((vertical && (FTCompare.IsEqual(rotation, 90f)
+                        || FTCompare.IsEqual(rotation, 270f))))
                         {
                             _f3423_.GraphProps.origin.X -= _f3423_.GraphProps.extent.Height - 2;
                         }
-                        _f3423_.GraphProps.text_box._f35b4_ = FTComponent.ComponentGraphics._f3550_.Bottom;
+                        _f3423_.GraphProps.text_box.valign = FTComponent.ComponentGraphics._f3550_.Bottom;
                     }
                 }
             }
@@ -1560,10 +1559,10 @@ namespace FTLib
             try
             {
                 if (line_segment < 1) return (null);
-                _s20_ l = _f347e_(line_segment);
+                LineSegmentD l = _f347e_(line_segment);
                 bool horizontal = l.IsHorizontal;
                 List<FTConnector> con_list = new List<FTConnector>(2);
-                if (connector.component._f34c1_ == ObjectType._e159_
+                if (connector.component.ObjType == ObjectType._e159_
                     && line_segment == 1
                     && !tri_done.ContainsKey(connector.component))
                 {
@@ -1577,7 +1576,7 @@ namespace FTLib
                         con_list.Add(connector);
                     }
                 }
-                if (connector.connection.component._f34c1_ == ObjectType._e159_
+                if (connector.connection.component.ObjType == ObjectType._e159_
                     && line_segment == GraphProps.point.Count - 1
                     && !tri_done.ContainsKey(connector.connection.component))
                 {
@@ -1610,10 +1609,10 @@ namespace FTLib
                         {
                             if (con2.connection != null)
                             {
-                                if (con2.connection.component._f34c1_ == ObjectType._e159_
+                                if (con2.connection.component.ObjType == ObjectType._e159_
                                     && !tri_done.ContainsKey(con2.connection.component))
                                 {
-                                    _s20_ other_line = default(_s20_);
+                                    LineSegmentD other_line = default(LineSegmentD);
                                     int other_line_seg = 0;
                                     FTLine other_line_obj = con2.line;
                                     // Takes the line leaving from con2 when it exists; otherwise
@@ -1675,7 +1674,7 @@ namespace FTLib
         /// </summary>
         public PointD _f346f_(out FTComponent.ComponentGraphics._f354f_ adj, out double rotation, int _f196c_, double distance)
         {
-            _s20_ longest_element = default(_s20_);
+            LineSegmentD longest_element = default(LineSegmentD);
             double length = -1;
             int gap = 1;
             adj = FTComponent.ComponentGraphics._f354f_.Center;
@@ -1689,7 +1688,7 @@ namespace FTLib
             {
                 for (int i = 1; i < GraphProps.point.Count; i++)
                 {
-                    _s20_ elem = _f347e_(i);
+                    LineSegmentD elem = _f347e_(i);
                     if (length < 0 || elem.Length > length)
                     {
                         length = elem.Length;
@@ -1802,7 +1801,7 @@ namespace FTLib
                 {
                     PointD p1 = this.Point(i - 1);                    
                     PointD p2 = this.Point(i);
-                    object li = new _s20_(p1,p2);
+                    object li = new LineSegmentD(p1,p2);
                     yield return li;
                 }
             }            
@@ -1865,34 +1864,34 @@ namespace FTLib
         /// is used when the center lies within the segment's span; otherwise the distance to the
         /// nearer end point. Returns an empty segment with index -1 when the array is empty.
         /// </summary>
-        public static _s20_ _f3476_(PointD obj_center, PointD[] points_array, out int index)
+        public static LineSegmentD _f3476_(PointD obj_center, PointD[] points_array, out int index)
         {
             index = -1;
             try
             {
                 if (points_array != null && points_array.Length > 0)
                 {
-                    _s20_ ret = default(_s20_);
+                    LineSegmentD ret = default(LineSegmentD);
                     double dist = -1;
                     for (int i = 1; i < points_array.Length; i++)
                     {
                         PointD p1 = points_array[i - 1];
                         PointD p2 = points_array[i];
-                        _s20_ obj_dist = new _s20_(p1, p2);
+                        LineSegmentD obj_dist = new LineSegmentD(p1, p2);
                         double tmp;
                         if (obj_dist.IsVertical && (obj_center.Y >= Math.Min(p1.Y, p2.Y)
                             && obj_center.Y <= Math.Max(p1.Y, p2.Y)))
                         {
-                            tmp = FTCompare._f3f79_(obj_center, obj_dist);
+                            tmp = FTCompare.Distance(obj_center, obj_dist);
                         }
                         else if (obj_dist.IsHorizontal && ((obj_center.X >= Math.Min(p1.X, p2.X)
                             && obj_center.X <= Math.Max(p1.X, p2.X))))
                         {
-                            tmp = FTCompare._f3f79_(obj_center, obj_dist);
+                            tmp = FTCompare.Distance(obj_center, obj_dist);
                         }
                         else
                         {
-                            tmp = Math.Min(FTCompare._f3f79_(p1, obj_center), FTCompare._f3f79_(p2, obj_center));
+                            tmp = Math.Min(FTCompare.Distance(p1, obj_center), FTCompare.Distance(p2, obj_center));
                         }
                         if (dist < 0 || tmp < dist)
                         {
@@ -1906,7 +1905,7 @@ namespace FTLib
             }
             catch
             { }
-            return (new _s20_());
+            return (new LineSegmentD());
         }
 
         /// <summary>
@@ -1924,7 +1923,7 @@ namespace FTLib
                     double total_len_fac = 0, center = 0;
                     for (int i = 1; i < GraphProps.point.Count; i++)
                     {
-                        _s20_ seg = this._f347e_(i);
+                        LineSegmentD seg = this._f347e_(i);
                         if ((calc_x && seg.IsVertical)
                             || (!calc_x && seg.IsHorizontal))
                         {
@@ -1989,11 +1988,11 @@ namespace FTLib
         /// Segment index is 1-based: segment i runs from point i-1 to point i. Index 0 would read
         /// point -1.
         /// </summary>
-        public _s20_ _f347e_(int index)
+        public LineSegmentD _f347e_(int index)
         {
             PointD p1 = this._f347d_(index - 1);
             PointD p2 = this._f347d_(index);
-            return (new _s20_(p1, p2));
+            return (new LineSegmentD(p1, p2));
         }
 
         /// <summary>
@@ -2024,7 +2023,7 @@ namespace FTLib
             {
                 PointD p1 = this._f347f_(i - 1);
                 PointD p2 = this._f347f_(i);
-                if (FTCompare._f3afe_(x, p1.X) && FTCompare._f3afe_(x, p2.X))
+                if (FTCompare.IsEqual(x, p1.X) && FTCompare.IsEqual(x, p2.X))
                 {
                     return (true);
                 }
@@ -2047,7 +2046,7 @@ namespace FTLib
             {
                 PointD p1 = this._f347f_(i - 1);
                 PointD p2 = this._f347f_(i);
-                if (FTCompare._f3afe_(y, p1.Y) && FTCompare._f3afe_(y, p2.Y))
+                if (FTCompare.IsEqual(y, p1.Y) && FTCompare.IsEqual(y, p2.Y))
                 {
                     return (true);
                 }
@@ -2088,8 +2087,8 @@ namespace FTLib
             List<PointD> np = new List<PointD>(GraphProps.point.Count);
             foreach (PointD p in GraphProps.point)
             {
-                double x = FTObject._f34c7_(1, deg, p.X, p.Y);
-                double y = FTObject._f34c7_(0, deg, p.X, p.Y);                
+                double x = FTObject.RotateCoordinate(1, deg, p.X, p.Y);
+                double y = FTObject.RotateCoordinate(0, deg, p.X, p.Y);                
                 np.Add(new PointD(x, y));
             }
             GraphProps.point = np;
@@ -2105,7 +2104,7 @@ namespace FTLib
             FTLine ret = (FTLine)MemberwiseClone();
             if (_f52ee_)
             {
-                ret.ID = SharedResources._f3383_;
+                ret.ID = SharedResources.NextObjectId;
                 if (!keep_display_object)
                 {
                     ret._f3423_ = null;
@@ -2113,7 +2112,7 @@ namespace FTLib
             }
             // Route points are copied, so editing the copy's route leaves the original unchanged.
             ret.GraphProps = GraphProps.Clone();
-            if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7))
+            if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7))
             {
                 if (_f340c_ != null)
                 {
@@ -2212,7 +2211,7 @@ namespace FTLib
             }
             for (int i = 0; i < GraphProps._f3459_.Length; i++)
             {
-                if (!FTCompare._f3afe_(Point(i), GraphProps._f3459_[i]))
+                if (!FTCompare.IsEqual(Point(i), GraphProps._f3459_[i]))
                 {
                     return (true);
                 }
@@ -2229,7 +2228,7 @@ namespace FTLib
         private bool SegmentsOverlap(PointD pn0, PointD pn1, PointD pm0, PointD pm1)
         {
             const double range = 8;
-            if (FTCompare._f3afe_(pn0.X, pn1.X) && FTCompare._f3afe_(pm0.Y, pm1.Y))
+            if (FTCompare.IsEqual(pn0.X, pn1.X) && FTCompare.IsEqual(pm0.Y, pm1.Y))
             {
                 if ((pm0.X - range <= pn0.X && pm1.X >= pn0.X - range)
                     || (pm0.X >= pn0.X - range && pm1.X - range <= pn0.X))
@@ -2249,11 +2248,11 @@ namespace FTLib
                 {
                     // True when the name is missing or still a "?" placeholder, in whichever
                     // designation mode is active.
-                    if (!_f340c_._f38df_ && (string.IsNullOrEmpty(designation) || designation.StartsWith("?")))
+                    if (!_f340c_.blueprint_object && (string.IsNullOrEmpty(designation) || designation.StartsWith("?")))
                     {
                         return (true);
                     }
-                    if (_f340c_._f38df_ && (string.IsNullOrEmpty(_f340c_._f38da_) || _f340c_._f38da_.StartsWith("?")))
+                    if (_f340c_.blueprint_object && (string.IsNullOrEmpty(_f340c_.cm_id) || _f340c_.cm_id.StartsWith("?")))
                     {
                         return (true);
                     }
@@ -2278,7 +2277,7 @@ namespace FTLib
             }
         }
 
-        public bool Draw(Graphics g, Pen pen, _s22_ offset, double _f356f_, double _f3570_, double zoom, double _f1c62_, SizeF _fe36_, int _fded_, SolidBrush _fede_,
+        public bool Draw(Graphics g, Pen pen, SizeD offset, double _f356f_, double _f3570_, double zoom, double _f1c62_, SizeF _fe36_, int _fded_, SolidBrush _fede_,
             bool interrupt_first_line_segment,
             bool interrupt_last_line_segment,
             bool supprerss_flow_dir,
@@ -2303,14 +2302,14 @@ namespace FTLib
                 // At a tee drawn as a circle, the line end is pulled back by a quarter of the
                 // connector width plus 0.75, so the line does not cross into the circle. contUp
                 // applies to the start, contDown to the end.
-                if (connector.component != null && connector.component._f34c1_ == ObjectType._e159_
-                        && connector.component.GraphProps._f226d_ == FTComponent.ComponentGraphics.TriConStyle.Circle)
+                if (connector.component != null && connector.component.ObjType == ObjectType._e159_
+                        && connector.component.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.Circle)
                 {
                     contUp = (connector.GraphProps.extent.Width / 4 + 0.75);
                 }
                 if (connector.connection != null && connector.connection.component != null
-                        && connector.connection.component._f34c1_ == ObjectType._e159_
-                        && connector.connection.component.GraphProps._f226d_ == FTComponent.ComponentGraphics.TriConStyle.Circle)
+                        && connector.connection.component.ObjType == ObjectType._e159_
+                        && connector.connection.component.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.Circle)
                 {
                     contDown = (connector.GraphProps.extent.Width / 4 + 0.75);                    
                 }
@@ -2371,7 +2370,7 @@ namespace FTLib
                             //check if this line segment has to be sliced because of intersections
                             List<Point> points_to_check = null;
                             PointD _p1 = _f347d_(it), _p2 = _f347d_(it + 1);
-                            _s20_ line_seg = new _s20_(_p1, _p2);
+                            LineSegmentD line_seg = new LineSegmentD(_p1, _p2);
                             // When DonePoints is non-null, vertical segments are checked as well.
                             // Otherwise only horizontal segments get jumps.
                             if (line_seg.IsHorizontal || DonePoints != null)
@@ -2433,7 +2432,7 @@ namespace FTLib
                                     foreach (Point p in points_to_check)
                                     {
                                         // Only crossings within 2 units of this segment are used.
-                                        if (FTCompare._f3f7c_(new PointD((PointF)p), line_seg) < 2)
+                                        if (FTCompare.SegmentDistance(new PointD((PointF)p), line_seg) < 2)
                                         {
                                             if (DonePoints != null)
                                             {
@@ -2481,7 +2480,7 @@ namespace FTLib
                                                     double arc_x = pol * Math.Cos(angle);
                                                     double arc_y = -Math.Sin(angle);
                                                     PointF arc_point = new PointD(pp.X + (offs + arc_x * wrange) * _f356f_ * zoom,
-                                                        pp.Y + arc_y * hrange * _f3570_ * zoom)._f3271_();                                                    
+                                                        pp.Y + arc_y * hrange * _f3570_ * zoom).ToPointF();                                                    
                                                     // Only points that keep moving in the drawing
                                                     // direction are added. Arcs from neighbouring
                                                     // crossings therefore cannot make the polyline step
@@ -2521,7 +2520,7 @@ namespace FTLib
                                                     double arc_x = Math.Cos(angle);
                                                     double arc_y = pol * Math.Sin(angle);
                                                     PointF arc_point = new PointD(pp.X + arc_x * wrange * _f356f_ * zoom,
-                                                        pp.Y + (offs + arc_y * hrange) * _f3570_ * zoom)._f3271_();
+                                                        pp.Y + (offs + arc_y * hrange) * _f3570_ * zoom).ToPointF();
                                                     if (last_y < -100 || arc_point.Y * pol < last_y * pol)
                                                     {
                                                         tmp.Add(arc_point);
@@ -2540,7 +2539,7 @@ namespace FTLib
                     screen_points = new_points.ToArray();
                 }
 
-                if (SharedResources._f32c8_ == null)
+                if (SharedResources.RenderContext == null)
                 {
                     for (int ii = 0; ii < screen_points.Length; ii++)
                     {
@@ -2549,18 +2548,18 @@ namespace FTLib
                 }
                 if (GraphProps._f3458_)
                 {
-                    if (SharedResources._f32c8_ != null)
+                    if (SharedResources.RenderContext != null)
                     {
                         // When _f32c8_ is set, drawing goes to that target instead of the Graphics
                         // object g. A valid highlight segment index switches to the pen _feba_.
-                        SharedResources._f32c8_._f3a17_((_fded_ > 0 ? SharedResources._feba_ : pen),
+                        SharedResources.RenderContext._f3a17_((_fded_ > 0 ? SharedResources.SelectionPen : pen),
                             new PointF[] { screen_points[0], screen_points[screen_points.Length - 1] });
                     }
                     else
                     {
                         try
                         {
-                            g.DrawLines((_fded_ > 0 ? SharedResources._feba_ : pen),
+                            g.DrawLines((_fded_ > 0 ? SharedResources.SelectionPen : pen),
                                 new PointF[] { screen_points[0], screen_points[screen_points.Length - 1] });
                         }
                         catch
@@ -2572,9 +2571,9 @@ namespace FTLib
                         // line thickness at the current zoom plus 2 pixels.
                         int w = (int)(GraphProps.thickness * zoom / 2) + 2;
                         Pen highlight_pen = SharedResources.GetPen(Color.FromArgb(120, 50, 105, 200), 2 * w);
-                        if (SharedResources._f32c8_ != null)
+                        if (SharedResources.RenderContext != null)
                         {
-                            SharedResources._f32c8_.AddLine(highlight_pen,
+                            SharedResources.RenderContext.AddLine(highlight_pen,
                                 screen_points[0], screen_points[screen_points.Length - 1]);
                         }
                         else
@@ -2588,7 +2587,7 @@ namespace FTLib
                             { }
                         }
                     }
-                    if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV6))
+                    if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6))
                     {
                         if (screen_points.Length > 1)
                         {
@@ -2613,16 +2612,16 @@ namespace FTLib
                 }
                 else
                 {
-                    if (SharedResources._f32c8_ != null)
+                    if (SharedResources.RenderContext != null)
                     {
-                        SharedResources._f32c8_._f3a17_((_fded_ > 0 ? SharedResources._feba_ : pen),
+                        SharedResources.RenderContext._f3a17_((_fded_ > 0 ? SharedResources.SelectionPen : pen),
                             screen_points);
                     }
                     else
                     {
                         try
                         {
-                            g.DrawLines((_fded_ > 0 ? SharedResources._feba_ : pen),
+                            g.DrawLines((_fded_ > 0 ? SharedResources.SelectionPen : pen),
                                 screen_points);
                         }
                         catch
@@ -2639,7 +2638,7 @@ namespace FTLib
                     }
                     catch
                     { }
-                    if (SharedResources._f32af_(SharedResources._f32a9_.Grafcet))
+                    if (SharedResources.IsFeatureEnabled(SharedResources.Features.Grafcet))
                     {
                         try
                         {
@@ -2652,14 +2651,14 @@ namespace FTLib
                             if (wrong_up || wrong_down)
                             {
                                 int yf = wrong_down ? 1 : -1;
-                                SolidBrush arrow_brush = SharedResources._f33a3_(pen.Color);
+                                SolidBrush arrow_brush = SharedResources.GetBrush(pen.Color);
                                 // The arrow size ai grows with the line thickness and zoom. The
                                 // triangle is 2*ai wide and 3*ai tall.
                                 int ai = (int)((GraphProps.thickness + 3) * zoom) + 1;
                                 for (i = 1; i < GraphProps.point.Count; i++)
                                 {
                                     PointD p = Point(i - 1), p2 = Point(i);
-                                    if (FTCompare._f3afe_(p.X, p2.X) && p.Y * yf > p2.Y * yf)
+                                    if (FTCompare.IsEqual(p.X, p2.X) && p.Y * yf > p2.Y * yf)
                                     {
                                         float x = (float)Math.Round(p.X, 1); x = (float)((offset.Width + x) * _f356f_ * zoom + _fe36_.Width);
                                         float y = (float)Math.Round((p.Y + p2.Y) / 2, 1); y = (float)((offset.Height + y) * _f3570_ * zoom + _fe36_.Height) - ai;
@@ -2668,9 +2667,9 @@ namespace FTLib
                                         trippoints[1] = new PointF(x - ai, y + 3 * ai);
                                         trippoints[2] = new PointF(x + ai, y + 3 * ai);
                                         trippoints[3] = trippoints[0];
-                                        if (SharedResources._f32c8_ != null)
+                                        if (SharedResources.RenderContext != null)
                                         {
-                                            SharedResources._f32c8_._f3a23_(arrow_brush, trippoints);
+                                            SharedResources.RenderContext._f3a23_(arrow_brush, trippoints);
                                         }
                                         else
                                         {
@@ -2688,7 +2687,7 @@ namespace FTLib
                         catch
                         { }
                     }
-                    if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV6))
+                    if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6))
                     {
                         if (screen_points.Length > 1)
                         {
@@ -2720,11 +2719,11 @@ namespace FTLib
                             double height = Math.Abs(screen_points[i - 1].Y - screen_points[i].Y);
                             rects[i - 1] = new Rectangle((int)x - w, (int)y - w, (int)width + w * 2, (int)height + w * 2);
                         }
-                        if (SharedResources._f32c8_ != null)
+                        if (SharedResources.RenderContext != null)
                         {
                             foreach (Rectangle rect in rects)
                             {
-                                SharedResources._f32c8_._f3a1f_(_fede_, rect);
+                                SharedResources.RenderContext._f3a1f_(_fede_, rect);
                             }
                         }
                         else
@@ -2734,7 +2733,7 @@ namespace FTLib
                         // The selected segment gets an additional, stronger fill.
                         if (GraphProps._f196c_ > 0 && GraphProps._f196c_ < GraphProps.point.Count)
                         {
-                            _fede_ = SharedResources._f33a3_(Color.FromArgb(120, 50, 105, 200));
+                            _fede_ = SharedResources.GetBrush(Color.FromArgb(120, 50, 105, 200));
                             Rectangle rr = new Rectangle();
                             PointD pd1 = Point(GraphProps._f196c_ - 1);
                             PointD pd2 = Point(GraphProps._f196c_);
@@ -2746,9 +2745,9 @@ namespace FTLib
                                 + _fe36_.Width) - w, (int)((offset.Height + y) * _f3570_ * zoom + _fe36_.Height) - w,
                                 (int)(width * _f356f_ * zoom) +
                                 w * 2, (int)(height * _f3570_ * zoom) + w * 2);
-                            if (SharedResources._f32c8_ != null)
+                            if (SharedResources.RenderContext != null)
                             {
-                                SharedResources._f32c8_._f3a1f_(_fede_, rr);
+                                SharedResources.RenderContext._f3a1f_(_fede_, rr);
                             }
                             else
                             {
@@ -2759,16 +2758,16 @@ namespace FTLib
                     // The active segment is drawn over the line again with the pen _f32cd_.
                     if (_fded_ > 0)
                     {
-                        if (SharedResources._f32c8_ != null)
+                        if (SharedResources.RenderContext != null)
                         {
-                            SharedResources._f32c8_.AddLine(SharedResources._f32cd_,
+                            SharedResources.RenderContext.AddLine(SharedResources.RedPen,
                                 screen_points[_fded_ - 1], screen_points[_fded_]);
                         }
                         else
                         {
                             try
                             {
-                                g.DrawLine(SharedResources._f32cd_,
+                                g.DrawLine(SharedResources.RedPen,
                                     screen_points[_fded_ - 1], screen_points[_fded_]);
                             }
                             catch
@@ -2900,7 +2899,7 @@ namespace FTLib
                     PointD last_point = new_points[new_points.Count - 1];
                     //lead the line end to the connected connector
                     if (connector.connection != null
-                        && !FTCompare._f3afe_(connector.Center + new _s22_(last_point), connector.connection.Center))
+                        && !FTCompare.IsEqual(connector.Center + new SizeD(last_point), connector.connection.Center))
                     {
                         // tmp is the target Y expressed relative to this connector. For example,
                         // with centers at Y=100 and Y=160, tmp is 60.
@@ -3018,23 +3017,23 @@ namespace FTLib
                 bool vertical = Math.Abs(p1.X - p2.X) < Math.Abs(p1.Y - p2.Y);
 
                 FTConnector first_con = connector, second_con = first_con.connection;
-                _c2e5_ type = first_con._f2836_;
+                Domain type = first_con._f2836_;
                 // If this end has no medium (NA), the type is taken from the other end.
-                if (type == _c2e5_.NA)
+                if (type == Domain.NA)
                     type = second_con._f2836_;
                 FTComponent tri = new FTComponent(ObjectType._e159_, connector.component._f3891_, true);
                 tri.GraphProps.layer = _fd92_.DrawingLayers._f2da1_ ? GraphProps.layer : _fd92_.DrawingLayers._f2da0_;
-                tri._f3406_.MoName = FTObject._f34c5_(tri._f34c1_, type);
+                tri._f3406_.MoName = FTObject.GetMultiPinName(tri.ObjType, type);
                 tri._f1247_ = false;
                 if (make_detailed_id
                     && Options._c1de_.AutoDesignationEnumPneumaticDistributors.Value)
                 {
-                    if (type == _c2e5_.Hydraulic || type == _c2e5_.Pneumatic)
+                    if (type == Domain.Hydraulic || type == Domain.Pneumatic)
                     {
-                        tri._f340c_._f38df_ = true;                        
-                        tri._f340c_._f38da_ = tri.designation;
-                        tri._f340c_.designating_system = FTComponent.DesignatingSystem._e19e_;
-                        tri._f340c_._f38da_ = tri._f340d_();
+                        tri._f340c_.blueprint_object = true;                        
+                        tri._f340c_.cm_id = tri.designation;
+                        tri._f340c_.designating_system = FTComponent.DesignatingSystem.Standard;
+                        tri._f340c_.cm_id = tri._f340d_();
                     }
                 }
                 _fd92_.Components.Add(tri);
@@ -3048,12 +3047,12 @@ namespace FTLib
                 {
                     tri.GraphProps.origin = new PointD(x - 6, first_con.Origin.Y - 1 + p1.Y);
                 }
-                tri.GraphProps.extent = new _s22_(12, 12);
+                tri.GraphProps.extent = new SizeD(12, 12);
                 FTConnector con_a = new FTLib.FTConnector(type);
                 FTConnector con_b = new FTLib.FTConnector(type);
                 FTConnector con_c = new FTLib.FTConnector(type);
                 FTConnector con_d = new FTLib.FTConnector(type);
-                if (tri.GraphProps.Layers.Length < 1) tri.GraphProps._f3572_("connectors");
+                if (tri.GraphProps.Layers.Length < 1) tri.GraphProps.AddLayer("connectors");
                 tri.AddConnector(tri.GraphProps.Layers[0], con_a);
                 tri.AddConnector(tri.GraphProps.Layers[0], con_b);
                 tri.AddConnector(tri.GraphProps.Layers[0], con_c);
@@ -3066,7 +3065,7 @@ namespace FTLib
                     con_d._f2d74_ = _fd92_._f2e78_(type, 3);
                 }
                 con_a.GraphProps._f3997_ = con_b.GraphProps._f3997_ = con_c.GraphProps._f3997_ = con_d.GraphProps._f3997_ = new PointD(0, 0);
-                con_a.GraphProps.extent = con_b.GraphProps.extent = con_c.GraphProps.extent = con_d.GraphProps.extent = new _s22_(10, 10);
+                con_a.GraphProps.extent = con_b.GraphProps.extent = con_c.GraphProps.extent = con_d.GraphProps.extent = new SizeD(10, 10);
                 /////////////////////////////////////////////////
                 PointD[] old_points = new PointD[GraphProps.point.Count];
                 GraphProps.point.CopyTo(old_points);
@@ -3078,7 +3077,7 @@ namespace FTLib
                 con_b.connection = first_con;
                 _f34a1_();
                 /////////////////////////////////////////////////
-                if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7))
+                if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7))
                 {
                     // In the FluidDrawV7 mode the new line is a full clone with attributes.
                     // Otherwise it is a bare line, and its style fields are copied separately
@@ -3092,7 +3091,7 @@ namespace FTLib
                 con_c.line.connector = con_c;
                 con_c.line.GraphProps.point = new List<PointD>(old_points.Length - _fded_ + 1);
                 con_c.line.GraphProps.point.Add(new PointD(0, 0));
-                if (!SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7))
+                if (!SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7))
                 {
                     con_c.line.GraphProps.layer = this.GraphProps.layer;
                     con_c.line.GraphProps.color = this.GraphProps.color;
@@ -3112,7 +3111,7 @@ namespace FTLib
                 con_c.connection = second_con;
                 /////////////////////////////////////////////////
                 con_c.line._f34a1_();
-                tri.GraphProps._f226d_ = _f2a31_;
+                tri.GraphProps.tricon_style = _f2a31_;
                 /////////////////////////////////////////////////
                 try
                 {
@@ -3165,7 +3164,7 @@ namespace FTLib
                         PointD center = disp_obj.GraphProps.center;
                         for (int i = 1; i < _f3473_; i++)
                         {
-                            double tmp = FTCompare._f3f79_(center, _f347e_(i));
+                            double tmp = FTCompare.Distance(center, _f347e_(i));
                             if (tmp < dist)
                             {
                                 dist = tmp;
@@ -3206,7 +3205,7 @@ namespace FTLib
                     comp.GraphProps.rotation = rotation;
                     // Rotated texts are shifted by half the difference between width and height,
                     // so that they stay centred next to vertical segments.
-                    if (FTCompare._f3f6a_(comp.GraphProps.rotation, 90) || FTCompare._f3f6a_(comp.GraphProps.rotation, 270))
+                    if (FTCompare.AngleEqual(comp.GraphProps.rotation, 90) || FTCompare.AngleEqual(comp.GraphProps.rotation, 270))
                     {
                         comp.GraphProps.origin.Offset(-comp.GraphProps.extent.Width / 2 + comp.GraphProps.extent.Height / 2, 0);
                     }
@@ -3305,8 +3304,8 @@ namespace FTLib
                 }
                 FTConnector first_con = connector;
                 FTConnector second_con = first_con.connection;
-                FTObject._c2e5_ type = first_con._f2836_;
-                if (type == FTObject._c2e5_.NA) type = second_con._f2836_;
+                FTObject.Domain type = first_con._f2836_;
+                if (type == FTObject.Domain.NA) type = second_con._f2836_;
                 double angle = 0;
                 double nx, ny;
                 if (vertical)
@@ -3345,7 +3344,7 @@ namespace FTLib
                     FTConnector.Pos pos = in_con._f39c9_();
                     double ydir = pos == FTConnector.Pos.Top || pos == FTConnector.Pos.Left ? 1 : -1;
                     int last = GraphProps.point.Count - 1;                    
-                    if (FTCompare._f3afe_(GraphProps.point[last].X,
+                    if (FTCompare.IsEqual(GraphProps.point[last].X,
                         GraphProps.point[last - 1].X)
                         && ydir * GraphProps.point[last].Y <
                         ydir * GraphProps.point[last - 1].Y)
@@ -3363,7 +3362,7 @@ namespace FTLib
                             GraphProps.point.Add(end_point);
                         }
                     }
-                    if (FTCompare._f3afe_(GraphProps.point[last].Y,
+                    if (FTCompare.IsEqual(GraphProps.point[last].Y,
                         GraphProps.point[last - 1].Y)
                         && ydir * GraphProps.point[last].X <
                         ydir * GraphProps.point[last - 1].X)
@@ -3404,7 +3403,7 @@ namespace FTLib
                     //make junction gap at the line start, if the first line segments allow it
                     FTConnector.Pos pos = out_con._f39c9_();                    
                     double ydir = pos == FTConnector.Pos.Top || pos == FTConnector.Pos.Left ? 1 : -1;
-                    if (FTCompare._f3afe_(out_con.line.GraphProps.point[0].X,
+                    if (FTCompare.IsEqual(out_con.line.GraphProps.point[0].X,
                         out_con.line.GraphProps.point[1].X)
                         && ydir * out_con.line.GraphProps.point[0].Y <
                         ydir * out_con.line.GraphProps.point[1].Y)
@@ -3421,7 +3420,7 @@ namespace FTLib
                             out_con.line.GraphProps.point.Insert(2, corner2);
                         }
                     }
-                    if (FTCompare._f3afe_(out_con.line.GraphProps.point[0].Y,
+                    if (FTCompare.IsEqual(out_con.line.GraphProps.point[0].Y,
                         out_con.line.GraphProps.point[1].Y)
                         && ydir * out_con.line.GraphProps.point[0].X <
                         ydir * out_con.line.GraphProps.point[1].X)
@@ -3607,9 +3606,9 @@ namespace FTLib
             {
                 if (_f3188_ != null)
                 {
-                    if (_f3437_) return (_f3188_._f400_);
-                    if (_f3433_) return (_f3188_._f401_);
-                    return (_f3188_._f1ae8_); //all others
+                    if (_f3437_) return (_f3188_.flag_fluidic);
+                    if (_f3433_) return (_f3188_.flag_electric);
+                    return (_f3188_.flag_free); //all others
                 }
             }
             catch
@@ -3651,7 +3650,7 @@ namespace FTLib
             string disp_inherited_loc_id,            
             string _f2d86_)
         {
-            string des = this._f340c_._f38e0_(_f3188_,
+            string des = this._f340c_.FormatDesignation(_f3188_,
                 _f319f_,
                 ref _f341b_,
                 ref src_inherited_circ_id,

@@ -18,6 +18,11 @@ namespace FTLib
         public FTObject Parent  = null;
 
         /// <summary>
+        /// While an object is copied, the original and its copy point at each other through this field.
+        /// </summary>
+        public FTObject _f34bf_ = null;
+
+        /// <summary>
         /// Returns null unless this is an FTComponent or FTLine and the expression is one
         /// user-attribute reference. Any exception, including a null expression, is swallowed and
         /// also gives null.
@@ -50,10 +55,10 @@ namespace FTLib
                         {
                             var aname = ss.Substring(0, i);
                             var atype = c != null ? c._f344c_(aname) : l._f344c_(aname);
-                            // Only attributes whose type matches FTConst._f3ec9_ are read from the
+                            // Only attributes whose type matches FTConst.UriPrefixUpper are read from the
                             // object itself. Any other type, or no type at all, falls through to
                             // the parts catalogue lookup.
-                            if (atype != null && atype == FTConst._f3ec9_)
+                            if (atype != null && atype == FTConst.UriPrefixUpper)
                             {
                                 var aval = c != null ? c.GetAttributeValue(aname) : l.GetAttributeValue(aname);
                                 return aval;
@@ -70,7 +75,7 @@ namespace FTLib
                                     var part_nr = dki.part_nr;
                                     if (!string.IsNullOrEmpty(part_nr))
                                     {
-                                        var pm = new _c269_(lang, part_nr, dki.GetAttributeValue(FTConst._f3ebd_), dki.GetAttributeValue(FTConst._f3ebe_));
+                                        var pm = new _c269_(lang, part_nr, dki.GetAttributeValue(FTConst.DKIIdentCode1), dki.GetAttributeValue(FTConst.DKIIdentCode2));
                                         var aval = pm._f450b_(propIndex);
                                         return aval;
                                     }
@@ -346,9 +351,9 @@ namespace FTLib
         #endregion
 
         /// <summary>
-        /// Each new object takes its ID from SharedResources._f3383_ when it is constructed.
+        /// Each new object takes its ID from SharedResources.NextObjectId when it is constructed.
         /// </summary>
-        public FTObject() { ID = SharedResources._f3383_; }
+        public FTObject() { ID = SharedResources.NextObjectId; }
         ~FTObject() { }
 
         public struct IdText
@@ -460,6 +465,52 @@ namespace FTLib
             Table = 21,
             Marker = 22,
             Reference = 23,
+            // Further types that callers name; values are not stored in files (tags are).
+            _e159_ = 24,
+            _e15b_ = 26,
+            _e15f_ = 30,
+            _e160_ = 31,
+            _e161_ = 32,
+            _e162_ = 33,
+            _e163_ = 34,
+            _e164_ = 35,
+            _e165_ = 36,
+            _ec8_ = 37,
+            Plot = 38,
+            Fitting = 39,
+            Graphic = 40,
+            Composite = 41,
+            TextBlock = 42,
+            Module = 43,
+            Harness = 44,
+            CabTop = 45,
+            tfNet = 46,
+            World = 47,
+            Wire = 48,
+            Report = 49,
+            Macro = 50,
+            HydraulicPneumaticPlug = 51,
+            CableBundle = 52,
+            connlink = 53,
+            ole = 54,
+            SimDiagram = 55,
+            FuncDiagram = 56,
+            CADLine = 58,
+            CADPolyline = 59,
+            CADPolygon = 60,
+            CADRectangle = 61,
+            CADEllipse = 62,
+            Bridge = 63,
+            Branch = 64,
+            // Names the obfuscated callers use for members above (one thing, two names): a connecting link
+            // (FTComponent.connlink holds its data), and the graphic objects XMLInOut.14 makes from a single
+            // rectangle, polygon or circle/arc/ellipse primitive (FTComponent._f34d7_ tests these).
+            _e15a_ = connlink,
+            _e15c_ = Rectangle,
+            _e15d_ = Polygon,
+            _e15e_ = Ellipse,
+            // The parts list object (FTComponent._f34ec_ gives it "compPartsList"; XMLInOut.6/.19 read and write it as _ec8_).
+            PartsList = _ec8_,
         }
 
         public enum Domain

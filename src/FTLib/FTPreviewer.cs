@@ -5,6 +5,7 @@ using System.IO;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using Link = FTLib.TextLink;
 
 
 namespace FTLib {
@@ -160,7 +161,7 @@ namespace FTLib {
         /// </summary>
         public void addLinks()
         {
-            _generatedLinks =  Link.FindLinks(_richTextBox);
+            _generatedLinks =  Link.GetLinks(_richTextBox);
             _richTextBox.generatedLinks = renderBox.generatedLinks = _generatedLinks ;
             calculateTextHeight();
         }

@@ -156,7 +156,7 @@ namespace FTLib
             FTCircuit circ,
             FTProject prj,
             Hashtable objects,
-            FTObject._c1a0_ references,
+            FTObject.IdTextDictionary references,
             FTLine[] wire_lines,
             PageDivisionData divider,
             FTComponent[] pot_tri_cons,
@@ -203,7 +203,7 @@ namespace FTLib
                             // A connector on a component of any other type is its own only
                             // candidate. One of type _e159_ is looked through to the connectors
                             // beyond it.
-                            bool isDirect = !(con.component._f34c1_ == FTObject.ObjectType._e159_);
+                            bool isDirect = !(con.component.ObjType == FTObject.ObjectType._e159_);
                             List<FTConnector> pot_adj;
 
                             if (isDirect)
@@ -221,7 +221,7 @@ namespace FTLib
                                 bool noTriCons = pot_tri_cons == null;
                                 if (noTriCons)
                                 {
-                                    pot_tri_cons = circ._f1973_(FTObject._c2e5_.NA, false, -1, prj);
+                                    pot_tri_cons = circ._f1973_(FTObject.Domain.NA, false, -1, prj);
                                 }
                                 bool hasTriCons = pot_tri_cons != null;
                                 if (hasTriCons)
@@ -231,7 +231,7 @@ namespace FTLib
                                         // Candidates are grouped by their _f3eee_ property value.
                                         // Components without that value are left out of the
                                         // grouping.
-                                        string triKey = cc._f344c_(FTConst._f3eee_);
+                                        string triKey = cc._f344c_(FTConst.PotentialTarget);
                                         bool hasTriKey = !string.IsNullOrEmpty(triKey);
                                         if (hasTriKey)
                                         {
@@ -350,10 +350,10 @@ namespace FTLib
                                         // Components of type _e15a_ with their own _e15a_
                                         // designation show that designation in place of the
                                         // connector's.
-                                        bool useComponentDesignation = _ul_con.component._f34c1_ == FTObject.ObjectType._e15a_ && _ul_con.component._e15a_ != null && !string.IsNullOrEmpty(_ul_con.component._e15a_.designation);
+                                        bool useComponentDesignation = _ul_con.component.ObjType == FTObject.ObjectType._e15a_ && _ul_con.component.connlink != null && !string.IsNullOrEmpty(_ul_con.component.connlink.designation);
                                         if (useComponentDesignation)
                                         {
-                                            l.Wire._f3432_.target = _ul_con.component._e15a_.designation;
+                                            l.Wire._f3432_.target = _ul_con.component.connlink.designation;
                                         }
 
                                         // The reference and page data are refreshed only when the
@@ -425,10 +425,10 @@ namespace FTLib
                                     {
                                         l.Wire._f3431_._f10db_ = _ul_con.ID;
                                         l.Wire._f3431_.target = _ul_con.designation;
-                                        bool useComponentDesignation = _ul_con.component._f34c1_ == FTObject.ObjectType._e15a_ && _ul_con.component._e15a_ != null && !string.IsNullOrEmpty(_ul_con.component._e15a_.designation);
+                                        bool useComponentDesignation = _ul_con.component.ObjType == FTObject.ObjectType._e15a_ && _ul_con.component.connlink != null && !string.IsNullOrEmpty(_ul_con.component.connlink.designation);
                                         if (useComponentDesignation)
                                         {
-                                            l.Wire._f3431_.target = _ul_con.component._e15a_.designation;
+                                            l.Wire._f3431_.target = _ul_con.component.connlink.designation;
                                         }
 
                                         bool hasCircuit = objects.ContainsKey(-_ul_con.ID) && objects[-_ul_con.ID] is FTCircuit;
@@ -494,14 +494,14 @@ namespace FTLib
                 if (hasProject)
                 {
                     string str = prj._f4252_._f4235_(elcirc) + "." + tcon.component.designation;
-                    bool addDesignation = tcon.component._e15a_ == null && !string.IsNullOrEmpty(tcon.designation);
+                    bool addDesignation = tcon.component.connlink == null && !string.IsNullOrEmpty(tcon.designation);
                     if (addDesignation)
                     {
                         str += "." + tcon.designation;
                     }
 
-                    str += FTConst._f3ede_;
-                    bool addNumber = tcon.component._e15a_ != null || string.IsNullOrEmpty(tcon.designation);
+                    str += FTConst.DotObjectID;
+                    bool addNumber = tcon.component.connlink != null || string.IsNullOrEmpty(tcon.designation);
                     if (addNumber)
                     {
                         str += "." + tcon._f2d74_;
@@ -523,7 +523,7 @@ namespace FTLib
         /// first _f3ede_ separator: the part up to the separator names the component, and the
         /// connector is looked up by the remainder. Returns null on failure.
         /// </summary>
-        private static FTConnector FindReferencedConnector(Hashtable objects, FTObject._c1a0_ references, string reference, List<FTConnector> candidates)
+        private static FTConnector FindReferencedConnector(Hashtable objects, FTObject.IdTextDictionary references, string reference, List<FTConnector> candidates)
         {
             FTConnector _ul_elcon = null;
             try
@@ -531,14 +531,14 @@ namespace FTLib
                 var _ul_refs = references.GetValue(reference);
                 // The split is tried only when the whole string is unknown and the separator sits
                 // inside it, not at the end.
-                bool splitReference = _ul_refs == null && !reference.EndsWith(FTConst._f3ede_) && reference.Contains(FTConst._f3ede_);
+                bool splitReference = _ul_refs == null && !reference.EndsWith(FTConst.DotObjectID) && reference.Contains(FTConst.DotObjectID);
                 if (splitReference)
                 {
-                    int separatorIndex = reference.IndexOf(FTConst._f3ede_);
-                    string str1 = reference.Substring(0, separatorIndex + FTConst._f3ede_.Length);
+                    int separatorIndex = reference.IndexOf(FTConst.DotObjectID);
+                    string str1 = reference.Substring(0, separatorIndex + FTConst.DotObjectID.Length);
                     // The +1 also skips the single character after the separator, which matches
                     // the "." that GetConnectorReference writes there.
-                    string str2 = reference.Substring(separatorIndex + FTConst._f3ede_.Length + 1);
+                    string str2 = reference.Substring(separatorIndex + FTConst.DotObjectID.Length + 1);
                     _ul_refs = references.GetValue(str1);
                     bool hasRefs = _ul_refs != null && _ul_refs.Count > 0;
                     if (hasRefs)
@@ -616,7 +616,7 @@ namespace FTLib
             FTCircuit ref_circ,
             List<long> related_comps_to_be_added,
             FTProject prj,
-            FTObject._c1a0_ references,
+            FTObject.IdTextDictionary references,
             FTProject.ReferenceTree ref_tree,
             Hashtable objects,
             System.ComponentModel.BackgroundWorker worker)
@@ -672,7 +672,7 @@ namespace FTLib
                                     bool hasDesignation = !string.IsNullOrEmpty(c._f2d02_);
                                     if (hasDesignation)
                                     {
-                                        Dictionary<long, string> _ul_rcom = references.GetValue(c._f2d02_ + FTConst._f3ede_);
+                                        Dictionary<long, string> _ul_rcom = references.GetValue(c._f2d02_ + FTConst.DotObjectID);
                                         bool hasRefs = _ul_rcom != null && _ul_rcom.Count > 0;
                                         if (hasRefs)
                                         {
@@ -832,7 +832,7 @@ namespace FTLib
                                                     String desc = comp.designation + "." + comp_name_str;
                                                     try
                                                     {
-                                                        bool useDetailed = comp._f340c_._f38df_ && ref_ecirc != null;
+                                                        bool useDetailed = comp._f340c_.blueprint_object && ref_ecirc != null;
                                                         if (useDetailed)
                                                         {
                                                             string circdesign = ref_ecirc._f2e49_(prj, FTComponent.DesignatingSystem.Electric);

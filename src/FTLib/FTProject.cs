@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.Collections.Concurrent;
 using FTLib.ListAndTables;
-using ValdeVan.FluidTools.FlexList.Base._f4260_;
+using ValdeVan.FluidTools.FlexList.Base.PosNo;
 using System.Drawing.Drawing2D;
 using ValdeVan.FluidTools.FlexList.Base;
 
@@ -51,7 +51,7 @@ namespace FTLib
         public bool _f4259_ = false;
         public bool _f425a_ = true;
         public int _f1d3d_ = -1;
-        public char _f425c_ = FTConst._f3ea2_;
+        public char _f425c_ = FTConst.ParamSeparatorChar;
         public bool _f425d_ = false;
         public int _feab_ = 1;
         public int _feac_ = 0;
@@ -290,9 +290,9 @@ namespace FTLib
                 string prefix = null;
                 string suffix = null;
                 int digits = 0;
-                // _f2d45_ splits the reference label into prefix, number, suffix and digit width.
+                // TryGetCircuitNumber splits the reference label into prefix, number, suffix and digit width.
                 // If it cannot, the numeric fallback below is used.
-                bool numbers = ref_circ != null && ref_circ._f2d45_(this, out number, out prefix, out suffix, out digits);
+                bool numbers = ref_circ != null && ref_circ.TryGetCircuitNumber(this, out number, out prefix, out suffix, out digits);
                 if (numbers)
                 {
                     string new_label = "";
@@ -380,7 +380,7 @@ namespace FTLib
                     // progress_count is static, so it is reset here. Two updates running at the
                     // same time share this counter.
                     progress_count = 0;
-                    FTObject._c1a0_ references = null;
+                    FTObject.IdTextDictionary references = null;
                     ReferenceTree ref_tree = null;
                     Hashtable object_ids = null;
                     bool unchanged_once = false;
@@ -388,7 +388,7 @@ namespace FTLib
                     // reused by every pass and by the text link phase.
                     Dictionary<long, FTComponent[]> circ_pot_tri_cons = new Dictionary<long, FTComponent[]>();
                     foreach (FTCircuit circ in _f4252_)
-                        circ_pot_tri_cons[circ.ID] = circ._f1973_(FTObject._c2e5_.NA, false, -1, this);
+                        circ_pot_tri_cons[circ.ID] = circ._f1973_(FTObject.Domain.NA, false, -1, this);
 
                     // At most 12 passes. The loop stops early only after two passes in a row
                     // report no change, because one quiet pass can still be followed by changes
@@ -485,13 +485,13 @@ namespace FTLib
                             catch { }
                         }
                         List<XMLInOut.DkiDbStruct> lang_db_list = null;
-                        SharedResources._c197_ translations = null;
+                        SharedResources.TranslationTable translations = null;
                         string lang = circ._f2e4f_(this);
                         // A language missing from the dictionary leaves the database list null.
                         // The translation step still runs.
                         if (_f2227_ != null && _f2227_.ContainsKey(lang))
                             lang_db_list = _f2227_[lang];
-                        translations = SharedResources._f336e_(circ, this);
+                        translations = SharedResources.GetTranslationTable(circ, this);
                         if (update_async)
                         {
                             // In async mode, translations for all circuits run in parallel and are
@@ -561,7 +561,7 @@ namespace FTLib
                                 all_comps = new FTComponent[0];
                             foreach (FTCircuit circ in _f4252_)
                             {
-                                circ.Components = FTCircuit._f2f98_(circ.Components, circ, this, all_comps, out bool list_changed, _f2227_, SharedResources._f336e_(circ, this), object_ids, FTLib.Options._c1de_.ContactImageFontSize.Value, null, flexListAdapterFactory);
+                                circ.Components = FTCircuit._f2f98_(circ.Components, circ, this, all_comps, out bool list_changed, _f2227_, SharedResources.GetTranslationTable(circ, this), object_ids, FTLib.Options._c1de_.ContactImageFontSize.Value, null, flexListAdapterFactory);
                                 set_progress_val?.Invoke(Math.Min(100, 95 + (int)(index * 5f / count)));
                                 index++;
                             }
@@ -583,7 +583,7 @@ namespace FTLib
         /// Updates the project objects and text fields of the given circuits
         /// </summary>
         /// <returns>true if at least one component was changed</returns>
-        private static async Task<bool> UpdateProjectCircuit(bool do_all_updates, FTKB _f12fb_, Dictionary<string, List<XMLInOut.DkiDbStruct>> _f2227_, Dictionary<long, FTCircuit> _f2387_, FTObject._c1a0_ references, ReferenceTree ref_tree, 
+        private static async Task<bool> UpdateProjectCircuit(bool do_all_updates, FTKB _f12fb_, Dictionary<string, List<XMLInOut.DkiDbStruct>> _f2227_, Dictionary<long, FTCircuit> _f2387_, FTObject.IdTextDictionary references, ReferenceTree ref_tree, 
             Hashtable _f1c6e_, Dictionary<long, FTComponent[]> circ_pot_tri_cons, FTCircuit[] circs, int _f426d_, FTProject prj, _c249_.SetProgressBarValueDelegate set_progress_val, CancellationToken token)
         {
             bool any_changed = false;
@@ -613,11 +613,11 @@ namespace FTLib
 
                     // 0. clear component objects
                     List<XMLInOut.DkiDbStruct> lang_db_list = null;
-                    SharedResources._c197_ translations = null;
+                    SharedResources.TranslationTable translations = null;
                     string lang = circ._f2e4f_(prj);
                     if (_f2227_ != null && _f2227_.ContainsKey(lang))
                         lang_db_list = _f2227_[lang];
-                    translations = SharedResources._f336e_(circ, prj);
+                    translations = SharedResources.GetTranslationTable(circ, prj);
                     bool cleared;
                     // The clear step runs first so that the numbered steps below rebuild from a
                     // cleared state in every pass.
@@ -627,10 +627,10 @@ namespace FTLib
                         any_changed = true;
 
                     // 3. AUTO UPDATE CONTACT_TEXT
-                    circ.Components = FTCircuit._f302c_(circ.Components, circ, SharedResources._f401_, prj, _f1c6e_, ref any_changed, translations, null);
+                    circ.Components = FTCircuit._f302c_(circ.Components, circ, SharedResources.ConnectorsMissingReport, prj, _f1c6e_, ref any_changed, translations, null);
 
                     // 4. AUTO UPDATE MARKED OBJCTS LINK: 
-                    circ.Components = FTCircuit._f314e_(circ.Components, circ, SharedResources._f401_, prj, _f1c6e_, ref any_changed, translations, null);
+                    circ.Components = FTCircuit._f314e_(circ.Components, circ, SharedResources.ConnectorsMissingReport, prj, _f1c6e_, ref any_changed, translations, null);
 
                     // 5.1. AUTO UPDATE TEXT LINK FLAG 
                     circ.Components = FTCircuit._f3151_(circ.Components, circ, prj, ref any_changed, null);
@@ -682,7 +682,7 @@ namespace FTLib
                     circ.Components = FTCircuit._f321a_(circ.Components, circ._fea7_, null);
 
                     // collect drawing layers used by an object are visible
-                    circ._f2e2a_ = FTCircuit._f320c_(circ.Components, circ, prj, references, ref_tree, _f2387_, circ.DrawingLayers.Layers, circ.DrawingLayers._f1ae6_, (System.ComponentModel.BackgroundWorker)null);
+                    circ._f2e2a_ = FTCircuit.ComputeBindingList(circ.Components, circ, prj, references, ref_tree, _f2387_, circ.DrawingLayers.Layers, circ.DrawingLayers._f1ae6_, (System.ComponentModel.BackgroundWorker)null);
                     pot_tri_cons = null;
                     circ = null;
                 }
@@ -715,12 +715,12 @@ namespace FTLib
             int circ_count = _f428c_().Length;
             int progress_total = circ_count * 6;
             progress_count = 0;
-            FTObject._c1a0_ references = null;
+            FTObject.IdTextDictionary references = null;
             ReferenceTree ref_tree = null;
             Hashtable object_ids = null;
             var circ_pot_tri_cons = new Dictionary<long, FTComponent[]>();
             foreach (FTCircuit circ in _f4252_) {
-                circ_pot_tri_cons[circ.ID] = circ._f1973_(FTObject._c2e5_.NA, false, -1, this);
+                circ_pot_tri_cons[circ.ID] = circ._f1973_(FTObject.Domain.NA, false, -1, this);
             }
             for (int it = 0; it < 12; ++it) {
                     
@@ -751,8 +751,8 @@ namespace FTLib
                 {
                     if (_f4260_ != null)
                     {
-                        foreach (ProductCriterion criterion in _f4260_._f5f0f_)
-                            attributes = attributes + "  " + SharedResources.TransProg(criterion._f5c72_) + Environment.NewLine;
+                        foreach (ValdeVan.EvviVan.FlexList.Base.ProductCriterion criterion in _f4260_.ProductCriteria)
+                            attributes = attributes + "  " + SharedResources.TransProg(criterion.FieldName) + Environment.NewLine;
                     }
                 }
                 catch { }
@@ -770,14 +770,14 @@ namespace FTLib
             {
                 // Without the FixedPosNumbers feature, nothing is assigned, and the result is
                 // false.
-                if (!SharedResources._f32af_(SharedResources._f32a9_.FixedPosNumbers))
+                if (!SharedResources.IsFeatureEnabled(SharedResources.Features.FixedPosNumbers))
                     return false;
-                if (_f4260_ != null && _f4260_._f5ef2_)
+                if (_f4260_ != null && _f4260_.IsEnabled)
                 {
                     // The provider finds other objects of the same product that should receive
                     // posNo. Only a non-empty result is applied. circ is passed on as the
                     // reference page for undo.
-                    Dictionary<long, StaticPosNoProvider._c3ed_> pos_numbers = _f4260_.IdentifySameProductsToSetUserDefinedPosNo(obj.ID, posNo, _f35f3_);
+                    Dictionary<long, StaticPosNoProvider.PosNoValue> pos_numbers = _f4260_.IdentifySameProductsToSetUserDefinedPosNo(obj.ID, posNo, _f35f3_);
                     if (pos_numbers != null && pos_numbers.Count > 0)
                         return _f4287_(pos_numbers, circ);
                 }
@@ -824,11 +824,11 @@ namespace FTLib
         {
             try
             {
-                if (!SharedResources._f32af_(SharedResources._f32a9_.FixedPosNumbers))
+                if (!SharedResources.IsFeatureEnabled(SharedResources.Features.FixedPosNumbers))
                     return false;
-                if (_f4260_ != null && _f4260_._f5ef2_)
+                if (_f4260_ != null && _f4260_.IsEnabled)
                 {
-                    string pos_attribute = _f4260_._f5c72_;
+                    string pos_attribute = _f4260_.PosNoAttributeName;
                     List<long> ids = new List<long>();
                     if (_f87f_ != null)
                     {
@@ -855,7 +855,7 @@ namespace FTLib
                                 line.SetAttribute(pos_attribute, "", "");
                         }
                     }
-                    Dictionary<long, StaticPosNoProvider._c3ed_> pos_numbers = _f4260_.DeterminePositionNumbersFor(ids.ToArray(), _f35f3_);
+                    Dictionary<long, StaticPosNoProvider.PosNoValue> pos_numbers = _f4260_.DeterminePositionNumbersFor(ids.ToArray(), _f35f3_);
                     if (pos_numbers != null && pos_numbers.Count > 0)
                         return _f4287_(pos_numbers, null);
                 }
@@ -963,7 +963,7 @@ namespace FTLib
                                     circ.Components = FTCircuit._f320a_(circ.Components, circ._f12fb_, null);
                                     circ.Components = FTCircuit._f3209_(circ.Components, null);
                                     SetChangedFlag(circ);
-                                    circ._f2f50_("~MenuItemCleanUpProject", true, false, -1, false, false);
+                                    circ.RecordUndoState("~MenuItemCleanUpProject", true, false, -1, false, false);
                                 }
                                 if (remove_empty_pages)
                                 {
@@ -1115,7 +1115,7 @@ namespace FTLib
                     {
                         foreach (FTCircuit circ in _f4252_)
                         {
-                            if (circ._f2e86_) return true;
+                            if (circ.has_jump_points) return true;
                         }
                     }
                 } catch { }
@@ -1369,7 +1369,7 @@ namespace FTLib
                     {
                         foreach (FTCircuit circ in _f4252_)
                         {
-                            if (circ._f2e90_)
+                            if (circ.has_connection_points)
                                 return true;
                         }
                     }
@@ -1445,13 +1445,13 @@ namespace FTLib
         #endregion
 
         #region CollectReferences
-        public void CollectReferences(FTCircuit circ, out ReferenceTree ref_tree, out FTObject._c1a0_ references, bool _f32_, bool _f33_, bool _f34_, bool _f35_,
+        public void CollectReferences(FTCircuit circ, out ReferenceTree ref_tree, out FTObject.IdTextDictionary references, bool _f32_, bool _f33_, bool _f34_, bool _f35_,
             bool add_attrib_links, bool add_labels, bool hierarchial_component_view, bool add_local_references, bool _f31_ = false){
 
             lock (_f4258_)
             {
                 try {
-                    references = new FTObject._c1a0_ ();
+                    references = new FTObject.IdTextDictionary ();
 
                     // The root node is always present. The project tree becomes its single child.
                     ref_tree = new ReferenceTree(SharedResources.TransProg("~AttributeTree"), 0, null, null);
@@ -1484,7 +1484,7 @@ namespace FTLib
                         bool update_flag = true;
                         // No references or object IDs are passed, and the results are ignored. A
                         // failure on one circuit stops the remaining circuits.
-                        FTCircuit.UpdateTextLinks(circ.Components, circ, this, (FTComponent[])null, _f183d_, out bool found, out bool circ_changed, out bool other_changed, ref update_flag, (System.ComponentModel.BackgroundWorker)null);
+                        FTCircuit.UpdateTextLinks(circ.Components, circ, this, null, null, null, null, (FTComponent[])null, _f183d_, out bool found, out bool circ_changed, out bool other_changed, ref update_flag, (System.ComponentModel.BackgroundWorker)null);
                     }
                 }
             }
@@ -1844,7 +1844,7 @@ namespace FTLib
         /// <summary>
         /// assign new position numbers 
         /// </summary>
-        public bool _f4285_(Dictionary<long, List<StaticPosNoProvider._c3ed_>> changes, bool force_pos_no_text, bool set_undo, FTCircuit reference_undo_circ, bool set_undo_for_ref_circ)
+        public bool _f4285_(Dictionary<long, List<StaticPosNoProvider.PosNoValue>> changes, bool force_pos_no_text, bool set_undo, FTCircuit reference_undo_circ, bool set_undo_for_ref_circ)
         {
             try
             {
@@ -1861,7 +1861,7 @@ namespace FTLib
                         Dictionary<long, FTCircuit> object_circuits = GetObjectCircuits();
                         Dictionary<FTCircuit, bool> prev_changed = new Dictionary<FTCircuit, bool>();
 
-                        foreach (KeyValuePair<long, List<StaticPosNoProvider._c3ed_>> kvp in changes){
+                        foreach (KeyValuePair<long, List<StaticPosNoProvider.PosNoValue>> kvp in changes){
                             long id = kvp.Key;
                             // IDs not found on any page are skipped.
                             if (object_circuits.ContainsKey(id)){
@@ -1885,24 +1885,24 @@ namespace FTLib
                                 // attribute has its own position.
                                 var pos = DesignationPos.NW;
                                 List<FTCircuit._c15d_> auto_displays = circ.FindCircuitAutoAttributeDisplay(this);
-                                if (auto_displays != null && this._f4260_ != null && !string.IsNullOrEmpty(this._f4260_._f5c72_)){
+                                if (auto_displays != null && this._f4260_ != null && !string.IsNullOrEmpty(this._f4260_.PosNoAttributeName)){
                                     foreach (var display in auto_displays){
-                                        if (display._f2e_ == this._f4260_._f5c72_){
+                                        if (display._f2e_ == this._f4260_.PosNoAttributeName){
                                             pos = display.pos;
                                             break;
                                         }
                                     }
                                 }
-                                List<StaticPosNoProvider._c3ed_> list = kvp.Value;
+                                List<StaticPosNoProvider.PosNoValue> list = kvp.Value;
 
                                 FTComponent comp = components.ContainsKey(id) ? components[id] : FindComponent(id, out FTCircuit comp_circ);
                                 if (comp != null){
                                     // The component is stamped with the current _f3386_ value.
                                     // GetDependentCircs compares this stamp through _f9c3_ links.
-                                    comp._f3388_ = SharedResources._f3386_;
+                                    comp._f3388_ = SharedResources.NextGroupId;
                                     FTComponent.ComponentAttribute old_ativutes = null;
                                     FTComponent.ComponentAttribute new_ativutes = null;
-                                    foreach(StaticPosNoProvider._c3ed_ pnp in list){
+                                    foreach(StaticPosNoProvider.PosNoValue pnp in list){
                                         // A null value removes the attribute. The removed
                                         // attribute is kept, so a following set in the same list
                                         // can reuse its ID and _f3883_.
@@ -1938,7 +1938,7 @@ namespace FTLib
                                     if (line != null){
                                         FTComponent.ComponentAttribute old_ativutes = null;
                                         FTComponent.ComponentAttribute new_ativutes = null;
-                                        foreach (StaticPosNoProvider._c3ed_ pnp in list){
+                                        foreach (StaticPosNoProvider.PosNoValue pnp in list){
                                             if (pnp.Value == null) {
                                                 old_ativutes = line._f3420_(pnp.Name);
                                                 if (line._f3449_(pnp.Name))
@@ -1968,7 +1968,7 @@ namespace FTLib
                         // undoes as one step.
                         FTCircuit first_undo_circ = reference_undo_circ;
                         if (set_undo_for_ref_circ && reference_undo_circ != null)
-                            reference_undo_circ._f2f50_("~ActionRenumberPositionNumbers", true, false, -1, false, false);
+                            reference_undo_circ.RecordUndoState("~ActionRenumberPositionNumbers", true, false, -1, false, false);
                 
                         foreach (FTCircuit circ in changed_circs){
                             if (changed_circ_ids.Contains(circ.ID)){
@@ -1977,11 +1977,11 @@ namespace FTLib
                                 // change the undo id for the proper circuit (position numbers may be reference)
                                 if (set_undo && (circ != reference_undo_circ || set_undo_for_ref_circ)){
                                     if (first_undo_circ == null){
-                                        circ._f2f50_("~ActionRenumberPositionNumbers", true, false, -1, false, false);
+                                        circ.RecordUndoState("~ActionRenumberPositionNumbers", true, false, -1, false, false);
                                         first_undo_circ = circ;
                                     }
                                     else
-                                        circ._f2f50_("~ActionRenumberPositionNumbers", true, false, first_undo_circ._f2f58_, false, false);
+                                        circ.RecordUndoState("~ActionRenumberPositionNumbers", true, false, first_undo_circ.PreviousLevelTimestamp, false, false);
                                 }
                                 // Pages that were clean before and really changed are reset
                                 // through _f2e99_ after the undo step.
@@ -1993,7 +1993,7 @@ namespace FTLib
                                 // Pages with no real change drop the undo entry that was prepared
                                 // for them.
                                 if (set_undo)
-                                    circ._f2f59_();
+                                    circ.ClearPendingUndo();
                             }
                         }
                     }
@@ -2010,13 +2010,13 @@ namespace FTLib
         /// <summary>
         /// assign new position numbers
         /// </summary>
-        public bool _f4287_(Dictionary<long, StaticPosNoProvider._c3ed_> posNoToAssign, FTCircuit reference_undo_circ){
-            Dictionary<long, List<StaticPosNoProvider._c3ed_>> changes = new Dictionary<long, List<StaticPosNoProvider._c3ed_>>();
+        public bool _f4287_(Dictionary<long, StaticPosNoProvider.PosNoValue> posNoToAssign, FTCircuit reference_undo_circ){
+            Dictionary<long, List<StaticPosNoProvider.PosNoValue>> changes = new Dictionary<long, List<StaticPosNoProvider.PosNoValue>>();
             foreach (long id in posNoToAssign.Keys)
             {
                 // Each entry becomes a one-item list. Undo is recorded only when a reference page
                 // is given, and that page's own entry is left to the caller.
-                changes[id] = new List<StaticPosNoProvider._c3ed_>() { posNoToAssign[id]};
+                changes[id] = new List<StaticPosNoProvider.PosNoValue>() { posNoToAssign[id]};
             }
             bool result = _f4285_(changes, false, reference_undo_circ != null, reference_undo_circ, false);
             return result;
@@ -2182,7 +2182,7 @@ namespace FTLib
                                     // Every component with _f34ef_ and a non-empty _f3eee_ comment
                                     // is added to changed_ids. The group check below therefore
                                     // marks every page holding such a component as dependent.
-                                    string id = comp._f344c_(FTConst._f3eee_);
+                                    string id = comp._f344c_(FTConst.PotentialTarget);
                                     if (!string.IsNullOrEmpty(id))
                                     {
                                         if (!matrix_id_dp_list.ContainsKey(id))
@@ -2217,15 +2217,15 @@ namespace FTLib
                                 bool has_changed_component = false;
                                 foreach (FTComponent comp in circ.Components)
                                 {
-                                    if (comp._f34c1_ == FTObject.ObjectType.Text)
+                                    if (comp.ObjType == FTObject.ObjectType.Text)
                                     {
                                         if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_)
                                         {
-                                            if (comp.GraphProps.text_box._f31a1_ != null)
+                                            if (comp.GraphProps.text_box.attributeIds != null)
                                             {
                                                 // A text box with _f35b6_ makes its page dependent
                                                 // if any linked ID changed.
-                                                foreach (long link_id in comp.GraphProps.text_box._f31a1_)
+                                                foreach (long link_id in comp.GraphProps.text_box.attributeIds)
                                                 {
                                                     if (changed_ids.ContainsKey(link_id))
                                                     {
@@ -2250,7 +2250,7 @@ namespace FTLib
                         {
                             foreach (FTComponent comp in c.Components)
                             {
-                                if (comp._f34c1_ == FTObject.ObjectType._e160_)
+                                if (comp.ObjType == FTObject.ObjectType._e160_)
                                 {
                                     if (comp._e160_ != null && comp._e160_.cables != null)
                                     {
@@ -2269,7 +2269,7 @@ namespace FTLib
                                         }
                                     }
                                 }
-                                else if (comp._f34c1_ == FTObject.ObjectType.Cable)
+                                else if (comp.ObjType == FTObject.ObjectType.Cable)
                                 {
                                     if(comp.Cable != null)
                                     {
@@ -2307,7 +2307,7 @@ namespace FTLib
                                         }
                                     }
                                 } 
-                                else if (comp._f34c1_ == FTObject.ObjectType.TerminalStrip)
+                                else if (comp.ObjType == FTObject.ObjectType.TerminalStrip)
                                 {
                                     if (comp.TerminalStrip != null && comp.TerminalStrip.terminals != null)
                                     {
@@ -2323,22 +2323,22 @@ namespace FTLib
                                         }
                                     }
                                 }
-                                else if (comp._f34c1_ == FTObject.ObjectType._e15a_)
+                                else if (comp.ObjType == FTObject.ObjectType._e15a_)
                                 {
-                                    if(comp._e15a_ != null)
+                                    if(comp.connlink != null)
                                     {
-                                        if (comp._e15a_._f3432_._f10db_ > 0 || comp._e15a_._f3431_._f10db_ > 0)
+                                        if (comp.connlink._f3432_._f10db_ > 0 || comp.connlink._f3431_._f10db_ > 0)
                                         {
                                             if (!comp_cable_list.ContainsKey(comp.ID))
                                                 comp_cable_list[comp.ID] = new List<long>(2);
                                             List<long> list = comp_cable_list[comp.ID];
-                                            if (comp._e15a_._f3432_._f10db_ > 0)
+                                            if (comp.connlink._f3432_._f10db_ > 0)
                                             {
-                                                list.Add(comp._e15a_._f3432_._f10db_);
+                                                list.Add(comp.connlink._f3432_._f10db_);
                                             }
-                                            if (comp._e15a_._f3431_._f10db_ > 0)
+                                            if (comp.connlink._f3431_._f10db_ > 0)
                                             {
-                                                list.Add(comp._e15a_._f3431_._f10db_);
+                                                list.Add(comp.connlink._f3431_._f10db_);
                                             }
                                         }
                                     }
@@ -2351,13 +2351,13 @@ namespace FTLib
                             {
                                 foreach (FTComponent comp in c.Components)
                                 {
-                                    if (comp._f34c1_ == FTObject.ObjectType.Table)
+                                    if (comp.ObjType == FTObject.ObjectType.Table)
                                     {
                                         if (comp.GraphProps.text_box != null)
                                         {
                                             if (comp.GraphProps.text_box.CableMap != null)
                                             {
-                                                long ref_id = comp.GraphProps.text_box.CableMap._f2dc0_;
+                                                long ref_id = comp.GraphProps.text_box.CableMap.source_id;
                                                 // Follows the table's reference through the
                                                 // dependency lists, up to 10 levels deep.
                                                 if (_f428a_(changed_ids, comp_cable_list, ref_id, 0))
@@ -2368,7 +2368,7 @@ namespace FTLib
                                             }
                                             if (comp.GraphProps.text_box.TerminalAssignmentDiagram != null)
                                             {
-                                                long ref_id = comp.GraphProps.text_box.TerminalAssignmentDiagram._f2dbe_;
+                                                long ref_id = comp.GraphProps.text_box.TerminalAssignmentDiagram.reference_id;
                                                 if (_f428a_(changed_ids, comp_cable_list, ref_id, 0))
                                                 {
                                                     dependent[c.ID] = true;
@@ -2380,12 +2380,12 @@ namespace FTLib
                                                 // Lists set to 0 depend only on their own page.
                                                 // Lists set to _ec4_ depend on pages they cover.
                                                 // Every other setting always counts as dependent.
-                                                if(comp.GraphProps.text_box.ConnectionList._f2df6_._f2dc2_ == 0 && c.ID == changed_circ.ID)
+                                                if(comp.GraphProps.text_box.ConnectionList._f2df6_.selection == 0 && c.ID == changed_circ.ID)
                                                 {
                                                     dependent[c.ID] = true;
                                                     break;
                                                 }
-                                                else if (comp.GraphProps.text_box.ConnectionList._f2df6_._f2dc2_ == FTCircuit._c168_._f2dc1_._ec4_ && comp.GraphProps.text_box.ConnectionList._f2df6_._f2dc7_(changed_circ, this))
+                                                else if (comp.GraphProps.text_box.ConnectionList._f2df6_.selection == FTCircuit.FlexListAttribs.CircuitSelection.user_select && comp.GraphProps.text_box.ConnectionList._f2df6_.ContainsCircuit(changed_circ, this))
                                                 {
                                                     dependent[c.ID] = true;
                                                     break;
@@ -2398,12 +2398,12 @@ namespace FTLib
                                             }
                                             else if (comp.GraphProps.text_box.CableList != null)
                                             {
-                                                if (comp.GraphProps.text_box.CableList._f2df5_._f2dc2_ == 0 && c.ID == changed_circ.ID)
+                                                if (comp.GraphProps.text_box.CableList._f2df5_.selection == 0 && c.ID == changed_circ.ID)
                                                 {
                                                     dependent[c.ID] = true;
                                                     break;
                                                 }
-                                                else if (comp.GraphProps.text_box.CableList._f2df5_._f2dc2_ == FTCircuit._c168_._f2dc1_._ec4_ && comp.GraphProps.text_box.CableList._f2df5_._f2dc7_(changed_circ, this))
+                                                else if (comp.GraphProps.text_box.CableList._f2df5_.selection == FTCircuit.FlexListAttribs.CircuitSelection.user_select && comp.GraphProps.text_box.CableList._f2df5_.ContainsCircuit(changed_circ, this))
                                                 {
                                                     dependent[c.ID] = true;
                                                     break;
@@ -2417,12 +2417,12 @@ namespace FTLib
                                             }
                                             else if (comp.GraphProps.text_box._f35ae_ != null)
                                             {
-                                                if (comp.GraphProps.text_box._f35ae_._f2dba_._f2dc2_ == 0 && c.ID == changed_circ.ID)
+                                                if (comp.GraphProps.text_box._f35ae_.flexList.selection == 0 && c.ID == changed_circ.ID)
                                                 {
                                                     dependent[c.ID] = true;
                                                     break;
                                                 }
-                                                else if (comp.GraphProps.text_box._f35ae_._f2dba_._f2dc2_ == FTCircuit._c168_._f2dc1_._ec4_ && comp.GraphProps.text_box._f35ae_._f2dba_._f2dc7_(changed_circ, this))
+                                                else if (comp.GraphProps.text_box._f35ae_.flexList.selection == FTCircuit.FlexListAttribs.CircuitSelection.user_select && comp.GraphProps.text_box._f35ae_.flexList.ContainsCircuit(changed_circ, this))
                                                 {
                                                     dependent[c.ID] = true;
                                                     break;
@@ -2444,7 +2444,7 @@ namespace FTLib
                                             dependent[c.ID] = true;
                                         }
                                         // TerminalStrip
-                                        if (comp._f34c1_ == FTObject.ObjectType.TerminalStrip && comp.TerminalStrip != null)
+                                        if (comp.ObjType == FTObject.ObjectType.TerminalStrip && comp.TerminalStrip != null)
                                         {
                                             if (comp_cable_list.ContainsKey(comp.ID))
                                             {
@@ -2458,7 +2458,7 @@ namespace FTLib
                                                 }
                                             }
                                         }
-                                        if (comp._f34c1_ == FTObject.ObjectType._e160_ && comp._e160_ != null)
+                                        if (comp.ObjType == FTObject.ObjectType._e160_ && comp._e160_ != null)
                                         {
                                             foreach (FTComponent._c1bc_._c1bd_ cable in comp._e160_.cables)
                                             {
@@ -2657,8 +2657,8 @@ namespace FTLib
                     foreach(FTComponent comp in comp_list)
                     {
                         str_designation_index[comp.designation] = true;
-                        if (comp._f340c_._f38df_)
-                            str_designation_index[comp._f340c_._f38da_] = true;
+                        if (comp._f340c_.blueprint_object)
+                            str_designation_index[comp._f340c_.cm_id] = true;
                     }
                 }
             }
@@ -2684,8 +2684,8 @@ namespace FTLib
                     foreach (FTComponent comp in comp_list)
                     {
                         str_designation_index[comp.designation] = true;
-                        if (comp._f340c_._f38df_)
-                            str_designation_index[comp._f340c_._f38da_] = true;
+                        if (comp._f340c_.blueprint_object)
+                            str_designation_index[comp._f340c_.cm_id] = true;
                     }
                 }
             }
@@ -3061,7 +3061,7 @@ namespace FTLib
             {
                 // Returns the existing _f2d06_ page, or creates one only when asked and the
                 // ObjectBrowser feature is on. The new file name is "0_" + description + ".circ".
-                if (SharedResources._f32af_(SharedResources._f32a9_.ObjectBrowser))
+                if (SharedResources.IsFeatureEnabled(SharedResources.Features.ObjectBrowser))
                 {
                     if (_f4252_ != null)
                     {
@@ -3076,7 +3076,7 @@ namespace FTLib
                         lock (_f4258_)
                         {
                             FTCircuit circ = new FTCircuit((FTKB)null);
-                            circ.description = FTConst._f3edf_;
+                            circ.description = FTConst.VirtualObjects;
                             circ.file_name = "0_" + circ.description + ".circ";
                             circ._f2d86_ = "";
                             circ._f1260_ = null;
@@ -3221,18 +3221,18 @@ namespace FTLib
         #endregion
 
         #region _f4297_
-        private void _f4297_(FTTreeNode node, FTCircuit._c15b_<FTComponent> components, PageDivisionData pd, _c19a_ fd){
+        private void _f4297_(FTTreeNode node, FTCircuit._c15b_<FTComponent> components, PageDivisionData pd, LayoutData fd){
             try{
                 if (node.Circuits != null){
                     foreach (FTCircuit circ in node.Circuits){
                         if (circ._f2e2d_._f33c3_){
                             // reset circuit drawing and upate listsw  for 1x or 2x drawings
-                            RectangleD fd_rect = circ.SetDrawingFrameComponents(components, fd._f33c2_);
+                            RectangleD fd_rect = circ.SetDrawingFrameComponents(components, fd.layout_options);
 
                             // update page divison if it has already been changed
-                            if(pd != null && !FTCompare._f3f5d_(pd, new PageDivisionData()))
+                            if(pd != null && !FTCompare.PageDivisionEqual(pd, new PageDivisionData()))
                             {
-                                if (circ._f2e2e_._f33b3_ == PageDivisionData._f33b2_._ec9_) {
+                                if (circ._f2e2e_.Mode == PageDivisionData.DivisionMode.Automatic) {
                                     circ._f2eb7_(pd, fd, -fd_rect.Left, -fd_rect.Top);
                                 } else
                                     circ._f2e34_ = true;
@@ -3397,7 +3397,7 @@ namespace FTLib
             catch { }
         }
 
-        public void _f429b_(FTTreeNode node, SharedResources._c197_ translations)
+        public void _f429b_(FTTreeNode node, SharedResources.TranslationTable translations)
         {
             try
             {
@@ -3470,7 +3470,7 @@ namespace FTLib
                             if (comp._f34da_){
                                 // Items are matched by link name, by _f9c3_, by cable designation
                                 // or by _f1050_ designation, depending on the component kind.
-                                FTComponent bkmkcomp = bookmarks_circ.FindComponent(comp._f340c_._f14a5_);
+                                FTComponent bkmkcomp = bookmarks_circ.FindComponent(comp._f340c_.designation_id);
                                 if (bkmkcomp != null)
                                     bookmarks.Add(bkmkcomp);
                             }
@@ -3479,16 +3479,16 @@ namespace FTLib
                                 if (bkmkcomp != null)
                                     bookmarks.Add(bkmkcomp);
                             }
-                            else if (comp._f34c1_ == FTObject.ObjectType.Cable){
+                            else if (comp.ObjType == FTObject.ObjectType.Cable){
                                 if (comp.Cable != null && !string.IsNullOrEmpty(comp.Cable._f390c_)){
                                     FTComponent comp2 = _f1f8a_(comp.Cable._f390c_, out FTCircuit ref_circ2);
                                     if (comp2 != null && ref_circ2 == bookmarks_circ)
                                         bookmarks.Add(comp2);
                                 }
                             }
-                            else if (comp._f34c1_ == FTObject.ObjectType._e15a_){
-                                if (comp._e15a_ != null && !string.IsNullOrEmpty(comp._e15a_._f1050_)){
-                                    FTComponent comp2 = _f1f89_(comp._e15a_._f1050_, out FTCircuit ref_circ2);
+                            else if (comp.ObjType == FTObject.ObjectType._e15a_){
+                                if (comp.connlink != null && !string.IsNullOrEmpty(comp.connlink._f1050_)){
+                                    FTComponent comp2 = _f1f89_(comp.connlink._f1050_, out FTCircuit ref_circ2);
                                     if (comp2 != null && ref_circ2 == bookmarks_circ)
                                         bookmarks.Add(comp2);
                                 }

@@ -81,7 +81,7 @@ namespace FTLib
 			{
 				// True only when a password is set and it equals the shared value exactly; a null
 				// password always gives false.
-				bool res = password != null && password == SharedResources._f3307_;
+				bool res = password != null && password == SharedResources.DerivedKey1;
 				return res;
 			}
 		}
@@ -90,7 +90,7 @@ namespace FTLib
 			get { return _passwd; }
 			// The guard reads the current password, not the new value: once it equals the shared
 			// value the node keeps that password, and every later assignment is dropped.
-			set { if ( password != SharedResources._f3307_ ) { _passwd = value; } }
+			set { if ( password != SharedResources.DerivedKey1 ) { _passwd = value; } }
 		}
 
 
@@ -171,10 +171,10 @@ namespace FTLib
 			// A root node (null parent) switches off the inheriting flags below, because it has no
 			// parent to inherit from and the lookups below would otherwise fall through to shared
 			// defaults.
-			ID = SharedResources._f3383_; this.Parent = parent;
+			ID = SharedResources.NextObjectId; this.Parent = parent;
 			if ( parent == null ) { DrawingLayers._f2da2_ = false; _f2e3a_ = false; _f2d2f_ = false; _f2d25_ = false; _f2d2e_ = FTCircuit._c15d_._f2d2a_(); }
 			// 25.4 / 25.0 gives a factor of 1.016 when the inch unit is chosen.
-			if ( SharedResources._f33a8_ ) { _f2e3d_ = FTUnitLength.Unit_in; _fea7_ = 25.4 / 25.0; }
+			if ( SharedResources.OptionFlag19 ) { _f2e3d_ = FTUnitLength.Unit_in; _fea7_ = 25.4 / 25.0; }
 			// The counter keeps a reference to this node and re-enumerates the whole subtree on
 			// every read, so Count is never cached.
 			this.AllCircuits = new FTTreeNode._c24b_(this);
@@ -244,7 +244,7 @@ namespace FTLib
 		/// </summary>
 		public void _f4201_(FTProject prj)
 		{
-			var translations = SharedResources._f336e_(this, prj);
+			var translations = SharedResources.GetTranslationTable(this, prj);
 			if (translations != null) this._f2f6a_ = _f4202_(prj, text, translations);
 			if ( TreeNodes != null ) { foreach ( FTTreeNode node in TreeNodes ) { node._f4201_(prj); } }
 		}
@@ -253,7 +253,7 @@ namespace FTLib
 		/// Gives null on any failure or when nothing matches, so the caller falls back to the plain
 		/// text.
 		/// </summary>
-		public static string _f4202_(FTProject prj, string text, SharedResources._c197_ translations)
+		public static string _f4202_(FTProject prj, string text, SharedResources.TranslationTable translations)
 		{
 			try {
 				if (translations == null || string.IsNullOrEmpty(text)) return null;
@@ -269,7 +269,7 @@ namespace FTLib
 					{
 						string txt = part[0]; display_text += txt;
 						string var = part[1]; string defaulttext = part[2];
-						if ( (!(string.IsNullOrEmpty(var))) && translations._f2466_.ContainsKey(var) ) { display_text += translations._f2466_[var]; }
+						if ( (!(string.IsNullOrEmpty(var))) && translations.Texts.ContainsKey(var) ) { display_text += translations.Texts[var]; }
 						else { display_text += var; }
 						display_text += defaulttext;
 					}
@@ -281,7 +281,7 @@ namespace FTLib
 				{
 					// In this mode only the whole text counts as a key; parts inside it are not
 					// replaced.
-					if ( translations._f2466_.ContainsKey(text) ) return translations._f2466_[text];
+					if ( translations.Texts.ContainsKey(text) ) return translations.Texts[text];
 				}
 
 			} catch { }
@@ -350,7 +350,7 @@ namespace FTLib
 				{
 					if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_ && comp._f38d7_ == null)
 					{
-						foreach (string name in comp.GraphProps.text_box._f35a7_)
+						foreach (string name in comp.GraphProps.text_box.variableLines)
 						{
 							if (!(existing_names.ContainsKey(name)) && !(name.StartsWith("%")))
 							{
@@ -429,9 +429,9 @@ namespace FTLib
 						{
 							try
 							{
-								if ( comp._f34c1_ == FTObject.ObjectType.Table && comp.GraphProps.text_box != null )
+								if ( comp.ObjType == FTObject.ObjectType.Table && comp.GraphProps.text_box != null )
 								{
-									if ( comp.GraphProps.text_box._f35ae_ != null ) comp.GraphProps.text_box._f35ae_._f2dbb_._f5dd5_(old_attrib_name, new_attrib_name);
+									if ( comp.GraphProps.text_box._f35ae_ != null ) comp.GraphProps.text_box._f35ae_.definition._f5dd5_(old_attrib_name, new_attrib_name);
 								}
 							} catch { }
 						}
@@ -483,9 +483,9 @@ namespace FTLib
 		/// Builds the reference subtree for this folder and writes "path.name" keys into the
 		/// references. The out flag reports whether ref_circ lies anywhere below this folder.
 		/// </summary>
-		public FTProject.ReferenceTree AddReferences(FTCircuit ref_circ, FTProject prj, string name_path, FTObject._c1a0_ references, out bool includes_ref_circ, bool add_components, bool add_connectors, bool add_lines, bool add_attributes, bool add_attrib_links, bool add_labels, bool hierarchial_component_view, bool add_local_references, bool include_all_comps = false)
+		public FTProject.ReferenceTree AddReferences(FTCircuit ref_circ, FTProject prj, string name_path, FTObject.IdTextDictionary references, out bool includes_ref_circ, bool add_components, bool add_connectors, bool add_lines, bool add_attributes, bool add_attrib_links, bool add_labels, bool hierarchial_component_view, bool add_local_references, bool include_all_comps = false)
 		{
-			SharedResources._f33ac_($"FTProject.ReferenceTree AddReferences {name_path}", false);
+			SharedResources.ReleaseTempFile($"FTProject.ReferenceTree AddReferences {name_path}", false);
 
 			// The flag is still false while this node's own attributes are added, so the short
 			// unqualified keys are never added at folder level.
@@ -501,7 +501,7 @@ namespace FTLib
 			Dictionary<string, ComponentAttribute> overwritten_existing_pseudo_attributes = new Dictionary<string, ComponentAttribute>();
 			HashSet<ComponentAttribute> alredy_added_inherited_attribute_names = new HashSet<ComponentAttribute>();
 
-			SharedResources._f33ac_("UserAttributes", false);
+			SharedResources.ReleaseTempFile("UserAttributes", false);
 			if (add_attributes && UserAttributes != null )
 			{
 				foreach (ComponentAttribute att in UserAttributes)
@@ -510,8 +510,8 @@ namespace FTLib
 					{
 						if ( !alredy_added_attribute_names.Contains ( att.name ) ) { alredy_added_attribute_names.Add ( att.name ); }
 						tree.Attributes.Add ( att );
-						references.Add ( name_path + "." + att.name, new FTObject._s2a_( att.ID, att.value ) );
-						if(includes_ref_circ) { references.Add ( att.name, new FTObject._s2a_( att.ID, att.value ) ); }
+						references.Add ( name_path + "." + att.name, new FTObject.IdText( att.ID, att.value ) );
+						if(includes_ref_circ) { references.Add ( att.name, new FTObject.IdText( att.ID, att.value ) ); }
 					}
 					else
 					{
@@ -521,7 +521,7 @@ namespace FTLib
 					}
 				}
 			}
-			SharedResources._f33ac_("Parent.UserAttributes", false);
+			SharedResources.ReleaseTempFile("Parent.UserAttributes", false);
 			if (add_attributes && Parent != null && Parent.UserAttributes != null )
 			{
 				foreach (ComponentAttribute att in Parent.UserAttributes)
@@ -544,8 +544,8 @@ namespace FTLib
 					else { overwritten_pseudo = overwritten_existing_pseudo_attributes[ att.name ]; overwritten_pseudo.value = att.value ; overwritten_pseudo.comment = att.comment; }
 					if (!alredy_added_inherited_attribute_names.Contains(overwritten_pseudo)) { alredy_added_inherited_attribute_names.Add(overwritten_pseudo); }
 					tree.Attributes.Add ( overwritten_pseudo );
-					references.Add ( name_path + "." + overwritten_pseudo.name, new FTObject._s2a_( overwritten_pseudo.ID, overwritten_pseudo.value ) );
-					if ( includes_ref_circ ) { references.Add ( overwritten_pseudo.name, new FTObject._s2a_( overwritten_pseudo.ID, overwritten_pseudo.value ) ); }
+					references.Add ( name_path + "." + overwritten_pseudo.name, new FTObject.IdText( overwritten_pseudo.ID, overwritten_pseudo.value ) );
+					if ( includes_ref_circ ) { references.Add ( overwritten_pseudo.name, new FTObject.IdText( overwritten_pseudo.ID, overwritten_pseudo.value ) ); }
 				}
 				if ( UserAttributes != null && UserAttributes.Count > 0 )
 				{
@@ -558,7 +558,7 @@ namespace FTLib
 				}
 			}
 
-			SharedResources._f33ac_("TreeNodes", false);
+			SharedResources.ReleaseTempFile("TreeNodes", false);
 			if ( TreeNodes != null )
 			{
 				foreach ( FTTreeNode child in TreeNodes )
@@ -586,15 +586,15 @@ namespace FTLib
 			return tree;
 		}
 
-		internal static FTProject.ReferenceTree AddCircuitReferences(FTCircuit circ, FTProject prj, string name_path, FTObject._c1a0_ references, FTProject.ReferenceTree tree, bool includes_ref_circ, bool add_components, bool add_connectors, bool add_lines, bool add_attributes, bool add_attrib_links, bool add_labels, bool hierarchial_component_view, System.Collections.Generic.List<ComponentAttribute> parent_attribs, bool include_all_comps = false)
+		internal static FTProject.ReferenceTree AddCircuitReferences(FTCircuit circ, FTProject prj, string name_path, FTObject.IdTextDictionary references, FTProject.ReferenceTree tree, bool includes_ref_circ, bool add_components, bool add_connectors, bool add_lines, bool add_attributes, bool add_attrib_links, bool add_labels, bool hierarchial_component_view, System.Collections.Generic.List<ComponentAttribute> parent_attribs, bool include_all_comps = false)
 		{
-			SharedResources._f33ac_($"FTProject.ReferenceTree AddCircuitReferences {name_path}", false);
+			SharedResources.ReleaseTempFile($"FTProject.ReferenceTree AddCircuitReferences {name_path}", false);
 
 			// The project and root node checks short-circuit first; without a project or a root
 			// node, every page counts as part of the project.
 			bool is_ref_circ = prj == null || prj._f4252_ == null || prj._f2dc7_(circ);
 			bool is_f_circ = circ._f2d06_;
-			int pcount = circ._f2d58_();
+			int pcount = circ.GetMaxPartsListPageNumber();
 			// A trailing dot is added only to a non-empty path, so a top-level page's keys begin
 			// with its own name.
 			if ( name_path != null && name_path.Length > 0 ) name_path += ".";
@@ -616,7 +616,7 @@ namespace FTLib
 			else
 			{
 				#region Seitenvariablen
-				SharedResources._f33ac_("page variables", false);
+				SharedResources.ReleaseTempFile("page variables", false);
 				try
 				{
 					string var = circ._f2e52_ ( prj );
@@ -625,17 +625,17 @@ namespace FTLib
 						bool ok = circ._f2e55_ ( prj, false );
 						if ( ok )
 						{
-							string template_designation = circ._f2e49_ ( prj, FTComponent.DesignatingSystem._e19e_ );
+							string template_designation = circ._f2e49_ ( prj, FTComponent.DesignatingSystem.Standard );
 							// Finds a bracket group with the marker inside, and keeps the text
 							// before and after the marker. Example: a template "[=%IN%]" and the
 							// value A1 give "=A1". When no group matches, the plain value is used.
 							Match typeMatch = Regex.Match(template_designation, @"\[(?<pre>[^\[\]]*?)(%IN%)(?<post>[^\[\]]*?)\]");
 							if ( typeMatch.Success ) { var = Regex.Replace(typeMatch.Value, @"\[(?<pre>[^\[\]]*?)%IN%(?<post>[^\[\]]*?)\]", "${pre}" + var + "${post}"); }
 						}
-						string prop_name = circ_name_path + FTConst._f3f10_;
-						references.Add(prop_name, new FTObject._s2a_(circ.ID, var));
-						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst._f3f10_, new FTObject._s2a_(circ.ID, var)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst._f3f10_, var);	}
+						string prop_name = circ_name_path + FTConst.TitleBlockPageInstallation;
+						references.Add(prop_name, new FTObject.IdText(circ.ID, var));
+						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageInstallation, new FTObject.IdText(circ.ID, var)); }
+						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageInstallation, var);	}
 					}
 					string caption = circ._f2e53_ ( prj );
 					if ( !( string.IsNullOrEmpty ( caption ) ) )
@@ -643,14 +643,14 @@ namespace FTLib
 						bool ok = circ._f2e55_ ( prj, false );
 						if ( ok )
 						{
-							string template_designation = circ._f2e49_ ( prj, FTComponent.DesignatingSystem._e19e_ );
+							string template_designation = circ._f2e49_ ( prj, FTComponent.DesignatingSystem.Standard );
 							Match typeMatch = Regex.Match(template_designation, @"\[(?<pre>[^\[\]]*?)(%CT%)(?<post>[^\[\]]*?)\]");
 							if ( typeMatch.Success ) { caption = Regex.Replace(typeMatch.Value, @"\[(?<pre>[^\[\]]*?)%CT%(?<post>[^\[\]]*?)\]", "${pre}" + caption + "${post}"); }
 						}
-						string prop_name = circ_name_path + FTConst._f3f0e_;
-						references.Add(prop_name, new FTObject._s2a_(circ.ID, caption));
-						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst._f3f0e_, new FTObject._s2a_(circ.ID, caption)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst._f3f0e_, caption);	}
+						string prop_name = circ_name_path + FTConst.TitleBlockPageCircuit;
+						references.Add(prop_name, new FTObject.IdText(circ.ID, caption));
+						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageCircuit, new FTObject.IdText(circ.ID, caption)); }
+						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageCircuit, caption);	}
 					}
 					string cp = circ._f2e54_ ( prj );
 					if ( !( string.IsNullOrEmpty ( cp ) ) )
@@ -658,14 +658,14 @@ namespace FTLib
 						bool ok = circ._f2e55_ ( prj, false );
 						if ( ok )
 						{
-							string template_designation = circ._f2e49_ ( prj, FTComponent.DesignatingSystem._e19e_ );
+							string template_designation = circ._f2e49_ ( prj, FTComponent.DesignatingSystem.Standard );
 							Match typeMatch = Regex.Match(template_designation, @"\[(?<pre>[^\[\]]*?)(%LC%)(?<post>[^\[\]]*?)\]");
 							if ( typeMatch.Success ) { cp = Regex.Replace(typeMatch.Value, @"\[(?<pre>[^\[\]]*?)%LC%(?<post>[^\[\]]*?)\]", "${pre}" + cp + "${post}"); }
 						}
-						string prop_name = circ_name_path + FTConst._f3f0f_;
-						references.Add(prop_name, new FTObject._s2a_(circ.ID, cp));
-						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst._f3f0f_, new FTObject._s2a_(circ.ID, cp)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst._f3f0f_, cp);	}
+						string prop_name = circ_name_path + FTConst.TitleBlockPageLocation;
+						references.Add(prop_name, new FTObject.IdText(circ.ID, cp));
+						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageLocation, new FTObject.IdText(circ.ID, cp)); }
+						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageLocation, cp);	}
 					}
 				}
 				catch { }
@@ -677,41 +677,41 @@ namespace FTLib
 						// With a page count above zero, a one-based suffix is appended: a value
 						// "P" with index 2 becomes "P-3".
 						if(pcount > 0) { def = circ._f2d86_ + "-" + (circ._fc7a_ + 1).ToString(); }
-						string prop_name = circ_name_path + FTConst._f3f0c_;
-						references.Add(prop_name, new FTObject._s2a_(circ.ID, def));
-						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst._f3f0c_, new FTObject._s2a_(circ.ID, def)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst._f3f0c_, def);	}
+						string prop_name = circ_name_path + FTConst.TitleBlockPageNumber;
+						references.Add(prop_name, new FTObject.IdText(circ.ID, def));
+						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageNumber, new FTObject.IdText(circ.ID, def)); }
+						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageNumber, def);	}
 					}
 					if ( !( string.IsNullOrEmpty ( circ.description ) ) )
 					{
-						string prop_name = circ_name_path + FTConst._f3f0d_;
-						references.Add(prop_name, new FTObject._s2a_(circ.ID, circ.description));
-						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst._f3f0d_, new FTObject._s2a_(circ.ID, circ.description)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst._f3f0d_, circ.description);	}
+						string prop_name = circ_name_path + FTConst.TitleBlockPageDescription;
+						references.Add(prop_name, new FTObject.IdText(circ.ID, circ.description));
+						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageDescription, new FTObject.IdText(circ.ID, circ.description)); }
+						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageDescription, circ.description);	}
 					}
 					if ( !( string.IsNullOrEmpty ( System.Environment.UserName ) ) )
 					{
-						string prop_name = circ_name_path + FTConst._f3f1a_;
-						references.Add(prop_name, new FTObject._s2a_(circ.ID, System.Environment.UserName));
-						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst._f3f1a_, new FTObject._s2a_(circ.ID, System.Environment.UserName)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst._f3f1a_, System.Environment.UserName);	}
+						string prop_name = circ_name_path + FTConst.TitleBlockUserName;
+						references.Add(prop_name, new FTObject.IdText(circ.ID, System.Environment.UserName));
+						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockUserName, new FTObject.IdText(circ.ID, System.Environment.UserName)); }
+						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockUserName, System.Environment.UserName);	}
 					}
 					if ( !( string.IsNullOrEmpty ( circ.file_name ) ) )
 					{
 						// If the file name has a character that is not allowed in a path, the name
 						// is stored unshortened as the fallback.
-						string prop_name = circ_name_path + FTConst._f3f12_; try { references.Add(prop_name, new FTObject._s2a_(circ.ID, Path.GetFileNameWithoutExtension( circ.file_name ) )); } catch { references.Add(prop_name, new FTObject._s2a_(circ.ID, circ.file_name)); }
-						if (includes_ref_circ && is_ref_circ) { try { references.Add(FTConst._f3f12_, new FTObject._s2a_(circ.ID, Path.GetFileNameWithoutExtension( circ.file_name ) )); if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst._f3f12_, Path.GetFileNameWithoutExtension( circ.file_name ) );	} } catch { references.Add(FTConst._f3f12_, new FTObject._s2a_(circ.ID, circ.file_name)); } }
+						string prop_name = circ_name_path + FTConst.TitleBlockPageFileName; try { references.Add(prop_name, new FTObject.IdText(circ.ID, Path.GetFileNameWithoutExtension( circ.file_name ) )); } catch { references.Add(prop_name, new FTObject.IdText(circ.ID, circ.file_name)); }
+						if (includes_ref_circ && is_ref_circ) { try { references.Add(FTConst.TitleBlockPageFileName, new FTObject.IdText(circ.ID, Path.GetFileNameWithoutExtension( circ.file_name ) )); if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageFileName, Path.GetFileNameWithoutExtension( circ.file_name ) );	} } catch { references.Add(FTConst.TitleBlockPageFileName, new FTObject.IdText(circ.ID, circ.file_name)); } }
 					}
-					if ( !( string.IsNullOrEmpty ( circ.file_name ) ) ) { try { string prop_name = circ_name_path + FTConst._f3f13_; references.Add(prop_name, new FTObject._s2a_(circ.ID, circ.file_name)); if (includes_ref_circ && is_ref_circ) { references.Add(FTConst._f3f13_, new FTObject._s2a_(circ.ID, circ.file_name)); } if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst._f3f13_, circ.file_name);	} } catch { } }
+					if ( !( string.IsNullOrEmpty ( circ.file_name ) ) ) { try { string prop_name = circ_name_path + FTConst.TitleBlockPageFullFilePath; references.Add(prop_name, new FTObject.IdText(circ.ID, circ.file_name)); if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageFullFilePath, new FTObject.IdText(circ.ID, circ.file_name)); } if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageFullFilePath, circ.file_name);	} } catch { } }
 					if ( prj != null && !string.IsNullOrEmpty(prj.file_name) && prj._f4252_ != null && prj._f2dc7_(circ) ) {
-						try { string prop_name = circ_name_path + FTConst._f3f14_; references.Add(prop_name, new FTObject._s2a_(circ.ID, prj.file_name)); if (includes_ref_circ && is_ref_circ) { references.Add(FTConst._f3f14_, new FTObject._s2a_(circ.ID, prj.file_name)); } } catch { } 
+						try { string prop_name = circ_name_path + FTConst.TitleBlockProjectFullFilePath; references.Add(prop_name, new FTObject.IdText(circ.ID, prj.file_name)); if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockProjectFullFilePath, new FTObject.IdText(circ.ID, prj.file_name)); } } catch { } 
 						// The first key comes from the named constant; each level up then adds one
 						// more "Parent". The second level gives "%ParentParentDescription", the
 						// third gives three. Levels with an empty display text add no key, but
 						// they still count toward the depth.
-						try { var circ_node = prj._f4252_._f2448_(circ); string prev_prefix = FTConst._f3f18_; int num = 1; while ( circ_node != null ) { if ( !string.IsNullOrEmpty ( circ_node._f2f6a_ ) ) { string prop_name = circ_name_path + prev_prefix; references.Add(prop_name, new FTObject._s2a_(circ.ID, circ_node._f2f6a_)); if (includes_ref_circ && is_ref_circ) { references.Add(prev_prefix, new FTObject._s2a_(circ.ID, circ_node._f2f6a_)); } } circ_node = circ_node.Parent; ++num; prev_prefix = "%"; for ( int i = 0; i < num; ++i ) { prev_prefix += "Parent"; } prev_prefix += "Description"; } } catch { } 
-						try { string prop_name = circ_name_path + FTConst._f3f19_; if ( !string.IsNullOrEmpty ( prj._f4252_._f2f6a_ ) ) { references.Add(prop_name, new FTObject._s2a_(circ.ID, prj._f4252_._f2f6a_)); if (includes_ref_circ && is_ref_circ) { references.Add(FTConst._f3f19_, new FTObject._s2a_(circ.ID, prj._f4252_._f2f6a_)); } } } catch { } 
+						try { var circ_node = prj._f4252_._f2448_(circ); string prev_prefix = FTConst.TitleBlockParentDescription; int num = 1; while ( circ_node != null ) { if ( !string.IsNullOrEmpty ( circ_node._f2f6a_ ) ) { string prop_name = circ_name_path + prev_prefix; references.Add(prop_name, new FTObject.IdText(circ.ID, circ_node._f2f6a_)); if (includes_ref_circ && is_ref_circ) { references.Add(prev_prefix, new FTObject.IdText(circ.ID, circ_node._f2f6a_)); } } circ_node = circ_node.Parent; ++num; prev_prefix = "%"; for ( int i = 0; i < num; ++i ) { prev_prefix += "Parent"; } prev_prefix += "Description"; } } catch { } 
+						try { string prop_name = circ_name_path + FTConst.TitleBlockProjectDescription; if ( !string.IsNullOrEmpty ( prj._f4252_._f2f6a_ ) ) { references.Add(prop_name, new FTObject.IdText(circ.ID, prj._f4252_._f2f6a_)); if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockProjectDescription, new FTObject.IdText(circ.ID, prj._f4252_._f2f6a_)); } } } catch { } 
 					}
 					int countOfNonFramePages = 1;
 					// Counts pages that are neither placed nor frame pages across the project. If
@@ -720,13 +720,13 @@ namespace FTLib
 					string strPagesInProject = countOfNonFramePages.ToString();
 					// When this project is the shared current one and has a print collection, the
 					// collection size replaces the counted number.
-					if ( prj != null && (System.Object)SharedResources._f32be_ == (System.Object)prj && prj.print_collection != null && prj.print_collection.Count > 0 ) { strPagesInProject = prj.print_collection.Count.ToString(); }
+					if ( prj != null && (System.Object)SharedResources.CurrentProject == (System.Object)prj && prj.print_collection != null && prj.print_collection.Count > 0 ) { strPagesInProject = prj.print_collection.Count.ToString(); }
 					{
-						string prop_name = circ_name_path + FTConst._f3f17_;
-						references.Add(prop_name, new FTObject._s2a_(circ.ID, strPagesInProject));
+						string prop_name = circ_name_path + FTConst.TitleBlockTotalPages;
+						references.Add(prop_name, new FTObject.IdText(circ.ID, strPagesInProject));
 						// Unlike its neighbours, this short key does not require the page to be in
 						// the project.
-						if (includes_ref_circ) { references.Add(FTConst._f3f17_, new FTObject._s2a_(circ.ID, strPagesInProject)); }
+						if (includes_ref_circ) { references.Add(FTConst.TitleBlockTotalPages, new FTObject.IdText(circ.ID, strPagesInProject)); }
 					}
 				}
 				catch { }
@@ -735,39 +735,39 @@ namespace FTLib
 					// instead of from the page file.
 					string loc_for_file_access = circ.file_name; try { if ( prj != null && prj._f4252_ != null && prj._f2dc7_ ( circ ) && prj._f1de1_ && prj.file_name != null ) { loc_for_file_access = prj.file_name; } } catch { loc_for_file_access = circ.file_name; }
 					if ( !( string.IsNullOrEmpty ( loc_for_file_access ) ) && System.IO.File.Exists ( loc_for_file_access ) ) {
-						SharedResources._f33ac_( "GetLastWriteTime start " + loc_for_file_access, false );
+						SharedResources.ReleaseTempFile( "GetLastWriteTime start " + loc_for_file_access, false );
 						// DateTime.ToString and the short forms below use the current culture, so
 						// the stored strings vary with locale settings.
 						DateTime lastwrite = System.IO.File.GetLastWriteTime(loc_for_file_access); string val_as_str = lastwrite.ToString();
 						{
-							string prop_name = circ_name_path + FTConst._f3f11_;
-							references.Add(prop_name, new FTObject._s2a_(circ.ID, val_as_str));
-							if (includes_ref_circ && is_ref_circ) { references.Add(FTConst._f3f11_, new FTObject._s2a_(circ.ID, val_as_str)); }
+							string prop_name = circ_name_path + FTConst.TitleBlockPageFileDateTime;
+							references.Add(prop_name, new FTObject.IdText(circ.ID, val_as_str));
+							if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageFileDateTime, new FTObject.IdText(circ.ID, val_as_str)); }
 						try{
-							if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst._f3f11_, val_as_str);	}
+							if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageFileDateTime, val_as_str);	}
 						} catch { }
 					}
 					val_as_str = lastwrite.ToShortDateString();
 					{
-						string prop_name = circ_name_path + FTConst._f3f15_;
-						references.Add(prop_name, new FTObject._s2a_(circ.ID, val_as_str));
-						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst._f3f15_, new FTObject._s2a_(circ.ID, val_as_str)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst._f3f15_, val_as_str);	}
+						string prop_name = circ_name_path + FTConst.TitleBlockPageFileDate;
+						references.Add(prop_name, new FTObject.IdText(circ.ID, val_as_str));
+						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageFileDate, new FTObject.IdText(circ.ID, val_as_str)); }
+						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageFileDate, val_as_str);	}
 					}
 					val_as_str = lastwrite.ToShortTimeString();
 					{
-						string prop_name = circ_name_path + FTConst._f3f16_;
-						references.Add(prop_name, new FTObject._s2a_(circ.ID, val_as_str));
-						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst._f3f16_, new FTObject._s2a_(circ.ID, val_as_str)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst._f3f16_, val_as_str);	}
+						string prop_name = circ_name_path + FTConst.TitleBlockPageFileTime;
+						references.Add(prop_name, new FTObject.IdText(circ.ID, val_as_str));
+						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageFileTime, new FTObject.IdText(circ.ID, val_as_str)); }
+						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageFileTime, val_as_str);	}
 					}
-					SharedResources._f33ac_( "GetLastWriteTime end", false );
+					SharedResources.ReleaseTempFile( "GetLastWriteTime end", false );
 				} }
 				catch { }
 				#endregion
 
 				// merkt Attribute die bereits vorkommen
-				SharedResources._f33ac_("UserAttributes", false);
+				SharedResources.ReleaseTempFile("UserAttributes", false);
 				if ( add_attributes && circ.UserAttributes != null )
 				{
 					foreach ( ComponentAttribute att in circ.UserAttributes )
@@ -778,8 +778,8 @@ namespace FTLib
 							circ_tree.Attributes.Add ( att );
 							{
 								string prop_name = circ_name_path + att.name;
-								references.Add(prop_name, new FTObject._s2a_(att.ID, att.value));
-								if (includes_ref_circ) { references.Add(att.name, new FTObject._s2a_(att.ID, att.value)); }
+								references.Add(prop_name, new FTObject.IdText(att.ID, att.value));
+								if (includes_ref_circ) { references.Add(att.name, new FTObject.IdText(att.ID, att.value)); }
 							}
 						}
 						else
@@ -789,7 +789,7 @@ namespace FTLib
 					}
 				}
 
-				SharedResources._f33ac_("inherited UserAttributes", false);
+				SharedResources.ReleaseTempFile("inherited UserAttributes", false);
 				if ( parent_attribs != null && add_attributes )
 				{
 					foreach ( ComponentAttribute att in parent_attribs )
@@ -810,8 +810,8 @@ namespace FTLib
 						circ_tree.Attributes.Add ( overwritten_pseudo );
 						{
 							string prop_name = circ_name_path + overwritten_pseudo.name;
-							references.Add(prop_name, new FTObject._s2a_(overwritten_pseudo.ID, overwritten_pseudo.value));
-							if (includes_ref_circ) { references.Add(overwritten_pseudo.name, new FTObject._s2a_(overwritten_pseudo.ID, overwritten_pseudo.value)); }
+							references.Add(prop_name, new FTObject.IdText(overwritten_pseudo.ID, overwritten_pseudo.value));
+							if (includes_ref_circ) { references.Add(overwritten_pseudo.name, new FTObject.IdText(overwritten_pseudo.ID, overwritten_pseudo.value)); }
 						}
 					}
 					if ( circ.UserAttributes != null && circ.UserAttributes.Count > 0 )
@@ -824,7 +824,7 @@ namespace FTLib
 			}
 
 			#region Components
-			SharedResources._f33ac_("Components", false);
+			SharedResources.ReleaseTempFile("Components", false);
 			if ( add_components )
 			{
 				Dictionary<long, FTProject.ReferenceTree> added_comps_for_references = new Dictionary<long, FTProject.ReferenceTree>();
@@ -852,7 +852,7 @@ namespace FTLib
 					}
 					else
 					{
-						string pseudo_comp_name = comp.GetAttributeValue(FTConst._f3eec_);
+						string pseudo_comp_name = comp.GetAttributeValue(FTConst.PotentialDesignation);
 						if (string.IsNullOrEmpty(pseudo_comp_name)) { pseudo_comp_name = comp.designation; }
 						comp_tree = new FTProject.ReferenceTree(pseudo_comp_name, comp.ID, comp.DKI.description, circ_tree.lang);
 					}
@@ -867,30 +867,30 @@ namespace FTLib
 						comp_tree.ParentNode = circ_tree; was_added_to_parent = true;
 						if ( add_attributes )
 						{
-							ComponentAttribute designation_attrib = new ComponentAttribute(FTConst._f3edd_, SharedResources.TransProg(FTConst._f3edd_), comp.designation, "");
+							ComponentAttribute designation_attrib = new ComponentAttribute(FTConst.ObjectID, SharedResources.TransProg(FTConst.ObjectID), comp.designation, "");
 							designation_attrib.ID = comp.ID; comp_tree.Attributes.Add(designation_attrib);
 							{
-								string attrib_path = comp.designation + FTConst._f3ede_;
+								string attrib_path = comp.designation + FTConst.DotObjectID;
 								string prop_name = circ_name_path + attrib_path;
-								references.Add(prop_name, new FTObject._s2a_(comp.ID, comp.designation));
+								references.Add(prop_name, new FTObject.IdText(comp.ID, comp.designation));
 								// Short keys are added when this is the reference page, or when
 								// the component carries the part flag, so that page-local lookups
 								// can find them.
-								if (includes_ref_circ || comp._f340c_._f38df_) { references.Add(attrib_path, new FTObject._s2a_(comp.ID, comp.designation)); }
+								if (includes_ref_circ || comp._f340c_.blueprint_object) { references.Add(attrib_path, new FTObject.IdText(comp.ID, comp.designation)); }
 							}
 							string comp_attrib_val = comp._f2f1_; if (comp_attrib_val == null) { comp_attrib_val = ""; }
 							if ( ( String.IsNullOrEmpty ( comp_attrib_val ) == false ) || is_f_circ ) 
 							{
-								string attrib_path = comp.designation + FTConst._f3ee1_;
+								string attrib_path = comp.designation + FTConst.DotRefLocation;
 								string prop_name = circ_name_path + attrib_path;
-								references.Add(prop_name, new FTObject._s2a_(comp.ID, comp_attrib_val));
-								if (includes_ref_circ || comp._f340c_._f38df_) { references.Add(attrib_path, new FTObject._s2a_(comp.ID, comp_attrib_val)); }
+								references.Add(prop_name, new FTObject.IdText(comp.ID, comp_attrib_val));
+								if (includes_ref_circ || comp._f340c_.blueprint_object) { references.Add(attrib_path, new FTObject.IdText(comp.ID, comp_attrib_val)); }
 							}
 							{
-								string attrib_path = comp.designation + FTConst._f3ee3_;
+								string attrib_path = comp.designation + FTConst.DotRefDescription;
 								string prop_name = circ_name_path + attrib_path;
-								references.Add(prop_name, new FTObject._s2a_(comp.ID, comp_attrib_val));
-								if (includes_ref_circ || comp._f340c_._f38df_) { references.Add(attrib_path, new FTObject._s2a_(comp.ID, comp_attrib_val)); }
+								references.Add(prop_name, new FTObject.IdText(comp.ID, comp_attrib_val));
+								if (includes_ref_circ || comp._f340c_.blueprint_object) { references.Add(attrib_path, new FTObject.IdText(comp.ID, comp_attrib_val)); }
 							}
 							foreach (ComponentAttribute att in comp._f344f_)
 							{
@@ -900,8 +900,8 @@ namespace FTLib
 								string attrib_path = ( att.id != null && att.id.Length > 0 ? (comp.designation + "." + att.id) : (comp.designation + "." + att.name));
 								{
 									string prop_name = circ_name_path + attrib_path;
-									references.Add(prop_name, new FTObject._s2a_(att.ID, att.value));
-									if (includes_ref_circ || comp._f340c_._f38df_) { references.Add(attrib_path, new FTObject._s2a_(att.ID, att.value)); }
+									references.Add(prop_name, new FTObject.IdText(att.ID, att.value));
+									if (includes_ref_circ || comp._f340c_.blueprint_object) { references.Add(attrib_path, new FTObject.IdText(att.ID, att.value)); }
 								}
 							}
 							if ( comp.DKI._f3914_ != null )
@@ -911,8 +911,8 @@ namespace FTLib
 									string attrib_path = comp.designation + "." + att.name;
 									{
 										string prop_name = circ_name_path + attrib_path;
-										references.Add(prop_name, new FTObject._s2a_(att.ID, att.value));
-										if (includes_ref_circ || comp._f340c_._f38df_) { references.Add(attrib_path, new FTObject._s2a_(att.ID, att.value)); }
+										references.Add(prop_name, new FTObject.IdText(att.ID, att.value));
+										if (includes_ref_circ || comp._f340c_.blueprint_object) { references.Add(attrib_path, new FTObject.IdText(att.ID, att.value)); }
 									}
 								}
 							}
@@ -935,20 +935,20 @@ namespace FTLib
 								comp_tree._f4267_.Add(conn_tree);
 								if ( add_attributes )
 								{
-									ComponentAttribute designation_attrib = new ComponentAttribute(FTConst._f3edd_, SharedResources.TransProg(FTConst._f3edd_), conn.designation, "");
+									ComponentAttribute designation_attrib = new ComponentAttribute(FTConst.ObjectID, SharedResources.TransProg(FTConst.ObjectID), conn.designation, "");
 									designation_attrib.ID = conn.ID; conn_tree.Attributes.Add(designation_attrib);
 									{
-										string attrib_path = comp.designation + "." + conn.designation + "." + FTConst._f3edd_;
+										string attrib_path = comp.designation + "." + conn.designation + "." + FTConst.ObjectID;
 										string prop_name = circ_name_path + attrib_path;
-										references.Add(prop_name, new FTObject._s2a_(conn.ID, conn.designation));
-										if (includes_ref_circ || comp._f340c_._f38df_) { references.Add(attrib_path, new FTObject._s2a_(conn.ID, conn.designation)); }
+										references.Add(prop_name, new FTObject.IdText(conn.ID, conn.designation));
+										if (includes_ref_circ || comp._f340c_.blueprint_object) { references.Add(attrib_path, new FTObject.IdText(conn.ID, conn.designation)); }
 									}
 								}
 							}
 						}
 					}
 				}
-				if(hierarchial_component_view && SharedResources._f32af_(SharedResources._f32a9_.DetailedDesignation))
+				if(hierarchial_component_view && SharedResources.IsFeatureEnabled(SharedResources.Features.DetailedDesignation))
 				{
 					foreach ( FTComponent comp in circ.Components )
 					{
@@ -958,9 +958,9 @@ namespace FTLib
 							// when the upper part's text is a prefix of the lower part's text. The
 							// entry has already been removed from its old parent before that test,
 							// so a failed prefix test drops it from the tree.
-							if ( comp._f340c_._f38df_ && comp._f340c_._f14a5_ > 0 && added_comps_for_references.ContainsKey(comp._f340c_._f14a5_) ) {
+							if ( comp._f340c_.blueprint_object && comp._f340c_.designation_id > 0 && added_comps_for_references.ContainsKey(comp._f340c_.designation_id) ) {
 							   FTProject.ReferenceTree lower_part = added_comps_for_references[ comp.ID ]; lower_part.ParentNode._f4267_.Remove(lower_part);
-							   FTProject.ReferenceTree upper_part = added_comps_for_references[ comp._f340c_._f14a5_ ];
+							   FTProject.ReferenceTree upper_part = added_comps_for_references[ comp._f340c_.designation_id ];
 							   if ( lower_part.text.StartsWith(upper_part.text) ) { lower_part.parent_text = lower_part.ParentNode.text; upper_part._f4267_.Add ( lower_part ); lower_part.ParentNode = upper_part; }
 							}
 						}
@@ -972,11 +972,11 @@ namespace FTLib
 			#region Lines
 			if ( add_lines )
 			{
-				SharedResources._f33ac_("Lines", false);
+				SharedResources.ReleaseTempFile("Lines", false);
 				List<FTConnector> _conns = new List<FTConnector>();
 				foreach ( FTComponent comp in circ.Components )
 				{
-					if ( comp._f34c1_ == FTObject.ObjectType.Text ) continue;
+					if ( comp.ObjType == FTObject.ObjectType.Text ) continue;
 					FTConnector[] connectors = ( connector_cache.ContainsKey(comp.ID) ? connector_cache[comp.ID] : comp.GetAllConnectors(_conns) );
 					foreach ( FTConnector conn in connectors )
 					{
@@ -994,13 +994,13 @@ namespace FTLib
 								circ_tree._f4267_.Add(line_tree);
 								if ( add_attributes )
 								{
-									ComponentAttribute designation_attrib = new ComponentAttribute(FTConst._f3edd_, SharedResources.TransProg(FTConst._f3edd_), line.designation, "");
+									ComponentAttribute designation_attrib = new ComponentAttribute(FTConst.ObjectID, SharedResources.TransProg(FTConst.ObjectID), line.designation, "");
 									designation_attrib.ID = line.ID; line_tree.Attributes.Add(designation_attrib);
 									{
-										string attrib_path = line.designation + "." + FTConst._f3edd_;
+										string attrib_path = line.designation + "." + FTConst.ObjectID;
 										string prop_name = circ_name_path + attrib_path;
-										references.Add(prop_name, new FTObject._s2a_(line.ID, line.designation));
-										if (includes_ref_circ || comp._f340c_._f38df_) { references.Add(attrib_path, new FTObject._s2a_(line.ID, line.designation)); }
+										references.Add(prop_name, new FTObject.IdText(line.ID, line.designation));
+										if (includes_ref_circ || comp._f340c_.blueprint_object) { references.Add(attrib_path, new FTObject.IdText(line.ID, line.designation)); }
 									}
 									if ( line.UserAttributes != null )
 									{
@@ -1010,8 +1010,8 @@ namespace FTLib
 											string attrib_path = ( att.id != null && att.id.Length > 0 ? (line.designation + "." + att.id) : (line.designation + "." + att.name));
 											{
 												string prop_name = circ_name_path + attrib_path;
-												references.Add(prop_name, new FTObject._s2a_(att.ID, att.value));
-												if (includes_ref_circ || comp._f340c_._f38df_) { references.Add(attrib_path, new FTObject._s2a_(att.ID, att.value)); }
+												references.Add(prop_name, new FTObject.IdText(att.ID, att.value));
+												if (includes_ref_circ || comp._f340c_.blueprint_object) { references.Add(attrib_path, new FTObject.IdText(att.ID, att.value)); }
 											}
 										}
 									}
@@ -1035,7 +1035,7 @@ namespace FTLib
 		}
 
 
-		public bool _f24fb_ = FTConst._f3ef9_;
+		public bool _f24fb_ = FTConst.UseCrossReference;
 		public bool _f4221_
 		{
 			get
@@ -1044,7 +1044,7 @@ namespace FTLib
 				// value comes from the parent and, at the root, from the shared default.
 				if ( !( _f2d24_ ) ) return _f24fb_;
 				if ( Parent != null ) return Parent._f4221_;
-				return SharedResources._f24fb_;
+				return SharedResources.InitialTemplateMode;
 			}
 		}
 
@@ -1057,7 +1057,7 @@ namespace FTLib
 			{
 				if ( DrawingLayers._f2da2_ == false ) return DrawingLayers;
 				if ( Parent != null ) return Parent._f421f_;
-				return SharedResources._f24fa_;
+				return SharedResources.CircuitSettings;
 			}
 		}
 
@@ -1077,7 +1077,7 @@ namespace FTLib
 			{
 				if ( !( _f2d24_ ) ) return _f2273_; 
 				if ( Parent != null ) return Parent._f4220_;
-				return SharedResources._f2273_;
+				return SharedResources.CustomTemplateFileName2;
 			}
 		}
 
@@ -1086,8 +1086,8 @@ namespace FTLib
 		public DesignationFormat _f4222_ { get { if ( !_f2d23_.inherit ) return _f2d23_; if ( Parent != null ) return Parent._f4222_; return new DesignationFormat(true); } }
 
 
-		public _c19a_ _f2e2d_ = new _c19a_();
-		public _c19a_ _f4223_ { get { if ( !_f2e2d_._f33c3_ ) return _f2e2d_; if ( Parent != null ) return Parent._f4223_; return null; } }
+		public LayoutData _f2e2d_ = new LayoutData();
+		public LayoutData _f4223_ { get { if ( !_f2e2d_._f33c3_ ) return _f2e2d_; if ( Parent != null ) return Parent._f4223_; return null; } }
 
 
 
@@ -1097,11 +1097,11 @@ namespace FTLib
 		/// The lookup stops at this node when it holds its own value. At the root with no value
 		/// set, the shared default is used; otherwise null is returned.
 		/// </summary>
-		public string _f4224_() { if ( _f2277_ != null || ( !(_f2e3c_) ) ) return _f2277_; if ( Parent != null ) return Parent._f4224_(); return _f2e3c_ ? SharedResources._f335f_ : ""; }
+		public string _f4224_() { if ( _f2277_ != null || ( !(_f2e3c_) ) ) return _f2277_; if ( Parent != null ) return Parent._f4224_(); return _f2e3c_ ? SharedResources.UserValue4 : ""; }
 		public string _f2276_ = null;
-		public string _f4225_() { if ( _f2276_ != null || ( !(_f2e3c_) ) ) return _f2276_; if ( Parent != null ) return Parent._f4225_(); return _f2e3c_ ? SharedResources._f335e_ : ""; }
+		public string _f4225_() { if ( _f2276_ != null || ( !(_f2e3c_) ) ) return _f2276_; if ( Parent != null ) return Parent._f4225_(); return _f2e3c_ ? SharedResources.UserValue3 : ""; }
 		public string _f2275_ = null;
-		public string _f4226_() { if ( _f2275_ != null  ) return _f2275_; if ( Parent != null ) return Parent._f4226_(); return SharedResources._f335c_; }
+		public string _f4226_() { if ( _f2275_ != null  ) return _f2275_; if ( Parent != null ) return Parent._f4226_(); return SharedResources.UserValue1; }
 
 
 
@@ -1380,7 +1380,7 @@ namespace FTLib
 		{
 			lock(_traversalLock) {try
 			{
-				if ( _f4205_ )  foreach (FTCircuit circ in this) circ._f2d5b_(MainIDs);
+				if ( _f4205_ )  foreach (FTCircuit circ in this) circ.GetMainComponentIDs(MainIDs);
 			} catch {} }
 		}
 
@@ -1390,7 +1390,7 @@ namespace FTLib
 		{
 			// The do_lock false path lets a caller that already holds the lock call in without
 			// locking a second time.
-			FTComponent[] getCrossReferenceComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { FTComponent[] ress = circ._f2db_(); if ( ress != null ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.AddRange ( ress ); } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
+			FTComponent[] getCrossReferenceComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { FTComponent[] ress = circ.GetCrossReferenceObjects(); if ( ress != null ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.AddRange ( ress ); } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
 			if ( do_lock ) lock(_traversalLock) { return getCrossReferenceComps(); }
 			else return getCrossReferenceComps();
 		}
@@ -1404,16 +1404,16 @@ namespace FTLib
 
 		public FTComponent[] _f4237_(string strip_name = null, bool do_lock = true)
 		{
-			FTComponent[] getTerminalComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f34c1_ == FTObject.ObjectType._e15a_ && ( strip_name == null || ( (comp._e15a_ != null) && ( comp._e15a_._f1050_ == strip_name ) ) ) ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
+			FTComponent[] getTerminalComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType._e15a_ && ( strip_name == null || ( (comp.connlink != null) && ( comp.connlink._f1050_ == strip_name ) ) ) ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
 			if ( do_lock ) lock(_traversalLock) { return getTerminalComps(); }
 			else return getTerminalComps();
 		}
-		public FTComponent[] _f2fed_() { lock(_traversalLock) { try { if(_f4205_) { FTCircuit._c15b_<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp._f34c1_ == FTObject.ObjectType.TerminalStrip) { if(res == null) res = new FTCircuit._c15b_<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
-		public FTComponent[] _f2fef_() { lock(_traversalLock) { try { if(_f4205_) { FTCircuit._c15b_<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp._f34c1_ == FTObject.ObjectType._e160_) { if(res == null) res = new FTCircuit._c15b_<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
+		public FTComponent[] _f2fed_() { lock(_traversalLock) { try { if(_f4205_) { FTCircuit._c15b_<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp.ObjType == FTObject.ObjectType.TerminalStrip) { if(res == null) res = new FTCircuit._c15b_<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
+		public FTComponent[] _f2fef_() { lock(_traversalLock) { try { if(_f4205_) { FTCircuit._c15b_<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp.ObjType == FTObject.ObjectType._e160_) { if(res == null) res = new FTCircuit._c15b_<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
 
 		public FTComponent[] _f2ff0_(string cable_name = null, bool do_lock = true)
 		{
-			FTComponent[] getCableComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f34c1_ == FTObject.ObjectType.Cable && ( cable_name == null || ( (comp.Cable != null) && ( comp.Cable._f390c_ == cable_name ) ) ) ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
+			FTComponent[] getCableComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType.Cable && ( cable_name == null || ( (comp.Cable != null) && ( comp.Cable._f390c_ == cable_name ) ) ) ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
 			if ( do_lock ) lock(_traversalLock) { return getCableComps(); }
 			else return getCableComps();
 		}
@@ -1425,7 +1425,7 @@ namespace FTLib
 			{
 				try
 				{
-					if (_f4205_) { Dictionary<string, List<FTComponent>> res = null; foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp._f34c1_ == FTObject.ObjectType._e159_ && comp._f34ef_) { string linked_comps = comp._f344c_( FTConst._f3eee_ ); if ( !( string.IsNullOrEmpty ( linked_comps ) ) ) { List<FTComponent> linked_list = null; if ( res != null && res.ContainsKey ( linked_comps ) ) { linked_list = res[ linked_comps ]; } else { if ( res == null ) { res = new Dictionary<string, List<FTComponent>>(); } res.Add ( linked_comps, linked_list = new List<FTComponent> ( 1 ) ); } if ( !( linked_list.Contains ( comp ) ) ) { linked_list.Add ( comp ); } } } } } if ( res != null && res.Count > 0 ) { return res; } }
+					if (_f4205_) { Dictionary<string, List<FTComponent>> res = null; foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp.ObjType == FTObject.ObjectType._e159_ && comp._f34ef_) { string linked_comps = comp._f344c_( FTConst.PotentialTarget ); if ( !( string.IsNullOrEmpty ( linked_comps ) ) ) { List<FTComponent> linked_list = null; if ( res != null && res.ContainsKey ( linked_comps ) ) { linked_list = res[ linked_comps ]; } else { if ( res == null ) { res = new Dictionary<string, List<FTComponent>>(); } res.Add ( linked_comps, linked_list = new List<FTComponent> ( 1 ) ); } if ( !( linked_list.Contains ( comp ) ) ) { linked_list.Add ( comp ); } } } } } if ( res != null && res.Count > 0 ) { return res; } }
 				}
 				catch
 				{
@@ -1439,7 +1439,7 @@ namespace FTLib
 			lock (_traversalLock)
 			{
 				List<FTComponent> res = new List<FTComponent>();
-				try { if (_f4205_) { foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp._f34c1_ == FTObject.ObjectType._e159_ && comp._f34ef_) { res.Add(comp); } } } } }
+				try { if (_f4205_) { foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp.ObjType == FTObject.ObjectType._e159_ && comp._f34ef_) { res.Add(comp); } } } } }
 				catch { }
 				return res.ToArray();
 			}
@@ -1447,7 +1447,7 @@ namespace FTLib
 
 		public FTComponent[] _f4239_(bool do_lock = true)
 		{
-			FTComponent[] getTriconnectorComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { if ( circ._f2d04_ == false ) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f34c1_ == FTObject.ObjectType._e159_ ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.Add ( comp ); } } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
+			FTComponent[] getTriconnectorComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { if ( circ._f2d04_ == false ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType._e159_ ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.Add ( comp ); } } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
 			if ( do_lock ) lock(_traversalLock) { return getTriconnectorComps(); }
 			else return getTriconnectorComps();
 		}
@@ -1481,7 +1481,7 @@ namespace FTLib
 		public FTComponent[] _f423c_( long id )
 		{
 			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = new FTCircuit._c15b_<FTComponent>();
-				foreach ( FTCircuit circ in this ) { if(circ._f2d04_ == false) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f340c_ != null && comp._f340c_._f38df_ && comp._f340c_._f14a5_ == id ) { res.Add ( comp ); } } } }
+				foreach ( FTCircuit circ in this ) { if(circ._f2d04_ == false) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f340c_ != null && comp._f340c_.blueprint_object && comp._f340c_.designation_id == id ) { res.Add ( comp ); } } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }
 			return null;
@@ -1790,11 +1790,11 @@ namespace FTLib
 				if(Circuits != null)
 				{
 					// Zirkelschutz
-					foreach(FTCircuit c in Circuits)
+					foreach(FTCircuit loaded in Circuits)
 					{
 						// A page with the same file name, compared without case, is not loaded
 						// again.
-						if ( file_name.ToUpperInvariant() == c.file_name.ToUpperInvariant() )
+						if ( file_name.ToUpperInvariant() == loaded.file_name.ToUpperInvariant() )
 						{
 							return null;
 						}

@@ -67,7 +67,7 @@ namespace FTLib
                 FTHatchingPolyline originalPolyline = new FTHatchingPolyline(contour3D.ToArray());
                 // Marks the converted outline as a perimeter so the hatching code treats it as the
                 // section boundary.
-                originalPolyline.IsPerimeter = true;
+                originalPolyline.isClosing = true;
 
                 // Compute polygon edge sets
                 List<FTHatchingPolyline> validPolygons = DetermineValidPolygonsViaHatching(originalPolyline);
@@ -76,7 +76,7 @@ namespace FTLib
                 {
                     List<CPoint> subContour = new List<CPoint>();
 
-                    foreach (Vector3D vec in validPolygon.Vertices)
+                    foreach (Vector3D vec in validPolygon.PolygonPoints)
                         subContour.Add(new CPoint(vec.X, vec.Y));
 
                     List<CPoint> subTriangulation = new List<CPoint>();
@@ -164,7 +164,7 @@ namespace FTLib
                 Hatching hatching = new Hatching();
                 // Doubles the default hatching offset.
                 hatching.Offset *= 2.0;
-                CSurface cs = new CSurface();
+                FTHatchingSymbol cs = new FTHatchingSymbol();
                 cs.Outline.Add(originalPolyline);
                 List<FTHatchingShape> l1 = new List<FTHatchingShape>();
 
@@ -261,14 +261,14 @@ namespace FTLib
                 {
                     for (int posApPolyline = 0; posApPolyline < polygonVertexIndexesList[listIdx].Count - 1; posApPolyline++)
                     {
-                        Vector3D vn = polyline.GetVertexAtPosition(polygonVertexIndexesList[listIdx][posApPolyline].Second);
+                        Vector3D vn = polyline.GetPolygonPoint(polygonVertexIndexesList[listIdx][posApPolyline].Second);
 
                         List<int> matches = new List<int>();
                         for (int i = posApPolyline + 1; i < polygonVertexIndexesList[listIdx].Count; i++)
                         {
                             // Only entries after the current position are searched, so the already
                             // chained prefix stays fixed.
-                            if (v3Comparer.Compare(vn, polyline.GetVertexAtPosition(polygonVertexIndexesList[listIdx][i].First)) == 0)
+                            if (v3Comparer.Compare(vn, polyline.GetPolygonPoint(polygonVertexIndexesList[listIdx][i].First)) == 0)
                                 matches.Add(i);
                         }
 
@@ -286,16 +286,16 @@ namespace FTLib
                             // With several candidate successors, pick the one whose direction
                             // makes the smallest nonzero angle with the current edge. An angle of
                             // exactly 0, meaning the same direction, is skipped.
-                            Vector3D vInPath = polyline.GetVertexAtPosition(polygonVertexIndexesList[listIdx][posApPolyline].Second) -
-                                               polyline.GetVertexAtPosition(polygonVertexIndexesList[listIdx][posApPolyline].First);
+                            Vector3D vInPath = polyline.GetPolygonPoint(polygonVertexIndexesList[listIdx][posApPolyline].Second) -
+                                               polyline.GetPolygonPoint(polygonVertexIndexesList[listIdx][posApPolyline].First);
                             // Any real angle is at most pi, so this initial value is always beaten
                             // by the first nonzero angle.
                             double bestangle = 99999.0;
                             int bestpos = 0;
                             for (int i = 0; i < matches.Count; i++)
                             {
-                                Vector3D vove = polyline.GetVertexAtPosition(polygonVertexIndexesList[listIdx][matches[i]].Second) -
-                                    polyline.GetVertexAtPosition(polygonVertexIndexesList[listIdx][matches[i]].First);
+                                Vector3D vove = polyline.GetPolygonPoint(polygonVertexIndexesList[listIdx][matches[i]].Second) -
+                                    polyline.GetPolygonPoint(polygonVertexIndexesList[listIdx][matches[i]].First);
                                 // Acos of the normalised dot product gives an angle in radians in
                                 // [0, pi]. Example: directions (1,0) and (0,1) give pi/2. A
                                 // zero-length edge gives NaN, which never satisfies the
@@ -360,8 +360,8 @@ namespace FTLib
                             // Both endpoints of each edge are added. The end of one edge equals
                             // the start of the next, so duplicates appear and are removed
                             // afterwards.
-                            singlePolygon.Add(polyline.GetVertexAtPosition(polygonVertexIndexesList[i][col].First));
-                            singlePolygon.Add(polyline.GetVertexAtPosition(polygonVertexIndexesList[i][col].Second));
+                            singlePolygon.Add(polyline.GetPolygonPoint(polygonVertexIndexesList[i][col].First));
+                            singlePolygon.Add(polyline.GetPolygonPoint(polygonVertexIndexesList[i][col].Second));
                         }
                         EraseConsecutiveDuplicates(singlePolygon);
                         validPolygons.Add(new FTHatchingPolyline(singlePolygon.ToArray()));
@@ -399,12 +399,12 @@ namespace FTLib
             closingIndexInPolyline = vertexIndexesList.Count - 1;
             try
             {
-                Vector3D vStart = polyline.GetVertexAtPosition(vertexIndexesList[0].First);
+                Vector3D vStart = polyline.GetPolygonPoint(vertexIndexesList[0].First);
                 V3Comparer v3Comparer = new V3Comparer(3);
                 for (int i = 0; i < vertexIndexesList.Count - 1; i++)
                 {
-                    Vector3D v0 = polyline.GetVertexAtPosition(vertexIndexesList[i].Second);
-                    Vector3D v1 = polyline.GetVertexAtPosition(vertexIndexesList[i + 1].First);
+                    Vector3D v0 = polyline.GetPolygonPoint(vertexIndexesList[i].Second);
+                    Vector3D v1 = polyline.GetPolygonPoint(vertexIndexesList[i + 1].First);
 
                     if (v3Comparer.Compare(v0, v1) != 0)
                         return false;
@@ -413,7 +413,7 @@ namespace FTLib
                     // never count as a polygon.
                     if (i > 0)
                     {
-                        Vector3D v2 = polyline.GetVertexAtPosition(vertexIndexesList[i + 1].Second);
+                        Vector3D v2 = polyline.GetPolygonPoint(vertexIndexesList[i + 1].Second);
                         if (v3Comparer.Compare(vStart, v2) == 0)
                         {
                             closingIndexInPolyline = i + 1;
@@ -423,7 +423,7 @@ namespace FTLib
                 }
 
                 Vector3D v21 = vStart;
-                Vector3D v22 = polyline.GetVertexAtPosition(vertexIndexesList[vertexIndexesList.Count - 1].Second);
+                Vector3D v22 = polyline.GetPolygonPoint(vertexIndexesList[vertexIndexesList.Count - 1].Second);
 
                 if (v3Comparer.Compare(v21, v22) != 0)
                     return false;
@@ -511,14 +511,14 @@ namespace FTLib
                 {
                     for (int k = 0; k < polygonVertexIndexesList[firstIndex].Count; k++)
                     {
-                        Vector3D v11 = polyline.GetVertexAtPosition(polygonVertexIndexesList[firstIndex][k].Second);
+                        Vector3D v11 = polyline.GetPolygonPoint(polygonVertexIndexesList[firstIndex][k].Second);
 
                         for (int L2 = firstIndex + 1; L2 < polygonVertexIndexesList.Count; L2++)
                         {
                             int k2 = 0;
                             while (k2 < polygonVertexIndexesList[L2].Count)
                             {
-                                Vector3D v12 = polyline.GetVertexAtPosition(polygonVertexIndexesList[L2][k2].First);
+                                Vector3D v12 = polyline.GetPolygonPoint(polygonVertexIndexesList[L2][k2].First);
                                 if (v3Comparer.Compare(v11, v12) == 0)
                                 {
                                     _L1 = firstIndex;

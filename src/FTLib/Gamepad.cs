@@ -12,6 +12,7 @@ using imx;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using FTLib;
+using InputBinding = FTLib.ControllerAxisSetting;
 
 namespace FTLib {
     public partial class Gamepad {
@@ -95,7 +96,7 @@ namespace FTLib {
         unsafe static Gamepad() {
             string currentDirectory = System.IO.Directory.GetCurrentDirectory();
             try {
-                System.IO.Directory.SetCurrentDirectory(SharedResources.ApplicationDir);
+                System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
                 bool is64bit = Environment.Is64BitProcess;
                 if (is64bit) {
                     if (CheckGamepadDll_64() != 1) return;
@@ -127,7 +128,7 @@ namespace FTLib {
         private static void init() {
             if (!initialized) {
                 string currentDirectory = System.IO.Directory.GetCurrentDirectory();
-                System.IO.Directory.SetCurrentDirectory(SharedResources.ApplicationDir);
+                System.IO.Directory.SetCurrentDirectory(SharedResources.BinPath);
                 init(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
                 if (getControllersData()) {
                     gamepadThread.DoWork += new DoWorkEventHandler(BackgroundTick);
@@ -677,7 +678,7 @@ namespace FTLib {
                         try {
                             Axis axis = (Axis)Enum.Parse(typeof(Axis), match.Groups["axis"].Value);
                             labelDic.Add(label, new InputBinding(cNumber, (int)axis, new GetVal(getInputCondition)));
-                            return labelDic[label]._getInput(cNumber, (int)axis, out val);
+                            return labelDic[label].getVal(cNumber, (int)axis, out val);
                         }
                         catch { return false; }
                     }
@@ -695,7 +696,7 @@ namespace FTLib {
                 }
                 else {
                     InputBinding inputs = labelDic[label];
-                    if (inputs.axis2 == -1) return inputs._getInput(inputs.controllerNumber, inputs._axis, out val);
+                    if (inputs.axis2 == -1) return inputs.getVal(inputs.controllerNumber, inputs.axis, out val);
                     val = wheelState[label];
                     return true;
                 }

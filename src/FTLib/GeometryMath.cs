@@ -414,16 +414,16 @@ namespace FTLib
         /// </summary>
         public static PointD IntersectLines(Line l1, Line l2)
         {
-            return IntersectLines(new LineSegment(l1), new LineSegment(l2));
+            return IntersectLines(new LineSegmentD(l1), new LineSegmentD(l2));
         }
-        public static PointD IntersectLines(LineSegment l1, LineSegment l2)
+        public static PointD IntersectLines(LineSegmentD l1, LineSegmentD l2)
         {
             PointD pi;
             try
             {
-                if (FTCompare.EqualTo(l1.p2.X, l1.p1.X))
+                if (FTCompare.IsEqual(l1.p2.X, l1.p1.X))
                 {
-                    if (FTCompare.EqualTo(l2.p2.X, l2.p1.X))
+                    if (FTCompare.IsEqual(l2.p2.X, l2.p1.X))
                     {
                         pi = new PointD();
                     }
@@ -436,7 +436,7 @@ namespace FTLib
                         pi = new PointD(x, x * k + b);
                     }
                 }
-                else if (FTCompare.EqualTo(l2.p2.X, l2.p1.X))
+                else if (FTCompare.IsEqual(l2.p2.X, l2.p1.X))
                 {
                     double x, b, k;
 
@@ -477,7 +477,7 @@ namespace FTLib
         /// exceeds the radius. Example: segment (0,0)–(10,0), centre (5,0), radius 2: A = 0, B =
         /// 10, D = 0, d = 400, giving points (7,0) and (3,0).
         /// </summary>
-        public static int IntersectLineCircle(LineSegment line, PointD center, double radius, out PointD pi1, out PointD pi2)
+        public static int IntersectLineCircle(LineSegmentD line, PointD center, double radius, out PointD pi1, out PointD pi2)
         {
             pi1 = new PointD();
             pi2 = new PointD();
@@ -551,7 +551,7 @@ namespace FTLib
         /// no factor 4. Only 0 &lt;= t &lt;= 1 lies on the segment. A tangent gives t1 == t2, so
         /// two equal points are returned.
         /// </summary>
-        public static int IntersectLineEllipse(LineSegment line, PointD center, double rx, double ry, out PointD pi1, out PointD pi2)
+        public static int IntersectLineEllipse(LineSegmentD line, PointD center, double rx, double ry, out PointD pi1, out PointD pi2)
         {
             pi1 = new PointD();
             pi2 = new PointD();
@@ -601,7 +601,7 @@ namespace FTLib
         /// Direction of la minus direction of lb, in degrees and not normalised, so the range is
         /// [−360, 360].
         /// </summary>
-        public static double AngleBetweenSegments(LineSegment la, LineSegment lb)
+        public static double AngleBetweenSegments(LineSegmentD la, LineSegmentD lb)
         {
             double k, k1, angle;
             try
@@ -789,7 +789,7 @@ namespace FTLib
             c = parent.Center;
 
             double centery = c.Y;
-            int color = (int)(SharedResources.PI * zoom * Math.Max(half, half1) / 5 * Math.Max(rx, ry) * Math.Max(delx, dely));
+            int color = (int)(SharedResources.GridSize * zoom * Math.Max(half, half1) / 5 * Math.Max(rx, ry) * Math.Max(delx, dely));
             if (color < 16)
             {
                 color = 16;

@@ -46,14 +46,14 @@ namespace FTLib
         /// Returns line records with Y negated; a spacing of zero or less yields an empty array
         /// without parsing anything.
         /// </summary>
-        public _s20_[] CreateHatching(string symbolXml, // symbol input data
+        public LineSegmentD[] CreateHatching(string symbolXml, // symbol input data
                                                 double degrees, // angle in degrees
                                                 double spacing, // spacing in millimetres                                            
                                                 bool connectEndPointsViaCenter) // connect end points via center to create arc in arc
         {
             try
             {
-                _s20_[] hatchingLines = new _s20_[] {};
+                LineSegmentD[] hatchingLines = new LineSegmentD[] {};
 
                 if (spacing <= 0)
                 {
@@ -73,7 +73,7 @@ namespace FTLib
                 Trace.WriteLine("Exception in Hatching.CreateHatching(short): " + ex.Message);
             }
 
-            return new _s20_[] {};
+            return new LineSegmentD[] {};
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace FTLib
                 FTHatchingSymbol hatchingSymbol = ParseXmlInput(symbolXml, connectEndPointsViaCenter);
 
                 // define start point for hatching
-                _s10_ startPoint = DefineStartPoint(hatchingSymbol);
+                Vector3D startPoint = DefineStartPoint(hatchingSymbol);
 
                 // create hatching
                 hatching = CalculateHatching(hatchingSymbol, startPoint, degrees, spacing);
@@ -174,7 +174,7 @@ namespace FTLib
             try
             {
                 // define start point for hatching
-                _s10_ startPoint = DefineStartPoint(symbol);
+                Vector3D startPoint = DefineStartPoint(symbol);
 
                 // create hatching
                 hatching = CalculateHatching(symbol, startPoint, degrees, spacing);
@@ -268,23 +268,23 @@ namespace FTLib
 
                     if (symbol.Outline.Count > 1)
                     {
-                        // With several shapes, arc-like shapes have _f2b67_ cleared.
+                        // With several shapes, arc-like shapes have their closing (UseAngleRange, isClosing) cleared.
                         foreach (FTHatchingShape shape in symbol.Outline)
                         {
                             if (shape is FTHatchingArc)
                             {
                                 // flatten out
-                                ((FTHatchingArc)shape)._f2b67_ = false;
+                                ((FTHatchingArc)shape).UseAngleRange = false;
                             }
                             if (shape is FTHatchingEllipseArc)
                             {
                                 // flatten out
-                                ((FTHatchingEllipseArc)shape)._f2b67_ = false;
+                                ((FTHatchingEllipseArc)shape).UseAngleRange = false;
                             }
                             if (shape is FTHatchingPolyline)
                             {
                                 // flatten out
-                                ((FTHatchingPolyline)shape)._f2b67_ = false;
+                                ((FTHatchingPolyline)shape).isClosing = false;
                             }
                         }
                     } else
@@ -296,11 +296,11 @@ namespace FTLib
                             // an open arc can still form a closed region.
                             if (shape is FTHatchingArc)
                             {
-                                ((FTHatchingArc)shape)._f42e4_ = connectEndPointsViaCenter;
+                                ((FTHatchingArc)shape).CountCenterIntersections = connectEndPointsViaCenter;
                             }
                             if (shape is FTHatchingEllipseArc)
                             {
-                                ((FTHatchingEllipseArc)shape)._f42e4_ = connectEndPointsViaCenter;
+                                ((FTHatchingEllipseArc)shape).CountCenterIntersections = connectEndPointsViaCenter;
                             }
                         }
                     }
@@ -358,9 +358,9 @@ namespace FTLib
         #endregion
 
         #region DefineStartPoint()
-        private _s10_ DefineStartPoint(FTHatchingSymbol symbol)
+        private Vector3D DefineStartPoint(FTHatchingSymbol symbol)
         {
-            _s10_ startPoint = new _s10_();
+            Vector3D startPoint = new Vector3D();
 
             try
             {
@@ -371,7 +371,7 @@ namespace FTLib
 
                 // The first outline shape defines the sweep origin; an empty symbol uses the
                 // default point instead.
-                return symbol.Outline[0]._f2b5c_();
+                return symbol.Outline[0].GetCenter();
             }
             catch (Exception ex)
             {
@@ -388,7 +388,7 @@ namespace FTLib
         /// occur in a row, then restarts at step 1 in the negative direction; step 0 is not
         /// repeated.
         /// </summary>
-        private List<FTHatchingShape> CalculateHatching(FTHatchingSymbol symbol, _s10_ startPoint, double degrees, double spacing)
+        private List<FTHatchingShape> CalculateHatching(FTHatchingSymbol symbol, Vector3D startPoint, double degrees, double spacing)
         {
             // create hatching
             List<FTHatchingShape> hatching = new List<FTHatchingShape>();
@@ -405,7 +405,7 @@ namespace FTLib
                                                    symbol.Rotation,
                                                    symbol.ScaleX,
                                                    symbol.ScaleY);
-                    List<_s10_> intersectionPoints = new List<_s10_>();
+                    List<Vector3D> intersectionPoints = new List<Vector3D>();
 
                     foreach (FTHatchingShape shape in symbol.Outline)
                     {
@@ -419,12 +419,12 @@ namespace FTLib
 
                     if (intersectionPoints.Count > 1)
                     {
-                        intersectionPoints.Sort(new Comparer_ByDistance(5));
+                        intersectionPoints.Sort(new ShPoint2DComparer(5));
 
                         // Hits are paired as 0-1, 2-3 and so on; an odd last hit is dropped.
                         for (int i = 0; i < intersectionPoints.Count - 1; i += 2)
                         {
-                            _s10_ middlePoint = new _s10_((intersectionPoints[i].X + intersectionPoints[1 + i].X) / 2.0,
+                            Vector3D middlePoint = new Vector3D((intersectionPoints[i].X + intersectionPoints[1 + i].X) / 2.0,
                                                           (intersectionPoints[i].Y + intersectionPoints[1 + i].Y) / 2.0);
                             // The midpoint test discards pairs that span a gap between two
                             // separate regions.
@@ -471,7 +471,7 @@ namespace FTLib
             return hatching;
         }
 
-        private FTHatchingLine CreateHatchingLine(_s10_ startPoint, double degrees, double spacing, int step, 
+        private FTHatchingLine CreateHatchingLine(Vector3D startPoint, double degrees, double spacing, int step, 
                                                bool directionPositive, double outlineRotation, double outlineScaleX, double outlineScaleY)
         {
             // The direction is set in the symbol's unrotated frame, so the outline rotation is
@@ -480,25 +480,25 @@ namespace FTLib
 
             // The direction is divided by the scale to map into the symbol's local frame. A scale
             // of zero here would produce infinite values.
-            var newUnitVector = new _s10_(line._f2b5e_.X / outlineScaleX, line._f2b5e_.Y / outlineScaleY);
+            var newUnitVector = new Vector3D(line.Direction.X / outlineScaleX, line.Direction.Y / outlineScaleY);
 
-            newUnitVector._f2b7d_();            
-            line._f2b5e_ = newUnitVector;            
+            newUnitVector.Normalize();            
+            line.Direction = newUnitVector;            
 
             // Step 3: Define the attractor for our new (shifted) start point            
-            _s10_ attractor = new _s10_();
+            Vector3D attractor = new Vector3D();
 
             // Step 3a: Find the orthogonal attractor vector V' for our step vector            
             if (directionPositive)
             {
                 // Positive sweep uses the left normal (-y, x); negative uses the right normal.
-                attractor.X = -1 * line._f2b5e_.Y;
-                attractor.Y = line._f2b5e_.X;
+                attractor.X = -1 * line.Direction.Y;
+                attractor.Y = line.Direction.X;
             }
             else
             {
-                attractor.X = line._f2b5e_.Y;
-                attractor.Y = -1 * line._f2b5e_.X;
+                attractor.X = line.Direction.Y;
+                attractor.Y = -1 * line.Direction.X;
             }
 
             // Step 3b: scale it by k*spacing (where k - number of stepas made so far)            
@@ -511,10 +511,10 @@ namespace FTLib
             attractor.Y /= Math.Abs(outlineScaleY);
 
             // Step 4: Make a hatching line by moving start point along V'
-            _s10_ shiftedStartPoint = new _s10_(startPoint.X + attractor.X,
+            Vector3D shiftedStartPoint = new Vector3D(startPoint.X + attractor.X,
                                                 startPoint.Y + attractor.Y);
 
-            line._f2b5d_ = shiftedStartPoint;
+            line.StartPoint = shiftedStartPoint;
 
             return line;
         }
@@ -524,7 +524,7 @@ namespace FTLib
         /// and the crossing count is ambiguous.
         /// </summary>
         private bool IsPointInsideSymbol(List<FTHatchingShape> symbol,
-                                         _s10_ point)
+                                         Vector3D point)
         {
             if (symbol == null || symbol.Count == 0)
             {
@@ -558,10 +558,10 @@ namespace FTLib
                     }
 
                     // intersect vector with all lines and curves
-                    List<_s10_> intersectionPoints = new List<_s10_>();                    
+                    List<Vector3D> intersectionPoints = new List<Vector3D>();                    
                     foreach (FTHatchingShape shape in symbol)
                     {
-                        if (shape.CalculateIntersectionPoints(vector, intersectionPoints) == _f2b5b_.UnlimitedIntersections)
+                        if (shape.CalculateIntersectionPoints(vector, intersectionPoints) == FTHatchingShape.HatchIntersectionStatus.UnlimitedIntersections)
                         {
                             pointOnBorder = false;
                         }
@@ -569,7 +569,7 @@ namespace FTLib
 
                     // count how many intersections are to the right from the origin of vector
                     int counter = 0;
-                    foreach (_s10_ p in intersectionPoints)
+                    foreach (Vector3D p in intersectionPoints)
                     {
                         // Only hits with X not smaller than the point's X count, which assumes the
                         // ray points towards +X.
@@ -632,13 +632,13 @@ namespace FTLib
         #endregion
 
         #region CreateLineDOutput()
-        private _s20_[] CreateLineDOutput(List<FTHatchingShape> hatching)
+        private LineSegmentD[] CreateLineDOutput(List<FTHatchingShape> hatching)
         {
-            _s20_[] hatchingLines = new _s20_[] { };
+            LineSegmentD[] hatchingLines = new LineSegmentD[] { };
 
             try
             {                
-                List<_s20_> hatchingLinesList = new List<_s20_>();
+                List<LineSegmentD> hatchingLinesList = new List<LineSegmentD>();
 
                 foreach (FTHatchingShape shape in hatching)
                 {
@@ -649,7 +649,7 @@ namespace FTLib
 
                         // [ '<Line XStart="0" YStart="0" XEnd="3" YEnd="3" LineType="MAIN_LINE"/>' ]
 
-                        hatchingLinesList.Add(new _s20_(lineSegment.A.X, -lineSegment.A.Y, lineSegment.B.X, -lineSegment.B.Y));
+                        hatchingLinesList.Add(new LineSegmentD(lineSegment.A.X, -lineSegment.A.Y, lineSegment.B.X, -lineSegment.B.Y));
                     }
                 }
 

@@ -72,7 +72,7 @@ namespace FTLib
         {
             get
             {
-                double spacingInMillimeters = FTConvert._f3f90_(Spacing, FTConvert.GetFTUnitLength(SpacingUnit));
+                double spacingInMillimeters = FTConvert.LengthValue2mm(Spacing, FTConvert.GetFTUnitLength(SpacingUnit));
                 double hatchingsLineWidth = spacingInMillimeters * 4;
 
                 return hatchingsLineWidth;
@@ -83,7 +83,7 @@ namespace FTLib
         {
             get
             {
-                double spacingInMillimeters = FTConvert._f3f90_(OutlineSpacing, FTConvert.GetFTUnitLength(OutlineSpacingUnit));
+                double spacingInMillimeters = FTConvert.LengthValue2mm(OutlineSpacing, FTConvert.GetFTUnitLength(OutlineSpacingUnit));
                 double outlinesLineWidth = spacingInMillimeters * 4;
 
                 return outlinesLineWidth;

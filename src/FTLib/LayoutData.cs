@@ -49,6 +49,8 @@ namespace FTLib
 
 		public bool use_border_margin = false;
 
+		public bool _f33c3_ = false;   // taken from the parent node (read with the inherit attribute)
+
 		/// <summary>
 		/// False when there are no options at all, so null options do not count as margin-free.
 		/// </summary>
@@ -95,16 +97,16 @@ namespace FTLib
 
 				var isf = FTCircuit.ShowFoldingMarks(doc);
 
-				double ml_px = FTConvert.Value2PX(double.Parse(innerLeft, SharedResources._f138_), FTConvert.GetFTUnitLength(innerUnit));
+				double ml_px = FTConvert.Value2PX(double.Parse(innerLeft, SharedResources.NumberFormat), FTConvert.GetFTUnitLength(innerUnit));
 				// The outer left margin is added only when folding marks are shown; the outer
 				// right margin is always added.
 				if(isf)
 				{
-					ml_px += FTConvert.Value2PX(double.Parse(outerLeft, SharedResources._f138_), FTConvert.GetFTUnitLength(outerUnit));
+					ml_px += FTConvert.Value2PX(double.Parse(outerLeft, SharedResources.NumberFormat), FTConvert.GetFTUnitLength(outerUnit));
 				}
 
-				double mr_px = FTConvert.Value2PX(double.Parse(innerRight, SharedResources._f138_), FTConvert.GetFTUnitLength(innerUnit));
-				mr_px += FTConvert.Value2PX(double.Parse(outerRight, SharedResources._f138_), FTConvert.GetFTUnitLength(outerUnit));
+				double mr_px = FTConvert.Value2PX(double.Parse(innerRight, SharedResources.NumberFormat), FTConvert.GetFTUnitLength(innerUnit));
+				mr_px += FTConvert.Value2PX(double.Parse(outerRight, SharedResources.NumberFormat), FTConvert.GetFTUnitLength(outerUnit));
 
 				return (ml_px, mr_px);
 			}

@@ -7,7 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 
 using FTLib;
-using FTCircuit;
+using static FTLib.FTCircuit;
 
 
 namespace FTLib
@@ -59,7 +59,7 @@ namespace FTLib
                     string[] cols = ValdeVan.Common.DelimitedString.Split(ml[i], _columnSeparator, StringSplitOptions.None);
                     list[i].description = cols[0];
                     // An unknown style name keeps the style the new entry already has.
-                    list[i].style = Util.GetLineStyle(cols[1], list[i].style);
+                    list[i].style = FT.LineStyleParse(cols[1], list[i].style);
                     int c;
                     // A colour, width or flag that fails to parse keeps its default instead of
                     // failing the whole conversion.
@@ -108,7 +108,7 @@ namespace FTLib
                 else
                     sl.Add(ValdeVan.Common.DelimitedString.Join(_columnSeparator,
                             lte[i].description ?? string.Empty,
-                            Util.GetString(lte[i].style),
+                            FT.GetLineStyleText(lte[i].style),
                             string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}",
                                 lte[i].color.A,
                                 lte[i].color.R,

@@ -7,7 +7,7 @@ using System.Diagnostics;
 
 namespace FTLib
 {
-	public partial class Main
+	public partial class DXF
 	{
 		#region Text
 
@@ -132,32 +132,32 @@ namespace FTLib
 			//默認丟棄第一個軸
 			for (int ii = 1; ii < temp1.Count - 1; ++ii)
 			{
-				_s20_ seg0 = new _s20_(temp1[ii - 1], temp1[ii]);
-				_s20_ seg1 = new _s20_(temp1[ii], temp1[ii + 1]);
+				LineSegmentD seg0 = new LineSegmentD(temp1[ii - 1], temp1[ii]);
+				LineSegmentD seg1 = new LineSegmentD(temp1[ii], temp1[ii + 1]);
 
 				double my_x = temp1[ii].X;
 				double my_y = temp1[ii].Y;
 				double angle0 = Math.Atan2(seg0.p2.Y - seg0.p1.Y, seg0.p2.X - seg0.p1.X) * 180.0 / Math.PI;
 
 
-				double D_x0 = my_dot(1, angle0, 0, -width);
-				double D_y0 = my_dot(0, angle0, 0, -width);
+				double D_x0 = RotateCoordinate(1, angle0, 0, -width);
+				double D_y0 = RotateCoordinate(0, angle0, 0, -width);
 
 				double angle1 = Math.Atan2(seg1.p2.Y - seg1.p1.Y, seg1.p2.X - seg1.p1.X) * 180.0 / Math.PI;
-				double D_x1 = my_dot(1, angle1, 0, -width);
-				double D_y1 = my_dot(0, angle1, 0, -width);
+				double D_x1 = RotateCoordinate(1, angle1, 0, -width);
+				double D_y1 = RotateCoordinate(0, angle1, 0, -width);
 
-				_s20_ _New_seg0 = new _s20_(
+				LineSegmentD _New_seg0 = new LineSegmentD(
 					new PointD(temp1[ii - 1].X + D_x0, temp1[ii - 1].Y + D_y0),
 					new PointD(my_x + D_x0, my_y + D_y0)
 					);
 
-				_s20_ _New_seg1 = new _s20_(
+				LineSegmentD _New_seg1 = new LineSegmentD(
 					new PointD(my_x + D_x1, my_y + D_y1),
 					new PointD(temp1[ii + 1].X + D_x1, temp1[ii + 1].Y + D_y1)
 					);
 
-				PointD Cross = _c232_._f3830_(_New_seg0, _New_seg1);
+				PointD Cross = GeometryMath.IntersectLines(_New_seg0, _New_seg1);
 
 				// Some vertices keep both offset endpoints instead of one intersection: the ends,
 				// the turnaround at index (Count-1)/2 (index 3 in the 7-point example), corners
@@ -177,52 +177,52 @@ namespace FTLib
 
 				// An intersection close to the vertex is used as is. For a thickness of 2 the
 				// limit is 1 × √2 × 1.2 ≈ 1.70.
-				if (FTCompare._f3f79_(temp1[ii], Cross) < (width * Math.Sqrt(2.0) * 1.2))
+				if (FTCompare.Distance(temp1[ii], Cross) < (width * Math.Sqrt(2.0) * 1.2))
 				{
 					new_pts.Add(Cross);
 					continue;
 				}
 
-				_s20_ seg0_Ori = new _s20_(
+				LineSegmentD seg0_Ori = new LineSegmentD(
 					new PointD(temp1[ii - 1].X, temp1[ii - 1].Y),
 					new PointD(my_x, my_y)
 					);
-				_s20_ seg1_Ori = new _s20_(
+				LineSegmentD seg1_Ori = new LineSegmentD(
 					new PointD(my_x, my_y),
 					new PointD(temp1[ii + 1].X, temp1[ii + 1].Y)
 					);
 
-				PointD C0 = _c232_._f3830_(seg0_Ori, _New_seg1);
-				PointD C1 = _c232_._f3830_(_New_seg0, seg1_Ori);
+				PointD C0 = GeometryMath.IntersectLines(seg0_Ori, _New_seg1);
+				PointD C1 = GeometryMath.IntersectLines(_New_seg0, seg1_Ori);
 
 				// This applies only when each mixed crossing is nearer its neighbour point than
 				// the full crossing is. Otherwise the full crossing is used.
 				bool _New_Flag =
-					FTCompare._f3f79_(C0, temp1[ii - 1]) < FTCompare._f3f79_(Cross, temp1[ii - 1]) &&
-					FTCompare._f3f79_(C1, temp1[ii + 1]) < FTCompare._f3f79_(Cross, temp1[ii + 1]);
+					FTCompare.Distance(C0, temp1[ii - 1]) < FTCompare.Distance(Cross, temp1[ii - 1]) &&
+					FTCompare.Distance(C1, temp1[ii + 1]) < FTCompare.Distance(Cross, temp1[ii + 1]);
 
 				if (_New_Flag)
 				{
-					double C1x = my_dot(1, -angle0, C1.X - my_x, C1.Y - my_y);
-					double C1y = my_dot(0, -angle0, C1.X - my_x, C1.Y - my_y);
+					double C1x = RotateCoordinate(1, -angle0, C1.X - my_x, C1.Y - my_y);
+					double C1y = RotateCoordinate(0, -angle0, C1.X - my_x, C1.Y - my_y);
 
 					// Measured along the first segment, C1 is limited to half the thickness from
 					// the vertex, so sharp corners do not spike.
 					if (Math.Abs(C1x) > width)
 					{
 						C1x = Math.Sign(C1x) * width;
-						C1.X = my_dot(1, angle0, C1x, C1y) + my_x;
-						C1.Y = my_dot(0, angle0, C1x, C1y) + my_y;
+						C1.X = RotateCoordinate(1, angle0, C1x, C1y) + my_x;
+						C1.Y = RotateCoordinate(0, angle0, C1x, C1y) + my_y;
 					}
 
-					double C0x = my_dot(1, -angle1, C0.X - my_x, C0.Y - my_y);
-					double C0y = my_dot(0, -angle1, C0.X - my_x, C0.Y - my_y);
+					double C0x = RotateCoordinate(1, -angle1, C0.X - my_x, C0.Y - my_y);
+					double C0y = RotateCoordinate(0, -angle1, C0.X - my_x, C0.Y - my_y);
 
 					if (Math.Abs(C0x) > width)
 					{
 						C0x = Math.Sign(C0x) * width;
-						C0.X = my_dot(1, angle1, C0x, C0y) + my_x;
-						C0.Y = my_dot(0, angle1, C0x, C0y) + my_y;
+						C0.X = RotateCoordinate(1, angle1, C0x, C0y) + my_x;
+						C0.Y = RotateCoordinate(0, angle1, C0x, C0y) + my_y;
 					}
 
 					new_pts.Add(C1);
@@ -263,12 +263,12 @@ namespace FTLib
 			//針對Polyline中的每一個點
 			foreach (var p in points)
 			{
-				// Y is subtracted from _f731_, so the downward screen Y axis is flipped for DXF
+				// Y is subtracted from MIN_Y, so the downward screen Y axis is flipped for DXF
 				// output.
-				double x = (p.X - _f3aa_) * scale;
-				double y = (_f731_ - p.Y) * scale;
+				double x = (p.X - MIN_X) * scale;
+				double y = (MIN_Y - p.Y) * scale;
 
-				strLine = string.Format(_f138_, " 10\n{0}\n 20\n{1}", x, y);
+				strLine = string.Format(numberFormat, " 10\n{0}\n 20\n{1}", x, y);
 				output.Add(strLine);
 			}
 		}

@@ -10,6 +10,49 @@ namespace FTLib
 	public class ObjectBase
 	{
 		/// <summary>
+		/// Reader of the files named by "#include" lines in Load.
+		/// </summary>
+		private IncludeFileReader In = new IncludeFileReader();
+
+		/// <summary>
+		/// Reads a text file line by line in the encoding Load uses for the main file. A file that
+		/// does not exist reads as empty.
+		/// </summary>
+		private class IncludeFileReader
+		{
+			private StreamReader reader = null;
+
+			public void Open(string path)
+			{
+				Close();
+				if (File.Exists(path))
+					reader = new StreamReader(path, Encoding.Default);
+			}
+
+			/// <summary>
+			/// True while there are lines left to read.
+			/// </summary>
+			public bool _f3dca_
+			{
+				get { return reader != null && !reader.EndOfStream; }
+			}
+
+			public string ReadLine()
+			{
+				return reader.ReadLine();
+			}
+
+			public void Close()
+			{
+				if (reader != null)
+				{
+					reader.Dispose();
+					reader = null;
+				}
+			}
+		}
+
+		/// <summary>
 		/// Sucht ein Objekt anhand seines Namen.
 		/// </summary>
 		/// <param name="objectName">Suchname</param>

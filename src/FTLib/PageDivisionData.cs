@@ -129,7 +129,7 @@ namespace FTLib
 				StringBuilder sb = new StringBuilder();
 				for(int i = 0; i < RowPositions.Length; ++i)
 				{
-					sb.Append(RowPositions[i].ToString(SharedResources._f138_) + "_");
+					sb.Append(RowPositions[i].ToString(SharedResources.NumberFormat) + "_");
 				}
 				for (int i = 0; i < RowLabels.Length; ++i)
 				{
@@ -137,7 +137,7 @@ namespace FTLib
 				}
 				for (int i = 0; i < ColumnPositions.Length; ++i)
 				{
-					sb.Append(ColumnPositions[i].ToString(SharedResources._f138_) + "_");
+					sb.Append(ColumnPositions[i].ToString(SharedResources.NumberFormat) + "_");
 				}
 				for (int i = 0; i < ColumnLabels.Length; ++i)
 				{

@@ -17,7 +17,7 @@ namespace FTLib
 		public bool use_frame;
 
 		public FTUnitLength unit;
-		public _f33e8_ sheet_style;
+		public WriteBackToken sheet_style;
 
 		public PageSheetData Clone()
 		{
@@ -29,12 +29,12 @@ namespace FTLib
 		{
 			get
 			{
-				return FTConvert._f3f90_(width, unit);
+				return FTConvert.LengthValue2mm(width, unit);
 			}
 
 			set
 			{
-				width = FTConvert._f3f91_(value, unit);
+				width = FTConvert.mm2Length(value, unit);
 			}
 		}
 
@@ -42,7 +42,7 @@ namespace FTLib
 		{
 			get
 			{
-				return FTConvert._f3f92_(width, unit);
+				return FTConvert.LengthValue2inch(width, unit);
 			}
 		}
 
@@ -59,12 +59,12 @@ namespace FTLib
 		{
 			get
 			{
-				return FTConvert._f3f90_(height, unit);
+				return FTConvert.LengthValue2mm(height, unit);
 			}
 
 			set
 			{
-				height = FTConvert._f3f91_(value, unit);
+				height = FTConvert.mm2Length(value, unit);
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace FTLib
 		{
 			get
 			{
-				return FTConvert._f3f92_(height, unit);
+				return FTConvert.LengthValue2inch(height, unit);
 			}
 		}
 
@@ -88,15 +88,15 @@ namespace FTLib
 		/// <summary>
 		/// Returns the on-screen size with width and height exchanged when landscape is set.
 		/// </summary>
-		public _s22_ GetSizePx()
+		public SizeD GetSizePx()
 		{
 			if (landscape)
 			{
-				return new _s22_(HeightPx, WidthPx);
+				return new SizeD(HeightPx, WidthPx);
 			}
 			else
 			{
-				return new _s22_(WidthPx, HeightPx);
+				return new SizeD(WidthPx, HeightPx);
 			}
 		}
 
@@ -131,12 +131,12 @@ namespace FTLib
 		{
 			get
 			{
-				return FTConvert._f3f90_(left, unit);
+				return FTConvert.LengthValue2mm(left, unit);
 			}
 
 			set
 			{
-				left = FTConvert._f3f91_(value, unit);
+				left = FTConvert.mm2Length(value, unit);
 			}
 		}
 
@@ -144,7 +144,7 @@ namespace FTLib
 		{
 			get
 			{
-				return FTConvert._f3f92_(left, unit);
+				return FTConvert.LengthValue2inch(left, unit);
 			}
 		}
 
@@ -164,12 +164,12 @@ namespace FTLib
 		{
 			get
 			{
-				return FTConvert._f3f90_(top, unit);
+				return FTConvert.LengthValue2mm(top, unit);
 			}
 
 			set
 			{
-				top = FTConvert._f3f91_(value, unit);
+				top = FTConvert.mm2Length(value, unit);
 			}
 		}
 
@@ -177,7 +177,7 @@ namespace FTLib
 		{
 			get
 			{
-				return FTConvert._f3f92_(top, unit);
+				return FTConvert.LengthValue2inch(top, unit);
 			}
 		}
 
@@ -194,12 +194,12 @@ namespace FTLib
 		{
 			get
 			{
-				return FTConvert._f3f90_(right, unit);
+				return FTConvert.LengthValue2mm(right, unit);
 			}
 
 			set
 			{
-				right = FTConvert._f3f91_(value, unit);
+				right = FTConvert.mm2Length(value, unit);
 			}
 		}
 
@@ -207,7 +207,7 @@ namespace FTLib
 		{
 			get
 			{
-				return FTConvert._f3f92_(right, unit);
+				return FTConvert.LengthValue2inch(right, unit);
 			}
 		}
 
@@ -223,12 +223,12 @@ namespace FTLib
 		{
 			get
 			{
-				return FTConvert._f3f90_(bottom, unit);
+				return FTConvert.LengthValue2mm(bottom, unit);
 			}
 
 			set
 			{
-				bottom = FTConvert._f3f91_(value, unit);
+				bottom = FTConvert.mm2Length(value, unit);
 			}
 		}
 
@@ -236,7 +236,7 @@ namespace FTLib
 		{
 			get
 			{
-				return FTConvert._f3f92_(bottom, unit);
+				return FTConvert.LengthValue2inch(bottom, unit);
 			}
 		}
 

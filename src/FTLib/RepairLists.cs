@@ -129,7 +129,7 @@ namespace FTLib
 					public string Description;
 					public string Reference;
 					public int Quantity;
-					public Dictionary<string,FTKB.KnowledgeBase.Attribute> Attributes;
+					public Dictionary<string,FTKB.FTClass.FTParameter> Attributes;
 					public List<RepairValue> Values;
 
 					public RepairItem Clone()
@@ -139,8 +139,8 @@ namespace FTLib
 						RepairItem copy=(RepairItem)MemberwiseClone();
 						if(Attributes!=null)
 						{
-							copy.Attributes=new Dictionary<string,FTKB.KnowledgeBase.Attribute>(Attributes.Count);
-							foreach(FTKB.KnowledgeBase.Attribute attribute in Attributes.Values)
+							copy.Attributes=new Dictionary<string,FTKB.FTClass.FTParameter>(Attributes.Count);
+							foreach(FTKB.FTClass.FTParameter attribute in Attributes.Values)
 							{
 								copy.Attributes.Add(attribute.name,attribute.Clone());
 							}

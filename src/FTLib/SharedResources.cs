@@ -71,7 +71,7 @@ namespace FTLib
 		public static RenderTexteCacheDelegate RenderTextCache = null;
 		public static RenderBitmapCacheDelegate RenderBitmapCache = null;
 		public static DisposeTextureDelegate DisposeTexture = null;
-		public static _c1c7_ RenderContext = null;
+		public static DisplayList RenderContext = null;
 		public static Point ScrollOffset = new Point();
 		public static int ZoomPercent = 100;
 		public static double ZoomFactor = 1.0;
@@ -168,7 +168,7 @@ namespace FTLib
 							// Naming is done after the rotation, because "leftmost" depends on the
 							// final coordinates.
 							SetTerminalConnectorName(clone);
-							clone._f34c1_ = FTObject.ObjectType.Component;
+							clone.ObjType = FTObject.ObjectType.Component;
 
 							return clone;
 						}
@@ -217,7 +217,7 @@ namespace FTLib
 										{
 											// Layers that are not found are skipped, so a variant
 											// may end up with fewer layers or none.
-											var layer = comp.GraphProps._f3577_(item._f2d9c_);
+											var layer = comp.GraphProps.FindLayer(item._f2d9c_);
 
 											if (layer != null)
 											{
@@ -239,7 +239,7 @@ namespace FTLib
 										// The extent is recomputed from the transformed layers
 										// rather than copied from the source symbol.
 										RectangleD extent = part.GraphProps.GetRealExtent();
-										part.GraphProps.extent = new _s22_(extent.Width, extent.Height);
+										part.GraphProps.extent = new SizeD(extent.Width, extent.Height);
 
 										SetTerminalConnectorName(part);
 										list.Add(part);
@@ -276,7 +276,7 @@ namespace FTLib
 
 				foreach (FTConnector conn in term_comp.GetAllConnectors())
 				{
-					if (conn._f2836_ == FTObject._c2e5_.Pneumatic)
+					if (conn._f2836_ == FTObject.Domain.Pneumatic)
 					{
 						double x = conn.GraphProps._f3997_.X;
 
@@ -486,15 +486,15 @@ namespace FTLib
 		}
 
 		public static string AppDataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-		public static string CustomDbFileName = FTConst._f3ef2_;
-		public static string CustomLangFileName = FTConst._f3ef1_;
-		public static string CustomTemplateFileName = FTConst._f3ef3_;
-		public static string CustomTemplateFileName2 = FTConst._f3ef8_;
-		public static bool InitialTemplateMode = FTConst._f3ef9_;
-		public static bool SymbolsMissingReport = FTConst._f3ef4_;
-		public static bool ConnectorsMissingReport = FTConst._f3ef5_;
-		public static bool FullTableOutput = FTConst._f3ef6_;
-		public static bool ExtendedTableOutput = FTConst._f3ef7_;
+		public static string CustomDbFileName = FTConst.DesignationFormatSecondary;
+		public static string CustomLangFileName = FTConst.DesignationFormat;
+		public static string CustomTemplateFileName = FTConst.DesignationFormatTertiary;
+		public static string CustomTemplateFileName2 = FTConst.CrossReferenceFormat;
+		public static bool InitialTemplateMode = FTConst.UseCrossReference;
+		public static bool SymbolsMissingReport = FTConst.UseInstallation;
+		public static bool ConnectorsMissingReport = FTConst.UseLocation;
+		public static bool FullTableOutput = FTConst.UseComponent;
+		public static bool ExtendedTableOutput = FTConst.UseConnection;
 
 		public static FTCircuit._c162_ CircuitSettings = new FTCircuit._c162_();
 		public static bool OptionFlag16 = false;
@@ -1008,11 +1008,11 @@ namespace FTLib
 							dataset.ReadXml(xml_reader, System.Data.XmlReadMode.Auto);
 					}
 
-					var table = dataset.Tables[FTConst._f3eac_];
+					var table = dataset.Tables[FTConst.Words];
 
 					language_list = new Dictionary<string, TranslationTable>(table.Columns.Count - 1);
 
-					if (table != null && table.Columns.Contains(FTConst._f3ead_))
+					if (table != null && table.Columns.Contains(FTConst.TextID))
 					{
 
 						int ident_column_index = -1;
@@ -1022,7 +1022,7 @@ namespace FTLib
 						foreach (DataColumn col in table.Columns)
 						{
 
-							if (col.ColumnName == FTConst._f3ead_)
+							if (col.ColumnName == FTConst.TextID)
 							{
 
 								ident_column_index = col.Ordinal;
@@ -1212,7 +1212,7 @@ namespace FTLib
 		/// existing_infos when one matches and is shown as "program - document" when the two
 		/// translations differ.
 		/// </summary>
-		public static AdoDb._s15_[] GetTranslationLanguageInfos(string file_name, AdoDb._s15_[] existing_infos)
+		public static AdoDb.LanguageInfo[] GetTranslationLanguageInfos(string file_name, AdoDb.LanguageInfo[] existing_infos)
 		{
 
 			if (!IsFeatureEnabled(SharedResources.Features.CustomLanguages))
@@ -1221,7 +1221,7 @@ namespace FTLib
 			try
 			{
 
-				var infos = new List<AdoDb._s15_>();
+				var infos = new List<AdoDb.LanguageInfo>();
 
 				var idents = GetTranslationLanguages(file_name);
 
@@ -1232,38 +1232,38 @@ namespace FTLib
 					{
 						foreach (var info in existing_infos)
 						{
-							dict[info._f2cbc_] = info.ident;
+							dict[info.name] = info.ident;
 						}
 					}
 
-					AdoDb._s15_ info3 = default(AdoDb._s15_);
+					AdoDb.LanguageInfo info3 = default(AdoDb.LanguageInfo);
 
-					info3._f2cbc_ = info3.ident = FTConst._f3ead_;
-					info3._f2cbd_ = TransProg(FTConst._f3ead_);
+					info3.name = info3.ident = FTConst.TextID;
+					info3.displayName = TransProg(FTConst.TextID);
 
 					infos.Add(info3);
 
 					foreach (var name2 in idents)
 					{
 
-						AdoDb._s15_ info = default(AdoDb._s15_);
+						AdoDb.LanguageInfo info = default(AdoDb.LanguageInfo);
 
-						info._f2cbc_ = name2;
+						info.name = name2;
 
 						info.ident = dict.ContainsKey(name2) ? dict[name2] : name2;
 
-						var svalue1 = TransProg(info._f2cbc_);
-						var svalue2 = TransDoc(info._f2cbc_, info.ident);
+						var svalue1 = TransProg(info.name);
+						var svalue2 = TransDoc(info.name, info.ident);
 
 						if (svalue1 == svalue2)
 						{
 
-							info._f2cbd_ = svalue1;
+							info.displayName = svalue1;
 						}
 						else
 						{
 
-							info._f2cbd_ = svalue1 + " - " + svalue2;
+							info.displayName = svalue1 + " - " + svalue2;
 						}
 
 						infos.Add(info);
@@ -2601,21 +2601,21 @@ namespace FTLib
 
 		public static List<PlaceholderVariable> PlaceholderVariables = new List<PlaceholderVariable>()
 		{
-				new PlaceholderVariable(FTConst._f3f0c_, "~PageNumber"),
-				new PlaceholderVariable(FTConst._f3f0d_, "~DKIDescription"),
-				new PlaceholderVariable(FTConst._f3f10_, "~TitleInstallation"),
-				new PlaceholderVariable(FTConst._f3f0e_, "~TitleCircuit"),
-				new PlaceholderVariable(FTConst._f3f0f_, "~TitleLocation"),
-				new PlaceholderVariable(FTConst._f3f12_, "~LabelFileName"),
-				new PlaceholderVariable(FTConst._f3f13_, "~FullFilePath"),
-				new PlaceholderVariable(FTConst._f3f14_, "~FullProjectPath"),
-				new PlaceholderVariable(FTConst._f3f11_, "~FileDateAndTime"),
-				new PlaceholderVariable(FTConst._f3f15_, "~FileDate"),
-				new PlaceholderVariable(FTConst._f3f16_, "~FileTime"),
-				new PlaceholderVariable(FTConst._f3f17_, "~TotalPages"),
-				new PlaceholderVariable(FTConst._f3f19_, "~ProjectDescription"),
-				new PlaceholderVariable(FTConst._f3f18_, "~ParentDescription"),
-				new PlaceholderVariable(FTConst._f3f1a_, "~LabelUserName"),
+				new PlaceholderVariable(FTConst.TitleBlockPageNumber, "~PageNumber"),
+				new PlaceholderVariable(FTConst.TitleBlockPageDescription, "~DKIDescription"),
+				new PlaceholderVariable(FTConst.TitleBlockPageInstallation, "~TitleInstallation"),
+				new PlaceholderVariable(FTConst.TitleBlockPageCircuit, "~TitleCircuit"),
+				new PlaceholderVariable(FTConst.TitleBlockPageLocation, "~TitleLocation"),
+				new PlaceholderVariable(FTConst.TitleBlockPageFileName, "~LabelFileName"),
+				new PlaceholderVariable(FTConst.TitleBlockPageFullFilePath, "~FullFilePath"),
+				new PlaceholderVariable(FTConst.TitleBlockProjectFullFilePath, "~FullProjectPath"),
+				new PlaceholderVariable(FTConst.TitleBlockPageFileDateTime, "~FileDateAndTime"),
+				new PlaceholderVariable(FTConst.TitleBlockPageFileDate, "~FileDate"),
+				new PlaceholderVariable(FTConst.TitleBlockPageFileTime, "~FileTime"),
+				new PlaceholderVariable(FTConst.TitleBlockTotalPages, "~TotalPages"),
+				new PlaceholderVariable(FTConst.TitleBlockProjectDescription, "~ProjectDescription"),
+				new PlaceholderVariable(FTConst.TitleBlockParentDescription, "~ParentDescription"),
+				new PlaceholderVariable(FTConst.TitleBlockUserName, "~LabelUserName"),
 		};
 		/// <summary>
 		/// The base values are multiplied by 6, e.g. 0.25 becomes 1.5 and 1 becomes 6.
@@ -2723,9 +2723,9 @@ namespace FTLib
 				foreach (var finfo in font_cache)
 				{
 
-					// Heights are compared with FTCompare._f3afe_ rather than ==, so nearly equal
+					// Heights are compared with FTCompare.IsEqual rather than ==, so nearly equal
 					// doubles reuse one entry.
-					if (finfo.name == font_name && finfo.style == style && FTCompare._f3afe_(finfo.height, height2))
+					if (finfo.name == font_name && finfo.style == style && FTCompare.IsEqual(finfo.height, height2))
 						return finfo.font;
 				}
 
@@ -2920,8 +2920,8 @@ namespace FTLib
 					case LineStyle.STY_DIAGONAL:
 						{
 
-							System.Drawing.PointF ps = new PointD(0, 0)._f3271_();
-							System.Drawing.PointF pe = new PointD(10, 10)._f3271_();
+							System.Drawing.PointF ps = new PointD(0, 0).ToPointF();
+							System.Drawing.PointF pe = new PointD(10, 10).ToPointF();
 							var m_Brush = new System.Drawing.Drawing2D.LinearGradientBrush(ps, pe, color, Color.LightGray);
 							pen.Brush = m_Brush;
 
@@ -3103,7 +3103,7 @@ namespace FTLib
 						{
 							foreach (var buffer in ImageBufferCache[info.Length])
 							{
-								if (FTCompare._f3f66_(file_name, buffer.file_name))
+								if (FTCompare.FileContentsEqual(file_name, buffer.file_name))
 									return buffer;
 							}
 						}
@@ -3144,7 +3144,7 @@ namespace FTLib
 					{
 						foreach (var buffer in ImageBufferCache[bytes.Length])
 						{
-							if (bytes.Length == buffer.Length && FTCompare._f3f67_(bytes, buffer.file_name))
+							if (bytes.Length == buffer.Length && FTCompare.BytesEqualFile(bytes, buffer.file_name))
 								return buffer;
 						}
 					}

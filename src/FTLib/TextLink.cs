@@ -44,6 +44,22 @@ namespace FTLib
         }
         #endregion Constructor/Destructor
 
+        /// <summary>
+        /// The area the link covers in the text box's client coordinates.
+        /// </summary>
+        public Rectangle getRectangle()
+        {
+            return new Rectangle(x, y, width, height);
+        }
+
+        /// <summary>
+        /// Whether a point of the text box's client area lies on the link.
+        /// </summary>
+        public bool inRectangle(Point p)
+        {
+            return getRectangle().Contains(p);
+        }
+
         #region Public Methods
         /// <summary>
         /// This method generate textrange of link and its position (x,y,width,height) and string contains

@@ -6,13 +6,10 @@ using System.Security.AccessControl;
 using Microsoft.Win32;
 using FTLib;
 using ValdeVan.FluidTools;
-using ValdeVan.FluidTools.Classes;
 using static System.Net.WebRequestMethods;
-using ValdeVan.FluidTools.Forms;
 using System.Globalization;
 using System.Data.SqlTypes;
 using System.Web.UI;
-using ValdeVan.FluidTools.Docs;
 using System.Reflection.Emit;
 
 namespace FTLib

@@ -288,11 +288,11 @@ namespace FTLib
             /// </summary>
             public static Dictionary<LinkType, string> LinkStr = new Dictionary<LinkType, string>
             {
-                {LinkType.Documentation ,FTConst._f3ec0_},
-                {LinkType.Datasheet,FTConst._f3ec1_},
-                {LinkType.Accessories ,FTConst._f3ec2_},
-                {LinkType.CAD ,FTConst._f3ec3_},
-                {LinkType.Spareparts ,FTConst._f3ec7_},
+                {LinkType.Documentation ,FTConst.DKIWebDocuments},
+                {LinkType.Datasheet,FTConst.DKIWebDataSheet},
+                {LinkType.Accessories ,FTConst.DKIWebAccessories},
+                {LinkType.CAD ,FTConst.DKIWebCAD},
+                {LinkType.Spareparts ,FTConst.DKIWebSpareParts},
             };
 
 

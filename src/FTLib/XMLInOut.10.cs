@@ -2,8 +2,7 @@ using System.IO;
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using FTComponent;
-using FTCircuit;
+using static FTLib.FTComponent;
 namespace FTLib
 {
     public partial class XMLInOut
@@ -27,7 +26,7 @@ namespace FTLib
                     if (stream != null)
                     {
                         // The reader is kept in the input field and not in a local variable,
-                        // because the _f47b9_ family of attribute helpers and _f2b80_ work on the
+                        // because the ReadString family of attribute helpers and SkipElement work on the
                         // current node of that field.
                         input = XmlReader.Create(stream);
                         if (input == null)
@@ -51,8 +50,8 @@ namespace FTLib
                                         {
                                             // The type attribute of each top-level section picks
                                             // which of the section parsers below runs. A section
-                                            // of an unknown type is passed to _f2b80_.
-                                            String type = _f47b9_(_f4576_, "");
+                                            // of an unknown type is passed to SkipElement.
+                                            String type = ReadString(_f4576_, "");
 
                                             if (type == _f4578_)
                                             {
@@ -70,27 +69,27 @@ namespace FTLib
                                                                 _c21c_ row = new _c21c_();
                                                                 // Names are upper-cased here and in every other
                                                                 // section, so lookups between sections ignore case.
-                                                                row.name = _f47b9_(_f45ee_, "").ToUpper();
-                                                                string ds = _f47b9_(_f45f3_, "");
+                                                                row.name = ReadString(_f45ee_, "").ToUpper();
+                                                                string ds = ReadString(_f45f3_, "");
                                                                 // _e19e_ is the default. Only "E" and "A" are
                                                                 // recognised, and any other value falls back to it.
-                                                                row.designating_system = DesignatingSystem._e19e_;
+                                                                row.designating_system = DesignatingSystem.Standard;
                                                                 if (ds == "E")
                                                                     row.designating_system = DesignatingSystem.Electric;
                                                                 if (ds == "A")
                                                                     row.designating_system = DesignatingSystem.UserDefined;
-                                                                row._f526_ = _f47b9_(_f460f_, "");
+                                                                row._f526_ = ReadString(_f460f_, "");
                                                                 // designation and _f16b7_ start with the same value
                                                                 // read from the file.
-                                                                row.designation = row._f16b7_ = _f47b9_(_f45fe_, "");
-                                                                row._f3d38_ = _f47b9_("designation_us", "");
+                                                                row.designation = row._f16b7_ = ReadString(_f45fe_, "");
+                                                                row._f3d38_ = ReadString("designation_us", "");
 
                                                                 // The rule attribute is a list of pairs such as
                                                                 // "1:P;2:T", which gives the mapping
                                                                 // {"1":"P","2":"T"}. A pair without exactly one
                                                                 // colon is skipped, and a key that repeats takes the
                                                                 // last value.
-                                                                string smap = _f47b9_("rule", "");
+                                                                string smap = ReadString("rule", "");
                                                                 if (!String.IsNullOrEmpty(smap))
                                                                 {
                                                                     row.connector_mapping = new Dictionary<string, string>();
@@ -103,10 +102,10 @@ namespace FTLib
                                                                     }
                                                                 }
 
-                                                                row._f3d39_ = _f47de_(_f460c_, false);
+                                                                row._f3d39_ = ReadBoolAttribute(_f460c_, false);
                                                                 row._f3954_ = _f47dd_(_f460e_, DesignationPos.NW);
 
-                                                                row.connectors = _f47b9_("connectors", "");
+                                                                row.connectors = ReadString("connectors", "");
 
                                                                 // If a symbol name appears twice, the first
                                                                 // definition wins and later duplicates are silently
@@ -116,7 +115,7 @@ namespace FTLib
                                                             }
                                                         }
                                                         else
-                                                            _f2b80_();
+                                                            SkipElement();
                                                     }
                                                     else
                                                     {
@@ -140,7 +139,7 @@ namespace FTLib
                                                                 // symbol section coming before the requirements
                                                                 // section in the file, and the writer below keeps
                                                                 // that order.
-                                                                String symbor = _f47b9_(_f45ee_, "").ToUpper();
+                                                                String symbor = ReadString(_f45ee_, "").ToUpper();
                                                                 if (symbol_spec.ContainsKey(symbor))
                                                                 {
                                                                     _c21c_ row = symbol_spec[symbor];
@@ -161,19 +160,19 @@ namespace FTLib
                                                                                             row.requirements = new List<_c219_>();
 
                                                                                         _c219_ req = new _c219_();
-                                                                                        req.symbol = _f47b9_(_f45ee_, "").ToUpper();
-                                                                                        req.connector = _f47b9_(_f456f_, "").ToUpper();
+                                                                                        req.symbol = ReadString(_f45ee_, "").ToUpper();
+                                                                                        req.connector = ReadString(_f456f_, "").ToUpper();
                                                                                         // The count defaults to 1 when the attribute is
                                                                                         // absent, which matches the writer, since it leaves
                                                                                         // the count out when it is 1.
-                                                                                        req.count = _f47d5_(_f4571_, 1);
-                                                                                        req._f3d36_ = _f47b9_(_f4572_, "L");
+                                                                                        req.count = ReadIntegerAttribute(_f4571_, 1);
+                                                                                        req._f3d36_ = ReadString(_f4572_, "L");
 
                                                                                         row.requirements.Add(req);
                                                                                     }
                                                                                 }
                                                                                 else
-                                                                                    _f2b80_();
+                                                                                    SkipElement();
                                                                             }
                                                                             else
                                                                             {
@@ -188,12 +187,12 @@ namespace FTLib
                                                                     // A requirement block for an unknown symbol is
                                                                     // skipped as a whole, so its children are not read
                                                                     // as top-level nodes.
-                                                                    _f2b80_();
+                                                                    SkipElement();
                                                                 }
                                                             }
                                                         }
                                                         else
-                                                            _f2b80_();
+                                                            SkipElement();
                                                     }
                                                     else
                                                     {
@@ -216,7 +215,7 @@ namespace FTLib
                                                                 // attribute and not by the name attribute. It is
                                                                 // upper-cased here, while the writer stores it in
                                                                 // lower case.
-                                                                String symbol = _f47b9_(_f4576_, "").ToUpper();
+                                                                String symbol = ReadString(_f4576_, "").ToUpper();
 
                                                                 if (!input.IsEmptyElement)
                                                                 {
@@ -245,16 +244,16 @@ namespace FTLib
                                                                                         row._f3d3a_ = new List<_c21a_>();
 
                                                                                     _c21a_ item = new _c21a_();
-                                                                                    item.type = _f47b9_(_f4576_, "");
-                                                                                    item.pin1 = _f47b9_(_f457e_, "");
-                                                                                    item.pin2 = _f47b9_(_f457f_, "");
-                                                                                    item.pin3 = _f47b9_(_f4580_, "");
+                                                                                    item.type = ReadString(_f4576_, "");
+                                                                                    item.pin1 = ReadString(_f457e_, "");
+                                                                                    item.pin2 = ReadString(_f457f_, "");
+                                                                                    item.pin3 = ReadString(_f4580_, "");
 
                                                                                     row._f3d3a_.Add(item);
                                                                                 }
                                                                             }
                                                                             else
-                                                                                _f2b80_();
+                                                                                SkipElement();
                                                                         }
                                                                         else
                                                                         {
@@ -266,7 +265,7 @@ namespace FTLib
                                                             }
                                                         }
                                                         else
-                                                            _f2b80_();
+                                                            SkipElement();
                                                     }
                                                     else
                                                     {
@@ -295,11 +294,11 @@ namespace FTLib
 
                                                             if (input.HasAttributes)
                                                             {
-                                                                String symbol = _f47b9_(_f45ee_, "").ToUpper();
-                                                                String file = _f47b9_(_f467a_, "").ToUpper();
+                                                                String symbol = ReadString(_f45ee_, "").ToUpper();
+                                                                String file = ReadString(_f467a_, "").ToUpper();
                                                                 // The path is upper-cased as well, so callers get it
                                                                 // without its original case.
-                                                                String path = _f47b9_("path", "").ToUpper();
+                                                                String path = ReadString("path", "").ToUpper();
                                                                 if (!String.IsNullOrEmpty(symbol) && !String.IsNullOrEmpty(file))
                                                                 {
                                                                     // The key has the form "FILE:SYMBOL", both
@@ -312,7 +311,7 @@ namespace FTLib
                                                             }
                                                         }
                                                         else
-                                                            _f2b80_();
+                                                            SkipElement();
                                                     }
                                                     else
                                                     {
@@ -338,8 +337,8 @@ namespace FTLib
 
                                                             if (input.HasAttributes)
                                                             {
-                                                                string obj_id = _f47b9_(_f45fc_, "").ToUpper();
-                                                                string p_id = _f47b9_(_f45fd_, "").ToUpper();
+                                                                string obj_id = ReadString(_f45fc_, "").ToUpper();
+                                                                string p_id = ReadString(_f45fd_, "").ToUpper();
                                                                 if (!String.IsNullOrEmpty(obj_id))
                                                                 {
                                                                     // The global remapping table outlives this read.
@@ -363,13 +362,13 @@ namespace FTLib
                                                                         if (SharedResources.PartNoRemapping.ContainsKey(obj_id))
                                                                             SharedResources.PartNoRemapping[obj_id].SymbolName = p_id;
                                                                         else
-                                                                            SharedResources.PartNoRemapping[obj_id] = new SharedResources._c194_(p_id);
+                                                                            SharedResources.PartNoRemapping[obj_id] = new SharedResources.PartNoMapping(p_id);
                                                                     }
                                                                 }
                                                             }
                                                         }
                                                         else
-                                                            _f2b80_();
+                                                            SkipElement();
                                                     }
                                                     else
                                                     {
@@ -398,7 +397,7 @@ namespace FTLib
                                                                 // Any earlier map for this key is replaced, not
                                                                 // merged. Every other attribute of the element
                                                                 // becomes a name and value pair in the new map.
-                                                                String key = _f47b9_(_f45cf_, "");
+                                                                String key = ReadString(_f45cf_, "");
                                                                 Dictionary<string, string> mapping = new Dictionary<string, string>();
                                                                 if (_f1b69_.ContainsKey(key))
                                                                     _f1b69_.Remove(key);
@@ -423,7 +422,7 @@ namespace FTLib
                                                             }
                                                         }
                                                         else
-                                                            _f2b80_();
+                                                            SkipElement();
                                                     }
                                                     else
                                                     {
@@ -436,7 +435,7 @@ namespace FTLib
                                                 }
                                             }
                                             else
-                                                _f2b80_();
+                                                SkipElement();
                                         }
                                     }
                                 }
@@ -480,33 +479,33 @@ namespace FTLib
                 output.WriteStartElement(_f4593_);
 
                 output.WriteStartElement(_f459a_);
-                _f47ae_(_f4576_, _f4578_);
+                WriteStringAttribute(_f4576_, _f4578_);
                 foreach (string symbol in SharedResources.SymbolSpecification.Keys)
                 {
                     output.WriteStartElement(_f459b_);
                     _c21c_ symbol_info = SharedResources.SymbolSpecification[symbol];
-                    _f47ae_(_f45ee_, symbol);
+                    WriteStringAttribute(_f45ee_, symbol);
                     // No attribute is written for the default designating system, and the reader
                     // maps a missing attribute back to _e19e_.
                     if (symbol_info.designating_system == DesignatingSystem.Electric)
-                        _f47af_(_f45f3_, "E");
+                        WriteStringXAttribute(_f45f3_, "E");
                     else if (symbol_info.designating_system == DesignatingSystem.UserDefined)
-                        _f47af_(_f45f3_, "A");
-                    _f47af_(_f460f_, symbol_info._f526_);
-                    _f47af_(_f45fe_, symbol_info.designation);
+                        WriteStringXAttribute(_f45f3_, "A");
+                    WriteStringXAttribute(_f460f_, symbol_info._f526_);
+                    WriteStringXAttribute(_f45fe_, symbol_info.designation);
                     // NW and false are the reader defaults, so these attributes are written only
                     // when they differ from them.
                     if (symbol_info._f3954_ != DesignationPos.NW)
-                        _f4782_(_f460e_, symbol_info._f3954_);
-                    _f47af_("connectors", symbol_info.connectors);
+                        XMLWriteAttribute(_f460e_, symbol_info._f3954_);
+                    WriteStringXAttribute("connectors", symbol_info.connectors);
                     if (symbol_info._f3d39_)
-                        _f4784_(_f460c_, symbol_info._f3d39_);
+                        XMLWriteAttribute(_f460c_, symbol_info._f3d39_);
                     output.WriteEndElement();
                 }
                 output.WriteEndElement();
 
                 output.WriteStartElement(_f459a_);
-                _f47ae_(_f4576_, _f4579_);
+                WriteStringAttribute(_f4576_, _f4579_);
                 foreach (string symbol in SharedResources.SymbolSpecification.Keys)
                 {
                     _c21c_ symbol_info = SharedResources.SymbolSpecification[symbol];
@@ -515,7 +514,7 @@ namespace FTLib
                     if (symbol_info.requirements != null && symbol_info.requirements.Count > 0)
                     {
                         output.WriteStartElement(_f459b_);
-                        _f47ae_(_f45ee_, symbol);
+                        WriteStringAttribute(_f45ee_, symbol);
                         _f48b6_(symbol_info.requirements);
                         output.WriteEndElement();
                     }
@@ -523,7 +522,7 @@ namespace FTLib
                 output.WriteEndElement();
 
                 output.WriteStartElement(_f459a_);
-                _f47ae_(_f4576_, _f457b_);
+                WriteStringAttribute(_f4576_, _f457b_);
                 foreach (string symbol in SharedResources.SymbolSpecification.Keys)
                 {
                     _c21c_ symbol_info = SharedResources.SymbolSpecification[symbol];
@@ -531,14 +530,14 @@ namespace FTLib
                     {
                         output.WriteStartElement(_f457c_);
                         // This is written in lower case, and the reader upper-cases it again.
-                        _f47ae_(_f4576_, symbol.ToLower());
+                        WriteStringAttribute(_f4576_, symbol.ToLower());
                         foreach (_c21a_ item in symbol_info._f3d3a_)
                         {
                             output.WriteStartElement(_f457d_);
-                            _f47ae_(_f4576_, item.type);
-                            _f47af_(_f457e_, item.pin1);
-                            _f47af_(_f457f_, item.pin2);
-                            _f47af_(_f4580_, item.pin3);
+                            WriteStringAttribute(_f4576_, item.type);
+                            WriteStringXAttribute(_f457e_, item.pin1);
+                            WriteStringXAttribute(_f457f_, item.pin2);
+                            WriteStringXAttribute(_f4580_, item.pin3);
                             output.WriteEndElement();
                         }
                         output.WriteEndElement();
@@ -546,12 +545,12 @@ namespace FTLib
                 }   output.WriteEndElement();
 
                 output.WriteStartElement(_f459a_);
-                _f47ae_(_f4576_, "part-number-mapping");
+                WriteStringAttribute(_f4576_, "part-number-mapping");
                 foreach (string obj_id in SharedResources.PartNoRemapping.Keys)
                 {
                     output.WriteStartElement("mapping");
-                    _f47ae_(_f45fc_, obj_id);
-                    _f47af_(_f45fd_, SharedResources.PartNoRemapping[obj_id].SymbolName);
+                    WriteStringAttribute(_f45fc_, obj_id);
+                    WriteStringXAttribute(_f45fd_, SharedResources.PartNoRemapping[obj_id].SymbolName);
                     output.WriteEndElement();
                 }
 
@@ -586,14 +585,14 @@ namespace FTLib
                 foreach (_c219_ requirement in requirements)
                 {
                     output.WriteStartElement(_f457a_);
-                    _f47ae_(_f460f_, requirement._f526_);
-                    _f47ae_(_f45ee_, requirement.symbol);
-                    _f47ae_(_f456f_, requirement.connector);
+                    WriteStringAttribute(_f460f_, requirement._f526_);
+                    WriteStringAttribute(_f45ee_, requirement.symbol);
+                    WriteStringAttribute(_f456f_, requirement.connector);
                     // A count of 1 is left out, because the reader defaults the count to 1.
                     if (requirement.count != 1)
-                        _f4787_(_f4571_, requirement.count);
+                        XMLWriteAttribute(_f4571_, requirement.count);
                     if (!String.IsNullOrEmpty(requirement._f3d36_))
-                        _f47ae_(_f4572_, requirement._f3d36_);
+                        WriteStringAttribute(_f4572_, requirement._f3d36_);
                     output.WriteEndElement();
                 }
             }
@@ -606,7 +605,7 @@ namespace FTLib
         /// children. It reads up to that element's end tag. Attributes that are absent keep the
         /// defaults of _c16f_.
         /// </summary>
-        FTCircuit._c16f_ _f48b7_()
+        FTCircuit.SelectedAttribsList _f48b7_()
         {
             List<string> cols_pl_order = new List<string>();
             List<long> width = new List<long>();
@@ -614,18 +613,18 @@ namespace FTLib
             Dictionary<string, int> parts_list_column_width = new Dictionary<string, int>();
             string[] favorite_attribs = null;
 
-            FTCircuit._c16f_ options = new FTCircuit._c16f_();
+            FTCircuit.SelectedAttribsList options = new FTCircuit.SelectedAttribsList();
 
             if (input.HasAttributes)
             {
-                options._f2dff_ = _f47de_(_f469d_, options._f2dff_);
-                options._f2e00_ = _f47b9_(_f469e_, "") == _f469f_;
-                options._f2dfc_ = _f47b9_(_f46a3_, options._f2dfc_);
-                options._f2dfd_ = _f47b9_(_f46a4_, "") == _f46a5_;
-                options.user_attribs_override_catalog_data = _f47de_(_f46ed_, options.user_attribs_override_catalog_data);
+                options.show_first_column = ReadBoolAttribute(_f469d_, options.show_first_column);
+                options.group_rows = ReadString(_f469e_, "") == _f469f_;
+                options.sort_column = ReadString(_f46a3_, options.sort_column);
+                options.sort_descending = ReadString(_f46a4_, "") == _f46a5_;
+                options.user_attribs_override_catalog_data = ReadBoolAttribute(_f46ed_, options.user_attribs_override_catalog_data);
                 // The stored attribute has the opposite sense to _f2e02_, so both the default and
                 // the result are negated.
-                options._f2e02_ = !_f47de_(_f4725_, !options._f2e02_);
+                options.auto_update = !ReadBoolAttribute(_f4725_, !options.auto_update);
             }
 
             if (!input.IsEmptyElement)
@@ -638,16 +637,16 @@ namespace FTLib
                         {
                             if (input.HasAttributes)
                             {
-                                String set = _f47b9_(_f465f_, "");
+                                String set = ReadString(_f465f_, "");
                                 if (set == _f4660_)
-                                    options._f2dc2_ = FTCircuit._c16f_._f2dc1_._ec3_;
+                                    options._f2dc2_ = FTCircuit.SelectedAttribsList._f2dc1_._ec3_;
                             }
                             // A set value equal to _f4660_ selects _ec3_ and skips the column
                             // list. Any other non-empty element switches to _ec4_ and reads the
                             // column order and widths.
-                            if (!input.IsEmptyElement && !(options._f2dc2_ == FTCircuit._c16f_._f2dc1_._ec3_))
+                            if (!input.IsEmptyElement && !(options._f2dc2_ == FTCircuit.SelectedAttribsList._f2dc1_._ec3_))
                             {
-                                options._f2dc2_ = FTCircuit._c16f_._f2dc1_._ec4_;
+                                options._f2dc2_ = FTCircuit.SelectedAttribsList._f2dc1_._ec4_;
                                 _f48da_(cols_pl_order, width);
                             }
                         }
@@ -655,11 +654,11 @@ namespace FTLib
                         {
                             if (input.HasAttributes)
                             {
-                                String set = _f47b9_(_f465f_, "");
+                                String set = ReadString(_f465f_, "");
                                 if (set == _f4661_)
-                                    options._f2df9_ = FTCircuit._c16f_._f2df8_.ListSelectedAttribs;
+                                    options.list_mode = FTCircuit.SelectedAttribsList.ListMode.ListSelectedAttribs;
                                 else
-                                    options._f2df9_ = FTCircuit._c16f_._f2df8_._ec5_;
+                                    options.list_mode = FTCircuit.SelectedAttribsList.ListMode._ec5_;
                             }
 
                             if (!input.IsEmptyElement)
@@ -674,11 +673,11 @@ namespace FTLib
                                             {
                                                 // A null default makes a missing name fail the check
                                                 // below, so nameless entries are skipped.
-                                                String name = _f47b9_(_f45ee_, null);
-                                                Int32 col_width = _f47d5_(_f4554_, 0);
+                                                String name = ReadString(_f45ee_, null);
+                                                Int32 col_width = ReadIntegerAttribute(_f4554_, 0);
                                                 // An attribute entry counts as selected unless it is
                                                 // marked false.
-                                                Boolean selected = _f47de_(_f462f_, true);
+                                                Boolean selected = ReadBoolAttribute(_f462f_, true);
                                                 if (name != null && name.Length > 0)
                                                 {
                                                     if (selected)
@@ -689,7 +688,7 @@ namespace FTLib
                                             }
                                         }
                                         else
-                                            _f2b80_();
+                                            SkipElement();
                                     }
                                     else
                                     {
@@ -701,35 +700,35 @@ namespace FTLib
                         }
                         else if (input.Name == _f46a7_)
                         {
-                            favorite_attribs = _f47ba_(_f4568_, null);
+                            favorite_attribs = ReadStringArray(_f4568_, null);
                         }
                         else if (input.Name == _f461f_)
                         {
                             if (input.HasAttributes)
                             {
-                                options.font_name = _f47b9_(_f456a_, options.font_name);
-                                options._f241_ = _f47b3_(_f4555_, options._f241_);
-                                options._f242_ = _f47e5_(_f4550_, options._f242_);
-                                options._f243_ = _f47df_(_f4548_, options._f243_);
-                                options._f25ad_ = _f47df_(_f454f_, options._f25ad_);
-                                options.header_bg_color = _f47df_(_f4558_, options.header_bg_color);
-                                options._f25ab_ = _f47b3_(_f46a8_, options._f25ab_);
-                                options._f25ac_ = _f47b3_(_f46a9_, options._f25ac_);
-                                options._f25af_ = _f47de_(_f46aa_, options._f25af_);
-                                options._f2dfe_ = _f47de_(_f46ab_, options._f2dfe_);
-                                options._f11f3_ = _f47d5_(_f45e5_, options._f11f3_);
-                                String areas = _f47b9_(_f4521_, "");
+                                options.font_name = ReadString(_f456a_, options.font_name);
+                                options.font_size = ReadDoubleAttribute(_f4555_, options.font_size);
+                                options.font_style = ReadFontStyleAttribute(_f4550_, options.font_style);
+                                options.fore_color = ReadColorAttribute(_f4548_, options.fore_color);
+                                options.frame_color = ReadColorAttribute(_f454f_, options.frame_color);
+                                options.header_bg_color = ReadColorAttribute(_f4558_, options.header_bg_color);
+                                options.leading_above = ReadDoubleAttribute(_f46a8_, options.leading_above);
+                                options.leading_below = ReadDoubleAttribute(_f46a9_, options.leading_below);
+                                options.header_on = ReadBoolAttribute(_f46aa_, options.header_on);
+                                options.wrap_text = ReadBoolAttribute(_f46ab_, options.wrap_text);
+                                options._f11f3_ = ReadIntegerAttribute(_f45e5_, options._f11f3_);
+                                String areas = ReadString(_f4521_, "");
                                 // The areas value is matched by substring, so both flags can be
                                 // set from one value. A flag that is absent leaves any earlier
                                 // true value in place.
                                 if (areas.Contains(_f4525_))
-                                    options._f245_ = true;
+                                    options.header_visible = true;
                                 if (areas.Contains(_f4528_))
-                                    options._f246_ = true;
+                                    options.show_in_cc_fg = true;
                             }
                         }
                         else
-                            _f2b80_();
+                            SkipElement();
                     }
                     else
                     {
@@ -748,26 +747,26 @@ namespace FTLib
             if (width.Count == cols_pl_order.Count)
                 options._f2dc3_ = width;
             if (part_lists_attributes.Count > 0)
-                options._f2dfa_ = part_lists_attributes;
+                options.selected_attribs = part_lists_attributes;
             if (parts_list_column_width.Count > 0)
                 options.parts_list_column_width = parts_list_column_width;
             if (favorite_attribs != null)
-                options._f25b0_ = favorite_attribs;
+                options.header_texts = favorite_attribs;
 
             // For one exact version of each named application, user attributes never override
             // catalog data, whatever the file says. The version must match exactly for this to
             // apply.
-            if (_f32ec_ != null && _f1cba_ != null)
+            if (program_name != null && file_version != null)
             {
                 bool disable_user_attribs_override_catalog_data =
-                    _f32ec_.ToUpper().Contains("FLUIDDRAW") &&
-                    FTCompare._f3f4b_(_f1cba_, "5.3.387.0") == 0;
+                    program_name.ToUpper().Contains("FLUIDDRAW") &&
+                    FTCompare.CompareVersions(file_version, "5.3.387.0") == 0;
                 if (disable_user_attribs_override_catalog_data)
                     options.user_attribs_override_catalog_data = false;
 
                 bool disable_for_fluidsim_version =
-                    _f32ec_.ToUpper().Contains("FLUIDSIM") &&
-                    FTCompare._f3f4b_(_f1cba_, "5.2.1.10") == 0;
+                    program_name.ToUpper().Contains("FLUIDSIM") &&
+                    FTCompare.CompareVersions(file_version, "5.2.1.10") == 0;
                 if (disable_for_fluidsim_version)
                     options.user_attribs_override_catalog_data = false;
             }

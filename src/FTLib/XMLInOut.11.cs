@@ -13,7 +13,6 @@ namespace FTLib
         using System.Collections.Generic;
         using ValdeVan.FluidTools.Table.Base;
         using FTLib ;
-        using FTCircuit ;
         using FTIdent ;
 
         public partial class XMLInOut
@@ -33,13 +32,13 @@ namespace FTLib
                     // Password and revision host id become null.
                     if(input.HasAttributes)
                         {    
-                        hdr.Password  = ReadAttribute( ATTR_PASSWORD , null ) ;   // instruction-locking password
-                        hdr.ReadOnly  = ReadBoolAttribute( ATTR_READ_ONLY , hdr.ReadOnly ) ;
+                        hdr.Password  = ReadString( ATTR_PASSWORD , null ) ;   // instruction-locking password
+                        hdr.ReadOnly  = ReadBoolAttribute( _f4625_ , hdr.ReadOnly ) ;
                         hdr.Enabled = ReadBoolAttribute( ATTR_ENABLED , hdr.Enabled ) ;
-                        hdr.RevisionHostId  = ReadAttribute( ATTR_REVISION_HOST_ID , null ) ;  // revision host system id
+                        hdr.RevisionHostId  = ReadString( ATTR_REVISION_HOST_ID , null ) ;  // revision host system id
                         // A data length of zero means there is no decoded block to read, even if
                         // text content is present.
-                        length = ReadIntAttribute(ATTR_DATA_LENGTH, 0);
+                        length = ReadIntegerAttribute(ATTR_DATA_LENGTH, 0);
                         }
                 
                     // Skip read to end element
@@ -96,7 +95,7 @@ namespace FTLib
                                         {
                                         if(input.NodeType == XmlNodeType.Element)
                                             {
-                                            if(input.Name == TAG_DOCUMENT && ReadAttribute( ATTR_TYPE , "" ) == DOCUMENT_TYPE_INSTRUCTIONS )
+                                            if(input.Name == TAG_DOCUMENT && ReadString( _f4576_ , "" ) == DOCUMENT_TYPE_INSTRUCTIONS )
                                                 {
                                                 // The recursive call replaces the whole header with
                                                 // the one read from the decoded document. Lines read
@@ -126,25 +125,25 @@ namespace FTLib
                                 {
                                 if(input.NodeType == XmlNodeType.Element)
                                     {
-                                    if(input.Name == TAG_LINE)
+                                    if(input.Name == _f4541_)
                                         {
                                         InstructionData.Header.Line flines = new InstructionData.Header.Line("") ;
 
                                         // Get attributes
                                         if(input.HasAttributes)
                                             {
-                                            flines.Title = ReadAttribute(ATTR_TITLE, "");
-                                            flines.Label = ReadAttribute(ATTR_LABEL, "");
-                                            flines.Comment = ReadAttribute(ATTR_COMMENT, ""); 
-                                            flines.Visible = ReadBoolAttribute(ATTR_VISIBLE, true);
+                                            flines.Title = ReadString(ATTR_TITLE, "");
+                                            flines.Label = ReadString(_f4584_, "");
+                                            flines.Comment = ReadString(_f4624_, ""); 
+                                            flines.Visible = ReadBoolAttribute(_f462f_, true);
                                             flines.Active = ReadBoolAttribute(ATTR_ACTIVE, true);
                                             flines.ForegroundColor = ReadColorAttribute(ATTR_LINE_FOREGROUND_COLOR, flines.ForegroundColor);
                                             flines.BackgroundColor = ReadColorAttribute(ATTR_LINE_BACKGROUND_COLOR, flines.BackgroundColor);
-                                        	flines.Size = ReadDoubleAttribute(ATTR_SIZE, flines.Size);
+                                        	flines.Size = ReadDoubleAttribute(_f4681_, flines.Size);
                                             // A start or end index of -1 means the attribute was
                                             // not present.
-                                            flines.StartIndex = ReadIntAttribute(ATTR_START, -1);
-                                            flines.EndIndex = ReadIntAttribute(ATTR_END, -1);
+                                            flines.StartIndex = ReadIntegerAttribute(_f455f_, -1);
+                                            flines.EndIndex = ReadIntegerAttribute(_f4560_, -1);
                                             }
                                         
                                         // Skip read to end element
@@ -161,7 +160,7 @@ namespace FTLib
                                                         // Get attributes
                                                         if(input.HasAttributes)
                                                             {
-                                                            string srefid = ReadAttribute(ATTR_IDREF, "");
+                                                            string srefid = ReadString(ATTR_IDREF, "");
 
                                                             try
                                                                 {
@@ -175,7 +174,7 @@ namespace FTLib
                                                                 flabel.ID = 0 ;
                                                                 }
 
-                                                            flabel.Index = ReadIntAttribute(ATTR_INDEX, flabel.Index) ;
+                                                            flabel.Index = ReadIntegerAttribute(ATTR_INDEX, flabel.Index) ;
 
                                                             // A reference with id 0 or below is not added, but
                                                             // the loop still reads its child elements.
@@ -191,9 +190,9 @@ namespace FTLib
                                                                         {
                                                                         if(input.Name == TAG_INPUT)
                                                                             {
-                                                                            string sname = ReadAttribute(ATTR_IDREF, "");
-                                                                            string sconnector = ReadAttribute(ATTR_CONNECTOR, "");
-                                                                            string spath = ReadAttribute(ATTR_PATH, "");
+                                                                            string sname = ReadString(ATTR_IDREF, "");
+                                                                            string sconnector = ReadString(_f456f_, "");
+                                                                            string spath = ReadString(ATTR_PATH, "");
 
                                                                             // A connector position is added only when all three
                                                                             // attributes are non-empty. The list is created on
@@ -266,28 +265,28 @@ namespace FTLib
                     do {
                         if(input.NodeType == XmlNodeType.Element)
                             {
-                            if(input.Name == TAG_COMPONENT)
+                            if(input.Name == _f4570_)
                                 {
                                 if(input.HasAttributes)
                                     {
-                                    hdr.Path = ReadAttribute( ATTR_PATH , hdr.Path ) ;
+                                    hdr.Path = ReadString( ATTR_PATH , hdr.Path ) ;
                                     if(readIds)
                                         {
                                         hdr.Id = ReadLongAttribute(ATTR_ID, hdr.Id);
                                         }
                                     }
                                 }
-                            else if(input.Name == TAG_TEMPLATE)
+                            else if(input.Name == _f4615_)
                                 {
-                                hdr.template = ReadAttribute(ATTR_TEMPLATE, null); 
+                                hdr.template = ReadString(_f4615_, null); 
                                 }	
                             else if(input.Name == TAG_THEME)
                                 {
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    hdr.font_name = ReadAttribute(ATTR_FONT_NAME, hdr.font_name) ;
-                                    hdr.FontSize = ReadFloatAttribute(ATTR_HEIGHT, hdr.FontSize);
+                                    hdr.font_name = ReadString(ATTR_FONT_NAME, hdr.font_name) ;
+                                    hdr.FontSize = ReadFloatAttribute(_f4555_, hdr.FontSize);
                                     hdr.FontStyle = ReadFontStyleAttribute(ATTR_FONT_STYLE, hdr.FontStyle);
                                     hdr.ForegroundColor = ReadColorAttribute(ATTR_FOREGROUND_COLOR, hdr.ForegroundColor);
                                     hdr.BackgroundColor = ReadColorAttribute(ATTR_BACKGROUND_COLOR, hdr.BackgroundColor);
@@ -295,12 +294,12 @@ namespace FTLib
                                     hdr.PrintHeaderDate = ReadFloatAttribute(ATTR_PRINT_HEADER_DATE, hdr.PrintHeaderDate);
                                     hdr.PrintHeaderPath = ReadFloatAttribute(ATTR_PRINT_HEADER_PATH, hdr.PrintHeaderPath);
                                     hdr.PrintHeaderEnabled = ReadBoolAttribute(ATTR_PRINT_HEADER_ENABLE, hdr.PrintHeaderEnabled);
-                                    hdr.NumPrintedPages = ReadIntAttribute(ATTR_NUM_PRINTED_PAGES, hdr.NumPrintedPages);
+                                    hdr.NumPrintedPages = ReadIntegerAttribute(ATTR_NUM_PRINTED_PAGES, hdr.NumPrintedPages);
 
                                     // Schemes are matched by substring, so one attribute can turn
                                     // on both flags. A missing attribute leaves both flags as they
                                     // were.
-                                    string sschemes = ReadAttribute(ATTR_SCHEMES, "");
+                                    string sschemes = ReadString(ATTR_SCHEMES, "");
 
                                     if(sschemes.Contains(SCHEME_PRIMARY))
                                         hdr.PrimaryScheme = true;
@@ -342,7 +341,7 @@ namespace FTLib
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    atex.Path = ReadAttribute( ATTR_PATH , atex.Path ) ;
+                                    atex.Path = ReadString( ATTR_PATH , atex.Path ) ;
 
                                     if(readIds)
                                         {
@@ -355,8 +354,8 @@ namespace FTLib
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    atex.font_name = ReadAttribute(ATTR_FONT_NAME, atex.font_name);
-                                    atex.FontSize = ReadFloatAttribute(ATTR_HEIGHT, atex.FontSize);
+                                    atex.font_name = ReadString(ATTR_FONT_NAME, atex.font_name);
+                                    atex.FontSize = ReadFloatAttribute(_f4555_, atex.FontSize);
                                     atex.FontStyle = ReadFontStyleAttribute(ATTR_FONT_STYLE, atex.FontStyle);
                                     atex.ForegroundColor = ReadColorAttribute(ATTR_FOREGROUND_COLOR, atex.ForegroundColor);
                                     atex.BackgroundColor = ReadColorAttribute(ATTR_BACKGROUND_COLOR, atex.BackgroundColor);
@@ -364,9 +363,9 @@ namespace FTLib
                                     atex.PrintHeaderDate = ReadFloatAttribute(ATTR_PRINT_HEADER_DATE, atex.PrintHeaderDate);
                                     atex.PrintHeaderPath = ReadFloatAttribute(ATTR_PRINT_HEADER_PATH, atex.PrintHeaderPath);
                                     atex.PrintHeaderEnabled = ReadBoolAttribute(ATTR_PRINT_HEADER_ENABLE, atex.PrintHeaderEnabled);
-                                    atex.NumPrintedPages = ReadIntAttribute(ATTR_NUM_PRINTED_PAGES, atex.NumPrintedPages);
+                                    atex.NumPrintedPages = ReadIntegerAttribute(ATTR_NUM_PRINTED_PAGES, atex.NumPrintedPages);
 
-                                    string sschemes = ReadAttribute(ATTR_SCHEMES, "");
+                                    string sschemes = ReadString(ATTR_SCHEMES, "");
 
                                     if(sschemes.Contains(SCHEME_PRIMARY))
                                         atex.PrimaryScheme = true;
@@ -410,7 +409,7 @@ namespace FTLib
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    string type = ReadAttribute( ATTR_ORDER , "");
+                                    string type = ReadString( ATTR_ORDER , "");
 
                                     if(type == ORDER_NON_DESCENDING)
                                         {
@@ -430,8 +429,8 @@ namespace FTLib
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    prms.font_name = ReadAttribute(ATTR_FONT_NAME, prms.font_name);
-                                    prms.FontSize = ReadFloatAttribute(ATTR_HEIGHT, prms.FontSize);
+                                    prms.font_name = ReadString(ATTR_FONT_NAME, prms.font_name);
+                                    prms.FontSize = ReadFloatAttribute(_f4555_, prms.FontSize);
                                     prms.FontStyle = ReadFontStyleAttribute(ATTR_FONT_STYLE, prms.FontStyle);
                                     prms.ForegroundColor = ReadColorAttribute(ATTR_FOREGROUND_COLOR, prms.ForegroundColor);
                                     prms.BackgroundColor = ReadColorAttribute(ATTR_BACKGROUND_COLOR, prms.BackgroundColor);
@@ -439,9 +438,9 @@ namespace FTLib
                                     prms.PrintHeaderDate = ReadFloatAttribute(ATTR_PRINT_HEADER_DATE, prms.PrintHeaderDate);
                                     prms.PrintHeaderPath = ReadFloatAttribute(ATTR_PRINT_HEADER_PATH, prms.PrintHeaderPath);
                                     prms.PrintHeaderEnabled = ReadBoolAttribute(ATTR_PRINT_HEADER_ENABLE, prms.PrintHeaderEnabled);
-                                    prms.NumPrintedPages = ReadIntAttribute(ATTR_NUM_PRINTED_PAGES, prms.NumPrintedPages);
+                                    prms.NumPrintedPages = ReadIntegerAttribute(ATTR_NUM_PRINTED_PAGES, prms.NumPrintedPages);
 
-                                    string sschemes = ReadAttribute(ATTR_SCHEMES, "");
+                                    string sschemes = ReadString(ATTR_SCHEMES, "");
 
                                     if(sschemes.Contains(SCHEME_PRIMARY))
                                         prms.PrimaryScheme = true;
@@ -484,7 +483,7 @@ namespace FTLib
             private FTCircuit.FlexListEntry ReadFlexListDefinition(Dictionary<string, string> flex_list_map, bool readIds)
             {
                 FTCircuit.FlexListEntry fldef = new FTCircuit.FlexListEntry();
-                string s = ReadAttribute( ATTR_TABLE_NAME , "" ) ;
+                string s = ReadString( ATTR_TABLE_NAME , "" ) ;
 
                 if(s != null && s.Length>0)
                     {
@@ -511,7 +510,7 @@ namespace FTLib
                                     // Get saved attributes
                                     if(input.HasAttributes)
                                         {
-                                        string type = ReadAttribute( ATTR_ORDER , "");
+                                        string type = ReadString( ATTR_ORDER , "");
 
                                         if(type == ORDER_NON_DESCENDING)
                                             {
@@ -553,7 +552,7 @@ namespace FTLib
             {
                 FTCircuit.StaticTableEntry sdef = new FTCircuit.StaticTableEntry();
 
-                string s = ReadAttribute( ATTR_TABLE_NAME , "" ) ;
+                string s = ReadString( ATTR_TABLE_NAME , "" ) ;
 
                 if(s != null && s.Length > 0)
                     {
@@ -577,9 +576,9 @@ namespace FTLib
                                     // Get saved attributes
                                     if(input.HasAttributes)
                                         {
-                                        sdef.NumPrintedPages = ReadIntAttribute(ATTR_NUM_PRINTED_PAGES, sdef.NumPrintedPages);
+                                        sdef.NumPrintedPages = ReadIntegerAttribute(ATTR_NUM_PRINTED_PAGES, sdef.NumPrintedPages);
 
-                                        string sschemes = ReadAttribute(ATTR_SCHEMES, "");
+                                        string sschemes = ReadString(ATTR_SCHEMES, "");
 
                                         if(sschemes.Contains(SCHEME_PRIMARY))
                                             sdef.PrimaryScheme = true;
@@ -621,7 +620,7 @@ namespace FTLib
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    string type = ReadAttribute( ATTR_ORDER , "");
+                                    string type = ReadString( ATTR_ORDER , "");
 
                                     if(type == ORDER_NON_DESCENDING)
                                         {
@@ -634,17 +633,17 @@ namespace FTLib
                                     ReadParameterEntries( elem_list , index_list ) ;
                                     }
                                 }
-                            else if(input.Name == TAG_TEMPLATE)
+                            else if(input.Name == _f4615_)
                                 {
-                                videf.template = ReadAttribute(ATTR_TEMPLATE, null); 
+                                videf.template = ReadString(_f4615_, null); 
                                 }	
                             else if(input.Name == TAG_THEME)
                                 {
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    videf.font_name = ReadAttribute(ATTR_FONT_NAME, videf.font_name);
-                                    videf.FontSize = ReadFloatAttribute(ATTR_HEIGHT, videf.FontSize);
+                                    videf.font_name = ReadString(ATTR_FONT_NAME, videf.font_name);
+                                    videf.FontSize = ReadFloatAttribute(_f4555_, videf.FontSize);
                                     videf.FontStyle = ReadFontStyleAttribute(ATTR_FONT_STYLE, videf.FontStyle);
                                     videf.ForegroundColor = ReadColorAttribute(ATTR_FOREGROUND_COLOR, videf.ForegroundColor);
                                     videf.BackgroundColor = ReadColorAttribute(ATTR_BACKGROUND_COLOR, videf.BackgroundColor);
@@ -652,9 +651,9 @@ namespace FTLib
                                     videf.PrintHeaderDate = ReadFloatAttribute(ATTR_PRINT_HEADER_DATE, videf.PrintHeaderDate);
                                     videf.PrintHeaderPath = ReadFloatAttribute(ATTR_PRINT_HEADER_PATH, videf.PrintHeaderPath);
                                     videf.PrintHeaderEnabled = ReadBoolAttribute(ATTR_PRINT_HEADER_ENABLE, videf.PrintHeaderEnabled);
-                                    videf.NumPrintedPages = ReadIntAttribute(ATTR_NUM_PRINTED_PAGES, videf.NumPrintedPages);
+                                    videf.NumPrintedPages = ReadIntegerAttribute(ATTR_NUM_PRINTED_PAGES, videf.NumPrintedPages);
 
-                                    string sschemes = ReadAttribute(ATTR_SCHEMES, "");
+                                    string sschemes = ReadString(ATTR_SCHEMES, "");
 
                                     if(sschemes.Contains(SCHEME_PRIMARY))
                                         videf.PrimaryScheme = true;
@@ -696,7 +695,7 @@ namespace FTLib
                             {
                             if(input.HasAttributes)
                                 {
-                                string s = ReadAttribute(ATTR_NAME, null);
+                                string s = ReadString(_f45ee_, null);
                                 if(s != null && s.Length>0)
                                     names.Add(s);
 
@@ -735,7 +734,7 @@ namespace FTLib
                             {
                             // Component elements are read past with no action, so their attributes
                             // are ignored.
-                            if(input.Name == TAG_COMPONENT)
+                            if(input.Name == _f4570_)
                                 {
                                 }
                             else if(input.Name == TAG_THEME)
@@ -743,13 +742,13 @@ namespace FTLib
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    pldef.font_name = ReadAttribute(ATTR_FONT_NAME, pldef.font_name);
-                                    pldef.FontSize = ReadFloatAttribute(ATTR_HEIGHT, pldef.FontSize);
+                                    pldef.font_name = ReadString(ATTR_FONT_NAME, pldef.font_name);
+                                    pldef.FontSize = ReadFloatAttribute(_f4555_, pldef.FontSize);
                                     pldef.FontStyle = ReadFontStyleAttribute(ATTR_FONT_STYLE, pldef.FontStyle);
                                     pldef.ForegroundColor = ReadColorAttribute(ATTR_FOREGROUND_COLOR, pldef.ForegroundColor);
                                     pldef.BackgroundColor = ReadColorAttribute(ATTR_BACKGROUND_COLOR, pldef.BackgroundColor);
 
-                                    string sschemes = ReadAttribute(ATTR_SCHEMES, "");
+                                    string sschemes = ReadString(ATTR_SCHEMES, "");
 
                                     if(sschemes.Contains(SCHEME_PRIMARY))
                                         pldef.PrimaryScheme = true;
@@ -813,7 +812,7 @@ namespace FTLib
                                         {
                                         // A document of any other type ends the search, so the
                                         // preview must come before other documents.
-                                        if(ReadAttribute( ATTR_TYPE , "") == DOCUMENT_TYPE_PREVIEW)
+                                        if(ReadString( _f4576_ , "") == DOCUMENT_TYPE_PREVIEW)
                                             {
                                             if(!input.IsEmptyElement)
                                                 {
@@ -825,9 +824,9 @@ namespace FTLib
                                                             {
                                                             if(input.HasAttributes)
                                                                 {
-                                                                int width = ReadIntAttribute( ATTR_WIDTH , 0);
-                                                                int height = ReadIntAttribute(ATTR_HEIGHT, 0);
-                                                                int bits_per_pixel = ReadIntAttribute(ATTR_BITS_PER_PIXEL, 16);
+                                                                int width = ReadIntegerAttribute( _f4554_ , 0);
+                                                                int height = ReadIntegerAttribute(_f4555_, 0);
+                                                                int bits_per_pixel = ReadIntegerAttribute(ATTR_BITS_PER_PIXEL, 16);
 
                                                                 // Pixel data is read only for a positive width and
                                                                 // height. Bits per pixel defaults to 16 when

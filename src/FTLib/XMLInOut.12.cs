@@ -1,4 +1,3 @@
-using ValdeVan.FluidTools.Core;
 using FTIdent;
 using System;
 using System.Collections.Generic;
@@ -33,14 +32,14 @@ namespace FTLib
                     {
                         // An empty element has no content and no end tag, so the reader is not
                         // called and the existing user attributes stay unchanged.
-                        if (!input.IsEmptyElement) con.UserAttributes = _f4817_();
+                        if (!input.IsEmptyElement) con.UserAttributes = Parse_Attributes();
                     }
                     else if (input.Name == "text-display")
                     {
                         if (!input.IsEmptyElement) _f4815_(con, 8d, 8d);
                     }
                     else
-                        _f2b80_();
+                        SkipElement();
 
                 }
                 else if (input.NodeType == XmlNodeType.EndElement)

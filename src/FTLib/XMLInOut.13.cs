@@ -141,7 +141,7 @@ namespace FTLib
             {
                 if (filename != null)
                 {
-                    if (!Open_Input(filename))
+                    if (!OpenInput(filename))
                         return null;
                 }
 
@@ -165,7 +165,7 @@ namespace FTLib
 
                         if (input.NodeType == XmlNodeType.Element)
                         {
-                            if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_XML)
+                            if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_XML)
                             {
                                 if (!input.IsEmptyElement)
                                 {
@@ -178,7 +178,7 @@ namespace FTLib
                                 }
                             }
 
-                            if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == "list-definition")
+                            if (input.Name == _f459a_ && ReadString(_f4576_, "") == "list-definition")
                             {
                                 if (!input.IsEmptyElement)
                                 {
@@ -192,7 +192,7 @@ namespace FTLib
 
 							// Only this header marks the input as a circuit file; a file without
 							// it is still accepted when it yields components or symbols.
-							if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_FT)
+							if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_FT)
 							{
 								//---------------
 								//CIRCUIT HEADER
@@ -201,17 +201,17 @@ namespace FTLib
 
 								if (input.HasAttributes)
 								{
-									description = GetAttr(XMLATT_DESCRIPTION, description);
-									copyright_message = GetAttr(XMLATT_COPYRIGHT, copyright_message);
-									user_data = GetAttr(XMLATT_USER_DATA, user_data);
-									circuit_type = GetAttr(XMLATT_TYPE, circuit_type);
-									circuit_subtype = GetAttr(XMLATT_SUBTYPE, circuit_subtype);
+									description = ReadString(_f4612_, description);
+									copyright_message = ReadString(XMLATT_COPYRIGHT, copyright_message);
+									user_data = ReadString(_f45fb_, user_data);
+									circuit_type = ReadString(_f4576_, circuit_type);
+									circuit_subtype = ReadString(XMLATT_SUBTYPE, circuit_subtype);
 
 									// The stored next id is used only when ids are read as-is;
 									// otherwise it stays 0.
 									if (read_ids)
 									{
-										next_id = GetAttr(XMLATT_NEXT_ID, next_id);
+										next_id = ReadLongAttribute(XMLATT_NEXT_ID, next_id);
 									}
 								}
 
@@ -236,19 +236,19 @@ namespace FTLib
                                                         }
                                                     }
 
-                                                    show_description = GetAttr(XMLATT_SHOW_DESCRIPTION, show_description);
-                                                    show_pin_numbers = GetAttr(XMLATT_PIN_NUMBERS, show_pin_numbers);
-                                                    show_device_tags = GetAttr(XMLATT_DEVICE_TAGS, show_device_tags);
+                                                    show_description = ReadBoolAttribute(XMLATT_SHOW_DESCRIPTION, show_description);
+                                                    show_pin_numbers = ReadBoolAttribute(XMLATT_PIN_NUMBERS, show_pin_numbers);
+                                                    show_device_tags = ReadBoolAttribute(XMLATT_DEVICE_TAGS, show_device_tags);
                                                     dimension_display = GetEnumAttr(XMLATT_DIMENSIONS, dimension_display);
                                                     symbol_location = GetEnumAttr(XMLATT_SYMBOL_LOCATION, symbol_location);
-                                                    show_tube_labels = GetAttr(XMLATT_TUBE_LABELS, show_tube_labels);
+                                                    show_tube_labels = ReadBoolAttribute(XMLATT_TUBE_LABELS, show_tube_labels);
                                                 }
                                             }
                                             else if (input.Name == XMLTAG_CIRCUIT)
                                             {
                                                 if (input.HasAttributes)
                                                 {
-                                                    auto_display = GetAttr(XMLATT_AUTO, auto_display);
+                                                    auto_display = ReadBoolAttribute(XMLATT_AUTO, auto_display);
                                                 }
 
                                                 if (!input.IsEmptyElement)
@@ -258,18 +258,18 @@ namespace FTLib
                                             }
                                             else if (input.Name == XMLTAG_PAGE_FORMAT)
                                             {
-                                                sheet.width = GetAttr(XMLATT_WIDTH, sheet.width);
-                                                sheet.height = GetAttr(XMLATT_HEIGHT, sheet.height);
-                                                sheet.landscape = GetAttr(XMLATT_LANDSCAPE, sheet.landscape);
+                                                sheet.width = GetAttr(_f4554_, sheet.width);
+                                                sheet.height = GetAttr(_f4555_, sheet.height);
+                                                sheet.landscape = GetAttr(_f4688_, sheet.landscape);
                                                 sheet.unit = GetEnumAttr(XMLATT_MEASUREMENT_UNIT, sheet.unit);
-                                                sheet.auto_size = GetAttr(XMLATT_AUTO_SIZE, sheet.auto_size);
+                                                sheet.auto_size = GetAttr(_f4689_, sheet.auto_size);
                                             }
                                             else if (input.Name == XMLTAG_BOUNDARY)
                                             {
-                                                extent.left = GetAttr(XMLATT_LEFT, extent.left);
-                                                extent.top = GetAttr(XMLATT_TOP, extent.top);
-                                                extent.right = GetAttr(XMLATT_RIGHT, extent.right);
-                                                extent.bottom = GetAttr(XMLATT_BOTTOM, extent.bottom);
+                                                extent.left = GetAttr(_f4523_, extent.left);
+                                                extent.top = GetAttr(_f4526_, extent.top);
+                                                extent.right = GetAttr(_f4525_, extent.right);
+                                                extent.bottom = GetAttr(_f4528_, extent.bottom);
                                                 extent.unit = GetEnumAttr(XMLATT_MEASUREMENT_UNIT, extent.unit);
                                             }
                                             else if (input.Name == XMLTAG_GR_BOUNDARY)
@@ -278,31 +278,31 @@ namespace FTLib
                                                 // base, so line_scale is the factor against that
                                                 // base; for example 3 mm gives 3 / 1.5 = 2.0, and a
                                                 // missing attribute gives 1.0.
-                                                double width = GetAttr(XMLATT_SIZE, 1.5);
-                                                line_unit = GetEnumAttr(XMLATT_MEASUREMENT_UNIT, FTUnitLength.Unit_mm);
+                                                double width = ReadDoubleAttribute(_f4681_, 1.5);
+                                                line_unit = ReadFTUnitLength(XMLATT_MEASUREMENT_UNIT, FTUnitLength.Unit_mm);
 
                                                 line_scale = FTConvert.ToMillimeters(width, line_unit) / 1.5;
-                                                auto_line = GetAttr(XMLATT_AUTO, auto_line);
+                                                auto_line = ReadBoolAttribute(XMLATT_AUTO, auto_line);
                                             }
                                             else if (input.Name == XMLTAG_STANDARD)
                                             {
-                                                standard_name = GetAttr(XMLATT_NAME, null);
+                                                standard_name = GetAttr(_f45ee_, null);
                                             }
                                             else if (input.Name == XMLTAG_SCHEME)
                                             {
-                                                scheme_name = GetAttr(XMLATT_NAME, null);
+                                                scheme_name = GetAttr(_f45ee_, null);
                                             }
-                                            else if (input.Name == XMLTAG_FONT)
+                                            else if (input.Name == _f456a_)
                                             {
                                                 // The font path is first resolved against
                                                 // base_directory; if that file is missing, it falls
                                                 // back to the directory of the loaded file.
-                                                font_path = GetAbsPath(GetAttr(XMLATT_PATH, ""), base_directory);
+                                                font_path = GetAbsPath(ReadString(XMLATT_PATH, ""), base_directory);
                                                 bool not_exists = !File.Exists(font_path) && filename != null;
 
                                                 if (not_exists)
                                                 {
-                                                    font_path = GetAbsPath(GetAttr(XMLATT_PATH, ""), Path.GetDirectoryName(filename));
+                                                    font_path = GetAbsPath(ReadString(XMLATT_PATH, ""), Path.GetDirectoryName(filename));
                                                 }
                                             }
                                             else if (input.Name == XMLTAG_USER_ATTRIBUTES)
@@ -312,9 +312,9 @@ namespace FTLib
                                                     user_attributes.AddRange(Parse_Attributes());
                                                 }
                                             }
-                                            else if (input.Name == XMLTAG_PARTS_LIST)
+                                            else if (input.Name == _f4645_)
                                             {
-                                                parts_list.file_name = GetAbsPath(GetAttr(XMLATT_PATH, ""), base_directory);
+                                                parts_list.file_name = GetAbsPath(ReadString(XMLATT_PATH, ""), base_directory);
                                                 try
                                                 {
                                                     // FullPath may throw on a malformed path; the catch
@@ -323,14 +323,14 @@ namespace FTLib
                                                     if (not_exists)
                                                     {
                                                         parts_list.file_name =
-                                                            GetAbsPath(GetAttr(XMLATT_PATH, ""), Path.GetDirectoryName(filename));
+                                                            GetAbsPath(ReadString(XMLATT_PATH, ""), Path.GetDirectoryName(filename));
                                                     }
                                                 }
                                                 catch
                                                 {
                                                 }
 
-                                                parts_list.auto_update = GetAttr(XMLATT_AUTO, false);
+                                                parts_list.auto_update = ReadBoolAttribute(XMLATT_AUTO, false);
 
                                                 if (!input.IsEmptyElement)
                                                 {
@@ -346,15 +346,15 @@ namespace FTLib
                                                 project_path = GetAttr(XMLATT_PROJECT_PATH, null);
                                                 project_name = GetAttr(XMLATT_PROJECT_NAME, null);
                                                 project_page = GetAttr(XMLATT_PROJECT_PAGE, null);
-                                                project_inherit = GetAttr(XMLATT_INHERIT, project_inherit);
-                                                project_locked = GetAttr(XMLATT_LOCKED, project_locked);
+                                                project_inherit = ReadBoolAttribute(_f4626_, project_inherit);
+                                                project_locked = ReadBoolAttribute(XMLATT_LOCKED, project_locked);
                                             }
                                             else if (input.Name == XMLTAG_DESIGNATION_STYLE)
                                             {
                                                 style_name = GetAttr(XMLATT_STYLE_NAME, null);
                                                 use_style = GetAttr(XMLATT_USE_STYLE, FTConst.DEFAULT_USE_STYLE);
                                             }
-                                            else if (input.Name == XMLTAG_PAGE_DIVISION)
+                                            else if (input.Name == _f461a_)
                                             {
                                                 page_division_data.columns = GetEnumAttr(XMLATT_COLUMNS, page_division_data.columns);
                                                 page_division_data.rows = GetEnumAttr(XMLATT_ROWS, page_division_data.rows);
@@ -362,13 +362,13 @@ namespace FTLib
                                                 // Inheriting from the library wins over inheriting
                                                 // from current paths when both flags are set; with
                                                 // neither, the default mode is kept.
-                                                bool inherit_from_library = GetAttr(XMLATT_AUTO, false);
+                                                bool inherit_from_library = ReadBoolAttribute(XMLATT_AUTO, false);
 
                                                 if (inherit_from_library)
                                                 {
                                                     page_division_data.inheritance = PageDivisionData.InheritMode.FromLibrary;
                                                 }
-                                                else if (GetAttr(string_inherit_from_current_paths, false))
+                                                else if (ReadBoolAttribute(string_inherit_from_current_paths, false))
                                                 {
                                                     page_division_data.inheritance = PageDivisionData.InheritMode.FromCurrentPaths;
                                                 }
@@ -385,15 +385,15 @@ namespace FTLib
                                                         {
                                                             if (input.Name == XMLTAG_COLUMNS)
                                                             {
-                                                                page_division_data.column_style = GetEnumAttr(XMLATT_VALUE, page_division_data.column_style);
+                                                                page_division_data.column_style = GetEnumAttr(_f45e0_, page_division_data.column_style);
                                                             }
                                                             else if (input.Name == XMLTAG_ROWS)
                                                             {
-                                                                page_division_data.row_style = GetEnumAttr(XMLATT_VALUE, page_division_data.row_style);
+                                                                page_division_data.row_style = GetEnumAttr(_f45e0_, page_division_data.row_style);
                                                             }
                                                             else
                                                             {
-                                                                TagNotFoundWarning();
+                                                                SkipElement();
                                                             }
                                                         }
                                                         else if (input.NodeType == XmlNodeType.EndElement) break;
@@ -402,7 +402,7 @@ namespace FTLib
                                             }
                                             else
                                             {
-                                                TagNotFoundWarning();
+                                                SkipElement();
                                             }
                                         }
                                         else if (input.NodeType == XmlNodeType.EndElement)
@@ -410,15 +410,15 @@ namespace FTLib
                                     }
                                 }
 							}
-							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_DRAW)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_DRAW)
 							{
 								parts_list_settings = Parse_Parts_List_Settings();
 							}
-							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_FAULTS)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_FAULTS)
 							{
 								fault_data = Parse_Fault_Data();
 							}
-							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_GRAPHICS)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_GRAPHICS)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -430,7 +430,7 @@ namespace FTLib
 											{
 												if (input.HasAttributes)
 												{
-													string tag = GetAttr(XMLATT_NAME, "");
+													string tag = ReadString(_f45ee_, "");
 													if (tag.Length > 0)
 													{
 														// Embedded graphics are written to temp files;
@@ -472,7 +472,7 @@ namespace FTLib
 													}
 												}
 											}
-											else TagNotFoundWarning();
+											else SkipElement();
 										}
 										else if (input.NodeType == XmlNodeType.EndElement)
 										{
@@ -481,7 +481,7 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_SYMBOLS)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_SYMBOLS)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -489,13 +489,13 @@ namespace FTLib
 									{
 										if (input.NodeType == XmlNodeType.Element)
 										{
-											if (input.Name == XMLTAG_SYMBOL)
+											if (input.Name == _f459b_)
 											{
 												if (!input.IsEmptyElement)
 												{
 													// Symbols without a name are skipped, because
 													// components find their graphics by this name.
-													string tag = GetAttr(XMLATT_NAME, "");
+													string tag = ReadString(_f45ee_, "");
 													if (tag != null && tag.Length > 0)
 													{
 														FTComponent.ComponentGraphics graphics = Parse_Symbol_Graphics(
@@ -520,7 +520,7 @@ namespace FTLib
 													}
 												}
 											}
-											else TagNotFoundWarning();
+											else SkipElement();
 										}
 										else if (input.NodeType == XmlNodeType.EndElement)
 										{
@@ -529,7 +529,7 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_SYMBOL_XML)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_SYMBOL_XML)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -541,13 +541,13 @@ namespace FTLib
 											{
 												if (!input.IsEmptyElement)
 												{
-													string tag = GetAttr(XMLATT_NAME, "");
+													string tag = ReadString(_f45ee_, "");
 													// The definition is kept as raw XML and parsed later
 													// per component; a repeated name keeps the last one.
 													list_symbol_definitions[tag] = input.ReadOuterXml();
 												}
 											}
-											else TagNotFoundWarning();
+											else SkipElement();
 										}
 										else if (input.NodeType == XmlNodeType.EndElement)
 										{
@@ -556,7 +556,7 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_SUBCIRCUITS)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_SUBCIRCUITS)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -568,11 +568,11 @@ namespace FTLib
 											{
 												if (!input.IsEmptyElement)
 												{
-													string tag = GetAttr(XMLATT_NAME, "");
+													string tag = ReadString(_f45ee_, "");
 													list_subcircuit_definitions[tag] = input.ReadOuterXml();
 												}
 											}
-											else TagNotFoundWarning();
+											else SkipElement();
 										}
 										else if (input.NodeType == XmlNodeType.EndElement)
 										{
@@ -581,7 +581,7 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_INCLUDES)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_INCLUDES)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -593,9 +593,9 @@ namespace FTLib
 											{
 												if (!input.IsEmptyElement)
 												{
-													string file = GetAttr(XMLATT_NAME, "");
+													string file = ReadString(_f45ee_, "");
 													// A missing version reads as 0.
-													int include_version = GetAttr(XMLATT_VERSION, 0);
+													int include_version = ReadIntegerAttribute(_f4597_, 0);
 													if (file != null && file.Length > 0)
 													{
 														byte[] data = Parse_Base64_Data();
@@ -612,7 +612,7 @@ namespace FTLib
 													}
 												}
 											}
-											else TagNotFoundWarning();
+											else SkipElement();
 										}
 										else if (input.NodeType == XmlNodeType.EndElement)
 										{
@@ -621,7 +621,7 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_SYMBOL_DEFINITIONS)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_SYMBOL_DEFINITIONS)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -635,24 +635,24 @@ namespace FTLib
 												{
 													try
 													{
-														string name = GetAttr(XMLATT_NAME, null);
+														string name = GetAttr(_f45ee_, null);
 														if (name != null && name.Length > 0)
 														{
 															FTCircuit.SymbolDefinition definition = new FTCircuit.SymbolDefinition(name);
-															definition.comment = GetAttr(XMLATT_COMMENT, "");
-															string group = GetAttr(XMLATT_GROUP, null);
+															definition.comment = ReadString(_f4624_, "");
+															string group = GetAttr(_f4574_, null);
 															if (group != null)
 															{
 																definition.group = group;
 															}
-															definition.visible = GetAttr(XMLATT_VISIBLE, true);
-															definition.offset_x = GetAttr(XMLATT_OFFSET_X, 0.0);
-															definition.offset_y = GetAttr(XMLATT_OFFSET_Y, 0.0);
-															definition.anchor_x = GetAttr(XMLATT_ANCHOR_X, 0.5);
-															definition.anchor_y = GetAttr(XMLATT_ANCHOR_Y, 0.5);
-															definition.text_height = GetAttr(XMLATT_TEXT_HEIGHT, 3.0);
-															definition.spacing = GetAttr(XMLATT_SPACING, 0.25);
-															definition.text_offset = GetAttr(XMLATT_TEXT_OFFSET, -2.0);
+															definition.visible = ReadBoolAttribute(_f462f_, true);
+															definition.offset_x = ReadDoubleAttribute(_f458a_, 0.0);
+															definition.offset_y = ReadDoubleAttribute(_f458b_, 0.0);
+															definition.anchor_x = ReadDoubleAttribute(XMLATT_ANCHOR_X, 0.5);
+															definition.anchor_y = ReadDoubleAttribute(XMLATT_ANCHOR_Y, 0.5);
+															definition.text_height = ReadDoubleAttribute(XMLATT_TEXT_HEIGHT, 3.0);
+															definition.spacing = ReadDoubleAttribute(XMLATT_SPACING, 0.25);
+															definition.text_offset = ReadDoubleAttribute(XMLATT_TEXT_OFFSET, -2.0);
 
 															List<FTCircuit.SymbolDefinition.Variant> variants = new List<FTCircuit.SymbolDefinition.Variant>();
 															// Variant names must be unique within a definition;
@@ -671,12 +671,12 @@ namespace FTLib
 																			if (input.HasAttributes)
 																			{
 																				FTCircuit.SymbolDefinition.Variant variant = new FTCircuit.SymbolDefinition.Variant();
-																				variant.name = GetAttr(XMLATT_DESCRIPTION, null);
-																				variant.scale_x = GetScaleAttr(XMLATT_SCALE_X, 1.0);
-																				variant.scale_y = GetScaleAttr(XMLATT_SCALE_Y, 1.0);
-																				variant.rotation = GetAttr(XMLATT_ROTATION, 0.0);
-																				variant.x = GetAttr(XMLATT_X, 0.0);
-																				variant.y = GetAttr(XMLATT_Y, 0.0);
+																				variant.name = GetAttr(_f4612_, null);
+																				variant.scale_x = GetScaleAttr(_f4588_, 1.0);
+																				variant.scale_y = GetScaleAttr(_f4589_, 1.0);
+																				variant.rotation = ReadDoubleAttribute(_f4564_, 0.0);
+																				variant.x = ReadDoubleAttribute(XMLATT_X, 0.0);
+																				variant.y = ReadDoubleAttribute(XMLATT_Y, 0.0);
 
 																				if (!input.IsEmptyElement)
 																				{
@@ -684,12 +684,12 @@ namespace FTLib
 																					{
 																						if (input.NodeType == XmlNodeType.Element)
 																						{
-																							if (input.Name == XMLTAG_TEXT_MAPPING)
+																							if (input.Name == _f4644_)
 																							{
-																								string key = GetAttr(XMLATT_PATH, "");
+																								string key = ReadString(XMLATT_PATH, "");
 																								if (key.Length > 0)
 																								{
-																									string value = GetAttr(XMLATT_TEXT, "");
+																									string value = ReadString(_f4568_, "");
 																									// A repeated mapping path keeps the last value.
 																									if (variant.TextMapping == null)
 																									{
@@ -720,7 +720,7 @@ namespace FTLib
 																				}
 																			}
 																		}
-																		else TagNotFoundWarning();
+																		else SkipElement();
 																	}
 																	else if (input.NodeType == XmlNodeType.EndElement)
 																	{
@@ -738,7 +738,7 @@ namespace FTLib
 													}
 												}
 											}
-											else TagNotFoundWarning();
+											else SkipElement();
 										}
 										else if (input.NodeType == XmlNodeType.EndElement)
 										{
@@ -747,11 +747,11 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_LAYERS)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_LAYERS)
 							{
 								drawing_layers = Parse_Drawing_Layers();
 							}
-							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_CIRCUIT)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_CIRCUIT)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -763,24 +763,24 @@ namespace FTLib
 											// Parse_Component registers each result in
 											// list_components so that later references by name
 											// resolve.
-											if (input.Name == XMLTAG_COMPONENT
-												|| input.Name == XMLTAG_GROUP
-												|| input.Name == XMLTAG_TEXT
+											if (input.Name == _f4570_
+												|| input.Name == _f4574_
+												|| input.Name == _f4568_
 												|| input.Name == XMLTAG_LINE_END
 												|| input.Name == XMLVAL_DRAW
 												|| input.Name == XMLTAG_SHAPE
 												|| input.Name == XMLTAG_IMAGE
-												|| input.Name == XMLTAG_LABEL
-												|| input.Name == XMLTAG_FRAME
-												|| input.Name == XMLTAG_TERMINAL_STRIP
+												|| input.Name == _f4584_
+												|| input.Name == _f4623_
+												|| input.Name == _f4650_
 												|| input.Name == XMLVAL_PLUG
-												|| input.Name == XMLTAG_CABLE
-												|| input.Name == XMLTAG_COMMENT
-												|| input.Name == XMLTAG_CROSS_REFERENCE)
+												|| input.Name == _f45aa_
+												|| input.Name == _f4624_
+												|| input.Name == _f4535_)
 											{
 												if (input.HasAttributes)
 												{
-													string tag = GetAttr(XMLATT_NAME, "");
+													string tag = ReadString(_f45ee_, "");
 													if (tag != null && tag.Length > 0)
 													{
 														FTComponent comp = Parse_Component(
@@ -820,12 +820,12 @@ namespace FTLib
 													}
 												}
 											}
-											else if (input.Name == XMLTAG_LINE)
+											else if (input.Name == _f4541_)
 											{
 												if (input.HasAttributes)
 												{
-													string tag = GetAttr(XMLATT_NAME, "");
-													string line_type = GetAttr(XMLATT_TYPE, "");
+													string tag = ReadString(_f45ee_, "");
+													string line_type = ReadString(_f4576_, "");
 
 													if (!input.IsEmptyElement)
 													{
@@ -863,8 +863,8 @@ namespace FTLib
 																	{
 																		// The fluid level defaults to 1; the plug type
 																		// forces level 0.
-																		line.fluid.level = GetAttr(XMLATT_LEVEL, 1);
-																		string fluid_type = GetAttr(XMLATT_SAVE_TYPE, "");
+																		line.fluid.level = GetAttr(_f4581_, 1);
+																		string fluid_type = ReadString(_f4576_, "");
 																		if (fluid_type == XMLVAL_PLUG)
 																		{
 																			line.fluid.level = 0;
@@ -881,22 +881,22 @@ namespace FTLib
 																	if (!String.IsNullOrEmpty(line_type))
 																	{
 																		FTLine line = Get_Or_Create_Line(line_hash, tag, line_type);
-																		string param_name = GetAttr(XMLATT_NAME, "");
+																		string param_name = ReadString(_f45ee_, "");
 																		FTKB.ModelicaModel.Parameter param = line.Model.FindParameter(param_name);
 																		if (param != null)
 																		{
-																			string variable = GetAttr(XMLATT_VARIABLE, null);
+																			string variable = GetAttr(_f4686_, null);
 																			if (!String.IsNullOrWhiteSpace(variable))
 																			{
 																				param.variable = variable;
-																				param.variable_min = GetAttr(XMLATT_VARIABLE_MIN, double.NaN);
-																				param.variable_max = GetAttr(XMLATT_VARIABLE_MAX, double.NaN);
+																				param.variable_min = ReadDoubleAttribute(XMLATT_VARIABLE_MIN, double.NaN);
+																				param.variable_max = ReadDoubleAttribute(XMLATT_VARIABLE_MAX, double.NaN);
 																				// variable_type is 1 for an integer variable and 0
 																				// otherwise.
-																				param.variable_type = GetAttr(XMLATT_VARIABLE_INTEGER, false) ? 1 : 0;
+																				param.variable_type = ReadBoolAttribute(XMLATT_VARIABLE_INTEGER, false) ? 1 : 0;
 																			}
 
-																			string formula = GetAttr(XMLATT_FORMULA, null);
+																			string formula = GetAttr(_f4539_, null);
 																			if (!String.IsNullOrWhiteSpace(formula))
 																			{
 																				param.formula = formula;
@@ -904,32 +904,32 @@ namespace FTLib
 
 																			// The file stores editable, so read_only is its
 																			// negation and defaults to false.
-																			param.read_only = !GetAttr(XMLATT_EDITABLE, true);
+																			param.read_only = !ReadBoolAttribute(_f462e_, true);
 
-																			string unit = GetAttr(XMLATT_MEASUREMENT_UNIT, "");
+																			string unit = ReadString(XMLATT_MEASUREMENT_UNIT, "");
 																			if (param is FTKB.ModelicaModel.FTParameterReal)
 																			{
-																				param.SetValue(GetAttr(XMLATT_VALUE, 0.0), unit);
+																				param.SetValue(ReadDoubleAttribute(_f45e0_, 0.0), unit);
 																				// Slider limits fall back to the parameter's
 																				// defaults in the stored unit, so the unit must be
 																				// read before them.
-																				param.SetSliderMinValue(GetAttr(XMLATT_MIN, param.GetDefaultMin(unit)), unit);
-																				param.SetSliderMaxValue(GetAttr(XMLATT_MAX, param.GetDefaultMax(unit)), unit);
+																				param.SetSliderMinValue(GetAttr(_f45e3_, param.GetDefaultMin(unit)), unit);
+																				param.SetSliderMaxValue(GetAttr(_f45e4_, param.GetDefaultMax(unit)), unit);
 																			}
 
 																			if (param is FTKB.ModelicaModel.FTParameterInt)
 																			{
-																				param.SetValue(GetAttr(XMLATT_VALUE, 0), unit);
+																				param.SetValue(GetAttr(_f45e0_, 0), unit);
 																			}
 
 																			if (param is FTKB.ModelicaModel.FTParameterBool)
 																			{
-																				param.SetValue(GetAttr(XMLATT_VALUE, false));
+																				param.SetValue(ReadBoolAttribute(_f45e0_, false));
 																			}
 
 																			if (param is FTKB.ModelicaModel.FTParameterString)
 																			{
-																				param.SetValue(GetAttr(XMLATT_VALUE, ""));
+																				param.SetValue(ReadString(_f45e0_, ""));
 																			}
 																		}
 																	}
@@ -951,12 +951,12 @@ namespace FTLib
 																	if (input.HasAttributes)
 																	{
 																		FTLine line = Get_Or_Create_Line(line_hash, tag, line_type);
-																		line.Model.show_name = GetAttr(XMLATT_DESCRIPTION, false);
-																		line.Model.show_values = GetAttr(XMLATT_VALUES, true);
-																		line.Model.show_units = GetAttr(XMLATT_MEASUREMENT_UNIT, true);
+																		line.Model.show_name = ReadBoolAttribute(_f4612_, false);
+																		line.Model.show_values = ReadBoolAttribute(XMLATT_VALUES, true);
+																		line.Model.show_units = ReadBoolAttribute(XMLATT_MEASUREMENT_UNIT, true);
 																	}
 																}
-																else TagNotFoundWarning();
+																else SkipElement();
 															}
 															else if (input.NodeType == XmlNodeType.EndElement)
 															{
@@ -971,8 +971,8 @@ namespace FTLib
 												// Dock elements give "component.connector" pairs;
 												// only the first dot splits, so connector names may
 												// hold further dots.
-												string from = GetAttr(XMLATT_FROM, "");
-												string to = GetAttr(XMLATT_TO, "");
+												string from = ReadString(XMLATT_FROM, "");
+												string to = ReadString(XMLATT_TO, "");
 												FTConnector con1 = null;
 												FTConnector con2 = null;
 
@@ -994,8 +994,8 @@ namespace FTLib
 															// A junction has one logical connector, so its first
 															// connector is used whatever name the reference
 															// gives.
-															con1 = comp1.object_type == FTObject.ObjectType.Junction ? comp1.GetFirstConnector() : comp1.FindConnector(con1_name);
-															con2 = comp2.object_type == FTObject.ObjectType.Junction ? comp2.GetFirstConnector() : comp2.FindConnector(con2_name);
+															con1 = comp1.ObjType == FTObject.ObjectType.Junction ? comp1.GetFirstConnector() : comp1.FindConnector(con1_name);
+															con2 = comp2.ObjType == FTObject.ObjectType.Junction ? comp2.GetFirstConnector() : comp2.FindConnector(con2_name);
 
 															if (con1 != null && con2 != null)
 															{
@@ -1007,13 +1007,13 @@ namespace FTLib
 											}
 											else if (input.Name == XMLTAG_CONNECTION)
 											{
-												string from = GetAttr(XMLATT_FROM, "");
-												string to = GetAttr(XMLATT_TO, "");
-												string line_tag = GetAttr(XMLATT_LINE, null);
+												string from = ReadString(XMLATT_FROM, "");
+												string to = ReadString(XMLATT_TO, "");
+												string line_tag = GetAttr(_f4541_, null);
 												// Read before the points, because the line's
 												// properties are only applied once a connection is
 												// made.
-												bool transient = GetAttr("transient", false);
+												bool transient = ReadBoolAttribute("transient", false);
 												FTConnector con1 = null;
 												FTConnector con2 = null;
 
@@ -1033,8 +1033,8 @@ namespace FTLib
 															string con1_name = from.Substring(from.IndexOf('.') + 1);
 															string con2_name = to.Substring(to.IndexOf('.') + 1);
 
-															con1 = comp1.object_type == FTObject.ObjectType.Junction ? comp1.GetFirstConnector() : comp1.FindConnector(con1_name);
-															con2 = comp2.object_type == FTObject.ObjectType.Junction ? comp2.GetFirstConnector() : comp2.FindConnector(con2_name);
+															con1 = comp1.ObjType == FTObject.ObjectType.Junction ? comp1.GetFirstConnector() : comp1.FindConnector(con1_name);
+															con2 = comp2.ObjType == FTObject.ObjectType.Junction ? comp2.GetFirstConnector() : comp2.FindConnector(con2_name);
 
 															if (con1 != null && con2 != null)
 															{
@@ -1068,7 +1068,7 @@ namespace FTLib
 																// file's number format, e.g. "0,0 10,0 10,5" gives
 																// three points; a single point means Connect without
 																// a path.
-																string point_string = GetAttr(XMLATT_POINTS, "0,0");
+																string point_string = ReadString(_f4567_, "0,0");
 																if (point_string.Length > 0)
 																{
 																	string[] point_list = point_string.Split(' ');
@@ -1113,7 +1113,7 @@ namespace FTLib
 																			line.properties = source.properties;
 																			line.UserAttributes = source.UserAttributes;
 																			line.DKI = source.DKI;
-																			if (SharedResources.IsEdition(SharedResources.Edition.FluidDrawV7))
+																			if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7))
 																			{
 																				line.link_info = source.link_info;
 																			}
@@ -1147,33 +1147,33 @@ namespace FTLib
 
 																		if (read_ids)
 																		{
-																			line.ID = GetAttr(XMLATT_ID, line.ID);
+																			line.ID = ReadLongAttribute(XMLATT_ID, line.ID);
 																		}
 
 																		line.transient = transient;
-																		line.drawing_only = GetAttr(XMLVAL_DRAW, false);
+																		line.drawing_only = ReadBoolAttribute(XMLVAL_DRAW, false);
 																		// Whether the line shows in tube or wiring lists
 																		// defaults to its drawing-only flag.
 																		line.display_in_tube_or_wiring_lists = GetAttr(XMLATT_IN_LISTS, line.drawing_only);
-																		line.GraphProps.color = GetAttr(XMLATT_COLOR, Color.Black);
-																		line.GraphProps.show_flow_direction = GetAttr(XMLATT_FLOW_DIRECTION, false);
-																		line.GraphProps.show_crossing = GetAttr(XMLATT_CROSSING, false);
+																		line.GraphProps.color = ReadColorAttribute(_f4548_, Color.Black);
+																		line.GraphProps.show_flow_direction = ReadBoolAttribute(XMLATT_FLOW_DIRECTION, false);
+																		line.GraphProps.show_crossing = ReadBoolAttribute(XMLATT_CROSSING, false);
 																		// Flow direction is turned off for lines that do not
 																		// support it, whatever the file says.
 																		if (line.GraphProps.show_flow_direction && !line.supports_flow_direction)
 																		{
 																			line.GraphProps.show_flow_direction = false;
 																		}
-																		line.GraphProps.thickness = GetAttr(XMLATT_WIDTH, default_line_width);
-																		line.GraphProps.style = GetEnumAttr(XMLATT_STYLE, LineStyle.STY_STDLINE);
-																		line.GraphProps.layer = GetAttr(XMLATT_LAYER, 1);
-																		line.GraphProps.start_cap = GetEnumAttr(XMLATT_START_CAP, LineEndCap.CAP_NONE);
-																		line.GraphProps.end_cap = GetEnumAttr(XMLATT_END_CAP, LineEndCap.CAP_NONE);
+																		line.GraphProps.thickness = GetAttr(_f4554_, default_line_width);
+																		line.GraphProps.style = ReadLineStyle(_f4550_, LineStyle.STY_STDLINE);
+																		line.GraphProps.layer = ReadIntegerAttribute(_f45ef_, 1);
+																		line.GraphProps.start_cap = ReadLineEndCap(_f4551_, LineEndCap.CAP_NONE);
+																		line.GraphProps.end_cap = ReadLineEndCap(_f4552_, LineEndCap.CAP_NONE);
 
-																		if (GetAttr(XMLATT_SELECTED, false))
+																		if (ReadBoolAttribute(_f4630_, false))
 																		{
 																			line.GraphProps.state = FTLine.LineGraphics.State.Selected;
-																			int selected_point = GetAttr(XMLATT_SELECTED_POINT, -1);
+																			int selected_point = ReadIntegerAttribute(XMLATT_SELECTED_POINT, -1);
 																			// The selected point is kept only if it is inside
 																			// the line's point list.
 																			if (selected_point >= 0 && selected_point < line.GraphProps.point.Count)
@@ -1235,7 +1235,7 @@ namespace FTLib
 																		Parse_Connector_Line(con2, connector_lines);
 																	}
 																}
-																else TagNotFoundWarning();
+																else SkipElement();
 															}
 															else if (input.NodeType == XmlNodeType.EndElement)
 															{
@@ -1245,11 +1245,11 @@ namespace FTLib
 													}
 													else
 													{
-														TagNotFoundWarning();
+														SkipElement();
 													}
 												}
 											}
-											else TagNotFoundWarning();
+											else SkipElement();
 										}
 										else if (input.NodeType == XmlNodeType.EndElement)
 										{
@@ -1258,7 +1258,7 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == XMLVAL_SAVE_TYPE_BACKGROUND)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_BACKGROUND)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -1266,11 +1266,11 @@ namespace FTLib
 									{
 										if (input.NodeType == XmlNodeType.Element)
 										{
-											if (input.Name == XMLTAG_COMPONENT)
+											if (input.Name == _f4570_)
 											{
 												if (input.HasAttributes)
 												{
-													string tag = GetAttr(XMLATT_NAME, "");
+													string tag = ReadString(_f45ee_, "");
 													if (tag != null && tag.Length > 0)
 													{
 														FTComponent comp = Parse_Component(
@@ -1307,7 +1307,7 @@ namespace FTLib
 													}
 												}
 											}
-											else TagNotFoundWarning();
+											else SkipElement();
 										}
 										else if (input.NodeType == XmlNodeType.EndElement)
 										{
@@ -1316,7 +1316,7 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == XMLTAG_FT && GetAttr(XMLATT_SAVE_TYPE, "") == "evaluation")
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == "evaluation")
 							{
 								// The evaluation section is kept as raw inner XML.
 								evaluation_xml = input.ReadInnerXml();
@@ -1328,8 +1328,8 @@ namespace FTLib
 								// they were in that case.
 								if (filename != null)
 								{
-									program_name = GetAttr(XMLATT_PROGRAM, "");
-									last_changed = GetAttr(XMLATT_LAST_CHANGED, DateTime.UtcNow);
+									program_name = ReadString(_f4596_, "");
+									last_changed = ReadDateTime(_f4724_, DateTime.UtcNow);
 
 									// Symbol Editor files take their description from the file
 									// name with a "~" prefix, which the symbol-job recovery
@@ -1358,11 +1358,11 @@ namespace FTLib
 										}
 									}
 
-									file_version = GetAttr(XMLATT_VERSION, "");
+									file_version = ReadString(_f4597_, "");
 
 									if (sym_lib_graphics != null)
 									{
-										format_version = GetAttr(XMLATT_FORMAT_VERSION, "");
+										format_version = ReadString(_f473b_, "");
 										double format_number;
 										// Legacy handling only applies when a symbol library is
 										// supplied; a format version below 1.1 (e.g. "1.0") turns
@@ -1376,7 +1376,7 @@ namespace FTLib
 							}
 							else
 							{
-								TagNotFoundWarning();
+								SkipElement();
 							}
 						}
 					    else if (input.NodeType == XmlNodeType.EndElement)
@@ -1707,7 +1707,7 @@ namespace FTLib
                                     if (cc.Label != null)
                                     {
                                         FTComponent parent = cc.Label;
-                                        if (parent.object_type == FTObject.ObjectType.Text)
+                                        if (parent.ObjType == FTObject.ObjectType.Text)
                                         {
                                             cc.GraphProps.text_rotation = parent.GraphProps.rotation;
                                         }
@@ -1728,7 +1728,7 @@ namespace FTLib
                 #region relink_bridges
                 foreach (FTComponent bridge in components)
                 {
-                    if (bridge.object_type == FTObject.ObjectType.Bridge)
+                    if (bridge.ObjType == FTObject.ObjectType.Bridge)
                     {
                         if (bridge.Bridge == null)
                         {
@@ -1781,7 +1781,7 @@ namespace FTLib
                 #region fix_terminal_strip_connector_mapping
                 foreach (FTComponent t_strip in components)
                 {
-                    if (t_strip.object_type == FTObject.ObjectType.TerminalStrip
+                    if (t_strip.ObjType == FTObject.ObjectType.TerminalStrip
                         && t_strip.TerminalStrip != null
                         && t_strip.TerminalStrip.terminals != null)
                     {
@@ -1811,7 +1811,7 @@ namespace FTLib
                 #region relink_group_to_cables
                 foreach (FTComponent cable in components)
                 {
-                    if (cable.object_type == FTObject.ObjectType.Cable
+                    if (cable.ObjType == FTObject.ObjectType.Cable
                         && cable.GraphProps.Cable != null
                         && cable.GraphProps.Cable.components != null)
                     {
@@ -1884,7 +1884,7 @@ namespace FTLib
                                 FTConnector con_keep = null;
                                 foreach (FTConnector cc in loop_comp.GetAllConnectors(connectors))
                                 {
-                                    if (cc.connector_type == FTObject.ConnectorType.ElectricLabel)
+                                    if (cc.connector_type == FTObject.Domain.ElectricLabel)
                                     {
                                         if (cc.GraphProps.visible == false)
                                         {
@@ -1913,7 +1913,7 @@ namespace FTLib
                     try
                     {
                         if (loop_comp.GraphProps.layer == 0
-                            && loop_comp.object_type == FTObject.ObjectType.Text
+                            && loop_comp.ObjType == FTObject.ObjectType.Text
                             && loop_comp.GraphProps.text_box != null
                             && loop_comp.GraphProps.text_box.is_reference)
                         {
@@ -1973,7 +1973,7 @@ namespace FTLib
                 {
                     try
                     {
-                        if (loop_comp.object_type == FTObject.ObjectType.Branch)
+                        if (loop_comp.ObjType == FTObject.ObjectType.Branch)
                         {
                             FTComponent.BranchData branch = loop_comp.Branch;
                             if (branch != null)
@@ -2140,7 +2140,7 @@ namespace FTLib
                 #region relink_harness_cables
                 foreach (FTComponent harness in components)
                 {
-                    if (harness.object_type == FTObject.ObjectType.Harness && harness.Harness != null && harness.Harness.cables != null)
+                    if (harness.ObjType == FTObject.ObjectType.Harness && harness.Harness != null && harness.Harness.cables != null)
                     {
                         // The cable count attribute is derived from the harness data each load.
                         harness.SetAttribute(FTConst.ATTR_CABLE_COUNT, harness.Harness.cable_count.ToString(), harness.GetAttributeDefinition(FTConst.ATTR_CABLE_COUNT));
@@ -2239,8 +2239,8 @@ namespace FTLib
                     // and harnesses, which may be hidden yet needed.
                     if (!loop_comp.GraphProps.visible
                         && loop_comp.LabelOwner == null
-                        && loop_comp.object_type != FTObject.ObjectType.TerminalStrip
-                        && loop_comp.object_type != FTObject.ObjectType.Harness)
+                        && loop_comp.ObjType != FTObject.ObjectType.TerminalStrip
+                        && loop_comp.ObjType != FTObject.ObjectType.Harness)
                     {
                         purge_list.Add(loop_comp);
                     }
@@ -2278,7 +2278,7 @@ namespace FTLib
 
                 foreach (FTComponent comp in components)
                 {
-                    if (comp.object_type == FTObject.ObjectType.Junction && comp.GetLongAttribute(FTConst.ATTR_HIDDEN) > 0)
+                    if (comp.ObjType == FTObject.ObjectType.Junction && comp.GetLongAttribute(FTConst.ATTR_HIDDEN) > 0)
                     {
                         comp.hidden = true;
                     }
@@ -2471,7 +2471,7 @@ namespace FTLib
 
                 // A page division still at its defaults is derived from the page size and
                 // orientation.
-                if (FTCompare.AreEqual(page_division_data, new PageDivisionData()))
+                if (FTCompare.IsEqual(page_division_data, new PageDivisionData()))
                 {
                     c.page_division.InitFromPage(sheet.WidthInMM, sheet.HeightInMM, sheet.landscape);
                 }
@@ -2549,7 +2549,7 @@ namespace FTLib
                 {
                     // A zero-extent group whose members draw no primitives is deleted together
                     // with its members.
-                    if (comp_remove.object_type == FTObject.ObjectType.Group
+                    if (comp_remove.ObjType == FTObject.ObjectType.Group
                         && FTCompare.IsZero(comp_remove.GraphProps.extent))
                     {
                         bool level_check_passed = true;
@@ -2621,8 +2621,8 @@ namespace FTLib
                         {
                             if (comp_test.GroupParent == null
                                  && (
-                                comp_test.object_type == FTObject.ObjectType.Component
-                                 || comp_test.object_type == FTObject.ObjectType.Macro)
+                                comp_test.ObjType == FTObject.ObjectType.Component
+                                 || comp_test.ObjType == FTObject.ObjectType.Macro)
                                 && comp_test.LabelOwner == null
                                 )
                             {
@@ -2644,7 +2644,7 @@ namespace FTLib
                         {
                             host.DKI.sym_name = c.description.Substring(1);
 
-                            host.object_type = FTObject.ObjectType.Component;
+                            host.ObjType = FTObject.ObjectType.Component;
                         }
                     }
                 }
@@ -2691,7 +2691,7 @@ namespace FTLib
                 {
                     foreach (FTComponent comp_check in c.Components)
                     {
-                        if (comp_check.object_type == FTObject.ObjectType.LineEnd)
+                        if (comp_check.ObjType == FTObject.ObjectType.LineEnd)
                         {
                             try
                             {
@@ -2823,7 +2823,7 @@ namespace FTLib
                 // The circuit starts as changed.
                 c.SetChangedFlag();
 
-                if (SharedResources.IsTrialVersion)
+                if (SharedResources.SaveMode2)
                 {
                     DateTime now = DateTime.Now;
                     TimeSpan diff_u = now.Subtract(c.last_changed);
@@ -2916,7 +2916,7 @@ namespace FTLib
 
                                 foreach (FTComponent comp_inner in comp_loop.Members)
                                 {
-                                    if (comp_inner.object_type == FTObject.ObjectType.Text)
+                                    if (comp_inner.ObjType == FTObject.ObjectType.Text)
                                     {
                                         continue;
                                     }

@@ -6,18 +6,9 @@ using System.IO;
 using System.Windows;
 using System.Xml;
 
-using FTCircuit;
-using FTObject;
-using FTPoint;
-using FTComponent;
-using _c2c_._c2d_;
-using _c47_;
-using FTE_XML_Out;
-using _c249_;
-using _c27a_;
+using static FTLib.FTComponent;
 using System.ComponentModel;
 using System.Linq;
-using FTUnitLength = _c47_.FTUnitLength;
 
 namespace FTLib
 {
@@ -26,12 +17,12 @@ namespace FTLib
 	/// </summary>
 	public partial class XMLInOut
 	{
-		private FTCircuit._c162_ _f4903_()
+		private FTCircuit._c162_ Parse_Drawing_Layers()
 		{
             FTCircuit._c162_
                 lyrscheme = new FTCircuit._c162_();
 
-            bool fix_layer_select = !string.IsNullOrWhiteSpace(_f1cba_) && FTCompare._f3f4b_( _f1cba_, "6.0.0.0" ) < 1;
+            bool fix_layer_select = !string.IsNullOrWhiteSpace(file_version) && FTCompare.CompareVersions( file_version, "6.0.0.0" ) < 1;
             if ( fix_layer_select )
                 lyrscheme._f2da2_ = false;
 
@@ -39,11 +30,11 @@ namespace FTLib
 			{
 				if(input.HasAttributes)
 				{
-					lyrscheme._f2da0_ = _f47d5_(_f4585_, 1);
-					lyrscheme._f2da1_ = _f47de_(_f4632_, true);
+					lyrscheme._f2da0_ = ReadIntegerAttribute(_f4585_, 1);
+					lyrscheme._f2da1_ = ReadBoolAttribute(_f4632_, true);
 
-                    lyrscheme._f1ae6_ = _f47de_( _f4648_, false );
-                    lyrscheme._f2da2_ = _f47de_( _f4626_, lyrscheme._f2da2_ );
+                    lyrscheme._f1ae6_ = ReadBoolAttribute( _f4648_, false );
+                    lyrscheme._f2da2_ = ReadBoolAttribute( _f4626_, lyrscheme._f2da2_ );
 				}
 
 				if(!input.IsEmptyElement)
@@ -58,7 +49,7 @@ namespace FTLib
 								{
 									try
 									{
-										string num_str = _f47b9_(_f45cf_, "0");
+										string num_str = ReadString(_f45cf_, "0");
 										int num = int.Parse(num_str);
 										// Layer numbers outside the Layers array are ignored; a
 										// number that does not parse throws and is swallowed by
@@ -69,13 +60,13 @@ namespace FTLib
 												layer_entry = new FTCircuit._c15e_();
 											lyrscheme.Layers[num] = layer_entry;
 
-											layer_entry.description = _f47b9_(_f45ee_, null);
-											layer_entry._fecf_ = _f47b3_(_f4547_, -1.0);
-											layer_entry._f96b_ = _f47c0_(_f4550_, LineStyle.STY_NO_VALUE);
-											layer_entry.color = _f47df_(_f4548_, Color.Transparent);
+											layer_entry.description = ReadString(_f45ee_, null);
+											layer_entry._fecf_ = ReadDoubleAttribute(_f4547_, -1.0);
+											layer_entry._f96b_ = ReadLineStyle(_f4550_, LineStyle.STY_NO_VALUE);
+											layer_entry.color = ReadColorAttribute(_f4548_, Color.Transparent);
 
-											layer_entry.visible = _f47de_(_f462f_, true);
-											layer_entry.editable = _f47de_(_f462e_, true);
+											layer_entry.visible = ReadBoolAttribute(_f462f_, true);
+											layer_entry.editable = ReadBoolAttribute(_f462e_, true);
 											// Layer 0 is made non-editable whatever the file says.
 											if(num == 0)
 											{
@@ -91,7 +82,7 @@ namespace FTLib
 							}
 							else
 							{
-								_f2b80_();
+								SkipElement();
 							}
 						}
 						else
@@ -117,7 +108,7 @@ namespace FTLib
 		/// list is copied from the library entry for the line's MoName only when the line has none
 		/// yet, so parameters already read are never overwritten.
 		/// </summary>
-		private FTLine _f4904_(Hashtable lines, string line_key, string mo_name)
+		private FTLine Get_Or_Create_Line(Hashtable lines, string line_key, string mo_name)
 		{
 			FTLine line = (FTLine) lines[line_key];
 			if(line == null)
@@ -133,7 +124,7 @@ namespace FTLib
                 }
 
                 // intialize parameter list
-                FTKB._c1e1_ 
+                FTKB.FTClass 
                     pf_bib = null;
 				pf_bib = _f12fb_._f3d23_(line._f3406_.MoName);
 				if(pf_bib != null)
@@ -144,24 +135,24 @@ namespace FTLib
 			return line;
 		}
 		
-		private DesignationFormat _f490b_()
+		private DesignationFormat Get_Designation_Format()
 		{
 			DesignationFormat des_fmt = new DesignationFormat();
 
-			des_fmt.inherit = _f47de_(_f4626_, des_fmt.inherit);
-			des_fmt.fluidic = _f47b9_(_f452b_, des_fmt.fluidic);
-			des_fmt.electric = _f47b9_(_f452c_, des_fmt.electric);
-			des_fmt._f33ff_ = _f47b9_(_f4533_, des_fmt._f33ff_);
-			des_fmt._f400_ = _f47de_(_f4627_, des_fmt._f400_);
-			des_fmt._f401_ = _f47de_(_f4628_, des_fmt._f401_);
-			des_fmt._f1ae7_ = _f47de_(_f4629_, des_fmt._f1ae7_);
-			des_fmt._f1ae8_ = _f47de_(_f462a_, des_fmt._f1ae8_);
-			des_fmt._f254a_ = _f47de_(_f474b_, des_fmt._f254a_);
+			des_fmt.inherit = ReadBoolAttribute(_f4626_, des_fmt.inherit);
+			des_fmt.fluidic = ReadString(_f452b_, des_fmt.fluidic);
+			des_fmt.electric = ReadString(_f452c_, des_fmt.electric);
+			des_fmt.utility = ReadString(_f4533_, des_fmt.utility);
+			des_fmt.flag_fluidic = ReadBoolAttribute(_f4627_, des_fmt.flag_fluidic);
+			des_fmt.flag_electric = ReadBoolAttribute(_f4628_, des_fmt.flag_electric);
+			des_fmt.flag_utility = ReadBoolAttribute(_f4629_, des_fmt.flag_utility);
+			des_fmt.flag_free = ReadBoolAttribute(_f462a_, des_fmt.flag_free);
+			des_fmt.no_brackets = ReadBoolAttribute(_f474b_, des_fmt.no_brackets);
 
 			return des_fmt;
 		}
 		
-		private void _f4817_(FTLine line, string line_key, List<_s5e_> pos_items)
+		private void Parse_Attributes(FTLine line, string line_key, List<_s5e_> pos_items)
 		{
 			while(input.Read())
 			{
@@ -169,16 +160,16 @@ namespace FTLib
 				{
 					if(input.Name == _f45fc_)
 					{
-						line.DKI.part_nr = _f47b9_(_f45e0_, _f12f9_);
+						line.DKI.part_nr = ReadString(_f45e0_, _f12f9_);
 					}
 					else if(input.Name == _f45fe_)
 					{
-						line.designation = _f47b9_(_f45e0_, _f12f9_);
-                        line._f2f1d_ = _f47de_( _f46e9_, false );
+						line.designation = ReadString(_f45e0_, _f12f9_);
+                        line._f2f1d_ = ReadBoolAttribute( _f46e9_, false );
 						
 						// designation-position
 						string
-							des_pos = _f47b9_(_f45d3_, _f12f9_);
+							des_pos = ReadString(_f45d3_, _f12f9_);
 						if(des_pos != null && des_pos.Length > 0)
 						{
 							_s5e_
@@ -186,80 +177,80 @@ namespace FTLib
 							pos_items.Add(pos_item);
 						}
 
-						if(SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7))
+						if(SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7))
 						{
-							line._f340c_._f38df_ = _f47de_( _f4603_, false );
-							line._f340c_._f319f_ = _f47de_( _f4602_, true );
+							line._f340c_.blueprint_object = ReadBoolAttribute( _f4603_, false );
+							line._f340c_._f319f_ = ReadBoolAttribute( _f4602_, true );
                             
 							// prefix
 							string
-								des_prefix = _f47b9_(_f4604_, null);
+								des_prefix = ReadString(_f4604_, null);
 							// A missing prefix attribute sets the default flag; an empty one
 							// clears the flag but leaves the stored prefix unchanged. The postfix
 							// and padding below follow the same rule.
-							line._f340c_._f38dc_ = des_prefix == null;
+							line._f340c_.inherited_in = des_prefix == null;
 							if(des_prefix != null && des_prefix.Length > 0)
-								line._f340c_._f125e_ = des_prefix;
+								line._f340c_.in_id = des_prefix;
 
 							// postfix
 							string
-								des_postfix = _f47b9_(_f4605_, null);
-							line._f340c_._f38de_ = des_postfix == null;
+								des_postfix = ReadString(_f4605_, null);
+							line._f340c_.inherited_loc = des_postfix == null;
 							if(des_postfix != null && des_postfix.Length > 0)
-								line._f340c_._f1260_ = des_postfix;
+								line._f340c_.loc_id = des_postfix;
 
 							// separator
 							string
-								des_sep = _f47b9_(_f4606_, _f12f9_);
+								des_sep = ReadString(_f4606_, _f12f9_);
 							if(des_sep != null && des_sep.Length > 0)
-								line._f340c_._f38da_ = des_sep;
+								line._f340c_.cm_id = des_sep;
 
 							// padding left/right
 							string
-								pad_str = _f47b9_(_f4609_, null);
+								pad_str = ReadString(_f4609_, null);
 							if(pad_str != null)
 								line._f340c_._f38d9_ = pad_str;
 
-							pad_str = _f47b9_(_f460a_, null);
+							pad_str = ReadString(_f460a_, null);
 							if(pad_str != null)
 								line._f340c_._f38db_ = pad_str;
 
 							// padding top/bottom
 							string
-								pad_next_str = _f47b9_(_f4607_, null);
-							line._f340c_._f38dd_ = pad_next_str == null;
+								pad_next_str = ReadString(_f4607_, null);
+							line._f340c_.inherited_circ = pad_next_str == null;
 							if(pad_next_str != null && pad_next_str.Length > 0)
-								line._f340c_._f125f_ = pad_next_str;
+								line._f340c_.circ_id = pad_next_str;
 
 							// designating-system
 							FTComponent.DesignatingSystem
-								dessys = _f47be_(_f4608_, FTComponent.DesignatingSystem._e19e_);
+								dessys = ReadCompDesignatingSystem(_f4608_, FTComponent.DesignatingSystem.Standard);
 							line._f340c_.designating_system = dessys;
 						}
 					}
 					else if(input.Name == _f4612_)
 					{
-						line.DKI.description = _f47b9_(_f45e0_, _f12f9_);
+						line.DKI.description = ReadString(_f45e0_, _f12f9_);
 					}
 					else if(input.Name == _f45ab_)
 					{
 						// movable / not movable can be selected at design-time, it gets a symbol !
-						line.DKI._f1c1c_ = _f47b9_(_f45e0_, null);
+						line.DKI._f1c1c_ = ReadString(_f45e0_, null);
 					}
 					else if(input.Name == _f46c9_)
 					{
 						if(line.Wire != null)
-							line.Wire._f3431_._f342d_ = _f47b9_(_f45d4_, _f12f9_);
+							line.Wire._f3431_._f342d_ = ReadString(_f45d4_, _f12f9_);
 					}
 					else if(input.Name == _f46ca_)
 					{
 						if(line.Wire != null)
-							line.Wire._f3432_._f342d_ = _f47b9_(_f45d4_, _f12f9_);
+							line.Wire._f3432_._f342d_ = ReadString(_f45d4_, _f12f9_);
 					}
 					else if(input.Name == _f46cd_)
 					{
 						if(line.Wire != null)
-							line.Wire._f342a_(_f47de_(_f45e0_, false));
+							line.Wire._f342a_(ReadBoolAttribute(_f45e0_, false));
 					}
 					else if(input.Name == _f45de_ && input.HasAttributes)
 					{
@@ -268,16 +259,16 @@ namespace FTLib
 
 						// plc-mapping
 						string
-							plc_map = _f47b9_(_f45cf_, _f12f9_);
+							plc_map = ReadString(_f45cf_, _f12f9_);
 						// attrib-name
 						string
-							attr_name = _f47b9_(_f45ee_, _f12f9_);
+							attr_name = ReadString(_f45ee_, _f12f9_);
 						// attrib-value
 						string
-							attr_value = _f47b9_(_f45e0_, _f12f9_);
+							attr_value = ReadString(_f45e0_, _f12f9_);
 						// attrib-unit
 						string
-							attr_unit = _f47b9_(_f4624_, _f12f9_);
+							attr_unit = ReadString(_f4624_, _f12f9_);
 
 						// Attributes with no name or no value are dropped entirely, together with
 						// their position.
@@ -298,7 +289,7 @@ namespace FTLib
 								// backwards compatibilty part 1/3
 								// load '~name' as name attribute
 								string
-									oldname = _f47b9_(_f45d1_, _f12f9_);
+									oldname = ReadString(_f45d1_, _f12f9_);
 								// If the old name attribute starts with the marker prefix, it
 								// replaces the attribute name.
 								if(oldname.StartsWith(FTKB._c1e8_._f3d7a_))
@@ -306,7 +297,7 @@ namespace FTLib
 
 								// user defined attribute
 								ca = new ComponentAttribute(attr_name, attr_value, attr_unit);
-								ca._f3884_ = _f47de_(_f4625_, false);
+								ca._f3884_ = ReadBoolAttribute(_f4625_, false);
 								line.UserAttributes.Add(ca);
 							}
 							
@@ -316,7 +307,7 @@ namespace FTLib
 							{
 								// attrib-position
 								string
-									attr_pos = _f47b9_(_f45d3_, _f12f9_);
+									attr_pos = ReadString(_f45d3_, _f12f9_);
 								if(attr_pos != null && attr_pos.Length > 0)
 								{
 									// creata a stub for this attr
@@ -329,7 +320,7 @@ namespace FTLib
 					}
 					else
 					{
-						_f2b80_();
+						SkipElement();
 					}
 				}
 				else
@@ -344,7 +335,7 @@ namespace FTLib
 		/// Reads a list of user attributes until this element ends. An attribute with a PLC mapping
 		/// keeps the mapping alongside its name.
 		/// </summary>
-		private List<ComponentAttribute> _f4817_()
+		private List<ComponentAttribute> Parse_Attributes()
 		{
 			List<ComponentAttribute> user_attrs = new List<ComponentAttribute>();
 
@@ -356,19 +347,19 @@ namespace FTLib
 					{
 						// mapping
 						string
-							plc_mapping = _f47b9_(_f45cf_, _f12f9_);
+							plc_mapping = ReadString(_f45cf_, _f12f9_);
 						// attribute name
 						string
-							attr_name = _f47b9_(_f45ee_, _f12f9_);
+							attr_name = ReadString(_f45ee_, _f12f9_);
 						// attribute value
 						string
-							attr_value = _f47b9_(_f45e0_, _f12f9_);
+							attr_value = ReadString(_f45e0_, _f12f9_);
 						// attribute unit
 						string
-							attr_unit = _f47b9_(_f4624_, _f12f9_);
+							attr_unit = ReadString(_f4624_, _f12f9_);
 						// inherited ?
 						bool
-							inherited = _f47de_( _f4626_, false );
+							inherited = ReadBoolAttribute( _f4626_, false );
 
 						if(attr_name != null && attr_name.Length > 0 && attr_value != null)
 						{
@@ -379,7 +370,7 @@ namespace FTLib
 								// backwards compatibilty part 2/3
 								// load '~name' as name attribute
 								string
-									oldname = _f47b9_(_f45d1_, _f12f9_);
+									oldname = ReadString(_f45d1_, _f12f9_);
 								if(oldname.StartsWith(FTKB._c1e8_._f3d7a_))
 									attr_name = oldname;
 
@@ -395,7 +386,7 @@ namespace FTLib
 					}
 					else
 					{
-						_f2b80_();
+						SkipElement();
 					}
 				}
 				else
@@ -430,22 +421,22 @@ namespace FTLib
 
 							// plc-mapping
 							string
-								plc_map = _f47b9_(_f45cf_, _f12f9_);
+								plc_map = ReadString(_f45cf_, _f12f9_);
 							// attrib-name
-							name = _f47b9_(_f45ee_, _f12f9_);
+							name = ReadString(_f45ee_, _f12f9_);
 							// A PLC mapping, when present, replaces the name, and the attribute is
 							// then marked as not user-defined.
 							name = string.IsNullOrEmpty(plc_map) ? name : plc_map;
 							// prepend
 							bool
-								prep = _f47de_( _f472d_, false );
+								prep = ReadBoolAttribute( _f472d_, false );
 							// show frame
 							bool
-								frame = _f47de_( _f4623_, false );
+								frame = ReadBoolAttribute( _f4623_, false );
 							// The frame-type attribute is read only when the frame is shown;
 							// otherwise the frame style is the non-Rect value.
 							FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle
-								frame_style = frame ? (_f47bd_("frame-type", FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect)) : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle._e1ab_;
+								frame_style = frame ? (ReadTextFrameStyle("frame-type", FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect)) : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle._e1ab_;
 							// designation positions
 							DesignationPos
 								des_pos = _f47dd_( _f460e_, DesignationPos.S );
@@ -460,7 +451,7 @@ namespace FTLib
 						}
 						else
 						{
-							_f2b80_();
+							SkipElement();
 						}
 					}
 					else
@@ -483,7 +474,7 @@ namespace FTLib
 		/// raised to 4.0, and a single-primitive graphic takes the type of its first primitive.
 		/// Compound objects are left unchanged.
 		/// </summary>
-		private static void _f490c_( FTObject.FTComponent new_component )
+		private static void _f490c_( FTComponent new_component )
 		{
 			// In general, create correct type of binary in case of not 'pelletix' type files.
 			// 'pelletix' type files are classified as generic binaries in all cases, since
@@ -553,7 +544,7 @@ namespace FTLib
 					if(	!new_component._f38d5_ && new_component.GraphProps.Layers != null &&
 						new_component.GraphProps.Layers.Length == 2 &&
 						!new_component.GraphProps.Layers[1].visible && 
-						new_component.GraphProps.Layers[1].name == FTConst._f3eca_)
+						new_component.GraphProps.Layers[1].name == FTConst.SvgAnimation)
 					{
 						// Two layers whose second one is hidden and carries the special name mark
 						// the component with the other type and set the flag.
@@ -568,7 +559,7 @@ namespace FTLib
 		/// Leaves the reader on the end tag of the current element. An empty element has no end
 		/// tag, so the method returns at once and reads nothing.
 		/// </summary>
-		private void _f2b80_()
+		private void SkipElement()
 		{
 			// skip the current element including all of its children
 			if(input.IsEmptyElement)
@@ -595,7 +586,7 @@ namespace FTLib
 			}
 		}
 
-		private void _f4817_(_c19a_ frame)
+		private void Parse_Attributes(LayoutData frame)
 		{
 		}
 
@@ -609,8 +600,8 @@ namespace FTLib
             int netlist_modulo = 2, int netlist_remainder = 0,
             _c277_ progress = null)
         {
-            _ = _f2aee_;
-            if (_f2aee_.IsCancellationRequested)
+            _ = cancellation_token;
+            if (cancellation_token.IsCancellationRequested)
                 return null;
 
             FTTreeNode
@@ -619,7 +610,7 @@ namespace FTLib
 			#region 1. read attribute (return if none)
 			if(input.HasAttributes)
 			{
-				tn.text = _f47b9_(_f45ee_, _f12f9_);
+				tn.text = ReadString(_f45ee_, _f12f9_);
 			}
 			#endregion
 
@@ -670,7 +661,7 @@ namespace FTLib
 						{
 							if(input.HasAttributes)
 							{
-								tn._f2d2f_ = _f47de_(_f4626_, tn._f2d2f_);
+								tn._f2d2f_ = ReadBoolAttribute(_f4626_, tn._f2d2f_);
 							}
 
 							if(!input.IsEmptyElement)
@@ -682,41 +673,41 @@ namespace FTLib
 						if(input.Name == _f4667_)
 						{
 							// nuber and velocity
-							tn._f2e39_ = _f47c6_(_f4722_, tn._f2e39_);
-							tn._f2e3a_ = _f47de_(_f4723_, tn._f2e3a_);
+							tn._f2e39_ = ReadCircuitConnectionStyle(_f4722_, tn._f2e39_);
+							tn._f2e3a_ = ReadBoolAttribute(_f4723_, tn._f2e3a_);
 						}
 						else
 						if(input.Name == _f46ac_)
 						{
 							double
-								artwork_zoom = _f47b3_(_f46ae_, 1.5);
+								artwork_zoom = ReadDoubleAttribute(_f46ae_, 1.5);
 							// unit
-							tn._f2e3d_ = _f47c7_(_f4685_, FTUnitLength.Unit_mm);
+							tn._f2e3d_ = ReadFTUnitLength(_f4685_, FTUnitLength.Unit_mm);
 							// The zoom is converted in the file's unit and divided by 1.5, so the
 							// default zoom of 1.5 in mm gives a factor near 1.
-							tn._fea7_ = FTConvert._f3f90_(artwork_zoom, tn._f2e3d_) / 1.5;
-							tn._f2e3e_ = _f47de_(_f4626_, tn._f2e3e_);
+							tn._fea7_ = FTConvert.LengthValue2mm(artwork_zoom, tn._f2e3d_) / 1.5;
+							tn._f2e3e_ = ReadBoolAttribute(_f4626_, tn._f2e3e_);
 						}
 						else
 						if(input.Name == _f4619_)
 						{
 							// 3.2.0 only !
-							tn._f2e2d_.file_name = GetAbsPath(_f47b9_(_f459d_, _f12f9_), base_dir);
-							tn._f2e2d_._f33c3_ = _f47de_(_f4626_, false);
+							tn._f2e2d_.file_name = GetAbsPath(ReadString(_f459d_, _f12f9_), base_dir);
+							tn._f2e2d_._f33c3_ = ReadBoolAttribute(_f4626_, false);
 							if(!input.IsEmptyElement)
-								_f4817_(tn._f2e2d_);
+								Parse_Attributes(tn._f2e2d_);
 						}
 						else
 						if(input.Name == _f459a_ &&
-							_f47b9_(_f4576_, _f12f9_) == _f462b_)
+							ReadString(_f4576_, _f12f9_) == _f462b_)
 						{
-								tn.DrawingLayers = _f4903_();
+								tn.DrawingLayers = Parse_Drawing_Layers();
 						}
 						else
 						if(input.Name == _f4534_)
 						{
 							// circuit designation format
-							tn._f2d23_ = _f490b_();
+							tn._f2d23_ = Get_Designation_Format();
 						}
 						else
 						if(input.Name == _f4603_)
@@ -725,44 +716,44 @@ namespace FTLib
 							if(input.HasAttributes)
 							{
 								// prefix
-								tn._f125e_ = _f47b9_(_f4604_, null);
+								tn._f125e_ = ReadString(_f4604_, null);
 								// postfix
-								tn._f1260_ = _f47b9_(_f4605_, null);
+								tn._f1260_ = ReadString(_f4605_, null);
 								// next-level
-								tn._f125f_ = _f47b9_(_f4607_, null);
+								tn._f125f_ = ReadString(_f4607_, null);
 
 								// internal
-								tn._f2d25_ = _f47de_(_f4746_, tn._f2d25_);
-								tn._f2d26_ = _f47de_(_f4747_, tn._f2d26_);
+								tn._f2d25_ = ReadBoolAttribute(_f4746_, tn._f2d25_);
+								tn._f2d26_ = ReadBoolAttribute(_f4747_, tn._f2d26_);
 							}
 						}
 						else
 						if(input.Name == _f4535_)
 						{
-							tn._f2273_ = _f47b9_(_f4536_, null);
+							tn._f2273_ = ReadString(_f4536_, null);
 							// this is only possible, if it is NOT left by default
-							tn._f24fb_ = _f47de_(_f4602_, FTConst._f3ef9_);
+							tn._f24fb_ = ReadBoolAttribute(_f4602_, FTConst.UseCrossReference);
 						}
 						else
 						if(input.Name == _f4690_)
 						{
-							tn._f2275_ = _f47b9_(_f45cf_, null);
+							tn._f2275_ = ReadString(_f45cf_, null);
 						}
 						else
 						if(input.Name == _f4691_)
 						{
-							tn._f2276_ = _f47b9_(_f45cf_, null);
+							tn._f2276_ = ReadString(_f45cf_, null);
 						}
 						else
 						if(input.Name == _f4692_)
 						{
-							tn._f2277_ = GetAbsPath(_f47b9_(_f459d_, _f12f9_), base_dir);
+							tn._f2277_ = GetAbsPath(ReadString(_f459d_, _f12f9_), base_dir);
 						}
 						else
 						if(input.Name == _f45fb_)
 						{
 							if(!input.IsEmptyElement)
-								tn.UserAttributes = _f4817_();
+								tn.UserAttributes = Parse_Attributes();
 						}
 						else
 						if(input.Name == _f4616_)
@@ -772,7 +763,7 @@ namespace FTLib
 							
 							// reference of circuit (relative to this one!)
 							string
-								fname = _f47b9_(_f459d_, _f12f9_);
+								fname = ReadString(_f459d_, _f12f9_);
 							if(fname != null && fname.Length > 0)
 							{
 								fname = GetAbsPath(fname, base_dir);
@@ -800,7 +791,7 @@ namespace FTLib
 							
 								if(!loaded)
 								{
-									tn._f4247_(fname, _f12fb_, _f4760_, _f4761_);
+									tn._f4247_(fname, _f12fb_, FTFileEncrypted, FTFileInvalid);
 								}
 							}
 						}
@@ -817,7 +808,7 @@ namespace FTLib
 
 								// instance file_name (relative to including circuit !)
 								string
-									instance_fname = _f47b9_(_f45ee_, _f12f9_);
+									instance_fname = ReadString(_f45ee_, _f12f9_);
 								// just in case of error, remove path !
 								try
 								{
@@ -833,19 +824,19 @@ namespace FTLib
 
 								// use extension * also *
 								if(string.IsNullOrEmpty(instance_fname))
-									instance_fname = _f47b9_(_f45ee_, _f12f9_);
+									instance_fname = ReadString(_f45ee_, _f12f9_);
 
 								// template
 								string
-									templ = _f47b9_(_f4615_, _f12f9_);
+									templ = ReadString(_f4615_, _f12f9_);
 
 								// Instance ID: attrib '_f45d0_' is only exists in instance files (since 5.3.7), not in symbol libs !
 								long
-									circinst_id = _f47d7_(_f45d0_, 0);
+									circinst_id = ReadLongAttribute(_f45d0_, 0);
 
 								// attrib '_f462f_' is only exists in instance files (since 5.3.7), not in symbol libs !
 								bool
-									disp_bor_tit = !_f47de_(_f462f_, true);
+									disp_bor_tit = !ReadBoolAttribute(_f462f_, true);
 							
 								// find (perfect btw fallback)! circuit here !
 								FTCircuit
@@ -883,7 +874,7 @@ namespace FTLib
 						}
 						else
 						if(input.Name == _f459a_ &&
-							_f47b9_(_f4576_, _f12f9_) == _f4613_)
+							ReadString(_f4576_, _f12f9_) == _f4613_)
 						{
 							// new netlists *may* already been included in older files,
 							// so this netlist mitgh be *ignored* at all !
@@ -898,8 +889,8 @@ namespace FTLib
 								int
 									nl_hash = 0;
 								string 
-									nl_data = _f47b9_(_f45ee_, _f12f9_);
-								if(SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7))
+									nl_data = ReadString(_f45ee_, _f12f9_);
+								if(SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7))
 								{
 									foreach(char ch in nl_data)
 										nl_hash ^= _f4752_[(int)ch];
@@ -923,7 +914,7 @@ namespace FTLib
 							if (stub_mode && parent == null && skip_netlist)
 							{
 								// we are loading the data for a stub, skip it !
-								_f2b80_();
+								SkipElement();
 							}
 							else
 							{
@@ -943,7 +934,7 @@ namespace FTLib
 						}
 						else
 						{
-							_f2b80_();
+							SkipElement();
 						}
 					}
 					else

@@ -13,8 +13,6 @@ using SD = System.Drawing;
 using WF = System.Windows.Forms;
 
 using ValdeVan.FluidTools.FlexList.Base;
-using ValdeVan.FluidTools.FlexList.Compatibility;
-using ValdeVan.FluidTools.FlexList.LogicalView;
 
 
 using FTComponentList = System.Collections.Generic.List<FTComponent>;
@@ -39,24 +37,24 @@ namespace FTLib {
             total_circuits = 0;
             try {
                 if (filename != null && input == null) {
-                    if (!_f477e_(filename))
+                    if (!OpenInput(filename))
                         return 0;
                 }
                 int current_circuit = 0;
                 while(input.Read()) {
-                    if (input.NodeType == XmlNodeType.Element && _f4766_()) {
+                    if (input.NodeType == XmlNodeType.Element && IsFT2Tag()) {
                         while (input.Read()) {
                             if (input.NodeType == XmlNodeType.Element) {
-                                if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4613_) {
-                                    total_circuits = _f47d5_(_f4618_, total_circuits);
+                                if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4613_) {
+                                    total_circuits = ReadIntegerAttribute(_f4618_, total_circuits);
                                     while (input.Read()) {
                                         if (input.NodeType == XmlNodeType.Element) {
-                                            if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4613_) {
+                                            if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4613_) {
                                                 ++current_circuit;
-                                                _f2b80_();
+                                                SkipElement();
                                             }
                                             else if (!input.IsEmptyElement) {
-                                                _f2b80_();
+                                                SkipElement();
                                             }
                                         }
                                         else if (input.NodeType == XmlNodeType.EndElement) {
@@ -92,11 +90,11 @@ namespace FTLib {
             try {
                 if (filename != null && input == null) {
                     // The password is asked for before the file is opened, and only when a
-                    // callback is set and _f476c_ accepts the file.
-                    if (_f4760_ != null && _f476c_(filename)) {
-                        password = _f4760_(this, filename);
+                    // callback is set and IsEncryptedFluidFile accepts the file.
+                    if (FTFileEncrypted != null && IsEncryptedFluidFile(filename)) {
+                        password = FTFileEncrypted(this, filename);
                     }
-                    if (!_f477e_(filename))
+                    if (!OpenInput(filename))
                         return null;
                 }
                 try {
@@ -110,12 +108,12 @@ namespace FTLib {
                     int current_cct = 0, time_left = 100;
                     bool load_ok = true;
                     while (input.Read()) {
-                        if (input.NodeType == XmlNodeType.Element && _f4766_()) {
-                            _f1cba_ = _f47b9_(_f4597_, "");
-                            _f32ec_ = _f47b9_(_f4596_, "");
+                        if (input.NodeType == XmlNodeType.Element && IsFT2Tag()) {
+                            file_version = ReadString(_f4597_, "");
+                            program_name = ReadString(_f4596_, "");
 
-                            project._f4251_ = _f47de_(_f473f_, false);
-                            string fileornot = _f47b9_(_f4739_, null);
+                            project._f4251_ = ReadBoolAttribute(_f473f_, false);
+                            string fileornot = ReadString(_f4739_, null);
                             // Only a value of exactly one character is taken. Any other value, or
                             // a missing one, clears _f425d_.
                             if (fileornot != null && fileornot.Length == 1) {
@@ -124,27 +122,27 @@ namespace FTLib {
                             } else {
                                 project._f425d_ = false;
                             }
-                            project._f4257_ = _f47de_(_f473a_, false);
-                            project._feab_ = _f47d5_(_f4748_, 1);
-                            project._feac_ = _f47d5_(_f4749_, 0);
-                            project._fead_ = _f47d5_(_f474a_, 1);
-                            project._f2e29_= _f47bf_(_f4724_, DateTime.UtcNow);
+                            project._f4257_ = ReadBoolAttribute(_f473a_, false);
+                            project._feab_ = ReadIntegerAttribute(_f4748_, 1);
+                            project._feac_ = ReadIntegerAttribute(_f4749_, 0);
+                            project._fead_ = ReadIntegerAttribute(_f474a_, 1);
+                            project._f2e29_= ReadDateTime(_f4724_, DateTime.UtcNow);
 
                             if (sym_lib_graphics != null) {
-                                _f4759_ = _f47b9_(_f473b_, "");
-                                // Parsed with _f138_ so the decimal separator does not depend on
+                                format_version = ReadString(_f473b_, "");
+                                // Parsed with number_format so the decimal separator does not depend on
                                 // the user's locale. A version below 1.1 sets the flag on both the
                                 // reader and the project, and only when a symbol library is given.
-                                if (double.TryParse(_f4759_, NumberStyles.Float, _f138_, out double override_version) && override_version < 1.1) {
-                                    _f4259_ = project._f4259_ = true;
+                                if (double.TryParse(format_version, NumberStyles.Float, number_format, out double override_version) && override_version < 1.1) {
+                                    legacy_format = project._f4259_ = true;
                                 }
                             }
-                            project._f1cba_ = _f1cba_;
-                            project._f32ec_ = _f32ec_;
+                            project._f1cba_ = file_version;
+                            project._f32ec_ = program_name;
 
                             while (input.Read()) {
                                 if (input.NodeType == XmlNodeType.Element) {
-                                    if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f472b_) {
+                                    if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f472b_) {
                                         //! component class
                                         try {
                                             // The component class element is read out as a string
@@ -153,20 +151,20 @@ namespace FTLib {
                                             string wtf = input.ReadOuterXml();
                                             using (MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(wtf))) {
                                                 StaticPosNoSerializer comps = new StaticPosNoSerializer();
-                                                project._f4260_ = comps.LoadFromXmlStream(memoryStream, FTConst._f3eae_);
+                                                project._f4260_ = comps.LoadFromXmlStream(memoryStream, FTConst.PosNo);
                                             }
                                         }
                                         catch {
                                         }
-                                    } else if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4613_) {
+                                    } else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4613_) {
                                         //! circuit data
-                                        time_left = _f47d5_(_f4618_, time_left);
+                                        time_left = ReadIntegerAttribute(_f4618_, time_left);
                                         // time_left is taken from the element's attribute, with
                                         // the previous value as default. current_cct and load_ok
                                         // are updated across all circuits read.
                                         project._f4252_ = _f490d_(null, Path.GetDirectoryName(filename), currently_opened_cts, sym_lib_graphics, set_progress_val, time_left, ref current_cct, ref load_ok, read_flag, read_mode, read_level, read_options);
-                                    } else if (!_f4766_()) {
-                                        _f2b80_();
+                                    } else if (!IsFT2Tag()) {
+                                        SkipElement();
                                     }
                                 } else if (input.NodeType == XmlNodeType.EndElement)
                                     break;
@@ -220,18 +218,18 @@ namespace FTLib {
                                         }
                                         foreach (FTComponent comp in hwlib.Components) {
                                             try {
-                                                if (comp.GraphProps.layer == 0 && comp._f34c1_ == FTObject.ObjectType.Text && comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_) { // text variable
-                                                    if (comp.GraphProps.text_box._f35a7_ != null && comp.GraphProps.text_box._f35a7_.Length == 1 && !string.IsNullOrEmpty(comp.GraphProps.text_box._f35a7_[0])) { // single entry
+                                                if (comp.GraphProps.layer == 0 && comp.ObjType == FTObject.ObjectType.Text && comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_) { // text variable
+                                                    if (comp.GraphProps.text_box.variableLines != null && comp.GraphProps.text_box.variableLines.Length == 1 && !string.IsNullOrEmpty(comp.GraphProps.text_box.variableLines[0])) { // single entry
                                                         // A text variable entry has the form
                                                         // "host.attribute". Only the text after the last dot
                                                         // is compared with this circuit's attribute ids and
                                                         // names. A dot at index 0 gives no host, so such
                                                         // entries are skipped.
-                                                        int lastDot = comp.GraphProps.text_box._f35a7_[0].LastIndexOf('.');
+                                                        int lastDot = comp.GraphProps.text_box.variableLines[0].LastIndexOf('.');
                                                         if (lastDot > 0) { // there is a dot not at the beginning
-                                                            string attribname = comp.GraphProps.text_box._f35a7_[0].Substring(lastDot + 1);
+                                                            string attribname = comp.GraphProps.text_box.variableLines[0].Substring(lastDot + 1);
                                                             if (set_of_hw_attrib_names.Contains(attribname)) {
-                                                                string attribhost = comp.GraphProps.text_box._f35a7_[0].Substring(0, lastDot);
+                                                                string attribhost = comp.GraphProps.text_box.variableLines[0].Substring(0, lastDot);
                                                                 // Hosts that already equal this circuit's relative
                                                                 // name are left alone. Others are redirected only if
                                                                 // they still contain a dot and begin with the
@@ -242,7 +240,7 @@ namespace FTLib {
                                                                     int lastOperatingDataDot = attribhost.LastIndexOf('.');
                                                                     if (lastOperatingDataDot > 0) {
                                                                         if (attribhost.StartsWith(project._f4252_.text + ".")) {
-                                                                            comp.GraphProps.text_box._f35a7_[0] = filename_relative + "." + attribname;
+                                                                            comp.GraphProps.text_box.variableLines[0] = filename_relative + "." + attribname;
                                                                         }
                                                                     }
                                                                 }
@@ -269,7 +267,7 @@ namespace FTLib {
                         // until each task has finished.
                         if (_f4273_.Count > 0) {
                             Task[] tasks = _f4273_.ToArray();
-                            Task.WaitAll(tasks, _f2aee_);
+                            Task.WaitAll(tasks, cancellation_token);
                             foreach (Task<FTCircuit> task in _f4273_) {
                                 FTTreeNode node = _f4270_[task];
                                 node._f4247_(task.Result);
@@ -296,12 +294,12 @@ namespace FTLib {
                             // The password reaches every circuit only when it equals one of the
                             // two shared values; for any other password only the tree root gets
                             // it.
-                            if (password == SharedResources._f3307_ || password == SharedResources._f3308_) {
+                            if (password == SharedResources.DerivedKey1 || password == SharedResources.DerivedKey2) {
                                 foreach (FTCircuit circ in project._f4252_) {
                                     circ.password = password;
                                 }
                             }
-                            if (SharedResources._f2cff_) {
+                            if (SharedResources.SaveMode2) {
                                 DateTime now = DateTime.Now;
                                 TimeSpan te = now.Subtract(project._f2e29_);
                                 // Counted from the project's stored _f2e29_. When that attribute
@@ -325,7 +323,7 @@ namespace FTLib {
                 }
                 // Checked after the reader is closed, so a cancelled load returns null even though
                 // a project was built.
-                if (_f2aee_.IsCancellationRequested)
+                if (cancellation_token.IsCancellationRequested)
                     return null;
                 return project;
             }
@@ -368,39 +366,39 @@ namespace FTLib {
                 foreach (FTComponent comp in circ.Components) {
                     try {
                         if (
-                               comp._f34c1_ == FTObject.ObjectType.Text
+                               comp.ObjType == FTObject.ObjectType.Text
                             && comp.GraphProps.text_box != null
                             && comp.GraphProps.text_box._f35b6_
-                            && comp.GraphProps.text_box._f31a1_ != null
-                            && comp.GraphProps.text_box._f31a1_.Length != 0
+                            && comp.GraphProps.text_box.attributeIds != null
+                            && comp.GraphProps.text_box.attributeIds.Length != 0
                             && link_mapping.ContainsKey(comp)
                         ) {
                             // The value list is replaced by the link_mapping entry first, so the
                             // loop below rewrites that list and not the one read from the text
                             // box.
-                            comp.GraphProps.text_box._f31a1_ = link_mapping[comp]; // fix value list
+                            comp.GraphProps.text_box.attributeIds = link_mapping[comp]; // fix value list
                             // The bound is the shorter of the two arrays, so a text entry without
                             // a value, or a value without a text entry, is left as it is.
-                            for (i = 0; i < Math.Min(comp.GraphProps.text_box._f35a7_.Length, comp.GraphProps.text_box._f31a1_.Length); i++) {
-                                long tmp = comp.GraphProps.text_box._f31a1_[i];
-                                comp.GraphProps.text_box._f31a1_[i] = MapLinkedId(comp, comp.GraphProps.text_box._f35a7_[i], tmp);
+                            for (i = 0; i < Math.Min(comp.GraphProps.text_box.variableLines.Length, comp.GraphProps.text_box.attributeIds.Length); i++) {
+                                long tmp = comp.GraphProps.text_box.attributeIds[i];
+                                comp.GraphProps.text_box.attributeIds[i] = MapLinkedId(comp, comp.GraphProps.text_box.variableLines[i], tmp);
                                 try {
                                     if (
-                                            comp.GraphProps.text_box._f31a2_ != null
-                                        &&  comp.GraphProps.text_box._f31a2_.Length > i
-                                        &&  comp.GraphProps.text_box._f31a2_[i].Length != 0
+                                            comp.GraphProps.text_box.attributeIdLists != null
+                                        &&  comp.GraphProps.text_box.attributeIdLists.Length > i
+                                        &&  comp.GraphProps.text_box.attributeIdLists[i].Length != 0
                                     ) {
                                         // Each nested id is mapped against the text entry at the
                                         // same index i as its outer value.
-                                        for (int k = 0; k < comp.GraphProps.text_box._f31a2_[i].Length; k++) {
-                                            long tmp2 = comp.GraphProps.text_box._f31a2_[i][k];
-                                            comp.GraphProps.text_box._f31a2_[i][k] = MapLinkedId(comp, comp.GraphProps.text_box._f35a7_[i], tmp2);
+                                        for (int k = 0; k < comp.GraphProps.text_box.attributeIdLists[i].Length; k++) {
+                                            long tmp2 = comp.GraphProps.text_box.attributeIdLists[i][k];
+                                            comp.GraphProps.text_box.attributeIdLists[i][k] = MapLinkedId(comp, comp.GraphProps.text_box.variableLines[i], tmp2);
                                         }
                                     }
                                 } catch {
                                 }
                             }
-                        } else if (comp._f34c1_ == FTObject.ObjectType._ec8_ && comp.GraphProps.text_box != null && comp.GraphProps.text_box.PartsListSettings != null) {
+                        } else if (comp.ObjType == FTObject.ObjectType._ec8_ && comp.GraphProps.text_box != null && comp.GraphProps.text_box.PartsListSettings != null) {
                             try {
                                 if (comp.GraphProps.text_box.PartsListSettings._f2dc4_ != null && comp.GraphProps.text_box.PartsListSettings._f2dc3_ != null) {
                                     List<long> new_ids = new List<long>();
@@ -424,7 +422,7 @@ namespace FTLib {
                             } catch {
                                 comp.GraphProps.text_box.PartsListSettings._f2dc3_ = null;
                             }
-                        } else if (comp._f34c1_ == FTObject.ObjectType.Table && comp.GraphProps.text_box != null) {
+                        } else if (comp.ObjType == FTObject.ObjectType.Table && comp.GraphProps.text_box != null) {
                             if (comp.GraphProps.text_box.CableList != null) {
                                 RemapDisplayFileList(comp.GraphProps.text_box.CableList._f2df5_);
                             }
@@ -432,23 +430,23 @@ namespace FTLib {
                                 RemapDisplayFileList(comp.GraphProps.text_box.ConnectionList._f2df6_);
                             }
                             if (comp.GraphProps.text_box._f35ae_ != null) {
-                                RemapDisplayFileList(comp.GraphProps.text_box._f35ae_._f2dba_);
+                                RemapDisplayFileList(comp.GraphProps.text_box._f35ae_.flexList);
                             }
-                        } else if (comp._f34c1_ == FTObject.ObjectType._e160_ && comp._e160_ != null && comp._e160_.cables != null) {
+                        } else if (comp.ObjType == FTObject.ObjectType._e160_ && comp._e160_ != null && comp._e160_.cables != null) {
                             foreach (FTComponent._c1bc_._c1bd_ cable_ref in comp._e160_.cables) {
                                 // A negative _fd30_ holds the old id with its sign flipped, so the
                                 // lookup uses -_fd30_. The new id is used only when the mapped
                                 // component is a Cable. Example: -42 becomes the new ID of the
                                 // cable that was old id 42.
-                                if (cable_ref._fd30_ < 0 && comp_id_mapping.ContainsKey(-cable_ref._fd30_) && comp_id_mapping[-cable_ref._fd30_]._f34c1_ == FTObject.ObjectType.Cable) {
+                                if (cable_ref._fd30_ < 0 && comp_id_mapping.ContainsKey(-cable_ref._fd30_) && comp_id_mapping[-cable_ref._fd30_].ObjType == FTObject.ObjectType.Cable) {
                                     cable_ref._fd30_ = comp_id_mapping[-cable_ref._fd30_].ID;
                                 }
                             }
-                        } else if (comp._f34c1_ == FTObject.ObjectType.TerminalStrip && comp.TerminalStrip != null && comp.TerminalStrip.terminals != null) {
+                        } else if (comp.ObjType == FTObject.ObjectType.TerminalStrip && comp.TerminalStrip != null && comp.TerminalStrip.terminals != null) {
                             foreach (FTComponent._c1b7_._c1b8_ t_ref in comp.TerminalStrip.terminals) {
                                 // Same negated-id rule as for cables, but the mapped component
                                 // must be of type _e15a_.
-                                if (t_ref._fd30_ < 0 && comp_id_mapping.ContainsKey(-t_ref._fd30_) && comp_id_mapping[-t_ref._fd30_]._f34c1_ == FTObject.ObjectType._e15a_) {
+                                if (t_ref._fd30_ < 0 && comp_id_mapping.ContainsKey(-t_ref._fd30_) && comp_id_mapping[-t_ref._fd30_].ObjType == FTObject.ObjectType._e15a_) {
                                     t_ref._fd30_ = comp_id_mapping[-t_ref._fd30_].ID;
                                 }
                             }
@@ -464,23 +462,23 @@ namespace FTLib {
         /// Same all-or-nothing remap as the parts list branch above. An empty id list is left
         /// alone, and any exception clears the list to null.
         /// </summary>
-        void RemapDisplayFileList(FTCircuit._c168_ display_file_list) {
+        void RemapDisplayFileList(FTCircuit.FlexListAttribs display_file_list) {
             try {
-                if (display_file_list._f2dc4_ != null && display_file_list._f2dc3_ != null && display_file_list._f2dc3_.Count > 0) {
+                if (display_file_list.titles != null && display_file_list.circuit_ids != null && display_file_list.circuit_ids.Count > 0) {
                     List<long> new_ids = new List<long>();
-                    foreach (long old_id in display_file_list._f2dc3_) {
+                    foreach (long old_id in display_file_list.circuit_ids) {
                         if (old_id > 0 && circuit_mapping.ContainsKey(old_id)) {
                             new_ids.Add(circuit_mapping[old_id]);
                         }
                     }
-                    if (new_ids.Count == display_file_list._f2dc4_.Count) {
-                        display_file_list._f2dc3_ = new_ids;
+                    if (new_ids.Count == display_file_list.titles.Count) {
+                        display_file_list.circuit_ids = new_ids;
                     } else {
-                        display_file_list._f2dc3_ = null;
+                        display_file_list.circuit_ids = null;
                     }
                 }
             } catch {
-                display_file_list._f2dc3_ = null;
+                display_file_list.circuit_ids = null;
             }
         }
 
@@ -502,7 +500,7 @@ namespace FTLib {
             try {
                 if (worker != null && worker.CancellationPending)
                     return null;
-                if (_f2aee_.IsCancellationRequested)
+                if (cancellation_token.IsCancellationRequested)
                     return null;
                 if (!Directory.Exists(path)) {
                     return null;
@@ -515,8 +513,8 @@ namespace FTLib {
                     foreach (string file in files) {
                         // Cleared for each file so header values from the previous file do not
                         // carry over.
-                        _f32ec_ = null;
-                        _f1cba_ = null;
+                        program_name = null;
+                        file_version = null;
                         if (worker != null && worker.CancellationPending)
                             return null;
                         if (set_progress_val != null) {
@@ -612,14 +610,14 @@ namespace FTLib {
                 try { // close the reader on exit
                     // children of root are circuits (biggest object saved to clipboard is complete circuit)
                     while (input.Read()) {
-                        if (input.NodeType == XmlNodeType.Element && _f4766_()) {
+                        if (input.NodeType == XmlNodeType.Element && IsFT2Tag()) {
                             while (input.Read()) {
                                 if (input.NodeType == XmlNodeType.Element) {
-                                    if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f45ce_) {
+                                    if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f45ce_) {
                                         // The flag set here also changes how MapLinkedId matches
                                         // ids during the import.
                                         _f4763_ = true; // clipboard import
-                                        _f4758_ = _f47d5_(_f4582_, 0) == SharedResources._f332c_;
+                                        _f4758_ = ReadIntegerAttribute(_f4582_, 0) == SharedResources.Statistic3;
                                         // <Component ... />
                                         if (push.Contains(_f458d_)) {
                                             while (input.Read()) {
@@ -637,7 +635,7 @@ namespace FTLib {
                                         }
                                     }
                                     else {
-                                        _f2b80_();
+                                        SkipElement();
                                     }
                                 }
                                 else if (input.NodeType == XmlNodeType.EndElement)
@@ -684,12 +682,12 @@ namespace FTLib {
                 try { // close the reader on exit
                     // children of root are circuits (biggest object saved to clipboard is complete circuit)
                     while (input.Read()) {
-                        if (input.NodeType == XmlNodeType.Element && _f4766_()) {
+                        if (input.NodeType == XmlNodeType.Element && IsFT2Tag()) {
                             while (input.Read()) {
                                 if (input.NodeType == XmlNodeType.Element) {
-                                    if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f45ce_) {
+                                    if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f45ce_) {
                                         _f4763_ = true; // clipboard import
-                                        _f4758_ = _f47d5_(_f4582_, 0) == SharedResources._f332c_;
+                                        _f4758_ = ReadIntegerAttribute(_f4582_, 0) == SharedResources.Statistic3;
                                         // <Component ... />
                                         if (push.Contains(_f458d_)) {
                                             FTCircuit circuit = _f48e2_(null, null);
@@ -701,7 +699,7 @@ namespace FTLib {
                                         }
                                     }
                                     else {
-                                        _f2b80_();
+                                        SkipElement();
                                     }
                                 }
                                 else if (input.NodeType == XmlNodeType.EndElement)

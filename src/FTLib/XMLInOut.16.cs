@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.OleDb;
 using System.Xml;
-using IMACS;
 using System.Text;
 using FTIdent;
 using System.Xml.Xsl;
@@ -42,12 +41,12 @@ public partial class XMLInOut
 			// The reader is always closed and cleared in finally, so a later call never reuses it.
 			try {
 				while (input.Read ()) {
-					if (input.NodeType == XmlNodeType.Element && _f4766_ ()){
+					if (input.NodeType == XmlNodeType.Element && IsFT2Tag ()){
 						while (input.Read ()) {
 							if (input.NodeType == XmlNodeType.Element) {
 								// Elements that don't match this name and kind are skipped whole
-								// by _f2b80_, so the loop stays at the same depth.
-								if (input.Name == _f459a_ && _f47b9_ (_f4576_, "") == _f45ce_) {
+								// by SkipElement, so the loop stays at the same depth.
+								if (input.Name == _f459a_ && ReadString (_f4576_, "") == _f45ce_) {
 									if (xmlText.Contains (_f458d_)) {
 										FTCircuit circuit_from_clip = _f48e2_(null, null);
 										if (circuit_from_clip == null)
@@ -68,7 +67,7 @@ public partial class XMLInOut
 										FTComponent.ComponentGraphics cg = new FTComponent.ComponentGraphics ();
 										// "tmp$$$" marks a layer that never got a name from the
 										// clip; such a layer is left out of the result below.
-										FTComponent.ComponentGraphics._c1a8_ l = cg._f3572_ ("tmp$$$");
+										FTComponent.ComponentGraphics._c1a8_ l = cg.AddLayer ("tmp$$$");
 										List<_s5b_> partsList = new List<_s5b_> ();
 
 										_f47e8_ (cg, l, partsList, null, null);
@@ -103,7 +102,7 @@ public partial class XMLInOut
 										arrayList.AddRange (cns);
 									}
 								} else
-									_f2b80_ ();
+									SkipElement ();
 							} else if (input.NodeType == XmlNodeType.EndElement)
 								break;
 						}
@@ -135,7 +134,7 @@ public partial class XMLInOut
 
 	/// <summary>
 	/// offset and count are counted in doubles. offset 2 and count 3 copy bytes 16 to 39. Each
-	/// value is then passed through _f47b2_.
+	/// value is then passed through CorrectForXmlImprecision.
 	/// </summary>
 	double[] _f4925_ (byte[] buffer, int count, int offset) {
 		double[] buff = new double[count];
@@ -143,7 +142,7 @@ public partial class XMLInOut
 		Buffer.BlockCopy (buffer, offset * 8, buff, 0, count * 8);
 
 		for (int i = 0; i < buff.Length; ++i)
-			buff[i] = _f47b2_ (buff[i]);
+			buff[i] = CorrectForXmlImprecision (buff[i]);
 
 		return buff;
 	}
@@ -162,7 +161,7 @@ public partial class XMLInOut
 
 		output.WriteStartDocument ();
 
-		_f47b1_ (_f4593_);
+		WriteStartElem (_f4593_);
 		List<FTConnector> all_cs = new List<FTConnector> ();
 		foreach (FTComponent cmp in all_label_comps) {
 			if ((_f30eb_ != null) && (_f30eb_.CancellationPending)) {
@@ -174,20 +173,20 @@ public partial class XMLInOut
 				if (info == null)
 					info = new FTComponent._c1b0_ ();
 				if (info != null) {
-					_f47b1_ (_f4570_);
-					_f47a0_ (_f45d0_, cmp.ID);
+					WriteStartElem (_f4570_);
+					XMLWriteAttribute (_f45d0_, cmp.ID);
 					if (info._f3876_)
-						_f47ae_ (_f4576_, @"solenoid-coil");
+						WriteStringAttribute (_f4576_, @"solenoid-coil");
 					else if (!string.IsNullOrEmpty (info._f526_))
-						_f47ae_ (_f4576_, info._f526_);
+						WriteStringAttribute (_f4576_, info._f526_);
 					else
-						_f47ae_ (_f4576_, @"_unknown");
+						WriteStringAttribute (_f4576_, @"_unknown");
 					if (!string.IsNullOrEmpty (cmp.designation))
-						_f47ae_ (_f45fe_, _f2d33_ (cmp.designation));
+						WriteStringAttribute (_f45fe_, SharedResources.FormatLabel (cmp.designation));
 					else
-						_f47ae_ (_f45fe_, "");
+						WriteStringAttribute (_f45fe_, "");
 					if (cmp._f3878_) //14.06.2009: Unterscheidung Schalt- und Druckplan zur Auswertung des Ziel-Dokumentes
-						_f4784_ (_f460c_, cmp._f3878_);
+						XMLWriteAttribute (_f460c_, cmp._f3878_);
 
 					//08.06.2009: Exportieren der Anschlußknoten-Designations I, AO7-Dok. kompatibel
 					foreach (FTConnector cn in cmp.GetAllConnectors (all_cs)) {
@@ -196,25 +195,25 @@ public partial class XMLInOut
 							if (cn._f39a5_._f3988_)
 								continue;
 
-							_f47b1_ (_f456f_);
-							_f47a0_ (_f45d0_, cn.ID);
+							WriteStartElem (_f456f_);
+							XMLWriteAttribute (_f45d0_, cn.ID);
 							// For connectors with _f3986_ set, the element keeps only its ID,
 							// except rotational drives, which still get their type and
 							// designation.
 							if (!cn._f39a5_._f3986_ || (cn._f39a5_._f154a_ == @"rotational-drive")) {
 								if (!string.IsNullOrEmpty (cn._f39a5_._f154a_))
-									_f47ae_ (_f4576_, cn._f39a5_._f154a_);
+									WriteStringAttribute (_f4576_, cn._f39a5_._f154a_);
 								if (!string.IsNullOrEmpty (cn.designation)) {
-									string designation = _f2d33_ (cn.designation);
-									if (cn.component != null && cn.component._f340c_._f38df_ && !string.IsNullOrEmpty (cn.component.designation)) {
+									string designation = SharedResources.FormatLabel (cn.designation);
+									if (cn.component != null && cn.component._f340c_.blueprint_object && !string.IsNullOrEmpty (cn.component.designation)) {
 										// When the component's _f38df_ flag is set, the component
 										// designation is put in front: component "A" and connector
 										// "1" give "A1".
-										designation = _f2d33_ (cn.component.designation) + designation;
+										designation = SharedResources.FormatLabel (cn.component.designation) + designation;
 									}
-									_f47ae_ (_f45fe_, designation);
+									WriteStringAttribute (_f45fe_, designation);
 								} else
-									_f47ae_ (_f45fe_, "");
+									WriteStringAttribute (_f45fe_, "");
 							}
 							output.WriteEndElement ();
 						}
@@ -241,50 +240,50 @@ public partial class XMLInOut
 	void _f4928_ (FTConnector con, int id, bool save_selection_flag) {
 		double halfWidth = con.GraphProps.extent.Width / 2.0;
 
-		_f47b1_ (_f456f_);
+		WriteStartElem (_f456f_);
 
-		_f47a9_ (_f4576_, con._f2836_);
-		if (con._f2836_ == FTObject._c2e5_.ElectricSinglePole)
+		WriteCompLibType (_f4576_, con._f2836_);
+		if (con._f2836_ == FTObject.Domain.ElectricSinglePole)
 			output.WriteAttributeString (_f4728_, _f4729_);
 
-		if (_f32ec_ == "Symbol Editor") {
+		if (program_name == "Symbol Editor") {
 			if (con._f39a5_ != null && !string.IsNullOrEmpty (con._f39a5_._f154a_))
-				_f47ae_ (_f45f5_, con._f39a5_._f154a_);
+				WriteStringAttribute (_f45f5_, con._f39a5_._f154a_);
 		}
 
 		// The numeric ID, and the selection ID with it, is only written for id greater than 0.
 		if (id > 0) {
-			_f4787_ (_f45cf_, id);
+			XMLWriteAttribute (_f45cf_, id);
 			if (save_selection_flag)
-				_f47a0_ (_f45d0_, con.ID);
+				XMLWriteAttribute (_f45d0_, con.ID);
 		}
 		if (con.label != null)
-			_f47ae_ (_f4584_, con.label);
+			WriteStringAttribute (_f4584_, con.label);
 		if (con.designation != null) {
-			_f47ae_ (_f45fe_, con.designation);
+			WriteStringAttribute (_f45fe_, con.designation);
 		}
-		_f4783_ (_f455b_, con.GraphProps._f3997_.X);
-		_f4783_ (_f455c_, con.GraphProps._f3997_.Y);
-		_f4783_ (_f455d_, halfWidth);
+		XMLWriteAttribute (_f455b_, con.GraphProps._f3997_.X);
+		XMLWriteAttribute (_f455c_, con.GraphProps._f3997_.Y);
+		XMLWriteAttribute (_f455d_, halfWidth);
 
 		if (con._f39ab_ > 0) {
 			string name = _f477f_ (con._f39ab_);
 			if (!string.IsNullOrEmpty (name)) {
-				_f47ae_ (_f4735_, name);
-				_f4783_ (_f4736_, con._f39ac_.X);
-				_f4783_ (_f4737_, con._f39ac_.Y);
+				WriteStringAttribute (_f4735_, name);
+				XMLWriteAttribute (_f4736_, con._f39ac_.X);
+				XMLWriteAttribute (_f4737_, con._f39ac_.Y);
 			}
 		}
-		if (con._f2836_ == FTObject._c2e5_.Pneumatic && con._f39aa_) //12.06.2009: Sichtbarmachen von Querverbindungen im Schaltplan 
-			_f4784_ (_f46f2_, false);
+		if (con._f2836_ == FTObject.Domain.Pneumatic && con._f39aa_) //12.06.2009: Sichtbarmachen von Querverbindungen im Schaltplan 
+			XMLWriteAttribute (_f46f2_, false);
 
 		if (!con.GraphProps.visible)
-			_f4784_ (_f462f_, false);
+			XMLWriteAttribute (_f462f_, false);
 		// The value is written only when _f3f6b_ says it is not the default.
-		if (!FTCompare._f3f6b_(con.GraphProps._f3999_))
-			_f4783_ (_f4564_, con.GraphProps._f3999_);
+		if (!FTCompare.IsZero(con.GraphProps._f3999_))
+			XMLWriteAttribute (_f4564_, con.GraphProps._f3999_);
 		if (save_selection_flag && con.GraphProps.state == FTConnector._c1c1_.State.Selected) {
-			_f4784_ (_f4630_, true);
+			XMLWriteAttribute (_f4630_, true);
 		}
 
 		if (con._f39a7_ != null)
@@ -303,7 +302,7 @@ public partial class XMLInOut
 		if (comp != null) {
 			FTComponent.ComponentGraphics._c1a8_ gr = con.layer;
 			if (gr != null) {
-				_f47b1_ (_f456f_);
+				WriteStartElem (_f456f_);
 				if (string.IsNullOrEmpty (con._f2d74_)) {
 					int i = id;
 					// The number counts up from id until the name is free: layer "L" and id 3 with
@@ -317,10 +316,10 @@ public partial class XMLInOut
 					mo_mappings.Add (con._f2d74_, con);
 				}
 
-				_f47ae_ (_f45cf_, con._f2d74_);
+				WriteStringAttribute (_f45cf_, con._f2d74_);
 				// This attribute always uses id, even when the name above had to move to a higher
 				// number.
-				_f47ae_ (_f45d4_, gr.name + "." + id.ToString ());
+				WriteStringAttribute (_f45d4_, gr.name + "." + id.ToString ());
 
 				// Bit 1 is show_p and bit 2 is show_q, so both together give 3. When both are off
 				// the attribute is left out.
@@ -331,43 +330,43 @@ public partial class XMLInOut
 					viz |= 2;
 
 				if (viz != 0)
-					_f4787_ (_f45ae_, viz);
+					XMLWriteAttribute (_f45ae_, viz);
 
 				if (con._f39a5_ != null && (con._f39a5_._f154a_ != null || con._f39a5_.editable || con._f39a5_._f3986_)) {
-					_f47b1_ (_f4610_);
+					WriteStartElem (_f4610_);
 					if (con._f39a5_._f154a_ != null) {
 						output.WriteStartElement (_f4576_);
-						_f47ae_ (_f45e0_, con._f39a5_._f154a_);
+						WriteStringAttribute (_f45e0_, con._f39a5_._f154a_);
 						output.WriteEndElement ();
 					}
 					if (!con._f39a5_._f398b_) {
 						output.WriteStartElement (_f4522_);
-						_f47ae_ (_f45e0_, _f4525_);
+						WriteStringAttribute (_f45e0_, _f4525_);
 						output.WriteEndElement ();
 					}
 					if (con._f39a5_.description != null) {
 						output.WriteStartElement (_f4612_);
-						_f47ae_ (_f45e0_, con._f39a5_.description);
+						WriteStringAttribute (_f45e0_, con._f39a5_.description);
 						output.WriteEndElement ();
 					}
 					if (con._f39a5_.editable) {
 						output.WriteStartElement (_f462e_);
-						_f4784_ (_f45e0_, con._f39a5_.editable);
+						XMLWriteAttribute (_f45e0_, con._f39a5_.editable);
 						output.WriteEndElement ();
 					}
 					if (con._f39a5_._f3986_) {
 						output.WriteStartElement (_f4611_);
-						_f4784_ (_f45e0_, con._f39a5_._f3986_);
+						XMLWriteAttribute (_f45e0_, con._f39a5_._f3986_);
 						output.WriteEndElement ();
 					}
 					if (!con._f39a5_._f319f_) {
 						output.WriteStartElement (_f4602_);
-						_f4784_ (_f45e0_, con._f39a5_._f319f_);
+						XMLWriteAttribute (_f45e0_, con._f39a5_._f319f_);
 						output.WriteEndElement ();
 					}
 					if (con._f39a5_._f3987_) {
 						output.WriteStartElement (_f4727_);
-						_f4784_ (_f45e0_, con._f39a5_._f3987_);
+						XMLWriteAttribute (_f45e0_, con._f39a5_._f3987_);
 						output.WriteEndElement ();
 					}
 					if (con._f39a5_._f342d_ != null) {
@@ -375,9 +374,9 @@ public partial class XMLInOut
 						if (con._f39a5_._f342d_ != null)
 							output.WriteAttributeString (_f45e0_, con._f39a5_._f342d_);
 						if (con._f39a5_._f10db_ > 0)
-							_f47a0_ (_f46c9_, con._f39a5_._f10db_);
+							XMLWriteAttribute (_f46c9_, con._f39a5_._f10db_);
 						if (con._f39a5_._f3989_ > 0)
-							_f47ae_ (_f46cc_, "O" + con._f39a5_._f3989_.ToString ());
+							WriteStringAttribute (_f46cc_, "O" + con._f39a5_._f3989_.ToString ());
 
 						output.WriteEndElement ();
 					}
@@ -404,28 +403,28 @@ public partial class XMLInOut
 			if (gr != null) {
 				if (con.line != null) {
 					FTLine line = con.line;
-					_f47b1_ (_f4541_);
-					_f47ae_ (_f45cf_, "O" + line.ID.ToString ());
+					WriteStartElem (_f4541_);
+					WriteStringAttribute (_f45cf_, "O" + line.ID.ToString ());
 
 					if (line._f3406_ != null && !string.IsNullOrEmpty (line._f3406_.MoName))
-						_f47ae_ (_f45d2_, line._f3406_.MoName);
+						WriteStringAttribute (_f45d2_, line._f3406_.MoName);
 
 					if (line._f3406_ != null) {
 						if (line._f3406_._f1582_ || !line._f3406_._f3844_ || !line._f3406_._f1584_) { //12.06.2009: Sichtbarmachen von Querverbindungen im Schaltplan 
-							_f47b1_ (_f4667_);
+							WriteStartElem (_f4667_);
 							if (line._f3406_._f1582_)
-								_f4784_ (_f45ee_, line._f3406_._f1582_);
+								XMLWriteAttribute (_f45ee_, line._f3406_._f1582_);
 							if (!line._f3406_._f3844_)
-								_f4784_ (_f4686_, line._f3406_._f3844_);
+								XMLWriteAttribute (_f4686_, line._f3406_._f3844_);
 							if (!line._f3406_._f1584_)
-								_f4784_ (_f4685_, line._f3406_._f1584_);
+								XMLWriteAttribute (_f4685_, line._f3406_._f1584_);
 
 							output.WriteEndElement ();
 						}
 					}
 
 					if (line.DKI != null) {
-						_f47b1_ (_f45fa_);
+						WriteStartElem (_f45fa_);
 
 						if (!string.IsNullOrEmpty (line.DKI.part_nr)) {
 							output.WriteStartElement (_f45fc_);
@@ -448,45 +447,45 @@ public partial class XMLInOut
 								output.WriteAttributeString (_f45d3_, "O" + line._f3423_.ID.ToString ());
 							// These designating-system attributes are written only when the
 							// FluidDraw 7 feature is available.
-							if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV7) ) { //Nur für Fluidraw 7 oder höher
-								if (line._f340c_._f38da_ != null) { //12.05.2019; Objektbezogene Kennzeichnungssysteme
-									if (line._f340c_._f38df_)
-										_f4784_ (_f4603_, true);
+							if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7) ) { //Nur für Fluidraw 7 oder höher
+								if (line._f340c_.cm_id != null) { //12.05.2019; Objektbezogene Kennzeichnungssysteme
+									if (line._f340c_.blueprint_object)
+										XMLWriteAttribute (_f4603_, true);
 
 									if (!line._f340c_._f319f_)
-										_f4784_ (_f4602_, false);
+										XMLWriteAttribute (_f4602_, false);
 
-									if (!line._f340c_._f38dc_) {
-										if (!string.IsNullOrEmpty (line._f340c_._f125e_)) //13.05.2019; Suche und Ersetzen von Annotationen-Texten korrigiert
-											output.WriteAttributeString (_f4604_, line._f340c_._f125e_);
+									if (!line._f340c_.inherited_in) {
+										if (!string.IsNullOrEmpty (line._f340c_.in_id)) //13.05.2019; Suche und Ersetzen von Annotationen-Texten korrigiert
+											output.WriteAttributeString (_f4604_, line._f340c_.in_id);
 										else
 											output.WriteAttributeString (_f4604_, "");
 									}
-									if (!line._f340c_._f38de_) {
-										if (!string.IsNullOrEmpty (line._f340c_._f1260_)) //13.05.2019; Suche und Ersetzen von Annotationen-Texten korrigiert
-											output.WriteAttributeString (_f4605_, line._f340c_._f1260_);
+									if (!line._f340c_.inherited_loc) {
+										if (!string.IsNullOrEmpty (line._f340c_.loc_id)) //13.05.2019; Suche und Ersetzen von Annotationen-Texten korrigiert
+											output.WriteAttributeString (_f4605_, line._f340c_.loc_id);
 										else
 											output.WriteAttributeString (_f4605_, "");
 									}
-									if (line._f340c_._f38da_ != null)
-										output.WriteAttributeString (_f4606_, line._f340c_._f38da_);
+									if (line._f340c_.cm_id != null)
+										output.WriteAttributeString (_f4606_, line._f340c_.cm_id);
 									// "\0" stands for "not set" in these two fields.
 									if (line._f340c_._f38d9_ != "\0")
 										output.WriteAttributeString (_f4609_, line._f340c_._f38d9_);
 									if (line._f340c_._f38db_ != "\0")
 										output.WriteAttributeString (_f460a_, line._f340c_._f38db_);
-									if (!line._f340c_._f38dd_) {
-										if (!string.IsNullOrEmpty (line._f340c_._f125f_)) //13.05.2019; Suche und Ersetzen von Annotationen-Texten korrigiert
-											output.WriteAttributeString (_f4607_, line._f340c_._f125f_);
+									if (!line._f340c_.inherited_circ) {
+										if (!string.IsNullOrEmpty (line._f340c_.circ_id)) //13.05.2019; Suche und Ersetzen von Annotationen-Texten korrigiert
+											output.WriteAttributeString (_f4607_, line._f340c_.circ_id);
 										else
 											output.WriteAttributeString (_f4607_, "");
 									}
-									if (line._f340c_.designating_system != FTComponent.DesignatingSystem._e19e_)
-										_f47ac_ (_f4608_, line._f340c_.designating_system);
+									if (line._f340c_.designating_system != FTComponent.DesignatingSystem.Standard)
+										WriteCompDesignatingSystem (_f4608_, line._f340c_.designating_system);
 								}
 							}
 							if (line._f2f1d_)
-								_f4784_ (_f46e9_, line._f2f1d_);
+								XMLWriteAttribute (_f46e9_, line._f2f1d_);
 
 							output.WriteEndElement ();
 						}
@@ -505,7 +504,7 @@ public partial class XMLInOut
 					}
 
 					if (line.UserAttributes != null && line.UserAttributes.Count > 0) {
-						_f47b1_ (_f45fb_);
+						WriteStartElem (_f45fb_);
 						foreach (FTComponent.ComponentAttribute attr in line.UserAttributes) {
 							_f4930_ (attr, save_selection_flag);
 						}
@@ -513,19 +512,19 @@ public partial class XMLInOut
 					}
 
 					if (line._f346d_ != null) {
-						_f47b1_ (_f45a9_);
+						WriteStartElem (_f45a9_);
 						if (line._f346d_.type == FTLine._c19e_._f346b_.Wire)
-							_f47ae_ (_f4576_, _f45aa_);
+							WriteStringAttribute (_f4576_, _f45aa_);
 						else if (line._f346d_.level != 1)
-							_f4787_ (_f4581_, line._f346d_.level);
+							XMLWriteAttribute (_f4581_, line._f346d_.level);
 						output.WriteEndElement ();
 					}
 
 					if (line.Wire != null && (line.Wire._f2858_ || line.Wire._f3431_._f10db_ > 0 || line.Wire._f3432_._f10db_ > 0)) {
-						_f47b1_ (_f465e_);
+						WriteStartElem (_f465e_);
 						if (line.Wire._f2858_) {
 							output.WriteStartElement (_f46cd_);
-							_f4784_ (_f45e0_, line.Wire._f2858_);
+							XMLWriteAttribute (_f45e0_, line.Wire._f2858_);
 							output.WriteEndElement ();
 						}
 
@@ -546,67 +545,67 @@ public partial class XMLInOut
 
 					//14.04.2016; Einzelne Componentparameter
 					if (line._f3406_ != null && line._f3406_.Parameter != null)
-					foreach (FTKB._c1e1_._c210_ parameter in line._f3406_.Parameter.Values) {
+					foreach (FTKB.FTClass.FTParameter parameter in line._f3406_.Parameter.Values) {
 						_f492e_ (parameter);
 					}
 
 					output.WriteEndElement ();
 				}
 
-				_f47b1_ (_f45d5_);
+				WriteStartElem (_f45d5_);
 				string s1, s2;
-				_f47ae_ (_f45d6_, s1 = "O" + comp.ID.ToString () + "." + con._f2d74_);
-				_f47ae_ (_f45d7_, s2 = "O" + ocomp.ID.ToString () + "." + other._f2d74_);
+				WriteStringAttribute (_f45d6_, s1 = "O" + comp.ID.ToString () + "." + con._f2d74_);
+				WriteStringAttribute (_f45d7_, s2 = "O" + ocomp.ID.ToString () + "." + other._f2d74_);
 
 				// The connection ID joins both end IDs with "_", for example "O12.L.3_O15.L.1".
-				_f47ae_ (_f45cf_, s1 + "_" + s2);
+				WriteStringAttribute (_f45cf_, s1 + "_" + s2);
 
 				// Geometry is written only when the line has at least one point.
 				if (con.line != null && con.line.GraphProps.point.Count > 0) {
 					FTLine line = con.line;
-					_f47ae_ (_f458f_, "O" + line.ID.ToString ());
+					WriteStringAttribute (_f458f_, "O" + line.ID.ToString ());
 
 					if (save_selection_flag)
-						_f47a0_ (_f45d0_, line.ID);
+						XMLWriteAttribute (_f45d0_, line.ID);
 
 					StringBuilder sb = new StringBuilder (line.GraphProps.point.Count * 20);
 					for (int i = 0; i < line.GraphProps.point.Count; ++i) {
 						PointD pt = line.GraphProps.point[i];
 						if (i > 0)
 							sb.Append (" ");
-						// Points are stored as "x,y" pairs separated by spaces, in _f138_
+						// Points are stored as "x,y" pairs separated by spaces, in number_format
 						// formatting, so the separators don't depend on the user's culture.
-						sb.AppendFormat(_f138_, "{0:G},{1:G}", pt.X, pt.Y);
+						sb.AppendFormat(number_format, "{0:G},{1:G}", pt.X, pt.Y);
 					}
-					_f47ae_ (_f4567_, sb.ToString ());
+					WriteStringAttribute (_f4567_, sb.ToString ());
 
 					if (line.GraphProps._f3458_)
-						_f4784_ (_f46ce_, line.GraphProps._f3458_);
+						XMLWriteAttribute (_f46ce_, line.GraphProps._f3458_);
 					if (line._f1247_)
-						_f4784_ (_f4645_, line._f1247_);
-					_f4784_ (_f4659_, line.display_in_tube_or_wiring_lists);
+						XMLWriteAttribute (_f4645_, line._f1247_);
+					XMLWriteAttribute (_f4659_, line.display_in_tube_or_wiring_lists);
 					// Default values (black, standard style, layer 1, no end caps) are left out,
 					// so whoever reads the file must supply the same defaults.
 					if (line.GraphProps.color.ToArgb () != Color.Black.ToArgb ())
-						_f4789_ (_f4548_, line.GraphProps.color);
+						XMLWriteAttribute (_f4548_, line.GraphProps.color);
 					if (line.GraphProps.style != LineStyle.STY_STDLINE)
-						_f478a_ (_f4550_, line.GraphProps.style);
-					if (!FTCompare._f3afe_(line.GraphProps.thickness, _f32e7_))
-						_f4783_ (_f4554_, line.GraphProps.thickness);
+						XMLWriteAttribute (_f4550_, line.GraphProps.style);
+					if (!FTCompare.IsEqual(line.GraphProps.thickness, SharedResources.StandardLineWidth))
+						XMLWriteAttribute (_f4554_, line.GraphProps.thickness);
 					if (line.GraphProps.layer != 1)
-						_f4787_ (_f462d_, line.GraphProps.layer);
+						XMLWriteAttribute (_f462d_, line.GraphProps.layer);
 					if (line.GraphProps._f3452_)
-						_f4784_ (_f46cd_, line.GraphProps._f3452_);
+						XMLWriteAttribute (_f46cd_, line.GraphProps._f3452_);
 					if (line.GraphProps._f345a_ != LineEndCap.CAP_NONE)
-						_f47aa_ (_f4551_, line.GraphProps._f345a_);
+						WriteLineEndCap (_f4551_, line.GraphProps._f345a_);
 					if (line.GraphProps._f345b_ != LineEndCap.CAP_NONE)
-						_f47aa_ (_f4552_, line.GraphProps._f345b_);
+						WriteLineEndCap (_f4552_, line.GraphProps._f345b_);
 					if (save_selection_flag && line.GraphProps.state == FTLine._c19d_.State.Selected) {
-						_f4784_ (_f4630_, true);
+						XMLWriteAttribute (_f4630_, true);
 						// The selected point index is written only when it points at an existing
 						// point.
 						if (line.GraphProps._f196c_ >= 0 && line.GraphProps._f196c_ < line.GraphProps.point.Count)
-							_f4787_ (_f4631_, line.GraphProps._f196c_);
+							XMLWriteAttribute (_f4631_, line.GraphProps._f196c_);
 					}
 				}
 

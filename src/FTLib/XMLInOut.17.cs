@@ -11,46 +11,46 @@ namespace FTLib
         // write an xml element for a graphics primitive, using the proper number formatting
         private void _f492d_(FTComponent.ComponentGraphics._c1a8_._s2d_ prim, Dictionary<string, int> bin_ref, Hashtable id_names)
         {
-            FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_ type = prim._f35f6_;
+            FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType type = prim._f35f6_;
             switch (type)
             {
-                case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line:
+                case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line:
                     {
-                        _f47b1_(_f4541_);
+                        WriteStartElem(_f4541_);
                         // The coordinates are written as attributes only when the binary form
                         // below is not used. Exactly one of the two forms is written, decided by
                         // the same pair of flags.
-                        if (_f4753_ == false || _f4755_ == false)
+                        if (is_compressed == false || output_binary_as_hex == false)
                         {
-                            _f4783_(_f4543_, prim.x1);
-                            _f4783_(_f4544_, prim.y1);
+                            XMLWriteAttribute(_f4543_, prim.x1);
+                            XMLWriteAttribute(_f4544_, prim.y1);
                             // The end point is written only where it differs from the start, so a
                             // reader has to default a missing x2 to x1 and a missing y2 to y1.
-                            if (!FTCompare._f3afe_(prim.x1, prim.x2))
-                                _f4783_(_f4545_, prim.x2);
-                            if (!FTCompare._f3afe_(prim.y1, prim.y2))
-                                _f4783_(_f4546_, prim.y2);
+                            if (!FTCompare.IsEqual(prim.x1, prim.x2))
+                                XMLWriteAttribute(_f4545_, prim.x2);
+                            if (!FTCompare.IsEqual(prim.y1, prim.y2))
+                                XMLWriteAttribute(_f4546_, prim.y2);
                         }
                         // Default values (the standard thickness, black, the plain line style, no
                         // caps) are left out to keep the file small. A reader must apply the same
                         // defaults.
-                        if (!FTCompare._f3afe_(prim.thickness, _f32e7_))
-                            _f4783_(_f4547_, prim.thickness);
+                        if (!FTCompare.IsEqual(prim.thickness, SharedResources.StandardLineWidth))
+                            XMLWriteAttribute(_f4547_, prim.thickness);
                         if (prim._f3292_.ToArgb() != Color.Black.ToArgb())
-                            _f4789_(_f4548_, prim._f3292_);
+                            XMLWriteAttribute(_f4548_, prim._f3292_);
                         if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
-                            _f478a_(_f4550_, prim.style);
+                            XMLWriteAttribute(_f4550_, prim.style);
                         if (prim._f345a_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
-                            _f47aa_(_f4551_, prim._f345a_);
+                            WriteLineEndCap(_f4551_, prim._f345a_);
                         if (prim._f345b_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
-                            _f47aa_(_f4552_, prim._f345b_);
+                            WriteLineEndCap(_f4552_, prim._f345b_);
                         if (prim._f35f7_)
-                            _f4784_(_f46dc_, true);
+                            XMLWriteAttribute(_f46dc_, true);
                         // The binary coordinates are element content, so they must come after
                         // every attribute on this element. XmlWriter does not allow attributes
                         // once content has been written, so this block has to stay last before
                         // WriteEndElement.
-                        if (_f4753_ == true && _f4755_ == true)
+                        if (is_compressed == true && output_binary_as_hex == true)
                         {
                             double[] tmpcoord = new double[4];
                             tmpcoord[0] = prim.x1;
@@ -66,82 +66,82 @@ namespace FTLib
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Marker:
+                case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Marker:
                     {
-                        _f47b1_(_f455a_);
-                        _f4783_(_f4543_, prim.x1);
-                        _f4783_(_f4544_, prim.y1);
+                        WriteStartElem(_f455a_);
+                        XMLWriteAttribute(_f4543_, prim.x1);
+                        XMLWriteAttribute(_f4544_, prim.y1);
                         if (prim._f3292_.ToArgb() != Color.Black.ToArgb())
-                            _f4789_(_f4548_, prim._f3292_);
+                            XMLWriteAttribute(_f4548_, prim._f3292_);
                         if (prim.comment != null && prim.comment.Length > 0)
-                            _f47ae_(_f4624_, prim.comment);
+                            WriteStringAttribute(_f4624_, prim.comment);
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Rectangle:
+                case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle:
                     {
-                        _f47b1_(_f4553_);
-                        _f4783_(_f4543_, prim.x1);
-                        _f4783_(_f4544_, prim.y1);
-                        _f4783_(_f4554_, prim.w);
-                        _f4783_(_f4555_, prim.h);
-                        if (!FTCompare._f3afe_(prim.thickness, _f32e7_))
-                            _f4783_(_f4547_, prim.thickness);
+                        WriteStartElem(_f4553_);
+                        XMLWriteAttribute(_f4543_, prim.x1);
+                        XMLWriteAttribute(_f4544_, prim.y1);
+                        XMLWriteAttribute(_f4554_, prim.w);
+                        XMLWriteAttribute(_f4555_, prim.h);
+                        if (!FTCompare.IsEqual(prim.thickness, SharedResources.StandardLineWidth))
+                            XMLWriteAttribute(_f4547_, prim.thickness);
                         if (prim._f3292_.ToArgb() != Color.Black.ToArgb())
-                            _f4789_(_f4548_, prim._f3292_);
+                            XMLWriteAttribute(_f4548_, prim._f3292_);
                         if (prim._f2dd5_.ToArgb() != Color.Transparent.ToArgb())
-                            _f4789_(_f4556_, prim._f2dd5_);
+                            XMLWriteAttribute(_f4556_, prim._f2dd5_);
                         // The second background colour is written only when it is not transparent
                         // and differs from the first. A reader should treat a missing value as the
                         // same as the first colour.
                         if (prim.bg_color2.ToArgb() != Color.Transparent.ToArgb() && prim._f2dd5_.ToArgb() != prim.bg_color2.ToArgb())
-                            _f4789_(_f46fc_, prim.bg_color2);
+                            XMLWriteAttribute(_f46fc_, prim.bg_color2);
                         if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
-                            _f478a_(_f4550_, prim.style);
+                            XMLWriteAttribute(_f4550_, prim.style);
                         // The fill kind is tied to the two background colours differing, so with a
                         // single colour it is dropped even when it is set.
                         if (prim._f35f8_ != FTComponent.ComponentGraphics._f35f3_.None && prim._f2dd5_.ToArgb() != prim.bg_color2.ToArgb())
-                            _f478b_(_f46fa_, prim._f35f8_);
+                            XMLWriteAttribute(_f46fa_, prim._f35f8_);
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Image:
+                case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.FilledRectangle:
                     {
-                        _f47b1_(_f459c_);
-                        _f4783_(_f4543_, prim.x1);
-                        _f4783_(_f4544_, prim.y1);
-                        _f4783_(_f4554_, prim.w);
-                        _f4783_(_f4555_, prim.h);
+                        WriteStartElem(_f459c_);
+                        XMLWriteAttribute(_f4543_, prim.x1);
+                        XMLWriteAttribute(_f4544_, prim.y1);
+                        XMLWriteAttribute(_f4554_, prim.w);
+                        XMLWriteAttribute(_f4555_, prim.h);
                         // A linked image stores only its link. An embedded image stores a
                         // reference built from the _f4680_ prefix plus its index in bin_ref. If
                         // bin_ref is null or lacks the link, no reference attribute is written.
                         if (prim._f103e_)
                         {
-                            _f47ae_(_f459d_, prim.image_link);
+                            WriteStringAttribute(_f459d_, prim.image_link);
                         }
                         else
                         {
                             if (bin_ref != null && bin_ref.ContainsKey(prim.image_link))
                             {
-                                _f47ae_(_f467d_, _f4680_ + bin_ref[prim.image_link].ToString());
+                                WriteStringAttribute(_f467d_, _f4680_ + bin_ref[prim.image_link].ToString());
                             }
                             if (!string.IsNullOrEmpty(prim._f35f5_))
                             {
-                                _f47ae_(_f4721_, prim._f35f5_);
+                                WriteStringAttribute(_f4721_, prim._f35f5_);
                             }
                         }
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Polyline:
+                case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline:
                     {
                         // A polyline with fewer than two points in either array is skipped
                         // entirely: no start element and no end element. The writer stays balanced
                         // because both calls sit inside this if.
                         if (prim._f3600_.Length > 1 && prim._f3601_.Length > 1)
                         {
-                            _f47b1_(_f4566_);
-                            if (_f4753_ == false || _f4755_ == false)
+                            WriteStartElem(_f4566_);
+                            if (is_compressed == false || output_binary_as_hex == false)
                             {
                                 // The initial capacity is a guess of about 20 characters per
                                 // point. Going past it only makes the builder grow.
@@ -150,27 +150,27 @@ namespace FTLib
                                 {
                                     if (i > 0)
                                         all_values.Append(" ");
-                                    // Each point is written as "x,y" using the _f138_ format
+                                    // Each point is written as "x,y" using the number_format format
                                     // provider, and points are separated by single spaces, for
                                     // example "1.5,2 3,4". The comma splits the pair, so the
                                     // provider must not use a comma as its decimal separator.
-                                    all_values.AppendFormat(_f138_, "{0:G},{1:G}", prim._f3600_[i], prim._f3601_[i]);
+                                    all_values.AppendFormat(number_format, "{0:G},{1:G}", prim._f3600_[i], prim._f3601_[i]);
                                 }
-                                _f47ae_(_f4567_, all_values.ToString());
+                                WriteStringAttribute(_f4567_, all_values.ToString());
                             }
-                            if (!FTCompare._f3afe_(prim.thickness, _f32e7_))
-                                _f4783_(_f4547_, prim.thickness);
+                            if (!FTCompare.IsEqual(prim.thickness, SharedResources.StandardLineWidth))
+                                XMLWriteAttribute(_f4547_, prim.thickness);
                             if (prim._f3292_.ToArgb() != Color.Black.ToArgb())
-                                _f4789_(_f4548_, prim._f3292_);
+                                XMLWriteAttribute(_f4548_, prim._f3292_);
                             if (prim._f2dd5_.ToArgb() != Color.Transparent.ToArgb())
-                                _f4789_(_f4556_, prim._f2dd5_);
+                                XMLWriteAttribute(_f4556_, prim._f2dd5_);
                             if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
-                                _f478a_(_f4550_, prim.style);
+                                XMLWriteAttribute(_f4550_, prim.style);
                             if (prim._f345a_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
-                                _f47aa_(_f4551_, prim._f345a_);
+                                WriteLineEndCap(_f4551_, prim._f345a_);
                             if (prim._f345b_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
-                                _f47aa_(_f4552_, prim._f345b_);
-                            if (_f4753_ == true && _f4755_ == true)
+                                WriteLineEndCap(_f4552_, prim._f345b_);
+                            if (is_compressed == true && output_binary_as_hex == true)
                             {
                                 // The size comes from _f3600_.Length and is used for both arrays,
                                 // so _f3601_ must have at least as many entries. For example, 5
@@ -178,7 +178,7 @@ namespace FTLib
                                 int blobSize = prim._f3600_.Length * sizeof(double);
                                 // The point count is an attribute, so it must be written before
                                 // the first WriteBinHex.
-                                _f4787_(_f4617_, prim._f3600_.Length);
+                                XMLWriteAttribute(_f4617_, prim._f3600_.Length);
                                 output.WriteBinHex(_f4924_(prim._f3600_, blobSize), 0, blobSize);
                                 output.WriteBinHex(_f4924_(prim._f3601_, blobSize), 0, blobSize);
                             }
@@ -186,137 +186,137 @@ namespace FTLib
                         }
                         break;
                     }
-                case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Circle:
+                case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Circle:
                     {
-                        _f47b1_(_f4559_);
-                        _f4783_(_f455b_, prim.x1);
-                        _f4783_(_f455c_, prim.y1);
-                        _f4783_(_f455d_, prim.r1);
-                        if (!FTCompare._f3afe_(prim.thickness, _f32e7_))
-                            _f4783_(_f4547_, prim.thickness);
+                        WriteStartElem(_f4559_);
+                        XMLWriteAttribute(_f455b_, prim.x1);
+                        XMLWriteAttribute(_f455c_, prim.y1);
+                        XMLWriteAttribute(_f455d_, prim.r1);
+                        if (!FTCompare.IsEqual(prim.thickness, SharedResources.StandardLineWidth))
+                            XMLWriteAttribute(_f4547_, prim.thickness);
                         if (prim._f3292_.ToArgb() != Color.Black.ToArgb())
-                            _f4789_(_f4548_, prim._f3292_);
+                            XMLWriteAttribute(_f4548_, prim._f3292_);
                         if (prim._f2dd5_.ToArgb() != Color.Transparent.ToArgb())
-                            _f4789_(_f4556_, prim._f2dd5_);
+                            XMLWriteAttribute(_f4556_, prim._f2dd5_);
                         if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
-                            _f478a_(_f4550_, prim.style);
+                            XMLWriteAttribute(_f4550_, prim.style);
                         // The flag is stored inverted: true in the primitive writes false, and
                         // when the flag is false nothing is written.
                         if (prim._f35fc_)
-                            _f4784_(_f46e3_, false);
+                            XMLWriteAttribute(_f46e3_, false);
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Arc:
+                case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Arc:
                     {
-                        _f47b1_(_f455e_);
-                        _f4783_(_f455b_, prim.x1);
-                        _f4783_(_f455c_, prim.y1);
-                        _f4783_(_f455d_, prim.r1);
-                        _f4783_(_f455f_, prim._f2eef_);
-                        _f4783_(_f4560_, prim.end);
-                        if (!FTCompare._f3afe_(prim.thickness, _f32e7_))
-                            _f4783_(_f4547_, prim.thickness);
+                        WriteStartElem(_f455e_);
+                        XMLWriteAttribute(_f455b_, prim.x1);
+                        XMLWriteAttribute(_f455c_, prim.y1);
+                        XMLWriteAttribute(_f455d_, prim.r1);
+                        XMLWriteAttribute(_f455f_, prim._f2eef_);
+                        XMLWriteAttribute(_f4560_, prim.end);
+                        if (!FTCompare.IsEqual(prim.thickness, SharedResources.StandardLineWidth))
+                            XMLWriteAttribute(_f4547_, prim.thickness);
                         if (prim._f3292_.ToArgb() != Color.Black.ToArgb())
-                            _f4789_(_f4548_, prim._f3292_);
+                            XMLWriteAttribute(_f4548_, prim._f3292_);
                         if (prim._f2dd5_.ToArgb() != Color.Transparent.ToArgb())
-                            _f4789_(_f4556_, prim._f2dd5_);
+                            XMLWriteAttribute(_f4556_, prim._f2dd5_);
                         if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
-                            _f478a_(_f4550_, prim.style);
+                            XMLWriteAttribute(_f4550_, prim.style);
                         if (prim._f345a_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
-                            _f47aa_(_f4551_, prim._f345a_);
+                            WriteLineEndCap(_f4551_, prim._f345a_);
                         if (prim._f345b_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
-                            _f47aa_(_f4552_, prim._f345b_);
+                            WriteLineEndCap(_f4552_, prim._f345b_);
                         if (prim._f35fc_)
-                            _f4784_(_f46e3_, false);
+                            XMLWriteAttribute(_f46e3_, false);
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Ellipse:
+                case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Ellipse:
                     {
-                        _f47b1_(_f4561_);
-                        _f4783_(_f455b_, prim.x1);
-                        _f4783_(_f455c_, prim.y1);
-                        _f4783_(_f4562_, prim.r1);
-                        _f4783_(_f4563_, prim._f35f9_);
+                        WriteStartElem(_f4561_);
+                        XMLWriteAttribute(_f455b_, prim.x1);
+                        XMLWriteAttribute(_f455c_, prim.y1);
+                        XMLWriteAttribute(_f4562_, prim.r1);
+                        XMLWriteAttribute(_f4563_, prim._f35f9_);
                         // A rotation-like value of 0 is omitted, so a reader must default it to 0.
-                        if (!FTCompare._f3afe_(prim._f35fb_, 0.0f))
-                            _f4783_(_f4564_, prim._f35fb_);
-                        if (!FTCompare._f3afe_(prim.thickness, _f32e7_))
-                            _f4783_(_f4547_, prim.thickness);
+                        if (!FTCompare.IsEqual(prim._f35fb_, 0.0f))
+                            XMLWriteAttribute(_f4564_, prim._f35fb_);
+                        if (!FTCompare.IsEqual(prim.thickness, SharedResources.StandardLineWidth))
+                            XMLWriteAttribute(_f4547_, prim.thickness);
                         if (prim._f3292_.ToArgb() != Color.Black.ToArgb())
-                            _f4789_(_f4548_, prim._f3292_);
+                            XMLWriteAttribute(_f4548_, prim._f3292_);
                         if (prim._f2dd5_.ToArgb() != Color.Transparent.ToArgb())
-                            _f4789_(_f4556_, prim._f2dd5_);
+                            XMLWriteAttribute(_f4556_, prim._f2dd5_);
                         if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
-                            _f478a_(_f4550_, prim.style);
+                            XMLWriteAttribute(_f4550_, prim.style);
                         if (prim._f35fc_)
-                            _f4784_(_f46e3_, false);
+                            XMLWriteAttribute(_f46e3_, false);
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Ellarc:
+                case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.EllipticArc:
                     {
-                        _f47b1_(_f4565_);
-                        _f4783_(_f455b_, prim.x1);
-                        _f4783_(_f455c_, prim.y1);
-                        _f4783_(_f4562_, prim.r1);
-                        _f4783_(_f4563_, prim._f35f9_);
-                        _f4783_(_f455f_, prim._f2eef_);
-                        _f4783_(_f4560_, prim.end);
-                        if (!FTCompare._f3afe_(prim._f35fb_, 0.0f))
-                            _f4783_(_f4564_, prim._f35fb_);
-                        if (!FTCompare._f3afe_(prim.thickness, _f32e7_))
-                            _f4783_(_f4547_, prim.thickness);
+                        WriteStartElem(_f4565_);
+                        XMLWriteAttribute(_f455b_, prim.x1);
+                        XMLWriteAttribute(_f455c_, prim.y1);
+                        XMLWriteAttribute(_f4562_, prim.r1);
+                        XMLWriteAttribute(_f4563_, prim._f35f9_);
+                        XMLWriteAttribute(_f455f_, prim._f2eef_);
+                        XMLWriteAttribute(_f4560_, prim.end);
+                        if (!FTCompare.IsEqual(prim._f35fb_, 0.0f))
+                            XMLWriteAttribute(_f4564_, prim._f35fb_);
+                        if (!FTCompare.IsEqual(prim.thickness, SharedResources.StandardLineWidth))
+                            XMLWriteAttribute(_f4547_, prim.thickness);
                         if (prim._f3292_.ToArgb() != Color.Black.ToArgb())
-                            _f4789_(_f4548_, prim._f3292_);
+                            XMLWriteAttribute(_f4548_, prim._f3292_);
                         if (prim._f2dd5_.ToArgb() != Color.Transparent.ToArgb())
-                            _f4789_(_f4556_, prim._f2dd5_);
+                            XMLWriteAttribute(_f4556_, prim._f2dd5_);
                         if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
-                            _f478a_(_f4550_, prim.style);
+                            XMLWriteAttribute(_f4550_, prim.style);
                         if (prim._f345a_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
-                            _f47aa_(_f4551_, prim._f345a_);
+                            WriteLineEndCap(_f4551_, prim._f345a_);
                         if (prim._f345b_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
-                            _f47aa_(_f4552_, prim._f345b_);
+                            WriteLineEndCap(_f4552_, prim._f345b_);
                         if (prim._f35fc_)
-                            _f4784_(_f46e3_, false);
+                            XMLWriteAttribute(_f46e3_, false);
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Text:
+                case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text:
                     {
-                        _f47b1_(_f4568_);
-                        _f4783_(_f4543_, prim._f1167_);
-                        _f4783_(_f4544_, prim._f1175_);
-                        _f4783_(_f4555_, prim._f10d9_);
-                        _f47ae_(_f456a_, prim.font_name);
+                        WriteStartElem(_f4568_);
+                        XMLWriteAttribute(_f4543_, prim._f1167_);
+                        XMLWriteAttribute(_f4544_, prim._f1175_);
+                        XMLWriteAttribute(_f4555_, prim._f10d9_);
+                        WriteStringAttribute(_f456a_, prim.font_name);
                         if (prim._f242_ != FTComponent.ComponentGraphics.FontStyle.STY_NORMAL)
-                            _f47a4_(_f4550_, prim._f242_);
+                            XMLWriteAttribute(_f4550_, prim._f242_);
                         if (prim._f35b3_ != FTComponent.ComponentGraphics.TextAlignH.Left)
-                            _f47a6_(_f456c_, prim._f35b3_);
+                            WriteCompGraphicAlignH(_f456c_, prim._f35b3_);
                         if (prim._f35b4_ != FTComponent.ComponentGraphics.TextAlignV.Center)
-                            _f47a7_(_f456d_, prim._f35b4_);
-                        if (!FTCompare._f3afe_(prim._f35fb_, 0.0f))
-                            _f4783_(_f4564_, prim._f35fb_);
+                            WriteCompGraphicAlignV(_f456d_, prim._f35b4_);
+                        if (!FTCompare.IsEqual(prim._f35fb_, 0.0f))
+                            XMLWriteAttribute(_f4564_, prim._f35fb_);
                         // Scale values of 1 are omitted. A reader must default both to 1.
-                        if (!FTCompare._f3afe_(prim._f35c9_, 1.0f))
-                            _f4783_(_f456e_, prim._f35c9_);
-                        if (!FTCompare._f3afe_(prim._f35ff_, 1.0f))
-                            _f4783_(_f4704_, prim._f35ff_);
+                        if (!FTCompare.IsEqual(prim._f35c9_, 1.0f))
+                            XMLWriteAttribute(_f456e_, prim._f35c9_);
+                        if (!FTCompare.IsEqual(prim._f35ff_, 1.0f))
+                            XMLWriteAttribute(_f4704_, prim._f35ff_);
                         if (prim._f3292_.ToArgb() != Color.Black.ToArgb())
-                            _f4789_(_f4548_, prim._f3292_);
+                            XMLWriteAttribute(_f4548_, prim._f3292_);
                         if (prim._f2dd5_.ToArgb() != Color.Transparent.ToArgb())
-                            _f4789_(_f4556_, prim._f2dd5_);
+                            XMLWriteAttribute(_f4556_, prim._f2dd5_);
                         // Only ids above zero that are found in id_names get a name attribute.
                         // Zero, negative and unknown ids write nothing.
                         if (id_names != null && prim._f3fc_ > 0 && id_names.ContainsKey(prim._f3fc_))
-                            _f47ae_(_f45d4_, (string)id_names[prim._f3fc_]);
+                            WriteStringAttribute(_f45d4_, (string)id_names[prim._f3fc_]);
                         if (prim._f35fe_)
-                            _f4784_(_f46ee_, prim._f35fe_);
-                        // This is written after all plain attributes, so whatever _f47b0_ emits
+                            XMLWriteAttribute(_f46ee_, prim._f35fe_);
+                        // This is written after all plain attributes, so whatever WriteString emits
                         // must not come before them.
                         if (prim._f2f81_ != null)
-                            _f47b0_(_f4568_, prim._f2f81_);
+                            WriteString(_f4568_, prim._f2f81_);
                         output.WriteEndElement();
                         break;
                     }
@@ -324,14 +324,14 @@ namespace FTLib
         }
 
         // function to write a FTKB parameter element
-        private void _f492e_(FTKB._c1e1_._c210_ param)
+        private void _f492e_(FTKB.FTClass.FTParameter param)
         {
             // Static parameters are never written. Output parameters are written only when they
             // carry an OPC block, a non-empty unit, or one of the two text fields; otherwise they
             // produce no element.
-            if (param._f3c96_ != FTKB._c1e1_._c210_._f3c95_.Static)
+            if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Static)
             {
-                if (param._f3c96_ != FTKB._c1e1_._c210_._f3c95_.Output || param._f3ca1_ != null
+                if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output || param._f3ca1_ != null
                     || !string.IsNullOrEmpty(param._f161d_) || !string.IsNullOrEmpty(param.unit.GetUnitString()) || !string.IsNullOrEmpty(param._f1619_))
                 {
                     output.WriteStartElement(param._f3cf6_());
@@ -347,62 +347,62 @@ namespace FTLib
                         // The value in the original unit and the original unit string are written
                         // first as separate attributes. ChangeUnit then converts the copy, and
                         // later lines write the value and unit again in the converted unit.
-                        if (param._f3c96_ != FTKB._c1e1_._c210_._f3c95_.Output)
+                        if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output)
                             output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
                         // From here on, unit_str holds the converted unit. The unit attribute and
                         // the slider strings below use it instead of the original.
-                        unit_str = FTConvert._f3fcd_(_f33cb_._ee1_);
+                        unit_str = FTConvert.GetUnitFlowStr(FTUnitFlow.Unit_us_gal_min);
                         param.ChangeUnit(unit_str);
                     }
                     else if (unit_str == "in3" || unit_str == "ft3")
                     {
                         param = param.Clone();
-                        if (param._f3c96_ != FTKB._c1e1_._c210_._f3c95_.Output)
+                        if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output)
                             output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
-                        unit_str = FTConvert._f3fa3_(_f33cf_._ef2_);
+                        unit_str = FTConvert.GetUnitVolumeStr(FTUnitVolume.Unit_US_gal);
                         param.ChangeUnit(unit_str);
                     }
                     else if (unit_str == "mmHg")
                     {
                         param = param.Clone();
-                        if (param._f3c96_ != FTKB._c1e1_._c210_._f3c95_.Output)
+                        if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output)
                             output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
-                        unit_str = FTConvert._f3fc7_(_f33ca_._edc_);
+                        unit_str = FTConvert.GetUnitPressureStr(FTUnitPressure.Unit_MPa);
                         param.ChangeUnit(unit_str);
                     }
                     else if (unit_str == "inHg")
                     {
                         param = param.Clone();
-                        if (param._f3c96_ != FTKB._c1e1_._c210_._f3c95_.Output)
+                        if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output)
                             output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
-                        unit_str = FTConvert._f3fc7_(_f33ca_._edd_);
+                        unit_str = FTConvert.GetUnitPressureStr(FTUnitPressure.Unit_psi);
                         param.ChangeUnit(unit_str);
                     }
                     else if (unit_str == "rpm")
                     {
                         param = param.Clone();
-                        if (param._f3c96_ != FTKB._c1e1_._c210_._f3c95_.Output)
+                        if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output)
                             output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
-                        unit_str = FTConvert._f3fd3_(_f33d0_._ef6_);
+                        unit_str = FTConvert.GetUnitRotStr(FTUnitRot.Unit_Rot);
                         param.ChangeUnit(unit_str);
                     }
                     // Output parameters never get a value attribute, even after a unit conversion.
-                    if (param._f3c96_ != FTKB._c1e1_._c210_._f3c95_.Output)
+                    if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output)
                     {
                         // A real State parameter whose name and _f66a_ both match the in/I or
                         // out/Q prefix pattern is written as "False" when its value is exactly 0
                         // and as "True" for any other value, including fractions.
-                        if (param._f3c96_ == FTKB._c1e1_._c210_._f3c95_.State && param.name != null && param._f66a_ != null && param is FTKB._c1e1_.FTParameterReal
+                        if (param._f3c96_ == FTKB.FTClass.FTParameter._f3c95_.State && param.name != null && param._f66a_ != null && param is FTKB.FTClass.FTParameterReal
                             && ((param.name.StartsWith("out") && param._f66a_.StartsWith("Q")) || (param.name.StartsWith("in") && param._f66a_.StartsWith("I"))))
                         {
                             output.WriteAttributeString(_f45e0_, param.GetMoUnitValue() == 0 ? "False" : "True");
@@ -418,11 +418,11 @@ namespace FTLib
                         output.WriteAttributeString(_f45e9_, param._f1619_);
                     // NaN means unset here, so only real numbers get a limit attribute.
                     if (!double.IsNaN(param._f3ca8_))
-                        _f4783_(_f45ea_, param._f3ca8_);
+                        XMLWriteAttribute(_f45ea_, param._f3ca8_);
                     if (!double.IsNaN(param._f3ca9_))
-                        _f4783_(_f45eb_, param._f3ca9_);
+                        XMLWriteAttribute(_f45eb_, param._f3ca9_);
                     if (param._f3ca7_ > 0)
-                        _f4784_(_f46f1_, true);
+                        XMLWriteAttribute(_f46f1_, true);
                     if (param._f3ca1_ != null)
                     {
                         // store the OPC block information
@@ -435,19 +435,19 @@ namespace FTLib
                         // The OPC factor is omitted at 1 and the offset at 0. A reader must
                         // default to these values.
                         if (param._f3ca1_.factor != 1d)
-                            _f4783_("opc-factor", param._f3ca1_.factor);
+                            XMLWriteAttribute("opc-factor", param._f3ca1_.factor);
                         if (param._f3ca1_.offset != 0d)
-                            _f4783_("opc-offset", param._f3ca1_.offset);
+                            XMLWriteAttribute("opc-offset", param._f3ca1_.offset);
                         if (param._f3ca1_.active == false)
-                            _f4784_("opc-active", false);
+                            XMLWriteAttribute("opc-active", false);
                     }
                     if (param._f3c9b_)
                     {
                         // Inside this branch the flag is true, so the written value is always
                         // false.
-                        _f4784_(_f46e6_, !param._f3c9b_);
-                        if (param is FTKB._c1e1_.FTParameterReal)
-                            output.WriteAttributeString("recommended", ((FTKB._c1e1_.FTParameterReal)(object)param)._f3d09_(-1));
+                        XMLWriteAttribute(_f46e6_, !param._f3c9b_);
+                        if (param is FTKB.FTClass.FTParameterReal)
+                            output.WriteAttributeString("recommended", ((FTKB.FTClass.FTParameterReal)(object)param)._f3d09_(-1));
                     }
 
                     // The slider limits are written only when the slider range is not empty, and
@@ -548,9 +548,9 @@ namespace FTLib
                 if (!string.IsNullOrEmpty(attrib.value))
                     output.WriteAttributeString(_f45e0_, attrib.value);
                 if (attrib._f3884_ == true)
-                    _f4784_(_f4625_, attrib._f3884_);
+                    XMLWriteAttribute(_f4625_, attrib._f3884_);
                 if (attrib.inherited == true)
-                    _f4784_(_f4626_, attrib.inherited);
+                    XMLWriteAttribute(_f4626_, attrib.inherited);
                 if (!string.IsNullOrEmpty(attrib.comment))
                     output.WriteAttributeString(_f4624_, attrib.comment);
 
@@ -561,7 +561,7 @@ namespace FTLib
                 }        
 
                 // The attribute's own ID is always written, after every other attribute.
-                _f47a0_(_f45d0_, attrib.ID);
+                XMLWriteAttribute(_f45d0_, attrib.ID);
                 output.WriteEndElement(); // end of attribute
             }
 

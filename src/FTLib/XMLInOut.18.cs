@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Drawing;
-using ValdeVan.FluidTools.Network;
-using FTConnect;
 #pragma warning disable IDE0017
 #pragma warning disable IDE0063
 #pragma warning disable IDE0066
@@ -30,37 +28,37 @@ namespace FTLib
             // all is written, not even the file name. Any other case writes the full element.
             if (!FTCompare.IsEqual(_init, get_data))
             {
-                StartElement(_f459a_);
-                SetElement(_f4576_, get_file_name);
+                WriteStartElem(_f459a_);
+                WriteStringAttribute(_f4576_, get_file_name);
 
                 if (get_data.envelope_identlist_show_identical_wires)
                 {
-                    SetElement(_f469d_, get_data.envelope_identlist_show_identical_wires);
+                    XMLWriteAttribute(_f469d_, get_data.envelope_identlist_show_identical_wires);
                 }
                 if (get_data.envelope_identlist_show_both_inside)
                 {
-                    SetElement(_f469e_, _f469f_);
+                    WriteStringAttribute(_f469e_, _f469f_);
                 }
                 if (get_data.envelope_identlist_template != null)
                 {
-                    SetElement(_f46a3_, get_data.envelope_identlist_template);
+                    XMLWriteAttribute(_f46a3_, get_data.envelope_identlist_template);
                     if (get_data.envelope_identlist_template_auto_update)
                     {
-                        SetElement(_f46a4_, _f46a5_);
+                        WriteStringAttribute(_f46a4_, _f46a5_);
                     }
                 }
                 // This flag is stored only when it is false, so the reader must treat an absent
                 // element as true.
                 if (!get_data.user_attribs_override_catalog_data)
                 {
-                    SetElement(_f46ed_, get_data.user_attribs_override_catalog_data);
+                    XMLWriteAttribute(_f46ed_, get_data.user_attribs_override_catalog_data);
                 }
                 // This writes the negated value, so the stored element holds true when
                 // disconnect_catalog_attributes is false. The reader must invert it back, and the
                 // element is absent when the field is true.
                 if (!get_data.disconnect_catalog_attributes)
                 {
-                    SetElement(_f4725_, !get_data.disconnect_catalog_attributes);
+                    XMLWriteAttribute(_f4725_, !get_data.disconnect_catalog_attributes);
                 }
 
                 // DisplayMode.None writes no _f4613_ element at all. All writes a single marker
@@ -69,13 +67,13 @@ namespace FTLib
                 {
                     if (get_data.display_mode == FTCircuit.EnvelopeData.DisplayMode.All)
                     {
-                        StartElement(_f4613_);
-                        SetElement(_f465f_, _f4660_);
+                        WriteStartElem(_f4613_);
+                        WriteStringAttribute(_f465f_, _f4660_);
                         output.WriteEndElement();
                     }
                     else if (get_data.DisplayFileCount() > 0 && get_data.display_files != null)
                     {
-                        StartElement(_f4613_);
+                        WriteStartElem(_f4613_);
                         int n = 0;
                         List<long> ts = get_data.display_file_ids;
                         // IDs are written only when there is exactly one ID per file name. Pairing
@@ -85,11 +83,11 @@ namespace FTLib
                         bool wdt = ts != null && ts.Count == get_data.display_files.Count;
                         foreach (string dc in get_data.display_files)
                         {
-                            StartElement(_f4616_);
-                            SetElement(_f459d_, dc);
+                            WriteStartElem(_f4616_);
+                            WriteStringAttribute(_f459d_, dc);
                             if (wdt)
                             {
-                                SetElement(_f4599_, ts[n++]);
+                                XMLWriteAttribute(_f4599_, ts[n++]);
                             }
 
                             output.WriteEndElement();
@@ -101,70 +99,70 @@ namespace FTLib
 #region formatting
                 // The formatting element is always written, even when empty, because every child
                 // inside it is optional.
-                StartElement(_f461f_);
+                WriteStartElem(_f461f_);
                 // This list compares against fixed defaults (_f456b_, 10f, Black, LightGray)
                 // instead of against _init, unlike the other lists. Those literals must stay in
                 // step with what the reader assumes.
                 if (get_data.font_name != _f456b_)
                 {
-                    SetElement(_f456a_, get_data.font_name);
+                    XMLWriteAttribute(_f456a_, get_data.font_name);
                 }
                 if (!FTCompare.IsEqual(get_data.font_size, 10f))
                 {
-                    SetElement(_f4555_, get_data.font_size);
+                    XMLWriteAttribute(_f4555_, get_data.font_size);
                 }
                 if (get_data.font_style != FontStyle.Regular)
                 {
-                    SetElement(_f4550_, get_data.font_style);
+                    XMLWriteAttribute(_f4550_, get_data.font_style);
                 }
                 if (!FTCompare.IsEqual(get_data.font_color, Color.Black))
                 {
-                    SetElement(_f4548_, get_data.font_color);
+                    XMLWriteAttribute(_f4548_, get_data.font_color);
                 }
                 // Spacing is compared with zero rather than with _init, so zero is treated as the
                 // default here.
                 if (!FTCompare.IsZero(get_data.row_spacing))
                 {
-                    SetElement(_f46a8_, get_data.row_spacing);
+                    XMLWriteAttribute(_f46a8_, get_data.row_spacing);
                 }
                 if (!FTCompare.IsZero(get_data.column_spacing))
                 {
-                    SetElement(_f46a9_, get_data.column_spacing);
+                    XMLWriteAttribute(_f46a9_, get_data.column_spacing);
                 }
                 if (!FTCompare.IsEqual(get_data.line_color, Color.Black))
                 {
-                    SetElement(_f454f_, get_data.line_color);
+                    XMLWriteAttribute(_f454f_, get_data.line_color);
                 }
                 if (!FTCompare.IsEqual(get_data.header_bg_color, Color.LightGray))
                 {
-                    SetElement(_f4558_, get_data.header_bg_color);
+                    XMLWriteAttribute(_f4558_, get_data.header_bg_color);
                 }
                 // toggle_method is written only when it is false, so its default is true.
                 if (!get_data.toggle_method)
                 {
-                    SetElement(_f46aa_, get_data.toggle_method);
+                    XMLWriteAttribute(_f46aa_, get_data.toggle_method);
                 }
                 if (get_data.envelope_alternation_on_mergin)
                 {
-                    SetElement(_f46ab_, get_data.envelope_alternation_on_mergin);
+                    XMLWriteAttribute(_f46ab_, get_data.envelope_alternation_on_mergin);
                 }
                 if (get_data.tail_space != _init.tail_space)
                 {
-                    SetElement(_f45e5_, get_data.tail_space);
+                    XMLWriteAttribute(_f45e5_, get_data.tail_space);
                 }
                 // Both flags are combined into a single comma-separated value: both set gives
                 // "_f4525_, _f4528_", and neither set writes no element.
                 if (get_data.show_both_outside && get_data.show_both_inside)
                 {
-                    SetElement(_f4521_, _f4525_ + ", " + _f4528_);
+                    WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
                 }
                 else if (get_data.show_both_outside)
                 {
-                    SetElement(_f4521_, _f4525_);
+                    WriteStringAttribute(_f4521_, _f4525_);
                 }
                 else if (get_data.show_both_inside)
                 {
-                    SetElement(_f4521_, _f4528_);
+                    WriteStringAttribute(_f4521_, _f4528_);
                 }
                 output.WriteEndElement();
 #endregion
@@ -174,18 +172,18 @@ namespace FTLib
                 // present inside it, and Default falls through to the _f4662_ value.
                 if (get_data.kb_select != FTCircuit.EnvelopeData.KnowledgeBaseSelect.Default || get_data.PartsAttrCount() > 0)
                 {
-                    StartElement(_f45df_);
+                    WriteStartElem(_f45df_);
                     if (get_data.kb_select == FTCircuit.EnvelopeData.KnowledgeBaseSelect.All)
                     {
-                        SetElement(_f465f_, _f4660_);
+                        WriteStringAttribute(_f465f_, _f4660_);
                     }
                     else if (get_data.kb_select == FTCircuit.EnvelopeData.KnowledgeBaseSelect.ListSelectedAttribs)
                     {
-                        SetElement(_f465f_, _f4661_);
+                        WriteStringAttribute(_f465f_, _f4661_);
                     }
                     else
                     {
-                        SetElement(_f465f_, _f4662_);
+                        WriteStringAttribute(_f465f_, _f4662_);
                     }
 
                     if (get_data.PartsAttrCount() > 0 || get_data.ColumnWidthCount() > 0)
@@ -197,15 +195,15 @@ namespace FTLib
                             // is left out.
                             foreach (string key in get_data.parts_attrs)
                             {
-                                StartElement(_f45de_);
-                                SetElement(_f45ee_, key);
+                                WriteStartElem(_f45de_);
+                                WriteStringAttribute(_f45ee_, key);
 
                                 if (get_data.parts_list_column_width != null && get_data.parts_list_column_width.ContainsKey(key))
                                 {
                                     int width = get_data.parts_list_column_width[key];
                                     if (width > 0)
                                     {
-                                        SetElement(_f4554_, width);
+                                        XMLWriteAttribute(_f4554_, width);
                                     }
                                 }
                                 output.WriteEndElement();
@@ -227,10 +225,10 @@ namespace FTLib
                                     int width = get_data.parts_list_column_width[key];
                                     if (width > 0)
                                     {
-                                        StartElement(_f45de_);
-                                        SetElement(_f45ee_, key);
-                                        SetElement(_f4554_, width);
-                                        SetElement(_f462f_, false);
+                                        WriteStartElem(_f45de_);
+                                        WriteStringAttribute(_f45ee_, key);
+                                        XMLWriteAttribute(_f4554_, width);
+                                        XMLWriteAttribute(_f462f_, false);
                                         output.WriteEndElement();
                                     }
                                 }
@@ -241,8 +239,8 @@ namespace FTLib
                 }
                 if (get_data.localization_snap != null)
                 {
-                    StartElement(_f46a7_);
-                    SetElement(_f4568_, get_data.localization_snap);
+                    WriteStartElem(_f46a7_);
+                    XMLWriteAttribute(_f4568_, get_data.localization_snap);
                     output.WriteEndElement();
                 }
                 // This closes the _f459a_ element opened at the start of the method.
@@ -255,73 +253,73 @@ namespace FTLib
         {
             // Management info always uses the fixed name _f48e3_ instead of a caller-supplied file
             // name.
-            StartElement(_f459a_);
-            SetElement(_f4576_, _f48e3_);
+            WriteStartElem(_f459a_);
+            XMLWriteAttribute(_f4576_, _f48e3_);
             if (fm.ReadOnly)
             {
-                SetElement(_f4625_, fm.ReadOnly);
+                XMLWriteAttribute(_f4625_, fm.ReadOnly);
             }
 
             if (!fm.EnabledWrite)
             {
-                SetElement(_f48bf_, fm.EnabledWrite);
+                XMLWriteAttribute(_f48bf_, fm.EnabledWrite);
             }
 
             if (!string.IsNullOrEmpty(fm.Password))
             {
-                SetElement(_f48be_, fm.Password);
+                XMLWriteAttribute(_f48be_, fm.Password);
             }
 
             // The key attribute is stored only if it still resolves to an existing attribute, so a
             // stale key is dropped on save.
             if (!string.IsNullOrEmpty(fm.KeyAttribute) && fm.GetAttribute(fm.KeyAttribute) != null)
             {
-                SetElement(_f4585_, fm.KeyAttribute);
+                XMLWriteAttribute(_f4585_, fm.KeyAttribute);
             }
             foreach (ManagementFile.Management.Item sma in fm.Items)
             {
-                StartElement(_f48c0_);
+                WriteStartElem(_f48c0_);
 
-                SetElement(_f48c2_, sma.Title);
+                XMLWriteAttribute(_f48c2_, sma.Title);
                 if (!string.IsNullOrEmpty(sma.Title_c))
                 {
-                    SetElement(_f4612_, sma.Title_c);
+                    XMLWriteAttribute(_f4612_, sma.Title_c);
                 }
                 if (!string.IsNullOrEmpty(sma.Comment))
                 {
-                    SetElement(_f4624_, sma.Comment);
+                    XMLWriteAttribute(_f4624_, sma.Comment);
                 }
                 if (!sma.Visible)
                 {
-                    SetElement(_f462f_, sma.Visible);
+                    XMLWriteAttribute(_f462f_, sma.Visible);
                 }
                 if (!sma.Enabled)
                 {
-                    SetElement(_f48c1_, sma.Enabled);
+                    XMLWriteAttribute(_f48c1_, sma.Enabled);
                 }
                 // The colours and the shift value are always written, with no comparison to a
                 // default.
-                SetElement(_f48c5_, sma.TextColor);
-                SetElement(_f48c6_, sma.BackColor);
-                SetElement(_f48c7_, sma.Shift);
+                XMLWriteAttribute(_f48c5_, sma.TextColor);
+                XMLWriteAttribute(_f48c6_, sma.BackColor);
+                XMLWriteAttribute(_f48c7_, sma.Shift);
                 // A negative width or max length means it is unset and is omitted. Zero is still
                 // written.
                 if (sma.Width >= 0)
                 {
-                    SetElement(_f48c8_, sma.Width);
+                    XMLWriteAttribute(_f48c8_, sma.Width);
                 }
                 if (sma.MaxLength >= 0)
                 {
-                    SetElement(_f48c9_, sma.MaxLength);
+                    XMLWriteAttribute(_f48c9_, sma.MaxLength);
                 }
                 foreach (ManagementFile.Management.Item.KBItem kbi in sma.KBItems)
                 {
-                    StartElement(_f48c3_);
+                    WriteStartElem(_f48c3_);
 
                     // The ID is prefixed with the character 'O'. For ID 12 this stores "O12", so
                     // the reader must strip the prefix before parsing the number.
-                    SetElement(_f45cf_, 'O' + kbi.ID.ToString());
-                    SetElement(_f48c4_, kbi.ItemCount);
+                    XMLWriteAttribute(_f45cf_, 'O' + kbi.ID.ToString());
+                    XMLWriteAttribute(_f48c4_, kbi.ItemCount);
 
                     if (kbi.Params != null && kbi.Params.Count > 0)
                     {
@@ -353,27 +351,27 @@ namespace FTLib
                         // default. A hidden default entry is omitted.
                         if ((d.show) || !d.is_default)
                         {
-                            StartElement(_f45de_);
+                            WriteStartElem(_f45de_);
                             // Attribute-based names and plain item names go to different child
                             // elements, and the reader uses that to tell the two kinds apart.
                             if (d.is_attribute)
                             {
-                                SetElement(_f45ee_, d.name);
+                                XMLWriteAttribute(_f45ee_, d.name);
                             }
                             else
                             {
-                                SetElement(_f45cf_, d.name);
+                                XMLWriteAttribute(_f45cf_, d.name);
                             }
                             if (d.show)
                             {
-                                SetElement(_f472d_, d.show);
+                                XMLWriteAttribute(_f472d_, d.show);
                             }
 
                             Ser_DeDic_EndDesignation(d.designations);
                             // DesignationPos.S is the default position and is not stored.
                             if (d.pos != DesignationPos.S)
                             {
-                                SetElement(_f460e_, d.pos);
+                                XMLWriteAttribute(_f460e_, d.pos);
                             }
 
                             output.WriteEndElement();
@@ -394,83 +392,83 @@ namespace FTLib
         private void Ser_TermSelectOutput(FTCircuit.TermAssignData term_assign_data, string get_file_name)
         {
             FTCircuit.TermAssignData _init = new FTCircuit.TermAssignData();
-            StartElement(_f459a_);
-            SetElement(_f4576_, get_file_name);
+            WriteStartElem(_f459a_);
+            WriteStringAttribute(_f4576_, get_file_name);
 
             // The template name and its ID are written as a pair, and the ID is included even when
             // it is zero.
             if (!string.IsNullOrEmpty(term_assign_data.template_name))
             {
-                StartElement(_f4650_);
-                SetElement(_f45e0_, term_assign_data.template_name);
-                SetElement(_f4590_, term_assign_data.template_id);
+                WriteStartElem(_f4650_);
+                XMLWriteAttribute(_f45e0_, term_assign_data.template_name);
+                XMLWriteAttribute(_f4590_, term_assign_data.template_id);
 
                 output.WriteEndElement();
             }
 
             if (!string.IsNullOrEmpty(term_assign_data.template))
             {
-                StartElement(_f4615_);
-                SetElement(_f4614_, term_assign_data.template);
+                WriteStartElem(_f4615_);
+                XMLWriteAttribute(_f4614_, term_assign_data.template);
 
                 output.WriteEndElement();
             }
 
 #region formatting
-            StartElement(_f461f_);
+            WriteStartElem(_f461f_);
             if (term_assign_data.font_name != _init.font_name)
             {
-                SetElement(_f456a_, term_assign_data.font_name);
+                XMLWriteAttribute(_f456a_, term_assign_data.font_name);
             }
             if (!FTCompare.IsEqual(term_assign_data.font_size, _init.font_size))
             {
-                SetElement(_f4555_, term_assign_data.font_size);
+                XMLWriteAttribute(_f4555_, term_assign_data.font_size);
             }
             if (term_assign_data.font_style != _init.font_style)
             {
-                SetElement(_f4550_, term_assign_data.font_style);
+                XMLWriteAttribute(_f4550_, term_assign_data.font_style);
             }
             if (!FTCompare.IsEqual(term_assign_data.font_color, _init.font_color))
             {
-                SetElement(_f4548_, term_assign_data.font_color);
+                XMLWriteAttribute(_f4548_, term_assign_data.font_color);
             }
             // As in the other lists, zero spacing counts as the default and is not compared with
             // _init.
             if (!FTCompare.IsZero(term_assign_data.row_spacing))
             {
-                SetElement(_f46a8_, term_assign_data.row_spacing);
+                XMLWriteAttribute(_f46a8_, term_assign_data.row_spacing);
             }
             if (!FTCompare.IsZero(term_assign_data.column_spacing))
             {
-                SetElement(_f46a9_, term_assign_data.column_spacing);
+                XMLWriteAttribute(_f46a9_, term_assign_data.column_spacing);
             }
             if (!FTCompare.IsEqual(term_assign_data.line_color, _init.line_color))
             {
-                SetElement(_f454f_, term_assign_data.line_color);
+                XMLWriteAttribute(_f454f_, term_assign_data.line_color);
             }
             if (!FTCompare.IsEqual(term_assign_data.header_bg_color, _init.header_bg_color))
             {
-                SetElement(_f4558_, term_assign_data.header_bg_color);
+                XMLWriteAttribute(_f4558_, term_assign_data.header_bg_color);
             }
             if (!term_assign_data.toggle_method)
             {
-                SetElement(_f46aa_, term_assign_data.toggle_method);
+                XMLWriteAttribute(_f46aa_, term_assign_data.toggle_method);
             }
             if (term_assign_data.tail_space != _init.tail_space)
             {
-                SetElement(_f45e5_, term_assign_data.tail_space);
+                XMLWriteAttribute(_f45e5_, term_assign_data.tail_space);
             }
             if (term_assign_data.show_both_outside && term_assign_data.show_both_inside)
             {
-                SetElement(_f4521_, _f4525_ + ", " + _f4528_);
+                WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
             }
             else if (term_assign_data.show_both_outside)
             {
-                SetElement(_f4521_, _f4525_);
+                WriteStringAttribute(_f4521_, _f4525_);
             }
             else if (term_assign_data.show_both_inside)
             {
-                SetElement(_f4521_, _f4528_);
+                WriteStringAttribute(_f4521_, _f4528_);
             }
             output.WriteEndElement();
 
@@ -486,75 +484,75 @@ namespace FTLib
         private void Ser_CableSelectOutput(FTCircuit.CableMapData cable_map_data, string get_file_name)
         {
             FTCircuit.CableMapData _init = new FTCircuit.CableMapData();
-            StartElement(_f459a_);
-            SetElement(_f4576_, get_file_name);
+            WriteStartElem(_f459a_);
+            WriteStringAttribute(_f4576_, get_file_name);
 
             if (!string.IsNullOrEmpty(cable_map_data.template_title))
             {
-                StartElement(_f45aa_);
-                SetElement(_f45e0_, cable_map_data.template_title);
+                WriteStartElem(_f45aa_);
+                XMLWriteAttribute(_f45e0_, cable_map_data.template_title);
                 // Unlike the terminal table, the template ID is written only when it is positive.
                 if (cable_map_data.template_id > 0L)
                 {
-                    SetElement(_f4590_, cable_map_data.template_id);
+                    XMLWriteAttribute(_f4590_, cable_map_data.template_id);
                 }
 
                 output.WriteEndElement();
             }
 
 #region formatting
-            StartElement(_f461f_);
+            WriteStartElem(_f461f_);
             if (cable_map_data.font_name != _init.font_name)
             {
-                SetElement(_f456a_, cable_map_data.font_name);
+                XMLWriteAttribute(_f456a_, cable_map_data.font_name);
             }
             if (!FTCompare.IsEqual(cable_map_data.font_size, _init.font_size))
             {
-                SetElement(_f4555_, cable_map_data.font_size);
+                XMLWriteAttribute(_f4555_, cable_map_data.font_size);
             }
             if (cable_map_data.font_style != _init.font_style)
             {
-                SetElement(_f4550_, cable_map_data.font_style);
+                XMLWriteAttribute(_f4550_, cable_map_data.font_style);
             }
             if (!FTCompare.IsEqual(cable_map_data.font_color, _init.font_color))
             {
-                SetElement(_f4548_, cable_map_data.font_color);
+                XMLWriteAttribute(_f4548_, cable_map_data.font_color);
             }
             if (!FTCompare.IsZero(cable_map_data.row_spacing))
             {
-                SetElement(_f46a8_, cable_map_data.row_spacing);
+                XMLWriteAttribute(_f46a8_, cable_map_data.row_spacing);
             }
             if (!FTCompare.IsZero(cable_map_data.column_spacing))
             {
-                SetElement(_f46a9_, cable_map_data.column_spacing);
+                XMLWriteAttribute(_f46a9_, cable_map_data.column_spacing);
             }
             if (!FTCompare.IsEqual(cable_map_data.line_color, _init.line_color))
             {
-                SetElement(_f454f_, cable_map_data.line_color);
+                XMLWriteAttribute(_f454f_, cable_map_data.line_color);
             }
             if (!FTCompare.IsEqual(cable_map_data.header_bg_color, _init.header_bg_color))
             {
-                SetElement(_f4558_, cable_map_data.header_bg_color);
+                XMLWriteAttribute(_f4558_, cable_map_data.header_bg_color);
             }
             if (!cable_map_data.toggle_method)
             {
-                SetElement(_f46aa_, cable_map_data.toggle_method);
+                XMLWriteAttribute(_f46aa_, cable_map_data.toggle_method);
             }
             if (cable_map_data.tail_space != _init.tail_space)
             {
-                SetElement(_f45e5_, cable_map_data.tail_space);
+                XMLWriteAttribute(_f45e5_, cable_map_data.tail_space);
             }
             if (cable_map_data.show_both_outside && cable_map_data.show_both_inside)
             {
-                SetElement(_f4521_, _f4525_ + ", " + _f4528_);
+                WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
             }
             else if (cable_map_data.show_both_outside)
             {
-                SetElement(_f4521_, _f4525_);
+                WriteStringAttribute(_f4521_, _f4525_);
             }
             else if (cable_map_data.show_both_inside)
             {
-                SetElement(_f4521_, _f4528_);
+                WriteStringAttribute(_f4521_, _f4528_);
             }
             output.WriteEndElement();
 
@@ -570,8 +568,8 @@ namespace FTLib
         private void Ser_CableListOutput(FTCircuit.CableListData cable_list_data, string get_file_name)
         {
             FTCircuit.CableListData _init = new FTCircuit.CableListData();
-            StartElement(_f459a_);
-            SetElement(_f4576_, get_file_name);
+            WriteStartElem(_f459a_);
+            WriteStringAttribute(_f4576_, get_file_name);
 
             // This is the same display-file rule as in the envelope. None writes nothing, All
             // writes the marker, and any other mode delegates to Ser_DisplayFileList.
@@ -579,8 +577,8 @@ namespace FTLib
             {
                 if (cable_list_data.display_files.display_mode == FTCircuit.DisplayFileList.DisplayMode.All)
                 {
-                    StartElement(_f4613_);
-                    SetElement(_f465f_, _f4660_);
+                    WriteStartElem(_f4613_);
+                    WriteStringAttribute(_f465f_, _f4660_);
 
                     output.WriteEndElement();
                 }
@@ -591,67 +589,67 @@ namespace FTLib
             }
 
 #region formatting
-            StartElement(_f461f_);
+            WriteStartElem(_f461f_);
             if (cable_list_data.font_name != _init.font_name)
             {
-                SetElement(_f456a_, cable_list_data.font_name);
+                XMLWriteAttribute(_f456a_, cable_list_data.font_name);
             }
 
             if (!FTCompare.IsEqual(cable_list_data.font_size, _init.font_size))
             {
-                SetElement(_f4555_, cable_list_data.font_size);
+                XMLWriteAttribute(_f4555_, cable_list_data.font_size);
             }
 
             if (cable_list_data.font_style != _init.font_style)
             {
-                SetElement(_f4550_, cable_list_data.font_style);
+                XMLWriteAttribute(_f4550_, cable_list_data.font_style);
             }
 
             if (!FTCompare.IsEqual(cable_list_data.font_color, _init.font_color))
             {
-                SetElement(_f4548_, cable_list_data.font_color);
+                XMLWriteAttribute(_f4548_, cable_list_data.font_color);
             }
 
             if (!FTCompare.IsZero(cable_list_data.row_spacing))
             {
-                SetElement(_f46a8_, cable_list_data.row_spacing);
+                XMLWriteAttribute(_f46a8_, cable_list_data.row_spacing);
             }
             if (!FTCompare.IsZero(cable_list_data.column_spacing))
             {
-                SetElement(_f46a9_, cable_list_data.column_spacing);
+                XMLWriteAttribute(_f46a9_, cable_list_data.column_spacing);
             }
 
             if (!FTCompare.IsEqual(cable_list_data.line_color, _init.line_color))
             {
-                SetElement(_f454f_, cable_list_data.line_color);
+                XMLWriteAttribute(_f454f_, cable_list_data.line_color);
             }
 
             if (!FTCompare.IsEqual(cable_list_data.header_bg_color, _init.header_bg_color))
             {
-                SetElement(_f4558_, cable_list_data.header_bg_color);
+                XMLWriteAttribute(_f4558_, cable_list_data.header_bg_color);
             }
 
             if (!cable_list_data.toggle_method)
             {
-                SetElement(_f46aa_, cable_list_data.toggle_method);
+                XMLWriteAttribute(_f46aa_, cable_list_data.toggle_method);
             }
 
             if (cable_list_data.tail_space != _init.tail_space)
             {
-                SetElement(_f45e5_, cable_list_data.tail_space);
+                XMLWriteAttribute(_f45e5_, cable_list_data.tail_space);
             }
 
             if (cable_list_data.show_both_outside && cable_list_data.show_both_inside)
             {
-                SetElement(_f4521_, _f4525_ + ", " + _f4528_);
+                WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
             }
             else if (cable_list_data.show_both_outside)
             {
-                SetElement(_f4521_, _f4525_);
+                WriteStringAttribute(_f4521_, _f4525_);
             }
             else if (cable_list_data.show_both_inside)
             {
-                SetElement(_f4521_, _f4528_);
+                WriteStringAttribute(_f4521_, _f4528_);
             }
             output.WriteEndElement();
 
@@ -669,7 +667,7 @@ namespace FTLib
             // None.
             if (display_file_list.DisplayFileCount() > 0)
             {
-                StartElement(_f4613_);
+                WriteStartElem(_f4613_);
                 // An exception while listing files is swallowed, but the outer element is still
                 // closed below so the document stays balanced. Inner elements may still be left
                 // open.
@@ -682,11 +680,11 @@ namespace FTLib
                     bool wdt = ts != null && ts.Count == display_file_list.display_files.Count;
                     foreach (string dc in display_file_list.display_files)
                     {
-                        StartElement(_f4616_);
-                        SetElement(_f459d_, dc);
+                        WriteStartElem(_f4616_);
+                        WriteStringAttribute(_f459d_, dc);
                         if (wdt)
                         {
-                            SetElement(_f4599_, ts[n++]);
+                            XMLWriteAttribute(_f4599_, ts[n++]);
                         }
 
                         output.WriteEndElement();
@@ -707,13 +705,13 @@ namespace FTLib
         private void Ser_ConnectionListOutput(FTCircuit.ConnectionListData connection_list_data, string get_file_name)
         {
             FTCircuit.ConnectionListData _init = new FTCircuit.ConnectionListData();
-            StartElement(_f459a_);
-            SetElement(_f4576_, get_file_name);
+            WriteStartElem(_f459a_);
+            WriteStringAttribute(_f4576_, get_file_name);
 
             if (!string.IsNullOrEmpty(connection_list_data.template))
             {
-                StartElement(_f4615_);
-                SetElement(_f4614_, connection_list_data.template);
+                WriteStartElem(_f4615_);
+                XMLWriteAttribute(_f4614_, connection_list_data.template);
 
                 output.WriteEndElement();
             }
@@ -722,8 +720,8 @@ namespace FTLib
             {
                 if (connection_list_data.display_files.display_mode == FTCircuit.DisplayFileList.DisplayMode.All)
                 {
-                    StartElement(_f4613_);
-                    SetElement(_f465f_, _f4660_);
+                    WriteStartElem(_f4613_);
+                    WriteStringAttribute(_f465f_, _f4660_);
 
                     output.WriteEndElement();
                 }
@@ -734,58 +732,58 @@ namespace FTLib
             }
 
 #region formatting
-            StartElement(_f461f_);
+            WriteStartElem(_f461f_);
             if (connection_list_data.font_name != _init.font_name)
             {
-                SetElement(_f456a_, connection_list_data.font_name);
+                XMLWriteAttribute(_f456a_, connection_list_data.font_name);
             }
             if (!FTCompare.IsEqual(connection_list_data.font_size, _init.font_size))
             {
-                SetElement(_f4555_, connection_list_data.font_size);
+                XMLWriteAttribute(_f4555_, connection_list_data.font_size);
             }
             if (connection_list_data.font_style != _init.font_style)
             {
-                SetElement(_f4550_, connection_list_data.font_style);
+                XMLWriteAttribute(_f4550_, connection_list_data.font_style);
             }
             if (!FTCompare.IsEqual(connection_list_data.font_color, _init.font_color))
             {
-                SetElement(_f4548_, connection_list_data.font_color);
+                XMLWriteAttribute(_f4548_, connection_list_data.font_color);
             }
             if (!FTCompare.IsZero(connection_list_data.row_spacing))
             {
-                SetElement(_f46a8_, connection_list_data.row_spacing);
+                XMLWriteAttribute(_f46a8_, connection_list_data.row_spacing);
             }
             if (!FTCompare.IsZero(connection_list_data.column_spacing))
             {
-                SetElement(_f46a9_, connection_list_data.column_spacing);
+                XMLWriteAttribute(_f46a9_, connection_list_data.column_spacing);
             }
             if (!FTCompare.IsEqual(connection_list_data.line_color, _init.line_color))
             {
-                SetElement(_f454f_, connection_list_data.line_color);
+                XMLWriteAttribute(_f454f_, connection_list_data.line_color);
             }
             if (!FTCompare.IsEqual(connection_list_data.header_bg_color, _init.header_bg_color))
             {
-                SetElement(_f4558_, connection_list_data.header_bg_color);
+                XMLWriteAttribute(_f4558_, connection_list_data.header_bg_color);
             }
             if (!connection_list_data.toggle_method)
             {
-                SetElement(_f46aa_, connection_list_data.toggle_method);
+                XMLWriteAttribute(_f46aa_, connection_list_data.toggle_method);
             }
             if (connection_list_data.tail_space != _init.tail_space)
             {
-                SetElement(_f45e5_, connection_list_data.tail_space);
+                XMLWriteAttribute(_f45e5_, connection_list_data.tail_space);
             }
             if (connection_list_data.show_both_outside && connection_list_data.show_both_inside)
             {
-                SetElement(_f4521_, _f4525_ + ", " + _f4528_);
+                WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
             }
             else if (connection_list_data.show_both_outside)
             {
-                SetElement(_f4521_, _f4525_);
+                WriteStringAttribute(_f4521_, _f4525_);
             }
             else if (connection_list_data.show_both_inside)
             {
-                SetElement(_f4521_, _f4528_);
+                WriteStringAttribute(_f4521_, _f4528_);
             }
             output.WriteEndElement();
 
@@ -801,44 +799,44 @@ namespace FTLib
         private void Ser_SwitchingTableOutput(FTCircuit.SwitchingTableData switching_table_data, string get_file_name)
         {
             FTCircuit.SwitchingTableData _init = new FTCircuit.SwitchingTableData();
-            StartElement(_f459a_);
-            SetElement(_f4576_, get_file_name);
+            WriteStartElem(_f459a_);
+            WriteStringAttribute(_f4576_, get_file_name);
 
 #region formatting
-            StartElement(_f461f_);
+            WriteStartElem(_f461f_);
             if (switching_table_data.font_name != _init.font_name)
             {
-                SetElement(_f456a_, switching_table_data.font_name);
+                XMLWriteAttribute(_f456a_, switching_table_data.font_name);
             }
             if (!FTCompare.IsEqual(switching_table_data.font_size, _init.font_size))
             {
-                SetElement(_f4555_, switching_table_data.font_size);
+                XMLWriteAttribute(_f4555_, switching_table_data.font_size);
             }
             if (switching_table_data.font_style != _init.font_style)
             {
-                SetElement(_f4550_, switching_table_data.font_style);
+                XMLWriteAttribute(_f4550_, switching_table_data.font_style);
             }
             if (!FTCompare.IsEqual(switching_table_data.font_color, _init.font_color))
             {
-                SetElement(_f4548_, switching_table_data.font_color);
+                XMLWriteAttribute(_f4548_, switching_table_data.font_color);
             }
             // The line colour here is compared with Black instead of with _init.line_color.
             // Switching tables have no spacing, toggle or tail-space settings.
             if (!FTCompare.IsEqual(switching_table_data.line_color, Color.Black))
             {
-                SetElement(_f454f_, switching_table_data.line_color);
+                XMLWriteAttribute(_f454f_, switching_table_data.line_color);
             }
             if (switching_table_data.show_both_outside && switching_table_data.show_both_inside)
             {
-                SetElement(_f4521_, _f4525_ + ", " + _f4528_);
+                WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
             }
             else if (switching_table_data.show_both_outside)
             {
-                SetElement(_f4521_, _f4525_);
+                WriteStringAttribute(_f4521_, _f4525_);
             }
             else if (switching_table_data.show_both_inside)
             {
-                SetElement(_f4521_, _f4528_);
+                WriteStringAttribute(_f4521_, _f4528_);
             }
             output.WriteEndElement();
 
@@ -854,18 +852,18 @@ namespace FTLib
         private void Ser_FlexListOutput(FTCircuit.FlexListData flex_list_data, string flex_list_file_name, string get_file_name)
         {
             FTCircuit.FlexListData _init = new FTCircuit.FlexListData();
-            StartElement(_f459a_);
-            SetElement(_f4576_, get_file_name);
+            WriteStartElem(_f459a_);
+            WriteStringAttribute(_f4576_, get_file_name);
             // The flex list stores a second file name alongside get_file_name and has no
             // formatting element.
-            SetElement(_f4700_, flex_list_file_name);
+            WriteStringAttribute(_f4700_, flex_list_file_name);
 
             if (flex_list_data.display_files.display_mode != FTCircuit.DisplayFileList.DisplayMode.None)
             {
                 if (flex_list_data.display_files.display_mode == FTCircuit.DisplayFileList.DisplayMode.All)
                 {
-                    StartElement(_f4613_);
-                    SetElement(_f465f_, _f4660_);
+                    WriteStartElem(_f4613_);
+                    WriteStringAttribute(_f465f_, _f4660_);
 
                     output.WriteEndElement();
                 }
@@ -887,29 +885,29 @@ namespace FTLib
         private void Ser_AtaticTableOutput(FTCircuit.StaticTableData atatic_table_data, string atatic_table_file_name, string get_file_name)
         {
             FTCircuit.StaticTableData _init = new FTCircuit.StaticTableData();
-            StartElement(_f459a_);
-            SetElement(_f4576_, get_file_name);
+            WriteStartElem(_f459a_);
+            WriteStringAttribute(_f4576_, get_file_name);
             // The static table stores only tail space and the combined show-both flags.
-            SetElement(_f4700_, atatic_table_file_name);
+            WriteStringAttribute(_f4700_, atatic_table_file_name);
 
 #region formatting
-            StartElement(_f461f_);
+            WriteStartElem(_f461f_);
             if (atatic_table_data.tail_space != _init.tail_space)
             {
-                SetElement(_f45e5_, atatic_table_data.tail_space);
+                XMLWriteAttribute(_f45e5_, atatic_table_data.tail_space);
             }
 
             if (atatic_table_data.show_both_outside && atatic_table_data.show_both_inside)
             {
-                SetElement(_f4521_, _f4525_ + ", " + _f4528_);
+                WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
             }
             else if (atatic_table_data.show_both_outside)
             {
-                SetElement(_f4521_, _f4525_);
+                WriteStringAttribute(_f4521_, _f4525_);
             }
             else if (atatic_table_data.show_both_inside)
             {
-                SetElement(_f4521_, _f4528_);
+                WriteStringAttribute(_f4521_, _f4528_);
             }
             output.WriteEndElement();
 

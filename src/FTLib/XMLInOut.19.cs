@@ -19,134 +19,134 @@ namespace FTLib
             // type tests. So types checked after it (_e15b_, _e161_, _e162_, _e163_, _e164_) get
             // the text-box element whenever they carry a text box. Reordering these branches
             // changes which element name such components get.
-            if(component._f34c1_ == FTObject.ObjectType._ec8_)
+            if(component.ObjType == FTObject.ObjectType._ec8_)
             {
-            this._f47b1_(this._f4645_);
+            this.WriteStartElem(_f4645_);
             }
 
-            else if (component._f34c1_ == FTObject.ObjectType.Table)
+            else if (component.ObjType == FTObject.ObjectType.Table)
             {
-            this._f47b1_(this._f4646_);
+            this.WriteStartElem(_f4646_);
             }
-            else if (component._f34c1_ == FTObject.ObjectType._e15a_)
+            else if (component.ObjType == FTObject.ObjectType._e15a_)
             {
-            this._f47b1_(this._f464c_);
+            this.WriteStartElem(_f464c_);
             }
-            else if (component._f34c1_ == FTObject.ObjectType.TerminalStrip)
+            else if (component.ObjType == FTObject.ObjectType.TerminalStrip)
             {
-                this._f47b1_(this._f4650_);
+                this.WriteStartElem(_f4650_);
             }
-            else if (component._f34c1_ == FTObject.ObjectType._e160_)
+            else if (component.ObjType == FTObject.ObjectType._e160_)
             {
-                this._f47b1_(this._f4652_);
+                this.WriteStartElem(_f4652_);
             }
-            else if (component._f34c1_ == FTObject.ObjectType.Cable)
+            else if (component.ObjType == FTObject.ObjectType.Cable)
             {
-                this._f47b1_(this._f45aa_);
+                this.WriteStartElem(_f45aa_);
             }
             else if (component.GraphProps.text_box != null)
             {
-            this._f47b1_(this._f4573_);
+            this.WriteStartElem(_f4573_);
             }
-            else if (component._f34c1_ == FTObject.ObjectType._e15b_)
+            else if (component.ObjType == FTObject.ObjectType._e15b_)
             {
             // The flag _f4647_ is written only for _e15b_ components whose _f38aa_ is set, and
             // only as true. An absent attribute therefore means false.
-            this._f47b1_(component._f38a6_ ? this._f4575_ : this._f4574_);
-            if (component._f38aa_) this._f4784_(this._f4647_, true);
+            this.WriteStartElem(component._f38a6_ ? _f4575_ : _f4574_);
+            if (component._f38aa_) this.XMLWriteAttribute(_f4647_, true);
             }
-            else if (component._f34c1_ == FTObject.ObjectType._e161_)
+            else if (component.ObjType == FTObject.ObjectType._e161_)
             {
-            this._f47b1_(this._f464b_);
+            this.WriteStartElem(_f464b_);
             }
-            else if (component._f34c1_ == FTObject.ObjectType._e162_)
+            else if (component.ObjType == FTObject.ObjectType._e162_)
             {
-            this._f47b1_(this._f4649_);
+            this.WriteStartElem(_f4649_);
             }
-            else if (component._f34c1_ == FTObject.ObjectType._e163_)
+            else if (component.ObjType == FTObject.ObjectType._e163_)
             {
-            this._f47b1_(_f464a_);
+            this.WriteStartElem(_f464a_);
             }
-            else if (component._f34c1_ == FTObject.ObjectType._e164_)
+            else if (component.ObjType == FTObject.ObjectType._e164_)
             {
-            this._f47b1_(this._f46f5_);
+            this.WriteStartElem(_f46f5_);
             }
-            else this._f47b1_(this._f4570_);
+            else this.WriteStartElem(_f4570_);
             // The ID is written with an "O" prefix, for example ID 42 becomes "O42". The same
             // prefix is used below for every referenced object ID, so a reader must strip it the
             // same way everywhere.
-            this._f47ae_(this._f45cf_, "O" + component.ID.ToString());
-            this._f4783_(this._f4543_, component.GraphProps.origin.X);
-            this._f4783_(this._f4544_, component.GraphProps.origin.Y);
-            this._f4783_(this._f4554_, component.GraphProps.extent.Width);
-            this._f4783_(this._f4555_, component.GraphProps.extent.Height);
+            this.WriteStringAttribute(_f45cf_, "O" + component.ID.ToString());
+            this.XMLWriteAttribute(_f4543_, component.GraphProps.origin.X);
+            this.XMLWriteAttribute(_f4544_, component.GraphProps.origin.Y);
+            this.XMLWriteAttribute(_f4554_, component.GraphProps.extent.Width);
+            this.XMLWriteAttribute(_f4555_, component.GraphProps.extent.Height);
             // For a component whose _f38d7_ is a connector, visibility comes from _f3544_ instead
             // of visible. In both cases the attribute is written only when the value is false, so
             // its absence means visible.
             if (component._f38d7_ != null && component._f38d7_ is FTConnector)
             {
-                if (!component.GraphProps._f3544_) this._f4784_(this._f462f_, false);
+                if (!component.GraphProps._f3544_) this.XMLWriteAttribute(_f462f_, false);
             }
             else
             {
-                if (!component.GraphProps.visible) this._f4784_(this._f462f_, false);
+                if (!component.GraphProps.visible) this.XMLWriteAttribute(_f462f_, false);
             }
-            if (component.GraphProps._f3ff_) this._f4784_(this._f46f0_, true);
+            if (component.GraphProps._f3ff_) this.XMLWriteAttribute(_f46f0_, true);
             // Selection state is saved only when the caller asks for it, so normal saves do not
             // store the selection.
-            if (save_selection_flag && component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected) this._f4784_(this._f4630_, true);
+            if (save_selection_flag && component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected) this.XMLWriteAttribute(_f4630_, true);
             // Attributes that hold their default value (Symbols z-location, 0, an empty string,
             // scale 1, rotation 0, transparent colour) are left out. The reader must apply the
             // same defaults when an attribute is missing.
-            if (component.GraphProps._f355b_ != FTComponent.ComponentGraphics.ZLocation.Symbols) this._f4790_(this._f4699_, component.GraphProps._f355b_);
-            if (component.GraphProps._f355c_ != 0) this._f4787_(this._f46d3_, (int)component.GraphProps._f355c_);
-            if (component._f9c3_ > 0) this._f47a0_(this._f45b0_, component._f9c3_);
-            if (!string.IsNullOrEmpty(component._f1ca5_)) this._f47ae_(this._f45af_, component._f1ca5_);
+            if (component.GraphProps._f355b_ != FTComponent.ComponentGraphics.ZLocation.Symbols) this.XMLWriteAttribute(_f4699_, component.GraphProps._f355b_);
+            if (component.GraphProps._f355c_ != 0) this.XMLWriteAttribute(_f46d3_, (int)component.GraphProps._f355c_);
+            if (component._f9c3_ > 0) this.XMLWriteAttribute(_f45b0_, component._f9c3_);
+            if (!string.IsNullOrEmpty(component._f1ca5_)) this.WriteStringAttribute(_f45af_, component._f1ca5_);
             // Terminals are stored by ID only, as an array built in list order. An empty list
             // still writes an empty array, and only null writes nothing.
             if(component._f395a_ != null)
             {
                 long[] TermList = new long[component._f395a_.Count];
                 for(int i=0; i< TermList.Length; i++) TermList[i] = component._f395a_[i].ID;
-                this._f47a1_(this._f46e8_, TermList);
+                this.XMLWriteAttribute(_f46e8_, TermList);
             }
             if(component.is_cross_reference_object)
             {
                 // A cross-reference object always gets this attribute, written as an empty string
                 // when there is no value. Its presence alone marks the object.
-                if (!string.IsNullOrEmpty(component._f34ed_)) this._f47ae_(this._f46a0_, component._f34ed_);
-                else this._f47ae_(this._f46a0_, "");
-                if (component._f34ee_) this._f4784_(this._f46a1_, true);
-                if(component._f38a9_) this._f4784_(this._f46a2_, true);
+                if (!string.IsNullOrEmpty(component._f34ed_)) this.WriteStringAttribute(_f46a0_, component._f34ed_);
+                else this.WriteStringAttribute(_f46a0_, "");
+                if (component._f34ee_) this.XMLWriteAttribute(_f46a1_, true);
+                if(component._f38a9_) this.XMLWriteAttribute(_f46a2_, true);
             }
             // This attribute name is a literal, unlike the field-held names used elsewhere.
-            if(!string.IsNullOrEmpty(component._f34c0_))this._f47ae_("fs4-name", component._f34c0_);
-            if (!string.IsNullOrEmpty(component._f3406_.MoName)) this._f47ae_(this._f45d2_, component._f3406_.MoName);
-            if (!FTCompare._f3afe_(component.GraphProps._f247_, 1f)) this._f4783_(this._f4588_, component.GraphProps._f247_);
-            if (!FTCompare._f3afe_(component.GraphProps._f248_, 1f)) this._f4783_(this._f4589_, component.GraphProps._f248_);
-            if (!FTCompare._f3afe_(component.GraphProps.rotation, 0f)) this._f4783_(this._f4564_, component.GraphProps.rotation);
+            if(!string.IsNullOrEmpty(component.Name))this.WriteStringAttribute("fs4-name", component.Name);
+            if (!string.IsNullOrEmpty(component._f3406_.MoName)) this.WriteStringAttribute(_f45d2_, component._f3406_.MoName);
+            if (!FTCompare.IsEqual(component.GraphProps.scale_x, 1f)) this.XMLWriteAttribute(_f4588_, component.GraphProps.scale_x);
+            if (!FTCompare.IsEqual(component.GraphProps.scale_y, 1f)) this.XMLWriteAttribute(_f4589_, component.GraphProps.scale_y);
+            if (!FTCompare.IsEqual(component.GraphProps.rotation, 0f)) this.XMLWriteAttribute(_f4564_, component.GraphProps.rotation);
             if(component._f38a6_)
             {
-                if (!FTCompare._f3afe_(component.GraphProps._f3540_, 1f)) this._f4783_(this._f474e_, component.GraphProps._f3540_);
-                if (!FTCompare._f3afe_(component.GraphProps._f3541_, 1f)) this._f4783_(this._f474f_, component.GraphProps._f3541_);
+                if (!FTCompare.IsEqual(component.GraphProps._f3540_, 1f)) this.XMLWriteAttribute(_f474e_, component.GraphProps._f3540_);
+                if (!FTCompare.IsEqual(component.GraphProps._f3541_, 1f)) this.XMLWriteAttribute(_f474f_, component.GraphProps._f3541_);
             }
-            if(component._f3891_ != null)this._f47a0_(this._f45b2_, component._f3891_.ID);
-            if (!FTCompare._f3f6d_(component.GraphProps.color, System.Drawing.Color.Transparent)) this._f4789_(this._f4548_, component.GraphProps.color);
+            if(component._f3891_ != null)this.XMLWriteAttribute(_f45b2_, component._f3891_.ID);
+            if (!FTCompare.ColorEqual(component.GraphProps.color, System.Drawing.Color.Transparent)) this.XMLWriteAttribute(_f4548_, component.GraphProps.color);
             // A plain _e15b_ component (with _f38a6_ false) skips supply, module and text-box
             // data. Any other kind of component gets them.
-            if (component._f34c1_ != FTObject.ObjectType._e15b_ || component._f38a6_)
+            if (component.ObjType != FTObject.ObjectType._e15b_ || component._f38a6_)
             {
                 // The maps are optional. A null map, a missing key or an empty value all write
                 // nothing.
                 if (supply_map != null && supply_map.ContainsKey(component))
                 {
                     string supply = supply_map[component];
-                    if (!string.IsNullOrEmpty(supply)) this._f47ae_(this._f458e_, supply);
+                    if (!string.IsNullOrEmpty(supply)) this.WriteStringAttribute(_f458e_, supply);
                 }
                 if (mod_map != null && mod_map.ContainsKey(component))
                 {
                     string moName = mod_map[component];
-                    if (!string.IsNullOrEmpty(moName)) this._f47ae_(this._f46ef_, moName);
+                    if (!string.IsNullOrEmpty(moName)) this.WriteStringAttribute(_f46ef_, moName);
                 }
                 if (component.GraphProps.text_box != null)
                 {
@@ -155,58 +155,58 @@ namespace FTLib
                     // two lines when read back.
                     if(component.GraphProps.text_box._f35b6_)
                     {
-                        this._f4784_(this._f4620_, component.GraphProps.text_box._f35b6_);
-                        if (component.GraphProps.text_box._f31a1_ != null && component.GraphProps.text_box._f31a1_.Length != 0) this._f47a1_(this._f4590_, component.GraphProps.text_box._f31a1_);
-                        if (component.GraphProps.text_box._f2f81_ != null && component.GraphProps.text_box._f2f81_.Length != 0) this._f47ae_(this._f45e0_, string.Join("\n", component.GraphProps.text_box._f2f81_));
-                        if (component.GraphProps.text_box._f31a2_ != null && component.GraphProps.text_box._f31a2_.Length != 0) this._f47a2_(this._f4738_, component.GraphProps.text_box._f31a2_);
+                        this.XMLWriteAttribute(_f4620_, component.GraphProps.text_box._f35b6_);
+                        if (component.GraphProps.text_box.attributeIds != null && component.GraphProps.text_box.attributeIds.Length != 0) this.XMLWriteAttribute(_f4590_, component.GraphProps.text_box.attributeIds);
+                        if (component.GraphProps.text_box.lines != null && component.GraphProps.text_box.lines.Length != 0) this.WriteStringAttribute(_f45e0_, string.Join("\n", component.GraphProps.text_box.lines));
+                        if (component.GraphProps.text_box.attributeIdLists != null && component.GraphProps.text_box.attributeIdLists.Length != 0) this.XMLWriteAttribute(_f4738_, component.GraphProps.text_box.attributeIdLists);
                     }
                     // This is written unconditionally, even when the text box flag _f35b6_ is not
                     // set.
-                    this._f4944_(component.GraphProps.text_box._f2d28_);
-                    if (!component.GraphProps.text_box._f359d_) this._f4784_(this._f4689_, component.GraphProps.text_box._f359d_);
-                    if (component.GraphProps.text_box._f359e_) this._f4784_(this._f468a_, component.GraphProps.text_box._f359e_);
-                    if (component._f388d_ > 0) this._f47a0_(this._f4705_, component._f388d_);
+                    this._f4944_(component.GraphProps.text_box.FrameStyle);
+                    if (!component.GraphProps.text_box._f359d_) this.XMLWriteAttribute(_f4689_, component.GraphProps.text_box._f359d_);
+                    if (component.GraphProps.text_box._f359e_) this.XMLWriteAttribute(_f468a_, component.GraphProps.text_box._f359e_);
+                    if (component._f388d_ > 0) this.XMLWriteAttribute(_f4705_, component._f388d_);
                 }
                 
-                if (this._f475a_ && component._f34c0_ != null && component._f34c0_.Length > 0)this._f47ae_(this._f46a6_, component._f34c0_);
+                if (this._f475a_ && component.Name != null && component.Name.Length > 0)this.WriteStringAttribute(_f46a6_, component.Name);
             }
-            this._f4787_(this._f462d_, component.GraphProps.layer);
+            this.XMLWriteAttribute(_f462d_, component.GraphProps.layer);
             // When _f475a_ is set, only the attributes above are written: no tables,
             // identification, connectors or sub-components.
             if (!this._f475a_)
             {
                 // This reuses the _f4645_ name as an attribute. It is written only when false.
-                if (!component._f1247_) this._f4784_(this._f4645_, component._f1247_);
-                if (component._f34c1_ == FTObject.ObjectType._e159_)
+                if (!component._f1247_) this.XMLWriteAttribute(_f4645_, component._f1247_);
+                if (component.ObjType == FTObject.ObjectType._e159_)
                 {
-                    if(component.GraphProps._f226d_ != 0)this._f478c_(_f4550_, component.GraphProps._f226d_);
+                    if(component.GraphProps.tricon_style != 0)this.XMLWriteAttribute(_f4550_, component.GraphProps.tricon_style);
                 }
-                else if (component._f34c1_ == FTObject.ObjectType._ec8_)
+                else if (component.ObjType == FTObject.ObjectType._ec8_)
                 {
                     if(component.GraphProps.text_box != null && component.GraphProps.text_box.PartsListSettings != null)
                         this._f4934_(component.GraphProps.text_box.PartsListSettings, _f4641_);
                 }
-                else if (component._f34c1_ == FTObject.ObjectType.Table)
+                else if (component.ObjType == FTObject.ObjectType.Table)
                 {
                     if(component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.TerminalAssignmentDiagram && component.GraphProps.text_box.TerminalAssignmentDiagram != null)
-                        this._f493a_(component.GraphProps.text_box.TerminalAssignmentDiagram, this._f4642_);
+                        this._f493a_(component.GraphProps.text_box.TerminalAssignmentDiagram, _f4642_);
                     if(component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.CableMap && component.GraphProps.text_box.CableMap != null)
-                        this._f493b_(component.GraphProps.text_box.CableMap, this._f4657_);
+                        this._f493b_(component.GraphProps.text_box.CableMap, _f4657_);
                     if (component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.CableList && component.GraphProps.text_box.CableList != null)
-                        this._f493c_(component.GraphProps.text_box.CableList, this._f4658_);
+                        this._f493c_(component.GraphProps.text_box.CableList, _f4658_);
                     if (component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType._e188_ && component.GraphProps.text_box.ConnectionList != null)
-                        this._f493e_(component.GraphProps.text_box.ConnectionList, this._f4659_);
+                        this._f493e_(component.GraphProps.text_box.ConnectionList, _f4659_);
                     if (component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType._e187_ && component.GraphProps.text_box.ConnectionList != null)
-                        this._f493e_(component.GraphProps.text_box.ConnectionList, this._f465a_);
+                        this._f493e_(component.GraphProps.text_box.ConnectionList, _f465a_);
                     if (component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.SwitchingElementsTable && component.GraphProps.text_box.SwitchingElementsTable != null)
-                        this._f493f_(component.GraphProps.text_box.SwitchingElementsTable, this._f4643_);
+                        this._f493f_(component.GraphProps.text_box.SwitchingElementsTable, _f4643_);
                     // flext_list_map and static_table_map are dereferenced here without a null
                     // check. This branch therefore needs both maps whenever a table carries that
                     // kind of data.
                     if (component.GraphProps.text_box != null && component.GraphProps.text_box._f35b9_ && component.GraphProps.text_box._f35ae_ != null && flext_list_map.ContainsKey(component))
-                        this._f4940_(component.GraphProps.text_box._f35ae_, flext_list_map[component], this._f4701_);
+                        this._f4940_(component.GraphProps.text_box._f35ae_, flext_list_map[component], _f4701_);
                     if (component.GraphProps.text_box != null && component.GraphProps.text_box._f35ba_ && component.GraphProps.text_box._f35ad_ != null && static_table_map.ContainsKey(component))
-                        this._f4941_(component.GraphProps.text_box._f35ad_, static_table_map[component], this._f4708_);
+                        this._f4941_(component.GraphProps.text_box._f35ad_, static_table_map[component], _f4708_);
                 }
 
                 // Written as a child element only when at least one flag differs from its default:
@@ -215,10 +215,10 @@ namespace FTLib
                 {
                     if (component._f3406_._f1582_ || !component._f3406_._f3844_ || !component._f3406_._f1584_)
                     {
-                        this._f47b1_(this._f4667_);
-                        if (component._f3406_._f1582_) this._f4784_(this._f45ee_, component._f3406_._f1582_);
-                        if (!component._f3406_._f3844_) this._f4784_(this._f4686_, component._f3406_._f3844_);
-                        if (!component._f3406_._f1584_) this._f4784_(this._f4685_, component._f3406_._f1584_);
+                        this.WriteStartElem(_f4667_);
+                        if (component._f3406_._f1582_) this.XMLWriteAttribute(_f45ee_, component._f3406_._f1582_);
+                        if (!component._f3406_._f3844_) this.XMLWriteAttribute(_f4686_, component._f3406_._f3844_);
+                        if (!component._f3406_._f1584_) this.XMLWriteAttribute(_f4685_, component._f3406_._f1584_);
                         this.output.WriteEndElement();
                     }
                 }
@@ -226,43 +226,43 @@ namespace FTLib
                 // earlier at MoName. A null _f3406_ therefore throws here.
                 if (component._f3406_.Parameter != null)
                 {
-                    foreach (FTKB._c1e1_._c210_ p in component._f3406_.Parameter.Values) this._f492e_(p);
+                    foreach (FTKB.FTClass.FTParameter p in component._f3406_.Parameter.Values) this._f492e_(p);
                 }
                 // The original text (_f35a4_) is stored only when it differs from the current text
                 // lines, to avoid storing duplicate text.
-                if (component.GraphProps.text_box != null && component.GraphProps.text_box._f35a4_ != null && !FTCompare._f3f5f_(component.GraphProps.text_box._f2f81_, component.GraphProps.text_box._f35a4_))
+                if (component.GraphProps.text_box != null && component.GraphProps.text_box.displayLines != null && !FTCompare.StringArrayEqual(component.GraphProps.text_box.lines, component.GraphProps.text_box.displayLines))
                 {
-                    this._f47b1_(this._f4569_);
-                    this._f47b0_(this._f4568_, component.GraphProps.text_box._f35a4_);
+                    this.WriteStartElem(_f4569_);
+                    this.WriteString(_f4568_, component.GraphProps.text_box.displayLines);
                     this.output.WriteEndElement();
                 }
                 if (component.GraphProps.text_box != null && component.GraphProps.text_box._f2276_ != null)
                 {
-                    this._f47b1_(this._f4691_);
-                    this._f47ae_(this._f45cf_, component.GraphProps.text_box._f2276_);
+                    this.WriteStartElem(_f4691_);
+                    this.WriteStringAttribute(_f45cf_, component.GraphProps.text_box._f2276_);
                     this.output.WriteEndElement();
                 }
                 // These component types always get an identification element, even when every
                 // field is empty. This keeps one present for the type-specific data that follows.
-                if (component.designation != null || component.DKI.sym_name != null || component.DKI.domain != null || component.DKI.part_nr != null || component.DKI.description != null || component.DKI._f3913_ > 0 || component._f34c1_ == FTObject.ObjectType._e161_ || component._f34c1_ == FTObject.ObjectType._e15a_ || component._f34c1_ == FTObject.ObjectType.TerminalStrip || component._f34c1_ == FTObject.ObjectType.Cable || component._f34c1_ == FTObject.ObjectType._e160_)
+                if (component.designation != null || component.DKI.sym_name != null || component.DKI.domain != null || component.DKI.part_nr != null || component.DKI.description != null || component.DKI._f3913_ > 0 || component.ObjType == FTObject.ObjectType._e161_ || component.ObjType == FTObject.ObjectType._e15a_ || component.ObjType == FTObject.ObjectType.TerminalStrip || component.ObjType == FTObject.ObjectType.Cable || component.ObjType == FTObject.ObjectType._e160_)
                 {
-                    this._f47b1_(this._f45fa_);
+                    this.WriteStartElem(_f45fa_);
                     if (!string.IsNullOrEmpty(component.DKI.sym_name))
                     {
                         this.output.WriteStartElement(_f45fd_);
-                        this.output.WriteAttributeString(this._f45e0_, component.DKI.sym_name);
+                        this.output.WriteAttributeString(_f45e0_, component.DKI.sym_name);
                         this.output.WriteEndElement();
                     }
                     if (!string.IsNullOrEmpty(component.DKI.domain))
                     {
                         this.output.WriteStartElement(_f45f3_);
-                        this.output.WriteAttributeString(this._f45e0_, component.DKI.domain);
+                        this.output.WriteAttributeString(_f45e0_, component.DKI.domain);
                         this.output.WriteEndElement();
                     }
                     if (!string.IsNullOrEmpty(component.DKI.part_nr))
                     {
                         this.output.WriteStartElement(_f45fc_);
-                        this.output.WriteAttributeString(this._f45e0_, component.DKI.part_nr);
+                        this.output.WriteAttributeString(_f45e0_, component.DKI.part_nr);
                         this.output.WriteEndElement();
                     }
                     // Unlike its siblings, this value is written when it is not null, so an empty
@@ -270,60 +270,60 @@ namespace FTLib
                     if (component.DKI._f1c1c_ != null)
                     {
                         this.output.WriteStartElement(_f45ab_);
-                        this.output.WriteAttributeString(this._f45e0_, component.DKI._f1c1c_);
+                        this.output.WriteAttributeString(_f45e0_, component.DKI._f1c1c_);
                         this.output.WriteEndElement();
                     }
                     if (component.designation != null)
                     {
                         this.output.WriteStartElement(_f45fe_);
-                        this.output.WriteAttributeString(this._f45e0_, component.designation);
+                        this.output.WriteAttributeString(_f45e0_, component.designation);
                         if (component._f3423_ != null)
-                            this.output.WriteAttributeString(this._f45d3_, "O" + component._f3423_.ID.ToString());
-                        if (component._f340c_._f38da_ != null)
+                            this.output.WriteAttributeString(_f45d3_, "O" + component._f3423_.ID.ToString());
+                        if (component._f340c_.cm_id != null)
                         {
-                            if (component._f340c_._f38df_)
-                                this._f4784_(this._f4603_, true);
+                            if (component._f340c_.blueprint_object)
+                                this.XMLWriteAttribute(_f4603_, true);
                             if (!component._f340c_._f319f_)
-                                this._f4784_(this._f4602_, false);
+                                this.XMLWriteAttribute(_f4602_, false);
                             // Each of these parts is written as an empty string when it has no
                             // value. That way "present but empty" stays distinct from "not
                             // written", which is decided by the _f38dc_, _f38de_ and _f38dd_
                             // flags.
-                            if (!component._f340c_._f38dc_)
+                            if (!component._f340c_.inherited_in)
                             {
-                                if (!string.IsNullOrEmpty(component._f340c_._f125e_))
-                                    this.output.WriteAttributeString(_f4604_, component._f340c_._f125e_);
+                                if (!string.IsNullOrEmpty(component._f340c_.in_id))
+                                    this.output.WriteAttributeString(_f4604_, component._f340c_.in_id);
                                 else
                                     this.output.WriteAttributeString(_f4604_, "");
                             }
-                            if (!component._f340c_._f38de_)
+                            if (!component._f340c_.inherited_loc)
                             {
-                                if (!string.IsNullOrEmpty(component._f340c_._f1260_))
-                                    this.output.WriteAttributeString(_f4605_, component._f340c_._f1260_);
+                                if (!string.IsNullOrEmpty(component._f340c_.loc_id))
+                                    this.output.WriteAttributeString(_f4605_, component._f340c_.loc_id);
                                 else
                                     this.output.WriteAttributeString(_f4605_, "");
                             }
-                            if (component._f340c_._f38da_ != null)
-                                this.output.WriteAttributeString(_f4606_, component._f340c_._f38da_);
+                            if (component._f340c_.cm_id != null)
+                                this.output.WriteAttributeString(_f4606_, component._f340c_.cm_id);
                             // Here "\0" marks "unset", so only other values are written. A null
                             // value would pass this test and reach WriteAttributeString.
                             if (component._f340c_._f38d9_ != "\0")
                                 this.output.WriteAttributeString(_f4609_, component._f340c_._f38d9_);
                             if (component._f340c_._f38db_ != "\0")
                                 this.output.WriteAttributeString(_f460a_, component._f340c_._f38db_);
-                            if (!component._f340c_._f38dd_)
+                            if (!component._f340c_.inherited_circ)
                             {
-                                if (!string.IsNullOrEmpty(component._f340c_._f125f_))
-                                    this.output.WriteAttributeString(_f4607_, component._f340c_._f125f_);
+                                if (!string.IsNullOrEmpty(component._f340c_.circ_id))
+                                    this.output.WriteAttributeString(_f4607_, component._f340c_.circ_id);
                                 else
                                     this.output.WriteAttributeString(_f4607_, "");
                             }
-                            if(component._f340c_.designating_system != FTComponent.DesignatingSystem._e19e_)
+                            if(component._f340c_.designating_system != FTComponent.DesignatingSystem.Standard)
                             {
-                                this._f47ac_(_f4608_, component._f340c_.designating_system);
+                                this.WriteCompDesignatingSystem(_f4608_, component._f340c_.designating_system);
                             }
-                            if(component._f340c_._f14a5_ > 0)this._f47a0_(_f45ad_, component._f340c_._f14a5_);
-                            if (!string.IsNullOrEmpty(component._f340c_._f1ca4_)) this._f47ae_(this._f45ac_, component._f340c_._f1ca4_);
+                            if(component._f340c_.designation_id > 0)this.XMLWriteAttribute(_f45ad_, component._f340c_.designation_id);
+                            if (!string.IsNullOrEmpty(component._f340c_._f1ca4_)) this.WriteStringAttribute(_f45ac_, component._f340c_._f1ca4_);
                         }
                         this.output.WriteEndElement();
                     }
@@ -331,10 +331,10 @@ namespace FTLib
                     {
                         // Saving can rewrite the description on the component itself when _f329b_
                         // is set. This save changes the model and does not only read it.
-                        if (SharedResources._f329b_)
-                            component.DKI.description = SharedResources._f337b_(component.DKI.description, SharedResources.language_program);
+                        if (SharedResources.OptionFlag3)
+                            component.DKI.description = SharedResources.TransLang(component.DKI.description, SharedResources.language_program);
                         this.output.WriteStartElement(_f4612_);
-                        this.output.WriteAttributeString(this._f45e0_, component.DKI.description);
+                        this.output.WriteAttributeString(_f45e0_, component.DKI.description);
                         this.output.WriteEndElement();
                     }
                     // The DKI object is enumerated for its attributes. They are written inside the
@@ -347,29 +347,29 @@ namespace FTLib
                 }
                 if (component._f394c_ != null)
                 {
-                    this._f47b1_(this._f460b_);
+                    this.WriteStartElem(_f460b_);
                     if (component._f394c_._f526_ != null)
                     {
                         this.output.WriteStartElement(_f4576_);
-                        this._f47ae_(this._f45e0_, component._f394c_._f526_);
+                        this.WriteStringAttribute(_f45e0_, component._f394c_._f526_);
                         this.output.WriteEndElement();
                     }
                     if (component._f394c_._f3878_)
                     {
                         this.output.WriteStartElement(_f460c_);
-                        this._f4784_(this._f45e0_, component._f394c_._f3878_);
+                        this.XMLWriteAttribute(_f45e0_, component._f394c_._f3878_);
                         this.output.WriteEndElement();
                     }
                     if (component._f394c_._f3876_)
                     {
                         this.output.WriteStartElement(_f460d_);
-                        this._f4784_(this._f45e0_, component._f394c_._f3876_);
+                        this.XMLWriteAttribute(_f45e0_, component._f394c_._f3876_);
                         this.output.WriteEndElement();
                     }
                     if (component._f394c_._f3877_)
                     {
                         this.output.WriteStartElement(_f4750_);
-                        this._f4784_(this._f45e0_, component._f394c_._f3877_);
+                        this.XMLWriteAttribute(_f45e0_, component._f394c_._f3877_);
                         this.output.WriteEndElement();
                     }
                     if (component._f394c_._f387b_ != null && component._f394c_._f387b_.Count > 0)
@@ -384,24 +384,24 @@ namespace FTLib
                 // no mapping drops the whole block, parameters included.
                 if (component._e164_ != null && component._e164_.param != null && FTComponent._c1bf_.MeasuringStringMapping.ContainsKey(component._e164_._f3944_))
                 {
-                    this._f47b1_(this._f46f6_);
-                    this._f4784_(this._f454c_, component._e164_._f3942_);
-                    this._f4784_(this._f46f7_, component._e164_.ShowUnit);
-                    this._f4784_(this._f46f8_, component._e164_._f3943_);
+                    this.WriteStartElem(_f46f6_);
+                    this.XMLWriteAttribute(_f454c_, component._e164_._f3942_);
+                    this.XMLWriteAttribute(_f46f7_, component._e164_.ShowUnit);
+                    this.XMLWriteAttribute(_f46f8_, component._e164_._f3943_);
                     if (!component._e164_._f3948_)
                     {
-                        this._f4784_(this._f4712_, component._e164_._f3948_);
-                        if (component._e164_._f3947_) this._f4784_(this._f4713_, component._e164_._f3947_);
+                        this.XMLWriteAttribute(_f4712_, component._e164_._f3948_);
+                        if (component._e164_._f3947_) this.XMLWriteAttribute(_f4713_, component._e164_._f3947_);
                     }
                     this.output.WriteStartElement(_f4576_);
-                    this._f47ae_(this._f45e0_, FTComponent._c1bf_.MeasuringStringMapping[component._e164_._f3944_]);
+                    this.WriteStringAttribute(_f45e0_, FTComponent._c1bf_.MeasuringStringMapping[component._e164_._f3944_]);
                     this.output.WriteEndElement();
                     this.output.WriteStartElement(_f46f9_);
                     // The value is written through a unit conversion, together with the unit
                     // (_f394b_) needed to read it back.
-                    FTKB._c1e1_._c1ec_._c1ee_ unitValue = new FTKB._c1e1_._c1ec_._c1ee_("s");
-                    this._f4783_(this._f45e0_, unitValue.GetUnitValue(component._e164_._f394a_, FTConvert._f3f97_(component._e164_._f394b_)));
-                    this._f479c_(_f4685_, component._e164_._f394b_);
+                    FTKB.FTClass.FTUnit._c1ee_ unitValue = new FTKB.FTClass.FTUnit._c1ee_("s");
+                    this.XMLWriteAttribute(_f45e0_, unitValue.GetUnitValue(component._e164_._f394a_, FTConvert.GetUnitTimeStr(component._e164_._f394b_)));
+                    this.XMLWriteAttribute(_f4685_, component._e164_._f394b_);
                     this.output.WriteEndElement();
                     // Connector references are written as con1, con2 and so on, indexed by
                     // position in _f393d_ starting at 1, so skipped entries leave gaps. A value
@@ -442,7 +442,7 @@ namespace FTLib
                                             }
                                             if (con_test != null)
                                             {
-                                                this._f47ae_("con" + (i + 1).ToString(), "O" + con_test.component.ID.ToString() + "." + con_test._f2d74_);
+                                                this.WriteStringAttribute("con" + (i + 1).ToString(), "O" + con_test.component.ID.ToString() + "." + con_test._f2d74_);
                                             }
                                             break;
                                         }
@@ -456,63 +456,63 @@ namespace FTLib
                     this._f492e_(component._e164_.param);
                     this.output.WriteEndElement();
                 }
-                if (component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null)
+                if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
                 {
-                    this._f47b1_(this._f464f_);
+                    this.WriteStartElem(_f464f_);
                     if (component._e15a_._f2858_)
                     {
                         this.output.WriteStartElement(_f46cd_);
-                        this._f4784_(this._f45e0_, component._e15a_._f2858_);
+                        this.XMLWriteAttribute(_f45e0_, component._e15a_._f2858_);
                         this.output.WriteEndElement();
                     }
                     if (!component._e15a_._f1251_)
                     {
                         this.output.WriteStartElement(_f46cf_);
-                        this._f4784_(this._f45e0_, component._e15a_._f1251_);
+                        this.XMLWriteAttribute(_f45e0_, component._e15a_._f1251_);
                         this.output.WriteEndElement();
                     }
                     if (component._e15a_._f38fd_)
                     {
                         this.output.WriteStartElement(_f4726_);
-                        this._f4784_(this._f45e0_, component._e15a_._f38fd_);
+                        this.XMLWriteAttribute(_f45e0_, component._e15a_._f38fd_);
                         this.output.WriteEndElement();
                     }
                     if (!string.IsNullOrEmpty(component._e15a_.designation))
                     {
                         this.output.WriteStartElement(_f4612_);
-                        this.output.WriteAttributeString(this._f45e0_, component._e15a_.designation);
+                        this.output.WriteAttributeString(_f45e0_, component._e15a_.designation);
                         this.output.WriteEndElement();
                     }
                     if (component._e15a_._f3431_._f10db_ > 0)
                     {
                         this.output.WriteStartElement(_f46c9_);
-                        this.output.WriteAttributeString(this._f45d4_, component._e15a_._f3431_._f342d_);
+                        this.output.WriteAttributeString(_f45d4_, component._e15a_._f3431_._f342d_);
                         this.output.WriteEndElement();
                     }
                     if (component._e15a_._f3432_._f10db_ > 0)
                     {
                         this.output.WriteStartElement(_f46ca_);
-                        this.output.WriteAttributeString(this._f45d4_, component._e15a_._f3432_._f342d_);
+                        this.output.WriteAttributeString(_f45d4_, component._e15a_._f3432_._f342d_);
                         this.output.WriteEndElement();
                     }
                     if (!string.IsNullOrEmpty(component._e15a_._f1050_))
                     {
                         this.output.WriteStartElement(_f4650_);
-                        this.output.WriteAttributeString(this._f45e0_, component._e15a_._f1050_);
+                        this.output.WriteAttributeString(_f45e0_, component._e15a_._f1050_);
                         this.output.WriteEndElement();
                     }
                     // Level 1 is the default and is not written.
                     if (component._e15a_.level != 1)
                     {
                         this.output.WriteStartElement(_f4581_);
-                        this._f4787_(this._f45e0_, component._e15a_.level);
+                        this.XMLWriteAttribute(_f45e0_, component._e15a_.level);
                         this.output.WriteEndElement();
                     }
                     this.output.WriteEndElement();
                 }
-                if (component._f34c1_ == FTObject.ObjectType.TerminalStrip && component.TerminalStrip != null)
+                if (component.ObjType == FTObject.ObjectType.TerminalStrip && component.TerminalStrip != null)
                 {
-                    this._f47b1_(this._f4651_);
+                    this.WriteStartElem(_f4651_);
                     if (component.TerminalStrip.terminals != null)
                     {
                         foreach (FTComponent._c1b7_._c1b8_ t in component.TerminalStrip.terminals)
@@ -520,22 +520,22 @@ namespace FTLib
                             this.output.WriteStartElement(_f464c_);
                             if (!string.IsNullOrEmpty(t._fd3e_))
                             {
-                                this._f47ae_(_f45e0_, t._fd3e_);
+                                this.WriteStringAttribute(_f45e0_, t._fd3e_);
                             }
-                            if (t._fd30_ > 0) this._f47ae_(_f464d_, "O" + t._fd30_.ToString());
+                            if (t._fd30_ > 0) this.WriteStringAttribute(_f464d_, "O" + t._fd30_.ToString());
                             if (!string.IsNullOrEmpty(t._f38ff_))
                             {
-                                this._f47ae_(this._f4612_, t._f38ff_);
+                                this.WriteStringAttribute(_f4612_, t._f38ff_);
                             }
                             this.output.WriteEndElement();
                         }
                     }
                     this.output.WriteEndElement();
                 }
-                if (component._f34c1_ == FTObject.ObjectType._e160_ && component._e160_ != null)
+                if (component.ObjType == FTObject.ObjectType._e160_ && component._e160_ != null)
                 {
-                    this._f47b1_(this._f4653_);
-                    if(component._e160_._f2450_ > 1)this._f4787_(_f465c_, component._e160_._f2450_);
+                    this.WriteStartElem(_f4653_);
+                    if(component._e160_._f2450_ > 1)this.XMLWriteAttribute(_f465c_, component._e160_._f2450_);
                     if (component._e160_.cables != null)
                     {
                         foreach (FTComponent._c1bc_._c1bd_ c in component._e160_.cables)
@@ -547,19 +547,19 @@ namespace FTLib
                                 this.output.WriteStartElement(_f45aa_);
                                 if (!string.IsNullOrEmpty(c._fd3e_))
                                 {
-                                    this._f47ae_(_f45e0_, c._fd3e_);
+                                    this.WriteStringAttribute(_f45e0_, c._fd3e_);
                                 }
-                                if (c._fd30_ > 0) this._f47ae_(_f4654_, "O" + c._fd30_.ToString());
+                                if (c._fd30_ > 0) this.WriteStringAttribute(_f4654_, "O" + c._fd30_.ToString());
                                 this.output.WriteEndElement();
                             }
                         }
                     }
                     this.output.WriteEndElement();
                 }
-                if (component._f34c1_ == FTObject.ObjectType.Cable && component.Cable != null)
+                if (component.ObjType == FTObject.ObjectType.Cable && component.Cable != null)
                 {
-                    this._f47b1_(this._f4655_);
-                    if(!component.Cable._f390b_)this._f4784_(this._f46d2_, component.Cable._f390b_);
+                    this.WriteStartElem(_f4655_);
+                    if(!component.Cable._f390b_)this.XMLWriteAttribute(_f46d2_, component.Cable._f390b_);
                     if (!string.IsNullOrEmpty(component.Cable._f390c_))
                     {
                         this.output.WriteStartElement(_f4652_);
@@ -573,37 +573,37 @@ namespace FTLib
                             // Each wire gets an element even when its reference is 0 or less, so
                             // the position of each wire in the list is kept.
                             this.output.WriteStartElement(_f465b_);
-                            if (w._f196b_ > 0) this._f47ae_(_f465d_, "O" + w._f196b_.ToString());
+                            if (w._f196b_ > 0) this.WriteStringAttribute(_f465d_, "O" + w._f196b_.ToString());
                             this.output.WriteEndElement();
                         }
                     }
                     this.output.WriteEndElement();
                 }
-                if (component._f34c1_ == FTObject.ObjectType._e163_ && component.GraphProps._e163_ != null)
+                if (component.ObjType == FTObject.ObjectType._e163_ && component.GraphProps._e163_ != null)
                 {
-                    this._f47b1_(_f4656_);
+                    this.WriteStartElem(_f4656_);
                     // Colour is always written for this type, unlike the component colour above,
                     // which is left out when transparent.
-                    this._f4789_(_f4548_, component.GraphProps._e163_.color);
-                    if(!FTCompare._f3f6e_(component.GraphProps._e163_._f2dd5_))this._f4789_(_f4556_, component.GraphProps._e163_._f2dd5_);
-                    this._f4783_(this._f455f_, component.GraphProps._e163_.start);
-                    this._f4783_(this._f4560_, component.GraphProps._e163_.end);
-                    this._f4783_(this._f454a_, component.GraphProps._e163_._f2dd6_);
-                    this._f4783_(this._f4549_, component.GraphProps._e163_._f2ddb_);
-                    if (component.GraphProps._e163_._f2ddd_) this._f4784_(this._f46fd_, component.GraphProps._e163_._f2ddd_);
-                    if (component.GraphProps._e163_._f2dd8_) this._f4784_(this._f468b_, component.GraphProps._e163_._f2dd8_);
-                    if (component.GraphProps._e163_._f161_) this._f4784_(this._f454b_, component.GraphProps._e163_._f161_);
-                    if (component.GraphProps._e163_._f2dde_) this._f4784_(this._f454c_, component.GraphProps._e163_._f2dde_);
-                    if (!component.GraphProps._e163_._f13d4_) this._f4784_(this._f454d_, component.GraphProps._e163_._f13d4_);
-                    if (!component.GraphProps._e163_._f2ddf_) this._f4784_(this._f454e_, component.GraphProps._e163_._f2ddf_);
-                    if (!string.IsNullOrEmpty(component.GraphProps._e163_._f2dd9_)) this._f47ae_(_f4614_, component.GraphProps._e163_._f2dd9_);
+                    this.XMLWriteAttribute(_f4548_, component.GraphProps._e163_.color);
+                    if(!FTCompare.IsTransparent(component.GraphProps._e163_._f2dd5_))this.XMLWriteAttribute(_f4556_, component.GraphProps._e163_._f2dd5_);
+                    this.XMLWriteAttribute(_f455f_, component.GraphProps._e163_.start);
+                    this.XMLWriteAttribute(_f4560_, component.GraphProps._e163_.end);
+                    this.XMLWriteAttribute(_f454a_, component.GraphProps._e163_._f2dd6_);
+                    this.XMLWriteAttribute(_f4549_, component.GraphProps._e163_._f2ddb_);
+                    if (component.GraphProps._e163_._f2ddd_) this.XMLWriteAttribute(_f46fd_, component.GraphProps._e163_._f2ddd_);
+                    if (component.GraphProps._e163_._f2dd8_) this.XMLWriteAttribute(_f468b_, component.GraphProps._e163_._f2dd8_);
+                    if (component.GraphProps._e163_._f161_) this.XMLWriteAttribute(_f454b_, component.GraphProps._e163_._f161_);
+                    if (component.GraphProps._e163_._f2dde_) this.XMLWriteAttribute(_f454c_, component.GraphProps._e163_._f2dde_);
+                    if (!component.GraphProps._e163_._f13d4_) this.XMLWriteAttribute(_f454d_, component.GraphProps._e163_._f13d4_);
+                    if (!component.GraphProps._e163_._f2ddf_) this.XMLWriteAttribute(_f454e_, component.GraphProps._e163_._f2ddf_);
+                    if (!string.IsNullOrEmpty(component.GraphProps._e163_._f2dd9_)) this.WriteStringAttribute(_f4614_, component.GraphProps._e163_._f2dd9_);
                     if(component.GraphProps._e163_.components != null && component.GraphProps._e163_.components.Count > 0)
                     {
                         foreach(FTCircuit._c169_._c16a_ i in component.GraphProps._e163_.components)
                         {
-                            this._f47b1_(_f4570_);
-                            this._f47ae_(_f45e0_, i._f103f_);
-                            this._f47ae_(_f45d2_, "O" + i._f23d_.ToString());
+                            this.WriteStartElem(_f4570_);
+                            this.WriteStringAttribute(_f45e0_, i._f103f_);
+                            this.WriteStringAttribute(_f45d2_, "O" + i._f23d_.ToString());
                             if (i.entries != null)
                             {
                                 foreach(FTCircuit._c169_._c16a_._c16b_ c in i.entries)
@@ -613,12 +613,12 @@ namespace FTLib
                                     // and the standard line style.
                                     if(c != null && !string.IsNullOrEmpty(c._f529_))
                                     {
-                                        this._f47b1_(_f45db_);
-                                        this._f47ae_(_f45cf_, c._f529_);
-                                        if (!FTCompare._f3f6d_(c.color, Color.Black)) this._f4789_(_f4548_, c.color);
-                                        if(!c.active)this._f4784_(_f462f_, c.active);
-                                        if(!FTCompare._f3f6b_(c.thickness))this._f4783_(_f4547_, c.thickness);
-                                        if(c.style != LineStyle.STY_STDLINE) this._f478a_(_f4550_, c.style);
+                                        this.WriteStartElem(_f45db_);
+                                        this.WriteStringAttribute(_f45cf_, c._f529_);
+                                        if (!FTCompare.ColorEqual(c.color, Color.Black)) this.XMLWriteAttribute(_f4548_, c.color);
+                                        if(!c.active)this.XMLWriteAttribute(_f462f_, c.active);
+                                        if(!FTCompare.IsZero(c.thickness))this.XMLWriteAttribute(_f4547_, c.thickness);
+                                        if(c.style != LineStyle.STY_STDLINE) this.XMLWriteAttribute(_f4550_, c.style);
                                         this.output.WriteEndElement();
                                     }
                                 }
@@ -631,7 +631,7 @@ namespace FTLib
                 }
                 if (component.UserAttributes != null)
                 {
-                    this._f47b1_(this._f45fb_);
+                    this.WriteStartElem(_f45fb_);
                     foreach (FTComponent.ComponentAttribute user_attrib in component.UserAttributes)
                     {
                         this._f4930_(user_attrib, save_selection_flag);
@@ -640,7 +640,7 @@ namespace FTLib
                 }
                 if (component.event_handlers != null && component.event_handlers.Count > 0)
                 {
-                    this._f47b1_(this._f4669_);
+                    this.WriteStartElem(_f4669_);
                     foreach (FTComponent._c1b1_ e in component.event_handlers) this._f492f_(e);
                     this.output.WriteEndElement();
                 }
@@ -648,7 +648,7 @@ namespace FTLib
                 // newline including the last.
                 if (component.GraphProps._f353d_ != null && component.GraphProps._f353d_.Count > 0)
                 {
-                    this._f47b1_(this._f467b_);
+                    this.WriteStartElem(_f467b_);
                     System.Text.StringBuilder lines = new System.Text.StringBuilder();
                     foreach (string item in component.GraphProps._f353d_)
                     {

@@ -21,16 +21,16 @@ namespace FTLib
             return rijndaelCSP;
         }
 
-        private static _c26c_ _f2cf5_(Stream inputStream, String password) {
+        private static AesCryptoHashStream _f2cf5_(Stream inputStream, String password) {
             RijndaelManaged rijndaelCSP = _f2cf3_(password);
             ICryptoTransform Decryptor = rijndaelCSP.CreateDecryptor(rijndaelCSP.Key, rijndaelCSP.IV);
-            return new _c26c_(inputStream, Decryptor, CryptoStreamMode.Read, rijndaelCSP);
+            return new AesCryptoHashStream(inputStream, Decryptor, CryptoStreamMode.Read, rijndaelCSP);
         }
 
-        private static _c26c_ _f2cf6_(Stream outputStream, String password) {
+        private static AesCryptoHashStream CreateCryptoStream(Stream outputStream, String password) {
             RijndaelManaged rijndaelCSP = _f2cf3_(password);
             ICryptoTransform Encryptor = rijndaelCSP.CreateEncryptor(rijndaelCSP.Key, rijndaelCSP.IV);
-            return new _c26c_(outputStream, Encryptor, CryptoStreamMode.Write, rijndaelCSP);
+            return new AesCryptoHashStream(outputStream, Encryptor, CryptoStreamMode.Write, rijndaelCSP);
         }
 
         public static System.Xml.XmlReader _f4777_(string filename, bool close_input) {
@@ -39,9 +39,9 @@ namespace FTLib
                 ixio.input = null;
                 ixio.password = null;
                 if (filename != null && File.Exists(filename)) {
-                    if (ixio._f476c_(filename)) {
-                        if (!ixio._f476d_(filename, ixio.password = SharedResources._f3307_)) {
-                            if (!ixio._f476d_(filename, ixio.password = SharedResources._f3308_)) {
+                    if (ixio.IsEncryptedFluidFile(filename)) {
+                        if (!ixio._f476d_(filename, ixio.password = SharedResources.DerivedKey1)) {
+                            if (!ixio._f476d_(filename, ixio.password = SharedResources.DerivedKey2)) {
                                 return null;
                             }
                         }
@@ -56,7 +56,7 @@ namespace FTLib
                         if (line.StartsWith("<?xml", StringComparison.OrdinalIgnoreCase)) {
                             ixio.input = XmlReader.Create(filename);
                         } else {
-                            _c26c_ cs = null;
+                            AesCryptoHashStream cs = null;
                             GZipStream gzipstream = null;
 
                             FileStream filestream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
@@ -143,7 +143,7 @@ namespace FTLib
                                 byte[] b = null;
                                 int bLen = 0;
 
-                                _c26c_ cs = null;
+                                AesCryptoHashStream cs = null;
                                 GZipStream gzipstream = null;
 
                                 MemoryStream s = null;
@@ -238,7 +238,7 @@ namespace FTLib
             return null;
         }
 
-        public bool _f477d_(System.IO.Stream ms) {
+        public bool open_stream(System.IO.Stream ms) {
             if (ms != null) {
                 XmlReaderSettings xset = new XmlReaderSettings();
                 xset.CloseInput = true;
@@ -256,7 +256,7 @@ namespace FTLib
             return false;
         }
 
-        public bool _f477d_(MemoryStream ms) {
+        public bool open_stream(MemoryStream ms) {
             if (ms != null) {
                 XmlReaderSettings xset = new XmlReaderSettings();
                 xset.CloseInput = true;
@@ -273,30 +273,30 @@ namespace FTLib
             return false;
         }
 
-        public bool _f477d_(byte[] all) {
+        public bool open_stream(byte[] all) {
             if (all != null && all.Length > 2) {
                 if (all[0] == 0x1f && all[1] == 0x8b) {
                     MemoryStream ms = new MemoryStream(all, 0, all.Length, false);
                     GZipStream gzip = new GZipStream(ms, CompressionMode.Decompress);
 
-                    return _f477d_(gzip);
+                    return open_stream(gzip);
                 } else {
                     MemoryStream ms = new MemoryStream(all, 0, all.Length, false);
-                    return _f477d_(ms);
+                    return open_stream(ms);
                 }
             }
 
             return false;
         }
 
-        private bool _f477e_(string filename) {
+        private bool OpenInput(string filename) {
             input = null;
 
             if (filename != null && File.Exists(filename)) {
                 try {
 
                     byte[] data = _f4779_(filename, password, out _f4754_);
-                    if (data != null && _f477d_(data)) {
+                    if (data != null && open_stream(data)) {
                         return true;
                     }
 
@@ -309,7 +309,7 @@ namespace FTLib
                     if (line.StartsWith("<?xml", StringComparison.OrdinalIgnoreCase)) {
                         input = XmlReader.Create(filename);
                     } else {
-                        _c26c_ cs = null;
+                        AesCryptoHashStream cs = null;
                         GZipStream gzipstream = null;
 
                         FileStream filestream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
@@ -412,7 +412,7 @@ namespace FTLib
             }
         }
 
-        private bool _f4782_(string internal_name, DesignationPos value) {
+        private bool XMLWriteAttribute(string internal_name, DesignationPos value) {
             try {
                 output.WriteStartAttribute(internal_name);
                 output.WriteValue(_f4781_(value));
@@ -424,7 +424,7 @@ namespace FTLib
             return false;
         }
 
-        private bool _f4783_(string internal_name, double value) {
+        private bool XMLWriteAttribute(string internal_name, double value) {
             try {
                 output.WriteStartAttribute(internal_name);
                 output.WriteValue(value);
@@ -436,7 +436,7 @@ namespace FTLib
             return true;
         }
 
-        private bool _f4784_(string internal_name, bool value) {
+        private bool XMLWriteAttribute(string internal_name, bool value) {
             try {
                 output.WriteAttributeString(internal_name, value ? _f4516_ : _f4517_);
             } catch {
@@ -448,7 +448,7 @@ namespace FTLib
 
         private bool _f4785_(string internal_name, int num, double value) {    // number at the end of name, value
             try {
-                output.WriteAttributeString(internal_name + num.ToString(), String.Format(_f138_, "{0:G}", value));
+                output.WriteAttributeString(internal_name + num.ToString(), String.Format(number_format, "{0:G}", value));
             } catch {
                 return false;
             }
@@ -456,12 +456,12 @@ namespace FTLib
             return true;
         }
 
-        private bool _f4786_(string internal_name, double[] value_array) {
+        private bool XMLWriteAttribute(string internal_name, double[] value_array) {
             try {
                 StringBuilder sb = new StringBuilder();
 
                 foreach (double value in value_array) {
-                    sb.Append(String.Format(_f138_, "{0:G}", value) + " ");
+                    sb.Append(String.Format(number_format, "{0:G}", value) + " ");
                 }
                 output.WriteAttributeString(internal_name, sb.ToString().TrimEnd(new char[] { ' ' }));
             } catch {
@@ -470,7 +470,7 @@ namespace FTLib
             return true;
         }
 
-        private bool _f4787_(string internal_name, int value) {
+        private bool XMLWriteAttribute(string internal_name, int value) {
             try {
                 output.WriteAttributeString(internal_name, value.ToString());
             } catch {
@@ -490,11 +490,11 @@ namespace FTLib
             return true;
         }
 
-        private bool _f4789_(string internal_name, Color col) {            // ARGB format
+        private bool XMLWriteAttribute(string internal_name, Color col) {            // ARGB format
             return _f4788_(internal_name, col.ToArgb(), 8);
         }
 
-        private bool _f478a_(string internal_name, LineStyle value) {
+        private bool XMLWriteAttribute(string internal_name, LineStyle value) {
             try {
                 if ((value & LineStyle.STY_FLAT_END) == LineStyle.STY_FLAT_END) {
                     output.WriteAttributeString("line-end", "flat");
@@ -522,7 +522,7 @@ namespace FTLib
             return true;
         }
 
-        private bool _f478b_(string internal_name, FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection value) {
+        private bool XMLWriteAttribute(string internal_name, FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection value) {
             try {
                 if (value == FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection.E) {
                     output.WriteAttributeString(internal_name, "0");
@@ -548,7 +548,7 @@ namespace FTLib
             return true;
         }
 
-        private bool _f478c_(string internal_name, FTComponent.ComponentGraphics.TriConStyle style) {
+        private bool XMLWriteAttribute(string internal_name, FTComponent.ComponentGraphics.TriConStyle style) {
             try {
                 output.WriteAttributeString(internal_name, style.ToString().ToLower());
             } catch {
@@ -558,7 +558,7 @@ namespace FTLib
             return true;
         }
 
-        private bool _f478d_(string internal_name, FTCircuit._f2d0d_ flag) {
+        private bool XMLWriteAttribute(string internal_name, FTCircuit._f2d0d_ flag) {
             try {
                 if (flag == FTCircuit._f2d0d_.All) {
                     output.WriteAttributeString(internal_name, _f453a_);
@@ -574,7 +574,7 @@ namespace FTLib
             return true;
         }
 
-        private bool _f478e_(string internal_name, FTCircuit._f2e38_ style) {
+        private bool XMLWriteAttribute(string internal_name, FTCircuit._f2e38_ style) {
             try {
                 if (style == FTCircuit._f2e38_.Arc) {
                     output.WriteAttributeString(internal_name, _f455e_);
@@ -588,7 +588,7 @@ namespace FTLib
             return true;
         }
 
-        private bool _f478f_(string internal_name, FTCircuit._f2d10_ flag) {
+        private bool XMLWriteAttribute(string internal_name, FTCircuit._f2d10_ flag) {
             try {
                 if (flag == FTCircuit._f2d10_.Description) {
                     output.WriteAttributeString(internal_name, _f4612_);
@@ -605,7 +605,7 @@ namespace FTLib
         }
 
 
-        private bool _f4790_(string internal_name, FTComponent.ComponentGraphics.ZLocation value) {
+        private bool XMLWriteAttribute(string internal_name, FTComponent.ComponentGraphics.ZLocation value) {
             try {
                 if (value == FTComponent.ComponentGraphics.ZLocation.Foreground) {
                     output.WriteAttributeString(internal_name, _f469a_);
@@ -621,7 +621,7 @@ namespace FTLib
             return true;
         }
 
-        private bool _f4791_(string internal_name, FTUnitLength value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitLength value) {
             try {
                 output.WriteAttributeString(internal_name, FTConvert.GetUnitLengthStr(value));
             } catch {
@@ -631,9 +631,9 @@ namespace FTLib
             return true;
         }
 
-        private bool _f4792_(string internal_name, _f33ce_ value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitArea value) {
             try {
-                output.WriteAttributeString(internal_name, FTConvert._f3f9d_(value));
+                output.WriteAttributeString(internal_name, FTConvert.GetUnitAreaStr(value));
             } catch {
                 return false;
             }
@@ -641,9 +641,9 @@ namespace FTLib
             return true;
         }
 
-        private bool _f4793_(string internal_name, _f33d1_ value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitCurrent value) {
             try {
-                output.WriteAttributeString(internal_name, FTConvert._f3fd9_(value));
+                output.WriteAttributeString(internal_name, FTConvert.GetUnitCurrentStr(value));
             } catch {
                 return false;
             }
@@ -651,9 +651,9 @@ namespace FTLib
             return true;
         }
 
-        private bool _f4794_(string internal_name, _f33d2_ value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitVoltage value) {
             try {
-                output.WriteAttributeString(internal_name, FTConvert._f3fdf_(value));
+                output.WriteAttributeString(internal_name, FTConvert.GetUnitVoltageStr(value));
             } catch {
                 return false;
             }
@@ -661,9 +661,9 @@ namespace FTLib
             return true;
         }
 
-        private bool _f4795_(string internal_name, _f33d3_ value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitResistance value) {
             try {
-                output.WriteAttributeString(internal_name, FTConvert._f3fe5_(value));
+                output.WriteAttributeString(internal_name, FTConvert.GetUnitResistanceStr(value));
             } catch {
                 return false;
             }
@@ -671,9 +671,9 @@ namespace FTLib
             return true;
         }
 
-        private bool _f4796_(string internal_name, _f33d4_ value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitCapacitance value) {
             try {
-                output.WriteAttributeString(internal_name, FTConvert._f3feb_(value));
+                output.WriteAttributeString(internal_name, FTConvert.GetUnitCapacitanceStr(value));
             } catch {
                 return false;
             }
@@ -681,9 +681,9 @@ namespace FTLib
             return true;
         }
 
-        private bool _f4797_(string internal_name, _f33d9_ value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitFrequency value) {
             try {
-                output.WriteAttributeString(internal_name, FTConvert._f3ff7_(value));
+                output.WriteAttributeString(internal_name, FTConvert.GetUnitFrequencyStr(value));
             } catch {
                 return false;
             }
@@ -691,9 +691,9 @@ namespace FTLib
             return true;
         }
 
-        private bool _f4798_(string internal_name, _f33d6_ value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitPower value) {
             try {
-                output.WriteAttributeString(internal_name, FTConvert._f3ffd_(value));
+                output.WriteAttributeString(internal_name, FTConvert.GetUnitPowerStr(value));
             } catch {
                 return false;
             }
@@ -701,9 +701,9 @@ namespace FTLib
             return true;
         }
 
-        private bool _f4799_(string internal_name, _f33d7_ value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitApparentPower value) {
             try {
-                output.WriteAttributeString(internal_name, FTConvert._f4003_(value));
+                output.WriteAttributeString(internal_name, FTConvert.GetUnitApparentPowerStr(value));
             } catch {
                 return false;
             }
@@ -711,9 +711,9 @@ namespace FTLib
             return true;
         }
 
-        private bool _f479a_(string internal_name, _f33d8_ value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitReactivePower value) {
             try {
-                output.WriteAttributeString(internal_name, FTConvert._f4009_(value));
+                output.WriteAttributeString(internal_name, FTConvert.GetUnitReactivePowerStr(value));
             } catch {
                 return false;
             }
@@ -721,9 +721,9 @@ namespace FTLib
             return true;
         }
 
-        private bool _f479b_(string internal_name, _f33da_ value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitTemperature value) {
             try {
-                output.WriteAttributeString(internal_name, FTConvert._f4015_(value));
+                output.WriteAttributeString(internal_name, FTConvert.GetUnitTemperatureStr(value));
             } catch {
                 return false;
             }
@@ -731,9 +731,9 @@ namespace FTLib
             return true;
         }
 
-        private bool _f479c_(string internal_name, _f33cc_ value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitTime value) {
             try {
-                output.WriteAttributeString(internal_name, FTConvert._f3f97_(value));
+                output.WriteAttributeString(internal_name, FTConvert.GetUnitTimeStr(value));
             } catch {
                 return false;
             }
@@ -741,9 +741,9 @@ namespace FTLib
             return true;
         }
 
-        private bool _f479d_(string internal_name, _f33e6_ value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitResistivity value) {
             try {
-                output.WriteAttributeString(internal_name, FTConvert._f4057_(value));
+                output.WriteAttributeString(internal_name, FTConvert.GetUnitResistivityStr(value));
             } catch {
                 return false;
             }
@@ -751,9 +751,9 @@ namespace FTLib
             return true;
         }
 
-        private bool _f479e_(string internal_name, _f33e7_ value) {
+        private bool XMLWriteAttribute(string internal_name, FTUnitVoltageContactRate value) {
             try {
-                output.WriteAttributeString(internal_name, FTConvert._f405d_(value));
+                output.WriteAttributeString(internal_name, FTConvert.GetUnitVoltageContactRateStr(value));
             } catch {
                 return false;
             }
@@ -761,7 +761,7 @@ namespace FTLib
             return true;
         }
         
-        private bool _f479f_(string internal_name, int[] value_array) {
+        private bool XMLWriteAttribute(string internal_name, int[] value_array) {
             try {
                 StringBuilder sb = new StringBuilder();
 
@@ -776,7 +776,7 @@ namespace FTLib
             return true;
         }
 
-        private bool _f47a0_(string internal_name, long value) {
+        private bool XMLWriteAttribute(string internal_name, long value) {
             try {
                 output.WriteAttributeString(internal_name, value.ToString());
             } catch {
@@ -786,7 +786,7 @@ namespace FTLib
             return true;
         }
 
-        private bool _f47a1_(string internal_name, long[] value_array) {
+        private bool XMLWriteAttribute(string internal_name, long[] value_array) {
             try {
                 StringBuilder sb = new StringBuilder();
 
@@ -801,7 +801,7 @@ namespace FTLib
             return true;
         }
 
-        private bool _f47a2_(string internal_name, long[][] val_array) {
+        private bool XMLWriteAttribute(string internal_name, long[][] val_array) {
             try {
                 StringBuilder sb = new StringBuilder();
 
@@ -827,7 +827,7 @@ namespace FTLib
             return true;
         }
 
-        public static string _f47a3_(System.Drawing.FontStyle value) {
+        public static string FontStyleToString(System.Drawing.FontStyle value) {
             try {
                 StringBuilder sb = new StringBuilder();
 
@@ -868,9 +868,9 @@ namespace FTLib
             return string.Empty;
         }
 
-        private bool _f47a4_(string internal_name, System.Drawing.FontStyle value) {
+        private bool XMLWriteAttribute(string internal_name, System.Drawing.FontStyle value) {
             try {
-                output.WriteAttributeString(internal_name, _f47a3_(value));
+                output.WriteAttributeString(internal_name, FontStyleToString(value));
             } catch {
                 return false;
             }
@@ -878,7 +878,7 @@ namespace FTLib
             return true;
         }
 
-        private bool _f47a5_(string internal_name, _c1cf_._c1d0_._c1d1_.RepairMode value) {
+        private bool XMLWriteAttribute(string internal_name, _c1cf_._c1d0_._c1d1_.RepairMode value) {
             try {
                 if (value == _c1cf_._c1d0_._c1d1_.RepairMode.None) {
                     output.WriteAttributeString(internal_name, _f4537_);

@@ -1,4 +1,4 @@
-using FTComponent.ComponentGraphics.FTTextBox;
+using static FTLib.FTComponent.ComponentGraphics.FTTextBox;
 
 namespace FTLib
 {
@@ -43,12 +43,12 @@ namespace FTLib
 			// A zero style writes nothing at all, not even the frame marker.
 			bool hasFrame = style != 0;
 			if (hasFrame) {
-				this._f4784_(XMLInOut._f4623_, true);
+				this.XMLWriteAttribute(XMLInOut._f4623_, true);
 				// Rect gets the marker but no frame-type attribute, so a marker without the
 				// attribute has to be read back as Rect.
 				bool isNotRect = style != TextFrameStyle.Rect;
 				if (isNotRect) {
-					this._f47ae_("frame-type", XMLInOut._f4943_(style));
+					this.WriteStringAttribute("frame-type", XMLInOut._f4943_(style));
 				}
 			}
 		}

@@ -40,7 +40,7 @@ namespace FTLib
             // name and file version, and skips the preview.
             if (frame_editor_mode)
             {
-                this.application_version = "FluidTools Drawing Frame Editor";
+                this.program_name = "FluidTools Drawing Frame Editor";
                 this.file_version = "1.3";
                 compact_memory_mode = false;
                 only_symbol_graphics = true;
@@ -67,10 +67,10 @@ namespace FTLib
             // The license password is assigned after the site password, so it takes precedence
             // when both are enabled. Selections and writes without a filename keep the circuit's
             // own password.
-            if (SharedResources.UseSitePassword && filename!=null && !save_selection_flag)
-                circuit.password = SharedResources.SitePassword;
-            if (SharedResources.UseLicensePassword && filename != null && !save_selection_flag)
-                circuit.password = SharedResources.LicensePassword;
+            if (SharedResources.SaveMode1 && filename!=null && !save_selection_flag)
+                circuit.password = SharedResources.DerivedKey1;
+            if (SharedResources.SaveMode2 && filename != null && !save_selection_flag)
+                circuit.password = SharedResources.DerivedKey2;
             bool store_non_security_binaries = false;
             // Any non-empty password forces compression, because encryption only happens inside
             // the compressed branch.
@@ -183,14 +183,14 @@ namespace FTLib
                     }
                     // The root element name carries the version, for example tag_root_prefix
                     // followed by 15.
-                    XMLWriteStartElement(tag_root_prefix + version.ToString());
-                    if (!string.IsNullOrEmpty(application_version))
-                        XMLWriteAttribute(attr_application, application_version);
+                    WriteStartElem(tag_root_prefix + version.ToString());
+                    if (!string.IsNullOrEmpty(program_name))
+                        WriteStringAttribute(_f4596_, program_name);
                     if (!string.IsNullOrEmpty(file_version))
-                        XMLWriteAttribute(attr_version, file_version);
-                    if (!string.IsNullOrEmpty(SharedResources.FileCompatibility))
-                        XMLWriteAttribute(attr_compatibility, SharedResources.FileCompatibility);
-                    if (SharedResources.UseLicensePassword)
+                        WriteStringAttribute(_f4597_, file_version);
+                    if (!string.IsNullOrEmpty(SharedResources.StatusText))
+                        WriteStringAttribute(attr_compatibility, SharedResources.StatusText);
+                    if (SharedResources.SaveMode2)
                         XMLWriteAttribute(attr_security_id, circuit.security_id);
 
                     XMLCleanup(filename);
@@ -201,8 +201,8 @@ namespace FTLib
                     // is swallowed so that a preview problem cannot stop the save.
                     if (compact_memory_mode)
                     {
-                        XMLWriteStartElement(tag_section);
-                        XMLWriteAttribute(attr_type, section_preview);
+                        WriteStartElem(_f459a_);
+                        XMLWriteAttribute(_f4576_, section_preview);
                         try
                         {
                             // The preview is requested at 160 by 160 with 16 bits per pixel. The
@@ -214,13 +214,13 @@ namespace FTLib
                                 byte[] preview_image_data = XMLRLEBinary.PrepareRLExBitmap(preview_bmp);
                                 if (preview_image_data != null && preview_image_data.Length > 0)
                                 {
-                                    XMLWriteStartElement(tag_bin_image);
-                                    XMLWriteAttribute(attr_width, preview_bmp.Width);
-                                    XMLWriteAttribute(attr_height, preview_bmp.Height);
-                                    if (SharedResources.NumberOfBitsPerPixel(preview_bmp.PixelFormat) != 16)
-                                        XMLWriteAttribute(attr_bits_per_pixel, SharedResources.NumberOfBitsPerPixel(preview_bmp.PixelFormat));
+                                    WriteStartElem(tag_bin_image);
+                                    XMLWriteAttribute(_f4554_, preview_bmp.Width);
+                                    XMLWriteAttribute(_f4555_, preview_bmp.Height);
+                                    if (SharedResources.GetBitsPerPixel(preview_bmp.PixelFormat) != 16)
+                                        XMLWriteAttribute(attr_bits_per_pixel, SharedResources.GetBitsPerPixel(preview_bmp.PixelFormat));
 
-                                    XMLWriteAttribute(attr_length, preview_image_data.Length);
+                                    XMLWriteAttribute(_f46d0_, preview_image_data.Length);
 
                                     // BinHex is used only when the output is compressed and
                                     // output_binary_as_hex is set. Every other case uses Base64.
@@ -229,7 +229,7 @@ namespace FTLib
                                         output.WriteBase64(preview_image_data, 0, preview_image_data.Length);
                                     else
                                     {
-                                        XMLWriteAttribute(attr_type, value_binhex);
+                                        WriteStringAttribute(_f4576_, _f4683_);
                                         output.WriteBinHex(preview_image_data, 0, preview_image_data.Length);
                                     }
 
@@ -242,10 +242,10 @@ namespace FTLib
                                     {
                                         preview_bmp.Save(buffPng, ImageFormat.Png);
                                         var prevPng = buffPng.ToArray();
-                                        XMLWriteStartElement(tag_png_image);
-                                        XMLWriteAttribute(attr_width, preview_bmp.Width);
-                                        XMLWriteAttribute(attr_height, preview_bmp.Height);
-                                        XMLWriteAttribute(attr_length, prevPng.Length);
+                                        WriteStartElem(tag_png_image);
+                                        XMLWriteAttribute(_f4554_, preview_bmp.Width);
+                                        XMLWriteAttribute(_f4555_, preview_bmp.Height);
+                                        XMLWriteAttribute(_f46d0_, prevPng.Length);
                                         output.WriteBase64(prevPng, 0, prevPng.Length);
                                         output.WriteEndElement();
                                     }
@@ -333,8 +333,8 @@ namespace FTLib
 
                 if (!frame_editor_mode)
                 {
-                    XMLWriteStartElement(tag_section);
-                    XMLWriteAttribute(attr_type, section_properties);
+                    WriteStartElem(_f459a_);
+                    XMLWriteAttribute(_f4576_, section_properties);
                     if (!string.IsNullOrEmpty(circuit.author))
                         XMLWriteAttribute(attr_author, circuit.author);
                     if (!string.IsNullOrEmpty(circuit.company))
@@ -344,7 +344,7 @@ namespace FTLib
                     // A description equal to the file name without extension, ignoring case, is
                     // not stored. For example, "Pump" is dropped when saving Pump.xml.
                     if (circuit.description != null && (filename == null || circuit.description.ToLowerInvariant() != Path.GetFileNameWithoutExtension(filename).ToLowerInvariant()))
-                        XMLWriteAttribute(attr_description, circuit.description);
+                        WriteStringAttribute(_f4612_, circuit.description);
                     if (!string.IsNullOrEmpty(circuit.title))
                         XMLWriteAttribute(attr_title, circuit.title);
                     if (!skip_drawing_settings)
@@ -353,32 +353,32 @@ namespace FTLib
                             XMLWriteAttribute(attr_drawing_number, circuit.drawing_number);
                         if (circuit.project_id != null && circuit.project_id.Length > 0)
                         {
-                            XMLWriteStartElement(tag_project);
+                            WriteStartElem(tag_project);
                             XMLWriteAttribute(attr_id, circuit.project_id);
                             output.WriteEndElement();
                         }
                         if (circuit.sheet_id != null && circuit.sheet_id.Length > 0)
                         {
-                            XMLWriteStartElement(tag_sheet);
+                            WriteStartElem(tag_sheet);
                             XMLWriteAttribute(attr_id, circuit.sheet_id);
                             output.WriteEndElement();
                         }
                         if (!String.IsNullOrEmpty(circuit.linked_file))
                         {
-                            XMLWriteStartElement(tag_linked_file);
+                            WriteStartElem(tag_linked_file);
                             // Linked paths are written relative to relative_path, or to the
                             // circuit's current folder when relative_path is null.
-                            XMLWriteAttribute(attr_name, Externalize(circuit.linked_file, relative_path != null ? relative_path : Path.GetDirectoryName(circuit.file_name)));
+                            XMLWriteAttribute(_f45ee_, Externalize(circuit.linked_file, relative_path != null ? relative_path : Path.GetDirectoryName(circuit.file_name)));
                             output.WriteEndElement();
                         }
                         if (circuit.page_size.width > 0 && circuit.page_size.height > 0)
                         {
-                            XMLWriteStartElement(tag_page_size);
-                            XMLWriteAttribute(attr_width, circuit.page_size.width);
-                            XMLWriteAttribute(attr_height, circuit.page_size.height);
-                            XMLWriteAttribute(attr_unit, circuit.page_size.unit);
+                            WriteStartElem(tag_page_size);
+                            XMLWriteAttribute(_f4554_, circuit.page_size.width);
+                            XMLWriteAttribute(_f4555_, circuit.page_size.height);
+                            XMLWriteAttribute(_f4685_, circuit.page_size.unit);
                             if (circuit.page_size.landscape)
-                                XMLWriteAttribute(attr_landscape, circuit.page_size.landscape);
+                                XMLWriteAttribute(_f4688_, circuit.page_size.landscape);
                             if (!circuit.page_size.fit_to_page)
                                 XMLWriteAttribute(attr_fit_to_page, circuit.page_size.fit_to_page);
                             output.WriteEndElement();
@@ -386,23 +386,23 @@ namespace FTLib
                         if (!FTCompare.IsZero(circuit.margins.left) || !FTCompare.IsZero(circuit.margins.top) ||
                             !FTCompare.IsZero(circuit.margins.right) || !FTCompare.IsZero(circuit.margins.bottom))
                         {
-                            XMLWriteStartElement(tag_margins);
-                            XMLWriteAttribute(attr_left, circuit.margins.left);
-                            XMLWriteAttribute(attr_top, circuit.margins.top);
-                            XMLWriteAttribute(attr_right, circuit.margins.right);
-                            XMLWriteAttribute(attr_bottom, circuit.margins.bottom);
-                            XMLWriteAttribute(attr_unit, circuit.margins.unit);
+                            WriteStartElem(_f46eb_);
+                            XMLWriteAttribute(_f4523_, circuit.margins.left);
+                            XMLWriteAttribute(_f4526_, circuit.margins.top);
+                            XMLWriteAttribute(_f4525_, circuit.margins.right);
+                            XMLWriteAttribute(_f4528_, circuit.margins.bottom);
+                            XMLWriteAttribute(_f4685_, circuit.margins.unit);
                             output.WriteEndElement();
                         }
                         //Drawing unit scale
-                        XMLWriteStartElement(tag_scale);
+                        WriteStartElem(tag_scale);
                         // The scale is stored as 1.5 times pixels_per_unit, converted to
                         // scale_unit. The comment written after it states the same factor for
                         // readers of the file.
                         XMLWriteAttribute(attr_scale, FTConvert.ToUnit(1.5 * circuit.pixels_per_unit, circuit.scale_unit));
-                        XMLWriteAttribute(attr_unit, circuit.scale_unit);
+                        XMLWriteAttribute(_f4685_, circuit.scale_unit);
                         if (circuit.scale_inherited)
-                            XMLWriteAttribute(attr_inherit, true);
+                            XMLWriteAttribute(_f4626_, true);
                         output.WriteEndElement();
                         output.WriteComment(string.Format(number_format, "Unit conversion: 1 = {0} M = {1} mm = {2} in", 0.25 / (1.5 * circuit.pixels_per_unit), 0.25, 0.0098425197));
 
@@ -413,9 +413,9 @@ namespace FTLib
                             circuit.label_mode != 0 || circuit.wire_style != 0 ||
                             !circuit.show_junctions || !circuit.show_border)
                         {
-                            XMLWriteStartElement(tag_view);
+                            WriteStartElem(tag_view);
                             if (circuit.default_view == FTCircuit.DefaultView.PartsList)
-                                XMLWriteAttribute(attr_default_view, value_parts_list);
+                                WriteStringAttribute(_f4668_, _f4645_);
 
                             if (circuit.show_grid)
                                 XMLWriteAttribute(attr_show_grid, circuit.show_grid);
@@ -437,9 +437,9 @@ namespace FTLib
                         // inherited list with entries still produces an empty element.
                         if (!circuit.inherit_properties || (circuit.custom_properties != null && circuit.custom_properties.Count > 0))
                         {
-                            XMLWriteStartElement(tag_custom_properties);
+                            WriteStartElem(tag_custom_properties);
                             if (!circuit.inherit_properties)
-                                XMLWriteAttribute(attr_inherit, circuit.inherit_properties);
+                                XMLWriteAttribute(_f4626_, circuit.inherit_properties);
                             if (!circuit.inherit_properties)
                                 XMLWriteProperties(circuit.custom_properties);
                             output.WriteEndElement();
@@ -448,11 +448,11 @@ namespace FTLib
                         if (circuit.template != null &&
                             (!String.IsNullOrEmpty(circuit.template.file_name) || circuit.template.inherit))
                         {
-                            XMLWriteStartElement(tag_template);
+                            WriteStartElem(_f4615_);
                             if (!String.IsNullOrEmpty(circuit.template.file_name))
-                                XMLWriteAttribute(attr_name, Externalize(circuit.template.file_name, relative_path != null ? relative_path : Path.GetDirectoryName(circuit.file_name)));
+                                XMLWriteAttribute(_f45ee_, Externalize(circuit.template.file_name, relative_path != null ? relative_path : Path.GetDirectoryName(circuit.file_name)));
                             if (circuit.template.inherit)
-                                XMLWriteAttribute(attr_inherit, true);
+                                XMLWriteAttribute(_f4626_, true);
                             output.WriteEndElement();
                         }
                         try
@@ -465,7 +465,7 @@ namespace FTLib
                                 !FTCompare.IsEqual(circuit.page_division, new PageDivisionData()))
 
                             {
-                                XMLWriteStartElement(tag_page_division);
+                                WriteStartElem(_f461a_);
 
                                 if (circuit.page_division.horizontal_labels != null)
                                     XMLWriteAttribute(attr_horizontal, circuit.page_division.horizontal_labels);
@@ -473,21 +473,21 @@ namespace FTLib
                                     XMLWriteAttribute(attr_vertical, circuit.page_division.vertical_labels);
 
                                 if (circuit.page_division.source == PageDivisionData.DivisionSource.Inherit)
-                                    XMLWriteAttribute(attr_inherit, true);
+                                    XMLWriteAttribute(_f4626_, true);
                                 else if (circuit.page_division.source == PageDivisionData.DivisionSource.CurrentPaths)
                                     XMLWriteAttribute(string_inherit_from_current_paths, true);
 
                                 if (circuit.page_division.count != new PageDivisionData().count)
-                                    XMLWriteAttribute(attr_count, circuit.page_division.count);
+                                    XMLWriteAttribute(_f4617_, circuit.page_division.count);
                                 if (circuit.page_division.horizontal_text != null)
                                 {
-                                    XMLWriteStartElement(tag_horizontal);
+                                    WriteStartElem(tag_horizontal);
                                     WritePCData(attr_data, circuit.page_division.horizontal_text);
                                     output.WriteEndElement();
                                 }
                                 if (circuit.page_division.vertical_text != null)
                                 {
-                                    XMLWriteStartElement(tag_vertical);
+                                    WriteStartElem(tag_vertical);
                                     WritePCData(attr_data, circuit.page_division.vertical_text);
                                     output.WriteEndElement();
                                 }
@@ -502,30 +502,30 @@ namespace FTLib
 
                         if (circuit.database_connection != null || circuit.database_table != null || circuit.database_key != null)
                         {
-                            XMLWriteStartElement(tag_database);
+                            WriteStartElem(tag_database);
                             if (circuit.database_connection != null)
                                 XMLWriteAttribute(attr_connection, circuit.database_connection);
                             if (circuit.database_table != null)
-                                XMLWriteAttribute(attr_table, circuit.database_table);
+                                XMLWriteAttribute(_f4646_, circuit.database_table);
                             if (circuit.database_key != null)
                                 XMLWriteAttribute(attr_key, circuit.database_key);
                             if (!circuit.database_auto_update)
                                 XMLWriteAttribute(attr_auto_update, circuit.database_auto_update);
                             if (circuit.database_read_only)
-                                XMLWriteAttribute(attr_read_only, circuit.database_read_only);
+                                XMLWriteAttribute(_f4625_, circuit.database_read_only);
                             output.WriteEndElement();
                         }
                         if (circuit.language != null)
                         {
-                            XMLWriteStartElement(tag_language);
-                            XMLWriteAttribute(attr_language, circuit.language);
+                            WriteStartElem(_f4690_);
+                            XMLWriteAttribute(_f4690_, circuit.language);
                             if (circuit.translate)
                                 XMLWriteAttribute(attr_translate, circuit.translate);
                             output.WriteEndElement();
                         }
                         if (circuit.UserAttributes != null)
                         {
-                            XMLWriteStartElement(tag_user_attributes);
+                            WriteStartElem(tag_user_attributes);
                             foreach (FTComponent.ComponentAttribute attribute in circuit.UserAttributes)
                             {
                                 // Inherited attributes are left out only when the template is
@@ -540,14 +540,14 @@ namespace FTLib
                     // Closes the properties section opened above the drawing settings.
                     output.WriteEndElement();
 
-                    WriteTableAttributes(circuit.PartsListSettings, value_parts_list); //pass default table title
+                    WriteTableAttributes(circuit.PartsListSettings, _f4645_); //pass default table title
                 }
 
                 //Write binaries if there is at least one
                 if (bin_count > 0)
                 {
-                    XMLWriteStartElement(tag_section);
-                    XMLWriteAttribute(attr_type, section_binaries);
+                    WriteStartElem(_f459a_);
+                    XMLWriteAttribute(_f4576_, section_binaries);
 
                     // Keys added as case variants share an id with an earlier key, so the same id
                     // can be written more than once if both files exist.
@@ -560,15 +560,15 @@ namespace FTLib
                                 byte[] bin_data = System.IO.File.ReadAllBytes(bin_file);
                                 if (bin_data.Length > 0)
                                 {
-                                    XMLWriteStartElement(tag_bin_image);
+                                    WriteStartElem(tag_bin_image);
                                     XMLWriteAttribute(attr_id, bin_prefix + bin_collect.bin_ref[bin_file].ToString());
-                                    XMLWriteAttribute(attr_length, bin_data.Length);
+                                    XMLWriteAttribute(_f46d0_, bin_data.Length);
 
                                     if (!is_compressed || !output_binary_as_hex)
                                         output.WriteBase64(bin_data, 0, bin_data.Length);
                                     else
                                     {
-                                        XMLWriteAttribute(attr_type, value_binhex);
+                                        WriteStringAttribute(_f4576_, _f4683_);
                                         output.WriteBinHex(bin_data, 0, bin_data.Length);
                                     }
                                     output.WriteEndElement();
@@ -585,28 +585,28 @@ namespace FTLib
                     //Write symbol graphics
                     if (!frame_editor_mode)
                     {
-                        XMLWriteStartElement(tag_section);
-                    XMLWriteAttribute(attr_type, section_symbols);
+                        WriteStartElem(_f459a_);
+                    XMLWriteAttribute(_f4576_, section_symbols);
                     // Wires without connectors get no symbol. The sym ids created here are later
                     // matched to components through symbol_idents.
                     int i = 0;
                     System.Collections.Generic.Dictionary<FTComponent, string> symbol_idents = new System.Collections.Generic.Dictionary<FTComponent, string>();
                     System.Collections.Generic.Dictionary<long, int> layer_refs = new System.Collections.Generic.Dictionary<long, int>();
                     foreach (FTComponent el in circuit.Components)
-                        if (el.object_type != FTObject.ObjectType.Wire || el.connector_count > 0)
+                        if (el.ObjType != FTObject.ObjectType.Wire || el.connector_count > 0)
                         {
                             i++;
-                            XMLWriteStartElement(tag_symbol);
+                            WriteStartElem(_f459b_);
                             string ident = "sym" + i.ToString();
                             symbol_idents[el] = ident;
-                            XMLWriteAttribute(attr_id, ident);
-                            XMLWriteAttribute(attr_width, el.GraphProps.extent.Width);
-                            XMLWriteAttribute(attr_height, el.GraphProps.extent.Height);
+                            WriteStringAttribute(attr_id, ident);
+                            XMLWriteAttribute(_f4554_, el.GraphProps.extent.Width);
+                            XMLWriteAttribute(_f4555_, el.GraphProps.extent.Height);
                             if (el.GraphProps.text_box != null)
                             {
                                 FTComponent.ComponentGraphics.FTTextBox text_box = el.GraphProps.text_box;
 
-                                XMLWriteStartElement(tag_text);
+                                WriteStartElem(_f4568_);
                                 FTComponent.ComponentGraphics.ComponentLayer.LayerItem text_item = new FTComponent.ComponentGraphics.ComponentLayer.LayerItem();
 
                                 string[] lines = text_box.lines;
@@ -658,22 +658,22 @@ namespace FTLib
                                     {
                                         foreach (FTComponent.ComponentGraphics.ComponentVariants variant in el.GraphProps.variants)
                                         {
-                                            XMLWriteStartElement("variant");
+                                            WriteStartElem("variant");
                                             if (!string.IsNullOrEmpty(variant.id))
                                                 XMLWriteAttribute(attr_id, variant.id);
                                             if (!string.IsNullOrEmpty(variant.descr))
-                                                XMLWriteAttribute(attr_description, variant.descr);
+                                                XMLWriteAttribute(_f4612_, variant.descr);
                                             if (!string.IsNullOrEmpty(variant.default_option))
                                                 XMLWriteAttribute(attr_data, variant.default_option);
                                             if (variant.options != null)
                                             {
                                                 foreach (FTComponent.ComponentGraphics.ComponentVariants.ComponentVariantOptions option in variant.options)
                                                 {
-                                                    XMLWriteStartElement("option");
+                                                    WriteStartElem("option");
                                                     if (!string.IsNullOrEmpty(option.id))
                                                         XMLWriteAttribute(attr_id, option.id);
                                                     if (!string.IsNullOrEmpty(option.descr))
-                                                        XMLWriteAttribute(attr_description, option.descr);
+                                                        XMLWriteAttribute(_f4612_, option.descr);
                                                     if (!string.IsNullOrEmpty(option.show_layers))
                                                         XMLWriteAttribute("show-layers", option.show_layers);
                                                     if (!string.IsNullOrEmpty(option.hide_layers))
@@ -707,8 +707,8 @@ namespace FTLib
                     System.Collections.Generic.Dictionary<FTComponent, string> list_idents = new System.Collections.Generic.Dictionary<FTComponent, string>();
                     if (circuit.has_lists)
                     {
-                        XMLWriteStartElement(tag_section);
-                        XMLWriteAttribute(attr_type, section_lists);
+                        WriteStartElem(_f459a_);
+                        XMLWriteAttribute(_f4576_, section_lists);
                         int list_count = 0;
                         foreach (FTComponent el in circuit.Components)
                         {
@@ -729,8 +729,8 @@ namespace FTLib
                     System.Collections.Generic.Dictionary<FTComponent, string> table_idents = new System.Collections.Generic.Dictionary<FTComponent, string>();
                     if (circuit.has_static_tables)
                     {
-                        XMLWriteStartElement(tag_section);
-                        XMLWriteAttribute(attr_type, section_static_tables);
+                        WriteStartElem(_f459a_);
+                        XMLWriteAttribute(_f4576_, section_static_tables);
                         int table_count = 0;
                         foreach (FTComponent el in circuit.Components)
                         {
@@ -749,8 +749,8 @@ namespace FTLib
                     System.Collections.Generic.Dictionary<FTComponent, string> module_idents = new System.Collections.Generic.Dictionary<FTComponent, string>();
                     if (circuit.has_modules)
                     {
-                        XMLWriteStartElement(tag_section);
-                        XMLWriteAttribute(attr_type, section_modules);
+                        WriteStartElem(_f459a_);
+                        XMLWriteAttribute(_f4576_, section_modules);
                         int module_count = 0;
 
                         List<byte[]> module_binaries = new List<byte[]>();
@@ -775,17 +775,17 @@ namespace FTLib
                                 {
                                 module_count++;
                                     module_binaries.Add(el.logic.module.binary);
-                                XMLWriteStartElement(tag_module);
+                                WriteStartElem(tag_module);
                                 string ident = "mod" + module_count.ToString();
                                 module_idents[el] = ident;
-                                XMLWriteAttribute(attr_id, ident);
-                                XMLWriteAttribute(attr_version, el.logic.module.version);
-                                XMLWriteAttribute(attr_length, el.logic.module.binary.Length);
+                                WriteStringAttribute(attr_id, ident);
+                                XMLWriteAttribute(_f4597_, el.logic.module.version);
+                                XMLWriteAttribute(_f46d0_, el.logic.module.binary.Length);
                                     if (!is_compressed || !output_binary_as_hex)
                                         output.WriteBase64(el.logic.module.binary, 0, el.logic.module.binary.Length);
                                     else
                                     {
-                                        XMLWriteAttribute(attr_type, value_binhex);
+                                        WriteStringAttribute(_f4576_, _f4683_);
                                         output.WriteBinHex(el.logic.module.binary, 0, el.logic.module.binary.Length);
                                     }
                                 output.WriteEndElement();
@@ -799,18 +799,18 @@ namespace FTLib
                     // empty. Callouts without items are skipped.
                     if (circuit.callouts != null)
                     {
-                        XMLWriteStartElement(tag_section);
-                        XMLWriteAttribute(attr_type, section_callouts);
+                        WriteStartElem(_f459a_);
+                        XMLWriteAttribute(_f4576_, section_callouts);
                         foreach (FTCircuit.PartsListCallout callout in circuit.callouts)
                         {
                             if (callout.items != null)
                             {
-                                XMLWriteStartElement(tag_callout);
+                                WriteStartElem(tag_callout);
                                 XMLWriteAttribute(attr_id, callout.description);
                                 if (!String.IsNullOrEmpty(callout.comment))
-                                    XMLWriteAttribute(attr_comment, callout.comment);
+                                    XMLWriteAttribute(_f4624_, callout.comment);
                                 if (!string.IsNullOrEmpty(callout.style))
-                                    XMLWriteAttribute(attr_style, callout.style);
+                                    XMLWriteAttribute(_f4550_, callout.style);
                                 if (!callout.use_defaults)
                                 {
                                     XMLWriteAttribute(attr_use_defaults, callout.use_defaults);
@@ -824,28 +824,28 @@ namespace FTLib
                                 }
                                 foreach (FTCircuit.PartsListCallout.CalloutItem item in callout.items)
                                 {
-                                    XMLWriteStartElement(tag_callout_item);
-                                    XMLWriteAttribute(attr_description, item.name);
+                                    WriteStartElem(tag_callout_item);
+                                    XMLWriteAttribute(_f4612_, item.name);
                                     // Scale defaults to 1 and rotation and offsets default to 0.
                                     // Only values that differ are written.
                                     if (!FTCompare.IsEqual(item.scale_x, 1f))
-                                        XMLWriteAttribute(attr_scale_x, item.scale_x);
+                                        XMLWriteAttribute(_f4588_, item.scale_x);
                                     if (!FTCompare.IsEqual(item.scale_y, 1f))
-                                        XMLWriteAttribute(attr_scale_y, item.scale_y);
+                                        XMLWriteAttribute(_f4589_, item.scale_y);
                                     if (!FTCompare.IsEqual(item.rotation, 0f))
-                                        XMLWriteAttribute(attr_rotation, item.rotation);
+                                        XMLWriteAttribute(_f4564_, item.rotation);
                                     if (!FTCompare.IsEqual(item.offset_x, 0f))
-                                        XMLWriteAttribute(attr_offset_x, item.offset_x);
+                                        XMLWriteAttribute(_f458a_, item.offset_x);
                                     if (!FTCompare.IsEqual(item.offset_y, 0f))
-                                        XMLWriteAttribute(attr_offset_y, item.offset_y);
+                                        XMLWriteAttribute(_f458b_, item.offset_y);
                                     
                                     if (item.TextMapping != null && item.TextMapping.Count > 0)
                                     {
                                         foreach (string key in item.TextMapping.Keys)
                                         {
-                                            XMLWriteStartElement(tag_text_mapping);
-                                            XMLWriteAttribute(attr_name, key);
-                                            XMLWriteAttribute(attr_value, item.TextMapping[key]);
+                                            WriteStartElem(_f4644_);
+                                            WriteStringAttribute(_f45ee_, key);
+                                            XMLWriteAttribute(_f45e0_, item.TextMapping[key]);
                                             output.WriteEndElement();
                                         }
                                     }
@@ -861,8 +861,8 @@ namespace FTLib
 
                     if (circuit.evaluation_xml != null && only_symbol_graphics)
                     {
-                        XMLWriteStartElement(tag_section);
-                        XMLWriteAttribute(attr_type, "evaluation");
+                        WriteStartElem(_f459a_);
+                        WriteStringAttribute(_f4576_, "evaluation");
                         // The evaluation XML is written raw, without escaping, so it must already
                         // be well-formed.
                         output.WriteRaw(circuit.evaluation_xml);
@@ -875,8 +875,8 @@ namespace FTLib
                             if (!skip_drawing_settings)
                                 WriteDrawingLayers(circuit.DrawingLayers);
 
-                            XMLWriteStartElement(tag_section);
-                            XMLWriteAttribute(attr_type, section_components);
+                            WriteStartElem(_f459a_);
+                            XMLWriteAttribute(_f4576_, section_components);
                             i = 0;
                             // The counter i is reused here, but only components with no
                             // GroupParent are written directly.
@@ -884,7 +884,7 @@ namespace FTLib
                                 if (!el.is_virtual) //only save components, skip virtual components
                                 {
                                     i++;
-                                    if (el.object_type == FTObject.ObjectType.TerminalStrip)
+                                    if (el.ObjType == FTObject.ObjectType.TerminalStrip)
                                         has_terminal_strip = true;
                                     if (el.GroupParent == null)
                                         XMLWriteComponent(el, symbol_idents, module_idents, list_idents, table_idents, layer_refs, save_selection_flag);
@@ -912,8 +912,8 @@ namespace FTLib
 
                             if (virtual_components != null && virtual_components.Count > 0)
                             {
-                                XMLWriteStartElement(tag_section);
-                                XMLWriteAttribute(attr_type, section_virtual_components);
+                                WriteStartElem(_f459a_);
+                                XMLWriteAttribute(_f4576_, section_virtual_components);
                                 foreach (FTComponent el in virtual_components)
                                     XMLWriteComponent(el, null, null, null, null, null, false);
                                 output.WriteEndElement();

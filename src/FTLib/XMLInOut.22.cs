@@ -1,11 +1,3 @@
-using ValdeVan.FluidTools.FlexList.Base._c39_;
-using ValdeVan.FluidTools.FlexList.Base._c1e1_;
-using ValdeVan.FluidTools.FlexList.Base._f51c_;
-using ValdeVan.FluidTools.FlexList.Base._f75f_;
-using ValdeVan.FluidTools.FlexList.Base._f85e_;
-using ValdeVan.FluidTools.FlexList.Base._fecd_;
-using FTLib._f93c_;
-using FTNetwork;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,27 +16,27 @@ namespace FTLib
 		{
 			// Opens the layer-settings element. The empty catch below swallows any failure, but
 			// the element is still closed afterwards so the XML stays balanced.
-			_f47b1_(_f459a_);
-			_f47ae_(_f4576_, _f462b_);
+			WriteStartElem(_f459a_);
+			WriteStringAttribute(_f4576_, _f462b_);
 			try
 			{
 				// Only values that differ from the defaults are written, to keep the file small. A
 				// reader must therefore supply the same defaults for missing attributes.
 				if (layers._f2da0_ != 1)
 				{
-					_f4787_(_f4585_, layers._f2da0_);
+					XMLWriteAttribute(_f4585_, layers._f2da0_);
 				}
 				if (!layers._f2da1_)
 				{
-					_f4784_(_f4632_, false);
+					XMLWriteAttribute(_f4632_, false);
 				}
 				if (layers._f1ae6_)
 				{
-					_f4784_(_f4648_, true);
+					XMLWriteAttribute(_f4648_, true);
 				}
 				if (!layers._f2da2_)
 				{
-					_f4784_(_f4626_, false);
+					XMLWriteAttribute(_f4626_, false);
 				}
 				FTCircuit._c15e_ defaultLayer = new FTCircuit._c15e_();
 				for (int i = 0; i < layers.Layers.Length; i++)
@@ -53,35 +45,35 @@ namespace FTLib
 					// Layers equal to a freshly constructed default layer are skipped. The array
 					// index is written as an attribute so that sparse output still maps back to
 					// the right slot.
-					if (layerInfo != null && !FTCompare._f3f57_(layerInfo, defaultLayer))
+					if (layerInfo != null && !FTCompare.LayerEqual(layerInfo, defaultLayer))
 					{
-						_f47b1_(_f462c_);
-						_f47ae_(_f45cf_, i.ToString());
+						WriteStartElem(_f462c_);
+						WriteStringAttribute(_f45cf_, i.ToString());
 						if (!string.IsNullOrEmpty(layerInfo.description))
 						{
-							_f47ae_(_f45ee_, layerInfo.description);
+							WriteStringAttribute(_f45ee_, layerInfo.description);
 						}
 						if (!layerInfo.editable)
 						{
-							_f4784_(_f462e_, layerInfo.editable);
+							XMLWriteAttribute(_f462e_, layerInfo.editable);
 						}
 						if (!layerInfo.visible)
 						{
-							_f4784_(_f462f_, layerInfo.visible);
+							XMLWriteAttribute(_f462f_, layerInfo.visible);
 						}
 						// -1 for the width and STY_NO_VALUE for the style mean "not set". The
 						// color counts as not set when it is Transparent.
-						if (!FTCompare._f3afe_(layerInfo._fecf_, -1f))
+						if (!FTCompare.IsEqual(layerInfo._fecf_, -1f))
 						{
-							_f4783_(_f4547_, layerInfo._fecf_);
+							XMLWriteAttribute(_f4547_, layerInfo._fecf_);
 						}
 						if (layerInfo._f96b_ != LineStyle.STY_NO_VALUE)
 						{
-							_f478a_(_f4550_, layerInfo._f96b_);
+							XMLWriteAttribute(_f4550_, layerInfo._f96b_);
 						}
-						if (!FTCompare._f3f6d_(layerInfo.color, Color.Transparent))
+						if (!FTCompare.ColorEqual(layerInfo.color, Color.Transparent))
 						{
-							_f4789_(_f4548_, layerInfo.color);
+							XMLWriteAttribute(_f4548_, layerInfo.color);
 						}
 						output.WriteEndElement();
 					}
@@ -97,135 +89,135 @@ namespace FTLib
 		{
 			// Writes one picture layer: attributes first, then graphic elements, then connectors.
 			// All attributes must precede any child element.
-			_f47b1_(_f458c_);
-			_f47ae_(_f45cf_, layer.name);
+			WriteStartElem(_f458c_);
+			WriteStringAttribute(_f45cf_, layer.name);
 			if (!string.IsNullOrEmpty(layer.description))
 			{
-				_f47ae_(_f4612_, layer.description);
+				WriteStringAttribute(_f4612_, layer.description);
 			}
 			if (layer._f36da_)
 			{
-				_f4784_(_f4663_, value: true);
+				XMLWriteAttribute(_f4663_, value: true);
 			}
 			if (layer.Hatching != null)
 			{
-				_f4784_(_f46dd_, value: true);
+				XMLWriteAttribute(_f46dd_, value: true);
 				// Each hatching value is compared with a new default hatching object and written
 				// only when it differs.
 				FTComponent.ComponentGraphics._c1a8_._c1aa_ defaults = new FTComponent.ComponentGraphics._c1a8_._c1aa_();
-				if (!FTCompare._f3afe_(defaults.angle, layer.Hatching.angle))
+				if (!FTCompare.IsEqual(defaults.angle, layer.Hatching.angle))
 				{
-					_f4783_(_f46de_, layer.Hatching.angle);
+					XMLWriteAttribute(_f46de_, layer.Hatching.angle);
 				}
-				if (!FTCompare._f3f6d_(defaults.col, layer.Hatching.col))
+				if (!FTCompare.ColorEqual(defaults.col, layer.Hatching.col))
 				{
-					_f4789_(_f46df_, layer.Hatching.col);
+					XMLWriteAttribute(_f46df_, layer.Hatching.col);
 				}
-				if (!FTCompare._f3afe_(defaults.spacing, layer.Hatching.spacing))
+				if (!FTCompare.IsEqual(defaults.spacing, layer.Hatching.spacing))
 				{
-					_f4783_(_f46e0_, layer.Hatching.spacing);
+					XMLWriteAttribute(_f46e0_, layer.Hatching.spacing);
 				}
 				if (defaults.style != layer.Hatching.style)
 				{
-					_f478a_(_f46e1_, layer.Hatching.style);
+					XMLWriteAttribute(_f46e1_, layer.Hatching.style);
 				}
-				if (!FTCompare._f3afe_(defaults.thickness, layer.Hatching.thickness))
+				if (!FTCompare.IsEqual(defaults.thickness, layer.Hatching.thickness))
 				{
-					_f4783_(_f46e2_, layer.Hatching.thickness);
+					XMLWriteAttribute(_f46e2_, layer.Hatching.thickness);
 				}
 				if (defaults._f1213_ != layer.Hatching._f1213_)
 				{
-					_f4784_(_f471e_, layer.Hatching._f1213_);
+					XMLWriteAttribute(_f471e_, layer.Hatching._f1213_);
 				}
 				if (defaults._f1214_ != layer.Hatching._f1214_)
 				{
-					_f4784_(_f471f_, layer.Hatching._f1214_);
+					XMLWriteAttribute(_f471f_, layer.Hatching._f1214_);
 				}
 				if (layer.Hatching._f35f0_)
 				{
-					_f4784_(_f4718_, value: true);
-					if (!FTCompare._f3afe_(defaults._f35ec_, layer.Hatching._f35ec_))
+					XMLWriteAttribute(_f4718_, value: true);
+					if (!FTCompare.IsEqual(defaults._f35ec_, layer.Hatching._f35ec_))
 					{
-						_f4783_(_f4719_, layer.Hatching._f35ec_);
+						XMLWriteAttribute(_f4719_, layer.Hatching._f35ec_);
 					}
-					if (!FTCompare._f3f6d_(defaults._f35ed_, layer.Hatching._f35ed_))
+					if (!FTCompare.ColorEqual(defaults._f35ed_, layer.Hatching._f35ed_))
 					{
-						_f4789_(_f471a_, layer.Hatching._f35ed_);
+						XMLWriteAttribute(_f471a_, layer.Hatching._f35ed_);
 					}
-					if (!FTCompare._f3afe_(defaults._f35eb_, layer.Hatching._f35eb_))
+					if (!FTCompare.IsEqual(defaults._f35eb_, layer.Hatching._f35eb_))
 					{
-						_f4783_(_f471b_, layer.Hatching._f35eb_);
+						XMLWriteAttribute(_f471b_, layer.Hatching._f35eb_);
 					}
 					if (defaults._f35ee_ != layer.Hatching._f35ee_)
 					{
-						_f478a_(_f471c_, layer.Hatching._f35ee_);
+						XMLWriteAttribute(_f471c_, layer.Hatching._f35ee_);
 					}
-					if (!FTCompare._f3afe_(defaults._f35ef_, layer.Hatching._f35ef_))
+					if (!FTCompare.IsEqual(defaults._f35ef_, layer.Hatching._f35ef_))
 					{
-						_f4783_(_f471d_, layer.Hatching._f35ef_);
+						XMLWriteAttribute(_f471d_, layer.Hatching._f35ef_);
 					}
 				}
 			}
 			if (layer.Animations != null)
 			{
-				if (!string.IsNullOrEmpty(layer.Animations.ScaleX._f35e8_) && !FTCompare._f3f6b_(layer.Animations.ScaleX.Multiplier))
+				if (!string.IsNullOrEmpty(layer.Animations.ScaleX._f35e8_) && !FTCompare.IsZero(layer.Animations.ScaleX.Multiplier))
 				{
-					_f47ae_("pic-var-sx", layer.Animations.ScaleX._f35e8_);
-					_f4783_("multiplier-sx", layer.Animations.ScaleX.Multiplier);
+					WriteStringAttribute("pic-var-sx", layer.Animations.ScaleX._f35e8_);
+					XMLWriteAttribute("multiplier-sx", layer.Animations.ScaleX.Multiplier);
 				}
-				if (!string.IsNullOrEmpty(layer.Animations.ScaleY._f35e8_) && !FTCompare._f3f6b_(layer.Animations.ScaleY.Multiplier))
+				if (!string.IsNullOrEmpty(layer.Animations.ScaleY._f35e8_) && !FTCompare.IsZero(layer.Animations.ScaleY.Multiplier))
 				{
-					_f47ae_("pic-var-sy", layer.Animations.ScaleY._f35e8_);
-					_f4783_("multiplier-sy", layer.Animations.ScaleY.Multiplier);
+					WriteStringAttribute("pic-var-sy", layer.Animations.ScaleY._f35e8_);
+					XMLWriteAttribute("multiplier-sy", layer.Animations.ScaleY.Multiplier);
 				}
-				if (!string.IsNullOrEmpty(layer.Animations.Rotation._f35e8_) && !FTCompare._f3f6b_(layer.Animations.Rotation.Multiplier))
+				if (!string.IsNullOrEmpty(layer.Animations.Rotation._f35e8_) && !FTCompare.IsZero(layer.Animations.Rotation.Multiplier))
 				{
-					_f47ae_("pic-var-rot", layer.Animations.Rotation._f35e8_);
-					_f4783_("multiplier-rot", layer.Animations.Rotation.Multiplier);
+					WriteStringAttribute("pic-var-rot", layer.Animations.Rotation._f35e8_);
+					XMLWriteAttribute("multiplier-rot", layer.Animations.Rotation.Multiplier);
 				}
-				if (!string.IsNullOrEmpty(layer.Animations._f35e9_._f35e8_) && !FTCompare._f3f6b_(layer.Animations._f35e9_.Multiplier))
+				if (!string.IsNullOrEmpty(layer.Animations._f35e9_._f35e8_) && !FTCompare.IsZero(layer.Animations._f35e9_.Multiplier))
 				{
-					_f47ae_("pic-var-ox", layer.Animations._f35e9_._f35e8_);
-					_f4783_("multiplier-ox", layer.Animations._f35e9_.Multiplier);
+					WriteStringAttribute("pic-var-ox", layer.Animations._f35e9_._f35e8_);
+					XMLWriteAttribute("multiplier-ox", layer.Animations._f35e9_.Multiplier);
 				}
-				if (!string.IsNullOrEmpty(layer.Animations._f35ea_._f35e8_) && !FTCompare._f3f6b_(layer.Animations._f35ea_.Multiplier))
+				if (!string.IsNullOrEmpty(layer.Animations._f35ea_._f35e8_) && !FTCompare.IsZero(layer.Animations._f35ea_.Multiplier))
 				{
-					_f47ae_("pic-var-oy", layer.Animations._f35ea_._f35e8_);
-					_f4783_("multiplier-oy", layer.Animations._f35ea_.Multiplier);
+					WriteStringAttribute("pic-var-oy", layer.Animations._f35ea_._f35e8_);
+					XMLWriteAttribute("multiplier-oy", layer.Animations._f35ea_.Multiplier);
 				}
 			}
-			if (!FTCompare._f3f6b_(layer.reference_x))
+			if (!FTCompare.IsZero(layer.reference_x))
 			{
-				_f4783_(_f4586_, layer.reference_x);
+				XMLWriteAttribute(_f4586_, layer.reference_x);
 			}
-			if (!FTCompare._f3f6b_(layer.reference_y))
+			if (!FTCompare.IsZero(layer.reference_y))
 			{
-				_f4783_(_f4587_, layer.reference_y);
+				XMLWriteAttribute(_f4587_, layer.reference_y);
 			}
 			if (!layer.visible)
 			{
-				_f4784_(_f462f_, layer.visible);
+				XMLWriteAttribute(_f462f_, layer.visible);
 			}
 			// The clipping rectangle is written only when both width and height are positive. An
 			// empty or degenerate clip leaves it out.
 			if (layer._fea8_.Width > 0.0 && layer._fea8_.Height > 0.0)
 			{
-				_f4783_("clipping-x", layer._fea8_.X);
-				_f4783_("clipping-y", layer._fea8_.Y);
-				_f4783_("clipping-w", layer._fea8_.Width);
-				_f4783_("clipping-h", layer._fea8_.Height);
+				XMLWriteAttribute("clipping-x", layer._fea8_.X);
+				XMLWriteAttribute("clipping-y", layer._fea8_.Y);
+				XMLWriteAttribute("clipping-w", layer._fea8_.Width);
+				XMLWriteAttribute("clipping-h", layer._fea8_.Height);
 			}
 			// Scale factors are written only for full circuits, and only when they differ from 1.
 			// For symbol graphics the connectors are renamed instead.
 			if (!only_symbol_graphics)
 			{
-				if (!FTCompare._f3afe_(layer._f247_, 1f))
+				if (!FTCompare.IsEqual(layer._f247_, 1f))
 				{
-					_f4783_(_f4588_, layer._f247_);
+					XMLWriteAttribute(_f4588_, layer._f247_);
 				}
-				if (!FTCompare._f3afe_(layer._f248_, 1f))
+				if (!FTCompare.IsEqual(layer._f248_, 1f))
 				{
-					_f4783_(_f4589_, layer._f248_);
+					XMLWriteAttribute(_f4589_, layer._f248_);
 				}
 			}
 			else if (layer._f36d1_ != null)
@@ -278,37 +270,37 @@ namespace FTLib
 			// default.
 			if (!format.Equals(new DesignationFormat()))
 			{
-				_f47b1_(_f4534_);
-				_f4784_(_f4626_, format.inherit);
+				WriteStartElem(_f4534_);
+				XMLWriteAttribute(_f4626_, format.inherit);
 				if (!string.IsNullOrEmpty(format.fluidic))
 				{
-					_f47ae_(_f452b_, format.fluidic);
+					WriteStringAttribute(_f452b_, format.fluidic);
 				}
 				if (!string.IsNullOrEmpty(format.electric))
 				{
-					_f47ae_(_f452c_, format.electric);
+					WriteStringAttribute(_f452c_, format.electric);
 				}
-				if (!string.IsNullOrEmpty(format._f33ff_))
+				if (!string.IsNullOrEmpty(format.utility))
 				{
-					_f47ae_(_f4533_, format._f33ff_);
+					WriteStringAttribute(_f4533_, format.utility);
 				}
 				DesignationFormat designationFormat = new DesignationFormat();
-				_f4784_(_f4627_, format._f400_);
-				if (format._f401_ != designationFormat._f401_)
+				XMLWriteAttribute(_f4627_, format.flag_fluidic);
+				if (format.flag_electric != designationFormat.flag_electric)
 				{
-					_f4784_(_f4628_, format._f401_);
+					XMLWriteAttribute(_f4628_, format.flag_electric);
 				}
-				if (format._f1ae7_ != designationFormat._f1ae7_)
+				if (format.flag_utility != designationFormat.flag_utility)
 				{
-					_f4784_(_f4629_, format._f1ae7_);
+					XMLWriteAttribute(_f4629_, format.flag_utility);
 				}
-				if (format._f1ae8_ != designationFormat._f1ae8_)
+				if (format.flag_free != designationFormat.flag_free)
 				{
-					_f4784_(_f462a_, format._f1ae8_);
+					XMLWriteAttribute(_f462a_, format.flag_free);
 				}
-				if (format._f254a_ != designationFormat._f254a_)
+				if (format.no_brackets != designationFormat.no_brackets)
 				{
-					_f4784_(_f474b_, format._f254a_);
+					XMLWriteAttribute(_f474b_, format.no_brackets);
 				}
 				output.WriteEndElement();
 			}
@@ -326,13 +318,13 @@ namespace FTLib
 			{
 				// In this mode a node that fails the check is skipped entirely and counts as
 				// success.
-				if (SharedResources._f329b_ && !FTTreeNode._f4204_(tree))
+				if (SharedResources.OptionFlag3 && !FTTreeNode._f4204_(tree))
 				{
 					return true;
 				}
-				_f4753_ = compress_file;
-				_f47b1_(_f459a_);
-				_f47ae_(_f4576_, _f4613_);
+				is_compressed = compress_file;
+				WriteStartElem(_f459a_);
+				WriteStringAttribute(_f4576_, _f4613_);
 				if (tree.Circuits != null)
 				{
 					output.WriteAttributeString(_f4617_, tree.Circuits.Count.ToString());
@@ -341,46 +333,46 @@ namespace FTLib
 				{
 					output.WriteAttributeString(_f4618_, tree.AllCircuits.Count.ToString());
 				}
-				if (SharedResources._f329b_)
+				if (SharedResources.OptionFlag3)
 				{
-					tree.text = SharedResources._f337b_(tree.text, SharedResources.language_program);
+					tree.text = SharedResources.TransLang(tree.text, SharedResources.language_program);
 				}
 				output.WriteAttributeString(_f45ee_, tree.text);
 				if (!_f475d_)
 				{
 					if (tree._f2e39_ != FTTreeNode._f1c66_.NONE || !tree._f2e3a_)
 					{
-						_f47b1_(_f4667_);
+						WriteStartElem(_f4667_);
 						if (tree._f2e39_ != FTTreeNode._f1c66_.NONE)
 						{
-							_f478e_(_f4722_, tree._f2e39_);
+							XMLWriteAttribute(_f4722_, tree._f2e39_);
 						}
 						if (!tree._f2e3a_)
 						{
-							_f4784_(_f4723_, tree._f2e3a_);
+							XMLWriteAttribute(_f4723_, tree._f2e3a_);
 						}
 						output.WriteEndElement();
 					}
-					_f47b1_(_f46ac_);
+					WriteStartElem(_f46ac_);
 					// Stores 1.5 times the node's scale, converted to the node's unit. The comment
 					// below gives the conversion. For example, a scale of 2 gives 1 = 0.25/3 ≈
 					// 0.0833, with 0.25 mm = 0.0098425197 in.
-					_f4783_(_f46ae_, FTConvert._f3f91_(1.5 * tree._fea7_, tree._f2e3d_));
-					_f4791_(_f4685_, tree._f2e3d_);
+					XMLWriteAttribute(_f46ae_, FTConvert.mm2Length(1.5 * tree._fea7_, tree._f2e3d_));
+					XMLWriteAttribute(_f4685_, tree._f2e3d_);
 					if (tree._f2e3e_)
 					{
-						_f4784_(_f4626_, value: true);
+						XMLWriteAttribute(_f4626_, value: true);
 					}
 					output.WriteEndElement();
-					output.WriteComment(string.Format(_f138_, "Unit conversion: 1 = {0} M = {1} mm = {2} in", 0.25 / (1.5 * tree._fea7_), 0.25, 0.0098425197));
+					output.WriteComment(string.Format(number_format, "Unit conversion: 1 = {0} M = {1} mm = {2} in", 0.25 / (1.5 * tree._fea7_), 0.25, 0.0098425197));
 					// The element appears when the flag is off or the list has entries. The list
 					// itself is written only while the flag is off.
 					if (!tree._f2d2f_ || (tree._f2d2e_ != null && tree._f2d2e_.Count > 0))
 					{
-						_f47b1_(_f472c_);
+						WriteStartElem(_f472c_);
 						if (!tree._f2d2f_)
 						{
-							_f4784_(_f4626_, tree._f2d2f_);
+							XMLWriteAttribute(_f4626_, tree._f2d2f_);
 						}
 						if (!tree._f2d2f_)
 						{
@@ -390,75 +382,75 @@ namespace FTLib
 					}
 					if (tree._f2e2d_ != null && (!string.IsNullOrEmpty(tree._f2e2d_.file_name) || tree._f2e2d_._f33c3_))
 					{
-						_f47b1_(_f4619_);
+						WriteStartElem(_f4619_);
 						if (!string.IsNullOrEmpty(tree._f2e2d_.file_name))
 						{
-							_f47ae_(_f459d_, _f4911_(tree._f2e2d_.file_name, basePath));
+							WriteStringAttribute(_f459d_, _f4911_(tree._f2e2d_.file_name, basePath));
 						}
 						if (tree._f2e2d_._f33c3_)
 						{
-							_f4784_(_f4626_, value: true);
+							XMLWriteAttribute(_f4626_, value: true);
 						}
 						output.WriteEndElement();
 					}
 					WriteDesignationFormat(tree._f2d23_);
 					if (tree._f125e_ != null || tree._f1260_ != null || tree._f125f_ != null)
 					{
-						_f47b1_(_f4603_);
+						WriteStartElem(_f4603_);
 						if (tree._f125e_ != null)
 						{
-							_f47ae_(_f4604_, tree._f125e_);
+							WriteStringAttribute(_f4604_, tree._f125e_);
 						}
 						if (tree._f1260_ != null)
 						{
-							_f47ae_(_f4605_, tree._f1260_);
+							WriteStringAttribute(_f4605_, tree._f1260_);
 						}
 						if (tree._f125f_ != null)
 						{
-							_f47ae_(_f4607_, tree._f125f_);
+							WriteStringAttribute(_f4607_, tree._f125f_);
 						}
 						if (!tree._f2d25_)
 						{
-							_f4784_(_f4746_, tree._f2d25_);
+							XMLWriteAttribute(_f4746_, tree._f2d25_);
 						}
 						if (tree._f2d26_)
 						{
-							_f4784_(_f4747_, tree._f2d26_);
+							XMLWriteAttribute(_f4747_, tree._f2d26_);
 						}
 						output.WriteEndElement();
 					}
 					if (tree._f2273_ != null)
 					{
-						_f47b1_(_f4535_);
-						_f47ae_(_f4536_, tree._f2273_);
+						WriteStartElem(_f4535_);
+						WriteStringAttribute(_f4536_, tree._f2273_);
 						if (tree._f24fb_)
 						{
-							_f4784_(_f4602_, tree._f24fb_);
+							XMLWriteAttribute(_f4602_, tree._f24fb_);
 						}
 						output.WriteEndElement();
 					}
 					WriteDrawingLayers(tree.DrawingLayers);
 					if (!string.IsNullOrEmpty(tree._f2275_))
 					{
-						_f47b1_(_f4690_);
-						_f47ae_(_f45cf_, tree._f2275_);
+						WriteStartElem(_f4690_);
+						WriteStringAttribute(_f45cf_, tree._f2275_);
 						output.WriteEndElement();
 					}
 					if (!string.IsNullOrEmpty(tree._f2276_))
 					{
-						_f47b1_(_f4691_);
-						_f47ae_(_f45cf_, tree._f2276_);
+						WriteStartElem(_f4691_);
+						WriteStringAttribute(_f45cf_, tree._f2276_);
 						output.WriteEndElement();
 					}
 					if (!string.IsNullOrEmpty(tree._f2277_))
 					{
-						_f47b1_(_f4692_);
-						_f47ae_(_f459d_, _f4911_(tree._f2277_, basePath));
+						WriteStartElem(_f4692_);
+						WriteStringAttribute(_f459d_, _f4911_(tree._f2277_, basePath));
 						output.WriteEndElement();
 					}
 					if (tree.UserAttributes != null)
 					{
-						_f47b1_(_f45fb_);
+						WriteStartElem(_f45fb_);
 						foreach (FTComponent.ComponentAttribute attribute in tree.UserAttributes)
 						{
 							if (!attribute.inherited)
@@ -488,15 +480,15 @@ namespace FTLib
 						{
 							// Circuits carrying this flag are left out completely in this mode.
 							// Otherwise they are written and marked as not visible.
-							if (SharedResources._f329b_ && circuit._f2da6_._f2da4_)
+							if (SharedResources.OptionFlag3 && circuit._f2da6_._f2da4_)
 							{
 								continue;
 							}
-							if (SharedResources._f329b_)
+							if (SharedResources.OptionFlag3)
 							{
-								circuit.description = SharedResources._f337b_(circuit.description, SharedResources.language_program);
+								circuit.description = SharedResources.TransLang(circuit.description, SharedResources.language_program);
 							}
-							_f47b1_(_f4614_);
+							WriteStartElem(_f4614_);
 							if (circuit.file_name != null && circuit.file_name.Length > 0)
 							{
 								if (_f475e_)
@@ -516,10 +508,10 @@ namespace FTLib
 									output.WriteAttributeString(_f45ee_, _f4911_(circuit.file_name, basePath));
 								}
 							}
-							_f47a0_(_f45d0_, circuit.ID);
+							XMLWriteAttribute(_f45d0_, circuit.ID);
 							if (circuit._f2da6_._f2da4_)
 							{
-								_f4784_(_f462f_, value: false);
+								XMLWriteAttribute(_f462f_, value: false);
 							}
 							// The embedded circuit is written into the current writer through the
 							// overload with a null filename. A failure marks the whole save as
@@ -532,11 +524,11 @@ namespace FTLib
 						}
 						else if (circuit.file_name != null)
 						{
-							_f47b1_(_f4616_);
+							WriteStartElem(_f4616_);
 							output.WriteAttributeString(_f459d_, _f4911_(circuit.file_name, basePath));
 							if (circuit._f2da6_._f2da4_)
 							{
-								_f4784_(_f462f_, value: false);
+								XMLWriteAttribute(_f462f_, value: false);
 							}
 							output.WriteEndElement();
 						}
@@ -576,13 +568,13 @@ namespace FTLib
 			// large buffers, and this lowers the chance of running out of memory halfway through.
 			GCSettings.LargeObjectHeapCompactionMode = GCLargeObjectHeapCompactionMode.CompactOnce;
 			GC.Collect();
-			if (SharedResources._f2cfe_ && filename != null)
+			if (SharedResources.SaveMode1 && filename != null)
 			{
-				prj._f4252_.password = SharedResources._f3307_;
+				prj._f4252_.password = SharedResources.DerivedKey1;
 			}
-			if (SharedResources._f2cff_ && filename != null)
+			if (SharedResources.SaveMode2 && filename != null)
 			{
-				prj._f4252_.password = SharedResources._f3308_;
+				prj._f4252_.password = SharedResources.DerivedKey2;
 			}
 			// A non-empty password turns on both encryption and compression. The crypto stream
 			// only sits underneath the GZip stream, so encryption cannot happen without
@@ -592,7 +584,7 @@ namespace FTLib
 			{
 				encrypt = (compress_file = true);
 			}
-			_f4753_ = compress_file;
+			is_compressed = compress_file;
 			XmlWriterSettings settings = new XmlWriterSettings
 			{
 				Indent = true
@@ -601,7 +593,7 @@ namespace FTLib
 			try
 			{
 				FileStream fileStream = null;
-				_c26c_ cryptoStream = null;
+				AesCryptoHashStream cryptoStream = null;
 				GZipStream gZipStream = null;
 				// With a null filename nothing is written, and the method falls through to return
 				// false.
@@ -631,8 +623,8 @@ namespace FTLib
 						{
 							// These header bytes go to the raw file before the crypto stream is
 							// created, so they stay unencrypted ahead of the cipher text.
-							fileStream.Write(SharedResources._f32eb_, 0, SharedResources._f32eb_.Length);
-							cryptoStream = _f2cf6_(fileStream, prj._f4252_.password);
+							fileStream.Write(SharedResources.EncryptedFileHeader, 0, SharedResources.EncryptedFileHeader.Length);
+							cryptoStream = CreateCryptoStream(fileStream, prj._f4252_.password);
 							// leaveOpen keeps the crypto and file streams alive when the GZip
 							// stream closes. The streams below are then closed explicitly, in
 							// order, further down.
@@ -704,48 +696,48 @@ namespace FTLib
 						formatVersion = requiredVersion;
 					}
 					// The format version becomes part of the root element name, not an attribute.
-					_f47b1_(_f4593_ + formatVersion);
-					if (!string.IsNullOrEmpty(_f32ec_))
+					WriteStartElem(_f4593_ + formatVersion);
+					if (!string.IsNullOrEmpty(program_name))
 					{
-						_f47ae_(_f4596_, _f32ec_);
+						WriteStringAttribute(_f4596_, program_name);
 					}
-					if (!string.IsNullOrEmpty(_f1cba_))
+					if (!string.IsNullOrEmpty(file_version))
 					{
-						_f47ae_(_f4597_, _f1cba_);
+						WriteStringAttribute(_f4597_, file_version);
 					}
-					if (!string.IsNullOrEmpty(SharedResources._f3298_))
+					if (!string.IsNullOrEmpty(SharedResources.StatusText))
 					{
-						_f47ae_(_f4598_, SharedResources._f3298_);
+						WriteStringAttribute(_f4598_, SharedResources.StatusText);
 					}
 					if (prj._f4257_)
 					{
-						_f4784_(_f473a_, value: true);
+						XMLWriteAttribute(_f473a_, value: true);
 					}
 					if (prj._feab_ == FTTreeNode._f129c_.LEFT)
 					{
-						_f4787_(_f4748_, 0);
+						XMLWriteAttribute(_f4748_, 0);
 					}
 					if (prj._feac_ == FTTreeNode._f129c_.RIGHT)
 					{
-						_f4787_(_f4749_, 1);
+						XMLWriteAttribute(_f4749_, 1);
 					}
 					if (prj._fead_ == FTTreeNode._f129c_.LEFT)
 					{
-						_f4787_(_f474a_, 0);
+						XMLWriteAttribute(_f474a_, 0);
 					}
 					if (prj._f4251_)
 					{
-						_f4784_(_f473f_, value: true);
+						XMLWriteAttribute(_f473f_, value: true);
 					}
-					if (SharedResources._f2cff_)
+					if (SharedResources.SaveMode2)
 					{
-						_f47ad_(_f4724_, prj._f2e29_);
+						WriteDateTime(_f4724_, prj._f2e29_);
 					}
 					if (prj._f425d_)
 					{
-						_f47ae_(_f4739_, prj._f425c_.ToString());
+						WriteStringAttribute(_f4739_, prj._f425c_.ToString());
 					}
-					_f47ab_(filename);
+					WriteDatabaseID(filename);
 					if (prj._f4260_ != null && !prj._f4260_.HasDefaultSettings())
 					{
 						try

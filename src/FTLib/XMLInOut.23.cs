@@ -8,7 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
-using FTComponent;
+using static FTLib.FTComponent;
 using FTLib;
 using static FTLib.ComponentLibrary.FTComponentLibrary;
 
@@ -34,29 +34,29 @@ namespace FTLib
 
                 output.WriteStartDocument();
 
-                write_start_element(_f4593_);
+                WriteStartElem(_f4593_);
 
                 // Write FluidTools copyright
-                if (this._f32ec_ != null)
+                if (this.program_name != null)
                 {
-                    write_string_attribute(_f4596_, this._f32ec_);
+                    WriteStringAttribute(_f4596_, this.program_name);
                 }
 
                 // Write FluidTools version
-                if (this._f1cba_ != null)
+                if (this.file_version != null)
                 {
-                    write_string_attribute(_f4597_, this._f1cba_);
+                    WriteStringAttribute(_f4597_, this.file_version);
                 }
 
                 // Write component library indicator
                 write_single_line_of_text("Clipboard");
 
-                write_start_element(_f459a_);
+                WriteStartElem(_f459a_);
 
-                write_string_attribute(_f4576_, _f4751_);
+                WriteStringAttribute(_f4576_, _f4751_);
 
                 // Write paper type of FluidTools
-                write_cursor_attribute(_f4582_, SharedResources.mpaper_type);
+                write_cursor_attribute(_f4582_, SharedResources.Statistic3);
 
                 // For a null or empty list, the result still holds the root, the version
                 // attributes and the worksheet element, but no content.
@@ -86,11 +86,11 @@ namespace FTLib
                         if (obj is FTComponent.ComponentGraphics.ClipboardComponent)
                         {
                             FTComponent.ComponentGraphics.ClipboardComponent Header = (FTComponent.ComponentGraphics.ClipboardComponent)obj;
-                            write_start_element(_f45ef_);
-                            write_string_attribute(_f45ee_, Header.name);
-                            write_string_attribute(_f4612_, Header.description);
-                            write_double_attribute(_f4586_, Header.reference_x);
-                            write_double_attribute(_f4587_, Header.reference_y);
+                            WriteStartElem(_f45ef_);
+                            WriteStringAttribute(_f45ee_, Header.name);
+                            WriteStringAttribute(_f4612_, Header.description);
+                            XMLWriteAttribute(_f4586_, Header.reference_x);
+                            XMLWriteAttribute(_f4587_, Header.reference_y);
                             output.WriteEndElement(); //component
                             break;
                         }
@@ -138,10 +138,10 @@ namespace FTLib
                         {
                             FTCircuit Circuit = (FTCircuit)obj;
 
-                            write_start_element(_f4614_);
+                            WriteStartElem(_f4614_);
                             if (!string.IsNullOrEmpty(Circuit.file_name))
                             {
-                                write_string_attribute(_f45ee_, Circuit.file_name);
+                                WriteStringAttribute(_f45ee_, Circuit.file_name);
                             }
                             write_circuit((String)null, Circuit, (String)null, false, false);
                             output.WriteEndElement(); //circuit
@@ -220,19 +220,19 @@ namespace FTLib
                     // would otherwise reject or reformat it.
                     output.WriteRaw("\n<!DOCTYPE html>\n");
 
-                    write_start_element("html");
+                    WriteStartElem("html");
                     // Any program language other than "DE" produces an English page.
-                    write_string_attribute("lang", (SharedResources.language_program == "DE" ? "de" : "en"));
+                    WriteStringAttribute("lang", (SharedResources.language_program == "DE" ? "de" : "en"));
 
-                    write_start_element("head");
+                    WriteStartElem("head");
                     output.WriteRaw("<meta charset=\"utf-8\"/>\r\n" +
                         "<meta name=\"viewport\" content=\"width=device-width,initial-scale=1\"/>\n");
 
-                    write_start_element("title");
+                    WriteStartElem("title");
                     output.WriteRaw(FTConst.Zallevia);
                     output.WriteEndElement();//title
 
-                    write_start_element("style");
+                    WriteStartElem("style");
                     output.WriteRaw("body {margin-top: 0px; font: 1.2em/1.25 \"Trebuchet MS\";background-color: rgb(243, 244, 246);min-width: 640px;}\n" +
                         "h2 {font-size: 24px;line-height: 20px;font-weight: normal;}\n" +
                         "table {min-width: 460px;font-size: 14px;border-collapse: collapse;border-spacing: 0;max-width: 1440px;background-color: white;}\n" +
@@ -260,7 +260,7 @@ namespace FTLib
                     output.WriteEndElement();//style
                     output.WriteEndElement();//head
 
-                    write_start_element("body");
+                    WriteStartElem("body");
 
                     output.WriteRaw("<div style=\"background: white; width: 100%; height: 60px; position: absolute; top: 0; left: 0\">");
                     output.WriteRaw("<div class=\"zallevia-logo\" style=\"display: flex; justify-content: flex-end; max-width: 1440px; margin-bottom: 52px; margin-top: 20px; margin-left: auto; margin-right: auto; padding: 0px 16px\">" +
@@ -294,10 +294,10 @@ namespace FTLib
                         " </a>" +
                         " </div>");
 
-                    write_start_element("form");
-                    write_string_attribute("name", "Export");
-                    write_string_attribute("method", "post");
-                    write_string_attribute("action", "https://www.shop.example/ols/addtobasket/wrap");
+                    WriteStartElem("form");
+                    WriteStringAttribute("name", "Export");
+                    WriteStringAttribute("method", "post");
+                    WriteStringAttribute("action", "https://www.shop.example/ols/addtobasket/wrap");
 
                     // The header row is not counted. For example, 5 lines give the heading "4".
                     output.WriteRaw("<div style=\"display: flex; max-width: 1440px; margin: 0 auto; padding: 0px 16px\"><h2 style=\"width: 100%; margin-top:0px\">" + (lines.Count - 1).ToString() + " " + SharedResources.TransProg("~LabelProductsSelected") + "</h2>" +
@@ -315,9 +315,9 @@ namespace FTLib
 
                     output.WriteRaw("<div>\n");
 
-                    write_start_element("table");
-                    write_string_attribute("border", "0");
-                    write_string_attribute("class", "center");
+                    WriteStartElem("table");
+                    WriteStringAttribute("border", "0");
+                    WriteStringAttribute("class", "center");
 
                     // Both counters rise once per row, so the header is row 0 and the first
                     // product row gets input names ending in "_1".
@@ -332,10 +332,10 @@ namespace FTLib
                     {
                         int index = 0;
 
-                        write_start_element("tr");
+                        WriteStartElem("tr");
                         if (lines_counter == 0)
                         {
-                            write_string_attribute("class", "table-header");
+                            WriteStringAttribute("class", "table-header");
                         }
                         foreach (string element in line_elements)
                         {
@@ -343,7 +343,7 @@ namespace FTLib
                             // below so the ampersand is not escaped.
                             string the_text = element == null || element.Length < 1 ? "&nbsp;" : element;
 
-                            write_start_element("td");
+                            WriteStartElem("td");
 
                             // Socket catalog ordering number column
                             if (lines_counter == 0 && (element.Contains("x-") || element.Contains("X-")))
@@ -357,56 +357,56 @@ namespace FTLib
                             // an input.
                             if (lines_counter > 0 && index == ident_code_1_index && !the_text.StartsWith("&"))
                             {
-                                write_start_element("input");
-                                write_string_attribute("type", "text");
-                                write_string_attribute("size", "16");
-                                write_string_attribute("name", "ic1_" + table_row_counter.ToString());
-                                write_string_attribute("value", the_text);
+                                WriteStartElem("input");
+                                WriteStringAttribute("type", "text");
+                                WriteStringAttribute("size", "16");
+                                WriteStringAttribute("name", "ic1_" + table_row_counter.ToString());
+                                WriteStringAttribute("value", the_text);
                                 output.WriteEndElement();
                             }
                             else if (lines_counter > 0 && index == ident_code_2_index && !the_text.StartsWith("&"))
                             {
-                                write_start_element("input");
-                                write_string_attribute("type", "text");
-                                write_string_attribute("size", "16");
-                                write_string_attribute("name", "ic2_" + table_row_counter.ToString());
-                                write_string_attribute("value", the_text);
+                                WriteStartElem("input");
+                                WriteStringAttribute("type", "text");
+                                WriteStringAttribute("size", "16");
+                                WriteStringAttribute("name", "ic2_" + table_row_counter.ToString());
+                                WriteStringAttribute("value", the_text);
                                 output.WriteEndElement();
                             }
                             else if (lines_counter > 0 && index == index_ord_numb && !the_text.StartsWith("&"))
                             {
-                                write_start_element("input");
-                                write_string_attribute("type", "text");
-                                write_string_attribute("name", "xm_" + table_row_counter.ToString());
-                                write_string_attribute("value", the_text);
+                                WriteStartElem("input");
+                                WriteStringAttribute("type", "text");
+                                WriteStringAttribute("name", "xm_" + table_row_counter.ToString());
+                                WriteStringAttribute("value", the_text);
                                 output.WriteEndElement();
                             }
                             else if (lines_counter > 0 && index == attr_key_index && !the_text.StartsWith("&"))
                             {
-                                write_start_element("input");
-                                write_string_attribute("type", "text");
-                                write_string_attribute("size", "8");
-                                write_string_attribute("name", "m_" + table_row_counter.ToString());
-                                write_string_attribute("value", the_text);
+                                WriteStartElem("input");
+                                WriteStringAttribute("type", "text");
+                                WriteStringAttribute("size", "8");
+                                WriteStringAttribute("name", "m_" + table_row_counter.ToString());
+                                WriteStringAttribute("value", the_text);
                                 output.WriteEndElement();
 
                                 // Without a quantity column each row gets a hidden quantity of one
                                 if (piece_index < 0)
                                 {
-                                    write_start_element("input");
-                                    write_string_attribute("type", "hidden");
-                                    write_string_attribute("name", "q_" + table_row_counter.ToString());
-                                    write_string_attribute("value", "1");
+                                    WriteStartElem("input");
+                                    WriteStringAttribute("type", "hidden");
+                                    WriteStringAttribute("name", "q_" + table_row_counter.ToString());
+                                    WriteStringAttribute("value", "1");
                                     output.WriteEndElement();
                                 }
                             }
                             else if (lines_counter > 0 && index == piece_index && !the_text.StartsWith("&"))
                             {
-                                write_start_element("input");
-                                write_string_attribute("type", "text");
-                                write_string_attribute("size", "5");
-                                write_string_attribute("name", "q_" + table_row_counter.ToString());
-                                write_string_attribute("value", the_text);
+                                WriteStartElem("input");
+                                WriteStringAttribute("type", "text");
+                                WriteStringAttribute("size", "5");
+                                WriteStringAttribute("name", "q_" + table_row_counter.ToString());
+                                WriteStringAttribute("value", the_text);
                                 output.WriteEndElement();
 
                             }
@@ -437,10 +437,10 @@ namespace FTLib
 
                     // This hidden field is posted with the basket items to identify where the
                     // order came from.
-                    write_start_element("input");
-                    write_string_attribute("type", "hidden");
-                    write_string_attribute("name", "callerid");
-                    write_string_attribute("value", "fluiddraw");
+                    WriteStartElem("input");
+                    WriteStringAttribute("type", "hidden");
+                    WriteStringAttribute("name", "callerid");
+                    WriteStringAttribute("value", "fluiddraw");
                     output.WriteEndElement();
 
                     // The raw "</div>" tags after the table and the form close the divs that were
@@ -483,13 +483,13 @@ namespace FTLib
                                 // Only a list element whose type attribute matches the line-list
                                 // value is read. The innermost loop then reads to the end of the
                                 // stream, so anything after it is consumed too.
-                                if (input.NodeType == XmlNodeType.Element && input.Name == _f459a_ && read_string_attribute(_f4576_, "") == _f4634_)
+                                if (input.NodeType == XmlNodeType.Element && input.Name == _f459a_ && ReadString(_f4576_, "") == _f4634_)
                                 {
                                     while (input.Read())
                                     {
                                         if (input.NodeType == XmlNodeType.Element && input.Name == _f4633_)
                                         {
-                                            string s_marker = read_string_attribute(_f45cf_, "");
+                                            string s_marker = ReadString(_f45cf_, "");
                                             // Entries without a description are dropped.
                                             if (s_marker.Length > 0)
                                             {
@@ -497,12 +497,12 @@ namespace FTLib
                                                 // These defaults are the values that
                                                 // line_list_output leaves out when it writes, so an
                                                 // omitted attribute reads back as its default.
-                                                epv.style = read_enumerated_attribute(_f4550_, LineStyle.STY_STDLINE);
-                                                epv.thickness = read_double_attribute(_f4554_, _f32e7_);
-                                                epv.start_cap = read_cap_attribute(_f4551_, LineEndCap.CAP_NONE);
-                                                epv.end_cap = read_cap_attribute(_f4552_, LineEndCap.CAP_NONE);
-                                                epv.color = read_color_attribute(_f4548_, Color.Black);
-                                                epv.filling_color = read_color_attribute(_f4556_, Color.Transparent);
+                                                epv.style = ReadLineStyle(_f4550_, LineStyle.STY_STDLINE);
+                                                epv.thickness = ReadDoubleAttribute(_f4554_, SharedResources.StandardLineWidth);
+                                                epv.start_cap = ReadLineEndCap(_f4551_, LineEndCap.CAP_NONE);
+                                                epv.end_cap = ReadLineEndCap(_f4552_, LineEndCap.CAP_NONE);
+                                                epv.color = ReadColorAttribute(_f4548_, Color.Black);
+                                                epv.filling_color = ReadColorAttribute(_f4556_, Color.Transparent);
                                                 end_ports.Add(epv);
                                             }
                                         }
@@ -549,33 +549,33 @@ namespace FTLib
                     output = XmlWriter.Create(filename, settings);
                     output.WriteStartDocument();
 
-                    write_start_element(_f4593_);
-                    write_start_element(_f459a_);
-                    write_string_attribute(_f4576_, _f4634_);
+                    WriteStartElem(_f4593_);
+                    WriteStartElem(_f459a_);
+                    WriteStringAttribute(_f4576_, _f4634_);
 
                     foreach (end_point_val end_port in end_ports)
                     {
-                        write_start_element(_f4633_);
-                        write_string_attribute(_f45cf_, end_port.description);
+                        WriteStartElem(_f4633_);
+                        WriteStringAttribute(_f45cf_, end_port.description);
 
                         if (end_port.style != LineStyle.STY_STDLINE)
                         {
-                            write_enumerated_attribute(_f4550_, end_port.style);
+                            XMLWriteAttribute(_f4550_, end_port.style);
                         }
 
                         if (end_port.thickness != 0)
                         {
-                            write_double_attribute(_f4554_, end_port.thickness);
+                            XMLWriteAttribute(_f4554_, end_port.thickness);
                         }
 
                         if (end_port.start_cap != LineEndCap.CAP_NONE)
                         {
-                            write_cap_attribute(_f4551_, end_port.start_cap);
+                            WriteLineEndCap(_f4551_, end_port.start_cap);
                         }
 
                         if (end_port.end_cap != LineEndCap.CAP_NONE)
                         {
-                            write_cap_attribute(_f4552_, end_port.end_cap);
+                            WriteLineEndCap(_f4552_, end_port.end_cap);
                         }
 
                         // Colors are compared by ARGB value because Color equality also compares
@@ -583,12 +583,12 @@ namespace FTLib
                         // not equal Color.Black.
                         if (end_port.color.ToArgb() != Color.Black.ToArgb())
                         {
-                            write_color_attribute(_f4548_, end_port.color);
+                            XMLWriteAttribute(_f4548_, end_port.color);
                         }
 
                         if (end_port.filling_color.ToArgb() != Color.Transparent.ToArgb())
                         {
-                            write_color_attribute(_f4556_, end_port.filling_color);
+                            XMLWriteAttribute(_f4556_, end_port.filling_color);
                         }
 
                         output.WriteEndElement(); //end point
@@ -628,19 +628,19 @@ namespace FTLib
                         {
                             while (input.Read())
                             {
-                                if (input.NodeType == XmlNodeType.Element && input.Name == _f459a_ && read_string_attribute(_f4576_, "") == _f4636_)
+                                if (input.NodeType == XmlNodeType.Element && input.Name == _f459a_ && ReadString(_f4576_, "") == _f4636_)
                                 {
                                     while (input.Read())
                                     {
                                         if (input.NodeType == XmlNodeType.Element && input.Name == _f4635_)
                                         {
-                                            string s_marker = read_string_attribute(_f45cf_, "");
+                                            string s_marker = ReadString(_f45cf_, "");
                                             // Configurations without a description are skipped.
                                             if (s_marker.Length > 0)
                                             {
                                                 ExportConfiguration ec = new ExportConfiguration(s_marker);
-                                                ec.aspect = read_attribute(_f46af_, ec.aspect);
-                                                ec.height = read_attribute(_f46b0_, ec.height);
+                                                ec.aspect = ReadBoolAttribute(_f46af_, ec.aspect);
+                                                ec.height = ReadIntegerAttribute(_f46b0_, ec.height);
                                                 ec.v_margin = read_attribute(_f46b2_, ec.v_margin);
                                                 ec.h_margin = read_attribute(_f46b3_, ec.h_margin);
                                                 ec.vm_margin = read_attribute(_f46b4_, ec.vm_margin);
@@ -651,37 +651,37 @@ namespace FTLib
                                                 ec.vr_margin = read_attribute(_f46b8_, ec.vr_margin);
                                                 ec.hr_margin = read_attribute(_f46b9_, ec.hr_margin);
                                                 ec.form = read_attribute(_f46ba_, ec.form);
-                                                ec.transparent = read_attribute(_f46bb_, ec.transparent);
-                                                ec.thickness = read_double_attribute(_f4547_, ec.thickness);
-                                                ec.width = read_integer_attribute(_f46b1_, ec.width);
-                                                ec.column = read_integer_attribute(_f4588_, ec.column);
-                                                ec.row = read_integer_attribute(_f4589_, ec.row);
-                                                ec.area_left = read_integer_attribute(_f46bc_, ec.area_left);
-                                                ec.area_top = read_integer_attribute(_f46bd_, ec.area_top);
-                                                ec.area_right = read_integer_attribute(_f46be_, ec.area_right);
-                                                ec.area_bottom = read_integer_attribute(_f46bf_, ec.area_bottom);
-                                                ec.res = read_integer_attribute(_f46c0_, ec.res);
-                                                ec.fit = read_integer_attribute(_f4557_, ec.fit);
-                                                ec.color = read_color_attribute(_f4548_, ec.color);
-                                                ec.export_con_d = read_attribute(_f46c2_, ec.export_con_d);
-                                                ec.export_con_e = read_attribute(_f46c3_, ec.export_con_e);
-                                                ec.export_con_esp = read_attribute(_f46c3_, ec.export_con_esp);
-                                                ec.export_con_p = read_attribute(_f46c4_, ec.export_con_p);
-                                                ec.export_con_h = read_attribute(_f46c5_, ec.export_con_h);
-                                                ec.export_con_m = read_attribute(_f46c6_, ec.export_con_m);
-                                                ec.export_con_el = read_attribute(_f46c7_, ec.export_con_el);
+                                                ec.transparent = ReadBoolAttribute(_f46bb_, ec.transparent);
+                                                ec.thickness = ReadDoubleAttribute(_f4547_, ec.thickness);
+                                                ec.width = ReadIntegerAttribute(_f46b1_, ec.width);
+                                                ec.column = ReadIntegerAttribute(_f4588_, ec.column);
+                                                ec.row = ReadIntegerAttribute(_f4589_, ec.row);
+                                                ec.area_left = ReadIntegerAttribute(_f46bc_, ec.area_left);
+                                                ec.area_top = ReadIntegerAttribute(_f46bd_, ec.area_top);
+                                                ec.area_right = ReadIntegerAttribute(_f46be_, ec.area_right);
+                                                ec.area_bottom = ReadIntegerAttribute(_f46bf_, ec.area_bottom);
+                                                ec.res = ReadIntegerAttribute(_f46c0_, ec.res);
+                                                ec.fit = ReadIntegerAttribute(_f4557_, ec.fit);
+                                                ec.color = ReadColorAttribute(_f4548_, ec.color);
+                                                ec.export_con_d = ReadBoolAttribute(_f46c2_, ec.export_con_d);
+                                                ec.export_con_e = ReadBoolAttribute(_f46c3_, ec.export_con_e);
+                                                ec.export_con_esp = ReadBoolAttribute(_f46c3_, ec.export_con_esp);
+                                                ec.export_con_p = ReadBoolAttribute(_f46c4_, ec.export_con_p);
+                                                ec.export_con_h = ReadBoolAttribute(_f46c5_, ec.export_con_h);
+                                                ec.export_con_m = ReadBoolAttribute(_f46c6_, ec.export_con_m);
+                                                ec.export_con_el = ReadBoolAttribute(_f46c7_, ec.export_con_el);
                                                 ec.export_con_sl = read_attribute(_f46c8_, ec.export_con_sl);
                                                 // The font is set only when a family name is
                                                 // present. Otherwise ec.font keeps its constructor
                                                 // value.
-                                                string s_fontfamily = read_string_attribute(_f456a_, null);
+                                                string s_fontfamily = ReadString(_f456a_, null);
                                                 if (s_fontfamily != null)
                                                 {
                                                     // Font style is read from the same attribute name
                                                     // that line styles use elsewhere in this class. The
                                                     // size defaults to 10 points.
-                                                    FontStyle fs = read_font_style_attribute(_f4550_, FontStyle.Regular);
-                                                    double font_size = read_double_attribute(_f4555_, 10);
+                                                    FontStyle fs = ReadFontStyleAttribute(_f4550_, FontStyle.Regular);
+                                                    double font_size = ReadDoubleAttribute(_f4555_, 10);
                                                     Font f = new Font(s_fontfamily, (float)font_size, fs);
                                                     if (f != null)
                                                     {
@@ -691,7 +691,7 @@ namespace FTLib
                                                 // The format list is separated by semicolons. For
                                                 // example, "PNG;SVG" gives two entries, and a
                                                 // missing attribute gives only "PNG".
-                                                string s_formats = read_string_attribute(_f46c1_, "PNG");
+                                                string s_formats = ReadString(_f46c1_, "PNG");
                                                 ec.formats = new List<string>(s_formats.Split(';'));
 
                                                 ecs.Add(ec);

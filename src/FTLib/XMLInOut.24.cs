@@ -23,9 +23,9 @@ namespace FTLib
                     output.WriteStartDocument();
                     // Root element, then one list element whose name attribute marks it as the
                     // export configuration list.
-                    _f47b1_(_f4593_);
-                    _f47b1_(_f459a_);
-                    _f47ae_(_f4576_, _f4636_);
+                    WriteStartElem(_f4593_);
+                    WriteStartElem(_f459a_);
+                    WriteStringAttribute(_f4576_, _f4636_);
 
                     // A configuration built with an empty name supplies the default values. Only
                     // fields that differ from it are written, so a loader must fill omitted fields
@@ -33,52 +33,52 @@ namespace FTLib
                     ExportConfiguration default_conf = new ExportConfiguration("");
                     foreach (ExportConfiguration conf in export_conf_list)
                     {
-                        _f47b1_(_f4635_);
-                        _f47ae_(_f45cf_, conf.description);
-                        if (conf.aspect != default_conf.aspect) _f4784_(_f46af_, conf.aspect);
-                        if (conf._f3290_ != default_conf._f3290_) _f4784_(_f46b0_, conf._f3290_);
-                        if (conf._f2af4_ != default_conf._f2af4_) _f4784_(_f46b2_, conf._f2af4_);
-                        if (conf._f2af5_ != default_conf._f2af5_) _f4784_(_f46b3_, conf._f2af5_);
-                        if (conf._f2af6_ != default_conf._f2af6_) _f4784_(_f46b4_, conf._f2af6_);
-                        if (conf._f3287_ != default_conf._f3287_) _f4784_(_f46b5_, conf._f3287_);
-                        if (conf._f3288_ != default_conf._f3288_) _f4784_(_f46b6_, conf._f3288_);
-                        if (conf._f3289_ != default_conf._f3289_) _f4784_(_f4715_, conf._f3289_);
-                        if (conf._f328a_ != default_conf._f328a_) _f4784_(_f46b7_, conf._f328a_);
-                        if (conf._f328b_ != default_conf._f328b_) _f4784_(_f46b8_, conf._f328b_);
-                        if (conf._f328c_ != default_conf._f328c_) _f4784_(_f46b9_, conf._f328c_);
-                        if (conf._f328d_ != default_conf._f328d_) _f4784_(_f46ba_, conf._f328d_);
-                        if (conf.transparent != default_conf.transparent) _f4784_(_f46bb_, conf.transparent);
+                        WriteStartElem(_f4635_);
+                        WriteStringAttribute(_f45cf_, conf.description);
+                        if (conf.aspect != default_conf.aspect) XMLWriteAttribute(_f46af_, conf.aspect);
+                        if (conf._f3290_ != default_conf._f3290_) XMLWriteAttribute(_f46b0_, conf._f3290_);
+                        if (conf._f2af4_ != default_conf._f2af4_) XMLWriteAttribute(_f46b2_, conf._f2af4_);
+                        if (conf._f2af5_ != default_conf._f2af5_) XMLWriteAttribute(_f46b3_, conf._f2af5_);
+                        if (conf._f2af6_ != default_conf._f2af6_) XMLWriteAttribute(_f46b4_, conf._f2af6_);
+                        if (conf._f3287_ != default_conf._f3287_) XMLWriteAttribute(_f46b5_, conf._f3287_);
+                        if (conf._f3288_ != default_conf._f3288_) XMLWriteAttribute(_f46b6_, conf._f3288_);
+                        if (conf._f3289_ != default_conf._f3289_) XMLWriteAttribute(_f4715_, conf._f3289_);
+                        if (conf._f328a_ != default_conf._f328a_) XMLWriteAttribute(_f46b7_, conf._f328a_);
+                        if (conf._f328b_ != default_conf._f328b_) XMLWriteAttribute(_f46b8_, conf._f328b_);
+                        if (conf._f328c_ != default_conf._f328c_) XMLWriteAttribute(_f46b9_, conf._f328c_);
+                        if (conf._f328d_ != default_conf._f328d_) XMLWriteAttribute(_f46ba_, conf._f328d_);
+                        if (conf.transparent != default_conf.transparent) XMLWriteAttribute(_f46bb_, conf.transparent);
                         // Here and for color the comparison goes through FTCompare rather than !=,
                         // so equality follows that helper's rules.
-                        if (!FTCompare._f3afe_(conf._fecf_, default_conf._fecf_)) _f4783_(_f4547_, conf._fecf_);
-                        if (conf._f3291_ != default_conf._f3291_) _f4787_(_f46b1_, conf._f3291_);
-                        if (conf._f247_ != default_conf._f247_) _f4787_(_f4588_, conf._f247_);
-                        if (conf._f248_ != default_conf._f248_) _f4787_(_f4589_, conf._f248_);
-                        if (conf._f2af0_ != default_conf._f2af0_) _f4787_(_f46bc_, conf._f2af0_);
-                        if (conf._f2af1_ != default_conf._f2af1_) _f4787_(_f46bd_, conf._f2af1_);
-                        if (conf._f2af2_ != default_conf._f2af2_) _f4787_(_f46be_, conf._f2af2_);
-                        if (conf._f2af3_ != default_conf._f2af3_) _f4787_(_f46bf_, conf._f2af3_);
-                        if (conf.res != default_conf.res) _f4787_(_f46c0_, conf.res);
-                        if (conf._f2241_ != default_conf._f2241_) _f4787_(_f4557_, conf._f2241_);
-                        if (conf.export_con_d != default_conf.export_con_d) _f4784_(_f46c2_, conf.export_con_d);
-                        if (conf.export_con_e != default_conf.export_con_e) _f4784_(_f46c3_, conf.export_con_e);
-                        if (conf.export_con_esp != default_conf.export_con_esp) _f4784_(_f472a_, conf.export_con_esp);
-                        if (conf.export_con_p != default_conf.export_con_p) _f4784_(_f46c4_, conf.export_con_p);
-                        if (conf.export_con_h != default_conf.export_con_h) _f4784_(_f46c5_, conf.export_con_h);
-                        if (conf.export_con_m != default_conf.export_con_m) _f4784_(_f46c6_, conf.export_con_m);
-                        if (conf.export_con_el != default_conf.export_con_el) _f4784_(_f46c7_, conf.export_con_el);
-                        if (conf._f328f_ != default_conf._f328f_) _f4784_(_f46c8_, conf._f328f_);
-                        if (!FTCompare._f3f6d_(conf.color, default_conf.color)) _f4789_(_f4548_, conf.color);
+                        if (!FTCompare.IsEqual(conf._fecf_, default_conf._fecf_)) XMLWriteAttribute(_f4547_, conf._fecf_);
+                        if (conf._f3291_ != default_conf._f3291_) XMLWriteAttribute(_f46b1_, conf._f3291_);
+                        if (conf._f247_ != default_conf._f247_) XMLWriteAttribute(_f4588_, conf._f247_);
+                        if (conf._f248_ != default_conf._f248_) XMLWriteAttribute(_f4589_, conf._f248_);
+                        if (conf._f2af0_ != default_conf._f2af0_) XMLWriteAttribute(_f46bc_, conf._f2af0_);
+                        if (conf._f2af1_ != default_conf._f2af1_) XMLWriteAttribute(_f46bd_, conf._f2af1_);
+                        if (conf._f2af2_ != default_conf._f2af2_) XMLWriteAttribute(_f46be_, conf._f2af2_);
+                        if (conf._f2af3_ != default_conf._f2af3_) XMLWriteAttribute(_f46bf_, conf._f2af3_);
+                        if (conf.res != default_conf.res) XMLWriteAttribute(_f46c0_, conf.res);
+                        if (conf._f2241_ != default_conf._f2241_) XMLWriteAttribute(_f4557_, conf._f2241_);
+                        if (conf.export_con_d != default_conf.export_con_d) XMLWriteAttribute(_f46c2_, conf.export_con_d);
+                        if (conf.export_con_e != default_conf.export_con_e) XMLWriteAttribute(_f46c3_, conf.export_con_e);
+                        if (conf.export_con_esp != default_conf.export_con_esp) XMLWriteAttribute(_f472a_, conf.export_con_esp);
+                        if (conf.export_con_p != default_conf.export_con_p) XMLWriteAttribute(_f46c4_, conf.export_con_p);
+                        if (conf.export_con_h != default_conf.export_con_h) XMLWriteAttribute(_f46c5_, conf.export_con_h);
+                        if (conf.export_con_m != default_conf.export_con_m) XMLWriteAttribute(_f46c6_, conf.export_con_m);
+                        if (conf.export_con_el != default_conf.export_con_el) XMLWriteAttribute(_f46c7_, conf.export_con_el);
+                        if (conf._f328f_ != default_conf._f328f_) XMLWriteAttribute(_f46c8_, conf._f328f_);
+                        if (!FTCompare.ColorEqual(conf.color, default_conf.color)) XMLWriteAttribute(_f4548_, conf.color);
                         // Without a font, no font name, style or size is written.
                         if (conf.font != null)
                         {
-                            _f47ae_(_f456a_, conf.font.Name);
-                            _f47a4_(_f4550_, conf.font.Style);
-                            _f4783_(_f4555_, conf.font.Size);
+                            WriteStringAttribute(_f456a_, conf.font.Name);
+                            XMLWriteAttribute(_f4550_, conf.font.Style);
+                            XMLWriteAttribute(_f4555_, conf.font.Size);
                         }
                         // Formats are joined with ';', so a format name containing ';' would split
                         // into two on reading back.
-                        _f47ae_(_f46c1_, String.Join(";", conf.formats.ToArray()));
+                        WriteStringAttribute(_f46c1_, String.Join(";", conf.formats.ToArray()));
 
                         // This closes the configuration element. The two calls after the loop
                         // close the list and root elements opened at the start, in reverse order.
@@ -110,50 +110,50 @@ namespace FTLib
                 {
                     output = XmlWriter.Create(filename, outputSettings);
                     output.WriteStartDocument();
-                    _f47b1_(_f4593_);
-                    _f47b1_(_f459a_);
-                    _f47ae_(_f4576_, _f459f_);
+                    WriteStartElem(_f4593_);
+                    WriteStartElem(_f459a_);
+                    WriteStringAttribute(_f4576_, _f459f_);
                     // Each active symbol becomes one element holding its key and its string value.
                     // Values must be strings, or the cast throws and the save fails.
                     foreach (string cdname in activeSymbols.Keys)
                     {
-                        _f47b1_(_f459b_);
-                        _f47ae_(_f4614_, cdname);
-                        _f47ae_(_f45a8_, (string)activeSymbols[cdname]);
+                        WriteStartElem(_f459b_);
+                        WriteStringAttribute(_f4614_, cdname);
+                        WriteStringAttribute(_f45a8_, (string)activeSymbols[cdname]);
                         output.WriteEndElement();
                     }
                     output.WriteEndElement();
-                    _f47b1_(_f459a_);
-                    _f47ae_(_f4576_, _f45a0_);
+                    WriteStartElem(_f459a_);
+                    WriteStringAttribute(_f4576_, _f45a0_);
                     // Only the keys of these tables are saved. Their values are dropped, and the
                     // loader sets every value to true.
                     string[] mos = new string[heightFieldNames.Keys.Count];
                     heightFieldNames.Keys.CopyTo(mos, 0);
-                    _f47b0_(_f45a5_, mos);
+                    WriteString(_f45a5_, mos);
                     output.WriteEndElement();
-                    _f47b1_(_f459a_);
-                    _f47ae_(_f4576_, _f45a1_);
+                    WriteStartElem(_f459a_);
+                    WriteStringAttribute(_f4576_, _f45a1_);
                     string[] heightfields = new string[imageNames.Keys.Count];
                     imageNames.Keys.CopyTo(heightfields, 0);
-                    _f47b0_(_f45a6_, heightfields);
+                    WriteString(_f45a6_, heightfields);
                     output.WriteEndElement();
-                    _f47b1_(_f459a_);
-                    _f47ae_(_f4576_, _f45a2_);
+                    WriteStartElem(_f459a_);
+                    WriteStringAttribute(_f4576_, _f45a2_);
                     string[] viewers = new string[viewerNames.Keys.Count];
                     viewerNames.Keys.CopyTo(viewers, 0);
-                    _f47b0_(_f45a7_, viewers);
+                    WriteString(_f45a7_, viewers);
                     output.WriteEndElement();
-                    _f47b1_(_f459a_);
-                    _f47ae_(_f4576_, _f45a3_);
+                    WriteStartElem(_f459a_);
+                    WriteStringAttribute(_f4576_, _f45a3_);
                     string[] generics = new string[genericNames.Keys.Count];
                     genericNames.Keys.CopyTo(generics, 0);
-                    _f47b0_(_f4637_, generics);
+                    WriteString(_f4637_, generics);
                     output.WriteEndElement();
-                    _f47b1_(_f459a_);
-                    _f47ae_(_f4576_, _f45a4_);
+                    WriteStartElem(_f459a_);
+                    WriteStringAttribute(_f4576_, _f45a4_);
                     string[] scenes = new string[sceneNames.Keys.Count];
                     sceneNames.Keys.CopyTo(scenes, 0);
-                    _f47b0_(_f4636_, scenes);
+                    WriteString(_f4636_, scenes);
                     output.WriteEndElement();
                     output.WriteEndElement();
 
@@ -196,16 +196,16 @@ namespace FTLib
                                         // Lists are told apart by their name attribute. An unknown
                                         // name is ignored, and its child elements are then read at
                                         // this level.
-                                        if (_f47b9_(_f4576_, "") == _f459f_)
+                                        if (ReadString(_f4576_, "") == _f459f_)
                                             while (input.Read())
                                             {
                                                 if (input.NodeType == XmlNodeType.Element && input.Name == _f459b_)
                                                 {
                                                     string cdname;
-                                                    if ((cdname = _f47b9_(_f4614_, "")).Length > 0)
+                                                    if ((cdname = ReadString(_f4614_, "")).Length > 0)
                                                     {
                                                         string descriptor;
-                                                        if ((descriptor = _f47b9_(_f45a8_, "")).Length > 0)
+                                                        if ((descriptor = ReadString(_f45a8_, "")).Length > 0)
                                                         {
                                                             // Entries with an empty key or value are skipped. A
                                                             // duplicate key makes Hashtable.Add throw, and the
@@ -221,57 +221,57 @@ namespace FTLib
                                                     break;
                                                 }
                                             }
-                                        else if (_f47b9_(_f4576_, "") == _f45a0_)
+                                        else if (ReadString(_f4576_, "") == _f45a0_)
                                             while (input.Read())
                                             {
                                                 string[] names;
                                                 // The names are read from the list element itself,
                                                 // so the loop always stops after one read.
-                                                if ((names = _f47ba_(_f45a5_, null)) != null)
+                                                if ((names = ReadStringArray(_f45a5_, null)) != null)
                                                 {
                                                     foreach (string name in names)
                                                         heightFieldNames.Add(name, true);
                                                 }
                                                 break;
                                             }
-                                        else if (_f47b9_(_f4576_, "") == _f45a1_)
+                                        else if (ReadString(_f4576_, "") == _f45a1_)
                                             while (input.Read())
                                             {
                                                 string[] names;
-                                                if ((names = _f47ba_(_f45a6_, null)) != null)
+                                                if ((names = ReadStringArray(_f45a6_, null)) != null)
                                                 {
                                                     foreach (string name in names)
                                                         imageNames.Add(name, true);
                                                 }
                                                 break;
                                             }
-                                        else if (_f47b9_(_f4576_, "") == _f45a2_)
+                                        else if (ReadString(_f4576_, "") == _f45a2_)
                                             while (input.Read())
                                             {
                                                 string[] names;
-                                                if ((names = _f47ba_(_f45a7_, null)) != null)
+                                                if ((names = ReadStringArray(_f45a7_, null)) != null)
                                                 {
                                                     foreach (string name in names)
                                                         viewerNames.Add(name, true);
                                                 }
                                                 break;
                                             }
-                                        else if (_f47b9_(_f4576_, "") == _f45a3_)
+                                        else if (ReadString(_f4576_, "") == _f45a3_)
                                             while (input.Read())
                                             {
                                                 string[] names;
-                                                if ((names = _f47ba_(_f4637_, null)) != null)
+                                                if ((names = ReadStringArray(_f4637_, null)) != null)
                                                 {
                                                     foreach (string name in names)
                                                         genericNames.Add(name, true);
                                                 }
                                                 break;
                                             }
-                                        else if (_f47b9_(_f4576_, "") == _f45a4_)
+                                        else if (ReadString(_f4576_, "") == _f45a4_)
                                             while (input.Read())
                                             {
                                                 string[] names;
-                                                if ((names = _f47ba_(_f4636_, null)) != null)
+                                                if ((names = ReadStringArray(_f4636_, null)) != null)
                                                 {
                                                     foreach (string name in names)
                                                         sceneNames.Add(name, true);
@@ -463,66 +463,66 @@ namespace FTLib
 
                 output = XmlWriter.Create(filename, outputSettings);
                 output.WriteStartDocument();
-                _f47b1_(_f4593_);
-                _f47b1_(_f459a_);
-                _f47ae_(_f4576_, "enumerations");
+                WriteStartElem(_f4593_);
+                WriteStartElem(_f459a_);
+                WriteStringAttribute(_f4576_, "enumerations");
 
                 // Fixed enumerations are written ahead of the object list, each symbol with a name
                 // and an integer value starting at 0.
-                _f47b1_("enumeration");
-                _f47ae_(_f45ee_, "MousePos");
+                WriteStartElem("enumeration");
+                WriteStringAttribute(_f45ee_, "MousePos");
 
-                _f47b1_("symbol");
-                _f47ae_(_f45ee_, "Any");
-                _f47ae_(_f45e0_, "0");
+                WriteStartElem("symbol");
+                WriteStringAttribute(_f45ee_, "Any");
+                WriteStringAttribute(_f45e0_, "0");
                 output.WriteEndElement();
 
-                _f47b1_("symbol");
-                _f47ae_(_f45ee_, "Center");
-                _f47ae_(_f45e0_, "1");
+                WriteStartElem("symbol");
+                WriteStringAttribute(_f45ee_, "Center");
+                WriteStringAttribute(_f45e0_, "1");
                 output.WriteEndElement();
 
-                _f47b1_("symbol");
-                _f47ae_(_f45ee_, "N");
-                _f47ae_(_f45e0_, "2");
+                WriteStartElem("symbol");
+                WriteStringAttribute(_f45ee_, "N");
+                WriteStringAttribute(_f45e0_, "2");
                 output.WriteEndElement();
 
-                _f47b1_("symbol");
-                _f47ae_(_f45ee_, "E");
-                _f47ae_(_f45e0_, "3");
+                WriteStartElem("symbol");
+                WriteStringAttribute(_f45ee_, "E");
+                WriteStringAttribute(_f45e0_, "3");
                 output.WriteEndElement();
 
-                _f47b1_("symbol");
-                _f47ae_(_f45ee_, "S");
-                _f47ae_(_f45e0_, "4");
+                WriteStartElem("symbol");
+                WriteStringAttribute(_f45ee_, "S");
+                WriteStringAttribute(_f45e0_, "4");
                 output.WriteEndElement();
 
-                _f47b1_("symbol");
-                _f47ae_(_f45ee_, "W");
-                _f47ae_(_f45e0_, "5");
-                output.WriteEndElement();
-
-                output.WriteEndElement();
-
-                _f47b1_("enumeration");
-                _f47ae_(_f45ee_, "Mode");
-
-                _f47b1_("symbol");
-                _f47ae_(_f45ee_, "Inactive");
-                _f47ae_(_f45e0_, "0");
-                output.WriteEndElement();
-
-                _f47b1_("symbol");
-                _f47ae_(_f45ee_, "Active");
-                _f47ae_(_f45e0_, "1");
+                WriteStartElem("symbol");
+                WriteStringAttribute(_f45ee_, "W");
+                WriteStringAttribute(_f45e0_, "5");
                 output.WriteEndElement();
 
                 output.WriteEndElement();
 
+                WriteStartElem("enumeration");
+                WriteStringAttribute(_f45ee_, "Mode");
+
+                WriteStartElem("symbol");
+                WriteStringAttribute(_f45ee_, "Inactive");
+                WriteStringAttribute(_f45e0_, "0");
                 output.WriteEndElement();
 
-                _f47b1_(_f459a_);
-                _f47ae_(_f4576_, _f45d8_);
+                WriteStartElem("symbol");
+                WriteStringAttribute(_f45ee_, "Active");
+                WriteStringAttribute(_f45e0_, "1");
+                output.WriteEndElement();
+
+                output.WriteEndElement();
+
+                output.WriteEndElement();
+
+                WriteStartElem(_f459a_);
+                WriteStringAttribute(_f4576_, _f45d8_);
 
                 foreach (_c233_._c234_ obj in old_fs_root._f40b6_)
                 {
@@ -666,7 +666,7 @@ namespace FTLib
             enumerationName = null;
             try
             {
-                enumerationName = _f47b9_(_f45ee_, "");
+                enumerationName = ReadString(_f45ee_, "");
 
                 // An empty enumeration element returns null rather than an empty dictionary.
                 if (!input.IsEmptyElement)
@@ -679,8 +679,8 @@ namespace FTLib
                         {
                             if (input.Name == _f459b_)
                             {
-                                string symbol_name = _f47b9_(_f45ee_, "");
-                                int symbol_value = _f47d5_(_f45e0_, 0);
+                                string symbol_name = ReadString(_f45ee_, "");
+                                int symbol_value = ReadIntegerAttribute(_f45e0_, 0);
                                 // A symbol without a value attribute gets 0. A repeated symbol
                                 // name throws, and the method then returns null.
                                 enumeration.Add(symbol_name, symbol_value);
@@ -689,7 +689,7 @@ namespace FTLib
                             {
                                 // Unknown child elements are handed to this helper instead of
                                 // being parsed as symbols.
-                                _f2b80_();
+                                SkipElement();
                             }
                         }
                         else if (input.NodeType == XmlNodeType.EndElement)

@@ -26,24 +26,24 @@ namespace FTLib
 		{
 			// Read before the try so it applies even when no section type is found; it only ever
 			// sets quick_deploy_only, never clears it.
-			bool exclude_from_release_version = getAttributeBoolean( "exclude-from-release-version", false );
+			bool exclude_from_release_version = ReadBoolAttribute( "exclude-from-release-version", false );
 
 			// SECTION
 			try
 			{
 				// The type comes from the first attribute and falls back to the second; a section
 				// with neither is ignored along with its children.
-				string section_type = getAttributeString( _f45cf_, "" );
+				string section_type = ReadString( _f45cf_, "" );
 				
 				if(section_type == null || section_type.Length < 1)
 				{
-					section_type = getAttributeString( _f45e9_, "" );
+					section_type = ReadString( _f45e9_, "" );
 				}
 				if(section_type != null && section_type.Length > 0)
 				{
 					// Defaults to 100 when the attribute is missing, so an unversioned section
 					// only loses to a catalogue entry whose version exceeds 100.
-					int file_version = getAttributeInteger(_f4597_, 100);
+					int file_version = ReadIntegerAttribute(_f4597_, 100);
 
 					// find an existing section matching this format
 					FTKB.FTSection section_class = _f12fb_.getSectionFromType(section_type, current_class, file_version, true);
@@ -58,47 +58,47 @@ namespace FTLib
 						section_class.quick_deploy_only = true;
 					}
 
-					string parameter_tag = getAttributeString(_f45da_, "");
+					string parameter_tag = ReadString(_f45da_, "");
 					if (parameter_tag != null && parameter_tag.Length > 0)
 					{
 						section_class.section_parameter_tag = parameter_tag;
 					}
 
 					string s_name;
-					s_name = getAttributeString("title", "");
+					s_name = ReadString("title", "");
 					if (!string.IsNullOrEmpty(s_name))
 					{
 						section_class.title = s_name;
 					}
 
-					s_name = getAttributeString(_f460e_, "");
+					s_name = ReadString(_f460e_, "");
 					if (!string.IsNullOrEmpty(s_name))
 					{
 						section_class.target_num = s_name;
 					}
 
-					s_name = getAttributeString(_f46ea_, "");
+					s_name = ReadString(_f46ea_, "");
 					if (!string.IsNullOrEmpty(s_name))
 					{
 						section_class.object_name = s_name;
 					}
 
-					s_name = getAttributeString(_f460f_, "");
+					s_name = ReadString(_f460f_, "");
 					if (s_name != null && s_name.Length > 0)
 					{
 						section_class.popup = s_name;
 					}
 
-					section_class._wrapText = getAttributeBoolean(_f4611_, false);
-					section_class.has_tab = getAttributeBoolean( _f460c_, false);
-					section_class.file_version = getAttributeInteger("file-version", section_class.file_version);
-					section_class.domains = getAttributeString("domains", "PHE");
-					section_class.help_id = getAttributeString("help-id", null);
+					section_class._wrapText = ReadBoolAttribute(_f4611_, false);
+					section_class.has_tab = ReadBoolAttribute( _f460c_, false);
+					section_class.file_version = ReadIntegerAttribute("file-version", section_class.file_version);
+					section_class.domains = ReadString("domains", "PHE");
+					section_class.help_id = ReadString("help-id", null);
 
 					// Display names are resolved from the alias table: the whole type string
 					// first, then each space-separated word. For "A B", the first word with an
 					// alias becomes display_names and later matches go to alias_display_names.
-					s_name = getAttributeString(_f45e9_, "");
+					s_name = ReadString(_f45e9_, "");
 					if (s_name != null && s_name.Length > 0)
 					{
 						section_class.section_type = s_name;
@@ -161,8 +161,8 @@ namespace FTLib
 								// GATE
 								else if (input.Name == _f456f_)
 								{
-									string gate_num = getAttributeString(_f45cf_, "");
-									string gate_id = getAttributeString(_f45e9_, "");
+									string gate_num = ReadString(_f45cf_, "");
+									string gate_id = ReadString(_f45e9_, "");
 
 									if (gate_num != null && gate_num.Length > 0)
 									{
@@ -179,43 +179,43 @@ namespace FTLib
 										// A gate named "M" whose type mentions "label" is kept out
 										// of the plain name attribute; every other gate is
 										// recorded.
-										if (gate_num != "M" || !getAttributeString(_f45f4_, "").Contains("label"))
+										if (gate_num != "M" || !ReadString(_f45f4_, "").Contains("label"))
 											section_class.set_section_attribute(_f45cf_, gate_num);
 
 										// Per-gate attributes are stored as "gate:value", so
 										// several gates can share one attribute key on the
 										// section.
-										s_name = getAttributeString(_f45f8_, "");
+										s_name = ReadString(_f45f8_, "");
 										if (!string.IsNullOrEmpty(s_name))
 										{
 											section_class.set_section_attribute(_f45f8_, gate_num + ":" + s_name);
 										}
 
-										s_name = getAttributeString(_f45f6_, "");
+										s_name = ReadString(_f45f6_, "");
 										if (!string.IsNullOrEmpty(s_name))
 										{
 											section_class.set_section_attribute(_f45f6_, gate_num + ":" + s_name);
 										}
 
-										s_name = getAttributeString(_f45f5_, "");
+										s_name = ReadString(_f45f5_, "");
 										if (!string.IsNullOrEmpty(s_name))
 										{
 											section_class.set_section_attribute(_f45f5_, gate_num + ":" + s_name);
 										}
 
-										s_name = getAttributeString(_f45f7_, "");
+										s_name = ReadString(_f45f7_, "");
 										if (!string.IsNullOrEmpty(s_name))
 										{
 											section_class.set_section_attribute(_f45f7_, gate_num + ":" + s_name);
 										}
 
-										int i_name = getAttributeInteger(_f458a_, 0);
+										int i_name = ReadIntegerAttribute(_f458a_, 0);
 										if (i_name != 0)
 										{
 											section_class.set_section_attribute(_f458a_, gate_num + ":" + i_name.ToString());
 										}
 
-										i_name = getAttributeInteger(_f458b_, 0);
+										i_name = ReadIntegerAttribute(_f458b_, 0);
 										if (i_name != 0)
 										{
 											section_class.set_section_attribute(_f458b_, gate_num + ":" + i_name.ToString());
@@ -224,19 +224,19 @@ namespace FTLib
 										// Stored only when it differs from the default (true for
 										// the open-connector warning, false for sim-only), so
 										// absence means default.
-										bool _b_name = getAttributeBoolean("warning-open-connector", true);
+										bool _b_name = ReadBoolAttribute("warning-open-connector", true);
 										if (!_b_name)
 										{
 											section_class.set_section_attribute("warning-open-connector", gate_num + ":" + _b_name.ToString());
 										}
 
-										_b_name = getAttributeBoolean("sim-only", false);
+										_b_name = ReadBoolAttribute("sim-only", false);
 										if (_b_name)
 										{
 											section_class.set_section_attribute("sim-only", gate_num + ":" + _b_name.ToString());
 										}
 
-										s_name = getAttributeString(_f473c_, "");
+										s_name = ReadString(_f473c_, "");
 										if (!string.IsNullOrEmpty(s_name))
 										{
 											section_class.set_section_attribute(_f473c_, gate_num + ":" + s_name);
@@ -246,20 +246,20 @@ namespace FTLib
 								// PARAMETER
 								else if (input.Name == _f45db_ || input.Name == _f45dc_ || input.Name == _f45dd_ || input.Name == _f45e6_ || input.Name == _f45e7_)
 								{
-									string parameter_name = getAttributeString(_f45cf_, "");
-									string parameter_type = getAttributeString(_f45ee_, "");
-									string parameter_display_name = getAttributeString(_f45f0_, "");
-									string constraints = getAttributeString("constraints", "");
-									string parameter_caption = getAttributeString(_f45f1_, "");
-									string parameter_caption_eng = getAttributeString(_f45f2_, "");
-									int num_units = getAttributeInteger(_f45b1_, 0);
+									string parameter_name = ReadString(_f45cf_, "");
+									string parameter_type = ReadString(_f45ee_, "");
+									string parameter_display_name = ReadString(_f45f0_, "");
+									string constraints = ReadString("constraints", "");
+									string parameter_caption = ReadString(_f45f1_, "");
+									string parameter_caption_eng = ReadString(_f45f2_, "");
+									int num_units = ReadIntegerAttribute(_f45b1_, 0);
 									// Presence of the current-value attribute chooses the
 									// AddParameter overload; an empty value counts as absent.
 									bool has_default_value = !string.IsNullOrEmpty(input.GetAttribute(_f455f_));
-									int section_label_id = getAttributeInteger(_f45ff_, -1);
-									double real_min_value = getAttributeDouble(_f4600_, 0);
-									double real_max_value = getAttributeDouble(_f4601_, 1);
-									bool _random_at_sim_start = getAttributeBoolean("random-at-sim-start", false);
+									int section_label_id = ReadIntegerAttribute(_f45ff_, -1);
+									double real_min_value = ReadDoubleAttribute(_f4600_, 0);
+									double real_max_value = ReadDoubleAttribute(_f4601_, 1);
+									bool _random_at_sim_start = ReadBoolAttribute("random-at-sim-start", false);
 
 									if (parameter_name != null && parameter_name.Length > 0)
 									{
@@ -273,15 +273,15 @@ namespace FTLib
 										string popup;
 										string fs4_domain;
 
-										type_name = getAttributeString(_f4576_, "");
-										_variable = getAttributeBoolean("sim-var", true);
-										_link = getAttributeBoolean("link", false);
-										_low_limit = getAttributeString(_f4685_, "");
-										_high_limit = getAttributeString(_f4687_, "");
-										ctrl_sync = getAttributeString("controller-sync", "");
-										offline_val = getAttributeString("offline-val", "");
-										popup = getAttributeString("popup", "");
-										fs4_domain = getAttributeString("fs4-domain", "");
+										type_name = ReadString(_f4576_, "");
+										_variable = ReadBoolAttribute("sim-var", true);
+										_link = ReadBoolAttribute("link", false);
+										_low_limit = ReadString(_f4685_, "");
+										_high_limit = ReadString(_f4687_, "");
+										ctrl_sync = ReadString("controller-sync", "");
+										offline_val = ReadString("offline-val", "");
+										popup = ReadString("popup", "");
+										fs4_domain = ReadString("fs4-domain", "");
 
 										Dictionary<string, int> variable_dictionary = new Dictionary<string, int>();
 
@@ -322,11 +322,11 @@ namespace FTLib
 										{
 											if (has_default_value)
 											{
-												parameter = section_class.AddParameter(parameter_name, parameter_type, _low_limit, _high_limit, getAttributeDouble(_f45e0_, 0.0), getAttributeDouble(_f45e3_, 0.0), getAttributeDouble(_f45e4_, 0.0), getAttributeDouble(_f455f_, 0.0));
+												parameter = section_class.AddParameter(parameter_name, parameter_type, _low_limit, _high_limit, ReadDoubleAttribute(_f45e0_, 0.0), ReadDoubleAttribute(_f45e3_, 0.0), ReadDoubleAttribute(_f45e4_, 0.0), ReadDoubleAttribute(_f455f_, 0.0));
 											}
 											else
 											{
-												parameter = section_class.AddParameter(parameter_name, parameter_type, _low_limit, _high_limit, getAttributeDouble(_f45e0_, 0.0), getAttributeDouble(_f45e3_, 0.0), getAttributeDouble(_f45e4_, 0.0));
+												parameter = section_class.AddParameter(parameter_name, parameter_type, _low_limit, _high_limit, ReadDoubleAttribute(_f45e0_, 0.0), ReadDoubleAttribute(_f45e3_, 0.0), ReadDoubleAttribute(_f45e4_, 0.0));
 											}
 										}
 										else if (type_name == "Integer")
@@ -334,41 +334,41 @@ namespace FTLib
 											if (has_default_value)
 											{
 												parameter = section_class.AddParameter(
-													parameter_name, parameter_type, getAttributeInteger(_f45e0_, 0),
-													getAttributeInteger(_f45e3_, 0), getAttributeInteger(_f45e4_, 0), getAttributeInteger(_f455f_, 0));
+													parameter_name, parameter_type, ReadIntegerAttribute(_f45e0_, 0),
+													ReadIntegerAttribute(_f45e3_, 0), ReadIntegerAttribute(_f45e4_, 0), ReadIntegerAttribute(_f455f_, 0));
 											}
 											else
 											{
 												parameter = section_class.AddParameter(parameter_name, parameter_type,
-													getAttributeInteger(_f45e0_, 0), getAttributeInteger(_f45e3_, 0), getAttributeInteger(_f45e4_, 0));
+													ReadIntegerAttribute(_f45e0_, 0), ReadIntegerAttribute(_f45e3_, 0), ReadIntegerAttribute(_f45e4_, 0));
 											}
 										}
 										else if (type_name == "String")
 										{
 											if (has_default_value)
 											{
-												parameter = section_class.AddParameter(parameter_name, parameter_type, getAttributeString(_f45e0_, ""), getAttributeString(_f455f_, ""));
+												parameter = section_class.AddParameter(parameter_name, parameter_type, ReadString(_f45e0_, ""), ReadString(_f455f_, ""));
 											}
 											else
 											{
-												parameter = section_class.AddParameter(parameter_name, parameter_type, getAttributeString(_f45e0_, ""));
+												parameter = section_class.AddParameter(parameter_name, parameter_type, ReadString(_f45e0_, ""));
 											}
 										}
 										else if (type_name == "Boolean")
 										{
 											if (has_default_value)
 											{
-												parameter = section_class.AddParameter(parameter_name, parameter_type, getAttributeBoolean(_f45e0_, false), getAttributeBoolean(_f455f_, false));
+												parameter = section_class.AddParameter(parameter_name, parameter_type, ReadBoolAttribute(_f45e0_, false), ReadBoolAttribute(_f455f_, false));
 											}
 											else
 											{
-												parameter = section_class.AddParameter(parameter_name, parameter_type, getAttributeBoolean(_f45e0_, false));
+												parameter = section_class.AddParameter(parameter_name, parameter_type, ReadBoolAttribute(_f45e0_, false));
 											}
 										}
 										else if (enumerations.ContainsKey(type_name))
 										{
-											string default_selection = getAttributeString(_f45e0_, "");
-											string current_selection = getAttributeString(_f455f_, "");
+											string default_selection = ReadString(_f45e0_, "");
+											string current_selection = ReadString(_f455f_, "");
 
 											// A selection not found in the enumeration maps to 0.
 											int def_val = enumerations[type_name].ContainsKey(default_selection) ? enumerations[type_name][default_selection] : 0;
@@ -376,11 +376,11 @@ namespace FTLib
 
 											if (has_default_value)
 											{
-												parameter = section_class.AddParameter(parameter_name, parameter_type, def_val, getAttributeInteger(_f45e3_, 0), getAttributeInteger(_f45e4_, 0), val);
+												parameter = section_class.AddParameter(parameter_name, parameter_type, def_val, ReadIntegerAttribute(_f45e3_, 0), ReadIntegerAttribute(_f45e4_, 0), val);
 											}
 											else
 											{
-												parameter = section_class.AddParameter(parameter_name, parameter_type, def_val, getAttributeInteger(_f45e3_, 0), getAttributeInteger(_f45e4_, 0));
+												parameter = section_class.AddParameter(parameter_name, parameter_type, def_val, ReadIntegerAttribute(_f45e3_, 0), ReadIntegerAttribute(_f45e4_, 0));
 											}
 
 											// The first enumeration bound to a name in this scope
@@ -433,7 +433,7 @@ namespace FTLib
 											{
 												parameter.num_units = num_units;
 												parameter.visible = true;
-												parameter.customizable = getAttributeBoolean("customizable", true);
+												parameter.customizable = ReadBoolAttribute("customizable", true);
 											}
 
 											if (!string.IsNullOrEmpty(ctrl_sync))
@@ -450,13 +450,13 @@ namespace FTLib
 								// VARIABLE
 								else if (input.Name == "VAR")
 								{
-									string var_type = getAttributeString(_f45ee_, "");
+									string var_type = ReadString(_f45ee_, "");
 
 									if (!string.IsNullOrEmpty(var_type))
 									{
 										if (var_type == "picture")
 										{
-											string picture_name = getAttributeString(_f45e0_, "");
+											string picture_name = ReadString(_f45e0_, "");
 
 											if (picture_name != null && picture_name.Length > 0)
 											{
@@ -469,8 +469,8 @@ namespace FTLib
 											// silently ignored, and other value types are ignored.
 											try
 											{
-												string var_param_type = getAttributeString(_f4576_, "");
-												string var_param_val_string = getAttributeString(_f45e0_, "");
+												string var_param_type = ReadString(_f4576_, "");
+												string var_param_val_string = ReadString(_f45e0_, "");
 
 												if (var_param_type == "String")
 												{
@@ -493,8 +493,8 @@ namespace FTLib
 								}
 								else if (input.Name == "facet")
 								{
-									string facet_name = getAttributeString(_f45ee_, "");
-									string facet_slot = getAttributeString("slot", "");
+									string facet_name = ReadString(_f45ee_, "");
+									string facet_slot = ReadString("slot", "");
 
 									// getAttributeString was given "" as the default, so these
 									// null checks pass even for missing attributes; the variable
@@ -503,8 +503,8 @@ namespace FTLib
 									{
 										try
 										{
-											string var_param_type = getAttributeString(_f4576_, "");
-											string var_param_val_string = getAttributeString(_f45e0_, "");
+											string var_param_type = ReadString(_f4576_, "");
+											string var_param_val_string = ReadString(_f45e0_, "");
 
 											if (var_param_type == "String")
 											{
@@ -528,7 +528,7 @@ namespace FTLib
 								{
 									// Unknown child elements are skipped whole so their inner
 									// elements are not read as children of this section.
-									Skip_Current_Node();
+									SkipElement();
 								}
 							}
 							else if (input.NodeType == XmlNodeType.EndElement)
@@ -559,7 +559,7 @@ namespace FTLib
 				// then throws on the null, which makes the method return null.
 				if (filename != null)
 				{
-					if (!open_file(filename))
+					if (!OpenInput(filename))
 						return null;
 				}
 
@@ -584,7 +584,7 @@ namespace FTLib
 								{
 									if (input.Name == _f459a_)
 									{
-										string group_type = getAttributeString(_f4576_, "");
+										string group_type = ReadString(_f4576_, "");
 
 										if (group_type == "enumerations")
 										{
@@ -622,10 +622,10 @@ namespace FTLib
 													{
 														if (input.HasAttributes)
 														{
-															string comp_type = getAttributeString("comp-type", null);
-															string mo_names = getAttributeString("mo-names", null);
-															string action = getAttributeString("action", null);
-															string condition = getAttributeString("condition", null);
+															string comp_type = ReadString("comp-type", null);
+															string mo_names = ReadString("mo-names", null);
+															string action = ReadString("action", null);
+															string condition = ReadString("condition", null);
 
 															if (!string.IsNullOrEmpty(comp_type) && !string.IsNullOrEmpty(mo_names) &&
 																!string.IsNullOrEmpty(action) && !string.IsNullOrEmpty(condition))
@@ -652,8 +652,8 @@ namespace FTLib
 											{
 												if (input.NodeType == XmlNodeType.Element && input.Name == "text" && input.HasAttributes)
 												{
-													string alias_name = getAttributeString(_f45e9_, null);
-													string display_name = getAttributeString(_f45da_, null);
+													string alias_name = ReadString(_f45e9_, null);
+													string display_name = ReadString(_f45da_, null);
 
 													// Falls back to the display name when the alias name
 													// is missing. The attribute loop then drops both key
@@ -717,12 +717,12 @@ namespace FTLib
 										}
 										else // SKIP TAG
 										{
-											Skip_Current_Node();
+											SkipElement();
 										}
 									}
 									else // SKIP TAG
 									{
-										Skip_Current_Node();
+										SkipElement();
 									}
 								}
 								else if (input.NodeType == XmlNodeType.EndElement)
@@ -790,7 +790,7 @@ namespace FTLib
 									{
 										if (input.Name == _f459a_)
 										{
-											string group_type = getAttributeString(_f4576_, "");
+											string group_type = ReadString(_f4576_, "");
 
 											if (group_type == _f45d8_)
 											{
@@ -812,12 +812,12 @@ namespace FTLib
 											}
 											else // SKIP TAG
 											{
-												Skip_Current_Node();
+												SkipElement();
 											}
 										}
 										else // SKIP TAG
 										{
-											Skip_Current_Node();
+											SkipElement();
 										}
 									}
 									else if (input.NodeType == XmlNodeType.EndElement)

@@ -58,7 +58,7 @@ namespace FTLib
             try
             {
                 // Byte input that fails the validity check is rejected before any parsing.
-                bool invalidBytes = bytes != null && !_f477d_(bytes);
+                bool invalidBytes = bytes != null && !open_stream(bytes);
                 if (invalidBytes)
                 {
                     return null;
@@ -101,13 +101,13 @@ namespace FTLib
                     circ = _f48e2_(filename, null, null, false, worker);
                     // The project fallback applies only when the FluidDraw V6 resource check
                     // passes.
-                    bool isV6 = SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV6);
+                    bool isV6 = SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6);
                     if (isV6)
                     {
                         bool noCircuit = circ == null;
                         if (noCircuit)
                         {
-                            bool invalidProjectBytes = bytes != null && !_f477d_(bytes);
+                            bool invalidProjectBytes = bytes != null && !open_stream(bytes);
                             if (invalidProjectBytes)
                             {
                                 return null;
@@ -130,8 +130,8 @@ namespace FTLib
                     bool isDxf = circ == null && filename != null && Path.GetExtension(filename).ToLowerInvariant() == ".dxf";
                     if (isDxf)
                     {
-                        _c1d5_ importer = new _c1d5_(null, null);
-                        circ = importer._f3b70_(filename, _f12fb_, 4.0, true, true, false);
+                        DXF importer = new DXF(null, null);
+                        circ = importer.Open(filename, _f12fb_, 4.0, true, true, false);
                     }
                     // Last attempt to read the file as a circuit. If it throws, the outer catch
                     // makes the result null.
@@ -152,10 +152,10 @@ namespace FTLib
                         {
                             // Before rendering, each text box flagged for it shows its alternative
                             // text. A failure here is ignored so the preview is still drawn.
-                            bool useAltText = component.GraphProps.text_box != null && component.GraphProps.text_box._f35b7_ && component.GraphProps.text_box._f35a7_ != null;
+                            bool useAltText = component.GraphProps.text_box != null && component.GraphProps.text_box._f35b7_ && component.GraphProps.text_box.variableLines != null;
                             if (useAltText)
                             {
-                                component.GraphProps.text_box._f2f81_ = component.GraphProps.text_box._f35a7_;
+                                component.GraphProps.text_box.lines = component.GraphProps.text_box.variableLines;
                             }
                         }
                     }
@@ -240,7 +240,7 @@ namespace FTLib
                         {
                             // Only plain circuit pages with a real extent wider than 10 units are
                             // tiled, so empty or special pages do not take a slot.
-                            bool usable = !circuit._f2d04_ && !circuit._f2d06_ && circuit._f2e2c_ == FTCircuit.CircuitPlottingType.Circuit && circuit.GetRealExtent().Width > 10.0;
+                            bool usable = !circuit._f2d04_ && !circuit._f2d06_ && circuit._f2e2c_ == FTCircuit.DefaultView.Circuit && circuit.GetRealExtent().Width > 10.0;
                             if (usable)
                             {
                                 circuits.Add(circuit);
@@ -503,7 +503,7 @@ public static string[] stat_str = new string[]{
         /// Fixed en-US number format, so numbers are written and read with a dot as the decimal
         /// separator whatever the user's culture.
         /// </summary>
-        private static NumberFormatInfo _f138_ = new CultureInfo("en-US", false).NumberFormat;
+        private static NumberFormatInfo number_format = new CultureInfo("en-US", false).NumberFormat;
         public static Dictionary<string, Dictionary<string, int>> enumerations = new Dictionary<string, Dictionary<string, int>>();
         public static Dictionary<string, Dictionary<string, string>> aliases = new Dictionary<string, Dictionary<string, string>>();
 
@@ -525,16 +525,16 @@ public static string[] stat_str = new string[]{
         /// Keeps the cipher object alive with its CryptoStream. Dispose, Close and the finalizer
         /// all clear it, and the field is reset to null so Clear runs only once.
         /// </summary>
-        public class _c26c_ : IDisposable
+        public class AesCryptoHashStream : IDisposable
         {
             RijndaelManaged _f4776_ = null;
             public CryptoStream cs = null;
-            public _c26c_(Stream stream, ICryptoTransform transform, CryptoStreamMode mode, RijndaelManaged aesAlg)
+            public AesCryptoHashStream(Stream stream, ICryptoTransform transform, CryptoStreamMode mode, RijndaelManaged aesAlg)
             {
                 _f4776_ = aesAlg;
                 cs = new CryptoStream(stream, transform, mode);
             }
-            ~_c26c_()
+            ~AesCryptoHashStream()
             {
                 bool hasAlgorithm = _f4776_ != null;
                 if (hasAlgorithm)

@@ -1,56 +1,54 @@
 using System;
 using System.Linq;
 
-using FTInterfaces;
-using FTInterfaces.V2.Symbols;
 
 namespace FTLib
 {
     public partial class XMLInOut
     {
-        private bool WriteCompGraphicAlignH(string internal_name, FTComponent.ComponentGraphics.FTAlignH value)
+        private bool WriteCompGraphicAlignH(string internal_name, FTComponent.ComponentGraphics._f354f_ value)
         {
             try
             {
-                if (value == FTComponent.ComponentGraphics.FTAlignH.Left)
+                if (value == FTComponent.ComponentGraphics._f354f_.Left)
                 {
-                    output.WriteAttributeString(internal_name, ALIGN_HL);
+                    output.WriteAttributeString(internal_name, _f4523_);
                 }
-                else if (value == FTComponent.ComponentGraphics.FTAlignH.Center)
+                else if (value == FTComponent.ComponentGraphics._f354f_.Center)
                 {
-                    output.WriteAttributeString(internal_name, ALIGN_HC);
+                    output.WriteAttributeString(internal_name, _f4524_);
                 }
-                else if (value == FTComponent.ComponentGraphics.FTAlignH.Right)
+                else if (value == FTComponent.ComponentGraphics._f354f_.Right)
                 {
-                    output.WriteAttributeString(internal_name, ALIGN_HR);
+                    output.WriteAttributeString(internal_name, _f4525_);
                 }
             }
             catch { return false; }
             return true;
         }
-        private bool WriteCompGraphicAlignV(string internal_name, FTComponent.ComponentGraphics.FTAlignV value)
+        private bool WriteCompGraphicAlignV(string internal_name, FTComponent.ComponentGraphics._f3550_ value)
         {
             try
             {
-                if (value == FTComponent.ComponentGraphics.FTAlignV.Top)
+                if (value == FTComponent.ComponentGraphics._f3550_.Top)
                 {
-                    output.WriteAttributeString(internal_name, ALIGN_VT);
+                    output.WriteAttributeString(internal_name, _f4526_);
                 }
-                else if (value == FTComponent.ComponentGraphics.FTAlignV.Center)
+                else if (value == FTComponent.ComponentGraphics._f3550_.Center)
                 {
                     // Vertical centre is written with the horizontal centre constant, so both axes
                     // share one string for "centre".
-                    output.WriteAttributeString(internal_name, ALIGN_HC);
+                    output.WriteAttributeString(internal_name, _f4524_);
                 }
-                else if (value == FTComponent.ComponentGraphics.FTAlignV.Baseline)
+                else if (value == FTComponent.ComponentGraphics._f3550_.Baseline)
                 {
-                    output.WriteAttributeString(internal_name, ALIGN_VB);
+                    output.WriteAttributeString(internal_name, _f4527_);
                 }
-                else if (value == FTComponent.ComponentGraphics.FTAlignV.Bottom)
+                else if (value == FTComponent.ComponentGraphics._f3550_.Bottom)
                 {
-                    // Bottom is written as ALIGN_VL and Baseline as ALIGN_VB. Any value not listed
+                    // Bottom is written as _f4528_ and Baseline as _f4527_. Any value not listed
                     // writes nothing and still returns true.
-                    output.WriteAttributeString(internal_name, ALIGN_VL);
+                    output.WriteAttributeString(internal_name, _f4528_);
                 }
             }
             catch { return false; }
@@ -59,68 +57,68 @@ namespace FTLib
 
         /// <summary>
         /// Maps a library kind to its file string, and returns null for any kind not listed, NA
-        /// among them. Electric and ElectricSinglePole both map to P_STR4, so CompLibStringToEnum
+        /// among them. Electric and ElectricSinglePole both map to _f452c_, so CompLibStringToEnum
         /// reads either back as Electric.
         /// </summary>
-        public static string CompLibTextToString(FTObject.ComponentLibraryIdent value)
+        public static string CompLibTextToString(FTObject.Domain value)
         {
             try
             {
-                if (value == FTObject.ComponentLibraryIdent.Pneumatic)
+                if (value == FTObject.Domain.Pneumatic)
                 {
-                    return P_STR1;
+                    return _f4529_;
                 }
-                else if (value == FTObject.ComponentLibraryIdent.Hydraulic)
+                else if (value == FTObject.Domain.Hydraulic)
                 {
-                    return P_STR2;
+                    return _f452a_;
                 }
-                else if (value == FTObject.ComponentLibraryIdent.Electric)
+                else if (value == FTObject.Domain.Electric)
                 {
-                    return P_STR4;
+                    return _f452c_;
                 }
-                else if (value == FTObject.ComponentLibraryIdent.ElectricSinglePole)
+                else if (value == FTObject.Domain.ElectricSinglePole)
                 {
-                    return P_STR4;
+                    return _f452c_;
                 }
-                else if (value == FTObject.ComponentLibraryIdent.ElectricLabel)
+                else if (value == FTObject.Domain.ElectricLabel)
                 {
-                    return P_STR5;
+                    return _f452d_;
                 }
-                else if (value == FTObject.ComponentLibraryIdent.PropElectricLabel)
+                else if (value == FTObject.Domain.PropElectricLabel)
                 {
-                    return P_STR6;
+                    return _f452e_;
                 }
-                else if (value == FTObject.ComponentLibraryIdent.Digital)
+                else if (value == FTObject.Domain.Digital)
                 {
-                    return P_STR7;
+                    return _f452f_;
                 }
-                else if (value == FTObject.ComponentLibraryIdent.Grafcet)
+                else if (value == FTObject.Domain.Grafcet)
                 {
-                    return P_STR8;
+                    return _f4530_;
                 }
-                else if (value == FTObject.ComponentLibraryIdent.Mechanical)
+                else if (value == FTObject.Domain.Mechanical)
                 {
-                    return P_STR9;
+                    return _f4531_;
                 }
-                else if (value == FTObject.ComponentLibraryIdent.MechanicalLabel)
+                else if (value == FTObject.Domain.MechanicalLabel)
                 {
-                    return P_STR10;
+                    return _f4532_;
                 }
-                else if (value == FTObject.ComponentLibraryIdent.Rotational)
+                else if (value == FTObject.Domain.Rotational)
                 {
-                    return STR_ROTATIONAL;
+                    return _f46d6_;
                 }
-                else if (value == FTObject.ComponentLibraryIdent.RotationalLabel)
+                else if (value == FTObject.Domain.RotationalLabel)
                 {
-                    return STR_ROTATIONAL_LABEL;
+                    return _f46fb_;
                 }
-                else if (value == FTObject.ComponentLibraryIdent.ContactConnection)
+                else if (value == FTObject.Domain.ContactConnection)
                 {
-                    return STR_CONTACT_CONNECTION;
+                    return _f4734_;
                 }
-                else if (value == FTObject.ComponentLibraryIdent.Mechanical1d)
+                else if (value == FTObject.Domain.Mechanical1d)
                 {
-                    return STR_MECHANICAL1D;
+                    return _f4745_;
                 }
             }
             catch { }
@@ -130,7 +128,7 @@ namespace FTLib
         /// Returns false without writing when the kind has no string, so the attribute is simply
         /// left out.
         /// </summary>
-        private bool WriteCompLibType(string internal_name, FTObject.ComponentLibraryIdent value)
+        private bool WriteCompLibType(string internal_name, FTObject.Domain value)
         {
             try
             {
@@ -153,31 +151,31 @@ namespace FTLib
             {
                 if (value == LineEndCap.CAP_NONE)
                 {
-                    output.WriteAttributeString(internal_name, LE_NONE);
+                    output.WriteAttributeString(internal_name, _f4537_);
                 }
                 else if (value == LineEndCap.CAP_ARROW1)
                 {
-                    output.WriteAttributeString(internal_name, LE_CAP_ARROW1);
+                    output.WriteAttributeString(internal_name, _f453b_);
                 }
                 else if (value == LineEndCap.CAP_ARROW2)
                 {
-                    output.WriteAttributeString(internal_name, LE_CAP_ARROW2);
+                    output.WriteAttributeString(internal_name, _f453c_);
                 }
                 else if (value == LineEndCap.CAP_ARROW3)
                 {
-                    output.WriteAttributeString(internal_name, LE_CAP_ARROW3);
+                    output.WriteAttributeString(internal_name, _f453d_);
                 }
                 else if (value == LineEndCap.CAP_ARROW1R)
                 {
-                    output.WriteAttributeString(internal_name, LE_CAP_ARROW1R);
+                    output.WriteAttributeString(internal_name, _f470f_);
                 }
                 else if (value == LineEndCap.CAP_ARROW2R)
                 {
-                    output.WriteAttributeString(internal_name, LE_CAP_ARROW2R);
+                    output.WriteAttributeString(internal_name, _f4710_);
                 }
                 else if (value == LineEndCap.CAP_ARROW3R)
                 {
-                    output.WriteAttributeString(internal_name, LE_CAP_ARROW3R);
+                    output.WriteAttributeString(internal_name, _f4711_);
                 }
                 else if (value == LineEndCap.CAP_BLIND_PLUG0)
                 {
@@ -220,13 +218,13 @@ namespace FTLib
                     // the binary time, always 24 characters. For example a hash of 0x00000001
                     // gives 7FFFFFFE as the first eight digits.
                     string data = string.Format("{0:X8}{1:X16}", part1 ^= int.MaxValue, ticks);
-                    WriteStringAttribute(L_DATABASE_ID, data);
+                    WriteStringAttribute(_f4599_, data);
                 }
             }
             catch { }
         }
         /// <summary>
-        /// None writes P_STR3 and Electric writes P_STR4, the same string as the Electric library
+        /// None writes _f452b_ and Electric writes _f452c_, the same string as the Electric library
         /// kind; ReadCompDesignatingSystem reads the same pairs back.
         /// </summary>
         private bool WriteCompDesignatingSystem(string internal_name, FTComponent.DesignatingSystem value)
@@ -235,15 +233,15 @@ namespace FTLib
             {
                 if (value == FTComponent.DesignatingSystem.None)
                 {
-                    output.WriteAttributeString(internal_name, P_STR3);
+                    output.WriteAttributeString(internal_name, _f452b_);
                 }
                 else if (value == FTComponent.DesignatingSystem.Electric)
                 {
-                    output.WriteAttributeString(internal_name, P_STR4);
+                    output.WriteAttributeString(internal_name, _f452c_);
                 }
                 else if (value == FTComponent.DesignatingSystem.UserDefined)
                 {
-                    output.WriteAttributeString(internal_name, DS_STR3);
+                    output.WriteAttributeString(internal_name, _f4533_);
                 }
             }
             catch { return false; }
@@ -258,7 +256,7 @@ namespace FTLib
         {
             try
             {
-                WriteLongAttribute(internal_name, value.ToUniversalTime().ToBinary());
+                XMLWriteAttribute(internal_name, value.ToUniversalTime().ToBinary());
             }
             catch { return false; }
             return true;
@@ -355,7 +353,7 @@ namespace FTLib
                 {
                     double value;
                     if (double.TryParse(attribute, System.Globalization.NumberStyles.Float,
-                            DefaultDoubleNumberFormatInfo, out value))
+                            number_format, out value))
                     {
                         // Infinity and NaN parse successfully but are replaced by the default, so
                         // they never reach the model.
@@ -409,7 +407,7 @@ namespace FTLib
                 double f;
                 try
                 {
-                    f = double.Parse(attribute, DefaultDoubleNumberFormatInfo);
+                    f = double.Parse(attribute, number_format);
                 }
                 catch
                 {
@@ -451,7 +449,7 @@ namespace FTLib
                         double[] returns = new double[values.Length];
                         for (int i = 0; i < values.Length; i++)
                         {
-                            returns[i] = double.Parse(values[i], DefaultDoubleNumberFormatInfo);
+                            returns[i] = double.Parse(values[i], number_format);
                         }
                         return returns;
                     }
@@ -461,7 +459,7 @@ namespace FTLib
 
             return default_value;
         }
-        private string ReadString(string internal_name, string default_value)
+        private string ReadString(string internal_name, string default_value = null)
         {
             string attribute = input.GetAttribute(internal_name);
 
@@ -478,7 +476,7 @@ namespace FTLib
         /// empty entry between lines. With no text, the default is returned, or an empty array if
         /// that default is null.
         /// </summary>
-        private string[] ReadStringArray(string internal_name, string[] default_value)
+        private string[] ReadStringArray(string internal_name, string[] default_value = null)
         {
             string[] returns = new string[1];
             string lines = input.ReadString();
@@ -505,7 +503,7 @@ namespace FTLib
         /// A missing or empty attribute gives the default. An unknown string gives NA, not the
         /// default.
         /// </summary>
-        private FTObject.ComponentLibraryIdent ReadCompLibType(string internal_name, FTObject.ComponentLibraryIdent default_value)
+        private FTObject.Domain ReadCompLibType(string internal_name, FTObject.Domain default_value)
         {
             string attribute = input.GetAttribute(internal_name);
             if (string.IsNullOrEmpty(attribute))
@@ -515,33 +513,33 @@ namespace FTLib
             return FTLib.XMLInOut.CompLibStringToEnum(attribute);
         }
         /// <summary>
-        /// Exact, case-sensitive match. The none style shares the LE_NONE string with line end caps
+        /// Exact, case-sensitive match. The none style shares the _f4537_ string with line end caps
         /// and expand options.
         /// </summary>
         public static FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle StringToTextFrameStyle(string value,
             FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle default_value)
         {
-            if (value == STR_RECT)
+            if (value == _f4553_)
             {
                 return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect);
             }
-            else if (value == STR_ELLIPSE)
+            else if (value == _f4561_)
             {
                 return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Ellipse);
             }
-            else if (value == STR_HEXAGON)
+            else if (value == _f472e_)
             {
                 return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Hexagon);
             }
-            else if (value == STR_STADIUM_SHAPE)
+            else if (value == _f472f_)
             {
                 return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.StadiumShape);
             }
-            else if (value == STR_DEFAULT)
+            else if (value == _f4585_)
             {
                 return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default);
             }
-            else if (value == LE_NONE)
+            else if (value == _f4537_)
             {
                 return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None);
             }
@@ -561,79 +559,79 @@ namespace FTLib
         /// Reverse of CompLibTextToString. Matching is exact and case-sensitive. Null or unknown
         /// text gives NA.
         /// </summary>
-        public static FTObject.ComponentLibraryIdent CompLibStringToEnum(string value)
+        public static FTObject.Domain CompLibStringToEnum(string value)
         {
             if (value != null)
             {
-                if (value == P_STR1)
+                if (value == _f4529_)
                 {
-                    return FTObject.ComponentLibraryIdent.Pneumatic;
+                    return FTObject.Domain.Pneumatic;
                 }
-                else if (value == P_STR2)
+                else if (value == _f452a_)
                 {
-                    return FTObject.ComponentLibraryIdent.Hydraulic;
+                    return FTObject.Domain.Hydraulic;
                 }
-                else if (value == P_STR4)
+                else if (value == _f452c_)
                 {
-                    return FTObject.ComponentLibraryIdent.Electric;
+                    return FTObject.Domain.Electric;
                 }
-                else if (value == P_STR5)
+                else if (value == _f452d_)
                 {
-                    return FTObject.ComponentLibraryIdent.ElectricLabel;
+                    return FTObject.Domain.ElectricLabel;
                 }
-                else if (value == P_STR6)
+                else if (value == _f452e_)
                 {
-                    return FTObject.ComponentLibraryIdent.PropElectricLabel;
+                    return FTObject.Domain.PropElectricLabel;
                 }
-                else if (value == P_STR7)
+                else if (value == _f452f_)
                 {
-                    return FTObject.ComponentLibraryIdent.Digital;
+                    return FTObject.Domain.Digital;
                 }
-                else if (value == P_STR8)
+                else if (value == _f4530_)
                 {
-                    return FTObject.ComponentLibraryIdent.Grafcet;
+                    return FTObject.Domain.Grafcet;
                 }
-                else if (value == P_STR9)
+                else if (value == _f4531_)
                 {
-                    return FTObject.ComponentLibraryIdent.Mechanical;
+                    return FTObject.Domain.Mechanical;
                 }
-                else if (value == P_STR10)
+                else if (value == _f4532_)
                 {
-                    return FTObject.ComponentLibraryIdent.MechanicalLabel;
+                    return FTObject.Domain.MechanicalLabel;
                 }
-                else if (value == STR_ROTATIONAL)
+                else if (value == _f46d6_)
                 {
-                    return FTObject.ComponentLibraryIdent.Rotational;
+                    return FTObject.Domain.Rotational;
                 }
-                else if (value == STR_ROTATIONAL_LABEL)
+                else if (value == _f46fb_)
                 {
-                    return FTObject.ComponentLibraryIdent.RotationalLabel;
+                    return FTObject.Domain.RotationalLabel;
                 }
-                else if (value == STR_CONTACT_CONNECTION)
+                else if (value == _f4734_)
                 {
-                    return FTObject.ComponentLibraryIdent.ContactConnection;
+                    return FTObject.Domain.ContactConnection;
                 }
-                else if (value == STR_MECHANICAL1D)
+                else if (value == _f4745_)
                 {
-                    return FTObject.ComponentLibraryIdent.Mechanical1d;
+                    return FTObject.Domain.Mechanical1d;
                 }
             }
-            return FTObject.ComponentLibraryIdent.NA;
+            return FTObject.Domain.NA;
         }
         private FTComponent.DesignatingSystem ReadCompDesignatingSystem(string internal_name, FTComponent.DesignatingSystem default_value)
         {
             string attribute = input.GetAttribute(internal_name);
             if (attribute != null)
             {
-                if (attribute == P_STR3)
+                if (attribute == _f452b_)
                 {
                     return FTComponent.DesignatingSystem.None;
                 }
-                else if (attribute == P_STR4)
+                else if (attribute == _f452c_)
                 {
                     return FTComponent.DesignatingSystem.Electric;
                 }
-                else if (attribute == DS_STR3)
+                else if (attribute == _f4533_)
                 {
                     return FTComponent.DesignatingSystem.UserDefined;
                 }
@@ -665,23 +663,23 @@ namespace FTLib
             string attribute = input.GetAttribute(internal_name);
             string attribute_lse = input.GetAttribute("line-end");
             string attribute_ljs = input.GetAttribute("line-join");
-            LineStyle extra_squared = (attribute_lse != null && attribute_lse == "flat" ? XMLInOut.LineStyle.CAP_SQUARED : 0)
-                | (attribute_ljs != null && attribute_ljs == "flat" ? XMLInOut.LineStyle.JOIN_SQUARED : 0);
+            LineStyle extra_squared = (attribute_lse != null && attribute_lse == "flat" ? LineStyle.STY_FLAT_END : 0)
+                | (attribute_ljs != null && attribute_ljs == "flat" ? LineStyle.STY_FLAT_JOIN : 0);
             if (attribute != null)
             {
-                if (attribute == STYLE_LISTSTR_0)
+                if (attribute == _f4518_)
                 {
                     return LineStyle.STY_STDLINE | extra_squared;
                 }
-                else if (attribute == STYLE_LISTSTR_1)
+                else if (attribute == _f4519_)
                 {
                     return LineStyle.STY_DOT | extra_squared;
                 }
-                else if (attribute == STYLE_LISTSTR_2)
+                else if (attribute == _f451a_)
                 {
                     return LineStyle.STY_DASH | extra_squared;
                 }
-                else if (attribute == STYLE_LISTSTR_3)
+                else if (attribute == _f451b_)
                 {
                     return LineStyle.STY_DASHDOT | extra_squared;
                 }
@@ -689,42 +687,42 @@ namespace FTLib
             return default_value | extra_squared;
         }
 
-        private FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection ReadGratientDirection(string internal_name, FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection default_value)
+        private FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection ReadGratientDirection(string internal_name, FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection default_value)
         {
             string attribute = input.GetAttribute(internal_name);
             if (attribute != null)
             {
                 if (attribute == "0")
                 {
-                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.E;
+                    return FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection.E;
                 }
                 else if (attribute == "45")
                 {
-                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.NE;
+                    return FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection.NE;
                 }
                 else if (attribute == "90")
                 {
-                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.N;
+                    return FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection.N;
                 }
                 else if (attribute == "135")
                 {
-                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.NW;
+                    return FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection.NW;
                 }
                 else if (attribute == "180")
                 {
-                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.W;
+                    return FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection.W;
                 }
                 else if (attribute == "225")
                 {
-                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.SW;
+                    return FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection.SW;
                 }
                 else if (attribute == "270")
                 {
-                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.S;
+                    return FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection.S;
                 }
                 else if (attribute == "315")
                 {
-                    return FTComponent.ComponentGraphics.FTShape.FillStyle.GratientDirection.SE;
+                    return FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection.SE;
                 }
             }
             return default_value;
@@ -740,11 +738,11 @@ namespace FTLib
             if (value != null)
             {
                 value = value.ToLower();
-                if (value == XML_ATTR_EO_ALL)
+                if (value == _f453a_)
                 {
                     return FTCircuit.ExpandOptions.All;
                 }
-                else if (value == LE_NONE)
+                else if (value == _f4537_)
                 {
                     return FTCircuit.ExpandOptions.None;
                 }
@@ -765,11 +763,11 @@ namespace FTLib
             if (value != null)
             {
                 value = value.ToLower();
-                if (value == XML_ATTR_MD_D)
+                if (value == _f4612_)
                 {
                     return FTCircuit.MasterDescription.Description;
                 }
-                else if (value == XML_ATTR_MD_LP)
+                else if (value == _f4539_)
                 {
                     return FTCircuit.MasterDescription.LikeProduct;
                 }
@@ -811,7 +809,7 @@ namespace FTLib
             if (attribute != null)
             {
                 attribute = attribute.ToLower();
-                if (attribute == XML_ATTR_CP_A)
+                if (attribute == _f455e_)
                 {
                     return FTCircuit.CircuitConnectionStyle.Arc;
                 }
@@ -939,31 +937,31 @@ namespace FTLib
             string attribute = input.GetAttribute(internal_name);
             if (attribute != null)
             {
-                if (attribute == LE_NONE)
+                if (attribute == _f4537_)
                 {
                     return LineEndCap.CAP_NONE;
                 }
-                else if (attribute == LE_CAP_ARROW1)
+                else if (attribute == _f453b_)
                 {
                     return LineEndCap.CAP_ARROW1;
                 }
-                else if (attribute == LE_CAP_ARROW2)
+                else if (attribute == _f453c_)
                 {
                     return LineEndCap.CAP_ARROW2;
                 }
-                else if (attribute == LE_CAP_ARROW3)
+                else if (attribute == _f453d_)
                 {
                     return LineEndCap.CAP_ARROW3;
                 }
-                else if (attribute == LE_CAP_ARROW1R)
+                else if (attribute == _f470f_)
                 {
                     return LineEndCap.CAP_ARROW1R;
                 }
-                else if (attribute == LE_CAP_ARROW2R)
+                else if (attribute == _f4710_)
                 {
                     return LineEndCap.CAP_ARROW2R;
                 }
-                else if (attribute == LE_CAP_ARROW3R)
+                else if (attribute == _f4711_)
                 {
                     return LineEndCap.CAP_ARROW3R;
                 }
@@ -987,15 +985,15 @@ namespace FTLib
             string attribute = input.GetAttribute(internal_name);
             if (attribute != null)
             {
-                if (attribute == COMP_ZLOC_FORE)
+                if (attribute == _f469a_)
                 {   // foreground
                     return FTComponent.ComponentGraphics.ZLocation.Foreground;
                 }
-                else if (attribute == COMP_ZLOC_SYMBOL)
+                else if (attribute == _f469c_)
                 {   // symbols
                     return FTComponent.ComponentGraphics.ZLocation.Symbols;
                 }
-                else if (attribute == COMP_ZLOC_BACK)
+                else if (attribute == _f469b_)
                 {   // background
                     return FTComponent.ComponentGraphics.ZLocation.Background;
                 }
@@ -1061,7 +1059,7 @@ namespace FTLib
         /// Same "#" hex rule as the integer reader. Decimal text uses long.Parse with the current
         /// culture, and any failure gives the default.
         /// </summary>
-        private long ReadLongAttribute(string internal_name, long default_value)
+        private long ReadLongAttribute(string internal_name, long default_value = 0)
         {
             string attribute = input.GetAttribute(internal_name);
 
@@ -1088,7 +1086,7 @@ namespace FTLib
         /// <summary>
         /// Entries are separated by spaces or tabs; any bad entry gives back the whole default.
         /// </summary>
-        private long[] ReadLongArray(string internal_name, long[] default_value)
+        private long[] ReadLongArray(string internal_name, long[] default_value = null)
         {
             string attribute = input.GetAttribute(internal_name);
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO.Compression;
 using System.Xml;
-using FTComponent;
+using static FTLib.FTComponent;
 
 namespace FTLib
 {
@@ -13,7 +13,7 @@ namespace FTLib
         /// Parses text such as "[1 2][3 4 5]" into jagged arrays {1,2} and {3,4,5}. Any parse
         /// failure returns default_value as a whole.
         /// </summary>
-        private long[][] _f47d9_(string internal_name, long[][] default_value)
+        private long[][] _f47d9_(string internal_name, long[][] default_value = null)
         {
             string attr_value = input.GetAttribute(internal_name);
             try
@@ -91,7 +91,7 @@ namespace FTLib
             return default_value;
         }
 
-        private bool _f47de_(string internal_name, bool default_value)
+        private bool ReadBoolAttribute(string internal_name, bool default_value = false)
         {
             string attr_value = input.GetAttribute(internal_name);
             if (attr_value != null)
@@ -107,7 +107,7 @@ namespace FTLib
             return default_value;
         }
 
-        private Color _f47df_(string internal_name, Color default_value)
+        private Color ReadColorAttribute(string internal_name, Color default_value)
         {
             string value = input.GetAttribute(internal_name);
             try
@@ -177,7 +177,7 @@ namespace FTLib
         }
 
         /* FontStyle: Bold, Italic, Regular, Strikeout, Underline */
-        private FontStyle _f47e5_(string internal_name, FontStyle default_value)
+        private FontStyle ReadFontStyleAttribute(string internal_name, FontStyle default_value)
         {
             try
             {
@@ -233,10 +233,10 @@ namespace FTLib
             try
             {
                 m = null;
-                int nm = _f47d5_(_f4681_, 0);
+                int nm = ReadIntegerAttribute(_f4681_, 0);
                 if (nm > 0)
                 {
-                    string type = _f47b9_(_f4576_, _f4682_);
+                    string type = ReadString(_f4576_, _f4682_);
                     m = new byte[nm];
                     if (type == _f4682_)
                     {
@@ -285,16 +285,16 @@ namespace FTLib
                     {
                         if (input.HasAttributes)
                         {
-                            new_layer.name = _f47b9_(_f45ee_, "");
-                            new_layer.description = _f47b9_(_f4612_, "");
-                            new_layer.reference_x = _f47b3_(_f4586_, 0d);
-                            new_layer.reference_y = _f47b3_(_f4587_, 0d);
+                            new_layer.name = ReadString(_f45ee_, "");
+                            new_layer.description = ReadString(_f4612_, "");
+                            new_layer.reference_x = ReadDoubleAttribute(_f4586_, 0d);
+                            new_layer.reference_y = ReadDoubleAttribute(_f4587_, 0d);
                         }
                     }
                     /// polyline
                     else if (input.Name == _f4541_)
                     {
-                        double linewidth = _f32e7_;
+                        double linewidth = SharedResources.StandardLineWidth;
                         Color linecolor = Color.Black;
                         LineStyle linestyle = LineStyle.STY_STDLINE;
                         LineEndCap start_cap = LineEndCap.CAP_NONE;
@@ -302,12 +302,12 @@ namespace FTLib
                         bool closed = false;
                         if (input.HasAttributes)
                         {
-                            linewidth = _f47b3_(_f4547_, _f32e7_);
-                            linecolor = _f47df_(_f4548_, Color.Black);
-                            linestyle = _f47c0_(_f4550_, LineStyle.STY_STDLINE);
-                            start_cap = _f47d3_(_f4551_, LineEndCap.CAP_NONE);
-                            end_cap = _f47d3_(_f4552_, LineEndCap.CAP_NONE);
-                            closed = _f47de_(_f46dc_, false);
+                            linewidth = ReadDoubleAttribute(_f4547_, SharedResources.StandardLineWidth);
+                            linecolor = ReadColorAttribute(_f4548_, Color.Black);
+                            linestyle = ReadLineStyle(_f4550_, LineStyle.STY_STDLINE);
+                            start_cap = ReadLineEndCap(_f4551_, LineEndCap.CAP_NONE);
+                            end_cap = ReadLineEndCap(_f4552_, LineEndCap.CAP_NONE);
+                            closed = ReadBoolAttribute(_f46dc_, false);
                         }
                         if (!input.IsEmptyElement)
                         {
@@ -324,18 +324,18 @@ namespace FTLib
                                     // is why the line is built from arr[0], arr[2] and arr[1],
                                     // arr[3]. A zero-length line with equal ends is dropped.
                                     double[] arr = _f4925_(m, num, 0);
-                                    if (!FTCompare._f3afe_(arr[0], arr[1]) || !FTCompare._f3afe_(arr[2], arr[3]))
+                                    if (!FTCompare.IsEqual(arr[0], arr[1]) || !FTCompare.IsEqual(arr[2], arr[3]))
                                         s.AddLine(arr[0], arr[2], arr[1], arr[3], linewidth, linecolor, linestyle, start_cap, end_cap, closed);
                                 }
                             }
                         }
                         else if (input.HasAttributes)
                         {
-                            PointD p1 = _f47b6_(_f4543_, 0, _f4544_, 0);
+                            PointD p1 = ReadPointD(_f4543_, 0, _f4544_, 0);
                             // The second point falls back to the first, so a missing end point
                             // makes a zero-length line, and that line is not added.
-                            PointD p2 = _f47b6_(_f4545_, p1.X, _f4546_, p1.Y);
-                            if (!FTCompare._f3afe_(p1, p2))
+                            PointD p2 = ReadPointD(_f4545_, p1.X, _f4546_, p1.Y);
+                            if (!FTCompare.IsEqual(p1, p2))
                             {
                                 s.AddLine(p1, p2, linewidth, linecolor, linestyle, start_cap, end_cap, closed);
                             }
@@ -344,34 +344,34 @@ namespace FTLib
                     /// rectangle = bounding box
                     else if ((input.Name == _f4553_) && input.HasAttributes)
                     {
-                        PointD center = _f47b6_(_f4543_, 0, _f4544_, 0);
-                        _s22_ size = _f47b7_(_f4554_, 0, _f4555_, 0);
+                        PointD center = ReadPointD(_f4543_, 0, _f4544_, 0);
+                        _s22_ size = ReadPointF(_f4554_, 0, _f4555_, 0);
                         // Rectangles and images of zero width or height are not added.
-                        if (!FTCompare._f3f6b_(size.Width) && (!FTCompare._f3f6b_(size.Height)))
+                        if (!FTCompare.IsZero(size.Width) && (!FTCompare.IsZero(size.Height)))
                         {
-                            Color fc = _f47df_(_f4548_, Color.Black);
-                            Color fillcolor = _f47df_(_f4556_, Color.Transparent);
-                            Color gc = _f47df_(_f46fc_, fillcolor);
-                            s._f3606_(center, size, _f47b3_(_f4547_, _f32e7_), fc, fillcolor, gc, _f47c0_(_f4550_, LineStyle.STY_STDLINE), _f47c2_(_f46fa_, FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection.None));
+                            Color fc = ReadColorAttribute(_f4548_, Color.Black);
+                            Color fillcolor = ReadColorAttribute(_f4556_, Color.Transparent);
+                            Color gc = ReadColorAttribute(_f46fc_, fillcolor);
+                            s._f3606_(center, size, ReadDoubleAttribute(_f4547_, SharedResources.StandardLineWidth), fc, fillcolor, gc, ReadLineStyle(_f4550_, LineStyle.STY_STDLINE), ReadGratientDirection(_f46fa_, FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection.None));
                         }
                     }
                     /// sub_image
                     else if (input.Name == _f459c_ && input.HasAttributes)
                     {
-                        PointD center = _f47b6_(_f4543_, 0, _f4544_, 0);
-                        _s22_ size = _f47b7_(_f4554_, 0, _f4555_, 0);
-                        if (!FTCompare._f3f6b_(size.Width) && (!FTCompare._f3f6b_(size.Height)))
+                        PointD center = ReadPointD(_f4543_, 0, _f4544_, 0);
+                        _s22_ size = ReadPointF(_f4554_, 0, _f4555_, 0);
+                        if (!FTCompare.IsZero(size.Width) && (!FTCompare.IsZero(size.Height)))
                         {
                             // A non-empty new path counts as internal. Otherwise the image is
                             // looked up by name in _f49d1_, and if nothing is found the image is
                             // skipped.
                             bool internal_path = true;
-                            string new_path = _f47b9_(_f459d_, "");
-                            string old_path = _f47b9_(_f4721_, "");
+                            string new_path = ReadString(_f459d_, "");
+                            string old_path = ReadString(_f4721_, "");
                             if (new_path.Length < 1)
                             {
                                 internal_path = false;
-                                string name = _f47b9_(_f467d_, "");
+                                string name = ReadString(_f467d_, "");
                                 if ((_f49d1_ != null) && (name.Length > 0) && _f49d1_.ContainsKey(name))
                                 {
                                     new_path = _f49d1_[name];
@@ -386,70 +386,70 @@ namespace FTLib
                     /// full_circle
                     else if ((input.Name == _f4559_) && input.HasAttributes)
                     {
-                        PointD center = _f47b6_(_f455b_, 0, _f455c_, 0);
-                        double diameter = _f47b3_(_f455d_, 0);
-                        if (!FTCompare._f3f6b_(diameter))
+                        PointD center = ReadPointD(_f455b_, 0, _f455c_, 0);
+                        double diameter = ReadDoubleAttribute(_f455d_, 0);
+                        if (!FTCompare.IsZero(diameter))
                         {
-                            s._f3608_(center, diameter, _f47b3_(_f4547_, _f32e7_), _f47df_(_f4548_, Color.Black), _f47df_(_f4556_, Color.Transparent), _f47c0_(_f4550_, LineStyle.STY_STDLINE), _f47de_(_f46e3_, true));
+                            s._f3608_(center, diameter, ReadDoubleAttribute(_f4547_, SharedResources.StandardLineWidth), ReadColorAttribute(_f4548_, Color.Black), ReadColorAttribute(_f4556_, Color.Transparent), ReadLineStyle(_f4550_, LineStyle.STY_STDLINE), ReadBoolAttribute(_f46e3_, true));
                         }
                     }
                     /// arc
                     else if (input.Name == _f455e_ && input.HasAttributes)
                     {
-                        PointD center = _f47b6_(_f455b_, 0, _f455c_, 0);
-                        double diameter = _f47b3_(_f455d_, 0);
-                        double start_angle = _f47b3_(_f455f_, 0);
-                        double end_angle = _f47b3_(_f4560_, 0);
+                        PointD center = ReadPointD(_f455b_, 0, _f455c_, 0);
+                        double diameter = ReadDoubleAttribute(_f455d_, 0);
+                        double start_angle = ReadDoubleAttribute(_f455f_, 0);
+                        double end_angle = ReadDoubleAttribute(_f4560_, 0);
                         while (start_angle > 360) start_angle -= 360;
                         while (end_angle    > 360) end_angle -= 360;
 
-                        if (!FTCompare._f3f6b_(diameter) && (!FTCompare._f3afe_(start_angle, end_angle)))
+                        if (!FTCompare.IsZero(diameter) && (!FTCompare.IsEqual(start_angle, end_angle)))
                         {
-                            s._f360a_(center, diameter, start_angle, end_angle, _f47b3_(_f4547_, _f32e7_), _f47df_(_f4548_, Color.Black), _f47df_(_f4556_, Color.Transparent), _f47c0_(_f4550_, LineStyle.STY_STDLINE), _f47d3_(_f4551_, LineEndCap.CAP_NONE), _f47d3_(_f4552_, LineEndCap.CAP_NONE), _f47de_(_f46e3_, true));
+                            s._f360a_(center, diameter, start_angle, end_angle, ReadDoubleAttribute(_f4547_, SharedResources.StandardLineWidth), ReadColorAttribute(_f4548_, Color.Black), ReadColorAttribute(_f4556_, Color.Transparent), ReadLineStyle(_f4550_, LineStyle.STY_STDLINE), ReadLineEndCap(_f4551_, LineEndCap.CAP_NONE), ReadLineEndCap(_f4552_, LineEndCap.CAP_NONE), ReadBoolAttribute(_f46e3_, true));
                         }
                     }
                     /// ellipse
                     else if ((input.Name == _f4561_) && input.HasAttributes)
                     {
-                        PointD center = _f47b6_(_f455b_, 0, _f455c_, 0);
-                        double angle = _f47b3_(_f4562_, 0);
-                        double r1 = _f47b3_(_f4563_, 0);
-                        double r2 = _f47b3_(_f4564_, 0);
-                        if (!FTCompare._f3f6b_(r1) && (!FTCompare._f3f6b_(r2)))
+                        PointD center = ReadPointD(_f455b_, 0, _f455c_, 0);
+                        double angle = ReadDoubleAttribute(_f4562_, 0);
+                        double r1 = ReadDoubleAttribute(_f4563_, 0);
+                        double r2 = ReadDoubleAttribute(_f4564_, 0);
+                        if (!FTCompare.IsZero(r1) && (!FTCompare.IsZero(r2)))
                         {
-                            s._f3609_(center, angle, r1, r2, _f47b3_(_f4547_, _f32e7_), _f47df_(_f4548_, Color.Black), _f47df_(_f4556_, Color.Transparent), _f47c0_(_f4550_, LineStyle.STY_STDLINE), _f47de_(_f46e3_, true));
+                            s._f3609_(center, angle, r1, r2, ReadDoubleAttribute(_f4547_, SharedResources.StandardLineWidth), ReadColorAttribute(_f4548_, Color.Black), ReadColorAttribute(_f4556_, Color.Transparent), ReadLineStyle(_f4550_, LineStyle.STY_STDLINE), ReadBoolAttribute(_f46e3_, true));
                         }
                     }
                     /// elliptic arc
                     else if ((input.Name == _f4565_) && input.HasAttributes)
                     {
-                        PointD center = _f47b6_(_f455b_, 0, _f455c_, 0);
-                        double angle = _f47b3_(_f4562_, 0);
-                        double r1 = _f47b3_(_f4563_, 0);
-                        double r2 = _f47b3_(_f4564_, 0);
-                        double start_angle = _f47b3_(_f455f_, 0);
-                        double end_angle = _f47b3_(_f4560_, 0);
+                        PointD center = ReadPointD(_f455b_, 0, _f455c_, 0);
+                        double angle = ReadDoubleAttribute(_f4562_, 0);
+                        double r1 = ReadDoubleAttribute(_f4563_, 0);
+                        double r2 = ReadDoubleAttribute(_f4564_, 0);
+                        double start_angle = ReadDoubleAttribute(_f455f_, 0);
+                        double end_angle = ReadDoubleAttribute(_f4560_, 0);
                         while (start_angle > 360) start_angle -= 360;
                         while (end_angle > 360) end_angle -= 360;
-                        if (!FTCompare._f3f6b_(r1) && (!FTCompare._f3f6b_(r2)) && (!FTCompare._f3afe_(start_angle, end_angle)))
+                        if (!FTCompare.IsZero(r1) && (!FTCompare.IsZero(r2)) && (!FTCompare.IsEqual(start_angle, end_angle)))
                         {
                             // The value read from _f4564_ is passed once more as a separate
                             // argument after the angles, in addition to r2.
-                            s._f360b_(center, angle, r1, start_angle, end_angle, _f47b3_(_f4564_, 0), _f47b3_(_f4547_, _f32e7_), _f47df_(_f4548_, Color.Black), _f47df_(_f4556_, Color.Transparent), _f47c0_(_f4550_, LineStyle.STY_STDLINE), _f47d3_(_f4551_, LineEndCap.CAP_NONE), _f47d3_(_f4552_, LineEndCap.CAP_NONE), _f47de_(_f46e3_, true));
+                            s._f360b_(center, angle, r1, start_angle, end_angle, ReadDoubleAttribute(_f4564_, 0), ReadDoubleAttribute(_f4547_, SharedResources.StandardLineWidth), ReadColorAttribute(_f4548_, Color.Black), ReadColorAttribute(_f4556_, Color.Transparent), ReadLineStyle(_f4550_, LineStyle.STY_STDLINE), ReadLineEndCap(_f4551_, LineEndCap.CAP_NONE), ReadLineEndCap(_f4552_, LineEndCap.CAP_NONE), ReadBoolAttribute(_f46e3_, true));
                         }
                     }
                     /// polygon
                     else if (input.Name == _f4566_ && input.HasAttributes)
                     {
-                        double linewidth = _f47b3_(_f4547_, _f32e7_);
-                        Color linecolor = _f47df_(_f4548_, Color.Black);
-                        Color fillcolor = _f47df_(_f4556_, Color.Transparent);
-                        LineStyle linestyle = _f47c0_(_f4550_, LineStyle.STY_STDLINE);
-                        LineEndCap start_cap = _f47d3_(_f4551_, LineEndCap.CAP_NONE);
-                        LineEndCap end_cap = _f47d3_(_f4552_, LineEndCap.CAP_NONE);
+                        double linewidth = ReadDoubleAttribute(_f4547_, SharedResources.StandardLineWidth);
+                        Color linecolor = ReadColorAttribute(_f4548_, Color.Black);
+                        Color fillcolor = ReadColorAttribute(_f4556_, Color.Transparent);
+                        LineStyle linestyle = ReadLineStyle(_f4550_, LineStyle.STY_STDLINE);
+                        LineEndCap start_cap = ReadLineEndCap(_f4551_, LineEndCap.CAP_NONE);
+                        LineEndCap end_cap = ReadLineEndCap(_f4552_, LineEndCap.CAP_NONE);
                         if (!input.IsEmptyElement)
                         {
-                            int count_of_points = _f47d5_(_f4617_, 0);
+                            int count_of_points = ReadIntegerAttribute(_f4617_, 0);
                             if (count_of_points > 0)
                             {
                                 // Each point is two doubles of eight bytes; for example 3 points
@@ -468,7 +468,7 @@ namespace FTLib
                                         double[] arr2 = _f4925_(m, count_of_points, count_of_points);
                                         // Two points make a polygon only if they differ; three or
                                         // more points are always kept.
-                                        if (count_of_points > 2 || !FTCompare._f3afe_(arr[0], arr[1]) || !FTCompare._f3afe_(arr2[0], arr2[1]))
+                                        if (count_of_points > 2 || !FTCompare.IsEqual(arr[0], arr[1]) || !FTCompare.IsEqual(arr2[0], arr2[1]))
                                             s._f3605_(arr, arr2, linewidth, linecolor, fillcolor, linestyle, start_cap, end_cap);
                                     }
                                 }
@@ -476,7 +476,7 @@ namespace FTLib
                         }
                         else
                         {
-                            string str_p = _f47b9_(_f4567_, "");
+                            string str_p = ReadString(_f4567_, "");
                             // Points are space-separated "x,y" pairs. A token without exactly two
                             // parts leaves that point at its default value, and a number that
                             // fails to parse drops the whole polygon through the catch.
@@ -492,11 +492,11 @@ namespace FTLib
                                         string[] items = points_ns[i].Split(new char[] { ',' });
                                         if (items.Length == 2)
                                         {
-                                            p[i].X = _f47b2_(double.Parse(items[0], _f138_));
-                                            p[i].Y = _f47b2_(double.Parse(items[1], _f138_));
+                                            p[i].X = CorrectForXmlImprecision(double.Parse(items[0], number_format));
+                                            p[i].Y = CorrectForXmlImprecision(double.Parse(items[1], number_format));
                                         }
                                     }
-                                    if (ptcount > 2 || !FTCompare._f3afe_(p[0], p[1]))
+                                    if (ptcount > 2 || !FTCompare.IsEqual(p[0], p[1]))
                                         s._f3605_(p, linewidth, linecolor, fillcolor, linestyle, start_cap, end_cap);
                                 }
                                 catch { };
@@ -506,15 +506,15 @@ namespace FTLib
                     /// full_point
                     else if (input.Name == _f455a_ && input.HasAttributes)
                     {
-                        s._f360c_(_f47b6_(_f4543_, 0, _f4544_, 0), _f47df_(_f4548_, Color.Black), _f47b9_(_f4624_, null));
+                        s._f360c_(ReadPointD(_f4543_, 0, _f4544_, 0), ReadColorAttribute(_f4548_, Color.Black), ReadString(_f4624_, null));
                     }
                     /// sub_text
                     else if ((input.Name == _f4568_) && input.HasAttributes)
                     {
                         try
                         {
-                            string text_id = _f47b9_(_f45d4_, "");
-                            s._f35fe_ = _f47de_(_f46ee_, false);
+                            string text_id = ReadString(_f45d4_, "");
+                            s._f35fe_ = ReadBoolAttribute(_f46ee_, false);
                             if (text_id.Length > 0)
                             {
                                 // The index is taken before this primitive is appended, so it
@@ -526,19 +526,19 @@ namespace FTLib
                             }
                         }
                         catch { };
-                        s.AddText(_f47b6_(_f4543_, 0, _f4544_, 0), _f47b9_(_f456a_, _f456b_), _f47e5_(_f4550_, FontStyle.Regular), _f47b3_(_f4555_, 10), _f47e3_(_f456c_, FTComponent.ComponentGraphics._f354f_.Left), _f47e4_(_f456d_, FTComponent.ComponentGraphics._f3550_.Center), _f47b3_(_f4564_, 0), _f47b3_(_f456e_, 1), _f47b3_(_f4704_, 1), _f47df_(_f4548_, Color.Black), _f47df_(_f4556_, Color.Transparent), _f47ba_(_f4568_, new string[] { "" }), 0);
+                        s.AddText(ReadPointD(_f4543_, 0, _f4544_, 0), ReadString(_f456a_, _f456b_), ReadFontStyleAttribute(_f4550_, FontStyle.Regular), ReadDoubleAttribute(_f4555_, 10), _f47e3_(_f456c_, FTComponent.ComponentGraphics._f354f_.Left), _f47e4_(_f456d_, FTComponent.ComponentGraphics._f3550_.Center), ReadDoubleAttribute(_f4564_, 0), ReadDoubleAttribute(_f456e_, 1), ReadDoubleAttribute(_f4704_, 1), ReadColorAttribute(_f4548_, Color.Black), ReadColorAttribute(_f4556_, Color.Transparent), ReadStringArray(_f4568_, new string[] { "" }), 0);
                     }
                     /// connector 
                     else if (input.Name == _f456f_ && input.HasAttributes)
                     {
-                        FTObject._c2e5_ connectorType = _f47bb_(_f4576_, FTObject._c2e5_.NA);
+                        FTObject.Domain connectorType = ReadCompLibType(_f4576_, FTObject.Domain.NA);
                         // An electric connector with this extra attribute value is treated as the
                         // single-pole kind.
-                        if (connectorType == FTObject._c2e5_.Electric && _f47b9_(_f4728_, "") == _f4729_)
-                            connectorType = FTObject._c2e5_.ElectricSinglePole;
+                        if (connectorType == FTObject.Domain.Electric && ReadString(_f4728_, "") == _f4729_)
+                            connectorType = FTObject.Domain.ElectricSinglePole;
 
-                        PointD center = _f47b6_(_f455b_, 0, _f455c_, 0);
-                        double diameter = _f47b3_(_f455d_, 0);
+                        PointD center = ReadPointD(_f455b_, 0, _f455c_, 0);
+                        double diameter = ReadDoubleAttribute(_f455d_, 0);
                         FTConnector connector = new FTConnector(connectorType);
                         // The connector is added to the layer before its properties are set, so it
                         // is in _f36d1_ for the relinking step even if it draws nothing.
@@ -547,30 +547,30 @@ namespace FTLib
                         // The extent is twice the stored diameter in each direction; for example a
                         // diameter of 3 gives 6 x 6.
                         connector.GraphProps.extent = new _s22_(2 * diameter, 2 * diameter);
-                        string name = _f47b9_(_f45cf_, null);
+                        string name = ReadString(_f45cf_, null);
                         if (name != null)
                         {
                             connector.name = name;
                         }
-                        string label = _f47b9_(_f4584_, null);
+                        string label = ReadString(_f4584_, null);
                         if (label != null)
                         {
                             connector.label = label;
                         }
-                        string designation = _f47b9_(_f45fe_, null);
+                        string designation = ReadString(_f45fe_, null);
                         if (designation != null)
                         {
                             connector.designation = designation;
                         }
-                        string fluid_array = _f47b9_(_f4735_, null);
+                        string fluid_array = ReadString(_f4735_, null);
                         if (fluid_array != null)
                         {
                             connector._f39ab_ = _f4780_(fluid_array);
-                            connector._f39ac_ = _f47b6_(_f4736_, 0, _f4737_, 0);
+                            connector._f39ac_ = ReadPointD(_f4736_, 0, _f4737_, 0);
                         }
                         // The default is "", so the null test never fails here; only a non-empty
                         // value queues a sub display entry for the caller.
-                        string sub_display_area = _f47b9_(_f45d3_, "");
+                        string sub_display_area = ReadString(_f45d3_, "");
                         if ((sub_display_area != null) && (sub_display_area.Length > 0))
                         {
                             _s5b_ sub_display_count = new _s5b_(connector, sub_display_area);
@@ -578,25 +578,25 @@ namespace FTLib
                         }
 
                         // The subtype is read only when the running program is the Symbol Editor.
-                        if (_f32ec_ == "Symbol Editor")
+                        if (program_name == "Symbol Editor")
                         {
-                            string subtype = _f47b9_(_f45f5_, null);
+                            string subtype = ReadString(_f45f5_, null);
                             if (!string.IsNullOrEmpty(subtype))
                             {
                                 connector._f39a5_ = new FTConnector._c1c0_();
                                 connector._f39a5_._f154a_ = subtype;
                             }
                         }
-                        if (connector._f2836_ == FTObject._c2e5_.Pneumatic)
+                        if (connector._f2836_ == FTObject.Domain.Pneumatic)
                         {
                             // The stored attribute is inverted: a missing attribute reads as true,
                             // so _f39aa_ becomes false.
-                            connector._f39aa_ = !_f47de_(_f46f2_, true);
+                            connector._f39aa_ = !ReadBoolAttribute(_f46f2_, true);
                         }
 
-                        connector.GraphProps.visible = _f47de_(_f462f_, true);
-                        connector.GraphProps._f3999_ = _f47b3_(_f4564_, 0);
-                        bool selected = _f47de_(_f4630_, false);
+                        connector.GraphProps.visible = ReadBoolAttribute(_f462f_, true);
+                        connector.GraphProps._f3999_ = ReadDoubleAttribute(_f4564_, 0);
+                        bool selected = ReadBoolAttribute(_f4630_, false);
                         if (selected)
                         {
                             connector.GraphProps.state = FTConnector._c1c1_.State.Selected;
@@ -605,13 +605,13 @@ namespace FTLib
                         // otherwise the connector keeps its new ID, which the relinking step then
                         // writes into the text.
                         if (_f4757_)
-                            connector.ID = _f47d7_(_f45d0_, connector.ID);
+                            connector.ID = ReadLongAttribute(_f45d0_, connector.ID);
                     }
                     else
                     {
-                        // Unknown elements are passed to _f2b80_ so the reader stays in step with
+                        // Unknown elements are passed to SkipElement so the reader stays in step with
                         // the document.
-                        _f2b80_();
+                        SkipElement();
                     }
 
                     // Only elements that produced a primitive are collected; layer, connector and

@@ -8,130 +8,130 @@ namespace FTLib
     public partial class XMLInOut
     {
         // this is for input
-        void _f4817_(FTComponent component, List<_s5c_> _f49d3_, Dictionary<string, string> old_designation_mapping)
+        void Parse_Attributes(FTComponent component, List<_s5c_> _f49d3_, Dictionary<string, string> old_designation_mapping)
         {
             while (input.Read())
             {
                 if (input.NodeType == XmlNodeType.Element)
                 {
                     if (input.Name == _f45fc_)
-                        component.DKI.part_nr = _f47b9_(_f45e0_, "");
+                        component.DKI.part_nr = ReadString(_f45e0_, "");
                     else if (input.Name == _f45fd_)
-                        component.DKI.sym_name = _f47b9_(_f45e0_, "");
+                        component.DKI.sym_name = ReadString(_f45e0_, "");
                     else if (input.Name == _f45f3_)
-                        component.DKI.domain = _f47b9_(_f45e0_, "");
+                        component.DKI.domain = ReadString(_f45e0_, "");
                     else if (input.Name == _f45fe_)
                     {
                         // The element carries both the designation and an optional identity
                         // reference; a non-empty reference is queued with no attribute so it can
                         // be resolved once the whole file is read.
-                        component.designation = _f47b9_(_f45e0_, "");
-                        string ident = _f47b9_(_f45d3_, "");
+                        component.designation = ReadString(_f45e0_, "");
+                        string ident = ReadString(_f45d3_, "");
                         if (ident != null && ident.Length > 0)
                         {
                             _s5c_ relation = new _s5c_(component, null, ident);
                             _f49d3_.Add(relation);
                         }
-                        component._f340c_._f38df_ = _f47de_(_f4603_, false);
-                        component._f340c_._f319f_ = _f47de_(_f4602_, true);
-                        string func = _f47b9_(_f4604_, null);
+                        component._f340c_.blueprint_object = ReadBoolAttribute(_f4603_, false);
+                        component._f340c_._f319f_ = ReadBoolAttribute(_f4602_, true);
+                        string func = ReadString(_f4604_, null);
                         // The flag is true only when the attribute is absent; an attribute present
                         // but empty clears the flag and leaves the stored value unchanged.
-                        component._f340c_._f38dc_ = func == null;
+                        component._f340c_.inherited_in = func == null;
                         if (func != null && func.Length > 0)
-                            component._f340c_._f125e_ = func;
-                        string behaviour = _f47b9_(_f4605_, null);
+                            component._f340c_.in_id = func;
+                        string behaviour = ReadString(_f4605_, null);
                         // Same rule as the function value: a missing attribute sets the flag, an
                         // empty one clears it without overwriting.
-                        component._f340c_._f38de_ = behaviour == null;
+                        component._f340c_.inherited_loc = behaviour == null;
                         if (behaviour != null && behaviour.Length > 0)
-                            component._f340c_._f1260_ = behaviour;
-                        string termId = _f47b9_(_f4606_, "");
+                            component._f340c_.loc_id = behaviour;
+                        string termId = ReadString(_f4606_, "");
                         if (termId != null && termId.Length > 0)
-                            component._f340c_._f38da_ = termId;
+                            component._f340c_.cm_id = termId;
                         // Product and symbol accept an empty string, unlike the other values, so
                         // an empty attribute still overwrites what was there.
-                        string product = _f47b9_(_f4609_, null);
+                        string product = ReadString(_f4609_, null);
                         if (product != null)
                             component._f340c_._f38d9_ = product;
-                        string symbol = _f47b9_(_f460a_, null);
+                        string symbol = ReadString(_f460a_, null);
                         if (symbol != null)
                             component._f340c_._f38db_ = symbol;
-                        string termKey = _f47b9_(_f4607_, null);
+                        string termKey = ReadString(_f4607_, null);
                         // Same absent-versus-empty rule as the function and behaviour values
                         // above.
-                        component._f340c_._f38dd_ = termKey == null;
+                        component._f340c_.inherited_circ = termKey == null;
                         if (termKey != null && termKey.Length > 0)
-                            component._f340c_._f125f_ = termKey;
-                        FTComponent.DesignatingSystem ds = _f47be_(_f4608_, FTComponent.DesignatingSystem._e19e_);
+                            component._f340c_.circ_id = termKey;
+                        FTComponent.DesignatingSystem ds = ReadCompDesignatingSystem(_f4608_, FTComponent.DesignatingSystem.Standard);
                         component._f340c_.designating_system = ds;
-                        string beta = _f47b9_(_f45ac_, "");
+                        string beta = ReadString(_f45ac_, "");
                         if (!string.IsNullOrEmpty(beta))
                             component._f340c_._f1ca4_ = beta;
                         // The numeric value is read only when one of these two reader flags is
                         // set; otherwise it keeps its current value.
                         if (_f4757_ || _f4758_)
                         {
-                            component._f340c_._f14a5_ = _f47d7_(_f45ad_, 0L);
+                            component._f340c_.designation_id = ReadLongAttribute(_f45ad_, 0L);
                         }
                     }
                     else if (input.Name == _f4612_)
                     {
                         // For this object type the text goes to the attached object's designation;
                         // every other component keeps it as its description.
-                        if (component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_.designation = _f47b9_(_f45e0_, "");
+                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
+                            component._e15a_.designation = ReadString(_f45e0_, "");
                         else
-                            component.DKI.description = _f47b9_(_f45e0_, "");
+                            component.DKI.description = ReadString(_f45e0_, "");
                     }
                     else if (input.Name == _f45ab_)
                     {
-                        component.DKI._f1c1c_ = _f47b9_(_f45e0_, null);
+                        component.DKI._f1c1c_ = ReadString(_f45e0_, null);
                     }
                     else if (input.Name == _f4650_)
                     {
                         // Ignored unless the component is of this type with its attached object
                         // present; the following elements keep the same rule.
-                        if (component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_._f1050_ = _f47b9_(_f45e0_, "");
+                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
+                            component._e15a_._f1050_ = ReadString(_f45e0_, "");
                     }
                     else if (input.Name == _f46c9_)
                     {
-                        if (component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_._f3431_._f342d_ = _f47b9_(_f45d4_, "");
+                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
+                            component._e15a_._f3431_._f342d_ = ReadString(_f45d4_, "");
                     }
                     else if (input.Name == _f46ca_)
                     {
-                        if (component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_._f3432_._f342d_ = _f47b9_(_f45d4_, "");
+                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
+                            component._e15a_._f3432_._f342d_ = ReadString(_f45d4_, "");
                     }
                     else if (input.Name == _f46cd_)
                     {
-                        if (component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_._f2858_ = _f47de_(_f45e0_, false);
+                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
+                            component._e15a_._f2858_ = ReadBoolAttribute(_f45e0_, false);
                     }
                     else if (input.Name == _f46cf_)
                     {
-                        if (component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_._f1251_ = _f47de_(_f45e0_, true);
+                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
+                            component._e15a_._f1251_ = ReadBoolAttribute(_f45e0_, true);
                     }
                     else if (input.Name == _f4726_)
                     {
-                        if (component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_._f38fd_ = _f47de_(_f45e0_, false);
+                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
+                            component._e15a_._f38fd_ = ReadBoolAttribute(_f45e0_, false);
                     }
                     else if (input.Name == _f4581_)
                     {
                         // A missing or unreadable level falls back to 1, not 0.
-                        if (component._f34c1_ == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_.level = _f47d5_(_f45e0_, 1);
+                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
+                            component._e15a_.level = ReadIntegerAttribute(_f45e0_, 1);
                     }
                     else if (input.Name == _f45de_ && input.HasAttributes)
                     {
-                        string name = _f47b9_(_f45cf_, "");
-                        string unit = _f47b9_(_f45ee_, "");
-                        string val = _f47b9_(_f45e0_, "");
-                        string editable = _f47b9_(_f4624_, "");
+                        string name = ReadString(_f45cf_, "");
+                        string unit = ReadString(_f45ee_, "");
+                        string val = ReadString(_f45e0_, "");
+                        string editable = ReadString(_f4624_, "");
                         FTComponent.ComponentAttribute ca = null;
                         // A named attribute updates the standard attribute set; an unnamed one
                         // becomes a user attribute unless its unit equals the reserved constant.
@@ -139,19 +139,19 @@ namespace FTLib
                         {
                             ca = component.DKI.SetAttribute(name, unit, val, editable);
                         }
-                        else if (unit != FTConst._f3ee0_)
+                        else if (unit != FTConst.RefLocation)
                         {
                             // The user attribute list is created only when the first unnamed
                             // attribute appears, so it stays null for components without any.
                             if (component.UserAttributes == null)
                                 component.UserAttributes = new List<FTComponent.ComponentAttribute>();
-                            string ret = _f47b9_(_f45d1_, "");
+                            string ret = ReadString(_f45d1_, "");
                             // A value starting with "~" replaces the unit, so the new user
                             // attribute carries that value in place of the unit.
                             if (ret.StartsWith("~"))
                                 unit = ret;
                             ca = new FTComponent.ComponentAttribute(unit, val, editable);
-                            ca._f3884_ = _f47de_(_f4625_, false);
+                            ca._f3884_ = ReadBoolAttribute(_f4625_, false);
                             component.UserAttributes.Add(ca);
                         }
                         // When neither branch above ran, ca is still null here and this code
@@ -160,20 +160,20 @@ namespace FTLib
                         {
                             // With this flag set the file's ID is taken over directly, and the
                             // attribute's own ID is the default.
-                            ca.ID = _f47d7_(_f45d0_, ca.ID);
+                            ca.ID = ReadLongAttribute(_f45d0_, ca.ID);
                         }
                         else
                         {
                             // Otherwise the file's ID is only recorded in the mapping, so later
                             // references can find this attribute; IDs of 0 or below are not
                             // mapped.
-                            long attr_ID = _f47d7_(_f45d0_, -1L);
+                            long attr_ID = ReadLongAttribute(_f45d0_, -1L);
                             if (attr_ID > 0)
                                 attrib_id_mapping[attr_ID] = ca;
                         }
                         // A non-empty identity reference is queued together with the attribute, to
                         // be resolved after loading.
-                        string ident = _f47b9_(_f45d3_, "");
+                        string ident = ReadString(_f45d3_, "");
                         if (ident != null && ident.Length > 0)
                         {
                             _s5c_ ri = new _s5c_(component, ca, ident);
@@ -183,7 +183,7 @@ namespace FTLib
                     else
                     {
                         // skip over unknown elements
-                        _f2b80_();
+                        SkipElement();
                     }
                 }
                 else if (input.NodeType == XmlNodeType.EndElement)
@@ -207,19 +207,19 @@ namespace FTLib
                         if (input.HasAttributes)
                         {
                             _c219_ variation = new _c219_();
-                            variation._f526_ = _f47b9_(_f460f_, null);
-                            variation.symbol = _f47b9_(_f45ee_, "");
-                            variation.connector = _f47b9_(_f456f_, "");
+                            variation._f526_ = ReadString(_f460f_, null);
+                            variation.symbol = ReadString(_f45ee_, "");
+                            variation.connector = ReadString(_f456f_, "");
                             // A missing count defaults to 1.
-                            variation.count = _f47d5_(_f4571_, 1);
-                            variation._f3d36_ = _f47b9_(_f4572_, null);
+                            variation.count = ReadIntegerAttribute(_f4571_, 1);
+                            variation._f3d36_ = ReadString(_f4572_, null);
                             variations.Add(variation);
                         }
                     }
                     else
                     {
                         // skip over unknown elements
-                        _f2b80_();
+                        SkipElement();
                     }
                 }
                 else if (input.NodeType == XmlNodeType.EndElement)
@@ -240,22 +240,22 @@ namespace FTLib
                     if (input.Name == _f4576_)
                     {
                         if (input.HasAttributes)
-                            component._f394c_._f526_ = _f47b9_(_f45e0_, "");
+                            component._f394c_._f526_ = ReadString(_f45e0_, "");
                     }
                     else if (input.Name == _f460c_)
                     {
                         if (input.HasAttributes)
-                            component._f394c_._f3878_ = _f47de_(_f45e0_, false);
+                            component._f394c_._f3878_ = ReadBoolAttribute(_f45e0_, false);
                     }
                     else if (input.Name == _f460d_)
                     {
                         if (input.HasAttributes)
-                            component._f394c_._f3876_ = _f47de_(_f45e0_, false);
+                            component._f394c_._f3876_ = ReadBoolAttribute(_f45e0_, false);
                     }
                     else if (input.Name == _f4750_)
                     {
                         if (input.HasAttributes)
-                            component._f394c_._f3877_ = _f47de_(_f45e0_, false);
+                            component._f394c_._f3877_ = ReadBoolAttribute(_f45e0_, false);
                     }
                     else if (input.Name == _f4744_)
                     {
@@ -267,7 +267,7 @@ namespace FTLib
                     else
                     {
                         // skip over unknown elements
-                        _f2b80_();
+                        SkipElement();
                     }
                 }
                 else if (input.NodeType == XmlNodeType.EndElement)
@@ -287,38 +287,38 @@ namespace FTLib
                     if (input.Name == _f4576_)
                     {
                         if (input.HasAttributes)
-                            con._f39a5_._f154a_ = _f47b9_(_f45e0_, "");
+                            con._f39a5_._f154a_ = ReadString(_f45e0_, "");
                     }
                     else if (input.Name == _f4522_)
                     {
                         if (input.HasAttributes)
-                            con._f39a5_._f398b_ = _f47b9_(_f45e0_, _f4523_) == _f4525_ ? false : true;
+                            con._f39a5_._f398b_ = ReadString(_f45e0_, _f4523_) == _f4525_ ? false : true;
                     }
                     else if (input.Name == _f462e_)
                     {
                         if (input.HasAttributes)
-                            con._f39a5_.editable = _f47de_(_f45e0_, false);
+                            con._f39a5_.editable = ReadBoolAttribute(_f45e0_, false);
                     }
                     else if (input.Name == _f4602_)
                     {
                         if (input.HasAttributes)
-                            con._f39a5_._f319f_ = _f47de_(_f45e0_, true);
+                            con._f39a5_._f319f_ = ReadBoolAttribute(_f45e0_, true);
                     }
                     else if (input.Name == _f4727_)
                     {
                         if (input.HasAttributes)
-                            con._f39a5_._f3987_ = _f47de_(_f45e0_, false);
+                            con._f39a5_._f3987_ = ReadBoolAttribute(_f45e0_, false);
                     }
                     else if (input.Name == _f4612_)
                     {
                         if (input.HasAttributes)
-                            con._f39a5_.description = _f47b9_(_f45e0_, "");
+                            con._f39a5_.description = ReadString(_f45e0_, "");
                     }
                     else if (input.Name == _f4611_)
                     {
                         if (input.HasAttributes)
                         {
-                            con._f39a5_._f3986_ = _f47de_(_f45e0_, false);
+                            con._f39a5_._f3986_ = ReadBoolAttribute(_f45e0_, false);
                             // When set, the connector takes over its component's designation; if
                             // that lookup throws, the connector's designation stays as it was.
                             if (con._f39a5_._f3986_)
@@ -336,13 +336,13 @@ namespace FTLib
                     else if (input.Name == _f46cb_)
                     {
                         // The network name is stored even when empty, clearing any earlier name.
-                        string network = _f47b9_(_f45e0_, "");
+                        string network = ReadString(_f45e0_, "");
                         con._f39a5_._f342d_ = network;
                         if (_f4757_ || _f4758_)
                         {
-                            con._f39a5_._f10db_ = _f47d7_(_f46c9_, 0L);
+                            con._f39a5_._f10db_ = ReadLongAttribute(_f46c9_, 0L);
                         }
-                        string sidenr = _f47b9_(_f46cc_, "");
+                        string sidenr = ReadString(_f46cc_, "");
                         if (!string.IsNullOrEmpty(sidenr))
                         {
                             try
@@ -361,7 +361,7 @@ namespace FTLib
                     else
                     {
                         // skip over unknown elements
-                        _f2b80_();
+                        SkipElement();
                     }
                 }
                 else if (input.NodeType == XmlNodeType.EndElement)
@@ -384,13 +384,13 @@ namespace FTLib
                         if (input.HasAttributes)
                         {
                             // get the attributes of an eventlistener entry
-                            string mouseEvent = _f47b9_(_f4576_, null);
-                            string mouseBtn = _f47b9_(_f467a_, null);
-                            string functionName = _f47b9_(_f45d2_, null);
+                            string mouseEvent = ReadString(_f4576_, null);
+                            string mouseBtn = ReadString(_f467a_, null);
+                            string functionName = ReadString(_f45d2_, null);
                             // The function name has a second attribute used as a fallback when the
                             // first is missing.
                             if (functionName == null)
-                                functionName = _f47b9_(_f4678_, null);
+                                functionName = ReadString(_f4678_, null);
                             
                             // An entry missing its event, button or function name is dropped
                             // without notice.
@@ -439,7 +439,7 @@ namespace FTLib
                     else
                     {
                         // skip over unknown elements
-                        _f2b80_();
+                        SkipElement();
                     }
                 }
                 else if (input.NodeType == XmlNodeType.EndElement)

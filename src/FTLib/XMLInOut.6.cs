@@ -17,52 +17,52 @@ namespace FTLib
             if (input.HasAttributes)
             {
                 FTComponent _f48f4_ = new FTComponent(FTObject.ObjectType.Component);
-                FTCircuit._c16f_ _f4996_ = null;
-                FTCircuit._c166_ _f4997_ = null;
-                FTCircuit._c167_ _f4998_ = null;
-                FTCircuit._c16c_ _f4999_ = null;
-                FTCircuit._c16d_ _f499a_ = null, _f499b_ = null;
-                FTCircuit._c16e_ _f499c_ = null;
-                FTCircuit._c165_ _f499d_ = null;
-                FTCircuit._c164_ _f499e_ = null;
-                FTKB._c1e1_ par = null;
+                FTCircuit.SelectedAttribsList _f4996_ = null;
+                FTCircuit.GenericAttribs _f4997_ = null;
+                FTCircuit.CircuitAttribs _f4998_ = null;
+                FTCircuit.CableList _f4999_ = null;
+                FTCircuit.ConnectionList _f499a_ = null, _f499b_ = null;
+                FTCircuit.SwitchingElementsTable _f499c_ = null;
+                FTCircuit.FlexList _f499d_ = null;
+                FTCircuit.Table _f499e_ = null;
+                FTKB.FTClass par = null;
                 string[] svg_vendor_description_languages = null;
                 string linked_designation = null;
-                string this_designation = _f47b9_(_f45cf_, "");
+                string this_designation = ReadString(_f45cf_, "");
                 bool is_old_drawing = false;
                 // Old drawings skip text, detail, enclosure, terminal, cable, line-style and the
                 // other nested blocks below.
-                if (input.Name == _f4574_) { _f48f4_._f34c1_ = FTObject.ObjectType._e15b_; is_old_drawing = true; }
-                else if (input.Name == _f4575_) { _f48f4_._f34c1_ = FTObject.ObjectType._e15b_; _f48f4_._f38a6_ = true; _f48f4_._f38aa_ = _f47de_(_f4647_, false); }
-                else if (input.Name == _f4573_) _f48f4_._f34c1_ = FTObject.ObjectType.Text;
-                else if (input.Name == _f4645_) _f48f4_._f34c1_ = FTObject.ObjectType._ec8_;
-                else if (input.Name == _f4646_) _f48f4_._f34c1_ = FTObject.ObjectType.Table;
-                else if (input.Name == _f464c_) _f48f4_._f34c1_ = FTObject.ObjectType._e15a_;
-                else if (input.Name == _f4650_) _f48f4_._f34c1_ = FTObject.ObjectType.TerminalStrip;
-                else if (input.Name == _f4652_) _f48f4_._f34c1_ = FTObject.ObjectType._e160_;
-                else if (input.Name == _f45aa_) _f48f4_._f34c1_ = FTObject.ObjectType.Cable;
-                else if (input.Name == _f464b_) _f48f4_._f34c1_ = FTObject.ObjectType._e161_;
-                else if (input.Name == _f4649_) _f48f4_._f34c1_ = FTObject.ObjectType._e162_;
-                else if (input.Name == _f464a_) _f48f4_._f34c1_ = FTObject.ObjectType._e163_;
-                else if (input.Name == _f46f5_) _f48f4_._f34c1_ = FTObject.ObjectType._e164_;
+                if (input.Name == _f4574_) { _f48f4_.ObjType = FTObject.ObjectType._e15b_; is_old_drawing = true; }
+                else if (input.Name == _f4575_) { _f48f4_.ObjType = FTObject.ObjectType._e15b_; _f48f4_._f38a6_ = true; _f48f4_._f38aa_ = ReadBoolAttribute(_f4647_, false); }
+                else if (input.Name == _f4573_) _f48f4_.ObjType = FTObject.ObjectType.Text;
+                else if (input.Name == _f4645_) _f48f4_.ObjType = FTObject.ObjectType._ec8_;
+                else if (input.Name == _f4646_) _f48f4_.ObjType = FTObject.ObjectType.Table;
+                else if (input.Name == _f464c_) _f48f4_.ObjType = FTObject.ObjectType._e15a_;
+                else if (input.Name == _f4650_) _f48f4_.ObjType = FTObject.ObjectType.TerminalStrip;
+                else if (input.Name == _f4652_) _f48f4_.ObjType = FTObject.ObjectType._e160_;
+                else if (input.Name == _f45aa_) _f48f4_.ObjType = FTObject.ObjectType.Cable;
+                else if (input.Name == _f464b_) _f48f4_.ObjType = FTObject.ObjectType._e161_;
+                else if (input.Name == _f4649_) _f48f4_.ObjType = FTObject.ObjectType._e162_;
+                else if (input.Name == _f464a_) _f48f4_.ObjType = FTObject.ObjectType._e163_;
+                else if (input.Name == _f46f5_) _f48f4_.ObjType = FTObject.ObjectType._e164_;
 
-                var is_sub_component = _f47de_(_f4620_);
+                var is_sub_component = ReadBoolAttribute(_f4620_);
                 string det_component_designation = "<...>";
                 if (is_sub_component)
-                    det_component_designation = _f47b9_(_f45e0_, det_component_designation);
+                    det_component_designation = ReadString(_f45e0_, det_component_designation);
                 // The frame style is read only when frames are enabled and defaults to a
                 // rectangle. Otherwise there is no frame.
-                var show_details_frame = _f47de_(_f4623_) ? _f47bd_("frame-type", FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect) : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
-                var show_det_comp_border = _f47de_(_f4689_, true);
-                var show_det_comp_marked = _f47de_(_f468a_, false);
-                var det_comp_bg_image_name = _f47b9_("bg-image");
+                var show_details_frame = ReadBoolAttribute(_f4623_) ? ReadTextFrameStyle("frame-type", FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect) : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
+                var show_det_comp_border = ReadBoolAttribute(_f4689_, true);
+                var show_det_comp_marked = ReadBoolAttribute(_f468a_, false);
+                var det_comp_bg_image_name = ReadString("bg-image");
                 long[] connector_indices = null;
                 long[][] thread_indices = null;
                 // Both formats read thread indices as well. An empty thread array is normalised to
                 // null so later checks only need a null test.
                 if (_f4757_ || _f4758_)
                 {
-                    connector_indices = _f47d8_(_f4590_);
+                    connector_indices = ReadLongArray(_f4590_);
                     thread_indices = _f47d9_(_f4738_);
                     if (thread_indices != null && thread_indices.Length < 1)
                         thread_indices = null;
@@ -82,22 +82,22 @@ namespace FTLib
                 }
                 else
                 {
-                    connector_indices = _f47d8_(_f4590_);
+                    connector_indices = ReadLongArray(_f4590_);
                     if (connector_indices != null)
                         link_mapping[_f48f4_] = connector_indices;
                 }
 
-                if (_f48f4_._f34c1_ == FTObject.ObjectType.Text)
-                    _f48f4_._f388d_ = _f47d7_(_f4705_);
+                if (_f48f4_.ObjType == FTObject.ObjectType.Text)
+                    _f48f4_._f388d_ = ReadLongAttribute(_f4705_);
 
                 if (_f475a_)
                 {
-                    string printable_part_no = _f47b9_(_f46a6_);
+                    string printable_part_no = ReadString(_f46a6_);
                     if (!string.IsNullOrEmpty(printable_part_no))
-                        _f48f4_._f34c0_ = printable_part_no;
+                        _f48f4_.Name = printable_part_no;
                 }
 
-                var graph_props_key = _f47b9_(_f458e_, "");
+                var graph_props_key = ReadString(_f458e_, "");
                 if (graph_props_key != null && graph_props_key.Length > 0)
                 {
                     if (_f49d0_.ContainsKey(graph_props_key))
@@ -112,7 +112,7 @@ namespace FTLib
                     }
                 }
 
-                var my_mod = _f47b9_(_f46ef_, "");
+                var my_mod = ReadString(_f46ef_, "");
                 if (my_mod != null && my_mod.Length > 0 && mod_map.ContainsKey(my_mod))
                 {
                     _f48f4_._f3406_._f3849_ = mod_map[my_mod];
@@ -122,11 +122,11 @@ namespace FTLib
                         _f48f4_._f3406_._f3849_ = null;
                 }
 
-                if (_f4259_)
+                if (legacy_format)
                 {
                     try
                     {
-                        var linked_symbol_ref = _f47b9_("symbol-lib-ref", "");
+                        var linked_symbol_ref = ReadString("symbol-lib-ref", "");
                         // Library keys are looked up in lower case, so the reference matches
                         // regardless of case.
                         if (sym_lib_graphics != null && linked_symbol_ref.Length > 0)
@@ -143,7 +143,7 @@ namespace FTLib
                                     // Among matching candidates, the one with the highest count
                                     // for the pneumatic kind wins. On a tie the first one found is
                                     // kept.
-                                    if ((lc._f34c1_ == FTObject.ObjectType.Component && !lc._f38b5_ || lc._f38a6_) && lc._f38d5_ && (string.IsNullOrEmpty(lc.DKI.sym_name) || lc.DKI.sym_name == linked_symbol_ref || lc.GroupParent == null) && (sym_comp == null || lc._f3967_(FTObject._c2e5_.Pneumatic) > sym_comp._f3967_(FTObject._c2e5_.Pneumatic)))
+                                    if ((lc.ObjType == FTObject.ObjectType.Component && !lc._f38b5_ || lc._f38a6_) && lc._f38d5_ && (string.IsNullOrEmpty(lc.DKI.sym_name) || lc.DKI.sym_name == linked_symbol_ref || lc.GroupParent == null) && (sym_comp == null || lc._f3967_(FTObject.Domain.Pneumatic) > sym_comp._f3967_(FTObject.Domain.Pneumatic)))
                                         sym_comp = lc;
                                 }
 
@@ -167,30 +167,30 @@ namespace FTLib
                                 // A missing library symbol marks the component NA, which keeps it
                                 // out of registration further down. The reference is recorded in
                                 // the shared missing-symbol table.
-                                _f48f4_._f34c1_ = FTObject.ObjectType.NA;
+                                _f48f4_.ObjType = FTObject.ObjectType.NA;
                                 SharedResources.symbols_missing[linked_symbol_ref] = true;
                             }
 
                         try
                         {
                             _f48f4_._f352a_ = this_designation;
-                            var sub_of_designation = _f47b9_("sub-of", "");
+                            var sub_of_designation = ReadString("sub-of", "");
                             if (!string.IsNullOrEmpty(sub_of_designation))
                             {
-                                _f48f4_._f340c_._f38df_ = true;
+                                _f48f4_._f340c_.blueprint_object = true;
                                 _f48f4_._f340c_._f1ca4_ = sub_of_designation;
                             }
 
-                            var secondary_of_designation = _f47b9_("secondary-of", "");
+                            var secondary_of_designation = ReadString("secondary-of", "");
                             if (!string.IsNullOrEmpty(secondary_of_designation))
                             {
-                                _f48f4_._f340c_._f38df_ = true;
+                                _f48f4_._f340c_.blueprint_object = true;
                                 _f48f4_._f1ca5_ = secondary_of_designation;
                                 _f48f4_._f1247_ = false;
                             }
                         }
                         catch { }
-                        var ver_pos = _f47b3_("vertical-position", 0);
+                        var ver_pos = ReadDoubleAttribute("vertical-position", 0);
                         if (ver_pos != 0)
                         {
                             // Integer steps count 1200 units and the fractional part is scaled by
@@ -202,15 +202,15 @@ namespace FTLib
                             _f48f4_._f38b0_()._f38c7_(0, py - _f48f4_.GraphProps.origin.Y);
                         }
 
-                        var page_break = _f47de_("page-break");
+                        var page_break = ReadBoolAttribute("page-break");
                         if (page_break)
                             _f48f4_.GraphProps._f3552_ = true;
-                        _f48f4_.GraphProps._f3557_ = _f47b3_("margin-left", 0);
-                        _f48f4_.GraphProps._f3558_ = _f47b3_("margin-right", 0);
-                        _f48f4_.GraphProps._f3559_ = _f47b3_("margin-top", 0);
-                        _f48f4_.GraphProps._f355a_ = _f47b3_("margin-bottom", 0);
+                        _f48f4_.GraphProps._f3557_ = ReadDoubleAttribute("margin-left", 0);
+                        _f48f4_.GraphProps._f3558_ = ReadDoubleAttribute("margin-right", 0);
+                        _f48f4_.GraphProps._f3559_ = ReadDoubleAttribute("margin-top", 0);
+                        _f48f4_.GraphProps._f355a_ = ReadDoubleAttribute("margin-bottom", 0);
 
-                        var dock = _f47b9_("dock", "");
+                        var dock = ReadString("dock", "");
                         if (!string.IsNullOrEmpty(dock))
                         {
                             if (dock == "left") _f48f4_.GraphProps.dock = ADJUSTMENTTYPE.ADJ_LEFT;
@@ -218,7 +218,7 @@ namespace FTLib
                             if (dock == "smart-left") _f48f4_.GraphProps.dock = ADJUSTMENTTYPE.ADJ_SMART_LEFT;
                         }
 
-                        var description = _f47b9_(_f4612_, "");
+                        var description = ReadString(_f4612_, "");
                         if (!string.IsNullOrEmpty(description))
                             _f48f4_.DKI.description = description;
                     }
@@ -227,7 +227,7 @@ namespace FTLib
 
                 if (_f4757_)
                 {
-                    var link_part = _f47b9_(_f45cf_, "");
+                    var link_part = ReadString(_f45cf_, "");
                     // The ID is the designation without its first character, for example "X17"
                     // gives 17. If parsing fails, the existing ID stays.
                     if (link_part.Length > 0)
@@ -238,58 +238,58 @@ namespace FTLib
 
                 // Enclosure regions always get false. A component with _f3529_ set keeps an
                 // existing false. All others take the attribute, which defaults to true.
-                if (_f48f4_._f34c1_ == FTObject.ObjectType._e15a_)//Components.EnclosureRegion
+                if (_f48f4_.ObjType == FTObject.ObjectType._e15a_)//Components.EnclosureRegion
                     _f48f4_._f1247_ = false;
                 else if (_f48f4_._f3529_ && !_f48f4_._f1247_)
                     _f48f4_._f1247_ = false;
                 else
-                    _f48f4_._f1247_ = _f47de_(_f4645_, true);
+                    _f48f4_._f1247_ = ReadBoolAttribute(_f4645_, true);
 
                 // Library-linked components are moved as a whole, so connectors and children
                 // follow the new origin. Otherwise only the origin values are set.
-                if (_f4259_)
+                if (legacy_format)
                 {
-                    _f48f4_._f38b0_()._f38c7_(_f47b3_(_f4543_, _f48f4_.GraphProps.origin.X) - _f48f4_.GraphProps.origin.X, _f47b3_(_f4544_, _f48f4_.GraphProps.origin.Y) - _f48f4_.GraphProps.origin.Y);
+                    _f48f4_._f38b0_()._f38c7_(ReadDoubleAttribute(_f4543_, _f48f4_.GraphProps.origin.X) - _f48f4_.GraphProps.origin.X, ReadDoubleAttribute(_f4544_, _f48f4_.GraphProps.origin.Y) - _f48f4_.GraphProps.origin.Y);
                 }
                 else
                 {
-                    _f48f4_.GraphProps.origin.X = _f47b3_(_f4543_, _f48f4_.GraphProps.origin.X);
-                    _f48f4_.GraphProps.origin.Y = _f47b3_(_f4544_, _f48f4_.GraphProps.origin.Y);
+                    _f48f4_.GraphProps.origin.X = ReadDoubleAttribute(_f4543_, _f48f4_.GraphProps.origin.X);
+                    _f48f4_.GraphProps.origin.Y = ReadDoubleAttribute(_f4544_, _f48f4_.GraphProps.origin.Y);
                 }
-                _f48f4_.GraphProps.extent.Width = _f47b3_(_f4554_, _f48f4_.GraphProps.extent.Width);
-                _f48f4_.GraphProps.extent.Height = _f47b3_(_f4555_, _f48f4_.GraphProps.extent.Height);
+                _f48f4_.GraphProps.extent.Width = ReadDoubleAttribute(_f4554_, _f48f4_.GraphProps.extent.Width);
+                _f48f4_.GraphProps.extent.Height = ReadDoubleAttribute(_f4555_, _f48f4_.GraphProps.extent.Height);
 
-                _f48f4_.GraphProps._f247_ = _f47b4_(_f4588_, 1.0);
-                _f48f4_.GraphProps._f248_ = _f47b4_(_f4589_, 1.0);
+                _f48f4_.GraphProps.scale_x = ReadZeroDoubleAttribute(_f4588_, 1.0);
+                _f48f4_.GraphProps.scale_y = ReadZeroDoubleAttribute(_f4589_, 1.0);
 
                 if (_f48f4_._f38a6_)
                 {
-                    _f48f4_.GraphProps._f3540_ = _f47b4_(_f474e_, 1.0);
-                    _f48f4_.GraphProps._f3541_ = _f47b4_(_f474f_, 1.0);
+                    _f48f4_.GraphProps._f3540_ = ReadZeroDoubleAttribute(_f474e_, 1.0);
+                    _f48f4_.GraphProps._f3541_ = ReadZeroDoubleAttribute(_f474f_, 1.0);
                 }
 
-                _f48f4_.GraphProps.rotation = _f47b3_(_f4564_, 0.0);
-                _f48f4_.GraphProps.layer = _f47d5_(_f462d_, 1);
-                _f48f4_.GraphProps.visible = _f47de_(_f462f_, true);
-                _f48f4_.GraphProps._f3ff_ = _f47de_(_f46f0_, false);
-                _f48f4_.GraphProps.snap_left = _f47d5_(_f470b_, _f48f4_.GraphProps.snap_left);
-                _f48f4_.GraphProps.snap_top = _f47d5_(_f470c_, _f48f4_.GraphProps.snap_top);
-                _f48f4_.GraphProps.snap_right = _f47d5_(_f470d_, _f48f4_.GraphProps.snap_right);
-                _f48f4_.GraphProps.snap_bottom = _f47d5_(_f470e_, _f48f4_.GraphProps.snap_bottom);
+                _f48f4_.GraphProps.rotation = ReadDoubleAttribute(_f4564_, 0.0);
+                _f48f4_.GraphProps.layer = ReadIntegerAttribute(_f462d_, 1);
+                _f48f4_.GraphProps.visible = ReadBoolAttribute(_f462f_, true);
+                _f48f4_.GraphProps._f3ff_ = ReadBoolAttribute(_f46f0_, false);
+                _f48f4_.GraphProps.snap_left = ReadIntegerAttribute(_f470b_, _f48f4_.GraphProps.snap_left);
+                _f48f4_.GraphProps.snap_top = ReadIntegerAttribute(_f470c_, _f48f4_.GraphProps.snap_top);
+                _f48f4_.GraphProps.snap_right = ReadIntegerAttribute(_f470d_, _f48f4_.GraphProps.snap_right);
+                _f48f4_.GraphProps.snap_bottom = ReadIntegerAttribute(_f470e_, _f48f4_.GraphProps.snap_bottom);
                 // Terminal strips and the _e160_ type are always hidden, whatever the visible
                 // attribute says.
-                if (_f48f4_._f34c1_ == FTObject.ObjectType.TerminalStrip || _f48f4_._f34c1_ == FTObject.ObjectType._e160_)
+                if (_f48f4_.ObjType == FTObject.ObjectType.TerminalStrip || _f48f4_.ObjType == FTObject.ObjectType._e160_)
                     _f48f4_.GraphProps.visible = false;
-                if (_f47de_(_f4630_, false))
+                if (ReadBoolAttribute(_f4630_, false))
                     _f48f4_.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
-                _f48f4_.GraphProps.color = _f47df_(_f4548_, Color.Transparent);
-                _f48f4_.GraphProps._f355b_ = _f47d4_(_f4699_, FTComponent.ComponentGraphics.ZLocation.Symbols);
-                _f48f4_.GraphProps._f355c_ = (FTComponent.ComponentGraphics._f3551_)_f47d5_(_f46d3_, 0);
-                var _pb_r_s_id = _f47d7_(_f45b2_, 0);
+                _f48f4_.GraphProps.color = ReadColorAttribute(_f4548_, Color.Transparent);
+                _f48f4_.GraphProps._f355b_ = ReadCompZLocation(_f4699_, FTComponent.ComponentGraphics.ZLocation.Symbols);
+                _f48f4_.GraphProps._f355c_ = (FTComponent.ComponentGraphics._f3551_)ReadIntegerAttribute(_f46d3_, 0);
+                var _pb_r_s_id = ReadLongAttribute(_f45b2_, 0);
                 // This is keyed by component ID. Dictionary.Add throws if the same ID is added
                 // twice.
                 if (_pb_r_s_id > 0) logo_box_refs.Add(_f48f4_.ID, _pb_r_s_id);
-                var _naked_s2d_text_width = _f47b9_(_f45af_, "");
+                var _naked_s2d_text_width = ReadString(_f45af_, "");
                 if (!string.IsNullOrEmpty(_naked_s2d_text_width))
                 {
                     _f48f4_._f1ca5_ = _naked_s2d_text_width;
@@ -299,24 +299,24 @@ namespace FTLib
                 }
 
                 if (_f4757_ || _f4758_)
-                    _f48f4_._f9c3_ = _f47d7_(_f45b0_, 0);
+                    _f48f4_._f9c3_ = ReadLongAttribute(_f45b0_, 0);
 
-                _f48f4_._f34ed_ = _f47b9_(_f46a0_);
+                _f48f4_._f34ed_ = ReadString(_f46a0_);
                 if (_f48f4_._f34ed_ != null)
                 {
                     _f48f4_.is_cross_reference_object = true;
-                    _f48f4_._f34ee_ = _f47de_(_f46a1_, false);
-                    _f48f4_._f38a9_ = _f47de_(_f46a2_, false);
+                    _f48f4_._f34ee_ = ReadBoolAttribute(_f46a1_, false);
+                    _f48f4_._f38a9_ = ReadBoolAttribute(_f46a2_, false);
                 }
 
                 // This overwrites any printable part number set earlier, and becomes null when the
                 // attribute is absent.
-                _f48f4_._f34c0_ = _f47b9_("fs4-name");
+                _f48f4_.Name = ReadString("fs4-name");
 
                 // The parameter set is fetched before the model name is known. It is fetched again
                 // below only if this first call returned null.
                 par = _f12fb_._f3d23_(_f48f4_);
-                var _my_mo_name = _f47b9_(_f45d2_, "");
+                var _my_mo_name = ReadString(_f45d2_, "");
                 try
                 {
                     if (string.IsNullOrEmpty(_my_mo_name))
@@ -324,7 +324,7 @@ namespace FTLib
                         {
                             bool is_n_pole = true;
                             for (int i = 0; i < 4; ++i)
-                                if (_f48f4_.GraphProps.Layers[0]._f36d1_[i]._f2836_ != FTObject._c2e5_.ElectricSinglePole)
+                                if (_f48f4_.GraphProps.Layers[0]._f36d1_[i]._f2836_ != FTObject.Domain.ElectricSinglePole)
                                 {
                                     is_n_pole = false;
                                     break;
@@ -350,13 +350,13 @@ namespace FTLib
 
                     // The model name decides the final object type and overrides the element-name
                     // mapping.
-                    _f48f4_._f34c1_ = FTObject._f34c6_(_my_mo_name);
-                    if (_f48f4_._f34c1_ == FTObject.ObjectType._e159_)
-                        _f48f4_.GraphProps._f226d_ = _f47c5_(_f4550_, FTComponent.ComponentGraphics.TriConStyle.Normal);
+                    _f48f4_.ObjType = FTObject.GetObjectType(_my_mo_name);
+                    if (_f48f4_.ObjType == FTObject.ObjectType._e159_)
+                        _f48f4_.GraphProps.tricon_style = ReadTriConStyle(_f4550_, FTComponent.ComponentGraphics.TriConStyle.Normal);
                 }
 
                 // Each listed ID becomes a separate entry pairing this component with that ID.
-                var broken_by = _f47d8_(_f46e8_);
+                var broken_by = ReadLongArray(_f46e8_);
                 if (broken_by != null)
                     foreach (var cid in broken_by)
                         _f48e7_.Add(new _s5d_(_f48f4_, cid));
@@ -366,7 +366,7 @@ namespace FTLib
                     int inc = 1;
                     var fcons = new Dictionary<string, FTConnector>(10);
                     // Reads child elements until the component's end element. Unrecognised
-                    // children go to _f2b80_.
+                    // children go to SkipElement.
                     while (input.Read())
                     {
                         if (input.NodeType == XmlNodeType.Element)
@@ -377,8 +377,8 @@ namespace FTLib
                                 if (input.HasAttributes)
                                 {
                                     #region connector properties
-                                    var cpv = _f47b9_(_f45d4_, "");
-                                    var dspv = _f47b9_(_f45cf_, "");
+                                    var cpv = ReadString(_f45d4_, "");
+                                    var dspv = ReadString(_f45cf_, "");
                                     try
                                     {
                                         // Renaming only happens when the stored display name
@@ -403,13 +403,13 @@ namespace FTLib
                                                             // example "CON.2" gives "C2". A connector at Y = ±18
                                                             // is moved to ±24.
                                                             dspv = "C" + cpva[1];
-                                                            if (FTCompare._f3afe_(ccp.GraphProps._f3997_.Y, -18))
+                                                            if (FTCompare.IsEqual(ccp.GraphProps._f3997_.Y, -18))
                                                             {
                                                                 ccp.GraphProps._f3997_.Y = -24;
                                                                 if (ccp._f39a2_(1))
                                                                     ccp._f39aa_ = true;
                                                             }
-                                                            else if (FTCompare._f3afe_(ccp.GraphProps._f3997_.Y, 18))
+                                                            else if (FTCompare.IsEqual(ccp.GraphProps._f3997_.Y, 18))
                                                             {
                                                                 ccp.GraphProps._f3997_.Y = 24;
                                                                 if (ccp._f39a2_(1))
@@ -424,7 +424,7 @@ namespace FTLib
                                                             if (cpva[1] == "1")
                                                             {
                                                                 dspv = "A";
-                                                                if (FTCompare._f3afe_(ccp.GraphProps._f3997_.Y, 18))
+                                                                if (FTCompare.IsEqual(ccp.GraphProps._f3997_.Y, 18))
                                                                 {
                                                                     ccp.GraphProps._f3997_.Y = 24;
                                                                     if (ccp._f39a2_(1))
@@ -434,7 +434,7 @@ namespace FTLib
                                                             else if (cpva[1] == "2")
                                                             {
                                                                 dspv = "B";
-                                                                if (FTCompare._f3afe_(ccp.GraphProps._f3997_.Y, 18))
+                                                                if (FTCompare.IsEqual(ccp.GraphProps._f3997_.Y, 18))
                                                                 {
                                                                     ccp.GraphProps._f3997_.Y = 24;
                                                                     if (ccp._f39a2_(1))
@@ -457,7 +457,7 @@ namespace FTLib
                                         }
                                     }
                                     catch { }
-                                    var vi = _f47d5_(_f45ae_, 0);
+                                    var vi = ReadIntegerAttribute(_f45ae_, 0);
                                     // Empty or already-used display names are replaced by "tmp1",
                                     // "tmp2" and so on. The counter is shared by all connectors of
                                     // this component, so the names stay unique within it.
@@ -507,10 +507,10 @@ namespace FTLib
                                                     ccp._f39a5_._f3988_ = ccp._f3988_(par);
                                                 }
                                                 else
-                                                    _f2b80_();
+                                                    SkipElement();
                                             }
                                             else
-                                                _f2b80_();
+                                                SkipElement();
                                         }
                                         else if (input.NodeType == XmlNodeType.EndElement) break;
                                     }
@@ -568,59 +568,59 @@ namespace FTLib
                                     }
                                 }
                             }
-                            else if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4641_)
+                            else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4641_)
                             {
                                 if (!input.IsEmptyElement)
-                                    if (_f48f4_._f34c1_ == FTObject.ObjectType._ec8_)
+                                    if (_f48f4_.ObjType == FTObject.ObjectType._ec8_)
                                         _f4996_ = _f48b7_();
                             }
-                            else if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4642_)
+                            else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4642_)
                             {
                                 if (!input.IsEmptyElement)
-                                    if (_f48f4_._f34c1_ == FTObject.ObjectType.Table)
+                                    if (_f48f4_.ObjType == FTObject.ObjectType.Table)
                                         _f4997_ = _f48cc_(_f4757_ || _f4758_);
                             }
-                            else if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4643_)
+                            else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4643_)
                             {
                                 if (!input.IsEmptyElement)
-                                    if (_f48f4_._f34c1_ == FTObject.ObjectType.Table)
+                                    if (_f48f4_.ObjType == FTObject.ObjectType.Table)
                                         _f499c_ = _f48db_(_f4757_ || _f4758_);
                             }
-                            else if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4657_)
+                            else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4657_)
                             {
                                 if (!input.IsEmptyElement)
-                                    if (_f48f4_._f34c1_ == FTObject.ObjectType.Table)
+                                    if (_f48f4_.ObjType == FTObject.ObjectType.Table)
                                         _f4998_ = _f48cd_(_f4757_ || _f4758_);
                             }
-                            else if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4658_)
+                            else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4658_)
                             {
                                 if (!input.IsEmptyElement)
-                                    if (_f48f4_._f34c1_ == FTObject.ObjectType.Table)
+                                    if (_f48f4_.ObjType == FTObject.ObjectType.Table)
                                         _f4999_ = _f48ce_(_f4757_ || _f4758_);
                             }
-                            else if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4659_)
+                            else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4659_)
                             {
                                 if (!input.IsEmptyElement)
-                                    if (_f48f4_._f34c1_ == FTObject.ObjectType.Table)
+                                    if (_f48f4_.ObjType == FTObject.ObjectType.Table)
                                         _f499a_ = _f48d7_(_f4757_ || _f4758_);
                             }
-                            else if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f465a_)
+                            else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f465a_)
                             {
                                 if (!input.IsEmptyElement)
-                                    if (_f48f4_._f34c1_ == FTObject.ObjectType.Table)
+                                    if (_f48f4_.ObjType == FTObject.ObjectType.Table)
                                         _f499b_ = _f48d7_(_f4757_ || _f4758_);
                             }
-                            else if (input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4701_)
+                            else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4701_)
                             {
-                                if (_f48f4_._f34c1_ == FTObject.ObjectType.Table)
+                                if (_f48f4_.ObjType == FTObject.ObjectType.Table)
                                 {
                                     _f499d_ = _f48d1_(flex_list_map, _f4757_ || _f4758_);
                                 }
                             }
-                            else if (SharedResources._f32af_(SharedResources._f32a9_.FluidDrawV6) && input.Name == _f459a_ && _f47b9_(_f4576_, "") == _f4708_)
+                            else if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6) && input.Name == _f459a_ && ReadString(_f4576_, "") == _f4708_)
                             {
                                 if (!input.IsEmptyElement)
-                                    if (_f48f4_._f34c1_ == FTObject.ObjectType.Table)
+                                    if (_f48f4_.ObjType == FTObject.ObjectType.Table)
                                     {
                                         _f499e_ = _f48d6_(static_table_map, _f4757_ || _f4758_);
                                     }
@@ -629,79 +629,79 @@ namespace FTLib
                             {
                                 if (input.HasAttributes)
                                 {
-                                    _f48f4_._f3406_._f1582_ = _f47de_(_f45ee_, false);
-                                    _f48f4_._f3406_._f3844_ = _f47de_(_f4686_, true);
-                                    _f48f4_._f3406_._f1584_ = _f47de_(_f4685_, true);
+                                    _f48f4_._f3406_._f1582_ = ReadBoolAttribute(_f45ee_, false);
+                                    _f48f4_._f3406_._f3844_ = ReadBoolAttribute(_f4686_, true);
+                                    _f48f4_._f3406_._f1584_ = ReadBoolAttribute(_f4685_, true);
                                 }
                             }
                             else if (input.Name == _f45db_ || input.Name == _f45dc_ || input.Name == _f45e6_ || input.Name == _f45e7_)
                             {
                                 _f4838_(_f48f4_);
-                                var par_des = _f47b9_(_f45cf_, "");
+                                var par_des = ReadString(_f45cf_, "");
                                 // The parameter is found by designation. Unknown designations are
                                 // skipped without error.
                                 var kbpar = _f48f4_._f3406_._f1607_(par_des);
                                 if (kbpar != null)
                                 {
-                                    var opc_server_name = _f47b9_("opc-server-name");
-                                    var opc_server_url = _f47b9_("opc-server-url");
+                                    var opc_server_name = ReadString("opc-server-name");
+                                    var opc_server_url = ReadString("opc-server-url");
 
                                     // OPC data is attached only when a server name or URL is
                                     // present. Factor defaults to 1, offset to 0 and active to
                                     // true.
                                     if (!string.IsNullOrWhiteSpace(opc_server_name) || !string.IsNullOrWhiteSpace(opc_server_url))
                                     {
-                                        var opcd = new FTKB._c1e1_._c210_._c211_();
+                                        var opcd = new FTKB.FTClass.FTParameter._c211_();
                                         opcd._f66b_ = opc_server_name;
                                         opcd._f66c_ = opc_server_url;
-                                        opcd._f3ca5_ = _f47b9_("opc-var");
-                                        opcd.factor = _f47b3_("opc-factor", 1.0);
-                                        opcd.offset = _f47b3_("opc-offset", 0.0);
-                                        opcd.active = _f47de_("opc-active", true);
+                                        opcd._f3ca5_ = ReadString("opc-var");
+                                        opcd.factor = ReadDoubleAttribute("opc-factor", 1.0);
+                                        opcd.offset = ReadDoubleAttribute("opc-offset", 0.0);
+                                        opcd.active = ReadBoolAttribute("opc-active", true);
                                         kbpar._f3ca1_ = opcd;
                                     }
 
-                                    var link_to_catalog = _f47b9_(_f4584_);
+                                    var link_to_catalog = ReadString(_f4584_);
                                     if (!string.IsNullOrWhiteSpace(link_to_catalog))
                                     {
                                         kbpar._f161d_ = link_to_catalog;
                                         // Catalog bounds default to NaN when absent.
-                                        kbpar._f3ca8_ = _f47b3_(_f45ea_, double.NaN);
-                                        kbpar._f3ca9_ = _f47b3_(_f45eb_, double.NaN);
-                                        kbpar._f3ca7_ = _f47de_(_f46f1_) ? 1 : 0;
+                                        kbpar._f3ca8_ = ReadDoubleAttribute(_f45ea_, double.NaN);
+                                        kbpar._f3ca9_ = ReadDoubleAttribute(_f45eb_, double.NaN);
+                                        kbpar._f3ca7_ = ReadBoolAttribute(_f46f1_) ? 1 : 0;
                                     }
 
-                                    var editable_from_panel = _f47b9_(_f45e9_);
+                                    var editable_from_panel = ReadString(_f45e9_);
                                     if (!string.IsNullOrWhiteSpace(editable_from_panel))
                                         kbpar._f1619_ = editable_from_panel;
 
                                     // The stored flag is the inverse of the attribute, which
                                     // defaults to true, so the default result is false.
-                                    kbpar._f3c9b_ = !_f47de_(_f46e6_, true);
+                                    kbpar._f3c9b_ = !ReadBoolAttribute(_f46e6_, true);
 
-                                    var par_value = _f47b9_(_f4685_, "");
-                                    if (kbpar is FTKB._c1e1_.FTParameterReal)
+                                    var par_value = ReadString(_f4685_, "");
+                                    if (kbpar is FTKB.FTClass.FTParameterReal)
                                     {
-                                        kbpar.SetValue(_f47b3_(_f45e0_, 0.0), par_value);
+                                        kbpar.SetValue(ReadDoubleAttribute(_f45e0_, 0.0), par_value);
                                         // When the slider limits are missing, the parameter's own
                                         // minimum and maximum for the given unit are used.
-                                        kbpar.SetSliderMinValue(_f47b3_(_f45ec_, kbpar._f58c4_(par_value)), par_value);
-                                        kbpar.SetSliderMaxValue(_f47b3_(_f45ed_, kbpar._f58c5_(par_value)), par_value);
-                                        ((FTKB._c1e1_.FTParameterReal)kbpar)._f3d07_(_f47b3_("recommended", 0.0), par_value);
+                                        kbpar.SetSliderMinValue(ReadDoubleAttribute(_f45ec_, kbpar._f58c4_(par_value)), par_value);
+                                        kbpar.SetSliderMaxValue(ReadDoubleAttribute(_f45ed_, kbpar._f58c5_(par_value)), par_value);
+                                        ((FTKB.FTClass.FTParameterReal)kbpar)._f3d07_(ReadDoubleAttribute("recommended", 0.0), par_value);
 
-                                        var rpar_value = _f47b9_(_f473e_, par_value);
+                                        var rpar_value = ReadString(_f473e_, par_value);
                                         // A second value is applied only when its unit differs
                                         // from the primary unit.
                                         if (rpar_value != par_value)
-                                            kbpar.SetValue(_f47b3_(_f473d_, 0.0), rpar_value);
+                                            kbpar.SetValue(ReadDoubleAttribute(_f473d_, 0.0), rpar_value);
                                     }
-                                    if (kbpar is FTKB._c1e1_.FTParameterInt)
-                                        kbpar.SetValue(_f47d5_(_f45e0_, 0), par_value);
-                                    if (kbpar is FTKB._c1e1_.FTParameterBool)
-                                        kbpar.SetValue(_f47de_(_f45e0_, false));
-                                    if (kbpar is FTKB._c1e1_.FTParameterString)
+                                    if (kbpar is FTKB.FTClass.FTParameterInt)
+                                        kbpar.SetValue(ReadIntegerAttribute(_f45e0_, 0), par_value);
+                                    if (kbpar is FTKB.FTClass.FTParameterBool)
+                                        kbpar.SetValue(ReadBoolAttribute(_f45e0_, false));
+                                    if (kbpar is FTKB.FTClass.FTParameterString)
                                     {
-                                        var par_valueS = _f47b9_(_f45e0_, "") as string;
+                                        var par_valueS = ReadString(_f45e0_, "") as string;
                                         kbpar.SetValue(par_valueS);
                                     }
                                 }
@@ -716,26 +716,26 @@ namespace FTLib
                             else if (input.Name == _f45fa_ && !is_old_drawing)
                             {//text
                                 if (!input.IsEmptyElement)
-                                    _f4817_(_f48f4_, _f49d3_, old_designation_mapping);
+                                    Parse_Attributes(_f48f4_, _f49d3_, old_designation_mapping);
                             }
                             else if (input.Name == _f4569_)
                             {
                                 if (!input.IsEmptyElement)
-                                    svg_vendor_description_languages = _f47ba_(_f4568_);
+                                    svg_vendor_description_languages = ReadStringArray(_f4568_);
                             }
                             else if (input.Name == _f4691_)
-                                linked_designation = _f47b9_(_f45cf_);
+                                linked_designation = ReadString(_f45cf_);
                             else if (input.Name == _f45fb_ && !is_old_drawing)
                             {//detail
                                 if (!input.IsEmptyElement)
-                                    _f4817_(_f48f4_, _f49d3_, old_designation_mapping);
+                                    Parse_Attributes(_f48f4_, _f49d3_, old_designation_mapping);
                             }
-                            else if (_f4259_ && input.Name == "text-display" && !is_old_drawing)
+                            else if (legacy_format && input.Name == "text-display" && !is_old_drawing)
                             {//text-display
                                 if (!input.IsEmptyElement)
                                     _f4815_(_f48f4_, 10.0, 8.0);
                             }
-                            else if (_f4259_ && input.Name == "terminators" && !is_old_drawing)
+                            else if (legacy_format && input.Name == "terminators" && !is_old_drawing)
                             {
                                 if (!input.IsEmptyElement)
                                     _f4816_(_f48f4_, _f49d3_);
@@ -744,7 +744,7 @@ namespace FTLib
                             {//enclosure_region
                                 _f48f4_._e15a_ = new FTComponent._c1b5_();
                                 if (!input.IsEmptyElement)
-                                    _f4817_(_f48f4_, _f49d3_, old_designation_mapping);
+                                    Parse_Attributes(_f48f4_, _f49d3_, old_designation_mapping);
                             }
                             else if (input.Name == _f4651_ && !is_old_drawing)
                             {//terminal_strip
@@ -758,7 +758,7 @@ namespace FTLib
                                 if (input.HasAttributes || !input.IsEmptyElement)
                                 {
                                     if (input.HasAttributes)
-                                        _f48f4_._e160_._f2450_ = _f47d5_(_f465c_, 1);
+                                        _f48f4_._e160_._f2450_ = ReadIntegerAttribute(_f465c_, 1);
                                     if (!input.IsEmptyElement)
                                         _f48f4_._e160_.cables = XMLReadCables(); //xml reader for cables
                                 }
@@ -766,7 +766,7 @@ namespace FTLib
                             else if (input.Name == _f4655_ && !is_old_drawing)
                             {//cable
                                 _f48f4_.Cable = new FTComponent._c1ba_();
-                                _f48f4_.Cable._f390b_ = _f47de_(_f46d2_, true);
+                                _f48f4_.Cable._f390b_ = ReadBoolAttribute(_f46d2_, true);
                                 if (!input.IsEmptyElement)
                                     _f480f_(_f48f4_.Cable);
                             }
@@ -775,19 +775,19 @@ namespace FTLib
                                 _f48f4_.GraphProps._e163_ = new FTCircuit._c169_();
                                 if (input.HasAttributes)
                                 {
-                                    _f48f4_.GraphProps._e163_.color = _f47df_(_f4548_, Color.Blue);
-                                    _f48f4_.GraphProps._e163_._f2dd5_ = _f47df_(_f4556_, Color.Transparent);
-                                    _f48f4_.GraphProps._e163_.start = _f47b3_(_f455f_, 0.0);
-                                    _f48f4_.GraphProps._e163_.end = _f47b3_(_f4560_, 100.0);
-                                    _f48f4_.GraphProps._e163_._f2dd6_ = _f47b3_(_f454a_, 10.0);
-                                    _f48f4_.GraphProps._e163_._f2ddb_ = _f47b3_(_f4549_, 0.01);
-                                    _f48f4_.GraphProps._e163_._f2ddd_ = _f47de_(_f46fd_, false);
-                                    _f48f4_.GraphProps._e163_._f2dd8_ = _f47de_(_f468b_, false);
-                                    _f48f4_.GraphProps._e163_._f161_ = _f47de_(_f454b_, false);
-                                    _f48f4_.GraphProps._e163_._f2dde_ = _f47de_(_f454c_, false);
-                                    _f48f4_.GraphProps._e163_._f13d4_ = _f47de_(_f454d_, true);
-                                    _f48f4_.GraphProps._e163_._f2ddf_ = _f47de_(_f454e_, true);
-                                    _f48f4_.GraphProps._e163_._f2dd9_ = _f47b9_(_f4614_);
+                                    _f48f4_.GraphProps._e163_.color = ReadColorAttribute(_f4548_, Color.Blue);
+                                    _f48f4_.GraphProps._e163_._f2dd5_ = ReadColorAttribute(_f4556_, Color.Transparent);
+                                    _f48f4_.GraphProps._e163_.start = ReadDoubleAttribute(_f455f_, 0.0);
+                                    _f48f4_.GraphProps._e163_.end = ReadDoubleAttribute(_f4560_, 100.0);
+                                    _f48f4_.GraphProps._e163_._f2dd6_ = ReadDoubleAttribute(_f454a_, 10.0);
+                                    _f48f4_.GraphProps._e163_._f2ddb_ = ReadDoubleAttribute(_f4549_, 0.01);
+                                    _f48f4_.GraphProps._e163_._f2ddd_ = ReadBoolAttribute(_f46fd_, false);
+                                    _f48f4_.GraphProps._e163_._f2dd8_ = ReadBoolAttribute(_f468b_, false);
+                                    _f48f4_.GraphProps._e163_._f161_ = ReadBoolAttribute(_f454b_, false);
+                                    _f48f4_.GraphProps._e163_._f2dde_ = ReadBoolAttribute(_f454c_, false);
+                                    _f48f4_.GraphProps._e163_._f13d4_ = ReadBoolAttribute(_f454d_, true);
+                                    _f48f4_.GraphProps._e163_._f2ddf_ = ReadBoolAttribute(_f454e_, true);
+                                    _f48f4_.GraphProps._e163_._f2dd9_ = ReadString(_f4614_);
                                 }
                                 if (!input.IsEmptyElement)
                                     _f4807_(_f48f4_.GraphProps._e163_);
@@ -796,7 +796,7 @@ namespace FTLib
                             {
                                 if (!input.IsEmptyElement)
                                 {
-                                    _f48f4_._e164_ = new FTComponent._c1bf_(null, FTObject._c2e5_.NA);
+                                    _f48f4_._e164_ = new FTComponent._c1bf_(null, FTObject.Domain.NA);
                                     // The current defaults are captured, overridden by any
                                     // attributes, and reapplied after _f480a_. This way the
                                     // attribute values win over anything set while reading the
@@ -808,11 +808,11 @@ namespace FTLib
                                     var sbox_show_command_desc = _f48f4_._e164_._f3947_;
                                     if (input.HasAttributes)
                                     {
-                                        sbox_show_desig = _f47de_(_f454c_, sbox_show_desig);
-                                        sbox_show_sign = _f47de_(_f46f7_, sbox_show_sign);
-                                        sbox_show_app_desc = _f47de_(_f46f8_, sbox_show_app_desc);
-                                        sbox_show_command = _f47de_(_f4712_, sbox_show_command);
-                                        sbox_show_command_desc = _f47de_(_f4713_, sbox_show_command_desc);
+                                        sbox_show_desig = ReadBoolAttribute(_f454c_, sbox_show_desig);
+                                        sbox_show_sign = ReadBoolAttribute(_f46f7_, sbox_show_sign);
+                                        sbox_show_app_desc = ReadBoolAttribute(_f46f8_, sbox_show_app_desc);
+                                        sbox_show_command = ReadBoolAttribute(_f4712_, sbox_show_command);
+                                        sbox_show_command_desc = ReadBoolAttribute(_f4713_, sbox_show_command_desc);
                                     }
                                     _f480a_(_f48f4_._e164_, _f49d2_);
                                     _f48f4_._e164_._f3942_ = sbox_show_desig;
@@ -836,7 +836,7 @@ namespace FTLib
                             {
                                 if (input.HasAttributes)
                                 {
-                                    string the_linked_desig = _f47b9_(_f45cf_, "");
+                                    string the_linked_desig = ReadString(_f45cf_, "");
                                     if (the_linked_desig != null && the_linked_desig.Length > 0)
                                     {
                                         // Nested line elements are read recursively with the same
@@ -851,7 +851,7 @@ namespace FTLib
                                 }
                             }
                             else
-                                _f2b80_();
+                                SkipElement();
                         }
                         else if (input.NodeType == XmlNodeType.EndElement)
                             break;
@@ -871,7 +871,7 @@ namespace FTLib
                         var l0 = _f48f4_.GraphProps.Layers[0];
                         var gpp = l0._f36f4_;
                         if (gpp != null)
-                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Text)
+                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
                             {
                                 var sub2d = gpp[0];
                                 // With a background image, the element becomes a bitmap filling
@@ -879,7 +879,7 @@ namespace FTLib
                                 // gives corners (-20,-10) and (20,10).
                                 if (!string.IsNullOrEmpty(det_comp_bg_image_name))
                                 {
-                                    _f48f4_._f34c1_ = FTObject.ObjectType.Bitmap;
+                                    _f48f4_.ObjType = FTObject.ObjectType.Bitmap;
                                     var w = _f48f4_.GraphProps.extent.Width; var h = _f48f4_.GraphProps.extent.Height;
                                     var filename = det_comp_bg_image_name;
                                     var fn_out = filename;
@@ -898,8 +898,8 @@ namespace FTLib
                                 else
                                 {
                                     _f48f4_.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(sub2d._f2f81_, sub2d.font_name, sub2d._f10d9_, sub2d._f242_, sub2d._f35fb_, sub2d._f3292_, sub2d._f35b3_, sub2d._f35b4_, is_sub_component ? FTComponent.ComponentGraphics.FTTextBox.TextType.Detail : FTComponent.ComponentGraphics.FTTextBox.TextType.Normal);
-                                    _f48f4_.GraphProps.text_box._f2dd5_ = sub2d._f2dd5_;
-                                    _f48f4_.GraphProps.text_box._f2d28_ = show_details_frame;
+                                    _f48f4_.GraphProps.text_box.backColor = sub2d._f2dd5_;
+                                    _f48f4_.GraphProps.text_box.FrameStyle = show_details_frame;
                                     _f48f4_.GraphProps.text_box._f359d_ = show_det_comp_border;
                                     _f48f4_.GraphProps.text_box._f359e_ = show_det_comp_marked;
                                     try
@@ -907,18 +907,18 @@ namespace FTLib
                                         // Detail texts show the designation read from the element,
                                         // split into lines at '\n'.
                                         if (is_sub_component && sub2d._f2f81_ != null && sub2d._f2f81_.Length > 0)
-                                            _f48f4_.GraphProps.text_box._f2f81_ = det_component_designation.Split(new char[] { '\n' });
+                                            _f48f4_.GraphProps.text_box.lines = det_component_designation.Split(new char[] { '\n' });
                                     }
                                     catch
-                                    { _f48f4_.GraphProps.text_box._f2f81_ = new string[] { det_component_designation }; }
+                                    { _f48f4_.GraphProps.text_box.lines = new string[] { det_component_designation }; }
 
                                     // The text box takes over the connector and thread indices
                                     // read at the start, which may be null.
-                                    _f48f4_.GraphProps.text_box._f31a1_ = connector_indices;
-                                    _f48f4_.GraphProps.text_box._f31a2_ = thread_indices;
+                                    _f48f4_.GraphProps.text_box.attributeIds = connector_indices;
+                                    _f48f4_.GraphProps.text_box.attributeIdLists = thread_indices;
 
                                     if (svg_vendor_description_languages != null)
-                                        _f48f4_.GraphProps.text_box._f35a4_ = svg_vendor_description_languages;
+                                        _f48f4_.GraphProps.text_box.displayLines = svg_vendor_description_languages;
                                     if (linked_designation != null) _f48f4_.GraphProps.text_box._f2276_ = linked_designation;
 
                                     // The layer is released before the array is emptied, so the
@@ -933,12 +933,12 @@ namespace FTLib
                         var l0 = _f48f4_.GraphProps.Layers[0];
                         var gpp = l0._f36f4_;
                         if (gpp != null)
-                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Text)
+                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
                             {
                                 var sub2d = gpp[0];
                                 _f48f4_.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(sub2d._f2f81_, sub2d.font_name, sub2d._f10d9_, sub2d._f242_, sub2d._f35fb_, sub2d._f3292_, sub2d._f35b3_, sub2d._f35b4_, FTComponent.ComponentGraphics.FTTextBox.TextType._ec8_);
                                 if (sub2d._f2f81_ != null && sub2d._f2f81_.Length > 0)
-                                    _f48f4_.GraphProps.text_box._f2f81_ = new string[] { det_component_designation };
+                                    _f48f4_.GraphProps.text_box.lines = new string[] { det_component_designation };
                                 if (_f4996_ != null)
                                     _f48f4_.GraphProps.text_box.PartsListSettings = _f4996_;
                                 l0._f36f6_();
@@ -950,13 +950,13 @@ namespace FTLib
                         var l0 = _f48f4_.GraphProps.Layers[0];
                         var gpp = l0._f36f4_;
                         if (gpp != null)
-                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Text)
+                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
                             {
                                 // The first non-null table in this fixed order decides the text
                                 // type. The assignment below follows the same order, so the type
                                 // and the attached table always match.
                                 var ctbp = FTComponent.ComponentGraphics.FTTextBox.TextType.Normal;
-                                if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Text)
+                                if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
                                 {
                                     if (_f4997_ != null)
                                         ctbp = FTComponent.ComponentGraphics.FTTextBox.TextType.TerminalAssignmentDiagram;
@@ -980,10 +980,10 @@ namespace FTLib
                                     try
                                     {
                                         if (sub2d._f2f81_ != null && sub2d._f2f81_.Length > 0)
-                                            _f48f4_.GraphProps.text_box._f2f81_ = det_component_designation.Split(new char[] { '\n' });
+                                            _f48f4_.GraphProps.text_box.lines = det_component_designation.Split(new char[] { '\n' });
                                     }
                                     catch
-                                    { _f48f4_.GraphProps.text_box._f2f81_ = new string[] { det_component_designation }; }
+                                    { _f48f4_.GraphProps.text_box.lines = new string[] { det_component_designation }; }
                                     if (_f4997_ != null)
                                         _f48f4_.GraphProps.text_box.TerminalAssignmentDiagram = _f4997_;
                                     else if (_f499c_ != null)
@@ -1010,7 +1010,7 @@ namespace FTLib
 
                 // Only typed components with a designation are registered. A later element with
                 // the same designation replaces the earlier map entry.
-                if (_f48f4_._f34c1_ != FTObject.ObjectType.NA)
+                if (_f48f4_.ObjType != FTObject.ObjectType.NA)
                     if (!string.IsNullOrEmpty(this_designation))
                     {
                         _f49d2_[this_designation] = _f48f4_;

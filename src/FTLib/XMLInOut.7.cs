@@ -24,10 +24,10 @@ namespace FTLib
                 {
                     if (component._f3406_.Parameter == null || component._f3406_.Parameter.Count < 1)
                     {
-                        FTKB._c1e1_ comp_class_desc = null;
-                        if (component._f34c0_ != null)
+                        FTKB.FTClass comp_class_desc = null;
+                        if (component.Name != null)
                         {
-                            comp_class_desc = _f12fb_._f3d32_(component._f34c0_);
+                            comp_class_desc = _f12fb_._f3d32_(component.Name);
                         }
                         if (comp_class_desc == null)
                         {
@@ -48,7 +48,7 @@ namespace FTLib
         /// <summary>
         /// Opens a layout file, plain or gzip-compressed, and returns the parsed document, or null
         /// on any failure. On success the creator and version attributes of the root replace
-        /// _f32ec_ and _f1cba_, but only when they are present and non-empty.
+        /// program_name and file_version, but only when they are present and non-empty.
         /// </summary>
         private XmlDocument _f4839_(string filename)
         {
@@ -89,9 +89,9 @@ namespace FTLib
                 string creator = document.ChildNodes[1].Attributes["creator"]?.Value;
                 string version = document.ChildNodes[1].Attributes["version"]?.Value;
                 if (!string.IsNullOrEmpty(creator))
-                    this._f32ec_ = creator;
+                    this.program_name = creator;
                 if (!string.IsNullOrEmpty(version))
-                    this._f1cba_ = version;
+                    this.file_version = version;
                 return document;
             }
             catch
@@ -121,7 +121,7 @@ namespace FTLib
                 // opening and reads from whatever reader is already set.
                 if (filename != null)
                 {
-                    if (!_f477e_(filename))
+                    if (!OpenInput(filename))
                         return null;
                 }
                 try
@@ -131,11 +131,11 @@ namespace FTLib
                         if (input.NodeType == XmlNodeType.Element)
                         {
                             if (input.Name == _f459a_ &&
-                                _f47b9_(_f4576_, "") == _f461f_)
+                                ReadString(_f4576_, "") == _f461f_)
                             {
                                 if (input.HasAttributes)
                                 {
-                                    string title = _f47b9_(_f48c2_, null);
+                                    string title = ReadString(_f48c2_, null);
 
                                     properties = new XMLInOut._c270_.Properties();
                                     properties.Title = title;
@@ -205,8 +205,8 @@ namespace FTLib
                 // creator and version attributes written here are read back into the same fields
                 // by _f4839_.
                 root = document.CreateElement("fluidtools-window-layout");
-                root.SetAttribute(_f4596_, _f32ec_);
-                root.SetAttribute(_f4597_, _f1cba_);
+                root.SetAttribute(_f4596_, program_name);
+                root.SetAttribute(_f4597_, file_version);
                 document.AppendChild(root);
 
                 section = document.CreateElement(_f459a_);
@@ -614,7 +614,7 @@ namespace FTLib
             List<string> strings1, string[] langs1,
             List<string> strings2, string[] langs2,
             List<string> strings3, string[] langs3,
-            AdoDb._s15_[] progLangs)
+            AdoDb.LanguageInfo[] progLangs)
         {
             try
             {
@@ -626,17 +626,17 @@ namespace FTLib
                 settings.NewLineOnAttributes = true;
                 output = XmlWriter.Create(filename, settings);
                 output.WriteStartDocument();
-                _f47b1_(_f4593_);
-                _f47b1_("prog-langs");
+                WriteStartElem(_f4593_);
+                WriteStartElem("prog-langs");
                 string str = "";
-                foreach (AdoDb._s15_ pl in progLangs)
+                foreach (AdoDb.LanguageInfo pl in progLangs)
                 {
                     // Identifiers are joined with commas and the trailing comma is trimmed. For
                     // example, idents "C" and "ST" give "C,ST", and an empty array gives an empty
                     // attribute.
                     str += pl.ident + ",";
                 }
-                _f47ae_("lang-ids-p", str.TrimEnd(','));
+                WriteStringAttribute("lang-ids-p", str.TrimEnd(','));
                 output.WriteEndElement();
                 _f486b_(_f4512_, langs1, strings1);
                 _f486c_(_f4513_, langs2, strings2);
@@ -673,14 +673,14 @@ namespace FTLib
         private void _f486b_(string section,
             string[] string_langs, List<string> strings)
         {
-            _f47b1_(section);
+            WriteStartElem(section);
             {
                 string langIds = "";
                 foreach (string lang in string_langs)
                 {
                     langIds += lang + ",";
                 }
-                _f47ae_(_f4515_, langIds.TrimEnd(','));
+                WriteStringAttribute(_f4515_, langIds.TrimEnd(','));
             }
             {
                 string langIds = "";
@@ -688,21 +688,21 @@ namespace FTLib
                 {
                     langIds += lang + ",";
                 }
-                _f47ae_("lang-ids-p", langIds.TrimEnd(','));
+                WriteStringAttribute("lang-ids-p", langIds.TrimEnd(','));
             }
             foreach (string str in strings)
             {
-                _f47b1_(_f4568_);
-                _f47ae_(_f45cf_, str);
+                WriteStartElem(_f4568_);
+                WriteStringAttribute(_f45cf_, str);
                 foreach (string lang in string_langs)
                 {
                     string value = null;
-                    value = SharedResources._f3379_(str, lang, false);
+                    value = SharedResources.TransDoc(str, lang, false);
                     // Lookups that come back starting with "~" are exported as empty values. Every
                     // language attribute is still written for every string.
                     if (value.StartsWith("~"))
                         value = "";
-                    _f47ae_(lang, value);
+                    WriteStringAttribute(lang, value);
                 }
                 output.WriteEndElement();
             }
@@ -716,26 +716,26 @@ namespace FTLib
         private void _f486c_(string section,
             string[] langs, List<string> strings)
         {
-            _f47b1_(section);
+            WriteStartElem(section);
             {
                 string langIds = "";
                 foreach (string lang in langs)
                 {
                     langIds += lang + ",";
                 }
-                _f47ae_(_f4515_, langIds.TrimEnd(','));
+                WriteStringAttribute(_f4515_, langIds.TrimEnd(','));
             }
 
             foreach (string str in strings)
             {
-                _f47b1_(_f4568_);
+                WriteStartElem(_f4568_);
                 if (str.StartsWith("~"))
                 {
-                    _f47ae_(_f45cf_, str);
+                    WriteStringAttribute(_f45cf_, str);
                 }
                 else
                 {
-                    _f47ae_(_f459d_, str);
+                    WriteStringAttribute(_f459d_, str);
                 }
                 foreach (string lang in langs)
                 {
@@ -744,10 +744,10 @@ namespace FTLib
                     if (str.StartsWith("~") || lang != "DE")
                     {
                         string value = null;
-                        value = SharedResources._f3379_(str, lang, false);
+                        value = SharedResources.TransDoc(str, lang, false);
                         if (value.StartsWith("~"))
                             value = "";
-                        _f47ae_(lang, value);
+                        WriteStringAttribute(lang, value);
                     }
                 }
                 output.WriteEndElement();
@@ -760,7 +760,7 @@ namespace FTLib
         /// name. It returns true once the reader was opened, even if parsing stopped early on an
         /// exception.
         /// </summary>
-        public bool _f486d_(string embedded_str, Dictionary<string, SharedResources._c196_> strings)
+        public bool _f486d_(string embedded_str, Dictionary<string, SharedResources.LanguageDictionary> strings)
         {
             try
             {
@@ -769,7 +769,7 @@ namespace FTLib
                 var stream = new MemoryStream(Encoding.ASCII.GetBytes(embedded_str));
                 if (stream != null)
                 {
-                    if (_f477d_(stream))
+                    if (open_stream(stream))
                     {
                         try
                         {
@@ -783,14 +783,14 @@ namespace FTLib
                                         {
                                             // Any element whose name contains "-strings" is
                                             // treated as a table section. Other elements are
-                                            // skipped through _f2b80_.
+                                            // skipped through SkipElement.
                                             if (input.Name.Contains("-strings"))
                                             {
                                                 if (!input.IsEmptyElement)
                                                 {
                                                     string langIds = "ENUS,DE";
                                                     if (input.HasAttributes)
-                                                        langIds = _f47b9_(_f4515_, langIds);
+                                                        langIds = ReadString(_f4515_, langIds);
                                                     while (input.Read())
                                                     {
                                                         if (input.NodeType == XmlNodeType.Element)
@@ -799,7 +799,7 @@ namespace FTLib
                                                             {
                                                                 if (input.HasAttributes)
                                                                 {
-                                                                    string str0 = _f47b9_(_f45cf_, null);
+                                                                    string str0 = ReadString(_f45cf_, null);
                                                                     if (str0 != null)
                                                                     {
                                                                         // All attributes are walked, including the key
@@ -811,7 +811,7 @@ namespace FTLib
                                                                             input.MoveToAttribute(i);
 
                                                                             string lang = input.Name;
-                                                                            string strValue = _f47b9_(lang, null);
+                                                                            string strValue = ReadString(lang, null);
                                                                             if (strings.ContainsKey(lang) && strValue != null)
                                                                             {
                                                                                 var lang_strings = strings[lang];
@@ -824,7 +824,7 @@ namespace FTLib
                                                                     }
                                                                 }
                                                             }
-                                                            else _f2b80_();
+                                                            else SkipElement();
                                                         }
                                                         else if (input.NodeType == XmlNodeType.EndElement)
                                                         {
@@ -836,7 +836,7 @@ namespace FTLib
                                                     }
                                                 }
                                             }
-                                            else _f2b80_();
+                                            else SkipElement();
                                         }
                                         else if (input.NodeType == XmlNodeType.EndElement)
                                         {
@@ -871,11 +871,11 @@ namespace FTLib
         /// Loads a file into a new dictionary with room for 1000 entries and returns only the
         /// program languages, with every option flag off.
         /// </summary>
-        public Dictionary<string, SharedResources._c196_> _f486d_(string filename, out AdoDb._s15_[] progLangs)
+        public Dictionary<string, SharedResources.LanguageDictionary> _f486d_(string filename, out AdoDb.LanguageInfo[] progLangs)
         {
-            return _f486d_(filename, new Dictionary<string, SharedResources._c196_>(1000), out progLangs, out var strings1, out var langs1, out var strings2, out var langs2, out var strings3, out var langs3, false, false, null, false);
+            return _f486d_(filename, new Dictionary<string, SharedResources.LanguageDictionary>(1000), out progLangs, out var strings1, out var langs1, out var strings2, out var langs2, out var strings3, out var langs3, false, false, null, false);
         }
-        public Dictionary<string, SharedResources._c196_> _f486d_(string filename, Dictionary<string, SharedResources._c196_> strings, List<string> current_sym_strings)
+        public Dictionary<string, SharedResources.LanguageDictionary> _f486d_(string filename, Dictionary<string, SharedResources.LanguageDictionary> strings, List<string> current_sym_strings)
         {
             var result = _f486d_(filename, strings, out var progLangs, out var strings1, out var langs1, out var strings2, out var langs2, out var strings3, out var langs3, true, true, null, false);
             // Keys from the second table that start with "~" are appended to current_sym_strings
@@ -887,7 +887,7 @@ namespace FTLib
             }
             return result;
         }
-        public Dictionary<string, SharedResources._c196_> _f486d_(string filename, Dictionary<string, SharedResources._c196_> strings, List<string> current_sym_strings, out AdoDb._s15_[] progLangs)
+        public Dictionary<string, SharedResources.LanguageDictionary> _f486d_(string filename, Dictionary<string, SharedResources.LanguageDictionary> strings, List<string> current_sym_strings, out AdoDb.LanguageInfo[] progLangs)
         {
             var result = _f486d_(filename, strings, out progLangs, out var strings1, out var langs1, out var strings2, out var langs2, out var strings3, out var langs3, true, true, null, false);
             foreach (string str in strings2)
@@ -901,13 +901,13 @@ namespace FTLib
         /// Returns the three tables and their language lists in separate outputs. filter is passed
         /// through unchanged to the full loader.
         /// </summary>
-        public Dictionary<string, SharedResources._c196_> _f486d_(string filename,
+        public Dictionary<string, SharedResources.LanguageDictionary> _f486d_(string filename,
                     out List<string> strings1, out string[] langs1,
                     out List<string> strings2, out string[] langs2,
                     out List<string> strings3, out string[] langs3,
-                    string filter, out AdoDb._s15_[] progLangs)
+                    string filter, out AdoDb.LanguageInfo[] progLangs)
         {
-            return _f486d_(filename, new Dictionary<string, SharedResources._c196_>(1000),
+            return _f486d_(filename, new Dictionary<string, SharedResources.LanguageDictionary>(1000),
                 out progLangs, out strings1, out langs1, out strings2, out langs2,
                 out strings3, out langs3, true, false, filter, false);
         }

@@ -37,7 +37,7 @@ namespace FTLib
         /// Returns null when the file is skipped, missing or unreadable, or when parsing throws.
         /// When filename is null, the reader already held in input is used.
         /// </summary>
-        private Dictionary<string, SharedResources._c196_> _f486d_(string filename, Dictionary<string, SharedResources._c196_> lang_list, out AdoDb._s15_[] prog_languages, out List<string> dki_ids, out string[] dki_languages, out List<string> symbol_ids, out string[] symbol_languages, out List<string> fs_ids, out string[] fs_languages, bool create_string_list, bool override_strings, string fs_language_override, bool read_fs_sym_strings = false)
+        private Dictionary<string, SharedResources.LanguageDictionary> _f486d_(string filename, Dictionary<string, SharedResources.LanguageDictionary> lang_list, out AdoDb.LanguageInfo[] prog_languages, out List<string> dki_ids, out string[] dki_languages, out List<string> symbol_ids, out string[] symbol_languages, out List<string> fs_ids, out string[] fs_languages, bool create_string_list, bool override_strings, string fs_language_override, bool read_fs_sym_strings = false)
         {
             prog_languages = null;
             if (create_string_list)
@@ -75,7 +75,7 @@ namespace FTLib
                 if (filename != null)
                 {
                     // If this call has already set up input, the file is not reopened here.
-                    if (!_f477e_(filename))
+                    if (!OpenInput(filename))
                     {
                         string first_line = string.Empty;
                         using (StreamReader sr = new StreamReader(filename))
@@ -139,9 +139,9 @@ namespace FTLib
                                             if (input.HasAttributes)
                                             {
                                                 if (ftool)
-                                                    lang_attr = _f47b9_(fs_prefix, lang_attr);
+                                                    lang_attr = ReadString(fs_prefix, lang_attr);
                                                 else
-                                                    lang_attr = _f47b9_(_f4515_, lang_attr);
+                                                    lang_attr = ReadString(_f4515_, lang_attr);
                                             }
                                             // An override language list replaces the file's list
                                             // for program-string blocks only.
@@ -164,23 +164,23 @@ namespace FTLib
                                             foreach (string lang_key in languages)
                                             {
                                                 if (!lang_list.ContainsKey(lang_key))
-                                                    lang_list.Add(lang_key, new SharedResources._c196_());
+                                                    lang_list.Add(lang_key, new SharedResources.LanguageDictionary());
                                             }
                                             // Only the first program-string block builds
                                             // prog_languages. A later "prog-langs" element still
                                             // replaces it.
                                             if (ftool && prog_languages == null)
                                             {
-                                                prog_languages = new AdoDb._s15_[languages.Length];
+                                                prog_languages = new AdoDb.LanguageInfo[languages.Length];
                                                 var idx = 0;
                                                 foreach (string lang in languages)
                                                 {
-                                                    AdoDb._s15_ entry = new AdoDb._s15_();
+                                                    AdoDb.LanguageInfo entry = new AdoDb.LanguageInfo();
                                                     entry.ident = lang;
                                                     // The display name is a tilde-prefixed string id,
                                                     // for example "~P_LANGUAGE_ISO_DE" for DE. It is
                                                     // resolved later through the string tables.
-                                                    entry._f2cbc_ = "~P_LANGUAGE_ISO_" + lang;
+                                                    entry.name = "~P_LANGUAGE_ISO_" + lang;
                                                     prog_languages[idx++] = entry;
                                                 }
                                             }
@@ -192,7 +192,7 @@ namespace FTLib
                                                     {
                                                         if (input.HasAttributes)
                                                         {
-                                                            var s_1 = this._f47b9_(_f45cf_, null);
+                                                            var s_1 = this.ReadString(_f45cf_, null);
                                                             if (s_1 != null)
                                                             {
                                                                 if (create_string_list)
@@ -214,7 +214,7 @@ namespace FTLib
                                                                 foreach (string l in languages)
                                                                 {
                                                                     var list = lang_list[l];
-                                                                    var res = this._f47b9_(l, null);
+                                                                    var res = this.ReadString(l, null);
                                                                     if (res != null)
                                                                     {
                                                                         res = _f486f_(res);
@@ -242,7 +242,7 @@ namespace FTLib
                                                     {
                                                         // Any child element that is not a string entry is
                                                         // skipped together with its contents.
-                                                        this._f2b80_();
+                                                        this.SkipElement();
                                                     }
                                                 }
                                                 else
@@ -264,7 +264,7 @@ namespace FTLib
                                             string sym_lang_attr = "ENUS";
                                             if (input.HasAttributes)
                                             {
-                                                sym_lang_attr = _f47b9_(_f4515_, sym_lang_attr);
+                                                sym_lang_attr = ReadString(_f4515_, sym_lang_attr);
                                             }
                                             languages = sym_lang_attr.Split(new[] { ',', ';', ' ', '\t' });
                                             // When more than one symbol block is read, the last
@@ -275,7 +275,7 @@ namespace FTLib
                                             foreach (string lang_key in languages)
                                             {
                                                 if (!lang_list.ContainsKey(lang_key))
-                                                    lang_list.Add(lang_key, new SharedResources._c196_());
+                                                    lang_list.Add(lang_key, new SharedResources.LanguageDictionary());
                                             }
                                             while (input.Read())
                                             {
@@ -290,14 +290,14 @@ namespace FTLib
                                                             // text for every language. An entry keyed only by
                                                             // the alternate name attribute skips DE, because
                                                             // that attribute's own value is the DE text.
-                                                            var s_1 = this._f47b9_(_f45cf_, null);
+                                                            var s_1 = this.ReadString(_f45cf_, null);
                                                             if (s_1 != null)
                                                             {
                                                                 use_default = true;
                                                             }
                                                             else
                                                             {
-                                                                s_1 = this._f47b9_(_f459d_, null);//alter name
+                                                                s_1 = this.ReadString(_f459d_, null);//alter name
                                                             }
                                                             if (s_1 != null)
                                                             {
@@ -313,7 +313,7 @@ namespace FTLib
                                                                     if (use_default || l != "DE") // default language keyword is name, otherwise use the (old fashion) name-DE keyword
                                                                     {
                                                                         var list = lang_list[l];
-                                                                        var res = this._f47b9_(l, null);
+                                                                        var res = this.ReadString(l, null);
                                                                         if (res != null)
                                                                         {
                                                                             res = _f486f_(res);
@@ -335,7 +335,7 @@ namespace FTLib
                                                     }
                                                     else
                                                     {
-                                                        this._f2b80_();
+                                                        this.SkipElement();
                                                     }
                                                 }
                                                 else
@@ -353,22 +353,22 @@ namespace FTLib
                                         if (input.HasAttributes)
                                         {
                                             var lang_attr = "ENUS";
-                                            lang_attr = _f47b9_(fs_prefix, lang_attr);
+                                            lang_attr = ReadString(fs_prefix, lang_attr);
                                             languages = lang_attr.Split(new[] { ',', ';', ' ', '\t' });
-                                            prog_languages = new AdoDb._s15_[languages.Length];
+                                            prog_languages = new AdoDb.LanguageInfo[languages.Length];
                                             var idx = 0;
                                             foreach (string lang in languages)
                                             {
-                                                AdoDb._s15_ strr = new AdoDb._s15_();
+                                                AdoDb.LanguageInfo strr = new AdoDb.LanguageInfo();
                                                 strr.ident = lang;
-                                                strr._f2cbc_ = "~P_LANGUAGE_ISO_" + lang;
+                                                strr.name = "~P_LANGUAGE_ISO_" + lang;
                                                 prog_languages[idx++] = strr;
                                             }
                                         }
                                     }
                                     else
                                     {
-                                        this._f2b80_();
+                                        this.SkipElement();
                                     }
                                 }
                                 else
@@ -404,7 +404,7 @@ namespace FTLib
             input = null;
             // Sorted only after reading, so the order in the file does not decide the final order.
             if (prog_languages != null && prog_languages.Length > 1)
-                Array.Sort(prog_languages, AdoDb._s15_.Compare);
+                Array.Sort(prog_languages, AdoDb.LanguageInfo.Compare);
             return lang_list;
         }
 
@@ -469,7 +469,7 @@ namespace FTLib
                 {
                     // Only a successful open through this helper is accepted. There is no
                     // plain-file fallback here.
-                    if (!_f477e_(filename))
+                    if (!OpenInput(filename))
                         return null;
                 }
                 try
@@ -485,14 +485,14 @@ namespace FTLib
                                     string version = null;
                                     if (input.HasAttributes)
                                     {
-                                        version = this._f47b9_(_f4597_, null);
-                                        var manufacturer = this._f47b9_(_f4596_, null);
+                                        version = this.ReadString(_f4597_, null);
+                                        var manufacturer = this.ReadString(_f4596_, null);
                                         // Any manufacturer value other than "HelpTool", including
                                         // a missing one, sets this shared flag. The flag is never
                                         // cleared here.
                                         if (manufacturer != "HelpTool")
-                                            SharedResources._f33a7_ = true;
-                                        stk_version = this._f47b9_(_f4598_, "0");
+                                            SharedResources.StateFlag = true;
+                                        stk_version = this.ReadString(_f4598_, "0");
                                         // In version-only mode, reading stops right after the root
                                         // attributes. The list is nulled so no partial catalogue
                                         // is returned.
@@ -506,7 +506,7 @@ namespace FTLib
                                     // different version is rejected as a whole.
                                     if (force_same_version)
                                     {
-                                        if (version == null || this._f1cba_ != version)
+                                        if (version == null || this.file_version != version)
                                         {
                                             list = null;
                                             break;
@@ -529,7 +529,7 @@ namespace FTLib
                                                     // A missing part number becomes "", so all such
                                                     // entries share one key when matched against
                                                     // existing items.
-                                                    var part_no = this._f47b9_(_f45fc_, "");
+                                                    var part_no = this.ReadString(_f45fc_, "");
                                                     bool is_new = false;
                                                     XMLInOut.DkiDbStruct item;
                                                     if (existing != null && existing.ContainsKey(part_no))
@@ -547,27 +547,27 @@ namespace FTLib
                                                     // value, so a merge keeps fields the file omits.
                                                     // Fields read with a fixed default, such as the -1
                                                     // here and "STK" below, are always overwritten.
-                                                    item.sym = this._f47b9_(_f45fd_, item.sym);
-                                                    item._f4883_ = this._f47b3_(_f468c_, -1);
-                                                    item._f489c_ = this._f47de_(_f46e5_, item._f489c_);
-                                                    item._f4886_ = this._f47b9_(_f4697_, item._f4886_);
-                                                    item._f4884_ = this._f47b3_(_f4693_, item._f4884_);
-                                                    item._f4887_ = this._f47b3_(_f4694_, item._f4887_);
-                                                    item._f4888_ = this._f47b3_(_f4695_, item._f4888_);
-                                                    item._f4889_ = this._f47b3_(_f4696_, item._f4889_);
-                                                    item._f488a_ = this._f47b9_(_f4698_, item._f488a_);
-                                                    item.type = this._f47b9_(_f4576_, item.type);
-                                                    item._f1e97_ = this._f47b3_(_f468e_, item._f1e97_);
-                                                    item._f1e95_ = this._f47b9_(_f45fe_, item._f1e95_);
-                                                    item._f1e96_ = this._f47b9_(_f4612_, item._f1e96_);
-                                                    item._f1e98_ = this._f47b9_(_f4685_, "STK");
-                                                    item._f1e91_ = this._f47de_(_f4621_, item._f1e91_);
-                                                    item.image = this._f47b9_(_f46a6_, item.image);
-                                                    item.ident1 = this._f47b9_(_f45cf_, item.ident1);
+                                                    item.sym = this.ReadString(_f45fd_, item.sym);
+                                                    item._f4883_ = this.ReadDoubleAttribute(_f468c_, -1);
+                                                    item._f489c_ = this.ReadBoolAttribute(_f46e5_, item._f489c_);
+                                                    item._f4886_ = this.ReadString(_f4697_, item._f4886_);
+                                                    item._f4884_ = this.ReadDoubleAttribute(_f4693_, item._f4884_);
+                                                    item._f4887_ = this.ReadDoubleAttribute(_f4694_, item._f4887_);
+                                                    item._f4888_ = this.ReadDoubleAttribute(_f4695_, item._f4888_);
+                                                    item._f4889_ = this.ReadDoubleAttribute(_f4696_, item._f4889_);
+                                                    item._f488a_ = this.ReadString(_f4698_, item._f488a_);
+                                                    item.type = this.ReadString(_f4576_, item.type);
+                                                    item._f1e97_ = this.ReadDoubleAttribute(_f468e_, item._f1e97_);
+                                                    item._f1e95_ = this.ReadString(_f45fe_, item._f1e95_);
+                                                    item._f1e96_ = this.ReadString(_f4612_, item._f1e96_);
+                                                    item._f1e98_ = this.ReadString(_f4685_, "STK");
+                                                    item._f1e91_ = this.ReadBoolAttribute(_f4621_, item._f1e91_);
+                                                    item.image = this.ReadString(_f46a6_, item.image);
+                                                    item.ident1 = this.ReadString(_f45cf_, item.ident1);
                                                     // An empty ident1 takes the type value, only when
                                                     // the shared flag is set and default sub-ids are
                                                     // requested.
-                                                    if (SharedResources._f24f1_ && set_default_sub_id)
+                                                    if (SharedResources.OptionFlag18 && set_default_sub_id)
                                                     {
                                                         if (string.IsNullOrEmpty(item.ident1) && !string.IsNullOrEmpty(item.type))
                                                         {
@@ -578,7 +578,7 @@ namespace FTLib
                                                     // parse are dropped, so "1;x;3" gives [1, 3]. A
                                                     // missing or empty attribute leaves any existing
                                                     // list in place.
-                                                    var str = this._f47b9_(_f4622_, default_sub_id);
+                                                    var str = this.ReadString(_f4622_, default_sub_id);
                                                     if (str != null && str.Length > 0)
                                                     {
                                                         item._f48a0_ = new List<int>();
@@ -594,7 +594,7 @@ namespace FTLib
                                                             catch { }
                                                         }
                                                     }
-                                                    var part_nos = this._f47b9_(_f46d4_, null);
+                                                    var part_nos = this.ReadString(_f46d4_, null);
                                                     if (!string.IsNullOrEmpty(part_nos))
                                                     {
                                                         item.accessory_part_nos = part_nos;
@@ -621,8 +621,8 @@ namespace FTLib
                                                                                 {
                                                                                     if (input.HasAttributes)
                                                                                     {
-                                                                                        var dn = this._f47b9_(_f45ee_, null);
-                                                                                        string descr = this._f47b9_(_f45e0_, "");
+                                                                                        var dn = this.ReadString(_f45ee_, null);
+                                                                                        string descr = this.ReadString(_f45e0_, "");
                                                                                         if (dn != null)
                                                                                         {
                                                                                             // Only entries with a diameter are kept. An empty
@@ -633,7 +633,7 @@ namespace FTLib
                                                                                 }
                                                                                 else
                                                                                 {
-                                                                                    this._f2b80_();
+                                                                                    this.SkipElement();
                                                                                 }
                                                                             }
                                                                             else
@@ -664,16 +664,16 @@ namespace FTLib
                                                                                     if (input.HasAttributes)
                                                                                     {
                                                                                         XMLInOut.DkiDbStruct._c274_ property = new DkiDbStruct._c274_();
-                                                                                        property._f4874_ = this._f47b9_(_f46da_, null);
-                                                                                        property._f4875_ = this._f47b9_(_f46db_, null);
-                                                                                        property.ident1 = this._f47b9_(_f45cf_, null);
-                                                                                        property.ident2 = this._f47b9_("ident2", null);
+                                                                                        property._f4874_ = this.ReadString(_f46da_, null);
+                                                                                        property._f4875_ = this.ReadString(_f46db_, null);
+                                                                                        property.ident1 = this.ReadString(_f45cf_, null);
+                                                                                        property.ident2 = this.ReadString("ident2", null);
                                                                                         properties.Add(property);
                                                                                     }
                                                                                 }
                                                                                 else
                                                                                 {
-                                                                                    this._f2b80_();
+                                                                                    this.SkipElement();
                                                                                 }
                                                                             }
                                                                             else
@@ -688,7 +688,7 @@ namespace FTLib
                                                                 }
                                                                 else
                                                                 {
-                                                                    this._f2b80_();
+                                                                    this.SkipElement();
                                                                 }
                                                             }
                                                             else
@@ -706,7 +706,7 @@ namespace FTLib
                                             }
                                             else
                                             {
-                                                this._f2b80_();
+                                                this.SkipElement();
                                             }
                                         }
                                     }

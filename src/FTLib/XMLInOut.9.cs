@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Xml;
-using ValdeVan.FluidTools.SharedResources.FTCommonUtilities;
 using System.Collections.Concurrent;
 
 namespace FTLib
@@ -50,67 +49,67 @@ namespace FTLib
 					}
 					output.WriteStartDocument();
 
-					Start_element(_f468f_);
+					WriteStartElem(_f468f_);
 
 					if (_f1860_ != null)
 					{
 
-						if (_f32ec_ != null) w_attrib(_f4596_, _f32ec_);
-						if (_f1cba_ != null) w_attrib(_f4597_, _f1cba_);
+						if (program_name != null) WriteStringAttribute(_f4596_, program_name);
+						if (file_version != null) WriteStringAttribute(_f4597_, file_version);
 						if (_f48a3_ != null && _f48a3_.Length >= 4)
-							w_attrib(_f4598_, _f48a3_);
+							WriteStringAttribute(_f4598_, _f48a3_);
 
 						w_table(filename);
 
 						foreach (DkiDbStruct entry in _f1860_)
 						{
-							Start_element(_f468d_);
-							w_attrib(_f45fc_, entry.partno);
+							WriteStartElem(_f468d_);
+							WriteStringAttribute(_f45fc_, entry.partno);
 							if (entry.sym != null && entry.sym.Length > 0)
-								w_attrib(_f45fd_, entry.sym);
+								WriteStringAttribute(_f45fd_, entry.sym);
 							// Defaults are left out to keep the file small: -1, 0, false, 1, "STK"
 							// and empty strings are not written. A reader must supply the same
 							// defaults when an attribute is absent.
 							if (entry._f4883_ != -1)
-								w_attrib(_f468c_, entry._f4883_);
+								XMLWriteAttribute(_f468c_, entry._f4883_);
 							if (entry._f489c_)
-								w_attrib(_f46e5_, entry._f489c_);
+								XMLWriteAttribute(_f46e5_, entry._f489c_);
 							if (entry._f4884_ != 0)
-								w_attrib(_f4693_, entry._f4884_);
+								XMLWriteAttribute(_f4693_, entry._f4884_);
 							if (entry._f4887_ != 0)
-								w_attrib(_f4694_, entry._f4887_);
+								XMLWriteAttribute(_f4694_, entry._f4887_);
 							if (entry._f4888_ != 0)
-								w_attrib(_f4695_, entry._f4888_);
+								XMLWriteAttribute(_f4695_, entry._f4888_);
 							if (entry._f4889_ != 0)
-								w_attrib(_f4696_, entry._f4889_);
+								XMLWriteAttribute(_f4696_, entry._f4889_);
 							if (entry._f4886_ != null && entry._f4886_.Length > 0)
-								w_attrib(_f4697_, entry._f4886_);
+								WriteStringAttribute(_f4697_, entry._f4886_);
 							if (entry._f488a_ != null && entry._f488a_.Length > 0)
-								w_attrib(_f4698_, entry._f488a_);
+								WriteStringAttribute(_f4698_, entry._f488a_);
 
 							if (entry.type != null && entry.type.Length > 0)
-								w_attrib(_f4576_, entry.type);
+								WriteStringAttribute(_f4576_, entry.type);
 							if (entry.ident1 != null && entry.ident1.Length > 0)
-								w_attrib(_f45cf_, entry.ident1);
+								WriteStringAttribute(_f45cf_, entry.ident1);
 							if (entry._f1e97_ != 1)
-								w_attrib(_f468e_, entry._f1e97_);
+								XMLWriteAttribute(_f468e_, entry._f1e97_);
 
 							if (entry._f1e95_ != null && entry._f1e95_.Length > 0)
-								w_attrib(_f45fe_, entry._f1e95_);
+								WriteStringAttribute(_f45fe_, entry._f1e95_);
 							if (entry._f1e96_ != null && entry._f1e96_.Length > 0)
-								w_attrib(_f4612_, entry._f1e96_);
+								WriteStringAttribute(_f4612_, entry._f1e96_);
 
-							// A null value also differs from "STK" and reaches w_attrib.
+							// A null value also differs from "STK" and reaches XMLWriteAttribute.
 							if (entry._f1e98_ != "STK")
-								w_attrib(_f4685_, entry._f1e98_);
+								WriteStringAttribute(_f4685_, entry._f1e98_);
 
 							if (!string.IsNullOrEmpty(entry.image))
-								w_attrib(_f46a6_, entry.image);
+								WriteStringAttribute(_f46a6_, entry.image);
 
 							// This flag is written only when it is false, so its absence means
 							// true.
 							if (!entry._f1e91_)
-								w_attrib(_f4621_, entry._f1e91_);
+								XMLWriteAttribute(_f4621_, entry._f1e91_);
 
 							// The list is written only when it holds more than one value or a
 							// single non-zero value. A list with exactly one zero is left out. An
@@ -124,20 +123,20 @@ namespace FTLib
 									strs[i++] = val.ToString();
 								// Values are joined with semicolons, for example 3, 0 and 7 give
 								// "3;0;7".
-								w_attrib(_f4622_, string.Join(";", strs));
+								WriteStringAttribute(_f4622_, string.Join(";", strs));
 							}
 
 							if (entry._f1e99_ != null && entry._f1e99_.Count > 0)
 							{
-								Start_element(_f45df_);
+								WriteStartElem(_f45df_);
 								foreach (string[] vals in entry._f1e99_)
 									try
 									{
 										if (vals != null && vals.Length > 1)
 										{
-											Start_element(_f45de_);
-											w_attrib(_f45ee_, vals[0]);
-											w_attrib(_f45e0_, vals[1]);
+											WriteStartElem(_f45de_);
+											WriteStringAttribute(_f45ee_, vals[0]);
+											WriteStringAttribute(_f45e0_, vals[1]);
 											output.WriteEndElement();
 										}
 									}
@@ -147,7 +146,7 @@ namespace FTLib
 
 							if (entry._f16f7_ != null && entry._f16f7_.Count > 0)
 							{
-								Start_element(_f46d9_);
+								WriteStartElem(_f46d9_);
 								foreach (DkiDbStruct._c274_ adjuster in entry._f16f7_)
 									try
 									{
@@ -155,14 +154,14 @@ namespace FTLib
 										// values are optional.
 										if (!string.IsNullOrEmpty(adjuster._f4875_))
 										{
-											Start_element(_f45fc_);
+											WriteStartElem(_f45fc_);
 											if (!string.IsNullOrEmpty(adjuster._f4874_))
-												w_attrib(_f46da_, adjuster._f4874_);
-											w_attrib(_f46db_, adjuster._f4875_);
+												WriteStringAttribute(_f46da_, adjuster._f4874_);
+											WriteStringAttribute(_f46db_, adjuster._f4875_);
 											if (!string.IsNullOrEmpty(adjuster.ident1))
-												w_attrib(_f45cf_, adjuster.ident1);
+												WriteStringAttribute(_f45cf_, adjuster.ident1);
 											if (!string.IsNullOrEmpty(adjuster.ident2))
-												w_attrib("ident2", adjuster.ident2);
+												WriteStringAttribute("ident2", adjuster.ident2);
 											output.WriteEndElement();
 										}
 									}
@@ -173,7 +172,7 @@ namespace FTLib
 							// attribute after child content would fail, so the try below ends here
 							// and a failure aborts the whole save with a false result.
 							if (!string.IsNullOrEmpty(entry.accessory_part_nos))
-								w_attrib(_f46d4_, entry.accessory_part_nos);
+								WriteStringAttribute(_f46d4_, entry.accessory_part_nos);
 							output.WriteEndElement();
 						}
 					}
@@ -239,53 +238,53 @@ namespace FTLib
 					}
 					output.WriteStartDocument();
 
-					Start_element(_f468f_);
+					WriteStartElem(_f468f_);
 
 					if (_f1860_ != null)
 					{
 
-						if (_f32ec_ != null) w_attrib(_f4596_, _f32ec_);
-						if (_f1cba_ != null) w_attrib(_f4597_, _f1cba_);
+						if (program_name != null) WriteStringAttribute(_f4596_, program_name);
+						if (file_version != null) WriteStringAttribute(_f4597_, file_version);
 						if (_f48a3_ != null && _f48a3_.Length >= 4)
-							w_attrib(_f4598_, _f48a3_);
+							WriteStringAttribute(_f4598_, _f48a3_);
 
 						w_table(filename);
 
 						foreach (DkiDbStruct entry in _f1860_)
 						{
-							Start_element(_f468d_);
-							w_attrib(_f45fc_, entry.partno);
+							WriteStartElem(_f468d_);
+							WriteStringAttribute(_f45fc_, entry.partno);
 							if (entry.sym != null && entry.sym.Length > 0)
-								w_attrib(_f45fd_, entry.sym);
+								WriteStringAttribute(_f45fd_, entry.sym);
 							if (entry._f4883_ != -1)
-								w_attrib(_f468c_, entry._f4883_);
+								XMLWriteAttribute(_f468c_, entry._f4883_);
 							if (entry._f489c_)
-								w_attrib(_f46e5_, entry._f489c_);
+								XMLWriteAttribute(_f46e5_, entry._f489c_);
 							if (entry._f4884_ != 0)
-								w_attrib(_f4693_, entry._f4884_);
+								XMLWriteAttribute(_f4693_, entry._f4884_);
 							if (entry._f4887_ != 0)
-								w_attrib(_f4694_, entry._f4887_);
+								XMLWriteAttribute(_f4694_, entry._f4887_);
 							if (entry._f4888_ != 0)
-								w_attrib(_f4695_, entry._f4888_);
+								XMLWriteAttribute(_f4695_, entry._f4888_);
 							if (entry._f4889_ != 0)
-								w_attrib(_f4696_, entry._f4889_);
+								XMLWriteAttribute(_f4696_, entry._f4889_);
 							if (entry._f4886_ != null && entry._f4886_.Length > 0)
-								w_attrib(_f4697_, entry._f4886_);
+								WriteStringAttribute(_f4697_, entry._f4886_);
 							if (entry._f488a_ != null && entry._f488a_.Length > 0)
-								w_attrib(_f4698_, entry._f488a_);
+								WriteStringAttribute(_f4698_, entry._f488a_);
 
 							if (entry.type != null && entry.type.Length > 0)
-								w_attrib(_f4576_, entry.type);
+								WriteStringAttribute(_f4576_, entry.type);
 							if (entry.ident1 != null && entry.ident1.Length > 0)
-								w_attrib(_f45cf_, entry.ident1);
+								WriteStringAttribute(_f45cf_, entry.ident1);
 							if (entry._f1e97_ != 1)
-								w_attrib(_f468e_, entry._f1e97_);
+								XMLWriteAttribute(_f468e_, entry._f1e97_);
 
 							if (!string.IsNullOrEmpty(entry.image))
-								w_attrib(_f46a6_, entry.image);
+								WriteStringAttribute(_f46a6_, entry.image);
 
 							if (!entry._f1e91_)
-								w_attrib(_f4621_, entry._f1e91_);
+								XMLWriteAttribute(_f4621_, entry._f1e91_);
 
 							if (entry._f48a0_ != null && (entry._f48a0_.Count > 1 || entry._f48a0_[0] != 0))
 							{
@@ -293,20 +292,20 @@ namespace FTLib
 								int i = 0;
 								foreach (int val in entry._f48a0_)
 									strs[i++] = val.ToString();
-								w_attrib(_f4622_, string.Join(";", strs));
+								WriteStringAttribute(_f4622_, string.Join(";", strs));
 							}
 
 							if (entry._f1e99_ != null && entry._f1e99_.Count > 0)
 							{
-								Start_element(_f45df_);
+								WriteStartElem(_f45df_);
 								foreach (string[] vals in entry._f1e99_)
 									try
 									{
 										if (vals != null && vals.Length > 1)
 										{
-											Start_element(_f45de_);
-											w_attrib(_f45ee_, vals[0]);
-											w_attrib(_f45e0_, vals[1]);
+											WriteStartElem(_f45de_);
+											WriteStringAttribute(_f45ee_, vals[0]);
+											WriteStringAttribute(_f45e0_, vals[1]);
 											output.WriteEndElement();
 										}
 									}
@@ -316,20 +315,20 @@ namespace FTLib
 
 							if (entry._f16f7_ != null && entry._f16f7_.Count > 0)
 							{
-								Start_element(_f46d9_);
+								WriteStartElem(_f46d9_);
 								foreach (DkiDbStruct._c274_ adjuster in entry._f16f7_)
 									try
 									{
 										if (!string.IsNullOrEmpty(adjuster._f4875_))
 										{
-											Start_element(_f45fc_);
+											WriteStartElem(_f45fc_);
 											if (!string.IsNullOrEmpty(adjuster._f4874_))
-												w_attrib(_f46da_, adjuster._f4874_);
-											w_attrib(_f46db_, adjuster._f4875_);
+												WriteStringAttribute(_f46da_, adjuster._f4874_);
+											WriteStringAttribute(_f46db_, adjuster._f4875_);
 											if (!string.IsNullOrEmpty(adjuster.ident1))
-												w_attrib(_f45cf_, adjuster.ident1);
+												WriteStringAttribute(_f45cf_, adjuster.ident1);
 											if (!string.IsNullOrEmpty(adjuster.ident2))
-												w_attrib("ident2", adjuster.ident2);
+												WriteStringAttribute("ident2", adjuster.ident2);
 											output.WriteEndElement();
 										}
 									}
@@ -337,7 +336,7 @@ namespace FTLib
 								output.WriteEndElement();
 							}
 							if (!string.IsNullOrEmpty(entry.accessory_part_nos))
-								w_attrib(_f46d4_, entry.accessory_part_nos);
+								WriteStringAttribute(_f46d4_, entry.accessory_part_nos);
 							output.WriteEndElement();
 						}
 					}
@@ -395,29 +394,29 @@ namespace FTLib
 					}
 					output.WriteStartDocument();
 
-					Start_element(_f468f_);
+					WriteStartElem(_f468f_);
 
 					if (_f1860_ != null)
 					{
 
-						if (_f32ec_ != null) w_attrib(_f4596_, _f32ec_);
-						if (_f1cba_ != null) w_attrib(_f4597_, _f1cba_);
+						if (program_name != null) WriteStringAttribute(_f4596_, program_name);
+						if (file_version != null) WriteStringAttribute(_f4597_, file_version);
 						if (_f48a3_ != null && _f48a3_.Length >= 4)
-							w_attrib(_f4598_, _f48a3_);
+							WriteStringAttribute(_f4598_, _f48a3_);
 
 						w_table(filename);
 
 						foreach (DkiDbStruct entry in _f1860_)
 						{
-							Start_element(_f468d_);
-							w_attrib(_f45fc_, entry.partno);
+							WriteStartElem(_f468d_);
+							WriteStringAttribute(_f45fc_, entry.partno);
 							if (entry._f1e95_ != null && entry._f1e95_.Length > 0)
-								w_attrib(_f45fe_, entry._f1e95_);
+								WriteStringAttribute(_f45fe_, entry._f1e95_);
 							if (entry._f1e96_ != null && entry._f1e96_.Length > 0)
-								w_attrib(_f4612_, entry._f1e96_);
+								WriteStringAttribute(_f4612_, entry._f1e96_);
 
 							if (entry._f1e98_ != "STK")
-								w_attrib(_f4685_, entry._f1e98_);
+								WriteStringAttribute(_f4685_, entry._f1e98_);
 							output.WriteEndElement();
 						}
 					}
@@ -505,7 +504,7 @@ namespace FTLib
 						{
 							if (!input.IsEmptyElement)
 							{
-								SharedResources._c194_ series = null;
+								SharedResources.PartNoMapping series = null;
 
 								string str1 = null, str2 = null, str3 = null;
 								bool designation_is_fixed = false, global_obj = false;
@@ -587,12 +586,12 @@ namespace FTLib
 										series = SharedResources.PartNoRemapping[str1];
 									else
 									{
-										SharedResources.PartNoRemapping[str1] = series = new SharedResources._c194_(str2);
+										SharedResources.PartNoRemapping[str1] = series = new SharedResources.PartNoMapping(str2);
 									}
 
 									// The identifiers are upper-cased so that comparisons ignore
 									// case.
-									SharedResources._c194_._c195_ mapping = new SharedResources._c194_._c195_(str2, str3, designation_is_fixed, object_id.ToUpper(), parent_id.ToUpper(), sortorder.ToUpper(), domain.ToUpper(), global_obj);
+									SharedResources.PartNoMapping._c195_ mapping = new SharedResources.PartNoMapping._c195_(str2, str3, designation_is_fixed, object_id.ToUpper(), parent_id.ToUpper(), sortorder.ToUpper(), domain.ToUpper(), global_obj);
 									series._f3300_(mapping);
 								}
 							}
@@ -611,11 +610,11 @@ namespace FTLib
 				// long as they share the first positive sort order found. The loop stops at the
 				// first item with a different order. Items with sort order 0 or less are never
 				// marked; they are skipped only until a positive order has been found.
-				foreach (SharedResources._c194_ series in SharedResources.PartNoRemapping.Values)
+				foreach (SharedResources.PartNoMapping series in SharedResources.PartNoRemapping.Values)
 				{
 					int selected_sort_order = -1;
 					if (series._f32fe_)
-						foreach (SharedResources._c194_._c195_ item in series._f32ff_)
+						foreach (SharedResources.PartNoMapping._c195_ item in series._f32ff_)
 						{
 							if (selected_sort_order < 0 || item.SortOrder == selected_sort_order)
 							{

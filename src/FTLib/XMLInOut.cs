@@ -20,7 +20,7 @@ namespace FTLib {
     /// field keeps the token it read, and assigning a new token here does not reach it. If the
     /// field is never assigned it holds the default token, which never signals cancellation.
     /// </summary>
-    public CancellationToken _f2aee_;
+    public CancellationToken cancellation_token;
     /// <summary>
     /// Each property maps to one stat_str slot. The slot is the hex part of the name minus 0x4511,
     /// so _f4511_ reads slot 0, _f451a_ reads 0x451a - 0x4511 = 9, and _f465f_ reads 0x14e = 334.
@@ -361,11 +361,214 @@ namespace FTLib {
     public static string _f465c_ { get { string text = stat_str[331]; return text; } }
     public static string _f465d_ { get { string text = stat_str[332]; return text; } }
     public static string _f465e_ { get { string text = stat_str[333]; return text; } }
-    /// <summary>
-    /// This is the highest slot read, 334, so stat_str must hold at least 335 entries for every
-    /// property here to be readable.
-    /// </summary>
     public static string _f465f_ { get { string text = stat_str[334]; return text; } }
+    public static string _f4660_ { get { string text = stat_str[335]; return text; } }
+    public static string _f4661_ { get { string text = stat_str[336]; return text; } }
+    public static string _f4662_ { get { string text = stat_str[337]; return text; } }
+    public static string _f4663_ { get { string text = stat_str[338]; return text; } }
+    public static string _f4667_ { get { string text = stat_str[342]; return text; } }
+    public static string _f4668_ { get { string text = stat_str[343]; return text; } }
+    public static string _f4669_ { get { string text = stat_str[344]; return text; } }
+    public static string _f466a_ { get { string text = stat_str[345]; return text; } }
+    public static string _f466b_ { get { string text = stat_str[346]; return text; } }
+    public static string _f466c_ { get { string text = stat_str[347]; return text; } }
+    public static string _f466d_ { get { string text = stat_str[348]; return text; } }
+    public static string _f466e_ { get { string text = stat_str[349]; return text; } }
+    public static string _f466f_ { get { string text = stat_str[350]; return text; } }
+    public static string _f4670_ { get { string text = stat_str[351]; return text; } }
+    public static string _f4671_ { get { string text = stat_str[352]; return text; } }
+    public static string _f4672_ { get { string text = stat_str[353]; return text; } }
+    public static string _f4673_ { get { string text = stat_str[354]; return text; } }
+    public static string _f4674_ { get { string text = stat_str[355]; return text; } }
+    public static string _f4678_ { get { string text = stat_str[359]; return text; } }
+    public static string _f467a_ { get { string text = stat_str[361]; return text; } }
+    public static string _f467b_ { get { string text = stat_str[362]; return text; } }
+    public static string _f467d_ { get { string text = stat_str[364]; return text; } }
+    public static string _f4680_ { get { string text = stat_str[367]; return text; } }
+    public static string _f4681_ { get { string text = stat_str[368]; return text; } }
+    public static string _f4682_ { get { string text = stat_str[369]; return text; } }
+    public static string _f4683_ { get { string text = stat_str[370]; return text; } }
+    public static string _f4685_ { get { string text = stat_str[372]; return text; } }
+    public static string _f4686_ { get { string text = stat_str[373]; return text; } }
+    public static string _f4687_ { get { string text = stat_str[374]; return text; } }
+    public static string _f4688_ { get { string text = stat_str[375]; return text; } }
+    public static string _f4689_ { get { string text = stat_str[376]; return text; } }
+    public static string _f468a_ { get { string text = stat_str[377]; return text; } }
+    public static string _f468b_ { get { string text = stat_str[378]; return text; } }
+    public static string _f468c_ { get { string text = stat_str[379]; return text; } }
+    public static string _f468d_ { get { string text = stat_str[380]; return text; } }
+    public static string _f468e_ { get { string text = stat_str[381]; return text; } }
+    public static string _f468f_ { get { string text = stat_str[382]; return text; } }
+    public static string _f4690_ { get { string text = stat_str[383]; return text; } }
+    public static string _f4691_ { get { string text = stat_str[384]; return text; } }
+    public static string _f4692_ { get { string text = stat_str[385]; return text; } }
+    public static string _f4693_ { get { string text = stat_str[386]; return text; } }
+    public static string _f4694_ { get { string text = stat_str[387]; return text; } }
+    public static string _f4695_ { get { string text = stat_str[388]; return text; } }
+    public static string _f4696_ { get { string text = stat_str[389]; return text; } }
+    public static string _f4697_ { get { string text = stat_str[390]; return text; } }
+    public static string _f4698_ { get { string text = stat_str[391]; return text; } }
+    public static string _f4699_ { get { string text = stat_str[392]; return text; } }
+    public static string _f469a_ { get { string text = stat_str[393]; return text; } }
+    public static string _f469b_ { get { string text = stat_str[394]; return text; } }
+    public static string _f469c_ { get { string text = stat_str[395]; return text; } }
+    public static string _f469d_ { get { string text = stat_str[396]; return text; } }
+    public static string _f469e_ { get { string text = stat_str[397]; return text; } }
+    public static string _f469f_ { get { string text = stat_str[398]; return text; } }
+    public static string _f46a0_ { get { string text = stat_str[399]; return text; } }
+    public static string _f46a1_ { get { string text = stat_str[400]; return text; } }
+    public static string _f46a2_ { get { string text = stat_str[401]; return text; } }
+    public static string _f46a3_ { get { string text = stat_str[402]; return text; } }
+    public static string _f46a4_ { get { string text = stat_str[403]; return text; } }
+    public static string _f46a5_ { get { string text = stat_str[404]; return text; } }
+    public static string _f46a6_ { get { string text = stat_str[405]; return text; } }
+    public static string _f46a7_ { get { string text = stat_str[406]; return text; } }
+    public static string _f46a8_ { get { string text = stat_str[407]; return text; } }
+    public static string _f46a9_ { get { string text = stat_str[408]; return text; } }
+    public static string _f46aa_ { get { string text = stat_str[409]; return text; } }
+    public static string _f46ab_ { get { string text = stat_str[410]; return text; } }
+    public static string _f46ac_ { get { string text = stat_str[411]; return text; } }
+    public static string _f46ae_ { get { string text = stat_str[413]; return text; } }
+    public static string _f46af_ { get { string text = stat_str[414]; return text; } }
+    public static string _f46b0_ { get { string text = stat_str[415]; return text; } }
+    public static string _f46b1_ { get { string text = stat_str[416]; return text; } }
+    public static string _f46b2_ { get { string text = stat_str[417]; return text; } }
+    public static string _f46b3_ { get { string text = stat_str[418]; return text; } }
+    public static string _f46b4_ { get { string text = stat_str[419]; return text; } }
+    public static string _f46b5_ { get { string text = stat_str[420]; return text; } }
+    public static string _f46b6_ { get { string text = stat_str[421]; return text; } }
+    public static string _f46b7_ { get { string text = stat_str[422]; return text; } }
+    public static string _f46b8_ { get { string text = stat_str[423]; return text; } }
+    public static string _f46b9_ { get { string text = stat_str[424]; return text; } }
+    public static string _f46ba_ { get { string text = stat_str[425]; return text; } }
+    public static string _f46bb_ { get { string text = stat_str[426]; return text; } }
+    public static string _f46bc_ { get { string text = stat_str[427]; return text; } }
+    public static string _f46bd_ { get { string text = stat_str[428]; return text; } }
+    public static string _f46be_ { get { string text = stat_str[429]; return text; } }
+    public static string _f46bf_ { get { string text = stat_str[430]; return text; } }
+    public static string _f46c0_ { get { string text = stat_str[431]; return text; } }
+    public static string _f46c1_ { get { string text = stat_str[432]; return text; } }
+    public static string _f46c2_ { get { string text = stat_str[433]; return text; } }
+    public static string _f46c3_ { get { string text = stat_str[434]; return text; } }
+    public static string _f46c4_ { get { string text = stat_str[435]; return text; } }
+    public static string _f46c5_ { get { string text = stat_str[436]; return text; } }
+    public static string _f46c6_ { get { string text = stat_str[437]; return text; } }
+    public static string _f46c7_ { get { string text = stat_str[438]; return text; } }
+    public static string _f46c8_ { get { string text = stat_str[439]; return text; } }
+    public static string _f46c9_ { get { string text = stat_str[440]; return text; } }
+    public static string _f46ca_ { get { string text = stat_str[441]; return text; } }
+    public static string _f46cb_ { get { string text = stat_str[442]; return text; } }
+    public static string _f46cc_ { get { string text = stat_str[443]; return text; } }
+    public static string _f46cd_ { get { string text = stat_str[444]; return text; } }
+    public static string _f46ce_ { get { string text = stat_str[445]; return text; } }
+    public static string _f46cf_ { get { string text = stat_str[446]; return text; } }
+    public static string _f46d0_ { get { string text = stat_str[447]; return text; } }
+    public static string _f46d2_ { get { string text = stat_str[449]; return text; } }
+    public static string _f46d3_ { get { string text = stat_str[450]; return text; } }
+    public static string _f46d4_ { get { string text = stat_str[451]; return text; } }
+    public static string _f46d6_ { get { string text = stat_str[453]; return text; } }
+    /// <summary>
+    /// From here on the slot is one higher than the name gives: the table holds one entry among
+    /// slots 452 to 456 that has no property (the names read and written with these tags show
+    /// it, e.g. _f46de_ is the hatch angle, slot 462 "hatch-angle"). The last slot, 576, is read
+    /// by _f4750_.
+    /// </summary>
+    public static string _f46d9_ { get { string text = stat_str[457]; return text; } }
+    public static string _f46da_ { get { string text = stat_str[458]; return text; } }
+    public static string _f46db_ { get { string text = stat_str[459]; return text; } }
+    public static string _f46dc_ { get { string text = stat_str[460]; return text; } }
+    public static string _f46dd_ { get { string text = stat_str[461]; return text; } }
+    public static string _f46de_ { get { string text = stat_str[462]; return text; } }
+    public static string _f46df_ { get { string text = stat_str[463]; return text; } }
+    public static string _f46e0_ { get { string text = stat_str[464]; return text; } }
+    public static string _f46e1_ { get { string text = stat_str[465]; return text; } }
+    public static string _f46e2_ { get { string text = stat_str[466]; return text; } }
+    public static string _f46e3_ { get { string text = stat_str[467]; return text; } }
+    public static string _f46e5_ { get { string text = stat_str[469]; return text; } }
+    public static string _f46e6_ { get { string text = stat_str[470]; return text; } }
+    public static string _f46e8_ { get { string text = stat_str[472]; return text; } }
+    public static string _f46e9_ { get { string text = stat_str[473]; return text; } }
+    public static string _f46ea_ { get { string text = stat_str[474]; return text; } }
+    public static string _f46eb_ { get { string text = stat_str[475]; return text; } }
+    public static string _f46ed_ { get { string text = stat_str[477]; return text; } }
+    public static string _f46ee_ { get { string text = stat_str[478]; return text; } }
+    public static string _f46ef_ { get { string text = stat_str[479]; return text; } }
+    public static string _f46f0_ { get { string text = stat_str[480]; return text; } }
+    public static string _f46f1_ { get { string text = stat_str[481]; return text; } }
+    public static string _f46f2_ { get { string text = stat_str[482]; return text; } }
+    public static string _f46f5_ { get { string text = stat_str[485]; return text; } }
+    public static string _f46f6_ { get { string text = stat_str[486]; return text; } }
+    public static string _f46f7_ { get { string text = stat_str[487]; return text; } }
+    public static string _f46f8_ { get { string text = stat_str[488]; return text; } }
+    public static string _f46f9_ { get { string text = stat_str[489]; return text; } }
+    public static string _f46fa_ { get { string text = stat_str[490]; return text; } }
+    public static string _f46fb_ { get { string text = stat_str[491]; return text; } }
+    public static string _f46fc_ { get { string text = stat_str[492]; return text; } }
+    public static string _f46fd_ { get { string text = stat_str[493]; return text; } }
+    public static string _f4700_ { get { string text = stat_str[496]; return text; } }
+    public static string _f4701_ { get { string text = stat_str[497]; return text; } }
+    public static string _f4704_ { get { string text = stat_str[500]; return text; } }
+    public static string _f4705_ { get { string text = stat_str[501]; return text; } }
+    public static string _f4708_ { get { string text = stat_str[504]; return text; } }
+    public static string _f470b_ { get { string text = stat_str[507]; return text; } }
+    public static string _f470c_ { get { string text = stat_str[508]; return text; } }
+    public static string _f470d_ { get { string text = stat_str[509]; return text; } }
+    public static string _f470e_ { get { string text = stat_str[510]; return text; } }
+    public static string _f470f_ { get { string text = stat_str[511]; return text; } }
+    public static string _f4710_ { get { string text = stat_str[512]; return text; } }
+    public static string _f4711_ { get { string text = stat_str[513]; return text; } }
+    public static string _f4712_ { get { string text = stat_str[514]; return text; } }
+    public static string _f4713_ { get { string text = stat_str[515]; return text; } }
+    public static string _f4715_ { get { string text = stat_str[517]; return text; } }
+    public static string _f4718_ { get { string text = stat_str[520]; return text; } }
+    public static string _f4719_ { get { string text = stat_str[521]; return text; } }
+    public static string _f471a_ { get { string text = stat_str[522]; return text; } }
+    public static string _f471b_ { get { string text = stat_str[523]; return text; } }
+    public static string _f471c_ { get { string text = stat_str[524]; return text; } }
+    public static string _f471d_ { get { string text = stat_str[525]; return text; } }
+    public static string _f471e_ { get { string text = stat_str[526]; return text; } }
+    public static string _f471f_ { get { string text = stat_str[527]; return text; } }
+    public static string _f4721_ { get { string text = stat_str[529]; return text; } }
+    public static string _f4722_ { get { string text = stat_str[530]; return text; } }
+    public static string _f4723_ { get { string text = stat_str[531]; return text; } }
+    public static string _f4724_ { get { string text = stat_str[532]; return text; } }
+    public static string _f4725_ { get { string text = stat_str[533]; return text; } }
+    public static string _f4726_ { get { string text = stat_str[534]; return text; } }
+    public static string _f4727_ { get { string text = stat_str[535]; return text; } }
+    public static string _f4728_ { get { string text = stat_str[536]; return text; } }
+    public static string _f4729_ { get { string text = stat_str[537]; return text; } }
+    public static string _f472a_ { get { string text = stat_str[538]; return text; } }
+    public static string _f472b_ { get { string text = stat_str[539]; return text; } }
+    public static string _f472c_ { get { string text = stat_str[540]; return text; } }
+    public static string _f472d_ { get { string text = stat_str[541]; return text; } }
+    public static string _f472e_ { get { string text = stat_str[542]; return text; } }
+    public static string _f472f_ { get { string text = stat_str[543]; return text; } }
+    public static string _f4731_ { get { string text = stat_str[545]; return text; } }
+    public static string _f4732_ { get { string text = stat_str[546]; return text; } }
+    public static string _f4733_ { get { string text = stat_str[547]; return text; } }
+    public static string _f4734_ { get { string text = stat_str[548]; return text; } }
+    public static string _f4735_ { get { string text = stat_str[549]; return text; } }
+    public static string _f4736_ { get { string text = stat_str[550]; return text; } }
+    public static string _f4737_ { get { string text = stat_str[551]; return text; } }
+    public static string _f4738_ { get { string text = stat_str[552]; return text; } }
+    public static string _f4739_ { get { string text = stat_str[553]; return text; } }
+    public static string _f473a_ { get { string text = stat_str[554]; return text; } }
+    public static string _f473b_ { get { string text = stat_str[555]; return text; } }
+    public static string _f473c_ { get { string text = stat_str[556]; return text; } }
+    public static string _f473d_ { get { string text = stat_str[557]; return text; } }
+    public static string _f473e_ { get { string text = stat_str[558]; return text; } }
+    public static string _f473f_ { get { string text = stat_str[559]; return text; } }
+    public static string _f4744_ { get { string text = stat_str[564]; return text; } }
+    public static string _f4745_ { get { string text = stat_str[565]; return text; } }
+    public static string _f4746_ { get { string text = stat_str[566]; return text; } }
+    public static string _f4747_ { get { string text = stat_str[567]; return text; } }
+    public static string _f4748_ { get { string text = stat_str[568]; return text; } }
+    public static string _f4749_ { get { string text = stat_str[569]; return text; } }
+    public static string _f474a_ { get { string text = stat_str[570]; return text; } }
+    public static string _f474b_ { get { string text = stat_str[571]; return text; } }
+    public static string _f474e_ { get { string text = stat_str[574]; return text; } }
+    public static string _f474f_ { get { string text = stat_str[575]; return text; } }
+    public static string _f4750_ { get { string text = stat_str[576]; return text; } }
 
 
   }

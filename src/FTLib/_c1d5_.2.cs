@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using FTComponent;
+using static FTLib.FTComponent;
 
 
 namespace FTLib
 {
-	public partial class _c1d5_
+	public partial class DXF
 	{
 		private void _f3ae8_(
 			ComponentGraphics._c1a8_._s2d_ prim, LineStyle style,
@@ -20,27 +20,27 @@ namespace FTLib
 
 			// Offsets are scaled into output units here. Paths that build point lists below add
 			// the unscaled ox/oy instead, and the helpers they call receive those points.
-			double real_ox = ox * _f3ad8_;
-			double real_oy = oy * _f3ad8_;
+			double real_ox = ox * X_WEIGHT;
+			double real_oy = oy * X_WEIGHT;
 
 			// Only a transparent or white fill counts as "black". Such primitives are written as
 			// outlines. Any other fill color is written as filled geometry (SOLID entities or a
 			// filled outline).
-			bool black = FTCompare._f3f6d_(prim._f2dd5_, Color.Transparent) || FTCompare._f3f6d_(prim._f2dd5_, Color.White);
+			bool black = FTCompare.ColorEqual(prim._f2dd5_, Color.Transparent) || FTCompare.ColorEqual(prim._f2dd5_, Color.White);
 
 			// Every record starts with group code 0 and the entity type, then 8 for the layer and
 			// 62 for the color. Group 6 names the line type and is omitted for solid lines.
 			string s;
 			switch (prim._f35f6_)
 			{
-				case ComponentGraphics._c1a8_._s2d_._f35f2_.Line:
+				case ComponentGraphics._c1a8_._s2d_.ShapeType.Line:
 					{
-						double prim_x1 = prim.x1 * _f3ad8_;
+						double prim_x1 = prim.x1 * X_WEIGHT;
 						// The y axis is negated so that exported coordinates grow upward while the
 						// source coordinates grow downward.
-						double prim_y1 = (- prim.y1) * _f3ad8_;
-						double prim_x2 = prim.x2 * _f3ad8_;
-						double prim_y2 = (- prim.y2) * _f3ad8_;
+						double prim_y1 = (- prim.y1) * X_WEIGHT;
+						double prim_x2 = prim.x2 * X_WEIGHT;
+						double prim_y2 = (- prim.y2) * X_WEIGHT;
 
 						s = "  0\nLINE\n  8\n" + layer +
 						"\n 62\n" + pen;
@@ -52,9 +52,9 @@ namespace FTLib
 						else if (style == LineStyle.STY_DASHDOT)
 							s += "\n  6\nDASHDOT";
 
-						s += String.Format(_f138_, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
-							_f3ae7_(prim_x1 + real_ox), _f3ae7_(prim_y1 - real_oy),
-							_f3ae7_(prim_x2 + real_ox), _f3ae7_(prim_y2 - real_oy));
+						s += String.Format(numberFormat, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
+							PassThrough(prim_x1 + real_ox), PassThrough(prim_y1 - real_oy),
+							PassThrough(prim_x2 + real_ox), PassThrough(prim_y2 - real_oy));
 
 						output.Add(s);
 
@@ -62,7 +62,7 @@ namespace FTLib
 						// false). The cap in _f345a_ is drawn at the first point (true).
 						if (prim._f345b_ != LineEndCap.CAP_NONE)
 						{
-							s = _f3ae6_(prim._f345b_, layer, real_ox, real_oy, prim_x1, prim_y1,
+							s = LineEndCapInsert(prim._f345b_, layer, real_ox, real_oy, prim_x1, prim_y1,
 								prim_x2, prim_y2, false);
 
 							output.Add(s);
@@ -70,14 +70,14 @@ namespace FTLib
 
 						if (prim._f345a_ != LineEndCap.CAP_NONE)
 						{
-							s = _f3ae6_(prim._f345a_, layer, real_ox, real_oy, prim_x1, prim_y1,
+							s = LineEndCapInsert(prim._f345a_, layer, real_ox, real_oy, prim_x1, prim_y1,
 									prim_x2, prim_y2, true);
 
 							output.Add(s);
 						}
 					} break;
 
-				case ComponentGraphics._c1a8_._s2d_._f35f2_.Rectangle:
+				case ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle:
 					{
 						// There are five points because the last one repeats the first to close
 						// the outline.
@@ -101,7 +101,7 @@ namespace FTLib
 						points.Add(p5);
 
 						if (black)
-							_f3b21_(points, prim.style, layer, pen, 0, _f1054_);
+							_f3b21_(points, prim.style, layer, pen, 0, MAX_Y);
 						else
 						{
 							// The fill is written as two SOLID triangles: corners 0,1,2 and 2,3,0.
@@ -117,7 +117,7 @@ namespace FTLib
 						}
 					} break;
 
-				case ComponentGraphics._c1a8_._s2d_._f35f2_.Spline:
+				case ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline:
 					{
 						if (black)
 						{
@@ -127,7 +127,7 @@ namespace FTLib
 									prim._f3600_[i] * sx + ox,
 									prim._f3601_[i] * sy + oy));
 
-							_f3b21_(points, prim.style, layer, pen, 0, _f1054_);
+							_f3b21_(points, prim.style, layer, pen, 0, MAX_Y);
 						}
 						else
 						{
@@ -143,13 +143,13 @@ namespace FTLib
 									prim._f3600_[i] + ox,
 									prim._f3601_[i] + oy);
 
-									if (i != 0 && FTCompare._f3afe_(p, points[points.Count - 1]))
+									if (i != 0 && FTCompare.IsEqual(p, points[points.Count - 1]))
 										continue;
 
 									points.Add(p);
 								}
 
-								if (FTCompare._f3afe_(points[0], points[points.Count - 1]))
+								if (FTCompare.IsEqual(points[0], points[points.Count - 1]))
 									points.RemoveAt(points.Count - 1);
 
 								// This accepts both windings of an axis-aligned rectangle:
@@ -188,17 +188,17 @@ namespace FTLib
 									prim._f3600_[i] + ox,
 									prim._f3601_[i] + oy);
 
-									if (i != 0 && FTCompare._f3afe_(p, points[points.Count - 1]))
+									if (i != 0 && FTCompare.IsEqual(p, points[points.Count - 1]))
 										continue;
 
 									points.Add(p);
 								}
 
-								if (FTCompare._f3afe_(points[0], points[points.Count - 1]))
+								if (FTCompare.IsEqual(points[0], points[points.Count - 1]))
 									points.RemoveAt(points.Count - 1);
 
 								if (points.Count > 2)
-									_f3b26_(points, prim.style, layer, pen, 0, _f1054_);
+									_f3b26_(points, prim.style, layer, pen, 0, MAX_Y);
 
 								break;
 							}
@@ -216,12 +216,12 @@ namespace FTLib
 								// The end cap is oriented by the last segment, using points l-1
 								// and l. The start cap below is oriented by the first segment.
 								int l = prim._f3600_.Length - 1;
-								double prim_x1 = prim._f3600_[l - 1] * _f3ad8_;
-								double prim_y1 = (- prim._f3601_[l - 1]) * _f3ad8_;
-								double prim_x2 = prim._f3600_[l] * _f3ad8_;
-								double prim_y2 = (- prim._f3601_[l]) * _f3ad8_;
+								double prim_x1 = prim._f3600_[l - 1] * X_WEIGHT;
+								double prim_y1 = (- prim._f3601_[l - 1]) * X_WEIGHT;
+								double prim_x2 = prim._f3600_[l] * X_WEIGHT;
+								double prim_y2 = (- prim._f3601_[l]) * X_WEIGHT;
 
-								s = _f3ae6_(prim._f345b_, layer, real_ox, real_oy, prim_x1, prim_y1,
+								s = LineEndCapInsert(prim._f345b_, layer, real_ox, real_oy, prim_x1, prim_y1,
 									prim_x2, prim_y2, false);
 
 								output.Add(s);
@@ -229,12 +229,12 @@ namespace FTLib
 
 							if (prim._f345a_ != LineEndCap.CAP_NONE)
 							{
-								double prim_x1 = prim._f3600_[0] * _f3ad8_;
-								double prim_y1 = (- prim._f3601_[0]) * _f3ad8_;
-								double prim_x2 = prim._f3600_[1] * _f3ad8_;
-								double prim_y2 = (- prim._f3601_[1]) * _f3ad8_;
+								double prim_x1 = prim._f3600_[0] * X_WEIGHT;
+								double prim_y1 = (- prim._f3601_[0]) * X_WEIGHT;
+								double prim_x2 = prim._f3600_[1] * X_WEIGHT;
+								double prim_y2 = (- prim._f3601_[1]) * X_WEIGHT;
 
-								s = _f3ae6_(prim._f345a_, layer, real_ox, real_oy, prim_x1, prim_y1,
+								s = LineEndCapInsert(prim._f345a_, layer, real_ox, real_oy, prim_x1, prim_y1,
 										prim_x2, prim_y2, true);
 
 								output.Add(s);
@@ -242,11 +242,11 @@ namespace FTLib
 						}
 					} break;
 
-				case ComponentGraphics._c1a8_._s2d_._f35f2_.Circle:
+				case ComponentGraphics._c1a8_._s2d_.ShapeType.Circle:
 					{
-						double par_x = prim.x1 * _f3ad8_;
-						double par_y = (- prim.y1) *_f3ad8_;
-						double par_rx = prim.r1 * _f3ad8_;
+						double par_x = prim.x1 * X_WEIGHT;
+						double par_y = (- prim.y1) *X_WEIGHT;
+						double par_rx = prim.r1 * X_WEIGHT;
 
 						if (black)
 						{
@@ -259,7 +259,7 @@ namespace FTLib
 							else if (style == LineStyle.STY_DASHDOT)
 								s += "\n  6\nDASHDOT";
 
-							s += String.Format(_f138_,
+							s += String.Format(numberFormat,
 								"\n 10\n{0}\n 20\n{1}\n 40\n{2}",
 								par_x + real_ox, par_y - real_oy, par_rx);
 
@@ -273,7 +273,7 @@ namespace FTLib
 							// is then 5, and a width of 10 covers radii 0 to 10.
 							s = "  0\nPOLYLINE\n  8\n" + layer + "\n 62\n" + pen;
 
-							s += String.Format(_f138_, "\n 70\n1\n 66\n1" +
+							s += String.Format(numberFormat, "\n 70\n1\n 66\n1" +
 								"\n 40\n{0}\n 41\n{1}" +
 
 								"\n  0\nVERTEX\n  8\n" + layer +
@@ -290,11 +290,11 @@ namespace FTLib
 						}
 					} break;
 
-				case ComponentGraphics._c1a8_._s2d_._f35f2_.Arc:
+				case ComponentGraphics._c1a8_._s2d_.ShapeType.Arc:
 					{
-						double par_x = prim.x1 * _f3ad8_;
-						double par_y = (- prim.y1) * _f3ad8_;
-						double par_rx = prim.r1 * _f3ad8_;
+						double par_x = prim.x1 * X_WEIGHT;
+						double par_y = (- prim.y1) * X_WEIGHT;
+						double par_rx = prim.r1 * X_WEIGHT;
 						double par_start = prim._f2eef_;
 						double par_end = prim.end;
 
@@ -311,7 +311,7 @@ namespace FTLib
 							else if (style == LineStyle.STY_DASHDOT)
 								s += "\n  6\nDASHDOT";
 
-							s += String.Format(_f138_,
+							s += String.Format(numberFormat,
 								"\n 10\n{0}\n 20\n{1}\n 40\n{2}\n 50\n{3}\n 51\n{4}",
 								par_x + real_ox, par_y - real_oy, par_rx,
 								par_start, par_end);
@@ -329,8 +329,8 @@ namespace FTLib
 						{
 							// The y radius comes from _f35f9_, so the cap also follows arcs whose
 							// radii differ.
-							double par_arc_x = prim.r1 * _f3ad8_;
-							double par_arc_y = prim._f35f9_ * _f3ad8_;
+							double par_arc_x = prim.r1 * X_WEIGHT;
+							double par_arc_y = prim._f35f9_ * X_WEIGHT;
 
 							// The cap direction is taken from the end point and a point 1 degree
 							// further along the arc, which approximates the tangent.
@@ -343,7 +343,7 @@ namespace FTLib
 							double prim_y2 = par_y +
 								Math.Sin((prim.end + 1) * Math.PI / 180) * par_arc_y;
 
-							s = _f3ae6_(prim._f345b_, layer, real_ox, real_oy, prim_x1, prim_y1,
+							s = LineEndCapInsert(prim._f345b_, layer, real_ox, real_oy, prim_x1, prim_y1,
 								prim_x2, prim_y2, false);
 
 							output.Add(s);
@@ -351,8 +351,8 @@ namespace FTLib
 
 						if (prim._f345a_ != LineEndCap.CAP_NONE)
 						{
-							double par_arc_x = prim.r1 * _f3ad8_;
-							double par_arc_y = prim._f35f9_ * _f3ad8_;
+							double par_arc_x = prim.r1 * X_WEIGHT;
+							double par_arc_y = prim._f35f9_ * X_WEIGHT;
 
 							double prim_x1 = par_x +
 								Math.Cos(prim._f2eef_ * Math.PI / 180) * par_arc_x;
@@ -363,30 +363,30 @@ namespace FTLib
 							double prim_y2 = par_y +
 								Math.Sin((prim._f2eef_ + 1) * Math.PI / 180) * par_arc_y;
 
-							s = _f3ae6_(prim._f345a_, layer, real_ox, real_oy, prim_x1, prim_y1,
+							s = LineEndCapInsert(prim._f345a_, layer, real_ox, real_oy, prim_x1, prim_y1,
 									prim_x2, prim_y2, true);
 
 							output.Add(s);
 						}
 					} break;
 
-				case ComponentGraphics._c1a8_._s2d_._f35f2_.Ellipse:
+				case ComponentGraphics._c1a8_._s2d_.ShapeType.Ellipse:
 					{
-						double par_x = prim.x1 * _f3ad8_;
-						double par_y = (- prim.y1) * _f3ad8_;
-						double par_rx = prim.r1 * _f3ad8_;
-						double par_ry = prim._f35f9_ * _f3ad8_;
+						double par_x = prim.x1 * X_WEIGHT;
+						double par_y = (- prim.y1) * X_WEIGHT;
+						double par_rx = prim.r1 * X_WEIGHT;
+						double par_ry = prim._f35f9_ * X_WEIGHT;
 
 						_f3af6_(par_x, par_y, par_rx, par_ry, 0, 360, 0,
 							style, layer, pen, real_ox, real_oy, false, !black, prim._f35fc_);
 					} break;
 
-				case ComponentGraphics._c1a8_._s2d_._f35f2_.EllipticArc:
+				case ComponentGraphics._c1a8_._s2d_.ShapeType.EllipticArc:
 					{
-						double par_x = prim.x1 * _f3ad8_;
-						double par_y = (- prim.y1) * _f3ad8_;
-						double par_rx = prim.r1 * _f3ad8_;
-						double par_ry = prim._f35f9_ * _f3ad8_;
+						double par_x = prim.x1 * X_WEIGHT;
+						double par_y = (- prim.y1) * X_WEIGHT;
+						double par_rx = prim.r1 * X_WEIGHT;
+						double par_ry = prim._f35f9_ * X_WEIGHT;
 						double par_start = prim._f2eef_;
 						double par_end = prim.end;
 						double par_rot = prim._f35fb_;
@@ -405,7 +405,7 @@ namespace FTLib
 							PointD l2 = ComponentGraphics._c1a8_._s2d_._f3602_(par_rx, par_ry,
 								par_start - 0.1, par_end + 0.1);
 
-							PointD v1l1, v1l2;
+							PointD v1l1 = new PointD(), v1l2 = new PointD();
 
 							v1l1.X = Math.Cos(l1.Y) * par_rx;
 							v1l1.Y = Math.Sin(l1.Y) * par_ry;
@@ -414,14 +414,14 @@ namespace FTLib
 
 							// The direction points are rotated with the ellipse so the caps match
 							// the rotated curve.
-							if (!FTCompare._f3f6b_(par_rot))
+							if (!FTCompare.IsZero(par_rot))
 							{
 								PointD nl1 = v1l1;
-								v1l1.X = FTObject._f34c7_(1, -par_rot, nl1.X, nl1.Y);
-								v1l1.Y = FTObject._f34c7_(0, -par_rot, nl1.X, nl1.Y);
+								v1l1.X = FTObject.RotateCoordinate(1, -par_rot, nl1.X, nl1.Y);
+								v1l1.Y = FTObject.RotateCoordinate(0, -par_rot, nl1.X, nl1.Y);
 								PointD nl2 = v1l2;
-								v1l2.X = FTObject._f34c7_(1, -par_rot, nl2.X, nl2.Y);
-								v1l2.Y = FTObject._f34c7_(0, -par_rot, nl2.X, nl2.Y);
+								v1l2.X = FTObject.RotateCoordinate(1, -par_rot, nl2.X, nl2.Y);
+								v1l2.Y = FTObject.RotateCoordinate(0, -par_rot, nl2.X, nl2.Y);
 							}
 
 							double prim_x1 = par_x + v1l1.X;
@@ -429,7 +429,7 @@ namespace FTLib
 							double prim_x2 = par_x + v1l2.X;
 							double prim_y2 = par_y + v1l2.Y;
 
-							s = _f3ae6_(prim._f345b_, layer, real_ox, real_oy, prim_x1, prim_y1,
+							s = LineEndCapInsert(prim._f345b_, layer, real_ox, real_oy, prim_x1, prim_y1,
 								prim_x2, prim_y2, false);
 
 							output.Add(s);
@@ -442,21 +442,21 @@ namespace FTLib
 							PointD l2 = ComponentGraphics._c1a8_._s2d_._f3602_(par_rx, par_ry,
 								par_start, par_end);
 
-							PointD v1l1, v1l2;
+							PointD v1l1 = new PointD(), v1l2 = new PointD();
 
 							v1l1.X = Math.Cos(l1.X) * par_rx;
 							v1l1.Y = Math.Sin(l1.X) * par_ry;
 							v1l2.X = Math.Cos(l2.X) * par_rx;
 							v1l2.Y = Math.Sin(l2.X) * par_ry;
 
-							if (!FTCompare._f3f6b_(par_rot))
+							if (!FTCompare.IsZero(par_rot))
 							{
 								PointD nl1 = v1l1;
-								v1l1.X = FTObject._f34c7_(1, -par_rot, nl1.X, nl1.Y);
-								v1l1.Y = FTObject._f34c7_(0, -par_rot, nl1.X, nl1.Y);
+								v1l1.X = FTObject.RotateCoordinate(1, -par_rot, nl1.X, nl1.Y);
+								v1l1.Y = FTObject.RotateCoordinate(0, -par_rot, nl1.X, nl1.Y);
 								PointD nl2 = v1l2;
-								v1l2.X = FTObject._f34c7_(1, -par_rot, nl2.X, nl2.Y);
-								v1l2.Y = FTObject._f34c7_(0, -par_rot, nl2.X, nl2.Y);
+								v1l2.X = FTObject.RotateCoordinate(1, -par_rot, nl2.X, nl2.Y);
+								v1l2.Y = FTObject.RotateCoordinate(0, -par_rot, nl2.X, nl2.Y);
 							}
 
 							double prim_x1 = par_x + v1l1.X;
@@ -464,23 +464,23 @@ namespace FTLib
 							double prim_x2 = par_x + v1l2.X;
 							double prim_y2 = par_y + v1l2.Y;
 
-							s = _f3ae6_(prim._f345a_, layer, real_ox, real_oy, prim_x1, prim_y1,
+							s = LineEndCapInsert(prim._f345a_, layer, real_ox, real_oy, prim_x1, prim_y1,
 									prim_x2, prim_y2, true);
 
 							output.Add(s);
 						}
 					} break;
 
-				case ComponentGraphics._c1a8_._s2d_._f35f2_.Text:
+				case ComponentGraphics._c1a8_._s2d_.ShapeType.Text:
 					{
-						double text_x1 = prim.x1 * _f3ad8_;
-						double text_y1 = (- prim.y1) * _f3ad8_;
-						double text_x2 = prim.x2 * _f3ad8_;
-						double text_y2 = (- prim.y2) * _f3ad8_;
-						double text_h = prim._f10d9_ * _f3ad8_;
+						double text_x1 = prim.x1 * X_WEIGHT;
+						double text_y1 = (- prim.y1) * X_WEIGHT;
+						double text_x2 = prim.x2 * X_WEIGHT;
+						double text_y2 = (- prim.y2) * X_WEIGHT;
+						double text_h = prim._f10d9_ * X_WEIGHT;
 
-						var text_align_h = prim._f35b3_;
-						var text_align_v = prim._f35b4_;
+						var text_align_h = prim.halign;
+						var text_align_v = prim.valign;
 
 						// A negative width factor marks mirrored text. Only its magnitude is used
 						// as the width, capped at 1.
@@ -491,7 +491,7 @@ namespace FTLib
 						RectangleD pr = prim.GetRealExtent(0, 1, 1, false);
 						// Each line gets an equal share of the real extent height. For example, an
 						// extent of 30 with 3 lines gives 10 per line.
-						double lineHeight = (pr.Height * _f3ad8_) / prim._f2f81_.Length;
+						double lineHeight = (pr.Height * X_WEIGHT) / prim.lines.Length;
 
 						if (text_align_v == ComponentGraphics._f3550_.Center)
 						{
@@ -500,8 +500,8 @@ namespace FTLib
 							// centered on mid. With 3 lines of 10, they land at mid+10, mid, and
 							// mid-10.
 							double last_y = (text_y1 + text_y2) / 2.0f +
-								(prim._f2f81_.Length - 1) * lineHeight / 2.0f + lineHeight;
-							foreach (string l in prim._f2f81_)
+								(prim.lines.Length - 1) * lineHeight / 2.0f + lineHeight;
+							foreach (string l in prim.lines)
 							{
 								string text = l;
 								// TextMapping replaces only whole lines that match a key exactly.
@@ -520,8 +520,8 @@ namespace FTLib
 						{
 							// The first line is placed n-1 line heights above y2, so the last line
 							// sits on the bottom edge.
-							double last_y = text_y2 + prim._f2f81_.Length * lineHeight;
-							foreach (string l in prim._f2f81_)
+							double last_y = text_y2 + prim.lines.Length * lineHeight;
+							foreach (string l in prim.lines)
 							{
 								string text = l;
 								if (options.TextMapping != null && options.TextMapping.ContainsKey(text))
@@ -537,7 +537,7 @@ namespace FTLib
 						else
 						{
 							double last_y = text_y1;
-							foreach (string l in prim._f2f81_)
+							foreach (string l in prim.lines)
 							{
 								string text = l;
 								if (options.TextMapping != null && options.TextMapping.ContainsKey(text))
@@ -562,12 +562,12 @@ namespace FTLib
 			int i1,
 			int i2)
 		{
-			double x0 = prim._f3600_[ i0 ] * _f3ad8_;
-			double y0 = (- prim._f3601_[ i0 ]) * _f3ad8_;
-			double x1 = prim._f3600_[ i1 ] * _f3ad8_;
-			double y1 = (- prim._f3601_[ i1 ]) * _f3ad8_;
-			double x2 = prim._f3600_[ i2 ] * _f3ad8_;
-			double y2 = (- prim._f3601_[ i2 ]) * _f3ad8_;
+			double x0 = prim._f3600_[ i0 ] * X_WEIGHT;
+			double y0 = (- prim._f3601_[ i0 ]) * X_WEIGHT;
+			double x1 = prim._f3600_[ i1 ] * X_WEIGHT;
+			double y1 = (- prim._f3601_[ i1 ]) * X_WEIGHT;
+			double x2 = prim._f3600_[ i2 ] * X_WEIGHT;
+			double y2 = (- prim._f3601_[ i2 ]) * X_WEIGHT;
 			// With only three points, the fourth corner repeats the third, so the SOLID is a
 			// triangle.
 			double x3 = x2;
@@ -575,14 +575,14 @@ namespace FTLib
 
 			if (prim._f3600_.Length > 3)
 			{
-				x3 = prim._f3600_[ 3 ] * _f3ad8_;
-				y3 = (- prim._f3601_[ 3 ]) * _f3ad8_;
+				x3 = prim._f3600_[ 3 ] * X_WEIGHT;
+				y3 = (- prim._f3601_[ 3 ]) * X_WEIGHT;
 			}
 
 			// SOLID writes its third and fourth corners as 12/22 and 13/23. Corner 3 goes into
 			// slot 12 and corner 2 into slot 13. Swapping them would draw a quadrilateral as a
 			// crossed bow-tie.
-			string s = String.Format(_f138_,
+			string s = String.Format(numberFormat,
 				"  0\nSOLID\n  8\n{0}\n 62\n{1}\n 10\n{2}\n 20\n{3}\n 11\n{4}\n 21\n{5}\n 12\n{6}\n 22\n{7}\n 13\n{8}\n 23\n{9}",
 				layer, pen, x0 + ox, y0 - oy, x1 + ox, y1 - oy,
 				x3 + ox, y3 - oy, x2 + ox, y2 - oy);
@@ -595,11 +595,11 @@ namespace FTLib
 			ComponentGraphics._f354f_ alignH, ComponentGraphics._f3550_ alignV, string text,
 			double ox, double oy, bool backward, bool upsideDown, double widthFactor)
 		{
-			// A non-null _f3ada_ overrides the caller's layer for every text record.
-			h *= _f3ad2_;
+			// A non-null textLayer overrides the caller's layer for every text record.
+			h *= textScale;
 
-			if (_f3ada_ != null)
-				layer = _f3ada_;
+			if (textLayer != null)
+				layer = textLayer;
 
 			// A TEXT record holds a single line. "\n\r" and "\r\n" are replaced before the single
 			// characters, so each pair becomes one space rather than two.
@@ -611,12 +611,12 @@ namespace FTLib
 			string s = "  0\nTEXT\n  8\n" + layer +
 				"\n 62\n" + pen;
 
-			s += String.Format(_f138_,
+			s += String.Format(numberFormat,
 				"\n 40\n{0}\n 41\n{2}\n  1\n{1}\n  7\nSTANDARD",
-				h, text, _f3ad4_ * widthFactor);
+				h, text, textWidthRatio * widthFactor);
 
-			double x = x1 + ox + _f3ad5_;
-			double y = y2 - oy + h/2 + _f3ad6_;
+			double x = x1 + ox + textInsertOffsetX;
+			double y = y2 - oy + h/2 + textInsertOffsetY;
 
 			// Group 71 holds generation flags: 2 means mirrored in x, 4 means mirrored in y, and 6
 			// means both.
@@ -645,13 +645,13 @@ namespace FTLib
 			else if (alignH == ComponentGraphics._f354f_.Right)
 			{
 				s += "\n 72\n2";
-				x = x2 + ox - _f3ad5_;
+				x = x2 + ox - textInsertOffsetX;
 			}
 
 			if (alignV == ComponentGraphics._f3550_.Top)
 			{
 				s += "\n 73\n3";
-				y = y2 - oy - h / 4 - _f3ad6_;
+				y = y2 - oy - h / 4 - textInsertOffsetY;
 			}
 			else if (alignV == ComponentGraphics._f3550_.Center)
 			{
@@ -659,18 +659,18 @@ namespace FTLib
 				y = y2 - oy;
 			}
 
-			if (!FTCompare._f3f6b_(rotation))
+			if (!FTCompare.IsZero(rotation))
 			{
-				s += String.Format(_f138_, "\n 50\n{0}", rotation);
+				s += String.Format(numberFormat, "\n 50\n{0}", rotation);
 			}
 
 			// Left/bottom text is placed by its first point alone. Every other alignment (codes
 			// 72/73) is placed by the second point, so both points are written.
 			if (alignH == ComponentGraphics._f354f_.Left &&
 				alignV == ComponentGraphics._f3550_.Bottom)
-				s += String.Format(_f138_, "\n 10\n{0}\n 20\n{1}", x, y);
+				s += String.Format(numberFormat, "\n 10\n{0}\n 20\n{1}", x, y);
 			else
-				s += String.Format(_f138_, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
+				s += String.Format(numberFormat, "\n 10\n{0}\n 20\n{1}\n 11\n{2}\n 21\n{3}",
 					x, y, x, y);
 
 			output.Add(s);
@@ -727,12 +727,12 @@ namespace FTLib
 				double xx = Math.Cos(x) * rx;
 				double yy = Math.Sin(x) * ry;
 
-				if (!FTCompare._f3f6b_(rotation))
+				if (!FTCompare.IsZero(rotation))
 				{
 					double nx = xx;
 					double ny = yy;
-					xx = FTObject._f34c7_(1, -rotation, nx, ny);
-					yy = FTObject._f34c7_(0, -rotation, nx, ny);
+					xx = FTObject.RotateCoordinate(1, -rotation, nx, ny);
+					yy = FTObject.RotateCoordinate(0, -rotation, nx, ny);
 				}
 
 				if (i == 0)
@@ -741,14 +741,14 @@ namespace FTLib
 					last_y = yy;
 				}
 
-				s += String.Format(_f138_, "\n  0\nVERTEX\n  8\n{0}\n 10\n{1}\n 20\n{2}\n 42\n{3}\n 70\n2\n 50\n90",
+				s += String.Format(numberFormat, "\n  0\nVERTEX\n  8\n{0}\n 10\n{1}\n 20\n{2}\n 42\n{3}\n 70\n2\n 50\n90",
 					layer, x1 + xx + ox, y1 + yy - oy, 0);
 
 				x += inc;
 
 				// ccin holds the same vertices converted back to source units with y re-negated,
 				// for the fill helper.
-				ccin.Add(new PointD((x1 + xx + ox) / _f3ad8_, (-(y1 + yy - oy)) /_f3ad8_));
+				ccin.Add(new PointD((x1 + xx + ox) / X_WEIGHT, (-(y1 + yy - oy)) /X_WEIGHT));
 			}
 
 			// A partial arc is closed back to its first point. Without chord, the center is added
@@ -757,13 +757,13 @@ namespace FTLib
 			{
 				if (!chord)
 				{
-					s += String.Format(_f138_, "\n  0\nVERTEX\n  8\n{0}\n 10\n{1}\n 20\n{2}\n 42\n{3}\n 70\n2\n 50\n90",
+					s += String.Format(numberFormat, "\n  0\nVERTEX\n  8\n{0}\n 10\n{1}\n 20\n{2}\n 42\n{3}\n 70\n2\n 50\n90",
 						layer, x1 + ox, y1 - oy, 0);
-					ccin.Add(new PointD((x1 + ox) / _f3ad8_, (-(y1 - oy)) /_f3ad8_));
+					ccin.Add(new PointD((x1 + ox) / X_WEIGHT, (-(y1 - oy)) /X_WEIGHT));
 				}
-				s += String.Format(_f138_, "\n  0\nVERTEX\n  8\n{0}\n 10\n{1}\n 20\n{2}\n 42\n{3}\n 70\n2\n 50\n90",
+				s += String.Format(numberFormat, "\n  0\nVERTEX\n  8\n{0}\n 10\n{1}\n 20\n{2}\n 42\n{3}\n 70\n2\n 50\n90",
 					layer, x1 + last_x + ox, y1 + last_y - oy, 0);
-				ccin.Add(new PointD((x1 + last_x + ox) / _f3ad8_, (-(y1 + last_y - oy)) /_f3ad8_));
+				ccin.Add(new PointD((x1 + last_x + ox) / X_WEIGHT, (-(y1 + last_y - oy)) /X_WEIGHT));
 			}
 
 			s += "\n  0\nSEQEND\n  8\n" + layer;
@@ -772,7 +772,7 @@ namespace FTLib
 			// written.
 			if (fill)
 			{
-				_f3b26_(ccin, style, layer, pen, 0, _f1054_);
+				_f3b26_(ccin, style, layer, pen, 0, MAX_Y);
 			}
 			else
 				output.Add(s);

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace FTLib
 {
-	public partial class _c1d5_
+	public partial class DXF
 	{
 		/// <summary>
 		/// Builds the DXF by copying the template line by line and inserting the generated polygons
@@ -16,13 +16,13 @@ namespace FTLib
 		{
 			try
 			{
-				_f3ad8_ = scale / 4d;
+				X_WEIGHT = scale / 4d;
 				FTCircuit._f3212_(circuit.Components);
 				RectangleD extent = circuit.GetRealExtent();
-				_f3aa_ = extent.Left;
-				_f731_ = extent.Top;
-				_f3ab_ = extent.Left + extent.Width;
-				_f1054_ = extent.Top + extent.Height;
+				MIN_X = extent.Left;
+				MIN_Y = extent.Top;
+				MAX_X = extent.Left + extent.Width;
+				MAX_Y = extent.Top + extent.Height;
 				int handle = 1000;
 
 				string[] templateLines = File.ReadAllLines(laser_template);
@@ -41,8 +41,8 @@ namespace FTLib
 						if (component.GraphProps.Layers.Length == 0)
 							continue;
 
-						double offsetX = component.GraphProps.center.X - _f3aa_ - (_f3ab_ - _f3aa_) / 2d;
-						double offsetY = component.GraphProps.center.Y + _f731_ - (_f1054_ - _f731_) - 20d;
+						double offsetX = component.GraphProps.center.X - MIN_X - (MAX_X - MIN_X) / 2d;
+						double offsetY = component.GraphProps.center.Y + MIN_Y - (MAX_Y - MIN_Y) - 20d;
 
 						foreach (FTComponent.ComponentGraphics._c1a8_ layer in component.GraphProps.Layers)
 						{
@@ -59,17 +59,17 @@ namespace FTLib
 
 							double refX = layer.reference_x;
 							double refY = layer.reference_y;
-							double layerScaleX = layer._f247_;
-							double layerScaleY = layer._f248_;
+							double layerScaleX = layer.scale_x;
+							double layerScaleY = layer.scale_y;
 
 							foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ prim in layer._f36f4_)
 							{
 								// Stroke width follows the global scale; a positive option value
 								// overrides every primitive's own thickness. The 0.01 floor keeps
 								// zero-width strokes from collapsing into empty polygons.
-								double thickness = prim.thickness * _f3ad8_ / 3d;
+								double thickness = prim.thickness * X_WEIGHT / 3d;
 								if (options._f36eb_ > 0d)
-									thickness = options._f36eb_ * _f3ad8_ / 3d;
+									thickness = options._f36eb_ * X_WEIGHT / 3d;
 								thickness = Math.Max(thickness, 0.01);
 
 								double capScale = Math.Max(line_cap_scal_x, line_cap_scal_y);
@@ -86,15 +86,15 @@ namespace FTLib
 
 								switch (prim._f35f6_)
 								{
-									case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line:
+									case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line:
 										{
-											double x1 = (offsetX + refX + prim.x1) * _f3ad8_;
+											double x1 = (offsetX + refX + prim.x1) * X_WEIGHT;
 											// These scaled and Y-flipped coordinates feed only the
 											// end caps; the stroke itself uses unscaled points
 											// with the layer scale.
-											double y1 = (_f1054_ - refY - offsetY - prim.y1) * _f3ad8_;
-											double x2 = (offsetX + refX + prim.x2) * _f3ad8_;
-											double y2 = (_f1054_ - refY - offsetY - prim.y2) * _f3ad8_;
+											double y1 = (MAX_Y - refY - offsetY - prim.y1) * X_WEIGHT;
+											double x2 = (offsetX + refX + prim.x2) * X_WEIGHT;
+											double y2 = (MAX_Y - refY - offsetY - prim.y2) * X_WEIGHT;
 
 											var points = new List<PointD>(2);
 											points.Add(new PointD(prim.x1 * layerScaleX + refX + offsetX, prim.y1 * layerScaleY + refY + offsetY));
@@ -112,7 +112,7 @@ namespace FTLib
 										}
 										break;
 
-									case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Rectangle:
+									case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle:
 										{
 											bool fill = IsFillColor(prim._f2dd5_);
 											var rect = new RectangleD(prim.x1, prim.y1, prim.w, prim.h);
@@ -136,8 +136,8 @@ namespace FTLib
 										}
 										break;
 
-									case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Circle:
-									case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Ellipse:
+									case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Circle:
+									case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Ellipse:
 										{
 											bool fill = IsFillColor(prim._f2dd5_);
 											double centerX = prim.x1 + refX + offsetX;
@@ -147,7 +147,7 @@ namespace FTLib
 
 											// Point count grows with radius, so large ellipses
 											// stay smooth.
-											int segments = SharedResources._f32dc_ + (int)(radiusX * 8d + radiusY * 8d);
+											int segments = SharedResources.GridSize + (int)(radiusX * 8d + radiusY * 8d);
 											// The step spans slightly more than a full turn, so
 											// the last points overlap the start.
 											double step = 6.440264939859075 / segments;
@@ -174,8 +174,8 @@ namespace FTLib
 										}
 										break;
 
-									case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Arc:
-									case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_._e193_:
+									case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Arc:
+									case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.EllipticArc:
 										{
 											bool fill = IsFillColor(prim._f2dd5_);
 											double centerX = prim.x1 + refX + offsetX;
@@ -215,9 +215,9 @@ namespace FTLib
 											// A sweep that crosses zero wraps. Example: start 300,
 											// end 60 gives 360 + (60 - 300) = 120.
 											double sweep = start < end ? end - start : 360d + (end - start);
-											int segments = SharedResources._f32dc_ + (int)(radiusX * 6d + radiusY * 6d);
+											int segments = SharedResources.GridSize + (int)(radiusX * 6d + radiusY * 6d);
 											double angle, step;
-											if (_f3afe_(radiusX, radiusY))
+											if (FTCompare.IsEqual(radiusX, radiusY))
 											{
 												angle = start * Math.PI / 180d;
 												// Dividing by segments - 1 places the last point
@@ -254,7 +254,7 @@ namespace FTLib
 										}
 										break;
 
-									case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_._e191_:
+									case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline:
 										{
 											bool fill = IsFillColor(prim._f2dd5_);
 											var points = new List<PointD>(prim._f3600_.Length);
@@ -275,7 +275,7 @@ namespace FTLib
 										}
 										break;
 
-									case FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Text:
+									case FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text:
 										{
 											double textX = offsetX + refX + prim.x1;
 											double textY = offsetY + refY + prim.y1;
@@ -287,11 +287,11 @@ namespace FTLib
 											// divided by the number of lines. Bottom alignment
 											// makes it negative, so lines stack upward from the
 											// bottom edge.
-											double lineHeight = textExtent.Height / prim._f2f81_.Length;
+											double lineHeight = textExtent.Height / prim.lines.Length;
 
 											var format = new StringFormat();
-											FTComponent.ComponentGraphics._f354f_ hAlign = prim._f35b3_;
-											FTComponent.ComponentGraphics._f3550_ vAlign = prim._f35b4_;
+											FTComponent.ComponentGraphics._f354f_ hAlign = prim.halign;
+											FTComponent.ComponentGraphics._f3550_ vAlign = prim.valign;
 
 											if (hAlign == FTComponent.ComponentGraphics._f354f_.Left)
 												format.Alignment = StringAlignment.Near;
@@ -314,7 +314,7 @@ namespace FTLib
 												// Centre alignment moves the first line up by half
 												// the extra lines, so the whole block centres on the
 												// midpoint.
-												textY = (textY + textY2) / 2d - (prim._f2f81_.Length - 1) * lineHeight / 2d;
+												textY = (textY + textY2) / 2d - (prim.lines.Length - 1) * lineHeight / 2d;
 											}
 											if (vAlign == FTComponent.ComponentGraphics._f3550_.Bottom)
 											{
@@ -324,7 +324,7 @@ namespace FTLib
 											}
 
 											double lineOffset = 0d;
-											foreach (string textLine in prim._f2f81_)
+											foreach (string textLine in prim.lines)
 											{
 												string text = textLine;
 												if (options.TextMapping != null && options.TextMapping.ContainsKey(text))
@@ -342,20 +342,20 @@ namespace FTLib
 													family = new FontFamily("Zallevia");
 												}
 
-												List<PointF[]> glyphs = GetPathPointsForString(text, family, (int)prim._f242_, (float)fontSize, new PointF(0f, 0f), format);
+												List<PointF[]> glyphs = GetPathPointsForString(text, family, (int)prim.font_style, (float)fontSize, new PointF(0f, 0f), format);
 												foreach (PointF[] glyph in glyphs)
 												{
 													// Glyphs are rotated only when the angle is
 													// non-zero, and each point is offset by the current
 													// line before rotating, so multi-line text turns as
 													// one block.
-													if (!FTCompare._f3f6b_(prim._f35fb_))
+													if (!FTCompare.IsZero(prim._f35fb_))
 													{
 														for (int n = 0; n < glyph.Length; n++)
 														{
 															PointF p = glyph[n];
-															double rotatedX = _f3ae1_(1, -prim._f35fb_, p.X, p.Y + lineOffset);
-															double rotatedY = _f3ae1_(0, -prim._f35fb_, p.X, p.Y + lineOffset);
+															double rotatedX = RotateCoordinate(1, -prim._f35fb_, p.X, p.Y + lineOffset);
+															double rotatedY = RotateCoordinate(0, -prim._f35fb_, p.X, p.Y + lineOffset);
 															glyph[n].X = (float)rotatedX;
 															glyph[n].Y = (float)rotatedY;
 														}
@@ -378,27 +378,27 @@ namespace FTLib
 					// Bounds are recomputed from the generated polygons rather than the circuit
 					// extent, so they include stroke width, caps and text. MaxValue/MinValue start
 					// values let the first point set every bound.
-					_f3aa_ = _f731_ = double.MaxValue;
-					_f3ab_ = _f1054_ = double.MinValue;
+					MIN_X = MIN_Y = double.MaxValue;
+					MAX_X = MAX_Y = double.MinValue;
 					UpdateBounds(outlines);
 					UpdateBounds(filled);
 					UpdateBounds(textPolygons);
 
-					double outputScale = _f3ad8_;
+					double outputScale = X_WEIGHT;
 					if (targetWidth > 0d && targetHeight > 0d)
 					{
 						// Fit-to-size keeps the aspect ratio by taking the smaller factor.
 						// Example: 200x100 target on a 50x50 drawing gives fitX 4, fitY 2, scale
 						// 2, and the origin shifts to centre the drawing on the wider axis.
-						double fitX = targetWidth / (_f3ab_ - _f3aa_);
-						double fitY = targetHeight / (_f1054_ - _f731_);
+						double fitX = targetWidth / (MAX_X - MIN_X);
+						double fitY = targetHeight / (MAX_Y - MIN_Y);
 						outputScale = Math.Min(fitX, fitY);
 						try
 						{
 							if (fitX > fitY)
-								_f3aa_ += ((_f3ab_ - _f3aa_) * fitY - (_f3ab_ - _f3aa_) * fitX) / 2d / outputScale;
+								MIN_X += ((MAX_X - MIN_X) * fitY - (MAX_X - MIN_X) * fitX) / 2d / outputScale;
 							else
-								_f731_ += ((_f1054_ - _f731_) * fitX - (_f1054_ - _f731_) * fitY) / 2d / outputScale;
+								MIN_Y += ((MAX_Y - MIN_Y) * fitX - (MAX_Y - MIN_Y) * fitY) / 2d / outputScale;
 						}
 						catch
 						{
@@ -446,7 +446,7 @@ namespace FTLib
 							polygon.Reverse();
 						// The last point is written twice before output.
 						polygon.Add(polygon[polygon.Count - 1]);
-						_f3b09_(polygon, outputScale, ref handle);
+						AddPolyline(polygon, outputScale, ref handle);
 					}
 				}
 
@@ -521,14 +521,14 @@ namespace FTLib
 			{
 				foreach (PointD p in polygon)
 				{
-					if (p.X < _f3aa_)
-						_f3aa_ = p.X;
-					if (p.X > _f3ab_)
-						_f3ab_ = p.X;
-					if (p.Y < _f731_)
-						_f731_ = p.Y;
-					if (p.Y > _f1054_)
-						_f1054_ = p.Y;
+					if (p.X < MIN_X)
+						MIN_X = p.X;
+					if (p.X > MAX_X)
+						MAX_X = p.X;
+					if (p.Y < MIN_Y)
+						MIN_Y = p.Y;
+					if (p.Y > MAX_Y)
+						MAX_Y = p.Y;
 				}
 			}
 		}
@@ -537,7 +537,7 @@ namespace FTLib
 		{
 			// Dash lengths grow with the stroke width and the global scale, so the pattern stays
 			// in proportion to the line.
-			scal *= _f3ad8_ * thickness / 0.05 * 2d * 1.6;
+			scal *= X_WEIGHT * thickness / 0.05 * 2d * 1.6;
 			double[] pattern = null;
 			if (style == LineStyle.STY_DOT)
 				pattern = new double[] { 3d * scal, 3d * scal };
@@ -552,11 +552,11 @@ namespace FTLib
 				// whole path as a single polygon.
 				List<PointD[]> pieces = PolylineSplitter.Split(points.ToArray(), pattern);
 				foreach (PointD[] piece in pieces)
-					all_polygons.Add(_f3afd_(piece, thickness));
+					all_polygons.Add(GetWallAxis(piece, thickness));
 			}
 			else
 			{
-				all_polygons.Add(_f3afd_(points, thickness));
+				all_polygons.Add(GetWallAxis(points, thickness));
 			}
 		}
 	}

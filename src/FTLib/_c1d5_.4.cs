@@ -1,4 +1,4 @@
-using FTComponent;
+using static FTLib.FTComponent;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,11 +7,11 @@ using System.Xml.Linq;
 
 using ValdeVan.FluidTools.Network;
 
-using FTComponent.ComponentGraphics;
+using static FTLib.FTComponent.ComponentGraphics;
 
 namespace FTLib
 {
-    public partial class _c1d5_
+    public partial class DXF
     {
         /// <summary>
         /// Adds one end-cap marker for the line end at (x2, y2): arrow caps go in as closed
@@ -22,14 +22,14 @@ namespace FTLib
         private void _f3b20_(bool plain_coords, double plugScale, List<List<PointD>> all_outline_polygons, List<List<PointD>> all_filled_polygons, LineEndCap endCap, double lineWidth, double x2, double y2, double arrow1Length, double arrow1HalfWidth, double arrow2Length, double arrow2HalfWidth, double arrow3Length, double arrow3HalfWidth, double angle, bool reverse)
         {
             // Unless plain_coords is set, x2 and y2 arrive unscaled with Y growing downward, so
-            // they are divided by _f3ad8_ and Y is flipped against _f1054_. Example: with _f3ad8_
-            // = 2, _f1054_ = 100 and y2 = 40, y2 becomes 100 - 20 = 80.
+            // they are divided by X_WEIGHT and Y is flipped against MAX_Y. Example: with X_WEIGHT
+            // = 2, MAX_Y = 100 and y2 = 40, y2 becomes 100 - 20 = 80.
             bool a = !plain_coords;
             if (a)
             {
-                x2 /= this._f3ad8_;
-                y2 /= this._f3ad8_;
-                y2 = this._f1054_ - y2;
+                x2 /= this.X_WEIGHT;
+                y2 /= this.X_WEIGHT;
+                y2 = this.MAX_Y - y2;
             }
 
             // The triangle base is set back along X by the arrow length; reverse makes it point
@@ -57,7 +57,7 @@ namespace FTLib
                 }
                 // Rotation happens after the points are built, so the arrow is laid out along +X
                 // and then turned to the line's angle.
-                empty = new List<PointD>(FTObject._f34ca_(empty.ToArray(), new PointD(x2, y2), angle));
+                empty = new List<PointD>(FTObject.RotatePoints(empty.ToArray(), new PointD(x2, y2), angle));
                 all_filled_polygons.Add(empty);
             }
 
@@ -78,7 +78,7 @@ namespace FTLib
                 {
                     empty2.Reverse();
                 }
-                empty2 = new List<PointD>(FTObject._f34ca_(empty2.ToArray(), new PointD(x2, y2), angle));
+                empty2 = new List<PointD>(FTObject.RotatePoints(empty2.ToArray(), new PointD(x2, y2), angle));
                 all_filled_polygons.Add(empty2);
             }
 
@@ -99,7 +99,7 @@ namespace FTLib
                 {
                     empty3.Reverse();
                 }
-                empty3 = new List<PointD>(FTObject._f34ca_(empty3.ToArray(), new PointD(x2, y2), angle));
+                empty3 = new List<PointD>(FTObject.RotatePoints(empty3.ToArray(), new PointD(x2, y2), angle));
                 all_filled_polygons.Add(empty3);
             }
 
@@ -113,10 +113,10 @@ namespace FTLib
                 empty4.Add(value13);
                 PointD value14 = new PointD(x2, y2 + 1.875 * plugScale);
                 empty4.Add(value14);
-                empty4 = new List<PointD>(FTObject._f34ca_(empty4.ToArray(), new PointD(x2, y2), angle));
-                // _f3afd_ turns the two-point bar into a polygon using lineWidth, so the plug is
+                empty4 = new List<PointD>(FTObject.RotatePoints(empty4.ToArray(), new PointD(x2, y2), angle));
+                // GetWallAxis turns the two-point bar into a polygon using lineWidth, so the plug is
                 // as thick as the line.
-                empty4 = _f3afd_(empty4, lineWidth);
+                empty4 = GetWallAxis(empty4, lineWidth);
                 all_filled_polygons.Add(empty4);
             }
 
@@ -128,8 +128,8 @@ namespace FTLib
                 empty5.Add(value15);
                 PointD value16 = new PointD(x2, y2 + 2.5 * plugScale);
                 empty5.Add(value16);
-                empty5 = new List<PointD>(FTObject._f34ca_(empty5.ToArray(), new PointD(x2, y2), angle));
-                empty5 = _f3afd_(empty5, lineWidth);
+                empty5 = new List<PointD>(FTObject.RotatePoints(empty5.ToArray(), new PointD(x2, y2), angle));
+                empty5 = GetWallAxis(empty5, lineWidth);
                 all_filled_polygons.Add(empty5);
             }
 
@@ -141,21 +141,21 @@ namespace FTLib
                 empty6.Add(value17);
                 PointD value18 = new PointD(x2, y2 + 3.75 * plugScale);
                 empty6.Add(value18);
-                empty6 = new List<PointD>(FTObject._f34ca_(empty6.ToArray(), new PointD(x2, y2), angle));
-                empty6 = _f3afd_(empty6, lineWidth);
+                empty6 = new List<PointD>(FTObject.RotatePoints(empty6.ToArray(), new PointD(x2, y2), angle));
+                empty6 = GetWallAxis(empty6, lineWidth);
                 all_filled_polygons.Add(empty6);
             }
         }
 
         /// <summary>
         /// Writes a DXF POLYLINE, one VERTEX per point, then SEQEND, all on the given layer and
-        /// colour (code 62). The points and the offsets ox and oy are scaled by _f3ad8_, and Y is
-        /// flipped against _f1054_ before the offset is applied.
+        /// colour (code 62). The points and the offsets ox and oy are scaled by X_WEIGHT, and Y is
+        /// flipped against MAX_Y before the offset is applied.
         /// </summary>
         private void _f3b21_(List<PointD> points, LineStyle style, string layer, string pen, double ox, double oy)
         {
-            ox *= this._f3ad8_;
-            oy *= this._f3ad8_;
+            ox *= this.X_WEIGHT;
+            oy *= this.X_WEIGHT;
             // Group code 6 is added only for dash, dot and dash-dot; any other style leaves the
             // linetype to the layer.
             string item = "  0\nPOLYLINE\n  8\n" + layer + "\n 62\n" + pen;
@@ -185,11 +185,11 @@ namespace FTLib
             this.output.Add(item);
             foreach (PointD pointD in points)
             {
-                double num = pointD.X * this._f3ad8_;
-                double num2 = (this._f1054_ - pointD.Y) * this._f3ad8_;
-                // _f138_ is the format provider, so numbers are written in its culture and not the
+                double num = pointD.X * this.X_WEIGHT;
+                double num2 = (this.MAX_Y - pointD.Y) * this.X_WEIGHT;
+                // numberFormat is the format provider, so numbers are written in its culture and not the
                 // machine's.
-                item = string.Format(_f138_, "  0\nVERTEX\n  8\n" + layer + "\n 62\n" + pen + "\n 10\n{0}\n 20\n{1}", new object[]
+                item = string.Format(numberFormat, "  0\nVERTEX\n  8\n" + layer + "\n 62\n" + pen + "\n 10\n{0}\n 20\n{1}", new object[]
                 {
             num + ox,
             num2 - oy
@@ -202,28 +202,28 @@ namespace FTLib
 
 
         /// <summary>
-        /// Fills a polygon as DXF SOLID entities, one per triangle returned by _c1d6_.CallPoly. A
+        /// Fills a polygon as DXF SOLID entities, one per triangle returned by CircuitImportGeom.CallPoly. A
         /// null result writes nothing.
         /// </summary>
         private void _f3b26_(List<PointD> points, LineStyle style, string layer, string pen, double ox, double oy)
         {
-            ox *= this._f3ad8_;
-            oy *= this._f3ad8_;
-            List<PointD[]> list = _c1d6_.CallPoly(points);
+            ox *= this.X_WEIGHT;
+            oy *= this.X_WEIGHT;
+            List<PointD[]> list = CircuitImportGeom.CallPoly(points);
             bool flag = list == null;
             if (!flag)
             {
                 foreach (var pointD in list)
                 {
-                    double num = pointD[0].X * this._f3ad8_;
-                    double num2 = (this._f1054_ - pointD[0].Y) * this._f3ad8_;
-                    double num3 = pointD[1].X * this._f3ad8_;
-                    double num4 = (this._f1054_ - pointD[1].Y) * this._f3ad8_;
-                    double num5 = pointD[2].X * this._f3ad8_;
-                    double num6 = (this._f1054_ - pointD[2].Y) * this._f3ad8_;
+                    double num = pointD[0].X * this.X_WEIGHT;
+                    double num2 = (this.MAX_Y - pointD[0].Y) * this.X_WEIGHT;
+                    double num3 = pointD[1].X * this.X_WEIGHT;
+                    double num4 = (this.MAX_Y - pointD[1].Y) * this.X_WEIGHT;
+                    double num5 = pointD[2].X * this.X_WEIGHT;
+                    double num6 = (this.MAX_Y - pointD[2].Y) * this.X_WEIGHT;
                     // SOLID needs four corners; the third is repeated as the fourth to make a
                     // triangle.
-                    string item = string.Format(_f138_, "  0\nSOLID\n  8\n{0}\n 62\n{1}\n 10\n{2}\n 20\n{3}\n 11\n{4}\n 21\n{5}\n 12\n{6}\n 22\n{7}\n 13\n{8}\n 23\n{9}", new object[]
+                    string item = string.Format(numberFormat, "  0\nSOLID\n  8\n{0}\n 62\n{1}\n 10\n{2}\n 20\n{3}\n 11\n{4}\n 21\n{5}\n 12\n{6}\n 22\n{7}\n 13\n{8}\n 23\n{9}", new object[]
                     {
                         layer,
                         pen,
@@ -245,7 +245,7 @@ namespace FTLib
         /// Measures text width by laying it out in regular Arial at height h and reading the
         /// bounding-box width.
         /// </summary>
-        private double _f3b27_(string str, double h)
+        private double GetTextLength(string str, double h)
         {
             _c1a8_._s2d_ t = new _c1a8_._s2d_();
             t.AddText(new PointD(0.0, 0.0), "Arial", System.Drawing.FontStyle.Regular, h, ADJUSTMENTTYPE.ADJ_LEFT, ADJUSTMENTTYPE.ADJ_TOP, 0.0, System.Drawing.Color.Black, System.Drawing.Color.Transparent, new string[] { str });

@@ -10,13 +10,13 @@ namespace FTLib
     /// <summary>
     /// imports a dxf drawing file
     /// </summary>
-    public partial class _c1d5_
+    public partial class DXF
     {
         /// <summary>
         /// Writes every character above 127 as "\U+" plus four lowercase hex digits, for example
         /// 'º' (0xBA) as "\U+00ba". Characters up to 127 are copied unchanged.
         /// </summary>
-        private static string _f3b38_(string value) {
+        private static string hexrep(string value) {
             var retstring = new StringBuilder();
             foreach (char character in value) {
                 if (character > 127)
@@ -80,7 +80,7 @@ namespace FTLib
                     try {
                         string t = str.Substring(i + 2, 3);
                         if (byte.TryParse(t, out var b))
-                            str = str.Replace("%%" + t, FTConvert._f4065_(b));
+                            str = str.Replace("%%" + t, FTConvert.asciiToUni(b));
                     } catch { }
                 }
             } catch { }
@@ -88,151 +88,151 @@ namespace FTLib
         }
         /// <summary>
         /// Turns one parsed entity into an object in cur_block. Returns false when an exception is
-        /// thrown or a polyline ends with more than _f3ae0_ points. It returns true otherwise,
+        /// thrown or a polyline ends with more than EntityLimit points. It returns true otherwise,
         /// including when the block limit stops a new block.
         /// </summary>
-        private bool _f3b4f_(_f3b3c_ obj,
+        private bool _f3b4f_(ObjType obj,
             double[] x, double[] y, double[] angles, double[] r, int[] flags,
             Color color, string layer, string text, string name,
-            LineStyle lineStyle, _f3b3d_ textStyle, string styleName) {
+            LineStyle lineStyle, TextType textStyle, string styleName) {
             #region translate dxf items to objects
 
             try {
                 switch (obj) {
-                    case _f3b3c_.OBJ_OTHER:
+                    case ObjType.OBJ_OTHER:
                         break;
                     default:
                         // This counts every entity except OBJ_OTHER, including vertices, sequence
                         // ends and block ends.
-                        _f3b44_++;
+                        countB++;
 
-                        _c1d7_ o = null;
+                        id_object o = null;
 
                         // A vertex belongs to the object added last to the current block, so its
-                        // polyline must come right before it. Vertices beyond _f3ae0_ are dropped.
-                        if (obj == _f3b3c_.OBJ_VERTEX) {
-                            o = (_c1d7_)cur_block._f1ea1_[cur_block._f1ea1_.Count - 1];
-                            if (o._f3b3e_ >= _f3ae0_) break;
+                        // polyline must come right before it. Vertices beyond EntityLimit are dropped.
+                        if (obj == ObjType.OBJ_VERTEX) {
+                            o = (id_object)cur_block.objs[cur_block.objs.Count - 1];
+                            if (o.x1 >= EntityLimit) break;
                             if ((flags[0] & 16) == 16)
                                 break;
                             // A vertex with bit 128 set and bit 64 clear only carries four index
                             // values. They go into the index scratch arrays and add no point.
                             if (((flags[0] & 128) == 128) && !((flags[0] & 64) == 64)) {
-                                int idx = o._f3b50_++;
-                                _f3b48_[idx] = flags[1];
-                                _f3b49_[idx] = flags[2];
-                                _f3b4a_[idx] = flags[3];
-                                _f3b4b_[idx] = flags[4];
+                                int idx = o.y1++;
+                                indicesA[idx] = flags[1];
+                                indicesB[idx] = flags[2];
+                                indicesC[idx] = flags[3];
+                                indicesD[idx] = flags[4];
 
                                 break;
                             }
                             // Points are collected in shared scratch arrays and copied into the
                             // object when SEQEND arrives.
-                            long idxr = o._f3b3e_++;
-                            _f3b45_[idxr] = x[0];
-                            _f3b46_[idxr] = y[0];
-                            _f3b47_[idxr] = r[2];
+                            long idxr = o.x1++;
+                            valuesA[idxr] = x[0];
+                            valuesB[idxr] = y[0];
+                            valuesC[idxr] = r[2];
                             break;
                         }
                         // Ends a POLYLINE. It copies the scratch points into arrays sized to the
                         // real count.
-                        if (obj == _f3b3c_.OBJ_SEQEND) {
-                            o = (_c1d7_)cur_block._f1ea1_[cur_block._f1ea1_.Count - 1];
-                            int numv = o._f3b3e_;
-                            if (!(o.obj == _f3b3c_.OBJ_POLYLINE)) break;
+                        if (obj == ObjType.OBJ_SEQEND) {
+                            o = (id_object)cur_block.objs[cur_block.objs.Count - 1];
+                            int numv = o.x1;
+                            if (!(o.obj == ObjType.OBJ_POLYLINE)) break;
                             // A closed polyline (bit 1) gets its first point appended again. For
                             // example, 3 vertices give _f3b3e_ = 4.
                             if ((o.flags[0] & 1) == 1) {
-                                _f3b45_[numv] = _f3b45_[0];
-                                _f3b46_[numv] = _f3b46_[0];
-                                _f3b47_[numv] = _f3b47_[0];
-                                numv = ++o._f3b3e_;
+                                valuesA[numv] = valuesA[0];
+                                valuesB[numv] = valuesB[0];
+                                valuesC[numv] = valuesC[0];
+                                numv = ++o.x1;
                             }
                             // One slot more than the stored count is allocated. In the example
                             // above numv becomes 5, and the last slot takes whatever the scratch
                             // arrays hold at index 4.
                             numv++; // increment for end vertex
-                            if (numv > _f3ae0_) return false;
+                            if (numv > EntityLimit) return false;
                             o.x = new double[numv];
                             o.y = new double[numv];
                             o.r = new double[numv];
                             for (int j = 0; j < numv; ++j) {
-                                o.x[j] = _f3b45_[j];
-                                o.y[j] = _f3b46_[j];
-                                o.r[j] = _f3b47_[j];
+                                o.x[j] = valuesA[j];
+                                o.y[j] = valuesB[j];
+                                o.r[j] = valuesC[j];
                             }
                             // Index data is copied only for polylines with bit 64 set, matching
                             // where the scratch index arrays were allocated.
                             if ((o.flags[0] & 64) == 64) {
-                                long qq = o._f3b50_;
+                                long qq = o.y1;
                                 o.c1 = new int[qq];
                                 o.c2 = new int[qq];
-                                o._f1b96_ = new int[qq];
-                                o._f1b9e_ = new int[qq];
+                                o.n1 = new int[qq];
+                                o.n2 = new int[qq];
                                 for (int j = 0; j < qq; ++j) {
-                                    o.c1[j] = _f3b48_[j];
-                                    o.c2[j] = _f3b49_[j];
-                                    o._f1b96_[j] = _f3b4a_[j];
-                                    o._f1b9e_[j] = _f3b4b_[j];
+                                    o.c1[j] = indicesA[j];
+                                    o.c2[j] = indicesB[j];
+                                    o.n1[j] = indicesC[j];
+                                    o.n2[j] = indicesD[j];
                                 }
 
                                 // The scratch index arrays are released here. They are allocated
                                 // again when the next polyline with bit 64 starts.
-                                _f3b48_ = null;
-                                _f3b49_ = null;
-                                _f3b4a_ = null;
-                                _f3b4b_ = null;
+                                indicesA = null;
+                                indicesB = null;
+                                indicesC = null;
+                                indicesD = null;
                             }
 
                             break;
                         }
-                        if (obj == _f3b3c_.OBJ_ENDBLK) {
+                        if (obj == ObjType.OBJ_ENDBLK) {
                             // Block end resets the stored origin, so entities after the block are
                             // not related to its base point.
-                            _f3b57_ = _f3b58_ = 0.0; // for drawings with extremely large and incorrect data block coordinates
+                            valueX = valueY = 0.0; // for drawings with extremely large and incorrect data block coordinates
                             break;
                         }
-                        o = new _c1d7_();
-                        cur_block._f3b42_++;
+                        o = new id_object();
+                        cur_block.pos++;
                         o.obj = obj;
                         // Bit 1 of flags[7] chooses which of the two visibility settings applies.
                         // Either way, the object is only hidden, never dropped.
                         if ((flags[7] & 1) == 1) {
-                            if (!_f3add_)
+                            if (!flagB)
                                 o.hidden = true;
                         }
                         else {
-                            if (!_f3ade_)
+                            if (!flagC)
                                 o.hidden = true;
                         }
 
                         switch (obj) {
-                            case _f3b3c_.OBJ_BLOCK:
-                                // Once _f3ae0_ blocks exist, no new block is made. Later entities
+                            case ObjType.OBJ_BLOCK:
+                                // Once EntityLimit blocks exist, no new block is made. Later entities
                                 // keep going into the last block, and the call still reports
                                 // success.
-                                if (_f3b43_++ >= _f3ae0_) return true;
-                                cur_block = new _c1d8_();
-                                _f2c8f_.Add(cur_block);
+                                if (countA++ >= EntityLimit) return true;
+                                cur_block = new id_block();
+                                pendingItems.Add(cur_block);
                                 cur_block.name = name;
-                                cur_block._f3b42_ = 0;
-                                // The block origin is also kept in _f3b57_/_f3b58_ until ENDBLK
+                                cur_block.pos = 0;
+                                // The block origin is also kept in valueX/valueY until ENDBLK
                                 // clears it.
-                                cur_block.x = _f3b57_ = x[0];
-                                cur_block.y = _f3b58_ = y[0];
+                                cur_block.x = valueX = x[0];
+                                cur_block.y = valueY = y[0];
                                 break;
-                            case _f3b3c_.OBJ_LAYER:
+                            case ObjType.OBJ_LAYER:
                                 o.flags = new int[1];
                                 o.flags[0] = flags[0];
                                 o.color = color;
-                                o._f3b3f_ = lineStyle;
+                                o.LineStyle = lineStyle;
                                 o.name = name;
-                                cur_block._f1ea1_.Add(o);
+                                cur_block.objs.Add(o);
                                 break;
-                            case _f3b3c_.OBJ_LINE: {
+                            case ObjType.OBJ_LINE: {
                                     o.x = new double[2];
                                     o.y = new double[2];
-                                    o._f3b3e_ = 2;
+                                    o.x1 = 2;
                                     o.x[0] = x[0];
                                     o.x[1] = x[1];
                                     o.y[0] = y[0];
@@ -242,97 +242,97 @@ namespace FTLib
                                     // entry of that name in the TABLES block. So layers have to be
                                     // read before the entities that use them.
                                     if (lineStyle == LineStyle.STY_NOLINE && _f3b5a_(layer) != null) // by layer definition
-                                        lineStyle = _f3b5a_(layer)._f3b3f_;
-                                    o._f3b3f_ = lineStyle;
+                                        lineStyle = _f3b5a_(layer).LineStyle;
+                                    o.LineStyle = lineStyle;
                                     o.layer = layer;
-                                    cur_block._f1ea1_.Add(o);
+                                    cur_block.objs.Add(o);
                                     break;
                                 }
 
-                            case _f3b3c_.OBJ_CIRCLE: {
+                            case ObjType.OBJ_CIRCLE: {
                                     o.x = new double[1];
                                     o.y = new double[1];
                                     o.r = new double[1];
-                                    o._feff_ = new double[2];
-                                    o._f3b3e_ = 1;
+                                    o.z = new double[2];
+                                    o.x1 = 1;
                                     o.x[0] = x[0];
                                     o.y[0] = y[0];
                                     o.r[0] = r[0];
-                                    o._feff_[0] = 0;
-                                    o._feff_[1] = 360;
+                                    o.z[0] = 0;
+                                    o.z[1] = 360;
                                     o.color = color;
                                     if (lineStyle == LineStyle.STY_NOLINE && _f3b5a_(layer) != null) // by layer definition
-                                        lineStyle = _f3b5a_(layer)._f3b3f_;
-                                    o._f3b3f_ = lineStyle;
+                                        lineStyle = _f3b5a_(layer).LineStyle;
+                                    o.LineStyle = lineStyle;
                                     o.layer = layer;
-                                    cur_block._f1ea1_.Add(o);
+                                    cur_block.objs.Add(o);
                                     break;
                                 }
 
-                            case _f3b3c_.OBJ_ARC: {
+                            case ObjType.OBJ_ARC: {
                                     o.x = new double[1];
                                     o.y = new double[1];
                                     o.r = new double[1];
-                                    o._feff_ = new double[2];
-                                    o._f3b3e_ = 1;
+                                    o.z = new double[2];
+                                    o.x1 = 1;
                                     o.x[0] = x[0];
                                     o.y[0] = y[0];
                                     o.r[0] = r[0];
-                                    o._feff_[0] = angles[0];
-                                    o._feff_[1] = angles[1];
+                                    o.z[0] = angles[0];
+                                    o.z[1] = angles[1];
                                     o.color = color;
                                     if (lineStyle == LineStyle.STY_NOLINE && _f3b5a_(layer) != null) // by layer definition
-                                        lineStyle = _f3b5a_(layer)._f3b3f_;
-                                    o._f3b3f_ = lineStyle;
+                                        lineStyle = _f3b5a_(layer).LineStyle;
+                                    o.LineStyle = lineStyle;
                                     o.layer = layer;
-                                    cur_block._f1ea1_.Add(o);
+                                    cur_block.objs.Add(o);
                                     break;
                                 }
 
-                            case _f3b3c_.OBJ_POLYLINE: {
+                            case ObjType.OBJ_POLYLINE: {
                                     // The point scratch arrays are shared by all polylines. They
-                                    // are only reallocated when missing or smaller than _f3ae0_.
-                                    if (_f3b45_ == null || _f3b45_.Length < _f3ae0_) {
-                                        _f3b45_ = new double[_f3ae0_];
-                                        _f3b46_ = new double[_f3ae0_];
-                                        _f3b47_ = new double[_f3ae0_];
+                                    // are only reallocated when missing or smaller than EntityLimit.
+                                    if (valuesA == null || valuesA.Length < EntityLimit) {
+                                        valuesA = new double[EntityLimit];
+                                        valuesB = new double[EntityLimit];
+                                        valuesC = new double[EntityLimit];
                                     }
                                     // Bit 64 marks a polyline whose vertices carry index records.
-                                    // Room for _f3ae0_ of them is reserved.
+                                    // Room for EntityLimit of them is reserved.
                                     if ((flags[0] & 64) == 64) {
                                         if (o.c1 == null) {
-                                            o._f37bc_ = _f3ae0_;
-                                            _f3b48_ = new int[o._f37bc_];
-                                            _f3b49_ = new int[o._f37bc_];
-                                            _f3b4a_ = new int[o._f37bc_];
-                                            _f3b4b_ = new int[o._f37bc_];
+                                            o._f37bc_ = EntityLimit;
+                                            indicesA = new int[o._f37bc_];
+                                            indicesB = new int[o._f37bc_];
+                                            indicesC = new int[o._f37bc_];
+                                            indicesD = new int[o._f37bc_];
                                         }
                                     }
                                     o.flags = new int[1];
-                                    o._f3b3e_ = 0;
-                                    o._f3b50_ = 0;
-                                    // Whether r[0] is kept depends on _f3b4c_. Otherwise it is 0.
-                                    if (_f3b4c_) o._f74c_ = r[0];
-                                    else o._f74c_ = 0.0;
+                                    o.x1 = 0;
+                                    o.y1 = 0;
+                                    // Whether r[0] is kept depends on flagE. Otherwise it is 0.
+                                    if (flagE) o.rot = r[0];
+                                    else o.rot = 0.0;
                                     o.flags[0] = flags[0];
                                     // A closed polyline adds one more to the entity count, for its
                                     // closing segment.
-                                    if ((flags[0] & 1) == 1) _f3b44_++;
+                                    if ((flags[0] & 1) == 1) countB++;
                                     o.color = color;
                                     if (lineStyle == LineStyle.STY_NOLINE && _f3b5a_(layer) != null) // by layer definition
-                                        lineStyle = _f3b5a_(layer)._f3b3f_;
-                                    o._f3b3f_ = lineStyle;
+                                        lineStyle = _f3b5a_(layer).LineStyle;
+                                    o.LineStyle = lineStyle;
                                     o.layer = layer;
-                                    cur_block._f1ea1_.Add(o);
+                                    cur_block.objs.Add(o);
                                     break;
                                 }
 
-                            case _f3b3c_.OBJ_LWPOLYLINE: {
+                            case ObjType.OBJ_LWPOLYLINE: {
                                     // The full length of the scratch arrays is taken as the vertex
                                     // count. The caller must therefore fill them with exactly this
-                                    // entity's points, not the _f3ae0_-sized buffers from
+                                    // entity's points, not the EntityLimit-sized buffers from
                                     // POLYLINE.
-                                    int numv = _f3b45_.Length;
+                                    int numv = valuesA.Length;
                                     // Closed (bit 1) adds a copy of the first point. For example,
                                     // 4 points give 5. The r array is allocated but left at zero.
                                     if ((flags[0] & 1) == 1) numv++;
@@ -340,36 +340,36 @@ namespace FTLib
                                     o.y = new double[numv];
                                     o.r = new double[numv];
                                     for (int j = 0; j < numv; ++j) {
-                                        if (j < _f3b45_.Length) {
-                                            o.x[j] = _f3b45_[j];
-                                            o.y[j] = _f3b46_[j];
+                                        if (j < valuesA.Length) {
+                                            o.x[j] = valuesA[j];
+                                            o.y[j] = valuesB[j];
                                         }
                                         else {
-                                            o.x[j] = _f3b45_[0];
-                                            o.y[j] = _f3b46_[0];
+                                            o.x[j] = valuesA[0];
+                                            o.y[j] = valuesB[0];
                                         }
                                     }
                                     o.flags = new int[1];
-                                    o._f3b3e_ = numv;
-                                    o._f3b50_ = 0;
-                                    if (_f3b4c_) o._f74c_ = r[0];
-                                    else o._f74c_ = 0.0;
+                                    o.x1 = numv;
+                                    o.y1 = 0;
+                                    if (flagE) o.rot = r[0];
+                                    else o.rot = 0.0;
                                     o.flags[0] = flags[0];
-                                    if ((flags[0] & 1) == 1) _f3b44_++;
+                                    if ((flags[0] & 1) == 1) countB++;
                                     o.color = color;
                                     if (lineStyle == LineStyle.STY_NOLINE && _f3b5a_(layer) != null) // by layer definition
-                                        lineStyle = _f3b5a_(layer)._f3b3f_;
-                                    o._f3b3f_ = lineStyle;
+                                        lineStyle = _f3b5a_(layer).LineStyle;
+                                    o.LineStyle = lineStyle;
                                     o.layer = layer;
-                                    cur_block._f1ea1_.Add(o);
+                                    cur_block.objs.Add(o);
                                     break;
                                 }
 
-                            case _f3b3c_.OBJ_SOLID: {
+                            case ObjType.OBJ_SOLID: {
                                     o.x = new double[4];
                                     o.y = new double[4];
                                     o.flags = new int[6];
-                                    o._f3b3e_ = 4;
+                                    o.x1 = 4;
                                     o.x[0] = x[0];
                                     o.x[1] = x[1];
                                     o.x[2] = x[2];
@@ -391,16 +391,16 @@ namespace FTLib
                                     o.flags[5] = flags[5];
                                     o.color = color;
                                     o.layer = layer;
-                                    cur_block._f1ea1_.Add(o);
+                                    cur_block.objs.Add(o);
                                     break;
                                 }
 
-                            case _f3b3c_.OBJ_TEXT:
-                            case _f3b3c_.OBJ_ATTRIB: {
+                            case ObjType.OBJ_TEXT:
+                            case ObjType.OBJ_ATTRIB: {
                                     if (text != null && text.Length > 0) {
                                         // Invisible attributes hold only tags and produce no
                                         // object.
-                                        if (obj == _f3b3c_.OBJ_ATTRIB && ((flags[0] & 1) == 1)) //invisible
+                                        if (obj == ObjType.OBJ_ATTRIB && ((flags[0] & 1) == 1)) //invisible
                                             break; // attribute tags
 
                                         // Decodes \U+XXXX escapes. The hex is read high byte first
@@ -443,41 +443,41 @@ namespace FTLib
                                         o.x = new double[1];
                                         o.y = new double[1];
                                         o.r = new double[2];
-                                        o._feff_ = new double[1];
+                                        o.z = new double[1];
                                         o.flags = new int[4];
-                                        o._f3b3e_ = 1;
+                                        o.x1 = 1;
                                         o.x[0] = x[0];
                                         o.y[0] = y[0];
                                         o.r[0] = r[0];
                                         o.r[1] = r[1];
-                                        o._feff_[0] = angles[0];
+                                        o.z[0] = angles[0];
                                         o.flags[0] = flags[0];
                                         o.flags[1] = flags[1];
                                         o.flags[2] = flags[2];
                                         o.flags[3] = flags[3];
                                         o.color = color;
-                                        o._f3b40_ = textStyle;
+                                        o.textstyle = textStyle;
                                         o.layer = layer;
                                         // The %% codes are converted only after the \U+ escapes,
                                         // so an escaped '%' can still form a code.
                                         o.text = _f3b4d_(text);
                                         o.name = _f3b4d_(name);
-                                        o._f3b41_ = styleName;
-                                        cur_block._f1ea1_.Add(o);
+                                        o.textsizestr = styleName;
+                                        cur_block.objs.Add(o);
                                     }
                                     break;
                                 }
 
-                            case _f3b3c_.OBJ_INSERT: {
+                            case ObjType.OBJ_INSERT: {
                                     o.x = new double[1];
                                     o.y = new double[1];
                                     o.flags = new int[7];
                                     o.r = new double[3];
-                                    o._feff_ = new double[1];
-                                    o._f3b3e_ = 1;
+                                    o.z = new double[1];
+                                    o.x1 = 1;
                                     o.x[0] = x[0];
                                     o.y[0] = y[0];
-                                    o._feff_[0] = angles[0];
+                                    o.z[0] = angles[0];
                                     o.r[0] = r[0];
                                     o.r[1] = r[1];
                                     o.r[2] = r[2];
@@ -496,7 +496,7 @@ namespace FTLib
                                     if (o.flags[5] < 0) o.x[0] = -o.x[0];
                                     o.name = name;
                                     o.layer = layer;
-                                    cur_block._f1ea1_.Add(o);
+                                    cur_block.objs.Add(o);
                                     break;
                                 }
                         }
@@ -513,48 +513,48 @@ namespace FTLib
         /// Entity names are matched exactly and case-sensitively. Anything unknown becomes
         /// OBJ_OTHER, which creates no object.
         /// </summary>
-        private _f3b3c_ _f3b54_(string str) {
+        private ObjType _f3b54_(string str) {
             if (str == "LINE")
-                return _f3b3c_.OBJ_LINE;
+                return ObjType.OBJ_LINE;
             if (str == "BLOCK")
-                return _f3b3c_.OBJ_BLOCK;
+                return ObjType.OBJ_BLOCK;
             if (str == "ENDBLK")
-                return _f3b3c_.OBJ_ENDBLK;
+                return ObjType.OBJ_ENDBLK;
             if (str == "VERTEX")
-                return _f3b3c_.OBJ_VERTEX;
+                return ObjType.OBJ_VERTEX;
             if (str == "LWPOLYLINE")
-                return _f3b3c_.OBJ_LWPOLYLINE;
+                return ObjType.OBJ_LWPOLYLINE;
             if (str == "POLYLINE")
-                return _f3b3c_.OBJ_POLYLINE;
+                return ObjType.OBJ_POLYLINE;
             if (str == "ARC")
-                return _f3b3c_.OBJ_ARC;
+                return ObjType.OBJ_ARC;
             if (str == "SOLID")
-                return _f3b3c_.OBJ_SOLID;
+                return ObjType.OBJ_SOLID;
             if (str == "TEXT")
-                return _f3b3c_.OBJ_TEXT;
+                return ObjType.OBJ_TEXT;
             if (str == "CIRCLE")
-                return _f3b3c_.OBJ_CIRCLE;
+                return ObjType.OBJ_CIRCLE;
             if (str == "LAYER")
-                return _f3b3c_.OBJ_LAYER;
+                return ObjType.OBJ_LAYER;
             // Sections are handled as blocks, so TABLES and other sections form named blocks that
             // later lookups can search.
             if (str == "SECTION")
-                return _f3b3c_.OBJ_BLOCK;
+                return ObjType.OBJ_BLOCK;
             if (str == "ENDSEC")
-                return _f3b3c_.OBJ_ENDBLK;
+                return ObjType.OBJ_ENDBLK;
             if (str == "ATTRIB")
-                return _f3b3c_.OBJ_ATTRIB;
+                return ObjType.OBJ_ATTRIB;
             if (str == "ATTDEF")
-                return _f3b3c_.OBJ_ATTDEF;
+                return ObjType.OBJ_ATTDEF;
             if (str == "SEQEND")
-                return _f3b3c_.OBJ_SEQEND;
+                return ObjType.OBJ_SEQEND;
             if (str == "INSERT")
-                return _f3b3c_.OBJ_INSERT;
+                return ObjType.OBJ_INSERT;
             if (str == "TABLE")
-                return _f3b3c_.OBJ_TABLE;
+                return ObjType.OBJ_TABLE;
             if (str == "EOF")
-                return _f3b3c_.OBJ_EOF;
-            return _f3b3c_.OBJ_OTHER;
+                return ObjType.OBJ_EOF;
+            return ObjType.OBJ_OTHER;
         }
         /// <summary>
         /// Exact German and English names are checked first, then substrings ignoring case.
@@ -573,17 +573,17 @@ namespace FTLib
         /// <summary>
         /// Only the exact style name "TXT" counts as normal text.
         /// </summary>
-        private static _f3b3d_ _f3b56_(string str) {
+        private static TextType _f3b56_(string str) {
             if (str == "TXT")
-                return _f3b3d_.TEXT_NORMAL;
-            return _f3b3d_.TEXT_OTHER;
+                return TextType.TEXT_NORMAL;
+            return TextType.TEXT_OTHER;
         }
 
         /// <summary>
         /// Returns the first block with that name, or null.
         /// </summary>
-        private _c1d8_ _f3b59_(string name) {
-            foreach (_c1d8_ block in _f2c8f_) {
+        private id_block _f3b59_(string name) {
+            foreach (id_block block in pendingItems) {
                 if (block.name == name)
                     return block;
             }
@@ -594,11 +594,11 @@ namespace FTLib
         /// Layers are searched only in the block named "TABLES". A null name or a missing TABLES
         /// block returns null. With duplicate layer names, the first one wins.
         /// </summary>
-        private _c1d7_ _f3b5a_(string name) {
-            _c1d8_ block = _f3b59_("TABLES");
+        private id_object _f3b5a_(string name) {
+            id_block block = _f3b59_("TABLES");
             if (name != null && block != null)
-                foreach (_c1d7_ o in block._f1ea1_) {
-                    if (o.obj == _f3b3c_.OBJ_LAYER)
+                foreach (id_object o in block.objs) {
+                    if (o.obj == ObjType.OBJ_LAYER)
                         if (o.name == name)
                             return o;
                 }

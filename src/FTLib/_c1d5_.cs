@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using FTIdent.Name;
 using FTLib;
 
 namespace FTLib
 {
-    public partial class _c1d5_
+    public partial class DXF
     {
         const int EntityLimit = 10000;
 
@@ -18,11 +17,11 @@ namespace FTLib
         private double importTextWidthRatio = 0.75;
         private List<string> output = null;
 
-        private double unitScale = 0.25;
-        private double extentMinX = 0;
-        private double extentMinY = 0;
-        private double extentMaxX = 0;
-        private double extentMaxY = 0;
+        private double X_WEIGHT = 0.25;
+        private double MIN_X = 0;
+        private double MIN_Y = 0;
+        private double MAX_X = 0;
+        private double MAX_Y = 0;
         private string connectionLayer = "CONNECTIONS";
         private string textLayer = null;
         private bool insertBlockZScale = false;
@@ -32,7 +31,7 @@ namespace FTLib
         private bool flagD = false;
 
         ArrayList pendingItems = null;
-        _c1d8_ cur_block = null;
+        id_block cur_block = null;
 
         int countA = 0;
         int countB = 0;
@@ -54,13 +53,13 @@ namespace FTLib
         /// Either registry key may be null; the settings for that side then keep their defaults.
         /// Each setting is read in its own try block, so one bad value does not stop the others.
         /// </summary>
-        public _c1d5_(string exportRegKey, string importRegKey)
+        public DXF(string exportRegKey, string importRegKey)
         {
             output = new List<string>();
 
             if (exportRegKey != null)
             {
-                Microsoft.Win32.RegistryKey key1 = _c231_.OpenSubKey(exportRegKey);
+                Microsoft.Win32.RegistryKey key1 = Win32.OpenSubKey(exportRegKey);
                 if (key1 != null)
                 {
                     try
@@ -84,8 +83,8 @@ namespace FTLib
 
                     try
                     {
-                        textInsertOffsetX = Double.Parse(((string)key1.GetValue("DXFTextInsertOffsetX", "0")).Replace(",", "."), _f138_);
-                        textInsertOffsetY = Double.Parse(((string)key1.GetValue("DXFTextInsertOffsetY", "0")).Replace(",", "."), _f138_);
+                        textInsertOffsetX = Double.Parse(((string)key1.GetValue("DXFTextInsertOffsetX", "0")).Replace(",", "."), numberFormat);
+                        textInsertOffsetY = Double.Parse(((string)key1.GetValue("DXFTextInsertOffsetY", "0")).Replace(",", "."), numberFormat);
                     }
                     catch { }
 
@@ -110,7 +109,7 @@ namespace FTLib
 
             if (importRegKey != null)
             {
-                Microsoft.Win32.RegistryKey key2 = _c231_.OpenSubKey(importRegKey);
+                Microsoft.Win32.RegistryKey key2 = Win32.OpenSubKey(importRegKey);
                 if (key2 != null)
                 {
                     try
@@ -155,9 +154,9 @@ namespace FTLib
 
         void WriteHeader(double minX, double maxX, double minY, double maxY, double paper_w, double paper_h)
         {
-            // Header limits and extents are multiplied by unitScale: a paper width of 1000 becomes
+            // Header limits and extents are multiplied by X_WEIGHT: a paper width of 1000 becomes
             // 250 with the default 0.25. The lower paper limit is fixed at the origin.
-            string str = String.Format(_f138_,
+            string str = String.Format(numberFormat,
                      "  0\nSECTION\n" +
                      "  2\nHEADER\n" +
                      "  9\n$LIMMIN\n" +
@@ -173,9 +172,9 @@ namespace FTLib
                      " 10\n{4}\n" +
                      " 20\n{5}\n" +
                      "  0\nENDSEC",
-                     paper_w * unitScale, paper_h * unitScale,
-                     minX * unitScale, minY * unitScale,
-                     maxX * unitScale, maxY * unitScale
+                     paper_w * X_WEIGHT, paper_h * X_WEIGHT,
+                     minX * X_WEIGHT, minY * X_WEIGHT,
+                     maxX * X_WEIGHT, maxY * X_WEIGHT
                      );
             output.Add(str);
         }
@@ -184,7 +183,7 @@ namespace FTLib
         {
             // The line-type table defines CONTINUOUS, DASHED, DOT and DASHDOT. Layer entries refer
             // to CONTINUOUS by name, so it must stay in this table.
-            string str = String.Format(_f138_,
+            string str = String.Format(numberFormat,
                      "  0\nSECTION\n" +
                      "  2\nTABLES\n" +
                      "  0\nTABLE\n" +
@@ -270,7 +269,7 @@ namespace FTLib
             double angle = 0.0;
             // Equal X values are handled apart so a vertical line gets an exact plus or minus 90
             // degrees: pointing down in drawing space (y1 > y2) is -90.
-            if (FTCompare._f3afe_(x1, x2))
+            if (FTCompare.IsEqual(x1, x2))
             {
                 angle = y1 > y2 ? -90.0 : 90.0;
             }
@@ -290,15 +289,15 @@ namespace FTLib
                 if (reverse)
                 {
                     // offsetY is subtracted for the same Y flip as the angle. Point coordinates
-                    // here are not multiplied by unitScale, unlike the header values.
-                    ret = String.Format(_f138_,
+                    // here are not multiplied by X_WEIGHT, unlike the header values.
+                    ret = String.Format(numberFormat,
                     "  0\nINSERT\n  8\n" + layer + "\n  2\n{0}\n 10\n{1}\n 20\n{2}\n 50\n{3}",
                         "LCBP0",
                         x1 + offsetX, y1 - offsetY, angle);
                 }
                 else
                 {
-                    ret = String.Format(_f138_,
+                    ret = String.Format(numberFormat,
                     "  0\nINSERT\n  8\n" + layer + "\n  2\n{0}\n 10\n{1}\n 20\n{2}\n 50\n{3}",
                         "LCBP0",
                         x2 + offsetX, y2 - offsetY, angle);
@@ -308,14 +307,14 @@ namespace FTLib
             {
                 if (reverse)
                 {
-                    ret = String.Format(_f138_,
+                    ret = String.Format(numberFormat,
                     "  0\nINSERT\n  8\n" + layer + "\n  2\n{0}\n 10\n{1}\n 20\n{2}\n 50\n{3}",
                         "LCBP1",
                         x1 + offsetX, y1 - offsetY, angle);
                 }
                 else
                 {
-                    ret = String.Format(_f138_,
+                    ret = String.Format(numberFormat,
                     "  0\nINSERT\n  8\n" + layer + "\n  2\n{0}\n 10\n{1}\n 20\n{2}\n 50\n{3}",
                         "LCBP1",
                         x2 + offsetX, y2 - offsetY, angle);
@@ -325,14 +324,14 @@ namespace FTLib
             {
                 if (reverse)
                 {
-                    ret = String.Format(_f138_,
+                    ret = String.Format(numberFormat,
                     "  0\nINSERT\n  8\n" + layer + "\n  2\n{0}\n 10\n{1}\n 20\n{2}\n 50\n{3}",
                         "LCBP2",
                         x1 + offsetX, y1 - offsetY, angle);
                 }
                 else
                 {
-                    ret = String.Format(_f138_,
+                    ret = String.Format(numberFormat,
                     "  0\nINSERT\n  8\n" + layer + "\n  2\n{0}\n 10\n{1}\n 20\n{2}\n 50\n{3}",
                         "LCBP2",
                         x2 + offsetX, y2 - offsetY, angle);
@@ -342,14 +341,14 @@ namespace FTLib
             {
                 if (reverse)
                 {
-                    ret = String.Format(_f138_,
+                    ret = String.Format(numberFormat,
                     "  0\nINSERT\n  8\n" + layer + "\n  2\n{0}\n 10\n{1}\n 20\n{2}\n 50\n{3}",
                         "LCA1R",
                         x1 + offsetX, y1 - offsetY, angle);
                 }
                 else
                 {
-                    ret = String.Format(_f138_,
+                    ret = String.Format(numberFormat,
                     "  0\nINSERT\n  8\n" + layer + "\n  2\n{0}\n 10\n{1}\n 20\n{2}\n 50\n{3}",
                         "LCA1",
                         x2 + offsetX, y2 - offsetY, angle);
@@ -359,14 +358,14 @@ namespace FTLib
             {
                 if (reverse)
                 {
-                    ret = String.Format(_f138_,
+                    ret = String.Format(numberFormat,
                     "  0\nINSERT\n  8\n" + layer + "\n  2\n{0}\n 10\n{1}\n 20\n{2}\n 50\n{3}",
                         "LCA2R",
                         x1 + offsetX, y1 - offsetY, angle);
                 }
                 else
                 {
-                    ret = String.Format(_f138_,
+                    ret = String.Format(numberFormat,
                     "  0\nINSERT\n  8\n" + layer + "\n  2\n{0}\n 10\n{1}\n 20\n{2}\n 50\n{3}",
                         "LCA2",
                         x2 + offsetX, y2 - offsetY, angle);
@@ -376,14 +375,14 @@ namespace FTLib
             {
                 if (reverse)
                 {
-                    ret = String.Format(_f138_,
+                    ret = String.Format(numberFormat,
                     "  0\nINSERT\n  8\n" + layer + "\n  2\n{0}\n 10\n{1}\n 20\n{2}\n 50\n{3}",
                         "LCA3R",
                         x1 + offsetX, y1 - offsetY, angle);
                 }
                 else
                 {
-                    ret = String.Format(_f138_,
+                    ret = String.Format(numberFormat,
                     "  0\nINSERT\n  8\n" + layer + "\n  2\n{0}\n 10\n{1}\n 20\n{2}\n 50\n{3}",
                         "LCA3",
                         x2 + offsetX, y2 - offsetY, angle);

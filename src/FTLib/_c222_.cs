@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using FTClasses;
 
 namespace FTLib
 {
@@ -62,7 +61,7 @@ namespace FTLib
                 int spoolsToMake = 0;
                 // This connector source always gets a fixed two-entry value class, which replaces
                 // any VALUECLASS already present.
-                if (comp._f34c0_ != null && comp._f34c0_ == "PVWM_DXF")
+                if (comp.Name != null && comp.Name == "PVWM_DXF")
                 {
                     comp._f394e_("VALUECLASS", "(1\tC3P-S) (2\tC3C-S)");
                 }
@@ -96,7 +95,7 @@ namespace FTLib
                     {
                         foreach (FTConnector con in l._f36d1_)
                         {
-                            if (con._f2836_ == FTObject._c2e5_.Pneumatic || con._f2836_ == FTObject._c2e5_.Hydraulic)
+                            if (con._f2836_ == FTObject.Domain.Pneumatic || con._f2836_ == FTObject.Domain.Hydraulic)
                             {
                                 if (con.GraphProps._f3997_.X < ppOffset)
                                 {
@@ -132,7 +131,7 @@ namespace FTLib
                                     cons.Add(con._f2d74_, con);
                                 }
                                 
-                                if (con._f2836_ == FTObject._c2e5_.Pneumatic || con._f2836_ == FTObject._c2e5_.Hydraulic)
+                                if (con._f2836_ == FTObject.Domain.Pneumatic || con._f2836_ == FTObject.Domain.Hydraulic)
                                 {
                                     // The pre-alignment centers are captured here. The offsets
                                     // computed later for collocated parts and lines depend on
@@ -194,21 +193,21 @@ namespace FTLib
                             comp.GraphProps.origin.Y += -leftConnectors[0].Center.Y + prevY;
 
                             // also get the body in the right place
-                            if (FTCompare._f3afe_(comp.GraphProps.rotation, 90))
+                            if (FTCompare.IsEqual(comp.GraphProps.rotation, 90))
                             {
-                                comp.GraphProps.origin.X -= 6 * Math.Sign(comp.GraphProps._f248_);
+                                comp.GraphProps.origin.X -= 6 * Math.Sign(comp.GraphProps.scale_y);
                             }
-                            else if (FTCompare._f3afe_(comp.GraphProps.rotation, 180))
+                            else if (FTCompare.IsEqual(comp.GraphProps.rotation, 180))
                             {
-                                comp.GraphProps.origin.Y += 6 * Math.Sign(comp.GraphProps._f247_);
+                                comp.GraphProps.origin.Y += 6 * Math.Sign(comp.GraphProps.scale_x);
                             }
-                            else if (FTCompare._f3afe_(comp.GraphProps.rotation, 270))
+                            else if (FTCompare.IsEqual(comp.GraphProps.rotation, 270))
                             {
-                                comp.GraphProps.origin.X += 6 * Math.Sign(comp.GraphProps._f248_);
+                                comp.GraphProps.origin.X += 6 * Math.Sign(comp.GraphProps.scale_y);
                             }
                             else
                             {
-                                comp.GraphProps.origin.Y -= 6 * Math.Sign(comp.GraphProps._f247_);
+                                comp.GraphProps.origin.Y -= 6 * Math.Sign(comp.GraphProps.scale_x);
                             }
 
                             foreach (FTConnector conn in leftConnectors)
@@ -311,14 +310,14 @@ namespace FTLib
                 if (comp._f394d_("EXT_L") == "T")
                 {
                     extL = true;
-                    FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps._f3572_("EXTSUPL");
+                    FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps.AddLayer("EXTSUPL");
                     _f3e59_("SEL", "EXTSUPL", cons, bodies, l);
                 }
 
                 if (comp._f394d_("EXT_R") == "T")
                 {
                     extR = true;
-                    FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps._f3572_("EXTSUPR");
+                    FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps.AddLayer("EXTSUPR");
                     _f3e59_("SER", "EXTSUPR", cons, bodies, l);
                 }
 
@@ -485,7 +484,7 @@ namespace FTLib
                     if (body != null && bodies.ContainsKey(body))
                     {
                         actS2 = bodies[body];
-                        FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps._f3572_(body);
+                        FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps.AddLayer(body);
                         _f3e59_("ML", body, cons, bodies, l);
                     }
                 }
@@ -510,7 +509,7 @@ namespace FTLib
                     if (body != null && bodies.ContainsKey(body))
                     {
                         actS2R = bodies[body];
-                        FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps._f3572_(body);
+                        FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps.AddLayer(body);
                         _f3e59_("MR", body, cons, bodies, l);
                     }
                 }
@@ -533,7 +532,7 @@ namespace FTLib
                     if (body != null && bodies.ContainsKey(body))
                     {
                         actE1P2 = bodies[body];
-                        FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps._f3572_(body);
+                        FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps.AddLayer(body);
                         _f3e59_("PL", body, cons, bodies, l);
                         // The electrical connector is bound under "Y1" on the same actuator layer
                         // as the pilot connector.
@@ -559,7 +558,7 @@ namespace FTLib
                     if (body != null && bodies.ContainsKey(body))
                     {
                         actE1P2R = bodies[body];
-                        FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps._f3572_(body);
+                        FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps.AddLayer(body);
                         _f3e59_("PR", body, cons, bodies, l);
                         // Right-hand counterpart of the above, bound under "Y2".
                         _f3e59_("ER", "Y2", body, cons, bodies, l);

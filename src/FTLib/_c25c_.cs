@@ -1,5 +1,4 @@
 using System;
-using FTIdent;
 
 namespace FTLib
 {
@@ -10,5 +9,12 @@ namespace FTLib
         /// </summary>
         private const int _f4460_ = 8;
         private const int _f4461_ = 0xFA0D;
+
+        /// <summary>
+        /// The class holds no resources, so there is nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 }

@@ -58,7 +58,7 @@ namespace FTLib.ListAndTables
         bool globalFirst = true;
         // Empty entries are dropped here, so "a;;b" yields two parts, unlike the componentIds
         // overload, which keeps them.
-        foreach (string part in attributeLinkWithFixedTexts.QuotedSplit(_delimiter, StringSplitOptions.RemoveEmptyEntries))
+        foreach (string part in StringHelper.QuotedSplit(attributeLinkWithFixedTexts, _delimiter, StringSplitOptions.RemoveEmptyEntries))
         {
           // An unresolved part becomes an empty string but still takes its slot between
           // delimiters.
@@ -109,7 +109,7 @@ namespace FTLib.ListAndTables
           int i = 0;
           var globalFirst = true;
           // Empty entries are kept so each part's position matches its index in componentIds.
-          foreach (string part in attributeLinkWithFixedTexts.QuotedSplit(_delimiter, StringSplitOptions.None))
+          foreach (string part in StringHelper.QuotedSplit(attributeLinkWithFixedTexts, _delimiter, StringSplitOptions.None))
           {
             var id = -1L;
             // Part i uses componentIds[i]; when there are fewer ids than parts, extra parts fall

@@ -21,7 +21,7 @@ namespace FTLib.ListAndTables
     /// <summary>
     /// ref hash table : IEC link name -> [FT id -> reference]
     /// </summary>
-    private FTObject.ReferenceHashtable m_ReferenceHashtable;
+    private FTObject.IdTextDictionary m_ReferenceHashtable;
 
     /// <summary>
     /// ReferencesResolver c'tor

@@ -1,3 +1,4 @@
+using WindowPosFlags = FTLib.OS.SetWindowPosFlags;
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;

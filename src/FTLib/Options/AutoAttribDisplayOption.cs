@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Forms;
 
-using FTCircuit;
+using static FTLib.FTCircuit;
 
 using ValdeVan.FluidTools.Config.Base;
 using ValdeVan.FluidTools.Config.Base.Options;
@@ -30,7 +30,6 @@ namespace FTLib.Options
         {
             // Options of this kind are written only when their content differs from the default,
             // so an unchanged attribute list is not persisted.
-            WriteOnlyOnModifiedContent = true;
             // It's an array type, and we provide a custom type converter.
             TypeDescriptor.AddAttributes(
                 typeof(AutoAttribText[]),
@@ -200,7 +199,7 @@ namespace FTLib.Options
         /// <summary>
         /// Returns the key of this option.
         /// </summary>
-        public override string GetKey()
+        public override string GetTypeName()
         {
             return KEY;
         }

@@ -3,11 +3,12 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Forms;
 
-using FTCircuit;
+using static FTLib.FTCircuit;
 
 using ValdeVan.FluidTools.Config.Base;
 using ValdeVan.FluidTools.Config.Base.Options;
 using ValdeVan.FluidTools.Config.Base.IO;
+using DLListConverter = FTLib.LineTypeEntryConverter;
 
 namespace FTLib.Options
 {
@@ -30,7 +31,6 @@ namespace FTLib.Options
         {
             // The layer list is written only when it differs from its default, which is 256 empty
             // slots.
-            WriteOnlyOnModifiedContent = true;
             // It's an array type, and we provide a custom type converter.
             TypeDescriptor.AddAttributes(
                 typeof(DrawingLayer[]),
@@ -199,7 +199,7 @@ namespace FTLib.Options
         /// <summary>
         /// Returns the key of this option.
         /// </summary>
-        public override string GetKey()
+        public override string GetTypeName()
         {
             return KEY;
         }

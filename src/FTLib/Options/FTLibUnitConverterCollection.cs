@@ -1,5 +1,6 @@
 using System;
 using ValdeVan.FluidTools.Config.Base;
+using UnitConverter = ValdeVan.FluidTools.Config.Base.IUnitConverter;
 
 namespace FTLib.Options
 {
@@ -41,28 +42,28 @@ namespace FTLib.Options
         /// Length units are checked after trimming and lower-casing, so " MM " and "mm" are treated
         /// alike by this check.
         /// </summary>
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsLengthUnit(unit.Trim().ToLowerInvariant());
+                return FTConvert.ContainsInUnitLength(unit.Trim().ToLowerInvariant());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetLengthUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitLengthListAll();
         /// <summary>
         /// Both units are validated before the lookup, so Value2Value only receives units the check
         /// accepted. For a value of 5 with an unknown unit, 5 is returned.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
             // Convert passes the unit strings as given to the lookup; the trimming and case change
-            // apply only inside IsUnitSupported.
+            // apply only inside IsSupportedUnit.
             return FTConvert.Value2Value(value, FTConvert.GetFTUnitLength(sourceUnit), FTConvert.GetFTUnitLength(targetUnit));
         }
     }
@@ -71,24 +72,24 @@ namespace FTLib.Options
         /// <summary>
         /// Temperature units are upper-cased before the check, unlike length, which is lower-cased.
         /// </summary>
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsTemperatureUnit(unit.Trim().ToUpperInvariant());
+                return FTConvert.ContainsInUnitTemperature(unit.Trim().ToUpperInvariant());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetTemperatureUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitTemperatureList();
         /// <summary>
         /// An unsupported unit on either side returns the input value unchanged, so a failed
         /// conversion cannot be told apart from a same-unit conversion.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
             return FTConvert.Value2Value(value, FTConvert.GetFTUnitTemperature(sourceUnit), FTConvert.GetFTUnitTemperature(targetUnit));
@@ -100,24 +101,24 @@ namespace FTLib.Options
         /// Pressure and the following quantities only trim the unit, so case must match what
         /// FTConvert expects.
         /// </summary>
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsPressureUnit(unit.Trim());
+                return FTConvert.ContainsInUnitPressure(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetPressureUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitPressureList();
         /// <summary>
         /// Same guard-then-convert pattern: unsupported units on either side yield the value
         /// unchanged.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
             return FTConvert.Value2Value(value, FTConvert.GetFTUnitPressure(sourceUnit), FTConvert.GetFTUnitPressure(targetUnit));
@@ -125,23 +126,23 @@ namespace FTLib.Options
     }
     public class FTLibDensityUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsDensityUnit(unit.Trim());
+                return FTConvert.ContainsInUnitDensity(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetDensityUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitDensityList();
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
             return FTConvert.Value2Value(value, FTConvert.GetFTUnitDensity(sourceUnit), FTConvert.GetFTUnitDensity(targetUnit));
@@ -149,23 +150,23 @@ namespace FTLib.Options
     }
     public class FTLibKinematicViscosityUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsKinematicViscosityUnit(unit.Trim());
+                return FTConvert.ContainsInUnitKinematicViscosity(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetKinematicViscosityUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitKinematicViscosityList();
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
             return FTConvert.Value2Value(value, FTConvert.GetFTUnitKinematicViscosity(sourceUnit), FTConvert.GetFTUnitKinematicViscosity(targetUnit));
@@ -173,23 +174,23 @@ namespace FTLib.Options
     }
     public class FTLibSpecificHeatUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsSpecificHeatUnit(unit.Trim());
+                return FTConvert.ContainsInUnitSpecificHeat(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetSpecificHeatUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitSpecificHeatList();
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
             return FTConvert.Value2Value(value, FTConvert.GetFTUnitSpecificHeat(sourceUnit), FTConvert.GetFTUnitSpecificHeat(targetUnit));
@@ -197,71 +198,71 @@ namespace FTLib.Options
     }
     public class FTLibAccelerationUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsAccelerationUnit(unit.Trim());
+                return FTConvert.ContainsInUnitDynamic(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetAccelerationUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitDynamicm_ss();
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
-            return FTConvert.Value2Value(value, FTConvert.GetFTUnitAcceleration(sourceUnit), FTConvert.GetFTUnitAcceleration(targetUnit));
+            return FTConvert.Value2Value(value, FTConvert.GetFTUnitDynamic(sourceUnit), FTConvert.GetFTUnitDynamic(targetUnit));
         }
     }
     public class FTLibVelocityUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsVelocityUnit(unit.Trim());
+                return FTConvert.ContainsInUnitSpeed(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetVelocityUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitSpeedList();
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
-            return FTConvert.Value2Value(value, FTConvert.GetFTUnitVelocity(sourceUnit), FTConvert.GetFTUnitVelocity(targetUnit));
+            return FTConvert.Value2Value(value, FTConvert.GetFTUnitSpeed(sourceUnit), FTConvert.GetFTUnitSpeed(targetUnit));
         }
     }
     public class FTLibForceUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsForceUnit(unit.Trim());
+                return FTConvert.ContainsInUnitForce(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetForceUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitForceList();
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
             return FTConvert.Value2Value(value, FTConvert.GetFTUnitForce(sourceUnit), FTConvert.GetFTUnitForce(targetUnit));
@@ -269,23 +270,23 @@ namespace FTLib.Options
     }
     public class FTLibCurrentUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsCurrentUnit(unit.Trim());
+                return FTConvert.ContainsInUnitCurrent(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetCurrentUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitCurrentList();
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
             return FTConvert.Value2Value(value, FTConvert.GetFTUnitCurrent(sourceUnit), FTConvert.GetFTUnitCurrent(targetUnit));
@@ -293,23 +294,23 @@ namespace FTLib.Options
     }
     public class FTLibVoltageUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsVoltageUnit(unit.Trim());
+                return FTConvert.ContainsInUnitVoltage(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetVoltageUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitVoltageList();
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
             return FTConvert.Value2Value(value, FTConvert.GetFTUnitVoltage(sourceUnit), FTConvert.GetFTUnitVoltage(targetUnit));
@@ -317,23 +318,23 @@ namespace FTLib.Options
     }
     public class FTLibMassUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsMassUnit(unit.Trim());
+                return FTConvert.ContainsInUnitMass(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetMassUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitMassList();
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
             return FTConvert.Value2Value(value, FTConvert.GetFTUnitMass(sourceUnit), FTConvert.GetFTUnitMass(targetUnit));
@@ -341,23 +342,23 @@ namespace FTLib.Options
     }
     public class FTLibVolumeUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsVolumeUnit(unit.Trim());
+                return FTConvert.ContainsInUnitVolume(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetVolumeUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitVolumeList();
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
             return FTConvert.Value2Value(value, FTConvert.GetFTUnitVolume(sourceUnit), FTConvert.GetFTUnitVolume(targetUnit));
@@ -365,99 +366,99 @@ namespace FTLib.Options
     }
     public class FTLibFlowRateUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsFlowRateUnit(unit.Trim());
+                return FTConvert.ContainsInUnitFlow(unit.Trim());
         }
         /// <summary>
         /// Flow rate is the only unit list requested with an argument; the list returned depends on
         /// it.
         /// </summary>
-        public string[] GetSupportedUnits() => FTConvert.GetFlowRateUnits(true);
+        public string[] GetSupportedUnits() => FTConvert.GetUnitFlowList(true);
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
-            return FTConvert.Value2Value(value, FTConvert.GetFTUnitFlowRate(sourceUnit), FTConvert.GetFTUnitFlowRate(targetUnit));
+            return FTConvert.Value2Value(value, FTConvert.GetFTUnitFlow(sourceUnit), FTConvert.GetFTUnitFlow(targetUnit));
         }
     }
     public class FTLibPercentUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsPercentUnit(unit.Trim());
+                return FTConvert.ContainsInUnitEfficiency(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetPercentUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitEfficiencyList();
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
-            return FTConvert.Value2Value(value, FTConvert.GetFTUnitPercent(sourceUnit), FTConvert.GetFTUnitPercent(targetUnit));
+            return FTConvert.Value2Value(value, FTConvert.GetFTUnitEfficiency(sourceUnit), FTConvert.GetFTUnitEfficiency(targetUnit));
         }
     }
     public class FTLibRpmUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsRpmUnit(unit.Trim());
+                return FTConvert.ContainsInUnitRot(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetRpmUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitRotList();
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
-            return FTConvert.Value2Value(value, FTConvert.GetFTUnitRpm(sourceUnit), FTConvert.GetFTUnitRpm(targetUnit));
+            return FTConvert.Value2Value(value, FTConvert.GetFTUnitRot(sourceUnit), FTConvert.GetFTUnitRot(targetUnit));
         }
     }
     public class FTLibTimeUnitConverter : UnitConverter
     {
-        public bool IsUnitSupported(string unit)
+        public bool IsSupportedUnit(string unit)
         {
             if (String.IsNullOrEmpty(unit))
                 return false;
             else
-                return FTConvert.IsTimeUnit(unit.Trim());
+                return FTConvert.ContainsInUnitTime(unit.Trim());
         }
-        public string[] GetSupportedUnits() => FTConvert.GetTimeUnits();
+        public string[] GetSupportedUnits() => FTConvert.GetUnitTimeList();
         /// <summary>
         /// Same guard-then-convert pattern as the other converters.
         /// </summary>
         public double Convert(double value, string sourceUnit, string targetUnit)
         {
-            if (!IsUnitSupported(sourceUnit))
+            if (!IsSupportedUnit(sourceUnit))
                 return value;
 
-            if (!IsUnitSupported(targetUnit))
+            if (!IsSupportedUnit(targetUnit))
                 return value;
 
             return FTConvert.Value2Value(value, FTConvert.GetFTUnitTime(sourceUnit), FTConvert.GetFTUnitTime(targetUnit));

@@ -11,6 +11,9 @@ using Microsoft.Win32;
 using ValdeVan.Common.Extensions;
 using ValdeVan.FluidTools.Config.Base;
 using ValdeVan.FluidTools.Config.Base.IO;
+using SettingsWriterReaderFactory = ValdeVan.FluidTools.Config.Base.IO.SettingsAccessor;
+using ISettingsReader = ValdeVan.FluidTools.Config.Base.IO.IOptionsReader;
+using ISettingsWriter = ValdeVan.FluidTools.Config.Base.IO.IOptionsWriter;
 
 namespace FTLib.Options
 {
@@ -19,28 +22,28 @@ namespace FTLib.Options
     /// </summary>
     public class FTSettingsWriterReaderFactory : SettingsWriterReaderFactory
     {
-        public override ValdeVan.FluidTools.Config.Base.IO.ISettingsReader ReadFromXmlFile(string fileName)
+        public override IOptionsReader ReadFromXmlFile(string fileName)
         {
             ISettingsReader reader = new FTXmlSettingsReader(fileName, null);
 
             return reader;
         }
 
-        public override ValdeVan.FluidTools.Config.Base.IO.ISettingsReader ReadFromXmlStream(Stream stream)
+        public override IOptionsReader ReadFromXmlStream(Stream stream)
         {
             ISettingsReader reader = new FTXmlSettingsReader(null, stream);
 
             return reader;
         }
 
-        public override ValdeVan.FluidTools.Config.Base.IO.ISettingsWriter WriteToXmlStream(Stream stream, XmlWriterSettings settings)
+        public override IOptionsWriter WriteToXmlStream(Stream stream, XmlWriterSettings settings)
         {
             ISettingsWriter writer = new FTXmlSettingsWriter(null, stream, null, settings, false);
 
             return writer;
         }
 
-        public override ValdeVan.FluidTools.Config.Base.IO.ISettingsWriter WriteToXmlStream(Stream stream)
+        public override IOptionsWriter WriteToXmlStream(Stream stream)
         {
             // Uses indented output when the caller passes no writer settings.
             XmlWriterSettings settings = new XmlWriterSettings() { Indent = true };
@@ -49,28 +52,28 @@ namespace FTLib.Options
             return writer;
         }
 
-        public override ValdeVan.FluidTools.Config.Base.IO.ISettingsWriter WriteToXmlWriter(XmlWriter writer)
+        public override IOptionsWriter WriteToXmlWriter(XmlWriter writer)
         {
             ISettingsWriter fileWriter = new FTXmlSettingsWriter(null, null, writer, null, false);
 
             return fileWriter;
         }
 
-        public override ValdeVan.FluidTools.Config.Base.IO.ISettingsWriter WriteToXmlFile(string fileName, bool doAppend)
+        public override IOptionsWriter WriteToXmlFile(string fileName, bool doAppend)
         {
             ISettingsWriter writer = new FTXmlSettingsWriter(fileName, null, null, null, doAppend);
 
             return writer;
         }
 
-        public override ValdeVan.FluidTools.Config.Base.IO.ISettingsReader ReadFromRegistry(string registryPath)
+        public override IOptionsReader ReadFromRegistry(string registryPath)
         {
             ISettingsReader reader = new FTRegistrySettingsReader(registryPath);
 
             return reader;
         }
 
-        public override ValdeVan.FluidTools.Config.Base.IO.ISettingsWriter WriteToRegistry(string registryPathWithinHKCU)
+        public override IOptionsWriter WriteToRegistry(string registryPathWithinHKCU)
         {
             ISettingsWriter writer = new FTRegistrySettingsWriter(registryPathWithinHKCU);
 
@@ -81,7 +84,7 @@ namespace FTLib.Options
     /// <summary>
     /// SettingsReader reading from registry
     /// </summary>
-    internal class FTRegistrySettingsReader : RegistrySettingsReader, ISettingsReader
+    internal class FTRegistrySettingsReader : RegistrySettingsReader, ISettingsReader, IDrawingLayersOptionVisitor
     {
         private readonly Regex _valueNameNumberExtractor = new Regex(@"\d+", RegexOptions.Compiled);
 
@@ -102,7 +105,7 @@ namespace FTLib.Options
                 // at its defaults rather than at earlier values.
                 option.Reset();
 
-                using (RegistryKey rootNode = OpenSubKeyForReading(m_RootNodeName, option.Ident))
+                using (RegistryKey rootNode = OpenSubKeyForReading(m_RegistryPath, option.Ident))
                 {
                     if (rootNode == null)
                     {
@@ -150,7 +153,7 @@ namespace FTLib.Options
 
                         if (tmpValue != null)
                         {
-                            layer.penStyle = HelperFunctions.GetPenDashStyle(tmpValue.ToString(), layer.penStyle);
+                            layer.penStyle = FT.LineStyleParse(tmpValue.ToString(), layer.penStyle);
                         }
 
                         tmpValue = rootNode.GetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerPenWidth);
@@ -245,7 +248,7 @@ namespace FTLib.Options
     /// <summary>
     /// SettingsWriter writing to registry
     /// </summary>
-    internal class FTRegistrySettingsWriter : RegistrySettingsWriter, ISettingsWriter
+    internal class FTRegistrySettingsWriter : RegistrySettingsWriter, ISettingsWriter, IDrawingLayersOptionVisitor
     {
         protected internal FTRegistrySettingsWriter(string registryPathWithinHKCU) :
             base(registryPathWithinHKCU)
@@ -292,7 +295,7 @@ namespace FTLib.Options
 
                     // Layers equal to a fresh default layer are skipped entirely; on reading,
                     // their slot receives the default from Reset or a new array.
-                    if (FTCompare.CompareLayers(layer, defaultLayer))
+                    if (FTCompare.LayerEqual(layer, defaultLayer))
                     {
                         continue;
                     }
@@ -303,34 +306,34 @@ namespace FTLib.Options
 
                     // With extended IO only fields that differ from the default are written;
                     // otherwise every field of a non-default layer is written.
-                    if (!UseExtendedIo || !string.IsNullOrEmpty(layer.description))
+                    if (SaveDefaultValues || !string.IsNullOrEmpty(layer.description))
                     {
                         layerNode.SetValue(valuePrefix, layer.description);
                     }
 
-                    if (!UseExtendedIo || layer.color.ToArgb() != defaultLayer.color.ToArgb())
+                    if (SaveDefaultValues || layer.color.ToArgb() != defaultLayer.color.ToArgb())
                     {
                         // Written as "#AARRGGBB" with two hex digits per channel, e.g.
                         // A=255,R=16,G=32,B=48 gives "#FF102030", the form the reader parses back.
                         layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerColor, string.Format(@"#{0:X2}{1:X2}{2:X2}{3:X2}", layer.color.A, layer.color.R, layer.color.G, layer.color.B));
                     }
 
-                    if (!UseExtendedIo || layer.penStyle != defaultLayer.penStyle)
+                    if (SaveDefaultValues || layer.penStyle != defaultLayer.penStyle)
                     {
-                        layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerLineStyle, HelperFunctions.GetPenDashStyle(layer.penStyle));
+                        layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerLineStyle, FT.GetLineStyleText(layer.penStyle));
                     }
 
-                    if (!UseExtendedIo || layer.penWidth != defaultLayer.penWidth)
+                    if (SaveDefaultValues || layer.penWidth != defaultLayer.penWidth)
                     {
                         layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerPenWidth, layer.penWidth.ToString(CultureInfo.InvariantCulture));
                     }
 
-                    if (!UseExtendedIo || layer.visible != defaultLayer.visible)
+                    if (SaveDefaultValues || layer.visible != defaultLayer.visible)
                     {
                         layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerVisible, layer.visible);
                     }
 
-                    if (!UseExtendedIo || layer.editable != defaultLayer.editable)
+                    if (SaveDefaultValues || layer.editable != defaultLayer.editable)
                     {
                         layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerEditable, layer.editable);
                     }
@@ -346,7 +349,7 @@ namespace FTLib.Options
     /// <summary>
     /// SettingsReader reading from xml file or xml stream
     /// </summary>
-    internal class FTXmlSettingsReader : XmlSettingsReader, ISettingsReader
+    internal class FTXmlSettingsReader : XmlSettingsReader, ISettingsReader, IDrawingLayersOptionVisitor, IAutoAttribDisplayOptionVisitor
     {
         protected internal FTXmlSettingsReader(string fileName, Stream stream) :
             base(fileName, stream)
@@ -388,7 +391,7 @@ namespace FTLib.Options
                     int itemIndex = node.GetAttributeAsInt(FTSettingsReaderWriterConsts.XmlTags.Layer, -1);
 
                     layer.description = node.GetAttributeAsString(FTSettingsReaderWriterConsts.XmlTags.Description, layer.description);
-                    layer.penStyle = HelperFunctions.GetPenDashStyle(node.GetAttributeAsString(FTSettingsReaderWriterConsts.XmlTags.LineStyle, ""), layer.penStyle);
+                    layer.penStyle = FT.LineStyleParse(node.GetAttributeAsString(FTSettingsReaderWriterConsts.XmlTags.LineStyle, ""), layer.penStyle);
                     layer.penWidth = node.GetAttributeAsDouble(FTSettingsReaderWriterConsts.XmlTags.PenWidth, layer.penWidth);
                     layer.color = node.GetAttributeAsColor(FTSettingsReaderWriterConsts.XmlTags.Color, layer.color);
                     layer.visible = node.GetAttributeAsBool(FTSettingsReaderWriterConsts.XmlTags.Visible, layer.visible);
@@ -509,7 +512,7 @@ namespace FTLib.Options
     /// <summary>
     /// SettingsWriter writing to xml file or xml stream
     /// </summary>
-    internal class FTXmlSettingsWriter : ValdeVan.FluidTools.Config.Base.IO.XmlSettingsWriter, ISettingsWriter
+    internal class FTXmlSettingsWriter : ValdeVan.FluidTools.Config.Base.IO.XmlSettingsWriter, ISettingsWriter, IDrawingLayersOptionVisitor, IAutoAttribDisplayOptionVisitor
     {
         protected internal FTXmlSettingsWriter(string fileName, Stream stream, XmlWriter xmlWriter, XmlWriterSettings xmlWriterSettings, bool doAppend) :
             base(fileName, stream, xmlWriter, xmlWriterSettings, doAppend)
@@ -555,7 +558,7 @@ namespace FTLib.Options
                         continue;
                     }
 
-                    if (FTCompare.CompareLayers(layer, defaultLayer))
+                    if (FTCompare.LayerEqual(layer, defaultLayer))
                     {
                         continue;
                     }
@@ -565,32 +568,32 @@ namespace FTLib.Options
                     // The layer index is always written because the reader drops items without it.
                     layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.Layer, i);
 
-                    if (!UseExtendedIo || !string.IsNullOrEmpty(layer.description))
+                    if (SaveDefaultValues || !string.IsNullOrEmpty(layer.description))
                     {
                         layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.Description, layer.description);
                     }
 
-                    if (!UseExtendedIo || layer.color.ToArgb() != defaultLayer.color.ToArgb())
+                    if (SaveDefaultValues || layer.color.ToArgb() != defaultLayer.color.ToArgb())
                     {
                         layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.Color, layer.color);
                     }
 
-                    if (!UseExtendedIo || layer.penStyle != defaultLayer.penStyle)
+                    if (SaveDefaultValues || layer.penStyle != defaultLayer.penStyle)
                     {
-                        layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.LineStyle, HelperFunctions.GetPenDashStyle(layer.penStyle));
+                        layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.LineStyle, FT.GetLineStyleText(layer.penStyle));
                     }
 
-                    if (!UseExtendedIo || layer.penWidth != defaultLayer.penWidth)
+                    if (SaveDefaultValues || layer.penWidth != defaultLayer.penWidth)
                     {
                         layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.PenWidth, layer.penWidth);
                     }
 
-                    if (!UseExtendedIo || layer.visible != defaultLayer.visible)
+                    if (SaveDefaultValues || layer.visible != defaultLayer.visible)
                     {
                         layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.Visible, layer.visible);
                     }
 
-                    if (!UseExtendedIo || layer.editable != defaultLayer.editable)
+                    if (SaveDefaultValues || layer.editable != defaultLayer.editable)
                     {
                         layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.Editable, layer.editable);
                     }
@@ -648,7 +651,7 @@ namespace FTLib.Options
 
                     var autoNode = m_OutputRootNode.OwnerDocument.CreateElement(XmlTags.Item);
 
-                    if (!UseExtendedIo || fcd.tag != defaultAdc.tag)
+                    if (SaveDefaultValues || fcd.tag != defaultAdc.tag)
                     {
                         autoNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.Tag, XMLInOut.CreateStringElementFromAppTag(fcd.tag));
                     }
@@ -663,12 +666,12 @@ namespace FTLib.Options
                         autoNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.Ident, fcd.designation);
                     }
 
-                    if (!UseExtendedIo || fcd.pos != defaultAdc.pos)
+                    if (SaveDefaultValues || fcd.pos != defaultAdc.pos)
                     {
                         autoNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.DesignationPos, XMLInOut.CreateiPointElement(fcd.pos));
                     }
 
-                    if (!UseExtendedIo || fcd.show != defaultAdc.show)
+                    if (SaveDefaultValues || fcd.show != defaultAdc.show)
                     {
                         autoNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.Show, fcd.show);
                     }

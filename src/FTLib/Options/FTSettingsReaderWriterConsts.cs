@@ -25,6 +25,20 @@ namespace FTLib.Options
             public static string FrameType = "frame-type";
             public static string DesignationPos = "designation-pos";
         }
+        /// <summary>
+        /// Registry value names of a drawing layer: the prefix and the layer index give the
+        /// description ("Layer12"), a suffix gives each further field ("Layer12Color",
+        /// "Layer12Visible"), the same names the older settings files used (LegacyXmlTags).
+        /// </summary>
+        public static class RegistryEntries
+        {
+            public static string NamerPrefix = LegacyXmlTags.Layer;
+            public static string NamerLineStyle = LegacyXmlTags.LineStyle;
+            public static string NamerPenWidth = LegacyXmlTags.PenWidth;
+            public static string NamerColor = LegacyXmlTags.Color;
+            public static string NamerVisible = LegacyXmlTags.Visible;
+            public static string NamerEditable = LegacyXmlTags.Editable;
+        }
         #region LegacyXmlTags
         /// <summary>
         /// Names with different capitalisation that older settings files used. XML names are

@@ -20,7 +20,7 @@ namespace FTLib.Options {
 		    // Labels starting with "~" are passed through as given, the same way as in the sibling
 		    // trees.
 		    TemplateTree rootTemplate = new TemplateTree("~LabelDrawingFrames", "*.frm");
-		    rootTemplate.RootData.FileFilter = "~FileTypeProjectFiles|*." + FileTypes.ProjectFileExtension + ";*.prj#~FileTypeFluidDrawFiles (~FluidDrawVersion 5)|*.circ";
+		    rootTemplate.RootData.SearchDirectory = "~FileTypeProjectFiles|*." + FileExtensions.fdprj + ";*.prj#~FileTypeFluidDrawFiles (~FluidDrawVersion 5)|*.circ";
 		    rootTemplate.RootData.Expanded = true;
 		    // The relative path "..\\frm" depends on the working base the template directory
 		    // resolves against, so it must stay in step with where frames are installed.
@@ -43,15 +43,15 @@ namespace FTLib.Options {
 		/// </summary>
 		private static TemplateTree CreateListTemplatesTree()
 		{
-		    TemplateTree rootTemplate = new TemplateTree("~FileTypeReports", "*" + FileTypes.ReportExtension);
+		    TemplateTree rootTemplate = new TemplateTree("~FileTypeReports", "*" + FileExtensions.DotRpt);
 		    rootTemplate.RootData.Expanded = true;
-		    rootTemplate.AddChild(new TemplateInstDirectory("..\\lst", "*" + FileTypes.ReportExtension)
+		    rootTemplate.AddChild(new TemplateInstDirectory("..\\lst", "*" + FileExtensions.DotRpt)
 		    {
 		        DisplayName = "~StandardReports",
 		        Expanded = true,
 		        ReadOnly = true
 		    });
-		    rootTemplate.AddChild(new TemplateUserDirectory(SharedResources.TemplatesFolderName, "*" + FileTypes.ReportExtension)
+		    rootTemplate.AddChild(new TemplateUserDirectory(SharedResources.TemplatesFolderName, "*" + FileExtensions.DotRpt)
 		    {
 		        DisplayName = "~UserDefinedReports"
 		    });
@@ -63,15 +63,15 @@ namespace FTLib.Options {
 		/// </summary>
 		private static TemplateTree CreateProjectTemplatesTree()
 		{
-		    TemplateTree rootTemplate = new TemplateTree("~LabelProjectTemplates", "*" + FileTypes.ProjectTemplateExtension);
+		    TemplateTree rootTemplate = new TemplateTree("~LabelProjectTemplates", "*" + FileExtensions.DotPjt);
 		    rootTemplate.RootData.Expanded = true;
-		    rootTemplate.AddChild(new TemplateInstDirectory("..\\pjt", "*" + FileTypes.ProjectTemplateExtension)
+		    rootTemplate.AddChild(new TemplateInstDirectory("..\\pjt", "*" + FileExtensions.DotPjt)
 		    {
 		        DisplayName = "~LabelStandardTemplates",
 		        Expanded = true,
 		        ReadOnly = true
 		    });
-		    rootTemplate.AddChild(new TemplateUserDirectory(SharedResources.TemplatesFolderName, "*" + FileTypes.ProjectTemplateExtension)
+		    rootTemplate.AddChild(new TemplateUserDirectory(SharedResources.TemplatesFolderName, "*" + FileExtensions.DotPjt)
 		    {
 		        DisplayName = "~LabelUserTemplates"
 		    });

@@ -1,0 +1,32 @@
+// Copies of FTCircuit's nested types that clash with the ones the build uses. Left out of the build
+// (see /work/notes-helpers/ftlib-excluded.md); kept here as they stood in the first commit:
+// _c15d_ and _c160_ from FTCircuit.6.cs (the build uses FTCircuit.39.cs's, which FTTreeNode calls),
+// DefaultView from FTCircuit.41.cs (the build uses FTCircuit.6.cs's, the type of _f2e2c_).
+using System.Collections.Generic;
+using System.Drawing;
+
+namespace FTLib
+{
+	public partial class FTCircuit
+	{
+		public class _c15d_  // Inter-circuit linkage
+		{
+			public string _f2048_;                                           // The linked component designation
+			public Rectangle _f2049_ = new Rectangle();       // Rectangle of the linked component at the time it was last seen
+			public string _f1150_;                                           // The linked circuit file name
+			public FTCircuit _f204b_;                                    // The linked circuit
+			public long _f204c_;
+		}
+		public class _c160_
+		{
+			public bool _f2243_;
+			public bool _f2244_;
+
+			public bool _f2245_;
+			public bool _f2246_;
+
+			public List<_c15f_> _f2247_ = new List<_c15f_>();
+		}
+        public enum DefaultView { Circuit, Nodes };
+	}
+}

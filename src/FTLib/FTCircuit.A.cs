@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Generic;
+
+namespace FTLib
+{
+	public partial class FTCircuit
+	{
+		/// <summary>
+		/// One level of the undo history (History). A value type: the history array is copied with
+		/// Clone() and its slots are moved down one by one when it is full.
+		/// </summary>
+		public struct UndoState
+		{
+			public long timestamp;
+			public long _f2e6a_;                          // linked timestamp given to RecordUndoState
+			public _c15b_<FTComponent> Components;        // null once moved out to _f1ae3_
+			public double _fea7_;
+			public string _f2e3b_;
+			public bool _f2e6b_;
+			public bool _f2da1_;
+			public string _f2e68_;                        // operation name
+			public bool _f2037_;                          // dirty flag before the change
+			public bool _f1c74_;                          // undo flag
+			public bool _f1c75_;                          // restore flag
+			public bool _f2e69_;                          // redo flag
+			public FTProject _f2e67_;                     // null once moved out to _f1ae4_
+			public string _f1ae3_;                        // circuit file of a moved-out level
+			public string _f1ae4_;                        // project file of a moved-out level
+		}
+
+		/// <summary>
+		/// The circuit state saved by _f2f05_ before a change; RecordUndoState turns it into a level.
+		/// </summary>
+		private class _c171_
+		{
+			public _c15b_<FTComponent> _f2f04_;
+			public double _fea7_;
+			public string _f2e3b_;
+			public bool _f2e6b_;
+			public bool _f2da1_;
+
+			public _c171_(_c15b_<FTComponent> components, double scale, string description, bool read_only, bool layers) {
+				_f2f04_ = components;
+				_fea7_ = scale;
+				_f2e3b_ = description;
+				_f2e6b_ = read_only;
+				_f2da1_ = layers;
+			}
+		}
+
+		/// <summary>
+		/// A history level handed out as a record by _f2e74_.
+		/// </summary>
+		public class _c170_
+		{
+			public _c15b_<FTComponent> Components;
+			public string description;
+			public FTProject _f2e67_;
+			public int level;
+			public double _fea7_;
+			public string _f2e3b_;
+			public bool _f2e6b_;
+			public bool _f2da1_;
+
+			public _c170_(_c15b_<FTComponent> components, string description, FTProject project, int level, double scale, string _f2e3b_, bool _f2e6b_, bool _f2da1_) {
+				Components = components;
+				this.description = description;
+				_f2e67_ = project;
+				this.level = level;
+				_fea7_ = scale;
+				this._f2e3b_ = _f2e3b_;
+				this._f2e6b_ = _f2e6b_;
+				this._f2da1_ = _f2da1_;
+			}
+		}
+
+		/// <summary>
+		/// A layer as FTCircuitLayersConverter reads and writes it: name, start point, position and flags.
+		/// </summary>
+		public class FTCircuitLayer
+		{
+			public string _layerName;
+			public System.Drawing.PointF _startFromScaledImage;
+			public System.Drawing.Point pos;
+			public bool show;
+			public bool _renderOnlyBottom;
+		}
+
+		public partial class _c162_
+		{
+			public int _f2da0_ = 1;         // layer of new objects
+			public bool _f2da1_ = true;     // new objects take the layer of their source object
+			public bool _f1ae6_ = false;
+			public bool _f2da2_ = true;     // settings inherited from the parent node
+
+			public _c162_ Clone() {
+				_c162_ clone = (_c162_)MemberwiseClone();
+				if (Layers != null) {
+					clone.Layers = new _c15e_[Layers.Length];
+					for (int i = 0; i < Layers.Length; i++)
+						clone.Layers[i] = Layers[i] != null ? Layers[i].Clone() : null;
+				}
+				return clone;
+			}
+		}
+
+		public partial class _c163_
+		{
+			public bool _f2da4_;
+
+			public _c163_ Clone() {
+				_c163_ clone = (_c163_)MemberwiseClone();
+				// Each circuit disposes its own cached bitmap when finalized, so the copy starts without one.
+				clone.bmp = null;
+				return clone;
+			}
+		}
+	}
+
+}
+
+namespace FTLib
+{
+	/// <summary>
+	/// Flags of PageSheetData.sheet_style that keep a circuit from being saved or edited.
+	/// </summary>
+	[Flags]
+	public enum WriteBackToken
+	{
+		None = 0,
+		WBT_NOSAVE = 1,
+		WBT_NOEDIT = 2
+	}
+}
+
+namespace FTLib
+{
+	public partial class FTCircuit
+	{
+		/// <summary>
+		/// Component groups selected by GetComponents; one bit each, tested in this order.
+		/// </summary>
+		[Flags]
+		public enum _f3403_
+		{
+			MainComponents = 0x1,
+			SecondarySymbols = 0x2,
+			SubComponents = 0x4,
+			_f11f8_ = 0x8,              // terminal strips
+			Terminals = 0x10,
+			CableBundles = 0x20,
+			CableSymbols = 0x40,
+			CrossReferences = 0x80,
+			Interruptions = 0x100,
+			AttributeLinks = 0x200
+		}
+	}
+}
+
+namespace FTLib
+{
+	public partial class FTCircuit
+	{
+		/// <summary>
+		/// A segment of a line, given by the line and the segment's index in it.
+		/// </summary>
+		public struct _s1d_
+		{
+			public FTLine line;
+			public int _fded_;
+
+			public _s1d_(FTLine line, int index) {
+				this.line = line;
+				_fded_ = index;
+			}
+		}
+	}
+}
+
+namespace FTLib
+{
+	public partial class FTCircuit
+	{
+		// The list tables of a text box (obfuscated _c16c_, _c16d_, _c16e_). Their style fields are those of
+		// GenericAttribs/CircuitAttribs; _f2db9_ is the row count of the last evaluation, _f11f3_ the rows per page.
+
+		public class CableList
+		{
+			public FlexListAttribs _f2df5_ = new FlexListAttribs();     // the pages the list covers
+
+			public CableList Clone()
+			{
+				CableList clone = (CableList)this.MemberwiseClone();
+				if (_f2df5_ != null) clone._f2df5_ = _f2df5_.Clone();
+				return clone;
+			}
+
+			public string font_name = SharedResources.FontName;
+			public float font_size = 10.0f;
+			public System.Drawing.Color fore_color = System.Drawing.Color.Black;
+			public System.Drawing.FontStyle font_style = System.Drawing.FontStyle.Regular;
+			public double leading_above = 0.0f;
+			public double leading_below = 0.0f;
+			public System.Drawing.Color frame_color = System.Drawing.Color.Black;
+			public System.Drawing.Color header_bg_color = System.Drawing.Color.LightGray;
+			public bool header_visible = false;
+			public bool show_in_cc_fg = false;
+			public int _f2db9_ = 0;
+			public int _f11f3_ = 0;
+		}
+
+		public class ConnectionList
+		{
+			public FlexListAttribs _f2df6_ = new FlexListAttribs();     // the pages the list covers
+			public string template = null;                              // list layout file, relative to the program folder
+
+			public ConnectionList Clone()
+			{
+				ConnectionList clone = (ConnectionList)this.MemberwiseClone();
+				if (_f2df6_ != null) clone._f2df6_ = _f2df6_.Clone();
+				return clone;
+			}
+
+			public string font_name = SharedResources.FontName;
+			public double font_size = 10.0f;
+			public System.Drawing.Color fore_color = System.Drawing.Color.Black;
+			public System.Drawing.FontStyle font_style = System.Drawing.FontStyle.Regular;
+			public double leading_above = 0.0f;
+			public double leading_below = 0.0f;
+			public System.Drawing.Color frame_color = System.Drawing.Color.Black;
+			public System.Drawing.Color header_bg_color = System.Drawing.Color.LightGray;
+			public bool header_visible = false;
+			public bool show_in_cc_fg = false;
+			public int _f2db9_ = 0;
+			public int _f11f3_ = 0;
+		}
+
+		public class SwitchingElementsTable
+		{
+			public SwitchingElementsTable Clone()
+			{
+				SwitchingElementsTable clone = (SwitchingElementsTable)this.MemberwiseClone();
+				return clone;
+			}
+
+			public string font_name = SharedResources.FontName;
+			public double font_size = 10.0f;
+			public System.Drawing.Color fore_color = System.Drawing.Color.Black;
+			public System.Drawing.FontStyle font_style = System.Drawing.FontStyle.Regular;
+			public System.Drawing.Color _f244_ = System.Drawing.Color.Black;   // grid color
+			public bool header_visible = false;
+			public bool show_in_cc_fg = false;
+		}
+	}
+}
