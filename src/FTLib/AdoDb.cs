@@ -778,7 +778,7 @@ namespace FTLib
                                     // follows the last one.
                                     str += row[column] + "\t";
                                 }
-                                result.Add(FTConvert.ConvertPropertyRow(str));    
+                                result.Add(FTConvert.stringFromDbf(str));    
                             }
                         }
                     }
@@ -836,7 +836,7 @@ namespace FTLib
                                 {
                                     str += row[column] + "\t";
                                 }
-                                result.Add(FTConvert.ConvertText(str));    
+                                result.Add(FTConvert.stringFromDbf(str));    
                             }
                         }
                     }
@@ -883,7 +883,7 @@ namespace FTLib
                                     DkiDbStruct._c274_ row_elem = new DkiDbStruct._c274_();
                                     row_elem._f4874_ = row["PARTNO_"].ToString();
 
-                                    row_elem._f4875_ = FTConvert.ConvertText(row["CUSTNO_"].ToString());
+                                    row_elem._f4875_ = FTConvert.stringFromDbf(row["CUSTNO_"].ToString());
                                     // ID1_ and ID2_ are not checked. A table without them throws,
                                     // and the whole method returns null.
                                     row_elem.ident1 = row["ID1_"].ToString();

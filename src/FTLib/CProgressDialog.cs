@@ -19,5 +19,31 @@ namespace FTLib
         private void cancelButton_Click(object sender, EventArgs e)
         {
         }
+
+        /// <summary>The per-cent callback that the readers, writers and image tools report through.</summary>
+        public delegate void SetProgressBarValueDelegate(int value);
+
+        /// <summary>
+        /// Shows the reported per cent (0..100) on the bar, from any thread; the bar leaves its
+        /// marquee style at the first value, since a marquee bar shows none.
+        /// </summary>
+        public void SetProgressBarValue(int value)
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new SetProgressBarValueDelegate(SetProgressBarValue), value);
+                return;
+            }
+            progressBar1.Style = ProgressBarStyle.Continuous;
+            progressBar1.Value = value;
+        }
+    }
+
+    /// <summary>The progress dialog under the name the obfuscated callers use.</summary>
+    public class _c249_ : CProgressDialog
+    {
+        public _c249_(string title, bool topmost) : base(title, topmost)
+        {
+        }
     }
 }

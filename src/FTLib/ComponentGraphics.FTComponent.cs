@@ -250,7 +250,7 @@ namespace FTLib {
                     // DrawLines with floating-point points
                     public static void DrawLines(Graphics e, Pen pen, PointF[] points) {
                         if (SharedResources.RenderContext != null) {
-                            SharedResources.RenderContext._f3a17_(pen, points);
+                            SharedResources.RenderContext.AddPolyline(pen, points);
                         }
                         else {
 
@@ -282,7 +282,7 @@ namespace FTLib {
                     // DrawLines with double x_points[] and double y_points[]
                     public static void DrawLines(Graphics e, Pen pen, double[] x_points, double[] y_points) {
                         if (SharedResources.RenderContext != null) {
-                            SharedResources.RenderContext._f3a17_(pen, x_points, y_points);
+                            SharedResources.RenderContext.AddPolyline(pen, x_points, y_points);
                         }
                         else {
                             // Construct the PointF structure
@@ -303,7 +303,7 @@ namespace FTLib {
                     public static void FillPolygon(Graphics e, SolidBrush brush, PointF[] points) {
 
                         if (SharedResources.RenderContext != null) {
-                            SharedResources.RenderContext._f3a23_(brush, points);
+                            SharedResources.RenderContext.AddFilledPolygon(brush, points);
                         }
                         else {
                             // Rounding here also changes the caller's array in place.
@@ -320,7 +320,7 @@ namespace FTLib {
                     public static void FillPolygon(Graphics e, SolidBrush brush, PointD[] points_d) {
 
                         if (SharedResources.RenderContext != null) {
-                            SharedResources.RenderContext._f3a23_(brush, points_d);
+                            SharedResources.RenderContext.AddFilledPolygon(brush, points_d);
                         }
                         else {
                             PointF[] points = new PointF[points_d.Length];
@@ -336,7 +336,7 @@ namespace FTLib {
                     // FillPolygon for a double x_points[] and double y_points[] arrays
                     public static void FillPolygon(Graphics e, SolidBrush brush, double[] x_points, double[] y_points) {
                         if (SharedResources.RenderContext != null) {
-                            SharedResources.RenderContext._f3a23_(brush, x_points, y_points);
+                            SharedResources.RenderContext.AddFilledPolygon(brush, x_points, y_points);
                         }
                         else {
                             PointF[] points = new PointF[x_points.Length];
@@ -409,7 +409,7 @@ namespace FTLib {
 
                             // The recorder takes the corners (left, top, right, bottom), not a
                             // width and height.
-                            SharedResources.RenderContext._f3606_(pen, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x + width), (int)Math.Round(y + height));
+                            SharedResources.RenderContext.AddRectangle(pen, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x + width), (int)Math.Round(y + height));
                         }
                         else {
                             try {
@@ -446,7 +446,7 @@ namespace FTLib {
                                 height = 1;
                             // Fills pass the current world transform so the recorder can place
                             // them the same way as the screen.
-                            SharedResources.RenderContext._f3a1f_(brush, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x + width), (int)Math.Round(y + height), e.Transform);
+                            SharedResources.RenderContext.AddFilledRectangle(brush, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x + width), (int)Math.Round(y + height), e.Transform);
                         }
                         else {
                             try {
@@ -474,7 +474,7 @@ namespace FTLib {
                             if (height > 0 && height < 1)
                                 height = 1;
 
-                            SharedResources.RenderContext._f3a1d_(fill_col1, fill_col2, mode, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x + width), (int)Math.Round(y + height), e.Transform);
+                            SharedResources.RenderContext.AddGradientRectangle(fill_col1, fill_col2, mode, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x + width), (int)Math.Round(y + height), e.Transform);
 
                         }
                         else {
@@ -529,7 +529,7 @@ namespace FTLib {
                             rotation += p_rot;
                             // Return if we have to use a shared resource in the SharedResources class.
                             if (SharedResources.RenderContext != null) {
-                                SharedResources.RenderContext._f3a21_(fill_col1, fill_col2, points, r, -rotation);
+                                SharedResources.RenderContext.AddGradientPolygon(fill_col1, fill_col2, points, r, -rotation);
                                 return;
                             }
 
@@ -574,7 +574,7 @@ namespace FTLib {
                             // The recorder takes (x, y, width, height) here, unlike the corners
                             // used for rectangles. The x * 0 and y * 0 terms leave the plain
                             // extents.
-                            SharedResources.RenderContext._f3609_(pen, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x * 0 + width), (int)Math.Round(y * 0 + height));
+                            SharedResources.RenderContext.AddEllipse(pen, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x * 0 + width), (int)Math.Round(y * 0 + height));
                         }
                         else {
                             try {
@@ -635,7 +635,7 @@ namespace FTLib {
                                 width = 1;
                             if (height > 0 && height < 1)
                                 height = 1;
-                            SharedResources.RenderContext._f3a27_(brush, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x * 0 + width), (int)Math.Round(y * 0 + height));
+                            SharedResources.RenderContext.AddFilledEllipse(brush, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x * 0 + width), (int)Math.Round(y * 0 + height));
                         }
                         else {
                             try {
@@ -732,7 +732,7 @@ namespace FTLib {
                                 height = 1;
                             // Arcs are passed to the recorder with the normalized angles in
                             // degrees, the same as the screen path.
-                            SharedResources.RenderContext._f360b_(pen, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x * 0 + width), (int)Math.Round(y * 0 + height), start_angle, sweep_angle);
+                            SharedResources.RenderContext.AddArc(pen, (int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x * 0 + width), (int)Math.Round(y * 0 + height), start_angle, sweep_angle);
                         }
                         else {
                             try {

@@ -324,7 +324,7 @@ namespace FTLib
 							{						
 								// This is a text box, special case, so do it and continue
 
-								if (!ftc._f38aa_ && (ftc._f38ad_ || ftc.GraphProps.text_box._f35b7_))
+								if (!ftc._f38aa_ && (ftc._f38ad_ || ftc.GraphProps.text_box.IsPartsList))
 								{
 
 									double box_x_abs_scale = Math.Abs(ftc.GraphProps.scale_x);
@@ -396,7 +396,7 @@ namespace FTLib
 
 									Color Tcol = Color.Transparent;
 
-									if (ftc.GraphProps.text_box._f35b7_ && ftc.GraphProps.text_box.PartsListSettings != null)
+									if (ftc.GraphProps.text_box.IsPartsList && ftc.GraphProps.text_box.PartsListSettings != null)
 									{
 										Tcol = ftc.GraphProps.text_box.PartsListSettings.frame_color;
 									}
@@ -572,7 +572,7 @@ namespace FTLib
 									// Rounded corners are drawn when _f35c1_ is set, or when
 									// _f35c2_ is set and the box is taller than wide. The wide
 									// _f35c2_ case is drawn as an oblong below.
-									bool do_corners = ftc.GraphProps.text_box._f35c1_ || (ftc.GraphProps.text_box._f35c2_ && !dh_longer );
+									bool do_corners = ftc.GraphProps.text_box.IsStyledText || (ftc.GraphProps.text_box.IsStadiumShape && !dh_longer );
 
 									if (do_corners)
 									{
@@ -581,7 +581,7 @@ namespace FTLib
 
 										// Under _f35c1_, the corner radius never exceeds
 										// 8·X_WEIGHT or half the shorter side.
-										if (ftc.GraphProps.text_box._f35c1_) radius = Math.Min(radius, 8 * X_WEIGHT);
+										if (ftc.GraphProps.text_box.IsStyledText) radius = Math.Min(radius, 8 * X_WEIGHT);
 
 										// The y values are negated for _f3af6_, unlike the point
 										// lists, which are passed with MAX_Y.
@@ -682,7 +682,7 @@ namespace FTLib
 									}
 									else
 									{
-										if (ftc.GraphProps.text_box._f35c2_ && dh_longer)
+										if (ftc.GraphProps.text_box.IsStadiumShape && dh_longer)
 										{
 											// Text frame is oblong
 
@@ -789,8 +789,8 @@ namespace FTLib
 
 										double offset_x = layer.reference_x;
 										double offset_y = layer.reference_y;
-										double xsc = layer.scale_x;
-										double ysc = layer.scale_y;
+										double xsc = layer._f247_;
+										double ysc = layer._f248_;
 
 										LineStyle override_linestyle = LineStyle.STY_NO_VALUE;
 										// A line style on the circuit drawing layer overrides each
@@ -958,7 +958,7 @@ namespace FTLib
 
 					// dotted simple transmission line handling:
 
-					if (c.ObjType == FTObject.ObjectType._e15a_ && c._e15a_ != null)
+					if (c.ObjType == FTObject.ObjectType.connlink && c.connlink != null)
 					{
 						PointF[] arrow;
 						PointF[] line;

@@ -840,7 +840,7 @@ public class DisplayList : IDisposable
     /// This runs under the same lock as Draw, so a replay never sees half-cleared lists. Recorded
     /// ImageData bitmaps are disposed here, and the cached bitmap is released as well.
     /// </summary>
-    public void Clear(bool reset_params)
+    public void Clear(bool reset_params = false)
     {
         lock(SharedResources.DrawLock)
         {

@@ -131,7 +131,7 @@ namespace FTLib
 			{
 				FTKB.FTClass.FTParameter p = _f1607_(name);
 				if (p != null && p is FTKB.FTClass.FTParameterBool)
-					return ((FTKB.FTClass.FTParameterBool)p)._f3cfe_;
+					return ((FTKB.FTClass.FTParameterBool)p).BoolValue;
 				else
 					return default(bool);
 			}
@@ -164,12 +164,12 @@ namespace FTLib
 				FTKB.FTClass.FTParameter p = _f1607_(name);
 				if (p != null && p is FTKB.FTClass.FTParameterInt)
 				{
-					val = ((FTKB.FTClass.FTParameterInt)p)._fa6d_;
+					val = ((FTKB.FTClass.FTParameterInt)p).IntValue;
 					return true;
 				}
 				else if (p != null && p is FTKB.FTClass.FTParameterString)
 				{
-					string s = ((FTKB.FTClass.FTParameterString)p)._f3d13_;
+					string s = ((FTKB.FTClass.FTParameterString)p).StringValue;
 					if (!string.IsNullOrEmpty(s) && p.mo_value_mapping != null && p.mo_value_mapping.ContainsKey(s))
 					{
 						val = p.mo_value_mapping[s];
@@ -184,7 +184,7 @@ namespace FTLib
 			{
 				FTKB.FTClass.FTParameter p = _f1607_(name);
 				if (p != null && p is FTKB.FTClass.FTParameterString)
-					return ((FTKB.FTClass.FTParameterString)p)._f3d13_;
+					return ((FTKB.FTClass.FTParameterString)p).StringValue;
 				else
 					return null;
 			}
@@ -201,13 +201,13 @@ namespace FTLib
 					if (Parameter.ContainsKey(name))
 					{
 						FTKB.FTClass.FTParameter p = Parameter[name];
-						p._f3c9b_ = val; // display enable
+						p.HasDisplayValue = val; // display enable
 						if (p is FTKB.FTClass.FTParameterReal)
 						{
 							FTKB.FTClass.FTParameterReal real = (FTKB.FTClass.FTParameterReal)p;
 							// Takes the value in display units, unlike the SetValue overloads
 							// below.
-							real._f3d07_(display_value); // display unit value
+							real.SetDisplayValue(display_value); // display unit value
 							return real;
 						}
 					}
@@ -215,11 +215,11 @@ namespace FTLib
 					{
 						if (item._f1cae_ == name)
 						{
-							item._f3c9b_ = val; // display enable
+							item.HasDisplayValue = val; // display enable
 							if (item is FTKB.FTClass.FTParameterReal)
 							{
 								FTKB.FTClass.FTParameterReal real = (FTKB.FTClass.FTParameterReal)item;
-								real._f3d07_(display_value); // display unit value
+								real.SetDisplayValue(display_value); // display unit value
 								return real;
 							}
 						}

@@ -12,6 +12,16 @@ namespace FTLib
 	public partial class FTCircuit
 	{
         /// <summary>
+        ///   Refreshes the links of one circuit's components, as FTProject.UpdateTextLinks does for
+        ///   each page: no references or object IDs are passed and the change flags are not reported.</summary>
+        public static void UpdateTextLinks(FTCircuit circ, FTProject prj, FTKB knowledgeBase)
+        {
+            bool symbolReferenceChanged = true;
+            circ.Components = UpdateTextLinks(circ.Components, circ, prj, null, null, null, null, (FTComponent[])null, knowledgeBase,
+                out bool anyChanged, out bool textLinksChanged, out bool cableLinksChanged, ref symbolReferenceChanged, null);
+        }
+
+        /// <summary>
         ///   Refresh dynamic texts (E-Nr./Type.../Libraries.../Properties...) links, cable/cableconnection/terminal references ...</summary>
         /// <param name="comps">
         ///   Component list</param>
@@ -389,33 +399,33 @@ namespace FTLib
                             strip.TerminalStrip = new FTComponent.Symbol();
                         Dictionary<long, FTComponent> pendingTerminals =
                             (terminalsByStrip.ContainsKey(strip.ID) ? terminalsByStrip[strip.ID] : null);
-                        foreach (FTComponent.Symbol._c1b8_ slot in strip.TerminalStrip.terminals)
+                        foreach (FTComponent.Symbol.Terminal slot in strip.TerminalStrip.terminals)
                         {
                             try
                             {
                                 // Every slot starts marked unassigned; the mark is cleared only
                                 // when a pending terminal is bound to it.
-                                slot._f3900_ = true;
+                                slot.enabled = true;
                                 string terminalName = null;
-                                if (!string.IsNullOrEmpty(slot._fd3e_) && !string.IsNullOrEmpty(strip.designation))
+                                if (!string.IsNullOrEmpty(slot.name) && !string.IsNullOrEmpty(strip.designation))
                                 {
                                     // The terminal name is the tail of the slot text from the last
                                     // occurrence of the strip designation; a match at index 0 is
                                     // ignored, so the text must carry something before it.
-                                    int nameIndex = slot._fd3e_.LastIndexOf(strip.designation);
-                                    if (nameIndex > 0 && nameIndex < slot._fd3e_.Length)
-                                        terminalName = slot._fd3e_.Substring(nameIndex);
+                                    int nameIndex = slot.name.LastIndexOf(strip.designation);
+                                    if (nameIndex > 0 && nameIndex < slot.name.Length)
+                                        terminalName = slot.name.Substring(nameIndex);
                                 }
                                 // A slot with no ID is first matched by that terminal name against
                                 // the pending terminals' designations.
-                                if (pendingTerminals != null && slot._fd30_ == 0 && !string.IsNullOrEmpty(terminalName))
+                                if (pendingTerminals != null && slot.terminal_id == 0 && !string.IsNullOrEmpty(terminalName))
                                 {
                                     foreach (long terminalId in pendingTerminals.Keys)
                                     {
                                         FTComponent terminal = pendingTerminals[terminalId];
                                         if (terminal.designation == terminalName)
                                         {
-                                            slot._fd30_ = terminalId;
+                                            slot.terminal_id = terminalId;
                                             break;
                                         }
                                     }
@@ -423,10 +433,10 @@ namespace FTLib
                                 // A slot pointing at a terminal not pending for this strip is
                                 // re-resolved by name through the reference index, taking the
                                 // first terminal candidate.
-                                if (slot._fd30_ != 0 && pendingTerminals != null && !pendingTerminals.ContainsKey(slot._fd30_))
+                                if (slot.terminal_id != 0 && pendingTerminals != null && !pendingTerminals.ContainsKey(slot.terminal_id))
                                 {
                                     System.Collections.Generic.Dictionary<long, string> candidates =
-                                        references.GetValue(slot._fd3e_ + FTConst.DotObjectID);
+                                        references.GetValue(slot.name + FTConst.DotObjectID);
                                     if (candidates != null && candidates.Count > 0)
                                     {
                                         foreach (long candidateId in candidates.Keys)
@@ -435,7 +445,7 @@ namespace FTLib
                                                 ((FTComponent)objectIds[candidateId]).ObjType ==
                                                 FTObject.ObjectType._e15a_)
                                             {
-                                                slot._fd30_ = candidateId;
+                                                slot.terminal_id = candidateId;
                                                 break;
                                             }
                                         }
@@ -443,14 +453,14 @@ namespace FTLib
                                 }
                                 // A bound slot takes the terminal's current display name and
                                 // designation and the terminal leaves the pending table.
-                                if (slot._fd30_ != 0 && pendingTerminals != null && pendingTerminals.ContainsKey(slot._fd30_))
+                                if (slot.terminal_id != 0 && pendingTerminals != null && pendingTerminals.ContainsKey(slot.terminal_id))
                                 {
-                                    FTComponent terminal = pendingTerminals[slot._fd30_];
+                                    FTComponent terminal = pendingTerminals[slot.terminal_id];
                                     FTCircuit terminalCircuit = (FTCircuit)objectIds[-terminal.ID];
-                                    slot._fd3e_ = _f31a8_(ref_circ, prj, terminal, terminalCircuit, terminal.designation);
-                                    slot._f38ff_ = terminal.connlink.designation;
-                                    pendingTerminals.Remove(slot._fd30_);
-                                    slot._f3900_ = false;
+                                    slot.name = _f31a8_(ref_circ, prj, terminal, terminalCircuit, terminal.designation);
+                                    slot.label = terminal.connlink.designation;
+                                    pendingTerminals.Remove(slot.terminal_id);
+                                    slot.enabled = false;
                                 }
                             }
                             catch
@@ -470,12 +480,12 @@ namespace FTLib
                                 int slotIndex = strip.TerminalStrip.FindTerminal(terminal.connlink);
                                 if (slotIndex >= 0)
                                 {
-                                    FTComponent.Symbol._c1b8_ freeSlot = strip.TerminalStrip.terminals[slotIndex];
-                                    freeSlot._fd30_ = terminal.ID;
+                                    FTComponent.Symbol.Terminal freeSlot = strip.TerminalStrip.terminals[slotIndex];
+                                    freeSlot.terminal_id = terminal.ID;
                                     FTCircuit terminalCircuit = (FTCircuit)objectIds[-terminal.ID];
-                                    freeSlot._fd3e_ = _f31a8_(ref_circ, prj, terminal, terminalCircuit, terminal.designation);
-                                    freeSlot._f38ff_ = terminal.connlink.designation;
-                                    freeSlot._f3900_ = false;
+                                    freeSlot.name = _f31a8_(ref_circ, prj, terminal, terminalCircuit, terminal.designation);
+                                    freeSlot.label = terminal.connlink.designation;
+                                    freeSlot.enabled = false;
                                     // Only this placement marks the strip changed; slots relinked
                                     // in the loop above do not set the change flags.
                                     strip.changed = cableLinksChanged = anyChanged = true;
@@ -594,7 +604,7 @@ namespace FTLib
                             if (labelComp != null)
                             {
                                 oldTexts = labelComp.GraphProps.text_box.lines;
-                                if (labelComp.GraphProps.text_box._f35b6_)
+                                if (labelComp.GraphProps.text_box.IsDialogElement)
                                 {
                                     oldTarget = labelComp.GetAttributeValue("Target");
                                     labelComp.SetAttribute("Target", "", "");
@@ -645,7 +655,7 @@ namespace FTLib
                                                         source = other;
                                                     if (source != null)
                                                     {
-                                                        if (labelComp.GraphProps.text_box._f35b6_)
+                                                        if (labelComp.GraphProps.text_box.IsDialogElement)
                                                         {
                                                             string target;
                                                             // Attribute references show the source's formatted
@@ -661,7 +671,7 @@ namespace FTLib
                                                                     target = source.GraphProps.text_box.
                                                                         lines[0], "");
                                                             }
-                                                            else if (source.GraphProps.text_box._f35b6_)
+                                                            else if (source.GraphProps.text_box.IsDialogElement)
                                                             {
                                                                 labelComp.SetAttribute("Target",
                                                                     target = source.GetAttributeValue(
@@ -710,7 +720,7 @@ namespace FTLib
                                                                             true, componentCircuits)
                                                                     };
                                                             }
-                                                            else if (source.GraphProps.text_box._f35b6_)
+                                                            else if (source.GraphProps.text_box.IsDialogElement)
                                                             {
                                                                 labelComp.GraphProps.text_box.lines =
                                                                     new string[]
@@ -872,16 +882,16 @@ namespace FTLib
                                         string oldValue = connector.component._f340c_._f1ca4_;
                                         connector.component._f340c_ = partner.component._f340c_.Clone();
                                         connector.component._f340c_._f1ca4_ = oldValue;
-                                        if (connector.component._f340c_.inherited_loc)
-                                        {
-                                            connector.component._f340c_.inherited_loc = false;
-                                            connector.component._f340c_.loc_id =
-                                                partnerCircuit._f2e53_(prj);
-                                        }
                                         if (connector.component._f340c_.inherited_circ)
                                         {
                                             connector.component._f340c_.inherited_circ = false;
                                             connector.component._f340c_.circ_id =
+                                                partnerCircuit._f2e53_(prj);
+                                        }
+                                        if (connector.component._f340c_.inherited_loc)
+                                        {
+                                            connector.component._f340c_.inherited_loc = false;
+                                            connector.component._f340c_.loc_id =
                                                 partnerCircuit._f2e54_(prj);
                                         }
                                         if (connector.component._f340c_.inherited_in)
@@ -997,7 +1007,7 @@ namespace FTLib
 
                 try
                 {
-                    if (textComp.GraphProps.text_box != null && textComp.GraphProps.text_box._f35b6_ &&
+                    if (textComp.GraphProps.text_box != null && textComp.GraphProps.text_box.IsDialogElement &&
                         textComp.GraphProps.text_box.variableLines != null)
                     {
                         string[] values = null;

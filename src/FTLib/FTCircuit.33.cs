@@ -223,15 +223,15 @@ namespace FTLib
                 if ((comp.ObjType == FTObject.ObjectType.TerminalStrip) && (comp.TerminalStrip != null)
                     && (comp.TerminalStrip.terminals != null))
                 {
-                    foreach (FTComponent.Symbol._c1b8_ terminal in comp.TerminalStrip.terminals)
+                    foreach (FTComponent.Symbol.Terminal terminal in comp.TerminalStrip.terminals)
                     {
-                        if (terminal._fd30_ > 0)
+                        if (terminal.terminal_id > 0)
                         {
-                            if (!terminal_references.ContainsKey(terminal._fd30_))
+                            if (!terminal_references.ContainsKey(terminal.terminal_id))
                             {
-                                terminal_references.Add(terminal._fd30_, new _c15b_<FTComponent>());
+                                terminal_references.Add(terminal.terminal_id, new _c15b_<FTComponent>());
                             }
-                            _c15b_<FTComponent> ref_comps = terminal_references[terminal._fd30_];
+                            _c15b_<FTComponent> ref_comps = terminal_references[terminal.terminal_id];
                             if (!ref_comps.Contains(comp))
                             {
                                 ref_comps.Add(comp);

@@ -278,7 +278,7 @@ namespace FTLib
 				{
 					try
 					{
-						if (ftcomponent12.GraphProps.text_box != null && ftcomponent12.GraphProps.text_box.is_linked)
+						if (ftcomponent12.GraphProps.text_box != null && ftcomponent12.GraphProps.text_box.IsDialogElement)
 						{
 							try
 							{
@@ -348,15 +348,15 @@ namespace FTLib
 						// the same data on another type is left as it is.
 						if (ftcomponent12.ObjType == FTObject.ObjectType.TerminalStrip && ftcomponent12.TerminalStrip != null && ftcomponent12.TerminalStrip.terminals != null)
 						{
-							foreach (FTComponent.Symbol._c1b8_ terminal in ftcomponent12.TerminalStrip.terminals)
+							foreach (FTComponent.Symbol.Terminal terminal in ftcomponent12.TerminalStrip.terminals)
 							{
-								long component_id = terminal._fd30_;
+								long component_id = terminal.terminal_id;
 								if (hashtable.ContainsKey(component_id))
 								{
 									object obj3 = hashtable[component_id];
 									if (obj3 is FTComponent && ((FTComponent)obj3)._f34bf_ != null)
 									{
-										terminal._fd30_ = ((FTComponent)obj3)._f34bf_.ID;
+										terminal.terminal_id = ((FTComponent)obj3)._f34bf_.ID;
 									}
 								}
 							}
@@ -585,7 +585,7 @@ namespace FTLib
 				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && ftcomponent.GroupParent != null;
 				if (flag)
 				{
-					ftcomponent.GetGroupRoot().UpdateState(FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.UpdateScope.All, false, 0, false);
+					ftcomponent._f38b0_().UpdateState(FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.UpdateScope.All, false, 0, false);
 				}
 			}
 		}

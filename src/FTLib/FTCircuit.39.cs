@@ -563,7 +563,7 @@ namespace FTLib
                                 {
                                     // _f35b6_ is read before the null check on text_box in the
                                     // next line, so the later check does not guard this access.
-                                    if (!vcmp.GraphProps.text_box._f35b6_)
+                                    if (!vcmp.GraphProps.text_box.IsDialogElement)
                                     {
                                         // The first line of the shown text becomes the "Reference"
                                         // attribute, or an empty string when there is none, and
@@ -571,19 +571,19 @@ namespace FTLib
                                         string reference = vcmp.GraphProps.text_box != null && vcmp.GraphProps.text_box.lines != null && vcmp.GraphProps.text_box.lines.Length > 0 ? vcmp.GraphProps.text_box.lines[0] : "";
                                         vcmp.SetAttribute("Reference", reference, "");
                                         vcmp.GraphProps.text_box.variableLines = new string[] { "Reference" };
-                                        vcmp.GraphProps.text_box._f35b6_ = true;
+                                        vcmp.GraphProps.text_box.IsDialogElement = true;
                                     }
                                     if (vcmp.GetAttributeValue("Label") == null)
                                         vcmp.SetAttribute("Label", comp._f34ed_, "");
                                 }
                                 if (tar != null)
                                 {
-                                    if (!tar.GraphProps.text_box._f35b6_)
+                                    if (!tar.GraphProps.text_box.IsDialogElement)
                                     {
                                         string target = tar.GraphProps.text_box != null && tar.GraphProps.text_box.lines != null && tar.GraphProps.text_box.lines.Length > 0 ? tar.GraphProps.text_box.lines[0] : "";
                                         tar.SetAttribute("Target", target, "");
                                         tar.GraphProps.text_box.variableLines = new string[] { "Target" };
-                                        tar.GraphProps.text_box._f35b6_ = true;
+                                        tar.GraphProps.text_box.IsDialogElement = true;
                                     }
                                     if (tar.GetAttributeValue("Label") == null)
                                         tar.SetAttribute("Label", comp._f34ed_, "");
@@ -595,7 +595,7 @@ namespace FTLib
                                 cmp.GraphProps.parent_graphics = null;
                                 if (comp.is_cross_reference_object)
                                 {
-                                    if (cmp.GraphProps.text_box != null && cmp.GraphProps.text_box._f35b6_)
+                                    if (cmp.GraphProps.text_box != null && cmp.GraphProps.text_box.IsDialogElement)
                                     {
                                         string v = cmp.GetAttributeValue("Reference");
                                         string t = cmp.GetAttributeValue("Target");

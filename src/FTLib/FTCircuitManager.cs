@@ -201,7 +201,7 @@ namespace FTLib
                                         comp_conn._f39a7_.GraphProps.text_box.font_style = (System.Drawing.FontStyle)FTLib.Options.Settings.ConnectorIDFontStyle.Value;
                                         // The connector label is refreshed before the check below
                                         // decides whether the graphics need updating.
-                                        comp_conn._f39a7_.GraphProps.text_box._f359f_();
+                                        comp_conn._f39a7_.GraphProps.text_box.invalidateCache();
                                         if (comp_conn._f39a7_.GraphProps.text_box._f359d_)
                                             comp_conn._f39a7_.GraphProps._f356d_();
                                     }
@@ -334,7 +334,7 @@ namespace FTLib
                                 comp_des.GraphProps.layer = comp.GraphProps.layer;
                                 comp_des.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
                                 comp_des.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { comp.designation + FTConst.DotObjectID }, FTComponent.ComponentGraphics.FTTextBox._f35b5_._f65d_, 0, Color.Black, direction, position, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-                                comp_des.GraphProps.text_box.FrameStyle = comp._f34b8_(fmt) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle._f2d2a_ : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
+                                comp_des.GraphProps.text_box.FrameStyle = comp._f34b8_(fmt) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
                                 Components.Add(comp_des);
                                 // The two links point both ways: comp._f3423_ goes to the label
                                 // and comp_des._f38d7_ goes back to the component; both must be
@@ -383,10 +383,10 @@ namespace FTLib
                                 // project.
                                 if (comp._f340c_.inherited_in)
                                     comp._f340c_.in_id = cm_base;
-                                if (comp._f340c_.inherited_loc)
-                                    comp._f340c_.loc_id = pr_base;
                                 if (comp._f340c_.inherited_circ)
-                                    comp._f340c_.circ_id = co_base;
+                                    comp._f340c_.circ_id = pr_base;
+                                if (comp._f340c_.inherited_loc)
+                                    comp._f340c_.loc_id = co_base;
                                 if (mark_undesignated && !do_auto_designation && !comp._f340c_.cm_id.StartsWith("?"))
                                     comp._f340c_.cm_id = "?" + comp._f340c_.cm_id;
                                 // format of designation
@@ -532,13 +532,13 @@ namespace FTLib
                                                     }
                                                     designation = FTComponent.DetailedDesignation._f38e2_(designationFormat,
                                                         comp._f340c_.in_id,
-                                                        comp._f340c_.loc_id,
+                                                        comp._f340c_.circ_id,
                                                         comp._f340c_._f9de_,
                                                         comp._f340c_.inherited_object,
                                                         comp._f340c_._f38d9_,
                                                         modified_designation,
                                                         comp._f340c_._f38db_,
-                                                        comp._f340c_.circ_id
+                                                        comp._f340c_.loc_id
                                                         , null,
                                                         _f2d86_
                                                         ,
@@ -560,13 +560,13 @@ namespace FTLib
                                             comp._f340c_.inherited_object = fam._f340c_;
                                             designation = FTComponent.DetailedDesignation._f38e2_(designationFormat
                                             , comp._f340c_.in_id,
-                                                comp._f340c_.loc_id,
+                                                comp._f340c_.circ_id,
                                                 comp._f340c_._f9de_,
                                                 comp._f340c_.inherited_object,
                                                 comp._f340c_._f38d9_,
                                                 modified_designation = cf + (i - 1),
                                                 comp._f340c_._f38db_,
-                                                comp._f340c_.circ_id
+                                                comp._f340c_.loc_id
                                                 , null,
                                                 _f2d86_, comp._f2f1_);
                                         }
@@ -590,13 +590,13 @@ namespace FTLib
                                             if (numbers_first)
                                                 designation = FTComponent.DetailedDesignation._f38e2_(designationFormat,
                                                 comp._f340c_.in_id,
-                                                    comp._f340c_.loc_id,
+                                                    comp._f340c_.circ_id,
                                                     comp._f340c_._f9de_,
                                                     comp._f340c_.inherited_object,
                                                     comp._f340c_._f38d9_,
                                                     modified_designation = (i - 1) + cf,
                                                     comp._f340c_._f38db_,
-                                                    comp._f340c_.circ_id
+                                                    comp._f340c_.loc_id
                                                     , null,
                                                     _f2d86_
                                                     ,
@@ -604,13 +604,13 @@ namespace FTLib
                                             else
                                                 designation = FTComponent.DetailedDesignation._f38e2_(designationFormat,
                                                 comp._f340c_.in_id,
-                                                    comp._f340c_.loc_id,
+                                                    comp._f340c_.circ_id,
                                                     comp._f340c_._f9de_,
                                                     comp._f340c_.inherited_object,
                                                     comp._f340c_._f38d9_,
                                                     modified_designation = cf + (i - 1),
                                                     comp._f340c_._f38db_,
-                                                    comp._f340c_.circ_id
+                                                    comp._f340c_.loc_id
                                                     , null,
                                                     _f2d86_
                                                     ,
@@ -670,7 +670,7 @@ namespace FTLib
                                 changed_designations.Add(old_designation, designation);
                             if (old_designation != designation)
                             {
-                                if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_ && comp.GraphProps.text_box.variableLines != null)
+                                if (comp.GraphProps.text_box != null && comp.GraphProps.text_box.IsDialogElement && comp.GraphProps.text_box.variableLines != null)
                                 {
                                     for (int i = 0; i < comp.GraphProps.text_box.variableLines.Length; i++)
                                     {

@@ -1232,7 +1232,7 @@ namespace FTLib
                         FTKB.FTClass.FTParameter prop2 = c2._f49d8_[prop1.name];
                         // Properties are compared only through the value of this call on each
                         // side.
-                        if (prop1._f3d0a_() != prop2._f3d0a_())
+                        if (prop1.GetValueString() != prop2.GetValueString())
                             return false;
                     }
                 }

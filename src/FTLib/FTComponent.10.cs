@@ -331,7 +331,7 @@ namespace FTLib
         /// </summary>
         public void _f38c1_(ComponentGraphics._f3548_ state, FTCircuit.ObjectTypes sel_types,bool selection_active_layer_only, int _f2da0_,bool select_objects_of_anchored = false)
         {
-            if ((GraphProps._f355c_ & ComponentGraphics._f3551_.Static) == 0)
+            if ((GraphProps.z_order & ComponentGraphics._f3551_.Static) == 0)
             {
 
                 // The type filter is applied before any state is written.
@@ -461,8 +461,8 @@ namespace FTLib
                 {
                     c.GraphProps.scale_x = Math.Sign(c.GraphProps._f353e_) * _f356f_;
                     c.GraphProps.scale_y = Math.Sign(c.GraphProps._f353f_) * _f3570_;
-                    double dx = c.GraphProps._f3539_.X - GraphProps._f3539_.X;
-                    double dy = c.GraphProps._f3539_.Y - GraphProps._f3539_.Y;
+                    double dx = c.GraphProps.center.X - GraphProps.center.X;
+                    double dy = c.GraphProps.center.Y - GraphProps.center.Y;
                     double ndx = RotateCoordinate(1, -rotation, dx, dy) * _f356f_;
                     double ndy = RotateCoordinate(0, -rotation, dx, dy) * _f3570_;
 

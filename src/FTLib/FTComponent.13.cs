@@ -168,6 +168,9 @@ namespace FTLib
                 }
             }
 
+            private _f3548_ _f3549_ = _f3548_.Normal; // backing field of state (FTConnector's graphics has the same pair)
+            public _f3548_ _f3454_ = _f3548_.Normal; // state saved before movement
+
             public _f3548_ state
             {
                 get { return _f3549_; }
@@ -226,7 +229,7 @@ namespace FTLib
             }
         }
     
-        private static FTDomainTools._c300_ idp = null;
+        private static FTDomainTools.FTTextPositionManager idp = null;
         private static object syncLock = new object();
         private static long sequence = 0L;
 

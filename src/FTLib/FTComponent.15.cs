@@ -170,9 +170,9 @@ namespace FTLib
         _c1a8_._c1ab_ options = new(true, true, true, true, true, true, true);
         // The real extent is measured fresh on every call and cached in _f353c_, overwriting any
         // value set through _f3580_.
-        _f353c_ = GetRealExtent(options);
+        elementBounds = GetRealExtent(options);
 
-        RectangleD result = _f353c_;
+        RectangleD result = elementBounds;
         return result;
       }
 
@@ -199,7 +199,7 @@ namespace FTLib
 
       public void _f3580_(RectangleD rect)
       {
-        _f353c_ = rect;
+        elementBounds = rect;
       }
 
       public void _f3581_()
@@ -396,12 +396,12 @@ namespace FTLib
         if (!visible)
           return false;
 
-        if ((_f355c_ & _f3551_.NoScroll) != 0)
+        if ((z_order & _f3551_.NoScroll) != 0)
           offset = new PointF();
 
         // NoZoom still applies the display DPI scale when it is above 1.05, so fixed-size items
         // are not shown too small on high-DPI screens.
-        if ((_f355c_ & _f3551_.NoZoom) != 0)
+        if ((z_order & _f3551_.NoZoom) != 0)
         {
           zoom = 1;
           if (SharedResources.dpi_scale > 1.05)

@@ -317,6 +317,14 @@ namespace FTLib
 				public FTCircuit.CircuitAttribs CableMap = null;
 				public FTCircuit.FlexList _f35ae_ = null;
 				public FTCircuit.Table _f35ad_ = null;
+				// Link targets of the box in a PDF export: the page (set from SharedResources.PDFObjectRefPages, 0 = none)
+				// and an external file; Draw hands them to SharedResources.ExportPageIndex / ExportFileName.
+				public int _f35b1_ = 0;
+				public string _f35b0_ = null;
+				// Set by the circuit code on boxes whose background is filled with SharedResources' highlight colour.
+				public bool _f35b2_ = false;
+				// Measuring cache of the line drawing (_s2d_._f3644_ fills it; Clone starts a new one).
+				public _s2b_ _f35c3_;
 				public FTCircuit.CableList CableList = null;
 				public FTCircuit.ConnectionList ConnectionList = null;
 				public FTCircuit.SwitchingElementsTable SwitchingElementsTable = null;
@@ -428,11 +436,11 @@ namespace FTLib
 					this.valign = vadj;
 					if (type == FTTextBox.TextType.TerminalAssignmentDiagram)
 					{
-						this.TerminalAssignmentDiagram = new FTCircuit.TerminalAssignmentDiagram();
+						this.TerminalAssignmentDiagram = new FTCircuit.GenericAttribs();
 					}
 					else if (type == FTTextBox.TextType.CableMap)
 					{
-						this.CableMap = new FTCircuit.CableMap();
+						this.CableMap = new FTCircuit.CircuitAttribs();
 					}
 					else if (type == FTTextBox.TextType.SwitchingElementsTable)
 					{
@@ -465,12 +473,12 @@ namespace FTLib
 					this.height = h;
 					this.font_style = style;
 					this.color = col;
-					this.halign = ComponentGraphics.HorizontalAdjustement(hadj);
-					this.valign = ComponentGraphics.VerticalAdjustement(vadj);
+					this.halign = ComponentGraphics.ToHorizontalAdjustment(hadj);
+					this.valign = ComponentGraphics.ToVerticalAdjustment(vadj);
 					this.text_type = type;
 					if (type == FTTextBox.TextType.PartsList)
 					{
-						PartsListSettings = new FTCircuit.FlexList();
+						PartsListSettings = new FTCircuit.SelectedAttribsList();
 					}
 				}
 
@@ -904,7 +912,7 @@ namespace FTLib
 				// Updates halign.
 				public void SetHorizontalAdjustment(ADJUSTMENTTYPE adj)
 				{
-					halign = FTComponent.ComponentGraphics.HorizontalAdjustement(adj);
+					halign = FTComponent.ComponentGraphics.ToHorizontalAdjustment(adj);
 				}
 			}
 		}

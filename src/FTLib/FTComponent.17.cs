@@ -47,7 +47,14 @@ namespace FTLib
                     FlexList = 9,
                     _e189_ = 10,
                     // Readable name used by FTComponent.16 (one identifier: ObjectType._ec8_ is the parts list object too).
-                    PartsList = _ec8_
+                    PartsList = _ec8_,
+                    // The other readable names of FTComponent.16, by the order of its IsX properties
+                    // (DialogElement, PartsList, TerminalAssignmentDiagram, FlexList, FlexListEmptyLine, CableMap,
+                    // CableList, ConnectionList, SwitchingElement, SwitchingElementsTable) against this enum's order.
+                    DialogElement = _e186_,
+                    ConnectionList = _e187_,
+                    SwitchingElement = _e188_,
+                    FlexListEmptyLine = _e189_
                 }
 
                 public enum _f35b5_
@@ -269,7 +276,7 @@ namespace FTLib
                             else if (halign == _f354f_.Right)
                                 text_x = box_width + (width / 2.0 - box_width / 2.0);
 
-                            if (_f35ab_)
+                            if (IsRtf)
                             {
                                 // The formatted-text renderer is built once, at the unscaled box
                                 // size, and then reused on later calls. A border control word in
@@ -319,7 +326,7 @@ namespace FTLib
                                         (left + box_width / 2.0 - width / 2.0 + text_x) * zoom + offset.X,
                                         (top + box_height / 2.0 - height2 / 2.0 + text_y) * zoom + offset.Y,
                                         box_width * zoom, box_height * zoom, font_name, height * zoom,
-                                        halign, valign, font_style, lines, ref _f35c3_, false, true, _f359e_,
+                                        halign, valign, font_style, lines, ref _f35c3_, false, true, WordWrap,
                                         x_frame_size, y_frame_size,
                                         IsPartsList ? FTCompare.ColorEqual(override_color, Color.Transparent) ? PartsListSettings.frame_color : override_color : Color.Transparent,
                                         IsPartsList ? PartsListSettings.header_bg_color : Color.Transparent,
@@ -330,7 +337,7 @@ namespace FTLib
                                         (left + box_width / 2.0 - width / 2.0 + text_x) * zoom + offset.X,
                                         (top + box_height / 2.0 - height2 / 2.0 + text_y) * zoom + offset.Y,
                                         box_width * zoom, box_height * zoom, font_name, height * zoom,
-                                        halign, valign, font_style, lines, ref _f35c3_, false, IsPartsList ? PartsListSettings.wrap_text: false, _f359e_,
+                                        halign, valign, font_style, lines, ref _f35c3_, false, IsPartsList ? PartsListSettings.wrap_text: false, WordWrap,
                                         x_frame_size, y_frame_size,
                                         IsPartsList ? FTCompare.ColorEqual(override_color, Color.Transparent) ? PartsListSettings.frame_color : override_color : Color.Transparent,
                                         IsPartsList ? PartsListSettings.header_bg_color : Color.Transparent,
@@ -402,7 +409,7 @@ namespace FTLib
                                         g2.Clear(SharedResources.OverlayColor);
                                 }
 
-                                if (_f35ab_)
+                                if (IsRtf)
                                 {
                                     if (_f35af_ == null)
                                     {
@@ -439,7 +446,7 @@ namespace FTLib
                                              text_x * zoom,
                                              text_y * zoom,
                                              box_width * zoom, box_height * zoom, font_name, height * zoom,
-                                             halign, valign, font_style, lines, ref _f35c3_, false, true, _f359e_,
+                                             halign, valign, font_style, lines, ref _f35c3_, false, true, WordWrap,
                                              x_frame_size, y_frame_size,
                                              IsPartsList ? PartsListSettings.frame_color : col_trans,
                                              IsPartsList ? FTCompare.ColorEqual(override_color, Color.Transparent) ? PartsListSettings.frame_color : override_color : Color.Transparent,
@@ -453,7 +460,7 @@ namespace FTLib
                                              text_x * zoom,
                                              text_y * zoom,
                                              box_width * zoom, box_height * zoom, font_name, height * zoom,
-                                             halign, valign, font_style, lines, ref _f35c3_, false, IsPartsList ? PartsListSettings.wrap_text : false, _f359e_,
+                                             halign, valign, font_style, lines, ref _f35c3_, false, IsPartsList ? PartsListSettings.wrap_text : false, WordWrap,
                                              x_frame_size, y_frame_size,
                                              IsPartsList ? FTCompare.ColorEqual(override_color, Color.Transparent) ? PartsListSettings.frame_color : override_color : Color.Transparent,
                                              IsPartsList ? PartsListSettings.header_bg_color : col_trans,
@@ -479,14 +486,14 @@ namespace FTLib
                                 // the method. Without one, it is drawn at once at the target dpi.
                                 if (_fe7c_ != null)
                                 {
-                                    _fe7c_._f3a2a_(bitmap,
+                                    _fe7c_.AddImage(bitmap,
                                         (int)((left + box_width / 2.0 - width / 2.0) * zoom + offset.X),
                                         (int)((top + box_height / 2.0 - height2 / 2.0) * zoom + offset.Y));
                                     _fe7c_.zoom = zoom;
                                     _fe7c_.color = color;
-                                    _fe7c_._f14e1_ = rotation;
-                                    _fe7c_._f14e2_ = scale_x;
-                                    _fe7c_._f14e3_ = scale_y;
+                                    _fe7c_.l_trans_y = rotation;
+                                    _fe7c_.l_trans_x = scale_x;
+                                    _fe7c_.l_text_scale = scale_y;
                                     // The reference point is the unscaled origin in device pixels.
                                     // This matches the position passed to _fe7c_.Draw below.
                                     _fe7c_.reference_x = (int)(ori_point.X * zoom + offset.X);
@@ -505,7 +512,7 @@ namespace FTLib
                         // A frame is drawn when the line thickness is not THIN, or when a parts
                         // list has a visible line colour. Tables never get a frame. Any exception
                         // while drawing the frame is swallowed, so that the text still shows.
-                        if (!table_text && (FrameStyle != LineThickness.THIN || (IsPartsList && !FTCompare.ColorEqual(PartsListSettings.frame_color, Color.Transparent))))
+                        if (!table_text && (FrameStyle != TextFrameStyle.None || (IsPartsList && !FTCompare.ColorEqual(PartsListSettings.frame_color, Color.Transparent))))
                         {
                             try
                             {

@@ -535,7 +535,7 @@ namespace FTLib
                                             if (c._f39a7_ != null)
                                             {
                                                 my_label._f39a7_ = c._f39a7_;
-                                                my_label._f39a7_.connector = my_label;
+                                                my_label._f39a7_._f38d7_ = my_label;
                                                 c._f39a7_ = null;
                                             }
                                         }
@@ -545,8 +545,8 @@ namespace FTLib
 
                                             if (c._f39a7_ != null)
                                             {
-                                                if (c._f39a7_.GroupParent != null && c._f39a7_.GroupParent.members.Contains(c._f39a7_))
-                                                    c._f39a7_.GroupParent.members.Remove(c._f39a7_);
+                                                if (c._f39a7_.GroupParent != null && c._f39a7_.GroupParent._f388a_.Contains(c._f39a7_))
+                                                    c._f39a7_.GroupParent._f388a_.Remove(c._f39a7_);
 
                                                 FTCircuit.RemoveObject(circ_comps, c._f39a7_);
                                             }
@@ -557,8 +557,8 @@ namespace FTLib
                                                 // Group membership is checked on this connector's
                                                 // own component's group, but the object removed from
                                                 // it is the linked component.
-                                                if (c.component.GroupParent != null && c.component.GroupParent.members.Contains(c_component))
-                                                    c.component.GroupParent.members.Remove(c_component);
+                                                if (c.component.GroupParent != null && c.component.GroupParent._f388a_.Contains(c_component))
+                                                    c.component.GroupParent._f388a_.Remove(c_component);
 
                                                 FTCircuit.RemoveObject(circ_comps, c_component);
                                             }
@@ -580,7 +580,7 @@ namespace FTLib
                                             if (c._f39a7_ != null)
                                             {
                                                 my_label._f39a7_ = c._f39a7_;
-                                                my_label._f39a7_.connector = my_label;
+                                                my_label._f39a7_._f38d7_ = my_label;
 
                                                 c._f39a7_ = null;
                                             }
@@ -591,7 +591,7 @@ namespace FTLib
 
                         // A group reduced to fewer than two members is dissolved. The group object
                         // is deleted from the circuit and this component is detached from it.
-                        if (GroupParent != null && GroupParent.members.Count < 2)
+                        if (GroupParent != null && GroupParent._f388a_.Count < 2)
                         {
                             FTCircuit.RemoveObject(circ_comps, GroupParent);
                             GroupParent = null;
@@ -601,8 +601,8 @@ namespace FTLib
                         PointD ref_origin = GraphProps.origin;
                         SizeD saved_extent = GraphProps.extent;
 
-                        PointD ref_orign_before = GraphProps.originBefore;
-                        SizeD ref_extent_before = GraphProps.extentBefore;
+                        PointD ref_orign_before = GraphProps.originBeforeMove;
+                        SizeD ref_extent_before = GraphProps.extentBeforeMove;
 
                         // ResetTransform applies the size factor and clears rotation. Origin,
                         // extent and their before-values are saved and put back around it so the
@@ -611,8 +611,8 @@ namespace FTLib
 
                         GraphProps.origin = ref_origin;
                         GraphProps.extent = saved_extent;
-                        GraphProps.originBefore = ref_orign_before;
-                        GraphProps.extentBefore = ref_extent_before;
+                        GraphProps.originBeforeMove = ref_orign_before;
+                        GraphProps.extentBeforeMove = ref_extent_before;
 
                         foreach (FTConnector c in GetAllConnectors())
                             if (cloned_cons_pos.ContainsKey(c))

@@ -298,7 +298,7 @@ namespace FTLib
                                 }
                             }
 
-                            FTObject.PointD result_point = new FTObject.PointD(x + descr_pos._f3d37_.X, y + descr_pos._f3d37_.Y);
+                            PointD result_point = new PointD(x + descr_pos._f3d37_.X, y + descr_pos._f3d37_.Y);
 
                             return result_point;   // Early exit;
                         }

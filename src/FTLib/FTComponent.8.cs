@@ -424,7 +424,7 @@ namespace FTLib
 					if (owner != null)
 					{
 						PointD connectorPoint = connector._f39c8_;
-						PointD c1 = GraphProps._f3539_;
+						PointD c1 = GraphProps.center;
 						double dx = connectorPoint.X - c1.X;
 						double dy = connectorPoint.Y - c1.Y;
 						double localX = FTObject.RotateCoordinate(1, -owner.GraphProps._f3543_, dx, dy) * Math.Sign(owner.GraphProps._f353e_ * scaleX);
@@ -521,8 +521,8 @@ namespace FTLib
 				{
 					FTConnector connector = (FTConnector)((object)_f38d7_);
 					if ((connector.component != null) && (connector.component.GraphProps.state == ComponentGraphics._f3548_.Normal) &&
-						FTCompare.IsZero(connector.component.GraphProps._f3542_))
-						connector.GraphProps._f3999_ = GraphProps._f3542_;
+						FTCompare.IsZero(connector.component.GraphProps.NormalizedRotation))
+						connector.GraphProps._f3999_ = GraphProps.NormalizedRotation;
 				}
 			}
 			catch
@@ -570,7 +570,7 @@ namespace FTLib
 
 					try
 					{
-						if ((component.GraphProps.text_box != null) && component.GraphProps.text_box._f35b6_)
+						if ((component.GraphProps.text_box != null) && component.GraphProps.text_box.IsDialogElement)
 						{
 							// The text is bound to the ID of the segment after its last dot; with
 							// no dot the whole text is used.

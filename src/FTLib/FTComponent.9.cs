@@ -227,7 +227,7 @@ namespace FTLib
                     }
                     if (idp == null)
                     {
-                        idp = new FTDomainTools._c300_(FTLib.SharedResources.BufferStream);
+                        idp = new FTDomainTools.FTTextPositionManager(FTLib.SharedResources.BufferStream);
                     }
                     if (FTLib.SharedResources.BufferStream != null)
                     {
@@ -235,11 +235,11 @@ namespace FTLib
                     }
                 }
 
-                FTDomainTools._c300_.FTComponent ftComponent = new FTDomainTools._c300_.FTComponent();
+                FTDomainTools.FTTextPositionManager.FTComponent ftComponent = new FTDomainTools.FTTextPositionManager.FTComponent();
                 ftComponent.domain = 0;
                 if (_f340c_ != null && _f340c_.blueprint_object && _f340c_.designating_system == DesignatingSystem.Electric)
                 {
-                    ftComponent.domain = FTDomainTools._c300_._f53b2_.E;
+                    ftComponent.domain = FTDomainTools.FTTextPositionManager.Domain.E;
                 }
 
                 ftComponent.width = GraphProps.extent.Width;
@@ -255,7 +255,7 @@ namespace FTLib
 
                 if (con != null)
                 {
-                    List<FTDomainTools._c300_.FTConnector> list = new List<FTDomainTools._c300_.FTConnector>();
+                    List<FTDomainTools.FTTextPositionManager.FTConnector> list = new List<FTDomainTools.FTTextPositionManager.FTConnector>();
                     foreach (FTComponent.ComponentGraphics._c1a8_ componentGraphicsLayer in GraphProps.Layers)
                     {
                         if (componentGraphicsLayer._f36d1_ != null)
@@ -266,27 +266,27 @@ namespace FTLib
                                 // description.
                                 if (connector._f39a5_ == null || !connector._f39a5_._f3986_)
                                 {
-                                    FTDomainTools._c300_.FTConnector ident_connector = new FTDomainTools._c300_.FTConnector();
+                                    FTDomainTools.FTTextPositionManager.FTConnector ident_connector = new FTDomainTools.FTTextPositionManager.FTConnector();
                                     ident_connector.ID = connector.ID;
                                     if (connector._f2836_ == FTLib.FTObject.Domain.Electric)
                                     {
-                                        ident_connector.domain = FTDomainTools._c300_._f53b2_.E;
+                                        ident_connector.domain = FTDomainTools.FTTextPositionManager.Domain.E;
                                     }
                                     else if (connector._f2836_ == FTLib.FTObject.Domain.ElectricLabel)
                                     {
-                                        ident_connector.domain = FTDomainTools._c300_._f53b2_._e217_;
+                                        ident_connector.domain = FTDomainTools.FTTextPositionManager.Domain.Other;
                                     }
                                     else if (connector._f2836_ == FTLib.FTObject.Domain.PropElectricLabel)
                                     {
-                                        ident_connector.domain = FTDomainTools._c300_._f53b2_._e217_;
+                                        ident_connector.domain = FTDomainTools.FTTextPositionManager.Domain.Other;
                                     }
                                     else if (connector._f2836_ == FTLib.FTObject.Domain.Hydraulic)
                                     {
-                                        ident_connector.domain = FTDomainTools._c300_._f53b2_.H;
+                                        ident_connector.domain = FTDomainTools.FTTextPositionManager.Domain.H;
                                     }
                                     else
                                     {
-                                        ident_connector.domain = FTDomainTools._c300_._f53b2_.P;
+                                        ident_connector.domain = FTDomainTools.FTTextPositionManager.Domain.P;
                                     }
                                     // Connector positions are shifted by half the component size
                                     // plus the layer reference, so they are given from the
@@ -302,7 +302,7 @@ namespace FTLib
                                     {
                                         ident_connector.MoGateMapping = connector._f2d74_;
                                     }
-                                    else if (ident_connector.domain == FTDomainTools._c300_._f53b2_.P)
+                                    else if (ident_connector.domain == FTDomainTools.FTTextPositionManager.Domain.P)
                                     {
                                         if (componentGraphicsLayer.name.ToUpper() == "EXTSUPL")
                                         {
@@ -337,7 +337,7 @@ namespace FTLib
                                             ident_connector.MoGateMapping = "PRE";
                                         }
                                     }
-                                    else if (ident_connector.domain == FTDomainTools._c300_._f53b2_.H)
+                                    else if (ident_connector.domain == FTDomainTools.FTTextPositionManager.Domain.H)
                                     {
                                         if (componentGraphicsLayer.name.ToUpper() == "EXTSUPL")
                                         {
@@ -374,24 +374,24 @@ namespace FTLib
 
                 // With no connector described, connectors stays unset and the service works from
                 // the symbol, size and domain only.
-                FTDomainTools._c300_._c301_[] array = idp._f53b7_(ftComponent, range, consider_exceptions);
+                FTDomainTools.FTTextPositionManager.FTTextPosition[] array = idp.determineTextPositions(ftComponent, range, consider_exceptions);
                 if (array != null && array.Length != 0)
                 {
                     // The first result is the default. With a given connector and several results,
                     // the one with a matching ID is used instead.
-                    FTDomainTools._c300_._c301_ ftconnection = array[0];
+                    FTDomainTools.FTTextPositionManager.FTTextPosition ftconnection = array[0];
                     // "_N" symbols ignore the service position: the label is centred above the
                     // symbol, at x = width/2 - 4 and y = -4.
                     if (DKI.sym_name != null && DKI.sym_name.EndsWith("_N"))
                     {
-                        ftconnection.alignment = FTDomainTools._c300_.Alignment.CenterH | FTDomainTools._c300_.Alignment.Bottom;
+                        ftconnection.alignment = FTDomainTools.FTTextPositionManager.Alignment.CenterH | FTDomainTools.FTTextPositionManager.Alignment.Bottom;
                         ftconnection.x = ftComponent.width / 2.0 - 4.0;
                         ftconnection.y = -4.0;
                     }
 
                     if (con != null && array.Length > 1)
                     {
-                        foreach (FTDomainTools._c300_._c301_ candidate in array)
+                        foreach (FTDomainTools.FTTextPositionManager.FTTextPosition candidate in array)
                         {
                             if (candidate.ID == con.ID)
                             {
@@ -426,15 +426,15 @@ namespace FTLib
                                     case 1:
                                     case 4:
                                     case 7:
-                                        ftconnection.alignment = FTDomainTools._c300_.Alignment.Left;
+                                        ftconnection.alignment = FTDomainTools.FTTextPositionManager.Alignment.Left;
                                         break;
                                     case 3:
                                     case 6:
                                     case 9:
-                                        ftconnection.alignment = FTDomainTools._c300_.Alignment.Right;
+                                        ftconnection.alignment = FTDomainTools.FTTextPositionManager.Alignment.Right;
                                         break;
                                     default:
-                                        ftconnection.alignment = FTDomainTools._c300_.Alignment.CenterH;
+                                        ftconnection.alignment = FTDomainTools.FTTextPositionManager.Alignment.CenterH;
                                         break;
                                 }
                                 switch (con._f39ab_)
@@ -442,15 +442,15 @@ namespace FTLib
                                     case 1:
                                     case 2:
                                     case 3:
-                                        ftconnection.alignment |= FTDomainTools._c300_.Alignment.Bottom;
+                                        ftconnection.alignment |= FTDomainTools.FTTextPositionManager.Alignment.Bottom;
                                         break;
                                     case 7:
                                     case 8:
                                     case 9:
-                                        ftconnection.alignment |= FTDomainTools._c300_.Alignment.Top;
+                                        ftconnection.alignment |= FTDomainTools.FTTextPositionManager.Alignment.Top;
                                         break;
                                     default:
-                                        ftconnection.alignment |= FTDomainTools._c300_.Alignment.CenterV;
+                                        ftconnection.alignment |= FTDomainTools.FTTextPositionManager.Alignment.CenterV;
                                         break;
                                 }
                             }
@@ -461,11 +461,11 @@ namespace FTLib
 
                         // Left is checked first, so a value carrying both Left and Right is
                         // treated as Left.
-                        if ((ftconnection.alignment & FTDomainTools._c300_.Alignment.Left) == FTDomainTools._c300_.Alignment.Left)
+                        if ((ftconnection.alignment & FTDomainTools.FTTextPositionManager.Alignment.Left) == FTDomainTools.FTTextPositionManager.Alignment.Left)
                         {
                             h_align = FTLib.FTComponent.ComponentGraphics._f354f_.Left;
                         }
-                        else if ((ftconnection.alignment & FTDomainTools._c300_.Alignment.Right) == FTDomainTools._c300_.Alignment.Right)
+                        else if ((ftconnection.alignment & FTDomainTools.FTTextPositionManager.Alignment.Right) == FTDomainTools.FTTextPositionManager.Alignment.Right)
                         {
                             // Right and centre alignment pull the origin back by 12 or 6 units.
                             x -= 12.0;
@@ -476,11 +476,11 @@ namespace FTLib
                             x -= 6.0;
                             h_align = FTLib.FTComponent.ComponentGraphics._f354f_.Center;
                         }
-                        if ((ftconnection.alignment & FTDomainTools._c300_.Alignment.Top) == FTDomainTools._c300_.Alignment.Top)
+                        if ((ftconnection.alignment & FTDomainTools.FTTextPositionManager.Alignment.Top) == FTDomainTools.FTTextPositionManager.Alignment.Top)
                         {
                             v_align = FTLib.FTComponent.ComponentGraphics._f3550_.Top;
                         }
-                        else if ((ftconnection.alignment & FTDomainTools._c300_.Alignment.Bottom) == FTDomainTools._c300_.Alignment.Bottom)
+                        else if ((ftconnection.alignment & FTDomainTools.FTTextPositionManager.Alignment.Bottom) == FTDomainTools.FTTextPositionManager.Alignment.Bottom)
                         {
                             // Likewise vertically: 10 units for Bottom and 5 for the centre.
                             y -= 10.0;
@@ -492,9 +492,9 @@ namespace FTLib
                             v_align = FTLib.FTComponent.ComponentGraphics._f3550_.Center;
                         }
 
-                        if (!string.IsNullOrEmpty(ftconnection._f53b4_))
+                        if (!string.IsNullOrEmpty(ftconnection.label))
                         {
-                            gate_name = ftconnection._f53b4_;
+                            gate_name = ftconnection.label;
                             try
                             {
                                 // When symbol specifications are enabled, the gate name is
@@ -527,7 +527,7 @@ namespace FTLib
         /// </summary>
         private FTLib.FTComponent FindCrossReferencePart(bool get_target)
         {
-            if (this.GraphProps.text_box != null && this.GraphProps.text_box._f35b6_ && this.GraphProps.text_box.variableLines != null && this.GraphProps.text_box.variableLines.Length != 0)
+            if (this.GraphProps.text_box != null && this.GraphProps.text_box.IsDialogElement && this.GraphProps.text_box.variableLines != null && this.GraphProps.text_box.variableLines.Length != 0)
             {
                 if (get_target)
                 {

@@ -117,7 +117,7 @@ public partial class  ComponentGraphics
 						// is painted over the fill.
 						if (!FTCompare.ColorEqual(_f2dd5_, Color.Transparent))
 						{
-							Brush brush = SharedResources.GetBrush(_f2dd5_);
+							SolidBrush brush = SharedResources.GetBrush(_f2dd5_);
 							FillEllipse(g, brush,
 								x_position - y_height,
 								y_position - y_width,
@@ -397,7 +397,7 @@ public partial class  ComponentGraphics
 								var sketchLine = new LineSegmentD(_x1, _y1, _x2, _y2);
 								if (backgroundLine.IntersectsWith(sketchLine))
 								{
-									hit_point = Geometry.Intersection(backgroundLine, sketchLine);
+									hit_point = GeometryMath.IntersectLines(backgroundLine, sketchLine);
 									// Collinear horizontal or vertical overlaps always count as a
 									// hit, even when crossings are allowed.
 									if ((backgroundLine.IsHorizontal && sketchLine.IsHorizontal) ||
@@ -470,22 +470,22 @@ public partial class  ComponentGraphics
 							var rect_top = new LineSegmentD(dx, _y, _x, _y);
 							if (lineBounds.IntersectsWith(rect_left))
 							{
-								hit_point = Geometry.Intersection(lineBounds, rect_left);
+								hit_point = GeometryMath.IntersectLines(lineBounds, rect_left);
 								return true;
 							}
 							else if (lineBounds.IntersectsWith(rect_right))
 							{
-								hit_point = Geometry.Intersection(lineBounds, rect_right);
+								hit_point = GeometryMath.IntersectLines(lineBounds, rect_right);
 								return true;
 							}
 							else if (lineBounds.IntersectsWith(rect_bottom))
 							{
-								hit_point = Geometry.Intersection(lineBounds, rect_bottom);
+								hit_point = GeometryMath.IntersectLines(lineBounds, rect_bottom);
 								return true;
 							}
 							else if (lineBounds.IntersectsWith(rect_top))
 							{
-								hit_point = Geometry.Intersection(lineBounds, rect_top);
+								hit_point = GeometryMath.IntersectLines(lineBounds, rect_top);
 								return true;
 							}
 
@@ -516,7 +516,7 @@ public partial class  ComponentGraphics
 							double vDim = r1 * scaleY;
 							var circleBounds = new LineSegmentD(lineX1, lineY1, lineX2, lineY2);
 							PointD hitPointLeft, hitPointRight;
-							var intersections = Geometry.Intersection(circleBounds, new PointD(_x, _y), hDim, vDim, out hitPointLeft, out hitPointRight);
+							var intersections = GeometryMath.IntersectLineEllipse(circleBounds, new PointD(_x, _y), hDim, vDim, out hitPointLeft, out hitPointRight);
 							if (intersections > 0)
 							{
 								// Intersections are found in the unrotated frame, so each hit
@@ -608,7 +608,7 @@ public partial class  ComponentGraphics
 							double vDim = _f35f9_ * scaleY;
 							var ellipseBounds = new LineSegmentD(lineX1, lineY1, lineX2, lineY2);
 							PointD hitPointLeft, hitPointRight;
-							var intersections = Geometry.Intersection(ellipseBounds, new PointD(_x, _y), hDim, vDim, out hitPointLeft, out hitPointRight);
+							var intersections = GeometryMath.IntersectLineEllipse(ellipseBounds, new PointD(_x, _y), hDim, vDim, out hitPointLeft, out hitPointRight);
 							if (intersections > 0)
 							{
 								if ((int)(_f35fb_ * PrecisionFactor) != 0)

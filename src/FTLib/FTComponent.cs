@@ -605,14 +605,14 @@ namespace FTLib
           if(GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTL || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTR || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTT || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTB)
           {
             // Now look for terminal twins -- the same symbol with different polarity
-            string my_dess = _f344c_(_f3eee_);
+            string my_dess = _f344c_(PotentialTarget);
             // Terminals without a designation have no twins and are skipped.
             if(!string.IsNullOrEmpty(my_dess) )
             {
               var opp_coombattans = all_pots;
               foreach(FTComponent coco in opp_coombattans)
               {
-                if(coco != this && my_dess == coco._f344c_(_f3eee_))
+                if(coco != this && my_dess == coco._f344c_(PotentialTarget))
                 {
                   bool changed = false;
                   if((GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTL || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTR) &&
@@ -653,7 +653,7 @@ namespace FTLib
       {
         // Attributes are copied only when the comparison reports a difference, with attribute
         // _f3eb1_ excluded. The designation fields and _f3388_ below are handled regardless.
-        if(!FTCompare.ComponentAttributesEqual(my_comp, src_comp, _f3eb1_))
+        if(!FTCompare.ComponentAttributesEqual(my_comp, src_comp, DKISymbolName))
         {
           mod = true;
 
@@ -683,7 +683,7 @@ namespace FTLib
                   foreach(var attr in src_comp.DKI._f3914_) // Replace or create attributes, which are defined by source
                   {
                     named_attribs.Add(attr.id);
-                    if(attr.id != _f3eb1_)
+                    if(attr.id != DKISymbolName)
                       my_comp.DKI.SetAttribute(attr.id, attr.name, attr.value, attr.comment);
                   }
                   // The removal pass runs only when the counts differ. Equal counts are taken to
@@ -695,7 +695,7 @@ namespace FTLib
                       old_atts.Add(attr.id);
                     foreach(var attr in old_atts)
                     {
-                      if(!named_attribs.Contains(attr) && attr != _f3eb1_)
+                      if(!named_attribs.Contains(attr) && attr != DKISymbolName)
                         my_comp.DKI._f3917_(attr);
                     }
                   }

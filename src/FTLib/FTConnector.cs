@@ -305,7 +305,7 @@ namespace FTLib {
 		public FTConnector.Pos _f399d_(FTConnector.Pos con_pos) {
 			try {
 				FTConnector self = this;
-				double comp_rotation = self.component.GraphProps._f3542_;
+				double comp_rotation = self.component.GraphProps.NormalizedRotation;
 				double scale_x = self.component.GraphProps.scale_x;
 				double scale_y = self.component.GraphProps.scale_y;
 				// The side is rotated to match the component's rotation band. Roughly 90° maps
@@ -1092,13 +1092,13 @@ namespace FTLib {
 		/** Returns the absolute coordinate relative to the document's origin (~(0,0) top left corner). */
 		public PointD Origin {
 			get {
-				return(_f39c4_(component.GraphProps.rotation, layer.rotation, component.GraphProps.scale_x, component.GraphProps.scale_y, layer.scale_x, layer.scale_y, layer.reference_x, layer.reference_y, layer._fdcd_, layer._fdce_, component.GraphProps._f357b_()));
+				return(_f39c4_(component.GraphProps.rotation, layer.rotation, component.GraphProps.scale_x, component.GraphProps.scale_y, layer._f247_, layer._f248_, layer.reference_x, layer.reference_y, layer._fdcd_, layer._fdce_, component.GraphProps._f357b_()));
 			} // get
 		} // public PointD Origin
 		/** Returns the absolute coordinate relative to the document's origin (~(0,0) top left corner). */
 		public PointD Center {
 			get {
-				PointD res = _f39c4_(component.GraphProps.rotation, layer.rotation, component.GraphProps.scale_x, component.GraphProps.scale_y, layer.scale_x, layer.scale_y, layer.reference_x, layer.reference_y, layer._fdcd_, layer._fdce_, component.GraphProps._f357b_());
+				PointD res = _f39c4_(component.GraphProps.rotation, layer.rotation, component.GraphProps.scale_x, component.GraphProps.scale_y, layer._f247_, layer._f248_, layer.reference_x, layer.reference_y, layer._fdcd_, layer._fdce_, component.GraphProps._f357b_());
 				res.Offset(GraphProps.extent.Width / 2, GraphProps.extent.Height / 2);
 				return(res);
 			} // get

@@ -1288,7 +1288,7 @@ namespace FTLib
 						vertical_style = FTComponent.ComponentGraphics._f3550_.Top;
 					}
 					text_comp.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(tokens, "Arial", flow_info_text.height, FontStyle.Regular, 0.0, Color.Black, horiz_align, vertical_style, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-					text_comp.GraphProps.text_box.FrameStyle = flow_info_text.FrameStyle;
+					text_comp.GraphProps.text_box.FrameStyle = flow_info_text._f2d28_;
 					circuit.Components.Add(text_comp);
 					if (flow_info_text.attrib.EndsWith(FTConst.ObjectID))
 					{

@@ -10,7 +10,7 @@ namespace FTLib
         #region Symbol coding
 
         #region code internal symbols
-        public FTCircuit _f3bf4_(string part_nr, bool useFdCache)
+        public FTCircuit _f3bf4_(string part_nr, bool useFdCache = false)
         {
             if ((part_nr != null) && (part_nr.Length >= 1))
             {
@@ -49,7 +49,7 @@ namespace FTLib
                     {
                         foreach (FTProject prj in symbolTrees)
                         {
-                            FTCircuit found = _f3bf4_(part_nr, prj._f4252_, useFdCache);
+                            FTCircuit found = FindCircuitByPartNumber(part_nr, prj._f4252_, useFdCache);
 
                             if (found != null)
                             {
@@ -131,7 +131,7 @@ namespace FTLib
             return null;
         }
 
-        public FTCircuit _f135a_(string type, bool useFdCache)
+        public FTCircuit _f135a_(string type, bool useFdCache = false)
         {
             if ((type != null) && (type.Length >= 1))
             {
@@ -667,34 +667,34 @@ namespace FTLib
                                                         textConnection.designation = designations[0];
                                                         textConnection._f39ac_ = new PointD(prim.x1 - textConnection.GraphProps._f3997_.X, prim.y1 - textConnection.GraphProps._f3997_.Y);
 
-                                                            if (prim.halign == FTComponent.ComponentGraphics._f354f_.Left
-                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Top)
+                                                            if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Left
+                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Top)
                                                             textConnection._f39ab_ = 7;
-                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Center
-                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Top)
+                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Center
+                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Top)
                                                             textConnection._f39ab_ = 8;
-                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Right
-                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Top)
+                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Right
+                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Top)
                                                             textConnection._f39ab_ = 9;
 
-                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Left
-                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Center)
+                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Left
+                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Center)
                                                             textConnection._f39ab_ = 4;
-                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Center
-                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Center)
+                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Center
+                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Center)
                                                             textConnection._f39ab_ = 5;
-                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Right
-                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Center)
+                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Right
+                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Center)
                                                             textConnection._f39ab_ = 6;
 
-                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Left
-                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Bottom)
+                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Left
+                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Bottom)
                                                             textConnection._f39ab_ = 1;
-                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Center
-                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Bottom)
+                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Center
+                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Bottom)
                                                             textConnection._f39ab_ = 2;
-                                                        if (prim.halign == FTComponent.ComponentGraphics._f354f_.Right
-                                                         && prim.valign == FTComponent.ComponentGraphics._f3550_.Bottom)
+                                                        if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Right
+                                                         && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Bottom)
                                                             textConnection._f39ab_ = 3;
                                                         if (textConnection._f2836_ == FTObject.Domain.ElectricLabel)
                                                         {
@@ -707,7 +707,7 @@ namespace FTLib
                                                     }
                                                     else
                                                     {
-                                                        cprim.lines = designations;
+                                                        cprim._f2f81_ = designations;
                                                         cprim._f364d_(new PointD(cprim._f1167_, cprim._f1175_));
                                                     }
                                                 }

@@ -182,7 +182,7 @@ namespace FTLib
                                                         if (GetFileStreamAsync != null) { Task<Stream> cs_t = GetFileStreamAsync(symbol_designation + ".sym"); Stream fstream = cs_t.Result; symfile = SaveStreamToTempFile(fstream, "sym"); }
                                                         if (File.Exists(symfile))
                                                         {
-                                                            XMLInOut sym_io = new XMLInOut(Options);
+                                                            XMLInOut sym_io = new XMLInOut(ftkb);
                                                             symbol = sym_io.LoadCircuit(symfile, null);
                                                             if (GetFileStreamAsync != null) File.Delete(symfile);
 

@@ -2552,7 +2552,7 @@ namespace FTLib
                     {
                         // When _f32c8_ is set, drawing goes to that target instead of the Graphics
                         // object g. A valid highlight segment index switches to the pen _feba_.
-                        SharedResources.RenderContext._f3a17_((_fded_ > 0 ? SharedResources.SelectionPen : pen),
+                        SharedResources.RenderContext.AddPolyline((_fded_ > 0 ? SharedResources.SelectionPen : pen),
                             new PointF[] { screen_points[0], screen_points[screen_points.Length - 1] });
                     }
                     else
@@ -2614,7 +2614,7 @@ namespace FTLib
                 {
                     if (SharedResources.RenderContext != null)
                     {
-                        SharedResources.RenderContext._f3a17_((_fded_ > 0 ? SharedResources.SelectionPen : pen),
+                        SharedResources.RenderContext.AddPolyline((_fded_ > 0 ? SharedResources.SelectionPen : pen),
                             screen_points);
                     }
                     else
@@ -2669,7 +2669,7 @@ namespace FTLib
                                         trippoints[3] = trippoints[0];
                                         if (SharedResources.RenderContext != null)
                                         {
-                                            SharedResources.RenderContext._f3a23_(arrow_brush, trippoints);
+                                            SharedResources.RenderContext.AddFilledPolygon(arrow_brush, trippoints);
                                         }
                                         else
                                         {
@@ -2723,7 +2723,7 @@ namespace FTLib
                         {
                             foreach (Rectangle rect in rects)
                             {
-                                SharedResources.RenderContext._f3a1f_(_fede_, rect);
+                                SharedResources.RenderContext.AddFilledRectangle(_fede_, rect);
                             }
                         }
                         else
@@ -2747,7 +2747,7 @@ namespace FTLib
                                 w * 2, (int)(height * _f3570_ * zoom) + w * 2);
                             if (SharedResources.RenderContext != null)
                             {
-                                SharedResources.RenderContext._f3a1f_(_fede_, rr);
+                                SharedResources.RenderContext.AddFilledRectangle(_fede_, rr);
                             }
                             else
                             {

@@ -658,7 +658,7 @@ namespace FTLib
                                 if (set == _f4661_)
                                     options.list_mode = FTCircuit.SelectedAttribsList.ListMode.ListSelectedAttribs;
                                 else
-                                    options.list_mode = FTCircuit.SelectedAttribsList.ListMode._ec5_;
+                                    options.list_mode = FTCircuit.SelectedAttribsList.ListMode.ListAll;
                             }
 
                             if (!input.IsEmptyElement)

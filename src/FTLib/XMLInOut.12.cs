@@ -60,7 +60,7 @@ namespace FTLib
             {
                 FTLib.XMLInOut reader = new XMLInOut();
 
-                reader._f48e2_(_f1c73_, _f12fb_, tmp_circ);
+                reader.Import_FT2(_f1c73_, _f12fb_, tmp_circ);
             });
             
             // The result is taken from the first view of _f12fb_, so the read must leave at least
@@ -68,15 +68,15 @@ namespace FTLib
             return _f12fb_.views[0]._f4d66_;
         }
 
-        public FTCircuit _f48e2_(string filename, string _f1c73_, Dictionary<string, FTCircuit> sym_lib_graphics)
+        public FTCircuit Import_FT2(string filename, string _f1c73_, Dictionary<string, FTCircuit> sym_lib_graphics)
         {
             // No background worker is passed here.
-            return _f48e2_(filename, _f1c73_, sym_lib_graphics, false, (BackgroundWorker)null);
+            return Import_FT2(filename, _f1c73_, sym_lib_graphics, false, (BackgroundWorker)null);
         }
 
-        public FTCircuit _f48e2_(string filename, string _f1c73_)
+        public FTCircuit Import_FT2(string filename, string _f1c73_)
         {
-            return _f48e2_(filename, _f1c73_, (Dictionary<string, FTCircuit>)null, false, (BackgroundWorker)null);
+            return Import_FT2(filename, _f1c73_, (Dictionary<string, FTCircuit>)null, false, (BackgroundWorker)null);
         }
         #endregion
     }

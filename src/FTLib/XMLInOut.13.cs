@@ -56,7 +56,7 @@ namespace FTLib
             // components, lines, labels and connectors are only resolved after the whole document
             // has been read, because a reference can point forward in the file.
             List<FTComponent.ComponentGraphics> sym_list = new List<FTComponent.ComponentGraphics>();
-            FTCircuit.ObjectList<FTComponent> components = new FTCircuit.ObjectList<FTComponent>();
+            FTCircuit._c15b_<FTComponent> components = new FTCircuit._c15b_<FTComponent>();
             List<FTCircuit.AutoAttribDisplay> display_settings_list = new List<FTCircuit.AutoAttribDisplay>();
             List<FTComponent.ComponentAttribute> user_attributes = new List<FTComponent.ComponentAttribute>();
             List<FTCircuit.SymbolDefinition> symbol_definitions = new List<FTCircuit.SymbolDefinition>();
@@ -89,7 +89,7 @@ namespace FTLib
 			bool show_description = false;
             bool show_pin_numbers = false;
             bool show_device_tags = true;
-            PageFormat sheet = new PageFormat();
+            PageSheetData sheet = new PageSheetData();
             PageExtent extent = new PageExtent();
             DesignationFormat designation_format = new DesignationFormat();
             PageDivisionData page_division_data = new PageDivisionData();
@@ -120,7 +120,7 @@ namespace FTLib
 
             // Reset gives the page format and extent their defaults, so attributes missing from
             // the file keep those defaults.
-            sheet.Reset();
+            sheet.SetDefault();
             extent.Reset();
 
             string standard_name = null;
@@ -262,7 +262,7 @@ namespace FTLib
                                                 sheet.height = GetAttr(_f4555_, sheet.height);
                                                 sheet.landscape = GetAttr(_f4688_, sheet.landscape);
                                                 sheet.unit = GetEnumAttr(XMLATT_MEASUREMENT_UNIT, sheet.unit);
-                                                sheet.auto_size = GetAttr(_f4689_, sheet.auto_size);
+                                                sheet.use_frame = GetAttr(_f4689_, sheet.use_frame);
                                             }
                                             else if (input.Name == XMLTAG_BOUNDARY)
                                             {
@@ -2232,7 +2232,7 @@ namespace FTLib
                 #endregion
 
                 #region remove_invisible_text
-                FTCircuit.ObjectList<FTComponent> purge_list = new FTCircuit.ObjectList<FTComponent>();
+                FTCircuit._c15b_<FTComponent> purge_list = new FTCircuit._c15b_<FTComponent>();
                 foreach (FTComponent loop_comp in components)
                 {
                     // Hidden components without a label owner are dropped, except terminal strips
@@ -2456,7 +2456,7 @@ namespace FTLib
                 c.show_device_tags = show_device_tags;
                 c.dimension_display = dimension_display;
                 c.label_display = label_display;
-                c.page_format = sheet;
+                c._f2624_ = sheet;
                 c.extent = extent;
                 c.parts_list = parts_list;
                 c.designation_format = designation_format;
@@ -2473,7 +2473,7 @@ namespace FTLib
                 // orientation.
                 if (FTCompare.IsEqual(page_division_data, new PageDivisionData()))
                 {
-                    c.page_division.InitFromPage(sheet.WidthInMM, sheet.HeightInMM, sheet.landscape);
+                    c.page_division.InitFromPage(sheet.Width, sheet.Height, sheet.landscape);
                 }
 
                 if (!String.IsNullOrEmpty(evaluation_xml))
@@ -2544,7 +2544,7 @@ namespace FTLib
                     null);
 
                 //remove empty groups
-                FTCircuit.ObjectList<FTComponent> ent_reading_deletion = new FTCircuit.ObjectList<FTComponent>();
+                FTCircuit._c15b_<FTComponent> ent_reading_deletion = new FTCircuit._c15b_<FTComponent>();
                 foreach (FTComponent comp_remove in c.Components)
                 {
                     // A zero-extent group whose members draw no primitives is deleted together

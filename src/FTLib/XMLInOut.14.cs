@@ -481,17 +481,17 @@ namespace FTLib
 			// we can't know the real type...
 			//
 			// except compound kb-graphics are still compound objects
-			if (new_component._f34c1_ != FTObject.ObjectType._e15b_)
+			if (new_component.ObjType != FTObject.ObjectType._e15b_)
 			{
 				// convert component to LineEnd (no border,no fill,one point)
 				// these always
 				if( new_component.GraphProps.Layers != null && new_component.GraphProps.Layers.Length == 1 &&
 					new_component.GraphProps.Layers[0].get_prim_count < 1 && new_component._f3960_ == 2 )
 				{
-					new_component._f34c1_ = FTObject.ObjectType.LineEnd;
+					new_component.ObjType = FTObject.ObjectType.LineEnd;
 				}
 				else
-				if( new_component._f34c1_ == FTObject.ObjectType.Component )
+				if( new_component.ObjType == FTObject.ObjectType.Component )
 				{
 					double
 						eps = 1.0;
@@ -514,32 +514,32 @@ namespace FTLib
 						new_component.GraphProps.Layers.Length == 1 &&
 						new_component.GraphProps.Layers[0]._f36f2_ == 1 )
 					{
-						FTObject.FTComponent.ComponentGraphics._c1a8_._s2d_[]
+						FTComponent.ComponentGraphics._c1a8_._s2d_[]
 							prims = new_component.GraphProps.Layers[0]._f36f4_;
 
-						if(	prims[0]._f35f6_ == FTObject.FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Circle)
-							new_component._f34c1_ = FTObject.ObjectType._e15e_;
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Circle)
+							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTObject.FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Arc)
-							new_component._f34c1_ = FTObject.ObjectType._e15e_;
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Arc)
+							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTObject.FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Ellipse)
-							new_component._f34c1_ = FTObject.ObjectType._e15e_;
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Ellipse)
+							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTObject.FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Ellipse_N2)
-							new_component._f34c1_ = FTObject.ObjectType._e15e_;
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Ellipse_N2)
+							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTObject.FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Rectangle)
-							new_component._f34c1_ = FTObject.ObjectType._e15c_;
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Rectangle)
+							new_component.ObjType = FTObject.ObjectType.Rectangle;
 
-						if(	prims[0]._f35f6_ == FTObject.FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line)
-							new_component._f34c1_ = FTObject.ObjectType._e15f_;
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line)
+							new_component.ObjType = FTObject.ObjectType._e15f_;
 
-						if(	prims[0]._f35f6_ == FTObject.FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Polygon)
-							new_component._f34c1_ = FTObject.ObjectType._e15d_;
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Polygon)
+							new_component.ObjType = FTObject.ObjectType.Polygon;
 
-						if(	prims[0]._f35f6_ == FTObject.FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Bitmap)
-							new_component._f34c1_ = FTObject.ObjectType.Bitmap;
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Bitmap)
+							new_component.ObjType = FTObject.ObjectType.Bitmap;
 					}
 					if(	!new_component._f38d5_ && new_component.GraphProps.Layers != null &&
 						new_component.GraphProps.Layers.Length == 2 &&
@@ -548,7 +548,7 @@ namespace FTLib
 					{
 						// Two layers whose second one is hidden and carries the special name mark
 						// the component with the other type and set the flag.
-						new_component._f34c1_ = FTObject.ObjectType._e165_;
+						new_component.ObjType = FTObject.ObjectType._e165_;
 						new_component.GraphProps._f3547_ = true;
 					}
 				}
@@ -840,7 +840,7 @@ namespace FTLib
 							
 								// find (perfect btw fallback)! circuit here !
 								FTCircuit
-									ct = _f48e2_(null, base_dir, sym_lib_graphics);
+									ct = Import_FT2(null, base_dir, sym_lib_graphics);
 								if (ct != null)
 								{
 									// must assing the new file name

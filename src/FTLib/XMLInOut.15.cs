@@ -446,7 +446,7 @@ namespace FTLib {
                             foreach (FTComponent._c1b7_._c1b8_ t_ref in comp.TerminalStrip.terminals) {
                                 // Same negated-id rule as for cables, but the mapped component
                                 // must be of type _e15a_.
-                                if (t_ref._fd30_ < 0 && comp_id_mapping.ContainsKey(-t_ref._fd30_) && comp_id_mapping[-t_ref._fd30_].ObjType == FTObject.ObjectType._e15a_) {
+                                if (t_ref._fd30_ < 0 && comp_id_mapping.ContainsKey(-t_ref._fd30_) && comp_id_mapping[-t_ref._fd30_].ObjType == FTObject.ObjectType.connlink) {
                                     t_ref._fd30_ = comp_id_mapping[-t_ref._fd30_].ID;
                                 }
                             }
@@ -538,7 +538,7 @@ namespace FTLib {
                                 circuits = proj._f428c_();
                             }
                         } else if (extension == ".CIRC" || extension == ".XML") {
-                            FTCircuit circ = _f48e2_(file, null);
+                            FTCircuit circ = Import_FT2(file, null);
                             if (circ != null) {
                                 circuits = new FTCircuit[1] { circ };
                             }
@@ -624,7 +624,7 @@ namespace FTLib {
                                                 // This format may hold several circuit elements, and
                                                 // each one is read into its own list entry.
                                                 if (input.Name == _f4614_) {
-                                                    FTCircuit circuit = _f48e2_(null, null);
+                                                    FTCircuit circuit = Import_FT2(null, null);
                                                     if (circuit == null)
                                                         return null;
                                                     circuit._f2e56_(new_basic_scale, false);
@@ -690,7 +690,7 @@ namespace FTLib {
                                         _f4758_ = ReadIntegerAttribute(_f4582_, 0) == SharedResources.Statistic3;
                                         // <Component ... />
                                         if (push.Contains(_f458d_)) {
-                                            FTCircuit circuit = _f48e2_(null, null);
+                                            FTCircuit circuit = Import_FT2(null, null);
                                             if (circuit == null)
                                                 return null;
                                             circuit._f2e56_(new_basic_scale, false);

@@ -48,7 +48,7 @@ public partial class XMLInOut
 								// by SkipElement, so the loop stays at the same depth.
 								if (input.Name == _f459a_ && ReadString (_f4576_, "") == _f45ce_) {
 									if (xmlText.Contains (_f458d_)) {
-										FTCircuit circuit_from_clip = _f48e2_(null, null);
+										FTCircuit circuit_from_clip = Import_FT2(null, null);
 										if (circuit_from_clip == null)
 											return null;
 										arrayList.AddRange (circuit_from_clip.Components);
@@ -237,7 +237,7 @@ public partial class XMLInOut
 	/// Writes one connector element. The extent is stored as half its width: a width of 4.0 is
 	/// written as 2.0.
 	/// </summary>
-	void _f4928_ (FTConnector con, int id, bool save_selection_flag) {
+	void write_connector (FTConnector con, int id, bool save_selection_flag) {
 		double halfWidth = con.GraphProps.extent.Width / 2.0;
 
 		WriteStartElem (_f456f_);
@@ -392,7 +392,7 @@ public partial class XMLInOut
 	/// Writes the line belonging to a connector and the connection element between its two ends.
 	/// Nothing is written unless both connectors have a component and this connector has a layer.
 	/// </summary>
-	void _f492c_ (FTConnector con, bool save_selection_flag) {
+	void XMLWriteCircuit (FTConnector con, bool save_selection_flag) {
 		FTComponent comp = con.component;
 		FTConnector other = con.connection;
 		FTComponent ocomp = other != null ? other.component : null;
@@ -497,7 +497,7 @@ public partial class XMLInOut
 						}
 
 						foreach (FTComponent.ComponentAttribute attr in line.DKI) {
-							_f4930_ (attr, save_selection_flag);
+							XMLWriteUserAttribute (attr, save_selection_flag);
 						}
 
 						output.WriteEndElement ();
@@ -506,7 +506,7 @@ public partial class XMLInOut
 					if (line.UserAttributes != null && line.UserAttributes.Count > 0) {
 						WriteStartElem (_f45fb_);
 						foreach (FTComponent.ComponentAttribute attr in line.UserAttributes) {
-							_f4930_ (attr, save_selection_flag);
+							XMLWriteUserAttribute (attr, save_selection_flag);
 						}
 						output.WriteEndElement ();
 					}

@@ -9,7 +9,7 @@ namespace FTLib
     public partial class XMLInOut
     {
         // write an xml element for a graphics primitive, using the proper number formatting
-        private void _f492d_(FTComponent.ComponentGraphics._c1a8_._s2d_ prim, Dictionary<string, int> bin_ref, Hashtable id_names)
+        private void XMLWriteLayerItem(FTComponent.ComponentGraphics._c1a8_._s2d_ prim, Dictionary<string, int> bin_ref, Hashtable id_names)
         {
             FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType type = prim._f35f6_;
             switch (type)
@@ -38,11 +38,11 @@ namespace FTLib
                             XMLWriteAttribute(_f4547_, prim.thickness);
                         if (prim._f3292_.ToArgb() != Color.Black.ToArgb())
                             XMLWriteAttribute(_f4548_, prim._f3292_);
-                        if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
+                        if (prim.style != LineStyle.STY_STDLINE)
                             XMLWriteAttribute(_f4550_, prim.style);
-                        if (prim._f345a_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
+                        if (prim._f345a_ != LineEndCap.CAP_NONE)
                             WriteLineEndCap(_f4551_, prim._f345a_);
-                        if (prim._f345b_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
+                        if (prim._f345b_ != LineEndCap.CAP_NONE)
                             WriteLineEndCap(_f4552_, prim._f345b_);
                         if (prim._f35f7_)
                             XMLWriteAttribute(_f46dc_, true);
@@ -96,7 +96,7 @@ namespace FTLib
                         // same as the first colour.
                         if (prim.bg_color2.ToArgb() != Color.Transparent.ToArgb() && prim._f2dd5_.ToArgb() != prim.bg_color2.ToArgb())
                             XMLWriteAttribute(_f46fc_, prim.bg_color2);
-                        if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
+                        if (prim.style != LineStyle.STY_STDLINE)
                             XMLWriteAttribute(_f4550_, prim.style);
                         // The fill kind is tied to the two background colours differing, so with a
                         // single colour it is dropped even when it is set.
@@ -164,11 +164,11 @@ namespace FTLib
                                 XMLWriteAttribute(_f4548_, prim._f3292_);
                             if (prim._f2dd5_.ToArgb() != Color.Transparent.ToArgb())
                                 XMLWriteAttribute(_f4556_, prim._f2dd5_);
-                            if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
+                            if (prim.style != LineStyle.STY_STDLINE)
                                 XMLWriteAttribute(_f4550_, prim.style);
-                            if (prim._f345a_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
+                            if (prim._f345a_ != LineEndCap.CAP_NONE)
                                 WriteLineEndCap(_f4551_, prim._f345a_);
-                            if (prim._f345b_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
+                            if (prim._f345b_ != LineEndCap.CAP_NONE)
                                 WriteLineEndCap(_f4552_, prim._f345b_);
                             if (is_compressed == true && output_binary_as_hex == true)
                             {
@@ -198,7 +198,7 @@ namespace FTLib
                             XMLWriteAttribute(_f4548_, prim._f3292_);
                         if (prim._f2dd5_.ToArgb() != Color.Transparent.ToArgb())
                             XMLWriteAttribute(_f4556_, prim._f2dd5_);
-                        if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
+                        if (prim.style != LineStyle.STY_STDLINE)
                             XMLWriteAttribute(_f4550_, prim.style);
                         // The flag is stored inverted: true in the primitive writes false, and
                         // when the flag is false nothing is written.
@@ -221,11 +221,11 @@ namespace FTLib
                             XMLWriteAttribute(_f4548_, prim._f3292_);
                         if (prim._f2dd5_.ToArgb() != Color.Transparent.ToArgb())
                             XMLWriteAttribute(_f4556_, prim._f2dd5_);
-                        if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
+                        if (prim.style != LineStyle.STY_STDLINE)
                             XMLWriteAttribute(_f4550_, prim.style);
-                        if (prim._f345a_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
+                        if (prim._f345a_ != LineEndCap.CAP_NONE)
                             WriteLineEndCap(_f4551_, prim._f345a_);
-                        if (prim._f345b_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
+                        if (prim._f345b_ != LineEndCap.CAP_NONE)
                             WriteLineEndCap(_f4552_, prim._f345b_);
                         if (prim._f35fc_)
                             XMLWriteAttribute(_f46e3_, false);
@@ -248,7 +248,7 @@ namespace FTLib
                             XMLWriteAttribute(_f4548_, prim._f3292_);
                         if (prim._f2dd5_.ToArgb() != Color.Transparent.ToArgb())
                             XMLWriteAttribute(_f4556_, prim._f2dd5_);
-                        if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
+                        if (prim.style != LineStyle.STY_STDLINE)
                             XMLWriteAttribute(_f4550_, prim.style);
                         if (prim._f35fc_)
                             XMLWriteAttribute(_f46e3_, false);
@@ -272,11 +272,11 @@ namespace FTLib
                             XMLWriteAttribute(_f4548_, prim._f3292_);
                         if (prim._f2dd5_.ToArgb() != Color.Transparent.ToArgb())
                             XMLWriteAttribute(_f4556_, prim._f2dd5_);
-                        if (prim.style != FTComponent.ComponentGraphics.LineStyle.STY_STDLINE)
+                        if (prim.style != LineStyle.STY_STDLINE)
                             XMLWriteAttribute(_f4550_, prim.style);
-                        if (prim._f345a_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
+                        if (prim._f345a_ != LineEndCap.CAP_NONE)
                             WriteLineEndCap(_f4551_, prim._f345a_);
-                        if (prim._f345b_ != FTComponent.ComponentGraphics.LineEndCap.CAP_NONE)
+                        if (prim._f345b_ != LineEndCap.CAP_NONE)
                             WriteLineEndCap(_f4552_, prim._f345b_);
                         if (prim._f35fc_)
                             XMLWriteAttribute(_f46e3_, false);
@@ -329,9 +329,9 @@ namespace FTLib
             // Static parameters are never written. Output parameters are written only when they
             // carry an OPC block, a non-empty unit, or one of the two text fields; otherwise they
             // produce no element.
-            if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Static)
+            if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Static)
             {
-                if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output || param._f3ca1_ != null
+                if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output || param._f3ca1_ != null
                     || !string.IsNullOrEmpty(param._f161d_) || !string.IsNullOrEmpty(param.unit.GetUnitString()) || !string.IsNullOrEmpty(param._f1619_))
                 {
                     output.WriteStartElement(param._f3cf6_());
@@ -347,7 +347,7 @@ namespace FTLib
                         // The value in the original unit and the original unit string are written
                         // first as separate attributes. ChangeUnit then converts the copy, and
                         // later lines write the value and unit again in the converted unit.
-                        if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output)
+                        if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output)
                             output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
@@ -359,7 +359,7 @@ namespace FTLib
                     else if (unit_str == "in3" || unit_str == "ft3")
                     {
                         param = param.Clone();
-                        if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output)
+                        if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output)
                             output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
@@ -369,7 +369,7 @@ namespace FTLib
                     else if (unit_str == "mmHg")
                     {
                         param = param.Clone();
-                        if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output)
+                        if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output)
                             output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
@@ -379,7 +379,7 @@ namespace FTLib
                     else if (unit_str == "inHg")
                     {
                         param = param.Clone();
-                        if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output)
+                        if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output)
                             output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
@@ -389,7 +389,7 @@ namespace FTLib
                     else if (unit_str == "rpm")
                     {
                         param = param.Clone();
-                        if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output)
+                        if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output)
                             output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
@@ -397,12 +397,12 @@ namespace FTLib
                         param.ChangeUnit(unit_str);
                     }
                     // Output parameters never get a value attribute, even after a unit conversion.
-                    if (param._f3c96_ != FTKB.FTClass.FTParameter._f3c95_.Output)
+                    if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output)
                     {
                         // A real State parameter whose name and _f66a_ both match the in/I or
                         // out/Q prefix pattern is written as "False" when its value is exactly 0
                         // and as "True" for any other value, including fractions.
-                        if (param._f3c96_ == FTKB.FTClass.FTParameter._f3c95_.State && param.name != null && param._f66a_ != null && param is FTKB.FTClass.FTParameterReal
+                        if (param.Kind == FTKB.FTClass.FTParameter.ParameterKind.State && param.name != null && param._f66a_ != null && param is FTKB.FTClass.FTParameterReal
                             && ((param.name.StartsWith("out") && param._f66a_.StartsWith("Q")) || (param.name.StartsWith("in") && param._f66a_.StartsWith("I"))))
                         {
                             output.WriteAttributeString(_f45e0_, param.GetMoUnitValue() == 0 ? "False" : "True");
@@ -519,7 +519,7 @@ namespace FTLib
         }
 
         // function to write a component attribute
-        private void _f4930_(FTComponent.ComponentAttribute attrib, bool save_selection_flag)
+        private void XMLWriteUserAttribute(FTComponent.ComponentAttribute attrib, bool save_selection_flag)
         {
             // check if attribute is actually used
             bool b_id = !string.IsNullOrEmpty(attrib.id);

@@ -13,7 +13,7 @@ namespace FTLib
         /// opens. Only this element's own attributes may be written before the first child element
         /// starts.
         /// </summary>
-        private void _f4942_(FTComponent component, Dictionary<FTComponent,string> supply_map, Dictionary<FTComponent,string> mod_map, Dictionary<FTComponent,string> flext_list_map, Dictionary<FTComponent, string> static_table_map, Dictionary<long, int> connector_index_map, bool save_selection_flag)
+        private void XMLWriteComponent(FTComponent component, Dictionary<FTComponent,string> supply_map, Dictionary<FTComponent,string> mod_map, Dictionary<FTComponent,string> flext_list_map, Dictionary<FTComponent, string> static_table_map, Dictionary<long, int> connector_index_map, bool save_selection_flag)
         {
             // The element name is chosen by object type, but the text_box test sits between the
             // type tests. So types checked after it (_e15b_, _e161_, _e162_, _e163_, _e164_) get
@@ -28,7 +28,7 @@ namespace FTLib
             {
             this.WriteStartElem(_f4646_);
             }
-            else if (component.ObjType == FTObject.ObjectType._e15a_)
+            else if (component.ObjType == FTObject.ObjectType.connlink)
             {
             this.WriteStartElem(_f464c_);
             }
@@ -244,7 +244,7 @@ namespace FTLib
                 }
                 // These component types always get an identification element, even when every
                 // field is empty. This keeps one present for the type-specific data that follows.
-                if (component.designation != null || component.DKI.sym_name != null || component.DKI.domain != null || component.DKI.part_nr != null || component.DKI.description != null || component.DKI._f3913_ > 0 || component.ObjType == FTObject.ObjectType._e161_ || component.ObjType == FTObject.ObjectType._e15a_ || component.ObjType == FTObject.ObjectType.TerminalStrip || component.ObjType == FTObject.ObjectType.Cable || component.ObjType == FTObject.ObjectType._e160_)
+                if (component.designation != null || component.DKI.sym_name != null || component.DKI.domain != null || component.DKI.part_nr != null || component.DKI.description != null || component.DKI._f3913_ > 0 || component.ObjType == FTObject.ObjectType._e161_ || component.ObjType == FTObject.ObjectType.connlink || component.ObjType == FTObject.ObjectType.TerminalStrip || component.ObjType == FTObject.ObjectType.Cable || component.ObjType == FTObject.ObjectType._e160_)
                 {
                     this.WriteStartElem(_f45fa_);
                     if (!string.IsNullOrEmpty(component.DKI.sym_name))
@@ -341,7 +341,7 @@ namespace FTLib
                     // identification element, after the fixed fields.
                     foreach (FTComponent.ComponentAttribute user_attrib in component.DKI)
                     {
-                        this._f4930_(user_attrib, save_selection_flag);
+                        this.XMLWriteUserAttribute(user_attrib, save_selection_flag);
                     }
                     this.output.WriteEndElement();
                 }
@@ -456,56 +456,56 @@ namespace FTLib
                     this._f492e_(component._e164_.param);
                     this.output.WriteEndElement();
                 }
-                if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
+                if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
                 {
                     this.WriteStartElem(_f464f_);
-                    if (component._e15a_._f2858_)
+                    if (component.connlink._f2858_)
                     {
                         this.output.WriteStartElement(_f46cd_);
-                        this.XMLWriteAttribute(_f45e0_, component._e15a_._f2858_);
+                        this.XMLWriteAttribute(_f45e0_, component.connlink._f2858_);
                         this.output.WriteEndElement();
                     }
-                    if (!component._e15a_._f1251_)
+                    if (!component.connlink._f1251_)
                     {
                         this.output.WriteStartElement(_f46cf_);
-                        this.XMLWriteAttribute(_f45e0_, component._e15a_._f1251_);
+                        this.XMLWriteAttribute(_f45e0_, component.connlink._f1251_);
                         this.output.WriteEndElement();
                     }
-                    if (component._e15a_._f38fd_)
+                    if (component.connlink._f38fd_)
                     {
                         this.output.WriteStartElement(_f4726_);
-                        this.XMLWriteAttribute(_f45e0_, component._e15a_._f38fd_);
+                        this.XMLWriteAttribute(_f45e0_, component.connlink._f38fd_);
                         this.output.WriteEndElement();
                     }
-                    if (!string.IsNullOrEmpty(component._e15a_.designation))
+                    if (!string.IsNullOrEmpty(component.connlink.designation))
                     {
                         this.output.WriteStartElement(_f4612_);
-                        this.output.WriteAttributeString(_f45e0_, component._e15a_.designation);
+                        this.output.WriteAttributeString(_f45e0_, component.connlink.designation);
                         this.output.WriteEndElement();
                     }
-                    if (component._e15a_._f3431_._f10db_ > 0)
+                    if (component.connlink._f3431_._f10db_ > 0)
                     {
                         this.output.WriteStartElement(_f46c9_);
-                        this.output.WriteAttributeString(_f45d4_, component._e15a_._f3431_._f342d_);
+                        this.output.WriteAttributeString(_f45d4_, component.connlink._f3431_._f342d_);
                         this.output.WriteEndElement();
                     }
-                    if (component._e15a_._f3432_._f10db_ > 0)
+                    if (component.connlink._f3432_._f10db_ > 0)
                     {
                         this.output.WriteStartElement(_f46ca_);
-                        this.output.WriteAttributeString(_f45d4_, component._e15a_._f3432_._f342d_);
+                        this.output.WriteAttributeString(_f45d4_, component.connlink._f3432_._f342d_);
                         this.output.WriteEndElement();
                     }
-                    if (!string.IsNullOrEmpty(component._e15a_._f1050_))
+                    if (!string.IsNullOrEmpty(component.connlink._f1050_))
                     {
                         this.output.WriteStartElement(_f4650_);
-                        this.output.WriteAttributeString(_f45e0_, component._e15a_._f1050_);
+                        this.output.WriteAttributeString(_f45e0_, component.connlink._f1050_);
                         this.output.WriteEndElement();
                     }
                     // Level 1 is the default and is not written.
-                    if (component._e15a_.level != 1)
+                    if (component.connlink.level != 1)
                     {
                         this.output.WriteStartElement(_f4581_);
-                        this.XMLWriteAttribute(_f45e0_, component._e15a_.level);
+                        this.XMLWriteAttribute(_f45e0_, component.connlink.level);
                         this.output.WriteEndElement();
                     }
                     this.output.WriteEndElement();
@@ -634,7 +634,7 @@ namespace FTLib
                     this.WriteStartElem(_f45fb_);
                     foreach (FTComponent.ComponentAttribute user_attrib in component.UserAttributes)
                     {
-                        this._f4930_(user_attrib, save_selection_flag);
+                        this.XMLWriteUserAttribute(user_attrib, save_selection_flag);
                     }
                     this.output.WriteEndElement();
                 }
@@ -671,7 +671,7 @@ namespace FTLib
                 {
                     // Sub-components are written as nested elements, inside this component's
                     // element, with the same maps and flags.
-                    foreach (FTComponent shComponent in component._f388a_) this._f4942_(shComponent, supply_map, mod_map, flext_list_map,static_table_map, connector_index_map, save_selection_flag);
+                    foreach (FTComponent shComponent in component._f388a_) this.XMLWriteComponent(shComponent, supply_map, mod_map, flext_list_map,static_table_map, connector_index_map, save_selection_flag);
                 }
             }
             // Closes the element opened by the type switch at the top. This runs in both the full

@@ -650,7 +650,7 @@ namespace FTLib
 
                                 foreach (FTComponent.ComponentGraphics.ComponentLayer layer in el.GraphProps.Layers)
                                 {
-                                    XMLWriteLayer(only_symbol_graphics, save_selection_flag, bin_collect.bin_ref, layer_refs, layer);
+                                    WritePictureLayer(only_symbol_graphics, save_selection_flag, bin_collect.bin_ref, layer_refs, layer);
                                 }
                                 try
                                 {
@@ -905,7 +905,7 @@ namespace FTLib
 
                             // Virtual components are written in their own section and without any
                             // ident maps.
-                            FTCircuit.ObjectList<FTComponent> virtual_components = new FTCircuit.ObjectList<FTComponent>();
+                            FTCircuit._c15b_<FTComponent> virtual_components = new FTCircuit._c15b_<FTComponent>();
                             foreach (FTComponent el in circuit.Components)
                                 if (el.is_virtual)
                                     virtual_components.Add(el);

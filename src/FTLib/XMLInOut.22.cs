@@ -246,7 +246,7 @@ namespace FTLib
 				}
 				foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ elements in layer._f36f4_)
 				{
-					_f492d_(elements, bin_ref, variableTable);
+					XMLWriteLayerItem(elements, bin_ref, variableTable);
 				}
 			}
 			if (layer._f36d1_ != null)
@@ -257,7 +257,7 @@ namespace FTLib
 					// Records each connector's 1-based position for the caller. A repeated ID
 					// keeps the last position.
 					connectorIndices[connector.ID] = connectorNumber;
-					_f4928_(connector, connectorNumber++, save_selection_flag);
+					write_connector(connector, connectorNumber++, save_selection_flag);
 				}
 			}
 			output.WriteEndElement();
@@ -306,9 +306,9 @@ namespace FTLib
 			}
 		}
 
-		public bool _f4945_(string filename, FTCircuit circuit, string basePath, bool only_symbol_graphics, bool compress_file)
+		public bool writefile(string filename, FTCircuit circuit, string basePath, bool only_symbol_graphics, bool compress_file)
 		{
-			return _f4945_(filename, circuit, basePath, only_symbol_graphics, compress_file, false, null, true);
+			return writefile(filename, circuit, basePath, only_symbol_graphics, compress_file, false, null, true);
 		}
 
 		private bool WriteTreeNode(FTTreeNode tree, string basePath, bool embedCircuits, bool compress_file, _c249_.SetProgressBarValueDelegate set_progress_val, int totalCircuits, ref int count)
@@ -455,7 +455,7 @@ namespace FTLib
 						{
 							if (!attribute.inherited)
 							{
-								_f4930_(attribute, writeAsElement: false);
+								XMLWriteUserAttribute(attribute, false);
 							}
 						}
 						output.WriteEndElement();
@@ -516,7 +516,7 @@ namespace FTLib
 							// The embedded circuit is written into the current writer through the
 							// overload with a null filename. A failure marks the whole save as
 							// failed but does not stop the loop.
-							if (!_f4945_(null, circuit, basePath, only_symbol_graphics: false, compress_file))
+							if (!writefile(null, circuit, basePath, only_symbol_graphics: false, compress_file))
 							{
 								result = false;
 							}

@@ -53,7 +53,7 @@ namespace FTLib
 
                 WriteStartElem(_f459a_);
 
-                WriteStringAttribute(_f4576_, _f4751_);
+                WriteStringAttribute(_f4576_, _f45ce_);
 
                 // Write paper type of FluidTools
                 write_cursor_attribute(_f4582_, SharedResources.Statistic3);
@@ -143,13 +143,13 @@ namespace FTLib
                             {
                                 WriteStringAttribute(_f45ee_, Circuit.file_name);
                             }
-                            write_circuit((String)null, Circuit, (String)null, false, false);
+                            writefile((String)null, Circuit, (String)null, false, false);
                             output.WriteEndElement(); //circuit
                         }
                         else if (obj is FTComponent.ComponentAttribute)
                         {
                             FTComponent.ComponentAttribute ECS = (FTComponent.ComponentAttribute)obj;
-                            write_attribute(ECS, false);
+                            XMLWriteUserAttribute(ECS, false);
                         }
                     }
                 }
@@ -665,7 +665,7 @@ namespace FTLib
                                                 ec.color = ReadColorAttribute(_f4548_, ec.color);
                                                 ec.export_con_d = ReadBoolAttribute(_f46c2_, ec.export_con_d);
                                                 ec.export_con_e = ReadBoolAttribute(_f46c3_, ec.export_con_e);
-                                                ec.export_con_esp = ReadBoolAttribute(_f46c3_, ec.export_con_esp);
+                                                ec.export_con_esp = ReadBoolAttribute(_f472a_, ec.export_con_esp);
                                                 ec.export_con_p = ReadBoolAttribute(_f46c4_, ec.export_con_p);
                                                 ec.export_con_h = ReadBoolAttribute(_f46c5_, ec.export_con_h);
                                                 ec.export_con_m = ReadBoolAttribute(_f46c6_, ec.export_con_m);

@@ -14,25 +14,25 @@ namespace FTLib
 {
     public partial class XMLInOut
     {
-        public Bitmap _f3b8f_(string filename, System.Drawing.Graphics g, int w, int h)
+        public Bitmap draw_FT_bitmap(string filename, System.Drawing.Graphics g, int w, int h)
         {
-            Bitmap drawing = _f3b8f_(filename, g, w, h, false, (System.ComponentModel.BackgroundWorker)null);
+            Bitmap drawing = draw_FT_bitmap(filename, g, w, h, false, (System.ComponentModel.BackgroundWorker)null);
             return drawing;
         }
-        public Bitmap _f3b8f_(string filename, int w)
+        public Bitmap draw_FT_bitmap(string filename, int w)
         {
             // Square request with force_width set, and no Graphics or worker.
-            Bitmap drawing = _f3b8f_(filename, (System.Drawing.Graphics)null, w, w, true, (System.ComponentModel.BackgroundWorker)null);
+            Bitmap drawing = draw_FT_bitmap(filename, (System.Drawing.Graphics)null, w, w, true, (System.ComponentModel.BackgroundWorker)null);
             return drawing;
         }
-        public Bitmap _f3b8f_(byte[] bytes, int w)
+        public Bitmap draw_FT_bitmap(byte[] bytes, int w)
         {
             FTProject preview_prj;
             Bitmap drawing;
             try
             {
                 // Byte input has no file name. Any exception is turned into a null result.
-                drawing = _f3b8f_(null, null, w, w, true, out preview_prj, null, bytes);
+                drawing = draw_FT_bitmap(null, null, w, w, true, out preview_prj, null, bytes);
             }
             catch
             {
@@ -46,7 +46,7 @@ namespace FTLib
         /// imported circuit, project tiling, and finally the file as an ordinary image. Every
         /// failure ends in null, never an exception. preview_prj is set only on the project path.
         /// </summary>
-        public Bitmap _f3b8f_(string filename, System.Drawing.Graphics g, int w, int h, bool force_width, out FTProject preview_prj, System.ComponentModel.BackgroundWorker worker, byte[] bytes = null)
+        public Bitmap draw_FT_bitmap(string filename, System.Drawing.Graphics g, int w, int h, bool force_width, out FTProject preview_prj, System.ComponentModel.BackgroundWorker worker, byte[] bytes = null)
         {
             preview_prj = null;
             // No file name and no bytes means there is nothing to preview.
@@ -98,7 +98,7 @@ namespace FTLib
                         }
                         embedded.Dispose();
                     }
-                    circ = _f48e2_(filename, null, null, false, worker);
+                    circ = Import_FT2(filename, null, null, false, worker);
                     // The project fallback applies only when the FluidDraw V6 resource check
                     // passes.
                     bool isV6 = SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6);
@@ -339,20 +339,20 @@ namespace FTLib
             return null;
         }
 
-        public Bitmap _f3b8f_(string filename, int w, int h, System.ComponentModel.BackgroundWorker worker)
+        public Bitmap draw_FT_bitmap(string filename, int w, int h, System.ComponentModel.BackgroundWorker worker)
         {
-            Bitmap drawing = _f3b8f_(filename, (System.Drawing.Graphics)null, w, h, false, worker);
+            Bitmap drawing = draw_FT_bitmap(filename, (System.Drawing.Graphics)null, w, h, false, worker);
             return drawing;
         }
-        public Bitmap _f3b8f_(string filename, System.Drawing.Graphics g)
+        public Bitmap draw_FT_bitmap(string filename, System.Drawing.Graphics g)
         {
             // -1 sizes are passed through unchanged to the renderer.
-            Bitmap drawing = _f3b8f_(filename, g, -1, -1, false, (System.ComponentModel.BackgroundWorker)null);
+            Bitmap drawing = draw_FT_bitmap(filename, g, -1, -1, false, (System.ComponentModel.BackgroundWorker)null);
             return drawing;
         }
-        public Bitmap _f3b8f_(string filename, int w, int h)
+        public Bitmap draw_FT_bitmap(string filename, int w, int h)
         {
-            Bitmap drawing = _f3b8f_(filename, (System.Drawing.Graphics)null, w, h, false, (System.ComponentModel.BackgroundWorker)null);
+            Bitmap drawing = draw_FT_bitmap(filename, (System.Drawing.Graphics)null, w, h, false, (System.ComponentModel.BackgroundWorker)null);
             return drawing;
         }
 
@@ -631,8 +631,8 @@ public static string[] stat_str = new string[]{
             public string attrib;
             public double x_offset,
                           y_offset, rotation;
-            public FTComponent.ComponentGraphics.HAlignment halign;
-            public FTComponent.ComponentGraphics.VAlignment valign;
+            public FTComponent.ComponentGraphics._f354f_ halign;
+            public FTComponent.ComponentGraphics._f3550_ valign;
             public double height;
             public FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle _f2d28_;
             public double _f4811_,
@@ -643,7 +643,7 @@ public static string[] stat_str = new string[]{
             public FTComponent comp { get { return obj is FTComponent ? (FTComponent)obj : null; } }
             public FTLine line { get { return obj is FTLine ? (FTLine)obj : null; } }
             public FTConnector con { get { return obj is FTConnector ? (FTConnector)obj : null; } }
-            public _c26d_(FTObject c, string a, double x_off, double y_off, double r, FTComponent.ComponentGraphics.HAlignment ha, FTComponent.ComponentGraphics.VAlignment va, double x_ins, double y_ins, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle fs, double h)
+            public _c26d_(FTObject c, string a, double x_off, double y_off, double r, FTComponent.ComponentGraphics._f354f_ ha, FTComponent.ComponentGraphics._f3550_ va, double x_ins, double y_ins, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle fs, double h)
             {
                 obj = c;
                 attrib = a;
@@ -715,7 +715,7 @@ public static string[] stat_str = new string[]{
                 /// Counts as changed only when both strings are non-blank and the comparison
                 /// reports a difference. A blank value on either side never counts as a change.
                 /// </summary>
-                public bool changed { get { return !string.IsNullOrWhiteSpace(_f12d0_) && !string.IsNullOrWhiteSpace(_f483f_) && !FTCompare._f3f60_(_f12d0_, _f483f_); } }
+                public bool changed { get { return !string.IsNullOrWhiteSpace(_f12d0_) && !string.IsNullOrWhiteSpace(_f483f_) && !FTCompare.XmlStringEqual(_f12d0_, _f483f_); } }
                 public bool save = true;
                 public bool _f1e5d_ = true;
                 public _c271_(_f483d_ _setting, string _xml_element_name)

@@ -425,9 +425,9 @@ namespace FTLib
             PointD p = new PointD(ReadDoubleAttribute(internal_name1, default_value1), ReadDoubleAttribute(internal_name2, default_value2));
             return p;
         }
-        private FPoint ReadPointF(string internal_name1, double default_value1, string internal_name2, double default_value2)
+        private SizeD ReadPointF(string internal_name1, double default_value1, string internal_name2, double default_value2)
         {
-            FPoint p = new FPoint(ReadDoubleAttribute(internal_name1, default_value1), ReadDoubleAttribute(internal_name2, default_value2));
+            SizeD p = new SizeD(ReadDoubleAttribute(internal_name1, default_value1), ReadDoubleAttribute(internal_name2, default_value2));
             return p;
         }
         /// <summary>
@@ -896,12 +896,12 @@ namespace FTLib
             }
             return default_value;
         }
-        private FTUnitVelocity ReadFTUnitVelocity(string internal_name, FTUnitVelocity default_value)
+        private FTUnitSpeed ReadFTUnitVelocity(string internal_name, FTUnitSpeed default_value)
         {
             string attribute = input.GetAttribute(internal_name);
             if (attribute != null)
             {
-                return FTConvert.GetFTUnitVelocity(attribute);
+                return FTConvert.GetFTUnitSpeed(attribute);
             }
             return default_value;
         }

@@ -345,7 +345,7 @@ namespace FTLib
                     else if ((input.Name == _f4553_) && input.HasAttributes)
                     {
                         PointD center = ReadPointD(_f4543_, 0, _f4544_, 0);
-                        _s22_ size = ReadPointF(_f4554_, 0, _f4555_, 0);
+                        SizeD size = ReadPointF(_f4554_, 0, _f4555_, 0);
                         // Rectangles and images of zero width or height are not added.
                         if (!FTCompare.IsZero(size.Width) && (!FTCompare.IsZero(size.Height)))
                         {
@@ -359,7 +359,7 @@ namespace FTLib
                     else if (input.Name == _f459c_ && input.HasAttributes)
                     {
                         PointD center = ReadPointD(_f4543_, 0, _f4544_, 0);
-                        _s22_ size = ReadPointF(_f4554_, 0, _f4555_, 0);
+                        SizeD size = ReadPointF(_f4554_, 0, _f4555_, 0);
                         if (!FTCompare.IsZero(size.Width) && (!FTCompare.IsZero(size.Height)))
                         {
                             // A non-empty new path counts as internal. Otherwise the image is
@@ -546,7 +546,7 @@ namespace FTLib
                         connector.GraphProps._f3997_ = new PointD(center.X, center.Y);
                         // The extent is twice the stored diameter in each direction; for example a
                         // diameter of 3 gives 6 x 6.
-                        connector.GraphProps.extent = new _s22_(2 * diameter, 2 * diameter);
+                        connector.GraphProps.extent = new SizeD(2 * diameter, 2 * diameter);
                         string name = ReadString(_f45cf_, null);
                         if (name != null)
                         {

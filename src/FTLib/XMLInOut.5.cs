@@ -79,8 +79,8 @@ namespace FTLib
                     {
                         // For this object type the text goes to the attached object's designation;
                         // every other component keeps it as its description.
-                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_.designation = ReadString(_f45e0_, "");
+                        if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
+                            component.connlink.designation = ReadString(_f45e0_, "");
                         else
                             component.DKI.description = ReadString(_f45e0_, "");
                     }
@@ -92,39 +92,39 @@ namespace FTLib
                     {
                         // Ignored unless the component is of this type with its attached object
                         // present; the following elements keep the same rule.
-                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_._f1050_ = ReadString(_f45e0_, "");
+                        if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
+                            component.connlink._f1050_ = ReadString(_f45e0_, "");
                     }
                     else if (input.Name == _f46c9_)
                     {
-                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_._f3431_._f342d_ = ReadString(_f45d4_, "");
+                        if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
+                            component.connlink._f3431_._f342d_ = ReadString(_f45d4_, "");
                     }
                     else if (input.Name == _f46ca_)
                     {
-                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_._f3432_._f342d_ = ReadString(_f45d4_, "");
+                        if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
+                            component.connlink._f3432_._f342d_ = ReadString(_f45d4_, "");
                     }
                     else if (input.Name == _f46cd_)
                     {
-                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_._f2858_ = ReadBoolAttribute(_f45e0_, false);
+                        if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
+                            component.connlink._f2858_ = ReadBoolAttribute(_f45e0_, false);
                     }
                     else if (input.Name == _f46cf_)
                     {
-                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_._f1251_ = ReadBoolAttribute(_f45e0_, true);
+                        if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
+                            component.connlink._f1251_ = ReadBoolAttribute(_f45e0_, true);
                     }
                     else if (input.Name == _f4726_)
                     {
-                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_._f38fd_ = ReadBoolAttribute(_f45e0_, false);
+                        if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
+                            component.connlink._f38fd_ = ReadBoolAttribute(_f45e0_, false);
                     }
                     else if (input.Name == _f4581_)
                     {
                         // A missing or unreadable level falls back to 1, not 0.
-                        if (component.ObjType == FTObject.ObjectType._e15a_ && component._e15a_ != null)
-                            component._e15a_.level = ReadIntegerAttribute(_f45e0_, 1);
+                        if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
+                            component.connlink.level = ReadIntegerAttribute(_f45e0_, 1);
                     }
                     else if (input.Name == _f45de_ && input.HasAttributes)
                     {

@@ -37,7 +37,7 @@ namespace FTLib
                 else if (input.Name == _f4573_) _f48f4_.ObjType = FTObject.ObjectType.Text;
                 else if (input.Name == _f4645_) _f48f4_.ObjType = FTObject.ObjectType._ec8_;
                 else if (input.Name == _f4646_) _f48f4_.ObjType = FTObject.ObjectType.Table;
-                else if (input.Name == _f464c_) _f48f4_.ObjType = FTObject.ObjectType._e15a_;
+                else if (input.Name == _f464c_) _f48f4_.ObjType = FTObject.ObjectType.connlink;
                 else if (input.Name == _f4650_) _f48f4_.ObjType = FTObject.ObjectType.TerminalStrip;
                 else if (input.Name == _f4652_) _f48f4_.ObjType = FTObject.ObjectType._e160_;
                 else if (input.Name == _f45aa_) _f48f4_.ObjType = FTObject.ObjectType.Cable;
@@ -238,7 +238,7 @@ namespace FTLib
 
                 // Enclosure regions always get false. A component with _f3529_ set keeps an
                 // existing false. All others take the attribute, which defaults to true.
-                if (_f48f4_.ObjType == FTObject.ObjectType._e15a_)//Components.EnclosureRegion
+                if (_f48f4_.ObjType == FTObject.ObjectType.connlink)//Components.EnclosureRegion
                     _f48f4_._f1247_ = false;
                 else if (_f48f4_._f3529_ && !_f48f4_._f1247_)
                     _f48f4_._f1247_ = false;
@@ -742,7 +742,7 @@ namespace FTLib
                             }
                             else if (input.Name == _f464f_ && !is_old_drawing)
                             {//enclosure_region
-                                _f48f4_._e15a_ = new FTComponent._c1b5_();
+                                _f48f4_.connlink = new FTComponent._c1b5_();
                                 if (!input.IsEmptyElement)
                                     Parse_Attributes(_f48f4_, _f49d3_, old_designation_mapping);
                             }

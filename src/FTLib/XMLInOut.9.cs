@@ -59,7 +59,7 @@ namespace FTLib
 						if (_f48a3_ != null && _f48a3_.Length >= 4)
 							WriteStringAttribute(_f4598_, _f48a3_);
 
-						w_table(filename);
+						WriteDatabaseID(filename);
 
 						foreach (DkiDbStruct entry in _f1860_)
 						{
@@ -248,7 +248,7 @@ namespace FTLib
 						if (_f48a3_ != null && _f48a3_.Length >= 4)
 							WriteStringAttribute(_f4598_, _f48a3_);
 
-						w_table(filename);
+						WriteDatabaseID(filename);
 
 						foreach (DkiDbStruct entry in _f1860_)
 						{
@@ -404,7 +404,7 @@ namespace FTLib
 						if (_f48a3_ != null && _f48a3_.Length >= 4)
 							WriteStringAttribute(_f4598_, _f48a3_);
 
-						w_table(filename);
+						WriteDatabaseID(filename);
 
 						foreach (DkiDbStruct entry in _f1860_)
 						{
@@ -569,7 +569,7 @@ namespace FTLib
 												global_obj = (input.ReadString() == "1");
 										}
 										else
-											Read_unknown();
+											SkipElement();
 									}
 									else
 									if (input.NodeType == XmlNodeType.EndElement)
@@ -591,13 +591,13 @@ namespace FTLib
 
 									// The identifiers are upper-cased so that comparisons ignore
 									// case.
-									SharedResources.PartNoMapping._c195_ mapping = new SharedResources.PartNoMapping._c195_(str2, str3, designation_is_fixed, object_id.ToUpper(), parent_id.ToUpper(), sortorder.ToUpper(), domain.ToUpper(), global_obj);
-									series._f3300_(mapping);
+									SharedResources.PartNoMapping.MappingEntry mapping = new SharedResources.PartNoMapping.MappingEntry(str2, str3, designation_is_fixed, object_id.ToUpper(), parent_id.ToUpper(), sortorder.ToUpper(), domain.ToUpper(), global_obj);
+									series.AddMapping(mapping);
 								}
 							}
 						}
 						else
-							Read_unknown();
+							SkipElement();
 					}
 					else
 					if (input.NodeType == XmlNodeType.EndElement)
@@ -613,8 +613,8 @@ namespace FTLib
 				foreach (SharedResources.PartNoMapping series in SharedResources.PartNoRemapping.Values)
 				{
 					int selected_sort_order = -1;
-					if (series._f32fe_)
-						foreach (SharedResources.PartNoMapping._c195_ item in series._f32ff_)
+					if (series.HasMappings)
+						foreach (SharedResources.PartNoMapping.MappingEntry item in series.Mappings)
 						{
 							if (selected_sort_order < 0 || item.SortOrder == selected_sort_order)
 							{

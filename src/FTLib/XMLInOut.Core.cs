@@ -76,6 +76,13 @@ namespace FTLib {
     public Dictionary<long, long> circuit_mapping = new Dictionary<long, long>();
 
     /// <summary>
+    /// Circuits of a project loaded in background tasks and the tree node each one belongs to;
+    /// XMLReadProject waits for them and hands each result to its node. No code here starts one.
+    /// </summary>
+    private List<System.Threading.Tasks.Task<FTCircuit>> _f4273_ = new List<System.Threading.Tasks.Task<FTCircuit>>();
+    private Dictionary<System.Threading.Tasks.Task<FTCircuit>, FTTreeNode> _f4270_ = new Dictionary<System.Threading.Tasks.Task<FTCircuit>, FTTreeNode>();
+
+    /// <summary>
     /// Primitives of the layer being read, in the order they are added to it.
     /// </summary>
     private List<FTComponent.ComponentGraphics._c1a8_._s2d_> _f4765_ = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>();

@@ -25,7 +25,8 @@ namespace FTLib {
     /// Each property maps to one stat_str slot. The slot is the hex part of the name minus 0x4511,
     /// so _f4511_ reads slot 0, _f451a_ reads 0x451a - 0x4511 = 9, and _f465f_ reads 0x14e = 334.
     /// This sequence must stay gap-free and in step with the table. Inserting, removing or
-    /// renumbering a property shifts which text every later name returns.
+    /// renumbering a property shifts which text every later name returns. After _f465f_ only the
+    /// properties some caller reads are present, each still at its own slot.
     /// </summary>
     public static string _f4511_ { get { string text = stat_str[0]; return text; } }
     public static string _f4512_ { get { string text = stat_str[1]; return text; } }

@@ -479,8 +479,8 @@ namespace FTLib
 						double text_y2 = (- prim.y2) * X_WEIGHT;
 						double text_h = prim._f10d9_ * X_WEIGHT;
 
-						var text_align_h = prim.halign;
-						var text_align_v = prim.valign;
+						var text_align_h = prim._f35b3_;
+						var text_align_v = prim._f35b4_;
 
 						// A negative width factor marks mirrored text. Only its magnitude is used
 						// as the width, capped at 1.
@@ -491,7 +491,7 @@ namespace FTLib
 						RectangleD pr = prim.GetRealExtent(0, 1, 1, false);
 						// Each line gets an equal share of the real extent height. For example, an
 						// extent of 30 with 3 lines gives 10 per line.
-						double lineHeight = (pr.Height * X_WEIGHT) / prim.lines.Length;
+						double lineHeight = (pr.Height * X_WEIGHT) / prim._f2f81_.Length;
 
 						if (text_align_v == ComponentGraphics._f3550_.Center)
 						{
@@ -500,8 +500,8 @@ namespace FTLib
 							// centered on mid. With 3 lines of 10, they land at mid+10, mid, and
 							// mid-10.
 							double last_y = (text_y1 + text_y2) / 2.0f +
-								(prim.lines.Length - 1) * lineHeight / 2.0f + lineHeight;
-							foreach (string l in prim.lines)
+								(prim._f2f81_.Length - 1) * lineHeight / 2.0f + lineHeight;
+							foreach (string l in prim._f2f81_)
 							{
 								string text = l;
 								// TextMapping replaces only whole lines that match a key exactly.
@@ -520,8 +520,8 @@ namespace FTLib
 						{
 							// The first line is placed n-1 line heights above y2, so the last line
 							// sits on the bottom edge.
-							double last_y = text_y2 + prim.lines.Length * lineHeight;
-							foreach (string l in prim.lines)
+							double last_y = text_y2 + prim._f2f81_.Length * lineHeight;
+							foreach (string l in prim._f2f81_)
 							{
 								string text = l;
 								if (options.TextMapping != null && options.TextMapping.ContainsKey(text))
@@ -537,7 +537,7 @@ namespace FTLib
 						else
 						{
 							double last_y = text_y1;
-							foreach (string l in prim.lines)
+							foreach (string l in prim._f2f81_)
 							{
 								string text = l;
 								if (options.TextMapping != null && options.TextMapping.ContainsKey(text))

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using _s45_ = ClipperLib.IntPoint;
+using _c246_ = ClipperLib.Clipper;
 
 namespace FTLib
 {
@@ -59,8 +61,8 @@ namespace FTLib
 
 							double refX = layer.reference_x;
 							double refY = layer.reference_y;
-							double layerScaleX = layer.scale_x;
-							double layerScaleY = layer.scale_y;
+							double layerScaleX = layer._f247_;
+							double layerScaleY = layer._f248_;
 
 							foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ prim in layer._f36f4_)
 							{
@@ -287,11 +289,11 @@ namespace FTLib
 											// divided by the number of lines. Bottom alignment
 											// makes it negative, so lines stack upward from the
 											// bottom edge.
-											double lineHeight = textExtent.Height / prim.lines.Length;
+											double lineHeight = textExtent.Height / prim._f2f81_.Length;
 
 											var format = new StringFormat();
-											FTComponent.ComponentGraphics._f354f_ hAlign = prim.halign;
-											FTComponent.ComponentGraphics._f3550_ vAlign = prim.valign;
+											FTComponent.ComponentGraphics._f354f_ hAlign = prim._f35b3_;
+											FTComponent.ComponentGraphics._f3550_ vAlign = prim._f35b4_;
 
 											if (hAlign == FTComponent.ComponentGraphics._f354f_.Left)
 												format.Alignment = StringAlignment.Near;
@@ -314,7 +316,7 @@ namespace FTLib
 												// Centre alignment moves the first line up by half
 												// the extra lines, so the whole block centres on the
 												// midpoint.
-												textY = (textY + textY2) / 2d - (prim.lines.Length - 1) * lineHeight / 2d;
+												textY = (textY + textY2) / 2d - (prim._f2f81_.Length - 1) * lineHeight / 2d;
 											}
 											if (vAlign == FTComponent.ComponentGraphics._f3550_.Bottom)
 											{
@@ -324,7 +326,7 @@ namespace FTLib
 											}
 
 											double lineOffset = 0d;
-											foreach (string textLine in prim.lines)
+											foreach (string textLine in prim._f2f81_)
 											{
 												string text = textLine;
 												if (options.TextMapping != null && options.TextMapping.ContainsKey(text))
@@ -342,7 +344,7 @@ namespace FTLib
 													family = new FontFamily("Zallevia");
 												}
 
-												List<PointF[]> glyphs = GetPathPointsForString(text, family, (int)prim.font_style, (float)fontSize, new PointF(0f, 0f), format);
+												List<PointF[]> glyphs = GetPathPointsForString(text, family, (int)prim._f242_, (float)fontSize, new PointF(0f, 0f), format);
 												foreach (PointF[] glyph in glyphs)
 												{
 													// Glyphs are rotated only when the angle is
@@ -420,7 +422,7 @@ namespace FTLib
 					int lastCount = 0;
 					while (true)
 					{
-						intPolygons = _c246_._f41cd_(intPolygons, _f411f_._e1ed_);
+						intPolygons = _c246_.SimplifyPolygons(intPolygons, ClipperLib.PolyFillType.pftNonZero);
 						if (lastCount == intPolygons.Count)
 							break;
 						lastCount = intPolygons.Count;
@@ -508,7 +510,7 @@ namespace FTLib
 				}
 
 				if (clean_polys)
-					intPolygon = _c246_._f41d3_(intPolygon, 1.415);
+					intPolygon = _c246_.CleanPolygon(intPolygon, 1.415);
 
 				if (intPolygon.Count > 0)
 					int_polys.Add(intPolygon);
