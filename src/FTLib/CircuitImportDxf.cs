@@ -164,6 +164,8 @@ namespace FTLib
 			public int[] c2;
 			public int[] n1;
 			public int[] n2;
+			// Room reserved for the vertex index records of a polyline (flag 64), set by _f3b4f_.
+			public int _f37bc_;
 			public LineStyle LineStyle;
 			public TextType textstyle;
 			public string textsizestr;

@@ -624,10 +624,10 @@ namespace FTLib
                         if (comp.TerminalStrip != null && comp.TerminalStrip.terminals != null)
 
                         {
-                            foreach (FTComponent._c1b7_._c1b8_ terminal in
+                            foreach (FTComponent.Symbol.Terminal terminal in
                                      comp.TerminalStrip.terminals)
 
-                                if (terminal._fd30_ == ref_id)
+                                if (terminal.terminal_id == ref_id)
                                     return comp;
                         }
                     }

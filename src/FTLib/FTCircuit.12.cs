@@ -311,7 +311,7 @@ namespace FTLib
                                 {
                                   foreach (FTComponent candidate in circuit.Components)
                                   {
-                                    if (candidate.GraphProps.text_box != null && candidate.GraphProps.text_box._f35b8_ && candidate.GraphProps.text_box.TerminalAssignmentDiagram != null)
+                                    if (candidate.GraphProps.text_box != null && candidate.GraphProps.text_box.IsTerminalAssignmentDiagram && candidate.GraphProps.text_box.TerminalAssignmentDiagram != null)
                                     {
                                       if (hostComponent.connlink._f1050_ == candidate.GraphProps.text_box.TerminalAssignmentDiagram.reference_name && SharedResources.PDFObjectRefPages.ContainsKey(candidate.ID))
                                       {
@@ -328,7 +328,7 @@ namespace FTLib
                                 {
                                   foreach (FTComponent candidate in circuit.Components)
                                   {
-                                    if (candidate.GraphProps.text_box != null && candidate.GraphProps.text_box._f35bb_ && candidate.GraphProps.text_box.CableMap != null)
+                                    if (candidate.GraphProps.text_box != null && candidate.GraphProps.text_box.IsCableMap && candidate.GraphProps.text_box.CableMap != null)
                                     {
                                       if (hostComponent.Cable._f390c_ == candidate.GraphProps.text_box.CableMap.source_name && SharedResources.PDFObjectRefPages.ContainsKey(candidate.ID))
                                       {

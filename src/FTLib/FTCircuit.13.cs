@@ -119,7 +119,7 @@ public partial class FTCircuit
         {
             // && binds tighter than ||, so this is (flag && Individual) || All: with All every
             // component gets an arrow, otherwise only those whose _e15a_._f1251_ is set.
-            if (comp.connlink._f1251_ && Selection == SelectionScope.Individual || Selection == SelectionScope.All)
+            if (comp.connlink.visible && Selection == SelectionScope.Individual || Selection == SelectionScope.All)
             {
                 bool reversed = comp.connlink._f2858_;
                 // A negative _f248_ inverts the arrow direction.

@@ -22,7 +22,7 @@ namespace FTLib {
     /// text, any token stays unresolved, or anything throws. attributeIds and attributeIdLists are
     /// replaced only on success, so a failed call leaves the caller's ids as they were.
     /// </summary>
-    private static string[] ResolveTextTokens(string prefix, FTObject.ReferenceMap references, FTComponent comp, string[] text, string[] values, DesignationFormat format, string designationPart1, string designationPart2, string designationPart3, string circuitTitle, FTProject prj, long preferredId, char separator, ref long[] attributeIds, ref long[][] attributeIdLists) {
+    private static string[] ResolveTextTokens(string prefix, FTObject.IdTextDictionary references, FTComponent comp, string[] text, string[] values, DesignationFormat format, string designationPart1, string designationPart2, string designationPart3, string circuitTitle, FTProject prj, long preferredId, char separator, ref long[] attributeIds, ref long[][] attributeIdLists) {
       try {
         if(references != null && references.Count > 0 && text != null && text.Length > 0) {
           bool success = true;

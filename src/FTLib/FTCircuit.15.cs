@@ -27,7 +27,7 @@ namespace FTLib
 			{
 				try
 				{
-					if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b7_ && comp.GraphProps.text_box.PartsListSettings != null)
+					if (comp.GraphProps.text_box != null && comp.GraphProps.text_box.IsPartsList && comp.GraphProps.text_box.PartsListSettings != null)
 					{
 						if (_f30eb_ != null && _f30eb_.CancellationPending) return null;
 
@@ -347,7 +347,7 @@ namespace FTLib
 						{
 							if (extension_comp.TerminalStrip != null && extension_comp.TerminalStrip.terminals != null)
 							{
-								int position = extension_comp.TerminalStrip._f3901_(comp.ID);
+								int position = extension_comp.TerminalStrip.IndexOfTerminal(comp.ID);
 								// A missing target or a non-positive position resets the stored
 								// position to 0.
 								if (position > 0)

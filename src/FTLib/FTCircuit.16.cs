@@ -257,7 +257,7 @@ namespace FTLib
 															// to the real text height is done through the
 															// table's scale attributes instead.
 															stringBuilder.Append("height=\"" + 8.ToString() + "\" ");
-															stringBuilder.Append("style=\"" + XMLInOut._f47a3_(st_swtbl.font_style) + "\" ");
+															stringBuilder.Append("style=\"" + XMLInOut.FontStyleToString(st_swtbl.font_style) + "\" ");
 															stringBuilder.Append("color=\"" + string.Format("#{0:X8}", st_swtbl.fore_color.ToArgb()) + "\" ");
 															stringBuilder.Append("grid-color=\"" + string.Format("#{0:X8}", st_swtbl._f244_.ToArgb()) + "\" ");
 															streamWriter.Write(stringBuilder);
@@ -266,7 +266,7 @@ namespace FTLib
 															streamWriter.Write("<style name=\"conn-descr\" ");
 															stringBuilder.Append("font=\"" + st_swtbl.font_name + "\" ");
 															stringBuilder.Append("height=\"" + 8.ToString() + "\" ");
-															stringBuilder.Append("style=\"" + XMLInOut._f47a3_(st_swtbl.font_style) + "\" ");
+															stringBuilder.Append("style=\"" + XMLInOut.FontStyleToString(st_swtbl.font_style) + "\" ");
 															stringBuilder.Append("color=\"" + string.Format("#{0:X8}", st_swtbl.fore_color.ToArgb()) + "\" ");
 															stringBuilder.Append("grid-color=\"" + string.Format("#{0:X8}", st_swtbl._f244_.ToArgb()) + "\" ");
 															streamWriter.Write(stringBuilder);
@@ -364,10 +364,10 @@ namespace FTLib
 													_f475c_ = true,
 													_f4758_ = true
 												};
-												bool flag26 = xmlinOut._f477d_(memoryStream2);
+												bool flag26 = xmlinOut.open_stream(memoryStream2);
 												if (flag26)
 												{
-													ftcircuit = xmlinOut._f48e2_(null, null);
+													ftcircuit = xmlinOut.Import_FT2(null, null);
 												}
 											}
 										}

@@ -42,7 +42,7 @@ namespace FTLib
           // A failure in one component is swallowed and only that component's diagram is skipped.
           try
           {
-            if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b8_ && comp.GraphProps.text_box.TerminalAssignmentDiagram != null)
+            if (comp.GraphProps.text_box != null && comp.GraphProps.text_box.IsTerminalAssignmentDiagram && comp.GraphProps.text_box.TerminalAssignmentDiagram != null)
             {
               // A cancelled run returns null instead of the list, and nothing gathered so far is
               // added.
@@ -59,15 +59,15 @@ namespace FTLib
                 {
                   FTComponent component = (FTComponent)ts;
                   int row = 1;
-                  foreach (FTComponent._c1b7_._c1b8_ term in component.TerminalStrip.terminals)
+                  foreach (FTComponent.Symbol.Terminal term in component.TerminalStrip.terminals)
                   {
                     FTCircuit circuit = ref_circ;
 
                     /* lookup terminal in circuit of terminal strip */
-                    FTComponent term_comp = ref_circ.FindComponent(term._fd30_);
+                    FTComponent term_comp = ref_circ.FindComponent(term.terminal_id);
                     /* if not in same circuit lookup terminal in other circuits (in mulitpage format) */
                     if (term_comp == null && prj != null)
-                    { term_comp = prj.FindComponent(term._fd30_, out circuit); }
+                    { term_comp = prj.FindComponent(term.terminal_id, out circuit); }
 
                     if (term_comp != null && term_comp.ObjType == FTObject.ObjectType._e15a_)
                     {
@@ -84,24 +84,24 @@ namespace FTLib
                       string ext_term_id = "";
                       string ext_page_name = "";
 
-                      if (term_term_id._f3431_._f342e_ != null)
+                      if (term_term_id.source._f342e_ != null)
                       {
-                        foreach (long cid in term_term_id._f3431_._f342e_)
+                        foreach (long cid in term_term_id.source._f342e_)
                         {
                           // Only the connector whose id appears in the connector id list counts.
                           // The first match ends the search.
-                          if (term_term_id._f3431_._f10db_ == cid)
+                          if (term_term_id.source._f10db_ == cid)
                           {
                             /* found internal connector */
-                            int_comp_id = term_term_id._f3431_.target;
+                            int_comp_id = term_term_id.source.target;
 
                             // The connector is looked up in the circuit where the terminal was
                             // found, which may differ from ref_circ. uid_map is used as a
                             // fallback.
-                            FTConnector int_term_comp_con = circuit._ff33_(term_term_id._f3431_._f10db_);
+                            FTConnector int_term_comp_con = circuit._ff33_(term_term_id.source._f10db_);
                             /* if not found in same circuit lookup connector in other circuits (in mulitpage format) */
-                            if (int_term_comp_con == null && uid_map.ContainsKey(term_term_id._f3431_._f10db_) && uid_map[term_term_id._f3431_._f10db_] is FTConnector)
-                            { int_term_comp_con = (FTConnector)uid_map[term_term_id._f3431_._f10db_]; }
+                            if (int_term_comp_con == null && uid_map.ContainsKey(term_term_id.source._f10db_) && uid_map[term_term_id.source._f10db_] is FTConnector)
+                            { int_term_comp_con = (FTConnector)uid_map[term_term_id.source._f10db_]; }
 
                             if (int_term_comp_con != null)
                             {
@@ -118,12 +118,12 @@ namespace FTLib
                                   int_comp = int_comp._f38b0_();
                                 }
 
-                                int_term_id = term_term_id._f3431_._f342b_;
+                                int_term_id = term_term_id.source._f342b_;
                                 // The page name gets a trailing dot so it can be prefixed to the
                                 // terminal id, giving "page.term". It is empty when the connector
                                 // has no page.
-                                int_page_name = term_term_id._f3431_._f342c_ + ".";
-                                if (String.IsNullOrEmpty(term_term_id._f3431_._f342c_))
+                                int_page_name = term_term_id.source._f342c_ + ".";
+                                if (String.IsNullOrEmpty(term_term_id.source._f342c_))
                                 { int_page_name = ""; }
 
                                 if (int_comp.ObjType == FTObject.ObjectType._e15a_ && int_comp.connlink != null)
@@ -159,21 +159,21 @@ namespace FTLib
                         }
                       }
 
-                      if (term_term_id._f3432_._f342e_ != null)
+                      if (term_term_id.destination._f342e_ != null)
                       {
-                        foreach (long cid in term_term_id._f3432_._f342e_)
+                        foreach (long cid in term_term_id.destination._f342e_)
                         {
-                          if (term_term_id._f3432_._f10db_ == cid)
+                          if (term_term_id.destination._f10db_ == cid)
                           {
                             /* found external connector */
-                            ext_comp_id = term_term_id._f3432_.target;
+                            ext_comp_id = term_term_id.destination.target;
 
                             // The connector is looked up in the circuit where the terminal was
                             // found; uid_map is the fallback.
-                            FTConnector term_comp_con = circuit._ff33_(term_term_id._f3432_._f10db_);
+                            FTConnector term_comp_con = circuit._ff33_(term_term_id.destination._f10db_);
                             /* if not found in same circuit lookup connector in other circuits (in mulitpage format) */
-                            if (term_comp_con == null && uid_map.ContainsKey(term_term_id._f3432_._f10db_) && uid_map[term_term_id._f3432_._f10db_] is FTConnector)
-                            { term_comp_con = (FTConnector)uid_map[term_term_id._f3432_._f10db_]; }
+                            if (term_comp_con == null && uid_map.ContainsKey(term_term_id.destination._f10db_) && uid_map[term_term_id.destination._f10db_] is FTConnector)
+                            { term_comp_con = (FTConnector)uid_map[term_term_id.destination._f10db_]; }
 
                             if (term_comp_con != null)
                             {
@@ -190,9 +190,9 @@ namespace FTLib
                                   ext_comp = ext_comp._f38b0_();
                                 }
 
-                                ext_term_id = term_term_id._f3432_._f342b_;
-                                ext_page_name = term_term_id._f3432_._f342c_ + ".";
-                                if (String.IsNullOrEmpty(term_term_id._f3432_._f342c_))
+                                ext_term_id = term_term_id.destination._f342b_;
+                                ext_page_name = term_term_id.destination._f342c_ + ".";
+                                if (String.IsNullOrEmpty(term_term_id.destination._f342c_))
                                 { ext_page_name = ""; }
 
                                 if (ext_comp.ObjType == FTObject.ObjectType._e15a_ && ext_comp.connlink != null)
@@ -246,12 +246,12 @@ namespace FTLib
                           _f2fa4_(ext_comp_descr) + "\t" +
                           _f2fa4_(ext_comp_ext_descr) + "\t" +
                           _f2fa4_(ext_page_name) + _f2fa4_(ext_term_id) + "\t" +
-                          term_term_id._f38fe_);
+                          term_term_id.tooltip);
                       }
                     }
                     else
                     {
-                      String term_name = term._f38ff_;
+                      String term_name = term.label;
                       if (String.IsNullOrEmpty(term_name)) { term_name = "?"; }
                       // Terminals that can't be resolved give a two-column row holding only the
                       // row number and a name ("?" if empty). Later code checks the column count
@@ -379,7 +379,7 @@ namespace FTLib
                           // The font height is fixed at 8. Size is applied instead through
                           // exp-scale, which is _f241_ / 8.0; a value of 10 gives 1.25.
                           sb.Append("height=\"" + 8 + "\" ");
-                          sb.Append("style=\"" + XMLInOut._f47a3_(comp.GraphProps.text_box.TerminalAssignmentDiagram.font_style) + "\" ");
+                          sb.Append("style=\"" + XMLInOut.FontStyleToString(comp.GraphProps.text_box.TerminalAssignmentDiagram.font_style) + "\" ");
                           sb.Append("color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram.fore_color.ToArgb()) + "\" ");
                           sb.Append("fill-color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram.header_bg_color.ToArgb()) + "\" ");
                           sb.Append("grid-color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram.frame_color.ToArgb()) + "\" ");
@@ -394,7 +394,7 @@ namespace FTLib
 
                           sb.Append("font=\"" + comp.GraphProps.text_box.TerminalAssignmentDiagram.font_name + "\" ");
                           sb.Append("height=\"" + 8 + "\" ");
-                          sb.Append("style=\"" + XMLInOut._f47a3_(comp.GraphProps.text_box.TerminalAssignmentDiagram.font_style) + "\" ");
+                          sb.Append("style=\"" + XMLInOut.FontStyleToString(comp.GraphProps.text_box.TerminalAssignmentDiagram.font_style) + "\" ");
                           sb.Append("color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram.fore_color.ToArgb()) + "\" ");
                           sb.Append("grid-color=\"" + String.Format("#{0:X8}", comp.GraphProps.text_box.TerminalAssignmentDiagram.frame_color.ToArgb()) + "\" ");
                           sb.Append("auto-wrap=\"true\" ");
@@ -687,9 +687,9 @@ namespace FTLib
                           XMLInOut x = new XMLInOut(null);
 
                           x._f475c_ = true;
-                          if (x._f477d_(ctemp_ms_expanded))
+                          if (x.open_stream(ctemp_ms_expanded))
                           {
-                            ct_circ = x._f48e2_(null, null);
+                            ct_circ = x.Import_FT2(null, null);
                           }
                         }
                       }

@@ -67,10 +67,10 @@ namespace FTLib
                         XMLInOut xio = new XMLInOut(null);
                         xio.keep_wd_dim = true;
                         xio.text_in_node_title = true;
-                        bool rr = xio._f477d_(ms);
+                        bool rr = xio.open_stream(ms);
                         if (rr)
                         {
-                            cd = xio._f48e2_(null, null);
+                            cd = xio.Import_FT2(null, null);
                         }
                     }
                 }
@@ -161,7 +161,7 @@ namespace FTLib
                     {
                         try
                         {
-                            if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b9_ && comp.GraphProps.text_box._f35ae_ != null)
+                            if (comp.GraphProps.text_box != null && comp.GraphProps.text_box.IsFlexList && comp.GraphProps.text_box._f35ae_ != null)
                             {
                                 if (worker != null && worker.CancellationPending)
                                 {
@@ -331,10 +331,10 @@ namespace FTLib
                         {
                             XMLInOut xio = new XMLInOut(null);
                             xio.text_in_node_title = true;
-                            bool rr = xio._f477d_(ms);
+                            bool rr = xio.open_stream(ms);
                             if (rr)
                             {
-                                cd = xio._f48e2_(null, null);
+                                cd = xio.Import_FT2(null, null);
                             }
                         }
                     }

@@ -30,7 +30,7 @@ namespace FTLib
                 {
                     try
                     {
-                        if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35bb_ &&
+                        if (comp.GraphProps.text_box != null && comp.GraphProps.text_box.IsCableMap &&
                              comp.GraphProps.text_box.CableMap != null)
                         {
                             // Cancellation is checked once per cable; returning null differs from
@@ -382,7 +382,7 @@ namespace FTLib
                                             System.Text.StringBuilder sb = new System.Text.StringBuilder();
                                             sb.Append("font=\"" + cableMap.font_name + "\" ");
                                             sb.Append("height=\"8\" ");
-                                            sb.Append("style=\"" + XMLInOut._f47a3_(cableMap.font_style) + "\" ");
+                                            sb.Append("style=\"" + XMLInOut.FontStyleToString(cableMap.font_style) + "\" ");
                                             sb.Append("color=\"" + string.Format("#{0:X8}", cableMap.fore_color.ToArgb()) + "\" ");
                                             sb.Append("fill-color=\"" + string.Format("#{0:X8}", cableMap.header_bg_color.ToArgb()) + "\" ");
                                             sb.Append("grid-color=\"" + string.Format("#{0:X8}", cableMap.frame_color.ToArgb()) + "\" ");
@@ -393,7 +393,7 @@ namespace FTLib
                                             sb = new System.Text.StringBuilder();
                                             sb.Append("font=\"" + cableMap.font_name + "\" ");
                                             sb.Append("height=\"8\" ");
-                                            sb.Append("style=\"" + XMLInOut._f47a3_(cableMap.font_style) + "\" ");
+                                            sb.Append("style=\"" + XMLInOut.FontStyleToString(cableMap.font_style) + "\" ");
                                             sb.Append("color=\"" + string.Format("#{0:X8}", cableMap.fore_color.ToArgb()) + "\" ");
                                             sb.Append("grid-color=\"" + string.Format("#{0:X8}", cableMap.frame_color.ToArgb()) + "\" ");
                                             sb.Append("auto-wrap=\"true\" ");
@@ -593,9 +593,9 @@ namespace FTLib
                                     {
                                         XMLInOut _io = new XMLInOut(null);
                                         _io._f475c_ = true;
-                                        if (_io._f477d_(exp_in))
+                                        if (_io.open_stream(exp_in))
                                         {
-                                            ret_circ = _io._f48e2_(null, null);
+                                            ret_circ = _io.Import_FT2(null, null);
                                         }
                                     }
                                 }

@@ -749,9 +749,9 @@ namespace FTLib
                             foreach (var tl in ref_comp.TerminalStrip.terminals)
                             {
                                 index++;
-                                if (tl._fd30_ == term.ID)
+                                if (tl.terminal_id == term.ID)
                                 {
-                                    resetID = tl._fd3e_; // param, has generated contct nr
+                                    resetID = tl.name; // param, has generated contct nr
 
                                     // Undo information is stored before the slot is cleared, so
                                     // undo restores the linked state; result is null when the
@@ -759,10 +759,10 @@ namespace FTLib
                                     if (savedCircuits != null)
                                         SaveChangedAndUndo(savedCircuits, result);
 
-                                    tl._fd30_ = 0;
-                                    tl._f3900_ = true;
-                                    tl._fd3e_ = null;
-                                    tl._f38ff_ = index.ToString();
+                                    tl.terminal_id = 0;
+                                    tl.enabled = true;
+                                    tl.name = null;
+                                    tl.label = index.ToString();
                                     break;
                                 }
                             }
@@ -779,7 +779,7 @@ namespace FTLib
 
                     if (link_comp != null && link_circ != null)
                     {
-                        int pos = link_comp.TerminalStrip._f3902_(term.connlink);
+                        int pos = link_comp.TerminalStrip.FindTerminal(term.connlink);
 
                         // A negative pos means the strip has no slot for this terminal, so
                         // position and designation stay unchanged and only the changed flag is
@@ -793,15 +793,15 @@ namespace FTLib
                                 // Without auto numbering an empty slot name is first filled with
                                 // the one-based position so the terminal never gets an empty
                                 // designation.
-                                if ( string.IsNullOrEmpty(link_comp.TerminalStrip.terminals[pos]._f38ff_) )
-                                    link_comp.TerminalStrip.terminals[pos]._f38ff_ = term.connlink.position.ToString();
+                                if ( string.IsNullOrEmpty(link_comp.TerminalStrip.terminals[pos].label) )
+                                    link_comp.TerminalStrip.terminals[pos].label = term.connlink.position.ToString();
 
-                                term.connlink.designation = link_comp.TerminalStrip.terminals[pos]._f38ff_;
+                                term.connlink.designation = link_comp.TerminalStrip.terminals[pos].label;
                             }
 
-                            link_comp.TerminalStrip.terminals[pos]._f3900_ = false;
+                            link_comp.TerminalStrip.terminals[pos].enabled = false;
                             
-                            link_comp.TerminalStrip.terminals[pos]._fd30_ = term.ID;
+                            link_comp.TerminalStrip.terminals[pos].terminal_id = term.ID;
                         }
                         if (autoNumber)
                         {
@@ -834,7 +834,7 @@ namespace FTLib
                 {
                     // The attribute is written in every case so the stored value stays current
                     // even when its label is hidden or not created.
-                    FTComponent.ComponentAttribute at_num = term.SetAttribute(FTConst.TerminalDesignation, term.connlink._f3405_, "");
+                    FTComponent.ComponentAttribute at_num = term.SetAttribute(FTConst.TerminalDesignation, term.connlink.full_designation, "");
 
 			        // showNumber, showInfo and showLevel: 1 shows or creates the label, 0 hides an
 			        // existing one, a negative value leaves the label unchanged.

@@ -72,7 +72,7 @@ namespace FTLib {
                     // A failure on one table is swallowed so the remaining tables are still
                     // generated.
                     try {
-                        if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35bc_ && comp.GraphProps.text_box.CableList != null) {
+                        if (comp.GraphProps.text_box != null && comp.GraphProps.text_box.IsCableList && comp.GraphProps.text_box.CableList != null) {
                             // Cancellation is checked once per cable-list table, not per row.
                             if (worker != null && worker.CancellationPending)
                                 return null;
@@ -456,7 +456,7 @@ namespace FTLib {
                                             writer.Write("<style name=\"head\" ");
                                             sb.Append("font=\"" + fT_CableList.font_name + "\" ");
                                             sb.Append("height=\"8\" ");
-                                            sb.Append("style=\"" + XMLInOut._f47a3_(fT_CableList.font_style) + "\" ");
+                                            sb.Append("style=\"" + XMLInOut.FontStyleToString(fT_CableList.font_style) + "\" ");
                                             sb.Append("color=\"" + string.Format("#{0:X8}", fT_CableList.fore_color.ToArgb()) + "\" ");
                                             sb.Append("fill-color=\"" + string.Format("#{0:X8}", fT_CableList.header_bg_color.ToArgb()) + "\" ");
                                             sb.Append("grid-color=\"" + string.Format("#{0:X8}", fT_CableList.frame_color.ToArgb()) + "\" ");
@@ -467,7 +467,7 @@ namespace FTLib {
                                             writer.Write("<style name=\"default\" ");
                                             sb.Append("font=\"" + fT_CableList.font_name + "\" ");
                                             sb.Append("height=\"8\" ");
-                                            sb.Append("style=\"" + XMLInOut._f47a3_(fT_CableList.font_style) + "\" ");
+                                            sb.Append("style=\"" + XMLInOut.FontStyleToString(fT_CableList.font_style) + "\" ");
                                             sb.Append("color=\"" + string.Format("#{0:X8}", fT_CableList.fore_color.ToArgb()) + "\" ");
                                             sb.Append("grid-color=\"" + string.Format("#{0:X8}", fT_CableList.frame_color.ToArgb()) + "\" ");
                                             sb.Append("auto-wrap=\"true\" ");
@@ -593,8 +593,8 @@ namespace FTLib {
                                     if (stream2 != null) {
                                         XMLInOut xml = new XMLInOut(null);
                                         xml._f475c_ = true;
-                                        if (xml._f477d_(stream2)) {
-                                            temp_circ = xml._f48e2_();
+                                        if (xml.open_stream(stream2)) {
+                                            temp_circ = xml.Import_FT2();
                                         }
                                     }
                                 }

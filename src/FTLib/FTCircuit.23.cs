@@ -143,8 +143,8 @@ namespace FTLib
 							foreach( FTComponent comp2 in strips )
 							{
 								if (comp2.ObjType == FTObject.ObjectType.TerminalStrip && comp2.TerminalStrip != null && comp2.TerminalStrip.terminals != null) {
-									foreach( FTComponent._c1b7_._c1b8_ term in comp2.TerminalStrip.terminals ) {
-										if( term._fd30_ == comp.ID ) {
+									foreach( FTComponent.Symbol.Terminal term in comp2.TerminalStrip.terminals ) {
+										if( term.terminal_id == comp.ID ) {
 											strip_id = comp2.ID;
 											break;
 										}
@@ -463,8 +463,8 @@ namespace FTLib
 					if( worker != null && worker.CancellationPending )
 						return comps;
 
-					string old_positions = comp.connlink._f38fe_;
-					comp.connlink._f38fe_ = "";
+					string old_positions = comp.connlink.tooltip;
+					comp.connlink.tooltip = "";
 
 
 					for( int level = 0; level < 5; level++ )
@@ -535,15 +535,15 @@ namespace FTLib
 							// text to null, and later levels append to that null. Two terminals at
 							// level 0 are kept, for example "(0)--> 1;2;".
 							if( level > 0 || sorted_positions.Length < 3 )
-								comp.connlink._f38fe_ += "(" + level + ")--> " + position_text;
+								comp.connlink.tooltip += "(" + level + ")--> " + position_text;
 							else
-								comp.connlink._f38fe_ = null;
+								comp.connlink.tooltip = null;
 						}
 
 
 
 					}
-					if( !FTCompare.StringEqual(comp.connlink._f38fe_, old_positions, true) )
+					if( !FTCompare.StringEqual(comp.connlink.tooltip, old_positions, true) )
 						comp.changed = changed = true;
 				}
 			}

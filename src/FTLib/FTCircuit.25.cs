@@ -476,78 +476,78 @@ namespace FTLib
                                         // The ID array is resized only when the count changes.
                                         // Each element is then compared, so changed is set only
                                         // for real differences.
-                                        if ( component.connlink._f3431_._f342e_ == null || component.connlink._f3431_._f342e_.Length != safeties.Count ) {
-                                            component.connlink._f3431_._f342e_ = new long[safeties.Count];
+                                        if ( component.connlink.source._f342e_ == null || component.connlink.source._f342e_.Length != safeties.Count ) {
+                                            component.connlink.source._f342e_ = new long[safeties.Count];
                                         }
                                         
-                                        for ( int n = 0; n < component.connlink._f3431_._f342e_.Length; n++ ) {
-                                            if ( component.connlink._f3431_._f342e_[n] != safeties[n].ID ) {
+                                        for ( int n = 0; n < component.connlink.source._f342e_.Length; n++ ) {
+                                            if ( component.connlink.source._f342e_[n] != safeties[n].ID ) {
                                                 component.changed = _f251_ = true;
-                                                component.connlink._f3431_._f342e_[n] = safeties[n].ID;
+                                                component.connlink.source._f342e_[n] = safeties[n].ID;
                                             }
                                             // An earlier chosen target ID takes priority when it
                                             // is still among the safeties. A single candidate is
                                             // always chosen. Otherwise the stored reference string
                                             // is resolved through _f3185_.
-                                            if ( component.connlink._f3431_._f10db_ == safeties[n].ID ) {
+                                            if ( component.connlink.source._f10db_ == safeties[n].ID ) {
                                                 target_con = safeties[n];
                                             }
                                         }
                                         if ( safeties.Count == 1 ) {
                                             target_con = safeties[0];
                                         }
-                                        if ( target_con == null && !string.IsNullOrEmpty ( component.connlink._f3431_._f342d_ ) ) {
-                                            target_con = _f3185_ ( _f1c6e_, references, component.connlink._f3431_._f342d_, safeties );
+                                        if ( target_con == null && !string.IsNullOrEmpty ( component.connlink.source._f342d_ ) ) {
+                                            target_con = _f3185_ ( _f1c6e_, references, component.connlink.source._f342d_, safeties );
                                         }
                                         if ( target_con != null ) {
-                                            component.connlink._f3431_._f10db_ = target_con.ID;
-                                            component.connlink._f3431_.target = target_con.designation;
+                                            component.connlink.source._f10db_ = target_con.ID;
+                                            component.connlink.source.target = target_con.designation;
                                             // Circuits are stored under the negated connector or
                                             // component ID. The "O" + component ID + "." + _f2d74_
                                             // form is used only for targets in the same circuit.
                                             if ( _f1c6e_.ContainsKey ( -target_con.ID ) && _f1c6e_[-target_con.ID] is FTCircuit ) {
                                                 FTCircuit target_circ = _f1c6e_[-target_con.ID] as FTCircuit;
                                                 if ( target_circ != circ ) {
-                                                    component.connlink._f3431_._f342d_ = _f3184_ ( prj, target_con, target_circ );
+                                                    component.connlink.source._f342d_ = _f3184_ ( prj, target_con, target_circ );
                                                 } else {
-                                                    component.connlink._f3431_._f342d_ = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
+                                                    component.connlink.source._f342d_ = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
                                                 }
-                                                component.connlink._f3431_._f342b_ = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
-                                                component.connlink._f3431_._f342c_ = target_circ._f2e25_;
+                                                component.connlink.source._f342b_ = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
+                                                component.connlink.source._f342c_ = target_circ._f2e25_;
                                             }
                                         }
                                     } else {
-                                        if ( component.connlink._f3432_._f342e_ == null || component.connlink._f3432_._f342e_.Length != safeties.Count ) {
-                                            component.connlink._f3432_._f342e_ = new long[safeties.Count];
+                                        if ( component.connlink.destination._f342e_ == null || component.connlink.destination._f342e_.Length != safeties.Count ) {
+                                            component.connlink.destination._f342e_ = new long[safeties.Count];
                                         }
                                         
-                                        for ( int n = 0; n < component.connlink._f3432_._f342e_.Length; n++ ) {
-                                            if ( component.connlink._f3432_._f342e_[n] != safeties[n].ID ) {
+                                        for ( int n = 0; n < component.connlink.destination._f342e_.Length; n++ ) {
+                                            if ( component.connlink.destination._f342e_[n] != safeties[n].ID ) {
                                                 component.changed = _f251_ = true;
-                                                component.connlink._f3432_._f342e_[n] = safeties[n].ID;
+                                                component.connlink.destination._f342e_[n] = safeties[n].ID;
                                             }
-                                            if ( component.connlink._f3432_._f10db_ == safeties[n].ID ) {
+                                            if ( component.connlink.destination._f10db_ == safeties[n].ID ) {
                                                 target_con = safeties[n];
                                             }
                                         }
                                         if ( safeties.Count == 1 ) {
                                             target_con = safeties[0];
                                         }
-                                        if ( target_con == null && !string.IsNullOrEmpty ( component.connlink._f3432_._f342d_ ) ) {
-                                            target_con = _f3185_ ( _f1c6e_, references, component.connlink._f3432_._f342d_, safeties );
+                                        if ( target_con == null && !string.IsNullOrEmpty ( component.connlink.destination._f342d_ ) ) {
+                                            target_con = _f3185_ ( _f1c6e_, references, component.connlink.destination._f342d_, safeties );
                                         }
                                         if ( target_con != null ) {
-                                            component.connlink._f3432_._f10db_ = target_con.ID;
-                                            component.connlink._f3432_.target = target_con.designation;
+                                            component.connlink.destination._f10db_ = target_con.ID;
+                                            component.connlink.destination.target = target_con.designation;
                                             if ( _f1c6e_.ContainsKey ( -target_con.ID ) && _f1c6e_[-target_con.ID] is FTCircuit ) {
                                                 FTCircuit target_circ = _f1c6e_[-target_con.ID] as FTCircuit;
                                                 if ( target_circ != circ ) {
-                                                    component.connlink._f3432_._f342d_ = _f3184_ ( prj, target_con, target_circ );
+                                                    component.connlink.destination._f342d_ = _f3184_ ( prj, target_con, target_circ );
                                                 } else {
-                                                    component.connlink._f3432_._f342d_ = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
+                                                    component.connlink.destination._f342d_ = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
                                                 }
-                                                component.connlink._f3432_._f342b_ = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
-                                                component.connlink._f3432_._f342c_ = target_circ._f2e25_;
+                                                component.connlink.destination._f342b_ = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
+                                                component.connlink.destination._f342c_ = target_circ._f2e25_;
                                             }
                                         }
                                     }
@@ -559,11 +559,11 @@ namespace FTLib
                         // that falls into the same slot can still fill it again.
                         if ( unassigned ) {
                             if ( safety_level == 0 ) {
-                                component.connlink._f3431_._f342e_ = null;
-                                component.connlink._f3431_.target = null;
+                                component.connlink.source._f342e_ = null;
+                                component.connlink.source.target = null;
                             } else {
-                                component.connlink._f3432_._f342e_ = null;
-                                component.connlink._f3432_.target = null;
+                                component.connlink.destination._f342e_ = null;
+                                component.connlink.destination.target = null;
                             }
                         }
                         // The index advances once per connector, whether or not a safety was

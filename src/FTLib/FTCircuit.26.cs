@@ -167,14 +167,14 @@ namespace FTLib
                 {
                     if (comp.TerminalStrip != null && comp.TerminalStrip.terminals != null)
                     {
-                        foreach (FTComponent._c1b7_._c1b8_ term in comp.TerminalStrip.terminals)
+                        foreach (FTComponent.Symbol.Terminal term in comp.TerminalStrip.terminals)
                         {
                             // Zero or negative ids mean the terminal is unassigned and are skipped
                             // by the duplicate check.
-                            if (term._fd30_ > 0)
+                            if (term.terminal_id > 0)
                             {
                                 // has already been occured once? => duplicated terminal
-                                if (terminalIDs.Contains(term._fd30_))
+                                if (terminalIDs.Contains(term.terminal_id))
                                 {
                                     // store duplicated terminal for reference removal
                                     if (!terminalStripMapping.ContainsKey(comp.ID))
@@ -182,14 +182,14 @@ namespace FTLib
                                         terminalStripMapping.Add(comp.ID, new HashSet<long>());
                                     }
                                     HashSet<long> mappedResources = terminalStripMapping[comp.ID];
-                                    if (!mappedResources.Contains(term._fd30_))
+                                    if (!mappedResources.Contains(term.terminal_id))
                                     {
-                                        mappedResources.Add(term._fd30_);
+                                        mappedResources.Add(term.terminal_id);
                                     }
                                 }
                                 else
                                 {
-                                    terminalIDs.Add(term._fd30_);
+                                    terminalIDs.Add(term.terminal_id);
                                 }
                             }
                         }
@@ -207,19 +207,19 @@ namespace FTLib
                             // duplicated entries, reset reference and add terminal strip to clone dict for replacement
                             HashSet<long> ctrlSet = terminalStripMapping[comp.ID];
                             int iTermIdx = 0;
-                            foreach (FTComponent._c1b7_._c1b8_ term in comp.TerminalStrip.terminals)
+                            foreach (FTComponent.Symbol.Terminal term in comp.TerminalStrip.terminals)
                             {
                                 // The counter is one-based and counts every terminal, so a reset
                                 // terminal gets its position in the strip, e.g. the third terminal
                                 // gets "3".
                                 iTermIdx++;
-                                if (ctrlSet.Contains(term._fd30_))
+                                if (ctrlSet.Contains(term.terminal_id))
                                 {
                                     // resetting all settings of this terminal
-                                    term._fd30_ = 0;
-                                    term._f3900_ = true;
-                                    term._fd3e_ = null;
-                                    term._f38ff_ = iTermIdx.ToString();
+                                    term.terminal_id = 0;
+                                    term.enabled = true;
+                                    term.name = null;
+                                    term.label = iTermIdx.ToString();
                                     comp.changed = changed = true;
                                     // The strip is recorded so later lookups use this reset
                                     // instance instead of the one from the project scan.
@@ -245,9 +245,9 @@ namespace FTLib
                             }
                             if (terminalStrip.TerminalStrip != null && terminalStrip.TerminalStrip.terminals != null)
                             {
-                                foreach (FTComponent._c1b7_._c1b8_ term in terminalStrip.TerminalStrip.terminals)
+                                foreach (FTComponent.Symbol.Terminal term in terminalStrip.TerminalStrip.terminals)
                                 {
-                                    if (term._fd30_ == comp2.ID)
+                                    if (term.terminal_id == comp2.ID)
                                     {
                                         if (comp2.connlink == null)
                                         {

@@ -434,7 +434,7 @@ public partial class FTCircuit
 				if (designation == s) // find an exact match
 					{
 					// prefer Signal Terminal strips with designation name / ID matches
-					if (index < 0 || (comp.TerminalStrip._f3901_(tsd_id) >= 0))
+					if (index < 0 || (comp.TerminalStrip.IndexOfTerminal(tsd_id) >= 0))
 						{
 						index = index_found;
 						}

@@ -762,7 +762,7 @@ namespace FTLib
                 // Text components carry no connectors and are skipped.
                 if (comp.ObjType == FTObject.ObjectType.Text)
                     continue;
-                foreach (FTConnector connector in comp._f396a_(connectorBuffer))
+                foreach (FTConnector connector in comp.GetInfoConnectors(connectorBuffer))
                     connectors.Add(connector.ID, connector);
             }
             if (worker != null && worker.CancellationPending)
@@ -934,7 +934,7 @@ namespace FTLib
                             continue;
                         if (worker != null && worker.CancellationPending)
                             return null;
-                        foreach (FTConnector connector in comp._f396a_(connectorBuffer))
+                        foreach (FTConnector connector in comp.GetInfoConnectors(connectorBuffer))
                         {
                             if (connector._f39a5_ != null && connector._f39a5_._f398a_ > 0 &&
                                 objectIds.ContainsKey(connector._f39a5_._f398a_))
@@ -969,7 +969,7 @@ namespace FTLib
             // link resolution below.
             _f3026_(comps, ref_circ, prj, objectIds, references, ref anyChanged, worker);
             SharedResources.ReleaseTempFile("references", false);
-            RefreshContactDesignations(comps, ref_circ, prj, objectIds, references, ref anyChanged, worker);
+            _f3027_(comps, ref_circ, prj, objectIds, references, ref anyChanged, worker);
             SharedResources.ReleaseTempFile("static tables", false);
             // Static tables indexed by their group ID, so grouped texts can tell whether they sit
             // inside a table cell.
@@ -1064,7 +1064,7 @@ namespace FTLib
                                             string oldText = textComp.GraphProps.text_box.variableLines[i],
                                                 newText = oldText;
                                             string[][] parts =
-                                                FTComponent.ComponentGraphics.FTTextBox._f35a1_(
+                                                FTComponent.ComponentGraphics.FTTextBox.SplitOnCharQuoted(
                                                     oldText, textSeparator);
                                             // Part IDs are only applied when the parsed part count
                                             // matches the stored ID count, so a text edited to a

@@ -438,7 +438,7 @@ namespace FTLib
                         {
                             // When _f34ff_ is set and the connector returned by _f3984_ is
                             // unconnected, that connector is hidden.
-                            if ((comp._f34ff_) && (conn == comp._f3984_()) && (conn.connection == null))
+                            if ((comp._f34ff_) && (conn == comp.GetAnalogueTextConnector()) && (conn.connection == null))
                             {
                                 conn.GraphProps.visible = false;
                             }

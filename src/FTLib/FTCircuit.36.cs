@@ -245,7 +245,7 @@ namespace FTLib {
 				}
 
 				if (!FTCompare.IsEqual(_fea7_, 1f)) {
-					component.GraphProps._f3575_(_fea7_, false, true);
+					component.GraphProps.ScaleGraphics(_fea7_, false, true);
 				}
 
 				component._f1247_ = false;

@@ -446,25 +446,25 @@ namespace FTLib
 								}
 							}
 						}
-						bool flag4 = ftcomponent12.Jumper != null;
+						bool flag4 = ftcomponent12._e164_ != null;
 						if (flag4)
 						{
 							try
 							{
-								for (int m = 0; m < ftcomponent12.Jumper.connector_ids.Length; m++)
+								for (int m = 0; m < ftcomponent12._e164_._f393d_.Length; m++)
 								{
-									long num8 = ftcomponent12.Jumper.connector_ids[m];
+									long num8 = ftcomponent12._e164_._f393d_[m];
 									// Each slot is cleared first, so a jumper connector outside
 									// the copied set ends up as 0 rather than keeping the
 									// original's ID.
-									ftcomponent12.Jumper.connector_ids[m] = 0L;
+									ftcomponent12._e164_._f393d_[m] = 0L;
 									bool flag5 = hashtable.ContainsKey(num8);
 									if (flag5)
 									{
 										object obj10 = hashtable[num8];
 										if (obj10 is FTConnector && ((FTConnector)obj10)._f34bf_ != null)
 										{
-											ftcomponent12.Jumper.connector_ids[m] = ((FTConnector)obj10)._f34bf_.ID;
+											ftcomponent12._e164_._f393d_[m] = ((FTConnector)obj10)._f34bf_.ID;
 										}
 									}
 								}
@@ -473,7 +473,7 @@ namespace FTLib
 							{
 								// On any failure the array is replaced with three zero IDs,
 								// discarding every mapping already made.
-								ftcomponent12.Jumper.connector_ids = new long[3];
+								ftcomponent12._e164_._f393d_ = new long[3];
 							}
 						}
 					}

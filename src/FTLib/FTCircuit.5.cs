@@ -744,7 +744,7 @@ namespace FTLib
                             var xmlin = new XMLInOut(_f12fb_);
                             xmlin.program_name = SharedResources.LastFileName;
                             xmlin._f4757_ = true;
-                            FTCircuit cir = xmlin._f48e2_(myFileName, null);
+                            FTCircuit cir = xmlin.Import_FT2(myFileName, null);
                             if (cir != null)
                                 History[level].Components = cir.Components;
                             // Deletion happens even when reading returned null, so an unreadable
@@ -1083,7 +1083,7 @@ namespace FTLib
                     {
                         foreach (var lc in Components)
                         {
-                            if (lc.GraphProps.text_box != null && lc.GraphProps.text_box._f35b9_ && lc.GraphProps.text_box._f35ae_ != null)
+                            if (lc.GraphProps.text_box != null && lc.GraphProps.text_box.IsFlexList && lc.GraphProps.text_box._f35ae_ != null)
                             {
                                 return true;
                             }

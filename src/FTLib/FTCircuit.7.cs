@@ -559,8 +559,8 @@ public partial class FTCircuit
               string outerXml = xmlDocument.OuterXml;
               XMLInOut xmlInOut = new XMLInOut(ref_circ._f12fb_);
               string converted = FTCircuit._f1b45_(outerXml);
-              xmlInOut._f477d_(Encoding.UTF8.GetBytes(converted));
-              FTCircuit rulerCircuit = xmlInOut._f48e2_((string) null, (string) null);
+              xmlInOut.open_stream(Encoding.UTF8.GetBytes(converted));
+              FTCircuit rulerCircuit = xmlInOut.Import_FT2((string) null, (string) null);
               // Exactly one component is expected from the generated XML. Its first layer's
               // primitives and its extent replace the ruler's. Otherwise the first layer is passed
               // to _f36f6_.

@@ -223,7 +223,7 @@ namespace FTLib
                         // connector order; for example the third one gets X3, or M3 and 3M
                         // depending on numbers_first.
                         int cnt = 0;
-                        foreach (FTConnector conn in comp._f396b_(all_conns))
+                        foreach (FTConnector conn in comp.GetSortedConnectors(all_conns))
                         {
                             if (conn._f39a5_ != null && conn._f39a5_._f10db_ > 0 && altered_connectors.ContainsKey(conn._f39a5_._f10db_))
                             {
@@ -414,14 +414,14 @@ namespace FTLib
                                         designationFormat = SharedResources.CustomTemplateFileName;
                                     }
                                 }
-                                designation = FTComponent.DetailedDesignation._f38e2_(designationFormat
+                                designation = FTComponent.DetailedDesignation.FormatString(designationFormat
                                 , cm_base,
                                     pr_base,
-                                    comp._f340c_._f9de_,
+                                    comp._f340c_.description,
                                     comp._f340c_.inherited_object,
-                                    comp._f340c_._f38d9_,
+                                    comp._f340c_.cm_pre,
                                     modified_designation,
-                                    comp._f340c_._f38db_,
+                                    comp._f340c_.cm_post,
                                     co_base, null, _f2d86_
                                     ,
                                     comp._f2f1_);
@@ -530,14 +530,14 @@ namespace FTLib
                                                         if (temp_par.Length > 0)
                                                             modified_designation = temp_par;
                                                     }
-                                                    designation = FTComponent.DetailedDesignation._f38e2_(designationFormat,
+                                                    designation = FTComponent.DetailedDesignation.FormatString(designationFormat,
                                                         comp._f340c_.in_id,
                                                         comp._f340c_.circ_id,
-                                                        comp._f340c_._f9de_,
+                                                        comp._f340c_.description,
                                                         comp._f340c_.inherited_object,
-                                                        comp._f340c_._f38d9_,
+                                                        comp._f340c_.cm_pre,
                                                         modified_designation,
-                                                        comp._f340c_._f38db_,
+                                                        comp._f340c_.cm_post,
                                                         comp._f340c_.loc_id
                                                         , null,
                                                         _f2d86_
@@ -558,14 +558,14 @@ namespace FTLib
                                         if (!is_own_designation && comps_by_id.TryGetValue(comp._f340c_.designation_id, out FTComponent fam))
                                         {
                                             comp._f340c_.inherited_object = fam._f340c_;
-                                            designation = FTComponent.DetailedDesignation._f38e2_(designationFormat
+                                            designation = FTComponent.DetailedDesignation.FormatString(designationFormat
                                             , comp._f340c_.in_id,
                                                 comp._f340c_.circ_id,
-                                                comp._f340c_._f9de_,
+                                                comp._f340c_.description,
                                                 comp._f340c_.inherited_object,
-                                                comp._f340c_._f38d9_,
+                                                comp._f340c_.cm_pre,
                                                 modified_designation = cf + (i - 1),
-                                                comp._f340c_._f38db_,
+                                                comp._f340c_.cm_post,
                                                 comp._f340c_.loc_id
                                                 , null,
                                                 _f2d86_, comp._f2f1_);
@@ -588,28 +588,28 @@ namespace FTLib
                                         while (true)
                                         {
                                             if (numbers_first)
-                                                designation = FTComponent.DetailedDesignation._f38e2_(designationFormat,
+                                                designation = FTComponent.DetailedDesignation.FormatString(designationFormat,
                                                 comp._f340c_.in_id,
                                                     comp._f340c_.circ_id,
-                                                    comp._f340c_._f9de_,
+                                                    comp._f340c_.description,
                                                     comp._f340c_.inherited_object,
-                                                    comp._f340c_._f38d9_,
+                                                    comp._f340c_.cm_pre,
                                                     modified_designation = (i - 1) + cf,
-                                                    comp._f340c_._f38db_,
+                                                    comp._f340c_.cm_post,
                                                     comp._f340c_.loc_id
                                                     , null,
                                                     _f2d86_
                                                     ,
                                                     comp._f2f1_);
                                             else
-                                                designation = FTComponent.DetailedDesignation._f38e2_(designationFormat,
+                                                designation = FTComponent.DetailedDesignation.FormatString(designationFormat,
                                                 comp._f340c_.in_id,
                                                     comp._f340c_.circ_id,
-                                                    comp._f340c_._f9de_,
+                                                    comp._f340c_.description,
                                                     comp._f340c_.inherited_object,
-                                                    comp._f340c_._f38d9_,
+                                                    comp._f340c_.cm_pre,
                                                     modified_designation = cf + (i - 1),
-                                                    comp._f340c_._f38db_,
+                                                    comp._f340c_.cm_post,
                                                     comp._f340c_.loc_id
                                                     , null,
                                                     _f2d86_

@@ -55,6 +55,27 @@ namespace FTLib
 
         public List<string> formats = new List<string>(new string[] { "PNG" });
 
+        // Settings the export list file carries (XMLInOut.23 reads, XMLInOut.24 writes them; only values that
+        // differ from a new configuration's are written). Named after their file tags.
+        public bool scale_percent = false;          // "scale-percent"
+        public bool scale_pixel = false;            // "scale-pixel"
+        public bool scale_mm = false;               // "scale-mm"
+        public bool strain_line_caps = false;       // "strain-line-caps"
+        public bool strain_text = false;            // "strain-text"
+        public bool abs_font_size = false;          // "abs-font-size"
+        public bool round_line_ends = false;        // "round-line-ends"
+        public bool override_text_settings = false; // "override-text-settings"
+        public bool override_line_settings = false; // "override-line-settings"
+        public bool short_connector_pins = false;   // "short-connector-pins"
+        public bool smart_text_placement = false;   // "smart-text-placement"
+        public int scale_x = 0;                     // "scale-x"
+        public int scale_y = 0;                     // "scale-y"
+        public int pixel_width = 0;                 // "pixel-w"
+        public int pixel_height = 0;                // "pixel-h"
+        public int mm_width = 0;                    // "mm-w"
+        public int mm_height = 0;                   // "mm-h"
+        public int color_depth = 0;                 // "color-depth"
+
         public ExportConfiguration(string descr)
         {
             description = descr;

@@ -993,6 +993,15 @@ namespace FTLib
             return Math.Abs(x - y) < 0.0001;
         }
 
+        /// <summary>
+        /// Compares two strings without regard to case; XMLInOut.21 uses it for image file names
+        /// that differ only in upper and lower case.
+        /// </summary>
+        public static bool IsEqual(string a, string b)
+        {
+            return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
+        }
+
         public static bool IsEqual(PointD a, PointD b)
         {
             return Math.Abs(a.X - b.X) < 0.0001 && Math.Abs(a.Y - b.Y) < 0.0001;

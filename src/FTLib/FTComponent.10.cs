@@ -314,8 +314,8 @@ namespace FTLib
                     _f3824_(rotation, center_x, center_y, true);
                 if (_f38a6_)
                 {
-                    GraphProps._f3540_ *= GraphProps.scale_x;
-                    GraphProps._f3541_ *= GraphProps.scale_y;
+                    GraphProps.orig_scale_x *= GraphProps.scale_x;
+                    GraphProps.orig_scale_y *= GraphProps.scale_y;
                 }
 
                 // The scale is folded into the new extent, so the factors reset to 1 and _f3531_

@@ -345,13 +345,13 @@ namespace FTLib
 		public string _f3418_(FTCircuit ref_circ, FTProject prj)
 		{
 			if (this._f38f3_(ref_circ, prj))
-				return this._f340c_.loc_id;
+				return this._f340c_.circ_id;
 			try
 			{
 				if (this._f340c_.blueprint_object)
 				{
-					if (!this._f340c_.inherited_loc)
-						return this._f340c_.loc_id;
+					if (!this._f340c_.inherited_circ)
+						return this._f340c_.circ_id;
 					long num = this._f9c3_ > 0L ? this._f9c3_ : this._f340c_.designation_id;
 					if (num > 0L && num != this.ID)
 					{
@@ -373,13 +373,13 @@ namespace FTLib
 		public string _f3419_(FTCircuit ref_circ, FTProject prj)
 		{
 			if (this._f38f3_(ref_circ, prj))
-				return this._f340c_.circ_id;
+				return this._f340c_.loc_id;
 			try
 			{
 				if (this._f340c_.blueprint_object)
 				{
-					if (!this._f340c_.inherited_circ)
-						return this._f340c_.circ_id;
+					if (!this._f340c_.inherited_loc)
+						return this._f340c_.loc_id;
 					long num = this._f9c3_ > 0L ? this._f9c3_ : this._f340c_.designation_id;
 					if (num > 0L && num != this.ID)
 					{
@@ -484,9 +484,9 @@ namespace FTLib
 			// are restored afterwards even when building fails, because the catch swallows the
 			// error.
 			long savedRefId = this._f340c_.designation_id;
-			string savedRefText = this._f340c_._f9de_;
+			string savedRefText = this._f340c_.description;
 			this._f340c_.designation_id = 0L;
-			this._f340c_._f9de_ = "";
+			this._f340c_.description = "";
 			string result = this._f340c_.cm_id;
 			FTComponent.DetailedDesignation detailedDesignation = this._f340c_.inherited_object;
 			if (show_only_con_designation)
@@ -500,7 +500,7 @@ namespace FTLib
 			}
 			this._f340c_.inherited_object = detailedDesignation;
 			this._f340c_.designation_id = savedRefId;
-			this._f340c_._f9de_ = savedRefText;
+			this._f340c_.description = savedRefText;
 			return result;
 		}
 

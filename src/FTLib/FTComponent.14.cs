@@ -266,10 +266,10 @@ namespace FTLib
                     // to the top edge.
                     bool LabelOut130 =
                         (this.text_box.TerminalAssignmentDiagram != null && this.text_box.TerminalAssignmentDiagram.show_in_cc_fg)
-                        || (this.text_box.CableList != null && this.text_box.CableList._f246_)
+                        || (this.text_box.CableList != null && this.text_box.CableList.show_in_cc_fg)
                         || (this.text_box.CableMap != null && this.text_box.CableMap.show_in_cc_fg)
-                        || (this.text_box.SwitchingElementsTable != null && this.text_box.SwitchingElementsTable._f246_)
-                        || (this.text_box.ConnectionList != null && this.text_box.ConnectionList._f246_)
+                        || (this.text_box.SwitchingElementsTable != null && this.text_box.SwitchingElementsTable.show_in_cc_fg)
+                        || (this.text_box.ConnectionList != null && this.text_box.ConnectionList.show_in_cc_fg)
                         || (this.text_box._f35ae_ != null && this.text_box._f35ae_.definition._f5dbb_._f622a_)
                         || (this.text_box._f35ad_ != null && this.text_box._f35ad_.show_in_cc_fg);
                     SmLabel = LabelOut130;
@@ -302,10 +302,10 @@ namespace FTLib
                     // alignment over left for the x axis.
                     bool LabelOut130 =
                         (this.text_box.TerminalAssignmentDiagram != null && this.text_box.TerminalAssignmentDiagram.header_visible)
-                        || (this.text_box.CableList != null && this.text_box.CableList._f245_)
+                        || (this.text_box.CableList != null && this.text_box.CableList.header_visible)
                         || (this.text_box.CableMap != null && this.text_box.CableMap.header_visible)
-                        || (this.text_box.SwitchingElementsTable != null && this.text_box.SwitchingElementsTable._f245_)
-                        || (this.text_box.ConnectionList != null && this.text_box.ConnectionList._f245_)
+                        || (this.text_box.SwitchingElementsTable != null && this.text_box.SwitchingElementsTable.header_visible)
+                        || (this.text_box.ConnectionList != null && this.text_box.ConnectionList.header_visible)
                         || (this.text_box._f35ae_ != null && this.text_box._f35ae_.definition._f5dbb_._f6229_)
                         || (this.text_box._f35ad_ != null && this.text_box._f35ad_.header_visible);
                     LabelOut130Dn = LabelOut130;

@@ -325,6 +325,12 @@ namespace FTLib
 				public bool _f35b2_ = false;
 				// Measuring cache of the line drawing (_s2d_._f3644_ fills it; Clone starts a new one).
 				public _s2b_ _f35c3_;
+				// RTF renderer of an RTF box (IsRtf), made on first draw; Clone leaves the copy without one.
+				public FTPreviewer _f35af_ = null;
+				// Read and written as "auto-size" (written only when false): the box follows its text.
+				public bool _f359d_ = true;
+				// Read and written as "ident": the box's own translation-table ident.
+				public string _f2276_ = null;
 				public FTCircuit.CableList CableList = null;
 				public FTCircuit.ConnectionList ConnectionList = null;
 				public FTCircuit.SwitchingElementsTable SwitchingElementsTable = null;

@@ -284,8 +284,8 @@ namespace FTLib
                                 if (_f35af_ == null)
                                 {
                                     bool has_borders = lines[0].Contains(@"\brdrs\cellx");
-                                    _f35af_ = new _c24d_((int)box_width, (int)box_height, has_borders);
-                                    _f35af_._f42ad_(lines[0]);
+                                    _f35af_ = new FTPreviewer((int)box_width, (int)box_height, has_borders);
+                                    _f35af_.renderString(lines[0]);
                                 }
 
                                 // Below 96 dpi the last argument is true; otherwise it is false.
@@ -414,8 +414,8 @@ namespace FTLib
                                     if (_f35af_ == null)
                                     {
                                         bool has_borders = lines[0].Contains(@"\brdrs\cellx");
-                                        _f35af_ = new _c24d_((int)box_width, (int)box_height, has_borders);
-                                        _f35af_._f42ad_(lines[0]);
+                                        _f35af_ = new FTPreviewer((int)box_width, (int)box_height, has_borders);
+                                        _f35af_.renderString(lines[0]);
                                     }
 
                                     _f35af_.zoom(zoom, false);
@@ -424,16 +424,16 @@ namespace FTLib
                                     // _f42a3_ and reused. It is rendered once at the target dpi,
                                     // with white turned transparent so that the background shows
                                     // through.
-                                    if (_f35af_._f42a3_ != null)
+                                    if (_f35af_.cachedPrintImage != null)
                                     {
-                                        g2.DrawImage(_f35af_._f42a3_, (int)(text_x * zoom), (int)(text_y * zoom));
+                                        g2.DrawImage(_f35af_.cachedPrintImage, (int)(text_x * zoom), (int)(text_y * zoom));
                                     }
                                     else
                                     {
-                                        Bitmap rtf_bitmap = _f35af_._f42bc_(g.DpiX, g.DpiY);
+                                        Bitmap rtf_bitmap = _f35af_.getBitmap(g.DpiX, g.DpiY);
                                         rtf_bitmap.MakeTransparent(Color.White);
                                         g2.DrawImage(rtf_bitmap, (int)(text_x * zoom), (int)(text_y * zoom));
-                                        _f35af_._f42a3_ = rtf_bitmap;
+                                        _f35af_.cachedPrintImage = rtf_bitmap;
                                     }
                                 }
                                 else

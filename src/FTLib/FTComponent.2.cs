@@ -328,10 +328,10 @@ namespace FTLib
         ~FTComponent()
         {
             if(GraphProps != null && GraphProps.text_box != null && GraphProps.text_box._f35af_ != null &&
-                GraphProps.text_box._f35af_._f42a3_ != null)
+                GraphProps.text_box._f35af_.cachedPrintImage != null)
             {
-                GraphProps.text_box._f35af_._f42a3_.Dispose();
-                GraphProps.text_box._f35af_._f42a3_ = null;
+                GraphProps.text_box._f35af_.cachedPrintImage.Dispose();
+                GraphProps.text_box._f35af_.cachedPrintImage = null;
             }
         }
 

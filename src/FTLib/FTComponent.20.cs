@@ -321,7 +321,7 @@ namespace FTLib
                     public bool AddText(PointD p, string fnt_name, FontStyle attribs, double height,
                         ADJUSTMENTTYPE hadj, ADJUSTMENTTYPE vadj, double rot_ang,
                         Color fg_color, Color fill_color, string[] txt) => AddText(p, fnt_name, attribs, height,
-                        _f3561_(hadj), _f3562_(vadj), rot_ang, 1.0, 1.0, fg_color, fill_color, txt, 0L);
+                        ToHorizontalAdjustment(hadj), ToVerticalAdjustment(vadj), rot_ang, 1.0, 1.0, fg_color, fill_color, txt, 0L);
 
                     /// <summary>
                     /// Stores a marker: only a point, a colour and a comment string are kept.

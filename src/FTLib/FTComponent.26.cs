@@ -132,6 +132,10 @@ public partial class FTComponent : FTObject, IEnumerable {
 		public DesignatingSystem designating_system = DesignatingSystem.Standard;
 
 		public bool blueprint_object = false;
+		// Read and written as "suppress-inherited" (written only when false); FormatDesignation takes it as isShowingInherited.
+		public bool _f319f_ = true;
+		// Read and written as "parent-object" (written when not empty).
+		public string _f1ca4_ = null;
 		public bool show_blueprint_object = true;
 
 		public DetailedDesignation Clone () {

@@ -619,7 +619,7 @@ namespace FTLib
 
 				if (withPrice)
 					component.DKI.SetAttribute(FTConst.DKIListPriceUnitEUR, SharedResources._f3379_(FTConst.DKIListPriceUnitEUR, lang, false),
-						_c22a_.Price(dbs._f4883_, SharedResources._f3379_("~DKIOnRequest", lang, false)), "");
+						FloatFormat.Price(dbs._f4883_, SharedResources._f3379_("~DKIOnRequest", lang, false)), "");
 
 				// If the global flag is set, no catalogue value is given and ident1 is present,
 				// ident1 takes the place of the type.

@@ -50,7 +50,7 @@ namespace FTLib
     public string _f34ed_ = null; // External reference identifier
     public bool _f34ee_ = false; // Helper for interpreters
     public bool _f34ef_ = false;  // Is this a circuit terminal?
-    public _c1a1_ _f350c_ = null; // Circuit -> Delivery terminal assignments
+    public TableInfo _f350c_ = null; // Circuit -> Delivery terminal assignments
     public string _f352a_ = null; // Link attribute name when this is a plug/socket
     /// <summary>
     /// -1 means no target; the value is valid only while _f9c3_ &gt; 0.

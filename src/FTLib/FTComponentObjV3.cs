@@ -67,7 +67,7 @@ public partial class FTComponent : FTObject, IEnumerable
                                     // The direction flag is set per line, but MeasureString is
                                     // called without stringFormat, so the flag has no effect on
                                     // the widths measured here.
-                                    if (_c22e_.IsAnyCharacterRightToLeft(str_line))
+                                    if (StringUtil.IsAnyCharacterRightToLeft(str_line))
                                         stringFormat.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
                                     else
                                         stringFormat.FormatFlags &= ~StringFormatFlags.DirectionRightToLeft;
@@ -458,7 +458,7 @@ public partial class FTComponent : FTObject, IEnumerable
                                                 // Right-to-left text swaps Left and Right alignment,
                                                 // so the text keeps to the side its reading
                                                 // direction expects.
-                                                if (_c22e_.IsAnyCharacterRightToLeft(picture))
+                                                if (StringUtil.IsAnyCharacterRightToLeft(picture))
                                                 {
                                                     stringFormat.FormatFlags |= StringFormatFlags.DirectionRightToLeft;
                                                     if (halign == ComponentGraphics._f354f_.Left)

@@ -102,7 +102,7 @@ namespace FTLib {
       try {
         if( _f1030_ != null && File.Exists( _f1030_ ) ) {
           XMLInOut xml_inout = new XMLInOut( _f12fb_ );
-          FTCircuit circuit = xml_inout._f48e2_( _f1030_, null, sym_lib_graphics, false, null );
+          FTCircuit circuit = xml_inout.Import_FT2( _f1030_, null, sym_lib_graphics, false, null );
           if( circuit != null ) {
             circuit._f2e56_( 1.0d, false );
             circuit = _f3bf7_( circuit );
@@ -121,7 +121,7 @@ namespace FTLib {
                       var sym_spec = SharedResources.SymbolSpecification[sym_name];
                       FTComponent.DesignatingSystem des_sys = sym_spec.designating_system;
                       comp.DKI.sym_name = sym_name;
-                      if( des_sys != FTComponent.DesignatingSystem.Default ) {
+                      if( des_sys != FTComponent.DesignatingSystem.Standard ) {
                         comp._f340c_.designating_system = des_sys;
                         comp._f340c_.blueprint_object = true;
                         comp.designation = comp._f340c_.cm_id = sym_spec.designation;

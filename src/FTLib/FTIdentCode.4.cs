@@ -12,7 +12,7 @@ namespace FTLib
     {
 
         // Create set of Schematic components from their symbol designation print listing
-        public FTCircuit.ComponentList<FTComponent> CreateSymbolSet(string symbol_list, bool set_used_layer_debug, out string warnings)
+        public FTCircuit._c15b_<FTComponent> CreateSymbolSet(string symbol_list, bool set_used_layer_debug, out string warnings)
         {
             warnings = "";
             try
@@ -20,7 +20,7 @@ namespace FTLib
                 if (!string.IsNullOrEmpty(symbol_list))
                 {
                     const int max_symbols = 1000;
-                    FTCircuit.ComponentList<FTComponent> symbol_set = new FTCircuit.ComponentList<FTComponent>();
+                    FTCircuit._c15b_<FTComponent> symbol_set = new FTCircuit._c15b_<FTComponent>();
                     StringBuilder layers = new StringBuilder();
 
                     // list lines: row:symbol#count{layers}[connector:symbol:side, ...] ...
@@ -251,7 +251,7 @@ namespace FTLib
                                                     {
                                                         // A deep clone per placement, so repeated symbols
                                                         // don't share objects with the loaded template.
-                                                        FTCircuit.ComponentList<FTComponent> comp_set = symbol.Clone(true, true, true);
+                                                        FTCircuit._c15b_<FTComponent> comp_set = symbol.Clone(true, true, true);
                                                         symbol_set.AddRange(comp_set);
 
                                                         // count components and designations
@@ -304,7 +304,7 @@ namespace FTLib
                                                                                 {
                                                                                     if (cb.ConnectorName == c_name)
                                                                                     {
-                                                                                        FTCircuit.ComponentList<FTComponent> con_sym_clone = con_symbol.Clone(true, true, true);
+                                                                                        FTCircuit._c15b_<FTComponent> con_sym_clone = con_symbol.Clone(true, true, true);
 
                                                                                         // rotate for connection
                                                                                         foreach (FTComponent cs in con_sym_clone)
@@ -395,7 +395,7 @@ namespace FTLib
                                                         // create dummy composite, to keep symbol composition together
                                                         FTComponent comp = snum < 2 ? comp_set[0] : new FTComponent(FTObject.ObjectType.Composite)
                                                         {
-                                                            Members = new FTCircuit.ComponentList<FTComponent>(comp_set.Count, comp_set.Owner)
+                                                            Members = new FTCircuit._c15b_<FTComponent>(comp_set.Count, comp_set._fea7_)
                                                         };
                                                         if (snum >= 2)
                                                         {
@@ -403,7 +403,7 @@ namespace FTLib
                                                             {
                                                                 if (c.ParentComponent == null && c.GroupParent == null)
                                                                 {
-                                                                    FTCircuit.ComponentList<FTComponent> fan_com = c.GetAttachedComponents();
+                                                                    FTCircuit._c15b_<FTComponent> fan_com = c.GetAttachedComponents();
                                                                     fan_com.Add(c);
                                                                     comp.Members.AddRange(fan_com);
                                                                 }
@@ -717,7 +717,7 @@ namespace FTLib
                         else
                         {
                             FTComponent comp = new FTComponent(FTObject.ObjectType.Composite); comp.IsGroup = true;
-                            FTCircuit.ComponentList<FTComponent> comps = new FTCircuit.ComponentList<FTComponent>();
+                            FTCircuit._c15b_<FTComponent> comps = new FTCircuit._c15b_<FTComponent>();
                             foreach (FTComponent c in symbol_set)
                             {
                                 if (c.IsTopLevel && (c.GroupParent == null))

@@ -197,8 +197,8 @@ namespace FTLib
                     proj._f4295_();
 
                     XMLInOut xio = new XMLInOut(ftkb);
-                    xio._f32ec_ = AppName; // artnam
-                    xio._f1cba_ = remark; // remark
+                    xio.program_name = AppName; // artnam
+                    xio.file_version = remark; // remark
                     xio._f495c_(shead, proj, false, null);
                 }
                 if (current_prj_file != null)

@@ -648,7 +648,7 @@ namespace FTLib
                                                         // Ports at Up or Right count as right-hand ports.
                                                         // Every other position, including unknown ones,
                                                         // counts as left.
-                                                        if (con_pos == FTConnector.Pos.Up || con_pos == FTConnector.Pos.Right)
+                                                        if (con_pos == FTConnector.Pos.Top || con_pos == FTConnector.Pos.Right)
                                                         {
                                                             right_conns++;
                                                         }

@@ -543,7 +543,7 @@ namespace FTLib
             }
             if (_f2278_)
             {
-                line.DKI.SetAttribute(FTConst.DKIListPriceUnitEUR, SharedResources._f3379_(FTConst.DKIListPriceUnitEUR, lang, false), FTLib._c22a_.Price(dbs._f4883_, SharedResources._f3379_("~DKIOnRequest", lang, false)), "");
+                line.DKI.SetAttribute(FTConst.DKIListPriceUnitEUR, SharedResources._f3379_(FTConst.DKIListPriceUnitEUR, lang, false), FloatFormat.Price(dbs._f4883_, SharedResources._f3379_("~DKIOnRequest", lang, false)), "");
             }
             line.DKI.SetAttribute(FTConst.DKIType, SharedResources._f3379_(FTConst.DKIType, lang, false), dbs.type, "");
             if (!string.IsNullOrEmpty(dbs.type)) line._f3449_(FTConst.DKIType);
@@ -1158,9 +1158,9 @@ namespace FTLib
         {            
             try
             {
-                if (_f340c_ != null && _f340c_.blueprint_object && !_f340c_.inherited_loc)
+                if (_f340c_ != null && _f340c_.blueprint_object && !_f340c_.inherited_circ)
                 {
-                    return (_f340c_.loc_id);                    
+                    return (_f340c_.circ_id);                    
                 }                    
             }            
             catch
@@ -1172,9 +1172,9 @@ namespace FTLib
         {          
             try
             {
-                if (_f340c_ != null && _f340c_.blueprint_object && !_f340c_.inherited_circ)
+                if (_f340c_ != null && _f340c_.blueprint_object && !_f340c_.inherited_loc)
                 {                    
-                    return (_f340c_.circ_id);
+                    return (_f340c_.loc_id);
                 }
             }
             catch

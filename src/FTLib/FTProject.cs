@@ -1610,7 +1610,7 @@ namespace FTLib
                         // Reloads the page from disk relative to the project directory. If loading
                         // fails, an empty circuit with that name is used, so the result is true
                         // whenever a matching page was found.
-                        FTCircuit new_circ = xin._f48e2_(_f177c_, Path.GetDirectoryName(file_name));
+                        FTCircuit new_circ = xin.Import_FT2(_f177c_, Path.GetDirectoryName(file_name));
                         if (new_circ == null)
                             new_circ = new FTCircuit(_f177c_, _f12fb_);
                         if (new_circ != null)
@@ -2314,11 +2314,11 @@ namespace FTLib
                                         if (!comp_cable_list.ContainsKey(comp.ID))
                                             comp_cable_list[comp.ID] = new List<long>(comp.TerminalStrip.terminals.Length);
                                         List<long> list = comp_cable_list[comp.ID];
-                                        foreach (FTComponent._c1b7_._c1b8_ terminal in comp.TerminalStrip.terminals)
+                                        foreach (FTComponent.Symbol.Terminal terminal in comp.TerminalStrip.terminals)
                                         {
-                                            if (terminal._fd30_ > 0)
+                                            if (terminal.terminal_id > 0)
                                             {
-                                                list.Add(terminal._fd30_);
+                                                list.Add(terminal.terminal_id);
                                             }
                                         }
                                     }
@@ -2327,18 +2327,18 @@ namespace FTLib
                                 {
                                     if(comp.connlink != null)
                                     {
-                                        if (comp.connlink._f3432_._f10db_ > 0 || comp.connlink._f3431_._f10db_ > 0)
+                                        if (comp.connlink.destination._f10db_ > 0 || comp.connlink.source._f10db_ > 0)
                                         {
                                             if (!comp_cable_list.ContainsKey(comp.ID))
                                                 comp_cable_list[comp.ID] = new List<long>(2);
                                             List<long> list = comp_cable_list[comp.ID];
-                                            if (comp.connlink._f3432_._f10db_ > 0)
+                                            if (comp.connlink.destination._f10db_ > 0)
                                             {
-                                                list.Add(comp.connlink._f3432_._f10db_);
+                                                list.Add(comp.connlink.destination._f10db_);
                                             }
-                                            if (comp.connlink._f3431_._f10db_ > 0)
+                                            if (comp.connlink.source._f10db_ > 0)
                                             {
-                                                list.Add(comp.connlink._f3431_._f10db_);
+                                                list.Add(comp.connlink.source._f10db_);
                                             }
                                         }
                                     }
@@ -2448,9 +2448,9 @@ namespace FTLib
                                         {
                                             if (comp_cable_list.ContainsKey(comp.ID))
                                             {
-                                                foreach (FTComponent._c1b7_._c1b8_ term in comp.TerminalStrip.terminals)
+                                                foreach (FTComponent.Symbol.Terminal term in comp.TerminalStrip.terminals)
                                                 {
-                                                    if (term._fd30_ > 0 && comp_cable_list[comp.ID].Contains(term._fd30_))
+                                                    if (term.terminal_id > 0 && comp_cable_list[comp.ID].Contains(term.terminal_id))
                                                     {
                                                         dependent[c.ID] = true;
                                                         break;
@@ -3326,7 +3326,7 @@ namespace FTLib
                 // Otherwise the value is loaded as a circuit file, relative to _f1c73_.
                 if (_f102f_ != null && _f102f_.Length > 0 && File.Exists(_f102f_))
                 {
-                    circ = xin._f48e2_(_f102f_, _f1c73_);
+                    circ = xin.Import_FT2(_f102f_, _f1c73_);
                     if (circ != null)
                     {
                         return circ;

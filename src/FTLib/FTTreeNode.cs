@@ -1801,11 +1801,11 @@ namespace FTLib
 					}
 				}
 				XMLInOut inOut = new XMLInOut ( kb );
-				inOut._f4760_ = ask_for_password;
-				inOut._f4761_ = show_validation_messages;
+				inOut.FTFileEncrypted = ask_for_password;
+				inOut.FTFileInvalid = show_validation_messages;
 				// A ".txt" file skips both loaders and becomes an empty page with that file name.
 				bool is_json_ = Path.GetExtension(file_name).ToLower() == ".txt";
-				FTCircuit c = (is_json_) ? null : inOut._f48e2_(file_name, null);
+				FTCircuit c = (is_json_) ? null : inOut.Import_FT2(file_name, null);
 				if ( c == null && !is_json_)
 				{
 					c = new FTCircuit(file_name, kb);

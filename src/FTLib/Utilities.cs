@@ -32,6 +32,15 @@ namespace FTLib
         public static void Trace(string msg)
         {
         }
+
+        /// <summary>
+        /// The text that FTIdentCode writes to the trace for a caught exception (nothing when empty):
+        /// its type and message.
+        /// </summary>
+        public static string _f3b42_(Exception exc)
+        {
+            return exc == null ? string.Empty : exc.GetType().Name + ": " + exc.Message;
+        }
     }
 
     public static class Util

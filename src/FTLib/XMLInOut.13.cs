@@ -57,14 +57,14 @@ namespace FTLib
             // has been read, because a reference can point forward in the file.
             List<FTComponent.ComponentGraphics> sym_list = new List<FTComponent.ComponentGraphics>();
             FTCircuit._c15b_<FTComponent> components = new FTCircuit._c15b_<FTComponent>();
-            List<FTCircuit.AutoAttribDisplay> display_settings_list = new List<FTCircuit.AutoAttribDisplay>();
+            List<FTCircuit._c15d_> display_settings_list = new List<FTCircuit._c15d_>();
             List<FTComponent.ComponentAttribute> user_attributes = new List<FTComponent.ComponentAttribute>();
             List<FTCircuit.SymbolDefinition> symbol_definitions = new List<FTCircuit.SymbolDefinition>();
 
             Dictionary<string, FTComponent.ComponentGraphics> list_sym_graphics = new Dictionary<string, FTComponent.ComponentGraphics>();
             Dictionary<string, string> list_symbol_definitions = new Dictionary<string, string>();
             Dictionary<string, string> list_subcircuit_definitions = new Dictionary<string, string>();
-            Dictionary<string, FTComponent.ComponentInclude.ComponentData> list_include_data = new Dictionary<string, FTComponent.ComponentInclude.ComponentData>();
+            Dictionary<string, FTComponent._c1ae_._c1af_> list_include_data = new Dictionary<string, FTComponent._c1ae_._c1af_>();
             Dictionary<long, long> group_parent_mapping = new Dictionary<long, long>();
             Dictionary<string, string> local_graphics_files = new Dictionary<string, string>();
             Dictionary<string, FTComponent> list_components = new Dictionary<string, FTComponent>();
@@ -76,10 +76,10 @@ namespace FTLib
             Hashtable line_hash = new Hashtable();
             // Label, parent and connector-label links are recorded while parsing and resolved
             // after all components exist, since a label can appear before its owner.
-            List<ComponentLabelLink> component_label_after_component_list = new List<ComponentLabelLink>();
-            List<ParentLink> parenting_after_component_list = new List<ParentLink>();
-            List<LineLabelLink> line_label_after_component_list = new List<LineLabelLink>();
-            List<ConnectorLabelLink> conn_label_after_component_list = new List<ConnectorLabelLink>();//for conns only: need to assign symbols to labels in second pass
+            List<_s5c_> component_label_after_component_list = new List<_s5c_>();
+            List<_s5d_> parenting_after_component_list = new List<_s5d_>();
+            List<_s5e_> line_label_after_component_list = new List<_s5e_>();
+            List<_s5b_> conn_label_after_component_list = new List<_s5b_>();//for conns only: need to assign symbols to labels in second pass
 
             FTCircuit.PartsListSettingsData parts_list_settings = null;
             FTCircuit c = null;
@@ -90,7 +90,7 @@ namespace FTLib
             bool show_pin_numbers = false;
             bool show_device_tags = true;
             PageSheetData sheet = new PageSheetData();
-            PageExtent extent = new PageExtent();
+            PageMarginData extent = new PageMarginData();
             DesignationFormat designation_format = new DesignationFormat();
             PageDivisionData page_division_data = new PageDivisionData();
             FaultData.Scenario fault_data = new FaultData.Scenario();
@@ -100,7 +100,7 @@ namespace FTLib
             Dictionary<FTConnector, List<FTConnector>> mating_connectors = new Dictionary<FTConnector, List<FTConnector>>();
             // Dock joints are applied at the end by shifting the second component so its connector
             // centre matches the first.
-            List<DockJoint> fluid_draw_V4_joints = new List<DockJoint>();
+            List<_c26f_> fluid_draw_V4_joints = new List<_c26f_>();
 
             string project_path = null;
             string project_name = null;
@@ -121,7 +121,7 @@ namespace FTLib
             // Reset gives the page format and extent their defaults, so attributes missing from
             // the file keep those defaults.
             sheet.SetDefault();
-            extent.Reset();
+            extent.SetDefault();
 
             string standard_name = null;
             string scheme_name = null;
@@ -132,9 +132,9 @@ namespace FTLib
             string circuit_type = "";
             string circuit_subtype = "";
             long next_id = 0;
-            FTCircuit.DrawingLayerList drawing_layers = new FTCircuit.DrawingLayerList();
+            FTCircuit._c162_ drawing_layers = new FTCircuit._c162_();
             bool is_circuit_file = false;
-            PartsListSource parts_list = new PartsListSource();
+            LayoutData parts_list = new LayoutData();
             List<FTConnector> connectors = new List<FTConnector>();
 
             try
@@ -209,7 +209,7 @@ namespace FTLib
 
 									// The stored next id is used only when ids are read as-is;
 									// otherwise it stays 0.
-									if (read_ids)
+									if (_f4757_)
 									{
 										next_id = ReadLongAttribute(XMLATT_NEXT_ID, next_id);
 									}
@@ -221,13 +221,13 @@ namespace FTLib
                                     {
                                         if (input.NodeType == XmlNodeType.Element)
                                         {
-                                            if (input.Name == XMLTAG_DISPLAY)
+                                            if (input.Name == _f4667_)
                                             {
                                                 if (input.HasAttributes)
                                                 {
                                                     // Only the draw value switches the view; any other
                                                     // or missing value leaves the circuit view.
-                                                    string design_av = GetAttr(XMLATT_VIEW, null);
+                                                    string design_av = ReadString(XMLATT_VIEW, null);
                                                     if (design_av != null)
                                                     {
                                                         if (design_av == XMLVAL_DRAW)
@@ -244,11 +244,11 @@ namespace FTLib
                                                     show_tube_labels = ReadBoolAttribute(XMLATT_TUBE_LABELS, show_tube_labels);
                                                 }
                                             }
-                                            else if (input.Name == XMLTAG_CIRCUIT)
+                                            else if (input.Name == _f472c_)
                                             {
                                                 if (input.HasAttributes)
                                                 {
-                                                    auto_display = ReadBoolAttribute(XMLATT_AUTO, auto_display);
+                                                    auto_display = ReadBoolAttribute(_f4626_, auto_display);
                                                 }
 
                                                 if (!input.IsEmptyElement)
@@ -258,63 +258,63 @@ namespace FTLib
                                             }
                                             else if (input.Name == XMLTAG_PAGE_FORMAT)
                                             {
-                                                sheet.width = GetAttr(_f4554_, sheet.width);
-                                                sheet.height = GetAttr(_f4555_, sheet.height);
-                                                sheet.landscape = GetAttr(_f4688_, sheet.landscape);
-                                                sheet.unit = GetEnumAttr(XMLATT_MEASUREMENT_UNIT, sheet.unit);
-                                                sheet.use_frame = GetAttr(_f4689_, sheet.use_frame);
+                                                sheet.width = ReadDoubleAttribute(_f4554_, sheet.width);
+                                                sheet.height = ReadDoubleAttribute(_f4555_, sheet.height);
+                                                sheet.landscape = ReadBoolAttribute(_f4688_, sheet.landscape);
+                                                sheet.unit = GetEnumAttr(_f4685_, sheet.unit);
+                                                sheet.use_frame = ReadBoolAttribute(_f4689_, sheet.use_frame);
                                             }
                                             else if (input.Name == XMLTAG_BOUNDARY)
                                             {
-                                                extent.left = GetAttr(_f4523_, extent.left);
-                                                extent.top = GetAttr(_f4526_, extent.top);
-                                                extent.right = GetAttr(_f4525_, extent.right);
-                                                extent.bottom = GetAttr(_f4528_, extent.bottom);
-                                                extent.unit = GetEnumAttr(XMLATT_MEASUREMENT_UNIT, extent.unit);
+                                                extent.left = ReadDoubleAttribute(_f4523_, extent.left);
+                                                extent.top = ReadDoubleAttribute(_f4526_, extent.top);
+                                                extent.right = ReadDoubleAttribute(_f4525_, extent.right);
+                                                extent.bottom = ReadDoubleAttribute(_f4528_, extent.bottom);
+                                                extent.unit = GetEnumAttr(_f4685_, extent.unit);
                                             }
-                                            else if (input.Name == XMLTAG_GR_BOUNDARY)
+                                            else if (input.Name == _f46ac_)
                                             {
                                                 // The stored line width is relative to a 1.5 mm
                                                 // base, so line_scale is the factor against that
                                                 // base; for example 3 mm gives 3 / 1.5 = 2.0, and a
                                                 // missing attribute gives 1.0.
-                                                double width = ReadDoubleAttribute(_f4681_, 1.5);
-                                                line_unit = ReadFTUnitLength(XMLATT_MEASUREMENT_UNIT, FTUnitLength.Unit_mm);
+                                                double width = ReadDoubleAttribute(_f46ae_, 1.5);
+                                                line_unit = ReadFTUnitLength(_f4685_, FTUnitLength.Unit_mm);
 
-                                                line_scale = FTConvert.ToMillimeters(width, line_unit) / 1.5;
-                                                auto_line = ReadBoolAttribute(XMLATT_AUTO, auto_line);
+                                                line_scale = FTConvert.LengthValue2mm(width, line_unit) / 1.5;
+                                                auto_line = ReadBoolAttribute(_f4626_, auto_line);
                                             }
                                             else if (input.Name == XMLTAG_STANDARD)
                                             {
-                                                standard_name = GetAttr(_f45ee_, null);
+                                                standard_name = ReadString(_f45ee_, null);
                                             }
                                             else if (input.Name == XMLTAG_SCHEME)
                                             {
-                                                scheme_name = GetAttr(_f45ee_, null);
+                                                scheme_name = ReadString(_f45ee_, null);
                                             }
                                             else if (input.Name == _f456a_)
                                             {
                                                 // The font path is first resolved against
                                                 // base_directory; if that file is missing, it falls
                                                 // back to the directory of the loaded file.
-                                                font_path = GetAbsPath(ReadString(XMLATT_PATH, ""), base_directory);
+                                                font_path = GetAbsPath(ReadString(_f459d_, ""), base_directory);
                                                 bool not_exists = !File.Exists(font_path) && filename != null;
 
                                                 if (not_exists)
                                                 {
-                                                    font_path = GetAbsPath(ReadString(XMLATT_PATH, ""), Path.GetDirectoryName(filename));
+                                                    font_path = GetAbsPath(ReadString(_f459d_, ""), Path.GetDirectoryName(filename));
                                                 }
                                             }
-                                            else if (input.Name == XMLTAG_USER_ATTRIBUTES)
+                                            else if (input.Name == _f45fb_)
                                             {
                                                 if (!input.IsEmptyElement)
                                                 {
                                                     user_attributes.AddRange(Parse_Attributes());
                                                 }
                                             }
-                                            else if (input.Name == _f4645_)
+                                            else if (input.Name == _f4619_)
                                             {
-                                                parts_list.file_name = GetAbsPath(ReadString(XMLATT_PATH, ""), base_directory);
+                                                parts_list.file_name = GetAbsPath(ReadString(_f459d_, ""), base_directory);
                                                 try
                                                 {
                                                     // FullPath may throw on a malformed path; the catch
@@ -323,36 +323,36 @@ namespace FTLib
                                                     if (not_exists)
                                                     {
                                                         parts_list.file_name =
-                                                            GetAbsPath(ReadString(XMLATT_PATH, ""), Path.GetDirectoryName(filename));
+                                                            GetAbsPath(ReadString(_f459d_, ""), Path.GetDirectoryName(filename));
                                                     }
                                                 }
                                                 catch
                                                 {
                                                 }
 
-                                                parts_list.auto_update = ReadBoolAttribute(XMLATT_AUTO, false);
+                                                parts_list._f33c3_ = ReadBoolAttribute(_f4626_, false);
 
                                                 if (!input.IsEmptyElement)
                                                 {
                                                     Parse_Attributes(parts_list);
                                                 }
                                             }
-                                            else if (input.Name == XMLTAG_DESIGNATION_FORMAT)
+                                            else if (input.Name == _f4534_)
                                             {
                                                 designation_format = Get_Designation_Format();
                                             }
                                             else if (input.Name == XMLTAG_PROJECT)
                                             {
-                                                project_path = GetAttr(XMLATT_PROJECT_PATH, null);
-                                                project_name = GetAttr(XMLATT_PROJECT_NAME, null);
-                                                project_page = GetAttr(XMLATT_PROJECT_PAGE, null);
+                                                project_path = ReadString(XMLATT_PROJECT_PATH, null);
+                                                project_name = ReadString(XMLATT_PROJECT_NAME, null);
+                                                project_page = ReadString(XMLATT_PROJECT_PAGE, null);
                                                 project_inherit = ReadBoolAttribute(_f4626_, project_inherit);
                                                 project_locked = ReadBoolAttribute(XMLATT_LOCKED, project_locked);
                                             }
                                             else if (input.Name == XMLTAG_DESIGNATION_STYLE)
                                             {
-                                                style_name = GetAttr(XMLATT_STYLE_NAME, null);
-                                                use_style = GetAttr(XMLATT_USE_STYLE, FTConst.DEFAULT_USE_STYLE);
+                                                style_name = ReadString(XMLATT_STYLE_NAME, null);
+                                                use_style = ReadBoolAttribute(XMLATT_USE_STYLE, FTConst.DEFAULT_USE_STYLE);
                                             }
                                             else if (input.Name == _f461a_)
                                             {
@@ -362,7 +362,7 @@ namespace FTLib
                                                 // Inheriting from the library wins over inheriting
                                                 // from current paths when both flags are set; with
                                                 // neither, the default mode is kept.
-                                                bool inherit_from_library = ReadBoolAttribute(XMLATT_AUTO, false);
+                                                bool inherit_from_library = ReadBoolAttribute(_f4626_, false);
 
                                                 if (inherit_from_library)
                                                 {
@@ -481,7 +481,7 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_SYMBOLS)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f458d_)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -495,10 +495,10 @@ namespace FTLib
 												{
 													// Symbols without a name are skipped, because
 													// components find their graphics by this name.
-													string tag = ReadString(_f45ee_, "");
+													string tag = ReadString(_f45cf_, "");
 													if (tag != null && tag.Length > 0)
 													{
-														FTComponent.ComponentGraphics graphics = Parse_Symbol_Graphics(
+														FTComponent.ComponentGraphics graphics = _f4800_(
 															conn_label_after_component_list,
 															local_graphics_files,
 															graphics_cache);
@@ -608,7 +608,7 @@ namespace FTLib
 															}
 															return null;
 														}
-														list_include_data[file] = new FTComponent.ComponentInclude.ComponentData(data, include_version);
+														list_include_data[file] = new FTComponent._c1ae_._c1af_(data, include_version);
 													}
 												}
 											}
@@ -635,12 +635,12 @@ namespace FTLib
 												{
 													try
 													{
-														string name = GetAttr(_f45ee_, null);
+														string name = ReadString(_f45ee_, null);
 														if (name != null && name.Length > 0)
 														{
 															FTCircuit.SymbolDefinition definition = new FTCircuit.SymbolDefinition(name);
 															definition.comment = ReadString(_f4624_, "");
-															string group = GetAttr(_f4574_, null);
+															string group = ReadString(_f4574_, null);
 															if (group != null)
 															{
 																definition.group = group;
@@ -671,7 +671,7 @@ namespace FTLib
 																			if (input.HasAttributes)
 																			{
 																				FTCircuit.SymbolDefinition.Variant variant = new FTCircuit.SymbolDefinition.Variant();
-																				variant.name = GetAttr(_f4612_, null);
+																				variant.name = ReadString(_f4612_, null);
 																				variant.scale_x = GetScaleAttr(_f4588_, 1.0);
 																				variant.scale_y = GetScaleAttr(_f4589_, 1.0);
 																				variant.rotation = ReadDoubleAttribute(_f4564_, 0.0);
@@ -686,7 +686,7 @@ namespace FTLib
 																						{
 																							if (input.Name == _f4644_)
 																							{
-																								string key = ReadString(XMLATT_PATH, "");
+																								string key = ReadString(_f459d_, "");
 																								if (key.Length > 0)
 																								{
 																									string value = ReadString(_f4568_, "");
@@ -747,11 +747,11 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_LAYERS)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f462b_)
 							{
 								drawing_layers = Parse_Drawing_Layers();
 							}
-							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_CIRCUIT)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4591_)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -765,25 +765,25 @@ namespace FTLib
 											// resolve.
 											if (input.Name == _f4570_
 												|| input.Name == _f4574_
-												|| input.Name == _f4568_
-												|| input.Name == XMLTAG_LINE_END
-												|| input.Name == XMLVAL_DRAW
-												|| input.Name == XMLTAG_SHAPE
-												|| input.Name == XMLTAG_IMAGE
-												|| input.Name == _f4584_
-												|| input.Name == _f4623_
+												|| input.Name == _f4575_
+												|| input.Name == _f4573_
+												|| input.Name == _f4645_
+												|| input.Name == _f4646_
+												|| input.Name == _f464c_
+												|| input.Name == _f4652_
+												|| input.Name == _f464b_
 												|| input.Name == _f4650_
-												|| input.Name == XMLVAL_PLUG
+												|| input.Name == _f4649_
 												|| input.Name == _f45aa_
-												|| input.Name == _f4624_
-												|| input.Name == _f4535_)
+												|| input.Name == _f464a_
+												|| input.Name == _f46f5_)
 											{
 												if (input.HasAttributes)
 												{
-													string tag = ReadString(_f45ee_, "");
+													string tag = ReadString(_f45cf_, "");
 													if (tag != null && tag.Length > 0)
 													{
-														FTComponent comp = Parse_Component(
+														FTComponent comp = _f4825_(
 															list_sym_graphics,
 															list_symbol_definitions,
 															list_subcircuit_definitions,
@@ -811,7 +811,7 @@ namespace FTLib
 														// the key set by the parser.
 														if (read_keys)
 														{
-															string key = GetAttr(XMLATT_KEY, null);
+															string key = ReadString(XMLATT_KEY, null);
 															if (!String.IsNullOrEmpty(key))
 															{
 																comp.key = key;
@@ -824,8 +824,8 @@ namespace FTLib
 											{
 												if (input.HasAttributes)
 												{
-													string tag = ReadString(_f45ee_, "");
-													string line_type = ReadString(_f4576_, "");
+													string tag = ReadString(_f45cf_, "");
+													string line_type = ReadString(_f45d2_, "");
 
 													if (!input.IsEmptyElement)
 													{
@@ -835,7 +835,7 @@ namespace FTLib
 															{
 																if (input.Name == XMLTAG_LINE_ATTRIBUTES
 																	|| input.Name == XMLTAG_LINE_DATA
-																	|| input.Name == XMLTAG_USER_ATTRIBUTES)
+																	|| input.Name == _f45fb_)
 																{
 																	if (!input.IsEmptyElement)
 																	{
@@ -863,7 +863,7 @@ namespace FTLib
 																	{
 																		// The fluid level defaults to 1; the plug type
 																		// forces level 0.
-																		line.fluid.level = GetAttr(_f4581_, 1);
+																		line.fluid.level = ReadIntegerAttribute(_f4581_, 1);
 																		string fluid_type = ReadString(_f4576_, "");
 																		if (fluid_type == XMLVAL_PLUG)
 																		{
@@ -882,10 +882,10 @@ namespace FTLib
 																	{
 																		FTLine line = Get_Or_Create_Line(line_hash, tag, line_type);
 																		string param_name = ReadString(_f45ee_, "");
-																		FTKB.ModelicaModel.Parameter param = line.Model.FindParameter(param_name);
+																		FTKB.FTClass.FTParameter param = line._f3406_._f1607_(param_name);
 																		if (param != null)
 																		{
-																			string variable = GetAttr(_f4686_, null);
+																			string variable = ReadString(_f4686_, null);
 																			if (!String.IsNullOrWhiteSpace(variable))
 																			{
 																				param.variable = variable;
@@ -896,7 +896,7 @@ namespace FTLib
 																				param.variable_type = ReadBoolAttribute(XMLATT_VARIABLE_INTEGER, false) ? 1 : 0;
 																			}
 
-																			string formula = GetAttr(_f4539_, null);
+																			string formula = ReadString(_f4539_, null);
 																			if (!String.IsNullOrWhiteSpace(formula))
 																			{
 																				param.formula = formula;
@@ -906,28 +906,28 @@ namespace FTLib
 																			// negation and defaults to false.
 																			param.read_only = !ReadBoolAttribute(_f462e_, true);
 
-																			string unit = ReadString(XMLATT_MEASUREMENT_UNIT, "");
-																			if (param is FTKB.ModelicaModel.FTParameterReal)
+																			string unit = ReadString(_f4685_, "");
+																			if (param is FTKB.FTClass.FTParameterReal)
 																			{
 																				param.SetValue(ReadDoubleAttribute(_f45e0_, 0.0), unit);
 																				// Slider limits fall back to the parameter's
 																				// defaults in the stored unit, so the unit must be
 																				// read before them.
-																				param.SetSliderMinValue(GetAttr(_f45e3_, param.GetDefaultMin(unit)), unit);
-																				param.SetSliderMaxValue(GetAttr(_f45e4_, param.GetDefaultMax(unit)), unit);
+																				param.SetSliderMinValue(ReadDoubleAttribute(_f45e3_, param.GetDefaultMin(unit)), unit);
+																				param.SetSliderMaxValue(ReadDoubleAttribute(_f45e4_, param.GetDefaultMax(unit)), unit);
 																			}
 
-																			if (param is FTKB.ModelicaModel.FTParameterInt)
+																			if (param is FTKB.FTClass.FTParameterInt)
 																			{
-																				param.SetValue(GetAttr(_f45e0_, 0), unit);
+																				param.SetValue(ReadIntegerAttribute(_f45e0_, 0), unit);
 																			}
 
-																			if (param is FTKB.ModelicaModel.FTParameterBool)
+																			if (param is FTKB.FTClass.FTParameterBool)
 																			{
 																				param.SetValue(ReadBoolAttribute(_f45e0_, false));
 																			}
 
-																			if (param is FTKB.ModelicaModel.FTParameterString)
+																			if (param is FTKB.FTClass.FTParameterString)
 																			{
 																				param.SetValue(ReadString(_f45e0_, ""));
 																			}
@@ -946,14 +946,14 @@ namespace FTLib
 																		Parse_Text_Display(line, 8.0, 8.0);
 																	}
 																}
-																else if (input.Name == XMLTAG_DISPLAY)
+																else if (input.Name == _f4667_)
 																{
 																	if (input.HasAttributes)
 																	{
 																		FTLine line = Get_Or_Create_Line(line_hash, tag, line_type);
-																		line.Model.show_name = ReadBoolAttribute(_f4612_, false);
-																		line.Model.show_values = ReadBoolAttribute(XMLATT_VALUES, true);
-																		line.Model.show_units = ReadBoolAttribute(XMLATT_MEASUREMENT_UNIT, true);
+																		line._f3406_._f1582_ = ReadBoolAttribute(_f45ee_, false);
+																		line._f3406_._f3844_ = ReadBoolAttribute(_f4686_, true);
+																		line._f3406_._f1584_ = ReadBoolAttribute(_f4685_, true);
 																	}
 																}
 																else SkipElement();
@@ -971,8 +971,8 @@ namespace FTLib
 												// Dock elements give "component.connector" pairs;
 												// only the first dot splits, so connector names may
 												// hold further dots.
-												string from = ReadString(XMLATT_FROM, "");
-												string to = ReadString(XMLATT_TO, "");
+												string from = ReadString(_f45d6_, "");
+												string to = ReadString(_f45d7_, "");
 												FTConnector con1 = null;
 												FTConnector con2 = null;
 
@@ -983,8 +983,8 @@ namespace FTLib
 
 													if (from_parts.Length > 1 && to_parts.Length > 1)
 													{
-														FTComponent comp1 = Find_Mapped_Component(list_components, from_parts[0]);
-														FTComponent comp2 = Find_Mapped_Component(list_components, to_parts[0]);
+														FTComponent comp1 = FindComponent(list_components, from_parts[0]);
+														FTComponent comp2 = FindComponent(list_components, to_parts[0]);
 
 														if (comp1 != null && comp2 != null)
 														{
@@ -999,17 +999,17 @@ namespace FTLib
 
 															if (con1 != null && con2 != null)
 															{
-																fluid_draw_V4_joints.Add(new DockJoint(comp1, comp2, con1, con2));
+																fluid_draw_V4_joints.Add(new _c26f_(comp1, comp2, con1, con2));
 															}
 														}
 													}
 												}
 											}
-											else if (input.Name == XMLTAG_CONNECTION)
+											else if (input.Name == _f45d5_)
 											{
-												string from = ReadString(XMLATT_FROM, "");
-												string to = ReadString(XMLATT_TO, "");
-												string line_tag = GetAttr(_f4541_, null);
+												string from = ReadString(_f45d6_, "");
+												string to = ReadString(_f45d7_, "");
+												string line_tag = ReadString(_f458f_, null);
 												// Read before the points, because the line's
 												// properties are only applied once a connection is
 												// made.
@@ -1025,8 +1025,8 @@ namespace FTLib
 
 													if (from_parts.Length > 1 && to_parts.Length > 1)
 													{
-														FTComponent comp1 = Find_Mapped_Component(list_components, from_parts[0]);
-														FTComponent comp2 = Find_Mapped_Component(list_components, to_parts[0]);
+														FTComponent comp1 = FindComponent(list_components, from_parts[0]);
+														FTComponent comp2 = FindComponent(list_components, to_parts[0]);
 
 														if (comp1 != null && comp2 != null)
 														{
@@ -1124,9 +1124,9 @@ namespace FTLib
 																				line.designation = source.designation;
 																			}
 																			list_lines.Add(line_tag, line);
-																			if (source.Model != null)
+																			if (source._f3406_ != null)
 																			{
-																				line.Model = source.Model;
+																				line._f3406_ = source._f3406_;
 																			}
 
 																			if (legacy_format)
@@ -1145,16 +1145,16 @@ namespace FTLib
 																			}
 																		}
 
-																		if (read_ids)
+																		if (_f4757_)
 																		{
-																			line.ID = ReadLongAttribute(XMLATT_ID, line.ID);
+																			line.ID = ReadLongAttribute(_f45d0_, line.ID);
 																		}
 
 																		line.transient = transient;
 																		line.drawing_only = ReadBoolAttribute(XMLVAL_DRAW, false);
 																		// Whether the line shows in tube or wiring lists
 																		// defaults to its drawing-only flag.
-																		line.display_in_tube_or_wiring_lists = GetAttr(XMLATT_IN_LISTS, line.drawing_only);
+																		line.display_in_tube_or_wiring_lists = ReadBoolAttribute(_f4659_, line.drawing_only);
 																		line.GraphProps.color = ReadColorAttribute(_f4548_, Color.Black);
 																		line.GraphProps.show_flow_direction = ReadBoolAttribute(XMLATT_FLOW_DIRECTION, false);
 																		line.GraphProps.show_crossing = ReadBoolAttribute(XMLATT_CROSSING, false);
@@ -1164,7 +1164,7 @@ namespace FTLib
 																		{
 																			line.GraphProps.show_flow_direction = false;
 																		}
-																		line.GraphProps.thickness = GetAttr(_f4554_, default_line_width);
+																		line.GraphProps.thickness = ReadDoubleAttribute(_f4554_, default_line_width);
 																		line.GraphProps.style = ReadLineStyle(_f4550_, LineStyle.STY_STDLINE);
 																		line.GraphProps.layer = ReadIntegerAttribute(_f45ef_, 1);
 																		line.GraphProps.start_cap = ReadLineEndCap(_f4551_, LineEndCap.CAP_NONE);
@@ -1173,7 +1173,7 @@ namespace FTLib
 																		if (ReadBoolAttribute(_f4630_, false))
 																		{
 																			line.GraphProps.state = FTLine.LineGraphics.State.Selected;
-																			int selected_point = ReadIntegerAttribute(XMLATT_SELECTED_POINT, -1);
+																			int selected_point = ReadIntegerAttribute(_f4631_, -1);
 																			// The selected point is kept only if it is inside
 																			// the line's point list.
 																			if (selected_point >= 0 && selected_point < line.GraphProps.point.Count)
@@ -1270,10 +1270,10 @@ namespace FTLib
 											{
 												if (input.HasAttributes)
 												{
-													string tag = ReadString(_f45ee_, "");
+													string tag = ReadString(_f45cf_, "");
 													if (tag != null && tag.Length > 0)
 													{
-														FTComponent comp = Parse_Component(
+														FTComponent comp = _f4825_(
 															list_sym_graphics,
 															list_symbol_definitions,
 															list_subcircuit_definitions,
@@ -1439,9 +1439,9 @@ namespace FTLib
                 #region unlink_labels
                 try
                 {
-                    foreach (ComponentLabelLink o in component_label_after_component_list)
+                    foreach (_s5c_ o in component_label_after_component_list)
                     {
-                        FTComponent comp_add = Find_Mapped_Component(list_components, o.label_tag);
+                        FTComponent comp_add = FindComponent(list_components, o._f4801_);
 
                         if (comp_add != null)
                         {
@@ -1494,9 +1494,9 @@ namespace FTLib
 
                 try
                 {
-                    foreach (ConnectorLabelLink s in conn_label_after_component_list)
+                    foreach (_s5b_ s in conn_label_after_component_list)
                     {
-                        FTComponent comp_add = Find_Mapped_Component(list_components, s.label_tag);
+                        FTComponent comp_add = FindComponent(list_components, s._f4801_);
 
                         if (comp_add != null)
                         {
@@ -1524,14 +1524,14 @@ namespace FTLib
 
                 try
                 {
-                    foreach (LineLabelLink o in line_label_after_component_list)
+                    foreach (_s5e_ o in line_label_after_component_list)
                     {
-                        FTComponent comp_add = Find_Mapped_Component(list_components, o.label_tag);
+                        FTComponent comp_add = FindComponent(list_components, o._f4801_);
                         // Line labels resolve only for lines created from a tagged connection;
                         // others are skipped.
-                        if (comp_add != null && list_lines.ContainsKey(o.line_tag))
+                        if (comp_add != null && list_lines.ContainsKey(o._f4802_))
                         {
-                            FTLine line = list_lines[o.line_tag];
+                            FTLine line = list_lines[o._f4802_];
                             comp_add.LabelOwner = line;
 
                             if (o.attrib != null)
@@ -1577,11 +1577,11 @@ namespace FTLib
                 #region update_parent
                 // Each parent link is wrapped on its own so that one bad link does not stop the
                 // rest.
-                foreach (ParentLink o in parenting_after_component_list)
+                foreach (_s5d_ o in parenting_after_component_list)
                 {
                     try
                     {
-                        FTComponent comp_parent = Find_Mapped_Component(list_components, o.label_tag);
+                        FTComponent comp_parent = FindComponent(list_components, o._f4801_);
 
                         if (comp_parent != null)
                         {
@@ -1601,7 +1601,7 @@ namespace FTLib
 
 				// When ids are remapped, stored reference ids, link targets and ctype parents
 				// still hold the file's ids and are translated to the new component ids.
-				if (remap_ids)
+				if (_f4758_)
 				{
 					foreach (FTComponent group_to_clean in components)
 					{
@@ -1613,7 +1613,7 @@ namespace FTLib
 								for (int i = 0; i < group_to_clean.GraphProps.text_box.reference_ids.Length; i++)
 								{
 									long group_ID = group_to_clean.GraphProps.text_box.reference_ids[i];
-									FTComponent group_ID_parent = Find_Mapped_Component(list_components, group_ID);
+									FTComponent group_ID_parent = FindComponent(list_components, group_ID);
 									if (group_ID_parent != null)
 									{
 										group_to_clean.GraphProps.text_box.reference_ids[i] = group_ID_parent.ID;
@@ -1630,7 +1630,7 @@ namespace FTLib
 							if (group_to_clean.link_info.target_id > 0)
 							{
 								long link_ID = group_to_clean.link_info.target_id;
-								FTComponent group_ID_parent = Find_Mapped_Component(list_components, link_ID);
+								FTComponent group_ID_parent = FindComponent(list_components, link_ID);
 								if (group_ID_parent != null)
 								{
 									group_to_clean.link_info.target_id = group_ID_parent.ID;
@@ -1646,7 +1646,7 @@ namespace FTLib
 							if (group_to_clean.ctype_parent_id > 0)
 							{
 								long ctype_parent_ID = group_to_clean.ctype_parent_id;
-								FTComponent group_ID_parent = Find_Mapped_Component(list_components, ctype_parent_ID);
+								FTComponent group_ID_parent = FindComponent(list_components, ctype_parent_ID);
 								if (group_ID_parent != null)
 								{
 									group_to_clean.ctype_parent_id = group_ID_parent.ID;
@@ -1674,7 +1674,7 @@ namespace FTLib
                             // link is zeroed.
                             if (cc.link != null && cc.link.component_id > 0)
                             {
-                                FTComponent fix_parent = Find_Mapped_Component(list_components, cc.link.component_id);
+                                FTComponent fix_parent = FindComponent(list_components, cc.link.component_id);
                                 if (fix_parent != null)
                                 {
                                     foreach (FTConnector cc1 in fix_parent.GetConnectors())
@@ -1690,7 +1690,7 @@ namespace FTLib
                                 }
                                 else
                                 {
-                                    if (!read_ids && !remap_ids)
+                                    if (!_f4757_ && !_f4758_)
                                     {
                                         cc.link.component_id = cc.link.connector_id = 0;
                                     }
@@ -1743,7 +1743,7 @@ namespace FTLib
                             string[] parts = start_reference.Split('.');
                             if (parts.Length > 1)
                             {
-                                FTComponent target = Find_Mapped_Component(list_components, parts[0]);
+                                FTComponent target = FindComponent(list_components, parts[0]);
                                 if (target != null)
                                 {
                                     string con_name = start_reference.Substring(start_reference.IndexOf('.') + 1);
@@ -1762,7 +1762,7 @@ namespace FTLib
                             string[] parts = end_reference.Split('.');
                             if (parts.Length > 1)
                             {
-                                FTComponent target = Find_Mapped_Component(list_components, parts[0]);
+                                FTComponent target = FindComponent(list_components, parts[0]);
                                 if (target != null)
                                 {
                                     string con_name = end_reference.Substring(end_reference.IndexOf('.') + 1);
@@ -1787,7 +1787,7 @@ namespace FTLib
                     {
                         foreach (FTComponent.TerminalStripData.Terminal terminal in t_strip.TerminalStrip.terminals)
                         {
-                            FTComponent parent = Find_Mapped_Component(list_components, terminal.component_id);
+                            FTComponent parent = FindComponent(list_components, terminal.component_id);
 
                             if (parent != null)
                             {
@@ -1795,7 +1795,7 @@ namespace FTLib
                             }
                             else
                             {
-                                if (!read_ids && !remap_ids)
+                                if (!_f4757_ && !_f4758_)
                                 {
                                     // A missing terminal component is made negative rather than
                                     // zero, which keeps the old id recoverable as its absolute
@@ -1822,7 +1822,7 @@ namespace FTLib
                             if ((cd.component_id) > 0 &&
                                 list_components.ContainsKey("O" + cd.component_id.ToString()))
                             {
-                                FTComponent comp = Find_Mapped_Component(list_components, "O" + cd.component_id.ToString());
+                                FTComponent comp = FindComponent(list_components, "O" + cd.component_id.ToString());
                                 if (comp != null)
                                 {
                                     cd.component_id = comp.ID;
@@ -1830,7 +1830,7 @@ namespace FTLib
                             }
                             else
                             {
-                                if (!read_ids && !remap_ids)
+                                if (!_f4757_ && !_f4758_)
                                 {
                                     cd.component_id = 0;
                                 }
@@ -1846,7 +1846,7 @@ namespace FTLib
                     if (group_parent_mapping.ContainsKey(comp.ID))
                     {
                         long ID = group_parent_mapping[comp.ID];
-                        FTComponent pt = Find_Mapped_Component(list_components, ID);
+                        FTComponent pt = FindComponent(list_components, ID);
 
                         // Only containers and frames can become a parent; other mapped targets are
                         // ignored.
@@ -1948,7 +1948,7 @@ namespace FTLib
                         if (loop_comp.linked_to_id > 0)
                         {
                             long linked_ID = loop_comp.linked_to_id;
-                            FTComponent linked_parent = Find_Mapped_Component(list_components, linked_ID);
+                            FTComponent linked_parent = FindComponent(list_components, linked_ID);
 
                             if (linked_parent != null)
                             {
@@ -2011,7 +2011,7 @@ namespace FTLib
                     {
                         foreach (FaultData.Scenario.Fault.Target target in fault.targets)
                         {
-                            FTComponent target_comp = Find_Mapped_Component(list_components, target.ID);
+                            FTComponent target_comp = FindComponent(list_components, target.ID);
                             FTLine target_line = null;
 
                             if (target_comp != null)
@@ -2020,7 +2020,7 @@ namespace FTLib
                             }
                             else
                             {
-                                target_line = Find_Mapped_Line(list_lines, target.ID);
+                                target_line = FindLine(list_lines, target.ID);
                                 if (target_line != null)
                                 {
                                     target.ID = target_line.ID;
@@ -2035,9 +2035,9 @@ namespace FTLib
                             {
                                 try
                                 {
-                                    if (target_comp != null && target_comp.Model != null && target_comp.Model.Parameter != null)
+                                    if (target_comp != null && target_comp._f3406_ != null && target_comp._f3406_.Parameter != null)
                                     {
-                                        foreach (FTKB.ModelicaModel.Parameter parameter in target_comp.Model.Parameter.Values)
+                                        foreach (FTKB.FTClass.FTParameter parameter in target_comp._f3406_.Parameter.Values)
                                         {
                                             // Every "_err" parameter is copied onto the target; a
                                             // second target with the same name throws on Add and
@@ -2046,22 +2046,22 @@ namespace FTLib
                                             {
                                                 if (target.parameters == null)
                                                 {
-                                                    target.parameters = new Dictionary<string, FTKB.ModelicaModel.Parameter>();
+                                                    target.parameters = new Dictionary<string, FTKB.FTClass.FTParameter>();
                                                 }
                                                 target.parameters.Add(parameter.name, parameter.Clone());
                                             }
                                         }
                                     }
 
-                                    if (target_line != null && target_line.Model != null && target_line.Model.Parameter != null)
+                                    if (target_line != null && target_line._f3406_ != null && target_line._f3406_.Parameter != null)
                                     {
-                                        foreach (FTKB.ModelicaModel.Parameter parameter in target_line.Model.Parameter.Values)
+                                        foreach (FTKB.FTClass.FTParameter parameter in target_line._f3406_.Parameter.Values)
                                         {
                                             if (parameter.name.Contains("_err"))
                                             {
                                                 if (target.parameters == null)
                                                 {
-                                                    target.parameters = new Dictionary<string, FTKB.ModelicaModel.Parameter>();
+                                                    target.parameters = new Dictionary<string, FTKB.FTClass.FTParameter>();
                                                 }
                                                 target.parameters.Add(parameter.name, parameter.Clone());
                                             }
@@ -2078,15 +2078,15 @@ namespace FTLib
                                     {
                                         try
                                         {
-                                            FTKB.ModelicaModel.Parameter found = target_comp != null
-                                                ? target_comp.Model.FindParameter(setting.ident)
-                                                : target_line.Model.FindParameter(setting.ident);
+                                            FTKB.FTClass.FTParameter found = target_comp != null
+                                                ? target_comp._f3406_._f1607_(setting.ident)
+                                                : target_line._f3406_._f1607_(setting.ident);
 
                                             if (found != null)
                                             {
-                                                FTKB.ModelicaModel.Parameter copy = found.Clone();
+                                                FTKB.FTClass.FTParameter copy = found.Clone();
 
-                                                if (copy is FTKB.ModelicaModel.FTParameterReal)
+                                                if (copy is FTKB.FTClass.FTParameterReal)
                                                 {
                                                     // Settings are stored as strings and parsed by type;
                                                     // each setting has its own catch, so one bad value
@@ -2094,24 +2094,24 @@ namespace FTLib
                                                     copy.SetValue(double.Parse(setting.value, number_format), setting.unit);
                                                 }
 
-                                                if (copy is FTKB.ModelicaModel.FTParameterInt)
+                                                if (copy is FTKB.FTClass.FTParameterInt)
                                                 {
                                                     copy.SetValue(int.Parse(setting.value), setting.unit);
                                                 }
 
-                                                if (copy is FTKB.ModelicaModel.FTParameterBool)
+                                                if (copy is FTKB.FTClass.FTParameterBool)
                                                 {
                                                     copy.SetValue(bool.Parse(setting.value));
                                                 }
 
-                                                if (copy is FTKB.ModelicaModel.FTParameterString)
+                                                if (copy is FTKB.FTClass.FTParameterString)
                                                 {
                                                     copy.SetValue(setting.value);
                                                 }
 
                                                 if (target.parameters == null)
                                                 {
-                                                    target.parameters = new Dictionary<string, FTKB.ModelicaModel.Parameter>();
+                                                    target.parameters = new Dictionary<string, FTKB.FTClass.FTParameter>();
                                                 }
                                                 target.parameters[copy.name] = copy;
                                             }
@@ -2147,14 +2147,14 @@ namespace FTLib
 
                         foreach (FTComponent.HarnessData.CableEntry entry in harness.Harness.cables)
                         {
-                            FTComponent cable = Find_Mapped_Component(list_components, entry.component_id);
+                            FTComponent cable = FindComponent(list_components, entry.component_id);
                             if (cable != null)
                             {
                                 entry.component_id = cable.ID;
                             }
                             else
                             {
-                                if (!read_ids && !remap_ids)
+                                if (!_f4757_ && !_f4758_)
                                 {
                                     entry.component_id = -entry.component_id;
                                 }
@@ -2181,7 +2181,7 @@ namespace FTLib
                                 string[] parts = start_reference.Split('.');
                                 if (parts.Length > 1)
                                 {
-                                    FTComponent target = Find_Mapped_Component(list_components, parts[0]);
+                                    FTComponent target = FindComponent(list_components, parts[0]);
                                     if (target != null)
                                     {
                                         string con_name = start_reference.Substring(start_reference.IndexOf('.') + 1);
@@ -2193,7 +2193,7 @@ namespace FTLib
                                     }
                                     else
                                     {
-                                        if (!read_ids && !remap_ids)
+                                        if (!_f4757_ && !_f4758_)
                                         {
                                             wire_line.Wire.start.connector_id = 0;
                                         }
@@ -2207,7 +2207,7 @@ namespace FTLib
                                 string[] parts = end_reference.Split('.');
                                 if (parts.Length > 1)
                                 {
-                                    FTComponent target = Find_Mapped_Component(list_components, parts[0]);
+                                    FTComponent target = FindComponent(list_components, parts[0]);
                                     if (target != null)
                                     {
                                         string con_name = end_reference.Substring(end_reference.IndexOf('.') + 1);
@@ -2219,7 +2219,7 @@ namespace FTLib
                                     }
                                     else
                                     {
-                                        if (!read_ids && !remap_ids)
+                                        if (!_f4757_ && !_f4758_)
                                         {
                                             wire_line.Wire.end.connector_id = 0;
                                         }
@@ -2289,11 +2289,11 @@ namespace FTLib
                 foreach (FTComponent loop_comp in components)
                 {
                     if (
-                            loop_comp.Model != null
-                            && loop_comp.Model.MoName != null
+                            loop_comp._f3406_ != null
+                            && loop_comp._f3406_.MoName != null
                             && (
-                                  loop_comp.Model.MoName.StartsWith("Pneu.DirectionalValve.")
-                               || loop_comp.Model.MoName.StartsWith("Hyd.DirectionalValve.")
+                                  loop_comp._f3406_.MoName.StartsWith("Pneu.DirectionalValve.")
+                               || loop_comp._f3406_.MoName.StartsWith("Hyd.DirectionalValve.")
                                )
                         )
                     {
@@ -2376,16 +2376,16 @@ namespace FTLib
                         try
                         {
                             double piston_diameter;
-                            if (comp.Model.TryGetParameterValue("d_piston",
+                            if (comp._f3406_.TryGetParameterValue("d_piston",
                                 out piston_diameter)
-                                && comp.Model.TryGetParameterValue("d_rod",
+                                && comp._f3406_.TryGetParameterValue("d_rod",
                                 out double d))
                             {
                                 double piston_area = piston_diameter * piston_diameter / 4 * Math.PI;
                                 double rod_area = d * d / 4 * Math.PI;
 
-                                comp.Model.SetParameterValue("A_piston", piston_area);
-                                comp.Model.SetParameterValue("A_ring", piston_area - rod_area);
+                                comp._f3406_.SetParameterValue("A_piston", piston_area);
+                                comp._f3406_.SetParameterValue("A_ring", piston_area - rod_area);
                             }
                         }
                         catch
@@ -2413,7 +2413,7 @@ namespace FTLib
                 #region adjust directional valve position
                 try
                 {
-                    foreach (DockJoint o in fluid_draw_V4_joints)
+                    foreach (_c26f_ o in fluid_draw_V4_joints)
                     {
                         PointD left = o.con1.Center;
                         PointD right = o.con2.Center;
@@ -2437,29 +2437,29 @@ namespace FTLib
 
                     // The file time comes from the file on disk, not from the last-changed
                     // attribute.
-                    c.file_time = lastChanged.ToFileTime();
+                    c._f1de0_ = lastChanged.ToFileTime();
                 }
-                c.line_scale = line_scale;
-                c.line_unit = line_unit;
-                c.auto_line = auto_line;
+                c._fea7_ = line_scale;
+                c._f2e3d_ = line_unit;
+                c._f2e3e_ = auto_line;
                 c.symbol_location = symbol_location;
                 c.show_tube_labels = show_tube_labels;
-                c.auto_display = auto_display;
-                c.auto_display_settings = display_settings_list;
+                c._f2d2f_ = auto_display;
+                c._f2d2e_ = display_settings_list;
 
                 c.standard_name = standard_name;
                 c.scheme_name = scheme_name;
                 c.font_path = font_path;
-                c.default_view = dv;
+                c._f2e2c_ = dv;
                 c.show_description = show_description;
                 c.show_pin_numbers = show_pin_numbers;
                 c.show_device_tags = show_device_tags;
                 c.dimension_display = dimension_display;
                 c.label_display = label_display;
                 c._f2624_ = sheet;
-                c.extent = extent;
-                c.parts_list = parts_list;
-                c.designation_format = designation_format;
+                c._f2d12_ = extent;
+                c._f2e2d_ = parts_list;
+                c._f2d23_ = designation_format;
                 c.project_path = project_path;
                 c.project_name = project_name;
                 c.project_page = project_page;
@@ -2467,13 +2467,13 @@ namespace FTLib
                 c.project_locked = project_locked;
                 c.style_name = style_name;
                 c.use_style = use_style;
-                c.page_division = page_division_data;
+                c._f2e2e_ = page_division_data;
 
                 // A page division still at its defaults is derived from the page size and
                 // orientation.
                 if (FTCompare.IsEqual(page_division_data, new PageDivisionData()))
                 {
-                    c.page_division.InitFromPage(sheet.Width, sheet.Height, sheet.landscape);
+                    c._f2e2e_.InitFromPage(sheet.Width, sheet.Height, sheet.landscape);
                 }
 
                 if (!String.IsNullOrEmpty(evaluation_xml))
@@ -2750,10 +2750,10 @@ namespace FTLib
                             {
                                 // Symbol groups inside a container that hold these logic models
                                 // lose their symbol-group status, attributes and parameters.
-                                if (helper.Model != null
+                                if (helper._f3406_ != null
                                     && (
-                                    helper.Model.MoName == "Digital.Logo.Switch"
-                                    || helper.Model.MoName == "Digital.Logo.OutputQ"))
+                                    helper._f3406_.MoName == "Digital.Logo.Switch"
+                                    || helper._f3406_.MoName == "Digital.Logo.OutputQ"))
                                 {
                                     comp.IsSymbolGroup = false;
                                     comp.UserAttributes = null;
@@ -2854,8 +2854,8 @@ namespace FTLib
                     {
                         foreach (FTComponent.ComponentGraphics.Layer layer in comp.GraphProps.Layers)
                         {
-                            layer.reference_x *= c.line_scale;
-                            layer.reference_y *= c.line_scale;
+                            layer.reference_x *= c._fea7_;
+                            layer.reference_y *= c._fea7_;
                         }
                     }
                 }
@@ -2888,7 +2888,7 @@ namespace FTLib
                             if (loop_con.needs_transform)
                             {
                                 loop_con.needs_transform = false;
-                                loop_con.Transform(c.line_scale, false);
+                                loop_con.Transform(c._fea7_, false);
                             }
                         }
                     }

@@ -111,7 +111,7 @@ namespace FTLib.ListAndTables
       try
       {
         // The out parameters replace all three cached tables; allCircuits is discarded.
-        return FTCircuit.GenerateLocalRefTable(currentCircuit, currentProject, out m_ReferenceTree, out m_ReferenceHashtable,
+        return FTCircuit.CollectCircuitReferences(currentCircuit, currentProject, out m_ReferenceTree, out m_ReferenceHashtable,
           out var allCircuits, out m_ComponentCircuits, true);
       }
       catch (Exception e)

@@ -112,7 +112,7 @@ namespace FTLib.Options
                         return;
                     }
 
-                    var existingLayers = new Dictionary<int, FTCircuit.ftCircuit_layer>();
+                    var existingLayers = new Dictionary<int, FTCircuit._c15e_>();
 
                     foreach (var valueName in rootNode.GetValueNames())
                     {
@@ -131,7 +131,7 @@ namespace FTLib.Options
                         {
                             if (!existingLayers.ContainsKey(layerIndex))
                             {
-                                existingLayers.Add(layerIndex, new FTCircuit.ftCircuit_layer());
+                                existingLayers.Add(layerIndex, new FTCircuit._c15e_());
                             }
                         }
                     }
@@ -153,7 +153,7 @@ namespace FTLib.Options
 
                         if (tmpValue != null)
                         {
-                            layer.penStyle = FT.LineStyleParse(tmpValue.ToString(), layer.penStyle);
+                            layer._f96b_ = FT.LineStyleParse(tmpValue.ToString(), layer._f96b_);
                         }
 
                         tmpValue = rootNode.GetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerPenWidth);
@@ -167,7 +167,7 @@ namespace FTLib.Options
                             // separator.
                             if (double.TryParse(tmpValue.ToString(), NumberStyles.Number, CultureInfo.InvariantCulture, out tmpStrokeWidth))
                             {
-                                layer.penWidth = tmpStrokeWidth;
+                                layer._fecf_ = tmpStrokeWidth;
                             }
                         }
 
@@ -227,7 +227,7 @@ namespace FTLib.Options
                     // named in the registry keep whatever Reset left in them.
                     if (maxLayerIndex >= option.Value.Length)
                     {
-                        option.Value = new FTCircuit.ftCircuit_layer[maxLayerIndex + 1];
+                        option.Value = new FTCircuit._c15e_[maxLayerIndex + 1];
                     }
 
                     foreach (var existingLayer in existingLayers)
@@ -282,7 +282,7 @@ namespace FTLib.Options
                     return;
                 }
 
-                var defaultLayer = new FTCircuit.ftCircuit_layer();
+                var defaultLayer = new FTCircuit._c15e_();
 
                 for (int i = 0; i < option.Value.Length; ++i)
                 {
@@ -318,14 +318,14 @@ namespace FTLib.Options
                         layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerColor, string.Format(@"#{0:X2}{1:X2}{2:X2}{3:X2}", layer.color.A, layer.color.R, layer.color.G, layer.color.B));
                     }
 
-                    if (SaveDefaultValues || layer.penStyle != defaultLayer.penStyle)
+                    if (SaveDefaultValues || layer._f96b_ != defaultLayer._f96b_)
                     {
-                        layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerLineStyle, FT.GetLineStyleText(layer.penStyle));
+                        layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerLineStyle, FT.GetLineStyleText(layer._f96b_));
                     }
 
-                    if (SaveDefaultValues || layer.penWidth != defaultLayer.penWidth)
+                    if (SaveDefaultValues || layer._fecf_ != defaultLayer._fecf_)
                     {
-                        layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerPenWidth, layer.penWidth.ToString(CultureInfo.InvariantCulture));
+                        layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerPenWidth, layer._fecf_.ToString(CultureInfo.InvariantCulture));
                     }
 
                     if (SaveDefaultValues || layer.visible != defaultLayer.visible)
@@ -380,19 +380,19 @@ namespace FTLib.Options
 
                 option.Reset();
 
-                var existingLayers = new Dictionary<int, FTCircuit.ftCircuit_layer>();
+                var existingLayers = new Dictionary<int, FTCircuit._c15e_>();
 
                 foreach (XmlNode node in rootNode.ChildNodes)
                 {
-                    var layer = new FTCircuit.ftCircuit_layer();
+                    var layer = new FTCircuit._c15e_();
 
                     // Items without a valid layer attribute are parsed but dropped; a repeated
                     // layer index makes Add throw, which ends the read in the catch below.
                     int itemIndex = node.GetAttributeAsInt(FTSettingsReaderWriterConsts.XmlTags.Layer, -1);
 
                     layer.description = node.GetAttributeAsString(FTSettingsReaderWriterConsts.XmlTags.Description, layer.description);
-                    layer.penStyle = FT.LineStyleParse(node.GetAttributeAsString(FTSettingsReaderWriterConsts.XmlTags.LineStyle, ""), layer.penStyle);
-                    layer.penWidth = node.GetAttributeAsDouble(FTSettingsReaderWriterConsts.XmlTags.PenWidth, layer.penWidth);
+                    layer._f96b_ = FT.LineStyleParse(node.GetAttributeAsString(FTSettingsReaderWriterConsts.XmlTags.LineStyle, ""), layer._f96b_);
+                    layer._fecf_ = node.GetAttributeAsDouble(FTSettingsReaderWriterConsts.XmlTags.PenWidth, layer._fecf_);
                     layer.color = node.GetAttributeAsColor(FTSettingsReaderWriterConsts.XmlTags.Color, layer.color);
                     layer.visible = node.GetAttributeAsBool(FTSettingsReaderWriterConsts.XmlTags.Visible, layer.visible);
                     layer.editable = node.GetAttributeAsBool(FTSettingsReaderWriterConsts.XmlTags.Editable, layer.editable);
@@ -417,7 +417,7 @@ namespace FTLib.Options
 
                 if (maxLayerIndex >= option.Value.Length)
                 {
-                    option.Value = new FTCircuit.ftCircuit_layer[maxLayerIndex + 1];
+                    option.Value = new FTCircuit._c15e_[maxLayerIndex + 1];
                 }
 
                 foreach (var existingLayer in existingLayers)
@@ -547,7 +547,7 @@ namespace FTLib.Options
                     return;
                 }
 
-                var defaultLayer = new FTCircuit.ftCircuit_layer();
+                var defaultLayer = new FTCircuit._c15e_();
 
                 for (int i = 0; i < option.Value.Length; ++i)
                 {
@@ -578,14 +578,14 @@ namespace FTLib.Options
                         layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.Color, layer.color);
                     }
 
-                    if (SaveDefaultValues || layer.penStyle != defaultLayer.penStyle)
+                    if (SaveDefaultValues || layer._f96b_ != defaultLayer._f96b_)
                     {
-                        layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.LineStyle, FT.GetLineStyleText(layer.penStyle));
+                        layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.LineStyle, FT.GetLineStyleText(layer._f96b_));
                     }
 
-                    if (SaveDefaultValues || layer.penWidth != defaultLayer.penWidth)
+                    if (SaveDefaultValues || layer._fecf_ != defaultLayer._fecf_)
                     {
-                        layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.PenWidth, layer.penWidth);
+                        layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.PenWidth, layer._fecf_);
                     }
 
                     if (SaveDefaultValues || layer.visible != defaultLayer.visible)

@@ -30,7 +30,7 @@ namespace FTLib.Options {
 		        Expanded = true,
 		        ReadOnly = true
 		    });
-		    rootTemplate.AddChild(new TemplateUserDirectory(SharedResources.TemplatesFolderName, "*.frm")
+		    rootTemplate.AddChild(new TemplateUserDirectory(SharedResources.UserDataPath, "*.frm")
 		    {
 		        DisplayName = "~LabelUserFrames"
 		    });
@@ -51,7 +51,7 @@ namespace FTLib.Options {
 		        Expanded = true,
 		        ReadOnly = true
 		    });
-		    rootTemplate.AddChild(new TemplateUserDirectory(SharedResources.TemplatesFolderName, "*" + FileExtensions.DotRpt)
+		    rootTemplate.AddChild(new TemplateUserDirectory(SharedResources.UserDataPath, "*" + FileExtensions.DotRpt)
 		    {
 		        DisplayName = "~UserDefinedReports"
 		    });
@@ -71,7 +71,7 @@ namespace FTLib.Options {
 		        Expanded = true,
 		        ReadOnly = true
 		    });
-		    rootTemplate.AddChild(new TemplateUserDirectory(SharedResources.TemplatesFolderName, "*" + FileExtensions.DotPjt)
+		    rootTemplate.AddChild(new TemplateUserDirectory(SharedResources.UserDataPath, "*" + FileExtensions.DotPjt)
 		    {
 		        DisplayName = "~LabelUserTemplates"
 		    });
