@@ -12,16 +12,6 @@ namespace FTLib
 	public partial class FTCircuit
 	{
         /// <summary>
-        ///   Refreshes the links of one circuit's components, as FTProject.UpdateTextLinks does for
-        ///   each page: no references or object IDs are passed and the change flags are not reported.</summary>
-        public static void UpdateTextLinks(FTCircuit circ, FTProject prj, FTKB knowledgeBase)
-        {
-            bool symbolReferenceChanged = true;
-            circ.Components = UpdateTextLinks(circ.Components, circ, prj, null, null, null, null, (FTComponent[])null, knowledgeBase,
-                out bool anyChanged, out bool textLinksChanged, out bool cableLinksChanged, ref symbolReferenceChanged, null);
-        }
-
-        /// <summary>
         ///   Refresh dynamic texts (E-Nr./Type.../Libraries.../Properties...) links, cable/cableconnection/terminal references ...</summary>
         /// <param name="comps">
         ///   Component list</param>

@@ -33,7 +33,7 @@ public partial class FTCircuit
 
 		_c15b_<FTComponent> component_list = circ_comps;
 		HashSet<long> used_reference_ids = new();
-		if (references == null && prj != null && prj.package_info != null)
+		if (references == null && prj != null && prj._f4252_ != null)
 		{
 			prj.CollectReferences(ref_circ, out ref_tree, out references, true, true, true, true, true, false, false, true, false);
 		}
@@ -350,7 +350,7 @@ public partial class FTCircuit
 		}
 		// Component circuits are fetched here only when the caller passed none, so the reference
 		// expansion above ran only for callers that supplied them.
-		if (component_circuits == null && prj != null && prj.package_info != null && prj._f2dc7_(ref_circ))
+		if (component_circuits == null && prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ))
 		{
 			component_circuits = prj.GetComponentCircuits();
 		}

@@ -139,12 +139,12 @@ namespace FTLib
                                 // The controller keeps both the _e1da_ kind and State parameters.
                                 // Other components keep only _e1da_, or only State when _f34f0_ is
                                 // set.
-                                if (only_parameters && parameter.Kind != FTKB.FTClass.FTParameter.ParameterKind._e1da_
+                                if (only_parameters && parameter.Kind != FTKB.FTClass.FTParameter.ParameterKind.Parameter
                                     && parameter.Kind != FTKB.FTClass.FTParameter.ParameterKind.State) continue;
                             }
                             else
                             {
-                                if (!comp._f34f0_ && only_parameters && parameter.Kind != FTKB.FTClass.FTParameter.ParameterKind._e1da_) continue;
+                                if (!comp._f34f0_ && only_parameters && parameter.Kind != FTKB.FTClass.FTParameter.ParameterKind.Parameter) continue;
                                 if (comp._f34f0_ && only_parameters && parameter.Kind != FTKB.FTClass.FTParameter.ParameterKind.State) continue;
                             }
 

@@ -191,8 +191,8 @@ namespace FTLib
                 string text2 = y[idx];
                 if (convert)
                 {
-                    text = FTConvert._f406b_(text);
-                    text2 = FTConvert._f406b_(text2);
+                    text = FTConvert.StrCompare(text);
+                    text2 = FTConvert.StrCompare(text2);
                 }
                 if (text == null)
                 {
@@ -204,8 +204,8 @@ namespace FTLib
                 }
                 if (text.Equals(text2))
                 {
-                    text = FTConvert._f406b_(x[x.Length - 1]);
-                    text2 = FTConvert._f406b_(y[y.Length - 1]);
+                    text = FTConvert.StrCompare(x[x.Length - 1]);
+                    text2 = FTConvert.StrCompare(y[y.Length - 1]);
                 }
                 if (descending)
                     return -string.Compare(text, text2);

@@ -516,7 +516,7 @@ namespace FTLib
                         {
                             try
                             {
-                                double pen_width = (line_width < 0 ? SharedResources._f32e7_ : line_width) * zoom;
+                                double pen_width = (line_width < 0 ? SharedResources.StandardLineWidth : line_width) * zoom;
 
                                 Pen myPen = IsPartsList ?
                                     SharedResources.GetPen(zoom, FTCompare.ColorEqual(override_color, Color.Transparent) ? PartsListSettings.frame_color : override_color, pen_width) :

@@ -709,7 +709,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 								{
 									RectangleD bbox = this._f36cf_[i].GetRealExtent(c_rot, c_scale_x, c_scale_y, this.Hatching != null);
 
-									if (options._f36e1_ && _f36cf_[i].thickness > SharedResources._f32e7_)
+									if (options._f36e1_ && _f36cf_[i].thickness > SharedResources.StandardLineWidth)
 									{
 										bbox.Inflate(_f36cf_[i].thickness, _f36cf_[i].thickness);
 									}

@@ -935,7 +935,7 @@ namespace FTLib
             double centerX = rect.Center.X;
             double centerY = rect.Center.Y;
             bool rotated = !FTCompare.IsZero(rotation);
-            Pen pen = SharedResources.GetPen(Color.Black, SharedResources._f32e7_ * zoom);
+            Pen pen = SharedResources.GetPen(Color.Black, SharedResources.StandardLineWidth * zoom);
             SolidBrush brush = SharedResources.GetBrush(Color.Black);
             // Only the sign of direction sets the stem's way. Its magnitude only moves the start
             // point.

@@ -121,8 +121,8 @@ namespace FTLib
             {
                 string text = descriptionText;
                 try {
-                    if (!string.IsNullOrEmpty(text) && translations != null && translations._f2466_.ContainsKey(text)) {
-                        text = translations._f2466_[text];
+                    if (!string.IsNullOrEmpty(text) && translations != null && translations.Texts.ContainsKey(text)) {
+                        text = translations.Texts[text];
                     }
                 }
                 catch {

@@ -77,7 +77,7 @@ namespace FTLib {
             int actionType = 0;_f3406_._f3872_("actionType", out actionType);
             int active = 0;
             _f3406_._f3872_("active", out active);
-            Pen pen = SharedResources.GetPen(_f372f_(active, Color.Black), SharedResources._f32e7_ * zoom);
+            Pen pen = SharedResources.GetPen(_f372f_(active, Color.Black), SharedResources.StandardLineWidth * zoom);
             double rotation = GraphProps.rotation;
             double scale_x = GraphProps.scale_x;
             double scale_y = GraphProps.scale_y;
@@ -195,7 +195,7 @@ namespace FTLib {
           if(_f34fd_) {
             int active = 0;
             _f3406_._f3872_("active", out active);
-            Pen pen = SharedResources.GetPen(_f372f_(active, Color.Black), SharedResources._f32e7_ * zoom);
+            Pen pen = SharedResources.GetPen(_f372f_(active, Color.Black), SharedResources.StandardLineWidth * zoom);
             double rotation = GraphProps.rotation;
             double scale_x = GraphProps.scale_x;
             double scale_y = GraphProps.scale_y;

@@ -597,47 +597,47 @@ namespace FTLib
 				component.DKI._f1c1c_ = dbs._f3911_;
 				component.DKI.part_nr = dbs.partno;
 
-				component.DKI.SetAttribute(FTConst.DKIPartNumber, SharedResources._f3379_(FTConst.DKIPartNumber, lang, false), dbs.partno, "");
+				component.DKI.SetAttribute(FTConst.DKIPartNumber, SharedResources.TransDoc(FTConst.DKIPartNumber, lang, false), dbs.partno, "");
 				if (!string.IsNullOrEmpty(dbs.partno)) component._f3449_(FTConst.DKIPartNumber);
 
 				// The single-value attribute is written only when there is exactly one entry.
 				if ((dbs._f16f7_ != null) && (dbs._f16f7_.Count == 1))
-					component.DKI.SetAttribute(FTConst.DKICustomPartNumber, SharedResources._f3379_(FTConst.DKICustomPartNumber, lang, false),
+					component.DKI.SetAttribute(FTConst.DKICustomPartNumber, SharedResources.TransDoc(FTConst.DKICustomPartNumber, lang, false),
 						dbs._f16f7_[0].ToString(), "");
 
 				if ((dbs.sym != null) && (dbs.sym.Length > 0))
-					component.DKI.SetAttribute(FTConst.DKISymbolName, SharedResources._f3379_(FTConst.DKISymbolName, lang, false), dbs.sym, "");
+					component.DKI.SetAttribute(FTConst.DKISymbolName, SharedResources.TransDoc(FTConst.DKISymbolName, lang, false), dbs.sym, "");
 
 				if (!dbs._f1e91_)
-					component.DKI.SetAttribute("~DKIAmountOfItems", SharedResources._f3379_("~DKIAmountOfItems", lang, false),
+					component.DKI.SetAttribute("~DKIAmountOfItems", SharedResources.TransDoc("~DKIAmountOfItems", lang, false),
 						dbs.count.ToString(), "");
 
 				if (!string.IsNullOrEmpty(dbs.ident1))
-					component.DKI.SetAttribute(FTConst.DKIIdentCode1, SharedResources._f3379_(FTConst.DKIIdentCode1, lang, false), dbs.ident1, "");
+					component.DKI.SetAttribute(FTConst.DKIIdentCode1, SharedResources.TransDoc(FTConst.DKIIdentCode1, lang, false), dbs.ident1, "");
 				if (!string.IsNullOrEmpty(dbs.ident2))
-					component.DKI.SetAttribute(FTConst.DKIIdentCode2, SharedResources._f3379_(FTConst.DKIIdentCode2, lang, false), dbs.ident2, "");
+					component.DKI.SetAttribute(FTConst.DKIIdentCode2, SharedResources.TransDoc(FTConst.DKIIdentCode2, lang, false), dbs.ident2, "");
 
 				if (withPrice)
-					component.DKI.SetAttribute(FTConst.DKIListPriceUnitEUR, SharedResources._f3379_(FTConst.DKIListPriceUnitEUR, lang, false),
-						FloatFormat.Price(dbs._f4883_, SharedResources._f3379_("~DKIOnRequest", lang, false)), "");
+					component.DKI.SetAttribute(FTConst.DKIListPriceUnitEUR, SharedResources.TransDoc(FTConst.DKIListPriceUnitEUR, lang, false),
+						FloatFormat.Price(dbs._f4883_, SharedResources.TransDoc("~DKIOnRequest", lang, false)), "");
 
 				// If the global flag is set, no catalogue value is given and ident1 is present,
 				// ident1 takes the place of the type.
-				component.DKI.SetAttribute(FTConst.DKIType, SharedResources._f3379_(FTConst.DKIType, lang, false),
-					SharedResources._f24f1_ && string.IsNullOrEmpty(dbs._f3911_)
+				component.DKI.SetAttribute(FTConst.DKIType, SharedResources.TransDoc(FTConst.DKIType, lang, false),
+					SharedResources.OptionFlag18 && string.IsNullOrEmpty(dbs._f3911_)
 					&& !string.IsNullOrEmpty(dbs.ident1) ? dbs.ident1 : dbs.type, "");
 				if (!string.IsNullOrEmpty(dbs.type)) component._f3449_(FTConst.DKIType);
 
-				component.DKI.SetAttribute(FTConst.DKIPackagingUnit, SharedResources._f3379_(FTConst.DKIPackagingUnit, lang, false),
+				component.DKI.SetAttribute(FTConst.DKIPackagingUnit, SharedResources.TransDoc(FTConst.DKIPackagingUnit, lang, false),
 					dbs._f4891_, "");
-				component.DKI.SetAttribute(FTConst.DKIArticleDesignation, SharedResources._f3379_(FTConst.DKIArticleDesignation, lang, false),
+				component.DKI.SetAttribute(FTConst.DKIArticleDesignation, SharedResources.TransDoc(FTConst.DKIArticleDesignation, lang, false),
 					dbs._f1e95_, "");
-				component.DKI.SetAttribute(FTConst.DKIOther, SharedResources._f3379_(FTConst.DKIOther, lang, false),
+				component.DKI.SetAttribute(FTConst.DKIOther, SharedResources.TransDoc(FTConst.DKIOther, lang, false),
 					dbs._f1e96_, "");
-				component.DKI.SetAttribute(FTConst.DKIUnit, SharedResources._f3379_(FTConst.DKIUnit, lang, false),
+				component.DKI.SetAttribute(FTConst.DKIUnit, SharedResources.TransDoc(FTConst.DKIUnit, lang, false),
 					dbs._f1e98_, "");
 				if ((dbs._f18c8_ != null) && (dbs._f18c8_.Length > 0))
-					component.DKI.SetAttribute(FTConst.DKIxStroke, SharedResources._f3379_(FTConst.DKIxStroke, lang, false), dbs._f18c8_, "");
+					component.DKI.SetAttribute(FTConst.DKIxStroke, SharedResources.TransDoc(FTConst.DKIxStroke, lang, false), dbs._f18c8_, "");
 
 				if (component.DKI._f1c1c_ == null)
 					component.SetAttribute(FTConst.DKISupplier, "Zallevia", "");
@@ -694,7 +694,7 @@ namespace FTLib
 									// The full designation is used when the device requires it or
 									// the EN 81346-2 option is on; otherwise only its first letter
 									// is used.
-									if (device._f32f8_ || FTLib.Options._c1de_.ReferenceDesignationEN81346_2.Value)
+									if (device.IsPrimary || FTLib.Options._c1de_.ReferenceDesignationEN81346_2.Value)
 										designation = _f340c_.cm_id = device.Designation;
 									else
 										designation = _f340c_.cm_id = device.Designation.Substring(0, 1);
@@ -725,7 +725,7 @@ namespace FTLib
 							SharedResources.PartNoMapping part_group = SharedResources.PartNoRemapping[part_no];
 
 							foreach (SharedResources.PartNoMapping.MappingEntry device in part_group.Mappings)
-								if ((device.SymbolName.ToUpper() == symbol_name) && device._f32f8_)
+								if ((device.SymbolName.ToUpper() == symbol_name) && device.IsPrimary)
 									return true;
 						}
 					}

@@ -258,7 +258,7 @@ namespace FTLib
 				public void Draw(System.Drawing.Graphics g, PointD ori_point, SizeD box_size, double _f247_, double _f248_, double rotation, double zoom, System.Drawing.PointF _fe36_, System.Drawing.Color _f2268_, bool _f36ec_)
 				{
 					// Forwards to the overload that takes the shared default from SharedResources.
-					Draw(g, ori_point, box_size, _f247_, _f248_, rotation, zoom, _fe36_, _f2268_, SharedResources._f32e7_, _f36ec_);
+					Draw(g, ori_point, box_size, _f247_, _f248_, rotation, zoom, _fe36_, _f2268_, SharedResources.StandardLineWidth, _f36ec_);
 				}
 			}
 		}

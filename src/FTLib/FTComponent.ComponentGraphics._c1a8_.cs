@@ -67,13 +67,13 @@ namespace FTLib
                     public double angle = 45.0f;
                     public Color col = Color.Black;
                     public LineStyle style = LineStyle.STY_STDLINE;
-                    public double thickness = SharedResources._f32e7_;
+                    public double thickness = SharedResources.StandardLineWidth;
 
                     public double _f35eb_ = 5.0f;
                     public double _f35ec_ = -45.0f;
                     public Color _f35ed_ = Color.Black;
                     public LineStyle _f35ee_ = LineStyle.STY_STDLINE;
-                    public double _f35ef_ = SharedResources._f32e7_;
+                    public double _f35ef_ = SharedResources.StandardLineWidth;
 
                     public bool _f35f0_ = false;
                     public bool _f1213_ = false;

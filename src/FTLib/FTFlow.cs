@@ -523,7 +523,7 @@ namespace FTLib
 								else
 								{
 									// Any other pairing falls back to the default connect routing.
-									connector.Connect(null, circuit, other_conn, false, null, -1, null, -1, Color.Black, SharedResources._f32e7_, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE, 1, 12.0, null);
+									connector.Connect(null, circuit, other_conn, false, null, -1, null, -1, Color.Black, SharedResources.StandardLineWidth, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE, 1, 12.0, null);
 								}
 							}
 							if (connector.line != null)
@@ -897,14 +897,14 @@ namespace FTLib
 							}
 						}
 						bool splice_is_vertical = splice_line._f347e_(point_pair).IsVertical;
-						FTComponent tee_comp = splice_line._f34a8_(circuit, point_pair, point_pair_x, point_pair_y, Color.Black, SharedResources._f32e7_, LineStyle.STY_STDLINE, FTComponent.ComponentGraphics.TriConStyle.Normal, true);
+						FTComponent tee_comp = splice_line._f34a8_(circuit, point_pair, point_pair_x, point_pair_y, Color.Black, SharedResources.StandardLineWidth, LineStyle.STY_STDLINE, FTComponent.ComponentGraphics.TriConStyle.Normal, true);
 						// Splicing can fail, and then the branch is left unconnected.
 						if (tee_comp == null)
 						{
 							continue;
 						}
 						FTConnector tee_cn = tee_comp.GraphProps.Layers[0]._f36d1_[0];
-						from_connector.Connect(null, circuit, tee_cn, false, null, -1, null, -1, Color.Black, SharedResources._f32e7_, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE, 1, 12.0, null);
+						from_connector.Connect(null, circuit, tee_cn, false, null, -1, null, -1, Color.Black, SharedResources.StandardLineWidth, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE, 1, 12.0, null);
 						// When the source faces away from the tee, the line first steps out 12 to
 						// the side, plus 12 for each connector stacked below it, so parallel lines
 						// do not overlap.
@@ -1661,7 +1661,7 @@ namespace FTLib
 											PointD below_comp = new PointD(seg.p1.X, r_comp.Bottom + 12.0);
 											if (below_comp.Y > Math.Min(seg.p1.Y, seg.p2.Y) && below_comp.Y < Math.Max(seg.p1.Y, seg.p2.Y))
 											{
-												FTComponent tee = line_becomes_tee._f34a8_(circuit, m, below_comp.X, below_comp.Y, Color.Black, SharedResources._f32e7_, LineStyle.STY_STDLINE, FTComponent.ComponentGraphics.TriConStyle.Normal, true);
+												FTComponent tee = line_becomes_tee._f34a8_(circuit, m, below_comp.X, below_comp.Y, Color.Black, SharedResources.StandardLineWidth, LineStyle.STY_STDLINE, FTComponent.ComponentGraphics.TriConStyle.Normal, true);
 												if (tee != null)
 												{
 													FTComponent diff_pair = c3.connection.component;

@@ -526,31 +526,31 @@ namespace FTLib
             line.DKI._f1c1c_ = dbs._f3911_;
 
             line.DKI.part_nr = dbs.partno;
-            line.DKI.SetAttribute(FTConst.DKIPartNumber, SharedResources._f3379_(FTConst.DKIPartNumber, lang, false), dbs.partno, "");
+            line.DKI.SetAttribute(FTConst.DKIPartNumber, SharedResources.TransDoc(FTConst.DKIPartNumber, lang, false), dbs.partno, "");
             if (!string.IsNullOrEmpty(dbs.partno)) line._f3449_(FTConst.DKIPartNumber);
             if (dbs._f16f7_ != null && dbs._f16f7_.Count == 1)
             {
-                line.DKI.SetAttribute(FTConst.DKICustomPartNumber, SharedResources._f3379_(FTConst.DKICustomPartNumber, lang, false), dbs._f16f7_[0].ToString(), "");
+                line.DKI.SetAttribute(FTConst.DKICustomPartNumber, SharedResources.TransDoc(FTConst.DKICustomPartNumber, lang, false), dbs._f16f7_[0].ToString(), "");
             }
             // The amount is only written when the _f1e91_ flag of the record is false.
             if (!dbs._f1e91_)
             {
-                line.DKI.SetAttribute("~DKIAmountOfItems", SharedResources._f3379_("~DKIAmountOfItems", lang, false), dbs.count.ToString(), "");
+                line.DKI.SetAttribute("~DKIAmountOfItems", SharedResources.TransDoc("~DKIAmountOfItems", lang, false), dbs.count.ToString(), "");
             }
             if (dbs.ident1 != null && dbs.ident1.Length > 0)
             {
-                line.DKI.SetAttribute(FTConst.DKIIdentCode1, SharedResources._f3379_(FTConst.DKIIdentCode1, lang, false), dbs.ident1, "");
+                line.DKI.SetAttribute(FTConst.DKIIdentCode1, SharedResources.TransDoc(FTConst.DKIIdentCode1, lang, false), dbs.ident1, "");
             }
             if (_f2278_)
             {
-                line.DKI.SetAttribute(FTConst.DKIListPriceUnitEUR, SharedResources._f3379_(FTConst.DKIListPriceUnitEUR, lang, false), FloatFormat.Price(dbs._f4883_, SharedResources._f3379_("~DKIOnRequest", lang, false)), "");
+                line.DKI.SetAttribute(FTConst.DKIListPriceUnitEUR, SharedResources.TransDoc(FTConst.DKIListPriceUnitEUR, lang, false), FloatFormat.Price(dbs._f4883_, SharedResources.TransDoc("~DKIOnRequest", lang, false)), "");
             }
-            line.DKI.SetAttribute(FTConst.DKIType, SharedResources._f3379_(FTConst.DKIType, lang, false), dbs.type, "");
+            line.DKI.SetAttribute(FTConst.DKIType, SharedResources.TransDoc(FTConst.DKIType, lang, false), dbs.type, "");
             if (!string.IsNullOrEmpty(dbs.type)) line._f3449_(FTConst.DKIType);
 
 
-            line.DKI.SetAttribute(FTConst.DKIArticleDesignation, SharedResources._f3379_(FTConst.DKIArticleDesignation, lang, false), dbs._f1e95_, "");
-            line.DKI.SetAttribute(FTConst.DKIOther, SharedResources._f3379_(FTConst.DKIOther, lang, false), dbs._f1e96_, "");
+            line.DKI.SetAttribute(FTConst.DKIArticleDesignation, SharedResources.TransDoc(FTConst.DKIArticleDesignation, lang, false), dbs._f1e95_, "");
+            line.DKI.SetAttribute(FTConst.DKIOther, SharedResources.TransDoc(FTConst.DKIOther, lang, false), dbs._f1e96_, "");
 
             if (line.DKI._f1c1c_ == null)
             {
@@ -1028,7 +1028,7 @@ namespace FTLib
             public PointD[] _f3459_ = null;
             public LineStyle style = LineStyle.STY_STDLINE;
             public Color color = Color.Black;
-            public double thickness = SharedResources._f32e7_;
+            public double thickness = SharedResources.StandardLineWidth;
             public LineEndCap _f345a_ = LineEndCap.CAP_NONE;
             public LineEndCap _f345b_ = LineEndCap.CAP_NONE;
 

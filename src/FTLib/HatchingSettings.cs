@@ -40,8 +40,8 @@ namespace FTLib
             LineStyle = LineStyle.STY_STDLINE;
             OutlineStyle = LineStyle.STY_STDLINE;
 
-            LineWidth = SharedResources._f32e7_;
-            OutlineWidth = SharedResources._f32e7_;
+            LineWidth = SharedResources.StandardLineWidth;
+            OutlineWidth = SharedResources.StandardLineWidth;
 
             Angle = 45;
             OutlineAngle = -45;

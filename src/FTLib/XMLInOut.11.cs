@@ -833,7 +833,7 @@ namespace FTLib
                                                                 // missing.
                                                                 if(width > 0 && height > 0)
                                                                     {
-                                                                    byte[] pixel_buffer = ReadBinaryContent();
+                                                                    byte[] pixel_buffer = _f47e7_();
 
                                                                     if(pixel_buffer != null && pixel_buffer.Length > 0)
                                                                         {

@@ -261,7 +261,7 @@ namespace FTLib
                                                 sheet.width = ReadDoubleAttribute(_f4554_, sheet.width);
                                                 sheet.height = ReadDoubleAttribute(_f4555_, sheet.height);
                                                 sheet.landscape = ReadBoolAttribute(_f4688_, sheet.landscape);
-                                                sheet.unit = GetEnumAttr(_f4685_, sheet.unit);
+                                                sheet.unit = ReadFTUnitLength(_f4685_, sheet.unit);
                                                 sheet.use_frame = ReadBoolAttribute(_f4689_, sheet.use_frame);
                                             }
                                             else if (input.Name == XMLTAG_BOUNDARY)
@@ -270,7 +270,7 @@ namespace FTLib
                                                 extent.top = ReadDoubleAttribute(_f4526_, extent.top);
                                                 extent.right = ReadDoubleAttribute(_f4525_, extent.right);
                                                 extent.bottom = ReadDoubleAttribute(_f4528_, extent.bottom);
-                                                extent.unit = GetEnumAttr(_f4685_, extent.unit);
+                                                extent.unit = ReadFTUnitLength(_f4685_, extent.unit);
                                             }
                                             else if (input.Name == _f46ac_)
                                             {
@@ -430,13 +430,13 @@ namespace FTLib
 											{
 												if (input.HasAttributes)
 												{
-													string tag = ReadString(_f45ee_, "");
+													string tag = ReadString(_f45cf_, "");
 													if (tag.Length > 0)
 													{
 														// Embedded graphics are written to temp files;
 														// identical bytes already cached reuse the cached
 														// file, so the same image is not written twice.
-														byte[] drawing = Parse_Base64_Data();
+														byte[] drawing = _f47e7_();
 														if (drawing != null && drawing.Length != 0)
 														{
 															try
@@ -593,12 +593,12 @@ namespace FTLib
 											{
 												if (!input.IsEmptyElement)
 												{
-													string file = ReadString(_f45ee_, "");
+													string file = ReadString(_f45cf_, "");
 													// A missing version reads as 0.
 													int include_version = ReadIntegerAttribute(_f4597_, 0);
 													if (file != null && file.Length > 0)
 													{
-														byte[] data = Parse_Base64_Data();
+														byte[] data = _f47e7_();
 														if (worker != null && worker.CancellationPending)
 														{
 															if (filename != null)
@@ -1407,10 +1407,10 @@ namespace FTLib
             }
             else
             {
-                c = new FTCircuit(context);
+                c = new FTCircuit(_f12fb_);
 
-                c.file_version = file_version;
-                c.last_changed = last_changed;
+                c._f1cba_ = file_version;
+                c._f2e29_ = last_changed;
 
                 // A file with symbols but no components is loaded as one component carrying the
                 // first symbol's graphics.
@@ -2845,7 +2845,7 @@ namespace FTLib
                 if (legacy_format)
                 {
                     LegacyConverter converter = new LegacyConverter();
-                    converter.Convert(components, mating_connectors, c, connector_lines, line_texts, context);
+                    converter.Convert(components, mating_connectors, c, connector_lines, line_texts, _f12fb_);
                 }
 
                 if (program_name == "Symbol Editor" && FTCompare.CompareVersions(file_version, "1.6.21.0") < 0)
@@ -2864,7 +2864,7 @@ namespace FTLib
                 {
                     if (program_name == "FluidSIM" && FTCompare.CompareVersions(file_version, "5.1.0.3") < 0)
                     {
-                        int legacy_port_limit = c.GetLegacyPortCount(context);
+                        int legacy_port_limit = c.GetLegacyPortCount(_f12fb_);
 
                         if (legacy_port_limit > 6)
                         {

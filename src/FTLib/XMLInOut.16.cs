@@ -24,7 +24,7 @@ public partial class XMLInOut
 	/// are returned.
 	/// </summary>
 	public ArrayList _f4922_ () {
-		if (!_f4921_())
+		if (!XMLClipboardHasData())
 			return null;
 		ArrayList arrayList = new ArrayList ();
 		try {

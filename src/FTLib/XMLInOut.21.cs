@@ -183,7 +183,7 @@ namespace FTLib
                     }
                     // The root element name carries the version, for example tag_root_prefix
                     // followed by 15.
-                    WriteStartElem(tag_root_prefix + version.ToString());
+                    WriteStartElem(_f4593_ + version.ToString());
                     if (!string.IsNullOrEmpty(program_name))
                         WriteStringAttribute(_f4596_, program_name);
                     if (!string.IsNullOrEmpty(file_version))
@@ -202,7 +202,7 @@ namespace FTLib
                     if (compact_memory_mode)
                     {
                         WriteStartElem(_f459a_);
-                        XMLWriteAttribute(_f4576_, section_preview);
+                        XMLWriteAttribute(_f4576_, _f4583_);
                         try
                         {
                             // The preview is requested at 160 by 160 with 16 bits per pixel. The
@@ -220,7 +220,7 @@ namespace FTLib
                                     if (SharedResources.GetBitsPerPixel(preview_bmp.PixelFormat) != 16)
                                         XMLWriteAttribute(attr_bits_per_pixel, SharedResources.GetBitsPerPixel(preview_bmp.PixelFormat));
 
-                                    XMLWriteAttribute(_f46d0_, preview_image_data.Length);
+                                    XMLWriteAttribute(_f4681_, preview_image_data.Length);
 
                                     // BinHex is used only when the output is compressed and
                                     // output_binary_as_hex is set. Every other case uses Base64.
@@ -245,7 +245,7 @@ namespace FTLib
                                         WriteStartElem(tag_png_image);
                                         XMLWriteAttribute(_f4554_, preview_bmp.Width);
                                         XMLWriteAttribute(_f4555_, preview_bmp.Height);
-                                        XMLWriteAttribute(_f46d0_, prevPng.Length);
+                                        XMLWriteAttribute(_f4681_, prevPng.Length);
                                         output.WriteBase64(prevPng, 0, prevPng.Length);
                                         output.WriteEndElement();
                                     }
@@ -354,13 +354,13 @@ namespace FTLib
                         if (circuit.project_id != null && circuit.project_id.Length > 0)
                         {
                             WriteStartElem(tag_project);
-                            XMLWriteAttribute(attr_id, circuit.project_id);
+                            XMLWriteAttribute(_f45cf_, circuit.project_id);
                             output.WriteEndElement();
                         }
                         if (circuit.sheet_id != null && circuit.sheet_id.Length > 0)
                         {
                             WriteStartElem(tag_sheet);
-                            XMLWriteAttribute(attr_id, circuit.sheet_id);
+                            XMLWriteAttribute(_f45cf_, circuit.sheet_id);
                             output.WriteEndElement();
                         }
                         if (!String.IsNullOrEmpty(circuit.linked_file))
@@ -561,8 +561,8 @@ namespace FTLib
                                 if (bin_data.Length > 0)
                                 {
                                     WriteStartElem(tag_bin_image);
-                                    XMLWriteAttribute(attr_id, bin_prefix + bin_collect.bin_ref[bin_file].ToString());
-                                    XMLWriteAttribute(_f46d0_, bin_data.Length);
+                                    XMLWriteAttribute(_f45cf_, bin_prefix + bin_collect.bin_ref[bin_file].ToString());
+                                    XMLWriteAttribute(_f4681_, bin_data.Length);
 
                                     if (!is_compressed || !output_binary_as_hex)
                                         output.WriteBase64(bin_data, 0, bin_data.Length);
@@ -586,7 +586,7 @@ namespace FTLib
                     if (!frame_editor_mode)
                     {
                         WriteStartElem(_f459a_);
-                    XMLWriteAttribute(_f4576_, section_symbols);
+                    XMLWriteAttribute(_f4576_, _f458d_);
                     // Wires without connectors get no symbol. The sym ids created here are later
                     // matched to components through symbol_idents.
                     int i = 0;
@@ -599,7 +599,7 @@ namespace FTLib
                             WriteStartElem(_f459b_);
                             string ident = "sym" + i.ToString();
                             symbol_idents[el] = ident;
-                            WriteStringAttribute(attr_id, ident);
+                            WriteStringAttribute(_f45cf_, ident);
                             XMLWriteAttribute(_f4554_, el.GraphProps.extent.Width);
                             XMLWriteAttribute(_f4555_, el.GraphProps.extent.Height);
                             if (el.GraphProps.text_box != null)
@@ -660,7 +660,7 @@ namespace FTLib
                                         {
                                             WriteStartElem("variant");
                                             if (!string.IsNullOrEmpty(variant.id))
-                                                XMLWriteAttribute(attr_id, variant.id);
+                                                XMLWriteAttribute(_f45cf_, variant.id);
                                             if (!string.IsNullOrEmpty(variant.descr))
                                                 XMLWriteAttribute(_f4612_, variant.descr);
                                             if (!string.IsNullOrEmpty(variant.default_option))
@@ -671,7 +671,7 @@ namespace FTLib
                                                 {
                                                     WriteStartElem("option");
                                                     if (!string.IsNullOrEmpty(option.id))
-                                                        XMLWriteAttribute(attr_id, option.id);
+                                                        XMLWriteAttribute(_f45cf_, option.id);
                                                     if (!string.IsNullOrEmpty(option.descr))
                                                         XMLWriteAttribute(_f4612_, option.descr);
                                                     if (!string.IsNullOrEmpty(option.show_layers))
@@ -778,9 +778,9 @@ namespace FTLib
                                 WriteStartElem(tag_module);
                                 string ident = "mod" + module_count.ToString();
                                 module_idents[el] = ident;
-                                WriteStringAttribute(attr_id, ident);
+                                WriteStringAttribute(_f45cf_, ident);
                                 XMLWriteAttribute(_f4597_, el.logic.module.version);
-                                XMLWriteAttribute(_f46d0_, el.logic.module.binary.Length);
+                                XMLWriteAttribute(_f4681_, el.logic.module.binary.Length);
                                     if (!is_compressed || !output_binary_as_hex)
                                         output.WriteBase64(el.logic.module.binary, 0, el.logic.module.binary.Length);
                                     else
@@ -806,7 +806,7 @@ namespace FTLib
                             if (callout.items != null)
                             {
                                 WriteStartElem(tag_callout);
-                                XMLWriteAttribute(attr_id, callout.description);
+                                XMLWriteAttribute(_f45cf_, callout.description);
                                 if (!String.IsNullOrEmpty(callout.comment))
                                     XMLWriteAttribute(_f4624_, callout.comment);
                                 if (!string.IsNullOrEmpty(callout.style))
@@ -876,7 +876,7 @@ namespace FTLib
                                 WriteDrawingLayers(circuit.DrawingLayers);
 
                             WriteStartElem(_f459a_);
-                            XMLWriteAttribute(_f4576_, section_components);
+                            XMLWriteAttribute(_f4576_, _f4591_);
                             i = 0;
                             // The counter i is reused here, but only components with no
                             // GroupParent are written directly.

@@ -82,7 +82,7 @@ namespace FTLib
                 }
                 if (!circuitLoaded)
                 {
-                    Bitmap embedded = _f48dc_(filename);
+                    Bitmap embedded = ReadPreviewImage(filename);
                     bool hasEmbedded = embedded != null;
                     if (hasEmbedded)
                     {

@@ -4,7 +4,7 @@ using System.Drawing;
 
 namespace FTLib
 {
-    public partial class _c222_
+    public partial class FT
     {
         // Converts a directional valve into the configurable valve symbol: aligns its pneumatic/hydraulic connectors
         // with the template, adds the valve body and sets up the actuator graphics from the component's attributes.
