@@ -850,7 +850,7 @@ namespace FTLib
 																		Parse_Attributes(line, tag, line_label_after_component_list);
 																	}
 																}
-																else if (input.Name == XMLTAG_FLUID)
+																else if (input.Name == _f45a9_)
 																{
 																	FTLine line = (FTLine)line_hash[tag];
 																	if (line == null)
@@ -858,16 +858,16 @@ namespace FTLib
 																		line_hash.Add(tag, line = new FTLine(false, false));
 																	}
 
-																	line.fluid = new FTLine.FluidProperties();
+																	line._f346d_ = new FTLine._c19e_();
 																	if (input.HasAttributes)
 																	{
 																		// The fluid level defaults to 1; the plug type
 																		// forces level 0.
-																		line.fluid.level = ReadIntegerAttribute(_f4581_, 1);
+																		line._f346d_.level = ReadIntegerAttribute(_f4581_, 1);
 																		string fluid_type = ReadString(_f4576_, "");
-																		if (fluid_type == XMLVAL_PLUG)
+																		if (fluid_type == _f45aa_)
 																		{
-																			line.fluid.level = 0;
+																			line._f346d_.level = 0;
 																		}
 																	}
 																}
@@ -994,8 +994,8 @@ namespace FTLib
 															// A junction has one logical connector, so its first
 															// connector is used whatever name the reference
 															// gives.
-															con1 = comp1.ObjType == FTObject.ObjectType.Junction ? comp1.GetFirstConnector() : comp1.FindConnector(con1_name);
-															con2 = comp2.ObjType == FTObject.ObjectType.Junction ? comp2.GetFirstConnector() : comp2.FindConnector(con2_name);
+															con1 = comp1.ObjType == FTObject.ObjectType.Junction ? comp1.GetFirstConnector() : comp1.FindConnectorByIdent(con1_name);
+															con2 = comp2.ObjType == FTObject.ObjectType.Junction ? comp2.GetFirstConnector() : comp2.FindConnectorByIdent(con2_name);
 
 															if (con1 != null && con2 != null)
 															{
@@ -1033,8 +1033,8 @@ namespace FTLib
 															string con1_name = from.Substring(from.IndexOf('.') + 1);
 															string con2_name = to.Substring(to.IndexOf('.') + 1);
 
-															con1 = comp1.ObjType == FTObject.ObjectType.Junction ? comp1.GetFirstConnector() : comp1.FindConnector(con1_name);
-															con2 = comp2.ObjType == FTObject.ObjectType.Junction ? comp2.GetFirstConnector() : comp2.FindConnector(con2_name);
+															con1 = comp1.ObjType == FTObject.ObjectType.Junction ? comp1.GetFirstConnector() : comp1.FindConnectorByIdent(con1_name);
+															con2 = comp2.ObjType == FTObject.ObjectType.Junction ? comp2.GetFirstConnector() : comp2.FindConnectorByIdent(con2_name);
 
 															if (con1 != null && con2 != null)
 															{
@@ -1118,7 +1118,7 @@ namespace FTLib
 																				line.link_info = source.link_info;
 																			}
 																			line.Wire = source.Wire;
-																			line.fluid = source.fluid;
+																			line._f346d_ = source._f346d_;
 																			if (!String.IsNullOrEmpty(source.designation))
 																			{
 																				line.designation = source.designation;
@@ -1166,19 +1166,19 @@ namespace FTLib
 																		}
 																		line.GraphProps.thickness = ReadDoubleAttribute(_f4554_, default_line_width);
 																		line.GraphProps.style = ReadLineStyle(_f4550_, LineStyle.STY_STDLINE);
-																		line.GraphProps.layer = ReadIntegerAttribute(_f45ef_, 1);
-																		line.GraphProps.start_cap = ReadLineEndCap(_f4551_, LineEndCap.CAP_NONE);
-																		line.GraphProps.end_cap = ReadLineEndCap(_f4552_, LineEndCap.CAP_NONE);
+																		line.GraphProps.layer = ReadIntegerAttribute(_f462d_, 1);
+																		line.GraphProps._f345a_ = ReadLineEndCap(_f4551_, LineEndCap.CAP_NONE);
+																		line.GraphProps._f345b_ = ReadLineEndCap(_f4552_, LineEndCap.CAP_NONE);
 
 																		if (ReadBoolAttribute(_f4630_, false))
 																		{
-																			line.GraphProps.state = FTLine.LineGraphics.State.Selected;
+																			line.GraphProps.state = FTLine._c19d_.State.Selected;
 																			int selected_point = ReadIntegerAttribute(_f4631_, -1);
 																			// The selected point is kept only if it is inside
 																			// the line's point list.
 																			if (selected_point >= 0 && selected_point < line.GraphProps.point.Count)
 																			{
-																				line.GraphProps.selected_point = selected_point;
+																				line.GraphProps._f196c_ = selected_point;
 																			}
 																		}
 																	}
@@ -1747,7 +1747,7 @@ namespace FTLib
                                 if (target != null)
                                 {
                                     string con_name = start_reference.Substring(start_reference.IndexOf('.') + 1);
-                                    FTConnector con = target.FindConnector(con_name);
+                                    FTConnector con = target.FindConnectorByIdent(con_name);
                                     if (con != null)
                                     {
                                         bridge.Bridge.start.connector_id = con.ID;
@@ -1766,7 +1766,7 @@ namespace FTLib
                                 if (target != null)
                                 {
                                     string con_name = end_reference.Substring(end_reference.IndexOf('.') + 1);
-                                    FTConnector con = target.FindConnector(con_name);
+                                    FTConnector con = target.FindConnectorByIdent(con_name);
                                     if (con != null)
                                     {
                                         bridge.Bridge.end.connector_id = con.ID;
@@ -2185,7 +2185,7 @@ namespace FTLib
                                     if (target != null)
                                     {
                                         string con_name = start_reference.Substring(start_reference.IndexOf('.') + 1);
-                                        FTConnector target_con = target.FindConnector(con_name);
+                                        FTConnector target_con = target.FindConnectorByIdent(con_name);
                                         if (target_con != null)
                                         {
                                             wire_line.Wire.start.connector_id = target_con.ID;
@@ -2211,7 +2211,7 @@ namespace FTLib
                                     if (target != null)
                                     {
                                         string con_name = end_reference.Substring(end_reference.IndexOf('.') + 1);
-                                        FTConnector target_con = target.FindConnector(con_name);
+                                        FTConnector target_con = target.FindConnectorByIdent(con_name);
                                         if (target_con != null)
                                         {
                                             wire_line.Wire.end.connector_id = target_con.ID;
