@@ -191,8 +191,8 @@ namespace FTLib
                         string project_part3 = _f2e54_(prj);
                         DesignationFormat designation_format = _f2e4b_(prj);
                         if (_ffcd_._f340c_.inherited_in) _ffcd_._f340c_.in_id = project_part1;
-                        if (_ffcd_._f340c_.inherited_loc) _ffcd_._f340c_.loc_id = project_part2;
-                        if (_ffcd_._f340c_.inherited_circ) _ffcd_._f340c_.circ_id = project_part3;
+                        if (_ffcd_._f340c_.inherited_circ) _ffcd_._f340c_.circ_id = project_part2;
+                        if (_ffcd_._f340c_.inherited_loc) _ffcd_._f340c_.loc_id = project_part3;
                         string number_part = _ffcd_._f340c_.cm_id;
                         string format_string = designation_format.fluidic;
                         if (_ffcd_._f340c_.designating_system == FTComponent.DesignatingSystem.Electric)
@@ -220,7 +220,7 @@ namespace FTLib
                         }
                         bool number_first = designation_format.no_brackets;
                         int count = 2;
-                        string new_designation = FTComponent.DetailedDesignation._f38e2_(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.loc_id, _ffcd_._f340c_._f9de_, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_._f38d9_, number_part, _ffcd_._f340c_._f38db_, _ffcd_._f340c_.circ_id, null, _f2d86_);
+                        string new_designation = FTComponent.DetailedDesignation.FormatString(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.circ_id, _ffcd_._f340c_.description, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_.cm_pre, number_part, _ffcd_._f340c_.cm_post, _ffcd_._f340c_.loc_id, null, _f2d86_);
                         // If the format holds %CM%, only the number part changes. The stripped
                         // prefix goes before or after the counter, depending on number_first.
                         if (format_string != null && format_string.Contains("%CM%"))
@@ -230,11 +230,11 @@ namespace FTLib
                             {
                                 if (number_first)
                                 {
-                                    new_designation = FTComponent.DetailedDesignation._f38e2_(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.loc_id, _ffcd_._f340c_._f9de_, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_._f38d9_, number_part = (count - 1).ToString() + prefix, _ffcd_._f340c_._f38db_, _ffcd_._f340c_.circ_id, null, _f2d86_);
+                                    new_designation = FTComponent.DetailedDesignation.FormatString(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.circ_id, _ffcd_._f340c_.description, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_.cm_pre, number_part = (count - 1).ToString() + prefix, _ffcd_._f340c_.cm_post, _ffcd_._f340c_.loc_id, null, _f2d86_);
                                 }
                                 else
                                 {
-                                    new_designation = FTComponent.DetailedDesignation._f38e2_(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.loc_id, _ffcd_._f340c_._f9de_, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_._f38d9_, number_part = prefix + (count - 1).ToString(), _ffcd_._f340c_._f38db_, _ffcd_._f340c_.circ_id, null, _f2d86_);
+                                    new_designation = FTComponent.DetailedDesignation.FormatString(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.circ_id, _ffcd_._f340c_.description, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_.cm_pre, number_part = prefix + (count - 1).ToString(), _ffcd_._f340c_.cm_post, _ffcd_._f340c_.loc_id, null, _f2d86_);
                                 }
                                 // Caps the search at about 100000 tries. After the break the last
                                 // candidate is used even if it is still taken.

@@ -313,7 +313,7 @@ namespace FTLib
                                   {
                                     if (candidate.GraphProps.text_box != null && candidate.GraphProps.text_box.IsTerminalAssignmentDiagram && candidate.GraphProps.text_box.TerminalAssignmentDiagram != null)
                                     {
-                                      if (hostComponent.connlink._f1050_ == candidate.GraphProps.text_box.TerminalAssignmentDiagram.reference_name && SharedResources.PDFObjectRefPages.ContainsKey(candidate.ID))
+                                      if (hostComponent.connlink.label == candidate.GraphProps.text_box.TerminalAssignmentDiagram.reference_name && SharedResources.PDFObjectRefPages.ContainsKey(candidate.ID))
                                       {
                                         component.GraphProps.text_box._f35b1_ = SharedResources.PDFObjectRefPages[candidate.ID];
                                         break;
@@ -391,7 +391,7 @@ namespace FTLib
                                 component.GraphProps.text_box._f35b1_ = SharedResources.PDFObjectRefPages[host_matches[0].ID];
                               }
 
-                              FTConnector host_conn = hostComponent._f397c_();
+                              FTConnector host_conn = hostComponent.FindVirtualConnector();
                               if (host_conn != null)
                               {
                                 FTConnector[] conn_matches = prj._f2f33_(host_conn.ID, out found_circuit);

@@ -38,7 +38,7 @@ public partial class FTCircuit
                     }
 
                     FTConnector? k;
-                    if ((k = c._f397c_()) != null)
+                    if ((k = c.FindVirtualConnector()) != null)
                     {
                         string des = k.designation;
                         if (!string.IsNullOrEmpty(des))
@@ -448,7 +448,7 @@ public partial class FTCircuit
 
                                 // An _e159_ component left with no _f396f_ entries, not _f38b5_
                                 // and not grouped is removed.
-                                if (fromComp != null && fromComp.ObjType == FTObject.ObjectType._e159_ && fromComp._f396f_().Count < 1 && !fromComp._f38b5_)
+                                if (fromComp != null && fromComp.ObjType == FTObject.ObjectType._e159_ && fromComp.GetConnectedConnectors().Count < 1 && !fromComp._f38b5_)
                                 {
                                     if (fromComp.GroupParent == null)
                                     {
@@ -456,7 +456,7 @@ public partial class FTCircuit
                                     }
                                 }
 
-                                if (toComp != null && toComp.ObjType == FTObject.ObjectType._e159_ && toComp._f396f_().Count < 1 && !toComp._f38b5_)
+                                if (toComp != null && toComp.ObjType == FTObject.ObjectType._e159_ && toComp.GetConnectedConnectors().Count < 1 && !toComp._f38b5_)
                                 {
                                     if (toComp.GroupParent == null)
                                     {

@@ -310,7 +310,7 @@ namespace FTLib
 						// to left/top, so the stored text-box alignment stays left/top.
 						comp.GraphProps.text_box.halign = (FTComponent.ComponentGraphics._f354f_)(comp.GraphProps.text_box.PartsListSettings.header_visible ? 2 : 1);
 						comp.GraphProps.text_box.valign = (FTComponent.ComponentGraphics._f3550_)(comp.GraphProps.text_box.PartsListSettings.show_in_cc_fg ? 2 : 1);
-						comp.GraphProps._f356d_();
+						comp.GraphProps.GetTextBounds();
 						comp.GraphProps.text_box.halign = FTComponent.ComponentGraphics._f354f_.Left;
 						comp.GraphProps.text_box.valign = FTComponent.ComponentGraphics._f3550_.Top;
 					}
@@ -340,9 +340,9 @@ namespace FTLib
 						FTCircuit circ2 = circ;
 						// The extension target is searched in this circuit first, then
 						// project-wide, but only if the project contains this circuit.
-						FTComponent extension_comp = circ._f1f89_(comp.connlink._f1050_, prj);
+						FTComponent extension_comp = circ._f1f89_(comp.connlink.label, prj);
 						if (extension_comp == null && prj != null && prj._f4252_ != null && prj._f2dc7_(circ))
-							extension_comp = prj._f1f89_(comp.connlink._f1050_, out circ2);
+							extension_comp = prj._f1f89_(comp.connlink.label, out circ2);
 						if (extension_comp != null && circ2 != null)
 						{
 							if (extension_comp.TerminalStrip != null && extension_comp.TerminalStrip.terminals != null)
@@ -518,8 +518,8 @@ namespace FTLib
 						c.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected; // select generated tables!
 					// Origin, extent, scale and rotation are saved as defaults before the border
 					// is moved and resized.
-					c.GraphProps._f3530_ = c.GraphProps.origin; // remind default-origin!
-					c.GraphProps._f3531_ = c.GraphProps.extent;
+					c.GraphProps.originBeforeMove = c.GraphProps.origin; // remind default-origin!
+					c.GraphProps.extentBeforeMove = c.GraphProps.extent;
 					c.GraphProps._f353e_ = c.GraphProps.scale_x;
 					c.GraphProps._f353f_ = c.GraphProps.scale_y;
 					c.GraphProps._f3543_ = c.GraphProps.rotation;

@@ -37,7 +37,7 @@ namespace FTLib
 								bool flag = comp._f394c_ != null && comp._f394c_._f387a_;
 								if (flag)
 								{
-									FTConnector connector = comp._f397c_();
+									FTConnector connector = comp.FindVirtualConnector();
 									bool flag2 = connector != null && connector._f2836_ == FTObject.Domain.ElectricLabel;
 									if (flag2)
 									{
@@ -123,15 +123,15 @@ namespace FTLib
 									{
 										FTConnector ftconnector = (FTConnector)obj;
 										FTComponent component = ftconnector.component;
-										bool flag12 = component._f3955_ != null && component._f3955_._f38f9_ != null;
+										bool flag12 = component._f3955_ != null && component._f3955_.entries != null;
 										if (flag12)
 										{
 											int num = 0;
-											using (List<FTComponent._c1b3_._c1b4_>.Enumerator enumerator3 = component._f3955_._f38f9_.GetEnumerator())
+											using (IEnumerator<FTComponent.PinCrossRef.Entry> enumerator3 = ((IEnumerable<FTComponent.PinCrossRef.Entry>)component._f3955_.entries).GetEnumerator())
 											{
 												while (enumerator3.MoveNext())
 												{
-													FTComponent._c1b3_._c1b4_ @switch = enumerator3.Current;
+													FTComponent.PinCrossRef.Entry @switch = enumerator3.Current;
 													// The first field is only a sort key. Numeric pins
 													// are zero-padded to eight digits so "2" sorts
 													// before "10", for example "2" becomes "00000002".
@@ -145,8 +145,8 @@ namespace FTLib
 													string text2 = @switch.pin1;
 													string text3 = @switch.pin2;
 													string text4 = @switch.pin3;
-													string text5 = @switch._f38f8_;
-													string text6 = @switch._f402_;
+													string text5 = @switch.component;
+													string text6 = @switch.description;
 													// Fields are tab-separated: sort key, designation,
 													// type, pin1, pin2, pin3, link and link-refs. The
 													// writer below uses indexes 2 to 7, so this order
@@ -167,7 +167,7 @@ namespace FTLib
 														"\t",
 														text5,
 														"\t",
-														@switch._fd30_.ToString()
+														@switch.terminal_id.ToString()
 													});
 													// Angle brackets are replaced because the fields are
 													// later written unescaped into XML attributes.

@@ -84,13 +84,13 @@ namespace FTLib
                       string ext_term_id = "";
                       string ext_page_name = "";
 
-                      if (term_term_id.source._f342e_ != null)
+                      if (term_term_id.source.path != null)
                       {
-                        foreach (long cid in term_term_id.source._f342e_)
+                        foreach (long cid in term_term_id.source.path)
                         {
                           // Only the connector whose id appears in the connector id list counts.
                           // The first match ends the search.
-                          if (term_term_id.source._f10db_ == cid)
+                          if (term_term_id.source.object_id == cid)
                           {
                             /* found internal connector */
                             int_comp_id = term_term_id.source.target;
@@ -98,10 +98,10 @@ namespace FTLib
                             // The connector is looked up in the circuit where the terminal was
                             // found, which may differ from ref_circ. uid_map is used as a
                             // fallback.
-                            FTConnector int_term_comp_con = circuit._ff33_(term_term_id.source._f10db_);
+                            FTConnector int_term_comp_con = circuit._ff33_(term_term_id.source.object_id);
                             /* if not found in same circuit lookup connector in other circuits (in mulitpage format) */
-                            if (int_term_comp_con == null && uid_map.ContainsKey(term_term_id.source._f10db_) && uid_map[term_term_id.source._f10db_] is FTConnector)
-                            { int_term_comp_con = (FTConnector)uid_map[term_term_id.source._f10db_]; }
+                            if (int_term_comp_con == null && uid_map.ContainsKey(term_term_id.source.object_id) && uid_map[term_term_id.source.object_id] is FTConnector)
+                            { int_term_comp_con = (FTConnector)uid_map[term_term_id.source.object_id]; }
 
                             if (int_term_comp_con != null)
                             {
@@ -118,23 +118,23 @@ namespace FTLib
                                   int_comp = int_comp._f38b0_();
                                 }
 
-                                int_term_id = term_term_id.source._f342b_;
+                                int_term_id = term_term_id.source.component;
                                 // The page name gets a trailing dot so it can be prefixed to the
                                 // terminal id, giving "page.term". It is empty when the connector
                                 // has no page.
-                                int_page_name = term_term_id.source._f342c_ + ".";
-                                if (String.IsNullOrEmpty(term_term_id.source._f342c_))
+                                int_page_name = term_term_id.source.terminal + ".";
+                                if (String.IsNullOrEmpty(term_term_id.source.terminal))
                                 { int_page_name = ""; }
 
                                 if (int_comp.ObjType == FTObject.ObjectType._e15a_ && int_comp.connlink != null)
                                 {
                                   int_comp_id = int_comp.connlink.designation;
-                                  int_comp_descr = int_comp.connlink._f38fb_;
+                                  int_comp_descr = int_comp.connlink.display_label;
                                   // The extended description is only overwritten when it is
                                   // non-empty, so it otherwise stays "".
-                                  if (!String.IsNullOrEmpty(int_comp.connlink._f38fc_))
+                                  if (!String.IsNullOrEmpty(int_comp.connlink.note))
                                   {
-                                    int_comp_ext_descr = int_comp.connlink._f38fc_;
+                                    int_comp_ext_descr = int_comp.connlink.note;
                                   }
                                 }
                                 else
@@ -159,21 +159,21 @@ namespace FTLib
                         }
                       }
 
-                      if (term_term_id.destination._f342e_ != null)
+                      if (term_term_id.destination.path != null)
                       {
-                        foreach (long cid in term_term_id.destination._f342e_)
+                        foreach (long cid in term_term_id.destination.path)
                         {
-                          if (term_term_id.destination._f10db_ == cid)
+                          if (term_term_id.destination.object_id == cid)
                           {
                             /* found external connector */
                             ext_comp_id = term_term_id.destination.target;
 
                             // The connector is looked up in the circuit where the terminal was
                             // found; uid_map is the fallback.
-                            FTConnector term_comp_con = circuit._ff33_(term_term_id.destination._f10db_);
+                            FTConnector term_comp_con = circuit._ff33_(term_term_id.destination.object_id);
                             /* if not found in same circuit lookup connector in other circuits (in mulitpage format) */
-                            if (term_comp_con == null && uid_map.ContainsKey(term_term_id.destination._f10db_) && uid_map[term_term_id.destination._f10db_] is FTConnector)
-                            { term_comp_con = (FTConnector)uid_map[term_term_id.destination._f10db_]; }
+                            if (term_comp_con == null && uid_map.ContainsKey(term_term_id.destination.object_id) && uid_map[term_term_id.destination.object_id] is FTConnector)
+                            { term_comp_con = (FTConnector)uid_map[term_term_id.destination.object_id]; }
 
                             if (term_comp_con != null)
                             {
@@ -190,20 +190,20 @@ namespace FTLib
                                   ext_comp = ext_comp._f38b0_();
                                 }
 
-                                ext_term_id = term_term_id.destination._f342b_;
-                                ext_page_name = term_term_id.destination._f342c_ + ".";
-                                if (String.IsNullOrEmpty(term_term_id.destination._f342c_))
+                                ext_term_id = term_term_id.destination.component;
+                                ext_page_name = term_term_id.destination.terminal + ".";
+                                if (String.IsNullOrEmpty(term_term_id.destination.terminal))
                                 { ext_page_name = ""; }
 
                                 if (ext_comp.ObjType == FTObject.ObjectType._e15a_ && ext_comp.connlink != null)
                                 {
                                   ext_comp_id = ext_comp.connlink.designation;
-                                  ext_comp_descr = ext_comp.connlink._f38fb_;
+                                  ext_comp_descr = ext_comp.connlink.display_label;
                                   // The extended description is only overwritten when it is
                                   // non-empty, so it otherwise stays "".
-                                  if (!String.IsNullOrEmpty(ext_comp.connlink._f38fc_))
+                                  if (!String.IsNullOrEmpty(ext_comp.connlink.note))
                                   {
-                                    ext_comp_ext_descr = ext_comp.connlink._f38fc_;
+                                    ext_comp_ext_descr = ext_comp.connlink.note;
                                   }
                                 }
                                 else

@@ -721,9 +721,9 @@ namespace FTLib
 
             try
             {
-                if (term.connlink._f1050_ != refTermId)
+                if (term.connlink.label != refTermId)
                 {
-                    term.connlink._f1050_ = refTermId;
+                    term.connlink.label = refTermId;
 
                     FTCircuit ref_circ = this;
                     FTComponent ref_comp = this._f2f2d_(term.ID);
@@ -892,7 +892,7 @@ namespace FTLib
 						        Components.Add(symKlemmenText);
 
 				        term._f3421_(FTConst.TerminalDesignation, symKlemmenText);
-				        symKlemmenText.GraphProps._f356d_();
+				        symKlemmenText.GraphProps.GetTextBounds();
 
 
 				        }
@@ -909,7 +909,7 @@ namespace FTLib
 
                 try
                 {
-			        FTComponent.ComponentAttribute at_sec = term.SetAttribute(FTConst.TerminalStripDesignation, term.connlink._f38fb_, "");
+			        FTComponent.ComponentAttribute at_sec = term.SetAttribute(FTConst.TerminalStripDesignation, term.connlink.display_label, "");
 
 			        if (showInfo >= 0)
 				        if (showInfo == 1)
@@ -975,13 +975,13 @@ namespace FTLib
 					        if (symInfoText != null)
 					        {
 						        symInfoText.GraphProps.text_box.attributeIds = new long[] { at_sec.ID };
-						        symInfoText.GraphProps.text_box.lines = new string[] { term.connlink._f38fb_ };
+						        symInfoText.GraphProps.text_box.lines = new string[] { term.connlink.display_label };
 
 						        if (!Components.Contains(symInfoText))
 							        Components.Add(symInfoText);
 
 						        term._f3421_(FTConst.TerminalStripDesignation, symInfoText);
-						        symInfoText.GraphProps._f356d_();
+						        symInfoText.GraphProps.GetTextBounds();
 					        }
 
                         }
@@ -1050,7 +1050,7 @@ namespace FTLib
 						        Components.Add(symKlemmenPotentialText);
 				        	
 					        term._f3421_(FTConst.TerminalLevel, symKlemmenPotentialText);
-					        symKlemmenPotentialText.GraphProps._f356d_();
+					        symKlemmenPotentialText.GraphProps.GetTextBounds();
 
 				        }
 				        else

@@ -208,13 +208,13 @@ namespace FTLib {
                                                 // The second pass also includes _f3908_ alongside
                                                 // the ordinary wires, so it can yield pairs that the
                                                 // count above did not include.
-                                                if (comp_z.Cable != null && (comp_z.Cable.wires != null || comp_z.Cable._f3908_ != null)) {
+                                                if (comp_z.Cable != null && (comp_z.Cable.wires != null || comp_z.Cable.main_wire != null)) {
                                                     // wires is only null-checked with _f3908_ in the
                                                     // condition above; a null wires list throws here and
                                                     // drops the whole table through the catch.
                                                     List<FTComponent._c1ba_._c1bb_> wires = new List<FTComponent._c1ba_._c1bb_>(comp_z.Cable.wires);
-                                                    if (comp_z.Cable._f3908_ != null) {
-                                                        wires.Add(comp_z.Cable._f3908_);
+                                                    if (comp_z.Cable.main_wire != null) {
+                                                        wires.Add(comp_z.Cable.main_wire);
                                                     }
                                                     foreach (FTComponent._c1ba_._c1bb_ wire in wires) {
                                                         if (wire._f196b_ > 0L && objects.ContainsKey(wire._f196b_) && objects[wire._f196b_] is FTLine) {

@@ -138,7 +138,7 @@ namespace FTLib
 					{
 						if( worker != null && worker.CancellationPending )
 							return;
-						if( comp.connlink._f1050_ != null )
+						if( comp.connlink.label != null )
 						{
 							foreach( FTComponent comp2 in strips )
 							{
@@ -158,7 +158,7 @@ namespace FTLib
 							{
 								foreach( FTComponent comp2 in strips )
 								{
-									if( comp2.ObjType == FTObject.ObjectType.TerminalStrip && comp2.designation == comp.connlink._f1050_ ) {
+									if( comp2.ObjType == FTObject.ObjectType.TerminalStrip && comp2.designation == comp.connlink.label ) {
 										strip_id = comp2.ID;
 										break;
 									}
@@ -428,7 +428,7 @@ namespace FTLib
 								}
 							}
 						}
-						else if( con.connection.component.ObjType == FTObject.ObjectType._e15a_ && con.connection.component.connlink != null && con.connection.component.connlink._f1050_ == term_stip && !(found_level < 0) )
+						else if( con.connection.component.ObjType == FTObject.ObjectType._e15a_ && con.connection.component.connlink != null && con.connection.component.connlink.label == term_stip && !(found_level < 0) )
 							connectors.Add(con.connection);
 					}
 				}
@@ -499,7 +499,7 @@ namespace FTLib
 								}
 
 
-								List<FTConnector> found = _f2ff5_(con, cache, visited, comp.connlink._f1050_, level, -1, potentials);
+								List<FTConnector> found = _f2ff5_(con, cache, visited, comp.connlink.label, level, -1, potentials);
 								if( found.Count > 0 )
 								{
 									foreach( FTConnector found_con in found )
@@ -585,12 +585,12 @@ namespace FTLib
 						if( linked != null && (linked is FTConnector) )
 						{
 							FTComponent connected_comp = ((FTConnector) linked).component;
-							connected_comp._f3955_ = new FTComponent._c1b3_();
-							connected_comp._f3955_._f38f9_ = new FTComponent._c1b3_._c1b4_[0];
+							connected_comp._f3955_ = new FTComponent.PinCrossRef();
+							connected_comp._f3955_.entries = new FTComponent.PinCrossRef.Entry[0];
 							if( switches.ContainsKey(connected_comp.designation) )
 							{
 								_c15b_<FTComponent> switch_comps_local = switches[connected_comp.designation];
-								List<FTComponent._c1b3_._c1b4_> switching_elements = new List<FTComponent._c1b3_._c1b4_>();
+								List<FTComponent.PinCrossRef.Entry> switching_elements = new List<FTComponent.PinCrossRef.Entry>();
 								if( symbol_specs != null )
 								{
 									foreach( FTComponent comp_local in switch_comps_local )
@@ -606,9 +606,9 @@ namespace FTLib
 											_c21c_ symbol_spec = symbol_specs[key.ToUpper()];
 											foreach( _c21a_ element_spec in symbol_spec._f3d3a_ )
 											{
-												FTComponent._c1b3_._c1b4_ elec = new FTComponent._c1b3_._c1b4_();
-												elec._f402_ = element_spec.type;
-												FTConnector[] pins = comp_local._f3977_(false, true, is_negated);
+												FTComponent.PinCrossRef.Entry elec = new FTComponent.PinCrossRef.Entry();
+												elec.description = element_spec.type;
+												FTConnector[] pins = comp_local.GetConnectorsInOrder(false, true, is_negated);
 												FTConnector con1 = null;
 												FTConnector con2 = null;
 												FTConnector con3 = null;
@@ -636,14 +636,14 @@ namespace FTLib
 												if( con3 != null && !string.IsNullOrEmpty(con3.designation) )
 													 elec.pin3 = con3.designation;
 												string name = GetItemReferenceText(prj, ref_circ, comp_local, true, circuits);
-												elec._f38f8_ = name != null ? name : "?";
-												elec._fd30_ = comp_local.ID;
+												elec.component = name != null ? name : "?";
+												elec.terminal_id = comp_local.ID;
 												switching_elements.Add(elec);
 											}
 										}
 									}
 								}
-								connected_comp._f3955_._f38f9_ = switching_elements.ToArray();
+								connected_comp._f3955_.entries = switching_elements.ToArray();
 							}
 						}
 					}

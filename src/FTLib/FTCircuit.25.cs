@@ -57,7 +57,7 @@ namespace FTLib
                 // 99.6 both fall in column 100.
                 Dictionary<int,List<FTConnector>> xsorter = new Dictionary<int,List<FTConnector>> ( Components.Count * 5 );
                 foreach ( FTComponent comp in Components ) {
-                    foreach ( FTConnector con in comp._f396e_ () ) {
+                    foreach ( FTConnector con in comp.GetFlaggedConnectors () ) {
                         if ( ( pneu_ver && con._f2836_ == FTObject.Domain.Pneumatic ) || ( el_ver && con._f2836_ == FTObject.Domain.Electric ) || ( el_ver && con._f2836_ == FTObject.Domain.ElectricSinglePole ) || ( hyd_ver && con._f2836_ == FTObject.Domain.Hydraulic ) || ( digi_ver && con._f2836_ == FTObject.Domain.Digital ) || ( gr_ver && con._f2836_ == FTObject.Domain.Grafcet ) ) {
                             PointD center = con.Center;
                             int x = (int) Math.Round ( center.X );
@@ -191,7 +191,7 @@ namespace FTLib
                 // left-facing or centred con2.
                 Dictionary<int,List<FTConnector>> ysorter = new Dictionary<int,List<FTConnector>> ( Components.Count * 5 );
                 foreach ( FTComponent comp in Components ) {
-                    foreach ( FTConnector con in comp._f396e_ () ) {
+                    foreach ( FTConnector con in comp.GetFlaggedConnectors () ) {
                         if ( ( pneu_hor && con._f2836_ == FTObject.Domain.Pneumatic ) || ( el_hor && con._f2836_ == FTObject.Domain.Electric ) || ( el_hor && con._f2836_ == FTObject.Domain.ElectricSinglePole ) || ( hyd_hor && con._f2836_ == FTObject.Domain.Hydraulic ) || ( digi_hor && con._f2836_ == FTObject.Domain.Digital ) || ( gr_hor && con._f2836_ == FTObject.Domain.Grafcet ) ) {
                             PointD center = con.Center;
                             int y = (int) Math.Round ( center.Y );
@@ -421,7 +421,7 @@ namespace FTLib
                     }
                     // The designation has the form "a:b:level". It is assigned only when it
                     // differs, which leaves the component untouched when nothing has changed.
-                    string designation = component.connlink._f1050_ + ":" + component.connlink.designation + ":" + component.connlink.level.ToString ();
+                    string designation = component.connlink.label + ":" + component.connlink.designation + ":" + component.connlink.level.ToString ();
                     if ( component.designation != designation ) {
                         component.designation = designation;
                     }
@@ -476,31 +476,31 @@ namespace FTLib
                                         // The ID array is resized only when the count changes.
                                         // Each element is then compared, so changed is set only
                                         // for real differences.
-                                        if ( component.connlink.source._f342e_ == null || component.connlink.source._f342e_.Length != safeties.Count ) {
-                                            component.connlink.source._f342e_ = new long[safeties.Count];
+                                        if ( component.connlink.source.path == null || component.connlink.source.path.Length != safeties.Count ) {
+                                            component.connlink.source.path = new long[safeties.Count];
                                         }
                                         
-                                        for ( int n = 0; n < component.connlink.source._f342e_.Length; n++ ) {
-                                            if ( component.connlink.source._f342e_[n] != safeties[n].ID ) {
+                                        for ( int n = 0; n < component.connlink.source.path.Length; n++ ) {
+                                            if ( component.connlink.source.path[n] != safeties[n].ID ) {
                                                 component.changed = _f251_ = true;
-                                                component.connlink.source._f342e_[n] = safeties[n].ID;
+                                                component.connlink.source.path[n] = safeties[n].ID;
                                             }
                                             // An earlier chosen target ID takes priority when it
                                             // is still among the safeties. A single candidate is
                                             // always chosen. Otherwise the stored reference string
                                             // is resolved through _f3185_.
-                                            if ( component.connlink.source._f10db_ == safeties[n].ID ) {
+                                            if ( component.connlink.source.object_id == safeties[n].ID ) {
                                                 target_con = safeties[n];
                                             }
                                         }
                                         if ( safeties.Count == 1 ) {
                                             target_con = safeties[0];
                                         }
-                                        if ( target_con == null && !string.IsNullOrEmpty ( component.connlink.source._f342d_ ) ) {
-                                            target_con = _f3185_ ( _f1c6e_, references, component.connlink.source._f342d_, safeties );
+                                        if ( target_con == null && !string.IsNullOrEmpty ( component.connlink.source.pin ) ) {
+                                            target_con = _f3185_ ( _f1c6e_, references, component.connlink.source.pin, safeties );
                                         }
                                         if ( target_con != null ) {
-                                            component.connlink.source._f10db_ = target_con.ID;
+                                            component.connlink.source.object_id = target_con.ID;
                                             component.connlink.source.target = target_con.designation;
                                             // Circuits are stored under the negated connector or
                                             // component ID. The "O" + component ID + "." + _f2d74_
@@ -508,46 +508,46 @@ namespace FTLib
                                             if ( _f1c6e_.ContainsKey ( -target_con.ID ) && _f1c6e_[-target_con.ID] is FTCircuit ) {
                                                 FTCircuit target_circ = _f1c6e_[-target_con.ID] as FTCircuit;
                                                 if ( target_circ != circ ) {
-                                                    component.connlink.source._f342d_ = _f3184_ ( prj, target_con, target_circ );
+                                                    component.connlink.source.pin = _f3184_ ( prj, target_con, target_circ );
                                                 } else {
-                                                    component.connlink.source._f342d_ = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
+                                                    component.connlink.source.pin = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
                                                 }
-                                                component.connlink.source._f342b_ = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
-                                                component.connlink.source._f342c_ = target_circ._f2e25_;
+                                                component.connlink.source.component = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
+                                                component.connlink.source.terminal = target_circ._f2e25_;
                                             }
                                         }
                                     } else {
-                                        if ( component.connlink.destination._f342e_ == null || component.connlink.destination._f342e_.Length != safeties.Count ) {
-                                            component.connlink.destination._f342e_ = new long[safeties.Count];
+                                        if ( component.connlink.destination.path == null || component.connlink.destination.path.Length != safeties.Count ) {
+                                            component.connlink.destination.path = new long[safeties.Count];
                                         }
                                         
-                                        for ( int n = 0; n < component.connlink.destination._f342e_.Length; n++ ) {
-                                            if ( component.connlink.destination._f342e_[n] != safeties[n].ID ) {
+                                        for ( int n = 0; n < component.connlink.destination.path.Length; n++ ) {
+                                            if ( component.connlink.destination.path[n] != safeties[n].ID ) {
                                                 component.changed = _f251_ = true;
-                                                component.connlink.destination._f342e_[n] = safeties[n].ID;
+                                                component.connlink.destination.path[n] = safeties[n].ID;
                                             }
-                                            if ( component.connlink.destination._f10db_ == safeties[n].ID ) {
+                                            if ( component.connlink.destination.object_id == safeties[n].ID ) {
                                                 target_con = safeties[n];
                                             }
                                         }
                                         if ( safeties.Count == 1 ) {
                                             target_con = safeties[0];
                                         }
-                                        if ( target_con == null && !string.IsNullOrEmpty ( component.connlink.destination._f342d_ ) ) {
-                                            target_con = _f3185_ ( _f1c6e_, references, component.connlink.destination._f342d_, safeties );
+                                        if ( target_con == null && !string.IsNullOrEmpty ( component.connlink.destination.pin ) ) {
+                                            target_con = _f3185_ ( _f1c6e_, references, component.connlink.destination.pin, safeties );
                                         }
                                         if ( target_con != null ) {
-                                            component.connlink.destination._f10db_ = target_con.ID;
+                                            component.connlink.destination.object_id = target_con.ID;
                                             component.connlink.destination.target = target_con.designation;
                                             if ( _f1c6e_.ContainsKey ( -target_con.ID ) && _f1c6e_[-target_con.ID] is FTCircuit ) {
                                                 FTCircuit target_circ = _f1c6e_[-target_con.ID] as FTCircuit;
                                                 if ( target_circ != circ ) {
-                                                    component.connlink.destination._f342d_ = _f3184_ ( prj, target_con, target_circ );
+                                                    component.connlink.destination.pin = _f3184_ ( prj, target_con, target_circ );
                                                 } else {
-                                                    component.connlink.destination._f342d_ = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
+                                                    component.connlink.destination.pin = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
                                                 }
-                                                component.connlink.destination._f342b_ = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
-                                                component.connlink.destination._f342c_ = target_circ._f2e25_;
+                                                component.connlink.destination.component = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
+                                                component.connlink.destination.terminal = target_circ._f2e25_;
                                             }
                                         }
                                     }
@@ -559,10 +559,10 @@ namespace FTLib
                         // that falls into the same slot can still fill it again.
                         if ( unassigned ) {
                             if ( safety_level == 0 ) {
-                                component.connlink.source._f342e_ = null;
+                                component.connlink.source.path = null;
                                 component.connlink.source.target = null;
                             } else {
-                                component.connlink.destination._f342e_ = null;
+                                component.connlink.destination.path = null;
                                 component.connlink.destination.target = null;
                             }
                         }

@@ -251,9 +251,9 @@ namespace FTLib
                                     {
                                         if (comp2.connlink == null)
                                         {
-                                            comp2.connlink = new FTComponent._c1b5_();
+                                            comp2.connlink = new FTComponent.TargetDesignation();
                                         }
-                                        comp2.connlink._f1050_ = terminalStrip.designation;
+                                        comp2.connlink.label = terminalStrip.designation;
 
                                         if (terminalStrip._f340c_.blueprint_object)
                                         {
@@ -266,20 +266,20 @@ namespace FTLib
                                             string circ_loc = (string)terminalProps[2];
                                             string circ_funct = (string)terminalProps[3];
 
-                                            comp2.connlink._f38fb_ = terminalStrip._f341a_(circ_df, terminalStrip._f340c_._f319f_, circ_sec, circ_loc, circ_funct, ref_circ_sec, ref_circ_loc, ref_circ_func, ref_circ._f2d86_);
+                                            comp2.connlink.display_label = terminalStrip._f341a_(circ_df, terminalStrip._f340c_._f319f_, circ_sec, circ_loc, circ_funct, ref_circ_sec, ref_circ_loc, ref_circ_func, ref_circ._f2d86_);
                                         }
                                         else
                                         {
-                                            comp2.connlink._f38fb_ = terminalStrip.designation;
+                                            comp2.connlink.display_label = terminalStrip.designation;
                                         }
-                                        comp2.connlink._f38fc_ = terminalStrip.DKI._f3912_(translations);
+                                        comp2.connlink.note = terminalStrip.DKI._f3912_(translations);
                                         // update text box with new designation
                                         string designation = comp2.GetAttributeValue(FTConst.TerminalStripDesignation);
                                         // Writing the attribute only on a difference keeps
                                         // unchanged components from being marked as changed.
-                                        if ((designation == null) || (designation != comp2.connlink._f38fb_))
+                                        if ((designation == null) || (designation != comp2.connlink.display_label))
                                         {
-                                            comp2.SetAttribute(FTConst.TerminalStripDesignation, comp2.connlink._f38fb_, "");
+                                            comp2.SetAttribute(FTConst.TerminalStripDesignation, comp2.connlink.display_label, "");
                                             comp2.changed = changed = true;
                                         }
                                         // The break leaves only the terminal loop; later strips
@@ -518,17 +518,17 @@ namespace FTLib
                                             string circ_sec = (string)cableProps[1];
                                             string circ_loc = (string)cableProps[2];
                                             string circ_funct = (string)cableProps[3];
-                                            comp.Cable._f390e_ = theoCable._f341a_(circ_df, theoCable._f340c_._f319f_, circ_sec, circ_loc, circ_funct, ref_circ_sec, ref_circ_loc, ref_circ_func, ref_circ._f2d86_);
+                                            comp.Cable.label = theoCable._f341a_(circ_df, theoCable._f340c_._f319f_, circ_sec, circ_loc, circ_funct, ref_circ_sec, ref_circ_loc, ref_circ_func, ref_circ._f2d86_);
                                         }
                                         else
                                         {
-                                            comp.Cable._f390e_ = theoCable.designation;
+                                            comp.Cable.label = theoCable.designation;
                                         }
                                         // update text box with new designation
                                         string designation = comp.GetAttributeValue(FTConst.CableBundleDesignation);
-                                        if ((designation == null) || (designation != comp.Cable._f390e_))
+                                        if ((designation == null) || (designation != comp.Cable.label))
                                         {
-                                            comp.SetAttribute(FTConst.CableBundleDesignation, comp.Cable._f390e_, "");
+                                            comp.SetAttribute(FTConst.CableBundleDesignation, comp.Cable.label, "");
                                             comp.changed = changed = true;
                                         }
 
@@ -781,7 +781,7 @@ namespace FTLib
                         {
                             if (virtualComp.ID != comp.ID)
                             {
-                                List<FTConnector> virtualConnectors = virtualComp._f396f_();
+                                List<FTConnector> virtualConnectors = virtualComp.GetConnectedConnectors();
                                 if (virtualConnectors != null && virtualConnectors.Count > 0)
                                 {
                                     line_src_target_con = _f326d_(comps, virtualConnectors[0].connection, pot_comps, prj, null);

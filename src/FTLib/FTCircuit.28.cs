@@ -213,16 +213,16 @@ namespace FTLib
 									LineSegmentD outer_line_cursor = new LineSegmentD(p1, p2);
 									if (cc_rect.IntersectsWith(outer_line_cursor))
 									{
-										if (comp.Cable._f3908_ == null)//wenn noch nichts festgelegt wurde erfolgt der neue Eintrag 
-											comp.Cable._f3908_ = new FTComponent._c1ba_._c1bb_();
-										comp.Cable._f3908_._f196b_ = outer_line.ID;
-										comp.Cable._f3908_._f3905_ = outer_line.connector._f39a5_ != null
+										if (comp.Cable.main_wire == null)//wenn noch nichts festgelegt wurde erfolgt der neue Eintrag 
+											comp.Cable.main_wire = new FTComponent._c1ba_._c1bb_();
+										comp.Cable.main_wire._f196b_ = outer_line.ID;
+										comp.Cable.main_wire._f3905_ = outer_line.connector._f39a5_ != null
 											&& outer_line.connector._f39a5_._f10db_ > 0 ? outer_line.connector._f39a5_._f10db_
 													: outer_line.connector.ID;
 										FTConnector con2 = outer_line.connector.connection;
-										comp.Cable._f3908_._f3906_ = con2._f39a5_ != null
+										comp.Cable.main_wire._f3906_ = con2._f39a5_ != null
 											&& con2._f39a5_._f10db_ > 0 ? con2._f39a5_._f10db_ : con2.ID;
-										comp.Cable._f3908_._f3907_ = outer_line.designation;
+										comp.Cable.main_wire._f3907_ = outer_line.designation;
 										found = true;
 										break;
 									}
@@ -233,7 +233,7 @@ namespace FTLib
 							}
 							if (!found)
 							{
-								comp.Cable._f3908_ = null;
+								comp.Cable.main_wire = null;
 							}
 							
 							// 3. Ebenso wird nach den Leitungen gesucht
@@ -538,18 +538,18 @@ namespace FTLib
 									}
 									Dictionary<long, long> curgroup = cabarray[groupname];
 									//1st case: First connector is referenceconnector
-									if (comp.Cable._f3908_ != null
-										&& comp.Cable._f3908_._f196b_ > 0)
+									if (comp.Cable.main_wire != null
+										&& comp.Cable.main_wire._f196b_ > 0)
 									{
-										long lineid = comp.Cable._f3908_._f196b_;
+										long lineid = comp.Cable.main_wire._f196b_;
 										if (lineid > 0
 											&& _f1c6e_.ContainsKey(lineid)
 											&& (_f1c6e_[lineid] as FTLine) != null)
 										{
 											FTLine line = (_f1c6e_[lineid] as FTLine);
 											long con_id = line.Wire._f2858_
-												? comp.Cable._f3908_._f3905_
-												: comp.Cable._f3908_._f3906_;
+												? comp.Cable.main_wire._f3905_
+												: comp.Cable.main_wire._f3906_;
 											if (con_id > 0
 												&& _f1c6e_.ContainsKey(con_id)
 												&& (_f1c6e_[con_id] as FTConnector) != null)
@@ -631,7 +631,7 @@ namespace FTLib
 											);
 										if (must_reverse)
 										{
-											long line_id = comp.Cable._f3908_._f196b_;
+											long line_id = comp.Cable.main_wire._f196b_;
 											// Von der ersten verwiesenen Leitung wird bestimmt, welches Ende gilt
 											FTLine line = _ff2f_(comps, line_id);
 											if (line != null)

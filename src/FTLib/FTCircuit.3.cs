@@ -236,7 +236,7 @@ public partial class FTCircuit
 			{
 			FTComponent gen_cut = new FTComponent(FTObject.ObjectType._e15a_, parent, true);
 
-			gen_cut.connlink = new FTComponent._c1b5_();
+			gen_cut.connlink = new FTComponent.TargetDesignation();
 			gen_cut._f3406_.MoName = FTObject.GetMultiPinName(gen_cut.ObjType, owner);
 			gen_cut._f1247_ = false;
 
@@ -591,28 +591,28 @@ public partial class FTCircuit
 							// compare through FTCompare with the flag true.
 							if (!FTCompare.StringEqual(comp._f340c_.cm_id, org_c._f340c_.cm_id, true) ||
 									!FTCompare.StringEqual(comp._f340c_.in_id, org_c._f340c_.in_id, true) ||
-									!FTCompare.StringEqual(comp._f340c_.circ_id, org_c._f340c_.circ_id, true) ||
 									!FTCompare.StringEqual(comp._f340c_.loc_id, org_c._f340c_.loc_id, true) ||
+									!FTCompare.StringEqual(comp._f340c_.circ_id, org_c._f340c_.circ_id, true) ||
 									comp._f340c_.inherited_in != org_c._f340c_.inherited_in ||
-									comp._f340c_.inherited_circ != org_c._f340c_.inherited_circ ||
 									comp._f340c_.inherited_loc != org_c._f340c_.inherited_loc ||
+									comp._f340c_.inherited_circ != org_c._f340c_.inherited_circ ||
 									comp._f340c_.designation_id != org_c._f340c_.designation_id ||
 									comp._f340c_._f1ca4_ != link_designation ||
-									comp._f340c_._f9de_ != org_c._f340c_._f9de_)
+									comp._f340c_.description != org_c._f340c_.description)
 								{
 								comp._f340c_.cm_id = org_c._f340c_.cm_id;
 								comp._f340c_.in_id = org_c._f340c_.in_id;
-								comp._f340c_.circ_id = org_c._f340c_.circ_id;
 								comp._f340c_.loc_id = org_c._f340c_.loc_id;
+								comp._f340c_.circ_id = org_c._f340c_.circ_id;
 								comp._f340c_.inherited_in = org_c._f340c_.inherited_in;
-								comp._f340c_.inherited_circ = org_c._f340c_.inherited_circ;
 								comp._f340c_.inherited_loc = org_c._f340c_.inherited_loc;
+								comp._f340c_.inherited_circ = org_c._f340c_.inherited_circ;
 								comp._f340c_.designation_id = org_c._f340c_.designation_id;
 								// Stores the origin's own link text, not link_designation computed
 								// above, while the compare uses link_designation; the two can
 								// differ and then report a change on every pass.
 								comp._f340c_._f1ca4_ = org_c._f340c_._f1ca4_;
-								comp._f340c_._f9de_ = org_c._f340c_._f9de_;
+								comp._f340c_.description = org_c._f340c_.description;
 
 								comp.changed = changed = true;
 								}
@@ -659,19 +659,19 @@ public partial class FTCircuit
 							if (comp._f340c_.inherited_in) // which are not overridden
 								circ_a_1 = link_c._f3417_(link_circ, prj);
 
-							if (comp._f340c_.inherited_loc)
+							if (comp._f340c_.inherited_circ)
 								circ_a_2 = link_c._f3418_(link_circ, prj);
 
-							if (comp._f340c_.inherited_circ)
+							if (comp._f340c_.inherited_loc)
 								circ_a_3 = link_c._f3419_(link_circ, prj);
 
-							comp._f340c_._f9de_ = link_kenn;
+							comp._f340c_.description = link_kenn;
 							comp._f340c_.inherited_object = link_c._f340c_;
 							}
 						}
 					else
 						{
-						comp._f340c_._f9de_ = null; comp._f340c_.inherited_object = null;
+						comp._f340c_.description = null; comp._f340c_.inherited_object = null;
 						}
 
 					var circ_b_4 = ref_circ._f2d86_;
@@ -688,10 +688,10 @@ public partial class FTCircuit
 							if (comp._f340c_.inherited_in)
 								circ_a_1 = org_c._f3417_(org_circ, prj);
 
-							if (comp._f340c_.inherited_loc)
+							if (comp._f340c_.inherited_circ)
 								circ_a_2 = org_c._f3418_(org_circ, prj);
 
-							if (comp._f340c_.inherited_circ)
+							if (comp._f340c_.inherited_loc)
 								circ_a_3 = org_c._f3419_(org_circ, prj);
 
 							circ_b_4 = org_circ._f2d86_;
@@ -817,19 +817,19 @@ public partial class FTCircuit
 		// A set flag means the default from circuit, link or origin is used; a clear flag keeps
 		// the value stored on the detail.
 		String circ_a_1 = detail.inherited_in ? designation_default : detail.in_id;
-		String circ_a_2 = detail.inherited_loc ? level_default : detail.loc_id;
-		String circ_a_3 = detail.inherited_circ ? name_default : detail.circ_id;
+		String circ_a_2 = detail.inherited_circ ? level_default : detail.circ_id;
+		String circ_a_3 = detail.inherited_loc ? name_default : detail.loc_id;
 
 		// so that single components change, when circuit changes
 		detail.in_id = circ_a_1;
-		detail.loc_id = circ_a_2;
-		detail.circ_id = circ_a_3;
+		detail.circ_id = circ_a_2;
+		detail.loc_id = circ_a_3;
 
-		string level = detail._f9de_;
+		string level = detail.description;
 		string kennung = detail.cm_id;
 
-		var desc = FTComponent.DetailedDesignation._f38e2_(token_string, circ_a_1, circ_a_2, level, detail.inherited_object, detail._f38d9_, kennung
-			, detail._f38db_, circ_a_3, null, circuit_name, suffix);
+		var desc = FTComponent.DetailedDesignation.FormatString(token_string, circ_a_1, circ_a_2, level, detail.inherited_object, detail.cm_pre, kennung
+			, detail.cm_post, circ_a_3, null, circuit_name, suffix);
 
 		return desc;
 		}

@@ -234,14 +234,14 @@ namespace FTLib
             }
             // Local cables are matched first, then project cables; both calls add to the same
             // table, so a connection can collect cables from several circuits.
-            _f2ff2_(cables.ToArray(), cableConnections.ToArray(), objectIds, cablesByConnection,
+            SetCables(cables.ToArray(), cableConnections.ToArray(), objectIds, cablesByConnection,
                 designationFormat, designationPart1, designationPart2, designationPart3, worker);
 
             if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ))
             {
                 FTComponent[] projectCables = prj._f4252_._f2ff0_(null, worker != null);
                 if (projectCables != null && projectCables.Length > 0)
-                    _f2ff2_(projectCables, cableConnections.ToArray(), objectIds, cablesByConnection,
+                    SetCables(projectCables, cableConnections.ToArray(), objectIds, cablesByConnection,
                         designationFormat, designationPart1, designationPart2, designationPart3, worker);
             }
             // Each cable connection's stored cable list is reconciled with the matched cables:
@@ -364,14 +364,14 @@ namespace FTLib
             }
             // Same two-step pattern as cables: local terminals first, then project-wide terminals
             // into the same table.
-            _f2fee_(terminals.ToArray(), terminalStrips.ToArray(), objectIds, terminalsByStrip,
+            SetTerminals(terminals.ToArray(), terminalStrips.ToArray(), objectIds, terminalsByStrip,
                 designationFormat, designationPart1, designationPart2, designationPart3, worker);
 
             if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ))
             {
                 FTComponent[] projectTerminals = prj._f4252_._f4237_(null, worker != null);
                 if (projectTerminals != null && projectTerminals.Length > 0)
-                    _f2fee_(projectTerminals, terminalStrips.ToArray(), objectIds, terminalsByStrip,
+                    SetTerminals(projectTerminals, terminalStrips.ToArray(), objectIds, terminalsByStrip,
                         designationFormat, designationPart1, designationPart2, designationPart3, worker);
             }
 
@@ -783,7 +783,7 @@ namespace FTLib
                                         if (objectIds.ContainsKey(candidateId) && objectIds[candidateId] is FTComponent)
                                         {
                                             FTComponent candidate = (FTComponent)objectIds[candidateId];
-                                            FTConnector candidateConnector = candidate._f397c_();
+                                            FTConnector candidateConnector = candidate.FindVirtualConnector();
                                             if (candidateConnector != null && candidateConnector.ID != connector.ID)
                                             {
                                                 // The first candidate with a different connector
@@ -1680,7 +1680,7 @@ namespace FTLib
                         if (textComp.GroupParent == null || !textComp.GroupParent.is_cross_reference_object)
                         {
                             if (textComp.GraphProps.text_box._f359d_)
-                                textComp.GraphProps._f356d_();
+                                textComp.GraphProps.GetTextBounds();
                         }
                     }
                 }

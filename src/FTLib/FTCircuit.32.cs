@@ -17,13 +17,13 @@ namespace FTLib
         /// asks for cancellation. Any exception escaping a check ends the run, and comps is
         /// returned with only the marks set so far.
         /// </summary>
-        public static _c15b_<FTComponent> CheckWarnings( _c15b_<FTComponent> comps, FTCircuit ref_circ, FTDomainTools.FTProjectKnowledgebase kb, FTRectangle page_rect,
-            FTProject prj, WarningSettings warnings, BackgroundWorker worker ) {
+        public static _c15b_<FTComponent> CheckWarnings( _c15b_<FTComponent> comps, FTCircuit ref_circ, FTDomainTools.ConnectivityRules kb, RectangleD page_rect,
+            FTProject prj, DrawingChecks warnings, BackgroundWorker worker ) {
         // Builds a key for a line from the designations at both ends. A null designation counts as
         // an empty string.
         string LineKey(FTLine line) {
-            var f = line.from_designation ?? "";
-            var t = line.to_designation ?? "";
+            var f = line.Wire._f3431_.target ?? "";
+            var t = line.Wire._f3432_.target ?? "";
             // The smaller designation always comes first, so the key does not depend on direction.
             // A line from "A" to "B" and one from "B" to "A" both give "A:B".
             return f.CompareTo( t ) <= 0 ? f + ":" + t : t + ":" + f;
@@ -32,7 +32,7 @@ namespace FTLib
         {
           // A circuit marked as not editable is returned as it is. Its existing marks are not
           // cleared.
-          if ((ref_circ.settings.write_back_token & WriteBackToken.WBT_NOEDIT) != 0) return comps;
+          if ((ref_circ._f2624_.sheet_style & WriteBackToken.WBT_NOEDIT) != 0) return comps;
 
           // Maps each rounded position to the visible, unconnected pneumatic or hydraulic
           // connectors found there. Plot components are left out. Several connectors at one key
@@ -145,7 +145,7 @@ namespace FTLib
 
               }
 
-              if ( warnings.pneu_connectors_crossing.enabled || warnings.hyd_connectors_crossing.enabled )
+              if ( warnings.OpenPneumatic.Checked || warnings.OpenHydraulic.Checked )
               {
                 if ( conn1.GraphProps.visible && conn1.connection == null && comp1.ObjType != FTObject.ObjectType.Plot &&
                      ( conn1._f2836_ == FTObject.Domain.Pneumatic || conn1._f2836_ == FTObject.Domain.Hydraulic ) )
@@ -179,16 +179,16 @@ namespace FTLib
                   }
                   if ( !free_with_conn )
                   {
-                    if ( warnings.pneu_connectors_crossing.enabled && conn1._f2836_ == FTObject.Domain.Pneumatic )
-                      conn1.GraphProps._f3462_( warnings.pneu_connectors_crossing.color_updated );
+                    if ( warnings.OpenPneumatic.Checked && conn1._f2836_ == FTObject.Domain.Pneumatic )
+                      conn1.GraphProps._f3462_( warnings.OpenPneumatic.ConnectorState );
 
-                    if ( warnings.hyd_connectors_crossing.enabled && conn1._f2836_ == FTObject.Domain.Hydraulic )
-                      conn1.GraphProps._f3462_( warnings.hyd_connectors_crossing.color_updated );
+                    if ( warnings.OpenHydraulic.Checked && conn1._f2836_ == FTObject.Domain.Hydraulic )
+                      conn1.GraphProps._f3462_( warnings.OpenHydraulic.ConnectorState );
                   }
                 }
               }
 
-              if ( warnings.elec_connectors_crossing.enabled || warnings.dig_connectors_crossing.enabled )
+              if ( warnings.OpenElectric.Checked || warnings.OpenDigital.Checked )
               {
                 if ( conn1.GraphProps.visible && conn1.connection == null && comp1.ObjType != FTObject.ObjectType.Plot &&
                      ( conn1._f2836_ == FTObject.Domain.Electric || conn1._f2836_ == FTObject.Domain.ElectricSinglePole || conn1._f2836_ == FTObject.Domain.Digital ) )
@@ -215,17 +215,17 @@ namespace FTLib
                   }
                   if ( !free_with_conn )
                   {
-                    if ( warnings.elec_connectors_crossing.enabled && conn1._f2836_ == FTObject.Domain.Electric )
-                      conn1.GraphProps._f3462_( warnings.elec_connectors_crossing.color_updated );
-                    if ( warnings.elec_connectors_crossing.enabled && conn1._f2836_ == FTObject.Domain.ElectricSinglePole )
-                      conn1.GraphProps._f3462_( warnings.elec_connectors_crossing.color_updated );
-                    if ( warnings.dig_connectors_crossing.enabled && conn1._f2836_ == FTObject.Domain.Digital )
-                      conn1.GraphProps._f3462_( warnings.dig_connectors_crossing.color_updated );
+                    if ( warnings.OpenElectric.Checked && conn1._f2836_ == FTObject.Domain.Electric )
+                      conn1.GraphProps._f3462_( warnings.OpenElectric.ConnectorState );
+                    if ( warnings.OpenElectric.Checked && conn1._f2836_ == FTObject.Domain.ElectricSinglePole )
+                      conn1.GraphProps._f3462_( warnings.OpenElectric.ConnectorState );
+                    if ( warnings.OpenDigital.Checked && conn1._f2836_ == FTObject.Domain.Digital )
+                      conn1.GraphProps._f3462_( warnings.OpenDigital.ConnectorState );
                   }
                 }
               }
 
-              if ( warnings.connectors_type.enabled )
+              if ( warnings.IncompatibleConnections.Checked )
               {
                 bool conn_types_ok = true;
                 // A connected pair whose two ends have different media is a type mismatch. The
@@ -256,19 +256,19 @@ namespace FTLib
                 }
                 if ( !conn_types_ok )
                 {
-                  conn1.GraphProps._f3462_( warnings.connectors_type.color_updated );
+                  conn1.GraphProps._f3462_( warnings.IncompatibleConnections.ConnectorState );
                   if ( conn1.line != null )
                   {
-                    conn1.line.GraphProps._f3462_( warnings.connectors_type.color_line_updated );
+                    conn1.line.GraphProps._f3462_( warnings.IncompatibleConnections.LineState );
                   }
                   if ( conn1.connection != null && conn1.connection.line != null )
                   {
-                    conn1.connection.line.GraphProps._f3462_( warnings.connectors_type.color_line_updated );
+                    conn1.connection.line.GraphProps._f3462_( warnings.IncompatibleConnections.LineState );
                   }
                 }
               }
 
-              if ( warnings.components_covering_or_hidden.enabled )
+              if ( warnings.SuperimposedObjects.Checked )
               {
                 if ( conn1.GraphProps.visible )
                 {
@@ -297,8 +297,8 @@ namespace FTLib
                               // Neighbours count only when they are on another component with the
                               // same parent and not already joined to this connector or its
                               // component.
-                              if ( comp1 != conn2.component && comp1.parent == conn2.component.parent &&
-                                   conn1.connection != conn2 && !comp1.IsConnectedTo( conn2.component, all_conns3 ) )
+                              if ( comp1 != conn2.component && comp1.GroupParent == conn2.component.GroupParent &&
+                                   conn1.connection != conn2 && !comp1._f38c9_( conn2.component, all_conns3 ) )
                               {
                                 System.Drawing.Point pos2 = conn2.Origin.ToPoint();
                                 // Applies the same joined-by-position exemption to the neighbour
@@ -309,8 +309,8 @@ namespace FTLib
                                   // Plot connectors are not marked, but the plot component itself
                                   // still is.
                                   if ( conn2.component.ObjType != FTObject.ObjectType.Plot )
-                                    conn2.GraphProps._f3462_( warnings.components_covering_or_hidden.color_updated );
-                                  conn2.component.GraphProps.SetCompiled( warnings.components_covering_or_hidden.color_obj_updated );
+                                    conn2.GraphProps._f3462_( warnings.SuperimposedObjects.ConnectorState );
+                                  conn2.component.GraphProps.SetCompiled( warnings.SuperimposedObjects.ComponentState );
                                   geomety_ok = false;
                                 }
                               }
@@ -323,8 +323,8 @@ namespace FTLib
                     if ( !geomety_ok )
                     {
                       if ( comp1.ObjType != FTObject.ObjectType.Plot )
-                        conn1.GraphProps._f3462_( warnings.components_covering_or_hidden.color_updated );
-                      comp1.GraphProps.SetCompiled( warnings.components_covering_or_hidden.color_obj_updated );
+                        conn1.GraphProps._f3462_( warnings.SuperimposedObjects.ConnectorState );
+                      comp1.GraphProps.SetCompiled( warnings.SuperimposedObjects.ComponentState );
                     }
                   }
                 }
@@ -332,7 +332,7 @@ namespace FTLib
             }
           }
 
-          if ( warnings.cross_wire_id.enabled )
+          if ( warnings.AmbiguousLabelLinks.Checked )
           {
             Dictionary<long, FTComponent> comps_ids_list = null;
             foreach ( FTComponent coverer in comps )
@@ -379,8 +379,8 @@ namespace FTLib
                     // positive owner.
                     if ( comp != null && comp.link.is_linked && comp.link.owner_id > 0 && comp.link.owner_id != id )
                     {
-                      coverer.GraphProps.SetCompiled( warnings.cross_wire_id.color_obj_updated );
-                      conn.GraphProps._f3462_( warnings.cross_wire_id.color_updated );
+                      coverer.GraphProps.SetCompiled( warnings.AmbiguousLabelLinks.ComponentState );
+                      conn.GraphProps._f3462_( warnings.AmbiguousLabelLinks.ConnectorState );
                     }
                   }
                 }
@@ -390,7 +390,7 @@ namespace FTLib
               }
             }
           }
-          if ( warnings.dbl_comp_designation.enabled || warnings.dbl_connector_designation.enabled )
+          if ( warnings.DuplicatedIds.Checked || warnings.AmbiguousTerminalStripReferences.Checked )
           {
             Dictionary<long, FTComponent> comps_ids_dict = new Dictionary<long, FTComponent>( comps.Count );
             _c15b_<FTComponent> comps_with_designation = new _c15b_<FTComponent>();
@@ -400,7 +400,7 @@ namespace FTLib
               comps_ids_dict.Add( comp.ID, comp );
               // Child components, cross-reference objects, copies, text blocks and locked
               // components never take part in designation checks.
-              if ( comp.parent_component == null &&
+              if ( comp.GroupParent == null &&
                    !comp.is_cross_reference_object &&
                    !comp.is_copy &&
                    comp.ObjType != FTObject.ObjectType.TextBlock &&
@@ -423,7 +423,7 @@ namespace FTLib
 
                   // Components already counted from comps are skipped, so none is counted twice.
                   if ( !comps_ids_dict.ContainsKey( comp.ID ) &&
-                       comp.parent_component == null &&
+                       comp.GroupParent == null &&
                        !comp.is_cross_reference_object &&
                        !comp.is_copy &&
                        comp.ObjType != FTObject.ObjectType.TextBlock &&
@@ -434,7 +434,7 @@ namespace FTLib
                 }
             }
 
-            if ( warnings.dbl_comp_designation.enabled )
+            if ( warnings.DuplicatedIds.Checked )
             {
               Dictionary<FTComponent, bool> found_comps = new Dictionary<FTComponent, bool>( comps_with_designation.Count );
               foreach ( FTComponent comp in comps_with_designation )
@@ -446,7 +446,7 @@ namespace FTLib
 
                 // Lookups by component designation use the normalized form. The connector lookup
                 // below uses the raw designation.
-                var designation = NormalizeDesignation( comp.designation );
+                var designation = SharedResources.FormatLabel( comp.designation );
                 if ( comps_with_same_designation.ContainsKey( designation ) && comps_with_same_designation[designation].Count > 1 )
                 {
                   var comp_list = comps_with_same_designation[designation];
@@ -489,7 +489,7 @@ namespace FTLib
                   XMLInOut xml_io = new XMLInOut( null );
                   // Serializes the candidates for the cross-reference check. A null result returns
                   // comps at once, and every later check is skipped.
-                  var comp_list_mem = xml_io.writeToMem( new List<FTComponent>( found_comps.Keys ).ToArray(), worker );
+                  var comp_list_mem = xml_io._f4926_( new List<FTComponent>( found_comps.Keys ).ToArray(), worker );
                   if ( comp_list_mem == null )
                   {
                     return comps;
@@ -512,12 +512,12 @@ namespace FTLib
                     }
                   }
 
-                  FTDomainTools.FTXRefTableAdapter xref_adapter = new FTDomainTools.FTXRefTableAdapter();
+                  FTDomainTools.CircuitChecker xref_adapter = new FTDomainTools.CircuitChecker();
                   if ( xref_adapter.intitialize( comp_list_mem ) == 0 )
                   {
 
                     Dictionary<long, FTComponent> found_comps_ids = new Dictionary<long, FTComponent>();
-                    var found_doubles_for_designations = xref_adapter.FindDoubleDesignations( kb );
+                    var found_doubles_for_designations = xref_adapter.FindInvalidConnections( kb );
                     if ( found_doubles_for_designations != null && found_doubles_for_designations.Length > 0 )
                     {
                       Dictionary<long, FTConnector> all_geo_conns_ids = new Dictionary<long, FTConnector>();
@@ -542,15 +542,15 @@ namespace FTLib
                             // Duplicates on connectors that belong to their component mark the
                             // component. All others mark the connector itself.
                             if ( conn.wire_info != null && conn.wire_info.belongs_to_component )
-                              conn.component.GraphProps.SetCompiled( warnings.dbl_comp_designation.color_obj_updated );
+                              conn.component.GraphProps.SetCompiled( warnings.DuplicatedIds.ComponentState );
                             else
-                              conn.GraphProps._f3462_( warnings.dbl_comp_designation.color_updated );
+                              conn.GraphProps._f3462_( warnings.DuplicatedIds.ConnectorState );
                           }
                         }
                       }
                     }
 
-                    long[] found_doubles_for_texts = xref_adapter.FindDoubleTexts( kb );
+                    long[] found_doubles_for_texts = xref_adapter.FindDuplicateDesignations( kb );
                     if ( found_doubles_for_texts != null && found_doubles_for_texts.Length > 0 )
                     {
                       // find doubles only using texts
@@ -567,7 +567,7 @@ namespace FTLib
                         {
                           var comp = found_comps_ids[id];
                           if ( comp != null )
-                            comp.GraphProps.SetCompiled( warnings.dbl_comp_designation.color_obj_updated );
+                            comp.GraphProps.SetCompiled( warnings.DuplicatedIds.ComponentState );
                         }
                       }
                     }
@@ -579,7 +579,7 @@ namespace FTLib
               }
             }
 
-            if ( warnings.dbl_connector_designation.enabled )
+            if ( warnings.AmbiguousTerminalStripReferences.Checked )
             {
               foreach ( long id in comps_with_ids_for_text_matching.Keys )
               {
@@ -593,13 +593,13 @@ namespace FTLib
                     if ( comps_ids_dict.ContainsKey( id ) )
                     {
                       var ele = comps_ids_dict[id];
-                      ele.GraphProps.SetCompiled( warnings.dbl_connector_designation.color_obj_updated );
+                      ele.GraphProps.SetCompiled( warnings.AmbiguousTerminalStripReferences.ComponentState );
                     }
                     foreach ( var industrial_ele in comps_with_same )
                     {
                       if ( comps_ids_dict.ContainsKey( industrial_ele.ID ) )
                       {
-                        industrial_ele.GraphProps.SetCompiled( warnings.dbl_connector_designation.color_obj_updated );
+                        industrial_ele.GraphProps.SetCompiled( warnings.AmbiguousTerminalStripReferences.ComponentState );
                       }
                     }
                   }
@@ -611,7 +611,7 @@ namespace FTLib
             }
           }
 
-          if ( warnings.text_empty.enabled )
+          if ( warnings.MissingTranslations.Checked )
           {
             foreach ( FTComponent comp in comps )
             {
@@ -631,7 +631,7 @@ namespace FTLib
                          comp.GraphProps.text_box.displayLines[i].EndsWith( "\t" ) &&
                          comp.GraphProps.text_box.displayLines[i].TrimEnd( '\t' ) == comp.GraphProps.text_box.lines[i] )
                     {
-                      comp.GraphProps.SetCompiled( warnings.text_empty.color_obj_updated );
+                      comp.GraphProps.SetCompiled( warnings.MissingTranslations.ComponentState );
                       break;
                     }
                   }
@@ -642,7 +642,7 @@ namespace FTLib
               }
             }
           }
-          if ( warnings.text_hidden.enabled )
+          if ( warnings.TranslatedNumbers.Checked )
           {
             foreach ( FTComponent comp in comps )
             {
@@ -662,7 +662,7 @@ namespace FTLib
                     if ( comp.GraphProps.text_box.displayLines[i] != text &&
                          !string.IsNullOrEmpty( text ) && !FTCompare.IsPlaceholder( text ) )
                     {
-                      comp.GraphProps.SetCompiled( warnings.text_hidden.color_obj_updated );
+                      comp.GraphProps.SetCompiled( warnings.TranslatedNumbers.ComponentState );
                       break;
                     }
                   }
@@ -674,7 +674,7 @@ namespace FTLib
             }
           }
 
-          if ( warnings.missing_links.enabled )
+          if ( warnings.UnresolvedLinks.Checked )
           {
             foreach ( FTComponent comp in comps )
             {
@@ -694,28 +694,28 @@ namespace FTLib
                         comp.GraphProps.text_box.displayLines[i].StartsWith( "<" ) &&
                         comp.GraphProps.text_box.displayLines[i].EndsWith( ">" ) )
                       {
-                        comp.GraphProps.SetCompiled( warnings.missing_links.color_obj_updated );
+                        comp.GraphProps.SetCompiled( warnings.UnresolvedLinks.ComponentState );
                       }
                     }
                   }
                 }
                 else if ( comp.ObjType == FTObject.ObjectType.Bitmap )
                 {
-                  if ( comp.GraphProps.Layers[0].get_prim_count > 0 && comp.GraphProps.Layers[0].primitives[0].is_image )
+                  if ( comp.GraphProps.Layers[0].get_prim_count > 0 && comp.GraphProps.Layers[0]._f36f4_[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.FilledRectangle )
                   {
-                    if ( comp.GraphProps.Layers[0].primitives[0].image_link != null )
+                    if ( comp.GraphProps.Layers[0]._f36f4_[0].image_link != null )
                     {
-                      var image_path = comp.GraphProps.Layers[0].primitives[0].image_link;
+                      var image_path = comp.GraphProps.Layers[0]._f36f4_[0].image_link;
                       // A path with a single leading backslash is relative to the install path, so
                       // "\img\a.bmp" becomes inst_path\img\a.bmp. A path starting with two
                       // backslashes is kept as it is.
                       if ( image_path != null && image_path.Length > 2 && image_path[0] == '\\' && image_path[1] != '\\' )
                       {
-                        image_path = Path.Combine( SharedResources.inst_path, comp.GraphProps.Layers[0].primitives[0].image_link.Substring( 1 ) );
+                        image_path = Path.Combine( SharedResources.inst_path, comp.GraphProps.Layers[0]._f36f4_[0].image_link.Substring( 1 ) );
                       }
                       if ( !File.Exists( image_path ) )
                       {
-                        comp.GraphProps.SetCompiled( warnings.missing_links.color_obj_updated );
+                        comp.GraphProps.SetCompiled( warnings.UnresolvedLinks.ComponentState );
                       }
                     }
                   }
@@ -727,7 +727,7 @@ namespace FTLib
             }
           }
 
-          if ( warnings.change_group_state.enabled )
+          if ( warnings.CyclicReferences.Checked )
           {
             foreach ( FTComponent comp in comps )
             {
@@ -737,7 +737,7 @@ namespace FTLib
               {
                 if ( (comp.IsGroupStateChanged( ref_circ, prj ) || comp.IsVariantStateChanged( ref_circ, prj )) )
                 {
-                  comp.GraphProps.SetCompiled( warnings.change_group_state.color_obj_updated );
+                  comp.GraphProps.SetCompiled( warnings.CyclicReferences.ComponentState );
                 }
               }
               catch
@@ -749,14 +749,14 @@ namespace FTLib
           // Shared bounds cache, keyed by component ID. Later passes reuse bounds computed here.
           Dictionary<long, RectangleD> comps_geo = new Dictionary<long, RectangleD>( comps.Count );
 
-          if ( warnings.component_outside.enabled )
+          if ( warnings.OutsideDrawingArea.Checked )
           {
             foreach ( FTComponent comp in comps )
             {
               if ( worker != null && worker.CancellationPending ) return null;
 
               // Static components are never reported as outside the page.
-              if ( ( comp.GraphProps.flags & FTComponent.ComponentGraphics.Flags.Static ) != 0 )
+              if ( ( comp.GraphProps.z_order & FTComponent.ComponentGraphics._f3551_.Static ) != 0 )
               {
                 // do nothing
               }
@@ -781,7 +781,7 @@ namespace FTLib
                   }
                   else
                   {
-                    comps_geo.Add( comp.ID, geo = comp.GraphProps.GetBounds() );
+                    comps_geo.Add( comp.ID, geo = comp.GraphProps._f357b_() );
                   }
 
                   // Components on a layer above 0 shrink by 1 on each side. The others shrink by
@@ -828,13 +828,13 @@ namespace FTLib
                   {
                     // The top component is marked, so a part outside the page flags the whole
                     // assembly.
-                    comp.GetTopComponent().GraphProps.SetMark( warnings.component_outside.color_obj_updated );
+                    comp._f38b0_().GraphProps.SetCompiled( warnings.OutsideDrawingArea.ComponentState );
                   }
                 }
               }
             }
           }
-          if ( warnings.hyd_pnu_port.enabled )
+          if ( warnings.UnassignedTerminals.Checked )
           {
             foreach ( FTComponent hyd_pnu_comp in comps )
             {
@@ -846,13 +846,13 @@ namespace FTLib
                 if ( hyd_pnu_comp.plug.position < 1 ||
                      string.IsNullOrEmpty( hyd_pnu_comp.plug.designation ) )
                 {
-                  hyd_pnu_comp.GraphProps.SetCompiled( warnings.hyd_pnu_port.color_obj_updated );
+                  hyd_pnu_comp.GraphProps.SetCompiled( warnings.UnassignedTerminals.ComponentState );
                 }
               }
             }
           }
 
-          if ( warnings.cross_cable_id.enabled )
+          if ( warnings.UnassignedCables.Checked )
           {
             FTComponent[] cable_entries = null;
             FTComponent[] cable_mounting_sockets = null;
@@ -861,19 +861,19 @@ namespace FTLib
             // prj. Otherwise only this circuit's own are used.
             if ( prj != null && prj._f4252_ != null && prj._f2dc7_( ref_circ ) )
             {
-              cable_entries = prj._f4252_.GetCableEntries();
+              cable_entries = prj._f4252_._f2fef_();
             }
             else
             {
-              cable_entries = ref_circ.GetCableEntries();
+              cable_entries = ref_circ._f2fef_();
             }
             if ( prj != null && prj._f4252_ != null && prj._f2dc7_( ref_circ ) )
             {
-              cable_mounting_sockets = prj._f4252_.GetMountingSockets( null, true );
+              cable_mounting_sockets = prj._f4252_._f2ff0_( null, true );
             }
             else
             {
-              cable_mounting_sockets = ref_circ.GetMountingSockets();
+              cable_mounting_sockets = ref_circ._f2ff0_();
             }
 
             Hashtable table1 = new Hashtable();
@@ -895,16 +895,16 @@ namespace FTLib
               foreach ( FTComponent comp in cable_entries )
               {
                 int use_quantity = 0;
-                if ( comp.cable_entry != null && comp.cable_entry.cables != null )
+                if ( comp._e160_ != null && comp._e160_.cables != null )
                 {
-                  foreach ( FTComponent.CableEntry.CableRef cable in comp.cable_entry.cables )
+                  foreach ( FTComponent._c1bc_._c1bd_ cable in comp._e160_.cables )
                   {
-                    if ( table1.ContainsKey( cable.socket_id ) )
+                    if ( table1.ContainsKey( cable._fd30_ ) )
                     {
-                      FTComponent mount_sock = (FTComponent) table1[cable.socket_id];
+                      FTComponent mount_sock = (FTComponent) table1[cable._fd30_];
                       if ( mount_sock.Cable != null && mount_sock.Cable.wires != null )
                       {
-                        table2[cable.socket_id] = true;
+                        table2[cable._fd30_] = true;
                         use_quantity += mount_sock.Cable.wires.Count;
                       }
                     }
@@ -912,7 +912,7 @@ namespace FTLib
                 }
 
                 // An entry without cable entry data is treated as overfilled.
-                if ( comp.cable_entry == null || use_quantity > comp.cable_entry.capacity )
+                if ( comp._e160_ == null || use_quantity > comp._e160_._f2450_ )
                 {
                   warning_cables.Add( comp );
                 }
@@ -922,13 +922,13 @@ namespace FTLib
               {
                 foreach ( FTComponent comp in warning_cables )
                 {
-                  if ( comp.cable_entry != null && comp.cable_entry.cables != null )
+                  if ( comp._e160_ != null && comp._e160_.cables != null )
                   {
-                    foreach ( FTComponent.CableEntry.CableRef cable in comp.cable_entry.cables )
+                    foreach ( FTComponent._c1bc_._c1bd_ cable in comp._e160_.cables )
                     {
-                      if ( table2.ContainsKey( cable.socket_id ) )
+                      if ( table2.ContainsKey( cable._fd30_ ) )
                       {
-                        table2.Remove( cable.socket_id );
+                        table2.Remove( cable._fd30_ );
                       }
                     }
                   }
@@ -944,15 +944,15 @@ namespace FTLib
               {
                 // An internal cable is marked when it has no cable ID or its own ID is not among
                 // the socket IDs left in table2.
-                if ( string.IsNullOrEmpty( comp.Cable.cable_id ) || !table2.ContainsKey( comp.ID ) )
+                if ( string.IsNullOrEmpty( comp.Cable._f390c_ ) || !table2.ContainsKey( comp.ID ) )
                 {
-                  comp.GraphProps.SetCompiled( warnings.cross_cable_id.color_obj_updated );
+                  comp.GraphProps.SetCompiled( warnings.UnassignedCables.ComponentState );
                 }
               }
             }
           }
 
-          if ( warnings.components_covering_or_hidden.enabled )
+          if ( warnings.SuperimposedObjects.Checked )
           {
             // j starts at i + 1, so each pair of components is compared once.
             for ( int i = 0; i < comps.Count; i++ )
@@ -974,7 +974,7 @@ namespace FTLib
                 }
                 else
                 {
-                  comps_geo.Add( comp1.ID, geo1 = comp1.GraphProps.GetBounds() );
+                  comps_geo.Add( comp1.ID, geo1 = comp1.GraphProps._f357b_() );
                 }
 
                 // Plots shrink by 6 per side and other components by 1, so boxes that only touch
@@ -1002,7 +1002,7 @@ namespace FTLib
 
                   if ( worker != null && worker.CancellationPending ) return null;
 
-                  if ( comp1.parent != comp2.parent ) continue;
+                  if ( comp1.GroupParent != comp2.GroupParent ) continue;
 
                   if ( ( comp2.ObjType != FTObject.ObjectType.Graphic || comp2.has_body ) &&
                        !comp2.is_locked &&
@@ -1015,7 +1015,7 @@ namespace FTLib
                     }
                     else
                     {
-                      comps_geo.Add( comp2.ID, geo2 = comp2.GraphProps.GetBounds() );
+                      comps_geo.Add( comp2.ID, geo2 = comp2.GraphProps._f357b_() );
                     }
 
                     if ( comp2.ObjType == FTObject.ObjectType.Plot )
@@ -1056,7 +1056,7 @@ namespace FTLib
                     if ( intersects )
                     {
                       // Components joined by a connection may overlap without a warning.
-                      bool not_attached = !comp1.IsConnectedTo( comp2, all_conns_on_same_component );
+                      bool not_attached = !comp1._f38c9_( comp2, all_conns_on_same_component );
                       if ( not_attached )
                       {
                         // A plot overlapping a regular component is reported only if IsCovering
@@ -1075,10 +1075,10 @@ namespace FTLib
                         if ( intersects )
                         {
                           // Two parts of the same top component may overlap.
-                          if ( comp1.is_part && comp2.is_part && comp1.GetTopComponent() == comp2.GetTopComponent() ) continue;
+                          if ( comp1.is_part && comp2.is_part && comp1._f38b0_() == comp2._f38b0_() ) continue;
 
-                          comp1.GraphProps.SetCompiled( warnings.components_covering_or_hidden.color_obj_updated );
-                          comp2.GraphProps.SetCompiled( warnings.components_covering_or_hidden.color_obj_updated );
+                          comp1.GraphProps.SetCompiled( warnings.SuperimposedObjects.ComponentState );
+                          comp2.GraphProps.SetCompiled( warnings.SuperimposedObjects.ComponentState );
                         }
                       }
                     }
@@ -1088,7 +1088,7 @@ namespace FTLib
             }
           }
 
-          if ( warnings.dbl_comp_designation.enabled )
+          if ( warnings.DuplicatedIds.Checked )
           {
             try
             {
@@ -1151,7 +1151,7 @@ namespace FTLib
                       }
                       if ( not_same )
                       {
-                        line_.GraphProps._f3462_( warnings.dbl_comp_designation.color_line_updated );
+                        line_.GraphProps._f3462_( warnings.DuplicatedIds.LineState );
                       }
                     }
                   }
@@ -1164,7 +1164,7 @@ namespace FTLib
                   {
                     if ( found_in_circuit_id_wires.Contains( line_.ID ) )
                     {
-                      line_.GraphProps._f3462_( warnings.dbl_comp_designation.color_line_updated );
+                      line_.GraphProps._f3462_( warnings.DuplicatedIds.LineState );
                     }
                   }
                   foreach ( FTComponent comp in comps_with_same_designation[designation] )
@@ -1172,7 +1172,7 @@ namespace FTLib
                     // Only components found in ref_circ are marked, although the designation lists
                     // also hold project components.
                     if ( ref_circ.FindComponent( comp.ID ) != null )
-                      comp.GraphProps.SetCompiled( warnings.dbl_comp_designation.color_obj_updated );
+                      comp.GraphProps.SetCompiled( warnings.DuplicatedIds.ComponentState );
                   }
                 }
               }
@@ -1191,7 +1191,7 @@ namespace FTLib
 
             // Graphics and components without connectors neither carry lines nor count as coverers
             // here.
-            if ( comp.ObjType == FTObject.ObjectType.Graphic || comp.connector_count <= 0 )
+            if ( comp.ObjType == FTObject.ObjectType.Graphic || comp._f3960_ <= 0 )
               continue;
 
             foreach ( FTConnector conn in comp.GetAllConnectors( all_connectors_on_branches ) )
@@ -1242,13 +1242,13 @@ namespace FTLib
                       if ( !coverer.GraphProps.visible )
                         continue;
 
-                      if ( coverer.ObjType == FTObject.ObjectType.Graphic || coverer.connector_count <= 0 )
+                      if ( coverer.ObjType == FTObject.ObjectType.Graphic || coverer._f3960_ <= 0 )
                         continue;
 
-                      if ( comp.parent != coverer.parent )
+                      if ( comp.GroupParent != coverer.GroupParent )
                         continue;
 
-                      if ( warnings.components_covering_or_hidden.enabled )
+                      if ( warnings.SuperimposedObjects.Checked )
                       {
                         // Neither the line's own component nor the component at its far end counts
                         // as covering it.
@@ -1261,7 +1261,7 @@ namespace FTLib
                           }
                           else
                           {
-                            comps_geo.Add( coverer.ID, geo1 = coverer.GraphProps.GetBounds() );
+                            comps_geo.Add( coverer.ID, geo1 = coverer.GraphProps._f357b_() );
                           }
                           // The coverer shrinks by 2 per side, so a line touching its edge is not
                           // reported.
@@ -1301,18 +1301,18 @@ namespace FTLib
                           {
                             if ( coverer.ObjType == FTObject.ObjectType.Component && coverer.GraphProps.Layers != null )
                             {
-                              intersects = IsCovering( conn.line.GetSegment( i ), coverer );
+                              intersects = IsCovering( conn.line._f347e_( i ), coverer );
                             }
                             if ( intersects )
                             {
-                              conn.line.GraphProps._f3462_( warnings.components_covering_or_hidden.color_line_updated );
-                              coverer.GraphProps.SetCompiled( warnings.components_covering_or_hidden.color_obj_updated );
+                              conn.line.GraphProps._f3462_( warnings.SuperimposedObjects.LineState );
+                              coverer.GraphProps.SetCompiled( warnings.SuperimposedObjects.ComponentState );
                             }
                           }
                         }
                       }
 
-                      if ( warnings.cross_line_connector.enabled )
+                      if ( warnings.LinesThroughConnectors.Checked )
                       {
                         foreach ( FTConnector conn2 in coverer.GetAllConnectors( all_conns_crossing ) )
                         {
@@ -1344,8 +1344,8 @@ namespace FTLib
                                 }
                                 if ( intersects )
                                 {
-                                  conn.line.GraphProps._f3462_( warnings.cross_line_connector.color_line_updated );
-                                  conn2.GraphProps._f3462_( warnings.cross_line_connector.color_updated );
+                                  conn.line.GraphProps._f3462_( warnings.LinesThroughConnectors.LineState );
+                                  conn2.GraphProps._f3462_( warnings.LinesThroughConnectors.ConnectorState );
                                 }
                               }
                             }
@@ -1353,7 +1353,7 @@ namespace FTLib
                         }
                       }
 
-                      if ( warnings.cross_line_line.enabled )
+                      if ( warnings.SuperimposedLines.Checked )
                       {
                         foreach ( FTConnector conn2 in coverer.GetAllConnectors( all_conns_lines ) )
                         {
@@ -1379,8 +1379,8 @@ namespace FTLib
                                        System.Math.Abs( geoPos.Y + p1.Y - ( pos2.Y + p21.Y ) ) < 1.0 &&
                                        RangesOverlap( geoPos.X + p1.X, geoPos.X + p2.X, pos2.X + p21.X, pos2.X + p22.X ) ) )
                                 {
-                                  conn.line.GraphProps._f3462_( warnings.cross_line_line.color_line_updated );
-                                  conn2.line.GraphProps._f3462_( warnings.cross_line_line.color_line_updated );
+                                  conn.line.GraphProps._f3462_( warnings.SuperimposedLines.LineState );
+                                  conn2.line.GraphProps._f3462_( warnings.SuperimposedLines.LineState );
                                   // One overlap is enough for this segment pair, so the rest of
                                   // conn2's line is skipped.
                                   break;
@@ -1399,7 +1399,7 @@ namespace FTLib
             }
           }
 
-          if ( warnings.cross_circuit_tab.enabled )
+          if ( warnings.DuplicatedCrossReferences.Checked )
           {
             FTComponent[] devided_page_connections = null;
             if ( prj != null && prj._f4252_ != null && prj._f2dc7_( ref_circ ) )
@@ -1442,7 +1442,7 @@ namespace FTLib
                 foreach ( long id in ids )
                 {
                   if ( comp_dict.ContainsKey( id ) )
-                    comp_dict[id].GraphProps.SetCompiled( warnings.cross_circuit_tab.color_obj_updated );
+                    comp_dict[id].GraphProps.SetCompiled( warnings.DuplicatedCrossReferences.ComponentState );
                 }
               }
               else if ( ids.Count == 1 )
@@ -1455,7 +1455,7 @@ namespace FTLib
               }
             }
           }
-          if ( warnings.missing_links.enabled )
+          if ( warnings.UnresolvedLinks.Checked )
           {
             HashSet<long> lost_sub_prj_ids = new HashSet<long>();
             if ( prj != null && prj._f4252_ != null && prj._f2dc7_( ref_circ ) )

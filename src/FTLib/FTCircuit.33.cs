@@ -77,7 +77,7 @@ namespace FTLib
                             // conversion.
                             if ((!FTCompare.IsZero(comp.GraphProps.rotation)) || (!FTCompare.IsEqual(comp.GraphProps.scale_x, 1f)) || (!FTCompare.IsEqual(comp.GraphProps.scale_y, 1f)))
                             {
-                                p1._f3273_(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps.scale_x, comp.GraphProps.scale_y);
+                                p1.UnRotateAt(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps.scale_x, comp.GraphProps.scale_y);
                             }
 
                             int unused;
@@ -124,8 +124,8 @@ namespace FTLib
                             PointD p2 = l.p2;
                             if ((!FTCompare.IsZero(comp.GraphProps.rotation)) || (!FTCompare.IsEqual(comp.GraphProps.scale_x, 1f)) || (!FTCompare.IsEqual(comp.GraphProps.scale_y, 1f)))
                             {
-                                p1._f3273_(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps.scale_x, comp.GraphProps.scale_y);
-                                p2._f3273_(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps.scale_x, comp.GraphProps.scale_y);
+                                p1.UnRotateAt(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps.scale_x, comp.GraphProps.scale_y);
+                                p2.UnRotateAt(comp.GraphProps.center, comp.GraphProps.rotation, comp.GraphProps.scale_x, comp.GraphProps.scale_y);
                             }
 
                             lines.Clear();

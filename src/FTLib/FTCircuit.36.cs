@@ -415,7 +415,7 @@ namespace FTLib {
 		private static void _f323b_(FTComponent _f39a7_, long ID) {
 			try {
 				FTComponent.ComponentGraphics comp_props = _f39a7_.GraphProps;
-				if (comp_props.text_box != null && comp_props.text_box.IsDialogElement && comp_props.text_box._f35a6_ != null && comp_props.text_box._f35a6_.Length == 1) {
+				if (comp_props.text_box != null && comp_props.text_box.IsDialogElement && comp_props.text_box.VariableLines != null && comp_props.text_box.VariableLines.Length == 1) {
 					comp_props.text_box.attributeIds = new long[1] {
 						ID
 					};

@@ -642,7 +642,7 @@ namespace FTLib
                                     component2._f38d7_ = obj;
                                     // This runs after the text box and extent are set, since it
                                     // works on those values.
-                                    component2.GraphProps._f356d_();
+                                    component2.GraphProps.GetTextBounds();
                                 }
                             }
                             // Every row with a non-null name cell is added, including those whose
@@ -872,7 +872,7 @@ namespace FTLib
                                     this.Components.Add(component2);
                                     attribute2._f3883_ = component2;
                                     component2._f38d7_ = obj;
-                                    component2.GraphProps._f356d_();
+                                    component2.GraphProps.GetTextBounds();
                                 }
                             }
                         }

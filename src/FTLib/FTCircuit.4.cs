@@ -35,7 +35,7 @@ namespace FTLib
                     {
                         for (int v = 0; v < 2; ++v) // Go vertical, then horizontal
                         {
-                            List<FTConnector> cc = comp._f396e_();
+                            List<FTConnector> cc = comp.GetFlaggedConnectors();
                             Dictionary<int, List<FTConnector>> ands = new Dictionary<int, List<FTConnector>>(2);
                            
                             foreach (FTConnector c in cc) // Group connectors by x (or y) position
@@ -161,7 +161,7 @@ namespace FTLib
                 {
                     if (Components.Contains(term)) // Circuits may change in idle-event
                     {
-                        List<FTConnector> cc = term._f396f_();
+                        List<FTConnector> cc = term.GetConnectedConnectors();
                         // Only a part with exactly two connectors can be taken out of a line,
                         // because its two neighbours are joined end to end.
                         if (2 == cc.Count)
@@ -201,7 +201,7 @@ namespace FTLib
                     if (false == seg.IsHorizontal) return false;
                     if (Components.Contains(tri)) // Circuits may change in idle-event
                     {
-                        List<FTConnector> cc = tri._f396f_();
+                        List<FTConnector> cc = tri.GetConnectedConnectors();
                         if (cc.Count > 1)
                         {
                             FTConnector c1 = null, c2 = null;

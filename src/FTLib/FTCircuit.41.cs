@@ -866,7 +866,7 @@ namespace FTLib
 
         public Line ToLine()
         {
-            Line result = new Line(this.p1._f326e_(), this.p2._f326e_());
+            Line result = new Line(this.p1.ToPoint(), this.p2.ToPoint());
             return result;
         }
 		

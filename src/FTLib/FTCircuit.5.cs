@@ -232,7 +232,7 @@ namespace FTLib
                             // changes. Other boxes keep their cached layout.
                             if (complib.GraphProps.text_box._f359d_)
                             {
-                                complib.GraphProps._f356d_();
+                                complib.GraphProps.GetTextBounds();
                             }
                         }
                     }
@@ -454,7 +454,7 @@ namespace FTLib
                             result = true;
                             if (complib.GraphProps.text_box._f359d_)
                             {
-                                complib.GraphProps._f356d_();
+                                complib.GraphProps.GetTextBounds();
                             }
                         }
                     }
@@ -578,7 +578,7 @@ namespace FTLib
                     // Each part comes in three pieces: a leading part, a key in the middle and a
                     // trailing part. Only the middle piece is looked up, and it is kept as is when
                     // it is not in the table.
-                    foreach (var a in FTComponent.ComponentGraphics.FTTextBox._f35a1_(str, separator))
+                    foreach (var a in FTComponent.ComponentGraphics.FTTextBox.SplitOnCharQuoted(str, separator))
                     {
                         var lvr = a[0];
                         var lvi = a[1];

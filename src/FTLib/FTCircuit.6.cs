@@ -66,7 +66,7 @@ namespace FTLib
 			try {
 				if (Components != null && kb != null && kb._f3d30_) {
 					foreach (FTComponent comp in Components) {
-						FTKB.FTClass def = kb._f3d23_(comp);
+						FTKB.FTClass def = kb.GetClass(comp);
 						if (def != null && def._f3c20_ > res) {
 							res = def._f3c20_;
 						}
@@ -204,7 +204,7 @@ namespace FTLib
 				try {
 					if (Components != null) {
 						foreach (FTComponent comp in Components) {
-							if (comp.ObjType == FTObject.ObjectType._e15a_ && comp.connlink != null && comp.connlink._f38fd_) {
+							if (comp.ObjType == FTObject.ObjectType._e15a_ && comp.connlink != null && comp.connlink.show_level) {
 								return true;
 							}
 						}
@@ -565,7 +565,7 @@ namespace FTLib
 				FT._s42_ DummyCircuitProps;
 				SelectedAttribsList partsList;
 				
-				Components = FT.LoadCircuit(file_name = ct_file_name, _f12fb_, DrawingLayers.Layers, out DummyCircuitProps, out _f2624_, out partsList, Kb != null ? Kb._f2265_ : null);
+				Components = FT.LoadCircuit(file_name = ct_file_name, _f12fb_, DrawingLayers.Layers, out DummyCircuitProps, out _f2624_, out partsList, Kb != null ? Kb.Components : null);
 				
 				if (file_name != null && File.Exists(file_name) ) {
 					DateTime fmt = File.GetLastWriteTimeUtc( file_name );
@@ -599,7 +599,7 @@ namespace FTLib
 				FT._s42_ circuitProps;
 				SelectedAttribsList partsList;
 				
-				Components = FT.LoadCircuit(fs, _f12fb_, DrawingLayers.Layers, out circuitProps, out _f2624_, out partsList, Kb != null ? Kb._f2265_ : null, packedData);
+				Components = FT.LoadCircuit(fs, _f12fb_, DrawingLayers.Layers, out circuitProps, out _f2624_, out partsList, Kb != null ? Kb.Components : null, packedData);
 				
 				PartsListSettings = partsList;
 

@@ -275,8 +275,8 @@ namespace FTLib {
                     // their shape corners for grid snapping.
                     if ((highlight & SnapModes.Grid) == SnapModes.Grid && comp.GroupParent == null) {
                         if (comp.ObjType == FTObject.ObjectType._e15b_) {
-                            double bz = comp.GraphProps._f3531_.Width / 2.0;
-                            double cb = comp.GraphProps._f3531_.Height / 2.0;
+                            double bz = comp.GraphProps.extentBeforeMove.Width / 2.0;
+                            double cb = comp.GraphProps.extentBeforeMove.Height / 2.0;
                             _f2ee9_(comp, -bz, -cb, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                             _f2ee9_(comp, bz, -cb, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                             _f2ee9_(comp, -bz, cb, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);

@@ -513,8 +513,8 @@ namespace FTLib
 
             // The current and the saved origin and extent are set alike, so either one gives the
             // same position.
-            dummy.GraphProps._f3530_ = dummy.GraphProps.origin;
-            dummy.GraphProps._f3531_ = dummy.GraphProps.extent;
+            dummy.GraphProps.originBeforeMove = dummy.GraphProps.origin;
+            dummy.GraphProps.extentBeforeMove = dummy.GraphProps.extent;
 
             dummy.GraphProps._f353e_ = dummy.GraphProps.scale_x;
             dummy.GraphProps._f353f_ = dummy.GraphProps.scale_y;
@@ -650,7 +650,7 @@ namespace FTLib
         {
             foreach (FTComponent component in Components)
                 // Unselect the object
-                component.GraphProps._f353a_();
+                component.GraphProps.SaveBeforeMove();
         }
 
         /// <summary>
@@ -829,7 +829,7 @@ namespace FTLib
                                 continue;
 
                             // Get existing connectors
-                            List<FTConnector> all_connectors = component._f396f_();
+                            List<FTConnector> all_connectors = component.GetConnectedConnectors();
 
                             // Remove the endpoints that are connected to this component
                             foreach (FTConnector c in all_connectors)
@@ -907,7 +907,7 @@ namespace FTLib
                         for (int i = 0; i < 2; i++)
                         {
                             // Get the selected connectors
-                            List<FTConnector> selected = component._f396f_();
+                            List<FTConnector> selected = component.GetConnectedConnectors();
 
                             // Find connectors on the same line
                             Dictionary<int, List<FTConnector>> same_coord = new Dictionary<int, List<FTConnector>>();

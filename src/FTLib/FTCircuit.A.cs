@@ -253,3 +253,69 @@ namespace FTLib
 		}
 	}
 }
+
+namespace FTLib
+{
+	public partial class FTCircuit
+	{
+		/// <summary>
+		/// The data of a state-diagram object (ObjectType._e163_, ComponentGraphics.circuit_item): value range, colours and
+		/// the traced components with their entries. Defaults are those the reader (XMLInOut.6) uses for missing attributes.
+		/// </summary>
+		public class _c169_
+		{
+			public System.Drawing.Color color = System.Drawing.Color.Blue;
+			public System.Drawing.Color _f2dd5_ = System.Drawing.Color.Transparent;   // fill
+			public double start = 0.0;
+			public double end = 100.0;
+			public double _f2dd6_ = 10.0;
+			public double _f2ddb_ = 0.01;
+			public bool _f2ddd_ = false;
+			public bool _f2dd8_ = false;
+			public bool _f161_ = false;
+			public bool _f2dde_ = false;
+			public bool _f13d4_ = true;
+			public bool _f2ddf_ = true;
+			public string _f2dd9_ = null;                                                // file
+			public List<_c16a_> components = new List<_c16a_>();
+			public int _f2de2_ = 0;
+
+			public class _c16a_
+			{
+				public string _f103f_;
+				public long _f23d_;                 // id of the traced object
+				public List<_c16b_> entries = new List<_c16b_>();
+
+				public class _c16b_
+				{
+					public string _f529_;           // name
+					public System.Drawing.Color color = System.Drawing.Color.Black;
+					public bool active = true;
+					public double thickness = 0;
+					public LineStyle style = LineStyle.STY_STDLINE;
+				}
+			}
+
+			/// <summary>
+			/// A copy whose component and entry lists are its own, so editing the copy leaves the original as it is.
+			/// </summary>
+			public _c169_ Clone(bool copy_primitives) {
+				_c169_ clone = (_c169_)MemberwiseClone();
+				if (components != null) {
+					clone.components = new List<_c16a_>(components.Count);
+					foreach (_c16a_ item in components) {
+						if (item == null) { clone.components.Add(null); continue; }
+						_c16a_ item_copy = new _c16a_ { _f103f_ = item._f103f_, _f23d_ = item._f23d_, entries = null };
+						if (item.entries != null) {
+							item_copy.entries = new List<_c16a_._c16b_>(item.entries.Count);
+							foreach (_c16a_._c16b_ entry in item.entries)
+								item_copy.entries.Add(entry != null ? new _c16a_._c16b_ { _f529_ = entry._f529_, color = entry.color, active = entry.active, thickness = entry.thickness, style = entry.style } : null);
+						}
+						clone.components.Add(item_copy);
+					}
+				}
+				return clone;
+			}
+		}
+	}
+}

@@ -862,7 +862,7 @@ namespace FTLib {
                     {
                         attrib._f3883_ = ftcomponent9;
                     }
-                    ftcomponent9.GraphProps._f356d_();
+                    ftcomponent9.GraphProps.GetTextBounds();
                     return ftcomponent9;
                 }
             }
@@ -906,8 +906,8 @@ namespace FTLib {
                 attribute.ID
 				};
                 cable_symbol._f3421_(FTConst.CableBundleDesignation, ftcomponent);
-                cable_symbol.GraphProps._f353a_();
-                ftcomponent.GraphProps._f353a_();
+                cable_symbol.GraphProps.SaveBeforeMove();
+                ftcomponent.GraphProps.SaveBeforeMove();
                 // The symbol is first reset to rotation 0 and scale 1, and the label is then laid
                 // out against the centre of the symbol.
                 cable_symbol.GraphProps._f3543_ = 0.0;

@@ -169,7 +169,7 @@ namespace FTLib
                                     comp.GraphProps.text_box.height = FTLib.Options.Settings.CrossReferenceFontSize.Value;
                                     comp.GraphProps.text_box.font_style = (System.Drawing.FontStyle)FTLib.Options.Settings.CrossReferenceFontStyle.Value;
                                     if (comp.GraphProps.text_box._f359d_)
-                                        comp.GraphProps._f356d_();
+                                        comp.GraphProps.GetTextBounds();
                                 }
                         }
                         catch { }
@@ -186,7 +186,7 @@ namespace FTLib
                                     comp._f3423_.GraphProps.text_box.height = FTLib.Options.Settings.ComponentIDFontSize.Value;
                                     comp._f3423_.GraphProps.text_box.font_style = (System.Drawing.FontStyle)FTLib.Options.Settings.ComponentIDFontStyle.Value;
                                     if (comp._f3423_.GraphProps.text_box._f359d_)
-                                        comp._f3423_.GraphProps._f356d_();
+                                        comp._f3423_.GraphProps.GetTextBounds();
                                 }
                         }
                         catch { }
@@ -203,7 +203,7 @@ namespace FTLib
                                         // decides whether the graphics need updating.
                                         comp_conn._f39a7_.GraphProps.text_box.invalidateCache();
                                         if (comp_conn._f39a7_.GraphProps.text_box._f359d_)
-                                            comp_conn._f39a7_.GraphProps._f356d_();
+                                            comp_conn._f39a7_.GraphProps.GetTextBounds();
                                     }
                             }
                             catch { }
@@ -489,7 +489,7 @@ namespace FTLib
                                         // A bound connector found on this drawing, or failing that
                                         // in the project, supplies the designation, and auto
                                         // numbering is switched off.
-                                        FTConnector bconn = comp._f397c_();
+                                        FTConnector bconn = comp.FindVirtualConnector();
                                         if (bconn != null && bconn._f39a5_ != null && bconn._f39a5_._f3986_)
                                         {
                                             long new_C_id = bconn._f39a5_._f398a_;
@@ -654,7 +654,7 @@ namespace FTLib
                                 // connector; otherwise _2, _3 and so on are tried, up to 1000000
                                 // tries.
                                 if (comps.ContainsKey(designation) && changed_designations.ContainsKey(old_designation)
-                                    && comp._f397c_() != null && comps[designation]._f397c_() != null)
+                                    && comp.FindVirtualConnector() != null && comps[designation].FindVirtualConnector() != null)
                                     designation = changed_designations[old_designation];
                                 else
                                     while (comps.ContainsKey(designation))
@@ -712,7 +712,7 @@ namespace FTLib
                     if (comp._f3423_ != null && comp._f3423_.GraphProps.extent.Width < 11)
                     {
                         comp._f3423_.GraphProps.text_box.lines = new string[] { comp.designation };
-                        comp._f3423_.GraphProps._f356d_();
+                        comp._f3423_.GraphProps.GetTextBounds();
                     }
 
                     try

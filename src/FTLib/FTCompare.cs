@@ -312,9 +312,9 @@ namespace FTLib
                         return false;
                     if (layer1.editable != layer2.editable)
                         return false;
-                    if (layer1.override_drawing_color != layer2.override_drawing_color)
+                    if (layer1._f96b_ != layer2._f96b_)
                         return false;
-                    if (!IsEqual(layer1.graph_extent, layer2.graph_extent))
+                    if (!IsEqual(layer1._fecf_, layer2._fecf_))
                         return false;
                 }
                 return true;
@@ -341,9 +341,9 @@ namespace FTLib
                 // and the inherit field only when compare_inherit is set.
                 if (compare_default_layer && tab1._f2da0_ != tab2._f2da0_)
                     return false;
-                if (compare_default_layer && tab1.default_layer_and != tab2.default_layer_and)
+                if (compare_default_layer && tab1._f2da1_ != tab2._f2da1_)
                     return false;
-                if (tab1.application_layers != tab2.application_layers)
+                if (tab1._f1ae6_ != tab2._f1ae6_)
                     return false;
                 if (compare_inherit && tab1._f2da2_ != tab2._f2da2_)
                     return false;
@@ -1203,7 +1203,7 @@ namespace FTLib
         /// <param name="c1"></param>
         /// <param name="c2"></param>
         /// <returns></returns>
-        public static bool CatalogColumnEqual(_c1cf_._c1d0_._c1d1_._c1d2_ c1, _c1cf_._c1d0_._c1d1_._c1d2_ c2)
+        public static bool CatalogColumnEqual(RepairLists.RepairListSet.RepairList.RepairItem c1, RepairLists.RepairListSet.RepairList.RepairItem c2)
         {
             try
             {
@@ -1215,30 +1215,30 @@ namespace FTLib
                     return false;
                 if (c1.ID != c2.ID)
                     return false;
-                if (c1._f3aca_ != c2._f3aca_)
+                if (c1.Type != c2.Type)
                     return false;
                 if (c1.Designation != c2.Designation)
                     return false;
                 if (c1.Description != c2.Description)
                     return false;
-                if (c1._f3ac9_ != c2._f3ac9_)
+                if (c1.Reference != c2.Reference)
                     return false;
-                if (c1._f49d8_ != null && c2._f49d8_ == null)
+                if (c1.Attributes != null && c2.Attributes == null)
                     return false;
-                if (c1._f49d8_ == null && c2._f49d8_ != null)
+                if (c1.Attributes == null && c2.Attributes != null)
                     return false;
-                if (c1._f49d8_ != null && c2._f49d8_ != null)
+                if (c1.Attributes != null && c2.Attributes != null)
                 {
-                    if (c1._f49d8_.Count != c2._f49d8_.Count)
+                    if (c1.Attributes.Count != c2.Attributes.Count)
                         return false;
 
                     // Properties are matched by name, so their order in the collection does not
                     // matter.
-                    foreach (FTKB.FTClass.FTParameter prop1 in c1._f49d8_.Values)
+                    foreach (FTKB.FTClass.FTParameter prop1 in c1.Attributes.Values)
                     {
-                        if (!c2._f49d8_.ContainsKey(prop1.name))
+                        if (!c2.Attributes.ContainsKey(prop1.name))
                             return false;
-                        FTKB.FTClass.FTParameter prop2 = c2._f49d8_[prop1.name];
+                        FTKB.FTClass.FTParameter prop2 = c2.Attributes[prop1.name];
                         // Properties are compared only through the value of this call on each
                         // side.
                         if (prop1.GetValueString() != prop2.GetValueString())
@@ -1253,7 +1253,7 @@ namespace FTLib
             return false;
         }
 
-        public static bool CatalogSectionEqual(_c1cf_._c1d0_._c1d1_ c1, _c1cf_._c1d0_._c1d1_ c2)
+        public static bool CatalogSectionEqual(RepairLists.RepairListSet.RepairList c1, RepairLists.RepairListSet.RepairList c2)
         {
             try
             {
@@ -1265,30 +1265,30 @@ namespace FTLib
                     return false;
                 if (c1.Title != c2.Title)
                     return false;
-                if (c1._f3ac0_ != c2._f3ac0_)
+                if (c1.Subtitle != c2.Subtitle)
                     return false;
-                if (c1._f2395_ != c2._f2395_)
+                if (c1.Mode != c2.Mode)
                     return false;
                 if (c1.Comment != c2.Comment)
                     return false;
                 if (c1.Visible != c2.Visible)
                     return false;
-                if (c1._f3abf_ != c2._f3abf_)
+                if (c1.Enabled != c2.Enabled)
                     return false;
-                if (c1._f3ac5_ != c2._f3ac5_)
+                if (c1.ExpirySeconds != c2.ExpirySeconds)
                     return false;
-                if (c1._f3ac6_ != c2._f3ac6_)
+                if (c1.HighlightSeconds != c2.HighlightSeconds)
                     return false;
-                if (!ColorEqual(c1._f3ac2_, c2._f3ac2_))
+                if (!ColorEqual(c1.HighlightColor, c2.HighlightColor))
                     return false;
-                if (!ColorEqual(c1._f3ac1_, c2._f3ac1_))
+                if (!ColorEqual(c1.RepairedColor, c2.RepairedColor))
                     return false;
                 // Columns are matched by index, so reordering columns counts as a change.
-                if (c1._f3acc_.Count != c2._f3acc_.Count)
+                if (c1.Items.Count != c2.Items.Count)
                     return false;
-                for (int i = 0; i < c1._f3acc_.Count; i++)
+                for (int i = 0; i < c1.Items.Count; i++)
                 {
-                    if (!CatalogColumnEqual(c1._f3acc_[i], c2._f3acc_[i]))
+                    if (!CatalogColumnEqual(c1.Items[i], c2.Items[i]))
                         return false;
                 }
                 return true;
@@ -1297,7 +1297,7 @@ namespace FTLib
             return false;
         }
 
-        public static bool CatalogEqual(_c1cf_._c1d0_ c1, _c1cf_._c1d0_ c2)
+        public static bool CatalogEqual(RepairLists.RepairListSet c1, RepairLists.RepairListSet c2)
         {
             try
             {
@@ -1311,15 +1311,15 @@ namespace FTLib
                     return false;
                 if (c1.Password != c2.Password)
                     return false;
-                if (c1._f3acd_ != c2._f3acd_)
+                if (c1.Enabled != c2.Enabled)
                     return false;
-                if (c1._f2320_ != c2._f2320_)
+                if (c1.Name != c2.Name)
                     return false;
-                if (c1._f3ace_.Count != c2._f3ace_.Count)
+                if (c1.Lists.Count != c2.Lists.Count)
                     return false;
-                for (int i = 0; i < c1._f3ace_.Count; i++)
+                for (int i = 0; i < c1.Lists.Count; i++)
                 {
-                    if (!CatalogSectionEqual(c1._f3ace_[i], c2._f3ace_[i]))
+                    if (!CatalogSectionEqual(c1.Lists[i], c2.Lists[i]))
                         return false;
                 }
                 return true;

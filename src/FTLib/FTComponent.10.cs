@@ -38,7 +38,7 @@ namespace FTLib
         public bool _f389f_ { get { bool result = _f3406_.MoName != null && _f3406_.MoName.StartsWith("Mech.FS3.DistanceRule"); return result; } }
         public bool _f38a0_ { get { bool result = _f3406_.MoName != null && _f394c_ != null && _f394c_._f526_ == "position-sensor-target"; return result; } }
         public bool _f38a1_ { get { bool result = _f3406_.MoName != null && (_f3406_.MoName.StartsWith("ET.Source.WaveformGenerator")); return result; } }
-        public bool _f38a2_ { get { bool result = false; try { result = _f3878_ && _f394c_ != null && !_f394c_._f3879_ && (_f394c_._f526_.Contains("pressure")) && _f397c_() != null; } catch { } return result; } }
+        public bool _f38a2_ { get { bool result = false; try { result = _f3878_ && _f394c_ != null && !_f394c_._f3879_ && (_f394c_._f526_.Contains("pressure")) && FindVirtualConnector() != null; } catch { } return result; } }
         public bool _f38a3_ { get { bool result = _f3406_.MoName != null && _f3406_.MoName.Contains("ET.Switch.") && _f3406_.MoName.Contains("SwitchManual"); return result; } }
         public bool _f38a4_ { get { bool result = _f3406_.MoName != null && _f3406_.MoName.Contains("ET.Switch.") && _f3406_.MoName.Contains("ProximitySwitch"); return result; } }
         public bool _f38a5_ { get { bool result = _f3406_.MoName != null && _f3406_.MoName.Contains("ET.Switch.") && _f3406_.MoName.Contains("SwitchManual") && _f3406_.MoName.Contains("NoDetent"); return result; } }
@@ -63,7 +63,7 @@ namespace FTLib
                 if (ObjType == ObjectType.connlink && connlink != null)
                 {
                     id = 0;
-                    return connlink._f38fb_ + "";
+                    return connlink.display_label + "";
                 }
                 else if (_f34ef_)
                 {
@@ -198,14 +198,14 @@ namespace FTLib
 
         /// <summary>
         /// Repositions this object after comp has been scaled by _ff82_/_ff83_ and rotated by
-        /// _ff89_ about (_ff84_, _ff85_). It works from the saved _f3530_ and _f3543_ values, so
+        /// _ff89_ about (_ff84_, _ff85_). It works from the saved originBeforeMove and _f3543_ values, so
         /// repeated calls during one drag do not build on each other.
         /// </summary>
         public void _f38b9_(FTComponent comp, double _ff82_, double _ff83_, double _ff89_, double _ff84_, double _ff85_, bool scale_object, bool rotate_object)
         {
-            double center_x = GraphProps._f3530_.X + GraphProps.extent.Width / 2;
+            double center_x = GraphProps.originBeforeMove.X + GraphProps.extent.Width / 2;
             double dx = _ff84_ - center_x;
-            double center_y = GraphProps._f3530_.Y + GraphProps.extent.Height / 2;
+            double center_y = GraphProps.originBeforeMove.Y + GraphProps.extent.Height / 2;
             double dy = _ff85_ - center_y;
 
             // The offset is taken into comp's unrotated frame with its old rotation, scaled, then
@@ -285,7 +285,7 @@ namespace FTLib
                 {
                     if (GraphProps.Layers != null && GraphProps.Layers.Length > 0)
                     {
-                        SizeD old_extent = GraphProps._f3531_;
+                        SizeD old_extent = GraphProps.extentBeforeMove;
                         // A zero old width or height would divide by zero in the ratio below, so
                         // rescaling is skipped in that case.
                         if ((!FTCompare.IsZero(old_extent.Width)) && (!FTCompare.IsZero(old_extent.Height)))
@@ -293,7 +293,7 @@ namespace FTLib
                             // Connector offsets are rescaled only when the group's size changed or
                             // either scale factor flipped sign relative to _f353e_/_f353f_; an
                             // unchanged group keeps its connectors as they are.
-                            bool rescale_connectors = GraphProps.Layers[0]._f36d1_ != null && (!FTCompare.IsEqual(GraphProps._f3531_, GraphProps.extent) || Math.Sign(GraphProps.scale_x) != Math.Sign(GraphProps._f353e_) || !(Math.Sign(GraphProps.scale_y) == Math.Sign(GraphProps._f353f_)));
+                            bool rescale_connectors = GraphProps.Layers[0]._f36d1_ != null && (!FTCompare.IsEqual(GraphProps.extentBeforeMove, GraphProps.extent) || Math.Sign(GraphProps.scale_x) != Math.Sign(GraphProps._f353e_) || !(Math.Sign(GraphProps.scale_y) == Math.Sign(GraphProps._f353f_)));
                             if (rescale_connectors)
                                 foreach (FTConnector c2 in GraphProps.Layers[0]._f36d1_)
                                 {
@@ -318,10 +318,10 @@ namespace FTLib
                     GraphProps.orig_scale_y *= GraphProps.scale_y;
                 }
 
-                // The scale is folded into the new extent, so the factors reset to 1 and _f3531_
+                // The scale is folded into the new extent, so the factors reset to 1 and extentBeforeMove
                 // becomes the baseline for the next rescale.
                 GraphProps.scale_x = GraphProps.scale_y = 1;
-                GraphProps._f3531_ = GraphProps.extent;
+                GraphProps.extentBeforeMove = GraphProps.extent;
             }
         }
 
@@ -439,8 +439,8 @@ namespace FTLib
             foreach (FTComponent c in _f388b_._f38b4_)
             {
                 c.GraphProps.rotation = c.GraphProps._f3543_;
-                c.GraphProps.origin = c.GraphProps._f3530_;
-                c.GraphProps.extent = c.GraphProps._f3531_;
+                c.GraphProps.origin = c.GraphProps.originBeforeMove;
+                c.GraphProps.extent = c.GraphProps.extentBeforeMove;
             }
             if (!FTCompare.IsZero(_ff89_)) _f388b_._f3824_(_ff89_, _ff84_, _ff85_, false);
         }
@@ -522,8 +522,8 @@ namespace FTLib
         /// </summary>
         public void _f38b6_(double _ff82_, double _ff83_, double _ff89_, FTCircuit._c15b_<FTComponent> comps)
         {
-            double center_x = GraphProps._f3530_.X + GraphProps.extent.Width / 2;
-            double center_y = GraphProps._f3530_.Y + GraphProps.extent.Height / 2;
+            double center_x = GraphProps.originBeforeMove.X + GraphProps.extent.Width / 2;
+            double center_y = GraphProps.originBeforeMove.Y + GraphProps.extent.Height / 2;
             if (_f38a6_) _f38c3_(_ff82_, _ff83_, _ff89_, center_x, center_y, comps);
             foreach (FTComponent c in _f388a_)
             {

@@ -961,7 +961,7 @@ namespace FTLib
             }
         }
 
-        public int _f3967_(ConnectionInfo _f2081_)
+        public int _f3967_(Domain _f2081_)
         {
             int _ret_ = 0;
             foreach (FTConnector con in GetAllConnectors())

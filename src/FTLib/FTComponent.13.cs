@@ -33,8 +33,6 @@ namespace FTLib
             public double _f353e_ = 1.0; // scale_x saved before movement
             public double _f353f_ = 1.0; // scale_y saved before movement
             public double _f3543_ = 0.0; // rotation saved before movement
-            public PointD _f3530_; // default origin, remembered when the symbol is set up
-            public SizeD _f3531_; // default extent, remembered with _f3530_
             private RectangleD elementBounds;
             public const int DefaultSize = 18;
             /// <summary>

@@ -712,9 +712,9 @@ namespace FTLib
                 extent.Width *= scale;
                 extent.Height *= scale;
                 // This is copied after `extent` has been scaled, so it holds the new size.
-                _f3531_ = extent;
-                _f3530_.X *= scale;
-                _f3530_.Y *= scale;
+                extentBeforeMove = extent;
+                originBeforeMove.X *= scale;
+                originBeforeMove.Y *= scale;
             }
 
             /// <summary>

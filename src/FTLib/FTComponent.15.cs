@@ -151,15 +151,15 @@ namespace FTLib
       {
         RectangleD rect;
         if (FTCompare.IsEqual(_f353e_, 1) && FTCompare.IsEqual(_f353f_, 1))
-          rect = new RectangleD(_f3530_.X * zoom + offsetX, _f3530_.Y * zoom + offsetY, _f3531_.Width * zoom, _f3531_.Height * zoom);
+          rect = new RectangleD(originBeforeMove.X * zoom + offsetX, originBeforeMove.Y * zoom + offsetY, extentBeforeMove.Width * zoom, extentBeforeMove.Height * zoom);
         else
         {
           double scalex = Math.Abs(_f353e_);
           double scaley = Math.Abs(_f353f_);
-          // The vertical centering term uses extent.Height, not _f3531_.Height, while the width
-          // terms use _f3531_.
-          rect = new RectangleD((_f3530_.X + (_f3531_.Width - _f3531_.Width * scalex) / 2) * zoom + offsetX,
-                                (_f3530_.Y + (extent.Height - extent.Height * scaley) / 2) * zoom + offsetY, _f3531_.Width * scalex * zoom, _f3531_.Height * scaley * zoom);
+          // The vertical centering term uses extent.Height, not extentBeforeMove.Height, while the width
+          // terms use extentBeforeMove.
+          rect = new RectangleD((originBeforeMove.X + (extentBeforeMove.Width - extentBeforeMove.Width * scalex) / 2) * zoom + offsetX,
+                                (originBeforeMove.Y + (extent.Height - extent.Height * scaley) / 2) * zoom + offsetY, extentBeforeMove.Width * scalex * zoom, extentBeforeMove.Height * scaley * zoom);
         }
 
         return rect;
@@ -358,8 +358,8 @@ namespace FTLib
           }
         }
 
-        if (_e163_ != null)
-          copy._e163_ = _e163_.Clone(copy_primitives);
+        if (circuit_item != null)
+          copy.circuit_item = circuit_item.Clone(copy_primitives);
 
         return copy;
       }
@@ -412,14 +412,14 @@ namespace FTLib
         {
           Color fill_color = color;
           if (parent_graphics != null && !FTCompare.ColorEqual(parent_graphics.color, Color.Transparent))
-            fill_color = _f3538_().color;
+            fill_color = GetRootGraphics().color;
 
           if (text_box != null)
           {
             // textbox background:
-            if (!FTCompare.IsTransparent(text_box._f2dd5_))
+            if (!FTCompare.IsTransparent(text_box.backColor))
             {
-              SolidBrush bk = SharedResources.GetBrush(text_box._f2dd5_);
+              SolidBrush bk = SharedResources.GetBrush(text_box.backColor);
               RectangleD f = new RectangleD(origin.X + extent.Width / 2 - extent.Width / 2 * scale_x, origin.Y + extent.Height / 2 - extent.Height / 2 * scale_y,
                                             extent.Width * scale_x, extent.Height * scale_y) * zoom;
               f.CorrectSize();

@@ -30,7 +30,7 @@ namespace FTLib {
                 /// Returns the first connector of the given type, or null. Any exception during the
                 /// search also yields null.
                 /// </summary>
-                public FTConnector _f3702_(FTObject.Domain type) {
+                public FTConnector FindConnector(FTObject.Domain type) {
                     try {
                         if (_f36d1_ != null)
                             foreach (FTConnector connector in _f36d1_)
@@ -123,7 +123,7 @@ namespace FTLib {
                     int max_allowed_poly_intersections, double tolerance, _c1ab_ options) {
                     if (_f36cf_ != null && visible)
                         foreach (_s2d_ prim in _f36cf_)
-                            if (prim._f367e_(line, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_,
+                            if (prim.HitTest(line, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_,
                                 _fdce_, _f247_, _f248_, out hit_point, out index, allow_line_crossing,
                                 max_allowed_poly_intersections, tolerance, options))
                                 return prim;
@@ -392,7 +392,7 @@ namespace FTLib {
                                                 // which distinguishes a real crossing from the parts
                                                 // running together.
                                                 if (FTCompare.IsEqual(hit_point, hit_point2)) {
-                                                    PointD tr1 = new PointD(hit_point.X + _f352c_, hit_point.Y), tr2 = new PointD(tr1);
+                                                    PointD tr1 = new PointD(hit_point.X + STRETCH_MINIMUM, hit_point.Y), tr2 = new PointD(tr1);
                                                     prim2.GetYPoint(tr1,
                                                         new PointD(o.X + reference_x, o.Y + reference_y),
                                                         rotation, _fdcd_, _fdce_,

@@ -17,7 +17,7 @@ namespace FTLib
                 int count = 0;
                 try
                 {
-                    foreach(FTConnector connector in _f396f_())
+                    foreach(FTConnector connector in GetConnectedConnectors())
                     {
                         if(connector._f3991_)
                         {
@@ -42,7 +42,7 @@ namespace FTLib
             {
                 try
                 {
-                    foreach(FTConnector connector in _f396f_())
+                    foreach(FTConnector connector in GetConnectedConnectors())
                     {
                         // Negative rotations are raised into the 0–360 range. Values of 360 or
                         // more are never lowered, so they land in the final branch.
@@ -154,7 +154,7 @@ namespace FTLib
                     return false;
                 }
                 visited_comps.Add(ID);
-                foreach(FTConnector connector in _f396f_())
+                foreach(FTConnector connector in GetConnectedConnectors())
                 {
                     if(connector._f3991_)
                     {
@@ -193,7 +193,7 @@ namespace FTLib
                 }
                 visited_comps.Add(ID);
                 result.Add(this);
-                foreach(FTConnector connector in _f396f_())
+                foreach(FTConnector connector in GetConnectedConnectors())
                 {
                     if(connector._f3991_)
                     {
@@ -344,7 +344,7 @@ namespace FTLib
             firstValue = secondValue = null;
             try
             {
-                List<FTConnector> connectors = _f396f_();
+                List<FTConnector> connectors = GetConnectedConnectors();
                 if(connectors != null && connectors.Count == 1) // only 1 connection
                 {
                     // The line may be attached to this connector or to the connector at the other
@@ -889,7 +889,7 @@ namespace FTLib
                     {
                         if(styled)
                         {
-                            ComponentGraphics._c1a8_._s2d_._f3631_(g, text, font, brush, (int)Math.Round(anchor.X), (int)Math.Round(anchor.Y), format);
+                            ComponentGraphics._c1a8_._s2d_.DrawGrafcetString(g, text, font, brush, (int)Math.Round(anchor.X), (int)Math.Round(anchor.Y), format);
                         }
                         else
                         {

@@ -507,6 +507,8 @@ public partial class FTComponent : FTObject, IEnumerable {
 		public string tooltip;
 		public bool visible = true;
 		public bool show_level = false;
+		// Reversed orientation of the terminal (file tag "reverse-orientation", written only when set).
+		public bool _f2858_ = false;
 		public Endpoint source = new Endpoint(), destination = new Endpoint();
 		public class Endpoint {
 			public string target;
@@ -634,6 +636,7 @@ public partial class FTComponent : FTObject, IEnumerable {
 #endregion
 #region class WireGroup - contains one or more wires
 	public partial class _c1ba_ {
+		private string _f390d_ = null;
 		public _c1bb_ main_wire;
 		public String label {
 			get {

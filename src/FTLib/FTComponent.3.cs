@@ -320,10 +320,10 @@ namespace FTLib {
         }
 
         if(_f12fb_ != null)  {
-          FTKB.FTClass comp = _f12fb_._f3d32_(Name);
+          FTKB.FTClass comp = _f12fb_.GetClassByAlias(Name);
           if(comp != null) {
             // An empty own picture falls back to the knowledge base default.
-            if(string.IsNullOrEmpty(picture))  picture = comp._f3c1e_;
+            if(string.IsNullOrEmpty(picture))  picture = comp.Symbol;
 
             // Parameter-dependent pictures are chosen only outside live mode.
             if(!_ff21_) {
@@ -378,9 +378,9 @@ namespace FTLib {
                 picture = parts[0].Trim();
               }
               // Picture lookup is by upper-case key, so names match regardless of case.
-              if(_f12fb_._f2265_.ContainsKey(picture.ToUpper())) {
-                var t = _f12fb_._f2265_[picture.ToUpper()].Clone(true, true, false);
-                if(!FTCompare.IsEqual(_f1c62_, 1))  t.GraphProps._f3575_(_f1c62_, true, false);
+              if(_f12fb_.Components.ContainsKey(picture.ToUpper())) {
+                var t = _f12fb_.Components[picture.ToUpper()].Clone(true, true, false);
+                if(!FTCompare.IsEqual(_f1c62_, 1))  t.GraphProps.ScaleGraphics(_f1c62_, true, false);
                 double dx = (t.GraphProps.extent.Width - GraphProps.extent.Width) / 2;
                 double dy = (t.GraphProps.extent.Height - GraphProps.extent.Height) / 2;
                 // With a connector on layer 0, the picture is placed so its centre lines up with

@@ -665,17 +665,17 @@ namespace FTLib
 							// trick 17 mit dem Skalieren und Verschieben
 							PointD pd_org = GraphProps.origin;
 							SizeD s22_ext = GraphProps.extent;
-							PointD pd_con = GraphProps._f3530_;
-							SizeD s22_scn = GraphProps._f3531_;
+							PointD pd_con = GraphProps.originBeforeMove;
+							SizeD s22_scn = GraphProps.extentBeforeMove;
 
 							// Scales by the height ratio, then restores origin, extent and the two
 							// other saved values, so only the layer geometry changes size.
-							GraphProps._f3575_ (hfactor, true, false);
+							GraphProps.ScaleGraphics(hfactor, true, false);
 
 							GraphProps.origin = pd_org;
 							GraphProps.extent = s22_ext;
-							GraphProps._f3530_ = pd_con;
-							GraphProps._f3531_ = s22_scn;
+							GraphProps.originBeforeMove = pd_con;
+							GraphProps.extentBeforeMove = s22_scn;
 
 							// die alte Lage der Anschluesse wiederherstellen
 							foreach (FTConnector con in GetAllConnectors ())
@@ -744,7 +744,7 @@ namespace FTLib
 
 							// With no connector drift, only the size change is re-centred around
 							// the old centre.
-							if (FTCompare._f3f6b_ (mid_con))
+							if (FTCompare.IsZero(mid_con))
 								GraphProps.origin = new PointD (GraphProps.origin.X + GraphProps.extent.Width/2.0 - mid_re.Width/2.0,
 																GraphProps.origin.Y + GraphProps.extent.Height/2.0 - mid_re.Height/2.0);
 							else

@@ -27,7 +27,7 @@ namespace FTLib
         /// three-quarter widths along the valve direction; the caller applies them. Every output
         /// starts at 0 (scale 1.0), so an absent symbol keeps a neutral placement.
         /// </summary>
-        private static void _f3809_(bool has_offset, FTComponent pilot, FTComponent act_man, FTComponent act_elpneu, FTComponent act_mech, out int act_elpneu_y_pos, out int spring_y_pos, out int act_mech_y_pos, out int act_man_y_pos, out int act_elpneu_x_pos, out int act_mech_x_pos, out int act_man_x_pos, out double act_mech_xy_scal, out double act_man_xy_scal)
+        private static void GetSideLayout(bool has_offset, FTComponent pilot, FTComponent act_man, FTComponent act_elpneu, FTComponent act_mech, out int act_elpneu_y_pos, out int spring_y_pos, out int act_mech_y_pos, out int act_man_y_pos, out int act_elpneu_x_pos, out int act_mech_x_pos, out int act_man_x_pos, out double act_mech_xy_scal, out double act_man_xy_scal)
         {
             act_elpneu_y_pos = 0;
             spring_y_pos = 0;
@@ -107,7 +107,7 @@ namespace FTLib
         /// refs receive the label connectors of the electro-pneumatic and mechanical layers when
         /// those are present, and are left unchanged otherwise.
         /// </summary>
-        private void _f380a_(double dir, double width, double height, FTComponent pilot, FTComponent ext_3, FTComponent extv_1, FTComponent extv_2, FTComponent extsup, FTComponent pl_air_ex, FTComponent pl_air_ex2, FTComponent dom, FTComponent act_man, FTComponent act_elpneu, FTComponent act_mech, int act_elpneu_y_pos, int spring_y_pos, int act_mech_y_pos, int act_man_y_pos, int act_elpneu_x_pos, int act_mech_x_pos, int act_man_x_pos, double act_mech_xy_scal, double act_man_xy_scal, FTComponent spring, List<ComponentGraphics._c1a8_> layers, ref double x, ref FTConnector mech, ref FTConnector el, ref FTConnector pneu, ref FTConnector hyd)
+        private void ComposeSide(double dir, double width, double height, FTComponent pilot, FTComponent ext_3, FTComponent extv_1, FTComponent extv_2, FTComponent extsup, FTComponent pl_air_ex, FTComponent pl_air_ex2, FTComponent dom, FTComponent act_man, FTComponent act_elpneu, FTComponent act_mech, int act_elpneu_y_pos, int spring_y_pos, int act_mech_y_pos, int act_man_y_pos, int act_elpneu_x_pos, int act_mech_x_pos, int act_man_x_pos, double act_mech_xy_scal, double act_man_xy_scal, FTComponent spring, List<ComponentGraphics._c1a8_> layers, ref double x, ref FTConnector mech, ref FTConnector el, ref FTConnector pneu, ref FTConnector hyd)
         {
             // On the positive side the detent is drawn before the actuators; on the negative side
             // it is drawn after them, near the end of the method.
@@ -115,23 +115,23 @@ namespace FTLib
             {
                 if (spring != null)
                 {
-                    _f14ee_(layers, ext_3, x);
+                    AppendAligned(layers, ext_3, x);
                 }
                 int min_branch = 0; 
-                _f903_(dom, layers, ref x, ref min_branch);
+                AppendBody(dom, layers, ref x, ref min_branch);
             }
 
             if (pilot != null)
             {
-                _f14ee_(layers, pilot, x);
+                AppendAligned(layers, pilot, x);
             }
 
             if (act_elpneu != null)
             {
-                ComponentGraphics._c1a8_ elpneu_layer = _f14ee_(layers, act_elpneu, x);
-                el = elpneu_layer._f3702_(Domain.ElectricLabel);
-                pneu = elpneu_layer._f3702_(Domain.Pneumatic);
-                hyd = elpneu_layer._f3702_(Domain.Hydraulic);
+                ComponentGraphics._c1a8_ elpneu_layer = AppendAligned(layers, act_elpneu, x);
+                el = elpneu_layer.FindConnector(Domain.ElectricLabel);
+                pneu = elpneu_layer.FindConnector(Domain.Pneumatic);
+                hyd = elpneu_layer.FindConnector(Domain.Hydraulic);
                 // Example: with height 20 and y_pos 2, the layer moves up by 20.
                 elpneu_layer.reference_y -= (height / 2.0) * act_elpneu_y_pos;
                 elpneu_layer.reference_x += dir * ((width * 3.0 / 4.0) * act_elpneu_x_pos);
@@ -139,15 +139,15 @@ namespace FTLib
 
             if (act_mech != null)
             {
-                ComponentGraphics._c1a8_ mech_layer = _f14ee_(layers, act_mech, x);
-                mech = mech_layer._f3702_(Domain.MechanicalLabel);
+                ComponentGraphics._c1a8_ mech_layer = AppendAligned(layers, act_mech, x);
+                mech = mech_layer.FindConnector(Domain.MechanicalLabel);
                 mech_layer.reference_y -= (height / 2.0) * act_mech_y_pos;
                 mech_layer.reference_x += dir * ((width * 3.0 / 4.0) * act_mech_x_pos);
                 _f380b_(act_mech_xy_scal, mech_layer);
             }
             if (act_man != null)
             {
-                ComponentGraphics._c1a8_ man_layer = _f14ee_(layers, act_man, x);
+                ComponentGraphics._c1a8_ man_layer = AppendAligned(layers, act_man, x);
                 man_layer.reference_y -= (height / 2.0) * act_man_y_pos;
                 man_layer.reference_x += dir * ((width * 3.0 / 4.0) * act_man_x_pos);
                 _f380b_(act_man_xy_scal, man_layer);
@@ -155,19 +155,19 @@ namespace FTLib
 
             if (spring != null)
             {
-                ComponentGraphics._c1a8_ spring_layer = _f14ee_(layers, spring, x);
+                ComponentGraphics._c1a8_ spring_layer = AppendAligned(layers, spring, x);
                 spring_layer.reference_y -= (height / 2.0) * spring_y_pos;
                 // Spring levels above 1 need a vertical extension line: extv_2 for level 3 or
                 // more, extv_1 for level 2. Nothing is added at level 1 or less.
                 if (spring_y_pos > 2)
                 {
-                    _f14ee_(layers, extv_2, x);
+                    AppendAligned(layers, extv_2, x);
                 }
                 else
                 {
                     if (spring_y_pos > 1)
                     {
-                        _f14ee_(layers, extv_1, x);
+                        AppendAligned(layers, extv_1, x);
                     }
                 }
             }
@@ -179,17 +179,17 @@ namespace FTLib
 
                 // Only the supply layer is added here; the connector looked up from it is not used
                 // in this method.
-                supply_layer = _f14ee_(layers, extsup, x);
-                supply_con = supply_layer._f3702_(Domain.Pneumatic);
+                supply_layer = AppendAligned(layers, extsup, x);
+                supply_con = supply_layer.FindConnector(Domain.Pneumatic);
             }
 
             if (pl_air_ex != null)
             {
-                _f14ee_(layers, pl_air_ex, x);
+                AppendAligned(layers, pl_air_ex, x);
             }
             if (pl_air_ex2 != null)
             {
-                _f14ee_(layers, pl_air_ex2, x);
+                AppendAligned(layers, pl_air_ex2, x);
             }
 
             if (dom != null && dir < 0.0)
@@ -201,7 +201,7 @@ namespace FTLib
                     layers.Add(ext_3.GraphProps.Layers[0].Clone(true, true));
                 }
                 int min_branch = 0;
-                _f903_(dom, layers, ref x, ref min_branch);
+                AppendBody(dom, layers, ref x, ref min_branch);
             }
         }
 
@@ -264,8 +264,8 @@ namespace FTLib
                         {
                             _c21b_ descr_pos = sym_spec.con_descr_pos[con._f2d74_.ToUpper()];
 
-                            FTComponent.ComponentGraphics._f354f_ spec_h_align = descr_pos._f35b3_;
-                            FTComponent.ComponentGraphics._f3550_ spec_v_align = descr_pos._f35b4_;
+                            FTComponent.ComponentGraphics._f354f_ spec_h_align = descr_pos.halign;
+                            FTComponent.ComponentGraphics._f3550_ spec_v_align = descr_pos.valign;
                             h_align = spec_h_align;
                             v_align = spec_v_align;
                             double x = con.Center.X;
@@ -547,7 +547,7 @@ namespace FTLib
                     t._f38b9_(con.component, con.component.GraphProps.scale_x, con.component.GraphProps.scale_y, con.component.GraphProps.rotation, centerX, centerY, false, false);
 
                     t.GraphProps.text_box.lines = new string[] { con.designation };
-                    t.GraphProps._f356d_();
+                    t.GraphProps.GetTextBounds();
                 }
 
                 result = t;      
@@ -632,8 +632,8 @@ namespace FTLib
                                 {
                                     // Same transform reset and copy as for component labels, so
                                     // the label follows the host's rotation and scale.
-                                    GraphProps._f353a_();
-                                    connector_label.GraphProps._f353a_();
+                                    GraphProps.SaveBeforeMove();
+                                    connector_label.GraphProps.SaveBeforeMove();
                                     GraphProps._f3543_ = 0.0;
                                     GraphProps._f353e_ = 1.0;
                                     GraphProps._f353f_ = 1.0;
@@ -644,7 +644,7 @@ namespace FTLib
 
                                 }
                                 connector_label.GraphProps.text_box.lines = new string[] { connector.designation };
-                                connector_label.GraphProps._f356d_();
+                                connector_label.GraphProps.GetTextBounds();
                                 connector_label.GraphProps.visible = GraphProps.visible;
    
                             }

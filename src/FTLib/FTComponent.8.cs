@@ -748,8 +748,8 @@ namespace FTLib
 				if (GraphProps.text_box != null)
 					GraphProps.text_box.invalidateCache();
 
-				if (GraphProps._e163_ != null)
-					GraphProps._e163_._f2de2_ = 0;
+				if (GraphProps.circuit_item != null)
+					GraphProps.circuit_item._f2de2_ = 0;
 			}
 			catch
 			{

@@ -136,7 +136,7 @@ namespace FTLib
 								else if (valign == _f3550_.Bottom)
 									sf.LineAlignment = System.Drawing.StringAlignment.Far;
 
-								var @lines = lines.Length;
+								var @lines = this.lines.Length;
 								if (IsPartsList)
 								{
 									// "Wg" gives one line's height and a typical glyph width, used
@@ -149,7 +149,7 @@ namespace FTLib
 										// Rows may have different token counts; maxlen is the
 										// widest row, so shorter rows leave trailing columns
 										// unmeasured for that row.
-										var token = lines[i].Split('\t');
+										var token = this.lines[i].Split('\t');
 										atokens.Add(token); // save this for later
 										if (token.Length > maxlen)
 											maxlen = token.Length;
@@ -209,7 +209,7 @@ namespace FTLib
 								{
 									for (int i = 0; i < lines; i++)
 									{
-										var T = lines[i];
+										var T = this.lines[i];
 										if (string.IsNullOrEmpty(T)) T = " ";
 										var size = g.MeasureString(T, font);
 										var sw = size.Width;

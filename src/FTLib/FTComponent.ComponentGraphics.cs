@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Collections;
+using ContainsOptions = FTLib.FTComponent.ComponentGraphics._c1a8_._c1ab_;
 
 namespace FTLib
 {
@@ -313,11 +314,11 @@ public partial class  ComponentGraphics
 				index = 0;
 				// Each part of the component transform is switched on or off through options; a
 				// part that is off is replaced by its neutral value.
-				double compRot = options.ShouldConsiderCompRotation ? rotation : 0d;
-				double scaleX = options.ShouldConsiderScale ? hScale : 1.0;
-				double scaleY = options.ShouldConsiderScale ? vScale : 1.0;
-				double extensionX = options.ShouldConsiderMarkerDisplacement ? hx : 0d;
-				double extensionY = options.ShouldConsiderMarkerDisplacement ? hy : 0d;
+				double compRot = options._f36e4_ ? rotation : 0d;
+				double scaleX = options._f36e3_ ? hScale : 1.0;
+				double scaleY = options._f36e3_ ? vScale : 1.0;
+				double extensionX = options._f36e5_ ? hx : 0d;
+				double extensionY = options._f36e5_ ? hy : 0d;
 
 				hit_point = new PointD();
 
@@ -541,7 +542,7 @@ public partial class  ComponentGraphics
 								// ContainsPoint is called with the point already in world space.
 								// It decides whether the crossing lies on the drawn part of the
 								// shape, which matters for arcs, and it sets hit_point and index.
-								if (ContainsPoint(hitPointLeft, pref, rotation, hx, hy, hScale, vScale, false, out hit_point, out _, out index, hitDelta, options))
+								if (_f368e_(hitPointLeft, pref, rotation, hx, hy, hScale, vScale, false, out hit_point, out _, out index, hitDelta, options))
 									return true;
 
 								//this circle has two intersections with the line, check here
@@ -563,7 +564,7 @@ public partial class  ComponentGraphics
 										hitPointRight.X = new_x;
 										hitPointRight.Y = new_y;
 									}
-									if (ContainsPoint(hitPointRight, pref, rotation, hx, hy, hScale, vScale, false, out hit_point, out _, out index, hitDelta, options))
+									if (_f368e_(hitPointRight, pref, rotation, hx, hy, hScale, vScale, false, out hit_point, out _, out index, hitDelta, options))
 										return true;
 								}
 							}
@@ -628,7 +629,7 @@ public partial class  ComponentGraphics
 									hitPointLeft.Y = new_y;
 								}
 								bool intersectionIsSignificant;
-								if (ContainsPoint(hitPointLeft, pref, rotation, hx, hy, hScale, vScale, false, out hit_point, out intersectionIsSignificant, out index, hitDelta, options))
+								if (_f368e_(hitPointLeft, pref, rotation, hx, hy, hScale, vScale, false, out hit_point, out intersectionIsSignificant, out index, hitDelta, options))
 									return true;
 
 								//this ellipse has two intersections with the line, check here
@@ -650,7 +651,7 @@ public partial class  ComponentGraphics
 										hitPointRight.X = new_x;
 										hitPointRight.Y = new_y;
 									}
-									if (ContainsPoint(hitPointRight, pref, rotation, hx, hy, hScale, vScale, false, out hit_point, out intersectionIsSignificant, out index, hitDelta, options))
+									if (_f368e_(hitPointRight, pref, rotation, hx, hy, hScale, vScale, false, out hit_point, out intersectionIsSignificant, out index, hitDelta, options))
 										return true;
 								}
 							}

@@ -89,9 +89,9 @@ namespace FTLib
     public TargetDesignation connlink = null;
     public Symbol TerminalStrip = null;
     public _c1bc_ _e160_ = null;
-    public _c1b3_ _f3955_ = null;
+    public PinCrossRef _f3955_ = null;
     public _c1ba_ Cable = null;
-    public _c1b9_ _f3956_ = null;
+    public PictureColumnHeader _f3956_ = null;
     public List<ComponentAttribute> UserAttributes = null;
     public FTComponent _f3423_ = null;
     public List<FTComponent> _f395a_ = null;
@@ -246,7 +246,7 @@ namespace FTLib
           {
             if(comp == null || comp._f34dc_(opp))
             {
-              my_dess.Add(opp.connlink._f1050_);
+              my_dess.Add(opp.connlink.label);
               if(opp.connlink._f2858_)
                 wc--;
               else
@@ -299,7 +299,7 @@ namespace FTLib
       {
         FTComponent my_comp = this;
         bool single_contact = false;
-        List<FTConnector> all_cons = my_comp._f396f_();
+        List<FTConnector> all_cons = my_comp.GetConnectedConnectors();
         if(all_cons != null && all_cons.Count > 0 && all_cons[0]._f2836_ == Domain.Electric)
         {
           if((my_comp._f394c_ != null && my_comp._f394c_._f3879_) || (my_comp._f3406_ != null && my_comp._f3406_.MoName != null && my_comp._f3406_.MoName.StartsWith("ET.Relay.")))
@@ -766,7 +766,7 @@ namespace FTLib
             {
               // Connectors are matched by _f2d74_. Connectors missing on this component, or whose
               // source has no link data, are skipped.
-              var my_con = my_comp._f397b_(opp_con._f2d74_);
+              var my_con = my_comp.FindConnectorByIdent(opp_con._f2d74_);
               if(my_con != null && opp_con._f39a5_ != null)
               {
                 if(!FTCompare.ConnectorEqual(my_con, opp_con))
@@ -828,7 +828,7 @@ namespace FTLib
         {
           // True as soon as any connector links to a component with _f34fe_. An exception yields
           // false.
-          foreach(var con in _f396f_())
+          foreach(var con in GetConnectedConnectors())
           {
             if(con.connection != null && con.connection.component != null && con.connection.component._f34fe_)
               return true;
@@ -844,7 +844,7 @@ namespace FTLib
       {
         try
         {
-          foreach(var con in _f396f_())
+          foreach(var con in GetConnectedConnectors())
           {
             if(con._f3991_)
               return true;

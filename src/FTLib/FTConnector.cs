@@ -134,7 +134,7 @@ namespace FTLib {
 				if(_f1378_ != null && !GraphProps.visible && _f2d74_ != null) {
 					// The stored option value must read "<name>:True" exactly, using
 					// bool.ToString, for a hidden connector to count as simulation-only.
-					if((hide_terms_str = _f1378_._f2554_("sim-only")) != null && hide_terms_str == _f2d74_ + ":" + true.ToString()) return(true);
+					if((hide_terms_str = _f1378_.GetSlotString("sim-only")) != null && hide_terms_str == _f2d74_ + ":" + true.ToString()) return(true);
 				} // if(_f1378_ != null && !GraphProps.visible && _f2d74_ != null)
 			} catch {
 			} // try
@@ -287,7 +287,7 @@ namespace FTLib {
 					des.GraphProps.layer = term.GraphProps.layer;
 					string[] tl = new string[] {term.designation + FTConst.DotObjectID};
 					des.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(tl, FTComponent.ComponentGraphics.FTTextBox._f35b5_._f65d_, 0, System.Drawing.Color.Black, text_alignment_horizontal, text_alignnment_vertical, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-					des.GraphProps.text_box.FrameStyle = term._f34b8_(circ._f2e4b_(prj)) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle._f67d_ : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
+					des.GraphProps.text_box.FrameStyle = term._f34b8_(circ._f2e4b_(prj)) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
 					circ.Components.Add(des);
 					term._f3423_ = des;
 					des._f38d7_ = term;
@@ -295,7 +295,7 @@ namespace FTLib {
 					// designation and the graphics are refreshed.
 					if(term._f3423_ != null && term._f3423_.GraphProps.extent.Width < 11) {
 						term._f3423_.GraphProps.text_box.lines = new string[] {term.designation};
-						term._f3423_.GraphProps._f356d_();
+						term._f3423_.GraphProps.GetTextBounds();
 					} // if(term._f3423_ != null)
 					des.GraphProps.visible = false;
 				} // if(!string.IsNullOrEmpty(term.designation) && !term._f3489_ && term._f3423_ == null && !term._f38b5_)

@@ -64,7 +64,7 @@ namespace FTLib
 					{
 						if (reflow_loop < max_reflow_loop)
 						{
-							foreach (FTConnector top_connector in moved_component._f3977_(false, false, false))
+							foreach (FTConnector top_connector in moved_component.GetConnectorsInOrder(false, false, false))
 							{
 								if (top_connector.connection != null && connector_pos.ContainsKey(top_connector.connection))
 								{
@@ -1612,7 +1612,7 @@ namespace FTLib
 						}
 						try
 						{
-							List<FTConnector> conns = node._f396f_();
+							List<FTConnector> conns = node.GetConnectedConnectors();
 							if (conns.Count == 3)
 							{
 								for (int k = 0; k < next_comb.GetLength(0) && !restructured; k++)
@@ -1625,7 +1625,7 @@ namespace FTLib
 									FTConnector c3 = con3.connection;
 									if (c3.component.ObjType == FTObject.ObjectType._e159_)
 									{
-										foreach (FTConnector fc in c3.component._f396f_())
+										foreach (FTConnector fc in c3.component.GetConnectedConnectors())
 										{
 											if (fc.connection.component.ObjType != FTObject.ObjectType._e159_ && fc.connection._f39c9_() == FTConnector.Pos.Left)
 											{
@@ -1675,7 +1675,7 @@ namespace FTLib
 													c3.Connect(tee._f3969_(), points, true, false);
 													if (diff_pair.ObjType == FTObject.ObjectType._e159_)
 													{
-														List<FTConnector> diff_con = diff_pair._f396f_();
+														List<FTConnector> diff_con = diff_pair.GetConnectedConnectors();
 														if (diff_con.Count == 2)
 														{
 															diff_pair._f324c_(diff_con[0], diff_con[1]);
@@ -1751,7 +1751,7 @@ namespace FTLib
 					{
 						continue;
 					}
-					List<FTConnector> via_connectors = component._f396f_();
+					List<FTConnector> via_connectors = component.GetConnectedConnectors();
 					if (via_connectors != null && via_connectors.Count == 1)
 					{
 						FTConnector via_connector = via_connectors[0];

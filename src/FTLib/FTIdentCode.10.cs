@@ -56,7 +56,7 @@ namespace FTLib
                 // are linked both ways before the label joins the inserted list.
                 comp2.GraphProps.text_box.attributeIds = new long[] { comp.ID };
                 // Frame style is Once when a framed designation is asked for, otherwise None.
-                comp2.GraphProps.text_box.FrameStyle = frame_designation ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Once : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
+                comp2.GraphProps.text_box.FrameStyle = frame_designation ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
                 comp._f3423_ = comp2;
                 comp2._f38d7_ = comp;
                 all_inserted_comps_and_texts.Add(comp2);

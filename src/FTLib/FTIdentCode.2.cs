@@ -349,7 +349,7 @@ namespace FTLib
                         {
                             attributeText._f340c_.designation_id = 0L;
                             attributeText._f340c_._f1ca4_ = null;
-                            attributeText._f340c_._f9de_ = null;
+                            attributeText._f340c_.description = null;
                             attributeText._f340c_.inherited_object = null;
                             attributeText._f9c3_ = global_object.ID;
                             attributeText._f34e9_(global_object, false);
@@ -385,7 +385,7 @@ namespace FTLib
                                 FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
                             idText.GraphProps.text_box.attributeIds = new long[] { owner.ID };
                             idText.GraphProps.text_box.FrameStyle = comp._f34b8_(c_fmt)
-                                ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Frame
+                                ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect
                                 : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
                             idText._f1247_ = false;
                             // When the owner is the attribute text itself, the label and the text

@@ -65,7 +65,7 @@ namespace FTLib
 							if (circuit_text != null && circuit_text.Length > 0)
 							{
 								ident2D._f2bd7_();
-								FTCircuit._c15b_<FTComponent> comps = _f1360_(circuit_text, set_used_layer_debug, out warnings);
+								FTCircuit._c15b_<FTComponent> comps = CreateSymbolSet(circuit_text, set_used_layer_debug, out warnings);
 								if (comps != null)
 								{
 									FTCircuit._f2e56_(comps, origin_offset, false);
@@ -101,7 +101,7 @@ namespace FTLib
 							if (circuit_text != null && circuit_text.Length > 0)
 							{
 								Ident._f2bd7_();
-								FTCircuit._c15b_<FTComponent> comps = _f1360_(circuit_text, set_used_layer_debug, out warnings);
+								FTCircuit._c15b_<FTComponent> comps = CreateSymbolSet(circuit_text, set_used_layer_debug, out warnings);
 								if (comps != null)
 								{
 									FTCircuit._f2e56_(comps, origin_offset, false);
@@ -221,7 +221,7 @@ namespace FTLib
 		public static async Task<FTIdentCode> CreateAsync(Func<string, Task<Stream>> getFileStreamAsync)
 		{
 			FTIdentCode identCode = new FTIdentCode(getFileStreamAsync);
-			await identCode.InitializeAsync();
+			await identCode.SetAggregatorFiles_from_Stream();
 			return identCode;
 		}
 

@@ -117,7 +117,7 @@ namespace FTLib
                         {
                             current_prj_file = _f3be6_(stfrm, "frm");
 
-                            var proj_frm = FTProject._f4299_(current_prj_file, ftkb);
+                            var proj_frm = FTProject._f4299_(current_prj_file, ftkb, Path.GetDirectoryName(current_prj_file));
                             if (proj_frm != null)
                             {
                                 // The frame file is kept as a temporary copy until the project is
@@ -288,7 +288,7 @@ namespace FTLib
                         // Both values are equal here, so this ratio is always 1.
                         SharedResources.ZoomFactor = svg_scale / scale;
                         SharedResources.RenderContext.zoom = svg_scale;
-                        circ._f2f37_(graphics, -1, new SizeD(0, 0), SharedResources.RenderContext.zoom, false, true);
+                        circ._f2f37_(graphics, -1, new SizeD(0, 0), SharedResources.RenderContext.zoom, false, true, null);
                         if (SharedResources.RenderContext != null)
                             SharedResources.RenderContext.Clear(true);
                     }

@@ -68,7 +68,7 @@ namespace FTLib
                     imx = await InitializeIMX();
                 var parameters = new Dictionary<string, string>();
                 parameters["caller-name"] = AppName;
-                parameters["caller-version"] = _f19d5_;
+                parameters["caller-version"] = appVersion;
                 parameters["db-version"] = SharedResources.StatusText;
                 // Without a caller-supplied part number, one is looked up from the two identifiers
                 // before the request parameters are built.
@@ -219,7 +219,7 @@ namespace FTLib
                                 dbEntry.ident1 = ident1;
                             if (!string.IsNullOrEmpty(ident2))
                                 dbEntry.ident2 = ident2;
-                            comp._f3448_(dbEntry, lang);
+                            comp._f3448_(dbEntry, lang, false);
                         }
                     }
                 }

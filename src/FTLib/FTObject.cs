@@ -221,6 +221,14 @@ namespace FTLib
         }
 
         /// <summary>
+        /// Rotates the two end points of a line about center_point: result [0] is start, [1] is end.
+        /// </summary>
+        public static PointD[] _f34cc_(PointD start, PointD end, PointD center_point, double rot)
+        {
+            return RotatePoints(new PointD[] { start, end }, center_point, rot);
+        }
+
+        /// <summary>
         /// The rectangle is rotated about the centre of center_rect. Corners are returned in the
         /// order (X,Y), (X,Y+H), (X+W,Y+H), (X+W,Y+H→Y), that is top-left, bottom-left,
         /// bottom-right, top-right in unrotated terms.

@@ -551,7 +551,7 @@ namespace FTLib
                                 var _ul_comp = (FTComponent)objects[objid];
                                 // The first referenced component that owns a connector with that
                                 // name wins.
-                                _ul_elcon = _ul_comp._f397b_(str2);
+                                _ul_elcon = _ul_comp.FindConnectorByIdent(str2);
                                 bool found = _ul_elcon != null;
                                 if (found)
                                 {
@@ -695,7 +695,7 @@ namespace FTLib
                                                             bool hasConnectorName = !string.IsNullOrEmpty(c._f2d03_);
                                                             if (hasConnectorName)
                                                             {
-                                                                FTConnector match_plug_con = match_plug_comp._f397b_(c._f2d03_);
+                                                                FTConnector match_plug_con = match_plug_comp.FindConnectorByIdent(c._f2d03_);
                                                                 bool hasConnector = match_plug_con != null;
                                                                 if (hasConnector)
                                                                 {
@@ -839,7 +839,7 @@ namespace FTLib
                                                             // Non-word characters are removed before the
                                                             // detailed designation is built.
                                                             comp_name_str = Regex.Replace(comp_name_str, @"[\W]", "");
-                                                            desc = FTComponent.DetailedDesignation._f38e2_(circdesign, "", "", comp.designation, comp._f340c_, "\0", comp_name_str, "\0", "", null, "", null);
+                                                            desc = FTComponent.DetailedDesignation.FormatString(circdesign, "", "", comp.designation, comp._f340c_, "\0", comp_name_str, "\0", "", null, "", null);
                                                         }
                                                     }
                                                     catch
@@ -1002,7 +1002,7 @@ namespace FTLib
                                                 bool hasConnectorName = !string.IsNullOrEmpty(crq.connector);
                                                 if (hasConnectorName)
                                                 {
-                                                    FTConnector crc_con = kv._f397b_(crq.connector);
+                                                    FTConnector crc_con = kv.FindConnectorByIdent(crq.connector);
                                                     bool notFound = crc_con == null;
                                                     if (notFound)
                                                     {
@@ -1013,7 +1013,7 @@ namespace FTLib
                                                         bool hasMapping = _c21c_.CompatConnectionMapping.ContainsKey(kv.DKI.sym_name + "." + crq.connector);
                                                         if (hasMapping)
                                                         {
-                                                            crc_con = kv._f397b_(_c21c_.CompatConnectionMapping[kv.DKI.sym_name + "." + crq.connector]);
+                                                            crc_con = kv.FindConnectorByIdent(_c21c_.CompatConnectionMapping[kv.DKI.sym_name + "." + crq.connector]);
                                                         }
                                                     }
                                                     bool hasLink = crc_con != null && crc_con._f39a5_ != null;

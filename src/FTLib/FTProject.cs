@@ -354,7 +354,7 @@ namespace FTLib
         {
             // The parallel batched path is chosen only when _c22f_._f4075_() returns more than 2.
             // Otherwise one background task processes all circuits in turn.
-            _f1de9_(_c22f_._f4075_() > 2, _f12fb_, _f2227_, _f2507_, _f103a_, _f1e3a_, token, set_progress_val, flexListAdapterFactory);
+            _f1de9_(Win.ApplicationProcessorCount() > 2, _f12fb_, _f2227_, _f2507_, _f103a_, _f1e3a_, token, set_progress_val, flexListAdapterFactory);
         }
 
         /// <summary>
@@ -630,10 +630,10 @@ namespace FTLib
                     circ.Components = FTCircuit._f302c_(circ.Components, circ, SharedResources.ConnectorsMissingReport, prj, _f1c6e_, ref any_changed, translations, null);
 
                     // 4. AUTO UPDATE MARKED OBJCTS LINK: 
-                    circ.Components = FTCircuit._f314e_(circ.Components, circ, SharedResources.ConnectorsMissingReport, prj, _f1c6e_, ref any_changed, translations, null);
+                    circ.Components = FTCircuit.RefreshTerminalReferences(circ.Components, circ, SharedResources.ConnectorsMissingReport, prj, _f1c6e_, ref any_changed, translations, null);
 
                     // 5.1. AUTO UPDATE TEXT LINK FLAG 
-                    circ.Components = FTCircuit._f3151_(circ.Components, circ, prj, ref any_changed, null);
+                    circ.Components = FTCircuit.RefreshLineDesignations(circ.Components, circ, prj, ref any_changed, null);
 
                     // 5.2. REMOVE INVALID TEXT CONNECTIONS: 
                     circ.Components = FTCircuit._f315e_(circ.Components, circ, ref any_changed, null);
@@ -2294,15 +2294,15 @@ namespace FTLib
                                                 }
                                             }
                                         }
-                                        if (comp.Cable._f3908_ != null)
+                                        if (comp.Cable.main_wire != null)
                                         {
-                                            if (comp.Cable._f3908_._f3906_ > 0)
+                                            if (comp.Cable.main_wire._f3906_ > 0)
                                             {
-                                                list.Add(comp.Cable._f3908_._f3906_);
+                                                list.Add(comp.Cable.main_wire._f3906_);
                                             }
-                                            if (comp.Cable._f3908_._f3905_ > 0)
+                                            if (comp.Cable.main_wire._f3905_ > 0)
                                             {
-                                                list.Add(comp.Cable._f3908_._f3905_);
+                                                list.Add(comp.Cable.main_wire._f3905_);
                                             }
                                         }
                                     }
@@ -2327,18 +2327,18 @@ namespace FTLib
                                 {
                                     if(comp.connlink != null)
                                     {
-                                        if (comp.connlink.destination._f10db_ > 0 || comp.connlink.source._f10db_ > 0)
+                                        if (comp.connlink.destination.object_id > 0 || comp.connlink.source.object_id > 0)
                                         {
                                             if (!comp_cable_list.ContainsKey(comp.ID))
                                                 comp_cable_list[comp.ID] = new List<long>(2);
                                             List<long> list = comp_cable_list[comp.ID];
-                                            if (comp.connlink.destination._f10db_ > 0)
+                                            if (comp.connlink.destination.object_id > 0)
                                             {
-                                                list.Add(comp.connlink.destination._f10db_);
+                                                list.Add(comp.connlink.destination.object_id);
                                             }
-                                            if (comp.connlink.source._f10db_ > 0)
+                                            if (comp.connlink.source.object_id > 0)
                                             {
-                                                list.Add(comp.connlink.source._f10db_);
+                                                list.Add(comp.connlink.source.object_id);
                                             }
                                         }
                                     }
@@ -3487,8 +3487,8 @@ namespace FTLib
                                 }
                             }
                             else if (comp.ObjType == FTObject.ObjectType._e15a_){
-                                if (comp.connlink != null && !string.IsNullOrEmpty(comp.connlink._f1050_)){
-                                    FTComponent comp2 = _f1f89_(comp.connlink._f1050_, out FTCircuit ref_circ2);
+                                if (comp.connlink != null && !string.IsNullOrEmpty(comp.connlink.label)){
+                                    FTComponent comp2 = _f1f89_(comp.connlink.label, out FTCircuit ref_circ2);
                                     if (comp2 != null && ref_circ2 == bookmarks_circ)
                                         bookmarks.Add(comp2);
                                 }

@@ -264,7 +264,7 @@ namespace FTLib
 					// Each part holds fixed text, a variable name and a default text, in that
 					// order. A known variable is replaced by its translation; an unknown one is
 					// added as it is, followed by the default.
-					string[][] parts = FTComponent.ComponentGraphics.FTTextBox._f35a1_(text, prj._f425c_);
+					string[][] parts = FTComponent.ComponentGraphics.FTTextBox.SplitOnCharQuoted(text, prj._f425c_);
 					foreach ( string[] part in parts )
 					{
 						string txt = part[0]; display_text += txt;
@@ -1404,7 +1404,7 @@ namespace FTLib
 
 		public FTComponent[] _f4237_(string strip_name = null, bool do_lock = true)
 		{
-			FTComponent[] getTerminalComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType._e15a_ && ( strip_name == null || ( (comp.connlink != null) && ( comp.connlink._f1050_ == strip_name ) ) ) ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
+			FTComponent[] getTerminalComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType._e15a_ && ( strip_name == null || ( (comp.connlink != null) && ( comp.connlink.label == strip_name ) ) ) ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
 			if ( do_lock ) lock(_traversalLock) { return getTerminalComps(); }
 			else return getTerminalComps();
 		}

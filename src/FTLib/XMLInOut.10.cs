@@ -639,14 +639,14 @@ namespace FTLib
                             {
                                 String set = ReadString(_f465f_, "");
                                 if (set == _f4660_)
-                                    options._f2dc2_ = FTCircuit.SelectedAttribsList._f2dc1_._ec3_;
+                                    options.selection = FTCircuit.SelectedAttribsList.CircuitSelection.all_circuits;
                             }
                             // A set value equal to _f4660_ selects _ec3_ and skips the column
                             // list. Any other non-empty element switches to _ec4_ and reads the
                             // column order and widths.
-                            if (!input.IsEmptyElement && !(options._f2dc2_ == FTCircuit.SelectedAttribsList._f2dc1_._ec3_))
+                            if (!input.IsEmptyElement && !(options.selection == FTCircuit.SelectedAttribsList.CircuitSelection.all_circuits))
                             {
-                                options._f2dc2_ = FTCircuit.SelectedAttribsList._f2dc1_._ec4_;
+                                options.selection = FTCircuit.SelectedAttribsList.CircuitSelection.user_select;
                                 _f48da_(cols_pl_order, width);
                             }
                         }
@@ -741,11 +741,11 @@ namespace FTLib
             // The column order and selected attributes replace the defaults only when at least one
             // entry was read.
             if (cols_pl_order.Count > 0)
-                options._f2dc4_ = cols_pl_order;
+                options.titles = cols_pl_order;
             // Widths are taken only when there is exactly one width per column. When neither was
             // read, both counts are 0 and an empty width list is assigned.
             if (width.Count == cols_pl_order.Count)
-                options._f2dc3_ = width;
+                options.circuit_ids = width;
             if (part_lists_attributes.Count > 0)
                 options.selected_attribs = part_lists_attributes;
             if (parts_list_column_width.Count > 0)

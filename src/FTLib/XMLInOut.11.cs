@@ -95,7 +95,7 @@ namespace FTLib
                                         {
                                         if(input.NodeType == XmlNodeType.Element)
                                             {
-                                            if(input.Name == TAG_DOCUMENT && ReadString( _f4576_ , "" ) == DOCUMENT_TYPE_INSTRUCTIONS )
+                                            if(input.Name == _f459a_ && ReadString( _f4576_ , "" ) == DOCUMENT_TYPE_INSTRUCTIONS )
                                                 {
                                                 // The recursive call replaces the whole header with
                                                 // the one read from the decoded document. Lines read
@@ -808,11 +808,11 @@ namespace FTLib
                             {
                                 if(input.NodeType == XmlNodeType.Element)
                                     {
-                                    if(input.Name == TAG_DOCUMENT)
+                                    if(input.Name == _f459a_)
                                         {
                                         // A document of any other type ends the search, so the
                                         // preview must come before other documents.
-                                        if(ReadString( _f4576_ , "") == DOCUMENT_TYPE_PREVIEW)
+                                        if(ReadString( _f4576_ , "") == _f4583_)
                                             {
                                             if(!input.IsEmptyElement)
                                                 {
@@ -820,13 +820,13 @@ namespace FTLib
                                                     {
                                                     if(input.NodeType == XmlNodeType.Element)
                                                         {
-                                                        if(input.Name == TAG_IMAGE)
+                                                        if(input.Name == _f467e_)
                                                             {
                                                             if(input.HasAttributes)
                                                                 {
                                                                 int width = ReadIntegerAttribute( _f4554_ , 0);
                                                                 int height = ReadIntegerAttribute(_f4555_, 0);
-                                                                int bits_per_pixel = ReadIntegerAttribute(ATTR_BITS_PER_PIXEL, 16);
+                                                                int bits_per_pixel = ReadIntegerAttribute(_f4557_, 16);
 
                                                                 // Pixel data is read only for a positive width and
                                                                 // height. Bits per pixel defaults to 16 when
@@ -837,7 +837,7 @@ namespace FTLib
 
                                                                     if(pixel_buffer != null && pixel_buffer.Length > 0)
                                                                         {
-                                                                        Bitmap bitmap = PixelBufferConverter.GetBitmap(pixel_buffer, width, height, 
+                                                                        Bitmap bitmap = BitmapUtilities.GetBitmap(pixel_buffer, width, height, 
                                                                                                     SharedResources.GetPixelFormat(bits_per_pixel));
                                                                         // On success the reader is closed and cleared before
                                                                         // returning, the same as on the failure path below.

@@ -81,7 +81,7 @@ namespace FTLib
             List<_s5e_> line_label_after_component_list = new List<_s5e_>();
             List<_s5b_> conn_label_after_component_list = new List<_s5b_>();//for conns only: need to assign symbols to labels in second pass
 
-            FTCircuit.PartsListSettingsData parts_list_settings = null;
+            FTCircuit.SelectedAttribsList parts_list_settings = null;
             FTCircuit c = null;
             FTCircuit.DefaultView dv = FTCircuit.DefaultView.Circuit;
             FTCircuit.DimensionDisplay dimension_display = FTCircuit.DimensionDisplay.Individual;
@@ -192,7 +192,7 @@ namespace FTLib
 
 							// Only this header marks the input as a circuit file; a file without
 							// it is still accepted when it yields components or symbols.
-							if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_FT)
+							if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f461f_)
 							{
 								//---------------
 								//CIRCUIT HEADER
@@ -227,12 +227,12 @@ namespace FTLib
                                                 {
                                                     // Only the draw value switches the view; any other
                                                     // or missing value leaves the circuit view.
-                                                    string design_av = ReadString(XMLATT_VIEW, null);
+                                                    string design_av = ReadString(_f4668_, null);
                                                     if (design_av != null)
                                                     {
-                                                        if (design_av == XMLVAL_DRAW)
+                                                        if (design_av == _f4645_)
                                                         {
-                                                            dv = FTCircuit.DefaultView.Drawing;
+                                                            dv = FTCircuit.DefaultView.PartsList;
                                                         }
                                                     }
 
@@ -264,7 +264,7 @@ namespace FTLib
                                                 sheet.unit = ReadFTUnitLength(_f4685_, sheet.unit);
                                                 sheet.use_frame = ReadBoolAttribute(_f4689_, sheet.use_frame);
                                             }
-                                            else if (input.Name == XMLTAG_BOUNDARY)
+                                            else if (input.Name == _f46eb_)
                                             {
                                                 extent.left = ReadDoubleAttribute(_f4523_, extent.left);
                                                 extent.top = ReadDoubleAttribute(_f4526_, extent.top);
@@ -410,15 +410,15 @@ namespace FTLib
                                     }
                                 }
 							}
-							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_DRAW)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4645_)
 							{
-								parts_list_settings = Parse_Parts_List_Settings();
+								parts_list_settings = _f48b7_();
 							}
 							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_FAULTS)
 							{
 								fault_data = Parse_Fault_Data();
 							}
-							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_GRAPHICS)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f467c_)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -426,7 +426,7 @@ namespace FTLib
 									{
 										if (input.NodeType == XmlNodeType.Element)
 										{
-											if (input.Name == XMLTAG_GRAPHIC_FILE)
+											if (input.Name == _f467e_)
 											{
 												if (input.HasAttributes)
 												{
@@ -943,7 +943,7 @@ namespace FTLib
 																		{
 																			line_hash.Add(tag, line = new FTLine(false, false));
 																		}
-																		Parse_Text_Display(line, 8.0, 8.0);
+																		_f4815_(line, 8.0, 8.0);
 																	}
 																}
 																else if (input.Name == _f4667_)
@@ -1151,10 +1151,10 @@ namespace FTLib
 																		}
 
 																		line.transient = transient;
-																		line.drawing_only = ReadBoolAttribute(XMLVAL_DRAW, false);
+																		line._f1247_ = ReadBoolAttribute(_f4645_, false);
 																		// Whether the line shows in tube or wiring lists
 																		// defaults to its drawing-only flag.
-																		line.display_in_tube_or_wiring_lists = ReadBoolAttribute(_f4659_, line.drawing_only);
+																		line.display_in_tube_or_wiring_lists = ReadBoolAttribute(_f4659_, line._f1247_);
 																		line.GraphProps.color = ReadColorAttribute(_f4548_, Color.Black);
 																		line.GraphProps.show_flow_direction = ReadBoolAttribute(XMLATT_FLOW_DIRECTION, false);
 																		line.GraphProps.show_crossing = ReadBoolAttribute(XMLATT_CROSSING, false);
@@ -1342,7 +1342,7 @@ namespace FTLib
 									{
 										try
 										{
-											FTValidate.SchemaValidator validator = new FTValidate.SchemaValidator(SharedResources.SchemaSet);
+											FTValidate.SchemaValidator validator = new FTValidate.SchemaValidator(SharedResources.inst_path);
 											byte[] file_bytes = File.ReadAllBytes(filename);
 											using (MemoryStream stream = new MemoryStream(file_bytes))
 											{
@@ -1448,7 +1448,7 @@ namespace FTLib
                             // An attribute label references "designation.id", or the attribute
                             // name when the id is empty; a plain component label references the
                             // designation plus LABEL_SUFFIX.
-                            comp_add.LabelOwner = o.comp;
+                            comp_add._f38d7_ = o.comp;
 
                             if (comp_add.GraphProps.text_box == null)
                             {
@@ -1457,7 +1457,7 @@ namespace FTLib
 
                             if (o.attrib != null)
                             {
-                                o.attrib.label = comp_add;
+                                o.attrib._f3883_ = comp_add;
 
                                 try
                                 {
@@ -1466,7 +1466,7 @@ namespace FTLib
                                             o.comp.designation + "." +
                                             ((o.attrib.id != null && o.attrib.id.Length > 0)
                                             ? o.attrib.id : o.attrib.name)};
-                                    comp_add.GraphProps.text_box.reference_ids = new long[] { o.attrib.ID };
+                                    comp_add.GraphProps.text_box.attributeIds = new long[] { o.attrib.ID };
                                 }
                                 catch
                                 {
@@ -1474,12 +1474,12 @@ namespace FTLib
                             }
                             else
                             {
-                                o.comp.Label = comp_add;
+                                o.comp._f3423_ = comp_add;
                                 try
                                 {
                                     comp_add.GraphProps.text_box.references =
                                         new string[] { o.comp.designation + FTConst.LABEL_SUFFIX };
-                                    comp_add.GraphProps.text_box.reference_ids = new long[] { o.comp.ID };
+                                    comp_add.GraphProps.text_box.attributeIds = new long[] { o.comp.ID };
                                 }
                                 catch
                                 {
@@ -1500,9 +1500,9 @@ namespace FTLib
 
                         if (comp_add != null)
                         {
-                            comp_add.LabelOwner = s.con;
+                            comp_add._f38d7_ = s.con;
 
-                            s.con.Label = comp_add;
+                            s.con._f39a7_ = comp_add;
 
                             try
                             {
@@ -1510,7 +1510,7 @@ namespace FTLib
                                 // suffix, so it needs con.component set by AssignOwners above.
                                 comp_add.GraphProps.text_box.references =
                                     new string[] { s.con.component.designation + "." + s.con.designation + FTConst.LABEL_SUFFIX };
-                                comp_add.GraphProps.text_box.reference_ids = new long[] { s.con.ID };
+                                comp_add.GraphProps.text_box.attributeIds = new long[] { s.con.ID };
                             }
                             catch
                             {
@@ -1532,11 +1532,11 @@ namespace FTLib
                         if (comp_add != null && list_lines.ContainsKey(o._f4802_))
                         {
                             FTLine line = list_lines[o._f4802_];
-                            comp_add.LabelOwner = line;
+                            comp_add._f38d7_ = line;
 
                             if (o.attrib != null)
                             {
-                                o.attrib.label = comp_add;
+                                o.attrib._f3883_ = comp_add;
 
                                 try
                                 {
@@ -1545,7 +1545,7 @@ namespace FTLib
                                             line.designation + "." +
                                             ((o.attrib.id != null && o.attrib.id.Length > 0)
                                             ? o.attrib.id : o.attrib.name)};
-                                    comp_add.GraphProps.text_box.reference_ids = new long[] { o.attrib.ID };
+                                    comp_add.GraphProps.text_box.attributeIds = new long[] { o.attrib.ID };
                                 }
                                 catch
                                 {
@@ -1553,13 +1553,13 @@ namespace FTLib
                             }
                             else
                             {
-                                line.Label = comp_add;
+                                line._f3423_ = comp_add;
 
                                 try
                                 {
                                     comp_add.GraphProps.text_box.references =
                                         new string[] { o.line.designation + FTConst.LABEL_SUFFIX };
-                                    comp_add.GraphProps.text_box.reference_ids = new long[] { o.line.ID };
+                                    comp_add.GraphProps.text_box.attributeIds = new long[] { o.line.ID };
                                 }
                                 catch
                                 {
@@ -1585,7 +1585,7 @@ namespace FTLib
 
                         if (comp_parent != null)
                         {
-                            comp_parent.LabelOwner = o.comp;
+                            comp_parent._f38d7_ = o.comp;
                             if (o.comp.labels == null)
                             {
                                 o.comp.labels = new List<FTComponent>();
@@ -1608,15 +1608,15 @@ namespace FTLib
 						try
 						{
 							if (group_to_clean.GraphProps.text_box != null &&
-								group_to_clean.GraphProps.text_box.reference_ids != null)
+								group_to_clean.GraphProps.text_box.attributeIds != null)
 							{
-								for (int i = 0; i < group_to_clean.GraphProps.text_box.reference_ids.Length; i++)
+								for (int i = 0; i < group_to_clean.GraphProps.text_box.attributeIds.Length; i++)
 								{
-									long group_ID = group_to_clean.GraphProps.text_box.reference_ids[i];
+									long group_ID = group_to_clean.GraphProps.text_box.attributeIds[i];
 									FTComponent group_ID_parent = FindComponent(list_components, group_ID);
 									if (group_ID_parent != null)
 									{
-										group_to_clean.GraphProps.text_box.reference_ids[i] = group_ID_parent.ID;
+										group_to_clean.GraphProps.text_box.attributeIds[i] = group_ID_parent.ID;
 									}
 								}
 							}
@@ -1677,7 +1677,7 @@ namespace FTLib
                                 FTComponent fix_parent = FindComponent(list_components, cc.link.component_id);
                                 if (fix_parent != null)
                                 {
-                                    foreach (FTConnector cc1 in fix_parent.GetConnectors())
+                                    foreach (FTConnector cc1 in fix_parent.GetAllConnectors())
                                     {
                                         if (!String.IsNullOrEmpty(cc.designation) && !String.IsNullOrEmpty(cc1.designation)
                                             && cc.designation == cc1.designation)
@@ -1704,9 +1704,9 @@ namespace FTLib
                                 // does the connector text take the rotation of its text label.
                                 if (FTCompare.IsZero(val) && FTCompare.IsZero(cc.GraphProps.text_rotation))
                                 {
-                                    if (cc.Label != null)
+                                    if (cc._f39a7_ != null)
                                     {
-                                        FTComponent parent = cc.Label;
+                                        FTComponent parent = cc._f39a7_;
                                         if (parent.ObjType == FTObject.ObjectType.Text)
                                         {
                                             cc.GraphProps.text_rotation = parent.GraphProps.rotation;
@@ -2238,7 +2238,7 @@ namespace FTLib
                     // Hidden components without a label owner are dropped, except terminal strips
                     // and harnesses, which may be hidden yet needed.
                     if (!loop_comp.GraphProps.visible
-                        && loop_comp.LabelOwner == null
+                        && loop_comp._f38d7_ == null
                         && loop_comp.ObjType != FTObject.ObjectType.TerminalStrip
                         && loop_comp.ObjType != FTObject.ObjectType.Harness)
                     {
@@ -2623,7 +2623,7 @@ namespace FTLib
                                  && (
                                 comp_test.ObjType == FTObject.ObjectType.Component
                                  || comp_test.ObjType == FTObject.ObjectType.Macro)
-                                && comp_test.LabelOwner == null
+                                && comp_test._f38d7_ == null
                                 )
                             {
                                 if (host != null)
@@ -2725,7 +2725,7 @@ namespace FTLib
                     // Connector labels remember their stored visibility in saved_visible; the
                     // circuit's display mode decides what is shown (All shows all, Individual
                     // keeps the stored value, others hide).
-                    if (comp.LabelOwner != null && comp.LabelOwner is FTConnector)
+                    if (comp._f38d7_ != null && comp._f38d7_ is FTConnector)
                     {
                         comp.GraphProps.saved_visible = comp.GraphProps.visible;
                         comp.GraphProps.visible = (dim_show_draw == FTCircuit.DimensionDisplay.All ||
@@ -2774,16 +2774,16 @@ namespace FTLib
                 {
                     // Reference texts owned by comments are cut loose and become plain texts.
                     if (comp.IsReferenceText
-                        && comp.LabelOwner != null
-                        && (comp.LabelOwner is FTComponent)
-                        && ((FTComponent)comp.LabelOwner).IsComment)
+                        && comp._f38d7_ != null
+                        && (comp._f38d7_ is FTComponent)
+                        && ((FTComponent)comp._f38d7_).IsComment)
                     {
                         try
                         {
-                            ((FTComponent)comp.LabelOwner).Label = null;
+                            ((FTComponent)comp._f38d7_).Label = null;
                             comp.GraphProps.text_box.is_reference = false;
                             comp.GraphProps.text_box.references = null;
-                            comp.LabelOwner = null;
+                            comp._f38d7_ = null;
                         }
                         catch
                         {

@@ -126,7 +126,7 @@ namespace FTLib
                 // intialize parameter list
                 FTKB.FTClass 
                     pf_bib = null;
-				pf_bib = _f12fb_._f3d23_(line._f3406_.MoName);
+				pf_bib = _f12fb_.GetClass(line._f3406_.MoName);
 				if(pf_bib != null)
 				{
 					line._f3406_.Parameter = pf_bib.CopyParamList();
@@ -195,9 +195,9 @@ namespace FTLib
 							// postfix
 							string
 								des_postfix = ReadString(_f4605_, null);
-							line._f340c_.inherited_loc = des_postfix == null;
+							line._f340c_.inherited_circ = des_postfix == null;
 							if(des_postfix != null && des_postfix.Length > 0)
-								line._f340c_.loc_id = des_postfix;
+								line._f340c_.circ_id = des_postfix;
 
 							// separator
 							string
@@ -209,18 +209,18 @@ namespace FTLib
 							string
 								pad_str = ReadString(_f4609_, null);
 							if(pad_str != null)
-								line._f340c_._f38d9_ = pad_str;
+								line._f340c_.cm_pre = pad_str;
 
 							pad_str = ReadString(_f460a_, null);
 							if(pad_str != null)
-								line._f340c_._f38db_ = pad_str;
+								line._f340c_.cm_post = pad_str;
 
 							// padding top/bottom
 							string
 								pad_next_str = ReadString(_f4607_, null);
-							line._f340c_.inherited_circ = pad_next_str == null;
+							line._f340c_.inherited_loc = pad_next_str == null;
 							if(pad_next_str != null && pad_next_str.Length > 0)
-								line._f340c_.circ_id = pad_next_str;
+								line._f340c_.loc_id = pad_next_str;
 
 							// designating-system
 							FTComponent.DesignatingSystem
@@ -436,7 +436,7 @@ namespace FTLib
 							// The frame-type attribute is read only when the frame is shown;
 							// otherwise the frame style is the non-Rect value.
 							FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle
-								frame_style = frame ? (ReadTextFrameStyle("frame-type", FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect)) : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle._e1ab_;
+								frame_style = frame ? (ReadTextFrameStyle("frame-type", FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect)) : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
 							// designation positions
 							DesignationPos
 								des_pos = _f47dd_( _f460e_, DesignationPos.S );
@@ -517,28 +517,28 @@ namespace FTLib
 						FTComponent.ComponentGraphics._c1a8_._s2d_[]
 							prims = new_component.GraphProps.Layers[0]._f36f4_;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Circle)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Circle)
 							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Arc)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Arc)
 							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Ellipse)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Ellipse)
 							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Ellipse_N2)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.EllipticArc)
 							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Rectangle)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle)
 							new_component.ObjType = FTObject.ObjectType.Rectangle;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line)
 							new_component.ObjType = FTObject.ObjectType._e15f_;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Polygon)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline)
 							new_component.ObjType = FTObject.ObjectType.Polygon;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Bitmap)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.FilledRectangle)
 							new_component.ObjType = FTObject.ObjectType.Bitmap;
 					}
 					if(	!new_component._f38d5_ && new_component.GraphProps.Layers != null &&
@@ -594,7 +594,7 @@ namespace FTLib
         private FTTreeNode _f490d_(FTTreeNode parent, 
             string base_dir,  FTCircuit[] currently_opened_cts, 
             Dictionary<string, FTCircuit> sym_lib_graphics,
-            SetProgressBarValueDelegate set_progress_val, int total_count, 
+            _c249_.SetProgressBarValueDelegate set_progress_val, int total_count, 
             ref int count, 
             ref bool own_data, bool stub_mode,
             int netlist_modulo = 2, int netlist_remainder = 0,

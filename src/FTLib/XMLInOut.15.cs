@@ -15,11 +15,11 @@ using WF = System.Windows.Forms;
 using ValdeVan.FluidTools.FlexList.Base;
 
 
-using FTComponentList = System.Collections.Generic.List<FTComponent>;
-using FTComponentAttributeList = System.Collections.Generic.List<FTComponent.ComponentAttribute>;
+using FTComponentList = System.Collections.Generic.List<FTLib.FTComponent>;
+using FTComponentAttributeList = System.Collections.Generic.List<FTLib.FTComponent.ComponentAttribute>;
 using FTThreadList = System.Collections.Generic.List<System.Threading.Thread>;
-using FTTreeNodeList = System.Collections.Generic.List<FTTreeNode>;
-using StaticPosNoSerializer = ValdeVan.FluidTools.FlexList.Base._f4260_.StaticPosNoSerializer;
+using FTTreeNodeList = System.Collections.Generic.List<FTLib.FTTreeNode>;
+using StaticPosNoSerializer = ValdeVan.FluidTools.FlexList.Base.PositionNumbers.StaticPosNoSerializer;
 using System.ComponentModel;
 using System.IO.Compression;
 #endregion
@@ -179,15 +179,15 @@ namespace FTLib {
                             // either of its two keys, from _f4234_ or _f4235_, appears in the
                             // list. A failing lookup skips only that circuit.
                             foreach (FTCircuit ct in project._f4252_) {
-                                if (ct.PartsListSettings._f2dc4_ != null) {
-                                    ct.PartsListSettings._f2dc3_ = (new List<long>());
+                                if (ct.PartsListSettings.titles != null) {
+                                    ct.PartsListSettings.circuit_ids = (new List<long>());
                                     foreach (FTCircuit ctx in project._f4252_) {
                                         try {
-                                            if (ct.PartsListSettings._f2dc4_.Contains(project._f4252_._f4234_(ctx))) {
-                                                ct.PartsListSettings._f2dc3_.Add(ctx.ID);
+                                            if (ct.PartsListSettings.titles.Contains(project._f4252_._f4234_(ctx))) {
+                                                ct.PartsListSettings.circuit_ids.Add(ctx.ID);
                                             }
-                                            else if (ct.PartsListSettings._f2dc4_.Contains(project._f4252_._f4235_(ctx))) {
-                                                ct.PartsListSettings._f2dc3_.Add(ctx.ID);
+                                            else if (ct.PartsListSettings.titles.Contains(project._f4252_._f4235_(ctx))) {
+                                                ct.PartsListSettings.circuit_ids.Add(ctx.ID);
                                             }
                                         }
                                         catch {
@@ -218,7 +218,7 @@ namespace FTLib {
                                         }
                                         foreach (FTComponent comp in hwlib.Components) {
                                             try {
-                                                if (comp.GraphProps.layer == 0 && comp.ObjType == FTObject.ObjectType.Text && comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_) { // text variable
+                                                if (comp.GraphProps.layer == 0 && comp.ObjType == FTObject.ObjectType.Text && comp.GraphProps.text_box != null && comp.GraphProps.text_box.IsDialogElement) { // text variable
                                                     if (comp.GraphProps.text_box.variableLines != null && comp.GraphProps.text_box.variableLines.Length == 1 && !string.IsNullOrEmpty(comp.GraphProps.text_box.variableLines[0])) { // single entry
                                                         // A text variable entry has the form
                                                         // "host.attribute". Only the text after the last dot
@@ -368,7 +368,7 @@ namespace FTLib {
                         if (
                                comp.ObjType == FTObject.ObjectType.Text
                             && comp.GraphProps.text_box != null
-                            && comp.GraphProps.text_box._f35b6_
+                            && comp.GraphProps.text_box.IsDialogElement
                             && comp.GraphProps.text_box.attributeIds != null
                             && comp.GraphProps.text_box.attributeIds.Length != 0
                             && link_mapping.ContainsKey(comp)
@@ -400,9 +400,9 @@ namespace FTLib {
                             }
                         } else if (comp.ObjType == FTObject.ObjectType._ec8_ && comp.GraphProps.text_box != null && comp.GraphProps.text_box.PartsListSettings != null) {
                             try {
-                                if (comp.GraphProps.text_box.PartsListSettings._f2dc4_ != null && comp.GraphProps.text_box.PartsListSettings._f2dc3_ != null) {
+                                if (comp.GraphProps.text_box.PartsListSettings.titles != null && comp.GraphProps.text_box.PartsListSettings.circuit_ids != null) {
                                     List<long> new_ids = new List<long>();
-                                    foreach (long old_id in comp.GraphProps.text_box.PartsListSettings._f2dc3_) {
+                                    foreach (long old_id in comp.GraphProps.text_box.PartsListSettings.circuit_ids) {
                                         // Only positive ids that have an entry in circuit_mapping
                                         // are kept. Example: old list {5, 0, 9}, where only 5 and
                                         // 9 are mapped, gives two new ids.
@@ -413,14 +413,14 @@ namespace FTLib {
                                     // All or nothing: if one selected circuit could not be mapped,
                                     // the count no longer matches _f2dc4_ and the selection is
                                     // cleared to null instead of being kept in part.
-                                    if (new_ids.Count == comp.GraphProps.text_box.PartsListSettings._f2dc4_.Count) {
-                                        comp.GraphProps.text_box.PartsListSettings._f2dc3_ = new_ids;
+                                    if (new_ids.Count == comp.GraphProps.text_box.PartsListSettings.titles.Count) {
+                                        comp.GraphProps.text_box.PartsListSettings.circuit_ids = new_ids;
                                     } else {
-                                        comp.GraphProps.text_box.PartsListSettings._f2dc3_ = null;
+                                        comp.GraphProps.text_box.PartsListSettings.circuit_ids = null;
                                     }
                                 }
                             } catch {
-                                comp.GraphProps.text_box.PartsListSettings._f2dc3_ = null;
+                                comp.GraphProps.text_box.PartsListSettings.circuit_ids = null;
                             }
                         } else if (comp.ObjType == FTObject.ObjectType.Table && comp.GraphProps.text_box != null) {
                             if (comp.GraphProps.text_box.CableList != null) {
@@ -443,11 +443,11 @@ namespace FTLib {
                                 }
                             }
                         } else if (comp.ObjType == FTObject.ObjectType.TerminalStrip && comp.TerminalStrip != null && comp.TerminalStrip.terminals != null) {
-                            foreach (FTComponent._c1b7_._c1b8_ t_ref in comp.TerminalStrip.terminals) {
+                            foreach (FTComponent.Symbol.Terminal t_ref in comp.TerminalStrip.terminals) {
                                 // Same negated-id rule as for cables, but the mapped component
                                 // must be of type _e15a_.
-                                if (t_ref._fd30_ < 0 && comp_id_mapping.ContainsKey(-t_ref._fd30_) && comp_id_mapping[-t_ref._fd30_].ObjType == FTObject.ObjectType.connlink) {
-                                    t_ref._fd30_ = comp_id_mapping[-t_ref._fd30_].ID;
+                                if (t_ref.terminal_id < 0 && comp_id_mapping.ContainsKey(-t_ref.terminal_id) && comp_id_mapping[-t_ref.terminal_id].ObjType == FTObject.ObjectType.connlink) {
+                                    t_ref.terminal_id = comp_id_mapping[-t_ref.terminal_id].ID;
                                 }
                             }
                         }

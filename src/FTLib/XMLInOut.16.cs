@@ -461,22 +461,22 @@ public partial class XMLInOut
 										else
 											output.WriteAttributeString (_f4604_, "");
 									}
-									if (!line._f340c_.inherited_loc) {
-										if (!string.IsNullOrEmpty (line._f340c_.loc_id)) //13.05.2019; Suche und Ersetzen von Annotationen-Texten korrigiert
-											output.WriteAttributeString (_f4605_, line._f340c_.loc_id);
+									if (!line._f340c_.inherited_circ) {
+										if (!string.IsNullOrEmpty (line._f340c_.circ_id)) //13.05.2019; Suche und Ersetzen von Annotationen-Texten korrigiert
+											output.WriteAttributeString (_f4605_, line._f340c_.circ_id);
 										else
 											output.WriteAttributeString (_f4605_, "");
 									}
 									if (line._f340c_.cm_id != null)
 										output.WriteAttributeString (_f4606_, line._f340c_.cm_id);
 									// "\0" stands for "not set" in these two fields.
-									if (line._f340c_._f38d9_ != "\0")
-										output.WriteAttributeString (_f4609_, line._f340c_._f38d9_);
-									if (line._f340c_._f38db_ != "\0")
-										output.WriteAttributeString (_f460a_, line._f340c_._f38db_);
-									if (!line._f340c_.inherited_circ) {
-										if (!string.IsNullOrEmpty (line._f340c_.circ_id)) //13.05.2019; Suche und Ersetzen von Annotationen-Texten korrigiert
-											output.WriteAttributeString (_f4607_, line._f340c_.circ_id);
+									if (line._f340c_.cm_pre != "\0")
+										output.WriteAttributeString (_f4609_, line._f340c_.cm_pre);
+									if (line._f340c_.cm_post != "\0")
+										output.WriteAttributeString (_f460a_, line._f340c_.cm_post);
+									if (!line._f340c_.inherited_loc) {
+										if (!string.IsNullOrEmpty (line._f340c_.loc_id)) //13.05.2019; Suche und Ersetzen von Annotationen-Texten korrigiert
+											output.WriteAttributeString (_f4607_, line._f340c_.loc_id);
 										else
 											output.WriteAttributeString (_f4607_, "");
 									}

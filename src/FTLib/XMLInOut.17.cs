@@ -100,7 +100,7 @@ namespace FTLib
                             XMLWriteAttribute(_f4550_, prim.style);
                         // The fill kind is tied to the two background colours differing, so with a
                         // single colour it is dropped even when it is set.
-                        if (prim._f35f8_ != FTComponent.ComponentGraphics._f35f3_.None && prim._f2dd5_.ToArgb() != prim.bg_color2.ToArgb())
+                        if (prim._f35f8_ != FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection.None && prim._f2dd5_.ToArgb() != prim.bg_color2.ToArgb())
                             XMLWriteAttribute(_f46fa_, prim._f35f8_);
                         output.WriteEndElement();
                         break;
@@ -290,11 +290,11 @@ namespace FTLib
                         XMLWriteAttribute(_f4544_, prim._f1175_);
                         XMLWriteAttribute(_f4555_, prim._f10d9_);
                         WriteStringAttribute(_f456a_, prim.font_name);
-                        if (prim._f242_ != FTComponent.ComponentGraphics.FontStyle.STY_NORMAL)
+                        if (prim._f242_ != System.Drawing.FontStyle.Regular)
                             XMLWriteAttribute(_f4550_, prim._f242_);
-                        if (prim._f35b3_ != FTComponent.ComponentGraphics.TextAlignH.Left)
+                        if (prim._f35b3_ != FTComponent.ComponentGraphics._f354f_.Left)
                             WriteCompGraphicAlignH(_f456c_, prim._f35b3_);
-                        if (prim._f35b4_ != FTComponent.ComponentGraphics.TextAlignV.Center)
+                        if (prim._f35b4_ != FTComponent.ComponentGraphics._f3550_.Center)
                             WriteCompGraphicAlignV(_f456d_, prim._f35b4_);
                         if (!FTCompare.IsEqual(prim._f35fb_, 0.0f))
                             XMLWriteAttribute(_f4564_, prim._f35fb_);

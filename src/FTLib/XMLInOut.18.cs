@@ -17,32 +17,32 @@ namespace FTLib
         /// </summary>
         /// <param name="get_data"> 取得する項目群 </param>
         /// <param name="get_file_name"> 取得するファイル名 </param>
-        private void Ser_EnvelopeExport(FTCircuit.EnvelopeData get_data, string get_file_name)
+        private void Ser_EnvelopeExport(FTCircuit.SelectedAttribsList get_data, string get_file_name)
         {
             // Each Ser_ method below writes one element, opened with _f459a_ and named by _f4576_,
             // and records only values that differ from a fresh default instance. The reader is
             // expected to rebuild any omitted value from the same defaults, so changing a default
             // constructor changes the meaning of files already saved.
-            FTCircuit.EnvelopeData _init = new FTCircuit.EnvelopeData();
+            FTCircuit.SelectedAttribsList _init = new FTCircuit.SelectedAttribsList();
             // When get_data equals the defaults in every field that FTCompare checks, nothing at
             // all is written, not even the file name. Any other case writes the full element.
-            if (!FTCompare.IsEqual(_init, get_data))
+            if (!FTCompare.TitleBlockEqual(_init, get_data))
             {
                 WriteStartElem(_f459a_);
                 WriteStringAttribute(_f4576_, get_file_name);
 
-                if (get_data.envelope_identlist_show_identical_wires)
+                if (get_data.show_first_column)
                 {
-                    XMLWriteAttribute(_f469d_, get_data.envelope_identlist_show_identical_wires);
+                    XMLWriteAttribute(_f469d_, get_data.show_first_column);
                 }
-                if (get_data.envelope_identlist_show_both_inside)
+                if (get_data.group_rows)
                 {
                     WriteStringAttribute(_f469e_, _f469f_);
                 }
-                if (get_data.envelope_identlist_template != null)
+                if (get_data.sort_column != null)
                 {
-                    XMLWriteAttribute(_f46a3_, get_data.envelope_identlist_template);
-                    if (get_data.envelope_identlist_template_auto_update)
+                    WriteStringAttribute(_f46a3_, get_data.sort_column);
+                    if (get_data.sort_descending)
                     {
                         WriteStringAttribute(_f46a4_, _f46a5_);
                     }
@@ -56,32 +56,32 @@ namespace FTLib
                 // This writes the negated value, so the stored element holds true when
                 // disconnect_catalog_attributes is false. The reader must invert it back, and the
                 // element is absent when the field is true.
-                if (!get_data.disconnect_catalog_attributes)
+                if (!get_data.auto_update)
                 {
-                    XMLWriteAttribute(_f4725_, !get_data.disconnect_catalog_attributes);
+                    XMLWriteAttribute(_f4725_, !get_data.auto_update);
                 }
 
                 // DisplayMode.None writes no _f4613_ element at all. All writes a single marker
                 // child, and any other mode lists the individual files.
-                if (get_data.display_mode != FTCircuit.EnvelopeData.DisplayMode.None)
+                if (get_data.selection != FTCircuit.SelectedAttribsList.CircuitSelection.this_circuit)
                 {
-                    if (get_data.display_mode == FTCircuit.EnvelopeData.DisplayMode.All)
+                    if (get_data.selection == FTCircuit.SelectedAttribsList.CircuitSelection.all_circuits)
                     {
                         WriteStartElem(_f4613_);
                         WriteStringAttribute(_f465f_, _f4660_);
                         output.WriteEndElement();
                     }
-                    else if (get_data.DisplayFileCount() > 0 && get_data.display_files != null)
+                    else if (get_data.TitleCount() > 0 && get_data.titles != null)
                     {
                         WriteStartElem(_f4613_);
                         int n = 0;
-                        List<long> ts = get_data.display_file_ids;
+                        List<long> ts = get_data.circuit_ids;
                         // IDs are written only when there is exactly one ID per file name. Pairing
                         // is by position, so for 3 files with 3 IDs, file k gets ts[k]. If the
                         // counts differ, for example 3 files with 2 IDs, every ID is dropped
                         // rather than leaving some files without one.
-                        bool wdt = ts != null && ts.Count == get_data.display_files.Count;
-                        foreach (string dc in get_data.display_files)
+                        bool wdt = ts != null && ts.Count == get_data.titles.Count;
+                        foreach (string dc in get_data.titles)
                         {
                             WriteStartElem(_f4616_);
                             WriteStringAttribute(_f459d_, dc);
@@ -105,7 +105,7 @@ namespace FTLib
                 // step with what the reader assumes.
                 if (get_data.font_name != _f456b_)
                 {
-                    XMLWriteAttribute(_f456a_, get_data.font_name);
+                    WriteStringAttribute(_f456a_, get_data.font_name);
                 }
                 if (!FTCompare.IsEqual(get_data.font_size, 10f))
                 {
@@ -115,52 +115,52 @@ namespace FTLib
                 {
                     XMLWriteAttribute(_f4550_, get_data.font_style);
                 }
-                if (!FTCompare.IsEqual(get_data.font_color, Color.Black))
+                if (!FTCompare.ColorEqual(get_data.fore_color, Color.Black))
                 {
-                    XMLWriteAttribute(_f4548_, get_data.font_color);
+                    XMLWriteAttribute(_f4548_, get_data.fore_color);
                 }
                 // Spacing is compared with zero rather than with _init, so zero is treated as the
                 // default here.
-                if (!FTCompare.IsZero(get_data.row_spacing))
+                if (!FTCompare.IsZero(get_data.leading_above))
                 {
-                    XMLWriteAttribute(_f46a8_, get_data.row_spacing);
+                    XMLWriteAttribute(_f46a8_, get_data.leading_above);
                 }
-                if (!FTCompare.IsZero(get_data.column_spacing))
+                if (!FTCompare.IsZero(get_data.leading_below))
                 {
-                    XMLWriteAttribute(_f46a9_, get_data.column_spacing);
+                    XMLWriteAttribute(_f46a9_, get_data.leading_below);
                 }
-                if (!FTCompare.IsEqual(get_data.line_color, Color.Black))
+                if (!FTCompare.ColorEqual(get_data.frame_color, Color.Black))
                 {
-                    XMLWriteAttribute(_f454f_, get_data.line_color);
+                    XMLWriteAttribute(_f454f_, get_data.frame_color);
                 }
-                if (!FTCompare.IsEqual(get_data.header_bg_color, Color.LightGray))
+                if (!FTCompare.ColorEqual(get_data.header_bg_color, Color.LightGray))
                 {
                     XMLWriteAttribute(_f4558_, get_data.header_bg_color);
                 }
                 // toggle_method is written only when it is false, so its default is true.
-                if (!get_data.toggle_method)
+                if (!get_data.header_on)
                 {
-                    XMLWriteAttribute(_f46aa_, get_data.toggle_method);
+                    XMLWriteAttribute(_f46aa_, get_data.header_on);
                 }
-                if (get_data.envelope_alternation_on_mergin)
+                if (get_data.wrap_text)
                 {
-                    XMLWriteAttribute(_f46ab_, get_data.envelope_alternation_on_mergin);
+                    XMLWriteAttribute(_f46ab_, get_data.wrap_text);
                 }
-                if (get_data.tail_space != _init.tail_space)
+                if (get_data._f11f3_ != _init._f11f3_)
                 {
-                    XMLWriteAttribute(_f45e5_, get_data.tail_space);
+                    XMLWriteAttribute(_f45e5_, get_data._f11f3_);
                 }
                 // Both flags are combined into a single comma-separated value: both set gives
                 // "_f4525_, _f4528_", and neither set writes no element.
-                if (get_data.show_both_outside && get_data.show_both_inside)
+                if (get_data.header_visible && get_data.show_in_cc_fg)
                 {
                     WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
                 }
-                else if (get_data.show_both_outside)
+                else if (get_data.header_visible)
                 {
                     WriteStringAttribute(_f4521_, _f4525_);
                 }
-                else if (get_data.show_both_inside)
+                else if (get_data.show_in_cc_fg)
                 {
                     WriteStringAttribute(_f4521_, _f4528_);
                 }
@@ -170,7 +170,7 @@ namespace FTLib
                 // The knowledge-base element is needed whenever the selection is not Default or
                 // any attributes are listed. Once the element is written, _f465f_ is always
                 // present inside it, and Default falls through to the _f4662_ value.
-                if (get_data.kb_select != FTCircuit.EnvelopeData.KnowledgeBaseSelect.Default || get_data.PartsAttrCount() > 0)
+                if (get_data.kb_select != FTCircuit.EnvelopeData.KnowledgeBaseSelect.Default || get_data.SelectedAttribCount() > 0)
                 {
                     WriteStartElem(_f45df_);
                     if (get_data.kb_select == FTCircuit.EnvelopeData.KnowledgeBaseSelect.All)
@@ -186,14 +186,14 @@ namespace FTLib
                         WriteStringAttribute(_f465f_, _f4662_);
                     }
 
-                    if (get_data.PartsAttrCount() > 0 || get_data.ColumnWidthCount() > 0)
+                    if (get_data.SelectedAttribCount() > 0 || get_data.ColumnWidthCount() > 0)
                     {
-                        if (get_data.PartsAttrCount() > 0)
+                        if (get_data.SelectedAttribCount() > 0)
                         {
                             // Selected attributes are written in list order, each with its column
                             // width attached when that width is positive. A width of zero or less
                             // is left out.
-                            foreach (string key in get_data.parts_attrs)
+                            foreach (string key in get_data.selected_attribs)
                             {
                                 WriteStartElem(_f45de_);
                                 WriteStringAttribute(_f45ee_, key);
@@ -220,7 +220,7 @@ namespace FTLib
                             // is not null.
                             foreach (string key in get_data.parts_list_column_width.Keys)
                             {
-                                if (get_data.parts_attrs == null || !get_data.parts_attrs.Contains(key))
+                                if (get_data.selected_attribs == null || !get_data.selected_attribs.Contains(key))
                                 {
                                     int width = get_data.parts_list_column_width[key];
                                     if (width > 0)
@@ -237,10 +237,10 @@ namespace FTLib
                     }
                     output.WriteEndElement();
                 }
-                if (get_data.localization_snap != null)
+                if (get_data.header_texts != null)
                 {
                     WriteStartElem(_f46a7_);
-                    XMLWriteAttribute(_f4568_, get_data.localization_snap);
+                    WriteString(_f4568_, get_data.header_texts);
                     output.WriteEndElement();
                 }
                 // This closes the _f459a_ element opened at the start of the method.
@@ -389,19 +389,19 @@ namespace FTLib
         /// </summary>
         /// <param name="term_assign_data"> 取得する端子接続table情報 </param>
         /// <param name="get_file_name"> 取得するファイル名 </param>
-        private void Ser_TermSelectOutput(FTCircuit.TermAssignData term_assign_data, string get_file_name)
+        private void Ser_TermSelectOutput(FTCircuit.GenericAttribs term_assign_data, string get_file_name)
         {
-            FTCircuit.TermAssignData _init = new FTCircuit.TermAssignData();
+            FTCircuit.GenericAttribs _init = new FTCircuit.GenericAttribs();
             WriteStartElem(_f459a_);
             WriteStringAttribute(_f4576_, get_file_name);
 
             // The template name and its ID are written as a pair, and the ID is included even when
             // it is zero.
-            if (!string.IsNullOrEmpty(term_assign_data.template_name))
+            if (!string.IsNullOrEmpty(term_assign_data.reference_name))
             {
                 WriteStartElem(_f4650_);
-                XMLWriteAttribute(_f45e0_, term_assign_data.template_name);
-                XMLWriteAttribute(_f4590_, term_assign_data.template_id);
+                XMLWriteAttribute(_f45e0_, term_assign_data.reference_name);
+                XMLWriteAttribute(_f4590_, term_assign_data.reference_id);
 
                 output.WriteEndElement();
             }
@@ -409,7 +409,7 @@ namespace FTLib
             if (!string.IsNullOrEmpty(term_assign_data.template))
             {
                 WriteStartElem(_f4615_);
-                XMLWriteAttribute(_f4614_, term_assign_data.template);
+                WriteStringAttribute(_f4614_, term_assign_data.template);
 
                 output.WriteEndElement();
             }
@@ -418,7 +418,7 @@ namespace FTLib
             WriteStartElem(_f461f_);
             if (term_assign_data.font_name != _init.font_name)
             {
-                XMLWriteAttribute(_f456a_, term_assign_data.font_name);
+                WriteStringAttribute(_f456a_, term_assign_data.font_name);
             }
             if (!FTCompare.IsEqual(term_assign_data.font_size, _init.font_size))
             {
@@ -428,45 +428,45 @@ namespace FTLib
             {
                 XMLWriteAttribute(_f4550_, term_assign_data.font_style);
             }
-            if (!FTCompare.IsEqual(term_assign_data.font_color, _init.font_color))
+            if (!FTCompare.ColorEqual(term_assign_data.fore_color, _init.fore_color))
             {
-                XMLWriteAttribute(_f4548_, term_assign_data.font_color);
+                XMLWriteAttribute(_f4548_, term_assign_data.fore_color);
             }
             // As in the other lists, zero spacing counts as the default and is not compared with
             // _init.
-            if (!FTCompare.IsZero(term_assign_data.row_spacing))
+            if (!FTCompare.IsZero(term_assign_data.leading_above))
             {
-                XMLWriteAttribute(_f46a8_, term_assign_data.row_spacing);
+                XMLWriteAttribute(_f46a8_, term_assign_data.leading_above);
             }
-            if (!FTCompare.IsZero(term_assign_data.column_spacing))
+            if (!FTCompare.IsZero(term_assign_data.leading_below))
             {
-                XMLWriteAttribute(_f46a9_, term_assign_data.column_spacing);
+                XMLWriteAttribute(_f46a9_, term_assign_data.leading_below);
             }
-            if (!FTCompare.IsEqual(term_assign_data.line_color, _init.line_color))
+            if (!FTCompare.ColorEqual(term_assign_data.frame_color, _init.frame_color))
             {
-                XMLWriteAttribute(_f454f_, term_assign_data.line_color);
+                XMLWriteAttribute(_f454f_, term_assign_data.frame_color);
             }
-            if (!FTCompare.IsEqual(term_assign_data.header_bg_color, _init.header_bg_color))
+            if (!FTCompare.ColorEqual(term_assign_data.header_bg_color, _init.header_bg_color))
             {
                 XMLWriteAttribute(_f4558_, term_assign_data.header_bg_color);
             }
-            if (!term_assign_data.toggle_method)
+            if (!term_assign_data.header_on)
             {
-                XMLWriteAttribute(_f46aa_, term_assign_data.toggle_method);
+                XMLWriteAttribute(_f46aa_, term_assign_data.header_on);
             }
-            if (term_assign_data.tail_space != _init.tail_space)
+            if (term_assign_data._f11f3_ != _init._f11f3_)
             {
-                XMLWriteAttribute(_f45e5_, term_assign_data.tail_space);
+                XMLWriteAttribute(_f45e5_, term_assign_data._f11f3_);
             }
-            if (term_assign_data.show_both_outside && term_assign_data.show_both_inside)
+            if (term_assign_data.header_visible && term_assign_data.show_in_cc_fg)
             {
                 WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
             }
-            else if (term_assign_data.show_both_outside)
+            else if (term_assign_data.header_visible)
             {
                 WriteStringAttribute(_f4521_, _f4525_);
             }
-            else if (term_assign_data.show_both_inside)
+            else if (term_assign_data.show_in_cc_fg)
             {
                 WriteStringAttribute(_f4521_, _f4528_);
             }
@@ -481,20 +481,20 @@ namespace FTLib
         /// </summary>
         /// <param name="cable_map_data"> 取得する電線接続table情報 </param>
         /// <param name="get_file_name"> 取得するファイル名 </param>
-        private void Ser_CableSelectOutput(FTCircuit.CableMapData cable_map_data, string get_file_name)
+        private void Ser_CableSelectOutput(FTCircuit.CircuitAttribs cable_map_data, string get_file_name)
         {
-            FTCircuit.CableMapData _init = new FTCircuit.CableMapData();
+            FTCircuit.CircuitAttribs _init = new FTCircuit.CircuitAttribs();
             WriteStartElem(_f459a_);
             WriteStringAttribute(_f4576_, get_file_name);
 
-            if (!string.IsNullOrEmpty(cable_map_data.template_title))
+            if (!string.IsNullOrEmpty(cable_map_data.source_name))
             {
                 WriteStartElem(_f45aa_);
-                XMLWriteAttribute(_f45e0_, cable_map_data.template_title);
+                XMLWriteAttribute(_f45e0_, cable_map_data.source_name);
                 // Unlike the terminal table, the template ID is written only when it is positive.
-                if (cable_map_data.template_id > 0L)
+                if (cable_map_data.source_id > 0L)
                 {
-                    XMLWriteAttribute(_f4590_, cable_map_data.template_id);
+                    XMLWriteAttribute(_f4590_, cable_map_data.source_id);
                 }
 
                 output.WriteEndElement();
@@ -504,7 +504,7 @@ namespace FTLib
             WriteStartElem(_f461f_);
             if (cable_map_data.font_name != _init.font_name)
             {
-                XMLWriteAttribute(_f456a_, cable_map_data.font_name);
+                WriteStringAttribute(_f456a_, cable_map_data.font_name);
             }
             if (!FTCompare.IsEqual(cable_map_data.font_size, _init.font_size))
             {
@@ -514,43 +514,43 @@ namespace FTLib
             {
                 XMLWriteAttribute(_f4550_, cable_map_data.font_style);
             }
-            if (!FTCompare.IsEqual(cable_map_data.font_color, _init.font_color))
+            if (!FTCompare.ColorEqual(cable_map_data.fore_color, _init.fore_color))
             {
-                XMLWriteAttribute(_f4548_, cable_map_data.font_color);
+                XMLWriteAttribute(_f4548_, cable_map_data.fore_color);
             }
-            if (!FTCompare.IsZero(cable_map_data.row_spacing))
+            if (!FTCompare.IsZero(cable_map_data.leading_above))
             {
-                XMLWriteAttribute(_f46a8_, cable_map_data.row_spacing);
+                XMLWriteAttribute(_f46a8_, cable_map_data.leading_above);
             }
-            if (!FTCompare.IsZero(cable_map_data.column_spacing))
+            if (!FTCompare.IsZero(cable_map_data.leading_below))
             {
-                XMLWriteAttribute(_f46a9_, cable_map_data.column_spacing);
+                XMLWriteAttribute(_f46a9_, cable_map_data.leading_below);
             }
-            if (!FTCompare.IsEqual(cable_map_data.line_color, _init.line_color))
+            if (!FTCompare.ColorEqual(cable_map_data.frame_color, _init.frame_color))
             {
-                XMLWriteAttribute(_f454f_, cable_map_data.line_color);
+                XMLWriteAttribute(_f454f_, cable_map_data.frame_color);
             }
-            if (!FTCompare.IsEqual(cable_map_data.header_bg_color, _init.header_bg_color))
+            if (!FTCompare.ColorEqual(cable_map_data.header_bg_color, _init.header_bg_color))
             {
                 XMLWriteAttribute(_f4558_, cable_map_data.header_bg_color);
             }
-            if (!cable_map_data.toggle_method)
+            if (!cable_map_data.header_on)
             {
-                XMLWriteAttribute(_f46aa_, cable_map_data.toggle_method);
+                XMLWriteAttribute(_f46aa_, cable_map_data.header_on);
             }
-            if (cable_map_data.tail_space != _init.tail_space)
+            if (cable_map_data._f11f3_ != _init._f11f3_)
             {
-                XMLWriteAttribute(_f45e5_, cable_map_data.tail_space);
+                XMLWriteAttribute(_f45e5_, cable_map_data._f11f3_);
             }
-            if (cable_map_data.show_both_outside && cable_map_data.show_both_inside)
+            if (cable_map_data.header_visible && cable_map_data.show_in_cc_fg)
             {
                 WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
             }
-            else if (cable_map_data.show_both_outside)
+            else if (cable_map_data.header_visible)
             {
                 WriteStringAttribute(_f4521_, _f4525_);
             }
-            else if (cable_map_data.show_both_inside)
+            else if (cable_map_data.show_in_cc_fg)
             {
                 WriteStringAttribute(_f4521_, _f4528_);
             }
@@ -565,17 +565,17 @@ namespace FTLib
         /// </summary>
         /// <param name="cable_list_data"> 取得する電線一覧情報 </param>
         /// <param name="get_file_name"> 取得するファイル名 </param>
-        private void Ser_CableListOutput(FTCircuit.CableListData cable_list_data, string get_file_name)
+        private void Ser_CableListOutput(FTCircuit.CableList cable_list_data, string get_file_name)
         {
-            FTCircuit.CableListData _init = new FTCircuit.CableListData();
+            FTCircuit.CableList _init = new FTCircuit.CableList();
             WriteStartElem(_f459a_);
             WriteStringAttribute(_f4576_, get_file_name);
 
             // This is the same display-file rule as in the envelope. None writes nothing, All
             // writes the marker, and any other mode delegates to Ser_DisplayFileList.
-            if (cable_list_data.display_files.display_mode != FTCircuit.DisplayFileList.DisplayMode.None)
+            if (cable_list_data._f2df5_.selection != FTCircuit.FlexListAttribs.CircuitSelection.this_circuit)
             {
-                if (cable_list_data.display_files.display_mode == FTCircuit.DisplayFileList.DisplayMode.All)
+                if (cable_list_data._f2df5_.selection == FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
                 {
                     WriteStartElem(_f4613_);
                     WriteStringAttribute(_f465f_, _f4660_);
@@ -584,7 +584,7 @@ namespace FTLib
                 }
                 else
                 {
-                    Ser_DisplayFileList(cable_list_data.display_files);
+                    Ser_DisplayFileList(cable_list_data._f2df5_);
                 }
             }
 
@@ -592,7 +592,7 @@ namespace FTLib
             WriteStartElem(_f461f_);
             if (cable_list_data.font_name != _init.font_name)
             {
-                XMLWriteAttribute(_f456a_, cable_list_data.font_name);
+                WriteStringAttribute(_f456a_, cable_list_data.font_name);
             }
 
             if (!FTCompare.IsEqual(cable_list_data.font_size, _init.font_size))
@@ -605,49 +605,49 @@ namespace FTLib
                 XMLWriteAttribute(_f4550_, cable_list_data.font_style);
             }
 
-            if (!FTCompare.IsEqual(cable_list_data.font_color, _init.font_color))
+            if (!FTCompare.ColorEqual(cable_list_data.fore_color, _init.fore_color))
             {
-                XMLWriteAttribute(_f4548_, cable_list_data.font_color);
+                XMLWriteAttribute(_f4548_, cable_list_data.fore_color);
             }
 
-            if (!FTCompare.IsZero(cable_list_data.row_spacing))
+            if (!FTCompare.IsZero(cable_list_data.leading_above))
             {
-                XMLWriteAttribute(_f46a8_, cable_list_data.row_spacing);
+                XMLWriteAttribute(_f46a8_, cable_list_data.leading_above);
             }
-            if (!FTCompare.IsZero(cable_list_data.column_spacing))
+            if (!FTCompare.IsZero(cable_list_data.leading_below))
             {
-                XMLWriteAttribute(_f46a9_, cable_list_data.column_spacing);
-            }
-
-            if (!FTCompare.IsEqual(cable_list_data.line_color, _init.line_color))
-            {
-                XMLWriteAttribute(_f454f_, cable_list_data.line_color);
+                XMLWriteAttribute(_f46a9_, cable_list_data.leading_below);
             }
 
-            if (!FTCompare.IsEqual(cable_list_data.header_bg_color, _init.header_bg_color))
+            if (!FTCompare.ColorEqual(cable_list_data.frame_color, _init.frame_color))
+            {
+                XMLWriteAttribute(_f454f_, cable_list_data.frame_color);
+            }
+
+            if (!FTCompare.ColorEqual(cable_list_data.header_bg_color, _init.header_bg_color))
             {
                 XMLWriteAttribute(_f4558_, cable_list_data.header_bg_color);
             }
 
-            if (!cable_list_data.toggle_method)
+            if (!cable_list_data.header_on)
             {
-                XMLWriteAttribute(_f46aa_, cable_list_data.toggle_method);
+                XMLWriteAttribute(_f46aa_, cable_list_data.header_on);
             }
 
-            if (cable_list_data.tail_space != _init.tail_space)
+            if (cable_list_data._f11f3_ != _init._f11f3_)
             {
-                XMLWriteAttribute(_f45e5_, cable_list_data.tail_space);
+                XMLWriteAttribute(_f45e5_, cable_list_data._f11f3_);
             }
 
-            if (cable_list_data.show_both_outside && cable_list_data.show_both_inside)
+            if (cable_list_data.header_visible && cable_list_data.show_in_cc_fg)
             {
                 WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
             }
-            else if (cable_list_data.show_both_outside)
+            else if (cable_list_data.header_visible)
             {
                 WriteStringAttribute(_f4521_, _f4525_);
             }
-            else if (cable_list_data.show_both_inside)
+            else if (cable_list_data.show_in_cc_fg)
             {
                 WriteStringAttribute(_f4521_, _f4528_);
             }
@@ -661,11 +661,11 @@ namespace FTLib
         /// 展開対象一覧を記録する
         /// </summary>
         /// <param name="display_file_list"> 取得する展開対象一覧情報 </param>
-        private void Ser_DisplayFileList(FTCircuit.DisplayFileList display_file_list)
+        private void Ser_DisplayFileList(FTCircuit.FlexListAttribs display_file_list)
         {
             // An empty selection writes no element, so an empty selective mode reads back like
             // None.
-            if (display_file_list.DisplayFileCount() > 0)
+            if (display_file_list.TitleCount() > 0)
             {
                 WriteStartElem(_f4613_);
                 // An exception while listing files is swallowed, but the outer element is still
@@ -674,11 +674,11 @@ namespace FTLib
                 try
                 {
                     int n = 0;
-                    List<long> ts = display_file_list.display_file_ids;
+                    List<long> ts = display_file_list.circuit_ids;
                     // This uses the same rule as the envelope: IDs are paired by position and
                     // written only when the counts match exactly.
-                    bool wdt = ts != null && ts.Count == display_file_list.display_files.Count;
-                    foreach (string dc in display_file_list.display_files)
+                    bool wdt = ts != null && ts.Count == display_file_list.titles.Count;
+                    foreach (string dc in display_file_list.titles)
                     {
                         WriteStartElem(_f4616_);
                         WriteStringAttribute(_f459d_, dc);
@@ -702,23 +702,23 @@ namespace FTLib
         /// </summary>
         /// <param name="connection_list_data"> 取得する接続一覧情報 </param>
         /// <param name="get_file_name"> 取得するファイル名 </param>
-        private void Ser_ConnectionListOutput(FTCircuit.ConnectionListData connection_list_data, string get_file_name)
+        private void Ser_ConnectionListOutput(FTCircuit.ConnectionList connection_list_data, string get_file_name)
         {
-            FTCircuit.ConnectionListData _init = new FTCircuit.ConnectionListData();
+            FTCircuit.ConnectionList _init = new FTCircuit.ConnectionList();
             WriteStartElem(_f459a_);
             WriteStringAttribute(_f4576_, get_file_name);
 
             if (!string.IsNullOrEmpty(connection_list_data.template))
             {
                 WriteStartElem(_f4615_);
-                XMLWriteAttribute(_f4614_, connection_list_data.template);
+                WriteStringAttribute(_f4614_, connection_list_data.template);
 
                 output.WriteEndElement();
             }
 
-            if (connection_list_data.display_files.display_mode != FTCircuit.DisplayFileList.DisplayMode.None)
+            if (connection_list_data._f2df6_.selection != FTCircuit.FlexListAttribs.CircuitSelection.this_circuit)
             {
-                if (connection_list_data.display_files.display_mode == FTCircuit.DisplayFileList.DisplayMode.All)
+                if (connection_list_data._f2df6_.selection == FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
                 {
                     WriteStartElem(_f4613_);
                     WriteStringAttribute(_f465f_, _f4660_);
@@ -727,7 +727,7 @@ namespace FTLib
                 }
                 else
                 {
-                    Ser_DisplayFileList(connection_list_data.display_files);
+                    Ser_DisplayFileList(connection_list_data._f2df6_);
                 }
             }
 
@@ -735,7 +735,7 @@ namespace FTLib
             WriteStartElem(_f461f_);
             if (connection_list_data.font_name != _init.font_name)
             {
-                XMLWriteAttribute(_f456a_, connection_list_data.font_name);
+                WriteStringAttribute(_f456a_, connection_list_data.font_name);
             }
             if (!FTCompare.IsEqual(connection_list_data.font_size, _init.font_size))
             {
@@ -745,43 +745,43 @@ namespace FTLib
             {
                 XMLWriteAttribute(_f4550_, connection_list_data.font_style);
             }
-            if (!FTCompare.IsEqual(connection_list_data.font_color, _init.font_color))
+            if (!FTCompare.ColorEqual(connection_list_data.fore_color, _init.fore_color))
             {
-                XMLWriteAttribute(_f4548_, connection_list_data.font_color);
+                XMLWriteAttribute(_f4548_, connection_list_data.fore_color);
             }
-            if (!FTCompare.IsZero(connection_list_data.row_spacing))
+            if (!FTCompare.IsZero(connection_list_data.leading_above))
             {
-                XMLWriteAttribute(_f46a8_, connection_list_data.row_spacing);
+                XMLWriteAttribute(_f46a8_, connection_list_data.leading_above);
             }
-            if (!FTCompare.IsZero(connection_list_data.column_spacing))
+            if (!FTCompare.IsZero(connection_list_data.leading_below))
             {
-                XMLWriteAttribute(_f46a9_, connection_list_data.column_spacing);
+                XMLWriteAttribute(_f46a9_, connection_list_data.leading_below);
             }
-            if (!FTCompare.IsEqual(connection_list_data.line_color, _init.line_color))
+            if (!FTCompare.ColorEqual(connection_list_data.frame_color, _init.frame_color))
             {
-                XMLWriteAttribute(_f454f_, connection_list_data.line_color);
+                XMLWriteAttribute(_f454f_, connection_list_data.frame_color);
             }
-            if (!FTCompare.IsEqual(connection_list_data.header_bg_color, _init.header_bg_color))
+            if (!FTCompare.ColorEqual(connection_list_data.header_bg_color, _init.header_bg_color))
             {
                 XMLWriteAttribute(_f4558_, connection_list_data.header_bg_color);
             }
-            if (!connection_list_data.toggle_method)
+            if (!connection_list_data.header_on)
             {
-                XMLWriteAttribute(_f46aa_, connection_list_data.toggle_method);
+                XMLWriteAttribute(_f46aa_, connection_list_data.header_on);
             }
-            if (connection_list_data.tail_space != _init.tail_space)
+            if (connection_list_data._f11f3_ != _init._f11f3_)
             {
-                XMLWriteAttribute(_f45e5_, connection_list_data.tail_space);
+                XMLWriteAttribute(_f45e5_, connection_list_data._f11f3_);
             }
-            if (connection_list_data.show_both_outside && connection_list_data.show_both_inside)
+            if (connection_list_data.header_visible && connection_list_data.show_in_cc_fg)
             {
                 WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
             }
-            else if (connection_list_data.show_both_outside)
+            else if (connection_list_data.header_visible)
             {
                 WriteStringAttribute(_f4521_, _f4525_);
             }
-            else if (connection_list_data.show_both_inside)
+            else if (connection_list_data.show_in_cc_fg)
             {
                 WriteStringAttribute(_f4521_, _f4528_);
             }
@@ -796,9 +796,9 @@ namespace FTLib
         /// </summary>
         /// <param name="switching_table_data"> 取得する切替table情報 </param>
         /// <param name="get_file_name"> 取得するファイル名 </param>
-        private void Ser_SwitchingTableOutput(FTCircuit.SwitchingTableData switching_table_data, string get_file_name)
+        private void Ser_SwitchingTableOutput(FTCircuit.SwitchingElementsTable switching_table_data, string get_file_name)
         {
-            FTCircuit.SwitchingTableData _init = new FTCircuit.SwitchingTableData();
+            FTCircuit.SwitchingElementsTable _init = new FTCircuit.SwitchingElementsTable();
             WriteStartElem(_f459a_);
             WriteStringAttribute(_f4576_, get_file_name);
 
@@ -806,7 +806,7 @@ namespace FTLib
             WriteStartElem(_f461f_);
             if (switching_table_data.font_name != _init.font_name)
             {
-                XMLWriteAttribute(_f456a_, switching_table_data.font_name);
+                WriteStringAttribute(_f456a_, switching_table_data.font_name);
             }
             if (!FTCompare.IsEqual(switching_table_data.font_size, _init.font_size))
             {
@@ -816,25 +816,25 @@ namespace FTLib
             {
                 XMLWriteAttribute(_f4550_, switching_table_data.font_style);
             }
-            if (!FTCompare.IsEqual(switching_table_data.font_color, _init.font_color))
+            if (!FTCompare.ColorEqual(switching_table_data.fore_color, _init.fore_color))
             {
-                XMLWriteAttribute(_f4548_, switching_table_data.font_color);
+                XMLWriteAttribute(_f4548_, switching_table_data.fore_color);
             }
-            // The line colour here is compared with Black instead of with _init.line_color.
+            // The line colour here is compared with Black instead of with _init.frame_color.
             // Switching tables have no spacing, toggle or tail-space settings.
-            if (!FTCompare.IsEqual(switching_table_data.line_color, Color.Black))
+            if (!FTCompare.ColorEqual(switching_table_data._f244_, Color.Black))
             {
-                XMLWriteAttribute(_f454f_, switching_table_data.line_color);
+                XMLWriteAttribute(_f454f_, switching_table_data._f244_);
             }
-            if (switching_table_data.show_both_outside && switching_table_data.show_both_inside)
+            if (switching_table_data.header_visible && switching_table_data.show_in_cc_fg)
             {
                 WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
             }
-            else if (switching_table_data.show_both_outside)
+            else if (switching_table_data.header_visible)
             {
                 WriteStringAttribute(_f4521_, _f4525_);
             }
-            else if (switching_table_data.show_both_inside)
+            else if (switching_table_data.show_in_cc_fg)
             {
                 WriteStringAttribute(_f4521_, _f4528_);
             }
@@ -849,18 +849,18 @@ namespace FTLib
         /// </summary>
         /// <param name="flex_list_data"> 取得するフレキ一覧情報 </param>
         /// <param name="flex_list_file_name"></param>
-        private void Ser_FlexListOutput(FTCircuit.FlexListData flex_list_data, string flex_list_file_name, string get_file_name)
+        private void Ser_FlexListOutput(FTCircuit.FlexList flex_list_data, string flex_list_file_name, string get_file_name)
         {
-            FTCircuit.FlexListData _init = new FTCircuit.FlexListData();
+            FTCircuit.FlexList _init = new FTCircuit.FlexList();
             WriteStartElem(_f459a_);
             WriteStringAttribute(_f4576_, get_file_name);
             // The flex list stores a second file name alongside get_file_name and has no
             // formatting element.
             WriteStringAttribute(_f4700_, flex_list_file_name);
 
-            if (flex_list_data.display_files.display_mode != FTCircuit.DisplayFileList.DisplayMode.None)
+            if (flex_list_data.flexList.selection != FTCircuit.FlexListAttribs.CircuitSelection.this_circuit)
             {
-                if (flex_list_data.display_files.display_mode == FTCircuit.DisplayFileList.DisplayMode.All)
+                if (flex_list_data.flexList.selection == FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
                 {
                     WriteStartElem(_f4613_);
                     WriteStringAttribute(_f465f_, _f4660_);
@@ -869,7 +869,7 @@ namespace FTLib
                 }
                 else
                 {
-                    Ser_DisplayFileList(flex_list_data.display_files);
+                    Ser_DisplayFileList(flex_list_data.flexList);
                 }
             }
 
@@ -882,9 +882,9 @@ namespace FTLib
         /// </summary>
         /// <param name="atatic_table_data"> 取得する固定端子情報 </param>
         /// <param name="atatic_table_file_name"></param>
-        private void Ser_AtaticTableOutput(FTCircuit.StaticTableData atatic_table_data, string atatic_table_file_name, string get_file_name)
+        private void Ser_AtaticTableOutput(FTCircuit.Table atatic_table_data, string atatic_table_file_name, string get_file_name)
         {
-            FTCircuit.StaticTableData _init = new FTCircuit.StaticTableData();
+            FTCircuit.Table _init = new FTCircuit.Table();
             WriteStartElem(_f459a_);
             WriteStringAttribute(_f4576_, get_file_name);
             // The static table stores only tail space and the combined show-both flags.
@@ -892,20 +892,20 @@ namespace FTLib
 
 #region formatting
             WriteStartElem(_f461f_);
-            if (atatic_table_data.tail_space != _init.tail_space)
+            if (atatic_table_data._f11f3_ != _init._f11f3_)
             {
-                XMLWriteAttribute(_f45e5_, atatic_table_data.tail_space);
+                XMLWriteAttribute(_f45e5_, atatic_table_data._f11f3_);
             }
 
-            if (atatic_table_data.show_both_outside && atatic_table_data.show_both_inside)
+            if (atatic_table_data.header_visible && atatic_table_data.show_in_cc_fg)
             {
                 WriteStringAttribute(_f4521_, _f4525_ + ", " + _f4528_);
             }
-            else if (atatic_table_data.show_both_outside)
+            else if (atatic_table_data.header_visible)
             {
                 WriteStringAttribute(_f4521_, _f4525_);
             }
-            else if (atatic_table_data.show_both_inside)
+            else if (atatic_table_data.show_in_cc_fg)
             {
                 WriteStringAttribute(_f4521_, _f4528_);
             }

@@ -98,8 +98,8 @@ namespace FTLib
             // Attributes that hold their default value (Symbols z-location, 0, an empty string,
             // scale 1, rotation 0, transparent colour) are left out. The reader must apply the
             // same defaults when an attribute is missing.
-            if (component.GraphProps._f355b_ != FTComponent.ComponentGraphics.ZLocation.Symbols) this.XMLWriteAttribute(_f4699_, component.GraphProps._f355b_);
-            if (component.GraphProps._f355c_ != 0) this.XMLWriteAttribute(_f46d3_, (int)component.GraphProps._f355c_);
+            if (component.GraphProps.z_location != FTComponent.ComponentGraphics.ZLocation.Symbols) this.XMLWriteAttribute(_f4699_, component.GraphProps.z_location);
+            if (component.GraphProps.z_order != 0) this.XMLWriteAttribute(_f46d3_, (int)component.GraphProps.z_order);
             if (component._f9c3_ > 0) this.XMLWriteAttribute(_f45b0_, component._f9c3_);
             if (!string.IsNullOrEmpty(component._f1ca5_)) this.WriteStringAttribute(_f45af_, component._f1ca5_);
             // Terminals are stored by ID only, as an array built in list order. An empty list
@@ -153,18 +153,18 @@ namespace FTLib
                     // Line data (_f31a1_, _f2f81_, _f31a2_) is written only when _f35b6_ is set.
                     // _f2f81_ is joined with "\n", so a line that itself contains "\n" splits into
                     // two lines when read back.
-                    if(component.GraphProps.text_box._f35b6_)
+                    if(component.GraphProps.text_box.IsDialogElement)
                     {
-                        this.XMLWriteAttribute(_f4620_, component.GraphProps.text_box._f35b6_);
+                        this.XMLWriteAttribute(_f4620_, component.GraphProps.text_box.IsDialogElement);
                         if (component.GraphProps.text_box.attributeIds != null && component.GraphProps.text_box.attributeIds.Length != 0) this.XMLWriteAttribute(_f4590_, component.GraphProps.text_box.attributeIds);
                         if (component.GraphProps.text_box.lines != null && component.GraphProps.text_box.lines.Length != 0) this.WriteStringAttribute(_f45e0_, string.Join("\n", component.GraphProps.text_box.lines));
                         if (component.GraphProps.text_box.attributeIdLists != null && component.GraphProps.text_box.attributeIdLists.Length != 0) this.XMLWriteAttribute(_f4738_, component.GraphProps.text_box.attributeIdLists);
                     }
                     // This is written unconditionally, even when the text box flag _f35b6_ is not
                     // set.
-                    this._f4944_(component.GraphProps.text_box.FrameStyle);
+                    this.WriteTextFrameStyle(component.GraphProps.text_box.FrameStyle);
                     if (!component.GraphProps.text_box._f359d_) this.XMLWriteAttribute(_f4689_, component.GraphProps.text_box._f359d_);
-                    if (component.GraphProps.text_box._f359e_) this.XMLWriteAttribute(_f468a_, component.GraphProps.text_box._f359e_);
+                    if (component.GraphProps.text_box.WordWrap) this.XMLWriteAttribute(_f468a_, component.GraphProps.text_box.WordWrap);
                     if (component._f388d_ > 0) this.XMLWriteAttribute(_f4705_, component._f388d_);
                 }
                 
@@ -184,29 +184,29 @@ namespace FTLib
                 else if (component.ObjType == FTObject.ObjectType._ec8_)
                 {
                     if(component.GraphProps.text_box != null && component.GraphProps.text_box.PartsListSettings != null)
-                        this._f4934_(component.GraphProps.text_box.PartsListSettings, _f4641_);
+                        this.Ser_EnvelopeExport(component.GraphProps.text_box.PartsListSettings, _f4641_);
                 }
                 else if (component.ObjType == FTObject.ObjectType.Table)
                 {
                     if(component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.TerminalAssignmentDiagram && component.GraphProps.text_box.TerminalAssignmentDiagram != null)
-                        this._f493a_(component.GraphProps.text_box.TerminalAssignmentDiagram, _f4642_);
+                        this.Ser_TermSelectOutput(component.GraphProps.text_box.TerminalAssignmentDiagram, _f4642_);
                     if(component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.CableMap && component.GraphProps.text_box.CableMap != null)
-                        this._f493b_(component.GraphProps.text_box.CableMap, _f4657_);
+                        this.Ser_CableSelectOutput(component.GraphProps.text_box.CableMap, _f4657_);
                     if (component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.CableList && component.GraphProps.text_box.CableList != null)
-                        this._f493c_(component.GraphProps.text_box.CableList, _f4658_);
+                        this.Ser_CableListOutput(component.GraphProps.text_box.CableList, _f4658_);
                     if (component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType._e188_ && component.GraphProps.text_box.ConnectionList != null)
-                        this._f493e_(component.GraphProps.text_box.ConnectionList, _f4659_);
+                        this.Ser_ConnectionListOutput(component.GraphProps.text_box.ConnectionList, _f4659_);
                     if (component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType._e187_ && component.GraphProps.text_box.ConnectionList != null)
-                        this._f493e_(component.GraphProps.text_box.ConnectionList, _f465a_);
+                        this.Ser_ConnectionListOutput(component.GraphProps.text_box.ConnectionList, _f465a_);
                     if (component.GraphProps.text_box != null && component.GraphProps.text_box.text_type == FTComponent.ComponentGraphics.FTTextBox.TextType.SwitchingElementsTable && component.GraphProps.text_box.SwitchingElementsTable != null)
-                        this._f493f_(component.GraphProps.text_box.SwitchingElementsTable, _f4643_);
+                        this.Ser_SwitchingTableOutput(component.GraphProps.text_box.SwitchingElementsTable, _f4643_);
                     // flext_list_map and static_table_map are dereferenced here without a null
                     // check. This branch therefore needs both maps whenever a table carries that
                     // kind of data.
-                    if (component.GraphProps.text_box != null && component.GraphProps.text_box._f35b9_ && component.GraphProps.text_box._f35ae_ != null && flext_list_map.ContainsKey(component))
-                        this._f4940_(component.GraphProps.text_box._f35ae_, flext_list_map[component], _f4701_);
+                    if (component.GraphProps.text_box != null && component.GraphProps.text_box.IsFlexList && component.GraphProps.text_box._f35ae_ != null && flext_list_map.ContainsKey(component))
+                        this.Ser_FlexListOutput(component.GraphProps.text_box._f35ae_, flext_list_map[component], _f4701_);
                     if (component.GraphProps.text_box != null && component.GraphProps.text_box._f35ba_ && component.GraphProps.text_box._f35ad_ != null && static_table_map.ContainsKey(component))
-                        this._f4941_(component.GraphProps.text_box._f35ad_, static_table_map[component], _f4708_);
+                        this.Ser_AtaticTableOutput(component.GraphProps.text_box._f35ad_, static_table_map[component], _f4708_);
                 }
 
                 // Written as a child element only when at least one flag differs from its default:
@@ -296,10 +296,10 @@ namespace FTLib
                                 else
                                     this.output.WriteAttributeString(_f4604_, "");
                             }
-                            if (!component._f340c_.inherited_loc)
+                            if (!component._f340c_.inherited_circ)
                             {
-                                if (!string.IsNullOrEmpty(component._f340c_.loc_id))
-                                    this.output.WriteAttributeString(_f4605_, component._f340c_.loc_id);
+                                if (!string.IsNullOrEmpty(component._f340c_.circ_id))
+                                    this.output.WriteAttributeString(_f4605_, component._f340c_.circ_id);
                                 else
                                     this.output.WriteAttributeString(_f4605_, "");
                             }
@@ -307,14 +307,14 @@ namespace FTLib
                                 this.output.WriteAttributeString(_f4606_, component._f340c_.cm_id);
                             // Here "\0" marks "unset", so only other values are written. A null
                             // value would pass this test and reach WriteAttributeString.
-                            if (component._f340c_._f38d9_ != "\0")
-                                this.output.WriteAttributeString(_f4609_, component._f340c_._f38d9_);
-                            if (component._f340c_._f38db_ != "\0")
-                                this.output.WriteAttributeString(_f460a_, component._f340c_._f38db_);
-                            if (!component._f340c_.inherited_circ)
+                            if (component._f340c_.cm_pre != "\0")
+                                this.output.WriteAttributeString(_f4609_, component._f340c_.cm_pre);
+                            if (component._f340c_.cm_post != "\0")
+                                this.output.WriteAttributeString(_f460a_, component._f340c_.cm_post);
+                            if (!component._f340c_.inherited_loc)
                             {
-                                if (!string.IsNullOrEmpty(component._f340c_.circ_id))
-                                    this.output.WriteAttributeString(_f4607_, component._f340c_.circ_id);
+                                if (!string.IsNullOrEmpty(component._f340c_.loc_id))
+                                    this.output.WriteAttributeString(_f4607_, component._f340c_.loc_id);
                                 else
                                     this.output.WriteAttributeString(_f4607_, "");
                             }
@@ -465,16 +465,16 @@ namespace FTLib
                         this.XMLWriteAttribute(_f45e0_, component.connlink._f2858_);
                         this.output.WriteEndElement();
                     }
-                    if (!component.connlink._f1251_)
+                    if (!component.connlink.visible)
                     {
                         this.output.WriteStartElement(_f46cf_);
-                        this.XMLWriteAttribute(_f45e0_, component.connlink._f1251_);
+                        this.XMLWriteAttribute(_f45e0_, component.connlink.visible);
                         this.output.WriteEndElement();
                     }
-                    if (component.connlink._f38fd_)
+                    if (component.connlink.show_level)
                     {
                         this.output.WriteStartElement(_f4726_);
-                        this.XMLWriteAttribute(_f45e0_, component.connlink._f38fd_);
+                        this.XMLWriteAttribute(_f45e0_, component.connlink.show_level);
                         this.output.WriteEndElement();
                     }
                     if (!string.IsNullOrEmpty(component.connlink.designation))
@@ -483,22 +483,22 @@ namespace FTLib
                         this.output.WriteAttributeString(_f45e0_, component.connlink.designation);
                         this.output.WriteEndElement();
                     }
-                    if (component.connlink._f3431_._f10db_ > 0)
+                    if (component.connlink.source.object_id > 0)
                     {
                         this.output.WriteStartElement(_f46c9_);
-                        this.output.WriteAttributeString(_f45d4_, component.connlink._f3431_._f342d_);
+                        this.output.WriteAttributeString(_f45d4_, component.connlink.source.pin);
                         this.output.WriteEndElement();
                     }
-                    if (component.connlink._f3432_._f10db_ > 0)
+                    if (component.connlink.destination.object_id > 0)
                     {
                         this.output.WriteStartElement(_f46ca_);
-                        this.output.WriteAttributeString(_f45d4_, component.connlink._f3432_._f342d_);
+                        this.output.WriteAttributeString(_f45d4_, component.connlink.destination.pin);
                         this.output.WriteEndElement();
                     }
-                    if (!string.IsNullOrEmpty(component.connlink._f1050_))
+                    if (!string.IsNullOrEmpty(component.connlink.label))
                     {
                         this.output.WriteStartElement(_f4650_);
-                        this.output.WriteAttributeString(_f45e0_, component.connlink._f1050_);
+                        this.output.WriteAttributeString(_f45e0_, component.connlink.label);
                         this.output.WriteEndElement();
                     }
                     // Level 1 is the default and is not written.
@@ -515,17 +515,17 @@ namespace FTLib
                     this.WriteStartElem(_f4651_);
                     if (component.TerminalStrip.terminals != null)
                     {
-                        foreach (FTComponent._c1b7_._c1b8_ t in component.TerminalStrip.terminals)
+                        foreach (FTComponent.Symbol.Terminal t in component.TerminalStrip.terminals)
                         {
                             this.output.WriteStartElement(_f464c_);
-                            if (!string.IsNullOrEmpty(t._fd3e_))
+                            if (!string.IsNullOrEmpty(t.name))
                             {
-                                this.WriteStringAttribute(_f45e0_, t._fd3e_);
+                                this.WriteStringAttribute(_f45e0_, t.name);
                             }
-                            if (t._fd30_ > 0) this.WriteStringAttribute(_f464d_, "O" + t._fd30_.ToString());
-                            if (!string.IsNullOrEmpty(t._f38ff_))
+                            if (t.terminal_id > 0) this.WriteStringAttribute(_f464d_, "O" + t.terminal_id.ToString());
+                            if (!string.IsNullOrEmpty(t.label))
                             {
-                                this.WriteStringAttribute(_f4612_, t._f38ff_);
+                                this.WriteStringAttribute(_f4612_, t.label);
                             }
                             this.output.WriteEndElement();
                         }
@@ -579,27 +579,27 @@ namespace FTLib
                     }
                     this.output.WriteEndElement();
                 }
-                if (component.ObjType == FTObject.ObjectType._e163_ && component.GraphProps._e163_ != null)
+                if (component.ObjType == FTObject.ObjectType._e163_ && component.GraphProps.circuit_item != null)
                 {
                     this.WriteStartElem(_f4656_);
                     // Colour is always written for this type, unlike the component colour above,
                     // which is left out when transparent.
-                    this.XMLWriteAttribute(_f4548_, component.GraphProps._e163_.color);
-                    if(!FTCompare.IsTransparent(component.GraphProps._e163_._f2dd5_))this.XMLWriteAttribute(_f4556_, component.GraphProps._e163_._f2dd5_);
-                    this.XMLWriteAttribute(_f455f_, component.GraphProps._e163_.start);
-                    this.XMLWriteAttribute(_f4560_, component.GraphProps._e163_.end);
-                    this.XMLWriteAttribute(_f454a_, component.GraphProps._e163_._f2dd6_);
-                    this.XMLWriteAttribute(_f4549_, component.GraphProps._e163_._f2ddb_);
-                    if (component.GraphProps._e163_._f2ddd_) this.XMLWriteAttribute(_f46fd_, component.GraphProps._e163_._f2ddd_);
-                    if (component.GraphProps._e163_._f2dd8_) this.XMLWriteAttribute(_f468b_, component.GraphProps._e163_._f2dd8_);
-                    if (component.GraphProps._e163_._f161_) this.XMLWriteAttribute(_f454b_, component.GraphProps._e163_._f161_);
-                    if (component.GraphProps._e163_._f2dde_) this.XMLWriteAttribute(_f454c_, component.GraphProps._e163_._f2dde_);
-                    if (!component.GraphProps._e163_._f13d4_) this.XMLWriteAttribute(_f454d_, component.GraphProps._e163_._f13d4_);
-                    if (!component.GraphProps._e163_._f2ddf_) this.XMLWriteAttribute(_f454e_, component.GraphProps._e163_._f2ddf_);
-                    if (!string.IsNullOrEmpty(component.GraphProps._e163_._f2dd9_)) this.WriteStringAttribute(_f4614_, component.GraphProps._e163_._f2dd9_);
-                    if(component.GraphProps._e163_.components != null && component.GraphProps._e163_.components.Count > 0)
+                    this.XMLWriteAttribute(_f4548_, component.GraphProps.circuit_item.color);
+                    if(!FTCompare.IsTransparent(component.GraphProps.circuit_item._f2dd5_))this.XMLWriteAttribute(_f4556_, component.GraphProps.circuit_item._f2dd5_);
+                    this.XMLWriteAttribute(_f455f_, component.GraphProps.circuit_item.start);
+                    this.XMLWriteAttribute(_f4560_, component.GraphProps.circuit_item.end);
+                    this.XMLWriteAttribute(_f454a_, component.GraphProps.circuit_item._f2dd6_);
+                    this.XMLWriteAttribute(_f4549_, component.GraphProps.circuit_item._f2ddb_);
+                    if (component.GraphProps.circuit_item._f2ddd_) this.XMLWriteAttribute(_f46fd_, component.GraphProps.circuit_item._f2ddd_);
+                    if (component.GraphProps.circuit_item._f2dd8_) this.XMLWriteAttribute(_f468b_, component.GraphProps.circuit_item._f2dd8_);
+                    if (component.GraphProps.circuit_item._f161_) this.XMLWriteAttribute(_f454b_, component.GraphProps.circuit_item._f161_);
+                    if (component.GraphProps.circuit_item._f2dde_) this.XMLWriteAttribute(_f454c_, component.GraphProps.circuit_item._f2dde_);
+                    if (!component.GraphProps.circuit_item._f13d4_) this.XMLWriteAttribute(_f454d_, component.GraphProps.circuit_item._f13d4_);
+                    if (!component.GraphProps.circuit_item._f2ddf_) this.XMLWriteAttribute(_f454e_, component.GraphProps.circuit_item._f2ddf_);
+                    if (!string.IsNullOrEmpty(component.GraphProps.circuit_item._f2dd9_)) this.WriteStringAttribute(_f4614_, component.GraphProps.circuit_item._f2dd9_);
+                    if(component.GraphProps.circuit_item.components != null && component.GraphProps.circuit_item.components.Count > 0)
                     {
-                        foreach(FTCircuit._c169_._c16a_ i in component.GraphProps._e163_.components)
+                        foreach(FTCircuit._c169_._c16a_ i in component.GraphProps.circuit_item.components)
                         {
                             this.WriteStartElem(_f4570_);
                             this.WriteStringAttribute(_f45e0_, i._f103f_);

@@ -878,13 +878,13 @@ namespace FTLib
             return true;
         }
 
-        private bool XMLWriteAttribute(string internal_name, _c1cf_._c1d0_._c1d1_.RepairMode value) {
+        private bool XMLWriteAttribute(string internal_name, RepairLists.RepairListSet.RepairList.RepairMode value) {
             try {
-                if (value == _c1cf_._c1d0_._c1d1_.RepairMode.None) {
+                if (value == RepairLists.RepairListSet.RepairList.RepairMode.None) {
                     output.WriteAttributeString(internal_name, _f4537_);
-                } else if (value == _c1cf_._c1d0_._c1d1_.RepairMode._e1c8_) {
+                } else if (value == RepairLists.RepairListSet.RepairList.RepairMode.Manual) {
                     output.WriteAttributeString(internal_name, _f47e0_);
-                } else if (value == _c1cf_._c1d0_._c1d1_.RepairMode._e1c9_) {
+                } else if (value == RepairLists.RepairListSet.RepairList.RepairMode.Automatic) {
                     output.WriteAttributeString(internal_name, _f47e1_);
                 }
             } catch {

@@ -85,7 +85,7 @@ namespace FTLib
             oDoc.Indent = true;
             try
             {
-                BIN_Collect bin_collect = new BIN_Collect();
+                BinaryRefMapper bin_collect = new BinaryRefMapper();
 
                 //Check to see if the file is read only.
                 FileStream fo = null;
@@ -154,30 +154,30 @@ namespace FTLib
                     int version = 2;
                     if (!frame_editor_mode)
                     {
-                        if (circuit.needs_version15)
+                        if (circuit._f3252_)
                             version = 15;
-                        else if (circuit.needs_version14)
+                        else if (circuit._f2e8e_)
                             version = 14;
-                        else if (circuit.needs_version13)
+                        else if (circuit._f2e8d_)
                             version = 13;
-                        else if (circuit.needs_version11)
+                        else if (circuit._f2e8c_)
                             version = 11;
-                        else if (circuit.needs_version10a || circuit.needs_version10b)
+                        else if (circuit.needs_version10a || circuit._f2e8b_)
                             version = 10;
-                        else if (circuit.needs_version9a || circuit.needs_version9b)
+                        else if (circuit.has_connection_points || circuit._f2e91_)
                             version = 9;
-                        else if (circuit.needs_version8a || circuit.needs_version8b || circuit.needs_version8c)
+                        else if (circuit._f2e88_ || circuit._f2e87_ || circuit.has_jump_points)
                             version = 8;
-                        else if (circuit.needs_version6)
+                        else if (circuit._f2e85_)
                             version = 6;
-                        else if (circuit.needs_version5)
+                        else if (circuit._f2e81_)
                             version = 5;
-                        else if (circuit.needs_version4)
+                        else if (circuit._f2e7c_)
                             version = 4;
-                        else if (circuit.needs_version3)
+                        else if (circuit._f2e7b_)
                             version = 3;
 
-                        int circuitVersion =circuit.RequiredVersion(format_version);
+                        int circuitVersion =circuit._f2e89_(_f12fb_);
                         if (circuitVersion > version)
                             version = circuitVersion;
                     }
@@ -189,11 +189,11 @@ namespace FTLib
                     if (!string.IsNullOrEmpty(file_version))
                         WriteStringAttribute(_f4597_, file_version);
                     if (!string.IsNullOrEmpty(SharedResources.StatusText))
-                        WriteStringAttribute(attr_compatibility, SharedResources.StatusText);
+                        WriteStringAttribute(_f4598_, SharedResources.StatusText);
                     if (SharedResources.SaveMode2)
-                        XMLWriteAttribute(attr_security_id, circuit.security_id);
+                        WriteDateTime(_f4724_, circuit._f2e29_);
 
-                    XMLCleanup(filename);
+                    WriteDatabaseID(filename);
                 }
                 try
                 {
@@ -202,7 +202,7 @@ namespace FTLib
                     if (compact_memory_mode)
                     {
                         WriteStartElem(_f459a_);
-                        XMLWriteAttribute(_f4576_, _f4583_);
+                        WriteStringAttribute(_f4576_, _f4583_);
                         try
                         {
                             // The preview is requested at 160 by 160 with 16 bits per pixel. The
@@ -211,14 +211,14 @@ namespace FTLib
                             Bitmap preview_bmp = circuit.GetBitmap(160, 160, 16);
                             if (preview_bmp != null && preview_bmp.Width > 0 && preview_bmp.Height > 0)
                             {
-                                byte[] preview_image_data = XMLRLEBinary.PrepareRLExBitmap(preview_bmp);
+                                byte[] preview_image_data = BitmapUtilities.GetBytes(preview_bmp);
                                 if (preview_image_data != null && preview_image_data.Length > 0)
                                 {
-                                    WriteStartElem(tag_bin_image);
+                                    WriteStartElem(_f467e_);
                                     XMLWriteAttribute(_f4554_, preview_bmp.Width);
                                     XMLWriteAttribute(_f4555_, preview_bmp.Height);
                                     if (SharedResources.GetBitsPerPixel(preview_bmp.PixelFormat) != 16)
-                                        XMLWriteAttribute(attr_bits_per_pixel, SharedResources.GetBitsPerPixel(preview_bmp.PixelFormat));
+                                        XMLWriteAttribute(_f4557_, SharedResources.GetBitsPerPixel(preview_bmp.PixelFormat));
 
                                     XMLWriteAttribute(_f4681_, preview_image_data.Length);
 
@@ -242,7 +242,7 @@ namespace FTLib
                                     {
                                         preview_bmp.Save(buffPng, ImageFormat.Png);
                                         var prevPng = buffPng.ToArray();
-                                        WriteStartElem(tag_png_image);
+                                        WriteStartElem(_f467f_);
                                         XMLWriteAttribute(_f4554_, preview_bmp.Width);
                                         XMLWriteAttribute(_f4555_, preview_bmp.Height);
                                         XMLWriteAttribute(_f4681_, prevPng.Length);
@@ -319,7 +319,7 @@ namespace FTLib
                             // Rewrites each background-image value inside text elements through
                             // ReplaceBackgroundImage. The original string on the template is not
                             // changed.
-                            xml = Regex.Replace(xml, "(?<pre>\\<text.*?background-image=\")(?<bin>.*?)\"", new MatchEvaluator(bin_collect.ReplaceBackgroundImage));
+                            xml = Regex.Replace(xml, "(?<pre>\\<text.*?background-image=\")(?<bin>.*?)\"", new MatchEvaluator(bin_collect.ReplaceBinaryRef));
                         }
                         XmlReader xreader = XmlReader.Create(new StringReader(xml));
                         // If the template XML cannot be parsed the template is left out and the
@@ -334,7 +334,7 @@ namespace FTLib
                 if (!frame_editor_mode)
                 {
                     WriteStartElem(_f459a_);
-                    XMLWriteAttribute(_f4576_, section_properties);
+                    WriteStringAttribute(_f4576_, _f461f_);
                     if (!string.IsNullOrEmpty(circuit.author))
                         XMLWriteAttribute(attr_author, circuit.author);
                     if (!string.IsNullOrEmpty(circuit.company))
@@ -371,50 +371,50 @@ namespace FTLib
                             XMLWriteAttribute(_f45ee_, Externalize(circuit.linked_file, relative_path != null ? relative_path : Path.GetDirectoryName(circuit.file_name)));
                             output.WriteEndElement();
                         }
-                        if (circuit.page_size.width > 0 && circuit.page_size.height > 0)
+                        if (circuit._f2624_.width > 0 && circuit._f2624_.height > 0)
                         {
                             WriteStartElem(tag_page_size);
-                            XMLWriteAttribute(_f4554_, circuit.page_size.width);
-                            XMLWriteAttribute(_f4555_, circuit.page_size.height);
-                            XMLWriteAttribute(_f4685_, circuit.page_size.unit);
-                            if (circuit.page_size.landscape)
-                                XMLWriteAttribute(_f4688_, circuit.page_size.landscape);
-                            if (!circuit.page_size.fit_to_page)
-                                XMLWriteAttribute(attr_fit_to_page, circuit.page_size.fit_to_page);
+                            XMLWriteAttribute(_f4554_, circuit._f2624_.width);
+                            XMLWriteAttribute(_f4555_, circuit._f2624_.height);
+                            XMLWriteAttribute(_f4685_, circuit._f2624_.unit);
+                            if (circuit._f2624_.landscape)
+                                XMLWriteAttribute(_f4688_, circuit._f2624_.landscape);
+                            if (!circuit._f2624_.fit_to_page)
+                                XMLWriteAttribute(attr_fit_to_page, circuit._f2624_.fit_to_page);
                             output.WriteEndElement();
                         }
-                        if (!FTCompare.IsZero(circuit.margins.left) || !FTCompare.IsZero(circuit.margins.top) ||
-                            !FTCompare.IsZero(circuit.margins.right) || !FTCompare.IsZero(circuit.margins.bottom))
+                        if (!FTCompare.IsZero(circuit._f2d12_.left) || !FTCompare.IsZero(circuit._f2d12_.top) ||
+                            !FTCompare.IsZero(circuit._f2d12_.right) || !FTCompare.IsZero(circuit._f2d12_.bottom))
                         {
                             WriteStartElem(_f46eb_);
-                            XMLWriteAttribute(_f4523_, circuit.margins.left);
-                            XMLWriteAttribute(_f4526_, circuit.margins.top);
-                            XMLWriteAttribute(_f4525_, circuit.margins.right);
-                            XMLWriteAttribute(_f4528_, circuit.margins.bottom);
-                            XMLWriteAttribute(_f4685_, circuit.margins.unit);
+                            XMLWriteAttribute(_f4523_, circuit._f2d12_.left);
+                            XMLWriteAttribute(_f4526_, circuit._f2d12_.top);
+                            XMLWriteAttribute(_f4525_, circuit._f2d12_.right);
+                            XMLWriteAttribute(_f4528_, circuit._f2d12_.bottom);
+                            XMLWriteAttribute(_f4685_, circuit._f2d12_.unit);
                             output.WriteEndElement();
                         }
                         //Drawing unit scale
-                        WriteStartElem(tag_scale);
+                        WriteStartElem(_f46ac_);
                         // The scale is stored as 1.5 times pixels_per_unit, converted to
                         // scale_unit. The comment written after it states the same factor for
                         // readers of the file.
-                        XMLWriteAttribute(attr_scale, FTConvert.ToUnit(1.5 * circuit.pixels_per_unit, circuit.scale_unit));
-                        XMLWriteAttribute(_f4685_, circuit.scale_unit);
-                        if (circuit.scale_inherited)
+                        XMLWriteAttribute(_f46ae_, FTConvert.mm2Length(1.5 * circuit._fea7_, circuit._f2e3d_));
+                        XMLWriteAttribute(_f4685_, circuit._f2e3d_);
+                        if (circuit._f2e3e_)
                             XMLWriteAttribute(_f4626_, true);
                         output.WriteEndElement();
-                        output.WriteComment(string.Format(number_format, "Unit conversion: 1 = {0} M = {1} mm = {2} in", 0.25 / (1.5 * circuit.pixels_per_unit), 0.25, 0.0098425197));
+                        output.WriteComment(string.Format(number_format, "Unit conversion: 1 = {0} M = {1} mm = {2} in", 0.25 / (1.5 * circuit._fea7_), 0.25, 0.0098425197));
 
                         // The view element is written only when some setting differs from its
                         // default, and inside it only the non-default attributes are written.
-                        if (circuit.default_view != 0 || circuit.show_grid || circuit.snap_to_grid ||
+                        if (circuit._f2e2c_ != 0 || circuit.show_grid || circuit.snap_to_grid ||
                             circuit.numbering_mode != FTCircuit.NumberingMode.Individual ||
                             circuit.label_mode != 0 || circuit.wire_style != 0 ||
                             !circuit.show_junctions || !circuit.show_border)
                         {
-                            WriteStartElem(tag_view);
-                            if (circuit.default_view == FTCircuit.DefaultView.PartsList)
+                            WriteStartElem(_f4667_);
+                            if (circuit._f2e2c_ == FTCircuit.DefaultView.PartsList)
                                 WriteStringAttribute(_f4668_, _f4645_);
 
                             if (circuit.show_grid)
@@ -461,34 +461,34 @@ namespace FTLib
                             // PageDivisionData. A failure here is ignored so the rest of the
                             // settings are still written.
                             if (!save_selection_flag && !skip_page_division &&
-                                circuit.page_division != null &&
-                                !FTCompare.IsEqual(circuit.page_division, new PageDivisionData()))
+                                circuit._f2e2e_ != null &&
+                                !FTCompare.IsEqual(circuit._f2e2e_, new PageDivisionData()))
 
                             {
                                 WriteStartElem(_f461a_);
 
-                                if (circuit.page_division.horizontal_labels != null)
-                                    XMLWriteAttribute(attr_horizontal, circuit.page_division.horizontal_labels);
-                                if (circuit.page_division.vertical_labels != null)
-                                    XMLWriteAttribute(attr_vertical, circuit.page_division.vertical_labels);
+                                if (circuit._f2e2e_.horizontal_labels != null)
+                                    XMLWriteAttribute(attr_horizontal, circuit._f2e2e_.horizontal_labels);
+                                if (circuit._f2e2e_.vertical_labels != null)
+                                    XMLWriteAttribute(attr_vertical, circuit._f2e2e_.vertical_labels);
 
-                                if (circuit.page_division.source == PageDivisionData.DivisionSource.Inherit)
+                                if (circuit._f2e2e_.source == PageDivisionData.DivisionSource.Inherit)
                                     XMLWriteAttribute(_f4626_, true);
-                                else if (circuit.page_division.source == PageDivisionData.DivisionSource.CurrentPaths)
+                                else if (circuit._f2e2e_.source == PageDivisionData.DivisionSource.CurrentPaths)
                                     XMLWriteAttribute(string_inherit_from_current_paths, true);
 
-                                if (circuit.page_division.count != new PageDivisionData().count)
-                                    XMLWriteAttribute(_f4617_, circuit.page_division.count);
-                                if (circuit.page_division.horizontal_text != null)
+                                if (circuit._f2e2e_.count != new PageDivisionData().count)
+                                    XMLWriteAttribute(_f4617_, circuit._f2e2e_.count);
+                                if (circuit._f2e2e_.horizontal_text != null)
                                 {
                                     WriteStartElem(tag_horizontal);
-                                    WritePCData(attr_data, circuit.page_division.horizontal_text);
+                                    WritePCData(attr_data, circuit._f2e2e_.horizontal_text);
                                     output.WriteEndElement();
                                 }
-                                if (circuit.page_division.vertical_text != null)
+                                if (circuit._f2e2e_.vertical_text != null)
                                 {
                                     WriteStartElem(tag_vertical);
-                                    WritePCData(attr_data, circuit.page_division.vertical_text);
+                                    WritePCData(attr_data, circuit._f2e2e_.vertical_text);
                                     output.WriteEndElement();
                                 }
                                 output.WriteEndElement();
@@ -525,7 +525,7 @@ namespace FTLib
                         }
                         if (circuit.UserAttributes != null)
                         {
-                            WriteStartElem(tag_user_attributes);
+                            WriteStartElem(_f45fb_);
                             foreach (FTComponent.ComponentAttribute attribute in circuit.UserAttributes)
                             {
                                 // Inherited attributes are left out only when the template is
@@ -540,14 +540,14 @@ namespace FTLib
                     // Closes the properties section opened above the drawing settings.
                     output.WriteEndElement();
 
-                    WriteTableAttributes(circuit.PartsListSettings, _f4645_); //pass default table title
+                    Ser_EnvelopeExport(circuit.PartsListSettings, _f4645_); //pass default table title
                 }
 
                 //Write binaries if there is at least one
                 if (bin_count > 0)
                 {
                     WriteStartElem(_f459a_);
-                    XMLWriteAttribute(_f4576_, section_binaries);
+                    XMLWriteAttribute(_f4576_, _f467c_);
 
                     // Keys added as case variants share an id with an earlier key, so the same id
                     // can be written more than once if both files exist.
@@ -560,8 +560,8 @@ namespace FTLib
                                 byte[] bin_data = System.IO.File.ReadAllBytes(bin_file);
                                 if (bin_data.Length > 0)
                                 {
-                                    WriteStartElem(tag_bin_image);
-                                    XMLWriteAttribute(_f45cf_, bin_prefix + bin_collect.bin_ref[bin_file].ToString());
+                                    WriteStartElem(_f467e_);
+                                    XMLWriteAttribute(_f45cf_, _f4680_ + bin_collect.bin_ref[bin_file].ToString());
                                     XMLWriteAttribute(_f4681_, bin_data.Length);
 
                                     if (!is_compressed || !output_binary_as_hex)
@@ -586,7 +586,7 @@ namespace FTLib
                     if (!frame_editor_mode)
                     {
                         WriteStartElem(_f459a_);
-                    XMLWriteAttribute(_f4576_, _f458d_);
+                    WriteStringAttribute(_f4576_, _f458d_);
                     // Wires without connectors get no symbol. The sym ids created here are later
                     // matched to components through symbol_idents.
                     int i = 0;
@@ -628,10 +628,10 @@ namespace FTLib
                                 {
                                     previous_graphics = el.GraphProps;
                                     el.GraphProps = previous_graphics.Clone(true, false);
-                                    foreach (FTComponent.ComponentGraphics.ComponentLayer layer in el.GraphProps.Layers)
+                                    foreach (FTComponent.ComponentGraphics._c1a8_ layer in el.GraphProps.Layers)
                                     {
-                                        if (layer.connectors != null)
-                                            foreach (FTConnector conn in layer.connectors)
+                                        if (layer._f36d1_ != null)
+                                            foreach (FTConnector conn in layer._f36d1_)
                                             {
                                                 if (conn.is_relative)
                                                 {
@@ -648,7 +648,7 @@ namespace FTLib
                                     }
                                 }
 
-                                foreach (FTComponent.ComponentGraphics.ComponentLayer layer in el.GraphProps.Layers)
+                                foreach (FTComponent.ComponentGraphics._c1a8_ layer in el.GraphProps.Layers)
                                 {
                                     WritePictureLayer(only_symbol_graphics, save_selection_flag, bin_collect.bin_ref, layer_refs, layer);
                                 }
@@ -876,7 +876,7 @@ namespace FTLib
                                 WriteDrawingLayers(circuit.DrawingLayers);
 
                             WriteStartElem(_f459a_);
-                            XMLWriteAttribute(_f4576_, _f4591_);
+                            WriteStringAttribute(_f4576_, _f4591_);
                             i = 0;
                             // The counter i is reused here, but only components with no
                             // GroupParent are written directly.
@@ -894,9 +894,9 @@ namespace FTLib
                             // a line with at least one point.
                             foreach (FTComponent el in circuit.Components)
                                 if (el.GraphProps.Layers.Length > 0)
-                                    foreach (FTComponent.ComponentGraphics.ComponentLayer layer in el.GraphProps.Layers)
-                                        if (layer.connectors != null)
-                                            foreach (FTConnector conn in layer.connectors)
+                                    foreach (FTComponent.ComponentGraphics._c1a8_ layer in el.GraphProps.Layers)
+                                        if (layer._f36d1_ != null)
+                                            foreach (FTConnector conn in layer._f36d1_)
                                                 if (conn.connection != null && conn.line!=null &&
                                                     conn.line.GraphProps.point != null && conn.line.GraphProps.point.Count > 0)
                                                     XMLWriteCircuit(conn, save_selection_flag);
@@ -960,13 +960,13 @@ namespace FTLib
                         bool match = true;
                         // file_time is taken from the file after it is closed, so later checks can
                         // compare it with the file on disk.
-                        circuit.file_time = fileupdate.ToFileTime();
+                        circuit._f1de0_ = fileupdate.ToFileTime();
 
                         //Read the file back to verify that it was written completely
                         if (compact_memory_mode && SharedResources.VerifyFileWrite) {
                             try
                             {
-                                byte[] streamBuff = ReadFileBytes(filename, circuit.password);
+                                byte[] streamBuff = _f4779_(filename, circuit.password);
                                 // The read-back fails if the result is null, shorter than 100
                                 // bytes, or does not end with '>', which catches truncated writes.
                                 if (streamBuff == null || streamBuff.Length < 100 || streamBuff[streamBuff.Length-1] != '>')

@@ -340,10 +340,10 @@ namespace FTLib
 				output.WriteAttributeString(_f45ee_, tree.text);
 				if (!_f475d_)
 				{
-					if (tree._f2e39_ != FTTreeNode._f1c66_.NONE || !tree._f2e3a_)
+					if (tree._f2e39_ != FTCircuit._f2e38_.None || !tree._f2e3a_)
 					{
 						WriteStartElem(_f4667_);
-						if (tree._f2e39_ != FTTreeNode._f1c66_.NONE)
+						if (tree._f2e39_ != FTCircuit._f2e38_.None)
 						{
 							XMLWriteAttribute(_f4722_, tree._f2e39_);
 						}
@@ -742,7 +742,7 @@ namespace FTLib
 					{
 						try
 						{
-							ValdeVan.FluidTools.FlexList.Base._f4260_.StaticPosNoSerializer staticPosNoSerializer = new ValdeVan.FluidTools.FlexList.Base._f4260_.StaticPosNoSerializer();
+							ValdeVan.FluidTools.FlexList.Base.PositionNumbers.StaticPosNoSerializer staticPosNoSerializer = new ValdeVan.FluidTools.FlexList.Base.PositionNumbers.StaticPosNoSerializer();
 							staticPosNoSerializer.WriteTo(prj._f4260_, output);
 						}
 						catch

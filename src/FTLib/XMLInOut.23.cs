@@ -641,27 +641,27 @@ namespace FTLib
                                                 ExportConfiguration ec = new ExportConfiguration(s_marker);
                                                 ec.aspect = ReadBoolAttribute(_f46af_, ec.aspect);
                                                 ec.height = ReadIntegerAttribute(_f46b0_, ec.height);
-                                                ec.v_margin = read_attribute(_f46b2_, ec.v_margin);
-                                                ec.h_margin = read_attribute(_f46b3_, ec.h_margin);
-                                                ec.vm_margin = read_attribute(_f46b4_, ec.vm_margin);
-                                                ec.hm_margin = read_attribute(_f46b5_, ec.hm_margin);
-                                                ec.vl_margin = read_attribute(_f46b6_, ec.vl_margin);
-                                                ec.v_margin_top = read_attribute(_f4715_, ec.v_margin_top);
-                                                ec.hl_margin = read_attribute(_f46b7_, ec.hl_margin);
-                                                ec.vr_margin = read_attribute(_f46b8_, ec.vr_margin);
-                                                ec.hr_margin = read_attribute(_f46b9_, ec.hr_margin);
-                                                ec.form = read_attribute(_f46ba_, ec.form);
+                                                ec.scale_percent = ReadBoolAttribute(_f46b2_, ec.scale_percent);
+                                                ec.scale_pixel = ReadBoolAttribute(_f46b3_, ec.scale_pixel);
+                                                ec.scale_mm = ReadBoolAttribute(_f46b4_, ec.scale_mm);
+                                                ec.strain_line_caps = ReadBoolAttribute(_f46b5_, ec.strain_line_caps);
+                                                ec.strain_text = ReadBoolAttribute(_f46b6_, ec.strain_text);
+                                                ec.abs_font_size = ReadBoolAttribute(_f4715_, ec.abs_font_size);
+                                                ec.round_line_ends = ReadBoolAttribute(_f46b7_, ec.round_line_ends);
+                                                ec.override_text_settings = ReadBoolAttribute(_f46b8_, ec.override_text_settings);
+                                                ec.override_line_settings = ReadBoolAttribute(_f46b9_, ec.override_line_settings);
+                                                ec.short_connector_pins = ReadBoolAttribute(_f46ba_, ec.short_connector_pins);
                                                 ec.transparent = ReadBoolAttribute(_f46bb_, ec.transparent);
-                                                ec.thickness = ReadDoubleAttribute(_f4547_, ec.thickness);
+                                                ec.joint = ReadDoubleAttribute(_f4547_, ec.joint);
                                                 ec.width = ReadIntegerAttribute(_f46b1_, ec.width);
-                                                ec.column = ReadIntegerAttribute(_f4588_, ec.column);
-                                                ec.row = ReadIntegerAttribute(_f4589_, ec.row);
-                                                ec.area_left = ReadIntegerAttribute(_f46bc_, ec.area_left);
-                                                ec.area_top = ReadIntegerAttribute(_f46bd_, ec.area_top);
-                                                ec.area_right = ReadIntegerAttribute(_f46be_, ec.area_right);
-                                                ec.area_bottom = ReadIntegerAttribute(_f46bf_, ec.area_bottom);
+                                                ec.scale_x = ReadIntegerAttribute(_f4588_, ec.scale_x);
+                                                ec.scale_y = ReadIntegerAttribute(_f4589_, ec.scale_y);
+                                                ec.pixel_width = ReadIntegerAttribute(_f46bc_, ec.pixel_width);
+                                                ec.pixel_height = ReadIntegerAttribute(_f46bd_, ec.pixel_height);
+                                                ec.mm_width = ReadIntegerAttribute(_f46be_, ec.mm_width);
+                                                ec.mm_height = ReadIntegerAttribute(_f46bf_, ec.mm_height);
                                                 ec.res = ReadIntegerAttribute(_f46c0_, ec.res);
-                                                ec.fit = ReadIntegerAttribute(_f4557_, ec.fit);
+                                                ec.color_depth = ReadIntegerAttribute(_f4557_, ec.color_depth);
                                                 ec.color = ReadColorAttribute(_f4548_, ec.color);
                                                 ec.export_con_d = ReadBoolAttribute(_f46c2_, ec.export_con_d);
                                                 ec.export_con_e = ReadBoolAttribute(_f46c3_, ec.export_con_e);
@@ -670,7 +670,7 @@ namespace FTLib
                                                 ec.export_con_h = ReadBoolAttribute(_f46c5_, ec.export_con_h);
                                                 ec.export_con_m = ReadBoolAttribute(_f46c6_, ec.export_con_m);
                                                 ec.export_con_el = ReadBoolAttribute(_f46c7_, ec.export_con_el);
-                                                ec.export_con_sl = read_attribute(_f46c8_, ec.export_con_sl);
+                                                ec.smart_text_placement = ReadBoolAttribute(_f46c8_, ec.smart_text_placement);
                                                 // The font is set only when a family name is
                                                 // present. Otherwise ec.font keeps its constructor
                                                 // value.

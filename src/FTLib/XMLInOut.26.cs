@@ -152,7 +152,7 @@ namespace FTLib
                         {
                             // Before rendering, each text box flagged for it shows its alternative
                             // text. A failure here is ignored so the preview is still drawn.
-                            bool useAltText = component.GraphProps.text_box != null && component.GraphProps.text_box._f35b7_ && component.GraphProps.text_box.variableLines != null;
+                            bool useAltText = component.GraphProps.text_box != null && component.GraphProps.text_box.IsPartsList && component.GraphProps.text_box.variableLines != null;
                             if (useAltText)
                             {
                                 component.GraphProps.text_box.lines = component.GraphProps.text_box.variableLines;

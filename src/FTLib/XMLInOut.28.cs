@@ -770,7 +770,7 @@ namespace FTLib
             x.input = XmlReader.Create(content);
             // The parsed circuit then takes over the file name, template, component API version
             // and ID of the circuit passed in. The passed-in circuit's Components are cleared.
-            FTCircuit tmp_circ2 = x.readIn(null, filename, null, false, null);
+            FTCircuit tmp_circ2 = x.Import_FT2(null, filename, null, false, null);
             tmp_circ2.file_name = tmp_circ.file_name;
             tmp_circ2.template = tmp_circ.template;
             tmp_circ2._container._component_APIVersion = tmp_circ._container._component_APIVersion;
@@ -814,7 +814,7 @@ namespace FTLib
                 {
                     // A known binary name becomes BinaryRef followed by its index, for example
                     // index 3 gives BinaryRef + "3". An unknown name is written back unchanged.
-                    return m.Groups["pre"].Value + XMLInOut.BinaryRef
+                    return m.Groups["pre"].Value + XMLInOut._f4680_
                         + bin_ref[binName].ToString() + "\"";
                 }
                 return m.Groups["pre"].Value + binName + "\"";

@@ -529,7 +529,7 @@ namespace FTLib
             }
             else if (value == _f472e_)
             {
-                return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Hexagon);
+                return (FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle._e18a_);
             }
             else if (value == _f472f_)
             {

@@ -129,17 +129,17 @@ namespace FTLib
             return default_value;
         }
 
-        private _c1cf_._c1d0_._c1d1_.RepairMode _f47e2_(string internal_name, _c1cf_._c1d0_._c1d1_.RepairMode default_value)
+        private RepairLists.RepairListSet.RepairList.RepairMode _f47e2_(string internal_name, RepairLists.RepairListSet.RepairList.RepairMode default_value)
         {
             string value = input.GetAttribute(internal_name);
             if (value != null)
             {
                 if (value == _f4537_)
-                    return _c1cf_._c1d0_._c1d1_.RepairMode.None;
+                    return RepairLists.RepairListSet.RepairList.RepairMode.None;
                 else if (value == _f47e0_)
-                    return _c1cf_._c1d0_._c1d1_.RepairMode._e1c8_;
+                    return RepairLists.RepairListSet.RepairList.RepairMode.Manual;
                 else if (value == _f47e1_)
-                    return _c1cf_._c1d0_._c1d1_.RepairMode._e1c9_;
+                    return RepairLists.RepairListSet.RepairList.RepairMode.Automatic;
             }
             return default_value;
         }

@@ -43,9 +43,9 @@ namespace FTLib
                         string behaviour = ReadString(_f4605_, null);
                         // Same rule as the function value: a missing attribute sets the flag, an
                         // empty one clears it without overwriting.
-                        component._f340c_.inherited_loc = behaviour == null;
+                        component._f340c_.inherited_circ = behaviour == null;
                         if (behaviour != null && behaviour.Length > 0)
-                            component._f340c_.loc_id = behaviour;
+                            component._f340c_.circ_id = behaviour;
                         string termId = ReadString(_f4606_, "");
                         if (termId != null && termId.Length > 0)
                             component._f340c_.cm_id = termId;
@@ -53,16 +53,16 @@ namespace FTLib
                         // an empty attribute still overwrites what was there.
                         string product = ReadString(_f4609_, null);
                         if (product != null)
-                            component._f340c_._f38d9_ = product;
+                            component._f340c_.cm_pre = product;
                         string symbol = ReadString(_f460a_, null);
                         if (symbol != null)
-                            component._f340c_._f38db_ = symbol;
+                            component._f340c_.cm_post = symbol;
                         string termKey = ReadString(_f4607_, null);
                         // Same absent-versus-empty rule as the function and behaviour values
                         // above.
-                        component._f340c_.inherited_circ = termKey == null;
+                        component._f340c_.inherited_loc = termKey == null;
                         if (termKey != null && termKey.Length > 0)
-                            component._f340c_.circ_id = termKey;
+                            component._f340c_.loc_id = termKey;
                         FTComponent.DesignatingSystem ds = ReadCompDesignatingSystem(_f4608_, FTComponent.DesignatingSystem.Standard);
                         component._f340c_.designating_system = ds;
                         string beta = ReadString(_f45ac_, "");
@@ -93,17 +93,17 @@ namespace FTLib
                         // Ignored unless the component is of this type with its attached object
                         // present; the following elements keep the same rule.
                         if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
-                            component.connlink._f1050_ = ReadString(_f45e0_, "");
+                            component.connlink.label = ReadString(_f45e0_, "");
                     }
                     else if (input.Name == _f46c9_)
                     {
                         if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
-                            component.connlink._f3431_._f342d_ = ReadString(_f45d4_, "");
+                            component.connlink.source.pin = ReadString(_f45d4_, "");
                     }
                     else if (input.Name == _f46ca_)
                     {
                         if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
-                            component.connlink._f3432_._f342d_ = ReadString(_f45d4_, "");
+                            component.connlink.destination.pin = ReadString(_f45d4_, "");
                     }
                     else if (input.Name == _f46cd_)
                     {
@@ -113,12 +113,12 @@ namespace FTLib
                     else if (input.Name == _f46cf_)
                     {
                         if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
-                            component.connlink._f1251_ = ReadBoolAttribute(_f45e0_, true);
+                            component.connlink.visible = ReadBoolAttribute(_f45e0_, true);
                     }
                     else if (input.Name == _f4726_)
                     {
                         if (component.ObjType == FTObject.ObjectType.connlink && component.connlink != null)
-                            component.connlink._f38fd_ = ReadBoolAttribute(_f45e0_, false);
+                            component.connlink.show_level = ReadBoolAttribute(_f45e0_, false);
                     }
                     else if (input.Name == _f4581_)
                     {

@@ -283,8 +283,8 @@ namespace FTLib
                 if (ReadBoolAttribute(_f4630_, false))
                     _f48f4_.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
                 _f48f4_.GraphProps.color = ReadColorAttribute(_f4548_, Color.Transparent);
-                _f48f4_.GraphProps._f355b_ = ReadCompZLocation(_f4699_, FTComponent.ComponentGraphics.ZLocation.Symbols);
-                _f48f4_.GraphProps._f355c_ = (FTComponent.ComponentGraphics._f3551_)ReadIntegerAttribute(_f46d3_, 0);
+                _f48f4_.GraphProps.z_location = ReadCompZLocation(_f4699_, FTComponent.ComponentGraphics.ZLocation.Symbols);
+                _f48f4_.GraphProps.z_order = (FTComponent.ComponentGraphics._f3551_)ReadIntegerAttribute(_f46d3_, 0);
                 var _pb_r_s_id = ReadLongAttribute(_f45b2_, 0);
                 // This is keyed by component ID. Dictionary.Add throws if the same ID is added
                 // twice.
@@ -315,7 +315,7 @@ namespace FTLib
 
                 // The parameter set is fetched before the model name is known. It is fetched again
                 // below only if this first call returned null.
-                par = _f12fb_._f3d23_(_f48f4_);
+                par = _f12fb_.GetClass(_f48f4_);
                 var _my_mo_name = ReadString(_f45d2_, "");
                 try
                 {
@@ -343,7 +343,7 @@ namespace FTLib
                 {
                     _f48f4_._f3406_.MoName = _my_mo_name;
                     if (par == null)
-                        par = _f12fb_._f3d23_(_f48f4_);
+                        par = _f12fb_.GetClass(_f48f4_);
                     // _f4838_ runs while the type is still the one taken from the element name.
                     // The type is then replaced by the one derived from the model name.
                     _f4838_(_f48f4_);
@@ -527,11 +527,11 @@ namespace FTLib
                                         // not split into exactly two parts, including values that
                                         // contain a colon, are ignored. The first entry matching
                                         // this connector wins.
-                                        while ((con_text = par._f2554_(_f45f5_, i++)) != null)//cross-connections
+                                        while ((con_text = par.GetSlotString(_f45f5_, i++)) != null)//cross-connections
                                         {
                                             var con_text_a = con_text.Split(new char[] { ':' });
                                             if (con_text_a.Length == 2)
-                                                if (_f48f4_._f397b_(con_text_a[0]) == ccp)
+                                                if (_f48f4_.FindConnectorByIdent(con_text_a[0]) == ccp)
                                                 {
                                                     if (ccp._f39a5_ == null)
                                                         ccp._f39a5_ = new FTConnector._c1c0_();
@@ -540,11 +540,11 @@ namespace FTLib
                                                 }
                                         }
                                         i = 0;
-                                        while ((con_text = par._f2554_(_f45f7_, i++)) != null)//descriptions
+                                        while ((con_text = par.GetSlotString(_f45f7_, i++)) != null)//descriptions
                                         {
                                             var con_text_a = con_text.Split(new char[] { ':' });
                                             if (con_text_a.Length == 2)
-                                                if (_f48f4_._f397b_(con_text_a[0]) == ccp)
+                                                if (_f48f4_.FindConnectorByIdent(con_text_a[0]) == ccp)
                                                 {
                                                     if (ccp._f39a5_ == null)
                                                         ccp._f39a5_ = new FTConnector._c1c0_();
@@ -553,11 +553,11 @@ namespace FTLib
                                                 }
                                         }
                                         i = 0;
-                                        while ((con_text = par._f2554_("warning-open-connector", i++)) != null)//open conn warn
+                                        while ((con_text = par.GetSlotString("warning-open-connector", i++)) != null)//open conn warn
                                         {
                                             var con_text_a = con_text.Split(new char[] { ':' });
                                             if (con_text_a.Length == 2)
-                                                if (_f48f4_._f397b_(con_text_a[0]) == ccp)
+                                                if (_f48f4_.FindConnectorByIdent(con_text_a[0]) == ccp)
                                                 {
                                                     if (ccp._f39a5_ == null)
                                                         ccp._f39a5_ = new FTConnector._c1c0_();
@@ -742,13 +742,13 @@ namespace FTLib
                             }
                             else if (input.Name == _f464f_ && !is_old_drawing)
                             {//enclosure_region
-                                _f48f4_.connlink = new FTComponent._c1b5_();
+                                _f48f4_.connlink = new FTComponent.TargetDesignation();
                                 if (!input.IsEmptyElement)
                                     Parse_Attributes(_f48f4_, _f49d3_, old_designation_mapping);
                             }
                             else if (input.Name == _f4651_ && !is_old_drawing)
                             {//terminal_strip
-                                _f48f4_.TerminalStrip = new FTComponent._c1b7_();
+                                _f48f4_.TerminalStrip = new FTComponent.Symbol();
                                 if (!input.IsEmptyElement)
                                     _f48f4_.TerminalStrip.terminals = _f4803_();
                             }
@@ -772,25 +772,25 @@ namespace FTLib
                             }
                             else if (input.Name == _f4656_ && !is_old_drawing)
                             {//linestyle
-                                _f48f4_.GraphProps._e163_ = new FTCircuit._c169_();
+                                _f48f4_.GraphProps.circuit_item = new FTCircuit._c169_();
                                 if (input.HasAttributes)
                                 {
-                                    _f48f4_.GraphProps._e163_.color = ReadColorAttribute(_f4548_, Color.Blue);
-                                    _f48f4_.GraphProps._e163_._f2dd5_ = ReadColorAttribute(_f4556_, Color.Transparent);
-                                    _f48f4_.GraphProps._e163_.start = ReadDoubleAttribute(_f455f_, 0.0);
-                                    _f48f4_.GraphProps._e163_.end = ReadDoubleAttribute(_f4560_, 100.0);
-                                    _f48f4_.GraphProps._e163_._f2dd6_ = ReadDoubleAttribute(_f454a_, 10.0);
-                                    _f48f4_.GraphProps._e163_._f2ddb_ = ReadDoubleAttribute(_f4549_, 0.01);
-                                    _f48f4_.GraphProps._e163_._f2ddd_ = ReadBoolAttribute(_f46fd_, false);
-                                    _f48f4_.GraphProps._e163_._f2dd8_ = ReadBoolAttribute(_f468b_, false);
-                                    _f48f4_.GraphProps._e163_._f161_ = ReadBoolAttribute(_f454b_, false);
-                                    _f48f4_.GraphProps._e163_._f2dde_ = ReadBoolAttribute(_f454c_, false);
-                                    _f48f4_.GraphProps._e163_._f13d4_ = ReadBoolAttribute(_f454d_, true);
-                                    _f48f4_.GraphProps._e163_._f2ddf_ = ReadBoolAttribute(_f454e_, true);
-                                    _f48f4_.GraphProps._e163_._f2dd9_ = ReadString(_f4614_);
+                                    _f48f4_.GraphProps.circuit_item.color = ReadColorAttribute(_f4548_, Color.Blue);
+                                    _f48f4_.GraphProps.circuit_item._f2dd5_ = ReadColorAttribute(_f4556_, Color.Transparent);
+                                    _f48f4_.GraphProps.circuit_item.start = ReadDoubleAttribute(_f455f_, 0.0);
+                                    _f48f4_.GraphProps.circuit_item.end = ReadDoubleAttribute(_f4560_, 100.0);
+                                    _f48f4_.GraphProps.circuit_item._f2dd6_ = ReadDoubleAttribute(_f454a_, 10.0);
+                                    _f48f4_.GraphProps.circuit_item._f2ddb_ = ReadDoubleAttribute(_f4549_, 0.01);
+                                    _f48f4_.GraphProps.circuit_item._f2ddd_ = ReadBoolAttribute(_f46fd_, false);
+                                    _f48f4_.GraphProps.circuit_item._f2dd8_ = ReadBoolAttribute(_f468b_, false);
+                                    _f48f4_.GraphProps.circuit_item._f161_ = ReadBoolAttribute(_f454b_, false);
+                                    _f48f4_.GraphProps.circuit_item._f2dde_ = ReadBoolAttribute(_f454c_, false);
+                                    _f48f4_.GraphProps.circuit_item._f13d4_ = ReadBoolAttribute(_f454d_, true);
+                                    _f48f4_.GraphProps.circuit_item._f2ddf_ = ReadBoolAttribute(_f454e_, true);
+                                    _f48f4_.GraphProps.circuit_item._f2dd9_ = ReadString(_f4614_);
                                 }
                                 if (!input.IsEmptyElement)
-                                    _f4807_(_f48f4_.GraphProps._e163_);
+                                    _f4807_(_f48f4_.GraphProps.circuit_item);
                             }
                             else if (input.Name == _f46f6_ && !is_old_drawing)
                             {
@@ -897,11 +897,11 @@ namespace FTLib
                                 }
                                 else
                                 {
-                                    _f48f4_.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(sub2d._f2f81_, sub2d.font_name, sub2d._f10d9_, sub2d._f242_, sub2d._f35fb_, sub2d._f3292_, sub2d._f35b3_, sub2d._f35b4_, is_sub_component ? FTComponent.ComponentGraphics.FTTextBox.TextType.Detail : FTComponent.ComponentGraphics.FTTextBox.TextType.Normal);
+                                    _f48f4_.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(sub2d._f2f81_, sub2d.font_name, sub2d._f10d9_, sub2d._f242_, sub2d._f35fb_, sub2d._f3292_, sub2d._f35b3_, sub2d._f35b4_, is_sub_component ? FTComponent.ComponentGraphics.FTTextBox.TextType._e186_ : FTComponent.ComponentGraphics.FTTextBox.TextType.Normal);
                                     _f48f4_.GraphProps.text_box.backColor = sub2d._f2dd5_;
                                     _f48f4_.GraphProps.text_box.FrameStyle = show_details_frame;
                                     _f48f4_.GraphProps.text_box._f359d_ = show_det_comp_border;
-                                    _f48f4_.GraphProps.text_box._f359e_ = show_det_comp_marked;
+                                    _f48f4_.GraphProps.text_box.WordWrap = show_det_comp_marked;
                                     try
                                     {
                                         // Detail texts show the designation read from the element,

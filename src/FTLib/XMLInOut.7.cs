@@ -27,11 +27,11 @@ namespace FTLib
                         FTKB.FTClass comp_class_desc = null;
                         if (component.Name != null)
                         {
-                            comp_class_desc = _f12fb_._f3d32_(component.Name);
+                            comp_class_desc = _f12fb_.GetClassByAlias(component.Name);
                         }
                         if (comp_class_desc == null)
                         {
-                            comp_class_desc = _f12fb_._f3d23_(component._f3406_.MoName);
+                            comp_class_desc = _f12fb_.GetClass(component._f3406_.MoName);
                         }
                         if (comp_class_desc != null)
                         {

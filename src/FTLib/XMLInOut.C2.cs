@@ -35,5 +35,148 @@ namespace FTLib
             }
             return graphics;
         }
+
+        /// <summary>
+        /// Reads the terminal elements of a terminal-strip-data element, as XMLWriteComponent
+        /// writes them: name in value, the terminal's component as "O" + id in term-ref, label in
+        /// description.
+        /// </summary>
+        private FTComponent.Symbol.Terminal[] _f4803_()
+        {
+            List<FTComponent.Symbol.Terminal> terminals = new List<FTComponent.Symbol.Terminal>();
+            while (input.Read())
+            {
+                if (input.NodeType == XmlNodeType.Element)
+                {
+                    if (input.Name == _f464c_)
+                    {
+                        FTComponent.Symbol.Terminal terminal = new FTComponent.Symbol.Terminal();
+                        terminal.name = ReadString(_f45e0_, null);
+                        terminal.terminal_id = ObjectIdFromRef(ReadString(_f464d_, ""));
+                        terminal.label = ReadString(_f4612_, null);
+                        terminals.Add(terminal);
+                    }
+                    SkipElement();
+                }
+                else if (input.NodeType == XmlNodeType.EndElement)
+                    break;
+            }
+            return terminals.ToArray();
+        }
+
+        /// <summary>
+        /// Reads the cable elements of a cable-bundle-data element, as XMLWriteComponent writes
+        /// them: name in value, the cable component as "O" + id in cable-ref.
+        /// </summary>
+        private List<FTComponent._c1bc_._c1bd_> XMLReadCables()
+        {
+            List<FTComponent._c1bc_._c1bd_> cables = new List<FTComponent._c1bc_._c1bd_>();
+            while (input.Read())
+            {
+                if (input.NodeType == XmlNodeType.Element)
+                {
+                    if (input.Name == _f45aa_)
+                    {
+                        FTComponent._c1bc_._c1bd_ cable = new FTComponent._c1bc_._c1bd_();
+                        cable._fd3e_ = ReadString(_f45e0_, null);
+                        cable._fd30_ = ObjectIdFromRef(ReadString(_f4654_, ""));
+                        cables.Add(cable);
+                    }
+                    SkipElement();
+                }
+                else if (input.NodeType == XmlNodeType.EndElement)
+                    break;
+            }
+            return cables;
+        }
+
+        /// <summary>
+        /// Reads the content of a cable-data element, as XMLWriteComponent writes it: the bundle
+        /// name (cable-bundle, in value) and one wire element per wire, its line as "O" + id in
+        /// wire-ref; a wire without a line keeps its place in the list.
+        /// </summary>
+        private void _f480f_(FTComponent._c1ba_ cable)
+        {
+            while (input.Read())
+            {
+                if (input.NodeType == XmlNodeType.Element)
+                {
+                    if (input.Name == _f4652_)
+                        cable._f390c_ = ReadString(_f45e0_, null);
+                    else if (input.Name == _f465b_)
+                    {
+                        FTComponent._c1ba_._c1bb_ wire = new FTComponent._c1ba_._c1bb_();
+                        long id = ObjectIdFromRef(ReadString(_f465d_, ""));
+                        if (id > 0)
+                            wire._f196b_ = id;
+                        cable.wires.Add(wire);
+                    }
+                    SkipElement();
+                }
+                else if (input.NodeType == XmlNodeType.EndElement)
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The id of an object reference written as "O" + id; 0 when there is none.
+        /// </summary>
+        private static long ObjectIdFromRef(string reference)
+        {
+            long id;
+            if (reference != null && reference.Length > 1 && long.TryParse(reference.Substring(1), out id))
+                return id;
+            return 0;
+        }
+
+        /// <summary>
+        /// Writes the attributes shown automatically on new components, one attribute element
+        /// each, as XMLReadAutoAttribDisplay reads them: a component attribute by its plc-mapping
+        /// ident, a user attribute by name.
+        /// </summary>
+        private void _f4939_(List<FTCircuit._c15d_> attrs)
+        {
+            if (attrs == null)
+                return;
+            foreach (FTCircuit._c15d_ attr in attrs)
+            {
+                WriteStartElem(_f45de_);
+                if (attr._f2d29_)
+                    WriteStringAttribute(_f45ee_, attr._f2e_);
+                else
+                    WriteStringAttribute(_f45cf_, attr._f2e_);
+                if (attr.show)
+                    XMLWriteAttribute(_f472d_, true);
+                WriteTextFrameStyle(attr._f2d28_);
+                if (attr.pos != DesignationPos.S)
+                    XMLWriteAttribute(_f460e_, attr.pos);
+                output.WriteEndElement();
+            }
+        }
+
+        /// <summary>
+        /// Reads the file elements of a circuits element, as Ser_EnvelopeExport and
+        /// Ser_DisplayFileList write them: each page's title in src and, when written, its circuit
+        /// id in file-id (the writers give either every page an id or none).
+        /// </summary>
+        private void _f48da_(List<string> titles, List<long> circuit_ids)
+        {
+            while (input.Read())
+            {
+                if (input.NodeType == XmlNodeType.Element)
+                {
+                    if (input.Name == _f4616_)
+                    {
+                        titles.Add(ReadString(_f459d_, ""));
+                        string id = ReadString(_f4599_, null);
+                        if (id != null)
+                            circuit_ids.Add(ReadLongAttribute(_f4599_, 0L));
+                    }
+                    SkipElement();
+                }
+                else if (input.NodeType == XmlNodeType.EndElement)
+                    break;
+            }
+        }
     }
 }

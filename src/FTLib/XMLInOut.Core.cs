@@ -45,6 +45,11 @@ namespace FTLib {
     /// </summary>
     public AskForPasswordDelegate FTFileEncrypted;
     public ShowValidationMessagesDelegate FTFileInvalid;
+    /// <summary>
+    /// Schema messages of the last file read that another program wrote; FTFileInvalid is called
+    /// when there are any, so it can show them.
+    /// </summary>
+    public string[] validation_errors;
 
     /// <summary>
     /// Switches set by the callers before a read or write.

@@ -384,7 +384,10 @@ namespace FTLib {
     public static string _f4678_ { get { string text = stat_str[359]; return text; } }
     public static string _f467a_ { get { string text = stat_str[361]; return text; } }
     public static string _f467b_ { get { string text = stat_str[362]; return text; } }
+    public static string _f467c_ { get { string text = stat_str[363]; return text; } }
     public static string _f467d_ { get { string text = stat_str[364]; return text; } }
+    public static string _f467e_ { get { string text = stat_str[365]; return text; } }
+    public static string _f467f_ { get { string text = stat_str[366]; return text; } }
     public static string _f4680_ { get { string text = stat_str[367]; return text; } }
     public static string _f4681_ { get { string text = stat_str[368]; return text; } }
     public static string _f4682_ { get { string text = stat_str[369]; return text; } }

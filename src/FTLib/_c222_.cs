@@ -582,7 +582,7 @@ namespace FTLib
 
                 // reset4 is passed ahead of reset1–reset3, so the argument order differs from the
                 // numbering.
-                comp._f907_(circ_comps, iconTypeIdx, true, pilotL, pilotR, pneuSpringL, pneuSpringR, extL, extR, domP, domA, domH, springL, springR, false, false, false, false, reset4, reset1, reset2, reset3, actM1L, actM1R, actE1P2, actE1P2R, actS2, actS2R, spoolBody1, spoolBody2, spoolBody3, spoolBody4);
+                comp.ComposeGraphics(circ_comps, iconTypeIdx, true, pilotL, pilotR, pneuSpringL, pneuSpringR, extL, extR, domP, domA, domH, springL, springR, false, false, false, false, reset4, reset1, reset2, reset3, actM1L, actM1R, actE1P2, actE1P2R, actS2, actS2R, spoolBody1, spoolBody2, spoolBody3, spoolBody4);
 
                 // Renaming the symbol marks the component as the configurable valve form.
                 comp.DKI.sym_name = "CONFDV";
