@@ -761,7 +761,7 @@ namespace FTLib
                 if (oldSymbols && !string.IsNullOrEmpty(designNumber) && !designNumber.StartsWith("%"))
                     designNumber = "%" + designNumber;
                 // A null designNumber throws here and ends in false.
-                string[] arr = Ident._f2bd5_(designNumber.ToUpper());
+                string arr = Ident._f2bd5_(designNumber.ToUpper());
                 if (arr != null && arr.Length > 0)
                     return true;
 

@@ -400,7 +400,7 @@ namespace FTLib
             if (!string.IsNullOrEmpty(term_assign_data.reference_name))
             {
                 WriteStartElem(_f4650_);
-                XMLWriteAttribute(_f45e0_, term_assign_data.reference_name);
+                WriteStringAttribute(_f45e0_, term_assign_data.reference_name);
                 XMLWriteAttribute(_f4590_, term_assign_data.reference_id);
 
                 output.WriteEndElement();
@@ -490,7 +490,7 @@ namespace FTLib
             if (!string.IsNullOrEmpty(cable_map_data.source_name))
             {
                 WriteStartElem(_f45aa_);
-                XMLWriteAttribute(_f45e0_, cable_map_data.source_name);
+                WriteStringAttribute(_f45e0_, cable_map_data.source_name);
                 // Unlike the terminal table, the template ID is written only when it is positive.
                 if (cable_map_data.source_id > 0L)
                 {
