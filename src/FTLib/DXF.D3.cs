@@ -31,12 +31,12 @@ namespace FTLib
 				foreach (id_object o in block.objs)
 				{
 					if (o.obj == ObjType.OBJ_INSERT && level <= 1)
-						AddImportedComponent(components, new List<id_object> { o }, drawing, level);
+						AddImportedComponent(components, new List<id_object> { o }, drawing);
 					else
 						loose.Add(o);
 				}
 			}
-			AddImportedComponent(components, loose, drawing, level);
+			AddImportedComponent(components, loose, drawing);
 			return components;
 		}
 
@@ -45,55 +45,22 @@ namespace FTLib
 		/// their extent, which gives the component's origin and extent. Nothing drawable, no
 		/// component.
 		/// </summary>
-		private void AddImportedComponent(FTCircuit._c15b_<FTComponent> components, List<id_object> objs, double[] t, int level)
+		private void AddImportedComponent(FTCircuit._c15b_<FTComponent> components, List<id_object> objs, double[] t)
 		{
 			List<ComponentGraphics._c1a8_._s2d_> prims = new List<ComponentGraphics._c1a8_._s2d_>();
 			foreach (id_object o in objs)
-				AddImportedPrimitives(o, t, prims, new List<id_block>(), level);
+				AddImportedPrimitives(o, t, prims, new List<id_block>());
 			if (prims.Count == 0)
 				return;
 
-			double left = double.MaxValue, top = double.MaxValue, right = double.MinValue, bottom = double.MinValue;
-			foreach (ComponentGraphics._c1a8_._s2d_ prim in prims)
-			{
-				RectangleD r = prim.GetRealExtent(0, 1, 1, false);
-				left = Math.Min(left, r.Left);
-				top = Math.Min(top, r.Top);
-				right = Math.Max(right, r.Left + r.Width);
-				bottom = Math.Max(bottom, r.Top + r.Height);
-			}
-			double cx = (left + right) / 2, cy = (top + bottom) / 2;
-			ComponentGraphics._c1a8_._s2d_[] local = new ComponentGraphics._c1a8_._s2d_[prims.Count];
-			for (int i = 0; i < prims.Count; i++)
-			{
-				ComponentGraphics._c1a8_._s2d_ prim = prims[i];
-				if (prim._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline)
-				{
-					for (int j = 0; j < prim._f3600_.Length; j++)
-					{
-						prim._f3600_[j] -= cx;
-						prim._f3601_[j] -= cy;
-					}
-				}
-				else
-				{
-					// A line keeps its end point in x2/y2; the other kinds keep a size there.
-					if (prim._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Line)
-					{
-						prim.x2 -= cx;
-						prim.y2 -= cy;
-					}
-					prim.x1 -= cx;
-					prim.y1 -= cy;
-				}
-				local[i] = prim;
-			}
-
 			FTComponent component = new FTComponent(FTObject.ObjectType.Graphic);
-			component.GraphProps.origin = new PointD(left, top);
-			component.GraphProps.extent = new SizeD(right - left, bottom - top);
 			component.GraphProps.AddLayer("default");
-			component.GraphProps._f36f8_(local, 0);
+			component.GraphProps._f36f8_(prims.ToArray(), 0);
+			ComponentGraphics._c1a8_ layer = component.GraphProps.Layers[0];
+			RectangleD extent = layer.GetRealExtent();
+			layer._f36ba_(-(extent.Left + extent.Width / 2), -(extent.Top + extent.Height / 2));
+			component.GraphProps.origin = new PointD(extent.Left, extent.Top);
+			component.GraphProps.extent = new SizeD(extent.Width, extent.Height);
 			components.Add(component);
 		}
 
@@ -103,7 +70,7 @@ namespace FTLib
 		/// block through the insert's own placement; a block that is already being drawn is not
 		/// entered again. Hidden objects (paper or model space switched off) stay, transparent.
 		/// </summary>
-		private void AddImportedPrimitives(id_object o, double[] t, List<ComponentGraphics._c1a8_._s2d_> prims, List<id_block> open_blocks, int level)
+		private void AddImportedPrimitives(id_object o, double[] t, List<ComponentGraphics._c1a8_._s2d_> prims, List<id_block> open_blocks)
 		{
 			ComponentGraphics._c1a8_._s2d_ prim = new ComponentGraphics._c1a8_._s2d_();
 			double line_width = SharedResources.StandardLineWidth;
@@ -197,7 +164,7 @@ namespace FTLib
 						double height = o.r[0] * LinearScale(t) * importTextScale;
 						double stretch = (o.r[1] == 0 ? 1.0 : o.r[1]) / importTextWidthRatio;
 						// Group 71: 2 = mirrored in x, 4 = upside down.
-						if ((o.flags[1] & 2) == 2 ^ Determinant(t) < 0)
+						if (((o.flags[1] & 2) == 2) != (Determinant(t) < 0))
 							stretch = -stretch;
 						if ((o.flags[1] & 4) == 4)
 							height = -height;
@@ -230,7 +197,7 @@ namespace FTLib
 							t[0] * insert[4] + t[2] * insert[5] + t[4], t[1] * insert[4] + t[3] * insert[5] + t[5] };
 						open_blocks.Add(block);
 						foreach (id_object child in block.objs)
-							AddImportedPrimitives(child, placed, prims, open_blocks, level + 1);
+							AddImportedPrimitives(child, placed, prims, open_blocks);
 						open_blocks.Remove(block);
 						return;
 					}

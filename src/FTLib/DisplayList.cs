@@ -890,7 +890,7 @@ public class DisplayList : IDisposable
     /// </summary>
     private static void FTPDFresetGraphicsState()
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 SharedResources.PdfDocument.ResetGraphics();
@@ -899,7 +899,7 @@ public class DisplayList : IDisposable
     
     private static void FTPDFsetTransformationMatrix(double[,] M)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
             {
@@ -922,7 +922,7 @@ public class DisplayList : IDisposable
     
     private static void FTPDFsetLineWidth(double width)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 SharedResources.PdfDocument.SetLineWidth(width);
@@ -931,14 +931,14 @@ public class DisplayList : IDisposable
     
     private static void FTPDFsetLineDash([MarshalAs(UnmanagedType.LPStr)]string dashString)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
         }
     }
     
     private static void FTPDFsetColorStroke(double r, double g, double b, double a)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 SharedResources.PdfDocument.SetStrokeColor(r, g, b, a);
@@ -947,7 +947,7 @@ public class DisplayList : IDisposable
     
     private static void FTPDFsetColorFill(double r, double g, double b, double a)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 SharedResources.PdfDocument.SetFillColor(r, g, b, a);
@@ -956,7 +956,7 @@ public class DisplayList : IDisposable
     
     private static void FTPDFuseFont(string tmpDir, string fontName, double fontsize, int bold, int italic, int underline, int strikeout)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 SharedResources.PdfDocument.UseFont(fontName, fontsize, bold, italic, underline, strikeout);
@@ -965,7 +965,7 @@ public class DisplayList : IDisposable
     
     private static void FTPDFplayMetaFile(string filename, double x, double y, double scaleX, double scaleY)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 SharedResources.PdfDocument.DrawMetafile(filename, x, y, scaleX, scaleY);
@@ -974,7 +974,7 @@ public class DisplayList : IDisposable
     
     private static void FTPDFdrawLine(double x1, double y1, double x2, double y2)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 SharedResources.PdfDocument.DrawLine(x1, y1, x2, y2);
@@ -983,7 +983,7 @@ public class DisplayList : IDisposable
     
     private static void FTPDFdrawPolyline(double[] points, int count)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 SharedResources.PdfDocument.DrawPolyline(points);
@@ -992,7 +992,7 @@ public class DisplayList : IDisposable
     
     private static void FTPDFdrawPolygon(double[] points, int count)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
             {
@@ -1006,7 +1006,7 @@ public class DisplayList : IDisposable
     
     private static bool FTPDFdrawImage(Bitmap bmp, double x, double y, double width, double height)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 return SharedResources.PdfDocument.DrawImage(bmp, x, y, width, height);
@@ -1016,7 +1016,7 @@ public class DisplayList : IDisposable
 
     private static bool FTPDFdrawImage(string fileName, double x, double y, double width, double height)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
             {
@@ -1061,7 +1061,7 @@ public class DisplayList : IDisposable
 
     private static void FTPDFdrawArc(double left, double top, double right, double bottom, double startAngle, double sweepAngle)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 SharedResources.PdfDocument.DrawArc(left, top, right, bottom, startAngle, sweepAngle);
@@ -1070,7 +1070,7 @@ public class DisplayList : IDisposable
     
     private static void FTPDFDrawEllipse(double left, double top, double right, double bottom)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 SharedResources.PdfDocument.DrawEllipse(left, top, right, bottom);
@@ -1079,7 +1079,7 @@ public class DisplayList : IDisposable
     
     private static void FTPDFwriteText(double x, double y, [MarshalAs(UnmanagedType.LPWStr)]string text, int valign, int halign)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 SharedResources.PdfDocument.DrawText(x, y, text, valign, halign);
@@ -1088,7 +1088,7 @@ public class DisplayList : IDisposable
 
     private static void FTPDFwriteTextLink(double x, double y, [MarshalAs(UnmanagedType.LPWStr)] string text, int valign, int halign, int target_page)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 SharedResources.PdfDocument.DrawTextLink(x, y, text, valign, halign, target_page);
@@ -1097,7 +1097,7 @@ public class DisplayList : IDisposable
 
     private static void FTPDFwriteTextExternalLink(double x, double y, [MarshalAs(UnmanagedType.LPWStr)] string text, int valign, int halign, string external_link)
     {
-        if (SharedResources.IsFeatureEnabled(SharedResources.Features._f4ee2_))
+        if (SharedResources.IsFeatureEnabled(SharedResources.Features.Reserved10))
         {
             if (SharedResources.PdfDocument != null)
                 SharedResources.PdfDocument.DrawTextExternalLink(x, y, text, valign, halign, external_link);

@@ -68,7 +68,7 @@ namespace FTLib
 					{
 						if (Parameter.ContainsKey(name)) return Parameter[name];
 						foreach (FTKB.FTClass.FTParameter p in Parameter.Values)
-							if (p._f1cae_ == name) return p;
+							if (p.OldName == name) return p;
 					}
 				}
 				catch { }
@@ -83,7 +83,7 @@ namespace FTLib
 					{
 						foreach (FTKB.FTClass.FTParameter p in Parameter.Values)
 						{
-							if (p._f1cae_ == label) return p;
+							if (p.OldName == label) return p;
 						}
 					}
 				}
@@ -99,7 +99,7 @@ namespace FTLib
 					{
 						foreach (FTKB.FTClass.FTParameter p in Parameter.Values)
 						{
-							if (p._f66a_ == code) return p;
+							if (p.ShortName == code) return p;
 						}
 					}
 				}
@@ -213,7 +213,7 @@ namespace FTLib
 					}
 					foreach (FTKB.FTClass.FTParameter item in Parameter.Values)
 					{
-						if (item._f1cae_ == name)
+						if (item.OldName == name)
 						{
 							item.HasDisplayValue = val; // display enable
 							if (item is FTKB.FTClass.FTParameterReal)
@@ -248,7 +248,7 @@ namespace FTLib
 					}
 					foreach (FTKB.FTClass.FTParameter item in Parameter.Values)
 					{
-						if (item._f1cae_ == name)
+						if (item.OldName == name)
 						{
 							if (item is FTKB.FTClass.FTParameterBool)
 							{
@@ -279,7 +279,7 @@ namespace FTLib
 					}
 					foreach (FTKB.FTClass.FTParameter item in Parameter.Values)
 					{
-						if (item._f1cae_ == name)
+						if (item.OldName == name)
 						{
 							if (item is FTKB.FTClass.FTParameterInt || item is FTKB.FTClass.FTParameterReal)
 							{
@@ -308,7 +308,7 @@ namespace FTLib
 					}
 					foreach (FTKB.FTClass.FTParameter item in Parameter.Values)
 					{
-						if (item._f1cae_ == name)
+						if (item.OldName == name)
 						{
 							if (item is FTKB.FTClass.FTParameterInt || item is FTKB.FTClass.FTParameterReal)
 							{
@@ -338,7 +338,7 @@ namespace FTLib
 
 					foreach (FTKB.FTClass.FTParameter item in Parameter.Values)
 					{
-						if (item._f1cae_ == name)
+						if (item.OldName == name)
 						{
 							if (item is FTKB.FTClass.FTParameterString)
 							{

@@ -59,7 +59,7 @@ public partial class FTCircuit
 							if (is_subcircuit)
 							{
 								var subcirc_component = circ.FindComponent(component._f340c_.designation_id);
-								bool is_deep_reference = subcirc_component is not null && subcirc_component.visible_on_diagram;
+								bool is_deep_reference = subcirc_component is not null && subcirc_component._f34d6_;
 								if (is_deep_reference)
 								{
 									// The clone is appended, not the original, so the subcircuit's
@@ -105,7 +105,7 @@ public partial class FTCircuit
 		// for user attributes.
 		foreach (FTComponent comp in component_list)
 		{
-			if (!comp.visible_on_diagram || comp.IsAttribute || comp.IsPinAttribute || comp.IsDecoration || comp.IsDesignationReference)
+			if (!comp._f34d6_ || comp._f35b6_ || comp.IsPinAttribute || comp._f34d7_ || comp._f34da_)
 			{
 				continue;
 			}
@@ -173,7 +173,7 @@ public partial class FTCircuit
 		// collect all distinct user attributes assigned to objects
 		foreach (FTComponent comp in component_list)
 		{
-			if (!comp.visible_on_diagram || comp.IsAttribute || comp.IsPinAttribute || comp.IsDecoration || comp.IsDesignationReference)
+			if (!comp._f34d6_ || comp._f35b6_ || comp.IsPinAttribute || comp._f34d7_ || comp._f34da_)
 			{
 				continue;
 			}

@@ -199,19 +199,19 @@ namespace FTLib
 							ftcomponent3._f3423_ = null;
 						}
 					}
-					FTComponent cparent_component = ftcomponent3.parent_component;
+					FTComponent cparent_component = ftcomponent3.GroupParent;
 					if (cparent_component != null)
 					{
-						bool ftcomponent9 = dictionary.ContainsKey(ftcomponent3.parent_component.ID);
+						bool ftcomponent9 = dictionary.ContainsKey(ftcomponent3.GroupParent.ID);
 						if (ftcomponent9)
 						{
 							// Only the reference is rebound here; unlike linked_to, no owner or
 							// owner ID is set for the parent.
-							ftcomponent3.parent_component = (FTComponent)ftcomponent3.parent_component.counterpart;
+							ftcomponent3.GroupParent = (FTComponent)ftcomponent3.GroupParent._f34bf_;
 						}
 						else
 						{
-							ftcomponent3.parent_component = null;
+							ftcomponent3.GroupParent = null;
 						}
 					}
 					if (ftcomponent3.connected_to != null)
@@ -232,7 +232,7 @@ namespace FTLib
 						bool ftcomponent10 = dictionary.ContainsKey(ftcomponent3.end_component.ID);
 						if (ftcomponent10)
 						{
-							ftcomponent3.end_component = (FTComponent)ftcomponent3.end_component.counterpart;
+							ftcomponent3.end_component = (FTComponent)ftcomponent3.end_component._f34bf_;
 						}
 						else
 						{
@@ -585,7 +585,7 @@ namespace FTLib
 				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && ftcomponent.GroupParent != null;
 				if (flag)
 				{
-					ftcomponent._f38b0_().UpdateState(FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.UpdateScope.All, false, 0, false);
+					ftcomponent._f38b0_()._f38c1_(FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.ObjectTypes.All, false, 0, false);
 				}
 			}
 		}
@@ -609,7 +609,7 @@ namespace FTLib
 						bool flag2 = ftconnector.connection != null && ftconnector.connection.component == ftcomponent;
 						if (flag2)
 						{
-							ftconnector.Disconnect();
+							ftconnector._f39d1_();
 						}
 					}
 				}
@@ -650,7 +650,7 @@ namespace FTLib
 								// and no rescan is started.
 								break;
 							}
-							bool flag8 = ftcomponent2.CanMerge(ftconnector2, ftconnector3);
+							bool flag8 = ftcomponent2._f324c_(ftconnector2, ftconnector3);
 							if (flag8)
 							{
 								bool flag9 = ftcomponent2.GroupParent == null;
@@ -689,7 +689,7 @@ namespace FTLib
 								restart = false;
 								foreach (FTConnector ftconnector4 in ftcomponent2.GetAllConnectors(list))
 								{
-									bool flag12 = ftconnector4.connection == null && ftconnector4.component == ftcomponent2 && ftcomponent2.TryRemoveConnector(ftconnector4);
+									bool flag12 = ftconnector4.connection == null && ftconnector4.component == ftcomponent2 && ftcomponent2._f3968_(ftconnector4);
 									if (flag12)
 									{
 										restart = true;
@@ -889,7 +889,7 @@ namespace FTLib
 				{
 					list.Add(item);
 				}
-				list.Sort(new FTCircuit.ConnectorComparer());
+				list.Sort(new FTCircuit.ConnectorRowComparer());
 			}
 			catch
 			{
@@ -992,7 +992,7 @@ namespace FTLib
 				{
 					// Only text boxes that follow their owner are included. They are included when
 					// selected themselves or when their parent component is selected.
-					bool flag = ftcomponent.GraphProps.text_box != null && ftcomponent.GraphProps.text_box.follows_owner && (ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected || (ftcomponent.parent_component != null && ftcomponent.parent_component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected));
+					bool flag = ftcomponent.GraphProps.text_box != null && ftcomponent.GraphProps.text_box.follows_owner && (ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected || (ftcomponent.GroupParent != null && ftcomponent.GroupParent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected));
 					if (flag)
 					{
 						bool flag2 = true;

@@ -619,7 +619,7 @@ namespace FTLib
                     // When the arc wraps past 0, 360 is added so the midpoint angle lies inside
                     // the arc: 300..60 gives 30.
                     double middle_point_angle = prims[2]._f2eef_ < prims[2].end ? (prims[2]._f2eef_ + prims[2].end) / 2.0 : (prims[2]._f2eef_ + prims[2].end + 360.0) / 2.0;
-                    PointD middle_point = prims[2]._f367d_(middle_point_angle, 1.0, 1.0);
+                    PointD middle_point = prims[2].GetRaw(middle_point_angle, 1.0, 1.0);
                     dy = (middle_point.Y + prims[2].y1) * _s_y;
                     _s_y *= Math.Sign(dy * _s_y);
                     dx = middle_point.X + prims[2].x1;

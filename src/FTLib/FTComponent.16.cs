@@ -63,7 +63,7 @@ namespace FTLib
 						// the stored font height stays unchanged.
 						double savedHeight = text_box.height;
 						text_box.height *= Math.Abs(scale_y);
-						RectangleD textRect = text_box.MeasureText(new PointD(left, bottom));
+						RectangleD textRect = text_box._f35c5_(new PointD(left, bottom));
 						text_box.height = savedHeight;
 						// The measured width is in scaled units. Dividing by |X scale| brings it
 						// back to unscaled units, because the scale is applied again further down.

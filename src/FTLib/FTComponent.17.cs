@@ -809,7 +809,7 @@ namespace FTLib
                         list.Add(circuit);
 
                         XMLInOut xml = new XMLInOut(null);
-                        string str = xml._f4960_(list, true);
+                        string str = xml.mk_output_buffer(list, true);
 
                         // Spacing is multiplied by 4 and by unit_scale before it is passed on. The
                         // second pass, with its own angle, spacing and pen, is added only when

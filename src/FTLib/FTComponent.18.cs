@@ -789,7 +789,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 					this.reference_y_before_move *= scale;
 
 					for (int i = 0; i < this.get_prim_count; i++)
-						this._f36cf_[i]._f36b8_(scale);
+						this._f36cf_[i].Scale(scale);
 
 					if (this._f36d1_ != null)
 					{
@@ -827,7 +827,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 					}
 
 					for (int i = 0; i < this.get_prim_count; i++)
-						this._f36cf_[i]._f36b8_(_f247_, _f248_);
+						this._f36cf_[i].Scale(_f247_, _f248_);
 
 					if (this._f36d1_ != null)
 					{
@@ -858,7 +858,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 						return false;
 
 					for (int i = 0; i < this.get_prim_count; i++)
-						this._f36cf_[i]._f36b4_(rotation);
+						this._f36cf_[i].Draw(rotation);
 
 
 

@@ -17,7 +17,7 @@ namespace FTLib {
                 /// </summary>
                 public bool _f36ba_(double dx, double dy) {
                     for (int i = 0; i < get_prim_count; i++)
-                        _f36cf_[i]._f36ba_(dx, dy);
+                        _f36cf_[i].Move(dx, dy);
 
                     if (_f36d1_ != null)
                         foreach (FTConnector connector in _f36d1_)

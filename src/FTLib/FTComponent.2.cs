@@ -222,7 +222,7 @@ namespace FTLib
             get
             {
                 return (_f388b_ != null && GraphProps.text_box != null &&
-                    GraphProps.text_box._f34fb_);
+                    GraphProps.text_box.IsSwitchingElementsTable);
             }
         }
 

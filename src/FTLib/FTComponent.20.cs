@@ -407,18 +407,18 @@ namespace FTLib
                                 num4 = 0.0 - num4;
                                 num5 = 0.0 - num5;
                             }
-                            double num6 = _f360d_;
-                            double num7 = _f360d_;
+                            double num6 = SizeFactor;
+                            double num7 = SizeFactor;
                             // A base size over 10 is taken as out of range, and the method returns
                             // without drawing any cap.
-                            if (Math.Abs(_f360d_) > 10.0)
+                            if (Math.Abs(SizeFactor) > 10.0)
                             {
                                 return;
                             }
                             if (cap == LineEndCap.CAP_ARROW1)
                             {
-                                num6 = _f360e_;
-                                num7 = _f360f_;
+                                num6 = MarkerSize;
+                                num7 = HalfFactor;
                                 // At zoom below 2, ARROW1 is made 0.2 units wider so the arrow
                                 // stays visible on small drawings.
                                 if (zoom < 2.0)
@@ -428,12 +428,12 @@ namespace FTLib
                             }
                             if (cap == LineEndCap.CAP_ARROW2)
                             {
-                                num6 = _f3610_;
+                                num6 = CapLength;
                             }
                             if (cap == LineEndCap.CAP_ARROW3)
                             {
-                                num6 = _f3611_;
-                                num7 = _f3612_;
+                                num6 = CapWidth;
+                                num7 = CapHalfWidth;
                             }
                             num6 *= cap_scale;
                             num7 *= cap_scale;

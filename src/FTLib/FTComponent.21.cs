@@ -514,13 +514,13 @@ namespace FTLib
 										}
 										if (!check_outside && type != ShapeType.Ellipse && !(angle >= startAngle && angle <= endAngle) && (!(startAngle > endAngle) || (angle < startAngle && angle > endAngle)))
 										{
-											PointD arcStart = _f3674_(_f2eef_, scaleX, scaleY, false);
+											PointD arcStart = GetStretch(_f2eef_, scaleX, scaleY, false);
 											// The endpoint from _f3674_ is multiplied by scaleX
 											// and scaleY again here. The call already receives
 											// both scales.
 											var arcStartX = arcStart.X * scaleX;
 											double arcStartY = arcStart.Y * scaleY;
-											PointD arcEnd = _f3674_(end, scaleX, scaleY, false);
+											PointD arcEnd = GetStretch(end, scaleX, scaleY, false);
 											double arcEndX = arcEnd.X * scaleX;
 											double arcEndY = arcEnd.Y * scaleY;
 											if (FTCompare.Distance(new PointD(arcStartX + centerX, arcStartY + centerY), new PointD(pointX, pointY)) < FTCompare.Distance(new PointD(arcEndX + centerX, arcEndY + centerY), new PointD(pointX, pointY)))

@@ -544,9 +544,9 @@ namespace FTLib
 
                                     // The start and end points come from _f367d_ with the current
                                     // scales and are offset by the scaled centre.
-                                    var _st = _f367d_(_f2eef_, scale_x, scale_y);
+                                    var _st = GetRaw(_f2eef_, scale_x, scale_y);
                                     _st.X += type_x1; _st.Y += type_y1;
-                                    var _en = _f367d_(end, scale_x, scale_y);
+                                    var _en = GetRaw(end, scale_x, scale_y);
                                     _en.X += type_x1; _en.Y += type_y1;
 
                                     snap_points.Add(_st);
@@ -592,8 +592,8 @@ namespace FTLib
                                     // nearest-end test below compares them with the cursor that
                                     // was moved by the negated angles, while the returned point
                                     // uses the copies passed through _f34c7_ with _f35fb_.
-                                    PointD _st = _f3674_(_f2eef_, scale_x, scale_y, false);
-                                    PointD _en = _f3674_(end, scale_x, scale_y, false);
+                                    PointD _st = GetStretch(_f2eef_, scale_x, scale_y, false);
+                                    PointD _en = GetStretch(end, scale_x, scale_y, false);
                                     var _1x = _st.X;
                                     var _1y = _st.Y;
                                     var _2x = _en.X;

@@ -579,8 +579,8 @@ namespace FTLib
 									double pr1 = r1 * scaleX;
 									double pr2 = _f35f9_ * scaleY;
 									
-									PointD startPoint = FTCompare.IsEqual( pr1, pr2 ) ? _f367d_( _f2eef_, 1, 1 ) : _f3674_( _f2eef_, 1, 1, false );
-									PointD endPoint = FTCompare.IsEqual( pr1, pr2 ) ? _f367d_( end, 1, 1 ) : _f3674_( end, 1, 1, false );
+									PointD startPoint = FTCompare.IsEqual( pr1, pr2 ) ? GetRaw( _f2eef_, 1, 1 ) : GetStretch( _f2eef_, 1, 1, false);
+									PointD endPoint = FTCompare.IsEqual( pr1, pr2 ) ? GetRaw( end, 1, 1 ) : GetStretch( end, 1, 1, false);
 									
 									// Rotation, a tilted ellipse or any mirroring breaks the
 									// quadrant reasoning below, so the extent is found by sampling

@@ -137,6 +137,9 @@ public partial class FTComponent : FTObject, IEnumerable {
 		// Read and written as "parent-object" (written when not empty).
 		public string _f1ca4_ = null;
 		public bool show_blueprint_object = true;
+		// Page prefix of the circuit a blueprint object was made in (FTCircuit.3 sets it from the circuit's _f2d86_);
+		// an explicit one overrides the source circuit's prefix when the designation is formatted (FTComponent.11).
+		public string _f54c_ = null;
 
 		public DetailedDesignation Clone () {
 			return (DetailedDesignation)this.MemberwiseClone ();

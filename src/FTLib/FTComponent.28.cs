@@ -282,11 +282,11 @@ namespace FTLib
 			// as empty rather than throwing.
 			if (GraphProps.Layers != null)
 			{
-				foreach (ComponentGraphics.GraphicsContext dl in GraphProps.Layers)
+				foreach (ComponentGraphics._c1a8_ dl in GraphProps.Layers)
 				{
-					if (dl.Connectors != null)
+					if (dl._f36d1_ != null)
 					{
-						foreach (FTConnector c in dl.Connectors)
+						foreach (FTConnector c in dl._f36d1_)
 						{
 							// This increments only as each connector is actually reached. It is
 							// not reset here, so repeated or partial foreach loops add to the same
@@ -309,13 +309,13 @@ namespace FTLib
 		{
 			get
 			{
-				if (SubComponents != null)
+				if (_f395a_ != null)
 				{
-					foreach (FTComponent sub in SubComponents)
+					foreach (FTComponent sub in _f395a_)
 					{
 						// The inner AllSubComponents already yields nothing for a null list. This
 						// check only avoids creating an iterator for a leaf.
-						if (sub.SubComponents != null)
+						if (sub._f395a_ != null)
 						{
 							// Every level of nesting adds one live iterator, so each item is
 							// handed up through one yield per level. The component tree must not

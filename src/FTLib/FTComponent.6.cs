@@ -17,7 +17,7 @@ namespace FTLib
     {
         /// <summary>Rebuild the graphic layers of this component from the reference valve bodies.</summary>
         /// <param name="pins">Quantity of connectors.</param>
-        public void ComposeGraphics(FTCircuit.FTCircuit._c15b_<FTComponent> circ_comps, int pins, bool remove_lost_connector_obects,
+        public void ComposeGraphics(FTCircuit._c15b_<FTComponent> circ_comps, int pins, bool remove_lost_connector_obects,
             bool contact1, bool contact2,
             bool contact3, bool contact4,
             bool supplyL, bool supplyR, bool dome, bool domeL, bool domeR, bool leftSide, bool rightSide,
@@ -470,7 +470,7 @@ namespace FTLib
                                         old_layer._f36d1_ != null && old_layer._f36d1_.Length == 1)
                                     {
                                         if (cloned_cons_pos.ContainsKey(old_layer._f36d1_[0]))
-                                            cloned_cons_pos[old_layer._f36d1_[0]] = l._f36d1_[0].GraphProps.position;
+                                            cloned_cons_pos[old_layer._f36d1_[0]] = l._f36d1_[0].GraphProps._f3997_;
                                     }
                                 }
                                 catch { }
@@ -541,7 +541,7 @@ namespace FTLib
                                         }
                                         else
                                         {
-                                            if (c.connection != null) c.Disconnect();
+                                            if (c.connection != null) c._f39d1_();
 
                                             if (c._f39a7_ != null)
                                             {

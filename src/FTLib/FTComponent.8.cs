@@ -560,7 +560,7 @@ namespace FTLib
 
 					if (!component._f340c_.blueprint_object && component._f38d5_)
 					{
-						component.designation = component._f340c_.cm_id = component._f340d_();
+						component.designation = component._f340c_.cm_id = component.GetDefaultDesignation();
 						if (component._f38d1_)
 							component._f340c_.designating_system = DesignatingSystem.Standard;
 						else

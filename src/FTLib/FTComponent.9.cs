@@ -219,7 +219,7 @@ namespace FTLib
             {
                 // Only one caller may create idp. The shared stream is rewound before construction
                 // so it is read from the start, and rewound again afterwards for its next reader.
-                lock (_f3831_)
+                lock (syncLock)
                 {
                     if (FTLib.SharedResources.BufferStream != null)
                     {

@@ -209,7 +209,7 @@ namespace FTLib
                             bool ignored = false;
                             if (prim._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_, _fdce_, _f247_, _f248_, false, out hit_point, out ignored, out index, _f2edf_, options))
                             {
-                                prim._f36ac_(hit_point, _f23a5_, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_, _fdce_, _f247_, _f248_, false, out hit_point, _f2ef6_, index, _f2edf_, options);
+                                prim.FindSnapPoint(hit_point, _f23a5_, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_, _fdce_, _f247_, _f248_, false, out hit_point, _f2ef6_, index, _f2edf_, options);
 
                                 PointD check_point;
                                 if (prim._f368e_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_, _fdce_, _f247_, _f248_, false, out check_point, out ignored, out index, _f2edf_, options) && FTCompare.IsEqual(hit_point, check_point))

@@ -343,10 +343,10 @@ public partial class  ComponentGraphics
 						double btnX = ref_x + x1 * scaleX + extensionX;
 						double btnY = ref_y + y1 * scaleY + extensionY;
 
-						var lineBounds = new LineSegmentD(lineX1, lineY1, lineX2, lineY2);
+						var markerLine = new LineSegmentD(lineX1, lineY1, lineX2, lineY2);
 						// A marker counts as hit when its anchor lies on the segment within
 						// hitDelta.
-						if (lineBounds.Contains(new PointD(btnX, btnY), hitDelta))
+						if (markerLine.Contains(new PointD(btnX, btnY), hitDelta))
 						{
 							hit_point = new PointD(btnX, btnY);
 							return true;

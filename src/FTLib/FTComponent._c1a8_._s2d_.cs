@@ -86,7 +86,7 @@ namespace FTLib
                     for (int c = 0; c < text.Length; c++)
                     {
                       String strChar1 = text.Substring(c, 1);
-                      RectangleF cr1 = measure_character_range(g, text, font, xx, yy, string_format, max_height, c, c);
+                      RectangleF cr1 = get_string_dims(g, text, font, xx, yy, string_format, max_height, c, c);
                       // This maps the six-times measurement back to drawing units. For example,
                       // with xx = 100 and a measured Left of 160, the result is 100 + 60 / 6 =
                       // 110.
@@ -111,7 +111,7 @@ namespace FTLib
                     int end_i = before_dimensions[before_index_index] - 1;
                     if (start_i <= end_i && text.Length > start_i && text.Length > end_i)
                     {
-                      RectangleF rin = measure_character_range(g, text, font, xx, yy, string_format, max_height, start_i, end_i);
+                      RectangleF rin = get_string_dims(g, text, font, xx, yy, string_format, max_height, start_i, end_i);
                       rin = new RectangleD(xx + (rin.Left - xx) / scale, yy + (rin.Top - yy) / scale, rin.Width / scale, rin.Height / scale).ToRectangleF();
                       // offset a bit upwards
                       double off_setter = rin.Height * (1.3 + 0.333 * after_indices[before_index_index]);
@@ -144,7 +144,7 @@ namespace FTLib
                     if (text.Length > start_i)
                     {
                       // forcing 0 could be handed with before - dimension I guess but at the mo we just handle the start index
-                      RectangleF rin = measure_character_range(g, text, font, xx, yy, string_format, max_height, start_i, start_i);
+                      RectangleF rin = get_string_dims(g, text, font, xx, yy, string_format, max_height, start_i, start_i);
                       // This is the same six-times-to-drawing-units mapping used for the overline
                       // range.
                       rin = new RectangleD(xx + (rin.Left - xx) / scale, yy + (rin.Top - yy) / scale, rin.Width / scale, rin.Height / scale).ToRectangleF();
@@ -191,7 +191,7 @@ namespace FTLib
                     if (text.Length > start_i)
                     {
                       // Forcing 1 could be handled with before - dimension I guess but at the mo we just handle the start index
-                      RectangleF rin = measure_character_range(g, text, font, xx, yy, string_format, max_height, start_i, start_i);
+                      RectangleF rin = get_string_dims(g, text, font, xx, yy, string_format, max_height, start_i, start_i);
                       rin = new RectangleD(xx + (rin.Left - xx) / scale, yy + (rin.Top - yy) / scale, rin.Width / scale, rin.Height / scale).ToRectangleF();
                       double mid_x = rin.X + rin.Width / 2f;
                       double height_off = rin.Height * 0.8;

@@ -371,7 +371,7 @@ public partial class FTComponent : FTObject, IEnumerable
                                                 // Works out per-character widths and a fit scale for
                                                 // this cell. The scale is used to squeeze text into
                                                 // its column.
-                                                char_scales[prow] = _f3625_(e, pcol_dim, halign, str_a1[prow][pcol], font, stringFormat, available_dimensions, scale_factor, out double[] temporal_array);
+                                                char_scales[prow] = GetTextScale(e, pcol_dim, halign, str_a1[prow][pcol], font, stringFormat, available_dimensions, scale_factor, out double[] temporal_array);
                                                 // Without stretch, short text keeps its natural
                                                 // size. The scale is capped at 1 so it only ever
                                                 // shrinks.
@@ -437,11 +437,11 @@ public partial class FTComponent : FTObject, IEnumerable
                                                                 // just truncates. The cell is then measured again.
                                                                 if (text_length > Math.Abs(pcol_dim))
                                                                 {
-                                                                    if (tl > 2 && _f3642_(picture))
+                                                                    if (tl > 2 && has_visible_text(picture))
                                                                         picture = picture.Substring(0, tl - 2) + "...";
                                                                     else
                                                                         picture = picture.Substring(0, tl);
-                                                                    char_scales[frow] = _f3625_(e, pcol_dim, halign, picture, font, stringFormat, available_dimensions, scale_factor, out double[] temporal_array);
+                                                                    char_scales[frow] = GetTextScale(e, pcol_dim, halign, picture, font, stringFormat, available_dimensions, scale_factor, out double[] temporal_array);
                                                                     char_widths[frow] = temporal_array;
                                                                     break;
                                                                 }
@@ -483,7 +483,7 @@ public partial class FTComponent : FTObject, IEnumerable
 
                                                 // Draws one cell using the scaled total width and
                                                 // the per-character widths worked out above.
-                                                _f362b_(e, brush, fvx + x_offset, fvy + y_offset, text_length * char_scales[frow], halign, picture, font, stringFormat, char_widths[frow], char_scales[frow]);
+                                                DrawStringSpaced(e, brush, fvx + x_offset, fvy + y_offset, text_length * char_scales[frow], halign, picture, font, stringFormat, char_widths[frow], char_scales[frow]);
                                             }
                                             // Rows are evenly spaced at h / lines, stepping upward
                                             // when flipped. Empty cells still advance the row.

@@ -6,6 +6,7 @@ namespace FTLib
 	using System.Collections;
 	using System.Collections.Generic;
 	using System.Text;
+	using FTCharacterMap = FTLib.StringUtil;
 
 	public partial class FTComponent : FTObject, System.Collections.IEnumerable
 	{
@@ -242,7 +243,7 @@ namespace FTLib
 
 								try
 								{
-									double pixel_scale = MeasureCharWidths(e, w, h_align, text, drawFont, format, sz, sign_multiplier, out double[] char_widths);
+									double pixel_scale = GetTextScale(e, w, h_align, text, drawFont, format, sz, sign_multiplier, out double[] char_widths);
 
 									if (!FTCompare.IsEqual(SharedResources.LineWidthFactor, 1))
 									{

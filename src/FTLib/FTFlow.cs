@@ -1072,7 +1072,7 @@ namespace FTLib
 						{
 							continue;
 						}
-						RectangleD overlap_extent = component._f38b0_().GraphProps._f372d_();
+						RectangleD overlap_extent = component._f38b0_().GraphProps.GetRealExtentWithMargins();
 						if (overlap_extent.Bottom <= band.Top)
 						{
 							continue;
@@ -1208,7 +1208,7 @@ namespace FTLib
 					RectangleD r_comp = fromdiff.GraphProps.GetRealExtent();
 					text_comp.GraphProps.origin = fromdiff._f346f_();
 					text_comp.GraphProps.origin.X = fromdiff.GraphProps.center.X + flow_info_text.x_offset;
-					text_comp.GraphProps.origin.Y = fromdiff.GraphProps.center.Y + flow_info_text._f50e_ - 10.0;
+					text_comp.GraphProps.origin.Y = fromdiff.GraphProps.center.Y + flow_info_text.y_offset - 10.0;
 					text_comp.GraphProps.rotation = flow_info_text.rotation;
 					text_comp.GraphProps.extent.Width = 10.0;
 					text_comp.GraphProps.extent.Height = 10.0;
@@ -1265,11 +1265,11 @@ namespace FTLib
 					}
 					else
 					{
-						if (flow_info_text._f50e_ < 0.0 && flow_info_text._f4812_ != 0.0)
+						if (flow_info_text.y_offset < 0.0 && flow_info_text._f4812_ != 0.0)
 						{
 							vertical_style = FTComponent.ComponentGraphics._f3550_.Bottom;
 						}
-						if (flow_info_text._f50e_ > 0.0 && flow_info_text._f4812_ != 0.0)
+						if (flow_info_text.y_offset > 0.0 && flow_info_text._f4812_ != 0.0)
 						{
 							vertical_style = FTComponent.ComponentGraphics._f3550_.Top;
 						}
@@ -1355,7 +1355,7 @@ namespace FTLib
 						{
 							continue;
 						}
-						RectangleD overlap_extent = component._f38b0_().GraphProps._f372d_();
+						RectangleD overlap_extent = component._f38b0_().GraphProps.GetRealExtentWithMargins();
 						if (overlap_extent.Right <= band.Left)
 						{
 							continue;

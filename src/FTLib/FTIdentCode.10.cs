@@ -185,7 +185,7 @@ namespace FTLib
                                         details_log += details_log2;
 
                                         if (comps != null && comps.ContainsKey(plan_type) && comps[plan_type].Count > 0)
-                                            symbol_turn = FTIdentCode.ix(mapped_comps, comps[plan_type], symbol_turn);
+                                            symbol_turn = FTIdentCode.AppendClonedComponents(mapped_comps, comps[plan_type], symbol_turn);
                                     }
                                     else
                                     {
@@ -198,12 +198,12 @@ namespace FTLib
                                                 "P", out details_log2, false);
                                         details_log += (details_log2);
 
-                                        symbol_turn = FTIdentCode.ix(mapped_comps, all_comps_to_return, symbol_turn);
+                                        symbol_turn = FTIdentCode.AppendClonedComponents(mapped_comps, all_comps_to_return, symbol_turn);
                                     }
                                 }
                                 else if ((circuit = _f1359_(sym.SymbolName)) != null)
                                 {
-                                    symbol_turn = FTIdentCode.ix(mapped_comps, circuit.Components, symbol_turn);
+                                    symbol_turn = FTIdentCode.AppendClonedComponents(mapped_comps, circuit.Components, symbol_turn);
                                 }
                                 else
                                 {

@@ -340,7 +340,7 @@ namespace FTLib
                             owner.designation = comp.designation;
                             owner._f340c_ = comp._f340c_;
                             owner._f340c_.blueprint_object = true;
-                            owner._f340c_.cm_id = owner._f340d_();
+                            owner._f340c_.cm_id = owner.GetDefaultDesignation();
                             owner._f340c_.designating_system = FTComponent.DesignatingSystem.Standard;
                         }
                         attributeText._f38d7_ = null;
@@ -411,7 +411,7 @@ namespace FTLib
                                 // member they refer to through _f9c3_.
                                 Dictionary<string, int> counters = new Dictionary<string, int>();
                                 FTCircuit._c15b_<FTComponent> members = new FTCircuit._c15b_<FTComponent>(comp._f38b4_);
-                                members.Sort(new _c9b_());
+                                members.Sort(new OriginXComparer());
                                 Dictionary<long, string> numbered = new Dictionary<long, string>();
                                 foreach (FTComponent member in members)
                                 {
@@ -581,7 +581,7 @@ namespace FTLib
                     {
                         if (comp.ObjType == FTObject.ObjectType.Text)
                         {
-                            comp.GraphProps._f356d_();
+                            comp.GraphProps.GetTextBounds();
                         }
                     }
                     catch
@@ -771,10 +771,10 @@ namespace FTLib
                         {
                             if (text2 != null)
                             {
-                                FTConnector ftConnector = value2._f397b_(text2);
+                                FTConnector ftConnector = value2.FindConnectorByIdent(text2);
                                 if (ftConnector != null)
                                 {
-                                    FTConnector ftConnector2 = comp._f397c_();
+                                    FTConnector ftConnector2 = comp.FindVirtualConnector();
                                     if (ftConnector2 != null)
                                     {
                                         ftConnector2._f39a5_._f3989_ = value2.ID;
@@ -802,17 +802,17 @@ namespace FTLib
                     {
                         if (text4 != null)
                         {
-                            FTConnector ftConnector3 = value3._f397b_(text4);
+                            FTConnector ftConnector3 = value3.FindConnectorByIdent(text4);
                             if (ftConnector3 != null)
                             {
-                                FTConnector ftConnector4 = comp._f397c_();
+                                FTConnector ftConnector4 = comp.FindVirtualConnector();
                                 // When the component has no target connector, a hidden electric
                                 // label "E" is added or reused. The target is recorded as a
                                 // universal-interface entry on the referenced component.
                                 if (ftConnector4 == null)
                                 {
                                     FTConnector ftConnector5 = null;
-                                    ftConnector5 = comp._f397b_("E");
+                                    ftConnector5 = comp.FindConnectorByIdent("E");
                                     if (ftConnector5 == null || ftConnector3._f2836_ != FTObject.Domain.ElectricLabel || ftConnector3._f39a5_ != null)
                                     {
                                         ftConnector5 = new FTConnector(FTObject.Domain.ElectricLabel);
@@ -844,7 +844,7 @@ namespace FTLib
                                         _f526_ = "universal-interface"
                                     });
                                     ftConnector5._f39a5_.description = "~ElectricContact";
-                                    ftConnector4 = comp._f397c_();
+                                    ftConnector4 = comp.FindVirtualConnector();
                                 }
                                 if (ftConnector4 != null)
                                 {

@@ -183,7 +183,7 @@ namespace FTLib
                                                         if (File.Exists(symfile))
                                                         {
                                                             XMLInOut sym_io = new XMLInOut(ftkb);
-                                                            symbol = sym_io.LoadCircuit(symfile, null);
+                                                            symbol = sym_io.Import_FT2(symfile, null);
                                                             if (GetFileStreamAsync != null) File.Delete(symfile);
 
                                                             // flip off all layers except specified list
@@ -192,8 +192,8 @@ namespace FTLib
                                                                 // The symbol is rescaled to 1 and normalized before
                                                                 // its component is taken, so the offsets below are
                                                                 // based on the normalized geometry.
-                                                                symbol.Scale(1d, false);
-                                                                symbol = NormalizeSymbol(symbol);
+                                                                symbol._f2e56_(1d, false);
+                                                                symbol = _f3bf7_(symbol);
                                                                 FTComponent sym_c = symbol.Components[0];
 
                                                                 // add stencil designation text, apply saved specification
@@ -204,17 +204,17 @@ namespace FTLib
                                                                     // and the symbol is kept without a designation.
                                                                     if (SharedResources.SymbolSpecification != null && SharedResources.SymbolSpecification.ContainsKey(symbol_designation))
                                                                     {
-                                                                        SymbolSpecificationEntry _s_spec = SharedResources.SymbolSpecification[symbol_designation];
+                                                                        _c21c_ _s_spec = SharedResources.SymbolSpecification[symbol_designation];
                                                                         FTComponent.DesignatingSystem des_type = _s_spec.designating_system;
                                                                         sym_c.DKI.sym_name = symbol_designation;
-                                                                        if (des_type != FTComponent.DesignatingSystem.None) { sym_c.Designator.designating_system = des_type; sym_c.Designator.visible = true; sym_c.designation = sym_c.Designator.text = _s_spec.designation; }
+                                                                        if (des_type != FTComponent.DesignatingSystem.None) { sym_c._f340c_.designating_system = des_type; sym_c._f340c_.blueprint_object = true; sym_c.designation = sym_c._f340c_.cm_id = _s_spec.designation; }
                                                                     };
                                                                 }
                                                                 catch { }
 
                                                                 // remove extra layers
-                                                                List<FTComponent.ComponentGraphics.Layer> used_layers = new List<FTComponent.ComponentGraphics.Layer>();
-                                                                foreach (FTComponent.ComponentGraphics.Layer layer in sym_c.GraphProps.Layers)
+                                                                List<FTComponent.ComponentGraphics._c1a8_> used_layers = new List<FTComponent.ComponentGraphics._c1a8_>();
+                                                                foreach (FTComponent.ComponentGraphics._c1a8_ layer in sym_c.GraphProps.Layers)
                                                                 {
                                                                     // Only layers named in the list are kept, and they
                                                                     // are forced visible. Names in the list that the
@@ -234,11 +234,11 @@ namespace FTLib
                                                                 // before internal elements are generated from it.
                                                                 loc_symbol.GraphProps.Layers = used_layers.ToArray();
                                                                 symbol.Components.Clear();
-                                                                loc_symbol.UpdateGraphics(true, false, true);
+                                                                loc_symbol._f3812_(true, false, true);
                                                                 symbol.Components.Add(loc_symbol);
 
                                                                 // try to add symbol internal wires and text, not very robust
-                                                                try { symbol.Components.AddRange(loc_symbol.CreateInternalElements(true, symbol.Owner, Options, null)); } catch { }
+                                                                try { symbol.Components.AddRange(loc_symbol._f380e_(true, symbol._fea7_, ftkb, null)); } catch { }
                                                             };
                                                         };
                                                     }
@@ -258,7 +258,7 @@ namespace FTLib
                                                         int snum = 0, dnum = 0;
                                                         foreach (var co in comp_set)
                                                         {
-                                                            if (co.ObjType == FTObject.ObjectType.Component && co.ParentComponent == null)
+                                                            if (co.ObjType == FTObject.ObjectType.Component && co._f38d7_ == null)
                                                             {
                                                                 snum++;
                                                                 if (!string.IsNullOrEmpty(co.designation)) dnum++;
@@ -302,7 +302,7 @@ namespace FTLib
                                                                             {
                                                                                 foreach (FTConnector cb in cc.GetAllConnectors())
                                                                                 {
-                                                                                    if (cb.ConnectorName == c_name)
+                                                                                    if (cb._f2d74_ == c_name)
                                                                                     {
                                                                                         FTCircuit._c15b_<FTComponent> con_sym_clone = con_symbol.Clone(true, true, true);
 
@@ -312,9 +312,9 @@ namespace FTLib
                                                                                             // The attached symbol is rotated about the host
                                                                                             // component's centre: L by 180, B by 270, T by 90,
                                                                                             // and R is left as built.
-                                                                                            if (c_pos == "L") cs.Rotate(180, cc.GraphProps.center.X, cc.GraphProps.center.Y, true);
-                                                                                            if (c_pos == "B") cs.Rotate(270, cc.GraphProps.center.X, cc.GraphProps.center.Y, true);
-                                                                                            if (c_pos == "T") cs.Rotate(90, cc.GraphProps.center.X, cc.GraphProps.center.Y, true);
+                                                                                            if (c_pos == "L") cs._f3824_(180, cc.GraphProps.center.X, cc.GraphProps.center.Y, true);
+                                                                                            if (c_pos == "B") cs._f3824_(270, cc.GraphProps.center.X, cc.GraphProps.center.Y, true);
+                                                                                            if (c_pos == "T") cs._f3824_(90, cc.GraphProps.center.X, cc.GraphProps.center.Y, true);
                                                                                         };
 
                                                                                         // find fixed point
@@ -332,13 +332,13 @@ namespace FTLib
                                                                                                 // connector furthest toward the host is chosen, for
                                                                                                 // example the smallest X for side R, so it sits
                                                                                                 // against the host connector.
-                                                                                                if (fs.ConnectorCount == 1)
+                                                                                                if (fs.connector_count == 1)
                                                                                                 {
                                                                                                     fixed_point_connector = ff;
                                                                                                 }
                                                                                                 else
                                                                                                 {
-                                                                                                    PointD cf = ff.GraphProps.relative_position; cf.RotateAt(new PointD(), fs.GraphProps.rotation);
+                                                                                                    PointD cf = ff.GraphProps._f3997_; cf.RotateAt(new PointD(), fs.GraphProps.rotation);
                                                                                                     if (c_pos == "R" && cf.X < min_x) { min_x = cf.X; fixed_point_connector = ff; }
                                                                                                     if (c_pos == "L" && cf.X > max_x) { max_x = cf.X; fixed_point_connector = ff; }
                                                                                                     if (c_pos == "B" && cf.Y < min_y) { min_y = cf.Y; fixed_point_connector = ff; }
@@ -359,9 +359,9 @@ namespace FTLib
                                                                                                 // parent_id ties the attached symbol to its host.
                                                                                                 // Later layout passes skip components with parent_id
                                                                                                 // > 0, so attachments don't widen the footprint.
-                                                                                                fs.Designator.parent_id = cc.ID;
-                                                                                                fs.Designator.visible = true;
-                                                                                                if (string.IsNullOrEmpty(fs.Designator.text)) fs.Designator.text = "?";
+                                                                                                fs._f340c_.designation_id = cc.ID;
+                                                                                                fs._f340c_.blueprint_object = true;
+                                                                                                if (string.IsNullOrEmpty(fs._f340c_.cm_id)) fs._f340c_.cm_id = "?";
                                                                                                 foreach (FTComponent slc in con_sym_clone)
                                                                                                 {
                                                                                                     slc.Selectable = false;
@@ -395,24 +395,24 @@ namespace FTLib
                                                         // create dummy composite, to keep symbol composition together
                                                         FTComponent comp = snum < 2 ? comp_set[0] : new FTComponent(FTObject.ObjectType.Composite)
                                                         {
-                                                            Members = new FTCircuit._c15b_<FTComponent>(comp_set.Count, comp_set._fea7_)
+                                                            _f388a_ = new FTCircuit._c15b_<FTComponent>(comp_set.Count, comp_set._fea7_)
                                                         };
                                                         if (snum >= 2)
                                                         {
                                                             foreach (FTComponent c in comp_set)
                                                             {
-                                                                if (c.ParentComponent == null && c.GroupParent == null)
+                                                                if (c._f38d7_ == null && c.GroupParent == null)
                                                                 {
-                                                                    FTCircuit._c15b_<FTComponent> fan_com = c.GetAttachedComponents();
+                                                                    FTCircuit._c15b_<FTComponent> fan_com = c._f3450_();
                                                                     fan_com.Add(c);
-                                                                    comp.Members.AddRange(fan_com);
+                                                                    comp._f388a_.AddRange(fan_com);
                                                                 }
                                                             }
 
                                                             // configure composite
                                                             symbol_set.Add(comp);
-                                                            FTCircuit.UpdateHierarchy(symbol_set);
-                                                            comp.UpdateExtent();
+                                                            FTCircuit._f3212_(symbol_set);
+                                                            comp._f38bf_();
                                                         };
                                                         comp.DKI.sym_name = symbol_designation;
 
@@ -432,7 +432,7 @@ namespace FTLib
 
                                                         foreach (FTComponent c in comp_set)
                                                         {
-                                                            if (c.Designator.parent_id > 0) continue;
+                                                            if (c._f340c_.designation_id > 0) continue;
                                                             foreach (FTConnector f in c.GetAllConnectors())
                                                             {
                                                                 if (f.Center.Y < s_y_t) s_y_t = f.Center.Y;
@@ -446,10 +446,10 @@ namespace FTLib
                                                             // Components in a group that have fewer than 2
                                                             // connectors count as riser connectors and don't
                                                             // shape the footprint.
-                                                            if ((c.ConnectorCount < 2) && (c.GroupParent != null)) continue;
+                                                            if ((c.connector_count < 2) && (c.GroupParent != null)) continue;
 
                                                             // ignore attached symbols
-                                                            if (c.Designator.parent_id > 0) continue;
+                                                            if (c._f340c_.designation_id > 0) continue;
 
                                                             SizeD ext = c.GraphProps.extent;
                                                             double left_space = 5;
@@ -459,7 +459,7 @@ namespace FTLib
                                                             bool soft_right = false;
                                                             foreach (FTConnector f in c.GetAllConnectors())
                                                             {
-                                                                FTConnector.Pos p = f.GetPosition(true, true);
+                                                                FTConnector.Pos p = f._f39c9_(true, true);
                                                                 if (p == FTConnector.Pos.Left)
                                                                     soft_left = true;
                                                                 else if (p == FTConnector.Pos.Right)
@@ -475,19 +475,19 @@ namespace FTLib
                                                             {
                                                                 // mechanical connectors count only when named ...R or ...L
                                                                 bool mech_stick = false;
-                                                                if (f.Medium == FTObject.Domain.Mechanical && !string.IsNullOrEmpty(f.ConnectorName))
+                                                                if (f._f2836_ == FTObject.Domain.Mechanical && !string.IsNullOrEmpty(f._f2d74_))
                                                                 {
-                                                                    if (f.ConnectorName.EndsWith("R")) mech_stick = true;
-                                                                    if (f.ConnectorName.EndsWith("L")) mech_stick = true;
+                                                                    if (f._f2d74_.EndsWith("R")) mech_stick = true;
+                                                                    if (f._f2d74_.EndsWith("L")) mech_stick = true;
                                                                 };
                                                                 // Only pneumatic and hydraulic connectors, and
                                                                 // mechanical ones whose name ends in R or L, set the
                                                                 // footprint. A centred connector that stays centred
                                                                 // counts as Bottom.
-                                                                if (f.Medium != FTObject.Domain.Pneumatic && f.Medium != FTObject.Domain.Hydraulic && !mech_stick) continue;
+                                                                if (f._f2836_ != FTObject.Domain.Pneumatic && f._f2836_ != FTObject.Domain.Hydraulic && !mech_stick) continue;
 
-                                                                FTConnector.Pos p2 = f.GetPosition(true, true);
-                                                                if (p2 == FTConnector.Pos.Center && left_space > 5) p2 = f.GetPosition(true, true, left_space);
+                                                                FTConnector.Pos p2 = f._f39c9_(true, true);
+                                                                if (p2 == FTConnector.Pos.Center && left_space > 5) p2 = f._f39c9_(true, true, left_space);
                                                                 if (p2 == FTConnector.Pos.Center) p2 = FTConnector.Pos.Bottom;
 
                                                                 if (f.Center.X < symbol_x_L) symbol_x_L = f.Center.X;
@@ -522,7 +522,7 @@ namespace FTLib
                                                                     foreach (FTConnector f in c.GetAllConnectors())
                                                                     {
                                                                         // actuator cylinder designation
-                                                                        if ((symbol_count > 0) && (f.Medium == FTObject.Domain.Mechanical) && !string.IsNullOrEmpty(f.designation))
+                                                                        if ((symbol_count > 0) && (f._f2836_ == FTObject.Domain.Mechanical) && !string.IsNullOrEmpty(f.designation))
                                                                         {
                                                                             if (mode == 0)
                                                                             {
@@ -548,20 +548,20 @@ namespace FTLib
                                                                         }
 
                                                                         // build mechanical cross-reference connector designator list
-                                                                        if ((symbol_count > 0) && (f.Medium == FTObject.Domain.Mechanical) && !string.IsNullOrEmpty(f.ConnectorName))
+                                                                        if ((symbol_count > 0) && (f._f2836_ == FTObject.Domain.Mechanical) && !string.IsNullOrEmpty(f._f2d74_))
                                                                         {
-                                                                            if (f.ConnectorName.EndsWith("T"))
+                                                                            if (f._f2d74_.EndsWith("T"))
                                                                             {
                                                                                 // Top mechanical connectors are stored relative to
                                                                                 // the anchor as "mode:slot:name". A bottom connector
                                                                                 // in the next lower row looks up (mode+1) with its B
                                                                                 // replaced by T.
-                                                                                string des_name = mode.ToString() + ":" + symbol_num.ToString() + ":" + f.ConnectorName;
+                                                                                string des_name = mode.ToString() + ":" + symbol_num.ToString() + ":" + f._f2d74_;
                                                                                 cross_d[des_name] = new PointD(f.Center.X - symbol_x_r, f.Center.Y - s_y_t);
                                                                             }
-                                                                            else if (f.ConnectorName.EndsWith("B"))
+                                                                            else if (f._f2d74_.EndsWith("B"))
                                                                             {
-                                                                                sym_designation = (mode + 1).ToString() + ":" + symbol_num.ToString() + ":" + f.ConnectorName.Substring(0, f.ConnectorName.Length - 1) + "T";
+                                                                                sym_designation = (mode + 1).ToString() + ":" + symbol_num.ToString() + ":" + f._f2d74_.Substring(0, f._f2d74_.Length - 1) + "T";
                                                                                 symbol_x_r = f.Center.X;
                                                                             }
                                                                         }
@@ -619,8 +619,8 @@ namespace FTLib
                                                         };
                                                         // The composite and its connections move together,
                                                         // so attached wires keep their ends.
-                                                        comp.GraphProps.Move(x, y);
-                                                        comp.MoveConnections(x, y);
+                                                        comp.GraphProps.Offset(x, y);
+                                                        comp._f38c6_(x, y);
 
                                                         // adjust relative cumulative space
                                                         if (mode == 0)
@@ -697,7 +697,7 @@ namespace FTLib
                         {
                             // Empty designations get "?" plus the component ID, so each one is
                             // distinct.
-                            if (c.Designator.visible && (string.IsNullOrEmpty(c.Designator.text))) c.Designator.text = "?" + c.ID.ToString();
+                            if (c._f340c_.blueprint_object && (string.IsNullOrEmpty(c._f340c_.cm_id))) c._f340c_.cm_id = "?" + c.ID.ToString();
                             if (string.IsNullOrEmpty(c.designation)) c.designation = "?" + c.ID.ToString();
                         }
 
@@ -705,22 +705,22 @@ namespace FTLib
                         int c_count = 0;
                         // With one top-level item it is selected as is. Otherwise the free
                         // top-level items are grouped.
-                        foreach (FTComponent c in symbol_set) if (c.IsTopLevel) c_count++;
+                        foreach (FTComponent c in symbol_set) if (c._f38d5_) c_count++;
                         if (c_count == 1)
                         {
                             foreach (FTComponent c in symbol_set)
                             {
-                                c.SetState(FTComponent.ComponentGraphics.State.Selected, FTCircuit.StateScope.All, false, 0, false);
+                                c._f38c1_(FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.ObjectTypes.All, false, 0, false);
                                 if (set_used_layer_debug && layers.Length > 0) c.SetAttribute("Layers", layers.ToString(), "");
                             };
                         }
                         else
                         {
-                            FTComponent comp = new FTComponent(FTObject.ObjectType.Composite); comp.IsGroup = true;
+                            FTComponent comp = new FTComponent(FTObject.ObjectType.Composite); comp._f38a6_ = true;
                             FTCircuit._c15b_<FTComponent> comps = new FTCircuit._c15b_<FTComponent>();
                             foreach (FTComponent c in symbol_set)
                             {
-                                if (c.IsTopLevel && (c.GroupParent == null))
+                                if (c._f38d5_ && (c.GroupParent == null))
                                 {
                                     // fit extent to real extent, keep first connector in place
                                     RectangleD rde = c.GraphProps.GetRealExtent();
@@ -737,9 +737,9 @@ namespace FTLib
                                             c.GraphProps.origin = delta_p;
                                             c.GraphProps.extent = new SizeD(rde.Width, rde.Height);
                                             PointD offset = new PointD(f_center.X - f.Center.X, f_center.Y - f.Center.Y);
-                                            foreach (FTComponent.ComponentGraphics.Layer l in c.GraphProps.Layers)
+                                            foreach (FTComponent.ComponentGraphics._c1a8_ l in c.GraphProps.Layers)
                                             {
-                                                l.Offset(offset.X, offset.Y);
+                                                l._f36ba_(offset.X, offset.Y);
                                             }
                                             break;
                                         }
@@ -752,13 +752,13 @@ namespace FTLib
                             if (comps.Count > 1 || comps.Count > 0 && comps[0].ObjType != FTObject.ObjectType.Composite)
                             {
                                 // create designation composite
-                                comp.Members = comps;
-                                comp.SetState(FTComponent.ComponentGraphics.State.Selected, FTCircuit.StateScope.All, false, 0, false);
+                                comp._f388a_ = comps;
+                                comp._f38c1_(FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.ObjectTypes.All, false, 0, false);
                                 symbol_set.Add(comp);
-                                FTCircuit.UpdateHierarchy(symbol_set);
-                                comp.UpdateExtent();
+                                FTCircuit._f3212_(symbol_set);
+                                comp._f38bf_();
                                 // The group is moved so its origin is at (0,0).
-                                comp.GraphProps.Move(-comp.GraphProps.origin.X, -comp.GraphProps.origin.Y);
+                                comp.GraphProps.Offset(-comp.GraphProps.origin.X, -comp.GraphProps.origin.Y);
                                 if (set_used_layer_debug && layers.Length > 0) comp.SetAttribute("Layers", layers.ToString(), "");
                             };
                         }

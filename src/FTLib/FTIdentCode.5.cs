@@ -323,7 +323,7 @@ namespace FTLib
 					}
 					else
 					{
-						await FTIdentCode._f212f_(prj, new_comps, comp_, false);
+						await AddDesignationText(prj, comp_, new_comps, false);
 					}
 				}
 			}

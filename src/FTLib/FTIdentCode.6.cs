@@ -48,7 +48,7 @@ namespace FTLib
                 FTCircuit circuit = new FTCircuit(null, result.Container);
 
                 // Some additional graphical settings
-                ApplyGraphicSettings(circuit);
+                _f3bf6_(circuit);
 
                 // PART 2 - Assigning reference designations
                 await AssignReferenceDesignations(circuit, ident_code, display_ident_code, part_number, null);
@@ -91,7 +91,7 @@ namespace FTLib
                 FTCircuit circuit = new FTCircuit(null, result.Container);
 
                 // Some additional graphical settings
-                ApplyGraphicSettings(circuit);
+                _f3bf6_(circuit);
                 
                 // PART 2 - Assigning reference designations
                 await AssignReferenceDesignations(circuit, ident_code, display_ident_code, part_number, null);

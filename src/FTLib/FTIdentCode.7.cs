@@ -27,7 +27,7 @@ namespace FTLib
 
                 // The lookup may replace the caller's part number, so the returned one is used
                 // from here on; a null list means the lookup failed and its error is passed back.
-                var cresult = await _f3c17_(func, submodule, part_number, symbol_name, plan_type);
+                var cresult = await GenerateIdentCodeCircuit(func, submodule, part_number, symbol_name, plan_type);
                 var clist = cresult.Item1;
                 var user_part_number = cresult.Item2;
                 var error = cresult.Item3;
@@ -227,7 +227,7 @@ namespace FTLib
                     return (null, "Missing license!");
                 }
 
-                var cresult = await _f3c17_(func, submodule, part_number, symbol_name, plan_type);
+                var cresult = await GenerateIdentCodeCircuit(func, submodule, part_number, symbol_name, plan_type);
                 var clist = cresult.Item1;
                 var user_part_number = cresult.Item2;
                 var error = cresult.Item3;

@@ -492,17 +492,17 @@ namespace FTLib
                                             // an existing unassigned "E" electric label, then
                                             // whatever _f397d_ returns, then a new "E" label at
                                             // (0,0) on the first layer.
-                                            if (comp._f397c_() == null)
+                                            if (comp.FindVirtualConnector() == null)
                                             {
                                                 FTConnector new_label = null;
-                                                FTConnector check = comp._f397b_("E");
+                                                FTConnector check = comp.FindConnectorByIdent("E");
                                                 if (check != null && check._f2836_ == FTObject.Domain.ElectricLabel && check._f39a5_ == null)
                                                 {
                                                     new_label = check;
                                                 }
                                                 if (new_label == null)
                                                 {
-                                                    check = comp._f397d_();
+                                                    check = comp.FindHiddenLabelConnector();
                                                     if (check != null)
                                                     {
                                                         new_label = check;
@@ -522,7 +522,7 @@ namespace FTLib
                                             {
                                                 // Whichever connector _f397c_ yields after the steps
                                                 // above is hidden.
-                                                FTConnector bp_con = comp._f397c_();
+                                                FTConnector bp_con = comp.FindVirtualConnector();
                                                 if (bp_con != null)
                                                 {
                                                     bp_con.GraphProps.visible = false;
@@ -701,7 +701,7 @@ namespace FTLib
                                 if (doctype.con_descr_pos != null)
                                 {
                                     System.Text.StringBuilder measure_list = new System.Text.StringBuilder();
-                                    foreach (FTConnector con in comp._f3977_(true, true, false))
+                                    foreach (FTConnector con in comp.GetConnectorsInOrder(true, true, false))
                                     {
                                         if (doctype.con_descr_pos.ContainsKey(con._f2d74_.ToUpper()))
                                         {

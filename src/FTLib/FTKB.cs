@@ -904,6 +904,24 @@ public class FTKB
 			public string DialogGroup;
 			public string popup;
 			public string switch_sound;
+			// Controller and OPC link of the parameter, as the circuit file carries it (XMLInOut.6 reads,
+			// XMLInOut.17 writes): "label" (controller input), "alias", "controller-min"/"-max" (NaN =
+			// unset), "stepwise-control" (1 when set) and the OPC block (null when the file has none).
+			public string _f161d_ = null;
+			public string _f1619_ = null;
+			public double _f3ca8_ = double.NaN;
+			public double _f3ca9_ = double.NaN;
+			public int _f3ca7_ = 0;
+			public _c211_ _f3ca1_ = null;
+			public class _c211_
+			{
+				public string _f66b_;	// "opc-server-name"
+				public string _f66c_;	// "opc-server-url"
+				public string _f3ca5_;	// "opc-var"
+				public double factor = 1.0;
+				public double offset = 0.0;
+				public bool active = true;
+			}
 
 			/// <summary>
 			/// All boolean flags share one short bitfield. The default of 2 means Editable is on
@@ -1715,7 +1733,7 @@ public class FTKB
 						// holding the old Index pointer is left pointing at freed memory.
 						if (IntervalCount >= IndexCapacity - size - 8) {
 							IntPtr grown = Marshal.AllocHGlobal((IndexCapacity + GrowStep) * size);
-							OS._c265_.CopyMemory(grown, Index, (uint)(IndexCapacity * size));
+							OS.User32.CopyMemory(grown, Index, (uint)(IndexCapacity * size));
 							Marshal.FreeHGlobal(Index);
 							Index = grown;
 							IndexCapacity += GrowStep;
@@ -1897,7 +1915,7 @@ public class FTKB
 
 						public SubInterval(IntPtr points, int count, get_float_mem_delegate allocator) {
 							IntPtr block = allocator(count);
-							OS._c265_.CopyMemory(block, points, (uint)(count * 8));
+							OS.User32.CopyMemory(block, points, (uint)(count * 8));
 							Data = block;
 							Length = count;
 						}

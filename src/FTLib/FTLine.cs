@@ -3033,7 +3033,7 @@ namespace FTLib
                         tri._f340c_.blueprint_object = true;                        
                         tri._f340c_.cm_id = tri.designation;
                         tri._f340c_.designating_system = FTComponent.DesignatingSystem.Standard;
-                        tri._f340c_.cm_id = tri._f340d_();
+                        tri._f340c_.cm_id = tri.GetDefaultDesignation();
                     }
                 }
                 _fd92_.Components.Add(tri);

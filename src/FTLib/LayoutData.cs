@@ -51,6 +51,8 @@ namespace FTLib
 
 		public bool _f33c3_ = false;   // taken from the parent node (read with the inherit attribute)
 
+		public string xml_content = null;   // the frame's raw section XML as read (XMLInOut.13) and written back (XMLInOut.21)
+
 		/// <summary>
 		/// False when there are no options at all, so null options do not count as margin-free.
 		/// </summary>

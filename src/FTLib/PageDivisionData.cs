@@ -387,6 +387,14 @@ namespace FTLib
         public string[] ColumnLabels = new string[] { "1", "2", "3", "4", "5", "6", "7", "8" };
         public DivisionMode Mode = DivisionMode.Manual;
 		public bool CADLCompatibility = false;
+		public DivisionSource source = DivisionSource.None;   // where the division is taken from: XMLInOut's "inherit" / "inherit-from-current-paths" flags
+
+		public enum DivisionSource
+		{
+			None,
+			Inherit,
+			CurrentPaths
+		}
 
 		public enum DivisionMode
 		{

@@ -647,7 +647,7 @@ namespace FTLib
                             if (!input.IsEmptyElement && !(options.selection == FTCircuit.SelectedAttribsList.CircuitSelection.all_circuits))
                             {
                                 options.selection = FTCircuit.SelectedAttribsList.CircuitSelection.user_select;
-                                _f48da_(cols_pl_order, width);
+                                ReadParameterEntries(cols_pl_order, width);
                             }
                         }
                         else if (input.Name == _f45df_)

@@ -32,10 +32,10 @@ namespace FTLib
                     // Password and revision host id become null.
                     if(input.HasAttributes)
                         {    
-                        hdr.Password  = ReadString( ATTR_PASSWORD , null ) ;   // instruction-locking password
+                        hdr.Password  = ReadString( _f48be_ , null ) ;   // instruction-locking password
                         hdr.ReadOnly  = ReadBoolAttribute( _f4625_ , hdr.ReadOnly ) ;
-                        hdr.Enabled = ReadBoolAttribute( ATTR_ENABLED , hdr.Enabled ) ;
-                        hdr.RevisionHostId  = ReadString( ATTR_REVISION_HOST_ID , null ) ;  // revision host system id
+                        hdr.Enabled = ReadBoolAttribute( _f48bf_ , hdr.Enabled ) ;
+                        hdr.RevisionHostId  = ReadString( _f4585_ , null ) ;  // revision host system id
                         // A data length of zero means there is no decoded block to read, even if
                         // text content is present.
                         length = ReadIntegerAttribute(ATTR_DATA_LENGTH, 0);
@@ -95,7 +95,7 @@ namespace FTLib
                                         {
                                         if(input.NodeType == XmlNodeType.Element)
                                             {
-                                            if(input.Name == _f459a_ && ReadString( _f4576_ , "" ) == DOCUMENT_TYPE_INSTRUCTIONS )
+                                            if(input.Name == _f459a_ && ReadString( _f4576_ , "" ) == _f48e3_ )
                                                 {
                                                 // The recursive call replaces the whole header with
                                                 // the one read from the decoded document. Lines read
@@ -125,25 +125,25 @@ namespace FTLib
                                 {
                                 if(input.NodeType == XmlNodeType.Element)
                                     {
-                                    if(input.Name == _f4541_)
+                                    if(input.Name == _f48c0_)
                                         {
                                         InstructionData.Header.Line flines = new InstructionData.Header.Line("") ;
 
                                         // Get attributes
                                         if(input.HasAttributes)
                                             {
-                                            flines.Title = ReadString(ATTR_TITLE, "");
-                                            flines.Label = ReadString(_f4584_, "");
+                                            flines.Title = ReadString(_f48c2_, "");
+                                            flines.Label = ReadString(_f4612_, "");
                                             flines.Comment = ReadString(_f4624_, ""); 
                                             flines.Visible = ReadBoolAttribute(_f462f_, true);
-                                            flines.Active = ReadBoolAttribute(ATTR_ACTIVE, true);
-                                            flines.ForegroundColor = ReadColorAttribute(ATTR_LINE_FOREGROUND_COLOR, flines.ForegroundColor);
-                                            flines.BackgroundColor = ReadColorAttribute(ATTR_LINE_BACKGROUND_COLOR, flines.BackgroundColor);
-                                        	flines.Size = ReadDoubleAttribute(_f4681_, flines.Size);
+                                            flines.Active = ReadBoolAttribute(_f48c1_, true);
+                                            flines.ForegroundColor = ReadColorAttribute(_f48c5_, flines.ForegroundColor);
+                                            flines.BackgroundColor = ReadColorAttribute(_f48c6_, flines.BackgroundColor);
+                                        	flines.Size = ReadDoubleAttribute(_f48c7_, flines.Size);
                                             // A start or end index of -1 means the attribute was
                                             // not present.
-                                            flines.StartIndex = ReadIntegerAttribute(_f455f_, -1);
-                                            flines.EndIndex = ReadIntegerAttribute(_f4560_, -1);
+                                            flines.StartIndex = ReadIntegerAttribute(_f48c8_, -1);
+                                            flines.EndIndex = ReadIntegerAttribute(_f48c9_, -1);
                                             }
                                         
                                         // Skip read to end element
@@ -153,14 +153,14 @@ namespace FTLib
                                                 // Find reference elements
                                                 if(input.NodeType == XmlNodeType.Element)
                                                     {
-                                                    if(input.Name == TAG_REFERENCE)
+                                                    if(input.Name == _f48c3_)
                                                         {
                                                         InstructionData.Header.Line.Reference flabel = new InstructionData.Header.Line.Reference();
 
                                                         // Get attributes
                                                         if(input.HasAttributes)
                                                             {
-                                                            string srefid = ReadString(ATTR_IDREF, "");
+                                                            string srefid = ReadString(_f45cf_, "");
 
                                                             try
                                                                 {
@@ -174,7 +174,7 @@ namespace FTLib
                                                                 flabel.ID = 0 ;
                                                                 }
 
-                                                            flabel.Index = ReadIntegerAttribute(ATTR_INDEX, flabel.Index) ;
+                                                            flabel.Index = ReadIntegerAttribute(_f48c4_, flabel.Index) ;
 
                                                             // A reference with id 0 or below is not added, but
                                                             // the loop still reads its child elements.
@@ -190,7 +190,7 @@ namespace FTLib
                                                                         {
                                                                         if(input.Name == TAG_INPUT)
                                                                             {
-                                                                            string sname = ReadString(ATTR_IDREF, "");
+                                                                            string sname = ReadString(_f45cf_, "");
                                                                             string sconnector = ReadString(_f456f_, "");
                                                                             string spath = ReadString(ATTR_PATH, "");
 
@@ -256,56 +256,56 @@ namespace FTLib
             /// Reads a component definition up to the end element of the current node. The id is
             /// read only when readIds is true; otherwise it keeps its default.
             /// </summary>
-            private FTCircuit.ComponentDefinition ReadComponentDefinition(bool readIds)
+            private FTCircuit.GenericAttribs ReadComponentDefinition(bool readIds)
                 {
-                FTCircuit.ComponentDefinition hdr = new FTCircuit.ComponentDefinition();
+                FTCircuit.GenericAttribs hdr = new FTCircuit.GenericAttribs();
                 // Skip read to end element
                 if(!input.IsEmptyElement)
                     {
                     do {
                         if(input.NodeType == XmlNodeType.Element)
                             {
-                            if(input.Name == _f4570_)
+                            if(input.Name == _f4650_)
                                 {
                                 if(input.HasAttributes)
                                     {
-                                    hdr.Path = ReadString( ATTR_PATH , hdr.Path ) ;
+                                    hdr.reference_name = ReadString( _f45e0_ , hdr.reference_name ) ;
                                     if(readIds)
                                         {
-                                        hdr.Id = ReadLongAttribute(ATTR_ID, hdr.Id);
+                                        hdr.reference_id = ReadLongAttribute(_f4590_, hdr.reference_id);
                                         }
                                     }
                                 }
                             else if(input.Name == _f4615_)
                                 {
-                                hdr.template = ReadString(_f4615_, null); 
+                                hdr.template = ReadString(_f4614_, null); 
                                 }	
-                            else if(input.Name == TAG_THEME)
+                            else if(input.Name == _f461f_)
                                 {
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    hdr.font_name = ReadString(ATTR_FONT_NAME, hdr.font_name) ;
-                                    hdr.FontSize = ReadFloatAttribute(_f4555_, hdr.FontSize);
-                                    hdr.FontStyle = ReadFontStyleAttribute(ATTR_FONT_STYLE, hdr.FontStyle);
-                                    hdr.ForegroundColor = ReadColorAttribute(ATTR_FOREGROUND_COLOR, hdr.ForegroundColor);
-                                    hdr.BackgroundColor = ReadColorAttribute(ATTR_BACKGROUND_COLOR, hdr.BackgroundColor);
-                                    hdr.header_bg_color = ReadColorAttribute(ATTR_HEADER_BG_COLOR, hdr.header_bg_color);
-                                    hdr.PrintHeaderDate = ReadFloatAttribute(ATTR_PRINT_HEADER_DATE, hdr.PrintHeaderDate);
-                                    hdr.PrintHeaderPath = ReadFloatAttribute(ATTR_PRINT_HEADER_PATH, hdr.PrintHeaderPath);
-                                    hdr.PrintHeaderEnabled = ReadBoolAttribute(ATTR_PRINT_HEADER_ENABLE, hdr.PrintHeaderEnabled);
-                                    hdr.NumPrintedPages = ReadIntegerAttribute(ATTR_NUM_PRINTED_PAGES, hdr.NumPrintedPages);
+                                    hdr.font_name = ReadString(_f456a_, hdr.font_name) ;
+                                    hdr.font_size = ReadDoubleAttribute(_f4555_, hdr.font_size);
+                                    hdr.font_style = ReadFontStyleAttribute(_f4550_, hdr.font_style);
+                                    hdr.fore_color = ReadColorAttribute(_f4548_, hdr.fore_color);
+                                    hdr.frame_color = ReadColorAttribute(_f454f_, hdr.frame_color);
+                                    hdr.header_bg_color = ReadColorAttribute(_f4558_, hdr.header_bg_color);
+                                    hdr.leading_above = ReadDoubleAttribute(_f46a8_, hdr.leading_above);
+                                    hdr.leading_below = ReadDoubleAttribute(_f46a9_, hdr.leading_below);
+                                    hdr.header_on = ReadBoolAttribute(_f46aa_, hdr.header_on);
+                                    hdr._f11f3_ = ReadIntegerAttribute(_f45e5_, hdr._f11f3_);
 
                                     // Schemes are matched by substring, so one attribute can turn
                                     // on both flags. A missing attribute leaves both flags as they
                                     // were.
-                                    string sschemes = ReadString(ATTR_SCHEMES, "");
+                                    string sschemes = ReadString(_f4521_, "");
 
-                                    if(sschemes.Contains(SCHEME_PRIMARY))
-                                        hdr.PrimaryScheme = true;
+                                    if(sschemes.Contains(_f4525_))
+                                        hdr.header_visible = true;
 
-                                    if(sschemes.Contains(SCHEME_SECONDARY))
-                                        hdr.SecondaryScheme = true;
+                                    if(sschemes.Contains(_f4528_))
+                                        hdr.show_in_cc_fg = true;
 
                                     }
                                 }
@@ -326,9 +326,9 @@ namespace FTLib
             /// <summary>
             /// This is the same layout as the component definition, without a template element.
             /// </summary>
-            private FTCircuit.DirectoryDefinition ReadDirectoryDefinition(bool readIds)
+            private FTCircuit.CircuitAttribs ReadDirectoryDefinition(bool readIds)
                 {
-                    FTCircuit.DirectoryDefinition atex = new FTCircuit.DirectoryDefinition();
+                    FTCircuit.CircuitAttribs atex = new FTCircuit.CircuitAttribs();
 
                 // Skip read to end element
                 if(!input.IsEmptyElement)
@@ -336,42 +336,42 @@ namespace FTLib
                     do {
                         if(input.NodeType == XmlNodeType.Element)
                             {
-                            if(input.Name == TAG_DIRECTORY)
+                            if(input.Name == _f45aa_)
                                 {
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    atex.Path = ReadString( ATTR_PATH , atex.Path ) ;
+                                    atex.source_name = ReadString( _f45e0_ , atex.source_name ) ;
 
                                     if(readIds)
                                         {
-                                        atex.Id = ReadLongAttribute(ATTR_ID, atex.Id);
+                                        atex.source_id = ReadLongAttribute(_f4590_, atex.source_id);
                                         }
                                     }
                                 }
-                            else if(input.Name == TAG_THEME)
+                            else if(input.Name == _f461f_)
                                 {
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    atex.font_name = ReadString(ATTR_FONT_NAME, atex.font_name);
-                                    atex.FontSize = ReadFloatAttribute(_f4555_, atex.FontSize);
-                                    atex.FontStyle = ReadFontStyleAttribute(ATTR_FONT_STYLE, atex.FontStyle);
-                                    atex.ForegroundColor = ReadColorAttribute(ATTR_FOREGROUND_COLOR, atex.ForegroundColor);
-                                    atex.BackgroundColor = ReadColorAttribute(ATTR_BACKGROUND_COLOR, atex.BackgroundColor);
-                                    atex.header_bg_color = ReadColorAttribute(ATTR_HEADER_BG_COLOR, atex.header_bg_color);
-                                    atex.PrintHeaderDate = ReadFloatAttribute(ATTR_PRINT_HEADER_DATE, atex.PrintHeaderDate);
-                                    atex.PrintHeaderPath = ReadFloatAttribute(ATTR_PRINT_HEADER_PATH, atex.PrintHeaderPath);
-                                    atex.PrintHeaderEnabled = ReadBoolAttribute(ATTR_PRINT_HEADER_ENABLE, atex.PrintHeaderEnabled);
-                                    atex.NumPrintedPages = ReadIntegerAttribute(ATTR_NUM_PRINTED_PAGES, atex.NumPrintedPages);
+                                    atex.font_name = ReadString(_f456a_, atex.font_name);
+                                    atex.font_size = ReadDoubleAttribute(_f4555_, atex.font_size);
+                                    atex.font_style = ReadFontStyleAttribute(_f4550_, atex.font_style);
+                                    atex.fore_color = ReadColorAttribute(_f4548_, atex.fore_color);
+                                    atex.frame_color = ReadColorAttribute(_f454f_, atex.frame_color);
+                                    atex.header_bg_color = ReadColorAttribute(_f4558_, atex.header_bg_color);
+                                    atex.leading_above = ReadDoubleAttribute(_f46a8_, atex.leading_above);
+                                    atex.leading_below = ReadDoubleAttribute(_f46a9_, atex.leading_below);
+                                    atex.header_on = ReadBoolAttribute(_f46aa_, atex.header_on);
+                                    atex._f11f3_ = ReadIntegerAttribute(_f45e5_, atex._f11f3_);
 
-                                    string sschemes = ReadString(ATTR_SCHEMES, "");
+                                    string sschemes = ReadString(_f4521_, "");
 
-                                    if(sschemes.Contains(SCHEME_PRIMARY))
-                                        atex.PrimaryScheme = true;
+                                    if(sschemes.Contains(_f4525_))
+                                        atex.header_visible = true;
 
-                                    if(sschemes.Contains(SCHEME_SECONDARY))
-                                        atex.SecondaryScheme = true;
+                                    if(sschemes.Contains(_f4528_))
+                                        atex.show_in_cc_fg = true;
                                     }
                                 }
                             else
@@ -392,9 +392,9 @@ namespace FTLib
             /// not read. A non-empty parameters element without it is treated as an explicit order
             /// and its entries are read.
             /// </summary>
-            private FTCircuit.ParameterDefinition ReadParameterDefinition(bool readIds)
+            private FTCircuit.CableList ReadParameterDefinition(bool readIds)
             {
-                FTCircuit.ParameterDefinition prms = new FTCircuit.ParameterDefinition();
+                FTCircuit.CableList prms = new FTCircuit.CableList();
                 List<string> elem_list = new List<string>();
                 List<long> index_list = new List<long>();
 
@@ -404,49 +404,49 @@ namespace FTLib
                     do {
                         if(input.NodeType == XmlNodeType.Element)
                             {
-                            if(input.Name == TAG_PARAMETERS)
+                            if(input.Name == _f4613_)
                                 {
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    string type = ReadString( ATTR_ORDER , "");
+                                    string type = ReadString( _f465f_ , "");
 
-                                    if(type == ORDER_NON_DESCENDING)
+                                    if(type == _f4660_)
                                         {
-                                        prms.Parameters.Order = FTCircuit.ParameterList.OrderType.NonDescending ;
+                                        prms._f2df5_.selection = FTCircuit.FlexListAttribs.CircuitSelection.all_circuits ;
                                         }
                                     }
                                 // An empty parameters element keeps the default order and reads no
                                 // entries.
-                                if(!input.IsEmptyElement && prms.Parameters.Order != FTCircuit.ParameterList.OrderType.NonDescending)
+                                if(!input.IsEmptyElement && prms._f2df5_.selection != FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
                                     {
-                                    prms.Parameters.Order = FTCircuit.ParameterList.OrderType.Explicit;
+                                    prms._f2df5_.selection = FTCircuit.FlexListAttribs.CircuitSelection.user_select;
                                     ReadParameterEntries( elem_list , index_list ) ;
                                     }
                                 }
-                            else if(input.Name == TAG_THEME)
+                            else if(input.Name == _f461f_)
                                 {
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    prms.font_name = ReadString(ATTR_FONT_NAME, prms.font_name);
-                                    prms.FontSize = ReadFloatAttribute(_f4555_, prms.FontSize);
-                                    prms.FontStyle = ReadFontStyleAttribute(ATTR_FONT_STYLE, prms.FontStyle);
-                                    prms.ForegroundColor = ReadColorAttribute(ATTR_FOREGROUND_COLOR, prms.ForegroundColor);
-                                    prms.BackgroundColor = ReadColorAttribute(ATTR_BACKGROUND_COLOR, prms.BackgroundColor);
-                                    prms.header_bg_color = ReadColorAttribute(ATTR_HEADER_BG_COLOR, prms.header_bg_color);
-                                    prms.PrintHeaderDate = ReadFloatAttribute(ATTR_PRINT_HEADER_DATE, prms.PrintHeaderDate);
-                                    prms.PrintHeaderPath = ReadFloatAttribute(ATTR_PRINT_HEADER_PATH, prms.PrintHeaderPath);
-                                    prms.PrintHeaderEnabled = ReadBoolAttribute(ATTR_PRINT_HEADER_ENABLE, prms.PrintHeaderEnabled);
-                                    prms.NumPrintedPages = ReadIntegerAttribute(ATTR_NUM_PRINTED_PAGES, prms.NumPrintedPages);
+                                    prms.font_name = ReadString(_f456a_, prms.font_name);
+                                    prms.font_size = (float)ReadDoubleAttribute(_f4555_, prms.font_size);
+                                    prms.font_style = ReadFontStyleAttribute(_f4550_, prms.font_style);
+                                    prms.fore_color = ReadColorAttribute(_f4548_, prms.fore_color);
+                                    prms.frame_color = ReadColorAttribute(_f454f_, prms.frame_color);
+                                    prms.header_bg_color = ReadColorAttribute(_f4558_, prms.header_bg_color);
+                                    prms.leading_above = ReadDoubleAttribute(_f46a8_, prms.leading_above);
+                                    prms.leading_below = ReadDoubleAttribute(_f46a9_, prms.leading_below);
+                                    prms.header_on = ReadBoolAttribute(_f46aa_, prms.header_on);
+                                    prms._f11f3_ = ReadIntegerAttribute(_f45e5_, prms._f11f3_);
 
-                                    string sschemes = ReadString(ATTR_SCHEMES, "");
+                                    string sschemes = ReadString(_f4521_, "");
 
-                                    if(sschemes.Contains(SCHEME_PRIMARY))
-                                        prms.PrimaryScheme = true;
+                                    if(sschemes.Contains(_f4525_))
+                                        prms.header_visible = true;
 
-                                    if(sschemes.Contains(SCHEME_SECONDARY))
-                                        prms.SecondaryScheme = true;
+                                    if(sschemes.Contains(_f4528_))
+                                        prms.show_in_cc_fg = true;
                                     }
                                 }
                             else
@@ -464,13 +464,13 @@ namespace FTLib
                 // Names are replaced only when at least one name was read, so the default list is
                 // kept otherwise.
                 if(elem_list.Count > 0)
-                    prms.Parameters.Names = elem_list;
+                    prms._f2df5_.titles = elem_list;
 
                 // Indices are set only when the count matches the names. Entries with a
                 // non-positive index are not added, so any such entry leaves Indices unset. Two
                 // empty lists also match, which sets an empty index list.
                 if(index_list.Count == elem_list.Count)
-                    prms.Parameters.Indices = index_list;
+                    prms._f2df5_.circuit_ids = index_list;
 
                 return(prms) ;
             }
@@ -480,19 +480,19 @@ namespace FTLib
             /// its UTF-8 bytes. An unknown or empty name leaves FlexList unset. The attribute is
             /// read before the element's contents are read.
             /// </summary>
-            private FTCircuit.FlexListEntry ReadFlexListDefinition(Dictionary<string, string> flex_list_map, bool readIds)
+            private FTCircuit.FlexList ReadFlexListDefinition(Dictionary<string, string> flex_list_map, bool readIds)
             {
-                FTCircuit.FlexListEntry fldef = new FTCircuit.FlexListEntry();
-                string s = ReadString( ATTR_TABLE_NAME , "" ) ;
+                FTCircuit.FlexList fldef = new FTCircuit.FlexList();
+                string s = ReadString( _f4700_ , "" ) ;
 
                 if(s != null && s.Length>0)
                     {
                     if(flex_list_map.ContainsKey(s))
                         {
                         string raw_data = flex_list_map[s];
-                        fldef.FlexList = new ValdeVan.FluidTools.FlexList.Base.FlexListDefinition();
+                        fldef.definition = new ValdeVan.FluidTools.FlexList.Base.FlexListDefinition();
                         using(var ms = new MemoryStream(Encoding.UTF8.GetBytes(raw_data)))
-                            fldef.FlexList.Load(ms);
+                            fldef.definition.Load(ms);
                         }
                     }
 
@@ -505,21 +505,21 @@ namespace FTLib
                         do {
                             if(input.NodeType == XmlNodeType.Element)
                                 {
-                                if(input.Name == TAG_PARAMETERS)
+                                if(input.Name == _f4613_)
                                     {
                                     // Get saved attributes
                                     if(input.HasAttributes)
                                         {
-                                        string type = ReadString( ATTR_ORDER , "");
+                                        string type = ReadString( _f465f_ , "");
 
-                                        if(type == ORDER_NON_DESCENDING)
+                                        if(type == _f4660_)
                                             {
-                                            fldef.Parameters.Order = FTCircuit.ParameterList.OrderType.NonDescending ;
+                                            fldef.flexList.selection = FTCircuit.FlexListAttribs.CircuitSelection.all_circuits ;
                                             }
                                         }
-                                    if(!input.IsEmptyElement && fldef.Parameters.Order != FTCircuit.ParameterList.OrderType.NonDescending)
+                                    if(!input.IsEmptyElement && fldef.flexList.selection != FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
                                         {
-                                        fldef.Parameters.Order = FTCircuit.ParameterList.OrderType.Explicit;
+                                        fldef.flexList.selection = FTCircuit.FlexListAttribs.CircuitSelection.user_select;
                                         ReadParameterEntries( elem_list , index_list ) ;
                                         }
                                     }
@@ -536,10 +536,10 @@ namespace FTLib
                         }
 
                         if(elem_list.Count > 0)
-                            fldef.Parameters.Names = elem_list;
+                            fldef.flexList.titles = elem_list;
 
                         if(index_list.Count == elem_list.Count)
-                            fldef.Parameters.Indices = index_list;
+                            fldef.flexList.circuit_ids = index_list;
 
                         return(fldef) ;
             }
@@ -548,20 +548,20 @@ namespace FTLib
             /// The table data is looked up by name in static_table_map and loaded from UTF-8 bytes.
             /// From the theme element, only the page count and schemes are read.
             /// </summary>
-            private FTCircuit.StaticTableEntry ReadStaticTableDefinition(Dictionary<string, string> static_table_map, bool readIds)
+            private FTCircuit.Table ReadStaticTableDefinition(Dictionary<string, string> static_table_map, bool readIds)
             {
-                FTCircuit.StaticTableEntry sdef = new FTCircuit.StaticTableEntry();
+                FTCircuit.Table sdef = new FTCircuit.Table();
 
-                string s = ReadString( ATTR_TABLE_NAME , "" ) ;
+                string s = ReadString( _f4700_ , "" ) ;
 
                 if(s != null && s.Length > 0)
                     {
                     if(static_table_map.ContainsKey(s))
                         {
                         string raw_data = static_table_map[s];
-                        sdef.Table = new ValdeVan.FluidTools.Table.Base.Table2D();
+                        sdef.table = new ValdeVan.FluidTools.Table.Base.Table2D();
                         using(var ms = new MemoryStream(Encoding.UTF8.GetBytes(raw_data)))
-                            sdef.Table.Load(ms);
+                            sdef.table.Load(ms);
                         }
                     }
 
@@ -571,20 +571,20 @@ namespace FTLib
                         do {
                             if(input.NodeType == XmlNodeType.Element)
                                 {
-                                if(input.Name == TAG_THEME)
+                                if(input.Name == _f461f_)
                                     {
                                     // Get saved attributes
                                     if(input.HasAttributes)
                                         {
-                                        sdef.NumPrintedPages = ReadIntegerAttribute(ATTR_NUM_PRINTED_PAGES, sdef.NumPrintedPages);
+                                        sdef._f11f3_ = ReadIntegerAttribute(_f45e5_, sdef._f11f3_);
 
-                                        string sschemes = ReadString(ATTR_SCHEMES, "");
+                                        string sschemes = ReadString(_f4521_, "");
 
-                                        if(sschemes.Contains(SCHEME_PRIMARY))
-                                            sdef.PrimaryScheme = true;
+                                        if(sschemes.Contains(_f4525_))
+                                            sdef.header_visible = true;
 
-                                        if(sschemes.Contains(SCHEME_SECONDARY))
-                                            sdef.SecondaryScheme = true;
+                                        if(sschemes.Contains(_f4528_))
+                                            sdef.show_in_cc_fg = true;
                                         }
                                     }
                                 else
@@ -603,9 +603,9 @@ namespace FTLib
             /// <summary>
             /// This follows the parameter definition layout, plus the template element.
             /// </summary>
-            private FTCircuit.ValueDefinition ReadValueDefinition(bool readIds)
+            private FTCircuit.ConnectionList ReadValueDefinition(bool readIds)
             {
-                FTCircuit.ValueDefinition videf = new FTCircuit.ValueDefinition();
+                FTCircuit.ConnectionList videf = new FTCircuit.ConnectionList();
                 List<string> elem_list = new List<string>();
                 List<long> index_list = new List<long>();
 
@@ -615,51 +615,51 @@ namespace FTLib
                     do {
                         if(input.NodeType == XmlNodeType.Element)
                             {
-                            if(input.Name == TAG_PARAMETERS)
+                            if(input.Name == _f4613_)
                                 {
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    string type = ReadString( ATTR_ORDER , "");
+                                    string type = ReadString( _f465f_ , "");
 
-                                    if(type == ORDER_NON_DESCENDING)
+                                    if(type == _f4660_)
                                         {
-                                        videf.Parameters.Order = FTCircuit.ParameterList.OrderType.NonDescending ;
+                                        videf._f2df6_.selection = FTCircuit.FlexListAttribs.CircuitSelection.all_circuits ;
                                         }
                                     }
-                                if(!input.IsEmptyElement && videf.Parameters.Order != FTCircuit.ParameterList.OrderType.NonDescending)
+                                if(!input.IsEmptyElement && videf._f2df6_.selection != FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
                                     {
-                                    videf.Parameters.Order = FTCircuit.ParameterList.OrderType.Explicit;
+                                    videf._f2df6_.selection = FTCircuit.FlexListAttribs.CircuitSelection.user_select;
                                     ReadParameterEntries( elem_list , index_list ) ;
                                     }
                                 }
                             else if(input.Name == _f4615_)
                                 {
-                                videf.template = ReadString(_f4615_, null); 
+                                videf.template = ReadString(_f4614_, null); 
                                 }	
-                            else if(input.Name == TAG_THEME)
+                            else if(input.Name == _f461f_)
                                 {
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    videf.font_name = ReadString(ATTR_FONT_NAME, videf.font_name);
-                                    videf.FontSize = ReadFloatAttribute(_f4555_, videf.FontSize);
-                                    videf.FontStyle = ReadFontStyleAttribute(ATTR_FONT_STYLE, videf.FontStyle);
-                                    videf.ForegroundColor = ReadColorAttribute(ATTR_FOREGROUND_COLOR, videf.ForegroundColor);
-                                    videf.BackgroundColor = ReadColorAttribute(ATTR_BACKGROUND_COLOR, videf.BackgroundColor);
-                                    videf.header_bg_color = ReadColorAttribute(ATTR_HEADER_BG_COLOR, videf.header_bg_color);
-                                    videf.PrintHeaderDate = ReadFloatAttribute(ATTR_PRINT_HEADER_DATE, videf.PrintHeaderDate);
-                                    videf.PrintHeaderPath = ReadFloatAttribute(ATTR_PRINT_HEADER_PATH, videf.PrintHeaderPath);
-                                    videf.PrintHeaderEnabled = ReadBoolAttribute(ATTR_PRINT_HEADER_ENABLE, videf.PrintHeaderEnabled);
-                                    videf.NumPrintedPages = ReadIntegerAttribute(ATTR_NUM_PRINTED_PAGES, videf.NumPrintedPages);
+                                    videf.font_name = ReadString(_f456a_, videf.font_name);
+                                    videf.font_size = ReadDoubleAttribute(_f4555_, videf.font_size);
+                                    videf.font_style = ReadFontStyleAttribute(_f4550_, videf.font_style);
+                                    videf.fore_color = ReadColorAttribute(_f4548_, videf.fore_color);
+                                    videf.frame_color = ReadColorAttribute(_f454f_, videf.frame_color);
+                                    videf.header_bg_color = ReadColorAttribute(_f4558_, videf.header_bg_color);
+                                    videf.leading_above = ReadDoubleAttribute(_f46a8_, videf.leading_above);
+                                    videf.leading_below = ReadDoubleAttribute(_f46a9_, videf.leading_below);
+                                    videf.header_on = ReadBoolAttribute(_f46aa_, videf.header_on);
+                                    videf._f11f3_ = ReadIntegerAttribute(_f45e5_, videf._f11f3_);
 
-                                    string sschemes = ReadString(ATTR_SCHEMES, "");
+                                    string sschemes = ReadString(_f4521_, "");
 
-                                    if(sschemes.Contains(SCHEME_PRIMARY))
-                                        videf.PrimaryScheme = true;
+                                    if(sschemes.Contains(_f4525_))
+                                        videf.header_visible = true;
 
-                                    if(sschemes.Contains(SCHEME_SECONDARY))
-                                        videf.SecondaryScheme = true;
+                                    if(sschemes.Contains(_f4528_))
+                                        videf.show_in_cc_fg = true;
                                     }
                                 }
                             else
@@ -674,10 +674,10 @@ namespace FTLib
                     while(input.Read()) ;
                     }
                 if(elem_list.Count > 0)
-                    videf.Parameters.Names = elem_list;
+                    videf._f2df6_.titles = elem_list;
 
                 if(index_list.Count == elem_list.Count)
-                    videf.Parameters.Indices = index_list;
+                    videf._f2df6_.circuit_ids = index_list;
                 return(videf) ;
             }
             /// <summary>
@@ -691,17 +691,17 @@ namespace FTLib
                     // Find parameter entry elements
                     if(input.NodeType == XmlNodeType.Element)
                         {
-                        if(input.Name == TAG_PARAMETER_ENTRY)
+                        if(input.Name == _f4616_)
                             {
                             if(input.HasAttributes)
                                 {
-                                string s = ReadString(_f45ee_, null);
+                                string s = ReadString(_f459d_, null);
                                 if(s != null && s.Length>0)
                                     names.Add(s);
 
                                 // A table index of zero or below, or a missing one, is not
                                 // recorded.
-                                long tindex = ReadLongAttribute(ATTR_TABLE_INDEX, 0);
+                                long tindex = ReadLongAttribute(_f4599_, 0);
 
                                 if(tindex > 0)
                                     indices.Add(tindex);
@@ -723,9 +723,9 @@ namespace FTLib
             /// Only font and colour values and schemes are read from the theme element; print
             /// settings are not.
             /// </summary>
-            private FTCircuit.PlotDefinition ReadPlotDefinition(bool readIds)
+            private FTCircuit.SwitchingElementsTable ReadPlotDefinition(bool readIds)
             {
-                FTCircuit.PlotDefinition pldef = new FTCircuit.PlotDefinition();
+                FTCircuit.SwitchingElementsTable pldef = new FTCircuit.SwitchingElementsTable();
                 // Skip read to end element
                 if(!input.IsEmptyElement)
                     {
@@ -734,27 +734,27 @@ namespace FTLib
                             {
                             // Component elements are read past with no action, so their attributes
                             // are ignored.
-                            if(input.Name == _f4570_)
+                            if(input.Name == _f4650_)
                                 {
                                 }
-                            else if(input.Name == TAG_THEME)
+                            else if(input.Name == _f461f_)
                                 {
                                 // Get saved attributes
                                 if(input.HasAttributes)
                                     {
-                                    pldef.font_name = ReadString(ATTR_FONT_NAME, pldef.font_name);
-                                    pldef.FontSize = ReadFloatAttribute(_f4555_, pldef.FontSize);
-                                    pldef.FontStyle = ReadFontStyleAttribute(ATTR_FONT_STYLE, pldef.FontStyle);
-                                    pldef.ForegroundColor = ReadColorAttribute(ATTR_FOREGROUND_COLOR, pldef.ForegroundColor);
-                                    pldef.BackgroundColor = ReadColorAttribute(ATTR_BACKGROUND_COLOR, pldef.BackgroundColor);
+                                    pldef.font_name = ReadString(_f456a_, pldef.font_name);
+                                    pldef.font_size = ReadDoubleAttribute(_f4555_, pldef.font_size);
+                                    pldef.font_style = ReadFontStyleAttribute(_f4550_, pldef.font_style);
+                                    pldef.fore_color = ReadColorAttribute(_f4548_, pldef.fore_color);
+                                    pldef._f244_ = ReadColorAttribute(_f454f_, pldef._f244_);
 
-                                    string sschemes = ReadString(ATTR_SCHEMES, "");
+                                    string sschemes = ReadString(_f4521_, "");
 
-                                    if(sschemes.Contains(SCHEME_PRIMARY))
-                                        pldef.PrimaryScheme = true;
+                                    if(sschemes.Contains(_f4525_))
+                                        pldef.header_visible = true;
 
-                                    if(sschemes.Contains(SCHEME_SECONDARY))
-                                        pldef.SecondaryScheme = true;
+                                    if(sschemes.Contains(_f4528_))
+                                        pldef.show_in_cc_fg = true;
                                     }
                                 }
                             else
@@ -783,9 +783,9 @@ namespace FTLib
                 // For a password-protected file, a lock bitmap from the resources is shown instead
                 // of the preview. The exception is when the prompt was cancelled or ignored for
                 // this path. If the resource cannot be loaded, null is returned.
-                if(filename != null && IsPasswordProtected(filename) &&
-                        !PathEquals(filename, SharedResources.PasswordCancelledPath) && 
-                        !PathEquals(filename, SharedResources.PasswordIgnoredPath))
+                if(filename != null && IsEncryptedFluidFile(filename) &&
+                        !FTCompare.IsEqual(filename, SharedResources.PasswordCancelledPath) && 
+                        !FTCompare.IsEqual(filename, SharedResources.PasswordIgnoredPath))
                     {// Did not want the bmp read to happen because the _PLS_PATH_ was returned when password prompt was cancelled.
                     try
                         {
@@ -861,7 +861,7 @@ namespace FTLib
                                         else
                                             break ;
                                         }
-                                    else if(!ProcessHeaderElement())
+                                    else if(!IsFT2Tag())
                                         {
                                         SkipElement();
                                         }
@@ -901,14 +901,14 @@ namespace FTLib
                             while(xif.input.Read())
                                 {
                                 if(xif.input.NodeType ==  XmlNodeType.Element && 
-                                        xif.input.Name.StartsWith(ROOT_TAG))
+                                        xif.input.Name.StartsWith(_f4593_))
                                     {
                                     // The version comes from the root tag name. A bare root tag is
                                     // version 1, a numbered suffix such as ROOT_TAG followed by 3
                                     // is version 3, and any other suffix gives -1.
-                                    if(xif.input.Name == ROOT_TAG)
+                                    if(xif.input.Name == _f4593_)
                                         ver = 1 ;
-                                    else if(!int.TryParse(xif.input.Name.Substring(ROOT_TAG.Length), 
+                                    else if(!int.TryParse(xif.input.Name.Substring(_f4593_.Length), 
                                                         out ver))
                                         ver = -1 ;
 
@@ -947,7 +947,7 @@ namespace FTLib
                             {
                             // Files that are not gzip streams return null without being
                             // decompressed.
-                            if(!IsGZipStream(fillStream))
+                            if(!_f497c_(fillStream))
                                 return null;
                             using(gzStream = new System.IO.Compression.GZipStream(fillStream, System.IO.Compression.CompressionMode.Decompress))
                                 {
@@ -969,9 +969,9 @@ namespace FTLib
                                             if(numRead++ > 100)  // Too many reads without encountering XMLDate, bail out
                                                 return null;
 
-                                            if(xmlReader.GetAttribute(FTConst.XML_HEADER_DATE) != null)
+                                            if(xmlReader.GetAttribute(_f4724_) != null)
                                                 {
-                                                string sdate = xmlReader.GetAttribute(FTConst.XML_HEADER_DATE);
+                                                string sdate = xmlReader.GetAttribute(_f4724_);
                                                 return(sdate);
                                                 }
                                             }

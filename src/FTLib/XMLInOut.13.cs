@@ -256,7 +256,7 @@ namespace FTLib
                                                     display_settings_list = XMLReadAutoAttribDisplay();
                                                 }
                                             }
-                                            else if (input.Name == XMLTAG_PAGE_FORMAT)
+                                            else if (input.Name == _f4684_)
                                             {
                                                 sheet.width = ReadDoubleAttribute(_f4554_, sheet.width);
                                                 sheet.height = ReadDoubleAttribute(_f4555_, sheet.height);
@@ -319,7 +319,7 @@ namespace FTLib
                                                 {
                                                     // FullPath may throw on a malformed path; the catch
                                                     // keeps the path resolved against base_directory.
-                                                    bool not_exists = !File.Exists(parts_list.FullPath) && filename != null;
+                                                    bool not_exists = !File.Exists(parts_list.BaseFileName) && filename != null;
                                                     if (not_exists)
                                                     {
                                                         parts_list.file_name =
@@ -529,7 +529,7 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_SYMBOL_XML)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f46fe_)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -537,11 +537,11 @@ namespace FTLib
 									{
 										if (input.NodeType == XmlNodeType.Element)
 										{
-											if (input.Name == XMLTAG_SYMBOL_XML)
+											if (input.Name == _f46ff_)
 											{
 												if (!input.IsEmptyElement)
 												{
-													string tag = ReadString(_f45ee_, "");
+													string tag = ReadString(_f45cf_, "");
 													// The definition is kept as raw XML and parsed later
 													// per component; a repeated name keeps the last one.
 													list_symbol_definitions[tag] = input.ReadOuterXml();
@@ -556,7 +556,7 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_SUBCIRCUITS)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4707_)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -564,11 +564,11 @@ namespace FTLib
 									{
 										if (input.NodeType == XmlNodeType.Element)
 										{
-											if (input.Name == XMLTAG_SUBCIRCUIT)
+											if (input.Name == _f4709_)
 											{
 												if (!input.IsEmptyElement)
 												{
-													string tag = ReadString(_f45ee_, "");
+													string tag = ReadString(_f45cf_, "");
 													list_subcircuit_definitions[tag] = input.ReadOuterXml();
 												}
 											}
@@ -581,7 +581,7 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_INCLUDES)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f46f3_)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -589,7 +589,7 @@ namespace FTLib
 									{
 										if (input.NodeType == XmlNodeType.Element)
 										{
-											if (input.Name == XMLTAG_INCLUDE_DATA)
+											if (input.Name == _f46f4_)
 											{
 												if (!input.IsEmptyElement)
 												{
@@ -672,8 +672,8 @@ namespace FTLib
 																			{
 																				FTCircuit.SymbolDefinition.Variant variant = new FTCircuit.SymbolDefinition.Variant();
 																				variant.name = ReadString(_f4612_, null);
-																				variant.scale_x = GetScaleAttr(_f4588_, 1.0);
-																				variant.scale_y = GetScaleAttr(_f4589_, 1.0);
+																				variant.scale_x = ReadZeroDoubleAttribute(_f4588_, 1.0);
+																				variant.scale_y = ReadZeroDoubleAttribute(_f4589_, 1.0);
 																				variant.rotation = ReadDoubleAttribute(_f4564_, 0.0);
 																				variant.x = ReadDoubleAttribute(XMLATT_X, 0.0);
 																				variant.y = ReadDoubleAttribute(XMLATT_Y, 0.0);
@@ -833,8 +833,8 @@ namespace FTLib
 														{
 															if (input.NodeType == XmlNodeType.Element)
 															{
-																if (input.Name == XMLTAG_LINE_ATTRIBUTES
-																	|| input.Name == XMLTAG_LINE_DATA
+																if (input.Name == _f45fa_
+																	|| input.Name == _f465e_
 																	|| input.Name == _f45fb_)
 																{
 																	if (!input.IsEmptyElement)
@@ -871,17 +871,17 @@ namespace FTLib
 																		}
 																	}
 																}
-																else if (input.Name == XMLTAG_PARAM_REAL
-																	|| input.Name == XMLTAG_PARAM_INT
-																	|| input.Name == XMLTAG_PARAM_BOOL
-																	|| input.Name == XMLTAG_PARAM_STRING)
+																else if (input.Name == _f45db_
+																	|| input.Name == _f45dc_
+																	|| input.Name == _f45e6_
+																	|| input.Name == _f45e7_)
 																{
 																	// Parameters need a line type to build the line's
 																	// model; without one they are ignored.
 																	if (!String.IsNullOrEmpty(line_type))
 																	{
 																		FTLine line = Get_Or_Create_Line(line_hash, tag, line_type);
-																		string param_name = ReadString(_f45ee_, "");
+																		string param_name = ReadString(_f45cf_, "");
 																		FTKB.FTClass.FTParameter param = line._f3406_._f1607_(param_name);
 																		if (param != null)
 																		{
@@ -913,8 +913,8 @@ namespace FTLib
 																				// Slider limits fall back to the parameter's
 																				// defaults in the stored unit, so the unit must be
 																				// read before them.
-																				param.SetSliderMinValue(ReadDoubleAttribute(_f45e3_, param.GetDefaultMin(unit)), unit);
-																				param.SetSliderMaxValue(ReadDoubleAttribute(_f45e4_, param.GetDefaultMax(unit)), unit);
+																				param.SetSliderMinValue(ReadDoubleAttribute(_f45ec_, param._f58c4_(unit)), unit);
+																				param.SetSliderMaxValue(ReadDoubleAttribute(_f45ed_, param._f58c5_(unit)), unit);
 																			}
 
 																			if (param is FTKB.FTClass.FTParameterInt)
@@ -1164,7 +1164,7 @@ namespace FTLib
 																		{
 																			line.GraphProps.show_flow_direction = false;
 																		}
-																		line.GraphProps.thickness = ReadDoubleAttribute(_f4554_, default_line_width);
+																		line.GraphProps.thickness = ReadDoubleAttribute(_f4554_, SharedResources.StandardLineWidth);
 																		line.GraphProps.style = ReadLineStyle(_f4550_, LineStyle.STY_STDLINE);
 																		line.GraphProps.layer = ReadIntegerAttribute(_f462d_, 1);
 																		line.GraphProps._f345a_ = ReadLineEndCap(_f4551_, LineEndCap.CAP_NONE);
@@ -1258,7 +1258,7 @@ namespace FTLib
 									}
 								}
 							}
-							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == XMLVAL_SAVE_TYPE_BACKGROUND)
+							else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f469b_)
 							{
 								if (!input.IsEmptyElement)
 								{
@@ -1672,9 +1672,9 @@ namespace FTLib
                             // Connector links are matched by designation on the mapped component;
                             // when the target is gone and ids are neither read nor remapped, the
                             // link is zeroed.
-                            if (cc.link != null && cc.link.component_id > 0)
+                            if (cc._f39a5_ != null && cc._f39a5_._f3989_ > 0)
                             {
-                                FTComponent fix_parent = FindComponent(list_components, cc.link.component_id);
+                                FTComponent fix_parent = FindComponent(list_components, cc._f39a5_._f3989_);
                                 if (fix_parent != null)
                                 {
                                     foreach (FTConnector cc1 in fix_parent.GetAllConnectors())
@@ -1682,8 +1682,8 @@ namespace FTLib
                                         if (!String.IsNullOrEmpty(cc.designation) && !String.IsNullOrEmpty(cc1.designation)
                                             && cc.designation == cc1.designation)
                                         {
-                                            cc.link.component_id = fix_parent.ID;
-                                            cc.link.connector_id = cc1.ID;
+                                            cc._f39a5_._f3989_ = fix_parent.ID;
+                                            cc._f39a5_._f10db_ = cc1.ID;
                                             break;
                                         }
                                     }
@@ -1692,7 +1692,7 @@ namespace FTLib
                                 {
                                     if (!_f4757_ && !_f4758_)
                                     {
-                                        cc.link.component_id = cc.link.connector_id = 0;
+                                        cc._f39a5_._f3989_ = cc._f39a5_._f10db_ = 0;
                                     }
                                 }
                             }
@@ -1884,11 +1884,11 @@ namespace FTLib
                                 FTConnector con_keep = null;
                                 foreach (FTConnector cc in loop_comp.GetAllConnectors(connectors))
                                 {
-                                    if (cc.connector_type == FTObject.Domain.ElectricLabel)
+                                    if (cc._f2836_ == FTObject.Domain.ElectricLabel)
                                     {
                                         if (cc.GraphProps.visible == false)
                                         {
-                                            if (con_keep != null && con_keep.link == null && cc.link != null)
+                                            if (con_keep != null && con_keep._f39a5_ == null && cc._f39a5_ != null)
                                             {
                                                 //found interchanged connectors which may overlay
                                                 loop_comp.RemoveConnector(con_keep);
@@ -1945,9 +1945,9 @@ namespace FTLib
                 {
                     try
                     {
-                        if (loop_comp.linked_to_id > 0)
+                        if (loop_comp._f388d_ > 0)
                         {
-                            long linked_ID = loop_comp.linked_to_id;
+                            long linked_ID = loop_comp._f388d_;
                             FTComponent linked_parent = FindComponent(list_components, linked_ID);
 
                             if (linked_parent != null)
@@ -1958,7 +1958,7 @@ namespace FTLib
                             {
                                 // A link to a missing component is cleared so no dangling id
                                 // remains.
-                                loop_comp.linked_to_id = 0;
+                                loop_comp._f388d_ = 0;
                             }
                         }
                     }
@@ -2134,7 +2134,7 @@ namespace FTLib
                     parts_list.xml_content = Regex.Replace(
                         parts_list.xml_content,
                         "(?<pre>\\<text.*?background-image=\")(?<bin>.*?)\"",
-                        match => Embed_Background_Image(match, local_graphics_files));
+                        new BinaryNameMapper { bin_names = local_graphics_files }.ReplaceBinaryName);
                 }
 
                 #region relink_harness_cables
@@ -2175,7 +2175,7 @@ namespace FTLib
                         {
                             FTLine wire_line = con.line;
 
-                            string start_reference = wire_line.Wire.start.reference;
+                            string start_reference = wire_line.Wire._f3431_._f342d_;
                             if (!String.IsNullOrEmpty(start_reference))
                             {
                                 string[] parts = start_reference.Split('.');
@@ -2188,20 +2188,20 @@ namespace FTLib
                                         FTConnector target_con = target.FindConnectorByIdent(con_name);
                                         if (target_con != null)
                                         {
-                                            wire_line.Wire.start.connector_id = target_con.ID;
+                                            wire_line.Wire._f3431_._f10db_ = target_con.ID;
                                         }
                                     }
                                     else
                                     {
                                         if (!_f4757_ && !_f4758_)
                                         {
-                                            wire_line.Wire.start.connector_id = 0;
+                                            wire_line.Wire._f3431_._f10db_ = 0;
                                         }
                                     }
                                 }
                             }
 
-                            string end_reference = wire_line.Wire.end.reference;
+                            string end_reference = wire_line.Wire._f3432_._f342d_;
                             if (!String.IsNullOrEmpty(end_reference))
                             {
                                 string[] parts = end_reference.Split('.');
@@ -2214,14 +2214,14 @@ namespace FTLib
                                         FTConnector target_con = target.FindConnectorByIdent(con_name);
                                         if (target_con != null)
                                         {
-                                            wire_line.Wire.end.connector_id = target_con.ID;
+                                            wire_line.Wire._f3432_._f10db_ = target_con.ID;
                                         }
                                     }
                                     else
                                     {
                                         if (!_f4757_ && !_f4758_)
                                         {
-                                            wire_line.Wire.end.connector_id = 0;
+                                            wire_line.Wire._f3432_._f10db_ = 0;
                                         }
                                     }
                                 }
@@ -2249,20 +2249,20 @@ namespace FTLib
                 foreach (FTComponent delete_me in purge_list)
                 {
                     if (delete_me.GroupParent != null
-                        && delete_me.GroupParent.group_members != null)
+                        && delete_me.GroupParent._f388a_ != null)
                     {
-                        delete_me.GroupParent.group_members.Remove(delete_me);
+                        delete_me.GroupParent._f388a_.Remove(delete_me);
                     }
 
-                    if (delete_me.linked_to_id > 0)
+                    if (delete_me._f388d_ > 0)
                     {
                         // Deleting also takes the component out of its group and out of the linked
                         // list of the component it links to.
-                        FTComponent delete_from = c.FindComponent(delete_me.linked_to_id);
+                        FTComponent delete_from = c.FindComponent(delete_me._f388d_);
 
-                        if (delete_from != null && delete_from.linked != null)
+                        if (delete_from != null && delete_from._f388e_ != null)
                         {
-                            delete_from.linked.Remove(delete_me);
+                            delete_from._f388e_.Remove(delete_me);
                         }
                     }
 
@@ -2314,13 +2314,13 @@ namespace FTLib
 
                             // This layer rewrite runs once per connector; after the first pass no
                             // ARROW2 caps remain, so later passes change nothing.
-                            foreach (FTComponent.ComponentGraphics.Layer layer in loop_comp.GraphProps.Layers)
+                            foreach (FTComponent.ComponentGraphics._c1a8_ layer in loop_comp.GraphProps.Layers)
                             {
-                                FTComponent.ComponentGraphics.Layer.Primitive[] symbol = layer.Primitives;
+                                FTComponent.ComponentGraphics._c1a8_._s2d_[] symbol = layer._f36f4_;
                                 if (symbol != null && symbol.Length > 0)
                                 {
-                                    FTComponent.ComponentGraphics.Layer.Primitive[] new_prim =
-                                        new FTComponent.ComponentGraphics.Layer.Primitive[symbol.Length];
+                                    FTComponent.ComponentGraphics._c1a8_._s2d_[] new_prim =
+                                        new FTComponent.ComponentGraphics._c1a8_._s2d_[symbol.Length];
 
                                     bool changed = false;
                                     for (int n = 0; n < symbol.Length; n++)
@@ -2328,25 +2328,25 @@ namespace FTLib
                                         new_prim[n] = symbol[n];
 
                                         if (
-                                             new_prim[n].kind == FTComponent.ComponentGraphics.Layer.Primitive.Kind.Line ||
-                                             new_prim[n].kind == FTComponent.ComponentGraphics.Layer.Primitive.Kind.Polyline)
+                                             new_prim[n]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line ||
+                                             new_prim[n]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline)
                                         {
-                                            if (new_prim[n].start_cap == LineEndCap.CAP_ARROW2)
+                                            if (new_prim[n]._f345a_ == LineEndCap.CAP_ARROW2)
                                             {
-                                                new_prim[n].start_cap = LineEndCap.CAP_ARROW1;
+                                                new_prim[n]._f345a_ = LineEndCap.CAP_ARROW1;
                                                 changed = true;
                                             }
 
-                                            if (new_prim[n].end_cap == LineEndCap.CAP_ARROW2)
+                                            if (new_prim[n]._f345b_ == LineEndCap.CAP_ARROW2)
                                             {
-                                                new_prim[n].end_cap = LineEndCap.CAP_ARROW1;
+                                                new_prim[n]._f345b_ = LineEndCap.CAP_ARROW1;
                                                 changed = true;
                                             }
                                         }
                                     }
                                     if (changed)
                                     {
-                                        layer.SetPrimitives(new_prim);
+                                        layer._f36f7_(new_prim);
                                     }
                                 }
                             }
@@ -2478,7 +2478,7 @@ namespace FTLib
 
                 if (!String.IsNullOrEmpty(evaluation_xml))
                 {
-                    c.evaluation = evaluation_xml;
+                    c.evaluation_xml = evaluation_xml;
                 }
 
                 if (user_attributes.Count > 0)
@@ -2553,12 +2553,12 @@ namespace FTLib
                         && FTCompare.IsZero(comp_remove.GraphProps.extent))
                     {
                         bool level_check_passed = true;
-                        foreach (FTComponent comp_level_bounds in comp_remove.Members)
+                        foreach (FTComponent comp_level_bounds in comp_remove._f388a_)
                         {
                             if (comp_level_bounds.GraphProps.Layers != null
                                 && comp_level_bounds.GraphProps.Layers.Length != 0)
                             {
-                                foreach (FTComponent.ComponentGraphics.Layer layer
+                                foreach (FTComponent.ComponentGraphics._c1a8_ layer
                                     in comp_level_bounds.GraphProps.Layers)
                                 {
                                     if (layer.get_prim_count > 0)
@@ -2573,7 +2573,7 @@ namespace FTLib
                         if (level_check_passed)
                         {
                             ent_reading_deletion.Add(comp_remove);
-                            ent_reading_deletion.AddRange(comp_remove.Members);
+                            ent_reading_deletion.AddRange(comp_remove._f388a_);
                         }
                     }
                 }
@@ -2581,18 +2581,18 @@ namespace FTLib
                 foreach (FTComponent comp_remove in ent_reading_deletion)
                 {
                     if (comp_remove.GroupParent != null
-                        && comp_remove.GroupParent.group_members != null)
+                        && comp_remove.GroupParent._f388a_ != null)
                     {
-                        comp_remove.GroupParent.group_members.Remove(comp_remove);
+                        comp_remove.GroupParent._f388a_.Remove(comp_remove);
                     }
 
-                    if (comp_remove.linked_to_id > 0)
+                    if (comp_remove._f388d_ > 0)
                     {
-                        FTComponent delete_from = c.FindComponent(comp_remove.linked_to_id);
+                        FTComponent delete_from = c.FindComponent(comp_remove._f388d_);
 
-                        if (delete_from != null && delete_from.linked != null)
+                        if (delete_from != null && delete_from._f388e_ != null)
                         {
-                            delete_from.linked.Remove(comp_remove);
+                            delete_from._f388e_.Remove(comp_remove);
                         }
                     }
 
@@ -2659,7 +2659,7 @@ namespace FTLib
                         if (
                             comp_text.GraphProps.text_box != null
                             && comp_text.GraphProps.text_box.text_type == default
-                            && !comp_text.GetTextInfo().is_cross_reference_object
+                            && !comp_text.is_cross_reference_object
                             && comp_text.GraphProps.text_box.is_parts_list_text
                            )
                         {
@@ -2746,7 +2746,7 @@ namespace FTLib
                     {
                         try
                         {
-                            foreach (FTComponent helper in comp.Members)
+                            foreach (FTComponent helper in comp._f388a_)
                             {
                                 // Symbol groups inside a container that hold these logic models
                                 // lose their symbol-group status, attributes and parameters.
@@ -2780,7 +2780,7 @@ namespace FTLib
                     {
                         try
                         {
-                            ((FTComponent)comp._f38d7_).Label = null;
+                            ((FTComponent)comp._f38d7_)._f3423_ = null;
                             comp.GraphProps.text_box.is_reference = false;
                             comp.GraphProps.text_box.references = null;
                             comp._f38d7_ = null;
@@ -2826,7 +2826,7 @@ namespace FTLib
                 if (SharedResources.SaveMode2)
                 {
                     DateTime now = DateTime.Now;
-                    TimeSpan diff_u = now.Subtract(c.last_changed);
+                    TimeSpan diff_u = now.Subtract(c._f2e29_);
                     // In the trial version a circuit last changed over 120 days ago opens
                     // read-only.
                     if (diff_u.TotalDays > 120.0)
@@ -2852,7 +2852,7 @@ namespace FTLib
                 {
                     foreach (FTComponent comp in c.Components)
                     {
-                        foreach (FTComponent.ComponentGraphics.Layer layer in comp.GraphProps.Layers)
+                        foreach (FTComponent.ComponentGraphics._c1a8_ layer in comp.GraphProps.Layers)
                         {
                             layer.reference_x *= c._fea7_;
                             layer.reference_y *= c._fea7_;
@@ -2909,12 +2909,12 @@ namespace FTLib
                             comp_loop.IsSymbolGroup
                             && comp_loop.GraphProps.zoom_x == 1 && comp_loop.GraphProps.zoom_y == 1)
                         {
-                            if (comp_loop.group_members != null)
+                            if (comp_loop._f388a_ != null)
                             {
                                 double scale_det_x = 0;
                                 double scale_det_y = 0;
 
-                                foreach (FTComponent comp_inner in comp_loop.Members)
+                                foreach (FTComponent comp_inner in comp_loop._f388a_)
                                 {
                                     if (comp_inner.ObjType == FTObject.ObjectType.Text)
                                     {
@@ -2925,7 +2925,7 @@ namespace FTLib
                                     {
                                         scale_det_x = comp_inner.GraphProps.scale_x;
                                     }
-                                    else if (!FTCompare.IsClose(scale_det_x, comp_inner.GraphProps.scale_x))
+                                    else if (!FTCompare.IsEqual(scale_det_x, comp_inner.GraphProps.scale_x))
                                     {
                                         scale_det_x = scale_det_y = 1.0;
                                         break;
@@ -2935,7 +2935,7 @@ namespace FTLib
                                     {
                                         scale_det_y = comp_inner.GraphProps.scale_y;
                                     }
-                                    else if (!FTCompare.IsClose(scale_det_y, comp_inner.GraphProps.scale_y))
+                                    else if (!FTCompare.IsEqual(scale_det_y, comp_inner.GraphProps.scale_y))
                                     {
                                         scale_det_x = scale_det_y = 1.0;
                                         break;

@@ -277,11 +277,11 @@ namespace FTLib
                 // skipped.
                 foreach (FTComponent el in circuit.Components)
                     if (el.GraphProps.text_box == null)
-                        foreach (FTComponent.ComponentGraphics.ComponentLayer layer in el.GraphProps.Layers)
-                            if (layer.items != null && layer.items.Length > 0)
-                                foreach(FTComponent.ComponentGraphics.ComponentLayer.LayerItem tinfo in layer.items)
-                                    if (tinfo.item_type == FTComponent.ComponentGraphics.ComponentLayer.LayerItem.ItemType.Image &&
-                                        !tinfo.is_embedded)
+                        foreach (FTComponent.ComponentGraphics._c1a8_ layer in el.GraphProps.Layers)
+                            if (layer._f36f4_ != null && layer._f36f4_.Length > 0)
+                                foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ tinfo in layer._f36f4_)
+                                    if (tinfo._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.FilledRectangle &&
+                                        !tinfo._f103e_)
                                     {
                                         string full_path = tinfo.image_link;
                                         // A path that differs only in a way FTCompare.IsEqual
@@ -309,11 +309,11 @@ namespace FTLib
                                         }
                                     }
 
-                if (circuit.template != null && !string.IsNullOrEmpty(circuit.template.xml))
+                if (circuit._f2e2d_ != null && !string.IsNullOrEmpty(circuit._f2e2d_.xml_content))
                 {
                     try
                     {
-                        string xml = circuit.template.xml;
+                        string xml = circuit._f2e2d_.xml_content;
                         if (!string.IsNullOrEmpty(xml))
                         {
                             // Rewrites each background-image value inside text elements through
@@ -373,14 +373,14 @@ namespace FTLib
                         }
                         if (circuit._f2624_.width > 0 && circuit._f2624_.height > 0)
                         {
-                            WriteStartElem(tag_page_size);
+                            WriteStartElem(_f4684_);
                             XMLWriteAttribute(_f4554_, circuit._f2624_.width);
                             XMLWriteAttribute(_f4555_, circuit._f2624_.height);
                             XMLWriteAttribute(_f4685_, circuit._f2624_.unit);
                             if (circuit._f2624_.landscape)
                                 XMLWriteAttribute(_f4688_, circuit._f2624_.landscape);
-                            if (!circuit._f2624_.fit_to_page)
-                                XMLWriteAttribute(attr_fit_to_page, circuit._f2624_.fit_to_page);
+                            if (!circuit._f2624_.use_frame)
+                                XMLWriteAttribute(_f4689_, circuit._f2624_.use_frame);
                             output.WriteEndElement();
                         }
                         if (!FTCompare.IsZero(circuit._f2d12_.left) || !FTCompare.IsZero(circuit._f2d12_.top) ||
@@ -445,13 +445,13 @@ namespace FTLib
                             output.WriteEndElement();
                         }
 
-                        if (circuit.template != null &&
-                            (!String.IsNullOrEmpty(circuit.template.file_name) || circuit.template.inherit))
+                        if (circuit._f2e2d_ != null &&
+                            (!String.IsNullOrEmpty(circuit._f2e2d_.file_name) || circuit._f2e2d_._f33c3_))
                         {
-                            WriteStartElem(_f4615_);
-                            if (!String.IsNullOrEmpty(circuit.template.file_name))
-                                XMLWriteAttribute(_f45ee_, Externalize(circuit.template.file_name, relative_path != null ? relative_path : Path.GetDirectoryName(circuit.file_name)));
-                            if (circuit.template.inherit)
+                            WriteStartElem(_f4619_);
+                            if (!String.IsNullOrEmpty(circuit._f2e2d_.file_name))
+                                WriteStringAttribute(_f459d_, _f4911_(circuit._f2e2d_.file_name, relative_path != null ? relative_path : Path.GetDirectoryName(circuit.file_name)));
+                            if (circuit._f2e2d_._f33c3_)
                                 XMLWriteAttribute(_f4626_, true);
                             output.WriteEndElement();
                         }
@@ -515,10 +515,10 @@ namespace FTLib
                                 XMLWriteAttribute(_f4625_, circuit.database_read_only);
                             output.WriteEndElement();
                         }
-                        if (circuit.language != null)
+                        if (circuit._f2275_ != null)
                         {
                             WriteStartElem(_f4690_);
-                            XMLWriteAttribute(_f4690_, circuit.language);
+                            WriteStringAttribute(_f45cf_, circuit._f2275_);
                             if (circuit.translate)
                                 XMLWriteAttribute(attr_translate, circuit.translate);
                             output.WriteEndElement();
@@ -530,7 +530,7 @@ namespace FTLib
                             {
                                 // Inherited attributes are left out only when the template is
                                 // inherited. This reads circuit.template without a null check.
-                                if (!attribute.inherited || !circuit.template.inherit)
+                                if (!attribute.inherited || !circuit._f2e2d_._f33c3_)
                                     XMLWriteUserAttribute(attribute, save_selection_flag);
                             }
                             output.WriteEndElement();
@@ -547,7 +547,7 @@ namespace FTLib
                 if (bin_count > 0)
                 {
                     WriteStartElem(_f459a_);
-                    XMLWriteAttribute(_f4576_, _f467c_);
+                    WriteStringAttribute(_f4576_, _f467c_);
 
                     // Keys added as case variants share an id with an earlier key, so the same id
                     // can be written more than once if both files exist.
@@ -561,7 +561,7 @@ namespace FTLib
                                 if (bin_data.Length > 0)
                                 {
                                     WriteStartElem(_f467e_);
-                                    XMLWriteAttribute(_f45cf_, _f4680_ + bin_collect.bin_ref[bin_file].ToString());
+                                    WriteStringAttribute(_f45cf_, _f4680_ + bin_collect.bin_ref[bin_file].ToString());
                                     XMLWriteAttribute(_f4681_, bin_data.Length);
 
                                     if (!is_compressed || !output_binary_as_hex)
@@ -708,19 +708,19 @@ namespace FTLib
                     if (circuit.has_lists)
                     {
                         WriteStartElem(_f459a_);
-                        XMLWriteAttribute(_f4576_, section_lists);
+                        WriteStringAttribute(_f4576_, _f46fe_);
                         int list_count = 0;
                         foreach (FTComponent el in circuit.Components)
                         {
-                            if (el.GraphProps.text_box != null && el.GraphProps.text_box.is_list && el.GraphProps.text_box.list_info != null &&
-                                el.GraphProps.text_box.list_info.list != null)
+                            if (el.GraphProps.text_box != null && el.GraphProps.text_box.IsFlexList && el.GraphProps.text_box._f35ae_ != null &&
+                                el.GraphProps.text_box._f35ae_.definition != null)
                             {
                                 list_count++;
                                 list_idents[el] = "list" + list_count.ToString();
                                 // The Ident is set on the list or table itself, so these objects
                                 // keep the id assigned by this save.
-                                el.GraphProps.text_box.list_info.list.Ident = list_idents[el];
-                                el.GraphProps.text_box.list_info.list.WriteTo(output);
+                                el.GraphProps.text_box._f35ae_.definition.Ident = list_idents[el];
+                                el.GraphProps.text_box._f35ae_.definition.WriteTo(output);
                             }
                         }
                         output.WriteEndElement();
@@ -730,7 +730,7 @@ namespace FTLib
                     if (circuit.has_static_tables)
                     {
                         WriteStartElem(_f459a_);
-                        XMLWriteAttribute(_f4576_, section_static_tables);
+                        WriteStringAttribute(_f4576_, _f4707_);
                         int table_count = 0;
                         foreach (FTComponent el in circuit.Components)
                         {
@@ -750,21 +750,21 @@ namespace FTLib
                     if (circuit.has_modules)
                     {
                         WriteStartElem(_f459a_);
-                        XMLWriteAttribute(_f4576_, section_modules);
+                        WriteStringAttribute(_f4576_, _f46f3_);
                         int module_count = 0;
 
                         List<byte[]> module_binaries = new List<byte[]>();
 
                         foreach (FTComponent el in circuit.Components)
                         {
-                            if (el.logic.module != null)
+                            if (el._f3406_._f3849_ != null)
                             {
                                 // Components with identical module binaries share one module
                                 // element. match is one-based, so "mod" followed by k+1 lines up
                                 // with the order in which modules were written.
                                 int match=0;
                                 for (int k=0; k<module_binaries.Count; k++)
-                                    if (FTCompare.IsEqual(el.logic.module.binary,module_binaries[k]))
+                                    if (FTCompare.IsEqual(el._f3406_._f3849_.binary,module_binaries[k]))
                                     {
                                         match = k+1;
                                         module_idents[el] = "mod"+ (match).ToString();
@@ -774,19 +774,19 @@ namespace FTLib
                                 if (match < 1)
                                 {
                                 module_count++;
-                                    module_binaries.Add(el.logic.module.binary);
-                                WriteStartElem(tag_module);
+                                    module_binaries.Add(el._f3406_._f3849_.binary);
+                                WriteStartElem(_f46f4_);
                                 string ident = "mod" + module_count.ToString();
                                 module_idents[el] = ident;
                                 WriteStringAttribute(_f45cf_, ident);
-                                XMLWriteAttribute(_f4597_, el.logic.module.version);
-                                XMLWriteAttribute(_f4681_, el.logic.module.binary.Length);
+                                XMLWriteAttribute(_f4597_, el._f3406_._f3849_.version);
+                                XMLWriteAttribute(_f4681_, el._f3406_._f3849_.binary.Length);
                                     if (!is_compressed || !output_binary_as_hex)
-                                        output.WriteBase64(el.logic.module.binary, 0, el.logic.module.binary.Length);
+                                        output.WriteBase64(el._f3406_._f3849_.binary, 0, el._f3406_._f3849_.binary.Length);
                                     else
                                     {
                                         WriteStringAttribute(_f4576_, _f4683_);
-                                        output.WriteBinHex(el.logic.module.binary, 0, el.logic.module.binary.Length);
+                                        output.WriteBinHex(el._f3406_._f3849_.binary, 0, el._f3406_._f3849_.binary.Length);
                                     }
                                 output.WriteEndElement();
                                 }
@@ -980,7 +980,7 @@ namespace FTLib
                     // The file name and modified flag change only after everything else succeeded.
                     // Any exception earlier leaves them as they were.
                     circuit.file_name = filename;
-                    circuit.modified = false;
+                    circuit.ResetChangedFlag();
                 }
             }
             catch

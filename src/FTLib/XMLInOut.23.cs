@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.Xml;
 using static FTLib.FTComponent;
 using FTLib;
-using static FTLib.ComponentLibrary.FTComponentLibrary;
 
 namespace FTLib
 {
@@ -56,7 +55,7 @@ namespace FTLib
                 WriteStringAttribute(_f4576_, _f45ce_);
 
                 // Write paper type of FluidTools
-                write_cursor_attribute(_f4582_, SharedResources.Statistic3);
+                XMLWriteAttribute(_f4582_, SharedResources.Statistic3);
 
                 // For a null or empty list, the result still holds the root, the version
                 // attributes and the worksheet element, but no content.
@@ -69,13 +68,13 @@ namespace FTLib
 
                     foreach (object obj in ArrList)
                     {
-                        if (obj is FTComponent.ComponentGraphics.ClipboardComponent[])
+                        if (obj is FTComponent.ComponentGraphics._c1a8_[])
                         {
                             Dictionary<string, int> name_ids = new Dictionary<string, int>();
                             Dictionary<long, int> id_map = new Dictionary<long, int>();
-                            foreach (FTComponent.ComponentGraphics.ClipboardComponent Shape in (FTComponent.ComponentGraphics.ClipboardComponent[])obj)
+                            foreach (FTComponent.ComponentGraphics._c1a8_ Shape in (FTComponent.ComponentGraphics._c1a8_[])obj)
                             {
-                                collect_component_ids(true, false, name_ids, id_map, Shape);
+                                WritePictureLayer(true, false, name_ids, id_map, Shape);
                             }
                         }
                     }
@@ -83,9 +82,9 @@ namespace FTLib
                     // Only the first component of the clipboard selection is written as component header
                     foreach (object obj in ArrList)
                     {
-                        if (obj is FTComponent.ComponentGraphics.ClipboardComponent)
+                        if (obj is FTComponent.ComponentGraphics._c1a8_)
                         {
-                            FTComponent.ComponentGraphics.ClipboardComponent Header = (FTComponent.ComponentGraphics.ClipboardComponent)obj;
+                            FTComponent.ComponentGraphics._c1a8_ Header = (FTComponent.ComponentGraphics._c1a8_)obj;
                             WriteStartElem(_f45ef_);
                             WriteStringAttribute(_f45ee_, Header.name);
                             WriteStringAttribute(_f4612_, Header.description);
@@ -124,10 +123,10 @@ namespace FTLib
                     {
                         // Objects that match none of these types are skipped without being
                         // written.
-                        if (obj is FTComponent.ComponentGraphics.ClipboardComponent.Part)
+                        if (obj is FTComponent.ComponentGraphics._c1a8_._s2d_)
                         {
-                            FTComponent.ComponentGraphics.ClipboardComponent.Part Component = (FTComponent.ComponentGraphics.ClipboardComponent.Part)obj;
-                            write_component(Component, null, ConnectorTable);
+                            FTComponent.ComponentGraphics._c1a8_._s2d_ Component = (FTComponent.ComponentGraphics._c1a8_._s2d_)obj;
+                            XMLWriteLayerItem(Component, null, ConnectorTable);
                         }
                         else if (obj is FTConnector)
                         {

@@ -36,30 +36,30 @@ namespace FTLib
                         WriteStartElem(_f4635_);
                         WriteStringAttribute(_f45cf_, conf.description);
                         if (conf.aspect != default_conf.aspect) XMLWriteAttribute(_f46af_, conf.aspect);
-                        if (conf.height != default_conf._f3290_) XMLWriteAttribute(_f46b0_, conf.height);
-                        if (conf.scale_percent != default_conf._f2af4_) XMLWriteAttribute(_f46b2_, conf.scale_percent);
-                        if (conf.scale_pixel != default_conf._f2af5_) XMLWriteAttribute(_f46b3_, conf.scale_pixel);
-                        if (conf.scale_mm != default_conf._f2af6_) XMLWriteAttribute(_f46b4_, conf.scale_mm);
-                        if (conf.strain_line_caps != default_conf._f3287_) XMLWriteAttribute(_f46b5_, conf.strain_line_caps);
-                        if (conf.strain_text != default_conf._f3288_) XMLWriteAttribute(_f46b6_, conf.strain_text);
-                        if (conf.abs_font_size != default_conf._f3289_) XMLWriteAttribute(_f4715_, conf.abs_font_size);
-                        if (conf.round_line_ends != default_conf._f328a_) XMLWriteAttribute(_f46b7_, conf.round_line_ends);
-                        if (conf.override_text_settings != default_conf._f328b_) XMLWriteAttribute(_f46b8_, conf.override_text_settings);
-                        if (conf.override_line_settings != default_conf._f328c_) XMLWriteAttribute(_f46b9_, conf.override_line_settings);
-                        if (conf.short_connector_pins != default_conf._f328d_) XMLWriteAttribute(_f46ba_, conf.short_connector_pins);
+                        if (conf.height != default_conf.height) XMLWriteAttribute(_f46b0_, conf.height);
+                        if (conf.scale_percent != default_conf.scale_percent) XMLWriteAttribute(_f46b2_, conf.scale_percent);
+                        if (conf.scale_pixel != default_conf.scale_pixel) XMLWriteAttribute(_f46b3_, conf.scale_pixel);
+                        if (conf.scale_mm != default_conf.scale_mm) XMLWriteAttribute(_f46b4_, conf.scale_mm);
+                        if (conf.strain_line_caps != default_conf.strain_line_caps) XMLWriteAttribute(_f46b5_, conf.strain_line_caps);
+                        if (conf.strain_text != default_conf.strain_text) XMLWriteAttribute(_f46b6_, conf.strain_text);
+                        if (conf.abs_font_size != default_conf.abs_font_size) XMLWriteAttribute(_f4715_, conf.abs_font_size);
+                        if (conf.round_line_ends != default_conf.round_line_ends) XMLWriteAttribute(_f46b7_, conf.round_line_ends);
+                        if (conf.override_text_settings != default_conf.override_text_settings) XMLWriteAttribute(_f46b8_, conf.override_text_settings);
+                        if (conf.override_line_settings != default_conf.override_line_settings) XMLWriteAttribute(_f46b9_, conf.override_line_settings);
+                        if (conf.short_connector_pins != default_conf.short_connector_pins) XMLWriteAttribute(_f46ba_, conf.short_connector_pins);
                         if (conf.transparent != default_conf.transparent) XMLWriteAttribute(_f46bb_, conf.transparent);
                         // Here and for color the comparison goes through FTCompare rather than !=,
                         // so equality follows that helper's rules.
-                        if (!FTCompare.IsEqual(conf.joint, default_conf._fecf_)) XMLWriteAttribute(_f4547_, conf.joint);
-                        if (conf.width != default_conf._f3291_) XMLWriteAttribute(_f46b1_, conf.width);
-                        if (conf.scale_x != default_conf._f247_) XMLWriteAttribute(_f4588_, conf.scale_x);
-                        if (conf.scale_y != default_conf._f248_) XMLWriteAttribute(_f4589_, conf.scale_y);
-                        if (conf.pixel_width != default_conf._f2af0_) XMLWriteAttribute(_f46bc_, conf.pixel_width);
-                        if (conf.pixel_height != default_conf._f2af1_) XMLWriteAttribute(_f46bd_, conf.pixel_height);
-                        if (conf.mm_width != default_conf._f2af2_) XMLWriteAttribute(_f46be_, conf.mm_width);
-                        if (conf.mm_height != default_conf._f2af3_) XMLWriteAttribute(_f46bf_, conf.mm_height);
+                        if (!FTCompare.IsEqual(conf.joint, default_conf.joint)) XMLWriteAttribute(_f4547_, conf.joint);
+                        if (conf.width != default_conf.width) XMLWriteAttribute(_f46b1_, conf.width);
+                        if (conf.scale_x != default_conf.scale_x) XMLWriteAttribute(_f4588_, conf.scale_x);
+                        if (conf.scale_y != default_conf.scale_y) XMLWriteAttribute(_f4589_, conf.scale_y);
+                        if (conf.pixel_width != default_conf.pixel_width) XMLWriteAttribute(_f46bc_, conf.pixel_width);
+                        if (conf.pixel_height != default_conf.pixel_height) XMLWriteAttribute(_f46bd_, conf.pixel_height);
+                        if (conf.mm_width != default_conf.mm_width) XMLWriteAttribute(_f46be_, conf.mm_width);
+                        if (conf.mm_height != default_conf.mm_height) XMLWriteAttribute(_f46bf_, conf.mm_height);
                         if (conf.res != default_conf.res) XMLWriteAttribute(_f46c0_, conf.res);
-                        if (conf.color_depth != default_conf._f2241_) XMLWriteAttribute(_f4557_, conf.color_depth);
+                        if (conf.color_depth != default_conf.color_depth) XMLWriteAttribute(_f4557_, conf.color_depth);
                         if (conf.export_con_d != default_conf.export_con_d) XMLWriteAttribute(_f46c2_, conf.export_con_d);
                         if (conf.export_con_e != default_conf.export_con_e) XMLWriteAttribute(_f46c3_, conf.export_con_e);
                         if (conf.export_con_esp != default_conf.export_con_esp) XMLWriteAttribute(_f472a_, conf.export_con_esp);
@@ -67,7 +67,7 @@ namespace FTLib
                         if (conf.export_con_h != default_conf.export_con_h) XMLWriteAttribute(_f46c5_, conf.export_con_h);
                         if (conf.export_con_m != default_conf.export_con_m) XMLWriteAttribute(_f46c6_, conf.export_con_m);
                         if (conf.export_con_el != default_conf.export_con_el) XMLWriteAttribute(_f46c7_, conf.export_con_el);
-                        if (conf.smart_text_placement != default_conf._f328f_) XMLWriteAttribute(_f46c8_, conf.smart_text_placement);
+                        if (conf.smart_text_placement != default_conf.smart_text_placement) XMLWriteAttribute(_f46c8_, conf.smart_text_placement);
                         if (!FTCompare.ColorEqual(conf.color, default_conf.color)) XMLWriteAttribute(_f4548_, conf.color);
                         // Without a font, no font name, style or size is written.
                         if (conf.font != null)

@@ -45,11 +45,11 @@ namespace FTLib
                     string SwitchSound = null;
                     string ActiveValue = null;
                     // we start to write the current XML group
-                    output.WriteStartElement(XMLInOut.XML_Group);
-                    output.WriteAttributeString(XMLInOut.Name, this.name);
+                    output.WriteStartElement(XMLInOut._f45d9_);
+                    output.WriteAttributeString(XMLInOut._f45cf_, this.name);
 
                     if ((this._f1cae_ != null) && (this._f1cae_.Length > 0))
-                        output.WriteAttributeString(XMLInOut.TypeIcon, this._f1cae_);
+                        output.WriteAttributeString(XMLInOut._f45e9_, this._f1cae_);
                     if ((this._f1f29_ != null) && (this._f1f29_.Length > 0))
                         output.WriteAttributeString(XMLInOut.TypeComment, this._f1f29_);
                     // now we iterate over all parameters to find the possible outputs
@@ -79,7 +79,7 @@ namespace FTLib
                                 {
                                     if (val == p.name)
                                     {
-                                        name = XMLInOut.OutputParameter;
+                                        name = XMLInOut._f45db_;
                                         break;
                                     }
                                 }
@@ -91,7 +91,7 @@ namespace FTLib
                                 {
                                     if (val == p.name)
                                     {
-                                        name = XMLInOut.OutputConstant;
+                                        name = XMLInOut._f45dc_;
                                         break;
                                     }
                                 }
@@ -126,10 +126,10 @@ namespace FTLib
                                 // One gate element is written per mapping entry, numbered from 1
                                 // in TypeIcon. For example, values {"A","B"} give TypeIcon "1" and
                                 // "2". LabelSlot and compat-outputs are both "-1" for gates.
-                                output.WriteStartElement(XMLInOut.OutputGate);
-                                output.WriteAttributeString(XMLInOut.Name, (string)p.values[i]);
-                                output.WriteAttributeString(XMLInOut.TypeIcon, string.Format("{0:D}", (i + 1)));
-                                output.WriteAttributeString(XMLInOut.LabelSlot, "-1");
+                                output.WriteStartElement(XMLInOut._f456f_);
+                                output.WriteAttributeString(XMLInOut._f45cf_, (string)p.values[i]);
+                                output.WriteAttributeString(XMLInOut._f45e9_, string.Format("{0:D}", (i + 1)));
+                                output.WriteAttributeString(XMLInOut._f45f4_, "-1");
                                 output.WriteAttributeString("compat-outputs", "-1");
                                 output.WriteEndElement();
                             }
@@ -138,13 +138,13 @@ namespace FTLib
                         {   // we need a special treatment for MO-labels
                             for (int i = 0; i < p.values.Count; i++)
                             {
-                                output.WriteStartElement(XMLInOut.OutputGate);
-                                output.WriteAttributeString(XMLInOut.Name, (string)p.values[i]);
-                                output.WriteAttributeString(XMLInOut.TypeIcon, string.Format("{0:D}", (i + 1)));
+                                output.WriteStartElement(XMLInOut._f456f_);
+                                output.WriteAttributeString(XMLInOut._f45cf_, (string)p.values[i]);
+                                output.WriteAttributeString(XMLInOut._f45e9_, string.Format("{0:D}", (i + 1)));
                                 // The label slot is the label_type integer followed by "-label",
                                 // for example 2 gives "2-label". Every label element in this
                                 // mapping gets the same slot.
-                                output.WriteAttributeString(XMLInOut.LabelSlot, string.Format("{0:D}-label", getIntValue("label_type")));
+                                output.WriteAttributeString(XMLInOut._f45f4_, string.Format("{0:D}-label", getIntValue("label_type")));
                                 int n1 = getCounter("label_comp");
                                 // compat-outputs lists the label_comp counter entries separated by
                                 // spaces, for example "3 5 7". It is left out entirely when the
@@ -173,7 +173,7 @@ namespace FTLib
                                 // sim-var="False", which is only emitted in the STRING branch.
                                 if (p.name == "picture")
                                 {
-                                    name = XMLInOut.OutputParameter;
+                                    name = XMLInOut._f45db_;
                                     sim_var = false;
                                     moname = p.name;
                                 }
@@ -187,26 +187,26 @@ namespace FTLib
                                 }
                                 if (moname != null)
                                 {
-                                    output.WriteAttributeString(XMLInOut.Name, moname);
+                                    output.WriteAttributeString(XMLInOut._f45cf_, moname);
                                 }
-                                output.WriteAttributeString(XMLInOut.ShortName, p.name);
+                                output.WriteAttributeString(XMLInOut._f45ee_, p.name);
                                 switch (p.type)
                                 {
                                     case FTCircuitComponent.FTCircuitComponentParameter.ValueType.INT:
-                                        output.WriteAttributeString(XMLInOut.Type, "Integer");
-                                        output.WriteAttributeString(XMLInOut.Value, p.int_value.ToString());
+                                        output.WriteAttributeString(XMLInOut._f4576_, "Integer");
+                                        output.WriteAttributeString(XMLInOut._f45e0_, p.int_value.ToString());
                                         break;
                                     case FTCircuitComponent.FTCircuitComponentParameter.ValueType.FLOAT:
-                                        output.WriteAttributeString(XMLInOut.Type, "Real");
+                                        output.WriteAttributeString(XMLInOut._f4576_, "Real");
                                         // The Min and Max attributes come from the first
                                         // "<name>_MIN" and "<name>_MAX" siblings. They are omitted
                                         // when no such sibling exists.
-                                        output.WriteAttributeString(XMLInOut.Value, String.Format(nfi, "{0:G}", p.float_value));
+                                        output.WriteAttributeString(XMLInOut._f45e0_, String.Format(nfi, "{0:G}", p.float_value));
                                         foreach (FTCircuitComponent.FTCircuitComponentParameter val in _f49d8_)
                                         {
                                             if (val.name == (p.name + "_MIN"))
                                             {
-                                                output.WriteAttributeString(XMLInOut.Min, String.Format(nfi, "{0:G}", val.float_value));
+                                                output.WriteAttributeString(XMLInOut._f45e3_, String.Format(nfi, "{0:G}", val.float_value));
                                                 break;
                                             }
                                         }
@@ -214,14 +214,14 @@ namespace FTLib
                                         {
                                             if (val.name == (p.name + "_MAX"))
                                             {
-                                                output.WriteAttributeString(XMLInOut.Max, String.Format(nfi, "{0:G}", val.float_value));
+                                                output.WriteAttributeString(XMLInOut._f45e4_, String.Format(nfi, "{0:G}", val.float_value));
                                                 break;
                                             }
                                         }
                                         break;
                                     case FTCircuitComponent.FTCircuitComponentParameter.ValueType.BOOLEAN:
-                                        output.WriteAttributeString(XMLInOut.Type, "Boolean");
-                                        output.WriteAttributeString(XMLInOut.Value, p.boolean_value.ToString());
+                                        output.WriteAttributeString(XMLInOut._f4576_, "Boolean");
+                                        output.WriteAttributeString(XMLInOut._f45e0_, p.boolean_value.ToString());
                                         if (p.name == "touch_switch")
                                         {
                                             switch_is_mode = p.boolean_value;
@@ -327,11 +327,11 @@ namespace FTLib
                                             // For a two-state switch, the current value and the
                                             // reset value are written as Active/Inactive instead
                                             // of OPEN/CLOSED.
-                                            output.WriteAttributeString(XMLInOut.Type, switchmode ? "Mode" : "String");
-                                            output.WriteAttributeString(XMLInOut.Value, sb.ToString());
+                                            output.WriteAttributeString(XMLInOut._f4576_, switchmode ? "Mode" : "String");
+                                            output.WriteAttributeString(XMLInOut._f45e0_, sb.ToString());
                                             if (valueClass != null)
                                             {
-                                                output.WriteAttributeString(XMLInOut.Domain, valueClass);
+                                                output.WriteAttributeString(XMLInOut._f45f3_, valueClass);
                                             }
                                             if (switchmode)
                                             {
@@ -350,7 +350,7 @@ namespace FTLib
                                         break;
                                     case FTCircuitComponent.FTCircuitComponentParameter.ValueType.SYMBOL:
                                         {
-                                            output.WriteAttributeString(XMLInOut.Type, "Symbol");
+                                            output.WriteAttributeString(XMLInOut._f4576_, "Symbol");
                                             System.Text.StringBuilder sb = new System.Text.StringBuilder(p.values.Count * 20);
                                             for (int i2 = 0; i2 < p.values.Count; i2++)
                                             {
@@ -358,7 +358,7 @@ namespace FTLib
                                                 if (i2 < (p.values.Count - 1))
                                                     sb.Append(",");
                                             }
-                                            output.WriteAttributeString(XMLInOut.Value, sb.ToString());
+                                            output.WriteAttributeString(XMLInOut._f45e0_, sb.ToString());
                                         }
                                         break;
                                 }
@@ -370,25 +370,25 @@ namespace FTLib
                                     foreach (FTCircuitComponent.FTCircuitComponentParameter.Facet sf in p.facets)
                                     {
                                         output.WriteStartElement("facet");
-                                        output.WriteAttributeString(XMLInOut.ShortName, sf.name);
+                                        output.WriteAttributeString(XMLInOut._f45ee_, sf.name);
                                         output.WriteAttributeString("slot", p.name);
                                         switch (sf.type)
                                         {
                                             case FTCircuitComponent.FTCircuitComponentParameter.ValueType.INT:
-                                                output.WriteAttributeString(XMLInOut.Type, "Integer");
-                                                output.WriteAttributeString(XMLInOut.Value, sf.int_value.ToString());
+                                                output.WriteAttributeString(XMLInOut._f4576_, "Integer");
+                                                output.WriteAttributeString(XMLInOut._f45e0_, sf.int_value.ToString());
                                                 break;
                                             case FTCircuitComponent.FTCircuitComponentParameter.ValueType.FLOAT:
-                                                output.WriteAttributeString(XMLInOut.Type, "Real");
-                                                output.WriteAttributeString(XMLInOut.Value, String.Format(nfi, "{0:G}", sf.float_value));
+                                                output.WriteAttributeString(XMLInOut._f4576_, "Real");
+                                                output.WriteAttributeString(XMLInOut._f45e0_, String.Format(nfi, "{0:G}", sf.float_value));
                                                 break;
                                             case FTCircuitComponent.FTCircuitComponentParameter.ValueType.BOOLEAN:
-                                                output.WriteAttributeString(XMLInOut.Type, "Boolean");
-                                                output.WriteAttributeString(XMLInOut.Value, sf.boolean_value.ToString());
+                                                output.WriteAttributeString(XMLInOut._f4576_, "Boolean");
+                                                output.WriteAttributeString(XMLInOut._f45e0_, sf.boolean_value.ToString());
                                                 break;
                                             case FTCircuitComponent.FTCircuitComponentParameter.ValueType.STRING:
                                                 {
-                                                    output.WriteAttributeString(XMLInOut.Type, "String");
+                                                    output.WriteAttributeString(XMLInOut._f4576_, "String");
                                                     System.Text.StringBuilder sb = new System.Text.StringBuilder(sf.values.Count * 20);
                                                     for (int i2 = 0; i2 < sf.values.Count; i2++)
                                                     {
@@ -396,19 +396,19 @@ namespace FTLib
                                                         if (i2 < (sf.values.Count - 1))
                                                             sb.Append(",");
                                                     }
-                                                    output.WriteAttributeString(XMLInOut.Value, sb.ToString());
+                                                    output.WriteAttributeString(XMLInOut._f45e0_, sb.ToString());
                                                     // The Domain written on a string facet is the owning
                                                     // parameter's VALUECLASS, not one of the facet's
                                                     // own.
                                                     if (valueClass != null)
                                                     {
-                                                        output.WriteAttributeString(XMLInOut.Domain, valueClass);
+                                                        output.WriteAttributeString(XMLInOut._f45f3_, valueClass);
                                                     }
                                                 }
                                                 break;
                                             case FTCircuitComponent.FTCircuitComponentParameter.ValueType.SYMBOL:
                                                 {
-                                                    output.WriteAttributeString(XMLInOut.Type, "Symbol");
+                                                    output.WriteAttributeString(XMLInOut._f4576_, "Symbol");
                                                     System.Text.StringBuilder sb = new System.Text.StringBuilder(sf.values.Count * 20);
                                                     for (int i2 = 0; i2 < sf.values.Count; i2++)
                                                     {
@@ -416,7 +416,7 @@ namespace FTLib
                                                         if (i2 < (sf.values.Count - 1))
                                                             sb.Append(",");
                                                     }
-                                                    output.WriteAttributeString(XMLInOut.Value, sb.ToString());
+                                                    output.WriteAttributeString(XMLInOut._f45e0_, sb.ToString());
                                                 }
                                                 break;
                                         }
@@ -434,7 +434,7 @@ namespace FTLib
                         {   // add handlers to mimic mouse switching of user facing switches
 
                             output.WriteStartElement("eventhandler");
-                            output.WriteAttributeString(XMLInOut.Type, "MouseDown");
+                            output.WriteAttributeString(XMLInOut._f4576_, "MouseDown");
                             output.WriteStartElement("if");
                             output.WriteStartElement("equal");
                             output.WriteAttributeString("var", active_arrow_var_name);
@@ -516,7 +516,7 @@ namespace FTLib
                             if (switch_is_mode)
                             {
                                 output.WriteStartElement("eventhandler");
-                                output.WriteAttributeString(XMLInOut.Type, "MouseUp");
+                                output.WriteAttributeString(XMLInOut._f4576_, "MouseUp");
                                 output.WriteStartElement("if");
                                 output.WriteStartElement("equal");
                                 output.WriteAttributeString("var", active_arrow_var_name);
@@ -566,7 +566,7 @@ namespace FTLib
                         {   // add handlers that follow changes of the mode value
 
                             output.WriteStartElement("eventhandler");
-                            output.WriteAttributeString(XMLInOut.Type, "ValueChanged");
+                            output.WriteAttributeString(XMLInOut._f4576_, "ValueChanged");
                             output.WriteStartElement("if");
                             output.WriteStartElement("equal");
                             output.WriteAttributeString("var", active_arrow_var_name);

@@ -179,15 +179,15 @@ namespace FTLib
                 }
                 else if (value == LineEndCap.CAP_BLIND_PLUG0)
                 {
-                    output.WriteAttributeString(internal_name, LE_CAP_BLIND_PLUG0);
+                    output.WriteAttributeString(internal_name, _f4664_);
                 }
                 else if (value == LineEndCap.CAP_BLIND_PLUG1)
                 {
-                    output.WriteAttributeString(internal_name, LE_CAP_BLIND_PLUG1);
+                    output.WriteAttributeString(internal_name, _f4665_);
                 }
                 else if (value == LineEndCap.CAP_BLIND_PLUG2)
                 {
-                    output.WriteAttributeString(internal_name, LE_CAP_BLIND_PLUG2);
+                    output.WriteAttributeString(internal_name, _f4666_);
                 }
             }
             catch { return false; }
@@ -965,15 +965,15 @@ namespace FTLib
                 {
                     return LineEndCap.CAP_ARROW3R;
                 }
-                else if (attribute == LE_CAP_BLIND_PLUG0)
+                else if (attribute == _f4664_)
                 {
                     return LineEndCap.CAP_BLIND_PLUG0;
                 }
-                else if (attribute == LE_CAP_BLIND_PLUG1)
+                else if (attribute == _f4665_)
                 {
                     return LineEndCap.CAP_BLIND_PLUG1;
                 }
-                else if (attribute == LE_CAP_BLIND_PLUG2)
+                else if (attribute == _f4666_)
                 {
                     return LineEndCap.CAP_BLIND_PLUG2;
                 }

@@ -616,7 +616,7 @@ namespace FTLib
 
                     // Only elements that produced a primitive are collected; layer, connector and
                     // skipped elements leave s at N and add nothing.
-                    if (s._f35f6_ != FTComponent.ComponentGraphics._c1a8_._s2d_._c2c2_.N)
+                    if (s._f35f6_ != FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.None)
                     {
                         _f4765_.Add(s);
                     }

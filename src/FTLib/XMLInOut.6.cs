@@ -578,43 +578,43 @@ namespace FTLib
                             {
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
-                                        _f4997_ = _f48cc_(_f4757_ || _f4758_);
+                                        _f4997_ = ReadComponentDefinition(_f4757_ || _f4758_);
                             }
                             else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4643_)
                             {
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
-                                        _f499c_ = _f48db_(_f4757_ || _f4758_);
+                                        _f499c_ = ReadPlotDefinition(_f4757_ || _f4758_);
                             }
                             else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4657_)
                             {
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
-                                        _f4998_ = _f48cd_(_f4757_ || _f4758_);
+                                        _f4998_ = ReadDirectoryDefinition(_f4757_ || _f4758_);
                             }
                             else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4658_)
                             {
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
-                                        _f4999_ = _f48ce_(_f4757_ || _f4758_);
+                                        _f4999_ = ReadParameterDefinition(_f4757_ || _f4758_);
                             }
                             else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4659_)
                             {
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
-                                        _f499a_ = _f48d7_(_f4757_ || _f4758_);
+                                        _f499a_ = ReadValueDefinition(_f4757_ || _f4758_);
                             }
                             else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f465a_)
                             {
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
-                                        _f499b_ = _f48d7_(_f4757_ || _f4758_);
+                                        _f499b_ = ReadValueDefinition(_f4757_ || _f4758_);
                             }
                             else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4701_)
                             {
                                 if (_f48f4_.ObjType == FTObject.ObjectType.Table)
                                 {
-                                    _f499d_ = _f48d1_(flex_list_map, _f4757_ || _f4758_);
+                                    _f499d_ = ReadFlexListDefinition(flex_list_map, _f4757_ || _f4758_);
                                 }
                             }
                             else if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6) && input.Name == _f459a_ && ReadString(_f4576_, "") == _f4708_)
@@ -622,7 +622,7 @@ namespace FTLib
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
                                     {
-                                        _f499e_ = _f48d6_(static_table_map, _f4757_ || _f4758_);
+                                        _f499e_ = ReadStaticTableDefinition(static_table_map, _f4757_ || _f4758_);
                                     }
                             }
                             else if (input.Name == _f4667_)

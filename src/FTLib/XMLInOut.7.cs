@@ -336,8 +336,8 @@ namespace FTLib
         /// reader turns into "None". Note that _f4523_ is also the name of the X attribute, so
         /// changing that constant changes both the dock value and the attribute name.
         /// </summary>
-        private static void _f4867_(XmlElement section, ValdeVan.FluidTools.Config.Base.Options._c351_ Dock,
-            ValdeVan.FluidTools.Config.Base.Options._c34b_ TopMost, ValdeVan.FluidTools.Config.Base.Options.RectangleOption Rect)
+        private static void _f4867_(XmlElement section, ValdeVan.FluidTools.Config.Base.Options.StringOption Dock,
+            ValdeVan.FluidTools.Config.Base.Options.BooleanOption TopMost, ValdeVan.FluidTools.Config.Base.Options.RectangleOption Rect)
         {
             try
             {

@@ -479,7 +479,7 @@ namespace FTLib
 			{
 				if (file == null)
 					return false;
-				if (Read_root(file))
+				if (OpenInput(file))
 				{
 					// If parsing fails after this point, the table stays cleared or partly filled.
 					SharedResources.PartNoRemapping.Clear();

@@ -155,221 +155,28 @@ namespace FTLib
         }
 
         /// <summary>
-        /// Reads the file elements of a circuits element, as Ser_EnvelopeExport and
-        /// Ser_DisplayFileList write them: each page's title in src and, when written, its circuit
-        /// id in file-id (the writers give either every page an id or none).
+        /// An enum attribute stored by its member name (case ignored); absent or unknown keeps the
+        /// default.
         /// </summary>
-        private void _f48da_(List<string> titles, List<long> circuit_ids)
+        private T GetEnumAttr<T>(string internal_name, T default_value) where T : struct
         {
-            while (input.Read())
-            {
-                if (input.NodeType == XmlNodeType.Element)
-                {
-                    if (input.Name == _f4616_)
-                    {
-                        titles.Add(ReadString(_f459d_, ""));
-                        string id = ReadString(_f4599_, null);
-                        if (id != null)
-                            circuit_ids.Add(ReadLongAttribute(_f4599_, 0L));
-                    }
-                    SkipElement();
-                }
-                else if (input.NodeType == XmlNodeType.EndElement)
-                    break;
-            }
+            T value;
+            string text = ReadString(internal_name, null);
+            if (!string.IsNullOrEmpty(text) && System.Enum.TryParse(text, true, out value))
+                return value;
+            return default_value;
         }
 
         /// <summary>
-        /// Reads the attributes of a list's formatting element (properties), as the Ser_ writers
-        /// of XMLInOut.18 write them; an absent attribute keeps the list's default.
+        /// The connector a "component-ident.connector-ident" reference names (the form connections
+        /// and wire ends are written in), or null.
         /// </summary>
-        private void ReadListFormatting(ref string font_name, ref double font_size, ref System.Drawing.FontStyle font_style, ref System.Drawing.Color fore_color,
-            ref double leading_above, ref double leading_below, ref System.Drawing.Color frame_color, ref System.Drawing.Color header_bg_color,
-            ref bool header_on, ref int rows_per_page, ref bool header_visible, ref bool show_in_cc_fg)
+        private FTConnector Find_Connector_By_Reference(string reference, Dictionary<string, FTComponent> components)
         {
-            font_name = ReadString(_f456a_, font_name);
-            font_size = ReadDoubleAttribute(_f4555_, font_size);
-            font_style = ReadFontStyleAttribute(_f4550_, font_style);
-            fore_color = ReadColorAttribute(_f4548_, fore_color);
-            leading_above = ReadDoubleAttribute(_f46a8_, leading_above);
-            leading_below = ReadDoubleAttribute(_f46a9_, leading_below);
-            frame_color = ReadColorAttribute(_f454f_, frame_color);
-            header_bg_color = ReadColorAttribute(_f4558_, header_bg_color);
-            header_on = ReadBoolAttribute(_f46aa_, header_on);
-            rows_per_page = ReadIntegerAttribute(_f45e5_, rows_per_page);
-            string areas = ReadString(_f4521_, "");
-            if (areas.Contains(_f4525_))
-                header_visible = true;
-            if (areas.Contains(_f4528_))
-                show_in_cc_fg = true;
-        }
-
-        /// <summary>
-        /// Reads the pages a list covers (the circuits element), as Ser_DisplayFileList writes
-        /// them: list-all for every page, else the listed pages.
-        /// </summary>
-        private void ReadListPages(FTCircuit.FlexListAttribs pages)
-        {
-            if (ReadString(_f465f_, "") == _f4660_)
-                pages.selection = FTCircuit.FlexListAttribs.CircuitSelection.all_circuits;
-            else if (!input.IsEmptyElement)
-            {
-                pages.selection = FTCircuit.FlexListAttribs.CircuitSelection.user_select;
-                List<string> titles = new List<string>();
-                List<long> circuit_ids = new List<long>();
-                _f48da_(titles, circuit_ids);
-                pages.titles = titles;
-                if (circuit_ids.Count == titles.Count)
-                    pages.circuit_ids = circuit_ids;
-                return;
-            }
-            SkipElement();
-        }
-
-        /// <summary>
-        /// Terminal assignment diagram settings (section terminal-assignment-diagram), as
-        /// Ser_TermSelectOutput writes them. read_ids: the ids in the file are kept (not used here).
-        /// </summary>
-        private FTCircuit.GenericAttribs _f48cc_(bool read_ids)
-        {
-            FTCircuit.GenericAttribs list = new FTCircuit.GenericAttribs();
-            while (input.Read())
-            {
-                if (input.NodeType == XmlNodeType.Element)
-                {
-                    if (input.Name == _f4650_)
-                    {
-                        list.reference_name = ReadString(_f45e0_, null);
-                        list.reference_id = ReadLongAttribute(_f4590_, 0L);
-                    }
-                    else if (input.Name == _f4615_)
-                        list.template = ReadString(_f4614_, null);
-                    else if (input.Name == _f461f_)
-                        ReadListFormatting(ref list.font_name, ref list.font_size, ref list.font_style, ref list.fore_color, ref list.leading_above, ref list.leading_below,
-                            ref list.frame_color, ref list.header_bg_color, ref list.header_on, ref list._f11f3_, ref list.header_visible, ref list.show_in_cc_fg);
-                    SkipElement();
-                }
-                else if (input.NodeType == XmlNodeType.EndElement)
-                    break;
-            }
-            return list;
-        }
-
-        /// <summary>
-        /// Cable map settings (section cable-map), as Ser_CableSelectOutput writes them.
-        /// </summary>
-        private FTCircuit.CircuitAttribs _f48cd_(bool read_ids)
-        {
-            FTCircuit.CircuitAttribs list = new FTCircuit.CircuitAttribs();
-            while (input.Read())
-            {
-                if (input.NodeType == XmlNodeType.Element)
-                {
-                    if (input.Name == _f45aa_)
-                    {
-                        list.source_name = ReadString(_f45e0_, null);
-                        list.source_id = ReadLongAttribute(_f4590_, 0L);
-                    }
-                    else if (input.Name == _f461f_)
-                        ReadListFormatting(ref list.font_name, ref list.font_size, ref list.font_style, ref list.fore_color, ref list.leading_above, ref list.leading_below,
-                            ref list.frame_color, ref list.header_bg_color, ref list.header_on, ref list._f11f3_, ref list.header_visible, ref list.show_in_cc_fg);
-                    SkipElement();
-                }
-                else if (input.NodeType == XmlNodeType.EndElement)
-                    break;
-            }
-            return list;
-        }
-
-        /// <summary>
-        /// Cable list settings (section cable-list), as Ser_CableListOutput writes them.
-        /// </summary>
-        private FTCircuit.CableList _f48ce_(bool read_ids)
-        {
-            FTCircuit.CableList list = new FTCircuit.CableList();
-            while (input.Read())
-            {
-                if (input.NodeType == XmlNodeType.Element)
-                {
-                    if (input.Name == _f4613_)
-                    {
-                        ReadListPages(list._f2df5_);
-                        continue;
-                    }
-                    if (input.Name == _f461f_)
-                    {
-                        double font_size = list.font_size;
-                        bool header_on = true;
-                        ReadListFormatting(ref list.font_name, ref font_size, ref list.font_style, ref list.fore_color, ref list.leading_above, ref list.leading_below,
-                            ref list.frame_color, ref list.header_bg_color, ref header_on, ref list._f11f3_, ref list.header_visible, ref list.show_in_cc_fg);
-                        list.font_size = (float)font_size;
-                    }
-                    SkipElement();
-                }
-                else if (input.NodeType == XmlNodeType.EndElement)
-                    break;
-            }
-            return list;
-        }
-
-        /// <summary>
-        /// Tube or wiring list settings (sections tube-list, wiring-list), as
-        /// Ser_ConnectionListOutput writes them.
-        /// </summary>
-        private FTCircuit.ConnectionList _f48d7_(bool read_ids)
-        {
-            FTCircuit.ConnectionList list = new FTCircuit.ConnectionList();
-            while (input.Read())
-            {
-                if (input.NodeType == XmlNodeType.Element)
-                {
-                    if (input.Name == _f4613_)
-                    {
-                        ReadListPages(list._f2df6_);
-                        continue;
-                    }
-                    if (input.Name == _f4615_)
-                        list.template = ReadString(_f4614_, null);
-                    else if (input.Name == _f461f_)
-                    {
-                        bool header_on = true;
-                        ReadListFormatting(ref list.font_name, ref list.font_size, ref list.font_style, ref list.fore_color, ref list.leading_above, ref list.leading_below,
-                            ref list.frame_color, ref list.header_bg_color, ref header_on, ref list._f11f3_, ref list.header_visible, ref list.show_in_cc_fg);
-                    }
-                    SkipElement();
-                }
-                else if (input.NodeType == XmlNodeType.EndElement)
-                    break;
-            }
-            return list;
-        }
-
-        /// <summary>
-        /// Switching elements table settings (section switching-elements-table), as
-        /// Ser_SwitchingTableOutput writes them (grid colour in grid-color).
-        /// </summary>
-        private FTCircuit.SwitchingElementsTable _f48db_(bool read_ids)
-        {
-            FTCircuit.SwitchingElementsTable list = new FTCircuit.SwitchingElementsTable();
-            while (input.Read())
-            {
-                if (input.NodeType == XmlNodeType.Element)
-                {
-                    if (input.Name == _f461f_)
-                    {
-                        double leading_above = 0, leading_below = 0;
-                        System.Drawing.Color header_bg_color = System.Drawing.Color.LightGray;
-                        bool header_on = true;
-                        int rows_per_page = 0;
-                        ReadListFormatting(ref list.font_name, ref list.font_size, ref list.font_style, ref list.fore_color, ref leading_above, ref leading_below,
-                            ref list._f244_, ref header_bg_color, ref header_on, ref rows_per_page, ref list.header_visible, ref list.show_in_cc_fg);
-                    }
-                    SkipElement();
-                }
-                else if (input.NodeType == XmlNodeType.EndElement)
-                    break;
-            }
-            return list;
+            if (string.IsNullOrEmpty(reference) || reference.IndexOf('.') < 1)
+                return null;
+            FTComponent comp = FindComponent(components, reference.Substring(0, reference.IndexOf('.')));
+            return comp != null ? comp.FindConnectorByIdent(reference.Substring(reference.IndexOf('.') + 1)) : null;
         }
     }
 }

@@ -70,6 +70,9 @@ namespace FTLib {
     public bool _f4763_;   // clipboard import
     public bool SuppressDatabaseID;
     public bool UseXmlRounding;
+    public bool read_keys;              // a component's key attribute replaces the key the reader gave it
+    public bool update_symbols;         // symbols are refreshed after a read (Update_Symbols)
+    public bool skip_symbol_update;     // the circuit's symbol definitions are not refreshed after a read
 
     /// <summary>
     /// Id maps of a read: old ids of components, attributes and circuits to the new objects, and

@@ -27,5 +27,18 @@ namespace FTLib
 		{
 			return XMLReadSymbolSpecs(stream, null, null);
 		}
+
+		// The tag of an automatically displayed attribute text in the settings file (Options/
+		// FTOption.cs): kept as the text the file holds; an absent or empty attribute keeps the
+		// current value.
+		public static string ParseStringElement_AppTag(string value, string current)
+		{
+			return string.IsNullOrEmpty(value) ? current : value;
+		}
+
+		public static string CreateStringElementFromAppTag(string tag)
+		{
+			return tag ?? string.Empty;
+		}
 	}
 }

@@ -367,6 +367,9 @@ namespace FTLib {
     public static string _f4661_ { get { string text = stat_str[336]; return text; } }
     public static string _f4662_ { get { string text = stat_str[337]; return text; } }
     public static string _f4663_ { get { string text = stat_str[338]; return text; } }
+    public static string _f4664_ { get { string text = stat_str[339]; return text; } }
+    public static string _f4665_ { get { string text = stat_str[340]; return text; } }
+    public static string _f4666_ { get { string text = stat_str[341]; return text; } }
     public static string _f4667_ { get { string text = stat_str[342]; return text; } }
     public static string _f4668_ { get { string text = stat_str[343]; return text; } }
     public static string _f4669_ { get { string text = stat_str[344]; return text; } }
@@ -390,6 +393,7 @@ namespace FTLib {
     public static string _f467f_ { get { string text = stat_str[366]; return text; } }
     public static string _f4680_ { get { string text = stat_str[367]; return text; } }
     public static string _f4681_ { get { string text = stat_str[368]; return text; } }
+    public static string _f4684_ { get { string text = stat_str[371]; return text; } }
     public static string _f4682_ { get { string text = stat_str[369]; return text; } }
     public static string _f4683_ { get { string text = stat_str[370]; return text; } }
     public static string _f4685_ { get { string text = stat_str[372]; return text; } }
@@ -500,6 +504,8 @@ namespace FTLib {
     public static string _f46f0_ { get { string text = stat_str[480]; return text; } }
     public static string _f46f1_ { get { string text = stat_str[481]; return text; } }
     public static string _f46f2_ { get { string text = stat_str[482]; return text; } }
+    public static string _f46f3_ { get { string text = stat_str[483]; return text; } }
+    public static string _f46f4_ { get { string text = stat_str[484]; return text; } }
     public static string _f46f5_ { get { string text = stat_str[485]; return text; } }
     public static string _f46f6_ { get { string text = stat_str[486]; return text; } }
     public static string _f46f7_ { get { string text = stat_str[487]; return text; } }
@@ -509,11 +515,15 @@ namespace FTLib {
     public static string _f46fb_ { get { string text = stat_str[491]; return text; } }
     public static string _f46fc_ { get { string text = stat_str[492]; return text; } }
     public static string _f46fd_ { get { string text = stat_str[493]; return text; } }
+    public static string _f46fe_ { get { string text = stat_str[494]; return text; } }
+    public static string _f46ff_ { get { string text = stat_str[495]; return text; } }
     public static string _f4700_ { get { string text = stat_str[496]; return text; } }
     public static string _f4701_ { get { string text = stat_str[497]; return text; } }
     public static string _f4704_ { get { string text = stat_str[500]; return text; } }
     public static string _f4705_ { get { string text = stat_str[501]; return text; } }
+    public static string _f4707_ { get { string text = stat_str[503]; return text; } }
     public static string _f4708_ { get { string text = stat_str[504]; return text; } }
+    public static string _f4709_ { get { string text = stat_str[505]; return text; } }
     public static string _f470b_ { get { string text = stat_str[507]; return text; } }
     public static string _f470c_ { get { string text = stat_str[508]; return text; } }
     public static string _f470d_ { get { string text = stat_str[509]; return text; } }

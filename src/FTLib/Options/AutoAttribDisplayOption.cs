@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 
 using static FTLib.FTCircuit;
+using AutoAttribText = FTLib.FTCircuit.ftCircuit_designationText;
 
 using ValdeVan.FluidTools.Config.Base;
 using ValdeVan.FluidTools.Config.Base.Options;

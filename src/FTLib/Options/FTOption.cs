@@ -484,7 +484,7 @@ namespace FTLib.Options
                         adc.tagIsText = true;
                     }
                     adc.tag = XMLInOut.ParseStringElement_AppTag(node.GetAttribute(FTSettingsReaderWriterConsts.XmlTags.Tag, ""), adc.tag);
-                    adc.pos = XMLInOut.ParseiPointElement(node.GetAttribute(FTSettingsReaderWriterConsts.XmlTags.DesignationPos, ""), adc.pos);
+                    adc.pos = XMLInOut.StringToPoint(node.GetAttribute(FTSettingsReaderWriterConsts.XmlTags.DesignationPos, ""), adc.pos);
                     adc.show = node.GetAttributeAsBool(FTSettingsReaderWriterConsts.XmlTags.Show, adc.show);
                     // A later item with the same key replaces an earlier one, so duplicates in the
                     // file keep only the last.
@@ -668,7 +668,7 @@ namespace FTLib.Options
 
                     if (SaveDefaultValues || fcd.pos != defaultAdc.pos)
                     {
-                        autoNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.DesignationPos, XMLInOut.CreateiPointElement(fcd.pos));
+                        autoNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.DesignationPos, XMLInOut.PointToString(fcd.pos));
                     }
 
                     if (SaveDefaultValues || fcd.show != defaultAdc.show)

@@ -24,6 +24,7 @@ namespace FTLib.Options
             public static string Frame = "frame";
             public static string FrameType = "frame-type";
             public static string DesignationPos = "designation-pos";
+            public static string Tag = "tag";
         }
         /// <summary>
         /// Registry value names of a drawing layer: the prefix and the layer index give the
