@@ -150,13 +150,13 @@ namespace FTLib
 
                             // Needs a non-empty _f66a_ and _f153e_ in 1..state_offset. For
                             // example, _f153e_ = 2 passes only when onlyStates is true.
-                            if (!string.IsNullOrEmpty(parameter._f66a_) && parameter._f153e_ > 0
+                            if (!string.IsNullOrEmpty(parameter.ShortName) && parameter._f153e_ > 0
                                 && !(parameter._f153e_ > state_offset))
                             {
                                 string label = parameter._f1619_;
 
                                 // show 'mode' variables of down-stream components
-                                if (string.IsNullOrEmpty(label) && parameter.name == "mode" && parameter._f66a_ == "state")
+                                if (string.IsNullOrEmpty(label) && parameter.name == "mode" && parameter.ShortName == "state")
                                 {
                                     if (!string.IsNullOrEmpty(comp.designation) && !comp.designation.StartsWith("?"))
                                         label = comp.designation;
@@ -175,13 +175,13 @@ namespace FTLib
                                     if (comp._f34f0_)
                                         continue;
                                     if (controllerId > 0)
-                                        varName = value = parameter._f66a_;
+                                        varName = value = parameter.ShortName;
                                     else
                                     {
                                         // An unlabelled variable is qualified with its component,
                                         // for example designation "Y1" and _f66a_ "mode" give
                                         // "Y1.mode".
-                                        varName = comp.designation + "." + parameter._f66a_;
+                                        varName = comp.designation + "." + parameter.ShortName;
                                         if (verbose_output)
                                         {
                                             // The verbose text is tab-separated: circuit value,
@@ -190,7 +190,7 @@ namespace FTLib
                                             value = circuit._f2e24_ + "\t" + comp.designation;
                                             if (!string.IsNullOrEmpty(comp.DKI.description))
                                                 value += " (" + comp.DKI.description + ")";
-                                            value += "\t" + parameter._f66a_;
+                                            value += "\t" + parameter.ShortName;
                                         }
                                         else
                                             value = varName;

@@ -698,7 +698,7 @@ namespace FTLib
 					{
 						foreach (FTKB.FTClass.FTParameter parameter in comp._f3406_.Parameter.Values)
 						{
-							if (parameter._f3c9c_ != index) continue;
+							if (parameter.Index != index) continue;
 
 							if (new_component == null)
 							{

@@ -9,6 +9,91 @@ namespace FTLib
 		public bool _bLabels = false;
 
 		/// <summary>
+		/// The circuit as SVG text (FTIdentCode.5's ident-code SVG), rendered the way
+		/// FTIdentCode.7's scalable symbol stream renders one: moved to the origin, drawn through a
+		/// DisplayList into SharedResources.SVG at the given scale (times 10, thin lines 1/10),
+		/// with the application name and title in the creator comment. The first commit shows
+		/// nothing of the other arguments (two flags, two objects, the style sheet file, a last
+		/// flag); they are not used. Null when drawing fails.
+		/// </summary>
+		public System.IO.MemoryStream GraphSizeSVG(bool flag1, object argument1, string app_name, string app_title, object argument2, bool flag2,
+			ref double scale, string style_file, bool flag3)
+		{
+			try
+			{
+				RectangleD rect = GetRealExtent();
+				foreach (FTComponent component in Components)
+				{
+					component.GraphProps.origin.X -= rect.X;
+					component.GraphProps.origin.Y -= rect.Y;
+				}
+				rect = GetRealExtent();
+				double defScale = 10;
+				double svg_scale = scale * defScale;
+				System.Text.StringBuilder svg = new System.Text.StringBuilder();
+				SharedResources.SVG = svg;
+				SharedResources.ExportScaleX = 1 / defScale;
+				svg.AppendLine("<?xml version=\"1.0\" standalone=\"no\" ?>");
+				svg.AppendLine("<!-- Creator: " + app_name + " " + app_title + " -->");
+				svg.AppendLine(string.Format(SharedResources.NumberFormat, "<svg width=\"{0:G}\" height=\"{1:G}\" version=\"1.1\" xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\">",
+					(int)(((rect.X + rect.Width) * svg_scale * SharedResources.ExportScaleX) + defScale), (int)(((rect.Y + rect.Height) * svg_scale * SharedResources.ExportScaleX) + defScale)));
+				bool saved_svg_flag = SharedResources.OptionFlag7;
+				SharedResources.OptionFlag7 = true;
+				if (SharedResources.RenderContext == null)
+					SharedResources.RenderContext = new DisplayList();
+				if (SharedResources.reference_device == null && SharedResources.BackgroundImage == null)
+					SharedResources.BackgroundImage = new System.Drawing.Bitmap(1000, 100);
+				using (System.Drawing.Graphics graphics = SharedResources.reference_device == null ? System.Drawing.Graphics.FromImage(SharedResources.BackgroundImage) : SharedResources.reference_device.CreateGraphics())
+				{
+					_f2dae_();
+					SharedResources.RenderContext.l_trans_x = SharedResources.RenderContext.l_text_scale = 1;
+					SharedResources.ZoomPercent = 100;
+					SharedResources.ZoomFactor = 1;
+					SharedResources.RenderContext.zoom = svg_scale;
+					_f2f37_(graphics, -1, new SizeD(0, 0), svg_scale, false, true, null);
+					if (SharedResources.RenderContext != null)
+						SharedResources.RenderContext.Clear(true);
+				}
+				SharedResources.OptionFlag7 = saved_svg_flag;
+				SharedResources.RenderContext = null;
+				svg.AppendLine("</svg>");
+				return new System.IO.MemoryStream(new System.Text.UTF8Encoding(false).GetBytes(svg.ToString()));
+			}
+			catch
+			{
+			}
+			finally
+			{
+				SharedResources.SVG = null;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The circuit as DXF text (FTIdentCode.5's ident-code DXF): written by DXF.ExportToDXF at
+		/// the given scale with the given export options (null: all on, as FTIdentCode.6 passes
+		/// them) into a temporary file, which is read back and deleted; null when the export fails.
+		/// The DXF format has no place for the application name and title.
+		/// </summary>
+		public System.IO.MemoryStream GraphSizeDXF(string app_name, string app_title, FTComponent.ComponentGraphics._c1a8_._c1ab_ options, ref double scale)
+		{
+			if (options == null)
+				options = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+			string file_name = System.IO.Path.ChangeExtension(SharedResources.GetTempFileName(), "dxf");
+			try
+			{
+				if (!new DXF(null, null).ExportToDXF(file_name, this, scale, options, -1, false))
+					return null;
+				return new System.IO.MemoryStream(System.IO.File.ReadAllBytes(file_name));
+			}
+			finally
+			{
+				if (System.IO.File.Exists(file_name))
+					System.IO.File.Delete(file_name);
+			}
+		}
+
+		/// <summary>
 		/// One entry of the automatically displayed attribute texts (Options/AutoAttribDisplayOption,
 		/// which calls it AutoAttribText; the option readers and writers of Options/FTOption.cs use
 		/// this name). Only the members those files use, with the types their uses show; the first

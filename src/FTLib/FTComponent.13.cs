@@ -313,7 +313,7 @@ namespace FTLib
                     }
                    
                     if (list.Count > 0)
-                        list.Sort(new FTCircuit._c186_());
+                        list.Sort(new FTCircuit.ConnectorGridColumnComparer());
                 }
             }
             catch { }
@@ -451,9 +451,9 @@ namespace FTLib
                     if (list_also_virtual_inherited_cons || (connector._f39a5_ == null || !connector._f39a5_._f3986_))
                         result.Add(connector);
                 if (american_standard)
-                    result.Sort(new FTCircuit._c185_());
+                    result.Sort(new FTCircuit.ConnectorColumnComparer());
                 else
-                    result.Sort(new FTCircuit._c184_());
+                    result.Sort(new FTCircuit.ConnectorRowComparer());
                                
             }
             catch { }

@@ -166,7 +166,7 @@ public partial class FTComponent : FTObject, IEnumerable {
 			else if (designating_system == DesignatingSystem.Standard)
 				format = formatStrings.fluidic;
 			else
-				format = formatStrings.electromechanic;
+				format = formatStrings.utility;
 			// Values equal to the displayed inherited ones are not shown
 			if (isShowingInherited) {
 				if (src_inherited_in_id == disp_inherited_in_id)
@@ -362,7 +362,7 @@ public partial class FTComponent : FTObject, IEnumerable {
 												 DetailedDesignation ori_dsg, bool set_to_default) {
 			try {
 				// get default format
-				String default_format_string = circ.GetDefFormatString (prj, ori_dsg.designating_system);
+				String default_format_string = circ._f2e49_ (prj, ori_dsg.designating_system);
 				if (default_format_string != null && default_format_string.Contains ("%CM%")) {
 					DetailedDesignation new_dsg = ori_dsg.Clone ();
 					try {
@@ -384,7 +384,7 @@ public partial class FTComponent : FTObject, IEnumerable {
 						}
 					} catch { }
 					// Convert the format string to a regexp.
-					default_format_string = FormatString (Regex.Escape (default_format_string).Replace ("\\[", "[").Replace ("\\]", "]"), "(?<in>.*?)", "(?<ct>.*?)", null, null, "\0", "(?<cm>.*?)", "\0", "(?<lc>.*?)", null, circ.parent_number, null);
+					default_format_string = FormatString (Regex.Escape (default_format_string).Replace ("\\[", "[").Replace ("\\]", "]"), "(?<in>.*?)", "(?<ct>.*?)", null, null, "\0", "(?<cm>.*?)", "\0", "(?<lc>.*?)", null, circ._f2d86_, null);
 					// ")(" means two groups touch with no delimiter between them, so the split
 					// would be ambiguous. Limiting CT to digits lets it be told apart from the
 					// neighbouring group.
@@ -426,9 +426,9 @@ public partial class FTComponent : FTObject, IEnumerable {
 					// text is taken as a bare CM only when set_to_default is set, and null is
 					// returned when it is not.
 					if (match2.Value == new_value && match2.Groups ["cm"].Length > 0) {
-						var def_in_id = new_dsg.inherited_in ? circ.GetDefPrefix (prj) : new_dsg.in_id;
-						var def_circ_id = new_dsg.inherited_circ ? circ.GetDefDelimiter2(prj) : new_dsg.circ_id;
-						var def_loc_id = new_dsg.inherited_loc ? circ.GetDefPostfix (prj) : new_dsg.loc_id;
+						var def_in_id = new_dsg.inherited_in ? circ._f2e52_ (prj) : new_dsg.in_id;
+						var def_circ_id = new_dsg.inherited_circ ? circ._f2e53_(prj) : new_dsg.circ_id;
+						var def_loc_id = new_dsg.inherited_loc ? circ._f2e54_ (prj) : new_dsg.loc_id;
 						if (default_format_string.Contains ("<in>")) {
 							var in_value = match2.Groups ["in"].Value;
 							if (!string.IsNullOrEmpty (in_value)) {

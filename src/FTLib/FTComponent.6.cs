@@ -7,7 +7,6 @@ using System.Linq;
 using System.Runtime.Versioning;
 using System.Windows.Forms;
 using static FTLib.FTObject;
-using static FTLib.FTObject.ObjectGraphics;
 namespace FTLib
 {
     /// <summary>

@@ -33,6 +33,13 @@ namespace FTLib
                 public partial struct _s2d_
                 {
                     /// <summary>
+                    /// The dpi drawing sizes are laid out for: pens are widened by DpiX / ReferenceDpi on
+                    /// finer devices, as the program scales by DpiX / 96 elsewhere (dpi_scale, the RTF
+                    /// preview's 96 / dpi).
+                    /// </summary>
+                    private const double ReferenceDpi = 96.0;
+
+                    /// <summary>
                     /// Draws the primitive. The transform is the one DrawPolyLine and DrawCircle apply
                     /// (their parameters come in the same order): the layer's scale and rotation
                     /// (l_scale_x/_y, l_rotation), then the component's stretch about con_point

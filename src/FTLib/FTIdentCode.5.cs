@@ -377,7 +377,7 @@ namespace FTLib
 			(FTCircuit circ, string identcode, string warnings) = await GetCircuitFromIdent_Async(domain, section, part_number, symbol_name, plan_type);
 
 			// A null circuit gives a null bitmap, while warnings are still returned.
-			return (circ?.GraphSizeBitmap(w, h), warnings);
+			return (circ?.GetBitmap(w, h, -1), warnings);
 		}
 
 		public async Task<(string svg, string warnings)> GetIdentCodeSVG(string domain, string section, string part_number, string symbol_name, string AppName, string AppTitle, double scale, string plan_type)

@@ -54,7 +54,7 @@ namespace FTLib
             // InitializeIMX hands null streams on for absent tables.
             return null;
         }
-        public async Task<(Dictionary<string, FTCircuit._c15b_<FTComponent>>, string)> _83eb_(string _f13b0_, string _f13b1_, string part_number)
+        public async Task<(Dictionary<string, FTCircuit._c15b_<FTComponent>>, string)> _f13ae_(string _f13b0_, string _f13b1_, string part_number)
         {
             string message = "";
             _f13a5_();

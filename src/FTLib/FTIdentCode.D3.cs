@@ -31,6 +31,22 @@ namespace FTLib
         }
 
         /// <summary>
+        /// The circuit for a part (FTIdentCode.5's GetIdentCode* calls, which run it on a worker
+        /// thread): the components GenerateIdentCodeCircuit finds for the two ident categories
+        /// (domain, section), on a new circuit; null when none are found. warnings is the lookup's
+        /// log; no ident code is assembled on this path, so identcode is null.
+        /// </summary>
+        private FTCircuit GetCircuitFromIdent(string domain, string section, string part_number, string symbol_name, string plan_type,
+            out string identcode, out string warnings)
+        {
+            (FTCircuit._c15b_<FTComponent> components, string used_part_number, string log) =
+                GenerateIdentCodeCircuit(domain, section, part_number, symbol_name, plan_type).GetAwaiter().GetResult();
+            identcode = null;
+            warnings = log;
+            return components == null ? null : new FTCircuit(ftkb, components);
+        }
+
+        /// <summary>
         /// The symbol of that name from the built-in symbol libraries (symbolTrees: zallevia.lib,
         /// sym.lib, hyd.lib, which SetAggregatorFiles_from_Stream loads), the fallback CreateSymbolSet
         /// takes when no symbol file of the name exists; null when no library holds it.

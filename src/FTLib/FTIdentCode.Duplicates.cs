@@ -1,6 +1,6 @@
 // Out of the build (see /work/notes-helpers/ftlib-excluded.md, README): the competing copies of
 // FTIdentCode members, moved here verbatim. The copies that are built: _f13a4_ and InitializeIMX in
-// FTIdentCode.9.cs, FindDomainsOfPartNumber in FTIdentCode.5.cs, GetLicenseInfo1/2_delegate in FTIdentCode.cs.
+// FTIdentCode.9.cs, FindDomainsOfPartNumber in FTIdentCode.5.cs, GetLicenseInfo1/2_delegate in FTIdentCode.cs, _f13ae_ in FTIdentCode.9.cs.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -58,6 +58,52 @@ namespace FTLib {
 
     public async Task<string[]> FindDomainsOfPartNumber( string partNumber ) {
       return await System.Threading.Tasks.Task.Run(() => { return _f4253_( partNumber ); });
+    }
+    // from FTIdentCode.3.cs (the built copy is FTIdentCode.9.cs's, declared there as _83eb_ and renamed _f13ae_)
+    public async Task<(Dictionary<string, FTCircuit._c15b_<FTComponent>>, string)> _f13ae_( string _f13b0_, string _f13b1_, string part_number ) {
+      try {
+        await InitializeIMX();
+        Dictionary<string, FTCircuit._c15b_<FTComponent>> components_by_symbol = new Dictionary<string, FTCircuit._c15b_<FTComponent>>();
+        (bool, List<imx.IMXArtikel>) result = FTIdent.Main._f399e_(_f13b0_, _f13b1_);
+        // Results are gathered only when Item1 is false; otherwise both values are null.
+        if (result.Item1 == false) {
+          string first_file_name = null;
+          string first_sym_name = null;
+          if (SoftwareConfigurationManager.SymbolLibraryFileLookupTable != null) {
+            foreach (FTSettings._c1656_ entry in SoftwareConfigurationManager.SymbolLibraryFileLookupTable) {
+              string lib_file = Path.Combine(SharedResources.SymbolPath, entry.file_name);
+              if (File.Exists(lib_file)) {
+                FTCircuit lib_circuit = Main._f3606_(lib_file, null, false);
+                int num_components = 0;
+                // _f34eb_ marks components that are not counted, so a library file matching only
+                // through them is left out.
+                if(lib_circuit._f79f_() > 0) {
+                  for(int i0 = 0; i0 < lib_circuit.Components.Count; i0++) {
+                    if(!lib_circuit.Components[i0]._f34eb_) {
+                      ++num_components;
+                    }
+                  }
+                }
+                if(num_components > 0) {
+                  string sym_name = Path.GetFileNameWithoutExtension(entry.file_name);
+                  components_by_symbol[sym_name] = _f4249_(_f13b0_, _f13b1_, part_number, sym_name);
+
+                  // The first library, in lookup-table order, whose query returns at least one
+                  // component becomes the suggested symbol.
+                  if ((first_file_name == null) && (components_by_symbol[sym_name].Count > 0)) {
+                    first_sym_name = sym_name;
+                    first_file_name = entry.file_name;
+                  }
+                }
+              }
+            }
+          }
+          return (components_by_symbol, first_sym_name);
+        }
+        return (null, null);
+      }
+      catch (Exception e1) {}
+      return (null, null);
     }
     // from FTIdentCode.10.cs
         private delegate int GetLicenseInfo1_delegate(int product,

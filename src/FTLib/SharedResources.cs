@@ -15,6 +15,7 @@ namespace FTLib
 	{
 
 		public static object XmlReadLock = new object();
+		public static object sync_lock = new object(); // guards files written to the shared install folder (FTCircuit.32: Modeling\labels.xml)
 		public static bool OptionFlag1 = false;
 		public static bool OptionFlag2 = false;
 		public const MessageBoxIcon WarningIcon = MessageBoxIcon.Exclamation;
