@@ -408,12 +408,14 @@ namespace FTLib
 		public _f2d0d_ _f2d0e_ = _f2d0d_.Individual;
 		public _f2d0d_ _f2d0f_ = _f2d0d_.Individual;
 
-		public enum _f2d10_ {
+		public enum MasterDescription {
 			Whole_Page,
-			Individual
+			Individual,
+			Description,
+			LikeProduct
 		}
 
-		public _f2d10_ _f2d11_ = _f2d10_.Individual;
+		public MasterDescription _f2d11_ = MasterDescription.Individual;
 
 		public PageSheetData _f2624_ = new PageSheetData();
 		public PageMarginData _f2d12_ = new PageMarginData();

@@ -203,6 +203,7 @@ namespace FTLib
 			public double leading_below = 0.0f;
 			public System.Drawing.Color frame_color = System.Drawing.Color.Black;
 			public System.Drawing.Color header_bg_color = System.Drawing.Color.LightGray;
+			public bool header_on = true;                                   // header repeated on every page
 			public bool header_visible = false;
 			public bool show_in_cc_fg = false;
 			public int _f2db9_ = 0;
@@ -229,6 +230,7 @@ namespace FTLib
 			public double leading_below = 0.0f;
 			public System.Drawing.Color frame_color = System.Drawing.Color.Black;
 			public System.Drawing.Color header_bg_color = System.Drawing.Color.LightGray;
+			public bool header_on = true;                                   // header repeated on every page
 			public bool header_visible = false;
 			public bool show_in_cc_fg = false;
 			public int _f2db9_ = 0;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 
 namespace FTLib
 {
@@ -121,6 +122,198 @@ namespace FTLib
                             return true;
                 return false;
             }
+        }
+            // C4 (lead decision 02:34): members the readable reader (XMLInOut.13) and writer (XMLInOut.21) use that
+        // no piece of FTCircuit holds (checked: no twin under another name).
+
+        /// <summary>
+        /// A symbol definition of the circuit's symbol-definitions section: a named symbol with its
+        /// label placement and its variants (scale, rotation, offset and text mapping each).
+        /// </summary>
+        public class SymbolDefinition
+        {
+            public class Variant
+            {
+                public string name = null;
+                public double scale_x = 1.0, scale_y = 1.0, rotation = 0.0, x = 0.0, y = 0.0;
+                public Dictionary<string, string> TextMapping = null;
+            }
+
+            public string name;
+            public string comment = "";
+            public string group = null;
+            public bool visible = true;
+            public double offset_x = 0.0, offset_y = 0.0;
+            public double anchor_x = 0.5, anchor_y = 0.5;
+            public double text_height = 3.0, spacing = 0.25, text_offset = -2.0;
+            public List<Variant> variants = null;
+
+            public SymbolDefinition(string name)
+            {
+                this.name = name;
+            }
+        }
+
+        /// <summary>
+        /// A parts-list callout of the callouts section (a balloon with its items).
+        /// </summary>
+        public class PartsListCallout
+        {
+            public class CalloutItem
+            {
+                public string name = null;
+                public float scale_x = 1f, scale_y = 1f, rotation = 0f, x = 0f, y = 0f;
+            }
+
+            public string description = null;
+            public string comment = null;
+            public string style = null;
+            public bool use_defaults = true;
+            public double balloon_size = 0, text_height = 0, leader_length = 0, column_width = 0, row_height = 0, spacing = 0, angle = 0;
+            public List<CalloutItem> items = null;
+        }
+
+        /// <summary>
+        /// The cores of a cable: each refers to the component it belongs to by id.
+        /// </summary>
+        public class CableData
+        {
+            public class Core
+            {
+                public long component_id = 0;
+            }
+
+            public List<Core> components = null;
+        }
+
+        public List<SymbolDefinition> symbol_definitions = null;
+        public Dictionary<string, string> custom_properties = null;
+        public Dictionary<string, string> string_table = null;
+        public List<PartsListCallout> callouts = null;
+
+        /// <summary>
+        /// True when a text box carries a static table (_f35ba_ with its table, as XMLInOut.19 writes
+        /// it), so writefile writes the static table definitions section.
+        /// </summary>
+        public bool has_static_tables
+        {
+            get
+            {
+                if (Components != null)
+                    foreach (FTComponent comp in Components)
+                        if (comp.GraphProps.text_box != null && comp.GraphProps.text_box.is_static_table && comp.GraphProps.text_box._f35ad_ != null)
+                            return true;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Brings the component list into its normal form after loading: parents and members of
+        /// nested components are set again (_f3212_, the hierarchy update).
+        /// </summary>
+        public static _c15b_<FTComponent> Normalize(_c15b_<FTComponent> components, BackgroundWorker worker)
+        {
+            if (components != null)
+                _f3212_(components);
+            return components;
+        }
+
+        /// <summary>
+        /// Drops the junctions that no connection uses any more (no connected connector and not
+        /// kept, the test FTCircuit.13 applies to line ends); the others stay.
+        /// </summary>
+        public static _c15b_<FTComponent> MergeJunctions(_c15b_<FTComponent> components, BackgroundWorker worker)
+        {
+            if (components == null)
+                return components;
+            List<FTComponent> unused = new List<FTComponent>();
+            foreach (FTComponent comp in components)
+            {
+                if (worker != null && worker.CancellationPending)
+                    return components;
+                if (comp.ObjType == FTObject.ObjectType.Junction && comp.GetConnectedConnectors().Count < 1 && !comp._f38b5_)
+                    unused.Add(comp);
+            }
+            foreach (FTComponent comp in unused)
+                components.Remove(comp);
+            return components;
+        }
+
+        /// <summary>
+        /// Makes sure every connector's owner is assigned (the reader's comment at its call).
+        /// </summary>
+        public static void AssertConsistency(_c15b_<FTComponent> components, BackgroundWorker worker)
+        {
+            AssignOwners(components);
+        }
+
+        /// <summary>
+        /// True when a component links to another one (a link target or a linked master).
+        /// </summary>
+        public static bool ContainsLinkedData(_c15b_<FTComponent> components)
+        {
+            if (components != null)
+                foreach (FTComponent comp in components)
+                    if ((comp.link_info != null && comp.link_info.target_id > 0) || comp._f388d_ != null)
+                        return true;
+            return false;
+        }
+
+        /// <summary>
+        /// Refreshes the components' symbols from the circuit's symbol definitions: a component
+        /// whose symbol name has a definition takes that definition's visibility. The definitions
+        /// come from the circuit, so none is read from a selected file.
+        /// </summary>
+        public static void UpdateSymbolDefinitions(_c15b_<FTComponent> components, FTCircuit circuit, ref bool read_from_selected_file, BackgroundWorker worker)
+        {
+            read_from_selected_file = false;
+            if (components == null || circuit == null || circuit.symbol_definitions == null)
+                return;
+            Dictionary<string, SymbolDefinition> by_name = new Dictionary<string, SymbolDefinition>();
+            foreach (SymbolDefinition definition in circuit.symbol_definitions)
+                by_name[definition.name] = definition;
+            foreach (FTComponent comp in components)
+            {
+                SymbolDefinition definition;
+                if (comp.DKI != null && comp.DKI.sym_name != null && by_name.TryGetValue(comp.DKI.sym_name, out definition))
+                    comp.GraphProps.visible = definition.visible;
+            }
+        }
+
+        /// <summary>
+        /// The largest number of connectors a component of the circuit has (the port count older
+        /// files were limited by).
+        /// </summary>
+        public int GetLegacyPortCount(FTKB kb)
+        {
+            int count = 0;
+            if (Components != null)
+                foreach (FTComponent comp in Components)
+                    count = System.Math.Max(count, comp.connector_count);
+            return count;
+        }
+
+        /// <summary>
+        /// Before writing: every connector's owner is set again and the hierarchy of nested
+        /// components is refreshed, so the connections written reflect the current wiring.
+        /// </summary>
+        public static void update_connections(_c15b_<FTComponent> components, BackgroundWorker worker)
+        {
+            AssignOwners(components);
+            if (components != null && (worker == null || !worker.CancellationPending))
+                _f3212_(components);
+        }
+
+        /// <summary>
+        /// Before writing: a component's variant list is dropped when no variant is left in it.
+        /// </summary>
+        public static void update_variants(_c15b_<FTComponent> components)
+        {
+            if (components == null)
+                return;
+            foreach (FTComponent comp in components)
+                if (comp.GraphProps != null && comp.GraphProps.variants != null && comp.GraphProps.variants.Count == 0)
+                    comp.GraphProps.variants = null;
         }
     }
 }

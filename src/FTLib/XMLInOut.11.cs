@@ -20,9 +20,9 @@ namespace FTLib
             /* -----------------------------------------------------
             * Read the instruction header and its line entries
             ------------------------------------------------------*/
-            private InstructionData.Header ReadInstructionHeader()
+            private ManagementFile.Management ReadInstructionHeader()
                 {
-                InstructionData.Header hdr = new InstructionData.Header();
+                ManagementFile.Management hdr = new ManagementFile.Management();
                 int length = 0;             // Length of the encoded content
 
                 // Decode other data from the XML file
@@ -34,8 +34,8 @@ namespace FTLib
                         {    
                         hdr.Password  = ReadString( _f48be_ , null ) ;   // instruction-locking password
                         hdr.ReadOnly  = ReadBoolAttribute( _f4625_ , hdr.ReadOnly ) ;
-                        hdr.Enabled = ReadBoolAttribute( _f48bf_ , hdr.Enabled ) ;
-                        hdr.RevisionHostId  = ReadString( _f4585_ , null ) ;  // revision host system id
+                        hdr.EnabledWrite = ReadBoolAttribute( _f48bf_ , hdr.EnabledWrite ) ;
+                        hdr.KeyAttribute  = ReadString( _f4585_ , null ) ;  // revision host system id
                         // A data length of zero means there is no decoded block to read, even if
                         // text content is present.
                         length = ReadIntegerAttribute(ATTR_DATA_LENGTH, 0);
@@ -127,23 +127,23 @@ namespace FTLib
                                     {
                                     if(input.Name == _f48c0_)
                                         {
-                                        InstructionData.Header.Line flines = new InstructionData.Header.Line("") ;
+                                        ManagementFile.Management.Item flines = new ManagementFile.Management.Item("") ;
 
                                         // Get attributes
                                         if(input.HasAttributes)
                                             {
                                             flines.Title = ReadString(_f48c2_, "");
-                                            flines.Label = ReadString(_f4612_, "");
+                                            flines.Title_c = ReadString(_f4612_, "");
                                             flines.Comment = ReadString(_f4624_, ""); 
                                             flines.Visible = ReadBoolAttribute(_f462f_, true);
-                                            flines.Active = ReadBoolAttribute(_f48c1_, true);
-                                            flines.ForegroundColor = ReadColorAttribute(_f48c5_, flines.ForegroundColor);
-                                            flines.BackgroundColor = ReadColorAttribute(_f48c6_, flines.BackgroundColor);
-                                        	flines.Size = ReadDoubleAttribute(_f48c7_, flines.Size);
+                                            flines.Enabled = ReadBoolAttribute(_f48c1_, true);
+                                            flines.TextColor = ReadColorAttribute(_f48c5_, flines.TextColor);
+                                            flines.BackColor = ReadColorAttribute(_f48c6_, flines.BackColor);
+                                        	flines.Shift = ReadDoubleAttribute(_f48c7_, flines.Shift);
                                             // A start or end index of -1 means the attribute was
                                             // not present.
-                                            flines.StartIndex = ReadIntegerAttribute(_f48c8_, -1);
-                                            flines.EndIndex = ReadIntegerAttribute(_f48c9_, -1);
+                                            flines.Width = ReadIntegerAttribute(_f48c8_, -1);
+                                            flines.MaxLength = ReadIntegerAttribute(_f48c9_, -1);
                                             }
                                         
                                         // Skip read to end element
@@ -155,7 +155,7 @@ namespace FTLib
                                                     {
                                                     if(input.Name == _f48c3_)
                                                         {
-                                                        InstructionData.Header.Line.Reference flabel = new InstructionData.Header.Line.Reference();
+                                                        ManagementFile.Management.Item.KBItem flabel = new ManagementFile.Management.Item.KBItem();
 
                                                         // Get attributes
                                                         if(input.HasAttributes)
@@ -174,12 +174,12 @@ namespace FTLib
                                                                 flabel.ID = 0 ;
                                                                 }
 
-                                                            flabel.Index = ReadIntegerAttribute(_f48c4_, flabel.Index) ;
+                                                            flabel.ItemCount = ReadIntegerAttribute(_f48c4_, flabel.ItemCount) ;
 
                                                             // A reference with id 0 or below is not added, but
                                                             // the loop still reads its child elements.
                                                             if(flabel.ID > 0)
-                                                                flines.References.Add(flabel);
+                                                                flines.KBItems.Add(flabel);
 
                                                             // Skip read to end element
                                                             if(!input.IsEmptyElement)
@@ -201,9 +201,9 @@ namespace FTLib
                                                                             if(!string.IsNullOrEmpty(sname) && !string.IsNullOrEmpty(sconnector) && !string.IsNullOrEmpty(spath))
                                                                                 {
                                                                                 if(flabel.Connectors == null)
-                                                                                    flabel.Connectors = new List<InstructionData.Header.Line.Reference.ConnectorPosition>();
+                                                                                    flabel.Connectors = new List<ManagementFile.Management.Item.KBItem.ConnectorPosition>();
 
-                                                                                InstructionData.Header.Line.Reference.ConnectorPosition ip = new InstructionData.Header.Line.Reference.ConnectorPosition(sname, spath, sconnector);
+                                                                                ManagementFile.Management.Item.KBItem.ConnectorPosition ip = new ManagementFile.Management.Item.KBItem.ConnectorPosition(sname, spath, sconnector);
                                                                                 flabel.Connectors.Add(ip);
                                                                                 }
                                                                             }
@@ -229,7 +229,7 @@ namespace FTLib
                                             }
                                         // The line is added even if it has no attributes or
                                         // references.
-                                        hdr.Lines.Add(flines);
+                                        hdr.Items.Add(flines);
                                         }
                                     else 
                                         SkipElement();

@@ -368,7 +368,7 @@ namespace FTLib
                             WriteStartElem(tag_linked_file);
                             // Linked paths are written relative to relative_path, or to the
                             // circuit's current folder when relative_path is null.
-                            XMLWriteAttribute(_f45ee_, Externalize(circuit.linked_file, relative_path != null ? relative_path : Path.GetDirectoryName(circuit.file_name)));
+                            XMLWriteAttribute(_f45ee_, _f4911_(circuit.linked_file, relative_path != null ? relative_path : Path.GetDirectoryName(circuit.file_name)));
                             output.WriteEndElement();
                         }
                         if (circuit._f2624_.width > 0 && circuit._f2624_.height > 0)

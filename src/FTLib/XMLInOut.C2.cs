@@ -179,4 +179,114 @@ namespace FTLib
             return comp != null ? comp.FindConnectorByIdent(reference.Substring(reference.IndexOf('.') + 1)) : null;
         }
     }
+
+    public partial class XMLInOut
+    {
+        // Tag and value names of the readable reader (XMLInOut.13 Import_FT2) and writer (XMLInOut.21
+        // writefile) that match no entry of stat_str. NOTE: the original strings of these constants are
+        // not in the first commit; each is given its constant's name in the table's own form (lower-case
+        // words joined by '-', without the XMLATT_/XMLTAG_/XMLVAL_SAVE_TYPE_/attr_/tag_/section_ kind).
+        private const string XMLVAL_SAVE_TYPE_XML = "xml";
+        private const string XMLVAL_SAVE_TYPE_FAULTS = "faults";
+        private const string XMLVAL_SAVE_TYPE_SYMBOL_DEFINITIONS = "symbol-definitions";
+        private const string XMLTAG_STANDARD = "standard";
+        private const string XMLTAG_SCHEME = "scheme";
+        private const string XMLTAG_PROJECT = "project";
+        private const string XMLTAG_DESIGNATION_STYLE = "designation-style";
+        private const string XMLTAG_COLUMNS = "columns";
+        private const string XMLTAG_ROWS = "rows";
+        private const string XMLTAG_SYMBOL_DEFINITION = "symbol-definition";
+        private const string XMLTAG_VARIANT = "variant";
+        private const string XMLATT_COPYRIGHT = "copyright";
+        private const string XMLATT_SUBTYPE = "subtype";
+        private const string XMLATT_NEXT_ID = "next-id";
+        private const string XMLATT_SHOW_DESCRIPTION = "show-description";
+        private const string XMLATT_PIN_NUMBERS = "pin-numbers";
+        private const string XMLATT_DEVICE_TAGS = "device-tags";
+        private const string XMLATT_DIMENSIONS = "dimensions";
+        private const string XMLATT_SYMBOL_LOCATION = "symbol-location";
+        private const string XMLATT_TUBE_LABELS = "tube-labels";
+        private const string XMLATT_PROJECT_PATH = "project-path";
+        private const string XMLATT_PROJECT_NAME = "project-name";
+        private const string XMLATT_PROJECT_PAGE = "project-page";
+        private const string XMLATT_LOCKED = "locked";
+        private const string XMLATT_STYLE_NAME = "style-name";
+        private const string XMLATT_USE_STYLE = "use-style";
+        private const string XMLATT_COLUMNS = "columns";
+        private const string XMLATT_ROWS = "rows";
+        private const string XMLATT_SHOW_LABELS = "show-labels";
+        private const string XMLATT_ANCHOR_X = "anchor-x";
+        private const string XMLATT_ANCHOR_Y = "anchor-y";
+        private const string XMLATT_TEXT_HEIGHT = "text-height";
+        private const string XMLATT_SPACING = "spacing";
+        private const string XMLATT_TEXT_OFFSET = "text-offset";
+        private const string XMLATT_X = "x";
+        private const string XMLATT_Y = "y";
+        private const string XMLATT_KEY = "key";
+        private const string XMLATT_VARIABLE_MIN = "variable-min";
+        private const string XMLATT_VARIABLE_MAX = "variable-max";
+        private const string XMLATT_VARIABLE_INTEGER = "variable-integer";
+        private const string XMLATT_FLOW_DIRECTION = "flow-direction";
+        private const string XMLATT_CROSSING = "crossing";
+        private const string attr_author = "author";
+        private const string attr_company = "company";
+        private const string attr_created = "created";
+        private const string attr_title = "title";
+        private const string attr_drawing_number = "drawing-number";
+        private const string tag_project = "project";
+        private const string tag_sheet = "sheet";
+        private const string tag_linked_file = "linked-file";
+        private const string attr_show_grid = "show-grid";
+        private const string attr_snap_to_grid = "snap-to-grid";
+        private const string attr_show_border = "show-border";
+        private const string attr_numbering = "numbering";
+        private const string attr_wire_style = "wire-style";
+        private const string attr_show_junctions = "show-junctions";
+        private const string tag_custom_properties = "custom-properties";
+        private const string attr_horizontal = "horizontal";
+        private const string attr_vertical = "vertical";
+        private const string tag_horizontal = "horizontal";
+        private const string tag_vertical = "vertical";
+        private const string attr_data = "data";
+        private const string tag_database = "database";
+        private const string attr_connection = "connection";
+        private const string attr_key = "key";
+        private const string attr_auto_update = "auto-update";
+        private const string attr_translate = "translate";
+        private const string section_callouts = "callouts";
+        private const string tag_callout = "callout";
+        private const string tag_callout_item = "callout-item";
+        private const string attr_use_defaults = "use-defaults";
+        private const string attr_balloon_size = "balloon-size";
+        private const string attr_text_height = "text-height";
+        private const string attr_leader_length = "leader-length";
+        private const string attr_column_width = "column-width";
+        private const string attr_row_height = "row-height";
+        private const string attr_spacing = "spacing";
+        private const string attr_angle = "angle";
+        private const string section_virtual_components = "virtual-components";
+
+        // Management-file section (.18 Ser_ManageItem writes it, .11 ReadInstructionHeader reads it) and
+        // the profile title (.7): NOTE: the original strings are not in the first commit; each is given
+        // the name of its readable twin in .11 (first commit: ATTR_PASSWORD, ATTR_ENABLED, TAG_LINE ...)
+        // in the table's form.
+        internal static string _f48be_ = "password";
+        internal static string _f48bf_ = "enabled";
+        internal static string _f48c0_ = "line";
+        internal static string _f48c1_ = "active";
+        internal static string _f48c2_ = "title";
+        internal static string _f48c3_ = "reference";
+        internal static string _f48c4_ = "index";
+        internal static string _f48c5_ = "line-foreground-color";
+        internal static string _f48c6_ = "line-background-color";
+        internal static string _f48c7_ = "size";
+        internal static string _f48c8_ = "start";
+        internal static string _f48c9_ = "end";
+        internal static string _f48e3_ = "instructions";
+
+        // RepairMode values (.2 writer, .4 reader): NOTE: the original strings are not in the first
+        // commit; given the enum members' names (Manual, Automatic) in the table's form.
+        internal static string _f47e0_ = "manual";
+        internal static string _f47e1_ = "automatic";
+    }
 }
