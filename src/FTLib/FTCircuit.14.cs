@@ -333,8 +333,8 @@ namespace FTLib {
 
               if(user_attribs_override_catalog_data) { // sign synonym mapping
                 if(column_target_index < 0 && text != null) {
-                  if(translations != null && translations.Entries.ContainsKey(text))
-                    text = translations.Entries[text].Trim(new char[] { '\t' });
+                  if(translations != null && translations.Texts.ContainsKey(text))
+                    text = translations.Texts[text].Trim(new char[] { '\t' });
                   if(user_attribs.ContainsKey(text))
                     column_target_index = user_attribs[text];
                 }
@@ -354,8 +354,8 @@ namespace FTLib {
                       entry[header_count] = line.Element.ID.ToString();
 
                     if((column != null) && (column.Length > 0)) {
-                      if((translations != null) && ((column_type_string == null) || !column.StartsWith("-")) && translations.Entries.ContainsKey(clean_column)) {							// use only lang translations (for user inserted values)... custom languages are no longer interesting...
-                        entry[column_target_index] = translations.Entries[clean_column].Trim(new char[] { '\t' });
+                      if((translations != null) && ((column_type_string == null) || !column.StartsWith("-")) && translations.Texts.ContainsKey(clean_column)) {							// use only lang translations (for user inserted values)... custom languages are no longer interesting...
+                        entry[column_target_index] = translations.Texts[clean_column].Trim(new char[] { '\t' });
                       }
 
                       if((column_type_string != null) && column.StartsWith("-")) {
@@ -375,8 +375,8 @@ namespace FTLib {
                         if(coll_val != null) {
                           entry[column_target_index] = coll_val;
                         } else {
-                          if((translations != null) && translations.Entries.ContainsKey(clean_column))
-                            entry[column_target_index] = translations.Entries[clean_column].Trim(new char[] { '\t' });
+                          if((translations != null) && translations.Texts.ContainsKey(clean_column))
+                            entry[column_target_index] = translations.Texts[clean_column].Trim(new char[] { '\t' });
                         }
                       }
 

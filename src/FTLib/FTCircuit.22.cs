@@ -18,7 +18,7 @@ namespace FTLib {
                 try {
                     if (cables == null) {
                         if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ)) {
-                            cables = prj._f4252_.GetCableComponents(excludeSubCircuits: null, includeWireTemplates: true);
+                            cables = prj._f4252_._f2ff0_(null, true);
                         }
                         else {
                             cables = ref_circ.GetCableComponents();
@@ -169,7 +169,7 @@ namespace FTLib {
                                     FTConnector start_con = line.connector;
                                     // A selected wire in a wiring list is read from the far end of
                                     // its connector.
-                                    if (!isAttached && line.Wire != null && line.Wire.Selected) {
+                                    if (!isAttached && line.Wire != null && line.Wire._f2858_) {
                                         start_con = line.connector.connection;
                                     }
                                     FTComponent sourceComp = start_con.component;
@@ -188,9 +188,9 @@ namespace FTLib {
                                     if (components.ContainsKey(-sourceComp.ID) && components[-sourceComp.ID] is FTCircuit) {
                                         try {
                                             FTCircuit sc = (FTCircuit)components[-sourceComp.ID];
-                                            circIDStart = sc.page_id;
-                                            if (sourceComp.ID_Ext != null && sourceComp.ID_Ext.Contains("\t")) {
-                                                circIDStart = circIDStart + "." + sourceComp.ID_Ext.Split("\t".ToCharArray())[0];
+                                            circIDStart = sc._f2e25_;
+                                            if (sourceComp._f2f1_ != null && sourceComp._f2f1_.Contains("\t")) {
+                                                circIDStart = circIDStart + "." + sourceComp._f2f1_.Split("\t".ToCharArray())[0];
                                             }
                                         } catch {
                                         }
@@ -198,21 +198,21 @@ namespace FTLib {
                                     try {
                                         if (!isAttached && line.Wire != null) {
                                             bool found = false;
-                                            if (line.Wire.start.ids != null) {
+                                            if (line.Wire._f3431_._f342e_ != null) {
                                                 // The stored connector only takes over if it is
                                                 // among the wire end's listed ids; otherwise the
                                                 // drawn connection is kept.
-                                                foreach (long conn_id in line.Wire.start.ids) {
-                                                    if (line.Wire.start.connectorID == conn_id) {
+                                                foreach (long conn_id in line.Wire._f3431_._f342e_) {
+                                                    if (line.Wire._f3431_._f10db_ == conn_id) {
                                                         found = true;
                                                         break;
                                                     }
                                                 }
                                             }
                                             if (found) {
-                                                var new_start_con = attached_circ.FindConnector(line.Wire.start.connectorID);
-                                                if (new_start_con == null && components.ContainsKey(line.Wire.start.connectorID) && components[line.Wire.start.connectorID] is FTConnector) {
-                                                    new_start_con = (FTConnector)components[line.Wire.start.connectorID];
+                                                var new_start_con = attached_circ._ff33_(line.Wire._f3431_._f10db_);
+                                                if (new_start_con == null && components.ContainsKey(line.Wire._f3431_._f10db_) && components[line.Wire._f3431_._f10db_] is FTConnector) {
+                                                    new_start_con = (FTConnector)components[line.Wire._f3431_._f10db_];
                                                 }
                                                 if (new_start_con != null) {
                                                     start_con = new_start_con;
@@ -238,9 +238,9 @@ namespace FTLib {
                                     if (components.ContainsKey(-targetComp.ID) && components[-targetComp.ID] is FTCircuit) {
                                         try {
                                             FTCircuit tc = (FTCircuit)components[-targetComp.ID];
-                                            circIDEnd = tc.page_id;
-                                            if (targetComp.ID_Ext != null && targetComp.ID_Ext.Contains("\t")) {
-                                                circIDEnd = circIDEnd + "." + targetComp.ID_Ext.Split("\t".ToCharArray())[0];
+                                            circIDEnd = tc._f2e25_;
+                                            if (targetComp._f2f1_ != null && targetComp._f2f1_.Contains("\t")) {
+                                                circIDEnd = circIDEnd + "." + targetComp._f2f1_.Split("\t".ToCharArray())[0];
                                             }
                                         } catch {
                                         }
@@ -248,18 +248,18 @@ namespace FTLib {
                                     try {
                                         if (!isAttached && line.Wire != null) {
                                             bool found = false;
-                                            if (line.Wire.end.ids != null) {
-                                                foreach (long conn_id in line.Wire.end.ids) {
-                                                    if (line.Wire.end.connectorID == conn_id) {
+                                            if (line.Wire._f3432_._f342e_ != null) {
+                                                foreach (long conn_id in line.Wire._f3432_._f342e_) {
+                                                    if (line.Wire._f3432_._f10db_ == conn_id) {
                                                         found = true;
                                                         break;
                                                     }
                                                 }
                                             }
                                             if (found) {
-                                                var new_end_con = attached_circ.FindConnector(line.Wire.end.connectorID);
-                                                if (new_end_con == null && components.ContainsKey(line.Wire.end.connectorID) && components[line.Wire.end.connectorID] is FTConnector) {
-                                                    new_end_con = (FTConnector)components[line.Wire.end.connectorID];
+                                                var new_end_con = attached_circ._ff33_(line.Wire._f3432_._f10db_);
+                                                if (new_end_con == null && components.ContainsKey(line.Wire._f3432_._f10db_) && components[line.Wire._f3432_._f10db_] is FTConnector) {
+                                                    new_end_con = (FTConnector)components[line.Wire._f3432_._f10db_];
                                                 }
                                                 if (new_end_con != null) {
                                                     end_con = new_end_con;
@@ -273,7 +273,7 @@ namespace FTLib {
                                     string compIDEnd = targetComp.GetIdentifier();
                                     string conIDEnd = end_con.GetDesignation();
 
-                                    bool isFromWire = line.Wire.Selected;
+                                    bool isFromWire = line.Wire._f2858_;
                                     if (line.center) {
                                         isFromWire = false;
                                     }

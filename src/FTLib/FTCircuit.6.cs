@@ -405,8 +405,8 @@ namespace FTLib
 			Individual
 		}
 
-		public _f2d0d_ _f2d0e_ = _f2d0d_.Individual;
-		public _f2d0d_ _f2d0f_ = _f2d0d_.Individual;
+		public ApplyScope _f2d0e_ = ApplyScope.Individual;
+		public ApplyScope _f2d0f_ = ApplyScope.Individual;
 
 		public enum MasterDescription {
 			Whole_Page,

@@ -321,3 +321,17 @@ namespace FTLib
 		}
 	}
 }
+
+namespace FTLib
+{
+	public partial class FTCircuit
+	{
+		/// <summary>
+		/// The cable components of this page (what the project tree's _f2ff0_ gives for all pages), null when there are none.
+		/// </summary>
+		public FTComponent[] GetCableComponents() {
+			List<FTComponent> cables = GetComponents(_f3403_.CableSymbols);
+			return cables.Count > 0 ? cables.ToArray() : null;
+		}
+	}
+}

@@ -146,7 +146,7 @@ namespace FTLib
             public double offset_x = 0.0, offset_y = 0.0;
             public double anchor_x = 0.5, anchor_y = 0.5;
             public double text_height = 3.0, spacing = 0.25, text_offset = -2.0;
-            public List<Variant> variants = null;
+            public Variant[] variants = null;
 
             public SymbolDefinition(string name)
             {
@@ -162,7 +162,8 @@ namespace FTLib
             public class CalloutItem
             {
                 public string name = null;
-                public float scale_x = 1f, scale_y = 1f, rotation = 0f, x = 0f, y = 0f;
+                public float scale_x = 1f, scale_y = 1f, rotation = 0f, offset_x = 0f, offset_y = 0f;
+                public Dictionary<string, string> TextMapping = null;
             }
 
             public string description = null;
@@ -201,7 +202,7 @@ namespace FTLib
             {
                 if (Components != null)
                     foreach (FTComponent comp in Components)
-                        if (comp.GraphProps.text_box != null && comp.GraphProps.text_box.is_static_table && comp.GraphProps.text_box._f35ad_ != null)
+                        if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35ba_ && comp.GraphProps.text_box._f35ad_ != null)
                             return true;
                 return false;
             }

@@ -53,15 +53,117 @@ namespace FTLib
             _f388e_.Add(component);
         }
 
+        // C4 (lead decision 02:34): members only XMLInOut.13/.21 use, with no twin under another name.
+
+        /// <summary>Bridge data: its two ends, each a "component.connector" reference and the resolved connector id.</summary>
+        public class BridgeData
+        {
+            public class End
+            {
+                public string reference = null;
+                public long connector_id = 0;
+            }
+
+            public End start = new End();
+            public End end = new End();
+        }
+
+        /// <summary>Branch data: three "component.connector" references and their resolved connector ids.</summary>
+        public class BranchData
+        {
+            public string[] references = new string[3];
+            public long[] connector_ids = new long[3];
+        }
+
+        /// <summary>Harness data: the cables it bundles, each by its component id.</summary>
+        public class HarnessData
+        {
+            public class CableEntry
+            {
+                public long component_id = 0;
+            }
+
+            public List<CableEntry> cables = null;
+            public int cable_count { get { return cables == null ? 0 : cables.Count; } }
+        }
+
+        public BridgeData Bridge = null;
+        public BranchData Branch = null;
+        public HarnessData Harness = null;
+
+        public bool IsFrame { get { return ObjType == ObjectType.Frame; } }
+        public bool IsContainer { get { return ObjType == ObjectType.Group; } }
+        public bool IsCylinder { get { return _f3897_ || _f389a_; } }     // pneumatic or hydraulic cylinder (FTComponent.10's model tests)
+        public bool IsSwivelCylinder { get { return _f3406_ != null && _f3406_.MoName != null && _f3406_.MoName.Contains("Swivel"); } }
+        public bool IsReferenceText { get { return GraphProps != null && GraphProps.text_box != null && GraphProps.text_box.is_reference; } }
+        public bool IsComment { get { return ObjType == ObjectType.Text && !IsReferenceText; } }
+
+        /// <summary>
+        /// The comment of the user attribute with this name (what SetAttribute keeps as its third
+        /// value), so setting its value again keeps it; null when there is none.
+        /// </summary>
+        public string GetAttributeDefinition(string name)
+        {
+            if (UserAttributes != null)
+                foreach (ComponentAttribute attr in UserAttributes)
+                    if (attr.name == name)
+                        return attr.comment;
+            return null;
+        }
+
+        /// <summary>The value of the user attribute with this name as a number; 0 when absent or not a number.</summary>
+        public long GetLongAttribute(string name)
+        {
+            long value;
+            if (UserAttributes != null)
+                foreach (ComponentAttribute attr in UserAttributes)
+                    if (attr.name == name)
+                        return long.TryParse(attr.value, out value) ? value : 0;
+            return 0;
+        }
+
         public partial class ComponentGraphics
         {
             public bool saved_visible = true;   // a connector label's stored visibility while the circuit's dimension display decides what shows
+            public FTCircuit.CableData Cable = null;
+            public List<ComponentVariants> variants = null;
+
+            /// <summary>A symbol variant: its options show or hide layers by name.</summary>
+            public class ComponentVariants
+            {
+                public class ComponentVariantOptions
+                {
+                    public string id = null;
+                    public string descr = null;
+                    public string show_layers = null;
+                    public string hide_layers = null;
+                    public bool hide_others = false;
+                }
+
+                public string id = null;
+                public string descr = null;
+                public string default_option = null;
+                public List<ComponentVariantOptions> options = null;
+            }
+
+            /// <summary>
+            /// A parts-list text takes its lines from the text box's variable lines again (the
+            /// attributes it shows), when it has them.
+            /// </summary>
+            public void UpdatePartsListText()
+            {
+                if (text_box != null && text_box.variableLines != null)
+                    text_box.lines = (string[])text_box.variableLines.Clone();
+            }
 
             public partial class FTTextBox
             {
                 public string[] references = null;     // the reference texts a label shows ("designation.attribute", ...); their ids are attributeIds
                 public bool is_reference = false;
                 public bool is_parts_list_text = false;
+                public bool _f35ba_ = false;           // the box shows a static table (_f35ad_); XMLInOut.19 writes the table only then
+                public bool show_evaluated = false;    // writefile writes evaluated_lines instead of lines
+                public string[] evaluated_lines = null;
             }
         }
     }

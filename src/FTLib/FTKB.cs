@@ -1297,6 +1297,13 @@ public class FTKB
 			public string ValueFormat = null;
 			public int SortOrder = 0;
 			public int Index = -1;
+			// Plain members FTCircuit.39/.40 read and no piece of FTParameter holds (lead's decision 02:34): the variable
+			// level (1 = variable, 2 = state variable; 0 = neither, as nothing in the first commit sets it), the key name
+			// of a parameter-list entry and the parameter class of that entry (no member of it is read anywhere).
+			public int _f153e_ = 0;
+			public string _f3c97_ = null;
+			public _c213_ _f2dc8_ = null;
+			public class _c213_ { }
 			public double Factor = 1.0;
 			public ParameterExtras Extras = null;
 			public OpcBinding Opc = null;

@@ -487,7 +487,7 @@ namespace FTLib
             Plot = 38,
             Fitting = 39,
             Graphic = 40,
-            Composite = 41,
+            Composite = _e15b_,   // one thing, two names (FTIdentCode.4 = FTIdentCode.3: the group object)
             TextBlock = 42,
             Module = 43,
             Harness = 44,

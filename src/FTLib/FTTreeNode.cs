@@ -14,6 +14,14 @@ namespace FTLib
 	public class FTTreeNode : IEnumerable
 	{
 		public long ID;
+		/// <summary>
+		/// Sides of FTProject._feab_/_feac_/_fead_ (ints), written as 0 and 1 by the project writer (XMLInOut.22).
+		/// </summary>
+		public static class _f129c_
+		{
+			public const int LEFT = 0;
+			public const int RIGHT = 1;
+		}
 		private object _traversalLock = new object();
 
 		public List<ComponentAttribute> UserAttributes = null;

@@ -192,7 +192,7 @@ namespace FTLib
                                                                             {
                                                                             string sname = ReadString(_f45cf_, "");
                                                                             string sconnector = ReadString(_f456f_, "");
-                                                                            string spath = ReadString(ATTR_PATH, "");
+                                                                            string spath = ReadString(_f45e0_, "");
 
                                                                             // A connector position is added only when all three
                                                                             // attributes are non-empty. The list is created on

@@ -366,11 +366,11 @@ namespace FTLib
 
                                                 if (inherit_from_library)
                                                 {
-                                                    page_division_data.inheritance = PageDivisionData.InheritMode.FromLibrary;
+                                                    page_division_data.source = PageDivisionData.DivisionSource.Inherit;
                                                 }
                                                 else if (ReadBoolAttribute(string_inherit_from_current_paths, false))
                                                 {
-                                                    page_division_data.inheritance = PageDivisionData.InheritMode.FromCurrentPaths;
+                                                    page_division_data.source = PageDivisionData.DivisionSource.CurrentPaths;
                                                 }
 
                                                 page_division_data.show_labels = GetAttr(XMLATT_SHOW_LABELS, page_division_data.show_labels);
@@ -1785,13 +1785,13 @@ namespace FTLib
                         && t_strip.TerminalStrip != null
                         && t_strip.TerminalStrip.terminals != null)
                     {
-                        foreach (FTComponent.TerminalStripData.Terminal terminal in t_strip.TerminalStrip.terminals)
+                        foreach (FTComponent.Symbol.Terminal terminal in t_strip.TerminalStrip.terminals)
                         {
-                            FTComponent parent = FindComponent(list_components, terminal.component_id);
+                            FTComponent parent = FindComponent(list_components, terminal.terminal_id);
 
                             if (parent != null)
                             {
-                                terminal.component_id = parent.ID;
+                                terminal.terminal_id = parent.ID;
                             }
                             else
                             {
@@ -1800,7 +1800,7 @@ namespace FTLib
                                     // A missing terminal component is made negative rather than
                                     // zero, which keeps the old id recoverable as its absolute
                                     // value.
-                                    terminal.component_id = -terminal.component_id; //can happen only with weird files
+                                    terminal.terminal_id = -terminal.terminal_id; //can happen only with weird files
                                 }
                             }
                         }
@@ -1891,7 +1891,7 @@ namespace FTLib
                                             if (con_keep != null && con_keep._f39a5_ == null && cc._f39a5_ != null)
                                             {
                                                 //found interchanged connectors which may overlay
-                                                loop_comp.RemoveConnector(con_keep);
+                                                loop_comp._f3968_(con_keep);
                                                 break;
                                             }
                                             con_keep = cc;
@@ -2421,7 +2421,7 @@ namespace FTLib
                         // The second docked component is moved so its connector centre lies on the
                         // first one's.
                         if (left.X != right.X || left.Y != right.Y)
-                            o.comp2.Offset(left.X - right.X, left.Y - right.Y);
+                            o.comp2.GraphProps.Offset(left.X - right.X, left.Y - right.Y);
                     }
                 }
                 catch
@@ -2471,9 +2471,9 @@ namespace FTLib
 
                 // A page division still at its defaults is derived from the page size and
                 // orientation.
-                if (FTCompare.IsEqual(page_division_data, new PageDivisionData()))
+                if (FTCompare.PageDivisionEqual(page_division_data, new PageDivisionData()))
                 {
-                    c._f2e2e_.InitFromPage(sheet.Width, sheet.Height, sheet.landscape);
+                    c._f2e2e_.AutoDivide(sheet.WidthPx, sheet.HeightPx, sheet.landscape);
                 }
 
                 if (!String.IsNullOrEmpty(evaluation_xml))
@@ -2907,7 +2907,7 @@ namespace FTLib
                         // they all share one scale; a mismatch in x or y sets both zooms to 1.0.
                         if (
                             comp_loop.IsSymbolGroup
-                            && comp_loop.GraphProps.zoom_x == 1 && comp_loop.GraphProps.zoom_y == 1)
+                            && comp_loop.GraphProps.scale_x == 1 && comp_loop.GraphProps.scale_y == 1)
                         {
                             if (comp_loop._f388a_ != null)
                             {
@@ -2942,8 +2942,8 @@ namespace FTLib
                                     }
                                 }
 
-                                comp_loop.GraphProps.zoom_x = scale_det_x;
-                                comp_loop.GraphProps.zoom_y = scale_det_y;
+                                comp_loop.GraphProps.scale_x = scale_det_x;
+                                comp_loop.GraphProps.scale_y = scale_det_y;
                             }
                         }
                     }

@@ -127,8 +127,8 @@ namespace FTLib
             if (!FTCompare.IsEqual(component.GraphProps.rotation, 0f)) this.XMLWriteAttribute(_f4564_, component.GraphProps.rotation);
             if(component._f38a6_)
             {
-                if (!FTCompare.IsEqual(component.GraphProps._f3540_, 1f)) this.XMLWriteAttribute(_f474e_, component.GraphProps._f3540_);
-                if (!FTCompare.IsEqual(component.GraphProps._f3541_, 1f)) this.XMLWriteAttribute(_f474f_, component.GraphProps._f3541_);
+                if (!FTCompare.IsEqual(component.GraphProps.orig_scale_x, 1f)) this.XMLWriteAttribute(_f474e_, component.GraphProps.orig_scale_x);
+                if (!FTCompare.IsEqual(component.GraphProps.orig_scale_y, 1f)) this.XMLWriteAttribute(_f474f_, component.GraphProps.orig_scale_y);
             }
             if(component._f3891_ != null)this.XMLWriteAttribute(_f45b2_, component._f3891_.ID);
             if (!FTCompare.ColorEqual(component.GraphProps.color, System.Drawing.Color.Transparent)) this.XMLWriteAttribute(_f4548_, component.GraphProps.color);

@@ -462,7 +462,7 @@ namespace FTLib
                             // settings are still written.
                             if (!save_selection_flag && !skip_page_division &&
                                 circuit._f2e2e_ != null &&
-                                !FTCompare.IsEqual(circuit._f2e2e_, new PageDivisionData()))
+                                !FTCompare.PageDivisionEqual(circuit._f2e2e_, new PageDivisionData()))
 
                             {
                                 WriteStartElem(_f461a_);
@@ -607,13 +607,13 @@ namespace FTLib
                                 FTComponent.ComponentGraphics.FTTextBox text_box = el.GraphProps.text_box;
 
                                 WriteStartElem(_f4568_);
-                                FTComponent.ComponentGraphics.ComponentLayer.LayerItem text_item = new FTComponent.ComponentGraphics.ComponentLayer.LayerItem();
+                                FTComponent.ComponentGraphics._c1a8_._s2d_ text_item = new FTComponent.ComponentGraphics._c1a8_._s2d_();
 
                                 string[] lines = text_box.lines;
                                 if (text_box.show_evaluated)
                                     lines = text_box.evaluated_lines;
 
-                                text_item.AddText(new PointD(0, 0), text_box.font_name, text_box.font_style, text_box.height, text_box.horizontal_alignment, text_box.vertical_alignment, 0, 1, 1, text_box.color, text_box.background_color, lines, 0);
+                                text_item.AddText(new PointD(0, 0), text_box.font_name, text_box.font_style, text_box.height, text_box.halign, text_box.valign, 0, 1, 1, text_box.color, text_box.backColor, lines, 0);
                                 XMLWriteLayerItem(text_item, null, null);
                                 output.WriteEndElement();
                             }
@@ -734,13 +734,13 @@ namespace FTLib
                         int table_count = 0;
                         foreach (FTComponent el in circuit.Components)
                         {
-                            if (el.GraphProps.text_box != null && el.GraphProps.text_box.is_static_table && el.GraphProps.text_box.table_info != null &&
-                                el.GraphProps.text_box.table_info.table != null)
+                            if (el.GraphProps.text_box != null && el.GraphProps.text_box._f35ba_ && el.GraphProps.text_box._f35ad_ != null &&
+                                el.GraphProps.text_box._f35ad_.table != null)
                             {
                                 table_count++;
                                 table_idents[el] = "static-table" + table_count.ToString();
-                                el.GraphProps.text_box.table_info.table.Ident = table_idents[el];
-                                el.GraphProps.text_box.table_info.table.WriteTo(output, save_selection_flag);
+                                el.GraphProps.text_box._f35ad_.table.Ident = table_idents[el];
+                                el.GraphProps.text_box._f35ad_.table.WriteTo(output, save_selection_flag);
                             }
                         }
                         output.WriteEndElement();
@@ -764,7 +764,7 @@ namespace FTLib
                                 // with the order in which modules were written.
                                 int match=0;
                                 for (int k=0; k<module_binaries.Count; k++)
-                                    if (FTCompare.IsEqual(el._f3406_._f3849_.binary,module_binaries[k]))
+                                    if (FTCompare.BytesEqual(el._f3406_._f3849_.binary,module_binaries[k]))
                                     {
                                         match = k+1;
                                         module_idents[el] = "mod"+ (match).ToString();

@@ -264,8 +264,8 @@ namespace FTLib
 
                 if (_f48f4_._f38a6_)
                 {
-                    _f48f4_.GraphProps._f3540_ = ReadZeroDoubleAttribute(_f474e_, 1.0);
-                    _f48f4_.GraphProps._f3541_ = ReadZeroDoubleAttribute(_f474f_, 1.0);
+                    _f48f4_.GraphProps.orig_scale_x = ReadZeroDoubleAttribute(_f474e_, 1.0);
+                    _f48f4_.GraphProps.orig_scale_y = ReadZeroDoubleAttribute(_f474f_, 1.0);
                 }
 
                 _f48f4_.GraphProps.rotation = ReadDoubleAttribute(_f4564_, 0.0);

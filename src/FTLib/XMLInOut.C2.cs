@@ -154,6 +154,59 @@ namespace FTLib
             }
         }
 
+        /// <summary>A string attribute in the writers' XMLWriteAttribute form (WriteStringAttribute).</summary>
+        private bool XMLWriteAttribute(string internal_name, string value)
+        {
+            return WriteStringAttribute(internal_name, value);
+        }
+
+        /// <summary>An enum attribute by its member name, the form GetEnumAttr reads back.</summary>
+        private bool XMLWriteAttribute(string internal_name, System.Enum value)
+        {
+            return WriteStringAttribute(internal_name, value.ToString());
+        }
+
+        /// <summary>Text written as the given attribute of the current element (empty text: nothing).</summary>
+        private void WritePCData(string internal_name, string text)
+        {
+            if (!string.IsNullOrEmpty(text))
+                WriteStringAttribute(internal_name, text);
+        }
+
+        /// <summary>
+        /// Name/value pairs as attribute elements (name, value), the form of the circuit's custom
+        /// properties.
+        /// </summary>
+        private void XMLWriteProperties(Dictionary<string, string> properties)
+        {
+            if (properties == null)
+                return;
+            foreach (KeyValuePair<string, string> property in properties)
+            {
+                WriteStartElem(_f45de_);
+                WriteStringAttribute(_f45ee_, property.Key);
+                WriteStringAttribute(_f45e0_, property.Value);
+                output.WriteEndElement();
+            }
+        }
+
+        /// <summary>
+        /// The circuit's string table as text-mapping elements (name = the string, value = its
+        /// replacement), the form writefile writes a callout item's text mapping in.
+        /// </summary>
+        private void WriteStringTable(Dictionary<string, string> table)
+        {
+            if (table == null)
+                return;
+            foreach (KeyValuePair<string, string> entry in table)
+            {
+                WriteStartElem(_f4644_);
+                WriteStringAttribute(_f45ee_, entry.Key);
+                WriteStringAttribute(_f45e0_, entry.Value);
+                output.WriteEndElement();
+            }
+        }
+
         /// <summary>
         /// An enum attribute stored by its member name (case ignored); absent or unknown keeps the
         /// default.
