@@ -366,18 +366,18 @@ namespace FTLib
             try
             {
                 flep.ListDefinition = fdata;
-                flep._f5de2_ = list_circ._f2e4f_(prj);
+                flep.DkiLanguage = list_circ._f2e4f_(prj);
                 
                 IFlexListObject liste;
                 if (prj != null)
                 {
                     liste = flexListAdapterFactory._f5d8b_(prj, list_circ, dbStructs);
-                    flep._f5de1_ = ContentTranslatorFactory.GetTranslator(list_circ, prj);
+                    flep.ContentTranslator = ContentTranslatorFactory.GetTranslator(list_circ, prj);
                 }
                 else
                 {
                     liste = flexListAdapterFactory._f5d8c_(list_circ, null, dbStructs);
-                    flep._f5de1_ = ContentTranslatorFactory.GetTranslator(list_circ);
+                    flep.ContentTranslator = ContentTranslatorFactory.GetTranslator(list_circ);
                 }
                 flep.RootObject = liste;
                 

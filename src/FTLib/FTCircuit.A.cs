@@ -335,3 +335,12 @@ namespace FTLib
 		}
 	}
 }
+
+namespace FTLib
+{
+	public partial class FTCircuit
+	{
+		public bool ShowWires = false;          // DrawWireGuides draws the wire guide lines only when set
+		public bool RequiresRedraw = false;     // set when an undo/redo level replaced the components
+	}
+}

@@ -519,8 +519,8 @@ namespace FTLib
                                 double pen_width = (line_width < 0 ? SharedResources.StandardLineWidth : line_width) * zoom;
 
                                 Pen myPen = IsPartsList ?
-                                    SharedResources.GetPen(zoom, FTCompare.ColorEqual(override_color, Color.Transparent) ? PartsListSettings.frame_color : override_color, pen_width) :
-                                    SharedResources.GetPen(zoom, FTCompare.ColorEqual(override_color, Color.Transparent) ? color : override_color, pen_width);
+                                    SharedResources.GetPen(zoom, FTCompare.ColorEqual(override_color, Color.Transparent) ? PartsListSettings.frame_color : override_color, pen_width, LineStyle.STY_STDLINE) :
+                                    SharedResources.GetPen(zoom, FTCompare.ColorEqual(override_color, Color.Transparent) ? color : override_color, pen_width, LineStyle.STY_STDLINE);
 
                                 if (!direct_draw)
                                 {

@@ -179,6 +179,14 @@ public partial class FTComponent : FTObject, IEnumerable {
 			return FormatString (format, src_inherited_in_id, src_inherited_circ_id, tmp_description, this.inherited_object, this.cm_pre, this.cm_id, this.cm_post, src_inherited_loc_id, null, pn, ref_loc);
 		}
 
+		/// <summary>
+		/// Form without a reference location (FTCircuit.10 renumbering): CL and RW stay empty, so their brackets are removed.
+		/// </summary>
+		public static String FormatString(String format, string in_id, string circ_id, string description, DetailedDesignation parent_did,
+													 string cm_pre, string cm_id, string cm_post, string loc_id, string cn_id, string pn) {
+			return FormatString (format, in_id, circ_id, description, parent_did, cm_pre, cm_id, cm_post, loc_id, cn_id, pn, null);
+		}
+
 		public static String FormatString(String format, string in_id, string circ_id, string description, DetailedDesignation parent_did,
 													 string cm_pre, string cm_id, string cm_post, string loc_id, string cn_id, string pn,
 													 string ref_loc) {

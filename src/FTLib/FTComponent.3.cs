@@ -60,7 +60,7 @@ namespace FTLib {
     /// Draws the chart marks and labels for one element. Every failure is swallowed, so a broken
     /// element leaves only what was already drawn and never stops the rest of the drawing.
     /// </summary>
-    public void _f373e_(Graphics g, FTKB.FTClass _f1378_, DisplayList _fe7c_, double zoom, double _f1c62_, System.Drawing.Point _fe36_, bool is_screen, FTCircuit._f2d20_ _f2d21_, FTCircuit._f2d10_ gfc_display, FTCircuit circ, bool _ff21_) {
+    public void _f373e_(Graphics g, FTKB.FTClass _f1378_, DisplayList _fe7c_, double zoom, double _f1c62_, System.Drawing.Point _fe36_, bool is_screen, FTCircuit._f2d20_ _f2d21_, FTCircuit.MasterDescription gfc_display, FTCircuit circ, bool _ff21_) {
       try {
         if(SharedResources.IsFeatureEnabled(SharedResources.Features.Grafcet) && _f34f1_) {
           // Screen rectangle of the element: model origin and size scaled by zoom, then shifted by
@@ -150,11 +150,11 @@ namespace FTLib {
             // Only types 5 and 1 show a condition text above the element's left edge.
             if(actionType == 5 || actionType == 1) {
               string condition = _f3406_._f3873_("condition");
-              bool has_cond_descr = gfc_display == FTCircuit._f2d10_.Description && !string.IsNullOrEmpty(_f3406_._f3873_("cond-descr"));
+              bool has_cond_descr = gfc_display == FTCircuit.MasterDescription.Description && !string.IsNullOrEmpty(_f3406_._f3873_("cond-descr"));
               // The description is shown either when the display mode asks for descriptions and
               // one exists, or when the element sets "show-cond-descr" and the mode is not the one
               // that suppresses it.
-              if(!has_cond_descr && gfc_display != FTCircuit._f2d10_._e9e_ && _f3406_._f3870_("show-cond-descr")) has_cond_descr = true;
+              if(!has_cond_descr && gfc_display != FTCircuit.MasterDescription.LikeProduct && _f3406_._f3870_("show-cond-descr")) has_cond_descr = true;
               if(has_cond_descr) condition = _f3406_._f3873_("cond-descr");
               if(!string.IsNullOrEmpty(condition)) {
                 _f3730_(g, _fe7c_, zoom, _f1c62_, _fe36_, condition, 
@@ -163,8 +163,8 @@ namespace FTLib {
               }
             }
             string variable = _f3406_._f3873_("allocation");
-            bool has_alloc_descr = gfc_display == FTCircuit._f2d10_.Description && !string.IsNullOrEmpty(_f3406_._f3873_("alloc-descr"));
-            if(!has_alloc_descr && gfc_display != FTCircuit._f2d10_._e9e_ && _f3406_._f3870_("show-alloc-descr")) has_alloc_descr = true;
+            bool has_alloc_descr = gfc_display == FTCircuit.MasterDescription.Description && !string.IsNullOrEmpty(_f3406_._f3873_("alloc-descr"));
+            if(!has_alloc_descr && gfc_display != FTCircuit.MasterDescription.LikeProduct && _f3406_._f3870_("show-alloc-descr")) has_alloc_descr = true;
             if(has_alloc_descr) variable = _f3406_._f3873_("alloc-descr");
             else if(actionType == 6) variable = "G" + _f3406_._f3873_("sub-grafcet") + " { " + _f3406_._f3873_("steps") + " }";
             else {
@@ -261,8 +261,8 @@ namespace FTLib {
                 );
             }
             string cond = _f3406_._f3873_("condition");
-            bool has_cond_descr = gfc_display == FTCircuit._f2d10_.Description && !string.IsNullOrEmpty(_f3406_._f3873_("cond-descr"));
-            if(!has_cond_descr && gfc_display != FTCircuit._f2d10_._e9e_ && _f3406_._f3870_("show-cond-descr")) has_cond_descr = true;
+            bool has_cond_descr = gfc_display == FTCircuit.MasterDescription.Description && !string.IsNullOrEmpty(_f3406_._f3873_("cond-descr"));
+            if(!has_cond_descr && gfc_display != FTCircuit.MasterDescription.LikeProduct && _f3406_._f3870_("show-cond-descr")) has_cond_descr = true;
             if(has_cond_descr) cond = _f3406_._f3873_("cond-descr");
             if(!string.IsNullOrEmpty(cond)) {
               _f3730_(g, _fe7c_, zoom, _f1c62_, _fe36_, cond, 

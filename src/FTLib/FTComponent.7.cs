@@ -457,7 +457,7 @@ namespace FTLib
 
                         // Visibility of the label object is changed only in Individual display
                         // mode; in other modes only the display flag is set.
-                        if (circ._f2d0e_ == FTCircuit._f2d0d_.Individual)
+                        if (circ._f2d0e_ == FTCircuit.ApplyScope.Individual)
                         {
                             t2.GraphProps.visible = show_label;
                         }

@@ -126,6 +126,9 @@ namespace FTLib
         {
             public bool saved_visible = true;   // a connector label's stored visibility while the circuit's dimension display decides what shows
             public FTCircuit.CableData Cable = null;
+            public List<string> _f353d_ = null;   // note lines (written as one CDATA block by XMLInOut.19, read back by XMLInOut.5)
+            public bool _f3547_ = false;          // set by XMLInOut.14 on a component made of two layers whose second is the hidden marked one
+            public bool _f3552_ = false;          // "page-break": a page break before this component (XMLInOut.6)
             public List<ComponentVariants> variants = null;
 
             /// <summary>A symbol variant: its options show or hide layers by name.</summary>

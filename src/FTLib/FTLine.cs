@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace FTLib
 {
-    public class FTLine : FTObject, System.Collections.IEnumerable
+    public partial class FTLine : FTObject, System.Collections.IEnumerable
     {
         public FTLine(bool pl = false, bool tlwl = false)
             : base()
@@ -879,7 +879,7 @@ namespace FTLib
 
         public _c19b_ Wire = new _c19b_();
 
-        public class _c19d_
+        public partial class _c19d_
         {
             public enum State
             {

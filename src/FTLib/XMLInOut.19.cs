@@ -382,7 +382,7 @@ namespace FTLib
                 }
                 // The measuring block is written only when its kind has a mapped name. A kind with
                 // no mapping drops the whole block, parameters included.
-                if (component._e164_ != null && component._e164_.param != null && FTComponent._c1bf_.MeasuringStringMapping.ContainsKey(component._e164_._f3944_))
+                if (component._e164_ != null && component._e164_.param != null && FTComponent.MeasuringMappings.MeasuringStringMapping.ContainsKey(component._e164_._f3944_))
                 {
                     this.WriteStartElem(_f46f6_);
                     this.XMLWriteAttribute(_f454c_, component._e164_._f3942_);
@@ -394,12 +394,12 @@ namespace FTLib
                         if (component._e164_._f3947_) this.XMLWriteAttribute(_f4713_, component._e164_._f3947_);
                     }
                     this.output.WriteStartElement(_f4576_);
-                    this.WriteStringAttribute(_f45e0_, FTComponent._c1bf_.MeasuringStringMapping[component._e164_._f3944_]);
+                    this.WriteStringAttribute(_f45e0_, FTComponent.MeasuringMappings.MeasuringStringMapping[component._e164_._f3944_]);
                     this.output.WriteEndElement();
                     this.output.WriteStartElement(_f46f9_);
                     // The value is written through a unit conversion, together with the unit
                     // (_f394b_) needed to read it back.
-                    FTKB.FTClass.FTUnit._c1ee_ unitValue = new FTKB.FTClass.FTUnit._c1ee_("s");
+                    FTKB.FTClass.FTUnit.UnitKind02 unitValue = new FTKB.FTClass.FTUnit.UnitKind02("s");
                     this.XMLWriteAttribute(_f45e0_, unitValue.GetUnitValue(component._e164_._f394a_, FTConvert.GetUnitTimeStr(component._e164_._f394b_)));
                     this.XMLWriteAttribute(_f4685_, component._e164_._f394b_);
                     this.output.WriteEndElement();

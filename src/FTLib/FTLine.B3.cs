@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+
+namespace FTLib
+{
+    // Members that the readable reader XMLInOut.13 and CheckWarnings (FTCircuit.32) use on a line and that no
+    // piece of FTLine holds under any name (lead's decision 02:34: plain members of the type their uses show).
+    public partial class FTLine
+    {
+        /// <summary>
+        /// Custom properties of the line (XMLInOut.13 hands them from the pending line to the connected one).
+        /// </summary>
+        public Dictionary<string, string> properties = null;
+
+        /// <summary>
+        /// Link of the line to a target object (same shape as the component's link; XMLInOut.13 copies it).
+        /// </summary>
+        public FTComponent.LinkInfo link_info = new FTComponent.LinkInfo();
+
+        /// <summary>
+        /// The line exists only while it is being edited (XMLInOut.13: "transient" attribute, default false).
+        /// </summary>
+        public bool transient = false;
+
+        /// <summary>
+        /// Only lines carrying a flowing medium (pneumatic or hydraulic) show a flow direction; XMLInOut.13 turns
+        /// the flag off for the others whatever the file says.
+        /// </summary>
+        public bool supports_flow_direction
+        {
+            get { return (_f3435_ || _f3436_); }
+        }
+
+        public partial class _c19d_
+        {
+            public bool closed = false;               // the point list is a closed polygon (CheckWarnings checks last to first)
+            public bool show_flow_direction = false;  // "flow-direction" attribute
+            public bool show_crossing = false;        // "crossing" attribute
+        }
+    }
+}
