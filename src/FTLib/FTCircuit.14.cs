@@ -58,7 +58,7 @@ namespace FTLib {
                 FTComponent other_comp = (FTComponent)comp.LinkedObject;
                 // A linked designation is built with the title of the parent component's circuit
                 // when there is one, not the circuit passed in.
-                if(match_str.EndsWith(FTConst.DesignationKey)) {
+                if(match_str.EndsWith(FTConst.DotObjectID)) {
                   if(comp.ParentComponentID > 0 && prj != null) {
                     FTComponent top_comp = prj.FindComponent(comp.ParentComponentID, out FTCircuit top_circ);
                     if(top_comp != null && top_circ != null) {
@@ -91,7 +91,7 @@ namespace FTLib {
               } else if(comp.LinkedObject != null && comp.LinkedObject is FTConnector) {
                 FTConnector conn = (FTConnector)comp.LinkedObject;
                 if(conn.component != null) {
-                  if(match_str.EndsWith(FTConst.DesignationKey)) {
+                  if(match_str.EndsWith(FTConst.DotObjectID)) {
                     result[i] = conn.FullDesignation;
                     ids[i] = conn.ID;
                     value_found = true;
@@ -99,7 +99,7 @@ namespace FTLib {
                 }
               } else if(comp.LinkedObject != null && comp.LinkedObject is FTLine) {
                 FTLine other_line = (FTLine)comp.LinkedObject;
-                if(match_str.EndsWith(FTConst.DesignationKey)) {
+                if(match_str.EndsWith(FTConst.DotObjectID)) {
                   if(other_line.DesignationSettings != null && other_line.DesignationSettings.AutoDesignation) {
                     result[i] = other_line.ComputeDesignation(format, designationPart1, designationPart2, designationPart3, circuitTitle);
                   } else {

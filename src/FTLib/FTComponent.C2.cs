@@ -68,13 +68,6 @@ namespace FTLib
             public End end = new End();
         }
 
-        /// <summary>Branch data: three "component.connector" references and their resolved connector ids.</summary>
-        public class BranchData
-        {
-            public string[] references = new string[3];
-            public long[] connector_ids = new long[3];
-        }
-
         /// <summary>Harness data: the cables it bundles, each by its component id.</summary>
         public class HarnessData
         {
@@ -88,7 +81,6 @@ namespace FTLib
         }
 
         public BridgeData Bridge = null;
-        public BranchData Branch = null;
         public HarnessData Harness = null;
 
         public bool IsFrame { get { return ObjType == ObjectType.Frame; } }

@@ -234,5 +234,27 @@ namespace FTLib
                         {"AHYDL", "~ValveActuationHydraulically"},
                         {"AHYDEML", "~ValveActuationHydraulically / ~ValveActuationElectrically"},
                     };
+
+        // Parts-list (BOM) column heading keys (FTCircuit.14/.34, XMLInOut.13): like PosNo, the member name with a leading "~".
+        public static string Designation = @"~Designation";
+        public static string Quantity = @"~Quantity";
+        public static string TotalQuantity = @"~TotalQuantity";
+        public static string Number = @"~Number";
+        public static string Position = @"~Position";
+        public static string Article = @"~Article";
+        public static string Description = @"~Description";
+        public static string Manufacturer = @"~Manufacturer";
+        public static string DefaultArticle = @"~DefaultArticle";
+        public static string DefaultDescription = @"~DefaultDescription";
+        public static string LocFunc = @"~LocFunc";
+        public static string DTDI = @"~DTDI";
+        public static string DT = @"~DT";
+        public static string DI = @"~DI";
+        public static string Location = @"~Location";
+        public static string Function = @"~Function";
+        public static string TypeField = @"~TypeField";
+        public static string DkiField1 = @"~DkiField1";
+        public static string DkiField2 = @"~DkiField2";
+        public static string DkiField3 = @"~DkiField3";
     }
 }

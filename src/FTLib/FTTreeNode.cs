@@ -381,6 +381,25 @@ namespace FTLib
 			if ( TreeNodes != null ) { foreach ( FTTreeNode node in TreeNodes ) { node.CollectObjectIDs(ids); } }
 		}
 
+		/// <summary>
+		/// The components that end a divided page connection on the pages of this node (with
+		/// include_sub_nodes: of the whole subtree, as the enumerator walks it).
+		/// </summary>
+		public FTComponent[] GetDividedPageConnections(bool include_sub_nodes)
+		{
+			List<FTComponent> result = new List<FTComponent>();
+			IEnumerable pages = include_sub_nodes ? (IEnumerable)this : (IEnumerable)(Circuits ?? new List<FTCircuit>());
+			foreach (FTCircuit circ in pages) result.AddRange(circ.GetDividedPageConnections());
+			return result.ToArray();
+		}
+
+		/// <summary>Adds the IDs of this node and of all nodes below it.</summary>
+		public void CollectSubProjectIds(HashSet<long> ids)
+		{
+			ids.Add(ID);
+			if (TreeNodes != null) { foreach (FTTreeNode node in TreeNodes) { node.CollectSubProjectIds(ids); } }
+		}
+
 
 
 		public bool _f4207_

@@ -506,9 +506,45 @@ namespace FTLib
 
 		public static object AccessoryDbLock = new object();
 
+		// The presentation style sheets and front page of FTIdentCode.5 (D4; their texts are product data not in the first
+		// commit, so the table and the template are empty): odt_styles holds the style-sheet texts by file name.
+		public static Dictionary<string, string> odt_styles = new Dictionary<string, string>();
+		public static string odtstyle_filename = null;
+		public static string front_page_contents = string.Empty;
+		public static string front_page_contents_filename = null;
+		public enum OdtStyleTypes { None, PDFiCaseIkatHeader }
+
+		/// <summary>
+		/// The text with each entity "&amp;name;" whose name is a key of odt_styles (case ignored) replaced by that style
+		/// sheet's text. The output settings and the style kinds are handed over as the first commit calls it.
+		/// </summary>
+		public static string CheckResourceFile(string text, OdtInputOutputs outputs, OdtStyleTypes style_type = OdtStyleTypes.None, bool header = false, OdtStyleTypes header_style = OdtStyleTypes.None)
+		{
+			if (string.IsNullOrEmpty(text)) return text;
+			foreach (KeyValuePair<string, string> style in odt_styles)
+			{
+				text = System.Text.RegularExpressions.Regex.Replace(text, "&" + System.Text.RegularExpressions.Regex.Escape(style.Key) + ";", (style.Value ?? "").Replace("$", "$$"), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+			}
+			return text;
+		}
+
+		/// <summary>
+		/// Makes sure the accessory database list exists (empty when nothing has loaded it).
+		/// </summary>
+		public static void LoadDBsIfNull()
+		{
+			lock (AccessoryDbLock)
+			{
+				if (DKIAccessoryDB == null) DKIAccessoryDB = new List<XMLInOut.DkiDbStruct>();
+			}
+		}
+
 		public static bool OptionFlag17 = true;
 		public static bool OptionFlag18 = false;
 		public static string ExtraPath = null;
+		/// <summary>Paths whose password prompt was cancelled or ignored (XMLInOut.ReadPreviewImage).</summary>
+		public static string PasswordCancelledPath = null;
+		public static string PasswordIgnoredPath = null;
 
 		public static string BinPath
 		{

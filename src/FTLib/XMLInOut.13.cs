@@ -913,8 +913,8 @@ namespace FTLib
 																				// Slider limits fall back to the parameter's
 																				// defaults in the stored unit, so the unit must be
 																				// read before them.
-																				param.SetSliderMinValue(ReadDoubleAttribute(_f45ec_, param._f58c4_(unit)), unit);
-																				param.SetSliderMaxValue(ReadDoubleAttribute(_f45ed_, param._f58c5_(unit)), unit);
+																				param.SetSliderMinValue(ReadDoubleAttribute(_f45ec_, param.GetMinValue(unit)), unit);
+																				param.SetSliderMaxValue(ReadDoubleAttribute(_f45ed_, param.GetMaxValue(unit)), unit);
 																			}
 
 																			if (param is FTKB.FTClass.FTParameterInt)
@@ -1134,7 +1134,7 @@ namespace FTLib
 																				// Legacy connector lines that pointed to the pending
 																				// line are redirected to the real one; only the
 																				// first match is moved.
-																				foreach (ConnectorLineLink link in connector_lines)
+																				foreach (_c26d_ link in connector_lines)
 																				{
 																					if (link.line != null && link.line == source)
 																					{
@@ -1975,18 +1975,18 @@ namespace FTLib
                     {
                         if (loop_comp.ObjType == FTObject.ObjectType.Branch)
                         {
-                            FTComponent.BranchData branch = loop_comp.Branch;
+                            FTComponent._c1bf_ branch = loop_comp._e164_;
                             if (branch != null)
                             {
                                 // A branch must have three references; any that is unresolved gets
                                 // connector id 0.
-                                FTConnector con_a = Find_Connector_By_Reference(branch.references[0], list_components);
-                                FTConnector con_b = Find_Connector_By_Reference(branch.references[1], list_components);
-                                FTConnector con_c = Find_Connector_By_Reference(branch.references[2], list_components);
+                                FTConnector con_a = Find_Connector_By_Reference(branch._f393e_[0], list_components);
+                                FTConnector con_b = Find_Connector_By_Reference(branch._f393e_[1], list_components);
+                                FTConnector con_c = Find_Connector_By_Reference(branch._f393e_[2], list_components);
                                 long id_a = con_a != null ? con_a.ID : 0;
                                 long id_b = con_b != null ? con_b.ID : 0;
                                 long id_c = con_c != null ? con_c.ID : 0;
-                                branch.connector_ids = new long[] { id_a, id_b, id_c };
+                                branch._f393d_ = new long[] { id_a, id_b, id_c };
                             }
                         }
                     }
@@ -2376,16 +2376,16 @@ namespace FTLib
                         try
                         {
                             double piston_diameter;
-                            if (comp._f3406_.TryGetParameterValue("d_piston",
+                            if (comp._f3406_._f3871_("d_piston",
                                 out piston_diameter)
-                                && comp._f3406_.TryGetParameterValue("d_rod",
+                                && comp._f3406_._f3871_("d_rod",
                                 out double d))
                             {
                                 double piston_area = piston_diameter * piston_diameter / 4 * Math.PI;
                                 double rod_area = d * d / 4 * Math.PI;
 
-                                comp._f3406_.SetParameterValue("A_piston", piston_area);
-                                comp._f3406_.SetParameterValue("A_ring", piston_area - rod_area);
+                                comp._f3406_._f3875_("A_piston", piston_area);
+                                comp._f3406_._f3875_("A_ring", piston_area - rod_area);
                             }
                         }
                         catch
@@ -2844,8 +2844,8 @@ namespace FTLib
                 // dropped from c.Components by merging or group removal.
                 if (legacy_format)
                 {
-                    LegacyConverter converter = new LegacyConverter();
-                    converter.Convert(components, mating_connectors, c, connector_lines, line_texts, _f12fb_);
+                    FTFlow converter = new FTFlow();
+                    converter.ArrangeFlow(components, mating_connectors, c, connector_lines, line_texts, _f12fb_);
                 }
 
                 if (program_name == "Symbol Editor" && FTCompare.CompareVersions(file_version, "1.6.21.0") < 0)

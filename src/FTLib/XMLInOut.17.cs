@@ -334,7 +334,7 @@ namespace FTLib
                 if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output || param._f3ca1_ != null
                     || !string.IsNullOrEmpty(param._f161d_) || !string.IsNullOrEmpty(param.unit.GetUnitString()) || !string.IsNullOrEmpty(param._f1619_))
                 {
-                    output.WriteStartElement(param._f3cf6_());
+                    output.WriteStartElement(param.GetKindString());
                     output.WriteAttributeString(_f45cf_, param.name);
                     string unit_str = param.unit.GetUnitString();
                     // change certain units
@@ -348,7 +348,7 @@ namespace FTLib
                         // first as separate attributes. ChangeUnit then converts the copy, and
                         // later lines write the value and unit again in the converted unit.
                         if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output)
-                            output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
+                            output.WriteAttributeString(_f473d_, param.GetValueString(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
                         // From here on, unit_str holds the converted unit. The unit attribute and
@@ -360,7 +360,7 @@ namespace FTLib
                     {
                         param = param.Clone();
                         if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output)
-                            output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
+                            output.WriteAttributeString(_f473d_, param.GetValueString(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
                         unit_str = FTConvert.GetUnitVolumeStr(FTUnitVolume.Unit_US_gal);
@@ -370,7 +370,7 @@ namespace FTLib
                     {
                         param = param.Clone();
                         if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output)
-                            output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
+                            output.WriteAttributeString(_f473d_, param.GetValueString(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
                         unit_str = FTConvert.GetUnitPressureStr(FTUnitPressure.Unit_MPa);
@@ -380,7 +380,7 @@ namespace FTLib
                     {
                         param = param.Clone();
                         if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output)
-                            output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
+                            output.WriteAttributeString(_f473d_, param.GetValueString(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
                         unit_str = FTConvert.GetUnitPressureStr(FTUnitPressure.Unit_psi);
@@ -390,7 +390,7 @@ namespace FTLib
                     {
                         param = param.Clone();
                         if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output)
-                            output.WriteAttributeString(_f473d_, param._f3d0a_(-1));
+                            output.WriteAttributeString(_f473d_, param.GetValueString(-1));
                         if (!string.IsNullOrEmpty(unit_str))
                             output.WriteAttributeString(_f473e_, unit_str);
                         unit_str = FTConvert.GetUnitRotStr(FTUnitRot.Unit_Rot);
@@ -402,13 +402,13 @@ namespace FTLib
                         // A real State parameter whose name and _f66a_ both match the in/I or
                         // out/Q prefix pattern is written as "False" when its value is exactly 0
                         // and as "True" for any other value, including fractions.
-                        if (param.Kind == FTKB.FTClass.FTParameter.ParameterKind.State && param.name != null && param._f66a_ != null && param is FTKB.FTClass.FTParameterReal
-                            && ((param.name.StartsWith("out") && param._f66a_.StartsWith("Q")) || (param.name.StartsWith("in") && param._f66a_.StartsWith("I"))))
+                        if (param.Kind == FTKB.FTClass.FTParameter.ParameterKind.State && param.name != null && param.ShortName != null && param is FTKB.FTClass.FTParameterReal
+                            && ((param.name.StartsWith("out") && param.ShortName.StartsWith("Q")) || (param.name.StartsWith("in") && param.ShortName.StartsWith("I"))))
                         {
                             output.WriteAttributeString(_f45e0_, param.GetMoUnitValue() == 0 ? "False" : "True");
                         }
                         else
-                            output.WriteAttributeString(_f45e0_, param._f3d0a_(-1));
+                            output.WriteAttributeString(_f45e0_, param.GetValueString(-1));
                     }
                     if (!string.IsNullOrEmpty(unit_str))
                         output.WriteAttributeString(_f4685_, unit_str);
@@ -441,13 +441,13 @@ namespace FTLib
                         if (param._f3ca1_.active == false)
                             XMLWriteAttribute("opc-active", false);
                     }
-                    if (param._f3c9b_)
+                    if (param.HasDisplayValue)
                     {
                         // Inside this branch the flag is true, so the written value is always
                         // false.
-                        XMLWriteAttribute(_f46e6_, !param._f3c9b_);
+                        XMLWriteAttribute(_f46e6_, !param.HasDisplayValue);
                         if (param is FTKB.FTClass.FTParameterReal)
-                            output.WriteAttributeString("recommended", ((FTKB.FTClass.FTParameterReal)(object)param)._f3d09_(-1));
+                            output.WriteAttributeString("recommended", ((FTKB.FTClass.FTParameterReal)(object)param).GetDisplayValueString(-1));
                     }
 
                     // The slider limits are written only when the slider range is not empty, and
@@ -456,9 +456,9 @@ namespace FTLib
                     if (param.GetSliderMoUnitMinValue() != param.GetSliderMoUnitMaxValue())
                     {
                         if (param.GetSliderMoUnitMinValue() != param.GetMoUnitMinValue())
-                            output.WriteAttributeString(_f45ec_, param.GetSliderMinString(unit_str));
+                            output.WriteAttributeString(_f45ec_, param.GetSliderMinString(unit_str, -1));
                         if (param.GetSliderMoUnitMaxValue() != param.GetMoUnitMaxValue())
-                            output.WriteAttributeString(_f45ed_, param.GetSliderMaxString(unit_str));
+                            output.WriteAttributeString(_f45ed_, param.GetSliderMaxString(unit_str, -1));
                     }
                     output.WriteEndElement(); // end of parameter
                 }

@@ -393,7 +393,7 @@ namespace FTLib
                                                 var cpva = cpv.Split(new char[] { '.' });
                                                 if (cpva.Length == 2)
                                                 {
-                                                    ccp = _f48f4_._f3979_(cpv);
+                                                    ccp = _f48f4_.FindConnectorByLayerName(cpv);
                                                     if (ccp != null)
                                                     {
                                                         var pos_ = ccp.GraphProps._f3997_;
@@ -406,13 +406,13 @@ namespace FTLib
                                                             if (FTCompare.IsEqual(ccp.GraphProps._f3997_.Y, -18))
                                                             {
                                                                 ccp.GraphProps._f3997_.Y = -24;
-                                                                if (ccp._f39a2_(1))
+                                                                if (ccp._f39a2_(1, false))
                                                                     ccp._f39aa_ = true;
                                                             }
                                                             else if (FTCompare.IsEqual(ccp.GraphProps._f3997_.Y, 18))
                                                             {
                                                                 ccp.GraphProps._f3997_.Y = 24;
-                                                                if (ccp._f39a2_(1))
+                                                                if (ccp._f39a2_(1, false))
                                                                     ccp._f39aa_ = true;
                                                             }
                                                         }
@@ -427,7 +427,7 @@ namespace FTLib
                                                                 if (FTCompare.IsEqual(ccp.GraphProps._f3997_.Y, 18))
                                                                 {
                                                                     ccp.GraphProps._f3997_.Y = 24;
-                                                                    if (ccp._f39a2_(1))
+                                                                    if (ccp._f39a2_(1, false))
                                                                         ccp._f39aa_ = true;
                                                                 }
                                                             }
@@ -437,7 +437,7 @@ namespace FTLib
                                                                 if (FTCompare.IsEqual(ccp.GraphProps._f3997_.Y, 18))
                                                                 {
                                                                     ccp.GraphProps._f3997_.Y = 24;
-                                                                    if (ccp._f39a2_(1))
+                                                                    if (ccp._f39a2_(1, false))
                                                                         ccp._f39aa_ = true;
                                                                 }
                                                             }
@@ -466,7 +466,7 @@ namespace FTLib
 
                                     if (cpv != null && cpv.Length > 0 && dspv != null && dspv.Length > 0)
                                     {
-                                        ccp = _f48f4_._f3979_(cpv);
+                                        ccp = _f48f4_.FindConnectorByLayerName(cpv);
                                         if (ccp != null)
                                         {
                                             ccp._f2d74_ = dspv;
@@ -677,7 +677,7 @@ namespace FTLib
 
                                     // The stored flag is the inverse of the attribute, which
                                     // defaults to true, so the default result is false.
-                                    kbpar._f3c9b_ = !ReadBoolAttribute(_f46e6_, true);
+                                    kbpar.HasDisplayValue = !ReadBoolAttribute(_f46e6_, true);
 
                                     var par_value = ReadString(_f4685_, "");
                                     if (kbpar is FTKB.FTClass.FTParameterReal)
@@ -685,9 +685,9 @@ namespace FTLib
                                         kbpar.SetValue(ReadDoubleAttribute(_f45e0_, 0.0), par_value);
                                         // When the slider limits are missing, the parameter's own
                                         // minimum and maximum for the given unit are used.
-                                        kbpar.SetSliderMinValue(ReadDoubleAttribute(_f45ec_, kbpar._f58c4_(par_value)), par_value);
-                                        kbpar.SetSliderMaxValue(ReadDoubleAttribute(_f45ed_, kbpar._f58c5_(par_value)), par_value);
-                                        ((FTKB.FTClass.FTParameterReal)kbpar)._f3d07_(ReadDoubleAttribute("recommended", 0.0), par_value);
+                                        kbpar.SetSliderMinValue(ReadDoubleAttribute(_f45ec_, kbpar.GetMinValue(par_value)), par_value);
+                                        kbpar.SetSliderMaxValue(ReadDoubleAttribute(_f45ed_, kbpar.GetMaxValue(par_value)), par_value);
+                                        ((FTKB.FTClass.FTParameterReal)kbpar).SetDisplayValue(ReadDoubleAttribute("recommended", 0.0), par_value);
 
                                         var rpar_value = ReadString(_f473e_, par_value);
                                         // A second value is applied only when its unit differs

@@ -208,6 +208,152 @@ namespace FTLib
         }
 
         /// <summary>
+        /// Text displays of the legacy format (_f4815_ and the con1-line/con2-line elements) and the
+        /// connector texts, collected while reading and handed to FTFlow.ArrangeFlow at the end of
+        /// Import_FT2 (the legacy conversion).
+        /// </summary>
+        private List<_c26d_> connector_lines = new List<_c26d_>();
+        private List<_c26e_> line_texts = new List<_c26e_>();
+
+        /// <summary>
+        /// Reads the traced objects of a state-diagram element (the reader stands on it), as
+        /// XMLWriteComponent writes them: one _f4570_ element per object (name in value, "O" + id in
+        /// _f45d2_) with one _f45db_ element per entry (ident, color, visible = active, pen width,
+        /// style; the defaults are the ones the writer leaves out).
+        /// </summary>
+        private void _f4807_(FTCircuit._c169_ diagram)
+        {
+            FTCircuit._c169_._c16a_ traced = null;
+            int depth = 0;
+            while (input.Read())
+            {
+                if (input.NodeType == XmlNodeType.Element)
+                {
+                    bool empty = input.IsEmptyElement;
+                    if (depth == 0 && input.Name == _f4570_)
+                    {
+                        traced = new FTCircuit._c169_._c16a_();
+                        traced._f103f_ = ReadString(_f45e0_, null);
+                        traced._f23d_ = ObjectIdFromRef(ReadString(_f45d2_, ""));
+                        diagram.components.Add(traced);
+                        if (!empty)
+                            depth++;
+                    }
+                    else if (depth == 1 && input.Name == _f45db_ && traced != null)
+                    {
+                        FTCircuit._c169_._c16a_._c16b_ entry = new FTCircuit._c169_._c16a_._c16b_();
+                        entry._f529_ = ReadString(_f45cf_, null);
+                        entry.color = ReadColorAttribute(_f4548_, entry.color);
+                        entry.active = ReadBoolAttribute(_f462f_, entry.active);
+                        entry.thickness = ReadDoubleAttribute(_f4547_, entry.thickness);
+                        entry.style = ReadLineStyle(_f4550_, entry.style);
+                        traced.entries.Add(entry);
+                        if (!empty)
+                            SkipElement();
+                    }
+                    else
+                        SkipElement();
+                }
+                else if (input.NodeType == XmlNodeType.EndElement)
+                {
+                    if (depth == 0)
+                        break;
+                    depth--;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads the children of a virtual-meter element (the reader stands on it), as
+        /// XMLWriteComponent writes them: the measured kind (type element, its value the
+        /// MeasuringStringMapping name), the interval (value in the unit given, kept in seconds),
+        /// the connector references con1..con3 ("O" + component id + "." + connector ident, kept in
+        /// _f393e_ for the relinking after the whole file is read and resolved here when the
+        /// component is already known) and the parameter.
+        /// </summary>
+        private void _f480a_(FTComponent._c1bf_ meter, Dictionary<string, FTComponent> components)
+        {
+            while (input.Read())
+            {
+                if (input.NodeType == XmlNodeType.Element)
+                {
+                    if (input.Name == _f4576_)
+                    {
+                        string kind = ReadString(_f45e0_, null);
+                        foreach (KeyValuePair<FTComponent.MeasuringMappings.MeasuringKind, string> mapping in FTComponent.MeasuringMappings.MeasuringStringMapping)
+                            if (mapping.Value == kind)
+                                meter._f3944_ = mapping.Key;
+                    }
+                    else if (input.Name == _f46f9_)
+                    {
+                        meter._f394b_ = ReadFTUnitTime(_f4685_, meter._f394b_);
+                        FTKB.FTClass.FTUnit.UnitKind02 unit = new FTKB.FTClass.FTUnit.UnitKind02(FTConvert.GetUnitTimeStr(meter._f394b_));
+                        meter._f394a_ = unit.GetUnitValue(ReadDoubleAttribute(_f45e0_, unit.GetUnitValue(meter._f394a_, FTConvert.GetUnitTimeStr(meter._f394b_))), "s");
+                    }
+                    else if (input.Name == _f45d4_)
+                    {
+                        for (int i = 0; i < meter._f393e_.Length; i++)
+                        {
+                            string reference = ReadString("con" + (i + 1).ToString(), null);
+                            if (string.IsNullOrEmpty(reference))
+                                continue;
+                            meter._f393e_[i] = reference;
+                            FTConnector con = Find_Connector_By_Reference(reference, components);
+                            if (con != null)
+                                meter._f393d_[i] = con.ID;
+                        }
+                    }
+                    else if (meter.param != null && ReadString(_f45cf_, null) == meter.param.name)
+                    {
+                        meter.param.SetValue(ReadDoubleAttribute(_f45e0_, 0.0), ReadString(_f4685_, ""));
+                    }
+                    if (!input.IsEmptyElement)
+                        SkipElement();
+                }
+                else if (input.NodeType == XmlNodeType.EndElement)
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Legacy text-display / terminators / con-line elements and the faults section: their
+        /// content format is in no file of the first commit (no writer writes them), so their
+        /// content is skipped (the reader stands on the element) and nothing is recorded.
+        /// </summary>
+        private void _f4815_(FTObject owner, double default_height, double default_spacing)
+        {
+            SkipElement();
+        }
+
+        private void _f4816_(FTComponent component, List<_s5c_> labels)
+        {
+            SkipElement();
+        }
+
+        private void Parse_Connector_Line(FTConnector con, List<_c26d_> texts)
+        {
+            SkipElement();
+        }
+
+        private FaultData.Scenario Parse_Fault_Data()
+        {
+            FaultData.Scenario scenario = new FaultData.Scenario();
+            if (!input.IsEmptyElement)
+                SkipElement();
+            return scenario;
+        }
+
+        /// <summary>
+        /// Refreshes a circuit's symbols after a read (the update_symbols switch): the components
+        /// take the circuit's symbol definitions again (FTCircuit.UpdateSymbolDefinitions).
+        /// </summary>
+        private void Update_Symbols(FTCircuit circuit)
+        {
+            bool read_from_selected_file = false;
+            FTCircuit.UpdateSymbolDefinitions(circuit.Components, circuit, ref read_from_selected_file, null);
+        }
+
+        /// <summary>
         /// An enum attribute stored by its member name (case ignored); absent or unknown keeps the
         /// default.
         /// </summary>
