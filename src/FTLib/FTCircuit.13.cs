@@ -96,7 +96,7 @@ public partial class FTCircuit
                             prev = pt;
                         }
                         // Pen width scales with zoom.
-                        FTComponent.ComponentGraphics.GraphicsContext._s2d_.DrawLines(g, SharedResources.GetPen(Color.Black, SharedResources.StandardLineWidth * zoom, LineStyle.STY_DOT), pts.ToArray());
+                        FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLines(g, SharedResources.GetPen(Color.Black, SharedResources.StandardLineWidth * zoom, LineStyle.STY_DOT), pts.ToArray());
                     }
                 }
             }
@@ -119,7 +119,7 @@ public partial class FTCircuit
         {
             // && binds tighter than ||, so this is (flag && Individual) || All: with All every
             // component gets an arrow, otherwise only those whose _e15a_._f1251_ is set.
-            if (comp.connlink.visible && Selection == SelectionScope.Individual || Selection == SelectionScope.All)
+            if (comp.connlink.visible && _f2d0f_ == ApplyScope.Individual || _f2d0f_ == ApplyScope.All)
             {
                 bool reversed = comp.connlink._f2858_;
                 // A negative _f248_ inverts the arrow direction.
@@ -278,7 +278,7 @@ public partial class FTCircuit
                     FTConnector con;
                     if ((con = conn) != null)
                     {
-                        if (con.GraphProps.state == FTConnector.ConnectorGraphState.State.Selected && con.connection == null)
+                        if (con.GraphProps.state == FTConnector._c1c1_.State.Selected && con.connection == null)
                         {
 
                             if (con._f39aa_)
@@ -316,7 +316,7 @@ public partial class FTCircuit
                                 }
 
                                 dl_.Add(vc);
-                                con._f39a9_ = FTConnector.ConnectionKind.None;
+                                con._f39a9_ = FTConnector._f39a8_.None;
                                 res = true;
                             }
                         }
@@ -351,7 +351,7 @@ public partial class FTCircuit
                     if ((con = conn) != null)
                     {
                         // Enable selecting first or second connector of a line end:
-                        if (con.component.ObjType == FTObject.ObjectType.LineEnd && con.GraphProps.state == FTConnector.ConnectorGraphState.State.Selected)
+                        if (con.component.ObjType == FTObject.ObjectType.LineEnd && con.GraphProps.state == FTConnector._c1c1_.State.Selected)
                         {
                             if (checkOnly) return true;
 
@@ -360,12 +360,12 @@ public partial class FTCircuit
                             // If c1 has no connection, c2 is used whether or not it has one.
                             con = c1.connection != null ? c1 : c2; // There should always be a connection to an attached line
 
-                            con.GraphProps.state = FTConnector.ConnectorGraphState.State.Selected;
+                            con.GraphProps.state = FTConnector._c1c1_.State.Selected;
                         }
 
                         // Parsed as (selected && connected) || (line selected).
-                        if (con.GraphProps.state == FTConnector.ConnectorGraphState.State.Selected && con.connection != null ||
-                            con.line != null && con.line.GraphProps.state == FTLine.LineGraphState.State.Selected)
+                        if (con.GraphProps.state == FTConnector._c1c1_.State.Selected && con.connection != null ||
+                            con.line != null && con.line.GraphProps.state == FTLine._c19d_.State.Selected)
                         {
                             if (checkOnly) return true;
 

@@ -307,7 +307,7 @@ namespace FTLib
                             }
                             // Stores how many further pages the records need: the number of page
                             // start rows minus one.
-                            comp.GraphProps.text_box._f35ae_._f5_ = startRows.Length - 1; //Speichert die RecordAnzahl in den nächsten Frame
+                            comp.GraphProps.text_box._f35ae_.list_index = startRows.Length - 1; //Speichert die RecordAnzahl in den nächsten Frame
                         }
                         catch
                         {
@@ -318,7 +318,7 @@ namespace FTLib
                     {
                         // With no row limit the list fits on one page, so there are no further
                         // pages.
-                        comp.GraphProps.text_box._f35ae_._f5_ = 0;
+                        comp.GraphProps.text_box._f35ae_.list_index = 0;
                     }
                     if (new_comps == null)
                     {

@@ -477,9 +477,9 @@ namespace FTLib
 							
 							// This kind stores its page count directly, and it is used without the
 							// zero-based adjustment the other kinds get.
-							if (s._f5_ > 0)
+							if (s.list_index > 0)
 							{
-								stamp_pages = s._f5_;
+								stamp_pages = s.list_index;
 							}
 						}
 						catch

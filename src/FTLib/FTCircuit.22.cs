@@ -305,7 +305,7 @@ namespace FTLib {
                                         // is filled: 0 position, 1 designation, 2 description, 3-5
                                         // start page, identifier and connector, 6-8 end page,
                                         // identifier and connector.
-                                        connList.Add(str + "\t" + sanitizeUnicode(line.designation) + "\t" + sanitizeUnicode(line.DKI.ToString(translations)) + "\t" + circIDStart + "\t" + sanitizeUnicode(compIDStart) + "\t" + sanitizeUnicode(conIDStart) + "\t" + circIDEnd + "\t" + sanitizeUnicode(compIDEnd) + "\t" + sanitizeUnicode(conIDEnd));
+                                        connList.Add(str + "\t" + _f2fa4_(line.designation) + "\t" + _f2fa4_(line.DKI._f3912_(translations)) + "\t" + circIDStart + "\t" + _f2fa4_(compIDStart) + "\t" + _f2fa4_(conIDStart) + "\t" + circIDEnd + "\t" + _f2fa4_(compIDEnd) + "\t" + _f2fa4_(conIDEnd));
                                         attrbuteLists.Add(attributes);
                                         attributes = new Dictionary<string, string>();
                                     }
@@ -326,7 +326,7 @@ namespace FTLib {
                                 // attribute dictionary, which is why the loop below rebuilds both
                                 // lists in step and renumbers the first field 1..n in the sorted
                                 // order.
-                                connList.Sort(new CVSortComparer(4));
+                                connList.Sort(new TabColumnComparer(4));
                                 var sortedAttributes = new List<Dictionary<string, string>>(attrbuteLists.Count);
                                 var sortedList = new List<string>(connList.Count);
                                 for (int n = 0; n < connList.Count; n++) {

@@ -6,6 +6,13 @@ namespace FTLib
 	public partial class FTCircuit
 	{
 		/// <summary>
+		/// Undo depth: the length of History (RecordUndoState drops the oldest level when the last slot
+		/// is reached). No place in the code gives the bound; FTCircuit's only unused int constant,
+		/// _f2e44_ (16), is taken for it.
+		/// </summary>
+		public const int MaxHistory = _f2e44_;
+
+		/// <summary>
 		/// One level of the undo history (History). A value type: the history array is copied with
 		/// Clone() and its slots are moved down one by one when it is full.
 		/// </summary>

@@ -187,6 +187,21 @@ namespace FTLib
             public List<Core> components = null;
         }
 
+        /// <summary>
+        /// An entry of a list of end designations (terminators / terminal strips; XMLInOut.18
+        /// Ser_EndDesignationList writes it): its name (an attribute name or an item name), whether
+        /// it is shown, whether it is still the default, its designations and their position.
+        /// </summary>
+        public class EndDesignation
+        {
+            public string name = null;
+            public bool is_attribute = false;
+            public bool show = false;
+            public bool is_default = true;
+            public Dictionary<string, string> designations = null;
+            public DesignationPos pos = DesignationPos.S;
+        }
+
         public List<SymbolDefinition> symbol_definitions = null;
         public Dictionary<string, string> custom_properties = null;
         public Dictionary<string, string> string_table = null;

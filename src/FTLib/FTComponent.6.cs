@@ -41,12 +41,12 @@ namespace FTLib
             // are composed in unrotated, unscaled coordinates. They are written back only after
             // the try, so the values in place when the method returns are always the saved ones.
             double rotation = GraphProps.rotation;
-            double dFactor = GraphProps.scale;
-            double rule = GraphProps.lineScale;
+            double dFactor = GraphProps.scale_x;
+            double rule = GraphProps.scale_y;
             double factor = 1;
 
             GraphProps.rotation = 0;
-            GraphProps.scale = GraphProps.lineScale = 1;
+            GraphProps.scale_x = GraphProps.scale_y = 1;
             try
             {
                 // Remembers each connector's on-screen position before the rebuild, so the
@@ -57,10 +57,10 @@ namespace FTLib
                     // A connector marked onGroup has its line connection cleared, and the mark is
                     // set again because clearing may reset it. Near the end, every connector still
                     // marked is reconnected and unmarked, so these two steps must stay paired.
-                    if (c.onGroup)
+                    if (c._f39aa_)
                     {
-                        c.ClearLineConnection();
-                        c.onGroup = true;
+                        c._f39a4_();
+                        c._f39aa_ = true;
                     }
                     cloned_cons_pos.Add(c, c.GraphProps._f3997_);
                 }
@@ -208,25 +208,25 @@ namespace FTLib
                     if (contact1) totalL = 1; else if (contact3) totalL = 3;
                     if (supplyL) totalL++;
 
-                    FTAssert.Verify(SymbolParams.SetParam("pilotL", totalL) != null);
+                    FTAssert.Verify(_f3406_._f3875_("pilotL", totalL) != null);
 
                     int totalR = 0;
                     if (contact2) totalR = 1; else if (contact4) totalR = 3;
                     if (supplyR) totalR++;
 
-                    FTAssert.Verify(SymbolParams.SetParam("pilotR", totalR) != null);
+                    FTAssert.Verify(_f3406_._f3875_("pilotR", totalR) != null);
 
                     // A spring is drawn on a side only when that side has a body and neither
                     // manual actuator has a detent. A detent on either side removes both springs.
-                    FTAssert.Verify(SymbolParams.SetParam("springL", !(bodyL == null || HasDetent(symLeftManualAct_selected_comp) || HasDetent(symRightManualAct_selected_comp))) != null);
-                    FTAssert.Verify(SymbolParams.SetParam("springR", !(bodyR == null || HasDetent(symLeftManualAct_selected_comp) || HasDetent(symRightManualAct_selected_comp))) != null);
+                    FTAssert.Verify(_f3406_._f3875_("springL", !(bodyL == null || HasDetent(symLeftManualAct_selected_comp) || HasDetent(symRightManualAct_selected_comp))) != null);
+                    FTAssert.Verify(_f3406_._f3875_("springR", !(bodyR == null || HasDetent(symLeftManualAct_selected_comp) || HasDetent(symRightManualAct_selected_comp))) != null);
 
-                    SymbolParams.SetParam("dirL", GroupSpoolSideIndex(symLeftMechAct_selected_comp));
-                    SymbolParams.SetParam("dirR", GroupSpoolSideIndex(symRightMechAct_selected_comp));
+                    _f3406_._f3875_("dirL", GroupSpoolSideIndex(symLeftMechAct_selected_comp));
+                    _f3406_._f3875_("dirR", GroupSpoolSideIndex(symRightMechAct_selected_comp));
                     // aFL reacts to the right dome flag and aFR to the left one. The value drops
                     // from 10 to 5 when the opposite dome is present.
-                    SymbolParams.SetParam("aFL", dome && domeR ? 5 : 10);
-                    SymbolParams.SetParam("aFR", dome && domeL ? 5 : 10);
+                    _f3406_._f3875_("aFL", dome && domeR ? 5 : 10);
+                    _f3406_._f3875_("aFR", dome && domeL ? 5 : 10);
 
                     List<FTComponent.ComponentGraphics._c1a8_> layers = new List<ComponentGraphics._c1a8_>();
                     double x_aligned = 0;
@@ -257,7 +257,7 @@ namespace FTLib
                             mILx = clone_L.FindConnector(FTObject.Domain.MechanicalLabel);
                             if (symLeftManualAct_selected_comp != null || symLeftElPneuAct_selected_comp != null)
                             {
-                                clone_L.scale = .7;  //scale
+                                _f380b_(.7, clone_L);  //scale
                                 clone_L.reference_y -= _6h / 2;
 
                                 if (bodyL != null && comPilotL == null) clone_L.reference_x -= (_15h * 3 / 4);
@@ -277,7 +277,7 @@ namespace FTLib
                             layers.Add(clone_L);
                             if (symLeftElPneuAct_selected_comp != null)
                             {
-                                clone_L.scale = .7;  //scale
+                                _f380b_(.7, clone_L);  //scale
                                 clone_L.reference_y -= _6h / 2;
 
                                 if (bodyL != null && comPilotL == null) clone_L.reference_x -= (_15h * 3 / 4);
@@ -371,7 +371,7 @@ namespace FTLib
                                 mIRx = clone_R.FindConnector(FTObject.Domain.MechanicalLabel);
                                 if (symRightManualAct_selected_comp != null || symRightElPneuAct_selected_comp != null)
                                 {
-                                    clone_R.scale = .7;  //scale
+                                    _f380b_(.7, clone_R);  //scale
                                     clone_R.reference_y -= _6h / 2;
 
                                     if (bodyR != null && comPilotR == null) clone_R.reference_x += (_15h * 3 / 4);
@@ -391,7 +391,7 @@ namespace FTLib
                                 var clone_R = AppendAligned(layers, symRightManualAct_selected_comp, x_aligned);
                                 if (symRightElPneuAct_selected_comp != null)
                                 {
-                                    clone_R.scale = .7;  //scale
+                                    _f380b_(.7, clone_R);  //scale
                                     clone_R.reference_y -= _6h / 2;
 
                                     if (bodyR != null && comPilotR == null) clone_R.reference_x += (_15h * 3 / 4);
@@ -454,7 +454,7 @@ namespace FTLib
                             if (gDelta.ContainsKey(l.name))
                             {
                                 ComponentGraphics._c1a8_ old_layer = gDelta[l.name];
-                                l.connectorState = old_layer.connectorState;
+                                l._f36d3_ = old_layer._f36d3_;
                                 l.reference_y_before_move = old_layer.reference_y_before_move;
                                 try
                                 {
@@ -547,10 +547,10 @@ namespace FTLib
                                                 if (c._f39a7_.GroupParent != null && c._f39a7_.GroupParent._f388a_.Contains(c._f39a7_))
                                                     c._f39a7_.GroupParent._f388a_.Remove(c._f39a7_);
 
-                                                FTCircuit.RemoveObject(circ_comps, c._f39a7_);
+                                                FTCircuit._f2ea2_(circ_comps, c._f39a7_);
                                             }
 
-                                            FTComponent c_component = c.FindLinkedComponent(circ_comps);
+                                            FTComponent c_component = c._f39bd_(circ_comps);
                                             if (c_component != null)
                                             {
                                                 // Group membership is checked on this connector's
@@ -559,7 +559,7 @@ namespace FTLib
                                                 if (c.component.GroupParent != null && c.component.GroupParent._f388a_.Contains(c_component))
                                                     c.component.GroupParent._f388a_.Remove(c_component);
 
-                                                FTCircuit.RemoveObject(circ_comps, c_component);
+                                                FTCircuit._f2ea2_(circ_comps, c_component);
                                             }
                                         }
                                     }
@@ -592,9 +592,9 @@ namespace FTLib
                         // is deleted from the circuit and this component is detached from it.
                         if (GroupParent != null && GroupParent._f388a_.Count < 2)
                         {
-                            FTCircuit.RemoveObject(circ_comps, GroupParent);
+                            FTCircuit._f2ea2_(circ_comps, GroupParent);
                             GroupParent = null;
-                            GraphProps.groupGraphics = null;
+                            GraphProps.parent_graphics = null;
                         }
 
                         PointD ref_origin = GraphProps.origin;
@@ -606,7 +606,7 @@ namespace FTLib
                         // ResetTransform applies the size factor and clears rotation. Origin,
                         // extent and their before-values are saved and put back around it so the
                         // symbol does not move during the reset.
-                        GraphProps.ResetTransform(factor, true, false); //Clear and reset rotation
+                        GraphProps.ScaleGraphics(factor, true, false); //Clear and reset rotation
 
                         GraphProps.origin = ref_origin;
                         GraphProps.extent = saved_extent;
@@ -678,12 +678,12 @@ namespace FTLib
                                     c._f39a7_.GraphProps.origin.Offset(c.Origin.X - gPosConsDelta[c.ID].X, c.Origin.Y - gPosConsDelta[c.ID].Y);
 
                         foreach (FTConnector c in GetAllConnectors())
-                            if (c.onGroup)
+                            if (c._f39aa_)
                             {
-                                c.onGroup = false;
+                                c._f39aa_ = false;
                                 // Hidden connectors are unmarked but are not reconnected.
                                 if (c.GraphProps.visible)
-                                    c.Reconnect(circ_comps.cVCircuitComps, false);
+                                    c._f39a2_(circ_comps._fea7_, false);
                             }
                     }
                 }
@@ -691,8 +691,8 @@ namespace FTLib
             catch { }
 
             GraphProps.rotation = rotation;
-            GraphProps.scale = dFactor;
-            GraphProps.lineScale = rule;
+            GraphProps.scale_x = dFactor;
+            GraphProps.scale_y = rule;
         }
     }
 }

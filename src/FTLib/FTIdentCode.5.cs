@@ -477,7 +477,7 @@ namespace FTLib
 					// When _f212e_ returns null, an empty project is used so the steps below still
 					// run.
 					new_prj = await Task.Run(() => FTIdentCode._f212e_(circ, prj_template, lang)) ?? new FTProject();
-					string tmp_index_filename = await Task.Run(() => FTCircuit._f2e2e_(istemp: true, new_prj, ref str_optional_plan_name, null, null, null, null, null));
+					string tmp_index_filename = await Task.Run(() => FTCircuit.GetTempIndexFile(istemp: true, new_prj, ref str_optional_plan_name, null, null, null, null, null));
 					FTProject.FTProjectFrontpageData frontpageData = await Task.Run(() => new_prj.EvalPresentationSettings());
 					if (AppName == null)
 					{
@@ -711,9 +711,9 @@ namespace FTLib
 					});
 					// The PDF text is read only when conversion succeeds and the result parses as
 					// a PDF. Otherwise the first item returned stays empty.
-					if (File.Exists(Path.ChangeExtension(pos_file, null) + null) && (await Task.Run(() => new FTFilename.InputFileBackup(pos_file)?.ConvertThisFromPS2PDF(false, FTFilename.OutputFormatPDF.Large, deleteinputfile: false, preview_dpi: 72, iszoomto50: false, page_size_cancel: true, isAtomic: false, null, out string _, out IEnumerable<string> _))?.FirstOrDefault() is string pdfFile && new FTFilename(pdfFile)?.TryParseAsPDF?.FirstOrDefault() is FTPdfXLD.文件_c2bf_ pdf_file))
+					if (File.Exists(Path.ChangeExtension(pos_file, null) + null) && (await Task.Run(() => new FTFilename.InputFileBackup(pos_file)?.ConvertThisFromPS2PDF(false, FTFilename.OutputFormatPDF.Large, deleteinputfile: false, preview_dpi: 72, iszoomto50: false, page_size_cancel: true, isAtomic: false, null, out string _, out IEnumerable<string> _)))?.FirstOrDefault() is string pdfFile && new FTFilename(pdfFile)?.TryParseAsPDF?.FirstOrDefault() is FTPdfXLD.文件_c2bf_ pdf_file)
 					{
-						string path = Path.Combine(SharedResources.pp_path, "..\\pdf");
+						string path = Path.Combine(SharedResources.PpvPath, "..\\pdf");
 						// When multiple files are saved, "_中文" is added to the plan name.
 						string default_fname = str_optional_plan_name + (save_single_file ? "" : "_中文");
 						string dxf;
@@ -770,7 +770,7 @@ namespace FTLib
 				{
 					new_comps = circ;
 					new_prj = await Task.Run(() => FTIdentCode._f212e_(circ, prj_template, lang)) ?? new FTProject();
-					string tmp_index_filename = await Task.Run(() => FTCircuit._f2e2e_(istemp: true, new_prj, ref str_optional_plan_name, null, null, null, null, null));
+					string tmp_index_filename = await Task.Run(() => FTCircuit.GetTempIndexFile(istemp: true, new_prj, ref str_optional_plan_name, null, null, null, null, null));
 					FTProject.FTProjectFrontpageData frontpageData = await Task.Run(() => new_prj.EvalPresentationSettings());
 					if (AppName == null)
 					{

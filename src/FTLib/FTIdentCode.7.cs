@@ -177,7 +177,7 @@ namespace FTLib
                 // calculate the part number designation and component id
                 await AssignReferenceDesignations(circ, func, submodule, part_number, proj);
 
-                proj.UpdateProjectISOReferences(ftkb);
+                proj.UpdateTextLinks(ftkb);
                 // Circuit ids start at 1 and skip isometry and internal symbols, so numbering has
                 // no gaps for those.
                 int c_id = 1;

@@ -209,7 +209,7 @@ namespace FTLib
                     Stream langStream = await GetFileStreamAsync.Invoke("lang.db");
                     string strDB = _f3be6_(langStream, "db");
 
-                    SharedResources.language_list = xmlInOut._f486d_(strDB, out List<string> arrayIdentCodeItems, out string[] identCodeItems, out List<string> arrayIdentCodeSimpleFong, out string[] identCodeSimpleFong, out List<string> arrayIdentCodeOther, out string[] identCodeOther, null, out _f1b1f_);
+                    SharedResources.language_list = xmlInOut._f486d_(strDB, out List<string> arrayIdentCodeItems, out string[] identCodeItems, out List<string> arrayIdentCodeSimpleFong, out string[] identCodeSimpleFong, out List<string> arrayIdentCodeOther, out string[] identCodeOther, null, out tableRows);
                     File.Delete(strDB);
 
                     Stream form_variants_dbStream = await GetFileStreamAsync.Invoke("xdki_xx.db");
@@ -247,7 +247,7 @@ namespace FTLib
                             using (MemoryStream fdDataMemory = new MemoryStream(fdData))
                             using (MemoryStream unplacedMemory = new MemoryStream(unplacedData))
                             {
-                                SharedResources.BufferStream = FTDomainTools._c2fd_._f53a1_(fdDataMemory, unplacedMemory, null, null);
+                                SharedResources.BufferStream = FTDomainTools.SymbolDataConverter.BuildDomainXml(fdDataMemory, unplacedMemory, null, null);
 
                                 Dictionary<string, _c21c_> readSpecs = specReader.XMLReadSymbolSpecs(SharedResources.BufferStream);
                                 // The shared stream is put back to the start so the next reader

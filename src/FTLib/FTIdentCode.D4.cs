@@ -11,19 +11,16 @@ namespace FTLib
 	public partial class FTIdentCode
 	{
 		/// <summary>
-		/// The project an ident-code circuit is presented in: the project template when its file
-		/// exists, else an empty project, with the circuit added as its page. The language is the
-		/// one the page texts are translated into.
+		/// The project an ident-code circuit is presented in: the project template read from its file
+		/// when it exists (as FTIdentCode.8 reads the libraries), else an empty project, with the
+		/// circuit added as its page. The language is handed over as the first commit calls it;
+		/// nothing shows a use of it here.
 		/// </summary>
 		internal static FTProject _f212e_(FTCircuit circ, string prj_template, string lang)
 		{
-			FTProject prj = !string.IsNullOrEmpty(prj_template) && File.Exists(prj_template) ? new FTProject(prj_template) : new FTProject();
+			FTProject prj = (!string.IsNullOrEmpty(prj_template) && File.Exists(prj_template) ? new XMLInOut(null).XMLReadProject(prj_template) : null) ?? new FTProject();
 			if (circ != null)
 			{
-				if (!string.IsNullOrEmpty(lang))
-				{
-					circ._f2e4f_ = lang;
-				}
 				prj.Add(circ);
 			}
 			return prj;

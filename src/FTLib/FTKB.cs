@@ -7,9 +7,16 @@ using System.Text;
 
 namespace FTLib
 {
-public class FTKB
+public partial class FTKB
 {
 	public DateTime LastWriteTime;
+
+	// The attribute object type FTComponent.16's text-box parameter record (Parameters.Param.attrObj) is declared with; nothing
+	// reads a member of it or creates one (lead's decision 02:34: the plainest type the use needs).
+	public class Attributes
+	{
+		public class AttrObj { }
+	}
 
 	public FTClass[] AllClasses {
 		get {
@@ -151,7 +158,7 @@ public class FTKB
 	private Dictionary<string, FTClass> Classes = new Dictionary<string, FTClass>();
 	private Dictionary<string, FTClass> Aliases = new Dictionary<string, FTClass>();
 
-	public class FTClass
+	public partial class FTClass
 	{
 		public string ident;
 		public string name;
@@ -474,7 +481,7 @@ public class FTKB
 
 		public static Dictionary<FTParameter, bool> GlobalAllParameters = new Dictionary<FTParameter, bool>();
 
-		public class FTUnit
+		public partial class FTUnit
 		{
 			/// <summary>
 			/// The first matching test wins, so order matters where a unit string could fit more
@@ -893,7 +900,7 @@ public class FTKB
 			}
 		}
 
-		public abstract class FTParameter
+		public abstract partial class FTParameter
 		{
 			public ParameterKind Kind;
 			public string name;
@@ -2012,7 +2019,7 @@ public class FTKB
 			}
 		}
 
-		public class FTParameterReal : FTParameter
+		public partial class FTParameterReal : FTParameter
 		{
 			private double realValue;
 			private double min;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace FTLib
 {
-    public abstract class FTObject
+    public abstract partial class FTObject
     {
         public long ID;
         public string Name;

@@ -20,7 +20,7 @@ namespace FTLib
     /// all pages. Most project-wide lookups walk that tree in enumeration order and return the
     /// first match.
     /// </summary>
-    public class FTProject
+    public partial class FTProject
     {
         /// <summary>
         /// Locker

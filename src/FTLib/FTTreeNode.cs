@@ -11,7 +11,7 @@ namespace FTLib
 	/// <summary>
 	/// Knoten im Strukturbaum des Projektes
 	/// </summary>
-	public class FTTreeNode : IEnumerable
+	public partial class FTTreeNode : IEnumerable
 	{
 		public long ID;
 		/// <summary>

@@ -56,16 +56,15 @@ namespace FTLib
         { 
             // The read runs on a thread-pool thread so the GUI stays responsive. A new reader is
             // made per call so no reader state is shared.
+            FTCircuit circuit = null;
             await Task.Run(() =>
             {
-                FTLib.XMLInOut reader = new XMLInOut();
+                FTLib.XMLInOut reader = new XMLInOut(_f12fb_);
 
-                reader.Import_FT2(_f1c73_, _f12fb_, tmp_circ);
+                circuit = reader.Import_FT2(_f1c73_, null);
             });
             
-            // The result is taken from the first view of _f12fb_, so the read must leave at least
-            // one view there.
-            return _f12fb_.views[0]._f4d66_;
+            return circuit;
         }
 
         public FTCircuit Import_FT2(string filename, string _f1c73_, Dictionary<string, FTCircuit> sym_lib_graphics)

@@ -356,8 +356,8 @@ namespace FTLib
                                             }
                                             else if (input.Name == _f461a_)
                                             {
-                                                page_division_data.columns = GetEnumAttr(XMLATT_COLUMNS, page_division_data.columns);
-                                                page_division_data.rows = GetEnumAttr(XMLATT_ROWS, page_division_data.rows);
+                                                page_division_data.columns = ReadIntegerAttribute(XMLATT_COLUMNS, page_division_data.columns);
+                                                page_division_data.rows = ReadIntegerAttribute(XMLATT_ROWS, page_division_data.rows);
 
                                                 // Inheriting from the library wins over inheriting
                                                 // from current paths when both flags are set; with
@@ -373,7 +373,7 @@ namespace FTLib
                                                     page_division_data.source = PageDivisionData.DivisionSource.CurrentPaths;
                                                 }
 
-                                                page_division_data.show_labels = GetAttr(XMLATT_SHOW_LABELS, page_division_data.show_labels);
+                                                page_division_data.show_labels = ReadBoolAttribute(XMLATT_SHOW_LABELS, page_division_data.show_labels);
 
                                                 if (!input.IsEmptyElement)
                                                 {
@@ -885,15 +885,15 @@ namespace FTLib
 																		FTKB.FTClass.FTParameter param = line._f3406_._f1607_(param_name);
 																		if (param != null)
 																		{
-																			string variable = ReadString(_f4686_, null);
+																			string variable = ReadString(_f4584_, null);
 																			if (!String.IsNullOrWhiteSpace(variable))
 																			{
-																				param.variable = variable;
-																				param.variable_min = ReadDoubleAttribute(XMLATT_VARIABLE_MIN, double.NaN);
-																				param.variable_max = ReadDoubleAttribute(XMLATT_VARIABLE_MAX, double.NaN);
+																				param._f161d_ = variable;
+																				param._f3ca8_ = ReadDoubleAttribute(_f45ea_, double.NaN);
+																				param._f3ca9_ = ReadDoubleAttribute(_f45eb_, double.NaN);
 																				// variable_type is 1 for an integer variable and 0
 																				// otherwise.
-																				param.variable_type = ReadBoolAttribute(XMLATT_VARIABLE_INTEGER, false) ? 1 : 0;
+																				param._f3ca7_ = ReadBoolAttribute(_f46f1_, false) ? 1 : 0;
 																			}
 
 																			string formula = ReadString(_f4539_, null);
@@ -902,9 +902,8 @@ namespace FTLib
 																				param.formula = formula;
 																			}
 
-																			// The file stores editable, so read_only is its
-																			// negation and defaults to false.
-																			param.read_only = !ReadBoolAttribute(_f462e_, true);
+																			// The file stores editable, which defaults to true.
+																			param.Editable = ReadBoolAttribute(_f462e_, true);
 
 																			string unit = ReadString(_f4685_, "");
 																			if (param is FTKB.FTClass.FTParameterReal)
@@ -1478,7 +1477,7 @@ namespace FTLib
                                 try
                                 {
                                     comp_add.GraphProps.text_box.references =
-                                        new string[] { o.comp.designation + FTConst.LABEL_SUFFIX };
+                                        new string[] { o.comp.designation + FTConst.DotObjectID };
                                     comp_add.GraphProps.text_box.attributeIds = new long[] { o.comp.ID };
                                 }
                                 catch
@@ -1509,7 +1508,7 @@ namespace FTLib
                                 // A connector label's reference combines component, connector and
                                 // suffix, so it needs con.component set by AssignOwners above.
                                 comp_add.GraphProps.text_box.references =
-                                    new string[] { s.con.component.designation + "." + s.con.designation + FTConst.LABEL_SUFFIX };
+                                    new string[] { s.con.component.designation + "." + s.con.designation + FTConst.DotObjectID };
                                 comp_add.GraphProps.text_box.attributeIds = new long[] { s.con.ID };
                             }
                             catch
@@ -1558,7 +1557,7 @@ namespace FTLib
                                 try
                                 {
                                     comp_add.GraphProps.text_box.references =
-                                        new string[] { o.line.designation + FTConst.LABEL_SUFFIX };
+                                        new string[] { o.line.designation + FTConst.DotObjectID };
                                     comp_add.GraphProps.text_box.attributeIds = new long[] { o.line.ID };
                                 }
                                 catch
@@ -2757,7 +2756,7 @@ namespace FTLib
                                 {
                                     comp.IsSymbolGroup = false;
                                     comp.UserAttributes = null;
-                                    comp.DKI.parameters = null;
+                                    comp.DKI._f3914_ = null;
 
                                     break;
                                 }

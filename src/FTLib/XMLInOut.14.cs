@@ -864,7 +864,7 @@ namespace FTLib
 		                                    string
 			                                    fnm = ct._f2d86_ + "_" + ct.description;
 		                                    if (!string.IsNullOrEmpty(fnm))
-			                                    ct.file_name = FTCircuit._f2d47_(fnm);
+			                                    ct.file_name = FTCircuit.MakeFileName(fnm);
 	                                    }
 									}
                                     catch { }

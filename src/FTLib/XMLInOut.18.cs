@@ -167,17 +167,18 @@ namespace FTLib
                 output.WriteEndElement();
 #endregion
 
-                // The knowledge-base element is needed whenever the selection is not Default or
+                // The knowledge-base element is needed whenever the list mode is not ListAll or
                 // any attributes are listed. Once the element is written, _f465f_ is always
-                // present inside it, and Default falls through to the _f4662_ value.
-                if (get_data.kb_select != FTCircuit.EnvelopeData.KnowledgeBaseSelect.Default || get_data.SelectedAttribCount() > 0)
+                // present inside it; ListAll is written as _f4660_, which the reader (_f48b7_)
+                // takes back as ListAll.
+                if (get_data.list_mode != FTCircuit.SelectedAttribsList.ListMode.ListAll || get_data.SelectedAttribCount() > 0)
                 {
                     WriteStartElem(_f45df_);
-                    if (get_data.kb_select == FTCircuit.EnvelopeData.KnowledgeBaseSelect.All)
+                    if (get_data.list_mode == FTCircuit.SelectedAttribsList.ListMode.ListAll)
                     {
                         WriteStringAttribute(_f465f_, _f4660_);
                     }
-                    else if (get_data.kb_select == FTCircuit.EnvelopeData.KnowledgeBaseSelect.ListSelectedAttribs)
+                    else if (get_data.list_mode == FTCircuit.SelectedAttribsList.ListMode.ListSelectedAttribs)
                     {
                         WriteStringAttribute(_f465f_, _f4661_);
                     }

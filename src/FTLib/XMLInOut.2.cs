@@ -558,11 +558,11 @@ namespace FTLib
             return true;
         }
 
-        private bool XMLWriteAttribute(string internal_name, FTCircuit._f2d0d_ flag) {
+        private bool XMLWriteAttribute(string internal_name, FTCircuit.ApplyScope flag) {
             try {
-                if (flag == FTCircuit._f2d0d_.All) {
+                if (flag == FTCircuit.ApplyScope.All) {
                     output.WriteAttributeString(internal_name, _f453a_);
-                } else if (flag == FTCircuit._f2d0d_.None) {
+                } else if (flag == FTCircuit.ApplyScope.None) {
                     output.WriteAttributeString(internal_name, _f4537_);
                 } else {
                     output.WriteAttributeString(internal_name, _f4538_);
@@ -588,11 +588,11 @@ namespace FTLib
             return true;
         }
 
-        private bool XMLWriteAttribute(string internal_name, FTCircuit._f2d10_ flag) {
+        private bool XMLWriteAttribute(string internal_name, FTCircuit.MasterDescription flag) {
             try {
-                if (flag == FTCircuit._f2d10_.Description) {
+                if (flag == FTCircuit.MasterDescription.Description) {
                     output.WriteAttributeString(internal_name, _f4612_);
-                } else if (flag == FTCircuit._f2d10_._e9e_) {
+                } else if (flag == FTCircuit.MasterDescription.LikeProduct) {
                     output.WriteAttributeString(internal_name, _f4539_);
                 } else {
                     output.WriteAttributeString(internal_name, _f4538_);

@@ -467,10 +467,10 @@ namespace FTLib
                             {
                                 WriteStartElem(_f461a_);
 
-                                if (circuit._f2e2e_.horizontal_labels != null)
-                                    XMLWriteAttribute(attr_horizontal, circuit._f2e2e_.horizontal_labels);
-                                if (circuit._f2e2e_.vertical_labels != null)
-                                    XMLWriteAttribute(attr_vertical, circuit._f2e2e_.vertical_labels);
+                                if (circuit._f2e2e_.ColumnLabels != null)
+                                    XMLWriteAttribute(attr_horizontal, circuit._f2e2e_.ColumnLabels);
+                                if (circuit._f2e2e_.RowLabels != null)
+                                    XMLWriteAttribute(attr_vertical, circuit._f2e2e_.RowLabels);
 
                                 if (circuit._f2e2e_.source == PageDivisionData.DivisionSource.Inherit)
                                     XMLWriteAttribute(_f4626_, true);

@@ -20,7 +20,7 @@ namespace FTLib
 	{
 		#region Knowledge base input
 		//==============================================================
-		private void Add_section( XmlReader input, FTKB.FTSection current_class, 
+		private void Add_section( XmlReader input, FTKB.FTClass current_class, 
 			Dictionary<string, Dictionary<string, int>> enumerations, Dictionary<string, Dictionary<string, int>> parent_enum_mapping,
 			Dictionary<string, Dictionary<string, string>> aliases )
 		{
@@ -46,7 +46,7 @@ namespace FTLib
 					int file_version = ReadIntegerAttribute(_f4597_, 100);
 
 					// find an existing section matching this format
-					FTKB.FTSection section_class = _f12fb_.getSectionFromType(section_type, current_class, file_version, true);
+					FTKB.FTClass section_class = _f12fb_.GetClass(section_type, current_class, file_version, true);
 
 					// The catalogue already holds a newer definition of this type, so this older
 					// one is dropped, children included, without advancing the reader.
@@ -317,7 +317,7 @@ namespace FTLib
 										// Stays null when the type is neither a base type nor a
 										// known enumeration, yet the attribute setters below still
 										// run with the parameter name.
-										FTKB.FTSection.FTParameterInfo parameter = null;
+										FTKB.FTClass.FTParameter parameter = null;
 										if (type_name == "Real")
 										{
 											if (has_default_value)
@@ -747,7 +747,7 @@ namespace FTLib
 					input = null;
 				}
 
-				if (_f12fb_.root.section_children.Count < 1)
+				if (_f12fb_.root.Children == null || _f12fb_.root.Children.Count < 1)
 				{
 					_f12fb_ = null;
 				}

@@ -732,7 +732,7 @@ namespace FTLib
         /// Matching ignores case. Only the all and none strings are recognised; any other present
         /// value, even an empty one, reads as Individual.
         /// </summary>
-        private FTCircuit.ExpandOptions ReadExpandOptions(string internal_name, FTCircuit.ExpandOptions default_value)
+        private FTCircuit.ApplyScope ReadExpandOptions(string internal_name, FTCircuit.ApplyScope default_value)
         {
             string value = input.GetAttribute(internal_name);
             if (value != null)
@@ -740,15 +740,15 @@ namespace FTLib
                 value = value.ToLower();
                 if (value == _f453a_)
                 {
-                    return FTCircuit.ExpandOptions.All;
+                    return FTCircuit.ApplyScope.All;
                 }
                 else if (value == _f4537_)
                 {
-                    return FTCircuit.ExpandOptions.None;
+                    return FTCircuit.ApplyScope.None;
                 }
                 else
                 {
-                    return FTCircuit.ExpandOptions.Individual;
+                    return FTCircuit.ApplyScope.Individual;
                 }
             }
             return default_value;
@@ -803,7 +803,7 @@ namespace FTLib
         /// <summary>
         /// Matching ignores case. Any present value other than the arc string reads as None.
         /// </summary>
-        private FTCircuit.CircuitConnectionStyle ReadCircuitConnectionStyle(string internal_name, FTCircuit.CircuitConnectionStyle default_value)
+        private FTCircuit._f2e38_ ReadCircuitConnectionStyle(string internal_name, FTCircuit._f2e38_ default_value)
         {
             string attribute = input.GetAttribute(internal_name);
             if (attribute != null)
@@ -811,11 +811,11 @@ namespace FTLib
                 attribute = attribute.ToLower();
                 if (attribute == _f455e_)
                 {
-                    return FTCircuit.CircuitConnectionStyle.Arc;
+                    return FTCircuit._f2e38_.Arc;
                 }
                 else
                 {
-                    return FTCircuit.CircuitConnectionStyle.None;
+                    return FTCircuit._f2e38_.None;
                 }
             }
             return default_value;

@@ -160,6 +160,12 @@ namespace FTLib
             return WriteStringAttribute(internal_name, value);
         }
 
+        /// <summary>A string list attribute, space-separated (the form ReadStringArray splits).</summary>
+        private bool XMLWriteAttribute(string internal_name, string[] value)
+        {
+            return WriteStringAttribute(internal_name, string.Join(" ", value));
+        }
+
         /// <summary>An enum attribute by its member name, the form GetEnumAttr reads back.</summary>
         private bool XMLWriteAttribute(string internal_name, System.Enum value)
         {
@@ -354,6 +360,42 @@ namespace FTLib
         }
 
         /// <summary>
+        /// The designations of an end-designation entry, one text-mapping element each (name = key,
+        /// value = designation), the form WriteStringTable uses.
+        /// </summary>
+        private void Ser_DeDic_EndDesignation(Dictionary<string, string> designations)
+        {
+            WriteStringTable(designations);
+        }
+
+        /// <summary>
+        /// One line-end style of a line list (XMLInOut.23 file_input / line_list_output): its
+        /// description and its pen; the defaults are the values file_input assumes for an omitted
+        /// attribute.
+        /// </summary>
+        public class end_point_val
+        {
+            public string description;
+            public LineStyle style = LineStyle.STY_STDLINE;
+            public double thickness = SharedResources.StandardLineWidth;
+            public LineEndCap start_cap = LineEndCap.CAP_NONE;
+            public LineEndCap end_cap = LineEndCap.CAP_NONE;
+            public System.Drawing.Color color = System.Drawing.Color.Black;
+            public System.Drawing.Color filling_color = System.Drawing.Color.Transparent;
+
+            public end_point_val(string description)
+            {
+                this.description = description;
+            }
+        }
+
+        /// <summary>A line of plain text written as the current element's content.</summary>
+        private void write_single_line_of_text(string text)
+        {
+            output.WriteString(text);
+        }
+
+        /// <summary>
         /// An enum attribute stored by its member name (case ignored); absent or unknown keeps the
         /// default.
         /// </summary>
@@ -422,9 +464,6 @@ namespace FTLib
         private const string XMLATT_X = "x";
         private const string XMLATT_Y = "y";
         private const string XMLATT_KEY = "key";
-        private const string XMLATT_VARIABLE_MIN = "variable-min";
-        private const string XMLATT_VARIABLE_MAX = "variable-max";
-        private const string XMLATT_VARIABLE_INTEGER = "variable-integer";
         private const string XMLATT_FLOW_DIRECTION = "flow-direction";
         private const string XMLATT_CROSSING = "crossing";
         private const string attr_author = "author";

@@ -597,5 +597,80 @@ namespace FTLib
             }
             catch { }
         }
+
+        // Value class token of a valve (the part after the tab in VALUECLASS, e.g. "C3P-S") -> template body name, one map
+        // per pin count (2, 3, 4, 5, 6, 8). This is product data of the valve templates and not in the first commit, so
+        // the maps are empty: _f3e40_ then finds no spool body and composes the valve without one.
+        private static readonly Dictionary<string, string> v2bodies = new Dictionary<string, string>();
+        private static readonly Dictionary<string, string> v3bodies = new Dictionary<string, string>();
+        private static readonly Dictionary<string, string> v4bodies = new Dictionary<string, string>();
+        private static readonly Dictionary<string, string> v5bodies = new Dictionary<string, string>();
+        private static readonly Dictionary<string, string> v6bodies = new Dictionary<string, string>();
+        private static readonly Dictionary<string, string> v8bodies = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The bodies of the valve template by name: each layer of the template wrapped in a one-layer component at
+        /// reference point 0,0 with the layer's own extent (as ComposeGraphics wraps the reference layers). The first
+        /// layer of a name wins.
+        /// </summary>
+        private static Dictionary<string, FTComponent> SetupTemplateComps(FTComponent template)
+        {
+            Dictionary<string, FTComponent> bodies = new Dictionary<string, FTComponent>();
+            if (template == null || template.GraphProps.Layers == null)
+                return bodies;
+            foreach (FTComponent.ComponentGraphics._c1a8_ layer in template.GraphProps.Layers)
+            {
+                if (layer == null || string.IsNullOrEmpty(layer.name) || bodies.ContainsKey(layer.name))
+                    continue;
+                FTComponent body = new FTComponent(FTObject.ObjectType.Component);
+                FTComponent.ComponentGraphics._c1a8_ body_layer = layer.Clone(true, true);
+                body_layer.reference_x = body_layer.reference_y = 0;
+                body.GraphProps.Layers = new FTComponent.ComponentGraphics._c1a8_[] { body_layer };
+                RectangleD extent = body_layer.GetRealExtent();
+                body.GraphProps.extent = new SizeD(extent.Width, extent.Height);
+                bodies.Add(layer.name, body);
+            }
+            return bodies;
+        }
+
+        /// <summary>
+        /// Binds the valve's connector con_ident (one the conversion took out of the old layers) into the layer made for
+        /// the body body_name, placed on the body's port of the connector's domain. Does nothing when the connector or
+        /// the body is missing.
+        /// </summary>
+        private static void _f3e59_(string con_ident, string body_name, Dictionary<string, FTConnector> cons,
+            Dictionary<string, FTComponent> bodies, FTComponent.ComponentGraphics._c1a8_ layer)
+        {
+            _f3e59_(con_ident, null, body_name, cons, bodies, layer);
+        }
+
+        /// <summary>
+        /// As above, placed on the body's port named port_ident (e.g. the solenoid port "Y1" of an actuator body), or on
+        /// its port of the connector's domain when port_ident is null or not found.
+        /// </summary>
+        private static void _f3e59_(string con_ident, string port_ident, string body_name, Dictionary<string, FTConnector> cons,
+            Dictionary<string, FTComponent> bodies, FTComponent.ComponentGraphics._c1a8_ layer)
+        {
+            FTConnector con;
+            FTComponent body;
+            if (layer == null || !cons.TryGetValue(con_ident, out con) || !bodies.TryGetValue(body_name, out body))
+                return;
+
+            FTComponent.ComponentGraphics._c1a8_ body_layer = body.GraphProps.Layers[0];
+            FTConnector port = null;
+            if (port_ident != null && body_layer._f36d1_ != null)
+                foreach (FTConnector c in body_layer._f36d1_)
+                    if (c._f2d74_ == port_ident) { port = c; break; }
+            if (port == null)
+                port = body_layer.FindConnector(con._f2836_);
+            if (port != null)
+                con.GraphProps._f3997_ = port.GraphProps._f3997_;
+
+            List<FTConnector> layer_cons = layer._f36d1_ != null ? new List<FTConnector>(layer._f36d1_) : new List<FTConnector>();
+            if (!layer_cons.Contains(con))
+                layer_cons.Add(con);
+            layer._f36d1_ = layer_cons.ToArray();
+            con.layer = layer;
+        }
     }
 }

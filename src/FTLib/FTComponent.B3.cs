@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+
+namespace FTLib
+{
+    // Members the valve composition (FTComponent.6 ComposeGraphics) uses and no piece of FTComponent holds under any name
+    // (lead's decision 02:34). Nothing reaches ComposeGraphics but FT._f3e40_ (_c222_.cs), which itself has no caller.
+    public partial class FTComponent : FTObject, System.Collections.IEnumerable
+    {
+        /// <summary>
+        /// Compose from the alternate reference bodies (SharedResources.DefaultComponent4) instead of the standard ones
+        /// (DefaultComponent3). Nothing sets it in the first commit.
+        /// </summary>
+        public bool useAlternateBodies = false;
+
+        // Which manual actuator bodies carry a detent and which spool side index each mechanical actuator body gives
+        // ("dirL"/"dirR") is product data of the valve templates, keyed by the template body's layer name; it is not in
+        // the first commit, so both tables are empty: no body has a detent, every index is 0.
+        private static readonly HashSet<string> detentBodies = new HashSet<string>();
+        private static readonly Dictionary<string, int> spoolSideIndexes = new Dictionary<string, int>();
+
+        /// <summary>
+        /// True when the selected manual actuator (a one-layer body of the reference set) has a detent; a detent on
+        /// either side removes both springs.
+        /// </summary>
+        private static bool HasDetent(FTComponent act_man)
+        {
+            string body = BodyName(act_man);
+            return body != null && detentBodies.Contains(body);
+        }
+
+        /// <summary>
+        /// Spool side index of the selected mechanical actuator (0 when there is none or the body is not listed).
+        /// </summary>
+        private static int GroupSpoolSideIndex(FTComponent act_mech)
+        {
+            string body = BodyName(act_mech);
+            int index;
+            return (body != null && spoolSideIndexes.TryGetValue(body, out index)) ? index : 0;
+        }
+
+        // The layer name of a one-layer body component (how the reference set names its bodies), or null.
+        private static string BodyName(FTComponent body)
+        {
+            if (body == null || body.GraphProps == null || body.GraphProps.Layers == null || body.GraphProps.Layers.Length == 0)
+                return null;
+            return body.GraphProps.Layers[0].name;
+        }
+    }
+}
