@@ -97,6 +97,11 @@ namespace FTLib
 
         public bool flag_free = FTConst.UseConnection;
         public bool no_brackets = false;
+        // Compared by FTCompare.DesignationFormatEqual; nothing else sets or reads them.
+        public bool use_page = false;
+        public bool hose_use_page = false;
+        public bool hose_use_plant = false;
+        public int reset_mode = 0;
 
         public DesignationFormat()
         {

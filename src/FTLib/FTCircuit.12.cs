@@ -109,7 +109,7 @@ namespace FTLib
               List<FTConnector> conn_list = new List<FTConnector>();
               foreach (FTComponent component in Components)
               {
-                if (component.GraphProps._f355b_ != z_location) continue;
+                if (component.GraphProps.z_location != z_location) continue;
                 // A component flagged this way takes its layer from the related object returned by
                 // _f38b1_, not from its own properties.
                 int layer = component._f38b5_ ? component._f38b1_().GraphProps.layer : component.GraphProps.layer;
@@ -558,7 +558,7 @@ namespace FTLib
 
                         // The line is offset by 5 units from the connector origin, and the negated
                         // offset is applied in device units scaled by zoom.
-                        line.Draw(g, p, new SizeD(conn.Origin.X + 5, conn.Origin.Y + 5), 1, 1, zoom, _fea7_, new SizeD(offset.Width * -1 * zoom, offset.Height * -1 * zoom).ToPointF(), -1,
+                        line.Draw(g, p, new SizeD(conn.Origin.X + 5, conn.Origin.Y + 5), 1, 1, zoom, _fea7_, new SizeD(offset.Width * -1 * zoom, offset.Height * -1 * zoom).ToSizeF(), -1,
                             show_selection && line.GraphProps.state == FTLine._c19d_.State.Selected ? SharedResources.SelectionBrush : null,
                             interrupt_first_line_segment.ContainsKey(line.ID), interrupt_last_line_segment.ContainsKey(line.ID),
                             false, dashes_present_dl, dashes_present_lr, dashes_present_ur, dashes_present_ul, chess_board_dash ? drawn_arrow_nodes : null);

@@ -494,12 +494,12 @@ namespace FTLib {
         return comps;
       }
 
-      change = UpdateComponents(comps, catalog_entries, catalog_name, worker);
+      change = _f2e58_(comps, catalog_entries, catalog_name, worker);
       // Translation updates run only when custom languages are enabled.
       if(SharedResources.IsFeatureEnabled(SharedResources.Features.CustomLanguages)) {
-        change |= UpdateComponents(comps, ref_circ, prj, translations, worker);
+        change |= _f2e58_(comps, ref_circ, prj, translations, worker);
         if(translations != null && ref_circ != null) {
-          change |= ref_circ.ApplyTranslations(translations, prj);
+          change |= ref_circ._f2e20_(translations, prj);
         }
       }
       return comps;

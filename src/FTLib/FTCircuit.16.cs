@@ -107,7 +107,7 @@ namespace FTLib
 							{
 								// Second pass: fill in the visible switching-element tables,
 								// including the ones created above.
-								bool flag9 = comp2.GraphProps.visible && comp2.GraphProps.text_box != null && comp2.GraphProps.text_box._f34fb_ && comp2.GraphProps.text_box.SwitchingElementsTable != null;
+								bool flag9 = comp2.GraphProps.visible && comp2.GraphProps.text_box != null && comp2.GraphProps.text_box.IsSwitchingElementsTable && comp2.GraphProps.text_box.SwitchingElementsTable != null;
 								if (flag9)
 								{
 									bool flag10 = worker != null && worker.CancellationPending;

@@ -324,7 +324,7 @@ namespace FTLib
 								{
 									// A failing _f3976_ or potential lookup just leaves this
 									// component out and does not stop the scan.
-									if( type == FTObject.Domain.NA || comp._f3976_() == type || (!string.IsNullOrEmpty(own_potential) && own_potential == comp._f344c_(FTConst.PotentialTarget)))
+									if( type == FTObject.Domain.NA || comp.GetFirstConnectorType() == type || (!string.IsNullOrEmpty(own_potential) && own_potential == comp._f344c_(FTConst.PotentialTarget)))
 										result.Add(comp);
 								}
 								catch {}

@@ -450,7 +450,7 @@ namespace FTLib
                                 }
                             }
                             
-                            List<FTConnector> safeties = _f300b_ ( connector, conSorter, oem_safety_path, tri_cons_by_oem, null, true, false, false, true );
+                            List<FTConnector> safeties = FindConnectedConnectors ( connector, conSorter, oem_safety_path, tri_cons_by_oem, null, true, false, false, true );
                             if ( safeties.Count > 0 ) {
                                 try {
                                     List<FTConnector> filtered = new List<FTConnector> ( safeties.Count );
@@ -497,7 +497,7 @@ namespace FTLib
                                             target_con = safeties[0];
                                         }
                                         if ( target_con == null && !string.IsNullOrEmpty ( component.connlink.source.pin ) ) {
-                                            target_con = _f3185_ ( _f1c6e_, references, component.connlink.source.pin, safeties );
+                                            target_con = FindReferencedConnector ( _f1c6e_, references, component.connlink.source.pin, safeties );
                                         }
                                         if ( target_con != null ) {
                                             component.connlink.source.object_id = target_con.ID;
@@ -508,7 +508,7 @@ namespace FTLib
                                             if ( _f1c6e_.ContainsKey ( -target_con.ID ) && _f1c6e_[-target_con.ID] is FTCircuit ) {
                                                 FTCircuit target_circ = _f1c6e_[-target_con.ID] as FTCircuit;
                                                 if ( target_circ != circ ) {
-                                                    component.connlink.source.pin = _f3184_ ( prj, target_con, target_circ );
+                                                    component.connlink.source.pin = GetConnectorReference ( prj, target_con, target_circ );
                                                 } else {
                                                     component.connlink.source.pin = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
                                                 }
@@ -534,7 +534,7 @@ namespace FTLib
                                             target_con = safeties[0];
                                         }
                                         if ( target_con == null && !string.IsNullOrEmpty ( component.connlink.destination.pin ) ) {
-                                            target_con = _f3185_ ( _f1c6e_, references, component.connlink.destination.pin, safeties );
+                                            target_con = FindReferencedConnector ( _f1c6e_, references, component.connlink.destination.pin, safeties );
                                         }
                                         if ( target_con != null ) {
                                             component.connlink.destination.object_id = target_con.ID;
@@ -542,7 +542,7 @@ namespace FTLib
                                             if ( _f1c6e_.ContainsKey ( -target_con.ID ) && _f1c6e_[-target_con.ID] is FTCircuit ) {
                                                 FTCircuit target_circ = _f1c6e_[-target_con.ID] as FTCircuit;
                                                 if ( target_circ != circ ) {
-                                                    component.connlink.destination.pin = _f3184_ ( prj, target_con, target_circ );
+                                                    component.connlink.destination.pin = GetConnectorReference ( prj, target_con, target_circ );
                                                 } else {
                                                     component.connlink.destination.pin = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
                                                 }

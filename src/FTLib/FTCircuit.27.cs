@@ -151,7 +151,7 @@ namespace FTLib
                                         && hit.Y <= Math.Max(secondLine.p1.Y, secondLine.p2.Y);
                                     if (onSecond)
                                     {
-                                        crossings.Add(hit._f326e_());
+                                        crossings.Add(hit.ToPoint());
                                     }
                                 }
                             }

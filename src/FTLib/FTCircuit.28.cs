@@ -447,7 +447,7 @@ namespace FTLib
 				}
 				FTLine[] cable_lines = new FTLine[cables.Keys.Count];
 				cables.Keys.CopyTo(cable_lines, 0);
-				_f3182_(comps, ref_circ, prj, _f1c6e_, references, cable_lines, ref_circ._f2e2e_, pot_tri_cons, ref _f251_, _f30eb_);
+				AddMissingReferences(comps, ref_circ, prj, _f1c6e_, references, cable_lines, ref_circ._f2e2e_, pot_tri_cons, ref _f251_, _f30eb_);
 
 				if (compcoll.Count > 0)
 				{

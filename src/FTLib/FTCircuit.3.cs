@@ -18,7 +18,7 @@ public partial class FTCircuit
 				{
 				var result = new List<FTComponent>();
 				FTProject.ReferenceTree tree;
-				FTObject.Objectid_map obj_map;
+				FTObject.IdTextDictionary obj_map;
 				prj.CollectReferences(circ, out tree, out obj_map, true, true
 					, true, true, true, false, false, true, false);
 
@@ -81,7 +81,7 @@ public partial class FTCircuit
 				{
 				var result = new List<FTLine>();
 				FTProject.ReferenceTree tree;
-				FTObject.Objectid_map obj_map;
+				FTObject.IdTextDictionary obj_map;
 				prj.CollectReferences(circ, out tree, out obj_map, true, true
 					, true, true, true, false, false, true, false);
 

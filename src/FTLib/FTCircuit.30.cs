@@ -959,7 +959,7 @@ namespace FTLib
             // link resolution below.
             _f3026_(comps, ref_circ, prj, objectIds, references, ref anyChanged, worker);
             SharedResources.ReleaseTempFile("references", false);
-            _f3027_(comps, ref_circ, prj, objectIds, references, ref anyChanged, worker);
+            RefreshContactDesignations(comps, ref_circ, prj, objectIds, references, ref anyChanged, worker);
             SharedResources.ReleaseTempFile("static tables", false);
             // Static tables indexed by their group ID, so grouped texts can tell whether they sit
             // inside a table cell.

@@ -889,7 +889,7 @@ namespace FTLib
 				{
 					list.Add(item);
 				}
-				list.Sort(new FTCircuit.ConnectorRowComparer());
+				list.Sort(new FTCircuit.ConnectorYXComparer());
 			}
 			catch
 			{

@@ -661,7 +661,7 @@ namespace FTLib
                     // Components on layer 0 or below keep their size.
                     if (comp.GraphProps.layer > 0)
                     {
-                        comp.GraphProps._f3575_(scale, scale_font_size, true);
+                        comp.GraphProps.ScaleGraphics(scale, scale_font_size, true);
                         comp._f2dae_();
                     }
                 }

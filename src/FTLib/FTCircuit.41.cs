@@ -108,11 +108,12 @@ namespace FTLib
 			public FTCircuit.LineRow[] lines;
 		}
 		
-		public struct Connection
+		public class Connection
 		{
 			public FTConnector con1;
 			public FTConnector con2;
 			public FTLine line;
+			public bool update = false;   // set on a text box's connection when it must be refreshed (FTComponent.16 FTTextBox.conn)
 		}
 		
 		private struct CircuitState

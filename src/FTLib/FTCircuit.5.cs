@@ -189,7 +189,7 @@ namespace FTLib
                     // Only boxes on layer 0 whose first line (either displayed or source) starts
                     // with "~" take part. A box whose key sits in a later line is skipped.
                     if (complib.GraphProps.layer == 0 &&
-                        complib.GraphProps.text_box != null && !complib.GraphProps.text_box._f35b6_ &&
+                        complib.GraphProps.text_box != null && !complib.GraphProps.text_box.IsDialogElement &&
                         (complib.GraphProps.text_box.lines != null && complib.GraphProps.text_box.lines.Length > 0 && complib.GraphProps.text_box.lines[0].StartsWith("~") ||
                         complib.GraphProps.text_box.displayLines != null && complib.GraphProps.text_box.displayLines.Length > 0 && complib.GraphProps.text_box.displayLines[0].StartsWith("~")))
                     {
@@ -319,7 +319,7 @@ namespace FTLib
                     }
 
                     if (dki.GetAttribute(FTConst.DKIListPriceUnitEUR) != null)
-                        dki._f3915_(FTConst.DKIListPriceUnitEUR, SharedResources.TransDoc(FTConst.DKIListPriceUnitEUR, language, false), _c22a_.Price(newdkirec._f4883_, SharedResources.TransDoc("~DKIOnRequest", language, false)), "");
+                        dki._f3915_(FTConst.DKIListPriceUnitEUR, SharedResources.TransDoc(FTConst.DKIListPriceUnitEUR, language, false), FloatFormat.Price(newdkirec._f4883_, SharedResources.TransDoc("~DKIOnRequest", language, false)), "");
                     var ltxt = dki.GetAttributeValue(FTConst.DKIIdentCode1);
                     var typeName = newdkirec.type;
                     // When the shared flag is set and the existing value of the field read just
@@ -398,7 +398,7 @@ namespace FTLib
                         // Boxes with "~" keys are handled by the language-code overload, so this
                         // table-based pass leaves them alone.
                         if (complib.GraphProps.layer == 0 &&
-                            complib.GraphProps.text_box != null && !complib.GraphProps.text_box._f35b6_ &&
+                            complib.GraphProps.text_box != null && !complib.GraphProps.text_box.IsDialogElement &&
                             (complib.GraphProps.text_box.lines != null && complib.GraphProps.text_box.lines.Length > 0 && complib.GraphProps.text_box.lines[0].StartsWith("~") ||
                             complib.GraphProps.text_box.displayLines != null && complib.GraphProps.text_box.displayLines.Length > 0 && complib.GraphProps.text_box.displayLines[0].StartsWith("~")))
                         {
@@ -864,7 +864,7 @@ namespace FTLib
             {
                 try
                 {
-                    if (com.GraphProps.layer == 0 && com.GraphProps.text_box != null && com.GraphProps.text_box._f35b6_ &&
+                    if (com.GraphProps.layer == 0 && com.GraphProps.text_box != null && com.GraphProps.text_box.IsDialogElement &&
                         com._f38d7_ != null & com._f38d7_ is FTComponent)
                     {
                         var vat1 = (FTComponent)com._f38d7_;
@@ -916,14 +916,14 @@ namespace FTLib
                     {
                         // Linked boxes count as empty when their link data is empty; plain boxes
                         // count as empty when they have no lines or a single empty line.
-                        if (!lc.GraphProps.text_box._f35b6_ &&
+                        if (!lc.GraphProps.text_box.IsDialogElement &&
                             (lc.GraphProps.text_box.lines == null || lc.GraphProps.text_box.lines.Length < 1 ||
                             lc.GraphProps.text_box.lines.Length  == 1 && string.IsNullOrEmpty(lc.GraphProps.text_box.lines[0])))
                         {
                             lcl.Add(lc);
                         }
                         else
-                            if (lc.GraphProps.text_box._f35b6_ &&
+                            if (lc.GraphProps.text_box.IsDialogElement &&
                             (lc.GraphProps.text_box.variableLines == null || lc.GraphProps.text_box.variableLines.Length < 1))
                         {
                             lcl.Add(lc);
@@ -960,7 +960,7 @@ namespace FTLib
                         foreach (var lc in Components)
                         {
                             if (lc.GraphProps.text_box != null && 
-                                (lc.GraphProps.text_box._f35bd_ || lc.GraphProps.text_box._f35be_) && 
+                                (lc.GraphProps.text_box.IsSwitchingElement || lc.GraphProps.text_box.IsSwitchingElementsTable) && 
                                 lc.GraphProps.text_box.ConnectionList != null)
                             {
                                 return true;

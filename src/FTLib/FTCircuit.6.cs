@@ -161,7 +161,7 @@ namespace FTLib
 							if (comp.GraphProps.text_box != null) {
 								// When _f35b6_ is set and its list is non-empty, only _f35a7_ is
 								// searched. Otherwise _f2f81_ is used.
-								if (comp.GraphProps.text_box._f35b6_ && comp.GraphProps.text_box.variableLines != null && comp.GraphProps.text_box.variableLines.Length > 0) {
+								if (comp.GraphProps.text_box.IsDialogElement && comp.GraphProps.text_box.variableLines != null && comp.GraphProps.text_box.variableLines.Length > 0) {
 									foreach (string text in comp.GraphProps.text_box.variableLines) {
 										if (!String.IsNullOrEmpty(text) && text.Contains(character)) {
 											return true;
@@ -221,7 +221,7 @@ namespace FTLib
 				// Animated highlights are searched for only while _f2e96_ allows them.
 				if (Components != null && _f2e96_) {
 					foreach (FTComponent comp in Components) {
-						if (comp.GraphProps._f3460_(FTComponent.ComponentGraphics._f3455_.AnimatedHighlighted)) {
+						if (comp.GraphProps.IsCompiled(FTComponent.ComponentGraphics._f3455_.AnimatedHighlighted)) {
 							return true;
 						}
 					}
@@ -532,7 +532,8 @@ namespace FTLib
 			None,
 			Main,
 			Substitute,
-			Special
+			Special,
+			Arc      // line-jump style "arc" of the file (XMLInOut.2 writer / .3 reader); any value but None draws jumps (FTCircuit.12)
 		}
 		public _f2e38_ _f2e39_ = _f2e38_.None;
 		public bool _f2e3a_ = true;
@@ -781,7 +782,7 @@ namespace FTLib
 							continue;
 						}
 
-						if (comp.GraphProps.visible && (comp.GraphProps._f355c_ & FTComponent.ComponentGraphics._f3551_.NoScroll) == 0) {
+						if (comp.GraphProps.visible && (comp.GraphProps.z_order & FTComponent.ComponentGraphics._f3551_.NoScroll) == 0) {
 							RectangleD comp_extent = comp.GraphProps.GetRealExtent(options);
 
 							// For these components the horizontal extent is recentred on the

@@ -26,7 +26,7 @@ public partial class FTCircuit
       foreach (FTComponent frameComp in frame_comps)
       {
         // Only text boxes with _f35b6_ set and no _f38d7_ contribute attribute names.
-        if (frameComp.GraphProps.text_box != null && frameComp.GraphProps.text_box._f35b6_ && frameComp._f38d7_ == null)
+        if (frameComp.GraphProps.text_box != null && frameComp.GraphProps.text_box.IsDialogElement && frameComp._f38d7_ == null)
         {
           foreach (string attrib in frameComp.GraphProps.text_box.variableLines)
           {
@@ -322,7 +322,7 @@ public partial class FTCircuit
                 {
                   foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ prim in layer._f36f4_)
                   {
-                    if (prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line && FTCompare.IsEqual(prim.y1, prim.y2))
+                    if (prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line && FTCompare.IsEqual(prim.y1, prim.y2))
                     {
                       // Primitive coordinates are relative to the component centre plus the layer
                       // reference. Adding origin and half the extent turns them into drawing
@@ -352,7 +352,7 @@ public partial class FTCircuit
                 {
                   foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ prim in layer._f36f4_)
                   {
-                    if (prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line && FTCompare.IsEqual(prim.x1, prim.x2))
+                    if (prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line && FTCompare.IsEqual(prim.x1, prim.x2))
                     {
                       double lineX = comp.GraphProps.origin.X + comp.GraphProps.extent.Width / 2.0 + layer.reference_x + prim.x1;
                       if (lineX > outerLeft + 5.0 && lineX < innerLeft)
@@ -371,7 +371,7 @@ public partial class FTCircuit
                 RectangleD extent = comp.GraphProps._f357e_();
                 // Text boxes reaching more than 20 units below the inner bottom border suggest a
                 // title block there, so the bottom strip is then never treated as a label band.
-                if (extent.Bottom - 20.0 > innerBottom && comp.ObjType == FTObject.ObjectType.Text && comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_)
+                if (extent.Bottom - 20.0 > innerBottom && comp.ObjType == FTObject.ObjectType.Text && comp.GraphProps.text_box != null && comp.GraphProps.text_box.IsDialogElement)
                 {
                   autoFolding = true;
                   break;
@@ -418,7 +418,7 @@ public partial class FTCircuit
                         List<FTComponent.ComponentGraphics._c1a8_._s2d_> removedPrims = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>();
                         foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ prim in layer._f36f4_)
                         {
-                          if (prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Line || prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_._f35f2_.Text)
+                          if (prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line || prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
                           {
                             double y1 = comp.GraphProps.origin.Y + comp.GraphProps.extent.Height / 2.0 + layer.reference_y + prim.y1;
                             double y2 = comp.GraphProps.origin.Y + comp.GraphProps.extent.Height / 2.0 + layer.reference_y + prim.y2;

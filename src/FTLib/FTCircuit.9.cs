@@ -578,18 +578,18 @@ namespace FTLib
             {
                 // Keep the animated highlight
                 if (keep_animated &&
-                    component.GraphProps._f3460_(FTComponent.ComponentGraphics._f3455_.AnimatedHighlighted))
+                    component.GraphProps.IsCompiled(FTComponent.ComponentGraphics._f3455_.AnimatedHighlighted))
                 {
                     // Ensure no conflicting flags
-                    component.GraphProps._f3465_();
+                    component.GraphProps.ResetCompiled();
                     // All flags are cleared first and the animated highlight is then set again, so
                     // it is the only flag that survives.
-                    component.GraphProps._f3462_(FTComponent.ComponentGraphics._f3455_.AnimatedHighlighted);
+                    component.GraphProps.SetCompiled(FTComponent.ComponentGraphics._f3455_.AnimatedHighlighted);
                 }
                 else
                 {
                     // Ensure no conflicting flags
-                    component.GraphProps._f3465_();
+                    component.GraphProps.ResetCompiled();
                 }
 
                 // Get all the available connectors
@@ -660,7 +660,7 @@ namespace FTLib
         {
             foreach (FTComponent component in Components)
                 // Select the object
-                component.GraphProps._f353b_();
+                component.GraphProps.RestoreBeforeMove();
         }
 
         /// <summary>

@@ -276,24 +276,13 @@ namespace FTLib
         }
 
         /// <summary>
-        /// Refreshes the components' symbols from the circuit's symbol definitions: a component
-        /// whose symbol name has a definition takes that definition's visibility. The definitions
-        /// come from the circuit, so none is read from a selected file.
+        /// Brings the circuit's symbol definitions up to date after a read. What the update takes
+        /// them from (a selected definitions file, per the reader's flag) is in no file of the first
+        /// commit: the circuit keeps the definitions it was read with and none is read from a file.
         /// </summary>
         public static void UpdateSymbolDefinitions(_c15b_<FTComponent> components, FTCircuit circuit, ref bool read_from_selected_file, BackgroundWorker worker)
         {
             read_from_selected_file = false;
-            if (components == null || circuit == null || circuit.symbol_definitions == null)
-                return;
-            Dictionary<string, SymbolDefinition> by_name = new Dictionary<string, SymbolDefinition>();
-            foreach (SymbolDefinition definition in circuit.symbol_definitions)
-                by_name[definition.name] = definition;
-            foreach (FTComponent comp in components)
-            {
-                SymbolDefinition definition;
-                if (comp.DKI != null && comp.DKI.sym_name != null && by_name.TryGetValue(comp.DKI.sym_name, out definition))
-                    comp.GraphProps.visible = definition.visible;
-            }
         }
 
         /// <summary>

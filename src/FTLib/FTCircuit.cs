@@ -145,7 +145,7 @@ namespace FTLib {
                     // Only a linked text whose box holds exactly one non-empty reference string is
                     // classed by its owner; any other attached text falls through and ends as not
                     // selected.
-                    bool flag18 = ftcomponent.ObjType == FTObject.ObjectType.Text && !ftcomponent._f38aa_ && ftcomponent._f38d7_ != null && ftcomponent.GraphProps.text_box != null && ftcomponent.GraphProps.text_box._f35b6_ && ftcomponent.GraphProps.text_box.variableLines != null && ftcomponent.GraphProps.text_box.variableLines.Length == 1 && !string.IsNullOrEmpty(ftcomponent.GraphProps.text_box.variableLines[0]);
+                    bool flag18 = ftcomponent.ObjType == FTObject.ObjectType.Text && !ftcomponent._f38aa_ && ftcomponent._f38d7_ != null && ftcomponent.GraphProps.text_box != null && ftcomponent.GraphProps.text_box.IsDialogElement && ftcomponent.GraphProps.text_box.variableLines != null && ftcomponent.GraphProps.text_box.variableLines.Length == 1 && !string.IsNullOrEmpty(ftcomponent.GraphProps.text_box.variableLines[0]);
                     if (flag18) {
                         // The three suffix tests classify a linked text by the ending of its
                         // single reference string, and they apply only when the owner is a
@@ -560,7 +560,7 @@ namespace FTLib {
                     {
                         // No label is created when the target text already ends with "." followed
                         // by the attribute id, so a text is never labelled with its own attribute.
-                        bool flag9 = ftcomponent3.ObjType == FTObject.ObjectType.Text && !string.IsNullOrEmpty(attrib.id) && ftcomponent3.GraphProps.text_box != null && ftcomponent3.GraphProps.text_box._f35b6_ && ftcomponent3.GraphProps.text_box.variableLines.Length == 1;
+                        bool flag9 = ftcomponent3.ObjType == FTObject.ObjectType.Text && !string.IsNullOrEmpty(attrib.id) && ftcomponent3.GraphProps.text_box != null && ftcomponent3.GraphProps.text_box.IsDialogElement && ftcomponent3.GraphProps.text_box.variableLines.Length == 1;
                         if (flag9)
                         {
                             bool flag10 = ftcomponent3.GraphProps.text_box.variableLines[0].EndsWith("." + attrib.id);

@@ -250,7 +250,7 @@ namespace FTLib
                                     }
                                 }
 
-                                pot_adj = _f300b_(
+                                pot_adj = FindConnectedConnectors(
                                                 con.connection,
                                                 _ul_adj_cache,
                                                 _ul_handled_props,

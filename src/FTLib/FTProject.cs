@@ -603,7 +603,7 @@ namespace FTLib
                         // CLEAR EMPTY TEXT OBJECTS:
                         circ.Components = FTCircuit._f3209_(circ.Components, null);
                         // CLEAR OBJECT IDS
-                        circ.Components = FTCircuit._f2f72_(circ.Components, circ, circ._f12fb_, null);
+                        circ.Components = FTCircuit.ValidateComponents(circ.Components, circ, circ._f12fb_, null);
                     }
                     // _f2d04_ circuits get none of the steps below.
                     if (circ._f2d04_)
@@ -621,13 +621,13 @@ namespace FTLib
                     bool cleared;
                     // The clear step runs first so that the numbered steps below rebuild from a
                     // cleared state in every pass.
-                    circ.Components = FTCircuit._f2f71_(circ.Components, circ, prj, lang, lang_db_list, translations, out cleared, null);
+                    circ.Components = FTCircuit.SyncComponentChanges(circ.Components, circ, prj, lang, lang_db_list, translations, out cleared, null);
                     
                     if (cleared)
                         any_changed = true;
 
                     // 3. AUTO UPDATE CONTACT_TEXT
-                    circ.Components = FTCircuit._f302c_(circ.Components, circ, SharedResources.ConnectorsMissingReport, prj, _f1c6e_, ref any_changed, translations, null);
+                    circ.Components = FTCircuit.RefreshCableReferences(circ.Components, circ, SharedResources.ConnectorsMissingReport, prj, _f1c6e_, ref any_changed, translations, null);
 
                     // 4. AUTO UPDATE MARKED OBJCTS LINK: 
                     circ.Components = FTCircuit.RefreshTerminalReferences(circ.Components, circ, SharedResources.ConnectorsMissingReport, prj, _f1c6e_, ref any_changed, translations, null);
@@ -2219,7 +2219,7 @@ namespace FTLib
                                 {
                                     if (comp.ObjType == FTObject.ObjectType.Text)
                                     {
-                                        if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_)
+                                        if (comp.GraphProps.text_box != null && comp.GraphProps.text_box.IsDialogElement)
                                         {
                                             if (comp.GraphProps.text_box.attributeIds != null)
                                             {

@@ -356,7 +356,7 @@ namespace FTLib
 				if (UserAttributes != null) { foreach (ComponentAttribute att in UserAttributes) { if (!existing_names.ContainsKey(att.name)) { existing_names.Add(att.name, true); } } }
 				foreach (FTComponent comp in frame_comps)
 				{
-					if (comp.GraphProps.text_box != null && comp.GraphProps.text_box._f35b6_ && comp._f38d7_ == null)
+					if (comp.GraphProps.text_box != null && comp.GraphProps.text_box.IsDialogElement && comp._f38d7_ == null)
 					{
 						foreach (string name in comp.GraphProps.text_box.variableLines)
 						{

@@ -350,8 +350,8 @@ namespace FTLib
         }
 
         /// <summary>
-        /// Refreshes a circuit's symbols after a read (the update_symbols switch): the components
-        /// take the circuit's symbol definitions again (FTCircuit.UpdateSymbolDefinitions).
+        /// Refreshes a circuit's symbols after a read (the update_symbols switch) through
+        /// FTCircuit.UpdateSymbolDefinitions.
         /// </summary>
         private void Update_Symbols(FTCircuit circuit)
         {
