@@ -54,8 +54,8 @@ namespace FTLib {
             if(!string.IsNullOrWhiteSpace(text[i])) {      // TSearch
               string match_str = text[i];
               bool value_found = false;
-              if(comp.LinkedObject != null && comp.LinkedObject is FTComponent) {
-                FTComponent other_comp = (FTComponent)comp.LinkedObject;
+              if(comp._f38d7_ != null && comp._f38d7_ is FTComponent) {
+                FTComponent other_comp = (FTComponent)comp._f38d7_;
                 // A linked designation is built with the title of the parent component's circuit
                 // when there is one, not the circuit passed in.
                 if(match_str.EndsWith(FTConst.DotObjectID)) {
@@ -73,7 +73,7 @@ namespace FTLib {
                   ids[i] = other_comp.ID;
                   value_found = true;
                 } else {
-                  foreach(FTComponent.ComponentAttribute attr in other_comp.Attributes) {
+                  foreach(FTComponent.ComponentAttribute attr in other_comp._f344f_) {
                     if(match_str.EndsWith("." + attr.name) || (!string.IsNullOrWhiteSpace(attr.id) && match_str.EndsWith("." + attr.id))) {
                       // The linked attribute is used if it has a value, or if the references know
                       // nothing of this token. Otherwise the token falls through to the reference
@@ -88,8 +88,8 @@ namespace FTLib {
                     }
                   }
                 }
-              } else if(comp.LinkedObject != null && comp.LinkedObject is FTConnector) {
-                FTConnector conn = (FTConnector)comp.LinkedObject;
+              } else if(comp._f38d7_ != null && comp._f38d7_ is FTConnector) {
+                FTConnector conn = (FTConnector)comp._f38d7_;
                 if(conn.component != null) {
                   if(match_str.EndsWith(FTConst.DotObjectID)) {
                     result[i] = conn.FullDesignation;
@@ -97,8 +97,8 @@ namespace FTLib {
                     value_found = true;
                   }
                 }
-              } else if(comp.LinkedObject != null && comp.LinkedObject is FTLine) {
-                FTLine other_line = (FTLine)comp.LinkedObject;
+              } else if(comp._f38d7_ != null && comp._f38d7_ is FTLine) {
+                FTLine other_line = (FTLine)comp._f38d7_;
                 if(match_str.EndsWith(FTConst.DotObjectID)) {
                   if(other_line.DesignationSettings != null && other_line.DesignationSettings.AutoDesignation) {
                     result[i] = other_line.ComputeDesignation(format, designationPart1, designationPart2, designationPart3, circuitTitle);
@@ -108,7 +108,7 @@ namespace FTLib {
                   ids[i] = other_line.ID;
                   value_found = true;
                 } else {
-                  foreach(FTComponent.ComponentAttribute attr in other_line.Attributes) {
+                  foreach(FTComponent.ComponentAttribute attr in other_line._f344f_) {
                     if(match_str.EndsWith("." + attr.name) || (!string.IsNullOrWhiteSpace(attr.id) && match_str.EndsWith("." + attr.id))) {
                       if(attr.value != null && attr.value.Length > 0 || references.GetValue(match_str) == null) {
                         result[i] = attr.value;
@@ -127,9 +127,9 @@ namespace FTLib {
                 result[i] = "";
                 string[][] match_pairs;
                 if(prefix != null && match_str.StartsWith(prefix))
-                  match_pairs= FTComponent.ComponentGraphics.FTTextBox.SplitTokens(match_str, '\0');
+                  match_pairs= FTComponent.ComponentGraphics.FTTextBox.SplitOnCharQuoted(match_str, '\0');
                 else
-                  match_pairs = FTComponent.ComponentGraphics.FTTextBox.SplitTokens(match_str, separator);
+                  match_pairs = FTComponent.ComponentGraphics.FTTextBox.SplitOnCharQuoted(match_str, separator);
                 // Each token is [text before, key, text after]. The text around the key is kept in
                 // the result whether or not the key resolves.
                 foreach(string[] token in match_pairs) {
@@ -169,7 +169,7 @@ namespace FTLib {
                   }
 
                   if(!value_found) {
-                    foreach(FTComponent.ComponentAttribute attr in comp.Attributes) {
+                    foreach(FTComponent.ComponentAttribute attr in comp._f344f_) {
                       // Matches the component's own attributes by name, by id when the key starts
                       // with "~", or by id after dropping the dot of ".~".
                       if((attr.name == match_str) || (match_str.StartsWith("~") && attr.id == match_str) || (match_str.StartsWith(".~") && attr.id == match_str.Substring(1))) {

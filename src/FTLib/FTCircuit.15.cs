@@ -170,7 +170,7 @@ namespace FTLib
 							HashSet<long> getAttributeValueSharedVisitedCircuitIds = new HashSet<long>();
 							bool restart = false;
 							foreach (FTCircuit circ in column_sources)
-								if (!_f2f64_(circ, index, names_index, element_table, elements, _f1860_, _f3e_, comp.GraphProps.text_box.PartsListSettings.show_first_column, comp.GraphProps.text_box.PartsListSettings.user_attribs_override_catalog_data, translations, true, excluded_columns, comp.GraphProps.text_box.PartsListSettings.auto_update, getAttributeValueSharedVisitedCircuitIds))
+								if (!AppendCircuitRows(circ, index, names_index, element_table, elements, _f1860_, _f3e_, comp.GraphProps.text_box.PartsListSettings.show_first_column, comp.GraphProps.text_box.PartsListSettings.user_attribs_override_catalog_data, translations, true, excluded_columns, comp.GraphProps.text_box.PartsListSettings.auto_update, getAttributeValueSharedVisitedCircuitIds))
 									if (merge_columns)
 									{
 										restart = true;

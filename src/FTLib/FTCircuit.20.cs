@@ -157,7 +157,7 @@ namespace FTLib {
                                     if (cable_comp != null && cable_comp.designation != null) {
                                         // Cable attributes keyed by id, or by name when id is
                                         // null; the first value for a key wins.
-                                        for (int k = 0; k < cable_comp._f344f_.Count; k++) {
+                                        for (int k = 0; k < cable_comp._f344f_.Length; k++) {
                                             if (cable_comp._f344f_[k].id != null) {
                                                 if (!dictionary.ContainsKey(cable_comp._f344f_[k].id)) {
                                                     dictionary.Add(cable_comp._f344f_[k].id, cable_comp._f344f_[k].value);
@@ -594,7 +594,7 @@ namespace FTLib {
                                         XMLInOut xml = new XMLInOut(null);
                                         xml._f475c_ = true;
                                         if (xml.open_stream(stream2)) {
-                                            temp_circ = xml.Import_FT2();
+                                            temp_circ = xml.Import_FT2(null, null);
                                         }
                                     }
                                 }

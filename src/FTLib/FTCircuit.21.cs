@@ -19,11 +19,11 @@ namespace FTLib
 
                 // Visited IDs stop cycles between link components. The loop ends when the current
                 // component is not a potential link or has been seen before.
-                while (comp.IsPotentialLink && !proc_comp.ContainsKey(comp.ID))
+                while (comp._f34ef_ && !proc_comp.ContainsKey(comp.ID))
                 {
                     proc_comp.Add(comp.ID, comp);
 
-                    string potential_name = comp.GetParameterValue(FTConst.PotentialName);
+                    string potential_name = comp._f344c_(FTConst.PotentialTarget);
                     if (!string.IsNullOrEmpty(potential_name))
                     {
                         // Only a potential shared by exactly two components is followed. Otherwise

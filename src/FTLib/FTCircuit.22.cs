@@ -145,7 +145,7 @@ namespace FTLib {
                                 attributes = new Dictionary<string, string>();
 
                                 if (line.designation != null) {
-                                    foreach (FTComponent.ComponentAttribute a in line.attributes) {
+                                    foreach (FTComponent.ComponentAttribute a in line._f344f_) {
                                         if (a.id != null) {
                                             if (!attributes.ContainsKey(a.id)) {
                                                 attributes.Add(a.id, a.value);
@@ -448,7 +448,7 @@ namespace FTLib {
                                         if (str.Contains("~") && !str.Contains("content=\"~")) {
                                             var match = System.Text.RegularExpressions.Regex.Match(str, @"(~\w*)");
                                             if (match.Success && match.Groups.Count > 1) {
-                                                var repl = SharedResources.ReplaceMacros(match.Groups[1].ToString(), tbl_inst_path, false);
+                                                var repl = SharedResources.TransDoc(match.Groups[1].ToString(), tbl_inst_path, false);
                                                 str = str.Replace(match.Groups[1].ToString(), repl);
 
                                                 // Span defaults are 1 by 1. They are read from the

@@ -34,7 +34,7 @@ namespace FTLib
 					{
 						// Angle codes 4, 6, 8 and 2 are sorted into ws, es, ss and ns. Connectors
 						// with any other angle are left out of the result.
-						int na = c.GetAngle();
+						int na = c._f39bc_();
 						if (na == 4)
 							ws.Add(c);
 						else if (na == 6)
@@ -46,7 +46,7 @@ namespace FTLib
 					}
 				}
 
-				switch (tri.GraphProps.tri_style)
+				switch (tri.GraphProps.tricon_style)
 				{
 					case FTComponent.ComponentGraphics.TriConStyle.SNW:
 					{
@@ -281,8 +281,8 @@ namespace FTLib
 				// A junction counts as a cluster to walk through when it is not a terminal, or
 				// when it is a terminal with a group name. Anything else ends the path, and its
 				// connector is reported at the else branch.
-				if (con.connection.component.obj_type == FTObject.ObjectType.Junction
-				    && (!con.connection.component.is_terminal || !string.IsNullOrEmpty(con.connection.component.GetProperty(FTConst.GroupName))))
+				if (con.connection.component.ObjType == FTObject.ObjectType.Junction
+				    && (!con.connection.component.is_terminal || !string.IsNullOrEmpty(con.connection.component.GetAttributeValue(FTConst.GroupName))))
 					galvanic_cluster = true;
 
 				if (galvanic_cluster)
@@ -290,16 +290,16 @@ namespace FTLib
 					FTComponent comp = con.connection.component;
 					// The cluster key includes the linked connectors, so the same junction reached
 					// with a different link set is walked again.
-					string key = BuildClusterKey(comp, comp.GetLinkedConnectors());
+					string key = BuildClusterKey(comp, comp.GetConnectedConnectors());
 
 					if (!visited_clusters.ContainsKey(key))
 					{
 						visited_clusters.Add(key, true);
 
-						List<FTConnector> links = comp.GetLinkedConnectors();
+						List<FTConnector> links = comp.GetConnectedConnectors();
 
 						bool triple = false;
-						if (consider_tri_con_directions && comp.is_tri_connector)
+						if (consider_tri_con_directions && comp._f3011_)
 						{
 							triple = true;
 							links = OrderTriConnectors(comp, con.connection, links);
@@ -330,7 +330,7 @@ namespace FTLib
 						{
 							try
 							{
-								string gname = con.connection.component.GetProperty(FTConst.GroupName);
+								string gname = con.connection.component.GetAttributeValue(FTConst.GroupName);
 								if (!string.IsNullOrEmpty(gname) && potentials.ContainsKey(gname))
 								{
 									List<FTComponent> gpotential = potentials[gname];
@@ -402,8 +402,8 @@ namespace FTLib
 			{
 				bool galvanic_cluster = false;
 
-				if (con.connection.component.obj_type == FTObject.ObjectType.Junction
-				    && (!con.connection.component.is_terminal || !string.IsNullOrEmpty(con.connection.component.GetProperty(FTConst.GroupName))))
+				if (con.connection.component.ObjType == FTObject.ObjectType.Junction
+				    && (!con.connection.component.is_terminal || !string.IsNullOrEmpty(con.connection.component.GetAttributeValue(FTConst.GroupName))))
 					galvanic_cluster = true;
 
 				if (galvanic_cluster)
@@ -415,10 +415,10 @@ namespace FTLib
 					{
 						visited_clusters.Add(comp.ID, true);
 
-						List<FTConnector> links = comp.GetLinkedConnectors();
+						List<FTConnector> links = comp.GetConnectedConnectors();
 
 						bool triple = false;
-						if (comp.is_tri_connector)
+						if (comp._f3011_)
 						{
 							triple = true;
 							links = OrderTriConnectors(comp, con.connection, links);
@@ -443,7 +443,7 @@ namespace FTLib
 						{
 							try
 							{
-								string gname = con.connection.component.GetProperty(FTConst.GroupName);
+								string gname = con.connection.component.GetAttributeValue(FTConst.GroupName);
 								if (!string.IsNullOrEmpty(gname) && potentials.ContainsKey(gname))
 								{
 									List<FTComponent> gpotential = potentials[gname];

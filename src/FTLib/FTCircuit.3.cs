@@ -108,7 +108,7 @@ public partial class FTCircuit
 
 	// returns linked connectors, usually a component has same
 	// connectors at both ends, thus both need to be linked (or unlinked)
-	public static FTConnector[] _f2d70_(FTComponent comp, FTConnector con, FTDomainTools._c307_ kb)
+	public static FTConnector[] _f2d70_(FTComponent comp, FTConnector con, FTDomainTools.ConnectivityRules kb)
 	{
 		// Checks both the given component and the connector's own component, so connectors at both
 		// ends are found together.
@@ -123,7 +123,7 @@ public partial class FTCircuit
 	{
 	}
 
-	public static FTConnector[] _f2d70_(FTComponent[] comps, long connectorId, FTDomainTools._c307_ kb)
+	public static FTConnector[] _f2d70_(FTComponent[] comps, long connectorId, FTDomainTools.ConnectivityRules kb)
 	{
 		try
 			{
@@ -139,9 +139,9 @@ public partial class FTCircuit
 				var buffer = conv._f4926_(comps, null);
 				buffer.Position = 0;
 
-				FTDomainTools._c308_ tools = new FTDomainTools._c308_();
+				FTDomainTools.CircuitChecker tools = new FTDomainTools.CircuitChecker();
 
-				if (tools.intitialize(buffer) == FTDomainTools._c308_.Error.Success)
+				if (tools.intitialize(buffer) == FTDomainTools.CircuitChecker.Error.Success)
 					{
 					long[] cs = tools._f540f_(connectorId, kb);
 
@@ -188,7 +188,7 @@ public partial class FTCircuit
 
 												var remap = SharedResources.PartNoRemapping[part_nr];
 
-												foreach (var pair in remap._f32ff_)
+												foreach (var pair in remap.Mappings)
 													{
 													if (pair.SymbolName == symbol_name && pair.ParentID.EndsWith(":" + fitt_connector_alias))
 														{
@@ -219,7 +219,7 @@ public partial class FTCircuit
 		return null;
 	}
 
-	public FTConnector[] _f2d70_(FTConnector con, FTDomainTools._c307_ kb)
+	public FTConnector[] _f2d70_(FTConnector con, FTDomainTools.ConnectivityRules kb)
 	{
 		try
 			{
@@ -253,7 +253,7 @@ public partial class FTCircuit
 
 			gen_cut.GraphProps._f36f8_(gz, 0);
 
-			gen_cut.GraphProps.extent = new Vector2(12.0, 24);
+			gen_cut.GraphProps.extent = new SizeD(12.0, 24);
 
 			// Only a rotation of exactly zero is treated as upright; any other rotation swaps the
 			// half extents. At x=100, y=50 the origin is (94, 38) upright or (88, 44) otherwise,
@@ -291,7 +291,7 @@ public partial class FTCircuit
 			con1.GraphProps._f3997_ = new PointD(0, -12);
 			con2.GraphProps._f3997_ = new PointD(0, 12);
 
-			con1.GraphProps.extent = con2.GraphProps.extent = new Vector2(10.0, 10);
+			con1.GraphProps.extent = con2.GraphProps.extent = new SizeD(10.0, 10);
 
 			return gen_cut;
 			}

@@ -325,7 +325,7 @@ namespace FTLib
                     // When the shared flag is set and the existing value of the field read just
                     // above is not empty, that value is kept as the type text instead of the
                     // parts-list type.
-                    dki._f3915_(FTConst.DKIType, SharedResources.TransDoc(FTConst.DKIType, language, false), SharedResources._f24f1_ && !string.IsNullOrEmpty(ltxt) ? ltxt : typeName, "");
+                    dki._f3915_(FTConst.DKIType, SharedResources.TransDoc(FTConst.DKIType, language, false), SharedResources.OptionFlag18 && !string.IsNullOrEmpty(ltxt) ? ltxt : typeName, "");
                     dki._f3915_(FTConst.DKIPackagingUnit, SharedResources.TransDoc(FTConst.DKIPackagingUnit, language, false), newdkirec._f4891_, "");
                     dki._f3915_(FTConst.DKIArticleDesignation, SharedResources.TransDoc(FTConst.DKIArticleDesignation, language, false), newdkirec._f1e95_, "");
                     dki._f3915_(FTConst.DKIOther, SharedResources.TransDoc(FTConst.DKIOther, language, false), newdkirec._f1e96_, "");

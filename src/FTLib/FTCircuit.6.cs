@@ -64,11 +64,11 @@ namespace FTLib
 			// The result is never below 2, even with no knowledge base or no matching definitions.
 			int res = 2;
 			try {
-				if (Components != null && kb != null && kb._f3d30_) {
+				if (Components != null && kb != null && kb.HasClasses) {
 					foreach (FTComponent comp in Components) {
 						FTKB.FTClass def = kb.GetClass(comp);
-						if (def != null && def._f3c20_ > res) {
-							res = def._f3c20_;
+						if (def != null && def.file_version > res) {
+							res = def.file_version;
 						}
 					}
 				}

@@ -524,7 +524,7 @@ namespace FTLib
             dummies.Add(dummy);
 
             // Let the closest function do the hit testing
-            bool result = this._f2ef0_(dummies, ref ident_width, ref ident_height, out left_callout, out right_callout,
+            bool result = this.FindConnectivity(dummies, ref ident_width, ref ident_height, out left_callout, out right_callout,
                 grid_spacing, detect_dist, out ends_out_of_alignment, onGridMode, parent_id, points);
 
             // Remove the fractional part beyond four decimals of the zoomless position

@@ -202,6 +202,16 @@ namespace FTLib
             public DesignationPos pos = DesignationPos.S;
         }
 
+        /// <summary>
+        /// The container data of a circuit that XMLInOut.28 (LoadGLVAsync) hands from the passed
+        /// circuit to the parsed one: the API version of its components.
+        /// </summary>
+        public class CircuitContainer
+        {
+            public string _component_APIVersion = null;
+        }
+
+        public CircuitContainer _container = new CircuitContainer();
         public List<SymbolDefinition> symbol_definitions = null;
         public Dictionary<string, string> custom_properties = null;
         public Dictionary<string, string> string_table = null;

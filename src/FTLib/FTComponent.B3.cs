@@ -12,6 +12,12 @@ namespace FTLib
         /// </summary>
         public bool useAlternateBodies = false;
 
+        /// <summary>
+        /// A junction that stands for a terminal (FTCircuit.24: it ends a connection path unless it has a group name).
+        /// Nothing in the first commit sets it.
+        /// </summary>
+        public bool is_terminal = false;
+
         // Which manual actuator bodies carry a detent and which spool side index each mechanical actuator body gives
         // ("dirL"/"dirR") is product data of the valve templates, keyed by the template body's layer name; it is not in
         // the first commit, so both tables are empty: no body has a detent, every index is 0.
@@ -36,6 +42,16 @@ namespace FTLib
             string body = BodyName(act_mech);
             int index;
             return (body != null && spoolSideIndexes.TryGetValue(body, out index)) ? index : 0;
+        }
+
+        public partial class ComponentGraphics
+        {
+            public partial class FTTextBox
+            {
+                // Set on the text boxes a table places (FTCircuit.18); such a box is translated on its own even inside a
+                // group that is otherwise skipped (FTCircuit.5). No other name holds it (between _f35ab_ IsRtf and _f35ad_).
+                public bool _f35ac_ = false;
+            }
         }
 
         // The layer name of a one-layer body component (how the reference set names its bodies), or null.

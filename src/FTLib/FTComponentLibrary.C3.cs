@@ -9,9 +9,26 @@ namespace FTComponentLibrary
     /// </summary>
     public class FTCircuitComponent
     {
+        // The component's own data as XMLInOut.24 (_f497d_) reads it from an old library: its name, its super classes and
+        // its parameters (slots).
+        public string name;
+        public List<FTCircuitComponent> _f3c23_ = null;
+        public List<FTCircuitComponentParameter> Slot = new List<FTCircuitComponentParameter>();
+
+        /// <summary>
+        /// The first value of the parameter (slot) with this name as text; null when the component has none.
+        /// </summary>
+        public string GetSlotString(string slot_name)
+        {
+            foreach (FTCircuitComponentParameter p in Slot)
+                if (p.name == slot_name)
+                    return p.values.Count > 0 && p.values[0] != null ? p.values[0].ToString() : null;
+            return null;
+        }
+
         public class FTCircuitComponentParameter
         {
-            public enum ValueType { INT, FLOAT, BOOLEAN, STRING, SYMBOL }
+            public enum ValueType { INT, FLOAT, BOOLEAN, STRING, SYMBOL, NONE }   // NONE: a slot whose type its class leaves open (XMLInOut.24 merges it)
 
             /// <summary>
             /// A named value attached to a parameter; written as a facet element that refers back to its parameter.
@@ -62,5 +79,13 @@ namespace FTComponentLibrary
                 return value != null && (value.Equals("true", StringComparison.OrdinalIgnoreCase) || value.Equals("yes", StringComparison.OrdinalIgnoreCase));
             }
         }
+    }
+
+    /// <summary>
+    /// An old component library: its components, the root XMLInOut.24 (_f497d_) rebuilds the class tree from.
+    /// </summary>
+    public class FTCircuitComponentLibrary
+    {
+        public List<FTCircuitComponent> _f40b6_ = new List<FTCircuitComponent>();
     }
 }

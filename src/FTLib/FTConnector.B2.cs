@@ -14,7 +14,7 @@ namespace FTLib
 		/// for _f39f4_ .. _f39f7_), and the 16 x 16 collision grid of _f3a00_ (cells of 2500 units, widened
 		/// by 2), each cell listing the obstacles it overlaps, ended by an all-zero rectangle (null: none).
 		/// </summary>
-		private unsafe void _f3a01_(SetStatusTextDelegate set_status_text, List<RectangleD> obstacles)
+		public unsafe void _f3a01_(SetStatusTextDelegate set_status_text, List<RectangleD> obstacles)
 		{
 			try
 			{

@@ -36,7 +36,7 @@ namespace FTLib {
 			} // public _c1c0_ Clone()
 		} // public class _c1c0_
 
-		public class _c1c1_ {
+		public partial class _c1c1_ {
 			[Flags]
 			public enum _f3455_ {
 				None = 0,
@@ -114,6 +114,7 @@ namespace FTLib {
 			_e1c7_,
 			Fitting,
 			_f32f5_,
+			EmptyPipe,	// the open pipe end FTCircuit.cs's terminating code asks for; no other name holds it (lead's decision 02:34)
 		}
 		public const double _f39b1_ = 1;	///< Maximum distance in pixel in the original size of a term to connect to this term
 		public FTObject.Domain _f2836_ = Domain.NA;

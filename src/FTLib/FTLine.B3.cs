@@ -31,6 +31,12 @@ namespace FTLib
             get { return (_f3435_ || _f3436_); }
         }
 
+        /// <summary>
+        /// The bridge object the line belongs to (FTCircuit.24's connection search passes such lines only when asked to
+        /// search through bridges); null for an ordinary line. Nothing in the first commit sets it.
+        /// </summary>
+        public FTComponent bridge = null;
+
         public partial class _c19d_
         {
             public bool closed = false;               // the point list is a closed polygon (CheckWarnings checks last to first)

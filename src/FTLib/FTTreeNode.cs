@@ -1514,7 +1514,7 @@ namespace FTLib
 			return null;
 		}
 
-		public FTConnector[] _f2d70_( FTConnector con, FTDomainTools._c307_ kb )
+		public FTConnector[] _f2d70_( FTConnector con, FTDomainTools.ConnectivityRules kb )
 		{
 			lock ( _traversalLock ) { try { if ( _f4205_ )
 				{

@@ -54,7 +54,7 @@ namespace FTLib
                 {
                     public long ID;
                     public int ItemCount;
-                    public Dictionary<string, FTKB.KBData.Param> Params;
+                    public Dictionary<string, FTKB.FTClass.FTParameter> Params;
                     public List<ConnectorPosition> Connectors;
 
                     /// <summary>

@@ -545,6 +545,8 @@ namespace FTLib
 		/// <summary>Paths whose password prompt was cancelled or ignored (XMLInOut.ReadPreviewImage).</summary>
 		public static string PasswordCancelledPath = null;
 		public static string PasswordIgnoredPath = null;
+		/// <summary>Valve composition mode of FTComponent.ComposeGraphics; nothing in the first commit sets it.</summary>
+		public static bool GodMode = false;
 
 		public static string BinPath
 		{

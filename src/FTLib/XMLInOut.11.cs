@@ -262,7 +262,7 @@ namespace FTLib
                 // Skip read to end element
                 if(!input.IsEmptyElement)
                     {
-                    do {
+                    while(input.Read()) {
                         if(input.NodeType == XmlNodeType.Element)
                             {
                             if(input.Name == _f4650_)
@@ -318,7 +318,6 @@ namespace FTLib
                                 break ;
                             }
                         }
-                    while(input.Read()) ;
                     }
 
                 return(hdr) ;
@@ -333,7 +332,7 @@ namespace FTLib
                 // Skip read to end element
                 if(!input.IsEmptyElement)
                     {
-                    do {
+                    while(input.Read()) {
                         if(input.NodeType == XmlNodeType.Element)
                             {
                             if(input.Name == _f45aa_)
@@ -383,7 +382,6 @@ namespace FTLib
                                 break ;
                             }
                         }
-                    while(input.Read()) ;
                     }
                 return(atex) ;
                 }
@@ -401,7 +399,7 @@ namespace FTLib
                 // Skip read to end element
                 if(!input.IsEmptyElement)
                     {
-                    do {
+                    while(input.Read()) {
                         if(input.NodeType == XmlNodeType.Element)
                             {
                             if(input.Name == _f4613_)
@@ -458,7 +456,6 @@ namespace FTLib
                                 break ;
                             }
                         }
-                    while(input.Read()) ;
                     }
 
                 // Names are replaced only when at least one name was read, so the default list is
@@ -502,7 +499,7 @@ namespace FTLib
                     // Skip read to end element
                     if(!input.IsEmptyElement)
                         {
-                        do {
+                        while(input.Read()) {
                             if(input.NodeType == XmlNodeType.Element)
                                 {
                                 if(input.Name == _f4613_)
@@ -532,7 +529,6 @@ namespace FTLib
                                     break ;
                                 }
                             }
-                        while(input.Read()) ;
                         }
 
                         if(elem_list.Count > 0)
@@ -568,7 +564,7 @@ namespace FTLib
                     // Skip read to end element
                     if(!input.IsEmptyElement)
                         {
-                        do {
+                        while(input.Read()) {
                             if(input.NodeType == XmlNodeType.Element)
                                 {
                                 if(input.Name == _f461f_)
@@ -596,7 +592,6 @@ namespace FTLib
                                     break ;
                                 }
                             }
-                        while(input.Read()) ;
                         }
                     return(sdef) ;
             }
@@ -612,7 +607,7 @@ namespace FTLib
                 // Skip read to end element
                 if(!input.IsEmptyElement)
                     {
-                    do {
+                    while(input.Read()) {
                         if(input.NodeType == XmlNodeType.Element)
                             {
                             if(input.Name == _f4613_)
@@ -671,7 +666,6 @@ namespace FTLib
                                 break ;
                             }
                         }
-                    while(input.Read()) ;
                     }
                 if(elem_list.Count > 0)
                     videf._f2df6_.titles = elem_list;
@@ -687,7 +681,7 @@ namespace FTLib
             /// </summary>
             private void ReadParameterEntries(List<string> names, List<long> indices)
                 {
-                do {
+                while(input.Read()) {
                     // Find parameter entry elements
                     if(input.NodeType == XmlNodeType.Element)
                         {
@@ -716,7 +710,6 @@ namespace FTLib
                             break ;
                         }
                     }
-                while(input.Read()) ;
                 }
 
             /// <summary>
@@ -729,7 +722,7 @@ namespace FTLib
                 // Skip read to end element
                 if(!input.IsEmptyElement)
                     {
-                    do {
+                    while(input.Read()) {
                         if(input.NodeType == XmlNodeType.Element)
                             {
                             // Component elements are read past with no action, so their attributes
@@ -766,7 +759,6 @@ namespace FTLib
                                 break ;
                             }
                         }
-                    while(input.Read()) ;
                     }
 
                 return(pldef) ;

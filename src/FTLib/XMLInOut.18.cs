@@ -324,7 +324,7 @@ namespace FTLib
 
                     if (kbi.Params != null && kbi.Params.Count > 0)
                     {
-                        foreach (FTKB.KBData.Param p in kbi.Params.Values)
+                        foreach (FTKB.FTClass.FTParameter p in kbi.Params.Values)
                         {
                             Ser_ManageItemDic(p);
                         }

@@ -7,6 +7,8 @@ using System.IO;
 
 namespace FTLib
 {
+    using FTCircuitComponent = FTComponentLibrary.FTCircuitComponent;
+    using FTCircuitComponentParameter = FTComponentLibrary.FTCircuitComponent.FTCircuitComponentParameter;
     public partial class XMLInOut
     {
         public bool _f496a_(string filename, List<ExportConfiguration> export_conf_list)
@@ -452,13 +454,13 @@ namespace FTLib
             return false;
 
         }
-        public bool _f497d_(string filename, _c233_ old_fs_root)
+        public bool _f497d_(string filename, FTComponentLibrary.FTCircuitComponentLibrary old_fs_root)
         {
             XmlWriterSettings outputSettings = new XmlWriterSettings();
             outputSettings.Indent = true;
             try
             {
-                _c278_ new_fs_root = new _c278_();
+                XMLGroupInOut new_fs_root = new XMLGroupInOut();
                 new_fs_root.name = "root";
 
                 output = XmlWriter.Create(filename, outputSettings);
@@ -524,7 +526,7 @@ namespace FTLib
                 WriteStartElem(_f459a_);
                 WriteStringAttribute(_f4576_, _f45d8_);
 
-                foreach (_c233_._c234_ obj in old_fs_root._f40b6_)
+                foreach (FTCircuitComponent obj in old_fs_root._f40b6_)
                 {
                     string name = obj.GetSlotString("MoName");
                     if (name != null && name.Length > 0)
@@ -532,13 +534,13 @@ namespace FTLib
                         // A dotted name such as "a.b.c" becomes the path root > a > b > c.
                         // Existing nodes are reused, so objects sharing a prefix share branches.
                         string[] names = name.Split('.');
-                        _c278_ cur_fs_slot = new_fs_root;
+                        XMLGroupInOut cur_fs_slot = new_fs_root;
                         foreach (string n in names)
                         {
-                            _c278_ tmp = cur_fs_slot._f4983_(n);
+                            XMLGroupInOut tmp = cur_fs_slot._f4983_(n);
                             if (tmp == null)
                             {
-                                _c278_ new_objname = new _c278_();
+                                XMLGroupInOut new_objname = new XMLGroupInOut();
                                 new_objname.name = n;
                                 cur_fs_slot._f497f_.Add(new_objname);
                                 new_objname._f3c23_ = cur_fs_slot;
@@ -553,7 +555,7 @@ namespace FTLib
 
                         // Each object also gets its own leaf under the path node, carrying its
                         // merged slots.
-                        _c278_ obj_cur_fs = new _c278_();
+                        XMLGroupInOut obj_cur_fs = new XMLGroupInOut();
                         obj_cur_fs._f1cae_ = obj.name;
                         obj_cur_fs._f1f29_ = name;
                         MergeObjectSlots(obj, obj_cur_fs);
@@ -565,9 +567,9 @@ namespace FTLib
 
                 // These three calls run in a fixed order on the finished tree. The last one writes
                 // it into the open document, inside the list element begun above.
-                new_fs_root._f4991_();
-                new_fs_root._f4990_();
-                new_fs_root._f4984_(output);
+                new_fs_root.removeParametersThatCanBeCalculated();
+                new_fs_root.removeCommonParametersFromSubgroups();
+                new_fs_root.writeXML(output);
 
                 output.WriteEndElement();
                 output.WriteEndElement();
@@ -582,28 +584,28 @@ namespace FTLib
             return false;
         }
 
-        static private void MergeObjectSlots(_c233_._c234_ obj, XMLInOut._c278_ cur_obj)
+        static private void MergeObjectSlots(FTCircuitComponent obj, XMLInOut.XMLGroupInOut cur_obj)
         {
             // Super objects are merged first and the object's own slots last. Later slots override
             // earlier ones of the same name, so the object's own definitions take precedence over
             // inherited ones.
             if (obj._f3c23_ != null)
-                foreach (_c233_._c234_ obj_super in obj._f3c23_)
+                foreach (FTCircuitComponent obj_super in obj._f3c23_)
                 {
                     MergeObjectSlots(obj_super, cur_obj);
                 }
 
-            foreach (_c233_._c234_._c235_ prop in obj.Slot)
+            foreach (FTCircuitComponentParameter prop in obj.Slot)
             {
                 bool accept = true;
-                foreach (_c233_._c234_._c235_ old_prop in cur_obj._f49d8_)
+                foreach (FTCircuitComponentParameter old_prop in cur_obj._f49d8_)
                 {
                     if (prop.name == old_prop.name)
                     {
                         // Slots with the same name merge unless both have a type and the types
                         // differ. In that case the slot seen first is kept and the new one is
                         // dropped. NONE on either side counts as compatible.
-                        if (prop.type != old_prop.type && prop.type != _c233_._c234_._c235_._f40a5_.NONE && old_prop.type != _c233_._c234_._c235_._f40a5_.NONE)
+                        if (prop.type != old_prop.type && prop.type != FTCircuitComponentParameter.ValueType.NONE && old_prop.type != FTCircuitComponentParameter.ValueType.NONE)
                         {
                             accept = false;
                         }
@@ -616,19 +618,19 @@ namespace FTLib
                             // An untyped slot takes its type and value list from the earlier slot
                             // it replaces. For example, NONE replacing a typed slot inherits that
                             // type.
-                            if (prop.type == _c233_._c234_._c235_._f40a5_.NONE)
+                            if (prop.type == FTCircuitComponentParameter.ValueType.NONE)
                             {
                                 prop.type = old_prop.type;
-                                prop._f3d18_ = old_prop._f3d18_;
+                                prop.values = old_prop.values;
                             }
 
                             // Symbols are merged by name, and on a name clash the new slot's
                             // symbol wins. Values are merged by Contains, so the result holds each
                             // value once.
-                            foreach (_c233_._c234_._c235_._c236_ sym in old_prop._f40a7_)
+                            foreach (FTCircuitComponentParameter.Facet sym in old_prop.facets)
                             {
                                 bool a2 = true;
-                                foreach (_c233_._c234_._c235_._c236_ sym2 in prop._f40a7_)
+                                foreach (FTCircuitComponentParameter.Facet sym2 in prop.facets)
                                 {
                                     if (sym2.name == sym.name)
                                     {
@@ -638,15 +640,15 @@ namespace FTLib
                                 }
                                 if (a2)
                                 {
-                                    prop._f40a7_.Add(sym);
+                                    prop.facets.Add(sym);
                                 }
                             }
 
-                            foreach (object i in old_prop._f3d18_)
+                            foreach (object i in old_prop.values)
                             {
-                                if (!prop._f3d18_.Contains(i))
+                                if (!prop.values.Contains(i))
                                 {
-                                    prop._f3d18_.Add(i);
+                                    prop.values.Add(i);
                                 }
                             }
                         }

@@ -68,7 +68,7 @@ namespace FTLib
 					s_name = ReadString("title", "");
 					if (!string.IsNullOrEmpty(s_name))
 					{
-						section_class.title = s_name;
+						section_class.Title = s_name;
 					}
 
 					s_name = ReadString(_f460e_, "");
@@ -93,7 +93,7 @@ namespace FTLib
 					section_class.has_tab = ReadBoolAttribute( _f460c_, false);
 					section_class.file_version = ReadIntegerAttribute("file-version", section_class.file_version);
 					section_class.domains = ReadString("domains", "PHE");
-					section_class.help_id = ReadString("help-id", null);
+					section_class.HelpTopic = ReadString("help-id", null);
 
 					// Display names are resolved from the alias table: the whole type string
 					// first, then each space-separated word. For "A B", the first word with an
@@ -173,14 +173,14 @@ namespace FTLib
 
 										if (succeeded)
 										{
-											section_class.set_section_attribute("gate_num", gate_num + ":" + gn.ToString());
+											section_class.AddSlotString("gate_num", gate_num + ":" + gn.ToString());
 										}
 
 										// A gate named "M" whose type mentions "label" is kept out
 										// of the plain name attribute; every other gate is
 										// recorded.
 										if (gate_num != "M" || !ReadString(_f45f4_, "").Contains("label"))
-											section_class.set_section_attribute(_f45cf_, gate_num);
+											section_class.AddSlotString(_f45cf_, gate_num);
 
 										// Per-gate attributes are stored as "gate:value", so
 										// several gates can share one attribute key on the
@@ -188,37 +188,37 @@ namespace FTLib
 										s_name = ReadString(_f45f8_, "");
 										if (!string.IsNullOrEmpty(s_name))
 										{
-											section_class.set_section_attribute(_f45f8_, gate_num + ":" + s_name);
+											section_class.AddSlotString(_f45f8_, gate_num + ":" + s_name);
 										}
 
 										s_name = ReadString(_f45f6_, "");
 										if (!string.IsNullOrEmpty(s_name))
 										{
-											section_class.set_section_attribute(_f45f6_, gate_num + ":" + s_name);
+											section_class.AddSlotString(_f45f6_, gate_num + ":" + s_name);
 										}
 
 										s_name = ReadString(_f45f5_, "");
 										if (!string.IsNullOrEmpty(s_name))
 										{
-											section_class.set_section_attribute(_f45f5_, gate_num + ":" + s_name);
+											section_class.AddSlotString(_f45f5_, gate_num + ":" + s_name);
 										}
 
 										s_name = ReadString(_f45f7_, "");
 										if (!string.IsNullOrEmpty(s_name))
 										{
-											section_class.set_section_attribute(_f45f7_, gate_num + ":" + s_name);
+											section_class.AddSlotString(_f45f7_, gate_num + ":" + s_name);
 										}
 
 										int i_name = ReadIntegerAttribute(_f458a_, 0);
 										if (i_name != 0)
 										{
-											section_class.set_section_attribute(_f458a_, gate_num + ":" + i_name.ToString());
+											section_class.AddSlotString(_f458a_, gate_num + ":" + i_name.ToString());
 										}
 
 										i_name = ReadIntegerAttribute(_f458b_, 0);
 										if (i_name != 0)
 										{
-											section_class.set_section_attribute(_f458b_, gate_num + ":" + i_name.ToString());
+											section_class.AddSlotString(_f458b_, gate_num + ":" + i_name.ToString());
 										}
 
 										// Stored only when it differs from the default (true for
@@ -227,19 +227,19 @@ namespace FTLib
 										bool _b_name = ReadBoolAttribute("warning-open-connector", true);
 										if (!_b_name)
 										{
-											section_class.set_section_attribute("warning-open-connector", gate_num + ":" + _b_name.ToString());
+											section_class.AddSlotString("warning-open-connector", gate_num + ":" + _b_name.ToString());
 										}
 
 										_b_name = ReadBoolAttribute("sim-only", false);
 										if (_b_name)
 										{
-											section_class.set_section_attribute("sim-only", gate_num + ":" + _b_name.ToString());
+											section_class.AddSlotString("sim-only", gate_num + ":" + _b_name.ToString());
 										}
 
 										s_name = ReadString(_f473c_, "");
 										if (!string.IsNullOrEmpty(s_name))
 										{
-											section_class.set_section_attribute(_f473c_, gate_num + ":" + s_name);
+											section_class.AddSlotString(_f473c_, gate_num + ":" + s_name);
 										}
 									}
 								}
@@ -392,9 +392,9 @@ namespace FTLib
 										}
 
 										if (variable_dictionary.Count > 0)
-											section_class.set_variable_dictionary(parameter_name, variable_dictionary);
+											section_class.SetValueMapping(parameter_name, variable_dictionary);
 
-										section_class.set_parameter_attribute(parameter_name, input.Name, _variable, _link);
+										section_class.SetParameterTag(parameter_name, input.Name, _variable, _link);
 
 										if (section_label_id >= 0)
 											section_class.set_parameter_label_id(parameter_name, section_label_id);
@@ -460,7 +460,7 @@ namespace FTLib
 
 											if (picture_name != null && picture_name.Length > 0)
 											{
-												section_class.display_picture = picture_name;
+												section_class.Symbol = picture_name;
 											}
 										}
 										else
@@ -474,15 +474,15 @@ namespace FTLib
 
 												if (var_param_type == "String")
 												{
-													section_class.set_string_variable(var_type, var_param_val_string);
+													section_class.SetSlotString(var_type, var_param_val_string);
 												}
 												else if (var_param_type == "Integer")
 												{
-													section_class.set_int_variable(var_type, int.Parse(var_param_val_string));
+													section_class.SetSlotInt(var_type, int.Parse(var_param_val_string));
 												}
 												else if (var_param_type == "Boolean")
 												{
-													section_class.set_bool_variable(var_type, bool.Parse(var_param_val_string));
+													section_class.SetSlotBool(var_type, bool.Parse(var_param_val_string));
 												}
 											}
 											catch
@@ -508,15 +508,15 @@ namespace FTLib
 
 											if (var_param_type == "String")
 											{
-												section_class.set_string_variable(facet_slot + ":" + facet_name, var_param_val_string);
+												section_class.SetSlotString(facet_slot + ":" + facet_name, var_param_val_string);
 											}
 											else if (var_param_type == "Integer")
 											{
-												section_class.set_int_variable(facet_slot + ":" + facet_name, int.Parse(var_param_val_string));
+												section_class.SetSlotInt(facet_slot + ":" + facet_name, int.Parse(var_param_val_string));
 											}
 											else if (var_param_type == "Boolean")
 											{
-												section_class.set_bool_variable(facet_slot + ":" + facet_name, bool.Parse(var_param_val_string));
+												section_class.SetSlotBool(facet_slot + ":" + facet_name, bool.Parse(var_param_val_string));
 											}
 										}
 										catch

@@ -10,6 +10,8 @@ using System.Drawing;
 
 namespace FTLib
 {
+    using FTCircuitComponent = FTComponentLibrary.FTCircuitComponent;
+    using FTCircuitComponentParameter = FTComponentLibrary.FTCircuitComponent.FTCircuitComponentParameter;
 	public partial class XMLInOut
 	{
 		public partial class DkiDbStruct
@@ -345,16 +347,16 @@ namespace FTLib
 		#endregion
 		#region 2 Search
 
-		private partial class _c278_
+		private partial class XMLGroupInOut
         {
             public string name;
             public string _f1f29_, _f1cae_;
-            public _c278_ _f3c23_ = null;
-            public List<_c278_> _f497f_ = new List<_c278_>();
-            public List<_c233_._c234_._c235_> _f49d8_ = new List<_c233_._c234_._c235_>();
+            public XMLGroupInOut _f3c23_ = null;
+            public List<XMLGroupInOut> _f497f_ = new List<XMLGroupInOut>();
+            public List<FTCircuitComponentParameter> _f49d8_ = new List<FTCircuitComponentParameter>();
 
 			ArrayList _f4980_ = new ArrayList();
-			public _c278_()
+			public XMLGroupInOut()
 			{
 				string[] names = { "WindowNo", "IconText", "MoName", "help_index", "display_name", "display_name_e"
 						, "editable", "all_trans", "all_visual_params", "bitmap", "index_name" };
@@ -365,12 +367,12 @@ namespace FTLib
 			/// Returns 0 both when the parameter is missing and when its value is 0, so callers
 			/// cannot tell these apart.
 			/// </summary>
-			private int _f2553_(string paramName)
+			private int getIntValue(string paramName)
 			{
-				foreach (_c233_._c234_._c235_ b in _f49d8_)
+				foreach (FTCircuitComponentParameter b in _f49d8_)
 				{
 					if (b.name == paramName)
-						return b._f3d19_;
+						return b.int_value;
 				}
 				return 0;
 			}
@@ -379,26 +381,26 @@ namespace FTLib
 			/// Returns the n-th value of the named parameter, or 0 when the index is out of range
 			/// or the name is absent; only the first match by name is checked.
 			/// </summary>
-			private int _f2553_(string paramName, int n)
+			private int getIntValue(string paramName, int n)
 			{
-				foreach (_c233_._c234_._c235_ b in _f49d8_)
+				foreach (FTCircuitComponentParameter b in _f49d8_)
 				{
 					if (b.name == paramName)
 					{
-						if (n >= 0 && n < b._f3d18_.Count)
-							return (int)b._f3d18_[n];
+						if (n >= 0 && n < b.values.Count)
+							return (int)b.values[n];
 						break;
 					}
 				}
 				return 0;
 			}
 
-			private int _f4982_(string paramName)
+			private int getCounter(string paramName)
 			{
-				foreach (_c233_._c234_._c235_ b in _f49d8_)
+				foreach (FTCircuitComponentParameter b in _f49d8_)
 				{
 					if (b.name == paramName)
-						return b._f3d18_.Count;
+						return b.values.Count;
 				}
 				return 0;
 			}
@@ -407,15 +409,15 @@ namespace FTLib
 			/// Depth-first search: each child is tested, then its own subtree, before the next
 			/// sibling, so the first match in that order wins.
 			/// </summary>
-			public _c278_ _f4983_(string childName)
+			public XMLGroupInOut _f4983_(string childName)
 			{
 				if (_f497f_.Count > 0)
 				{
-					foreach (XMLInOut._c278_ child in _f497f_)
+					foreach (XMLInOut.XMLGroupInOut child in _f497f_)
 					{
 						if (child.name == childName)
 							return child;
-						XMLInOut._c278_ found = child._f4983_(childName);
+						XMLInOut.XMLGroupInOut found = child._f4983_(childName);
 						if (found != null)
 							return found;
 					}
@@ -427,15 +429,15 @@ namespace FTLib
 			/// Looks in this node first and then walks up the parent chain, so a nearer definition
 			/// hides one higher up.
 			/// </summary>
-			private _c233_._c234_._c235_ _f3d1e_(string paramName)
+			private FTCircuitComponentParameter getParameter(string paramName)
 			{
-				foreach (_c233_._c234_._c235_ param in _f49d8_)
+				foreach (FTCircuitComponentParameter param in _f49d8_)
 				{
 					if (paramName == param.name)
 						return param;
 				}
 				if (_f3c23_ != null)
-					return _f3c23_._f3d1e_(paramName);
+					return _f3c23_.getParameter(paramName);
 				return null;
 			}
 		}

@@ -51,7 +51,7 @@ namespace FTLib
                     if ((this._f1cae_ != null) && (this._f1cae_.Length > 0))
                         output.WriteAttributeString(XMLInOut._f45e9_, this._f1cae_);
                     if ((this._f1f29_ != null) && (this._f1f29_.Length > 0))
-                        output.WriteAttributeString(XMLInOut.TypeComment, this._f1f29_);
+                        output.WriteAttributeString(XMLInOut._f45da_, this._f1f29_);
                     // now we iterate over all parameters to find the possible outputs
                     foreach (FTCircuitComponent.FTCircuitComponentParameter p in _f49d8_)
                     {
@@ -99,7 +99,7 @@ namespace FTLib
                             foreach (FTCircuitComponent.FTCircuitComponentParameter tmp_p2 in _f49d8_)
                                 if (tmp_p2.name == (p.name + "_RESET"))
                                 {
-                                    name = XMLInOut.OutputVARReset;
+                                    name = XMLInOut._f45e6_;
                                     break;
                                 }
                         }
@@ -117,7 +117,7 @@ namespace FTLib
                             // Any parameter with a VALUECLASS is written as OutputVARReset, even
                             // if the MoName lookup chose another name. An empty VALUECLASS string
                             // still counts here.
-                            name = XMLInOut.OutputVARReset;  // attributes (like pressure)
+                            name = XMLInOut._f45e6_;  // attributes (like pressure)
                         }
                         if (p.name == "MoGateMapping")
                         {   // we need a special treatment for MO-gates
@@ -337,7 +337,7 @@ namespace FTLib
                                             {
                                                 if (!string.IsNullOrEmpty(reset))
                                                 {
-                                                    output.WriteAttributeString(XMLInOut.Reset, reset);
+                                                    output.WriteAttributeString(XMLInOut._f455f_, reset);
                                                 }
                                                 String fs4_domain = switch_doamin.ToString().TrimEnd(" ".ToCharArray());
                                                 output.WriteAttributeString("fs4-domain", fs4_domain);

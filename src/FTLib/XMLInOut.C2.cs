@@ -396,6 +396,24 @@ namespace FTLib
         }
 
         /// <summary>
+        /// One parameter of a management item's knowledge-base entry, written as every parameter
+        /// is written (_f492e_).
+        /// </summary>
+        private void Ser_ManageItemDic(FTKB.FTClass.FTParameter parameter)
+        {
+            _f492e_(parameter);
+        }
+
+        /// <summary>
+        /// One entry of a connector's metadata element (XMLInOut.11 ReadConnectorMetadata, which
+        /// nothing calls): its format is in no file of the first commit, so the entry is skipped.
+        /// </summary>
+        private void ReadMetadataEntry()
+        {
+            SkipElement();
+        }
+
+        /// <summary>
         /// An enum attribute stored by its member name (case ignored); absent or unknown keeps the
         /// default.
         /// </summary>
@@ -503,6 +521,12 @@ namespace FTLib
         private const string attr_spacing = "spacing";
         private const string attr_angle = "angle";
         private const string section_virtual_components = "virtual-components";
+
+        // Management-file reader only (XMLInOut.11, no writer, no table entry) and its unused connector-metadata reader:
+        // NOTE: the original strings are not in the first commit; each is given its constant's name in the table's form.
+        private const string ATTR_DATA_LENGTH = "data-length";
+        private const string TAG_INPUT = "input";
+        private const string TAG_METADATA_ENTRY = "metadata-entry";
 
         // Management-file section (.18 Ser_ManageItem writes it, .11 ReadInstructionHeader reads it) and
         // the profile title (.7): NOTE: the original strings are not in the first commit; each is given

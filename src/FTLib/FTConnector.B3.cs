@@ -1,0 +1,19 @@
+namespace FTLib
+{
+    // Members FTCircuit.24 (FindConnectedConnectors) and XMLInOut.13 read and no piece of FTConnector holds under any name (lead's decision 02:34).
+    public partial class FTConnector
+    {
+        /// <summary>
+        /// A connector inside a terminal group member that the connection search does not follow. Nothing in the first
+        /// commit sets it.
+        /// </summary>
+        public bool is_internal = false;
+
+        public partial class _c1c1_
+        {
+            // Rotation of the connector's text in degrees (XMLInOut.13 takes it from the connector's text label when both
+            // are unrotated); 0 = none. No other member holds it (_f3999_ is the terminal's own rotation).
+            public double text_rotation = 0;
+        }
+    }
+}
