@@ -355,7 +355,7 @@ namespace FTLib
 											FTTable.TableRenderer tableRenderer = new FTTable.TableRenderer();
 											// The rendered result is read back as a circuit, and
 											// only a successful read is used to place the table.
-											MemoryStream memoryStream2 = tableRenderer._f65ed_(memoryStream, false);
+											MemoryStream memoryStream2 = tableRenderer.Render(memoryStream, false);
 											bool flag25 = memoryStream2 != null;
 											if (flag25)
 											{

@@ -681,7 +681,7 @@ namespace FTLib
                       ctemp_ms.Position = 0;
                       {
                         FTTable.TableRenderer tr = new FTTable.TableRenderer();
-                        MemoryStream ctemp_ms_expanded = tr._f65ed_(ctemp_ms, false);
+                        MemoryStream ctemp_ms_expanded = tr.Render(ctemp_ms, false);
                         if (ctemp_ms_expanded != null)
                         {
                           XMLInOut x = new XMLInOut(null);

@@ -588,7 +588,7 @@ namespace FTLib
                                     outMS.Position = 0;
 
                                     FTTable.TableRenderer _t = new FTTable.TableRenderer();
-                                    MemoryStream exp_in = _t._f65ed_(outMS, false);
+                                    MemoryStream exp_in = _t.Render(outMS, false);
                                     if (exp_in != null)
                                     {
                                         XMLInOut _io = new XMLInOut(null);

@@ -589,7 +589,7 @@ namespace FTLib {
                                     // The stream is rewound so the renderer reads from the start.
                                     stream.Position = 0;
                                     FTTable.TableRenderer renderer = new FTTable.TableRenderer();
-                                    MemoryStream stream2 = renderer._f65ed_(stream, false);
+                                    MemoryStream stream2 = renderer.Render(stream, false);
                                     if (stream2 != null) {
                                         XMLInOut xml = new XMLInOut(null);
                                         xml._f475c_ = true;

@@ -27,11 +27,11 @@ namespace FTLib {
                     if (cables != null && cables.Length > 0) {
                         foreach (FTComponent c in cables) {
                             if (c.Cable != null && c.Cable.wires != null) {
-                                foreach (FTComponent.CableProperties.Wire w in c.Cable.wires) {
+                                foreach (FTComponent._c1ba_._c1bb_ w in c.Cable.wires) {
                                     // The first cable that lists a wire line wins. Later
                                     // duplicates are ignored so Add does not throw.
-                                    if (!cablesID.ContainsKey(w.lineID)) {
-                                        cablesID.Add(w.lineID, c.ID);
+                                    if (!cablesID.ContainsKey(w._f196b_)) {
+                                        cablesID.Add(w._f196b_, c.ID);
                                     }
                                 }
                             }
@@ -223,7 +223,7 @@ namespace FTLib {
                                     } catch {
                                     }
 
-                                    string compIDStart = sourceComp.GetIdentifier();
+                                    string compIDStart = sourceComp._f38af_();
                                     string conIDStart = start_con.GetDesignation();
 
                                     FTConnector end_con = start_con.connection;
@@ -270,7 +270,7 @@ namespace FTLib {
                                     } catch {
                                     }
 
-                                    string compIDEnd = targetComp.GetIdentifier();
+                                    string compIDEnd = targetComp._f38af_();
                                     string conIDEnd = end_con.GetDesignation();
 
                                     bool isFromWire = line.Wire._f2858_;
@@ -656,7 +656,7 @@ namespace FTLib {
                                     // start of what was written.
                                     stream.Position = 0;
                                     var parser = new FTTable.TableRenderer();
-                                    var compressed = parser.ReadCompressed(stream, false);
+                                    var compressed = parser.Render(stream, false);
                                     if (compressed != null) {
                                         var xmlInOut = new XMLInOut(null);
                                         xmlInOut.highlight_cell_contents = true;

@@ -141,9 +141,9 @@ public partial class FTCircuit
 
 				FTDomainTools.CircuitChecker tools = new FTDomainTools.CircuitChecker();
 
-				if (tools.intitialize(buffer) == FTDomainTools.CircuitChecker.Error.Success)
+				if (tools.intitialize(buffer) == 0)
 					{
-					long[] cs = tools._f540f_(connectorId, kb);
+					long[] cs = tools.FindConnectableConnectors(connectorId, kb);
 
 					if (cs != null && cs.Length > 0)
 						{

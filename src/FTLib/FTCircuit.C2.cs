@@ -309,14 +309,12 @@ namespace FTLib
         }
 
         /// <summary>
-        /// Before writing: every connector's owner is set again and the hierarchy of nested
-        /// components is refreshed, so the connections written reflect the current wiring.
+        /// Before writing: every connector's owner is set again, so the connections written (the
+        /// "component.connector" references) name the component that holds each connector.
         /// </summary>
         public static void update_connections(_c15b_<FTComponent> components, BackgroundWorker worker)
         {
             AssignOwners(components);
-            if (components != null && (worker == null || !worker.CancellationPending))
-                _f3212_(components);
         }
 
         /// <summary>

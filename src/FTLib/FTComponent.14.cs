@@ -270,7 +270,7 @@ namespace FTLib
                         || (this.text_box.CableMap != null && this.text_box.CableMap.show_in_cc_fg)
                         || (this.text_box.SwitchingElementsTable != null && this.text_box.SwitchingElementsTable.show_in_cc_fg)
                         || (this.text_box.ConnectionList != null && this.text_box.ConnectionList.show_in_cc_fg)
-                        || (this.text_box._f35ae_ != null && this.text_box._f35ae_.definition._f5dbb_._f622a_)
+                        || (this.text_box._f35ae_ != null && this.text_box._f35ae_.definition.View.Display.ShowInFrameForeground)
                         || (this.text_box._f35ad_ != null && this.text_box._f35ad_.show_in_cc_fg);
                     SmLabel = LabelOut130;
                 }
@@ -306,7 +306,7 @@ namespace FTLib
                         || (this.text_box.CableMap != null && this.text_box.CableMap.header_visible)
                         || (this.text_box.SwitchingElementsTable != null && this.text_box.SwitchingElementsTable.header_visible)
                         || (this.text_box.ConnectionList != null && this.text_box.ConnectionList.header_visible)
-                        || (this.text_box._f35ae_ != null && this.text_box._f35ae_.definition._f5dbb_._f6229_)
+                        || (this.text_box._f35ae_ != null && this.text_box._f35ae_.definition.View.Display.HeaderVisible)
                         || (this.text_box._f35ad_ != null && this.text_box._f35ad_.header_visible);
                     LabelOut130Dn = LabelOut130;
                 }

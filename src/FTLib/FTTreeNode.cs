@@ -458,7 +458,7 @@ namespace FTLib
 							{
 								if ( comp.ObjType == FTObject.ObjectType.Table && comp.GraphProps.text_box != null )
 								{
-									if ( comp.GraphProps.text_box._f35ae_ != null ) comp.GraphProps.text_box._f35ae_.definition._f5dd5_(old_attrib_name, new_attrib_name);
+									if ( comp.GraphProps.text_box._f35ae_ != null ) comp.GraphProps.text_box._f35ae_.definition.ExchangeUserAttribute(old_attrib_name, new_attrib_name);
 								}
 							} catch { }
 						}

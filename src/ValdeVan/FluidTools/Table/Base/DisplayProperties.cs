@@ -29,6 +29,12 @@ namespace ValdeVan.FluidTools.Table.Base
 		public double FontSizeFactor { get; set; } = 1.0;
 		public double AdditionalLineSpaceFactor { get; set; }
 		public double AdditionalCellSpaceFactor { get; set; }
+		/// <summary>
+		/// The table's header is shown, and it is shown in the drawing frame's foreground (FTLib's text
+		/// box label placement reads both, as for its other tables' header_visible / show_in_cc_fg).
+		/// </summary>
+		public bool HeaderVisible { get; set; }
+		public bool ShowInFrameForeground { get; set; }
 
 		public DisplayProperties CreateCopy()
 		{
@@ -43,7 +49,8 @@ namespace ValdeVan.FluidTools.Table.Base
 				&& ScaleX == other.ScaleX && ScaleY == other.ScaleY && Rotation == other.Rotation
 				&& NumberOfRows == other.NumberOfRows && RowHeightForExport == other.RowHeightForExport && RepeatRows == other.RepeatRows
 				&& FontSizeFactor == other.FontSizeFactor && AdditionalLineSpaceFactor == other.AdditionalLineSpaceFactor
-				&& AdditionalCellSpaceFactor == other.AdditionalCellSpaceFactor;
+				&& AdditionalCellSpaceFactor == other.AdditionalCellSpaceFactor
+				&& HeaderVisible == other.HeaderVisible && ShowInFrameForeground == other.ShowInFrameForeground;
 		}
 	}
 }
