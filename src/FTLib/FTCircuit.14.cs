@@ -62,7 +62,7 @@ namespace FTLib {
                   if(comp.ParentComponentID > 0 && prj != null) {
                     FTComponent top_comp = prj.FindComponent(comp.ParentComponentID, out FTCircuit top_circ);
                     if(top_comp != null && top_circ != null) {
-                      circuitTitle = top_circ.CircuitTitle;
+                      circuitTitle = top_circ.title;
                     }
                   }
                   if(other_comp.DesignationSettings.AutoDesignation) {
@@ -280,7 +280,7 @@ namespace FTLib {
     /// </summary>
     private static bool AppendCircuitRows(FTCircuit circ, int header_count, Dictionary<string, int> column_indices, Hashtable entries_by_id, List<string[]> table, List<XMLInOut.DkiDbStruct> catalog_entries, string lang, bool group_entries, bool user_attribs_override_catalog_data, SharedResources.TranslationTable translations, bool abort_on_double_entries, Dictionary<string, bool> conflict_columns, bool include_hidden, HashSet<long> added_components) {
       try {
-        if(circ.Table.lines != null) {
+        if(circ._f2e2a_.lines != null) {
           Dictionary<string, XMLInOut.DkiDbStruct> catalog = null;
           if(catalog_entries != null) {
             catalog = new Dictionary<string, XMLInOut.DkiDbStruct>(catalog_entries.Count);
@@ -302,13 +302,13 @@ namespace FTLib {
             }
           }
 
-          for(int line_idx = 0; line_idx < circ.Table.lines.Length; line_idx++) {
-            CircuitLine line = circ.Table.lines[line_idx];
-            if(!include_hidden && line.Hidden) continue;
+          for(int line_idx = 0; line_idx < circ._f2e2a_.lines.Length; line_idx++) {
+            ObjectRow line = circ._f2e2a_.lines[line_idx];
+            if(!include_hidden && line.marked) continue;
             // added_components is shared across calls, so an element shows up only once in the
             // whole list even if several circuits hold it.
-            if(added_components.Contains(line.Element.ID)) continue;
-            added_components.Add(line.Element.ID);
+            if(added_components.Contains(line.item.ID)) continue;
+            added_components.Add(line.item.ID);
 
             // The slot at header_count holds the element ID. It is set on the first non-empty
             // value of the row.
@@ -322,8 +322,8 @@ namespace FTLib {
             foreach(string column in line.columns) {
               int column_target_index = -1;
 
-              string column_type_string = circ.Table.Headers[column_idx].ColumnType;
-              string text = circ.Table.Headers[column_idx].text;
+              string column_type_string = circ._f2e2a_.labels[column_idx].text_translation;
+              string text = circ._f2e2a_.labels[column_idx].text;
               if(text != null && column_indices.ContainsKey(text))
                 column_target_index = column_indices[text];
               // The column type is checked after the header text, so it wins when both map to a
@@ -351,7 +351,7 @@ namespace FTLib {
                     entry[column_target_index] = clean_column;
 
                     if(entry[header_count] == null)
-                      entry[header_count] = line.Element.ID.ToString();
+                      entry[header_count] = line.item.ID.ToString();
 
                     if((column != null) && (column.Length > 0)) {
                       if((translations != null) && ((column_type_string == null) || !column.StartsWith("-")) && translations.Texts.ContainsKey(clean_column)) {							// use only lang translations (for user inserted values)... custom languages are no longer interesting...
@@ -361,14 +361,14 @@ namespace FTLib {
                       if((column_type_string != null) && column.StartsWith("-")) {
                         string coll_name = "";
                         string coll_val = null;
-                        if(line.Element is FTComponent) {
-                          coll_name = ((FTComponent)line.Element).DKI.part_nr;
-                          if(((FTComponent)line.Element).DKI.ResolvedPart == null) {	// only ask the catalog IF we couldn't resolve the part through the references!
+                        if(line.item is FTComponent) {
+                          coll_name = ((FTComponent)line.item).DKI.part_nr;
+                          if(((FTComponent)line.item).DKI.ResolvedPart == null) {	// only ask the catalog IF we couldn't resolve the part through the references!
                             coll_val = LookupDkiField(column_type_string, coll_name, catalog);
                           }
-                        } else if(line.Element is FTLine) {
-                          coll_name = ((FTLine)line.Element).DKI.part_nr;
-                          if(((FTLine)line.Element).DKI.ResolvedPart == null) { // only ask the catalog IF we couldn't resolve the part through the references!
+                        } else if(line.item is FTLine) {
+                          coll_name = ((FTLine)line.item).DKI.part_nr;
+                          if(((FTLine)line.item).DKI.ResolvedPart == null) { // only ask the catalog IF we couldn't resolve the part through the references!
                             coll_val = LookupDkiField(column_type_string, coll_name, catalog);
                           }
                         }
@@ -392,7 +392,7 @@ namespace FTLib {
                         // Keeping the older value skips the count and the group key for this cell.
                         // column_idx must still be advanced, because continue passes by the
                         // increment at the end of the loop.
-                        if(circ.Table.Headers[column_idx].CatalogPriority) {	// catalog data gets higher prio ?
+                        if(circ._f2e2a_.labels[column_idx].CatalogPriority) {	// catalog data gets higher prio ?
                           entry[column_target_index] = old_column_target_string;
                           column_idx++;
                           continue;

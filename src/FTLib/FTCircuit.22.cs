@@ -175,8 +175,8 @@ namespace FTLib {
                                     FTComponent sourceComp = start_con.component;
                                     // Elbows are routing points; the identifier comes from the
                                     // graphic component they belong to.
-                                    if (sourceComp.Elbow) {
-                                        sourceComp = sourceComp.FindGraphicComponent();
+                                    if (sourceComp._f38b5_) {
+                                        sourceComp = sourceComp._f38b0_();
                                     }
                                     if (sourceComp.IsGroupComponent) {
                                         FollowPotentialLinks(nodes, ref start_con, ref sourceComp);
@@ -228,8 +228,8 @@ namespace FTLib {
 
                                     FTConnector end_con = start_con.connection;
                                     FTComponent targetComp = end_con.component;
-                                    if (targetComp.Elbow) {
-                                        targetComp = targetComp.FindGraphicComponent();
+                                    if (targetComp._f38b5_) {
+                                        targetComp = targetComp._f38b0_();
                                     }
                                     if (targetComp.IsGroupComponent) {
                                         FollowPotentialLinks(nodes, ref end_con, ref targetComp);
