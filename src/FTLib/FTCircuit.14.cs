@@ -36,7 +36,7 @@ namespace FTLib {
             idLists[i] = new List<long>();
 
             bool graph_prop = true;
-            if(text[i].Contains(separator) && (prefix == null || !comp.GraphProps.text_box.Texts[0].StartsWith(prefix)))
+            if(text[i].Contains(separator) && (prefix == null || !comp.GraphProps.text_box.VariableLines[0].StartsWith(prefix)))
               graph_prop = false;     // TSearch stuff doesn't wanna be used as a graphical value... but I don't think, that will ever happen in the dki anyway!
 
             // A value already set for this index wins over resolving, and keeps the id the caller
@@ -59,14 +59,14 @@ namespace FTLib {
                 // A linked designation is built with the title of the parent component's circuit
                 // when there is one, not the circuit passed in.
                 if(match_str.EndsWith(FTConst.DotObjectID)) {
-                  if(comp.ParentComponentID > 0 && prj != null) {
-                    FTComponent top_comp = prj.FindComponent(comp.ParentComponentID, out FTCircuit top_circ);
+                  if(comp._f9c3_ > 0 && prj != null) {
+                    FTComponent top_comp = prj.FindComponent(comp._f9c3_, out FTCircuit top_circ);
                     if(top_comp != null && top_circ != null) {
                       circuitTitle = top_circ.title;
                     }
                   }
-                  if(other_comp.DesignationSettings.AutoDesignation) {
-                    result[i] = other_comp.ComputeDesignation(format, designationPart1, designationPart2, designationPart3, circuitTitle);
+                  if(other_comp._f340c_.AutoDesignation) {
+                    result[i] = other_comp._f341a_(format, designationPart1, designationPart2, designationPart3, circuitTitle);
                   } else {
                     result[i] = other_comp.designation;
                   }
@@ -92,7 +92,7 @@ namespace FTLib {
                 FTConnector conn = (FTConnector)comp._f38d7_;
                 if(conn.component != null) {
                   if(match_str.EndsWith(FTConst.DotObjectID)) {
-                    result[i] = conn.FullDesignation;
+                    result[i] = conn._f39b0_;
                     ids[i] = conn.ID;
                     value_found = true;
                   }
@@ -100,8 +100,8 @@ namespace FTLib {
               } else if(comp._f38d7_ != null && comp._f38d7_ is FTLine) {
                 FTLine other_line = (FTLine)comp._f38d7_;
                 if(match_str.EndsWith(FTConst.DotObjectID)) {
-                  if(other_line.DesignationSettings != null && other_line.DesignationSettings.AutoDesignation) {
-                    result[i] = other_line.ComputeDesignation(format, designationPart1, designationPart2, designationPart3, circuitTitle);
+                  if(other_line._f340c_ != null && other_line._f340c_.AutoDesignation) {
+                    result[i] = other_line._f341a_(format, designationPart1, designationPart2, designationPart3, circuitTitle);
                   } else {
                     result[i] = other_line.designation;
                   }

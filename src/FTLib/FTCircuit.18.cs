@@ -66,7 +66,7 @@ namespace FTLib
                         comp.GraphProps.text_box._f35ad_._f2db9_ = tab.Rows.Count;
                         XMLInOut xio = new XMLInOut(null);
                         xio.keep_wd_dim = true;
-                        xio.text_in_node_title = true;
+                        xio._f475c_ = true;
                         bool rr = xio.open_stream(ms);
                         if (rr)
                         {
@@ -251,7 +251,7 @@ namespace FTLib
                                     }
                                 }
                                 {
-                                    FlexListResult flr;
+                                    ValdeVan.FluidTools.FlexList.FlexListResult flr;
                                     _f2fb5_(ref_circ, prj, dbStructs, comp, comps._fea7_, tbds, flexListAdapterFactory, out flr); //The result is added to the "tbds" und created later
                                 }
                             }
@@ -278,7 +278,7 @@ namespace FTLib
         /// without touching the circuit. flr is set whenever evaluation succeeded, even when false
         /// is returned.
         /// </summary>
-        public static bool _f2fb5_(FTCircuit ref_circ, FTProject prj, Dictionary<string, List<XMLInOut.DkiDbStruct>> _f159c_, FTComponent comp, double _fea7_, FTCircuit._c15b_<FTComponent> new_comps, IFlexListAdapterFactory flexListAdapterFactory, out FlexListResult flr)
+        public static bool _f2fb5_(FTCircuit ref_circ, FTProject prj, Dictionary<string, List<XMLInOut.DkiDbStruct>> _f159c_, FTComponent comp, double _fea7_, FTCircuit._c15b_<FTComponent> new_comps, IFlexListAdapterFactory flexListAdapterFactory, out ValdeVan.FluidTools.FlexList.FlexListResult flr)
         {
             flr = null;
             try
@@ -291,7 +291,7 @@ namespace FTLib
                     double w = Math.Abs(comp.GraphProps.scale_x);
                     double h = Math.Abs(comp.GraphProps.scale_y);
                     ToCircExportParams tps = new ToCircExportParams();
-                    int offSetRows = comp.GraphProps.text_box._f35ae_.definition._f5dbb_._f622c_;
+                    int offSetRows = comp.GraphProps.text_box._f35ae_.definition.View.Display.NumberOfRows;
                     if (offSetRows > 0)
                     {
                         try
@@ -330,7 +330,7 @@ namespace FTLib
                         if (ms != null)
                         {
                             XMLInOut xio = new XMLInOut(null);
-                            xio.text_in_node_title = true;
+                            xio._f475c_ = true;
                             bool rr = xio.open_stream(ms);
                             if (rr)
                             {

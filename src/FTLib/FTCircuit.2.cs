@@ -163,7 +163,7 @@ namespace FTLib
         {
             try
             {
-                descr = MakeValidFileName(descr, _c227_._f3f21_, false);
+                descr = MakeValidFileName(descr, FileExtensions.circ, false);
             }
             catch
             {
@@ -175,7 +175,7 @@ namespace FTLib
         {
             try
             {
-                descr = MakeValidFileName(descr, _c227_._f3f25_, true);
+                descr = MakeValidFileName(descr, FileExtensions.fdprj, true);
             }
             catch
             {

@@ -56,8 +56,8 @@ namespace FTLib
                                     comp = con.component;
                                     // Proxies are replaced by their target, so the result is the
                                     // real component.
-                                    if (comp.IsProxy)
-                                        comp = comp.GetTarget();
+                                    if (comp._f38b5_)
+                                        comp = comp._f38b0_();
 
                                     break;
                                 }

@@ -45,12 +45,12 @@ namespace FTLib {
                 if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ)) {
                     foreach (FTCircuit circ in prj._f4252_) {
                         if (circ != ref_circ) {
-                            AddEndPointsForCablesInCircuit(attached, subCircs, cablesID, nodes, nodeBlackList, circ);
+                            FillPotentialList(attached, subCircs, cablesID, nodes, nodeBlackList, circ);
                         }
                     }
                 }
 
-                AddEndPointsForCablesInCircuit(attached, subCircs, cablesID, nodes, nodeBlackList, ref_circ);
+                FillPotentialList(attached, subCircs, cablesID, nodes, nodeBlackList, ref_circ);
 
                 var circIdsA = new long[attached.Keys.Count];
                 attached.Keys.CopyTo(circIdsA, 0);
@@ -178,7 +178,7 @@ namespace FTLib {
                                     if (sourceComp._f38b5_) {
                                         sourceComp = sourceComp._f38b0_();
                                     }
-                                    if (sourceComp.IsGroupComponent) {
+                                    if (sourceComp._f34ef_) {
                                         FollowPotentialLinks(nodes, ref start_con, ref sourceComp);
                                     }
                                     string circIDStart = "";
@@ -224,14 +224,14 @@ namespace FTLib {
                                     }
 
                                     string compIDStart = sourceComp._f38af_();
-                                    string conIDStart = start_con.GetDesignation();
+                                    string conIDStart = start_con._f398f_();
 
                                     FTConnector end_con = start_con.connection;
                                     FTComponent targetComp = end_con.component;
                                     if (targetComp._f38b5_) {
                                         targetComp = targetComp._f38b0_();
                                     }
-                                    if (targetComp.IsGroupComponent) {
+                                    if (targetComp._f34ef_) {
                                         FollowPotentialLinks(nodes, ref end_con, ref targetComp);
                                     }
                                     string circIDEnd = "";
@@ -271,7 +271,7 @@ namespace FTLib {
                                     }
 
                                     string compIDEnd = targetComp._f38af_();
-                                    string conIDEnd = end_con.GetDesignation();
+                                    string conIDEnd = end_con._f398f_();
 
                                     bool isFromWire = line.Wire._f2858_;
                                     if (line.center) {
@@ -281,7 +281,7 @@ namespace FTLib {
                                     // Swapping exchanges all three fields of each end together, so
                                     // a row never mixes the page of one end with the connector of
                                     // the other.
-                                    if ((line.GraphProps.flipped_text && line.flip_ends) || (isFromWire && line.center)) {
+                                    if ((line.GraphProps._f3452_ && line.flip_ends) || (isFromWire && line.center)) {
                                         string t = circIDStart;
                                         string t1 = compIDStart;
                                         string t2 = conIDStart;
@@ -381,8 +381,8 @@ namespace FTLib {
                                 }
                             }
 
-                            double dx = Math.Abs(comp.GraphProps.hor_dist_corr);
-                            double dy = Math.Abs(comp.GraphProps.ver_dist_corr);
+                            double dx = Math.Abs(comp.GraphProps.scale_x);
+                            double dy = Math.Abs(comp.GraphProps.scale_y);
                             string cl_filename = Path.Combine(SharedResources.TemplatePath, isAttached ? "tube-list.xml" : "wiring-list.xml");
                             try {
                                 if (comp.GraphProps.text_box.ConnectionList.template != null) {
@@ -659,9 +659,9 @@ namespace FTLib {
                                     var compressed = parser.Render(stream, false);
                                     if (compressed != null) {
                                         var xmlInOut = new XMLInOut(null);
-                                        xmlInOut.highlight_cell_contents = true;
-                                        if (xmlInOut.LoadTable(compressed)) {
-                                            tbl = xmlInOut.GetRoot(null, null);
+                                        xmlInOut._f475c_ = true;
+                                        if (xmlInOut.open_stream(compressed)) {
+                                            tbl = xmlInOut.Import_FT2(null, null);
                                         }
                                     }
                                 }
@@ -691,8 +691,8 @@ namespace FTLib {
                                     FTComponent compt = new FTComponent(FTObject.ObjectType.Terminal);
                                     compt.IsNEPComponent = true;
                                     FTComponent comp1 = new FTComponent(FTObject.ObjectType.Component);
-                                    compt.ChildComponents1 = new _c15b_<FTComponent>(1, comps._fea7_);
-                                    compt.ChildComponents1.Add(comp1);
+                                    compt._f388a_ = new _c15b_<FTComponent>(1, comps._fea7_);
+                                    compt._f388a_.Add(comp1);
                                     comp1.GroupParent = compt;
                                     tbl.Components = new _c15b_<FTComponent>(2, comps._fea7_);
                                     tbl.Components.Add(comp1);

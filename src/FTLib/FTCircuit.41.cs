@@ -65,6 +65,7 @@ namespace FTLib
             CableDesignations = 0x400000,
             Bitmaps = 0x800000,
             TablesAndReports = 0x1000000,
+            CADPolygons = 0x2000000, // FTCircuit.cs filters CADPolygon objects by it; the next free bit (inside All)
             All = 0xFFFFFFF
         }
 		

@@ -137,6 +137,8 @@ public partial class FTComponent : FTObject, IEnumerable {
 		// Read and written as "parent-object" (written when not empty).
 		public string _f1ca4_ = null;
 		public bool show_blueprint_object = true;
+		// The designation is built from its parts (FormatDesignation) unless the designating system is None, the free input (FTComponent.8).
+		public bool AutoDesignation { get { return designating_system != DesignatingSystem.None; } }
 		// Page prefix of the circuit a blueprint object was made in (FTCircuit.3 sets it from the circuit's _f2d86_);
 		// an explicit one overrides the source circuit's prefix when the designation is formatted (FTComponent.11).
 		public string _f54c_ = null;

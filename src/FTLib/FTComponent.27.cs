@@ -480,6 +480,8 @@ namespace FTLib
             }
 
             public bool _f391c_ { get; set; } = false;
+            // The catalogue part the references resolved (FTCircuit.14 asks the catalogue only while it is null); nothing in the files sets it.
+            public object ResolvedPart = null;
             
             /// <summary>
             /// Yields nothing when the list is null, so foreach over this object needs no null

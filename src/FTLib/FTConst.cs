@@ -119,6 +119,8 @@ namespace FTLib
         // TerminalLevel
         public static string TerminalLevel = "~TerminalLevel";
         public static string DotTerminalLevel = "." + TerminalLevel;
+        // GroupName (terminal group attribute, FTCircuit.24; its value shows nowhere in the files: "~" + name like the terminal attributes above)
+        public static string GroupName = "~GroupName";
         // CableBundleDesignation    
         public static string CableBundleDesignation = "~CableBundleDesignation";
         public static string DotCableBundleDesignation = "." + CableBundleDesignation;
@@ -256,5 +258,14 @@ namespace FTLib
         public static string DkiField1 = @"~DkiField1";
         public static string DkiField2 = @"~DkiField2";
         public static string DkiField3 = @"~DkiField3";
+
+        // Attribute keys of XMLInOut.13 (C4's request). Part number and description are the device data's DKI keys above.
+        public static string ATTR_PART_NUMBER = DKIPartNumber;
+        public static string ATTR_DESCRIPTION = DKIDescription;
+        // Their values show nowhere in the files: the member name with a leading "~" (the lead's pattern).
+        public static string ATTR_CABLE_COUNT = @"~ATTR_CABLE_COUNT";
+        public static string ATTR_HIDDEN = @"~ATTR_HIDDEN";
+        // Default of a designation style's use-style flag (XMLInOut.13); FTCircuit.C2.cs's use_style defaults to false too.
+        public static bool DEFAULT_USE_STYLE = false;
     }
 }

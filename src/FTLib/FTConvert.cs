@@ -37,6 +37,15 @@ namespace FTLib
 	/// </summary>
 	public static class FTConvert
 	{
+		/// <summary>
+		/// Decodes the stored profile tokens (XMLInOut.26). The encoding is the program's own hidden one and
+		/// is not in the first commit: nothing is decoded, so no profile key is ever known.
+		/// </summary>
+		public static string _f406d_(string encoded)
+		{
+			return string.Empty;
+		}
+
 
 		#region 全局变量
 

@@ -547,6 +547,14 @@ namespace FTLib
 		public static string PasswordIgnoredPath = null;
 		/// <summary>Valve composition mode of FTComponent.ComposeGraphics; nothing in the first commit sets it.</summary>
 		public static bool GodMode = false;
+		/// <summary>"Compact memory" switch of XMLInOut.21's file writer (off); nothing in the first commit sets it.</summary>
+		public static bool CompactMemoryMode = false;
+		/// <summary>Locale hashed into a new file id when set (XMLInOut.3); nothing in the first commit sets it.</summary>
+		public static string fo_locale = null;
+		/// <summary>An image already written to a temp file (XMLInOut.13 reuses its file name).</summary>
+		public class CachedGraphic { public string file_name; }
+		/// <summary>Nothing in the first commit fills an image cache, so every image is a miss and XMLInOut.13 writes it to its own temp file.</summary>
+		public static CachedGraphic FindCachedGraphic(byte[] data) { return null; }
 
 		public static string BinPath
 		{

@@ -106,7 +106,7 @@ namespace FTLib
             highCompression = false;
 
             try {
-                if (_c22f_._f4078_() < 1000000000 && !filename.ToLower().EndsWith("img.db")) {
+                if (Win.ApplicationProcessorSpeed() < 1000000000 && !filename.ToLower().EndsWith("img.db")) {
                     return null;
                 }
 

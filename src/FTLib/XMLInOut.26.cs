@@ -8,7 +8,6 @@ using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Globalization;
 using System.ComponentModel;
-using FluidDRAW;
 
 namespace FTLib
 {
@@ -762,7 +761,7 @@ public static string[] stat_str = new string[]{
                         get { return _f4845_; }
                         // Setting the password also derives and stores its key, so the two always
                         // match.
-                        set { _f4845_ = value; _f4846_ = FluidDRAW._c225_._f3f1b_(value); } // calculate password key from password
+                        set { _f4845_ = value; _f4846_ = _c225_._f3f1b_(value); } // calculate password key from password
                     }
                     public _c272_(string title)
                     {
@@ -782,11 +781,11 @@ public static string[] stat_str = new string[]{
                         Edit._f4847_ = toks[0];
                         if (toks.Length > 1)
                         {
-                            Load.Password = FluidDRAW._c226_._f1bb8_(FTConvert._f406d_(toks[1]), Edit._f4847_);
+                            Load.Password = _c226_._f1bb8_(FTConvert._f406d_(toks[1]), Edit._f4847_);
                         }
                         if (toks.Length > 2)
                         {
-                            _f4848_.Password = FluidDRAW._c226_._f1bb8_(FTConvert._f406d_(toks[2]), Edit._f4847_);
+                            _f4848_.Password = _c226_._f1bb8_(FTConvert._f406d_(toks[2]), Edit._f4847_);
                         }
                     }
                     catch { }

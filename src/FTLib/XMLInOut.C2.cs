@@ -414,6 +414,17 @@ namespace FTLib
         }
 
         /// <summary>
+        /// The three free part-database fields FTCircuit.14 shows for the column types DkiField1..3
+        /// (no part-database file of the first commit carries them: empty unless set).
+        /// </summary>
+        public partial class DkiDbStruct
+        {
+            public string Field1 = null;
+            public string Field2 = null;
+            public string Field3 = null;
+        }
+
+        /// <summary>
         /// An enum attribute stored by its member name (case ignored); absent or unknown keeps the
         /// default.
         /// </summary>
