@@ -1,5 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
+using FTLib;
+using FTLib.ListAndTables;
+using ValdeVan.FluidTools.FlexList;
+using ValdeVan.FluidTools.FlexList.Base;
+using ValdeVan.FluidTools.Table.Base;
 
 namespace FluidTools
 {
@@ -10,10 +19,13 @@ namespace FluidTools
     internal class MainForm : Form
     {
         private readonly TreeView projectTree = new TreeView { Dock = DockStyle.Left, Width = 220 };
-        private readonly Panel drawing = new Panel { Dock = DockStyle.Fill, BackColor = System.Drawing.Color.White };
+        private readonly Panel drawing = new Panel { Dock = DockStyle.Fill, BackColor = Color.White };
         private readonly MenuStrip menu = new MenuStrip();
         private readonly StatusStrip status = new StatusStrip();
         private readonly ToolStripStatusLabel statusText = new ToolStripStatusLabel();
+        private FTCircuit circuit;
+        private FTProject project;
+        private string fileName;
 
         public MainForm(string fileToOpen)
         {
@@ -22,10 +34,35 @@ namespace FluidTools
             Height = 720;
 
             var file = new ToolStripMenuItem("&File");
+            file.DropDownItems.Add("&Open...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Circuits and projects|*.circ;*.prj;*.fdprj;*.ct|All files|*.*" }, Open));
+            file.DropDownItems.Add("&Save", null, (s, e) => { if (fileName != null) Save(fileName, circuit?.password); });
+            file.DropDownItems.Add("Save &As...", null, (s, e) => Ask(new SaveFileDialog { Filter = "Circuit|*.circ|Project|*.fdprj" }, f => Save(f, PasswordFor(f))));
+            file.DropDownItems.Add("Import &DXF...", null, (s, e) => Ask(new OpenFileDialog { Filter = "DXF|*.dxf" }, f => Show(ImportDxf(f), Path.ChangeExtension(f, ".circ"))));
+            file.DropDownItems.Add("&Export DXF...", null, (s, e) => Ask(new SaveFileDialog { Filter = "DXF|*.dxf" }, f => Report(ExportDxf(circuit, f), f)));
+            file.DropDownItems.Add("Export &PDF...", null, (s, e) => Ask(new SaveFileDialog { Filter = "PDF|*.pdf" }, f => Report(ExportPdf(circuit, f), f)));
+            file.DropDownItems.Add("Export &bitmap...", null, (s, e) => Ask(new SaveFileDialog { Filter = "PNG|*.png" }, f => circuit.GetBitmap(null, drawing.Width, drawing.Height, 0).Save(f)));
+            file.DropDownItems.Add("Previe&w of a file...", null, (s, e) => Ask(new OpenFileDialog(), f => new Form { Text = f, BackgroundImage = new XMLInOut(Program.Kb).draw_FT_bitmap(f, 400, 300), Width = 420, Height = 340 }.Show()));
             file.DropDownItems.Add("E&xit", null, (s, e) => Close());
-            var tools = new ToolStripMenuItem("&Tools");
-            menu.Items.AddRange(new ToolStripItem[] { file, tools });
 
+            var edit = new ToolStripMenuItem("&Edit");
+            edit.DropDownItems.Add("Insert &junction", null, (s, e) => Edit(() => circuit.AddJunction(FTObject.Domain.Pneumatic, 50, 50, FTComponent.ComponentGraphics.TriConStyle.Normal, false, null)));
+            edit.DropDownItems.Add("&Undo", null, (s, e) => { circuit.RestoreLevel(circuit.ValidCount - 1); drawing.Invalidate(); });
+            edit.DropDownItems.Add("&Redo", null, (s, e) => { circuit.RedoLevel(circuit.ValidCount + 1); drawing.Invalidate(); });
+
+            var tools = new ToolStripMenuItem("&Tools");
+            tools.DropDownItems.Add("&Check circuit", null, (s, e) => MessageBox.Show(string.Join(Environment.NewLine, CheckCircuit(circuit, DataFile("kb", "rules.xml")).DefaultIfEmpty("No faults found.")), "Check circuit"));
+            tools.DropDownItems.Add("&Parts list...", null, (s, e) => ShowPartsList());
+            tools.DropDownItems.Add("Cross references and &reports", null, (s, e) => ShowRows("Bill of materials", Reports(project ?? new FTProject(new FTTreeNode(null) { Circuits = new List<FTCircuit> { circuit } }), circuit)));
+            tools.DropDownItems.Add("Parts &database...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Parts database|*.xmldb" }, f => MessageBox.Show(new XMLInOut(Program.Kb).XMLReadDkiDb(f, false, false, null, null).Count + " parts", f)));
+            tools.DropDownItems.Add("&Translation table...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Translation table|*.xmltt" }, f => MessageBox.Show((SharedResources.GetTranslationTable(f, "EN", Path.GetDirectoryName(f))?.Texts.Count ?? 0) + " texts", f)));
+            tools.DropDownItems.Add("&Units (mm to in)...", null, (s, e) => MessageBox.Show(FTConvert.Value2Value(double.Parse(Microsoft.VisualBasic.Interaction.InputBox("mm", "Units", "25.4")), FTUnitLength.Unit_mm, FTUnitLength.Unit_in) + " in"));
+            tools.DropDownItems.Add("Symbol from &ident code...", null, async (s, e) => MessageBox.Show((await new FTIdentCode(Program.Kb, new List<FTProject>(), new List<XMLInOut.DkiDbStruct>(), false).GenerateFdSymbolStream(Microsoft.VisualBasic.Interaction.InputBox("Ident code", "Symbol"), "", null, null, null, "FluidTools", "", null, false, "", "EN")).Error, "Symbol from ident code"));
+            tools.DropDownItems.Add("&Game pad", null, (s, e) => MessageBox.Show(Gamepad.getControllerData() + " game pads"));
+            menu.Items.AddRange(new ToolStripItem[] { file, edit, tools });
+
+            drawing.Paint += (s, e) => { if (circuit != null) e.Graphics.DrawImage(circuit.GetBitmap(e.Graphics, drawing.Width, drawing.Height, 0), 0, 0); };
+            drawing.Resize += (s, e) => drawing.Invalidate();
+            projectTree.AfterSelect += (s, e) => { if (e.Node.Tag is FTCircuit c) { circuit = c; drawing.Invalidate(); } };
             status.Items.Add(statusText);
             Controls.Add(drawing);
             Controls.Add(new Splitter { Dock = DockStyle.Left });
@@ -34,6 +71,193 @@ namespace FluidTools
             Controls.Add(status);
             MainMenuStrip = menu;
             statusText.Text = "Ready";
+            if (fileToOpen != null) Shown += (s, e) => Open(fileToOpen);
+        }
+
+        /// <summary>A data file beside the program (kb/, lst/ ...).</summary>
+        internal static string DataFile(string folder, string name) => Path.Combine(SharedResources.inst_path, folder, name);
+
+        /// <summary>Asks for the password of an encrypted file; cancel gives null.</summary>
+        internal static string AskPassword(XMLInOut xml, string file) => Microsoft.VisualBasic.Interaction.InputBox("Password for " + Path.GetFileName(file), "Encrypted file");
+
+        private static string PasswordFor(string file) => Path.GetExtension(file) == ".circ" && MessageBox.Show("Encrypt with a password?", "Save", MessageBoxButtons.YesNo) == DialogResult.Yes ? AskPassword(null, file) : null;
+
+        private static void Ask(FileDialog dialog, Action<string> job)
+        {
+            if (dialog.ShowDialog() == DialogResult.OK) job(dialog.FileName);
+        }
+
+        private void Open(string file)
+        {
+            try
+            {
+                string ext = Path.GetExtension(file).ToLowerInvariant();
+                if (ext == ".prj" || ext == ".fdprj")
+                {
+                    project = OpenProject(file, AskPassword);
+                    projectTree.Nodes.Clear();
+                    if (project != null) projectTree.Nodes.Add(ProjectTree(project._f4252_));
+                    projectTree.ExpandAll();
+                    Show(project?._f4252_.Cast<FTCircuit>().FirstOrDefault(), project == null ? null : file);
+                }
+                else
+                {
+                    project = null;
+                    Show(ext == ".ct" ? new FTCircuit(file, Program.Kb) : OpenCircuit(file, AskPassword), file);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, file);
+            }
+        }
+
+        private void Show(FTCircuit opened, string file)
+        {
+            if (opened == null)
+            {
+                MessageBox.Show("The file could not be read.", file);
+                return;
+            }
+            circuit = opened;
+            fileName = file;
+            Text = "FluidTools - " + Path.GetFileName(file);
+            drawing.Invalidate();
+        }
+
+        private void Save(string file, string password)
+        {
+            bool saved = project != null && file.EndsWith("prj") ? SaveProject(project, file) : SaveCircuit(circuit, file, password);
+            if (saved) fileName = file;
+            Report(saved, file);
+        }
+
+        private void Report(bool done, string file) => statusText.Text = (done ? "Written: " : "Not written: ") + file;
+
+        private void Edit(Action change)
+        {
+            circuit._f2f05_(true);
+            change();
+            circuit.RecordUndoState("~Insert", true);
+            drawing.Invalidate();
+        }
+
+        private void ShowPartsList()
+        {
+            FlexListResult result = PartsList(circuit, DataFile("lst", "partslist.fdrpt"));
+            if (result == null) { MessageBox.Show("No parts list."); return; }
+            var table = result.Table;
+            ShowRows("Parts list", Enumerable.Range(0, table.Rows.Count).Select(r => Enumerable.Range(0, table.Columns.Count).Select(c => table.GetMainCell(r, c).Content as string).ToArray()));
+            Ask(new SaveFileDialog { Filter = "CSV|*.csv" }, f => Report(table.ToCsv(new TextTableExportParams { FileName = f, Delimiter = ";", IncludetableHeaders = true }), f));
+        }
+
+        private static void ShowRows(string title, IEnumerable<string[]> rows)
+        {
+            var grid = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false };
+            foreach (string[] row in rows)
+            {
+                while (grid.ColumnCount < row.Length) grid.Columns.Add("c" + grid.ColumnCount, "");
+                grid.Rows.Add(row);
+            }
+            var form = new Form { Text = title, Width = 640, Height = 400 };
+            form.Controls.Add(grid);
+            form.Show();
+        }
+
+        // The joins to the library's own entry points (the tests call them).
+
+        internal static FTCircuit OpenCircuit(string file, XMLInOut.AskForPasswordDelegate askPassword) =>
+            new XMLInOut(Program.Kb) { FTFileEncrypted = askPassword }.Import_FT2(file, Path.GetDirectoryName(file));
+
+        internal static FTProject OpenProject(string file, XMLInOut.AskForPasswordDelegate askPassword) =>
+            new XMLInOut(Program.Kb) { FTFileEncrypted = askPassword }.XMLReadProject(file, null);
+
+        /// <summary>Writes the circuit as XML; with a password gzip-compressed and encrypted.</summary>
+        internal static bool SaveCircuit(FTCircuit c, string file, string password)
+        {
+            c.password = password;
+            return new XMLInOut(Program.Kb).writefile(file, c, Path.GetDirectoryName(file), false, password != null, false, null);
+        }
+
+        internal static bool SaveProject(FTProject p, string file) => new XMLInOut(Program.Kb)._f495c_(file, p, false, null);
+
+        internal static TreeNode ProjectTree(FTTreeNode node)
+        {
+            var tree = new TreeNode(node._f2f6a_);
+            foreach (FTTreeNode sub in node.TreeNodes ?? new List<FTTreeNode>()) tree.Nodes.Add(ProjectTree(sub));
+            foreach (FTCircuit c in node.Circuits ?? new List<FTCircuit>()) tree.Nodes.Add(new TreeNode(c.description ?? Path.GetFileName(c.file_name)) { Tag = c });
+            return tree;
+        }
+
+        internal static FTCircuit ImportDxf(string file) => new DXF(null, null).Open(file, Program.Kb, 1.0, false, false, false);
+
+        internal static bool ExportDxf(FTCircuit c, string file) =>
+            new DXF(null, null).ExportToDXF(file, c, 1.0, new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true), 0, false);
+
+        /// <summary>
+        /// Draws the circuit into a PDF page through the display list, as the library's own PDF
+        /// export does (FTIdentCode): page size in mm from the extent, zoom from 600 dpi.
+        /// </summary>
+        internal static bool ExportPdf(FTCircuit c, string file)
+        {
+            RectangleD extent = c.GetRealExtent();
+            const int dpi = 600;
+            double zoom = dpi / 100;
+            SharedResources.PdfDocument = new FTPDFlib.FTPdfDoc(extent.Width * 3 / 13 / 9, extent.Height * 3 / 13 / 9, false, "FluidTools", Path.GetFileNameWithoutExtension(file), null);
+            SharedResources.PdfDocument.OldDPI = dpi;
+            SharedResources.PdfDocument.AddPage();
+            SharedResources.RenderContext = new DisplayList { zoom = zoom, l_trans_x = 1, l_text_scale = 1 };
+            SharedResources.ZoomPercent = dpi;
+            SharedResources.ZoomFactor = zoom;
+            using (var bitmap = new Bitmap(1000, 100))
+            using (Graphics g = Graphics.FromImage(bitmap))
+                c._f2f37_(g, -1, new SizeD(extent.X - 2, extent.Y - 2), zoom, false, true, null, null, null);
+            SharedResources.RenderContext = null;
+            bool saved = SharedResources.PdfDocument.Save(file, false);
+            SharedResources.PdfDocument = null;
+            return saved;
+        }
+
+        /// <summary>
+        /// The circuit's drawing checks and the connectivity rules' checks; one line per finding.
+        /// </summary>
+        internal static List<string> CheckCircuit(FTCircuit c, string rulesFile)
+        {
+            var rules = new FTDomainTools.ConnectivityRules();
+            rules.intitialize(rulesFile);
+            var checks = new FTCircuit.DrawingChecks();
+            FTCircuit.CheckWarnings(c.Components, c, rules, c.GetRealExtent(), null, checks, null);
+            var found = new List<string>();
+            foreach (FTCircuit.DrawingCheck check in checks.Checks)
+            {
+                int count = c.Components.Count(k => check.ComponentState != 0 && k.GraphProps.IsCompiled(check.ComponentState))
+                    + c.Components.SelectMany(k => k.GetAllConnectors()).Count(k => check.ConnectorState != 0 && k.GraphProps._f3460_(check.ConnectorState));
+                if (count > 0) found.Add(check + ": " + count);
+            }
+            var checker = new FTDomainTools.CircuitChecker();
+            MemoryStream stream = new XMLInOut(null)._f4926_(c.Components.ToArray(), null);
+            stream.Position = 0;
+            checker.intitialize(stream);
+            found.AddRange(checker.FindInvalidConnections(rules).Select(id => "Invalid connection: " + id));
+            found.AddRange(checker.FindDuplicateDesignations(rules).Select(id => "Duplicate designation: " + id));
+            return found;
+        }
+
+        internal static FlexListResult PartsList(FTCircuit c, string definitionFile)
+        {
+            var definition = new FlexListDefinition();
+            return definition.Load(definitionFile) ? new FTCircuit.FlexList { definition = definition }.Evaluate(c, null, null, new FlexListAdapterFactory()) : null;
+        }
+
+        /// <summary>
+        /// Updates the project's cross references, reference tables and lists, then gives the bill
+        /// of materials of the circuit: the headings first, then one row per part.
+        /// </summary>
+        internal static IEnumerable<string[]> Reports(FTProject p, FTCircuit c)
+        {
+            p._f1de9_(Program.Kb, null, new FlexListAdapterFactory());
+            FTCircuit.LabelParts parts = FTCircuit.ComputeBindingList(c.Components, c, p, null, null, null, c.DrawingLayers.Layers, true, null);
+            return new[] { parts.labels.Select(l => l.ToString()).ToArray() }.Concat(parts.lines.Select(l => l.columns));
         }
     }
 }
