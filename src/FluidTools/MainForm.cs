@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -6,6 +7,7 @@ using System.Linq;
 using System.Windows.Forms;
 using FTLib;
 using FTLib.ListAndTables;
+using FTLib.Options;
 using ValdeVan.FluidTools.FlexList;
 using ValdeVan.FluidTools.FlexList.Base;
 using ValdeVan.FluidTools.Table.Base;
@@ -13,8 +15,8 @@ using ValdeVan.FluidTools.Table.Base;
 namespace FluidTools
 {
     /// <summary>
-    /// The main window: the project tree on the left, the open circuit on the right, and the File and
-    /// Tools menus that call the libraries' own entry points.
+    /// The main window: the project tree on the left, the open circuit on the right, and the File, Edit,
+    /// Tools and Help menus that call the libraries' own entry points.
     /// </summary>
     internal class MainForm : Form
     {
@@ -42,12 +44,16 @@ namespace FluidTools
             file.DropDownItems.Add("Export &PDF...", null, (s, e) => Ask(new SaveFileDialog { Filter = "PDF|*.pdf" }, f => Report(ExportPdf(circuit, f), f)));
             file.DropDownItems.Add("Export &bitmap...", null, (s, e) => Ask(new SaveFileDialog { Filter = "PNG|*.png" }, f => circuit.GetBitmap(null, drawing.Width, drawing.Height, 0).Save(f)));
             file.DropDownItems.Add("Previe&w of a file...", null, (s, e) => Ask(new OpenFileDialog(), f => new Form { Text = f, BackgroundImage = new XMLInOut(Program.Kb).draw_FT_bitmap(f, 400, 300), Width = 420, Height = 340 }.Show()));
+            file.DropDownItems.Add("Save &layout...", null, (s, e) => Ask(new SaveFileDialog { Filter = "Layout|*.xml" }, f => { ProgramOptions.Window.Value = Bounds; ProgramOptions.LeftDockWidth.Value = projectTree.Width; Report(new XMLInOut(Program.Kb)._f4864_(f, new List<string>(), new List<XMLInOut._se_> { new XMLInOut._se_ { file = fileName, position = drawing.Location, size = drawing.Size } }, false), f); }));
+            file.DropDownItems.Add("L&oad layout...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Layout|*.xml" }, f => { new XMLInOut(Program.Kb)._f4868_(f, out _, out List<XMLInOut._se_> windows); Bounds = ProgramOptions.Window.Value; projectTree.Width = ProgramOptions.LeftDockWidth.Value; windows.ForEach(w => Open(w.file)); }));
             file.DropDownItems.Add("E&xit", null, (s, e) => Close());
 
             var edit = new ToolStripMenuItem("&Edit");
             edit.DropDownItems.Add("Insert &junction", null, (s, e) => Edit(() => circuit.AddJunction(FTObject.Domain.Pneumatic, 50, 50, FTComponent.ComponentGraphics.TriConStyle.Normal, false, null)));
-            edit.DropDownItems.Add("&Undo", null, (s, e) => { circuit.RestoreLevel(circuit.ValidCount - 1); drawing.Invalidate(); });
-            edit.DropDownItems.Add("&Redo", null, (s, e) => { circuit.RedoLevel(circuit.ValidCount + 1); drawing.Invalidate(); });
+            edit.DropDownItems.Add("&Undo", null, (s, e) => { Undo(circuit); drawing.Invalidate(); });
+            edit.DropDownItems.Add("&Redo", null, (s, e) => { Redo(circuit); drawing.Invalidate(); });
+            edit.DropDownItems.Add("&Copy", null, (s, e) => Clipboard.SetDataObject(Copy(circuit)));
+            edit.DropDownItems.Add("&Paste", null, (s, e) => Edit(() => Paste(circuit)));
 
             var tools = new ToolStripMenuItem("&Tools");
             tools.DropDownItems.Add("&Check circuit", null, (s, e) => MessageBox.Show(string.Join(Environment.NewLine, CheckCircuit(circuit, DataFile("kb", "rules.xml")).DefaultIfEmpty("No faults found.")), "Check circuit"));
@@ -57,8 +63,14 @@ namespace FluidTools
             tools.DropDownItems.Add("&Translation table...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Translation table|*.xmltt" }, f => MessageBox.Show((SharedResources.GetTranslationTable(f, "EN", Path.GetDirectoryName(f))?.Texts.Count ?? 0) + " texts", f)));
             tools.DropDownItems.Add("&Units (mm to in)...", null, (s, e) => MessageBox.Show(FTConvert.Value2Value(double.Parse(Microsoft.VisualBasic.Interaction.InputBox("mm", "Units", "25.4")), FTUnitLength.Unit_mm, FTUnitLength.Unit_in) + " in"));
             tools.DropDownItems.Add("Symbol from &ident code...", null, async (s, e) => MessageBox.Show((await new FTIdentCode(Program.Kb, new List<FTProject>(), new List<XMLInOut.DkiDbStruct>(), false).GenerateFdSymbolStream(Microsoft.VisualBasic.Interaction.InputBox("Ident code", "Symbol"), "", null, null, null, "FluidTools", "", null, false, "", "EN")).Error, "Symbol from ident code"));
+            tools.DropDownItems.Add("&Hatching", null, (s, e) => ShowRows("Hatching", new Hatching().CreateHatching(new XMLInOut(null).mk_output_buffer(new ArrayList { circuit }, true), 45, 2, false).Select(l => new[] { l.p1.ToString(), l.p2.ToString() })));
+            tools.DropDownItems.Add("T&riangulation", null, (s, e) => ShowRows("Triangulation", Triangulate(circuit.GetRealExtent()).Select(p => new[] { p.x().ToString(), p.y().ToString() })));
+            tools.DropDownItems.Add("R&oute a line", null, (s, e) => Edit(() => Route(circuit)));
+            tools.DropDownItems.Add("&Layers...", null, (s, e) => ShowLayers(circuit.DrawingLayers.Layers));
             tools.DropDownItems.Add("&Game pad", null, (s, e) => MessageBox.Show(Gamepad.getControllerData() + " game pads"));
-            menu.Items.AddRange(new ToolStripItem[] { file, edit, tools });
+            var help = new ToolStripMenuItem("&Help");
+            help.DropDownItems.Add("&Preview RTF file...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Rich text|*.rtf" }, PreviewRtf));
+            menu.Items.AddRange(new ToolStripItem[] { file, edit, tools, help });
 
             drawing.Paint += (s, e) => { if (circuit != null) e.Graphics.DrawImage(circuit.GetBitmap(e.Graphics, drawing.Width, drawing.Height, 0), 0, 0); };
             drawing.Resize += (s, e) => drawing.Invalidate();
@@ -127,7 +139,12 @@ namespace FluidTools
 
         private void Save(string file, string password)
         {
-            bool saved = project != null && file.EndsWith("prj") ? SaveProject(project, file) : SaveCircuit(circuit, file, password);
+            bool saved;
+            using (var progress = new CProgressDialog("Saving " + Path.GetFileName(file), true))
+            {
+                progress.Show();
+                saved = project != null && file.EndsWith("prj") ? SaveProject(project, file, progress.SetProgressBarValue) : SaveCircuit(circuit, file, password);
+            }
             if (saved) fileName = file;
             Report(saved, file);
         }
@@ -136,10 +153,33 @@ namespace FluidTools
 
         private void Edit(Action change)
         {
-            circuit._f2f05_(true);
-            change();
-            circuit.RecordUndoState("~Insert", true);
+            Edit(circuit, change);
             drawing.Invalidate();
+        }
+
+        private static void PreviewRtf(string file)
+        {
+            var form = new Form { Text = file, Width = 640, Height = 480 };
+            FTPreviewer preview = FTPreviewer.renderRtf(form, 0, 0, 620, 440, false);
+            preview.render(file);
+            preview.LinkEnter += (s, e) => form.Text = e.URL;
+            preview.LinkLeave += (s, e) => form.Text = file;
+            form.Show();
+        }
+
+        private static void ShowLayers(FTCircuit._c15e_[] layers)
+        {
+            var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false };
+            var color = new DataGridViewColorListBoxCell.DataGridViewColorListBoxColumn { HeaderText = "~Color" };
+            var style = new DataGridViewLineStyleListBoxCell.DataGridViewLineStyleListBoxColumn { HeaderText = "~LineStyle" };
+            color.Items.AddRange(layers.Where(l => l != null).Select(l => l.color.ToArgb().ToString("X8")).Distinct().ToArray());
+            style.Items.AddRange(layers.Where(l => l != null).Select(l => l._f96b_.ToString()).Distinct().ToArray());
+            grid.Columns.AddRange(new DataGridViewTextBoxColumn { HeaderText = "~Layer" }, color, style, new DataGridViewDisableCheckBoxCell.DataGridViewDisableCheckBoxColumn { HeaderText = "~Visible" });
+            foreach (FTCircuit._c15e_ layer in layers.Where(l => l != null))
+                grid.Rows.Add(layer.description, layer.color.ToArgb().ToString("X8"), layer._f96b_.ToString(), layer.visible);
+            var form = new Form { Text = "Layers", Width = 640, Height = 400 };
+            form.Controls.Add(grid);
+            form.Show();
         }
 
         private void ShowPartsList()
@@ -179,7 +219,44 @@ namespace FluidTools
             return new XMLInOut(Program.Kb).writefile(file, c, Path.GetDirectoryName(file), false, password != null, false, null);
         }
 
-        internal static bool SaveProject(FTProject p, string file) => new XMLInOut(Program.Kb)._f495c_(file, p, false, null);
+        internal static bool SaveProject(FTProject p, string file, CProgressDialog.SetProgressBarValueDelegate progress = null) => new XMLInOut(Program.Kb)._f495c_(file, p, false, progress);
+
+        /// <summary>Records the edit in the circuit's undo history.</summary>
+        internal static void Edit(FTCircuit c, Action change)
+        {
+            c._f2f05_(true);
+            change();
+            c.RecordUndoState("~Insert", true);
+        }
+
+        internal static void Undo(FTCircuit c) => c.RestoreLevel(c.ValidCount - 1);
+
+        internal static void Redo(FTCircuit c) => c.RedoLevel(c.ValidCount + 1);
+
+        internal static DataObject Copy(FTCircuit c)
+        {
+            var data = new DataObject();
+            new XMLInOut(Program.Kb).mk_output_buffer(data, new ArrayList { c }, false);
+            return data;
+        }
+
+        internal static void Paste(FTCircuit c)
+        {
+            foreach (FTCircuit._c15b_<FTComponent> components in new XMLInOut(Program.Kb).XMLReadClipboardComponents(c._fea7_) ?? new List<FTCircuit._c15b_<FTComponent>>())
+                c.Components.AddRange(components);
+        }
+
+        internal static List<CPoint> Triangulate(RectangleD r) =>
+            FTTriangulate.Process(new List<CPoint> { new CPoint(r.Left, r.Top), new CPoint(r.Right, r.Top), new CPoint(r.Right, r.Bottom), new CPoint(r.Left, r.Bottom) }, out List<CPoint> triangles) ? triangles : new List<CPoint>();
+
+        /// <summary>Routes a new line around the components from the last free connector to the first free one of another component.</summary>
+        internal static FTLine Route(FTCircuit c)
+        {
+            List<FTConnector> free = c.Components.SelectMany(k => k.GetAllConnectors()).Where(k => k._f39b3_).ToList();
+            FTConnector a = free.Last(), b = free.First(k => k.component != a.component);
+            List<PointD> path = FTFlow.RouteAlgorithm1(a.Center, b.Center, c._f3236_(a, true, false, 0), new List<PointD>(), 0);
+            return a.Connect(b, path.Select(p => new PointD(p.X - a.Center.X, p.Y - a.Center.Y)).ToArray(), false, false);
+        }
 
         internal static TreeNode ProjectTree(FTTreeNode node)
         {

@@ -92,5 +92,28 @@ namespace FluidTools.Tests.Start
             Assert.True(MainForm.SaveProject(project, FileIn("p.fdprj")));
             Assert.Equal(2, MainForm.ProjectTree(MainForm.OpenProject(FileIn("p.fdprj"), null)._f4252_).Nodes.Count);
         }
+
+        [Fact]
+        public void CopyThenPasteBringsTheComponentsBack()
+        {
+            FTCircuit circuit = SmallCircuit();
+            System.Windows.Forms.Clipboard.SetDataObject(MainForm.Copy(circuit));
+            var target = new FTCircuit(Program.Kb);
+            MainForm.Paste(target);
+            Assert.Equal(circuit.Components.Count, target.Components.Count);
+        }
+
+        [Fact]
+        public void InsertIsUndoneAndRedone()
+        {
+            FTCircuit circuit = SmallCircuit();
+            int count = circuit.Components.Count;
+            MainForm.Edit(circuit, () => circuit.AddJunction(FTObject.Domain.Pneumatic, 90, 10, FTComponent.ComponentGraphics.TriConStyle.Normal, false, null));
+            Assert.Equal(count + 1, circuit.Components.Count);
+            MainForm.Undo(circuit);
+            Assert.Equal(count, circuit.Components.Count);
+            MainForm.Redo(circuit);
+            Assert.Equal(count + 1, circuit.Components.Count);
+        }
     }
 }
