@@ -281,7 +281,7 @@ namespace FTLib
 				// A junction counts as a cluster to walk through when it is not a terminal, or
 				// when it is a terminal with a group name. Anything else ends the path, and its
 				// connector is reported at the else branch.
-				if (con.connection.component.ObjType == FTObject.ObjectType.Junction
+				if (con.connection.component.ObjType == FTObject.ObjectType._e159_
 				    && (!con.connection.component.is_terminal || !string.IsNullOrEmpty(con.connection.component.GetAttributeValue(FTConst.GroupName))))
 					galvanic_cluster = true;
 
@@ -402,7 +402,7 @@ namespace FTLib
 			{
 				bool galvanic_cluster = false;
 
-				if (con.connection.component.ObjType == FTObject.ObjectType.Junction
+				if (con.connection.component.ObjType == FTObject.ObjectType._e159_
 				    && (!con.connection.component.is_terminal || !string.IsNullOrEmpty(con.connection.component.GetAttributeValue(FTConst.GroupName))))
 					galvanic_cluster = true;
 

@@ -474,7 +474,7 @@ namespace FTLib
             Marker = 22,
             Reference = 23,
             // Further types that callers name; values are not stored in files (tags are).
-            _e159_ = 24,
+            _e159_ = MultiPin,
             _e15b_ = 26,
             _e15f_ = 30,
             _e160_ = 31,

@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.IO;
+using FTLib;
+using Xunit;
+
+namespace FluidTools.Tests.FTLib
+{
+    public class ConnectivityTests
+    {
+        [Fact]
+        public void ConnectJoinsTwoFreeConnectorsOnce()
+        {
+            var a = FTLibTestData.Component("P1", "pump", "P");
+            var b = FTLibTestData.Component("A1", "cyl", "A");
+            FTConnector ca = FTLibTestData.Con(a, 0), cb = FTLibTestData.Con(b, 0);
+            FTLine line = ca.Connect(cb, new[] { new PointD(0, 0), new PointD(50, 0) }, false, false);
+            Assert.NotNull(line);
+            Assert.Same(cb, ca.connection);
+            Assert.Same(ca, cb.connection);
+            Assert.Same(ca, line.connector);
+            Assert.Equal(2, line.GraphProps.point.Count);
+            // a connector already joined takes no second line
+            var c = FTLibTestData.Component("A2", "cyl", "A");
+            Assert.Null(FTLibTestData.Con(c, 0).Connect(cb, null, false, false));
+            Assert.Null(ca.Connect(FTLibTestData.Con(c, 0), null, false, false));
+        }
+
+        [Fact]
+        public void ConnectedConnectorsAreFoundThroughAJunction()
+        {
+            var circ = new FTCircuit((FTKB)null);
+            var a = FTLibTestData.Component("P1", "pump", "P");
+            var b = FTLibTestData.Component("A1", "cyl", "A");
+            circ.Components.Add(a);
+            circ.Components.Add(b);
+            FTComponent j = circ.AddJunction(FTObject.Domain.Hydraulic, 50, 50, default(FTComponent.ComponentGraphics.TriConStyle), false, null);
+            Assert.NotNull(FTLibTestData.Con(a, 0).Connect(FTLibTestData.Con(j, 0), null, false, false));
+            Assert.NotNull(FTLibTestData.Con(j, 1).Connect(FTLibTestData.Con(b, 0), null, false, false));
+
+            var found = FTCircuit.FindConnectedConnectors(FTLibTestData.Con(a, 0), new Dictionary<long, List<FTConnector>>(),
+                new Dictionary<string, bool>(), null, null, true, true, true, false);
+            Assert.Equal(new[] { FTLibTestData.Con(b, 0) }, found);
+            var galvanic = FTCircuit.FindGalvanicConnections(FTLibTestData.Con(a, 0), new Dictionary<long, List<FTConnector>>(),
+                new Dictionary<long, bool>(), null);
+            Assert.Equal(new[] { FTLibTestData.Con(b, 0) }, galvanic);
+        }
+
+        [Fact]
+        public void DomainRulesCheckTheCircuitsComponentStream()
+        {
+            const string rules = "<fluidtools><section type='permitted-links'>" +
+                "<connection type='hyd'><connector type='P' max-num='1' source='true'/><connector type='A' max-num='-1'/></connection>" +
+                "</section></fluidtools>";
+            var kb = new FTDomainTools.ConnectivityRules();
+            Assert.Equal(0, kb.intitialize(new MemoryStream(Encoding.UTF8.GetBytes(rules))));
+
+            // net n1: P with A (permitted); net n2: P with P (two sources: not permitted)
+            var pump1 = FTLibTestData.Component("P1", "pump", "P");
+            var cyl = FTLibTestData.Component("A1", "cyl", "A");
+            var pump2 = FTLibTestData.Component("P2", "pump", "P");
+            var pump3 = FTLibTestData.Component("P3", "pump", "P");
+            FTLibTestData.Con(pump1, 0).designation = "n1";
+            FTLibTestData.Con(cyl, 0).designation = "n1";
+            FTLibTestData.Con(pump2, 0).designation = "n2";
+            FTLibTestData.Con(pump3, 0).designation = "n2";
+
+            MemoryStream s = new XMLInOut(null)._f4926_(new[] { pump1, cyl, pump2, pump3 }, null);
+            s.Position = 0;
+            var checker = new FTDomainTools.CircuitChecker();
+            Assert.Equal(0, checker.intitialize(s));
+            long[] bad = checker.FindInvalidConnections(kb);
+            Assert.Equal(new[] { FTLibTestData.Con(pump2, 0).ID, FTLibTestData.Con(pump3, 0).ID }.OrderBy(x => x), bad.OrderBy(x => x));
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System.IO;
+using System.Linq;
+using FTLib;
+using Xunit;
+
+namespace FluidTools.Tests.FTLib
+{
+    public class FileFormatTests
+    {
+        static FTCircuit SmallCircuit(FTKB kb)
+        {
+            var circ = new FTCircuit(kb);
+            var pump = FTLibTestData.Component("P1", "pump", "P");
+            var cyl = FTLibTestData.Component("A1", "cyl", "A");
+            cyl.GraphProps.origin = new PointD(100, 10);
+            circ.Components.Add(pump);
+            circ.Components.Add(cyl);
+            FTLibTestData.Con(pump, 0).Connect(FTLibTestData.Con(cyl, 0), new[] { new PointD(20, 20), new PointD(110, 20) }, false, false);
+            return circ;
+        }
+
+        static void AssertSameCircuit(FTCircuit written, FTCircuit read)
+        {
+            Assert.NotNull(read);
+            Assert.Equal(written.Components.Select(c => c.designation).OrderBy(d => d), read.Components.Select(c => c.designation).OrderBy(d => d));
+            FTComponent pump = read.Components.Single(c => c.designation == "P1");
+            FTConnector con = pump.GetAllConnectors().Single();
+            Assert.NotNull(con.connection);
+            Assert.Equal("A1", con.connection.component.designation);
+            Assert.Equal(100.0, con.connection.component.GraphProps.origin.X, 6);
+            FTLine line = con.line ?? con.connection.line;
+            Assert.Equal(new[] { 20.0, 110.0 }, line.GraphProps.point.Select(p => p.X));
+        }
+
+        [Theory]
+        [InlineData(false, null)]
+        [InlineData(true, null)]
+        [InlineData(true, "secret")]
+        public void CircuitIsWrittenAndReadBack(bool gzip, string password)
+        {
+            FTKB kb = FTLibTestData.KnowledgeBase();
+            string file = Path.Combine(FTLibTestData.TempDir(), "test.circ");
+            FTCircuit circ = SmallCircuit(kb);
+            circ.password = password;
+            Assert.True(new XMLInOut(kb).writefile(file, circ, Path.GetDirectoryName(file), false, gzip, false, null));
+
+            byte[] head = File.ReadAllBytes(file).SkipWhile(b => b > 0x7f).Take(5).ToArray();   // past a UTF-8 BOM
+            if (password != null) Assert.Equal("FTENC", System.Text.Encoding.ASCII.GetString(head));
+            else if (gzip) Assert.Equal(new byte[] { 0x1f, 0x8b }, head.Take(2));
+            else Assert.Equal("<?xml", System.Text.Encoding.ASCII.GetString(head));
+
+            var xio = new XMLInOut(kb) { FTFileEncrypted = (x, f) => password };
+            AssertSameCircuit(circ, xio.Import_FT2(file, Path.GetDirectoryName(file)));
+            if (password != null)
+                Assert.Null(new XMLInOut(kb) { FTFileEncrypted = (x, f) => "wrong" }.Import_FT2(file, Path.GetDirectoryName(file)));
+        }
+
+        [Fact]
+        public void BadFileGivesNull()
+        {
+            FTKB kb = FTLibTestData.KnowledgeBase();
+            string dir = FTLibTestData.TempDir();
+            string file = Path.Combine(dir, "bad.circ");
+            File.WriteAllText(file, "this is no circuit");
+            Assert.Null(new XMLInOut(kb).Import_FT2(file, dir));
+            Assert.Null(new XMLInOut(kb).Import_FT2(Path.Combine(dir, "missing.circ"), dir));
+        }
+    }
+}

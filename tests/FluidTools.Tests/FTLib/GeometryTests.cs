@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using FTLib;
+using Xunit;
+
+namespace FluidTools.Tests.FTLib
+{
+    public class GeometryTests
+    {
+        [Fact]
+        public void CompareAndDistance()
+        {
+            Assert.True(FTCompare.IsEqual(1.0, 1.00009));
+            Assert.False(FTCompare.IsEqual(1.0, 1.0002));
+            Assert.True(FTCompare.NearlyEqual(1.0, 1.5, 0.5));
+            Assert.True(FTCompare.NearlyEqual(new PointD(0, 0), new PointD(3, 4), 5.0));
+            Assert.False(FTCompare.NearlyEqual(new PointD(0, 0), new PointD(3, 4), 4.9));
+            Assert.Equal(5.0, FTCompare.Distance(new PointD(1, 1), new PointD(4, 5)), 9);
+            var seg = new LineSegmentD { p1 = new PointD(0, 0), p2 = new PointD(10, 0) };
+            Assert.Equal(3.0, FTCompare.Distance(new PointD(20, 3), seg), 9);         // to the line
+            Assert.Equal(5.0, FTCompare.SegmentDistance(new PointD(14, 3), seg), 9);  // to the end point
+        }
+
+        [Fact]
+        public void RotateCoordinateQuarterTurnsAgreeWithTheFormula()
+        {
+            // 90 degrees: (x, y) -> (y, -x); the exact quarter-turn branch must match the general one
+            foreach (double a in new[] { 90.0, 180.0, 270.0, -90.0 })
+            {
+                double x = FTObject.RotateCoordinate(1, a, 3, 2), y = FTObject.RotateCoordinate(0, a, 3, 2);
+                double xg = FTObject.RotateCoordinate(1, a + 0.0015, 3, 2), yg = FTObject.RotateCoordinate(0, a + 0.0015, 3, 2);
+                Assert.Equal(xg, x, 3);
+                Assert.Equal(yg, y, 3);
+            }
+            Assert.Equal(2.0, FTObject.RotateCoordinate(1, 90, 3, 2));
+            Assert.Equal(-3.0, FTObject.RotateCoordinate(0, 90, 3, 2));
+        }
+
+        [Fact]
+        public void TriangulationCoversAConcavePolygon()
+        {
+            // L shape of area 3 (three unit squares)
+            var contour = new List<CPoint> { new CPoint(0, 0), new CPoint(2, 0), new CPoint(2, 1), new CPoint(1, 1), new CPoint(1, 2), new CPoint(0, 2) };
+            Assert.True(FTTriangulate.Process(contour, out List<CPoint> tris));
+            Assert.True(tris.Count >= 12 && tris.Count % 3 == 0);
+            double area = 0;
+            for (int i = 0; i < tris.Count; i += 3)
+                area += Math.Abs((tris[i + 1].x() - tris[i].x()) * (tris[i + 2].y() - tris[i].y()) - (tris[i + 2].x() - tris[i].x()) * (tris[i + 1].y() - tris[i].y())) / 2;
+            Assert.Equal(3.0, area, 6);
+        }
+
+        [Fact]
+        public void HatchingFillsARectangleWithParallelLines()
+        {
+            const string sym = "<s><symbol-layer ident=\"default\"><rect x1=\"0\" y1=\"0\" width=\"10\" height=\"10\"/></symbol-layer></s>";
+            LineSegmentD[] lines = new Hatching().CreateHatching(sym, 0, 2, false);
+            // horizontal lines 2 mm apart across a 10 mm square: y = 2,4,6,8 (maybe 0/10 on the edges)
+            Assert.InRange(lines.Length, 4, 6);
+            foreach (var l in lines)
+            {
+                Assert.Equal(l.p1.Y, l.p2.Y, 6);
+                Assert.Equal(10.0, Math.Abs(l.p2.X - l.p1.X), 6);
+                Assert.InRange(Math.Abs(l.p1.Y), 0.0, 10.0);
+            }
+            var ys = lines.Select(l => Math.Abs(l.p1.Y)).OrderBy(v => v).ToArray();
+            for (int i = 1; i < ys.Length; i++)
+                Assert.Equal(2.0, ys[i] - ys[i - 1], 6);
+            Assert.Empty(new Hatching().CreateHatching(sym, 0, 0, false));
+        }
+    }
+}
