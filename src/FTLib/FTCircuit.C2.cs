@@ -257,7 +257,7 @@ namespace FTLib
             {
                 if (worker != null && worker.CancellationPending)
                     return components;
-                if (comp.ObjType == FTObject.ObjectType.Junction && comp.GetConnectedConnectors().Count < 1 && !comp._f38b5_)
+                if (comp.ObjType == FTObject.ObjectType._e159_ && comp.GetConnectedConnectors().Count < 1 && !comp._f38b5_)
                     unused.Add(comp);
             }
             foreach (FTComponent comp in unused)

@@ -388,11 +388,8 @@ namespace FTLib
         public DivisionMode Mode = DivisionMode.Manual;
 		public bool CADLCompatibility = false;
 		public DivisionSource source = DivisionSource.None;   // where the division is taken from: XMLInOut's "inherit" / "inherit-from-current-paths" flags
-		public int columns = 0, rows = 0;                  // XMLInOut.13 reads "columns"/"rows"
 		public bool show_labels = true;                    // XMLInOut.13 "show-labels"
 		public DividerCountMode column_style, row_style;   // XMLInOut.13: the "value" of the columns/rows child elements
-		public int count = 0;                              // XMLInOut.21 writes "count" when it differs from a new PageDivisionData's
-		public string horizontal_text = null, vertical_text = null;   // XMLInOut.21 writes them as the "data" of horizontal/vertical
 
 		public enum DivisionSource
 		{

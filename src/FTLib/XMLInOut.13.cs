@@ -356,8 +356,10 @@ namespace FTLib
                                             }
                                             else if (input.Name == _f461a_)
                                             {
-                                                page_division_data.columns = ReadIntegerAttribute(XMLATT_COLUMNS, page_division_data.columns);
-                                                page_division_data.rows = ReadIntegerAttribute(XMLATT_ROWS, page_division_data.rows);
+                                                page_division_data.ColumnPositions = ReadDoubleArray(_f461b_, page_division_data.ColumnPositions);
+                                                page_division_data.ColumnLabels = ReadString(_f461c_, null)?.Split(' ') ?? page_division_data.ColumnLabels;
+                                                page_division_data.RowPositions = ReadDoubleArray(_f461d_, page_division_data.RowPositions);
+                                                page_division_data.RowLabels = ReadString(_f461e_, null)?.Split(' ') ?? page_division_data.RowLabels;
 
                                                 // Inheriting from the library wins over inheriting
                                                 // from current paths when both flags are set; with

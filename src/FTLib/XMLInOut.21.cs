@@ -467,30 +467,19 @@ namespace FTLib
                             {
                                 WriteStartElem(_f461a_);
 
+                                if (circuit._f2e2e_.ColumnPositions != null)
+                                    XMLWriteAttribute(_f461b_, circuit._f2e2e_.ColumnPositions);
                                 if (circuit._f2e2e_.ColumnLabels != null)
-                                    XMLWriteAttribute(attr_horizontal, circuit._f2e2e_.ColumnLabels);
+                                    XMLWriteAttribute(_f461c_, circuit._f2e2e_.ColumnLabels);
+                                if (circuit._f2e2e_.RowPositions != null)
+                                    XMLWriteAttribute(_f461d_, circuit._f2e2e_.RowPositions);
                                 if (circuit._f2e2e_.RowLabels != null)
-                                    XMLWriteAttribute(attr_vertical, circuit._f2e2e_.RowLabels);
+                                    XMLWriteAttribute(_f461e_, circuit._f2e2e_.RowLabels);
 
                                 if (circuit._f2e2e_.source == PageDivisionData.DivisionSource.Inherit)
                                     XMLWriteAttribute(_f4626_, true);
                                 else if (circuit._f2e2e_.source == PageDivisionData.DivisionSource.CurrentPaths)
                                     XMLWriteAttribute(string_inherit_from_current_paths, true);
-
-                                if (circuit._f2e2e_.count != new PageDivisionData().count)
-                                    XMLWriteAttribute(_f4617_, circuit._f2e2e_.count);
-                                if (circuit._f2e2e_.horizontal_text != null)
-                                {
-                                    WriteStartElem(tag_horizontal);
-                                    WritePCData(attr_data, circuit._f2e2e_.horizontal_text);
-                                    output.WriteEndElement();
-                                }
-                                if (circuit._f2e2e_.vertical_text != null)
-                                {
-                                    WriteStartElem(tag_vertical);
-                                    WritePCData(attr_data, circuit._f2e2e_.vertical_text);
-                                    output.WriteEndElement();
-                                }
                                 output.WriteEndElement();
                             }
                         }
