@@ -1,5 +1,5 @@
 // Copies of FTCircuit's nested types that clash with the ones the build uses. Left out of the build
-// (see /work/notes-helpers/ftlib-excluded.md); kept here as they stood in the first commit:
+// (see README); kept here as they stood in the first commit:
 // _c15d_ and _c160_ from FTCircuit.6.cs (the build uses FTCircuit.39.cs's, which FTTreeNode calls),
 // DefaultView from FTCircuit.41.cs (the build uses FTCircuit.6.cs's, the type of _f2e2c_).
 using System.Collections.Generic;

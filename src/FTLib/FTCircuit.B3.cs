@@ -4,7 +4,7 @@ namespace FTLib
 	{
 		/// <summary>
 		/// The styled-text rows a text box may carry (FTComponent.16 FTTextBox.StyledTextRows). Nothing in the first
-		/// commit reads a member of it or fills it, so it has none (lead's decision 02:34: the plainest type the use needs).
+		/// commit reads a member of it or fills it, so it has none (the plainest type the use needs).
 		/// </summary>
 		public class StyledTextTable { }
 	}

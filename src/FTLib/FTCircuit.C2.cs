@@ -123,7 +123,7 @@ namespace FTLib
                 return false;
             }
         }
-            // C4 (lead decision 02:34): members the readable reader (XMLInOut.13) and writer (XMLInOut.21) use that
+            // members the readable reader (XMLInOut.13) and writer (XMLInOut.21) use that
         // no piece of FTCircuit holds (checked: no twin under another name).
 
         /// <summary>

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace FTLib
 {
     // FTCircuit members that FTCircuit.32 (CheckWarnings) and .37 (Clone) call and no piece holds
-    // under any name (lead's decision 02:34: plain members built on what the model holds).
+    // under any name (plain members built on what the model holds).
     public partial class FTCircuit
     {
         /// <summary>

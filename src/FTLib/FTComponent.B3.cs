@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace FTLib
 {
     // Members the valve composition (FTComponent.6 ComposeGraphics) uses and no piece of FTComponent holds under any name
-    // (lead's decision 02:34). Nothing reaches ComposeGraphics but FT._f3e40_ (_c222_.cs), which itself has no caller.
+    //. Nothing reaches ComposeGraphics but FT._f3e40_ (_c222_.cs), which itself has no caller.
     public partial class FTComponent : FTObject, System.Collections.IEnumerable
     {
         /// <summary>

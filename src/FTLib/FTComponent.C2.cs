@@ -53,7 +53,7 @@ namespace FTLib
             _f388e_.Add(component);
         }
 
-        // C4 (lead decision 02:34): members only XMLInOut.13/.21 use, with no twin under another name.
+        // members only XMLInOut.13/.21 use, with no twin under another name.
 
         /// <summary>Bridge data: its two ends, each a "component.connector" reference and the resolved connector id.</summary>
         public class BridgeData

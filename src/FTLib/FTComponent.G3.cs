@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace FTLib
 {
     // Members that FTCircuit.32 (CheckWarnings), .34 (ComputeBindingList) and .37 (Clone, selection)
-    // read and that no piece of FTComponent holds under any name (lead's decision 02:34: plain members).
+    // read and that no piece of FTComponent holds under any name (plain members).
     public partial class FTComponent : FTObject, System.Collections.IEnumerable
     {
         /// <summary>

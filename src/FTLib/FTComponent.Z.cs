@@ -3,7 +3,7 @@ using System;
 namespace FTLib
 {
     // Members that FTCircuit.5, .15 and .22 use on a component and that no piece of FTComponent holds under
-    // any name (lead's decision 02:34: plain members of the type their uses show).
+    // any name (plain members of the type their uses show).
     public partial class FTComponent : FTObject, System.Collections.IEnumerable
     {
         // Marks the placeholder terminal FTCircuit.22 adds to a connection-list page that paging left empty.

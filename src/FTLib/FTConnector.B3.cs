@@ -1,6 +1,6 @@
 namespace FTLib
 {
-    // Members FTCircuit.24 (FindConnectedConnectors) and XMLInOut.13 read and no piece of FTConnector holds under any name (lead's decision 02:34).
+    // Members FTCircuit.24 (FindConnectedConnectors) and XMLInOut.13 read and no piece of FTConnector holds under any name.
     public partial class FTConnector
     {
         /// <summary>

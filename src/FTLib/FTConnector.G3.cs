@@ -3,7 +3,7 @@ using System;
 namespace FTLib
 {
 	// Members FTCircuit.32 (CheckWarnings) and .37 (Clone) read and no piece of FTConnector holds
-	// under any name (lead's decision 02:34: plain members).
+	// under any name (plain members).
 	public partial class FTConnector
 	{
 		/// <summary>

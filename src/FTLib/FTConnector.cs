@@ -114,7 +114,7 @@ namespace FTLib {
 			_e1c7_,
 			Fitting,
 			_f32f5_,
-			EmptyPipe,	// the open pipe end FTCircuit.cs's terminating code asks for; no other name holds it (lead's decision 02:34)
+			EmptyPipe,	// the open pipe end FTCircuit.cs's terminating code asks for; no other name holds it
 		}
 		public const double _f39b1_ = 1;	///< Maximum distance in pixel in the original size of a term to connect to this term
 		public FTObject.Domain _f2836_ = Domain.NA;

@@ -262,7 +262,7 @@ namespace FTLib
         // Attribute keys of XMLInOut.13 (C4's request). Part number and description are the device data's DKI keys above.
         public static string ATTR_PART_NUMBER = DKIPartNumber;
         public static string ATTR_DESCRIPTION = DKIDescription;
-        // Their values show nowhere in the files: the member name with a leading "~" (the lead's pattern).
+        // Their values show nowhere in the files: the member name with a leading "~" (the pattern of FTConst's other text ids).
         public static string ATTR_CABLE_COUNT = @"~ATTR_CABLE_COUNT";
         public static string ATTR_HIDDEN = @"~ATTR_HIDDEN";
         // Default of a designation style's use-style flag (XMLInOut.13); FTCircuit.C2.cs's use_style defaults to false too.

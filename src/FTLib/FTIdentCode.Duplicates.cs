@@ -1,4 +1,4 @@
-// Out of the build (see /work/notes-helpers/ftlib-excluded.md, README): the competing copies of
+// Out of the build (see README): the competing copies of
 // FTIdentCode members, moved here verbatim. The copies that are built: _f13a4_ and InitializeIMX in
 // FTIdentCode.9.cs, FindDomainsOfPartNumber in FTIdentCode.5.cs, GetLicenseInfo1/2_delegate in FTIdentCode.cs, _f13ae_ in FTIdentCode.9.cs.
 using System;

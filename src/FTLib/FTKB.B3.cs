@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace FTLib
 {
 	// Members the readable knowledge-base reader (XMLInOut.25 make_FT_KB) and XMLInOut.14 use on FTKB and that no piece
-	// holds under any name (lead's decision 02:34: plain members of the type their uses show). Members that DO stand
-	// under another name are not repeated here (see ftlib-claims.md, B3: title -> Title, set_section_attribute ->
+	// holds under any name (plain members of the type their uses show). Members that DO stand
+	// under another name are not repeated here (title -> Title, set_section_attribute ->
 	// AddSlotString, set_*_variable -> SetSlot*, set_variable_dictionary -> SetValueMapping ...).
 	public partial class FTKB
 	{

@@ -1,7 +1,7 @@
 namespace FTLib
 {
 	// A member XMLInOut.13 (the readable circuit reader) sets on a line parameter and that no piece holds under any name
-	// (lead's decision 02:34: plain member of the type its use shows).
+	// (plain member of the type its use shows).
 	public partial class FTKB
 	{
 		public partial class FTClass

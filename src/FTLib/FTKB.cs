@@ -12,7 +12,7 @@ public partial class FTKB
 	public DateTime LastWriteTime;
 
 	// The attribute object type FTComponent.16's text-box parameter record (Parameters.Param.attrObj) is declared with; nothing
-	// reads a member of it or creates one (lead's decision 02:34: the plainest type the use needs).
+	// reads a member of it or creates one (the plainest type the use needs).
 	public class Attributes
 	{
 		public class AttrObj { }
@@ -1304,7 +1304,7 @@ public partial class FTKB
 			public string ValueFormat = null;
 			public int SortOrder = 0;
 			public int Index = -1;
-			// Plain members FTCircuit.39/.40 read and no piece of FTParameter holds (lead's decision 02:34): the variable
+			// Plain members FTCircuit.39/.40 read and no piece of FTParameter holds: the variable
 			// level (1 = variable, 2 = state variable; 0 = neither, as nothing in the first commit sets it), the key name
 			// of a parameter-list entry and the parameter class of that entry (no member of it is read anywhere).
 			public int _f153e_ = 0;

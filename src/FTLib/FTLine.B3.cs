@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace FTLib
 {
     // Members that the readable reader XMLInOut.13 and CheckWarnings (FTCircuit.32) use on a line and that no
-    // piece of FTLine holds under any name (lead's decision 02:34: plain members of the type their uses show).
+    // piece of FTLine holds under any name (plain members of the type their uses show).
     public partial class FTLine
     {
         /// <summary>

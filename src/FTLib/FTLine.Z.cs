@@ -3,7 +3,7 @@ using System;
 namespace FTLib
 {
     // Members that FTCircuit.22 (connection lists) uses on a line and that no piece of FTLine holds under any
-    // name (lead's decision 02:34: plain members of the type their uses show).
+    // name (plain members of the type their uses show).
     public partial class FTLine
     {
         // The list row of a turned line (GraphProps._f3452_) swaps its ends, as the line's own references do

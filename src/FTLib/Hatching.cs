@@ -29,7 +29,7 @@ namespace FTLib
         public string SymbolLayer { get; set; }
         /// <summary>
         /// Offset of the hatch lines (FTTriangulate doubles it); nothing in the first commit reads it or gives it a value
-        /// other than the default (lead's decision 02:34: a plain member for a member code uses and no file holds).
+        /// other than the default (a plain member for a member code uses and no file holds).
         /// </summary>
         public double Offset { get; set; }
         #endregion
