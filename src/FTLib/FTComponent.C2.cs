@@ -156,7 +156,7 @@ namespace FTLib
                 public string[] references = null;     // the reference texts a label shows ("designation.attribute", ...); their ids are attributeIds
                 public bool is_reference = false;
                 public bool is_parts_list_text = false;
-                public bool _f35ba_ = false;           // the box shows a static table (_f35ad_); XMLInOut.19 writes the table only then
+                public bool _f35ba_ { get { return text_type == TextType._e189_; } }   // the box shows a static table (_f35ad_); XMLInOut.19 writes the table only then
                 public bool show_evaluated = false;    // writefile writes evaluated_lines instead of lines
                 public string[] evaluated_lines = null;
             }

@@ -315,7 +315,7 @@ namespace FTLib
 
                 // The parameter set is fetched before the model name is known. It is fetched again
                 // below only if this first call returned null.
-                par = _f12fb_.GetClass(_f48f4_);
+                par = _f12fb_?.GetClass(_f48f4_);
                 var _my_mo_name = ReadString(_f45d2_, "");
                 try
                 {
@@ -343,7 +343,7 @@ namespace FTLib
                 {
                     _f48f4_._f3406_.MoName = _my_mo_name;
                     if (par == null)
-                        par = _f12fb_.GetClass(_f48f4_);
+                        par = _f12fb_?.GetClass(_f48f4_);
                     // _f4838_ runs while the type is still the one taken from the element name.
                     // The type is then replaced by the one derived from the model name.
                     _f4838_(_f48f4_);
