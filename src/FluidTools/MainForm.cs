@@ -58,7 +58,7 @@ namespace FluidTools
             var tools = new ToolStripMenuItem("&Tools");
             tools.DropDownItems.Add("&Check circuit", null, (s, e) => MessageBox.Show(string.Join(Environment.NewLine, CheckCircuit(circuit, DataFile("kb", "rules.xml")).DefaultIfEmpty("No faults found.")), "Check circuit"));
             tools.DropDownItems.Add("&Parts list...", null, (s, e) => ShowPartsList());
-            tools.DropDownItems.Add("Cross references and &reports", null, (s, e) => ShowRows("Bill of materials", Reports(project ?? new FTProject(new FTTreeNode(null) { Circuits = new List<FTCircuit> { circuit } }), circuit)));
+            tools.DropDownItems.Add("Cross references and &reports", null, (s, e) => { ShowRows("Bill of materials", Reports(project ?? new FTProject(new FTTreeNode(null) { Circuits = new List<FTCircuit> { circuit } }), circuit)); drawing.Invalidate(); });
             tools.DropDownItems.Add("Parts &database...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Parts database|*.xmldb" }, f => MessageBox.Show(new XMLInOut(Program.Kb).XMLReadDkiDb(f, false, false, null, null).Count + " parts", f)));
             tools.DropDownItems.Add("&Translation table...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Translation table|*.xmltt" }, f => MessageBox.Show((SharedResources.GetTranslationTable(f, "EN", Path.GetDirectoryName(f))?.Texts.Count ?? 0) + " texts", f)));
             tools.DropDownItems.Add("&Units (mm to in)...", null, (s, e) => MessageBox.Show(FTConvert.Value2Value(double.Parse(Microsoft.VisualBasic.Interaction.InputBox("mm", "Units", "25.4")), FTUnitLength.Unit_mm, FTUnitLength.Unit_in) + " in"));
