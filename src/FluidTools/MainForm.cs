@@ -10,6 +10,7 @@ using FTLib.ListAndTables;
 using FTLib.Options;
 using ValdeVan.FluidTools.FlexList;
 using ValdeVan.FluidTools.FlexList.Base;
+using ValdeVan.FluidTools.FlexList.Base.PosNo;
 using ValdeVan.FluidTools.Table.Base;
 
 namespace FluidTools
@@ -184,7 +185,7 @@ namespace FluidTools
 
         private void ShowPartsList()
         {
-            FlexListResult result = PartsList(circuit, DataFile("lst", "partslist.fdrpt"));
+            FlexListResult result = PartsList(project ?? new FTProject(new FTTreeNode(null) { Circuits = new List<FTCircuit> { circuit } }), circuit, DataFile("lst", "partslist.fdrpt"));
             if (result == null) { MessageBox.Show("No parts list."); return; }
             var table = result.Table;
             ShowRows("Parts list", Enumerable.Range(0, table.Rows.Count).Select(r => Enumerable.Range(0, table.Columns.Count).Select(c => table.GetMainCell(r, c).Content as string).ToArray()));
@@ -320,10 +321,17 @@ namespace FluidTools
             return found;
         }
 
-        internal static FlexListResult PartsList(FTCircuit c, string definitionFile)
+        /// <summary>
+        /// Gives the parts without a position number theirs through the project's position number
+        /// provider (one number per product), then evaluates the list over the project.
+        /// </summary>
+        internal static FlexListResult PartsList(FTProject p, FTCircuit c, string definitionFile)
         {
             var definition = new FlexListDefinition();
-            return definition.Load(definitionFile) ? new FTCircuit.FlexList { definition = definition }.Evaluate(c, null, null, new FlexListAdapterFactory()) : null;
+            if (c == null || !definition.Load(definitionFile)) return null;
+            if (p._f4260_ == null) p._f4260_ = new StaticPosNoProvider(FTConst.PosNo) { IsEnabled = true };
+            p._f4277_(p._f428c_().SelectMany(pc => pc.Components).Where(part => string.IsNullOrEmpty(part.GetAttributeValue(p._f4260_.PosNoAttributeName))).ToList(), new FlexListAdapterFactory()._f5d8b_(p, c, null));
+            return new FTCircuit.FlexList { definition = definition }.Evaluate(c, p, null, new FlexListAdapterFactory());
         }
 
         /// <summary>

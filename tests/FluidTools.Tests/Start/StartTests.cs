@@ -80,7 +80,8 @@ namespace FluidTools.Tests.Start
         [Fact]
         public void PartsListHasARowForTheLine()
         {
-            var table = MainForm.PartsList(SmallCircuit(), MainForm.DataFile("lst", "partslist.fdrpt")).Table;
+            FTCircuit circuit = SmallCircuit();
+            var table = MainForm.PartsList(new FTProject(new FTTreeNode(null) { Circuits = new List<FTCircuit> { circuit } }), circuit, MainForm.DataFile("lst", "partslist.fdrpt")).Table;
             Assert.Equal(1, table.Rows.Count - table.GetPositionRowIndex());
             Assert.Equal("pneumatic-line", table.GetMainCell(table.Rows.Count - 1, 2).Content);
         }
