@@ -15,13 +15,15 @@ namespace FTLib
 		/// blocks are definitions, drawn where an INSERT names them. At level 1 every INSERT of the
 		/// drawing becomes one Graphic component holding its block (nested inserts flattened into
 		/// it), the way ExportToDXF writes each component as one block and one insert; all other
-		/// entities together make one more component. DXF coordinates are multiplied by scale,
-		/// their y axis is turned downwards (the inverse of ExportToDXF) and (x, y) is added.
+		/// entities together make one more component. The inverse of ExportToDXF: DXF coordinates
+		/// are divided by the X_WEIGHT the export uses for scale, their y axis is turned downwards
+		/// from the top of the drawing's own extent (the export's MAX_Y − y) and (x, y) is added.
 		/// </summary>
 		private FTCircuit._c15b_<FTComponent> save_fluidsim_blocks(double scale, double x, double y, int level)
 		{
 			FTCircuit._c15b_<FTComponent> components = new FTCircuit._c15b_<FTComponent>();
-			double[] drawing = { scale, 0, 0, scale, x, -y };
+			X_WEIGHT = scale / 4;
+			double[] drawing = { 1 / X_WEIGHT, 0, 0, 1 / X_WEIGHT, x, -y };
 			List<id_object> loose = new List<id_object>();
 			for (int i = 0; i < pendingItems.Count; i++)
 			{
@@ -37,6 +39,13 @@ namespace FTLib
 				}
 			}
 			AddImportedComponent(components, loose, drawing);
+
+			// The drawing's top (its greatest DXF y) comes to y.
+			double top = double.MaxValue;
+			foreach (FTComponent component in components)
+				top = Math.Min(top, component.GraphProps.origin.Y);
+			foreach (FTComponent component in components)
+				component.GraphProps.origin = new PointD(component.GraphProps.origin.X, component.GraphProps.origin.Y + y - top);
 			return components;
 		}
 

@@ -266,10 +266,13 @@ namespace FluidTools
             return tree;
         }
 
-        internal static FTCircuit ImportDxf(string file) => new DXF(null, null).Open(file, Program.Kb, 1.0, false, false, false);
+        /// <summary>DXF drawing units per millimetre, for export and import alike.</summary>
+        private const double DxfScale = 1.0;
+
+        internal static FTCircuit ImportDxf(string file) => new DXF(null, null).Open(file, Program.Kb, DxfScale, true, true, false);
 
         internal static bool ExportDxf(FTCircuit c, string file) =>
-            new DXF(null, null).ExportToDXF(file, c, 1.0, new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true), 0, false);
+            new DXF(null, null).ExportToDXF(file, c, DxfScale, new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true), 0, false);
 
         /// <summary>
         /// Draws the circuit into a PDF page through the display list, as the library's own PDF

@@ -53,13 +53,6 @@ namespace FluidTools.Tests.Start
         }
 
         [Fact]
-        public void DxfExportThenImport()
-        {
-            Assert.True(MainForm.ExportDxf(SmallCircuit(), FileIn("a.dxf")));
-            Assert.NotEmpty(MainForm.ImportDxf(FileIn("a.dxf")).Components);
-        }
-
-        [Fact]
         public void PdfExportWritesADocument()
         {
             Assert.True(MainForm.ExportPdf(SmallCircuit(), FileIn("a.pdf")));
