@@ -153,7 +153,9 @@ namespace FTools
       foreach (GraphicObject obj in m_gobjects)
         if (!obj.Hidden)
         {
-          int refresh = obj.OnMouseDown_(args, ref noChange);
+          // Objects read mouse positions in their own coordinates, as Element hands them to its
+          // members.
+          int refresh = obj.OnMouseDown_(new MouseEventArgs(args.Button, args.Clicks, (int)(args.X - obj.X + 0.5), (int)(args.Y - obj.Y + 0.5), args.Delta), ref noChange);
           if (refresh != 0)
             mustRefresh = refresh;
         }
@@ -177,7 +179,7 @@ namespace FTools
       foreach (GraphicObject obj in m_gobjects)
         if (!obj.Hidden)
         {
-          int refresh = obj.OnMouseUp_(args, ref noChange);
+          int refresh = obj.OnMouseUp_(new MouseEventArgs(args.Button, args.Clicks, (int)(args.X - obj.X + 0.5), (int)(args.Y - obj.Y + 0.5), args.Delta), ref noChange);
           if (refresh != 0)
             mustRefresh = refresh;
         }
@@ -188,6 +190,7 @@ namespace FTools
       if (GraphicObject.CurrentMode == GraphicObject.Mode.RubberBanding)
       {
         GraphicObject.CurrentMode = GraphicObject.Mode.Default;
+        UpdateRenderings(); // Selections changed by the band are drawn as they now are
         mustRefresh = 1;
       }
 
@@ -208,7 +211,7 @@ namespace FTools
       foreach (GraphicObject obj in m_gobjects)
         if (!obj.Hidden)
         {
-          int refresh = obj.OnMouseDoubleClick_(e.X, e.Y, ref noChange);
+          int refresh = obj.OnMouseDoubleClick_(e.X - obj.X, e.Y - obj.Y, ref noChange);
           if (refresh != 0)
             mustRefresh = refresh;
           // noChange stops the event from going on to later objects.
@@ -234,7 +237,7 @@ namespace FTools
       foreach (GraphicObject obj in m_gobjects)
         if (!obj.Hidden)
         {
-          int refresh = obj.OnMouseMove_(args.X, args.Y, ref noChange);
+          int refresh = obj.OnMouseMove_(args.X - obj.X, args.Y - obj.Y, ref noChange);
           if (refresh != 0)
             mustRefresh = refresh;
         }

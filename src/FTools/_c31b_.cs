@@ -1146,11 +1146,11 @@ namespace FTools
 			}
 
 			// The rubber band is drawn last, at the root only, as a dotted outline on top of
-			// everything.
+			// everything. It is held in the coordinates the root is placed in, not the root's own.
 			if(Pre == null && CurrentMode == Mode.RubberBanding)
 			{
 				_c422_ shape2 = new _c422_(_f6585_, _f6586_, _f6587_, _f6588_, DashStyle.Dot, Color.Black, Color.Transparent, 1);
-				shape2.draw(dc, offsetX, offsetY, zoom, drawMode);
+				shape2.draw(dc, offsetX - X, offsetY - Y, zoom, drawMode);
 			}
 
 			return 0;

@@ -211,5 +211,39 @@ namespace FluidTools.Tests.Table
             Assert.False(outside.Selected);
             Assert.Equal(Element.Mode.Default, Element.CurrentMode);
         }
+
+        private static Color PaintedAt(Element obj, int x, int y)
+        {
+            using (var bitmap = new Bitmap(300, 300))
+            using (var g = Graphics.FromImage(bitmap))
+            {
+                obj.draw(g, 0, 0, 1, 0);
+                return bitmap.GetPixel(x, y);
+            }
+        }
+
+        [Fact]
+        public void ClickAndBandSelectObjectsWhereTheyAreDrawnAndRepaintThem()
+        {
+            var canvas = new TestCanvas { Width = 300, Height = 300 };
+            var near = new RubberRectangle(50, 50) { Width = 20, Height = 20 };
+            var far = new RubberRectangle(200, 200) { Width = 20, Height = 20 };
+            canvas.AddObject(new Element());
+            canvas.AddObject(near);
+            canvas.AddObject(far);
+
+            canvas.Mouse("down", 210, 210);   // a click on far
+            canvas.Mouse("up", 210, 210);
+            Assert.False(near.Selected);
+            Assert.True(far.Selected);
+
+            canvas.Mouse("down", 10, 10);     // a band from empty space over near only
+            canvas.Mouse("move", 60, 60);
+            canvas.Mouse("up", 60, 60);
+            Assert.True(near.Selected);
+            Assert.False(far.Selected);
+            Assert.Equal(Color.Gray.ToArgb(), PaintedAt(near, 60, 60).ToArgb());
+            Assert.Equal(0, PaintedAt(far, 210, 210).A);
+        }
     }
 }
