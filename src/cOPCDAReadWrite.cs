@@ -1696,10 +1696,11 @@ public class cOPCDAReadWrite : IDisposable
             int[] errors = null;
 
             int attempts = 0;
-            // The write counts as confirmed when the item's value, as text, equals the caller's
-            // string. At most _retryCountReading + 1 passes run (21 by default). If the value
-            // already matches, the loop is skipped, no write is sent and attempts stays 0.
-            while ((_DaItems[0].ValueQT.Data == null || _DaItems[0].ValueQT.Data.ToString() != value) && attempts++ <= _retryCountReading)
+            // The write counts as confirmed when the item's value, as text, equals the text of the
+            // converted value written ("2,75" is written as 2.75 and read back as 2.75). At most
+            // _retryCountReading + 1 passes run (21 by default). If the value already matches, the
+            // loop is skipped, no write is sent and attempts stays 0.
+            while ((_DaItems[0].ValueQT.Data == null || _DaItems[0].ValueQT.Data.ToString() != value_write.ToString()) && attempts++ <= _retryCountReading)
             {
                 // Write again every few attempts
                 if ((attempts - 1) % _retryCountWriting == 0 && (m_bkWorkerSet == null || !m_bkWorkerSet.CancellationPending))
@@ -1726,7 +1727,7 @@ public class cOPCDAReadWrite : IDisposable
 
             // Success needs both the matching text and GOOD quality. Otherwise the failure is
             // reported with the session and subscription states for diagnosis.
-            if (_DaItems[0].ValueQT.Data != null && _DaItems[0].ValueQT.Data.ToString() == value && _DaItems[0].ValueQT.Quality == Softing.OPCToolbox.EnumQuality.GOOD)
+            if (_DaItems[0].ValueQT.Data != null && _DaItems[0].ValueQT.Data.ToString() == value_write.ToString() && _DaItems[0].ValueQT.Quality == Softing.OPCToolbox.EnumQuality.GOOD)
             {
                 if (_writeValue == null)
                 {

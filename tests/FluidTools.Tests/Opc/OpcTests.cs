@@ -30,6 +30,22 @@ namespace FluidTools.Tests.Opc
         }
 
         [Fact]
+        public void WriteOfTextTheConverterRewritesIsConfirmedAndReadBack()
+        {
+            ItemStore.AddItem("Test.Converted", "Level", 0.0, EnumAccessRights.READWRITEABLE);
+            ItemStore.AddItem("Test.Converted", "Running", false, EnumAccessRights.READWRITEABLE);
+            using (var level = new cOPCDAReadWrite("Test.Converted", "Level", false))
+            using (var running = new cOPCDAReadWrite("Test.Converted", "Running", false))
+            {
+                Assert.Equal("2.75", level.SetValueActive("2,75", true).Value);
+                Assert.Equal("2.75", level.GetValue(false));
+                Assert.Equal("3", level.SetValueActive("3.0", true).Value);
+                Assert.Equal("True", running.SetValueActive("true", true).Value);
+                Assert.Equal("True", running.GetValue(false));
+            }
+        }
+
+        [Fact]
         public void InstancesShareOneSessionPerUrlItemAndModeUntilTheLastIsDisposed()
         {
             ItemStore.AddItem("Test.Shared", "Speed", 0, EnumAccessRights.READWRITEABLE);
