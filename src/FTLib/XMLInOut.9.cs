@@ -126,6 +126,9 @@ namespace FTLib
 								WriteStringAttribute(_f4622_, string.Join(";", strs));
 							}
 
+							if (!string.IsNullOrEmpty(entry.accessory_part_nos))
+								WriteStringAttribute(_f46d4_, entry.accessory_part_nos);
+
 							if (entry._f1e99_ != null && entry._f1e99_.Count > 0)
 							{
 								WriteStartElem(_f45df_);
@@ -168,11 +171,6 @@ namespace FTLib
 									catch { }
 								output.WriteEndElement();
 							}
-							// This attribute is written after the child elements. Writing an
-							// attribute after child content would fail, so the try below ends here
-							// and a failure aborts the whole save with a false result.
-							if (!string.IsNullOrEmpty(entry.accessory_part_nos))
-								WriteStringAttribute(_f46d4_, entry.accessory_part_nos);
 							output.WriteEndElement();
 						}
 					}
@@ -295,6 +293,9 @@ namespace FTLib
 								WriteStringAttribute(_f4622_, string.Join(";", strs));
 							}
 
+							if (!string.IsNullOrEmpty(entry.accessory_part_nos))
+								WriteStringAttribute(_f46d4_, entry.accessory_part_nos);
+
 							if (entry._f1e99_ != null && entry._f1e99_.Count > 0)
 							{
 								WriteStartElem(_f45df_);
@@ -335,8 +336,6 @@ namespace FTLib
 									catch { }
 								output.WriteEndElement();
 							}
-							if (!string.IsNullOrEmpty(entry.accessory_part_nos))
-								WriteStringAttribute(_f46d4_, entry.accessory_part_nos);
 							output.WriteEndElement();
 						}
 					}
