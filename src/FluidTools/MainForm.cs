@@ -36,6 +36,7 @@ namespace FluidTools
             Height = 720;
 
             var file = new ToolStripMenuItem("&File");
+            file.DropDownItems.Add("&New", null, (s, e) => { project = null; Show(new FTCircuit(Program.Kb), null); });
             file.DropDownItems.Add("&Open...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Circuits and projects|*.circ;*.prj;*.fdprj;*.ct|All files|*.*" }, Open));
             file.DropDownItems.Add("&Save", null, (s, e) => { if (fileName != null) Save(fileName, circuit?.password); });
             file.DropDownItems.Add("Save &As...", null, (s, e) => Ask(new SaveFileDialog { Filter = "Circuit|*.circ|Project|*.fdprj" }, f => Save(f, PasswordFor(f))));
@@ -58,8 +59,8 @@ namespace FluidTools
             var tools = new ToolStripMenuItem("&Tools");
             tools.DropDownItems.Add("&Check circuit", null, (s, e) => MessageBox.Show(string.Join(Environment.NewLine, CheckCircuit(circuit, DataFile("kb", "rules.xml")).DefaultIfEmpty("No faults found.")), "Check circuit"));
             tools.DropDownItems.Add("&Parts list...", null, (s, e) => ShowPartsList());
-            tools.DropDownItems.Add("Cross references and &reports", null, (s, e) => ShowRows("Bill of materials", Reports(project ?? new FTProject(new FTTreeNode(null) { Circuits = new List<FTCircuit> { circuit } }), circuit)));
-            tools.DropDownItems.Add("Parts &database...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Parts database|*.xmldb" }, f => MessageBox.Show(new XMLInOut(Program.Kb).XMLReadDkiDb(f, false, false, null, null).Count + " parts", f)));
+            tools.DropDownItems.Add("Cross references and &reports", null, (s, e) => ShowRows("Bill of materials", Reports(project ?? ProjectOf(circuit), circuit)));
+            tools.DropDownItems.Add("Parts &database...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Parts database|*.db" }, f => MessageBox.Show(PartsCount(f) + " parts", f)));
             tools.DropDownItems.Add("&Translation table...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Translation table|*.xmltt" }, f => MessageBox.Show((SharedResources.GetTranslationTable(f, "EN", Path.GetDirectoryName(f))?.Texts.Count ?? 0) + " texts", f)));
             tools.DropDownItems.Add("&Units (mm to in)...", null, (s, e) => MessageBox.Show(FTConvert.Value2Value(double.Parse(Microsoft.VisualBasic.Interaction.InputBox("mm", "Units", "25.4")), FTUnitLength.Unit_mm, FTUnitLength.Unit_in) + " in"));
             tools.DropDownItems.Add("Symbol from &ident code...", null, async (s, e) => MessageBox.Show((await new FTIdentCode(Program.Kb, new List<FTProject>(), new List<XMLInOut.DkiDbStruct>(), false).GenerateFdSymbolStream(Microsoft.VisualBasic.Interaction.InputBox("Ident code", "Symbol"), "", null, null, null, "FluidTools", "", null, false, "", "EN")).Error, "Symbol from ident code"));
@@ -69,7 +70,7 @@ namespace FluidTools
             tools.DropDownItems.Add("&Layers...", null, (s, e) => ShowLayers(circuit.DrawingLayers.Layers));
             tools.DropDownItems.Add("&Game pad", null, (s, e) => MessageBox.Show(Gamepad.getControllerData() + " game pads"));
             var help = new ToolStripMenuItem("&Help");
-            help.DropDownItems.Add("&Preview RTF file...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Rich text|*.rtf" }, PreviewRtf));
+            help.DropDownItems.Add("&Preview RTF file...", null, (s, e) => Ask(new OpenFileDialog { Filter = "Rich text|*.rtf" }, f => PreviewRtf(f)));
             menu.Items.AddRange(new ToolStripItem[] { file, edit, tools, help });
 
             drawing.Paint += (s, e) => { if (circuit != null) e.Graphics.DrawImage(circuit.GetBitmap(e.Graphics, drawing.Width, drawing.Height, 0), 0, 0); };
@@ -137,13 +138,13 @@ namespace FluidTools
             drawing.Invalidate();
         }
 
-        private void Save(string file, string password)
+        internal void Save(string file, string password)
         {
             bool saved;
             using (var progress = new CProgressDialog("Saving " + Path.GetFileName(file), true))
             {
                 progress.Show();
-                saved = project != null && file.EndsWith("prj") ? SaveProject(project, file, progress.SetProgressBarValue) : SaveCircuit(circuit, file, password);
+                saved = file.EndsWith("prj") ? SaveProject(project ?? ProjectOf(circuit), file, progress.SetProgressBarValue) : SaveCircuit(circuit, file, password);
             }
             if (saved) fileName = file;
             Report(saved, file);
@@ -157,14 +158,17 @@ namespace FluidTools
             drawing.Invalidate();
         }
 
-        private static void PreviewRtf(string file)
+        internal static Form PreviewRtf(string file)
         {
             var form = new Form { Text = file, Width = 640, Height = 480 };
             FTPreviewer preview = FTPreviewer.renderRtf(form, 0, 0, 620, 440, false);
+            // Shown before the text is read: under Mono a box filled while hidden is never painted.
+            preview.Visible = true;
             preview.render(file);
             preview.LinkEnter += (s, e) => form.Text = e.URL;
             preview.LinkLeave += (s, e) => form.Text = file;
             form.Show();
+            return form;
         }
 
         private static void ShowLayers(FTCircuit._c15e_[] layers)
@@ -219,6 +223,9 @@ namespace FluidTools
             return new XMLInOut(Program.Kb).writefile(file, c, Path.GetDirectoryName(file), false, password != null, false, null);
         }
 
+        /// <summary>A project of one circuit, for the jobs that need a project when only a circuit is open.</summary>
+        internal static FTProject ProjectOf(FTCircuit c) => new FTProject(new FTTreeNode(null) { Circuits = new List<FTCircuit> { c } });
+
         internal static bool SaveProject(FTProject p, string file, CProgressDialog.SetProgressBarValueDelegate progress = null) => new XMLInOut(Program.Kb)._f495c_(file, p, false, progress);
 
         /// <summary>Records the edit in the circuit's undo history.</summary>
@@ -266,6 +273,9 @@ namespace FluidTools
             return tree;
         }
 
+        /// <summary>The number of parts of a parts database; 0 for a file the reader refuses.</summary>
+        internal static int PartsCount(string file) => new XMLInOut(Program.Kb).XMLReadDkiDb(file, false, false, null, null)?.Count ?? 0;
+
         internal static FTCircuit ImportDxf(string file) => new DXF(null, null).Open(file, Program.Kb, 1.0, false, false, false);
 
         internal static bool ExportDxf(FTCircuit c, string file) =>
@@ -303,7 +313,7 @@ namespace FluidTools
             var rules = new FTDomainTools.ConnectivityRules();
             rules.intitialize(rulesFile);
             var checks = new FTCircuit.DrawingChecks();
-            FTCircuit.CheckWarnings(c.Components, c, rules, c.GetRealExtent(), null, checks, null);
+            FTCircuit.CheckWarnings(c.Components, c, rules, new RectangleD(new PointD(0, 0), c._f2624_.GetSizePx()), null, checks, null);
             var found = new List<string>();
             foreach (FTCircuit.DrawingCheck check in checks.Checks)
             {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using FTLib;
 using FTLib.Options;
+using ValdeVan.FluidTools.Config.Base.IO;
 using ValdeVan.FluidTools.Config.Base.Options;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("FluidTools.Tests")]
@@ -42,16 +43,22 @@ namespace FluidTools
 
         /// <summary>
         /// Loads the program and template options from the settings file; writes the defaults there
-        /// when there is none.
+        /// when there is none. A file another program created is refused.
         /// </summary>
         internal static bool LoadSettings(string file)
         {
             var all = new OptionsCollection(ProgramOptions.All.Concat(TemplateOptions.All));
             var factory = new FTSettingsWriterReaderFactory();
             if (File.Exists(file))
-                return all.LoadValues(factory.ReadFromXmlFile(file));
+            {
+                IOptionsReader reader = factory.ReadFromXmlFile(file);
+                reader.AppName = SharedResources.ApplicationName;
+                return all.LoadValues(reader);
+            }
             Directory.CreateDirectory(Path.GetDirectoryName(file));
-            return all.SaveValues(factory.WriteToXmlFile(file, false));
+            IOptionsWriter writer = factory.WriteToXmlFile(file, false);
+            writer.AppName = SharedResources.ApplicationName;
+            return all.SaveValues(writer);
         }
     }
 }
