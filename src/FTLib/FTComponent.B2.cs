@@ -132,9 +132,14 @@ namespace FTLib
                                     {
                                         if (_f2f81_ == null || _f2f81_.Length == 0)
                                             return false;
-                                        PointD a = ToDevice(x1, y1, ori_point, ref_point, con_point, c_scale_x, c_scale_y, c_rotation, zoom, offset, l_scale_x, l_scale_y, l_rotation);
+                                        // A symbol text is no text box: each line is drawn at the text's anchor
+                                        // (_f1167_, _f1175_) with its alignment, one row of h / lines apart, over
+                                        // its own measured width (_f96c_), so that an export records it.
+                                        PointD a = ToDevice(_f1167_, _f1175_, ori_point, ref_point, con_point, c_scale_x, c_scale_y, c_rotation, zoom, offset, l_scale_x, l_scale_y, l_rotation);
                                         double sx = Math.Abs(l_scale_x * c_scale_x), sy = Math.Abs(l_scale_y * c_scale_y);
                                         double rot = _f35fb_ + l_rotation + c_rotation;
+                                        double row = h * zoom * sy / _f2f81_.Length;
+                                        double first = _f35b4_ == _f3550_.Top ? 0 : _f35b4_ == _f3550_.Bottom ? 1 - _f2f81_.Length : (1 - _f2f81_.Length) / 2.0;
                                         System.Drawing.Drawing2D.GraphicsState state = g.Save();
                                         try
                                         {
@@ -143,8 +148,9 @@ namespace FTLib
                                                 if ((int)(rot * PrecisionFactor) != 0)
                                                     matrix.RotateAt((float)-rot, new PointF((float)a.X, (float)a.Y));
                                                 g.Transform = matrix;
-                                                DrawString(g, matrix, SharedResources.GetBrush(color), a.X, a.Y, w * zoom * sx, h * zoom * sy, font_name, _f10d9_ * zoom * sy,
-                                                    _f35b3_, _f35b4_, _f242_, string.Join("\n", _f2f81_), true, false);
+                                                for (int i = 0; i < _f2f81_.Length; ++i)
+                                                    DrawString(g, matrix, SharedResources.GetBrush(color), a.X, a.Y + row * (first + i), (_f96c_ != null && i < _f96c_.Length ? _f96c_[i] : w) * zoom * sx, row,
+                                                        font_name, _f10d9_ * zoom * sy, _f35b3_, _f35b4_, _f242_, _f2f81_[i], false, false);
                                             }
                                         }
                                         finally
