@@ -305,7 +305,6 @@ namespace FTLib
 				public bool ellipsis = false;
 				public string tag = null;
 				public string[] lines = null;
-				private string[] _lines = null;
 				public string[] variableLines = null;
 				public long[] attributeIds = null;
 				public long[][] attributeIdLists = null;
@@ -529,20 +528,20 @@ namespace FTLib
 					get
 					{
 
-						return _lines;
+						return lines;
 					}
 					set
 					{
 						// The update is skipped only for a single line equal to the current one.
 						// Multi-line arrays always replace the value and drop the cached bitmap.
-						if (_lines != null && value != null && _lines.Length == value.Length)
+						if (lines != null && value != null && lines.Length == value.Length)
 						{
-							if (_lines.Length == 1 && _lines[0] == value[0])
+							if (lines.Length == 1 && lines[0] == value[0])
 							{
 								return;
 							}
 						}
-						_lines = value;
+						lines = value;
 						// The bitmap is disposed before the reference is cleared, so the old GDI
 						// resource is released now and not left for finalization.
 						if (cache.bitmap != null)

@@ -8,7 +8,8 @@ namespace FTLib
         /// <summary>
         /// Reads one symbol element (the reader stands on it) into a new ComponentGraphics: each
         /// symbol-layer child becomes a layer named by its ident, as WritePictureLayer writes it,
-        /// and its content is read by _f47e8_. Import_FT2 (as Parse_Symbol_Graphics) and the
+        /// and a text child (a text box's text item, as writefile writes it) a layer of its own;
+        /// the content of either is read by _f47e8_. Import_FT2 (as Parse_Symbol_Graphics) and the
         /// clipboard reader _f4922_ call it.
         /// </summary>
         private FTComponent.ComponentGraphics _f4800_(List<_s5b_> _f48e9_, Dictionary<string, string> _f49d1_, Dictionary<string, string> old_designation_mapping)
@@ -20,7 +21,7 @@ namespace FTLib
             {
                 if (input.NodeType == XmlNodeType.Element)
                 {
-                    if (input.Name == _f458c_)
+                    if (input.Name == _f458c_ || input.Name == _f4568_)
                     {
                         FTComponent.ComponentGraphics._c1a8_ layer = graphics.AddLayer(ReadString(_f45cf_, ""));
                         layer.description = ReadString(_f4612_, "");
@@ -322,7 +323,7 @@ namespace FTLib
         }
 
         /// <summary>
-        /// Legacy text-display / terminators / con-line elements and the faults section: their
+        /// Legacy text-display / terminators elements and the faults section: their
         /// content format is in no file of the first commit (no writer writes them), so their
         /// content is skipped (the reader stands on the element) and nothing is recorded.
         /// </summary>
@@ -332,11 +333,6 @@ namespace FTLib
         }
 
         private void _f4816_(FTComponent component, List<_s5c_> labels)
-        {
-            SkipElement();
-        }
-
-        private void Parse_Connector_Line(FTConnector con, List<_c26d_> texts)
         {
             SkipElement();
         }
