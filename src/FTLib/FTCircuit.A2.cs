@@ -161,16 +161,6 @@ namespace FTLib
 				samples.Add(sample);
 			}
 		}
-			/// <summary>
-		/// Collects into related_ids the IDs of the components related to this page's components by
-		/// their symbol specifications, for the project update to add (FTProject._f1de9_ hands them to
-		/// its AddRelatedComponentsToUnplacedProjectDelegate when there are any). The rule that relates
-		/// them is not in the first commit, so none are collected and nothing is added.
-		/// </summary>
-		public static void _f3186_(Dictionary<string, _c21c_> symbol_specifications, _c15b_<FTComponent> comps, FTCircuit circ, List<long> related_ids, FTProject prj, FTObject.IdTextDictionary references, FTProject.ReferenceTree ref_tree, Hashtable object_ids, System.ComponentModel.BackgroundWorker worker)
-		{
-		}
-
 		/// <summary>
 		/// Called by _f2d3c_ for a connector that has a connection, after the undo state was taken
 		/// (the terminal itself is swapped only on an unconnected connector). What it does is not in

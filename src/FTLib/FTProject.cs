@@ -478,7 +478,7 @@ namespace FTLib
                             try
                             {
                                 List<long> related_ids = new List<long>();
-                                FTCircuit._f3186_(SharedResources.SymbolSpecification, circ.Components, circ, related_ids, this, references, ref_tree, object_ids, null);
+                                FTCircuit.UpdateCircuitReferences(SharedResources.SymbolSpecification, circ.Components, circ, related_ids, this, references, ref_tree, object_ids, null);
                                 if (related_ids.Count > 0)
                                     _f1e3a_.Invoke(this, circ.Components, related_ids);
                             }

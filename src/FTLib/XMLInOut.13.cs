@@ -1226,14 +1226,14 @@ namespace FTLib
 																{
 																	if (!input.IsEmptyElement)
 																	{
-																		Parse_Connector_Line(con1, connector_lines);
+																		_f48e1_(con1, connector_lines);
 																	}
 																}
 																else if (input.Name == "con2-line")
 																{
 																	if (!input.IsEmptyElement)
 																	{
-																		Parse_Connector_Line(con2, connector_lines);
+																		_f48e1_(con2, connector_lines);
 																	}
 																}
 																else SkipElement();
