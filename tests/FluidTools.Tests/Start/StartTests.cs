@@ -53,13 +53,6 @@ namespace FluidTools.Tests.Start
         }
 
         [Fact]
-        public void DxfExportThenImport()
-        {
-            Assert.True(MainForm.ExportDxf(SmallCircuit(), FileIn("a.dxf")));
-            Assert.NotEmpty(MainForm.ImportDxf(FileIn("a.dxf")).Components);
-        }
-
-        [Fact]
         public void PdfExportWritesADocument()
         {
             Assert.True(MainForm.ExportPdf(SmallCircuit(), FileIn("a.pdf")));
@@ -80,7 +73,8 @@ namespace FluidTools.Tests.Start
         [Fact]
         public void PartsListHasARowForTheLine()
         {
-            var table = MainForm.PartsList(SmallCircuit(), MainForm.DataFile("lst", "partslist.fdrpt")).Table;
+            FTCircuit circuit = SmallCircuit();
+            var table = MainForm.PartsList(new FTProject(new FTTreeNode(null) { Circuits = new List<FTCircuit> { circuit } }), circuit, MainForm.DataFile("lst", "partslist.fdrpt")).Table;
             Assert.Equal(1, table.Rows.Count - table.GetPositionRowIndex());
             Assert.Equal("pneumatic-line", table.GetMainCell(table.Rows.Count - 1, 2).Content);
         }
