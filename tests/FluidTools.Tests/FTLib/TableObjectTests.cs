@@ -46,7 +46,7 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
-        public void StaticTableIsSavedAndDrawnAsATable()
+        public void StaticTableIsKeptOnSaveAndOpenAndDrawnAsATable()
         {
             var cells = new Table2D(2, 2);
             for (int r = 0; r < 2; r++)
@@ -59,10 +59,13 @@ namespace FluidTools.Tests.FTLib
 
             string file = Path.Combine(FTLibTestData.TempDir(), "table.circ");
             Assert.True(MainForm.SaveCircuit(circuit, file, null));
-            Assert.Contains("<cell>", File.ReadAllText(file));
+            circuit = MainForm.OpenCircuit(file, null);
+            table = circuit.Components.Single(c => c.ObjType == FTObject.ObjectType.Table);
+            Assert.True(table.GraphProps.text_box._f35ba_);
+            Assert.Equal("r1c1", table.GraphProps.text_box._f35ad_.table.GetMainCell(1, 1).Content);
 
             int before = Ink(circuit);
-            MainForm.Reports(new FTProject(new FTTreeNode(null) { Circuits = new List<FTCircuit> { circuit } }), circuit).ToList();
+            MainForm.Reports(MainForm.ProjectOf(circuit), circuit).ToList();
             Assert.Equal(new[] { "r0c0", "r0c1", "r1c0", "r1c1" }, CellTexts(circuit, table));
             Assert.True(Ink(circuit) > before);
         }
@@ -85,7 +88,12 @@ namespace FluidTools.Tests.FTLib
             table.GraphProps.text_box._f35ae_.flexList.selection = FTCircuit.FlexListAttribs.CircuitSelection.all_circuits;
             page2.Components.Add(table);
 
-            var project = new FTProject(new FTTreeNode(null) { text = "P", Circuits = new List<FTCircuit> { page1, page2 } });
+            var project = new FTProject(new FTTreeNode(null) { text = "P", Circuits = new List<FTCircuit> { page1, page2 } }) { _f1de1_ = true };
+            string file = Path.Combine(FTLibTestData.TempDir(), "parts.fdprj");
+            Assert.True(MainForm.SaveProject(project, file));
+            project = MainForm.OpenProject(file, null);
+            page2 = project._f4252_.Cast<FTCircuit>().Last();
+            table = page2.Components.Single(c => c.ObjType == FTObject.ObjectType.Table);
             MainForm.Reports(project, page2).ToList();
 
             // Three columns: position, designation, type; the heading, then the two parts and the line.
