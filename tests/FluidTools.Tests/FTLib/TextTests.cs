@@ -93,16 +93,8 @@ namespace FluidTools.Tests.FTLib
         /// whether each glyph's baseline and font height lie within the page.</summary>
         static string ShownText(PdfPage page, out bool inside)
         {
-            var toUnicode = new Dictionary<string, char>();
-            var fonts = page.Resources.Elements.GetDictionary("/Font");
-            foreach (string name in fonts.Elements.Keys)
-            {
-                string map = Encoding.ASCII.GetString(((PdfDictionary)fonts.Elements.GetReference(name).Value).Elements.GetDictionary("/ToUnicode").Stream.UnfilteredValue);
-                foreach (Match m in Regex.Matches(map, @"<([0-9A-F]{4})>\s*<([0-9A-F]{4})>\s*<([0-9A-F]{4})>"))
-                    for (int g = Convert.ToInt32(m.Groups[1].Value, 16), u = Convert.ToInt32(m.Groups[3].Value, 16); g <= Convert.ToInt32(m.Groups[2].Value, 16); g++, u++)
-                        toUnicode[g.ToString("X4")] = (char)u;
-            }
-            string content = string.Concat(page.Contents.Elements.Select(e => Encoding.ASCII.GetString(((PdfDictionary)((PdfReference)e).Value).Stream.UnfilteredValue)));
+            Dictionary<string, char> toUnicode = FluidTools.Tests.Pdf.FTPdfDocTests.ToUnicode(page);
+            string content = FluidTools.Tests.Pdf.FTPdfDocTests.Content(page);
             var shown = Regex.Matches(content, @"([\d.]+) Tf\s+([-\d.]+) ([-\d.]+) Td\s+<([0-9A-F]+)> Tj").Cast<Match>().ToList();
             Func<Match, int, double> number = (m, i) => double.Parse(m.Groups[i].Value, CultureInfo.InvariantCulture);
             inside = shown.All(m => number(m, 2) >= 0 && number(m, 2) <= page.MediaBox.Width && number(m, 3) >= 0 && number(m, 3) + number(m, 1) <= page.MediaBox.Height);

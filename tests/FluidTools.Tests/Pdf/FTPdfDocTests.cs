@@ -64,6 +64,16 @@ namespace FluidTools.Tests.Pdf
         /// the ToUnicode maps of the page's fonts.</summary>
         static string[] ShownText(PdfPage page)
         {
+            var toUnicode = ToUnicode(page);
+            var content = Content(page);
+            return Regex.Matches(content, @"<([0-9A-F]+)>\s*Tj").Cast<Match>()
+                .Select(m => string.Concat(Enumerable.Range(0, m.Groups[1].Length / 4).Select(i => toUnicode[m.Groups[1].Value.Substring(i * 4, 4)])))
+                .ToArray();
+        }
+
+        /// <summary>The glyph ids of the page's fonts mapped back to characters through their ToUnicode maps.</summary>
+        internal static System.Collections.Generic.Dictionary<string, char> ToUnicode(PdfPage page)
+        {
             var toUnicode = new System.Collections.Generic.Dictionary<string, char>();
             var fonts = page.Resources.Elements.GetDictionary("/Font");
             foreach (var name in fonts.Elements.Keys)
@@ -73,10 +83,11 @@ namespace FluidTools.Tests.Pdf
                     for (int g = Convert.ToInt32(m.Groups[1].Value, 16), u = Convert.ToInt32(m.Groups[3].Value, 16); g <= Convert.ToInt32(m.Groups[2].Value, 16); g++, u++)
                         toUnicode[g.ToString("X4")] = (char)u;
             }
-            var content = string.Concat(page.Contents.Elements.Select(e => Encoding.ASCII.GetString(((PdfDictionary)((PdfReference)e).Value).Stream.UnfilteredValue)));
-            return Regex.Matches(content, @"<([0-9A-F]+)>\s*Tj").Cast<Match>()
-                .Select(m => string.Concat(Enumerable.Range(0, m.Groups[1].Length / 4).Select(i => toUnicode[m.Groups[1].Value.Substring(i * 4, 4)])))
-                .ToArray();
+            return toUnicode;
         }
+
+        /// <summary>The page's content streams as text.</summary>
+        internal static string Content(PdfPage page) =>
+            string.Concat(page.Contents.Elements.Select(e => Encoding.ASCII.GetString(((PdfDictionary)((PdfReference)e).Value).Stream.UnfilteredValue)));
     }
 }

@@ -11,25 +11,9 @@ using Xunit;
 
 namespace FluidTools.Tests.Start
 {
-    /// <summary>
-    /// The menu items' jobs, through the main window's menus and its joins to the library; run alone,
-    /// as Copy and Paste share the display's clipboard with StartTests.
-    /// </summary>
-    [CollectionDefinition(nameof(MenuTests), DisableParallelization = true), Collection(nameof(MenuTests))]
-    public class MenuTests : IDisposable
+    /// <summary>The menu items' jobs, through the main window's menus and its joins to the library.</summary>
+    public class MenuTests : ProgramFolderTests
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "ft-menu-" + Guid.NewGuid().ToString("N"));
-
-        public MenuTests()
-        {
-            Directory.CreateDirectory(folder);
-            Program.Start(AppDomain.CurrentDomain.BaseDirectory);
-        }
-
-        public void Dispose() => Directory.Delete(folder, true);
-
-        private string FileIn(string name) => Path.Combine(folder, name);
-
         private static void Click(Form form, string menu, string item) =>
             form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().First(m => m.Text == menu).DropDownItems.Cast<ToolStripItem>().First(i => i.Text == item).PerformClick();
 

@@ -9,20 +9,8 @@ using Xunit;
 namespace FluidTools.Tests.Start
 {
     /// <summary>Tools > Parts list: position numbers per product, kept by the project and the circuit file.</summary>
-    public class PartsListTests : IDisposable
+    public class PartsListTests : ProgramFolderTests
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "ft-parts-" + Guid.NewGuid().ToString("N"));
-
-        public PartsListTests()
-        {
-            Directory.CreateDirectory(folder);
-            Program.Start(AppDomain.CurrentDomain.BaseDirectory);
-        }
-
-        public void Dispose() => Directory.Delete(folder, true);
-
-        private string FileIn(string name) => Path.Combine(folder, name);
-
         /// <summary>Four parts for the parts list; -V1 and -V3 have one part number.</summary>
         private static FTCircuit FourParts()
         {

@@ -8,12 +8,15 @@ using Xunit;
 
 namespace FluidTools.Tests.Start
 {
-    /// <summary>The program's jobs through its own joins to the library, on its own data files.</summary>
-    public class StartTests : IDisposable
+    /// <summary>
+    /// What the program's tests share: the program started as Main starts it, and a folder of their own
+    /// for the files they write.
+    /// </summary>
+    public abstract class ProgramFolderTests : IDisposable
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "ft-start-" + Guid.NewGuid().ToString("N"));
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "ft-" + Guid.NewGuid().ToString("N"));
 
-        public StartTests()
+        protected ProgramFolderTests()
         {
             Directory.CreateDirectory(folder);
             Program.Start(AppDomain.CurrentDomain.BaseDirectory);
@@ -21,8 +24,12 @@ namespace FluidTools.Tests.Start
 
         public void Dispose() => Directory.Delete(folder, true);
 
-        private string FileIn(string name) => Path.Combine(folder, name);
+        protected string FileIn(string name) => Path.Combine(folder, name);
+    }
 
+    /// <summary>The program's jobs through its own joins to the library, on its own data files.</summary>
+    public class StartTests : ProgramFolderTests
+    {
         /// <summary>Two pneumatic junctions joined by one line.</summary>
         private static FTCircuit SmallCircuit()
         {
