@@ -873,6 +873,9 @@ namespace FTLib
 			lock (TemplateFiles)
 			{
 
+				if (File.Exists(file_name))
+					return File.ReadAllLines(file_name);
+
 				// Lower-casing makes the cache key case-insensitive, as Windows paths are.
 				file_name = file_name.ToLower();
 
@@ -880,9 +883,6 @@ namespace FTLib
 
 				if (res)
 					return TemplateFiles[file_name];
-
-				if (File.Exists(file_name))
-					return File.ReadAllLines(file_name);
 
 				try
 				{
