@@ -477,7 +477,7 @@ namespace FTLib
             _e159_ = MultiPin,
             _e15b_ = 26,
             _e15f_ = 30,
-            _e160_ = 31,
+            _e160_ = Harness,   // the cable bundle (FTComponent._e160_ its data): XMLInOut.6 hides it, XMLInOut.13 keeps it hidden as Harness
             _e161_ = 32,
             _e162_ = 33,
             _e163_ = 34,

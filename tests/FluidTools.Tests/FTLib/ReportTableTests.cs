@@ -28,10 +28,17 @@ namespace FluidTools.Tests.FTLib
             return table;
         }
 
-        /// <summary>The texts the update placed in the table's frame, row by row.</summary>
-        static List<string> CellTexts(FTCircuit circuit, FTComponent table) =>
-            circuit.Components.Where(c => c.GroupParent != null && c.GroupParent == table._f388b_ && c.GraphProps.text_box != null)
+        /// <summary>Saves and opens the circuit, runs the project update on it and gives the texts placed in its table object's frame, row by row.</summary>
+        static List<string> UpdatedTableTexts(FTCircuit circuit, string name)
+        {
+            string file = Path.Combine(FTLibTestData.TempDir(), name);
+            Assert.True(MainForm.SaveCircuit(circuit, file, null));
+            circuit = MainForm.OpenCircuit(file, null);
+            FTComponent table = circuit.Components.Single(c => c.ObjType == FTObject.ObjectType.Table);
+            MainForm.Reports(MainForm.ProjectOf(circuit), circuit).ToList();
+            return circuit.Components.Where(c => c.GroupParent != null && c.GroupParent == table._f388b_ && c.GraphProps.text_box != null)
                 .OrderBy(c => c.GraphProps.origin.Y).ThenBy(c => c.GraphProps.origin.X).Select(c => c.GraphProps.text_box.lines[0]).ToList();
+        }
 
         [Fact]
         public void ProjectUpdatePlacesTheTerminalTableWithOneRowPerTerminal()
@@ -53,13 +60,40 @@ namespace FluidTools.Tests.FTLib
             table.GraphProps.text_box.TerminalAssignmentDiagram.reference_name = "X1";
             circuit.Components.Add(table);
 
-            string file = Path.Combine(FTLibTestData.TempDir(), "terminals.circ");
-            Assert.True(MainForm.SaveCircuit(circuit, file, null));
-            circuit = MainForm.OpenCircuit(file, null);
-            table = circuit.Components.Single(c => c.ObjType == FTObject.ObjectType.Table);
-            MainForm.Reports(MainForm.ProjectOf(circuit), circuit).ToList();
-            Console.WriteLine(string.Join("|", CellTexts(circuit, table)));
-            Assert.Equal(new[] { "X1", "1", "2", "3" }, CellTexts(circuit, table));
+            Assert.Equal(new[] { "X1", "1", "2", "3" }, UpdatedTableTexts(circuit, "terminals.circ"));
+        }
+
+        [Fact]
+        public void ProjectUpdatePlacesTheCableListWithOneRowPerWire()
+        {
+            var circuit = new FTCircuit(Program.Kb);
+            var k1 = FTLibTestData.Component("K1", "relay");
+            var layer = k1.GraphProps.AddLayer("connectors");
+            for (int i = 1; i <= 3; i++)
+            {
+                k1.AddConnector(layer, new FTConnector(FTObject.Domain.Electric));
+                var a = FTLibTestData.Component("A" + i, "lamp");
+                a.AddConnector(a.GraphProps.AddLayer("connectors"), new FTConnector(FTObject.Domain.Electric));
+                circuit.Components.Add(a);
+            }
+            circuit.Components.Add(k1);
+            for (int i = 0; i < 3; i++)
+                k1.GetAllConnectors()[i].Connect(circuit.Components[i].GetAllConnectors()[0], new[] { new PointD(0, 10 * i), new PointD(100, 10 * i) }, false, false);
+            // The cable: a stroke across the three lines (y 20 to 40 at x 70), named after the cable W1 it belongs to.
+            var cable = new FTComponent(FTObject.ObjectType.Cable) { Cable = new FTComponent._c1ba_ { _f390b_ = false, _f390c_ = "W1" } };
+            cable.GraphProps.origin = new PointD(65, 10);
+            cable.GraphProps.extent = new SizeD(10, 40);
+            var stroke = new FTComponent.ComponentGraphics._c1a8_._s2d_();
+            stroke.AddLine(0, -20, 0, 20, 0.5, Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+            cable.GraphProps.AddLayer("cable")._f36f7_(new[] { stroke });
+            circuit.Components.Add(cable);
+            circuit.Components.Add(new FTComponent(FTObject.ObjectType._e160_) { designation = "W1", _e160_ = new FTComponent._c1bc_ { _f2450_ = 3 } });
+            FTComponent table = TableObject(FTComponent.ComponentGraphics.FTTextBox.TextType.CableList);
+            table.GraphProps.text_box.CableList = new FTCircuit.CableList();
+            circuit.Components.Add(table);
+
+            // One row per wire: the cable's name, cores and wires used on its first row, then each wire's two ends (K1 shown once).
+            Assert.Equal(new[] { "W1", "3", "3", "K1", "A1", "A2", "A3" }, UpdatedTableTexts(circuit, "cables.circ"));
         }
     }
 }
