@@ -9,7 +9,7 @@ using Xunit;
 
 namespace FluidTools.Tests.FTLib
 {
-    /// <summary>The terminal, cable and contact tables the project update places from the templates in tpl/.</summary>
+    /// <summary>The terminal table and the cable list the project update places from the templates in tpl/.</summary>
     public class ReportTableTests
     {
         public ReportTableTests()
