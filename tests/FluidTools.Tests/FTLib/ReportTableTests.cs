@@ -17,17 +17,6 @@ namespace FluidTools.Tests.FTLib
             Program.Start(AppDomain.CurrentDomain.BaseDirectory);
         }
 
-        /// <summary>A table object of the given text type at (20, 100).</summary>
-        static FTComponent TableObject(FTComponent.ComponentGraphics.FTTextBox.TextType type)
-        {
-            var table = new FTComponent(FTObject.ObjectType.Table, null, false);
-            table.GraphProps.origin = new PointD(20, 100);
-            table.GraphProps.extent = new SizeD(40, 20);
-            table.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new[] { "" }, SharedResources.FontName, 3.5, FontStyle.Regular, 0.0, Color.Black,
-                FTComponent.ComponentGraphics._f354f_.Left, FTComponent.ComponentGraphics._f3550_.Top, type);
-            return table;
-        }
-
         /// <summary>Saves and opens the circuit, runs the project update on it and gives the texts placed in its table object's frame, row by row.</summary>
         static List<string> UpdatedTableTexts(FTCircuit circuit, string name)
         {
@@ -36,8 +25,7 @@ namespace FluidTools.Tests.FTLib
             circuit = MainForm.OpenCircuit(file, null);
             FTComponent table = circuit.Components.Single(c => c.ObjType == FTObject.ObjectType.Table);
             MainForm.Reports(MainForm.ProjectOf(circuit), circuit).ToList();
-            return circuit.Components.Where(c => c.GroupParent != null && c.GroupParent == table._f388b_ && c.GraphProps.text_box != null)
-                .OrderBy(c => c.GraphProps.origin.Y).ThenBy(c => c.GraphProps.origin.X).Select(c => c.GraphProps.text_box.lines[0]).ToList();
+            return TableObjectTests.CellTexts(circuit, table);
         }
 
         [Fact]
@@ -55,7 +43,7 @@ namespace FluidTools.Tests.FTLib
                 terminal.GraphProps.extent = new SizeD(5, 5);
                 circuit.Components.Add(terminal);
             }
-            FTComponent table = TableObject(FTComponent.ComponentGraphics.FTTextBox.TextType.TerminalAssignmentDiagram);
+            FTComponent table = TableObjectTests.TableObject(FTComponent.ComponentGraphics.FTTextBox.TextType.TerminalAssignmentDiagram, 100);
             table.GraphProps.text_box.TerminalAssignmentDiagram.reference_id = strip.ID;
             table.GraphProps.text_box.TerminalAssignmentDiagram.reference_name = "X1";
             circuit.Components.Add(table);
@@ -88,7 +76,7 @@ namespace FluidTools.Tests.FTLib
             cable.GraphProps.AddLayer("cable")._f36f7_(new[] { stroke });
             circuit.Components.Add(cable);
             circuit.Components.Add(new FTComponent(FTObject.ObjectType._e160_) { designation = "W1", _e160_ = new FTComponent._c1bc_ { _f2450_ = 3 } });
-            FTComponent table = TableObject(FTComponent.ComponentGraphics.FTTextBox.TextType.CableList);
+            FTComponent table = TableObjectTests.TableObject(FTComponent.ComponentGraphics.FTTextBox.TextType.CableList, 100);
             table.GraphProps.text_box.CableList = new FTCircuit.CableList();
             circuit.Components.Add(table);
 

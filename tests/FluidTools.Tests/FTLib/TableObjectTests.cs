@@ -19,11 +19,11 @@ namespace FluidTools.Tests.FTLib
             Program.Start(AppDomain.CurrentDomain.BaseDirectory);
         }
 
-        /// <summary>A table object of the given text type at (20, 20), as the circuit reader makes one.</summary>
-        static FTComponent TableObject(FTComponent.ComponentGraphics.FTTextBox.TextType type)
+        /// <summary>A table object of the given text type at (20, y), as the circuit reader makes one.</summary>
+        internal static FTComponent TableObject(FTComponent.ComponentGraphics.FTTextBox.TextType type, double y = 20)
         {
             var table = new FTComponent(FTObject.ObjectType.Table, null, false);
-            table.GraphProps.origin = new PointD(20, 20);
+            table.GraphProps.origin = new PointD(20, y);
             table.GraphProps.extent = new SizeD(40, 20);
             table.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new[] { "" }, SharedResources.FontName, 3.5, FontStyle.Regular, 0.0, Color.Black,
                 FTComponent.ComponentGraphics._f354f_.Left, FTComponent.ComponentGraphics._f3550_.Top, type);
@@ -31,7 +31,7 @@ namespace FluidTools.Tests.FTLib
         }
 
         /// <summary>The texts the update placed in the table's frame, row by row.</summary>
-        static List<string> CellTexts(FTCircuit circuit, FTComponent table) =>
+        internal static List<string> CellTexts(FTCircuit circuit, FTComponent table) =>
             circuit.Components.Where(c => c.GroupParent != null && c.GroupParent == table._f388b_ && c.GraphProps.text_box != null)
                 .OrderBy(c => c.GraphProps.origin.Y).ThenBy(c => c.GraphProps.origin.X).Select(c => c.GraphProps.text_box.lines[0]).ToList();
 
