@@ -9,7 +9,7 @@ using Xunit;
 
 namespace FluidTools.Tests.FTLib
 {
-    /// <summary>The terminal table and the cable list the project update places from the templates in tpl/.</summary>
+    /// <summary>The terminal table, the cable list and the cable map the project update places from the templates in tpl/.</summary>
     public class ReportTableTests
     {
         public ReportTableTests()
@@ -51,17 +51,17 @@ namespace FluidTools.Tests.FTLib
             Assert.Equal(new[] { "X1", "1", "2", "3" }, UpdatedTableTexts(circuit, "terminals.circ"));
         }
 
-        [Fact]
-        public void ProjectUpdatePlacesTheCableListWithOneRowPerWire()
+        /// <summary>K1 wired to A1, A2 and A3 (connectors 14, 24, 34 to X1), the three lines crossed by a stroke of cable W1, and the cable bundle W1 of three cores.</summary>
+        static FTCircuit CircuitWithCable(out FTComponent bundle)
         {
             var circuit = new FTCircuit(Program.Kb);
             var k1 = FTLibTestData.Component("K1", "relay");
             var layer = k1.GraphProps.AddLayer("connectors");
             for (int i = 1; i <= 3; i++)
             {
-                k1.AddConnector(layer, new FTConnector(FTObject.Domain.Electric));
+                k1.AddConnector(layer, new FTConnector(FTObject.Domain.Electric) { designation = i + "4" });
                 var a = FTLibTestData.Component("A" + i, "lamp");
-                a.AddConnector(a.GraphProps.AddLayer("connectors"), new FTConnector(FTObject.Domain.Electric));
+                a.AddConnector(a.GraphProps.AddLayer("connectors"), new FTConnector(FTObject.Domain.Electric) { designation = "X1" });
                 circuit.Components.Add(a);
             }
             circuit.Components.Add(k1);
@@ -75,13 +75,34 @@ namespace FluidTools.Tests.FTLib
             stroke.AddLine(0, -20, 0, 20, 0.5, Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
             cable.GraphProps.AddLayer("cable")._f36f7_(new[] { stroke });
             circuit.Components.Add(cable);
-            circuit.Components.Add(new FTComponent(FTObject.ObjectType._e160_) { designation = "W1", _e160_ = new FTComponent._c1bc_ { _f2450_ = 3 } });
+            bundle = new FTComponent(FTObject.ObjectType._e160_) { designation = "W1", _e160_ = new FTComponent._c1bc_ { _f2450_ = 3 } };
+            circuit.Components.Add(bundle);
+            return circuit;
+        }
+
+        [Fact]
+        public void ProjectUpdatePlacesTheCableListWithOneRowPerWire()
+        {
+            var circuit = CircuitWithCable(out _);
             FTComponent table = TableObjectTests.TableObject(FTComponent.ComponentGraphics.FTTextBox.TextType.CableList, 100);
             table.GraphProps.text_box.CableList = new FTCircuit.CableList();
             circuit.Components.Add(table);
 
             // One row per wire: the cable's name, cores and wires used on its first row, then each wire's two ends (K1 shown once).
             Assert.Equal(new[] { "W1", "3", "3", "K1", "A1", "A2", "A3" }, UpdatedTableTexts(circuit, "cables.circ"));
+        }
+
+        [Fact]
+        public void ProjectUpdatePlacesTheCableMapWithOneRowPerWire()
+        {
+            var circuit = CircuitWithCable(out FTComponent bundle);
+            FTComponent table = TableObjectTests.TableObject(FTComponent.ComponentGraphics.FTTextBox.TextType.CableMap, 100);
+            table.GraphProps.text_box.CableMap = new FTCircuit.CircuitAttribs { source_name = "W1", source_id = bundle.ID };
+            circuit.Components.Add(table);
+
+            // The head with the cable and its cores, then one row per wire: its number, the end at the lamp (X1, A1, page path), the end at the relay.
+            Assert.Equal(new[] { "W1", "3", "1", "X1", "A1", "1.1", "14", "K1", "1.1", "2", "X1", "A2", "1.1", "24", "K1", "1.1", "3", "X1", "A3", "1.1", "34", "K1", "1.1" },
+                UpdatedTableTexts(circuit, "cablemap.circ"));
         }
     }
 }
