@@ -83,5 +83,33 @@ namespace FluidTools.Tests.FTLib
             // One row per wire: the cable's name, cores and wires used on its first row, then each wire's two ends (K1 shown once).
             Assert.Equal(new[] { "W1", "3", "3", "K1", "A1", "A2", "A3" }, UpdatedTableTexts(circuit, "cables.circ"));
         }
+
+        [Fact]
+        public void ProjectUpdatePlacesTheWiringListWithOneRowPerLine()
+        {
+            var circuit = new FTCircuit(Program.Kb);
+            var k1 = FTLibTestData.Component("K1", "relay");
+            var layer = k1.GraphProps.AddLayer("connectors");
+            for (int i = 1; i <= 2; i++)
+            {
+                k1.AddConnector(layer, new FTConnector(FTObject.Domain.Electric));
+                var a = FTLibTestData.Component("A" + i, "lamp");
+                a.AddConnector(a.GraphProps.AddLayer("connectors"), new FTConnector(FTObject.Domain.Electric));
+                circuit.Components.Add(a);
+            }
+            circuit.Components.Add(k1);
+            for (int i = 0; i < 2; i++)
+            {
+                FTLine line = k1.GetAllConnectors()[i].Connect(circuit.Components[i].GetAllConnectors()[0], new[] { new PointD(0, 10 * i), new PointD(100, 10 * i) }, false, false);
+                line.designation = "L" + (i + 1);
+                line.display_in_tube_or_wiring_lists = true;
+            }
+            FTComponent table = TableObjectTests.TableObject(FTComponent.ComponentGraphics.FTTextBox.TextType.ConnectionList, 100);
+            table.GraphProps.text_box.ConnectionList = new FTCircuit.ConnectionList();
+            circuit.Components.Add(table);
+
+            // One row per line: its position, its designation, then page.zone and part at each of its two ends.
+            Assert.Equal(new[] { "1", "L1", "1.1", "K1", "1.1", "A1", "2", "L2", "1.1", "K1", "1.1", "A2" }, UpdatedTableTexts(circuit, "wiring.circ"));
+        }
     }
 }
