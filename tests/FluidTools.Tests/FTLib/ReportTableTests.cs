@@ -104,5 +104,46 @@ namespace FluidTools.Tests.FTLib
             Assert.Equal(new[] { "W1", "3", "1", "X1", "A1", "1.1", "14", "K1", "1.1", "2", "X1", "A2", "1.1", "24", "K1", "1.1", "3", "X1", "A3", "1.1", "34", "K1", "1.1" },
                 UpdatedTableTexts(circuit, "cablemap.circ"));
         }
+
+        /// <summary>Joins connector i of the first part to connector i of the second by a line named prefix + (i + 1), shown in tube and wiring lists,
+        /// adds a connection list table of the given type and gives the texts the update placed in it.</summary>
+        static List<string> ConnectionListTexts(FTComponent from, FTComponent to, string prefix, FTComponent.ComponentGraphics.FTTextBox.TextType type)
+        {
+            var circuit = new FTCircuit(Program.Kb);
+            circuit.Components.Add(from);
+            circuit.Components.Add(to);
+            for (int i = 0; i < 2; i++)
+            {
+                FTLine line = FTLibTestData.Con(from, i).Connect(FTLibTestData.Con(to, i), new[] { new PointD(0, 10 * i), new PointD(100, 10 * i) }, false, false);
+                line.designation = prefix + (i + 1);
+                line.display_in_tube_or_wiring_lists = true;
+            }
+            FTComponent table = TableObjectTests.TableObject(type, 100);
+            table.GraphProps.text_box.ConnectionList = new FTCircuit.ConnectionList();
+            circuit.Components.Add(table);
+            return UpdatedTableTexts(circuit, prefix + ".circ");
+        }
+
+        [Fact]
+        public void ProjectUpdatePlacesTheWiringListWithOneRowPerLine()
+        {
+            var k1 = FTLibTestData.Component("K1", "relay");
+            var a1 = FTLibTestData.Component("A1", "lamp");
+            foreach (FTComponent part in new[] { k1, a1, k1, a1 })
+                part.AddConnector(part.GraphProps.Layers[0], new FTConnector(FTObject.Domain.Electric));
+
+            // One row per line: its position, its designation, then page.zone and part at each of its two ends.
+            Assert.Equal(new[] { "1", "L1", "1.1", "K1", "1.1", "A1", "2", "L2", "1.1", "K1", "1.1", "A1" },
+                ConnectionListTexts(k1, a1, "L", FTComponent.ComponentGraphics.FTTextBox.TextType.ConnectionList));
+        }
+
+        [Fact]
+        public void ProjectUpdatePlacesTheTubeListWithOneRowPerLine()
+        {
+            // The tube list is the connection list of the fluid (attached) kind.
+            Assert.Equal(new[] { "1", "T1", "1.1", "1V1", "1.1", "1A1", "2", "T2", "1.1", "1V1", "1.1", "1A1" },
+                ConnectionListTexts(FTLibTestData.Component("1V1", "valve", "2", "4"), FTLibTestData.Component("1A1", "cylinder", "A", "B"), "T",
+                    FTComponent.ComponentGraphics.FTTextBox.TextType._e188_));
+        }
     }
 }
