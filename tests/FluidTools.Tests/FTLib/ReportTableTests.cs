@@ -9,7 +9,7 @@ using Xunit;
 
 namespace FluidTools.Tests.FTLib
 {
-    /// <summary>The terminal table and the cable list the project update places from the templates in tpl/.</summary>
+    /// <summary>The terminal table, the cable list and the tube list the project update places from the templates in tpl/.</summary>
     public class ReportTableTests
     {
         public ReportTableTests()
@@ -82,6 +82,28 @@ namespace FluidTools.Tests.FTLib
 
             // One row per wire: the cable's name, cores and wires used on its first row, then each wire's two ends (K1 shown once).
             Assert.Equal(new[] { "W1", "3", "3", "K1", "A1", "A2", "A3" }, UpdatedTableTexts(circuit, "cables.circ"));
+        }
+
+        [Fact]
+        public void ProjectUpdatePlacesTheTubeListWithOneRowPerLine()
+        {
+            var circuit = new FTCircuit(Program.Kb);
+            var v = FTLibTestData.Component("1V1", "valve", "2", "4");
+            var a = FTLibTestData.Component("1A1", "cylinder", "A", "B");
+            circuit.Components.Add(v);
+            circuit.Components.Add(a);
+            for (int i = 0; i < 2; i++)
+            {
+                FTLine line = FTLibTestData.Con(v, i).Connect(FTLibTestData.Con(a, i), new[] { new PointD(0, 10 * i), new PointD(100, 10 * i) }, false, false);
+                line.designation = "T" + (i + 1);
+                line.display_in_tube_or_wiring_lists = true;
+            }
+            FTComponent table = TableObjectTests.TableObject(FTComponent.ComponentGraphics.FTTextBox.TextType._e188_, 100);
+            table.GraphProps.text_box.ConnectionList = new FTCircuit.ConnectionList();
+            circuit.Components.Add(table);
+
+            // One row per line: its position and designation, then the page and designation of the part at each end.
+            Assert.Equal(new[] { "1", "T1", "1.1", "1V1", "1.1", "1A1", "2", "T2", "1.1", "1V1", "1.1", "1A1" }, UpdatedTableTexts(circuit, "tubes.circ"));
         }
     }
 }
