@@ -9,7 +9,7 @@ using Xunit;
 
 namespace FluidTools.Tests.FTLib
 {
-    /// <summary>The terminal table, the cable list and the cable map the project update places from the templates in tpl/.</summary>
+    /// <summary>The terminal table, the cable list, the cable map, the wiring list and the tube list the project update places from the templates in tpl/.</summary>
     public class ReportTableTests
     {
         public ReportTableTests()
