@@ -220,6 +220,11 @@ namespace FTDomainTools {
             if (!String.IsNullOrWhiteSpace(type))
                 connection.Type = type.Trim();
 
+            if (reader.IsEmptyElement) {
+                connection.SetConnectors(connectors);
+                return 0;
+            }
+
             while (reader.Read()) {
                 if (reader.NodeType == XmlNodeType.EndElement && tagDepth == reader.Depth) {
                     connection.SetConnectors(connectors);
