@@ -161,10 +161,17 @@ namespace FTDomainTools
         // ==> generate dummy knowledge-base entry by using parameters
 
         component.symbolName = "@XYZ_53784!";
-        // A syntax error in either string throws here, outside the try, so the exception reaches
-        // the caller and symbolName is not restored.
-        loadDomainKBEntry(component.symbolName, component.domain, "", "", component.t_designation_pos,
-          component.t_connectors);
+        // A syntax error in either string yields null, and symbolName is restored.
+        try
+        {
+          loadDomainKBEntry(component.symbolName, component.domain, "", "", component.t_designation_pos,
+            component.t_connectors);
+        }
+        catch
+        {
+          component.symbolName = m_symbolName;
+          return null;
+        }
       }
 
       try
