@@ -394,10 +394,9 @@ namespace FTDomainTools
                             }
                         }
 
-                        // Stops at the first contact entry lacking a type or symbol and returns
-                        // the partial tree built so far, with no contact-image-map section;
-                        // earlier entries and later ones are both dropped.
-                        if (contactType == null || contactSymbol == null) return rootElm;
+                        // A contact entry lacking a type or symbol is skipped; earlier and
+                        // later entries are still written to the contact-image-map section.
+                        if (contactType == null || contactSymbol == null) continue;
 
 
                         List<ContactSymbol> contactSymbols;
