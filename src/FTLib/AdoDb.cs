@@ -129,7 +129,7 @@ namespace FTLib
 				{
 					try
 					{
-						// The loop tries the current provider first. If the table is missing it
+						// The loop tries the current provider first. If no tables can be read it
 						// switches once from Jet to ACE and retries. A second miss leaves the loop
 						// and marks the connection as failed.
 						while (true)
@@ -145,7 +145,8 @@ namespace FTLib
 							// When show_error_message is true the table-name check is skipped. A
 							// missing table then surfaces as an exception from Fill, which is
 							// shown in a message box.
-							if (show_error_message || GetTableNames(con).Contains(db_name))
+							List<string> tableNames = show_error_message ? null : GetTableNames(con);
+							if (show_error_message || tableNames.Contains(db_name))
 							{
 								// Erase any existing data.
 
@@ -164,6 +165,7 @@ namespace FTLib
 							{
 								// conString is static, so after this switch every later call in
 								// the process uses the ACE provider.
+								if (tableNames.Count > 0) return false; // file opened, table absent
 								if (conString == conString_32) conString = conString_64; else break;
 							}
 						}
