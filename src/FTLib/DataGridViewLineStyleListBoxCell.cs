@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 
 
@@ -79,7 +80,7 @@ namespace FTLib
 					// The number after "Width" is doubled for the pen; "Width1.5" draws 3 pixels
 					// wide. The clamp to 1 below comes after the pen is made, so it does not
 					// affect this drawing.
-					float width = float.Parse(strEntry.Substring(5)) * 2;
+					float width = float.Parse(strEntry.Substring(5), CultureInfo.InvariantCulture) * 2;
 					Pen line_pen=(width==1)?new Pen(((ComboBox)sender).ForeColor):new Pen(((ComboBox)sender).ForeColor,width);
 					if(width < 1)
 					{
@@ -90,7 +91,7 @@ namespace FTLib
 					e.Graphics.DrawLine(line_pen,e.Bounds.X + scale(28,dpi_scale), offsety + ((ComboBox)sender).Height / 2, ((ComboBox)sender).Width - scale(4,dpi_scale), offsety + ((ComboBox)sender).Height / 2);
 					// The label is the raw width divided by 6, rounded to two places: "Width3"
 					// shows 0.5.
-					double text = Math.Round((float.Parse(strEntry.Substring(5))/6f) ,2);
+					double text = Math.Round((float.Parse(strEntry.Substring(5), CultureInfo.InvariantCulture)/6f) ,2);
 					StringFormat format = new StringFormat();
 					format.LineAlignment = StringAlignment.Center;
 					e.Graphics.DrawString(text.ToString(), e.Font, new SolidBrush(((ComboBox)sender).ForeColor), e.Bounds.X+scale(2,dpi_scale), offsety + ((ComboBox)sender).Height / 2, format);
@@ -118,13 +119,14 @@ namespace FTLib
 			{
 				try
 				{
-					bool isAtRight = this.ContentBounds.X > this.ContentBounds.Width / 2;
-					string strEntry = this.Value.ToString();
+					Rectangle contentBounds = this.GetContentBounds(rowIndex);
+					bool isAtRight = contentBounds.X > contentBounds.Width / 2;
+					string strEntry = value.ToString();
 
 					if(strEntry.StartsWith("~"))
 					{
 						int offsety = cellBounds.Y + cellBounds.Height / 2;
-                        TextRenderer.DrawText(graphics, SharedResources.TransProg(strEntry), cellStyle.Font, new Point(cellBounds.X + this.ContentBounds.X + 2, offsety), cellStyle.ForeColor, TextFormatFlags.VerticalCenter);
+                        TextRenderer.DrawText(graphics, SharedResources.TransProg(strEntry), cellStyle.Font, new Point(cellBounds.X + contentBounds.X + 2, offsety), cellStyle.ForeColor, TextFormatFlags.VerticalCenter);
 					}
 					else
 					{
@@ -144,7 +146,7 @@ namespace FTLib
 						}
 						if(strEntry.StartsWith("Width"))
 						{
-							float width = float.Parse(strEntry.Substring(5))*2;
+							float width = float.Parse(strEntry.Substring(5), CultureInfo.InvariantCulture)*2;
 							// Unlike the drop-down handler, the minimum width of 1 is applied
 							// before the pen is created here.
 							if(width<1)
@@ -153,7 +155,7 @@ namespace FTLib
 							}
 							Pen line_pen=(width==1)?new Pen(cellStyle.ForeColor):new Pen(cellStyle.ForeColor,width);
 							graphics.DrawLine(line_pen, offsetx + scale(24,dpi_scale), offset_y, offsetx1, offset_y1);
-							double text = Math.Round((float.Parse(strEntry.Substring(5))/6f) ,2);
+							double text = Math.Round((float.Parse(strEntry.Substring(5), CultureInfo.InvariantCulture)/6f) ,2);
 							StringFormat format = new StringFormat();
 							format.LineAlignment = StringAlignment.Center;
 							graphics.DrawString(text.ToString(),cellStyle.Font,new SolidBrush(cellStyle.ForeColor), offsetx, offset_y,format);
