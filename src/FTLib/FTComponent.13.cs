@@ -132,21 +132,26 @@ namespace FTLib
 
             public void RestoreBeforeMove() // restore old origin & extent
             {
-                // Connector state saved in SaveBeforeMove is not restored here. Only the line
-                // geometry of attached lines is restored.
                 extent = extentBeforeMove;
                 origin = originBeforeMove;
                 scale_x = _f353e_;
                 scale_y = _f353f_;
                 rotation = _f3543_;
+                state = _f3454_;
                 foreach (ComponentGraphics._c1a8_ layer in Layers)
                 {
                     layer.reference_x = layer._f36d3_;
                     layer.reference_y = layer.reference_y_before_move;
                     if (layer._f36d1_ != null)
                         foreach (FTConnector con in layer._f36d1_)
+                        {
+                            con.GraphProps.state = con.GraphProps._f3454_;
                             if (con.line != null && con.line.GraphProps.point != null)
+                            {
+                                con.line.GraphProps.state = con.line.GraphProps._f3454_;
                                 con.line._f34b6_();
+                            }
+                        }
                 }
             }
 
