@@ -126,8 +126,8 @@ namespace FTLib
                                 if (con.GraphProps.visible)
                                 {
                                     // Dictionary.Add throws on a duplicate connector number. The
-                                    // catch at the end would then abandon the rest of the
-                                    // conversion with no message.
+                                    // catch at the end then abandons the rest of the conversion
+                                    // and reports it to the caller.
                                     cons.Add(con._f2d74_, con);
                                 }
                                 
@@ -595,7 +595,10 @@ namespace FTLib
                 // The type tag is set last, so a failure in any earlier step leaves it unset.
                 comp._f394c_._f526_ = "directional-valve";
             }
-            catch { }
+            catch (Exception ex)
+            {
+                throw new InvalidOperationException("Directional valve conversion failed.", ex);
+            }
         }
 
         // Value class token of a valve (the part after the tab in VALUECLASS, e.g. "C3P-S") -> template body name, one map
