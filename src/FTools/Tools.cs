@@ -176,12 +176,13 @@ namespace FTools
       else
       {
         // Cross product of the first direction with the offset between the start points; zero
-        // means both lines lie on the same line.
+        // means the second start point lies on the first line.
         double z = b1x * (a2y - a1y) + b1y * (a1x - a2x);
-        if (Math.Abs(z) < 1e-06)  // Lines are collinear
+        if (Math.Abs(z) < 1e-06)  // 2nd point lies on 1st line
         {
-          // Collinear lines have no single intersection, so the outputs stay at the first point.
-          res = 2;
+          // The second start point is then the intersection of the lines.
+          resultX = a2x;
+          resultY = a2y;
         }
         else
         {
@@ -200,8 +201,8 @@ namespace FTools
                      double x21, double y21, double x22, double y22,
                      out double resultX, out double resultY)
     {
-      // Returns 0 for parallel, 2 for collinear, 1 otherwise, even when the crossing lies beyond
-      // the segment ends; callers check the range themselves.
+      // Returns 0 for parallel, 1 otherwise, even when the crossing lies beyond the segment ends;
+      // callers check the range themselves.
       int res =
         IntersectLines(x11, y11, x12 - x11, y12 - y11,
            x21, y21, x22 - x21, y22 - y21,
