@@ -38,8 +38,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
 
         protected override TemplateTree CreateCopyOf( TemplateTree value )
         {
-            // Throws on a null value; callers that copy a null tree would fail here.
-            TemplateTree copy = value.CreateCopy();
+            TemplateTree copy = ( value != null ) ? value.CreateCopy() : null;
             return copy;
         }
 
@@ -99,14 +98,14 @@ namespace ValdeVan.FluidTools.Config.Base.Options
 
         public override bool IsDefault()
         {
-            // Assumes Value is not null even though the option allows null.
-            bool isDefault = Value.IsEqualTo( DefaultValue );
+            // A null Value counts as default only when the default is null as well.
+            bool isDefault = ( Value == null ) ? DefaultValue == null : Value.IsEqualTo( DefaultValue );
             return isDefault;
         }
 
         public override void Reset()
         {
-            Value = DefaultValue.CreateCopy();
+            Value = ( DefaultValue != null ) ? DefaultValue.CreateCopy() : null;
         }
 
         public override string GetTypeName()
