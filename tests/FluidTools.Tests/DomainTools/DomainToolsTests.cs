@@ -58,6 +58,11 @@ namespace FluidTools.Tests.DomainTools
             Assert.Null(kb.GetCompatibleTypes("X"));
             // A connector without a type fails the load.
             Assert.Equal(-1, new ConnectivityRules().intitialize(Xml("<fluidtools><section type='permitted-links'><connection><connector/></connection></section></fluidtools>")));
+            // A connection written as an empty element keeps the next connection and its connectors.
+            var rules = new ConnectivityRules();
+            Assert.Equal(0, rules.intitialize(Xml("<fluidtools><section type='permitted-links'><connection type='x'/>" +
+                "<connection type='hyd'><connector type='P'/></connection></section></fluidtools>")));
+            Assert.Equal(new[] { 0, 1 }, rules.Connections.Select(c => c.Count));
         }
 
         [Fact]
