@@ -172,6 +172,22 @@ namespace FluidTools.Tests.Table
         }
 
         [Fact]
+        public void LinkFromAboveOverAHiddenRowIsDrawn()
+        {
+            // The cable continues from above (terminal 0) and passes the hidden row 2.
+            const string xml =
+                "<fluidtools><section type='styles'><style name='s' font='Arial' height='10'/></section>" +
+                "<section type='tables'><table width='100' style='s'>" +
+                "<columns><column width='r1'/></columns><rows>" +
+                "<row height='20'><cell><link-cell/></cell></row>" +
+                "<row height='20' visible='false'><cell><link-cell/></cell></row>" +
+                "<row height='20'><cell><link-cell/></cell></row>" +
+                "</rows><links><link positions='0 2'/></links></table></section></fluidtools>";
+            MemoryStream circ = new FTTable.TableRenderer().Render(new MemoryStream(Encoding.UTF8.GetBytes(xml)), false);
+            Assert.NotNull(circ);
+        }
+
+        [Fact]
         public void SchemaRejectsAnUnknownElement()
         {
             var bad = new MemoryStream(Encoding.UTF8.GetBytes("<fluidtools><section type='x'><polygon/></section></fluidtools>"));
