@@ -76,6 +76,7 @@ namespace FluidTools.Tests.Common
             var node = doc.AppendChild(doc.CreateElement("n"));
             Assert.True(node.AddAttribute("s", "text"));
             Assert.True(node.AddAttribute("d", 1.5));
+            Assert.True(node.AddAttribute("big", 1e20));   // written as "1E+20"
             Assert.True(node.AddAttribute("i", 42));
             Assert.True(node.AddAttribute("b", true));
             Assert.True(node.AddAttribute("e", Shape.Square));
@@ -83,6 +84,7 @@ namespace FluidTools.Tests.Common
 
             Assert.Equal("text", node.GetAttributeAsString("s", "x"));
             Assert.Equal(1.5, node.GetAttributeAsDouble("d", 0));
+            Assert.Equal(1e20, node.GetAttributeAsDouble("big", 0));
             Assert.Equal(42, node.GetAttributeAsInt("i", 0));
             Assert.True(node.GetAttributeAsBool("b", false));
             Assert.Equal(Shape.Square, (Shape)node.GetAttributeAsEnum("e", Shape.Round));
