@@ -183,6 +183,22 @@ namespace FluidTools.Tests.Config
             Assert.False(m.IsDefault());
             Assert.Equal("0 .. 10", m.GetValue("MinMax"));
         }
+
+        class MetreConverter : IUnitConverter
+        {
+            public bool IsSupportedUnit(string unit) => unit == "m" || unit == "mm";
+            public string[] GetSupportedUnits() => new[] { "m", "mm" };
+            public double Convert(double value, string sourceUnit, string targetUnit) =>
+                sourceUnit == targetUnit ? value : (sourceUnit == "m" ? value * 1000 : value / 1000);
+        }
+
+        [Fact]
+        public void MeasureTextKeepsTheLongerUnitThatEndsInAShorterOne()
+        {
+            var m = new Measure(1, "m", new MetreConverter());
+            Assert.True(m.SetNewValue("10mm"));
+            Assert.Equal(new object[] { 10.0, "mm" }, new object[] { m.Value, m.Unit });
+        }
     }
 
     public class PageTests
