@@ -51,6 +51,17 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void FillOfAnOpenTriangleAwayFromTheOriginIsTriangulated()
+        {
+            // The DXF fill of an outline whose last point is not its first: area 50, though the
+            // sum without the closing edge is zero.
+            var outline = new List<PointD> { new PointD(10, 10), new PointD(20, 10), new PointD(30, 20) };
+            List<PointD[]> tris = DXF.CircuitImportGeom.CallPoly(outline);
+            Assert.NotNull(tris);
+            Assert.Single(tris);
+        }
+
+        [Fact]
         public void HatchingFillsARectangleWithParallelLines()
         {
             const string sym = "<s><symbol-layer ident=\"default\"><rect x1=\"0\" y1=\"0\" width=\"10\" height=\"10\"/></symbol-layer></s>";
