@@ -54,6 +54,32 @@ namespace FluidTools.Tests.Start
         }
 
         [Fact]
+        public void PartOfAGroupOnAnotherLayerIsExportedOnTheGroupsLayer()
+        {
+            File.WriteAllText(file, string.Join("\n",
+                "0", "SECTION", "2", "BLOCKS",
+                "0", "BLOCK", "8", "0", "2", "VALVE", "70", "0", "10", "0", "20", "0",
+                "0", "LINE", "8", "0", "10", "0", "20", "0", "11", "20", "21", "10",
+                "0", "ENDBLK", "0", "ENDSEC",
+                "0", "SECTION", "2", "ENTITIES",
+                "0", "INSERT", "8", "0", "2", "VALVE", "10", "30", "20", "150",
+                "0", "ENDSEC", "0", "EOF", ""));
+            FTCircuit circuit = MainForm.ImportDxf(file);
+            FTComponent part = circuit.Components[0];
+            var group = new FTComponent(FTObject.ObjectType._e15b_) { _f38a6_ = true };
+            group._f388a_ = new FTCircuit._c15b_<FTComponent> { part };
+            part.GroupParent = group;
+            part.GraphProps.layer = 1;
+            group.GraphProps.layer = 2;
+            Assert.True(MainForm.ExportDxf(circuit, file));
+
+            // The part's line names a layer (group code 8), the group's one.
+            string dxf = File.ReadAllText(file).Replace("\r\n", "\n");
+            Assert.Contains("  0\nLINE\n  8\n2\n", dxf);
+            Assert.DoesNotContain("\n  8\n\n", dxf);
+        }
+
+        [Fact]
         public void DrawingInMillimetresComesInAtItsSizeOnTheSheet()
         {
             File.WriteAllText(file, string.Join("\n",
