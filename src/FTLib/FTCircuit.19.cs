@@ -452,7 +452,7 @@ namespace FTLib
 
                                         if (templ_display_num >= 0)
                                         {
-                                            string[] add_text = list[templ_display_num].Split("\t".ToCharArray());
+                                            string[] add_text = System.Security.SecurityElement.Escape(list[templ_display_num]).Split("\t".ToCharArray());
                                             if (add_text.Length > 1)
                                             {
                                                 // Default placeholder is "#" when the cell gives no
@@ -539,7 +539,7 @@ namespace FTLib
                                             {
                                                 if (line.Contains("content=\"cable-ident\""))
                                                 {
-                                                    line = line.Replace(match_sub, cableMap.source_name);
+                                                    line = line.Replace(match_sub, System.Security.SecurityElement.Escape(cableMap.source_name));
                                                 }
                                                 if (line.Contains("content=\"cable-type\""))
                                                 {
