@@ -577,7 +577,7 @@ namespace FTLib {
 
                                                         if (str.Contains("content=\"")) {
                                                             if (str.Contains(tbl_ident_tag)) {
-                                                                str = str.Replace(marker, split[1]);
+                                                                str = str.Replace(marker, System.Security.SecurityElement.Escape(split[1]));
                                                                 tbl_rows.Append("" + '\n');
                                                                 tbl_rows.Append(split[1]);
                                                             }
@@ -601,31 +601,31 @@ namespace FTLib {
                                                                     str = str.Replace(marker, split[0].TrimStart(" 0".ToCharArray()));
                                                                 }
                                                                 if (str.Contains("content=\"comp-descr\"")) {
-                                                                    str = str.Replace(marker, split[2]);
+                                                                    str = str.Replace(marker, System.Security.SecurityElement.Escape(split[2]));
                                                                     tbl_rows.Append("" + '\t' + split[2]);
                                                                 }
                                                                 if (str.Contains("content=\"ext-comp-page\"")) {
-                                                                    str = str.Replace(marker, split[3]);
+                                                                    str = str.Replace(marker, System.Security.SecurityElement.Escape(split[3]));
                                                                     tbl_rows.Append("" + '\t' + split[3]);
                                                                 }
                                                                 if (str.Contains("content=\"ext-comp-ident\"")) {
-                                                                    str = str.Replace(marker, split[4]);
+                                                                    str = str.Replace(marker, System.Security.SecurityElement.Escape(split[4]));
                                                                     tbl_rows.Append("" + '\t' + split[4]);
                                                                 }
                                                                 if (str.Contains("content=\"ext-comp-con\"")) {
-                                                                    str = str.Replace(marker, split[5]);
+                                                                    str = str.Replace(marker, System.Security.SecurityElement.Escape(split[5]));
                                                                     tbl_rows.Append("" + '\t' + split[5]);
                                                                 }
                                                                 if (str.Contains("content=\"int-comp-page\"")) {
-                                                                    str = str.Replace(marker, split[6]);
+                                                                    str = str.Replace(marker, System.Security.SecurityElement.Escape(split[6]));
                                                                     tbl_rows.Append("" + '\t' + split[6]);
                                                                 }
                                                                 if (str.Contains("content=\"int-comp-ident\"")) {
-                                                                    str = str.Replace(marker, split[7]);
+                                                                    str = str.Replace(marker, System.Security.SecurityElement.Escape(split[7]));
                                                                     tbl_rows.Append("" + '\t' + split[7]);
                                                                 }
                                                                 if (str.Contains("content=\"int-comp-con\"")) {
-                                                                    str = str.Replace(marker, split[8]);
+                                                                    str = str.Replace(marker, System.Security.SecurityElement.Escape(split[8]));
                                                                     tbl_rows.Append("" + '\t' + split[8]);
                                                                 }
                                                             }
