@@ -105,6 +105,25 @@ namespace FluidTools.Tests.FTLib
                 UpdatedTableTexts(circuit, "cablemap.circ"));
         }
 
+        [Fact]
+        public void ProjectUpdatePlacesTheCableListAndTheWiringListWhenAnIdentifierHoldsAnAmpersand()
+        {
+            // The & goes into the table's XML escaped, so the table is placed and shows the identifier as written.
+            var circuit = CircuitWithCable(out _);
+            circuit.Components[0].designation = "A&1";
+            FTComponent table = TableObjectTests.TableObject(FTComponent.ComponentGraphics.FTTextBox.TextType.CableList, 100);
+            table.GraphProps.text_box.CableList = new FTCircuit.CableList();
+            circuit.Components.Add(table);
+            Assert.Equal(new[] { "W1", "3", "3", "K1", "A&1", "A2", "A3" }, UpdatedTableTexts(circuit, "cables-amp.circ"));
+
+            var k1 = FTLibTestData.Component("K1", "relay");
+            var a1 = FTLibTestData.Component("A&1", "lamp");
+            foreach (FTComponent part in new[] { k1, a1, k1, a1 })
+                part.AddConnector(part.GraphProps.Layers[0], new FTConnector(FTObject.Domain.Electric));
+            Assert.Equal(new[] { "1", "L1", "1.1", "K1", "1.1", "A&1", "2", "L2", "1.1", "K1", "1.1", "A&1" },
+                ConnectionListTexts(k1, a1, "L", FTComponent.ComponentGraphics.FTTextBox.TextType.ConnectionList));
+        }
+
         /// <summary>Joins connector i of the first part to connector i of the second by a line named prefix + (i + 1), shown in tube and wiring lists,
         /// adds a connection list table of the given type and gives the texts the update placed in it.</summary>
         static List<string> ConnectionListTexts(FTComponent from, FTComponent to, string prefix, FTComponent.ComponentGraphics.FTTextBox.TextType type)
