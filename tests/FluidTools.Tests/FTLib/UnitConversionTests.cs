@@ -40,5 +40,13 @@ namespace FluidTools.Tests.FTLib
             Assert.Equal(FTUnitTime.Unit_s, FTConvert.GetFTUnitTime("fortnight"));
             Assert.Equal(2.0, FTConvert.Value2Value(2.0, FTUnitLength.Unit_mm, "furlong"), 9);
         }
+
+        [Fact]
+        public void MicrofaradAndInchValuesKeepTheirUnit()
+        {
+            Assert.Equal(FTUnitCapacitance.Unit_uF, FTConvert.GetFTUnitCapacitance("\u00b5F"));
+            Assert.Equal(4.7, FTConvert.Value2Value(4.7, FTUnitCapacitance.Unit_uF, "\u00b5F"), 9);
+            Assert.Equal(25.4, FTConvert.inch2Length(1.0, FTUnitLength.Unit_mm), 9);
+        }
     }
 }
