@@ -48,6 +48,27 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void TakingAPartOutOfANamedLineJoinsItsNeighbours()
+        {
+            var circ = new FTCircuit((FTKB)null);
+            var pump = FTLibTestData.Component("P1", "pump", "P");
+            var valve = FTLibTestData.Component("V1", "valve", "P", "A");
+            var cyl = FTLibTestData.Component("A1", "cyl", "A");
+            circ.Components.Add(pump);
+            circ.Components.Add(valve);
+            circ.Components.Add(cyl);
+            // the valve's own connector holds the first line, which carries a name
+            FTLine first = FTLibTestData.Con(valve, 0).Connect(FTLibTestData.Con(pump, 0), new[] { new PointD(0, 0), new PointD(-20, 0) }, false, false);
+            first.designation = "W1";
+            Assert.NotNull(FTLibTestData.Con(valve, 1).Connect(FTLibTestData.Con(cyl, 0), new[] { new PointD(0, 0), new PointD(20, 0) }, false, false));
+
+            Assert.True(circ._f2db3_(valve));
+            Assert.DoesNotContain(valve, circ.Components);
+            Assert.Same(FTLibTestData.Con(cyl, 0), FTLibTestData.Con(pump, 0).connection);
+            Assert.Equal("W1", FTLibTestData.Con(pump, 0).line.designation);
+        }
+
+        [Fact]
         public void DomainRulesCheckTheCircuitsComponentStream()
         {
             const string rules = "<fluidtools><section type='permitted-links'>" +
