@@ -45,5 +45,19 @@ namespace FluidTools.Tests.FTLib
 
             Assert.Equal(parts.Select(Fields), read.Select(Fields));
         }
+
+        [Fact]
+        public void OlderClassIsSkippedWithItsChildren()
+        {
+            string file = Path.Combine(FTLibTestData.TempDir(), "fluidtools.xml");
+            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?><fluidtools><section type=\"library-classes\">"
+                + "<class ident=\"Valve\" version=\"200\"/><class ident=\"Valve\" version=\"100\"><class ident=\"Spool\"/></class>"
+                + "<class ident=\"Pump\"/></section></fluidtools>");
+            FTKB kb = new XMLInOut().make_FT_KB(file);
+
+            Assert.Equal(200, kb.GetClass("Valve").version);
+            Assert.NotNull(kb.GetClass("Pump"));
+            Assert.Null(kb.GetClass("Spool"));
+        }
     }
 }

@@ -69,6 +69,21 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void MechanicalJunctionStaysAJunctionOnSaveAndOpen()
+        {
+            FTKB kb = FTLibTestData.KnowledgeBase();
+            string file = Path.Combine(FTLibTestData.TempDir(), "junction.circ");
+            var circ = new FTCircuit(kb);
+            FTComponent a = circ.AddJunction(FTObject.Domain.MechanicalLabel, 50, 50, FTComponent.ComponentGraphics.TriConStyle.Normal, false, null);
+            FTComponent b = circ.AddJunction(FTObject.Domain.MechanicalLabel, 150, 50, FTComponent.ComponentGraphics.TriConStyle.Normal, false, null);
+            a.GetAllConnectors()[0].Connect(b.GetAllConnectors()[0], new[] { new PointD(50, 50), new PointD(150, 50) }, false, false);
+            Assert.True(new XMLInOut(kb).writefile(file, circ, Path.GetDirectoryName(file), false, false, false, null));
+
+            FTCircuit read = new XMLInOut(kb).Import_FT2(file, Path.GetDirectoryName(file));
+            Assert.Equal(2, read.Components.Count(c => c.ObjType == FTObject.ObjectType.MultiPin));
+        }
+
+        [Fact]
         public void BadFileGivesNull()
         {
             FTKB kb = FTLibTestData.KnowledgeBase();

@@ -38,6 +38,16 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void PolynomialRootAtAStartingPointIsFound()
+        {
+            // (x + 0.125)(x - 1): the root -0.125 is one of the solver's two starting points
+            double[] re = new double[2], im = new double[2];
+            Assert.Equal(0, GeometryMath.SolvePolynomialRoots(2, new[] { -0.125, -0.875, 1.0 }, ref re, ref im));
+            Assert.Equal(new[] { -0.125, 1.0 }, re.OrderBy(r => r).Select(r => Math.Round(r, 9)));
+            Assert.All(im, i => Assert.Equal(0.0, i, 9));
+        }
+
+        [Fact]
         public void TriangulationCoversAConcavePolygon()
         {
             // L shape of area 3 (three unit squares)
