@@ -111,6 +111,20 @@ namespace FluidTools.Tests.FlexList
         }
 
         [Fact]
+        public void GroupingKeepsRowsApartWhoseKeyCellsRunTogether()
+        {
+            var definition = Definition("name", "type");
+            definition.View.AddNewPropertyColumn("count", "quantity", "sum");
+            definition.GroupResult = true;
+            var root = Root(new Item("valve", 2, "name", "ab", "type", "c"), new Item("valve", 3, "name", "a", "type", "bc"));
+
+            var rows = Rows(Evaluate(definition, root));
+
+            Assert.Equal(new[] { "1", "ab", "c", "1" }, rows[0]);
+            Assert.Equal(new[] { "2", "a", "bc", "1" }, rows[1]);
+        }
+
+        [Fact]
         public void FilterLogicCombinesCriteriaAndMalformedLogicIsReported()
         {
             var criteria = new List<FlexListFilterCriterion>
@@ -125,6 +139,8 @@ namespace FluidTools.Tests.FlexList
             Assert.True(filter.MeetsCriteria(new Item("valve", 3, "type", "x", "size", "2", "name", "Ab")));
             Assert.False(filter.MeetsCriteria(new Item("valve", 4, "type", "x", "size", "2", "name", "a")));
             Assert.False(filter.MeetsCriteria(new Item("valve", 5, "type", "y", "size", "10", "name", "b")));
+            // Text criteria ignore case, "contains" too.
+            Assert.True(filter.MeetsCriteria(new Item("valve", 6, "type", "x", "size", "2", "name", "AB")));
 
             var error = Assert.Throws<ParseException>(() => new FilterParser(new FilterScanner().Scan("1 AND (2"), criteria).Parse());
             Assert.Contains("MissingClosingParenthesis", error.Message);
