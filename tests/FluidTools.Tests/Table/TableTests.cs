@@ -99,6 +99,18 @@ namespace FluidTools.Tests.Table
             }
             finally { File.Delete(file); }
         }
+
+        [Fact]
+        public void PastedTextKeepsAnEmptyFirstCell()
+        {
+            string nl = Environment.NewLine;
+            var table = new Table2D(0, 0).CreateFromClipboardText("\tb" + nl + "c\td" + nl);
+
+            Assert.Equal(2, table.Rows.Count);
+            Assert.Equal("", table.GetMainCell(0, 0).Content);
+            Assert.Equal("b", table.GetMainCell(0, 1).Content);
+            Assert.Equal("d", table.GetMainCell(1, 1).Content);
+        }
     }
 
     public class TableRuleTests
