@@ -561,7 +561,7 @@ namespace FTLib
                           }
 
                           /* extract terminal information */
-                          string[] ct_row = tat_content[ct_row_ctrl].Split('\t');
+                          string[] ct_row = System.Security.SecurityElement.Escape(tat_content[ct_row_ctrl]).Split('\t');
                           if (ct_row.Length > 1)
                           {
                             String ct_name = "#";
@@ -663,7 +663,7 @@ namespace FTLib
                           {
                             if (ctemp_line.Contains("content=\"term-strip-ident\""))
                             {
-                              ctemp_line = ctemp_line.Replace(ct_name, comp.GraphProps.text_box.TerminalAssignmentDiagram.reference_name);
+                              ctemp_line = ctemp_line.Replace(ct_name, System.Security.SecurityElement.Escape(comp.GraphProps.text_box.TerminalAssignmentDiagram.reference_name));
                             }
                             ctemp_line = Regex.Replace(ctemp_line, @"var\s*=\s*"".*?""", "");
                           }
