@@ -38,6 +38,16 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void PolynomialRootAtAStartingPointIsFound()
+        {
+            // (x + 0.125)(x - 1): the root -0.125 is one of the solver's two starting points
+            double[] re = new double[2], im = new double[2];
+            Assert.Equal(0, GeometryMath.SolvePolynomialRoots(2, new[] { -0.125, -0.875, 1.0 }, ref re, ref im));
+            Assert.Equal(new[] { -0.125, 1.0 }, re.OrderBy(r => r).Select(r => Math.Round(r, 9)));
+            Assert.All(im, i => Assert.Equal(0.0, i, 9));
+        }
+
+        [Fact]
         public void TriangulationCoversAConcavePolygon()
         {
             // L shape of area 3 (three unit squares)
@@ -48,6 +58,17 @@ namespace FluidTools.Tests.FTLib
             for (int i = 0; i < tris.Count; i += 3)
                 area += Math.Abs((tris[i + 1].x() - tris[i].x()) * (tris[i + 2].y() - tris[i].y()) - (tris[i + 2].x() - tris[i].x()) * (tris[i + 1].y() - tris[i].y())) / 2;
             Assert.Equal(3.0, area, 6);
+        }
+
+        [Fact]
+        public void FillOfAnOpenTriangleAwayFromTheOriginIsTriangulated()
+        {
+            // The DXF fill of an outline whose last point is not its first: area 50, though the
+            // sum without the closing edge is zero.
+            var outline = new List<PointD> { new PointD(10, 10), new PointD(20, 10), new PointD(30, 20) };
+            List<PointD[]> tris = DXF.CircuitImportGeom.CallPoly(outline);
+            Assert.NotNull(tris);
+            Assert.Single(tris);
         }
 
         [Fact]

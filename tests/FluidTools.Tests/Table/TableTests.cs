@@ -99,6 +99,18 @@ namespace FluidTools.Tests.Table
             }
             finally { File.Delete(file); }
         }
+
+        [Fact]
+        public void PastedTextKeepsAnEmptyFirstCell()
+        {
+            string nl = Environment.NewLine;
+            var table = new Table2D(0, 0).CreateFromClipboardText("\tb" + nl + "c\td" + nl);
+
+            Assert.Equal(2, table.Rows.Count);
+            Assert.Equal("", table.GetMainCell(0, 0).Content);
+            Assert.Equal("b", table.GetMainCell(0, 1).Content);
+            Assert.Equal("d", table.GetMainCell(1, 1).Content);
+        }
     }
 
     public class TableRuleTests
@@ -169,6 +181,22 @@ namespace FluidTools.Tests.Table
 
             string[] errors = new FTValidate.SchemaValidator(Path.GetTempPath()).Validate(circ);
             Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void LinkFromAboveOverAHiddenRowIsDrawn()
+        {
+            // The cable continues from above (terminal 0) and passes the hidden row 2.
+            const string xml =
+                "<fluidtools><section type='styles'><style name='s' font='Arial' height='10'/></section>" +
+                "<section type='tables'><table width='100' style='s'>" +
+                "<columns><column width='r1'/></columns><rows>" +
+                "<row height='20'><cell><link-cell/></cell></row>" +
+                "<row height='20' visible='false'><cell><link-cell/></cell></row>" +
+                "<row height='20'><cell><link-cell/></cell></row>" +
+                "</rows><links><link positions='0 2'/></links></table></section></fluidtools>";
+            MemoryStream circ = new FTTable.TableRenderer().Render(new MemoryStream(Encoding.UTF8.GetBytes(xml)), false);
+            Assert.NotNull(circ);
         }
 
         [Fact]
