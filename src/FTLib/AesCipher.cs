@@ -18,11 +18,12 @@ namespace FTLib
                 using (Aes aes = Aes.Create())
                 {
                     aes.Key = System.Text.Encoding.UTF8.GetBytes(key);
-                    aes.IV = iv;
+                    aes.GenerateIV();
 
                     ICryptoTransform encryptor = aes.CreateEncryptor(aes.Key, aes.IV);
                     using (MemoryStream memoryStream = new MemoryStream())
                     {
+                        memoryStream.Write(aes.IV, 0, aes.IV.Length);
                         using (CryptoStream cryptoStream = new CryptoStream((Stream)memoryStream, encryptor, CryptoStreamMode.Write))
                         {
                             using (StreamWriter streamWriter = new StreamWriter((Stream)cryptoStream))
@@ -44,12 +45,13 @@ namespace FTLib
             {
                 byte[] iv = new byte[16];
                 byte[] buffer = Convert.FromBase64String(str);
+                Array.Copy(buffer, iv, iv.Length);
                 using (Aes aes = Aes.Create())
                 {
                     aes.Key = System.Text.Encoding.UTF8.GetBytes(key);
                     aes.IV = iv;
                     ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, aes.IV);
-                    using (MemoryStream memoryStream = new MemoryStream(buffer))
+                    using (MemoryStream memoryStream = new MemoryStream(buffer, iv.Length, buffer.Length - iv.Length))
                     {
                         using (CryptoStream cryptoStream = new CryptoStream((Stream)memoryStream, decryptor, CryptoStreamMode.Read))
                         {
