@@ -85,13 +85,13 @@ namespace FTLib
 						return null;
 
 					double doubleArea = 0.0;
-					for (int i = 0; i < points.Count - 1; i++)
+					for (int i = 0; i < points.Count; i++)
 					{
-						// Shoelace sum over consecutive pairs only; the closing edge from the last
-						// point back to the first is not added, so a ring whose last point differs
-						// from its first gives a partial area. Only the sign and near-zero test
-						// below use it.
-						doubleArea = doubleArea + (points[i].X * points[i + 1].Y - points[i + 1].X * points[i].Y);
+						// Shoelace sum over consecutive pairs, including the closing edge from the
+						// last point back to the first. Only the sign and near-zero test below use
+						// it.
+						int next = (i + 1) % points.Count;
+						doubleArea = doubleArea + (points[i].X * points[next].Y - points[next].X * points[i].Y);
 					}
 					// A degenerate or collinear outline has no area to fill, so null is returned
 					// instead of triangles.
