@@ -133,7 +133,7 @@ namespace FTLib {
                                 }
                         }
 
-                        if (options._f36e2_ && (start_cap != LineEndCap.CAP_NONE || end_cap != LineEndCap.CAP_NONE)) {
+                        if (options._f36e2_ && points_x.Length > 1 && (start_cap != LineEndCap.CAP_NONE || end_cap != LineEndCap.CAP_NONE)) {
                             System.Drawing.Pen cap_pen = SharedResources.GetPen(zoom, color, thickness, options._f14dc_ ? style : LineStyle.STY_STDLINE);
                             // The cap code reads indices len_-1 and 1, so it needs at least two
                             // points. A single point would index out of range.
@@ -378,9 +378,10 @@ namespace FTLib {
                             height = -height;
                         }
 
-                        // The image loaded from the file is never disposed here.
+                        // The image loaded from the file is disposed after drawing.
                         try {  // A non-existent image file will produce an exception
-                            e.DrawImage(Image.FromFile(file), (float)x, (float)y, (float)width, (float)height);
+                            using (Image img = Image.FromFile(file))
+                                e.DrawImage(img, (float)x, (float)y, (float)width, (float)height);
                         }
                         catch {
                         }
