@@ -68,6 +68,7 @@ namespace FTLib
 
 					j = ftc.GraphProps.layer;
 					_f3b3b_(circuit.DrawingLayers.Layers, current_layer, j);
+					_f3b3b_(circuit.DrawingLayers.Layers, current_layer, layer_index);
 
 					foreach (FTConnector connector in ftc.GetAllConnectors())
 					{
