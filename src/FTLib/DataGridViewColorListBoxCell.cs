@@ -96,13 +96,14 @@ namespace FTLib
 					// A content area that starts past half its own width is taken to mean the
 					// drop-down button sits on the left, so the swatch is shifted right by the
 					// scaled button width.
-					bool isAtRight=this.ContentBounds.X>this.ContentBounds.Width/2;
-					string strEntry=this.Value.ToString();
+					Rectangle contentBounds=this.GetContentBounds(rowIndex);
+					bool isAtRight=contentBounds.X>contentBounds.Width/2;
+					string strEntry=value.ToString();
 
 					if(strEntry.StartsWith("~"))
 					{
 						int offsety=cellBounds.Y+cellBounds.Height/2;
-                        TextRenderer.DrawText(graphics, SharedResources.TransProg(strEntry), cellStyle.Font, new Point(cellBounds.X + this.ContentBounds.X + 2, offsety), cellStyle.ForeColor, TextFormatFlags.VerticalCenter);
+                        TextRenderer.DrawText(graphics, SharedResources.TransProg(strEntry), cellStyle.Font, new Point(cellBounds.X + contentBounds.X + 2, offsety), cellStyle.ForeColor, TextFormatFlags.VerticalCenter);
 					}
 					else
 					{
