@@ -78,8 +78,8 @@ namespace FTLib
 					PaintBorder(graphics,clipBounds,cellBounds,cellStyle,advancedBorderStyle);
 				}
 
-				// A null or false value draws unchecked; a value that is not a bool throws here.
-				CheckBoxState state=((value!=null && (bool)value)?CheckBoxState.CheckedDisabled:CheckBoxState.UncheckedDisabled);
+				// A null, false or otherwise unchecked value draws unchecked.
+				CheckBoxState state=(((value is bool && (bool)value) || (value is CheckState && (CheckState)value==CheckState.Checked))?CheckBoxState.CheckedDisabled:CheckBoxState.UncheckedDisabled);
 				Size glyphSize=CheckBoxRenderer.GetGlyphSize(graphics,state);
 				Point glyphLocation=new Point(cellBounds.X,cellBounds.Y);
 				// Centres the glyph; for a 13×13 glyph in a 40×20 cell the origin is offset (13,
