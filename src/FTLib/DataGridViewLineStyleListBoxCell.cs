@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 
 
@@ -79,7 +80,7 @@ namespace FTLib
 					// The number after "Width" is doubled for the pen; "Width1.5" draws 3 pixels
 					// wide. The clamp to 1 below comes after the pen is made, so it does not
 					// affect this drawing.
-					float width = float.Parse(strEntry.Substring(5)) * 2;
+					float width = float.Parse(strEntry.Substring(5), CultureInfo.InvariantCulture) * 2;
 					Pen line_pen=(width==1)?new Pen(((ComboBox)sender).ForeColor):new Pen(((ComboBox)sender).ForeColor,width);
 					if(width < 1)
 					{
@@ -90,7 +91,7 @@ namespace FTLib
 					e.Graphics.DrawLine(line_pen,e.Bounds.X + scale(28,dpi_scale), offsety + ((ComboBox)sender).Height / 2, ((ComboBox)sender).Width - scale(4,dpi_scale), offsety + ((ComboBox)sender).Height / 2);
 					// The label is the raw width divided by 6, rounded to two places: "Width3"
 					// shows 0.5.
-					double text = Math.Round((float.Parse(strEntry.Substring(5))/6f) ,2);
+					double text = Math.Round((float.Parse(strEntry.Substring(5), CultureInfo.InvariantCulture)/6f) ,2);
 					StringFormat format = new StringFormat();
 					format.LineAlignment = StringAlignment.Center;
 					e.Graphics.DrawString(text.ToString(), e.Font, new SolidBrush(((ComboBox)sender).ForeColor), e.Bounds.X+scale(2,dpi_scale), offsety + ((ComboBox)sender).Height / 2, format);
