@@ -482,10 +482,9 @@ namespace FTLib
                                 v_comp); // terminal group and valve group have direct references to the new component
                         if (v_comp._f388d_ > 0)
                         {
-                            // The owning device is looked up in this circuit, not the copy. Its
-                            // dependency list is then edited, so this copy operation changes the
-                            // source circuit's device lists.
-                            var comp1 = FindComponent(v_comp._f388d_);
+                            // The owning device is looked up in the copy, so only the copy's
+                            // dependency list is edited.
+                            var comp1 = v_circ.FindComponent(v_comp._f388d_);
                             if (comp1 != null && comp1._f388c_ != null)
                                 comp1._f388c_.Remove(v_comp); // device has a dependency to the new component
                         }
