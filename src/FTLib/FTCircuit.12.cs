@@ -176,8 +176,8 @@ namespace FTLib
                   PointD origin = component.GraphProps.origin;
                   // The component's origin is shifted by offset only for drawing and must be
                   // restored afterwards. The restore happens further down, after the selection and
-                  // arrow drawing. An exception before it leaves the origin shifted, because the
-                  // catch does not restore it.
+                  // arrow drawing. An exception before it is handled by the catch, which also
+                  // restores it.
                   component.GraphProps.origin -= offset;
 
                   try
@@ -567,6 +567,7 @@ namespace FTLib
                   }
                   catch
                   {
+                    component.GraphProps.origin = origin;
                   }
                 }
               }
