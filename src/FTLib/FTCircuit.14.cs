@@ -43,7 +43,7 @@ namespace FTLib {
             // passed in for it.
             if(values != null && values.Length > i && values[i] != null && graph_prop) {
               // text/value has been deliberately set!! --> write into list and continue!
-              if(comp.GraphProps.text_box.AttributeIds != null && attributeIds.Length > i) {
+              if(attributeIds != null && attributeIds.Length > i) {
                 ids[i] = attributeIds[i];
                 result[i] = values[i];
                 idLists[i].Add(attributeIds[i]);
