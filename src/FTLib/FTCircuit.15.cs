@@ -87,7 +87,7 @@ namespace FTLib
 
 							try
 							{
-								if (prj != null && prj._f4252_ != null && !prj._f2dc7_(ref_circ) &&
+								if ((prj == null || prj._f4252_ == null || !prj._f2dc7_(ref_circ)) &&
 									(comp.GraphProps.text_box.PartsListSettings.titles.Contains(ref_circ._f2e24_) ||
 										 comp.GraphProps.text_box.PartsListSettings.titles.Contains(ref_circ.description)))
 									comp.GraphProps.text_box.PartsListSettings.circuit_ids.Add(ref_circ.ID);
@@ -466,9 +466,9 @@ namespace FTLib
 								{
 									// Extract @id from the string "[O2;O3;O5]"
 									String[] str_ids = null;
-									if (parts[0].StartsWith("[O"))
+									if (parts[0].Contains("[O"))
 									{
-										str_ids = parts[0].Trim("[]".ToCharArray()).Split(";".ToCharArray());
+										str_ids = parts[0].Substring(parts[0].IndexOf("[O")).Trim("[]".ToCharArray()).Split(";".ToCharArray());
 									}
 									else
 									{
