@@ -32,7 +32,7 @@ namespace FTLib
 							try
 							{
 								// First pass: attach a table to each label connector. New tables
-								// are only collected here and added to comps after both passes, so
+								// are only collected here and added to comps after this pass, so
 								// the list is never changed while it is being enumerated.
 								bool flag = comp._f394c_ != null && comp._f394c_._f387a_;
 								if (flag)
@@ -97,6 +97,11 @@ namespace FTLib
 							{
 							}
 						}
+					}
+					if (newTables.Count > 0)
+					{
+						comps.AddRange(newTables);
+						newTables = new FTCircuit._c15b_<FTComponent>();
 					}
 					using (FTCircuit._c15b_<FTComponent>.Enumerator enumerator = comps.GetEnumerator())
 					{
