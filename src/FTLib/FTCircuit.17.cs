@@ -452,6 +452,7 @@ namespace FTLib
                                     for (int ltp = 0; ltp < link_to_pins.Length / 2; ltp++)
                                     {
                                       string track_pins = link_to_pins[2 * ltp + 1].TrimEnd(';');
+                                      need_overlap = false;
 
                                       // A non-numeric level or pin throws here. The per-component
                                       // catch then drops the whole diagram for this component.
