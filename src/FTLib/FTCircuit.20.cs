@@ -210,9 +210,8 @@ namespace FTLib {
                                                 // count above did not include.
                                                 if (comp_z.Cable != null && (comp_z.Cable.wires != null || comp_z.Cable.main_wire != null)) {
                                                     // wires is only null-checked with _f3908_ in the
-                                                    // condition above; a null wires list throws here and
-                                                    // drops the whole table through the catch.
-                                                    List<FTComponent._c1ba_._c1bb_> wires = new List<FTComponent._c1ba_._c1bb_>(comp_z.Cable.wires);
+                                                    // condition above; a null wires list starts empty here.
+                                                    List<FTComponent._c1ba_._c1bb_> wires = comp_z.Cable.wires != null ? new List<FTComponent._c1ba_._c1bb_>(comp_z.Cable.wires) : new List<FTComponent._c1ba_._c1bb_>();
                                                     if (comp_z.Cable.main_wire != null) {
                                                         wires.Add(comp_z.Cable.main_wire);
                                                     }
@@ -358,7 +357,7 @@ namespace FTLib {
                                                 // external ident, 6 internal ident, 7 map page.
                                                 // Cable-level fields appear only on the cable's
                                                 // first row.
-                                                rows.Add(fb + "\t" + (first_row ? _f2fa4_(cable_comp.designation) : "") + "\t" + (first_row ? cable_comp._e160_._f2450_.ToString() : "") + "\t" + (first_row ? num.ToString() : "") + "\t" + (first_row ? _f2fa4_(cable_comp.DKI._f3912_(translations)) : "") + "\t" + ident + "\t" + int_ident + "\t" + (first_row ? map_page : ""));
+                                                rows.Add(fb + "\t" + (first_row ? _f2fa4_(cable_comp.designation) : "") + "\t" + (first_row ? cable_comp._e160_._f2450_.ToString() : "") + "\t" + (first_row ? num.ToString() : "") + "\t" + (first_row ? _f2fa4_(cable_comp.DKI._f3912_(translations)) : "") + "\t" + System.Security.SecurityElement.Escape(ident) + "\t" + System.Security.SecurityElement.Escape(int_ident) + "\t" + (first_row ? System.Security.SecurityElement.Escape(map_page) : ""));
                                                 row_attributes.Add(dictionary);
 
                                                 // The flag marks every row of an over-full cable,
@@ -377,6 +376,7 @@ namespace FTLib {
                                         // the cable-ident cell.
                                         rows.Add(string.Format("zz{0:D8}", LAST_SORT_INDEX) + "\t" + empty_ident);
                                         row_attributes.Add(dictionary);
+                                        warning_ident.Add(false);
                                     }
                                 }
                                 bool append_xml_data = false;
@@ -395,6 +395,7 @@ namespace FTLib {
                                         } else {
                                             rows.RemoveRange(0, skip);
                                             row_attributes.RemoveRange(0, skip);
+                                            warning_ident.RemoveRange(0, skip);
                                         }
                                         // Marks a continuation page; if it ends up empty, a
                                         // placeholder group is inserted later.
