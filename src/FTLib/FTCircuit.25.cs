@@ -302,7 +302,7 @@ namespace FTLib
                                 // Sets _f3452_ when the line runs against the expected
                                 // top-to-bottom or left-to-right order. The 1-unit slack ignores
                                 // rounding noise.
-                                if ( conn_data.con1.Center.Y < conn_data.con2.Center.Y - 1 ) {
+                                if ( conn_data.con1.Center.Y > conn_data.con2.Center.Y + 1 ) {
                                     new_line.GraphProps._f3452_ = true;
                                 }
                                 if ( conn_data.con1.Center.X > conn_data.con2.Center.X + 1 ) {
