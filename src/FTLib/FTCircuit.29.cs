@@ -240,9 +240,9 @@ namespace FTLib
 		{
 			result1 = false; result2 = false; result3 = false;
 			FTProject.ReferenceTree rt = new FTProject.ReferenceTree();
-			// The kb argument is not forwarded here; null is passed in its place, and the fresh
+			// The kb argument is forwarded here, and the fresh
 			// reference tree and the null project-level arguments match the other two overloads.
-			return FTCircuit.UpdateTextLinks(comps, ref_circ, prj, null, rt, null, null, pot_tri_cons, null,
+			return FTCircuit.UpdateTextLinks(comps, ref_circ, prj, null, rt, null, null, pot_tri_cons, kb,
 				out result1, out result2, out result3, ref state, worker);
 		}
 	}
