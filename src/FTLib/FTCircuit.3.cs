@@ -608,10 +608,9 @@ public partial class FTCircuit
 								comp._f340c_.inherited_loc = org_c._f340c_.inherited_loc;
 								comp._f340c_.inherited_circ = org_c._f340c_.inherited_circ;
 								comp._f340c_.designation_id = org_c._f340c_.designation_id;
-								// Stores the origin's own link text, not link_designation computed
-								// above, while the compare uses link_designation; the two can
-								// differ and then report a change on every pass.
-								comp._f340c_._f1ca4_ = org_c._f340c_._f1ca4_;
+								// Stores link_designation computed above, the same value the
+								// compare uses.
+								comp._f340c_._f1ca4_ = link_designation;
 								comp._f340c_.description = org_c._f340c_.description;
 
 								comp.changed = changed = true;
