@@ -97,6 +97,7 @@ namespace FTLib
               {
                 if ( !geometry_unused_connectors.ContainsKey( point2 ) )
                   geometry_unused_connectors.Add( point2, new List<FTConnector>() );
+                geometry_unused_connectors[point2].Add( conn );
               }
             }
           }
