@@ -568,7 +568,7 @@ namespace FTLib
 
                     foreach (FTConnector conn in comp.GetAllConnectors(connectorBuffer))
                         if (conn.line != null)
-                            lineSet.Add(conn.line, true);
+                            lineSet[conn.line] = true;
                 }
 
                 foreach (FTComponent comp in comps)
