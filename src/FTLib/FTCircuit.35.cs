@@ -709,6 +709,8 @@ namespace FTLib
 							// flagged text wins, and within that layer its first such text.
 							foreach (FTComponent.ComponentGraphics._c1a8_ l in comp.GraphProps.Layers) //find out if additional text is available
 							{
+								if (l._f36f4_ == null)
+									continue;
 								int match_i = 0;
 								foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ gp in l._f36f4_)
 								{
