@@ -747,10 +747,8 @@ namespace FTLib
                             bool flag2 = false;
                             if (attribute2 != null)
                             {
-                                // This reads the raw cell value, not str3, so a null value cell
-                                // throws and the row is skipped by the catch after the id was
-                                // already recorded as kept.
-                                attribute2.value = row.Cells[1].Value.ToString();
+                                // This takes str3, so a null value cell gives an empty value.
+                                attribute2.value = str3;
                                 if (flag)
                                 {
                                     if (attribute2._f3883_ != null)
