@@ -370,7 +370,7 @@ namespace FTLib
                 foreach (FTConnector self in comp.GetAllConnectors())
                 {
                     FTConnector line = self;
-                    if (null != line.line && null != line.line.GraphProps.point)
+                    if (null != line.connection && null != line.line && null != line.line.GraphProps.point)
                     {
                         PointD sc = self._f39c7_, cc = line.connection._f39c7_, lp = line.line.GraphProps.point[line.line.GraphProps.point.Count - 1];
                         double dx = -sc.X + self.Origin.X - (line.connection.Origin.X - cc.X);
