@@ -154,7 +154,7 @@ namespace FTLib
 			public Table Clone()
 			{
 				Table clone = (Table)this.MemberwiseClone();
-				clone.table = this.table.CreateCopy();
+				if (this.table != null) clone.table = this.table.CreateCopy();
 				return clone;
 			}
 
