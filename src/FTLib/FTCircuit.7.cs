@@ -37,6 +37,7 @@ public partial class FTCircuit
               if (this.UserAttributes == null)
                 this.UserAttributes = new List<FTComponent.ComponentAttribute>();
               this.UserAttributes.Add(new FTComponent.ComponentAttribute(attrib, "", ""));
+              dictionary.Add(attrib, true);
             }
           }
         }
