@@ -458,9 +458,8 @@ namespace FTLib {
                         // An existing text is removed and recreated for anything that is not a
                         // plain component, or for a component that has a _f395d_ attribute.
                         bool flag2 = comp.ObjType != FTObject.ObjectType.Component || comp._f395d_() != null;
-                        // attrib_comp is passed as null, but the overload below reads attrib_comp
-                        // when userAttribute is true. The resulting exception is caught there, so
-                        // for this call the result is always false.
+                        // attrib_comp is passed as null, so the attribute owner is the component
+                        // itself.
                         bool result = (this._f2d3e_(comp, null, true, false, false, flag2, false, display._f2d28_, display.pos, null) != null);
                         return result;                        
                     }
@@ -475,10 +474,10 @@ namespace FTLib {
             try {                
                 FTComponent.ComponentAttribute attribute;
                 if (userAttribute) {
-                    attribute = attrib_comp._f3420_(attribName);
+                    attribute = (attrib_comp ?? comp)._f3420_(attribName);
                 }
                 else {
-                    attribute = attrib_comp.DKI?._f3919_(attribName);
+                    attribute = (attrib_comp ?? comp).DKI?._f3919_(attribName);
                 }
                 // A missing attribute is still passed on when the designation name is asked for;
                 // null then selects the designation branch of the main overload.
