@@ -560,7 +560,7 @@ namespace FTLib
             }
             else
             {
-                if (FTCompare.IsEqual(l.p1.X, l.p2.X))
+                if (!FTCompare.IsEqual(l.p1.Y, l.p2.Y))
                     return 0;
 
                 // Horizontal case: the test uses only p1.Y, so the segment is assumed to be
