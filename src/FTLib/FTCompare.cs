@@ -99,9 +99,9 @@ namespace FTLib
                     if (v1_aux[i] != v2_aux[i])
                         return int.Parse(v1_aux[i]) - int.Parse(v2_aux[i]);
                 }
-                // With a shared prefix, the version with more segments returns a negative value:
-                // "1.2" against "1.2.0" returns 1.
-                return v2_aux.Length - v1_aux.Length;
+                // With a shared prefix, the version with more segments ranks as newer:
+                // "1.2" against "1.2.0" returns -1.
+                return v1_aux.Length - v2_aux.Length;
             }
             catch { }
             // Reached only when a differing segment fails to parse.
@@ -1127,13 +1127,16 @@ namespace FTLib
         /// <returns></returns>
         public static bool AngleEqual(double x, double y)
         {
+            x %= 360;
+            y %= 360;
             while (x < 0) x += 360;
             while (x > 360) x -= 360;
             while (y < 0) y += 360;
             while (y > 360) y -= 360;
-            // The range is 0 to 360 inclusive, so 0 and 360 stay apart and are not equal. A NaN or
-            // infinite angle makes the normalization loops run forever.
-            return Math.Abs(x - y) < 0.0001;
+            // Angles are compared around the circle, so 0 and 360 count as equal. A NaN or
+            // infinite angle is never equal to anything.
+            double diff = Math.Abs(x - y);
+            return diff < 0.0001 || 360 - diff < 0.0001;
         }
 
         /// <summary>
