@@ -170,7 +170,7 @@ namespace FTLib
 
         /// <summary>
         /// Turns child c about this component's center by the negated rotation, adds _ff89_ to its
-        /// angle, then recurses into every child with this component as the reference.
+        /// angle, then recurses into every member of c with this component as the reference.
         /// </summary>
         void _f38b6_(FTComponent c, double _ff89_)
         {
@@ -188,9 +188,9 @@ namespace FTLib
             c.GraphProps.origin.X = center_x - dx2 - c.GraphProps.extent.Width / 2;
             c.GraphProps.origin.Y = center_y - dy2 - c.GraphProps.extent.Height / 2;
 
-            if (_f388a_ != null)
-                foreach (FTComponent child in _f388a_){
-                    child._f38b6_(this, _ff89_);
+            if (c._f388a_ != null)
+                foreach (FTComponent child in c._f388a_){
+                    _f38b6_(child, _ff89_);
 
                 }
 
