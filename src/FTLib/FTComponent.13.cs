@@ -139,6 +139,7 @@ namespace FTLib
                 scale_x = _f353e_;
                 scale_y = _f353f_;
                 rotation = _f3543_;
+                state = _f3454_;
                 foreach (ComponentGraphics._c1a8_ layer in Layers)
                 {
                     layer.reference_x = layer._f36d3_;
