@@ -492,13 +492,15 @@ namespace FTLib
                                 {
                                     if ((pt.X < 0.0 && pt.X > prim.x1) || (pt.X > 0.0 && pt.X < prim.x1))
                                         found.Add(prim);
+                                    if ((pt.Y < 0.0 && pt.Y > prim.y1) || (pt.Y > 0.0 && pt.Y < prim.y1))
+                                        found.Add(prim);
                                 }
                             }
                         }
 
                         // This bound makes `i + 4` the last index the five-primitive patterns
-                        // read. It also means the last five start positions are never tested.
-                        if (i < layer.get_prim_count - 5)
+                        // read. Start positions with fewer than five primitives left are skipped.
+                        if (i < layer.get_prim_count - 4)
                         {
                             // polyline, three lines and a rectangle of 18 x 9 or 16 x 32
                             if (PrimitivesMatch(layer, i, poly, line, line, line, rect))
