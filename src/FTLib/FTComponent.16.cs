@@ -100,7 +100,7 @@ namespace FTLib
 						bool anyPrimitives = false;
 						for (int i = 0; i < Layers.Length; ++i)
 						{
-							if (Layers[i].get_prim_count > 0)
+							if (Layers[i] != null && Layers[i].get_prim_count > 0)
 							{
 								anyPrimitives = true;
 								break;
