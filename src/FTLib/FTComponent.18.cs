@@ -235,9 +235,8 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				}
 				public bool _f36f7_(_s2d_[] _f3516_, int add_count)
 				{
-					// The existing array is reused when it is long enough, so entries past
-					// add_count keep their old primitives.
-					if (this._f36cf_ == null || this._f36cf_.Length < add_count)
+					// The existing array is reused only when its length equals add_count.
+					if (this._f36cf_ == null || this._f36cf_.Length != add_count)
 					{
 						this._f36cf_ = new _s2d_[add_count];
 					}
@@ -321,6 +320,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 									this._f36cf_[0]._f3600_[i + 1] = x[i];
 									this._f36cf_[0]._f3601_[i + 1] = y[i];
 								}
+								_f36d6_ = false;
 							}
 						}
 					}
@@ -352,6 +352,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 									this._f36cf_[0]._f3600_[i - 1] = x[i];
 									this._f36cf_[0]._f3601_[i - 1] = y[i];
 								}
+								_f36d6_ = false;
 								return true;
 							}
 						}
