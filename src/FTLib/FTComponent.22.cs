@@ -101,7 +101,7 @@ namespace FTLib
                                         if (FTCompare.IsEqual(type_x1, type_x2))
                                         {
                                             x3 = type_x1;
-                                            y3 = py > System.Math.Min(type_y1, type_y2) ? (py < System.Math.Max(type_y1, type_y2) ? py : type_y2) : type_y1;
+                                            y3 = py > System.Math.Min(type_y1, type_y2) ? (py < System.Math.Max(type_y1, type_y2) ? py : System.Math.Max(type_y1, type_y2)) : System.Math.Min(type_y1, type_y2);
                                         }
                                         else
                                         {
