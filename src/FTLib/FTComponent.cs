@@ -392,7 +392,10 @@ namespace FTLib
           old_line_conn = old_connection;
         }
 
+        if(old_line_conn == null)
+          return false;
         desig = old_line_conn.line.designation;
+        old_line = old_line_conn.line;
 
         if(con2.line != null && con2.line.GraphProps.point != null)
         {
@@ -403,6 +406,8 @@ namespace FTLib
           new_line_conn = new_connection;
           is_con2_new = true;
         }
+        if(new_line_conn == null)
+          return false;
         // An empty or "?" designation means unnamed, so the merged line takes the other line's
         // name and style source.
         if(string.IsNullOrEmpty(desig) || desig.StartsWith("?"))
