@@ -316,7 +316,7 @@ public partial class FTComponent : FTObject, IEnumerable
                                     // rule above it, which joins it to the row before.
                                     for (int rpt = 1; rpt < lines; rpt++)
                                     {
-                                        if (!text[rpt].StartsWith("¶"))
+                                        if (text[rpt] == null || !text[rpt].StartsWith("¶"))
                                             DrawLine(e, ipen, (float)x1, (float)vy, (float)(x1 + Math.Abs(w)), (float)vy);
                                         vy += izoom * (h / lines);
                                     }
