@@ -767,22 +767,22 @@ namespace FTLib
 		public static double inch2Length(double value, FTUnitLength unit)
 		{
 			if (unit == FTUnitLength.Unit_mm) {
-				return value / 4.0d;
+				return value * 25.4d;
 			}
 			if (unit == FTUnitLength.Unit_cm) {
-				return value / 40.0d;
+				return value * 2.54d;
 			}
 			if (unit == FTUnitLength.Unit_dm) {
-				return value / 400.0d;
+				return value * 0.254d;
 			}
 			if (unit == FTUnitLength.Unit_m) {
-				return value / 4000.0d;
+				return value * 0.0254d;
 			}
 			if (unit == FTUnitLength.Unit_in) {
-				return value / 4.0d / 25.4d;
+				return value;
 			}
 			if (unit == FTUnitLength.Unit_ft) {
-				return value / 4.0d / 25.4d / 12.0d;
+				return value / 12.0d;
 			}
 
 			return value;
@@ -2400,12 +2400,12 @@ namespace FTLib
 				if (unit_str == "mf") {
 					return __FTUnitCapacitance.Unit_mF;
 				}
-				if (unit_str == "uf") {
+				// After lowercasing, "µF" becomes "µf", which maps to Unit_uF here, as does
+				// "uF".
+				if (unit_str == "uf" || unit_str == "µf") {
 					return __FTUnitCapacitance.Unit_uF;
 				}
-				// After lowercasing, "µF" becomes "µf", which maps to Unit_nF here, while "uF"
-				// maps to Unit_uF.
-				if (unit_str == "nf" || unit_str == "µf") {
+				if (unit_str == "nf") {
 					return __FTUnitCapacitance.Unit_nF;
 				}
 			}
