@@ -103,7 +103,7 @@ namespace FTLib
             if (double.TryParse(pointValues[1], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out py))
             {
               // Stored Y is the negated file value, so the Y axis of the XML point list is flipped
-              // on read. ToXmlElement writes Y as stored, without negating it back.
+              // on read. ToXmlElement negates Y back when writing.
               py *= -1;
             }
             else
@@ -237,7 +237,7 @@ namespace FTLib
               pointsAttribute.Value += " ";
             }
 
-            pointsAttribute.Value = pointsAttribute.Value + p.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + p.Y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            pointsAttribute.Value = pointsAttribute.Value + p.X.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + (0 - p.Y).ToString(System.Globalization.CultureInfo.InvariantCulture);
             isFirst = false;
           }
         }
