@@ -99,6 +99,8 @@ namespace FTLib
                 // werden die Teilekatalog-Daten zwischengespeichert (einfache Tabelle reicht)
                 if ((DbsCache == null) || (DbsCache.Count < 1))
                 {
+                    if (DbsCache == null)
+                        DbsCache = new Dictionary<string, XMLInOut.DkiDbStruct>();
                     // The table is keyed by part number; a duplicate key simply overwrites the
                     // earlier entry, so the last one wins.
                     foreach (XMLInOut.DkiDbStruct db in dbList)
