@@ -45,6 +45,7 @@ namespace FTLib {
           foreach( var circuit in tree.Circuits ) {
             // A failure in one circuit drops only that circuit's remaining output; the walk goes
             // on with the next circuit.
+            int mark = str.Length;
             try {
               if( circuit.file_name == null ) {
                 continue;
@@ -68,18 +69,19 @@ namespace FTLib {
                   if( comp.GroupParent == null ||
                       comp.DKI != null && comp.DKI.sym_name == name ) {
                     RectangleD r = comp.GraphProps._f357b_();
-                    // Name and size are written without XML escaping, so they must not contain
-                    // quotes or angle brackets.
-                    str.AppendLine(string.Format("<symbol-info name=\"{0}\" width=\"{1}\" height=\"{2}\">",name, r.ToRectangle().Width, r.ToRectangle().Height));
+                    // The name is XML-escaped; the size is written as plain numbers.
+                    str.AppendLine(string.Format("<symbol-info name=\"{0}\" width=\"{1}\" height=\"{2}\">",System.Security.SecurityElement.Escape(name), r.ToRectangle().Width, r.ToRectangle().Height));
                     foreach( var connector in comp.GetAllConnectors() ) {
                       str.AppendLine(string.Format("<connector ident=\"{0}\" type=\"{1}\" x=\"{2}\" y=\"{3}\"/>", connector._f2d74_, connector._f2836_.ToString(), connector.Center.ToPoint().X, connector.Center.ToPoint().Y));
                     }
                     str.AppendLine("</symbol-info>");
+                    mark = str.Length;
                   }
                 }
               }
             }
             catch {
+              str.Length = mark;
             }
           }
         }
