@@ -517,6 +517,7 @@ namespace FTLib
                                                             try
                                                             {
                                                                 r_dd = new Dictionary<string, PointD>[symbol_count];
+                                                                bool sym_found = false;
                                                                 foreach (FTComponent c in comp_set)
                                                                 {
                                                                     foreach (FTConnector f in c.GetAllConnectors())
@@ -543,6 +544,7 @@ namespace FTLib
                                                                                 sym_designation = f.designation;
                                                                                 sym_location = f.Center;
                                                                                 symbol_x_l = f.Center.X;
+                                                                                sym_found = true;
                                                                                 break;
                                                                             }
                                                                         }
@@ -566,6 +568,7 @@ namespace FTLib
                                                                             }
                                                                         }
                                                                     }
+                                                                    if (sym_found) break;
                                                                 };
                                                             }
                                                             catch { r_dd = null; }
