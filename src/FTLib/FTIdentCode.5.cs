@@ -610,13 +610,13 @@ namespace FTLib
 									equivalence_pos_label = subCircuitComponents.FirstOrDefault();
 								}
 							}
-							if (new FTCircuit._c15b_<FTComponent>(_fcomps).SingleOrDefault() != null)
+							if (new FTCircuit._c15b_<FTComponent>(_fcomps).SingleOrDefault() != null && equivalence_pos_label != null)
 							{
 								FTCircuit parent = _fcs[0];
 								// equivalence_pos_label is set only when some subcircuit produced
-								// a matching component, so this line assumes the search above
-								// found one whenever exactly one component matched the "Pos"
-								// query.
+								// a matching component, so this block is skipped when the search
+								// above found none, even if exactly one component matched the
+								// "Pos" query.
 								if (!equivalence_pos_label.GraphProps.targets_for_dyncont.Contains(parent))
 								{
 									equivalence_pos_label.GraphProps.targets_for_dyncont.Add(parent);
@@ -894,7 +894,7 @@ namespace FTLib
 									equivalence_pos_label = subCircuitComponents.FirstOrDefault();
 								}
 							}
-							if (new FTCircuit._c15b_<FTComponent>(_fcomps).SingleOrDefault() != null)
+							if (new FTCircuit._c15b_<FTComponent>(_fcomps).SingleOrDefault() != null && equivalence_pos_label != null)
 							{
 								FTCircuit parent = _fcs[0];
 								if (!equivalence_pos_label.GraphProps.targets_for_dyncont.Contains(parent))
