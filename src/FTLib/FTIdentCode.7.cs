@@ -140,7 +140,7 @@ namespace FTLib
 
                     // Horizontal offset moves the symbol's left edge to the frame's block pitch
                     // plus 96 units.
-                    border += 96 - bbox.Left;
+                    border += 96;
                     double shift_x = -bbox.Left;
                     double component_block_pitch = 250;
                     // Centers the symbol vertically on the sheet; symbols taller than 100 are
