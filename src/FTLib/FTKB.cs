@@ -1027,15 +1027,18 @@ public partial class FTKB
 			}
 
 			/// <summary>
-			/// Setting a new history disposes the old one outright, whatever its count. The
-			/// parameter is also registered in GlobalAllParameters under a lock, since recording
-			/// can run on another thread.
+			/// Setting a new history releases this parameter's hold on the old one, which is
+			/// disposed only once no parameter holds it. The parameter is also registered in
+			/// GlobalAllParameters under a lock, since recording can run on another thread.
 			/// </summary>
 			public ValueHistory History {
 				get { return history; }
 				set {
 					if (history != null) {
-						history.Dispose();
+						history.RefCount--;
+						if (history.RefCount < 1) {
+							history.Dispose();
+						}
 					}
 					history = value;
 					if (history != null) {
@@ -1806,7 +1809,34 @@ public partial class FTKB
 					}
 
 					~IntervalStore() { Free(); }
-					public void Free() { }
+					public void Free() {
+						foreach (IntPtr block in intervalBlocks) {
+							Marshal.FreeHGlobal(block);
+						}
+						intervalBlocks.Clear();
+						foreach (IntPtr block in subBlocks) {
+							Marshal.FreeHGlobal(block);
+						}
+						subBlocks.Clear();
+						if (floatBlocks != null) {
+							foreach (IntPtr block in floatBlocks) {
+								Marshal.FreeHGlobal(block);
+							}
+							floatBlocks.Clear();
+						}
+						intervalBlock = IntPtr.Zero;
+						intervalUsed = 0;
+						subBlock = IntPtr.Zero;
+						subUsed = 0;
+						floatBlock = IntPtr.Zero;
+						floatUsed = 0;
+						if (Index != IntPtr.Zero) {
+							Marshal.FreeHGlobal(Index);
+						}
+						Index = IntPtr.Zero;
+						IndexCapacity = 0;
+						IntervalCount = 0;
+					}
 
 					private IntPtr intervalBlock = IntPtr.Zero;
 					private int intervalUsed = 0;
@@ -2300,10 +2330,10 @@ public partial class FTKB
 						return string.Format(NumberFormat, "{0:F2}", Math.Round(value, 2));
 					}
 					if (decimals == -40) {
-						return string.Format(NumberFormat, "{0:x}", Math.Round(value));
+						return string.Format(NumberFormat, "{0:x}", (long)Math.Round(value));
 					}
 					if (decimals == -41) {
-						return string.Format(NumberFormat, "{0:X}", Math.Round(value));
+						return string.Format(NumberFormat, "{0:X}", (long)Math.Round(value));
 					}
 					return string.Format(NumberFormat, "{0:G}", value);
 				}
@@ -2380,10 +2410,10 @@ public partial class FTKB
 							return string.Format(NumberFormat, "{0:F2}", Math.Round(value, 2));
 						}
 						if (decimals == -40) {
-							return string.Format(NumberFormat, "{0:x}", Math.Round(value));
+							return string.Format(NumberFormat, "{0:x}", (long)Math.Round(value));
 						}
 						if (decimals == -41) {
-							return string.Format(NumberFormat, "{0:X}", Math.Round(value));
+							return string.Format(NumberFormat, "{0:X}", (long)Math.Round(value));
 						}
 						return string.Format(NumberFormat, "{0:G}", value);
 					}
