@@ -132,6 +132,7 @@ namespace FTLib
                     case "ET.Interface.MultiPin":
                     case "Pneu.Interface.MultiPin":
                     case "Hyd.Interface.MultiPin":
+                    case "Mech.Interface.MultiPin":
                     case "Grafcet.MultiPin":
                         return ObjectType.MultiPin;
                 }
