@@ -352,6 +352,7 @@ namespace FTLib {
                     textHeight = originalTextHeight - newTextHeight;
                     if (textHeight == 0)
                     {
+                        step1 = ff;
                         break;
                     }
                     else if (textHeight < 0)
