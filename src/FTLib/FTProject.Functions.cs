@@ -805,14 +805,11 @@ namespace FTLib
                                                     if (hasPrefix)
                                                     {
                                                         string designat = comp_name_str.Substring(comp.designation.Length);
-                                                        // Leading separators are trimmed only when a
-                                                        // separator appears after the first character. For
+                                                        // Leading separators are trimmed when the
+                                                        // remainder contains a separator. For
                                                         // example, with component "X1", the name "X1.3"
-                                                        // leaves ".3", which becomes "3". A remainder that
-                                                        // starts directly with the separator, as in "X1.3"
-                                                        // giving ".3", is only trimmed if another separator
-                                                        // follows.
-                                                        bool hasSeparator = designat.IndexOfAny(".-:_,;*+/\\|".ToCharArray()) > 0;
+                                                        // leaves ".3", which becomes "3".
+                                                        bool hasSeparator = designat.IndexOfAny(".-:_,;*+/\\|".ToCharArray()) >= 0;
                                                         if (hasSeparator)
                                                         {
                                                             designat = designat.TrimStart(".-:_,;*+/\\|".ToCharArray());
