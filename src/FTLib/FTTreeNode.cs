@@ -1776,9 +1776,9 @@ namespace FTLib
 			{
 				if(node == null || TreeNodes == null || !TreeNodes.Contains(node) || insert_before < 0) return false;
 				TreeNodes.Remove(node);
-				// If the insert fails, the folder has already been removed and stays out of the
-				// list.
-				try { TreeNodes.Insert(insert_before, node); } catch { return false; }
+				// An index past the end appends the folder; if the insert fails, the folder is
+				// appended at the end.
+				try { if ( TreeNodes.Count >= insert_before ) { TreeNodes.Insert(insert_before, node); } else { TreeNodes.Add(node); } } catch { TreeNodes.Add(node); return false; }
 			}
 			catch { return false; }
 			return true;
