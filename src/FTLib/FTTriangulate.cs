@@ -369,7 +369,7 @@ namespace FTLib
                         if (closingIndexInPolyline == polygonVertexIndexesList[i].Count - 1)
                             polygonVertexIndexesList.RemoveAt(i);
                         else
-                            polygonVertexIndexesList[i].RemoveRange(0, closingIndexInPolyline);
+                            polygonVertexIndexesList[i].RemoveRange(0, closingIndexInPolyline + 1);
                     }
                     else
                         i++;
