@@ -649,7 +649,7 @@ namespace FTLib {
         /// <summary>
         /// Label forms accepted by labelRegex: "0.5" is a button, "1.X" is an axis and
         /// "2.Wheel.X.Y" is a wheel. The first call parses the label and caches an InputBinding.
-        /// Later calls use the cache. A wheel label reports 0 on its first call and afterwards
+        /// Later calls use the cache. A wheel label reports 0, or its value from setWheelValue, on its first call and afterwards
         /// returns the accumulated angle from wheelState. Nothing can be read before init has
         /// succeeded.
         /// </summary>
@@ -688,9 +688,9 @@ namespace FTLib {
                         labelDic.Add(label, new InputBinding(cNumber, (int)axis1, (int)axis2, new GetWheel(getInputCondition)));
                         // The wheel state is added here as well as cached. A label already given a
                         // value through setWheelValue would already be present in wheelState.
-                        wheelState.Add(label, 0);
+                        if (!wheelState.ContainsKey(label)) wheelState.Add(label, 0);
                         continousWheels.Add(label);
-                        val = 0;
+                        val = wheelState[label];
                         return true;
                     }
                 }
