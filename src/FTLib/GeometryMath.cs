@@ -287,10 +287,17 @@ namespace FTLib
                 {
                     if (abssum(f0r, f0i) < zero || abssum(f1r, f1i) < zero)
                     {
-                        x1r = x0r;
-                        x1i = x0i;
-                        f2r = f0r;
-                        f2i = f0i;
+                        if (abssum(f0r, f0i) < zero)
+                        {
+                            x1r = x0r;
+                            x1i = x0i;
+                            f1r = f0r;
+                            f1i = f0i;
+                        }
+                        x2r = x1r;
+                        x2i = x1i;
+                        f2r = f1r;
+                        f2i = f1i;
                         break;
                     }
                     // Divided differences of the last three points give the quadratic qa·h² + qb·h
