@@ -116,6 +116,7 @@ namespace FTLib.OS
           // SetClipboardData fails.
           while (!OpenClipboard(hWnd) && i++ < 10)
             System.Threading.Thread.Sleep(10);
+          EmptyClipboard();
           // 14 is the enhanced-metafile clipboard format. Success means the clipboard returned the
           // same handle.
           answer = SetClipboardData(14, hEMF2).Equals(hEMF2);
@@ -141,12 +142,17 @@ namespace FTLib.OS
       while (!OpenClipboard(hWnd) && i++ < 10)
         System.Threading.Thread.Sleep(10);
 
-      // The handle stays owned by the clipboard even though the Metafile is created with deleteEmf
-      // set to true.
-      IntPtr hEMF = GetClipboardData(14);
-      mf = new Metafile(hEMF, true);
-
-      CloseClipboard();
+      // The clipboard's handle stays owned by the clipboard, so a copy is wrapped and the Metafile,
+      // created with deleteEmf set to true, deletes only that copy.
+      IntPtr hEMF = CopyEnhMetaFile(GetClipboardData(14), IntPtr.Zero);
+      try
+      {
+        mf = new Metafile(hEMF, true);
+      }
+      finally
+      {
+        CloseClipboard();
+      }
 
       return mf;
     }
