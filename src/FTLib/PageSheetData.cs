@@ -149,14 +149,14 @@ namespace FTLib
 		}
 
 		/// <summary>
-		/// Multiplies the stored value directly, so the result is in pixels only when the stored
-		/// unit is inches.
+		/// Converts the stored value to inches first, so the result is in pixels for any stored
+		/// unit.
 		/// </summary>
 		public double LeftPx
 		{
 			get
 			{
-				return left * 25.4 * 4;
+				return LeftInch * 25.4 * 4;
 			}
 		}
 
@@ -186,7 +186,7 @@ namespace FTLib
 		{
 			get
 			{
-				return top * 25.4 * 4;
+				return TopInch * 25.4 * 4;
 			}
 		}
 
@@ -215,7 +215,7 @@ namespace FTLib
 		{
 			get
 			{
-				return right * 25.4 * 4;
+				return RightInch * 25.4 * 4;
 			}
 		}
 
@@ -244,7 +244,7 @@ namespace FTLib
 		{
 			get
 			{
-				return bottom * 25.4 * 4;
+				return BottomInch * 25.4 * 4;
 			}
 		}
 
