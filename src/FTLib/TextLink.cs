@@ -114,7 +114,7 @@ namespace FTLib
                     // The visible text ends where <Target> begins, so this position marks the
                     // right edge of the link on its last line.
                     Point endIndexPoint = box.GetPositionFromCharIndex(midStartIndex);
-                    int endLine = box.GetLineFromCharIndex(EndIndex);
+                    int endLine = box.GetLineFromCharIndex(midStartIndex);
 
                     string link = box.Text.Substring(midStartIndex + middle.Length, EndIndex - (midStartIndex + middle.Length));
                     // A link on a single line gives one rectangle running from the end of <Link>
