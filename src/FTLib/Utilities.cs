@@ -364,8 +364,8 @@ namespace FTLib
                 using (Microsoft.Win32.RegistryKey destinationKey = parentKey.CreateSubKey(newKeyName))
                 using (Microsoft.Win32.RegistryKey sourceKey = parentKey.OpenSubKey(keyNameToCopy))
                     RegistryCopyRecursion(sourceKey, destinationKey);
-                // True means the top-level keys were opened; failures inside the recursion are
-                // swallowed and do not reach this point.
+                // True means the whole tree was copied; failures inside the recursion are
+                // rethrown and do not reach this point.
                 return true;
             }
             catch { }
@@ -379,8 +379,8 @@ namespace FTLib
         static void RegistryCopyRecursion(
           Microsoft.Win32.RegistryKey sourceKey, Microsoft.Win32.RegistryKey destinationKey)
         {
-            // Any failure ends the copy of this subtree silently, so a partial copy can remain
-            // while RegistryCopyKey still returns true.
+            // Any failure ends the copy of this subtree and is passed up, so RegistryCopyKey
+            // returns false; a partial copy can remain.
             try
             {
                 //copy all the values
@@ -401,7 +401,7 @@ namespace FTLib
                         RegistryCopyRecursion(sourceSubkey, destSubkey);
                 }
             }
-            catch { }
+            catch { throw; }
         }
     }
 }
