@@ -975,7 +975,7 @@ namespace FTLib
 						arr = file_name.Split(new char[]{'|'});
 					if(arr.Length == 2)
 					{
-						file_name = arr[0];
+						fname = file_name = arr[0];
 						ct_name = arr[1];
 					}
 				}
