@@ -76,7 +76,7 @@ namespace FTLib {
             }
             finally {
                 //! close file
-                input.Close();
+                input?.Close();
                 input = null;
             }
             return 0;
@@ -287,8 +287,10 @@ namespace FTLib {
                                 }
                             } catch { }
                         }
-                        DateTime all_files = File.GetLastWriteTimeUtc(filename);
-                        project._f1de0_ = all_files.ToFileTime();
+                        if (filename != null) {
+                            DateTime all_files = File.GetLastWriteTimeUtc(filename);
+                            project._f1de0_ = all_files.ToFileTime();
+                        }
                         if (password != null && project._f4252_ != null) {
                             project._f4252_.password = password;
                             // The password reaches every circuit only when it equals one of the
