@@ -177,7 +177,11 @@ namespace FTLib
 
                                         while (1 == 1) {
                                             byte[] buffer = new byte[nBytesToDecompress];
-                                            int len = gzipstream.Read(buffer, 0, buffer.Length);
+                                            int len = 0;
+                                            int n;
+                                            while (len < buffer.Length && (n = gzipstream.Read(buffer, len, buffer.Length - len)) > 0) {
+                                                len += n;
+                                            }
                                             if (len > 0) {
                                                 totalLen += len;
                                                 bufferlist.Add(buffer);
