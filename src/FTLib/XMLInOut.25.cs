@@ -49,9 +49,12 @@ namespace FTLib
 					FTKB.FTClass section_class = _f12fb_.GetClass(section_type, current_class, file_version, true);
 
 					// The catalogue already holds a newer definition of this type, so this older
-					// one is dropped, children included, without advancing the reader.
+					// one is dropped, children included, and the reader moves past it.
 					if (section_class.version > file_version)
+					{
+						Skip_Current_Node();
 						return;
+					}
 
 					if (exclude_from_release_version)
 					{
@@ -404,7 +407,7 @@ namespace FTLib
 										if (real_min_value > 0)
 											section_class.set_parameter_min(parameter_name, real_min_value);
 
-										if (real_min_value != 1)
+										if (real_max_value != 1)
 											section_class.set_parameter_max(parameter_name, real_max_value);
 
 										if (_random_at_sim_start)
