@@ -88,7 +88,7 @@ namespace FTLib
                         // An embedded preview is used only if it is at least as large as the
                         // request, so it is always scaled down, never up. A smaller one is
                         // discarded, and the drawing is rendered instead.
-                        bool largeEnough = embedded.Width >= w && embedded.Height >= h;
+                        bool largeEnough = w > 0 && h > 0 && embedded.Width >= w && embedded.Height >= h;
                         if (largeEnough)
                         {
                             Bitmap scaled = new Bitmap(embedded, w, h);
