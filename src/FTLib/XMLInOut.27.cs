@@ -85,15 +85,16 @@ namespace FTLib
                 {
 					_f487e_ = value;
 					if (_f487e_ == null)
-						_f4880_ = null;
+						_f4880_ = _f4881_ = null;
 					else
 					{
 						_f4880_ = value.ToUpperInvariant();
 						// The stripped form is stored only when '-' or '/' occurs, so "AB-1"
-						// yields "AB1", while for "AB1" the stripped getter keeps whatever it held
-						// before.
+						// yields "AB1", while for "AB1" the stripped getter returns null.
 						if (_f4880_.IndexOfAny(@"-/".ToCharArray()) >= 0)
 							_f4881_ = _f4880_.Replace("-", "").Replace("/", "");
+						else
+							_f4881_ = null;
 					}
                 }
             }
@@ -130,6 +131,8 @@ namespace FTLib
 					_f488b_ = value.ToUpperInvariant();
 					if (_f488b_.IndexOfAny("-/".ToCharArray()) >= 0)
 						_f488d_ = _f488b_.Replace("-", "").Replace("/", "");
+					else
+						_f488d_ = null;
 				}
             }
 			public string _f488c_
@@ -179,6 +182,8 @@ namespace FTLib
 					_f4893_ = value.ToUpperInvariant();
 					if (_f4893_.IndexOfAny("-/".ToCharArray()) >= 0)
 						_f4895_ = _f4893_.Replace("-", "").Replace("/", "");
+					else
+						_f4895_ = null;
 				}
             }
 			public string _f4894_
