@@ -316,7 +316,7 @@ namespace FTLib
                                                                 string picture = p.getValue("PICTURE_" + val);
                                                                 if (!string.IsNullOrEmpty(picture))
                                                                 {
-                                                                    pictures.Add(domain_key, picture);
+                                                                    pictures[domain_key] = picture;
                                                                 }
                                                             }
                                                         }
