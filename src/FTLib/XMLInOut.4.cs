@@ -34,11 +34,13 @@ namespace FTLib
                             {
                                 value[i] = long.Parse(arrays_items[i]);
                             }
-                            // A bracket group with only whitespace adds no row, which leaves a
-                            // null entry at the end of the result.
+                            // A bracket group with only whitespace adds no row; the result is
+                            // trimmed to the rows added.
                             values[extractindex++] = value;
                         }
                     }
+                    if (extractindex < values.Length)
+                        Array.Resize(ref values, extractindex);
                     return values;
                 }
             }
