@@ -553,6 +553,7 @@ namespace FTLib
                         }
                     }
                 }
+                return true;
             }
             catch
             {
