@@ -109,10 +109,10 @@ namespace FTLib
 							spline._f3600_ = new double[] { p1.X, p2.X, p3.X, p4.X, p5.X };
 							spline._f3601_ = new double[] { p1.Y, p2.Y, p3.Y, p4.Y, p5.Y };
 
-							_f3af3_(spline, layer, pen, real_ox, real_oy,
+							_f3af3_(spline, layer, pen, 0, 0,
 								0, 1, 2);
 
-							_f3af3_(spline, layer, pen, real_ox, real_oy,
+							_f3af3_(spline, layer, pen, 0, 0,
 								2, 3, 0);
 						}
 					} break;
