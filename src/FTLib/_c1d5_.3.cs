@@ -210,8 +210,9 @@ namespace FTLib
 											}
 											else
 											{
-												start = 360d - origEnd;
-												end = 360d - origStart;
+												double mirroredStart = start;
+												start = 360d - end;
+												end = 360d - mirroredStart;
 											}
 
 											// A sweep that crosses zero wraps. Example: start 300,
@@ -361,6 +362,11 @@ namespace FTLib
 															glyph[n].X = (float)rotatedX;
 															glyph[n].Y = (float)rotatedY;
 														}
+													}
+													else
+													{
+														for (int n = 0; n < glyph.Length; n++)
+															glyph[n].Y += (float)lineOffset;
 													}
 
 													var points = new List<PointD>(glyph.Length);
