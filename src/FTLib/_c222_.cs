@@ -595,7 +595,10 @@ namespace FTLib
                 // The type tag is set last, so a failure in any earlier step leaves it unset.
                 comp._f394c_._f526_ = "directional-valve";
             }
-            catch { }
+            catch (Exception ex)
+            {
+                throw new InvalidOperationException("Directional valve conversion failed.", ex);
+            }
         }
 
         // Value class token of a valve (the part after the tab in VALUECLASS, e.g. "C3P-S") -> template body name, one map
