@@ -587,7 +587,7 @@ namespace FTValidate
 			errors = new List<string>();
 
 			// Any exception, such as a missing schema or XML that is not well-formed, ends
-			// validation. Messages already collected are still returned.
+			// validation. Its message is returned after those already collected.
 			try {
 				// A null stream yields an empty array, not an exception.
 				if (ms == null)
@@ -600,8 +600,7 @@ namespace FTValidate
 				string schemaFileName = Path.Combine(Path.Combine(path, "kb"), "circ_files.xsd");
 
 				// When neither the file nor the resource opens, GetStream returns null.
-				// XmlReader.Create then throws, the catch swallows it, and the result is an empty
-				// array.
+				// XmlReader.Create then throws, and the catch records its message as an error.
 				using (Stream schemaDoc = GetStream(schemaFileName)) {
 					using (XmlReader schemaReader = XmlReader.Create(schemaDoc)) {
 
@@ -632,7 +631,8 @@ namespace FTValidate
 					}
 				}
 
-			} catch { // ignore
+			} catch (Exception ex) {
+				errors.Add(ex.Message);
 			}
 
 			return errors.ToArray();
