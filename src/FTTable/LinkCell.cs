@@ -58,7 +58,7 @@ namespace FTTable
 			double y = 0;
 			int from = link.Terminals[0];
 			int to = link.Terminals[link.Terminals.Count-1];
-			for (int i = from; i <= to; ++i)
+			for (int i = Math.Max(from, 1); i <= Math.Min(to, height.Count); ++i)
 				y += height[i-1];
 			return y;
 		}
