@@ -176,12 +176,13 @@ namespace FTools
       else
       {
         // Cross product of the first direction with the offset between the start points; zero
-        // means both lines lie on the same line.
+        // means the second start point lies on the first line.
         double z = b1x * (a2y - a1y) + b1y * (a1x - a2x);
-        if (Math.Abs(z) < 1e-06)  // Lines are collinear
+        if (Math.Abs(z) < 1e-06)  // 2nd point lies on 1st line
         {
-          // Collinear lines have no single intersection, so the outputs stay at the first point.
-          res = 2;
+          // The second start point is then the intersection of the lines.
+          resultX = a2x;
+          resultY = a2y;
         }
         else
         {
