@@ -192,7 +192,7 @@ namespace Simcore
                     internalErrorMessage += "Error code: " + ReturnCode.MODELGUIDS_NOT_IDENTICAL.ToString() + "\r\n";
                 // A class loaded from modelDefinition is removed again if instantiation fails, so
                 // a failed attempt leaves no class behind in the workspace.
-                if (modelDefinition != null)
+                if (!string.IsNullOrWhiteSpace(modelDefinition))
                     CppInterface.DeleteClass(workspaceId, classname);
                 internalErrorMessage += CppInterface.GetErrorString(workspaceId);
                 errorTildeText = "";
@@ -203,11 +203,11 @@ namespace Simcore
             {
                 // The SimUnit deletes the class on Dispose only when a model definition was passed
                 // in. Classes loaded through AddLibrary are never deleted from here.
-                return new SimUnit(workspaceId, simUnitId, classname, (modelDefinition != null ? true : false));
+                return new SimUnit(workspaceId, simUnitId, classname, (!string.IsNullOrWhiteSpace(modelDefinition) ? true : false));
             }
             catch
             {
-                if (modelDefinition != null)
+                if (!string.IsNullOrWhiteSpace(modelDefinition))
                     CppInterface.DeleteClass(workspaceId, classname);
 
                 return null;
@@ -232,10 +232,9 @@ namespace Simcore
         /// Add a path to the Modelica search pathes of the workspace (each path is added only once).
         public void AddModelicaPath(string path)
         {
-            // This also uses > 0, so a workspace with id 0 never receives paths. A path is only
-            // recorded after the > 0 check, so the set mirrors exactly what was sent to the
-            // engine.
-            if (workspaceId > 0)
+            // A path is only recorded after the id check, so the set mirrors exactly what was
+            // sent to the engine.
+            if (workspaceId >= 0)
             {
                 if (!modelicaPathes.Contains(path))
                 {
