@@ -212,9 +212,9 @@ namespace ValdeVan.Common.Extensions {
                     if (a != null) {
                         double value;
                         // The invariant culture matches the writer, so "1.5" reads the same under
-                        // every regional setting. NumberStyles.Number rejects exponent notation,
-                        // so "1E+20" falls back to the default.
-                        if (double.TryParse(a.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out value)) return value;
+                        // every regional setting. Exponent notation such as "1E+20" is also
+                        // accepted, matching what the writer emits.
+                        if (double.TryParse(a.Value, System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent, System.Globalization.CultureInfo.InvariantCulture, out value)) return value;
                     }
                 }
             } catch (Exception e) {
