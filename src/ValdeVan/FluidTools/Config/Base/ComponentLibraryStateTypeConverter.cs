@@ -57,9 +57,9 @@ namespace ValdeVan.FluidTools.Config.Base
 				// cluster "x".
 				string[] sParts = ValdeVan.Common.DelimitedString.Split(part, m_InnerDelimiter, StringSplitOptions.RemoveEmptyEntries);
 
-				// A part consisting only of delimiters, such as ";", leaves sParts empty, and this
-				// index then throws.
-				state.FileName = sParts[0];
+				// A part consisting only of delimiters, such as ";", leaves sParts empty, and the
+				// state then gets an empty file name.
+				state.FileName = sParts.Length > 0 ? sParts[0] : string.Empty;
 
 				if (sParts.Length > 1)
 				{
