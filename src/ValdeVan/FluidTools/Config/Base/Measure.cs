@@ -110,7 +110,7 @@ namespace ValdeVan.FluidTools.Config.Base
 				{
 					// Converts a temporary copy into this unit, so other keeps its own unit and
 					// value.
-					var otherConvertedValue = new Measure(other.Value, other.Unit, other.UnitConverter);
+					var otherConvertedValue = new Measure(other.Value, other.Unit, other.UnitConverter ?? UnitConverter);
 					otherConvertedValue.Unit = Unit;
 					otherValue = otherConvertedValue.Value;
 				}
@@ -173,13 +173,18 @@ namespace ValdeVan.FluidTools.Config.Base
 					{
 						// Example: for "10mm" with unit "mm", the copy is first set to unit "mm"
 						// and then to value "10".
-						if (!trimmedValue.Contains(unit))
+						string remainder;
+						if (trimmedValue.EndsWith(unit, StringComparison.Ordinal))
+							remainder = trimmedValue.Substring(0, trimmedValue.Length - unit.Length);
+						else if (trimmedValue.StartsWith(unit, StringComparison.Ordinal))
+							remainder = trimmedValue.Substring(unit.Length);
+						else
 							continue;
 						var result = CreateCopy();
 						// The first call sets the unit and the second parses the number, despite
 						// their names.
 						bool valueSet = result.SetNewValue(unit);
-						bool unitSet = result.SetNewValue(trimmedValue.Replace(unit, string.Empty));
+						bool unitSet = result.SetNewValue(remainder);
 						if (valueSet && unitSet)
 						{
 							Unit = result.Unit;
