@@ -97,8 +97,8 @@ namespace ValdeVan.FluidTools.Config.Base.Options
         {
             if ( string.IsNullOrEmpty( newValue ) )
             {
-                // Empty text clears the list in place; a null Value would throw here.
-                Value.Clear();
+                // Empty text clears the list in place; a null Value is already clear.
+                Value?.Clear();
                 return true;
             }
             else
