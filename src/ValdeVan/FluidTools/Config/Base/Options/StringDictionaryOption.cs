@@ -97,9 +97,12 @@ namespace ValdeVan.FluidTools.Config.Base.Options
         {
             if ( string.IsNullOrEmpty( newValue ) )
             {
-                // Empty text clears the current dictionary in place; a null Value would throw
-                // here.
-                Value.Clear();
+                // Empty text clears the current dictionary in place; a null Value is replaced
+                // with an empty dictionary.
+                if ( Value == null )
+                    Value = new Dictionary<string, string>();
+                else
+                    Value.Clear();
                 return true;
             }
             else
