@@ -99,14 +99,14 @@ namespace ValdeVan.FluidTools.Config.Base.Options
 
         public override bool IsDefault()
         {
-            // Assumes Value is not null even though the option allows null.
-            bool isDefault = Value.IsEqualTo( DefaultValue );
+            // A null Value counts as default only when the default is null as well.
+            bool isDefault = ( Value == null ) ? DefaultValue == null : Value.IsEqualTo( DefaultValue );
             return isDefault;
         }
 
         public override void Reset()
         {
-            Value = DefaultValue.CreateCopy();
+            Value = ( DefaultValue != null ) ? DefaultValue.CreateCopy() : null;
         }
 
         public override string GetTypeName()
