@@ -99,7 +99,7 @@ namespace ValdeVan.FluidTools.Config.Base.Options
             {
                 // Empty text clears the list in place instead of replacing it, so any reference to
                 // the list sees it become empty.
-                Value.Clear();
+                Value?.Clear();
                 return true;
             }
             else
