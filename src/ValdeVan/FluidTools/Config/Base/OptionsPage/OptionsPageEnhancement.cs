@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using ValdeVan.Common.Extensions;
 using ValdeVan.FluidTools.Config.Base.Options;
@@ -132,14 +133,14 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
           {
             // insert with TypeConverter
             var valueRange = constrained.GetValueRangeAsCommaSeparatedString();
-            if (!String.IsNullOrEmpty(valueRange)) { cellDefinition.AddAttribute(@"value-range", valueRange); }
+            if (!String.IsNullOrEmpty(valueRange)) { cellDefinition.AddAttribute(@"value-range", @"'" + valueRange + @"'"); }
           }
           constrained = option as IListBasedOption;
           if (constrained != null)
           {
             // insert with TypeConverter
             var valueNames = constrained.GetValueNamesAsCommaSeparatedString();
-            if (!String.IsNullOrEmpty(valueNames)) { cellDefinition.AddAttribute(@"value-names", valueNames); }
+            if (!String.IsNullOrEmpty(valueNames)) { cellDefinition.AddAttribute(@"value-names", @"'" + valueNames + @"'"); }
           }
         }
         return clonedNode;
@@ -234,9 +235,9 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
       {
         XmlNode clonedNode = pageXmlNode.CloneNode(true);
         string xpath = @"//*[@option]";
-        var optionDefinitions = clonedNode.SelectNodes(xpath);
-        // SelectNodes returns a snapshot list, so removing nodes while looping does not skip any
-        // entries.
+        var optionDefinitions = clonedNode.SelectNodes(xpath).Cast<XmlNode>().ToList();
+        // The selected nodes are copied into a list first, so removing nodes while looping does
+        // not skip any entries.
         foreach (XmlNode optionNode in optionDefinitions)
         {
           string ident = optionNode.GetAttributeAsString(@"option", String.Empty);
