@@ -139,8 +139,9 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
 		protected TemplateDirectory(TemplateDirectory copy) : this(copy.Path, copy.FileMask)
 		{
 			// This copies the computed DisplayName, so a derived name becomes an explicit one in
-			// the copy. m_Fixed is not copied, so Fixed can differ between original and copy.
+			// the copy. m_Fixed is copied directly, so the stored flag matches the original.
 			this.DisplayName= copy.DisplayName;
+			this.m_Fixed	= copy.m_Fixed;
 			this.SearchSubdirectories = copy.SearchSubdirectories;
 			this.Available	= copy.Available;
 			this.Expanded	= copy.Expanded;
