@@ -192,9 +192,9 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
 			try
 			{
 				Available = false;
-				// basePath is not used here; a relative FileName is checked against the process
-				// working directory.
-				if (!String.IsNullOrEmpty(this.FileName) && File.Exists(this.FileName))
+				// A relative FileName is resolved against basePath, as for the tooltip.
+				String path = CreateToolTipInfo(basePath);
+				if (!String.IsNullOrEmpty(path) && File.Exists(path))
 				{
 					this.Available = true;
 				}
