@@ -185,7 +185,7 @@ namespace ValdeVan.FluidTools.Config.Base.Templates
           else
           {
             string name = reader.GetAttribute("name");
-            List<SimpleTreeNode<ITemplateItem>> children = FindAndAddTemplates(reader, isProjectReadOnly, templateItemService, backgroundWorker);
+            List<SimpleTreeNode<ITemplateItem>> children = reader.IsEmptyElement ? new List<SimpleTreeNode<ITemplateItem>>() : FindAndAddTemplates(reader, isProjectReadOnly, templateItemService, backgroundWorker);
             // Sections named with ~ObjectsToBePlaced are still read to move past them, but their
             // contents are dropped.
             if (!string.IsNullOrEmpty(name) && name.Contains("~ObjectsToBePlaced")) { children.Clear(); }
