@@ -440,13 +440,18 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 // Merge partial trees into one tree.
                 if (flexListObjectSelections.Count > 1)
                 {
-                    // Later selections are merged into the first by moving their top-level nodes
-                    // under the first tree's root, with the parents reset to match. The order of
+                    // Later selections are merged into the first non-null one by moving their top-level nodes
+                    // under that tree's root, with the parents reset to match. The order of
                     // the selections is kept.
                     for (int objectIndex = 1; objectIndex < flexListObjectSelections.Count; ++objectIndex)
                     {
                         if (flexListObjectSelections[objectIndex] != null)
                         {
+                            if (flexListObjectSelections[0] == null)
+                            {
+                                flexListObjectSelections[0] = flexListObjectSelections[objectIndex];
+                                continue;
+                            }
                             foreach (ValdeVan.Common.ISimpleTreeNode<IFlexListObject[]> node in flexListObjectSelections[objectIndex].Children)
                             {
                                 flexListObjectSelections[0].Children.Add(node);
