@@ -124,8 +124,8 @@ namespace ValdeVan.FluidTools.FlexList.Base
         protected Filter(Filter copy)
         {
             // deep copy since Filter is not an immutable object
-            m_Criteria = new();
-            foreach (FlexListFilterCriterion criterion in copy.Criteria)
+            m_Criteria = copy.Criteria == null ? null : new();
+            foreach (FlexListFilterCriterion criterion in copy.Criteria ?? Enumerable.Empty<FlexListFilterCriterion>())
             {
                 m_Criteria.Add((FlexListFilterCriterion)criterion.CreateCopy());
             }
