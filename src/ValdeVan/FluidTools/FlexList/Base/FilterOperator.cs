@@ -407,7 +407,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 bool result;
                 if (bothOperandsSet)
                 {
-                    result = leftOperand.Contains(rightOperand);
+                    result = leftOperand.IndexOf(rightOperand, stringComparison) >= 0;
                 }
                 else
                 {
@@ -423,7 +423,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 bool result;
                 if (bothOperandsSet)
                 {
-                    result = leftOperand.Contains(rightOperand);
+                    result = leftOperand.IndexOf(rightOperand, stringComparison) >= 0;
                 }
                 else
                 {
@@ -468,7 +468,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 bool result;
                 if (bothOperandsSet)
                 {
-                    result = !leftOperand.Contains(rightOperand);
+                    result = leftOperand.IndexOf(rightOperand, stringComparison) < 0;
                 }
                 else
                 {
@@ -484,7 +484,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 bool result;
                 if (bothOperandsSet)
                 {
-                    result = !leftOperand.Contains(rightOperand);
+                    result = leftOperand.IndexOf(rightOperand, stringComparison) < 0;
                 }
                 else
                 {
