@@ -508,10 +508,10 @@ namespace ValdeVan.FluidTools.FlexList.Base
           Ident = definitionNode.GetAttributeAsString(XmlTags.Ident, "");
           Name = definitionNode.GetAttributeAsString(XmlTags.Name, "");
           // SideBySide is set before GroupResult because the GroupResult setter depends on
-          // IsGroupable. The selections are loaded later, so IsGroupable sees the selections still
-          // present from before the load.
+          // IsGroupable. GroupResult is applied after the selections are loaded, so IsGroupable
+          // sees the loaded selections.
           SideBySide = definitionNode.GetAttributeAsBool(XmlTags.SideBySide, false);
-          GroupResult = definitionNode.GetAttributeAsBool(XmlTags.GroupResult, false);
+          var groupResult = definitionNode.GetAttributeAsBool(XmlTags.GroupResult, false);
           SortResult = definitionNode.GetAttributeAsBool(XmlTags.SortResult, false);
           IncompleteSubSelections = definitionNode.GetAttributeAsBool(XmlTags.IncompleteSubSelections, false);
           SimplifiedQuickFilter = definitionNode.GetAttributeAsBool(XmlTags.SimplifiedQuickFilter, false);
@@ -544,6 +544,8 @@ namespace ValdeVan.FluidTools.FlexList.Base
                 ObjectSelections.Add(selection);
             }
           }
+
+          GroupResult = groupResult;
 
           xpath = XmlTags.View;
           var viewNode = definitionNode.SelectSingleNode(xpath);
