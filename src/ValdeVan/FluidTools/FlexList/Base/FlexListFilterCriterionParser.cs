@@ -147,6 +147,10 @@ namespace ValdeVan.FluidTools.FlexList.Base
             {
                 throw new ParseException(m_Tokens.Current != null ? m_Tokens.Current.Position : 0, "~MessageUnexpectedClosingParenthesis");
             }
+            else if (m_Tokens.Current is OperatorToken unexpectedOperator)
+            {
+                throw new ParseException(unexpectedOperator.Position, "~MessageMissingExpressionAfterOperator: " + unexpectedOperator.Name);
+            }
 
             return result;
         }
