@@ -450,8 +450,8 @@ namespace ValdeVan.FluidTools.FlexList.Base
     }
 
     /// <summary>
-    /// Concatenates the key cells with no separator, so ("ab","c") and ("a","bc") give the same key
-    /// and end up in one group.
+    /// Concatenates the key cells, each prefixed with its length, so ("ab","c") and ("a","bc") give
+    /// different keys.
     /// </summary>
     private static string CreateKey(IList<int> functionsTemplate, string[] inputItem)
     {
@@ -461,7 +461,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
       {
         foreach (var i in functionsTemplate)
         {
-          key += inputItem[i];
+          key += (inputItem[i] ?? "").Length.ToString(CultureInfo.InvariantCulture) + ":" + inputItem[i];
         }
       }
       catch(Exception ex)
