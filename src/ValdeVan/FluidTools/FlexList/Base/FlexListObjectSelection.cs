@@ -168,10 +168,10 @@ namespace ValdeVan.FluidTools.FlexList.Base
         {
             // The path built here never carries this level's filter, so the values listed are not
             // narrowed by this selection's own criteria. At top level the path is a bare selection
-            // of this class. Below it, a bare selection of this class is appended under the root
+            // of this class. Below it, a bare selection of this class is appended under the leaf
             // of a copy of the parent's path.
             var selection = parentSelection == null ? new FlexListObjectSelection(ObjectClass) : parentSelection.CreateCopy();
-            if (parentSelection != null) { selection.SubSelections.Add(new FlexListObjectSelection(ObjectClass)); }
+            if (parentSelection != null) { var leaf = selection; while (leaf.SubSelections.Count > 0) { leaf = leaf.SubSelections[0]; } leaf.SubSelections.Add(new FlexListObjectSelection(ObjectClass)); }
 
             if (Filter != null)
             {
@@ -265,7 +265,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
                             ISimpleTreeNode<IFlexListObject[]> classObjectNode = new SimpleTreeNode<IFlexListObject[]>(new IFlexListObject[] { o });
                             foreach (var subSelection in SubSelections)
                             {
-                                var subSelectionResult = subSelection.SelectObjects(o, allowIncompleteSubSelections, ignoreFilter, circuitIDs);
+                                var subSelectionResult = subSelection.SelectObjects(o, allowIncompleteSubSelections, ignoreFilter, circuitIDs, excludeGlobalObjects);
                                 InsertSubresult(classObjectNode, subSelectionResult);
                             }
                             // An object is kept when at least one sub-selection found something
