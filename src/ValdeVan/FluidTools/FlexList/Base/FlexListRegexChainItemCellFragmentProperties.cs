@@ -83,10 +83,10 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     if (match.Value.StartsWith(LevelAccessPath, StringComparison.OrdinalIgnoreCase))
                     {
                         var startIndex = match.Value.IndexOf("[");
-                        // If "]." is absent, endIndex is -1 and Substring throws, so "e[2]"
-                        // without a trailing path is not supported here.
+                        // If "]." is absent, endIndex is -1 and "e[2]" without a trailing
+                        // path is handled as a simple property below.
                         var endIndex = match.Value.IndexOf("].");
-                        if (int.TryParse(match.Value.Substring(startIndex + 1, endIndex - startIndex - 1), out int levelIndex))
+                        if (endIndex > startIndex && int.TryParse(match.Value.Substring(startIndex + 1, endIndex - startIndex - 1), out int levelIndex))
                         {
                             retFragment = new FlexListCellFragmentLevelProperty(match.Value.Substring(endIndex + 2), levelIndex);
                         }
