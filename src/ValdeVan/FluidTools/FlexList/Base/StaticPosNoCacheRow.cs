@@ -127,7 +127,7 @@ namespace ValdeVan.FluidTools.FlexList.Base
 
             // persist PosNo address
             if (GetPosNoAddresses() != null && GetPosNoAddresses().Count > 0)
-                ret += string.Join(" ", Array.ConvertAll(GetPosNoAddresses().ToArray(), item => item.ToString()));
+                ret += "#|#" + string.Join(" ", Array.ConvertAll(GetPosNoAddresses().ToArray(), item => item.ToString()));
 
             return ret;
         }
