@@ -333,11 +333,11 @@ namespace ValdeVan.FluidTools.Table.Base
 		{
 			try
 			{
-				// Undone in the same order as executed, so the exclusion commands are undone after
+				// Undone in reverse order of execution, so the exclusion commands are undone before
 				// the border commands.
-				foreach (var command in m_ChangeCellBorderCommandList)
+				for (int i = m_ChangeCellBorderCommandList.Count - 1; i >= 0; i--)
 				{
-					command.Undo();
+					m_ChangeCellBorderCommandList[i].Undo();
 				}
 			}
 			catch (Exception ex)
