@@ -236,9 +236,11 @@ namespace ValdeVan.FluidTools.Table.Base
 				{
 					FontStyle = styleToAdd.FontStyle;
 				}
-				// Autowrap is always taken from the merged style, so merging a style with Autowrap
-				// off clears it even when an earlier style turned it on.
-				Autowrap = styleToAdd.Autowrap;
+				// Autowrap is taken from the merged style only when it differs from the default.
+				if (styleToAdd.Autowrap != DefaultStyle.Autowrap)
+				{
+					Autowrap = styleToAdd.Autowrap;
+				}
 			}
 			catch (Exception ex)
 			{
