@@ -57,9 +57,9 @@ namespace ValdeVan.FluidTools.Table.Base
 			// Rows can only have a style, no individual cell values.
 			foreach (var row in table.Rows)
 			{
-				// Only named row styles with a non-default border are kept; Undo looks them up
+				// Only named row styles are kept; Undo looks them up
 				// again by name.
-				if(row.CellStyle != null && !string.IsNullOrEmpty(row.CellStyle.Name) && row.CellStyle.BorderColor != CellStyle.DefaultStyle.BorderColor)
+				if(row.CellStyle != null && !string.IsNullOrEmpty(row.CellStyle.Name))
 				{
 					m_PreviousRowStyle[row.CellStyle.Name] = row.CellStyle.BorderColor.ToArgb();
 				}
@@ -68,9 +68,9 @@ namespace ValdeVan.FluidTools.Table.Base
 			// Cells can have individual values.
 			foreach (var cell in table.MainCells)
 			{
-				if(cell.HasCellStyle && cell.CellStyle.BorderColor != CellStyle.DefaultStyle.BorderColor)
+				if(cell.HasCellStyle)
 				{
-					// Remember the individual value of custom style, if it differs from the default.
+					// Remember the individual value of custom style.
 					m_PreviousCellStyle.Add(new MemberHolder(cell.Row, cell.Column, cell.CellStyle.BorderColor.ToArgb()));
 				}
 
