@@ -290,6 +290,8 @@ namespace ValdeVan.FluidTools.Table.Base
 			{
 				return (Image)originalImage.Clone();
 			}
+			if (jpegFile != null) jpegFile.Position = 0L;
+			if (pngFile != null) pngFile.Position = 0L;
 			if (jpegFile == null)
 			{
 				if (originalImageSize < pngLength)
@@ -556,6 +558,11 @@ namespace ValdeVan.FluidTools.Table.Base
 				if (string.IsNullOrEmpty(identifier))
 				{
 					return;
+				}
+				if (m_ImageCache.ContainsKey(identifier))
+				{
+					m_ImageCache[identifier].Dispose();
+					m_ImageCache.Remove(identifier);
 				}
 				m_EmbeddedImages[identifier] = new EmbeddedImageEntry
 				{
