@@ -334,9 +334,9 @@ namespace ValdeVan.FluidTools.Table.Base
 					var isTable = text.Contains("\t") || text.Contains(Environment.NewLine);
 					if (isTable)
 					{
-						// Trimming the whole text removes a trailing line break, so no empty last
-						// row is created.
-						var rows = text.Trim().Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+						// Trimming line breaks from the end of the text removes a trailing line
+						// break, so no empty last row is created.
+						var rows = text.TrimEnd('\r', '\n').Split(new[] { Environment.NewLine }, StringSplitOptions.None);
 						var noOfRows = rows.Length;
 						var noOfCols = 1;
 						foreach (var row in rows)
@@ -1840,7 +1840,7 @@ namespace ValdeVan.FluidTools.Table.Base
 				CellBase cell = GetMainCell(position);
 				Range range = new Range(cell.Row, cell.Column, cell.Row + cell.RowSpan - 1, cell.Column + cell.ColSpan - 1);
 				List<Position> list = new List<Position>(range.Area);
-				list.Remove(position);
+				list.Remove(range.Start);
 				// The cell shrinks to 1x1 first. The remaining positions of its former area are
 				// then refilled through SetCell, which overwrites the SubCells.
 				cell.Resize(1, 1);
