@@ -52,7 +52,7 @@ namespace FTLib
 					// one is dropped, children included, and the reader moves past it.
 					if (section_class.version > file_version)
 					{
-						Skip_Current_Node();
+						SkipElement();
 						return;
 					}
 
