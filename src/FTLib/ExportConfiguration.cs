@@ -55,7 +55,7 @@ namespace FTLib
 
         public List<string> formats = new List<string>(new string[] { "PNG" });
 
-        // Settings the export list file carries (XMLInOut.23 reads, XMLInOut.24 writes them; only values that
+        // Settings the export list file carries (XMLInOut.ClipboardAndListFiles reads, XMLInOut.ExportConfigAndLibrary writes them; only values that
         // differ from a new configuration's are written). Named after their file tags.
         public bool scale_percent = false;          // "scale-percent"
         public bool scale_pixel = false;            // "scale-pixel"

@@ -6,7 +6,7 @@ using System.Text;
 namespace FTLib
 {
     // The members FT.cs uses and no file of the first commit declares. Callers elsewhere name this
-    // class _c222_ (FTCircuit.6: _c222_._s42_, _c222_._f3df5_ = LoadCircuit); _c222_.cs holds another piece of it.
+    // class _c222_ (FTCircuit.StateAndConstructors: _c222_._s42_, _c222_._f3df5_ = LoadCircuit); _c222_.cs holds another piece of it.
     public partial class FT
     {
         /// <summary>

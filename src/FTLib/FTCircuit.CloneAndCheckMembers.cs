@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace FTLib
 {
-    // FTCircuit members that FTCircuit.32 (CheckWarnings) and .37 (Clone) call and no piece holds
+    // FTCircuit members that FTCircuit.Warnings (CheckWarnings) and .CloneAndSelection (Clone) call and no piece holds
     // under any name (plain members built on what the model holds).
     public partial class FTCircuit
     {

@@ -5,7 +5,7 @@ using System.Drawing;
 
 namespace FTLib
 {
-	// Snap helpers of FindConnectivity (FTCircuit.8). Points of the static components are stored
+	// Snap helpers of FindConnectivity (FTCircuit.Connectivity). Points of the static components are stored
 	// through AddSnapPoint, in the space shifted by -5.0 that connector origins use; shape points are
 	// given relative to the component's centre and are scaled and turned by the component.
 	public partial class FTCircuit

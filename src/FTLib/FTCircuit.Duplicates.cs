@@ -1,7 +1,7 @@
 // Copies of FTCircuit's nested types that clash with the ones the build uses. Left out of the build
 // (see README); kept here as they stood in the first commit:
-// _c15d_ and _c160_ from FTCircuit.6.cs (the build uses FTCircuit.39.cs's, which FTTreeNode calls),
-// DefaultView from FTCircuit.41.cs (the build uses FTCircuit.6.cs's, the type of _f2e2c_).
+// _c15d_ and _c160_ from FTCircuit.StateAndConstructors.cs (the build uses FTCircuit.ComponentList.cs's, which FTTreeNode calls),
+// DefaultView from FTCircuit.HelperTypes.cs (the build uses FTCircuit.StateAndConstructors.cs's, the type of _f2e2c_).
 using System.Collections.Generic;
 using System.Drawing;
 

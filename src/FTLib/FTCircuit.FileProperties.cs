@@ -4,8 +4,8 @@ using System.ComponentModel;
 namespace FTLib
 {
     /// <summary>
-    /// Circuit properties that the circuit file's reader (XMLInOut.13 Import_FT2) and writer
-    /// (XMLInOut.21 writefile) keep and that no other member holds: plain values with the defaults
+    /// Circuit properties that the circuit file's reader (XMLInOut.CircuitReader Import_FT2) and writer
+    /// (XMLInOut.CircuitWriter writefile) keep and that no other member holds: plain values with the defaults
     /// the reader and writer assume (a value the writer leaves out when it equals the default).
     /// </summary>
     public partial class FTCircuit
@@ -123,7 +123,7 @@ namespace FTLib
                 return false;
             }
         }
-            // members the readable reader (XMLInOut.13) and writer (XMLInOut.21) use that
+            // members the readable reader (XMLInOut.CircuitReader) and writer (XMLInOut.CircuitWriter) use that
         // no piece of FTCircuit holds (checked: no twin under another name).
 
         /// <summary>
@@ -188,7 +188,7 @@ namespace FTLib
         }
 
         /// <summary>
-        /// An entry of a list of end designations (terminators / terminal strips; XMLInOut.18
+        /// An entry of a list of end designations (terminators / terminal strips; XMLInOut.ListSettingsWriter
         /// Ser_EndDesignationList writes it): its name (an attribute name or an item name), whether
         /// it is shown, whether it is still the default, its designations and their position.
         /// </summary>
@@ -203,7 +203,7 @@ namespace FTLib
         }
 
         /// <summary>
-        /// The container data of a circuit that XMLInOut.28 (LoadGLVAsync) hands from the passed
+        /// The container data of a circuit that XMLInOut.KnowledgeBaseWriter (LoadGLVAsync) hands from the passed
         /// circuit to the parsed one: the API version of its components.
         /// </summary>
         public class CircuitContainer
@@ -218,7 +218,7 @@ namespace FTLib
         public List<PartsListCallout> callouts = null;
 
         /// <summary>
-        /// True when a text box carries a static table (_f35ba_ with its table, as XMLInOut.19 writes
+        /// True when a text box carries a static table (_f35ba_ with its table, as XMLInOut.ComponentWriter writes
         /// it), so writefile writes the static table definitions section.
         /// </summary>
         public bool has_static_tables
@@ -246,7 +246,7 @@ namespace FTLib
 
         /// <summary>
         /// Drops the junctions that no connection uses any more (no connected connector and not
-        /// kept, the test FTCircuit.13 applies to line ends); the others stay.
+        /// kept, the test FTCircuit.DeleteAndUndo applies to line ends); the others stay.
         /// </summary>
         public static _c15b_<FTComponent> MergeJunctions(_c15b_<FTComponent> components, BackgroundWorker worker)
         {

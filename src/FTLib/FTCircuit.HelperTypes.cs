@@ -114,7 +114,7 @@ namespace FTLib
 			public FTConnector con1;
 			public FTConnector con2;
 			public FTLine line;
-			public bool update = false;   // set on a text box's connection when it must be refreshed (FTComponent.16 FTTextBox.conn)
+			public bool update = false;   // set on a text box's connection when it must be refreshed (FTComponent.RealExtent FTTextBox.conn)
 		}
 		
 		private struct CircuitState

@@ -107,7 +107,7 @@ namespace FTLib
 			public string text;
 			public string text_translation;
 			public bool is_translatable;
-			public bool CatalogPriority;   // catalog data wins over a user value in the same column (FTCircuit.14); nothing in the files sets it
+			public bool CatalogPriority;   // catalog data wins over a user value in the same column (FTCircuit.AttributeTexts); nothing in the files sets it
 
 			/// <summary>
 			/// An empty translation counts as missing, so text is shown instead.

@@ -4,7 +4,7 @@ using System.Xml;
 
 namespace FTLib
 {
-	// Members of FTCircuit that FTIdentCode.5's GetIdentCodePDF / GetIdentCodeProject use and the first
+	// Members of FTCircuit that FTIdentCode.AssembleAndExport's GetIdentCodePDF / GetIdentCodeProject use and the first
 	// commit does not hold (the presentation model of the ident-code PDF).
 	public partial class FTCircuit
 	{

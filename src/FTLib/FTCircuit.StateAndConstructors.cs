@@ -533,7 +533,7 @@ namespace FTLib
 			Main,
 			Substitute,
 			Special,
-			Arc      // line-jump style "arc" of the file (XMLInOut.2 writer / .3 reader); any value but None draws jumps (FTCircuit.12)
+			Arc      // line-jump style "arc" of the file (XMLInOut.StreamsAndEncryption writer / .WriteHelpers reader); any value but None draws jumps (FTCircuit.Drawing)
 		}
 		public _f2e38_ _f2e39_ = _f2e38_.None;
 		public bool _f2e3a_ = true;

@@ -9,8 +9,8 @@ namespace FTLib
 		public bool _bLabels = false;
 
 		/// <summary>
-		/// The circuit as SVG text (FTIdentCode.5's ident-code SVG), rendered the way
-		/// FTIdentCode.7's scalable symbol stream renders one: moved to the origin, drawn through a
+		/// The circuit as SVG text (FTIdentCode.AssembleAndExport's ident-code SVG), rendered the way
+		/// FTIdentCode.SymbolStreams's scalable symbol stream renders one: moved to the origin, drawn through a
 		/// DisplayList into SharedResources.SVG at the given scale (times 10, thin lines 1/10),
 		/// with the application name and title in the creator comment. The first commit shows
 		/// nothing of the other arguments (two flags, two objects, the style sheet file, a last
@@ -70,8 +70,8 @@ namespace FTLib
 		}
 
 		/// <summary>
-		/// The circuit as DXF text (FTIdentCode.5's ident-code DXF): written by DXF.ExportToDXF at
-		/// the given scale with the given export options (null: all on, as FTIdentCode.6 passes
+		/// The circuit as DXF text (FTIdentCode.AssembleAndExport's ident-code DXF): written by DXF.ExportToDXF at
+		/// the given scale with the given export options (null: all on, as FTIdentCode.Generators passes
 		/// them) into a temporary file, which is read back and deleted; null when the export fails.
 		/// The DXF format has no place for the application name and title.
 		/// </summary>
@@ -118,7 +118,7 @@ namespace FTLib
 		/// <summary>
 		/// Runs FTComponent._f3212_ on every component of the list: each group's graphics tree is
 		/// rebuilt from its member list and every other component's sub-graphics are dropped
-		/// (DXF export and FTIdentCode.3 call it before they walk or move the components).
+		/// (DXF export and FTIdentCode.SymbolInfo call it before they walk or move the components).
 		/// </summary>
 		public static void _f3212_(_c15b_<FTComponent> component_list)
 		{

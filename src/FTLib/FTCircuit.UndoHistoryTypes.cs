@@ -269,7 +269,7 @@ namespace FTLib
 	{
 		/// <summary>
 		/// The data of a state-diagram object (ObjectType._e163_, ComponentGraphics.circuit_item): value range, colours and
-		/// the traced components with their entries. Defaults are those the reader (XMLInOut.6) uses for missing attributes.
+		/// the traced components with their entries. Defaults are those the reader (XMLInOut.ComponentReader) uses for missing attributes.
 		/// </summary>
 		public class _c169_
 		{

@@ -994,7 +994,7 @@ namespace FTLib
         }
 
         /// <summary>
-        /// Compares two strings without regard to case; XMLInOut.21 uses it for image file names
+        /// Compares two strings without regard to case; XMLInOut.CircuitWriter uses it for image file names
         /// that differ only in upper and lower case.
         /// </summary>
         public static bool IsEqual(string a, string b)

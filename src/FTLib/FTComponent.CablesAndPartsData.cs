@@ -480,7 +480,7 @@ namespace FTLib
             }
 
             public bool _f391c_ { get; set; } = false;
-            // The catalogue part the references resolved (FTCircuit.14 asks the catalogue only while it is null); nothing in the files sets it.
+            // The catalogue part the references resolved (FTCircuit.AttributeTexts asks the catalogue only while it is null); nothing in the files sets it.
             public object ResolvedPart = null;
             
             /// <summary>

@@ -318,7 +318,7 @@ namespace FTLib
                     /// <summary>
                     /// Kind of a graphic primitive. The setters store Line, Rectangle, Image, Polyline,
                     /// Circle, Arc, Ellipse, Ellarc (elliptic arc with two radii), Text and Marker;
-                    /// the file writer (XMLInOut.17) has one element for each of these.
+                    /// the file writer (XMLInOut.LayerItemWriter) has one element for each of these.
                     /// </summary>
                     private double _f311d_;
                     private double _f305f_;

@@ -137,10 +137,10 @@ public partial class FTComponent : FTObject, IEnumerable {
 		// Read and written as "parent-object" (written when not empty).
 		public string _f1ca4_ = null;
 		public bool show_blueprint_object = true;
-		// The designation is built from its parts (FormatDesignation) unless the designating system is None, the free input (FTComponent.8).
+		// The designation is built from its parts (FormatDesignation) unless the designating system is None, the free input (FTComponent.OptimizeAndTransform).
 		public bool AutoDesignation { get { return designating_system != DesignatingSystem.None; } }
-		// Page prefix of the circuit a blueprint object was made in (FTCircuit.3 sets it from the circuit's _f2d86_);
-		// an explicit one overrides the source circuit's prefix when the designation is formatted (FTComponent.11).
+		// Page prefix of the circuit a blueprint object was made in (FTCircuit.LinksAndDesignations sets it from the circuit's _f2d86_);
+		// an explicit one overrides the source circuit's prefix when the designation is formatted (FTComponent.DomainQueries).
 		public string _f54c_ = null;
 
 		public DetailedDesignation Clone () {
@@ -182,7 +182,7 @@ public partial class FTComponent : FTObject, IEnumerable {
 		}
 
 		/// <summary>
-		/// Form without a reference location (FTCircuit.10 renumbering): CL and RW stay empty, so their brackets are removed.
+		/// Form without a reference location (FTCircuit.LayersAndLineDesignations renumbering): CL and RW stay empty, so their brackets are removed.
 		/// </summary>
 		public static String FormatString(String format, string in_id, string circ_id, string description, DetailedDesignation parent_did,
 													 string cm_pre, string cm_id, string cm_post, string loc_id, string cn_id, string pn) {

@@ -15,7 +15,7 @@ namespace FTLib
             public bool _f3546_ = false;
 
             // Margins around the part (file attributes "margin-left", "margin-right", "margin-top",
-            // "margin-bottom", default 0; XMLInOut.6), added by GetRealExtent when IncludeMargins is set.
+            // "margin-bottom", default 0; XMLInOut.ComponentReader), added by GetRealExtent when IncludeMargins is set.
             public double _f3557_ = 0;
             public double _f3558_ = 0;
             public double _f3559_ = 0;
@@ -233,7 +233,7 @@ namespace FTLib
         }
 
         /// <summary>
-        /// Connectors handed out by this component's enumerator so far (GetEnumerator, FTComponent.28).
+        /// Connectors handed out by this component's enumerator so far (GetEnumerator, FTComponent.Types).
         /// </summary>
         public int EnumeratedConnectorCount = 0;
 

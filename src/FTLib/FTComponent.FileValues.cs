@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace FTLib
 {
     /// <summary>
-    /// Component values that the circuit file's reader (XMLInOut.13 Import_FT2) and writer
-    /// (XMLInOut.21 writefile) keep and no other member holds.
+    /// Component values that the circuit file's reader (XMLInOut.CircuitReader Import_FT2) and writer
+    /// (XMLInOut.CircuitWriter writefile) keep and no other member holds.
     /// </summary>
     public partial class FTComponent : FTObject, System.Collections.IEnumerable
     {
@@ -53,7 +53,7 @@ namespace FTLib
             _f388e_.Add(component);
         }
 
-        // members only XMLInOut.13/.21 use, with no twin under another name.
+        // members only XMLInOut.CircuitReader/.CircuitWriter use, with no twin under another name.
 
         /// <summary>Bridge data: its two ends, each a "component.connector" reference and the resolved connector id.</summary>
         public class BridgeData
@@ -85,7 +85,7 @@ namespace FTLib
 
         public bool IsFrame { get { return ObjType == ObjectType.Frame; } }
         public bool IsContainer { get { return ObjType == ObjectType.Group; } }
-        public bool IsCylinder { get { return _f3897_ || _f389a_; } }     // pneumatic or hydraulic cylinder (FTComponent.10's model tests)
+        public bool IsCylinder { get { return _f3897_ || _f389a_; } }     // pneumatic or hydraulic cylinder (FTComponent.DesignationAndScaling's model tests)
         public bool IsSwivelCylinder { get { return _f3406_ != null && _f3406_.MoName != null && _f3406_.MoName.Contains("Swivel"); } }
         public bool IsReferenceText { get { return GraphProps != null && GraphProps.text_box != null && GraphProps.text_box.is_reference; } }
         public bool IsComment { get { return ObjType == ObjectType.Text && !IsReferenceText; } }
@@ -118,9 +118,9 @@ namespace FTLib
         {
             public bool saved_visible = true;   // a connector label's stored visibility while the circuit's dimension display decides what shows
             public FTCircuit.CableData Cable = null;
-            public List<string> _f353d_ = null;   // note lines (written as one CDATA block by XMLInOut.19, read back by XMLInOut.5)
-            public bool _f3547_ = false;          // set by XMLInOut.14 on a component made of two layers whose second is the hidden marked one
-            public bool _f3552_ = false;          // "page-break": a page break before this component (XMLInOut.6)
+            public List<string> _f353d_ = null;   // note lines (written as one CDATA block by XMLInOut.ComponentWriter, read back by XMLInOut.ComponentAttributesReader)
+            public bool _f3547_ = false;          // set by XMLInOut.LayersAndTreeReader on a component made of two layers whose second is the hidden marked one
+            public bool _f3552_ = false;          // "page-break": a page break before this component (XMLInOut.ComponentReader)
             public List<ComponentVariants> variants = null;
 
             /// <summary>A symbol variant: its options show or hide layers by name.</summary>
@@ -156,7 +156,7 @@ namespace FTLib
                 public string[] references = null;     // the reference texts a label shows ("designation.attribute", ...); their ids are attributeIds
                 public bool is_reference = false;
                 public bool is_parts_list_text = false;
-                public bool _f35ba_ { get { return text_type == TextType._e189_; } }   // the box shows a static table (_f35ad_); XMLInOut.19 writes the table only then
+                public bool _f35ba_ { get { return text_type == TextType._e189_; } }   // the box shows a static table (_f35ad_); XMLInOut.ComponentWriter writes the table only then
                 public bool show_evaluated = false;    // writefile writes evaluated_lines instead of lines
                 public string[] evaluated_lines = null;
             }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace FTLib
 {
-    // Members that FTCircuit.32 (CheckWarnings), .34 (ComputeBindingList) and .37 (Clone, selection)
+    // Members that FTCircuit.Warnings (CheckWarnings), .BindingList (ComputeBindingList) and .CloneAndSelection (Clone, selection)
     // read and that no piece of FTComponent holds under any name (plain members).
     public partial class FTComponent : FTObject, System.Collections.IEnumerable
     {
@@ -63,7 +63,7 @@ namespace FTLib
         public bool suppressed = false;
 
         /// <summary>
-        /// A text that belongs to a pin: its owner is a connector (as FTCircuit.12/.33/.38 test _f38d7_).
+        /// A text that belongs to a pin: its owner is a connector (as FTCircuit.Drawing/.ComponentCleanup/.SelectionAndAttributes test _f38d7_).
         /// </summary>
         public bool IsPinAttribute => _f38d7_ is FTConnector;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace FTLib
 {
-	// Members of FTComponent that FTIdentCode.5's GetIdentCodePDF / GetIdentCodeProject use and the
+	// Members of FTComponent that FTIdentCode.AssembleAndExport's GetIdentCodePDF / GetIdentCodeProject use and the
 	// first commit does not hold (the presentation model of the ident-code PDF).
 	public partial class FTComponent
 	{

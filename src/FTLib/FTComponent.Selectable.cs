@@ -1,10 +1,10 @@
 namespace FTLib
 {
-    // Member of FTComponent that FTIdentCode.4 sets and the first commit does not hold.
+    // Member of FTComponent that FTIdentCode.SymbolSet sets and the first commit does not hold.
     public partial class FTComponent
     {
         /// <summary>
-        /// Whether the component may be selected on its own; FTIdentCode.4 clears it on the parts of
+        /// Whether the component may be selected on its own; FTIdentCode.SymbolSet clears it on the parts of
         /// a symbol attached to a host connector. Nothing in the first commit reads it.
         /// </summary>
         public bool Selectable = true;

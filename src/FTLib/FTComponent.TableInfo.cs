@@ -4,7 +4,7 @@ namespace FTLib
     {
         /// <summary>
         /// Delivery terminal assignments of a circuit component (field _f350c_). Copying a component
-        /// gives the copy a new, empty one (FTComponent.12); no other member is used.
+        /// gives the copy a new, empty one (FTComponent.Attributes); no other member is used.
         /// </summary>
         public class TableInfo
         {

@@ -29,7 +29,7 @@ namespace FTLib
                     Ellipse = 3,
                     _e18a_ = 4,
                     StadiumShape = 5,
-                    // Readable name used by FTComponent.16 (IsStyledText: the rounded-corner frame of FTComponent.15).
+                    // Readable name used by FTComponent.RealExtent (IsStyledText: the rounded-corner frame of FTComponent.GraphicsExtents).
                     StyledText = _e18a_
                 }
 
@@ -46,9 +46,9 @@ namespace FTLib
                     SwitchingElementsTable = 8,
                     FlexList = 9,
                     _e189_ = 10,
-                    // Readable name used by FTComponent.16 (one identifier: ObjectType._ec8_ is the parts list object too).
+                    // Readable name used by FTComponent.RealExtent (one identifier: ObjectType._ec8_ is the parts list object too).
                     PartsList = _ec8_,
-                    // The other readable names of FTComponent.16, by the order of its IsX properties
+                    // The other readable names of FTComponent.RealExtent, by the order of its IsX properties
                     // (DialogElement, PartsList, TerminalAssignmentDiagram, FlexList, FlexListEmptyLine, CableMap,
                     // CableList, ConnectionList, SwitchingElement, SwitchingElementsTable) against this enum's order.
                     DialogElement = _e186_,

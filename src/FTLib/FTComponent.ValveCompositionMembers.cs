@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace FTLib
 {
-    // Members the valve composition (FTComponent.6 ComposeGraphics) uses and no piece of FTComponent holds under any name
+    // Members the valve composition (FTComponent.ValveComposition ComposeGraphics) uses and no piece of FTComponent holds under any name
     //. Nothing reaches ComposeGraphics but FT._f3e40_ (_c222_.cs), which itself has no caller.
     public partial class FTComponent : FTObject, System.Collections.IEnumerable
     {
@@ -13,7 +13,7 @@ namespace FTLib
         public bool useAlternateBodies = false;
 
         /// <summary>
-        /// A junction that stands for a terminal (FTCircuit.24: it ends a connection path unless it has a group name).
+        /// A junction that stands for a terminal (FTCircuit.ConnectorSearch: it ends a connection path unless it has a group name).
         /// Nothing in the first commit sets it.
         /// </summary>
         public bool is_terminal = false;
@@ -48,8 +48,8 @@ namespace FTLib
         {
             public partial class FTTextBox
             {
-                // Set on the text boxes a table places (FTCircuit.18); such a box is translated on its own even inside a
-                // group that is otherwise skipped (FTCircuit.5). No other name holds it (between _f35ab_ IsRtf and _f35ad_).
+                // Set on the text boxes a table places (FTCircuit.FlexListTables); such a box is translated on its own even inside a
+                // group that is otherwise skipped (FTCircuit.PartsDataAndTranslation). No other name holds it (between _f35ab_ IsRtf and _f35ad_).
                 public bool _f35ac_ = false;
             }
         }

@@ -4,12 +4,12 @@ using System.Collections.Generic;
 namespace FTComponentLibrary
 {
     /// <summary>
-    /// A component of the component library whose parameters XMLInOut.28 (XMLGroupInOut.writeXML) writes as knowledge-base
+    /// A component of the component library whose parameters XMLInOut.KnowledgeBaseWriter (XMLGroupInOut.writeXML) writes as knowledge-base
     /// class elements. Only the parameter model that writer reads is here.
     /// </summary>
     public class FTCircuitComponent
     {
-        // The component's own data as XMLInOut.24 (_f497d_) reads it from an old library: its name, its super classes and
+        // The component's own data as XMLInOut.ExportConfigAndLibrary (_f497d_) reads it from an old library: its name, its super classes and
         // its parameters (slots).
         public string name;
         public List<FTCircuitComponent> _f3c23_ = null;
@@ -28,7 +28,7 @@ namespace FTComponentLibrary
 
         public class FTCircuitComponentParameter
         {
-            public enum ValueType { INT, FLOAT, BOOLEAN, STRING, SYMBOL, NONE }   // NONE: a slot whose type its class leaves open (XMLInOut.24 merges it)
+            public enum ValueType { INT, FLOAT, BOOLEAN, STRING, SYMBOL, NONE }   // NONE: a slot whose type its class leaves open (XMLInOut.ExportConfigAndLibrary merges it)
 
             /// <summary>
             /// A named value attached to a parameter; written as a facet element that refers back to its parameter.
@@ -82,7 +82,7 @@ namespace FTComponentLibrary
     }
 
     /// <summary>
-    /// An old component library: its components, the root XMLInOut.24 (_f497d_) rebuilds the class tree from.
+    /// An old component library: its components, the root XMLInOut.ExportConfigAndLibrary (_f497d_) rebuilds the class tree from.
     /// </summary>
     public class FTCircuitComponentLibrary
     {

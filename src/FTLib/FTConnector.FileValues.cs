@@ -1,7 +1,7 @@
 namespace FTLib
 {
     /// <summary>
-    /// Connector values that only the circuit file's reader (XMLInOut.13) and writer (XMLInOut.21)
+    /// Connector values that only the circuit file's reader (XMLInOut.CircuitReader) and writer (XMLInOut.CircuitWriter)
     /// use and no other member holds.
     /// </summary>
     public partial class FTConnector

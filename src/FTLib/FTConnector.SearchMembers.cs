@@ -1,6 +1,6 @@
 namespace FTLib
 {
-    // Members FTCircuit.24 (FindConnectedConnectors) and XMLInOut.13 read and no piece of FTConnector holds under any name.
+    // Members FTCircuit.ConnectorSearch (FindConnectedConnectors) and XMLInOut.CircuitReader read and no piece of FTConnector holds under any name.
     public partial class FTConnector
     {
         /// <summary>
@@ -11,7 +11,7 @@ namespace FTLib
 
         public partial class _c1c1_
         {
-            // Rotation of the connector's text in degrees (XMLInOut.13 takes it from the connector's text label when both
+            // Rotation of the connector's text in degrees (XMLInOut.CircuitReader takes it from the connector's text label when both
             // are unrotated); 0 = none. No other member holds it (_f3999_ is the terminal's own rotation).
             public double text_rotation = 0;
         }

@@ -2,7 +2,7 @@ using System;
 
 namespace FTLib
 {
-	// Members FTCircuit.32 (CheckWarnings) and .37 (Clone) read and no piece of FTConnector holds
+	// Members FTCircuit.Warnings (CheckWarnings) and .CloneAndSelection (Clone) read and no piece of FTConnector holds
 	// under any name (plain members).
 	public partial class FTConnector
 	{

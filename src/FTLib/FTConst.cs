@@ -119,7 +119,7 @@ namespace FTLib
         // TerminalLevel
         public static string TerminalLevel = "~TerminalLevel";
         public static string DotTerminalLevel = "." + TerminalLevel;
-        // GroupName (terminal group attribute, FTCircuit.24; its value shows nowhere in the files: "~" + name like the terminal attributes above)
+        // GroupName (terminal group attribute, FTCircuit.ConnectorSearch; its value shows nowhere in the files: "~" + name like the terminal attributes above)
         public static string GroupName = "~GroupName";
         // CableBundleDesignation    
         public static string CableBundleDesignation = "~CableBundleDesignation";
@@ -237,7 +237,7 @@ namespace FTLib
                         {"AHYDEML", "~ValveActuationHydraulically / ~ValveActuationElectrically"},
                     };
 
-        // Parts-list (BOM) column heading keys (FTCircuit.14/.34, XMLInOut.13): like PosNo, the member name with a leading "~".
+        // Parts-list (BOM) column heading keys (FTCircuit.AttributeTexts/.BindingList, XMLInOut.CircuitReader): like PosNo, the member name with a leading "~".
         public static string Designation = @"~Designation";
         public static string Quantity = @"~Quantity";
         public static string TotalQuantity = @"~TotalQuantity";
@@ -259,13 +259,13 @@ namespace FTLib
         public static string DkiField2 = @"~DkiField2";
         public static string DkiField3 = @"~DkiField3";
 
-        // Attribute keys of XMLInOut.13 (C4's request). Part number and description are the device data's DKI keys above.
+        // Attribute keys of XMLInOut.CircuitReader. Part number and description are the device data's DKI keys above.
         public static string ATTR_PART_NUMBER = DKIPartNumber;
         public static string ATTR_DESCRIPTION = DKIDescription;
         // Their values show nowhere in the files: the member name with a leading "~" (the pattern of FTConst's other text ids).
         public static string ATTR_CABLE_COUNT = @"~ATTR_CABLE_COUNT";
         public static string ATTR_HIDDEN = @"~ATTR_HIDDEN";
-        // Default of a designation style's use-style flag (XMLInOut.13); FTCircuit.C2.cs's use_style defaults to false too.
+        // Default of a designation style's use-style flag (XMLInOut.CircuitReader); FTCircuit.FileProperties.cs's use_style defaults to false too.
         public static bool DEFAULT_USE_STYLE = false;
     }
 }

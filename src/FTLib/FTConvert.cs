@@ -38,7 +38,7 @@ namespace FTLib
 	public static class FTConvert
 	{
 		/// <summary>
-		/// Decodes the stored profile tokens (XMLInOut.26). The encoding is the program's own hidden one and
+		/// Decodes the stored profile tokens (XMLInOut.Preview). The encoding is the program's own hidden one and
 		/// is not in the first commit: nothing is decoded, so no profile key is ever known.
 		/// </summary>
 		public static string _f406d_(string encoded)

@@ -100,7 +100,7 @@ namespace FTLib
 					public bool _f36ef_ = true;
 					public double _f2d22_ = 0;// rotation of the contenxt 
 					public bool _f36f0_ = true;
-					// Extent options (ComponentGraphics.GetRealExtent, FTComponent.16): shrink a text box to its
+					// Extent options (ComponentGraphics.GetRealExtent, FTComponent.RealExtent): shrink a text box to its
 					// measured text, count the "CAM" layer, add the ident's 25 units below the part, add the
 					// part's margins. Off unless a caller sets them (GetRealExtentWithMargins sets IncludeMargins).
 					public bool FitText = false;

@@ -1,6 +1,6 @@
 // Out of the build (see README): the competing copies of
 // FTIdentCode members, moved here verbatim. The copies that are built: _f13a4_ and InitializeIMX in
-// FTIdentCode.9.cs, FindDomainsOfPartNumber in FTIdentCode.5.cs, GetLicenseInfo1/2_delegate in FTIdentCode.cs, _f13ae_ in FTIdentCode.9.cs.
+// FTIdentCode.Imx.cs, FindDomainsOfPartNumber in FTIdentCode.AssembleAndExport.cs, GetLicenseInfo1/2_delegate in FTIdentCode.cs, _f13ae_ in FTIdentCode.Imx.cs.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -8,7 +8,7 @@ using FTIdent;
 
 namespace FTLib {
   public partial class FTIdentCode {
-    // from FTIdentCode.3.cs
+    // from FTIdentCode.SymbolInfo.cs
     private async Task<Stream> _f13a4_( string file ) {
       try {
         if( file == null ) {
@@ -59,7 +59,7 @@ namespace FTLib {
     public async Task<string[]> FindDomainsOfPartNumber( string partNumber ) {
       return await System.Threading.Tasks.Task.Run(() => { return _f4253_( partNumber ); });
     }
-    // from FTIdentCode.3.cs (the built copy is FTIdentCode.9.cs's, declared there as _83eb_ and renamed _f13ae_)
+    // from FTIdentCode.SymbolInfo.cs (the built copy is FTIdentCode.Imx.cs's, declared there as _83eb_ and renamed _f13ae_)
     public async Task<(Dictionary<string, FTCircuit._c15b_<FTComponent>>, string)> _f13ae_( string _f13b0_, string _f13b1_, string part_number ) {
       try {
         await InitializeIMX();
@@ -105,7 +105,7 @@ namespace FTLib {
       catch (Exception e1) {}
       return (null, null);
     }
-    // from FTIdentCode.10.cs
+    // from FTIdentCode.SymbolComponents.cs
         private delegate int GetLicenseInfo1_delegate(int product,
             int featureId, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPStr)]
             string serverNameOrIp, out int totalLicenses, out int usedLicenses,

@@ -7,7 +7,7 @@ namespace FTLib
     public partial class FTIdentCode
     {
         /// <summary>
-        /// The components for an ident code (PART 1 of the ident-code generators, FTIdentCode.6/.7):
+        /// The components for an ident code (PART 1 of the ident-code generators, FTIdentCode.Generators/.SymbolStreams):
         /// the two codes are the ident categories GetSymbolComponents looks the symbols up by (the
         /// pair GetMISPartNumber and _f13ae_ take); the result is (components or null, the part
         /// number used, the log).
@@ -31,7 +31,7 @@ namespace FTLib
         }
 
         /// <summary>
-        /// The circuit for a part (FTIdentCode.5's GetIdentCode* calls, which run it on a worker
+        /// The circuit for a part (FTIdentCode.AssembleAndExport's GetIdentCode* calls, which run it on a worker
         /// thread): the components GenerateIdentCodeCircuit finds for the two ident categories
         /// (domain, section), on a new circuit; null when none are found. warnings is the lookup's
         /// log; no ident code is assembled on this path, so identcode is null.

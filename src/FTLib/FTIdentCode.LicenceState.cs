@@ -12,7 +12,7 @@ namespace FTLib
         private bool _f3c02_ = false;
 
         /// <summary>
-        /// The licence gate of the ident-code bitmap and DXF generators (FTIdentCode.6): the same
+        /// The licence gate of the ident-code bitmap and DXF generators (FTIdentCode.Generators): the same
         /// licence query as CheckT2R_ (PPLIB or FastPlot in the ftprof licence library); false, and
         /// so "Missing license!", while no licence is found.
         /// </summary>

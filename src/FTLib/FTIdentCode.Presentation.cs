@@ -5,14 +5,14 @@ using System.Text;
 
 namespace FTLib
 {
-	// Members and types that FTIdentCode.5's GetIdentCodePDF / GetIdentCodeProject use and the first
+	// Members and types that FTIdentCode.AssembleAndExport's GetIdentCodePDF / GetIdentCodeProject use and the first
 	// commit does not hold (the presentation model of the ident-code PDF). Written from their uses
 	// only; both methods stay behind the refusing licence gate of their callers.
 	public partial class FTIdentCode
 	{
 		/// <summary>
 		/// The project an ident-code circuit is presented in: the project template read from its file
-		/// when it exists (as FTIdentCode.8 reads the libraries), else an empty project, with the
+		/// when it exists (as FTIdentCode.AggregatorFiles reads the libraries), else an empty project, with the
 		/// circuit added as its page. The language is handed over as the first commit calls it;
 		/// nothing shows a use of it here.
 		/// </summary>

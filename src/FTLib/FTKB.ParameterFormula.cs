@@ -1,6 +1,6 @@
 namespace FTLib
 {
-	// A member XMLInOut.13 (the readable circuit reader) sets on a line parameter and that no piece holds under any name
+	// A member XMLInOut.CircuitReader (the readable circuit reader) sets on a line parameter and that no piece holds under any name
 	// (plain member of the type its use shows).
 	public partial class FTKB
 	{
@@ -8,7 +8,7 @@ namespace FTLib
 		{
 			public abstract partial class FTParameter
 			{
-				public string formula = null;   // the parameter's "formula" attribute in a circuit file (XMLInOut.13)
+				public string formula = null;   // the parameter's "formula" attribute in a circuit file (XMLInOut.CircuitReader)
 			}
 		}
 	}

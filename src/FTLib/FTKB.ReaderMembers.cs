@@ -2,14 +2,14 @@ using System.Collections.Generic;
 
 namespace FTLib
 {
-	// Members the readable knowledge-base reader (XMLInOut.25 make_FT_KB) and XMLInOut.14 use on FTKB and that no piece
+	// Members the readable knowledge-base reader (XMLInOut.KnowledgeBaseReader make_FT_KB) and XMLInOut.LayersAndTreeReader use on FTKB and that no piece
 	// holds under any name (plain members of the type their uses show). Members that DO stand
 	// under another name are not repeated here (title -> Title, set_section_attribute ->
 	// AddSlotString, set_*_variable -> SetSlot*, set_variable_dictionary -> SetValueMapping ...).
 	public partial class FTKB
 	{
 		/// <summary>
-		/// Marker of the old user-attribute names XMLInOut.14 still loads ("load '~name' as name attribute").
+		/// Marker of the old user-attribute names XMLInOut.LayersAndTreeReader still loads ("load '~name' as name attribute").
 		/// </summary>
 		public static class _c1e8_
 		{
@@ -18,7 +18,7 @@ namespace FTLib
 
 		/// <summary>
 		/// A sequence-chart condition the knowledge base defines for a component type: the model names it applies to,
-		/// the action and the condition text (XMLInOut.25 reads them from "comp-type", "mo-names", "action", "condition").
+		/// the action and the condition text (XMLInOut.KnowledgeBaseReader reads them from "comp-type", "mo-names", "action", "condition").
 		/// </summary>
 		public class FTGrafcetCondition
 		{
@@ -40,7 +40,7 @@ namespace FTLib
 
 		public partial class FTClass
 		{
-			// Section attributes of the knowledge-base file (XMLInOut.25), kept as read.
+			// Section attributes of the knowledge-base file (XMLInOut.KnowledgeBaseReader), kept as read.
 			public bool quick_deploy_only = false;      // "exclude from release version"
 			public string section_parameter_tag = null;
 			public string target_num = null;

@@ -11,7 +11,7 @@ public partial class FTKB
 {
 	public DateTime LastWriteTime;
 
-	// The attribute object type FTComponent.16's text-box parameter record (Parameters.Param.attrObj) is declared with; nothing
+	// The attribute object type FTComponent.RealExtent's text-box parameter record (Parameters.Param.attrObj) is declared with; nothing
 	// reads a member of it or creates one (the plainest type the use needs).
 	public class Attributes
 	{
@@ -911,8 +911,8 @@ public partial class FTKB
 			public string DialogGroup;
 			public string popup;
 			public string switch_sound;
-			// Controller and OPC link of the parameter, as the circuit file carries it (XMLInOut.6 reads,
-			// XMLInOut.17 writes): "label" (controller input), "alias", "controller-min"/"-max" (NaN =
+			// Controller and OPC link of the parameter, as the circuit file carries it (XMLInOut.ComponentReader reads,
+			// XMLInOut.LayerItemWriter writes): "label" (controller input), "alias", "controller-min"/"-max" (NaN =
 			// unset), "stepwise-control" (1 when set) and the OPC block (null when the file has none).
 			public string _f161d_ = null;
 			public string _f1619_ = null;
@@ -1307,7 +1307,7 @@ public partial class FTKB
 			public string ValueFormat = null;
 			public int SortOrder = 0;
 			public int Index = -1;
-			// Plain members FTCircuit.39/.40 read and no piece of FTParameter holds: the variable
+			// Plain members FTCircuit.ComponentList/.ListTypes read and no piece of FTParameter holds: the variable
 			// level (1 = variable, 2 = state variable; 0 = neither, as nothing in the first commit sets it), the key name
 			// of a parameter-list entry and the parameter class of that entry (no member of it is read anywhere).
 			public int _f153e_ = 0;

@@ -2,7 +2,7 @@ using System;
 
 namespace FTLib
 {
-    // Members that FTCircuit.22 (connection lists) uses on a line and that no piece of FTLine holds under any
+    // Members that FTCircuit.ConnectionLists (connection lists) uses on a line and that no piece of FTLine holds under any
     // name (plain members of the type their uses show).
     public partial class FTLine
     {

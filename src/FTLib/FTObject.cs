@@ -478,7 +478,7 @@ namespace FTLib
             _e159_ = MultiPin,
             _e15b_ = 26,
             _e15f_ = 30,
-            _e160_ = Harness,   // the cable bundle (FTComponent._e160_ its data): XMLInOut.6 hides it, XMLInOut.13 keeps it hidden as Harness
+            _e160_ = Harness,   // the cable bundle (FTComponent._e160_ its data): XMLInOut.ComponentReader hides it, XMLInOut.CircuitReader keeps it hidden as Harness
             _e161_ = 32,
             _e162_ = 33,
             _e163_ = 34,
@@ -488,7 +488,7 @@ namespace FTLib
             Plot = 38,
             Fitting = 39,
             Graphic = 40,
-            Composite = _e15b_,   // one thing, two names (FTIdentCode.4 = FTIdentCode.3: the group object)
+            Composite = _e15b_,   // one thing, two names (FTIdentCode.SymbolSet = FTIdentCode.SymbolInfo: the group object)
             TextBlock = 42,
             Module = 43,
             Harness = 44,
@@ -512,13 +512,13 @@ namespace FTLib
             Bridge = 63,
             Branch = 64,
             // Names the obfuscated callers use for members above (one thing, two names): a connecting link
-            // (FTComponent.connlink holds its data), and the graphic objects XMLInOut.14 makes from a single
+            // (FTComponent.connlink holds its data), and the graphic objects XMLInOut.LayersAndTreeReader makes from a single
             // rectangle, polygon or circle/arc/ellipse primitive (FTComponent._f34d7_ tests these).
             _e15a_ = connlink,
             _e15c_ = Rectangle,
             _e15d_ = Polygon,
             _e15e_ = Ellipse,
-            // The parts list object (FTComponent._f34ec_ gives it "compPartsList"; XMLInOut.6/.19 read and write it as _ec8_).
+            // The parts list object (FTComponent._f34ec_ gives it "compPartsList"; XMLInOut.ComponentReader/.ComponentWriter read and write it as _ec8_).
             PartsList = _ec8_,
         }
 

@@ -4,7 +4,7 @@ using System.Xml;
 
 namespace FTLib
 {
-    // Members of FTProject that FTIdentCode.5's GetIdentCodePDF / GetIdentCodeProject use and the first
+    // Members of FTProject that FTIdentCode.AssembleAndExport's GetIdentCodePDF / GetIdentCodeProject use and the first
     // commit does not hold (the presentation model of the ident-code PDF). Needs FTProject to be partial.
     public partial class FTProject
     {

@@ -1,6 +1,6 @@
 namespace FTLib
 {
-	// Member of FTTreeNode that FTIdentCode.5's GetIdentCodePDF / GetIdentCodeProject call on the
+	// Member of FTTreeNode that FTIdentCode.AssembleAndExport's GetIdentCodePDF / GetIdentCodeProject call on the
 	// project's root folder before the template text is built, and the first commit does not hold.
 	// Needs FTTreeNode to be partial.
 	public partial class FTTreeNode

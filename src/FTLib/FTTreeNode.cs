@@ -15,7 +15,7 @@ namespace FTLib
 	{
 		public long ID;
 		/// <summary>
-		/// Sides of FTProject._feab_/_feac_/_fead_ (ints), written as 0 and 1 by the project writer (XMLInOut.22).
+		/// Sides of FTProject._feab_/_feac_/_fead_ (ints), written as 0 and 1 by the project writer (XMLInOut.ProjectWriter).
 		/// </summary>
 		public static class _f129c_
 		{

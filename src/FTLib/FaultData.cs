@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace FTLib
 {
     /// <summary>
-    /// A circuit's fault scenario (the faults section XMLInOut.13 reads): its key, whether the
+    /// A circuit's fault scenario (the faults section XMLInOut.CircuitReader reads): its key, whether the
     /// circuit becomes read-only, and the faults, each with its targets (a component or line by
     /// id), the target's parameters and the settings to apply to them.
     /// </summary>

@@ -51,7 +51,7 @@ namespace FTLib
 
 		public bool _f33c3_ = false;   // taken from the parent node (read with the inherit attribute)
 
-		public string xml_content = null;   // the frame's raw section XML as read (XMLInOut.13) and written back (XMLInOut.21)
+		public string xml_content = null;   // the frame's raw section XML as read (XMLInOut.CircuitReader) and written back (XMLInOut.CircuitWriter)
 
 		/// <summary>
 		/// False when there are no options at all, so null options do not count as margin-free.

@@ -16,6 +16,6 @@ namespace FTLib
         CAP_BLIND_PLUG2 = 7,
         CAP_NO_VALUE = 8,
         CAP_NONE = 1,
-        CAP_ROUND = 12 // set on closed shapes (FTComponent.20); the file writer stores no attribute for it
+        CAP_ROUND = 12 // set on closed shapes (FTComponent.ShapeCreation); the file writer stores no attribute for it
     }
 }

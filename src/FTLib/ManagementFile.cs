@@ -5,7 +5,7 @@ namespace FTLib
 {
     /// <summary>
     /// The management data of a file: its lock settings and the list of items (columns) with the knowledge-base items
-    /// each one lists. XMLInOut.18 (Ser_ManageItem) writes it as the management section, XMLInOut.11
+    /// each one lists. XMLInOut.ListSettingsWriter (Ser_ManageItem) writes it as the management section, XMLInOut.ListDefinitionsReader
     /// (ReadInstructionHeader) reads it; defaults are the values the writer leaves out.
     /// </summary>
     public class ManagementFile

@@ -388,8 +388,8 @@ namespace FTLib
         public DivisionMode Mode = DivisionMode.Manual;
 		public bool CADLCompatibility = false;
 		public DivisionSource source = DivisionSource.None;   // where the division is taken from: XMLInOut's "inherit" / "inherit-from-current-paths" flags
-		public bool show_labels = true;                    // XMLInOut.13 "show-labels"
-		public DividerCountMode column_style, row_style;   // XMLInOut.13: the "value" of the columns/rows child elements
+		public bool show_labels = true;                    // XMLInOut.CircuitReader "show-labels"
+		public DividerCountMode column_style, row_style;   // XMLInOut.CircuitReader: the "value" of the columns/rows child elements
 
 		public enum DivisionSource
 		{

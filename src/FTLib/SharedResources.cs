@@ -15,7 +15,7 @@ namespace FTLib
 	{
 
 		public static object XmlReadLock = new object();
-		public static object sync_lock = new object(); // guards files written to the shared install folder (FTCircuit.32: Modeling\labels.xml)
+		public static object sync_lock = new object(); // guards files written to the shared install folder (FTCircuit.Warnings: Modeling\labels.xml)
 		public static bool OptionFlag1 = false;
 		public static bool OptionFlag2 = false;
 		public const MessageBoxIcon WarningIcon = MessageBoxIcon.Exclamation;
@@ -506,7 +506,7 @@ namespace FTLib
 
 		public static object AccessoryDbLock = new object();
 
-		// The presentation style sheets and front page of FTIdentCode.5 (D4; their texts are product data not in the first
+		// The presentation style sheets and front page of FTIdentCode.AssembleAndExport (their texts are product data not in the first
 		// commit, so the table and the template are empty): odt_styles holds the style-sheet texts by file name.
 		public static Dictionary<string, string> odt_styles = new Dictionary<string, string>();
 		public static string odtstyle_filename = null;
@@ -547,13 +547,13 @@ namespace FTLib
 		public static string PasswordIgnoredPath = null;
 		/// <summary>Valve composition mode of FTComponent.ComposeGraphics; nothing in the first commit sets it.</summary>
 		public static bool GodMode = false;
-		/// <summary>"Compact memory" switch of XMLInOut.21's file writer (off); nothing in the first commit sets it.</summary>
+		/// <summary>"Compact memory" switch of XMLInOut.CircuitWriter's file writer (off); nothing in the first commit sets it.</summary>
 		public static bool CompactMemoryMode = false;
-		/// <summary>Locale hashed into a new file id when set (XMLInOut.3); nothing in the first commit sets it.</summary>
+		/// <summary>Locale hashed into a new file id when set (XMLInOut.WriteHelpers); nothing in the first commit sets it.</summary>
 		public static string fo_locale = null;
-		/// <summary>An image already written to a temp file (XMLInOut.13 reuses its file name).</summary>
+		/// <summary>An image already written to a temp file (XMLInOut.CircuitReader reuses its file name).</summary>
 		public class CachedGraphic { public string file_name; }
-		/// <summary>Nothing in the first commit fills an image cache, so every image is a miss and XMLInOut.13 writes it to its own temp file.</summary>
+		/// <summary>Nothing in the first commit fills an image cache, so every image is a miss and XMLInOut.CircuitReader writes it to its own temp file.</summary>
 		public static CachedGraphic FindCachedGraphic(byte[] data) { return null; }
 
 		public static string BinPath

@@ -365,7 +365,7 @@ namespace FTLib
         }
 
         /// <summary>
-        /// One line-end style of a line list (XMLInOut.23 file_input / line_list_output): its
+        /// One line-end style of a line list (XMLInOut.ClipboardAndListFiles file_input / line_list_output): its
         /// description and its pen; the defaults are the values file_input assumes for an omitted
         /// attribute.
         /// </summary>
@@ -401,7 +401,7 @@ namespace FTLib
         }
 
         /// <summary>
-        /// One entry of a connector's metadata element (XMLInOut.11 ReadConnectorMetadata, which
+        /// One entry of a connector's metadata element (XMLInOut.ListDefinitionsReader ReadConnectorMetadata, which
         /// nothing calls): its format is in no file of the first commit, so the entry is skipped.
         /// </summary>
         private void ReadMetadataEntry()
@@ -410,7 +410,7 @@ namespace FTLib
         }
 
         /// <summary>
-        /// The three free part-database fields FTCircuit.14 shows for the column types DkiField1..3
+        /// The three free part-database fields FTCircuit.AttributeTexts shows for the column types DkiField1..3
         /// (no part-database file of the first commit carries them: empty unless set).
         /// </summary>
         public partial class DkiDbStruct
@@ -448,7 +448,7 @@ namespace FTLib
 
     public partial class XMLInOut
     {
-        // Tag and value names of the readable reader (XMLInOut.13 Import_FT2) and writer (XMLInOut.21
+        // Tag and value names of the readable reader (XMLInOut.CircuitReader Import_FT2) and writer (XMLInOut.CircuitWriter
         // writefile) that match no entry of stat_str. NOTE: the original strings of these constants are
         // not in the first commit; each is given its constant's name in the table's own form (lower-case
         // words joined by '-', without the XMLATT_/XMLTAG_/XMLVAL_SAVE_TYPE_/attr_/tag_/section_ kind).
@@ -529,15 +529,15 @@ namespace FTLib
         private const string attr_angle = "angle";
         private const string section_virtual_components = "virtual-components";
 
-        // Management-file reader only (XMLInOut.11, no writer, no table entry) and its unused connector-metadata reader:
+        // Management-file reader only (XMLInOut.ListDefinitionsReader, no writer, no table entry) and its unused connector-metadata reader:
         // NOTE: the original strings are not in the first commit; each is given its constant's name in the table's form.
         private const string ATTR_DATA_LENGTH = "data-length";
         private const string TAG_INPUT = "input";
         private const string TAG_METADATA_ENTRY = "metadata-entry";
 
-        // Management-file section (.18 Ser_ManageItem writes it, .11 ReadInstructionHeader reads it) and
-        // the profile title (.7): NOTE: the original strings are not in the first commit; each is given
-        // the name of its readable twin in .11 (first commit: ATTR_PASSWORD, ATTR_ENABLED, TAG_LINE ...)
+        // Management-file section (.ListSettingsWriter Ser_ManageItem writes it, .ListDefinitionsReader ReadInstructionHeader reads it) and
+        // the profile title (.WindowLayoutAndTexts): NOTE: the original strings are not in the first commit; each is given
+        // the name of its readable twin in .ListDefinitionsReader (first commit: ATTR_PASSWORD, ATTR_ENABLED, TAG_LINE ...)
         // in the table's form.
         internal static string _f48be_ = "password";
         internal static string _f48bf_ = "enabled";
@@ -553,7 +553,7 @@ namespace FTLib
         internal static string _f48c9_ = "end";
         internal static string _f48e3_ = "instructions";
 
-        // RepairMode values (.2 writer, .4 reader): NOTE: the original strings are not in the first
+        // RepairMode values (.StreamsAndEncryption writer, .ReadHelpers reader): NOTE: the original strings are not in the first
         // commit; given the enum members' names (Manual, Automatic) in the table's form.
         internal static string _f47e0_ = "manual";
         internal static string _f47e1_ = "automatic";

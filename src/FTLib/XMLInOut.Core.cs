@@ -73,7 +73,7 @@ namespace FTLib {
     public bool read_keys;              // a component's key attribute replaces the key the reader gave it
     public bool update_symbols;         // symbols are refreshed after a read (Update_Symbols)
     public bool skip_symbol_update;     // the circuit's symbol definitions are not refreshed after a read
-    public bool keep_wd_dim;            // FTCircuit.18 sets it (with _f475c_) before reading a rendered table; nothing reads it
+    public bool keep_wd_dim;            // FTCircuit.FlexListTables sets it (with _f475c_) before reading a rendered table; nothing reads it
 
     /// <summary>
     /// Id maps of a read: old ids of components, attributes and circuits to the new objects, and

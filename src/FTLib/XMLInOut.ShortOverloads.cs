@@ -3,7 +3,7 @@ using System.IO;
 
 namespace FTLib
 {
-	// The shorter forms in which FTIdentCode.8/.9 call these readers; each passes on what the
+	// The shorter forms in which FTIdentCode.AggregatorFiles/.Imx call these readers; each passes on what the
 	// full form takes as "none" (no open circuits, no password, no list to extend, no worker, no
 	// symbol updates or attribute maps: the readers skip each of them when null).
 	public partial class XMLInOut

@@ -12,7 +12,7 @@ namespace FTIdent
     public class IMX
     {
         /// <summary>Result codes of CreateCircuitAsync; _e31e9_ is success, _e31e0_ and _e31e8_ mean
-        /// "not available" (as FTIdentCode.9 reads them).</summary>
+        /// "not available" (as FTIdentCode.Imx reads them).</summary>
         public enum _f571f_
         {
             _e31e0_, _e31e1_, _e31e2_, _e31e3_, _e31e4_, _e31e5_, _e31e6_, _e31e7_, _e31e8_, _e31e9_

@@ -5,7 +5,7 @@ namespace FTLib.Options {
 
 	/// <summary>
 	/// Static holder for the program options that FTLib reads and the window layout files
-	/// (XMLInOut.7) read and write; ProgramOptionsEnumerable lists every public field as an option,
+	/// (XMLInOut.WindowLayoutAndTexts) read and write; ProgramOptionsEnumerable lists every public field as an option,
 	/// the same pattern as TemplateOptions. Only the options FTLib's callers use; each ident is the
 	/// member name. The defaults of the original program are not in the first commit: where the code
 	/// shows one it is taken (text boxes: SharedResources.FontName, height 12.0 and FontStyle.Regular,
@@ -15,7 +15,7 @@ namespace FTLib.Options {
 	/// </summary>
 	public abstract class ProgramOptions {
 
-		// Text boxes (FTTextBox by font type; FTCircuitManager, FTComponent.12).
+		// Text boxes (FTTextBox by font type; FTCircuitManager, FTComponent.Attributes).
 		public static readonly StringOption AutoInsertFont = new StringOption("AutoInsertFont", SharedResources.FontName);
 		public static readonly DoubleOption AutoInsertFontSize = new DoubleOption("AutoInsertFontSize", 12.0);
 		public static readonly IntegerOption AutoInsertFontStyle = new IntegerOption("AutoInsertFontStyle", (int)FontStyle.Regular);
@@ -75,7 +75,7 @@ namespace FTLib.Options {
 		public static readonly BooleanOption DisplayLinesInTubeListsV7 = new BooleanOption("DisplayLinesInTubeListsV7", false);
 		public static readonly BooleanOption DisplayLinesInWiringListsV7 = new BooleanOption("DisplayLinesInWiringListsV7", false);
 
-		// Window layout (XMLInOut.7 reads and writes these).
+		// Window layout (XMLInOut.WindowLayoutAndTexts reads and writes these).
 		public static readonly RectangleOption Window = new RectangleOption("Window", Rectangle.Empty);
 		public static readonly BooleanOption WindowMaximized = new BooleanOption("WindowMaximized", false);
 		public static readonly RectangleOption ComponentLibraryWindow = new RectangleOption("ComponentLibraryWindow", Rectangle.Empty);
@@ -104,6 +104,6 @@ namespace FTLib.Options {
 	/// <summary>The same options under the name the obfuscated callers use.</summary>
 	public abstract class _c1de_ : ProgramOptions { }
 
-	/// <summary>The same options under the name FTComponent.16 and FTCircuitManager use.</summary>
+	/// <summary>The same options under the name FTComponent.RealExtent and FTCircuitManager use.</summary>
 	public abstract class Settings : ProgramOptions { }
 }
