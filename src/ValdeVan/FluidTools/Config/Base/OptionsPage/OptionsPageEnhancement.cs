@@ -133,14 +133,14 @@ namespace ValdeVan.FluidTools.Config.Base.OptionsPage
           {
             // insert with TypeConverter
             var valueRange = constrained.GetValueRangeAsCommaSeparatedString();
-            if (!String.IsNullOrEmpty(valueRange)) { cellDefinition.AddAttribute(@"value-range", valueRange); }
+            if (!String.IsNullOrEmpty(valueRange)) { cellDefinition.AddAttribute(@"value-range", @"'" + valueRange + @"'"); }
           }
           constrained = option as IListBasedOption;
           if (constrained != null)
           {
             // insert with TypeConverter
             var valueNames = constrained.GetValueNamesAsCommaSeparatedString();
-            if (!String.IsNullOrEmpty(valueNames)) { cellDefinition.AddAttribute(@"value-names", valueNames); }
+            if (!String.IsNullOrEmpty(valueNames)) { cellDefinition.AddAttribute(@"value-names", @"'" + valueNames + @"'"); }
           }
         }
         return clonedNode;
