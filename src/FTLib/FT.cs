@@ -631,7 +631,7 @@ namespace FTLib
         public static FTCircuit._c15b_<FTComponent> LoadCircuit(
             string filename, 
             FTKB Kb, 
-            FTCircuit._c15e_[] layers, 
+            FTCircuit.DrawingLayer[] layers, 
             out FT._s42_ circ_props, 
             out PageSheetData binSize, 
             out FTCircuit.SelectedAttribsList parts_list_options, 

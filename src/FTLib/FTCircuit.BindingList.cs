@@ -20,7 +20,7 @@ public partial class FTCircuit
   /// <param name="Layers">The Layers.</param>
   /// <param name="AllLayers">The AllLayers.</param>
   /// <param name="worker">The worker.</param>
-	public static LabelParts ComputeBindingList(_c15b_<FTComponent> circ_comps, FTCircuit ref_circ, FTProject prj, FTObject.IdTextDictionary? references, FTProject.ReferenceTree? ref_tree, Dictionary<long, FTCircuit>? component_circuits, _c15e_[] Layers, bool AllLayers, BackgroundWorker? worker)
+	public static LabelParts ComputeBindingList(_c15b_<FTComponent> circ_comps, FTCircuit ref_circ, FTProject prj, FTObject.IdTextDictionary? references, FTProject.ReferenceTree? ref_tree, Dictionary<long, FTCircuit>? component_circuits, DrawingLayer[] Layers, bool AllLayers, BackgroundWorker? worker)
 	{
 		LabelParts result = new();
 

@@ -735,7 +735,7 @@ namespace FTLib
 				{
 					foreach (FTConnector ftconnector in ftcomponent.GetAllConnectors(list2))
 					{
-						bool flag = ftconnector.line != null && ftconnector.line.GraphProps.state == FTLine._c19d_.State.Selected;
+						bool flag = ftconnector.line != null && ftconnector.line.GraphProps.state == FTLine.LineGraphics.State.Selected;
 						if (flag)
 						{
 							list.Add(ftconnector.line);

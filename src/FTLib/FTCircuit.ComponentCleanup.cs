@@ -704,7 +704,7 @@ namespace FTLib
         /// Collects the project's references and header info for a new circuit built from
         /// ref_circ._f12fb_, then forwards to the full overload.
         /// </summary>
-        public static LabelParts _f320c_(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, _c15e_[] Layers, bool option, BackgroundWorker worker)
+        public static LabelParts _f320c_(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, DrawingLayer[] Layers, bool option, BackgroundWorker worker)
         {
             FTProject.ReferenceTree prj_references;
             FTObject.IdTextDictionary prj_headers_info;

@@ -677,7 +677,7 @@ namespace FTLib
                     foreach (FTConnector connector in comp.GetAllConnectors())
                     {
                         // also look up the connectors line
-                        if (connector.line != null && connector.line.GraphProps.state == FTLine._c19d_.State.Selected)
+                        if (connector.line != null && connector.line.GraphProps.state == FTLine.LineGraphics.State.Selected)
                             AllSelectedObjectIDs.Add(connector.line.ID);
                     }
                 }
@@ -774,7 +774,7 @@ namespace FTLib
             catch { }
             return con;
         }
-        public class _c15c_
+        public class PrintEntry
         {
             public FTCircuit circ = null;
             /// <summary>
@@ -782,7 +782,7 @@ namespace FTLib
             /// </summary>
             public long _fc7c_ = -1;
             public string _f2d27_ = null;
-            public _c15c_(FTCircuit c, FTComponent comp)
+            public PrintEntry(FTCircuit c, FTComponent comp)
             {
                 circ = c;
                 if (comp != null)
@@ -791,7 +791,7 @@ namespace FTLib
                     _f2d27_ = comp.designation;
                 }
             }
-            public _c15c_(FTCircuit c, long logo, string _f9c2_)
+            public PrintEntry(FTCircuit c, long logo, string _f9c2_)
             {
                 circ = c;
                 _fc7c_ = logo;
@@ -811,23 +811,23 @@ namespace FTLib
                 return result;
             }
         }
-        public class _c15d_
+        public class AttributeDisplay
         {
-            public static List<FTCircuit._c15d_> _f2d2a_()
+            public static List<FTCircuit.AttributeDisplay> _f2d2a_()
             {
-                return new List<FTCircuit._c15d_>() {
-                    new FTCircuit._c15d_(true, FTConst.ObjectID, false, 
+                return new List<FTCircuit.AttributeDisplay>() {
+                    new FTCircuit.AttributeDisplay(true, FTConst.ObjectID, false, 
                         FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default, DesignationPos.Default),
-                    new FTCircuit._c15d_(true, FTConst.DKIType, false, 
+                    new FTCircuit.AttributeDisplay(true, FTConst.DKIType, false, 
                         FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None, DesignationPos.Default)
             };
             }
-            public bool _f2d2b_(FTCircuit._c15d_ obj)
+            public bool _f2d2b_(FTCircuit.AttributeDisplay obj)
             {
                 if (obj != null)
                 {
-                    FTCircuit._c15d_ attrib1 = obj as FTCircuit._c15d_;
-                    // Compares all settings including the name. Throws if obj is not a _c15d_.
+                    FTCircuit.AttributeDisplay attrib1 = obj as FTCircuit.AttributeDisplay;
+                    // Compares all settings including the name. Throws if obj is not a AttributeDisplay.
                     return show == attrib1.show && _f2e_ == attrib1._f2e_ && _f2d28_ == attrib1._f2d28_ &&
                         _f2d29_ == attrib1._f2d29_ && pos == attrib1.pos;
                 }
@@ -844,7 +844,7 @@ namespace FTLib
             /// <summary> displayed position in the graphics </summary>
             public DesignationPos pos = DesignationPos.S;
 
-            public _c15d_()
+            public AttributeDisplay()
             {
                 _f2e_ = string.Empty;
             }
@@ -857,17 +857,17 @@ namespace FTLib
             /// Clone this object 
             /// </summary>
             /// <returns></returns>
-            public _c15d_ Clone()
+            public AttributeDisplay Clone()
             {
-                return this.MemberwiseClone() as _c15d_;
+                return this.MemberwiseClone() as AttributeDisplay;
             }
 
-            public _c15d_(string _attrib_name, bool _is_user_attrib)
+            public AttributeDisplay(string _attrib_name, bool _is_user_attrib)
             {
                 _f2e_ = _attrib_name;
                 _f2d29_ = _is_user_attrib;
             }
-            public _c15d_(bool _show, string _attrib_name, bool _is_user_attrib, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle _frame_style, 
+            public AttributeDisplay(bool _show, string _attrib_name, bool _is_user_attrib, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle _frame_style, 
                 DesignationPos _pos)
             {
                 show = _show;
@@ -886,10 +886,10 @@ namespace FTLib
                     // An attribute counts as default when it equals one of the listed defaults
                     // with the same name, or, whatever its name, when it is hidden, unframed and
                     // placed at S.
-                    _c15d_[] defaults = _f2d2d_();
+                    AttributeDisplay[] defaults = _f2d2d_();
                     if (defaults != null)
                     {
-                        foreach (_c15d_ obj in defaults)
+                        foreach (AttributeDisplay obj in defaults)
                         {
                             if (obj._f2e_ == _f2e_ && _f2d2b_(obj))
                                 return true;
@@ -899,35 +899,35 @@ namespace FTLib
                 }
             }
 
-            public static _c15d_[] _f2d2d_()
+            public static AttributeDisplay[] _f2d2d_()
             {
                 // A new array on every call, so callers may change the entries freely.
-                return new FTCircuit._c15d_[]{ 
+                return new FTCircuit.AttributeDisplay[]{ 
                 // standard
-                new FTCircuit._c15d_(true, FTConst.ObjectID, false, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default, DesignationPos.Default),
-                new FTCircuit._c15d_(true, FTConst.DKIType, false, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None, DesignationPos.Default),
+                new FTCircuit.AttributeDisplay(true, FTConst.ObjectID, false, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default, DesignationPos.Default),
+                new FTCircuit.AttributeDisplay(true, FTConst.DKIType, false, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None, DesignationPos.Default),
                 // invisible for backward compatibility
-                new FTCircuit._c15d_(FTConst.DKIArticleDesignation, false),
-                new FTCircuit._c15d_(FTConst.DKICableCrossSection, false),
-                new FTCircuit._c15d_(FTConst.DKICableLength, false),
-                new FTCircuit._c15d_(FTConst.DKICableType, false),
-                new FTCircuit._c15d_(FTConst.DKICustomPartNumber, false),
-                new FTCircuit._c15d_(FTConst.DKIDescription, false),
-                new FTCircuit._c15d_(FTConst.DKIIdentCode1, false),
-                new FTCircuit._c15d_(FTConst.DKIIdentCode2, false),
-                new FTCircuit._c15d_(FTConst.DKIPartNumber, false),
-                new FTCircuit._c15d_(FTConst.DKIRemark, false),
-                new FTCircuit._c15d_(FTConst.DKISupplier, false),
-                new FTCircuit._c15d_(FTConst.DKISymbolName, false), 
+                new FTCircuit.AttributeDisplay(FTConst.DKIArticleDesignation, false),
+                new FTCircuit.AttributeDisplay(FTConst.DKICableCrossSection, false),
+                new FTCircuit.AttributeDisplay(FTConst.DKICableLength, false),
+                new FTCircuit.AttributeDisplay(FTConst.DKICableType, false),
+                new FTCircuit.AttributeDisplay(FTConst.DKICustomPartNumber, false),
+                new FTCircuit.AttributeDisplay(FTConst.DKIDescription, false),
+                new FTCircuit.AttributeDisplay(FTConst.DKIIdentCode1, false),
+                new FTCircuit.AttributeDisplay(FTConst.DKIIdentCode2, false),
+                new FTCircuit.AttributeDisplay(FTConst.DKIPartNumber, false),
+                new FTCircuit.AttributeDisplay(FTConst.DKIRemark, false),
+                new FTCircuit.AttributeDisplay(FTConst.DKISupplier, false),
+                new FTCircuit.AttributeDisplay(FTConst.DKISymbolName, false), 
                 // NAMUR labels
-                new FTCircuit._c15d_(true, FTConst.PosNo, true, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.StadiumShape, DesignationPos.SW),
-                new FTCircuit._c15d_(FTConst.DKICableLength, true),
-                new FTCircuit._c15d_(FTConst.DKICableType, true)
+                new FTCircuit.AttributeDisplay(true, FTConst.PosNo, true, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.StadiumShape, DesignationPos.SW),
+                new FTCircuit.AttributeDisplay(FTConst.DKICableLength, true),
+                new FTCircuit.AttributeDisplay(FTConst.DKICableType, true)
             };
             }
         }
 
-        public class _c15e_
+        public class DrawingLayer
         {
             public string description = null;
             public LineStyle _f96b_ = LineStyle.STY_NO_VALUE;
@@ -935,17 +935,17 @@ namespace FTLib
             public Color color = Color.Transparent;
             public bool visible = true;
             public bool editable = true;
-            public _c15e_()
+            public DrawingLayer()
             { }
             /// <summary>
             /// A shallow copy is enough because every field is a value type, a string or Color.
             /// </summary>
-            public _c15e_ Clone()
+            public DrawingLayer Clone()
             {
-                return this.MemberwiseClone() as _c15e_;
+                return this.MemberwiseClone() as DrawingLayer;
             }
         }
-        public class _c15f_ : IComparer<FTCircuit>
+        public class CircuitTextComparer : IComparer<FTCircuit>
         {
             public int Compare(FTCircuit a, FTCircuit b)
             {
@@ -954,7 +954,7 @@ namespace FTLib
                 return nResult;
             }
         }
-        public class _c160_
+        public class SymbolVariant
         {
             public string description = "";
             public string comment = "";
@@ -967,9 +967,9 @@ namespace FTLib
             public double _f2d99_ = 3.0;
             public double _f2d9a_ = 0.25;
             public double _f2d9b_ = -2.0;
-            public _c161_[] _f2d9d_ = null;
+            public LayerPlacement[] _f2d9d_ = null;
 
-            public _c160_(string descr)
+            public SymbolVariant(string descr)
             {
                 description = descr;
             }
@@ -977,14 +977,14 @@ namespace FTLib
             {
                 return description;
             }
-            public _c160_ Clone()
+            public SymbolVariant Clone()
             {
                 // MemberwiseClone shares the template array, so it is replaced by copies of its
                 // items to keep the clone independent.
-                _c160_ clone = this.MemberwiseClone() as _c160_;
+                SymbolVariant clone = this.MemberwiseClone() as SymbolVariant;
                 if (_f2d9d_ != null)
                 {
-                    _c161_[] items = new _c161_[_f2d9d_.Length];
+                    LayerPlacement[] items = new LayerPlacement[_f2d9d_.Length];
                     for (int i = 0; i < _f2d9d_.Length; i++)
                         items[i] = _f2d9d_[i].Clone();
                     clone._f2d9d_ = items;
@@ -992,7 +992,7 @@ namespace FTLib
                 return clone;
             }
 
-            public class _c161_
+            public class LayerPlacement
             {
                 public string _f2d9c_;
                 /// <summary> x-position on the drawing sheet in Millimeters (-1 = auto) </summary>
@@ -1006,9 +1006,9 @@ namespace FTLib
                 /// <summary>in Degrees</summary>
                 public double _fdce_;
                 public Dictionary<string, string> TextMapping;
-                public _c161_ Clone()
+                public LayerPlacement Clone()
                 {
-                    _c161_ clone = this.MemberwiseClone() as _c161_;
+                    LayerPlacement clone = this.MemberwiseClone() as LayerPlacement;
                     if (TextMapping != null)
                     {
                         // TextMapping is copied key by key so the two templates do not share one
@@ -1022,7 +1022,7 @@ namespace FTLib
                 }
             }
         }
-        public partial class _c162_
+        public partial class LayerSettings
         {
             public const int _f2d9f_ = 256;
         }

@@ -365,7 +365,7 @@ public partial class FTCircuit
 
                         // Parsed as (selected && connected) || (line selected).
                         if (con.GraphProps.state == FTConnector._c1c1_.State.Selected && con.connection != null ||
-                            con.line != null && con.line.GraphProps.state == FTLine._c19d_.State.Selected)
+                            con.line != null && con.line.GraphProps.state == FTLine.LineGraphics.State.Selected)
                         {
                             if (checkOnly) return true;
 

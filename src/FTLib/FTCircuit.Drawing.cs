@@ -536,7 +536,7 @@ namespace FTLib
 
                         if (DrawingLayers.Layers[layer_l] != null)
                         {
-                          FTCircuit._c15e_ line_def = DrawingLayers.Layers[layer_l];
+                          FTCircuit.DrawingLayer line_def = DrawingLayers.Layers[layer_l];
 
                           // A negative layer thickness, a transparent layer colour or STY_NO_VALUE
                           // keeps the line's own value for that property.
@@ -559,7 +559,7 @@ namespace FTLib
                         // The line is offset by 5 units from the connector origin, and the negated
                         // offset is applied in device units scaled by zoom.
                         line.Draw(g, p, new SizeD(conn.Origin.X + 5, conn.Origin.Y + 5), 1, 1, zoom, _fea7_, new SizeD(offset.Width * -1 * zoom, offset.Height * -1 * zoom).ToSizeF(), -1,
-                            show_selection && line.GraphProps.state == FTLine._c19d_.State.Selected ? SharedResources.SelectionBrush : null,
+                            show_selection && line.GraphProps.state == FTLine.LineGraphics.State.Selected ? SharedResources.SelectionBrush : null,
                             interrupt_first_line_segment.ContainsKey(line.ID), interrupt_last_line_segment.ContainsKey(line.ID),
                             false, dashes_present_dl, dashes_present_lr, dashes_present_ur, dashes_present_ul, chess_board_dash ? drawn_arrow_nodes : null);
                       }

@@ -1,6 +1,6 @@
 // Copies of FTCircuit's nested types that clash with the ones the build uses. Left out of the build
 // (see README); kept here as they stood in the first commit:
-// _c15d_ and _c160_ from FTCircuit.StateAndConstructors.cs (the build uses FTCircuit.ComponentList.cs's, which FTTreeNode calls),
+// AttributeDisplay and SymbolVariant from FTCircuit.StateAndConstructors.cs (the build uses FTCircuit.ComponentList.cs's, which FTTreeNode calls),
 // DefaultView from FTCircuit.HelperTypes.cs (the build uses FTCircuit.StateAndConstructors.cs's, the type of _f2e2c_).
 using System.Collections.Generic;
 using System.Drawing;
@@ -9,7 +9,7 @@ namespace FTLib
 {
 	public partial class FTCircuit
 	{
-		public class _c15d_  // Inter-circuit linkage
+		public class AttributeDisplay  // Inter-circuit linkage
 		{
 			public string _f2048_;                                           // The linked component designation
 			public Rectangle _f2049_ = new Rectangle();       // Rectangle of the linked component at the time it was last seen
@@ -17,7 +17,7 @@ namespace FTLib
 			public FTCircuit _f204b_;                                    // The linked circuit
 			public long _f204c_;
 		}
-		public class _c160_
+		public class SymbolVariant
 		{
 			public bool _f2243_;
 			public bool _f2244_;
@@ -25,7 +25,7 @@ namespace FTLib
 			public bool _f2245_;
 			public bool _f2246_;
 
-			public List<_c15f_> _f2247_ = new List<_c15f_>();
+			public List<CircuitTextComparer> _f2247_ = new List<CircuitTextComparer>();
 		}
         public enum DefaultView { Circuit, Nodes };
 	}

@@ -30,9 +30,9 @@ namespace FTLib
             style = FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default;
             try
             {
-                List<_c15d_> displays = FindCircuitAutoAttributeDisplay(prj);
+                List<AttributeDisplay> displays = FindCircuitAutoAttributeDisplay(prj);
 
-                foreach (_c15d_ item in displays)
+                foreach (AttributeDisplay item in displays)
                 {
                     if (item._f2e_ == FTConst.ObjectID && !item._f2d29_)
                     {
@@ -54,9 +54,9 @@ namespace FTLib
         {
             try
             {
-                List<_c15d_> displays = FindCircuitAutoAttributeDisplay(prj);
+                List<AttributeDisplay> displays = FindCircuitAutoAttributeDisplay(prj);
 
-                foreach (_c15d_ item in displays)
+                foreach (AttributeDisplay item in displays)
                 {
                     if (item._f2e_ == FTConst.ObjectID && !item._f2d29_)
                     {
@@ -125,7 +125,7 @@ namespace FTLib
                 // The terminator group cache is cleared first so each run works from current group
                 // data.
                 FTComponent.TerminatorGroupCache.Clear();
-                List<_c15d_> displays = FindCircuitAutoAttributeDisplay(prj);
+                List<AttributeDisplay> displays = FindCircuitAutoAttributeDisplay(prj);
 
                 if (displays != null && displays.Count > 0)
                 {
@@ -141,7 +141,7 @@ namespace FTLib
                                 v_grp = _f2f2a_(comp, ref_circ);
                             if (v_grp != null && !comp._f38cb_ && v_grp._f34d3_)
                             {
-                                foreach (_c15d_ t in displays)
+                                foreach (AttributeDisplay t in displays)
 
                                 {
                                     if (exclude_attribs != null && exclude_attribs.Contains(t._f2e_))
@@ -215,7 +215,7 @@ namespace FTLib
                             {
                                 if (comp.ObjType == FTObject.ObjectType.Text && comp._f35b6_ && comp._f388d_ > 0)
                                 {
-                                    foreach (_c15d_ t in displays)
+                                    foreach (AttributeDisplay t in displays)
 
                                     {
                                         if (exclude_attribs != null && exclude_attribs.Contains(t._f2e_))
@@ -253,7 +253,7 @@ namespace FTLib
                                 v_grp.DKI._f391c_ = true;
                             if (v_grp != null && v_grp._f34d3_)
                             {
-                                foreach (_c15d_ t in displays)
+                                foreach (AttributeDisplay t in displays)
 
                                 {
                                     if (exclude_attribs != null && exclude_attribs.Contains(t._f2e_))
@@ -314,12 +314,12 @@ namespace FTLib
         }
 
         public void _f2f2b_(List<FTLine> lines, FTProject prj, bool keep_existing_text_pos = true, bool remove_existing_text = false,
-            bool suppress_questionmark = true, HashSet<string> exclude_attribs = null, List<_c15d_> include_attribs = null)
+            bool suppress_questionmark = true, HashSet<string> exclude_attribs = null, List<AttributeDisplay> include_attribs = null)
         {
             try
             {
                 DesignationFormat format = _f2e4b_(prj);
-                List<_c15d_> displays = FindCircuitAutoAttributeDisplay(prj);
+                List<AttributeDisplay> displays = FindCircuitAutoAttributeDisplay(prj);
                 // The caller's list is extended in place with the circuit displays, so
                 // include_attribs grows on every call that passes it.
                 if (include_attribs != null)
@@ -334,7 +334,7 @@ namespace FTLib
                     foreach (FTLine v in lines)
 
                     {
-                        foreach (_c15d_ t in displays)
+                        foreach (AttributeDisplay t in displays)
 
                         {
                             FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle frame_type = t._f2d28_;
@@ -452,7 +452,7 @@ namespace FTLib
             try
             {
                 FTCircuit v_circ = new FTCircuit((FTKB)null);
-                v_circ.DrawingLayers.Layers = (_c15e_[]) DrawingLayers.Layers.Clone();
+                v_circ.DrawingLayers.Layers = (DrawingLayer[]) DrawingLayers.Layers.Clone();
                 // The clone is filtered by the method on the next line, so the layer array is
                 // copied first for the filter to consult.
                 v_circ.Components = Clone(true, false, true);

@@ -447,7 +447,7 @@ namespace FTLib
             }
             catch{}
         }
-        public _c162_ _f2e46_(FTProject prj) // Inherit
+        public LayerSettings _f2e46_(FTProject prj) // Inherit
         {
             // Each // Inherit getter returns the local value unless it is flagged to inherit. It
             // then takes the value from the project tree node for this circuit, and falls back to
@@ -561,7 +561,7 @@ namespace FTLib
                 return SharedResources.UserValue1;
             return frprj._f4226_();
         }
-        public List<FTCircuit._c15d_> FindCircuitAutoAttributeDisplay(FTProject prj) // Inherit
+        public List<FTCircuit.AttributeDisplay> FindCircuitAutoAttributeDisplay(FTProject prj) // Inherit
         {
             if (!this._f2d2f_)
                 return this._f2d2e_;

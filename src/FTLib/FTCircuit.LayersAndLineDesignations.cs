@@ -43,7 +43,7 @@ namespace FTLib
                         cnt.GraphProps.state = FTConnector._c1c1_.State.Normal;
                         if (cnt.line != null)
                         {
-                            cnt.line.GraphProps.state = FTLine._c19d_.State.Normal;
+                            cnt.line.GraphProps.state = FTLine.LineGraphics.State.Normal;
                         }
                     }
                 }

@@ -547,7 +547,7 @@ namespace FTLib
                     return;
 
                 // Clone the circuit current state
-                pending_undo_data = new _c171_(this.Clone(deep_copy, false, true),
+                pending_undo_data = new PendingUndoData(this.Clone(deep_copy, false, true),
                     this._fea7_, this._f2e3b_, this._f2d07_, this._f2d08_);
             }
             catch
@@ -600,14 +600,14 @@ namespace FTLib
                     {
                         // Keep the animated highlight
                         if (keep_animated &&
-                            connector.line.GraphProps._f3460_(FTLine._c19d_._f3455_.AnimatedHighlighted))
+                            connector.line.GraphProps._f3460_(FTLine.LineGraphics._f3455_.AnimatedHighlighted))
                         {
                             // Ensure no conflicting flags
                             connector.line.GraphProps._f3465_();
                             // Lines get the same keep-only-animated treatment as components. A
                             // line shared by two connectors is visited once from each side, which
                             // is harmless.
-                            connector.line.GraphProps._f3462_(FTLine._c19d_._f3455_.AnimatedHighlighted);
+                            connector.line.GraphProps._f3462_(FTLine.LineGraphics._f3455_.AnimatedHighlighted);
                         }
                         else
                         {
@@ -1109,7 +1109,7 @@ namespace FTLib
                     if (connector.line != null)
                     {
                         // Set the connection state
-                        connector.line.GraphProps.state = FTLine._c19d_.State.Normal;
+                        connector.line.GraphProps.state = FTLine.LineGraphics.State.Normal;
                         // The value -1 marks the line as having no pending segment state after the
                         // reset.
                         connector.line.GraphProps._f196c_ = -1;

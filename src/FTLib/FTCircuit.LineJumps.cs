@@ -303,7 +303,7 @@ namespace FTLib
             FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle result = framed ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
             try
             {
-                foreach (FTCircuit._c15d_ ee in ref_circ.FindCircuitAutoAttributeDisplay(prj))
+                foreach (FTCircuit.AttributeDisplay ee in ref_circ.FindCircuitAutoAttributeDisplay(prj))
                 {
                     bool flag = ee._f2e_ == FTConst.ObjectID && !ee._f2d29_;
                     if (flag)

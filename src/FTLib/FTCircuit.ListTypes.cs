@@ -28,7 +28,7 @@ namespace FTLib
 
 		public partial class FTLayers
 		{
-			public _c15e_[] Layers = new _c15e_[256];
+			public DrawingLayer[] Layers = new DrawingLayer[256];
 			/// <summary>
 			/// This defaults to 1 because layer 0 is reserved.
 			/// </summary>
@@ -46,12 +46,12 @@ namespace FTLib
 				// initialize first layer
 				// this layer is used for labels outside a drawing frame
 
-				Layers[0] = new _c15e_();
+				Layers[0] = new DrawingLayer();
 				Layers[0].editable = false;
 				Layers[0].description = "~LabelDrawingFrame";
 
 				for (int i = 1; i < Layers.Length; i++)
-					Layers[i] = new _c15e_();
+					Layers[i] = new DrawingLayer();
 			}
 			/// <summary>
 			/// Each non-null layer is cloned, so editing layers in the clone does not affect this
@@ -63,7 +63,7 @@ namespace FTLib
 
 				if (Layers != null)
 				{
-					clone.Layers = new _c15e_[Layers.Length];
+					clone.Layers = new DrawingLayer[Layers.Length];
 
 					for (int i = 0; i < Layers.Length; i++)
 						if (Layers[i] != null)

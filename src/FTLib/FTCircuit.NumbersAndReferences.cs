@@ -921,7 +921,7 @@ namespace FTLib
 						        // already shows the contact name at a nonzero position, to avoid
 						        // showing it twice.
 						        bool show_contact_name = true;
-						        foreach (_c15d_ pre in FindCircuitAutoAttributeDisplay(prj))
+						        foreach (AttributeDisplay pre in FindCircuitAutoAttributeDisplay(prj))
 						        {
 							        if (pre._f2e_ == FTConst.ObjectID && !pre._f2d29_) //contact name (and NOT calculated)
 							        {

@@ -674,18 +674,18 @@ namespace FTLib
 
         // Liefert den ersten belegten Eintrag des History-Stapels als Datensatz
         //
-        public _c170_ _f2e74_(string description)
+        public HistoryLevel _f2e74_(string description)
         {
             if (History != null)
             {
                 try
                 {
-                    var lt = new List<_c170_>();
+                    var lt = new List<HistoryLevel>();
                     for (int i = 0; i < CurrentLevel; i++)
                     {
                         if (History[i].Components != null)
                         {
-                            var ph = new _c170_(History[i].Components, description, History[i]._f2e67_, i, History[i]._fea7_, History[i]._f2e3b_,
+                            var ph = new HistoryLevel(History[i].Components, description, History[i]._f2e67_, i, History[i]._fea7_, History[i]._f2e3b_,
                                 History[i]._f2e6b_, History[i]._f2da1_);
                             lt.Add(ph);
                             // The loop always stops at the first entry that has components, so the

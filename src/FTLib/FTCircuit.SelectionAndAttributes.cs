@@ -520,8 +520,8 @@ namespace FTLib
                             }
                             if (flag2)
                             {
-                                FTCircuit._c15d_ display = null;
-                                foreach (FTCircuit._c15d_ candidate in this.FindCircuitAutoAttributeDisplay(prj))
+                                FTCircuit.AttributeDisplay display = null;
+                                foreach (FTCircuit.AttributeDisplay candidate in this.FindCircuitAutoAttributeDisplay(prj))
                                 {
                                     // The display settings are only looked up when an old
                                     // attribute exists, so new attributes use the default
@@ -787,10 +787,10 @@ namespace FTLib
                             }
                             if (flag2)
                             {
-                                FTCircuit._c15d_ display = null;
+                                FTCircuit.AttributeDisplay display = null;
                                 if (attribute2 != null)
                                 {
-                                    foreach (FTCircuit._c15d_ candidate in this.FindCircuitAutoAttributeDisplay(prj))
+                                    foreach (FTCircuit.AttributeDisplay candidate in this.FindCircuitAutoAttributeDisplay(prj))
                                     {
                                         // Here the display entry must have the flag unset, the
                                         // opposite of the test in ApplyUserAttributes, so the two

@@ -231,7 +231,7 @@ namespace FTLib
 						foreach (FTConnector conn in comp.GetAllConnectors(conns)) {
 							if (conn.GraphProps._f3460_(FTConnector._c1c1_._f3455_.AnimatedHighlighted)) {
 								return true;
-							} else if (conn.line != null && conn.line.GraphProps._f3460_(FTLine._c19d_._f3455_.AnimatedHighlighted)) {
+							} else if (conn.line != null && conn.line.GraphProps._f3460_(FTLine.LineGraphics._f3455_.AnimatedHighlighted)) {
 								return true;
 							}
 						}
@@ -377,7 +377,7 @@ namespace FTLib
 		/// </summary>
 		private void _f2e9f_() {
 			// Layer 0
-			DrawingLayers.Layers[0] = new _c15e_();
+			DrawingLayers.Layers[0] = new DrawingLayer();
 
 			DrawingLayers.Layers[0].editable = false;
 			DrawingLayers.Layers[0].description = "~LabelDrawingFrame";
@@ -451,25 +451,25 @@ namespace FTLib
 
 		public string template = "";
 
-		public List<_c15d_> _f2d2e_ = new List<_c15d_>();
+		public List<AttributeDisplay> _f2d2e_ = new List<AttributeDisplay>();
 		public bool _f2d2f_ = true;
 
-		public List<_c160_> _f2d9e_ = null;
+		public List<SymbolVariant> _f2d9e_ = null;
 		
-		public partial class _c162_  // Circuit drawing layers
+		public partial class LayerSettings  // Circuit drawing layers
 		{
-			public _c15e_[] Layers;
+			public DrawingLayer[] Layers;
 			
-			public _c162_(int layerCount = _f2d9f_) {
-				Layers = new _c15e_[layerCount];
+			public LayerSettings(int layerCount = _f2d9f_) {
+				Layers = new DrawingLayer[layerCount];
 			}
 			
-			public _c162_(_c15e_[] layers) {
+			public LayerSettings(DrawingLayer[] layers) {
 				Layers = layers;
 			}
 		}
 
-		public _c162_ DrawingLayers = new _c162_();
+		public LayerSettings DrawingLayers = new LayerSettings();
 		
 		public partial class _c163_
 		{
@@ -556,7 +556,7 @@ namespace FTLib
 		public FTKB _f12fb_ = null;
 		private bool _f2e95_ = false;
 		public bool _f1ade_ = false;
-		private _c171_ pending_undo_data = null;
+		private PendingUndoData pending_undo_data = null;
 		private Dictionary<string, FTLine> DeletedLines = new Dictionary<string, FTLine>();
 
 		public FTCircuit(string ct_file_name, FTKB Kb) {
@@ -1021,7 +1021,7 @@ namespace FTLib
 						foreach (FTConnector conn in comp.GetAllConnectors(conns)) {
 							if (conn.line != null) {
 								conn.line.GraphProps.layer = 0;
-								conn.line.GraphProps.state = FTLine._c19d_.State.Normal;
+								conn.line.GraphProps.state = FTLine.LineGraphics.State.Normal;
 							}
 						}
 						Components.Add(comp);

@@ -38,7 +38,7 @@ namespace FTLib
 		/// <summary>
 		/// The circuit state saved by _f2f05_ before a change; RecordUndoState turns it into a level.
 		/// </summary>
-		private class _c171_
+		private class PendingUndoData
 		{
 			public _c15b_<FTComponent> _f2f04_;
 			public double _fea7_;
@@ -46,7 +46,7 @@ namespace FTLib
 			public bool _f2e6b_;
 			public bool _f2da1_;
 
-			public _c171_(_c15b_<FTComponent> components, double scale, string description, bool read_only, bool layers) {
+			public PendingUndoData(_c15b_<FTComponent> components, double scale, string description, bool read_only, bool layers) {
 				_f2f04_ = components;
 				_fea7_ = scale;
 				_f2e3b_ = description;
@@ -58,7 +58,7 @@ namespace FTLib
 		/// <summary>
 		/// A history level handed out as a record by _f2e74_.
 		/// </summary>
-		public class _c170_
+		public class HistoryLevel
 		{
 			public _c15b_<FTComponent> Components;
 			public string description;
@@ -69,7 +69,7 @@ namespace FTLib
 			public bool _f2e6b_;
 			public bool _f2da1_;
 
-			public _c170_(_c15b_<FTComponent> components, string description, FTProject project, int level, double scale, string _f2e3b_, bool _f2e6b_, bool _f2da1_) {
+			public HistoryLevel(_c15b_<FTComponent> components, string description, FTProject project, int level, double scale, string _f2e3b_, bool _f2e6b_, bool _f2da1_) {
 				Components = components;
 				this.description = description;
 				_f2e67_ = project;
@@ -93,17 +93,17 @@ namespace FTLib
 			public bool _renderOnlyBottom;
 		}
 
-		public partial class _c162_
+		public partial class LayerSettings
 		{
 			public int _f2da0_ = 1;         // layer of new objects
 			public bool _f2da1_ = true;     // new objects take the layer of their source object
 			public bool _f1ae6_ = false;
 			public bool _f2da2_ = true;     // settings inherited from the parent node
 
-			public _c162_ Clone() {
-				_c162_ clone = (_c162_)MemberwiseClone();
+			public LayerSettings Clone() {
+				LayerSettings clone = (LayerSettings)MemberwiseClone();
 				if (Layers != null) {
-					clone.Layers = new _c15e_[Layers.Length];
+					clone.Layers = new DrawingLayer[Layers.Length];
 					for (int i = 0; i < Layers.Length; i++)
 						clone.Layers[i] = Layers[i] != null ? Layers[i].Clone() : null;
 				}
@@ -271,7 +271,7 @@ namespace FTLib
 		/// The data of a state-diagram object (ObjectType._e163_, ComponentGraphics.circuit_item): value range, colours and
 		/// the traced components with their entries. Defaults are those the reader (XMLInOut.ComponentReader) uses for missing attributes.
 		/// </summary>
-		public class _c169_
+		public class StateDiagram
 		{
 			public System.Drawing.Color color = System.Drawing.Color.Blue;
 			public System.Drawing.Color _f2dd5_ = System.Drawing.Color.Transparent;   // fill
@@ -286,16 +286,16 @@ namespace FTLib
 			public bool _f13d4_ = true;
 			public bool _f2ddf_ = true;
 			public string _f2dd9_ = null;                                                // file
-			public List<_c16a_> components = new List<_c16a_>();
+			public List<TracedComponent> components = new List<TracedComponent>();
 			public int _f2de2_ = 0;
 
-			public class _c16a_
+			public class TracedComponent
 			{
 				public string _f103f_;
 				public long _f23d_;                 // id of the traced object
-				public List<_c16b_> entries = new List<_c16b_>();
+				public List<TraceEntry> entries = new List<TraceEntry>();
 
-				public class _c16b_
+				public class TraceEntry
 				{
 					public string _f529_;           // name
 					public System.Drawing.Color color = System.Drawing.Color.Black;
@@ -308,17 +308,17 @@ namespace FTLib
 			/// <summary>
 			/// A copy whose component and entry lists are its own, so editing the copy leaves the original as it is.
 			/// </summary>
-			public _c169_ Clone(bool copy_primitives) {
-				_c169_ clone = (_c169_)MemberwiseClone();
+			public StateDiagram Clone(bool copy_primitives) {
+				StateDiagram clone = (StateDiagram)MemberwiseClone();
 				if (components != null) {
-					clone.components = new List<_c16a_>(components.Count);
-					foreach (_c16a_ item in components) {
+					clone.components = new List<TracedComponent>(components.Count);
+					foreach (TracedComponent item in components) {
 						if (item == null) { clone.components.Add(null); continue; }
-						_c16a_ item_copy = new _c16a_ { _f103f_ = item._f103f_, _f23d_ = item._f23d_, entries = null };
+						TracedComponent item_copy = new TracedComponent { _f103f_ = item._f103f_, _f23d_ = item._f23d_, entries = null };
 						if (item.entries != null) {
-							item_copy.entries = new List<_c16a_._c16b_>(item.entries.Count);
-							foreach (_c16a_._c16b_ entry in item.entries)
-								item_copy.entries.Add(entry != null ? new _c16a_._c16b_ { _f529_ = entry._f529_, color = entry.color, active = entry.active, thickness = entry.thickness, style = entry.style } : null);
+							item_copy.entries = new List<TracedComponent.TraceEntry>(item.entries.Count);
+							foreach (TracedComponent.TraceEntry entry in item.entries)
+								item_copy.entries.Add(entry != null ? new TracedComponent.TraceEntry { _f529_ = entry._f529_, color = entry.color, active = entry.active, thickness = entry.thickness, style = entry.style } : null);
 						}
 						clone.components.Add(item_copy);
 					}

@@ -134,10 +134,10 @@ namespace FTLib
 
               if ( conn1.line != null )
               {
-                if ( conn1.line.GraphProps._f3460_( FTLine._c19d_._f3455_.AnimatedHighlighted ) )
+                if ( conn1.line.GraphProps._f3460_( FTLine.LineGraphics._f3455_.AnimatedHighlighted ) )
                 {
                   conn1.line.GraphProps._f3465_();
-                  conn1.line.GraphProps._f3462_( FTLine._c19d_._f3455_.AnimatedHighlighted );
+                  conn1.line.GraphProps._f3462_( FTLine.LineGraphics._f3455_.AnimatedHighlighted );
                 }
                 else
                 {

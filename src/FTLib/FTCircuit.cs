@@ -452,7 +452,7 @@ namespace FTLib {
         /// </summary>
         public bool _f2d3d_(FTComponent comp, FTProject prj) {
             try {
-                foreach (FTCircuit._c15d_ display in this.FindCircuitAutoAttributeDisplay(prj)) {
+                foreach (FTCircuit.AttributeDisplay display in this.FindCircuitAutoAttributeDisplay(prj)) {
                     bool flag = display._f2e_ == FTConst.ObjectID && !display._f2d29_;
                     if (flag) {
                         // An existing text is removed and recreated for anything that is not a
@@ -792,7 +792,7 @@ namespace FTLib {
                             }
                             array[0] = ftline3.designation + "." + name;
                             num = ftline3.GraphProps.layer;
-                            bool flag37 = ftline3.GraphProps.state == FTLine._c19d_.State.Selected;
+                            bool flag37 = ftline3.GraphProps.state == FTLine.LineGraphics.State.Selected;
                             if (flag37)
                             {
                                 state = FTComponent.ComponentGraphics._f3548_.Selected;

@@ -55,9 +55,9 @@ namespace FTLib
                 {
                     // If the display columns cannot be read, the second designation label stays
                     // enabled by default.
-                    List<_c15d_> cols = FindCircuitAutoAttributeDisplay(prj);
+                    List<AttributeDisplay> cols = FindCircuitAutoAttributeDisplay(prj);
                     if (cols != null)
-                        foreach (_c15d_ col in cols)
+                        foreach (AttributeDisplay col in cols)
                             if (col._f2e_ == FTConst.ObjectID && !col._f2d29_)
                                 second_auto_designation_atr = false;
                 }

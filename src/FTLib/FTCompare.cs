@@ -289,7 +289,7 @@ namespace FTLib
         /// <param name="layer1"></param>
         /// <param name="layer2"></param>
         /// <returns></returns>
-        public static bool LayerEqual(FTCircuit._c15e_ layer1, FTCircuit._c15e_ layer2)
+        public static bool LayerEqual(FTCircuit.DrawingLayer layer1, FTCircuit.DrawingLayer layer2)
         {
             // The same reference, including both null, counts as equal before any field is read.
             if ((object)layer1 == (object)layer2)
@@ -331,7 +331,7 @@ namespace FTLib
         /// <param name="compare_inherit"></param>
         /// <param name="compare_default_layer"></param>
         /// <returns></returns>
-        public static bool LayerSettingsEqual(FTCircuit._c162_ tab1, FTCircuit._c162_ tab2, bool compare_inherit, bool compare_default_layer)
+        public static bool LayerSettingsEqual(FTCircuit.LayerSettings tab1, FTCircuit.LayerSettings tab2, bool compare_inherit, bool compare_default_layer)
         {
             if ((object)tab1 == (object)tab2)
                 return true;
@@ -359,8 +359,8 @@ namespace FTLib
                     // count as different.
                     for (int i = 0; i < tab1.Layers.Length;i++)
                     {
-                        FTCircuit._c15e_ l1 = tab1.Layers[i];
-                        FTCircuit._c15e_ l2 = tab2.Layers[i];
+                        FTCircuit.DrawingLayer l1 = tab1.Layers[i];
+                        FTCircuit.DrawingLayer l2 = tab2.Layers[i];
                         if (!LayerEqual(l1, l2))
                             return false;
                     }

@@ -107,7 +107,7 @@ namespace FTLib
         /// Reports true when at least one leaf member lies on an editable layer, or when this
         /// object is not a group. A layer index outside 0 to 255 counts as not editable.
         /// </summary>
-        public bool _f38b2_(FTCircuit._c15e_[] layers)
+        public bool _f38b2_(FTCircuit.DrawingLayer[] layers)
         {
             if (_f388a_ != null && _f388a_.Count > 0 && !_f38a6_)
             {

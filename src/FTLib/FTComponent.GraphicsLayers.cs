@@ -42,7 +42,7 @@ namespace FTLib
 
             #endregion Product label properties
 
-            public FTCircuit._c169_ circuit_item = null;
+            public FTCircuit.StateDiagram circuit_item = null;
 
 
             public System.Collections.Generic.List<string> tags = null;

@@ -672,7 +672,7 @@ namespace FTLib
 
                 if (object.ReferenceEquals(insert_comp, this))
                 {
-                    foreach (FTCircuit._c15d_ auto_attr in circ.FindCircuitAutoAttributeDisplay(prj))
+                    foreach (FTCircuit.AttributeDisplay auto_attr in circ.FindCircuitAutoAttributeDisplay(prj))
                     {
                         // Only the first matching attribute entry is used; the method returns at
                         // once.

@@ -133,11 +133,11 @@ namespace FTLib
             // a successful result with no circuits and an empty message.
             return (null, null);
         }
-        public async Task _6aa1_(FTIdent.IMX._c320_ cs, FTCircuit._c15b_<FTComponent> _fd40_, int layer, FTComponent comp, string _f1e16_, string lang, List<FTCircuit._c15d_> desc = null)
+        public async Task _6aa1_(FTIdent.IMX._c320_ cs, FTCircuit._c15b_<FTComponent> _fd40_, int layer, FTComponent comp, string _f1e16_, string lang, List<FTCircuit.AttributeDisplay> desc = null)
         {
             try
             {
-                Dictionary<string, FTCircuit._c15d_> shown = new Dictionary<string, FTCircuit._c15d_>();
+                Dictionary<string, FTCircuit.AttributeDisplay> shown = new Dictionary<string, FTCircuit.AttributeDisplay>();
                 if (desc != null)
                     foreach (var d in desc)
                         if (d.show && !d._f2d29_)

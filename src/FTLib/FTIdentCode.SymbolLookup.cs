@@ -604,13 +604,13 @@ namespace FTLib
                 {
                     FTCircuit mappedCircuit = new FTCircuit((FTKB)null, circuit.Clone(true, true, true));
                     Dictionary<string, Dictionary<string, string>> labelMapping = null;
-                    FTCircuit._c160_ mappingSet = circuit._f2d9e_[0];
+                    FTCircuit.SymbolVariant mappingSet = circuit._f2d9e_[0];
                     if (mappingSet != null && mappingSet._f2d9d_ != null)
                     {
                         // Add throws on a duplicate layer name; the catch below then falls back to
                         // returning the unmapped circuit.
                         labelMapping = new Dictionary<string, Dictionary<string, string>>(mappingSet._f2d9d_.Length);
-                        foreach (FTCircuit._c160_._c161_ mapping in mappingSet._f2d9d_)
+                        foreach (FTCircuit.SymbolVariant.LayerPlacement mapping in mappingSet._f2d9d_)
                         {
                             labelMapping.Add(mapping._f2d9c_, mapping.TextMapping);
                         }

@@ -37,7 +37,7 @@ namespace FTLib
         /// </summary>
         public FTComponent bridge = null;
 
-        public partial class _c19d_
+        public partial class LineGraphics
         {
             public bool closed = false;               // the point list is a closed polygon (CheckWarnings checks last to first)
             public bool show_flow_direction = false;  // "flow-direction" attribute

@@ -791,7 +791,7 @@ namespace FTLib
         /// Cable end data. Reversing swaps which stored end is reported as first and which as
         /// second, without moving any data.
         /// </summary>
-        public class _c19b_ //cableline props
+        public class CableLineProps //cableline props
         {
             /// <summary>
             /// Reverse this cableline
@@ -810,9 +810,9 @@ namespace FTLib
             /// Copies this object recursively using the shallow copy method
             /// </summary>
             /// <returns>New object copy</returns>
-            public _c19b_ Clone()
+            public CableLineProps Clone()
             {
-                _c19b_ ret = (_c19b_)MemberwiseClone();
+                CableLineProps ret = (CableLineProps)MemberwiseClone();
                 ret.first_end = first_end.Clone();
                 ret.second_end = second_end.Clone();
                 return (ret);
@@ -833,15 +833,15 @@ namespace FTLib
 
             public int position;
 
-            public class _c19c_
+            public class CableLineEnd
             {
                 /// <summary>
                 /// Copies this object recursively using the shallow copy method
                 /// </summary>
                 /// <returns>New object copy</returns>
-                public _c19c_ Clone()
+                public CableLineEnd Clone()
                 {
-                    _c19c_ ret = (_c19c_)MemberwiseClone();
+                    CableLineEnd ret = (CableLineEnd)MemberwiseClone();
                     if (_f342e_ != null)
                     {
                         ret._f342e_ = (long[])_f342e_.Clone();
@@ -857,17 +857,17 @@ namespace FTLib
                 public long[] _f342e_;
             }
 
-            private _c19c_ first_end = new _c19c_();
-            private _c19c_ second_end = new _c19c_();
+            private CableLineEnd first_end = new CableLineEnd();
+            private CableLineEnd second_end = new CableLineEnd();
 
-            public _c19c_ _f3431_
+            public CableLineEnd _f3431_
             {
                 get
                 {
                     return (reversed ? second_end : first_end);
                 }
             }
-            public _c19c_ _f3432_
+            public CableLineEnd _f3432_
             {
                 get
                 {
@@ -877,9 +877,9 @@ namespace FTLib
 
         }
 
-        public _c19b_ Wire = new _c19b_();
+        public CableLineProps Wire = new CableLineProps();
 
-        public partial class _c19d_
+        public partial class LineGraphics
         {
             public enum State
             {
@@ -921,9 +921,9 @@ namespace FTLib
             /// Copies this object recursively using the shallow copy method
             /// </summary>
             /// <returns>New object copy</returns>
-            public _c19d_ Clone()
+            public LineGraphics Clone()
             {
-                _c19d_ ret = (_c19d_)MemberwiseClone();
+                LineGraphics ret = (LineGraphics)MemberwiseClone();
                 if (point != null)
                 {
                     ret.point = new List<PointD>(point);
@@ -1036,7 +1036,7 @@ namespace FTLib
             public int _f345e_ = 0;
         }
 
-        public _c19d_ GraphProps = new _c19d_();
+        public LineGraphics GraphProps = new LineGraphics();
 
         public bool _f1247_ = false;
 
@@ -1081,13 +1081,13 @@ namespace FTLib
         /// </summary>
         public FTComponent _f3423_ = null;
 
-        public class _c19f_ : IComparer<Point>
+        public class PointDirectionComparer : IComparer<Point>
         {
             /// <summary>
             /// Sign factors that make Compare order points along the direction from start to end,
             /// one factor per axis.
             /// </summary>
-            public _c19f_(PointF start, PointF end)
+            public PointDirectionComparer(PointF start, PointF end)
             {                
                 x_dir = ((start.X < end.X) ? 1 : -1);
                 y_dir = ((start.Y < end.Y) ? 1 : -1);
@@ -1261,9 +1261,9 @@ namespace FTLib
         /// Retrieves a list of currently shown named or identified values
         /// </summary>
         /// <returns>List of name-value pairs; can never be null</returns>
-        public List<FTCircuit._c15d_> GetShownAttributes()
+        public List<FTCircuit.AttributeDisplay> GetShownAttributes()
         {
-            List<FTCircuit._c15d_> ret = new List<FTCircuit._c15d_>();
+            List<FTCircuit.AttributeDisplay> ret = new List<FTCircuit.AttributeDisplay>();
             try
             {
                 foreach (FTComponent.ComponentAttribute ca in _f344f_)
@@ -1305,14 +1305,14 @@ namespace FTLib
                         {
                             pos = DesignationPos.N;
                         }
-                        FTCircuit._c15d_ curr = null;
+                        FTCircuit.AttributeDisplay curr = null;
                         if (ca.id != null)
                         {
-                            curr = new FTCircuit._c15d_(true, ca.id, false, ca._f3883_.GraphProps.text_box.FrameStyle, pos);
+                            curr = new FTCircuit.AttributeDisplay(true, ca.id, false, ca._f3883_.GraphProps.text_box.FrameStyle, pos);
                         }
                         else if (ca.name != null)
                         {
-                            curr = new FTCircuit._c15d_(true, ca.name, true, ca._f3883_.GraphProps.text_box.FrameStyle, pos);
+                            curr = new FTCircuit.AttributeDisplay(true, ca.name, true, ca._f3883_.GraphProps.text_box.FrameStyle, pos);
                         }
 
 
@@ -1649,10 +1649,10 @@ namespace FTLib
             return (null);
         }
 
-        public void _f346e_(FTLine._c19d_.State new_state)
+        public void _f346e_(FTLine.LineGraphics.State new_state)
         {
             this.GraphProps.state = new_state;            
-            FTComponent.ComponentGraphics._f3548_ comp_state = new_state == FTLine._c19d_.State.Selected ?
+            FTComponent.ComponentGraphics._f3548_ comp_state = new_state == FTLine.LineGraphics.State.Selected ?
                 FTComponent.ComponentGraphics._f3548_.Selected : FTComponent.ComponentGraphics._f3548_.Normal;
             if (_f3423_ != null)
             {
@@ -1787,7 +1787,7 @@ namespace FTLib
 
         public void SelectObject()
         {
-            GraphProps.state = FTLine._c19d_.State.Selected;            
+            GraphProps.state = FTLine.LineGraphics.State.Selected;            
         }
 
         //IEnumerable interface

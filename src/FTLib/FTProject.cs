@@ -40,7 +40,7 @@ namespace FTLib
         public bool _f2db8_ = false;
         public bool _f1de1_ = true;
         public bool _f4256_ = false;
-        public List<FTCircuit._c15c_> print_collection = null;
+        public List<FTCircuit.PrintEntry> print_collection = null;
         public bool _fc69_ = false;
         public Dictionary<long, List<FTCircuit>> _f2047_ = null;
         public bool _f4257_ = false;
@@ -1884,7 +1884,7 @@ namespace FTLib
                                 // Defaults to NW unless the page's auto display for the position
                                 // attribute has its own position.
                                 var pos = DesignationPos.NW;
-                                List<FTCircuit._c15d_> auto_displays = circ.FindCircuitAutoAttributeDisplay(this);
+                                List<FTCircuit.AttributeDisplay> auto_displays = circ.FindCircuitAutoAttributeDisplay(this);
                                 if (auto_displays != null && this._f4260_ != null && !string.IsNullOrEmpty(this._f4260_.PosNoAttributeName)){
                                     foreach (var display in auto_displays){
                                         if (display._f2e_ == this._f4260_.PosNoAttributeName){

@@ -46,7 +46,7 @@ namespace FTLib
 		/// </summary>
 		public Rectangle draw_rect;
 
-		public FTCircuit._c162_ DrawingLayers = new FTCircuit._c162_();
+		public FTCircuit.LayerSettings DrawingLayers = new FTCircuit.LayerSettings();
 
 		public bool visible { get; set; } = true;
 
@@ -180,7 +180,7 @@ namespace FTLib
 			// parent to inherit from and the lookups below would otherwise fall through to shared
 			// defaults.
 			ID = SharedResources.NextObjectId; this.Parent = parent;
-			if ( parent == null ) { DrawingLayers._f2da2_ = false; _f2e3a_ = false; _f2d2f_ = false; _f2d25_ = false; _f2d2e_ = FTCircuit._c15d_._f2d2a_(); }
+			if ( parent == null ) { DrawingLayers._f2da2_ = false; _f2e3a_ = false; _f2d2f_ = false; _f2d25_ = false; _f2d2e_ = FTCircuit.AttributeDisplay._f2d2a_(); }
 			// 25.4 / 25.0 gives a factor of 1.016 when the inch unit is chosen.
 			if ( SharedResources.OptionFlag19 ) { _f2e3d_ = FTUnitLength.Unit_in; _fea7_ = 25.4 / 25.0; }
 			// The counter keeps a reference to this node and re-enumerates the whole subtree on
@@ -409,7 +409,7 @@ namespace FTLib
 				// With no list, or when every entry has its flag set, the result is true; one
 				// cleared flag makes it false.
 				if ( _f2d2e_ == null ) return true;
-				foreach ( FTCircuit._c15d_ comp in _f2d2e_ ) { if ( comp._f2d2c_ == false ) return false; }
+				foreach ( FTCircuit.AttributeDisplay comp in _f2d2e_ ) { if ( comp._f2d2c_ == false ) return false; }
 				return true;
 			}
 		}
@@ -472,15 +472,15 @@ namespace FTLib
 		/// that entry is removed so the name stays unique. When old_name is not found, nothing
 		/// changes, and any duplicate stays in the list.
 		/// </summary>
-		static void _f420d_(string old_attrib_name, string new_attrib_name, List<FTCircuit._c15d_> auto_attribs)
+		static void _f420d_(string old_attrib_name, string new_attrib_name, List<FTCircuit.AttributeDisplay> auto_attribs)
 		{
 			try
 			{
 				if ( auto_attribs != null )
 				{
-					FTCircuit._c15d_ duplicate = null;
-					foreach ( FTCircuit._c15d_ comp in auto_attribs ) { if ( comp._f2e_ == new_attrib_name ) { duplicate = comp; break; } }
-					foreach ( FTCircuit._c15d_ comp in auto_attribs )
+					FTCircuit.AttributeDisplay duplicate = null;
+					foreach ( FTCircuit.AttributeDisplay comp in auto_attribs ) { if ( comp._f2e_ == new_attrib_name ) { duplicate = comp; break; } }
+					foreach ( FTCircuit.AttributeDisplay comp in auto_attribs )
 					{
 						if ( comp._f2e_ == old_attrib_name )
 						{
@@ -1078,7 +1078,7 @@ namespace FTLib
 
 		#region Merkmalleisten und Formulare
 
-		public FTCircuit._c162_ _f421f_
+		public FTCircuit.LayerSettings _f421f_
 		{
 			get
 			{
@@ -1200,9 +1200,9 @@ namespace FTLib
 
 
 
-		public List<FTCircuit._c15d_> _f2d2e_ = new List<FTCircuit._c15d_>();
+		public List<FTCircuit.AttributeDisplay> _f2d2e_ = new List<FTCircuit.AttributeDisplay>();
 		public bool _f2d2f_ = true;
-		public List<FTCircuit._c15d_> FindNodeAutoAttributeDisplay() { if ( _f2d2f_ == false ) return _f2d2e_; if ( Parent != null ) return Parent.FindNodeAutoAttributeDisplay(); return _f2d2e_; }
+		public List<FTCircuit.AttributeDisplay> FindNodeAutoAttributeDisplay() { if ( _f2d2f_ == false ) return _f2d2e_; if ( Parent != null ) return Parent.FindNodeAutoAttributeDisplay(); return _f2d2e_; }
 
 		#endregion
 

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 
 using FTLib;
 using static FTLib.FTCircuit;
-using LineTypeEntry = FTLib.FTCircuit._c15e_;
+using LineTypeEntry = FTLib.FTCircuit.DrawingLayer;
 
 
 namespace FTLib

@@ -205,7 +205,7 @@ namespace FTLib
 
 							if (term_circ._f2d9e_ != null)
 							{
-								foreach (FTCircuit._c160_ variant in term_circ._f2d9e_)
+								foreach (FTCircuit.SymbolVariant variant in term_circ._f2d9e_)
 								{
 									try
 									{
@@ -214,7 +214,7 @@ namespace FTLib
 
 										var layers = new List<FTComponent.ComponentGraphics._c1a8_>();
 
-										foreach (FTCircuit._c160_._c161_ item in variant._f2d9d_)
+										foreach (FTCircuit.SymbolVariant.LayerPlacement item in variant._f2d9d_)
 										{
 											// Layers that are not found are skipped, so a variant
 											// may end up with fewer layers or none.
@@ -497,7 +497,7 @@ namespace FTLib
 		public static bool FullTableOutput = FTConst.UseComponent;
 		public static bool ExtendedTableOutput = FTConst.UseConnection;
 
-		public static FTCircuit._c162_ CircuitSettings = new FTCircuit._c162_();
+		public static FTCircuit.LayerSettings CircuitSettings = new FTCircuit.LayerSettings();
 		public static bool OptionFlag16 = false;
 
 		public static string StandardLanguage = "ENUS";

@@ -135,11 +135,11 @@ namespace FTLib
         /// each, as XMLReadAutoAttribDisplay reads them: a component attribute by its plc-mapping
         /// ident, a user attribute by name.
         /// </summary>
-        private void _f4939_(List<FTCircuit._c15d_> attrs)
+        private void _f4939_(List<FTCircuit.AttributeDisplay> attrs)
         {
             if (attrs == null)
                 return;
-            foreach (FTCircuit._c15d_ attr in attrs)
+            foreach (FTCircuit.AttributeDisplay attr in attrs)
             {
                 WriteStartElem(_f45de_);
                 if (attr._f2d29_)
@@ -228,9 +228,9 @@ namespace FTLib
         /// _f45d2_) with one _f45db_ element per entry (ident, color, visible = active, pen width,
         /// style; the defaults are the ones the writer leaves out).
         /// </summary>
-        private void _f4807_(FTCircuit._c169_ diagram)
+        private void _f4807_(FTCircuit.StateDiagram diagram)
         {
-            FTCircuit._c169_._c16a_ traced = null;
+            FTCircuit.StateDiagram.TracedComponent traced = null;
             int depth = 0;
             while (input.Read())
             {
@@ -239,7 +239,7 @@ namespace FTLib
                     bool empty = input.IsEmptyElement;
                     if (depth == 0 && input.Name == _f4570_)
                     {
-                        traced = new FTCircuit._c169_._c16a_();
+                        traced = new FTCircuit.StateDiagram.TracedComponent();
                         traced._f103f_ = ReadString(_f45e0_, null);
                         traced._f23d_ = ObjectIdFromRef(ReadString(_f45d2_, ""));
                         diagram.components.Add(traced);
@@ -248,7 +248,7 @@ namespace FTLib
                     }
                     else if (depth == 1 && input.Name == _f45db_ && traced != null)
                     {
-                        FTCircuit._c169_._c16a_._c16b_ entry = new FTCircuit._c169_._c16a_._c16b_();
+                        FTCircuit.StateDiagram.TracedComponent.TraceEntry entry = new FTCircuit.StateDiagram.TracedComponent.TraceEntry();
                         entry._f529_ = ReadString(_f45cf_, null);
                         entry.color = ReadColorAttribute(_f4548_, entry.color);
                         entry.active = ReadBoolAttribute(_f462f_, entry.active);

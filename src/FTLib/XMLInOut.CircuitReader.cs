@@ -57,7 +57,7 @@ namespace FTLib
             // has been read, because a reference can point forward in the file.
             List<FTComponent.ComponentGraphics> sym_list = new List<FTComponent.ComponentGraphics>();
             FTCircuit._c15b_<FTComponent> components = new FTCircuit._c15b_<FTComponent>();
-            List<FTCircuit._c15d_> display_settings_list = new List<FTCircuit._c15d_>();
+            List<FTCircuit.AttributeDisplay> display_settings_list = new List<FTCircuit.AttributeDisplay>();
             List<FTComponent.ComponentAttribute> user_attributes = new List<FTComponent.ComponentAttribute>();
             List<FTCircuit.SymbolDefinition> symbol_definitions = new List<FTCircuit.SymbolDefinition>();
 
@@ -132,7 +132,7 @@ namespace FTLib
             string circuit_type = "";
             string circuit_subtype = "";
             long next_id = 0;
-            FTCircuit._c162_ drawing_layers = new FTCircuit._c162_();
+            FTCircuit.LayerSettings drawing_layers = new FTCircuit.LayerSettings();
             bool is_circuit_file = false;
             LayoutData parts_list = new LayoutData();
             List<FTConnector> connectors = new List<FTConnector>();
@@ -1173,7 +1173,7 @@ namespace FTLib
 
 																		if (ReadBoolAttribute(_f4630_, false))
 																		{
-																			line.GraphProps.state = FTLine._c19d_.State.Selected;
+																			line.GraphProps.state = FTLine.LineGraphics.State.Selected;
 																			int selected_point = ReadIntegerAttribute(_f4631_, -1);
 																			// The selected point is kept only if it is inside
 																			// the line's point list.

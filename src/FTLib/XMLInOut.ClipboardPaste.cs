@@ -600,7 +600,7 @@ public partial class XMLInOut
 						WriteLineEndCap (_f4551_, line.GraphProps._f345a_);
 					if (line.GraphProps._f345b_ != LineEndCap.CAP_NONE)
 						WriteLineEndCap (_f4552_, line.GraphProps._f345b_);
-					if (save_selection_flag && line.GraphProps.state == FTLine._c19d_.State.Selected) {
+					if (save_selection_flag && line.GraphProps.state == FTLine.LineGraphics.State.Selected) {
 						XMLWriteAttribute (_f4630_, true);
 						// The selected point index is written only when it points at an existing
 						// point.

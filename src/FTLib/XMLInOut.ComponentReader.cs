@@ -772,7 +772,7 @@ namespace FTLib
                             }
                             else if (input.Name == _f4656_ && !is_old_drawing)
                             {//linestyle
-                                _f48f4_.GraphProps.circuit_item = new FTCircuit._c169_();
+                                _f48f4_.GraphProps.circuit_item = new FTCircuit.StateDiagram();
                                 if (input.HasAttributes)
                                 {
                                     _f48f4_.GraphProps.circuit_item.color = ReadColorAttribute(_f4548_, Color.Blue);

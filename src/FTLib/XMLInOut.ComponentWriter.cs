@@ -599,14 +599,14 @@ namespace FTLib
                     if (!string.IsNullOrEmpty(component.GraphProps.circuit_item._f2dd9_)) this.WriteStringAttribute(_f4614_, component.GraphProps.circuit_item._f2dd9_);
                     if(component.GraphProps.circuit_item.components != null && component.GraphProps.circuit_item.components.Count > 0)
                     {
-                        foreach(FTCircuit._c169_._c16a_ i in component.GraphProps.circuit_item.components)
+                        foreach(FTCircuit.StateDiagram.TracedComponent i in component.GraphProps.circuit_item.components)
                         {
                             this.WriteStartElem(_f4570_);
                             this.WriteStringAttribute(_f45e0_, i._f103f_);
                             this.WriteStringAttribute(_f45d2_, "O" + i._f23d_.ToString());
                             if (i.entries != null)
                             {
-                                foreach(FTCircuit._c169_._c16a_._c16b_ c in i.entries)
+                                foreach(FTCircuit.StateDiagram.TracedComponent.TraceEntry c in i.entries)
                                 {
                                     // Entries that are null or have no name are skipped. The
                                     // defaults left out here are black, active, default thickness

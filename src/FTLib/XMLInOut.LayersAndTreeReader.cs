@@ -17,10 +17,10 @@ namespace FTLib
 	/// </summary>
 	public partial class XMLInOut
 	{
-		private FTCircuit._c162_ Parse_Drawing_Layers()
+		private FTCircuit.LayerSettings Parse_Drawing_Layers()
 		{
-            FTCircuit._c162_
-                lyrscheme = new FTCircuit._c162_();
+            FTCircuit.LayerSettings
+                lyrscheme = new FTCircuit.LayerSettings();
 
             bool fix_layer_select = !string.IsNullOrWhiteSpace(file_version) && FTCompare.CompareVersions( file_version, "6.0.0.0" ) < 1;
             if ( fix_layer_select )
@@ -56,8 +56,8 @@ namespace FTLib
 										// the empty catch, so that layer is dropped.
 										if(num >= 0 && num < lyrscheme.Layers.Length)
 										{
-											FTCircuit._c15e_ 
-												layer_entry = new FTCircuit._c15e_();
+											FTCircuit.DrawingLayer 
+												layer_entry = new FTCircuit.DrawingLayer();
 											lyrscheme.Layers[num] = layer_entry;
 
 											layer_entry.description = ReadString(_f45ee_, null);
@@ -400,9 +400,9 @@ namespace FTLib
 
 		// -----------------------------------------------------------
 
-		private List<FTCircuit._c15d_> XMLReadAutoAttribDisplay()
+		private List<FTCircuit.AttributeDisplay> XMLReadAutoAttribDisplay()
 		{
-			List<FTCircuit._c15d_> attrs = new List<FTCircuit._c15d_>();
+			List<FTCircuit.AttributeDisplay> attrs = new List<FTCircuit.AttributeDisplay>();
 
 			try
 			{
@@ -444,8 +444,8 @@ namespace FTLib
 							// create and save attribute info
 							if(!string.IsNullOrEmpty(name))
 							{
-								FTCircuit._c15d_
-									attr = new FTCircuit._c15d_(prep, name, string.IsNullOrEmpty(plc_map), frame_style, des_pos);
+								FTCircuit.AttributeDisplay
+									attr = new FTCircuit.AttributeDisplay(prep, name, string.IsNullOrEmpty(plc_map), frame_style, des_pos);
 								attrs.Add(attr);
 							}
 						}

@@ -12,7 +12,7 @@ namespace FTLib
 {
 	public partial class XMLInOut
 	{
-		private void WriteDrawingLayers(FTCircuit._c162_ layers)
+		private void WriteDrawingLayers(FTCircuit.LayerSettings layers)
 		{
 			// Opens the layer-settings element. The empty catch below swallows any failure, but
 			// the element is still closed afterwards so the XML stays balanced.
@@ -38,10 +38,10 @@ namespace FTLib
 				{
 					XMLWriteAttribute(_f4626_, false);
 				}
-				FTCircuit._c15e_ defaultLayer = new FTCircuit._c15e_();
+				FTCircuit.DrawingLayer defaultLayer = new FTCircuit.DrawingLayer();
 				for (int i = 0; i < layers.Layers.Length; i++)
 				{
-					FTCircuit._c15e_ layerInfo = ((layers.Layers != null) ? layers.Layers[i] : null);
+					FTCircuit.DrawingLayer layerInfo = ((layers.Layers != null) ? layers.Layers[i] : null);
 					// Layers equal to a freshly constructed default layer are skipped. The array
 					// index is written as an attribute so that sparse output still maps back to
 					// the right slot.

@@ -42,7 +42,7 @@ namespace FTLib
         /// digit or underscore becomes '_', so "Top Copper" becomes "Top_Copper". A missing layer
         /// or description falls back to the index as text.
         /// </summary>
-        private static void _f3b3b_(FTCircuit._c15e_[] circuit_layers, string[] layerNames, int layerIndex) {
+        private static void _f3b3b_(FTCircuit.DrawingLayer[] circuit_layers, string[] layerNames, int layerIndex) {
             if (layerNames[layerIndex] == null) {
                 if (circuit_layers[layerIndex] != null && circuit_layers[layerIndex].description != null)
                     layerNames[layerIndex] = Regex.Replace(circuit_layers[layerIndex].description, "[^a-zA-Z_0-9]", "_");

@@ -172,7 +172,7 @@ namespace FluidTools
             return form;
         }
 
-        private static void ShowLayers(FTCircuit._c15e_[] layers)
+        private static void ShowLayers(FTCircuit.DrawingLayer[] layers)
         {
             var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false };
             var color = new DataGridViewColorListBoxCell.DataGridViewColorListBoxColumn { HeaderText = "~Color" };
@@ -180,7 +180,7 @@ namespace FluidTools
             color.Items.AddRange(layers.Where(l => l != null).Select(l => l.color.ToArgb().ToString("X8")).Distinct().ToArray());
             style.Items.AddRange(layers.Where(l => l != null).Select(l => l._f96b_.ToString()).Distinct().ToArray());
             grid.Columns.AddRange(new DataGridViewTextBoxColumn { HeaderText = "~Layer" }, color, style, new DataGridViewDisableCheckBoxCell.DataGridViewDisableCheckBoxColumn { HeaderText = "~Visible" });
-            foreach (FTCircuit._c15e_ layer in layers.Where(l => l != null))
+            foreach (FTCircuit.DrawingLayer layer in layers.Where(l => l != null))
                 grid.Rows.Add(layer.description, layer.color.ToArgb().ToString("X8"), layer._f96b_.ToString(), layer.visible);
             var form = new Form { Text = "Layers", Width = 640, Height = 400 };
             form.Controls.Add(grid);

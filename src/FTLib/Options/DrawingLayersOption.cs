@@ -9,7 +9,7 @@ using ValdeVan.FluidTools.Config.Base;
 using ValdeVan.FluidTools.Config.Base.Options;
 using ValdeVan.FluidTools.Config.Base.IO;
 using DLListConverter = FTLib.LineTypeEntryConverter;
-using DrawingLayer = FTLib.FTCircuit._c15e_;
+using DrawingLayer = FTLib.FTCircuit.DrawingLayer;
 
 namespace FTLib.Options
 {

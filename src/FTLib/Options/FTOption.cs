@@ -112,7 +112,7 @@ namespace FTLib.Options
                         return;
                     }
 
-                    var existingLayers = new Dictionary<int, FTCircuit._c15e_>();
+                    var existingLayers = new Dictionary<int, FTCircuit.DrawingLayer>();
 
                     foreach (var valueName in rootNode.GetValueNames())
                     {
@@ -131,7 +131,7 @@ namespace FTLib.Options
                         {
                             if (!existingLayers.ContainsKey(layerIndex))
                             {
-                                existingLayers.Add(layerIndex, new FTCircuit._c15e_());
+                                existingLayers.Add(layerIndex, new FTCircuit.DrawingLayer());
                             }
                         }
                     }
@@ -227,7 +227,7 @@ namespace FTLib.Options
                     // named in the registry keep whatever Reset left in them.
                     if (maxLayerIndex >= option.Value.Length)
                     {
-                        option.Value = new FTCircuit._c15e_[maxLayerIndex + 1];
+                        option.Value = new FTCircuit.DrawingLayer[maxLayerIndex + 1];
                     }
 
                     foreach (var existingLayer in existingLayers)
@@ -282,7 +282,7 @@ namespace FTLib.Options
                     return;
                 }
 
-                var defaultLayer = new FTCircuit._c15e_();
+                var defaultLayer = new FTCircuit.DrawingLayer();
 
                 for (int i = 0; i < option.Value.Length; ++i)
                 {
@@ -380,11 +380,11 @@ namespace FTLib.Options
 
                 option.Reset();
 
-                var existingLayers = new Dictionary<int, FTCircuit._c15e_>();
+                var existingLayers = new Dictionary<int, FTCircuit.DrawingLayer>();
 
                 foreach (XmlNode node in rootNode.ChildNodes)
                 {
-                    var layer = new FTCircuit._c15e_();
+                    var layer = new FTCircuit.DrawingLayer();
 
                     // Items without a valid layer attribute are parsed but dropped; a repeated
                     // layer index makes Add throw, which ends the read in the catch below.
@@ -417,7 +417,7 @@ namespace FTLib.Options
 
                 if (maxLayerIndex >= option.Value.Length)
                 {
-                    option.Value = new FTCircuit._c15e_[maxLayerIndex + 1];
+                    option.Value = new FTCircuit.DrawingLayer[maxLayerIndex + 1];
                 }
 
                 foreach (var existingLayer in existingLayers)
@@ -547,7 +547,7 @@ namespace FTLib.Options
                     return;
                 }
 
-                var defaultLayer = new FTCircuit._c15e_();
+                var defaultLayer = new FTCircuit.DrawingLayer();
 
                 for (int i = 0; i < option.Value.Length; ++i)
                 {
