@@ -26,7 +26,7 @@ namespace FTLib {
                     #region Lines
 
                     private static void DrawPolyLine(System.Drawing.Graphics g, PointD ori_point, PointD ref_point, PointD con_point,
-                        double c_scale_x, double c_scale_y, double c_rotation, double zoom, System.Drawing.PointF offset, _c1ab_ options,
+                        double c_scale_x, double c_scale_y, double c_rotation, double zoom, System.Drawing.PointF offset, DrawOptions options,
                         double l_scale_x, double l_scale_y, double l_rotation, double[] x_points, double[] y_points, Color color, Color fill_color,
                         double thickness, LineStyle style, LineEndCap start_cap, LineEndCap end_cap, double line_value, bool draw_only_caps) {
 

@@ -10,7 +10,7 @@ namespace FTLib
 	{
 
 		// This function outputs a DXF file that encompasses all FTComponents in a FTCircuit object.
-		public bool ExportToDXF(string filename, FTCircuit circuit, double scale, FTComponent.ComponentGraphics._c1a8_._c1ab_ options, long SystemSelectedOnly, bool bUseOptimization)
+		public bool ExportToDXF(string filename, FTCircuit circuit, double scale, FTComponent.ComponentGraphics._c1a8_.DrawOptions options, long SystemSelectedOnly, bool bUseOptimization)
 		{
 			int j;
 			string a;

@@ -16,7 +16,7 @@ namespace FTLib
 		/// Parameter set of one model, keyed by name. Lookups fall back to searching the parameter
 		/// labels.
 		/// </summary>
-		public class _c1ae_ // the component parameters collection defined in the modelica model
+		public class ModelParameters // the component parameters collection defined in the modelica model
 		{
 			public string MoName;
 
@@ -43,9 +43,9 @@ namespace FTLib
 			/// Deep-copies the parameter dictionary by cloning each entry; _f3849_ and the other
 			/// fields stay shared with the source.
 			/// </summary>
-			public _c1ae_ Clone()
+			public ModelParameters Clone()
 			{
-				_c1ae_ copy = (_c1ae_)MemberwiseClone();
+				ModelParameters copy = (ModelParameters)MemberwiseClone();
 				if (Parameter != null)
 				{
 					Dictionary<string, FTKB.FTClass.FTParameter> parameters = new Dictionary<string, FTKB.FTClass.FTParameter>(Parameter.Count);
@@ -355,7 +355,7 @@ namespace FTLib
 			public bool _f3844_ = true;
 			public bool _f1584_ = true;
 			public Dictionary<string, FTKB.FTClass.FTParameter> Parameter = null;
-			public FTComponent._c1ae_._c1af_ _f3849_ = null;
+			public FTComponent.ModelParameters._c1af_ _f3849_ = null;
 
 			public class _c1af_
 			{
@@ -458,7 +458,7 @@ namespace FTLib
 		/// ElseIf the second geometry is furthest left a positive value is returned
 		/// ElseIf the geometries are at the same position (sum of each geometries left and right position is the same) a value of 0 is retuned.
 		/// </summary>
-		public class _c1ad_ : IComparer<FTComponent.SecondLengthScaleBand>
+		public class ScaleBandCenterComparer : IComparer<FTComponent.SecondLengthScaleBand>
 		{
 			/// <summary>
 			/// Compares by the sum of left and right, which sorts by horizontal centre without
@@ -472,7 +472,7 @@ namespace FTLib
 		}
 
 		#region class MORelationship (struct)
-		public class _c1b0_
+		public class MORelationship
 		{
 			#region Methods
 			#endregion
@@ -525,9 +525,9 @@ namespace FTLib
 			/// <summary>
 			/// Shallow copy: the relationship list _f387b_ is shared with the original.
 			/// </summary>
-			public FTComponent._c1b0_ Clone()
+			public FTComponent.MORelationship Clone()
 			{
-				FTComponent._c1b0_ copy = (FTComponent._c1b0_)MemberwiseClone();
+				FTComponent.MORelationship copy = (FTComponent.MORelationship)MemberwiseClone();
 				return copy;
 			}
 

@@ -186,11 +186,11 @@ namespace FTLib {
                                         // objects. This number is shown as the used-wire count and
                                         // compared with the core count.
                                         int num = 0;
-                                        foreach (FTComponent._c1bc_._c1bd_ ss in cable_comp._e160_.cables) {
+                                        foreach (FTComponent.CableLinks.CableLink ss in cable_comp._e160_.cables) {
                                             if (objects.ContainsKey(ss._fd30_) && objects[ss._fd30_] is FTComponent) {
                                                 FTComponent comp_z = (FTComponent)objects[ss._fd30_];
                                                 if (comp_z.Cable != null && comp_z.Cable.wires != null) {
-                                                    foreach (FTComponent._c1ba_._c1bb_ wire in comp_z.Cable.wires) {
+                                                    foreach (FTComponent.WireGroup.WireGroupEntry wire in comp_z.Cable.wires) {
                                                         if (wire._f196b_ > 0 && objects.ContainsKey(wire._f196b_) && objects[wire._f196b_] is FTLine) {
                                                             num++;
                                                         }
@@ -199,8 +199,8 @@ namespace FTLib {
                                             }
                                         }
                                         bool first_row = true;
-                                        Dictionary<string, List<FTComponent._c1ba_._c1bb_>> ident_pairs = new Dictionary<string, List<FTComponent._c1ba_._c1bb_>>();
-                                        foreach (FTComponent._c1bc_._c1bd_ ss in cable_comp._e160_.cables) {
+                                        Dictionary<string, List<FTComponent.WireGroup.WireGroupEntry>> ident_pairs = new Dictionary<string, List<FTComponent.WireGroup.WireGroupEntry>>();
+                                        foreach (FTComponent.CableLinks.CableLink ss in cable_comp._e160_.cables) {
                                             if (objects.ContainsKey(ss._fd30_) && objects[ss._fd30_] is FTComponent) {
                                                 FTComponent comp_z = (FTComponent)objects[ss._fd30_];
                                                 string ext_ident = "";
@@ -211,11 +211,11 @@ namespace FTLib {
                                                 if (comp_z.Cable != null && (comp_z.Cable.wires != null || comp_z.Cable.main_wire != null)) {
                                                     // wires is only null-checked with _f3908_ in the
                                                     // condition above; a null wires list starts empty here.
-                                                    List<FTComponent._c1ba_._c1bb_> wires = comp_z.Cable.wires != null ? new List<FTComponent._c1ba_._c1bb_>(comp_z.Cable.wires) : new List<FTComponent._c1ba_._c1bb_>();
+                                                    List<FTComponent.WireGroup.WireGroupEntry> wires = comp_z.Cable.wires != null ? new List<FTComponent.WireGroup.WireGroupEntry>(comp_z.Cable.wires) : new List<FTComponent.WireGroup.WireGroupEntry>();
                                                     if (comp_z.Cable.main_wire != null) {
                                                         wires.Add(comp_z.Cable.main_wire);
                                                     }
-                                                    foreach (FTComponent._c1ba_._c1bb_ wire in wires) {
+                                                    foreach (FTComponent.WireGroup.WireGroupEntry wire in wires) {
                                                         if (wire._f196b_ > 0L && objects.ContainsKey(wire._f196b_) && objects[wire._f196b_] is FTLine) {
                                                             FTLine line = (FTLine)objects[wire._f196b_];
                                                             if (line.Wire != null) {
@@ -321,7 +321,7 @@ namespace FTLib {
                                                                 // identifier pair, joined by a tab. The join assumes
                                                                 // identifiers contain no tab.
                                                                 if (!ident_pairs.ContainsKey(ext_ident + "\t" + int_ident))
-                                                                    ident_pairs[ext_ident + "\t" + int_ident] = new List<FTComponent._c1ba_._c1bb_>(1);
+                                                                    ident_pairs[ext_ident + "\t" + int_ident] = new List<FTComponent.WireGroup.WireGroupEntry>(1);
                                                                 ident_pairs[ext_ident + "\t" + int_ident].Add(wire);
                                                             }
                                                         }

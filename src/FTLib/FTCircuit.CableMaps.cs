@@ -61,7 +61,7 @@ namespace FTLib
                                     comp_desc = mpComponent.DKI._f3912_(translations);
                                     _cable_len = mpComponent._f395c_(FTConst.DKICableLength);
                                     _c_size = mpComponent._f395c_(FTConst.DKICableCrossSection);
-                                    foreach (FTComponent._c1bc_._c1bd_ cpCab in mpComponent._e160_.cables)
+                                    foreach (FTComponent.CableLinks.CableLink cpCab in mpComponent._e160_.cables)
                                     {
                                         long cid = cpCab._fd30_;
                                         if (objects_by_id.ContainsKey(cid))
@@ -72,7 +72,7 @@ namespace FTLib
                                                 FTComponent cpComponent = (FTComponent)obj;
 
                                                 int num_wire = 1;
-                                                foreach (FTComponent._c1ba_._c1bb_ wire in cpComponent.Cable.wires)
+                                                foreach (FTComponent.WireGroup.WireGroupEntry wire in cpComponent.Cable.wires)
                                                 {
                                                     FTCircuit ref_circ2 = ref_circ;
                                                     FTLine _ol = ref_circ._ff2f_(wire._f196b_);

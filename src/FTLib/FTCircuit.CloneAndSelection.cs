@@ -364,7 +364,7 @@ namespace FTLib
 						bool flag = ftcomponent12.ObjType == FTObject.ObjectType._e160_ && ftcomponent12._e160_ != null && ftcomponent12._e160_.cables != null;
 						if (flag)
 						{
-							foreach (FTComponent._c1bc_._c1bd_ entry in ftcomponent12._e160_.cables)
+							foreach (FTComponent.CableLinks.CableLink entry in ftcomponent12._e160_.cables)
 							{
 								long component_id2 = entry._fd30_;
 								if (hashtable.ContainsKey(component_id2))
@@ -380,7 +380,7 @@ namespace FTLib
 						bool ftcomponent13 = ftcomponent12.ObjType == FTObject.ObjectType.Cable && ftcomponent12.Cable != null && ftcomponent12.Cable.wires != null;
 						if (ftcomponent13)
 						{
-							foreach (FTComponent._c1ba_._c1bb_ wire in ftcomponent12.Cable.wires)
+							foreach (FTComponent.WireGroup.WireGroupEntry wire in ftcomponent12.Cable.wires)
 							{
 								long end1_id = wire._f3905_;
 								if (hashtable.ContainsKey(end1_id))
@@ -856,7 +856,7 @@ namespace FTLib
 				{
 					foreach (FTConnector ftconnector in ftcomponent.GetAllConnectors(list2))
 					{
-						bool flag = ftconnector.GraphProps.state == FTConnector._c1c1_.State.Selected;
+						bool flag = ftconnector.GraphProps.state == FTConnector.ConnectorGraphics.State.Selected;
 						if (flag)
 						{
 							list.Add(ftconnector);

@@ -61,7 +61,7 @@ namespace FTLib
                 {
                     FTComponent.ComponentGraphics._c1a8_._s2d_ rezult = new FTComponent.ComponentGraphics._c1a8_._s2d_(); ;
                     List<PointD> points = new List<PointD>();
-                    FTComponent.ComponentGraphics._c1a8_._c1ab_ cache = new FTComponent.ComponentGraphics._c1a8_._c1ab_(false, false, false, false, false, false, false);
+                    FTComponent.ComponentGraphics._c1a8_.DrawOptions cache = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(false, false, false, false, false, false, false);
                     // A tolerance of 5 drawing units around the center is passed to the layer hit
                     // test.
                     double search_distance = 5;
@@ -111,7 +111,7 @@ namespace FTLib
                     {
                         List<PointD> points = new List<PointD>();
                         FTComponent.ComponentGraphics._c1a8_._s2d_ rezult = new FTComponent.ComponentGraphics._c1a8_._s2d_(); ;
-                        FTComponent.ComponentGraphics._c1a8_._c1ab_ cache = new FTComponent.ComponentGraphics._c1a8_._c1ab_(false, false, false, false, false, false, false);
+                        FTComponent.ComponentGraphics._c1a8_.DrawOptions cache = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(false, false, false, false, false, false, false);
                         double search_distance = 5;
 
                         List<LineSegmentD> lines = new List<LineSegmentD>();

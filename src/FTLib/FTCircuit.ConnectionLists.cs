@@ -27,7 +27,7 @@ namespace FTLib {
                     if (cables != null && cables.Length > 0) {
                         foreach (FTComponent c in cables) {
                             if (c.Cable != null && c.Cable.wires != null) {
-                                foreach (FTComponent._c1ba_._c1bb_ w in c.Cable.wires) {
+                                foreach (FTComponent.WireGroup.WireGroupEntry w in c.Cable.wires) {
                                     // The first cable that lists a wire line wins. Later
                                     // duplicates are ignored so Add does not throw.
                                     if (!cablesID.ContainsKey(w._f196b_)) {

@@ -195,7 +195,7 @@ namespace FTLib {
                 }
                 
                 // These are all-false flags passed to the intersection search below.
-                FTComponent.ComponentGraphics._c1a8_._c1ab_ flags = new FTComponent.ComponentGraphics._c1a8_._c1ab_(false, false, false, false, false, false, false);
+                FTComponent.ComponentGraphics._c1a8_.DrawOptions flags = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(false, false, false, false, false, false, false);
                 try {
                     if (additional_points != null) {
                         if (highlight != 0) {

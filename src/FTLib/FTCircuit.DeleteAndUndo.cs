@@ -278,7 +278,7 @@ public partial class FTCircuit
                     FTConnector con;
                     if ((con = conn) != null)
                     {
-                        if (con.GraphProps.state == FTConnector._c1c1_.State.Selected && con.connection == null)
+                        if (con.GraphProps.state == FTConnector.ConnectorGraphics.State.Selected && con.connection == null)
                         {
 
                             if (con._f39aa_)
@@ -351,7 +351,7 @@ public partial class FTCircuit
                     if ((con = conn) != null)
                     {
                         // Enable selecting first or second connector of a line end:
-                        if (con.component.ObjType == FTObject.ObjectType.LineEnd && con.GraphProps.state == FTConnector._c1c1_.State.Selected)
+                        if (con.component.ObjType == FTObject.ObjectType.LineEnd && con.GraphProps.state == FTConnector.ConnectorGraphics.State.Selected)
                         {
                             if (checkOnly) return true;
 
@@ -360,11 +360,11 @@ public partial class FTCircuit
                             // If c1 has no connection, c2 is used whether or not it has one.
                             con = c1.connection != null ? c1 : c2; // There should always be a connection to an attached line
 
-                            con.GraphProps.state = FTConnector._c1c1_.State.Selected;
+                            con.GraphProps.state = FTConnector.ConnectorGraphics.State.Selected;
                         }
 
                         // Parsed as (selected && connected) || (line selected).
-                        if (con.GraphProps.state == FTConnector._c1c1_.State.Selected && con.connection != null ||
+                        if (con.GraphProps.state == FTConnector.ConnectorGraphics.State.Selected && con.connection != null ||
                             con.line != null && con.line.GraphProps.state == FTLine.LineGraphics.State.Selected)
                         {
                             if (checkOnly) return true;

@@ -26,7 +26,7 @@ namespace FTLib
         // block, so it is restored on every exit path, including cancellation and exceptions.
         SharedResources.UseStockPens = false;
 
-        FTComponent.ComponentGraphics._c1a8_._c1ab_ default_draw_params = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+        FTComponent.ComponentGraphics._c1a8_.DrawOptions default_draw_params = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
 
         default_draw_params._fea7_ = _fea7_;
 

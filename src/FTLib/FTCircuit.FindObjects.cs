@@ -698,7 +698,7 @@ namespace FTLib
                     if (comp._e160_ != null && comp._e160_.cables != null)
 
                     {
-                        foreach (FTComponent._c1bc_._c1bd_ cable in comp._e160_.cables)
+                        foreach (FTComponent.CableLinks.CableLink cable in comp._e160_.cables)
 
                             if (cable._fd30_ == ref_id)
                                 return comp;
@@ -723,7 +723,7 @@ namespace FTLib
                     if (comp.Cable != null && comp.Cable.wires != null)
 
                     {
-                        foreach (FTComponent._c1ba_._c1bb_ wire in comp.Cable.wires)
+                        foreach (FTComponent.WireGroup.WireGroupEntry wire in comp.Cable.wires)
 
                             if (wire._f196b_ == line_ref_id)
                                 return comp;
@@ -749,7 +749,7 @@ namespace FTLib
                     if (comp.Cable != null && comp.Cable.wires != null)
 
                     {
-                        foreach (FTComponent._c1ba_._c1bb_ wire in comp.Cable.wires)
+                        foreach (FTComponent.WireGroup.WireGroupEntry wire in comp.Cable.wires)
 
                             if (wire._f196b_ == line_ref_id)
                                 cabs.Add(comp);
@@ -951,7 +951,7 @@ namespace FTLib
                     // throws and the catch makes the method return null.
                     int width = w <= 0 ? (int) g.VisibleClipBounds.Width : w;
                     int height = h <= 0 ? (int) g.VisibleClipBounds.Height : h;
-                    FTComponent.ComponentGraphics._c1a8_._c1ab_ options = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+                    FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
                     options._f36de_ = true;
                     RectangleD result = GetRealExtent(filter_id, options);
                     if (force_width)

@@ -40,7 +40,7 @@ namespace FTLib
                     comp.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Normal;
                     foreach (FTConnector cnt in comp.GetAllConnectors(connector_buffer))
                     {
-                        cnt.GraphProps.state = FTConnector._c1c1_.State.Normal;
+                        cnt.GraphProps.state = FTConnector.ConnectorGraphics.State.Normal;
                         if (cnt.line != null)
                         {
                             cnt.line.GraphProps.state = FTLine.LineGraphics.State.Normal;
@@ -74,7 +74,7 @@ namespace FTLib
                         {
                             if (copied_comp.Cable != null)
                             {
-                                foreach (FTComponent._c1ba_._c1bb_ wire in copied_comp.Cable.wires)
+                                foreach (FTComponent.WireGroup.WireGroupEntry wire in copied_comp.Cable.wires)
                                 {
                                     // Wire IDs of 0 or less are treated as unset and skipped.
                                     if (wire._f196b_ > 0 && copied_objects_ids.ContainsKey(wire._f196b_))

@@ -618,11 +618,11 @@ namespace FTLib
 
                     // Keep the animated highlight
                     if (keep_animated &&
-                        connector.GraphProps._f3460_(FTConnector._c1c1_._f3455_.AnimatedHighlighted))
+                        connector.GraphProps._f3460_(FTConnector.ConnectorGraphics._f3455_.AnimatedHighlighted))
                     {
                         // Ensure no conflicting flags
                         connector.GraphProps._f3465_();
-                        connector.GraphProps._f3462_(FTConnector._c1c1_._f3455_.AnimatedHighlighted);
+                        connector.GraphProps._f3462_(FTConnector.ConnectorGraphics._f3455_.AnimatedHighlighted);
                     }
                     else
                     {
@@ -1103,7 +1103,7 @@ namespace FTLib
                 foreach (FTConnector connector in component.GetAllConnectors(connectors))
                 {
                     // Set the connection state
-                    connector.GraphProps.state = FTConnector._c1c1_.State.Normal;
+                    connector.GraphProps.state = FTConnector.ConnectorGraphics.State.Normal;
 
                     // Reset the attached line
                     if (connector.line != null)

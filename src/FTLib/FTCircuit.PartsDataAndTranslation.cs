@@ -253,7 +253,7 @@ namespace FTLib
         /// <param name="language">Sprachkürzel.</param>
         /// <param name="dki">Device Know-How Informationen.</param>
         /// <returns>Eintrag geändert (true), ansonsten (false).</returns>
-        private static bool SetAllDkiDbPropsIn(string language, FTComponent._c1be_ dki)
+        private static bool SetAllDkiDbPropsIn(string language, FTComponent.DkiAttributes dki)
         {
             var result = false;
 
@@ -292,7 +292,7 @@ namespace FTLib
             return result;
         }
 
-        private static bool SetAllDkiDbPropsEng(string language, Dictionary<string, XMLInOut.DkiDbStruct> part_nr_mapping, FTComponent._c1be_ dki)
+        private static bool SetAllDkiDbPropsEng(string language, Dictionary<string, XMLInOut.DkiDbStruct> part_nr_mapping, FTComponent.DkiAttributes dki)
         {
             var result = false;
 

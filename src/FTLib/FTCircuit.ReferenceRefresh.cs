@@ -398,7 +398,7 @@ namespace FTLib
 
                 HashSet<long> ids = new HashSet<long>();
                 HashSet<string> designations = new HashSet<string>();
-                List<FTComponent._c1bc_._c1bd_> duplicates = new List<FTComponent._c1bc_._c1bd_>();
+                List<FTComponent.CableLinks.CableLink> duplicates = new List<FTComponent.CableLinks.CableLink>();
                 // key: theoretical cable component id; value: ids of referenced cable components
                 Dictionary<long, HashSet<long>> cablesStochMapping = new Dictionary<long, HashSet<long>>();
 
@@ -406,7 +406,7 @@ namespace FTLib
                 {
                     if (comp._e160_ != null && comp._e160_.cables != null)
                     {
-                        foreach (FTComponent._c1bc_._c1bd_ cable in comp._e160_.cables)
+                        foreach (FTComponent.CableLinks.CableLink cable in comp._e160_.cables)
                         {
                             // Entries with an id are deduplicated by id across all cables; entries
                             // without an id are deduplicated by designation.
@@ -448,7 +448,7 @@ namespace FTLib
                         // effect.
                         try
                         {
-                            foreach (FTComponent._c1bc_._c1bd_ cable in duplicates)
+                            foreach (FTComponent.CableLinks.CableLink cable in duplicates)
                             {
                                 comp._e160_.cables.Remove(cable);
                             }
@@ -465,7 +465,7 @@ namespace FTLib
                         {
                             // duplicated entries, reset reference and add cable to clone dict for replacement
                             HashSet<long> ctrlSet = cablesStochMapping[comp.ID];
-                            foreach (FTComponent._c1bc_._c1bd_ cable in comp._e160_.cables)
+                            foreach (FTComponent.CableLinks.CableLink cable in comp._e160_.cables)
                             {
                                 // resetting all settings of this cable
                                 if (ctrlSet.Contains(cable._fd30_))
@@ -499,13 +499,13 @@ namespace FTLib
                             }
                             if (theoCable._e160_ != null && theoCable._e160_.cables != null)
                             {
-                                foreach (FTComponent._c1bc_._c1bd_ cable in theoCable._e160_.cables)
+                                foreach (FTComponent.CableLinks.CableLink cable in theoCable._e160_.cables)
                                 {
                                     if (cable._fd30_ == comp.ID)
                                     {
                                         if (comp.Cable == null)
                                         {
-                                            comp.Cable = new FTComponent._c1ba_();
+                                            comp.Cable = new FTComponent.WireGroup();
                                         }
                                         comp.Cable._f390c_ = theoCable.designation;
 

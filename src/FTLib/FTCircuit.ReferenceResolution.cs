@@ -179,7 +179,7 @@ namespace FTLib
 								&& comp.Cable._f390a_ == 1
 								&& comp.Cable.wires != null)
 							{
-								foreach (FTComponent._c1ba_._c1bb_ cw in comp.Cable.wires)
+								foreach (FTComponent.WireGroup.WireGroupEntry cw in comp.Cable.wires)
 								{
 									single_line_ids.Add(cw._f196b_);
 								}
@@ -214,7 +214,7 @@ namespace FTLib
 									if (cc_rect.IntersectsWith(outer_line_cursor))
 									{
 										if (comp.Cable.main_wire == null)//wenn noch nichts festgelegt wurde erfolgt der neue Eintrag 
-											comp.Cable.main_wire = new FTComponent._c1ba_._c1bb_();
+											comp.Cable.main_wire = new FTComponent.WireGroup.WireGroupEntry();
 										comp.Cable.main_wire._f196b_ = outer_line.ID;
 										comp.Cable.main_wire._f3905_ = outer_line.connector._f39a5_ != null
 											&& outer_line.connector._f39a5_._f10db_ > 0 ? outer_line.connector._f39a5_._f10db_
@@ -238,9 +238,9 @@ namespace FTLib
 							
 							// 3. Ebenso wird nach den Leitungen gesucht
 							RectangleD comp_rect = comp.GraphProps.GetRealExtent();
-							List<FTComponent._c1ba_._c1bb_> found_wires = new List<FTComponent._c1ba_._c1bb_>();
+							List<FTComponent.WireGroup.WireGroupEntry> found_wires = new List<FTComponent.WireGroup.WireGroupEntry>();
 
-							Dictionary<FTLine, FTComponent._c1ba_._c1bb_> outer_lines2 = new Dictionary<FTLine, FTComponent._c1ba_._c1bb_>();
+							Dictionary<FTLine, FTComponent.WireGroup.WireGroupEntry> outer_lines2 = new Dictionary<FTLine, FTComponent.WireGroup.WireGroupEntry>();
 							foreach (FTLine outer_line in outer_lines)
 							{
 								// erstelle den virtuellen cursor: nur eine Verbindung brauchen wir also eine Strecke
@@ -272,7 +272,7 @@ namespace FTLib
 											mark_line.AddLine(local_x + start_x, local_y + start_y, local_x + end_x, local_y + end_y, line.thickness, line.color, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 											lines_cursor.Add(mark_line);
 
-											FTComponent._c1ba_._c1bb_ wire = new FTComponent._c1ba_._c1bb_();
+											FTComponent.WireGroup.WireGroupEntry wire = new FTComponent.WireGroup.WireGroupEntry();
 											wire._f196b_ = outer_line.ID;
 											wire._f3905_ = outer_line.connector.ID;
 											wire._f3906_ = outer_line.connector.connection.ID;
@@ -399,10 +399,10 @@ namespace FTLib
 							comp.GraphProps.Layers[0]._f36f7_(lines_cursor);
 							comp._f2dae_(); //aktualisiert die Position der Adern!!
 
-							List<FTComponent._c1ba_._c1bb_> ordered_wire_line = new List<FTComponent._c1ba_._c1bb_>(found_wires.Count);
-							foreach (FTComponent._c1ba_._c1bb_ wire in comp.Cable.wires)
+							List<FTComponent.WireGroup.WireGroupEntry> ordered_wire_line = new List<FTComponent.WireGroup.WireGroupEntry>(found_wires.Count);
+							foreach (FTComponent.WireGroup.WireGroupEntry wire in comp.Cable.wires)
 							{
-								foreach (FTComponent._c1ba_._c1bb_ wire2 in found_wires)
+								foreach (FTComponent.WireGroup.WireGroupEntry wire2 in found_wires)
 								{
 									if (wire._f196b_ == wire2._f196b_)
 									{
@@ -423,8 +423,8 @@ namespace FTLib
 							{
 								for (int i = 0; i < comp.Cable.wires.Count; i++)
 								{
-									FTComponent._c1ba_._c1bb_ wire1 = comp.Cable.wires[i];
-									FTComponent._c1ba_._c1bb_ wire2 = ordered_wire_line[i];
+									FTComponent.WireGroup.WireGroupEntry wire1 = comp.Cable.wires[i];
+									FTComponent.WireGroup.WireGroupEntry wire2 = ordered_wire_line[i];
 									if ((wire1._f196b_ != wire2._f196b_)
 									  || (wire1._f3905_ != wire2._f3905_)
 									  || (wire1._f3906_ != wire2._f3906_))
@@ -574,7 +574,7 @@ namespace FTLib
 										// 2nd case no reference lines require iteration
 										if (comp.Cable.wires != null)
 										{
-											foreach (FTComponent._c1ba_._c1bb_ wire in comp.Cable.wires)
+											foreach (FTComponent.WireGroup.WireGroupEntry wire in comp.Cable.wires)
 											{
 												if (wire._f196b_ > 0)
 												{
@@ -683,7 +683,7 @@ namespace FTLib
 										if (must_reverse)
 										{
 											//Leitung richten
-											foreach (FTComponent._c1ba_._c1bb_ wire in comp.Cable.wires)
+											foreach (FTComponent.WireGroup.WireGroupEntry wire in comp.Cable.wires)
 											{
 												long line_id = wire._f196b_;
 												FTLine line = _ff2f_(comps, line_id);

@@ -92,7 +92,7 @@ namespace FTLib
                         {
                             flag = true;
                         }
-                        else if (component._f38d7_ is FTConnector && ((FTConnector) component._f38d7_).GraphProps.state != FTConnector._c1c1_.State.Selected && ((FTConnector) component._f38d7_).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component._f38d7_ is FTConnector && ((FTConnector) component._f38d7_).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component._f38d7_).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
                         {
                             flag = true;
                         }
@@ -137,7 +137,7 @@ namespace FTLib
                         {
                             flag = true;
                         }
-                        else if (component._f38d7_ is FTConnector && ((FTConnector) component._f38d7_).GraphProps.state != FTConnector._c1c1_.State.Selected && ((FTConnector) component._f38d7_).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component._f38d7_ is FTConnector && ((FTConnector) component._f38d7_).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component._f38d7_).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
                         {
                             flag = true;
                         }
@@ -180,7 +180,7 @@ namespace FTLib
                         {
                             flag = true;
                         }
-                        else if (component._f38d7_ is FTConnector && ((FTConnector) component._f38d7_).GraphProps.state != FTConnector._c1c1_.State.Selected && ((FTConnector) component._f38d7_).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component._f38d7_ is FTConnector && ((FTConnector) component._f38d7_).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component._f38d7_).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
                         {
                             flag = true;
                         }
@@ -698,7 +698,7 @@ namespace FTLib
             {
                 FTComponent component = null;
                 FTLine line = null;
-                FTComponent._c1be_ dki = null;
+                FTComponent.DkiAttributes dki = null;
                 int layer = 0;
                 string designation = null;
                 if (obj is FTComponent)

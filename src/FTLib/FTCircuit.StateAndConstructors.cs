@@ -229,7 +229,7 @@ namespace FTLib
 					List<FTConnector> conns = new List<FTConnector>();
 					foreach (FTComponent comp in Components) {
 						foreach (FTConnector conn in comp.GetAllConnectors(conns)) {
-							if (conn.GraphProps._f3460_(FTConnector._c1c1_._f3455_.AnimatedHighlighted)) {
+							if (conn.GraphProps._f3460_(FTConnector.ConnectorGraphics._f3455_.AnimatedHighlighted)) {
 								return true;
 							} else if (conn.line != null && conn.line.GraphProps._f3460_(FTLine.LineGraphics._f3455_.AnimatedHighlighted)) {
 								return true;
@@ -765,7 +765,7 @@ namespace FTLib
 			return null;
 		}
 
-		public static RectangleD GetRealExtent(List<FTComponent> comps, long filter, FTComponent.ComponentGraphics._c1a8_._c1ab_ options) {
+		public static RectangleD GetRealExtent(List<FTComponent> comps, long filter, FTComponent.ComponentGraphics._c1a8_.DrawOptions options) {
 			try {
 				// The bounds start at ±1e12 so that the first counted component always replaces
 				// them with Math.Min and Math.Max.
@@ -845,11 +845,11 @@ namespace FTLib
 			return new RectangleD();
 		}
 
-		public RectangleD GetRealExtent(FTComponent.ComponentGraphics._c1a8_._c1ab_ options) {
+		public RectangleD GetRealExtent(FTComponent.ComponentGraphics._c1a8_.DrawOptions options) {
 			return GetRealExtent(Components, -1, options);
 		}
 		
-		public RectangleD GetRealExtent(long filter, FTComponent.ComponentGraphics._c1a8_._c1ab_ options) {
+		public RectangleD GetRealExtent(long filter, FTComponent.ComponentGraphics._c1a8_.DrawOptions options) {
 			// With _f36ef_ set the whole collection is measured. Otherwise the set returned by
 			// VisibleComponents is measured.
 			if ( options._f36ef_ ) {
@@ -858,20 +858,20 @@ namespace FTLib
 			return GetRealExtent(VisibleComponents(), filter, options);
 		}
 		public RectangleD GetRealExtent() {
-			FTComponent.ComponentGraphics._c1a8_._c1ab_ options = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+			FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
 			return GetRealExtent(Components, -1, options);
 		}
 		public RectangleD GetRealExtent(long filter) {
-			FTComponent.ComponentGraphics._c1a8_._c1ab_ options = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+			FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
 			return GetRealExtent(Components, filter, options);
 		}
 
 		public static RectangleD GetRealExtent(_c15b_<FTComponent> comps) {
-			FTComponent.ComponentGraphics._c1a8_._c1ab_ options = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+			FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
 			return GetRealExtent(comps, -1, options);
 		}
 		public static RectangleD GetRealExtent(long filter, _c15b_<FTComponent> comps) {
-			FTComponent.ComponentGraphics._c1a8_._c1ab_ options = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+			FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
 			return GetRealExtent(comps, filter, options);
 		}
 		
@@ -885,7 +885,7 @@ namespace FTLib
 					comps.Add(comp);
 				}
 			}
-			FTComponent.ComponentGraphics._c1a8_._c1ab_ options = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+			FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
 			return GetRealExtent(comps, -1, options);
 		}
 
@@ -941,7 +941,7 @@ namespace FTLib
 				var frameComps = _f2eaf_(0);
 				
 				if (frameComps != null && frameComps.Count > 0) {
-					FTComponent.ComponentGraphics._c1a8_._c1ab_ options = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+					FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
 					// The frame extent is measured without the 6 unit padding, so the paper size
 					// below matches the frame's drawn edges.
 					options._f36de_ = true;

@@ -75,10 +75,10 @@ namespace FTLib
 		/// them) into a temporary file, which is read back and deleted; null when the export fails.
 		/// The DXF format has no place for the application name and title.
 		/// </summary>
-		public System.IO.MemoryStream GraphSizeDXF(string app_name, string app_title, FTComponent.ComponentGraphics._c1a8_._c1ab_ options, ref double scale)
+		public System.IO.MemoryStream GraphSizeDXF(string app_name, string app_title, FTComponent.ComponentGraphics._c1a8_.DrawOptions options, ref double scale)
 		{
 			if (options == null)
-				options = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+				options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
 			string file_name = System.IO.Path.ChangeExtension(SharedResources.GetTempFileName(), "dxf");
 			try
 			{

@@ -244,7 +244,7 @@ namespace FTLib
 							foreach( FTComponent comp2 in ducts )
 							{
 								if (comp2.ObjType == FTObject.ObjectType._e160_ && comp2._e160_ != null && comp2._e160_.cables != null) {
-									foreach( FTComponent._c1bc_._c1bd_ cbl in comp2._e160_.cables ) {
+									foreach( FTComponent.CableLinks.CableLink cbl in comp2._e160_.cables ) {
 										if( cbl._fd30_ == comp.ID ) {
 											duct_id = comp2.ID;
 											break;

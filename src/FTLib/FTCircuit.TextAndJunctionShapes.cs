@@ -72,7 +72,7 @@ namespace FTLib
             }
             // All seven ignore flags are set, so the extent is taken with every optional part left
             // out.
-            FTComponent.ComponentGraphics._c1a8_._c1ab_ whatToIgnore = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+            FTComponent.ComponentGraphics._c1a8_.DrawOptions whatToIgnore = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
             foreach (FTComponent c in comps) {
                 c.GraphProps._f3580_(c.GraphProps.GetRealExtent(whatToIgnore));
                 if (worker != null && worker.CancellationPending) {

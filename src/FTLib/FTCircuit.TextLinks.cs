@@ -253,14 +253,14 @@ namespace FTLib
                     if (comp.ObjType == FTObject.ObjectType._e160_)
                     {
                         if (comp._e160_ == null)
-                            comp._e160_ = new FTComponent._c1bc_();
+                            comp._e160_ = new FTComponent.CableLinks();
                         // Null when no cable was matched to this connection; then no entry is
                         // relinked, refreshed or added, only pruned.
                         Hashtable pendingCables = (Hashtable)cablesByConnection[comp.ID];
-                        System.Collections.Generic.List<FTComponent._c1bc_._c1bd_> cableList = comp._e160_.cables;
-                        System.Collections.Generic.List<FTComponent._c1bc_._c1bd_> obsolete =
-                            new System.Collections.Generic.List<FTComponent._c1bc_._c1bd_>();
-                        foreach (FTComponent._c1bc_._c1bd_ entry in comp._e160_.cables)
+                        System.Collections.Generic.List<FTComponent.CableLinks.CableLink> cableList = comp._e160_.cables;
+                        System.Collections.Generic.List<FTComponent.CableLinks.CableLink> obsolete =
+                            new System.Collections.Generic.List<FTComponent.CableLinks.CableLink>();
+                        foreach (FTComponent.CableLinks.CableLink entry in comp._e160_.cables)
                         {
                             // An entry whose stored ID is not among the matched cables is
                             // re-resolved by its stored designation through the reference index,
@@ -322,7 +322,7 @@ namespace FTLib
                         {
                             foreach (FTComponent missing in pendingCables.Values)
                             {
-                                FTComponent._c1bc_._c1bd_ newEntry = new FTComponent._c1bc_._c1bd_();
+                                FTComponent.CableLinks.CableLink newEntry = new FTComponent.CableLinks.CableLink();
                                 newEntry._fd30_ = missing.ID;
                                 FTCircuit missingCircuit = (FTCircuit)objectIds[-missing.ID];
                                 newEntry._fd3e_ = _f31a8_(ref_circ, prj, missing, missingCircuit, missing.designation);
@@ -333,7 +333,7 @@ namespace FTLib
                         }
                         // Removal happens after the enumeration above finishes; removing inside
                         // that loop would invalidate the enumerator.
-                        foreach (FTComponent._c1bc_._c1bd_ oldEntry in obsolete)
+                        foreach (FTComponent.CableLinks.CableLink oldEntry in obsolete)
                         {
                             cableList.Remove(oldEntry);
                             cableLinksChanged = linksChanged = true;
@@ -934,7 +934,7 @@ namespace FTLib
                                 {
                                     FTConnector linked = connectors[connector._f39a5_._f398a_];
                                     if (linked._f39a5_ == null)
-                                        linked._f39a5_ = new FTConnector._c1c0_();
+                                        linked._f39a5_ = new FTConnector.ConnectorData();
                                     long oldPartnerId = linked._f39a5_._f10db_;
                                     if (linked._f39a5_._f10db_ < 1 ||
                                         !objectIds.ContainsKey(linked._f39a5_._f10db_))

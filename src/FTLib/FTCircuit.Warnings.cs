@@ -122,10 +122,10 @@ namespace FTLib
 
             foreach ( FTConnector conn1 in comp1.GetAllConnectors( all_conns2 ) )
             {
-              if ( conn1.GraphProps._f3460_( FTConnector._c1c1_._f3455_.AnimatedHighlighted ) )
+              if ( conn1.GraphProps._f3460_( FTConnector.ConnectorGraphics._f3455_.AnimatedHighlighted ) )
               {
                 conn1.GraphProps._f3465_();
-                conn1.GraphProps._f3462_( FTConnector._c1c1_._f3455_.AnimatedHighlighted );
+                conn1.GraphProps._f3462_( FTConnector.ConnectorGraphics._f3455_.AnimatedHighlighted );
               }
               else
               {
@@ -898,7 +898,7 @@ namespace FTLib
                 int use_quantity = 0;
                 if ( comp._e160_ != null && comp._e160_.cables != null )
                 {
-                  foreach ( FTComponent._c1bc_._c1bd_ cable in comp._e160_.cables )
+                  foreach ( FTComponent.CableLinks.CableLink cable in comp._e160_.cables )
                   {
                     if ( table1.ContainsKey( cable._fd30_ ) )
                     {
@@ -925,7 +925,7 @@ namespace FTLib
                 {
                   if ( comp._e160_ != null && comp._e160_.cables != null )
                   {
-                    foreach ( FTComponent._c1bc_._c1bd_ cable in comp._e160_.cables )
+                    foreach ( FTComponent.CableLinks.CableLink cable in comp._e160_.cables )
                     {
                       if ( table2.ContainsKey( cable._fd30_ ) )
                       {

@@ -403,7 +403,7 @@ namespace FTLib
         /// <param name="v1"></param>
         /// <param name="v2"></param>
         /// <returns></returns>
-        public static bool ComponentValuesEqual(FTComponent._c1bf_ v1, FTComponent._c1bf_ v2)
+        public static bool ComponentValuesEqual(FTComponent.ComponentValues v1, FTComponent.ComponentValues v2)
         {
             try
             {
@@ -445,7 +445,7 @@ namespace FTLib
         /// <param name="a"></param>
         /// <param name="b"></param>
         /// <returns></returns>
-        public static bool GraphicsAttrEqual(FTComponent.ComponentGraphics._c1a8_._c1aa_ a, FTComponent.ComponentGraphics._c1a8_._c1aa_ b)
+        public static bool GraphicsAttrEqual(FTComponent.ComponentGraphics._c1a8_.HatchingOptions a, FTComponent.ComponentGraphics._c1a8_.HatchingOptions b)
         {
             // Reference check first: both null gives true, and one null gives false before any
             // field is read.
@@ -1349,9 +1349,9 @@ namespace FTLib
                     return false;
                 if (c1._f39a5_ != null && c2._f39a5_ != null)
                 {
-                    FTConnector._c1c0_ cdata1 = c1._f39a5_;
-                    FTConnector._c1c0_ cdata2 = c2._f39a5_;
-                    Type t = typeof(FTConnector._c1c0_);
+                    FTConnector.ConnectorData cdata1 = c1._f39a5_;
+                    FTConnector.ConnectorData cdata2 = c2._f39a5_;
+                    Type t = typeof(FTConnector.ConnectorData);
                     // Every public instance field of the data class is compared through Equals, so
                     // a field added there is picked up without editing this method.
                     foreach (System.Reflection.FieldInfo fi in t.GetFields())
@@ -1378,7 +1378,7 @@ namespace FTLib
         /// <param name="dki1"></param>
         /// <param name="dki2"></param>
         /// <returns></returns>
-        public static bool DkiAttributesEqual(FTComponent._c1be_ dki1, FTComponent._c1be_ dki2)
+        public static bool DkiAttributesEqual(FTComponent.DkiAttributes dki1, FTComponent.DkiAttributes dki2)
         {
             try
             {

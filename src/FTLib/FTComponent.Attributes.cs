@@ -344,7 +344,7 @@ namespace FTLib
             set
             {
                 if (_f394c_ == null)
-                    _f394c_ = new _c1b0_();
+                    _f394c_ = new MORelationship();
                 _f394c_._f3878_ = value;
             }
             get

@@ -11,9 +11,9 @@ namespace FTLib
     {
 
         // 'old' lineseries, line wires
-        public partial class _c1ba_
+        public partial class WireGroup
         {
-            public List<_c1bb_> wires = new List<_c1bb_>();
+            public List<WireGroupEntry> wires = new List<WireGroupEntry>();
             public bool _f3909_ = false;
             public int _f390a_ = 0;
 
@@ -22,14 +22,14 @@ namespace FTLib
 
             private string stringKey = null;
 
-            public class _c1bb_
+            public class WireGroupEntry
             {
                 /// <summary>
                 /// A shallow copy is enough because every field is a value type or a string.
                 /// </summary>
-                public _c1bb_ Clone()
+                public WireGroupEntry Clone()
                 {
-                    var t = (_c1bb_)MemberwiseClone();
+                    var t = (WireGroupEntry)MemberwiseClone();
                     return t;
                 }
                 public long _f196b_ = -1;
@@ -41,31 +41,31 @@ namespace FTLib
 
 
         // cable
-        public class _c1bc_
+        public class CableLinks
         {
             /// <summary>
             /// The cable list is deep-copied item by item; the other fields are copied by
             /// MemberwiseClone.
             /// </summary>
-            public _c1bc_ Clone()
+            public CableLinks Clone()
             {
-                var t = (_c1bc_)MemberwiseClone();
+                var t = (CableLinks)MemberwiseClone();
 
                 if (cables != null)
                 {
-                    t.cables = new List<_c1bd_>(cables.Count);
+                    t.cables = new List<CableLink>(cables.Count);
                     for (int i = 0; i < cables.Count; i++) t.cables.Add(cables[i].Clone());
                 }
 
                 return t;
             }
 
-            public class _c1bd_
+            public class CableLink
             {
                 public string _fd3e_;
-                public _c1bd_ Clone()
+                public CableLink Clone()
                 {
-                    var t = new _c1bd_();
+                    var t = new CableLink();
                     t._fd30_ = _fd30_;
                     t._fd3e_ = _fd3e_;
                     return t;
@@ -75,12 +75,12 @@ namespace FTLib
             }
 
             public int _f2450_ = 1;
-            public List<_c1bd_> cables = new List<_c1bd_>();
+            public List<CableLink> cables = new List<CableLink>();
         }
 
 
         // we store Strings as part of attribute, so there is no need to match with FTAttribute
-        public class _c1be_ : System.Collections.IEnumerable
+        public class DkiAttributes : System.Collections.IEnumerable
         {
             public string part_nr
             {
@@ -171,9 +171,9 @@ namespace FTLib
             /// on the copy does not affect the original. The bool argument is passed on to each
             /// attribute's Clone.
             /// </summary>
-            public _c1be_ Clone(bool _f52ee_)
+            public DkiAttributes Clone(bool _f52ee_)
             {
-                var t = (_c1be_)MemberwiseClone();
+                var t = (DkiAttributes)MemberwiseClone();
 
                 if (_f3914_ != null)
                 {
@@ -499,7 +499,7 @@ namespace FTLib
             }
         }
 
-        public partial class _c1bf_
+        public partial class ComponentValues
         {
             public int _f3941_;
             public MeasuringMappings.MeasuringKind _f3944_;
@@ -718,7 +718,7 @@ namespace FTLib
             /// shorter array leaves the remaining slots at zero. The type argument is not used
             /// here. The parameter is always set to Variable, even if copying fails.
             /// </summary>
-            public _c1bf_(long[] _f2d72_, FTObject.Domain type)
+            public ComponentValues(long[] _f2d72_, FTObject.Domain type)
             {
                 try
                 {
@@ -751,11 +751,11 @@ namespace FTLib
                 param.Kind = FTKB.FTClass.FTParameter.ParameterKind.Variable;
             }
 
-            public _c1bf_ Clone()
+            public ComponentValues Clone()
             {
                 // MemberwiseClone copies every field first; reference fields stay shared unless
                 // they are replaced below.
-                var t = (_c1bf_)MemberwiseClone();
+                var t = (ComponentValues)MemberwiseClone();
 
                 // The connector-id array is copied so the clone and the original never share it;
                 // without this, editing one probe's connectors would change the other. The name

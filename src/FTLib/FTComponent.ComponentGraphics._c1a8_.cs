@@ -18,7 +18,7 @@ namespace FTLib
                 /// Holds one _s2c_ value per animatable property of the symbol. The field that owns
                 /// it starts as null, so callers must check it before use.
                 /// </summary>
-                public class _c1a9_
+                public class AnimationSet
                 {
                     public _c1a8_._s2c_ ScaleX;
                     public _c1a8_._s2c_ ScaleY;
@@ -27,14 +27,14 @@ namespace FTLib
                     public _c1a8_._s2c_ _f35ea_;
                 }
 
-                public _c1a8_._c1a9_ Animations = null;
+                public _c1a8_.AnimationSet Animations = null;
 
                 /// <summary>
                 /// Hatching settings for the symbol. The first group of fields describes the
                 /// primary hatch lines; the fields prefixed _f35eb_ to _f35ef_ describe a second
                 /// set of lines, at -45 degrees by default.
                 /// </summary>
-                public class _c1aa_
+                public class HatchingOptions
                 {
                     /// <summary>
                     /// Builds a HatchingSettings from these settings at the given scale. Only the two
@@ -82,14 +82,14 @@ namespace FTLib
                     /// MemberwiseClone is enough here because every field is a value type, a Color
                     /// or an enum. The copy shares no state with the original.
                     /// </summary>
-                    public _c1aa_ Clone()
+                    public HatchingOptions Clone()
                     {
-                        _c1aa_ copy = (_c1aa_)MemberwiseClone();
+                        HatchingOptions copy = (HatchingOptions)MemberwiseClone();
                         return copy;
                     }
                 }
 
-                public _c1a8_._c1aa_ Hatching = null;
+                public _c1a8_.HatchingOptions Hatching = null;
                 #endregion
                 public double reference_x = 0.0f;
                 public double reference_y = 0.0f;
@@ -127,7 +127,7 @@ namespace FTLib
                 /// One options instance shared by every caller. Changes to it affect all later hit
                 /// tests that use it.
                 /// </summary>
-                public static _c1ab_ _f36f1_ = new _c1ab_(true, true, true, true, true, true, false);
+                public static DrawOptions _f36f1_ = new DrawOptions(true, true, true, true, true, true, false);
 
                 public bool _f36da_ = false;
 
@@ -140,7 +140,7 @@ namespace FTLib
                 /// symbol is hidden, or nothing qualifies, it returns an empty list and a default
                 /// hit_point.
                 /// </summary>
-                public List<_s2d_> _f371f_(PointD point, PointD _f23a5_, PointD o, out PointD hit_point, List<PointD> _f2ef6_, double _f2edf_, _c1ab_ options)
+                public List<_s2d_> _f371f_(PointD point, PointD _f23a5_, PointD o, out PointD hit_point, List<PointD> _f2ef6_, double _f2edf_, DrawOptions options)
                 {
                     int index = 0;
                     if (_f36cf_ != null && visible)
@@ -195,7 +195,7 @@ namespace FTLib
                 /// through _f36ac_ instead of _f36a7_. The acceptance and distance rules are
                 /// identical.
                 /// </summary>
-                public List<_s2d_> _f3720_(PointD point, PointD _f23a5_, PointD o, out PointD hit_point, List<PointD> _f2ef6_, double _f2edf_, _c1ab_ options)
+                public List<_s2d_> _f3720_(PointD point, PointD _f23a5_, PointD o, out PointD hit_point, List<PointD> _f2ef6_, double _f2edf_, DrawOptions options)
                 {
                     int index = 0;
                     if (_f36cf_ != null && visible)

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Collections;
-using ContainsOptions = FTLib.FTComponent.ComponentGraphics._c1a8_._c1ab_;
+using ContainsOptions = FTLib.FTComponent.ComponentGraphics._c1a8_.DrawOptions;
 
 namespace FTLib
 {

@@ -277,7 +277,7 @@ namespace FTLib
                 // center.
                 if (!FTCompare.IsEqual(rotation, 0))
                     _f3824_(-rotation, center_x, center_y, true);
-                ComponentGraphics._c1a8_._c1ab_ mask = new ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+                ComponentGraphics._c1a8_.DrawOptions mask = new ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
                 RectangleD components_rect = GraphProps.GetRealExtent(mask);
                 GraphProps.origin = new PointD(components_rect.X, components_rect.Y);
                 GraphProps.extent = new SizeD(components_rect.Width, components_rect.Height);
@@ -341,11 +341,11 @@ namespace FTLib
 
                 if (state == ComponentGraphics._f3548_.Normal)
                     foreach (FTConnector c in GetAllConnectors())
-                        c.GraphProps.state = FTConnector._c1c1_.State.Normal;
+                        c.GraphProps.state = FTConnector.ConnectorGraphics.State.Normal;
 
                 if (state == ComponentGraphics._f3548_._f12ac_)
                     foreach (FTConnector c in GetAllConnectors())
-                        c.GraphProps.state = FTConnector._c1c1_.State._f12ac_;
+                        c.GraphProps.state = FTConnector.ConnectorGraphics.State._f12ac_;
                 _f346e_(state, sel_types, selection_active_layer_only, _f2da0_,select_objects_of_anchored);
 
                 // Only the outer call forwards select_objects_of_anchored; nested members take the

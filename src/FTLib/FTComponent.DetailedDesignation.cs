@@ -648,9 +648,9 @@ public partial class FTComponent : FTObject, IEnumerable {
 	}
 #endregion
 #region class WireGroup - contains one or more wires
-	public partial class _c1ba_ {
+	public partial class WireGroup {
 		private string _f390d_ = null;
-		public _c1bb_ main_wire;
+		public WireGroupEntry main_wire;
 		public String label {
 			get {
 				// A label set through this property overrides _f390c_. Setting null reverts to it.
@@ -660,12 +660,12 @@ public partial class FTComponent : FTObject, IEnumerable {
 				_f390d_ = value;
 			}
 		}
-		public _c1ba_ Clone () {
+		public WireGroup Clone () {
 			// The wire list and the main wire are copied here, so a clone does not share wire
 			// objects with the original.
-			_c1ba_ copy =(_c1ba_)MemberwiseClone ();
+			WireGroup copy =(WireGroup)MemberwiseClone ();
 			if (wires != null) {
-				copy.wires = new List <_c1bb_> ( wires.Count );
+				copy.wires = new List <WireGroupEntry> ( wires.Count );
 				for (int i = 0; i < wires.Count; ++i)
 					copy.wires.Add (wires[i].Clone ());
 			}

@@ -601,7 +601,7 @@ namespace FTLib
 				foreach (FTComponent ftComponent in ftCircuit.Components)
 					ftComponent.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
 				ftCircuit.Components = ftCircuit._f2f0a_(false, false, false);
-				FTComponent.ComponentGraphics._c1a8_._c1ab_ extentOptions = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+				FTComponent.ComponentGraphics._c1a8_.DrawOptions extentOptions = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
 				extentOptions._f36de_ = true;
 				RectangleD realExtent = ftCircuit.GetRealExtent(extentOptions);
 				bitmap = ftCircuit.GetBitmap(g, width, height, -1L, zoom, false, 0, true, prj, (BackgroundWorker)null);

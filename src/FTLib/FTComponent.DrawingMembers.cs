@@ -53,7 +53,7 @@ namespace FTLib
                     /// points) draw nothing. Returns true when something was drawn.
                     /// </summary>
                     public bool Draw(Graphics g, PointD ori_point, PointD ref_point, PointD con_point, double c_scale_x, double l_scale_x,
-                        double c_scale_y, double l_scale_y, double c_rotation, double l_rotation, double zoom, PointF offset, _c1ab_ options)
+                        double c_scale_y, double l_scale_y, double c_rotation, double l_rotation, double zoom, PointF offset, DrawOptions options)
                     {
                         if (_f35fc_)
                             return false;

@@ -167,7 +167,7 @@ namespace FTLib
 
       public RectangleD _f357e_()
       {
-        _c1a8_._c1ab_ options = new(true, true, true, true, true, true, true);
+        _c1a8_.DrawOptions options = new(true, true, true, true, true, true, true);
         // The real extent is measured fresh on every call and cached in _f353c_, overwriting any
         // value set through _f3580_.
         elementBounds = GetRealExtent(options);
@@ -364,7 +364,7 @@ namespace FTLib
         return copy;
       }
 
-      public bool _f3725_(Graphics g, _c1a8_ layer, _c1a8_._s2d_ prim, Color color, double zoom, PointF offset, _c1a8_._c1ab_ options)
+      public bool _f3725_(Graphics g, _c1a8_ layer, _c1a8_._s2d_ prim, Color color, double zoom, PointF offset, _c1a8_.DrawOptions options)
       {
         if (text_box != null)
           text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, color, options._f36eb_, options._f36ec_);
@@ -381,7 +381,7 @@ namespace FTLib
         return true;
       }
 
-      public bool _f3726_(Graphics g, _c1a8_ layer, double zoom, PointF offset, _c1a8_._c1ab_ options)
+      public bool _f3726_(Graphics g, _c1a8_ layer, double zoom, PointF offset, _c1a8_.DrawOptions options)
       {
         if (text_box != null)
           text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, color, options._f36eb_, options._f36ec_);
@@ -391,7 +391,7 @@ namespace FTLib
         return true;
       }
 
-      public bool Draw(Graphics g, double zoom, PointF offset, _c1a8_._c1ab_ options)
+      public bool Draw(Graphics g, double zoom, PointF offset, _c1a8_.DrawOptions options)
       {
         if (!visible)
           return false;

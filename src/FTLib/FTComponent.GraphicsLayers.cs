@@ -60,7 +60,7 @@ namespace FTLib
             #region Graphic layering (z-axis) data
             public ZLocation z_location = ZLocation.Symbols;
             public _f3551_ z_order = _f3551_.None;
-            public _c1a4_ z_anchor = null;
+            public JointData z_anchor = null;
 
             #endregion Graphic layering (z-axis) data
             #endregion connector graphics data

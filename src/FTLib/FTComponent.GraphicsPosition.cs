@@ -202,7 +202,7 @@ namespace FTLib
             /// <summary>
             /// Joint data of the graphics, made on the first write of a Joint property.
             /// </summary>
-            public class _c1a4_
+            public class JointData
             {
                 public bool _f3552_;   // JointActive
                 public double _f3553_; // JointValue1
@@ -211,17 +211,17 @@ namespace FTLib
                 public double _f3556_; // JointValue4
             }
 
-            private _c1a4_ _f355d_ = null;
+            private JointData _f355d_ = null;
 
-            public bool JointActive { get { return _f355d_ != null && _f355d_._f3552_; } set { if (_f355d_ == null) _f355d_ = new _c1a4_(); _f355d_._f3552_ = value; } }
+            public bool JointActive { get { return _f355d_ != null && _f355d_._f3552_; } set { if (_f355d_ == null) _f355d_ = new JointData(); _f355d_._f3552_ = value; } }
             /// <summary>
             /// Setting zero never creates the joint holder. It also never overwrites an existing
             /// value, so a value cannot be cleared back to zero.
             /// </summary>
-            public double JointValue1 { get { return _f355d_ == null ? 0 : _f355d_._f3553_; } set { if (value != 0) { if (_f355d_ == null) _f355d_ = new _c1a4_(); _f355d_._f3553_ = value; } } }
-            public double JointValue2 { get { return _f355d_ == null ? 0 : _f355d_._f3554_; } set { if (value != 0) { if (_f355d_ == null) _f355d_ = new _c1a4_(); _f355d_._f3554_ = value; } } }
-            public double JointValue3 { get { return _f355d_ == null ? 0 : _f355d_._f3555_; } set { if (value != 0) { if (_f355d_ == null) _f355d_ = new _c1a4_(); _f355d_._f3555_ = value; } } }
-            public double JointValue4 { get { return _f355d_ == null ? 0 : _f355d_._f3556_; } set { if (value != 0) { if (_f355d_ == null) _f355d_ = new _c1a4_(); _f355d_._f3556_ = value; } } }
+            public double JointValue1 { get { return _f355d_ == null ? 0 : _f355d_._f3553_; } set { if (value != 0) { if (_f355d_ == null) _f355d_ = new JointData(); _f355d_._f3553_ = value; } } }
+            public double JointValue2 { get { return _f355d_ == null ? 0 : _f355d_._f3554_; } set { if (value != 0) { if (_f355d_ == null) _f355d_ = new JointData(); _f355d_._f3554_ = value; } } }
+            public double JointValue3 { get { return _f355d_ == null ? 0 : _f355d_._f3555_; } set { if (value != 0) { if (_f355d_ == null) _f355d_ = new JointData(); _f355d_._f3555_ = value; } } }
+            public double JointValue4 { get { return _f355d_ == null ? 0 : _f355d_._f3556_; } set { if (value != 0) { if (_f355d_ == null) _f355d_ = new JointData(); _f355d_._f3556_ = value; } } }
 
             /// <summary>
             /// Follows parent graphics up to the topmost one. A cycle would recurse forever.

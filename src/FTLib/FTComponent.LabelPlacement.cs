@@ -580,7 +580,7 @@ namespace FTLib
 
         /// <summary>
         /// Collects labelled ranges from parameters label1..label6 and from slots. Returns an empty
-        /// array unless _f389f_ is set, and sorts the result with _c1ad_.
+        /// array unless _f389f_ is set, and sorts the result with ScaleBandCenterComparer.
         /// </summary>
         public FTLib.FTComponent.SecondLengthScaleBand[] _f3835_(bool mo_units)
         {
@@ -726,7 +726,7 @@ namespace FTLib
 
             FTLib.FTComponent.SecondLengthScaleBand[] array = new FTLib.FTComponent.SecondLengthScaleBand[list.Count];
             list.CopyTo(array);
-            Array.Sort<FTLib.FTComponent.SecondLengthScaleBand>(array, new FTLib.FTComponent._c1ad_());
+            Array.Sort<FTLib.FTComponent.SecondLengthScaleBand>(array, new FTLib.FTComponent.ScaleBandCenterComparer());
             return array;
         }
 

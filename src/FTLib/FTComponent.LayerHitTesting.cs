@@ -48,7 +48,7 @@ namespace FTLib {
                 /// options and restored afterwards.
                 /// </summary>
                 public FTConnector _ff33_(PointD point, PointD o, out PointD hit_point,
-                    double tolerance, _c1ab_ options) {
+                    double tolerance, DrawOptions options) {
                     hit_point = new PointD();
                     FTConnector found = null;
                     if (_f36d1_ != null && visible) {
@@ -90,7 +90,7 @@ namespace FTLib {
                 /// Collects the connectors whose centres lie in rect. Edges are inclusive, and the
                 /// same temporary neutralising of the pose as above applies.
                 /// </summary>
-                public List<FTConnector> _f3708_(RectangleD rect, PointD o, _c1ab_ options) {
+                public List<FTConnector> _f3708_(RectangleD rect, PointD o, DrawOptions options) {
                     List<FTConnector> result = new List<FTConnector>();
                     if (_f36d1_ != null && visible) {
                         double saved_rotation = rotation, saved_scale_x = _f247_, saved_scale_y = _f248_, saved_offset_x = _fdcd_, saved_offset_y = _fdce_;
@@ -120,7 +120,7 @@ namespace FTLib {
                 /// </summary>
                 public _s2d_ _f3579_(LineSegmentD line, PointD o, out PointD hit_point, out int index,
                     bool allow_line_crossing,
-                    int max_allowed_poly_intersections, double tolerance, _c1ab_ options) {
+                    int max_allowed_poly_intersections, double tolerance, DrawOptions options) {
                     if (_f36cf_ != null && visible)
                         foreach (_s2d_ prim in _f36cf_)
                             if (prim.HitTest(line, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_,
@@ -137,7 +137,7 @@ namespace FTLib {
                 /// part.
                 /// </summary>
                 public _s2d_ _f3709_(_s2d_ prim, PointD point, PointD o, out PointD hit_point, out int index,
-                    double tolerance, _c1ab_ options) {
+                    double tolerance, DrawOptions options) {
                     bool dummy;
                     if (_f36cf_ != null && visible)
                         if (prim._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_,
@@ -154,7 +154,7 @@ namespace FTLib {
                 /// nearest one.
                 /// </summary>
                 public _s2d_ _f3579_(PointD point, PointD o, out PointD hit_point, out int index,
-                    double tolerance, _c1ab_ options) {
+                    double tolerance, DrawOptions options) {
                     if (_f36cf_ != null && visible) {
                         bool dummy;
                         foreach (_s2d_ prim in _f36cf_)
@@ -174,7 +174,7 @@ namespace FTLib {
                 /// initial "no hit yet" distance, so hits farther than that are ignored.
                 /// </summary>
                 public _s2d_ _f3579_(PointD point, PointD o, bool consider_bounding_box, out PointD hit_point,
-                    double tolerance, _c1ab_ options) {
+                    double tolerance, DrawOptions options) {
                     int test_index;
                     if (_f36cf_ != null && visible) {
                         PointD local_hit_point = new PointD();
@@ -206,7 +206,7 @@ namespace FTLib {
                 /// <summary>
                 /// Returns the parts whose unrotated, unscaled extent intersects rect.
                 /// </summary>
-                public List<_s2d_> _f370a_(Graphics g, RectangleD rect, PointD o, _c1ab_ options) {
+                public List<_s2d_> _f370a_(Graphics g, RectangleD rect, PointD o, DrawOptions options) {
                     List<_s2d_> lista = new List<_s2d_>();
 
                     if (_f36cf_ != null && visible) {
@@ -227,7 +227,7 @@ namespace FTLib {
                 /// returns the two parts and sets hit_point to that intersection.
                 /// </summary>
                 public List<_s2d_> _f370b_(PointD point, PointD o, out PointD hit_point,
-                    List<PointD> snap_points, double tolerance, _c1ab_ options) {
+                    List<PointD> snap_points, double tolerance, DrawOptions options) {
                     int index1 = 0, index2 = 0;
                     if (_f36cf_ != null && visible) {
                         PointD local_hit_point = new PointD();
@@ -444,7 +444,7 @@ namespace FTLib {
                 /// those of the winner.
                 /// </summary>
                 public List<_s2d_> _f3718_(PointD point, PointD o, out PointD hit_point,
-                    List<PointD> snap_points, double tolerance, _c1ab_ options) {
+                    List<PointD> snap_points, double tolerance, DrawOptions options) {
                     int index = 0;
                     if (_f36cf_ != null && visible) {
                         PointD local_hit_point = new PointD();
@@ -481,7 +481,7 @@ namespace FTLib {
                 /// <summary>
                 /// Like the method above, but snaps with _f36a2_ and does not collect snap points.
                 /// </summary>
-                public List<_s2d_> _f3719_(PointD point, PointD o, out PointD hit_point, double tolerance, _c1ab_ options) {
+                public List<_s2d_> _f3719_(PointD point, PointD o, out PointD hit_point, double tolerance, DrawOptions options) {
                     if (_f36cf_ != null && visible) {
                         PointD local_hit_point = new PointD();
                         double best_distance = tolerance;
@@ -524,7 +524,7 @@ namespace FTLib {
                 /// the chosen snap points through snap_points.
                 /// </summary>
                 public List<_s2d_> _f371a_(PointD point, PointD o, out PointD hit_point,
-                    List<PointD> snap_points, double tolerance, _c1ab_ options) {
+                    List<PointD> snap_points, double tolerance, DrawOptions options) {
                     int index = 0;
                     if (_f36cf_ != null && visible) {
                         List<PointD> temp_points = new List<PointD>(), good_points = new List<PointD>();
@@ -587,7 +587,7 @@ namespace FTLib {
                 /// snapping uses _f36a6_.
                 /// </summary>
                 public List<_s2d_> _f371e_(PointD point, PointD o, out PointD hit_point,
-                    List<PointD> snap_points, double tolerance, _c1ab_ options) {
+                    List<PointD> snap_points, double tolerance, DrawOptions options) {
                     int index = 0;
                     if (_f36cf_ != null && visible) {
                         List<PointD> temp_points = new List<PointD>(), good_points = new List<PointD>();

@@ -27,7 +27,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 					else
 					{
 						if (this.Hatching == null)
-							this.Hatching = new _c1aa_();
+							this.Hatching = new HatchingOptions();
 						this.Hatching.angle = new_hatching_settings.Angle;
 						// Spacing is converted from its own unit and divided by _f52c7_, so a
 						// spacing of 10 with _f52c7_ of 2 is stored as 5.
@@ -487,7 +487,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 	
 
 				public bool Draw(Graphics g, PointD ori_point, PointD ref_point, double _f14e2_, double _f14e3_, double c_rotation, double zoom, System.Drawing.PointF _fe36_,
-					_c1ab_ options, Color _f2268_)
+					DrawOptions options, Color _f2268_)
 				{
 					if (this._f36cf_ != null)
 					{
@@ -661,7 +661,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 					return this._f36cf_ != null;
 				}
 				public bool Draw(Graphics g, _s2d_ prim, PointD ori_point, PointD ref_point, double _f14e2_, double _f14e3_, double c_rotation, double zoom, System.Drawing.PointF _fe36_,
-					_c1ab_ options)
+					DrawOptions options)
 				{
 					if (options._f36e5_)
 					{
@@ -678,7 +678,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 					return true;
 				}
 
-				public RectangleD GetRealExtent(_c1ab_ options)
+				public RectangleD GetRealExtent(DrawOptions options)
 				{
 					double c_rot = options._f36e4_ ? this.rotation : 0;
 					double c_scale_x = options._f36e3_ ? this._f247_ : 1;
@@ -770,7 +770,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				}
 				public RectangleD GetRealExtent()
 				{
-					_c1ab_ options = new _c1ab_(true, true, true, true, true, true, true);
+					DrawOptions options = new DrawOptions(true, true, true, true, true, true, true);
 					RectangleD bbox = this.GetRealExtent(options);
 					return bbox;
 				}

@@ -106,7 +106,7 @@ namespace FTLib
             }
         }
 
-        public partial class _c1ba_
+        public partial class WireGroup
         {
             public bool is_external = false;        // a cable outside the drawing (no cable ID needed)
         }

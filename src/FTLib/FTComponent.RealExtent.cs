@@ -16,7 +16,7 @@ namespace FTLib
 	{
 		public partial class ComponentGraphics
 		{
-			public RectangleD GetRealExtent(_c1a8_._c1ab_ options)
+			public RectangleD GetRealExtent(_c1a8_.DrawOptions options)
 			{
 				RectangleD rect = default(RectangleD);
 				// The sentinels start inverted (left/bottom high, right/top low) so the first
@@ -192,13 +192,13 @@ namespace FTLib
 			{
 				// All seven flags are on here; margins are still off unless IncludeMargins is set,
 				// as in GetRealExtentWithMargins.
-				var options = new _c1a8_._c1ab_(true, true, true, true, true, true, true);
+				var options = new _c1a8_.DrawOptions(true, true, true, true, true, true, true);
 				return GetRealExtent(options);
 			}
 
 			public RectangleD GetRealExtentWithMargins()
 			{
-				var options = new _c1a8_._c1ab_(true, true, true, true, true, true, true);
+				var options = new _c1a8_.DrawOptions(true, true, true, true, true, true, true);
 				options.IncludeMargins = true;
 				return GetRealExtent(options);
 			}

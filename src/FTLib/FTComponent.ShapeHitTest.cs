@@ -17,7 +17,7 @@ namespace FTLib
 					/// end vertex (1..n-1). The shape's point is refX + coord * scale + offset, so
 					/// a scale of 2 and an offset of 5 map x1 = 3 to refX + 11.
 					/// </summary>
-					public bool _f368e_(PointD point, PointD pref, double rotation, double _fdcd_, double _fdce_, double _f247_, double _f248_, bool check_outside, out PointD hit_point, out bool _f368d_, out int index, double _f2edf_, _c1ab_ options)
+					public bool _f368e_(PointD point, PointD pref, double rotation, double _fdcd_, double _fdce_, double _f247_, double _f248_, bool check_outside, out PointD hit_point, out bool _f368d_, out int index, double _f2edf_, DrawOptions options)
 					{
 						var pointX = point.X;
 						double pointY = point.Y;

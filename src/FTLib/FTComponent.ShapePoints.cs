@@ -18,7 +18,7 @@ namespace FTLib
                     /// _e191_ index, for any type not handled here, or when an exception is thrown.
                     /// check_outside is not read in this method.
                     /// </summary>
-                    public bool GetYPoint(PointD point, PointD pref, double rotation, double offset_x, double offset_y, double factor_x, double factor_y, bool check_outside, out PointD hit_point, int index, _c1ab_ options)
+                    public bool GetYPoint(PointD point, PointD pref, double rotation, double offset_x, double offset_y, double factor_x, double factor_y, bool check_outside, out PointD hit_point, int index, DrawOptions options)
                     {
                         try
                         {
@@ -348,7 +348,7 @@ namespace FTLib
                     /// tolerance. The list is appended to, never cleared, so the caller owns it and
                     /// decides when to reset it.
                     /// </summary>
-                    public bool _f36a0_(PointD point, PointD pref, double rotation, double offset_x, double offset_y, double factor_x, double factor_y, bool check_outside, out PointD hit_point, List<PointD> snap_points, int index, double tolerance, _c1ab_ options)
+                    public bool _f36a0_(PointD point, PointD pref, double rotation, double offset_x, double offset_y, double factor_x, double factor_y, bool check_outside, out PointD hit_point, List<PointD> snap_points, int index, double tolerance, DrawOptions options)
                     {
                         double px = point.X, py = point.Y;
                         double cx = pref.X, cy = pref.Y;
@@ -638,7 +638,7 @@ namespace FTLib
                     /// Hit test for the marker type only; any other type returns false with an
                     /// empty point.
                     /// </summary>
-                    public bool _f36a2_(PointD point, PointD pref, double rotation, double offset_x, double offset_y, double factor_x, double factor_y, out PointD hit_point, double tolerance, _c1ab_ options)
+                    public bool _f36a2_(PointD point, PointD pref, double rotation, double offset_x, double offset_y, double factor_x, double factor_y, out PointD hit_point, double tolerance, DrawOptions options)
                     {
                         double px = point.X, py = point.Y;
                         double cx = pref.X, cy = pref.Y;

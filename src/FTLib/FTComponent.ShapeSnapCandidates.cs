@@ -15,7 +15,7 @@ namespace FTLib {
 					/// Candidates are appended even when no hit is found, so the list grows on
 					/// every call for every shape probed.
 					/// </summary>
-					public bool _f36a3_(PointD point, PointD pref, double rotation, double _fdcd_, double _fdce_, double _f247_, double _f248_, bool check_outside, out PointD hit_point, List<PointD> _f2ef6_, int index, double _f2edf_, _c1ab_ options) {
+					public bool _f36a3_(PointD point, PointD pref, double rotation, double _fdcd_, double _fdce_, double _f247_, double _f248_, bool check_outside, out PointD hit_point, List<PointD> _f2ef6_, int index, double _f2edf_, DrawOptions options) {
 						double x = point.X;
 						double y = point.Y;
 						double refX = pref.X;
@@ -321,7 +321,7 @@ namespace FTLib {
 					/// that lies within _f2edf_ of point. Only round shapes are handled; any other
 					/// type returns false.
 					/// </summary>
-					public bool _f36a6_(PointD point, PointD pref, double rotation, double _fdcd_, double _fdce_, double _f247_, double _f248_, out PointD hit_point, List<PointD> _f2ef6_, int index, double _f2edf_, _c1ab_ options) {
+					public bool _f36a6_(PointD point, PointD pref, double rotation, double _fdcd_, double _fdce_, double _f247_, double _f248_, out PointD hit_point, List<PointD> _f2ef6_, int index, double _f2edf_, DrawOptions options) {
 						double x = point.X;
 						double y = point.Y;
 						double refX = pref.X;
@@ -431,7 +431,7 @@ namespace FTLib {
 					/// point nearer the cursor. It returns false when _f23a5_ lies strictly inside
 					/// the curve.
 					/// </summary>
-					public bool _f36a7_(PointD point, PointD _f23a5_, PointD pref, double rotation, double _fdcd_, double _fdce_, double _f247_, double _f248_, bool check_outside, out PointD hit_point, List<PointD> _f2ef6_, int index, double _f2edf_, _c1ab_ options) {
+					public bool _f36a7_(PointD point, PointD _f23a5_, PointD pref, double rotation, double _fdcd_, double _fdce_, double _f247_, double _f248_, bool check_outside, out PointD hit_point, List<PointD> _f2ef6_, int index, double _f2edf_, DrawOptions options) {
 						double x = point.X;
 						double y = point.Y;
 						double refX = pref.X;

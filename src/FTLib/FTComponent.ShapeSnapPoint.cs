@@ -46,7 +46,7 @@ namespace FTLib
                     /// the nearest. Returns true only when the candidate beats mindist, which also
                     /// updates best, so callers OR the results together.
                     /// </summary>
-                    private bool TestCandidate(PointD candidate, PointD point, PointD pref, double rotation, double offsetX, double offsetY, double scaleX, double scaleY, bool check_outside, List<PointD> candidates, double tolerance, ComponentGraphics._c1a8_._c1ab_ options, ref double mindist, ref PointD best) {
+                    private bool TestCandidate(PointD candidate, PointD point, PointD pref, double rotation, double offsetX, double offsetY, double scaleX, double scaleY, bool check_outside, List<PointD> candidates, double tolerance, ComponentGraphics._c1a8_.DrawOptions options, ref double mindist, ref PointD best) {
                         PointD hit;
                         bool hitFlag;
                         int hitSegment;
@@ -83,7 +83,7 @@ namespace FTLib
                     /// selects the vertices index-1 and index, so it must be at least 1. When no
                     /// point qualifies, hit_point is default and the result is false.
                     /// </summary>
-                    public bool FindSnapPoint(PointD point, PointD target, PointD pref, double rotation, double offsetX, double offsetY, double scaleX, double scaleY, bool check_outside, out PointD hit_point, List<PointD> candidates, int index, double tolerance, ComponentGraphics._c1a8_._c1ab_ options) {
+                    public bool FindSnapPoint(PointD point, PointD target, PointD pref, double rotation, double offsetX, double offsetY, double scaleX, double scaleY, bool check_outside, out PointD hit_point, List<PointD> candidates, int index, double tolerance, ComponentGraphics._c1a8_.DrawOptions options) {
                         double i, j, refX, refY;
                         double a, b, c, d, e;
                         i = point.X;

@@ -391,7 +391,7 @@ namespace FTLib
         /// </summary>
         public RectangleD _f372e_()
         {
-            ComponentGraphics._c1a8_._c1ab_ options = new ComponentGraphics._c1a8_._c1ab_(
+            ComponentGraphics._c1a8_.DrawOptions options = new ComponentGraphics._c1a8_.DrawOptions(
                 true, true, true, true, true, true, true);
             options._f36e0_ = true;
             RectangleD extent = GraphProps.GetRealExtent(options);

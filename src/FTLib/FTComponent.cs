@@ -56,7 +56,7 @@ namespace FTLib
     /// -1 means no target; the value is valid only while _f9c3_ &gt; 0.
     /// </summary>
     public long _f3388_ = -1; // Actual or Proposed index of component being pointed to (MasterDevice for an instance), valid if _f9c3_ > 0
-    public List<_c1b1_> event_handlers = null;
+    public List<JumpLink> event_handlers = null;
     public FTCircuit._c15b_<FTComponent> _f388a_ = null; // Used by stream
     public FTComponent GroupParent = null; // Parent object if this is a subcomponent (Connects items of a group with common electric connections)
     public FTComponent _f388b_ = null; // Literally the opposite
@@ -80,17 +80,17 @@ namespace FTLib
     public DetailedDesignation _f340c_ = new DetailedDesignation();
     private bool _f38f7_ = true;
     public ComponentGraphics GraphProps = new ComponentGraphics();
-    public _c1bf_ _e164_ = null;
-    public _c1ae_ _f3406_ = new _c1ae_();
-    public _c1b0_ _f394c_ = null;
+    public ComponentValues _e164_ = null;
+    public ModelParameters _f3406_ = new ModelParameters();
+    public MORelationship _f394c_ = null;
     public Dictionary<string, string> Slots = null;
     public DesignationPos _f3954_ = DesignationPos.NW;
-    public _c1be_ DKI = null;
+    public DkiAttributes DKI = null;
     public TargetDesignation connlink = null;
     public Symbol TerminalStrip = null;
-    public _c1bc_ _e160_ = null;
+    public CableLinks _e160_ = null;
     public PinCrossRef _f3955_ = null;
-    public _c1ba_ Cable = null;
+    public WireGroup Cable = null;
     public PictureColumnHeader _f3956_ = null;
     public List<ComponentAttribute> UserAttributes = null;
     public FTComponent _f3423_ = null;
@@ -103,7 +103,7 @@ namespace FTLib
     {
       ObjType = type;
       designation = "?" + ID.ToString();
-      DKI = new _c1be_();
+      DKI = new DkiAttributes();
     }
 
     /// <summary>
@@ -115,7 +115,7 @@ namespace FTLib
       ObjType = type;
       _f1247_ = display_in_lists;
       designation = "?" + ID.ToString();
-      DKI = new _c1be_();
+      DKI = new DkiAttributes();
     }
 
     public bool _f34d3_ // This object connects to signal net as strongly as its appearance. Currently used for connections between sections

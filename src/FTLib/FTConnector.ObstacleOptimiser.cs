@@ -10,7 +10,7 @@ namespace FTLib
 		/// obstacles too much, so its inner points are moved around the obstacle rectangles by the
 		/// recursive search _f3a01_ (cost = path length + 1000 per unit of overlap, _f39f1_). The first and
 		/// the last point stay on the connectors. The route is replaced only by a cheaper one.
-		/// The search gets what it reads: the obstacles unsorted and sorted four ways (_c1c3_ .. _c1c6_,
+		/// The search gets what it reads: the obstacles unsorted and sorted four ways (DescendingXComparer .. AscendingBottomComparer,
 		/// for _f39f4_ .. _f39f7_), and the 16 x 16 collision grid of _f3a00_ (cells of 2500 units, widened
 		/// by 2), each cell listing the obstacles it overlaps, ended by an all-zero rectangle (null: none).
 		/// </summary>
@@ -32,13 +32,13 @@ namespace FTLib
 					points[i] = new PointD(center.X + pts[i].X, center.Y + pts[i].Y);
 				RectangleD[] rects = obstacles.ToArray();
 				RectangleD[] sorted_left = obstacles.ToArray();
-				Array.Sort(sorted_left, new _c1c3_());
+				Array.Sort(sorted_left, new DescendingXComparer());
 				RectangleD[] sorted_right = obstacles.ToArray();
-				Array.Sort(sorted_right, new _c1c4_());
+				Array.Sort(sorted_right, new AscendingRightComparer());
 				RectangleD[] sorted_top = obstacles.ToArray();
-				Array.Sort(sorted_top, new _c1c5_());
+				Array.Sort(sorted_top, new DescendingYComparer());
 				RectangleD[] sorted_bottom = obstacles.ToArray();
-				Array.Sort(sorted_bottom, new _c1c6_());
+				Array.Sort(sorted_bottom, new AscendingBottomComparer());
 
 				const int grid_res = 16;
 				int width = grid_res * 1250 * 2, height = grid_res * 1250 * 2;
@@ -76,7 +76,7 @@ namespace FTLib
 						rect_grid[c] = cell_start[c] >= 0 ? p_cells + cell_start[c] : null;
 					double cost = _f39f1_(p_array, len, p_rects, count);
 					double best_res = cost;
-					_f3a01_(p_array, len, 1, p_rects, count, 0, new _c1c2_(10000), true, ref best_res, p_best_points, cost, _f39f0_(p_array, len),
+					_f3a01_(p_array, len, 1, p_rects, count, 0, new CostTable(10000), true, ref best_res, p_best_points, cost, _f39f0_(p_array, len),
 						rect_grid, p_left, p_right, count, p_top, p_bottom, count);
 					if (best_res < cost)
 					{

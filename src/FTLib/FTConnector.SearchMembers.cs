@@ -9,7 +9,7 @@ namespace FTLib
         /// </summary>
         public bool is_internal = false;
 
-        public partial class _c1c1_
+        public partial class ConnectorGraphics
         {
             // Rotation of the connector's text in degrees (XMLInOut.CircuitReader takes it from the connector's text label when both
             // are unrotated); 0 = none. No other member holds it (_f3999_ is the terminal's own rotation).

@@ -15,7 +15,7 @@ namespace FTLib {
 	public partial class FTConnector :
 		FTObject
 	{
-		public class _c1c0_ {
+		public class ConnectorData {
 			public string _f154a_;
 			public string description;		///< Descriptive text
 			public bool editable = false;
@@ -29,14 +29,14 @@ namespace FTLib {
 			public long _f3989_;	///<Technology code of this connector for components that don't support changes of this code
 			public long _f398a_;	///<Technology code of this connector for components that support changes of this code
 			public string _f342d_;	///<Sorting index that indicates the position of this term in the order of terms (pos. 2)
-			public _c1c0_ Clone() {
+			public ConnectorData Clone() {
 				// This is a shallow copy. Only value fields and string references are copied.
-				_c1c0_ mem = (_c1c0_ )this.MemberwiseClone();
+				ConnectorData mem = (ConnectorData )this.MemberwiseClone();
 				return(mem);
-			} // public _c1c0_ Clone()
-		} // public class _c1c0_
+			} // public ConnectorData Clone()
+		} // public class ConnectorData
 
-		public partial class _c1c1_ {
+		public partial class ConnectorGraphics {
 			[Flags]
 			public enum _f3455_ {
 				None = 0,
@@ -85,13 +85,13 @@ namespace FTLib {
 			/// </summary>
 			public void _f3464_(int _f1b54_) {flags &= _f1b54_;}
 			public void _f3465_() {flags = 0;}
-			public _c1c1_ Clone() {
+			public ConnectorGraphics Clone() {
 				// This is a shallow copy. The PointD and SizeD fields are copied by value only if
 				// they are structs.
-				_c1c1_ new_gp = (_c1c1_)MemberwiseClone();
+				ConnectorGraphics new_gp = (ConnectorGraphics)MemberwiseClone();
 				return(new_gp);
-			} // public _c1c1_ Clone()
-		} // public class _c1c1_
+			} // public ConnectorGraphics Clone()
+		} // public class ConnectorGraphics
 
 		public enum Pos {
 			Left,
@@ -118,8 +118,8 @@ namespace FTLib {
 		}
 		public const double _f39b1_ = 1;	///< Maximum distance in pixel in the original size of a term to connect to this term
 		public FTObject.Domain _f2836_ = Domain.NA;
-		public FTConnector._c1c1_ GraphProps = new FTConnector._c1c1_();
-		public FTConnector._c1c0_ _f39a5_ = null;
+		public FTConnector.ConnectorGraphics GraphProps = new FTConnector.ConnectorGraphics();
+		public FTConnector.ConnectorData _f39a5_ = null;
 		public List<FTComponent.ComponentAttribute> UserAttributes = null;
 		private bool showP = false;
 		private bool showQ = false;
@@ -205,7 +205,7 @@ namespace FTLib {
 		public void _f39b5_() {
 			try {
 				if(this._f2836_ == FTObject.Domain.ElectricLabel) {
-					if(_f39a5_ == null) _f39a5_ = new _c1c0_();
+					if(_f39a5_ == null) _f39a5_ = new ConnectorData();
 					_f39a5_._f154a_ = "solenoid-valve-coil-target";
 					// Labels on the named left coil layers become Y1 and those on right coil
 					// layers become Y2. The comparison ignores case.
@@ -551,7 +551,7 @@ namespace FTLib {
 			if(line != null) line.CollectObjectIDs(_f1c6e_, containing_circ);
 		} // public void CollectObjectIDs(Hashtable _f1c6e_, FTCircuit containing_circ)
 		public void SelectObject() {
-			GraphProps.state = _c1c1_.State.Selected;
+			GraphProps.state = ConnectorGraphics.State.Selected;
 		} // public void SelectObject()
 		public string _f398f_(out long id) {
 			id = ID;
@@ -576,10 +576,10 @@ namespace FTLib {
 						List<FTConnector> cs = term._f39b8_(components);
 						if(cs != null) {
 							foreach(FTConnector c in cs) {
-								if(c.GraphProps.state == _c1c1_.State.Selected) {
+								if(c.GraphProps.state == ConnectorGraphics.State.Selected) {
 									res = true;
 									break;
-								} // if(c.GraphProps.state == _c1c1_.State.Selected)
+								} // if(c.GraphProps.state == ConnectorGraphics.State.Selected)
 							} // foreach(FTConnector c in cs)
 						} // if(cs != null)
 					} // foreach(FTConnector term in component.GetAllConnectors())
@@ -644,7 +644,7 @@ namespace FTLib {
 				//If an option is set we don't want to consider this a branch for automatic line designation.
 				try {
 					if(FTLib.Options._c1de_.SkipSubObjectsForAutoLineDesignation.Value && term._f395b_) {
-						if(term._f394c_ == null) term._f394c_ = new FTComponent._c1b0_();
+						if(term._f394c_ == null) term._f394c_ = new FTComponent.MORelationship();
 						term._f394c_._f3877_ = true;
 					} // if(FTLib.Options._c1de_.SkipSubObjectsForAutoLineDesignation.Value && term._f395b_)
 				} catch {
@@ -1126,7 +1126,7 @@ namespace FTLib {
 			// Components of type NA and _e159_ have no meaningful sides and always report Center.
 			if(component.ObjType == FTObject.ObjectType.NA) return(Pos.Center);
 			if(component.ObjType == FTObject.ObjectType._e159_ || component.ObjType == FTObject.ObjectType.NA) return(Pos.Center);
-			FTComponent.ComponentGraphics._c1a8_._c1ab_ ignored = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+			FTComponent.ComponentGraphics._c1a8_.DrawOptions ignored = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
 			ignored._f36dd_ = false;
 			RectangleD comp_ext = component.GraphProps.GetRealExtent(ignored);
 			// Tiny components with no drawn primitives in their first layer use their box
@@ -1923,7 +1923,7 @@ namespace FTLib {
 			while((r - l) > 1) {
 				int c = (l + r) / 2;
 				// This binary search narrows l toward the first rectangle whose X is not greater
-				// than x. The search assumes the array is sorted by descending X, as _c1c3_
+				// than x. The search assumes the array is sorted by descending X, as DescendingXComparer
 				// produces. Rectangles before l are not scanned afterwards.
 				if((rects[l].X > x) && (rects[c].X > x)) l = c;
 				else r = c;
@@ -2132,7 +2132,7 @@ namespace FTLib {
 				} //  for(int j = 0; j < res_sqrt; j++)
 			} //  for(int i = 0; i < res_sqrt; i++)
 		} // private static void _f3a00_(LineSegmentD line, RectangleD** rect_grid, bool* rects_flag)
-		private static unsafe double _f3a01_(PointD* p_array, int array_len, int start, RectangleD* rects, int rect_count, int rek, _c1c2_ done, bool try_swap, ref double best_res, PointD* p_best_points, double cost, int p_hash, RectangleD** rect_grid, RectangleD* p_sorted_rects_left, RectangleD* p_sorted_rects_right, int lr_rect_count, RectangleD* p_sorted_rects_top, RectangleD* p_sorted_rects_bottom, int tb_rect_count) {
+		private static unsafe double _f3a01_(PointD* p_array, int array_len, int start, RectangleD* rects, int rect_count, int rek, CostTable done, bool try_swap, ref double best_res, PointD* p_best_points, double cost, int p_hash, RectangleD** rect_grid, RectangleD* p_sorted_rects_left, RectangleD* p_sorted_rects_right, int lr_rect_count, RectangleD* p_sorted_rects_top, RectangleD* p_sorted_rects_bottom, int tb_rect_count) {
 			// A cost below 1 means the path has no length and no overlap left to improve. The
 			// search stops at once and passes the value up, so callers see "< 1" as "perfect, stop
 			// searching".
@@ -2277,14 +2277,14 @@ namespace FTLib {
 			return(best_res);
 		} // static unsafe double _f3a01_(...)
 
-		public class _c1c2_ {
+		public class CostTable {
 			private int len = 10000;
 			private double[] array = null;
 			/// <summary>
 			/// The table size is fixed at construction. Memory is len doubles, and collisions
 			/// become more frequent as more paths are explored.
 			/// </summary>
-			public _c1c2_(int l) {len = l; array = new double[len];}
+			public CostTable(int l) {len = l; array = new double[len];}
 			/// <summary>
 			/// A slot reading 0 counts as empty, so a stored cost of exactly 0 cannot be told apart
 			/// from "not visited". Keys share slots modulo len, so a later Add overwrites an
@@ -2292,37 +2292,37 @@ namespace FTLib {
 			/// </summary>
 			public bool ContainsKey(int key) {return(array[Math.Abs(key) % len] != 0);}
 			public void Add(int key, double val) {array[Math.Abs(key) % len] = val;}
-		} // public class _c1c2_
+		} // public class CostTable
 
-		public class _c1c3_ : IComparer<RectangleD> {
+		public class DescendingXComparer : IComparer<RectangleD> {
 			/// <summary>
 			/// This sorts by descending X. The difference is truncated to int, so rectangles less
 			/// than one unit apart compare as equal, and very large differences can overflow the
 			/// cast.
 			/// </summary>
 			public int Compare(RectangleD a, RectangleD b) {return(-(int)(a.X - b.X));}
-		} // public class _c1c3_
+		} // public class DescendingXComparer
 
-		public class _c1c4_ : IComparer<RectangleD> {
+		public class AscendingRightComparer : IComparer<RectangleD> {
 			/// <summary>
 			/// This sorts by ascending right edge (X + Width), with the same integer truncation as
 			/// above.
 			/// </summary>
 			public int Compare(RectangleD a, RectangleD b) {return((int)(a.X + a.Width - b.X - b.Width));}
-		} // public class _c1c4_
+		} // public class AscendingRightComparer
 
-		public class _c1c5_ : IComparer<RectangleD> {
+		public class DescendingYComparer : IComparer<RectangleD> {
 			/// <summary>
 			/// This sorts by descending Y for the top-side search.
 			/// </summary>
 			public int Compare(RectangleD a, RectangleD b) {return(-(int)(a.Y - b.Y));}
-		} // public class _c1c5_
+		} // public class DescendingYComparer
 
-		public class _c1c6_ : IComparer<RectangleD> {
+		public class AscendingBottomComparer : IComparer<RectangleD> {
 			/// <summary>
 			/// This sorts by ascending bottom edge (Y + Height).
 			/// </summary>
 			public int Compare(RectangleD a, RectangleD b) {return((int)(a.Y + a.Height - b.Y - b.Height));}
-		} // public class _c1c6_
+		} // public class AscendingBottomComparer
 	} // public class FTConnector
 } // namespace FTLib

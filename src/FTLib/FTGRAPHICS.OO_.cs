@@ -29,7 +29,7 @@ namespace FTLib
 				/// Option set for one drawing pass. Fields left out of the constructor keep the
 				/// defaults declared here.
 				/// </summary>
-				public class _c1ab_ // drawing context for designer 
+				public class DrawOptions // drawing context for designer 
 				{
 					//	If set to true graphics are clipped to the current rectangle.
 					public bool _f36dc_ = false;
@@ -113,7 +113,7 @@ namespace FTLib
 					/// The scale, rotation and offset arguments set _f36e3_, _f36e4_ and _f36e5_
 					/// respectively.
 					/// </summary>
-					public _c1ab_(bool use_line_color, bool use_font,bool line_caps, bool scale, 
+					public DrawOptions(bool use_line_color, bool use_font,bool line_caps, bool scale, 
             bool rotation, bool offset, bool offscreen_context)
 					{
 						_f36e1_ = use_line_color;

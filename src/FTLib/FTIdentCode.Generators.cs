@@ -97,7 +97,7 @@ namespace FTLib
                 await AssignReferenceDesignations(circuit, ident_code, display_ident_code, part_number, null);
 
                 // Now preparing to export to DXF
-                var GraphSettings = new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true);
+                var GraphSettings = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
                 // The export settings take their values from the circuit so the DXF matches its
                 // graphic state.
                 GraphSettings._f36e9_ = true;

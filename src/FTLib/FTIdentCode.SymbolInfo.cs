@@ -201,7 +201,7 @@ namespace FTLib {
         // catch makes the method return null.
         foreach( var g in comp_list ) {
           if( g.DKI == null ) {
-            g.DKI = new FTComponent._c1be_();
+            g.DKI = new FTComponent.DkiAttributes();
           }
           g.DKI.domain = domain;
           g.DKI.build = build;

@@ -449,7 +449,7 @@ namespace FTLib
                                 comp.designation = "?";
                                 comp._f340c_ = new FTComponent.DetailedDesignation();
                                 comp.UserAttributes = null;
-                                comp.DKI = new FTComponent._c1be_();
+                                comp.DKI = new FTComponent.DkiAttributes();
                             }
                             catch
                             {
@@ -698,8 +698,8 @@ namespace FTLib
                                                             textConnection._f39ab_ = 3;
                                                         if (textConnection._f2836_ == FTObject.Domain.ElectricLabel)
                                                         {
-                                                            textConnection._f39a5_ = new FTConnector._c1c0_();
-                                                            textConnection._f39a5_ = new FTConnector._c1c0_();
+                                                            textConnection._f39a5_ = new FTConnector.ConnectorData();
+                                                            textConnection._f39a5_ = new FTConnector.ConnectorData();
                                                             textConnection._f39a5_._f154a_ = "solenoid-valve-coil-target";
                                                             textConnection._f39a5_.description = "~ElectricValveActuation";
                                                         }
@@ -821,16 +821,16 @@ namespace FTLib
                                         comp.AddConnector(comp.GraphProps.Layers[0], ftConnector5);
                                         ftConnector5.GraphProps.visible = false;
                                     }
-                                    ftConnector5._f39a5_ = new FTConnector._c1c0_();
+                                    ftConnector5._f39a5_ = new FTConnector.ConnectorData();
                                     ftConnector5._f39a5_._f3986_ = true;
                                     if (comp._f394c_ == null)
                                     {
-                                        comp._f394c_ = new FTComponent._c1b0_();
+                                        comp._f394c_ = new FTComponent.MORelationship();
                                     }
                                     comp._f394c_._f526_ = "universal-interface";
                                     if (value3._f394c_ == null)
                                     {
-                                        value3._f394c_ = new FTComponent._c1b0_();
+                                        value3._f394c_ = new FTComponent.MORelationship();
                                     }
                                     if (value3._f394c_._f387b_ == null)
                                     {
@@ -850,7 +850,7 @@ namespace FTLib
                                 {
                                     if (ftConnector3._f39a5_ == null)
                                     {
-                                        ftConnector3._f39a5_ = new FTConnector._c1c0_();
+                                        ftConnector3._f39a5_ = new FTConnector.ConnectorData();
                                     }
                                     ftConnector3._f39a5_._f154a_ = "universal-interface-target";
                                     ftConnector3._f39a5_._f3989_ = comp.ID;

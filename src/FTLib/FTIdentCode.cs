@@ -211,7 +211,7 @@ namespace FTLib
                                                             setup.Add(design_number);
                                                             if (con._f39a5_ == null)
                                                             {
-                                                                con._f39a5_ = new FTConnector._c1c0_();
+                                                                con._f39a5_ = new FTConnector.ConnectorData();
                                                                 con._f39a5_._f154a_ = "universal-interface-target";
                                                             }
                                                         }
@@ -446,7 +446,7 @@ namespace FTLib
                                     {
                                         if (!string.IsNullOrEmpty(doctype._f526_))
                                         {
-                                            comp._f394c_ = new FTComponent._c1b0_();
+                                            comp._f394c_ = new FTComponent.MORelationship();
                                             comp._f394c_._f526_ = doctype._f526_;
                                         }
 
@@ -515,7 +515,7 @@ namespace FTLib
                                                     new_label.GraphProps._f3997_ = new PointD(0, 0);
                                                     comp.AddConnector(comp.GraphProps.Layers[0], new_label);
                                                 }
-                                                new_label._f39a5_ = new FTConnector._c1c0_();
+                                                new_label._f39a5_ = new FTConnector.ConnectorData();
                                                 new_label._f39a5_._f3986_ = true;
                                                 new_label._f39a5_.description = "~ElectricContact";
                                             }
@@ -537,7 +537,7 @@ namespace FTLib
                                                 {
                                                     if (con._f2836_ == FTObject.Domain.ElectricLabel)
                                                     {
-                                                        con._f39a5_ = new FTConnector._c1c0_();
+                                                        con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "electric-plug";
                                                     }
                                                 }
@@ -564,7 +564,7 @@ namespace FTLib
                                                 {
                                                     if (con._f2836_ == FTObject.Domain.ElectricLabel && (doctype._f526_.EndsWith("-valve") || con.component._f38d1_ == true))
                                                     {
-                                                        con._f39a5_ = new FTConnector._c1c0_();
+                                                        con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "solenoid-valve-coil-target";
                                                         // The connector's side is taken from its offset
                                                         // along the larger axis. A mostly-horizontal offset
@@ -624,22 +624,22 @@ namespace FTLib
                                                     }
                                                     else if (con._f2836_ == FTObject.Domain.ElectricLabel && doctype._f526_.StartsWith("motor-controller"))
                                                     {
-                                                        con._f39a5_ = new FTConnector._c1c0_();
+                                                        con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "controller-interface-target";
                                                     }
                                                     else if (con._f2836_ == FTObject.Domain.ElectricSinglePole && doctype._f526_.StartsWith("motor-controller"))
                                                     {
-                                                        con._f39a5_ = new FTConnector._c1c0_();
+                                                        con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "controller-interface-target";
                                                     }
                                                     else if (con._f2836_ == FTObject.Domain.ElectricLabel && doctype._f526_.EndsWith("-motor"))
                                                     {
-                                                        con._f39a5_ = new FTConnector._c1c0_();
+                                                        con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "motor-interface-target";
                                                     }
                                                     else if (con._f2836_ == FTObject.Domain.ElectricSinglePole && doctype._f526_.EndsWith("-motor"))
                                                     {
-                                                        con._f39a5_ = new FTConnector._c1c0_();
+                                                        con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "motor-interface-target";
                                                     }
                                                     else if (con._f2836_ == FTObject.Domain.Pneumatic)

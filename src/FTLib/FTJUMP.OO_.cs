@@ -13,13 +13,13 @@ namespace FTLib
 		/// One jump-link menu entry: link target type, object string and action. The action alone
 		/// decides the menu text.
 		/// </summary>
-		public class _c1b1_
+		public class JumpLink
 		{
 			public _f387c_ _f387e_;
 			public string obj;
 			public _f387d_ _f51c_;
 
-			public _c1b1_(_f387c_ t, string o, _f387d_ a)
+			public JumpLink(_f387c_ t, string o, _f387d_ a)
 			{
 				_f387e_ = t;
 				_f51c_ = a;

@@ -22,7 +22,7 @@ namespace FTLib
             ObjType = ObjectType.Line;
 
 
-            DKI = new FTComponent._c1be_();
+            DKI = new FTComponent.DkiAttributes();
         }
 
         private string designation_str;
@@ -1106,7 +1106,7 @@ namespace FTLib
         }
 
 
-        public FTComponent._c1ae_ _f3406_ = null;
+        public FTComponent.ModelParameters _f3406_ = null;
 
         public bool _f2f1d_ = false;
 
@@ -1134,7 +1134,7 @@ namespace FTLib
         public List<FTComponent.ComponentAttribute> UserAttributes = null;
 
 
-        public FTComponent._c1be_ DKI = null;
+        public FTComponent.DkiAttributes DKI = null;
 
         /// <summary>
         /// Takes the value from the detailed designation when it is active and not overridden by

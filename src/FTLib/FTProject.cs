@@ -2257,7 +2257,7 @@ namespace FTLib
                                         if (!comp_cable_list.ContainsKey(comp.ID))
                                             comp_cable_list[comp.ID] = new List<long>(comp._e160_.cables.Count);
                                         List<long> list = comp_cable_list[comp.ID];
-                                        foreach (FTComponent._c1bc_._c1bd_ table_cable in comp._e160_.cables)
+                                        foreach (FTComponent.CableLinks.CableLink table_cable in comp._e160_.cables)
                                         {
                                             // Maps table cable _fd30_ values to the owning
                                             // component, for the check below.
@@ -2282,7 +2282,7 @@ namespace FTLib
                                         List<long> list = comp_cable_list[comp.ID];
                                         if (comp.Cable.wires != null)
                                         {
-                                            foreach (FTComponent._c1ba_._c1bb_ wire in comp.Cable.wires)
+                                            foreach (FTComponent.WireGroup.WireGroupEntry wire in comp.Cable.wires)
                                             {
                                                 if (wire._f3906_ > 0)
                                                 {
@@ -2460,7 +2460,7 @@ namespace FTLib
                                         }
                                         if (comp.ObjType == FTObject.ObjectType._e160_ && comp._e160_ != null)
                                         {
-                                            foreach (FTComponent._c1bc_._c1bd_ cable in comp._e160_.cables)
+                                            foreach (FTComponent.CableLinks.CableLink cable in comp._e160_.cables)
                                             {
                                                 if (cable._fd30_ > 0 && comp_cable_list[comp.ID].Contains(cable._fd30_))
                                                 {

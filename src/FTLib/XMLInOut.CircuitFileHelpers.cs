@@ -69,16 +69,16 @@ namespace FTLib
         /// Reads the cable elements of a cable-bundle-data element, as XMLWriteComponent writes
         /// them: name in value, the cable component as "O" + id in cable-ref.
         /// </summary>
-        private List<FTComponent._c1bc_._c1bd_> XMLReadCables()
+        private List<FTComponent.CableLinks.CableLink> XMLReadCables()
         {
-            List<FTComponent._c1bc_._c1bd_> cables = new List<FTComponent._c1bc_._c1bd_>();
+            List<FTComponent.CableLinks.CableLink> cables = new List<FTComponent.CableLinks.CableLink>();
             while (input.Read())
             {
                 if (input.NodeType == XmlNodeType.Element)
                 {
                     if (input.Name == _f45aa_)
                     {
-                        FTComponent._c1bc_._c1bd_ cable = new FTComponent._c1bc_._c1bd_();
+                        FTComponent.CableLinks.CableLink cable = new FTComponent.CableLinks.CableLink();
                         cable._fd3e_ = ReadString(_f45e0_, null);
                         cable._fd30_ = ObjectIdFromRef(ReadString(_f4654_, ""));
                         cables.Add(cable);
@@ -96,7 +96,7 @@ namespace FTLib
         /// name (cable-bundle, in value) and one wire element per wire, its line as "O" + id in
         /// wire-ref; a wire without a line keeps its place in the list.
         /// </summary>
-        private void _f480f_(FTComponent._c1ba_ cable)
+        private void _f480f_(FTComponent.WireGroup cable)
         {
             while (input.Read())
             {
@@ -106,7 +106,7 @@ namespace FTLib
                         cable._f390c_ = ReadString(_f45e0_, null);
                     else if (input.Name == _f465b_)
                     {
-                        FTComponent._c1ba_._c1bb_ wire = new FTComponent._c1ba_._c1bb_();
+                        FTComponent.WireGroup.WireGroupEntry wire = new FTComponent.WireGroup.WireGroupEntry();
                         long id = ObjectIdFromRef(ReadString(_f465d_, ""));
                         if (id > 0)
                             wire._f196b_ = id;
@@ -278,7 +278,7 @@ namespace FTLib
         /// _f393e_ for the relinking after the whole file is read and resolved here when the
         /// component is already known) and the parameter.
         /// </summary>
-        private void _f480a_(FTComponent._c1bf_ meter, Dictionary<string, FTComponent> components)
+        private void _f480a_(FTComponent.ComponentValues meter, Dictionary<string, FTComponent> components)
         {
             while (input.Read())
             {

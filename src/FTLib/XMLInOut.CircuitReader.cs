@@ -64,7 +64,7 @@ namespace FTLib
             Dictionary<string, FTComponent.ComponentGraphics> list_sym_graphics = new Dictionary<string, FTComponent.ComponentGraphics>();
             Dictionary<string, string> list_symbol_definitions = new Dictionary<string, string>();
             Dictionary<string, string> list_subcircuit_definitions = new Dictionary<string, string>();
-            Dictionary<string, FTComponent._c1ae_._c1af_> list_include_data = new Dictionary<string, FTComponent._c1ae_._c1af_>();
+            Dictionary<string, FTComponent.ModelParameters._c1af_> list_include_data = new Dictionary<string, FTComponent.ModelParameters._c1af_>();
             Dictionary<long, long> group_parent_mapping = new Dictionary<long, long>();
             Dictionary<string, string> local_graphics_files = new Dictionary<string, string>();
             Dictionary<string, FTComponent> list_components = new Dictionary<string, FTComponent>();
@@ -610,7 +610,7 @@ namespace FTLib
 															}
 															return null;
 														}
-														list_include_data[file] = new FTComponent._c1ae_._c1af_(data, include_version);
+														list_include_data[file] = new FTComponent.ModelParameters._c1af_(data, include_version);
 													}
 												}
 											}
@@ -1976,7 +1976,7 @@ namespace FTLib
                     {
                         if (loop_comp.ObjType == FTObject.ObjectType.Branch)
                         {
-                            FTComponent._c1bf_ branch = loop_comp._e164_;
+                            FTComponent.ComponentValues branch = loop_comp._e164_;
                             if (branch != null)
                             {
                                 // A branch must have three references; any that is unresolved gets

@@ -168,10 +168,10 @@ public partial class XMLInOut
 				return null;
 			}
 			try {
-				FTComponent._c1b0_ info = cmp._f394c_;
+				FTComponent.MORelationship info = cmp._f394c_;
 				// A component without info is still written, with the "_unknown" type.
 				if (info == null)
-					info = new FTComponent._c1b0_ ();
+					info = new FTComponent.MORelationship ();
 				if (info != null) {
 					WriteStartElem (_f4570_);
 					XMLWriteAttribute (_f45d0_, cmp.ID);
@@ -282,7 +282,7 @@ public partial class XMLInOut
 		// The value is written only when _f3f6b_ says it is not the default.
 		if (!FTCompare.IsZero(con.GraphProps._f3999_))
 			XMLWriteAttribute (_f4564_, con.GraphProps._f3999_);
-		if (save_selection_flag && con.GraphProps.state == FTConnector._c1c1_.State.Selected) {
+		if (save_selection_flag && con.GraphProps.state == FTConnector.ConnectorGraphics.State.Selected) {
 			XMLWriteAttribute (_f4630_, true);
 		}
 

@@ -397,40 +397,40 @@ namespace FTLib
                             if (mouseEvent != null && mouseBtn != null && functionName != null)
                             {
                                 // define the trigger for the eventlistener to start
-                                FTComponent._c1b1_._f387c_ btnEvent = FTComponent._c1b1_._f387c_.None;
+                                FTComponent.JumpLink._f387c_ btnEvent = FTComponent.JumpLink._f387c_.None;
                                 if (mouseEvent == _f466b_)
-                                    btnEvent = FTComponent._c1b1_._f387c_._e194_;
+                                    btnEvent = FTComponent.JumpLink._f387c_._e194_;
                                 else if (mouseEvent == _f466c_)
-                                    btnEvent = FTComponent._c1b1_._f387c_._e195_;
+                                    btnEvent = FTComponent.JumpLink._f387c_._e195_;
                                 else if (mouseEvent == _f466d_)
-                                    btnEvent = FTComponent._c1b1_._f387c_._e196_;
+                                    btnEvent = FTComponent.JumpLink._f387c_._e196_;
                                 else if (mouseEvent == _f466e_)
-                                    btnEvent = FTComponent._c1b1_._f387c_._e197_;
+                                    btnEvent = FTComponent.JumpLink._f387c_._e197_;
                                 else if (mouseEvent == _f466f_)
-                                    btnEvent = FTComponent._c1b1_._f387c_._e198_;
+                                    btnEvent = FTComponent.JumpLink._f387c_._e198_;
 
                                 // Event and button strings that match none of the known values
                                 // stay None, and the entry is then dropped below.
-                                FTComponent._c1b1_._f387d_ btnFunction = FTComponent._c1b1_._f387d_.None;
+                                FTComponent.JumpLink._f387d_ btnFunction = FTComponent.JumpLink._f387d_.None;
                                 if (mouseBtn == _f4670_)
-                                    btnFunction = FTComponent._c1b1_._f387d_._e199_;
+                                    btnFunction = FTComponent.JumpLink._f387d_._e199_;
                                 else if (mouseBtn == _f4671_)
-                                    btnFunction = FTComponent._c1b1_._f387d_._e19a_;
+                                    btnFunction = FTComponent.JumpLink._f387d_._e19a_;
                                 else if (mouseBtn == _f4672_)
-                                    btnFunction = FTComponent._c1b1_._f387d_._e19b_;
+                                    btnFunction = FTComponent.JumpLink._f387d_._e19b_;
                                 else if (mouseBtn == _f4673_)
-                                    btnFunction = FTComponent._c1b1_._f387d_._e19c_;
+                                    btnFunction = FTComponent.JumpLink._f387d_._e19c_;
                                 else if (mouseBtn == _f4674_)
-                                    btnFunction = FTComponent._c1b1_._f387d_._e19d_;
+                                    btnFunction = FTComponent.JumpLink._f387d_._e19d_;
 
-                                if (btnEvent != FTComponent._c1b1_._f387c_.None && btnFunction != FTComponent._c1b1_._f387d_.None && functionName != null)
+                                if (btnEvent != FTComponent.JumpLink._f387c_.None && btnFunction != FTComponent.JumpLink._f387d_.None && functionName != null)
                                 {
                                     // setup the new eventlistener and add it to the components eventlistener collection
-                                    FTComponent._c1b1_ evHandler = new FTComponent._c1b1_(btnEvent, functionName, btnFunction);
+                                    FTComponent.JumpLink evHandler = new FTComponent.JumpLink(btnEvent, functionName, btnFunction);
                                     // The handler list is created lazily, so it stays null when no
                                     // valid entry is found.
                                     if (component.event_handlers == null)
-                                        component.event_handlers = new List<FTComponent._c1b1_>();
+                                        component.event_handlers = new List<FTComponent.JumpLink>();
                                     component.event_handlers.Add(evHandler);
                                 }
                             }

@@ -12,7 +12,7 @@ namespace FTLib
 {
     public partial class XMLInOut
     {
-        FTComponent _f4825_(Dictionary<string, FTComponent.ComponentGraphics> _f49d0_, Dictionary<string, string> flex_list_map, Dictionary<string, string> static_table_map, Dictionary<string, FTComponent._c1ae_._c1af_> mod_map, Dictionary<string, FTComponent> _f49d2_, FTCircuit._c15b_<FTComponent> components, List<_s5c_> _f49d3_, List<_s5d_> _f48e7_, Dictionary<long, long> logo_box_refs, Dictionary<string, FTCircuit> sym_lib_graphics, Dictionary<string, string> _f49d1_, Dictionary<string, string> old_designation_mapping)
+        FTComponent _f4825_(Dictionary<string, FTComponent.ComponentGraphics> _f49d0_, Dictionary<string, string> flex_list_map, Dictionary<string, string> static_table_map, Dictionary<string, FTComponent.ModelParameters._c1af_> mod_map, Dictionary<string, FTComponent> _f49d2_, FTCircuit._c15b_<FTComponent> components, List<_s5c_> _f49d3_, List<_s5d_> _f48e7_, Dictionary<long, long> logo_box_refs, Dictionary<string, FTCircuit> sym_lib_graphics, Dictionary<string, string> _f49d1_, Dictionary<string, string> old_designation_mapping)
         {
             if (input.HasAttributes)
             {
@@ -498,7 +498,7 @@ namespace FTLib
                                                 {
                                                     if (ccp._f39a5_ == null)
                                                     {
-                                                        ccp._f39a5_ = new FTConnector._c1c0_();
+                                                        ccp._f39a5_ = new FTConnector.ConnectorData();
                                                         ccp._f39a5_._f3987_ = false;
                                                     }
                                                     _f481f_(ccp);
@@ -534,7 +534,7 @@ namespace FTLib
                                                 if (_f48f4_.FindConnectorByIdent(con_text_a[0]) == ccp)
                                                 {
                                                     if (ccp._f39a5_ == null)
-                                                        ccp._f39a5_ = new FTConnector._c1c0_();
+                                                        ccp._f39a5_ = new FTConnector.ConnectorData();
                                                     ccp._f39a5_._f154a_ = con_text_a[1];
                                                     break;
                                                 }
@@ -547,7 +547,7 @@ namespace FTLib
                                                 if (_f48f4_.FindConnectorByIdent(con_text_a[0]) == ccp)
                                                 {
                                                     if (ccp._f39a5_ == null)
-                                                        ccp._f39a5_ = new FTConnector._c1c0_();
+                                                        ccp._f39a5_ = new FTConnector.ConnectorData();
                                                     ccp._f39a5_.description = con_text_a[1];
                                                     break;
                                                 }
@@ -560,7 +560,7 @@ namespace FTLib
                                                 if (_f48f4_.FindConnectorByIdent(con_text_a[0]) == ccp)
                                                 {
                                                     if (ccp._f39a5_ == null)
-                                                        ccp._f39a5_ = new FTConnector._c1c0_();
+                                                        ccp._f39a5_ = new FTConnector.ConnectorData();
                                                     ccp._f39a5_._f398c_ = bool.Parse(con_text_a[1]);
                                                     break;
                                                 }
@@ -709,7 +709,7 @@ namespace FTLib
                             else if (input.Name == _f460b_)
                             {
                                 if (_f48f4_._f394c_ == null)
-                                    _f48f4_._f394c_ = new FTComponent._c1b0_();
+                                    _f48f4_._f394c_ = new FTComponent.MORelationship();
                                 if (!input.IsEmptyElement)
                                     _f481e_(_f48f4_);
                             }
@@ -754,7 +754,7 @@ namespace FTLib
                             }
                             else if (input.Name == _f4653_ && !is_old_drawing)
                             {//splice
-                                _f48f4_._e160_ = new FTComponent._c1bc_();
+                                _f48f4_._e160_ = new FTComponent.CableLinks();
                                 if (input.HasAttributes || !input.IsEmptyElement)
                                 {
                                     if (input.HasAttributes)
@@ -765,7 +765,7 @@ namespace FTLib
                             }
                             else if (input.Name == _f4655_ && !is_old_drawing)
                             {//cable
-                                _f48f4_.Cable = new FTComponent._c1ba_();
+                                _f48f4_.Cable = new FTComponent.WireGroup();
                                 _f48f4_.Cable._f390b_ = ReadBoolAttribute(_f46d2_, true);
                                 if (!input.IsEmptyElement)
                                     _f480f_(_f48f4_.Cable);
@@ -796,7 +796,7 @@ namespace FTLib
                             {
                                 if (!input.IsEmptyElement)
                                 {
-                                    _f48f4_._e164_ = new FTComponent._c1bf_(null, FTObject.Domain.NA);
+                                    _f48f4_._e164_ = new FTComponent.ComponentValues(null, FTObject.Domain.NA);
                                     // The current defaults are captured, overridden by any
                                     // attributes, and reapplied after _f480a_. This way the
                                     // attribute values win over anything set while reading the

@@ -538,7 +538,7 @@ namespace FTLib
                     if(component._e160_._f2450_ > 1)this.XMLWriteAttribute(_f465c_, component._e160_._f2450_);
                     if (component._e160_.cables != null)
                     {
-                        foreach (FTComponent._c1bc_._c1bd_ c in component._e160_.cables)
+                        foreach (FTComponent.CableLinks.CableLink c in component._e160_.cables)
                         {
                             // Cables with a non-positive reference are skipped, so the inner test
                             // on the next lines is always true.
@@ -568,7 +568,7 @@ namespace FTLib
                     }
                     if (component.Cable.wires != null)
                     {
-                        foreach(FTComponent._c1ba_._c1bb_ w in component.Cable.wires)
+                        foreach(FTComponent.WireGroup.WireGroupEntry w in component.Cable.wires)
                         {
                             // Each wire gets an element even when its reference is 0 or less, so
                             // the position of each wire in the list is kept.
@@ -641,7 +641,7 @@ namespace FTLib
                 if (component.event_handlers != null && component.event_handlers.Count > 0)
                 {
                     this.WriteStartElem(_f4669_);
-                    foreach (FTComponent._c1b1_ e in component.event_handlers) this._f492f_(e);
+                    foreach (FTComponent.JumpLink e in component.event_handlers) this._f492f_(e);
                     this.output.WriteEndElement();
                 }
                 // Notes are written as one CDATA block with one line per item, each ending in a

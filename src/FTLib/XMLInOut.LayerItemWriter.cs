@@ -466,26 +466,26 @@ namespace FTLib
         }
 
         // function to write out an xml element of an event
-        private void _f492f_(FTComponent._c1b1_ ev)
+        private void _f492f_(FTComponent.JumpLink ev)
         {
             output.WriteStartElement(_f466a_);
 
             // Kinds that are not listed write no kind attribute, but the element is still written.
             switch (ev._f387e_)
             {
-                case FTComponent._c1b1_._f387c_._e194_:
+                case FTComponent.JumpLink._f387c_._e194_:
                     output.WriteAttributeString(_f4576_, _f466b_);
                     break;
-                case FTComponent._c1b1_._f387c_._e195_:
+                case FTComponent.JumpLink._f387c_._e195_:
                     output.WriteAttributeString(_f4576_, _f466c_);
                     break;
-                case FTComponent._c1b1_._f387c_._e196_:
+                case FTComponent.JumpLink._f387c_._e196_:
                     output.WriteAttributeString(_f4576_, _f466d_);
                     break;
-                case FTComponent._c1b1_._f387c_._e197_:
+                case FTComponent.JumpLink._f387c_._e197_:
                     output.WriteAttributeString(_f4576_, _f466e_);
                     break;
-                case FTComponent._c1b1_._f387c_._e198_:
+                case FTComponent.JumpLink._f387c_._e198_:
                     output.WriteAttributeString(_f4576_, _f466f_);
                     break;
             }
@@ -493,23 +493,23 @@ namespace FTLib
             // handle the different actions on the target
             switch (ev._f51c_)
             {
-                case FTComponent._c1b1_._f387d_._e199_:
+                case FTComponent.JumpLink._f387d_._e199_:
                     output.WriteAttributeString(_f467a_, _f4670_);
                     output.WriteAttributeString(_f45d2_, ev.obj);
                     break;
-                case FTComponent._c1b1_._f387d_._e19a_:
+                case FTComponent.JumpLink._f387d_._e19a_:
                     output.WriteAttributeString(_f467a_, _f4671_);
                     output.WriteAttributeString(_f4678_, ev.obj);
                     break;
-                case FTComponent._c1b1_._f387d_._e19b_:
+                case FTComponent.JumpLink._f387d_._e19b_:
                     output.WriteAttributeString(_f467a_, _f4672_);
                     output.WriteAttributeString(_f45d2_, ev.obj);
                     break;
-                case FTComponent._c1b1_._f387d_._e19c_:
+                case FTComponent.JumpLink._f387d_._e19c_:
                     output.WriteAttributeString(_f467a_, _f4673_);
                     output.WriteAttributeString(_f4678_, ev.obj);
                     break;
-                case FTComponent._c1b1_._f387d_._e19d_:
+                case FTComponent.JumpLink._f387d_._e19d_:
                     output.WriteAttributeString(_f467a_, _f4674_);
                     output.WriteAttributeString(_f45d2_, ev.obj);
                     break;

@@ -119,7 +119,7 @@ namespace FTLib
 			{
                 if (line._f3406_ == null)
                 {
-                    line._f3406_ = new FTComponent._c1ae_();
+                    line._f3406_ = new FTComponent.ModelParameters();
                     line._f3406_.MoName = mo_name;
                 }
 

@@ -435,7 +435,7 @@ namespace FTLib {
                                 RemapDisplayFileList(comp.GraphProps.text_box._f35ae_.flexList);
                             }
                         } else if (comp.ObjType == FTObject.ObjectType._e160_ && comp._e160_ != null && comp._e160_.cables != null) {
-                            foreach (FTComponent._c1bc_._c1bd_ cable_ref in comp._e160_.cables) {
+                            foreach (FTComponent.CableLinks.CableLink cable_ref in comp._e160_.cables) {
                                 // A negative _fd30_ holds the old id with its sign flipped, so the
                                 // lookup uses -_fd30_. The new id is used only when the mapped
                                 // component is a Cable. Example: -42 becomes the new ID of the

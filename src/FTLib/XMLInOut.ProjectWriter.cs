@@ -104,7 +104,7 @@ namespace FTLib
 				XMLWriteAttribute(_f46dd_, value: true);
 				// Each hatching value is compared with a new default hatching object and written
 				// only when it differs.
-				FTComponent.ComponentGraphics._c1a8_._c1aa_ defaults = new FTComponent.ComponentGraphics._c1a8_._c1aa_();
+				FTComponent.ComponentGraphics._c1a8_.HatchingOptions defaults = new FTComponent.ComponentGraphics._c1a8_.HatchingOptions();
 				if (!FTCompare.IsEqual(defaults.angle, layer.Hatching.angle))
 				{
 					XMLWriteAttribute(_f46de_, layer.Hatching.angle);

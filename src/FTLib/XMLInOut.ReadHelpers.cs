@@ -585,7 +585,7 @@ namespace FTLib
                             string subtype = ReadString(_f45f5_, null);
                             if (!string.IsNullOrEmpty(subtype))
                             {
-                                connector._f39a5_ = new FTConnector._c1c0_();
+                                connector._f39a5_ = new FTConnector.ConnectorData();
                                 connector._f39a5_._f154a_ = subtype;
                             }
                         }
@@ -601,7 +601,7 @@ namespace FTLib
                         bool selected = ReadBoolAttribute(_f4630_, false);
                         if (selected)
                         {
-                            connector.GraphProps.state = FTConnector._c1c1_.State.Selected;
+                            connector.GraphProps.state = FTConnector.ConnectorGraphics.State.Selected;
                         }
                         // The stored ID replaces the generated one only when _f4757_ is set;
                         // otherwise the connector keeps its new ID, which the relinking step then

@@ -14,7 +14,7 @@ namespace FTLib
 		/// right after the line that starts with "ENTITIES". Returns false on any exception,
 		/// including a missing template or an unwritable output file.
 		/// </summary>
-		public bool GenerateDxf(string filename, FTCircuit circuit, string laser_template, double scale, FTComponent.ComponentGraphics._c1a8_._c1ab_ options, long id, double targetWidth, double targetHeight, double line_cap_scal_x, double line_cap_scal_y, bool reverseOrder, bool clean_polys)
+		public bool GenerateDxf(string filename, FTCircuit circuit, string laser_template, double scale, FTComponent.ComponentGraphics._c1a8_.DrawOptions options, long id, double targetWidth, double targetHeight, double line_cap_scal_x, double line_cap_scal_y, bool reverseOrder, bool clean_polys)
 		{
 			try
 			{

@@ -11,7 +11,7 @@ namespace FTLib
 		private void _f3ae8_(
 			ComponentGraphics._c1a8_._s2d_ prim, LineStyle style,
 			string layer, string pen, double ox, double oy,
-			double sx, double sy, ComponentGraphics._c1a8_._c1ab_ options,
+			double sx, double sy, ComponentGraphics._c1a8_.DrawOptions options,
 			bool has_hatching)
 		{
 			// A fully transparent primitive (alpha 0) produces no output at all.

@@ -589,7 +589,7 @@ namespace FTLib
 
                 if (comp._f394c_ == null)
                 {
-                    comp._f394c_ = new FTComponent._c1b0_();
+                    comp._f394c_ = new FTComponent.MORelationship();
                 }
 
                 // The type tag is set last, so a failure in any earlier step leaves it unset.

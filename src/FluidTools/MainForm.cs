@@ -283,7 +283,7 @@ namespace FluidTools
         internal static FTCircuit ImportDxf(string file) => new DXF(null, null).Open(file, Program.Kb, DxfScale, true, true, false);
 
         internal static bool ExportDxf(FTCircuit c, string file) =>
-            new DXF(null, null).ExportToDXF(file, c, DxfScale, new FTComponent.ComponentGraphics._c1a8_._c1ab_(true, true, true, true, true, true, true), 0, false);
+            new DXF(null, null).ExportToDXF(file, c, DxfScale, new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true), 0, false);
 
         /// <summary>
         /// Draws the circuit into a PDF page through the display list, as the library's own PDF

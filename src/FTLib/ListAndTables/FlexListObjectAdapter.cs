@@ -63,7 +63,7 @@ namespace FTLib.ListAndTables
       name = AttributeName(propertyName, DkiAttributePrefix);
       if (name != null)
       {
-        FTComponent._c1be_ dki = comp != null ? comp.DKI : line.DKI;
+        FTComponent.DkiAttributes dki = comp != null ? comp.DKI : line.DKI;
         return Value(dki != null ? dki.GetAttributeValue(name) : null, propertyName);
       }
       return FlexListPropertyValue.PropertyNotFound;
@@ -82,7 +82,7 @@ namespace FTLib.ListAndTables
         foreach (FTComponent.ComponentAttribute attribute in userAttributes)
           yield return new FlexListProperty { Name = UserAttributePrefix + attribute.name + "]", DisplayName = attribute.name, Type = FlexListProperty.PropertyType.Simple, ValueType = FlexListProperty.DataType.String };
       }
-      FTComponent._c1be_ dki = comp != null ? comp.DKI : line != null ? line.DKI : null;
+      FTComponent.DkiAttributes dki = comp != null ? comp.DKI : line != null ? line.DKI : null;
       if (dki != null)
       {
         foreach (FTComponent.ComponentAttribute attribute in dki)

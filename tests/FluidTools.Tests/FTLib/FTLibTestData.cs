@@ -27,14 +27,14 @@ namespace FluidTools.Tests.FTLib
         {
             var comp = new FTComponent(FTObject.ObjectType.Component);
             comp.designation = designation;
-            comp._f394c_ = new FTComponent._c1b0_ { _f526_ = moClass };
+            comp._f394c_ = new FTComponent.MORelationship { _f526_ = moClass };
             comp.GraphProps.origin = new PointD(10, 10);
             comp.GraphProps.extent = new SizeD(20, 20);
             var layer = comp.GraphProps.AddLayer("connectors");
             foreach (string type in connectorTypes)
             {
                 var con = new FTConnector(FTObject.Domain.Hydraulic);
-                con._f39a5_ = new FTConnector._c1c0_ { _f154a_ = type };
+                con._f39a5_ = new FTConnector.ConnectorData { _f154a_ = type };
                 con._f2d74_ = type;
                 comp.AddConnector(layer, con);
             }

@@ -68,14 +68,14 @@ namespace FluidTools.Tests.FTLib
             for (int i = 0; i < 3; i++)
                 k1.GetAllConnectors()[i].Connect(circuit.Components[i].GetAllConnectors()[0], new[] { new PointD(0, 10 * i), new PointD(100, 10 * i) }, false, false);
             // The cable: a stroke across the three lines (y 20 to 40 at x 70), named after the cable W1 it belongs to.
-            var cable = new FTComponent(FTObject.ObjectType.Cable) { Cable = new FTComponent._c1ba_ { _f390b_ = false, _f390c_ = "W1" } };
+            var cable = new FTComponent(FTObject.ObjectType.Cable) { Cable = new FTComponent.WireGroup { _f390b_ = false, _f390c_ = "W1" } };
             cable.GraphProps.origin = new PointD(65, 10);
             cable.GraphProps.extent = new SizeD(10, 40);
             var stroke = new FTComponent.ComponentGraphics._c1a8_._s2d_();
             stroke.AddLine(0, -20, 0, 20, 0.5, Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
             cable.GraphProps.AddLayer("cable")._f36f7_(new[] { stroke });
             circuit.Components.Add(cable);
-            bundle = new FTComponent(FTObject.ObjectType._e160_) { designation = "W1", _e160_ = new FTComponent._c1bc_ { _f2450_ = 3 } };
+            bundle = new FTComponent(FTObject.ObjectType._e160_) { designation = "W1", _e160_ = new FTComponent.CableLinks { _f2450_ = 3 } };
             circuit.Components.Add(bundle);
             return circuit;
         }

@@ -62,7 +62,7 @@ namespace FluidTools.Tests.Start
         {
             FTCircuit circuit = FourParts();
             List<FTConnector> pressure = circuit.Components.Select(k => k.GetAllConnectors()[0]).ToList();
-            pressure.ForEach(k => k._f39a5_ = new FTConnector._c1c0_ { _f154a_ = "P" });
+            pressure.ForEach(k => k._f39a5_ = new FTConnector.ConnectorData { _f154a_ = "P" });
             pressure[0].designation = pressure[1].designation = "L1";
             Assert.Empty(MainForm.CheckCircuit(circuit, MainForm.DataFile("kb", "rules.xml")));
             pressure[2].designation = "L1";
