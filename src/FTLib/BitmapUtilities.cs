@@ -1069,7 +1069,7 @@ namespace FTLib
         /// <returns>False if the operation was cancelled; otherwise true.</returns>
 
         public static bool ResizeImageFiles(string[] files, float ww, float hh,
-            _c249_.SetProgressBarValueDelegate set_progress_val, CancellationToken cancelToken)
+            CProgressDialog.SetProgressBarValueDelegate set_progress_val, CancellationToken cancelToken)
         {
             // Used both for the percentage and as a limit that stops the loop after about 100000
             // files.

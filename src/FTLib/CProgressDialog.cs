@@ -38,12 +38,4 @@ namespace FTLib
             progressBar1.Value = value;
         }
     }
-
-    /// <summary>The progress dialog under the name the obfuscated callers use.</summary>
-    public class _c249_ : CProgressDialog
-    {
-        public _c249_(string title, bool topmost) : base(title, topmost)
-        {
-        }
-    }
 }

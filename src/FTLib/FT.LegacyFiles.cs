@@ -77,7 +77,7 @@ namespace FTLib
     /// "COMPRESS" line the caller switches to the compressed part (BReadFile(null, 0, reader, false)); that
     /// compression is not in the first commit, so from then on every read returns 0 (no more data).
     /// </summary>
-    public class _c223_
+    public class LegacyCircuitReader
     {
         private bool compressed = false;
 

@@ -452,7 +452,7 @@ namespace FTLib
                     }
                     Encoding encoding = FTConvert.GetEncodingFromLang(SharedResources.language_program, _f3de2_);
                     fs.Seek(0L, SeekOrigin.Begin);
-                    _c223_ decompress_buffer = new _c223_();
+                    LegacyCircuitReader decompress_buffer = new LegacyCircuitReader();
                     long length = binaryReader.BaseStream.Length;
                     byte[] array = new byte[length * 5L];
                     while (decompress_buffer.BReadFile(array, 4000, binaryReader, true) > 0)

@@ -494,7 +494,7 @@ namespace FTLib
 						// A spec that is present but has no relationship data still gives false.
 						if (_f526_ != null && SharedResources.SymbolSpecification != null && SharedResources.SymbolSpecification.ContainsKey(_f526_.ToUpper()))
 						{
-							_c21c_ ss = SharedResources.SymbolSpecification[_f526_.ToUpper()];
+							SymbolSpec ss = SharedResources.SymbolSpecification[_f526_.ToUpper()];
 							if (ss._f3d3a_ != null) return true;
 							return false;
 						}
@@ -520,7 +520,7 @@ namespace FTLib
 					}
 				}
 			} // is (partially) placed by the user
-			public List<_c219_> _f387b_; // list of relationships
+			public List<SymbolRequirement> _f387b_; // list of relationships
 
 			/// <summary>
 			/// Shallow copy: the relationship list _f387b_ is shared with the original.

@@ -87,7 +87,7 @@ namespace FTLib
                         for ( int n = 1; n < col.Count; n++ ) {
                             FTConnector con1 = col[n - 1];
                             FTConnector con2 = col[n];
-                            if ( con1._f2836_ != con2._f2836_ && FTLib.Options._c1de_.StrictConnections.Value ) {
+                            if ( con1._f2836_ != con2._f2836_ && FTLib.Options.ProgramOptions.StrictConnections.Value ) {
                                 continue;
                             }
                             if ( con1.component._f3891_ != con2.component._f3891_ ) {
@@ -215,7 +215,7 @@ namespace FTLib
                         for ( int n = 1; n < row.Count; n++ ) {
                             FTConnector con1 = row[n - 1];
                             FTConnector con2 = row[n];
-                            if ( con1._f2836_ != con2._f2836_ && FTLib.Options._c1de_.StrictConnections.Value ) {
+                            if ( con1._f2836_ != con2._f2836_ && FTLib.Options.ProgramOptions.StrictConnections.Value ) {
                                 continue;
                             }
                             if ( con1.component._f3891_ != con2.component._f3891_ ) {

@@ -129,8 +129,8 @@ namespace FTLib
         public void _f2f12_(FTLine _ffcd_, string copied_designation, FTProject prj, bool consider_project, HashSet<string> _f237e_ = null)
         {
             if (!SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7)) return;
-            if (!FTLib.Options._c1de_.AutoDesignationEnumeration.Value ||
-                !FTLib.Options._c1de_.AutoDesignationEnumLinesV7.Value) return;
+            if (!FTLib.Options.ProgramOptions.AutoDesignationEnumeration.Value ||
+                !FTLib.Options.ProgramOptions.AutoDesignationEnumLinesV7.Value) return;
 
             try
             {

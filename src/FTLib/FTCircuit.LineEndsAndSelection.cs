@@ -819,7 +819,7 @@ namespace FTLib
             {
                 if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7))
                 {
-                    if (keep_lines && FTLib.Options._c1de_.KeepLinesOnDeleteComponentV7.Value)
+                    if (keep_lines && FTLib.Options.ProgramOptions.KeepLinesOnDeleteComponentV7.Value)
                     {
                         // If the user is deleting a component the connections need to be removed
                         foreach (FTComponent component in goners)

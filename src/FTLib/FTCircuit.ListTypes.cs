@@ -791,7 +791,7 @@ namespace FTLib
 				{
 					public bool active = false;
 
-					public FTKB.FTClass.FTParameter._c213_ ParameterClass { get { return param == null ? null : param._f2dc8_; } }
+					public FTKB.FTClass.FTParameter.ParameterClass ParameterClass { get { return param == null ? null : param._f2dc8_; } }
 
 					public System.Drawing.Color color = System.Drawing.Color.Black;
 					public double thickness = 3.0f;

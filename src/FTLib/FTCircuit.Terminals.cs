@@ -557,7 +557,7 @@ namespace FTLib
 		/// </summary>
 		public static void _f2fff_(FTProject prj, FTCircuit ref_circ, _c15b_<FTComponent> comps, Dictionary<FTComponent, FTCircuit> switch_comps, Dictionary<long, FTCircuit> circuits, ref bool changed, BackgroundWorker worker)
 		{
-			Dictionary<string, _c21c_> symbol_specs = SharedResources.SymbolSpecification;
+			Dictionary<string, SymbolSpec> symbol_specs = SharedResources.SymbolSpecification;
 			if( symbol_specs == null )
 				return;
 			try
@@ -603,8 +603,8 @@ namespace FTLib
 											key += "-n";
 										if( symbol_specs.ContainsKey(key.ToUpper()) )
 										{
-											_c21c_ symbol_spec = symbol_specs[key.ToUpper()];
-											foreach( _c21a_ element_spec in symbol_spec._f3d3a_ )
+											SymbolSpec symbol_spec = symbol_specs[key.ToUpper()];
+											foreach( SymbolElement element_spec in symbol_spec._f3d3a_ )
 											{
 												FTComponent.PinCrossRef.Entry elec = new FTComponent.PinCrossRef.Entry();
 												elec.description = element_spec.type;

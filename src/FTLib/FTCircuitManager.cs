@@ -256,9 +256,9 @@ namespace FTLib
                                             if (sym_name != null)
                                                 if (SharedResources.SymbolSpecification.ContainsKey(sym_name))
                                                 {
-                                                    _c21c_ sym_spec = SharedResources.SymbolSpecification[sym_name];
+                                                    SymbolSpec sym_spec = SharedResources.SymbolSpecification[sym_name];
                                                     if (sym_spec.requirements != null && sym_spec.requirements.Count > 0)
-                                                        foreach (_c219_ requirement in sym_spec.requirements)
+                                                        foreach (SymbolRequirement requirement in sym_spec.requirements)
                                                             if (requirement.connector == conn._f2d74_)
                                                                 if (SharedResources.SymbolSpecification.ContainsKey(requirement.symbol))
                                                                 {

@@ -628,7 +628,7 @@ namespace FTLib
             lbl = new FTComponent(ObjectType.Text, _f388f_, false);
             ComponentGraphics._f354f_ align_x = ComponentGraphics._f354f_.Center;
             ComponentGraphics._f3550_ align_y = ComponentGraphics._f3550_.Center;
-            double dim_font_size = FTLib.Options._c1de_.DimensionFontSize.Value;
+            double dim_font_size = FTLib.Options.ProgramOptions.DimensionFontSize.Value;
             // Offset by two thirds of the font size toward the symbol's outward side, less a small
             // constant, so the text clears the line.
             lbl.GraphProps.origin = new PointD((middle_x + dx), middle_y + dy + dim_font_size * 2.0 / 3.0 * _s_y - dim_font_size / 2.6);

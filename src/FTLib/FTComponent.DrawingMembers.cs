@@ -24,7 +24,7 @@ namespace FTLib
             /// <summary>
             /// One item of a product label (label_items); no member of it is read or written.
             /// </summary>
-            public class _c1a2_
+            public class LabelItem
             {
             }
 

@@ -38,7 +38,7 @@ namespace FTLib
             /// `Double.MinValue` in both coordinates means the label origin has not been set yet.
             /// </summary>
             public PointD label_origin = new PointD(Double.MinValue, Double.MinValue);
-            public _c1a2_[] label_items = null;
+            public LabelItem[] label_items = null;
 
             #endregion Product label properties
 

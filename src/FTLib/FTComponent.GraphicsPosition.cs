@@ -720,38 +720,38 @@ namespace FTLib
                 {
                     case ObjectType._e160_:
                         if (SharedResources.OptionFlag19)
-                            ret = Options._c1de_.DefaultCableDesignationUS.Value;
+                            ret = Options.ProgramOptions.DefaultCableDesignationUS.Value;
                         else
-                            ret = Options._c1de_.DefaultCableDesignation.Value;
+                            ret = Options.ProgramOptions.DefaultCableDesignation.Value;
                         break;
                     case ObjectType.Cable:
                         if (SharedResources.OptionFlag19)
-                            ret = Options._c1de_.DefaultCableDesignationUS.Value;
+                            ret = Options.ProgramOptions.DefaultCableDesignationUS.Value;
                         else
-                            ret = Options._c1de_.DefaultCableDesignation.Value;
+                            ret = Options.ProgramOptions.DefaultCableDesignation.Value;
                         break;
                     case ObjectType.TerminalStrip:
                         if (SharedResources.OptionFlag19)
-                            ret = Options._c1de_.DefaultTerminalStripDesignationUS.Value;
+                            ret = Options.ProgramOptions.DefaultTerminalStripDesignationUS.Value;
                         else
-                            ret = Options._c1de_.DefaultTerminalStripDesignation.Value;
+                            ret = Options.ProgramOptions.DefaultTerminalStripDesignation.Value;
                         break;
                     case ObjectType._e159_:
                         if (SharedResources.OptionFlag19)
-                            ret = Options._c1de_.DefaultPneumaticDistributorDesignationUS.Value;
+                            ret = Options.ProgramOptions.DefaultPneumaticDistributorDesignationUS.Value;
                         else
-                            ret = Options._c1de_.DefaultPneumaticDistributorDesignation.Value;
+                            ret = Options.ProgramOptions.DefaultPneumaticDistributorDesignation.Value;
                         break;
                     default: // symbols
                         if (SharedResources.OptionFlag19)
-                            ret = Options._c1de_.DefaultSymbolGroupDesignationUS.Value;
+                            ret = Options.ProgramOptions.DefaultSymbolGroupDesignationUS.Value;
                         else
-                            ret = Options._c1de_.DefaultSymbolGroupDesignation.Value;
+                            ret = Options.ProgramOptions.DefaultSymbolGroupDesignation.Value;
                         break;
                 }
                 // Without the EN 81346-2 option, only the first letter is kept. An empty option
                 // value throws here and falls back to "A".
-                if (!Options._c1de_.ReferenceDesignationEN81346_2.Value)
+                if (!Options.ProgramOptions.ReferenceDesignationEN81346_2.Value)
                     ret = ret.Substring(0, 1);
             }
             catch { }

@@ -500,7 +500,7 @@ namespace FTLib
                                 // When symbol specifications are enabled, the gate name is
                                 // translated through the symbol's connector mapping. Any failure
                                 // keeps the service name unchanged.
-                                if (FTLib.SharedResources.OptionFlag19 && !string.IsNullOrEmpty(gate_name) && _f3959_ != null && FTLib.SharedResources.SymbolSpecification.TryGetValue(_f3959_, out _c21c_ sym_spec) && sym_spec.connector_mapping != null && sym_spec.connector_mapping.TryGetValue(gate_name, out string mapped_name))
+                                if (FTLib.SharedResources.OptionFlag19 && !string.IsNullOrEmpty(gate_name) && _f3959_ != null && FTLib.SharedResources.SymbolSpecification.TryGetValue(_f3959_, out SymbolSpec sym_spec) && sym_spec.connector_mapping != null && sym_spec.connector_mapping.TryGetValue(gate_name, out string mapped_name))
                                 {
                                     gate_name = mapped_name;
                                 }

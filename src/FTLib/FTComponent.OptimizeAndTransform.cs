@@ -547,7 +547,7 @@ namespace FTLib
 						// found decides the designation.
 						foreach (SharedResources.PartNoMapping.MappingEntry device in part.Mappings)
 						{
-							_c21c_ spec;
+							SymbolSpec spec;
 							if (SharedResources.SymbolSpecification.TryGetValue(device.SymbolName, out spec))
 							{
 								component.designation = component._f340c_.cm_id = spec.designation;
@@ -694,7 +694,7 @@ namespace FTLib
 									// The full designation is used when the device requires it or
 									// the EN 81346-2 option is on; otherwise only its first letter
 									// is used.
-									if (device.IsPrimary || FTLib.Options._c1de_.ReferenceDesignationEN81346_2.Value)
+									if (device.IsPrimary || FTLib.Options.ProgramOptions.ReferenceDesignationEN81346_2.Value)
 										designation = _f340c_.cm_id = device.Designation;
 									else
 										designation = _f340c_.cm_id = device.Designation.Substring(0, 1);

@@ -118,7 +118,7 @@ namespace FTLib
                         // The source path is kept only when it is non-empty and the
                         // SaveImageSourcePath option is on; otherwise any value already in the
                         // field is left unchanged.
-                        if (!string.IsNullOrEmpty(source_path) && FTLib.Options._c1de_.SaveImageSourcePath.Value)
+                        if (!string.IsNullOrEmpty(source_path) && FTLib.Options.ProgramOptions.SaveImageSourcePath.Value)
                         {
                             _f35f5_ = source_path;
                         }

@@ -259,10 +259,10 @@ namespace FTLib
                     string sym_key = comp.DKI.sym_name.ToUpper();
                     if (SharedResources.SymbolSpecification != null && SharedResources.SymbolSpecification.ContainsKey(sym_key))
                     {
-                        _c21c_ sym_spec = SharedResources.SymbolSpecification[sym_key];
+                        SymbolSpec sym_spec = SharedResources.SymbolSpecification[sym_key];
                         if (sym_spec.con_descr_pos != null && sym_spec.con_descr_pos.ContainsKey(con._f2d74_.ToUpper()))
                         {
-                            _c21b_ descr_pos = sym_spec.con_descr_pos[con._f2d74_.ToUpper()];
+                            ConnectorTextPos descr_pos = sym_spec.con_descr_pos[con._f2d74_.ToUpper()];
 
                             FTComponent.ComponentGraphics._f354f_ spec_h_align = descr_pos.halign;
                             FTComponent.ComponentGraphics._f3550_ spec_v_align = descr_pos.valign;

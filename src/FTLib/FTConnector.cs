@@ -643,10 +643,10 @@ namespace FTLib {
 				term._f340c_.designation_id = component.ID;
 				//If an option is set we don't want to consider this a branch for automatic line designation.
 				try {
-					if(FTLib.Options._c1de_.SkipSubObjectsForAutoLineDesignation.Value && term._f395b_) {
+					if(FTLib.Options.ProgramOptions.SkipSubObjectsForAutoLineDesignation.Value && term._f395b_) {
 						if(term._f394c_ == null) term._f394c_ = new FTComponent.MORelationship();
 						term._f394c_._f3877_ = true;
-					} // if(FTLib.Options._c1de_.SkipSubObjectsForAutoLineDesignation.Value && term._f395b_)
+					} // if(FTLib.Options.ProgramOptions.SkipSubObjectsForAutoLineDesignation.Value && term._f395b_)
 				} catch {
 				}
 			} catch {
@@ -1375,9 +1375,9 @@ namespace FTLib {
 							} else {
 								bool in_line_list = false, in_parts_list = false;
 								if(SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7)) {
-									in_parts_list = FTLib.Options._c1de_.DisplayLinesInPartsListsV7.Value;
-									if(_f2836_ == FTObject.Domain.Pneumatic && FTLib.Options._c1de_.DisplayLinesInTubeListsV7.Value) in_line_list = true;
-									else if(_f2836_ == FTObject.Domain.Electric && FTLib.Options._c1de_.DisplayLinesInWiringListsV7.Value) in_line_list = true;
+									in_parts_list = FTLib.Options.ProgramOptions.DisplayLinesInPartsListsV7.Value;
+									if(_f2836_ == FTObject.Domain.Pneumatic && FTLib.Options.ProgramOptions.DisplayLinesInTubeListsV7.Value) in_line_list = true;
+									else if(_f2836_ == FTObject.Domain.Electric && FTLib.Options.ProgramOptions.DisplayLinesInWiringListsV7.Value) in_line_list = true;
 								} // if(FluidDrawV7)
 								new_line = new FTLine(in_parts_list, in_line_list);
 								new_line.GraphProps.color = color;

@@ -16,7 +16,7 @@ namespace FTLib
         /// which depends on positions set by the passes before it; any exception stops the rest
         /// silently and leaves the layout partly done.
         /// </summary>
-        public void ArrangeFlow(FTCircuit._c15b_<FTComponent> components, Dictionary<FTConnector, List<FTConnector>> multi_connect, FTCircuit circuit, List<XMLInOut._c26d_> flow_info_texts, List<XMLInOut._c26e_> connector_texts, FTKB kb)
+        public void ArrangeFlow(FTCircuit._c15b_<FTComponent> components, Dictionary<FTConnector, List<FTConnector>> multi_connect, FTCircuit circuit, List<XMLInOut._c26d_> flow_info_texts, List<XMLInOut.ConnectorText> connector_texts, FTKB kb)
 		{
 			try
 			{
@@ -113,7 +113,7 @@ namespace FTLib
 						}
 						// The connector labels are created once in the first iteration; the list
 						// is then cleared so later iterations skip this.
-						foreach (XMLInOut._c26e_ connector_text in connector_texts)
+						foreach (XMLInOut.ConnectorText connector_text in connector_texts)
 						{
 							connector_text.con.designation = connector_text.designation;
 							connector_text.con._f39a5_._f3989_ = -1L;

@@ -225,7 +225,7 @@ namespace FTLib
                     File.Delete(pno_replace_db);
 
                     XMLInOut specReader = new XMLInOut(ftkb);
-                    Dictionary<string, _c21c_> symbolSpecs = new Dictionary<string, _c21c_>();
+                    Dictionary<string, SymbolSpec> symbolSpecs = new Dictionary<string, SymbolSpec>();
 
                     // Symbol specs have their own try block, so if they fail the outer load still
                     // goes on and sets an empty specification dictionary.
@@ -249,13 +249,13 @@ namespace FTLib
                             {
                                 SharedResources.BufferStream = FTDomainTools.SymbolDataConverter.BuildDomainXml(fdDataMemory, unplacedMemory, null, null);
 
-                                Dictionary<string, _c21c_> readSpecs = specReader.XMLReadSymbolSpecs(SharedResources.BufferStream);
+                                Dictionary<string, SymbolSpec> readSpecs = specReader.XMLReadSymbolSpecs(SharedResources.BufferStream);
                                 // The shared stream is put back to the start so the next reader
                                 // does not begin at the end of the stream.
                                 SharedResources.BufferStream.Position = 0;
                                 if (readSpecs != null)
                                 {
-                                    foreach (_c21c_ sym in readSpecs.Values)
+                                    foreach (SymbolSpec sym in readSpecs.Values)
                                     {
                                         // Specs are keyed by name, so a later spec with the same
                                         // name replaces an earlier one.

@@ -133,7 +133,7 @@ namespace FTLib
 												{
 													if (SharedResources.SymbolSpecification != null && SharedResources.SymbolSpecification.ContainsKey(sym_key))
 													{
-														_c21c_ spec = SharedResources.SymbolSpecification[sym_key];
+														SymbolSpec spec = SharedResources.SymbolSpecification[sym_key];
 														FTComponent.DesignatingSystem designating_system = spec.designating_system;
 														// A designating system of 0 means no entry applies,
 														// and the component is left unchanged.

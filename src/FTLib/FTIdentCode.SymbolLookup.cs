@@ -834,9 +834,9 @@ namespace FTLib
                                     }
                                     if (value3._f394c_._f387b_ == null)
                                     {
-                                        value3._f394c_._f387b_ = new List<_c219_>();
+                                        value3._f394c_._f387b_ = new List<SymbolRequirement>();
                                     }
-                                    value3._f394c_._f387b_.Add(new _c219_
+                                    value3._f394c_._f387b_.Add(new SymbolRequirement
                                     {
                                         symbol = comp.DKI.sym_name,
                                         connector = ftConnector3._f2d74_,

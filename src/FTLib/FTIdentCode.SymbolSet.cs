@@ -204,7 +204,7 @@ namespace FTLib
                                                                     // and the symbol is kept without a designation.
                                                                     if (SharedResources.SymbolSpecification != null && SharedResources.SymbolSpecification.ContainsKey(symbol_designation))
                                                                     {
-                                                                        _c21c_ _s_spec = SharedResources.SymbolSpecification[symbol_designation];
+                                                                        SymbolSpec _s_spec = SharedResources.SymbolSpecification[symbol_designation];
                                                                         FTComponent.DesignatingSystem des_type = _s_spec.designating_system;
                                                                         sym_c.DKI.sym_name = symbol_designation;
                                                                         if (des_type != FTComponent.DesignatingSystem.None) { sym_c._f340c_.designating_system = des_type; sym_c._f340c_.blueprint_object = true; sym_c.designation = sym_c._f340c_.cm_id = _s_spec.designation; }

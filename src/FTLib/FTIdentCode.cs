@@ -169,7 +169,7 @@ namespace FTLib
         /// means no step threw. The table is modified in place: interface types, connector
         /// description positions and port counts are written back into it.
         /// </summary>
-        public static string _f130c_(FTProject prj, System.Collections.Generic.Dictionary<string, _c21c_> specs, bool convert_connector_descriptions = false)
+        public static string _f130c_(FTProject prj, System.Collections.Generic.Dictionary<string, SymbolSpec> specs, bool convert_connector_descriptions = false)
         {
             string error_list = "";
 
@@ -197,7 +197,7 @@ namespace FTLib
 
                                     if (specs.ContainsKey(design_number))
                                     {
-                                        _c21c_ doctype = specs[design_number];
+                                        SymbolSpec doctype = specs[design_number];
                                         try
                                         {
                                             if (string.IsNullOrEmpty(doctype._f526_))
@@ -259,7 +259,7 @@ namespace FTLib
                                 }
                                 else if (found && sub_doc.ParentID != "0")
                                 {
-                                    if (specs.TryGetValue(sub_doc.SymbolName, out _c21c_ doctype))
+                                    if (specs.TryGetValue(sub_doc.SymbolName, out SymbolSpec doctype))
                                     {
                                         if (string.IsNullOrEmpty(doctype._f526_))
                                         {
@@ -324,7 +324,7 @@ namespace FTLib
                                 if (specs.ContainsKey(design_number))
                                 {
 
-                                    _c21c_ doctype = specs[design_number];
+                                    SymbolSpec doctype = specs[design_number];
                                     try
                                     {
                                         // The part of _f3423_ with a positive width is hidden.
@@ -356,7 +356,7 @@ namespace FTLib
                                                         FTComponent text = con._f39a7_;
                                                         if (text._f35b6_)
                                                         {
-                                                            _c21b_ con_descr = new _c21b_();
+                                                            ConnectorTextPos con_descr = new ConnectorTextPos();
                                                             PointD abs_org = con.Center;
                                                             // The offset is measured from the connector centre
                                                             // to the text origin. It is then moved to the anchor
@@ -382,7 +382,7 @@ namespace FTLib
                                                             {
                                                                 // The dictionary is created with the comparer taken
                                                                 // from comp._f3960_.
-                                                                doctype.con_descr_pos = new System.Collections.Generic.Dictionary<string, _c21b_>(comp._f3960_);
+                                                                doctype.con_descr_pos = new System.Collections.Generic.Dictionary<string, ConnectorTextPos>(comp._f3960_);
                                                             }
                                                             // Add throws on a duplicate upper-cased designation.
                                                             // The catch below then clears the whole dictionary,
@@ -608,7 +608,7 @@ namespace FTLib
                                                             // left.
                                                             if (doctype.requirements != null && doctype.requirements.Count > 0)
                                                             {
-                                                                foreach (_c219_ req in doctype.requirements)
+                                                                foreach (SymbolRequirement req in doctype.requirements)
                                                                 {
                                                                     if (req.connector == con._f2d74_)
                                                                     {
@@ -697,7 +697,7 @@ namespace FTLib
                             string design_number = comp.DKI.sym_name.ToUpper();
                             if (specs.ContainsKey(design_number))
                             {
-                                _c21c_ doctype = specs[design_number];
+                                SymbolSpec doctype = specs[design_number];
                                 if (doctype.con_descr_pos != null)
                                 {
                                     System.Text.StringBuilder measure_list = new System.Text.StringBuilder();
@@ -705,7 +705,7 @@ namespace FTLib
                                     {
                                         if (doctype.con_descr_pos.ContainsKey(con._f2d74_.ToUpper()))
                                         {
-                                            _c21b_ descr = doctype.con_descr_pos[con._f2d74_.ToUpper()];
+                                            ConnectorTextPos descr = doctype.con_descr_pos[con._f2d74_.ToUpper()];
                                             // Numbers are rounded to one decimal and written with
                                             // '.' whatever the culture's decimal separator, e.g.
                                             // ";-3.5,12;".
@@ -722,7 +722,7 @@ namespace FTLib
                     // Every spec is also stored under its key with "_N" added, and both keys refer
                     // to the same object. The keys are copied into a separate dictionary first,
                     // because adding to specs while enumerating it would throw.
-                    System.Collections.Generic.Dictionary<string, _c21c_> new_dict = new System.Collections.Generic.Dictionary<string, _c21c_>(specs.Count);
+                    System.Collections.Generic.Dictionary<string, SymbolSpec> new_dict = new System.Collections.Generic.Dictionary<string, SymbolSpec>(specs.Count);
                     foreach (string key in specs.Keys)
                     {
                         new_dict[key + "_N"] = specs[key];

@@ -11,7 +11,7 @@ namespace FTLib
 		/// <summary>
 		/// Marker of the old user-attribute names XMLInOut.LayersAndTreeReader still loads ("load '~name' as name attribute").
 		/// </summary>
-		public static class _c1e8_
+		public static class LegacyAttributeName
 		{
 			public const string _f3d7a_ = "~";
 		}

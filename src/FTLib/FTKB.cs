@@ -919,8 +919,8 @@ public partial class FTKB
 			public double _f3ca8_ = double.NaN;
 			public double _f3ca9_ = double.NaN;
 			public int _f3ca7_ = 0;
-			public _c211_ _f3ca1_ = null;
-			public class _c211_
+			public OpcData _f3ca1_ = null;
+			public class OpcData
 			{
 				public string _f66b_;	// "opc-server-name"
 				public string _f66c_;	// "opc-server-url"
@@ -1312,8 +1312,8 @@ public partial class FTKB
 			// of a parameter-list entry and the parameter class of that entry (no member of it is read anywhere).
 			public int _f153e_ = 0;
 			public string _f3c97_ = null;
-			public _c213_ _f2dc8_ = null;
-			public class _c213_ { }
+			public ParameterClass _f2dc8_ = null;
+			public class ParameterClass { }
 			public double Factor = 1.0;
 			public ParameterExtras Extras = null;
 			public OpcBinding Opc = null;

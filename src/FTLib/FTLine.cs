@@ -106,23 +106,23 @@ namespace FTLib
                 switch (_f2081_)
                 {
                     case Domain.Pneumatic:
-                        if (SharedResources.OptionFlag19) des = Options._c1de_.DefaultPneumaticLineDesignationUS.Value;
-                        else des = Options._c1de_.DefaultPneumaticLineDesignation.Value;
+                        if (SharedResources.OptionFlag19) des = Options.ProgramOptions.DefaultPneumaticLineDesignationUS.Value;
+                        else des = Options.ProgramOptions.DefaultPneumaticLineDesignation.Value;
                         break;
                     case Domain.Hydraulic:
-                        if (SharedResources.OptionFlag19) des = Options._c1de_.DefaultHydraulicLineDesignationUS.Value;
-                        else des = Options._c1de_.DefaultHydraulicLineDesignation.Value;
+                        if (SharedResources.OptionFlag19) des = Options.ProgramOptions.DefaultHydraulicLineDesignationUS.Value;
+                        else des = Options.ProgramOptions.DefaultHydraulicLineDesignation.Value;
                         break;
                     case Domain.Electric:
-                        if (SharedResources.OptionFlag19) des = Options._c1de_.DefaultElectricLineDesignationUS.Value;
-                        else des = Options._c1de_.DefaultElectricLineDesignation.Value;
+                        if (SharedResources.OptionFlag19) des = Options.ProgramOptions.DefaultElectricLineDesignationUS.Value;
+                        else des = Options.ProgramOptions.DefaultElectricLineDesignation.Value;
                         break;
                     default:
                         if (SharedResources.OptionFlag19) des = "W"; //we should never get here with EU white cables!
                         else des = "WP";
                         break;
                 }                
-                if (! Options._c1de_.ReferenceDesignationEN81346_2.Value)
+                if (! Options.ProgramOptions.ReferenceDesignationEN81346_2.Value)
                 {                    
                     // Substring(0,1) throws on an empty string. The catch then keeps the empty
                     // value, and the check below replaces it.
@@ -3026,7 +3026,7 @@ namespace FTLib
                 tri._f3406_.MoName = FTObject.GetMultiPinName(tri.ObjType, type);
                 tri._f1247_ = false;
                 if (make_detailed_id
-                    && Options._c1de_.AutoDesignationEnumPneumaticDistributors.Value)
+                    && Options.ProgramOptions.AutoDesignationEnumPneumaticDistributors.Value)
                 {
                     if (type == Domain.Hydraulic || type == Domain.Pneumatic)
                     {

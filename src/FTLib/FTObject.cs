@@ -65,17 +65,17 @@ namespace FTLib
                             }
                             else
                             {
-                                var propIndex = _c269_._c26a_._f450d_(aname);
+                                var propIndex = PartCatalogueProperty.PropertyNameTable._f450d_(aname);
                                 var dki = c != null ? c.DKI : l.DKI;
                                 // The catalogue lookup runs only when the name maps to a known
                                 // property and the object has a DKI entry with a part number.
                                 // Otherwise the method returns null.
-                                if (propIndex != _c269_._c26a_._f450c_.NA && dki != null)
+                                if (propIndex != PartCatalogueProperty.PropertyNameTable._f450c_.NA && dki != null)
                                 {
                                     var part_nr = dki.part_nr;
                                     if (!string.IsNullOrEmpty(part_nr))
                                     {
-                                        var pm = new _c269_(lang, part_nr, dki.GetAttributeValue(FTConst.DKIIdentCode1), dki.GetAttributeValue(FTConst.DKIIdentCode2));
+                                        var pm = new PartCatalogueProperty(lang, part_nr, dki.GetAttributeValue(FTConst.DKIIdentCode1), dki.GetAttributeValue(FTConst.DKIIdentCode2));
                                         var aval = pm._f450b_(propIndex);
                                         return aval;
                                     }

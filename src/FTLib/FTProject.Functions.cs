@@ -611,7 +611,7 @@ namespace FTLib
         /// when anything changed, and false for a locked circuit, on cancellation, or when nothing
         /// changed.
         /// </summary>
-        public static bool UpdateCircuitReferences(Dictionary<string, _c21c_> specs,
+        public static bool UpdateCircuitReferences(Dictionary<string, SymbolSpec> specs,
             FTCircuit._c15b_<FTComponent> comps,
             FTCircuit ref_circ,
             List<long> related_comps_to_be_added,
@@ -970,13 +970,13 @@ namespace FTLib
                                 if (hasSymbol)
                                 {
                                     string name = kv.DKI.sym_name.ToUpper();
-                                    _c21c_ comp_req = null;
+                                    SymbolSpec comp_req = null;
                                     // Requirements on the component itself override the shared
                                     // spec for its symbol. Spec keys are upper-case symbol names.
                                     bool hasOwnRequirements = kv._f394c_ != null && kv._f394c_._f387b_ != null;
                                     if (hasOwnRequirements)
                                     {
-                                        comp_req = new _c21c_();
+                                        comp_req = new SymbolSpec();
                                         comp_req.requirements = kv._f394c_._f387b_;
                                     }
                                     else
@@ -994,7 +994,7 @@ namespace FTLib
                                         bool hasRequirements = comp_req.requirements != null && comp_req.requirements.Count > 0;
                                         if (hasRequirements)
                                         {
-                                            foreach (_c219_ crq in comp_req.requirements)
+                                            foreach (SymbolRequirement crq in comp_req.requirements)
                                             {
                                                 bool hasConnectorName = !string.IsNullOrEmpty(crq.connector);
                                                 if (hasConnectorName)
@@ -1007,10 +1007,10 @@ namespace FTLib
                                                         // compatibility mapping. That mapping is keyed by
                                                         // the symbol name as written, not upper-cased,
                                                         // joined to the connector name with ".".
-                                                        bool hasMapping = _c21c_.CompatConnectionMapping.ContainsKey(kv.DKI.sym_name + "." + crq.connector);
+                                                        bool hasMapping = SymbolSpec.CompatConnectionMapping.ContainsKey(kv.DKI.sym_name + "." + crq.connector);
                                                         if (hasMapping)
                                                         {
-                                                            crc_con = kv.FindConnectorByIdent(_c21c_.CompatConnectionMapping[kv.DKI.sym_name + "." + crq.connector]);
+                                                            crc_con = kv.FindConnectorByIdent(SymbolSpec.CompatConnectionMapping[kv.DKI.sym_name + "." + crq.connector]);
                                                         }
                                                     }
                                                     bool hasLink = crc_con != null && crc_con._f39a5_ != null;

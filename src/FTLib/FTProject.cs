@@ -344,13 +344,13 @@ namespace FTLib
         {
             // Convenience overload: no related-component handling, no cancellation and no progress
             // reporting.
-            _f1de9_(_f12fb_, _f2227_, false, (AddRelatedComponentsDelegate)null, (AddRelatedComponentsToUnplacedProjectDelegate)null, default(CancellationToken), (_c249_.SetProgressBarValueDelegate)null, flexListAdapterFactory);
+            _f1de9_(_f12fb_, _f2227_, false, (AddRelatedComponentsDelegate)null, (AddRelatedComponentsToUnplacedProjectDelegate)null, default(CancellationToken), (CProgressDialog.SetProgressBarValueDelegate)null, flexListAdapterFactory);
         }
 
         /// <summary>
         /// Updates the project objects and text fields
         /// </summary>
-        public void _f1de9_(FTKB _f12fb_, Dictionary<string, List<XMLInOut.DkiDbStruct>> _f2227_, bool _f2507_, AddRelatedComponentsDelegate _f103a_, AddRelatedComponentsToUnplacedProjectDelegate _f1e3a_, CancellationToken token, _c249_.SetProgressBarValueDelegate set_progress_val, IFlexListAdapterFactory flexListAdapterFactory)
+        public void _f1de9_(FTKB _f12fb_, Dictionary<string, List<XMLInOut.DkiDbStruct>> _f2227_, bool _f2507_, AddRelatedComponentsDelegate _f103a_, AddRelatedComponentsToUnplacedProjectDelegate _f1e3a_, CancellationToken token, CProgressDialog.SetProgressBarValueDelegate set_progress_val, IFlexListAdapterFactory flexListAdapterFactory)
         {
             // The parallel batched path is chosen only when _c22f_._f4075_() returns more than 2.
             // Otherwise one background task processes all circuits in turn.
@@ -363,7 +363,7 @@ namespace FTLib
         /// factory. Finally every circuit's changed flag is reset. Every exception, including
         /// cancellation, is swallowed, and the method always returns false.
         /// </summary>
-        private bool _f1de9_(bool update_async, FTKB _f12fb_, Dictionary<string, List<XMLInOut.DkiDbStruct>> _f2227_, bool _f2507_, AddRelatedComponentsDelegate _f103a_, AddRelatedComponentsToUnplacedProjectDelegate _f1e3a_, CancellationToken token, _c249_.SetProgressBarValueDelegate set_progress_val, IFlexListAdapterFactory flexListAdapterFactory)
+        private bool _f1de9_(bool update_async, FTKB _f12fb_, Dictionary<string, List<XMLInOut.DkiDbStruct>> _f2227_, bool _f2507_, AddRelatedComponentsDelegate _f103a_, AddRelatedComponentsToUnplacedProjectDelegate _f1e3a_, CancellationToken token, CProgressDialog.SetProgressBarValueDelegate set_progress_val, IFlexListAdapterFactory flexListAdapterFactory)
         {
             if (_f4252_ != null)
             {
@@ -561,7 +561,7 @@ namespace FTLib
                                 all_comps = new FTComponent[0];
                             foreach (FTCircuit circ in _f4252_)
                             {
-                                circ.Components = FTCircuit._f2f98_(circ.Components, circ, this, all_comps, out bool list_changed, _f2227_, SharedResources.GetTranslationTable(circ, this), object_ids, FTLib.Options._c1de_.ContactImageFontSize.Value, null, flexListAdapterFactory);
+                                circ.Components = FTCircuit._f2f98_(circ.Components, circ, this, all_comps, out bool list_changed, _f2227_, SharedResources.GetTranslationTable(circ, this), object_ids, FTLib.Options.ProgramOptions.ContactImageFontSize.Value, null, flexListAdapterFactory);
                                 set_progress_val?.Invoke(Math.Min(100, 95 + (int)(index * 5f / count)));
                                 index++;
                             }
@@ -584,7 +584,7 @@ namespace FTLib
         /// </summary>
         /// <returns>true if at least one component was changed</returns>
         private static async Task<bool> UpdateProjectCircuit(bool do_all_updates, FTKB _f12fb_, Dictionary<string, List<XMLInOut.DkiDbStruct>> _f2227_, Dictionary<long, FTCircuit> _f2387_, FTObject.IdTextDictionary references, ReferenceTree ref_tree, 
-            Hashtable _f1c6e_, Dictionary<long, FTComponent[]> circ_pot_tri_cons, FTCircuit[] circs, int _f426d_, FTProject prj, _c249_.SetProgressBarValueDelegate set_progress_val, CancellationToken token)
+            Hashtable _f1c6e_, Dictionary<long, FTComponent[]> circ_pot_tri_cons, FTCircuit[] circs, int _f426d_, FTProject prj, CProgressDialog.SetProgressBarValueDelegate set_progress_val, CancellationToken token)
         {
             bool any_changed = false;
             try {

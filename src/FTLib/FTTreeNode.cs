@@ -2092,7 +2092,7 @@ namespace FTLib
 		}
 		#endregion
 
-		public class _c24a_ : IComparer<FTTreeNode>
+		public class TreeNodeTextComparer : IComparer<FTTreeNode>
 		{
 			/// <summary>
 			/// Sorts by display text without regard to case.

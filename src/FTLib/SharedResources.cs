@@ -2486,7 +2486,7 @@ namespace FTLib
 		public static List<string> RecentEntries1 = new List<string>();
 		public static List<string> RecentEntries2 = new List<string>();
 		public static List<string> RecentEntries3 = new List<string>();
-		public static Dictionary<string, _c21c_> SymbolSpecification = null;
+		public static Dictionary<string, SymbolSpec> SymbolSpecification = null;
 
 		public static string GetHelpFileName()
 		{

@@ -6,7 +6,7 @@ namespace FTLib
     /// Specification of one symbol as XMLInOut.XMLReadSymbolSpecs reads it from the symbol
     /// specification file (SharedResources.SymbolSpecification is keyed by its name).
     /// </summary>
-    public class _c21c_
+    public class SymbolSpec
     {
         /// <summary>
         /// Connector remapping of older symbols, "symbol.connector" to the connector that replaces
@@ -24,9 +24,9 @@ namespace FTLib
         public bool _f3d39_;
         public DesignationPos _f3954_;
         public string connectors;
-        public List<_c219_> requirements;
-        public List<_c21a_> _f3d3a_;
-        public Dictionary<string, _c21b_> con_descr_pos;
+        public List<SymbolRequirement> requirements;
+        public List<SymbolElement> _f3d3a_;
+        public Dictionary<string, ConnectorTextPos> con_descr_pos;
         public int _f3d3b_;
         public int _f3d3c_;
     }
@@ -34,7 +34,7 @@ namespace FTLib
     /// <summary>
     /// A symbol the specified symbol requires, with the connector it is joined at.
     /// </summary>
-    public class _c219_
+    public class SymbolRequirement
     {
         public string _f526_;
         public string symbol;
@@ -46,7 +46,7 @@ namespace FTLib
     /// <summary>
     /// An element of the symbol with its type and up to three pins.
     /// </summary>
-    public class _c21a_
+    public class SymbolElement
     {
         public string type;
         public string pin1;
@@ -57,7 +57,7 @@ namespace FTLib
     /// <summary>
     /// Position and alignment of a connector's description text.
     /// </summary>
-    public class _c21b_
+    public class ConnectorTextPos
     {
         public PointD _f3d37_;
         public FTComponent.ComponentGraphics._f354f_ halign;

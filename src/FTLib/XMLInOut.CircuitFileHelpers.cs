@@ -220,7 +220,7 @@ namespace FTLib
         /// Import_FT2 (the legacy conversion).
         /// </summary>
         private List<_c26d_> connector_lines = new List<_c26d_>();
-        private List<_c26e_> line_texts = new List<_c26e_>();
+        private List<ConnectorText> line_texts = new List<ConnectorText>();
 
         /// <summary>
         /// Reads the traced objects of a state-diagram element (the reader stands on it), as

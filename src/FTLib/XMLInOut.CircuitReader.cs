@@ -100,7 +100,7 @@ namespace FTLib
             Dictionary<FTConnector, List<FTConnector>> mating_connectors = new Dictionary<FTConnector, List<FTConnector>>();
             // Dock joints are applied at the end by shifting the second component so its connector
             // centre matches the first.
-            List<_c26f_> fluid_draw_V4_joints = new List<_c26f_>();
+            List<FluidDrawJoint> fluid_draw_V4_joints = new List<FluidDrawJoint>();
 
             string project_path = null;
             string project_name = null;
@@ -1000,7 +1000,7 @@ namespace FTLib
 
 															if (con1 != null && con2 != null)
 															{
-																fluid_draw_V4_joints.Add(new _c26f_(comp1, comp2, con1, con2));
+																fluid_draw_V4_joints.Add(new FluidDrawJoint(comp1, comp2, con1, con2));
 															}
 														}
 													}
@@ -2414,7 +2414,7 @@ namespace FTLib
                 #region adjust directional valve position
                 try
                 {
-                    foreach (_c26f_ o in fluid_draw_V4_joints)
+                    foreach (FluidDrawJoint o in fluid_draw_V4_joints)
                     {
                         PointD left = o.con1.Center;
                         PointD right = o.con2.Center;

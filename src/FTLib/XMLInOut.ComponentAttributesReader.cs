@@ -195,9 +195,9 @@ namespace FTLib
         /// Reads the list of variants up to the closing element. Only entries that have attributes
         /// are kept; an empty section gives an empty list, never null.
         /// </summary>
-        List<_c219_> _f481d_()
+        List<SymbolRequirement> _f481d_()
         {
-            List<_c219_> variations = new List<_c219_>();
+            List<SymbolRequirement> variations = new List<SymbolRequirement>();
             while (input.Read())
             {
                 if (input.NodeType == XmlNodeType.Element)
@@ -206,7 +206,7 @@ namespace FTLib
                     {
                         if (input.HasAttributes)
                         {
-                            _c219_ variation = new _c219_();
+                            SymbolRequirement variation = new SymbolRequirement();
                             variation._f526_ = ReadString(_f460f_, null);
                             variation.symbol = ReadString(_f45ee_, "");
                             variation.connector = ReadString(_f456f_, "");

@@ -651,7 +651,7 @@ namespace FTLib
                                     // true.
                                     if (!string.IsNullOrWhiteSpace(opc_server_name) || !string.IsNullOrWhiteSpace(opc_server_url))
                                     {
-                                        var opcd = new FTKB.FTClass.FTParameter._c211_();
+                                        var opcd = new FTKB.FTClass.FTParameter.OpcData();
                                         opcd._f66b_ = opc_server_name;
                                         opcd._f66c_ = opc_server_url;
                                         opcd._f3ca5_ = ReadString("opc-var");

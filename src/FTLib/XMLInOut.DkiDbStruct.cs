@@ -317,13 +317,13 @@ namespace FTLib
 
         #region 1 Viewer
 
-		public class _c277_
+		public class ProgressCounter
 		{
 			public int _f4914_;
 			public int _f4915_;
 			public int _f4916_;
 
-			public _c277_(int total)
+			public ProgressCounter(int total)
 			{
 				_f4914_ = total;
 			}

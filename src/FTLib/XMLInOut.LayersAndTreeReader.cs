@@ -292,7 +292,7 @@ namespace FTLib
 									oldname = ReadString(_f45d1_, _f12f9_);
 								// If the old name attribute starts with the marker prefix, it
 								// replaces the attribute name.
-								if(oldname.StartsWith(FTKB._c1e8_._f3d7a_))
+								if(oldname.StartsWith(FTKB.LegacyAttributeName._f3d7a_))
 									attr_name = oldname;
 
 								// user defined attribute
@@ -371,7 +371,7 @@ namespace FTLib
 								// load '~name' as name attribute
 								string
 									oldname = ReadString(_f45d1_, _f12f9_);
-								if(oldname.StartsWith(FTKB._c1e8_._f3d7a_))
+								if(oldname.StartsWith(FTKB.LegacyAttributeName._f3d7a_))
 									attr_name = oldname;
 
 								ca = new ComponentAttribute(plc_mapping, attr_name, attr_value, attr_unit);
@@ -594,11 +594,11 @@ namespace FTLib
         private FTTreeNode _f490d_(FTTreeNode parent, 
             string base_dir,  FTCircuit[] currently_opened_cts, 
             Dictionary<string, FTCircuit> sym_lib_graphics,
-            _c249_.SetProgressBarValueDelegate set_progress_val, int total_count, 
+            CProgressDialog.SetProgressBarValueDelegate set_progress_val, int total_count, 
             ref int count, 
             ref bool own_data, bool stub_mode,
             int netlist_modulo = 2, int netlist_remainder = 0,
-            _c277_ progress = null)
+            ProgressCounter progress = null)
         {
             _ = cancellation_token;
             if (cancellation_token.IsCancellationRequested)

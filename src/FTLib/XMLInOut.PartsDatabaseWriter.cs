@@ -637,7 +637,7 @@ namespace FTLib
 			return copied_ok;
 		}
 
-		public Dictionary<string, _c21c_> XMLReadSymUpdates(String file, Dictionary<string, String> sym_updates, Dictionary<string, Dictionary<string, string>> _f1b69_)
+		public Dictionary<string, SymbolSpec> XMLReadSymUpdates(String file, Dictionary<string, String> sym_updates, Dictionary<string, Dictionary<string, string>> _f1b69_)
 		{
 			try
 			{

@@ -658,12 +658,12 @@ public static string[] stat_str = new string[]{
             }
         }
 
-        public class _c26e_
+        public class ConnectorText
         {
             public FTConnector con;
             public string designation;
             public double height;
-            public _c26e_(FTConnector c, string d, double h)
+            public ConnectorText(FTConnector c, string d, double h)
             {
                 con = c;
                 designation = d;
@@ -671,11 +671,11 @@ public static string[] stat_str = new string[]{
             }
         }
 
-        class _c26f_
+        class FluidDrawJoint
         {
             public FTComponent comp1, comp2;
             public FTConnector con1, con2;
-            public _c26f_(FTComponent _comp1, FTComponent _comp2, FTConnector _con1, FTConnector _con2)
+            public FluidDrawJoint(FTComponent _comp1, FTComponent _comp2, FTConnector _con1, FTConnector _con2)
             {
                 comp1 = _comp1;
                 comp2 = _comp2;
@@ -797,11 +797,11 @@ public static string[] stat_str = new string[]{
             }
         }
 
-        public class _c273_
+        public class DkiDbFile
         {
             public string file_name=null;
             public List<DkiDbStruct> list=null;
-            public _c273_(string file, List<DkiDbStruct> l)
+            public DkiDbFile(string file, List<DkiDbStruct> l)
             {
                 file_name = file;
                 list = l;

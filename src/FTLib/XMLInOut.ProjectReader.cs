@@ -81,7 +81,7 @@ namespace FTLib {
             }
             return 0;
         }
-        public FTProject XMLReadProject(string filename, FTCircuit[] currently_opened_cts, Dictionary<string, FTCircuit> sym_lib_graphics, _c249_.SetProgressBarValueDelegate set_progress_val, bool read_flag, int read_mode = 2, int read_level = 0, _c277_ read_options = null ) {
+        public FTProject XMLReadProject(string filename, FTCircuit[] currently_opened_cts, Dictionary<string, FTCircuit> sym_lib_graphics, CProgressDialog.SetProgressBarValueDelegate set_progress_val, bool read_flag, int read_mode = 2, int read_level = 0, ProgressCounter read_options = null ) {
             // A reader may already be open in input. In that case filename may be null and the
             // file is not opened again.
             if (input == null && (filename == null || !File.Exists(filename)))
@@ -498,7 +498,7 @@ namespace FTLib {
         /// folders are skipped, not reported. Returns null when cancelled or when the path does not
         /// exist.
         /// </summary>
-        public FTTreeNode XMLReadCircuitTree(string path, _c249_.SetProgressBarValueDelegate set_progress_val, int total_files, ref int count, BackgroundWorker worker) {
+        public FTTreeNode XMLReadCircuitTree(string path, CProgressDialog.SetProgressBarValueDelegate set_progress_val, int total_files, ref int count, BackgroundWorker worker) {
             try {
                 if (worker != null && worker.CancellationPending)
                     return null;

@@ -311,7 +311,7 @@ namespace FTLib
 			return writefile(filename, circuit, basePath, only_symbol_graphics, compress_file, false, null, true);
 		}
 
-		private bool WriteTreeNode(FTTreeNode tree, string basePath, bool embedCircuits, bool compress_file, _c249_.SetProgressBarValueDelegate set_progress_val, int totalCircuits, ref int count)
+		private bool WriteTreeNode(FTTreeNode tree, string basePath, bool embedCircuits, bool compress_file, CProgressDialog.SetProgressBarValueDelegate set_progress_val, int totalCircuits, ref int count)
 		{
 			bool result = true;
 			try
@@ -554,7 +554,7 @@ namespace FTLib
 			return result;
 		}
 
-		public bool _f495c_(string filename, FTProject prj, bool compress_file, _c249_.SetProgressBarValueDelegate set_progress_val)
+		public bool _f495c_(string filename, FTProject prj, bool compress_file, CProgressDialog.SetProgressBarValueDelegate set_progress_val)
 		{
 			if (prj == null)
 			{

@@ -23,7 +23,7 @@ namespace FTLib
 			return XMLReadDkiDb(filename, set_default_sub_id, force_same_version, null, null);
 		}
 
-		public Dictionary<string, _c21c_> XMLReadSymbolSpecs(Stream stream)
+		public Dictionary<string, SymbolSpec> XMLReadSymbolSpecs(Stream stream)
 		{
 			return XMLReadSymbolSpecs(stream, null, null);
 		}

@@ -14,13 +14,13 @@ namespace FTLib
         /// SharedResources.PartNoRemapping. A null stream gives null, and any exception during the
         /// read also gives null.
         /// </summary>
-        public Dictionary<string, _c21c_> XMLReadSymbolSpecs(Stream stream, Dictionary<string, string> sym_update, Dictionary<string, Dictionary<string, string>> _f1b69_)
+        public Dictionary<string, SymbolSpec> XMLReadSymbolSpecs(Stream stream, Dictionary<string, string> sym_update, Dictionary<string, Dictionary<string, string>> _f1b69_)
         {
             // The whole read, including closing the reader, is guarded by this check, so input is
             // always assigned before the Close call further down when the stream is given.
             if (stream != null)
             {
-                Dictionary<string, _c21c_> symbol_spec = new Dictionary<string, _c21c_>();
+                Dictionary<string, SymbolSpec> symbol_spec = new Dictionary<string, SymbolSpec>();
                 try
                 {
                     if (stream != null)
@@ -66,7 +66,7 @@ namespace FTLib
                                                         {
                                                             if (input.HasAttributes)
                                                             {
-                                                                _c21c_ row = new _c21c_();
+                                                                SymbolSpec row = new SymbolSpec();
                                                                 // Names are upper-cased here and in every other
                                                                 // section, so lookups between sections ignore case.
                                                                 row.name = ReadString(_f45ee_, "").ToUpper();
@@ -142,7 +142,7 @@ namespace FTLib
                                                                 String symbor = ReadString(_f45ee_, "").ToUpper();
                                                                 if (symbol_spec.ContainsKey(symbor))
                                                                 {
-                                                                    _c21c_ row = symbol_spec[symbor];
+                                                                    SymbolSpec row = symbol_spec[symbor];
                                                                     // A self-closing symbol element has no EndElement.
                                                                     // Reading children from it would run on into the
                                                                     // next sibling, so it is skipped.
@@ -157,9 +157,9 @@ namespace FTLib
                                                                                     if (input.HasAttributes)
                                                                                     {
                                                                                         if (row.requirements == null)
-                                                                                            row.requirements = new List<_c219_>();
+                                                                                            row.requirements = new List<SymbolRequirement>();
 
-                                                                                        _c219_ req = new _c219_();
+                                                                                        SymbolRequirement req = new SymbolRequirement();
                                                                                         req.symbol = ReadString(_f45ee_, "").ToUpper();
                                                                                         req.connector = ReadString(_f456f_, "").ToUpper();
                                                                                         // The count defaults to 1 when the attribute is
@@ -219,7 +219,7 @@ namespace FTLib
 
                                                                 if (!input.IsEmptyElement)
                                                                 {
-                                                                    _c21c_ row;
+                                                                    SymbolSpec row;
                                                                     // A pin assignment may create a symbol entry that no
                                                                     // symbol element defined. That entry has only its
                                                                     // name set.
@@ -227,7 +227,7 @@ namespace FTLib
                                                                         row = symbol_spec[symbol];
                                                                     else
                                                                     {
-                                                                        row = new _c21c_();
+                                                                        row = new SymbolSpec();
                                                                         row.name = symbol;
                                                                         symbol_spec.Add(symbol, row);
                                                                     }
@@ -241,9 +241,9 @@ namespace FTLib
                                                                                 if (input.HasAttributes)
                                                                                 {
                                                                                     if (row._f3d3a_ == null)
-                                                                                        row._f3d3a_ = new List<_c21a_>();
+                                                                                        row._f3d3a_ = new List<SymbolElement>();
 
-                                                                                    _c21a_ item = new _c21a_();
+                                                                                    SymbolElement item = new SymbolElement();
                                                                                     item.type = ReadString(_f4576_, "");
                                                                                     item.pin1 = ReadString(_f457e_, "");
                                                                                     item.pin2 = ReadString(_f457f_, "");
@@ -483,7 +483,7 @@ namespace FTLib
                 foreach (string symbol in SharedResources.SymbolSpecification.Keys)
                 {
                     output.WriteStartElement(_f459b_);
-                    _c21c_ symbol_info = SharedResources.SymbolSpecification[symbol];
+                    SymbolSpec symbol_info = SharedResources.SymbolSpecification[symbol];
                     WriteStringAttribute(_f45ee_, symbol);
                     // No attribute is written for the default designating system, and the reader
                     // maps a missing attribute back to _e19e_.
@@ -508,7 +508,7 @@ namespace FTLib
                 WriteStringAttribute(_f4576_, _f4579_);
                 foreach (string symbol in SharedResources.SymbolSpecification.Keys)
                 {
-                    _c21c_ symbol_info = SharedResources.SymbolSpecification[symbol];
+                    SymbolSpec symbol_info = SharedResources.SymbolSpecification[symbol];
                     // Symbols without requirements are left out, which keeps the requirements
                     // section free of empty symbol elements.
                     if (symbol_info.requirements != null && symbol_info.requirements.Count > 0)
@@ -525,13 +525,13 @@ namespace FTLib
                 WriteStringAttribute(_f4576_, _f457b_);
                 foreach (string symbol in SharedResources.SymbolSpecification.Keys)
                 {
-                    _c21c_ symbol_info = SharedResources.SymbolSpecification[symbol];
+                    SymbolSpec symbol_info = SharedResources.SymbolSpecification[symbol];
                     if (symbol_info._f3d3a_ != null && symbol_info._f3d3a_.Count > 0)
                     {
                         output.WriteStartElement(_f457c_);
                         // This is written in lower case, and the reader upper-cases it again.
                         WriteStringAttribute(_f4576_, symbol.ToLower());
-                        foreach (_c21a_ item in symbol_info._f3d3a_)
+                        foreach (SymbolElement item in symbol_info._f3d3a_)
                         {
                             output.WriteStartElement(_f457d_);
                             WriteStringAttribute(_f4576_, item.type);
@@ -575,14 +575,14 @@ namespace FTLib
         /// Writes one element per requirement into the current element of output. Errors are
         /// swallowed, so a failure here still lets the caller go on writing.
         /// </summary>
-        void _f48b6_(List<_c219_> requirements)
+        void _f48b6_(List<SymbolRequirement> requirements)
         {
             try
             {
                 if (requirements == null)
                     return;
 
-                foreach (_c219_ requirement in requirements)
+                foreach (SymbolRequirement requirement in requirements)
                 {
                     output.WriteStartElement(_f457a_);
                     WriteStringAttribute(_f460f_, requirement._f526_);

@@ -255,49 +255,49 @@ namespace FTLib
                 section = document.CreateElement(_f459a_);
                 section.SetAttribute(_f4576_, "component-library");
                 _f4867_(section,
-                    Options._c1de_.ComponentLibraryDock,
-                    Options._c1de_.ComponentLibraryTopMost,
-                    Options._c1de_.ComponentLibraryWindow);
+                    Options.ProgramOptions.ComponentLibraryDock,
+                    Options.ProgramOptions.ComponentLibraryTopMost,
+                    Options.ProgramOptions.ComponentLibraryWindow);
                 // The symbol size rides on the component-library section as an extra attribute
                 // next to the values written by _f4867_.
-                section.SetAttribute("rect-size", Options._c1de_.ComponentLibrarySymbolSize.Value.ToString());
+                section.SetAttribute("rect-size", Options.ProgramOptions.ComponentLibrarySymbolSize.Value.ToString());
                 root.AppendChild(section);
 
                 section = document.CreateElement(_f459a_);
                 section.SetAttribute(_f4576_, "project-tree");
                 _f4867_(section,
-                    Options._c1de_.ProjectTreeDock,
-                    Options._c1de_.ProjectTreeTopMost,
-                    Options._c1de_.ProjectTree);
+                    Options.ProgramOptions.ProjectTreeDock,
+                    Options.ProgramOptions.ProjectTreeTopMost,
+                    Options.ProgramOptions.ProjectTree);
                 root.AppendChild(section);
 
                 section = document.CreateElement(_f459a_);
                 section.SetAttribute(_f4576_, "object-browser");
                 _f4867_(section,
-                    Options._c1de_.ObjectBrowserTreeDock,
-                    Options._c1de_.ObjectBrowserTreeTopMost,
-                    Options._c1de_.ObjectBrowserTree);
+                    Options.ProgramOptions.ObjectBrowserTreeDock,
+                    Options.ProgramOptions.ObjectBrowserTreeTopMost,
+                    Options.ProgramOptions.ObjectBrowserTree);
                 root.AppendChild(section);
 
                 section = document.CreateElement(_f459a_);
                 section.SetAttribute(_f4576_, "main-window");
-                section.SetAttribute("maximized", Options._c1de_.WindowMaximized.Value ? "true" : "false");
-                section.SetAttribute(_f4523_, Options._c1de_.Window.Value.Location.X.ToString());
-                section.SetAttribute(_f4526_, Options._c1de_.Window.Value.Location.Y.ToString());
-                section.SetAttribute(_f4554_, Options._c1de_.Window.Value.Size.Width.ToString());
-                section.SetAttribute(_f4555_, Options._c1de_.Window.Value.Size.Height.ToString());
+                section.SetAttribute("maximized", Options.ProgramOptions.WindowMaximized.Value ? "true" : "false");
+                section.SetAttribute(_f4523_, Options.ProgramOptions.Window.Value.Location.X.ToString());
+                section.SetAttribute(_f4526_, Options.ProgramOptions.Window.Value.Location.Y.ToString());
+                section.SetAttribute(_f4554_, Options.ProgramOptions.Window.Value.Size.Width.ToString());
+                section.SetAttribute(_f4555_, Options.ProgramOptions.Window.Value.Size.Height.ToString());
                 root.AppendChild(section);
 
                 section = document.CreateElement(_f459a_);
                 section.SetAttribute(_f4576_, "left-dock");
-                section.SetAttribute(_f4554_, Options._c1de_.LeftDockWidth.Value.ToString());
-                section.SetAttribute("tab", Options._c1de_.LeftDockActiveTab.Value.ToString());
+                section.SetAttribute(_f4554_, Options.ProgramOptions.LeftDockWidth.Value.ToString());
+                section.SetAttribute("tab", Options.ProgramOptions.LeftDockActiveTab.Value.ToString());
                 root.AppendChild(section);
 
                 section = document.CreateElement(_f459a_);
                 section.SetAttribute(_f4576_, "right-dock");
-                section.SetAttribute(_f4554_, Options._c1de_.RightDockWidth.Value.ToString());
-                section.SetAttribute("tab", Options._c1de_.RightDockActiveTab.Value.ToString());
+                section.SetAttribute(_f4554_, Options.ProgramOptions.RightDockWidth.Value.ToString());
+                section.SetAttribute("tab", Options.ProgramOptions.RightDockActiveTab.Value.ToString());
                 root.AppendChild(section);
 
                 if (filename != null)
@@ -478,15 +478,15 @@ namespace FTLib
                                 Rectangle rect = _f4869_(sectionNode,
                                     out dock,
                                     out topMost,
-                                    Options._c1de_.ComponentLibraryWindow.Value);
+                                    Options.ProgramOptions.ComponentLibraryWindow.Value);
                                 // Dock and topmost are always overwritten. A missing dock
                                 // attribute becomes "None" and a missing topmost becomes false.
-                                Options._c1de_.ComponentLibraryDock.Value = dock;
-                                Options._c1de_.ComponentLibraryTopMost.Value = topMost;
-                                Options._c1de_.ComponentLibraryWindow.Value = rect;
+                                Options.ProgramOptions.ComponentLibraryDock.Value = dock;
+                                Options.ProgramOptions.ComponentLibraryTopMost.Value = topMost;
+                                Options.ProgramOptions.ComponentLibraryWindow.Value = rect;
                                 int number;
                                 if (int.TryParse(sectionNode.Attributes["rect-size"]?.Value, out number))
-                                    Options._c1de_.ComponentLibrarySymbolSize.Value = number;
+                                    Options.ProgramOptions.ComponentLibrarySymbolSize.Value = number;
                             }
                             else if (kind == "project-tree")
                             {
@@ -495,10 +495,10 @@ namespace FTLib
                                 Rectangle rect = _f4869_(sectionNode,
                                     out dock,
                                     out topMost,
-                                    Options._c1de_.ProjectTree.Value);
-                                Options._c1de_.ProjectTreeDock.Value = dock;
-                                Options._c1de_.ProjectTreeTopMost.Value = topMost;
-                                Options._c1de_.ProjectTree.Value = rect;
+                                    Options.ProgramOptions.ProjectTree.Value);
+                                Options.ProgramOptions.ProjectTreeDock.Value = dock;
+                                Options.ProgramOptions.ProjectTreeTopMost.Value = topMost;
+                                Options.ProgramOptions.ProjectTree.Value = rect;
                             }
                             else if (kind == "object-browser")
                             {
@@ -506,36 +506,36 @@ namespace FTLib
                                 bool topMost;
                                 Rectangle rect = _f4869_(sectionNode,
                                     out dock,
-                                    out topMost, Options._c1de_.ObjectBrowserTree.Value);
-                                Options._c1de_.ObjectBrowserTreeDock.Value = dock;
-                                Options._c1de_.ObjectBrowserTreeTopMost.Value = topMost;
-                                Options._c1de_.ObjectBrowserTree.Value = rect;
+                                    out topMost, Options.ProgramOptions.ObjectBrowserTree.Value);
+                                Options.ProgramOptions.ObjectBrowserTreeDock.Value = dock;
+                                Options.ProgramOptions.ObjectBrowserTreeTopMost.Value = topMost;
+                                Options.ProgramOptions.ObjectBrowserTree.Value = rect;
                             }
                             else if (kind == "left-dock")
                             {
                                 int number;
                                 if (int.TryParse(sectionNode.Attributes[_f4554_]?.Value, out number))
-                                    Options._c1de_.LeftDockWidth.Value = number;
+                                    Options.ProgramOptions.LeftDockWidth.Value = number;
                                 if (int.TryParse(sectionNode.Attributes["tab"]?.Value, out number))
-                                    Options._c1de_.LeftDockActiveTab.Value = number;
+                                    Options.ProgramOptions.LeftDockActiveTab.Value = number;
                             }
                             else if (kind == "right-dock")
                             {
                                 int number;
                                 if (int.TryParse(sectionNode.Attributes[_f4554_]?.Value, out number))
-                                    Options._c1de_.RightDockWidth.Value = number;
+                                    Options.ProgramOptions.RightDockWidth.Value = number;
                                 if (int.TryParse(sectionNode.Attributes["tab"]?.Value, out number))
-                                    Options._c1de_.RightDockActiveTab.Value = number;
+                                    Options.ProgramOptions.RightDockActiveTab.Value = number;
                             }
                             else if (kind == "main-window")
                             {
                                 bool maximized;
                                 if (bool.TryParse(sectionNode.Attributes["maximized"]?.Value, out maximized))
-                                    Options._c1de_.WindowMaximized.Value = maximized;
+                                    Options.ProgramOptions.WindowMaximized.Value = maximized;
                                 // The main window starts from the current rectangle, so each
                                 // missing coordinate keeps its existing value instead of dropping
                                 // to zero.
-                                Rectangle rect = Options._c1de_.Window.Value;
+                                Rectangle rect = Options.ProgramOptions.Window.Value;
                                 int number;
                                 if (int.TryParse(sectionNode.Attributes[_f4523_]?.Value, out number))
                                     rect.X = number;
@@ -545,7 +545,7 @@ namespace FTLib
                                     rect.Width = number;
                                 if (int.TryParse(sectionNode.Attributes[_f4555_]?.Value, out number))
                                     rect.Height = number;
-                                Options._c1de_.Window.Value = rect;
+                                Options.ProgramOptions.Window.Value = rect;
                             }
                         }
                         catch

@@ -7,9 +7,9 @@ namespace FTLib
     /// for a user attribute the object itself does not hold). The catalogue and its property names are product data that
     /// is not in the first commit: the name table is empty, so every name maps to NA and the lookup is never made.
     /// </summary>
-    public class _c269_
+    public class PartCatalogueProperty
     {
-        public class _c26a_
+        public class PropertyNameTable
         {
             public enum _f450c_
             {
@@ -31,7 +31,7 @@ namespace FTLib
         private readonly string ident_code1;
         private readonly string ident_code2;
 
-        public _c269_(string language, string part_nr, string ident_code1, string ident_code2)
+        public PartCatalogueProperty(string language, string part_nr, string ident_code1, string ident_code2)
         {
             this.language = language;
             this.part_nr = part_nr;
@@ -42,7 +42,7 @@ namespace FTLib
         /// <summary>
         /// The value of the property for this part; null, as no catalogue is at hand.
         /// </summary>
-        public string _f450b_(_c26a_._f450c_ property)
+        public string _f450b_(PropertyNameTable._f450c_ property)
         {
             return null;
         }

@@ -3049,7 +3049,7 @@ namespace FTTable
 			foreach (FTools.Element sub in obj._f658c_)
 				writeLayerPrimitives(writer, sub, offsetX, offsetY, ref layer, ref nextLayer, ref layerMax);
 
-			foreach (FTools.Element._c41f_ primitive in obj._f658d_)
+			foreach (FTools.Element.BaseElement primitive in obj._f658d_)
 			{
 				if(!(primitive is FTools.Element.TextElement))
                 {
@@ -3072,7 +3072,7 @@ namespace FTTable
 			foreach (FTools.Element sub in obj._f658c_)
 				writeTextSymbols(writer, sub, ref symbolNo, outputEmptyText);
 
-			foreach (FTools.Element._c41f_ primitive in obj._f658d_)
+			foreach (FTools.Element.BaseElement primitive in obj._f658d_)
 			{
 				if (primitive is FTools.Element.TextElement)
 				{
@@ -3102,7 +3102,7 @@ namespace FTTable
 			foreach (FTools.Element sub in obj._f658c_)
 				writeTextBoxes(writer, sub, offsetX, offsetY, ref objectNo, ref symbolNo, outputEmptyText);
 
-			foreach (FTools.Element._c41f_ primitive in obj._f658d_)
+			foreach (FTools.Element.BaseElement primitive in obj._f658d_)
 			{
 				if (primitive is FTools.Element.TextElement)
 				{

@@ -16,7 +16,7 @@ namespace FTools
 			Default, RubberBanding, _e219_, _e21a_
 		}
 
-		public class _c41f_
+		public class BaseElement
 		{
 			public int Margin 
 			{
@@ -34,9 +34,9 @@ namespace FTools
 			protected int m_symbolLayer = 1;
 		}
 
-		public class _c420_: _c41f_
+		public class LineElement: BaseElement
 		{
-			public _c420_( double x1, double y1, double x2, double y2, double penWidth, DashStyle style, Color color, int layer )
+			public LineElement( double x1, double y1, double x2, double y2, double penWidth, DashStyle style, Color color, int layer )
 			{
 				m_x1 = x1;
 				m_y1 = y1;
@@ -83,9 +83,9 @@ namespace FTools
 			double m_penWidth = 1;
 		}
 
-		public class _c421_: _c41f_
+		public class EllipseElement: BaseElement
 		{
-			public _c421_( double cx, double cy, double rx, double ry, DashStyle style, Color color, Color fillColor, int layer )
+			public EllipseElement( double cx, double cy, double rx, double ry, DashStyle style, Color color, Color fillColor, int layer )
 			{
 				m_cx = cx;
 				m_cy = cy;
@@ -134,9 +134,9 @@ namespace FTools
 			Color m_fillColor = Color.Transparent;
 		}
 
-		public class _c422_: _c41f_
+		public class RectangleElement: BaseElement
 		{
-			public _c422_( double x, double y, double width, double height, DashStyle style, Color color, Color fillColor, int layer )
+			public RectangleElement( double x, double y, double width, double height, DashStyle style, Color color, Color fillColor, int layer )
 			{
 				m_x = x;
 				m_y = y;
@@ -182,11 +182,11 @@ namespace FTools
 			Color m_fillColor = Color.Transparent;
 		}
 
-		public class _c423_: _c41f_
+		public class _c423_: BaseElement
 		{
 		}
 
-		public class TextElement : _c41f_
+		public class TextElement : BaseElement
 		{
 			[FlagsAttribute]
 			public enum Alignment
@@ -546,12 +546,12 @@ namespace FTools
 			} 
 		}
 
-		protected List<_c41f_> m_shapes = new List<_c41f_>();
-		public List<_c41f_> _f658d_ 
+		protected List<BaseElement> m_shapes = new List<BaseElement>();
+		public List<BaseElement> _f658d_ 
 		{ 
 			get 
 			{ 
-				List<_c41f_> result = m_shapes;
+				List<BaseElement> result = m_shapes;
 				return result;
 			} 
 		}
@@ -618,7 +618,7 @@ namespace FTools
 			offsetX += X;
 			offsetY += Y;
 
-			foreach(Element._c41f_ shape in m_shapes)
+			foreach(Element.BaseElement shape in m_shapes)
 			{
 				shape._f6591_(writer, offsetX, offsetY);
 			}
@@ -844,17 +844,17 @@ namespace FTools
 
 		public void DrawLine( double x1, double y1, double x2, double y2, double penWidth, DashStyle style, Color color, int layer )
 		{
-			m_shapes.Add(new _c420_(x1, y1, x2, y2, penWidth, style, color, layer));
+			m_shapes.Add(new LineElement(x1, y1, x2, y2, penWidth, style, color, layer));
 		}
 
 		public void DrawRectangle( double x, double y, double width, double height, DashStyle style, Color color, Color fillColor, int layer )
 		{
-			m_shapes.Add(new _c422_(x, y, width, height, style, color, fillColor, layer));
+			m_shapes.Add(new RectangleElement(x, y, width, height, style, color, fillColor, layer));
 		}
 
 		public void DrawCircle( double cx, double cy, double rx, double ry, DashStyle style, Color color, Color fillingColor, int layer )
 		{
-			m_shapes.Add(new _c421_(cx, cy, rx, ry, style, color, fillingColor, layer));
+			m_shapes.Add(new EllipseElement(cx, cy, rx, ry, style, color, fillingColor, layer));
 		}
 
 		public void DrawText( TextElement box )
@@ -1140,7 +1140,7 @@ namespace FTools
 				child.draw(dc, offsetX, offsetY, zoom, drawMode);
 			}
 
-			foreach(_c41f_ shape in m_shapes)
+			foreach(BaseElement shape in m_shapes)
 			{
 				shape.draw(dc, offsetX, offsetY, zoom, drawMode);
 			}
@@ -1149,7 +1149,7 @@ namespace FTools
 			// everything. It is held in the coordinates the root is placed in, not the root's own.
 			if(Pre == null && CurrentMode == Mode.RubberBanding)
 			{
-				_c422_ shape2 = new _c422_(_f6585_, _f6586_, _f6587_, _f6588_, DashStyle.Dot, Color.Black, Color.Transparent, 1);
+				RectangleElement shape2 = new RectangleElement(_f6585_, _f6586_, _f6587_, _f6588_, DashStyle.Dot, Color.Black, Color.Transparent, 1);
 				shape2.draw(dc, offsetX - X, offsetY - Y, zoom, drawMode);
 			}
 

@@ -101,9 +101,6 @@ namespace FTLib.Options {
 		protected ProgramOptions(){}
 	}
 
-	/// <summary>The same options under the name the obfuscated callers use.</summary>
-	public abstract class _c1de_ : ProgramOptions { }
-
 	/// <summary>The same options under the name FTComponent.RealExtent and FTCircuitManager use.</summary>
 	public abstract class Settings : ProgramOptions { }
 }
