@@ -19,9 +19,9 @@ namespace FTLib
 		/// are divided by the X_WEIGHT the export uses for scale, their y axis is turned downwards
 		/// from the top of the drawing's own extent (the export's MAX_Y − y) and (x, y) is added.
 		/// </summary>
-		private FTCircuit._c15b_<FTComponent> save_fluidsim_blocks(double scale, double x, double y, int level)
+		private FTCircuit.ComponentList<FTComponent> save_fluidsim_blocks(double scale, double x, double y, int level)
 		{
-			FTCircuit._c15b_<FTComponent> components = new FTCircuit._c15b_<FTComponent>();
+			FTCircuit.ComponentList<FTComponent> components = new FTCircuit.ComponentList<FTComponent>();
 			X_WEIGHT = scale / 4;
 			double[] drawing = { 1 / X_WEIGHT, 0, 0, 1 / X_WEIGHT, x, -y };
 			List<id_object> loose = new List<id_object>();
@@ -54,9 +54,9 @@ namespace FTLib
 		/// their extent, which gives the component's origin and extent. Nothing drawable, no
 		/// component.
 		/// </summary>
-		private void AddImportedComponent(FTCircuit._c15b_<FTComponent> components, List<id_object> objs, double[] t)
+		private void AddImportedComponent(FTCircuit.ComponentList<FTComponent> components, List<id_object> objs, double[] t)
 		{
-			List<ComponentGraphics._c1a8_._s2d_> prims = new List<ComponentGraphics._c1a8_._s2d_>();
+			List<ComponentGraphics.GraphicsLayer._s2d_> prims = new List<ComponentGraphics.GraphicsLayer._s2d_>();
 			foreach (id_object o in objs)
 				AddImportedPrimitives(o, t, prims, new List<id_block>());
 			if (prims.Count == 0)
@@ -65,7 +65,7 @@ namespace FTLib
 			FTComponent component = new FTComponent(FTObject.ObjectType.Graphic);
 			component.GraphProps.AddLayer("default");
 			component.GraphProps._f36f8_(prims.ToArray(), 0);
-			ComponentGraphics._c1a8_ layer = component.GraphProps.Layers[0];
+			ComponentGraphics.GraphicsLayer layer = component.GraphProps.Layers[0];
 			RectangleD extent = layer.GetRealExtent();
 			layer._f36ba_(-(extent.Left + extent.Width / 2), -(extent.Top + extent.Height / 2));
 			component.GraphProps.origin = new PointD(extent.Left, extent.Top);
@@ -79,9 +79,9 @@ namespace FTLib
 		/// block through the insert's own placement; a block that is already being drawn is not
 		/// entered again. Hidden objects (paper or model space switched off) stay, transparent.
 		/// </summary>
-		private void AddImportedPrimitives(id_object o, double[] t, List<ComponentGraphics._c1a8_._s2d_> prims, List<id_block> open_blocks)
+		private void AddImportedPrimitives(id_object o, double[] t, List<ComponentGraphics.GraphicsLayer._s2d_> prims, List<id_block> open_blocks)
 		{
-			ComponentGraphics._c1a8_._s2d_ prim = new ComponentGraphics._c1a8_._s2d_();
+			ComponentGraphics.GraphicsLayer._s2d_ prim = new ComponentGraphics.GraphicsLayer._s2d_();
 			double line_width = SharedResources.StandardLineWidth;
 			Color color = o.hidden ? Color.Transparent : o.color;
 			switch (o.obj)
@@ -132,7 +132,7 @@ namespace FTLib
 								if (face.Count < 2)
 									continue;
 								face.Add(face[0]);
-								ComponentGraphics._c1a8_._s2d_ face_prim = new ComponentGraphics._c1a8_._s2d_();
+								ComponentGraphics.GraphicsLayer._s2d_ face_prim = new ComponentGraphics.GraphicsLayer._s2d_();
 								face_prim._f3605_(face.ToArray(), width, color, Color.Transparent, o.LineStyle, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 								prims.Add(face_prim);
 							}

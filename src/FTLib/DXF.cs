@@ -10,7 +10,7 @@ namespace FTLib
 	{
 
 		// This function outputs a DXF file that encompasses all FTComponents in a FTCircuit object.
-		public bool ExportToDXF(string filename, FTCircuit circuit, double scale, FTComponent.ComponentGraphics._c1a8_.DrawOptions options, long SystemSelectedOnly, bool bUseOptimization)
+		public bool ExportToDXF(string filename, FTCircuit circuit, double scale, FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions options, long SystemSelectedOnly, bool bUseOptimization)
 		{
 			int j;
 			string a;
@@ -769,7 +769,7 @@ namespace FTLib
 							// Not a text box. A picture
 							if (ftc.GraphProps.Layers.Length > 0)
 							{
-								foreach (FTComponent.ComponentGraphics._c1a8_ layer in ftc.GraphProps.Layers)
+								foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in ftc.GraphProps.Layers)
 								{
 									if (layer.visible && layer._f36f4_ != null && layer._f36f4_.Length > 0)
 									{
@@ -801,7 +801,7 @@ namespace FTLib
 											override_linestyle = circuit.DrawingLayers.Layers[layer_index]._f96b_;
 										}
 
-										foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ dg in layer._f36f4_)
+										foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ dg in layer._f36f4_)
 										{
 											_f3ae8_(dg,
 												override_linestyle != LineStyle.STY_NO_VALUE ? override_linestyle : dg.style,

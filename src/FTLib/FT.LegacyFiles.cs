@@ -47,7 +47,7 @@ namespace FTLib
         /// and cannot be derived from the code; this overload reports failure the way the file overload does when
         /// the file is missing: null components and default properties.
         /// </summary>
-        public static FTCircuit._c15b_<FTComponent> LoadCircuit(
+        public static FTCircuit.ComponentList<FTComponent> LoadCircuit(
             Stream fs,
             FTKB Kb,
             FTCircuit.DrawingLayer[] layers,

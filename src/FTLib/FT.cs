@@ -549,7 +549,7 @@ namespace FTLib
                 {
                     outline_file = filename;
                 }
-                FTComponent.ComponentGraphics._c1a8_._s2d_[] array = new FTComponent.ComponentGraphics._c1a8_._s2d_[1];
+                FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] array = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[1];
                 System.Drawing.Size size = comp.GraphProps.extent.ToSize();
                 try
                 {
@@ -628,7 +628,7 @@ namespace FTLib
             return null;
         }
 
-        public static FTCircuit._c15b_<FTComponent> LoadCircuit(
+        public static FTCircuit.ComponentList<FTComponent> LoadCircuit(
             string filename, 
             FTKB Kb, 
             FTCircuit.DrawingLayer[] layers, 

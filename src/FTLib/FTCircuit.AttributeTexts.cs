@@ -487,7 +487,7 @@ namespace FTLib {
     /// The same collection is always returned. change tells whether any update or translation
     /// altered it. On cancellation nothing runs and change stays false.
     /// </summary>
-    public static _c15b_<FTComponent> SyncComponentChanges(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, string catalog_name, List<XMLInOut.DkiDbStruct> catalog_entries, SharedResources.TranslationTable translations, out bool change, BackgroundWorker worker) {
+    public static ComponentList<FTComponent> SyncComponentChanges(ComponentList<FTComponent> comps, FTCircuit ref_circ, FTProject prj, string catalog_name, List<XMLInOut.DkiDbStruct> catalog_entries, SharedResources.TranslationTable translations, out bool change, BackgroundWorker worker) {
       change = false;
 
       if(comps == null || (worker != null && worker.CancellationPending)) {
@@ -505,7 +505,7 @@ namespace FTLib {
       return comps;
     }
 
-    public static _c15b_<FTComponent> ValidateComponents(_c15b_<FTComponent> comps, FTCircuit circ, FTKB FtKb, BackgroundWorker worker) {
+    public static ComponentList<FTComponent> ValidateComponents(ComponentList<FTComponent> comps, FTCircuit circ, FTKB FtKb, BackgroundWorker worker) {
       if(comps == null || (worker != null && worker.CancellationPending)) {
         return comps;
       } else {
@@ -513,7 +513,7 @@ namespace FTLib {
       }
     }
 
-    public static double[] ComputeLoads(_c15b_<FTComponent> comps, FTCircuit circ, BackgroundWorker worker) {
+    public static double[] ComputeLoads(ComponentList<FTComponent> comps, FTCircuit circ, BackgroundWorker worker) {
       double[] data = null;
       return data;
     }

@@ -10,12 +10,12 @@ namespace FTLib
     public partial class FTCircuit
     {
         public FTComponent[] _f301d_ () {
-            FTCircuit._c15b_<FTComponent> _local2 = new FTCircuit._c15b_<FTComponent> ();
+            FTCircuit.ComponentList<FTComponent> _local2 = new FTCircuit.ComponentList<FTComponent> ();
             return ( _local2 ).ToArray ();
         }
 
         public FTComponent[] _f301e_ () {
-            FTCircuit._c15b_<FTComponent> _local2 = new FTCircuit._c15b_<FTComponent> ();
+            FTCircuit.ComponentList<FTComponent> _local2 = new FTCircuit.ComponentList<FTComponent> ();
             return ( _local2 ).ToArray ();
         }
 
@@ -325,7 +325,7 @@ namespace FTLib
         /// Sets _f346c_ on the lines of _f3810_ components and clears it on the lines of _e159_
         /// components. _f251_ is set only when a new _c19e_ has to be created.
         /// </summary>
-        public static _c15b_<FTComponent> _f301b_ ( _c15b_<FTComponent> comps, out bool _f251_, BackgroundWorker _f30eb_ ) {
+        public static ComponentList<FTComponent> _f301b_ ( ComponentList<FTComponent> comps, out bool _f251_, BackgroundWorker _f30eb_ ) {
             _f251_ = false;
             try {
                 List<FTConnector> connectors = new List<FTConnector> ();
@@ -400,7 +400,7 @@ namespace FTLib
         /// reached from each connected connector, storing them in the component's first or second
         /// slot.
         /// </summary>
-        public static _c15b_<FTComponent> _f3023_ ( _c15b_<FTComponent> comps, FTCircuit circ, FTProject prj, Hashtable _f1c6e_, FTObject.IdTextDictionary references, PageDivisionData divider, FTComponent[] pot_tri_cons, ref bool _f251_, BackgroundWorker _f30eb_ ) {
+        public static ComponentList<FTComponent> _f3023_ ( ComponentList<FTComponent> comps, FTCircuit circ, FTProject prj, Hashtable _f1c6e_, FTObject.IdTextDictionary references, PageDivisionData divider, FTComponent[] pot_tri_cons, ref bool _f251_, BackgroundWorker _f30eb_ ) {
             try {
             // This map is cleared for each component, so path searches from one component do not
             // carry over to the next.
@@ -581,7 +581,7 @@ namespace FTLib
         /// Resolves and refreshes _f1ca4_ for components flagged _f38df_, using the linked safety
         /// relay ID. If no valid ID is stored, it looks the relay up by designation.
         /// </summary>
-        public static _c15b_<FTComponent> _f3026_ ( _c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Hashtable _f1c6e_, FTObject.IdTextDictionary references, ref bool _f251_, BackgroundWorker _f30eb_ ) {
+        public static ComponentList<FTComponent> _f3026_ ( ComponentList<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Hashtable _f1c6e_, FTObject.IdTextDictionary references, ref bool _f251_, BackgroundWorker _f30eb_ ) {
             try {
             foreach ( FTComponent comp in comps ) {
                 if ( comp._f340c_.blueprint_object ) {

@@ -20,7 +20,7 @@ public partial class FTCircuit
   /// <param name="Layers">The Layers.</param>
   /// <param name="AllLayers">The AllLayers.</param>
   /// <param name="worker">The worker.</param>
-	public static LabelParts ComputeBindingList(_c15b_<FTComponent> circ_comps, FTCircuit ref_circ, FTProject prj, FTObject.IdTextDictionary? references, FTProject.ReferenceTree? ref_tree, Dictionary<long, FTCircuit>? component_circuits, DrawingLayer[] Layers, bool AllLayers, BackgroundWorker? worker)
+	public static LabelParts ComputeBindingList(ComponentList<FTComponent> circ_comps, FTCircuit ref_circ, FTProject prj, FTObject.IdTextDictionary? references, FTProject.ReferenceTree? ref_tree, Dictionary<long, FTCircuit>? component_circuits, DrawingLayer[] Layers, bool AllLayers, BackgroundWorker? worker)
 	{
 		LabelParts result = new();
 
@@ -31,7 +31,7 @@ public partial class FTCircuit
 			return result;
 		}
 
-		_c15b_<FTComponent> component_list = circ_comps;
+		ComponentList<FTComponent> component_list = circ_comps;
 		HashSet<long> used_reference_ids = new();
 		if (references == null && prj != null && prj._f4252_ != null)
 		{
@@ -82,7 +82,7 @@ public partial class FTCircuit
 		// partial result marked not ready.
 		result.something_selected = false;
 		List<LabelJob> col_headings = new(100);
-		_c15b_<FTComponent> ex_comps = new(component_list.Count, component_list._fea7_);
+		ComponentList<FTComponent> ex_comps = new(component_list.Count, component_list._fea7_);
 		List<FTLine> lines = new(component_list.Count);
 
 		// col_check records which column keys already exist, so each attribute adds at most one
@@ -661,7 +661,7 @@ public partial class FTCircuit
   /// Resolves the group containment relationships for the circuit elements by resolving the containeer IDs back to real Components or Lines.
   /// </summary>
   /// <param name="component_list">The component_list.</param>
-  public static void ResolveCircuitElements(_c15b_<FTComponent> component_list)
+  public static void ResolveCircuitElements(ComponentList<FTComponent> component_list)
 	{
 		if (component_list != null)
 		{

@@ -15,7 +15,7 @@ namespace FTLib {
         /// rendered components to comps. Returns null only when the worker asks to cancel; any
         /// other failure is swallowed and comps is returned as it stands.
         /// </summary>
-        private static _c15b_<FTComponent> _f2fc2_(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Hashtable objects, SharedResources.TranslationTable translations, BackgroundWorker worker) {
+        private static ComponentList<FTComponent> _f2fc2_(ComponentList<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Hashtable objects, SharedResources.TranslationTable translations, BackgroundWorker worker) {
             const string NO_IDENT = "-";
             const int LAST_SORT_INDEX = 99999999;
 
@@ -67,7 +67,7 @@ namespace FTLib {
                 // A snapshot of the keys, handed to _f2fc8_ for ordering.
                 long[] circuit_keys = new long[circuits.Keys.Count];
                 circuits.Keys.CopyTo(circuit_keys, 0);
-                _c15b_<FTComponent> new_comps = new _c15b_<FTComponent>();
+                ComponentList<FTComponent> new_comps = new ComponentList<FTComponent>();
                 foreach (FTComponent comp in comps) {
                     // A failure on one table is swallowed so the remaining tables are still
                     // generated.
@@ -607,10 +607,10 @@ namespace FTLib {
                                         FTComponent group = new FTComponent(FTObject.ObjectType._e15b_);
                                         group._f38a6_ = true;
                                         FTComponent placeholder = new FTComponent(FTObject.ObjectType.Component);
-                                        group._f388a_ = new _c15b_<FTComponent>(1, comps._fea7_);
+                                        group._f388a_ = new ComponentList<FTComponent>(1, comps._fea7_);
                                         group._f388a_.Add(placeholder);
                                         placeholder.GroupParent = group;
-                                        temp_circ.Components = new _c15b_<FTComponent>(2, comps._fea7_);
+                                        temp_circ.Components = new ComponentList<FTComponent>(2, comps._fea7_);
                                         temp_circ.Components.Add(placeholder);
                                         temp_circ.Components.Add(group);
                                     }

@@ -16,14 +16,14 @@ namespace FTLib
         /// Builds cable map tables for every component whose text box carries a cable map, and
         /// appends the rendered drawings to comps. Returns comps, or null when cancelled.
         /// </summary>
-        private static FTCircuit._c15b_<FTComponent> _f2fb9_(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ,
+        private static FTCircuit.ComponentList<FTComponent> _f2fb9_(FTCircuit.ComponentList<FTComponent> comps, FTCircuit ref_circ,
            FTProject prj, System.Collections.Hashtable objects_by_id, SharedResources.TranslationTable translations, System.ComponentModel.BackgroundWorker worker)
         {
             try
             {
                 System.Drawing.Color warn_color = SharedResources.RedBrush.Color;
                 int warn_argb = warn_color.ToArgb();
-                FTCircuit._c15b_<FTComponent> comp_list_add = new FTCircuit._c15b_<FTComponent>();
+                FTCircuit.ComponentList<FTComponent> comp_list_add = new FTCircuit.ComponentList<FTComponent>();
 
                 // Make sure Cable lists are created
                 foreach (FTComponent comp in comps)
@@ -611,11 +611,11 @@ namespace FTLib
                                         FTComponent _nsp = new FTComponent(FTObject.ObjectType._e15b_) { _f38a6_ = true };
                                         FTComponent _nc = new FTComponent(FTObject.ObjectType.Component);
 
-                                        _nsp._f388a_ = new _c15b_<FTComponent>(1, comps._fea7_);
+                                        _nsp._f388a_ = new ComponentList<FTComponent>(1, comps._fea7_);
                                         _nsp._f388a_.Add(_nc);
                                         _nc.GroupParent = _nsp;
 
-                                        ret_circ.Components = new _c15b_<FTComponent>(2, comps._fea7_);
+                                        ret_circ.Components = new ComponentList<FTComponent>(2, comps._fea7_);
                                         ret_circ.Components.Add(_nc);
                                         ret_circ.Components.Add(_nsp);
                                     }

@@ -23,7 +23,7 @@ namespace FTLib
         /// Indexes the cloned components by their (possibly new) IDs in the list Clone returns, so
         /// lookups by ID (Contains, ComponentDic) find the clones.
         /// </summary>
-        public void RegisterClonedComponents(_c15b_<FTComponent> clones)
+        public void RegisterClonedComponents(ComponentList<FTComponent> clones)
         {
             if (clones == null)
                 return;

@@ -11,18 +11,18 @@ namespace FTLib
 		/// children, lists and attribute links rebound to the copies. References to objects outside
 		/// this circuit are cleared. Every counterpart field is reset to null before returning.
 		/// </summary>
-		public FTCircuit._c15b_<FTComponent> Clone(bool copy_primitives, bool assign_new_ids, bool copy_attributes)
+		public FTCircuit.ComponentList<FTComponent> Clone(bool copy_primitives, bool assign_new_ids, bool copy_attributes)
 		{
 			// The parameter is overwritten, so attributes are always copied and their links always
 			// remapped, whatever the caller passes.
 			copy_attributes = true;
-			_c15b_<FTComponent> CArrayList = null;
+			ComponentList<FTComponent> CArrayList = null;
 			List<FTConnector> list = new List<FTConnector>();
 			lock (this)
 			{
 				// The copy keeps the same _f2d00_ list contents, but as a separate list so
 				// reordering one circuit does not affect the other.
-				CArrayList = new _c15b_<FTComponent>(this.Components.Count, this.Components._fea7_)
+				CArrayList = new ComponentList<FTComponent>(this.Components.Count, this.Components._fea7_)
 				{
 					_f2d00_ = new List<long>(this.Components._f2d00_)
 				};
@@ -40,8 +40,8 @@ namespace FTLib
 					// connector layout as the original.
 					for (int i = 0; i < ftcomponent.GraphProps.Layers.Length; i++)
 					{
-						FTComponent.ComponentGraphics._c1a8_ layer = ftcomponent.GraphProps.Layers[i];
-						FTComponent.ComponentGraphics._c1a8_ layer2 = ftcomponent2.GraphProps.Layers[i];
+						FTComponent.ComponentGraphics.GraphicsLayer layer = ftcomponent.GraphProps.Layers[i];
+						FTComponent.ComponentGraphics.GraphicsLayer layer2 = ftcomponent2.GraphProps.Layers[i];
 						if (layer._f36d1_ != null && layer._f36d1_.Length != 0)
 						{
 							for (int j = 0; j < layer._f36d1_.Length; j++)
@@ -162,7 +162,7 @@ namespace FTLib
 					}
 					if (ftcomponent3.connector_list != null)
 					{
-						FTCircuit._c15b_<FTComponent> CArrayList2 = new FTCircuit._c15b_<FTComponent>(ftcomponent3.connector_list.Count, this._fea7_);
+						FTCircuit.ComponentList<FTComponent> CArrayList2 = new FTCircuit.ComponentList<FTComponent>(ftcomponent3.connector_list.Count, this._fea7_);
 						foreach (FTComponent cconnector in ftcomponent3.connector_list)
 						{
 							if (cconnector._f34bf_ != null)
@@ -174,7 +174,7 @@ namespace FTLib
 					}
 					if (ftcomponent3.cable_list != null)
 					{
-						FTCircuit._c15b_<FTComponent> CArrayList3 = new FTCircuit._c15b_<FTComponent>(ftcomponent3.cable_list.Count, this._fea7_);
+						FTCircuit.ComponentList<FTComponent> CArrayList3 = new FTCircuit.ComponentList<FTComponent>(ftcomponent3.cable_list.Count, this._fea7_);
 						foreach (FTComponent ccable in ftcomponent3.cable_list)
 						{
 							if (ccable._f34bf_ != null)
@@ -216,7 +216,7 @@ namespace FTLib
 					}
 					if (ftcomponent3.connected_to != null)
 					{
-						FTCircuit._c15b_<FTComponent> CArrayList4 = new FTCircuit._c15b_<FTComponent>(ftcomponent3.connected_to.Count, this._fea7_);
+						FTCircuit.ComponentList<FTComponent> CArrayList4 = new FTCircuit.ComponentList<FTComponent>(ftcomponent3.connected_to.Count, this._fea7_);
 						foreach (FTComponent cconnected_to in ftcomponent3.connected_to)
 						{
 							if (cconnected_to._f34bf_ != null)
@@ -756,12 +756,12 @@ namespace FTLib
 			return list;
 		}
 
-		public FTCircuit._c15b_<FTComponent> VisibleComponents(int max)
+		public FTCircuit.ComponentList<FTComponent> VisibleComponents(int max)
 		{
-			_c15b_<FTComponent> CArrayList;
+			ComponentList<FTComponent> CArrayList;
 			try
 			{
-				CArrayList = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
+				CArrayList = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
 				foreach (FTComponent ftcomponent in this.Components)
 				{
 					bool visible = ftcomponent.GraphProps.visible;
@@ -788,10 +788,10 @@ namespace FTLib
 			{
 			}
 			// On failure the partial result is discarded and an empty list is returned.
-			return new FTCircuit._c15b_<FTComponent>();
+			return new FTCircuit.ComponentList<FTComponent>();
 		}
 
-		public FTCircuit._c15b_<FTComponent> VisibleComponents()
+		public FTCircuit.ComponentList<FTComponent> VisibleComponents()
 		{
 			return this.VisibleComponents(-1);
 		}
@@ -897,9 +897,9 @@ namespace FTLib
 			return list;
 		}
 
-		public _c15b_<FTComponent> SelectedComponents(int max)
+		public ComponentList<FTComponent> SelectedComponents(int max)
 		{
-			_c15b_<FTComponent> CArrayList = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
+			ComponentList<FTComponent> CArrayList = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
 			foreach (FTComponent ftcomponent in this.Components)
 			{
 				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected;
@@ -916,14 +916,14 @@ namespace FTLib
 			return CArrayList;
 		}
 
-		public _c15b_<FTComponent> SelectedComponents()
+		public ComponentList<FTComponent> SelectedComponents()
 		{
 			return this.SelectedComponents(-1);
 		}
 
-		public _c15b_<FTComponent> SelectedVisibleComponents(int max)
+		public ComponentList<FTComponent> SelectedVisibleComponents(int max)
 		{
-			_c15b_<FTComponent> CArrayList = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
+			ComponentList<FTComponent> CArrayList = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
 			foreach (FTComponent ftcomponent in this.Components)
 			{
 				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && !ftcomponent.hidden && !ftcomponent.suppressed;
@@ -940,14 +940,14 @@ namespace FTLib
 			return CArrayList;
 		}
 
-		public _c15b_<FTComponent> SelectedVisibleComponents()
+		public ComponentList<FTComponent> SelectedVisibleComponents()
 		{
 			return this.SelectedVisibleComponents(-1);
 		}
 
-		public _c15b_<FTComponent> SelectedModules(int max)
+		public ComponentList<FTComponent> SelectedModules(int max)
 		{
-			_c15b_<FTComponent> CArrayList = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
+			ComponentList<FTComponent> CArrayList = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
 			foreach (FTComponent ftcomponent in this.Components)
 			{
 				bool flag = ftcomponent.ObjType == FTObject.ObjectType.Module && ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected;
@@ -964,7 +964,7 @@ namespace FTLib
 			return CArrayList;
 		}
 
-		public _c15b_<FTComponent> SelectedModules()
+		public ComponentList<FTComponent> SelectedModules()
 		{
 			return this.SelectedModules(-1);
 		}
@@ -983,9 +983,9 @@ namespace FTLib
 			return arrayList;
 		}
 
-		public FTCircuit._c15b_<FTComponent> SelectedTextComponents(int max, bool only_if_owner_is_not_selected)
+		public FTCircuit.ComponentList<FTComponent> SelectedTextComponents(int max, bool only_if_owner_is_not_selected)
 		{
-			_c15b_<FTComponent> CArrayList = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
+			ComponentList<FTComponent> CArrayList = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
 			foreach (FTComponent ftcomponent in this.Components)
 			{
 				try
@@ -1031,12 +1031,12 @@ namespace FTLib
 			return CArrayList;
 		}
 
-		public FTCircuit._c15b_<FTComponent> SelectedGroups(int max)
+		public FTCircuit.ComponentList<FTComponent> SelectedGroups(int max)
 		{
-			FTCircuit._c15b_<FTComponent> result;
+			FTCircuit.ComponentList<FTComponent> result;
 			try
 			{
-				_c15b_<FTComponent> CArrayList = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
+				ComponentList<FTComponent> CArrayList = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
 				foreach (FTComponent ftcomponent in this.Components)
 				{
 					// Only top-level components are returned, so grouped members are represented
@@ -1062,7 +1062,7 @@ namespace FTLib
 			return result;
 		}
 
-		public FTCircuit._c15b_<FTComponent> SelectedGroups()
+		public FTCircuit.ComponentList<FTComponent> SelectedGroups()
 		{
 			return this.SelectedGroups(-1);
 		}

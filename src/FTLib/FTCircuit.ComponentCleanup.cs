@@ -59,15 +59,15 @@ namespace FTLib
             {
                 if ((tri.ObjType == FTObject.ObjectType._e159_))
                 {
-                    FTComponent.ComponentGraphics._c1a8_._s2d_ rezult = new FTComponent.ComponentGraphics._c1a8_._s2d_(); ;
+                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_ rezult = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_(); ;
                     List<PointD> points = new List<PointD>();
-                    FTComponent.ComponentGraphics._c1a8_.DrawOptions cache = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(false, false, false, false, false, false, false);
+                    FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions cache = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(false, false, false, false, false, false, false);
                     // A tolerance of 5 drawing units around the center is passed to the layer hit
                     // test.
                     double search_distance = 5;
 
                     {
-                        foreach (FTComponent.ComponentGraphics._c1a8_ lr in comp.GraphProps.Layers)
+                        foreach (FTComponent.ComponentGraphics.GraphicsLayer lr in comp.GraphProps.Layers)
                         {
                             // The point is rebuilt from tri's center on every layer, so a
                             // transform applied in one pass does not carry into the next.
@@ -83,7 +83,7 @@ namespace FTLib
                             int unused;
                             // Any result that differs from a default-constructed value counts as a
                             // hit.
-                            FTComponent.ComponentGraphics._c1a8_._s2d_ rez = lr._f3579_(p1, comp.GraphProps.center, out _, out unused, search_distance, cache);
+                            FTComponent.ComponentGraphics.GraphicsLayer._s2d_ rez = lr._f3579_(p1, comp.GraphProps.center, out _, out unused, search_distance, cache);
                             if (!rez.Equals(rezult))
                             {
                                 return true;
@@ -110,13 +110,13 @@ namespace FTLib
                 {
                     {
                         List<PointD> points = new List<PointD>();
-                        FTComponent.ComponentGraphics._c1a8_._s2d_ rezult = new FTComponent.ComponentGraphics._c1a8_._s2d_(); ;
-                        FTComponent.ComponentGraphics._c1a8_.DrawOptions cache = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(false, false, false, false, false, false, false);
+                        FTComponent.ComponentGraphics.GraphicsLayer._s2d_ rezult = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_(); ;
+                        FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions cache = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(false, false, false, false, false, false, false);
                         double search_distance = 5;
 
                         List<LineSegmentD> lines = new List<LineSegmentD>();
 
-                        foreach (FTComponent.ComponentGraphics._c1a8_ lr in comp.GraphProps.Layers)
+                        foreach (FTComponent.ComponentGraphics.GraphicsLayer lr in comp.GraphProps.Layers)
                         {
                             // Both endpoints are taken fresh from l for each layer, so a transform
                             // from one layer is never applied twice.
@@ -131,7 +131,7 @@ namespace FTLib
                             lines.Clear();
                             LineSegmentD l2 = new LineSegmentD(p1, p2);
                             int unused;
-                            FTComponent.ComponentGraphics._c1a8_._s2d_ rez = lr._f3579_(l2, comp.GraphProps.center, out _, out unused, true, 1, search_distance, cache);
+                            FTComponent.ComponentGraphics.GraphicsLayer._s2d_ rez = lr._f3579_(l2, comp.GraphProps.center, out _, out unused, true, 1, search_distance, cache);
                             // As in the point test, anything other than the default result counts
                             // as an intersection.
                             if (!rez.Equals(rezult))
@@ -154,7 +154,7 @@ namespace FTLib
         /// designation. Terminal strips are also indexed by terminal reference, and this happens
         /// even when the designation is empty.
         /// </summary>
-        private static void _f3204_(Dictionary<string, _c15b_<FTComponent>> designations, Dictionary<long, _c15b_<FTComponent>> terminal_references, FTComponent comp)
+        private static void _f3204_(Dictionary<string, ComponentList<FTComponent>> designations, Dictionary<long, ComponentList<FTComponent>> terminal_references, FTComponent comp)
         {
             if (comp.ObjType == FTObject.ObjectType.TerminalStrip)
             {
@@ -172,9 +172,9 @@ namespace FTLib
                     {
                         if (!designations.ContainsKey(key))
                         {
-                            designations.Add(key, new _c15b_<FTComponent>());
+                            designations.Add(key, new ComponentList<FTComponent>());
                         }
-                        _c15b_<FTComponent> ref_comps = designations[key];
+                        ComponentList<FTComponent> ref_comps = designations[key];
                         // The Contains check keeps each component at most once per key, even if it
                         // is visited again.
                         if (!ref_comps.Contains(comp))
@@ -197,7 +197,7 @@ namespace FTLib
                                 // without passing through _f2d33_.
                                 if (!designations.ContainsKey(conn.designation))
                                 {
-                                    designations.Add(conn.designation, new _c15b_<FTComponent>());
+                                    designations.Add(conn.designation, new ComponentList<FTComponent>());
                                 }
                                 ref_comps = designations[conn.designation];
                                 if (!ref_comps.Contains(comp))
@@ -216,7 +216,7 @@ namespace FTLib
         /// greater than zero are indexed. If an exception occurs, the entries added before it are
         /// kept.
         /// </summary>
-        private static void _f3205_(FTComponent comp, Dictionary<long, _c15b_<FTComponent>> terminal_references)
+        private static void _f3205_(FTComponent comp, Dictionary<long, ComponentList<FTComponent>> terminal_references)
         {
             try
             {
@@ -229,9 +229,9 @@ namespace FTLib
                         {
                             if (!terminal_references.ContainsKey(terminal.terminal_id))
                             {
-                                terminal_references.Add(terminal.terminal_id, new _c15b_<FTComponent>());
+                                terminal_references.Add(terminal.terminal_id, new ComponentList<FTComponent>());
                             }
-                            _c15b_<FTComponent> ref_comps = terminal_references[terminal.terminal_id];
+                            ComponentList<FTComponent> ref_comps = terminal_references[terminal.terminal_id];
                             if (!ref_comps.Contains(comp))
                             {
                                 ref_comps.Add(comp);
@@ -251,7 +251,7 @@ namespace FTLib
         /// reference_x 5 and offset 18, the position 23 is greater than 20 and the connector is
         /// removed. A position of -23 is removed too, because Math.Abs is used.
         /// </summary>
-        public static _c15b_<FTComponent> _f3206_(_c15b_<FTComponent> comps, BackgroundWorker worker)
+        public static ComponentList<FTComponent> _f3206_(ComponentList<FTComponent> comps, BackgroundWorker worker)
         {
             List<FTConnector> connectorBuffer = new List<FTConnector>();
 
@@ -291,11 +291,11 @@ namespace FTLib
         /// designation but no text yet. Sets changed when anything is created. Returns comps with
         /// the new texts appended.
         /// </summary>
-        public static _c15b_<FTComponent> _f3207_(_c15b_<FTComponent> comps, FTCircuit ref_circ, ref Boolean changed, BackgroundWorker worker, bool textOption1, bool textOption2)
+        public static ComponentList<FTComponent> _f3207_(ComponentList<FTComponent> comps, FTCircuit ref_circ, ref Boolean changed, BackgroundWorker worker, bool textOption1, bool textOption2)
         {
             try
             {
-                _c15b_<FTComponent> new_comps = new _c15b_<FTComponent>();
+                ComponentList<FTComponent> new_comps = new ComponentList<FTComponent>();
                 List<FTConnector> connectorBuffer = new List<FTConnector>();
 
                 foreach (FTComponent comp in comps)
@@ -329,7 +329,7 @@ namespace FTLib
                                                 // The clone's component list is a new list built
                                                 // from comps, so _f380c_ sees every component in the
                                                 // drawing.
-                                                circ.Components = new _c15b_<FTComponent>(comps);
+                                                circ.Components = new ComponentList<FTComponent>(comps);
                                                 FTComponent newcomp = FTComponent._f380c_(circ, conn, conn.designation, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None, createFlag, textOption1, textOption2, 0);
                                                 if (newcomp != null)
                                                 {
@@ -369,7 +369,7 @@ namespace FTLib
         /// list. A DKI list with the same id twice makes the Add call throw. The outer catch then
         /// ends processing for all remaining components.
         /// </summary>
-        public static _c15b_<FTComponent> _f3209_(_c15b_<FTComponent> comps, BackgroundWorker worker)
+        public static ComponentList<FTComponent> _f3209_(ComponentList<FTComponent> comps, BackgroundWorker worker)
         {
             try
             {
@@ -412,11 +412,11 @@ namespace FTLib
         }
 
         // Remove hidden connector texts that sit at their automatic layout position
-        public static _c15b_<FTComponent> _f320a_(_c15b_<FTComponent> comps, FTKB kb, BackgroundWorker worker)
+        public static ComponentList<FTComponent> _f320a_(ComponentList<FTComponent> comps, FTKB kb, BackgroundWorker worker)
         {
             try
             {
-                _c15b_<FTComponent> remove_texts = new _c15b_<FTComponent>();
+                ComponentList<FTComponent> remove_texts = new ComponentList<FTComponent>();
                 List<FTConnector> connectorBuffer = new List<FTConnector>();
 
                 foreach (FTComponent comp in comps)
@@ -546,11 +546,11 @@ namespace FTLib
         }
 
         // Remove references of not visible components from components
-        public static _c15b_<FTComponent> _f320b_(_c15b_<FTComponent> comps, BackgroundWorker worker)
+        public static ComponentList<FTComponent> _f320b_(ComponentList<FTComponent> comps, BackgroundWorker worker)
         {
             try
             {
-                _c15b_<FTComponent> remove_components = new _c15b_<FTComponent>();
+                ComponentList<FTComponent> remove_components = new ComponentList<FTComponent>();
 
                 // Both sets are built completely before any checks, so a reference to a component
                 // later in the list is still found.
@@ -704,7 +704,7 @@ namespace FTLib
         /// Collects the project's references and header info for a new circuit built from
         /// ref_circ._f12fb_, then forwards to the full overload.
         /// </summary>
-        public static LabelParts _f320c_(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, DrawingLayer[] Layers, bool option, BackgroundWorker worker)
+        public static LabelParts _f320c_(ComponentList<FTComponent> comps, FTCircuit ref_circ, FTProject prj, DrawingLayer[] Layers, bool option, BackgroundWorker worker)
         {
             FTProject.ReferenceTree prj_references;
             FTObject.IdTextDictionary prj_headers_info;

@@ -15,25 +15,25 @@ namespace FTLib
         /// and RemoveRange declared here; calls through a List&lt;FTComponent&gt; reference skip
         /// it.
         /// </summary>
-        public class _c15b_<T> : List<FTComponent>
+        public class ComponentList<T> : List<FTComponent>
         {
             public Dictionary<long, FTComponent> ComponentDic = new Dictionary<long, FTComponent>();
             public double _fea7_ = 1.0;
             public List<long> _f2d00_ = new List<long>();
-            public _c15b_(int capacity, double bs) : base(capacity){
+            public ComponentList(int capacity, double bs) : base(capacity){
                 _fea7_ = bs;
             }
-            public _c15b_ ()
+            public ComponentList ()
             {}
-            public _c15b_(IEnumerable<FTComponent> collection)
+            public ComponentList(IEnumerable<FTComponent> collection)
                 : base(collection)
             {
-                // The ID index is only rebuilt when the source is another _c15b_<FTComponent>;
+                // The ID index is only rebuilt when the source is another ComponentList<FTComponent>;
                 // from any other collection the list is filled but ComponentDic stays empty, so
                 // Contains returns false for every item until they are added again.
-                if (collection is FTCircuit._c15b_<FTComponent>)
+                if (collection is FTCircuit.ComponentList<FTComponent>)
                 {
-                    _fea7_ = (collection as FTCircuit._c15b_<FTComponent>)._fea7_;
+                    _fea7_ = (collection as FTCircuit.ComponentList<FTComponent>)._fea7_;
                     foreach (FTComponent comp in collection)
                     {
                         // Later entries with the same ID replace earlier ones in the index, while
@@ -692,7 +692,7 @@ namespace FTLib
         /// on this or another page. Returns the last connector reached, or con itself when nothing
         /// stacks.
         /// </summary>
-        public static FTConnector _f326d_(FTCircuit._c15b_<FTComponent> comps, FTConnector con, 
+        public static FTConnector _f326d_(FTCircuit.ComponentList<FTComponent> comps, FTConnector con, 
             Dictionary<string, List<FTComponent>> pot_comps, FTProject prj, HashSet<long> _f2ff8_=null)
         {
             // robust for endless recursive calls

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace FTLib {
 
     public partial class FTCircuit {
-        private static _c15b_<FTComponent> CVPostProcess(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, FTComponent[] cables, Hashtable components, SharedResources.TranslationTable translations, System.ComponentModel.BackgroundWorker bwRendering) {
+        private static ComponentList<FTComponent> CVPostProcess(ComponentList<FTComponent> comps, FTCircuit ref_circ, FTProject prj, FTComponent[] cables, Hashtable components, SharedResources.TranslationTable translations, System.ComponentModel.BackgroundWorker bwRendering) {
             try {
                 Dictionary<long, FTCircuit> attached = new Dictionary<long, FTCircuit>();
                 Dictionary<long, FTCircuit> subCircs = new Dictionary<long, FTCircuit>();
@@ -57,7 +57,7 @@ namespace FTLib {
                 var circIdsS = new long[subCircs.Keys.Count];
                 subCircs.Keys.CopyTo(circIdsS, 0);
 
-                var newcomps = new _c15b_<FTComponent>();
+                var newcomps = new ComponentList<FTComponent>();
 
                 foreach (FTComponent comp in comps) {
                     try {
@@ -691,10 +691,10 @@ namespace FTLib {
                                     FTComponent compt = new FTComponent(FTObject.ObjectType.Terminal);
                                     compt.IsNEPComponent = true;
                                     FTComponent comp1 = new FTComponent(FTObject.ObjectType.Component);
-                                    compt._f388a_ = new _c15b_<FTComponent>(1, comps._fea7_);
+                                    compt._f388a_ = new ComponentList<FTComponent>(1, comps._fea7_);
                                     compt._f388a_.Add(comp1);
                                     comp1.GroupParent = compt;
-                                    tbl.Components = new _c15b_<FTComponent>(2, comps._fea7_);
+                                    tbl.Components = new ComponentList<FTComponent>(2, comps._fea7_);
                                     tbl.Components.Add(comp1);
                                     tbl.Components.Add(compt);
                                 }

@@ -17,14 +17,14 @@ namespace FTLib
 		/// tables appended; any failure still returns comps, and a cancellation request returns
 		/// null.
 		/// </summary>
-		private static FTCircuit._c15b_<FTComponent> _f2f9c_(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Hashtable objectsById, SharedResources.TranslationTable translations, double textHeight, BackgroundWorker worker)
+		private static FTCircuit.ComponentList<FTComponent> _f2f9c_(FTCircuit.ComponentList<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Hashtable objectsById, SharedResources.TranslationTable translations, double textHeight, BackgroundWorker worker)
 		{
-			FTCircuit._c15b_<FTComponent> result;
+			FTCircuit.ComponentList<FTComponent> result;
 			try
 			{
-					FTCircuit._c15b_<FTComponent> newTables = new FTCircuit._c15b_<FTComponent>();
+					FTCircuit.ComponentList<FTComponent> newTables = new FTCircuit.ComponentList<FTComponent>();
 					bool showTables = ref_circ._f2d07_;
-					using (FTCircuit._c15b_<FTComponent>.Enumerator enumerator = comps.GetEnumerator())
+					using (FTCircuit.ComponentList<FTComponent>.Enumerator enumerator = comps.GetEnumerator())
 					{
 						while (enumerator.MoveNext())
 						{
@@ -101,9 +101,9 @@ namespace FTLib
 					if (newTables.Count > 0)
 					{
 						comps.AddRange(newTables);
-						newTables = new FTCircuit._c15b_<FTComponent>();
+						newTables = new FTCircuit.ComponentList<FTComponent>();
 					}
-					using (FTCircuit._c15b_<FTComponent>.Enumerator enumerator = comps.GetEnumerator())
+					using (FTCircuit.ComponentList<FTComponent>.Enumerator enumerator = comps.GetEnumerator())
 					{
 						while (enumerator.MoveNext())
 						{

@@ -96,7 +96,7 @@ public partial class FTCircuit
                             prev = pt;
                         }
                         // Pen width scales with zoom.
-                        FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLines(g, SharedResources.GetPen(Color.Black, SharedResources.StandardLineWidth * zoom, LineStyle.STY_DOT), pts.ToArray());
+                        FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLines(g, SharedResources.GetPen(Color.Black, SharedResources.StandardLineWidth * zoom, LineStyle.STY_DOT), pts.ToArray());
                     }
                 }
             }
@@ -807,7 +807,7 @@ public partial class FTCircuit
             return -1;
         lock (this)
         {
-            _c15b_<FTComponent> bak_Components = Components;
+            ComponentList<FTComponent> bak_Components = Components;
             try
             {
                 // The state being left is stored back into its slot so that redo can return to it.
@@ -865,7 +865,7 @@ public partial class FTCircuit
         return RestoreLevel(new_level, null!, ref project, out bool undoFlag, out bool restoreFlag);
     }
 
-    public _c15b_<FTComponent> RevertPendingChanges()
+    public ComponentList<FTComponent> RevertPendingChanges()
     {
         if (pending_undo_data != null)
         {
@@ -892,7 +892,7 @@ public partial class FTCircuit
             return -1;
         lock (this)
         {
-            _c15b_<FTComponent> bak_Components = Components;
+            ComponentList<FTComponent> bak_Components = Components;
             try
             {
                 History[CurrentLevel].Components = Components;

@@ -82,7 +82,7 @@ namespace FTLib
         /// Points every connector of the components back at its component, which the label
         /// references (component designation + connector) read.
         /// </summary>
-        public static void AssignOwners(_c15b_<FTComponent> components)
+        public static void AssignOwners(ComponentList<FTComponent> components)
         {
             if (components == null)
                 return;
@@ -237,7 +237,7 @@ namespace FTLib
         /// Brings the component list into its normal form after loading: parents and members of
         /// nested components are set again (_f3212_, the hierarchy update).
         /// </summary>
-        public static _c15b_<FTComponent> Normalize(_c15b_<FTComponent> components, BackgroundWorker worker)
+        public static ComponentList<FTComponent> Normalize(ComponentList<FTComponent> components, BackgroundWorker worker)
         {
             if (components != null)
                 _f3212_(components);
@@ -248,7 +248,7 @@ namespace FTLib
         /// Drops the junctions that no connection uses any more (no connected connector and not
         /// kept, the test FTCircuit.DeleteAndUndo applies to line ends); the others stay.
         /// </summary>
-        public static _c15b_<FTComponent> MergeJunctions(_c15b_<FTComponent> components, BackgroundWorker worker)
+        public static ComponentList<FTComponent> MergeJunctions(ComponentList<FTComponent> components, BackgroundWorker worker)
         {
             if (components == null)
                 return components;
@@ -268,7 +268,7 @@ namespace FTLib
         /// <summary>
         /// Makes sure every connector's owner is assigned (the reader's comment at its call).
         /// </summary>
-        public static void AssertConsistency(_c15b_<FTComponent> components, BackgroundWorker worker)
+        public static void AssertConsistency(ComponentList<FTComponent> components, BackgroundWorker worker)
         {
             AssignOwners(components);
         }
@@ -276,7 +276,7 @@ namespace FTLib
         /// <summary>
         /// True when a component links to another one (a link target or a linked master).
         /// </summary>
-        public static bool ContainsLinkedData(_c15b_<FTComponent> components)
+        public static bool ContainsLinkedData(ComponentList<FTComponent> components)
         {
             if (components != null)
                 foreach (FTComponent comp in components)
@@ -290,7 +290,7 @@ namespace FTLib
         /// them from (a selected definitions file, per the reader's flag) is in no file of the first
         /// commit: the circuit keeps the definitions it was read with and none is read from a file.
         /// </summary>
-        public static void UpdateSymbolDefinitions(_c15b_<FTComponent> components, FTCircuit circuit, ref bool read_from_selected_file, BackgroundWorker worker)
+        public static void UpdateSymbolDefinitions(ComponentList<FTComponent> components, FTCircuit circuit, ref bool read_from_selected_file, BackgroundWorker worker)
         {
             read_from_selected_file = false;
         }
@@ -312,7 +312,7 @@ namespace FTLib
         /// Before writing: every connector's owner is set again, so the connections written (the
         /// "component.connector" references) name the component that holds each connector.
         /// </summary>
-        public static void update_connections(_c15b_<FTComponent> components, BackgroundWorker worker)
+        public static void update_connections(ComponentList<FTComponent> components, BackgroundWorker worker)
         {
             AssignOwners(components);
         }
@@ -320,7 +320,7 @@ namespace FTLib
         /// <summary>
         /// Before writing: a component's variant list is dropped when no variant is left in it.
         /// </summary>
-        public static void update_variants(_c15b_<FTComponent> components)
+        public static void update_variants(ComponentList<FTComponent> components)
         {
             if (components == null)
                 return;

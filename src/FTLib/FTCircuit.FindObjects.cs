@@ -115,7 +115,7 @@ namespace FTLib
             return null;
         }
 
-        public void _f2f2b_(_c15b_<FTComponent> new_comps, FTProject prj, bool keep_existing_text_pos, bool add_new_text = true, bool remove_existing_text = false, bool include_lines = false, HashSet<string> exclude_attribs = null, bool include_valve_terminals = false)
+        public void _f2f2b_(ComponentList<FTComponent> new_comps, FTProject prj, bool keep_existing_text_pos, bool add_new_text = true, bool remove_existing_text = false, bool include_lines = false, HashSet<string> exclude_attribs = null, bool include_valve_terminals = false)
         {
             try
             {
@@ -428,7 +428,7 @@ namespace FTLib
             }
         }
 
-        public static void MoveObjects(_c15b_<FTComponent> new_comps, PointD offset, bool exclude_drawing_frame = false)
+        public static void MoveObjects(ComponentList<FTComponent> new_comps, PointD offset, bool exclude_drawing_frame = false)
         {
             try
             {
@@ -447,7 +447,7 @@ namespace FTLib
             }
         }
 
-        public _c15b_<FTComponent> _f2f2c_(bool include_logo_box_comps)
+        public ComponentList<FTComponent> _f2f2c_(bool include_logo_box_comps)
         {
             try
             {
@@ -951,7 +951,7 @@ namespace FTLib
                     // throws and the catch makes the method return null.
                     int width = w <= 0 ? (int) g.VisibleClipBounds.Width : w;
                     int height = h <= 0 ? (int) g.VisibleClipBounds.Height : h;
-                    FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
+                    FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions options = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
                     options._f36de_ = true;
                     RectangleD result = GetRealExtent(filter_id, options);
                     if (force_width)

@@ -18,7 +18,7 @@ namespace FTLib
         /// contents. Returns true only when a new or placeholder circuit was put in. Any exception
         /// yields false.
         /// </summary>
-        public static bool _f2fb1_(FTCircuit ref_circ, FTComponent comp, double _fea7_, FTCircuit._c15b_<FTComponent> new_comps, SharedResources.TranslationTable translations, FTProject prj)
+        public static bool _f2fb1_(FTCircuit ref_circ, FTComponent comp, double _fea7_, FTCircuit.ComponentList<FTComponent> new_comps, SharedResources.TranslationTable translations, FTProject prj)
         {
             bool result = false;
             try
@@ -131,10 +131,10 @@ namespace FTLib
                 FTComponent grp = new FTComponent(FTObject.ObjectType._e15b_);
                 grp._f38a6_ = true;
                 FTComponent c1 = new FTComponent(FTObject.ObjectType.Component);
-                grp._f388a_ = new FTCircuit._c15b_<FTComponent>(1, ref_circ._fea7_);
+                grp._f388a_ = new FTCircuit.ComponentList<FTComponent>(1, ref_circ._fea7_);
                 grp._f388a_.Add(c1);
                 c1.GroupParent = grp;
-                ct.Components = new FTCircuit._c15b_<FTComponent>(2, ref_circ._fea7_);
+                ct.Components = new FTCircuit.ComponentList<FTComponent>(2, ref_circ._fea7_);
                 ct.Components.Add(c1);
                 ct.Components.Add(grp);
                 return ct;
@@ -149,11 +149,11 @@ namespace FTLib
         /// Otherwise it returns the same comps collection, partly extended if errors were
         /// swallowed.
         /// </summary>
-        private static FTCircuit._c15b_<FTComponent> _f2fb4_(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Dictionary<string, List<XMLInOut.DkiDbStruct>> dbStructs, System.Collections.Hashtable circuitIds, SharedResources.TranslationTable translations, BackgroundWorker worker, IFlexListAdapterFactory flexListAdapterFactory)
+        private static FTCircuit.ComponentList<FTComponent> _f2fb4_(FTCircuit.ComponentList<FTComponent> comps, FTCircuit ref_circ, FTProject prj, Dictionary<string, List<XMLInOut.DkiDbStruct>> dbStructs, System.Collections.Hashtable circuitIds, SharedResources.TranslationTable translations, BackgroundWorker worker, IFlexListAdapterFactory flexListAdapterFactory)
         {
             try
             {
-                FTCircuit._c15b_<FTComponent> tbds = new FTCircuit._c15b_<FTComponent>();
+                FTCircuit.ComponentList<FTComponent> tbds = new FTCircuit.ComponentList<FTComponent>();
                 bool has_flex_prof = SharedResources.IsFeatureEnabled(SharedResources.Features.FlexList);
                 if (has_flex_prof)
                 {
@@ -278,7 +278,7 @@ namespace FTLib
         /// without touching the circuit. flr is set whenever evaluation succeeded, even when false
         /// is returned.
         /// </summary>
-        public static bool _f2fb5_(FTCircuit ref_circ, FTProject prj, Dictionary<string, List<XMLInOut.DkiDbStruct>> _f159c_, FTComponent comp, double _fea7_, FTCircuit._c15b_<FTComponent> new_comps, IFlexListAdapterFactory flexListAdapterFactory, out ValdeVan.FluidTools.FlexList.FlexListResult flr)
+        public static bool _f2fb5_(FTCircuit ref_circ, FTProject prj, Dictionary<string, List<XMLInOut.DkiDbStruct>> _f159c_, FTComponent comp, double _fea7_, FTCircuit.ComponentList<FTComponent> new_comps, IFlexListAdapterFactory flexListAdapterFactory, out ValdeVan.FluidTools.FlexList.FlexListResult flr)
         {
             flr = null;
             try

@@ -121,7 +121,7 @@ namespace FTLib
 		{
 			public bool Loaded;
 			
-			public FTCircuit._c15b_<FTComponent> Components;
+			public FTCircuit.ComponentList<FTComponent> Components;
 			
 			public FTProject Project;
 			

@@ -419,7 +419,7 @@ namespace FTLib
             }
             catch { }
         }
-        public static void _f2e45_(_c15b_<FTComponent> Components, ref Dictionary<int, List<FTConnector>> con_cols, ref Dictionary<FTConnector, PointD> con_origins)
+        public static void _f2e45_(ComponentList<FTComponent> Components, ref Dictionary<int, List<FTConnector>> con_cols, ref Dictionary<FTConnector, PointD> con_origins)
         {
             try
             {
@@ -646,7 +646,7 @@ namespace FTLib
             catch{}
             return false;
         }
-        public static bool _f2e56_(_c15b_<FTComponent> comps, double new_basic_unit, bool scale_font_size = false)
+        public static bool _f2e56_(ComponentList<FTComponent> comps, double new_basic_unit, bool scale_font_size = false)
         {
             double old_basic_unit = null != comps ? comps._fea7_ : 1.0;
             // When the unit is unchanged, nothing is rescaled. A null collection also returns

@@ -217,7 +217,7 @@ namespace FTLib
 		{
 			// A one-element list is built so the single component can go through the same
 			// list-based update as a whole circuit.
-			_c15b_<FTComponent> comps = new _c15b_<FTComponent>(1, circ._fea7_);
+			ComponentList<FTComponent> comps = new ComponentList<FTComponent>(1, circ._fea7_);
 			comps.Add(comp);
 			bool result1 = false, result2 = false, result3 = false; bool state = true;
 			FTProject.ReferenceTree rt = new FTProject.ReferenceTree();
@@ -234,7 +234,7 @@ namespace FTLib
 		/// <param name="pot_tri_cons">Components passed on to the update.</param>
 		/// <param name="kb">The knowledgebase</param>
 		/// <param name="worker">The background worker, which may be <code>null</code>.</param>
-		public static _c15b_<FTComponent> UpdateTextLinks (_c15b_<FTComponent> comps, FTCircuit ref_circ,
+		public static ComponentList<FTComponent> UpdateTextLinks (ComponentList<FTComponent> comps, FTCircuit ref_circ,
 			FTProject prj, FTComponent[] pot_tri_cons, FTKB kb, out bool result1, out bool result2, out bool result3,
 			ref bool state, BackgroundWorker worker)
 		{

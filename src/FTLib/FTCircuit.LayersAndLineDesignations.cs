@@ -50,13 +50,13 @@ namespace FTLib
             }
         }
 
-        public _c15b_<FTComponent> _f2f10_(bool include_logo_box_comps, bool keep_lines)
+        public ComponentList<FTComponent> _f2f10_(bool include_logo_box_comps, bool keep_lines)
         {
             try
             {
                 // Copies the selected parts, then removes them from this circuit, which together
                 // act as a cut. Returns null if anything throws.
-                _c15b_<FTComponent> copied_comps = this._f2f0a_(true, keep_lines, include_logo_box_comps);
+                ComponentList<FTComponent> copied_comps = this._f2f0a_(true, keep_lines, include_logo_box_comps);
                 if (copied_comps != null)
                 {
                     HashSet<long> copy_ids_set = new HashSet<long>();

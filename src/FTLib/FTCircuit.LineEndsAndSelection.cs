@@ -569,7 +569,7 @@ namespace FTLib
         /// </summary>
         /// <param name="comps">the comps to unmark</param>
         /// <param name="keep_animated">whether or not to keep the animated highlight</param>
-        public static void _f2f06_(_c15b_<FTComponent> comps, bool keep_animated = true)
+        public static void _f2f06_(ComponentList<FTComponent> comps, bool keep_animated = true)
         {
             List<FTConnector> connectors = new List<FTConnector>();
 
@@ -786,10 +786,10 @@ namespace FTLib
         /// </param>
         /// <param name="include_logo_box_comps">Not used</param>
         /// <returns>List of components selected</returns>
-        public _c15b_<FTComponent> _f2f0a_(bool combine_tri_lines, bool keep_lines, bool include_logo_box_comps)
+        public ComponentList<FTComponent> _f2f0a_(bool combine_tri_lines, bool keep_lines, bool include_logo_box_comps)
         {
             // Obtain the highlights
-            _c15b_<FTComponent> goners = this.SelectedVisibleComponents();
+            ComponentList<FTComponent> goners = this.SelectedVisibleComponents();
 
             // Nothing to free
             if (goners.Count < 1)

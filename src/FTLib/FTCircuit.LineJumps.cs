@@ -258,10 +258,10 @@ namespace FTLib
         /// when either ref_circ flag is set, and returns null if the worker is cancelled partway
         /// through. Components changed before a cancellation stay marked as changed.
         /// </summary>
-        public static FTCircuit._c15b_<FTComponent> _f315e_(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, ref bool anyChanged, System.ComponentModel.BackgroundWorker worker)
+        public static FTCircuit.ComponentList<FTComponent> _f315e_(FTCircuit.ComponentList<FTComponent> comps, FTCircuit ref_circ, ref bool anyChanged, System.ComponentModel.BackgroundWorker worker)
         {
             bool flag = ref_circ._f2d04_ || ref_circ._f2d06_;
-            FTCircuit._c15b_<FTComponent> result;
+            FTCircuit.ComponentList<FTComponent> result;
             if (flag)
             {
                 result = comps;
@@ -337,10 +337,10 @@ namespace FTLib
         /// Starts reference resolution with a fresh ReferenceTree and null for the two optional
         /// arguments, delegating to the full overload.
         /// </summary>
-        public static FTCircuit._c15b_<FTComponent> _f316d_(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, FTComponent[] pot_tri_cons, ref bool anyChanged, System.ComponentModel.BackgroundWorker worker)
+        public static FTCircuit.ComponentList<FTComponent> _f316d_(FTCircuit.ComponentList<FTComponent> comps, FTCircuit ref_circ, FTProject prj, FTComponent[] pot_tri_cons, ref bool anyChanged, System.ComponentModel.BackgroundWorker worker)
         {
             FTProject.ReferenceTree rt = new FTProject.ReferenceTree();
-            FTCircuit._c15b_<FTComponent> result = _f316d_(comps, ref_circ, prj, null, null, rt, pot_tri_cons, ref anyChanged, worker);
+            FTCircuit.ComponentList<FTComponent> result = _f316d_(comps, ref_circ, prj, null, null, rt, pot_tri_cons, ref anyChanged, worker);
             return result;
         }
     }

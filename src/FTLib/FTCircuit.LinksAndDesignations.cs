@@ -240,7 +240,7 @@ public partial class FTCircuit
 			gen_cut._f3406_.MoName = FTObject.GetMultiPinName(gen_cut.ObjType, owner);
 			gen_cut._f1247_ = false;
 
-			FTComponent.ComponentGraphics._c1a8_._s2d_[] gz = new FTComponent.ComponentGraphics._c1a8_._s2d_[3];
+			FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] gz = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[3];
 
 			double line_width = SharedResources.StandardLineWidth;
 
@@ -301,7 +301,7 @@ public partial class FTCircuit
 	}
 
 	// Components
-	public static System.Collections.Generic.Dictionary<long, FTComponent> GetLogoBoxComponents(_c15b_<FTComponent> comps)
+	public static System.Collections.Generic.Dictionary<long, FTComponent> GetLogoBoxComponents(ComponentList<FTComponent> comps)
 	{
 		var box_comps = new System.Collections.Generic.Dictionary<long, FTComponent>();
 
@@ -322,7 +322,7 @@ public partial class FTCircuit
 
 	// scanning around component to find connectors, using a cheap and effective
 	// RectangleF hit test, with a small margin to text position below component.
-	public static PointD _f2d77_(_c15b_<FTComponent> comps, FTComponent c
+	public static PointD _f2d77_(ComponentList<FTComponent> comps, FTComponent c
 		, double scale, double resolution, double x_offset, double margin
 		, int page_width, int page_height)
 	{
@@ -500,7 +500,7 @@ public partial class FTCircuit
 
 	// Signal and External functions
 	// read Components from a project or circuit (links already processed by contemporary designations)
-	public static _c15b_<FTComponent> _f2d7f_(_c15b_<FTComponent> comps
+	public static ComponentList<FTComponent> _f2d7f_(ComponentList<FTComponent> comps
 		, FTCircuit ref_circ, FTProject prj, out bool changed
 		, BackgroundWorker worker)
 	{

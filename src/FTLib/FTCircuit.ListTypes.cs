@@ -918,7 +918,7 @@ namespace FTLib
 
 		public class FTButtonIn
 		{
-			public FTCircuit._c15b_<FTComponent> comp = null;
+			public FTCircuit.ComponentList<FTComponent> comp = null;
 			public string description = null;
 			public FTTreeNode project_node = null;
 			public int level = -1;
@@ -926,7 +926,7 @@ namespace FTLib
 			public string position_no = null;
 			public bool sw = false;
 			public bool preserve_layer = true;
-			public FTButtonIn(FTCircuit._c15b_<FTComponent> comps,
+			public FTButtonIn(FTCircuit.ComponentList<FTComponent> comps,
 				string description,
 				FTProject prj,
 				int level,
@@ -950,12 +950,12 @@ namespace FTLib
 
 		private class FTButtonInMultiple
 		{
-			public FTCircuit._c15b_<FTComponent> comp = null;
+			public FTCircuit.ComponentList<FTComponent> comp = null;
 			public double scale = 1.0f;
 			public string position_no = null;
 			public bool sw = false;
 			public bool preserve_layer = true;
-			public FTButtonInMultiple(FTCircuit._c15b_<FTComponent> comps,
+			public FTButtonInMultiple(FTCircuit.ComponentList<FTComponent> comps,
 				double scale,
 				string position_no,
 				bool sw,

@@ -1075,7 +1075,7 @@ namespace FTLib
         /// Returns the given collection unchanged; modified and the other arguments are never
         /// touched.
         /// </summary>
-        public static _c15b_<FTComponent> AddMissingBlocks( _c15b_<FTComponent> Components, FTCircuit ref_circ, FTProject prj, ref bool modified, FTKB kb, System.ComponentModel.BackgroundWorker worker )
+        public static ComponentList<FTComponent> AddMissingBlocks( ComponentList<FTComponent> Components, FTCircuit ref_circ, FTProject prj, ref bool modified, FTKB kb, System.ComponentModel.BackgroundWorker worker )
         {
             return Components;
 		}

@@ -21,7 +21,7 @@ namespace FTLib
         /// <param name="language">Sprachkürzel.</param>
         /// <param name="worker">Hintergrundprozess für Abbruchanforderungen (optional).</param>
         /// <returns>Etwas geändert (true), ansonsten (false).</returns>
-        public static bool _f2e58_(_c15b_<FTComponent> comps, List<XMLInOut.DkiDbStruct> dkiDb, string language, BackgroundWorker worker)
+        public static bool _f2e58_(ComponentList<FTComponent> comps, List<XMLInOut.DkiDbStruct> dkiDb, string language, BackgroundWorker worker)
         {
             if (SharedResources.IsFeatureEnabled(SharedResources.Features.DebugMenu)) return false;
             if (string.IsNullOrEmpty(language)) return false;
@@ -371,7 +371,7 @@ namespace FTLib
         /// <param name="prj">Projektreferenz.</param>
         /// <param name="translations">Schlüsselworte und Übersetzungen.</param>
         /// <param name="worker">Hintergrundprozess für Abbruchanforderungen (optional).</param>
-        public static bool _f2e58_(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, SharedResources.TranslationTable translations,
+        public static bool _f2e58_(ComponentList<FTComponent> comps, FTCircuit ref_circ, FTProject prj, SharedResources.TranslationTable translations,
             BackgroundWorker worker)
         {
             var result = false;
@@ -727,9 +727,9 @@ namespace FTLib
 
         // Liefert die Komponenten-Library die zu einem bestimmten Level gehört
         //
-        private _c15b_<FTComponent> _f2e76_(int level)
+        private ComponentList<FTComponent> _f2e76_(int level)
         {
-            var comps = default(_c15b_<FTComponent>);
+            var comps = default(ComponentList<FTComponent>);
             if (History != null)
             {
                 string myFileName;
@@ -856,7 +856,7 @@ namespace FTLib
         /// </summary>
         /// <param name="components">Sammlung der Komponenten.</param>
         /// <returns>Element entfernt (true), ansonsten (false).</returns>
-        public static bool _f2e79_(_c15b_<FTComponent> components)
+        public static bool _f2e79_(ComponentList<FTComponent> components)
         {
             var result = false;
 

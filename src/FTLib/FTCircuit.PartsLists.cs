@@ -14,8 +14,8 @@ namespace FTLib
 {
 	public partial class FTCircuit
 	{
-		public static _c15b_<FTComponent> _f2f7f_(
-			_c15b_<FTComponent> comps,
+		public static ComponentList<FTComponent> _f2f7f_(
+			ComponentList<FTComponent> comps,
 			FTCircuit ref_circ,
 			FTProject prj,
 			List<XMLInOut.DkiDbStruct> _f1860_,
@@ -363,8 +363,8 @@ namespace FTLib
 			}
 		}
 
-		public static _c15b_<FTComponent> _f2f98_(
-			_c15b_<FTComponent> comps,
+		public static ComponentList<FTComponent> _f2f98_(
+			ComponentList<FTComponent> comps,
 			FTCircuit ref_circ,
 			FTProject prj,
 			FTComponent[] _f2ff3_,
@@ -432,7 +432,7 @@ namespace FTLib
 		/// add border & background to generated table!
 		/// </summary>
 		private static void _f2f9b_(FTCircuit ref_circ,
-			_c15b_<FTComponent> new_comps,
+			ComponentList<FTComponent> new_comps,
 			FTComponent comp,
 			double scale_x, double scale_y,
 			FTCircuit table_circ, bool ellipsis)

@@ -20,7 +20,7 @@ namespace FTLib
 		/// <param name="component_list">associated list of components in the group</param>
 		/// <param name="delta">The amount of error (in mm) to be tolerated when making the connection.</param>
 		/// <param name="worker">background worker checked for cancellation</param>
-		public static FTCircuit._c15b_<FTComponent> _f321a_(FTCircuit._c15b_<FTComponent> component_list, double delta, BackgroundWorker worker)
+		public static FTCircuit.ComponentList<FTComponent> _f321a_(FTCircuit.ComponentList<FTComponent> component_list, double delta, BackgroundWorker worker)
 		{
 			// Each stopper template is created once and cached in a static field; a failed
 			// creation is swallowed, leaves the field null and is tried again on the next call.
@@ -118,11 +118,11 @@ namespace FTLib
         /// Finds all unconnected connectors and connects them to a suitable stopper component if one is found in the group.
         /// </summary>
         /// <param name="component_list">associated list of components in the group</param>
-        public static void _f321b_(FTCircuit._c15b_<FTComponent> component_list)
+        public static void _f321b_(FTCircuit.ComponentList<FTComponent> component_list)
 		{
 			try
 			{
-				FTCircuit._c15b_<FTComponent> endups = new FTCircuit._c15b_<FTComponent>();
+				FTCircuit.ComponentList<FTComponent> endups = new FTCircuit.ComponentList<FTComponent>();
 				List<FTConnector> cons = new List<FTConnector>();
 
 				foreach (FTComponent comp in component_list)
@@ -181,7 +181,7 @@ namespace FTLib
 		/// lines.
 		/// </summary>
 		/// <param name="component_list">associated list of components in the group</param>
-		public static void _f321d_(FTCircuit._c15b_<FTComponent> component_list)
+		public static void _f321d_(FTCircuit.ComponentList<FTComponent> component_list)
 		{
 			try
 			{
@@ -192,7 +192,7 @@ namespace FTLib
 					// the first test is false and the second is false too.
 					if (comp.Name != null && comp.Name.StartsWith("WV_") || comp.Name == "PVWPV_DXF")
 					{
-						List<FTComponent.ComponentGraphics._c1a8_._s2d_> temp_mos = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>();
+						List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> temp_mos = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
 						FTConnector[] l_cons = comp.GetAllConnectors(cons);
 						foreach (FTConnector conn in l_cons)
 						{
@@ -200,7 +200,7 @@ namespace FTLib
 							// hydraulic ones get a line even when hidden.
 							if ((conn.GraphProps.visible && conn._f2836_ == FTObject.Domain.Pneumatic) || conn._f2836_ == FTObject.Domain.Hydraulic)
 							{
-								FTComponent.ComponentGraphics._c1a8_._s2d_ mo = new FTComponent.ComponentGraphics._c1a8_._s2d_();
+								FTComponent.ComponentGraphics.GraphicsLayer._s2d_ mo = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
 								double x_extend = 0;
 								double y_extend = 0;
 								FTConnector.Pos connectionpos = conn._f39d0_(false);
@@ -227,7 +227,7 @@ namespace FTLib
 
 						// The "pins" layer is filled with the new lines, and it is set even when
 						// no connector qualified.
-						FTComponent.ComponentGraphics._c1a8_ pins_layer = comp.GraphProps.AddLayer("pins");
+						FTComponent.ComponentGraphics.GraphicsLayer pins_layer = comp.GraphProps.AddLayer("pins");
                         pins_layer._f36f8_(temp_mos.ToArray());
                     }
                 }
@@ -258,13 +258,13 @@ namespace FTLib
 				{
 					int ind = 0;
 
-					FTComponent.ComponentGraphics._c1a8_ layer_props = comp.GraphProps.Layers[layer];
-					FTComponent.ComponentGraphics._c1a8_._s2d_[] graphical_props = layer_props._f36f4_;
+					FTComponent.ComponentGraphics.GraphicsLayer layer_props = comp.GraphProps.Layers[layer];
+					FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] graphical_props = layer_props._f36f4_;
 					if (graphical_props != null && graphical_props.Length > 0)
 					{
-						foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ gp in graphical_props)
+						foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ gp in graphical_props)
 						{
-							if (gp._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
+							if (gp._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
 							{
 								bool continue_flag = false;
 
@@ -411,7 +411,7 @@ namespace FTLib
 		/// Right-aligns the left-aligned "1" tags on schematic symbols to have the tags aligned on grid after the automatic connection resizes the symbol.
 		/// </summary>
 		/// <param name="comps">the list of concerned circuit components</param>
-		public static void _f3222_(FTCircuit._c15b_<FTComponent> comps)
+		public static void _f3222_(FTCircuit.ComponentList<FTComponent> comps)
 		{
 			//special treatment of "1" tags for right alignment on new symbol
 			foreach (FTComponent comp_to_aling in comps)
@@ -420,15 +420,15 @@ namespace FTLib
 				// left aligned change and all other primitives keep their values.
 				for (int i = 0; i < comp_to_aling.GraphProps.Layers.Length; i++)
 				{
-					FTComponent.ComponentGraphics._c1a8_ mat = comp_to_aling.GraphProps.Layers[i];
-					FTComponent.ComponentGraphics._c1a8_._s2d_[] prims = mat._f36f4_;
+					FTComponent.ComponentGraphics.GraphicsLayer mat = comp_to_aling.GraphProps.Layers[i];
+					FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] prims = mat._f36f4_;
 					if (prims != null && prims.Length > 0)
 					{
-						List<FTComponent.ComponentGraphics._c1a8_._s2d_> new_prims = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>();
-						foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ prim in prims)
+						List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> new_prims = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
+						foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ prim in prims)
 						{
-							FTComponent.ComponentGraphics._c1a8_._s2d_ new_prim = prim.Clone();
-							if (new_prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
+							FTComponent.ComponentGraphics.GraphicsLayer._s2d_ new_prim = prim.Clone();
+							if (new_prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
 							{
 								if (new_prim.text == "1" && new_prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Left)
 									new_prim._f35b3_ = FTComponent.ComponentGraphics._f354f_.Right;
@@ -448,16 +448,16 @@ namespace FTLib
 			// Recolours all text tags light green on every layer; it changes the symbol itself.
 			for (int layer = 0; layer < comp.GraphProps.Layers.Length; layer++)
 			{
-				FTComponent.ComponentGraphics._c1a8_ layer_props = comp.GraphProps.Layers[layer];
-				FTComponent.ComponentGraphics._c1a8_._s2d_[] graphical_props = layer_props._f36f4_;
+				FTComponent.ComponentGraphics.GraphicsLayer layer_props = comp.GraphProps.Layers[layer];
+				FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] graphical_props = layer_props._f36f4_;
 				if (graphical_props != null && graphical_props.Length > 0)
 				{
-					List<FTComponent.ComponentGraphics._c1a8_._s2d_> new_prims = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>();
-					foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ gp in graphical_props)
+					List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> new_prims = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
+					foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ gp in graphical_props)
 					{
-						FTComponent.ComponentGraphics._c1a8_._s2d_ toAdd = gp.Clone();
+						FTComponent.ComponentGraphics.GraphicsLayer._s2d_ toAdd = gp.Clone();
 
-						if (toAdd._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
+						if (toAdd._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
 						{
 							toAdd.color = Color.LightGreen;
 						}
@@ -487,12 +487,12 @@ namespace FTLib
 				{
 					int layers = comp.GraphProps.Layers.Length;
 					bool[][] prims_done = new bool[layers][];
-					List<FTComponent.ComponentGraphics._c1a8_._s2d_>[] new_layers = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>[layers];
+					List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>[] new_layers = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>[layers];
 					for (int layer = 0; layer < layers; layer++)
 					{
 						int prims = comp.GraphProps.Layers[layer].get_prim_count;
 						prims_done[layer] = new bool[prims];
-						new_layers[layer] = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>(prims);
+						new_layers[layer] = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>(prims);
 					}
 
 					FTConnector[] l_cons = comp.GetAllConnectors(cons);
@@ -511,8 +511,8 @@ namespace FTLib
 								// Marking the tag claimed stops a later connector from taking the
 								// same tag.
 								prims_done[layer][match] = true;
-								FTComponent.ComponentGraphics._c1a8_ layer_props = comp.GraphProps.Layers[layer];
-								FTComponent.ComponentGraphics._c1a8_._s2d_[] graphical_props = layer_props._f36f4_;
+								FTComponent.ComponentGraphics.GraphicsLayer layer_props = comp.GraphProps.Layers[layer];
+								FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] graphical_props = layer_props._f36f4_;
 								new_layers[layer].Add(graphical_props[match]);
 							}
 						}
@@ -547,11 +547,11 @@ namespace FTLib
 		/// </summary>
 		/// <param name="component_list">Find and derive relevant components in this group and create links between the components.</param>
 		/// <param name="ori_cons_on_prim_layer">Connectors which originally created each graphical tag. If null, every tag may be used.</param>
-		public static void _f1348_(FTCircuit._c15b_<FTComponent> component_list, Dictionary<string, FTConnector[]> ori_cons_on_prim_layer, bool explicit_link = false)
+		public static void _f1348_(FTCircuit.ComponentList<FTComponent> component_list, Dictionary<string, FTConnector[]> ori_cons_on_prim_layer, bool explicit_link = false)
 		{
 			// New texts collect here and are appended after the loop, so component_list is not
 			// changed while being enumerated.
-			FTCircuit._c15b_<FTComponent> ltexts = new FTCircuit._c15b_<FTComponent>(); //temp list with new designation texts
+			FTCircuit.ComponentList<FTComponent> ltexts = new FTCircuit.ComponentList<FTComponent>(); //temp list with new designation texts
 			List<FTConnector> cons = new List<FTConnector>();
 
 			foreach (FTComponent comp in component_list) //find every component in the list
@@ -567,12 +567,12 @@ namespace FTLib
 						{
 							int layers = comp.GraphProps.Layers.Length;
 							bool[][] prims_done = new bool[layers][];
-							List<FTComponent.ComponentGraphics._c1a8_._s2d_>[] new_layers = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>[layers];
+							List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>[] new_layers = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>[layers];
 							for (int layer = 0; layer < layers; layer++)
 							{
 								int prims = comp.GraphProps.Layers[layer].get_prim_count;
 								prims_done[layer] = new bool[prims];
-								new_layers[layer] = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>(prims);
+								new_layers[layer] = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>(prims);
 							}
 
 							List<FTCircuit.ConnectorDistance> cons_sorted = new List<ConnectorDistance>();
@@ -615,8 +615,8 @@ namespace FTLib
 								if (match >= 0)
 								{
 									prims_done[layer][match] = true;
-									FTComponent.ComponentGraphics._c1a8_ layer_props = comp.GraphProps.Layers[layer];
-									FTComponent.ComponentGraphics._c1a8_._s2d_[] graphical_props = layer_props._f36f4_;
+									FTComponent.ComponentGraphics.GraphicsLayer layer_props = comp.GraphProps.Layers[layer];
+									FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] graphical_props = layer_props._f36f4_;
 									new_layers[layer].Add(graphical_props[match]);
 									connector.designation = graphical_props[match].text;
 
@@ -688,9 +688,9 @@ namespace FTLib
 		/// Moves all additional graphical tags on schematic symbols to the US schematic properties.
 		/// </summary>
 		/// <param name="component_list">the list of concerned circuit components</param>
-		public static void _f322f_(FTCircuit._c15b_<FTComponent> component_list)
+		public static void _f322f_(FTCircuit.ComponentList<FTComponent> component_list)
 		{
-			FTCircuit._c15b_<FTComponent> ltexts = new FTCircuit._c15b_<FTComponent>(); //temp list with new designation texts
+			FTCircuit.ComponentList<FTComponent> ltexts = new FTCircuit.ComponentList<FTComponent>(); //temp list with new designation texts
 
 			foreach (FTComponent comp in component_list) //find every component in the list
 			{
@@ -703,18 +703,18 @@ namespace FTLib
 
 						if (comp.GraphProps.Layers != null && comp.GraphProps.Layers.Length > 0) //check if it has graphical keys
 						{
-							FTComponent.ComponentGraphics._c1a8_ prim_layer = null;
+							FTComponent.ComponentGraphics.GraphicsLayer prim_layer = null;
 							int ind = -1;
 							// The break leaves only the inner loop, so the last layer holding a
 							// flagged text wins, and within that layer its first such text.
-							foreach (FTComponent.ComponentGraphics._c1a8_ l in comp.GraphProps.Layers) //find out if additional text is available
+							foreach (FTComponent.ComponentGraphics.GraphicsLayer l in comp.GraphProps.Layers) //find out if additional text is available
 							{
 								if (l._f36f4_ == null)
 									continue;
 								int match_i = 0;
-								foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ gp in l._f36f4_)
+								foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ gp in l._f36f4_)
 								{
-									if (gp._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text && gp._f35fe_)
+									if (gp._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text && gp._f35fe_)
 									{
 										prim_layer = l;
 										ind = match_i;
@@ -727,7 +727,7 @@ namespace FTLib
 							if(ind >= 0) //optimize export list, create new symbol layers with reduced connection tags
 							{
 								//additional description found  mark it for USBOM						
-								FTComponent.ComponentGraphics._c1a8_._s2d_[] graphical_props = prim_layer._f36f4_;
+								FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] graphical_props = prim_layer._f36f4_;
 								double x = graphical_props[ind]._f1167_;
 								double y = graphical_props[ind]._f1175_;
 

@@ -10,7 +10,7 @@ namespace FTLib
     public partial class FTCircuit
     {
         // refresh attribute values of circuit components
-        public static FTCircuit._c15b_<FTComponent> RefreshContactDesignations(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, System.Collections.Hashtable objectIds, FTObject.IdTextDictionary references, ref bool changed, System.ComponentModel.BackgroundWorker worker)
+        public static FTCircuit.ComponentList<FTComponent> RefreshContactDesignations(FTCircuit.ComponentList<FTComponent> comps, FTCircuit ref_circ, FTProject prj, System.Collections.Hashtable objectIds, FTObject.IdTextDictionary references, ref bool changed, System.ComponentModel.BackgroundWorker worker)
         {
             try {
                 if (SharedResources.IsFeatureEnabled(SharedResources.Features.DetailedDesignation)) {
@@ -87,7 +87,7 @@ namespace FTLib
         }
 
         // refresh attribute values of circuit sub-components and components
-        public static FTCircuit._c15b_<FTComponent> RefreshTerminalReferences(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, bool force, FTProject prj, System.Collections.Hashtable objectIds, ref bool changed, SharedResources.TranslationTable translations, System.ComponentModel.BackgroundWorker worker)
+        public static FTCircuit.ComponentList<FTComponent> RefreshTerminalReferences(FTCircuit.ComponentList<FTComponent> comps, FTCircuit ref_circ, bool force, FTProject prj, System.Collections.Hashtable objectIds, ref bool changed, SharedResources.TranslationTable translations, System.ComponentModel.BackgroundWorker worker)
         {
             try
             {
@@ -329,7 +329,7 @@ namespace FTLib
             return comps;
         }
 
-        public static FTCircuit._c15b_<FTComponent> RefreshCableReferences(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, bool force, FTProject prj, System.Collections.Hashtable objectIds, ref bool changed, SharedResources.TranslationTable translations, System.ComponentModel.BackgroundWorker worker)
+        public static FTCircuit.ComponentList<FTComponent> RefreshCableReferences(FTCircuit.ComponentList<FTComponent> comps, FTCircuit ref_circ, bool force, FTProject prj, System.Collections.Hashtable objectIds, ref bool changed, SharedResources.TranslationTable translations, System.ComponentModel.BackgroundWorker worker)
         {
             try
             {
@@ -681,7 +681,7 @@ namespace FTLib
         }
 
         // refresh line designations and set line connectors from pinnable connectors				
-        public static FTCircuit._c15b_<FTComponent> RefreshLineDesignations(FTCircuit._c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj, ref bool changed, System.ComponentModel.BackgroundWorker worker)
+        public static FTCircuit.ComponentList<FTComponent> RefreshLineDesignations(FTCircuit.ComponentList<FTComponent> comps, FTCircuit ref_circ, FTProject prj, ref bool changed, System.ComponentModel.BackgroundWorker worker)
         {
             try
             {
@@ -762,7 +762,7 @@ namespace FTLib
         }
 
         // get last connector in chain
-        private static FTConnector GetLastConnector(FTCircuit._c15b_<FTComponent> comps, Dictionary<string, List<FTComponent>> pot_comps, FTConnector line_src_target_con, FTProject prj)
+        private static FTConnector GetLastConnector(FTCircuit.ComponentList<FTComponent> comps, Dictionary<string, List<FTComponent>> pot_comps, FTConnector line_src_target_con, FTProject prj)
         {
             try
             {

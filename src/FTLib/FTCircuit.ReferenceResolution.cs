@@ -14,7 +14,7 @@ namespace FTLib
 	/// </summary>
 	public partial class FTCircuit
 	{
-		public static _c15b_<FTComponent> _f316d_(_c15b_<FTComponent> comps
+		public static ComponentList<FTComponent> _f316d_(ComponentList<FTComponent> comps
 			, FTCircuit ref_circ, FTProject prj
 			, Hashtable _f1c6e_
 			, FTObject.IdTextDictionary references
@@ -143,7 +143,7 @@ namespace FTLib
 				}
 
 				// 4. Jetzt erzeugen wir die Kabelverzeichnisse
-				_c15b_<FTComponent> compcoll = new _c15b_<FTComponent>();
+				ComponentList<FTComponent> compcoll = new ComponentList<FTComponent>();
 
 				List<FTLine> outer_lines = new List<FTLine>();
 				List<FTLine> signal_lines = new List<FTLine>();
@@ -187,8 +187,8 @@ namespace FTLib
 
 							// berücksichtige die Drehung in der Auswahl der Leitungen!
 							// erstelle zunächst den Cursor
-							List<FTComponent.ComponentGraphics._c1a8_._s2d_> lines_cursor = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>();
-							FTComponent.ComponentGraphics._c1a8_._s2d_ line = comp.GraphProps.Layers[0]._f36f4_[0];
+							List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> lines_cursor = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
+							FTComponent.ComponentGraphics.GraphicsLayer._s2d_ line = comp.GraphProps.Layers[0]._f36f4_[0];
 							lines_cursor.Add(line); // ORIGINAL!!!!! (nicht clonen!)
 							double degree = comp.GraphProps.rotation;
 							PointD cc = comp.GraphProps.center;
@@ -263,7 +263,7 @@ namespace FTLib
 											intersection_point.Offset(-center.X, -center.Y);
 											double local_x = FTObject.RotateCoordinate(1, -degree, intersection_point.X, intersection_point.Y);
 											double local_y = FTObject.RotateCoordinate(0, -degree, intersection_point.X, intersection_point.Y);
-											FTComponent.ComponentGraphics._c1a8_._s2d_ mark_line = new FTComponent.ComponentGraphics._c1a8_._s2d_();
+											FTComponent.ComponentGraphics.GraphicsLayer._s2d_ mark_line = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
 											double half_size = 5.56777;
 											double start_x = FTObject.RotateCoordinate(1, -degree, -half_size, -half_size);
 											double start_y = FTObject.RotateCoordinate(0, -degree, -half_size, -half_size);
@@ -491,7 +491,7 @@ namespace FTLib
 		/// Die Methode ändert die Leitungsreihenfolge in den Kabelaelementen wenn eine objektübergreifende
 		/// Sortierung erforderlich ist.
 		/// </summary>
-		public static _c15b_<FTComponent> _f317a_(_c15b_<FTComponent> comps
+		public static ComponentList<FTComponent> _f317a_(ComponentList<FTComponent> comps
 			, FTCircuit ref_circ, FTProject prj
 			, Hashtable _f1c6e_
 			, ref bool _f251_, System.ComponentModel.BackgroundWorker _f30eb_)
@@ -725,7 +725,7 @@ namespace FTLib
 			return comps;
 		}
 
-		private static FTLine _ff2f_(_c15b_<FTComponent> comps, long line_id)
+		private static FTLine _ff2f_(ComponentList<FTComponent> comps, long line_id)
 		{
 			FTLine found_line = null;
 			foreach (FTComponent comp in comps)

@@ -41,9 +41,9 @@ namespace FTLib
         /// Returns top-level groups that are selected and have at least one member. A max of zero
         /// or less means no limit; otherwise the scan stops once max entries are found.
         /// </summary>
-        public FTCircuit._c15b_<FTComponent> GetSelectedGroups(int max)
+        public FTCircuit.ComponentList<FTComponent> GetSelectedGroups(int max)
         {
-            FTCircuit._c15b_<FTComponent> lst = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
+            FTCircuit.ComponentList<FTComponent> lst = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
             foreach (FTComponent component in this.Components)
             {
                 // The group type is checked inside this test, so a non-empty member list alone is
@@ -63,7 +63,7 @@ namespace FTLib
             return lst;
         }
 
-        public FTCircuit._c15b_<FTComponent> GetSelectedGroups()
+        public FTCircuit.ComponentList<FTComponent> GetSelectedGroups()
         {
             return this.GetSelectedGroups(-1);
         }
@@ -73,9 +73,9 @@ namespace FTLib
         /// selected, or when neither its owning connector nor that connector's component is
         /// selected. A selected owner carries the child along, so the child is left out.
         /// </summary>
-        public FTCircuit._c15b_<FTComponent> GetSelectedFreeComponents(int max)
+        public FTCircuit.ComponentList<FTComponent> GetSelectedFreeComponents(int max)
         {
-            FTCircuit._c15b_<FTComponent> lst = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
+            FTCircuit.ComponentList<FTComponent> lst = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
             foreach (FTComponent component in this.Components)
             {
                 // A component that throws while being checked is skipped and the scan goes on.
@@ -119,9 +119,9 @@ namespace FTLib
         /// Same test as GetSelectedFreeComponents but without the extra exclusion flag, so
         /// components that method leaves out are included here.
         /// </summary>
-        public FTCircuit._c15b_<FTComponent> GetAllSelectedFreeComponents(int max)
+        public FTCircuit.ComponentList<FTComponent> GetAllSelectedFreeComponents(int max)
         {
-            FTCircuit._c15b_<FTComponent> lst = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
+            FTCircuit.ComponentList<FTComponent> lst = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
             foreach (FTComponent component in this.Components)
             {
                 try
@@ -162,9 +162,9 @@ namespace FTLib
         /// Same free test, but the selection checked is that of the object returned by the root
         /// lookup, so children of a selected root are included even when not selected themselves.
         /// </summary>
-        public FTCircuit._c15b_<FTComponent> GetFreeComponentsWithSelectedRoot(int max)
+        public FTCircuit.ComponentList<FTComponent> GetFreeComponentsWithSelectedRoot(int max)
         {
-            FTCircuit._c15b_<FTComponent> lst = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
+            FTCircuit.ComponentList<FTComponent> lst = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
             foreach (FTComponent component in this.Components)
             {
                 try
@@ -205,11 +205,11 @@ namespace FTLib
         /// Selected components with no owner, excluding tables, groups' members and excluded
         /// components. On any exception an empty list is returned instead of a partial one.
         /// </summary>
-        public FTCircuit._c15b_<FTComponent> GetSelectedUnattachedComponents(int max)
+        public FTCircuit.ComponentList<FTComponent> GetSelectedUnattachedComponents(int max)
         {
             try
             {
-                FTCircuit._c15b_<FTComponent> lst = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
+                FTCircuit.ComponentList<FTComponent> lst = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
                 foreach (FTComponent component in this.Components)
                 {
                     if ((((component._f38d7_ == null) && (component.ObjType != FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected))
@@ -226,16 +226,16 @@ namespace FTLib
             catch
             {
             }
-            return new FTCircuit._c15b_<FTComponent>(1, this._fea7_);
+            return new FTCircuit.ComponentList<FTComponent>(1, this._fea7_);
         }
 
         /// <summary>
         /// Like GetSelectedUnattachedComponents, but tables are included even when they have an
         /// owner, and exceptions are not caught.
         /// </summary>
-        public FTCircuit._c15b_<FTComponent> GetSelectedRootComponents(int max)
+        public FTCircuit.ComponentList<FTComponent> GetSelectedRootComponents(int max)
         {
-            FTCircuit._c15b_<FTComponent> lst = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
+            FTCircuit.ComponentList<FTComponent> lst = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
             foreach (FTComponent component in this.Components)
             {
                 if (((((component._f38d7_ == null) || (component.ObjType == FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)))
@@ -250,7 +250,7 @@ namespace FTLib
             return lst;
         }
 
-        public FTCircuit._c15b_<FTComponent> GetSelectedRootComponents()
+        public FTCircuit.ComponentList<FTComponent> GetSelectedRootComponents()
         {
             return this.GetSelectedRootComponents(-1);
         }
@@ -258,9 +258,9 @@ namespace FTLib
         /// <summary>
         /// All selected components that are not in a group and not excluded, whatever their owner.
         /// </summary>
-        public FTCircuit._c15b_<FTComponent> GetSelectedTopLevelComponents(int max)
+        public FTCircuit.ComponentList<FTComponent> GetSelectedTopLevelComponents(int max)
         {
-            FTCircuit._c15b_<FTComponent> lst = new FTCircuit._c15b_<FTComponent>(this.Components.Count, this._fea7_);
+            FTCircuit.ComponentList<FTComponent> lst = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
             foreach (FTComponent component in this.Components)
             {
                 if ((!component._f38aa_ && (component.GroupParent == null)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected))
@@ -275,7 +275,7 @@ namespace FTLib
             return lst;
         }
 
-        public FTCircuit._c15b_<FTComponent> GetSelectedTopLevelComponents()
+        public FTCircuit.ComponentList<FTComponent> GetSelectedTopLevelComponents()
         {
             return this.GetSelectedTopLevelComponents(-1);
         }

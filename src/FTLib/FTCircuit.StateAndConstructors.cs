@@ -494,7 +494,7 @@ namespace FTLib
 		public string _f2e27_ = null;
 		public string _f2e28_ = null;
 
-		public FTCircuit._c15b_<FTComponent> Components = null;
+		public FTCircuit.ComponentList<FTComponent> Components = null;
 		public string _f1cba_ = null;
 		public DateTime _f2e29_ = DateTime.UtcNow;
 		public SelectedAttribsList PartsListSettings = new SelectedAttribsList();
@@ -591,7 +591,7 @@ namespace FTLib
 			// If loading fails or no file is given, the circuit still ends up with an empty,
 			// non-null component collection.
 			if (Components == null)
-				Components = new _c15b_<FTComponent>(100, 1.0d);
+				Components = new ComponentList<FTComponent>(100, 1.0d);
 		}
 		
 		public FTCircuit(Stream fs, FTKB Kb, PackedBinary packedData = null) {
@@ -618,7 +618,7 @@ namespace FTLib
 				_f2e30_ = true;
 			}
 			if (Components == null)
-				Components = new _c15b_<FTComponent>(1, 1.0d);
+				Components = new ComponentList<FTComponent>(1, 1.0d);
 		}
 		
 		public FTCircuit(FTKB Kb) { // Create empty circuit 
@@ -628,11 +628,11 @@ namespace FTLib
 			_f2e9f_();
 			_f2624_.SetDefault();
 			_f2e2e_.AutoDivide( _f2624_.WidthPx, _f2624_.HeightPx, _f2624_.landscape );
-			Components = new _c15b_<FTComponent>(100, 1.0d);
+			Components = new ComponentList<FTComponent>(100, 1.0d);
 			file_name = "";
 		}
 		
-		public FTCircuit(FTKB Kb, _c15b_<FTComponent> comps) { // Create empty circuit 
+		public FTCircuit(FTKB Kb, ComponentList<FTComponent> comps) { // Create empty circuit 
 			_f12fb_ = Kb;
 			
 			_f2e9f_();
@@ -707,7 +707,7 @@ namespace FTLib
 		/// side holds it loses it, then both partner references are cleared before the component
 		/// leaves the collection.
 		/// </summary>
-		public static void _f2ea2_(_c15b_<FTComponent> comps, FTComponent comp) {
+		public static void _f2ea2_(ComponentList<FTComponent> comps, FTComponent comp) {
 			FTComponent parent = comp.GroupParent;
 			if (parent != null) {
 				// A grouped component is also taken out of its parent's child list, so the group
@@ -731,7 +731,7 @@ namespace FTLib
 			comps.Remove(comp);
 		}
 
-		public static bool _f2ea3_(_c15b_<FTComponent> comps, string fileName, string designation) {
+		public static bool _f2ea3_(ComponentList<FTComponent> comps, string fileName, string designation) {
 			return false;
 		}
 
@@ -743,9 +743,9 @@ namespace FTLib
 		/// A max_comps of zero or less means no limit. The result is null if anything throws, for
 		/// example when Components is null.
 		/// </summary>
-		public _c15b_<FTComponent> _f2eab_(int max_comps = -1) {
+		public ComponentList<FTComponent> _f2eab_(int max_comps = -1) {
 			try {
-				_c15b_<FTComponent> res = new _c15b_<FTComponent>(Components.Count, _fea7_);
+				ComponentList<FTComponent> res = new ComponentList<FTComponent>(Components.Count, _fea7_);
 				int count = 0;
 				foreach (FTComponent comp in Components) {
 					if (comp.ObjType == FTObject.ObjectType.Component &&
@@ -765,7 +765,7 @@ namespace FTLib
 			return null;
 		}
 
-		public static RectangleD GetRealExtent(List<FTComponent> comps, long filter, FTComponent.ComponentGraphics._c1a8_.DrawOptions options) {
+		public static RectangleD GetRealExtent(List<FTComponent> comps, long filter, FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions options) {
 			try {
 				// The bounds start at ±1e12 so that the first counted component always replaces
 				// them with Math.Min and Math.Max.
@@ -845,11 +845,11 @@ namespace FTLib
 			return new RectangleD();
 		}
 
-		public RectangleD GetRealExtent(FTComponent.ComponentGraphics._c1a8_.DrawOptions options) {
+		public RectangleD GetRealExtent(FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions options) {
 			return GetRealExtent(Components, -1, options);
 		}
 		
-		public RectangleD GetRealExtent(long filter, FTComponent.ComponentGraphics._c1a8_.DrawOptions options) {
+		public RectangleD GetRealExtent(long filter, FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions options) {
 			// With _f36ef_ set the whole collection is measured. Otherwise the set returned by
 			// VisibleComponents is measured.
 			if ( options._f36ef_ ) {
@@ -858,20 +858,20 @@ namespace FTLib
 			return GetRealExtent(VisibleComponents(), filter, options);
 		}
 		public RectangleD GetRealExtent() {
-			FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
+			FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions options = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
 			return GetRealExtent(Components, -1, options);
 		}
 		public RectangleD GetRealExtent(long filter) {
-			FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
+			FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions options = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
 			return GetRealExtent(Components, filter, options);
 		}
 
-		public static RectangleD GetRealExtent(_c15b_<FTComponent> comps) {
-			FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
+		public static RectangleD GetRealExtent(ComponentList<FTComponent> comps) {
+			FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions options = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
 			return GetRealExtent(comps, -1, options);
 		}
-		public static RectangleD GetRealExtent(long filter, _c15b_<FTComponent> comps) {
-			FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
+		public static RectangleD GetRealExtent(long filter, ComponentList<FTComponent> comps) {
+			FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions options = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
 			return GetRealExtent(comps, filter, options);
 		}
 		
@@ -879,13 +879,13 @@ namespace FTLib
 		/// Measures every component above layer 0, which leaves out the drawing frame.
 		/// </summary>
 		public RectangleD _f2ead_() {
-			List<FTComponent> comps = new _c15b_<FTComponent>();
+			List<FTComponent> comps = new ComponentList<FTComponent>();
 			foreach (FTComponent comp in Components) {
 				if (comp.GraphProps.layer > 0) {
 					comps.Add(comp);
 				}
 			}
-			FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
+			FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions options = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
 			return GetRealExtent(comps, -1, options);
 		}
 
@@ -941,7 +941,7 @@ namespace FTLib
 				var frameComps = _f2eaf_(0);
 				
 				if (frameComps != null && frameComps.Count > 0) {
-					FTComponent.ComponentGraphics._c1a8_.DrawOptions options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
+					FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions options = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
 					// The frame extent is measured without the 6 unit padding, so the paper size
 					// below matches the frame's drawn edges.
 					options._f36de_ = true;
@@ -968,7 +968,7 @@ namespace FTLib
 			}
 		}
 
-		public RectangleD SetDrawingFrameComponents(_c15b_<FTComponent> frame_comps, string frameUri) {
+		public RectangleD SetDrawingFrameComponents(ComponentList<FTComponent> frame_comps, string frameUri) {
 			RectangleD adjusted_extent = new RectangleD();
 			// Remove everything from drawing layer 0
 			bool reset_layer_0 = _f2ea0_(0);
@@ -983,7 +983,7 @@ namespace FTLib
 				bool keep_position = !_f2e2d_.use_border_margin;
 
 				// Remove DIV ruler comps and calculate real extent
-				_c15b_<FTComponent> extent_comps = new _c15b_<FTComponent>(frame_comps.Count, _fea7_);
+				ComponentList<FTComponent> extent_comps = new ComponentList<FTComponent>(frame_comps.Count, _fea7_);
 				bool has_border = false;
 				foreach (FTComponent comp in frame_comps) {
 					if (comp.GetAttributeValue("$DRAWINGFRAME_BORDER") != null) {

@@ -75,10 +75,10 @@ namespace FTLib
 		/// them) into a temporary file, which is read back and deleted; null when the export fails.
 		/// The DXF format has no place for the application name and title.
 		/// </summary>
-		public System.IO.MemoryStream GraphSizeDXF(string app_name, string app_title, FTComponent.ComponentGraphics._c1a8_.DrawOptions options, ref double scale)
+		public System.IO.MemoryStream GraphSizeDXF(string app_name, string app_title, FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions options, ref double scale)
 		{
 			if (options == null)
-				options = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
+				options = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
 			string file_name = System.IO.Path.ChangeExtension(SharedResources.GetTempFileName(), "dxf");
 			try
 			{
@@ -120,7 +120,7 @@ namespace FTLib
 		/// rebuilt from its member list and every other component's sub-graphics are dropped
 		/// (DXF export and FTIdentCode.SymbolInfo call it before they walk or move the components).
 		/// </summary>
-		public static void _f3212_(_c15b_<FTComponent> component_list)
+		public static void _f3212_(ComponentList<FTComponent> component_list)
 		{
 			if (component_list == null)
 				return;

@@ -25,8 +25,8 @@ namespace FTLib
     /// diagram, using the terminal strip named by reference_id in uid_map. The rendered parts are
     /// appended to comps, which is then returned.
     /// </summary>
-    private static FTCircuit._c15b_<FTComponent> _f2f8d_(
-      FTCircuit._c15b_<FTComponent> comps,
+    private static FTCircuit.ComponentList<FTComponent> _f2f8d_(
+      FTCircuit.ComponentList<FTComponent> comps,
       FTCircuit ref_circ,
       FTProject prj,
       Hashtable uid_map,
@@ -34,7 +34,7 @@ namespace FTLib
       BackgroundWorker worker)
     {
       /* Create new component to render the terminal assignment diagram */
-      FTCircuit._c15b_<FTComponent> new_comps = new FTCircuit._c15b_<FTComponent>();
+      FTCircuit.ComponentList<FTComponent> new_comps = new FTCircuit.ComponentList<FTComponent>();
       try
       {
         foreach (FTComponent comp in comps)
@@ -709,11 +709,11 @@ namespace FTLib
                     ct_grp._f38a6_ = true;
 
                     FTComponent ct_cmp = new FTComponent(FTObject.ObjectType.Component);
-                    ct_grp._f388a_ = new FTCircuit._c15b_<FTComponent>(1, comps._fea7_);
+                    ct_grp._f388a_ = new FTCircuit.ComponentList<FTComponent>(1, comps._fea7_);
                     ct_grp._f388a_.Add(ct_cmp);
                     ct_cmp.GroupParent = ct_grp;
 
-                    ct_circ.Components = new FTCircuit._c15b_<FTComponent>(2, comps._fea7_);
+                    ct_circ.Components = new FTCircuit.ComponentList<FTComponent>(2, comps._fea7_);
                     ct_circ.Components.Add(ct_cmp);
                     ct_circ.Components.Add(ct_grp);
 
@@ -744,8 +744,8 @@ namespace FTLib
     /// Regenerates live-updated components whose source asks for an update. updated is set when any
     /// regeneration reports a change. Returns null if cancelled.
     /// </summary>
-    private static FTCircuit._c15b_<FTComponent> _f2fb0_(
-      FTCircuit._c15b_<FTComponent> comps,
+    private static FTCircuit.ComponentList<FTComponent> _f2fb0_(
+      FTCircuit.ComponentList<FTComponent> comps,
       FTCircuit ref_circ,
       FTProject prj,
       Hashtable uid_map,
@@ -754,7 +754,7 @@ namespace FTLib
       BackgroundWorker worker)
     {
       /* real-time circuit creation */
-      FTCircuit._c15b_<FTComponent> new_comps = new FTCircuit._c15b_<FTComponent>();
+      FTCircuit.ComponentList<FTComponent> new_comps = new FTCircuit.ComponentList<FTComponent>();
       try
       {
         foreach (FTComponent comp in comps)

@@ -77,7 +77,7 @@ namespace FTLib
 
 		public FTComponent[] _f2fed_()
 		{
-			_c15b_<FTComponent> comps = new _c15b_<FTComponent>();
+			ComponentList<FTComponent> comps = new ComponentList<FTComponent>();
 			foreach(FTComponent comp in Components)
 			{
 				if( comp.ObjType == FTObject.ObjectType.TerminalStrip )
@@ -183,7 +183,7 @@ namespace FTLib
 
 		public FTComponent[] _f2fef_()
 		{
-			_c15b_<FTComponent> comps = new _c15b_<FTComponent>();
+			ComponentList<FTComponent> comps = new ComponentList<FTComponent>();
 			foreach(FTComponent comp in Components)
 			{
 				if( comp.ObjType == FTObject.ObjectType._e160_ )
@@ -194,7 +194,7 @@ namespace FTLib
 
 		public FTComponent[] _f2ff0_()
 		{
-			_c15b_<FTComponent> comps = new _c15b_<FTComponent>();
+			ComponentList<FTComponent> comps = new ComponentList<FTComponent>();
 			foreach(FTComponent comp in Components)
 			{
 				if( comp.ObjType == FTObject.ObjectType.Cable )
@@ -204,7 +204,7 @@ namespace FTLib
 		}
 		public FTComponent[] _f2ff1_()
 		{
-			_c15b_<FTComponent> comps = new _c15b_<FTComponent>();
+			ComponentList<FTComponent> comps = new ComponentList<FTComponent>();
 			foreach(FTComponent comp in Components)
 			{
 				if( comp._f34f4_ )
@@ -302,7 +302,7 @@ namespace FTLib
 					comp_arr = Components.ToArray();
 				if( comp_arr != null )
 				{
-					_c15b_<FTComponent> result = new _c15b_<FTComponent>(comp_arr.Length, 0d);
+					ComponentList<FTComponent> result = new ComponentList<FTComponent>(comp_arr.Length, 0d);
 					Dictionary<string, int> potential_counts = new Dictionary<string, int>(comp_arr.Length);
 					string own_potential = string.Empty;
 					foreach( FTComponent comp in comp_arr )
@@ -449,7 +449,7 @@ namespace FTLib
 		/// only when the text differs from its prior value; on cancellation the input is returned
 		/// with the rest untouched.
 		/// </summary>
-		public static _c15b_<FTComponent> _f2ff7_(_c15b_<FTComponent> comps, FTCircuit circ, FTProject prj, FTComponent[] pot_tri_cons, BackgroundWorker worker, out bool changed)
+		public static ComponentList<FTComponent> _f2ff7_(ComponentList<FTComponent> comps, FTCircuit circ, FTProject prj, FTComponent[] pot_tri_cons, BackgroundWorker worker, out bool changed)
 		{
 			changed = false;
 			// One cache is shared by all terminals and levels, because its keys hold connector,
@@ -555,25 +555,25 @@ namespace FTLib
 		/// carries a SwitchingElementsTable. It first resets the table to empty, then fills it from
 		/// the symbol spec of every switch component that shares the designation.
 		/// </summary>
-		public static void _f2fff_(FTProject prj, FTCircuit ref_circ, _c15b_<FTComponent> comps, Dictionary<FTComponent, FTCircuit> switch_comps, Dictionary<long, FTCircuit> circuits, ref bool changed, BackgroundWorker worker)
+		public static void _f2fff_(FTProject prj, FTCircuit ref_circ, ComponentList<FTComponent> comps, Dictionary<FTComponent, FTCircuit> switch_comps, Dictionary<long, FTCircuit> circuits, ref bool changed, BackgroundWorker worker)
 		{
 			Dictionary<string, SymbolSpec> symbol_specs = SharedResources.SymbolSpecification;
 			if( symbol_specs == null )
 				return;
 			try
 			{
-				Dictionary<string, _c15b_<FTComponent>> switches = new Dictionary<string, _c15b_<FTComponent>>();
+				Dictionary<string, ComponentList<FTComponent>> switches = new Dictionary<string, ComponentList<FTComponent>>();
 				if( switch_comps != null )
 				{
-					switches = new Dictionary<string, _c15b_<FTComponent>>(switch_comps.Count);
+					switches = new Dictionary<string, ComponentList<FTComponent>>(switch_comps.Count);
 					foreach( FTComponent comp in switch_comps.Keys )
 					{
 						if( !switches.ContainsKey(comp.designation) )
 						{
-							_c15b_<FTComponent> new_list = new _c15b_<FTComponent>();
+							ComponentList<FTComponent> new_list = new ComponentList<FTComponent>();
 							switches.Add(comp.designation, new_list);
 						}
-						_c15b_<FTComponent> switch_list = switches[comp.designation];
+						ComponentList<FTComponent> switch_list = switches[comp.designation];
 						switch_list.Add(comp);
 					}
 				}
@@ -589,7 +589,7 @@ namespace FTLib
 							connected_comp._f3955_.entries = new FTComponent.PinCrossRef.Entry[0];
 							if( switches.ContainsKey(connected_comp.designation) )
 							{
-								_c15b_<FTComponent> switch_comps_local = switches[connected_comp.designation];
+								ComponentList<FTComponent> switch_comps_local = switches[connected_comp.designation];
 								List<FTComponent.PinCrossRef.Entry> switching_elements = new List<FTComponent.PinCrossRef.Entry>();
 								if( symbol_specs != null )
 								{

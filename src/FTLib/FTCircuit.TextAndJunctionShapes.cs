@@ -60,7 +60,7 @@ namespace FTLib
         /// Returns null as soon as cancellation is seen, so callers must treat null as "stopped",
         /// not as an empty result; components already handled keep their changes.
         /// </summary>
-        public static _c15b_<FTComponent> _f31a9_(_c15b_<FTComponent> comps, System.ComponentModel.BackgroundWorker worker)
+        public static ComponentList<FTComponent> _f31a9_(ComponentList<FTComponent> comps, System.ComponentModel.BackgroundWorker worker)
         {
             foreach (FTComponent c in comps) {
                 if (c.ObjType == FTObject.ObjectType._e15b_ && c._f388a_ != null) {
@@ -72,7 +72,7 @@ namespace FTLib
             }
             // All seven ignore flags are set, so the extent is taken with every optional part left
             // out.
-            FTComponent.ComponentGraphics._c1a8_.DrawOptions whatToIgnore = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
+            FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions whatToIgnore = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
             foreach (FTComponent c in comps) {
                 c.GraphProps._f3580_(c.GraphProps.GetRealExtent(whatToIgnore));
                 if (worker != null && worker.CancellationPending) {
@@ -97,7 +97,7 @@ namespace FTLib
                 return true;
         }
         // Draw the arrow inside triconnector that indicates direction
-        private static void _f31d2_(List<FTComponent.ComponentGraphics._c1a8_._s2d_> shapes, FTComponent.ComponentGraphics.TriConStyle style)
+        private static void _f31d2_(List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> shapes, FTComponent.ComponentGraphics.TriConStyle style)
         {
             double startX = 0, startY = 0, endX = 0, endY = 0;
             // A style that is not one of the four INT values leaves all ends at zero and adds a
@@ -106,7 +106,7 @@ namespace FTLib
             if (style == FTComponent.ComponentGraphics.TriConStyle.INTR) { startX = -6; endX = 6; }
             if (style == FTComponent.ComponentGraphics.TriConStyle.INTT) { startY = 6; endY = -6; }
             if (style == FTComponent.ComponentGraphics.TriConStyle.INTB) { startY = -6; endY = 6; }
-            FTComponent.ComponentGraphics._c1a8_._s2d_ shape = new FTComponent.ComponentGraphics._c1a8_._s2d_();
+            FTComponent.ComponentGraphics.GraphicsLayer._s2d_ shape = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
             shape.AddLine(startX, startY, endX, endY, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_ARROW3);
             shapes.Add(shape);
         }
@@ -115,11 +115,11 @@ namespace FTLib
         /// inside a component are swallowed and that component is skipped, so modified reports only
         /// changes that completed.
         /// </summary>
-        public static _c15b_<FTComponent> _f31d3_(_c15b_<FTComponent> comps, out bool modified, System.ComponentModel.BackgroundWorker worker)
+        public static ComponentList<FTComponent> _f31d3_(ComponentList<FTComponent> comps, out bool modified, System.ComponentModel.BackgroundWorker worker)
         {
             modified = false;
 
-            List<FTComponent.ComponentGraphics._c1a8_._s2d_> trishape = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>(2);
+            List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> trishape = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>(2);
 
             try {
                 // Everything runs under one shared lock for the whole list, so other users of that
@@ -282,7 +282,7 @@ namespace FTLib
                                         // connector's side; otherwise INT styles fall back to the
                                         // arrow.
                                         if (!FTCompare.IsZero(p1_x) || !FTCompare.IsZero(p1_y) || !FTCompare.IsZero(p2_x) || !FTCompare.IsZero(p2_y)) {
-                                            FTComponent.ComponentGraphics._c1a8_._s2d_ shape = new FTComponent.ComponentGraphics._c1a8_._s2d_();
+                                            FTComponent.ComponentGraphics.GraphicsLayer._s2d_ shape = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
                                             shape.AddLine(p1_x, p1_y, p2_x, p2_y, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
                                             trishape.Add(shape);
                                         } else {

@@ -31,7 +31,7 @@ namespace FTLib
         ///   Did symbol item reference change</param>
         /// <param name="knowledgeBase">
         ///   Knowledgebase</param>
-        public static _c15b_<FTComponent> UpdateTextLinks(_c15b_<FTComponent> comps, FTCircuit ref_circ, FTProject prj,
+        public static ComponentList<FTComponent> UpdateTextLinks(ComponentList<FTComponent> comps, FTCircuit ref_circ, FTProject prj,
             FTObject.IdTextDictionary references, FTProject.ReferenceTree ref_tree,
             System.Collections.Hashtable objectIds, Dictionary<long, FTCircuit> componentCircuits,
             FTComponent[] pot_tri_cons, FTKB knowledgeBase, 
@@ -218,13 +218,13 @@ namespace FTLib
             // Filled by the cable matching calls below: connection ID -> table of cable ID ->
             // cable component still to be attached.
             Hashtable cablesByConnection = new Hashtable(comps.Count);
-            FTCircuit._c15b_<FTComponent> cableConnections = new FTCircuit._c15b_<FTComponent>();
+            FTCircuit.ComponentList<FTComponent> cableConnections = new FTCircuit.ComponentList<FTComponent>();
             foreach (FTComponent comp in comps)
             {
                 if (comp.ObjType == FTObject.ObjectType._e160_)
                     cableConnections.Add(comp);
             }
-            FTCircuit._c15b_<FTComponent> cables = new FTCircuit._c15b_<FTComponent>();
+            FTCircuit.ComponentList<FTComponent> cables = new FTCircuit.ComponentList<FTComponent>();
             foreach (FTComponent comp in comps)
             {
                 // Cables whose cable data carries the excluded flag take no part in linking.
@@ -350,13 +350,13 @@ namespace FTLib
             // be placed.
             Dictionary<long, Dictionary<long, FTComponent>> terminalsByStrip =
                 new Dictionary<long, Dictionary<long, FTComponent>>(comps.Count);
-            FTCircuit._c15b_<FTComponent> terminalStrips = new FTCircuit._c15b_<FTComponent>();
+            FTCircuit.ComponentList<FTComponent> terminalStrips = new FTCircuit.ComponentList<FTComponent>();
             foreach (FTComponent comp in comps)
             {
                 if (comp.ObjType == FTObject.ObjectType.TerminalStrip)
                     terminalStrips.Add(comp);
             }
-            FTCircuit._c15b_<FTComponent> terminals = new FTCircuit._c15b_<FTComponent>();
+            FTCircuit.ComponentList<FTComponent> terminals = new FTCircuit.ComponentList<FTComponent>();
             foreach (FTComponent comp in comps)
             {
                 if (comp.ObjType == FTObject.ObjectType._e15a_)
@@ -500,7 +500,7 @@ namespace FTLib
                 potentialComps = ref_circ.Components.ToArray();
             if (potentialComps != null && potentialComps.Length > 0)
             {
-                Dictionary<string, FTCircuit._c15b_<FTComponent>> potentialGroups = new Dictionary<string, FTCircuit._c15b_<FTComponent>>();
+                Dictionary<string, FTCircuit.ComponentList<FTComponent>> potentialGroups = new Dictionary<string, FTCircuit.ComponentList<FTComponent>>();
                 foreach (FTComponent comp in potentialComps)
                 {
                     // A component with a non-zero potential attribute is flagged as a potential
@@ -515,8 +515,8 @@ namespace FTLib
                             // Components sharing the same potential key are grouped; a group of
                             // exactly two forms a pair that names each other.
                             if (!potentialGroups.ContainsKey(key))
-                                potentialGroups.Add(key, new FTCircuit._c15b_<FTComponent>(1, comps._fea7_));
-                            FTCircuit._c15b_<FTComponent> group = potentialGroups[key];
+                                potentialGroups.Add(key, new FTCircuit.ComponentList<FTComponent>(1, comps._fea7_));
+                            FTCircuit.ComponentList<FTComponent> group = potentialGroups[key];
                             group.Add(comp);
                         }
                     }
@@ -566,7 +566,7 @@ namespace FTLib
             {
                 try
                 {
-                    Dictionary<string, FTCircuit._c15b_<FTComponent>> crossRefGroups = new Dictionary<string, FTCircuit._c15b_<FTComponent>>();
+                    Dictionary<string, FTCircuit.ComponentList<FTComponent>> crossRefGroups = new Dictionary<string, FTCircuit.ComponentList<FTComponent>>();
                     // Cross-reference objects are grouped by their reference key, project-wide
                     // when inside a project.
                     foreach (FTComponent comp in crossRefComps)
@@ -574,8 +574,8 @@ namespace FTLib
                         if (!string.IsNullOrEmpty(comp._f34ed_))
                         {
                             if (!crossRefGroups.ContainsKey(comp._f34ed_))
-                                crossRefGroups.Add(comp._f34ed_, new FTCircuit._c15b_<FTComponent>(1, comps._fea7_));
-                            FTCircuit._c15b_<FTComponent> group = crossRefGroups[comp._f34ed_];
+                                crossRefGroups.Add(comp._f34ed_, new FTCircuit.ComponentList<FTComponent>(1, comps._fea7_));
+                            FTCircuit.ComponentList<FTComponent> group = crossRefGroups[comp._f34ed_];
                             group.Add(comp);
                         }
                     }
@@ -608,7 +608,7 @@ namespace FTLib
                                 {
                                     if (crossRefGroups.ContainsKey(comp._f34ed_))
                                     {
-                                        FTCircuit._c15b_<FTComponent> group =
+                                        FTCircuit.ComponentList<FTComponent> group =
                                             crossRefGroups[comp._f34ed_];
                                         // A reference with no partner only counts as changed if
                                         // its label showed text and its source does not end with

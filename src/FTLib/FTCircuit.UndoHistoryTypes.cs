@@ -20,7 +20,7 @@ namespace FTLib
 		{
 			public long timestamp;
 			public long _f2e6a_;                          // linked timestamp given to RecordUndoState
-			public _c15b_<FTComponent> Components;        // null once moved out to _f1ae3_
+			public ComponentList<FTComponent> Components;        // null once moved out to _f1ae3_
 			public double _fea7_;
 			public string _f2e3b_;
 			public bool _f2e6b_;
@@ -40,13 +40,13 @@ namespace FTLib
 		/// </summary>
 		private class PendingUndoData
 		{
-			public _c15b_<FTComponent> _f2f04_;
+			public ComponentList<FTComponent> _f2f04_;
 			public double _fea7_;
 			public string _f2e3b_;
 			public bool _f2e6b_;
 			public bool _f2da1_;
 
-			public PendingUndoData(_c15b_<FTComponent> components, double scale, string description, bool read_only, bool layers) {
+			public PendingUndoData(ComponentList<FTComponent> components, double scale, string description, bool read_only, bool layers) {
 				_f2f04_ = components;
 				_fea7_ = scale;
 				_f2e3b_ = description;
@@ -60,7 +60,7 @@ namespace FTLib
 		/// </summary>
 		public class HistoryLevel
 		{
-			public _c15b_<FTComponent> Components;
+			public ComponentList<FTComponent> Components;
 			public string description;
 			public FTProject _f2e67_;
 			public int level;
@@ -69,7 +69,7 @@ namespace FTLib
 			public bool _f2e6b_;
 			public bool _f2da1_;
 
-			public HistoryLevel(_c15b_<FTComponent> components, string description, FTProject project, int level, double scale, string _f2e3b_, bool _f2e6b_, bool _f2da1_) {
+			public HistoryLevel(ComponentList<FTComponent> components, string description, FTProject project, int level, double scale, string _f2e3b_, bool _f2e6b_, bool _f2da1_) {
 				Components = components;
 				this.description = description;
 				_f2e67_ = project;

@@ -10,16 +10,16 @@ namespace FTLib
         /// as XMLInOut._f4926_ writes it), so CheckWarnings can count components sharing one designation.
         /// A component already listed under that designation is not listed twice.
         /// </summary>
-        private static void AddDesignation( Dictionary<string, _c15b_<FTComponent>> comps_with_same_designation,
-            Dictionary<long, _c15b_<FTComponent>> comps_with_ids_for_text_matching, FTComponent comp )
+        private static void AddDesignation( Dictionary<string, ComponentList<FTComponent>> comps_with_same_designation,
+            Dictionary<long, ComponentList<FTComponent>> comps_with_ids_for_text_matching, FTComponent comp )
         {
             if ( string.IsNullOrEmpty( comp.designation ) )
                 return;
             var designation = SharedResources.FormatLabel( comp.designation );
-            _c15b_<FTComponent> list;
+            ComponentList<FTComponent> list;
             if ( !comps_with_same_designation.TryGetValue( designation, out list ) )
             {
-                list = new _c15b_<FTComponent>();
+                list = new ComponentList<FTComponent>();
                 comps_with_same_designation.Add( designation, list );
             }
             if ( !list.Contains( comp ) )

@@ -17,7 +17,7 @@ namespace FTLib
         /// asks for cancellation. Any exception escaping a check ends the run, and comps is
         /// returned with only the marks set so far.
         /// </summary>
-        public static _c15b_<FTComponent> CheckWarnings( _c15b_<FTComponent> comps, FTCircuit ref_circ, FTDomainTools.ConnectivityRules kb, RectangleD page_rect,
+        public static ComponentList<FTComponent> CheckWarnings( ComponentList<FTComponent> comps, FTCircuit ref_circ, FTDomainTools.ConnectivityRules kb, RectangleD page_rect,
             FTProject prj, DrawingChecks warnings, BackgroundWorker worker ) {
         // Builds a key for a line from the designations at both ends. A null designation counts as
         // an empty string.
@@ -54,7 +54,7 @@ namespace FTLib
           List<FTConnector> all_conns_crossing = new List<FTConnector>();
           List<FTConnector> all_conns_lines = new List<FTConnector>();
 
-          Dictionary<string, _c15b_<FTComponent>> comps_with_same_designation = new Dictionary<string, _c15b_<FTComponent>>();
+          Dictionary<string, ComponentList<FTComponent>> comps_with_same_designation = new Dictionary<string, ComponentList<FTComponent>>();
           Dictionary<string, List<FTLine>> lines_with_same_designation = new Dictionary<string, List<FTLine>>();
 
           foreach( FTComponent comp in comps )
@@ -394,8 +394,8 @@ namespace FTLib
           if ( warnings.DuplicatedIds.Checked || warnings.AmbiguousTerminalStripReferences.Checked )
           {
             Dictionary<long, FTComponent> comps_ids_dict = new Dictionary<long, FTComponent>( comps.Count );
-            _c15b_<FTComponent> comps_with_designation = new _c15b_<FTComponent>();
-            Dictionary<long, _c15b_<FTComponent>> comps_with_ids_for_text_matching = new Dictionary<long, _c15b_<FTComponent>>();
+            ComponentList<FTComponent> comps_with_designation = new ComponentList<FTComponent>();
+            Dictionary<long, ComponentList<FTComponent>> comps_with_ids_for_text_matching = new Dictionary<long, ComponentList<FTComponent>>();
             foreach ( FTComponent comp in comps )
             {
               comps_ids_dict.Add( comp.ID, comp );
@@ -702,7 +702,7 @@ namespace FTLib
                 }
                 else if ( comp.ObjType == FTObject.ObjectType.Bitmap )
                 {
-                  if ( comp.GraphProps.Layers[0].get_prim_count > 0 && comp.GraphProps.Layers[0]._f36f4_[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.FilledRectangle )
+                  if ( comp.GraphProps.Layers[0].get_prim_count > 0 && comp.GraphProps.Layers[0]._f36f4_[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.FilledRectangle )
                   {
                     if ( comp.GraphProps.Layers[0]._f36f4_[0].image_link != null )
                     {

@@ -243,7 +243,7 @@ namespace FTLib {
         /// empty in turn. A group is empty when its member list is null or has no entries and the
         /// _f38a6_ flag is not set. The list passed in is changed in place and returned.
         /// </summary>
-        public static FTCircuit._c15b_<FTComponent> _f2d3a_(FTCircuit._c15b_<FTComponent> comps)
+        public static FTCircuit.ComponentList<FTComponent> _f2d3a_(FTCircuit.ComponentList<FTComponent> comps)
         {
             try {
                 bool removed = true;
@@ -931,7 +931,7 @@ namespace FTLib {
         /// Removes group member references whose IDs are not in the list, then drops groups left
         /// empty.
         /// </summary>
-        public static FTCircuit._c15b_<FTComponent> _f2d41_(FTCircuit._c15b_<FTComponent> comps) {
+        public static FTCircuit.ComponentList<FTComponent> _f2d41_(FTCircuit.ComponentList<FTComponent> comps) {
             try {
                 HashSet<long> hashset = new HashSet<long>();
                 foreach (FTComponent ftcomponent in comps) {

@@ -8,7 +8,7 @@ namespace FTLib
         /// <summary>
         /// Prepares newly inserted components: order, layers, fonts, selection, designations and connections
         /// </summary>
-        public void _f2f14_(_c15b_<FTComponent> new_comps, bool mark_undesignated,
+        public void _f2f14_(ComponentList<FTComponent> new_comps, bool mark_undesignated,
             bool do_auto_designation, bool consider_project,
             bool set_layer, bool change_selection, FTProject prj
             , bool apply_text_fonts, bool show_hidden_designation_text = false)

@@ -445,7 +445,7 @@ namespace FTLib
         /// <param name="a"></param>
         /// <param name="b"></param>
         /// <returns></returns>
-        public static bool GraphicsAttrEqual(FTComponent.ComponentGraphics._c1a8_.HatchingOptions a, FTComponent.ComponentGraphics._c1a8_.HatchingOptions b)
+        public static bool GraphicsAttrEqual(FTComponent.ComponentGraphics.GraphicsLayer.HatchingOptions a, FTComponent.ComponentGraphics.GraphicsLayer.HatchingOptions b)
         {
             // Reference check first: both null gives true, and one null gives false before any
             // field is read.
@@ -482,7 +482,7 @@ namespace FTLib
         /// <param name="p1"></param>
         /// <param name="p2"></param>
         /// <returns></returns>
-        public static bool PrimitiveEqual(FTComponent.ComponentGraphics._c1a8_._s2d_ p1, FTComponent.ComponentGraphics._c1a8_._s2d_ p2)
+        public static bool PrimitiveEqual(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p1, FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p2)
         {
             try
             {
@@ -573,7 +573,7 @@ namespace FTLib
         /// <param name="p1s"></param>
         /// <param name="p2s"></param>
         /// <returns></returns>
-        public static bool PrimitivesEqual(FTComponent.ComponentGraphics._c1a8_._s2d_[] p1s, FTComponent.ComponentGraphics._c1a8_._s2d_[] p2s)
+        public static bool PrimitivesEqual(FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] p1s, FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] p2s)
         {
             try
             {
@@ -1543,8 +1543,8 @@ namespace FTLib
                     // test first.
                     if (t1.GraphProps.Layers[i].get_prim_count != t2.GraphProps.Layers[i].get_prim_count)
                         return false;
-                    FTComponent.ComponentGraphics._c1a8_._s2d_[] p1s = t1.GraphProps.Layers[i]._f36f4_;
-                    FTComponent.ComponentGraphics._c1a8_._s2d_[] p2s = t2.GraphProps.Layers[i]._f36f4_;
+                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] p1s = t1.GraphProps.Layers[i]._f36f4_;
+                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] p2s = t2.GraphProps.Layers[i]._f36f4_;
                     if (!PrimitivesEqual(p1s, p2s))
                         return false;
                 }

@@ -21,17 +21,17 @@ namespace FTLib
                     double abs_diff_y = Math.Abs(scale_y);
 
                     GraphProps.Layers[0] = GraphProps.Layers[0].Clone(true, false);
-                    ComponentGraphics._c1a8_._s2d_[] graph_prim = GraphProps.Layers[0]._f36f4_;
+                    ComponentGraphics.GraphicsLayer._s2d_[] graph_prim = GraphProps.Layers[0]._f36f4_;
 
                     if (graph_prim.Length > 0)
                     {
                         int last_index = graph_prim.Length - 1;
 
-                        if (graph_prim[last_index]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Arc)
+                        if (graph_prim[last_index]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Arc)
                         {
                             double sign_y = Math.Sign(scale_y);
                             //new points
-                            if (graph_prim.Length > 1 && graph_prim[0]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Line)
+                            if (graph_prim.Length > 1 && graph_prim[0]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line)
                             {
                                 //points
                                 graph_prim[0].x1 = graph_prim[0].x1 * scale_x;
@@ -39,7 +39,7 @@ namespace FTLib
                                 graph_prim[0].x2 = (graph_prim[0].x2 * scale_x);
                                 graph_prim[0].y2 = (graph_prim[0].y2 * scale_y);
                             }
-                            if (graph_prim.Length > 2 && graph_prim[1]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Line)
+                            if (graph_prim.Length > 2 && graph_prim[1]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line)
                             {
                                 //points
                                 graph_prim[1].x1 = (graph_prim[1].x1 * scale_x);
@@ -98,7 +98,7 @@ namespace FTLib
                                 graph_prim[last_index]._f35f9_ = graph_prim[last_index]._f35f9_ * abs_diff_y;
                             }
                         }
-                        else if (graph_prim[2]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Line) //końcówki prefabrykowane
+                        else if (graph_prim[2]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) //końcówki prefabrykowane
                         {
                             {
                                 {
@@ -364,7 +364,7 @@ namespace FTLib
             {
                 if (DKI.sym_name == "CONFDV")
                 {
-                    foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+                    foreach (ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
                     {
                         if (layer.name.StartsWith("B"))
                             _ret_.Add(layer.name);
@@ -605,10 +605,10 @@ namespace FTLib
             double dx = 0.0, dy = 0.0;
             if (_ret_.GraphProps.Layers != null && _ret_.GraphProps.Layers.Length > 0)
             {
-                ComponentGraphics._c1a8_._s2d_[] prims = _ret_.GraphProps.Layers[0]._f36f4_;
+                ComponentGraphics.GraphicsLayer._s2d_[] prims = _ret_.GraphProps.Layers[0]._f36f4_;
                 // This reads index 2 before the length check below; fewer than three primitives
                 // throws here.
-                if (prims[2]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Line)
+                if (prims[2]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line)
                 {
                     dy = prims[2].y1 * _s_y;
                     if (prims.Length > 2 && prims[2].y1 < 0.0)
@@ -731,9 +731,9 @@ namespace FTLib
         /// Collects linked objects; with remove_relation it also clears both directions of each
         /// link so the caller can detach them.
         /// </summary>
-        public FTCircuit._c15b_<FTComponent> _f3450_(bool remove_relation = false)
+        public FTCircuit.ComponentList<FTComponent> _f3450_(bool remove_relation = false)
         {
-            FTCircuit._c15b_<FTComponent> _ret_ = new FTCircuit._c15b_<FTComponent>();
+            FTCircuit.ComponentList<FTComponent> _ret_ = new FTCircuit.ComponentList<FTComponent>();
             try
             {
                 if (_f3423_ != null)
@@ -791,9 +791,9 @@ namespace FTLib
         /// <summary>
         /// Unlike the list above, this also descends recursively into the objects held in _f388a_.
         /// </summary>
-        public FTCircuit._c15b_<FTComponent> _f395f_()
+        public FTCircuit.ComponentList<FTComponent> _f395f_()
         {
-            FTCircuit._c15b_<FTComponent> _ret_ = new FTCircuit._c15b_<FTComponent>();
+            FTCircuit.ComponentList<FTComponent> _ret_ = new FTCircuit.ComponentList<FTComponent>();
             try
             {
                 if (_f3423_ != null)
@@ -916,7 +916,7 @@ namespace FTLib
                     int count = 0;
                     if (GraphProps != null && GraphProps.Layers != null)
                     {
-                        foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+                        foreach (ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
                         {
                             if (layer._f36d1_ != null)
                             {
@@ -972,14 +972,14 @@ namespace FTLib
             return _ret_;
         }
 
-        public bool AddConnector(ComponentGraphics._c1a8_ layer, FTConnector con)
+        public bool AddConnector(ComponentGraphics.GraphicsLayer layer, FTConnector con)
         {
             // Any connector change invalidates both cached connector data fields.
             _f3958_ = null;
             _f3574_ = null;
             try
             {
-                foreach (ComponentGraphics._c1a8_ cc in GraphProps.Layers)
+                foreach (ComponentGraphics.GraphicsLayer cc in GraphProps.Layers)
                 {
                     if (cc == layer)
                     {
@@ -1006,7 +1006,7 @@ namespace FTLib
             _f3574_ = null;
             try
             {
-                ComponentGraphics._c1a8_ layer = con.layer;
+                ComponentGraphics.GraphicsLayer layer = con.layer;
                 // The other side's back link is cleared first so no connector is left pointing at
                 // the removed one.
                 if (con.connection != null)

@@ -5,18 +5,18 @@ namespace FTLib
 {
 	public partial class FTComponent : FTObject, System.Collections.IEnumerable
 	{
-		private FTComponent.ComponentGraphics._c1a8_ AddComponentLayer(System.Collections.Generic.List<FTComponent.ComponentGraphics._c1a8_> layers, FTComponent lc, double x)
+		private FTComponent.ComponentGraphics.GraphicsLayer AddComponentLayer(System.Collections.Generic.List<FTComponent.ComponentGraphics.GraphicsLayer> layers, FTComponent lc, double x)
 		{
-			FTComponent.ComponentGraphics._c1a8_ layer = lc.GraphProps.Layers[0].Clone(true, true);
+			FTComponent.ComponentGraphics.GraphicsLayer layer = lc.GraphProps.Layers[0].Clone(true, true);
 			layer.reference_x += x;
 			layers.Add(layer);
 			return layer;
 		}
 
 
-		private static void AddBodyLayer(FTComponent body, System.Collections.Generic.List<FTComponent.ComponentGraphics._c1a8_> layers, ref double x, ref int layerCount)
+		private static void AddBodyLayer(FTComponent body, System.Collections.Generic.List<FTComponent.ComponentGraphics.GraphicsLayer> layers, ref double x, ref int layerCount)
 		{
-			FTComponent.ComponentGraphics._c1a8_ item = body.GraphProps.Layers[0].Clone(true, true);
+			FTComponent.ComponentGraphics.GraphicsLayer item = body.GraphProps.Layers[0].Clone(true, true);
 			item.reference_x += x;
 			RectangleD realExtent = item.GetRealExtent();
 			layers.Add(item);

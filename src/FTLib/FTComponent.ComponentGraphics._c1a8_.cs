@@ -11,7 +11,7 @@ namespace FTLib
     {
         public partial class ComponentGraphics
         {
-            public partial class _c1a8_
+            public partial class GraphicsLayer
             {
                 #region nested class declarations
                 /// <summary>
@@ -20,14 +20,14 @@ namespace FTLib
                 /// </summary>
                 public class AnimationSet
                 {
-                    public _c1a8_._s2c_ ScaleX;
-                    public _c1a8_._s2c_ ScaleY;
-                    public _c1a8_._s2c_ Rotation;
-                    public _c1a8_._s2c_ _f35e9_;
-                    public _c1a8_._s2c_ _f35ea_;
+                    public GraphicsLayer._s2c_ ScaleX;
+                    public GraphicsLayer._s2c_ ScaleY;
+                    public GraphicsLayer._s2c_ Rotation;
+                    public GraphicsLayer._s2c_ _f35e9_;
+                    public GraphicsLayer._s2c_ _f35ea_;
                 }
 
-                public _c1a8_.AnimationSet Animations = null;
+                public GraphicsLayer.AnimationSet Animations = null;
 
                 /// <summary>
                 /// Hatching settings for the symbol. The first group of fields describes the
@@ -89,7 +89,7 @@ namespace FTLib
                     }
                 }
 
-                public _c1a8_.HatchingOptions Hatching = null;
+                public GraphicsLayer.HatchingOptions Hatching = null;
                 #endregion
                 public double reference_x = 0.0f;
                 public double reference_y = 0.0f;

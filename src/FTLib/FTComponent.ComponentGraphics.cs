@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Collections;
-using ContainsOptions = FTLib.FTComponent.ComponentGraphics._c1a8_.DrawOptions;
+using ContainsOptions = FTLib.FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions;
 
 namespace FTLib
 {
@@ -14,7 +14,7 @@ public partial class FTComponent: FTObject , IEnumerable
 {
 public partial class  ComponentGraphics
 	{
-	public partial class _c1a8_
+	public partial class GraphicsLayer
 	{
 		#region sketch structure
 		public partial struct _s2d_

@@ -18,7 +18,7 @@ namespace FTLib
 				/// restored at the end, even when a step throws, because every inner failure is
 				/// swallowed by an empty catch.
 				/// </summary>
-				public void AssembleCylinder (FTCircuit._c15b_<FTComponent> circ_comps,
+				public void AssembleCylinder (FTCircuit.ComponentList<FTComponent> circ_comps,
 										  bool remove_lost_connector_objects,
 										  double piston_pos,
 										  double piston_max_pos,
@@ -67,7 +67,7 @@ namespace FTLib
 
 				// Only the first layer whose name starts with "CON" is used; if none exists the
 				// name stays empty, no template layer matches, and hfactor stays 1.0.
-				foreach (FTComponent.ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+				foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
 				{
 					if (layer.name.StartsWith ("CON"))
 					{
@@ -77,7 +77,7 @@ namespace FTLib
 					}
 				}
 
-				foreach (FTComponent.ComponentGraphics._c1a8_ layer in cyl.GraphProps.Layers)
+				foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in cyl.GraphProps.Layers)
 				{
 					if (layer.name == con_layer_name)
 					{
@@ -127,12 +127,12 @@ namespace FTLib
 					// reference point zeroed, keyed by layer name. Duplicate names make Add throw,
 					// which is swallowed and stops the whole build.
 					Hashtable hashtab = new Hashtable();
-					foreach (FTComponent.ComponentGraphics._c1a8_ layer in cyl.GraphProps.Layers)
+					foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in cyl.GraphProps.Layers)
 					{
 						FTComponent new_layer = new FTComponent (ObjectType.Component);
-						new_layer.GraphProps.Layers = new ComponentGraphics._c1a8_[1];
+						new_layer.GraphProps.Layers = new ComponentGraphics.GraphicsLayer[1];
 
-						ComponentGraphics._c1a8_ new_graphics = layer.Clone (true, true);
+						ComponentGraphics.GraphicsLayer new_graphics = layer.Clone (true, true);
 						new_layer.GraphProps.Layers [0] = new_graphics;
 						new_graphics.reference_x =
 						new_graphics.reference_y = 0.0;
@@ -181,8 +181,8 @@ namespace FTLib
 							mc = new_layer;
 					}
 
-					List<ComponentGraphics._c1a8_> new_list
-						= new List<ComponentGraphics._c1a8_> ();
+					List<ComponentGraphics.GraphicsLayer> new_list
+						= new List<ComponentGraphics.GraphicsLayer> ();
 
 					bool is_tandem = false;
 					bool is_double = false;
@@ -225,7 +225,7 @@ namespace FTLib
 
 						if (lo != null)		// lo ist der Zylinderanschluss
 						{
-							ComponentGraphics._c1a8_ g = lo.GraphProps.Layers [0].Clone (true, true);
+							ComponentGraphics.GraphicsLayer g = lo.GraphProps.Layers [0].Clone (true, true);
 
 							if (g._f36d1_ != null)
 							{
@@ -279,7 +279,7 @@ namespace FTLib
 
 						if (lc != null)		// lc ist ein weiterer Anschluss am Tandemzylinder hinzu
 						{
-							ComponentGraphics._c1a8_ g = lc.GraphProps.Layers [0].Clone (true, true);
+							ComponentGraphics.GraphicsLayer g = lc.GraphProps.Layers [0].Clone (true, true);
 							new_list.Add (g);
 						}
 
@@ -287,7 +287,7 @@ namespace FTLib
 
 						if (piston != null)		// Das Kolbenlayer
 						{
-							ComponentGraphics._c1a8_ g = piston.GraphProps.Layers [0].Clone (true, true);
+							ComponentGraphics.GraphicsLayer g = piston.GraphProps.Layers [0].Clone (true, true);
 
 							if (is_tandem)
 							{
@@ -317,7 +317,7 @@ namespace FTLib
 
 						if (cc != null)		// Die Daempfung
 						{
-							ComponentGraphics._c1a8_ g = cc.GraphProps.Layers [0].Clone (true, true);
+							ComponentGraphics.GraphicsLayer g = cc.GraphProps.Layers [0].Clone (true, true);
 
 							if (is_tandem)
 							{
@@ -341,7 +341,7 @@ namespace FTLib
 
 						if (piston_rod != null)		// Die Staebe
 						{
-							ComponentGraphics._c1a8_ g = piston_rod.GraphProps.Layers [0].Clone (true, true);
+							ComponentGraphics.GraphicsLayer g = piston_rod.GraphProps.Layers [0].Clone (true, true);
 
 							try
 							{
@@ -350,7 +350,7 @@ namespace FTLib
 								// skips only that layer.
 								if (g.name.EndsWith ("_3") || g.name.EndsWith ("_4") || g.name.EndsWith ("_6"))
 								{
-									ComponentGraphics._c1a8_ lc_graphics = null;
+									ComponentGraphics.GraphicsLayer lc_graphics = null;
 
 									FTComponent ln = null;
 									ln = (FTComponent) hashtab [is_tandem ? "LC_T" : "LC_S"];
@@ -378,7 +378,7 @@ namespace FTLib
 									// The middle connector of a tandem sits where the rod starts:
 									// after the spring offset, cushioning, piston length and
 									// travel, the same offsets as the rod itself.
-									ComponentGraphics._c1a8_ tandem_cconnector = mc.GraphProps.Layers [0].Clone (true , true);
+									ComponentGraphics.GraphicsLayer tandem_cconnector = mc.GraphProps.Layers [0].Clone (true , true);
 									tandem_cconnector.reference_x += spr_off;
 
 									if (cc != null)
@@ -448,7 +448,7 @@ namespace FTLib
 
 						if (ls != null)		// Feder links
 						{
-							ComponentGraphics._c1a8_ g = ls.GraphProps.Layers [0].Clone (true, true);
+							ComponentGraphics.GraphicsLayer g = ls.GraphProps.Layers [0].Clone (true, true);
 
 							if (is_tandem)
 							{
@@ -474,7 +474,7 @@ namespace FTLib
 
 						if (cu != null)		// Feder rechts
 						{
-							ComponentGraphics._c1a8_ g = cu.GraphProps.Layers [0].Clone (true, true);
+							ComponentGraphics.GraphicsLayer g = cu.GraphProps.Layers [0].Clone (true, true);
 
 							if (is_tandem)
 							{
@@ -506,14 +506,14 @@ namespace FTLib
 							// des Origins der einzelnen Eingenschaftslayer,
 							// vorher speichern wir aber, ob und wenn ja,
 							// wo sich die Anschluesse befunden haben
-							Dictionary<string, FTComponent.ComponentGraphics._c1a8_> pre_connector_layer
-								= new Dictionary<string, FTComponent.ComponentGraphics._c1a8_> ();
+							Dictionary<string, FTComponent.ComponentGraphics.GraphicsLayer> pre_connector_layer
+								= new Dictionary<string, FTComponent.ComponentGraphics.GraphicsLayer> ();
 
 							// Existing layers that carry connectors are kept by name, so those
 							// connector objects, and the lines attached to them, survive the
 							// rebuild; the last "CON" layer's first connector origin is the
 							// reference for later re-centring.
-							foreach (FTComponent.ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+							foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
 							{
 								if (layer._f36d1_ != null && layer._f36d1_.Length > 0)
 								{
@@ -527,9 +527,9 @@ namespace FTLib
 							FTConnector pre_conleft = null;
 							FTConnector pre_conright = null;
 
-							GraphProps.Layers = new ComponentGraphics._c1a8_[new_list.Count];
+							GraphProps.Layers = new ComponentGraphics.GraphicsLayer[new_list.Count];
 							int pos = 0;
-							foreach (FTComponent.ComponentGraphics._c1a8_ layer in new_list)
+							foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in new_list)
 							{
 								GraphProps.Layers [pos++] = layer;
 
@@ -537,7 +537,7 @@ namespace FTLib
 								// objects and points them back at the new layer.
 								if (pre_connector_layer.ContainsKey (layer.name))
 								{
-									FTComponent.ComponentGraphics._c1a8_ pre_layer
+									FTComponent.ComponentGraphics.GraphicsLayer pre_layer
 										= pre_connector_layer [layer.name];
 
 									layer._f36d1_ = pre_layer._f36d1_;
@@ -570,7 +570,7 @@ namespace FTLib
 							// Anything else has its connection cut and its attached symbol and
 							// component removed from the circuit and the group.
 							if (remove_lost_connector_objects && pre_connector_layer.Count > 0)		// Alle noch uebrig gebliebenen Angschluesse entfernen!!!
-								foreach (FTComponent.ComponentGraphics._c1a8_ lay in pre_connector_layer.Values)
+								foreach (FTComponent.ComponentGraphics.GraphicsLayer lay in pre_connector_layer.Values)
 								{
 									foreach (FTConnector con in lay._f36d1_)
 									{
@@ -691,7 +691,7 @@ namespace FTLib
 
 							double mid_con = 0.0;
 
-							foreach (FTComponent.ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+							foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
 							{
 								RectangleD re = layer.GetRealExtent ();
 
@@ -708,7 +708,7 @@ namespace FTLib
 
 							min = max = 0.0;
 
-							foreach (FTComponent.ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+							foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
 							{
 								RectangleD re = layer.GetRealExtent ();
 
@@ -721,7 +721,7 @@ namespace FTLib
 
 							double shift_y = (min + max)/2.0;
 
-							foreach (FTComponent.ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+							foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
 							{
 								layer.reference_x -= shift_x;
 								layer.reference_y -= shift_y;

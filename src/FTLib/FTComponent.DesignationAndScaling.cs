@@ -277,7 +277,7 @@ namespace FTLib
                 // center.
                 if (!FTCompare.IsEqual(rotation, 0))
                     _f3824_(-rotation, center_x, center_y, true);
-                ComponentGraphics._c1a8_.DrawOptions mask = new ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
+                ComponentGraphics.GraphicsLayer.DrawOptions mask = new ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
                 RectangleD components_rect = GraphProps.GetRealExtent(mask);
                 GraphProps.origin = new PointD(components_rect.X, components_rect.Y);
                 GraphProps.extent = new SizeD(components_rect.Width, components_rect.Height);
@@ -390,7 +390,7 @@ namespace FTLib
         /// connectors that hold a text box, attribute components, and text objects in _f388c_. Each
         /// failing block is swallowed so that the remaining blocks still run.
         /// </summary>
-        public void _f38c3_(double _ff82_, double _ff83_, double _ff89_, double _ff84_, double _ff85_, FTCircuit._c15b_<FTComponent> comps)
+        public void _f38c3_(double _ff82_, double _ff83_, double _ff89_, double _ff84_, double _ff85_, FTCircuit.ComponentList<FTComponent> comps)
         {
             if (_f3423_ != null)
                 _f3423_._f38b9_(this, _ff82_, _ff83_, _ff89_, _ff84_, _ff85_, false, false);
@@ -520,7 +520,7 @@ namespace FTLib
         /// Transforms all group members about the group's saved center. _f388a_ must not be null
         /// here because it is enumerated without a check.
         /// </summary>
-        public void _f38b6_(double _ff82_, double _ff83_, double _ff89_, FTCircuit._c15b_<FTComponent> comps)
+        public void _f38b6_(double _ff82_, double _ff83_, double _ff89_, FTCircuit.ComponentList<FTComponent> comps)
         {
             double center_x = GraphProps.originBeforeMove.X + GraphProps.extent.Width / 2;
             double center_y = GraphProps.originBeforeMove.Y + GraphProps.extent.Height / 2;
@@ -567,7 +567,7 @@ namespace FTLib
         /// objects are ignored, and any exception returns whatever has been collected up to that
         /// point.
         /// </summary>
-        public static HashSet<FTConnector> _f38ca_(FTCircuit._c15b_<FTComponent> comps)
+        public static HashSet<FTConnector> _f38ca_(FTCircuit.ComponentList<FTComponent> comps)
         {
 
             var result = new HashSet<FTConnector>();

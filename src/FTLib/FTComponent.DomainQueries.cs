@@ -556,9 +556,9 @@ namespace FTLib
 		/// Returns every nested member, depth first, each member followed by its own descendants;
 		/// the group itself is not included.
 		/// </summary>
-		public FTCircuit._c15b_<FTComponent> _f391d_()
+		public FTCircuit.ComponentList<FTComponent> _f391d_()
 		{
-			var val = new FTCircuit._c15b_<FTComponent>();
+			var val = new FTCircuit.ComponentList<FTComponent>();
 			try
 			{
 				if (this._f388a_ != null)
@@ -590,7 +590,7 @@ namespace FTLib
 				Bitmap bitmap = (Bitmap)null;
 				FTCircuit ftCircuit = new FTCircuit((FTKB)null);
 				ftCircuit._f2d0a_ = false;
-				ftCircuit.Components = new FTCircuit._c15b_<FTComponent>();
+				ftCircuit.Components = new FTCircuit.ComponentList<FTComponent>();
 				// The component is cloned into a throwaway circuit so that marking everything
 				// Selected and regrouping never touches the live diagram.
 				FTComponent cmp = this.Clone(true, true, true);
@@ -601,7 +601,7 @@ namespace FTLib
 				foreach (FTComponent ftComponent in ftCircuit.Components)
 					ftComponent.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
 				ftCircuit.Components = ftCircuit._f2f0a_(false, false, false);
-				FTComponent.ComponentGraphics._c1a8_.DrawOptions extentOptions = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
+				FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions extentOptions = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
 				extentOptions._f36de_ = true;
 				RectangleD realExtent = ftCircuit.GetRealExtent(extentOptions);
 				bitmap = ftCircuit.GetBitmap(g, width, height, -1L, zoom, false, 0, true, prj, (BackgroundWorker)null);
@@ -628,12 +628,12 @@ namespace FTLib
 					double num2 = this.GraphProps.extent.Width * Math.Abs(this.GraphProps.scale_x);
 					if (this.GraphProps.Layers != null && this.GraphProps.Layers.Length != 0 && this.GraphProps.Layers[0].get_prim_count > 2)
 					{
-						FTComponent.ComponentGraphics._c1a8_._s2d_ componentGraphics = this.GraphProps.Layers[0]._f36f4_[2];
-						if (componentGraphics._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle)
+						FTComponent.ComponentGraphics.GraphicsLayer._s2d_ componentGraphics = this.GraphProps.Layers[0]._f36f4_[2];
+						if (componentGraphics._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle)
 						{
 							double num3 = Math.Abs(this.GraphProps.scale_x);
 							double num4 = Math.Abs(this.GraphProps.scale_y);
-							FTComponent.ComponentGraphics._c1a8_._s2d_ primitive = this.GraphProps.Layers[0]._f36f4_[0];
+							FTComponent.ComponentGraphics.GraphicsLayer._s2d_ primitive = this.GraphProps.Layers[0]._f36f4_[0];
 							num2 = FTCompare.Distance(new PointD(primitive.x1 * num3, primitive.y1 * num4), new PointD(primitive.x2 * num3, primitive.y2 * num4));
 						}
 					}
@@ -675,8 +675,8 @@ namespace FTLib
 				{
 					// The angle is read from the last primitive and only when it is an arc;
 					// otherwise the result stays 0.
-					FTComponent.ComponentGraphics._c1a8_._s2d_ primitive = this.GraphProps.Layers[0]._f36f4_[this.GraphProps.Layers[0].get_prim_count - 1];
-					if (primitive._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Arc)
+					FTComponent.ComponentGraphics.GraphicsLayer._s2d_ primitive = this.GraphProps.Layers[0]._f36f4_[this.GraphProps.Layers[0].get_prim_count - 1];
+					if (primitive._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Arc)
 					{
 						double num2 = Math.Abs(this.GraphProps.scale_x);
 						double num3 = Math.Abs(this.GraphProps.scale_y);

@@ -390,7 +390,7 @@ namespace FTLib {
                   dx = t.GraphProps.origin.X - t.GraphProps.extent.Width / 2 - c.GraphProps._f3997_.X;
                   dy = t.GraphProps.origin.Y - t.GraphProps.extent.Height / 2 - c.GraphProps._f3997_.Y;
                 }
-                ComponentGraphics._c1a8_ layer = t.GraphProps.Layers[0]; layer._f36ba_(-dx, -dy); GraphProps.Layers[0]._f36f7_(layer._f36f4_);
+                ComponentGraphics.GraphicsLayer layer = t.GraphProps.Layers[0]; layer._f36ba_(-dx, -dy); GraphProps.Layers[0]._f36f7_(layer._f36f4_);
                 GraphProps.DisplayMode = ComponentGraphics._f354b_.Normal;
               }
             } else GraphProps.DisplayMode = ComponentGraphics._f354b_._e166_;

@@ -28,7 +28,7 @@ namespace FTLib
             {
             }
 
-            public partial class _c1a8_
+            public partial class GraphicsLayer
             {
                 public partial struct _s2d_
                 {
@@ -257,9 +257,9 @@ namespace FTLib
         /// being composed, moved right by x, and returns the copy so the caller can shift it further
         /// or look up its connectors (ComposeSide, ComposeGraphics).
         /// </summary>
-        private static ComponentGraphics._c1a8_ AppendAligned(List<ComponentGraphics._c1a8_> layers, FTComponent comp, double x)
+        private static ComponentGraphics.GraphicsLayer AppendAligned(List<ComponentGraphics.GraphicsLayer> layers, FTComponent comp, double x)
         {
-            ComponentGraphics._c1a8_ layer = comp.GraphProps.Layers[0].Clone(true, true);
+            ComponentGraphics.GraphicsLayer layer = comp.GraphProps.Layers[0].Clone(true, true);
             layer.reference_x += x;
             layers.Add(layer);
             return layer;
@@ -269,13 +269,13 @@ namespace FTLib
         /// Appends every layer of a body (valve position or dome) at x, then moves x past the body's
         /// width so the next body follows it, and counts the body in index.
         /// </summary>
-        private static void AppendBody(FTComponent body, List<ComponentGraphics._c1a8_> layers, ref double x, ref int index)
+        private static void AppendBody(FTComponent body, List<ComponentGraphics.GraphicsLayer> layers, ref double x, ref int index)
         {
-            foreach (ComponentGraphics._c1a8_ layer in body.GraphProps.Layers)
+            foreach (ComponentGraphics.GraphicsLayer layer in body.GraphProps.Layers)
             {
                 if (layer == null)
                     continue;
-                ComponentGraphics._c1a8_ copy = layer.Clone(true, true);
+                ComponentGraphics.GraphicsLayer copy = layer.Clone(true, true);
                 copy.reference_x += x;
                 layers.Add(copy);
             }

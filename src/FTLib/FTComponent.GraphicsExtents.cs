@@ -22,16 +22,16 @@ namespace FTLib
         // Each layer's primitives are cloned, moved, and then replace the layer's content, so the
         // originals are never edited in place. A text box component has no layers to move and is
         // left unchanged.
-        foreach (_c1a8_ l in Layers)
+        foreach (GraphicsLayer l in Layers)
         {
-          var prims = new _c1a8_._s2d_[l.get_prim_count];
+          var prims = new GraphicsLayer._s2d_[l.get_prim_count];
           int n = 0;
-          foreach (_c1a8_._s2d_ p in l._f36f4_)
+          foreach (GraphicsLayer._s2d_ p in l._f36f4_)
           {
             prims[n] = p.Clone();
             switch (p._f35f6_)
             {
-              case _c1a8_._s2d_.ShapeType.Line:
+              case GraphicsLayer._s2d_.ShapeType.Line:
                 {
                   prims[n].x1 += offsetX;
                   if (flip)
@@ -46,7 +46,7 @@ namespace FTLib
                   break;
                 }
 
-              case _c1a8_._s2d_.ShapeType.Text:
+              case GraphicsLayer._s2d_.ShapeType.Text:
                 {
                   prims[n].x1 += offsetX;
                   if (flip)
@@ -70,13 +70,13 @@ namespace FTLib
                   break;
                 }
 
-              case _c1a8_._s2d_.ShapeType.Rectangle:
-              case _c1a8_._s2d_.ShapeType.FilledRectangle:
-              case _c1a8_._s2d_.ShapeType.Circle:
-              case _c1a8_._s2d_.ShapeType.Arc:
-              case _c1a8_._s2d_.ShapeType.Ellipse:
-              case _c1a8_._s2d_.ShapeType.EllipticArc:
-              case _c1a8_._s2d_.ShapeType.Marker:
+              case GraphicsLayer._s2d_.ShapeType.Rectangle:
+              case GraphicsLayer._s2d_.ShapeType.FilledRectangle:
+              case GraphicsLayer._s2d_.ShapeType.Circle:
+              case GraphicsLayer._s2d_.ShapeType.Arc:
+              case GraphicsLayer._s2d_.ShapeType.Ellipse:
+              case GraphicsLayer._s2d_.ShapeType.EllipticArc:
+              case GraphicsLayer._s2d_.ShapeType.Marker:
                 {
                   prims[n].x1 += offsetX;
                   // Shapes with a single reference point move only x1 and y1; their size fields
@@ -88,7 +88,7 @@ namespace FTLib
                   break;
                 }
 
-              case _c1a8_._s2d_.ShapeType.Polyline:
+              case GraphicsLayer._s2d_.ShapeType.Polyline:
                 for (int i = 0; i < prims[n]._f3600_.Length; i++)
                 {
                   prims[n]._f3600_[i] += offsetX;
@@ -167,7 +167,7 @@ namespace FTLib
 
       public RectangleD _f357e_()
       {
-        _c1a8_.DrawOptions options = new(true, true, true, true, true, true, true);
+        GraphicsLayer.DrawOptions options = new(true, true, true, true, true, true, true);
         // The real extent is measured fresh on every call and cached in _f353c_, overwriting any
         // value set through _f3580_.
         elementBounds = GetRealExtent(options);
@@ -213,7 +213,7 @@ namespace FTLib
           rotation = 0.0;
           scale_x = 1.0;
           scale_y = 1.0;
-          foreach (_c1a8_ l in Layers)
+          foreach (GraphicsLayer l in Layers)
             l._f359f_();
 
           var r = GetRealExtent();
@@ -259,7 +259,7 @@ namespace FTLib
         }
       }
 
-      public bool _f36f8_(_c1a8_._s2d_[] primitives, string layerName, int add_count)
+      public bool _f36f8_(GraphicsLayer._s2d_[] primitives, string layerName, int add_count)
       {
         // "default0" and a null layer array both go to slot 0; otherwise a name that is not found
         // gets a new layer, assumed to be appended at the end.
@@ -277,21 +277,21 @@ namespace FTLib
         return _f36f8_(primitives, Layers.Length - 1, add_count);
       }
 
-      public bool _f36f8_(_c1a8_._s2d_[] primitives, int num, int add_count)
+      public bool _f36f8_(GraphicsLayer._s2d_[] primitives, int num, int add_count)
       {
         // The layer array grows to hold index num, so a high index leaves null slots between the
         // old end and it.
         if (Layers == null)
-          Layers = new _c1a8_[num + 1];
+          Layers = new GraphicsLayer[num + 1];
         if (Layers.Length < num + 1)
         {
-          _c1a8_[] layerArray = new _c1a8_[num + 1];
+          GraphicsLayer[] layerArray = new GraphicsLayer[num + 1];
           Layers.CopyTo(layerArray, 0);
           Layers = layerArray;
         }
 
         if (Layers[num] == null)
-          Layers[num] = new _c1a8_();
+          Layers[num] = new GraphicsLayer();
 
         // Adding to a layer that already holds primitives is refused; the _f36f7_ overloads clear
         // the layer first to replace its content.
@@ -308,25 +308,25 @@ namespace FTLib
         return primitives.Length == add_count ? Layers[num]._f36f7_(primitives) : Layers[num]._f36f7_(primitives, add_count);
       }
 
-      public bool _f36f8_(_c1a8_._s2d_[] primitives, int num)
+      public bool _f36f8_(GraphicsLayer._s2d_[] primitives, int num)
       {
         return _f36f8_(primitives, num, primitives.Length);
       }
 
-      public bool _f36f7_(_c1a8_._s2d_[] primitives, int num)
+      public bool _f36f7_(GraphicsLayer._s2d_[] primitives, int num)
       {
         if (Layers.Length > num && Layers[num].get_prim_count > 0)
           Layers[num]._f36f6_();
         return _f36f8_(primitives, num, primitives.Length);
       }
 
-      public bool _f36f7_(_c1a8_._s2d_[] primitives, int num, Color col, double thickness)
+      public bool _f36f7_(GraphicsLayer._s2d_[] primitives, int num, Color col, double thickness)
       {
         // Clones are recolored so the caller's primitives keep their own color and thickness.
-        List<_c1a8_._s2d_> list = new(primitives.Length);
-        foreach (_c1a8_._s2d_ p in primitives)
+        List<GraphicsLayer._s2d_> list = new(primitives.Length);
+        foreach (GraphicsLayer._s2d_ p in primitives)
         {
-          _c1a8_._s2d_ copy = p.Clone();
+          GraphicsLayer._s2d_ copy = p.Clone();
           copy.color = col;
           copy.thickness = thickness;
           list.Add(copy);
@@ -350,7 +350,7 @@ namespace FTLib
         else
         if (Layers != null)
         {
-          copy.Layers = new _c1a8_[Layers.Length];
+          copy.Layers = new GraphicsLayer[Layers.Length];
           for (int n = 0; n < Layers.Length; n++)
           {
             if (Layers[n] != null)
@@ -364,7 +364,7 @@ namespace FTLib
         return copy;
       }
 
-      public bool _f3725_(Graphics g, _c1a8_ layer, _c1a8_._s2d_ prim, Color color, double zoom, PointF offset, _c1a8_.DrawOptions options)
+      public bool _f3725_(Graphics g, GraphicsLayer layer, GraphicsLayer._s2d_ prim, Color color, double zoom, PointF offset, GraphicsLayer.DrawOptions options)
       {
         if (text_box != null)
           text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, color, options._f36eb_, options._f36ec_);
@@ -381,7 +381,7 @@ namespace FTLib
         return true;
       }
 
-      public bool _f3726_(Graphics g, _c1a8_ layer, double zoom, PointF offset, _c1a8_.DrawOptions options)
+      public bool _f3726_(Graphics g, GraphicsLayer layer, double zoom, PointF offset, GraphicsLayer.DrawOptions options)
       {
         if (text_box != null)
           text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, color, options._f36eb_, options._f36ec_);
@@ -391,7 +391,7 @@ namespace FTLib
         return true;
       }
 
-      public bool Draw(Graphics g, double zoom, PointF offset, _c1a8_.DrawOptions options)
+      public bool Draw(Graphics g, double zoom, PointF offset, GraphicsLayer.DrawOptions options)
       {
         if (!visible)
           return false;
@@ -433,11 +433,11 @@ namespace FTLib
               if (text_box.IsEllipseFrame)
               {
                 if (FTCompare.IsEqual(rotation % 360, 0) || FTCompare.IsEqual(rotation, 180))
-                  _c1a8_._s2d_.FillEllipse(g, bk, f.X, f.Y, f.Width, f.Height);
+                  GraphicsLayer._s2d_.FillEllipse(g, bk, f.X, f.Y, f.Width, f.Height);
                 else
                 {
                   PointD[] p = GeometryMath.GetEllipsePoints(zoom, f, scale_x, scale_y, rotation);
-                  _c1a8_._s2d_.FillPolygon(g, bk, p);
+                  GraphicsLayer._s2d_.FillPolygon(g, bk, p);
                 }
               }
               else
@@ -450,14 +450,14 @@ namespace FTLib
 
                 if (FTCompare.IsEqual(rotation % 360, 0) || FTCompare.IsEqual(rotation, 180))
                 {
-                  _c1a8_._s2d_.FillPie(g, bk, r.X, r.Y, 2 * radius, 2 * radius, 180, 90);
-                  _c1a8_._s2d_.FillPie(g, bk, r.X, r.Bottom - 2 * radius, 2 * radius, 2 * radius, 90, 90);
-                  _c1a8_._s2d_.FillPie(g, bk, r.Right - 2 * radius, r.Y, 2 * radius, 2 * radius, 270, 90);
-                  _c1a8_._s2d_.FillPie(g, bk, r.Right - 2 * radius, r.Bottom - 2 * radius, 2 * radius, 2 * radius, 0, 90);
+                  GraphicsLayer._s2d_.FillPie(g, bk, r.X, r.Y, 2 * radius, 2 * radius, 180, 90);
+                  GraphicsLayer._s2d_.FillPie(g, bk, r.X, r.Bottom - 2 * radius, 2 * radius, 2 * radius, 90, 90);
+                  GraphicsLayer._s2d_.FillPie(g, bk, r.Right - 2 * radius, r.Y, 2 * radius, 2 * radius, 270, 90);
+                  GraphicsLayer._s2d_.FillPie(g, bk, r.Right - 2 * radius, r.Bottom - 2 * radius, 2 * radius, 2 * radius, 0, 90);
                   // Two overlapping rectangles fill the cross between the four corner pies; their
                   // overlap is painted twice with the same brush.
-                  _c1a8_._s2d_.FillRectangle(g, bk, r.X, r.Y + radius, r.Width, r.Height - 2 * radius);
-                  _c1a8_._s2d_.FillRectangle(g, bk, r.X + radius, r.Y, r.Width - 2 * radius, r.Height);
+                  GraphicsLayer._s2d_.FillRectangle(g, bk, r.X, r.Y + radius, r.Width, r.Height - 2 * radius);
+                  GraphicsLayer._s2d_.FillRectangle(g, bk, r.X + radius, r.Y, r.Width - 2 * radius, r.Height);
                 }
                 else
                 {
@@ -468,12 +468,12 @@ namespace FTLib
 
                   // Pie start angles are turned by -rotation so each quarter follows its rotated
                   // corner.
-                  _c1a8_._s2d_.FillPie(g, bk, x1 - radius, y1 - radius, 2 * radius, 2 * radius, 180 - rotation, 90);
-                  _c1a8_._s2d_.FillPie(g, bk, x2 - radius, y2 - radius, 2 * radius, 2 * radius, 90 - rotation, 90);
-                  _c1a8_._s2d_.FillPie(g, bk, x3 - radius, y3 - radius, 2 * radius, 2 * radius, 270 - rotation, 90);
-                  _c1a8_._s2d_.FillPie(g, bk, x4 - radius, y4 - radius, 2 * radius, 2 * radius, 0 - rotation, 90);
-                  _c1a8_._s2d_.FillPolygon(g, bk, new PointD[] { p[4], p[5], p[7], p[6] });
-                  _c1a8_._s2d_.FillPolygon(g, bk, new PointD[] { p[8], p[9], p[11], p[10] });
+                  GraphicsLayer._s2d_.FillPie(g, bk, x1 - radius, y1 - radius, 2 * radius, 2 * radius, 180 - rotation, 90);
+                  GraphicsLayer._s2d_.FillPie(g, bk, x2 - radius, y2 - radius, 2 * radius, 2 * radius, 90 - rotation, 90);
+                  GraphicsLayer._s2d_.FillPie(g, bk, x3 - radius, y3 - radius, 2 * radius, 2 * radius, 270 - rotation, 90);
+                  GraphicsLayer._s2d_.FillPie(g, bk, x4 - radius, y4 - radius, 2 * radius, 2 * radius, 0 - rotation, 90);
+                  GraphicsLayer._s2d_.FillPolygon(g, bk, new PointD[] { p[4], p[5], p[7], p[6] });
+                  GraphicsLayer._s2d_.FillPolygon(g, bk, new PointD[] { p[8], p[9], p[11], p[10] });
                 }
               }
               else
@@ -483,27 +483,27 @@ namespace FTLib
                 double radius = r.Height / 2;
                 if (FTCompare.IsEqual(rotation % 360, 0) || FTCompare.IsEqual(rotation, 180))
                 {
-                  _c1a8_._s2d_.FillPie(g, bk, r.X, r.Y, r.Height, r.Height, 90, 180);
-                  _c1a8_._s2d_.FillPie(g, bk, r.Right - 2 * radius, r.Y, r.Height, r.Height, 270, 180);
-                  _c1a8_._s2d_.FillRectangle(g, bk, r.X + radius, r.Y, r.Width - 2 * radius, r.Height);
+                  GraphicsLayer._s2d_.FillPie(g, bk, r.X, r.Y, r.Height, r.Height, 90, 180);
+                  GraphicsLayer._s2d_.FillPie(g, bk, r.Right - 2 * radius, r.Y, r.Height, r.Height, 270, 180);
+                  GraphicsLayer._s2d_.FillRectangle(g, bk, r.X + radius, r.Y, r.Width - 2 * radius, r.Height);
                 }
                 else
                 {
                   PointD[] p = GeometryMath.GetSlantedRectPoints(f, r, radius, rotation);
                   double x1 = p[0].X, y1 = p[0].Y, x2 = p[1].X, y2 = p[1].Y;
 
-                  _c1a8_._s2d_.FillPie(g, bk, x1 - radius, y1 - radius, 2 * radius, 2 * radius, 90 - rotation, 180);
-                  _c1a8_._s2d_.FillPie(g, bk, x2 - radius, y2 - radius, 2 * radius, 2 * radius, 270 - rotation, 180);
-                  _c1a8_._s2d_.FillPolygon(g, bk, new PointD[] { p[2], p[3], p[5], p[4] });
+                  GraphicsLayer._s2d_.FillPie(g, bk, x1 - radius, y1 - radius, 2 * radius, 2 * radius, 90 - rotation, 180);
+                  GraphicsLayer._s2d_.FillPie(g, bk, x2 - radius, y2 - radius, 2 * radius, 2 * radius, 270 - rotation, 180);
+                  GraphicsLayer._s2d_.FillPolygon(g, bk, new PointD[] { p[2], p[3], p[5], p[4] });
                 }
               }
               else
               if (FTCompare.IsZero(rotation) || FTCompare.AngleEqual(rotation, 180))
-                _c1a8_._s2d_.FillRectangle(g, bk, f);
+                GraphicsLayer._s2d_.FillRectangle(g, bk, f);
               else
               {
                 PointD[] p = FTObject.RotateRectangle(f, f.Center, rotation);
-                _c1a8_._s2d_.FillPolygon(g, bk, p);
+                GraphicsLayer._s2d_.FillPolygon(g, bk, p);
               }
             }
 
@@ -522,7 +522,7 @@ namespace FTLib
           if (Layers != null)
             for (int n = 0; n < Layers.Length; n++)
             {
-              _c1a8_ layer = Layers[n];
+              GraphicsLayer layer = Layers[n];
               if (layer == null || !layer.visible)
                 continue;
 
@@ -577,11 +577,11 @@ namespace FTLib
         {
           // The shared options object is changed for this call and reset afterwards; an exception
           // skips the reset, and concurrent callers would see each other's values.
-          _c1a8_._f36f1_._fea7_ = factor;
-          _c1a8_._f36f1_._f36f0_ = flag;
-          var result = Draw(g, zoom, offset, _c1a8_._f36f1_);
-          _c1a8_._f36f1_._fea7_ = 1;
-          _c1a8_._f36f1_._f36f0_ = true;
+          GraphicsLayer._f36f1_._fea7_ = factor;
+          GraphicsLayer._f36f1_._f36f0_ = flag;
+          var result = Draw(g, zoom, offset, GraphicsLayer._f36f1_);
+          GraphicsLayer._f36f1_._fea7_ = 1;
+          GraphicsLayer._f36f1_._f36f0_ = true;
           return result;
         }
         catch

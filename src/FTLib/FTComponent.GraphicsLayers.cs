@@ -28,7 +28,7 @@ namespace FTLib
             public bool visible = true;
 
             public int layer = 1;
-            public System.Collections.Generic.List<_c1a8_> animation_layers = null;
+            public System.Collections.Generic.List<GraphicsLayer> animation_layers = null;
 
 
 
@@ -84,7 +84,7 @@ namespace FTLib
             #endregion compiled flag variables
 
             #region Graphic primitives
-            public _c1a8_[] Layers = null;
+            public GraphicsLayer[] Layers = null;
 
             #endregion Graphic primitives
             public FTTextBox text_box = null;
@@ -101,7 +101,7 @@ namespace FTLib
 
             public ComponentGraphics()
             {
-                Layers = new _c1a8_[0];
+                Layers = new GraphicsLayer[0];
             }
 
             /// <summary>
@@ -109,19 +109,19 @@ namespace FTLib
             /// </summary>
             /// <param name="name"></param>
             /// <returns></returns>
-            public _c1a8_ AddLayer(string name)
+            public GraphicsLayer AddLayer(string name)
             {
                 // The new layer always goes last, so it has the highest index in `Layers`.
-                _c1a8_ ret = new _c1a8_();
+                GraphicsLayer ret = new GraphicsLayer();
                 ret.name = name;
                 if (Layers == null)
                 {
-                    Layers = new _c1a8_[1];
+                    Layers = new GraphicsLayer[1];
                     Layers[0] = ret;
                 }
                 else
                 {
-                    _c1a8_[] temp = new _c1a8_[Layers.Length +1];
+                    GraphicsLayer[] temp = new GraphicsLayer[Layers.Length +1];
                     Layers.CopyTo(temp, 0);
                     Layers = temp;
                     Layers[Layers.Length - 1] = ret;
@@ -453,11 +453,11 @@ namespace FTLib
                 {
                     const double tol = 0.0001;
                     PointD pt = con.GraphProps._f3997_;
-                    List<_c1a8_._s2d_> found = new List<_c1a8_._s2d_>();
-                    _c1a8_ layer = Layers[0];
-                    _c1a8_._s2d_.ShapeType poly = _c1a8_._s2d_.ShapeType.Polyline;
-                    _c1a8_._s2d_.ShapeType line = _c1a8_._s2d_.ShapeType.Line;
-                    _c1a8_._s2d_.ShapeType rect = _c1a8_._s2d_.ShapeType.Rectangle;
+                    List<GraphicsLayer._s2d_> found = new List<GraphicsLayer._s2d_>();
+                    GraphicsLayer layer = Layers[0];
+                    GraphicsLayer._s2d_.ShapeType poly = GraphicsLayer._s2d_.ShapeType.Polyline;
+                    GraphicsLayer._s2d_.ShapeType line = GraphicsLayer._s2d_.ShapeType.Line;
+                    GraphicsLayer._s2d_.ShapeType rect = GraphicsLayer._s2d_.ShapeType.Rectangle;
 
                     for (int i = 0; i < layer.get_prim_count; i++)
                     {
@@ -466,7 +466,7 @@ namespace FTLib
                         if (found.Count > 0)
                             break;
 
-                        _c1a8_._s2d_ prim = layer._f36f4_[i];
+                        GraphicsLayer._s2d_ prim = layer._f36f4_[i];
 
                         // single lines ending in a blind plug at the connector point
                         if (prim._f35f6_ == line)
@@ -505,7 +505,7 @@ namespace FTLib
                             // polyline, three lines and a rectangle of 18 x 9 or 16 x 32
                             if (PrimitivesMatch(layer, i, poly, line, line, line, rect))
                             {
-                                _c1a8_._s2d_ box = layer._f36f4_[i + 4];
+                                GraphicsLayer._s2d_ box = layer._f36f4_[i + 4];
                                 // The box must be 18 x 9 or 16 x 32 units within `tol`, and the
                                 // connector point must lie inside it grown by 2 on every side.
                                 bool sized = (Math.Abs(box.w - 18.0) < tol && Math.Abs(box.h - 9.0) < tol)
@@ -523,7 +523,7 @@ namespace FTLib
                             // polyline, three lines and an outline polyline of known size
                             if (PrimitivesMatch(layer, i, poly, line, line, line, poly))
                             {
-                                _c1a8_._s2d_ outline = layer._f36f4_[i + 4];
+                                GraphicsLayer._s2d_ outline = layer._f36f4_[i + 4];
                                 if (prim._f3600_.Length > 1 && outline._f3600_.Length > 4)
                                 {
                                     bool sized = false;
@@ -571,8 +571,8 @@ namespace FTLib
                             if (PrimitivesMatch(layer, i, line, line, line, poly, poly)
                                 && Math.Abs(layer._f36f4_[i + 1].y1 - layer._f36f4_[i + 1].y2) - 6.0 < tol)
                             {
-                                _c1a8_._s2d_ side = layer._f36f4_[i + 3];
-                                _c1a8_._s2d_ cap = layer._f36f4_[i + 4];
+                                GraphicsLayer._s2d_ side = layer._f36f4_[i + 3];
+                                GraphicsLayer._s2d_ cap = layer._f36f4_[i + 4];
                                 if (side._f3601_.Length > 1 && cap._f3600_.Length > 3
                                     && (Math.Abs(side._f3601_[1] - pt.Y) < tol || Math.Abs(cap._f3600_[3] - pt.X) < tol))
                                 {
@@ -589,7 +589,7 @@ namespace FTLib
                             if (PrimitivesMatch(layer, i, poly, line, line, line, poly)
                                 && Math.Abs(layer._f36f4_[i + 2].y1 - layer._f36f4_[i + 2].y2) - 6.0 < tol)
                             {
-                                _c1a8_._s2d_ cap = layer._f36f4_[i + 4];
+                                GraphicsLayer._s2d_ cap = layer._f36f4_[i + 4];
                                 if (prim._f3601_.Length > 1 && cap._f3600_.Length > 3
                                     && (Math.Abs(prim._f3601_[1] - pt.Y) < tol || Math.Abs(cap._f3600_[3] - pt.X) < tol))
                                 {
@@ -624,7 +624,7 @@ namespace FTLib
             /// The caller must make sure that `start + kinds.Length - 1` is a valid primitive
             /// index.
             /// </summary>
-            private static bool PrimitivesMatch(_c1a8_ layer, int start, params _c1a8_._s2d_.ShapeType[] kinds)
+            private static bool PrimitivesMatch(GraphicsLayer layer, int start, params GraphicsLayer._s2d_.ShapeType[] kinds)
             {
                 for (int k = 0; k < kinds.Length; k++)
                     if (layer._f36f4_[start + k]._f35f6_ != kinds[k])
@@ -632,7 +632,7 @@ namespace FTLib
                 return true;
             }
 
-            private static void AddPrimitives(List<_c1a8_._s2d_> found, _c1a8_ layer, int start, int count)
+            private static void AddPrimitives(List<GraphicsLayer._s2d_> found, GraphicsLayer layer, int start, int count)
             {
                 for (int k = 0; k < count; k++)
                     found.Add(layer._f36f4_[start + k]);
@@ -643,11 +643,11 @@ namespace FTLib
             /// </summary>
             /// <param name="target_layer_name">Name of the layer that receives all primitives and connectors</param>
             /// <returns>The merged layer, or null on failure</returns>
-            public _c1a8_ MergeLayers(string target_layer_name)
+            public GraphicsLayer MergeLayers(string target_layer_name)
             {
                 try
                 {
-                    _c1a8_ target = null;
+                    GraphicsLayer target = null;
                     // An unknown or null name falls back to the first layer, so an empty `Layers`
                     // array throws here and null is returned.
                     if (target_layer_name != null)
@@ -655,11 +655,11 @@ namespace FTLib
                     if (target == null)
                         target = Layers[0];
 
-                    List<_c1a8_._s2d_> prims = new List<_c1a8_._s2d_>();
+                    List<GraphicsLayer._s2d_> prims = new List<GraphicsLayer._s2d_>();
                     List<FTConnector> connectors = new List<FTConnector>();
                     // Each layer, the target included, is shifted by its reference offset to the
                     // target. The target itself gets a zero shift.
-                    foreach (_c1a8_ item in Layers)
+                    foreach (GraphicsLayer item in Layers)
                     {
                         // This must run before the primitives are copied below, so that the merged
                         // set is in the target's coordinates.
@@ -677,7 +677,7 @@ namespace FTLib
                     }
                     // Every other layer is dropped, leaving the target as the only layer, and it
                     // then receives all primitives and connectors in layer order.
-                    Layers = new _c1a8_[] { target };
+                    Layers = new GraphicsLayer[] { target };
                     target._f36f7_(prims.ToArray());
                     target._f36d1_ = connectors.ToArray();
                     return target;
@@ -700,7 +700,7 @@ namespace FTLib
 
                 if (Layers != null)
                 {
-                    foreach (_c1a8_ item in Layers)
+                    foreach (GraphicsLayer item in Layers)
                         item._f3700_(scale, scale_line_segments);
                 }
                 if (text_box != null)
@@ -741,11 +741,11 @@ namespace FTLib
             /// <summary>
             /// Find a layer by name, ignoring case
             /// </summary>
-            public _c1a8_ FindLayer(string name)
+            public GraphicsLayer FindLayer(string name)
             {
                 if (Layers != null)
                 {
-                    foreach (_c1a8_ item in Layers)
+                    foreach (GraphicsLayer item in Layers)
                     {
                         // The name lookup returns the first match and ignores case, so duplicate
                         // names that differ only in case can never be reached beyond the first. A
@@ -760,13 +760,13 @@ namespace FTLib
             /// <summary>
             /// Find the layer that holds the connector with the given id
             /// </summary>
-            public _c1a8_ FindLayer(long conID)
+            public GraphicsLayer FindLayer(long conID)
             {
                 // This returns the first layer whose connectors include `conID`. When several
                 // layers hold the same id, the earlier one wins.
                 if (Layers != null)
                 {
-                    foreach (_c1a8_ item in Layers)
+                    foreach (GraphicsLayer item in Layers)
                     {
                         if (item._f36d1_ != null)
                         {
@@ -785,7 +785,7 @@ namespace FTLib
             /// Remove the given layer
             /// </summary>
             /// <returns>True if the layer was found and removed</returns>
-            public bool RemoveLayer(_c1a8_ del_layer)
+            public bool RemoveLayer(GraphicsLayer del_layer)
             {
                 if (del_layer == null)
                     return false;
@@ -805,7 +805,7 @@ namespace FTLib
                     }
                     if (index >= 0)
                     {
-                        _c1a8_[] temp = new _c1a8_[Layers.Length - 1];
+                        GraphicsLayer[] temp = new GraphicsLayer[Layers.Length - 1];
                         int j = 0;
                         for (int k = 0; k < Layers.Length; k++)
                         {

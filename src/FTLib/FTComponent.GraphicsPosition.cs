@@ -112,7 +112,7 @@ namespace FTLib
                 _f353f_ = scale_y;
                 _f3454_ = state;
                 _f3543_ = rotation;
-                foreach (ComponentGraphics._c1a8_ layer in Layers)
+                foreach (ComponentGraphics.GraphicsLayer layer in Layers)
                 {
                     layer._f36d3_ = layer.reference_x;
                     layer.reference_y_before_move = layer.reference_y;
@@ -138,7 +138,7 @@ namespace FTLib
                 scale_y = _f353f_;
                 rotation = _f3543_;
                 state = _f3454_;
-                foreach (ComponentGraphics._c1a8_ layer in Layers)
+                foreach (ComponentGraphics.GraphicsLayer layer in Layers)
                 {
                     layer.reference_x = layer._f36d3_;
                     layer.reference_y = layer.reference_y_before_move;
@@ -193,7 +193,7 @@ namespace FTLib
                         // Layers are refreshed only on a change into this one mode.
                         if (connector_mode == _f354b_._e167_)
                             if (Layers != null && Layers.Length > 0)
-                                foreach (_c1a8_ layer in Layers)
+                                foreach (GraphicsLayer layer in Layers)
                                    layer._f359f_();
                     }
                 }
@@ -259,7 +259,7 @@ namespace FTLib
                 if (ObjType == ObjectType.Text)
                     return (_f3574_ = list.ToArray());
                 if (GraphProps != null && GraphProps.Layers != null)
-                    foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+                    foreach (ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
                         if (layer._f36d1_ != null)
                             foreach (FTConnector con in layer._f36d1_)
                                 list.Add(con);
@@ -285,7 +285,7 @@ namespace FTLib
                 if (ObjType == ObjectType.Text)
                     return (_f3958_ = list.ToArray());
                 if (GraphProps != null && GraphProps.Layers != null)
-                    foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+                    foreach (ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
                         if (layer._f36d1_ != null)
                             foreach (FTConnector con in layer._f36d1_)
                                 if (con._f39a5_ != null)
@@ -310,7 +310,7 @@ namespace FTLib
                     return list;
                 if (GraphProps != null && GraphProps.Layers != null)
                 {
-                    foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+                    foreach (ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
                     {
                         if (layer._f36d1_ != null)
                             foreach (FTConnector con in layer._f36d1_)
@@ -489,7 +489,7 @@ namespace FTLib
                         connector.connection.component.CollectConnectedComponents(visited_comps);
                     if (connector.line != null)
                     {
-                        FTCircuit._c15b_<FTComponent> lineComps = connector.line._f3450_();
+                        FTCircuit.ComponentList<FTComponent> lineComps = connector.line._f3450_();
                         if (lineComps != null) // go to additional line connections for visiting.
                         {
                             foreach (FTComponent comp in lineComps)
@@ -498,7 +498,7 @@ namespace FTLib
                     }
                     if (connector.connection != null && connector.connection.line != null)
                     {
-                        FTCircuit._c15b_<FTComponent> lineComps = connector.connection.line._f3450_();
+                        FTCircuit.ComponentList<FTComponent> lineComps = connector.connection.line._f3450_();
                         if (lineComps != null) // go to additional line connections for visiting.
                         {
                             foreach (FTComponent comp in lineComps)
@@ -506,7 +506,7 @@ namespace FTLib
                         }
                     }
                 }
-                FTCircuit._c15b_<FTComponent> dependents = _f395f_();
+                FTCircuit.ComponentList<FTComponent> dependents = _f395f_();
                 if (dependents != null) // other dependent components 
                     foreach (FTComponent d in dependents)
                         d.CollectConnectedComponents(visited_comps);
@@ -548,7 +548,7 @@ namespace FTLib
             if (parts.Length == 2)
             {
                 string layerName = parts[0], conName = parts[1];
-                foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+                foreach (ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
                     if (layer._f36d1_ != null && layer.name == layerName)
                         foreach (FTConnector con in layer._f36d1_)
                             if (con.name == conName)

@@ -256,7 +256,7 @@ namespace FTLib
                 if (con != null)
                 {
                     List<FTDomainTools.FTTextPositionManager.FTConnector> list = new List<FTDomainTools.FTTextPositionManager.FTConnector>();
-                    foreach (FTComponent.ComponentGraphics._c1a8_ componentGraphicsLayer in GraphProps.Layers)
+                    foreach (FTComponent.ComponentGraphics.GraphicsLayer componentGraphicsLayer in GraphProps.Layers)
                     {
                         if (componentGraphicsLayer._f36d1_ != null)
                         {

@@ -10,7 +10,7 @@ using System.Windows.Forms;
 namespace FTLib {
     public partial class FTComponent : FTObject, System.Collections.IEnumerable {
         public partial class ComponentGraphics {
-            public partial class _c1a8_ {
+            public partial class GraphicsLayer {
                 /// <summary>
                 /// Moves every part by (dx, dy) and shifts each connector by the same amount.
                 /// Returns true only if there was at least one part to move.

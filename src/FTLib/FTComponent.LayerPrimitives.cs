@@ -14,7 +14,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 
 		public partial class ComponentGraphics
 		{
-			public partial class _c1a8_
+			public partial class GraphicsLayer
 			{
 				public void _f36db_(HatchingSettings new_hatching_settings, double sx, double sy, double r, double _f52c7_, bool fill_pie,
 					bool scale_hatching, bool rotate_hatching)
@@ -180,12 +180,12 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 					_f36d6_ = false;
 
 				}
-				public _c1a8_ Clone(bool copy_primitives, bool _f52ee_)
+				public GraphicsLayer Clone(bool copy_primitives, bool _f52ee_)
 				{
 					// Without copy_primitives the clone shares the primitive array, the hatching
 					// and the _fe7c_ cache with this layer, while connectors are always cloned and
 					// re-parented to the clone.
-					_c1a8_ clone = (_c1a8_)this.MemberwiseClone();
+					GraphicsLayer clone = (GraphicsLayer)this.MemberwiseClone();
 
 					// textIDs maps the _f3fc_ of each text primitive to its index in the clone, so
 					// cloned connectors with a matching ID can repoint that text to their new ID.
@@ -300,7 +300,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 						// Only edits the points of the first primitive, and only when it is of
 						// kind _e191_; the new point goes right after index, so index 0 inserts
 						// between points 0 and 1.
-						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline)
+						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline)
 						{
 							double[] x = this._f36cf_[0]._f3600_;
 							double[] y = this._f36cf_[0]._f3601_;
@@ -332,7 +332,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				{
 					try
 					{
-						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline)
+						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline)
 						{
 							double[] x = this._f36cf_[0]._f3600_;
 							double[] y = this._f36cf_[0]._f3601_;
@@ -539,7 +539,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 								// Markers are skipped entirely unless _f36e6_ is set; a skipped
 								// marker still leaves prim_vis false and so clears
 								// is_totally_visble.
-								if (!(!options._f36e6_ && this._f36cf_[i]._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Marker))
+								if (!(!options._f36e6_ && this._f36cf_[i]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Marker))
 								{
 									// The save, override and restore path is only taken when at
 									// least one override is active: a colour, a non-negative

@@ -51,9 +51,9 @@ namespace FTLib
         public bool is_collidable = true;        // takes part in the superimposed-objects check
         public bool is_part = false;             // part of a top component (_f38b0_)
         public PlugInfo plug = null;
-        public FTCircuit._c15b_<FTComponent> connector_list = null;
-        public FTCircuit._c15b_<FTComponent> cable_list = null;
-        public FTCircuit._c15b_<FTComponent> connected_to = null;
+        public FTCircuit.ComponentList<FTComponent> connector_list = null;
+        public FTCircuit.ComponentList<FTComponent> cable_list = null;
+        public FTCircuit.ComponentList<FTComponent> connected_to = null;
         public FTComponent end_component = null;
         public LinkInfo link_info = new LinkInfo();
         public long iid = 0;                     // referenced object ID (0 = none; Clone remaps it)

@@ -16,7 +16,7 @@ namespace FTLib
 	{
 		public partial class ComponentGraphics
 		{
-			public RectangleD GetRealExtent(_c1a8_.DrawOptions options)
+			public RectangleD GetRealExtent(GraphicsLayer.DrawOptions options)
 			{
 				RectangleD rect = default(RectangleD);
 				// The sentinels start inverted (left/bottom high, right/top low) so the first
@@ -192,13 +192,13 @@ namespace FTLib
 			{
 				// All seven flags are on here; margins are still off unless IncludeMargins is set,
 				// as in GetRealExtentWithMargins.
-				var options = new _c1a8_.DrawOptions(true, true, true, true, true, true, true);
+				var options = new GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
 				return GetRealExtent(options);
 			}
 
 			public RectangleD GetRealExtentWithMargins()
 			{
-				var options = new _c1a8_.DrawOptions(true, true, true, true, true, true, true);
+				var options = new GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
 				options.IncludeMargins = true;
 				return GetRealExtent(options);
 			}
@@ -296,7 +296,7 @@ namespace FTLib
 				/// cache, matchCache always returns false.
 				/// </summary>
 				/// <summary>
-				/// Drawing cache of the box, as for the layers (_c1a8_); made only when SharedResources.OptionFlag7 is set.
+				/// Drawing cache of the box, as for the layers (GraphicsLayer); made only when SharedResources.OptionFlag7 is set.
 				/// </summary>
 				private DisplayList _fe7c_ = SharedResources.OptionFlag7 ? new DisplayList() : null;
 				private TextCache text_cache = SharedResources.OptionFlag7 ? new TextCache() : null;

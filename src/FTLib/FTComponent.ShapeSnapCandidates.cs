@@ -6,7 +6,7 @@ using System.Diagnostics.CodeAnalysis;
 namespace FTLib {
 	public partial class FTComponent : FTObject, IEnumerable {
 		public partial class ComponentGraphics {
-			public partial class _c1a8_ {
+			public partial class GraphicsLayer {
 				public partial struct _s2d_ {
 					/// <summary>
 					/// Collects midpoint, box edge midpoint and circle or ellipse centre and

@@ -8,7 +8,7 @@ namespace FTLib
 {
     public partial class FTComponent : FTObject, IEnumerable {
         public partial class ComponentGraphics {
-            public partial class _c1a8_ {
+            public partial class GraphicsLayer {
                 public partial struct _s2d_ {
                     /// <summary>
                     /// Newton iteration on a4*x^4 + a3*x^3 + a2*x^2 + a1*x + a0, starting from x.
@@ -46,7 +46,7 @@ namespace FTLib
                     /// the nearest. Returns true only when the candidate beats mindist, which also
                     /// updates best, so callers OR the results together.
                     /// </summary>
-                    private bool TestCandidate(PointD candidate, PointD point, PointD pref, double rotation, double offsetX, double offsetY, double scaleX, double scaleY, bool check_outside, List<PointD> candidates, double tolerance, ComponentGraphics._c1a8_.DrawOptions options, ref double mindist, ref PointD best) {
+                    private bool TestCandidate(PointD candidate, PointD point, PointD pref, double rotation, double offsetX, double offsetY, double scaleX, double scaleY, bool check_outside, List<PointD> candidates, double tolerance, ComponentGraphics.GraphicsLayer.DrawOptions options, ref double mindist, ref PointD best) {
                         PointD hit;
                         bool hitFlag;
                         int hitSegment;
@@ -83,7 +83,7 @@ namespace FTLib
                     /// selects the vertices index-1 and index, so it must be at least 1. When no
                     /// point qualifies, hit_point is default and the result is false.
                     /// </summary>
-                    public bool FindSnapPoint(PointD point, PointD target, PointD pref, double rotation, double offsetX, double offsetY, double scaleX, double scaleY, bool check_outside, out PointD hit_point, List<PointD> candidates, int index, double tolerance, ComponentGraphics._c1a8_.DrawOptions options) {
+                    public bool FindSnapPoint(PointD point, PointD target, PointD pref, double rotation, double offsetX, double offsetY, double scaleX, double scaleY, bool check_outside, out PointD hit_point, List<PointD> candidates, int index, double tolerance, ComponentGraphics.GraphicsLayer.DrawOptions options) {
                         double i, j, refX, refY;
                         double a, b, c, d, e;
                         i = point.X;
@@ -98,8 +98,8 @@ namespace FTLib
                         d = options._f36e5_ ? offsetX : 0.0;
                         e = options._f36e5_ ? offsetY : 0.0;
                         switch (type) {
-                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Line:
-                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline: {
+                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line:
+                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline: {
                                 // Undo the caller's rotation about pref plus offset, so the cursor
                                 // is in the same frame as the unrotated shape.
                                 if ((int)(a * PrecisionFactor) != 0) {
@@ -108,7 +108,7 @@ namespace FTLib
                                     i = rotX;
                                     j = rotY;
                                 }
-                                if (type == ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline) {
+                                if (type == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline) {
                                     // Polyline segments load their endpoints into the shared
                                     // x1..y2 fields. They are zeroed again once the scaled copies
                                     // below exist, so this branch must read them before the reset.
@@ -124,7 +124,7 @@ namespace FTLib
                                 PointD p = new PointD(target.X, target.Y);
                                 double x = p.X;
                                 double y = p.Y;
-                                if (type == ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline) {
+                                if (type == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline) {
                                     double zero = 0.0;
                                     y2 = zero;
                                     x2 = zero;
@@ -158,9 +158,9 @@ namespace FTLib
                                 }
                                 break;
                             }
-                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle:
-                            case ComponentGraphics._c1a8_._s2d_.ShapeType.FilledRectangle:
-                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Text: {
+                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle:
+                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.FilledRectangle:
+                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text: {
                                 PointD tp = new PointD(target.X, target.Y);
                                 double tx = tp.X;
                                 double ty = tp.Y;
@@ -242,8 +242,8 @@ namespace FTLib
                                 }
                                 break;
                             }
-                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Circle:
-                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Arc: {
+                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Circle:
+                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Arc: {
                                 if ((int)(a * PrecisionFactor) != 0) {
                                     double rotX = FTObject.RotateCoordinate(1, -a, i - refX - d, j - refY - e) + refX + d;
                                     double rotY = FTObject.RotateCoordinate(0, -a, i - refX - d, j - refY - e) + refY + e;
@@ -312,8 +312,8 @@ namespace FTLib
                                 }
                                 break;
                             }
-                            case ComponentGraphics._c1a8_._s2d_.ShapeType.Ellipse:
-                            case ComponentGraphics._c1a8_._s2d_.ShapeType.EllipticArc: {
+                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Ellipse:
+                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.EllipticArc: {
                                 if ((int)(a * PrecisionFactor) != 0) {
                                     double x = FTObject.RotateCoordinate(1, -a, i - refX - d, j - refY - e) + refX + d;
                                     double y2 = FTObject.RotateCoordinate(0, -a, i - refX - d, j - refY - e) + refY + e;

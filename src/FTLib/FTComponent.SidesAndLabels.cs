@@ -107,7 +107,7 @@ namespace FTLib
         /// refs receive the label connectors of the electro-pneumatic and mechanical layers when
         /// those are present, and are left unchanged otherwise.
         /// </summary>
-        private void ComposeSide(double dir, double width, double height, FTComponent pilot, FTComponent ext_3, FTComponent extv_1, FTComponent extv_2, FTComponent extsup, FTComponent pl_air_ex, FTComponent pl_air_ex2, FTComponent dom, FTComponent act_man, FTComponent act_elpneu, FTComponent act_mech, int act_elpneu_y_pos, int spring_y_pos, int act_mech_y_pos, int act_man_y_pos, int act_elpneu_x_pos, int act_mech_x_pos, int act_man_x_pos, double act_mech_xy_scal, double act_man_xy_scal, FTComponent spring, List<ComponentGraphics._c1a8_> layers, ref double x, ref FTConnector mech, ref FTConnector el, ref FTConnector pneu, ref FTConnector hyd)
+        private void ComposeSide(double dir, double width, double height, FTComponent pilot, FTComponent ext_3, FTComponent extv_1, FTComponent extv_2, FTComponent extsup, FTComponent pl_air_ex, FTComponent pl_air_ex2, FTComponent dom, FTComponent act_man, FTComponent act_elpneu, FTComponent act_mech, int act_elpneu_y_pos, int spring_y_pos, int act_mech_y_pos, int act_man_y_pos, int act_elpneu_x_pos, int act_mech_x_pos, int act_man_x_pos, double act_mech_xy_scal, double act_man_xy_scal, FTComponent spring, List<ComponentGraphics.GraphicsLayer> layers, ref double x, ref FTConnector mech, ref FTConnector el, ref FTConnector pneu, ref FTConnector hyd)
         {
             // On the positive side the detent is drawn before the actuators; on the negative side
             // it is drawn after them, near the end of the method.
@@ -128,7 +128,7 @@ namespace FTLib
 
             if (act_elpneu != null)
             {
-                ComponentGraphics._c1a8_ elpneu_layer = AppendAligned(layers, act_elpneu, x);
+                ComponentGraphics.GraphicsLayer elpneu_layer = AppendAligned(layers, act_elpneu, x);
                 el = elpneu_layer.FindConnector(Domain.ElectricLabel);
                 pneu = elpneu_layer.FindConnector(Domain.Pneumatic);
                 hyd = elpneu_layer.FindConnector(Domain.Hydraulic);
@@ -139,7 +139,7 @@ namespace FTLib
 
             if (act_mech != null)
             {
-                ComponentGraphics._c1a8_ mech_layer = AppendAligned(layers, act_mech, x);
+                ComponentGraphics.GraphicsLayer mech_layer = AppendAligned(layers, act_mech, x);
                 mech = mech_layer.FindConnector(Domain.MechanicalLabel);
                 mech_layer.reference_y -= (height / 2.0) * act_mech_y_pos;
                 mech_layer.reference_x += dir * ((width * 3.0 / 4.0) * act_mech_x_pos);
@@ -147,7 +147,7 @@ namespace FTLib
             }
             if (act_man != null)
             {
-                ComponentGraphics._c1a8_ man_layer = AppendAligned(layers, act_man, x);
+                ComponentGraphics.GraphicsLayer man_layer = AppendAligned(layers, act_man, x);
                 man_layer.reference_y -= (height / 2.0) * act_man_y_pos;
                 man_layer.reference_x += dir * ((width * 3.0 / 4.0) * act_man_x_pos);
                 _f380b_(act_man_xy_scal, man_layer);
@@ -155,7 +155,7 @@ namespace FTLib
 
             if (spring != null)
             {
-                ComponentGraphics._c1a8_ spring_layer = AppendAligned(layers, spring, x);
+                ComponentGraphics.GraphicsLayer spring_layer = AppendAligned(layers, spring, x);
                 spring_layer.reference_y -= (height / 2.0) * spring_y_pos;
                 // Spring levels above 1 need a vertical extension line: extv_2 for level 3 or
                 // more, extv_1 for level 2. Nothing is added at level 1 or less.
@@ -174,7 +174,7 @@ namespace FTLib
 
             if (extsup != null)
             {
-                ComponentGraphics._c1a8_ supply_layer;
+                ComponentGraphics.GraphicsLayer supply_layer;
                 FTConnector supply_con;
 
                 // Only the supply layer is added here; the connector looked up from it is not used
@@ -211,7 +211,7 @@ namespace FTLib
         /// length while the symbol shrinks. Example: at scale 0.75 a stem ending at y2 = 3 becomes
         /// 4, and 4 × 0.75 = 3 after scaling.
         /// </summary>
-        private static void _f380b_(double act_xy_scal, FTComponent.ComponentGraphics._c1a8_ layer)
+        private static void _f380b_(double act_xy_scal, FTComponent.ComponentGraphics.GraphicsLayer layer)
         {
             layer._f247_ = act_xy_scal;
             layer._f248_ = act_xy_scal;
@@ -222,12 +222,12 @@ namespace FTLib
 
                 // Primitives are cloned into a new array and written back as a whole, so the
                 // collection is not changed while it is being enumerated.
-                ComponentGraphics._c1a8_._s2d_[] prims = new ComponentGraphics._c1a8_._s2d_[layer.get_prim_count];
+                ComponentGraphics.GraphicsLayer._s2d_[] prims = new ComponentGraphics.GraphicsLayer._s2d_[layer.get_prim_count];
                 int index = 0;
-                foreach (ComponentGraphics._c1a8_._s2d_ current in layer._f36f4_)
+                foreach (ComponentGraphics.GraphicsLayer._s2d_ current in layer._f36f4_)
                 {
                     prims[index] = current.Clone();
-                    if (current._f35f6_ == ComponentGraphics._c1a8_._s2d_.ShapeType.Line && FTCompare.IsEqual(prims[index].x1, prims[index].x2) && FTCompare.IsZero(prims[index].x1) && FTCompare.IsZero(prims[index].y1))
+                    if (current._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line && FTCompare.IsEqual(prims[index].x1, prims[index].x2) && FTCompare.IsZero(prims[index].x1) && FTCompare.IsZero(prims[index].y1))
                     {
                         prims[index].y2 /= act_xy_scal;
                     }
@@ -568,7 +568,7 @@ namespace FTLib
         public FTComponent[] _f380e_(bool display, double scale, FTKB kb, HashSet<long> old_con_ids)
         {
             // Creates connector labels with display set to the argument's value.
-            FTCircuit._c15b_<FTComponent> list = new FTCircuit._c15b_<FTComponent>();     // List of labels
+            FTCircuit.ComponentList<FTComponent> list = new FTCircuit.ComponentList<FTComponent>();     // List of labels
             foreach (FTConnector connector in this.GetAllConnectors())
             {
                 if (connector.GraphProps.visible)

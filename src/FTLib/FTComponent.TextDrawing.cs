@@ -391,7 +391,7 @@ namespace FTLib
         /// </summary>
         public RectangleD _f372e_()
         {
-            ComponentGraphics._c1a8_.DrawOptions options = new ComponentGraphics._c1a8_.DrawOptions(
+            ComponentGraphics.GraphicsLayer.DrawOptions options = new ComponentGraphics.GraphicsLayer.DrawOptions(
                 true, true, true, true, true, true, true);
             options._f36e0_ = true;
             RectangleD extent = GraphProps.GetRealExtent(options);
@@ -889,7 +889,7 @@ namespace FTLib
                     {
                         if(styled)
                         {
-                            ComponentGraphics._c1a8_._s2d_.DrawGrafcetString(g, text, font, brush, (int)Math.Round(anchor.X), (int)Math.Round(anchor.Y), format);
+                            ComponentGraphics.GraphicsLayer._s2d_.DrawGrafcetString(g, text, font, brush, (int)Math.Round(anchor.X), (int)Math.Round(anchor.Y), format);
                         }
                         else
                         {

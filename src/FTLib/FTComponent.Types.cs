@@ -282,7 +282,7 @@ namespace FTLib
 			// as empty rather than throwing.
 			if (GraphProps.Layers != null)
 			{
-				foreach (ComponentGraphics._c1a8_ dl in GraphProps.Layers)
+				foreach (ComponentGraphics.GraphicsLayer dl in GraphProps.Layers)
 				{
 					if (dl._f36d1_ != null)
 					{

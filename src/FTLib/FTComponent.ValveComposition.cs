@@ -16,7 +16,7 @@ namespace FTLib
     {
         /// <summary>Rebuild the graphic layers of this component from the reference valve bodies.</summary>
         /// <param name="pins">Quantity of connectors.</param>
-        public void ComposeGraphics(FTCircuit._c15b_<FTComponent> circ_comps, int pins, bool remove_lost_connector_obects,
+        public void ComposeGraphics(FTCircuit.ComponentList<FTComponent> circ_comps, int pins, bool remove_lost_connector_obects,
             bool contact1, bool contact2,
             bool contact3, bool contact4,
             bool supplyL, bool supplyR, bool dome, bool domeL, bool domeR, bool leftSide, bool rightSide,
@@ -70,9 +70,9 @@ namespace FTLib
                     // ref_extent stays an empty rectangle when the reference set has no "CON" +
                     // pins layer. The division below then uses a height of zero and yields
                     // infinity or NaN, which is then passed to ResetTransform.
-                    foreach (FTComponent.ComponentGraphics._c1a8_ layer in ref_comp_bodies.GraphProps.Layers) if (layer.name.Equals("CON" + pins)) { ref_extent = layer.GetRealExtent(); break; }
+                    foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in ref_comp_bodies.GraphProps.Layers) if (layer.name.Equals("CON" + pins)) { ref_extent = layer.GetRealExtent(); break; }
 
-                    foreach (FTComponent.ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+                    foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
                         if (layer.name.Equals("CON" + pins))
                         {
                             var extent = layer.GetRealExtent();
@@ -123,11 +123,11 @@ namespace FTLib
                     // Wraps every reference layer in a one-layer throwaway component at reference
                     // point 0,0, with its extent taken from the layer itself. The name tests that
                     // follow choose which of these wrappers fill the slots.
-                    foreach (FTComponent.ComponentGraphics._c1a8_ layer in ref_comp_bodies.GraphProps.Layers)
+                    foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in ref_comp_bodies.GraphProps.Layers)
                     {
                         FTComponent fd = new FTComponent(FTObject.ObjectType.Component);
-                        fd.GraphProps.Layers = new ComponentGraphics._c1a8_[1];
-                        ComponentGraphics._c1a8_ layer1 = layer.Clone(true, true);
+                        fd.GraphProps.Layers = new ComponentGraphics.GraphicsLayer[1];
+                        ComponentGraphics.GraphicsLayer layer1 = layer.Clone(true, true);
                         fd.GraphProps.Layers[0] = layer1;
                         layer1.reference_x = layer1.reference_y = 0;
                         var extent = layer1.GetRealExtent();
@@ -228,7 +228,7 @@ namespace FTLib
                     _f3406_._f3875_("aFL", dome && domeR ? 5 : 10);
                     _f3406_._f3875_("aFR", dome && domeL ? 5 : 10);
 
-                    List<FTComponent.ComponentGraphics._c1a8_> layers = new List<ComponentGraphics._c1a8_>();
+                    List<FTComponent.ComponentGraphics.GraphicsLayer> layers = new List<ComponentGraphics.GraphicsLayer>();
                     double x_aligned = 0;
                     FTConnector mILx = null, pILx = null, eILx = null, hILx = null;
                     FTConnector mIRx = null, pIRx = null, eIRx = null, hIRx = null;
@@ -426,11 +426,11 @@ namespace FTLib
                         // connector's origin keyed by ID. This lets new layers with the same name
                         // inherit the existing connector objects, which keeps pipe and label links
                         // attached.
-                        Dictionary<string, ComponentGraphics._c1a8_> gDelta = new Dictionary<string, ComponentGraphics._c1a8_>();
+                        Dictionary<string, ComponentGraphics.GraphicsLayer> gDelta = new Dictionary<string, ComponentGraphics.GraphicsLayer>();
                         Dictionary<long, PointD> gPosConsDelta = new Dictionary<long, PointD>();
                         PointD real_ox = new PointD();
 
-                        foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+                        foreach (ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
                         {
                             if (layer._f36d1_ != null && layer._f36d1_.Length > 0)
                             {
@@ -447,13 +447,13 @@ namespace FTLib
                         }
 
                         int indx = 0;
-                        GraphProps.Layers = new ComponentGraphics._c1a8_[layers.Count];
-                        foreach (ComponentGraphics._c1a8_ l in layers)
+                        GraphProps.Layers = new ComponentGraphics.GraphicsLayer[layers.Count];
+                        foreach (ComponentGraphics.GraphicsLayer l in layers)
                         {
                             GraphProps.Layers[indx++] = l;
                             if (gDelta.ContainsKey(l.name))
                             {
-                                ComponentGraphics._c1a8_ old_layer = gDelta[l.name];
+                                ComponentGraphics.GraphicsLayer old_layer = gDelta[l.name];
                                 l._f36d3_ = old_layer._f36d3_;
                                 l.reference_y_before_move = old_layer.reference_y_before_move;
                                 try
@@ -494,7 +494,7 @@ namespace FTLib
                         // from the circuit.
                         if (remove_lost_connector_obects && gDelta.Count > 0)
                         {
-                            foreach (ComponentGraphics._c1a8_ l in gDelta.Values)
+                            foreach (ComponentGraphics.GraphicsLayer l in gDelta.Values)
                                 foreach (FTConnector c in l._f36d1_)
                                 {
                                     //connector missing!
@@ -621,7 +621,7 @@ namespace FTLib
                         // origin even when every layer lies to one side of it.
                         double left = 0, right = 0, top = 0, bottom = 0;
                         double con_offset = 0;
-                        foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+                        foreach (ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
                         {
                             RectangleD r = layer.GetRealExtent();
 
@@ -635,7 +635,7 @@ namespace FTLib
                         // X/Y shift to realign component origin with connector offset.
                         double shiftX = (left + right) / 2, shiftY = (top + bottom) / 2;
 
-                        foreach (ComponentGraphics._c1a8_ layer in GraphProps.Layers)
+                        foreach (ComponentGraphics.GraphicsLayer layer in GraphProps.Layers)
                         {
                             layer.reference_x -= shiftX;
                             layer.reference_y -= shiftY;

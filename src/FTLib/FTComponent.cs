@@ -57,10 +57,10 @@ namespace FTLib
     /// </summary>
     public long _f3388_ = -1; // Actual or Proposed index of component being pointed to (MasterDevice for an instance), valid if _f9c3_ > 0
     public List<JumpLink> event_handlers = null;
-    public FTCircuit._c15b_<FTComponent> _f388a_ = null; // Used by stream
+    public FTCircuit.ComponentList<FTComponent> _f388a_ = null; // Used by stream
     public FTComponent GroupParent = null; // Parent object if this is a subcomponent (Connects items of a group with common electric connections)
     public FTComponent _f388b_ = null; // Literally the opposite
-    public FTCircuit._c15b_<FTComponent> _f388c_ = null; // If this component belongs to a group
+    public FTCircuit.ComponentList<FTComponent> _f388c_ = null; // If this component belongs to a group
     /// <summary>
     /// Holds the ID of the group owner. _f34db_ sets it, and a value of 1 or more excludes this
     /// component from _f34d3_.
@@ -206,7 +206,7 @@ namespace FTLib
     public void _f34db_(FTComponent obj)
     {
       if(_f388c_ == null)
-        _f388c_ = new FTCircuit._c15b_<FTComponent> { obj };
+        _f388c_ = new FTCircuit.ComponentList<FTComponent> { obj };
       else if(!_f388c_.Contains(obj))
         _f388c_.Add(obj);
       obj._f388d_ = ID;

@@ -22,7 +22,7 @@ public partial class FTComponent : FTObject, IEnumerable
 
         public partial class ComponentGraphics
         {
-            public partial class _c1a8_
+            public partial class GraphicsLayer
             {
                 public partial struct _s2d_
                 {
@@ -654,7 +654,7 @@ public partial class FTComponent : FTObject, IEnumerable
                     /// Convenience overload. It passes a zero offset, unit factors and zero extra
                     /// rotation to the full Draw.
                     /// </summary>
-                    public bool Draw(System.Drawing.Graphics g, PointD ori_point, PointD ref_point, double scale_x, double scale_y, double rotation, double zoom, System.Drawing.PointF origin, FTComponent.ComponentGraphics._c1a8_.DrawOptions options)
+                    public bool Draw(System.Drawing.Graphics g, PointD ori_point, PointD ref_point, double scale_x, double scale_y, double rotation, double zoom, System.Drawing.PointF origin, FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions options)
                     {
                         bool rtnbool = Draw(g, ori_point, ref_point, new PointD(0, 0), 1.0, scale_x, 1.0, scale_y, 0.0, rotation, zoom, origin, options);
                         return rtnbool;

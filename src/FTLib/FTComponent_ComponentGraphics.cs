@@ -12,7 +12,7 @@ namespace FTLib
 	{
 		public partial class ComponentGraphics
 		{
-			public partial class _c1a8_
+			public partial class GraphicsLayer
 			{
 				public partial struct _s2d_
 				{

@@ -156,7 +156,7 @@ namespace FTLib {
 		public FTComponent _f39a7_ = null;
 		public _f39a8_ _f39a9_ = _f39a8_.None;
 		public bool _f39aa_ = false;
-		public FTComponent.ComponentGraphics._c1a8_ layer = null;
+		public FTComponent.ComponentGraphics.GraphicsLayer layer = null;
 		private string designationValue = null;
 		public string designation		{get{return(designationValue);} set{designationValue = value;}}
 		private string alternateDesignation = null;
@@ -335,10 +335,10 @@ namespace FTLib {
 			// returned unchanged.
 			return(con_pos);
 		} // public FTConnector.Pos _f399d_(FTConnector.Pos con_pos)
-		private bool FindLineEnd(FTComponent.ComponentGraphics._c1a8_._s2d_ p, out double x, out double y, out double bx, out double by, out bool vertical, double bus) {
+		private bool FindLineEnd(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p, out double x, out double y, out double bx, out double by, out bool vertical, double bus) {
 			x = y = bx = by = 0; vertical = false;
 			try {
-				if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line) {
+				if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) {
 					PointD pos = GraphProps._f3997_;
 					// Only short lines, under 15×bus on both axes, are treated as connector stubs.
 					// bx and by are the stub's far end, and x or y is the ±6×bus step toward the
@@ -368,28 +368,28 @@ namespace FTLib {
 		/// A point lies on a bus when it is within 0.2×bus of a long line or rectangle edge (over
 		/// 15×bus) and at least 1×bus away from that edge's ends.
 		/// </summary>
-		private bool IsOnBus(FTComponent.ComponentGraphics._c1a8_._s2d_ p, PointD pt, double dx, double dy, bool vertical, double bus) {
+		private bool IsOnBus(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p, PointD pt, double dx, double dy, bool vertical, double bus) {
 			try {
 				pt.Offset(dx, dy);
 				double top_margin = bus * 1.0;
 				double nb_margin = bus * 0.2;
-				if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line) {
+				if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) {
 					if(vertical && FTCompare.IsEqual(p.y1, p.y2) && Math.Abs(p.y1 - pt.Y) < nb_margin) {
 						if((p.x1 <= pt.X - top_margin && p.x2 >= pt.X + top_margin || p.x2 <= pt.X - top_margin && p.x1 >= pt.X + top_margin) && Math.Abs(p.x1 - p.x2) > 15 * bus) return(true);
 					} // if(vertical && ...)
 				} else {
-					if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle) {
+					if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle) {
 						if(vertical && (Math.Abs(p.y1 - pt.Y) < nb_margin || Math.Abs(p.y1 + p.h - pt.Y) < nb_margin)) {
 							if((p.x1 <= pt.X - top_margin && p.x1 + p.w >= pt.X + top_margin || p.x1 + p.w <= pt.X - top_margin && p.x1 >= pt.X + top_margin) && Math.Abs(p.w) > 15 * bus) return(true);
 						} // if(vertical && ...)
 					} // if(p._f35f6_ == Rectangle)
 				} // if(p._f35f6_ == Line) else
-				if(!vertical && p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line) {
+				if(!vertical && p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) {
 					if(FTCompare.IsEqual(p.x1, p.x2) && Math.Abs(p.x1 - pt.X) < nb_margin) {
 						if((p.x1 <= pt.X - top_margin && p.x2 >= pt.X + top_margin || p.x2 <= pt.X - top_margin && p.x1 >= pt.X + top_margin) && Math.Abs(p.x1 - p.x2) > 15 * bus) return(true);
 					} // if(FTCompare.IsEqual(p.x1, p.x2) && ...)
 				} else {
-					if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle) {
+					if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle) {
 						if(!vertical && (Math.Abs(p.x1 - pt.X) < nb_margin || Math.Abs(p.x1 + p.w - pt.X) < nb_margin)) {
 							if((p.y1 <= pt.Y - top_margin && p.y1 + p.h >= pt.Y + top_margin || p.y1 + p.h <= pt.Y - top_margin && p.y1 >= pt.Y + top_margin) && Math.Abs(p.h) > 15 * bus) return(true);
 						} // if(!vertical && ...)
@@ -399,16 +399,16 @@ namespace FTLib {
 			} // try
 			return(false);
 		} // private bool IsOnBus(...)
-		private bool TouchesPoint(FTComponent.ComponentGraphics._c1a8_._s2d_ p, PointD pt) {
+		private bool TouchesPoint(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p, PointD pt) {
 			try {
-				if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line) {
+				if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) {
 					if(FTCompare.IsEqual(p.x1, pt.X) && FTCompare.IsEqual(p.y1, pt.Y)) return(true);
 					if(FTCompare.IsEqual(p.x2, pt.X) && FTCompare.IsEqual(p.y2, pt.Y)) return(true);
 				} // if(p._f35f6_ == Line)
 			} catch {
 			}// try
 			return(false);
-		} // private bool TouchesPoint(FTComponent.ComponentGraphics._c1a8_._s2d_ p, PointD pt)
+		} // private bool TouchesPoint(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p, PointD pt)
 		public bool _f39a2_(double _fea7_, bool _f10c3_) {
 			bool res = false;
 			try {
@@ -416,45 +416,45 @@ namespace FTLib {
 				// nothing.
 				if(_f10c3_) {
 					if(_f39aa_) return(true);
-					foreach(FTComponent.ComponentGraphics._c1a8_ l in component.GraphProps.Layers) {
+					foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers) {
 						if(l.get_prim_count > 0) {
-							List<FTComponent.ComponentGraphics._c1a8_._s2d_> ret_lines = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>();
-							foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ p in l._f36f4_) {
-								if(p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line) {
+							List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
+							foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p in l._f36f4_) {
+								if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) {
 									double x, y, bx, by;
 									bool vertical = false;
 									if(FindLineEnd(p, out x, out y, out bx, out by, out vertical, _fea7_)) {
-										foreach(FTComponent.ComponentGraphics._c1a8_ l2 in component.GraphProps.Layers) {
+										foreach(FTComponent.ComponentGraphics.GraphicsLayer l2 in component.GraphProps.Layers) {
 											if(l2.get_prim_count > 0)
-												foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ p2 in l2._f36f4_)
-													if(p2._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line || p2._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle)
+												foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p2 in l2._f36f4_)
+													if(p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line || p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle)
 														if(IsOnBus(p2, new PointD(bx, by), l.reference_x - l2.reference_x, l.reference_y - l2.reference_y, vertical, _fea7_))
 															return(true);
-										} // foreach(FTComponent.ComponentGraphics._c1a8_ l2 in component.GraphProps.Layers)
+										} // foreach(FTComponent.ComponentGraphics.GraphicsLayer l2 in component.GraphProps.Layers)
 									} // if(FindLineEnd(...))
 								} // if(p._f35f6_ == Line)
-							} // foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ p in l._f36f4_)
+							} // foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p in l._f36f4_)
 						} // if(l.get_prim_count > 0)
-					} // foreach(FTComponent.ComponentGraphics._c1a8_ l in component.GraphProps.Layers)
+					} // foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers)
 					return(false);
 				} // if(_f10c3_)
 				// This displaces the connector onto the bus. The stub is replaced by two slanted
 				// lines to the bus, the original is kept transparent, and the old position is
 				// stored in _f3998_ for _f39a4_.
 				if(!_f39aa_ && _f39b3_) {
-					foreach(FTComponent.ComponentGraphics._c1a8_ l in component.GraphProps.Layers) {
+					foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers) {
 						if(l.get_prim_count > 0) {
-							List<FTComponent.ComponentGraphics._c1a8_._s2d_> ret_lines = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>();
-							foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ p in l._f36f4_) {
-								FTComponent.ComponentGraphics._c1a8_._s2d_ new_p = p;
-								if(!_f39aa_ && p._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line) {
+							List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
+							foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p in l._f36f4_) {
+								FTComponent.ComponentGraphics.GraphicsLayer._s2d_ new_p = p;
+								if(!_f39aa_ && p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) {
 									double x, y, bx, by;
 									bool vertical = false;
 									if(FindLineEnd(p, out x, out y, out bx, out by, out vertical, _fea7_)) {
-										foreach(FTComponent.ComponentGraphics._c1a8_ l2 in component.GraphProps.Layers) {
+										foreach(FTComponent.ComponentGraphics.GraphicsLayer l2 in component.GraphProps.Layers) {
 											if(l2.get_prim_count > 0)
-												foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ p2 in l2._f36f4_)
-													if(p2._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line || p2._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Rectangle)
+												foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p2 in l2._f36f4_)
+													if(p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line || p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle)
 														if(IsOnBus(p2, new PointD(bx, by), l.reference_x - l2.reference_x, l.reference_y - l2.reference_y, vertical, _fea7_)) {
 															_f39a9_ = _f39a8_.None;
 															_f39aa_ = true;
@@ -487,11 +487,11 @@ namespace FTLib {
 															} // if(Math.Abs(y) > 1) else
 															break; // We found the line we clicked on, so leave that loop
 														}
-										} // foreach(FTComponent.ComponentGraphics._c1a8_ l2 in component.GraphProps.Layers)
+										} // foreach(FTComponent.ComponentGraphics.GraphicsLayer l2 in component.GraphProps.Layers)
 									} // if(FindLineEnd(...))
 								} // if(p._f35f6_ == Line)
 								ret_lines.Add(new_p);
-							} // foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ p in l._f36f4_)
+							} // foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p in l._f36f4_)
 							// Only the first layer containing the stub is rewritten.
 							if(res) { //We assume the line must be on this layer
 								l._f36f7_(ret_lines);
@@ -499,7 +499,7 @@ namespace FTLib {
 								break; //stop iterating the cgg layer
 							} // if(res)
 						} // if(l.get_prim_count > 0)
-					} // foreach(FTComponent.ComponentGraphics._c1a8_ l in component.GraphProps.Layers)
+					} // foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers)
 				} // if(!_f39aa_ && _f39b3_)
 			} catch {
 			} // try
@@ -511,10 +511,10 @@ namespace FTLib {
 				if(_f39aa_) {
 					_f39aa_ = false;
 					_f39a9_ = _f39a8_.None;
-					foreach(FTComponent.ComponentGraphics._c1a8_ l in component.GraphProps.Layers) {
-						List<FTComponent.ComponentGraphics._c1a8_._s2d_> ret_lines = new List<FTComponent.ComponentGraphics._c1a8_._s2d_>();
-						foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ p in l._f36f4_) {
-							FTComponent.ComponentGraphics._c1a8_._s2d_ new_p = p;
+					foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers) {
+						List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
+						foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p in l._f36f4_) {
+							FTComponent.ComponentGraphics.GraphicsLayer._s2d_ new_p = p;
 							// The slanted lines (flag _f35fa_) at the current position and the
 							// lines at the stored original position are dropped, except for the
 							// transparent original, which is restored to black.
@@ -529,7 +529,7 @@ namespace FTLib {
 								} // if(new_p.color == Color.Transparent)
 							} //  if((p._f35fa_ && TouchesPoint(p, GraphProps._f3997_)) || TouchesPoint(p, GraphProps._f3998_))
 							ret_lines.Add(new_p);
-						} // foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ p in l._f36f4_)
+						} // foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p in l._f36f4_)
 						if(res) {
 							// The connector returns to its original position only if something was
 							// restored.
@@ -538,7 +538,7 @@ namespace FTLib {
 							l._f359f_();
 							break;
 						} // if(res)
-					} // foreach(FTComponent.ComponentGraphics._c1a8_ l in component.GraphProps.Layers)
+					} // foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers)
 				} // if(_f39aa_)
 			} catch {
 			} // try
@@ -566,7 +566,7 @@ namespace FTLib {
 			return("");
 		} // public string _f398f_(out long id)
 		public string _f398f_() {long id; return(_f398f_(out id));}
-		public bool _f398d_(FTCircuit._c15b_<FTComponent> components) {
+		public bool _f398d_(FTCircuit.ComponentList<FTComponent> components) {
 			bool res = false;
 			try {
 				// For a fitting, this reports whether any connector lying on one of its connectors
@@ -587,13 +587,13 @@ namespace FTLib {
 			} catch {
 			} // try
 			return(res);
-		} // public bool _f398d_(FTCircuit._c15b_<FTComponent> components)
+		} // public bool _f398d_(FTCircuit.ComponentList<FTComponent> components)
 		/**
 		 * Collects the designations of all components connected to the other connectors of this connector's component
 		 * and numbers the designation of 'term' until it is unique.
 		 * If the '_f1145_' parameter is set to true the number is put in front of the designation, otherwise behind it.
 		 */
-		public void _f39b4_(FTComponent term, FTCircuit._c15b_<FTComponent> comps, bool _f1145_, Dictionary<int, List<FTConnector>> con_cols = null, Dictionary<FTConnector, PointD> con_origins = null) {
+		public void _f39b4_(FTComponent term, FTCircuit.ComponentList<FTComponent> comps, bool _f1145_, Dictionary<int, List<FTConnector>> con_cols = null, Dictionary<FTConnector, PointD> con_origins = null) {
 			try {
 				if(term == null || component == null) return;
 				// If the term was already numbered against this component, it is not numbered
@@ -651,9 +651,9 @@ namespace FTLib {
 				}
 			} catch {
 			} // try
-		} // public void _f39b4_(FTComponent term, FTCircuit._c15b_<FTComponent> comps, bool _f1145_, Dictionary<int, List<FTConnector>> con_cols = null, Dictionary<FTConnector, PointD> con_origins = null)
+		} // public void _f39b4_(FTComponent term, FTCircuit.ComponentList<FTComponent> comps, bool _f1145_, Dictionary<int, List<FTConnector>> con_cols = null, Dictionary<FTConnector, PointD> con_origins = null)
 		/** Looks for visible connectors of other components in the same drawing that lie on the position of this connector. */
-		public List<FTConnector> _f39b7_(FTCircuit._c15b_<FTComponent> comps) {
+		public List<FTConnector> _f39b7_(FTCircuit.ComponentList<FTComponent> comps) {
 			List<FTConnector> ccg = null;
 			if(GraphProps.visible) {
 				PointD orig = Origin;
@@ -674,14 +674,14 @@ namespace FTLib {
 				} // try
 			} // if(GraphProps.visible)
 			return(ccg);
-		} // public List<FTConnector> _f39b7_(FTCircuit._c15b_<FTComponent> comps)
+		} // public List<FTConnector> _f39b7_(FTCircuit.ComponentList<FTComponent> comps)
 		public List<FTConnector> _f39b8_(List<FTComponent> comps) {
-			if(comps != null) return(_f39b8_(new FTCircuit._c15b_<FTComponent>(comps)));
+			if(comps != null) return(_f39b8_(new FTCircuit.ComponentList<FTComponent>(comps)));
 			else return(null);
 		} // public List<FTConnector> _f39b8_(List<FTComponent> comps)
 		/** @brief Return a list of all connectors of components in the given list that are in the same drawing and that lie on the position of this connector.
 		 */
-		public List<FTConnector> _f39b8_(FTCircuit._c15b_<FTComponent> comps) {
+		public List<FTConnector> _f39b8_(FTCircuit.ComponentList<FTComponent> comps) {
 			List<FTConnector> ccg = null;
 			if(comps != null && GraphProps.visible) {
 				// Connectors within 1 unit of each other are treated as lying on the same point.
@@ -704,7 +704,7 @@ namespace FTLib {
 				} // try
 			} // if(comps != null && GraphProps.visible)
 			return(ccg);
-		} // public List<FTConnector> _f39b8_(FTCircuit._c15b_<FTComponent> comps)
+		} // public List<FTConnector> _f39b8_(FTCircuit.ComponentList<FTComponent> comps)
 		/** @brief Same as above but uses connectors pre-sorted into columns and their cached origins.
 		 */
 		public List<FTConnector> _f39b8_(Dictionary<int, List<FTConnector>> con_cols, Dictionary<FTConnector, PointD> origins_list) {
@@ -739,7 +739,7 @@ namespace FTLib {
 		/** Checks if this connector is surounded by connectors of other components.
 		 * Ignores fittings.
 		 */
-		public bool _f38c9_(FTCircuit._c15b_<FTComponent> comps) {
+		public bool _f38c9_(FTCircuit.ComponentList<FTComponent> comps) {
 			if(GraphProps.visible) {
 				try {
 					// Fittings are ignored on both sides, because they sit on other connectors by
@@ -760,7 +760,7 @@ namespace FTLib {
 				} // try
 			} // if(GraphProps.visible)
 			return(false);
-		} // public bool _f38c9_(FTCircuit._c15b_<FTComponent> comps)
+		} // public bool _f38c9_(FTCircuit.ComponentList<FTComponent> comps)
 		public bool _f38c9_(Dictionary<FTConnector, FTComponent> _fed0_, Dictionary<FTConnector, PointD> origins_list) {
 			if(GraphProps.visible) {
 				try {
@@ -830,7 +830,7 @@ namespace FTLib {
 			return(5);
 		} // public int _f39bc_()
 		/** Returns the single component found on the position of this unconnected connector, or null. */
-		public FTComponent _f39bd_(FTCircuit._c15b_<FTComponent> component_list) {
+		public FTComponent _f39bd_(FTCircuit.ComponentList<FTComponent> component_list) {
 			try {
 				if(connection != null) return(null);
 				List<FTConnector> comps = _f39b8_(component_list);
@@ -847,7 +847,7 @@ namespace FTLib {
 			} catch {
 			} // try
 			return(null);
-		} // public FTComponent _f39bd_(FTCircuit._c15b_<FTComponent> component_list)
+		} // public FTComponent _f39bd_(FTCircuit.ComponentList<FTComponent> component_list)
 		/** Returns the single component found on the position of this unconnected connector, or null. */
 		public FTComponent _f39bd_(Dictionary<int, List<FTConnector>> con_cols, Dictionary<FTConnector, PointD> origins_list) {
 			try {
@@ -864,7 +864,7 @@ namespace FTLib {
 		} // public FTComponent _f39bd_(Dictionary<int, List<FTConnector>> con_cols, Dictionary<FTConnector, PointD> origins_list)
 		/** This functions performs a series of checks and rotations that will also make it fit on this connectors position. The components parent will be altered if it doesn't have a parent yet.
 		 */
-		public void _f39be_(FTCircuit._c15b_<FTComponent> new_comps, FTComponent term, FTConnector.Pos con_pos) {
+		public void _f39be_(FTCircuit.ComponentList<FTComponent> new_comps, FTComponent term, FTConnector.Pos con_pos) {
 			FTComponent self = component;
 			double new_rot = self.GraphProps.rotation;
 			FTConnector.Pos dir = con_pos;
@@ -918,7 +918,7 @@ namespace FTLib {
 				par.GraphProps.layer = self.GraphProps.layer;
 				new_comps.Add(par);
 				self.GroupParent = par;
-				par._f388a_ = new FTCircuit._c15b_<FTComponent>(2, new_comps._fea7_);
+				par._f388a_ = new FTCircuit.ComponentList<FTComponent>(2, new_comps._fea7_);
 				par._f388a_.Add(self);
 			} // if(!par)
 			term.GroupParent = par;
@@ -927,7 +927,7 @@ namespace FTLib {
 		}
 		/** This functions performs a series of checks and rotations that will also make it fit on this connectors position. The components parent will be altered if it doesn't have a parent yet.
 		 */
-		public void _f39bf_(FTCircuit._c15b_<FTComponent> new_comps, FTComponent term, FTConnector.Pos con_pos) {
+		public void _f39bf_(FTCircuit.ComponentList<FTComponent> new_comps, FTComponent term, FTConnector.Pos con_pos) {
 			try {
 				FTComponent self = component;
 				double new_rot = self.GraphProps.rotation;
@@ -979,7 +979,7 @@ namespace FTLib {
 					par.GraphProps.layer = self.GraphProps.layer;
 					new_comps.Add(par);
 					self.GroupParent = par;
-					par._f388a_ = new FTCircuit._c15b_<FTComponent>(2, new_comps._fea7_);
+					par._f388a_ = new FTCircuit.ComponentList<FTComponent>(2, new_comps._fea7_);
 					par._f388a_.Add(self);
 					// This variant also copies the rotation and scale to the group parent. _f39be_
 					// does not.
@@ -992,11 +992,11 @@ namespace FTLib {
 				par.GraphProps.scale_y = self.GraphProps.scale_y;
 			} catch {
 			} // try
-		} // public void _f39bf_(FTCircuit._c15b_<FTComponent> new_comps, FTComponent term, FTConnector.Pos con_pos)
+		} // public void _f39bf_(FTCircuit.ComponentList<FTComponent> new_comps, FTComponent term, FTConnector.Pos con_pos)
 		/// <summary>
 		/// The component list is ignored. Only the column index and cached origins are used.
 		/// </summary>
-		public FTComponent _f39bd_(FTCircuit._c15b_<FTComponent> comps, Dictionary<int, List<FTConnector>> con_cols, Dictionary<FTConnector, PointD> origins_list) {return(_f39bd_(con_cols, origins_list));}
+		public FTComponent _f39bd_(FTCircuit.ComponentList<FTComponent> comps, Dictionary<int, List<FTConnector>> con_cols, Dictionary<FTConnector, PointD> origins_list) {return(_f39bd_(con_cols, origins_list));}
 		public void _f39c0_(System.Drawing.Graphics g, System.Drawing.Pen pen, double rotation, double _f356f_, double _f3570_, double zoom, System.Drawing.PointF _fe36_) {
 			PointD t = Origin;
 			// This terminator is a stub of 5 down from the connector centre with a crossbar 8
@@ -1012,8 +1012,8 @@ namespace FTLib {
 			} else {
 				pt2.RotateAt(pt1, rotation); pt3.RotateAt(pt1, rotation); pt4.RotateAt(pt1, rotation);
 			}
-			FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt1, pt2);
-			FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt3, pt4);
+			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt1, pt2);
+			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt3, pt4);
 		} // public void _f39c0_(System.Drawing.Graphics g, System.Drawing.Pen pen, double rotation, double _f356f_, double _f3570_, double zoom, System.Drawing.PointF _fe36_)
 		public void _f39c1_(System.Drawing.Graphics g, System.Drawing.Pen pen, double rotation, double _f356f_, double _f3570_, double zoom, System.Drawing.PointF _fe36_) {
 			PointD t = Origin;
@@ -1027,8 +1027,8 @@ namespace FTLib {
 			} else {
 				pt2.RotateAt(pt1, rotation); pt3.RotateAt(pt1, rotation); pt4.RotateAt(pt1, rotation);
 			}
-			FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt2, pt3);
-			FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt3, pt4); FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt4, pt2);
+			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt2, pt3);
+			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt3, pt4); FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt4, pt2);
 		} // public void _f39c1_(System.Drawing.Graphics g, System.Drawing.Pen pen, double rotation, double _f356f_, double _f3570_, double zoom, System.Drawing.PointF _fe36_)
 		public void _f39c2_(System.Drawing.Graphics g, System.Drawing.Pen pen, double rotation, double _f356f_, double _f3570_, double zoom, System.Drawing.PointF _fe36_) {
 			PointD t = Origin;
@@ -1053,9 +1053,9 @@ namespace FTLib {
 			} else {
 				pt2.RotateAt(pt1, rotation); pt3.RotateAt(pt1, rotation); pt4.RotateAt(pt1, rotation); pt5.RotateAt(pt1, rotation); pt6.RotateAt(pt1, rotation); pt7.RotateAt(pt1, rotation); pt8.RotateAt(pt1, rotation); pt9.RotateAt(pt1, rotation); pt10.RotateAt(pt1, rotation); pt11.RotateAt(pt1, rotation); pt12.RotateAt(pt1, rotation); pt13.RotateAt(pt1, rotation); pt14.RotateAt(pt1, rotation);
 			} // if(!FTCompare.IsZero(rotation) || ...)
-			FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt2, pt3); FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt2, pt4); FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt3, pt5); FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt4, pt5);
-			FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt6, pt7);	FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt8, pt9);	FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt10, pt11);
-			FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt12, pt14); FTComponent.ComponentGraphics._c1a8_._s2d_.DrawLine(g, pen, pt13, pt14);
+			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt2, pt3); FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt2, pt4); FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt3, pt5); FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt4, pt5);
+			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt6, pt7);	FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt8, pt9);	FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt10, pt11);
+			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt12, pt14); FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt13, pt14);
 		} // public void _f39c2_(System.Drawing.Graphics g, System.Drawing.Pen pen, double rotation, double _f356f_, double _f3570_, double zoom, System.Drawing.PointF _fe36_)
 		public void Draw(System.Drawing.Graphics g, double zoom, System.Drawing.PointF _fe36_) {
 		} // public void Draw(System.Drawing.Graphics g, double zoom, System.Drawing.PointF _fe36_)
@@ -1126,7 +1126,7 @@ namespace FTLib {
 			// Components of type NA and _e159_ have no meaningful sides and always report Center.
 			if(component.ObjType == FTObject.ObjectType.NA) return(Pos.Center);
 			if(component.ObjType == FTObject.ObjectType._e159_ || component.ObjType == FTObject.ObjectType.NA) return(Pos.Center);
-			FTComponent.ComponentGraphics._c1a8_.DrawOptions ignored = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
+			FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions ignored = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
 			ignored._f36dd_ = false;
 			RectangleD comp_ext = component.GraphProps.GetRealExtent(ignored);
 			// Tiny components with no drawn primitives in their first layer use their box
@@ -1161,8 +1161,8 @@ namespace FTLib {
 				if(b1_ || b2_)try {
 						if(component.GraphProps.Layers[0]._f36f4_ != null) {
 							double x_ = GraphProps._f3997_.X;
-							foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ s in component.GraphProps.Layers[0]._f36f4_)
-								if(s._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line && FTCompare.IsEqual(s.y1, s.y2) && (FTCompare.IsEqual(s.x1, x_) || FTCompare.IsEqual(s.x2, x_))) det_line = true;
+							foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ s in component.GraphProps.Layers[0]._f36f4_)
+								if(s._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line && FTCompare.IsEqual(s.y1, s.y2) && (FTCompare.IsEqual(s.x1, x_) || FTCompare.IsEqual(s.x2, x_))) det_line = true;
 						} // if(component.GraphProps.Layers[0]._f36f4_ != null)
 					} catch {
 					} // try

@@ -16,7 +16,7 @@ namespace FTLib
         /// which depends on positions set by the passes before it; any exception stops the rest
         /// silently and leaves the layout partly done.
         /// </summary>
-        public void ArrangeFlow(FTCircuit._c15b_<FTComponent> components, Dictionary<FTConnector, List<FTConnector>> multi_connect, FTCircuit circuit, List<XMLInOut._c26d_> flow_info_texts, List<XMLInOut.ConnectorText> connector_texts, FTKB kb)
+        public void ArrangeFlow(FTCircuit.ComponentList<FTComponent> components, Dictionary<FTConnector, List<FTConnector>> multi_connect, FTCircuit circuit, List<XMLInOut._c26d_> flow_info_texts, List<XMLInOut.ConnectorText> connector_texts, FTKB kb)
 		{
 			try
 			{
@@ -1009,7 +1009,7 @@ namespace FTLib
 				RectangleD circuit_extent = circuit.GetRealExtent();
 				if (circuit_extent.Left > -100.0 && circuit_extent.Top > -200.0)
 				{
-					FTCircuit._c15b_<FTComponent> fixit = new FTCircuit._c15b_<FTComponent>(circuit.Components.Count, circuit._fea7_);
+					FTCircuit.ComponentList<FTComponent> fixit = new FTCircuit.ComponentList<FTComponent>(circuit.Components.Count, circuit._fea7_);
 					foreach (FTComponent comp in circuit.Components)
 					{
 						fixit.Add(comp);
@@ -1028,7 +1028,7 @@ namespace FTLib
 					RectangleD band = new RectangleD(0.0, top, circuit_extent.Width, vert_hop);
 					double next_highest_point = 1e10;
 					bool no_overlap = true;
-					FTCircuit._c15b_<FTComponent> adjust_comps = new FTCircuit._c15b_<FTComponent>();
+					FTCircuit.ComponentList<FTComponent> adjust_comps = new FTCircuit.ComponentList<FTComponent>();
 					List<RectangleD> line_extents = new List<RectangleD>();
 					foreach (FTComponent component in circuit.Components)
 					{
@@ -1313,7 +1313,7 @@ namespace FTLib
 					RectangleD band = new RectangleD(left_edge, circuit_extent.Top - 10.0, hop_right, circuit_extent.Height * 2.0);
 					double next_left = 1e10;
 					bool no_overlap = true;
-					FTCircuit._c15b_<FTComponent> adjust_comps = new FTCircuit._c15b_<FTComponent>();
+					FTCircuit.ComponentList<FTComponent> adjust_comps = new FTCircuit.ComponentList<FTComponent>();
 					List<RectangleD> vertical_overlaps = new List<RectangleD>();
 					foreach (FTComponent component in circuit.Components)
 					{
@@ -1947,7 +1947,7 @@ namespace FTLib
 		/// Collects every component reachable from c through connections, as a flood fill by ID
 		/// that stops when a pass adds nothing new; it returns null on any failure.
 		/// </summary>
-		private static List<FTComponent> GetAllConnections(FTComponent c, FTCircuit._c15b_<FTComponent> comps)
+		private static List<FTComponent> GetAllConnections(FTComponent c, FTCircuit.ComponentList<FTComponent> comps)
 		{
 			try
 			{

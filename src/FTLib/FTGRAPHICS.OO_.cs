@@ -23,7 +23,7 @@ namespace FTLib
     /// </remarks>
 		public partial class ComponentGraphics	// component context for printing
 		{
-			public partial class _c1a8_ // drawing context for custom symbol editor
+			public partial class GraphicsLayer // drawing context for custom symbol editor
 			{
 				/// <summary>
 				/// Option set for one drawing pass. Fields left out of the constructor keep the

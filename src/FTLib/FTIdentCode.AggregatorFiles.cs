@@ -145,7 +145,7 @@ namespace FTLib
                     {
                         if (!String.IsNullOrEmpty(part_number))
                         {
-                            Dictionary<string, FTCircuit._c15b_<FTComponent>> itemsWithPicklistLibFiles = null;
+                            Dictionary<string, FTCircuit.ComponentList<FTComponent>> itemsWithPicklistLibFiles = null;
                             (itemsWithPicklistLibFiles, strERR) = await _f13ae_(ident_code, ident_code_alt, part_number);
                             if (itemsWithPicklistLibFiles != null && itemsWithPicklistLibFiles.Count > 0)
                             {

@@ -21,7 +21,7 @@ namespace FTLib
 		/// Returns null for empty or malformed codes, unknown codes, or any exception. Warnings
 		/// stays empty unless the circuit text was parsed.
 		/// </summary>
-		public FTCircuit._c15b_<FTComponent> AssembleIdentCode(string identcode, bool set_used_layer_debug, double origin_offset, string domain, out string warnings, bool show_message = true)
+		public FTCircuit.ComponentList<FTComponent> AssembleIdentCode(string identcode, bool set_used_layer_debug, double origin_offset, string domain, out string warnings, bool show_message = true)
 		{
 			warnings = "";
 			try
@@ -65,7 +65,7 @@ namespace FTLib
 							if (circuit_text != null && circuit_text.Length > 0)
 							{
 								ident2D._f2bd7_();
-								FTCircuit._c15b_<FTComponent> comps = CreateSymbolSet(circuit_text, set_used_layer_debug, out warnings);
+								FTCircuit.ComponentList<FTComponent> comps = CreateSymbolSet(circuit_text, set_used_layer_debug, out warnings);
 								if (comps != null)
 								{
 									FTCircuit._f2e56_(comps, origin_offset, false);
@@ -101,7 +101,7 @@ namespace FTLib
 							if (circuit_text != null && circuit_text.Length > 0)
 							{
 								Ident._f2bd7_();
-								FTCircuit._c15b_<FTComponent> comps = CreateSymbolSet(circuit_text, set_used_layer_debug, out warnings);
+								FTCircuit.ComponentList<FTComponent> comps = CreateSymbolSet(circuit_text, set_used_layer_debug, out warnings);
 								if (comps != null)
 								{
 									FTCircuit._f2e56_(comps, origin_offset, false);
@@ -249,14 +249,14 @@ namespace FTLib
 			double label_y = 10.0;
 			double label_x = 10.0;
 			bool ident_assigned = false;
-			FTCircuit._c15b_<FTComponent> label_comps = new FTCircuit._c15b_<FTComponent>();
-			FTCircuit._c15b_<FTComponent> comps = circ.Components;
+			FTCircuit.ComponentList<FTComponent> label_comps = new FTCircuit.ComponentList<FTComponent>();
+			FTCircuit.ComponentList<FTComponent> comps = circ.Components;
 			int count = FTIdentCode._f2130_(comps);
 			string label_template = FTConst.DKIType;
 			FTCircuit overview_circ = null;
 			FTComponent overview_comp = null;
 			FTComponent designation_comp = null;
-			FTCircuit._c15b_<FTComponent> new_comps = new FTCircuit._c15b_<FTComponent>();
+			FTCircuit.ComponentList<FTComponent> new_comps = new FTCircuit.ComponentList<FTComponent>();
 			if (prj == null)
 			{
 				prj = new FTProject("");
@@ -339,7 +339,7 @@ namespace FTLib
 			}
 			if (overview_comp != null && overview_circ != null)
 			{
-				overview_circ._f2f14_(new FTCircuit._c15b_<FTComponent> { overview_comp }, true, true, true, true, true, prj, true, false);
+				overview_circ._f2f14_(new FTCircuit.ComponentList<FTComponent> { overview_comp }, true, true, true, true, true, prj, true, false);
 				overview_circ.Components.Add(overview_comp);
 				overview_circ.SetChangedFlag();
 				overview_circ._f2e9c_ = true;
@@ -549,7 +549,7 @@ namespace FTLib
 														// Only a query that yields exactly one component
 														// counts as a match; SingleOrDefault throws when
 														// there are several.
-														if (new FTCircuit._c15b_<FTComponent>(fcomps2).SingleOrDefault() != null)
+														if (new FTCircuit.ComponentList<FTComponent>(fcomps2).SingleOrDefault() != null)
 														{
 															component = fcomps2[0];
 															break;
@@ -591,7 +591,7 @@ namespace FTLib
 													c_2.GraphComponent.GetStatementID()
 												};
 												cc_2.it(find_cids_3, out string[] _, out XmlNode[] _, out FTCircuit[] _fcs2, out FTComponent[] _fcomps3, null);
-												if (new FTCircuit._c15b_<FTComponent>(_fcomps3).SingleOrDefault() != null)
+												if (new FTCircuit.ComponentList<FTComponent>(_fcomps3).SingleOrDefault() != null)
 												{
 													equivalence = _fcs2[0];
 													equPosLabel = _fcomps3[0];
@@ -610,7 +610,7 @@ namespace FTLib
 									equivalence_pos_label = subCircuitComponents.FirstOrDefault();
 								}
 							}
-							if (new FTCircuit._c15b_<FTComponent>(_fcomps).SingleOrDefault() != null && equivalence_pos_label != null)
+							if (new FTCircuit.ComponentList<FTComponent>(_fcomps).SingleOrDefault() != null && equivalence_pos_label != null)
 							{
 								FTCircuit parent = _fcs[0];
 								// equivalence_pos_label is set only when some subcircuit produced
@@ -833,7 +833,7 @@ namespace FTLib
 															c_.GraphComponent.GetStatementID()
 														};
 														cc_.it(find_cids_2, out string[] _, out XmlNode[] _, out FTCircuit[] _, out FTComponent[] fcomps2, null);
-														if (new FTCircuit._c15b_<FTComponent>(fcomps2).SingleOrDefault() != null)
+														if (new FTCircuit.ComponentList<FTComponent>(fcomps2).SingleOrDefault() != null)
 														{
 															component = fcomps2[0];
 															break;
@@ -875,7 +875,7 @@ namespace FTLib
 													c_2.GraphComponent.GetStatementID()
 												};
 												cc_2.it(find_cids_3, out string[] _, out XmlNode[] _, out FTCircuit[] _fcs2, out FTComponent[] _fcomps3, null);
-												if (new FTCircuit._c15b_<FTComponent>(_fcomps3).SingleOrDefault() != null)
+												if (new FTCircuit.ComponentList<FTComponent>(_fcomps3).SingleOrDefault() != null)
 												{
 													equivalence = _fcs2[0];
 													equPosLabel = _fcomps3[0];
@@ -894,7 +894,7 @@ namespace FTLib
 									equivalence_pos_label = subCircuitComponents.FirstOrDefault();
 								}
 							}
-							if (new FTCircuit._c15b_<FTComponent>(_fcomps).SingleOrDefault() != null && equivalence_pos_label != null)
+							if (new FTCircuit.ComponentList<FTComponent>(_fcomps).SingleOrDefault() != null && equivalence_pos_label != null)
 							{
 								FTCircuit parent = _fcs[0];
 								if (!equivalence_pos_label.GraphProps.targets_for_dyncont.Contains(parent))
@@ -1002,13 +1002,13 @@ namespace FTLib
 
 		private static Dictionary<string, FTCircuit> sym_lib_graphics = new Dictionary<string, FTCircuit>();
 
-		internal static double AppendClonedComponents(FTCircuit._c15b_<FTComponent> circs, FTCircuit._c15b_<FTComponent> comps, double x_offset)
+		internal static double AppendClonedComponents(FTCircuit.ComponentList<FTComponent> circs, FTCircuit.ComponentList<FTComponent> comps, double x_offset)
 		{
 			if (comps != null)
 			{
 				// The components are cloned through a temporary circuit, so changing the offsets
 				// below leaves the caller's components unchanged.
-				FTCircuit._c15b_<FTComponent> comps_clone = new FTCircuit((FTKB)null, comps).Clone(true, true, true);
+				FTCircuit.ComponentList<FTComponent> comps_clone = new FTCircuit((FTKB)null, comps).Clone(true, true, true);
 
 				circs.AddRange(comps_clone);
 				double right = x_offset;

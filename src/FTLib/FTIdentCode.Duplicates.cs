@@ -60,10 +60,10 @@ namespace FTLib {
       return await System.Threading.Tasks.Task.Run(() => { return _f4253_( partNumber ); });
     }
     // from FTIdentCode.SymbolInfo.cs (the built copy is FTIdentCode.Imx.cs's, declared there as _83eb_ and renamed _f13ae_)
-    public async Task<(Dictionary<string, FTCircuit._c15b_<FTComponent>>, string)> _f13ae_( string _f13b0_, string _f13b1_, string part_number ) {
+    public async Task<(Dictionary<string, FTCircuit.ComponentList<FTComponent>>, string)> _f13ae_( string _f13b0_, string _f13b1_, string part_number ) {
       try {
         await InitializeIMX();
-        Dictionary<string, FTCircuit._c15b_<FTComponent>> components_by_symbol = new Dictionary<string, FTCircuit._c15b_<FTComponent>>();
+        Dictionary<string, FTCircuit.ComponentList<FTComponent>> components_by_symbol = new Dictionary<string, FTCircuit.ComponentList<FTComponent>>();
         (bool, List<imx.IMXArtikel>) result = FTIdent.Main._f399e_(_f13b0_, _f13b1_);
         // Results are gathered only when Item1 is false; otherwise both values are null.
         if (result.Item1 == false) {

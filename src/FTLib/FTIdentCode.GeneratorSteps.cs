@@ -12,7 +12,7 @@ namespace FTLib
         /// pair GetMISPartNumber and _f13ae_ take); the result is (components or null, the part
         /// number used, the log).
         /// </summary>
-        private Task<(FTCircuit._c15b_<FTComponent>, string, string)> GenerateIdentCodeCircuit(string ident_code, string display_ident_code,
+        private Task<(FTCircuit.ComponentList<FTComponent>, string, string)> GenerateIdentCodeCircuit(string ident_code, string display_ident_code,
             string part_number, string symbol_name, string plan_type)
         {
             return GetSymbolComponents(symbol_name, part_number, ident_code, display_ident_code, plan_type);
@@ -39,7 +39,7 @@ namespace FTLib
         private FTCircuit GetCircuitFromIdent(string domain, string section, string part_number, string symbol_name, string plan_type,
             out string identcode, out string warnings)
         {
-            (FTCircuit._c15b_<FTComponent> components, string used_part_number, string log) =
+            (FTCircuit.ComponentList<FTComponent> components, string used_part_number, string log) =
                 GenerateIdentCodeCircuit(domain, section, part_number, symbol_name, plan_type).GetAwaiter().GetResult();
             identcode = null;
             warnings = log;
@@ -62,7 +62,7 @@ namespace FTLib
         /// the designation (FTConst.DotObjectID). The label sits under the component; the callers
         /// place the label list afterwards (_f212b_).
         /// </summary>
-        private Task _f1eb6_(FTCircuit._c15b_<FTComponent> list, FTComponent comp, int layer, string format, string lang, object unused)
+        private Task _f1eb6_(FTCircuit.ComponentList<FTComponent> list, FTComponent comp, int layer, string format, string lang, object unused)
         {
             FTComponent label = new FTComponent(FTObject.ObjectType.Text, comp._f3891_, true);
             label.GraphProps.extent.Width = 10;

@@ -34,7 +34,7 @@ namespace FTLib
             try
             {
                 // PART 1 - Generating the circuit from the Ident Code
-                (FTCircuit._c15b_<FTComponent> Container, string PartNumber, string ErrorMessage) result = 
+                (FTCircuit.ComponentList<FTComponent> Container, string PartNumber, string ErrorMessage) result = 
                     await GenerateIdentCodeCircuit(ident_code, display_ident_code, part_number, symbol_name, plan_type);
                 // A null container means generation failed, and the error message explains why.
                 if (result.Container == null)
@@ -80,7 +80,7 @@ namespace FTLib
             try
             {
                 // PART 1 - Generating the circuit from the Ident Code
-                (FTCircuit._c15b_<FTComponent> Container, string PartNumber, string ErrorMessage) result =
+                (FTCircuit.ComponentList<FTComponent> Container, string PartNumber, string ErrorMessage) result =
                     await GenerateIdentCodeCircuit(ident_code, display_ident_code, part_number, symbol_name, plan_type);
                 if (result.Container == null)
                 {
@@ -97,7 +97,7 @@ namespace FTLib
                 await AssignReferenceDesignations(circuit, ident_code, display_ident_code, part_number, null);
 
                 // Now preparing to export to DXF
-                var GraphSettings = new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true);
+                var GraphSettings = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
                 // The export settings take their values from the circuit so the DXF matches its
                 // graphic state.
                 GraphSettings._f36e9_ = true;

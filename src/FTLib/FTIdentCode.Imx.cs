@@ -54,11 +54,11 @@ namespace FTLib
             // InitializeIMX hands null streams on for absent tables.
             return null;
         }
-        public async Task<(Dictionary<string, FTCircuit._c15b_<FTComponent>>, string)> _f13ae_(string _f13b0_, string _f13b1_, string part_number)
+        public async Task<(Dictionary<string, FTCircuit.ComponentList<FTComponent>>, string)> _f13ae_(string _f13b0_, string _f13b1_, string part_number)
         {
             string message = "";
             _f13a5_();
-            var circuits = new Dictionary<string, FTCircuit._c15b_<FTComponent>>();
+            var circuits = new Dictionary<string, FTCircuit.ComponentList<FTComponent>>();
             var current_dir = Directory.GetCurrentDirectory();
             try
             {
@@ -78,7 +78,7 @@ namespace FTLib
                 parameters["server-url"] = _f3be4_;
                 parameters["api-key"] = _f3be5_;
 
-                FTCircuit._c15b_<FTComponent> allComponents = null;
+                FTCircuit.ComponentList<FTComponent> allComponents = null;
                 FTIdent.IMX._c320_ cs = null;
                 cs = await imx.CreateCircuitAsync(_f13b0_ ?? "", _f13b1_ ?? "", _f3bd7_, default(CancellationToken), parameters);
                 var circuitFiles = new Dictionary<string, string>();
@@ -93,7 +93,7 @@ namespace FTLib
                         circuitFiles[circuitName] = Path.Combine(Path.GetTempPath(), circuitName + ".circ");
                         pp.Item5.Save(circuitFiles[circuitName]);
                         if (allComponents == null)
-                            allComponents = new FTCircuit._c15b_<FTComponent>();
+                            allComponents = new FTCircuit.ComponentList<FTComponent>();
                         // Each circuit starts 144 units below the previous circuit's bottom edge,
                         // so circuits stack vertically; e.g. a first circuit ending at Bottom 500
                         // puts the next one's origin at 644.
@@ -102,7 +102,7 @@ namespace FTLib
                         {
                             allComponents.AddRange(components);
                             if (!circuits.ContainsKey(circuitName))
-                                circuits.Add(circuitName, new FTCircuit._c15b_<FTComponent>());
+                                circuits.Add(circuitName, new FTCircuit.ComponentList<FTComponent>());
                             circuits[circuitName].AddRange(components);
                             // The temporary .circ file is needed only while the circuit is loaded;
                             // a failed delete is ignored so it cannot abort the layout of the
@@ -133,7 +133,7 @@ namespace FTLib
             // a successful result with no circuits and an empty message.
             return (null, null);
         }
-        public async Task _6aa1_(FTIdent.IMX._c320_ cs, FTCircuit._c15b_<FTComponent> _fd40_, int layer, FTComponent comp, string _f1e16_, string lang, List<FTCircuit.AttributeDisplay> desc = null)
+        public async Task _6aa1_(FTIdent.IMX._c320_ cs, FTCircuit.ComponentList<FTComponent> _fd40_, int layer, FTComponent comp, string _f1e16_, string lang, List<FTCircuit.AttributeDisplay> desc = null)
         {
             try
             {

@@ -12,7 +12,7 @@ namespace FTLib
     public partial class FTIdentCode
     {
         private async Task AddDesignationText(FTProject Project, FTComponent comp,
-           FTCircuit._c15b_<FTComponent> all_inserted_comps_and_texts, bool frame_designation)
+           FTCircuit.ComponentList<FTComponent> all_inserted_comps_and_texts, bool frame_designation)
         {
             if (comp._f388a_ != null)
             {
@@ -63,7 +63,7 @@ namespace FTLib
             }
         }
 
-        private async Task<( FTCircuit._c15b_<FTComponent>, string, string )> GetSymbolComponents(string symbol_name,
+        private async Task<( FTCircuit.ComponentList<FTComponent>, string, string )> GetSymbolComponents(string symbol_name,
             string part_number, string ident_cat, string ident_cat2, string plan_type)
         {
             string details_log = "";
@@ -90,7 +90,7 @@ namespace FTLib
                 if (ident_cat2 != null) ident_cat2 = ident_cat2.ToUpper();
 
                 FTCircuit circuit = null;
-                FTCircuit._c15b_<FTComponent> all_comps_to_return = null;
+                FTCircuit.ComponentList<FTComponent> all_comps_to_return = null;
                 bool found = false;
                 bool overwritten_in_mapping = false;
                 bool only_ID_set = false;
@@ -156,7 +156,7 @@ namespace FTLib
                     SharedResources.PartNoMapping map = SharedResources.PartNoRemapping[part_number];
                     if (map.HasMappings) // any symbol defined?
                     {
-                        FTCircuit._c15b_<FTComponent> mapped_comps = new FTCircuit._c15b_<FTComponent>();
+                        FTCircuit.ComponentList<FTComponent> mapped_comps = new FTCircuit.ComponentList<FTComponent>();
                         // Set before any symbol matches, so even a mapping that yields nothing
                         // keeps the parts-catalogue symbol lookup further down from running.
                         overwritten_in_mapping = true;
@@ -179,7 +179,7 @@ namespace FTLib
                                         // lookup further down is not repeated.
                                         found = true;
 
-                                        Dictionary<string, FTCircuit._c15b_<FTComponent>> comps =
+                                        Dictionary<string, FTCircuit.ComponentList<FTComponent>> comps =
                                             null;
                                         string details_log2 = null;
                                         var res = await _f13ae_(ident_cat, ident_cat2, part_number);
@@ -228,7 +228,7 @@ namespace FTLib
                 {
                     string details_log2 = "";
                     found = true;
-                    Dictionary<string, FTCircuit._c15b_<FTComponent>> comps2 = null;
+                    Dictionary<string, FTCircuit.ComponentList<FTComponent>> comps2 = null;
 
                     if (plan_type == _f3bdb_)
                     {
@@ -285,7 +285,7 @@ namespace FTLib
                 if (circuit == null && !found && !string.IsNullOrEmpty(part_number))
                 {
                     found = true;
-                    Dictionary<string, FTCircuit._c15b_<FTComponent>> comps = null;
+                    Dictionary<string, FTCircuit.ComponentList<FTComponent>> comps = null;
                     string details_log2 = null;
                     var res = await _f13ae_(ident_cat, ident_cat2, part_number);
                     (comps, details_log2) = res;

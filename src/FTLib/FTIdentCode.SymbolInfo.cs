@@ -98,8 +98,8 @@ namespace FTLib {
     /// <summary>
     /// Returns null on any failure, even when the out bounding box has already been set.
     /// </summary>
-    public static FTCircuit._c15b_<FTComponent> _f13aa_( FTKB _f12fb_, Dictionary<string, FTCircuit> sym_lib_graphics, string _f1030_, string domain, string fd_main, int build, int _f13a6_, double _f50e_, out RectangleD bounding_box ) {
-      FTCircuit._c15b_<FTComponent> comp_list = null;
+    public static FTCircuit.ComponentList<FTComponent> _f13aa_( FTKB _f12fb_, Dictionary<string, FTCircuit> sym_lib_graphics, string _f1030_, string domain, string fd_main, int build, int _f13a6_, double _f50e_, out RectangleD bounding_box ) {
+      FTCircuit.ComponentList<FTComponent> comp_list = null;
       bounding_box = new RectangleD();
       try {
         if( _f1030_ != null && File.Exists( _f1030_ ) ) {
@@ -161,7 +161,7 @@ namespace FTLib {
                 // Generate group object of all graphical components only
                 FTComponent gg = new FTComponent( FTComponent.ObjectType._e15b_ );
                 gg._f38a6_ = true;
-                FTCircuit._c15b_<FTComponent> group_elements = new FTCircuit._c15b_<FTComponent>();
+                FTCircuit.ComponentList<FTComponent> group_elements = new FTCircuit.ComponentList<FTComponent>();
                 foreach( var go in comp_list ) {
                   if( go.GroupParent == null ) {
                     group_elements.Add( go );

@@ -283,7 +283,7 @@ namespace FTLib
         /// Counts components that are real, non-build-2 parts and are not yet bound elsewhere. The
         /// loop stops at 2, so the result is 0, 1 or 2, where 2 means "more than one".
         /// </summary>
-        public static int _f2130_(FTCircuit._c15b_<FTComponent> comp_copy)
+        public static int _f2130_(FTCircuit.ComponentList<FTComponent> comp_copy)
         {
             int n = 0;
             foreach (FTComponent component in comp_copy)
@@ -410,7 +410,7 @@ namespace FTLib
                                 // flagged _f3529_ are skipped here and then copy the number of the
                                 // member they refer to through _f9c3_.
                                 Dictionary<string, int> counters = new Dictionary<string, int>();
-                                FTCircuit._c15b_<FTComponent> members = new FTCircuit._c15b_<FTComponent>(comp._f38b4_);
+                                FTCircuit.ComponentList<FTComponent> members = new FTCircuit.ComponentList<FTComponent>(comp._f38b4_);
                                 members.Sort(new OriginXComparer());
                                 Dictionary<long, string> numbered = new Dictionary<long, string>();
                                 foreach (FTComponent member in members)
@@ -476,9 +476,9 @@ namespace FTLib
             return idText;
         }
 
-        public void _f212b_(ref double offsetX, FTCircuit._c15b_<FTComponent> all_inserted_comps_and_texts, ref FTComponent global_object,
-                            FTComponent id_text, string customFormat, FTCircuit._c15b_<FTComponent> comp_copy, ref double offsetY,
-                            FTCircuit._c15b_<FTComponent> pendingComps, string lang, int layer)
+        public void _f212b_(ref double offsetX, FTCircuit.ComponentList<FTComponent> all_inserted_comps_and_texts, ref FTComponent global_object,
+                            FTComponent id_text, string customFormat, FTCircuit.ComponentList<FTComponent> comp_copy, ref double offsetY,
+                            FTCircuit.ComponentList<FTComponent> pendingComps, string lang, int layer)
         {
             try
             {
@@ -621,13 +621,13 @@ namespace FTLib
                         {
                             if (l.visible && l.get_prim_count > 0)
                             {
-                                List<FTComponent.ComponentGraphics._c1a8_._s2d_> primClone =
-                                    new List<FTComponent.ComponentGraphics._c1a8_._s2d_>();
+                                List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> primClone =
+                                    new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
 
                                 foreach (var prim in l._f36f4_)
                                 {
                                     var cprim = prim.Clone();
-                                    if (prim._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
+                                    if (prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
                                     {
                                         FTConnector textConnection = null;
                                         var designation = prim.text;
@@ -738,7 +738,7 @@ namespace FTLib
             }
             return circuit;
         }
-        public static bool _f13a9_(FTCircuit._c15b_<FTComponent> comps)
+        public static bool _f13a9_(FTCircuit.ComponentList<FTComponent> comps)
         {
             try
             {

@@ -12,7 +12,7 @@ namespace FTLib
     {
 
         // Create set of Schematic components from their symbol designation print listing
-        public FTCircuit._c15b_<FTComponent> CreateSymbolSet(string symbol_list, bool set_used_layer_debug, out string warnings)
+        public FTCircuit.ComponentList<FTComponent> CreateSymbolSet(string symbol_list, bool set_used_layer_debug, out string warnings)
         {
             warnings = "";
             try
@@ -20,7 +20,7 @@ namespace FTLib
                 if (!string.IsNullOrEmpty(symbol_list))
                 {
                     const int max_symbols = 1000;
-                    FTCircuit._c15b_<FTComponent> symbol_set = new FTCircuit._c15b_<FTComponent>();
+                    FTCircuit.ComponentList<FTComponent> symbol_set = new FTCircuit.ComponentList<FTComponent>();
                     StringBuilder layers = new StringBuilder();
 
                     // list lines: row:symbol#count{layers}[connector:symbol:side, ...] ...
@@ -213,8 +213,8 @@ namespace FTLib
                                                                 catch { }
 
                                                                 // remove extra layers
-                                                                List<FTComponent.ComponentGraphics._c1a8_> used_layers = new List<FTComponent.ComponentGraphics._c1a8_>();
-                                                                foreach (FTComponent.ComponentGraphics._c1a8_ layer in sym_c.GraphProps.Layers)
+                                                                List<FTComponent.ComponentGraphics.GraphicsLayer> used_layers = new List<FTComponent.ComponentGraphics.GraphicsLayer>();
+                                                                foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in sym_c.GraphProps.Layers)
                                                                 {
                                                                     // Only layers named in the list are kept, and they
                                                                     // are forced visible. Names in the list that the
@@ -251,7 +251,7 @@ namespace FTLib
                                                     {
                                                         // A deep clone per placement, so repeated symbols
                                                         // don't share objects with the loaded template.
-                                                        FTCircuit._c15b_<FTComponent> comp_set = symbol.Clone(true, true, true);
+                                                        FTCircuit.ComponentList<FTComponent> comp_set = symbol.Clone(true, true, true);
                                                         symbol_set.AddRange(comp_set);
 
                                                         // count components and designations
@@ -304,7 +304,7 @@ namespace FTLib
                                                                                 {
                                                                                     if (cb._f2d74_ == c_name)
                                                                                     {
-                                                                                        FTCircuit._c15b_<FTComponent> con_sym_clone = con_symbol.Clone(true, true, true);
+                                                                                        FTCircuit.ComponentList<FTComponent> con_sym_clone = con_symbol.Clone(true, true, true);
 
                                                                                         // rotate for connection
                                                                                         foreach (FTComponent cs in con_sym_clone)
@@ -395,7 +395,7 @@ namespace FTLib
                                                         // create dummy composite, to keep symbol composition together
                                                         FTComponent comp = snum < 2 ? comp_set[0] : new FTComponent(FTObject.ObjectType.Composite)
                                                         {
-                                                            _f388a_ = new FTCircuit._c15b_<FTComponent>(comp_set.Count, comp_set._fea7_)
+                                                            _f388a_ = new FTCircuit.ComponentList<FTComponent>(comp_set.Count, comp_set._fea7_)
                                                         };
                                                         if (snum >= 2)
                                                         {
@@ -403,7 +403,7 @@ namespace FTLib
                                                             {
                                                                 if (c._f38d7_ == null && c.GroupParent == null)
                                                                 {
-                                                                    FTCircuit._c15b_<FTComponent> fan_com = c._f3450_();
+                                                                    FTCircuit.ComponentList<FTComponent> fan_com = c._f3450_();
                                                                     fan_com.Add(c);
                                                                     comp._f388a_.AddRange(fan_com);
                                                                 }
@@ -720,7 +720,7 @@ namespace FTLib
                         else
                         {
                             FTComponent comp = new FTComponent(FTObject.ObjectType.Composite); comp._f38a6_ = true;
-                            FTCircuit._c15b_<FTComponent> comps = new FTCircuit._c15b_<FTComponent>();
+                            FTCircuit.ComponentList<FTComponent> comps = new FTCircuit.ComponentList<FTComponent>();
                             foreach (FTComponent c in symbol_set)
                             {
                                 if (c._f38d5_ && (c.GroupParent == null))
@@ -740,7 +740,7 @@ namespace FTLib
                                             c.GraphProps.origin = delta_p;
                                             c.GraphProps.extent = new SizeD(rde.Width, rde.Height);
                                             PointD offset = new PointD(f_center.X - f.Center.X, f_center.Y - f.Center.Y);
-                                            foreach (FTComponent.ComponentGraphics._c1a8_ l in c.GraphProps.Layers)
+                                            foreach (FTComponent.ComponentGraphics.GraphicsLayer l in c.GraphProps.Layers)
                                             {
                                                 l._f36ba_(offset.X, offset.Y);
                                             }

@@ -15,7 +15,7 @@ namespace FTLib
         /// from the newest power connector whose _f9c3_ points back to it. Returns the same
         /// collection, and sets changed only when an update reports a change.
         /// </summary>
-        public static FTCircuit._c15b_<FTComponent> AddRelatedOutgoingInterconnectComponents(FTCircuit._c15b_<FTComponent> comps,
+        public static FTCircuit.ComponentList<FTComponent> AddRelatedOutgoingInterconnectComponents(FTCircuit.ComponentList<FTComponent> comps,
             FTCircuit ref_circ,
             FTProject prj,
             Hashtable objects,
@@ -152,7 +152,7 @@ namespace FTLib
         /// the other way round when the wire is reversed. Returns comps unchanged, and sets changed
         /// when a stored connector ID differs.
         /// </summary>
-        public static FTCircuit._c15b_<FTComponent> AddMissingReferences(FTCircuit._c15b_<FTComponent> comps,
+        public static FTCircuit.ComponentList<FTComponent> AddMissingReferences(FTCircuit.ComponentList<FTComponent> comps,
             FTCircuit circ,
             FTProject prj,
             Hashtable objects,
@@ -612,7 +612,7 @@ namespace FTLib
         /// changed.
         /// </summary>
         public static bool UpdateCircuitReferences(Dictionary<string, SymbolSpec> specs,
-            FTCircuit._c15b_<FTComponent> comps,
+            FTCircuit.ComponentList<FTComponent> comps,
             FTCircuit ref_circ,
             List<long> related_comps_to_be_added,
             FTProject prj,

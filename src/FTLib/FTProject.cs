@@ -130,8 +130,8 @@ namespace FTLib
             }
         }
 
-        public delegate bool AddRelatedComponentsDelegate(FTProject Project, FTCircuit._c15b_<FTComponent> inserted_comps, List<long> _f1af1_);
-        public delegate void AddRelatedComponentsToUnplacedProjectDelegate(FTProject Project, FTCircuit._c15b_<FTComponent> comp_copy, List<long> _f1af1_);
+        public delegate bool AddRelatedComponentsDelegate(FTProject Project, FTCircuit.ComponentList<FTComponent> inserted_comps, List<long> _f1af1_);
+        public delegate void AddRelatedComponentsToUnplacedProjectDelegate(FTProject Project, FTCircuit.ComponentList<FTComponent> comp_copy, List<long> _f1af1_);
 
         public FTProject(FTTreeNode tree){
             _f4252_ = tree;
@@ -3221,7 +3221,7 @@ namespace FTLib
         #endregion
 
         #region _f4297_
-        private void _f4297_(FTTreeNode node, FTCircuit._c15b_<FTComponent> components, PageDivisionData pd, LayoutData fd){
+        private void _f4297_(FTTreeNode node, FTCircuit.ComponentList<FTComponent> components, PageDivisionData pd, LayoutData fd){
             try{
                 if (node.Circuits != null){
                     foreach (FTCircuit circ in node.Circuits){
@@ -3453,7 +3453,7 @@ namespace FTLib
         #endregion
 
         #region _f429c_
-        public FTCircuit _f429c_(FTCircuit ref_circ, FTCircuit._c15b_<FTComponent> Components)
+        public FTCircuit _f429c_(FTCircuit ref_circ, FTCircuit.ComponentList<FTComponent> Components)
         {
             try
             {
@@ -3497,7 +3497,7 @@ namespace FTLib
                         if (bookmarks.Count > 0){
                             FTCircuit parent = new FTCircuit(ref_circ._f12fb_);
                             parent.description = bookmarks_circ.description;
-                            parent.Components = new FTCircuit._c15b_<FTComponent>();
+                            parent.Components = new FTCircuit.ComponentList<FTComponent>();
                             foreach (FTComponent comp in bookmarks){
                                 // The matches are cloned into a detached circuit with _f3962_ set,
                                 // so the page itself is never changed.

@@ -348,7 +348,7 @@ namespace FTLib
 		/// this node does not have yet. Names that start with "%" are skipped, and the dictionary
 		/// stops the same name being added twice.
 		/// </summary>
-		public void _f2eb6_(FTCircuit._c15b_<FTComponent> frame_comps)
+		public void _f2eb6_(FTCircuit.ComponentList<FTComponent> frame_comps)
 		{
 			try
 			{
@@ -1417,7 +1417,7 @@ namespace FTLib
 		{
 			// The do_lock false path lets a caller that already holds the lock call in without
 			// locking a second time.
-			FTComponent[] getCrossReferenceComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { FTComponent[] ress = circ.GetCrossReferenceObjects(); if ( ress != null ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.AddRange ( ress ); } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
+			FTComponent[] getCrossReferenceComps() { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = null; foreach ( FTCircuit circ in this ) { FTComponent[] ress = circ.GetCrossReferenceObjects(); if ( ress != null ) { if ( res == null ) res = new FTCircuit.ComponentList<FTComponent>(); res.AddRange ( ress ); } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
 			if ( do_lock ) lock(_traversalLock) { return getCrossReferenceComps(); }
 			else return getCrossReferenceComps();
 		}
@@ -1431,20 +1431,20 @@ namespace FTLib
 
 		public FTComponent[] _f4237_(string strip_name = null, bool do_lock = true)
 		{
-			FTComponent[] getTerminalComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType._e15a_ && ( strip_name == null || ( (comp.connlink != null) && ( comp.connlink.label == strip_name ) ) ) ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
+			FTComponent[] getTerminalComps() { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType._e15a_ && ( strip_name == null || ( (comp.connlink != null) && ( comp.connlink.label == strip_name ) ) ) ) { if ( res == null ) res = new FTCircuit.ComponentList<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
 			if ( do_lock ) lock(_traversalLock) { return getTerminalComps(); }
 			else return getTerminalComps();
 		}
-		public FTComponent[] _f2fed_() { lock(_traversalLock) { try { if(_f4205_) { FTCircuit._c15b_<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp.ObjType == FTObject.ObjectType.TerminalStrip) { if(res == null) res = new FTCircuit._c15b_<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
-		public FTComponent[] _f2fef_() { lock(_traversalLock) { try { if(_f4205_) { FTCircuit._c15b_<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp.ObjType == FTObject.ObjectType._e160_) { if(res == null) res = new FTCircuit._c15b_<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
+		public FTComponent[] _f2fed_() { lock(_traversalLock) { try { if(_f4205_) { FTCircuit.ComponentList<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp.ObjType == FTObject.ObjectType.TerminalStrip) { if(res == null) res = new FTCircuit.ComponentList<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
+		public FTComponent[] _f2fef_() { lock(_traversalLock) { try { if(_f4205_) { FTCircuit.ComponentList<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp.ObjType == FTObject.ObjectType._e160_) { if(res == null) res = new FTCircuit.ComponentList<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
 
 		public FTComponent[] _f2ff0_(string cable_name = null, bool do_lock = true)
 		{
-			FTComponent[] getCableComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType.Cable && ( cable_name == null || ( (comp.Cable != null) && ( comp.Cable._f390c_ == cable_name ) ) ) ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
+			FTComponent[] getCableComps() { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType.Cable && ( cable_name == null || ( (comp.Cable != null) && ( comp.Cable._f390c_ == cable_name ) ) ) ) { if ( res == null ) res = new FTCircuit.ComponentList<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
 			if ( do_lock ) lock(_traversalLock) { return getCableComps(); }
 			else return getCableComps();
 		}
-		public FTComponent[] _f2ff1_() { lock(_traversalLock) { try { if(_f4205_) { FTCircuit._c15b_<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp._f34f4_) { if(res == null) res = new FTCircuit._c15b_<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
+		public FTComponent[] _f2ff1_() { lock(_traversalLock) { try { if(_f4205_) { FTCircuit.ComponentList<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp._f34f4_) { if(res == null) res = new FTCircuit.ComponentList<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
 
 		public Dictionary<string, List<FTComponent>> GetPotentialComps()
 		{
@@ -1474,7 +1474,7 @@ namespace FTLib
 
 		public FTComponent[] _f4239_(bool do_lock = true)
 		{
-			FTComponent[] getTriconnectorComps() { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = null; foreach ( FTCircuit circ in this ) { if ( circ._f2d04_ == false ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType._e159_ ) { if ( res == null ) res = new FTCircuit._c15b_<FTComponent>(); res.Add ( comp ); } } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
+			FTComponent[] getTriconnectorComps() { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = null; foreach ( FTCircuit circ in this ) { if ( circ._f2d04_ == false ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType._e159_ ) { if ( res == null ) res = new FTCircuit.ComponentList<FTComponent>(); res.Add ( comp ); } } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
 			if ( do_lock ) lock(_traversalLock) { return getTriconnectorComps(); }
 			else return getTriconnectorComps();
 		}
@@ -1483,7 +1483,7 @@ namespace FTLib
 		{
 			// Pages with the placed flag set are excluded; a result with no components gives null,
 			// not an empty array.
-			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = new FTCircuit._c15b_<FTComponent>();
+			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
 				foreach ( FTCircuit circ in this ) { if(circ._f2d04_ == false) { foreach ( FTComponent comp in circ.Components ) { res.Add ( comp ); } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }
@@ -1491,7 +1491,7 @@ namespace FTLib
 		}
 		public FTComponent[] _f423a_ ( long exclude_circ_id )
 		{
-			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = new FTCircuit._c15b_<FTComponent>();
+			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
 				foreach ( FTCircuit circ in this ) { if (circ.ID==exclude_circ_id) continue; if(circ._f2d04_ == false) { foreach ( FTComponent comp in circ.Components ) { res.Add ( comp ); } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }
@@ -1499,7 +1499,7 @@ namespace FTLib
 		}
 		public FTComponent[] _f423b_( long id )
 		{
-			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = new FTCircuit._c15b_<FTComponent>();
+			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
 				foreach ( FTCircuit circ in this ) { if(circ._f2d04_ == false) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f9c3_ == id ) { res.Add ( comp ); } } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }
@@ -1507,7 +1507,7 @@ namespace FTLib
 		}
 		public FTComponent[] _f423c_( long id )
 		{
-			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = new FTCircuit._c15b_<FTComponent>();
+			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
 				foreach ( FTCircuit circ in this ) { if(circ._f2d04_ == false) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f340c_ != null && comp._f340c_.blueprint_object && comp._f340c_.designation_id == id ) { res.Add ( comp ); } } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }
@@ -1526,7 +1526,7 @@ namespace FTLib
 		}
 		public FTComponent[] _f301d_()
 		{
-			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = new FTCircuit._c15b_<FTComponent>();
+			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
 				foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f389f_ ) { res.Add ( comp ); } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }
@@ -1534,7 +1534,7 @@ namespace FTLib
 		}
 		public FTComponent[] _f423d_()
 		{
-			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit._c15b_<FTComponent> res = new FTCircuit._c15b_<FTComponent>();
+			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
 				foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f3896_ ) { res.Add ( comp ); } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }

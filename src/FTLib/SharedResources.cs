@@ -212,7 +212,7 @@ namespace FTLib
 										var part = new FTComponent(FTObject.ObjectType.Component);
 										part.DKI.sym_name = variant.description;
 
-										var layers = new List<FTComponent.ComponentGraphics._c1a8_>();
+										var layers = new List<FTComponent.ComponentGraphics.GraphicsLayer>();
 
 										foreach (FTCircuit.SymbolVariant.LayerPlacement item in variant._f2d9d_)
 										{
@@ -2543,7 +2543,7 @@ namespace FTLib
 		/// The id is taken and assigned under the lock, so concurrent calls cannot interleave on
 		/// one group. The lock is re-entrant for NextGroupId.
 		/// </summary>
-		public static long AssignGroupId(FTCircuit._c15b_<FTComponent> Components)
+		public static long AssignGroupId(FTCircuit.ComponentList<FTComponent> Components)
 		{
 			lock (group_id_lock)
 			{

@@ -23,7 +23,7 @@ namespace FTLib
                 {
                     if (input.Name == _f458c_ || input.Name == _f4568_)
                     {
-                        FTComponent.ComponentGraphics._c1a8_ layer = graphics.AddLayer(ReadString(_f45cf_, ""));
+                        FTComponent.ComponentGraphics.GraphicsLayer layer = graphics.AddLayer(ReadString(_f45cf_, ""));
                         layer.description = ReadString(_f4612_, "");
                         if (!input.IsEmptyElement)
                             _f47e8_(graphics, layer, _f48e9_, _f49d1_, old_designation_mapping);

@@ -56,7 +56,7 @@ namespace FTLib
             // components, lines, labels and connectors are only resolved after the whole document
             // has been read, because a reference can point forward in the file.
             List<FTComponent.ComponentGraphics> sym_list = new List<FTComponent.ComponentGraphics>();
-            FTCircuit._c15b_<FTComponent> components = new FTCircuit._c15b_<FTComponent>();
+            FTCircuit.ComponentList<FTComponent> components = new FTCircuit.ComponentList<FTComponent>();
             List<FTCircuit.AttributeDisplay> display_settings_list = new List<FTCircuit.AttributeDisplay>();
             List<FTComponent.ComponentAttribute> user_attributes = new List<FTComponent.ComponentAttribute>();
             List<FTCircuit.SymbolDefinition> symbol_definitions = new List<FTCircuit.SymbolDefinition>();
@@ -2233,7 +2233,7 @@ namespace FTLib
                 #endregion
 
                 #region remove_invisible_text
-                FTCircuit._c15b_<FTComponent> purge_list = new FTCircuit._c15b_<FTComponent>();
+                FTCircuit.ComponentList<FTComponent> purge_list = new FTCircuit.ComponentList<FTComponent>();
                 foreach (FTComponent loop_comp in components)
                 {
                     // Hidden components without a label owner are dropped, except terminal strips
@@ -2315,13 +2315,13 @@ namespace FTLib
 
                             // This layer rewrite runs once per connector; after the first pass no
                             // ARROW2 caps remain, so later passes change nothing.
-                            foreach (FTComponent.ComponentGraphics._c1a8_ layer in loop_comp.GraphProps.Layers)
+                            foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in loop_comp.GraphProps.Layers)
                             {
-                                FTComponent.ComponentGraphics._c1a8_._s2d_[] symbol = layer._f36f4_;
+                                FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] symbol = layer._f36f4_;
                                 if (symbol != null && symbol.Length > 0)
                                 {
-                                    FTComponent.ComponentGraphics._c1a8_._s2d_[] new_prim =
-                                        new FTComponent.ComponentGraphics._c1a8_._s2d_[symbol.Length];
+                                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] new_prim =
+                                        new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[symbol.Length];
 
                                     bool changed = false;
                                     for (int n = 0; n < symbol.Length; n++)
@@ -2329,8 +2329,8 @@ namespace FTLib
                                         new_prim[n] = symbol[n];
 
                                         if (
-                                             new_prim[n]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Line ||
-                                             new_prim[n]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Polyline)
+                                             new_prim[n]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line ||
+                                             new_prim[n]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline)
                                         {
                                             if (new_prim[n]._f345a_ == LineEndCap.CAP_ARROW2)
                                             {
@@ -2545,7 +2545,7 @@ namespace FTLib
                     null);
 
                 //remove empty groups
-                FTCircuit._c15b_<FTComponent> ent_reading_deletion = new FTCircuit._c15b_<FTComponent>();
+                FTCircuit.ComponentList<FTComponent> ent_reading_deletion = new FTCircuit.ComponentList<FTComponent>();
                 foreach (FTComponent comp_remove in c.Components)
                 {
                     // A zero-extent group whose members draw no primitives is deleted together
@@ -2559,7 +2559,7 @@ namespace FTLib
                             if (comp_level_bounds.GraphProps.Layers != null
                                 && comp_level_bounds.GraphProps.Layers.Length != 0)
                             {
-                                foreach (FTComponent.ComponentGraphics._c1a8_ layer
+                                foreach (FTComponent.ComponentGraphics.GraphicsLayer layer
                                     in comp_level_bounds.GraphProps.Layers)
                                 {
                                     if (layer.get_prim_count > 0)
@@ -2853,7 +2853,7 @@ namespace FTLib
                 {
                     foreach (FTComponent comp in c.Components)
                     {
-                        foreach (FTComponent.ComponentGraphics._c1a8_ layer in comp.GraphProps.Layers)
+                        foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in comp.GraphProps.Layers)
                         {
                             layer.reference_x *= c._fea7_;
                             layer.reference_y *= c._fea7_;

@@ -277,10 +277,10 @@ namespace FTLib
                 // skipped.
                 foreach (FTComponent el in circuit.Components)
                     if (el.GraphProps.text_box == null)
-                        foreach (FTComponent.ComponentGraphics._c1a8_ layer in el.GraphProps.Layers)
+                        foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in el.GraphProps.Layers)
                             if (layer._f36f4_ != null && layer._f36f4_.Length > 0)
-                                foreach(FTComponent.ComponentGraphics._c1a8_._s2d_ tinfo in layer._f36f4_)
-                                    if (tinfo._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.FilledRectangle &&
+                                foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ tinfo in layer._f36f4_)
+                                    if (tinfo._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.FilledRectangle &&
                                         !tinfo._f103e_)
                                     {
                                         string full_path = tinfo.image_link;
@@ -596,7 +596,7 @@ namespace FTLib
                                 FTComponent.ComponentGraphics.FTTextBox text_box = el.GraphProps.text_box;
 
                                 WriteStartElem(_f4568_);
-                                FTComponent.ComponentGraphics._c1a8_._s2d_ text_item = new FTComponent.ComponentGraphics._c1a8_._s2d_();
+                                FTComponent.ComponentGraphics.GraphicsLayer._s2d_ text_item = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
 
                                 string[] lines = text_box.lines;
                                 if (text_box.show_evaluated)
@@ -617,7 +617,7 @@ namespace FTLib
                                 {
                                     previous_graphics = el.GraphProps;
                                     el.GraphProps = previous_graphics.Clone(true, false);
-                                    foreach (FTComponent.ComponentGraphics._c1a8_ layer in el.GraphProps.Layers)
+                                    foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in el.GraphProps.Layers)
                                     {
                                         if (layer._f36d1_ != null)
                                             foreach (FTConnector conn in layer._f36d1_)
@@ -637,7 +637,7 @@ namespace FTLib
                                     }
                                 }
 
-                                foreach (FTComponent.ComponentGraphics._c1a8_ layer in el.GraphProps.Layers)
+                                foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in el.GraphProps.Layers)
                                 {
                                     WritePictureLayer(only_symbol_graphics, save_selection_flag, bin_collect.bin_ref, layer_refs, layer);
                                 }
@@ -883,7 +883,7 @@ namespace FTLib
                             // a line with at least one point.
                             foreach (FTComponent el in circuit.Components)
                                 if (el.GraphProps.Layers.Length > 0)
-                                    foreach (FTComponent.ComponentGraphics._c1a8_ layer in el.GraphProps.Layers)
+                                    foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in el.GraphProps.Layers)
                                         if (layer._f36d1_ != null)
                                             foreach (FTConnector conn in layer._f36d1_)
                                                 if (conn.connection != null && conn.line!=null &&
@@ -894,7 +894,7 @@ namespace FTLib
 
                             // Virtual components are written in their own section and without any
                             // ident maps.
-                            FTCircuit._c15b_<FTComponent> virtual_components = new FTCircuit._c15b_<FTComponent>();
+                            FTCircuit.ComponentList<FTComponent> virtual_components = new FTCircuit.ComponentList<FTComponent>();
                             foreach (FTComponent el in circuit.Components)
                                 if (el.is_virtual)
                                     virtual_components.Add(el);

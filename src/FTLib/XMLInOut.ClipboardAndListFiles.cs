@@ -68,11 +68,11 @@ namespace FTLib
 
                     foreach (object obj in ArrList)
                     {
-                        if (obj is FTComponent.ComponentGraphics._c1a8_[])
+                        if (obj is FTComponent.ComponentGraphics.GraphicsLayer[])
                         {
                             Dictionary<string, int> name_ids = new Dictionary<string, int>();
                             Dictionary<long, int> id_map = new Dictionary<long, int>();
-                            foreach (FTComponent.ComponentGraphics._c1a8_ Shape in (FTComponent.ComponentGraphics._c1a8_[])obj)
+                            foreach (FTComponent.ComponentGraphics.GraphicsLayer Shape in (FTComponent.ComponentGraphics.GraphicsLayer[])obj)
                             {
                                 WritePictureLayer(true, false, name_ids, id_map, Shape);
                             }
@@ -82,9 +82,9 @@ namespace FTLib
                     // Only the first component of the clipboard selection is written as component header
                     foreach (object obj in ArrList)
                     {
-                        if (obj is FTComponent.ComponentGraphics._c1a8_)
+                        if (obj is FTComponent.ComponentGraphics.GraphicsLayer)
                         {
-                            FTComponent.ComponentGraphics._c1a8_ Header = (FTComponent.ComponentGraphics._c1a8_)obj;
+                            FTComponent.ComponentGraphics.GraphicsLayer Header = (FTComponent.ComponentGraphics.GraphicsLayer)obj;
                             WriteStartElem(_f45ef_);
                             WriteStringAttribute(_f45ee_, Header.name);
                             WriteStringAttribute(_f4612_, Header.description);
@@ -123,9 +123,9 @@ namespace FTLib
                     {
                         // Objects that match none of these types are skipped without being
                         // written.
-                        if (obj is FTComponent.ComponentGraphics._c1a8_._s2d_)
+                        if (obj is FTComponent.ComponentGraphics.GraphicsLayer._s2d_)
                         {
-                            FTComponent.ComponentGraphics._c1a8_._s2d_ Component = (FTComponent.ComponentGraphics._c1a8_._s2d_)obj;
+                            FTComponent.ComponentGraphics.GraphicsLayer._s2d_ Component = (FTComponent.ComponentGraphics.GraphicsLayer._s2d_)obj;
                             XMLWriteLayerItem(Component, null, ConnectorTable);
                         }
                         else if (obj is FTConnector)

@@ -67,7 +67,7 @@ public partial class XMLInOut
 										FTComponent.ComponentGraphics cg = new FTComponent.ComponentGraphics ();
 										// "tmp$$$" marks a layer that never got a name from the
 										// clip; such a layer is left out of the result below.
-										FTComponent.ComponentGraphics._c1a8_ l = cg.AddLayer ("tmp$$$");
+										FTComponent.ComponentGraphics.GraphicsLayer l = cg.AddLayer ("tmp$$$");
 										List<_s5b_> partsList = new List<_s5b_> ();
 
 										_f47e8_ (cg, l, partsList, null, null);
@@ -300,7 +300,7 @@ public partial class XMLInOut
 		FTComponent comp = con.component;
 
 		if (comp != null) {
-			FTComponent.ComponentGraphics._c1a8_ gr = con.layer;
+			FTComponent.ComponentGraphics.GraphicsLayer gr = con.layer;
 			if (gr != null) {
 				WriteStartElem (_f456f_);
 				if (string.IsNullOrEmpty (con._f2d74_)) {
@@ -398,7 +398,7 @@ public partial class XMLInOut
 		FTComponent ocomp = other != null ? other.component : null;
 
 		if (comp != null && other != null && ocomp != null) {
-			FTComponent.ComponentGraphics._c1a8_ gr = con.layer;
+			FTComponent.ComponentGraphics.GraphicsLayer gr = con.layer;
 
 			if (gr != null) {
 				if (con.line != null) {

@@ -12,7 +12,7 @@ namespace FTLib
 {
     public partial class XMLInOut
     {
-        FTComponent _f4825_(Dictionary<string, FTComponent.ComponentGraphics> _f49d0_, Dictionary<string, string> flex_list_map, Dictionary<string, string> static_table_map, Dictionary<string, FTComponent.ModelParameters._c1af_> mod_map, Dictionary<string, FTComponent> _f49d2_, FTCircuit._c15b_<FTComponent> components, List<_s5c_> _f49d3_, List<_s5d_> _f48e7_, Dictionary<long, long> logo_box_refs, Dictionary<string, FTCircuit> sym_lib_graphics, Dictionary<string, string> _f49d1_, Dictionary<string, string> old_designation_mapping)
+        FTComponent _f4825_(Dictionary<string, FTComponent.ComponentGraphics> _f49d0_, Dictionary<string, string> flex_list_map, Dictionary<string, string> static_table_map, Dictionary<string, FTComponent.ModelParameters._c1af_> mod_map, Dictionary<string, FTComponent> _f49d2_, FTCircuit.ComponentList<FTComponent> components, List<_s5c_> _f49d3_, List<_s5d_> _f48e7_, Dictionary<long, long> logo_box_refs, Dictionary<string, FTCircuit> sym_lib_graphics, Dictionary<string, string> _f49d1_, Dictionary<string, string> old_designation_mapping)
         {
             if (input.HasAttributes)
             {
@@ -845,7 +845,7 @@ namespace FTLib
                                         // well.
                                         var new_line_comp = _f4825_(_f49d0_, flex_list_map, static_table_map, mod_map, _f49d2_, components, _f49d3_, _f48e7_, logo_box_refs, sym_lib_graphics, _f49d1_, old_designation_mapping);
                                         if (_f48f4_._f388a_ == null)
-                                            _f48f4_._f388a_ = new FTCircuit._c15b_<FTComponent>();
+                                            _f48f4_._f388a_ = new FTCircuit.ComponentList<FTComponent>();
                                         _f48f4_._f388a_.Add(new_line_comp);
                                     }
                                 }
@@ -871,7 +871,7 @@ namespace FTLib
                         var l0 = _f48f4_.GraphProps.Layers[0];
                         var gpp = l0._f36f4_;
                         if (gpp != null)
-                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
+                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
                             {
                                 var sub2d = gpp[0];
                                 // With a background image, the element becomes a bitmap filling
@@ -924,7 +924,7 @@ namespace FTLib
                                     // The layer is released before the array is emptied, so the
                                     // text box is the only remaining graphics.
                                     l0._f36f6_();
-                                    _f48f4_.GraphProps.Layers = new FTComponent.ComponentGraphics._c1a8_[0];
+                                    _f48f4_.GraphProps.Layers = new FTComponent.ComponentGraphics.GraphicsLayer[0];
                                 }
                             }
                     }
@@ -933,7 +933,7 @@ namespace FTLib
                         var l0 = _f48f4_.GraphProps.Layers[0];
                         var gpp = l0._f36f4_;
                         if (gpp != null)
-                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
+                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
                             {
                                 var sub2d = gpp[0];
                                 _f48f4_.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(sub2d._f2f81_, sub2d.font_name, sub2d._f10d9_, sub2d._f242_, sub2d._f35fb_, sub2d._f3292_, sub2d._f35b3_, sub2d._f35b4_, FTComponent.ComponentGraphics.FTTextBox.TextType._ec8_);
@@ -942,7 +942,7 @@ namespace FTLib
                                 if (_f4996_ != null)
                                     _f48f4_.GraphProps.text_box.PartsListSettings = _f4996_;
                                 l0._f36f6_();
-                                _f48f4_.GraphProps.Layers = new FTComponent.ComponentGraphics._c1a8_[0];
+                                _f48f4_.GraphProps.Layers = new FTComponent.ComponentGraphics.GraphicsLayer[0];
                             }
                     }
                     else if (input.Name == _f4646_)
@@ -950,13 +950,13 @@ namespace FTLib
                         var l0 = _f48f4_.GraphProps.Layers[0];
                         var gpp = l0._f36f4_;
                         if (gpp != null)
-                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
+                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
                             {
                                 // The first non-null table in this fixed order decides the text
                                 // type. The assignment below follows the same order, so the type
                                 // and the attached table always match.
                                 var ctbp = FTComponent.ComponentGraphics.FTTextBox.TextType.Normal;
-                                if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.Text)
+                                if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
                                 {
                                     if (_f4997_ != null)
                                         ctbp = FTComponent.ComponentGraphics.FTTextBox.TextType.TerminalAssignmentDiagram;
@@ -1002,7 +1002,7 @@ namespace FTLib
                                         _f48f4_.GraphProps.text_box._f35ad_ = _f499e_;
 
                                     l0._f36f6_();
-                                    _f48f4_.GraphProps.Layers = new FTComponent.ComponentGraphics._c1a8_[0];
+                                    _f48f4_.GraphProps.Layers = new FTComponent.ComponentGraphics.GraphicsLayer[0];
                                 }
                             }
                     }

@@ -272,10 +272,10 @@ namespace FTLib
 
 			public class _c276_
 			{
-				public FTCircuit._c15b_<FTComponent> _f48a2_ = null;//componnet
+				public FTCircuit.ComponentList<FTComponent> _f48a2_ = null;//componnet
 				public SharedResources.PartNoMapping.MappingEntry _c195_ = null;//symbol
 
-				public _c276_(SharedResources.PartNoMapping.MappingEntry part_map_x, FTCircuit._c15b_<FTComponent> component = null)
+				public _c276_(SharedResources.PartNoMapping.MappingEntry part_map_x, FTCircuit.ComponentList<FTComponent> component = null)
                 {
 					_c195_ = part_map_x;
 					_f48a2_ = component;
@@ -285,7 +285,7 @@ namespace FTLib
 			/// The symbol is added only when both the symbol and the component are given; otherwise
 			/// the list starts empty.
 			/// </summary>
-			public _c275_(DkiDbStruct dki_db_struct, SharedResources.PartNoMapping.MappingEntry part_map_x = null, FTCircuit._c15b_<FTComponent> component = null)
+			public _c275_(DkiDbStruct dki_db_struct, SharedResources.PartNoMapping.MappingEntry part_map_x = null, FTCircuit.ComponentList<FTComponent> component = null)
 			{
 				this.DkiDbStruct = dki_db_struct;
 				

@@ -592,11 +592,11 @@ namespace FTLib {
             return false;
         }
 
-        public List<FTCircuit._c15b_<FTComponent>> XMLReadClipboardComponents(double new_basic_scale) {
+        public List<FTCircuit.ComponentList<FTComponent>> XMLReadClipboardComponents(double new_basic_scale) {
             if (!XMLClipboardHasData())
                 return null;
 
-            List<FTCircuit._c15b_<FTComponent>> circ_list = new List<FTCircuit._c15b_<FTComponent>>();
+            List<FTCircuit.ComponentList<FTComponent>> circ_list = new List<FTCircuit.ComponentList<FTComponent>>();
 
             try {
                 string push = (string)System.Windows.Forms.Clipboard.GetData(FTClipBoardDataFormat);
@@ -630,7 +630,7 @@ namespace FTLib {
                                                     if (circuit == null)
                                                         return null;
                                                     circuit._f2e56_(new_basic_scale, false);
-                                                    circ_list.Add(new FTCircuit._c15b_<FTComponent>(circuit.Components));
+                                                    circ_list.Add(new FTCircuit.ComponentList<FTComponent>(circuit.Components));
                                                     circuit.file_name = ""; // so close document doesn't ask to save this :- (
                                                 }
                                             }
@@ -669,10 +669,10 @@ namespace FTLib {
         /// Older clipboard layout: exactly one circuit is read per clipboard group. Returns an
         /// empty list, not null, when nothing matched after the data was read.
         /// </summary>
-        public List<FTCircuit._c15b_<FTComponent>> XMLReadClipboardComponentsBeforeV62(double new_basic_scale) {
+        public List<FTCircuit.ComponentList<FTComponent>> XMLReadClipboardComponentsBeforeV62(double new_basic_scale) {
             if (!XMLClipboardHasData())
                 return null;
-            List<FTCircuit._c15b_<FTComponent>> circ_list = new List<FTCircuit._c15b_<FTComponent>>();
+            List<FTCircuit.ComponentList<FTComponent>> circ_list = new List<FTCircuit.ComponentList<FTComponent>>();
             try {
                 string push = (string)System.Windows.Forms.Clipboard.GetData(FTClipBoardDataFormat);
                 if (push == null || push.Length < 5)
@@ -696,7 +696,7 @@ namespace FTLib {
                                             if (circuit == null)
                                                 return null;
                                             circuit._f2e56_(new_basic_scale, false);
-                                            circ_list.Add(new FTCircuit._c15b_<FTComponent>(circuit.Components));
+                                            circ_list.Add(new FTCircuit.ComponentList<FTComponent>(circuit.Components));
                                             circuit.file_name = ""; // so close document doesn't ask to save this :- (
                                         }
                                     }

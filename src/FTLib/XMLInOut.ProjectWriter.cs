@@ -85,7 +85,7 @@ namespace FTLib
 			output.WriteEndElement();
 		}
 
-		private void WritePictureLayer(bool only_symbol_graphics, bool save_selection_flag, Dictionary<string, int> bin_ref, Dictionary<long, int> connectorIndices, FTComponent.ComponentGraphics._c1a8_ layer)
+		private void WritePictureLayer(bool only_symbol_graphics, bool save_selection_flag, Dictionary<string, int> bin_ref, Dictionary<long, int> connectorIndices, FTComponent.ComponentGraphics.GraphicsLayer layer)
 		{
 			// Writes one picture layer: attributes first, then graphic elements, then connectors.
 			// All attributes must precede any child element.
@@ -104,7 +104,7 @@ namespace FTLib
 				XMLWriteAttribute(_f46dd_, value: true);
 				// Each hatching value is compared with a new default hatching object and written
 				// only when it differs.
-				FTComponent.ComponentGraphics._c1a8_.HatchingOptions defaults = new FTComponent.ComponentGraphics._c1a8_.HatchingOptions();
+				FTComponent.ComponentGraphics.GraphicsLayer.HatchingOptions defaults = new FTComponent.ComponentGraphics.GraphicsLayer.HatchingOptions();
 				if (!FTCompare.IsEqual(defaults.angle, layer.Hatching.angle))
 				{
 					XMLWriteAttribute(_f46de_, layer.Hatching.angle);
@@ -244,7 +244,7 @@ namespace FTLib
 						variableTable.Add(connector.ID, connector.name);
 					}
 				}
-				foreach (FTComponent.ComponentGraphics._c1a8_._s2d_ elements in layer._f36f4_)
+				foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ elements in layer._f36f4_)
 				{
 					XMLWriteLayerItem(elements, bin_ref, variableTable);
 				}

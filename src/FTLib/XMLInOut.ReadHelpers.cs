@@ -267,7 +267,7 @@ namespace FTLib
             return m;
         }
 
-        private bool _f47e8_(FTComponent.ComponentGraphics graphics, FTComponent.ComponentGraphics._c1a8_ new_layer, List<_s5b_> _f48e9_, Dictionary<string, string> _f49d1_, Dictionary<string, string> old_designation_mapping)
+        private bool _f47e8_(FTComponent.ComponentGraphics graphics, FTComponent.ComponentGraphics.GraphicsLayer new_layer, List<_s5b_> _f48e9_, Dictionary<string, string> _f49d1_, Dictionary<string, string> old_designation_mapping)
         {
             // Maps a sub_text's id to the index its primitive will have in _f4765_; once all
             // connectors are read, the connector with that name gets the text primitive relinked
@@ -281,7 +281,7 @@ namespace FTLib
             {
                 if (input.NodeType == XmlNodeType.Element)
                 {
-                    FTComponent.ComponentGraphics._c1a8_._s2d_ s = new FTComponent.ComponentGraphics._c1a8_._s2d_();
+                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_ s = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
                     ///layer 
                     if (input.Name == _f45ef_)
                     {
@@ -354,7 +354,7 @@ namespace FTLib
                             Color fc = ReadColorAttribute(_f4548_, Color.Black);
                             Color fillcolor = ReadColorAttribute(_f4556_, Color.Transparent);
                             Color gc = ReadColorAttribute(_f46fc_, fillcolor);
-                            s._f3606_(center, size, ReadDoubleAttribute(_f4547_, SharedResources.StandardLineWidth), fc, fillcolor, gc, ReadLineStyle(_f4550_, LineStyle.STY_STDLINE), ReadGratientDirection(_f46fa_, FTComponent.ComponentGraphics._c1a8_._s2d_.GratientDirection.None));
+                            s._f3606_(center, size, ReadDoubleAttribute(_f4547_, SharedResources.StandardLineWidth), fc, fillcolor, gc, ReadLineStyle(_f4550_, LineStyle.STY_STDLINE), ReadGratientDirection(_f46fa_, FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.None));
                         }
                     }
                     /// sub_image
@@ -618,7 +618,7 @@ namespace FTLib
 
                     // Only elements that produced a primitive are collected; layer, connector and
                     // skipped elements leave s at N and add nothing.
-                    if (s._f35f6_ != FTComponent.ComponentGraphics._c1a8_._s2d_.ShapeType.None)
+                    if (s._f35f6_ != FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.None)
                     {
                         _f4765_.Add(s);
                     }

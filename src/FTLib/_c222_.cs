@@ -8,7 +8,7 @@ namespace FTLib
     {
         // Converts a directional valve into the configurable valve symbol: aligns its pneumatic/hydraulic connectors
         // with the template, adds the valve body and sets up the actuator graphics from the component's attributes.
-        private static void _f3e40_(FTComponent comp, FTComponent templateWV, FTCircuit._c15b_<FTComponent> circ_comps)
+        private static void _f3e40_(FTComponent comp, FTComponent templateWV, FTCircuit.ComponentList<FTComponent> circ_comps)
         {
             try
             {
@@ -87,7 +87,7 @@ namespace FTLib
                 System.Collections.Generic.Dictionary<FTConnector, PointD> conCenters = new System.Collections.Generic.Dictionary<FTConnector, PointD>();
                 double ppOffset = 1000000;
                 // find the leftmost pp-connector position in the template's CON layer
-                foreach (FTComponent.ComponentGraphics._c1a8_ l in templateWV.GraphProps.Layers)
+                foreach (FTComponent.ComponentGraphics.GraphicsLayer l in templateWV.GraphProps.Layers)
                 {
                     // iconTypeIdx stays 0 when the layer name has no pin suffix, so the name
                     // looked up is "CON0".
@@ -111,7 +111,7 @@ namespace FTLib
                 }
 
                 // Align the component's pp-connectors with the template
-                foreach (FTComponent.ComponentGraphics._c1a8_ l in comp.GraphProps.Layers)
+                foreach (FTComponent.ComponentGraphics.GraphicsLayer l in comp.GraphProps.Layers)
                 {
                     if (l._f36d1_ != null)
                     {
@@ -241,7 +241,7 @@ namespace FTLib
                             l._f36d1_ = leftConnectors.ToArray();
 
                             // add the valve body rectangle to the layer
-                            FTComponent.ComponentGraphics._c1a8_._s2d_ clayer = new FTComponent.ComponentGraphics._c1a8_._s2d_();
+                            FTComponent.ComponentGraphics.GraphicsLayer._s2d_ clayer = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
 
                             // This overwrites the counts taken from VALUECLASS and POS_RESET, so
                             // the body rectangle is always one 36x48 cell starting at x = -12.
@@ -250,7 +250,7 @@ namespace FTLib
                             // With both counts at 1 the rectangle is (-12, -24, 36, 48). It
                             // matches the 36x48 extent set above.
                             clayer._f3606_(new RectangleD(-18f * spoolsToMake + 6f, -24, 36f * bodiesToMake, 48), 0, Color.Black, Color.Transparent, LineStyle.STY_STDLINE);
-                            l._f36f7_(new FTComponent.ComponentGraphics._c1a8_._s2d_[] { clayer });
+                            l._f36f7_(new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] { clayer });
                         }
                         else
                         {
@@ -310,14 +310,14 @@ namespace FTLib
                 if (comp._f394d_("EXT_L") == "T")
                 {
                     extL = true;
-                    FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps.AddLayer("EXTSUPL");
+                    FTComponent.ComponentGraphics.GraphicsLayer l = comp.GraphProps.AddLayer("EXTSUPL");
                     _f3e59_("SEL", "EXTSUPL", cons, bodies, l);
                 }
 
                 if (comp._f394d_("EXT_R") == "T")
                 {
                     extR = true;
-                    FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps.AddLayer("EXTSUPR");
+                    FTComponent.ComponentGraphics.GraphicsLayer l = comp.GraphProps.AddLayer("EXTSUPR");
                     _f3e59_("SER", "EXTSUPR", cons, bodies, l);
                 }
 
@@ -484,7 +484,7 @@ namespace FTLib
                     if (body != null && bodies.ContainsKey(body))
                     {
                         actS2 = bodies[body];
-                        FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps.AddLayer(body);
+                        FTComponent.ComponentGraphics.GraphicsLayer l = comp.GraphProps.AddLayer(body);
                         _f3e59_("ML", body, cons, bodies, l);
                     }
                 }
@@ -509,7 +509,7 @@ namespace FTLib
                     if (body != null && bodies.ContainsKey(body))
                     {
                         actS2R = bodies[body];
-                        FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps.AddLayer(body);
+                        FTComponent.ComponentGraphics.GraphicsLayer l = comp.GraphProps.AddLayer(body);
                         _f3e59_("MR", body, cons, bodies, l);
                     }
                 }
@@ -532,7 +532,7 @@ namespace FTLib
                     if (body != null && bodies.ContainsKey(body))
                     {
                         actE1P2 = bodies[body];
-                        FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps.AddLayer(body);
+                        FTComponent.ComponentGraphics.GraphicsLayer l = comp.GraphProps.AddLayer(body);
                         _f3e59_("PL", body, cons, bodies, l);
                         // The electrical connector is bound under "Y1" on the same actuator layer
                         // as the pilot connector.
@@ -558,7 +558,7 @@ namespace FTLib
                     if (body != null && bodies.ContainsKey(body))
                     {
                         actE1P2R = bodies[body];
-                        FTComponent.ComponentGraphics._c1a8_ l = comp.GraphProps.AddLayer(body);
+                        FTComponent.ComponentGraphics.GraphicsLayer l = comp.GraphProps.AddLayer(body);
                         _f3e59_("PR", body, cons, bodies, l);
                         // Right-hand counterpart of the above, bound under "Y2".
                         _f3e59_("ER", "Y2", body, cons, bodies, l);
@@ -621,14 +621,14 @@ namespace FTLib
             Dictionary<string, FTComponent> bodies = new Dictionary<string, FTComponent>();
             if (template == null || template.GraphProps.Layers == null)
                 return bodies;
-            foreach (FTComponent.ComponentGraphics._c1a8_ layer in template.GraphProps.Layers)
+            foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in template.GraphProps.Layers)
             {
                 if (layer == null || string.IsNullOrEmpty(layer.name) || bodies.ContainsKey(layer.name))
                     continue;
                 FTComponent body = new FTComponent(FTObject.ObjectType.Component);
-                FTComponent.ComponentGraphics._c1a8_ body_layer = layer.Clone(true, true);
+                FTComponent.ComponentGraphics.GraphicsLayer body_layer = layer.Clone(true, true);
                 body_layer.reference_x = body_layer.reference_y = 0;
-                body.GraphProps.Layers = new FTComponent.ComponentGraphics._c1a8_[] { body_layer };
+                body.GraphProps.Layers = new FTComponent.ComponentGraphics.GraphicsLayer[] { body_layer };
                 RectangleD extent = body_layer.GetRealExtent();
                 body.GraphProps.extent = new SizeD(extent.Width, extent.Height);
                 bodies.Add(layer.name, body);
@@ -642,7 +642,7 @@ namespace FTLib
         /// the body is missing.
         /// </summary>
         private static void _f3e59_(string con_ident, string body_name, Dictionary<string, FTConnector> cons,
-            Dictionary<string, FTComponent> bodies, FTComponent.ComponentGraphics._c1a8_ layer)
+            Dictionary<string, FTComponent> bodies, FTComponent.ComponentGraphics.GraphicsLayer layer)
         {
             _f3e59_(con_ident, null, body_name, cons, bodies, layer);
         }
@@ -652,14 +652,14 @@ namespace FTLib
         /// its port of the connector's domain when port_ident is null or not found.
         /// </summary>
         private static void _f3e59_(string con_ident, string port_ident, string body_name, Dictionary<string, FTConnector> cons,
-            Dictionary<string, FTComponent> bodies, FTComponent.ComponentGraphics._c1a8_ layer)
+            Dictionary<string, FTComponent> bodies, FTComponent.ComponentGraphics.GraphicsLayer layer)
         {
             FTConnector con;
             FTComponent body;
             if (layer == null || !cons.TryGetValue(con_ident, out con) || !bodies.TryGetValue(body_name, out body))
                 return;
 
-            FTComponent.ComponentGraphics._c1a8_ body_layer = body.GraphProps.Layers[0];
+            FTComponent.ComponentGraphics.GraphicsLayer body_layer = body.GraphProps.Layers[0];
             FTConnector port = null;
             if (port_ident != null && body_layer._f36d1_ != null)
                 foreach (FTConnector c in body_layer._f36d1_)

@@ -250,7 +250,7 @@ namespace FluidTools
 
         internal static void Paste(FTCircuit c)
         {
-            foreach (FTCircuit._c15b_<FTComponent> components in new XMLInOut(Program.Kb).XMLReadClipboardComponents(c._fea7_) ?? new List<FTCircuit._c15b_<FTComponent>>())
+            foreach (FTCircuit.ComponentList<FTComponent> components in new XMLInOut(Program.Kb).XMLReadClipboardComponents(c._fea7_) ?? new List<FTCircuit.ComponentList<FTComponent>>())
                 c.Components.AddRange(components);
         }
 
@@ -283,7 +283,7 @@ namespace FluidTools
         internal static FTCircuit ImportDxf(string file) => new DXF(null, null).Open(file, Program.Kb, DxfScale, true, true, false);
 
         internal static bool ExportDxf(FTCircuit c, string file) =>
-            new DXF(null, null).ExportToDXF(file, c, DxfScale, new FTComponent.ComponentGraphics._c1a8_.DrawOptions(true, true, true, true, true, true, true), 0, false);
+            new DXF(null, null).ExportToDXF(file, c, DxfScale, new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true), 0, false);
 
         /// <summary>
         /// Draws the circuit into a PDF page through the display list, as the library's own PDF

@@ -67,7 +67,7 @@ namespace FluidTools.Tests.Start
             FTCircuit circuit = MainForm.ImportDxf(file);
             FTComponent part = circuit.Components[0];
             var group = new FTComponent(FTObject.ObjectType._e15b_) { _f38a6_ = true };
-            group._f388a_ = new FTCircuit._c15b_<FTComponent> { part };
+            group._f388a_ = new FTCircuit.ComponentList<FTComponent> { part };
             part.GroupParent = group;
             part.GraphProps.layer = 1;
             group.GraphProps.layer = 2;
