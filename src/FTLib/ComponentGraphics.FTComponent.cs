@@ -21,7 +21,7 @@ namespace FTLib {
 
             public partial class GraphicsLayer {
 
-                public partial struct _s2d_ {
+                public partial struct GraphicPrimitive {
 
                     #region Lines
 

@@ -56,7 +56,7 @@ namespace FTLib
 		/// </summary>
 		private void AddImportedComponent(FTCircuit.ComponentList<FTComponent> components, List<id_object> objs, double[] t)
 		{
-			List<ComponentGraphics.GraphicsLayer._s2d_> prims = new List<ComponentGraphics.GraphicsLayer._s2d_>();
+			List<ComponentGraphics.GraphicsLayer.GraphicPrimitive> prims = new List<ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
 			foreach (id_object o in objs)
 				AddImportedPrimitives(o, t, prims, new List<id_block>());
 			if (prims.Count == 0)
@@ -79,9 +79,9 @@ namespace FTLib
 		/// block through the insert's own placement; a block that is already being drawn is not
 		/// entered again. Hidden objects (paper or model space switched off) stay, transparent.
 		/// </summary>
-		private void AddImportedPrimitives(id_object o, double[] t, List<ComponentGraphics.GraphicsLayer._s2d_> prims, List<id_block> open_blocks)
+		private void AddImportedPrimitives(id_object o, double[] t, List<ComponentGraphics.GraphicsLayer.GraphicPrimitive> prims, List<id_block> open_blocks)
 		{
-			ComponentGraphics.GraphicsLayer._s2d_ prim = new ComponentGraphics.GraphicsLayer._s2d_();
+			ComponentGraphics.GraphicsLayer.GraphicPrimitive prim = new ComponentGraphics.GraphicsLayer.GraphicPrimitive();
 			double line_width = SharedResources.StandardLineWidth;
 			Color color = o.hidden ? Color.Transparent : o.color;
 			switch (o.obj)
@@ -132,7 +132,7 @@ namespace FTLib
 								if (face.Count < 2)
 									continue;
 								face.Add(face[0]);
-								ComponentGraphics.GraphicsLayer._s2d_ face_prim = new ComponentGraphics.GraphicsLayer._s2d_();
+								ComponentGraphics.GraphicsLayer.GraphicPrimitive face_prim = new ComponentGraphics.GraphicsLayer.GraphicPrimitive();
 								face_prim._f3605_(face.ToArray(), width, color, Color.Transparent, o.LineStyle, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 								prims.Add(face_prim);
 							}

@@ -801,7 +801,7 @@ namespace FTLib
 											override_linestyle = circuit.DrawingLayers.Layers[layer_index]._f96b_;
 										}
 
-										foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ dg in layer._f36f4_)
+										foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive dg in layer._f36f4_)
 										{
 											_f3ae8_(dg,
 												override_linestyle != LineStyle.STY_NO_VALUE ? override_linestyle : dg.style,

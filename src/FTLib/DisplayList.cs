@@ -1513,7 +1513,7 @@ public class DisplayList : IDisposable
 						style += "text-decoration=\"line-through\" ";
 						
 					if (l.isHtml)	// HTML text enabled
-					    FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawSvgString(SharedResources.SVG, l.str, l.font, style, l.brush.Color, points[0].X, points[0].Y, anchor, baseline, l.format, (SharedResources.RenderContext.zoom), matrix_str, m);
+					    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawSvgString(SharedResources.SVG, l.str, l.font, style, l.brush.Color, points[0].X, points[0].Y, anchor, baseline, l.format, (SharedResources.RenderContext.zoom), matrix_str, m);
 					else
 						SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<text x=\"{0:G}\" y=\"{1:G}\" {2}{3}{4}fill=\"{5}\"{6}>{7}</text>", (points[0].X + textDx) * SharedResources.ExportScaleX, (points[0].Y + textDy) * SharedResources.ExportScaleX, style, anchor, baseline, SvgColor(l.color), matrix_str, SvgEncode(l.str)));
                 }
@@ -1786,7 +1786,7 @@ public class DisplayList : IDisposable
                         FTPDFsetTransformationMatrix(matrix);
                         
                         if (l.isHtml)	// HTML text
-						    FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawPdfString(SharedResources.PdfDocument, l.str, l.font, l.brush.Color, points[0].X, points[0].Y, a, b, l.format, (SharedResources.RenderContext.zoom), m);
+						    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawPdfString(SharedResources.PdfDocument, l.str, l.font, l.brush.Color, points[0].X, points[0].Y, a, b, l.format, (SharedResources.RenderContext.zoom), m);
 						else
 						{
 						    FTPDFsetColorFill(col.R / 255.0, col.G / 255.0, col.B / 255.0, col.A / 255.0);
@@ -2008,7 +2008,7 @@ public class DisplayList : IDisposable
 						        g.Transform = newTransform;
 					        }
                             if (l.isHtml)	// HTML text
-                                FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawGrafcetString(g, l.str, l.font, l.brush, l.x, l.y, l.format);
+                                FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawGrafcetString(g, l.str, l.font, l.brush, l.x, l.y, l.format);
 						    else
                                 g.DrawString(l.str, l.font, l.brush, l.x, l.y, l.format);
                             if (state != null)

@@ -6,13 +6,13 @@ using System.Text;
 namespace FTLib
 {
     // The members FT.cs uses and no file of the first commit declares. Callers elsewhere name this
-    // class _c222_ (FTCircuit.StateAndConstructors: _c222_._s42_, _c222_._f3df5_ = LoadCircuit); _c222_.cs holds another piece of it.
+    // class _c222_ (FTCircuit.StateAndConstructors: _c222_.CircuitInfo, _c222_._f3df5_ = LoadCircuit); _c222_.cs holds another piece of it.
     public partial class FT
     {
         /// <summary>
         /// What GetSchaltkreisInfo reads from the head of a legacy circuit file: the DESCR1 to DESCR3 lines.
         /// </summary>
-        public struct _s42_
+        public struct CircuitInfo
         {
             public string _f3de8_;
             public string descr2;
@@ -51,13 +51,13 @@ namespace FTLib
             Stream fs,
             FTKB Kb,
             FTCircuit.DrawingLayer[] layers,
-            out FT._s42_ circ_props,
+            out FT.CircuitInfo circ_props,
             out PageSheetData binSize,
             out FTCircuit.SelectedAttribsList parts_list_options,
             Dictionary<string, FTComponent> part_dict,
             PackedBinary packedData)
         {
-            circ_props = default(FT._s42_);
+            circ_props = default(FT.CircuitInfo);
             binSize = default(PageSheetData);
             parts_list_options = new FTCircuit.SelectedAttribsList();
             return null;

@@ -255,21 +255,21 @@ namespace FTLib
             return true;
         }
 
-        public static FT._s42_ GetSchaltkreisInfo(string filename)
+        public static FT.CircuitInfo GetSchaltkreisInfo(string filename)
         {
             Bitmap bitmap;
-            FT._s42_ result = GetSchaltkreisInfo(filename, out bitmap, false);
+            FT.CircuitInfo result = GetSchaltkreisInfo(filename, out bitmap, false);
             return result;
         }
 
-        public static FT._s42_ GetSchaltkreisInfo(Stream stream)
+        public static FT.CircuitInfo GetSchaltkreisInfo(Stream stream)
         {
             Bitmap bitmap;
-            FT._s42_ result = GetSchaltkreisInfo(stream, out bitmap, false);
+            FT.CircuitInfo result = GetSchaltkreisInfo(stream, out bitmap, false);
             return result;
         }
 
-        public static FT._s42_ GetSchaltkreisInfo(byte[] bin_data)
+        public static FT.CircuitInfo GetSchaltkreisInfo(byte[] bin_data)
         {
             try
             {
@@ -278,7 +278,7 @@ namespace FTLib
                     using (MemoryStream memoryStream = new MemoryStream(bin_data))
                     {
                         Bitmap bitmap;
-                        FT._s42_ result = GetSchaltkreisInfo(memoryStream, out bitmap, false);
+                        FT.CircuitInfo result = GetSchaltkreisInfo(memoryStream, out bitmap, false);
                         return result;
                     }
                 }
@@ -286,18 +286,18 @@ namespace FTLib
             catch
             {
             }
-            return default(FT._s42_);
+            return default(FT.CircuitInfo);
         }
 
-        public static FT._s42_ GetSchaltkreisInfo(string filename, out Bitmap preview)
+        public static FT.CircuitInfo GetSchaltkreisInfo(string filename, out Bitmap preview)
         {
-            FT._s42_ result = GetSchaltkreisInfo(filename, out preview, true);
+            FT.CircuitInfo result = GetSchaltkreisInfo(filename, out preview, true);
             return result;
         }
 
-        public static FT._s42_ GetSchaltkreisInfo(string filename, out Bitmap preview, bool get_preview)
+        public static FT.CircuitInfo GetSchaltkreisInfo(string filename, out Bitmap preview, bool get_preview)
         {
-            FT._s42_ result;
+            FT.CircuitInfo result;
             using (FileStream fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read))
             {
                 result = GetSchaltkreisInfo(fileStream, out preview, get_preview);
@@ -424,12 +424,12 @@ namespace FTLib
             return text;
         }
 
-        public static FT._s42_ GetSchaltkreisInfo(Stream fs, out Bitmap preview, bool get_preview)
+        public static FT.CircuitInfo GetSchaltkreisInfo(Stream fs, out Bitmap preview, bool get_preview)
         {
             lock (_f3c19_)
             {
                 preview = null;
-                FT._s42_ result = default(FT._s42_);
+                FT.CircuitInfo result = default(FT.CircuitInfo);
                 try
                 {
                     BinaryReader binaryReader = new BinaryReader(fs);
@@ -549,7 +549,7 @@ namespace FTLib
                 {
                     outline_file = filename;
                 }
-                FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] array = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[1];
+                FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] array = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[1];
                 System.Drawing.Size size = comp.GraphProps.extent.ToSize();
                 try
                 {
@@ -632,7 +632,7 @@ namespace FTLib
             string filename, 
             FTKB Kb, 
             FTCircuit.DrawingLayer[] layers, 
-            out FT._s42_ circ_props, 
+            out FT.CircuitInfo circ_props, 
             out PageSheetData binSize, 
             out FTCircuit.SelectedAttribsList parts_list_options, 
             Dictionary<string, FTComponent> part_dict)
@@ -651,7 +651,7 @@ namespace FTLib
             catch
             {
             }
-            circ_props = default(FT._s42_);
+            circ_props = default(FT.CircuitInfo);
             binSize = default(PageSheetData);
             parts_list_options = new FTCircuit.SelectedAttribsList();
             return null;

@@ -59,7 +59,7 @@ namespace FTLib
             {
                 if ((tri.ObjType == FTObject.ObjectType._e159_))
                 {
-                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_ rezult = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_(); ;
+                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive rezult = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive(); ;
                     List<PointD> points = new List<PointD>();
                     FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions cache = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(false, false, false, false, false, false, false);
                     // A tolerance of 5 drawing units around the center is passed to the layer hit
@@ -83,7 +83,7 @@ namespace FTLib
                             int unused;
                             // Any result that differs from a default-constructed value counts as a
                             // hit.
-                            FTComponent.ComponentGraphics.GraphicsLayer._s2d_ rez = lr._f3579_(p1, comp.GraphProps.center, out _, out unused, search_distance, cache);
+                            FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive rez = lr._f3579_(p1, comp.GraphProps.center, out _, out unused, search_distance, cache);
                             if (!rez.Equals(rezult))
                             {
                                 return true;
@@ -110,7 +110,7 @@ namespace FTLib
                 {
                     {
                         List<PointD> points = new List<PointD>();
-                        FTComponent.ComponentGraphics.GraphicsLayer._s2d_ rezult = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_(); ;
+                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive rezult = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive(); ;
                         FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions cache = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(false, false, false, false, false, false, false);
                         double search_distance = 5;
 
@@ -131,7 +131,7 @@ namespace FTLib
                             lines.Clear();
                             LineSegmentD l2 = new LineSegmentD(p1, p2);
                             int unused;
-                            FTComponent.ComponentGraphics.GraphicsLayer._s2d_ rez = lr._f3579_(l2, comp.GraphProps.center, out _, out unused, true, 1, search_distance, cache);
+                            FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive rez = lr._f3579_(l2, comp.GraphProps.center, out _, out unused, true, 1, search_distance, cache);
                             // As in the point test, anything other than the default result counts
                             // as an intersection.
                             if (!rez.Equals(rezult))

@@ -88,7 +88,7 @@ namespace FTLib {
                     }
                 }
                 
-                List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> samples = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>(this.Components.Count * 4);
+                List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> samples = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>(this.Components.Count * 4);
                 List<FTConnector> conn_buffer = new List<FTConnector>();
                 
                 // Each step below is a snap-target pass over the static components. Components on
@@ -160,9 +160,9 @@ namespace FTLib {
                                 if (comp.ObjType == FTObject.ObjectType._e15d_) _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], comp.GraphProps.Layers[0]._f36f4_[0]);
                                 if (comp.ObjType == FTObject.ObjectType._e161_) {
                                     if (comp.GraphProps.Layers[0].get_prim_count > 1 && (highlight & SnapModes.EndPoint) != 0) {
-                                        FTComponent.ComponentGraphics.GraphicsLayer._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                         _f2eeb_(comp, pr.x1, pr.y1, h_comp_pos, v_comp_pos, static_comp_points);
-                                        FTComponent.ComponentGraphics.GraphicsLayer._s2d_ pr2 = comp.GraphProps.Layers[0]._f36f4_[1];
+                                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr2 = comp.GraphProps.Layers[0]._f36f4_[1];
                                         _f2eeb_(comp, pr2.x1, pr2.y1, h_comp_pos, v_comp_pos, static_comp_points);
                                     }
                                 }
@@ -170,7 +170,7 @@ namespace FTLib {
                                 if (comp.ObjType == FTObject.ObjectType.Component && !comp._f38a8_) {
                                     foreach (FTComponent.ComponentGraphics.GraphicsLayer lyr in comp.GraphProps.Layers) {
                                         if (lyr.get_prim_count > 0) {
-                                            foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ pr in lyr._f36f4_) {
+                                            foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr in lyr._f36f4_) {
                                                 if (pr._f35f7_) continue;
                                                 _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, lyr, pr);
                                             }
@@ -178,14 +178,14 @@ namespace FTLib {
                                     }
                                 }
                                 if (comp.ObjType == FTObject.ObjectType._e15c_ || comp.ObjType == FTObject.ObjectType.Bitmap) {
-                                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                     _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], pr);
                                 }
                                 if (comp.ObjType == FTObject.ObjectType.Text || comp.GraphProps.text_box!=null) {
-                                    _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, null, new FTComponent.ComponentGraphics.GraphicsLayer._s2d_());
+                                    _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, null, new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive());
                                 }
                                 if (comp.ObjType == FTObject.ObjectType._e15e_) {
-                                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                     _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], pr);
                                 }
                             }
@@ -242,7 +242,7 @@ namespace FTLib {
                         samples1.GraphProps.Layers[0]._f36f8_(samples.ToArray());
 
                         PointD point;
-                        List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> list = samples1.GraphProps.Layers[0]._f370b_(new PointD(((double)h0) / 10000 + off_x, ((double)v0) / 10000 + off_y), new PointD(0, 0), out point, intersect_list, display_g, flags);
+                        List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> list = samples1.GraphProps.Layers[0]._f370b_(new PointD(((double)h0) / 10000 + off_x, ((double)v0) / 10000 + off_y), new PointD(0, 0), out point, intersect_list, display_g, flags);
 
                         if (list != null && list.Count > 0) _f2eeb_(samples1, point.X + 5.0, point.Y + 5.0, h_comp_pos, v_comp_pos, static_comp_points);
                     }
@@ -285,20 +285,20 @@ namespace FTLib {
                         else {
                             try {
                                 if (comp.IsConnectionLine) {
-                                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                     _f2ee9_(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     _f2ee9_(comp, pr.x2, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                 }
                                 if (comp.ObjType == FTObject.ObjectType._e161_) {
                                     if (comp.GraphProps.Layers[0].get_prim_count > 1) {
-                                        FTComponent.ComponentGraphics.GraphicsLayer._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                         _f2ee9_(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                                        FTComponent.ComponentGraphics.GraphicsLayer._s2d_ pr2 = comp.GraphProps.Layers[0]._f36f4_[1];
+                                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr2 = comp.GraphProps.Layers[0]._f36f4_[1];
                                         _f2ee9_(comp, pr2.x1, pr2.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     }
                                 }
                                 if (comp.ObjType == FTObject.ObjectType._e15c_ || comp.ObjType == FTObject.ObjectType.Bitmap) {
-                                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                     _f2ee9_(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     _f2ee9_(comp, pr.x2, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     _f2ee9_(comp, pr.x1, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
@@ -311,7 +311,7 @@ namespace FTLib {
                                     _f2ee9_(comp, +comp.GraphProps.extent.Width / 2, -comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                 }
                                 if (comp.ObjType == FTObject.ObjectType._e15e_) {
-                                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_ pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
                                     _f2ee9_(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     _f2ee9_(comp, pr.x1, pr.y1 + pr._f35f9_, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     _f2ee9_(comp, pr.x1, pr.y1 - pr._f35f9_, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);

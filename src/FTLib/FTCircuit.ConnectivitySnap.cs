@@ -81,7 +81,7 @@ namespace FTLib
 		/// straight edges as a polyline sample in the shifted page space. Without a layer the shape is
 		/// the component's box (text).
 		/// </summary>
-		private static void _f2eee_(SnapModes highlight, Dictionary<int, bool> h_comp_pos, Dictionary<int, bool> v_comp_pos, Dictionary<PointD, bool> static_comp_points, List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> samples, FTComponent comp, FTComponent.ComponentGraphics.GraphicsLayer lyr, FTComponent.ComponentGraphics.GraphicsLayer._s2d_ pr)
+		private static void _f2eee_(SnapModes highlight, Dictionary<int, bool> h_comp_pos, Dictionary<int, bool> v_comp_pos, Dictionary<PointD, bool> static_comp_points, List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> samples, FTComponent comp, FTComponent.ComponentGraphics.GraphicsLayer lyr, FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr)
 		{
 			List<PointD> points = new List<PointD>();
 			bool closed = false;
@@ -100,20 +100,20 @@ namespace FTLib
 			{
 				switch (pr._f35f6_)
 				{
-					case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line:
+					case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line:
 						points.Add(new PointD(pr.x1, pr.y1));
 						points.Add(new PointD(pr.x2, pr.y2));
 						break;
-					case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline:
+					case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline:
 						if (pr._f3600_ != null && pr._f3601_ != null)
 						{
 							for (int i = 0; i < pr._f3600_.Length && i < pr._f3601_.Length; i++)
 								points.Add(new PointD(pr._f3600_[i], pr._f3601_[i]));
 						}
 						break;
-					case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle:
-					case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.FilledRectangle:
-					case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text:
+					case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle:
+					case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.FilledRectangle:
+					case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text:
 						points.Add(new PointD(pr.x1, pr.y1));
 						points.Add(new PointD(pr.x2, pr.y1));
 						points.Add(new PointD(pr.x2, pr.y2));
@@ -121,10 +121,10 @@ namespace FTLib
 						closed = true;
 						center = new PointD((pr.x1 + pr.x2) / 2, (pr.y1 + pr.y2) / 2);
 						break;
-					case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Circle:
-					case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Arc:
-					case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Ellipse:
-					case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.EllipticArc:
+					case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Circle:
+					case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc:
+					case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Ellipse:
+					case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.EllipticArc:
 						center = new PointD(pr.x1, pr.y1);
 						break;
 				}
@@ -156,7 +156,7 @@ namespace FTLib
 					xs[i] = p.X - 5.0;
 					ys[i] = p.Y - 5.0;
 				}
-				FTComponent.ComponentGraphics.GraphicsLayer._s2d_ sample = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
+				FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive sample = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
 				sample._f3605_(xs, ys, pr.thickness, pr._f3292_, Color.Empty, pr.style, default(LineEndCap), default(LineEndCap));
 				samples.Add(sample);
 			}

@@ -96,7 +96,7 @@ public partial class FTCircuit
                             prev = pt;
                         }
                         // Pen width scales with zoom.
-                        FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLines(g, SharedResources.GetPen(Color.Black, SharedResources.StandardLineWidth * zoom, LineStyle.STY_DOT), pts.ToArray());
+                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLines(g, SharedResources.GetPen(Color.Black, SharedResources.StandardLineWidth * zoom, LineStyle.STY_DOT), pts.ToArray());
                     }
                 }
             }

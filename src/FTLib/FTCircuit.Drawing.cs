@@ -199,7 +199,7 @@ namespace FTLib
                           double center = (component.GraphProps.extent.Width - d) / 2;
 
                           SolidBrush b = SharedResources.GetBrush(!FTCompare.ColorEqual(color_override, Color.Transparent) ? color_override : Color.Black);
-                          FTComponent.ComponentGraphics.GraphicsLayer._s2d_.FillEllipse(g, b, (float)((component.GraphProps.origin.X + center) * zoom), (float)((component.GraphProps.origin.Y + center) * zoom), (float)(d * zoom), (float)(d * zoom));
+                          FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.FillEllipse(g, b, (float)((component.GraphProps.origin.X + center) * zoom), (float)((component.GraphProps.origin.Y + center) * zoom), (float)(d * zoom), (float)(d * zoom));
                         }
                         else if (component.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.Small)
                         {
@@ -207,14 +207,14 @@ namespace FTLib
                           double center = (component.GraphProps.extent.Width - d) / 2;
 
                           SolidBrush b = SharedResources.GetBrush(!FTCompare.ColorEqual(color_override, Color.Transparent) ? color_override : Color.Black);
-                          FTComponent.ComponentGraphics.GraphicsLayer._s2d_.FillEllipse(g, b, (float)((component.GraphProps.origin.X + center) * zoom), (float)((component.GraphProps.origin.Y + center) * zoom), (float)(d * zoom), (float)(d * zoom));
+                          FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.FillEllipse(g, b, (float)((component.GraphProps.origin.X + center) * zoom), (float)((component.GraphProps.origin.Y + center) * zoom), (float)(d * zoom), (float)(d * zoom));
                         }
                         else if (component.GraphProps.tricon_style == FTComponent.ComponentGraphics.TriConStyle.Circle)
                         {
                           Pen pen = SharedResources.GetPen(!FTCompare.ColorEqual(color_override, Color.Transparent) ? color_override : Color.Black);
                           // The circle style draws an outline inset by 3 units on each side, so it
                           // is 6 units smaller than the extent in width and height.
-                          FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawEllipse(g, pen, (float)((component.GraphProps.origin.X + 3) * zoom), (float)((component.GraphProps.origin.Y + 3) * zoom), (float)((component.GraphProps.extent.Width - 6) * zoom), (float)((component.GraphProps.extent.Height - 6) * zoom));
+                          FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawEllipse(g, pen, (float)((component.GraphProps.origin.X + 3) * zoom), (float)((component.GraphProps.origin.Y + 3) * zoom), (float)((component.GraphProps.extent.Width - 6) * zoom), (float)((component.GraphProps.extent.Height - 6) * zoom));
                         }
                       }
                     }
@@ -505,8 +505,8 @@ namespace FTLib
                         Color arrow_color = Color.Black;
 
                         Pen arrow_pen = SharedResources.GetPen(!FTCompare.ColorEqual(color_override, Color.Transparent) ? color_override : arrow_color, SharedResources.StandardLineWidth * zoom);
-                        FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, arrow_pen, arrow_shaft[0], arrow_shaft[1]);
-                        FTComponent.ComponentGraphics.GraphicsLayer._s2d_.FillPolygon(g, SharedResources.GetBrush(!FTCompare.ColorEqual(color_override, Color.Transparent) ? color_override : arrow_color), arrow_head);
+                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, arrow_pen, arrow_shaft[0], arrow_shaft[1]);
+                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.FillPolygon(g, SharedResources.GetBrush(!FTCompare.ColorEqual(color_override, Color.Transparent) ? color_override : arrow_color), arrow_head);
                       }
                     }
 

@@ -28,7 +28,7 @@ namespace FTLib
                         // Collect all horizontal and vertical line segments
                         if (null != con.connection && null != con.line && null != con.line.GraphProps.point)
                             for (int i = 1; i < con.line.GraphProps.point.Count; i++)
-                                horiz_segs[con.line._f347e_(i)] = new _s1d_(con.line, i);
+                                horiz_segs[con.line._f347e_(i)] = new LineSegmentRef(con.line, i);
                 }
                 foreach (FTComponent comp in Components) // Look for two-connector hinge component with the same connection type
                     if (FTComponent.ComponentGraphics._f3548_.Selected == comp.GraphProps.state)
@@ -61,7 +61,7 @@ namespace FTLib
                                     if (con1._f2836_ ==  con2._f2836_)
                                     {
                                         PointD p1 = con1.Center, p2 = con2.Center;
-                                        _s1d_ seg1  = default(_s1d_), seg2  = default(_s1d_);
+                                        LineSegmentRef seg1  = default(LineSegmentRef), seg2  = default(LineSegmentRef);
                                         foreach (LineSegmentD h in horiz_segs.Keys)
                                         { 
                                             PointD p; 
@@ -71,16 +71,16 @@ namespace FTLib
                                                 // independently. seg1 and seg2 keep the last match
                                                 // found, so they may come from different keys until
                                                 // the check below requires the same line.
-                                                if (IsNearlyEqual(p.Y, p1.Y) && p1.X >= Math.Min(h.p1.X, h.p2.X) && p1.X <= Math.Max(h.p2.X, h.p1.X)) seg1 = (_s1d_)horiz_segs[h];
+                                                if (IsNearlyEqual(p.Y, p1.Y) && p1.X >= Math.Min(h.p1.X, h.p2.X) && p1.X <= Math.Max(h.p2.X, h.p1.X)) seg1 = (LineSegmentRef)horiz_segs[h];
                                                 p = h.p1; 
-                                                if (IsNearlyEqual(p.Y, p2.Y) && p2.X >= Math.Min(h.p1.X, h.p2.X) && p2.X <= Math.Max(h.p2.X, h.p1.X)) seg2 = (_s1d_)horiz_segs[h]; 
+                                                if (IsNearlyEqual(p.Y, p2.Y) && p2.X >= Math.Min(h.p1.X, h.p2.X) && p2.X <= Math.Max(h.p2.X, h.p1.X)) seg2 = (LineSegmentRef)horiz_segs[h]; 
                                             }
                                             else  // Look for horizontally aligned segments 
                                             {
                                                 p = h.p1; 
-                                                if (IsNearlyEqual(p.X, p1.X) && p1.Y >= Math.Min(h.p1.Y, h.p2.Y) && p1.Y <= Math.Max(h.p2.Y, h.p1.Y)) seg1 = (_s1d_)horiz_segs[h];
+                                                if (IsNearlyEqual(p.X, p1.X) && p1.Y >= Math.Min(h.p1.Y, h.p2.Y) && p1.Y <= Math.Max(h.p2.Y, h.p1.Y)) seg1 = (LineSegmentRef)horiz_segs[h];
                                                 p = h.p1; 
-                                                if (IsNearlyEqual(p.X, p2.X) && p2.Y >= Math.Min(h.p1.Y, h.p2.Y) && p2.Y <= Math.Max(h.p2.Y, h.p1.Y)) seg2 = (_s1d_)horiz_segs[h];
+                                                if (IsNearlyEqual(p.X, p2.X) && p2.Y >= Math.Min(h.p1.Y, h.p2.Y) && p2.Y <= Math.Max(h.p2.Y, h.p1.Y)) seg2 = (LineSegmentRef)horiz_segs[h];
                                             }
                                             // A join needs both connectors to lie on the same
                                             // foreign line. The line must not start or end at this

@@ -240,7 +240,7 @@ public partial class FTCircuit
 			gen_cut._f3406_.MoName = FTObject.GetMultiPinName(gen_cut.ObjType, owner);
 			gen_cut._f1247_ = false;
 
-			FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] gz = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[3];
+			FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] gz = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[3];
 
 			double line_width = SharedResources.StandardLineWidth;
 

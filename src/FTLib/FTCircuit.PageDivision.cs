@@ -321,9 +321,9 @@ public partial class FTCircuit
               {
                 foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in comp.GraphProps.Layers)
                 {
-                  foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ prim in layer._f36f4_)
+                  foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer._f36f4_)
                   {
-                    if (prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line && FTCompare.IsEqual(prim.y1, prim.y2))
+                    if (prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line && FTCompare.IsEqual(prim.y1, prim.y2))
                     {
                       // Primitive coordinates are relative to the component centre plus the layer
                       // reference. Adding origin and half the extent turns them into drawing
@@ -351,9 +351,9 @@ public partial class FTCircuit
               {
                 foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in comp.GraphProps.Layers)
                 {
-                  foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ prim in layer._f36f4_)
+                  foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer._f36f4_)
                   {
-                    if (prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line && FTCompare.IsEqual(prim.x1, prim.x2))
+                    if (prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line && FTCompare.IsEqual(prim.x1, prim.x2))
                     {
                       double lineX = comp.GraphProps.origin.X + comp.GraphProps.extent.Width / 2.0 + layer.reference_x + prim.x1;
                       if (lineX > outerLeft + 5.0 && lineX < innerLeft)
@@ -416,10 +416,10 @@ public partial class FTCircuit
                     {
                       if (layer.get_prim_count > 0)
                       {
-                        List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> removedPrims = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
-                        foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ prim in layer._f36f4_)
+                        List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> removedPrims = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
+                        foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer._f36f4_)
                         {
-                          if (prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line || prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
+                          if (prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line || prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
                           {
                             double y1 = comp.GraphProps.origin.Y + comp.GraphProps.extent.Height / 2.0 + layer.reference_y + prim.y1;
                             double y2 = comp.GraphProps.origin.Y + comp.GraphProps.extent.Height / 2.0 + layer.reference_y + prim.y2;
@@ -580,7 +580,7 @@ public partial class FTCircuit
           }
           else
           {
-            List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> rulerPrims = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
+            List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> rulerPrims = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
             // Label text is two thirds of the band depth, taken from the top band when present,
             // otherwise from the bottom. For example, outer 10 and inner 25 give 10.
             double textHeight = hasTop ? (innerTop - outerTop) * 2.0 / 3.0 : (outerBottom - innerBottom) * 2.0 / 3.0;
@@ -653,7 +653,7 @@ public partial class FTCircuit
     double x,
     PageDivisionData pd,
     FTComponent new_comp,
-    List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> prims)
+    List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> prims)
   {
     try
     {
@@ -667,11 +667,11 @@ public partial class FTCircuit
         double y2 = -new_comp.GraphProps.extent.Height / 2.0 + (pd.RowPositions[index] + pd.RowPositions[index + 1]) / 2.0;
         if (index > 0)
         {
-          FTComponent.ComponentGraphics.GraphicsLayer._s2d_ line = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
+          FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive line = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
           line.AddLine(x, y1, x + (ext2 - ext1), y1, SharedResources.StandardLineWidth, Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
           prims.Add(line);
         }
-        FTComponent.ComponentGraphics.GraphicsLayer._s2d_ label = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
+        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive label = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
         label.AddText(new PointD(x + (ext2 - ext1) / 2.0, y2), SharedResources.FontName, FontStyle.Regular, textHeight, ADJUSTMENTTYPE.ADJ_CENTER, ADJUSTMENTTYPE.ADJ_CENTER, 0.0, Color.Black, Color.Transparent, new string[1]
         {
           pd.RowLabels[index]
@@ -692,7 +692,7 @@ public partial class FTCircuit
     double y,
     PageDivisionData pd,
     FTComponent new_comp,
-    List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> prims)
+    List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> prims)
   {
     try
     {
@@ -703,11 +703,11 @@ public partial class FTCircuit
         double x2 = -new_comp.GraphProps.extent.Width / 2.0 + (pd.ColumnPositions[index] + pd.ColumnPositions[index + 1]) / 2.0;
         if (index > 0)
         {
-          FTComponent.ComponentGraphics.GraphicsLayer._s2d_ line = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
+          FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive line = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
           line.AddLine(x1, y, x1, y + (ext2 - ext1), SharedResources.StandardLineWidth, Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
           prims.Add(line);
         }
-        FTComponent.ComponentGraphics.GraphicsLayer._s2d_ label = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
+        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive label = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
         label.AddText(new PointD(x2, y + (ext2 - ext1) / 2.0), SharedResources.FontName, FontStyle.Regular, textHeight, ADJUSTMENTTYPE.ADJ_CENTER, ADJUSTMENTTYPE.ADJ_CENTER, 0.0, Color.Black, Color.Transparent, new string[1]
         {
           pd.ColumnLabels[index]

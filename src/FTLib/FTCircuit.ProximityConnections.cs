@@ -192,7 +192,7 @@ namespace FTLib
 					// the first test is false and the second is false too.
 					if (comp.Name != null && comp.Name.StartsWith("WV_") || comp.Name == "PVWPV_DXF")
 					{
-						List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> temp_mos = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
+						List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> temp_mos = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
 						FTConnector[] l_cons = comp.GetAllConnectors(cons);
 						foreach (FTConnector conn in l_cons)
 						{
@@ -200,7 +200,7 @@ namespace FTLib
 							// hydraulic ones get a line even when hidden.
 							if ((conn.GraphProps.visible && conn._f2836_ == FTObject.Domain.Pneumatic) || conn._f2836_ == FTObject.Domain.Hydraulic)
 							{
-								FTComponent.ComponentGraphics.GraphicsLayer._s2d_ mo = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
+								FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive mo = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
 								double x_extend = 0;
 								double y_extend = 0;
 								FTConnector.Pos connectionpos = conn._f39d0_(false);
@@ -259,12 +259,12 @@ namespace FTLib
 					int ind = 0;
 
 					FTComponent.ComponentGraphics.GraphicsLayer layer_props = comp.GraphProps.Layers[layer];
-					FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] graphical_props = layer_props._f36f4_;
+					FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = layer_props._f36f4_;
 					if (graphical_props != null && graphical_props.Length > 0)
 					{
-						foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ gp in graphical_props)
+						foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive gp in graphical_props)
 						{
-							if (gp._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
+							if (gp._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
 							{
 								bool continue_flag = false;
 
@@ -421,14 +421,14 @@ namespace FTLib
 				for (int i = 0; i < comp_to_aling.GraphProps.Layers.Length; i++)
 				{
 					FTComponent.ComponentGraphics.GraphicsLayer mat = comp_to_aling.GraphProps.Layers[i];
-					FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] prims = mat._f36f4_;
+					FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] prims = mat._f36f4_;
 					if (prims != null && prims.Length > 0)
 					{
-						List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> new_prims = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
-						foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ prim in prims)
+						List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> new_prims = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
+						foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in prims)
 						{
-							FTComponent.ComponentGraphics.GraphicsLayer._s2d_ new_prim = prim.Clone();
-							if (new_prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
+							FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive new_prim = prim.Clone();
+							if (new_prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
 							{
 								if (new_prim.text == "1" && new_prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Left)
 									new_prim._f35b3_ = FTComponent.ComponentGraphics._f354f_.Right;
@@ -449,15 +449,15 @@ namespace FTLib
 			for (int layer = 0; layer < comp.GraphProps.Layers.Length; layer++)
 			{
 				FTComponent.ComponentGraphics.GraphicsLayer layer_props = comp.GraphProps.Layers[layer];
-				FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] graphical_props = layer_props._f36f4_;
+				FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = layer_props._f36f4_;
 				if (graphical_props != null && graphical_props.Length > 0)
 				{
-					List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> new_prims = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
-					foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ gp in graphical_props)
+					List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> new_prims = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
+					foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive gp in graphical_props)
 					{
-						FTComponent.ComponentGraphics.GraphicsLayer._s2d_ toAdd = gp.Clone();
+						FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive toAdd = gp.Clone();
 
-						if (toAdd._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
+						if (toAdd._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
 						{
 							toAdd.color = Color.LightGreen;
 						}
@@ -487,12 +487,12 @@ namespace FTLib
 				{
 					int layers = comp.GraphProps.Layers.Length;
 					bool[][] prims_done = new bool[layers][];
-					List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>[] new_layers = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>[layers];
+					List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>[] new_layers = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>[layers];
 					for (int layer = 0; layer < layers; layer++)
 					{
 						int prims = comp.GraphProps.Layers[layer].get_prim_count;
 						prims_done[layer] = new bool[prims];
-						new_layers[layer] = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>(prims);
+						new_layers[layer] = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>(prims);
 					}
 
 					FTConnector[] l_cons = comp.GetAllConnectors(cons);
@@ -512,7 +512,7 @@ namespace FTLib
 								// same tag.
 								prims_done[layer][match] = true;
 								FTComponent.ComponentGraphics.GraphicsLayer layer_props = comp.GraphProps.Layers[layer];
-								FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] graphical_props = layer_props._f36f4_;
+								FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = layer_props._f36f4_;
 								new_layers[layer].Add(graphical_props[match]);
 							}
 						}
@@ -567,12 +567,12 @@ namespace FTLib
 						{
 							int layers = comp.GraphProps.Layers.Length;
 							bool[][] prims_done = new bool[layers][];
-							List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>[] new_layers = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>[layers];
+							List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>[] new_layers = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>[layers];
 							for (int layer = 0; layer < layers; layer++)
 							{
 								int prims = comp.GraphProps.Layers[layer].get_prim_count;
 								prims_done[layer] = new bool[prims];
-								new_layers[layer] = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>(prims);
+								new_layers[layer] = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>(prims);
 							}
 
 							List<FTCircuit.ConnectorDistance> cons_sorted = new List<ConnectorDistance>();
@@ -616,7 +616,7 @@ namespace FTLib
 								{
 									prims_done[layer][match] = true;
 									FTComponent.ComponentGraphics.GraphicsLayer layer_props = comp.GraphProps.Layers[layer];
-									FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] graphical_props = layer_props._f36f4_;
+									FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = layer_props._f36f4_;
 									new_layers[layer].Add(graphical_props[match]);
 									connector.designation = graphical_props[match].text;
 
@@ -712,9 +712,9 @@ namespace FTLib
 								if (l._f36f4_ == null)
 									continue;
 								int match_i = 0;
-								foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ gp in l._f36f4_)
+								foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive gp in l._f36f4_)
 								{
-									if (gp._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text && gp._f35fe_)
+									if (gp._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text && gp._f35fe_)
 									{
 										prim_layer = l;
 										ind = match_i;
@@ -727,7 +727,7 @@ namespace FTLib
 							if(ind >= 0) //optimize export list, create new symbol layers with reduced connection tags
 							{
 								//additional description found  mark it for USBOM						
-								FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] graphical_props = prim_layer._f36f4_;
+								FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = prim_layer._f36f4_;
 								double x = graphical_props[ind]._f1167_;
 								double y = graphical_props[ind]._f1175_;
 

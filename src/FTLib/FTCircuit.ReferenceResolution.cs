@@ -187,8 +187,8 @@ namespace FTLib
 
 							// berücksichtige die Drehung in der Auswahl der Leitungen!
 							// erstelle zunächst den Cursor
-							List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> lines_cursor = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
-							FTComponent.ComponentGraphics.GraphicsLayer._s2d_ line = comp.GraphProps.Layers[0]._f36f4_[0];
+							List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> lines_cursor = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
+							FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive line = comp.GraphProps.Layers[0]._f36f4_[0];
 							lines_cursor.Add(line); // ORIGINAL!!!!! (nicht clonen!)
 							double degree = comp.GraphProps.rotation;
 							PointD cc = comp.GraphProps.center;
@@ -263,7 +263,7 @@ namespace FTLib
 											intersection_point.Offset(-center.X, -center.Y);
 											double local_x = FTObject.RotateCoordinate(1, -degree, intersection_point.X, intersection_point.Y);
 											double local_y = FTObject.RotateCoordinate(0, -degree, intersection_point.X, intersection_point.Y);
-											FTComponent.ComponentGraphics.GraphicsLayer._s2d_ mark_line = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
+											FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive mark_line = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
 											double half_size = 5.56777;
 											double start_x = FTObject.RotateCoordinate(1, -degree, -half_size, -half_size);
 											double start_y = FTObject.RotateCoordinate(0, -degree, -half_size, -half_size);

@@ -565,7 +565,7 @@ namespace FTLib
 			_f2e9f_();
 			
 			if (ct_file_name != null) {
-				FT._s42_ DummyCircuitProps;
+				FT.CircuitInfo DummyCircuitProps;
 				SelectedAttribsList partsList;
 				
 				Components = FT.LoadCircuit(file_name = ct_file_name, _f12fb_, DrawingLayers.Layers, out DummyCircuitProps, out _f2624_, out partsList, Kb != null ? Kb.Components : null);
@@ -599,7 +599,7 @@ namespace FTLib
 						
 			_f2e9f_();
 			if (fs != null) {
-				FT._s42_ circuitProps;
+				FT.CircuitInfo circuitProps;
 				SelectedAttribsList partsList;
 				
 				Components = FT.LoadCircuit(fs, _f12fb_, DrawingLayers.Layers, out circuitProps, out _f2624_, out partsList, Kb != null ? Kb.Components : null, packedData);

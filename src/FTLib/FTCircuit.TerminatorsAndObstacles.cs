@@ -36,11 +36,11 @@ namespace FTLib {
 			} catch { }
 
 			if (component == null) {
-				FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] c = null;
+				FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] c = null;
 				component = new FTComponent(FTObject.ObjectType.Component);
 				component._f1247_ = false;
 				if (type == FTConnector._f39a8_.BlindPlug) {
-					c = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[2];
+					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[2];
 					component.GraphProps.extent = new SizeD(8, 5);
 					double num = 0;
 					double num2 = -2.5;
@@ -53,7 +53,7 @@ namespace FTLib {
 					component.designation = (component._f340c_.cm_id = "X");
 					component._f340c_.blueprint_object = true;
 				} else if (type == FTConnector._f39a8_.Fitting) {
-					c = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[2];
+					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[2];
 					component.GraphProps.extent = new SizeD(8, 5);
 					double num3 = 0;
 					double num4 = -3;
@@ -65,7 +65,7 @@ namespace FTLib {
 					component.designation = (component._f340c_.cm_id = "X");
 					component._f340c_.blueprint_object = true;
 				} else if (type == FTConnector._f39a8_._e1c3_) {
-					c = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[3];
+					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[3];
 					component.GraphProps.extent = new SizeD(10, 8);
 					double num5 = 0;
 					double num6 = -4;
@@ -79,7 +79,7 @@ namespace FTLib {
 					component.designation = (component._f340c_.cm_id = "R");
 					component._f340c_.blueprint_object = true;
 				} else if (type == FTConnector._f39a8_._e1c4_ && !create_connector_pin) {
-					c = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[3];
+					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[3];
 					component.GraphProps.extent = new SizeD(10, 8);
 					double num7 = 0;
 					double num8 = -4;
@@ -91,7 +91,7 @@ namespace FTLib {
 					c[1].AddLine(p14, p15, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 					c[2].AddLine(p15, p13, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 				} else if (type == FTConnector._f39a8_._e1c4_ & create_connector_pin) {
-					c = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[4];
+					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[4];
 					component.GraphProps.extent = new SizeD(10, 8);
 					double num9 = 0;
 					double num10 = -4;
@@ -105,7 +105,7 @@ namespace FTLib {
 					c[2].AddLine(p19, p17, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 					c[3].AddLine(p16, p20, SharedResources.StandardLineWidth, System.Drawing.Color.Red, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 				} else if (type == FTConnector._f39a8_._e1c7_) {
-					c = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[3];
+					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[3];
 					component.GraphProps.extent = new SizeD(10, 11);
 					double num11 = 0;
 					double num12 = -7;
@@ -117,7 +117,7 @@ namespace FTLib {
 					c[1].AddLine(p23, p24, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 					c[2].AddLine(p24, p22, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 				} else if (type == FTConnector._f39a8_.Silencer) {
-					c = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[9];
+					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[9];
 					component.GraphProps.extent = new SizeD(6, 14.5);
 					double num13 = 0;
 					double num14 = -7.25;
@@ -147,7 +147,7 @@ namespace FTLib {
 					component.designation = (component._f340c_.cm_id = "R");
 					component._f340c_.blueprint_object = true;
 				} else if (type == FTConnector._f39a8_._e1c5_) {
-					c = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[9];
+					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[9];
 					component.GraphProps.extent = new SizeD(12, 29);
 					double num15 = 0;
 					double num16 = -14.5;
@@ -177,7 +177,7 @@ namespace FTLib {
 					component.designation = (component._f340c_.cm_id = "R");
 					component._f340c_.blueprint_object = true;
 				} else if (type == FTConnector._f39a8_._e1c6_) {
-					c = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[10];
+					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[10];
 					component.GraphProps.extent = new SizeD(12, 29);
 					double num17 = 0;
 					double num18 = -14.5;
@@ -326,7 +326,7 @@ namespace FTLib {
 					if (item.ObjType == FTObject.ObjectType._e15c_ || item.ObjType == FTObject.ObjectType._e15e_) {
 						RectangleD realExtent = item.GraphProps.GetRealExtent();
 						if (item.ObjType == FTObject.ObjectType._e15e_) {
-							FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] lines = item.GraphProps.Layers[0]._f36f4_;
+							FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] lines = item.GraphProps.Layers[0]._f36f4_;
 							item.GraphProps.Layers[0]._f3721_(lines[0]);
 							double xDelta = item.GraphProps.origin.X + item.GraphProps.extent.Width / 2.0 - realExtent.Left - realExtent.Width / 2.0;
 							double yDelta = item.GraphProps.origin.Y + item.GraphProps.extent.Height / 2.0 - realExtent.Top - realExtent.Height / 2.0;
@@ -334,7 +334,7 @@ namespace FTLib {
 							double num2 = FTObject.RotateCoordinate(0, 180.0 - item.GraphProps.rotation, xDelta, yDelta);
 							lines[0].x1 -= num;
 							lines[0].y1 -= num2;
-							item.GraphProps.Layers[0]._f36f8_(new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[1] {
+							item.GraphProps.Layers[0]._f36f8_(new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[1] {
 								lines[0]
 							});
 						}

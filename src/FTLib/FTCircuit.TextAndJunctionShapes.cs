@@ -97,7 +97,7 @@ namespace FTLib
                 return true;
         }
         // Draw the arrow inside triconnector that indicates direction
-        private static void _f31d2_(List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> shapes, FTComponent.ComponentGraphics.TriConStyle style)
+        private static void _f31d2_(List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> shapes, FTComponent.ComponentGraphics.TriConStyle style)
         {
             double startX = 0, startY = 0, endX = 0, endY = 0;
             // A style that is not one of the four INT values leaves all ends at zero and adds a
@@ -106,7 +106,7 @@ namespace FTLib
             if (style == FTComponent.ComponentGraphics.TriConStyle.INTR) { startX = -6; endX = 6; }
             if (style == FTComponent.ComponentGraphics.TriConStyle.INTT) { startY = 6; endY = -6; }
             if (style == FTComponent.ComponentGraphics.TriConStyle.INTB) { startY = -6; endY = 6; }
-            FTComponent.ComponentGraphics.GraphicsLayer._s2d_ shape = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
+            FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive shape = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
             shape.AddLine(startX, startY, endX, endY, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_ARROW3);
             shapes.Add(shape);
         }
@@ -119,7 +119,7 @@ namespace FTLib
         {
             modified = false;
 
-            List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> trishape = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>(2);
+            List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> trishape = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>(2);
 
             try {
                 // Everything runs under one shared lock for the whole list, so other users of that
@@ -282,7 +282,7 @@ namespace FTLib
                                         // connector's side; otherwise INT styles fall back to the
                                         // arrow.
                                         if (!FTCompare.IsZero(p1_x) || !FTCompare.IsZero(p1_y) || !FTCompare.IsZero(p2_x) || !FTCompare.IsZero(p2_y)) {
-                                            FTComponent.ComponentGraphics.GraphicsLayer._s2d_ shape = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
+                                            FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive shape = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
                                             shape.AddLine(p1_x, p1_y, p2_x, p2_y, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
                                             trishape.Add(shape);
                                         } else {

@@ -171,12 +171,12 @@ namespace FTLib
 		/// <summary>
 		/// A segment of a line, given by the line and the segment's index in it.
 		/// </summary>
-		public struct _s1d_
+		public struct LineSegmentRef
 		{
 			public FTLine line;
 			public int _fded_;
 
-			public _s1d_(FTLine line, int index) {
+			public LineSegmentRef(FTLine line, int index) {
 				this.line = line;
 				_fded_ = index;
 			}

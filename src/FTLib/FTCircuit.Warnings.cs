@@ -702,7 +702,7 @@ namespace FTLib
                 }
                 else if ( comp.ObjType == FTObject.ObjectType.Bitmap )
                 {
-                  if ( comp.GraphProps.Layers[0].get_prim_count > 0 && comp.GraphProps.Layers[0]._f36f4_[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.FilledRectangle )
+                  if ( comp.GraphProps.Layers[0].get_prim_count > 0 && comp.GraphProps.Layers[0]._f36f4_[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.FilledRectangle )
                   {
                     if ( comp.GraphProps.Layers[0]._f36f4_[0].image_link != null )
                     {

@@ -482,7 +482,7 @@ namespace FTLib
         /// <param name="p1"></param>
         /// <param name="p2"></param>
         /// <returns></returns>
-        public static bool PrimitiveEqual(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p1, FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p2)
+        public static bool PrimitiveEqual(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p1, FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p2)
         {
             try
             {
@@ -573,7 +573,7 @@ namespace FTLib
         /// <param name="p1s"></param>
         /// <param name="p2s"></param>
         /// <returns></returns>
-        public static bool PrimitivesEqual(FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] p1s, FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] p2s)
+        public static bool PrimitivesEqual(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] p1s, FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] p2s)
         {
             try
             {
@@ -1543,8 +1543,8 @@ namespace FTLib
                     // test first.
                     if (t1.GraphProps.Layers[i].get_prim_count != t2.GraphProps.Layers[i].get_prim_count)
                         return false;
-                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] p1s = t1.GraphProps.Layers[i]._f36f4_;
-                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] p2s = t2.GraphProps.Layers[i]._f36f4_;
+                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] p1s = t1.GraphProps.Layers[i]._f36f4_;
+                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] p2s = t2.GraphProps.Layers[i]._f36f4_;
                     if (!PrimitivesEqual(p1s, p2s))
                         return false;
                 }

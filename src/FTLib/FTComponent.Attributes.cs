@@ -21,17 +21,17 @@ namespace FTLib
                     double abs_diff_y = Math.Abs(scale_y);
 
                     GraphProps.Layers[0] = GraphProps.Layers[0].Clone(true, false);
-                    ComponentGraphics.GraphicsLayer._s2d_[] graph_prim = GraphProps.Layers[0]._f36f4_;
+                    ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graph_prim = GraphProps.Layers[0]._f36f4_;
 
                     if (graph_prim.Length > 0)
                     {
                         int last_index = graph_prim.Length - 1;
 
-                        if (graph_prim[last_index]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Arc)
+                        if (graph_prim[last_index]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc)
                         {
                             double sign_y = Math.Sign(scale_y);
                             //new points
-                            if (graph_prim.Length > 1 && graph_prim[0]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line)
+                            if (graph_prim.Length > 1 && graph_prim[0]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line)
                             {
                                 //points
                                 graph_prim[0].x1 = graph_prim[0].x1 * scale_x;
@@ -39,7 +39,7 @@ namespace FTLib
                                 graph_prim[0].x2 = (graph_prim[0].x2 * scale_x);
                                 graph_prim[0].y2 = (graph_prim[0].y2 * scale_y);
                             }
-                            if (graph_prim.Length > 2 && graph_prim[1]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line)
+                            if (graph_prim.Length > 2 && graph_prim[1]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line)
                             {
                                 //points
                                 graph_prim[1].x1 = (graph_prim[1].x1 * scale_x);
@@ -98,7 +98,7 @@ namespace FTLib
                                 graph_prim[last_index]._f35f9_ = graph_prim[last_index]._f35f9_ * abs_diff_y;
                             }
                         }
-                        else if (graph_prim[2]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) //końcówki prefabrykowane
+                        else if (graph_prim[2]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) //końcówki prefabrykowane
                         {
                             {
                                 {
@@ -605,10 +605,10 @@ namespace FTLib
             double dx = 0.0, dy = 0.0;
             if (_ret_.GraphProps.Layers != null && _ret_.GraphProps.Layers.Length > 0)
             {
-                ComponentGraphics.GraphicsLayer._s2d_[] prims = _ret_.GraphProps.Layers[0]._f36f4_;
+                ComponentGraphics.GraphicsLayer.GraphicPrimitive[] prims = _ret_.GraphProps.Layers[0]._f36f4_;
                 // This reads index 2 before the length check below; fewer than three primitives
                 // throws here.
-                if (prims[2]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line)
+                if (prims[2]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line)
                 {
                     dy = prims[2].y1 * _s_y;
                     if (prims.Length > 2 && prims[2].y1 < 0.0)

@@ -98,7 +98,7 @@ namespace FTLib
 
                 public string description = "";
 
-                private _s2d_[] _f36cf_ = null;
+                private GraphicPrimitive[] _f36cf_ = null;
                 public RectangleD _fea8_ = new RectangleD();
                 public FTConnector[] _f36d0_ = null;
                 public bool visible = true;
@@ -140,17 +140,17 @@ namespace FTLib
                 /// symbol is hidden, or nothing qualifies, it returns an empty list and a default
                 /// hit_point.
                 /// </summary>
-                public List<_s2d_> _f371f_(PointD point, PointD _f23a5_, PointD o, out PointD hit_point, List<PointD> _f2ef6_, double _f2edf_, DrawOptions options)
+                public List<GraphicPrimitive> _f371f_(PointD point, PointD _f23a5_, PointD o, out PointD hit_point, List<PointD> _f2ef6_, double _f2edf_, DrawOptions options)
                 {
                     int index = 0;
                     if (_f36cf_ != null && visible)
                     {
                         PointD best_point = new PointD();
                         double best_distance = _f2edf_;
-                        List<_s2d_> result = new List<_s2d_>(2);
+                        List<GraphicPrimitive> result = new List<GraphicPrimitive>(2);
                         for (int i = 0; i < _f36cf_.Length; i++)
                         {
-                            _s2d_ prim = _f36cf_[i];
+                            GraphicPrimitive prim = _f36cf_[i];
                             bool ignored = false;
                             // Primitives are tested relative to the symbol origin, o shifted by
                             // reference_x and reference_y, together with its rotation and scale.
@@ -188,24 +188,24 @@ namespace FTLib
                     // hit_point is overwritten here because the loop may have left it at an
                     // intermediate, rejected value.
                     hit_point = new PointD();
-                    return new List<_s2d_>();
+                    return new List<GraphicPrimitive>();
                 }
                 /// <summary>
                 /// The same nearest-primitive search as the method above, except that snapping goes
                 /// through _f36ac_ instead of _f36a7_. The acceptance and distance rules are
                 /// identical.
                 /// </summary>
-                public List<_s2d_> _f3720_(PointD point, PointD _f23a5_, PointD o, out PointD hit_point, List<PointD> _f2ef6_, double _f2edf_, DrawOptions options)
+                public List<GraphicPrimitive> _f3720_(PointD point, PointD _f23a5_, PointD o, out PointD hit_point, List<PointD> _f2ef6_, double _f2edf_, DrawOptions options)
                 {
                     int index = 0;
                     if (_f36cf_ != null && visible)
                     {
                         PointD best_point = new PointD();
                         double best_distance = _f2edf_;
-                        List<_s2d_> result = new List<_s2d_>(2);
+                        List<GraphicPrimitive> result = new List<GraphicPrimitive>(2);
                         for (int i = 0; i < _f36cf_.Length; i++)
                         {
-                            _s2d_ prim = _f36cf_[i];
+                            GraphicPrimitive prim = _f36cf_[i];
                             bool ignored = false;
                             if (prim._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_, _fdce_, _f247_, _f248_, false, out hit_point, out ignored, out index, _f2edf_, options))
                             {
@@ -232,7 +232,7 @@ namespace FTLib
                         }
                     }
                     hit_point = new PointD();
-                    return new List<_s2d_>();
+                    return new List<GraphicPrimitive>();
                 }
 
                 /// <summary>
@@ -240,16 +240,16 @@ namespace FTLib
                 /// The new array is built before _f36f6_ runs, because the old contents are read
                 /// first. It returns true even when nothing matched or there were no primitives.
                 /// </summary>
-                public bool _f3721_(_s2d_ _f4d9f_)
+                public bool _f3721_(GraphicPrimitive _f4d9f_)
                 {
                     if (_f36cf_ != null)
                     {
-                        List<_s2d_> prim_list = new List<_s2d_>(get_prim_count);
+                        List<GraphicPrimitive> prim_list = new List<GraphicPrimitive>(get_prim_count);
                         prim_list.AddRange(_f36cf_);
                         // List.Remove drops only the first equal element. A duplicate value stays
                         // in the symbol.
                         prim_list.Remove(_f4d9f_);
-                        _s2d_[] prims = new _s2d_[prim_list.Count];
+                        GraphicPrimitive[] prims = new GraphicPrimitive[prim_list.Count];
                         prim_list.CopyTo(prims);
                         _f36f6_();
                         _f36f7_(prims);
@@ -263,18 +263,18 @@ namespace FTLib
                 /// then rebuilds the array once. Passing the same value twice removes two copies.
                 /// It always returns true.
                 /// </summary>
-                public bool _f3723_(List<_s2d_> del_prims)
+                public bool _f3723_(List<GraphicPrimitive> del_prims)
                 {
                     if (_f36cf_ != null)
                     {
-                        List<_s2d_> prim_list = new List<_s2d_>(get_prim_count);
+                        List<GraphicPrimitive> prim_list = new List<GraphicPrimitive>(get_prim_count);
                         prim_list.AddRange(_f36cf_);
-                        foreach (_s2d_ prim in del_prims)
+                        foreach (GraphicPrimitive prim in del_prims)
                         {
                             prim_list.Remove(prim);
                         }
-                        _s2d_[] prims =
-                            new _s2d_[prim_list.Count];
+                        GraphicPrimitive[] prims =
+                            new GraphicPrimitive[prim_list.Count];
                         prim_list.CopyTo(prims);
                         _f36f6_();
                         _f36f7_(prims);
@@ -292,17 +292,17 @@ namespace FTLib
                 {
                     if (_f36cf_ != null)
                     {
-                        List<_s2d_> prim_list = new List<_s2d_>(get_prim_count);
+                        List<GraphicPrimitive> prim_list = new List<GraphicPrimitive>(get_prim_count);
                         prim_list.AddRange(_f36cf_);
-                        foreach (_s2d_ prim in _f36f4_)
+                        foreach (GraphicPrimitive prim in _f36f4_)
                         {
-                            if (prim._f35f6_ == _s2d_.ShapeType.Line && prim._f35f7_)
+                            if (prim._f35f6_ == GraphicPrimitive.ShapeType.Line && prim._f35f7_)
                             {
                                 prim_list.Remove(prim);
                             }
                         }
-                        _s2d_[] prims =
-                            new _s2d_[prim_list.Count];
+                        GraphicPrimitive[] prims =
+                            new GraphicPrimitive[prim_list.Count];
                         prim_list.CopyTo(prims);
                         _f36f6_();
                         _f36f7_(prims);
@@ -313,7 +313,7 @@ namespace FTLib
 
                 #endregion Public methods
 
-                public partial struct _s2d_
+                public partial struct GraphicPrimitive
                 {
                     /// <summary>
                     /// Kind of a graphic primitive. The setters store Line, Rectangle, Image, Polyline,
@@ -781,9 +781,9 @@ namespace FTLib
                     /// arrays stay shared, which does not matter because they cannot be modified in
                     /// place.
                     /// </summary>
-                    public _s2d_ Clone()
+                    public GraphicPrimitive Clone()
                     {
-                        _s2d_ prim = new _s2d_();
+                        GraphicPrimitive prim = new GraphicPrimitive();
                         prim = this;
                         if (_f3600_ != null && _f3600_.Length > 0)
                         {

@@ -17,7 +17,7 @@ public partial class  ComponentGraphics
 	public partial class GraphicsLayer
 	{
 		#region sketch structure
-		public partial struct _s2d_
+		public partial struct GraphicPrimitive
 		{
 			//____________________________________________________________________________
 			/// <summary>

@@ -628,12 +628,12 @@ namespace FTLib
 					double num2 = this.GraphProps.extent.Width * Math.Abs(this.GraphProps.scale_x);
 					if (this.GraphProps.Layers != null && this.GraphProps.Layers.Length != 0 && this.GraphProps.Layers[0].get_prim_count > 2)
 					{
-						FTComponent.ComponentGraphics.GraphicsLayer._s2d_ componentGraphics = this.GraphProps.Layers[0]._f36f4_[2];
-						if (componentGraphics._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle)
+						FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive componentGraphics = this.GraphProps.Layers[0]._f36f4_[2];
+						if (componentGraphics._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle)
 						{
 							double num3 = Math.Abs(this.GraphProps.scale_x);
 							double num4 = Math.Abs(this.GraphProps.scale_y);
-							FTComponent.ComponentGraphics.GraphicsLayer._s2d_ primitive = this.GraphProps.Layers[0]._f36f4_[0];
+							FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive primitive = this.GraphProps.Layers[0]._f36f4_[0];
 							num2 = FTCompare.Distance(new PointD(primitive.x1 * num3, primitive.y1 * num4), new PointD(primitive.x2 * num3, primitive.y2 * num4));
 						}
 					}
@@ -675,8 +675,8 @@ namespace FTLib
 				{
 					// The angle is read from the last primitive and only when it is an arc;
 					// otherwise the result stays 0.
-					FTComponent.ComponentGraphics.GraphicsLayer._s2d_ primitive = this.GraphProps.Layers[0]._f36f4_[this.GraphProps.Layers[0].get_prim_count - 1];
-					if (primitive._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Arc)
+					FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive primitive = this.GraphProps.Layers[0]._f36f4_[this.GraphProps.Layers[0].get_prim_count - 1];
+					if (primitive._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc)
 					{
 						double num2 = Math.Abs(this.GraphProps.scale_x);
 						double num3 = Math.Abs(this.GraphProps.scale_y);

@@ -30,7 +30,7 @@ namespace FTLib
 
             public partial class GraphicsLayer
             {
-                public partial struct _s2d_
+                public partial struct GraphicPrimitive
                 {
                     /// <summary>
                     /// The dpi drawing sizes are laid out for: pens are widened by DpiX / ReferenceDpi on

@@ -24,14 +24,14 @@ namespace FTLib
         // left unchanged.
         foreach (GraphicsLayer l in Layers)
         {
-          var prims = new GraphicsLayer._s2d_[l.get_prim_count];
+          var prims = new GraphicsLayer.GraphicPrimitive[l.get_prim_count];
           int n = 0;
-          foreach (GraphicsLayer._s2d_ p in l._f36f4_)
+          foreach (GraphicsLayer.GraphicPrimitive p in l._f36f4_)
           {
             prims[n] = p.Clone();
             switch (p._f35f6_)
             {
-              case GraphicsLayer._s2d_.ShapeType.Line:
+              case GraphicsLayer.GraphicPrimitive.ShapeType.Line:
                 {
                   prims[n].x1 += offsetX;
                   if (flip)
@@ -46,7 +46,7 @@ namespace FTLib
                   break;
                 }
 
-              case GraphicsLayer._s2d_.ShapeType.Text:
+              case GraphicsLayer.GraphicPrimitive.ShapeType.Text:
                 {
                   prims[n].x1 += offsetX;
                   if (flip)
@@ -70,13 +70,13 @@ namespace FTLib
                   break;
                 }
 
-              case GraphicsLayer._s2d_.ShapeType.Rectangle:
-              case GraphicsLayer._s2d_.ShapeType.FilledRectangle:
-              case GraphicsLayer._s2d_.ShapeType.Circle:
-              case GraphicsLayer._s2d_.ShapeType.Arc:
-              case GraphicsLayer._s2d_.ShapeType.Ellipse:
-              case GraphicsLayer._s2d_.ShapeType.EllipticArc:
-              case GraphicsLayer._s2d_.ShapeType.Marker:
+              case GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle:
+              case GraphicsLayer.GraphicPrimitive.ShapeType.FilledRectangle:
+              case GraphicsLayer.GraphicPrimitive.ShapeType.Circle:
+              case GraphicsLayer.GraphicPrimitive.ShapeType.Arc:
+              case GraphicsLayer.GraphicPrimitive.ShapeType.Ellipse:
+              case GraphicsLayer.GraphicPrimitive.ShapeType.EllipticArc:
+              case GraphicsLayer.GraphicPrimitive.ShapeType.Marker:
                 {
                   prims[n].x1 += offsetX;
                   // Shapes with a single reference point move only x1 and y1; their size fields
@@ -88,7 +88,7 @@ namespace FTLib
                   break;
                 }
 
-              case GraphicsLayer._s2d_.ShapeType.Polyline:
+              case GraphicsLayer.GraphicPrimitive.ShapeType.Polyline:
                 for (int i = 0; i < prims[n]._f3600_.Length; i++)
                 {
                   prims[n]._f3600_[i] += offsetX;
@@ -259,7 +259,7 @@ namespace FTLib
         }
       }
 
-      public bool _f36f8_(GraphicsLayer._s2d_[] primitives, string layerName, int add_count)
+      public bool _f36f8_(GraphicsLayer.GraphicPrimitive[] primitives, string layerName, int add_count)
       {
         // "default0" and a null layer array both go to slot 0; otherwise a name that is not found
         // gets a new layer, assumed to be appended at the end.
@@ -277,7 +277,7 @@ namespace FTLib
         return _f36f8_(primitives, Layers.Length - 1, add_count);
       }
 
-      public bool _f36f8_(GraphicsLayer._s2d_[] primitives, int num, int add_count)
+      public bool _f36f8_(GraphicsLayer.GraphicPrimitive[] primitives, int num, int add_count)
       {
         // The layer array grows to hold index num, so a high index leaves null slots between the
         // old end and it.
@@ -308,25 +308,25 @@ namespace FTLib
         return primitives.Length == add_count ? Layers[num]._f36f7_(primitives) : Layers[num]._f36f7_(primitives, add_count);
       }
 
-      public bool _f36f8_(GraphicsLayer._s2d_[] primitives, int num)
+      public bool _f36f8_(GraphicsLayer.GraphicPrimitive[] primitives, int num)
       {
         return _f36f8_(primitives, num, primitives.Length);
       }
 
-      public bool _f36f7_(GraphicsLayer._s2d_[] primitives, int num)
+      public bool _f36f7_(GraphicsLayer.GraphicPrimitive[] primitives, int num)
       {
         if (Layers.Length > num && Layers[num].get_prim_count > 0)
           Layers[num]._f36f6_();
         return _f36f8_(primitives, num, primitives.Length);
       }
 
-      public bool _f36f7_(GraphicsLayer._s2d_[] primitives, int num, Color col, double thickness)
+      public bool _f36f7_(GraphicsLayer.GraphicPrimitive[] primitives, int num, Color col, double thickness)
       {
         // Clones are recolored so the caller's primitives keep their own color and thickness.
-        List<GraphicsLayer._s2d_> list = new(primitives.Length);
-        foreach (GraphicsLayer._s2d_ p in primitives)
+        List<GraphicsLayer.GraphicPrimitive> list = new(primitives.Length);
+        foreach (GraphicsLayer.GraphicPrimitive p in primitives)
         {
-          GraphicsLayer._s2d_ copy = p.Clone();
+          GraphicsLayer.GraphicPrimitive copy = p.Clone();
           copy.color = col;
           copy.thickness = thickness;
           list.Add(copy);
@@ -364,7 +364,7 @@ namespace FTLib
         return copy;
       }
 
-      public bool _f3725_(Graphics g, GraphicsLayer layer, GraphicsLayer._s2d_ prim, Color color, double zoom, PointF offset, GraphicsLayer.DrawOptions options)
+      public bool _f3725_(Graphics g, GraphicsLayer layer, GraphicsLayer.GraphicPrimitive prim, Color color, double zoom, PointF offset, GraphicsLayer.DrawOptions options)
       {
         if (text_box != null)
           text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, color, options._f36eb_, options._f36ec_);
@@ -433,11 +433,11 @@ namespace FTLib
               if (text_box.IsEllipseFrame)
               {
                 if (FTCompare.IsEqual(rotation % 360, 0) || FTCompare.IsEqual(rotation, 180))
-                  GraphicsLayer._s2d_.FillEllipse(g, bk, f.X, f.Y, f.Width, f.Height);
+                  GraphicsLayer.GraphicPrimitive.FillEllipse(g, bk, f.X, f.Y, f.Width, f.Height);
                 else
                 {
                   PointD[] p = GeometryMath.GetEllipsePoints(zoom, f, scale_x, scale_y, rotation);
-                  GraphicsLayer._s2d_.FillPolygon(g, bk, p);
+                  GraphicsLayer.GraphicPrimitive.FillPolygon(g, bk, p);
                 }
               }
               else
@@ -450,14 +450,14 @@ namespace FTLib
 
                 if (FTCompare.IsEqual(rotation % 360, 0) || FTCompare.IsEqual(rotation, 180))
                 {
-                  GraphicsLayer._s2d_.FillPie(g, bk, r.X, r.Y, 2 * radius, 2 * radius, 180, 90);
-                  GraphicsLayer._s2d_.FillPie(g, bk, r.X, r.Bottom - 2 * radius, 2 * radius, 2 * radius, 90, 90);
-                  GraphicsLayer._s2d_.FillPie(g, bk, r.Right - 2 * radius, r.Y, 2 * radius, 2 * radius, 270, 90);
-                  GraphicsLayer._s2d_.FillPie(g, bk, r.Right - 2 * radius, r.Bottom - 2 * radius, 2 * radius, 2 * radius, 0, 90);
+                  GraphicsLayer.GraphicPrimitive.FillPie(g, bk, r.X, r.Y, 2 * radius, 2 * radius, 180, 90);
+                  GraphicsLayer.GraphicPrimitive.FillPie(g, bk, r.X, r.Bottom - 2 * radius, 2 * radius, 2 * radius, 90, 90);
+                  GraphicsLayer.GraphicPrimitive.FillPie(g, bk, r.Right - 2 * radius, r.Y, 2 * radius, 2 * radius, 270, 90);
+                  GraphicsLayer.GraphicPrimitive.FillPie(g, bk, r.Right - 2 * radius, r.Bottom - 2 * radius, 2 * radius, 2 * radius, 0, 90);
                   // Two overlapping rectangles fill the cross between the four corner pies; their
                   // overlap is painted twice with the same brush.
-                  GraphicsLayer._s2d_.FillRectangle(g, bk, r.X, r.Y + radius, r.Width, r.Height - 2 * radius);
-                  GraphicsLayer._s2d_.FillRectangle(g, bk, r.X + radius, r.Y, r.Width - 2 * radius, r.Height);
+                  GraphicsLayer.GraphicPrimitive.FillRectangle(g, bk, r.X, r.Y + radius, r.Width, r.Height - 2 * radius);
+                  GraphicsLayer.GraphicPrimitive.FillRectangle(g, bk, r.X + radius, r.Y, r.Width - 2 * radius, r.Height);
                 }
                 else
                 {
@@ -468,12 +468,12 @@ namespace FTLib
 
                   // Pie start angles are turned by -rotation so each quarter follows its rotated
                   // corner.
-                  GraphicsLayer._s2d_.FillPie(g, bk, x1 - radius, y1 - radius, 2 * radius, 2 * radius, 180 - rotation, 90);
-                  GraphicsLayer._s2d_.FillPie(g, bk, x2 - radius, y2 - radius, 2 * radius, 2 * radius, 90 - rotation, 90);
-                  GraphicsLayer._s2d_.FillPie(g, bk, x3 - radius, y3 - radius, 2 * radius, 2 * radius, 270 - rotation, 90);
-                  GraphicsLayer._s2d_.FillPie(g, bk, x4 - radius, y4 - radius, 2 * radius, 2 * radius, 0 - rotation, 90);
-                  GraphicsLayer._s2d_.FillPolygon(g, bk, new PointD[] { p[4], p[5], p[7], p[6] });
-                  GraphicsLayer._s2d_.FillPolygon(g, bk, new PointD[] { p[8], p[9], p[11], p[10] });
+                  GraphicsLayer.GraphicPrimitive.FillPie(g, bk, x1 - radius, y1 - radius, 2 * radius, 2 * radius, 180 - rotation, 90);
+                  GraphicsLayer.GraphicPrimitive.FillPie(g, bk, x2 - radius, y2 - radius, 2 * radius, 2 * radius, 90 - rotation, 90);
+                  GraphicsLayer.GraphicPrimitive.FillPie(g, bk, x3 - radius, y3 - radius, 2 * radius, 2 * radius, 270 - rotation, 90);
+                  GraphicsLayer.GraphicPrimitive.FillPie(g, bk, x4 - radius, y4 - radius, 2 * radius, 2 * radius, 0 - rotation, 90);
+                  GraphicsLayer.GraphicPrimitive.FillPolygon(g, bk, new PointD[] { p[4], p[5], p[7], p[6] });
+                  GraphicsLayer.GraphicPrimitive.FillPolygon(g, bk, new PointD[] { p[8], p[9], p[11], p[10] });
                 }
               }
               else
@@ -483,27 +483,27 @@ namespace FTLib
                 double radius = r.Height / 2;
                 if (FTCompare.IsEqual(rotation % 360, 0) || FTCompare.IsEqual(rotation, 180))
                 {
-                  GraphicsLayer._s2d_.FillPie(g, bk, r.X, r.Y, r.Height, r.Height, 90, 180);
-                  GraphicsLayer._s2d_.FillPie(g, bk, r.Right - 2 * radius, r.Y, r.Height, r.Height, 270, 180);
-                  GraphicsLayer._s2d_.FillRectangle(g, bk, r.X + radius, r.Y, r.Width - 2 * radius, r.Height);
+                  GraphicsLayer.GraphicPrimitive.FillPie(g, bk, r.X, r.Y, r.Height, r.Height, 90, 180);
+                  GraphicsLayer.GraphicPrimitive.FillPie(g, bk, r.Right - 2 * radius, r.Y, r.Height, r.Height, 270, 180);
+                  GraphicsLayer.GraphicPrimitive.FillRectangle(g, bk, r.X + radius, r.Y, r.Width - 2 * radius, r.Height);
                 }
                 else
                 {
                   PointD[] p = GeometryMath.GetSlantedRectPoints(f, r, radius, rotation);
                   double x1 = p[0].X, y1 = p[0].Y, x2 = p[1].X, y2 = p[1].Y;
 
-                  GraphicsLayer._s2d_.FillPie(g, bk, x1 - radius, y1 - radius, 2 * radius, 2 * radius, 90 - rotation, 180);
-                  GraphicsLayer._s2d_.FillPie(g, bk, x2 - radius, y2 - radius, 2 * radius, 2 * radius, 270 - rotation, 180);
-                  GraphicsLayer._s2d_.FillPolygon(g, bk, new PointD[] { p[2], p[3], p[5], p[4] });
+                  GraphicsLayer.GraphicPrimitive.FillPie(g, bk, x1 - radius, y1 - radius, 2 * radius, 2 * radius, 90 - rotation, 180);
+                  GraphicsLayer.GraphicPrimitive.FillPie(g, bk, x2 - radius, y2 - radius, 2 * radius, 2 * radius, 270 - rotation, 180);
+                  GraphicsLayer.GraphicPrimitive.FillPolygon(g, bk, new PointD[] { p[2], p[3], p[5], p[4] });
                 }
               }
               else
               if (FTCompare.IsZero(rotation) || FTCompare.AngleEqual(rotation, 180))
-                GraphicsLayer._s2d_.FillRectangle(g, bk, f);
+                GraphicsLayer.GraphicPrimitive.FillRectangle(g, bk, f);
               else
               {
                 PointD[] p = FTObject.RotateRectangle(f, f.Center, rotation);
-                GraphicsLayer._s2d_.FillPolygon(g, bk, p);
+                GraphicsLayer.GraphicPrimitive.FillPolygon(g, bk, p);
               }
             }
 

@@ -453,11 +453,11 @@ namespace FTLib
                 {
                     const double tol = 0.0001;
                     PointD pt = con.GraphProps._f3997_;
-                    List<GraphicsLayer._s2d_> found = new List<GraphicsLayer._s2d_>();
+                    List<GraphicsLayer.GraphicPrimitive> found = new List<GraphicsLayer.GraphicPrimitive>();
                     GraphicsLayer layer = Layers[0];
-                    GraphicsLayer._s2d_.ShapeType poly = GraphicsLayer._s2d_.ShapeType.Polyline;
-                    GraphicsLayer._s2d_.ShapeType line = GraphicsLayer._s2d_.ShapeType.Line;
-                    GraphicsLayer._s2d_.ShapeType rect = GraphicsLayer._s2d_.ShapeType.Rectangle;
+                    GraphicsLayer.GraphicPrimitive.ShapeType poly = GraphicsLayer.GraphicPrimitive.ShapeType.Polyline;
+                    GraphicsLayer.GraphicPrimitive.ShapeType line = GraphicsLayer.GraphicPrimitive.ShapeType.Line;
+                    GraphicsLayer.GraphicPrimitive.ShapeType rect = GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle;
 
                     for (int i = 0; i < layer.get_prim_count; i++)
                     {
@@ -466,7 +466,7 @@ namespace FTLib
                         if (found.Count > 0)
                             break;
 
-                        GraphicsLayer._s2d_ prim = layer._f36f4_[i];
+                        GraphicsLayer.GraphicPrimitive prim = layer._f36f4_[i];
 
                         // single lines ending in a blind plug at the connector point
                         if (prim._f35f6_ == line)
@@ -505,7 +505,7 @@ namespace FTLib
                             // polyline, three lines and a rectangle of 18 x 9 or 16 x 32
                             if (PrimitivesMatch(layer, i, poly, line, line, line, rect))
                             {
-                                GraphicsLayer._s2d_ box = layer._f36f4_[i + 4];
+                                GraphicsLayer.GraphicPrimitive box = layer._f36f4_[i + 4];
                                 // The box must be 18 x 9 or 16 x 32 units within `tol`, and the
                                 // connector point must lie inside it grown by 2 on every side.
                                 bool sized = (Math.Abs(box.w - 18.0) < tol && Math.Abs(box.h - 9.0) < tol)
@@ -523,7 +523,7 @@ namespace FTLib
                             // polyline, three lines and an outline polyline of known size
                             if (PrimitivesMatch(layer, i, poly, line, line, line, poly))
                             {
-                                GraphicsLayer._s2d_ outline = layer._f36f4_[i + 4];
+                                GraphicsLayer.GraphicPrimitive outline = layer._f36f4_[i + 4];
                                 if (prim._f3600_.Length > 1 && outline._f3600_.Length > 4)
                                 {
                                     bool sized = false;
@@ -571,8 +571,8 @@ namespace FTLib
                             if (PrimitivesMatch(layer, i, line, line, line, poly, poly)
                                 && Math.Abs(layer._f36f4_[i + 1].y1 - layer._f36f4_[i + 1].y2) - 6.0 < tol)
                             {
-                                GraphicsLayer._s2d_ side = layer._f36f4_[i + 3];
-                                GraphicsLayer._s2d_ cap = layer._f36f4_[i + 4];
+                                GraphicsLayer.GraphicPrimitive side = layer._f36f4_[i + 3];
+                                GraphicsLayer.GraphicPrimitive cap = layer._f36f4_[i + 4];
                                 if (side._f3601_.Length > 1 && cap._f3600_.Length > 3
                                     && (Math.Abs(side._f3601_[1] - pt.Y) < tol || Math.Abs(cap._f3600_[3] - pt.X) < tol))
                                 {
@@ -589,7 +589,7 @@ namespace FTLib
                             if (PrimitivesMatch(layer, i, poly, line, line, line, poly)
                                 && Math.Abs(layer._f36f4_[i + 2].y1 - layer._f36f4_[i + 2].y2) - 6.0 < tol)
                             {
-                                GraphicsLayer._s2d_ cap = layer._f36f4_[i + 4];
+                                GraphicsLayer.GraphicPrimitive cap = layer._f36f4_[i + 4];
                                 if (prim._f3601_.Length > 1 && cap._f3600_.Length > 3
                                     && (Math.Abs(prim._f3601_[1] - pt.Y) < tol || Math.Abs(cap._f3600_[3] - pt.X) < tol))
                                 {
@@ -624,7 +624,7 @@ namespace FTLib
             /// The caller must make sure that `start + kinds.Length - 1` is a valid primitive
             /// index.
             /// </summary>
-            private static bool PrimitivesMatch(GraphicsLayer layer, int start, params GraphicsLayer._s2d_.ShapeType[] kinds)
+            private static bool PrimitivesMatch(GraphicsLayer layer, int start, params GraphicsLayer.GraphicPrimitive.ShapeType[] kinds)
             {
                 for (int k = 0; k < kinds.Length; k++)
                     if (layer._f36f4_[start + k]._f35f6_ != kinds[k])
@@ -632,7 +632,7 @@ namespace FTLib
                 return true;
             }
 
-            private static void AddPrimitives(List<GraphicsLayer._s2d_> found, GraphicsLayer layer, int start, int count)
+            private static void AddPrimitives(List<GraphicsLayer.GraphicPrimitive> found, GraphicsLayer layer, int start, int count)
             {
                 for (int k = 0; k < count; k++)
                     found.Add(layer._f36f4_[start + k]);
@@ -655,7 +655,7 @@ namespace FTLib
                     if (target == null)
                         target = Layers[0];
 
-                    List<GraphicsLayer._s2d_> prims = new List<GraphicsLayer._s2d_>();
+                    List<GraphicsLayer.GraphicPrimitive> prims = new List<GraphicsLayer.GraphicPrimitive>();
                     List<FTConnector> connectors = new List<FTConnector>();
                     // Each layer, the target included, is shifted by its reference offset to the
                     // target. The target itself gets a zero shift.

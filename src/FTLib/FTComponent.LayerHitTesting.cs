@@ -118,25 +118,25 @@ namespace FTLib {
                 /// default part with hit_point (0, 0) and index 0, so callers cannot tell a miss by
                 /// null.
                 /// </summary>
-                public _s2d_ _f3579_(LineSegmentD line, PointD o, out PointD hit_point, out int index,
+                public GraphicPrimitive _f3579_(LineSegmentD line, PointD o, out PointD hit_point, out int index,
                     bool allow_line_crossing,
                     int max_allowed_poly_intersections, double tolerance, DrawOptions options) {
                     if (_f36cf_ != null && visible)
-                        foreach (_s2d_ prim in _f36cf_)
+                        foreach (GraphicPrimitive prim in _f36cf_)
                             if (prim.HitTest(line, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_,
                                 _fdce_, _f247_, _f248_, out hit_point, out index, allow_line_crossing,
                                 max_allowed_poly_intersections, tolerance, options))
                                 return prim;
                     hit_point = new PointD();
                     index = 0;
-                    return new _s2d_();
+                    return new GraphicPrimitive();
                 }
 
                 /// <summary>
                 /// Tests only the given part, not the whole set. On a miss it returns a default
                 /// part.
                 /// </summary>
-                public _s2d_ _f3709_(_s2d_ prim, PointD point, PointD o, out PointD hit_point, out int index,
+                public GraphicPrimitive _f3709_(GraphicPrimitive prim, PointD point, PointD o, out PointD hit_point, out int index,
                     double tolerance, DrawOptions options) {
                     bool dummy;
                     if (_f36cf_ != null && visible)
@@ -146,18 +146,18 @@ namespace FTLib {
                             return prim;
                     hit_point = new PointD();
                     index = 0;
-                    return new _s2d_();
+                    return new GraphicPrimitive();
                 }
 
                 /// <summary>
                 /// Returns the first part hit by the point in array order, not necessarily the
                 /// nearest one.
                 /// </summary>
-                public _s2d_ _f3579_(PointD point, PointD o, out PointD hit_point, out int index,
+                public GraphicPrimitive _f3579_(PointD point, PointD o, out PointD hit_point, out int index,
                     double tolerance, DrawOptions options) {
                     if (_f36cf_ != null && visible) {
                         bool dummy;
-                        foreach (_s2d_ prim in _f36cf_)
+                        foreach (GraphicPrimitive prim in _f36cf_)
                             if (prim._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_,
                                 _fdce_, _f247_, _f248_, false, out hit_point, out dummy, out index,
                                 tolerance, options))
@@ -166,22 +166,22 @@ namespace FTLib {
 
                     hit_point = new PointD();
                     index = 0;
-                    return new _s2d_();
+                    return new GraphicPrimitive();
                 }
 
                 /// <summary>
                 /// Returns the hit part whose hit point is nearest to point. 1e7 serves as the
                 /// initial "no hit yet" distance, so hits farther than that are ignored.
                 /// </summary>
-                public _s2d_ _f3579_(PointD point, PointD o, bool consider_bounding_box, out PointD hit_point,
+                public GraphicPrimitive _f3579_(PointD point, PointD o, bool consider_bounding_box, out PointD hit_point,
                     double tolerance, DrawOptions options) {
                     int test_index;
                     if (_f36cf_ != null && visible) {
                         PointD local_hit_point = new PointD();
                         double best_distance = 1e7;
-                        _s2d_ result = new _s2d_();
+                        GraphicPrimitive result = new GraphicPrimitive();
 
-                        foreach (_s2d_ prim in _f36cf_) {
+                        foreach (GraphicPrimitive prim in _f36cf_) {
                             if (prim._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y),
                                 rotation, _fdcd_, _fdce_, _f247_, _f248_,
                                 consider_bounding_box, out hit_point, out bool dummy2, out test_index,
@@ -200,17 +200,17 @@ namespace FTLib {
                     }
 
                     hit_point = new PointD();
-                    return new _s2d_();
+                    return new GraphicPrimitive();
                 }
 
                 /// <summary>
                 /// Returns the parts whose unrotated, unscaled extent intersects rect.
                 /// </summary>
-                public List<_s2d_> _f370a_(Graphics g, RectangleD rect, PointD o, DrawOptions options) {
-                    List<_s2d_> lista = new List<_s2d_>();
+                public List<GraphicPrimitive> _f370a_(Graphics g, RectangleD rect, PointD o, DrawOptions options) {
+                    List<GraphicPrimitive> lista = new List<GraphicPrimitive>();
 
                     if (_f36cf_ != null && visible) {
-                        foreach (_s2d_ prim in _f36cf_) {
+                        foreach (GraphicPrimitive prim in _f36cf_) {
                             RectangleD extent = prim.GetRealExtent(0, 1, 1, this.Hatching != null);
 
                             if (rect.IntersectsWith(new RectangleD(extent.X + _fdcd_ * 0, extent.Y + _fdce_ * 0, extent.Width, extent.Height))) {
@@ -226,7 +226,7 @@ namespace FTLib {
                 /// Finds the intersection of two shape parts nearest to point, within tolerance. It
                 /// returns the two parts and sets hit_point to that intersection.
                 /// </summary>
-                public List<_s2d_> _f370b_(PointD point, PointD o, out PointD hit_point,
+                public List<GraphicPrimitive> _f370b_(PointD point, PointD o, out PointD hit_point,
                     List<PointD> snap_points, double tolerance, DrawOptions options) {
                     int index1 = 0, index2 = 0;
                     if (_f36cf_ != null && visible) {
@@ -234,11 +234,11 @@ namespace FTLib {
                         // Candidates must lie closer to the pointer than tolerance. An
                         // intersection farther away is never returned.
                         double best_distance = tolerance;
-                        List<_s2d_> result = new List<_s2d_>(2);
+                        List<GraphicPrimitive> result = new List<GraphicPrimitive>(2);
                         for (int i = 0; i < _f36cf_.Length; i++) {
-                            _s2d_ prim1 = _f36cf_[i];
+                            GraphicPrimitive prim1 = _f36cf_[i];
                             // Text parts never take part in intersection snapping.
-                            if (prim1._f35f6_ == _s2d_.ShapeType.Text)
+                            if (prim1._f35f6_ == GraphicPrimitive.ShapeType.Text)
                                 continue;
                             if (prim1._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y),
                                 rotation, _fdcd_, _fdce_, _f247_, _f248_, false,
@@ -250,8 +250,8 @@ namespace FTLib {
                                     // hit_point is overwritten by the iteration for each prim2, so
                                     // it is reset to prim1's hit before every pair.
                                     hit_point = temp_hit_point;
-                                    _s2d_ prim2 = _f36cf_[j];
-                                    if (prim2._f35f6_ == _s2d_.ShapeType.Text)
+                                    GraphicPrimitive prim2 = _f36cf_[j];
+                                    if (prim2._f35f6_ == GraphicPrimitive.ShapeType.Text)
                                         continue;
                                     PointD hit_point2 = point;
                                     if (!prim1.Equals(prim2) &&
@@ -261,7 +261,7 @@ namespace FTLib {
                                             out hit_point2, out dummy1, out index2, tolerance, options)) {
                                         // Two line parts with equal direction angles never give a
                                         // single crossing, so such pairs are skipped.
-                                        if (!((prim1._f35f6_ == _s2d_.ShapeType.Line) &&
+                                        if (!((prim1._f35f6_ == GraphicPrimitive.ShapeType.Line) &&
                                               (prim1._f35f6_ == prim2._f35f6_) &&
                                               FTCompare.IsEqual(Math.Atan2(prim1.y1 - prim1.y2, prim1.x1 - prim1.x2),
                                                   Math.Atan2(prim2.y1 - prim2.y2, prim2.x1 - prim2.x2)))) {
@@ -435,7 +435,7 @@ namespace FTLib {
                     }
 
                     hit_point = new PointD();
-                    return new List<_s2d_>();
+                    return new List<GraphicPrimitive>();
                 }
 
                 /// <summary>
@@ -443,15 +443,15 @@ namespace FTLib {
                 /// Snap points produced by every hit part are appended to snap_points, not only
                 /// those of the winner.
                 /// </summary>
-                public List<_s2d_> _f3718_(PointD point, PointD o, out PointD hit_point,
+                public List<GraphicPrimitive> _f3718_(PointD point, PointD o, out PointD hit_point,
                     List<PointD> snap_points, double tolerance, DrawOptions options) {
                     int index = 0;
                     if (_f36cf_ != null && visible) {
                         PointD local_hit_point = new PointD();
                         double best_distance = tolerance;
-                        List<_s2d_> result = new List<_s2d_>(2);
+                        List<GraphicPrimitive> result = new List<GraphicPrimitive>(2);
                         for (int i = 0; i < _f36cf_.Length; i++) {
-                            _s2d_ prim = _f36cf_[i];
+                            GraphicPrimitive prim = _f36cf_[i];
                             if (prim._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_,
                                 _fdce_, _f247_, _f248_, false, out hit_point, out _,
                                 out index, tolerance, options)) {
@@ -475,25 +475,25 @@ namespace FTLib {
                     }
 
                     hit_point = new PointD();
-                    return new List<_s2d_>();
+                    return new List<GraphicPrimitive>();
                 }
 
                 /// <summary>
                 /// Like the method above, but snaps with _f36a2_ and does not collect snap points.
                 /// </summary>
-                public List<_s2d_> _f3719_(PointD point, PointD o, out PointD hit_point, double tolerance, DrawOptions options) {
+                public List<GraphicPrimitive> _f3719_(PointD point, PointD o, out PointD hit_point, double tolerance, DrawOptions options) {
                     if (_f36cf_ != null && visible) {
                         PointD local_hit_point = new PointD();
                         double best_distance = tolerance;
-                        List<_s2d_> result = new List<_s2d_>(2);
+                        List<GraphicPrimitive> result = new List<GraphicPrimitive>(2);
                         for (int i = 0; i < _f36cf_.Length; i++) {
-                            _s2d_ prim = _f36cf_[i];
+                            GraphicPrimitive prim = _f36cf_[i];
                             bool hit = prim._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_,
                                 _fdce_, _f247_, _f248_, false, out hit_point, out _,
                                 out _, tolerance, options);
                             // Parts that are not of kind _e191_ are snapped even without a direct
                             // hit, starting from the pointer itself.
-                            if (hit || (prim._f35f6_ != _s2d_.ShapeType.Polyline)) {
+                            if (hit || (prim._f35f6_ != GraphicPrimitive.ShapeType.Polyline)) {
                                 if (!hit)
                                     hit_point = point;
                                 prim._f36a2_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y),
@@ -516,14 +516,14 @@ namespace FTLib {
                     }
 
                     hit_point = new PointD();
-                    return new List<_s2d_>();
+                    return new List<GraphicPrimitive>();
                 }
 
                 /// <summary>
                 /// Finds the part whose snap point from _f36a3_ is nearest to point, and reports
                 /// the chosen snap points through snap_points.
                 /// </summary>
-                public List<_s2d_> _f371a_(PointD point, PointD o, out PointD hit_point,
+                public List<GraphicPrimitive> _f371a_(PointD point, PointD o, out PointD hit_point,
                     List<PointD> snap_points, double tolerance, DrawOptions options) {
                     int index = 0;
                     if (_f36cf_ != null && visible) {
@@ -531,14 +531,14 @@ namespace FTLib {
                         bool has_points = false;
                         PointD point_result = new PointD();
                         double best_distance = tolerance;
-                        List<_s2d_> result = new List<_s2d_>(2);
+                        List<GraphicPrimitive> result = new List<GraphicPrimitive>(2);
                         for (int i = 0; i < _f36cf_.Length; i++) {
-                            _s2d_ prim = _f36cf_[i];
+                            GraphicPrimitive prim = _f36cf_[i];
                             temp_points.Clear();
                             bool hit = prim._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y), rotation,
                                 _fdcd_, _fdce_, _f247_, _f248_, false, out hit_point, out _,
                                 out index, tolerance, options);
-                            if (hit || (prim._f35f6_ != _s2d_.ShapeType.Polyline)) {
+                            if (hit || (prim._f35f6_ != GraphicPrimitive.ShapeType.Polyline)) {
                                 if (!hit)
                                     hit_point = point;
                                 prim._f36a3_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y),
@@ -579,14 +579,14 @@ namespace FTLib {
                     }
 
                     hit_point = new PointD();
-                    return new List<_s2d_>();
+                    return new List<GraphicPrimitive>();
                 }
 
                 /// <summary>
                 /// Same as the method above, but the hit test considers the bounding box and
                 /// snapping uses _f36a6_.
                 /// </summary>
-                public List<_s2d_> _f371e_(PointD point, PointD o, out PointD hit_point,
+                public List<GraphicPrimitive> _f371e_(PointD point, PointD o, out PointD hit_point,
                     List<PointD> snap_points, double tolerance, DrawOptions options) {
                     int index = 0;
                     if (_f36cf_ != null && visible) {
@@ -594,14 +594,14 @@ namespace FTLib {
                         bool has_points = false;
                         PointD point_result = new PointD();
                         double best_distance = tolerance;
-                        List<_s2d_> result = new List<_s2d_>(2);
+                        List<GraphicPrimitive> result = new List<GraphicPrimitive>(2);
                         for (int i = 0; i < _f36cf_.Length; i++) {
-                            _s2d_ prim = _f36cf_[i];
+                            GraphicPrimitive prim = _f36cf_[i];
                             temp_points.Clear();
                             bool hit = prim._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_,
                                 _fdce_, _f247_, _f248_, true, out hit_point, out _,
                                 out index, tolerance, options);
-                            if (hit || (prim._f35f6_ != _s2d_.ShapeType.Polyline)) {
+                            if (hit || (prim._f35f6_ != GraphicPrimitive.ShapeType.Polyline)) {
                                 if (!hit)
                                     hit_point = point;
                                 prim._f36a6_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y),
@@ -637,7 +637,7 @@ namespace FTLib {
                     }
 
                     hit_point = new PointD();
-                    return new List<_s2d_>();
+                    return new List<GraphicPrimitive>();
                 }
             }
         }

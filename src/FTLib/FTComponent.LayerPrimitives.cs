@@ -65,11 +65,11 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 							return 1;
 
 						int count = 0;
-						foreach (_s2d_ prim in _f36f4_)
+						foreach (GraphicPrimitive prim in _f36f4_)
 						{
 							// Counts every primitive except lines that have _f35f7_ set; a
 							// single-primitive layer counts as 1 whatever its kind.
-							if (prim._f35f6_ != _s2d_.ShapeType.Line || !prim._f35f7_)
+							if (prim._f35f6_ != GraphicPrimitive.ShapeType.Line || !prim._f35f7_)
 								count++;
 						}
 						return count;
@@ -132,7 +132,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				}
 
 
-				public _s2d_[] _f36f4_
+				public GraphicPrimitive[] _f36f4_
 				{
 					get
 					{
@@ -145,7 +145,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				/// the start (dir &lt; 0). Nothing moves at either end or when prim is absent, yet
 				/// the method still returns true.
 				/// </summary>
-				public bool _f36f5_(_s2d_ prim, int dir)
+				public bool _f36f5_(GraphicPrimitive prim, int dir)
 				{
 					if (dir > 0)
 					{
@@ -200,13 +200,13 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 							if (_f52ee_)
 								textIDs = new Dictionary<long, int>(_f36cf_.Length);
 
-							clone._f36cf_ = new _s2d_[_f36cf_.Length];
+							clone._f36cf_ = new GraphicPrimitive[_f36cf_.Length];
 							for (int i = 0; i < _f36cf_.Length; i++)
 							{
 								clone._f36cf_[i] = this._f36cf_[i].Clone();
 								if (textIDs != null && clone._f36cf_[i]._f3fc_ > 0)
 								{
-									if (!textIDs.ContainsKey(clone._f36cf_[i]._f3fc_) && clone._f36cf_[i]._f35f6_ == _s2d_.ShapeType.Text)
+									if (!textIDs.ContainsKey(clone._f36cf_[i]._f3fc_) && clone._f36cf_[i]._f35f6_ == GraphicPrimitive.ShapeType.Text)
 										textIDs.Add(clone._f36cf_[i]._f3fc_, i);
 								}
 							}
@@ -233,12 +233,12 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 					}
 					return clone;
 				}
-				public bool _f36f7_(_s2d_[] _f3516_, int add_count)
+				public bool _f36f7_(GraphicPrimitive[] _f3516_, int add_count)
 				{
 					// The existing array is reused only when its length equals add_count.
 					if (this._f36cf_ == null || this._f36cf_.Length != add_count)
 					{
-						this._f36cf_ = new _s2d_[add_count];
+						this._f36cf_ = new GraphicPrimitive[add_count];
 					}
 					for (int i = 0; i < add_count; i++)
 					{
@@ -249,11 +249,11 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				}
 
 
-				public bool _f36f7_(_s2d_[] _f3516_)
+				public bool _f36f7_(GraphicPrimitive[] _f3516_)
 				{
 					if (_f3516_ != null && _f3516_.Length >= 0)
 					{
-						this._f36cf_ = (_s2d_[])_f3516_.Clone();
+						this._f36cf_ = (GraphicPrimitive[])_f3516_.Clone();
 						_f36d6_ = false;
 						return true;
 					}
@@ -262,7 +262,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 
 
 
-				public bool _f36f7_(List<_s2d_> _f3b63_)
+				public bool _f36f7_(List<GraphicPrimitive> _f3b63_)
 				{
 					if (_f3b63_ != null && _f3b63_.Count >= 0)
 					{
@@ -275,23 +275,23 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 
 
 
-				public bool _f36f8_(_s2d_[] _f3516_)
+				public bool _f36f8_(GraphicPrimitive[] _f3516_)
 				{
 					if (this._f36cf_ == null || this._f36cf_.Length < 1)
 						return this._f36f7_(_f3516_);
 
 					// Appends after the current primitives. When the layer is empty the input
 					// array is copied instead of being joined.
-					_s2d_[] temp = new _s2d_[this._f36cf_.Length + _f3516_.Length];
+					GraphicPrimitive[] temp = new GraphicPrimitive[this._f36cf_.Length + _f3516_.Length];
 					this._f36cf_.CopyTo(temp, 0);
 					_f3516_.CopyTo(temp, this._f36cf_.Length);
 					this._f36cf_ = temp;
 					_f36d6_ = false;
 					return true;
 				}
-				public bool _f36f9_(_s2d_ prim)
+				public bool _f36f9_(GraphicPrimitive prim)
 				{
-					return this._f36f8_(new _s2d_[] { prim });
+					return this._f36f8_(new GraphicPrimitive[] { prim });
 				}
 				public void _f36fa_(int index, PointD new_point)
 				{
@@ -300,7 +300,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 						// Only edits the points of the first primitive, and only when it is of
 						// kind _e191_; the new point goes right after index, so index 0 inserts
 						// between points 0 and 1.
-						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline)
+						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline)
 						{
 							double[] x = this._f36cf_[0]._f3600_;
 							double[] y = this._f36cf_[0]._f3601_;
@@ -332,7 +332,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				{
 					try
 					{
-						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline)
+						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline)
 						{
 							double[] x = this._f36cf_[0]._f3600_;
 							double[] y = this._f36cf_[0]._f3601_;
@@ -539,7 +539,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 								// Markers are skipped entirely unless _f36e6_ is set; a skipped
 								// marker still leaves prim_vis false and so clears
 								// is_totally_visble.
-								if (!(!options._f36e6_ && this._f36cf_[i]._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Marker))
+								if (!(!options._f36e6_ && this._f36cf_[i]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Marker))
 								{
 									// The save, override and restore path is only taken when at
 									// least one override is active: a colour, a non-negative
@@ -660,7 +660,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 					}
 					return this._f36cf_ != null;
 				}
-				public bool Draw(Graphics g, _s2d_ prim, PointD ori_point, PointD ref_point, double _f14e2_, double _f14e3_, double c_rotation, double zoom, System.Drawing.PointF _fe36_,
+				public bool Draw(Graphics g, GraphicPrimitive prim, PointD ori_point, PointD ref_point, double _f14e2_, double _f14e3_, double c_rotation, double zoom, System.Drawing.PointF _fe36_,
 					DrawOptions options)
 				{
 					if (options._f36e5_)

@@ -30,7 +30,7 @@ namespace FTLib
 			// only if an equal key has not been seen yet; this removes duplicate primitives across
 			// all layers.
 			Hashtable seen = new Hashtable();
-			List<ComponentGraphics.GraphicsLayer._s2d_> new2Dlist = new List<ComponentGraphics.GraphicsLayer._s2d_>();
+			List<ComponentGraphics.GraphicsLayer.GraphicPrimitive> new2Dlist = new List<ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
 			List<FTConnector> connectors = new List<FTConnector>();
 			int index = 0;
 
@@ -58,15 +58,15 @@ namespace FTLib
 
 					if (layer.get_prim_count > 0)
 					{
-						foreach (ComponentGraphics.GraphicsLayer._s2d_ prim in layer._f36f4_)
+						foreach (ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer._f36f4_)
 						{
 							// Markers are left out of the flattened graphics.
-							if (prim._f35f6_ != ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Marker)
+							if (prim._f35f6_ != ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Marker)
 							{
-								ComponentGraphics.GraphicsLayer._s2d_ copy = prim.Clone();
+								ComponentGraphics.GraphicsLayer.GraphicPrimitive copy = prim.Clone();
 								// Text's extent is also recorded, so a later primitive equal to
 								// that extent is treated as a duplicate.
-								if (copy._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
+								if (copy._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
 								{
 									copy._f10d9_ = prim._f10d9_;
 									copy._f35c9_ = prim._f35c9_;
@@ -88,7 +88,7 @@ namespace FTLib
 				}
 			}
 
-			List<ComponentGraphics.GraphicsLayer._s2d_> optimized = new2Dlist;
+			List<ComponentGraphics.GraphicsLayer.GraphicPrimitive> optimized = new2Dlist;
 			try
 			{
 				// Merging runs again until a pass leaves the primitive count unchanged, because
@@ -96,12 +96,12 @@ namespace FTLib
 				while (optimize_lines)
 				{
 					double mult = 10000d;
-					optimized = new List<ComponentGraphics.GraphicsLayer._s2d_>(new2Dlist.Count);
+					optimized = new List<ComponentGraphics.GraphicsLayer.GraphicPrimitive>(new2Dlist.Count);
 
 					Hashtable verticalLines = new Hashtable();
 					Hashtable horizontalLines = new Hashtable();
-					foreach (ComponentGraphics.GraphicsLayer._s2d_ item in new2Dlist)
-						if ((item._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) &&
+					foreach (ComponentGraphics.GraphicsLayer.GraphicPrimitive item in new2Dlist)
+						if ((item._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) &&
 							(item._f345a_ == LineEndCap.CAP_NONE) && (item._f345b_ == LineEndCap.CAP_NONE))
 						{
 							// Coordinates are scaled by 10000 and rounded to whole numbers so
@@ -269,7 +269,7 @@ namespace FTLib
 						List<_c1ac_> segments = (List<_c1ac_>)verticalLines[x];
 						foreach (_c1ac_ existing in segments)
 						{
-							ComponentGraphics.GraphicsLayer._s2d_ line = new ComponentGraphics.GraphicsLayer._s2d_();
+							ComponentGraphics.GraphicsLayer.GraphicPrimitive line = new ComponentGraphics.GraphicsLayer.GraphicPrimitive();
 							// Merged segments are turned back into capless lines by dividing the
 							// scaled integers by mult again.
 							line.AddLine(x / mult, existing._f2eef_ / mult, x / mult, existing.end / mult,
@@ -283,7 +283,7 @@ namespace FTLib
 						List<_c1ac_> segments = (List<_c1ac_>)horizontalLines[y];
 						foreach (_c1ac_ existing in segments)
 						{
-							ComponentGraphics.GraphicsLayer._s2d_ line = new ComponentGraphics.GraphicsLayer._s2d_();
+							ComponentGraphics.GraphicsLayer.GraphicPrimitive line = new ComponentGraphics.GraphicsLayer.GraphicPrimitive();
 							line.AddLine(existing._f2eef_ / mult, y / mult, existing.end / mult, y / mult,
 								existing._f3811_ / mult, existing.color, existing.style, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 							optimized.Add(line);

@@ -322,7 +322,7 @@ namespace FTLib
 				public string _f35b0_ = null;
 				// Set by the circuit code on boxes whose background is filled with SharedResources' highlight colour.
 				public bool _f35b2_ = false;
-				// Measuring cache of the line drawing (_s2d_._f3644_ fills it; Clone starts a new one).
+				// Measuring cache of the line drawing (GraphicPrimitive._f3644_ fills it; Clone starts a new one).
 				public _s2b_ _f35c3_;
 				// RTF renderer of an RTF box (IsRtf), made on first draw; Clone leaves the copy without one.
 				public FTPreviewer _f35af_ = null;

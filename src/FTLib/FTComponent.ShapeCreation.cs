@@ -10,7 +10,7 @@ namespace FTLib
         {
             public partial class GraphicsLayer
             {
-                public partial struct _s2d_
+                public partial struct GraphicPrimitive
                 {
                     /// <summary>
                     /// Stores a polyline from parallel coordinate arrays; x and y are kept by

@@ -9,7 +9,7 @@ namespace FTLib
 		{
 			public partial class GraphicsLayer
 			{
-				public partial struct _s2d_
+				public partial struct GraphicPrimitive
 				{
 					/// <summary>
 					/// Hit-tests the point against this shape and returns true with hit_point set

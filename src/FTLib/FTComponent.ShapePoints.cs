@@ -10,7 +10,7 @@ namespace FTLib
         {
             public partial class GraphicsLayer
             {
-                public partial struct _s2d_
+                public partial struct GraphicPrimitive
                 {
                     /// <summary>
                     /// Finds a point on the shape near point, after applying rotation, offset and

@@ -7,7 +7,7 @@ namespace FTLib {
 	public partial class FTComponent : FTObject, IEnumerable {
 		public partial class ComponentGraphics {
 			public partial class GraphicsLayer {
-				public partial struct _s2d_ {
+				public partial struct GraphicPrimitive {
 					/// <summary>
 					/// Collects midpoint, box edge midpoint and circle or ellipse centre and
 					/// quadrant snap candidates for this shape into _f2ef6_, and returns true with

@@ -9,7 +9,7 @@ namespace FTLib
     public partial class FTComponent : FTObject, IEnumerable {
         public partial class ComponentGraphics {
             public partial class GraphicsLayer {
-                public partial struct _s2d_ {
+                public partial struct GraphicPrimitive {
                     /// <summary>
                     /// Newton iteration on a4*x^4 + a3*x^3 + a2*x^2 + a1*x + a0, starting from x.
                     /// The step is scaled by relax. On return, iterations holds the number of steps
@@ -98,8 +98,8 @@ namespace FTLib
                         d = options._f36e5_ ? offsetX : 0.0;
                         e = options._f36e5_ ? offsetY : 0.0;
                         switch (type) {
-                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line:
-                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline: {
+                            case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line:
+                            case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline: {
                                 // Undo the caller's rotation about pref plus offset, so the cursor
                                 // is in the same frame as the unrotated shape.
                                 if ((int)(a * PrecisionFactor) != 0) {
@@ -108,7 +108,7 @@ namespace FTLib
                                     i = rotX;
                                     j = rotY;
                                 }
-                                if (type == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline) {
+                                if (type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline) {
                                     // Polyline segments load their endpoints into the shared
                                     // x1..y2 fields. They are zeroed again once the scaled copies
                                     // below exist, so this branch must read them before the reset.
@@ -124,7 +124,7 @@ namespace FTLib
                                 PointD p = new PointD(target.X, target.Y);
                                 double x = p.X;
                                 double y = p.Y;
-                                if (type == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline) {
+                                if (type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline) {
                                     double zero = 0.0;
                                     y2 = zero;
                                     x2 = zero;
@@ -158,9 +158,9 @@ namespace FTLib
                                 }
                                 break;
                             }
-                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle:
-                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.FilledRectangle:
-                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text: {
+                            case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle:
+                            case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.FilledRectangle:
+                            case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text: {
                                 PointD tp = new PointD(target.X, target.Y);
                                 double tx = tp.X;
                                 double ty = tp.Y;
@@ -242,8 +242,8 @@ namespace FTLib
                                 }
                                 break;
                             }
-                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Circle:
-                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Arc: {
+                            case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Circle:
+                            case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc: {
                                 if ((int)(a * PrecisionFactor) != 0) {
                                     double rotX = FTObject.RotateCoordinate(1, -a, i - refX - d, j - refY - e) + refX + d;
                                     double rotY = FTObject.RotateCoordinate(0, -a, i - refX - d, j - refY - e) + refY + e;
@@ -312,8 +312,8 @@ namespace FTLib
                                 }
                                 break;
                             }
-                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Ellipse:
-                            case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.EllipticArc: {
+                            case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Ellipse:
+                            case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.EllipticArc: {
                                 if ((int)(a * PrecisionFactor) != 0) {
                                     double x = FTObject.RotateCoordinate(1, -a, i - refX - d, j - refY - e) + refX + d;
                                     double y2 = FTObject.RotateCoordinate(0, -a, i - refX - d, j - refY - e) + refY + e;

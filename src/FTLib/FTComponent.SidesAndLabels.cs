@@ -222,12 +222,12 @@ namespace FTLib
 
                 // Primitives are cloned into a new array and written back as a whole, so the
                 // collection is not changed while it is being enumerated.
-                ComponentGraphics.GraphicsLayer._s2d_[] prims = new ComponentGraphics.GraphicsLayer._s2d_[layer.get_prim_count];
+                ComponentGraphics.GraphicsLayer.GraphicPrimitive[] prims = new ComponentGraphics.GraphicsLayer.GraphicPrimitive[layer.get_prim_count];
                 int index = 0;
-                foreach (ComponentGraphics.GraphicsLayer._s2d_ current in layer._f36f4_)
+                foreach (ComponentGraphics.GraphicsLayer.GraphicPrimitive current in layer._f36f4_)
                 {
                     prims[index] = current.Clone();
-                    if (current._f35f6_ == ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line && FTCompare.IsEqual(prims[index].x1, prims[index].x2) && FTCompare.IsZero(prims[index].x1) && FTCompare.IsZero(prims[index].y1))
+                    if (current._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line && FTCompare.IsEqual(prims[index].x1, prims[index].x2) && FTCompare.IsZero(prims[index].x1) && FTCompare.IsZero(prims[index].y1))
                     {
                         prims[index].y2 /= act_xy_scal;
                     }

@@ -322,7 +322,7 @@ namespace FTLib
                                 // With ellipsis on, the text is drawn as one column whose width is
                                 // the full box width, with the ellipsis flag set.
                                 if (ellipsis)
-                                    GraphicsLayer._s2d_._f3644_(g, matrix, brush2,
+                                    GraphicsLayer.GraphicPrimitive._f3644_(g, matrix, brush2,
                                         (left + box_width / 2.0 - width / 2.0 + text_x) * zoom + offset.X,
                                         (top + box_height / 2.0 - height2 / 2.0 + text_y) * zoom + offset.Y,
                                         box_width * zoom, box_height * zoom, font_name, height * zoom,
@@ -333,7 +333,7 @@ namespace FTLib
                                         line_width,
                                         new int[]{ (int)(box_width * zoom) });
                                 else
-                                    GraphicsLayer._s2d_._f3644_(g, matrix, brush2,
+                                    GraphicsLayer.GraphicPrimitive._f3644_(g, matrix, brush2,
                                         (left + box_width / 2.0 - width / 2.0 + text_x) * zoom + offset.X,
                                         (top + box_height / 2.0 - height2 / 2.0 + text_y) * zoom + offset.Y,
                                         box_width * zoom, box_height * zoom, font_name, height * zoom,
@@ -442,7 +442,7 @@ namespace FTLib
                                     {
                                         Color col_trans = Color.Transparent;
 
-                                        GraphicsLayer._s2d_._f3644_(g2, matrix, brush2,
+                                        GraphicsLayer.GraphicPrimitive._f3644_(g2, matrix, brush2,
                                              text_x * zoom,
                                              text_y * zoom,
                                              box_width * zoom, box_height * zoom, font_name, height * zoom,
@@ -456,7 +456,7 @@ namespace FTLib
                                     else
                                     {
                                         Color col_trans = Color.Transparent;
-                                        GraphicsLayer._s2d_._f3644_(g2, matrix, brush2,
+                                        GraphicsLayer.GraphicPrimitive._f3644_(g2, matrix, brush2,
                                              text_x * zoom,
                                              text_y * zoom,
                                              box_width * zoom, box_height * zoom, font_name, height * zoom,
@@ -553,12 +553,12 @@ namespace FTLib
                                     // precomputed point sets.
                                     if (FTCompare.IsEqual((rotation % 360), 0) || FTCompare.IsEqual(rotation, 180))
                                     {
-                                        GraphicsLayer._s2d_.DrawEllipse(g, myPen, frame.X, frame.Y, frame.Width, frame.Height);
+                                        GraphicsLayer.GraphicPrimitive.DrawEllipse(g, myPen, frame.X, frame.Y, frame.Width, frame.Height);
                                     }
                                     else
                                     {
                                         ellipse_points = GeometryMath.GetEllipsePoints(zoom, frame, scale_x, scale_y, rotation);
-                                        GraphicsLayer._s2d_.DrawLines(g, myPen, ellipse_points);
+                                        GraphicsLayer.GraphicPrimitive.DrawLines(g, myPen, ellipse_points);
                                     }
                                 }
                                 else if (IsStyledText || (IsStadiumShape && !landscape))
@@ -581,14 +581,14 @@ namespace FTLib
 
                                     if (FTCompare.IsEqual((rotation % 360), 0) || FTCompare.IsEqual(rotation, 180))
                                     {
-                                        GraphicsLayer._s2d_.DrawArc(g, myPen, rect.X, rect.Y, 2 * radius, 2 * radius, 180, 90);
-                                        GraphicsLayer._s2d_.DrawArc(g, myPen, rect.X, rect.Bottom - 2 * radius, 2 * radius, 2 * radius, 90, 90);
-                                        GraphicsLayer._s2d_.DrawArc(g, myPen, rect.Right - 2 * radius, rect.Y, 2 * radius, 2 * radius, 270, 90);
-                                        GraphicsLayer._s2d_.DrawArc(g, myPen, rect.Right - 2 * radius, rect.Bottom - 2 * radius, 2 * radius, 2 * radius, 0, 90);
-                                        GraphicsLayer._s2d_.DrawLine(g, myPen, rect.X + radius, rect.Y, rect.Right - radius, rect.Y);
-                                        GraphicsLayer._s2d_.DrawLine(g, myPen, rect.X + radius, rect.Bottom, rect.Right - radius, rect.Bottom);
-                                        GraphicsLayer._s2d_.DrawLine(g, myPen, rect.X, rect.Y + radius, rect.X, rect.Bottom - radius);
-                                        GraphicsLayer._s2d_.DrawLine(g, myPen, rect.Right, rect.Y + radius, rect.Right, rect.Bottom - radius);
+                                        GraphicsLayer.GraphicPrimitive.DrawArc(g, myPen, rect.X, rect.Y, 2 * radius, 2 * radius, 180, 90);
+                                        GraphicsLayer.GraphicPrimitive.DrawArc(g, myPen, rect.X, rect.Bottom - 2 * radius, 2 * radius, 2 * radius, 90, 90);
+                                        GraphicsLayer.GraphicPrimitive.DrawArc(g, myPen, rect.Right - 2 * radius, rect.Y, 2 * radius, 2 * radius, 270, 90);
+                                        GraphicsLayer.GraphicPrimitive.DrawArc(g, myPen, rect.Right - 2 * radius, rect.Bottom - 2 * radius, 2 * radius, 2 * radius, 0, 90);
+                                        GraphicsLayer.GraphicPrimitive.DrawLine(g, myPen, rect.X + radius, rect.Y, rect.Right - radius, rect.Y);
+                                        GraphicsLayer.GraphicPrimitive.DrawLine(g, myPen, rect.X + radius, rect.Bottom, rect.Right - radius, rect.Bottom);
+                                        GraphicsLayer.GraphicPrimitive.DrawLine(g, myPen, rect.X, rect.Y + radius, rect.X, rect.Bottom - radius);
+                                        GraphicsLayer.GraphicPrimitive.DrawLine(g, myPen, rect.Right, rect.Y + radius, rect.Right, rect.Bottom - radius);
                                     }
                                     else
                                     {
@@ -603,15 +603,15 @@ namespace FTLib
                                         double corner4_x = corners[3].X;
                                         double corner4_y = corners[3].Y;
 
-                                        GraphicsLayer._s2d_.DrawArc(g, myPen, corner1_x - radius, corner1_y - radius, 2 * radius, 2 * radius, 180 - rotation, 90);
-                                        GraphicsLayer._s2d_.DrawArc(g, myPen, corner2_x - radius, corner2_y - radius, 2 * radius, 2 * radius, 90 - rotation, 90);
-                                        GraphicsLayer._s2d_.DrawArc(g, myPen, corner3_x - radius, corner3_y - radius, 2 * radius, 2 * radius, 270 - rotation, 90);
-                                        GraphicsLayer._s2d_.DrawArc(g, myPen, corner4_x - radius, corner4_y - radius, 2 * radius, 2 * radius, 0 - rotation, 90);
+                                        GraphicsLayer.GraphicPrimitive.DrawArc(g, myPen, corner1_x - radius, corner1_y - radius, 2 * radius, 2 * radius, 180 - rotation, 90);
+                                        GraphicsLayer.GraphicPrimitive.DrawArc(g, myPen, corner2_x - radius, corner2_y - radius, 2 * radius, 2 * radius, 90 - rotation, 90);
+                                        GraphicsLayer.GraphicPrimitive.DrawArc(g, myPen, corner3_x - radius, corner3_y - radius, 2 * radius, 2 * radius, 270 - rotation, 90);
+                                        GraphicsLayer.GraphicPrimitive.DrawArc(g, myPen, corner4_x - radius, corner4_y - radius, 2 * radius, 2 * radius, 0 - rotation, 90);
 
-                                        GraphicsLayer._s2d_.DrawLine(g, myPen, corners[4].X, corners[4].Y, corners[5].X, corners[5].Y);
-                                        GraphicsLayer._s2d_.DrawLine(g, myPen, corners[6].X, corners[6].Y, corners[7].X, corners[7].Y);
-                                        GraphicsLayer._s2d_.DrawLine(g, myPen, corners[8].X, corners[8].Y, corners[9].X, corners[9].Y);
-                                        GraphicsLayer._s2d_.DrawLine(g, myPen, corners[10].X, corners[10].Y, corners[11].X, corners[11].Y);
+                                        GraphicsLayer.GraphicPrimitive.DrawLine(g, myPen, corners[4].X, corners[4].Y, corners[5].X, corners[5].Y);
+                                        GraphicsLayer.GraphicPrimitive.DrawLine(g, myPen, corners[6].X, corners[6].Y, corners[7].X, corners[7].Y);
+                                        GraphicsLayer.GraphicPrimitive.DrawLine(g, myPen, corners[8].X, corners[8].Y, corners[9].X, corners[9].Y);
+                                        GraphicsLayer.GraphicPrimitive.DrawLine(g, myPen, corners[10].X, corners[10].Y, corners[11].X, corners[11].Y);
                                     }
                                 }
                                 else if (IsStadiumShape && landscape)
@@ -624,10 +624,10 @@ namespace FTLib
 
                                     if (FTCompare.IsEqual((rotation % 360), 0) || FTCompare.IsEqual(rotation, 180))
                                     {
-                                        GraphicsLayer._s2d_.DrawArc(g, myPen, rect.X, rect.Y, rect.Height, rect.Height, 90, 180);
-                                        GraphicsLayer._s2d_.DrawArc(g, myPen, rect.Right - 2 * radius, rect.Y, rect.Height, rect.Height, 270, 180);
-                                        GraphicsLayer._s2d_.DrawLine(g, myPen, rect.X + radius, rect.Y, rect.Right - radius, rect.Y);
-                                        GraphicsLayer._s2d_.DrawLine(g, myPen, rect.X + radius, rect.Bottom, rect.Right - radius, rect.Bottom);
+                                        GraphicsLayer.GraphicPrimitive.DrawArc(g, myPen, rect.X, rect.Y, rect.Height, rect.Height, 90, 180);
+                                        GraphicsLayer.GraphicPrimitive.DrawArc(g, myPen, rect.Right - 2 * radius, rect.Y, rect.Height, rect.Height, 270, 180);
+                                        GraphicsLayer.GraphicPrimitive.DrawLine(g, myPen, rect.X + radius, rect.Y, rect.Right - radius, rect.Y);
+                                        GraphicsLayer.GraphicPrimitive.DrawLine(g, myPen, rect.X + radius, rect.Bottom, rect.Right - radius, rect.Bottom);
                                     }
                                     else
                                     {
@@ -638,18 +638,18 @@ namespace FTLib
                                         double arc2_x = corners[1].X;
                                         double arc2_y = corners[1].Y;
 
-                                        GraphicsLayer._s2d_.DrawArc(g, myPen, arc1_x - radius, arc1_y - radius, 2 * radius, 2 * radius, 90 - rotation, 180);
-                                        GraphicsLayer._s2d_.DrawArc(g, myPen, arc2_x - radius, arc2_y - radius, 2 * radius, 2 * radius, 270 - rotation, 180);
+                                        GraphicsLayer.GraphicPrimitive.DrawArc(g, myPen, arc1_x - radius, arc1_y - radius, 2 * radius, 2 * radius, 90 - rotation, 180);
+                                        GraphicsLayer.GraphicPrimitive.DrawArc(g, myPen, arc2_x - radius, arc2_y - radius, 2 * radius, 2 * radius, 270 - rotation, 180);
 
-                                        GraphicsLayer._s2d_.DrawLine(g, myPen, corners[2].X, corners[2].Y, corners[3].X, corners[3].Y);
-                                        GraphicsLayer._s2d_.DrawLine(g, myPen, corners[4].X, corners[4].Y, corners[5].X, corners[5].Y);
+                                        GraphicsLayer.GraphicPrimitive.DrawLine(g, myPen, corners[2].X, corners[2].Y, corners[3].X, corners[3].Y);
+                                        GraphicsLayer.GraphicPrimitive.DrawLine(g, myPen, corners[4].X, corners[4].Y, corners[5].X, corners[5].Y);
                                     }
                                 }
                                 else
                                 {
                                     if (FTCompare.IsEqual((rotation % 360), 0) || FTCompare.IsEqual(rotation, 180))
                                     {
-                                        GraphicsLayer._s2d_.DrawRectangle(g, myPen, frame);
+                                        GraphicsLayer.GraphicPrimitive.DrawRectangle(g, myPen, frame);
                                     }
                                     else
                                     {
@@ -658,7 +658,7 @@ namespace FTLib
                                             corners[0].ToPointF(), corners[1].ToPointF(),
                                             corners[2].ToPointF(), corners[3].ToPointF(),
                                             corners[0].ToPointF() };
-                                        GraphicsLayer._s2d_.DrawLines(g, myPen, outline);
+                                        GraphicsLayer.GraphicPrimitive.DrawLines(g, myPen, outline);
                                     }
                                 }
 
@@ -826,12 +826,12 @@ namespace FTLib
 
                         // All lines from both passes go into one array. The lines of the second
                         // pass come after those of the first.
-                        _s2d_[] hatch_lines = new _s2d_[hatching_count];
+                        GraphicPrimitive[] hatch_lines = new GraphicPrimitive[hatching_count];
 
 
                         for ( int i =0; i < lines1.Length; i++)
                         {
-                            hatch_lines[i] = new _s2d_();
+                            hatch_lines[i] = new GraphicPrimitive();
                             hatch_lines[i].AddLine(lines1[i].p1.X, lines1[i].p1.Y, lines1[i].p2.X, lines1[i].p2.Y,
                                 Hatching.thickness, Hatching.col, Hatching.style, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE, true);
                         }
@@ -840,7 +840,7 @@ namespace FTLib
                         {
                             for (int i = 0; i < lines2.Length; i++)
                             {
-                                hatch_lines[i + lines1.Length] = new _s2d_();
+                                hatch_lines[i + lines1.Length] = new GraphicPrimitive();
                                 hatch_lines[i + lines1.Length].AddLine(lines2[i].p1.X, lines2[i].p1.Y, lines2[i].p2.X, lines2[i].p2.Y,
                                 Hatching._f35ef_, Hatching._f35ed_, Hatching._f35ee_, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE, true);
                             }

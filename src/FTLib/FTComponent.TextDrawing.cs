@@ -889,7 +889,7 @@ namespace FTLib
                     {
                         if(styled)
                         {
-                            ComponentGraphics.GraphicsLayer._s2d_.DrawGrafcetString(g, text, font, brush, (int)Math.Round(anchor.X), (int)Math.Round(anchor.Y), format);
+                            ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawGrafcetString(g, text, font, brush, (int)Math.Round(anchor.X), (int)Math.Round(anchor.Y), format);
                         }
                         else
                         {

@@ -17,7 +17,7 @@ namespace FTLib
     {
       public partial class GraphicsLayer
       {
-        public partial struct _s2d_
+        public partial struct GraphicPrimitive
         {
           /// <summary>
           /// Draws one label with step-chart marks for PDF, SVG or both. A null pdf or svg_line

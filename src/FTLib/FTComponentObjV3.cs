@@ -24,7 +24,7 @@ public partial class FTComponent : FTObject, IEnumerable
         {
             public partial class GraphicsLayer
             {
-                public partial struct _s2d_
+                public partial struct GraphicPrimitive
                 {
                     # region > > > Render Drawing String < < <
 

@@ -14,7 +14,7 @@ namespace FTLib
 		{
 			public partial class GraphicsLayer
 			{
-				public partial struct _s2d_
+				public partial struct GraphicPrimitive
 				{
 					/// <summary>
 					/// Draws text one character at a time so its total width matches w; char_widths

@@ -335,10 +335,10 @@ namespace FTLib {
 			// returned unchanged.
 			return(con_pos);
 		} // public FTConnector.Pos _f399d_(FTConnector.Pos con_pos)
-		private bool FindLineEnd(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p, out double x, out double y, out double bx, out double by, out bool vertical, double bus) {
+		private bool FindLineEnd(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p, out double x, out double y, out double bx, out double by, out bool vertical, double bus) {
 			x = y = bx = by = 0; vertical = false;
 			try {
-				if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) {
+				if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
 					PointD pos = GraphProps._f3997_;
 					// Only short lines, under 15×bus on both axes, are treated as connector stubs.
 					// bx and by are the stub's far end, and x or y is the ±6×bus step toward the
@@ -368,28 +368,28 @@ namespace FTLib {
 		/// A point lies on a bus when it is within 0.2×bus of a long line or rectangle edge (over
 		/// 15×bus) and at least 1×bus away from that edge's ends.
 		/// </summary>
-		private bool IsOnBus(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p, PointD pt, double dx, double dy, bool vertical, double bus) {
+		private bool IsOnBus(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p, PointD pt, double dx, double dy, bool vertical, double bus) {
 			try {
 				pt.Offset(dx, dy);
 				double top_margin = bus * 1.0;
 				double nb_margin = bus * 0.2;
-				if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) {
+				if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
 					if(vertical && FTCompare.IsEqual(p.y1, p.y2) && Math.Abs(p.y1 - pt.Y) < nb_margin) {
 						if((p.x1 <= pt.X - top_margin && p.x2 >= pt.X + top_margin || p.x2 <= pt.X - top_margin && p.x1 >= pt.X + top_margin) && Math.Abs(p.x1 - p.x2) > 15 * bus) return(true);
 					} // if(vertical && ...)
 				} else {
-					if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle) {
+					if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle) {
 						if(vertical && (Math.Abs(p.y1 - pt.Y) < nb_margin || Math.Abs(p.y1 + p.h - pt.Y) < nb_margin)) {
 							if((p.x1 <= pt.X - top_margin && p.x1 + p.w >= pt.X + top_margin || p.x1 + p.w <= pt.X - top_margin && p.x1 >= pt.X + top_margin) && Math.Abs(p.w) > 15 * bus) return(true);
 						} // if(vertical && ...)
 					} // if(p._f35f6_ == Rectangle)
 				} // if(p._f35f6_ == Line) else
-				if(!vertical && p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) {
+				if(!vertical && p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
 					if(FTCompare.IsEqual(p.x1, p.x2) && Math.Abs(p.x1 - pt.X) < nb_margin) {
 						if((p.x1 <= pt.X - top_margin && p.x2 >= pt.X + top_margin || p.x2 <= pt.X - top_margin && p.x1 >= pt.X + top_margin) && Math.Abs(p.x1 - p.x2) > 15 * bus) return(true);
 					} // if(FTCompare.IsEqual(p.x1, p.x2) && ...)
 				} else {
-					if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle) {
+					if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle) {
 						if(!vertical && (Math.Abs(p.x1 - pt.X) < nb_margin || Math.Abs(p.x1 + p.w - pt.X) < nb_margin)) {
 							if((p.y1 <= pt.Y - top_margin && p.y1 + p.h >= pt.Y + top_margin || p.y1 + p.h <= pt.Y - top_margin && p.y1 >= pt.Y + top_margin) && Math.Abs(p.h) > 15 * bus) return(true);
 						} // if(!vertical && ...)
@@ -399,16 +399,16 @@ namespace FTLib {
 			} // try
 			return(false);
 		} // private bool IsOnBus(...)
-		private bool TouchesPoint(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p, PointD pt) {
+		private bool TouchesPoint(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p, PointD pt) {
 			try {
-				if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) {
+				if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
 					if(FTCompare.IsEqual(p.x1, pt.X) && FTCompare.IsEqual(p.y1, pt.Y)) return(true);
 					if(FTCompare.IsEqual(p.x2, pt.X) && FTCompare.IsEqual(p.y2, pt.Y)) return(true);
 				} // if(p._f35f6_ == Line)
 			} catch {
 			}// try
 			return(false);
-		} // private bool TouchesPoint(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p, PointD pt)
+		} // private bool TouchesPoint(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p, PointD pt)
 		public bool _f39a2_(double _fea7_, bool _f10c3_) {
 			bool res = false;
 			try {
@@ -418,22 +418,22 @@ namespace FTLib {
 					if(_f39aa_) return(true);
 					foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers) {
 						if(l.get_prim_count > 0) {
-							List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
-							foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p in l._f36f4_) {
-								if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) {
+							List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
+							foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l._f36f4_) {
+								if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
 									double x, y, bx, by;
 									bool vertical = false;
 									if(FindLineEnd(p, out x, out y, out bx, out by, out vertical, _fea7_)) {
 										foreach(FTComponent.ComponentGraphics.GraphicsLayer l2 in component.GraphProps.Layers) {
 											if(l2.get_prim_count > 0)
-												foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p2 in l2._f36f4_)
-													if(p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line || p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle)
+												foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p2 in l2._f36f4_)
+													if(p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line || p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle)
 														if(IsOnBus(p2, new PointD(bx, by), l.reference_x - l2.reference_x, l.reference_y - l2.reference_y, vertical, _fea7_))
 															return(true);
 										} // foreach(FTComponent.ComponentGraphics.GraphicsLayer l2 in component.GraphProps.Layers)
 									} // if(FindLineEnd(...))
 								} // if(p._f35f6_ == Line)
-							} // foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p in l._f36f4_)
+							} // foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l._f36f4_)
 						} // if(l.get_prim_count > 0)
 					} // foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers)
 					return(false);
@@ -444,17 +444,17 @@ namespace FTLib {
 				if(!_f39aa_ && _f39b3_) {
 					foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers) {
 						if(l.get_prim_count > 0) {
-							List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
-							foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p in l._f36f4_) {
-								FTComponent.ComponentGraphics.GraphicsLayer._s2d_ new_p = p;
-								if(!_f39aa_ && p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line) {
+							List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
+							foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l._f36f4_) {
+								FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive new_p = p;
+								if(!_f39aa_ && p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
 									double x, y, bx, by;
 									bool vertical = false;
 									if(FindLineEnd(p, out x, out y, out bx, out by, out vertical, _fea7_)) {
 										foreach(FTComponent.ComponentGraphics.GraphicsLayer l2 in component.GraphProps.Layers) {
 											if(l2.get_prim_count > 0)
-												foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p2 in l2._f36f4_)
-													if(p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line || p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle)
+												foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p2 in l2._f36f4_)
+													if(p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line || p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle)
 														if(IsOnBus(p2, new PointD(bx, by), l.reference_x - l2.reference_x, l.reference_y - l2.reference_y, vertical, _fea7_)) {
 															_f39a9_ = _f39a8_.None;
 															_f39aa_ = true;
@@ -491,7 +491,7 @@ namespace FTLib {
 									} // if(FindLineEnd(...))
 								} // if(p._f35f6_ == Line)
 								ret_lines.Add(new_p);
-							} // foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p in l._f36f4_)
+							} // foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l._f36f4_)
 							// Only the first layer containing the stub is rewritten.
 							if(res) { //We assume the line must be on this layer
 								l._f36f7_(ret_lines);
@@ -512,9 +512,9 @@ namespace FTLib {
 					_f39aa_ = false;
 					_f39a9_ = _f39a8_.None;
 					foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers) {
-						List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
-						foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p in l._f36f4_) {
-							FTComponent.ComponentGraphics.GraphicsLayer._s2d_ new_p = p;
+						List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
+						foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l._f36f4_) {
+							FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive new_p = p;
 							// The slanted lines (flag _f35fa_) at the current position and the
 							// lines at the stored original position are dropped, except for the
 							// transparent original, which is restored to black.
@@ -529,7 +529,7 @@ namespace FTLib {
 								} // if(new_p.color == Color.Transparent)
 							} //  if((p._f35fa_ && TouchesPoint(p, GraphProps._f3997_)) || TouchesPoint(p, GraphProps._f3998_))
 							ret_lines.Add(new_p);
-						} // foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ p in l._f36f4_)
+						} // foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l._f36f4_)
 						if(res) {
 							// The connector returns to its original position only if something was
 							// restored.
@@ -1012,8 +1012,8 @@ namespace FTLib {
 			} else {
 				pt2.RotateAt(pt1, rotation); pt3.RotateAt(pt1, rotation); pt4.RotateAt(pt1, rotation);
 			}
-			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt1, pt2);
-			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt3, pt4);
+			FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt1, pt2);
+			FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt3, pt4);
 		} // public void _f39c0_(System.Drawing.Graphics g, System.Drawing.Pen pen, double rotation, double _f356f_, double _f3570_, double zoom, System.Drawing.PointF _fe36_)
 		public void _f39c1_(System.Drawing.Graphics g, System.Drawing.Pen pen, double rotation, double _f356f_, double _f3570_, double zoom, System.Drawing.PointF _fe36_) {
 			PointD t = Origin;
@@ -1027,8 +1027,8 @@ namespace FTLib {
 			} else {
 				pt2.RotateAt(pt1, rotation); pt3.RotateAt(pt1, rotation); pt4.RotateAt(pt1, rotation);
 			}
-			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt2, pt3);
-			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt3, pt4); FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt4, pt2);
+			FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt2, pt3);
+			FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt3, pt4); FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt4, pt2);
 		} // public void _f39c1_(System.Drawing.Graphics g, System.Drawing.Pen pen, double rotation, double _f356f_, double _f3570_, double zoom, System.Drawing.PointF _fe36_)
 		public void _f39c2_(System.Drawing.Graphics g, System.Drawing.Pen pen, double rotation, double _f356f_, double _f3570_, double zoom, System.Drawing.PointF _fe36_) {
 			PointD t = Origin;
@@ -1053,9 +1053,9 @@ namespace FTLib {
 			} else {
 				pt2.RotateAt(pt1, rotation); pt3.RotateAt(pt1, rotation); pt4.RotateAt(pt1, rotation); pt5.RotateAt(pt1, rotation); pt6.RotateAt(pt1, rotation); pt7.RotateAt(pt1, rotation); pt8.RotateAt(pt1, rotation); pt9.RotateAt(pt1, rotation); pt10.RotateAt(pt1, rotation); pt11.RotateAt(pt1, rotation); pt12.RotateAt(pt1, rotation); pt13.RotateAt(pt1, rotation); pt14.RotateAt(pt1, rotation);
 			} // if(!FTCompare.IsZero(rotation) || ...)
-			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt2, pt3); FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt2, pt4); FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt3, pt5); FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt4, pt5);
-			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt6, pt7);	FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt8, pt9);	FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt10, pt11);
-			FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt12, pt14); FTComponent.ComponentGraphics.GraphicsLayer._s2d_.DrawLine(g, pen, pt13, pt14);
+			FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt2, pt3); FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt2, pt4); FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt3, pt5); FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt4, pt5);
+			FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt6, pt7);	FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt8, pt9);	FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt10, pt11);
+			FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt12, pt14); FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.DrawLine(g, pen, pt13, pt14);
 		} // public void _f39c2_(System.Drawing.Graphics g, System.Drawing.Pen pen, double rotation, double _f356f_, double _f3570_, double zoom, System.Drawing.PointF _fe36_)
 		public void Draw(System.Drawing.Graphics g, double zoom, System.Drawing.PointF _fe36_) {
 		} // public void Draw(System.Drawing.Graphics g, double zoom, System.Drawing.PointF _fe36_)
@@ -1161,8 +1161,8 @@ namespace FTLib {
 				if(b1_ || b2_)try {
 						if(component.GraphProps.Layers[0]._f36f4_ != null) {
 							double x_ = GraphProps._f3997_.X;
-							foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ s in component.GraphProps.Layers[0]._f36f4_)
-								if(s._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line && FTCompare.IsEqual(s.y1, s.y2) && (FTCompare.IsEqual(s.x1, x_) || FTCompare.IsEqual(s.x2, x_))) det_line = true;
+							foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive s in component.GraphProps.Layers[0]._f36f4_)
+								if(s._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line && FTCompare.IsEqual(s.y1, s.y2) && (FTCompare.IsEqual(s.x1, x_) || FTCompare.IsEqual(s.x2, x_))) det_line = true;
 						} // if(component.GraphProps.Layers[0]._f36f4_ != null)
 					} catch {
 					} // try

@@ -621,13 +621,13 @@ namespace FTLib
                         {
                             if (l.visible && l.get_prim_count > 0)
                             {
-                                List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> primClone =
-                                    new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
+                                List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> primClone =
+                                    new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
 
                                 foreach (var prim in l._f36f4_)
                                 {
                                     var cprim = prim.Clone();
-                                    if (prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
+                                    if (prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
                                     {
                                         FTConnector textConnection = null;
                                         var designation = prim.text;

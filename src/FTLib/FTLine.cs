@@ -2598,14 +2598,14 @@ namespace FTLib
                                 // the neighbouring point. For a straight line (_f3458_) the
                                 // neighbour is the opposite end.
                                 double angle = -(Math.Atan2(screen_points[0].Y - screen_points[last_index].Y, screen_points[0].X - screen_points[last_index].X) * (180 / Math.PI));
-                                FTComponent.ComponentGraphics.GraphicsLayer._s2d_._f1fb3_(g, pen, pen.Color, new PointD(screen_points[0]), GraphProps._f345a_, 1, 1, 1, 1, (double)pen.Width, zoom, angle, 0, 0, false, false, _f1c62_);
+                                FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive._f1fb3_(g, pen, pen.Color, new PointD(screen_points[0]), GraphProps._f345a_, 1, 1, 1, 1, (double)pen.Width, zoom, angle, 0, 0, false, false, _f1c62_);
                             }
 
                             if (GraphProps._f345b_ != LineEndCap.CAP_NONE)
                             {
                                 int last_index = screen_points.Length - 1;
                                 double angle = -(Math.Atan2(screen_points[last_index].Y - screen_points[0].Y, screen_points[last_index].X - screen_points[0].X) * (180 / Math.PI));
-                                FTComponent.ComponentGraphics.GraphicsLayer._s2d_._f1fb3_(g, pen, pen.Color, new PointD(screen_points[last_index]), GraphProps._f345b_, 1, 1, 1, 1, (double)pen.Width, zoom, angle, 0, 0, false, false, _f1c62_);
+                                FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive._f1fb3_(g, pen, pen.Color, new PointD(screen_points[last_index]), GraphProps._f345b_, 1, 1, 1, 1, (double)pen.Width, zoom, angle, 0, 0, false, false, _f1c62_);
                             }
                         }
                     }                    
@@ -2694,14 +2694,14 @@ namespace FTLib
                             if (GraphProps._f345a_ != LineEndCap.CAP_NONE)
                             {
                                 double angle = -(Math.Atan2(screen_points[0].Y - screen_points[1].Y, screen_points[0].X - screen_points[1].X) * (180 / Math.PI));
-                                FTComponent.ComponentGraphics.GraphicsLayer._s2d_._f1fb3_(g, pen, pen.Color, new PointD(screen_points[0]), GraphProps._f345a_, 1, 1, 1, 1, (double)pen.Width, zoom, angle, 0, 0, false, false, _f1c62_);
+                                FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive._f1fb3_(g, pen, pen.Color, new PointD(screen_points[0]), GraphProps._f345a_, 1, 1, 1, 1, (double)pen.Width, zoom, angle, 0, 0, false, false, _f1c62_);
                             }
 
                             if (GraphProps._f345b_ != LineEndCap.CAP_NONE)
                             {
                                 int last_index = screen_points.Length - 1;
                                 double angle = -(Math.Atan2(screen_points[last_index].Y - screen_points[last_index - 1].Y, screen_points[last_index].X - screen_points[last_index - 1].X) * (180 / Math.PI));
-                                FTComponent.ComponentGraphics.GraphicsLayer._s2d_._f1fb3_(g, pen, pen.Color, new PointD(screen_points[last_index]), GraphProps._f345b_, 1, 1, 1, 1, (double)pen.Width, zoom, angle, 0, 0, false, false, _f1c62_);
+                                FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive._f1fb3_(g, pen, pen.Color, new PointD(screen_points[last_index]), GraphProps._f345b_, 1, 1, 1, 1, (double)pen.Width, zoom, angle, 0, 0, false, false, _f1c62_);
                             }
                         }
                     }

@@ -64,10 +64,10 @@ namespace FTLib
         /// <summary>
         /// Pairs a label with an interval string. Instances go into ReferenceTree._f4266_.
         /// </summary>
-        public struct _s47_{
+        public struct LabelInterval{
             public string label;
             public string interval;
-            public _s47_(string lbl, string v){
+            public LabelInterval(string lbl, string v){
                 label = lbl;
                 interval = v;
             }
@@ -86,7 +86,7 @@ namespace FTLib
             public string _f2e24_;
             public long ID;
             public List<FTComponent.ComponentAttribute> Attributes;
-            public List<_s47_> _f4266_;
+            public List<LabelInterval> _f4266_;
             public List<ReferenceTree> _f4267_;
 
             public ReferenceTree ParentNode;
@@ -96,7 +96,7 @@ namespace FTLib
             /// </summary>
             public ReferenceTree(){
                 Attributes = new List<FTComponent.ComponentAttribute>();
-                _f4266_ = new List<FTProject._s47_>();
+                _f4266_ = new List<FTProject.LabelInterval>();
                 _f4267_ = new List<ReferenceTree>();
             }
             public ReferenceTree(string name, long id, string descr, string _lang){
@@ -111,7 +111,7 @@ namespace FTLib
                 location = null;
                 ID = id;
                 Attributes = new List<FTComponent.ComponentAttribute>();
-                _f4266_ = new List<FTProject._s47_>();
+                _f4266_ = new List<FTProject.LabelInterval>();
                 _f4267_ = new List<ReferenceTree>();
             }
             /// <summary>
@@ -125,7 +125,7 @@ namespace FTLib
                 _f2e24_ = null;
                 ID = 0;
                 Attributes = new List<FTComponent.ComponentAttribute>();
-                _f4266_ = new List<FTProject._s47_>();
+                _f4266_ = new List<FTProject.LabelInterval>();
                 _f4267_ = new List<ReferenceTree>();
             }
         }

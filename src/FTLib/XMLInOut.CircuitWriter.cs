@@ -279,8 +279,8 @@ namespace FTLib
                     if (el.GraphProps.text_box == null)
                         foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in el.GraphProps.Layers)
                             if (layer._f36f4_ != null && layer._f36f4_.Length > 0)
-                                foreach(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ tinfo in layer._f36f4_)
-                                    if (tinfo._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.FilledRectangle &&
+                                foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive tinfo in layer._f36f4_)
+                                    if (tinfo._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.FilledRectangle &&
                                         !tinfo._f103e_)
                                     {
                                         string full_path = tinfo.image_link;
@@ -596,7 +596,7 @@ namespace FTLib
                                 FTComponent.ComponentGraphics.FTTextBox text_box = el.GraphProps.text_box;
 
                                 WriteStartElem(_f4568_);
-                                FTComponent.ComponentGraphics.GraphicsLayer._s2d_ text_item = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
+                                FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive text_item = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
 
                                 string[] lines = text_box.lines;
                                 if (text_box.show_evaluated)

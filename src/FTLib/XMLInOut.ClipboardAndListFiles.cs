@@ -123,9 +123,9 @@ namespace FTLib
                     {
                         // Objects that match none of these types are skipped without being
                         // written.
-                        if (obj is FTComponent.ComponentGraphics.GraphicsLayer._s2d_)
+                        if (obj is FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive)
                         {
-                            FTComponent.ComponentGraphics.GraphicsLayer._s2d_ Component = (FTComponent.ComponentGraphics.GraphicsLayer._s2d_)obj;
+                            FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive Component = (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive)obj;
                             XMLWriteLayerItem(Component, null, ConnectorTable);
                         }
                         else if (obj is FTConnector)

@@ -871,7 +871,7 @@ namespace FTLib
                         var l0 = _f48f4_.GraphProps.Layers[0];
                         var gpp = l0._f36f4_;
                         if (gpp != null)
-                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
+                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
                             {
                                 var sub2d = gpp[0];
                                 // With a background image, the element becomes a bitmap filling
@@ -933,7 +933,7 @@ namespace FTLib
                         var l0 = _f48f4_.GraphProps.Layers[0];
                         var gpp = l0._f36f4_;
                         if (gpp != null)
-                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
+                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
                             {
                                 var sub2d = gpp[0];
                                 _f48f4_.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(sub2d._f2f81_, sub2d.font_name, sub2d._f10d9_, sub2d._f242_, sub2d._f35fb_, sub2d._f3292_, sub2d._f35b3_, sub2d._f35b4_, FTComponent.ComponentGraphics.FTTextBox.TextType._ec8_);
@@ -950,13 +950,13 @@ namespace FTLib
                         var l0 = _f48f4_.GraphProps.Layers[0];
                         var gpp = l0._f36f4_;
                         if (gpp != null)
-                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
+                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
                             {
                                 // The first non-null table in this fixed order decides the text
                                 // type. The assignment below follows the same order, so the type
                                 // and the attached table always match.
                                 var ctbp = FTComponent.ComponentGraphics.FTTextBox.TextType.Normal;
-                                if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text)
+                                if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
                                 {
                                     if (_f4997_ != null)
                                         ctbp = FTComponent.ComponentGraphics.FTTextBox.TextType.TerminalAssignmentDiagram;

@@ -94,7 +94,7 @@ namespace FTLib {
     /// <summary>
     /// Primitives of the layer being read, in the order they are added to it.
     /// </summary>
-    private List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_> _f4765_ = new List<FTComponent.ComponentGraphics.GraphicsLayer._s2d_>();
+    private List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> _f4765_ = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
 
     /// <summary>
     /// A path stored relative to the file starts with this prefix and a backslash.

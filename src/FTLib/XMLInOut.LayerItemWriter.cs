@@ -9,12 +9,12 @@ namespace FTLib
     public partial class XMLInOut
     {
         // write an xml element for a graphics primitive, using the proper number formatting
-        private void XMLWriteLayerItem(FTComponent.ComponentGraphics.GraphicsLayer._s2d_ prim, Dictionary<string, int> bin_ref, Hashtable id_names)
+        private void XMLWriteLayerItem(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim, Dictionary<string, int> bin_ref, Hashtable id_names)
         {
-            FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType type = prim._f35f6_;
+            FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType type = prim._f35f6_;
             switch (type)
             {
-                case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line:
+                case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line:
                     {
                         WriteStartElem(_f4541_);
                         // The coordinates are written as attributes only when the binary form
@@ -66,7 +66,7 @@ namespace FTLib
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Marker:
+                case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Marker:
                     {
                         WriteStartElem(_f455a_);
                         XMLWriteAttribute(_f4543_, prim.x1);
@@ -78,7 +78,7 @@ namespace FTLib
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle:
+                case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle:
                     {
                         WriteStartElem(_f4553_);
                         XMLWriteAttribute(_f4543_, prim.x1);
@@ -100,12 +100,12 @@ namespace FTLib
                             XMLWriteAttribute(_f4550_, prim.style);
                         // The fill kind is tied to the two background colours differing, so with a
                         // single colour it is dropped even when it is set.
-                        if (prim._f35f8_ != FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.None && prim._f2dd5_.ToArgb() != prim.bg_color2.ToArgb())
+                        if (prim._f35f8_ != FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.None && prim._f2dd5_.ToArgb() != prim.bg_color2.ToArgb())
                             XMLWriteAttribute(_f46fa_, prim._f35f8_);
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.FilledRectangle:
+                case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.FilledRectangle:
                     {
                         WriteStartElem(_f459c_);
                         XMLWriteAttribute(_f4543_, prim.x1);
@@ -133,7 +133,7 @@ namespace FTLib
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline:
+                case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline:
                     {
                         // A polyline with fewer than two points in either array is skipped
                         // entirely: no start element and no end element. The writer stays balanced
@@ -186,7 +186,7 @@ namespace FTLib
                         }
                         break;
                     }
-                case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Circle:
+                case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Circle:
                     {
                         WriteStartElem(_f4559_);
                         XMLWriteAttribute(_f455b_, prim.x1);
@@ -207,7 +207,7 @@ namespace FTLib
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Arc:
+                case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc:
                     {
                         WriteStartElem(_f455e_);
                         XMLWriteAttribute(_f455b_, prim.x1);
@@ -232,7 +232,7 @@ namespace FTLib
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Ellipse:
+                case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Ellipse:
                     {
                         WriteStartElem(_f4561_);
                         XMLWriteAttribute(_f455b_, prim.x1);
@@ -255,7 +255,7 @@ namespace FTLib
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.EllipticArc:
+                case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.EllipticArc:
                     {
                         WriteStartElem(_f4565_);
                         XMLWriteAttribute(_f455b_, prim.x1);
@@ -283,7 +283,7 @@ namespace FTLib
                         output.WriteEndElement();
                         break;
                     }
-                case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text:
+                case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text:
                     {
                         WriteStartElem(_f4568_);
                         XMLWriteAttribute(_f4543_, prim._f1167_);

@@ -514,31 +514,31 @@ namespace FTLib
 						new_component.GraphProps.Layers.Length == 1 &&
 						new_component.GraphProps.Layers[0]._f36f2_ == 1 )
 					{
-						FTComponent.ComponentGraphics.GraphicsLayer._s2d_[]
+						FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[]
 							prims = new_component.GraphProps.Layers[0]._f36f4_;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Circle)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Circle)
 							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Arc)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc)
 							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Ellipse)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Ellipse)
 							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.EllipticArc)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.EllipticArc)
 							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle)
 							new_component.ObjType = FTObject.ObjectType.Rectangle;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line)
 							new_component.ObjType = FTObject.ObjectType._e15f_;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline)
 							new_component.ObjType = FTObject.ObjectType.Polygon;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.FilledRectangle)
+						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.FilledRectangle)
 							new_component.ObjType = FTObject.ObjectType.Bitmap;
 					}
 					if(	!new_component._f38d5_ && new_component.GraphProps.Layers != null &&

@@ -506,7 +506,7 @@ public static string[] stat_str = new string[]{
         public static Dictionary<string, Dictionary<string, int>> enumerations = new Dictionary<string, Dictionary<string, int>>();
         public static Dictionary<string, Dictionary<string, string>> aliases = new Dictionary<string, Dictionary<string, string>>();
 
-        public class _se_
+        public class LayoutWindow
         {
             public string file;
             public int _f2229_;

@@ -244,7 +244,7 @@ namespace FTLib
 						variableTable.Add(connector.ID, connector.name);
 					}
 				}
-				foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ elements in layer._f36f4_)
+				foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive elements in layer._f36f4_)
 				{
 					XMLWriteLayerItem(elements, bin_ref, variableTable);
 				}

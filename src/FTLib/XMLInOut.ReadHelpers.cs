@@ -281,7 +281,7 @@ namespace FTLib
             {
                 if (input.NodeType == XmlNodeType.Element)
                 {
-                    FTComponent.ComponentGraphics.GraphicsLayer._s2d_ s = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
+                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive s = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
                     ///layer 
                     if (input.Name == _f45ef_)
                     {
@@ -354,7 +354,7 @@ namespace FTLib
                             Color fc = ReadColorAttribute(_f4548_, Color.Black);
                             Color fillcolor = ReadColorAttribute(_f4556_, Color.Transparent);
                             Color gc = ReadColorAttribute(_f46fc_, fillcolor);
-                            s._f3606_(center, size, ReadDoubleAttribute(_f4547_, SharedResources.StandardLineWidth), fc, fillcolor, gc, ReadLineStyle(_f4550_, LineStyle.STY_STDLINE), ReadGratientDirection(_f46fa_, FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.None));
+                            s._f3606_(center, size, ReadDoubleAttribute(_f4547_, SharedResources.StandardLineWidth), fc, fillcolor, gc, ReadLineStyle(_f4550_, LineStyle.STY_STDLINE), ReadGratientDirection(_f46fa_, FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.None));
                         }
                     }
                     /// sub_image
@@ -618,7 +618,7 @@ namespace FTLib
 
                     // Only elements that produced a primitive are collected; layer, connector and
                     // skipped elements leave s at N and add nothing.
-                    if (s._f35f6_ != FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.None)
+                    if (s._f35f6_ != FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.None)
                     {
                         _f4765_.Add(s);
                     }

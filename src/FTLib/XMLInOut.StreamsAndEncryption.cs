@@ -526,23 +526,23 @@ namespace FTLib
             return true;
         }
 
-        private bool XMLWriteAttribute(string internal_name, FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection value) {
+        private bool XMLWriteAttribute(string internal_name, FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection value) {
             try {
-                if (value == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.E) {
+                if (value == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.E) {
                     output.WriteAttributeString(internal_name, "0");
-                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.NE) {
+                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.NE) {
                     output.WriteAttributeString(internal_name, "45");
-                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.N) {
+                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.N) {
                     output.WriteAttributeString(internal_name, "90");
-                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.NW) {
+                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.NW) {
                     output.WriteAttributeString(internal_name, "135");
-                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.W) {
+                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.W) {
                     output.WriteAttributeString(internal_name, "180");
-                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.SW) {
+                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.SW) {
                     output.WriteAttributeString(internal_name, "225");
-                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.S) {
+                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.S) {
                     output.WriteAttributeString(internal_name, "270");
-                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.SE) {
+                } else if (value == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.SE) {
                     output.WriteAttributeString(internal_name, "315");
                 }
             } catch {

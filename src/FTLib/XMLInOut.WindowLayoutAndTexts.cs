@@ -189,7 +189,7 @@ namespace FTLib
         /// and still returns true. Any exception returns false.
         /// </summary>
         public bool _f4864_(string filename, List<string> projects,
-            List<XMLInOut._se_> windows, bool compress)
+            List<XMLInOut.LayoutWindow> windows, bool compress)
         {
             try
             {
@@ -221,7 +221,7 @@ namespace FTLib
 
                 section = document.CreateElement(_f459a_);
                 section.SetAttribute(_f4576_, "windows");
-                foreach (XMLInOut._se_ window in windows)
+                foreach (XMLInOut.LayoutWindow window in windows)
                 {
                     item = document.CreateElement(_f4614_);
                     item.SetAttribute(_f45ee_, window.file);
@@ -375,10 +375,10 @@ namespace FTLib
         /// rest of that section.
         /// </summary>
         public bool _f4868_(string filename, out List<string> projects,
-            out List<XMLInOut._se_> windows)
+            out List<XMLInOut.LayoutWindow> windows)
         {
             projects = new List<string>();
-            windows = new List<XMLInOut._se_>();
+            windows = new List<XMLInOut.LayoutWindow>();
             // A missing or blank filename yields empty lists, not null.
             if (string.IsNullOrWhiteSpace(filename) ||
                 !File.Exists(filename))
@@ -415,7 +415,7 @@ namespace FTLib
                                 if (sectionNode.HasChildNodes)
                                 {
                                     // Only the last window marked topmost is remembered.
-                                    XMLInOut._se_ topmostWindow = null;
+                                    XMLInOut.LayoutWindow topmostWindow = null;
                                     foreach (XmlNode windowNode in sectionNode.ChildNodes)
                                     {
                                         if (windowNode.Name == _f4614_)
@@ -423,7 +423,7 @@ namespace FTLib
                                             XmlAttribute fileAttribute = windowNode.Attributes[_f45ee_];
                                             if (fileAttribute != null)
                                             {
-                                                XMLInOut._se_ window = new XMLInOut._se_();
+                                                XMLInOut.LayoutWindow window = new XMLInOut.LayoutWindow();
                                                 window.file = fileAttribute.Value;
                                                 // This default is applied before parsing so a layout
                                                 // without a zoom attribute opens at 100.

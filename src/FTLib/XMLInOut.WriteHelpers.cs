@@ -687,42 +687,42 @@ namespace FTLib
             return default_value | extra_squared;
         }
 
-        private FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection ReadGratientDirection(string internal_name, FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection default_value)
+        private FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection ReadGratientDirection(string internal_name, FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection default_value)
         {
             string attribute = input.GetAttribute(internal_name);
             if (attribute != null)
             {
                 if (attribute == "0")
                 {
-                    return FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.E;
+                    return FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.E;
                 }
                 else if (attribute == "45")
                 {
-                    return FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.NE;
+                    return FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.NE;
                 }
                 else if (attribute == "90")
                 {
-                    return FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.N;
+                    return FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.N;
                 }
                 else if (attribute == "135")
                 {
-                    return FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.NW;
+                    return FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.NW;
                 }
                 else if (attribute == "180")
                 {
-                    return FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.W;
+                    return FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.W;
                 }
                 else if (attribute == "225")
                 {
-                    return FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.SW;
+                    return FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.SW;
                 }
                 else if (attribute == "270")
                 {
-                    return FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.S;
+                    return FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.S;
                 }
                 else if (attribute == "315")
                 {
-                    return FTComponent.ComponentGraphics.GraphicsLayer._s2d_.GratientDirection.SE;
+                    return FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.GratientDirection.SE;
                 }
             }
             return default_value;

@@ -64,7 +64,7 @@ namespace FTLib
 							double layerScaleX = layer._f247_;
 							double layerScaleY = layer._f248_;
 
-							foreach (FTComponent.ComponentGraphics.GraphicsLayer._s2d_ prim in layer._f36f4_)
+							foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer._f36f4_)
 							{
 								// Stroke width follows the global scale; a positive option value
 								// overrides every primitive's own thickness. The 0.01 floor keeps
@@ -88,7 +88,7 @@ namespace FTLib
 
 								switch (prim._f35f6_)
 								{
-									case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line:
+									case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line:
 										{
 											double x1 = (offsetX + refX + prim.x1) * X_WEIGHT;
 											// These scaled and Y-flipped coordinates feed only the
@@ -114,7 +114,7 @@ namespace FTLib
 										}
 										break;
 
-									case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle:
+									case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle:
 										{
 											bool fill = IsFillColor(prim._f2dd5_);
 											var rect = new RectangleD(prim.x1, prim.y1, prim.w, prim.h);
@@ -138,8 +138,8 @@ namespace FTLib
 										}
 										break;
 
-									case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Circle:
-									case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Ellipse:
+									case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Circle:
+									case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Ellipse:
 										{
 											bool fill = IsFillColor(prim._f2dd5_);
 											double centerX = prim.x1 + refX + offsetX;
@@ -176,8 +176,8 @@ namespace FTLib
 										}
 										break;
 
-									case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Arc:
-									case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.EllipticArc:
+									case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc:
+									case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.EllipticArc:
 										{
 											bool fill = IsFillColor(prim._f2dd5_);
 											double centerX = prim.x1 + refX + offsetX;
@@ -229,7 +229,7 @@ namespace FTLib
 											}
 											else
 											{
-												PointD range = FTComponent.ComponentGraphics.GraphicsLayer._s2d_._f3602_(radiusX, radiusY, start, end);
+												PointD range = FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive._f3602_(radiusX, radiusY, start, end);
 												angle = range.X;
 												step = (range.Y - range.X) / (segments - 1);
 												if (step < 0d)
@@ -257,7 +257,7 @@ namespace FTLib
 										}
 										break;
 
-									case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline:
+									case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline:
 										{
 											bool fill = IsFillColor(prim._f2dd5_);
 											var points = new List<PointD>(prim._f3600_.Length);
@@ -278,7 +278,7 @@ namespace FTLib
 										}
 										break;
 
-									case FTComponent.ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text:
+									case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text:
 										{
 											double textX = offsetX + refX + prim.x1;
 											double textY = offsetY + refY + prim.y1;
@@ -474,7 +474,7 @@ namespace FTLib
 			return !color.Equals(Color.Transparent) && !color.Equals(Color.White);
 		}
 
-		private void AddLineCaps(List<List<PointD>> all_outline_polygons, List<List<PointD>> all_filled_polygons, FTComponent.ComponentGraphics.GraphicsLayer._s2d_ prim, double thickness, double capScale, double cap1, double cap2, double cap3, double cap4, double cap5, double cap6, List<PointD> points)
+		private void AddLineCaps(List<List<PointD>> all_outline_polygons, List<List<PointD>> all_filled_polygons, FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim, double thickness, double capScale, double cap1, double cap2, double cap3, double cap4, double cap5, double cap6, List<PointD> points)
 		{
 			if (prim._f345a_ != LineEndCap.CAP_NONE)
 			{

@@ -247,7 +247,7 @@ namespace FTLib
         /// </summary>
         private double GetTextLength(string str, double h)
         {
-            GraphicsLayer._s2d_ t = new GraphicsLayer._s2d_();
+            GraphicsLayer.GraphicPrimitive t = new GraphicsLayer.GraphicPrimitive();
             t.AddText(new PointD(0.0, 0.0), "Arial", System.Drawing.FontStyle.Regular, h, ADJUSTMENTTYPE.ADJ_LEFT, ADJUSTMENTTYPE.ADJ_TOP, 0.0, System.Drawing.Color.Black, System.Drawing.Color.Transparent, new string[] { str });
             RectangleD b = t._f364d_(new PointD(0.0, 0.0));
             double result = b.Width;

@@ -9,7 +9,7 @@ namespace FTLib
 	public partial class DXF
 	{
 		private void _f3ae8_(
-			ComponentGraphics.GraphicsLayer._s2d_ prim, LineStyle style,
+			ComponentGraphics.GraphicsLayer.GraphicPrimitive prim, LineStyle style,
 			string layer, string pen, double ox, double oy,
 			double sx, double sy, ComponentGraphics.GraphicsLayer.DrawOptions options,
 			bool has_hatching)
@@ -33,7 +33,7 @@ namespace FTLib
 			string s;
 			switch (prim._f35f6_)
 			{
-				case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Line:
+				case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line:
 					{
 						double prim_x1 = prim.x1 * X_WEIGHT;
 						// The y axis is negated so that exported coordinates grow upward while the
@@ -77,7 +77,7 @@ namespace FTLib
 						}
 					} break;
 
-				case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Rectangle:
+				case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle:
 					{
 						// There are five points because the last one repeats the first to close
 						// the outline.
@@ -105,7 +105,7 @@ namespace FTLib
 						else
 						{
 							// The fill is written as two SOLID triangles: corners 0,1,2 and 2,3,0.
-							ComponentGraphics.GraphicsLayer._s2d_ spline = default(ComponentGraphics.GraphicsLayer._s2d_);
+							ComponentGraphics.GraphicsLayer.GraphicPrimitive spline = default(ComponentGraphics.GraphicsLayer.GraphicPrimitive);
 							spline._f3600_ = new double[] { p1.X, p2.X, p3.X, p4.X, p5.X };
 							spline._f3601_ = new double[] { p1.Y, p2.Y, p3.Y, p4.Y, p5.Y };
 
@@ -117,7 +117,7 @@ namespace FTLib
 						}
 					} break;
 
-				case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Polyline:
+				case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline:
 					{
 						if (black)
 						{
@@ -242,7 +242,7 @@ namespace FTLib
 						}
 					} break;
 
-				case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Circle:
+				case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Circle:
 					{
 						double par_x = prim.x1 * X_WEIGHT;
 						double par_y = (- prim.y1) *X_WEIGHT;
@@ -290,7 +290,7 @@ namespace FTLib
 						}
 					} break;
 
-				case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Arc:
+				case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc:
 					{
 						double par_x = prim.x1 * X_WEIGHT;
 						double par_y = (- prim.y1) * X_WEIGHT;
@@ -370,7 +370,7 @@ namespace FTLib
 						}
 					} break;
 
-				case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Ellipse:
+				case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Ellipse:
 					{
 						double par_x = prim.x1 * X_WEIGHT;
 						double par_y = (- prim.y1) * X_WEIGHT;
@@ -381,7 +381,7 @@ namespace FTLib
 							style, layer, pen, real_ox, real_oy, false, !black, prim._f35fc_);
 					} break;
 
-				case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.EllipticArc:
+				case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.EllipticArc:
 					{
 						double par_x = prim.x1 * X_WEIGHT;
 						double par_y = (- prim.y1) * X_WEIGHT;
@@ -400,9 +400,9 @@ namespace FTLib
 							// _f3602_ returns a parameter pair: X is used as the start and Y as
 							// the end. The second call widens the span by 0.1 on each side, which
 							// gives a neighbouring point along the curve for the cap direction.
-							PointD l1 = ComponentGraphics.GraphicsLayer._s2d_._f3602_(par_rx, par_ry,
+							PointD l1 = ComponentGraphics.GraphicsLayer.GraphicPrimitive._f3602_(par_rx, par_ry,
 								par_start, par_end);
-							PointD l2 = ComponentGraphics.GraphicsLayer._s2d_._f3602_(par_rx, par_ry,
+							PointD l2 = ComponentGraphics.GraphicsLayer.GraphicPrimitive._f3602_(par_rx, par_ry,
 								par_start - 0.1, par_end + 0.1);
 
 							PointD v1l1 = new PointD(), v1l2 = new PointD();
@@ -437,9 +437,9 @@ namespace FTLib
 
 						if (prim._f345a_ != LineEndCap.CAP_NONE)
 						{
-							PointD l1 = ComponentGraphics.GraphicsLayer._s2d_._f3602_(par_rx, par_ry,
+							PointD l1 = ComponentGraphics.GraphicsLayer.GraphicPrimitive._f3602_(par_rx, par_ry,
 								par_start - 0.1, par_end + 0.1);
-							PointD l2 = ComponentGraphics.GraphicsLayer._s2d_._f3602_(par_rx, par_ry,
+							PointD l2 = ComponentGraphics.GraphicsLayer.GraphicPrimitive._f3602_(par_rx, par_ry,
 								par_start, par_end);
 
 							PointD v1l1 = new PointD(), v1l2 = new PointD();
@@ -471,7 +471,7 @@ namespace FTLib
 						}
 					} break;
 
-				case ComponentGraphics.GraphicsLayer._s2d_.ShapeType.Text:
+				case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text:
 					{
 						double text_x1 = prim.x1 * X_WEIGHT;
 						double text_y1 = (- prim.y1) * X_WEIGHT;
@@ -556,7 +556,7 @@ namespace FTLib
 		}
 
 		private void _f3af3_(
-			ComponentGraphics.GraphicsLayer._s2d_ prim,
+			ComponentGraphics.GraphicsLayer.GraphicPrimitive prim,
 			string layer, string pen, double ox, double oy,
 			int i0,
 			int i1,
@@ -693,7 +693,7 @@ namespace FTLib
 
 			s += "\n 70\n0\n 66\n1\n 40\n0\n 41\n0";
 
-			PointD pi = ComponentGraphics.GraphicsLayer._s2d_._f3602_(rx, ry, startAngle, end);
+			PointD pi = ComponentGraphics.GraphicsLayer.GraphicPrimitive._f3602_(rx, ry, startAngle, end);
 			double start = pi.X;
 			double finish = pi.Y;
 

@@ -241,7 +241,7 @@ namespace FTLib
                             l._f36d1_ = leftConnectors.ToArray();
 
                             // add the valve body rectangle to the layer
-                            FTComponent.ComponentGraphics.GraphicsLayer._s2d_ clayer = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
+                            FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive clayer = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
 
                             // This overwrites the counts taken from VALUECLASS and POS_RESET, so
                             // the body rectangle is always one 36x48 cell starting at x = -12.
@@ -250,7 +250,7 @@ namespace FTLib
                             // With both counts at 1 the rectangle is (-12, -24, 36, 48). It
                             // matches the 36x48 extent set above.
                             clayer._f3606_(new RectangleD(-18f * spoolsToMake + 6f, -24, 36f * bodiesToMake, 48), 0, Color.Black, Color.Transparent, LineStyle.STY_STDLINE);
-                            l._f36f7_(new FTComponent.ComponentGraphics.GraphicsLayer._s2d_[] { clayer });
+                            l._f36f7_(new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] { clayer });
                         }
                         else
                         {

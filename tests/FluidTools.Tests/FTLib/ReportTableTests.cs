@@ -71,7 +71,7 @@ namespace FluidTools.Tests.FTLib
             var cable = new FTComponent(FTObject.ObjectType.Cable) { Cable = new FTComponent.WireGroup { _f390b_ = false, _f390c_ = "W1" } };
             cable.GraphProps.origin = new PointD(65, 10);
             cable.GraphProps.extent = new SizeD(10, 40);
-            var stroke = new FTComponent.ComponentGraphics.GraphicsLayer._s2d_();
+            var stroke = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
             stroke.AddLine(0, -20, 0, 20, 0.5, Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
             cable.GraphProps.AddLayer("cable")._f36f7_(new[] { stroke });
             circuit.Components.Add(cable);
