@@ -661,11 +661,11 @@ namespace FTLib
 			
             public string Text;
 
-            public FTComponent.ComponentGraphics._f3455_ ComponentState;
+            public FTComponent.ComponentGraphics.StateFlags ComponentState;
 
-            public FTConnector.ConnectorGraphics._f3455_ ConnectorState;
+            public FTConnector.ConnectorGraphics.StateFlags ConnectorState;
 
-            public FTLine.LineGraphics._f3455_ LineState;
+            public FTLine.LineGraphics.StateFlags LineState;
 			
             public override string ToString()
             {
@@ -673,7 +673,7 @@ namespace FTLib
                 return result;
             }
 			
-            public DrawingCheck(bool check, string text, FTComponent.ComponentGraphics._f3455_ comp_state, FTConnector.ConnectorGraphics._f3455_ con_state, FTLine.LineGraphics._f3455_ line_state)
+            public DrawingCheck(bool check, string text, FTComponent.ComponentGraphics.StateFlags comp_state, FTConnector.ConnectorGraphics.StateFlags con_state, FTLine.LineGraphics.StateFlags line_state)
             {
                 this.Checked = check;
                 this.Text = text;
@@ -682,7 +682,7 @@ namespace FTLib
                 this.LineState = line_state;
             }
 
-            public DrawingCheck(bool check, string text, FTComponent.ComponentGraphics._f3455_ comp_state)
+            public DrawingCheck(bool check, string text, FTComponent.ComponentGraphics.StateFlags comp_state)
             {
                 this.Checked = check;
                 this.Text = text;
@@ -692,43 +692,43 @@ namespace FTLib
 		
         public class DrawingChecks
         {
-            public FTCircuit.DrawingCheck DuplicatedIds = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningDuplicatedIdentificationLabels", FTComponent.ComponentGraphics._f3455_.DoubleIds, FTConnector.ConnectorGraphics._f3455_.DoubleIds, FTLine.LineGraphics._f3455_.DoubleIds);
+            public FTCircuit.DrawingCheck DuplicatedIds = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningDuplicatedIdentificationLabels", FTComponent.ComponentGraphics.StateFlags.DoubleIds, FTConnector.ConnectorGraphics.StateFlags.DoubleIds, FTLine.LineGraphics.StateFlags.DoubleIds);
 			
-            public FTCircuit.DrawingCheck DuplicatedCrossReferences = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningDuplicatedCrossReferenceLabels", FTComponent.ComponentGraphics._f3455_.DoubleReferenceLabels);
+            public FTCircuit.DrawingCheck DuplicatedCrossReferences = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningDuplicatedCrossReferenceLabels", FTComponent.ComponentGraphics.StateFlags.DoubleReferenceLabels);
 			
-            public FTCircuit.DrawingCheck UnresolvedLinks = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningUnresolvedObjectLinks", FTComponent.ComponentGraphics._f3455_.LostLink);
+            public FTCircuit.DrawingCheck UnresolvedLinks = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningUnresolvedObjectLinks", FTComponent.ComponentGraphics.StateFlags.LostLink);
 			
-            public FTCircuit.DrawingCheck SuperimposedObjects = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningSuperimposedObjects", FTComponent.ComponentGraphics._f3455_.Intersect, FTConnector.ConnectorGraphics._f3455_.ConIntersect, FTLine.LineGraphics._f3455_.CompIntersect);
+            public FTCircuit.DrawingCheck SuperimposedObjects = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningSuperimposedObjects", FTComponent.ComponentGraphics.StateFlags.Intersect, FTConnector.ConnectorGraphics.StateFlags.ConIntersect, FTLine.LineGraphics.StateFlags.CompIntersect);
 			
-            public FTCircuit.DrawingCheck SuperimposedLines = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningSuperimposedLines", FTComponent.ComponentGraphics._f3455_.None, FTConnector.ConnectorGraphics._f3455_.None, FTLine.LineGraphics._f3455_._f3f7d_);
+            public FTCircuit.DrawingCheck SuperimposedLines = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningSuperimposedLines", FTComponent.ComponentGraphics.StateFlags.None, FTConnector.ConnectorGraphics.StateFlags.None, FTLine.LineGraphics.StateFlags._f3f7d_);
 			
-            public FTCircuit.DrawingCheck LinesThroughConnectors = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningLinesThroughConnectors", FTComponent.ComponentGraphics._f3455_.None, FTConnector.ConnectorGraphics._f3455_._f3f7d_, FTLine.LineGraphics._f3455_.ConIntersect);
+            public FTCircuit.DrawingCheck LinesThroughConnectors = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningLinesThroughConnectors", FTComponent.ComponentGraphics.StateFlags.None, FTConnector.ConnectorGraphics.StateFlags._f3f7d_, FTLine.LineGraphics.StateFlags.ConIntersect);
 			
-            public FTCircuit.DrawingCheck OpenPneumatic = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningOpenPneumaticConnectors", FTComponent.ComponentGraphics._f3455_.None, FTConnector.ConnectorGraphics._f3455_.OpenPneumatic, FTLine.LineGraphics._f3455_.None);
+            public FTCircuit.DrawingCheck OpenPneumatic = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningOpenPneumaticConnectors", FTComponent.ComponentGraphics.StateFlags.None, FTConnector.ConnectorGraphics.StateFlags.OpenPneumatic, FTLine.LineGraphics.StateFlags.None);
 			
-            public FTCircuit.DrawingCheck OpenHydraulic = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningOpenHydraulicConnectors", FTComponent.ComponentGraphics._f3455_.None, FTConnector.ConnectorGraphics._f3455_.OpenHydraulic, FTLine.LineGraphics._f3455_.None);
+            public FTCircuit.DrawingCheck OpenHydraulic = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningOpenHydraulicConnectors", FTComponent.ComponentGraphics.StateFlags.None, FTConnector.ConnectorGraphics.StateFlags.OpenHydraulic, FTLine.LineGraphics.StateFlags.None);
 			
-            public FTCircuit.DrawingCheck OpenElectric = new FTCircuit.DrawingCheck(false, "~MessageDrawingWarningOpenElectricConnectors", FTComponent.ComponentGraphics._f3455_.None, FTConnector.ConnectorGraphics._f3455_.OpenElectric, FTLine.LineGraphics._f3455_.None);
+            public FTCircuit.DrawingCheck OpenElectric = new FTCircuit.DrawingCheck(false, "~MessageDrawingWarningOpenElectricConnectors", FTComponent.ComponentGraphics.StateFlags.None, FTConnector.ConnectorGraphics.StateFlags.OpenElectric, FTLine.LineGraphics.StateFlags.None);
 			
-            public FTCircuit.DrawingCheck OpenDigital = new FTCircuit.DrawingCheck(false, "~MessageDrawingWarningOpenDigitalConnectors", FTComponent.ComponentGraphics._f3455_.None, FTConnector.ConnectorGraphics._f3455_.OpenDigital, FTLine.LineGraphics._f3455_.None);
+            public FTCircuit.DrawingCheck OpenDigital = new FTCircuit.DrawingCheck(false, "~MessageDrawingWarningOpenDigitalConnectors", FTComponent.ComponentGraphics.StateFlags.None, FTConnector.ConnectorGraphics.StateFlags.OpenDigital, FTLine.LineGraphics.StateFlags.None);
 			
-            public FTCircuit.DrawingCheck OutsideDrawingArea = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningObjectsOutsideDrawingArea", FTComponent.ComponentGraphics._f3455_.Outside);
+            public FTCircuit.DrawingCheck OutsideDrawingArea = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningObjectsOutsideDrawingArea", FTComponent.ComponentGraphics.StateFlags.Outside);
 			
-            public FTCircuit.DrawingCheck CyclicReferences = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningCyclicObjectReferences", FTComponent.ComponentGraphics._f3455_.CyclicObjectReferences);
+            public FTCircuit.DrawingCheck CyclicReferences = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningCyclicObjectReferences", FTComponent.ComponentGraphics.StateFlags.CyclicObjectReferences);
 			
-            public FTCircuit.DrawingCheck IncompatibleConnections = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningIncompatibleConnections", FTComponent.ComponentGraphics._f3455_.None, FTConnector.ConnectorGraphics._f3455_.IncompatibleConnection, FTLine.LineGraphics._f3455_.IncompatibleConnection);
+            public FTCircuit.DrawingCheck IncompatibleConnections = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningIncompatibleConnections", FTComponent.ComponentGraphics.StateFlags.None, FTConnector.ConnectorGraphics.StateFlags.IncompatibleConnection, FTLine.LineGraphics.StateFlags.IncompatibleConnection);
 			
-            public FTCircuit.DrawingCheck AmbiguousTerminalStripReferences = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningAmbiguousTerminalStripReferences", FTComponent.ComponentGraphics._f3455_.DoubleTerminalReferences);
+            public FTCircuit.DrawingCheck AmbiguousTerminalStripReferences = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningAmbiguousTerminalStripReferences", FTComponent.ComponentGraphics.StateFlags.DoubleTerminalReferences);
 			
-            public FTCircuit.DrawingCheck UnassignedTerminals = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningUnassignedTerminals", FTComponent.ComponentGraphics._f3455_.UnassignedTerminal);
+            public FTCircuit.DrawingCheck UnassignedTerminals = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningUnassignedTerminals", FTComponent.ComponentGraphics.StateFlags.UnassignedTerminal);
 			
-            public FTCircuit.DrawingCheck UnassignedCables = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningUnassignedCables", FTComponent.ComponentGraphics._f3455_.UnassignedCable);
+            public FTCircuit.DrawingCheck UnassignedCables = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningUnassignedCables", FTComponent.ComponentGraphics.StateFlags.UnassignedCable);
 			
-            public FTCircuit.DrawingCheck MissingTranslations = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningMissingTranslationTexts", FTComponent.ComponentGraphics._f3455_.MissingTranslation);
+            public FTCircuit.DrawingCheck MissingTranslations = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningMissingTranslationTexts", FTComponent.ComponentGraphics.StateFlags.MissingTranslation);
 			
-            public FTCircuit.DrawingCheck TranslatedNumbers = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningTranslatedNumbers", FTComponent.ComponentGraphics._f3455_.TranslatedNumbers);
+            public FTCircuit.DrawingCheck TranslatedNumbers = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningTranslatedNumbers", FTComponent.ComponentGraphics.StateFlags.TranslatedNumbers);
 			
-            public FTCircuit.DrawingCheck AmbiguousLabelLinks = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningAmbiguousLabelLinks", FTComponent.ComponentGraphics._f3455_.DoubleObjectReferences, FTConnector.ConnectorGraphics._f3455_.DoubleObjectReferences, FTLine.LineGraphics._f3455_.None);
+            public FTCircuit.DrawingCheck AmbiguousLabelLinks = new FTCircuit.DrawingCheck(true, "~MessageDrawingWarningAmbiguousLabelLinks", FTComponent.ComponentGraphics.StateFlags.DoubleObjectReferences, FTConnector.ConnectorGraphics.StateFlags.DoubleObjectReferences, FTLine.LineGraphics.StateFlags.None);
 			
             public List<FTCircuit.DrawingCheck> Checks = new List<FTCircuit.DrawingCheck>();
 

@@ -578,13 +578,13 @@ namespace FTLib
             {
                 // Keep the animated highlight
                 if (keep_animated &&
-                    component.GraphProps.IsCompiled(FTComponent.ComponentGraphics._f3455_.AnimatedHighlighted))
+                    component.GraphProps.IsCompiled(FTComponent.ComponentGraphics.StateFlags.AnimatedHighlighted))
                 {
                     // Ensure no conflicting flags
                     component.GraphProps.ResetCompiled();
                     // All flags are cleared first and the animated highlight is then set again, so
                     // it is the only flag that survives.
-                    component.GraphProps.SetCompiled(FTComponent.ComponentGraphics._f3455_.AnimatedHighlighted);
+                    component.GraphProps.SetCompiled(FTComponent.ComponentGraphics.StateFlags.AnimatedHighlighted);
                 }
                 else
                 {
@@ -600,14 +600,14 @@ namespace FTLib
                     {
                         // Keep the animated highlight
                         if (keep_animated &&
-                            connector.line.GraphProps._f3460_(FTLine.LineGraphics._f3455_.AnimatedHighlighted))
+                            connector.line.GraphProps.HasState(FTLine.LineGraphics.StateFlags.AnimatedHighlighted))
                         {
                             // Ensure no conflicting flags
                             connector.line.GraphProps._f3465_();
                             // Lines get the same keep-only-animated treatment as components. A
                             // line shared by two connectors is visited once from each side, which
                             // is harmless.
-                            connector.line.GraphProps._f3462_(FTLine.LineGraphics._f3455_.AnimatedHighlighted);
+                            connector.line.GraphProps.SetState(FTLine.LineGraphics.StateFlags.AnimatedHighlighted);
                         }
                         else
                         {
@@ -618,11 +618,11 @@ namespace FTLib
 
                     // Keep the animated highlight
                     if (keep_animated &&
-                        connector.GraphProps._f3460_(FTConnector.ConnectorGraphics._f3455_.AnimatedHighlighted))
+                        connector.GraphProps.HasState(FTConnector.ConnectorGraphics.StateFlags.AnimatedHighlighted))
                     {
                         // Ensure no conflicting flags
                         connector.GraphProps._f3465_();
-                        connector.GraphProps._f3462_(FTConnector.ConnectorGraphics._f3455_.AnimatedHighlighted);
+                        connector.GraphProps.SetState(FTConnector.ConnectorGraphics.StateFlags.AnimatedHighlighted);
                     }
                     else
                     {

@@ -221,7 +221,7 @@ namespace FTLib
 				// Animated highlights are searched for only while _f2e96_ allows them.
 				if (Components != null && _f2e96_) {
 					foreach (FTComponent comp in Components) {
-						if (comp.GraphProps.IsCompiled(FTComponent.ComponentGraphics._f3455_.AnimatedHighlighted)) {
+						if (comp.GraphProps.IsCompiled(FTComponent.ComponentGraphics.StateFlags.AnimatedHighlighted)) {
 							return true;
 						}
 					}
@@ -229,9 +229,9 @@ namespace FTLib
 					List<FTConnector> conns = new List<FTConnector>();
 					foreach (FTComponent comp in Components) {
 						foreach (FTConnector conn in comp.GetAllConnectors(conns)) {
-							if (conn.GraphProps._f3460_(FTConnector.ConnectorGraphics._f3455_.AnimatedHighlighted)) {
+							if (conn.GraphProps.HasState(FTConnector.ConnectorGraphics.StateFlags.AnimatedHighlighted)) {
 								return true;
-							} else if (conn.line != null && conn.line.GraphProps._f3460_(FTLine.LineGraphics._f3455_.AnimatedHighlighted)) {
+							} else if (conn.line != null && conn.line.GraphProps.HasState(FTLine.LineGraphics.StateFlags.AnimatedHighlighted)) {
 								return true;
 							}
 						}

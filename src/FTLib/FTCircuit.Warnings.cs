@@ -110,10 +110,10 @@ namespace FTLib
             if ( worker != null && worker.CancellationPending ) return null;
 
             // Update animated highlighted status
-            if ( comp1.GraphProps.IsCompiled( FTComponent.ComponentGraphics._f3455_.AnimatedHighlighted ) )
+            if ( comp1.GraphProps.IsCompiled( FTComponent.ComponentGraphics.StateFlags.AnimatedHighlighted ) )
             {
               comp1.GraphProps.ResetCompiled();
-              comp1.GraphProps.SetCompiled( FTComponent.ComponentGraphics._f3455_.AnimatedHighlighted );
+              comp1.GraphProps.SetCompiled( FTComponent.ComponentGraphics.StateFlags.AnimatedHighlighted );
             }
             else
             {
@@ -122,10 +122,10 @@ namespace FTLib
 
             foreach ( FTConnector conn1 in comp1.GetAllConnectors( all_conns2 ) )
             {
-              if ( conn1.GraphProps._f3460_( FTConnector.ConnectorGraphics._f3455_.AnimatedHighlighted ) )
+              if ( conn1.GraphProps.HasState( FTConnector.ConnectorGraphics.StateFlags.AnimatedHighlighted ) )
               {
                 conn1.GraphProps._f3465_();
-                conn1.GraphProps._f3462_( FTConnector.ConnectorGraphics._f3455_.AnimatedHighlighted );
+                conn1.GraphProps.SetState( FTConnector.ConnectorGraphics.StateFlags.AnimatedHighlighted );
               }
               else
               {
@@ -134,10 +134,10 @@ namespace FTLib
 
               if ( conn1.line != null )
               {
-                if ( conn1.line.GraphProps._f3460_( FTLine.LineGraphics._f3455_.AnimatedHighlighted ) )
+                if ( conn1.line.GraphProps.HasState( FTLine.LineGraphics.StateFlags.AnimatedHighlighted ) )
                 {
                   conn1.line.GraphProps._f3465_();
-                  conn1.line.GraphProps._f3462_( FTLine.LineGraphics._f3455_.AnimatedHighlighted );
+                  conn1.line.GraphProps.SetState( FTLine.LineGraphics.StateFlags.AnimatedHighlighted );
                 }
                 else
                 {
@@ -181,10 +181,10 @@ namespace FTLib
                   if ( !free_with_conn )
                   {
                     if ( warnings.OpenPneumatic.Checked && conn1._f2836_ == FTObject.Domain.Pneumatic )
-                      conn1.GraphProps._f3462_( warnings.OpenPneumatic.ConnectorState );
+                      conn1.GraphProps.SetState( warnings.OpenPneumatic.ConnectorState );
 
                     if ( warnings.OpenHydraulic.Checked && conn1._f2836_ == FTObject.Domain.Hydraulic )
-                      conn1.GraphProps._f3462_( warnings.OpenHydraulic.ConnectorState );
+                      conn1.GraphProps.SetState( warnings.OpenHydraulic.ConnectorState );
                   }
                 }
               }
@@ -217,11 +217,11 @@ namespace FTLib
                   if ( !free_with_conn )
                   {
                     if ( warnings.OpenElectric.Checked && conn1._f2836_ == FTObject.Domain.Electric )
-                      conn1.GraphProps._f3462_( warnings.OpenElectric.ConnectorState );
+                      conn1.GraphProps.SetState( warnings.OpenElectric.ConnectorState );
                     if ( warnings.OpenElectric.Checked && conn1._f2836_ == FTObject.Domain.ElectricSinglePole )
-                      conn1.GraphProps._f3462_( warnings.OpenElectric.ConnectorState );
+                      conn1.GraphProps.SetState( warnings.OpenElectric.ConnectorState );
                     if ( warnings.OpenDigital.Checked && conn1._f2836_ == FTObject.Domain.Digital )
-                      conn1.GraphProps._f3462_( warnings.OpenDigital.ConnectorState );
+                      conn1.GraphProps.SetState( warnings.OpenDigital.ConnectorState );
                   }
                 }
               }
@@ -257,14 +257,14 @@ namespace FTLib
                 }
                 if ( !conn_types_ok )
                 {
-                  conn1.GraphProps._f3462_( warnings.IncompatibleConnections.ConnectorState );
+                  conn1.GraphProps.SetState( warnings.IncompatibleConnections.ConnectorState );
                   if ( conn1.line != null )
                   {
-                    conn1.line.GraphProps._f3462_( warnings.IncompatibleConnections.LineState );
+                    conn1.line.GraphProps.SetState( warnings.IncompatibleConnections.LineState );
                   }
                   if ( conn1.connection != null && conn1.connection.line != null )
                   {
-                    conn1.connection.line.GraphProps._f3462_( warnings.IncompatibleConnections.LineState );
+                    conn1.connection.line.GraphProps.SetState( warnings.IncompatibleConnections.LineState );
                   }
                 }
               }
@@ -310,7 +310,7 @@ namespace FTLib
                                   // Plot connectors are not marked, but the plot component itself
                                   // still is.
                                   if ( conn2.component.ObjType != FTObject.ObjectType.Plot )
-                                    conn2.GraphProps._f3462_( warnings.SuperimposedObjects.ConnectorState );
+                                    conn2.GraphProps.SetState( warnings.SuperimposedObjects.ConnectorState );
                                   conn2.component.GraphProps.SetCompiled( warnings.SuperimposedObjects.ComponentState );
                                   geomety_ok = false;
                                 }
@@ -324,7 +324,7 @@ namespace FTLib
                     if ( !geomety_ok )
                     {
                       if ( comp1.ObjType != FTObject.ObjectType.Plot )
-                        conn1.GraphProps._f3462_( warnings.SuperimposedObjects.ConnectorState );
+                        conn1.GraphProps.SetState( warnings.SuperimposedObjects.ConnectorState );
                       comp1.GraphProps.SetCompiled( warnings.SuperimposedObjects.ComponentState );
                     }
                   }
@@ -381,7 +381,7 @@ namespace FTLib
                     if ( comp != null && comp.link.is_linked && comp.link.owner_id > 0 && comp.link.owner_id != id )
                     {
                       coverer.GraphProps.SetCompiled( warnings.AmbiguousLabelLinks.ComponentState );
-                      conn.GraphProps._f3462_( warnings.AmbiguousLabelLinks.ConnectorState );
+                      conn.GraphProps.SetState( warnings.AmbiguousLabelLinks.ConnectorState );
                     }
                   }
                 }
@@ -545,7 +545,7 @@ namespace FTLib
                             if ( conn.wire_info != null && conn.wire_info.belongs_to_component )
                               conn.component.GraphProps.SetCompiled( warnings.DuplicatedIds.ComponentState );
                             else
-                              conn.GraphProps._f3462_( warnings.DuplicatedIds.ConnectorState );
+                              conn.GraphProps.SetState( warnings.DuplicatedIds.ConnectorState );
                           }
                         }
                       }
@@ -1152,7 +1152,7 @@ namespace FTLib
                       }
                       if ( not_same )
                       {
-                        line_.GraphProps._f3462_( warnings.DuplicatedIds.LineState );
+                        line_.GraphProps.SetState( warnings.DuplicatedIds.LineState );
                       }
                     }
                   }
@@ -1165,7 +1165,7 @@ namespace FTLib
                   {
                     if ( found_in_circuit_id_wires.Contains( line_.ID ) )
                     {
-                      line_.GraphProps._f3462_( warnings.DuplicatedIds.LineState );
+                      line_.GraphProps.SetState( warnings.DuplicatedIds.LineState );
                     }
                   }
                   foreach ( FTComponent comp in comps_with_same_designation[designation] )
@@ -1306,7 +1306,7 @@ namespace FTLib
                             }
                             if ( intersects )
                             {
-                              conn.line.GraphProps._f3462_( warnings.SuperimposedObjects.LineState );
+                              conn.line.GraphProps.SetState( warnings.SuperimposedObjects.LineState );
                               coverer.GraphProps.SetCompiled( warnings.SuperimposedObjects.ComponentState );
                             }
                           }
@@ -1345,8 +1345,8 @@ namespace FTLib
                                 }
                                 if ( intersects )
                                 {
-                                  conn.line.GraphProps._f3462_( warnings.LinesThroughConnectors.LineState );
-                                  conn2.GraphProps._f3462_( warnings.LinesThroughConnectors.ConnectorState );
+                                  conn.line.GraphProps.SetState( warnings.LinesThroughConnectors.LineState );
+                                  conn2.GraphProps.SetState( warnings.LinesThroughConnectors.ConnectorState );
                                 }
                               }
                             }
@@ -1380,8 +1380,8 @@ namespace FTLib
                                        System.Math.Abs( geoPos.Y + p1.Y - ( pos2.Y + p21.Y ) ) < 1.0 &&
                                        RangesOverlap( geoPos.X + p1.X, geoPos.X + p2.X, pos2.X + p21.X, pos2.X + p22.X ) ) )
                                 {
-                                  conn.line.GraphProps._f3462_( warnings.SuperimposedLines.LineState );
-                                  conn2.line.GraphProps._f3462_( warnings.SuperimposedLines.LineState );
+                                  conn.line.GraphProps.SetState( warnings.SuperimposedLines.LineState );
+                                  conn2.line.GraphProps.SetState( warnings.SuperimposedLines.LineState );
                                   // One overlap is enough for this segment pair, so the rest of
                                   // conn2's line is skipped.
                                   break;
@@ -1451,7 +1451,7 @@ namespace FTLib
                 foreach ( long id in ids )
                 {
                   if ( comp_dict.ContainsKey( id ) )
-                    comp_dict[id].GraphProps.SetCompiled( FTComponent.ComponentGraphics._f3455_.LostLink );
+                    comp_dict[id].GraphProps.SetCompiled( FTComponent.ComponentGraphics.StateFlags.LostLink );
                 }
               }
             }
@@ -1470,7 +1470,7 @@ namespace FTLib
                 // A component pointing to a sub-project that is no longer found is marked as a
                 // lost link.
                 if ( comp_.sub_project_id > 0 && !lost_sub_prj_ids.Contains( comp_.sub_project_id ) )
-                  comp_.GraphProps.SetCompiled( FTComponent.ComponentGraphics._f3455_.LostLink );
+                  comp_.GraphProps.SetCompiled( FTComponent.ComponentGraphics.StateFlags.LostLink );
               }
             }
           }

@@ -364,7 +364,7 @@ namespace FTLib
             /// </summary>
             /// <param name="state">The flag being tested</param>
             /// <returns>True if the flag is set, otherwise false</returns>
-            public bool IsCompiled(_f3455_ state)
+            public bool IsCompiled(StateFlags state)
             {
                 // This is true only if every bit of `state` is set, so a value that combines
                 // several flags needs all of them. A zero value is always true.
@@ -375,9 +375,9 @@ namespace FTLib
             /// </summary>
             /// <param name="states">Multiple flags to be tested</param>
             /// <returns>True if one or more of the flags are set, otherwise false</returns>
-            public bool IsCompiled(_f3455_[] states)
+            public bool IsCompiled(StateFlags[] states)
             {
-                foreach(_f3455_ state in states)
+                foreach(StateFlags state in states)
                     if (IsCompiled(state))
                         return true;
                 return false;
@@ -386,7 +386,7 @@ namespace FTLib
             /// Set the given compiled flag
             /// </summary>
             /// <param name="state"> The flag being set</param>
-            public void SetCompiled(_f3455_ state)
+            public void SetCompiled(StateFlags state)
             {
                 compiled_flags |= (int)state;
             }
@@ -402,7 +402,7 @@ namespace FTLib
             /// </summary>
             /// <param name="state">The flag being set</param>
             /// <param name="timestamp">The instant the flag is being set. Flag is not set if given timestamp is zero.</param>
-            public void SetCompiled(_f3455_ state, long timestamp)
+            public void SetCompiled(StateFlags state, long timestamp)
             {
                 // A zero timestamp is a no-op: neither the flag nor `compile_time` changes.
                 if (timestamp != 0)
@@ -416,7 +416,7 @@ namespace FTLib
             /// Remove the given compiled flag
             /// </summary>
             /// <param name="state">The flag being removed</param>
-            public void ClearCompiled(_f3455_ state)
+            public void ClearCompiled(StateFlags state)
             {
                 compiled_flags &= ~(int)state;
             }

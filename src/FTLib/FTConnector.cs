@@ -38,7 +38,7 @@ namespace FTLib {
 
 		public partial class ConnectorGraphics {
 			[Flags]
-			public enum _f3455_ {
+			public enum StateFlags {
 				None = 0,
 				OpenPneumatic = 1,
 				OpenElectric = 2,
@@ -72,14 +72,14 @@ namespace FTLib {
 			/// <summary>
 			/// This is true only when every bit of the given flag is set.
 			/// </summary>
-			public bool _f3460_(_f3455_ state) {return((flags & (int)state) == (int)state);}
+			public bool HasState(StateFlags state) {return((flags & (int)state) == (int)state);}
 			/// <summary>
 			/// This is true when any one of the flags is fully set. An empty array gives false.
 			/// </summary>
-			public bool _f3460_(_f3455_[] states) {foreach(_f3455_ i in states) {if(_f3460_(i)) return(true);} return(false);}
-			public bool _f3461_ {get{return(flags == 0);}}
-			public void _f3462_(_f3455_ state) {flags |= (int)state;}
-			public void _f3463_(_f3455_ state) { flags &= ~(int)state; }
+			public bool HasState(StateFlags[] states) {foreach(StateFlags i in states) {if(HasState(i)) return(true);} return(false);}
+			public bool NoStateSet {get{return(flags == 0);}}
+			public void SetState(StateFlags state) {flags |= (int)state;}
+			public void ResetState(StateFlags state) { flags &= ~(int)state; }
 			/// <summary>
 			/// All bits not in the mask are cleared.
 			/// </summary>

@@ -194,7 +194,7 @@ namespace FTLib
 			/// <remarks>The flags are used in FTObject ''state'' properties
 			/// </remarks>
 			[Flags]
-			public enum _f3455_	// 2^n
+			public enum StateFlags	// 2^n
 			{
 				None						= 0x00000,									//0
 				Intersect					= 0x00001,  					// 2^0 = 1

@@ -889,7 +889,7 @@ namespace FTLib
                 _f12ab_
             }
 
-            public enum _f3455_
+            public enum StateFlags
             {
                 None = 0x0,
                 CompIntersect = 0x1,
@@ -935,7 +935,7 @@ namespace FTLib
             /// <summary>
             /// Tests for state given
             /// </summary>
-            public bool _f3460_(_f3455_ state)
+            public bool HasState(StateFlags state)
             {
                 // True only when all bits of the state are set.
                 return ((flags & (int)state) == (int)state);
@@ -944,11 +944,11 @@ namespace FTLib
             /// <summary>
             /// Tests for states given; true if any combined state is true
             /// </summary>
-            public bool _f3460_(_f3455_[] states)
+            public bool HasState(StateFlags[] states)
             {
-                foreach (_f3455_ state in states)
+                foreach (StateFlags state in states)
                 {
-                    if (_f3460_(state))
+                    if (HasState(state))
                     {
                         return (true);
                     }
@@ -960,7 +960,7 @@ namespace FTLib
             /// <summary>
             /// On true no flags are set
             /// </summary>
-            public bool _f3461_
+            public bool NoStateSet
             {
                 get
                 {
@@ -971,7 +971,7 @@ namespace FTLib
             /// <summary>
             /// Sets state
             /// </summary>
-            public void _f3462_(_f3455_ state)
+            public void SetState(StateFlags state)
             {
                 flags |= (int)state;
             }
@@ -979,7 +979,7 @@ namespace FTLib
             /// <summary>
             /// Sets state with extended properties
             /// </summary>
-            public void _f3462_(_f3455_ state, int line_segment, long _f3039_)
+            public void SetState(StateFlags state, int line_segment, long _f3039_)
             {
                 // An ID of 0 leaves the flags and details unchanged.
                 if (_f3039_ != 0)
@@ -993,7 +993,7 @@ namespace FTLib
             /// <summary>
             /// Resets state
             /// </summary>
-            public void _f3463_(_f3455_ state)
+            public void ResetState(StateFlags state)
             {
                 flags &= ~((int)state);
             }
@@ -1020,7 +1020,7 @@ namespace FTLib
             public int _f196c_ = -1;
             public int _f3453_ = -1;            
             public State _f3454_ = State.Normal;
-            private int flags = (int)_f3455_.None;
+            private int flags = (int)StateFlags.None;
             public int layer = 1;
 
             public bool _f3458_ = false;

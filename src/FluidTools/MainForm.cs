@@ -322,7 +322,7 @@ namespace FluidTools
             foreach (FTCircuit.DrawingCheck check in checks.Checks)
             {
                 int count = c.Components.Count(k => check.ComponentState != 0 && k.GraphProps.IsCompiled(check.ComponentState))
-                    + c.Components.SelectMany(k => k.GetAllConnectors()).Count(k => check.ConnectorState != 0 && k.GraphProps._f3460_(check.ConnectorState));
+                    + c.Components.SelectMany(k => k.GetAllConnectors()).Count(k => check.ConnectorState != 0 && k.GraphProps.HasState(check.ConnectorState));
                 if (count > 0) found.Add(check + ": " + count);
             }
             var checker = new FTDomainTools.CircuitChecker();
