@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace FTLib
 {
 	/// <summary>
-	/// Cuts a polyline into the drawn pieces of a dash pattern; the DXF laser export (_c1d5_.LaserDxf
+	/// Cuts a polyline into the drawn pieces of a dash pattern; the DXF laser export (DXF.LaserDxf
 	/// AddStyledPolyline) strokes each piece as a polygon of its own.
 	/// </summary>
 	public static class PolylineSplitter

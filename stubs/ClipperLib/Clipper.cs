@@ -1,5 +1,5 @@
 // Stand-in for the Clipper 6 polygon library (ClipperLib): IntPoint, PolyFillType and the three
-// static Clipper calls of FTLib's DXF export (src/FTLib/_c1d5_.LaserDxf.cs), handed on to Clipper2.
+// static Clipper calls of FTLib's DXF export (src/FTLib/DXF.LaserDxf.cs), handed on to Clipper2.
 using System.Collections.Generic;
 using Clipper2Lib;
 
