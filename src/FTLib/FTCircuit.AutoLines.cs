@@ -512,7 +512,7 @@ namespace FTLib
                                                 } else {
                                                     component.connlink.source.pin = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
                                                 }
-                                                component.connlink.source.component = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
+                                                component.connlink.source.component = _f2fb7_ ( target_con.component, target_circ.PageDivision );
                                                 component.connlink.source.terminal = target_circ._f2e25_;
                                             }
                                         }
@@ -546,7 +546,7 @@ namespace FTLib
                                                 } else {
                                                     component.connlink.destination.pin = "O" + target_con.component.ID.ToString () + "." + target_con._f2d74_;
                                                 }
-                                                component.connlink.destination.component = _f2fb7_ ( target_con.component, target_circ._f2e2e_ );
+                                                component.connlink.destination.component = _f2fb7_ ( target_con.component, target_circ.PageDivision );
                                                 component.connlink.destination.terminal = target_circ._f2e25_;
                                             }
                                         }

@@ -80,19 +80,19 @@ namespace FTLib {
                             // When circuit_ids (circuit IDs) is set, titles is rebuilt from it as
                             // page names; otherwise, if only titles is set, the IDs are recovered
                             // from the names below. The two lists are kept in step either way.
-                            if (comp.GraphProps.text_box.CableList._f2df5_.circuit_ids != null) {
-                                if (comp.GraphProps.text_box.CableList._f2df5_.titles == null) {
-                                    comp.GraphProps.text_box.CableList._f2df5_.titles = new List<string>();
+                            if (comp.GraphProps.text_box.CableList.covered_circuits.circuit_ids != null) {
+                                if (comp.GraphProps.text_box.CableList.covered_circuits.titles == null) {
+                                    comp.GraphProps.text_box.CableList.covered_circuits.titles = new List<string>();
                                 } else {
-                                    comp.GraphProps.text_box.CableList._f2df5_.titles.Clear();
+                                    comp.GraphProps.text_box.CableList.covered_circuits.titles.Clear();
                                 }
                                 if (prj != null && prj._f4252_ != null) {
                                     foreach (FTCircuit circ in prj._f4252_) {
                                         try {
                                             // Errors from a single page are ignored so one bad
                                             // page does not drop the others from the list.
-                                            if (comp.GraphProps.text_box.CableList._f2df5_.circuit_ids.Contains(circ.ID)) {
-                                                comp.GraphProps.text_box.CableList._f2df5_.titles.Add(prj._f4252_._f4234_(circ));
+                                            if (comp.GraphProps.text_box.CableList.covered_circuits.circuit_ids.Contains(circ.ID)) {
+                                                comp.GraphProps.text_box.CableList.covered_circuits.titles.Add(prj._f4252_._f4234_(circ));
                                             }
                                         } catch { }
                                     }
@@ -101,22 +101,22 @@ namespace FTLib {
                                     // ref_circ is added by its own name only when it is outside
                                     // the project, since otherwise the loop above already covered
                                     // it.
-                                    if ((prj == null || !prj._f2dc7_(ref_circ)) && comp.GraphProps.text_box.CableList._f2df5_.circuit_ids.Contains(ref_circ.ID)) {
-                                        comp.GraphProps.text_box.CableList._f2df5_.titles.Add(ref_circ._f2e24_);
+                                    if ((prj == null || !prj._f2dc7_(ref_circ)) && comp.GraphProps.text_box.CableList.covered_circuits.circuit_ids.Contains(ref_circ.ID)) {
+                                        comp.GraphProps.text_box.CableList.covered_circuits.titles.Add(ref_circ._f2e24_);
                                     }
                                 } catch { }
-                            } else if (comp.GraphProps.text_box.CableList._f2df5_.titles != null) {
-                                comp.GraphProps.text_box.CableList._f2df5_.circuit_ids = new List<long>();
+                            } else if (comp.GraphProps.text_box.CableList.covered_circuits.titles != null) {
+                                comp.GraphProps.text_box.CableList.covered_circuits.circuit_ids = new List<long>();
                                 if (prj != null && prj._f4252_ != null) {
                                     foreach (FTCircuit circ in prj._f4252_) {
                                         try {
                                             // A page matches on either of the two names produced
                                             // by _f4234_ and _f4235_, so lists stored under either
                                             // form resolve.
-                                            if (comp.GraphProps.text_box.CableList._f2df5_.titles.Contains(prj._f4252_._f4234_(circ))) {
-                                                comp.GraphProps.text_box.CableList._f2df5_.circuit_ids.Add(circ.ID);
-                                            } else if (comp.GraphProps.text_box.CableList._f2df5_.titles.Contains(prj._f4252_._f4235_(circ))) {
-                                                comp.GraphProps.text_box.CableList._f2df5_.circuit_ids.Add(circ.ID);
+                                            if (comp.GraphProps.text_box.CableList.covered_circuits.titles.Contains(prj._f4252_._f4234_(circ))) {
+                                                comp.GraphProps.text_box.CableList.covered_circuits.circuit_ids.Add(circ.ID);
+                                            } else if (comp.GraphProps.text_box.CableList.covered_circuits.titles.Contains(prj._f4252_._f4235_(circ))) {
+                                                comp.GraphProps.text_box.CableList.covered_circuits.circuit_ids.Add(circ.ID);
                                             }
                                         } catch { }
                                     }
@@ -124,8 +124,8 @@ namespace FTLib {
                                 try {
                                     // Outside the project, ref_circ matches on _f2e24_ or on its
                                     // description.
-                                    if ((prj == null || !prj._f2dc7_(ref_circ)) && (comp.GraphProps.text_box.CableList._f2df5_.titles.Contains(ref_circ._f2e24_) || comp.GraphProps.text_box.CableList._f2df5_.titles.Contains(ref_circ.description))) {
-                                        comp.GraphProps.text_box.CableList._f2df5_.circuit_ids.Add(ref_circ.ID);
+                                    if ((prj == null || !prj._f2dc7_(ref_circ)) && (comp.GraphProps.text_box.CableList.covered_circuits.titles.Contains(ref_circ._f2e24_) || comp.GraphProps.text_box.CableList.covered_circuits.titles.Contains(ref_circ.description))) {
+                                        comp.GraphProps.text_box.CableList.covered_circuits.circuit_ids.Add(ref_circ.ID);
                                     }
                                 } catch { }
                             }
@@ -146,9 +146,9 @@ namespace FTLib {
 
                                     // Filter: only the active page, or only pages selected in the
                                     // list's settings, depending on selection.
-                                    if (fT_CableList._f2df5_.selection == FlexListAttribs.CircuitSelection.this_circuit && circuit != ref_circ)
+                                    if (fT_CableList.covered_circuits.selection == FlexListAttribs.CircuitSelection.this_circuit && circuit != ref_circ)
                                         continue;
-                                    else if (fT_CableList._f2df5_.selection == FlexListAttribs.CircuitSelection.user_select && !fT_CableList._f2df5_.ContainsCircuit(circuit, prj))
+                                    else if (fT_CableList.covered_circuits.selection == FlexListAttribs.CircuitSelection.user_select && !fT_CableList.covered_circuits.ContainsCircuit(circuit, prj))
                                         continue;
 
                                     Dictionary<string, string> dictionary = new Dictionary<string, string>();
@@ -169,13 +169,13 @@ namespace FTLib {
                                             }
                                         }
 
-                                        // The cable-map page is shown by _f2d86_, then the
+                                        // The cable-map page is shown by circuit_number, then the
                                         // description, else left empty.
                                         string map_page = "";
                                         if (maps.ContainsKey(cable_comp.ID)) {
                                             FTCircuit cable_map = maps[cable_comp.ID];
                                             if (cable_map != null) {
-                                                map_page = cable_map._f2d86_;
+                                                map_page = cable_map.circuit_number;
                                                 if (string.IsNullOrEmpty(map_page))
                                                     map_page = cable_map.description;
                                                 if (string.IsNullOrEmpty(map_page))
@@ -381,12 +381,12 @@ namespace FTLib {
                                 }
                                 bool append_xml_data = false;
                                 // The total row count is stored before paging trims the list.
-                                fT_CableList._f2db9_ = rows.Count;
-                                if (fT_CableList._f11f3_ > 0) {
-                                    if (ref_circ._fc7a_ > 0) {
-                                        // Paging: page _fc7a_ skips _fc7a_ times _f11f3_ rows.
+                                fT_CableList.row_count = rows.Count;
+                                if (fT_CableList.rows_per_page > 0) {
+                                    if (ref_circ.list_page_index > 0) {
+                                        // Paging: page list_page_index skips list_page_index times rows_per_page rows.
                                         // Example: page 2 with 10 rows per page skips 20.
-                                        int skip = ref_circ._fc7a_ * fT_CableList._f11f3_;
+                                        int skip = ref_circ.list_page_index * fT_CableList.rows_per_page;
                                         if (skip > rows.Count) {
                                             // Past the end only rows is cleared; row_attributes
                                             // and warning_ident keep stale entries, but nothing
@@ -401,10 +401,10 @@ namespace FTLib {
                                         // placeholder group is inserted later.
                                         append_xml_data = true;
                                     }
-                                    if (rows.Count > fT_CableList._f11f3_) {
+                                    if (rows.Count > fT_CableList.rows_per_page) {
                                         int count = rows.Count;
-                                        int num = fT_CableList._f11f3_;
-                                        // Keeps at most _f11f3_ rows on this page.
+                                        int num = fT_CableList.rows_per_page;
+                                        // Keeps at most rows_per_page rows on this page.
                                         rows.RemoveRange(num, count - num);
                                         row_attributes.RemoveRange(num, count - num);
                                     }

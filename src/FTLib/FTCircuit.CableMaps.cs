@@ -84,8 +84,8 @@ namespace FTLib
 
                                                     if (_ol != null)
                                                     {
-                                                        string _fid = ref_circ2._f2d86_;
-                                                        // Page identity falls back from _f2d86_ to the
+                                                        string _fid = ref_circ2.circuit_number;
+                                                        // Page identity falls back from circuit_number to the
                                                         // description, then to an empty string, so the value
                                                         // is never null.
                                                         if (string.IsNullOrEmpty(_fid))
@@ -301,14 +301,14 @@ namespace FTLib
                             bool _cable_list_pruned = false;
                             // at this point we have list with a sortable list of wires that extend from the cable
                             // that being formatted, now we need to prune and sub-component the list
-                            comp.GraphProps.text_box.CableMap._f2db9_ = list.Count;
-                            if (comp.GraphProps.text_box.CableMap._f11f3_ > 0)
+                            comp.GraphProps.text_box.CableMap.row_count = list.Count;
+                            if (comp.GraphProps.text_box.CableMap.rows_per_page > 0)
                             {
-                                if (ref_circ._fc7a_ > 0)
+                                if (ref_circ.list_page_index > 0)
                                 {
                                     // this is the second or more page of the cable map
-                                    int st_pos = ref_circ._fc7a_
-                                         * comp.GraphProps.text_box.CableMap._f11f3_;
+                                    int st_pos = ref_circ.list_page_index
+                                         * comp.GraphProps.text_box.CableMap.rows_per_page;
                                     // RemoveRange throws when st_pos exceeds Count, hence the
                                     // explicit Clear; st_pos equal to Count removes everything
                                     // without throwing.
@@ -319,9 +319,9 @@ namespace FTLib
                                     _cable_list_pruned = true;
                                 }
                                 // Trim the tail so at most one page of rows remains.
-                                if (list.Count > comp.GraphProps.text_box.CableMap._f11f3_)
-                                    list.RemoveRange(comp.GraphProps.text_box.CableMap._f11f3_,
-                                         list.Count - comp.GraphProps.text_box.CableMap._f11f3_);
+                                if (list.Count > comp.GraphProps.text_box.CableMap.rows_per_page)
+                                    list.RemoveRange(comp.GraphProps.text_box.CableMap.rows_per_page,
+                                         list.Count - comp.GraphProps.text_box.CableMap.rows_per_page);
                             }
 
                             {

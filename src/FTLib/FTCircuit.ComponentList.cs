@@ -359,11 +359,11 @@ namespace FTLib
                         if (!string.IsNullOrEmpty(relatedPages))
                         {
                             // Entries may be separated by comma, space or semicolon. Empty pieces
-                            // from repeated separators never match a non-empty _f2d86_.
+                            // from repeated separators never match a non-empty circuit_number.
                             string[] pageNames = relatedPages.Split(", ;".ToCharArray());
                             foreach (string pageName in pageNames)
                             {
-                                if (pageName == _f2d86_)
+                                if (pageName == circuit_number)
                                     return comp.ID;
                             }
                         }

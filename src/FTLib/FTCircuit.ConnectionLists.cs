@@ -67,18 +67,18 @@ namespace FTLib {
                             if (bwRendering != null && bwRendering.CancellationPending) return null;
                             // The circuit-ID filter wins over the id filter. Whichever is set
                             // rebuilds the other, so both describe the same set.
-                            if (comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids != null) {
-                                if (comp.GraphProps.text_box.ConnectionList._f2df6_.titles == null) {
-                                    comp.GraphProps.text_box.ConnectionList._f2df6_.titles = new List<string>();
+                            if (comp.GraphProps.text_box.ConnectionList.covered_circuits.circuit_ids != null) {
+                                if (comp.GraphProps.text_box.ConnectionList.covered_circuits.titles == null) {
+                                    comp.GraphProps.text_box.ConnectionList.covered_circuits.titles = new List<string>();
                                 }
                                 else {
-                                    comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Clear();
+                                    comp.GraphProps.text_box.ConnectionList.covered_circuits.titles.Clear();
                                 }
                                 if (prj != null && prj._f4252_ != null) {
                                     foreach (FTCircuit circ in prj._f4252_) {
                                         try {
-                                            if (comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids.Contains(circ.ID)) {
-                                                comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Add(prj._f4252_._f4234_(circ));
+                                            if (comp.GraphProps.text_box.ConnectionList.covered_circuits.circuit_ids.Contains(circ.ID)) {
+                                                comp.GraphProps.text_box.ConnectionList.covered_circuits.titles.Add(prj._f4252_._f4234_(circ));
                                             }
                                         } catch {
                                         }
@@ -87,30 +87,30 @@ namespace FTLib {
                                 try {
                                     // A circuit outside the project is matched by its own unique
                                     // ID, since the project tags do not cover it.
-                                    if ((prj == null || prj._f4252_ == null || !prj._f2dc7_(ref_circ)) && comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids.Contains(ref_circ.ID)) {
-                                        comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Add(ref_circ._f2e24_);
+                                    if ((prj == null || prj._f4252_ == null || !prj._f2dc7_(ref_circ)) && comp.GraphProps.text_box.ConnectionList.covered_circuits.circuit_ids.Contains(ref_circ.ID)) {
+                                        comp.GraphProps.text_box.ConnectionList.covered_circuits.titles.Add(ref_circ._f2e24_);
                                     }
                                 } catch {
                                 }
                             }
-                            else if (comp.GraphProps.text_box.ConnectionList._f2df6_.titles != null) {
-                                comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids = new List<long>();
+                            else if (comp.GraphProps.text_box.ConnectionList.covered_circuits.titles != null) {
+                                comp.GraphProps.text_box.ConnectionList.covered_circuits.circuit_ids = new List<long>();
                                 if (prj != null && prj._f4252_ != null) {
                                     foreach (FTCircuit circ in prj._f4252_) {
                                         try {
-                                            if (comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Contains(prj._f4252_._f4234_(circ))) {
-                                                comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids.Add(circ.ID);
+                                            if (comp.GraphProps.text_box.ConnectionList.covered_circuits.titles.Contains(prj._f4252_._f4234_(circ))) {
+                                                comp.GraphProps.text_box.ConnectionList.covered_circuits.circuit_ids.Add(circ.ID);
                                             }
-                                            else if (comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Contains(prj._f4252_._f4235_(circ))) {
-                                                comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids.Add(circ.ID);
+                                            else if (comp.GraphProps.text_box.ConnectionList.covered_circuits.titles.Contains(prj._f4252_._f4235_(circ))) {
+                                                comp.GraphProps.text_box.ConnectionList.covered_circuits.circuit_ids.Add(circ.ID);
                                             }
                                         } catch {
                                         }
                                     }
                                 }
                                 try {
-                                    if ((prj == null || prj._f4252_ == null || !prj._f2dc7_(ref_circ)) && (comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Contains(ref_circ._f2e24_) || comp.GraphProps.text_box.ConnectionList._f2df6_.titles.Contains(ref_circ.description))) {
-                                        comp.GraphProps.text_box.ConnectionList._f2df6_.circuit_ids.Add(ref_circ.ID);
+                                    if ((prj == null || prj._f4252_ == null || !prj._f2dc7_(ref_circ)) && (comp.GraphProps.text_box.ConnectionList.covered_circuits.titles.Contains(ref_circ._f2e24_) || comp.GraphProps.text_box.ConnectionList.covered_circuits.titles.Contains(ref_circ.description))) {
+                                        comp.GraphProps.text_box.ConnectionList.covered_circuits.circuit_ids.Add(ref_circ.ID);
                                     }
                                 } catch {
                                 }
@@ -134,11 +134,11 @@ namespace FTLib {
                                 attached_circ = (FTCircuit)components[-lineID];
 
                                 // With no filter, only wires of the reference circuit are listed.
-                                if (comp.GraphProps.text_box.ConnectionList._f2df6_.selection == FTCircuit.FlexListAttribs.CircuitSelection.this_circuit && attached_circ != ref_circ) {
+                                if (comp.GraphProps.text_box.ConnectionList.covered_circuits.selection == FTCircuit.FlexListAttribs.CircuitSelection.this_circuit && attached_circ != ref_circ) {
                                     continue;
                                 }
 
-                                if (comp.GraphProps.text_box.ConnectionList._f2df6_.selection == FTCircuit.FlexListAttribs.CircuitSelection.user_select && !comp.GraphProps.text_box.ConnectionList._f2df6_.ContainsCircuit(attached_circ, prj)) {
+                                if (comp.GraphProps.text_box.ConnectionList.covered_circuits.selection == FTCircuit.FlexListAttribs.CircuitSelection.user_select && !comp.GraphProps.text_box.ConnectionList.covered_circuits.ContainsCircuit(attached_circ, prj)) {
                                     continue;
                                 }
 
@@ -349,17 +349,17 @@ namespace FTLib {
                             }
 
                             bool change_count = false;
-                            // _f2db9_ holds the full row count before paging trims the list, so
+                            // row_count holds the full row count before paging trims the list, so
                             // the caller sees the total, not the size of the current page.
-                            comp.GraphProps.text_box.ConnectionList._f2db9_ = connList.Count;
-                            if (comp.GraphProps.text_box.ConnectionList._f11f3_ > 0) {
-                                if (ref_circ._fc7a_ > 0) {
-                                    // Drops the rows of the earlier pages: on page _fc7a_ 2
-                                    // with 20 rows per page (_f11f3_), rows 0-39 are removed. If fewer rows exist
+                            comp.GraphProps.text_box.ConnectionList.row_count = connList.Count;
+                            if (comp.GraphProps.text_box.ConnectionList.rows_per_page > 0) {
+                                if (ref_circ.list_page_index > 0) {
+                                    // Drops the rows of the earlier pages: on page list_page_index 2
+                                    // with 20 rows per page (rows_per_page), rows 0-39 are removed. If fewer rows exist
                                     // the whole list is cleared. attrbuteLists is only trimmed in
                                     // the else branch, so after Clear it keeps its entries while
                                     // connList is empty.
-                                    int removeCount = ref_circ._fc7a_ * comp.GraphProps.text_box.ConnectionList._f11f3_;
+                                    int removeCount = ref_circ.list_page_index * comp.GraphProps.text_box.ConnectionList.rows_per_page;
                                     if (removeCount > connList.Count) {
                                         connList.Clear();
                                     }
@@ -369,13 +369,13 @@ namespace FTLib {
                                     }
                                     change_count = true;
                                 }
-                                // After the earlier pages are dropped, at most _f11f3_ rows are
+                                // After the earlier pages are dropped, at most rows_per_page rows are
                                 // kept, one page.
                                 // Both lists are cut at the same index so they stay
                                 // aligned.
-                                if (connList.Count > comp.GraphProps.text_box.ConnectionList._f11f3_) {
+                                if (connList.Count > comp.GraphProps.text_box.ConnectionList.rows_per_page) {
                                     int end = connList.Count;
-                                    int start = comp.GraphProps.text_box.ConnectionList._f11f3_;
+                                    int start = comp.GraphProps.text_box.ConnectionList.rows_per_page;
                                     connList.RemoveRange(start, end - start);
                                     attrbuteLists.RemoveRange(start, end - start);
                                 }

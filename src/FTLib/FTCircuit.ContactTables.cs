@@ -73,7 +73,7 @@ namespace FTLib
 												// The table goes on the component's own layer or on
 												// the circuit's fixed layer, depending on the
 												// drawing-layer setting.
-												ftcomponent2.GraphProps.layer = (ref_circ.DrawingLayers._f2da1_ ? comp.GraphProps.layer : ref_circ.DrawingLayers._f2da0_);
+												ftcomponent2.GraphProps.layer = (ref_circ.DrawingLayers._f2da1_ ? comp.GraphProps.layer : ref_circ.DrawingLayers.new_object_layer);
 												ftcomponent2.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[]
 												{
 													comp.designation + "SwitchingElementsTable"

@@ -652,13 +652,13 @@ public partial class FTCircuit
             History[CurrentLevel]._f2e68_ = operation;
             // The dirty flag is stored before setDirty is applied, so the level keeps the flag as it was
             // before this change.
-            History[CurrentLevel]._f2037_ = _f2e9c_;
+            History[CurrentLevel]._f2037_ = IsChanged;
             History[CurrentLevel]._f1c74_ = undoFlag;
             History[CurrentLevel]._f1c75_ = restoreFlag;
             History[CurrentLevel]._f2e69_ = redoFlag;
             pending_undo_data = null;
             if (setDirty)
-                _f2e9c_ = true;
+                IsChanged = true;
 
             // Recording discards the redo branch: files of this and all later levels are deleted
             // and later levels are emptied.
@@ -813,7 +813,7 @@ public partial class FTCircuit
                 // The state being left is stored back into its slot so that redo can return to it.
                 History[CurrentLevel].Components = Components;
                 History[CurrentLevel]._fea7_ = _fea7_;
-                History[CurrentLevel]._f2037_ = _f2e9c_;
+                History[CurrentLevel]._f2037_ = IsChanged;
                 History[CurrentLevel]._f2e67_ = project;
                 History[CurrentLevel]._f2e3b_ = _f2e3b_;
                 History[CurrentLevel]._f2e6b_ = _f2d07_;
@@ -846,7 +846,7 @@ public partial class FTCircuit
                 SharedResources.AssignGroupId(Components);
                 _fea7_ = History[new_level]._fea7_;
                 // The diagram is dirty exactly when the level differs from SavedLevel.
-                _f2e9c_ = CurrentLevel != SavedLevel;
+                IsChanged = CurrentLevel != SavedLevel;
                 RequiresRedraw = true;
                 Components = _f1b45_(Components, this);
                 SetChangedFlag();
@@ -897,7 +897,7 @@ public partial class FTCircuit
             {
                 History[CurrentLevel].Components = Components;
                 History[CurrentLevel]._fea7_ = _fea7_;
-                History[CurrentLevel]._f2037_ = _f2e9c_;
+                History[CurrentLevel]._f2037_ = IsChanged;
                 History[CurrentLevel]._f2e67_ = project;
                 History[CurrentLevel]._f2e3b_ = _f2e3b_;
                 History[CurrentLevel]._f2e6b_ = _f2d07_;
@@ -925,7 +925,7 @@ public partial class FTCircuit
                 }
                 SharedResources.AssignGroupId(Components);
                 _fea7_ = History[new_level]._fea7_;
-                _f2e9c_ = CurrentLevel != SavedLevel;
+                IsChanged = CurrentLevel != SavedLevel;
                 RequiresRedraw = true;
                 Components = _f1b45_(Components, this);
                 SetChangedFlag();

@@ -651,7 +651,7 @@ namespace FTLib
                         return c;
                     // For these strips, a match may also be on the formatted designation built
                     // from the project format with empty extra parts.
-                    if (c._f341a_(format, true, "", "", "", "", "", "", _f2d86_) == designation)
+                    if (c._f341a_(format, true, "", "", "", "", "", "", circuit_number) == designation)
                         return c;
                 }
                 else
@@ -778,7 +778,7 @@ namespace FTLib
                 {
                     if (c.designation == designation)
                         return c;
-                    if (c._f341a_(format, true, "", "", "", "", "", "", _f2d86_) == designation)
+                    if (c._f341a_(format, true, "", "", "", "", "", "", circuit_number) == designation)
                         return c;
                 }
                 else

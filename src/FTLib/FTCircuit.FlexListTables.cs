@@ -27,19 +27,19 @@ namespace FTLib
                 double w = Math.Abs(comp.GraphProps.scale_x);
                 double h = Math.Abs(comp.GraphProps.scale_y);
                 ToCircExportParams tps = new ToCircExportParams();
-                if (comp.GraphProps.text_box._f35ad_._f11f3_ > 0)
+                if (comp.GraphProps.text_box._f35ad_.rows_per_page > 0)
                 {
                     // Fallback start row when the split into pages fails: a fixed number of rows
                     // per page times the page index, e.g. page 2 with 15 rows per page starts at
                     // row 30.
-                    int offSetRows = ref_circ._fc7a_ * comp.GraphProps.text_box._f35ad_._f11f3_;
+                    int offSetRows = ref_circ.list_page_index * comp.GraphProps.text_box._f35ad_.rows_per_page;
                     tps.StartRow = offSetRows;
                     try
                     {
-                        int[] startRows = tab.CalculateStartRowsForExportOf(comp.GraphProps.text_box._f35ad_._f11f3_);
-                        if (ref_circ._fc7a_ < startRows.Length)
+                        int[] startRows = tab.CalculateStartRowsForExportOf(comp.GraphProps.text_box._f35ad_.rows_per_page);
+                        if (ref_circ.list_page_index < startRows.Length)
                         {
-                            tps.StartRow = startRows[ref_circ._fc7a_];
+                            tps.StartRow = startRows[ref_circ.list_page_index];
                         }
                         else
                         {
@@ -57,13 +57,13 @@ namespace FTLib
                 FTCircuit cd = null;
                 // The page index is recorded on the table before export, even if no new content is
                 // produced.
-                comp.GraphProps.text_box._f35ad_._f2db6_ = ref_circ._fc7a_;
+                comp.GraphProps.text_box._f35ad_._f2db6_ = ref_circ.list_page_index;
                 if (tps.StartRow < int.MaxValue)
                 {
                     MemoryStream ms = tab.ToCirc(ref tps);
                     if (ms != null)
                     {
-                        comp.GraphProps.text_box._f35ad_._f2db9_ = tab.Rows.Count;
+                        comp.GraphProps.text_box._f35ad_.row_count = tab.Rows.Count;
                         XMLInOut xio = new XMLInOut(null);
                         xio.keep_wd_dim = true;
                         xio._f475c_ = true;
@@ -77,7 +77,7 @@ namespace FTLib
                 // Pages after the first that got no rows are given an empty placeholder circuit
                 // instead of keeping stale content. The first page is never replaced this way, so
                 // it keeps its old contents when the export yields nothing.
-                if (ref_circ._fc7a_ > 0 && tps.NumberOfExportedRows < 1)
+                if (ref_circ.list_page_index > 0 && tps.NumberOfExportedRows < 1)
                 {
                     //Create an empty circuit to use instead of the previous.
                     cd = _f2fb3_(ref_circ);
@@ -297,9 +297,9 @@ namespace FTLib
                         try
                         {
                             int[] startRows = flr.CalculateStartRowsForExportOf(offSetRows);
-                            if (ref_circ._fc7a_ < startRows.Length)
+                            if (ref_circ.list_page_index < startRows.Length)
                             {
-                                tps.StartRow = startRows[ref_circ._fc7a_];
+                                tps.StartRow = startRows[ref_circ.list_page_index];
                             }
                             else
                             {
@@ -338,7 +338,7 @@ namespace FTLib
                             }
                         }
                     }
-                    if (ref_circ._fc7a_ > 0 && tps.NumberOfExportedRows < 1)
+                    if (ref_circ.list_page_index > 0 && tps.NumberOfExportedRows < 1)
                     {
                         //Create an empty circuit to use instead of the previous.
                         cd = _f2fb3_(ref_circ);

@@ -291,10 +291,10 @@ namespace FTLib
             get {
                 if (_f2d06_) return SharedResources.TransProg(_f2e1f_);
                 string disp = (!string.IsNullOrEmpty(_f29b0_)) ? _f29b0_.Trim('\t') : description;
-                if (!string.IsNullOrEmpty(_f2d86_))
+                if (!string.IsNullOrEmpty(circuit_number))
                 {
                     // The prefix is separated from the title by two spaces.
-                    disp = _f2d86_ + "  " + disp;
+                    disp = circuit_number + "  " + disp;
                 }
                 return disp;
             }
@@ -302,9 +302,9 @@ namespace FTLib
 
         public string _f2e25_ {
             get {
-                if (!string.IsNullOrEmpty(_f2d86_))
+                if (!string.IsNullOrEmpty(circuit_number))
                 {
-                    return _f2d86_;
+                    return circuit_number;
                 }
                 return (!string.IsNullOrEmpty(description)) ? description : "";
             }

@@ -109,7 +109,7 @@ namespace FTLib
 
 								// Format main text.
 								var txt = ExpandDescriptionPattern(koptxt, drawing_from_arch, main_desig, comp_circ.description,
-									comp_circ._f2d86_, item_nrs[0], item_nrs[1], diff_drawing, diff_revision);
+									comp_circ.circuit_number, item_nrs[0], item_nrs[1], diff_drawing, diff_revision);
 
 								return txt;
 							}

@@ -220,7 +220,7 @@ namespace FTLib
                         }
                         bool number_first = designation_format.no_brackets;
                         int count = 2;
-                        string new_designation = FTComponent.DetailedDesignation.FormatString(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.circ_id, _ffcd_._f340c_.description, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_.cm_pre, number_part, _ffcd_._f340c_.cm_post, _ffcd_._f340c_.loc_id, null, _f2d86_);
+                        string new_designation = FTComponent.DetailedDesignation.FormatString(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.circ_id, _ffcd_._f340c_.description, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_.cm_pre, number_part, _ffcd_._f340c_.cm_post, _ffcd_._f340c_.loc_id, null, circuit_number);
                         // If the format holds %CM%, only the number part changes. The stripped
                         // prefix goes before or after the counter, depending on number_first.
                         if (format_string != null && format_string.Contains("%CM%"))
@@ -230,11 +230,11 @@ namespace FTLib
                             {
                                 if (number_first)
                                 {
-                                    new_designation = FTComponent.DetailedDesignation.FormatString(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.circ_id, _ffcd_._f340c_.description, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_.cm_pre, number_part = (count - 1).ToString() + prefix, _ffcd_._f340c_.cm_post, _ffcd_._f340c_.loc_id, null, _f2d86_);
+                                    new_designation = FTComponent.DetailedDesignation.FormatString(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.circ_id, _ffcd_._f340c_.description, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_.cm_pre, number_part = (count - 1).ToString() + prefix, _ffcd_._f340c_.cm_post, _ffcd_._f340c_.loc_id, null, circuit_number);
                                 }
                                 else
                                 {
-                                    new_designation = FTComponent.DetailedDesignation.FormatString(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.circ_id, _ffcd_._f340c_.description, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_.cm_pre, number_part = prefix + (count - 1).ToString(), _ffcd_._f340c_.cm_post, _ffcd_._f340c_.loc_id, null, _f2d86_);
+                                    new_designation = FTComponent.DetailedDesignation.FormatString(format_string, _ffcd_._f340c_.in_id, _ffcd_._f340c_.circ_id, _ffcd_._f340c_.description, _ffcd_._f340c_.inherited_object, _ffcd_._f340c_.cm_pre, number_part = prefix + (count - 1).ToString(), _ffcd_._f340c_.cm_post, _ffcd_._f340c_.loc_id, null, circuit_number);
                                 }
                                 // Caps the search at about 100000 tries. After the break the last
                                 // candidate is used even if it is still taken.

@@ -276,7 +276,7 @@ namespace FTLib
                         result = null;
                         return result;
                     }
-                    bool flag3 = !ft._f38aa_ && !ft._f38b5_ && ft._f3935_(ref_circ._f2e2e_, ref_circ.description);
+                    bool flag3 = !ft._f38aa_ && !ft._f38b5_ && ft._f3935_(ref_circ.PageDivision, ref_circ.description);
                     if (flag3)
                     {
                         // anyChanged is only ever set to true here, never reset, so a caller can

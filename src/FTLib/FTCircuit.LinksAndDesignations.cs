@@ -520,7 +520,7 @@ public partial class FTCircuit
 
 			foreach (var comp in comps)
 				{
-				comp._f340c_._f54c_ = ref_circ._f2d86_;
+				comp._f340c_._f54c_ = ref_circ.circuit_number;
 
 				if (comp._f3529_)
 					{
@@ -673,7 +673,7 @@ public partial class FTCircuit
 						comp._f340c_.description = null; comp._f340c_.inherited_object = null;
 						}
 
-					var circ_b_4 = ref_circ._f2d86_;
+					var circ_b_4 = ref_circ.circuit_number;
 
 					if (comp._f3529_)
 						{
@@ -693,7 +693,7 @@ public partial class FTCircuit
 							if (comp._f340c_.inherited_loc)
 								circ_a_3 = org_c._f3419_(org_circ, prj);
 
-							circ_b_4 = org_circ._f2d86_;
+							circ_b_4 = org_circ.circuit_number;
 							}
 						}
 
@@ -777,7 +777,7 @@ public partial class FTCircuit
 							var line = con.line;
 
 							String kz_d = BuildDesignation(ref_circ, format, line._f340c_, circ_a_1, circ_a_2
-								, circ_a_3, null, ref_circ._f2d86_);
+								, circ_a_3, null, ref_circ.circuit_number);
 
 							if (kz_d != line.designation)
 								{

@@ -171,8 +171,8 @@ namespace FTLib
 			/// </summary>
 			public int user_col_widths = 0; // bitfield, for each bit(column) if user changed the col width manually
 			public int user_layout_flags = 0;
-			public int _f2db9_ = 0;     // rows of the last evaluation
-			public int _f11f3_ = 0;     // rows per page (0: no paging)
+			public int row_count = 0;     // rows of the last evaluation
+			public int rows_per_page = 0;     // rows per page (0: no paging)
 		}
 
 		public class FlexList
@@ -499,8 +499,8 @@ namespace FTLib
 			public int user_col_widths = 0;
 			public bool user_attribs_override_catalog_data = true;
 			public int user_layout_flags = 0;
-			public int _f2db9_ = 0;     // rows of the last evaluation
-			public int _f11f3_ = 0;     // rows per page (0: no paging)
+			public int row_count = 0;     // rows of the last evaluation
+			public int rows_per_page = 0;     // rows per page (0: no paging)
 		}
 
 		public class CircuitAttribs
@@ -528,8 +528,8 @@ namespace FTLib
 			public bool show_in_cc_fg = false;
 			public int user_col_widths = 0;
 			public int user_layout_flags = 0;
-			public int _f2db9_ = 0;     // rows of the last evaluation
-			public int _f11f3_ = 0;     // rows per page (0: no paging)
+			public int row_count = 0;     // rows of the last evaluation
+			public int rows_per_page = 0;     // rows per page (0: no paging)
 		}
 
 		public class GenericAttribs
@@ -551,8 +551,8 @@ namespace FTLib
 			public bool show_in_cc_fg = false;
 			public int user_col_widths = 0;
 			public int user_layout_flags = 0;
-			public int _f2db9_ = 0;     // rows of the last evaluation
-			public int _f11f3_ = 0;     // rows per page (0: no paging)
+			public int row_count = 0;     // rows of the last evaluation
+			public int rows_per_page = 0;     // rows per page (0: no paging)
 
 			public GenericAttribs Clone()
 			{

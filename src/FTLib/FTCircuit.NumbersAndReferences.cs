@@ -20,7 +20,7 @@ namespace FTLib
             prefix = "";
             postfix = "";
             digits = 0;
-            bool isEmpty = string.IsNullOrEmpty(_f2d86_);
+            bool isEmpty = string.IsNullOrEmpty(circuit_number);
             bool result;
             if (isEmpty)
             {
@@ -30,7 +30,7 @@ namespace FTLib
             {
                 try
                 {
-                    bool notANumber = !int.TryParse(circuit._f2d86_, out number) || number < 0;
+                    bool notANumber = !int.TryParse(circuit.circuit_number, out number) || number < 0;
                     if (notANumber)
                     {
                         // Fallback number if no pattern matches; the outputs stay at this value,
@@ -38,7 +38,7 @@ namespace FTLib
                         number = prj._f4294_() + 1;
                         // First pattern: optional non-digit prefix, one digit run, optional
                         // non-digit postfix, e.g. "A12b" gives prefix "A", number 12, postfix "b".
-                        System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(circuit._f2d86_, "^(?<pre>[^\\d]*)(?<d>\\d+)(?<post>[^\\d]*)$");
+                        System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(circuit.circuit_number, "^(?<pre>[^\\d]*)(?<d>\\d+)(?<post>[^\\d]*)$");
                         // Groups.Count is fixed by the pattern, so it is 4 whether or not the
                         // match succeeded; a failed match yields an empty group 2 and int.Parse
                         // throws, which the catch turns into false, so the later patterns are
@@ -65,7 +65,7 @@ namespace FTLib
                         {
                             // Second pattern lets the prefix start with digits, e.g. "3-12" gives
                             // prefix "3-" and number 12.
-                            match = System.Text.RegularExpressions.Regex.Match(circuit._f2d86_, "^(?<pre>\\d+[^\\d]+)(?<d>\\d+)(?<post>[^\\d]*)$");
+                            match = System.Text.RegularExpressions.Regex.Match(circuit.circuit_number, "^(?<pre>\\d+[^\\d]+)(?<d>\\d+)(?<post>[^\\d]*)$");
                             bool matched2 = match.Groups.Count == 4;
                             string digitText2;
                             bool leadingZero2;
@@ -86,7 +86,7 @@ namespace FTLib
                             {
                                 // Third pattern takes a prefix of letters, digits, letters, e.g.
                                 // "K1-05" gives prefix "K1-", number 5, digits 2.
-                                match = System.Text.RegularExpressions.Regex.Match(circuit._f2d86_, "^(?<pre>[^\\d]+\\d+[^\\d]+)(?<d>\\d+)(?<post>[^\\d]*)$");
+                                match = System.Text.RegularExpressions.Regex.Match(circuit.circuit_number, "^(?<pre>[^\\d]+\\d+[^\\d]+)(?<d>\\d+)(?<post>[^\\d]*)$");
                                 bool matched3 = match.Groups.Count == 4;
                                 if (matched3)
                                 {
@@ -113,10 +113,10 @@ namespace FTLib
                         // Reached only when the whole text parsed as a non-negative int, so prefix
                         // and postfix stay empty; "0" alone does not set digits because its length
                         // is 1.
-                        bool leadingZero0 = circuit._f2d86_.Length > 1 && circuit._f2d86_.StartsWith("0");
+                        bool leadingZero0 = circuit.circuit_number.Length > 1 && circuit.circuit_number.StartsWith("0");
                         if (leadingZero0)
                         {
-                            digits = circuit._f2d86_.Length;
+                            digits = circuit.circuit_number.Length;
                         }
                         result = true;
                     }
@@ -390,11 +390,11 @@ namespace FTLib
 					{
 						// Both values must be positive; this also keeps the division below from
 						// dividing by zero.
-						if (comp.GraphProps.text_box.PartsListSettings._f11f3_ > 0 
-							&& comp.GraphProps.text_box.PartsListSettings._f2db9_ > 0)
+						if (comp.GraphProps.text_box.PartsListSettings.rows_per_page > 0 
+							&& comp.GraphProps.text_box.PartsListSettings.row_count > 0)
 						{
-							int n = comp.GraphProps.text_box.PartsListSettings._f2db9_ / comp.GraphProps.text_box.PartsListSettings._f11f3_;
-							if (comp.GraphProps.text_box.PartsListSettings._f2db9_ % comp.GraphProps.text_box.PartsListSettings._f11f3_ == 0)
+							int n = comp.GraphProps.text_box.PartsListSettings.row_count / comp.GraphProps.text_box.PartsListSettings.rows_per_page;
+							if (comp.GraphProps.text_box.PartsListSettings.row_count % comp.GraphProps.text_box.PartsListSettings.rows_per_page == 0)
 								n --;
 
 							if (n > ret)
@@ -406,11 +406,11 @@ namespace FTLib
 							&& comp.GraphProps.text_box != null
 							&& comp.GraphProps.text_box.ConnectionList != null)
 					{
-						 if (comp.GraphProps.text_box.ConnectionList._f11f3_ > 0 
-							&& comp.GraphProps.text_box.ConnectionList._f2db9_ > 0)
+						 if (comp.GraphProps.text_box.ConnectionList.rows_per_page > 0 
+							&& comp.GraphProps.text_box.ConnectionList.row_count > 0)
 						{
-							int n = comp.GraphProps.text_box.ConnectionList._f2db9_ / comp.GraphProps.text_box.ConnectionList._f11f3_;
-							if (comp.GraphProps.text_box.ConnectionList._f2db9_ % comp.GraphProps.text_box.ConnectionList._f11f3_ == 0)
+							int n = comp.GraphProps.text_box.ConnectionList.row_count / comp.GraphProps.text_box.ConnectionList.rows_per_page;
+							if (comp.GraphProps.text_box.ConnectionList.row_count % comp.GraphProps.text_box.ConnectionList.rows_per_page == 0)
 								n --;
 
 							if (n > ret)
@@ -422,11 +422,11 @@ namespace FTLib
 							&& comp.GraphProps.text_box != null
 							&& comp.GraphProps.text_box.CableList != null)
 					{
-						 if (comp.GraphProps.text_box.CableList._f11f3_ > 0 
-							&& comp.GraphProps.text_box.CableList._f2db9_ > 0)
+						 if (comp.GraphProps.text_box.CableList.rows_per_page > 0 
+							&& comp.GraphProps.text_box.CableList.row_count > 0)
 						{
-							int n = comp.GraphProps.text_box.CableList._f2db9_ / comp.GraphProps.text_box.CableList._f11f3_;
-							if (comp.GraphProps.text_box.CableList._f2db9_ % comp.GraphProps.text_box.CableList._f11f3_ == 0)
+							int n = comp.GraphProps.text_box.CableList.row_count / comp.GraphProps.text_box.CableList.rows_per_page;
+							if (comp.GraphProps.text_box.CableList.row_count % comp.GraphProps.text_box.CableList.rows_per_page == 0)
 								n --;
 
 							if (n > ret)
@@ -438,11 +438,11 @@ namespace FTLib
 							&& comp.GraphProps.text_box != null
 							&& comp.GraphProps.text_box.CableMap != null)
 					{
-						 if (comp.GraphProps.text_box.CableMap._f11f3_ > 0 
-							&& comp.GraphProps.text_box.CableMap._f2db9_ > 0)
+						 if (comp.GraphProps.text_box.CableMap.rows_per_page > 0 
+							&& comp.GraphProps.text_box.CableMap.row_count > 0)
 						{
-							int n = comp.GraphProps.text_box.CableMap._f2db9_ / comp.GraphProps.text_box.CableMap._f11f3_;
-							if (comp.GraphProps.text_box.CableMap._f2db9_ % comp.GraphProps.text_box.CableMap._f11f3_ == 0)
+							int n = comp.GraphProps.text_box.CableMap.row_count / comp.GraphProps.text_box.CableMap.rows_per_page;
+							if (comp.GraphProps.text_box.CableMap.row_count % comp.GraphProps.text_box.CableMap.rows_per_page == 0)
 								n --;
 
 							if (n > ret)
@@ -454,11 +454,11 @@ namespace FTLib
 							&& comp.GraphProps.text_box != null
 							&& comp.GraphProps.text_box.TerminalAssignmentDiagram != null)
 					{
-						 if (comp.GraphProps.text_box.TerminalAssignmentDiagram._f11f3_ > 0 
-							&& comp.GraphProps.text_box.TerminalAssignmentDiagram._f2db9_ > 0)
+						 if (comp.GraphProps.text_box.TerminalAssignmentDiagram.rows_per_page > 0 
+							&& comp.GraphProps.text_box.TerminalAssignmentDiagram.row_count > 0)
 					    {
-							int n = comp.GraphProps.text_box.TerminalAssignmentDiagram._f2db9_ / comp.GraphProps.text_box.TerminalAssignmentDiagram._f11f3_;
-							if (comp.GraphProps.text_box.TerminalAssignmentDiagram._f2db9_ % comp.GraphProps.text_box.TerminalAssignmentDiagram._f11f3_ == 0)
+							int n = comp.GraphProps.text_box.TerminalAssignmentDiagram.row_count / comp.GraphProps.text_box.TerminalAssignmentDiagram.rows_per_page;
+							if (comp.GraphProps.text_box.TerminalAssignmentDiagram.row_count % comp.GraphProps.text_box.TerminalAssignmentDiagram.rows_per_page == 0)
 								n --;
 
 							if (n > ret)
@@ -495,11 +495,11 @@ namespace FTLib
 							&& comp.GraphProps.text_box != null
 							&& comp.GraphProps.text_box._f35ad_ != null)
 			        {
-				        if (comp.GraphProps.text_box._f35ad_._f11f3_ > 0
-							&& comp.GraphProps.text_box._f35ad_._f2db9_ > 0)
+				        if (comp.GraphProps.text_box._f35ad_.rows_per_page > 0
+							&& comp.GraphProps.text_box._f35ad_.row_count > 0)
 				        {
-							int n = comp.GraphProps.text_box._f35ad_._f2db9_ / comp.GraphProps.text_box._f35ad_._f11f3_;
-							if (comp.GraphProps.text_box._f35ad_._f2db9_ % comp.GraphProps.text_box._f35ad_._f11f3_ == 0)
+							int n = comp.GraphProps.text_box._f35ad_.row_count / comp.GraphProps.text_box._f35ad_.rows_per_page;
+							if (comp.GraphProps.text_box._f35ad_.row_count % comp.GraphProps.text_box._f35ad_.rows_per_page == 0)
 								n --;
 
 							try
@@ -509,7 +509,7 @@ namespace FTLib
 								// When the table can compute its export start rows, their count
 								// replaces the plain division, since each start row begins a page;
 								// if that call fails, the division result stands.
-								int[] rows = table2d.CalculateStartRowsForExportOf(comp.GraphProps.text_box._f35ad_._f11f3_);
+								int[] rows = table2d.CalculateStartRowsForExportOf(comp.GraphProps.text_box._f35ad_.rows_per_page);
 								if (rows != null && rows.Length > 0)
 									n = rows.Length - 1;
 							}

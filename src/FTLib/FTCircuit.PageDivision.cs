@@ -56,13 +56,13 @@ public partial class FTCircuit
     if (fd != null && !fd.use_border_margin)
       offsetX = offsetY = 0.0;
     // Mode is kept across the clone, so the previous value survives replacement from pd.
-    PageDivisionData.DivisionMode savedValue = this._f2e2e_.Mode;
-    this._f2e2e_ = pd.Clone();
-    this._f2e2e_.Mode = savedValue;
-    for (int index = 0; index < this._f2e2e_.ColumnPositions.Length; ++index)
-      this._f2e2e_.ColumnPositions[index] += offsetX;
-    for (int index = 0; index < this._f2e2e_.RowPositions.Length; ++index)
-      this._f2e2e_.RowPositions[index] += offsetY;
+    PageDivisionData.DivisionMode savedValue = this.PageDivision.Mode;
+    this.PageDivision = pd.Clone();
+    this.PageDivision.Mode = savedValue;
+    for (int index = 0; index < this.PageDivision.ColumnPositions.Length; ++index)
+      this.PageDivision.ColumnPositions[index] += offsetX;
+    for (int index = 0; index < this.PageDivision.RowPositions.Length; ++index)
+      this.PageDivision.RowPositions[index] += offsetY;
   }
 
   public static string _f1b45_(string text)
@@ -203,7 +203,7 @@ public partial class FTCircuit
         return comps;
       try
       {
-        PageDivisionData pageDivision = ref_circ._f2e2e_.Clone();
+        PageDivisionData pageDivision = ref_circ.PageDivision.Clone();
         // Sentinels: "top/left" start at 500 and shrink toward the real value, "bottom/right"
         // start at 0 and grow. A border that is never found leaves these values, and the later
         // range checks (< 50, > 500) then reject that side.

@@ -810,7 +810,7 @@ namespace FTLib
                                         {
                                             // A drawing whose file is not on disk is flagged here
                                             // rather than left out.
-                                            circ._f2e9c_ = true;
+                                            circ.IsChanged = true;
                                         }
                                     }
                                 }

@@ -223,22 +223,22 @@ namespace FTLib
 
 						// The full element count is stored before any split, so it stays the total
 						// across all sheets.
-						comp.GraphProps.text_box.PartsListSettings._f2db9_ = (int) elements.Count;
-						if (comp.GraphProps.text_box.PartsListSettings._f11f3_ > 0)
+						comp.GraphProps.text_box.PartsListSettings.row_count = (int) elements.Count;
+						if (comp.GraphProps.text_box.PartsListSettings.rows_per_page > 0)
 						{
-							if (ref_circ._fc7a_ > 0)
+							if (ref_circ.list_page_index > 0)
 							{
-								// Sheet splitting: with 10 rows per sheet and _fc7a_ = 2, rows
+								// Sheet splitting: with 10 rows per sheet and list_page_index = 2, rows
 								// 0–19 are skipped and at most rows 20–29 stay.
-								int offset = ref_circ._fc7a_ * comp.GraphProps.text_box.PartsListSettings._f11f3_;
+								int offset = ref_circ.list_page_index * comp.GraphProps.text_box.PartsListSettings.rows_per_page;
 								if (offset > elements.Count)
 									elements.Clear();
 								else
 									elements.RemoveRange(0, offset);
 								split_tabulars = true;
 							}
-							if (elements.Count > comp.GraphProps.text_box.PartsListSettings._f11f3_)
-								elements.RemoveRange(comp.GraphProps.text_box.PartsListSettings._f11f3_, elements.Count - comp.GraphProps.text_box.PartsListSettings._f11f3_);
+							if (elements.Count > comp.GraphProps.text_box.PartsListSettings.rows_per_page)
+								elements.RemoveRange(comp.GraphProps.text_box.PartsListSettings.rows_per_page, elements.Count - comp.GraphProps.text_box.PartsListSettings.rows_per_page);
 						}
 
 						// un-tabulate elements

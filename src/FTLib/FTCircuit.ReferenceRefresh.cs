@@ -266,7 +266,7 @@ namespace FTLib
                                             string circ_loc = (string)terminalProps[2];
                                             string circ_funct = (string)terminalProps[3];
 
-                                            comp2.connlink.display_label = terminalStrip._f341a_(circ_df, terminalStrip._f340c_._f319f_, circ_sec, circ_loc, circ_funct, ref_circ_sec, ref_circ_loc, ref_circ_func, ref_circ._f2d86_);
+                                            comp2.connlink.display_label = terminalStrip._f341a_(circ_df, terminalStrip._f340c_._f319f_, circ_sec, circ_loc, circ_funct, ref_circ_sec, ref_circ_loc, ref_circ_func, ref_circ.circuit_number);
                                         }
                                         else
                                         {
@@ -518,7 +518,7 @@ namespace FTLib
                                             string circ_sec = (string)cableProps[1];
                                             string circ_loc = (string)cableProps[2];
                                             string circ_funct = (string)cableProps[3];
-                                            comp.Cable.label = theoCable._f341a_(circ_df, theoCable._f340c_._f319f_, circ_sec, circ_loc, circ_funct, ref_circ_sec, ref_circ_loc, ref_circ_func, ref_circ._f2d86_);
+                                            comp.Cable.label = theoCable._f341a_(circ_df, theoCable._f340c_._f319f_, circ_sec, circ_loc, circ_funct, ref_circ_sec, ref_circ_loc, ref_circ_func, ref_circ.circuit_number);
                                         }
                                         else
                                         {

@@ -352,7 +352,7 @@ namespace FTLib
 												}
 												label.GraphProps.extent.Width = 10;
 												label.GraphProps.extent.Height = 10;
-												label.GraphProps.layer = ref_circ.DrawingLayers._f2da1_ ? outer_line.GraphProps.layer : ref_circ.DrawingLayers._f2da0_;
+												label.GraphProps.layer = ref_circ.DrawingLayers._f2da1_ ? outer_line.GraphProps.layer : ref_circ.DrawingLayers.new_object_layer;
 												if (outer_line_cursor.IsVertical)
 													label.GraphProps.rotation = 90;
 												label.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { outer_line.designation + "." + FTConst.ObjectID }, FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18b_, 0, System.Drawing.Color.Black, text_alignment, FTComponent.ComponentGraphics._f3550_.Center, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
@@ -447,7 +447,7 @@ namespace FTLib
 				}
 				FTLine[] cable_lines = new FTLine[cables.Keys.Count];
 				cables.Keys.CopyTo(cable_lines, 0);
-				AddMissingReferences(comps, ref_circ, prj, _f1c6e_, references, cable_lines, ref_circ._f2e2e_, pot_tri_cons, ref _f251_, _f30eb_);
+				AddMissingReferences(comps, ref_circ, prj, _f1c6e_, references, cable_lines, ref_circ.PageDivision, pot_tri_cons, ref _f251_, _f30eb_);
 
 				if (compcoll.Count > 0)
 				{

@@ -610,7 +610,7 @@ namespace FTLib
                                     // The label follows the owner's layer only when that layer
                                     // setting is on; otherwise it goes to the circuit's fixed
                                     // layer.
-                                    component2.GraphProps.layer = this.DrawingLayers._f2da1_ ? layer : this.DrawingLayers._f2da0_;
+                                    component2.GraphProps.layer = this.DrawingLayers._f2da1_ ? layer : this.DrawingLayers.new_object_layer;
                                     component2._f1247_ = false;
                                     component2.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { designation + "." + name }, FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18e_, 0.0, Color.Black, halign, valign, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
                                     component2.GraphProps.text_box.attributeIds = new long[] { attribute2.ID };
@@ -848,7 +848,7 @@ namespace FTLib
                                             component2.GraphProps.origin = component._f346f_();
                                         }
                                     }
-                                    component2.GraphProps.layer = this.DrawingLayers._f2da1_ ? layer : this.DrawingLayers._f2da0_;
+                                    component2.GraphProps.layer = this.DrawingLayers._f2da1_ ? layer : this.DrawingLayers.new_object_layer;
                                     component2.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { ((((id != null) && (id.Length > 0)) ? (designation + "." + id) : (designation + "." + str))) }, FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18e_, 0.0, Color.Black, halign, valign, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
                                     component2.GraphProps.text_box.attributeIds = new long[] { attribute2.ID };
                                     if (!string.IsNullOrEmpty(attribute2.value))

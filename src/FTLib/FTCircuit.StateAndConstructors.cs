@@ -340,7 +340,7 @@ namespace FTLib
 			}
 		}
 
-		public bool _f2e9c_ {
+		public bool IsChanged {
 			get {
 				return _f2e2f_;
 			}
@@ -479,7 +479,7 @@ namespace FTLib
 		}
 		public _c163_ _f2da6_ = new _c163_();
 
-		public int _fc7a_ = 0;
+		public int list_page_index = 0;
 		public string file_name = null;
 		public long _f1de0_ = 0;    // File modification time
 		public long _f2e1e_ = 0;
@@ -489,7 +489,7 @@ namespace FTLib
 
 		public bool _f2e22_ = false;
 		public bool _f2e23_ = false;
-		public string _f2d86_ = "1";
+		public string circuit_number = "1";
 		private string _f2e26_ = null;
 		public string _f2e27_ = null;
 		public string _f2e28_ = null;
@@ -509,7 +509,7 @@ namespace FTLib
 
 		public LayoutData _f2e2d_ = new LayoutData();
 
-		public PageDivisionData _f2e2e_ = new PageDivisionData();
+		public PageDivisionData PageDivision = new PageDivisionData();
 
 		private bool _f2e2f_ = false;
 
@@ -627,7 +627,7 @@ namespace FTLib
 				
 			_f2e9f_();
 			_f2624_.SetDefault();
-			_f2e2e_.AutoDivide( _f2624_.WidthPx, _f2624_.HeightPx, _f2624_.landscape );
+			PageDivision.AutoDivide( _f2624_.WidthPx, _f2624_.HeightPx, _f2624_.landscape );
 			Components = new ComponentList<FTComponent>(100, 1.0d);
 			file_name = "";
 		}
@@ -637,7 +637,7 @@ namespace FTLib
 			
 			_f2e9f_();
 			_f2624_.SetDefault();
-			_f2e2e_.AutoDivide(_f2624_.WidthPx, _f2624_.HeightPx, _f2624_.landscape);
+			PageDivision.AutoDivide(_f2624_.WidthPx, _f2624_.HeightPx, _f2624_.landscape);
 			Components = comps;
 			file_name = "";
 		}
@@ -910,9 +910,9 @@ namespace FTLib
 						res = true;
 					}
 				}
-				// Moving anything out of layer 0 marks the circuit as changed and sets _f2e9c_.
+				// Moving anything out of layer 0 marks the circuit as changed and sets IsChanged.
 				if (res) {
-					_f2e9c_ = true;
+					IsChanged = true;
 					SetChangedFlag();
 				}
 			} catch {
@@ -977,7 +977,7 @@ namespace FTLib
 			_f2e2d_.layout_options = frameUri;
 			try {
 				if (!reset_layer_0) {
-					_f2e2e_.Mode = PageDivisionData.DivisionMode.Automatic;
+					PageDivision.Mode = PageDivisionData.DivisionMode.Automatic;
 				}
 
 				bool keep_position = !_f2e2d_.use_border_margin;

@@ -268,17 +268,17 @@ namespace FTLib
               bool grouped = false;
 
               /* determine number of rows (in terminal assignment tool) */
-              comp.GraphProps.text_box.TerminalAssignmentDiagram._f2db9_ = tat_content.Count;
+              comp.GraphProps.text_box.TerminalAssignmentDiagram.row_count = tat_content.Count;
 
               /* skip and end rows based on groups */
-              if (comp.GraphProps.text_box.TerminalAssignmentDiagram._f11f3_ > 0)
+              if (comp.GraphProps.text_box.TerminalAssignmentDiagram.rows_per_page > 0)
               {
-                if (ref_circ._fc7a_ > 0)
+                if (ref_circ.list_page_index > 0)
                 {
-                  // Rows are split into pages of _f11f3_ rows, and _fc7a_ selects the page. With a
-                  // size of 20 and _fc7a_ 2, rows 40..59 stay visible. A start index beyond the
+                  // Rows are split into pages of rows_per_page rows, and list_page_index selects the page. With a
+                  // size of 20 and list_page_index 2, rows 40..59 stay visible. A start index beyond the
                   // row count clears the content, and later an empty placeholder is created.
-                  int tat_group_start_row = ref_circ._fc7a_ * comp.GraphProps.text_box.TerminalAssignmentDiagram._f11f3_;
+                  int tat_group_start_row = ref_circ.list_page_index * comp.GraphProps.text_box.TerminalAssignmentDiagram.rows_per_page;
                   if (tat_group_start_row > tat_content.Count)
                   { /* group above number of entries */
                     tat_content.Clear();
@@ -292,9 +292,9 @@ namespace FTLib
 
                 // The end row is only narrowed when there are more rows than one group holds.
                 // Otherwise every row up to the last stays visible.
-                if (tat_content.Count > comp.GraphProps.text_box.TerminalAssignmentDiagram._f11f3_)
+                if (tat_content.Count > comp.GraphProps.text_box.TerminalAssignmentDiagram.rows_per_page)
                 {
-                  tat_end_row = tat_start_row + comp.GraphProps.text_box.TerminalAssignmentDiagram._f11f3_ - 1;
+                  tat_end_row = tat_start_row + comp.GraphProps.text_box.TerminalAssignmentDiagram.rows_per_page - 1;
                 }
               }
 
@@ -770,13 +770,13 @@ namespace FTLib
               comp.GraphProps.text_box._f35ad_.update = true; /* enforce update if master-page-template was loaded after the page-template */
             }
 
-            // An update runs when it is requested, when the stored page value differs from _fc7a_,
+            // An update runs when it is requested, when the stored page value differs from list_page_index,
             // or when the component has no _f388b_ yet.
             if (comp.GraphProps.text_box != null
             && comp.GraphProps.text_box._f35ba_
             && comp.GraphProps.text_box._f35ad_ != null
             && (comp.GraphProps.text_box._f35ad_.update
-            || comp.GraphProps.text_box._f35ad_._f2db6_ != ref_circ._fc7a_ /* circuit was updated since last creation */
+            || comp.GraphProps.text_box._f35ad_._f2db6_ != ref_circ.list_page_index /* circuit was updated since last creation */
             || comp._f388b_ == null)
             )
             { /* request to update circuit component models */

@@ -378,7 +378,7 @@ namespace FTLib
             // This call runs between matching and slot assignment and receives the
             // potential-triggering connectors supplied by the caller.
             _f3023_(comps, ref_circ, prj, objectIds, references,
-                ref_circ._f2e2e_, pot_tri_cons, ref anyChanged, worker);
+                ref_circ.PageDivision, pot_tri_cons, ref anyChanged, worker);
             foreach (FTComponent strip in comps)
             {
                 try
@@ -1139,7 +1139,7 @@ namespace FTLib
                                                                             }
                                                                             values[i] = ExpandDescriptionPattern(referenceFormat, shortForm, refName,
                                                                                 targetCircuit.description, targetCircuit.
-                                                                                    _f2d86_,
+                                                                                    circuit_number,
                                                                                 position[0], position[1], potentialFrom,
                                                                                 potentialTo);
                                                                             if (_f31a5_(textComp, ref values,
@@ -1539,7 +1539,7 @@ namespace FTLib
                             // ref and stored back on the text box.
                             string[] texts =
                                 ResolveTextTokens(pathPrefix, references, textComp, textComp.GraphProps.text_box.variableLines,
-                                    values, designationFormat, designationPart1, designationPart2, designationPart3, ref_circ._f2d86_, prj,
+                                    values, designationFormat, designationPart1, designationPart2, designationPart3, ref_circ.circuit_number, prj,
                                     ref_circ.ID, textSeparator, ref refIds, ref partRefIds);
                             textComp.GraphProps.text_box.attributeIds = refIds;
                             textComp.GraphProps.text_box.attributeIdLists = partRefIds;

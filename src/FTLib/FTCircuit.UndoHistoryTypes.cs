@@ -95,7 +95,7 @@ namespace FTLib
 
 		public partial class LayerSettings
 		{
-			public int _f2da0_ = 1;         // layer of new objects
+			public int new_object_layer = 1;         // layer of new objects
 			public bool _f2da1_ = true;     // new objects take the layer of their source object
 			public bool _f1ae6_ = false;
 			public bool _f2da2_ = true;     // settings inherited from the parent node
@@ -189,16 +189,16 @@ namespace FTLib
 	public partial class FTCircuit
 	{
 		// The list tables of a text box (obfuscated _c16c_, _c16d_, _c16e_). Their style fields are those of
-		// GenericAttribs/CircuitAttribs; _f2db9_ is the row count of the last evaluation, _f11f3_ the rows per page.
+		// GenericAttribs/CircuitAttribs; row_count is the row count of the last evaluation, rows_per_page the rows per page.
 
 		public class CableList
 		{
-			public FlexListAttribs _f2df5_ = new FlexListAttribs();     // the pages the list covers
+			public FlexListAttribs covered_circuits = new FlexListAttribs();     // the pages the list covers
 
 			public CableList Clone()
 			{
 				CableList clone = (CableList)this.MemberwiseClone();
-				if (_f2df5_ != null) clone._f2df5_ = _f2df5_.Clone();
+				if (covered_circuits != null) clone.covered_circuits = covered_circuits.Clone();
 				return clone;
 			}
 
@@ -213,19 +213,19 @@ namespace FTLib
 			public bool header_on = true;                                   // header repeated on every page
 			public bool header_visible = false;
 			public bool show_in_cc_fg = false;
-			public int _f2db9_ = 0;
-			public int _f11f3_ = 0;
+			public int row_count = 0;
+			public int rows_per_page = 0;
 		}
 
 		public class ConnectionList
 		{
-			public FlexListAttribs _f2df6_ = new FlexListAttribs();     // the pages the list covers
+			public FlexListAttribs covered_circuits = new FlexListAttribs();     // the pages the list covers
 			public string template = null;                              // list layout file, relative to the program folder
 
 			public ConnectionList Clone()
 			{
 				ConnectionList clone = (ConnectionList)this.MemberwiseClone();
-				if (_f2df6_ != null) clone._f2df6_ = _f2df6_.Clone();
+				if (covered_circuits != null) clone.covered_circuits = covered_circuits.Clone();
 				return clone;
 			}
 
@@ -240,8 +240,8 @@ namespace FTLib
 			public bool header_on = true;                                   // header repeated on every page
 			public bool header_visible = false;
 			public bool show_in_cc_fg = false;
-			public int _f2db9_ = 0;
-			public int _f11f3_ = 0;
+			public int row_count = 0;
+			public int rows_per_page = 0;
 		}
 
 		public class SwitchingElementsTable

@@ -47,7 +47,7 @@ namespace FTLib {
             string result = SharedResources.FormatLabel(label);
             return result;
         }
-        public static bool _f19ff_(FTCircuit.ObjectTypes flags, FTCircuit.ObjectTypes types) {
+        public static bool HasFlags(FTCircuit.ObjectTypes flags, FTCircuit.ObjectTypes types) {
             bool result = (flags & types) == types;
             return result;
         }
@@ -68,7 +68,7 @@ namespace FTLib {
                 // With the All flag set and no active-layer restriction the element is selected
                 // without looking at its type; under a layer restriction the per-type checks below
                 // still run.
-                bool flag = FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.All) && !SelectionActiverLayerOnly;
+                bool flag = FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.All) && !SelectionActiverLayerOnly;
                 if (flag) {
                     return true;
                 }
@@ -96,51 +96,51 @@ namespace FTLib {
                     // tests.
                     bool flag6 = (ftcomponent.ObjType == FTObject.ObjectType.Component || ftcomponent.ObjType == FTObject.ObjectType.CabTop || ftcomponent._f1247_) && ftcomponent._f34d8_ && ftcomponent._f38d7_ == null;
                     if (flag6) {
-                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.MainComponents);
+                        return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.MainComponents);
                     }
                     bool flag7 = ftcomponent.ObjType == FTObject.ObjectType.Group && ftcomponent._f38d7_ == null && ftcomponent._f38a6_;
                     if (flag7) {
-                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.MainComponents);
+                        return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.MainComponents);
                     }
                     bool flag8 = ftcomponent.ObjType == FTObject.ObjectType.Component && !ftcomponent._f38aa_ && ftcomponent._f34da_;
                     if (flag8) {
-                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.SubComponents);
+                        return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.SubComponents);
                     }
                     bool flag9 = ftcomponent.ObjType == FTObject.ObjectType.Terminal;
                     if (flag9) {
-                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.Terminals);
+                        return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.Terminals);
                     }
                     bool flag10 = ftcomponent.ObjType == FTObject.ObjectType.CADLine;
                     if (flag10) {
-                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.CADLines);
+                        return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.CADLines);
                     }
                     bool flag11 = ftcomponent.ObjType == FTObject.ObjectType.CADRectangle;
                     if (flag11) {
-                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.CADRectangles);
+                        return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.CADRectangles);
                     }
                     bool flag12 = ftcomponent.ObjType == FTObject.ObjectType.CADEllipse;
                     if (flag12) {
-                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.CADEllipses);
+                        return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.CADEllipses);
                     }
                     bool flag13 = ftcomponent.ObjType == FTObject.ObjectType.Bitmap;
                     if (flag13) {
-                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.Bitmaps);
+                        return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.Bitmaps);
                     }
                     bool flag14 = ftcomponent.ObjType == FTObject.ObjectType.CADPolyline;
                     if (flag14) {
-                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.CADPolylines);
+                        return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.CADPolylines);
                     }
                     bool flag15 = ftcomponent.ObjType == FTObject.ObjectType.CADPolygon;
                     if (flag15) {
-                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.CADPolygons);
+                        return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.CADPolygons);
                     }
                     bool flag16 = ftcomponent.ObjType == FTObject.ObjectType.Cable;
                     if (flag16) {
-                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.Cables);
+                        return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.Cables);
                     }
                     bool flag17 = ftcomponent.ObjType == FTObject.ObjectType.Text && ftcomponent._f38d7_ == null;
                     if (flag17) {
-                        return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.TextBoxes);
+                        return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.TextBoxes);
                     }
                     // Only a linked text whose box holds exactly one non-empty reference string is
                     // classed by its owner; any other attached text falls through and ends as not
@@ -157,25 +157,25 @@ namespace FTLib {
                         // treated as component designations.
                         bool flag22 = flag19 || flag21;
                         if (flag22) {
-                            return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.ComponentDesignations);
+                            return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.ComponentDesignations);
                         }
                         bool flag23 = flag20;
                         if (flag23) {
-                            return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.CableDesignations);
+                            return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.CableDesignations);
                         }
                         bool flag24 = ftcomponent._f38d7_ is FTConnector;
                         if (flag24) {
-                            return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.ConnectorDesignations);
+                            return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.ConnectorDesignations);
                         }
                         bool flag25 = ftcomponent._f38d7_ is FTLine;
                         if (flag25) {
-                            return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.LineDesignations);
+                            return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.LineDesignations);
                         }
                         // A component-owned text matching none of the three suffixes counts as an
                         // attribute link.
                         bool flag26 = ftcomponent._f38d7_ is FTComponent && !flag19 && !flag20 && !flag21;
                         if (flag26) {
-                            return FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.AttributeLinks);
+                            return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.AttributeLinks);
                         }
                     }
                 }
@@ -203,7 +203,7 @@ namespace FTLib {
                     if (flag31) {
                         return false;
                     }
-                    bool flag32 = FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.Connectors);
+                    bool flag32 = FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.Connectors);
                     if (flag32) {
                         return true;
                     }
@@ -217,7 +217,7 @@ namespace FTLib {
                     if (flag34) {
                         return false;
                     }
-                    bool flag35 = FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.ConnectionLines);
+                    bool flag35 = FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.ConnectionLines);
                     if (flag35) {
                         return true;
                     }
@@ -226,7 +226,7 @@ namespace FTLib {
                 // the concrete type, after the component, connector and line branches.
                 bool flag36 = obj.ObjType == FTObject.ObjectType.Table || obj.ObjType == FTObject.ObjectType.Report;
                 if (flag36) {
-                    bool flag37 = FTCircuit._f19ff_(type, FTCircuit.ObjectTypes.TablesAndReports);
+                    bool flag37 = FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.TablesAndReports);
                     if (flag37) {
                         return true;
                     }
@@ -687,7 +687,7 @@ namespace FTLib {
                     FTComponent.ComponentGraphics._f3550_ vAlign = FTComponent.ComponentGraphics._f3550_.Center;
                     FTComponent ftcomponent9 = null;
                     string[] array = new string[1];
-                    int num = this.DrawingLayers._f2da0_;
+                    int num = this.DrawingLayers.new_object_layer;
                     FTComponent.ComponentGraphics._f3548_ state = FTComponent.ComponentGraphics._f3548_.Normal;
                     FTComponent.ComponentGraphics.FTTextBox._f35b5_ textStyle = FTComponent.ComponentGraphics.FTTextBox._f35b5_._f65d_;
                     FTComponent ftcomponent10 = obj as FTComponent;
@@ -826,8 +826,8 @@ namespace FTLib {
                         }
                         ftcomponent9.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(array, textStyle, 0.0, Color.Black, hAlign, vAlign, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
                         // A new label uses the owner's layer when the layer option is set, and
-                        // otherwise the layer given by _f2da0_.
-                        ftcomponent9.GraphProps.layer = (this.DrawingLayers._f2da1_ ? num : this.DrawingLayers._f2da0_);
+                        // otherwise the layer given by new_object_layer.
+                        ftcomponent9.GraphProps.layer = (this.DrawingLayers._f2da1_ ? num : this.DrawingLayers.new_object_layer);
                     }
                     else
                     {
@@ -894,7 +894,7 @@ namespace FTLib {
                 bool flag = ftcomponent.GraphProps.text_box == null;
                 if (flag) {
                     ftcomponent.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(array, FTComponent.ComponentGraphics.FTTextBox._f35b5_._f65d_, 0.0, Color.Black, hAlign, vAlign, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-                    ftcomponent.GraphProps.layer = (ftcircuit.DrawingLayers._f2da1_ ? cable_symbol.GraphProps.layer : ftcircuit.DrawingLayers._f2da0_);
+                    ftcomponent.GraphProps.layer = (ftcircuit.DrawingLayers._f2da1_ ? cable_symbol.GraphProps.layer : ftcircuit.DrawingLayers.new_object_layer);
                 }
                 else {
                     ftcomponent.GraphProps.text_box.halign = hAlign;

@@ -148,10 +148,10 @@ namespace FTLib
                     {
                         // Only applied when the layer setting is not _f2da1_; connector lines
                         // follow the component onto the same layer.
-                        comp.GraphProps.layer = DrawingLayers._f2da0_;
+                        comp.GraphProps.layer = DrawingLayers.new_object_layer;
                         foreach (FTConnector comp_conn in comp.GetAllConnectors(all_conns))
                             if (comp_conn.line != null)
-                                comp_conn.line.GraphProps.layer = DrawingLayers._f2da0_;
+                                comp_conn.line.GraphProps.layer = DrawingLayers.new_object_layer;
                     }
                     if (show_hidden_designation_text && comp._f3423_ != null)
                         comp._f3423_.GraphProps.visible = true;
@@ -422,7 +422,7 @@ namespace FTLib
                                     comp._f340c_.cm_pre,
                                     modified_designation,
                                     comp._f340c_.cm_post,
-                                    co_base, null, _f2d86_
+                                    co_base, null, circuit_number
                                     ,
                                     comp._f2f1_);
                                 // i is the next suffix to try; it starts at 2, so the first
@@ -540,7 +540,7 @@ namespace FTLib
                                                         comp._f340c_.cm_post,
                                                         comp._f340c_.loc_id
                                                         , null,
-                                                        _f2d86_
+                                                        circuit_number
                                                         ,
                                                         comp._f2f1_);
                                                     auto_number = false;
@@ -568,7 +568,7 @@ namespace FTLib
                                                 comp._f340c_.cm_post,
                                                 comp._f340c_.loc_id
                                                 , null,
-                                                _f2d86_, comp._f2f1_);
+                                                circuit_number, comp._f2f1_);
                                         }
                                     }
                                     catch { }
@@ -598,7 +598,7 @@ namespace FTLib
                                                     comp._f340c_.cm_post,
                                                     comp._f340c_.loc_id
                                                     , null,
-                                                    _f2d86_
+                                                    circuit_number
                                                     ,
                                                     comp._f2f1_);
                                             else
@@ -612,7 +612,7 @@ namespace FTLib
                                                     comp._f340c_.cm_post,
                                                     comp._f340c_.loc_id
                                                     , null,
-                                                    _f2d86_
+                                                    circuit_number
                                                     ,
                                                     comp._f2f1_);
                                             if (i++ > 100000)

@@ -339,7 +339,7 @@ namespace FTLib
             {
                 // The default-layer fields are compared only when compare_default_layer is set,
                 // and the inherit field only when compare_inherit is set.
-                if (compare_default_layer && tab1._f2da0_ != tab2._f2da0_)
+                if (compare_default_layer && tab1.new_object_layer != tab2.new_object_layer)
                     return false;
                 if (compare_default_layer && tab1._f2da1_ != tab2._f2da1_)
                     return false;
@@ -1193,7 +1193,7 @@ namespace FTLib
                 return false;
             if (tb1.header_visible != tb2.header_visible)
                 return false;
-            if (tb1._f11f3_ != tb2._f11f3_)
+            if (tb1.rows_per_page != tb2.rows_per_page)
                 return false;
             if (tb1.user_attribs_override_catalog_data != tb2.user_attribs_override_catalog_data)
                 return false;

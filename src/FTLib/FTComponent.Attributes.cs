@@ -693,7 +693,7 @@ namespace FTLib
         /// The state is set first, so an anchored text still changes state even though its linked
         /// objects are left alone.
         /// </summary>
-        public void _f346e_(ComponentGraphics._f3548_ new_state, FTCircuit.ObjectTypes sel_types, bool selection_active_layer_only, int _f2da0_, bool select_objects_of_anchored = false)
+        public void _f346e_(ComponentGraphics._f3548_ new_state, FTCircuit.ObjectTypes sel_types, bool selection_active_layer_only, int new_object_layer, bool select_objects_of_anchored = false)
         {
             GraphProps.state = new_state;
             if (!select_objects_of_anchored && ObjType == ObjectType.Text && _f388d_ > 0)
@@ -701,7 +701,7 @@ namespace FTLib
             else
             {
                 if (_f3423_ != null)
-                    _f3423_._f38c1_(new_state, sel_types, selection_active_layer_only, _f2da0_, false);     // supplements
+                    _f3423_._f38c1_(new_state, sel_types, selection_active_layer_only, new_object_layer, false);     // supplements
 
                 if (_f395a_ != null)
                 {
@@ -713,7 +713,7 @@ namespace FTLib
                 {
                     if (attr._f3883_ != null)
                     {
-                        attr._f3883_._f38c1_(new_state, sel_types, selection_active_layer_only, _f2da0_, false);
+                        attr._f3883_._f38c1_(new_state, sel_types, selection_active_layer_only, new_object_layer, false);
                     }
                 }
 
@@ -721,7 +721,7 @@ namespace FTLib
                 {
                     if (con._f39a7_ != null)
                     {
-                        con._f39a7_._f38c1_(new_state, sel_types, selection_active_layer_only, _f2da0_, false);
+                        con._f39a7_._f38c1_(new_state, sel_types, selection_active_layer_only, new_object_layer, false);
                     }
                 }
             }

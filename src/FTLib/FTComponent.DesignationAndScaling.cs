@@ -329,7 +329,7 @@ namespace FTLib
         /// Static objects never change state. Under FluidDrawV6, selecting an object that fails the
         /// type filter stops the whole call, including the cascade to its members.
         /// </summary>
-        public void _f38c1_(ComponentGraphics._f3548_ state, FTCircuit.ObjectTypes sel_types,bool selection_active_layer_only, int _f2da0_,bool select_objects_of_anchored = false)
+        public void _f38c1_(ComponentGraphics._f3548_ state, FTCircuit.ObjectTypes sel_types,bool selection_active_layer_only, int new_object_layer,bool select_objects_of_anchored = false)
         {
             if ((GraphProps.z_order & ComponentGraphics._f3551_.Static) == 0)
             {
@@ -346,22 +346,22 @@ namespace FTLib
                 if (state == ComponentGraphics._f3548_._f12ac_)
                     foreach (FTConnector c in GetAllConnectors())
                         c.GraphProps.state = FTConnector.ConnectorGraphics.State._f12ac_;
-                _f346e_(state, sel_types, selection_active_layer_only, _f2da0_,select_objects_of_anchored);
+                _f346e_(state, sel_types, selection_active_layer_only, new_object_layer,select_objects_of_anchored);
 
                 // Only the outer call forwards select_objects_of_anchored; nested members take the
                 // default value.
                 if (ObjType == ObjectType._e15b_ && _f388a_ != null)
                     foreach (FTComponent c in _f388a_)
-                        c._f38c1_(state, sel_types, selection_active_layer_only, _f2da0_);
+                        c._f38c1_(state, sel_types, selection_active_layer_only, new_object_layer);
                 else if (ObjType == ObjectType.Table)
                 {
                     if (_f388b_ != null)
-                        _f388b_._f38c1_(state, sel_types,selection_active_layer_only,_f2da0_);
+                        _f388b_._f38c1_(state, sel_types,selection_active_layer_only,new_object_layer);
                 }
 
                 if (_f388c_ != null)
                     foreach (FTComponent c in _f388c_)
-                        c._f38c1_(state, sel_types, selection_active_layer_only, _f2da0_);
+                        c._f38c1_(state, sel_types, selection_active_layer_only, new_object_layer);
             }
 
         }

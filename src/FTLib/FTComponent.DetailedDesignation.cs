@@ -139,7 +139,7 @@ public partial class FTComponent : FTObject, IEnumerable {
 		public bool show_blueprint_object = true;
 		// The designation is built from its parts (FormatDesignation) unless the designating system is None, the free input (FTComponent.OptimizeAndTransform).
 		public bool AutoDesignation { get { return designating_system != DesignatingSystem.None; } }
-		// Page prefix of the circuit a blueprint object was made in (FTCircuit.LinksAndDesignations sets it from the circuit's _f2d86_);
+		// Page prefix of the circuit a blueprint object was made in (FTCircuit.LinksAndDesignations sets it from the circuit's circuit_number);
 		// an explicit one overrides the source circuit's prefix when the designation is formatted (FTComponent.DomainQueries).
 		public string _f54c_ = null;
 
@@ -394,7 +394,7 @@ public partial class FTComponent : FTObject, IEnumerable {
 						}
 					} catch { }
 					// Convert the format string to a regexp.
-					default_format_string = FormatString (Regex.Escape (default_format_string).Replace ("\\[", "[").Replace ("\\]", "]"), "(?<in>.*?)", "(?<ct>.*?)", null, null, "\0", "(?<cm>.*?)", "\0", "(?<lc>.*?)", null, circ._f2d86_, null);
+					default_format_string = FormatString (Regex.Escape (default_format_string).Replace ("\\[", "[").Replace ("\\]", "]"), "(?<in>.*?)", "(?<ct>.*?)", null, null, "\0", "(?<cm>.*?)", "\0", "(?<lc>.*?)", null, circ.circuit_number, null);
 					// ")(" means two groups touch with no delimiter between them, so the split
 					// would be ambiguous. Limiting CT to digits lets it be told apart from the
 					// neighbouring group.

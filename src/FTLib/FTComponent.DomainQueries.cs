@@ -407,9 +407,9 @@ namespace FTLib
 		  string _f341c_,
 		  string disp_inherited_circ_id,
 		  string disp_inherited_loc_id,
-		  string _f2d86_)
+		  string circuit_number)
 		{
-			return _f340c_.FormatDesignation(_f3188_, _f319f_, ref _f341b_, ref src_inherited_circ_id, ref src_inherited_loc_id, _f341c_, disp_inherited_circ_id, disp_inherited_loc_id, _f2d86_, _f2f1_);
+			return _f340c_.FormatDesignation(_f3188_, _f319f_, ref _f341b_, ref src_inherited_circ_id, ref src_inherited_loc_id, _f341c_, disp_inherited_circ_id, disp_inherited_loc_id, circuit_number, _f2f1_);
 		}
 
 		public string _f341a_(
@@ -417,9 +417,9 @@ namespace FTLib
 		  string _f238e_,
 		  string _f1130_,
 		  string _f1131_,
-		  string _f2d86_)
+		  string circuit_number)
 		{
-			return this._f341a_(_f3188_, this._f340c_._f319f_, _f238e_, _f1130_, _f1131_, _f238e_, _f1130_, _f1131_, _f2d86_);
+			return this._f341a_(_f3188_, this._f340c_._f319f_, _f238e_, _f1130_, _f1131_, _f238e_, _f1130_, _f1131_, circuit_number);
 		}
 
 		public string _f341a_(
@@ -440,7 +440,7 @@ namespace FTLib
 				string dispId = display_circ._f2e52_(prj);
 				string dispCircId = display_circ._f2e53_(prj);
 				string dispLocId = display_circ._f2e54_(prj);
-				string prefix = src_circ._f2d86_;
+				string prefix = src_circ.circuit_number;
 				// A linked component found in another circuit takes its prefix from that circuit,
 				// not from the source circuit.
 				if (this._f9c3_ > 0L && prj != null)
@@ -448,7 +448,7 @@ namespace FTLib
 					FTCircuit target;
 					FTComponent ftComponent = prj.FindComponent(this._f9c3_, out target);
 					if (ftComponent != null && target != null)
-						prefix = target._f2d86_;
+						prefix = target.circuit_number;
 				}
 				// An explicit prefix on the designation overrides both the source circuit's prefix
 				// and the linked component's circuit prefix, so this check must stay last.
@@ -493,7 +493,7 @@ namespace FTLib
 				this._f340c_.inherited_object = (FTComponent.DetailedDesignation)null;
 			try
 			{
-				result = this._f341a_(format, true, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, src_circ._f2d86_);
+				result = this._f341a_(format, true, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, src_circ.circuit_number);
 			}
 			catch
 			{

@@ -488,7 +488,7 @@ namespace FTLib
                     t.GraphProps.extent.Height = 10.0;
                     // Labels go either on the component's drawing layer or on the circuit's shared
                     // label layer, depending on the circuit setting.
-                    t.GraphProps.layer = circ.DrawingLayers._f2da1_ ? con.component.GraphProps.layer : circ.DrawingLayers._f2da0_;
+                    t.GraphProps.layer = circ.DrawingLayers._f2da1_ ? con.component.GraphProps.layer : circ.DrawingLayers.new_object_layer;
                     if (is_component_label)
                     {
                         t.GraphProps.origin = _f346f_(con.component, null, out h_align, out v_align, circ._fea7_, circ._f12fb_);
@@ -698,7 +698,7 @@ namespace FTLib
                 label.GraphProps.origin = insert_comp._f346f_(circ._f12fb_, null, out h_align, out v_align, ref con_name, true, circ._fea7_);
                 label.GraphProps.extent.Width = 10.0;
                 label.GraphProps.extent.Height = 10.0;
-                label.GraphProps.layer = circ.DrawingLayers._f2da1_ ? insert_comp.GraphProps.layer : circ.DrawingLayers._f2da0_;
+                label.GraphProps.layer = circ.DrawingLayers._f2da1_ ? insert_comp.GraphProps.layer : circ.DrawingLayers.new_object_layer;
 
                 string[] label_text = new string[1];
                 // The text is the designation of this object, not of insert_comp, followed by the

@@ -501,7 +501,7 @@ namespace FTLib
               touched_circuits[opp_coop] = true;
               opp_coop._f2e97_(false);
               opp_coop.SetChangedFlag();
-              opp_coop._f2e9c_ = true;
+              opp_coop.IsChanged = true;
             }
           }
         }

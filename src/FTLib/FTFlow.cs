@@ -1212,7 +1212,7 @@ namespace FTLib
 					text_comp.GraphProps.rotation = flow_info_text.rotation;
 					text_comp.GraphProps.extent.Width = 10.0;
 					text_comp.GraphProps.extent.Height = 10.0;
-					text_comp.GraphProps.layer = circuit.DrawingLayers._f2da1_ ? fromdiff.GraphProps.layer : circuit.DrawingLayers._f2da0_;
+					text_comp.GraphProps.layer = circuit.DrawingLayers._f2da1_ ? fromdiff.GraphProps.layer : circuit.DrawingLayers.new_object_layer;
 					string[] tokens = new string[]
 					{
 						fromdiff.designation + "." + flow_info_text.attrib
@@ -1559,7 +1559,7 @@ namespace FTLib
 									text_comp.GraphProps.rotation = text_orient;
 									text_comp.GraphProps.extent.Width = 10.0;
 									text_comp.GraphProps.extent.Height = 10.0;
-									text_comp.GraphProps.layer = circuit.DrawingLayers._f2da1_ ? layer_num : circuit.DrawingLayers._f2da0_;
+									text_comp.GraphProps.layer = circuit.DrawingLayers._f2da1_ ? layer_num : circuit.DrawingLayers.new_object_layer;
 									string[] tokens = new string[]
 									{
 										the_line.designation + "." + flow_info_text.attrib

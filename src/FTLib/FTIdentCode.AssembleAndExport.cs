@@ -342,7 +342,7 @@ namespace FTLib
 				overview_circ._f2f14_(new FTCircuit.ComponentList<FTComponent> { overview_comp }, true, true, true, true, true, prj, true, false);
 				overview_circ.Components.Add(overview_comp);
 				overview_circ.SetChangedFlag();
-				overview_circ._f2e9c_ = true;
+				overview_circ.IsChanged = true;
 			}
 			// The circuit is cleared and then refilled so _f2f14_ sees only new_comps before they
 			// are added back.

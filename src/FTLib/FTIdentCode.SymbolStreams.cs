@@ -126,7 +126,7 @@ namespace FTLib
 
                                 circ._f2e2d_ = proj._f4252_._f2e2d_;
                                 circ._f2624_ = proj_frm._f2624_;
-                                circ._f2e2e_ = proj_frm._f2e2e_;
+                                circ.PageDivision = proj_frm.PageDivision;
 
 
                             }
@@ -185,7 +185,7 @@ namespace FTLib
                 {
                     if (!circ1._f2d06_ && !circ1._f2d04_) // not isometry or internal symbols
                     {
-                        circ1._f2d86_ = c_id++.ToString();
+                        circ1.circuit_number = c_id++.ToString();
                     }
                 }
 

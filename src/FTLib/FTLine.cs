@@ -1190,7 +1190,7 @@ namespace FTLib
             string _f341c_,
             string disp_inherited_circ_id,
             string disp_inherited_loc_id,
-            string _f2d86_)
+            string circuit_number)
         {
             string des = this._f340c_.FormatDesignation(_f3188_,
                 this._f340c_._f319f_,
@@ -1200,7 +1200,7 @@ namespace FTLib
                 _f341c_,
                 disp_inherited_circ_id,
                 disp_inherited_loc_id,
-                _f2d86_,
+                circuit_number,
                 null);
             return (des);
         }
@@ -1210,7 +1210,7 @@ namespace FTLib
             string _f238e_,
             string _f1130_, 
             string _f1131_, 
-            string _f2d86_)
+            string circuit_number)
         {
 
             // Without FluidDrawV7 the plain designation is returned.
@@ -1223,7 +1223,7 @@ namespace FTLib
                     _f238e_,
                     _f1130_,
                     _f1131_,
-                    _f2d86_));
+                    circuit_number));
             }
             return (designation);
         }
@@ -1443,7 +1443,7 @@ namespace FTLib
                     text_pos = FTComponent.ComponentGraphics._f354f_.Center;
                     text_comp.GraphProps.extent.Width = 10;
                     text_comp.GraphProps.extent.Height = 10;
-                    text_comp.GraphProps.layer = circ.DrawingLayers._f2da1_ ? this.GraphProps.layer : circ.DrawingLayers._f2da0_;
+                    text_comp.GraphProps.layer = circ.DrawingLayers._f2da1_ ? this.GraphProps.layer : circ.DrawingLayers.new_object_layer;
                     text_comp.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { designation + "." + FTConst.ObjectID},
                     FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18b_, 0, Color.Black, text_pos,
                     FTComponent.ComponentGraphics._f3550_.Top, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
@@ -3022,7 +3022,7 @@ namespace FTLib
                 if (type == Domain.NA)
                     type = second_con._f2836_;
                 FTComponent tri = new FTComponent(ObjectType._e159_, connector.component._f3891_, true);
-                tri.GraphProps.layer = _fd92_.DrawingLayers._f2da1_ ? GraphProps.layer : _fd92_.DrawingLayers._f2da0_;
+                tri.GraphProps.layer = _fd92_.DrawingLayers._f2da1_ ? GraphProps.layer : _fd92_.DrawingLayers.new_object_layer;
                 tri._f3406_.MoName = FTObject.GetMultiPinName(tri.ObjType, type);
                 tri._f1247_ = false;
                 if (make_detailed_id
@@ -3626,7 +3626,7 @@ namespace FTLib
             string disp_location = display_circ._f2e52_(prj);
             string disp_sheetnr = display_circ._f2e53_(prj);
             string disp_sheetpart = display_circ._f2e54_(prj);
-            string _f2d86_ = src_circ._f2d86_;
+            string circuit_number = src_circ.circuit_number;
             string des = _f341a_(
                 _f3188_,
                 _f319f_,
@@ -3636,7 +3636,7 @@ namespace FTLib
                 disp_location,
                 disp_sheetnr,
                 disp_sheetpart,
-                _f2d86_);
+                circuit_number);
             return (des);
         }
 
@@ -3648,7 +3648,7 @@ namespace FTLib
             string _f341c_,
             string disp_inherited_circ_id,
             string disp_inherited_loc_id,            
-            string _f2d86_)
+            string circuit_number)
         {
             string des = this._f340c_.FormatDesignation(_f3188_,
                 _f319f_,
@@ -3658,7 +3658,7 @@ namespace FTLib
                 _f341c_,
                 disp_inherited_circ_id,
                 disp_inherited_loc_id,
-                _f2d86_, "");
+                circuit_number, "");
             return (des);
         }
 

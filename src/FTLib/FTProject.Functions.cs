@@ -375,7 +375,7 @@ namespace FTLib
                                             {
                                                 l.Wire._f3432_._f342d_ = "O" + _ul_con.component.ID.ToString() + "." + _ul_con._f2d74_;
                                             }
-                                            l.Wire._f3432_._f342b_ = _f2fb7_(_ul_con.component, _ul_elcirc._f2e2e_);
+                                            l.Wire._f3432_._f342b_ = _f2fb7_(_ul_con.component, _ul_elcirc.PageDivision);
                                             l.Wire._f3432_._f342c_ = _ul_elcirc._f2e25_;
                                         }
                                     }
@@ -444,7 +444,7 @@ namespace FTLib
                                             {
                                                 l.Wire._f3431_._f342d_ = "O" + _ul_con.component.ID.ToString() + "." + _ul_con._f2d74_;
                                             }
-                                            l.Wire._f3431_._f342b_ = _f2fb7_(_ul_con.component, _ul_elcirc._f2e2e_);
+                                            l.Wire._f3431_._f342b_ = _f2fb7_(_ul_con.component, _ul_elcirc.PageDivision);
                                             l.Wire._f3431_._f342c_ = _ul_elcirc._f2e25_;
                                         }
                                     }
@@ -752,11 +752,11 @@ namespace FTLib
 
                                                 changed = true;
 
-                                                // _f2e9c_ is set under the circuit's own lock, since
+                                                // IsChanged is set under the circuit's own lock, since
                                                 // other threads may read the circuit.
                                                 lock (c)
                                                 {
-                                                    c._f2e9c_ = true;
+                                                    c.IsChanged = true;
                                                 }
                                             }
                                         }
@@ -866,7 +866,7 @@ namespace FTLib
                                                             lock (c)
                                                             {
                                                                 c.SetChangedFlag();
-                                                                c._f2e9c_ = true;
+                                                                c.IsChanged = true;
                                                             }
                                                         }
                                                         else
@@ -895,7 +895,7 @@ namespace FTLib
 
                                     lock (c)
                                     {
-                                        c._f2e9c_ = true;
+                                        c.IsChanged = true;
                                     }
                                 }
                             }

@@ -219,8 +219,8 @@ namespace FTLib
             }
         }
 
-        #region _f2e9c_
-        public bool _f2e9c_{
+        #region IsChanged
+        public bool IsChanged{
             get { return is_changed; }
             set 
             {
@@ -235,7 +235,7 @@ namespace FTLib
                     if (!is_changed && _f1de1_ && _f4252_ != null)
                     {
                         foreach (FTCircuit circ in _f4252_)
-                            circ._f2e9c_ = false;
+                            circ.IsChanged = false;
                     }
                 }
                 catch { }
@@ -659,7 +659,7 @@ namespace FTLib
                     if (did_update)
                         any_changed = true;
                     if (circ_changed)
-                        circ._f2e9c_ = true;
+                        circ.IsChanged = true;
 
                     // AUTO UPDATE JUMPER LABELS, AND REMOVE UNUSED:
                     circ.Components = FTCircuit._f31a9_(circ.Components, null);
@@ -989,13 +989,13 @@ namespace FTLib
                                 closed_circs.Add(circ);
                                 // Changed flags are cleared before closing, so the page is removed
                                 // without counting as unsaved.
-                                circ._f2e9c_ = false;
+                                circ.IsChanged = false;
                                 circ.ResetChangedFlag();
                                 _f4243_(circ);
                             }
                         }
                         if (changed)
-                            _f2e9c_ = true;
+                            IsChanged = true;
                         return changed;
                     }
                 }
@@ -1522,7 +1522,7 @@ namespace FTLib
                         else
                         {
                             // rename the object
-                            _f2e9c_ = true;
+                            IsChanged = true;
                             int r = 1;
                             string new_fname;
                             string key2;
@@ -1999,7 +1999,7 @@ namespace FTLib
                     }
                     // The project is marked as changed whenever any change was requested, even if
                     // no attribute differed.
-                    _f2e9c_ = true;
+                    IsChanged = true;
                     return changed_circ_ids.Count > 0;
                 }
             }
@@ -2380,12 +2380,12 @@ namespace FTLib
                                                 // Lists set to 0 depend only on their own page.
                                                 // Lists set to _ec4_ depend on pages they cover.
                                                 // Every other setting always counts as dependent.
-                                                if(comp.GraphProps.text_box.ConnectionList._f2df6_.selection == 0 && c.ID == changed_circ.ID)
+                                                if(comp.GraphProps.text_box.ConnectionList.covered_circuits.selection == 0 && c.ID == changed_circ.ID)
                                                 {
                                                     dependent[c.ID] = true;
                                                     break;
                                                 }
-                                                else if (comp.GraphProps.text_box.ConnectionList._f2df6_.selection == FTCircuit.FlexListAttribs.CircuitSelection.user_select && comp.GraphProps.text_box.ConnectionList._f2df6_.ContainsCircuit(changed_circ, this))
+                                                else if (comp.GraphProps.text_box.ConnectionList.covered_circuits.selection == FTCircuit.FlexListAttribs.CircuitSelection.user_select && comp.GraphProps.text_box.ConnectionList.covered_circuits.ContainsCircuit(changed_circ, this))
                                                 {
                                                     dependent[c.ID] = true;
                                                     break;
@@ -2398,12 +2398,12 @@ namespace FTLib
                                             }
                                             else if (comp.GraphProps.text_box.CableList != null)
                                             {
-                                                if (comp.GraphProps.text_box.CableList._f2df5_.selection == 0 && c.ID == changed_circ.ID)
+                                                if (comp.GraphProps.text_box.CableList.covered_circuits.selection == 0 && c.ID == changed_circ.ID)
                                                 {
                                                     dependent[c.ID] = true;
                                                     break;
                                                 }
-                                                else if (comp.GraphProps.text_box.CableList._f2df5_.selection == FTCircuit.FlexListAttribs.CircuitSelection.user_select && comp.GraphProps.text_box.CableList._f2df5_.ContainsCircuit(changed_circ, this))
+                                                else if (comp.GraphProps.text_box.CableList.covered_circuits.selection == FTCircuit.FlexListAttribs.CircuitSelection.user_select && comp.GraphProps.text_box.CableList.covered_circuits.ContainsCircuit(changed_circ, this))
                                                 {
                                                     dependent[c.ID] = true;
                                                     break;
@@ -3078,7 +3078,7 @@ namespace FTLib
                             FTCircuit circ = new FTCircuit((FTKB)null);
                             circ.description = FTConst.VirtualObjects;
                             circ.file_name = "0_" + circ.description + ".circ";
-                            circ._f2d86_ = "";
+                            circ.circuit_number = "";
                             circ._f1260_ = null;
                             // The new page is returned only if the tree accepted it.
                             if (_f4247_(circ))
@@ -3100,7 +3100,7 @@ namespace FTLib
                 foreach (FTCircuit circ in _f4252_)
                 {
                     // Exact, case-sensitive label comparison.
-                    if (circ._f2d86_ == _fa79_)
+                    if (circ.circuit_number == _fa79_)
                         return circ;
                 }
             }
@@ -3116,11 +3116,11 @@ namespace FTLib
                     foreach (FTCircuit circ in _f4252_){
                         if (circ._f2d04_ || circ._f2d06_)
                             continue;
-                        if (!string.IsNullOrEmpty(circ._f2d86_)){
+                        if (!string.IsNullOrEmpty(circ.circuit_number)){
                             int nr;
                             // Only labels that parse fully as integers count. For example "12"
                             // counts and "12a" is ignored.
-                            if (int.TryParse(circ._f2d86_, out nr)){
+                            if (int.TryParse(circ.circuit_number, out nr)){
                                 if (nr > page_nr)
                                     page_nr = nr;
                             }
@@ -3232,7 +3232,7 @@ namespace FTLib
                             // update page divison if it has already been changed
                             if(pd != null && !FTCompare.PageDivisionEqual(pd, new PageDivisionData()))
                             {
-                                if (circ._f2e2e_.Mode == PageDivisionData.DivisionMode.Automatic) {
+                                if (circ.PageDivision.Mode == PageDivisionData.DivisionMode.Automatic) {
                                     circ._f2eb7_(pd, fd, -fd_rect.Left, -fd_rect.Top);
                                 } else
                                     circ._f2e34_ = true;
@@ -3283,8 +3283,8 @@ namespace FTLib
                 if (circ != null && circ.Components != null && circ.Components.Count > 0)
                 {
                     PageDivisionData page_division = null;
-                    if (circ._f2e2e_ != null) {
-                        page_division = circ._f2e2e_;
+                    if (circ.PageDivision != null) {
+                        page_division = circ.PageDivision;
                     }
                     _f4297_(node, circ.Components, page_division, circ._f2e2d_);                    
                 }
@@ -3532,14 +3532,14 @@ namespace FTLib
         #endregion
 
         #region _f4291_
-        public FTCircuit _f4291_(string _f2d86_, string description)
+        public FTCircuit _f4291_(string circuit_number, string description)
         {
             try
             {
                 foreach (FTCircuit circ in _f428c_())
                 {
                     // Both label and description must match exactly.
-                    if (circ._f2d86_ == _f2d86_ && circ.description == description)
+                    if (circ.circuit_number == circuit_number && circ.description == description)
                         return circ;
                 }
             }

@@ -140,9 +140,9 @@ namespace FTLib
 					// copy call, so a page field added later is carried into clones only if it is
 					// added to this list.
 					FTCircuit copy = circ._f323c_(true, clone_user_attributes, true);
-					copy.description = circ.description; copy._f2d86_ = circ._f2d86_;
+					copy.description = circ.description; copy.circuit_number = circ.circuit_number;
 					copy.file_name = circ.file_name;
-					copy._f2e9c_ = circ._f2e9c_; copy._f2e3d_ = circ._f2e3d_; copy._fea7_ = circ._fea7_;
+					copy.IsChanged = circ.IsChanged; copy._f2e3d_ = circ._f2e3d_; copy._fea7_ = circ._fea7_;
 					copy._f2d03_ = circ._f2d03_; copy._f2d02_ = circ._f2d02_; copy._f2d01_ = circ._f2d01_; copy._f2d04_ = circ._f2d04_;
 					copy._f2624_ = circ._f2624_.Clone(); copy._f2d12_ = circ._f2d12_.Clone(); copy._f2d23_ = circ._f2d23_.Clone();
 					copy._f125e_ = circ._f125e_; copy._f1260_ = circ._f1260_; copy._f125f_ = circ._f125f_;
@@ -698,12 +698,12 @@ namespace FTLib
 				catch { }
 				try
 				{
-					if ( !( string.IsNullOrEmpty ( circ._f2d86_ ) ) )
+					if ( !( string.IsNullOrEmpty ( circ.circuit_number ) ) )
 					{
-						string def = circ._f2d86_;
+						string def = circ.circuit_number;
 						// With a page count above zero, a one-based suffix is appended: a value
 						// "P" with index 2 becomes "P-3".
-						if(pcount > 0) { def = circ._f2d86_ + "-" + (circ._fc7a_ + 1).ToString(); }
+						if(pcount > 0) { def = circ.circuit_number + "-" + (circ.list_page_index + 1).ToString(); }
 						string prop_name = circ_name_path + FTConst.TitleBlockPageNumber;
 						references.Add(prop_name, new FTObject.IdText(circ.ID, def));
 						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageNumber, new FTObject.IdText(circ.ID, def)); }

@@ -2468,13 +2468,13 @@ namespace FTLib
                 c.project_locked = project_locked;
                 c.style_name = style_name;
                 c.use_style = use_style;
-                c._f2e2e_ = page_division_data;
+                c.PageDivision = page_division_data;
 
                 // A page division still at its defaults is derived from the page size and
                 // orientation.
                 if (FTCompare.PageDivisionEqual(page_division_data, new PageDivisionData()))
                 {
-                    c._f2e2e_.AutoDivide(sheet.WidthPx, sheet.HeightPx, sheet.landscape);
+                    c.PageDivision.AutoDivide(sheet.WidthPx, sheet.HeightPx, sheet.landscape);
                 }
 
                 if (!String.IsNullOrEmpty(evaluation_xml))

@@ -461,24 +461,24 @@ namespace FTLib
                             // PageDivisionData. A failure here is ignored so the rest of the
                             // settings are still written.
                             if (!save_selection_flag && !skip_page_division &&
-                                circuit._f2e2e_ != null &&
-                                !FTCompare.PageDivisionEqual(circuit._f2e2e_, new PageDivisionData()))
+                                circuit.PageDivision != null &&
+                                !FTCompare.PageDivisionEqual(circuit.PageDivision, new PageDivisionData()))
 
                             {
                                 WriteStartElem(_f461a_);
 
-                                if (circuit._f2e2e_.ColumnPositions != null)
-                                    XMLWriteAttribute(_f461b_, circuit._f2e2e_.ColumnPositions);
-                                if (circuit._f2e2e_.ColumnLabels != null)
-                                    XMLWriteAttribute(_f461c_, circuit._f2e2e_.ColumnLabels);
-                                if (circuit._f2e2e_.RowPositions != null)
-                                    XMLWriteAttribute(_f461d_, circuit._f2e2e_.RowPositions);
-                                if (circuit._f2e2e_.RowLabels != null)
-                                    XMLWriteAttribute(_f461e_, circuit._f2e2e_.RowLabels);
+                                if (circuit.PageDivision.ColumnPositions != null)
+                                    XMLWriteAttribute(_f461b_, circuit.PageDivision.ColumnPositions);
+                                if (circuit.PageDivision.ColumnLabels != null)
+                                    XMLWriteAttribute(_f461c_, circuit.PageDivision.ColumnLabels);
+                                if (circuit.PageDivision.RowPositions != null)
+                                    XMLWriteAttribute(_f461d_, circuit.PageDivision.RowPositions);
+                                if (circuit.PageDivision.RowLabels != null)
+                                    XMLWriteAttribute(_f461e_, circuit.PageDivision.RowLabels);
 
-                                if (circuit._f2e2e_.source == PageDivisionData.DivisionSource.Inherit)
+                                if (circuit.PageDivision.source == PageDivisionData.DivisionSource.Inherit)
                                     XMLWriteAttribute(_f4626_, true);
-                                else if (circuit._f2e2e_.source == PageDivisionData.DivisionSource.CurrentPaths)
+                                else if (circuit.PageDivision.source == PageDivisionData.DivisionSource.CurrentPaths)
                                     XMLWriteAttribute(string_inherit_from_current_paths, true);
                                 output.WriteEndElement();
                             }

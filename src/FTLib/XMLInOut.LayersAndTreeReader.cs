@@ -30,7 +30,7 @@ namespace FTLib
 			{
 				if(input.HasAttributes)
 				{
-					lyrscheme._f2da0_ = ReadIntegerAttribute(_f4585_, 1);
+					lyrscheme.new_object_layer = ReadIntegerAttribute(_f4585_, 1);
 					lyrscheme._f2da1_ = ReadBoolAttribute(_f4632_, true);
 
                     lyrscheme._f1ae6_ = ReadBoolAttribute( _f4648_, false );
@@ -862,7 +862,7 @@ namespace FTLib
 	                                    if (string.IsNullOrEmpty(ct.file_name))
 	                                    {
 		                                    string
-			                                    fnm = ct._f2d86_ + "_" + ct.description;
+			                                    fnm = ct.circuit_number + "_" + ct.description;
 		                                    if (!string.IsNullOrEmpty(fnm))
 			                                    ct.file_name = FTCircuit.MakeFileName(fnm);
 	                                    }

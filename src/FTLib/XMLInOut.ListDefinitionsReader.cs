@@ -294,7 +294,7 @@ namespace FTLib
                                     hdr.leading_above = ReadDoubleAttribute(_f46a8_, hdr.leading_above);
                                     hdr.leading_below = ReadDoubleAttribute(_f46a9_, hdr.leading_below);
                                     hdr.header_on = ReadBoolAttribute(_f46aa_, hdr.header_on);
-                                    hdr._f11f3_ = ReadIntegerAttribute(_f45e5_, hdr._f11f3_);
+                                    hdr.rows_per_page = ReadIntegerAttribute(_f45e5_, hdr.rows_per_page);
 
                                     // Schemes are matched by substring, so one attribute can turn
                                     // on both flags. A missing attribute leaves both flags as they
@@ -362,7 +362,7 @@ namespace FTLib
                                     atex.leading_above = ReadDoubleAttribute(_f46a8_, atex.leading_above);
                                     atex.leading_below = ReadDoubleAttribute(_f46a9_, atex.leading_below);
                                     atex.header_on = ReadBoolAttribute(_f46aa_, atex.header_on);
-                                    atex._f11f3_ = ReadIntegerAttribute(_f45e5_, atex._f11f3_);
+                                    atex.rows_per_page = ReadIntegerAttribute(_f45e5_, atex.rows_per_page);
 
                                     string sschemes = ReadString(_f4521_, "");
 
@@ -411,14 +411,14 @@ namespace FTLib
 
                                     if(type == _f4660_)
                                         {
-                                        prms._f2df5_.selection = FTCircuit.FlexListAttribs.CircuitSelection.all_circuits ;
+                                        prms.covered_circuits.selection = FTCircuit.FlexListAttribs.CircuitSelection.all_circuits ;
                                         }
                                     }
                                 // An empty parameters element keeps the default order and reads no
                                 // entries.
-                                if(!input.IsEmptyElement && prms._f2df5_.selection != FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
+                                if(!input.IsEmptyElement && prms.covered_circuits.selection != FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
                                     {
-                                    prms._f2df5_.selection = FTCircuit.FlexListAttribs.CircuitSelection.user_select;
+                                    prms.covered_circuits.selection = FTCircuit.FlexListAttribs.CircuitSelection.user_select;
                                     ReadParameterEntries( elem_list , index_list ) ;
                                     }
                                 }
@@ -436,7 +436,7 @@ namespace FTLib
                                     prms.leading_above = ReadDoubleAttribute(_f46a8_, prms.leading_above);
                                     prms.leading_below = ReadDoubleAttribute(_f46a9_, prms.leading_below);
                                     prms.header_on = ReadBoolAttribute(_f46aa_, prms.header_on);
-                                    prms._f11f3_ = ReadIntegerAttribute(_f45e5_, prms._f11f3_);
+                                    prms.rows_per_page = ReadIntegerAttribute(_f45e5_, prms.rows_per_page);
 
                                     string sschemes = ReadString(_f4521_, "");
 
@@ -461,13 +461,13 @@ namespace FTLib
                 // Names are replaced only when at least one name was read, so the default list is
                 // kept otherwise.
                 if(elem_list.Count > 0)
-                    prms._f2df5_.titles = elem_list;
+                    prms.covered_circuits.titles = elem_list;
 
                 // Indices are set only when the count matches the names. Entries with a
                 // non-positive index are not added, so any such entry leaves Indices unset. Two
                 // empty lists also match, which sets an empty index list.
                 if(index_list.Count == elem_list.Count)
-                    prms._f2df5_.circuit_ids = index_list;
+                    prms.covered_circuits.circuit_ids = index_list;
 
                 return(prms) ;
             }
@@ -572,7 +572,7 @@ namespace FTLib
                                     // Get saved attributes
                                     if(input.HasAttributes)
                                         {
-                                        sdef._f11f3_ = ReadIntegerAttribute(_f45e5_, sdef._f11f3_);
+                                        sdef.rows_per_page = ReadIntegerAttribute(_f45e5_, sdef.rows_per_page);
 
                                         string sschemes = ReadString(_f4521_, "");
 
@@ -619,12 +619,12 @@ namespace FTLib
 
                                     if(type == _f4660_)
                                         {
-                                        videf._f2df6_.selection = FTCircuit.FlexListAttribs.CircuitSelection.all_circuits ;
+                                        videf.covered_circuits.selection = FTCircuit.FlexListAttribs.CircuitSelection.all_circuits ;
                                         }
                                     }
-                                if(!input.IsEmptyElement && videf._f2df6_.selection != FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
+                                if(!input.IsEmptyElement && videf.covered_circuits.selection != FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
                                     {
-                                    videf._f2df6_.selection = FTCircuit.FlexListAttribs.CircuitSelection.user_select;
+                                    videf.covered_circuits.selection = FTCircuit.FlexListAttribs.CircuitSelection.user_select;
                                     ReadParameterEntries( elem_list , index_list ) ;
                                     }
                                 }
@@ -646,7 +646,7 @@ namespace FTLib
                                     videf.leading_above = ReadDoubleAttribute(_f46a8_, videf.leading_above);
                                     videf.leading_below = ReadDoubleAttribute(_f46a9_, videf.leading_below);
                                     videf.header_on = ReadBoolAttribute(_f46aa_, videf.header_on);
-                                    videf._f11f3_ = ReadIntegerAttribute(_f45e5_, videf._f11f3_);
+                                    videf.rows_per_page = ReadIntegerAttribute(_f45e5_, videf.rows_per_page);
 
                                     string sschemes = ReadString(_f4521_, "");
 
@@ -668,10 +668,10 @@ namespace FTLib
                         }
                     }
                 if(elem_list.Count > 0)
-                    videf._f2df6_.titles = elem_list;
+                    videf.covered_circuits.titles = elem_list;
 
                 if(index_list.Count == elem_list.Count)
-                    videf._f2df6_.circuit_ids = index_list;
+                    videf.covered_circuits.circuit_ids = index_list;
                 return(videf) ;
             }
             /// <summary>

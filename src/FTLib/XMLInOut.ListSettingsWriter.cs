@@ -146,9 +146,9 @@ namespace FTLib
                 {
                     XMLWriteAttribute(_f46ab_, get_data.wrap_text);
                 }
-                if (get_data._f11f3_ != _init._f11f3_)
+                if (get_data.rows_per_page != _init.rows_per_page)
                 {
-                    XMLWriteAttribute(_f45e5_, get_data._f11f3_);
+                    XMLWriteAttribute(_f45e5_, get_data.rows_per_page);
                 }
                 // Both flags are combined into a single comma-separated value: both set gives
                 // "_f4525_, _f4528_", and neither set writes no element.
@@ -455,9 +455,9 @@ namespace FTLib
             {
                 XMLWriteAttribute(_f46aa_, term_assign_data.header_on);
             }
-            if (term_assign_data._f11f3_ != _init._f11f3_)
+            if (term_assign_data.rows_per_page != _init.rows_per_page)
             {
-                XMLWriteAttribute(_f45e5_, term_assign_data._f11f3_);
+                XMLWriteAttribute(_f45e5_, term_assign_data.rows_per_page);
             }
             if (term_assign_data.header_visible && term_assign_data.show_in_cc_fg)
             {
@@ -539,9 +539,9 @@ namespace FTLib
             {
                 XMLWriteAttribute(_f46aa_, cable_map_data.header_on);
             }
-            if (cable_map_data._f11f3_ != _init._f11f3_)
+            if (cable_map_data.rows_per_page != _init.rows_per_page)
             {
-                XMLWriteAttribute(_f45e5_, cable_map_data._f11f3_);
+                XMLWriteAttribute(_f45e5_, cable_map_data.rows_per_page);
             }
             if (cable_map_data.header_visible && cable_map_data.show_in_cc_fg)
             {
@@ -574,9 +574,9 @@ namespace FTLib
 
             // This is the same display-file rule as in the envelope. None writes nothing, All
             // writes the marker, and any other mode delegates to Ser_DisplayFileList.
-            if (cable_list_data._f2df5_.selection != FTCircuit.FlexListAttribs.CircuitSelection.this_circuit)
+            if (cable_list_data.covered_circuits.selection != FTCircuit.FlexListAttribs.CircuitSelection.this_circuit)
             {
-                if (cable_list_data._f2df5_.selection == FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
+                if (cable_list_data.covered_circuits.selection == FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
                 {
                     WriteStartElem(_f4613_);
                     WriteStringAttribute(_f465f_, _f4660_);
@@ -585,7 +585,7 @@ namespace FTLib
                 }
                 else
                 {
-                    Ser_DisplayFileList(cable_list_data._f2df5_);
+                    Ser_DisplayFileList(cable_list_data.covered_circuits);
                 }
             }
 
@@ -635,9 +635,9 @@ namespace FTLib
                 XMLWriteAttribute(_f46aa_, cable_list_data.header_on);
             }
 
-            if (cable_list_data._f11f3_ != _init._f11f3_)
+            if (cable_list_data.rows_per_page != _init.rows_per_page)
             {
-                XMLWriteAttribute(_f45e5_, cable_list_data._f11f3_);
+                XMLWriteAttribute(_f45e5_, cable_list_data.rows_per_page);
             }
 
             if (cable_list_data.header_visible && cable_list_data.show_in_cc_fg)
@@ -717,9 +717,9 @@ namespace FTLib
                 output.WriteEndElement();
             }
 
-            if (connection_list_data._f2df6_.selection != FTCircuit.FlexListAttribs.CircuitSelection.this_circuit)
+            if (connection_list_data.covered_circuits.selection != FTCircuit.FlexListAttribs.CircuitSelection.this_circuit)
             {
-                if (connection_list_data._f2df6_.selection == FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
+                if (connection_list_data.covered_circuits.selection == FTCircuit.FlexListAttribs.CircuitSelection.all_circuits)
                 {
                     WriteStartElem(_f4613_);
                     WriteStringAttribute(_f465f_, _f4660_);
@@ -728,7 +728,7 @@ namespace FTLib
                 }
                 else
                 {
-                    Ser_DisplayFileList(connection_list_data._f2df6_);
+                    Ser_DisplayFileList(connection_list_data.covered_circuits);
                 }
             }
 
@@ -770,9 +770,9 @@ namespace FTLib
             {
                 XMLWriteAttribute(_f46aa_, connection_list_data.header_on);
             }
-            if (connection_list_data._f11f3_ != _init._f11f3_)
+            if (connection_list_data.rows_per_page != _init.rows_per_page)
             {
-                XMLWriteAttribute(_f45e5_, connection_list_data._f11f3_);
+                XMLWriteAttribute(_f45e5_, connection_list_data.rows_per_page);
             }
             if (connection_list_data.header_visible && connection_list_data.show_in_cc_fg)
             {
@@ -893,9 +893,9 @@ namespace FTLib
 
 #region formatting
             WriteStartElem(_f461f_);
-            if (atatic_table_data._f11f3_ != _init._f11f3_)
+            if (atatic_table_data.rows_per_page != _init.rows_per_page)
             {
-                XMLWriteAttribute(_f45e5_, atatic_table_data._f11f3_);
+                XMLWriteAttribute(_f45e5_, atatic_table_data.rows_per_page);
             }
 
             if (atatic_table_data.header_visible && atatic_table_data.show_in_cc_fg)

@@ -426,10 +426,10 @@ namespace FTLib {
                             }
                         } else if (comp.ObjType == FTObject.ObjectType.Table && comp.GraphProps.text_box != null) {
                             if (comp.GraphProps.text_box.CableList != null) {
-                                RemapDisplayFileList(comp.GraphProps.text_box.CableList._f2df5_);
+                                RemapDisplayFileList(comp.GraphProps.text_box.CableList.covered_circuits);
                             }
                             if (comp.GraphProps.text_box.ConnectionList != null) {
-                                RemapDisplayFileList(comp.GraphProps.text_box.ConnectionList._f2df6_);
+                                RemapDisplayFileList(comp.GraphProps.text_box.ConnectionList.covered_circuits);
                             }
                             if (comp.GraphProps.text_box._f35ae_ != null) {
                                 RemapDisplayFileList(comp.GraphProps.text_box._f35ae_.flexList);

@@ -22,9 +22,9 @@ namespace FTLib
 			{
 				// Only values that differ from the defaults are written, to keep the file small. A
 				// reader must therefore supply the same defaults for missing attributes.
-				if (layers._f2da0_ != 1)
+				if (layers.new_object_layer != 1)
 				{
-					XMLWriteAttribute(_f4585_, layers._f2da0_);
+					XMLWriteAttribute(_f4585_, layers.new_object_layer);
 				}
 				if (!layers._f2da1_)
 				{

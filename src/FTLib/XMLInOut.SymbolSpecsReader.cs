@@ -716,7 +716,7 @@ namespace FTLib
                                 options.leading_below = ReadDoubleAttribute(_f46a9_, options.leading_below);
                                 options.header_on = ReadBoolAttribute(_f46aa_, options.header_on);
                                 options.wrap_text = ReadBoolAttribute(_f46ab_, options.wrap_text);
-                                options._f11f3_ = ReadIntegerAttribute(_f45e5_, options._f11f3_);
+                                options.rows_per_page = ReadIntegerAttribute(_f45e5_, options.rows_per_page);
                                 String areas = ReadString(_f4521_, "");
                                 // The areas value is matched by substring, so both flags can be
                                 // set from one value. A flag that is absent leaves any earlier

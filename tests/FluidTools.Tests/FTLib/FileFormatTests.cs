@@ -61,11 +61,11 @@ namespace FluidTools.Tests.FTLib
             FTKB kb = FTLibTestData.KnowledgeBase();
             string file = Path.Combine(FTLibTestData.TempDir(), "division.circ");
             FTCircuit circ = SmallCircuit(kb);
-            circ._f2e2e_.AutoDivide(1050, 630, false);   // 6 columns, 4 rows: not a new division's 8 by 8
+            circ.PageDivision.AutoDivide(1050, 630, false);   // 6 columns, 4 rows: not a new division's 8 by 8
             Assert.True(new XMLInOut(kb).writefile(file, circ, Path.GetDirectoryName(file), false, false, false, null));
 
-            PageDivisionData read = new XMLInOut(kb).Import_FT2(file, Path.GetDirectoryName(file))._f2e2e_;
-            Assert.Equal(circ._f2e2e_.ToString(), read.ToString());
+            PageDivisionData read = new XMLInOut(kb).Import_FT2(file, Path.GetDirectoryName(file)).PageDivision;
+            Assert.Equal(circ.PageDivision.ToString(), read.ToString());
         }
 
         [Fact]
