@@ -798,7 +798,7 @@ namespace FTLib
 										// element's own style unless it is STY_NO_VALUE.
 										if (circuit.DrawingLayers.Layers[layer_index] != null)
 										{
-											override_linestyle = circuit.DrawingLayers.Layers[layer_index]._f96b_;
+											override_linestyle = circuit.DrawingLayers.Layers[layer_index].stroke_style;
 										}
 
 										foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive dg in layer._f36f4_)

@@ -598,7 +598,7 @@ namespace FTLib
                             FTCircuit source_circ = (FTCircuit) _f1c6e_[-safety_relay_id];
                             if ( source_circ != null ) {
                                 string source_designation = safety_relay.designation;
-                                string new_designation = _f31a8_ ( ref_circ, prj, safety_relay, source_circ, source_designation );
+                                string new_designation = PrefixWithCircuitName ( ref_circ, prj, safety_relay, source_circ, source_designation );
                                 if ( new_designation != comp._f340c_._f1ca4_ ) {
                                     comp._f340c_._f1ca4_ = new_designation;
                                     comp.changed = _f251_ = true;

@@ -357,7 +357,7 @@ namespace FTLib {
                                                 // external ident, 6 internal ident, 7 map page.
                                                 // Cable-level fields appear only on the cable's
                                                 // first row.
-                                                rows.Add(System.Security.SecurityElement.Escape(fb + "\t" + (first_row ? _f2fa4_(cable_comp.designation) : "") + "\t" + (first_row ? cable_comp._e160_._f2450_.ToString() : "") + "\t" + (first_row ? num.ToString() : "") + "\t" + (first_row ? _f2fa4_(cable_comp.DKI._f3912_(translations)) : "") + "\t" + ident + "\t" + int_ident + "\t" + (first_row ? map_page : "")));
+                                                rows.Add(System.Security.SecurityElement.Escape(fb + "\t" + (first_row ? TrimTabs(cable_comp.designation) : "") + "\t" + (first_row ? cable_comp._e160_._f2450_.ToString() : "") + "\t" + (first_row ? num.ToString() : "") + "\t" + (first_row ? TrimTabs(cable_comp.DKI._f3912_(translations)) : "") + "\t" + ident + "\t" + int_ident + "\t" + (first_row ? map_page : "")));
                                                 row_attributes.Add(dictionary);
 
                                                 // The flag marks every row of an over-full cable,

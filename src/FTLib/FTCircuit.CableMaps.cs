@@ -75,12 +75,12 @@ namespace FTLib
                                                 foreach (FTComponent.WireGroup.WireGroupEntry wire in cpComponent.Cable.wires)
                                                 {
                                                     FTCircuit ref_circ2 = ref_circ;
-                                                    FTLine _ol = ref_circ._ff2f_(wire._f196b_);
+                                                    FTLine _ol = ref_circ.FindLineById(wire._f196b_);
                                                     // If the wire is not in this circuit the whole
                                                     // project is searched, and ref_circ2 then names the
                                                     // circuit that holds it.
                                                     if (_ol == null && prj != null)
-                                                        _ol = prj._ff2f_(wire._f196b_, out ref_circ2);
+                                                        _ol = prj.FindLineById(wire._f196b_, out ref_circ2);
 
                                                     if (_ol != null)
                                                     {
@@ -266,9 +266,9 @@ namespace FTLib
                                                                             // Page path and the extra line share one field with
                                                                             // no separator between them.
                                                                             list.Add(_dsg + "\t" +
-                                                                                 _f2fa4_(_ol.designation) + "\t" + _f2fa4_(x_btarget) + "\t" + _f2fa4_(xln_comp_desc) + "\t" + _f2fa4_(_conn_dsc) + "\t" +
-                                                                                 _f2fa4_(_page_path) + _f2fa4_(_new_lines) + "\t" + _f2fa4_(x_atarget) + "\t" + _f2fa4_(_sdescr) + "\t" +
-                                                                                 _f2fa4_(_conn_d_sc) + "\t" + _f2fa4_(_page_pth) + _f2fa4_(_new_lns));
+                                                                                 TrimTabs(_ol.designation) + "\t" + TrimTabs(x_btarget) + "\t" + TrimTabs(xln_comp_desc) + "\t" + TrimTabs(_conn_dsc) + "\t" +
+                                                                                 TrimTabs(_page_path) + TrimTabs(_new_lines) + "\t" + TrimTabs(x_atarget) + "\t" + TrimTabs(_sdescr) + "\t" +
+                                                                                 TrimTabs(_conn_d_sc) + "\t" + TrimTabs(_page_pth) + TrimTabs(_new_lns));
                                                                         }
                                                                     }
                                                                 }

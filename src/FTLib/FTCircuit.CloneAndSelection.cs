@@ -20,11 +20,11 @@ namespace FTLib
 			List<FTConnector> list = new List<FTConnector>();
 			lock (this)
 			{
-				// The copy keeps the same _f2d00_ list contents, but as a separate list so
+				// The copy keeps the same deleted_ids list contents, but as a separate list so
 				// reordering one circuit does not affect the other.
 				CArrayList = new ComponentList<FTComponent>(this.Components.Count, this.Components._fea7_)
 				{
-					_f2d00_ = new List<long>(this.Components._f2d00_)
+					deleted_ids = new List<long>(this.Components.deleted_ids)
 				};
 				Dictionary<long, FTComponent> dictionary = new Dictionary<long, FTComponent>(this.Components.Count);
 				foreach (FTComponent ftcomponent in this.Components)

@@ -247,7 +247,7 @@ namespace FTLib
 
         /// <summary>
         /// Removes unconnected, non-mechanical connectors that lie outside the component's extent
-        /// on either axis, and records their IDs in comps._f2d00_. With extent width 20,
+        /// on either axis, and records their IDs in comps.deleted_ids. With extent width 20,
         /// reference_x 5 and offset 18, the position 23 is greater than 20 and the connector is
         /// removed. A position of -23 is removed too, because Math.Abs is used.
         /// </summary>
@@ -276,7 +276,7 @@ namespace FTLib
                     foreach (FTConnector conn in remove_connectors)
                     {
                         comp._f3968_(conn);
-                        comps._f2d00_.Add(conn.ID);
+                        comps.deleted_ids.Add(conn.ID);
                     }
                 }
                 catch

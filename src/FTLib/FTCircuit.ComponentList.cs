@@ -11,7 +11,7 @@ namespace FTLib
     {
         /// <summary>
         /// List of components that also keeps an ID index (ComponentDic) and a log of removed IDs
-        /// (_f2d00_). The index only stays in step when items go through the Add, AddRange, Remove
+        /// (deleted_ids). The index only stays in step when items go through the Add, AddRange, Remove
         /// and RemoveRange declared here; calls through a List&lt;FTComponent&gt; reference skip
         /// it.
         /// </summary>
@@ -19,7 +19,7 @@ namespace FTLib
         {
             public Dictionary<long, FTComponent> ComponentDic = new Dictionary<long, FTComponent>();
             public double _fea7_ = 1.0;
-            public List<long> _f2d00_ = new List<long>();
+            public List<long> deleted_ids = new List<long>();
             public ComponentList(int capacity, double bs) : base(capacity){
                 _fea7_ = bs;
             }
@@ -74,8 +74,8 @@ namespace FTLib
                 {
                     // Caps the removed-ID log: past 100000 entries it is emptied rather than
                     // trimmed, so older IDs are lost in one step.
-                    if (_f2d00_.Count > 100000)
-                        _f2d00_.Clear();
+                    if (deleted_ids.Count > 100000)
+                        deleted_ids.Clear();
                     FTComponent comp = item as FTComponent;
                     // The ID is taken out of the index before any attribute or connector is read,
                     // so a failure in the loops below still leaves the index without the component
@@ -83,11 +83,11 @@ namespace FTLib
                     ComponentDic.Remove(comp.ID);
                     // The log records the component ID followed by every attribute ID and
                     // connector ID, so one removal can add several entries.
-                    _f2d00_.Add(comp.ID);
+                    deleted_ids.Add(comp.ID);
                     foreach (FTComponent.ComponentAttribute attrib in comp._f344f_)
-                        _f2d00_.Add(attrib.ID);
+                        deleted_ids.Add(attrib.ID);
                     foreach (FTConnector connector in comp.GetAllConnectors())
-                        _f2d00_.Add(connector.ID);
+                        deleted_ids.Add(connector.ID);
                 }
                 catch
                 { }
@@ -100,7 +100,7 @@ namespace FTLib
                 // bad range.
                 if (index != 0 && index < this.Count && !(index + count > this.Count))
                     for (int i = index; i < index + count; i++)
-                        _f2d00_.Add(this[i].ID);
+                        deleted_ids.Add(this[i].ID);
                 base.RemoveRange(index, count);
             }
         }
@@ -117,9 +117,9 @@ namespace FTLib
             // state_offset is the highest _f153e_ value kept below: 1 normally, 2 when state
             // variables are included.
             int state_offset = 1; if (onlyStates) state_offset = 2; // only state variables to be used?
-            // _f2e97_ and _f2e99_ bracket the scan. The catch below swallows all errors so the
+            // SetHighlighted and ClearHighlighted bracket the scan. The catch below swallows all errors so the
             // closing call always runs.
-            circuit._f2e97_(false); 
+            circuit.SetHighlighted(false); 
             try
             {
                 foreach (FTComponent comp in circuit.Components)
@@ -214,7 +214,7 @@ namespace FTLib
                 }
             }
             catch { }
-            circuit._f2e99_();
+            circuit.ClearHighlighted();
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace FTLib
             {
                 if (circuit != null)
                 {
-                    circuit._f2e97_(false);
+                    circuit.SetHighlighted(false);
                     try
                     {
                         Dictionary<string, Rectangle> boxes = new Dictionary<string, Rectangle>();
@@ -311,7 +311,7 @@ namespace FTLib
                     catch
                     {
                     }
-                    circuit._f2e99_();
+                    circuit.ClearHighlighted();
                 }
             }
             catch
@@ -387,7 +387,7 @@ namespace FTLib
             {
                 if (circuit != null)
                 {
-                    circuit._f2e97_(false);
+                    circuit.SetHighlighted(false);
                     try
                     {
                         foreach (FTComponent comp in circuit.Components)
@@ -405,7 +405,7 @@ namespace FTLib
                         }
                     }
                     catch { }
-                    circuit._f2e99_();
+                    circuit.ClearHighlighted();
                 }
             }
             catch { }
@@ -458,7 +458,7 @@ namespace FTLib
             {
                 if (circuit != null)
                 {
-                    circuit._f2e97_(false);
+                    circuit.SetHighlighted(false);
                     try
                     {
                         Dictionary<string, Rectangle> boxes = new Dictionary<string, Rectangle>();
@@ -531,7 +531,7 @@ namespace FTLib
                         }
                     }
                     catch { }
-                    circuit._f2e99_();
+                    circuit.ClearHighlighted();
                 }
             }
             catch { }
@@ -828,30 +828,30 @@ namespace FTLib
                 {
                     FTCircuit.AttributeDisplay attrib1 = obj as FTCircuit.AttributeDisplay;
                     // Compares all settings including the name. Throws if obj is not a AttributeDisplay.
-                    return show == attrib1.show && _f2e_ == attrib1._f2e_ && _f2d28_ == attrib1._f2d28_ &&
-                        _f2d29_ == attrib1._f2d29_ && pos == attrib1.pos;
+                    return show == attrib1.show && attrib_name == attrib1.attrib_name && _f2d28_ == attrib1._f2d28_ &&
+                        is_user_attrib == attrib1.is_user_attrib && pos == attrib1.pos;
                 }
                 return false;
             }
             /// <summary> shows this attribute in the representation graphics </summary>
             public bool show = false;
             /// <summary> attribute 's name/ ID/ ref </summary>
-            public string _f2e_ = null;
+            public string attrib_name = null;
             /// <summary> frame for the text </summary>
             public FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle _f2d28_ = FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
             /// <summary> user attribute is user or component attribute </summary>
-            public bool _f2d29_ = false;
+            public bool is_user_attrib = false;
             /// <summary> displayed position in the graphics </summary>
             public DesignationPos pos = DesignationPos.S;
 
             public AttributeDisplay()
             {
-                _f2e_ = string.Empty;
+                attrib_name = string.Empty;
             }
 
             public override string ToString()
             {
-                return _f2e_ + "|" + pos.ToString();
+                return attrib_name + "|" + pos.ToString();
             }
             /// <summary> 
             /// Clone this object 
@@ -864,15 +864,15 @@ namespace FTLib
 
             public AttributeDisplay(string _attrib_name, bool _is_user_attrib)
             {
-                _f2e_ = _attrib_name;
-                _f2d29_ = _is_user_attrib;
+                attrib_name = _attrib_name;
+                is_user_attrib = _is_user_attrib;
             }
             public AttributeDisplay(bool _show, string _attrib_name, bool _is_user_attrib, FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle _frame_style, 
                 DesignationPos _pos)
             {
                 show = _show;
-                _f2d29_ = _is_user_attrib;
-                _f2e_ = _attrib_name;
+                is_user_attrib = _is_user_attrib;
+                attrib_name = _attrib_name;
                 _f2d28_ = _frame_style;
                 pos = _pos;
             }
@@ -891,7 +891,7 @@ namespace FTLib
                     {
                         foreach (AttributeDisplay obj in defaults)
                         {
-                            if (obj._f2e_ == _f2e_ && _f2d2b_(obj))
+                            if (obj.attrib_name == attrib_name && _f2d2b_(obj))
                                 return true;
                         }
                     }
@@ -930,8 +930,8 @@ namespace FTLib
         public class DrawingLayer
         {
             public string description = null;
-            public LineStyle _f96b_ = LineStyle.STY_NO_VALUE;
-            public double _fecf_ = -1.0;
+            public LineStyle stroke_style = LineStyle.STY_NO_VALUE;
+            public double stroke_width = -1.0;
             public Color color = Color.Transparent;
             public bool visible = true;
             public bool editable = true;

@@ -305,7 +305,7 @@ namespace FTLib {
                                         // is filled: 0 position, 1 designation, 2 description, 3-5
                                         // start page, identifier and connector, 6-8 end page,
                                         // identifier and connector.
-                                        connList.Add(str + "\t" + _f2fa4_(line.designation) + "\t" + _f2fa4_(line.DKI._f3912_(translations)) + "\t" + circIDStart + "\t" + _f2fa4_(compIDStart) + "\t" + _f2fa4_(conIDStart) + "\t" + circIDEnd + "\t" + _f2fa4_(compIDEnd) + "\t" + _f2fa4_(conIDEnd));
+                                        connList.Add(str + "\t" + TrimTabs(line.designation) + "\t" + TrimTabs(line.DKI._f3912_(translations)) + "\t" + circIDStart + "\t" + TrimTabs(compIDStart) + "\t" + TrimTabs(conIDStart) + "\t" + circIDEnd + "\t" + TrimTabs(compIDEnd) + "\t" + TrimTabs(conIDEnd));
                                         attrbuteLists.Add(attributes);
                                         attributes = new Dictionary<string, string>();
                                     }

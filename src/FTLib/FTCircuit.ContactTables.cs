@@ -160,9 +160,9 @@ namespace FTLib
 													{
 														text,
 														"\t",
-														_f2fa4_(component.designation),
+														TrimTabs(component.designation),
 														"\t",
-														_f2fa4_(text6),
+														TrimTabs(text6),
 														"\t",
 														text2,
 														"\t",
@@ -443,7 +443,7 @@ namespace FTLib
 		/// Strips tabs from the ends so a value cannot add fields to the tab-separated row. Tabs
 		/// inside the value are kept, and null gives an empty string.
 		/// </summary>
-		private static string _f2fa4_(string str)
+		private static string TrimTabs(string str)
 		{
 			string text = string.IsNullOrEmpty(str) ? "" : str.Trim(new char[]
 			{

@@ -433,10 +433,10 @@ public partial class FTCircuit
 
                                 try
                                 {
-                                    Components._f2d00_.Add(mine.line.ID); // Track deleted components for entity update and possible UNDO
+                                    Components.deleted_ids.Add(mine.line.ID); // Track deleted components for entity update and possible UNDO
                                     foreach (var a in mine.line._f344f_)
                                     {
-                                        Components._f2d00_.Add(a.ID); // Track deleted components for entity update and possible UNDO
+                                        Components.deleted_ids.Add(a.ID); // Track deleted components for entity update and possible UNDO
                                     }
                                 }
                                 catch { }
@@ -632,10 +632,10 @@ public partial class FTCircuit
             // one slot, so the new state goes into the second-to-last slot.
             if (CurrentLevel == History.Length - 1)
             {
-                if (History[0]._f1ae3_ != null && File.Exists(History[0]._f1ae3_))
-                    File.Delete(History[0]._f1ae3_);
-                if (History[0]._f1ae4_ != null && File.Exists(History[0]._f1ae4_))
-                    File.Delete(History[0]._f1ae4_);
+                if (History[0].circuit_file != null && File.Exists(History[0].circuit_file))
+                    File.Delete(History[0].circuit_file);
+                if (History[0].project_file != null && File.Exists(History[0].project_file))
+                    File.Delete(History[0].project_file);
 
                 for (int level = 1; level < History.Length; level++)
                     History[level - 1] = History[level];
@@ -664,17 +664,17 @@ public partial class FTCircuit
             // and later levels are emptied.
             for (int level = CurrentLevel; level < MaxHistory; ++level)
             {
-                if (History[level]._f1ae3_ != null && File.Exists(History[level]._f1ae3_))
-                    File.Delete(History[level]._f1ae3_);
-                if (History[level]._f1ae4_ != null && File.Exists(History[level]._f1ae4_))
-                    File.Delete(History[level]._f1ae4_);
+                if (History[level].circuit_file != null && File.Exists(History[level].circuit_file))
+                    File.Delete(History[level].circuit_file);
+                if (History[level].project_file != null && File.Exists(History[level].project_file))
+                    File.Delete(History[level].project_file);
 
                 if (level > CurrentLevel)
                 {
                     History[level].Components = null;
                     History[level]._f2e68_ = null;
-                    History[level]._f1ae3_ = null;
-                    History[level]._f1ae4_ = null;
+                    History[level].circuit_file = null;
+                    History[level].project_file = null;
                     History[level]._f2037_ = false;
                     History[level]._f2e3b_ = null;
                     History[level]._f2e6b_ = false;
@@ -827,9 +827,9 @@ public partial class FTCircuit
                 undoFlag = History[CurrentLevel]._f1c74_;
                 restoreFlag = History[CurrentLevel]._f1c75_;
                 project = History[CurrentLevel]._f2e67_;
-                // _f1ae4_ is a file path; the project is loaded from it by _f2e77_ when not in
+                // project_file is a file path; the project is loaded from it by _f2e77_ when not in
                 // memory.
-                if (project == null && History[CurrentLevel]._f1ae4_ != null)
+                if (project == null && History[CurrentLevel].project_file != null)
                 {
                     project = _f2e77_(CurrentLevel, path);
                 }
@@ -911,7 +911,7 @@ public partial class FTCircuit
                 _f2d08_ = History[CurrentLevel]._f2da1_;
                 undoFlag = History[CurrentLevel]._f1c74_;
                 project = History[CurrentLevel]._f2e67_;
-                if (project == null && History[CurrentLevel]._f1ae4_ != null)
+                if (project == null && History[CurrentLevel].project_file != null)
                 {
                     project = _f2e77_(CurrentLevel, path);
                 }

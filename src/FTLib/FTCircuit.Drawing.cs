@@ -168,9 +168,9 @@ namespace FTLib
 
                   if (DrawingLayers.Layers[layer] != null)
                   {
-                    line_thickness_override = DrawingLayers.Layers[layer]._fecf_;
+                    line_thickness_override = DrawingLayers.Layers[layer].stroke_width;
                     color_override = DrawingLayers.Layers[layer].color;
-                    line_style_override = DrawingLayers.Layers[layer]._f96b_;
+                    line_style_override = DrawingLayers.Layers[layer].stroke_style;
                   }
 
                   PointD origin = component.GraphProps.origin;
@@ -540,17 +540,17 @@ namespace FTLib
 
                           // A negative layer thickness, a transparent layer colour or STY_NO_VALUE
                           // keeps the line's own value for that property.
-                          if (line_def._fecf_ >= 0)
+                          if (line_def.stroke_width >= 0)
                           {
-                            line_thickness = line_def._fecf_;
+                            line_thickness = line_def.stroke_width;
                           }
                           if (!FTCompare.ColorEqual(line_def.color, Color.Transparent))
                           {
                             clr = line_def.color;
                           }
-                          if (line_def._f96b_ != LineStyle.STY_NO_VALUE)
+                          if (line_def.stroke_style != LineStyle.STY_NO_VALUE)
                           {
-                            line_style = line_def._f96b_;
+                            line_style = line_def.stroke_style;
                           }
                         }
 

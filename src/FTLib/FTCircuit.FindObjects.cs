@@ -34,7 +34,7 @@ namespace FTLib
 
                 foreach (AttributeDisplay item in displays)
                 {
-                    if (item._f2e_ == FTConst.ObjectID && !item._f2d29_)
+                    if (item.attrib_name == FTConst.ObjectID && !item.is_user_attrib)
                     {
                         style = item._f2d28_;
                         // Reports whether the designation display uses the default position. With
@@ -58,7 +58,7 @@ namespace FTLib
 
                 foreach (AttributeDisplay item in displays)
                 {
-                    if (item._f2e_ == FTConst.ObjectID && !item._f2d29_)
+                    if (item.attrib_name == FTConst.ObjectID && !item.is_user_attrib)
                     {
                         return item._f2d28_;
                     }
@@ -144,7 +144,7 @@ namespace FTLib
                                 foreach (AttributeDisplay t in displays)
 
                                 {
-                                    if (exclude_attribs != null && exclude_attribs.Contains(t._f2e_))
+                                    if (exclude_attribs != null && exclude_attribs.Contains(t.attrib_name))
                                         continue;
                                     if (t.show)
                                     {
@@ -154,7 +154,7 @@ namespace FTLib
                                         {
                                             FTComponent txt = null;
                                             FTComponent.ComponentAttribute v_attr;
-                                            if (comp.ObjType != FTObject.ObjectType.Component && !comp._f38a6_ && t._f2e_ == FTConst.ObjectID)
+                                            if (comp.ObjType != FTObject.ObjectType.Component && !comp._f38a6_ && t.attrib_name == FTConst.ObjectID)
                                             {
                                                 v_attr = comp._f395d_();
                                             }
@@ -163,7 +163,7 @@ namespace FTLib
                                                 // Depending on the display flag, the attribute comes
                                                 // from the component itself or from its DKI. A
                                                 // missing DKI yields null.
-                                                v_attr = t._f2d29_ ? v_grp._f3420_(t._f2e_) : v_grp.DKI?._f3919_(t._f2e_);
+                                                v_attr = t.is_user_attrib ? v_grp._f3420_(t.attrib_name) : v_grp.DKI?._f3919_(t.attrib_name);
                                             }
                                             if (v_attr != null)
                                             {
@@ -172,7 +172,7 @@ namespace FTLib
                                                 else
                                                     txt = comp._f382a_(v_attr.ID);
                                             }
-                                            else if (t._f2e_ == FTConst.ObjectID)
+                                            else if (t.attrib_name == FTConst.ObjectID)
                                             {
                                                 if (v_grp == comp)
                                                     txt = comp._f3423_;
@@ -185,7 +185,7 @@ namespace FTLib
                                                 // extent marks the text for fresh auto-placement.
                                                 // The designation text of components with this flag
                                                 // set keeps its position.
-                                                if (t._f2e_ != FTConst.ObjectID || !comp._f34ef_)
+                                                if (t.attrib_name != FTConst.ObjectID || !comp._f34ef_)
                                                 {
                                                     txt.GraphProps.origin = new PointD(-1, -1);
                                                     txt.GraphProps.extent = new SizeD();
@@ -218,13 +218,13 @@ namespace FTLib
                                     foreach (AttributeDisplay t in displays)
 
                                     {
-                                        if (exclude_attribs != null && exclude_attribs.Contains(t._f2e_))
+                                        if (exclude_attribs != null && exclude_attribs.Contains(t.attrib_name))
                                             continue;
                                         // A text box bound to a single attribute only has its
                                         // frame style updated for the display whose name it ends
                                         // with.
                                         if (comp.GraphProps.text_box.variableLines.Length == 1 &&
-                                            !comp.GraphProps.text_box.variableLines[0].EndsWith(t._f2e_))
+                                            !comp.GraphProps.text_box.variableLines[0].EndsWith(t.attrib_name))
                                             continue;
                                         FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle frame_style =
                                             t._f2d28_;
@@ -256,12 +256,12 @@ namespace FTLib
                                 foreach (AttributeDisplay t in displays)
 
                                 {
-                                    if (exclude_attribs != null && exclude_attribs.Contains(t._f2e_))
+                                    if (exclude_attribs != null && exclude_attribs.Contains(t.attrib_name))
                                         continue;
                                     // Text objects bound to exactly this attribute are styled in
                                     // the loop above and must not receive a second auto text here.
                                     if (comp._f35b6_ && comp.GraphProps.text_box.variableLines.Length == 1 &&
-                                        comp.GraphProps.text_box.variableLines[0].EndsWith(t._f2e_))
+                                        comp.GraphProps.text_box.variableLines[0].EndsWith(t.attrib_name))
                                         continue;
                                     FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle frame_style = t._f2d28_;
                                     if (t._f2d28_ == FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Default)
@@ -273,7 +273,7 @@ namespace FTLib
                                     // Frame style Default is resolved per group to Rect or None,
                                     // depending on the designation format, before the text is
                                     // placed.
-                                    _f2d3e_(comp, t._f2e_, t._f2d29_, t.show, false, remove_existing_text,
+                                    _f2d3e_(comp, t.attrib_name, t.is_user_attrib, t.show, false, remove_existing_text,
                                         keep_existing_text_pos, true, frame_style, t.pos, v_grp);
 
 
@@ -338,7 +338,7 @@ namespace FTLib
 
                         {
                             FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle frame_type = t._f2d28_;
-                            if (exclude_attribs != null && exclude_attribs.Contains(t._f2e_))
+                            if (exclude_attribs != null && exclude_attribs.Contains(t.attrib_name))
                                 continue;
                             // Existing attribute texts are only touched when the display is shown
                             // or removal is requested. New text placement below still runs for
@@ -346,7 +346,7 @@ namespace FTLib
                             if (t.show ||
                                 remove_existing_text)
                             {
-                                var v_attr = t._f2d29_ ? v._f3420_(t._f2e_) : v.DKI?._f3919_(t._f2e_);
+                                var v_attr = t.is_user_attrib ? v._f3420_(t.attrib_name) : v.DKI?._f3919_(t.attrib_name);
                                 if (v_attr != null)
                                 {
                                     if (v_attr._f3883_ != null)
@@ -375,7 +375,7 @@ namespace FTLib
                                         }
                                     }
                                 }
-                                else if (t._f2e_ == FTConst.ObjectID)
+                                else if (t.attrib_name == FTConst.ObjectID)
                                 {
                                     // Only the designation fallback resolves frame style Default
                                     // via the format. Found attributes keep their existing frame
@@ -416,7 +416,7 @@ namespace FTLib
 
                             }
 
-                            _f2d3e_(v, t._f2e_, t._f2d29_, t.show, true, remove_existing_text, keep_existing_text_pos,
+                            _f2d3e_(v, t.attrib_name, t.is_user_attrib, t.show, true, remove_existing_text, keep_existing_text_pos,
                                 suppress_questionmark, frame_type);
                         }
 
@@ -585,7 +585,7 @@ namespace FTLib
             return null;
         }
 
-        public FTLine _ff2f_(Int64 id)
+        public FTLine FindLineById(Int64 id)
         {
             try
             {
@@ -878,7 +878,7 @@ namespace FTLib
         {
             // Saves the previous state so the call is restored only if it was off before, leaving
             // nesting callers unaffected.
-            bool previous_state = _f2e97_(false);
+            bool previous_state = SetHighlighted(false);
             Bitmap result = null;
             try
             {
@@ -904,7 +904,7 @@ namespace FTLib
             {
             }
 
-            if (!previous_state) _f2e99_();
+            if (!previous_state) ClearHighlighted();
             return result;
         }
 

@@ -89,7 +89,7 @@ namespace FTLib
                                             if (null != seg1.line && null != seg2.line && seg1.line == seg2.line && seg1.line.connector.component != comp && seg1.line.connector.connection.component != comp)
                                                 if (con1._f2836_ == seg1.line.connector._f2836_)
                                                 {
-                                                    if (seg1.line._f34b2_(this, comp, con1, con2, seg1._fded_, seg2._fded_, color, thickness, style))
+                                                    if (seg1.line._f34b2_(this, comp, con1, con2, seg1.segment_index, seg2.segment_index, color, thickness, style))
                                                     {
                                                         flag = true;
                                                         if (null == cons) cons = new List<Connection>(); cons.Add(new Connection() { con1 = con1, con2 = con2, line = seg1.line });
@@ -189,13 +189,13 @@ namespace FTLib
             catch{;}
             return false;
         }
-        public bool _f2db5_(FTComponent tri, PointD new_center, FTLine line, int _fded_)
+        public bool _f2db5_(FTComponent tri, PointD new_center, FTLine line, int segment_index)
         {
             try
             {
                 lock (this)
                 {
-                    LineSegmentD seg = line._f347e_(_fded_);
+                    LineSegmentD seg = line._f347e_(segment_index);
                     // Re-insertion is supported only into horizontal segments; a vertical segment
                     // returns false before anything is changed.
                     if (false == seg.IsHorizontal) return false;
@@ -229,7 +229,7 @@ namespace FTLib
                                     // The same segment index is passed for both ends, since both
                                     // connectors sit on that one segment. The split keeps the
                                     // existing line's color, thickness and style.
-                                    return line._f34b2_(this, tri, c1, c2, _fded_, _fded_, line.GraphProps.color, line.GraphProps.thickness, line.GraphProps.style);
+                                    return line._f34b2_(this, tri, c1, c2, segment_index, segment_index, line.GraphProps.color, line.GraphProps.thickness, line.GraphProps.style);
                                 }
                             }
                         }

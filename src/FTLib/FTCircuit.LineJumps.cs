@@ -305,7 +305,7 @@ namespace FTLib
             {
                 foreach (FTCircuit.AttributeDisplay ee in ref_circ.FindCircuitAutoAttributeDisplay(prj))
                 {
-                    bool flag = ee._f2e_ == FTConst.ObjectID && !ee._f2d29_;
+                    bool flag = ee.attrib_name == FTConst.ObjectID && !ee.is_user_attrib;
                     if (flag)
                     {
                         result = ee._f2d28_;

@@ -59,9 +59,9 @@ public partial class FTCircuit
 
 			foreach (long link in links)
 				{
-				var compa = circ._ff2f_(link);
+				var compa = circ.FindLineById(link);
 				FTCircuit curr;
-				if (compa == null && prj != null) compa = prj._ff2f_(link, out curr);
+				if (compa == null && prj != null) compa = prj.FindLineById(link, out curr);
 				if (compa != null) result.Add(compa);
 				}
 
@@ -92,8 +92,8 @@ public partial class FTCircuit
 					foreach (var id in refs.Keys)
 						{
 						var curr = circ;
-						var line_seg = circ._ff2f_(id);
-						if (line_seg == null) line_seg = prj._ff2f_(id, out curr);
+						var line_seg = circ.FindLineById(id);
+						if (line_seg == null) line_seg = prj.FindLineById(id, out curr);
 						if (line_seg != null) result.Add(line_seg);
 						}
 					}
@@ -582,7 +582,7 @@ public partial class FTCircuit
 								// detail fields stay as they were for this pass.
 								if (link_c == null) continue;
 
-								link_designation = _f31a8_(ref_circ, prj, link_c, link_circ, link_c.designation);
+								link_designation = PrefixWithCircuitName(ref_circ, prj, link_c, link_circ, link_c.designation);
 
 								}
 
@@ -837,8 +837,8 @@ public partial class FTCircuit
 		{
 		bool changed = false;
 
-		// _f2e97_ runs before and _f2e99_ after the recalculation, even when it fails.
-		_f2e97_(false);
+		// SetHighlighted runs before and ClearHighlighted after the recalculation, even when it fails.
+		SetHighlighted(false);
 
 			try
 			{
@@ -847,7 +847,7 @@ public partial class FTCircuit
 			catch { ; }
 
 			// functional information stuff
-		_f2e99_();
+		ClearHighlighted();
 
 		return changed;
 		}

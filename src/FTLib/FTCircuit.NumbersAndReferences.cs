@@ -688,7 +688,7 @@ namespace FTLib
                 if ( !ReferenceEquals(term_circ, this) && !savedCircuits.Contains(term_circ) )
                 {
                     // we save the REAL state
-                    term_circ._f2e97_( false );
+                    term_circ.SetHighlighted( false );
                     term_circ.SetChangedFlag();
                     savedCircuits.Add(term_circ);
 
@@ -923,7 +923,7 @@ namespace FTLib
 						        bool show_contact_name = true;
 						        foreach (AttributeDisplay pre in FindCircuitAutoAttributeDisplay(prj))
 						        {
-							        if (pre._f2e_ == FTConst.ObjectID && !pre._f2d29_) //contact name (and NOT calculated)
+							        if (pre.attrib_name == FTConst.ObjectID && !pre.is_user_attrib) //contact name (and NOT calculated)
 							        {
 								        if (pre.show && pre.pos != 0)
 									        show_contact_name = false;

@@ -659,7 +659,7 @@ namespace FTLib
         {
             // The source history is prepared before its array is copied; afterwards the source
             // gives up the shared entries and is disposed.
-            circ._f2e97_(false);                          // Herumliegenden Speicherplatz löschen 
+            circ.SetHighlighted(false);                          // Herumliegenden Speicherplatz löschen 
             // The array is cloned, but its elements are value-type records, so copying them keeps
             // the entry fields and any references they hold.
             History = (UndoState[])circ.History.Clone();       // Array kopieren 
@@ -669,7 +669,7 @@ namespace FTLib
 
             // Komplett entsorgen 
             circ.History = null;
-            circ._f2e99_();
+            circ.ClearHighlighted();
         }
 
         // Liefert den ersten belegten Eintrag des History-Stapels als Datensatz
@@ -712,8 +712,8 @@ namespace FTLib
             // the count, or an entry already moved out, is ignored.
             if (History != null && CurrentLevel > level && History[level].Components != null)
             {
-                History[level]._f1ae3_ = circuitFile;
-                History[level]._f1ae4_ = projectFile;
+                History[level].circuit_file = circuitFile;
+                History[level].project_file = projectFile;
 
                 // Zeitstempel
                 History[level]._fea7_ = timestamp;
@@ -736,9 +736,9 @@ namespace FTLib
                 try
                 {
                     // Wenn noch nicht gemappt, suchen
-                    if (History[level].Components == null && History[level]._f1ae3_ != null && File.Exists(History[level]._f1ae3_))
+                    if (History[level].Components == null && History[level].circuit_file != null && File.Exists(History[level].circuit_file))
                     {
-                        myFileName = History[level]._f1ae3_;
+                        myFileName = History[level].circuit_file;
                         if (myFileName != null && File.Exists(myFileName))
                         {
                             var xmlin = new XMLInOut(_f12fb_);
@@ -750,7 +750,7 @@ namespace FTLib
                             // Deletion happens even when reading returned null, so an unreadable
                             // snapshot is lost, and the entry stays without components.
                             File.Delete(myFileName);
-                            History[level]._f1ae3_ = null;
+                            History[level].circuit_file = null;
                         }
                     }
                 }
@@ -781,9 +781,9 @@ namespace FTLib
                 try
                 {
                     // Wenn noch nicht gemappt, suchen
-                    if (History[level]._f2e67_ == null && History[level]._f1ae4_ != null && File.Exists(History[level]._f1ae4_))
+                    if (History[level]._f2e67_ == null && History[level].project_file != null && File.Exists(History[level].project_file))
                     {
-                        var myFileName = History[level]._f1ae4_;
+                        var myFileName = History[level].project_file;
                         if (myFileName != null && File.Exists(myFileName))
                         {
                             var myXMLInOut = new XMLInOut(_f12fb_);
@@ -819,7 +819,7 @@ namespace FTLib
                             }
 
                             File.Delete(myFileName);
-                            History[level]._f1ae4_ = null;
+                            History[level].project_file = null;
                         }
                     }
                 }

@@ -38,7 +38,7 @@ namespace FTLib
                                     // The relay designation is refined relative to ref_circ, so
                                     // the same relay can yield different contact designations
                                     // depending on which circuit is being refreshed.
-                                    string refinedDesignation = FTCircuit._f31a8_(ref_circ, prj, relatedRelay, parentCirc, designation);
+                                    string refinedDesignation = FTCircuit.PrefixWithCircuitName(ref_circ, prj, relatedRelay, parentCirc, designation);
                                     // Only a real difference marks the component and the shared
                                     // changed flag, so an unchanged diagram is not reported as
                                     // modified.

@@ -496,7 +496,7 @@ namespace FTLib
 			, Hashtable _f1c6e_
 			, ref bool _f251_, System.ComponentModel.BackgroundWorker _f30eb_)
 		{
-			lock (FTProject._f4258_)
+			lock (FTProject.SyncRoot)
 			{
 				try
 				{
@@ -633,7 +633,7 @@ namespace FTLib
 										{
 											long line_id = comp.Cable.main_wire._f196b_;
 											// Von der ersten verwiesenen Leitung wird bestimmt, welches Ende gilt
-											FTLine line = _ff2f_(comps, line_id);
+											FTLine line = FindLineById(comps, line_id);
 											if (line != null)
 											{
 												long end_id = -1;
@@ -686,7 +686,7 @@ namespace FTLib
 											foreach (FTComponent.WireGroup.WireGroupEntry wire in comp.Cable.wires)
 											{
 												long line_id = wire._f196b_;
-												FTLine line = _ff2f_(comps, line_id);
+												FTLine line = FindLineById(comps, line_id);
 												if (line != null)
 												{
 													FTConnector far_con = line.Wire._f2858_ ? line.connector.connection : line.connector;
@@ -725,7 +725,7 @@ namespace FTLib
 			return comps;
 		}
 
-		private static FTLine _ff2f_(ComponentList<FTComponent> comps, long line_id)
+		private static FTLine FindLineById(ComponentList<FTComponent> comps, long line_id)
 		{
 			FTLine found_line = null;
 			foreach (FTComponent comp in comps)

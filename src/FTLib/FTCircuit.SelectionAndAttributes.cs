@@ -526,7 +526,7 @@ namespace FTLib
                                     // The display settings are only looked up when an old
                                     // attribute exists, so new attributes use the default
                                     // placement and a 10 by 10 extent.
-                                    if ((tag != null) && (candidate._f2e_ == tag.name) && candidate._f2d29_)
+                                    if ((tag != null) && (candidate.attrib_name == tag.name) && candidate.is_user_attrib)
                                     {
                                         display = candidate;
                                         break;
@@ -795,7 +795,7 @@ namespace FTLib
                                         // Here the display entry must have the flag unset, the
                                         // opposite of the test in ApplyUserAttributes, so the two
                                         // kinds of attribute use separate display entries.
-                                        if ((candidate._f2e_ == attribute2.id) && !candidate._f2d29_)
+                                        if ((candidate.attrib_name == attribute2.id) && !candidate.is_user_attrib)
                                         {
                                             display = candidate;
                                             break;
@@ -927,7 +927,7 @@ namespace FTLib
             {
                 if (circuit != null)
                 {
-                    circuit._f2e97_(false);
+                    circuit.SetHighlighted(false);
                     try
                     {
                         foreach (FTComponent component in circuit.Components)
@@ -945,7 +945,7 @@ namespace FTLib
                     catch
                     {
                     }
-                    circuit._f2e99_();
+                    circuit.ClearHighlighted();
                 }
             }
             catch

@@ -277,7 +277,7 @@ namespace FTLib
 		/// Sets the highlight flag and returns its previous value. The animated option is taken
 		/// only when highlighting switches from off to on; a repeat call keeps the earlier choice.
 		/// </summary>
-		public bool _f2e97_(bool enable_animated = false) { // Set highlighted state
+		public bool SetHighlighted(bool enable_animated = false) { // Set highlighted state
 			bool last_val = _f2e36_;
 
 			_f2e36_ = true;
@@ -296,7 +296,7 @@ namespace FTLib
 			}
 		}
 
-		public void _f2e99_() { // Clear highlighted state
+		public void ClearHighlighted() { // Clear highlighted state
 			_f2e36_ = false;
 			_f2e95_ = false;
 		}
@@ -659,14 +659,14 @@ namespace FTLib
 			if (History != null) {
 				// Only the first MarkedLevel slots are treated as used.
 				for (int i = 0; i < MarkedLevel; i++) {
-					if (History[i]._f1ae3_ != null && File.Exists(History[i]._f1ae3_)) {
+					if (History[i].circuit_file != null && File.Exists(History[i].circuit_file)) {
 						try {
-							File.Delete(History[i]._f1ae3_);
+							File.Delete(History[i].circuit_file);
 						} catch { }
 					}
-					if (History[i]._f1ae4_ != null && File.Exists(History[i]._f1ae4_)) {
+					if (History[i].project_file != null && File.Exists(History[i].project_file)) {
 						try {
-							File.Delete(History[i]._f1ae4_);
+							File.Delete(History[i].project_file);
 						} catch { }
 					}
 				}

@@ -236,16 +236,16 @@ namespace FTLib
                         // data. The template filler and the link builder read these positions, so
                         // their order must not change. Row 7 becomes "00000007".
                         tat_content.Add(String.Format("{0:D8}", row++) + "\t" +
-                          _f2fa4_(term_term_id.designation) + "\t" +
-                          _f2fa4_(term_term_id.level.ToString()) + "\t" +
-                          _f2fa4_(int_comp_id) + "\t" +
-                          _f2fa4_(int_comp_descr) + "\t" +
-                          _f2fa4_(int_comp_ext_descr) + "\t" +
-                          _f2fa4_(int_page_name) + _f2fa4_(int_term_id) + "\t" +
-                          _f2fa4_(ext_comp_id) + "\t" +
-                          _f2fa4_(ext_comp_descr) + "\t" +
-                          _f2fa4_(ext_comp_ext_descr) + "\t" +
-                          _f2fa4_(ext_page_name) + _f2fa4_(ext_term_id) + "\t" +
+                          TrimTabs(term_term_id.designation) + "\t" +
+                          TrimTabs(term_term_id.level.ToString()) + "\t" +
+                          TrimTabs(int_comp_id) + "\t" +
+                          TrimTabs(int_comp_descr) + "\t" +
+                          TrimTabs(int_comp_ext_descr) + "\t" +
+                          TrimTabs(int_page_name) + TrimTabs(int_term_id) + "\t" +
+                          TrimTabs(ext_comp_id) + "\t" +
+                          TrimTabs(ext_comp_descr) + "\t" +
+                          TrimTabs(ext_comp_ext_descr) + "\t" +
+                          TrimTabs(ext_page_name) + TrimTabs(ext_term_id) + "\t" +
                           term_term_id.tooltip);
                       }
                     }

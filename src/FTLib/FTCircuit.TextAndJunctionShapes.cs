@@ -45,7 +45,7 @@ namespace FTLib
             } catch { return false; }
         }
         // prefix name with the circuit's name unless it is the reference circuit
-        private static string _f31a8_(FTCircuit ref_circ, FTProject prj, FTComponent c, FTCircuit c_circ, string name)
+        private static string PrefixWithCircuitName(FTCircuit ref_circ, FTProject prj, FTComponent c, FTCircuit c_circ, string name)
         {
             // Reference equality is checked, so an equal but different circuit object still gets
             // the prefix.
@@ -124,7 +124,7 @@ namespace FTLib
             try {
                 // Everything runs under one shared lock for the whole list, so other users of that
                 // lock wait until the pass ends or is cancelled.
-                lock (FTProject._f4258_) {
+                lock (FTProject.SyncRoot) {
                     List<FTConnector> alreadyConnected = new List<FTConnector>();
 
                     foreach (FTComponent comp in comps) {

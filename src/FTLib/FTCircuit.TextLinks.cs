@@ -292,7 +292,7 @@ namespace FTLib
                                 // owns an object; this relies on the ID table holding that
                                 // mapping.
                                 FTCircuit cableCircuit = (FTCircuit)objectIds[-cable.ID];
-                                entry._fd3e_ = _f31a8_(ref_circ, prj, cable, cableCircuit, cable.designation);
+                                entry._fd3e_ = PrefixWithCircuitName(ref_circ, prj, cable, cableCircuit, cable.designation);
                                 pendingCables.Remove(entry._fd30_);
                             }
                             // Entries are pruned when they have neither ID nor name, point to a
@@ -325,7 +325,7 @@ namespace FTLib
                                 FTComponent.CableLinks.CableLink newEntry = new FTComponent.CableLinks.CableLink();
                                 newEntry._fd30_ = missing.ID;
                                 FTCircuit missingCircuit = (FTCircuit)objectIds[-missing.ID];
-                                newEntry._fd3e_ = _f31a8_(ref_circ, prj, missing, missingCircuit, missing.designation);
+                                newEntry._fd3e_ = PrefixWithCircuitName(ref_circ, prj, missing, missingCircuit, missing.designation);
                                 cableList.Add(newEntry);
                                 cableLinksChanged = linksChanged = true;
                                 anyChanged = linksChanged;
@@ -447,7 +447,7 @@ namespace FTLib
                                 {
                                     FTComponent terminal = pendingTerminals[slot.terminal_id];
                                     FTCircuit terminalCircuit = (FTCircuit)objectIds[-terminal.ID];
-                                    slot.name = _f31a8_(ref_circ, prj, terminal, terminalCircuit, terminal.designation);
+                                    slot.name = PrefixWithCircuitName(ref_circ, prj, terminal, terminalCircuit, terminal.designation);
                                     slot.label = terminal.connlink.designation;
                                     pendingTerminals.Remove(slot.terminal_id);
                                     slot.enabled = false;
@@ -473,7 +473,7 @@ namespace FTLib
                                     FTComponent.Symbol.Terminal freeSlot = strip.TerminalStrip.terminals[slotIndex];
                                     freeSlot.terminal_id = terminal.ID;
                                     FTCircuit terminalCircuit = (FTCircuit)objectIds[-terminal.ID];
-                                    freeSlot.name = _f31a8_(ref_circ, prj, terminal, terminalCircuit, terminal.designation);
+                                    freeSlot.name = PrefixWithCircuitName(ref_circ, prj, terminal, terminalCircuit, terminal.designation);
                                     freeSlot.label = terminal.connlink.designation;
                                     freeSlot.enabled = false;
                                     // Only this placement marks the strip changed; slots relinked
@@ -826,7 +826,7 @@ namespace FTLib
                                         // so the stored name can be made relative to this circuit.
                                         FTObject partnerObject = prj._f2f34_(connector._f39a5_._f10db_, out partnerCircuit);
                                         connector._f39a5_._f342d_ =
-                                            _f31a8_(ref_circ, prj, partner.component, partnerCircuit, partnerName);
+                                            PrefixWithCircuitName(ref_circ, prj, partner.component, partnerCircuit, partnerName);
                                     }
                                     else
                                         connector._f39a5_._f342d_ = partnerName;
@@ -1096,7 +1096,7 @@ namespace FTLib
                                                             FTComponent targetComp = (FTComponent)target;
                                                             string attributeName = linkParts[linkPartCount - 1];
                                                             string fullName = targetComp.designation + "." + attributeName;
-                                                            newLink = _f31a8_(ref_circ, prj, targetComp, targetCircuit,
+                                                            newLink = PrefixWithCircuitName(ref_circ, prj, targetComp, targetCircuit,
                                                                 fullName);
                                                             // A position reference yields a formatted
                                                             // page/column reference; when the helper reports it
@@ -1298,7 +1298,7 @@ namespace FTLib
                                                                         -ownerComp.ID];
                                                                     string fullName = ownerComp.designation + "." +
                                                                                      attributeId;
-                                                                    newLink = _f31a8_(ref_circ, prj, ownerComp,
+                                                                    newLink = PrefixWithCircuitName(ref_circ, prj, ownerComp,
                                                                         ownerCircuit, fullName);
                                                                 }
                                                                 else if (attributeId.EndsWith("Reference") ||
@@ -1315,7 +1315,7 @@ namespace FTLib
                                                                     (FTCircuit)objectIds[-lineComp.ID];
                                                                 string fullName = ownerLine.designation + "." +
                                                                                  attributeId;
-                                                                newLink = _f31a8_(ref_circ, prj, lineComp, lineCircuit,
+                                                                newLink = PrefixWithCircuitName(ref_circ, prj, lineComp, lineCircuit,
                                                                     fullName);
                                                             }
                                                             else if (owner is FTCircuit)
@@ -1363,7 +1363,7 @@ namespace FTLib
                                                                 string fullName = connectorComp.designation + "." +
                                                                                  targetConnector.designation + "." +
                                                                                  attributeName;
-                                                                newLink = _f31a8_(ref_circ, prj, connectorComp, connectorCircuit,
+                                                                newLink = PrefixWithCircuitName(ref_circ, prj, connectorComp, connectorCircuit,
                                                                     fullName);
                                                                 bool resolved = false;
                                                                 try
@@ -1436,7 +1436,7 @@ namespace FTLib
                                                                     string attributeName = linkParts[linkPartCount - 1];
                                                                     string fullName = targetLine.designation + "." +
                                                                                      attributeName;
-                                                                    newLink = _f31a8_(ref_circ, prj, lineComp, lineCircuit,
+                                                                    newLink = PrefixWithCircuitName(ref_circ, prj, lineComp, lineCircuit,
                                                                         fullName);
                                                                 }
                                                             }

@@ -20,7 +20,7 @@ namespace FTLib
 		{
 			public long timestamp;
 			public long _f2e6a_;                          // linked timestamp given to RecordUndoState
-			public ComponentList<FTComponent> Components;        // null once moved out to _f1ae3_
+			public ComponentList<FTComponent> Components;        // null once moved out to circuit_file
 			public double _fea7_;
 			public string _f2e3b_;
 			public bool _f2e6b_;
@@ -30,9 +30,9 @@ namespace FTLib
 			public bool _f1c74_;                          // undo flag
 			public bool _f1c75_;                          // restore flag
 			public bool _f2e69_;                          // redo flag
-			public FTProject _f2e67_;                     // null once moved out to _f1ae4_
-			public string _f1ae3_;                        // circuit file of a moved-out level
-			public string _f1ae4_;                        // project file of a moved-out level
+			public FTProject _f2e67_;                     // null once moved out to project_file
+			public string circuit_file;                        // circuit file of a moved-out level
+			public string project_file;                        // project file of a moved-out level
 		}
 
 		/// <summary>
@@ -174,11 +174,11 @@ namespace FTLib
 		public struct LineSegmentRef
 		{
 			public FTLine line;
-			public int _fded_;
+			public int segment_index;
 
 			public LineSegmentRef(FTLine line, int index) {
 				this.line = line;
-				_fded_ = index;
+				segment_index = index;
 			}
 		}
 	}

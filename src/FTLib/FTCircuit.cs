@@ -343,7 +343,7 @@ namespace FTLib {
                                 bool flag8 = handle_undo && !result;
                                 if (flag8) {
                                     result = true;
-                                    this._f2e97_(false);
+                                    this.SetHighlighted(false);
                                     this.SetChangedFlag();
                                     this._f2f05_();
                                 }
@@ -447,13 +447,13 @@ namespace FTLib {
         }
         /// <summary>
         /// Creates the designation label for a component from the first automatic display that
-        /// matches the designation suffix and has no _f2d29_ flag. Returns true only when a label
+        /// matches the designation suffix and has no is_user_attrib flag. Returns true only when a label
         /// was created or found.
         /// </summary>
         public bool _f2d3d_(FTComponent comp, FTProject prj) {
             try {
                 foreach (FTCircuit.AttributeDisplay display in this.FindCircuitAutoAttributeDisplay(prj)) {
-                    bool flag = display._f2e_ == FTConst.ObjectID && !display._f2d29_;
+                    bool flag = display.attrib_name == FTConst.ObjectID && !display.is_user_attrib;
                     if (flag) {
                         // An existing text is removed and recreated for anything that is not a
                         // plain component, or for a component that has a _f395d_ attribute.
@@ -971,7 +971,7 @@ namespace FTLib {
             return comps;
         }
         /// <summary>
-        /// Removes every mechanical connector from its component and records its ID in _f2d00_.
+        /// Removes every mechanical connector from its component and records its ID in deleted_ids.
         /// </summary>
         public void _f2d43_() {
             try {                
@@ -989,7 +989,7 @@ namespace FTLib {
 
                     foreach (FTConnector ftconnector2 in list2) {
                         ftconnector2.component._f3968_(ftconnector2);
-                        this.Components._f2d00_.Add(ftconnector2.ID);
+                        this.Components.deleted_ids.Add(ftconnector2.ID);
                     }
                 }
             }

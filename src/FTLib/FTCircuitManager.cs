@@ -58,7 +58,7 @@ namespace FTLib
                     List<AttributeDisplay> cols = FindCircuitAutoAttributeDisplay(prj);
                     if (cols != null)
                         foreach (AttributeDisplay col in cols)
-                            if (col._f2e_ == FTConst.ObjectID && !col._f2d29_)
+                            if (col.attrib_name == FTConst.ObjectID && !col.is_user_attrib)
                                 second_auto_designation_atr = false;
                 }
                 catch { }

@@ -312,9 +312,9 @@ namespace FTLib
                         return false;
                     if (layer1.editable != layer2.editable)
                         return false;
-                    if (layer1._f96b_ != layer2._f96b_)
+                    if (layer1.stroke_style != layer2.stroke_style)
                         return false;
-                    if (!IsEqual(layer1._fecf_, layer2._fecf_))
+                    if (!IsEqual(layer1.stroke_width, layer2.stroke_width))
                         return false;
                 }
                 return true;

@@ -676,9 +676,9 @@ namespace FTLib
                     {
                         // Only the first matching attribute entry is used; the method returns at
                         // once.
-                        if (auto_attr._f2e_ == FTConst.ObjectID && !auto_attr._f2d29_)
+                        if (auto_attr.attrib_name == FTConst.ObjectID && !auto_attr.is_user_attrib)
                         {
-                            FTComponent attr_label = circ._f2d3e_(insert_comp, auto_attr._f2e_, auto_attr._f2d29_, true, true, false, true, false, frame_style, auto_attr.pos, insert_comp);
+                            FTComponent attr_label = circ._f2d3e_(insert_comp, auto_attr.attrib_name, auto_attr.is_user_attrib, true, true, false, true, false, frame_style, auto_attr.pos, insert_comp);
                             if (SharedResources.IsFeatureEnabled(SharedResources.Features.DetailedDesignation))
                             {
                                 if (circ._f2d06_)

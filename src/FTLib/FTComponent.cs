@@ -499,7 +499,7 @@ namespace FTLib
             if(opp_coop != null && opp_coop != circ && !touched_circuits.ContainsKey(opp_coop))
             {
               touched_circuits[opp_coop] = true;
-              opp_coop._f2e97_(false);
+              opp_coop.SetHighlighted(false);
               opp_coop.SetChangedFlag();
               opp_coop.IsChanged = true;
             }

@@ -140,8 +140,8 @@ namespace FTLib
                 Dictionary<string, FTCircuit.AttributeDisplay> shown = new Dictionary<string, FTCircuit.AttributeDisplay>();
                 if (desc != null)
                     foreach (var d in desc)
-                        if (d.show && !d._f2d29_)
-                            shown.Add(d._f2e_, d);
+                        if (d.show && !d.is_user_attrib)
+                            shown.Add(d.attrib_name, d);
                 var attrName = _f1e16_;
                 var identValue = comp.DKI.GetAttributeValue(FTConst.DKIIdentCode1);
                 if (!string.IsNullOrEmpty(identValue))

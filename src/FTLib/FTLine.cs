@@ -2277,7 +2277,7 @@ namespace FTLib
             }
         }
 
-        public bool Draw(Graphics g, Pen pen, SizeD offset, double _f356f_, double _f3570_, double zoom, double _f1c62_, SizeF _fe36_, int _fded_, SolidBrush _fede_,
+        public bool Draw(Graphics g, Pen pen, SizeD offset, double _f356f_, double _f3570_, double zoom, double _f1c62_, SizeF _fe36_, int segment_index, SolidBrush _fede_,
             bool interrupt_first_line_segment,
             bool interrupt_last_line_segment,
             bool supprerss_flow_dir,
@@ -2290,9 +2290,9 @@ namespace FTLib
         {
             // Only indexes 1..Count-1 name a segment. Any other value turns off the segment
             // highlight.
-            if (_fded_ <= 0 || _fded_ >= GraphProps.point.Count) 
+            if (segment_index <= 0 || segment_index >= GraphProps.point.Count) 
             {
-                _fded_ = -1;
+                segment_index = -1;
             }
             PointF[] screen_points = new PointF[GraphProps.point.Count];
             int i = 0;
@@ -2552,14 +2552,14 @@ namespace FTLib
                     {
                         // When _f32c8_ is set, drawing goes to that target instead of the Graphics
                         // object g. A valid highlight segment index switches to the pen _feba_.
-                        SharedResources.RenderContext.AddPolyline((_fded_ > 0 ? SharedResources.SelectionPen : pen),
+                        SharedResources.RenderContext.AddPolyline((segment_index > 0 ? SharedResources.SelectionPen : pen),
                             new PointF[] { screen_points[0], screen_points[screen_points.Length - 1] });
                     }
                     else
                     {
                         try
                         {
-                            g.DrawLines((_fded_ > 0 ? SharedResources.SelectionPen : pen),
+                            g.DrawLines((segment_index > 0 ? SharedResources.SelectionPen : pen),
                                 new PointF[] { screen_points[0], screen_points[screen_points.Length - 1] });
                         }
                         catch
@@ -2614,14 +2614,14 @@ namespace FTLib
                 {
                     if (SharedResources.RenderContext != null)
                     {
-                        SharedResources.RenderContext.AddPolyline((_fded_ > 0 ? SharedResources.SelectionPen : pen),
+                        SharedResources.RenderContext.AddPolyline((segment_index > 0 ? SharedResources.SelectionPen : pen),
                             screen_points);
                     }
                     else
                     {
                         try
                         {
-                            g.DrawLines((_fded_ > 0 ? SharedResources.SelectionPen : pen),
+                            g.DrawLines((segment_index > 0 ? SharedResources.SelectionPen : pen),
                                 screen_points);
                         }
                         catch
@@ -2756,19 +2756,19 @@ namespace FTLib
                         }
                     }
                     // The active segment is drawn over the line again with the pen _f32cd_.
-                    if (_fded_ > 0)
+                    if (segment_index > 0)
                     {
                         if (SharedResources.RenderContext != null)
                         {
                             SharedResources.RenderContext.AddLine(SharedResources.RedPen,
-                                screen_points[_fded_ - 1], screen_points[_fded_]);
+                                screen_points[segment_index - 1], screen_points[segment_index]);
                         }
                         else
                         {
                             try
                             {
                                 g.DrawLine(SharedResources.RedPen,
-                                    screen_points[_fded_ - 1], screen_points[_fded_]);
+                                    screen_points[segment_index - 1], screen_points[segment_index]);
                             }
                             catch
                             { }
@@ -3000,11 +3000,11 @@ namespace FTLib
         }
 
         /// <summary>
-        /// Splits this line at segment _fded_ by inserting a four-connector tee at (x, y). This
+        /// Splits this line at segment segment_index by inserting a four-connector tee at (x, y). This
         /// line ends at con_b, and a new line runs from con_c to the former far end. Returns the
         /// tee, or null for rotational lines or when an exception occurs.
         /// </summary>
-        public FTComponent _f34a8_(FTCircuit _fd92_, int _fded_, double x, double y, Color color, double thickness, LineStyle _f96b_, FTComponent.ComponentGraphics.TriConStyle _f2a31_, bool make_detailed_id)
+        public FTComponent _f34a8_(FTCircuit _fd92_, int segment_index, double x, double y, Color color, double thickness, LineStyle stroke_style, FTComponent.ComponentGraphics.TriConStyle _f2a31_, bool make_detailed_id)
         {
             try
             {
@@ -3012,8 +3012,8 @@ namespace FTLib
                 {
                     return (null);
                 }
-                PointD p1 = this.Point(_fded_ - 1);
-                PointD p2 = this.Point(_fded_);
+                PointD p1 = this.Point(segment_index - 1);
+                PointD p2 = this.Point(segment_index);
                 bool vertical = Math.Abs(p1.X - p2.X) < Math.Abs(p1.Y - p2.Y);
 
                 FTConnector first_con = connector, second_con = first_con.connection;
@@ -3069,7 +3069,7 @@ namespace FTLib
                 /////////////////////////////////////////////////
                 PointD[] old_points = new PointD[GraphProps.point.Count];
                 GraphProps.point.CopyTo(old_points);
-                GraphProps.point.RemoveRange(_fded_, GraphProps.point.Count - _fded_);
+                GraphProps.point.RemoveRange(segment_index, GraphProps.point.Count - segment_index);
                 // The new end point is con_a's origin expressed relative to this line's connector.
                 // The connection itself is made with con_b.
                 GraphProps.point.Add(new PointD(con_a.Origin.X - first_con.Origin.X, con_a.Origin.Y - first_con.Origin.Y));
@@ -3089,7 +3089,7 @@ namespace FTLib
                     con_c.line = new FTLine(false, false);
                 }
                 con_c.line.connector = con_c;
-                con_c.line.GraphProps.point = new List<PointD>(old_points.Length - _fded_ + 1);
+                con_c.line.GraphProps.point = new List<PointD>(old_points.Length - segment_index + 1);
                 con_c.line.GraphProps.point.Add(new PointD(0, 0));
                 if (!SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7))
                 {
@@ -3101,7 +3101,7 @@ namespace FTLib
                 // Rebases the remaining old points from this connector's origin to con_c's origin.
                 // The new line starts at (0,0), which is con_c.
                 double diff_x = first_con.Origin.X - con_c.Origin.X, diff_y = first_con.Origin.Y - con_c.Origin.Y;
-                for (int j = _fded_; j < old_points.Length; j++)
+                for (int j = segment_index; j < old_points.Length; j++)
                 {
                     con_c.line.GraphProps.point.Add(new PointD(old_points[j].X + diff_x, old_points[j].Y + diff_y));
                 }
@@ -3133,7 +3133,7 @@ namespace FTLib
                 {
                     con_c.line.designation = designation;
                 }
-                RepositionDisplayObjects(_fded_, -1);
+                RepositionDisplayObjects(segment_index, -1);
                 return (tri);
             }
             catch
@@ -3238,7 +3238,7 @@ namespace FTLib
         /// cut as in the tee split, and a new line runs from the junction to the former far end.
         /// Returns the junction, or null on an exception.
         /// </summary>
-        public FTComponent _f34ad_(FTCircuit _fd92_, int _fded_, double x, double y, Color color, double thickness, LineStyle style, FTComponent _f388f_)
+        public FTComponent _f34ad_(FTCircuit _fd92_, int segment_index, double x, double y, Color color, double thickness, LineStyle style, FTComponent _f388f_)
         {
             try
             {
@@ -3249,8 +3249,8 @@ namespace FTLib
                 bool vertical;
                 while (true)
                 {                    
-                    p1 = this.Point(_fded_ - 1);
-                    p2 = this.Point(_fded_);
+                    p1 = this.Point(segment_index - 1);
+                    p2 = this.Point(segment_index);
                     vertical = Math.Abs(p1.X - p2.X) < Math.Abs(p1.Y - p2.Y);
                     // If the split segment is shorter than 6 units, the split is moved to a
                     // neighbouring segment. Example: for segment 1, index 2 is used. x or y is
@@ -3260,9 +3260,9 @@ namespace FTLib
                     {
                         if (!vertical && Math.Abs(p1.X - p2.X) < 6)
                         {
-                            if (_fded_ > 1) _fded_--;
-                            else _fded_++;
-                            PointD seg_start = _f347d_(_fded_ - 1);
+                            if (segment_index > 1) segment_index--;
+                            else segment_index++;
+                            PointD seg_start = _f347d_(segment_index - 1);
                             double start_x = seg_start.X;
                             if (start_x > x && start_x - x > 6)
                             {
@@ -3280,9 +3280,9 @@ namespace FTLib
                         }
                         else if (vertical && Math.Abs(p1.Y - p2.Y) < 6)
                         {
-                            if (_fded_ > 1) _fded_--;
-                            else _fded_++;
-                            PointD seg_start = _f347d_(_fded_ - 1);
+                            if (segment_index > 1) segment_index--;
+                            else segment_index++;
+                            PointD seg_start = _f347d_(segment_index - 1);
                             double start_y = seg_start.Y;
                             if (start_y > y && start_y - y > 6)
                             {
@@ -3335,7 +3335,7 @@ namespace FTLib
                 }
                 /////////////////////////////////////////////////
                 PointD[] old_points = GraphProps.point.ToArray();
-                GraphProps.point.RemoveRange(_fded_, GraphProps.point.Count - _fded_);
+                GraphProps.point.RemoveRange(segment_index, GraphProps.point.Count - segment_index);
                 PointD end_point = new PointD(in_con.Origin.X - first_con.Origin.X, in_con.Origin.Y - first_con.Origin.Y);
                 GraphProps.point.Add(end_point);
                 /////////////////////////////////////////////////
@@ -3386,13 +3386,13 @@ namespace FTLib
                 _f34a1_();
                 out_con.line = new FTLine(false, false);
                 out_con.line.connector = out_con;
-                out_con.line.GraphProps.point = new List<PointD>(old_points.Length - _fded_ + 1);
+                out_con.line.GraphProps.point = new List<PointD>(old_points.Length - segment_index + 1);
                 out_con.line.GraphProps.point.Add(new PointD(0, 0));
                 out_con.line.GraphProps.color = this.GraphProps.color;
                 out_con.line.GraphProps.thickness = this.GraphProps.thickness;
                 out_con.line.GraphProps.style = this.GraphProps.style;
                 double diff_x = first_con.Origin.X - out_con.Origin.X, diff_y = first_con.Origin.Y - out_con.Origin.Y;
-                for (int j = _fded_; j < old_points.Length; j++)
+                for (int j = segment_index; j < old_points.Length; j++)
                 {
                     out_con.line.GraphProps.point.Add(new PointD(old_points[j].X + diff_x, old_points[j].Y + diff_y));
                 }

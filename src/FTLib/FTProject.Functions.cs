@@ -27,7 +27,7 @@ namespace FTLib
             var _ul_pwrcons = new Dictionary<long, FTComponent>();
             // The project lock is held only while the circuits are read. The second loop works on
             // the private clones in _ul_pwrcons, so it runs outside the lock.
-            lock (FTProject._f4258_)
+            lock (FTProject.SyncRoot)
             {
                 try
                 {
@@ -748,7 +748,7 @@ namespace FTLib
                                                 // exception leaves every remaining circuit
                                                 // unprocessed.
                                                 FTCircuit ref_ecirc = (FTCircuit)objects[-comp.ID];
-                                                c._f2d02_ = FTCircuit._f31a8_(c, prj, comp, ref_ecirc, comp.designation);
+                                                c._f2d02_ = FTCircuit.PrefixWithCircuitName(c, prj, comp, ref_ecirc, comp.designation);
 
                                                 changed = true;
 
@@ -859,7 +859,7 @@ namespace FTLib
                                                         if (hasDesc)
                                                         {
                                                             c.description = desc;
-                                                            c._f2d02_ = FTCircuit._f31a8_(c, prj, comp, ref_ecirc, comp.designation);
+                                                            c._f2d02_ = FTCircuit.PrefixWithCircuitName(c, prj, comp, ref_ecirc, comp.designation);
 
                                                             changed = true;
 

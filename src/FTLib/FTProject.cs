@@ -25,7 +25,7 @@ namespace FTLib
         /// <summary>
         /// Locker
         /// </summary>
-        public static object _f4258_ = new object();
+        public static object SyncRoot = new object();
         public bool _f4250_ = false;
 
         public bool _f4251_ = false;
@@ -62,7 +62,7 @@ namespace FTLib
         public StaticPosNoProvider _f4260_ = null;
         
         /// <summary>
-        /// Pairs a label with an interval string. Instances go into ReferenceTree._f4266_.
+        /// Pairs a label with an interval string. Instances go into ReferenceTree.Intervals.
         /// </summary>
         public struct LabelInterval{
             public string label;
@@ -73,7 +73,7 @@ namespace FTLib
             }
         }
         /// <summary>
-        /// Node of the reference tree built by CollectReferences. Child nodes go into _f4267_ and
+        /// Node of the reference tree built by CollectReferences. Child nodes go into SubTrees and
         /// attributes into Attributes. Every constructor creates these lists, so callers can add to
         /// them without null checks.
         /// </summary>
@@ -86,8 +86,8 @@ namespace FTLib
             public string _f2e24_;
             public long ID;
             public List<FTComponent.ComponentAttribute> Attributes;
-            public List<LabelInterval> _f4266_;
-            public List<ReferenceTree> _f4267_;
+            public List<LabelInterval> Intervals;
+            public List<ReferenceTree> SubTrees;
 
             public ReferenceTree ParentNode;
             
@@ -96,8 +96,8 @@ namespace FTLib
             /// </summary>
             public ReferenceTree(){
                 Attributes = new List<FTComponent.ComponentAttribute>();
-                _f4266_ = new List<FTProject.LabelInterval>();
-                _f4267_ = new List<ReferenceTree>();
+                Intervals = new List<FTProject.LabelInterval>();
+                SubTrees = new List<ReferenceTree>();
             }
             public ReferenceTree(string name, long id, string descr, string _lang){
                 text = name;
@@ -111,8 +111,8 @@ namespace FTLib
                 location = null;
                 ID = id;
                 Attributes = new List<FTComponent.ComponentAttribute>();
-                _f4266_ = new List<FTProject.LabelInterval>();
-                _f4267_ = new List<ReferenceTree>();
+                Intervals = new List<FTProject.LabelInterval>();
+                SubTrees = new List<ReferenceTree>();
             }
             /// <summary>
             /// Tooltip variant: the ID is always 0, and lang and location stay null.
@@ -125,8 +125,8 @@ namespace FTLib
                 _f2e24_ = null;
                 ID = 0;
                 Attributes = new List<FTComponent.ComponentAttribute>();
-                _f4266_ = new List<FTProject.LabelInterval>();
-                _f4267_ = new List<ReferenceTree>();
+                Intervals = new List<FTProject.LabelInterval>();
+                SubTrees = new List<ReferenceTree>();
             }
         }
 
@@ -372,7 +372,7 @@ namespace FTLib
                     // Component-to-circuit map, taken once before the passes and shared by all of
                     // them. Components added during the passes are not in it.
                     Dictionary<long, FTCircuit> comp_circuits = GetComponentCircuits();
-                    int circ_count = _f428c_().Length;
+                    int circ_count = GetAllCircuits().Length;
                     // Progress total is six units per circuit. Each pass adds one unit per
                     // circuit, and UpdateProjectCircuit caps the value at 90. Example: 10 circuits
                     // give 60 units, so after three passes progress shows 30*100/60 = 50.
@@ -405,7 +405,7 @@ namespace FTLib
                         {
                             // it == 0 turns on the one-time cleanup steps, which run only in the
                             // first pass.
-                            Task<bool> task = Task.Run(() => UpdateProjectCircuit(it == 0, _f12fb_, _f2227_, comp_circuits, references, ref_tree, object_ids, circ_pot_tri_cons, _f428c_(), progress_total, this, set_progress_val, token));
+                            Task<bool> task = Task.Run(() => UpdateProjectCircuit(it == 0, _f12fb_, _f2227_, comp_circuits, references, ref_tree, object_ids, circ_pot_tri_cons, GetAllCircuits(), progress_total, this, set_progress_val, token));
                             // Wait(token) throws OperationCanceledException on cancellation. The
                             // outer catch swallows it, so the later phases and the final flag
                             // reset are skipped.
@@ -418,7 +418,7 @@ namespace FTLib
                             List<FTCircuit> batch = new List<FTCircuit>();
                             // The count is re-read so that the final, partial batch is dispatched
                             // when added reaches the current number of circuits.
-                            circ_count = _f428c_().Length;
+                            circ_count = GetAllCircuits().Length;
                             foreach (FTCircuit circ in _f4252_)
                             {
                                 token.ThrowIfCancellationRequested();
@@ -510,7 +510,7 @@ namespace FTLib
 
                     try
                     {
-                        int count = _f428c_().Length;
+                        int count = GetAllCircuits().Length;
                         int index = 0;
                         List<Task> link_tasks = new List<Task>();
                         foreach (FTCircuit circ in _f4252_)
@@ -554,7 +554,7 @@ namespace FTLib
                             // The list phase runs only when a FlexList factory is given. all_comps
                             // is collected once for the whole project, and an empty array replaces
                             // null.
-                            int count = _f428c_().Length;
+                            int count = GetAllCircuits().Length;
                             int index = 0;
                             FTComponent[] all_comps = _f4252_._f2ff0_(null, true);
                             if (all_comps == null)
@@ -712,7 +712,7 @@ namespace FTLib
         /// </summary>
         public async void _f4295_() {
             var comp_circuits = GetComponentCircuits();
-            int circ_count = _f428c_().Length;
+            int circ_count = GetAllCircuits().Length;
             int progress_total = circ_count * 6;
             progress_count = 0;
             FTObject.IdTextDictionary references = null;
@@ -728,7 +728,7 @@ namespace FTLib
                 object_ids = CollectObjectIDs(new FTCircuit((FTKB)null));
 
                 bool anyChangedThisTime = await UpdateProjectCircuit(it == 0, null, null, comp_circuits, references, ref_tree,
-                    object_ids, circ_pot_tri_cons, _f428c_(), progress_total, this, null, default(CancellationToken));
+                    object_ids, circ_pot_tri_cons, GetAllCircuits(), progress_total, this, null, default(CancellationToken));
 
                 if (!anyChangedThisTime)
                     break;
@@ -876,7 +876,7 @@ namespace FTLib
             closed_circs = new List<FTCircuit>();
             try
             {
-                lock (_f4258_)
+                lock (SyncRoot)
                 {
                     if (_f4252_ != null)
                     {
@@ -902,11 +902,11 @@ namespace FTLib
                         foreach (FTCircuit circ in _f4252_)
                         {
                             // Only non-_f2d04_ pages with _f2d05_ set are cleaned. The changed
-                            // state is captured here and restored by _f2e99_ at the end of the
+                            // state is captured here and restored by ClearHighlighted at the end of the
                             // loop body.
                             if (!circ._f2d04_ && circ._f2d05_)
                             {
-                                circ._f2e97_(false);
+                                circ.SetHighlighted(false);
                                 Dictionary<long, FTComponent> to_delete = new Dictionary<long, FTComponent>();
                                 foreach (FTComponent comp in circ.Components)
                                 {
@@ -978,7 +978,7 @@ namespace FTLib
                                     if (placed < 1)
                                         empty_circs.Add(circ);
                                 }
-                                circ._f2e99_();
+                                circ.ClearHighlighted();
                             }
                         }
                         if (remove_empty_pages)
@@ -1422,7 +1422,7 @@ namespace FTLib
         #region CollectObjectIDs
         public Hashtable CollectObjectIDs(FTCircuit ref_circ)
         {
-            lock (_f4258_)
+            lock (SyncRoot)
             {
                 // Initial capacity of 10000 avoids rehashing on large projects.
                 Hashtable object_ids = new Hashtable(10000);
@@ -1448,7 +1448,7 @@ namespace FTLib
         public void CollectReferences(FTCircuit circ, out ReferenceTree ref_tree, out FTObject.IdTextDictionary references, bool _f32_, bool _f33_, bool _f34_, bool _f35_,
             bool add_attrib_links, bool add_labels, bool hierarchial_component_view, bool add_local_references, bool _f31_ = false){
 
-            lock (_f4258_)
+            lock (SyncRoot)
             {
                 try {
                     references = new FTObject.IdTextDictionary ();
@@ -1457,7 +1457,7 @@ namespace FTLib
                     ref_tree = new ReferenceTree(SharedResources.TransProg("~AttributeTree"), 0, null, null);
                     if (_f4252_ != null)
                     {
-                        ref_tree._f4267_.Add(_f4252_.AddReferences(circ, this, _f4252_.text, references, out bool found, _f32_, _f33_, _f34_, _f35_,
+                        ref_tree.SubTrees.Add(_f4252_.AddReferences(circ, this, _f4252_.text, references, out bool found, _f32_, _f33_, _f34_, _f35_,
                             add_attrib_links, add_labels, hierarchial_component_view, add_local_references, _f31_));
                     }
 
@@ -1702,7 +1702,7 @@ namespace FTLib
         public Dictionary<long, FTCircuit> GetObjectCircuits()
         {
             Dictionary<long, FTCircuit> object_circuits = new Dictionary<long, FTCircuit>(10000);
-            lock (_f4258_)
+            lock (SyncRoot)
             {
                 try
                 {
@@ -1736,7 +1736,7 @@ namespace FTLib
         public Dictionary<long, FTCircuit> GetComponentCircuits()
         {
             Dictionary<long, FTCircuit> comp_circuits = new Dictionary<long, FTCircuit>(10000);
-            lock (_f4258_)
+            lock (SyncRoot)
             {
                 try
                 {
@@ -1764,7 +1764,7 @@ namespace FTLib
         public Dictionary<long, FTComponent> GetAllComponentIDs()
         {
             Dictionary<long, FTComponent> components = new Dictionary<long, FTComponent>(10000);
-            lock (_f4258_)
+            lock (SyncRoot)
             {
                 try
                 {
@@ -1792,7 +1792,7 @@ namespace FTLib
         public Dictionary<long, FTLine> GetAllLineIDs()
         {
             Dictionary<long, FTLine> lines = new Dictionary<long, FTLine>(10000);
-            lock (_f4258_)
+            lock (SyncRoot)
             {
                 try {
                     if (_f4252_ != null)
@@ -1824,7 +1824,7 @@ namespace FTLib
             // A snapshot list is built under the lock, so callers can walk it after the lock is
             // released.
             List<FTComponent> components = new List<FTComponent>(10000);
-            lock (_f4258_){
+            lock (SyncRoot){
                 try{
                     if (_f4252_ != null){
                         foreach (FTCircuit circ in _f4252_){
@@ -1852,7 +1852,7 @@ namespace FTLib
                 if (changes != null && changes.Count > 0){
                 
                     HashSet<FTCircuit> changed_circs = new HashSet<FTCircuit>();
-                    lock (_f4258_){
+                    lock (SyncRoot){
                         // Lookups are built once under the lock. IDs not in them fall back to a
                         // full search.
                         Dictionary<long, FTComponent> components = GetAllComponentIDs();
@@ -1869,9 +1869,9 @@ namespace FTLib
                                 if (!changed_circs.Contains(circ)){
                                     if (!prev_changed.ContainsKey(circ)){
                                         // The previous changed state is recorded once per page,
-                                        // before the flag is set. It decides later whether _f2e99_
+                                        // before the flag is set. It decides later whether ClearHighlighted
                                         // restores the page.
-                                        prev_changed[circ] = circ._f2e97_(false);
+                                        prev_changed[circ] = circ.SetHighlighted(false);
                                         circ.SetChangedFlag();
                                     }
                                     changed_circs.Add(circ);
@@ -1887,7 +1887,7 @@ namespace FTLib
                                 List<FTCircuit.AttributeDisplay> auto_displays = circ.FindCircuitAutoAttributeDisplay(this);
                                 if (auto_displays != null && this._f4260_ != null && !string.IsNullOrEmpty(this._f4260_.PosNoAttributeName)){
                                     foreach (var display in auto_displays){
-                                        if (display._f2e_ == this._f4260_.PosNoAttributeName){
+                                        if (display.attrib_name == this._f4260_.PosNoAttributeName){
                                             pos = display.pos;
                                             break;
                                         }
@@ -1934,7 +1934,7 @@ namespace FTLib
                                     }
                                 }
                                 else{
-                                    FTLine line = lines.ContainsKey(id) ? lines[id] : _ff2f_(id, out FTCircuit line_circ);
+                                    FTLine line = lines.ContainsKey(id) ? lines[id] : FindLineById(id, out FTCircuit line_circ);
                                     if (line != null){
                                         FTComponent.ComponentAttribute old_ativutes = null;
                                         FTComponent.ComponentAttribute new_ativutes = null;
@@ -1984,10 +1984,10 @@ namespace FTLib
                                         circ.RecordUndoState("~ActionRenumberPositionNumbers", true, false, first_undo_circ.PreviousLevelTimestamp, false, false);
                                 }
                                 // Pages that were clean before and really changed are reset
-                                // through _f2e99_ after the undo step.
+                                // through ClearHighlighted after the undo step.
                                 bool was_changed = prev_changed[circ];
                                 if (!was_changed)
-                                    circ._f2e99_();
+                                    circ.ClearHighlighted();
                             }
                             else{
                                 // Pages with no real change drop the undo entry that was prepared
@@ -2030,7 +2030,7 @@ namespace FTLib
         public Dictionary<long, FTCircuit> GetChangedIDCircuits(FTCircuit changed_circ)
         {
             Dictionary<long, FTCircuit> id_circuits = new Dictionary<long, FTCircuit>(10000);
-            lock (_f4258_)
+            lock (SyncRoot)
             {
                 try {
                     if (_f4252_ != null)
@@ -2074,7 +2074,7 @@ namespace FTLib
                                     }
                                 }
                                 // Locked layer IDs of each scanned page count as changed.
-                                foreach (long layer_lock_id in circ.Components._f2d00_)
+                                foreach (long layer_lock_id in circ.Components.deleted_ids)
                                 {
                                     id_circuits[layer_lock_id] = circ;
                                 }
@@ -2090,7 +2090,7 @@ namespace FTLib
         #region Changed
         public bool Changed()
         {
-            lock (_f4258_)
+            lock (SyncRoot)
             {
                 try
                 {
@@ -2116,7 +2116,7 @@ namespace FTLib
             {
                 if (changed_circ != null)
                 {
-                    // Only pages that depend on the changed page are flagged. _f2d00_ is cleared
+                    // Only pages that depend on the changed page are flagged. deleted_ids is cleared
                     // on every page either way, but only when the dependency map is not null.
                     Dictionary<long, bool> dependent = GetDependentCircs(changed_circ);
 
@@ -2126,7 +2126,7 @@ namespace FTLib
                         {
                             if (dependent.ContainsKey(circ.ID))
                                 circ.SetChangedFlag();
-                            circ.Components._f2d00_.Clear();
+                            circ.Components.deleted_ids.Clear();
                         }
                     }
                 }
@@ -2144,7 +2144,7 @@ namespace FTLib
         public Dictionary<long, bool> GetDependentCircs(FTCircuit changed_circ)
         {
             Dictionary<long, bool> dependent = new Dictionary<long, bool>();
-            lock (_f4258_)
+            lock (SyncRoot)
             {
                 try
                 {
@@ -2580,14 +2580,14 @@ namespace FTLib
         }
         #endregion
 
-        #region _ff2f_
-        public FTLine _ff2f_(long id, out FTCircuit ref_circ)
+        #region FindLineById
+        public FTLine FindLineById(long id, out FTCircuit ref_circ)
         {
             if (_f4252_ != null)
             {
                 foreach (FTCircuit circ in _f4252_)
                 {
-                    FTLine line = circ._ff2f_(id);
+                    FTLine line = circ.FindLineById(id);
                     if (line != null)
                     {
                         ref_circ = circ;
@@ -2901,11 +2901,11 @@ namespace FTLib
         }
         #endregion
 
-        #region _f428c_
+        #region GetAllCircuits
         /// <summary>
         /// Returns all circuits in the project
         /// </summary>
-        public FTCircuit[] _f428c_()
+        public FTCircuit[] GetAllCircuits()
         {
             if (_f4252_ != null)
             {
@@ -2975,7 +2975,7 @@ namespace FTLib
         {
             try
             {
-                List<FTCircuit> list = new List<FTCircuit>(_f428c_());
+                List<FTCircuit> list = new List<FTCircuit>(GetAllCircuits());
                 list.AddRange(_f424f_());
                 return list.ToArray();
             }
@@ -3073,7 +3073,7 @@ namespace FTLib
                     }
                     if (create)
                     {
-                        lock (_f4258_)
+                        lock (SyncRoot)
                         {
                             FTCircuit circ = new FTCircuit((FTKB)null);
                             circ.description = FTConst.VirtualObjects;
@@ -3536,7 +3536,7 @@ namespace FTLib
         {
             try
             {
-                foreach (FTCircuit circ in _f428c_())
+                foreach (FTCircuit circ in GetAllCircuits())
                 {
                     // Both label and description must match exactly.
                     if (circ.circuit_number == circuit_number && circ.description == description)

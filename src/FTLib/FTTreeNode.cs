@@ -479,12 +479,12 @@ namespace FTLib
 				if ( auto_attribs != null )
 				{
 					FTCircuit.AttributeDisplay duplicate = null;
-					foreach ( FTCircuit.AttributeDisplay comp in auto_attribs ) { if ( comp._f2e_ == new_attrib_name ) { duplicate = comp; break; } }
+					foreach ( FTCircuit.AttributeDisplay comp in auto_attribs ) { if ( comp.attrib_name == new_attrib_name ) { duplicate = comp; break; } }
 					foreach ( FTCircuit.AttributeDisplay comp in auto_attribs )
 					{
-						if ( comp._f2e_ == old_attrib_name )
+						if ( comp.attrib_name == old_attrib_name )
 						{
-							comp._f2e_ = new_attrib_name;
+							comp.attrib_name = new_attrib_name;
 							if ( duplicate != null ) { auto_attribs.Remove(duplicate); }
 							break;
 						}
@@ -592,7 +592,7 @@ namespace FTLib
 				{
 					// Placeholder folders are skipped, so their pages never appear in the
 					// references.
-					if ( !(child._f41fd_) ) { tree._f4267_.Add ( child.AddReferences ( ref_circ, prj, name_path + "." + child.text, references, out bool toplevel_includes_ref_circ, add_components, add_connectors, add_lines, add_attributes, add_attrib_links, add_labels, hierarchial_component_view, add_local_references, false ) ); if ( toplevel_includes_ref_circ ) { includes_ref_circ = true; } }
+					if ( !(child._f41fd_) ) { tree.SubTrees.Add ( child.AddReferences ( ref_circ, prj, name_path + "." + child.text, references, out bool toplevel_includes_ref_circ, add_components, add_connectors, add_lines, add_attributes, add_attrib_links, add_labels, hierarchial_component_view, add_local_references, false ) ); if ( toplevel_includes_ref_circ ) { includes_ref_circ = true; } }
 				}
 			}
 			if ( Circuits != null )
@@ -629,7 +629,7 @@ namespace FTLib
 			string circ_name_path = name_path + circ_name + ".";
 			FTProject.ReferenceTree circ_tree = new FTProject.ReferenceTree(circ_name, circ.file_name); circ_tree._f2e24_ = circ._f2e24_;
 			circ_tree.lang = circ._f2e4f_ ( prj );
-			tree._f4267_.Add(circ_tree);
+			tree.SubTrees.Add(circ_tree);
 			HashSet<string> alredy_added_attribute_names = new HashSet<string>();
 			Dictionary<string, ComponentAttribute> overwritten_existing_pseudo_attributes = new Dictionary<string, ComponentAttribute>();
 			HashSet<ComponentAttribute> alredy_added_inherited_attribute_names = new HashSet<ComponentAttribute>();
@@ -890,7 +890,7 @@ namespace FTLib
 					// through a named connector.
 					if ( string.IsNullOrEmpty ( comp.designation ) == false || ( comp.UserAttributes != null && comp.UserAttributes.Count > 0 ) || comp.DKI != null && comp.DKI._f3913_ > 0 )
 					{
-						circ_tree._f4267_.Add ( comp_tree ); 
+						circ_tree.SubTrees.Add ( comp_tree ); 
 						comp_tree.ParentNode = circ_tree; was_added_to_parent = true;
 						if ( add_attributes )
 						{
@@ -958,8 +958,8 @@ namespace FTLib
 								// out.
 								if ( conn._f39a5_ != null && conn._f39a5_._f3986_ ) { continue;}
 								FTProject.ReferenceTree conn_tree = new FTProject.ReferenceTree(conn.designation, conn.ID, (string)null, circ_tree.lang);
-								if ( !was_added_to_parent ) { circ_tree._f4267_.Add ( comp_tree ); was_added_to_parent = true; }
-								comp_tree._f4267_.Add(conn_tree);
+								if ( !was_added_to_parent ) { circ_tree.SubTrees.Add ( comp_tree ); was_added_to_parent = true; }
+								comp_tree.SubTrees.Add(conn_tree);
 								if ( add_attributes )
 								{
 									ComponentAttribute designation_attrib = new ComponentAttribute(FTConst.ObjectID, SharedResources.TransProg(FTConst.ObjectID), conn.designation, "");
@@ -986,9 +986,9 @@ namespace FTLib
 							// entry has already been removed from its old parent before that test,
 							// so a failed prefix test drops it from the tree.
 							if ( comp._f340c_.blueprint_object && comp._f340c_.designation_id > 0 && added_comps_for_references.ContainsKey(comp._f340c_.designation_id) ) {
-							   FTProject.ReferenceTree lower_part = added_comps_for_references[ comp.ID ]; lower_part.ParentNode._f4267_.Remove(lower_part);
+							   FTProject.ReferenceTree lower_part = added_comps_for_references[ comp.ID ]; lower_part.ParentNode.SubTrees.Remove(lower_part);
 							   FTProject.ReferenceTree upper_part = added_comps_for_references[ comp._f340c_.designation_id ];
-							   if ( lower_part.text.StartsWith(upper_part.text) ) { lower_part.parent_text = lower_part.ParentNode.text; upper_part._f4267_.Add ( lower_part ); lower_part.ParentNode = upper_part; }
+							   if ( lower_part.text.StartsWith(upper_part.text) ) { lower_part.parent_text = lower_part.ParentNode.text; upper_part.SubTrees.Add ( lower_part ); lower_part.ParentNode = upper_part; }
 							}
 						}
 					}
@@ -1018,7 +1018,7 @@ namespace FTLib
 							if ( string.IsNullOrEmpty ( line.designation ) == false || ( line.UserAttributes != null && line.UserAttributes.Count > 0 ) || line.DKI != null && line.DKI._f3913_ > 0 )
 							{
 								FTProject.ReferenceTree line_tree = new FTProject.ReferenceTree(line.designation, line.ID, line.DKI.description, circ_tree.lang);
-								circ_tree._f4267_.Add(line_tree);
+								circ_tree.SubTrees.Add(line_tree);
 								if ( add_attributes )
 								{
 									ComponentAttribute designation_attrib = new ComponentAttribute(FTConst.ObjectID, SharedResources.TransProg(FTConst.ObjectID), line.designation, "");
@@ -1170,9 +1170,9 @@ namespace FTLib
 					{
 						if ( c._f2e3e_ )
 						{
-							c._f2e97_(false);
+							c.SetHighlighted(false);
 							if ( c._f2e56_ ( _fea7_, false ) ) c.SetChangedFlag();
-							c._f2e99_();
+							c.ClearHighlighted();
 						}
 					}
 				}

@@ -60,7 +60,7 @@ namespace FTLib
                     string[] cols = ValdeVan.Common.DelimitedString.Split(ml[i], _columnSeparator, StringSplitOptions.None);
                     list[i].description = cols[0];
                     // An unknown style name keeps the style the new entry already has.
-                    list[i]._f96b_ = FT.LineStyleParse(cols[1], list[i]._f96b_);
+                    list[i].stroke_style = FT.LineStyleParse(cols[1], list[i].stroke_style);
                     int c;
                     // A colour, width or flag that fails to parse keeps its default instead of
                     // failing the whole conversion.
@@ -74,7 +74,7 @@ namespace FTLib
                     double w;
                     if (double.TryParse(cols[3], System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out w))
                     {
-                        list[i]._fecf_ = w;
+                        list[i].stroke_width = w;
                     }
                     bool b;
                     if (bool.TryParse(cols[4], out b))
@@ -109,13 +109,13 @@ namespace FTLib
                 else
                     sl.Add(ValdeVan.Common.DelimitedString.Join(_columnSeparator,
                             lte[i].description ?? string.Empty,
-                            FT.GetLineStyleText(lte[i]._f96b_),
+                            FT.GetLineStyleText(lte[i].stroke_style),
                             string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}",
                                 lte[i].color.A,
                                 lte[i].color.R,
                                 lte[i].color.G,
                                 lte[i].color.B),
-                            lte[i]._fecf_.ToString(System.Globalization.CultureInfo.InvariantCulture),
+                            lte[i].stroke_width.ToString(System.Globalization.CultureInfo.InvariantCulture),
                             lte[i].editable.ToString(),
                             lte[i].visible.ToString()));
             }

@@ -142,10 +142,10 @@ namespace FTLib
             foreach (FTCircuit.AttributeDisplay attr in attrs)
             {
                 WriteStartElem(_f45de_);
-                if (attr._f2d29_)
-                    WriteStringAttribute(_f45ee_, attr._f2e_);
+                if (attr.is_user_attrib)
+                    WriteStringAttribute(_f45ee_, attr.attrib_name);
                 else
-                    WriteStringAttribute(_f45cf_, attr._f2e_);
+                    WriteStringAttribute(_f45cf_, attr.attrib_name);
                 if (attr.show)
                     XMLWriteAttribute(_f472d_, true);
                 WriteTextFrameStyle(attr._f2d28_);

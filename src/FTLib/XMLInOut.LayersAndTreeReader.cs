@@ -61,8 +61,8 @@ namespace FTLib
 											lyrscheme.Layers[num] = layer_entry;
 
 											layer_entry.description = ReadString(_f45ee_, null);
-											layer_entry._fecf_ = ReadDoubleAttribute(_f4547_, -1.0);
-											layer_entry._f96b_ = ReadLineStyle(_f4550_, LineStyle.STY_NO_VALUE);
+											layer_entry.stroke_width = ReadDoubleAttribute(_f4547_, -1.0);
+											layer_entry.stroke_style = ReadLineStyle(_f4550_, LineStyle.STY_NO_VALUE);
 											layer_entry.color = ReadColorAttribute(_f4548_, Color.Transparent);
 
 											layer_entry.visible = ReadBoolAttribute(_f462f_, true);

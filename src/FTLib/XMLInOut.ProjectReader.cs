@@ -537,7 +537,7 @@ namespace FTLib {
                         } else if (extension == ".FDPRJ") {
                             FTProject proj = XMLReadProject(file, null);
                             if (proj != null) {
-                                circuits = proj._f428c_();
+                                circuits = proj.GetAllCircuits();
                             }
                         } else if (extension == ".CIRC" || extension == ".XML") {
                             FTCircuit circ = Import_FT2(file, null);

@@ -63,13 +63,13 @@ namespace FTLib
 						}
 						// -1 for the width and STY_NO_VALUE for the style mean "not set". The
 						// color counts as not set when it is Transparent.
-						if (!FTCompare.IsEqual(layerInfo._fecf_, -1f))
+						if (!FTCompare.IsEqual(layerInfo.stroke_width, -1f))
 						{
-							XMLWriteAttribute(_f4547_, layerInfo._fecf_);
+							XMLWriteAttribute(_f4547_, layerInfo.stroke_width);
 						}
-						if (layerInfo._f96b_ != LineStyle.STY_NO_VALUE)
+						if (layerInfo.stroke_style != LineStyle.STY_NO_VALUE)
 						{
-							XMLWriteAttribute(_f4550_, layerInfo._f96b_);
+							XMLWriteAttribute(_f4550_, layerInfo.stroke_style);
 						}
 						if (!FTCompare.ColorEqual(layerInfo.color, Color.Transparent))
 						{

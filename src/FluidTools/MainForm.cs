@@ -178,10 +178,10 @@ namespace FluidTools
             var color = new DataGridViewColorListBoxCell.DataGridViewColorListBoxColumn { HeaderText = "~Color" };
             var style = new DataGridViewLineStyleListBoxCell.DataGridViewLineStyleListBoxColumn { HeaderText = "~LineStyle" };
             color.Items.AddRange(layers.Where(l => l != null).Select(l => l.color.ToArgb().ToString("X8")).Distinct().ToArray());
-            style.Items.AddRange(layers.Where(l => l != null).Select(l => l._f96b_.ToString()).Distinct().ToArray());
+            style.Items.AddRange(layers.Where(l => l != null).Select(l => l.stroke_style.ToString()).Distinct().ToArray());
             grid.Columns.AddRange(new DataGridViewTextBoxColumn { HeaderText = "~Layer" }, color, style, new DataGridViewDisableCheckBoxCell.DataGridViewDisableCheckBoxColumn { HeaderText = "~Visible" });
             foreach (FTCircuit.DrawingLayer layer in layers.Where(l => l != null))
-                grid.Rows.Add(layer.description, layer.color.ToArgb().ToString("X8"), layer._f96b_.ToString(), layer.visible);
+                grid.Rows.Add(layer.description, layer.color.ToArgb().ToString("X8"), layer.stroke_style.ToString(), layer.visible);
             var form = new Form { Text = "Layers", Width = 640, Height = 400 };
             form.Controls.Add(grid);
             form.Show();
@@ -343,7 +343,7 @@ namespace FluidTools
             var definition = new FlexListDefinition();
             if (c == null || !definition.Load(definitionFile)) return null;
             if (p._f4260_ == null) p._f4260_ = new StaticPosNoProvider(FTConst.PosNo) { IsEnabled = true };
-            p._f4277_(p._f428c_().SelectMany(pc => pc.Components).Where(part => string.IsNullOrEmpty(part.GetAttributeValue(p._f4260_.PosNoAttributeName))).ToList(), new FlexListAdapterFactory()._f5d8b_(p, c, null));
+            p._f4277_(p.GetAllCircuits().SelectMany(pc => pc.Components).Where(part => string.IsNullOrEmpty(part.GetAttributeValue(p._f4260_.PosNoAttributeName))).ToList(), new FlexListAdapterFactory()._f5d8b_(p, c, null));
             return new FTCircuit.FlexList { definition = definition }.Evaluate(c, p, null, new FlexListAdapterFactory());
         }
 

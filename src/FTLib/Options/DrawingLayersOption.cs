@@ -78,7 +78,7 @@ namespace FTLib.Options
                 {
                     // Each layer becomes a new DrawingLayer so the copy can be edited without
                     // touching the original; the fields are assigned directly.
-                    newInstance[ii] = new DrawingLayer() { description = value[ii].description, _f96b_ = value[ii]._f96b_, _fecf_ = value[ii]._fecf_, color = value[ii].color, visible = value[ii].visible, editable = value[ii].editable };
+                    newInstance[ii] = new DrawingLayer() { description = value[ii].description, stroke_style = value[ii].stroke_style, stroke_width = value[ii].stroke_width, color = value[ii].color, visible = value[ii].visible, editable = value[ii].editable };
                 }
             }
 
@@ -133,8 +133,8 @@ namespace FTLib.Options
                             // Descriptions are compared ordinally, so a change in case alone marks
                             // the option as modified.
                             if (String.Compare(this.Value[ii].description, otherOption.Value[ii].description, StringComparison.Ordinal) != 0) return false;
-                            if (this.Value[ii]._f96b_ != otherOption.Value[ii]._f96b_) return false;
-                            if (this.Value[ii]._fecf_ != otherOption.Value[ii]._fecf_) return false;
+                            if (this.Value[ii].stroke_style != otherOption.Value[ii].stroke_style) return false;
+                            if (this.Value[ii].stroke_width != otherOption.Value[ii].stroke_width) return false;
                             // Colours are compared by ARGB value, so a named colour and an unnamed
                             // colour with the same components count as equal.
                             if (this.Value[ii].color.ToArgb() != otherOption.Value[ii].color.ToArgb()) return false;

@@ -153,7 +153,7 @@ namespace FTLib.Options
 
                         if (tmpValue != null)
                         {
-                            layer._f96b_ = FT.LineStyleParse(tmpValue.ToString(), layer._f96b_);
+                            layer.stroke_style = FT.LineStyleParse(tmpValue.ToString(), layer.stroke_style);
                         }
 
                         tmpValue = rootNode.GetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerPenWidth);
@@ -167,7 +167,7 @@ namespace FTLib.Options
                             // separator.
                             if (double.TryParse(tmpValue.ToString(), NumberStyles.Number, CultureInfo.InvariantCulture, out tmpStrokeWidth))
                             {
-                                layer._fecf_ = tmpStrokeWidth;
+                                layer.stroke_width = tmpStrokeWidth;
                             }
                         }
 
@@ -318,14 +318,14 @@ namespace FTLib.Options
                         layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerColor, string.Format(@"#{0:X2}{1:X2}{2:X2}{3:X2}", layer.color.A, layer.color.R, layer.color.G, layer.color.B));
                     }
 
-                    if (SaveDefaultValues || layer._f96b_ != defaultLayer._f96b_)
+                    if (SaveDefaultValues || layer.stroke_style != defaultLayer.stroke_style)
                     {
-                        layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerLineStyle, FT.GetLineStyleText(layer._f96b_));
+                        layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerLineStyle, FT.GetLineStyleText(layer.stroke_style));
                     }
 
-                    if (SaveDefaultValues || layer._fecf_ != defaultLayer._fecf_)
+                    if (SaveDefaultValues || layer.stroke_width != defaultLayer.stroke_width)
                     {
-                        layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerPenWidth, layer._fecf_.ToString(CultureInfo.InvariantCulture));
+                        layerNode.SetValue(valuePrefix + FTSettingsReaderWriterConsts.RegistryEntries.NamerPenWidth, layer.stroke_width.ToString(CultureInfo.InvariantCulture));
                     }
 
                     if (SaveDefaultValues || layer.visible != defaultLayer.visible)
@@ -391,8 +391,8 @@ namespace FTLib.Options
                     int itemIndex = node.GetAttributeAsInt(FTSettingsReaderWriterConsts.XmlTags.Layer, -1);
 
                     layer.description = node.GetAttributeAsString(FTSettingsReaderWriterConsts.XmlTags.Description, layer.description);
-                    layer._f96b_ = FT.LineStyleParse(node.GetAttributeAsString(FTSettingsReaderWriterConsts.XmlTags.LineStyle, ""), layer._f96b_);
-                    layer._fecf_ = node.GetAttributeAsDouble(FTSettingsReaderWriterConsts.XmlTags.PenWidth, layer._fecf_);
+                    layer.stroke_style = FT.LineStyleParse(node.GetAttributeAsString(FTSettingsReaderWriterConsts.XmlTags.LineStyle, ""), layer.stroke_style);
+                    layer.stroke_width = node.GetAttributeAsDouble(FTSettingsReaderWriterConsts.XmlTags.PenWidth, layer.stroke_width);
                     layer.color = node.GetAttributeAsColor(FTSettingsReaderWriterConsts.XmlTags.Color, layer.color);
                     layer.visible = node.GetAttributeAsBool(FTSettingsReaderWriterConsts.XmlTags.Visible, layer.visible);
                     layer.editable = node.GetAttributeAsBool(FTSettingsReaderWriterConsts.XmlTags.Editable, layer.editable);
@@ -578,14 +578,14 @@ namespace FTLib.Options
                         layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.Color, layer.color);
                     }
 
-                    if (SaveDefaultValues || layer._f96b_ != defaultLayer._f96b_)
+                    if (SaveDefaultValues || layer.stroke_style != defaultLayer.stroke_style)
                     {
-                        layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.LineStyle, FT.GetLineStyleText(layer._f96b_));
+                        layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.LineStyle, FT.GetLineStyleText(layer.stroke_style));
                     }
 
-                    if (SaveDefaultValues || layer._fecf_ != defaultLayer._fecf_)
+                    if (SaveDefaultValues || layer.stroke_width != defaultLayer.stroke_width)
                     {
-                        layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.PenWidth, layer._fecf_);
+                        layerNode.AddAttribute(FTSettingsReaderWriterConsts.XmlTags.PenWidth, layer.stroke_width);
                     }
 
                     if (SaveDefaultValues || layer.visible != defaultLayer.visible)

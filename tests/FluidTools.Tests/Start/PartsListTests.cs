@@ -53,11 +53,11 @@ namespace FluidTools.Tests.Start
             FTProject project = ProjectOf(FourParts());
             project._f4252_.text = "P";
             project._f1de1_ = true;
-            numbers = Numbers(project, project._f428c_()[0]);
+            numbers = Numbers(project, project.GetAllCircuits()[0]);
             Assert.True(MainForm.SaveProject(project, FileIn("p.fdprj")));
             FTProject openedProject = MainForm.OpenProject(FileIn("p.fdprj"), null);
             Assert.NotNull(openedProject._f4260_);
-            Assert.Equal(numbers, Numbers(openedProject, openedProject._f428c_()[0]));
+            Assert.Equal(numbers, Numbers(openedProject, openedProject.GetAllCircuits()[0]));
         }
 
         [Fact]
