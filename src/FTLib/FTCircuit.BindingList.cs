@@ -90,15 +90,15 @@ public partial class FTCircuit
 		Dictionary<string, bool> col_check = new();
 		// The fixed columns are added first so they always occupy the leading positions, in this
 		// order, before any attribute columns.
-		_f320e_(new() { text = FTConst.Designation, text_translation = FTConst.Designation, is_translatable = true }, col_headings, col_check);
-		_f320e_(New(FTConst.Quantity, false), col_headings, col_check);
-		_f320e_(New(FTConst.Article, false), col_headings, col_check);
-		_f320e_(New(FTConst.Description, false), col_headings, col_check);
-		_f320e_(New(FTConst.Manufacturer, false), col_headings, col_check);
-		_f320e_(New(FTConst.DefaultArticle, true), col_headings, col_check);
-		_f320e_(New(FTConst.DefaultDescription, true), col_headings, col_check);
-		_f320e_(New(FTConst.LocFunc, true), col_headings, col_check);
-		_f320e_(New(FTConst.DTDI, true), col_headings, col_check);
+		AddUniqueHeader(new() { text = FTConst.Designation, text_translation = FTConst.Designation, is_translatable = true }, col_headings, col_check);
+		AddUniqueHeader(New(FTConst.Quantity, false), col_headings, col_check);
+		AddUniqueHeader(New(FTConst.Article, false), col_headings, col_check);
+		AddUniqueHeader(New(FTConst.Description, false), col_headings, col_check);
+		AddUniqueHeader(New(FTConst.Manufacturer, false), col_headings, col_check);
+		AddUniqueHeader(New(FTConst.DefaultArticle, true), col_headings, col_check);
+		AddUniqueHeader(New(FTConst.DefaultDescription, true), col_headings, col_check);
+		AddUniqueHeader(New(FTConst.LocFunc, true), col_headings, col_check);
+		AddUniqueHeader(New(FTConst.DTDI, true), col_headings, col_check);
 
 		// The first pass collects rows for parts with a designation or DKI attributes and adds a
 		// column for each DKI id with a non-empty value. The second pass repeats the same filters
@@ -164,7 +164,7 @@ public partial class FTCircuit
 						if (!skip)
 						{
 							string col_name = component_attribute.name;
-							_f320e_(new() { text_translation = component_attribute.id, is_translatable = true }, col_headings, col_check);
+							AddUniqueHeader(new() { text_translation = component_attribute.id, is_translatable = true }, col_headings, col_check);
 						}
 					}
 				}
@@ -225,7 +225,7 @@ public partial class FTCircuit
 							// User attribute columns are keyed by display name (text), while DKI
 							// columns are keyed by id (text_translation); column_index holds both kinds of
 							// key in one dictionary.
-							_f320e_(new() { text = col_name }, col_headings, col_check);
+							AddUniqueHeader(new() { text = col_name }, col_headings, col_check);
 						}
 					}
 				}
@@ -273,7 +273,7 @@ public partial class FTCircuit
 							bool skip = LabelParts.HeaderAdded(col_check, component_attribute.id);
 							if (!skip)
 							{
-								_f320e_(new() { text_translation = component_attribute.id, is_translatable = true }, col_headings, col_check);
+								AddUniqueHeader(new() { text_translation = component_attribute.id, is_translatable = true }, col_headings, col_check);
 							}
 						}
 					}
@@ -316,7 +316,7 @@ public partial class FTCircuit
 							bool skip = LabelParts.HeaderAdded(col_check, col_name);
 							if (!skip)
 							{
-								_f320e_(new() { text = col_name }, col_headings, col_check);
+								AddUniqueHeader(new() { text = col_name }, col_headings, col_check);
 							}
 						}
 					}

@@ -751,7 +751,7 @@ namespace FTLib
         /// Adds the entry and marks both its text_translation and its text as already added, so either string
         /// can be recognized as a duplicate later. Null strings are not recorded.
         /// </summary>
-        private static void _f320e_(LabelJob id_header_entry, List<LabelJob> headerEntries, Dictionary<string, bool> added_header_strings)
+        private static void AddUniqueHeader(LabelJob id_header_entry, List<LabelJob> headerEntries, Dictionary<string, bool> added_header_strings)
         {
             headerEntries.Add(id_header_entry);
             if (id_header_entry.text_translation != null)

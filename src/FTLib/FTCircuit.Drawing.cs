@@ -92,10 +92,10 @@ namespace FTLib
             Dictionary<int, List<Point>> dashes_present_ur = null;
             Dictionary<int, List<Point>> dashes_present_ul = null;
             bool chess_board_dash = false;
-            _f2e38_ cad_type = _f2e50_(prj);
+            CircuitConnectionStyle cad_type = _f2e50_(prj);
             // Dash bookkeeping is only fetched for a non-default CAD type. Otherwise all four maps
             // stay null and chess-board mode stays off when passed to the line drawer.
-            if (cad_type != default(_f2e38_))
+            if (cad_type != default(CircuitConnectionStyle))
             {
               _f3154_(view_id, ref dashes_present_dl, ref dashes_present_lr, ref dashes_present_ur, ref dashes_present_ul, ref chess_board_dash);
             }

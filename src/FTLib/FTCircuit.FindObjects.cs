@@ -16,7 +16,7 @@ namespace FTLib
         {
             try
             {
-                DesignationFormat format = _f2e4b_(prj);
+                DesignationFormat format = FindDesignationFormat(prj);
                 return format.no_brackets;
             }
             catch
@@ -202,7 +202,7 @@ namespace FTLib
                             }
                         }
                     }
-                    DesignationFormat format = _f2e4b_(prj);
+                    DesignationFormat format = FindDesignationFormat(prj);
 
                     {
                         List<FTLine> lines = new List<FTLine>();
@@ -318,7 +318,7 @@ namespace FTLib
         {
             try
             {
-                DesignationFormat format = _f2e4b_(prj);
+                DesignationFormat format = FindDesignationFormat(prj);
                 List<AttributeDisplay> displays = FindCircuitAutoAttributeDisplay(prj);
                 // The caller's list is extended in place with the circuit displays, so
                 // include_attribs grows on every call that passes it.
@@ -641,7 +641,7 @@ namespace FTLib
 
         public FTComponent _f1f89_(string designation, FTProject prj)
         {
-            DesignationFormat format = _f2e4b_(prj);
+            DesignationFormat format = FindDesignationFormat(prj);
             foreach (FTComponent c in Components)
             {
                 if (c.ObjType != FTObject.ObjectType.TerminalStrip) continue;
@@ -770,7 +770,7 @@ namespace FTLib
 
         public FTComponent _f1f8a_(string designation, FTProject prj)
         {
-            DesignationFormat format = _f2e4b_(prj);
+            DesignationFormat format = FindDesignationFormat(prj);
             foreach (FTComponent c in Components)
             {
                 if (c.ObjType != FTObject.ObjectType._e160_) continue;

@@ -245,7 +245,7 @@ namespace FTLib
             try
             {
                 string old_description  = _f29b0_;
-                if ( null != prj && prj._f425d_)
+                if ( null != prj && prj.use_prefix)
                 {
                     _f29b0_ = FTTreeNode._f4202_(prj, _f2e1f_, translations);
                 }
@@ -485,7 +485,7 @@ namespace FTLib
         }
         public string _f2e49_(FTProject prj, FTComponent.DesignatingSystem system) // Inherit
         {
-            DesignationFormat fmt = this._f2e4b_(prj);
+            DesignationFormat fmt = this.FindDesignationFormat(prj);
             if (system == FTComponent.DesignatingSystem.Standard)
                 return fmt.fluidic;
             else if (system == FTComponent.DesignatingSystem.Electric)
@@ -504,7 +504,7 @@ namespace FTLib
                 return null;
             return frprj._f422a_();
         }
-        public DesignationFormat _f2e4b_(FTProject prj) // Inherit
+        public DesignationFormat FindDesignationFormat(FTProject prj) // Inherit
         {
             if (!this._f2d23_.inherit)
                 return this._f2d23_;
@@ -572,7 +572,7 @@ namespace FTLib
                 return this._f2d2e_;
             return frprj.FindNodeAutoAttributeDisplay();
         }
-        public FTCircuit._f2e38_ _f2e50_(FTProject prj) // Inherit
+        public FTCircuit.CircuitConnectionStyle _f2e50_(FTProject prj) // Inherit
         {
             if (!this._f2e3a_)
                 return this._f2e39_;
@@ -646,7 +646,7 @@ namespace FTLib
             catch{}
             return false;
         }
-        public static bool _f2e56_(ComponentList<FTComponent> comps, double new_basic_unit, bool scale_font_size = false)
+        public static bool SetBasicUnit(ComponentList<FTComponent> comps, double new_basic_unit, bool scale_font_size = false)
         {
             double old_basic_unit = null != comps ? comps._fea7_ : 1.0;
             // When the unit is unchanged, nothing is rescaled. A null collection also returns
@@ -671,13 +671,13 @@ namespace FTLib
             return false;
             
         }
-        public bool _f2e56_(double new_basic_unit, bool scale_font_size = false)
+        public bool SetBasicUnit(double new_basic_unit, bool scale_font_size = false)
         {
             if (!FTCompare.IsEqual(new_basic_unit, _fea7_))
             {
                 // The static overload also stores the unit in the collection. The field is set
                 // again here so that it is updated even when Components is null.
-                if (null != Components) _f2e56_(Components, new_basic_unit, scale_font_size);
+                if (null != Components) SetBasicUnit(Components, new_basic_unit, scale_font_size);
                 _fea7_ = new_basic_unit;
                 return true;
             }

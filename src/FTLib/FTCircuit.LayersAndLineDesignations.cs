@@ -189,7 +189,7 @@ namespace FTLib
                         string project_part1 = _f2e52_(prj);
                         string project_part2 = _f2e53_(prj);
                         string project_part3 = _f2e54_(prj);
-                        DesignationFormat designation_format = _f2e4b_(prj);
+                        DesignationFormat designation_format = FindDesignationFormat(prj);
                         if (_ffcd_._f340c_.inherited_in) _ffcd_._f340c_.in_id = project_part1;
                         if (_ffcd_._f340c_.inherited_circ) _ffcd_._f340c_.circ_id = project_part2;
                         if (_ffcd_._f340c_.inherited_loc) _ffcd_._f340c_.loc_id = project_part3;

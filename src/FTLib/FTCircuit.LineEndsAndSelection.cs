@@ -538,7 +538,7 @@ namespace FTLib
         /// Backup the circuit 
         /// </summary>
         /// <param name="deep_copy">ID's or an actual clone</param>
-        public void _f2f05_(bool deep_copy)
+        public void BackupForUndo(bool deep_copy)
         {
             try
             {
@@ -558,10 +558,10 @@ namespace FTLib
         /// <summary>
         /// Backup the circuit without a deep copy
         /// </summary>
-        public void _f2f05_()
+        public void BackupForUndo()
         {
             // A shallow copy stores IDs rather than a full clone.
-            this._f2f05_(false);
+            this.BackupForUndo(false);
         }
 
         /// <summary>

@@ -512,7 +512,7 @@ public partial class FTCircuit
 			// links are for Electric connectors only!
 			// designations are in circuit driver
 
-			DesignationFormat format = ref_circ._f2e4b_(prj);
+			DesignationFormat format = ref_circ.FindDesignationFormat(prj);
 
 			String connector_designation = ref_circ._f2e52_(prj);
 			String connector_level = ref_circ._f2e53_(prj);

@@ -306,7 +306,7 @@ namespace FTLib
 	    /// component at most once, at the first category it fits, so the list holds no duplicates
 	    /// even when a component fits several requested flags.
 	    /// </summary>
-	    public List<FTComponent> GetComponents(_f3403_ types)
+	    public List<FTComponent> GetComponents(ComponentKinds types)
         {
 
 		    // Capacity is the full component count because the result can never be larger.
@@ -318,45 +318,45 @@ namespace FTLib
                 {
 				    // Each flag is tested with a mask compare, so a combined value such as
 				    // MainComponents | Terminals selects both groups.
-				    if ((types & _f3403_.MainComponents)==_f3403_.MainComponents
+				    if ((types & ComponentKinds.MainComponents)==ComponentKinds.MainComponents
 					    && comp._f34d8_)
 					    l.Add(comp);
 				    else
-					    if ((types & _f3403_.SecondarySymbols)==_f3403_.SecondarySymbols 
+					    if ((types & ComponentKinds.SecondarySymbols)==ComponentKinds.SecondarySymbols 
 						    && comp._f34d9_)
 					    l.Add(comp);
 				    else
-					    if ((types & _f3403_.SubComponents)==_f3403_.SubComponents 
+					    if ((types & ComponentKinds.SubComponents)==ComponentKinds.SubComponents 
 						    && comp._f34da_)
 					    l.Add(comp);
 				    else
-					    if ((types & _f3403_._f11f8_)==_f3403_._f11f8_ 
+					    if ((types & ComponentKinds.TerminalStrips)==ComponentKinds.TerminalStrips 
 						    && (comp.ObjType==FTObject.ObjectType.TerminalStrip))
 					    l.Add(comp);
 				    else
-					    if ((types & _f3403_.Terminals)==_f3403_.Terminals 
+					    if ((types & ComponentKinds.Terminals)==ComponentKinds.Terminals 
 						    && (comp.ObjType == FTObject.ObjectType._e15a_))
 					    l.Add(comp);
 				    else
-					    if ((types & _f3403_.CableBundles)==_f3403_.CableBundles 
+					    if ((types & ComponentKinds.CableBundles)==ComponentKinds.CableBundles 
 						    && (comp.ObjType==FTObject.ObjectType._e160_))
 					    l.Add(comp);
 				    else
-					    if ((types & _f3403_.CableSymbols)==_f3403_.CableSymbols 
+					    if ((types & ComponentKinds.CableSymbols)==ComponentKinds.CableSymbols 
 						    && (comp.ObjType==FTObject.ObjectType.Cable))
 					    l.Add(comp);
 				    else
-					    if ((types & _f3403_.CrossReferences)==_f3403_.CrossReferences 
+					    if ((types & ComponentKinds.CrossReferences)==ComponentKinds.CrossReferences 
 						    && (comp.is_cross_reference_object
 						    || comp._f34ed_?.Any() == true)) // cross-ref. connection data
 					    l.Add(comp);
 				    else
-					    if ((types & _f3403_.Interruptions)==_f3403_.Interruptions 
+					    if ((types & ComponentKinds.Interruptions)==ComponentKinds.Interruptions 
 						    && comp._f34ef_)
 					    l.Add(comp);
 				    else
 					    // component attribute link
-					    if ((types & _f3403_.AttributeLinks)==_f3403_.AttributeLinks 
+					    if ((types & ComponentKinds.AttributeLinks)==ComponentKinds.AttributeLinks 
 						    && comp._f35b6_ && !comp._f34d8_) // we dont need to jump into symbols placed on sheets
 					    l.Add(comp);
                 }
@@ -692,7 +692,7 @@ namespace FTLib
                     term_circ.SetChangedFlag();
                     savedCircuits.Add(term_circ);
 
-                    term_circ._f2f05_( false ); // undo & save
+                    term_circ.BackupForUndo( false ); // undo & save
                 }
             }
             catch

@@ -518,7 +518,7 @@ namespace FTLib
         {
             if (prj != null)
             {
-                return prj._f425e_();
+                return prj.GetPrefixChar();
             }
             else
             {

@@ -104,7 +104,7 @@ namespace FTLib
                         objectIds = ref_circ.CollectObjectIDs();
                     }
                 }
-                DesignationFormat ref_circ_df = ref_circ._f2e4b_(prj);
+                DesignationFormat ref_circ_df = ref_circ.FindDesignationFormat(prj);
                 string ref_circ_sec = ref_circ._f2e52_(prj);
                 string ref_circ_loc = ref_circ._f2e53_(prj);
                 string ref_circ_func = ref_circ._f2e54_(prj);
@@ -135,7 +135,7 @@ namespace FTLib
                                     // the same array is shared by all of its strips.
                                     if (terminalProps == null)
                                     {
-                                        DesignationFormat circ_df = circ._f2e4b_(prj);
+                                        DesignationFormat circ_df = circ.FindDesignationFormat(prj);
                                         string circ_sec = circ._f2e52_(prj);
                                         string circ_loc = circ._f2e53_(prj);
                                         string circ_funct = circ._f2e54_(prj);
@@ -344,7 +344,7 @@ namespace FTLib
                         objectIds = ref_circ.CollectObjectIDs();
                     }
                 }
-                DesignationFormat ref_circ_df = ref_circ._f2e4b_(prj);
+                DesignationFormat ref_circ_df = ref_circ.FindDesignationFormat(prj);
                 string ref_circ_sec = ref_circ._f2e52_(prj);
                 string ref_circ_loc = ref_circ._f2e53_(prj);
                 string ref_circ_func = ref_circ._f2e54_(prj);
@@ -370,7 +370,7 @@ namespace FTLib
                                 {
                                     if (cableProps == null)
                                     {
-                                        DesignationFormat circ_df = circ._f2e4b_(prj);
+                                        DesignationFormat circ_df = circ.FindDesignationFormat(prj);
                                         string circ_sec = circ._f2e52_(prj);
                                         string circ_loc = circ._f2e53_(prj);
                                         string circ_funct = circ._f2e54_(prj);

@@ -66,7 +66,7 @@ namespace FTLib
 								{
 									if (def_parse_params == null)
 									{
-										DesignationFormat df = circ._f2e4b_(prj);
+										DesignationFormat df = circ.FindDesignationFormat(prj);
 										string format_a = circ._f2e52_(prj);
 										string format_b = circ._f2e53_(prj);
 										string format_c = circ._f2e54_(prj);
@@ -80,7 +80,7 @@ namespace FTLib
 				}
 				else
 				{
-					DesignationFormat df = ref_circ._f2e4b_(prj);
+					DesignationFormat df = ref_circ.FindDesignationFormat(prj);
 					string format_a = ref_circ._f2e52_(prj);
 					string format_b = ref_circ._f2e53_(prj);
 					string format_c = ref_circ._f2e54_(prj);

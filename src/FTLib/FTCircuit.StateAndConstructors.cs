@@ -528,14 +528,14 @@ namespace FTLib
 
 		public string _f2275_ = null;
 
-		public enum _f2e38_ {
+		public enum CircuitConnectionStyle {
 			None,
 			Main,
 			Substitute,
 			Special,
 			Arc      // line-jump style "arc" of the file (XMLInOut.StreamsAndEncryption writer / .WriteHelpers reader); any value but None draws jumps (FTCircuit.Drawing)
 		}
-		public _f2e38_ _f2e39_ = _f2e38_.None;
+		public CircuitConnectionStyle _f2e39_ = CircuitConnectionStyle.None;
 		public bool _f2e3a_ = true;
 
 		public string _f2277_ = null;

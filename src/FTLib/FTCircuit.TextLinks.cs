@@ -153,7 +153,7 @@ namespace FTLib
 
             // Designation and reference formatting settings are read once here and reused by the
             // cable, terminal and text passes below.
-            DesignationFormat designationFormat = ref_circ._f2e4b_(prj);
+            DesignationFormat designationFormat = ref_circ.FindDesignationFormat(prj);
             string designationPart1 = ref_circ._f2e52_(prj);
             string designationPart2 = ref_circ._f2e53_(prj);
             string designationPart3 = ref_circ._f2e54_(prj);
@@ -1200,7 +1200,7 @@ namespace FTLib
                                                             {
                                                                 DesignationFormat
                                                                     targetFormat =
-                                                                        targetCircuit._f2e4b_(prj);
+                                                                        targetCircuit.FindDesignationFormat(prj);
                                                                 values[i] = targetComp.designation;
                                                                 // Where the target's graphics flag is set, a
                                                                 // non-empty "number" parameter is appended, e.g.
@@ -1407,7 +1407,7 @@ namespace FTLib
                                                                                 else
                                                                                 {
                                                                                     DesignationFormat partnerFormat =
-                                                                                        partnerCircuit._f2e4b_(prj);
+                                                                                        partnerCircuit.FindDesignationFormat(prj);
                                                                                 }
                                                                             }
                                                                         }

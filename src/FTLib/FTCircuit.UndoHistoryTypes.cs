@@ -36,7 +36,7 @@ namespace FTLib
 		}
 
 		/// <summary>
-		/// The circuit state saved by _f2f05_ before a change; RecordUndoState turns it into a level.
+		/// The circuit state saved by BackupForUndo before a change; RecordUndoState turns it into a level.
 		/// </summary>
 		private class PendingUndoData
 		{
@@ -148,12 +148,12 @@ namespace FTLib
 		/// Component groups selected by GetComponents; one bit each, tested in this order.
 		/// </summary>
 		[Flags]
-		public enum _f3403_
+		public enum ComponentKinds
 		{
 			MainComponents = 0x1,
 			SecondarySymbols = 0x2,
 			SubComponents = 0x4,
-			_f11f8_ = 0x8,              // terminal strips
+			TerminalStrips = 0x8,              // terminal strips
 			Terminals = 0x10,
 			CableBundles = 0x20,
 			CableSymbols = 0x40,
@@ -337,7 +337,7 @@ namespace FTLib
 		/// The cable components of this page (what the project tree's _f2ff0_ gives for all pages), null when there are none.
 		/// </summary>
 		public FTComponent[] GetCableComponents() {
-			List<FTComponent> cables = GetComponents(_f3403_.CableSymbols);
+			List<FTComponent> cables = GetComponents(ComponentKinds.CableSymbols);
 			return cables.Count > 0 ? cables.ToArray() : null;
 		}
 	}

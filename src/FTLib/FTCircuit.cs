@@ -345,7 +345,7 @@ namespace FTLib {
                                     result = true;
                                     this.SetHighlighted(false);
                                     this.SetChangedFlag();
-                                    this._f2f05_();
+                                    this.BackupForUndo();
                                 }
                                 // A connector with a connection only triggers _f2f46_ here; the
                                 // terminal is swapped only when the connector is unconnected.

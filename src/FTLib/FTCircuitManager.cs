@@ -128,7 +128,7 @@ namespace FTLib
                 string cm_base = _f2e52_(prj);
                 string pr_base = _f2e53_(prj);
                 string co_base = _f2e54_(prj);
-                DesignationFormat fmt = _f2e4b_(prj);
+                DesignationFormat fmt = FindDesignationFormat(prj);
 
                 // Connector keys already used by existing components; a new component that carries
                 // one of these keys has it reset to 0 below, so it does not collide with the

@@ -432,7 +432,7 @@ namespace FTLib
 			string str;
 			try
 			{
-				DesignationFormat format = src_circ._f2e4b_(prj);
+				DesignationFormat format = src_circ.FindDesignationFormat(prj);
 				string str1 = this._f3417_(src_circ, prj);
 				string str2 = this._f3418_(src_circ, prj);
 				string str3 = this._f3419_(src_circ, prj);
@@ -471,7 +471,7 @@ namespace FTLib
 		  FTProject prj,
 		  out bool _f124b_)
 		{
-			DesignationFormat format = src_circ._f2e4b_(prj);
+			DesignationFormat format = src_circ.FindDesignationFormat(prj);
 			string str1 = this._f3417_(src_circ, prj);
 			string str2 = this._f3418_(src_circ, prj);
 			string str3 = this._f3419_(src_circ, prj);

@@ -288,7 +288,7 @@ namespace FTLib {
 					des.GraphProps.layer = term.GraphProps.layer;
 					string[] tl = new string[] {term.designation + FTConst.DotObjectID};
 					des.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(tl, FTComponent.ComponentGraphics.FTTextBox._f35b5_._f65d_, 0, System.Drawing.Color.Black, text_alignment_horizontal, text_alignnment_vertical, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
-					des.GraphProps.text_box.FrameStyle = term._f34b8_(circ._f2e4b_(prj)) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
+					des.GraphProps.text_box.FrameStyle = term._f34b8_(circ.FindDesignationFormat(prj)) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
 					circ.Components.Add(des);
 					term._f3423_ = des;
 					des._f38d7_ = term;

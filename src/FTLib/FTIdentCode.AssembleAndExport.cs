@@ -68,7 +68,7 @@ namespace FTLib
 								FTCircuit.ComponentList<FTComponent> comps = CreateSymbolSet(circuit_text, set_used_layer_debug, out warnings);
 								if (comps != null)
 								{
-									FTCircuit._f2e56_(comps, origin_offset, false);
+									FTCircuit.SetBasicUnit(comps, origin_offset, false);
 									return comps;
 								}
 								return null;
@@ -104,7 +104,7 @@ namespace FTLib
 								FTCircuit.ComponentList<FTComponent> comps = CreateSymbolSet(circuit_text, set_used_layer_debug, out warnings);
 								if (comps != null)
 								{
-									FTCircuit._f2e56_(comps, origin_offset, false);
+									FTCircuit.SetBasicUnit(comps, origin_offset, false);
 									try
 									{
 										FTComponent symbol_comp = null;

@@ -106,7 +106,7 @@ namespace FTLib {
           XMLInOut xml_inout = new XMLInOut( _f12fb_ );
           FTCircuit circuit = xml_inout.Import_FT2( _f1030_, null, sym_lib_graphics, false, null );
           if( circuit != null ) {
-            circuit._f2e56_( 1.0d, false );
+            circuit.SetBasicUnit( 1.0d, false );
             circuit = _f3bf7_( circuit );
             comp_list = circuit.Components;
             if( comp_list.Count > 0 ) {

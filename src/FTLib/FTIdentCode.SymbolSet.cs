@@ -192,7 +192,7 @@ namespace FTLib
                                                                 // The symbol is rescaled to 1 and normalized before
                                                                 // its component is taken, so the offsets below are
                                                                 // based on the normalized geometry.
-                                                                symbol._f2e56_(1d, false);
+                                                                symbol.SetBasicUnit(1d, false);
                                                                 symbol = _f3bf7_(symbol);
                                                                 FTComponent sym_c = symbol.Components[0];
 

@@ -3618,7 +3618,7 @@ namespace FTLib
 
         public string _f341a_(bool _f319f_, FTCircuit src_circ, FTCircuit display_circ, FTProject prj, out bool _f124b_)
         {
-            DesignationFormat _f3188_ = src_circ._f2e4b_(prj);
+            DesignationFormat _f3188_ = src_circ.FindDesignationFormat(prj);
             string src_circuit_location = this._f3417_(src_circ, prj);
             string src_circuit_sheetnr = this._f3418_(src_circ, prj);
             string src_circuit_sheetpart = this._f3419_(src_circ, prj);

@@ -51,8 +51,8 @@ namespace FTLib
         public bool _f4259_ = false;
         public bool _f425a_ = true;
         public int _f1d3d_ = -1;
-        public char _f425c_ = FTConst.ParamSeparatorChar;
-        public bool _f425d_ = false;
+        public char prefix_char = FTConst.ParamSeparatorChar;
+        public bool use_prefix = false;
         public int _feab_ = 1;
         public int _feac_ = 0;
         public int _fead_ = 1;
@@ -143,11 +143,11 @@ namespace FTLib
         /// <summary>
         /// Returns the prefix character if one is used, otherwise '\0'
         /// </summary>
-        public char _f425e_(){
-            // Returns the prefix character only while _f425d_ is set. '\0' means "no prefix", so
+        public char GetPrefixChar(){
+            // Returns the prefix character only while use_prefix is set. '\0' means "no prefix", so
             // callers must not treat it as a real character.
-            if (_f425d_)
-                return _f425c_;
+            if (use_prefix)
+                return prefix_char;
             return '\0';
         }
         /// <summary>
@@ -955,7 +955,7 @@ namespace FTLib
                                 {
                                     // Records undo before deleting. The same cleanup steps as the
                                     // first update pass then tidy what is left.
-                                    circ._f2f05_(true);
+                                    circ.BackupForUndo(true);
                                     changed = true;
                                     foreach (FTComponent comp in to_delete.Values)
                                         circ.Delete(comp);
@@ -1245,11 +1245,11 @@ namespace FTLib
             get
             {
                 try{
-                    // Checked only while a prefix is used (_f425d_), with the current prefix
+                    // Checked only while a prefix is used (use_prefix), with the current prefix
                     // character.
-                    if (_f425d_ && _f4252_ != null){
+                    if (use_prefix && _f4252_ != null){
                         foreach (FTCircuit circ in _f4252_){
-                            if (circ._f2e8f_(_f425c_))
+                            if (circ._f2e8f_(prefix_char))
                                 return true;
                         }
                     }
@@ -1879,7 +1879,7 @@ namespace FTLib
                                     // set_undo_for_ref_circ is set. Otherwise its entry belongs to
                                     // the caller.
                                     if (set_undo && (circ != reference_undo_circ || set_undo_for_ref_circ))
-                                        circ._f2f05_();
+                                        circ.BackupForUndo();
                                 }
                                 // Defaults to NW unless the page's auto display for the position
                                 // attribute has its own position.

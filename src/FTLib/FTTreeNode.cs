@@ -266,13 +266,13 @@ namespace FTLib
 			try {
 				if (translations == null || string.IsNullOrEmpty(text)) return null;
 
-				if ( prj._f425d_ )
+				if ( prj.use_prefix )
 				{
 					string display_text = "";
 					// Each part holds fixed text, a variable name and a default text, in that
 					// order. A known variable is replaced by its translation; an unknown one is
 					// added as it is, followed by the default.
-					string[][] parts = FTComponent.ComponentGraphics.FTTextBox.SplitOnCharQuoted(text, prj._f425c_);
+					string[][] parts = FTComponent.ComponentGraphics.FTTextBox.SplitOnCharQuoted(text, prj.prefix_char);
 					foreach ( string[] part in parts )
 					{
 						string txt = part[0]; display_text += txt;
@@ -1133,12 +1133,12 @@ namespace FTLib
 
 
 		public bool _f2e3a_ = true;
-		public FTCircuit._f2e38_ _f2e39_ = FTCircuit._f2e38_.None;
+		public FTCircuit.CircuitConnectionStyle _f2e39_ = FTCircuit.CircuitConnectionStyle.None;
 		/// <summary>
 		/// When inheriting, the value comes from the parent; at the root the node's own value is
 		/// used even when its flag says to inherit.
 		/// </summary>
-		public FTCircuit._f2e38_ _f4227_ () { if ( _f2e3a_ == false ) return _f2e39_; if ( Parent != null ) return Parent._f4227_(); return _f2e39_; }
+		public FTCircuit.CircuitConnectionStyle _f4227_ () { if ( _f2e3a_ == false ) return _f2e39_; if ( Parent != null ) return Parent._f4227_(); return _f2e39_; }
 
 
 		public double _fea7_ = 1;
@@ -1171,7 +1171,7 @@ namespace FTLib
 						if ( c._f2e3e_ )
 						{
 							c.SetHighlighted(false);
-							if ( c._f2e56_ ( _fea7_, false ) ) c.SetChangedFlag();
+							if ( c.SetBasicUnit ( _fea7_, false ) ) c.SetChangedFlag();
 							c.ClearHighlighted();
 						}
 					}

@@ -115,12 +115,12 @@ namespace FTLib {
                             project._f4251_ = ReadBoolAttribute(_f473f_, false);
                             string fileornot = ReadString(_f4739_, null);
                             // Only a value of exactly one character is taken. Any other value, or
-                            // a missing one, clears _f425d_.
+                            // a missing one, clears use_prefix.
                             if (fileornot != null && fileornot.Length == 1) {
-                                project._f425c_ = fileornot[0];
-                                project._f425d_ = true;
+                                project.prefix_char = fileornot[0];
+                                project.use_prefix = true;
                             } else {
-                                project._f425d_ = false;
+                                project.use_prefix = false;
                             }
                             project._f4257_ = ReadBoolAttribute(_f473a_, false);
                             project._feab_ = ReadIntegerAttribute(_f4748_, 1);
@@ -555,7 +555,7 @@ namespace FTLib {
                                         new_node.text = c.description;
                                     }
                                 } else {
-                                    c._f2e56_(1.0, false);
+                                    c.SetBasicUnit(1.0, false);
                                     new_node._f4247_(c);
                                 }
                             }
@@ -629,7 +629,7 @@ namespace FTLib {
                                                     FTCircuit circuit = Import_FT2(null, null);
                                                     if (circuit == null)
                                                         return null;
-                                                    circuit._f2e56_(new_basic_scale, false);
+                                                    circuit.SetBasicUnit(new_basic_scale, false);
                                                     circ_list.Add(new FTCircuit.ComponentList<FTComponent>(circuit.Components));
                                                     circuit.file_name = ""; // so close document doesn't ask to save this :- (
                                                 }
@@ -695,7 +695,7 @@ namespace FTLib {
                                             FTCircuit circuit = Import_FT2(null, null);
                                             if (circuit == null)
                                                 return null;
-                                            circuit._f2e56_(new_basic_scale, false);
+                                            circuit.SetBasicUnit(new_basic_scale, false);
                                             circ_list.Add(new FTCircuit.ComponentList<FTComponent>(circuit.Components));
                                             circuit.file_name = ""; // so close document doesn't ask to save this :- (
                                         }

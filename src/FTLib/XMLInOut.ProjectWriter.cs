@@ -340,10 +340,10 @@ namespace FTLib
 				output.WriteAttributeString(_f45ee_, tree.text);
 				if (!_f475d_)
 				{
-					if (tree._f2e39_ != FTCircuit._f2e38_.None || !tree._f2e3a_)
+					if (tree._f2e39_ != FTCircuit.CircuitConnectionStyle.None || !tree._f2e3a_)
 					{
 						WriteStartElem(_f4667_);
-						if (tree._f2e39_ != FTCircuit._f2e38_.None)
+						if (tree._f2e39_ != FTCircuit.CircuitConnectionStyle.None)
 						{
 							XMLWriteAttribute(_f4722_, tree._f2e39_);
 						}
@@ -733,9 +733,9 @@ namespace FTLib
 					{
 						WriteDateTime(_f4724_, prj._f2e29_);
 					}
-					if (prj._f425d_)
+					if (prj.use_prefix)
 					{
-						WriteStringAttribute(_f4739_, prj._f425c_.ToString());
+						WriteStringAttribute(_f4739_, prj.prefix_char.ToString());
 					}
 					WriteDatabaseID(filename);
 					if (prj._f4260_ != null && !prj._f4260_.HasDefaultSettings())

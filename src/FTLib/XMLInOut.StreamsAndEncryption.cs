@@ -578,9 +578,9 @@ namespace FTLib
             return true;
         }
 
-        private bool XMLWriteAttribute(string internal_name, FTCircuit._f2e38_ style) {
+        private bool XMLWriteAttribute(string internal_name, FTCircuit.CircuitConnectionStyle style) {
             try {
-                if (style == FTCircuit._f2e38_.Arc) {
+                if (style == FTCircuit.CircuitConnectionStyle.Arc) {
                     output.WriteAttributeString(internal_name, _f455e_);
                 } else {
                     output.WriteAttributeString(internal_name, _f4537_);

@@ -803,7 +803,7 @@ namespace FTLib
         /// <summary>
         /// Matching ignores case. Any present value other than the arc string reads as None.
         /// </summary>
-        private FTCircuit._f2e38_ ReadCircuitConnectionStyle(string internal_name, FTCircuit._f2e38_ default_value)
+        private FTCircuit.CircuitConnectionStyle ReadCircuitConnectionStyle(string internal_name, FTCircuit.CircuitConnectionStyle default_value)
         {
             string attribute = input.GetAttribute(internal_name);
             if (attribute != null)
@@ -811,11 +811,11 @@ namespace FTLib
                 attribute = attribute.ToLower();
                 if (attribute == _f455e_)
                 {
-                    return FTCircuit._f2e38_.Arc;
+                    return FTCircuit.CircuitConnectionStyle.Arc;
                 }
                 else
                 {
-                    return FTCircuit._f2e38_.None;
+                    return FTCircuit.CircuitConnectionStyle.None;
                 }
             }
             return default_value;

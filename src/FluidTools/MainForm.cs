@@ -232,7 +232,7 @@ namespace FluidTools
         /// <summary>Records the edit in the circuit's undo history.</summary>
         internal static void Edit(FTCircuit c, Action change)
         {
-            c._f2f05_(true);
+            c.BackupForUndo(true);
             change();
             c.RecordUndoState("~Insert", true);
         }

@@ -13,7 +13,7 @@ namespace FTLib.ListAndTables
       char delimiter = '\0';
 
       if (project != null)
-        delimiter = project._f425e_();
+        delimiter = project.GetPrefixChar();
 
       return new ReferenceWithQuotedTextResolver(new ReferencesResolver(project, circuit), delimiter);
     }

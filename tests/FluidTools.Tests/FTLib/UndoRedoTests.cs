@@ -13,7 +13,7 @@ namespace FluidTools.Tests.FTLib
             // nothing pending: nothing is recorded
             Assert.Equal(-1, circ.RecordUndoState("Add", true));
 
-            circ._f2f05_(true);                                   // snapshot before the change
+            circ.BackupForUndo(true);                                   // snapshot before the change
             circ.Components.Add(FTLibTestData.Component("A1", "cyl", "A"));
             Assert.Equal(1, circ.RecordUndoState("Add", true));
             Assert.Equal("Add", circ.GetOperationName(0));
@@ -29,7 +29,7 @@ namespace FluidTools.Tests.FTLib
 
             // a new change after an undo drops the redo branch
             circ.RestoreLevel(0);
-            circ._f2f05_(true);
+            circ.BackupForUndo(true);
             circ.Components.Clear();
             Assert.Equal(1, circ.RecordUndoState("Delete", true));
             Assert.Equal(-1, circ.RedoLevel(2));
