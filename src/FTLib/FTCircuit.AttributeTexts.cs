@@ -280,7 +280,7 @@ namespace FTLib {
     /// </summary>
     private static bool AppendCircuitRows(FTCircuit circ, int header_count, Dictionary<string, int> column_indices, Hashtable entries_by_id, List<string[]> table, List<XMLInOut.DkiDbStruct> catalog_entries, string lang, bool group_entries, bool user_attribs_override_catalog_data, SharedResources.TranslationTable translations, bool abort_on_double_entries, Dictionary<string, bool> conflict_columns, bool include_hidden, HashSet<long> added_components) {
       try {
-        if(circ._f2e2a_.lines != null) {
+        if(circ.binding_list.lines != null) {
           Dictionary<string, XMLInOut.DkiDbStruct> catalog = null;
           if(catalog_entries != null) {
             catalog = new Dictionary<string, XMLInOut.DkiDbStruct>(catalog_entries.Count);
@@ -302,8 +302,8 @@ namespace FTLib {
             }
           }
 
-          for(int line_idx = 0; line_idx < circ._f2e2a_.lines.Length; line_idx++) {
-            ObjectRow line = circ._f2e2a_.lines[line_idx];
+          for(int line_idx = 0; line_idx < circ.binding_list.lines.Length; line_idx++) {
+            ObjectRow line = circ.binding_list.lines[line_idx];
             if(!include_hidden && line.marked) continue;
             // added_components is shared across calls, so an element shows up only once in the
             // whole list even if several circuits hold it.
@@ -322,8 +322,8 @@ namespace FTLib {
             foreach(string column in line.columns) {
               int column_target_index = -1;
 
-              string column_type_string = circ._f2e2a_.labels[column_idx].text_translation;
-              string text = circ._f2e2a_.labels[column_idx].text;
+              string column_type_string = circ.binding_list.labels[column_idx].text_translation;
+              string text = circ.binding_list.labels[column_idx].text;
               if(text != null && column_indices.ContainsKey(text))
                 column_target_index = column_indices[text];
               // The column type is checked after the header text, so it wins when both map to a
@@ -392,7 +392,7 @@ namespace FTLib {
                         // Keeping the older value skips the count and the group key for this cell.
                         // column_idx must still be advanced, because continue passes by the
                         // increment at the end of the loop.
-                        if(circ._f2e2a_.labels[column_idx].CatalogPriority) {	// catalog data gets higher prio ?
+                        if(circ.binding_list.labels[column_idx].CatalogPriority) {	// catalog data gets higher prio ?
                           entry[column_target_index] = old_column_target_string;
                           column_idx++;
                           continue;

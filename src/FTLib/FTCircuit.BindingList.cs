@@ -26,7 +26,7 @@ public partial class FTCircuit
 
 		// An excluded circuit returns an empty result with ready left unset, so callers must check
 		// ready rather than assume rows exist.
-		if (ref_circ._f2d04_ || ref_circ._f2d06_)
+		if (ref_circ._f2d04_ || ref_circ.IsVirtualObjects)
 		{
 			return result;
 		}
@@ -55,7 +55,7 @@ public partial class FTCircuit
 						if (present)
 						{
 							var circ = component_circuits[component._f340c_.designation_id];
-							bool is_subcircuit = circ is not null && circ._f2d06_;
+							bool is_subcircuit = circ is not null && circ.IsVirtualObjects;
 							if (is_subcircuit)
 							{
 								var subcirc_component = circ.FindComponent(component._f340c_.designation_id);

@@ -967,7 +967,7 @@ namespace FTLib
             public double _f2d99_ = 3.0;
             public double _f2d9a_ = 0.25;
             public double _f2d9b_ = -2.0;
-            public LayerPlacement[] _f2d9d_ = null;
+            public LayerPlacement[] layer_placements = null;
 
             public SymbolVariant(string descr)
             {
@@ -982,12 +982,12 @@ namespace FTLib
                 // MemberwiseClone shares the template array, so it is replaced by copies of its
                 // items to keep the clone independent.
                 SymbolVariant clone = this.MemberwiseClone() as SymbolVariant;
-                if (_f2d9d_ != null)
+                if (layer_placements != null)
                 {
-                    LayerPlacement[] items = new LayerPlacement[_f2d9d_.Length];
-                    for (int i = 0; i < _f2d9d_.Length; i++)
-                        items[i] = _f2d9d_[i].Clone();
-                    clone._f2d9d_ = items;
+                    LayerPlacement[] items = new LayerPlacement[layer_placements.Length];
+                    for (int i = 0; i < layer_placements.Length; i++)
+                        items[i] = layer_placements[i].Clone();
+                    clone.layer_placements = items;
                 }
                 return clone;
             }

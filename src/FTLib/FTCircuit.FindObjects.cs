@@ -120,7 +120,7 @@ namespace FTLib
             try
             {
                 // Nothing is placed while this flag is set.
-                if (_f2d06_)
+                if (IsVirtualObjects)
                     return;
                 // The terminator group cache is cleared first so each run works from current group
                 // data.

@@ -289,7 +289,7 @@ namespace FTLib
         }
         public string _f2e24_ {
             get {
-                if (_f2d06_) return SharedResources.TransProg(_f2e1f_);
+                if (IsVirtualObjects) return SharedResources.TransProg(_f2e1f_);
                 string disp = (!string.IsNullOrEmpty(_f29b0_)) ? _f29b0_.Trim('\t') : description;
                 if (!string.IsNullOrEmpty(circuit_number))
                 {

@@ -260,7 +260,7 @@ namespace FTLib
         /// </summary>
         public static FTCircuit.ComponentList<FTComponent> _f315e_(FTCircuit.ComponentList<FTComponent> comps, FTCircuit ref_circ, ref bool anyChanged, System.ComponentModel.BackgroundWorker worker)
         {
-            bool flag = ref_circ._f2d04_ || ref_circ._f2d06_;
+            bool flag = ref_circ._f2d04_ || ref_circ.IsVirtualObjects;
             FTCircuit.ComponentList<FTComponent> result;
             if (flag)
             {

@@ -382,11 +382,11 @@ namespace FTLib
 			/// </summary>
 			private void AddLabelHeaders(FTCircuit circ, List<FTCircuit> circs, List<string> headers, Hashtable added, string lang)
 			{
-				if (circ._f2e2a_.labels == null) return;
+				if (circ.binding_list.labels == null) return;
 
 				circs.Add(circ);
 
-				foreach (LabelJob job in circ._f2e2a_.labels)
+				foreach (LabelJob job in circ.binding_list.labels)
 				{
 					// In ListAll mode every label counts. Otherwise a label is kept when either
 					// its text or its translation is a selected attribute.

@@ -27,25 +27,25 @@ namespace FTLib
 			try
 			{
 				if (FTCircuit._f3213_ == null)
-					FTCircuit._f3213_ = FTCircuit._f3230_(1, FTConnector._f39a8_.BlindPlug, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3213_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_.BlindPlug, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3214_ == null)
-					FTCircuit._f3214_ = FTCircuit._f3230_(1, FTConnector._f39a8_._e1c4_, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3214_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_._e1c4_, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3215_ == null)
-					FTCircuit._f3215_ = FTCircuit._f3230_(1, FTConnector._f39a8_.Silencer, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3215_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_.Silencer, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3216_ == null)
-					FTCircuit._f3216_ = FTCircuit._f3230_(1, FTConnector._f39a8_._e1c5_, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3216_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_._e1c5_, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3217_ == null)
-					FTCircuit._f3217_ = FTCircuit._f3230_(1, FTConnector._f39a8_._e1c6_, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3217_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_._e1c6_, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3218_ == null)
-					FTCircuit._f3218_ = FTCircuit._f3230_(1, FTConnector._f39a8_.Fitting, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3218_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_.Fitting, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3219_ == null)
-					FTCircuit._f3219_ = FTCircuit._f3230_(1, FTConnector._f39a8_._f32f5_, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3219_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_._f32f5_, FTObject.Domain.NA, delta, false);
 			}
 			catch(Exception ex)
 			{ }
@@ -147,7 +147,7 @@ namespace FTLib
 								if (conn._f39a9_ != FTConnector._f39a8_.None)
 								{
 									//create the associated stopper if possible
-									FTComponent end = FTCircuit._f3230_(comp.GraphProps.layer, conn._f39a9_, conn._f2836_, component_list._fea7_, false);
+									FTComponent end = FTCircuit.CreateTerminator(comp.GraphProps.layer, conn._f39a9_, conn._f2836_, component_list._fea7_, false);
 									if (end != null)
 									{
 										conn._f39b4_(end, component_list, false, null, null);

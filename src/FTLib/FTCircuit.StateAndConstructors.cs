@@ -195,7 +195,7 @@ namespace FTLib
 		public bool has_connection_points {
 			get {
 				// True if any one of the five connection kinds is present.
-				return (_f2d06_ || _f2e84_ || _f2e80_ || _f2e7f_ || _f2e82_);
+				return (IsVirtualObjects || _f2e84_ || _f2e80_ || _f2e7f_ || _f2e82_);
 			}
 		}
 
@@ -418,7 +418,7 @@ namespace FTLib
 		public MasterDescription _f2d11_ = MasterDescription.Individual;
 
 		public PageSheetData _f2624_ = new PageSheetData();
-		public PageMarginData _f2d12_ = new PageMarginData();
+		public PageMarginData PageMargins = new PageMarginData();
 		public string _f2d13_ = null;
 
 		public bool _f2d1a_ = false;

@@ -7,7 +7,7 @@ using FTLib;
 
 namespace FTLib {
 	public partial class FTCircuit {
-		public static FTComponent _f3230_(int layer, FTConnector._f39a8_ type, FTObject.Domain _f2836_, double _fea7_, bool create_connector_pin) {
+		public static FTComponent CreateTerminator(int layer, FTConnector._f39a8_ type, FTObject.Domain _f2836_, double _fea7_, bool create_connector_pin) {
 			FTComponent component = null;
 			try {
 				if (type == FTConnector._f39a8_.BlindPlug && SharedResources.DefaultComponent10 != null) {
@@ -255,22 +255,22 @@ namespace FTLib {
 		}
 
 		public static Dictionary<FTConnector._f39a8_, FTComponent> CreatePneuTerminators(double _fea7_) {
-			FTComponent fTComponent = _f3230_(1, FTConnector._f39a8_._e1c7_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent fTComponent = CreateTerminator(1, FTConnector._f39a8_._e1c7_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
 			FTComponent.ComponentGraphics graphProps;
 			fTComponent.GraphProps.scale_y = (graphProps = fTComponent.GraphProps).scale_x = 0.3;
-			FTComponent fTComponent2 = _f3230_(1, FTConnector._f39a8_.BlindPlug, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent fTComponent2 = CreateTerminator(1, FTConnector._f39a8_.BlindPlug, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
 			FTComponent.ComponentGraphics graphProps2;
 			fTComponent2.GraphProps.scale_y = (graphProps2 = fTComponent2.GraphProps).scale_x = 0.3;
-			FTComponent fTComponent3 = _f3230_(1, FTConnector._f39a8_._e1c4_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: true);
+			FTComponent fTComponent3 = CreateTerminator(1, FTConnector._f39a8_._e1c4_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: true);
 			FTComponent.ComponentGraphics graphProps3;
 			fTComponent3.GraphProps.scale_y = (graphProps3 = fTComponent3.GraphProps).scale_x = 0.6;
-			FTComponent fTComponent4 = _f3230_(1, FTConnector._f39a8_.Silencer, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent fTComponent4 = CreateTerminator(1, FTConnector._f39a8_.Silencer, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
 			FTComponent.ComponentGraphics graphProps4;
 			fTComponent4.GraphProps.scale_y = (graphProps4 = fTComponent4.GraphProps).scale_x = 0.7;
-			FTComponent value = _f3230_(1, FTConnector._f39a8_._e1c5_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
-			FTComponent value2 = _f3230_(1, FTConnector._f39a8_._e1c6_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
-			FTComponent value3 = _f3230_(1, FTConnector._f39a8_.Fitting, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
-			FTComponent value4 = _f3230_(1, FTConnector._f39a8_._f32f5_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent value = CreateTerminator(1, FTConnector._f39a8_._e1c5_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent value2 = CreateTerminator(1, FTConnector._f39a8_._e1c6_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent value3 = CreateTerminator(1, FTConnector._f39a8_.Fitting, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent value4 = CreateTerminator(1, FTConnector._f39a8_._f32f5_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
 			Dictionary<FTConnector._f39a8_, FTComponent> dictionary = new Dictionary<FTConnector._f39a8_, FTComponent> {
 				{
 					FTConnector._f39a8_._e1c7_,
@@ -309,7 +309,7 @@ namespace FTLib {
 		}
 
 		public static Dictionary<FTConnector._f39a8_, FTComponent> CreateHydTerminators(double _fea7_) {
-			FTComponent fTComponent = _f3230_(1, FTConnector._f39a8_.BlindPlug, FTObject.Domain.Hydraulic, _fea7_, create_connector_pin: false);
+			FTComponent fTComponent = CreateTerminator(1, FTConnector._f39a8_.BlindPlug, FTObject.Domain.Hydraulic, _fea7_, create_connector_pin: false);
 			fTComponent.GraphProps.scale_x = (_f3213_.GraphProps.scale_y = 0.3);
 			Dictionary<FTConnector._f39a8_, FTComponent> result = new Dictionary<FTConnector._f39a8_, FTComponent> {
 				{

@@ -1187,7 +1187,7 @@ namespace FTLib
                                                                     }
                                                                     if (textComp.GroupParent != null && tablesByGroup.ContainsKey(textComp.GroupParent.ID))
                                                                         showFull = false;
-                                                                    if (textComp._f35b6_ && targetCircuit._f2d06_)
+                                                                    if (textComp._f35b6_ && targetCircuit.IsVirtualObjects)
                                                                         showFull = targetComp._f340c_._f319f_;
                                                                 }
                                                                 catch

@@ -21,7 +21,7 @@ namespace FTLib {
                 return result;
             }
         }
-        public bool _f2d06_ {
+        public bool IsVirtualObjects {
             get {
                 bool result = this._f2e1f_ == FTConst.VirtualObjects;
                 return result;
@@ -317,7 +317,7 @@ namespace FTLib {
                         if (flag3) {
                             // The new terminal is built first, and its pneumatic or hydraulic
                             // variant is chosen from the connector's medium.
-                            FTComponent ftcomponent = _f3230_(1, term_type, con._f2836_, this._fea7_, false);
+                            FTComponent ftcomponent = CreateTerminator(1, term_type, con._f2836_, this._fea7_, false);
                             con._f39b4_(ftcomponent, this.Components, this._f2f27_(prj), null, null);
                             // The connector position is read before any change so that the new
                             // terminal can be placed at the same spot.
@@ -1003,7 +1003,7 @@ namespace FTLib {
         private static FTComponent _f3217_;
         private static FTComponent _f3218_;
         private static FTComponent _f3219_;
-        public FTCircuit.LabelParts _f2e2a_;
+        public FTCircuit.LabelParts binding_list;
         public FTCircuit.RowTable _f2e2b_;
         public const int _f2e1d_ = 1000;
         public const int _f2e44_ = 16;

@@ -681,7 +681,7 @@ namespace FTLib
                             FTComponent attr_label = circ._f2d3e_(insert_comp, auto_attr.attrib_name, auto_attr.is_user_attrib, true, true, false, true, false, frame_style, auto_attr.pos, insert_comp);
                             if (SharedResources.IsFeatureEnabled(SharedResources.Features.DetailedDesignation))
                             {
-                                if (circ._f2d06_)
+                                if (circ.IsVirtualObjects)
                                 {
                                     attr_label._f9c3_ = insert_comp.ID;
                                 }

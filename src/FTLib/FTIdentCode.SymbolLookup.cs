@@ -605,12 +605,12 @@ namespace FTLib
                     FTCircuit mappedCircuit = new FTCircuit((FTKB)null, circuit.Clone(true, true, true));
                     Dictionary<string, Dictionary<string, string>> labelMapping = null;
                     FTCircuit.SymbolVariant mappingSet = circuit._f2d9e_[0];
-                    if (mappingSet != null && mappingSet._f2d9d_ != null)
+                    if (mappingSet != null && mappingSet.layer_placements != null)
                     {
                         // Add throws on a duplicate layer name; the catch below then falls back to
                         // returning the unmapped circuit.
-                        labelMapping = new Dictionary<string, Dictionary<string, string>>(mappingSet._f2d9d_.Length);
-                        foreach (FTCircuit.SymbolVariant.LayerPlacement mapping in mappingSet._f2d9d_)
+                        labelMapping = new Dictionary<string, Dictionary<string, string>>(mappingSet.layer_placements.Length);
+                        foreach (FTCircuit.SymbolVariant.LayerPlacement mapping in mappingSet.layer_placements)
                         {
                             labelMapping.Add(mapping._f2d9c_, mapping.TextMapping);
                         }

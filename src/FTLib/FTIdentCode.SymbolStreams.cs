@@ -183,7 +183,7 @@ namespace FTLib
                 int c_id = 1;
                 foreach (FTCircuit circ1 in proj._f4252_)
                 {
-                    if (!circ1._f2d06_ && !circ1._f2d04_) // not isometry or internal symbols
+                    if (!circ1.IsVirtualObjects && !circ1._f2d04_) // not isometry or internal symbols
                     {
                         circ1.circuit_number = c_id++.ToString();
                     }

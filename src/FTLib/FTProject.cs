@@ -59,7 +59,7 @@ namespace FTLib
         public long _f1de0_ = 0;
         public long _f2e1e_ = 0;
         public string _f2cfd_ = "";
-        public StaticPosNoProvider _f4260_ = null;
+        public StaticPosNoProvider PosNoProvider = null;
         
         /// <summary>
         /// Pairs a label with an interval string. Instances go into ReferenceTree.Intervals.
@@ -248,7 +248,7 @@ namespace FTLib
         /// </summary>
         public FTProject Clone(bool _f52ee_){
             // MemberwiseClone copies every field reference. Only the tree is cloned deeply, so
-            // lists such as print_collection and _f2047_, and the _f4260_ provider, are shared
+            // lists such as print_collection and _f2047_, and the PosNoProvider provider, are shared
             // between the original and the clone.
             FTProject clone = (this as FTProject).MemberwiseClone() as FTProject;
             if (_f4252_ != null)
@@ -274,11 +274,11 @@ namespace FTLib
                 }
 
                 // The search runs backwards, so the reference page is the last page in the folder
-                // that is neither _f2d06_ nor _f2d04_.
+                // that is neither IsVirtualObjects nor _f2d04_.
                 int index = node != null && node.Circuits != null ? node.Circuits.Count - 1 : -1;
                 while (index >= 0)
                 {
-                    if (node.Circuits[index] != null && !node.Circuits[index]._f2d06_ && !node.Circuits[index]._f2d04_)
+                    if (node.Circuits[index] != null && !node.Circuits[index].IsVirtualObjects && !node.Circuits[index]._f2d04_)
                     {
                         ref_circ = node.Circuits[index];
                         break;
@@ -682,7 +682,7 @@ namespace FTLib
                     circ.Components = FTCircuit._f321a_(circ.Components, circ._fea7_, null);
 
                     // collect drawing layers used by an object are visible
-                    circ._f2e2a_ = FTCircuit.ComputeBindingList(circ.Components, circ, prj, references, ref_tree, _f2387_, circ.DrawingLayers.Layers, circ.DrawingLayers._f1ae6_, (System.ComponentModel.BackgroundWorker)null);
+                    circ.binding_list = FTCircuit.ComputeBindingList(circ.Components, circ, prj, references, ref_tree, _f2387_, circ.DrawingLayers.Layers, circ.DrawingLayers._f1ae6_, (System.ComponentModel.BackgroundWorker)null);
                     pot_tri_cons = null;
                     circ = null;
                 }
@@ -749,9 +749,9 @@ namespace FTLib
                 string attributes = Environment.NewLine;
                 try
                 {
-                    if (_f4260_ != null)
+                    if (PosNoProvider != null)
                     {
-                        foreach (ValdeVan.EvviVan.FlexList.Base.ProductCriterion criterion in _f4260_.ProductCriteria)
+                        foreach (ValdeVan.EvviVan.FlexList.Base.ProductCriterion criterion in PosNoProvider.ProductCriteria)
                             attributes = attributes + "  " + SharedResources.TransProg(criterion.FieldName) + Environment.NewLine;
                     }
                 }
@@ -772,12 +772,12 @@ namespace FTLib
                 // false.
                 if (!SharedResources.IsFeatureEnabled(SharedResources.Features.FixedPosNumbers))
                     return false;
-                if (_f4260_ != null && _f4260_.IsEnabled)
+                if (PosNoProvider != null && PosNoProvider.IsEnabled)
                 {
                     // The provider finds other objects of the same product that should receive
                     // posNo. Only a non-empty result is applied. circ is passed on as the
                     // reference page for undo.
-                    Dictionary<long, StaticPosNoProvider.PosNoValue> pos_numbers = _f4260_.IdentifySameProductsToSetUserDefinedPosNo(obj.ID, posNo, _f35f3_);
+                    Dictionary<long, StaticPosNoProvider.PosNoValue> pos_numbers = PosNoProvider.IdentifySameProductsToSetUserDefinedPosNo(obj.ID, posNo, _f35f3_);
                     if (pos_numbers != null && pos_numbers.Count > 0)
                         return _f4287_(pos_numbers, circ);
                 }
@@ -826,9 +826,9 @@ namespace FTLib
             {
                 if (!SharedResources.IsFeatureEnabled(SharedResources.Features.FixedPosNumbers))
                     return false;
-                if (_f4260_ != null && _f4260_.IsEnabled)
+                if (PosNoProvider != null && PosNoProvider.IsEnabled)
                 {
-                    string pos_attribute = _f4260_.PosNoAttributeName;
+                    string pos_attribute = PosNoProvider.PosNoAttributeName;
                     List<long> ids = new List<long>();
                     if (_f87f_ != null)
                     {
@@ -855,7 +855,7 @@ namespace FTLib
                                 line.SetAttribute(pos_attribute, "", "");
                         }
                     }
-                    Dictionary<long, StaticPosNoProvider.PosNoValue> pos_numbers = _f4260_.DeterminePositionNumbersFor(ids.ToArray(), _f35f3_);
+                    Dictionary<long, StaticPosNoProvider.PosNoValue> pos_numbers = PosNoProvider.DeterminePositionNumbersFor(ids.ToArray(), _f35f3_);
                     if (pos_numbers != null && pos_numbers.Count > 0)
                         return _f4287_(pos_numbers, null);
                 }
@@ -1199,7 +1199,7 @@ namespace FTLib
                 try
                 {
                     // Any non-default position number settings count.
-                    if (this._f4260_ != null && !this._f4260_.HasDefaultSettings())
+                    if (this.PosNoProvider != null && !this.PosNoProvider.HasDefaultSettings())
                         return true;
                     // The root is read without a null check. If the tree is missing, the catch
                     // returns false, so the provider check above is the only one that can still
@@ -1885,9 +1885,9 @@ namespace FTLib
                                 // attribute has its own position.
                                 var pos = DesignationPos.NW;
                                 List<FTCircuit.AttributeDisplay> auto_displays = circ.FindCircuitAutoAttributeDisplay(this);
-                                if (auto_displays != null && this._f4260_ != null && !string.IsNullOrEmpty(this._f4260_.PosNoAttributeName)){
+                                if (auto_displays != null && this.PosNoProvider != null && !string.IsNullOrEmpty(this.PosNoProvider.PosNoAttributeName)){
                                     foreach (var display in auto_displays){
-                                        if (display.attrib_name == this._f4260_.PosNoAttributeName){
+                                        if (display.attrib_name == this.PosNoProvider.PosNoAttributeName){
                                             pos = display.pos;
                                             break;
                                         }
@@ -2949,9 +2949,9 @@ namespace FTLib
                 List<FTCircuit> circ_list = new List<FTCircuit>();
                 foreach (FTCircuit circ in _f4252_)
                 {
-                    // Excludes _f2d06_ and _f2d04_ pages. Empty pages are dropped unless
+                    // Excludes IsVirtualObjects and _f2d04_ pages. Empty pages are dropped unless
                     // skip_empty is false.
-                    if (!circ._f2d06_ && !circ._f2d04_ && (!skip_empty || circ.Components.Count > 0))
+                    if (!circ.IsVirtualObjects && !circ._f2d04_ && (!skip_empty || circ.Components.Count > 0))
                         circ_list.Add(circ);
                 }
                 return circ_list.ToArray();
@@ -3059,7 +3059,7 @@ namespace FTLib
         {
             try
             {
-                // Returns the existing _f2d06_ page, or creates one only when asked and the
+                // Returns the existing IsVirtualObjects page, or creates one only when asked and the
                 // ObjectBrowser feature is on. The new file name is "0_" + description + ".circ".
                 if (SharedResources.IsFeatureEnabled(SharedResources.Features.ObjectBrowser))
                 {
@@ -3067,7 +3067,7 @@ namespace FTLib
                     {
                         foreach (FTCircuit circ in _f4252_)
                         {
-                            if (circ._f2d06_)
+                            if (circ.IsVirtualObjects)
                                 return circ;
                         }
                     }
@@ -3114,7 +3114,7 @@ namespace FTLib
             try{
                 if (_f4252_ != null){
                     foreach (FTCircuit circ in _f4252_){
-                        if (circ._f2d04_ || circ._f2d06_)
+                        if (circ._f2d04_ || circ.IsVirtualObjects)
                             continue;
                         if (!string.IsNullOrEmpty(circ.circuit_number)){
                             int nr;
@@ -3459,7 +3459,7 @@ namespace FTLib
             {
                 if (_f4252_ != null && _f2dc7_(ref_circ))
                 {
-                    // Collects objects on the _f2d06_ page that components of ref_circ refer to.
+                    // Collects objects on the IsVirtualObjects page that components of ref_circ refer to.
                     // Nothing is collected when ref_circ is that page or is not in the project.
                     FTCircuit bookmarks_circ = _f4292_(false);
                     if (bookmarks_circ != null && bookmarks_circ != ref_circ)

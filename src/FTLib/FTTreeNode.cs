@@ -144,7 +144,7 @@ namespace FTLib
 					copy.file_name = circ.file_name;
 					copy.IsChanged = circ.IsChanged; copy._f2e3d_ = circ._f2e3d_; copy._fea7_ = circ._fea7_;
 					copy._f2d03_ = circ._f2d03_; copy._f2d02_ = circ._f2d02_; copy._f2d01_ = circ._f2d01_; copy._f2d04_ = circ._f2d04_;
-					copy._f2624_ = circ._f2624_.Clone(); copy._f2d12_ = circ._f2d12_.Clone(); copy._f2d23_ = circ._f2d23_.Clone();
+					copy._f2624_ = circ._f2624_.Clone(); copy.PageMargins = circ.PageMargins.Clone(); copy._f2d23_ = circ._f2d23_.Clone();
 					copy._f125e_ = circ._f125e_; copy._f1260_ = circ._f1260_; copy._f125f_ = circ._f125f_;
 					copy._f2d2f_ = circ._f2d2f_;
 					
@@ -620,7 +620,7 @@ namespace FTLib
 			// The project and root node checks short-circuit first; without a project or a root
 			// node, every page counts as part of the project.
 			bool is_ref_circ = prj == null || prj._f4252_ == null || prj._f2dc7_(circ);
-			bool is_f_circ = circ._f2d06_;
+			bool is_f_circ = circ.IsVirtualObjects;
 			int pcount = circ.GetMaxPartsListPageNumber();
 			// A trailing dot is added only to a non-empty path, so a top-level page's keys begin
 			// with its own name.
@@ -743,7 +743,7 @@ namespace FTLib
 					int countOfNonFramePages = 1;
 					// Counts pages that are neither placed nor frame pages across the project. If
 					// the page is not in the project, or on failure, it falls back to 1.
-					try { if ( prj != null && prj._f4252_ != null && prj._f2dc7_ ( circ ) ) { countOfNonFramePages = 0; foreach ( FTCircuit circ_page in prj._f4252_ ) { if ( !circ_page._f2d04_ && !circ_page._f2d06_ ) countOfNonFramePages++; } } } catch { countOfNonFramePages = 1; }
+					try { if ( prj != null && prj._f4252_ != null && prj._f2dc7_ ( circ ) ) { countOfNonFramePages = 0; foreach ( FTCircuit circ_page in prj._f4252_ ) { if ( !circ_page._f2d04_ && !circ_page.IsVirtualObjects ) countOfNonFramePages++; } } } catch { countOfNonFramePages = 1; }
 					string strPagesInProject = countOfNonFramePages.ToString();
 					// When this project is the shared current one and has a print collection, the
 					// collection size replaces the counted number.

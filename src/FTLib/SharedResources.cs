@@ -214,7 +214,7 @@ namespace FTLib
 
 										var layers = new List<FTComponent.ComponentGraphics.GraphicsLayer>();
 
-										foreach (FTCircuit.SymbolVariant.LayerPlacement item in variant._f2d9d_)
+										foreach (FTCircuit.SymbolVariant.LayerPlacement item in variant.layer_placements)
 										{
 											// Layers that are not found are skipped, so a variant
 											// may end up with fewer layers or none.

@@ -2458,7 +2458,7 @@ namespace FTLib
                 c.dimension_display = dimension_display;
                 c.label_display = label_display;
                 c._f2624_ = sheet;
-                c._f2d12_ = extent;
+                c.PageMargins = extent;
                 c._f2e2d_ = parts_list;
                 c._f2d23_ = designation_format;
                 c.project_path = project_path;

@@ -383,15 +383,15 @@ namespace FTLib
                                 XMLWriteAttribute(_f4689_, circuit._f2624_.use_frame);
                             output.WriteEndElement();
                         }
-                        if (!FTCompare.IsZero(circuit._f2d12_.left) || !FTCompare.IsZero(circuit._f2d12_.top) ||
-                            !FTCompare.IsZero(circuit._f2d12_.right) || !FTCompare.IsZero(circuit._f2d12_.bottom))
+                        if (!FTCompare.IsZero(circuit.PageMargins.left) || !FTCompare.IsZero(circuit.PageMargins.top) ||
+                            !FTCompare.IsZero(circuit.PageMargins.right) || !FTCompare.IsZero(circuit.PageMargins.bottom))
                         {
                             WriteStartElem(_f46eb_);
-                            XMLWriteAttribute(_f4523_, circuit._f2d12_.left);
-                            XMLWriteAttribute(_f4526_, circuit._f2d12_.top);
-                            XMLWriteAttribute(_f4525_, circuit._f2d12_.right);
-                            XMLWriteAttribute(_f4528_, circuit._f2d12_.bottom);
-                            XMLWriteAttribute(_f4685_, circuit._f2d12_.unit);
+                            XMLWriteAttribute(_f4523_, circuit.PageMargins.left);
+                            XMLWriteAttribute(_f4526_, circuit.PageMargins.top);
+                            XMLWriteAttribute(_f4525_, circuit.PageMargins.right);
+                            XMLWriteAttribute(_f4528_, circuit.PageMargins.bottom);
+                            XMLWriteAttribute(_f4685_, circuit.PageMargins.unit);
                             output.WriteEndElement();
                         }
                         //Drawing unit scale

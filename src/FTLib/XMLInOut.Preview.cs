@@ -239,7 +239,7 @@ namespace FTLib
                         {
                             // Only plain circuit pages with a real extent wider than 10 units are
                             // tiled, so empty or special pages do not take a slot.
-                            bool usable = !circuit._f2d04_ && !circuit._f2d06_ && circuit._f2e2c_ == FTCircuit.DefaultView.Circuit && circuit.GetRealExtent().Width > 10.0;
+                            bool usable = !circuit._f2d04_ && !circuit.IsVirtualObjects && circuit._f2e2c_ == FTCircuit.DefaultView.Circuit && circuit.GetRealExtent().Width > 10.0;
                             if (usable)
                             {
                                 circuits.Add(circuit);

@@ -151,7 +151,7 @@ namespace FTLib {
                                             string wtf = input.ReadOuterXml();
                                             using (MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(wtf))) {
                                                 StaticPosNoSerializer comps = new StaticPosNoSerializer();
-                                                project._f4260_ = comps.LoadFromXmlStream(memoryStream, FTConst.PosNo);
+                                                project.PosNoProvider = comps.LoadFromXmlStream(memoryStream, FTConst.PosNo);
                                             }
                                         }
                                         catch {

@@ -738,12 +738,12 @@ namespace FTLib
 						WriteStringAttribute(_f4739_, prj.prefix_char.ToString());
 					}
 					WriteDatabaseID(filename);
-					if (prj._f4260_ != null && !prj._f4260_.HasDefaultSettings())
+					if (prj.PosNoProvider != null && !prj.PosNoProvider.HasDefaultSettings())
 					{
 						try
 						{
 							ValdeVan.FluidTools.FlexList.Base.PositionNumbers.StaticPosNoSerializer staticPosNoSerializer = new ValdeVan.FluidTools.FlexList.Base.PositionNumbers.StaticPosNoSerializer();
-							staticPosNoSerializer.WriteTo(prj._f4260_, output);
+							staticPosNoSerializer.WriteTo(prj.PosNoProvider, output);
 						}
 						catch
 						{

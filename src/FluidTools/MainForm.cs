@@ -342,8 +342,8 @@ namespace FluidTools
         {
             var definition = new FlexListDefinition();
             if (c == null || !definition.Load(definitionFile)) return null;
-            if (p._f4260_ == null) p._f4260_ = new StaticPosNoProvider(FTConst.PosNo) { IsEnabled = true };
-            p._f4277_(p.GetAllCircuits().SelectMany(pc => pc.Components).Where(part => string.IsNullOrEmpty(part.GetAttributeValue(p._f4260_.PosNoAttributeName))).ToList(), new FlexListAdapterFactory()._f5d8b_(p, c, null));
+            if (p.PosNoProvider == null) p.PosNoProvider = new StaticPosNoProvider(FTConst.PosNo) { IsEnabled = true };
+            p._f4277_(p.GetAllCircuits().SelectMany(pc => pc.Components).Where(part => string.IsNullOrEmpty(part.GetAttributeValue(p.PosNoProvider.PosNoAttributeName))).ToList(), new FlexListAdapterFactory()._f5d8b_(p, c, null));
             return new FTCircuit.FlexList { definition = definition }.Evaluate(c, p, null, new FlexListAdapterFactory());
         }
 

@@ -56,7 +56,7 @@ namespace FluidTools.Tests.Start
             numbers = Numbers(project, project.GetAllCircuits()[0]);
             Assert.True(MainForm.SaveProject(project, FileIn("p.fdprj")));
             FTProject openedProject = MainForm.OpenProject(FileIn("p.fdprj"), null);
-            Assert.NotNull(openedProject._f4260_);
+            Assert.NotNull(openedProject.PosNoProvider);
             Assert.Equal(numbers, Numbers(openedProject, openedProject.GetAllCircuits()[0]));
         }
 
