@@ -277,46 +277,46 @@ namespace FTLib {
                         if (comp.ObjType == FTObject.ObjectType._e15b_) {
                             double bz = comp.GraphProps.extentBeforeMove.Width / 2.0;
                             double cb = comp.GraphProps.extentBeforeMove.Height / 2.0;
-                            _f2ee9_(comp, -bz, -cb, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                            _f2ee9_(comp, bz, -cb, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                            _f2ee9_(comp, -bz, cb, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                            _f2ee9_(comp, bz, cb, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                            SnapShapePoint(comp, -bz, -cb, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                            SnapShapePoint(comp, bz, -cb, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                            SnapShapePoint(comp, -bz, cb, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                            SnapShapePoint(comp, bz, cb, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                         }
                         else {
                             try {
                                 if (comp.IsConnectionLine) {
                                     FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
-                                    _f2ee9_(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                                    _f2ee9_(comp, pr.x2, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, pr.x2, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                 }
                                 if (comp.ObjType == FTObject.ObjectType._e161_) {
                                     if (comp.GraphProps.Layers[0].get_prim_count > 1) {
                                         FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
-                                        _f2ee9_(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                        SnapShapePoint(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                         FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr2 = comp.GraphProps.Layers[0]._f36f4_[1];
-                                        _f2ee9_(comp, pr2.x1, pr2.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                        SnapShapePoint(comp, pr2.x1, pr2.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     }
                                 }
                                 if (comp.ObjType == FTObject.ObjectType._e15c_ || comp.ObjType == FTObject.ObjectType.Bitmap) {
                                     FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
-                                    _f2ee9_(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                                    _f2ee9_(comp, pr.x2, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                                    _f2ee9_(comp, pr.x1, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                                    _f2ee9_(comp, pr.x2, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, pr.x2, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, pr.x1, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, pr.x2, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                 }
                                 if (comp.ObjType == FTObject.ObjectType.Text || comp.GraphProps.text_box!=null || comp.ObjType == FTObject.ObjectType._e163_ || comp.ObjType == FTObject.ObjectType._e162_) {
-                                    _f2ee9_(comp, -comp.GraphProps.extent.Width / 2, -comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                                    _f2ee9_(comp, comp.GraphProps.extent.Width / 2, comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                                    _f2ee9_(comp, -comp.GraphProps.extent.Width / 2, +comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                                    _f2ee9_(comp, +comp.GraphProps.extent.Width / 2, -comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, -comp.GraphProps.extent.Width / 2, -comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, comp.GraphProps.extent.Width / 2, comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, -comp.GraphProps.extent.Width / 2, +comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, +comp.GraphProps.extent.Width / 2, -comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                 }
                                 if (comp.ObjType == FTObject.ObjectType._e15e_) {
                                     FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
-                                    _f2ee9_(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                                    _f2ee9_(comp, pr.x1, pr.y1 + pr._f35f9_, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                                    _f2ee9_(comp, pr.x1, pr.y1 - pr._f35f9_, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                                    _f2ee9_(comp, pr.x1 + pr.r1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                                    _f2ee9_(comp, pr.x1 - pr.r1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, pr.x1, pr.y1 + pr._f35f9_, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, pr.x1, pr.y1 - pr._f35f9_, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, pr.x1 + pr.r1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
+                                    SnapShapePoint(comp, pr.x1 - pr.r1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                 }
                             }
                             catch {}

@@ -66,7 +66,7 @@ namespace FTLib
 		/// Snap of one shape point (x, y) of a component being moved: the point at the offset is
 		/// tested against the static X and Y lines and against the grid.
 		/// </summary>
-		private static void _f2ee9_(FTComponent comp, double x, double y, double off_x, double off_y, double g, ArrayList h_pos_coords, ArrayList v_pos_coords, ref double minh, ref double minv, ref double off_h, ref double off_v)
+		private static void SnapShapePoint(FTComponent comp, double x, double y, double off_x, double off_y, double g, ArrayList h_pos_coords, ArrayList v_pos_coords, ref double minh, ref double minv, ref double off_h, ref double off_v)
 		{
 			PointD point = ComponentPointToPage(comp, x, y, true) + new SizeD(off_x, off_y);
 			FindNearestOffset(ref minh, ref off_h, h_pos_coords, (int)((point.X - 5.0) * 10000));
