@@ -95,7 +95,7 @@ namespace FTLib
                     {
                         foreach (FTConnector con in l._f36d1_)
                         {
-                            if (con._f2836_ == FTObject.Domain.Pneumatic || con._f2836_ == FTObject.Domain.Hydraulic)
+                            if (con.domain == FTObject.Domain.Pneumatic || con.domain == FTObject.Domain.Hydraulic)
                             {
                                 if (con.GraphProps._f3997_.X < ppOffset)
                                 {
@@ -131,7 +131,7 @@ namespace FTLib
                                     cons.Add(con._f2d74_, con);
                                 }
                                 
-                                if (con._f2836_ == FTObject.Domain.Pneumatic || con._f2836_ == FTObject.Domain.Hydraulic)
+                                if (con.domain == FTObject.Domain.Pneumatic || con.domain == FTObject.Domain.Hydraulic)
                                 {
                                     // The pre-alignment centers are captured here. The offsets
                                     // computed later for collocated parts and lines depend on
@@ -665,7 +665,7 @@ namespace FTLib
                 foreach (FTConnector c in body_layer._f36d1_)
                     if (c._f2d74_ == port_ident) { port = c; break; }
             if (port == null)
-                port = body_layer.FindConnector(con._f2836_);
+                port = body_layer.FindConnector(con.domain);
             if (port != null)
                 con.GraphProps._f3997_ = port.GraphProps._f3997_;
 

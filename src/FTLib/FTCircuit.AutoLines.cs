@@ -58,7 +58,7 @@ namespace FTLib
                 Dictionary<int,List<FTConnector>> xsorter = new Dictionary<int,List<FTConnector>> ( Components.Count * 5 );
                 foreach ( FTComponent comp in Components ) {
                     foreach ( FTConnector con in comp.GetFlaggedConnectors () ) {
-                        if ( ( pneu_ver && con._f2836_ == FTObject.Domain.Pneumatic ) || ( el_ver && con._f2836_ == FTObject.Domain.Electric ) || ( el_ver && con._f2836_ == FTObject.Domain.ElectricSinglePole ) || ( hyd_ver && con._f2836_ == FTObject.Domain.Hydraulic ) || ( digi_ver && con._f2836_ == FTObject.Domain.Digital ) || ( gr_ver && con._f2836_ == FTObject.Domain.Grafcet ) ) {
+                        if ( ( pneu_ver && con.domain == FTObject.Domain.Pneumatic ) || ( el_ver && con.domain == FTObject.Domain.Electric ) || ( el_ver && con.domain == FTObject.Domain.ElectricSinglePole ) || ( hyd_ver && con.domain == FTObject.Domain.Hydraulic ) || ( digi_ver && con.domain == FTObject.Domain.Digital ) || ( gr_ver && con.domain == FTObject.Domain.Grafcet ) ) {
                             PointD center = con.Center;
                             int x = (int) Math.Round ( center.X );
                             if ( !xsorter.ContainsKey ( x ) ) {
@@ -87,7 +87,7 @@ namespace FTLib
                         for ( int n = 1; n < col.Count; n++ ) {
                             FTConnector con1 = col[n - 1];
                             FTConnector con2 = col[n];
-                            if ( con1._f2836_ != con2._f2836_ && FTLib.Options.ProgramOptions.StrictConnections.Value ) {
+                            if ( con1.domain != con2.domain && FTLib.Options.ProgramOptions.StrictConnections.Value ) {
                                 continue;
                             }
                             if ( con1.component._f3891_ != con2.component._f3891_ ) {
@@ -192,7 +192,7 @@ namespace FTLib
                 Dictionary<int,List<FTConnector>> ysorter = new Dictionary<int,List<FTConnector>> ( Components.Count * 5 );
                 foreach ( FTComponent comp in Components ) {
                     foreach ( FTConnector con in comp.GetFlaggedConnectors () ) {
-                        if ( ( pneu_hor && con._f2836_ == FTObject.Domain.Pneumatic ) || ( el_hor && con._f2836_ == FTObject.Domain.Electric ) || ( el_hor && con._f2836_ == FTObject.Domain.ElectricSinglePole ) || ( hyd_hor && con._f2836_ == FTObject.Domain.Hydraulic ) || ( digi_hor && con._f2836_ == FTObject.Domain.Digital ) || ( gr_hor && con._f2836_ == FTObject.Domain.Grafcet ) ) {
+                        if ( ( pneu_hor && con.domain == FTObject.Domain.Pneumatic ) || ( el_hor && con.domain == FTObject.Domain.Electric ) || ( el_hor && con.domain == FTObject.Domain.ElectricSinglePole ) || ( hyd_hor && con.domain == FTObject.Domain.Hydraulic ) || ( digi_hor && con.domain == FTObject.Domain.Digital ) || ( gr_hor && con.domain == FTObject.Domain.Grafcet ) ) {
                             PointD center = con.Center;
                             int y = (int) Math.Round ( center.Y );
                             if ( !ysorter.ContainsKey ( y ) ) {
@@ -215,7 +215,7 @@ namespace FTLib
                         for ( int n = 1; n < row.Count; n++ ) {
                             FTConnector con1 = row[n - 1];
                             FTConnector con2 = row[n];
-                            if ( con1._f2836_ != con2._f2836_ && FTLib.Options.ProgramOptions.StrictConnections.Value ) {
+                            if ( con1.domain != con2.domain && FTLib.Options.ProgramOptions.StrictConnections.Value ) {
                                 continue;
                             }
                             if ( con1.component._f3891_ != con2.component._f3891_ ) {

@@ -81,7 +81,7 @@ namespace FTLib
 								ftconnector3.connection.connection = ftconnector3;
 							}
 						}
-						FTComponent attached_component = ftconnector3._f39a7_;
+						FTComponent attached_component = ftconnector3.label_component;
 						if (attached_component != null)
 						{
 							if (attached_component._f34bf_ != null)
@@ -89,16 +89,16 @@ namespace FTLib
 								// An attached component that has a counterpart but is not in this
 								// circuit is dropped rather than left pointing at the source
 								// circuit.
-								bool ftcomponent4 = dictionary.ContainsKey(ftconnector3._f39a7_.ID);
+								bool ftcomponent4 = dictionary.ContainsKey(ftconnector3.label_component.ID);
 								if (ftcomponent4)
 								{
-									ftconnector3._f39a7_ = (FTComponent)ftconnector3._f39a7_._f34bf_;
-									this.SetOwnerId(ftconnector3._f39a7_, ftconnector3.ID);
-									ftconnector3._f39a7_._f38d7_ = ftconnector3;
+									ftconnector3.label_component = (FTComponent)ftconnector3.label_component._f34bf_;
+									this.SetOwnerId(ftconnector3.label_component, ftconnector3.ID);
+									ftconnector3.label_component._f38d7_ = ftconnector3;
 								}
 								else
 								{
-									ftconnector3._f39a7_ = null;
+									ftconnector3.label_component = null;
 								}
 							}
 						}

@@ -267,7 +267,7 @@ namespace FTLib
                     }
                     var remove_connectors = new List<FTConnector>(100);
                     foreach (FTConnector conn in comp.GetAllConnectors(connectorBuffer))
-                        if ((conn.connection == null) && (conn._f2836_ != FTObject.Domain.Mechanical))
+                        if ((conn.connection == null) && (conn.domain != FTObject.Domain.Mechanical))
                             if ((Math.Abs(conn.layer.reference_x + conn.GraphProps._f3997_.X) > comp.GraphProps.extent.Width) ||
                                 (Math.Abs(conn.layer.reference_y + conn.GraphProps._f3997_.Y) > comp.GraphProps.extent.Height))
                                 remove_connectors.Add(conn);
@@ -310,12 +310,12 @@ namespace FTLib
                         {
                             if (conn.connection == null)
                             {
-                                if ((conn._f2836_ == FTObject.Domain.ElectricLabel || conn._f2836_ == FTObject.Domain.PropElectricLabel)
+                                if ((conn.domain == FTObject.Domain.ElectricLabel || conn.domain == FTObject.Domain.PropElectricLabel)
                                     && (conn._f39a5_ != null) && (!conn._f39a5_._f3986_))
                                 {
                                     if (!string.IsNullOrEmpty(conn.designation))
                                     {
-                                        if (conn._f39a7_ == null)
+                                        if (conn.label_component == null)
                                         {
                                             // auto create property text
                                             {
@@ -445,7 +445,7 @@ namespace FTLib
 
                             // Label connectors, and connectors whose _f39a5_ has _f3986_ set, keep
                             // their texts.
-                            if ((conn._f2836_ == FTObject.Domain.ElectricLabel || conn._f2836_ == FTObject.Domain.PropElectricLabel)
+                            if ((conn.domain == FTObject.Domain.ElectricLabel || conn.domain == FTObject.Domain.PropElectricLabel)
                                 || ((conn._f39a5_ != null) && (conn._f39a5_._f3986_)))
                             {
                                 continue;
@@ -453,10 +453,10 @@ namespace FTLib
 
                             // Only texts that are hidden and do not have _f3544_ set are
                             // candidates for removal.
-                            if ((conn._f39a7_ != null) && (!conn._f39a7_.GraphProps.visible) && (!conn._f39a7_.GraphProps._f3544_))
+                            if ((conn.label_component != null) && (!conn.label_component.GraphProps.visible) && (!conn.label_component.GraphProps._f3544_))
                             {
 
-                                FTComponent txt = conn._f39a7_;
+                                FTComponent txt = conn.label_component;
                                 // txt x and y delta
                                 double txtxdelta = txt.GraphProps.origin.X - conn.Center.X;
                                 double txtydelta = txt.GraphProps.origin.Y - conn.Center.Y;
@@ -518,7 +518,7 @@ namespace FTLib
                                 {
                                     // The connector drops its link before the text is queued, so
                                     // no connector points at a removed text.
-                                    conn._f39a7_ = null;
+                                    conn.label_component = null;
                                     remove_texts.Add(txt);
                                 }
                             }
@@ -642,9 +642,9 @@ namespace FTLib
 
                     foreach (FTConnector conn in comp.GetAllConnectors(connectorBuffer))
                     {
-                        if ((conn._f39a7_ != null) && (!componentSet.ContainsKey(conn._f39a7_)))
+                        if ((conn.label_component != null) && (!componentSet.ContainsKey(conn.label_component)))
                         {
-                            conn._f39a7_ = null;
+                            conn.label_component = null;
                         }
 
                         if (conn.line != null)

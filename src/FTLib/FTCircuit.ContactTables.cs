@@ -38,10 +38,10 @@ namespace FTLib
 								if (flag)
 								{
 									FTConnector connector = comp.FindVirtualConnector();
-									bool flag2 = connector != null && connector._f2836_ == FTObject.Domain.ElectricLabel;
+									bool flag2 = connector != null && connector.domain == FTObject.Domain.ElectricLabel;
 									if (flag2)
 									{
-										FTComponent label = connector._f39a7_;
+										FTComponent label = connector.label_component;
 										bool flag3 = label != null;
 										if (flag3)
 										{
@@ -86,7 +86,7 @@ namespace FTLib
 												newTables.Add(ftcomponent2);
 												// Links are set both ways, so the second pass can
 												// reach the component through the table's connector.
-												connector._f39a7_ = ftcomponent2;
+												connector.label_component = ftcomponent2;
 												ftcomponent2._f38d7_ = connector;
 											}
 										}

@@ -316,7 +316,7 @@ public partial class FTCircuit
                                 }
 
                                 dl_.Add(vc);
-                                con._f39a9_ = FTConnector._f39a8_.None;
+                                con.terminator = FTConnector.TerminatorType.None;
                                 res = true;
                             }
                         }

@@ -58,7 +58,7 @@ namespace FTLib
                                     // The two connectors must share the same connection type, and
                                     // the line below must match it too. This stops, for example, a
                                     // pipe from being split by a connector of another kind.
-                                    if (con1._f2836_ ==  con2._f2836_)
+                                    if (con1.domain ==  con2.domain)
                                     {
                                         PointD p1 = con1.Center, p2 = con2.Center;
                                         LineSegmentRef seg1  = default(LineSegmentRef), seg2  = default(LineSegmentRef);
@@ -87,7 +87,7 @@ namespace FTLib
                                             // component, otherwise the component would be spliced
                                             // into a line it already terminates.
                                             if (null != seg1.line && null != seg2.line && seg1.line == seg2.line && seg1.line.connector.component != comp && seg1.line.connector.connection.component != comp)
-                                                if (con1._f2836_ == seg1.line.connector._f2836_)
+                                                if (con1.domain == seg1.line.connector.domain)
                                                 {
                                                     if (seg1.line._f34b2_(this, comp, con1, con2, seg1.segment_index, seg2.segment_index, color, thickness, style))
                                                     {
@@ -128,7 +128,7 @@ namespace FTLib
                                         // the same connection type and is itself unselected. A
                                         // selected line end is being moved with the selection and
                                         // must stay in place.
-                                        if (c._f2836_ == pipe._f2836_ && FTObject.ObjectType.LineEnd == pipe.component.ObjType && FTComponent.ComponentGraphics._f3548_.Selected != pipe.component.GraphProps.state)
+                                        if (c.domain == pipe.domain && FTObject.ObjectType.LineEnd == pipe.component.ObjType && FTComponent.ComponentGraphics._f3548_.Selected != pipe.component.GraphProps.state)
                                             // Find out the other connector of the pipe
                                         {// and if it is not selected
                                             // The far connector is linked straight to the

@@ -740,8 +740,8 @@ namespace FTLib
                 end.GraphProps.extent = new SizeD(12, 12);
 
                 // Create the connectors for the END
-                FTConnector start = new FTConnector(connector._f2836_);
-                FTConnector final = new FTConnector(connector._f2836_);
+                FTConnector start = new FTConnector(connector.domain);
+                FTConnector final = new FTConnector(connector.domain);
 
                 // Set the END layer
                 if (end.GraphProps.Layers.Length < 1)
@@ -756,8 +756,8 @@ namespace FTLib
                 // Map the connectors
                 if (this._f12fb_ != null)
                 {
-                    start._f2d74_ = this._f2e78_(connector._f2836_, 0);
-                    final._f2d74_ = this._f2e78_(connector._f2836_, 1);
+                    start._f2d74_ = this._f2e78_(connector.domain, 0);
+                    final._f2d74_ = this._f2e78_(connector.domain, 1);
                 }
                 start.GraphProps._f3997_ = final.GraphProps._f3997_ = new PointD(0, 0);
                 start.GraphProps.extent = final.GraphProps.extent = new SizeD(10, 10);
@@ -989,8 +989,8 @@ namespace FTLib
                 foreach (FTConnector connector in component.GetAllConnectors(connectors))
                 {
                     // If the connector is lost its reference, then remove it
-                    if (connector._f39a7_ != null && !fast_ids.ContainsKey(connector._f39a7_))
-                        connector._f39a7_ = null;
+                    if (connector.label_component != null && !fast_ids.ContainsKey(connector.label_component))
+                        connector.label_component = null;
 
                     // Check if there is an attached line
                     if (connector.connection != null)

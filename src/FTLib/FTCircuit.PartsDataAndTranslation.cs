@@ -994,7 +994,7 @@ namespace FTLib
                             // reused across components here.
                             foreach (var i in lo.GetAllConnectors(lc))
                             {
-                                if (i._f2836_  == FTObject.Domain.Rotational)
+                                if (i.domain  == FTObject.Domain.Rotational)
                                 {
                                     return true;
                                 }
@@ -1026,7 +1026,7 @@ namespace FTLib
                         {
                             foreach (var i in lo.GetAllConnectors(lc))
                             {
-                                if (i._f2836_  == FTObject.Domain.Electric)
+                                if (i.domain  == FTObject.Domain.Electric)
                                 {
                                     return true;
                                 }

@@ -27,25 +27,25 @@ namespace FTLib
 			try
 			{
 				if (FTCircuit._f3213_ == null)
-					FTCircuit._f3213_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_.BlindPlug, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3213_ = FTCircuit.CreateTerminator(1, FTConnector.TerminatorType.BlindPlug, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3214_ == null)
-					FTCircuit._f3214_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_._e1c4_, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3214_ = FTCircuit.CreateTerminator(1, FTConnector.TerminatorType._e1c4_, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3215_ == null)
-					FTCircuit._f3215_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_.Silencer, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3215_ = FTCircuit.CreateTerminator(1, FTConnector.TerminatorType.Silencer, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3216_ == null)
-					FTCircuit._f3216_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_._e1c5_, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3216_ = FTCircuit.CreateTerminator(1, FTConnector.TerminatorType._e1c5_, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3217_ == null)
-					FTCircuit._f3217_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_._e1c6_, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3217_ = FTCircuit.CreateTerminator(1, FTConnector.TerminatorType._e1c6_, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3218_ == null)
-					FTCircuit._f3218_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_.Fitting, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3218_ = FTCircuit.CreateTerminator(1, FTConnector.TerminatorType.Fitting, FTObject.Domain.NA, delta, false);
 
 				if (FTCircuit._f3219_ == null)
-					FTCircuit._f3219_ = FTCircuit.CreateTerminator(1, FTConnector._f39a8_._f32f5_, FTObject.Domain.NA, delta, false);
+					FTCircuit._f3219_ = FTCircuit.CreateTerminator(1, FTConnector.TerminatorType._f32f5_, FTObject.Domain.NA, delta, false);
 			}
 			catch(Exception ex)
 			{ }
@@ -79,29 +79,29 @@ namespace FTLib
 							{
 								// A type already set is never overwritten, so a repeated run only
 								// fills connectors that are still None.
-								if (conn._f39a9_ == FTConnector._f39a8_.None)
+								if (conn.terminator == FTConnector.TerminatorType.None)
 								{
 									// The templates are tested in a fixed order and the first
 									// match wins; a component with no name is taken as a blind
 									// plug.
 									if (_f3214_ != null && FTCompare.ComponentGraphicsEqual(con_comp, _f3214_))
-										conn._f39a9_ = FTConnector._f39a8_._e1c4_;
+										conn.terminator = FTConnector.TerminatorType._e1c4_;
 									else if (_f3215_ != null && FTCompare.ComponentGraphicsEqual(con_comp, _f3215_))
-										conn._f39a9_ = FTConnector._f39a8_.Silencer;
+										conn.terminator = FTConnector.TerminatorType.Silencer;
 									else if (_f3216_ != null && FTCompare.ComponentGraphicsEqual(con_comp, _f3216_))
-										conn._f39a9_ = FTConnector._f39a8_._e1c5_;
+										conn.terminator = FTConnector.TerminatorType._e1c5_;
 									else if (_f3217_ != null && FTCompare.ComponentGraphicsEqual(con_comp, _f3217_))
-										conn._f39a9_ = FTConnector._f39a8_._e1c6_;
+										conn.terminator = FTConnector.TerminatorType._e1c6_;
 									else if (_f3218_ != null && FTCompare.ComponentGraphicsEqual(con_comp, _f3218_))
-										conn._f39a9_ = FTConnector._f39a8_.Fitting;
+										conn.terminator = FTConnector.TerminatorType.Fitting;
 									else if (con_comp._f3406_.MoName != null && con_comp._f3406_.MoName.Contains("Silencer"))
-										conn._f39a9_ = FTConnector._f39a8_.Silencer;
+										conn.terminator = FTConnector.TerminatorType.Silencer;
 									else if (string.IsNullOrEmpty(con_comp._f3406_.MoName))
-										conn._f39a9_ = FTConnector._f39a8_.BlindPlug;
+										conn.terminator = FTConnector.TerminatorType.BlindPlug;
 								}
 							}
 							else
-								conn._f39a9_ = FTConnector._f39a8_.None;
+								conn.terminator = FTConnector.TerminatorType.None;
 						}
 					}
 				}
@@ -144,10 +144,10 @@ namespace FTLib
 
 							try
 							{
-								if (conn._f39a9_ != FTConnector._f39a8_.None)
+								if (conn.terminator != FTConnector.TerminatorType.None)
 								{
 									//create the associated stopper if possible
-									FTComponent end = FTCircuit.CreateTerminator(comp.GraphProps.layer, conn._f39a9_, conn._f2836_, component_list._fea7_, false);
+									FTComponent end = FTCircuit.CreateTerminator(comp.GraphProps.layer, conn.terminator, conn.domain, component_list._fea7_, false);
 									if (end != null)
 									{
 										conn._f39b4_(end, component_list, false, null, null);
@@ -198,7 +198,7 @@ namespace FTLib
 						{
 							// By operator grouping, pneumatic connectors need to be visible but
 							// hydraulic ones get a line even when hidden.
-							if ((conn.GraphProps.visible && conn._f2836_ == FTObject.Domain.Pneumatic) || conn._f2836_ == FTObject.Domain.Hydraulic)
+							if ((conn.GraphProps.visible && conn.domain == FTObject.Domain.Pneumatic) || conn.domain == FTObject.Domain.Hydraulic)
 							{
 								FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive mo = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
 								double x_extend = 0;
@@ -499,7 +499,7 @@ namespace FTLib
 					foreach (FTConnector conn in l_cons)
 					{
 						//skip the excluded connection types
-						if (!export_types.Contains(conn._f2836_))
+						if (!export_types.Contains(conn.domain))
 						{
 							int layer;
 							double dist, rel_x, rel_y;
@@ -581,7 +581,7 @@ namespace FTLib
 							foreach (FTConnector conn in l_cons)
 							{
 								//if connector is already connected continue
-								if (conn._f39a7_ != null)
+								if (conn.label_component != null)
 									continue;
 
 								int layer;
@@ -603,7 +603,7 @@ namespace FTLib
 								FTConnector connector = entry.con;
 
 								//if connector is already connected continue
-								if (connector._f39a7_ != null)
+								if (connector.label_component != null)
 									continue;
 
 								int layer;
@@ -662,7 +662,7 @@ namespace FTLib
 
 									//add new designation
 									ltexts.Add(ltext);
-									connector._f39a7_ = ltext;
+									connector.label_component = ltext;
 									ltext._f38d7_ = connector;
 								}
 							}

@@ -156,9 +156,9 @@ namespace FTLib
 					{
 						if (con.line != null)
 						{
-							if (con._f2836_ == FTObject.Domain.Electric)
+							if (con.domain == FTObject.Domain.Electric)
 								outer_lines.Add(con.line);
-							else if (con._f2836_ == FTObject.Domain.ElectricSinglePole)
+							else if (con.domain == FTObject.Domain.ElectricSinglePole)
 								signal_lines.Add(con.line);
 						}
 					}
@@ -467,15 +467,15 @@ namespace FTLib
 		{
 			try
 			{
-				if (con1._f2836_ == con2._f2836_)
+				if (con1.domain == con2.domain)
 					return true;
 
 				// legacy-Modus: einpolig -> label; label -> einpolig
-				if (con1._f2836_ == FTObject.Domain.ElectricLabel
-					&& con2._f2836_ == FTObject.Domain.ElectricSinglePole)
+				if (con1.domain == FTObject.Domain.ElectricLabel
+					&& con2.domain == FTObject.Domain.ElectricSinglePole)
 					return true;
-				if (con1._f2836_ == FTObject.Domain.ElectricSinglePole
-					&& con2._f2836_ == FTObject.Domain.ElectricLabel)
+				if (con1.domain == FTObject.Domain.ElectricSinglePole
+					&& con2.domain == FTObject.Domain.ElectricLabel)
 					return true;
 			}
 			catch

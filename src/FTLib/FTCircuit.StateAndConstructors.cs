@@ -87,7 +87,7 @@ namespace FTLib
 					if (Components != null) {
 						foreach (FTComponent comp in Components) {
 							foreach (FTConnector conn in comp.GetAllConnectors()) {
-								if (conn._f2836_ == FTObject.Domain.ElectricSinglePole) {
+								if (conn.domain == FTObject.Domain.ElectricSinglePole) {
 									return true;
 								}
 							}
@@ -105,7 +105,7 @@ namespace FTLib
 					if (Components != null) {
 						foreach (FTComponent comp in Components) {
 							foreach (FTConnector conn in comp.GetAllConnectors()) {
-								if (conn._f2836_ == FTObject.Domain.ContactConnection) {
+								if (conn.domain == FTObject.Domain.ContactConnection) {
 									return true;
 								}
 							}

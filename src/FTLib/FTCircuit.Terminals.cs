@@ -34,7 +34,7 @@ namespace FTLib
 
 				foreach(FTConnector con in all_conns)
 				{
-					if( con.connection != null && con.line != null && con._f39ad_ )
+					if( con.connection != null && con.line != null && con.IsFluid )
 					{
 						comp_has_connection = true;
 						if( !string.IsNullOrEmpty(con.line.designation) && (con.line.display_in_tube_or_wiring_lists || all_wire_ids.ContainsKey(con.line.ID)) )
@@ -44,18 +44,18 @@ namespace FTLib
 					{
 						// A connection that lies on the far side still marks the component as
 						// connected, but only the connector that owns the line adds it to a list.
-						if( !comp_has_connection && con.connection != null && con.connection.line != null && con.connection._f39ad_ )
+						if( !comp_has_connection && con.connection != null && con.connection.line != null && con.connection.IsFluid )
 						{
 							comp_has_connection = true;
 						}
 
-						if( con.connection != null && con.line != null && con._f39ae_ )
+						if( con.connection != null && con.line != null && con.IsElectric )
 						{
 							comp_has_connection = true;
 							if( !string.IsNullOrEmpty(con.line.designation) && (con.line.display_in_tube_or_wiring_lists || all_wire_ids.ContainsKey(con.line.ID)) )
 								all_wires.Add(con.line.ID, circ);
 						}
-						else if( !comp_has_connection && con.connection != null && con.connection.line != null && con.connection._f39ae_ )
+						else if( !comp_has_connection && con.connection != null && con.connection.line != null && con.connection.IsElectric )
 						{
 							comp_has_connection = true;
 						}
@@ -416,7 +416,7 @@ namespace FTLib
 											foreach( FTComponent connected_comp in components ) {
 												if( connected_comp.ID != con.connection.component.ID ) {
 													foreach( FTConnector connected_con in connected_comp.GetAllConnectors() ) {
-														if( !connected_con._f39b3_ ) {
+														if( !connected_con.IsFree ) {
 															connectors.AddRange(_f2ff5_(connected_con, cache, visited, term_stip, level, found_level, potentials));
 														}
 													}

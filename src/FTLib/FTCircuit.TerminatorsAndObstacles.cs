@@ -7,30 +7,30 @@ using FTLib;
 
 namespace FTLib {
 	public partial class FTCircuit {
-		public static FTComponent CreateTerminator(int layer, FTConnector._f39a8_ type, FTObject.Domain _f2836_, double _fea7_, bool create_connector_pin) {
+		public static FTComponent CreateTerminator(int layer, FTConnector.TerminatorType type, FTObject.Domain domain, double _fea7_, bool create_connector_pin) {
 			FTComponent component = null;
 			try {
-				if (type == FTConnector._f39a8_.BlindPlug && SharedResources.DefaultComponent10 != null) {
+				if (type == FTConnector.TerminatorType.BlindPlug && SharedResources.DefaultComponent10 != null) {
 					component = SharedResources.DefaultComponent10.Clone(true, true, true);
 				}
 
-				if (type == FTConnector._f39a8_._f32f5_ && SharedResources.DefaultComponent9 != null) {
+				if (type == FTConnector.TerminatorType._f32f5_ && SharedResources.DefaultComponent9 != null) {
 					component = SharedResources.DefaultComponent9.Clone(true, true, true);
 				}
 
-				if (type == FTConnector._f39a8_.Silencer && SharedResources.DefaultComponent7 != null) {
+				if (type == FTConnector.TerminatorType.Silencer && SharedResources.DefaultComponent7 != null) {
 					component = SharedResources.DefaultComponent7.Clone(true, true, true);
 				}
 
-				if (type == FTConnector._f39a8_._e1c5_ && SharedResources.DefaultComponent6 != null) {
+				if (type == FTConnector.TerminatorType._e1c5_ && SharedResources.DefaultComponent6 != null) {
 					component = SharedResources.DefaultComponent6.Clone(true, true, true);
 				}
 
-				if (type == FTConnector._f39a8_._e1c6_ && SharedResources.DefaultComponent8 != null) {
+				if (type == FTConnector.TerminatorType._e1c6_ && SharedResources.DefaultComponent8 != null) {
 					component = SharedResources.DefaultComponent8.Clone(true, true, true);
 				}
 
-				if (type == FTConnector._f39a8_.Fitting && SharedResources.Fitting != null) {
+				if (type == FTConnector.TerminatorType.Fitting && SharedResources.Fitting != null) {
 					component = SharedResources.Fitting.Clone(true, true, true);
 				}
 			} catch { }
@@ -39,7 +39,7 @@ namespace FTLib {
 				FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] c = null;
 				component = new FTComponent(FTObject.ObjectType.Component);
 				component._f1247_ = false;
-				if (type == FTConnector._f39a8_.BlindPlug) {
+				if (type == FTConnector.TerminatorType.BlindPlug) {
 					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[2];
 					component.GraphProps.extent = new SizeD(8, 5);
 					double num = 0;
@@ -52,7 +52,7 @@ namespace FTLib {
 					c[1].AddLine(p3, p4, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 					component.designation = (component._f340c_.cm_id = "X");
 					component._f340c_.blueprint_object = true;
-				} else if (type == FTConnector._f39a8_.Fitting) {
+				} else if (type == FTConnector.TerminatorType.Fitting) {
 					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[2];
 					component.GraphProps.extent = new SizeD(8, 5);
 					double num3 = 0;
@@ -64,7 +64,7 @@ namespace FTLib {
 					c[1]._f3608_(p7, 1, SharedResources.StandardLineWidth, System.Drawing.Color.Black, System.Drawing.Color.Black, LineStyle.STY_STDLINE, true);
 					component.designation = (component._f340c_.cm_id = "X");
 					component._f340c_.blueprint_object = true;
-				} else if (type == FTConnector._f39a8_._e1c3_) {
+				} else if (type == FTConnector.TerminatorType._e1c3_) {
 					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[3];
 					component.GraphProps.extent = new SizeD(10, 8);
 					double num5 = 0;
@@ -78,7 +78,7 @@ namespace FTLib {
 					c[2].AddLine(p11, p9, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 					component.designation = (component._f340c_.cm_id = "R");
 					component._f340c_.blueprint_object = true;
-				} else if (type == FTConnector._f39a8_._e1c4_ && !create_connector_pin) {
+				} else if (type == FTConnector.TerminatorType._e1c4_ && !create_connector_pin) {
 					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[3];
 					component.GraphProps.extent = new SizeD(10, 8);
 					double num7 = 0;
@@ -90,7 +90,7 @@ namespace FTLib {
 					c[0].AddLine(p13, p14, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 					c[1].AddLine(p14, p15, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 					c[2].AddLine(p15, p13, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-				} else if (type == FTConnector._f39a8_._e1c4_ & create_connector_pin) {
+				} else if (type == FTConnector.TerminatorType._e1c4_ & create_connector_pin) {
 					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[4];
 					component.GraphProps.extent = new SizeD(10, 8);
 					double num9 = 0;
@@ -104,7 +104,7 @@ namespace FTLib {
 					c[1].AddLine(p18, p19, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 					c[2].AddLine(p19, p17, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 					c[3].AddLine(p16, p20, SharedResources.StandardLineWidth, System.Drawing.Color.Red, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-				} else if (type == FTConnector._f39a8_._e1c7_) {
+				} else if (type == FTConnector.TerminatorType._e1c7_) {
 					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[3];
 					component.GraphProps.extent = new SizeD(10, 11);
 					double num11 = 0;
@@ -116,7 +116,7 @@ namespace FTLib {
 					c[0].AddLine(p22, p23, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 					c[1].AddLine(p23, p24, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 					c[2].AddLine(p24, p22, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-				} else if (type == FTConnector._f39a8_.Silencer) {
+				} else if (type == FTConnector.TerminatorType.Silencer) {
 					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[9];
 					component.GraphProps.extent = new SizeD(6, 14.5);
 					double num13 = 0;
@@ -146,7 +146,7 @@ namespace FTLib {
 					c[8].AddLine(p37, p38, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 					component.designation = (component._f340c_.cm_id = "R");
 					component._f340c_.blueprint_object = true;
-				} else if (type == FTConnector._f39a8_._e1c5_) {
+				} else if (type == FTConnector.TerminatorType._e1c5_) {
 					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[9];
 					component.GraphProps.extent = new SizeD(12, 29);
 					double num15 = 0;
@@ -176,7 +176,7 @@ namespace FTLib {
 					c[8].AddLine(p51, p52, SharedResources.StandardLineWidth, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
 					component.designation = (component._f340c_.cm_id = "R");
 					component._f340c_.blueprint_object = true;
-				} else if (type == FTConnector._f39a8_._e1c6_) {
+				} else if (type == FTConnector.TerminatorType._e1c6_) {
 					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[10];
 					component.GraphProps.extent = new SizeD(12, 29);
 					double num17 = 0;
@@ -215,9 +215,9 @@ namespace FTLib {
 					component.GraphProps.AddLayer("default");
 					component.GraphProps._f36f8_(c, 0);
 					component.GraphProps.layer = layer;
-					if (_f2836_ != 0) {
-						FTConnector fTConnector = new FTConnector(_f2836_);
-						if (type == FTConnector._f39a8_._e1c7_) {
+					if (domain != 0) {
+						FTConnector fTConnector = new FTConnector(domain);
+						if (type == FTConnector.TerminatorType._e1c7_) {
 							fTConnector.GraphProps._f3997_ = new PointD(0, component.GraphProps.extent.Height / 2);
 						} else {
 							fTConnector.GraphProps._f3997_ = new PointD(0, -component.GraphProps.extent.Height / 2);
@@ -230,16 +230,16 @@ namespace FTLib {
 			}
 
 			if (component != null) {
-				if (type != FTConnector._f39a8_.BlindPlug && !(type == FTConnector._f39a8_._f32f5_)) {
-					if (_f2836_ == FTObject.Domain.Pneumatic) {
+				if (type != FTConnector.TerminatorType.BlindPlug && !(type == FTConnector.TerminatorType._f32f5_)) {
+					if (domain == FTObject.Domain.Pneumatic) {
 						component._f3406_.MoName = "Pneu.Supply.Silencer";
-					} else if (_f2836_ == FTObject.Domain.Hydraulic) {
+					} else if (domain == FTObject.Domain.Hydraulic) {
 						component._f3406_.MoName = "Hyd.Supply.Silencer";
 					}
 				}
 
-				if (type == FTConnector._f39a8_._f32f5_) {
-					if (_f2836_ == FTObject.Domain.Pneumatic) {
+				if (type == FTConnector.TerminatorType._f32f5_) {
+					if (domain == FTObject.Domain.Pneumatic) {
 						component._f3406_.MoName = "Pneu.Supply.AirSupply";
 					}
 				}
@@ -254,66 +254,66 @@ namespace FTLib {
 			return component;
 		}
 
-		public static Dictionary<FTConnector._f39a8_, FTComponent> CreatePneuTerminators(double _fea7_) {
-			FTComponent fTComponent = CreateTerminator(1, FTConnector._f39a8_._e1c7_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+		public static Dictionary<FTConnector.TerminatorType, FTComponent> CreatePneuTerminators(double _fea7_) {
+			FTComponent fTComponent = CreateTerminator(1, FTConnector.TerminatorType._e1c7_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
 			FTComponent.ComponentGraphics graphProps;
 			fTComponent.GraphProps.scale_y = (graphProps = fTComponent.GraphProps).scale_x = 0.3;
-			FTComponent fTComponent2 = CreateTerminator(1, FTConnector._f39a8_.BlindPlug, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent fTComponent2 = CreateTerminator(1, FTConnector.TerminatorType.BlindPlug, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
 			FTComponent.ComponentGraphics graphProps2;
 			fTComponent2.GraphProps.scale_y = (graphProps2 = fTComponent2.GraphProps).scale_x = 0.3;
-			FTComponent fTComponent3 = CreateTerminator(1, FTConnector._f39a8_._e1c4_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: true);
+			FTComponent fTComponent3 = CreateTerminator(1, FTConnector.TerminatorType._e1c4_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: true);
 			FTComponent.ComponentGraphics graphProps3;
 			fTComponent3.GraphProps.scale_y = (graphProps3 = fTComponent3.GraphProps).scale_x = 0.6;
-			FTComponent fTComponent4 = CreateTerminator(1, FTConnector._f39a8_.Silencer, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent fTComponent4 = CreateTerminator(1, FTConnector.TerminatorType.Silencer, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
 			FTComponent.ComponentGraphics graphProps4;
 			fTComponent4.GraphProps.scale_y = (graphProps4 = fTComponent4.GraphProps).scale_x = 0.7;
-			FTComponent value = CreateTerminator(1, FTConnector._f39a8_._e1c5_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
-			FTComponent value2 = CreateTerminator(1, FTConnector._f39a8_._e1c6_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
-			FTComponent value3 = CreateTerminator(1, FTConnector._f39a8_.Fitting, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
-			FTComponent value4 = CreateTerminator(1, FTConnector._f39a8_._f32f5_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
-			Dictionary<FTConnector._f39a8_, FTComponent> dictionary = new Dictionary<FTConnector._f39a8_, FTComponent> {
+			FTComponent value = CreateTerminator(1, FTConnector.TerminatorType._e1c5_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent value2 = CreateTerminator(1, FTConnector.TerminatorType._e1c6_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent value3 = CreateTerminator(1, FTConnector.TerminatorType.Fitting, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			FTComponent value4 = CreateTerminator(1, FTConnector.TerminatorType._f32f5_, FTObject.Domain.Pneumatic, _fea7_, create_connector_pin: false);
+			Dictionary<FTConnector.TerminatorType, FTComponent> dictionary = new Dictionary<FTConnector.TerminatorType, FTComponent> {
 				{
-					FTConnector._f39a8_._e1c7_,
+					FTConnector.TerminatorType._e1c7_,
 					fTComponent
 				},
 				{
-					FTConnector._f39a8_.BlindPlug,
+					FTConnector.TerminatorType.BlindPlug,
 					fTComponent2
 				},
 				{
-					FTConnector._f39a8_._e1c4_,
+					FTConnector.TerminatorType._e1c4_,
 					fTComponent3
 				},
 				{
-					FTConnector._f39a8_.Silencer,
+					FTConnector.TerminatorType.Silencer,
 					fTComponent4
 				},
 				{
-					FTConnector._f39a8_._e1c5_,
+					FTConnector.TerminatorType._e1c5_,
 					value
 				},
 				{
-					FTConnector._f39a8_._e1c6_,
+					FTConnector.TerminatorType._e1c6_,
 					value2
 				},
 				{
-					FTConnector._f39a8_.Fitting,
+					FTConnector.TerminatorType.Fitting,
 					value3
 				},
 				{
-					FTConnector._f39a8_._f32f5_,
+					FTConnector.TerminatorType._f32f5_,
 					value4
 				}
 			};
 			return dictionary;
 		}
 
-		public static Dictionary<FTConnector._f39a8_, FTComponent> CreateHydTerminators(double _fea7_) {
-			FTComponent fTComponent = CreateTerminator(1, FTConnector._f39a8_.BlindPlug, FTObject.Domain.Hydraulic, _fea7_, create_connector_pin: false);
+		public static Dictionary<FTConnector.TerminatorType, FTComponent> CreateHydTerminators(double _fea7_) {
+			FTComponent fTComponent = CreateTerminator(1, FTConnector.TerminatorType.BlindPlug, FTObject.Domain.Hydraulic, _fea7_, create_connector_pin: false);
 			fTComponent.GraphProps.scale_x = (_f3213_.GraphProps.scale_y = 0.3);
-			Dictionary<FTConnector._f39a8_, FTComponent> result = new Dictionary<FTConnector._f39a8_, FTComponent> {
+			Dictionary<FTConnector.TerminatorType, FTComponent> result = new Dictionary<FTConnector.TerminatorType, FTComponent> {
 				{
-					FTConnector._f39a8_.BlindPlug,
+					FTConnector.TerminatorType.BlindPlug,
 					fTComponent
 				}
 			};
@@ -412,9 +412,9 @@ namespace FTLib {
 			return list;
 		}
 
-		private static void _f323b_(FTComponent _f39a7_, long ID) {
+		private static void _f323b_(FTComponent label_component, long ID) {
 			try {
-				FTComponent.ComponentGraphics comp_props = _f39a7_.GraphProps;
+				FTComponent.ComponentGraphics comp_props = label_component.GraphProps;
 				if (comp_props.text_box != null && comp_props.text_box.IsDialogElement && comp_props.text_box.VariableLines != null && comp_props.text_box.VariableLines.Length == 1) {
 					comp_props.text_box.attributeIds = new long[1] {
 						ID

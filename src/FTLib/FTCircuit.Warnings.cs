@@ -75,7 +75,7 @@ namespace FTLib
               connector_to_point.Add( conn.ID, point2 );
 
               if ( conn.GraphProps.visible && conn.connection == null && comp.ObjType != FTObject.ObjectType.Plot &&
-                   ( conn._f2836_ == FTObject.Domain.Pneumatic || conn._f2836_ == FTObject.Domain.Hydraulic ) )
+                   ( conn.domain == FTObject.Domain.Pneumatic || conn.domain == FTObject.Domain.Hydraulic ) )
               {
                 // All connectors at one position share a single list, so a later lookup by
                 // position finds every one of them.
@@ -149,7 +149,7 @@ namespace FTLib
               if ( warnings.OpenPneumatic.Checked || warnings.OpenHydraulic.Checked )
               {
                 if ( conn1.GraphProps.visible && conn1.connection == null && comp1.ObjType != FTObject.ObjectType.Plot &&
-                     ( conn1._f2836_ == FTObject.Domain.Pneumatic || conn1._f2836_ == FTObject.Domain.Hydraulic ) )
+                     ( conn1.domain == FTObject.Domain.Pneumatic || conn1.domain == FTObject.Domain.Hydraulic ) )
                 {
                   // Container connectors are never reported as open. Wire connectors are reported
                   // only when they sit at the border.
@@ -170,7 +170,7 @@ namespace FTLib
                       if ( conn2 == conn1 ) continue;
                       // One mismatching neighbour makes the whole position count as not joined,
                       // however many matching ones were seen before it.
-                      if ( conn2 == null || conn1._f2836_ != conn2._f2836_ || conn2.connection != null )
+                      if ( conn2 == null || conn1.domain != conn2.domain || conn2.connection != null )
                       {
                         free_with_conn = false;
                         break;
@@ -180,10 +180,10 @@ namespace FTLib
                   }
                   if ( !free_with_conn )
                   {
-                    if ( warnings.OpenPneumatic.Checked && conn1._f2836_ == FTObject.Domain.Pneumatic )
+                    if ( warnings.OpenPneumatic.Checked && conn1.domain == FTObject.Domain.Pneumatic )
                       conn1.GraphProps.SetState( warnings.OpenPneumatic.ConnectorState );
 
-                    if ( warnings.OpenHydraulic.Checked && conn1._f2836_ == FTObject.Domain.Hydraulic )
+                    if ( warnings.OpenHydraulic.Checked && conn1.domain == FTObject.Domain.Hydraulic )
                       conn1.GraphProps.SetState( warnings.OpenHydraulic.ConnectorState );
                   }
                 }
@@ -192,7 +192,7 @@ namespace FTLib
               if ( warnings.OpenElectric.Checked || warnings.OpenDigital.Checked )
               {
                 if ( conn1.GraphProps.visible && conn1.connection == null && comp1.ObjType != FTObject.ObjectType.Plot &&
-                     ( conn1._f2836_ == FTObject.Domain.Electric || conn1._f2836_ == FTObject.Domain.ElectricSinglePole || conn1._f2836_ == FTObject.Domain.Digital ) )
+                     ( conn1.domain == FTObject.Domain.Electric || conn1.domain == FTObject.Domain.ElectricSinglePole || conn1.domain == FTObject.Domain.Digital ) )
                 {
                   // The position map holds only pneumatic and hydraulic connectors. For electric
                   // and digital connectors the lookup finds no partner of their own medium, so
@@ -206,7 +206,7 @@ namespace FTLib
                     foreach ( FTConnector conn2 in all_conns_at_same_pos_lst )
                     {
                       if ( conn2 == conn1 ) continue;
-                      if ( conn2 == null || conn1._f2836_ != conn2._f2836_ || conn2.connection != null )
+                      if ( conn2 == null || conn1.domain != conn2.domain || conn2.connection != null )
                       {
                         free_with_conn = false;
                         break;
@@ -216,11 +216,11 @@ namespace FTLib
                   }
                   if ( !free_with_conn )
                   {
-                    if ( warnings.OpenElectric.Checked && conn1._f2836_ == FTObject.Domain.Electric )
+                    if ( warnings.OpenElectric.Checked && conn1.domain == FTObject.Domain.Electric )
                       conn1.GraphProps.SetState( warnings.OpenElectric.ConnectorState );
-                    if ( warnings.OpenElectric.Checked && conn1._f2836_ == FTObject.Domain.ElectricSinglePole )
+                    if ( warnings.OpenElectric.Checked && conn1.domain == FTObject.Domain.ElectricSinglePole )
                       conn1.GraphProps.SetState( warnings.OpenElectric.ConnectorState );
-                    if ( warnings.OpenDigital.Checked && conn1._f2836_ == FTObject.Domain.Digital )
+                    if ( warnings.OpenDigital.Checked && conn1.domain == FTObject.Domain.Digital )
                       conn1.GraphProps.SetState( warnings.OpenDigital.ConnectorState );
                   }
                 }
@@ -231,7 +231,7 @@ namespace FTLib
                 bool conn_types_ok = true;
                 // A connected pair whose two ends have different media is a type mismatch. The
                 // connector, its line and the partner's line are marked.
-                if ( conn1.GraphProps.visible && conn1.connection != null && conn1._f2836_ != conn1.connection._f2836_ )
+                if ( conn1.GraphProps.visible && conn1.connection != null && conn1.domain != conn1.connection.domain )
                 {
                   conn_types_ok = false;
                 }
@@ -247,7 +247,7 @@ namespace FTLib
                     foreach ( FTConnector conn2 in all_conns_at_same_pos_lst )
                     {
                       if ( conn2 == conn1 ) continue;
-                      if ( conn2 != null && conn1._f2836_ != conn2._f2836_ )
+                      if ( conn2 != null && conn1.domain != conn2.domain )
                       {
                         conn_types_ok = false;
                         break;

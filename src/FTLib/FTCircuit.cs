@@ -187,7 +187,7 @@ namespace FTLib {
                         return false;
                     }
                     // Mechanical connectors are never selectable.
-                    bool flag29 = ftconnector._f2836_ == FTObject.Domain.Mechanical;
+                    bool flag29 = ftconnector.domain == FTObject.Domain.Mechanical;
                     if (flag29) {
                         return false;
                     }
@@ -299,7 +299,7 @@ namespace FTLib {
         /// and carries the designation, attributes and labels of the old terminal over to the new
         /// one. Returns true only when handle_undo is set and the circuit was actually changed.
         /// </summary>
-        public bool _f2d3c_(FTConnector._f39a8_ term_type, FTProject prj, FTConnector con, bool handle_undo) {
+        public bool _f2d3c_(FTConnector.TerminatorType term_type, FTProject prj, FTConnector con, bool handle_undo) {
             bool result = false;
             try {
                 // Only connectors belonging to a plain component are handled.
@@ -307,17 +307,17 @@ namespace FTLib {
                 if (flag) {
                     result = false;
                 } else {
-                    // A connector with no terminal type is left alone unless _f39b3_ is set and
+                    // A connector with no terminal type is left alone unless IsFree is set and
                     // _f38c9_ reports false for the current components.
-                    bool flag2 = con._f39a9_ == FTConnector._f39a8_.None && (!con._f39b3_ || con._f38c9_(this.Components));
+                    bool flag2 = con.terminator == FTConnector.TerminatorType.None && (!con.IsFree || con._f38c9_(this.Components));
                     if (flag2) {
                         result = false;
                     } else {
-                        bool flag3 = con._f2836_ == FTObject.Domain.Pneumatic || con._f2836_ == FTObject.Domain.Hydraulic;
+                        bool flag3 = con.domain == FTObject.Domain.Pneumatic || con.domain == FTObject.Domain.Hydraulic;
                         if (flag3) {
                             // The new terminal is built first, and its pneumatic or hydraulic
                             // variant is chosen from the connector's medium.
-                            FTComponent ftcomponent = CreateTerminator(1, term_type, con._f2836_, this._fea7_, false);
+                            FTComponent ftcomponent = CreateTerminator(1, term_type, con.domain, this._fea7_, false);
                             con._f39b4_(ftcomponent, this.Components, this._f2f27_(prj), null, null);
                             // The connector position is read before any change so that the new
                             // terminal can be placed at the same spot.
@@ -326,7 +326,7 @@ namespace FTLib {
                             bool flag4 = true;
                             // Nothing changes when there is no old terminal, none is requested and
                             // _f39aa_ is not set.
-                            bool flag5 = ftcomponent2 == null && term_type == FTConnector._f39a8_.None && !con._f39aa_;
+                            bool flag5 = ftcomponent2 == null && term_type == FTConnector.TerminatorType.None && !con._f39aa_;
                             if (flag5) {
                                 flag4 = false;
                             }
@@ -358,7 +358,7 @@ namespace FTLib {
                                     // The _f39aa_ state is cleared unless an empty pipe is
                                     // requested; the EmptyPipe branch below resets the connector
                                     // differently.
-                                    bool flag11 = con._f39aa_ && term_type != FTConnector._f39a8_.EmptyPipe;
+                                    bool flag11 = con._f39aa_ && term_type != FTConnector.TerminatorType.EmptyPipe;
                                     if (flag11) {
                                         con._f39a4_();
                                     }
@@ -407,12 +407,12 @@ namespace FTLib {
                                         ftcomponent._f340c_ = ftcomponent2._f340c_;
                                         ftcomponent.designation = ftcomponent2.designation;
                                     }
-                                    bool flag18 = term_type == FTConnector._f39a8_.EmptyPipe;
+                                    bool flag18 = term_type == FTConnector.TerminatorType.EmptyPipe;
                                     if (flag18) {
-                                        con._f39a9_ = FTConnector._f39a8_.None;
+                                        con.terminator = FTConnector.TerminatorType.None;
                                         con._f39a2_(this._fea7_, false);
                                     } else {
-                                        bool flag19 = term_type != FTConnector._f39a8_.None;
+                                        bool flag19 = term_type != FTConnector.TerminatorType.None;
                                         if (flag19) {
                                             // _f321a_ is called on the whole component list before
                                             // the new terminal is placed.
@@ -426,7 +426,7 @@ namespace FTLib {
                                                 con.component.GroupParent._f38bf_();
                                             }
                                         } else {
-                                            con._f39a9_ = FTConnector._f39a8_.None;
+                                            con.terminator = FTConnector.TerminatorType.None;
                                         }
                                     }
                                     // A new terminal with no predecessor gets its default setup
@@ -981,7 +981,7 @@ namespace FTLib {
                     // Mechanical connectors are collected first and removed afterwards, because
                     // the connector list cannot be changed while it is being enumerated.
                     foreach (FTConnector ftconnector in ftcomponent.GetAllConnectors(list)) {
-                        bool flag = ftconnector._f2836_ == FTObject.Domain.Mechanical;
+                        bool flag = ftconnector.domain == FTObject.Domain.Mechanical;
                         if (flag) {
                             list2.Add(ftconnector);
                         }

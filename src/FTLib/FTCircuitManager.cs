@@ -193,17 +193,17 @@ namespace FTLib
                         foreach (FTConnector comp_conn in comp.GetAllConnectors(all_conns))
                             try
                             {
-                                if (comp_conn._f39a7_ != null && new_comps.Contains(comp_conn._f39a7_))
-                                    if (comp_conn._f39a7_.GraphProps.text_box != null)
+                                if (comp_conn.label_component != null && new_comps.Contains(comp_conn.label_component))
+                                    if (comp_conn.label_component.GraphProps.text_box != null)
                                     {
-                                        comp_conn._f39a7_.GraphProps.text_box.font_name = FTLib.Options.Settings.ConnectorIDFont.Value;
-                                        comp_conn._f39a7_.GraphProps.text_box.height = FTLib.Options.Settings.ConnectorIDFontSize.Value;
-                                        comp_conn._f39a7_.GraphProps.text_box.font_style = (System.Drawing.FontStyle)FTLib.Options.Settings.ConnectorIDFontStyle.Value;
+                                        comp_conn.label_component.GraphProps.text_box.font_name = FTLib.Options.Settings.ConnectorIDFont.Value;
+                                        comp_conn.label_component.GraphProps.text_box.height = FTLib.Options.Settings.ConnectorIDFontSize.Value;
+                                        comp_conn.label_component.GraphProps.text_box.font_style = (System.Drawing.FontStyle)FTLib.Options.Settings.ConnectorIDFontStyle.Value;
                                         // The connector label is refreshed before the check below
                                         // decides whether the graphics need updating.
-                                        comp_conn._f39a7_.GraphProps.text_box.invalidateCache();
-                                        if (comp_conn._f39a7_.GraphProps.text_box._f359d_)
-                                            comp_conn._f39a7_.GraphProps.GetTextBounds();
+                                        comp_conn.label_component.GraphProps.text_box.invalidateCache();
+                                        if (comp_conn.label_component.GraphProps.text_box._f359d_)
+                                            comp_conn.label_component.GraphProps.GetTextBounds();
                                     }
                             }
                             catch { }
@@ -237,7 +237,7 @@ namespace FTLib
                             try
                             {
                                 if (conn._f39a5_ != null && !conn._f39a5_._f3986_)
-                                    if (conn._f2836_ == FTObject.Domain.ElectricLabel
+                                    if (conn.domain == FTObject.Domain.ElectricLabel
                                         && conn._f39a5_._f154a_ == "electric-plug"
                                         )
                                         conn.designation = "X" + (++cnt);
@@ -268,12 +268,12 @@ namespace FTLib
                                                 }
                                         }
                                         catch { }
-                                        if (conn._f2836_ == FTObject.Domain.ElectricLabel)
+                                        if (conn.domain == FTObject.Domain.ElectricLabel)
                                             if (numbers_first)
                                                 conn.designation = (++cnt) + sym_elec;
                                             else
                                                 conn.designation = sym_elec + (++cnt);
-                                        else if (conn._f2836_ == FTObject.Domain.PropElectricLabel)
+                                        else if (conn.domain == FTObject.Domain.PropElectricLabel)
                                             if (numbers_first)
                                                 conn.designation = (++cnt) + sym_elec;
                                             else
@@ -692,7 +692,7 @@ namespace FTLib
                                         comp_conn.designation = comp.designation;
                                         // Electric label connectors also have their connection
                                         // data reset to -1 after a rename.
-                                        if (comp_conn._f2836_ == FTObject.Domain.ElectricLabel)
+                                        if (comp_conn.domain == FTObject.Domain.ElectricLabel)
                                         {
                                             comp_conn._f39a5_._f342d_ = null;
                                             comp_conn._f39a5_._f3989_ = -1;
@@ -795,7 +795,7 @@ namespace FTLib
                 // Update connector designations that refer to renamed components
                 foreach (FTComponent comp in new_comps)
                     foreach (FTConnector conn in comp.GetAllConnectors(all_conns))
-                        if (conn._f39b2_ && !string.IsNullOrEmpty(conn.designation))
+                        if (conn.IsLabel && !string.IsNullOrEmpty(conn.designation))
                             if (changed_designations.ContainsKey(conn.designation))
                                 conn.designation = changed_designations[conn.designation];
                 try

@@ -719,9 +719,9 @@ namespace FTLib
 
                 foreach (FTConnector con in GetAllConnectors())
                 {
-                    if (con._f39a7_ != null)
+                    if (con.label_component != null)
                     {
-                        con._f39a7_._f38c1_(new_state, sel_types, selection_active_layer_only, new_object_layer, false);
+                        con.label_component._f38c1_(new_state, sel_types, selection_active_layer_only, new_object_layer, false);
                     }
                 }
             }
@@ -772,13 +772,13 @@ namespace FTLib
 
                 foreach (FTConnector con in GetAllConnectors())
                 {
-                    if (con._f39a7_ != null)
+                    if (con.label_component != null)
                     {
-                        _ret_.Add(con._f39a7_);
+                        _ret_.Add(con.label_component);
                         if (remove_relation)
                         {
-                            con._f39a7_._f38d7_ = null;
-                            con._f39a7_ = null;
+                            con.label_component._f38d7_ = null;
+                            con.label_component = null;
                         }
                     }
                 }
@@ -815,9 +815,9 @@ namespace FTLib
 
                 foreach (FTConnector con in GetAllConnectors())
                 {
-                    if (con._f39a7_ != null)
+                    if (con.label_component != null)
                     {
-                        _ret_.Add(con._f39a7_);
+                        _ret_.Add(con.label_component);
                     }
                 }
 
@@ -966,7 +966,7 @@ namespace FTLib
             int _ret_ = 0;
             foreach (FTConnector con in GetAllConnectors())
             {
-                if (con._f2836_ == _f2081_)
+                if (con.domain == _f2081_)
                     _ret_++;
             }
             return _ret_;
@@ -1039,7 +1039,7 @@ namespace FTLib
         {
             foreach (FTConnector con in GetAllConnectors())
             {
-                if (con._f39b3_)
+                if (con.IsFree)
                     return con;
             }
             return null;

@@ -650,13 +650,13 @@ namespace FTLib
                     {
                         var conn = circ._ff33_(_f393d_[0]);
 
-                        if (conn._f2836_ == type)
+                        if (conn.domain == type)
                             return true;
 
-                        if (type == FTObject.Domain.Fluid && conn._f2836_ == FTObject.Domain.Pneumatic)
+                        if (type == FTObject.Domain.Fluid && conn.domain == FTObject.Domain.Pneumatic)
                             return true;
 
-                        if (type == FTObject.Domain.Fluid && conn._f2836_ == FTObject.Domain.Hydraulic)
+                        if (type == FTObject.Domain.Fluid && conn.domain == FTObject.Domain.Hydraulic)
                             return true;
                     }
 
@@ -664,13 +664,13 @@ namespace FTLib
                     {
                         var conn = circ._ff33_(_f393d_[1]);
 
-                        if (conn._f2836_ == type)
+                        if (conn.domain == type)
                             return true;
 
-                        if (type == FTObject.Domain.Fluid && conn._f2836_ == FTObject.Domain.Pneumatic)
+                        if (type == FTObject.Domain.Fluid && conn.domain == FTObject.Domain.Pneumatic)
                             return true;
 
-                        if (type == FTObject.Domain.Fluid && conn._f2836_ == FTObject.Domain.Hydraulic)
+                        if (type == FTObject.Domain.Fluid && conn.domain == FTObject.Domain.Hydraulic)
                             return true;
                     }
 
@@ -678,13 +678,13 @@ namespace FTLib
                     {
                         var conn = circ._ff33_(_f393d_[2]);
 
-                        if (conn._f2836_ == type)
+                        if (conn.domain == type)
                             return true;
 
-                        if (type == FTObject.Domain.Fluid && conn._f2836_ == FTObject.Domain.Pneumatic)
+                        if (type == FTObject.Domain.Fluid && conn.domain == FTObject.Domain.Pneumatic)
                             return true;
 
-                        if (type == FTObject.Domain.Fluid && conn._f2836_ == FTObject.Domain.Hydraulic)
+                        if (type == FTObject.Domain.Fluid && conn.domain == FTObject.Domain.Hydraulic)
                             return true;
                     }
                 }

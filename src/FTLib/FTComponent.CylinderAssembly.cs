@@ -255,13 +255,13 @@ namespace FTLib
 
 								// The medium of the first connector decides which configuration
 								// object and which left/right connector flags are written.
-								if (g._f36d1_ [0]._f2836_ == FTObject.Domain.Pneumatic)
+								if (g._f36d1_ [0].domain == FTObject.Domain.Pneumatic)
 								{
 									_f3406_.MoName = "Pneu.Actuator.CYL_CONF";
 									FTAssert.Verify (_f3406_._f3875_ ("connector_left", conleft) != null);
 									FTAssert.Verify (_f3406_._f3875_ ("connector_right", conright) != null);
 								}
-								else if (g._f36d1_ [0]._f2836_ == FTObject.Domain.Hydraulic)
+								else if (g._f36d1_ [0].domain == FTObject.Domain.Hydraulic)
 								{
 									_f3406_.MoName = "Hyd.Actuator.CYL_CONF";
 									FTAssert.Verify (_f3406_._f3875_ ("connector_left", conleft) != null);
@@ -592,11 +592,11 @@ namespace FTLib
 												}
 											}
 
-											if (con._f39a7_ != null)
+											if (con.label_component != null)
 											{
-												pre_conleft._f39a7_ = con._f39a7_;
-												pre_conleft._f39a7_._f38d7_ = pre_conleft;
-												con._f39a7_ = null;
+												pre_conleft.label_component = con.label_component;
+												pre_conleft.label_component._f38d7_ = pre_conleft;
+												con.label_component = null;
 											}
 										} else if (lay._f36d1_.Length > 1 && con == lay._f36d1_ [1] && pre_conright != null)
 										{
@@ -616,11 +616,11 @@ namespace FTLib
 												}
 											}
 
-											if (con._f39a7_ != null)
+											if (con.label_component != null)
 											{
-												pre_conright._f39a7_ = con._f39a7_;
-												pre_conright._f39a7_._f38d7_ = pre_conright;
-												con._f39a7_ = null;
+												pre_conright.label_component = con.label_component;
+												pre_conright.label_component._f38d7_ = pre_conright;
+												con.label_component = null;
 											}
 										}
 										else
@@ -628,13 +628,13 @@ namespace FTLib
 											if (con.connection != null)
 												con._f39d1_();		// Verbindung kappen
 
-											if (con._f39a7_ != null)
+											if (con.label_component != null)
 											{
-												if (con._f39a7_.GroupParent != null)
-													if (con._f39a7_.GroupParent._f388a_.Contains (con._f39a7_))
-														con._f39a7_.GroupParent._f388a_.Remove (con._f39a7_);
+												if (con.label_component.GroupParent != null)
+													if (con.label_component.GroupParent._f388a_.Contains (con.label_component))
+														con.label_component.GroupParent._f388a_.Remove (con.label_component);
 
-												FTCircuit._f2ea2_ (circ_comps, con._f39a7_);
+												FTCircuit._f2ea2_ (circ_comps, con.label_component);
 											}			// Symbol entfernen
 
 											FTComponent curr_comp = null;

@@ -397,9 +397,9 @@ namespace FTLib
             try
             {
                 foreach (FTConnector c in GetAllConnectors())
-                    if (c._f39a7_ != null)
+                    if (c.label_component != null)
                     {
-                        FTComponent cn = c._f39a7_;
+                        FTComponent cn = c.label_component;
                         if (cn._f38ad_)
                             cn._f38b9_(this, _ff82_, _ff83_, _ff89_, _ff84_, _ff85_, false, false);
                     }
@@ -483,9 +483,9 @@ namespace FTLib
             {
                 foreach (FTConnector c in GetAllConnectors())
                 {
-                    if (c._f39a7_ != null)
+                    if (c.label_component != null)
                     {
-                        FTComponent cn = c._f39a7_;
+                        FTComponent cn = c.label_component;
                         cn.GraphProps.Offset(_f3928_, _f3929_);
                     }
                 }
@@ -659,7 +659,7 @@ namespace FTLib
                 if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
-                        if (c._f2836_ == Domain.ElectricLabel || c._f2836_ == Domain.PropElectricLabel)
+                        if (c.domain == Domain.ElectricLabel || c.domain == Domain.PropElectricLabel)
                             return true;
                 }
                 else if (ObjType == FTObject.ObjectType._e15b_ && _f388a_ != null)
@@ -677,7 +677,7 @@ namespace FTLib
                 if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
-                        if (c._f2836_ == Domain.RotationalLabel)
+                        if (c.domain == Domain.RotationalLabel)
                             return true;
                 }
                 else if (ObjType == FTObject.ObjectType._e15b_ && _f388a_ != null)
@@ -695,7 +695,7 @@ namespace FTLib
                 if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
-                        if (c._f2836_ == Domain.Hydraulic)
+                        if (c.domain == Domain.Hydraulic)
                             return true;
                 }
                 else if (ObjType == FTObject.ObjectType._e15b_ && _f388a_ != null)
@@ -713,7 +713,7 @@ namespace FTLib
                 if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
-                        if (c._f2836_ == Domain.Pneumatic)
+                        if (c.domain == Domain.Pneumatic)
                             return true;
                 }
                 else if (ObjType == FTObject.ObjectType._e15b_ && _f388a_ != null)
@@ -731,7 +731,7 @@ namespace FTLib
                 if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
-                        if (c._f2836_ == Domain.Pneumatic || c._f2836_ == Domain.Hydraulic)
+                        if (c.domain == Domain.Pneumatic || c.domain == Domain.Hydraulic)
                             return true;
                 }
                 else if (ObjType == FTObject.ObjectType._e15b_ && _f388a_ != null)

@@ -22,7 +22,7 @@ namespace FTLib
 				{
 					foreach (FTConnector allConnector in this.GetAllConnectors())
 					{
-						if (allConnector._f2836_ != FTObject.Domain.Pneumatic && allConnector._f2836_ != FTObject.Domain.Hydraulic)
+						if (allConnector.domain != FTObject.Domain.Pneumatic && allConnector.domain != FTObject.Domain.Hydraulic)
 							return false;
 					}
 				}
@@ -48,7 +48,7 @@ namespace FTLib
 				{
 					foreach (FTConnector allConnector in this.GetAllConnectors())
 					{
-						if (allConnector._f2836_ == FTObject.Domain.Digital)
+						if (allConnector.domain == FTObject.Domain.Digital)
 							return true;
 					}
 				}
@@ -74,7 +74,7 @@ namespace FTLib
 					{
 						foreach (FTConnector allConnector in this.GetAllConnectors())
 						{
-							if (allConnector._f2836_ == FTObject.Domain.Grafcet)
+							if (allConnector.domain == FTObject.Domain.Grafcet)
 								return true;
 						}
 					}

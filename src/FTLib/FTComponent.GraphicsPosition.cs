@@ -339,7 +339,7 @@ namespace FTLib
         {
             HashSet<long> ids = new HashSet<long>();
             foreach (FTConnector con in GetAllConnectors())
-                if (con._f39b3_)
+                if (con.IsFree)
                     ids.Add(con.ID);
             return ids;
         }
@@ -348,7 +348,7 @@ namespace FTLib
         {
             List<FTConnector> result = new List<FTConnector>();
             foreach (FTConnector con in GetAllConnectors())
-                if (con._f39b3_)
+                if (con.IsFree)
                     result.Add(con);
             return result;
         }
@@ -430,7 +430,7 @@ namespace FTLib
         public Domain GetFirstConnectorType()
         {
             foreach (FTConnector con in GetAllConnectors())
-                return con._f2836_;
+                return con.domain;
             return Domain.NA;
         }
 
@@ -576,7 +576,7 @@ namespace FTLib
         public FTConnector FindHiddenLabelConnector()
         {
             foreach (FTConnector con in GetAllConnectors())
-                if (con._f39a5_ == null && !con.GraphProps.visible && con._f2836_ == Domain.ElectricLabel)
+                if (con._f39a5_ == null && !con.GraphProps.visible && con.domain == Domain.ElectricLabel)
                     return con;
             return null;
         }
@@ -609,7 +609,7 @@ namespace FTLib
                 FTConnector left = null, right = null;
                 bool hasPorts = false;
                 foreach (FTConnector port in GetAllConnectors())
-                    if (port._f2836_ == Domain.ContactConnection && !port.GraphProps.visible)
+                    if (port.domain == Domain.ContactConnection && !port.GraphProps.visible)
                     {
                         if (port.connection == null)
                         {
@@ -680,7 +680,7 @@ namespace FTLib
             // Runs only for components that have a virtual connector, and only disconnects
             // invisible contact ports.
             foreach (FTConnector con in GetAllConnectors())
-                if (con._f2836_ == Domain.ContactConnection && con.connection != null && !con.GraphProps.visible)
+                if (con.domain == Domain.ContactConnection && con.connection != null && !con.GraphProps.visible)
                     con._f39d1_();
         }
 

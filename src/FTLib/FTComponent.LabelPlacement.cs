@@ -268,19 +268,19 @@ namespace FTLib
                                 {
                                     FTDomainTools.FTTextPositionManager.FTConnector ident_connector = new FTDomainTools.FTTextPositionManager.FTConnector();
                                     ident_connector.ID = connector.ID;
-                                    if (connector._f2836_ == FTLib.FTObject.Domain.Electric)
+                                    if (connector.domain == FTLib.FTObject.Domain.Electric)
                                     {
                                         ident_connector.domain = FTDomainTools.FTTextPositionManager.Domain.E;
                                     }
-                                    else if (connector._f2836_ == FTLib.FTObject.Domain.ElectricLabel)
+                                    else if (connector.domain == FTLib.FTObject.Domain.ElectricLabel)
                                     {
                                         ident_connector.domain = FTDomainTools.FTTextPositionManager.Domain.Other;
                                     }
-                                    else if (connector._f2836_ == FTLib.FTObject.Domain.PropElectricLabel)
+                                    else if (connector.domain == FTLib.FTObject.Domain.PropElectricLabel)
                                     {
                                         ident_connector.domain = FTDomainTools.FTTextPositionManager.Domain.Other;
                                     }
-                                    else if (connector._f2836_ == FTLib.FTObject.Domain.Hydraulic)
+                                    else if (connector.domain == FTLib.FTObject.Domain.Hydraulic)
                                     {
                                         ident_connector.domain = FTDomainTools.FTTextPositionManager.Domain.H;
                                     }

@@ -34,7 +34,7 @@ namespace FTLib {
                     try {
                         if (_f36d1_ != null)
                             foreach (FTConnector connector in _f36d1_)
-                                if (connector._f2836_ == type)
+                                if (connector.domain == type)
                                     return connector;
                     } catch {
                     }

@@ -811,7 +811,7 @@ namespace FTLib
 			int result = 0;
 
 			foreach (FTConnector connector in GetAllConnectors())
-				if (connector._f39b3_)
+				if (connector.IsFree)
 				{
 					double t = connector.Center.Y;
 					if (t < top + 10)

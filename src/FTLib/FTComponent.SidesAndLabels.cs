@@ -429,7 +429,7 @@ namespace FTLib
                 // A component label shows only the component designation; a port label shows
                 // "component.port".
                 bool is_component_label = (con._f39a5_ != null) && con._f39a5_._f3986_;
-                FTComponent t_orig = is_component_label ? con.component._f3423_ : con._f39a7_;
+                FTComponent t_orig = is_component_label ? con.component._f3423_ : con.label_component;
                 string[] label_text = new string[1];
 
                 if (is_component_label)
@@ -529,7 +529,7 @@ namespace FTLib
                             t.GraphProps.text_box.height = text_height;
                         }
 
-                        con._f39a7_ = t;
+                        con.label_component = t;
                         t._f38d7_ = con;
 
                     }
@@ -573,7 +573,7 @@ namespace FTLib
             {
                 if (connector.GraphProps.visible)
                 {
-                    if (connector._f39a7_ == null && (connector._f39a5_ == null || !connector._f39a5_._f3986_))
+                    if (connector.label_component == null && (connector._f39a5_ == null || !connector._f39a5_._f3986_))
                     {
                         // A port without a name, or a component with no symbol, model name or
                         // designation, gets no label.
@@ -624,7 +624,7 @@ namespace FTLib
 
                                 connector_label.GraphProps.text_box = new ComponentGraphics.FTTextBox(label_text, ComponentGraphics.FTTextBox._f35b5_._e18c_, 0.0, Color.Black, h_align, v_align, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
 
-                                connector._f39a7_ = connector_label;
+                                connector.label_component = connector_label;
                                 connector_label._f38d7_ = connector;
 
                                 list.Add(connector_label);

@@ -387,7 +387,7 @@ namespace FTLib
 
         /// <summary>
         /// Real extent with all seven options and _f36e0_ enabled, widened by the extent of every
-        /// connector's _f39a7_ object.
+        /// connector's label_component object.
         /// </summary>
         public RectangleD _f372e_()
         {
@@ -397,9 +397,9 @@ namespace FTLib
             RectangleD extent = GraphProps.GetRealExtent(options);
             foreach(FTConnector connector in GetAllConnectors())
             {
-                if(connector._f39a7_ != null)
+                if(connector.label_component != null)
                 {
-                    extent.Combine(connector._f39a7_.GraphProps.GetRealExtent());
+                    extent.Combine(connector.label_component.GraphProps.GetRealExtent());
                 }
             }
             return extent;

@@ -498,14 +498,14 @@ namespace FTLib
                                 foreach (FTConnector c in l._f36d1_)
                                 {
                                     //connector missing!
-                                    if (c._f2836_ == FTObject.Domain.Pneumatic || c._f2836_ == FTObject.Domain.Hydraulic)
+                                    if (c.domain == FTObject.Domain.Pneumatic || c.domain == FTObject.Domain.Hydraulic)
                                     {
                                         // Side is inferred from the layer name. A name ending in
                                         // "R" maps to the right actuator's connectors, and
                                         // anything else maps to the left.
                                         FTConnector to_label_pneumatic = l.name.ToUpper().EndsWith("R") ? eIRx : eILx;
                                         FTConnector to_label_hydraulic = l.name.ToUpper().EndsWith("R") ? hIRx : hILx;
-                                        FTConnector my_label = c._f2836_ == FTObject.Domain.Pneumatic ? to_label_pneumatic : to_label_hydraulic;
+                                        FTConnector my_label = c.domain == FTObject.Domain.Pneumatic ? to_label_pneumatic : to_label_hydraulic;
                                         if (my_label != null && my_label._f39ab_ == c._f39ab_)
                                         {
                                             my_label.designation = c.designation;
@@ -531,23 +531,23 @@ namespace FTLib
                                                 else my_label.connection._f39e3_(my_label, my_label.GraphProps._f3997_.X - c.GraphProps._f3997_.X, my_label.GraphProps._f3997_.Y - c.GraphProps._f3997_.Y);
                                             }
 
-                                            if (c._f39a7_ != null)
+                                            if (c.label_component != null)
                                             {
-                                                my_label._f39a7_ = c._f39a7_;
-                                                my_label._f39a7_._f38d7_ = my_label;
-                                                c._f39a7_ = null;
+                                                my_label.label_component = c.label_component;
+                                                my_label.label_component._f38d7_ = my_label;
+                                                c.label_component = null;
                                             }
                                         }
                                         else
                                         {
                                             if (c.connection != null) c._f39d1_();
 
-                                            if (c._f39a7_ != null)
+                                            if (c.label_component != null)
                                             {
-                                                if (c._f39a7_.GroupParent != null && c._f39a7_.GroupParent._f388a_.Contains(c._f39a7_))
-                                                    c._f39a7_.GroupParent._f388a_.Remove(c._f39a7_);
+                                                if (c.label_component.GroupParent != null && c.label_component.GroupParent._f388a_.Contains(c.label_component))
+                                                    c.label_component.GroupParent._f388a_.Remove(c.label_component);
 
-                                                FTCircuit._f2ea2_(circ_comps, c._f39a7_);
+                                                FTCircuit._f2ea2_(circ_comps, c.label_component);
                                             }
 
                                             FTComponent c_component = c._f39bd_(circ_comps);
@@ -563,7 +563,7 @@ namespace FTLib
                                             }
                                         }
                                     }
-                                    else if (c._f2836_ == FTObject.Domain.MechanicalLabel || c._f2836_ == FTObject.Domain.ElectricLabel)
+                                    else if (c.domain == FTObject.Domain.MechanicalLabel || c.domain == FTObject.Domain.ElectricLabel)
                                     {
                                         // Mechanical labels pick a side by "MECHR" appearing
                                         // anywhere in the layer name, while electric labels use a
@@ -572,16 +572,16 @@ namespace FTLib
                                         FTConnector to_label_mechanic = l.name.ToUpper().Contains("MECHR") ? mIRx : mILx;
                                         FTConnector to_label_electric = l.name.ToUpper().EndsWith("R") ? pIRx : pILx;
 
-                                        FTConnector my_label = c._f2836_ == FTObject.Domain.MechanicalLabel ? to_label_mechanic : to_label_electric;
+                                        FTConnector my_label = c.domain == FTObject.Domain.MechanicalLabel ? to_label_mechanic : to_label_electric;
                                         if (my_label != null)
                                         {
                                             my_label.designation = c.designation;
-                                            if (c._f39a7_ != null)
+                                            if (c.label_component != null)
                                             {
-                                                my_label._f39a7_ = c._f39a7_;
-                                                my_label._f39a7_._f38d7_ = my_label;
+                                                my_label.label_component = c.label_component;
+                                                my_label.label_component._f38d7_ = my_label;
 
-                                                c._f39a7_ = null;
+                                                c.label_component = null;
                                             }
                                         }
                                     }
@@ -674,8 +674,8 @@ namespace FTLib
                         // the same relative placement next to their ports.
                         if (remove_lost_connector_obects)
                             foreach (FTConnector c in GetAllConnectors())
-                                if (c._f39a7_ != null && gPosConsDelta.ContainsKey(c.ID))
-                                    c._f39a7_.GraphProps.origin.Offset(c.Origin.X - gPosConsDelta[c.ID].X, c.Origin.Y - gPosConsDelta[c.ID].Y);
+                                if (c.label_component != null && gPosConsDelta.ContainsKey(c.ID))
+                                    c.label_component.GraphProps.origin.Offset(c.Origin.X - gPosConsDelta[c.ID].X, c.Origin.Y - gPosConsDelta[c.ID].Y);
 
                         foreach (FTConnector c in GetAllConnectors())
                             if (c._f39aa_)

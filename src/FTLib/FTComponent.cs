@@ -242,7 +242,7 @@ namespace FTLib
       {
         foreach(FTConnector con in this.GetAllConnectors())
         {
-          if(con._f2836_ == Domain.Electric && con.connection != null && (opp = con.connection.component) != null && opp.ObjType == ObjectType.connlink)
+          if(con.domain == Domain.Electric && con.connection != null && (opp = con.connection.component) != null && opp.ObjType == ObjectType.connlink)
           {
             if(comp == null || comp._f34dc_(opp))
             {
@@ -300,7 +300,7 @@ namespace FTLib
         FTComponent my_comp = this;
         bool single_contact = false;
         List<FTConnector> all_cons = my_comp.GetConnectedConnectors();
-        if(all_cons != null && all_cons.Count > 0 && all_cons[0]._f2836_ == Domain.Electric)
+        if(all_cons != null && all_cons.Count > 0 && all_cons[0].domain == Domain.Electric)
         {
           if((my_comp._f394c_ != null && my_comp._f394c_._f3879_) || (my_comp._f3406_ != null && my_comp._f3406_.MoName != null && my_comp._f3406_.MoName.StartsWith("ET.Relay.")))
             single_contact = true;

@@ -102,7 +102,7 @@ namespace FTLib {
 			_e4f_,
 			_e50_,
 		}
-		public enum _f39a8_ {
+		public enum TerminatorType {
 			NA,
 			None,
 			BlindPlug,
@@ -117,7 +117,7 @@ namespace FTLib {
 			EmptyPipe,	// the open pipe end FTCircuit.cs's terminating code asks for; no other name holds it
 		}
 		public const double _f39b1_ = 1;	///< Maximum distance in pixel in the original size of a term to connect to this term
-		public FTObject.Domain _f2836_ = Domain.NA;
+		public FTObject.Domain domain = Domain.NA;
 		public FTConnector.ConnectorGraphics GraphProps = new FTConnector.ConnectorGraphics();
 		public FTConnector.ConnectorData _f39a5_ = null;
 		public List<FTComponent.ComponentAttribute> UserAttributes = null;
@@ -128,7 +128,7 @@ namespace FTLib {
 		public bool _f3994_		{get{return(showP);} set{showP = value;}}
 		public bool _f3995_		{get{return(showQ);} set{showQ = value;}}
 		public bool _f3996_		{get{return(showP);} set{showP = value;}}
-		public bool _f3990_ { get { return((_f2836_ == Domain.Pneumatic) || (_f2836_ == Domain.Hydraulic) || (_f2836_ == Domain.Electric) || (_f2836_ == Domain.ElectricSinglePole) ||  (_f2836_ == Domain.Digital) || (_f2836_ == Domain.Grafcet) || (_f2836_ == Domain.Rotational) || (_f2836_ == Domain.Mechanical1d)); } }
+		public bool _f3990_ { get { return((domain == Domain.Pneumatic) || (domain == Domain.Hydraulic) || (domain == Domain.Electric) || (domain == Domain.ElectricSinglePole) ||  (domain == Domain.Digital) || (domain == Domain.Grafcet) || (domain == Domain.Rotational) || (domain == Domain.Mechanical1d)); } }
 		public bool _f3988_(FTKB.FTClass _f1378_) {
 			string hide_terms_str;
 			try {
@@ -141,7 +141,7 @@ namespace FTLib {
 			} // try
 			return(false);
 		} // public bool _f3988_()
-		public bool _f3991_ {get{return((_f2836_ == Domain.ContactConnection) && (connection != null));}}
+		public bool _f3991_ {get{return((domain == Domain.ContactConnection) && (connection != null));}}
 		public string name = null;		///< Belongs to data level and never to appear level
 		public string label = null;		///< Belongs to data level and never to appear level
 		public int _f39ab_;		///< Belongs to data level and never to appear level
@@ -153,8 +153,8 @@ namespace FTLib {
 		private FTLine lineValue = null;
 		public FTConnector connection = null;
 		public FTComponent component = null;
-		public FTComponent _f39a7_ = null;
-		public _f39a8_ _f39a9_ = _f39a8_.None;
+		public FTComponent label_component = null;
+		public TerminatorType terminator = TerminatorType.None;
 		public bool _f39aa_ = false;
 		public FTComponent.ComponentGraphics.GraphicsLayer layer = null;
 		private string designationValue = null;
@@ -164,15 +164,15 @@ namespace FTLib {
 		/// Without an alternate value, the normal designation is returned.
 		/// </summary>
 		public string _f39b0_ { get { return(alternateDesignation == null ? designation : alternateDesignation); } set { alternateDesignation = value; } }
-		public bool _f39ad_ { get { return((_f2836_ == Domain.Pneumatic) || (_f2836_ == Domain.Hydraulic)); } }
-		public bool _f39ae_ { get { return(_f2836_ == Domain.Electric); } }
-		public bool _f39b2_ { get { return((_f2836_ == Domain.DigitalLabel) || (_f2836_ == Domain.ElectricLabel) || (_f2836_ == Domain.MechanicalLabel) || (_f2836_ == Domain.PropElectricLabel) || (_f2836_ == Domain.RotationalLabel)); } }
+		public bool IsFluid { get { return((domain == Domain.Pneumatic) || (domain == Domain.Hydraulic)); } }
+		public bool IsElectric { get { return(domain == Domain.Electric); } }
+		public bool IsLabel { get { return((domain == Domain.DigitalLabel) || (domain == Domain.ElectricLabel) || (domain == Domain.MechanicalLabel) || (domain == Domain.PropElectricLabel) || (domain == Domain.RotationalLabel)); } }
 		public string _f2d74_ = null;
 		/// <summary>
 		/// A connector is free when it is unconnected, has no terminator, is not displaced onto a
 		/// bus, and is visible, or is a ContactConnection.
 		/// </summary>
-		public bool _f39b3_ { get { return(connection == null && _f39a9_ == _f39a8_.None && !_f39aa_ && (GraphProps.visible || _f2836_ == Domain.ContactConnection)); } }
+		public bool IsFree { get { return(connection == null && terminator == TerminatorType.None && !_f39aa_ && (GraphProps.visible || domain == Domain.ContactConnection)); } }
 		public string MoGateMapping {
 			get {
 				// This property throws if component is null.
@@ -188,7 +188,7 @@ namespace FTLib {
 		} // public string MoGateMapping
 		public FTConnector(FTObject.Domain type) {
 			ObjType = FTObject.ObjectType.Connector;
-			_f2836_ = type;
+			domain = type;
 			// New connectors default to a 10×10 box, which the ±5 offsets elsewhere depend on.
 			GraphProps.extent = new SizeD(10, 10);
 		} // public FTConnector(FTObject.Domain type)
@@ -204,7 +204,7 @@ namespace FTLib {
 		/// </summary>
 		public void _f39b5_() {
 			try {
-				if(this._f2836_ == FTObject.Domain.ElectricLabel) {
+				if(this.domain == FTObject.Domain.ElectricLabel) {
 					if(_f39a5_ == null) _f39a5_ = new ConnectorData();
 					_f39a5_._f154a_ = "solenoid-valve-coil-target";
 					// Labels on the named left coil layers become Y1 and those on right coil
@@ -237,7 +237,7 @@ namespace FTLib {
 						_f39a5_.description = "~ElectricValveActuation";
 						_f39a5_._f398b_ = false;
 					} // if(_f2d74_ == "Y1") else if(_f2d74_ == "Y2")
-				} else if(this._f2836_ == FTObject.Domain.Pneumatic) {
+				} else if(this.domain == FTObject.Domain.Pneumatic) {
 					if(layer.name.ToUpper() == "EXTSUPL") this._f2d74_ = "SEL";
 					else if(layer.name.ToUpper() == "EXTSUPR") this._f2d74_ = "SER";
 					else if(layer.name.ToUpper() == "APNEUL") this._f2d74_ = "PL";
@@ -246,21 +246,21 @@ namespace FTLib {
 					else if(layer.name.ToUpper() == "APNEUEMR") this._f2d74_ = "PR";
 					else if(layer.name.ToUpper() == "PLAIREXL") this._f2d74_ = "PLE";
 					else if(layer.name.ToUpper() == "PLAIREXR") this._f2d74_ = "PRE";
-				} else if(this._f2836_ == FTObject.Domain.Hydraulic) {
+				} else if(this.domain == FTObject.Domain.Hydraulic) {
 					if(layer.name.ToUpper() == "EXTSUPL") this._f2d74_ = "SEL";
 					else if(layer.name.ToUpper() == "EXTSUPR") this._f2d74_ = "SER";
 					else if(layer.name.ToUpper() == "AHYDL") this._f2d74_ = "HL";
 					else if(layer.name.ToUpper() == "AHYDR") this._f2d74_ = "HR";
 					else if(layer.name.ToUpper() == "AHYDEML") this._f2d74_ = "HL";
 					else if(layer.name.ToUpper() == "AHYDEMR") this._f2d74_ = "HR";
-				} else if(this._f2836_ == FTObject.Domain.MechanicalLabel) {
+				} else if(this.domain == FTObject.Domain.MechanicalLabel) {
 					// Mechanical labels keep an existing name and are named from their layer only
 					// when empty.
 					if(string.IsNullOrEmpty(this._f2d74_)) {
 						if(layer.name.ToUpper().StartsWith("AMECHL")) this._f2d74_ = "ML";
 						else if(layer.name.ToUpper().StartsWith("AMECHR")) this._f2d74_ = "MR";
 					} // if(string.IsNullOrEmpty(this._f2d74_))
-				} //if(this._f2836_ == FTObject.Domain.ElectricLabel) else if(this._f2836_ == FTObject.Domain.Pneumatic) else if(this._f2836_ == FTObject.Domain.Hydraulic) else if
+				} //if(this.domain == FTObject.Domain.ElectricLabel) else if(this.domain == FTObject.Domain.Pneumatic) else if(this.domain == FTObject.Domain.Hydraulic) else if
 			} catch {
 			} // try
 		} // public void _f39b5_()
@@ -441,7 +441,7 @@ namespace FTLib {
 				// This displaces the connector onto the bus. The stub is replaced by two slanted
 				// lines to the bus, the original is kept transparent, and the old position is
 				// stored in _f3998_ for _f39a4_.
-				if(!_f39aa_ && _f39b3_) {
+				if(!_f39aa_ && IsFree) {
 					foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers) {
 						if(l.get_prim_count > 0) {
 							List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
@@ -456,7 +456,7 @@ namespace FTLib {
 												foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p2 in l2._f36f4_)
 													if(p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line || p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle)
 														if(IsOnBus(p2, new PointD(bx, by), l.reference_x - l2.reference_x, l.reference_y - l2.reference_y, vertical, _fea7_)) {
-															_f39a9_ = _f39a8_.None;
+															terminator = TerminatorType.None;
 															_f39aa_ = true;
 															GraphProps._f3998_ = GraphProps._f3997_;
 															res = true;
@@ -500,7 +500,7 @@ namespace FTLib {
 							} // if(res)
 						} // if(l.get_prim_count > 0)
 					} // foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers)
-				} // if(!_f39aa_ && _f39b3_)
+				} // if(!_f39aa_ && IsFree)
 			} catch {
 			} // try
 			return(res);
@@ -510,7 +510,7 @@ namespace FTLib {
 			try {
 				if(_f39aa_) {
 					_f39aa_ = false;
-					_f39a9_ = _f39a8_.None;
+					terminator = TerminatorType.None;
 					foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers) {
 						List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
 						foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l._f36f4_) {
@@ -1243,10 +1243,10 @@ namespace FTLib {
 				// off more than 24 units.
 				if(extra_dist_grid > 24) extra_dist_grid = 24;
 				if(connection == null) {
-					// Only a free target (_f39b3_) is accepted. Its component must either be of
+					// Only a free target (IsFree) is accepted. Its component must either be of
 					// type _e159_ or not already sit on another component's connector, so an
 					// occupied point is not connected twice.
-					if(drop_con != null && this != drop_con && drop_con._f39b3_ && (drop_con.component.ObjType == FTObject.ObjectType._e159_ || !drop_con._f38c9_(circ.Components))) {
+					if(drop_con != null && this != drop_con && drop_con.IsFree && (drop_con.component.ObjType == FTObject.ObjectType._e159_ || !drop_con._f38c9_(circ.Components))) {
 						FTComponent comp1 = component, comp2 = drop_con.component;
 						comp1.GraphProps.RemoveConnectorGraphics(this, false);
 						comp2.GraphProps.RemoveConnectorGraphics(drop_con, false);
@@ -1376,8 +1376,8 @@ namespace FTLib {
 								bool in_line_list = false, in_parts_list = false;
 								if(SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7)) {
 									in_parts_list = FTLib.Options.ProgramOptions.DisplayLinesInPartsListsV7.Value;
-									if(_f2836_ == FTObject.Domain.Pneumatic && FTLib.Options.ProgramOptions.DisplayLinesInTubeListsV7.Value) in_line_list = true;
-									else if(_f2836_ == FTObject.Domain.Electric && FTLib.Options.ProgramOptions.DisplayLinesInWiringListsV7.Value) in_line_list = true;
+									if(domain == FTObject.Domain.Pneumatic && FTLib.Options.ProgramOptions.DisplayLinesInTubeListsV7.Value) in_line_list = true;
+									else if(domain == FTObject.Domain.Electric && FTLib.Options.ProgramOptions.DisplayLinesInWiringListsV7.Value) in_line_list = true;
 								} // if(FluidDrawV7)
 								new_line = new FTLine(in_parts_list, in_line_list);
 								new_line.GraphProps.color = color;
@@ -1644,7 +1644,7 @@ namespace FTLib {
 			// This overload uses the caller's points as they are, with no routing. The same
 			// free-target rule applies, but the target may already sit on another component's
 			// connector.
-			if(connection == null && drop_con != null && this != drop_con && drop_con._f39b3_) {
+			if(connection == null && drop_con != null && this != drop_con && drop_con.IsFree) {
 				FTComponent comp1 = component, comp2 = drop_con.component;
 				if(comp1 != null && comp2 != null) {
 					if(check_for_fixed_terminator) {

@@ -1429,9 +1429,9 @@ namespace FTLib
 						{
 							foreach (FTConnector connector in adjust_comp.GetAllConnectors())
 							{
-								if (connector._f39a7_ != null && !adjust_comps.Contains(connector._f39a7_))
+								if (connector.label_component != null && !adjust_comps.Contains(connector.label_component))
 								{
-									linked_comps.Add(connector._f39a7_);
+									linked_comps.Add(connector.label_component);
 								}
 							}
 						}

@@ -72,7 +72,7 @@ namespace FTLib {
                     // The name is XML-escaped; the size is written as plain numbers.
                     str.AppendLine(string.Format("<symbol-info name=\"{0}\" width=\"{1}\" height=\"{2}\">",System.Security.SecurityElement.Escape(name), r.ToRectangle().Width, r.ToRectangle().Height));
                     foreach( var connector in comp.GetAllConnectors() ) {
-                      str.AppendLine(string.Format("<connector ident=\"{0}\" type=\"{1}\" x=\"{2}\" y=\"{3}\"/>", connector._f2d74_, connector._f2836_.ToString(), connector.Center.ToPoint().X, connector.Center.ToPoint().Y));
+                      str.AppendLine(string.Format("<connector ident=\"{0}\" type=\"{1}\" x=\"{2}\" y=\"{3}\"/>", connector._f2d74_, connector.domain.ToString(), connector.Center.ToPoint().X, connector.Center.ToPoint().Y));
                     }
                     str.AppendLine("</symbol-info>");
                     mark = str.Length;

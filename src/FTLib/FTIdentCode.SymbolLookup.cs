@@ -696,7 +696,7 @@ namespace FTLib
                                                         if (prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Right
                                                          && prim._f35b4_ == FTComponent.ComponentGraphics._f3550_.Bottom)
                                                             textConnection._f39ab_ = 3;
-                                                        if (textConnection._f2836_ == FTObject.Domain.ElectricLabel)
+                                                        if (textConnection.domain == FTObject.Domain.ElectricLabel)
                                                         {
                                                             textConnection._f39a5_ = new FTConnector.ConnectorData();
                                                             textConnection._f39a5_ = new FTConnector.ConnectorData();
@@ -813,7 +813,7 @@ namespace FTLib
                                 {
                                     FTConnector ftConnector5 = null;
                                     ftConnector5 = comp.FindConnectorByIdent("E");
-                                    if (ftConnector5 == null || ftConnector3._f2836_ != FTObject.Domain.ElectricLabel || ftConnector3._f39a5_ != null)
+                                    if (ftConnector5 == null || ftConnector3.domain != FTObject.Domain.ElectricLabel || ftConnector3._f39a5_ != null)
                                     {
                                         ftConnector5 = new FTConnector(FTObject.Domain.ElectricLabel);
                                         ftConnector5._f2d74_ = "E";

@@ -475,7 +475,7 @@ namespace FTLib
                                                             {
                                                                 // mechanical connectors count only when named ...R or ...L
                                                                 bool mech_stick = false;
-                                                                if (f._f2836_ == FTObject.Domain.Mechanical && !string.IsNullOrEmpty(f._f2d74_))
+                                                                if (f.domain == FTObject.Domain.Mechanical && !string.IsNullOrEmpty(f._f2d74_))
                                                                 {
                                                                     if (f._f2d74_.EndsWith("R")) mech_stick = true;
                                                                     if (f._f2d74_.EndsWith("L")) mech_stick = true;
@@ -484,7 +484,7 @@ namespace FTLib
                                                                 // mechanical ones whose name ends in R or L, set the
                                                                 // footprint. A centred connector that stays centred
                                                                 // counts as Bottom.
-                                                                if (f._f2836_ != FTObject.Domain.Pneumatic && f._f2836_ != FTObject.Domain.Hydraulic && !mech_stick) continue;
+                                                                if (f.domain != FTObject.Domain.Pneumatic && f.domain != FTObject.Domain.Hydraulic && !mech_stick) continue;
 
                                                                 FTConnector.Pos p2 = f._f39c9_(true, true);
                                                                 if (p2 == FTConnector.Pos.Center && left_space > 5) p2 = f._f39c9_(true, true, left_space);
@@ -523,7 +523,7 @@ namespace FTLib
                                                                     foreach (FTConnector f in c.GetAllConnectors())
                                                                     {
                                                                         // actuator cylinder designation
-                                                                        if ((symbol_count > 0) && (f._f2836_ == FTObject.Domain.Mechanical) && !string.IsNullOrEmpty(f.designation))
+                                                                        if ((symbol_count > 0) && (f.domain == FTObject.Domain.Mechanical) && !string.IsNullOrEmpty(f.designation))
                                                                         {
                                                                             if (mode == 0)
                                                                             {
@@ -550,7 +550,7 @@ namespace FTLib
                                                                         }
 
                                                                         // build mechanical cross-reference connector designator list
-                                                                        if ((symbol_count > 0) && (f._f2836_ == FTObject.Domain.Mechanical) && !string.IsNullOrEmpty(f._f2d74_))
+                                                                        if ((symbol_count > 0) && (f.domain == FTObject.Domain.Mechanical) && !string.IsNullOrEmpty(f._f2d74_))
                                                                         {
                                                                             if (f._f2d74_.EndsWith("T"))
                                                                             {

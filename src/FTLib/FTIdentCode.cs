@@ -206,7 +206,7 @@ namespace FTLib
                                                 {
                                                     try
                                                     {
-                                                        if (con._f2836_ == FTObject.Domain.ElectricSinglePole)
+                                                        if (con.domain == FTObject.Domain.ElectricSinglePole)
                                                         {
                                                             setup.Add(design_number);
                                                             if (con._f39a5_ == null)
@@ -349,11 +349,11 @@ namespace FTLib
                                         {
                                             foreach (FTConnector con in comp.GetAllConnectors(connectorList))
                                             {
-                                                if (con._f39a7_ != null && con._f2d74_ != null)
+                                                if (con.label_component != null && con._f2d74_ != null)
                                                 {
                                                     if (doctype.con_descr_pos == null || !doctype.con_descr_pos.ContainsKey(con._f2d74_.ToUpper()))
                                                     {
-                                                        FTComponent text = con._f39a7_;
+                                                        FTComponent text = con.label_component;
                                                         if (text._f35b6_)
                                                         {
                                                             ConnectorTextPos con_descr = new ConnectorTextPos();
@@ -414,11 +414,11 @@ namespace FTLib
                                                 {
                                                     ori_con_designations[con.ID] = con.designation;
                                                     con.designation = new_designation;
-                                                    if (con._f39a7_ != null)
+                                                    if (con.label_component != null)
                                                     {
                                                         // The connector's text label is kept in step with
                                                         // the new designation through the first text line.
-                                                        con._f39a7_.GraphProps.text_box.lines[0] = con.designation;
+                                                        con.label_component.GraphProps.text_box.lines[0] = con.designation;
                                                     }
                                                 }
                                             }
@@ -430,9 +430,9 @@ namespace FTLib
                                                 if (ori_con_designations.TryGetValue(con.ID, out string old_designation))
                                                 {
                                                     con.designation = old_designation;
-                                                    if (con._f39a7_ != null)
+                                                    if (con.label_component != null)
                                                     {
-                                                        con._f39a7_.GraphProps.text_box.lines[0] = con.designation;
+                                                        con.label_component.GraphProps.text_box.lines[0] = con.designation;
                                                     }
                                                 }
                                             }
@@ -496,7 +496,7 @@ namespace FTLib
                                             {
                                                 FTConnector new_label = null;
                                                 FTConnector check = comp.FindConnectorByIdent("E");
-                                                if (check != null && check._f2836_ == FTObject.Domain.ElectricLabel && check._f39a5_ == null)
+                                                if (check != null && check.domain == FTObject.Domain.ElectricLabel && check._f39a5_ == null)
                                                 {
                                                     new_label = check;
                                                 }
@@ -535,7 +535,7 @@ namespace FTLib
                                             {
                                                 try
                                                 {
-                                                    if (con._f2836_ == FTObject.Domain.ElectricLabel)
+                                                    if (con.domain == FTObject.Domain.ElectricLabel)
                                                     {
                                                         con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "electric-plug";
@@ -562,7 +562,7 @@ namespace FTLib
                                             {
                                                 try
                                                 {
-                                                    if (con._f2836_ == FTObject.Domain.ElectricLabel && (doctype._f526_.EndsWith("-valve") || con.component._f38d1_ == true))
+                                                    if (con.domain == FTObject.Domain.ElectricLabel && (doctype._f526_.EndsWith("-valve") || con.component._f38d1_ == true))
                                                     {
                                                         con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "solenoid-valve-coil-target";
@@ -622,27 +622,27 @@ namespace FTLib
                                                             error_list += _exe.Message + " | ";
                                                         }
                                                     }
-                                                    else if (con._f2836_ == FTObject.Domain.ElectricLabel && doctype._f526_.StartsWith("motor-controller"))
+                                                    else if (con.domain == FTObject.Domain.ElectricLabel && doctype._f526_.StartsWith("motor-controller"))
                                                     {
                                                         con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "controller-interface-target";
                                                     }
-                                                    else if (con._f2836_ == FTObject.Domain.ElectricSinglePole && doctype._f526_.StartsWith("motor-controller"))
+                                                    else if (con.domain == FTObject.Domain.ElectricSinglePole && doctype._f526_.StartsWith("motor-controller"))
                                                     {
                                                         con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "controller-interface-target";
                                                     }
-                                                    else if (con._f2836_ == FTObject.Domain.ElectricLabel && doctype._f526_.EndsWith("-motor"))
+                                                    else if (con.domain == FTObject.Domain.ElectricLabel && doctype._f526_.EndsWith("-motor"))
                                                     {
                                                         con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "motor-interface-target";
                                                     }
-                                                    else if (con._f2836_ == FTObject.Domain.ElectricSinglePole && doctype._f526_.EndsWith("-motor"))
+                                                    else if (con.domain == FTObject.Domain.ElectricSinglePole && doctype._f526_.EndsWith("-motor"))
                                                     {
                                                         con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "motor-interface-target";
                                                     }
-                                                    else if (con._f2836_ == FTObject.Domain.Pneumatic)
+                                                    else if (con.domain == FTObject.Domain.Pneumatic)
                                                     {
                                                         FTConnector.Pos con_pos = con._f39c9_();
                                                         // Ports at Up or Right count as right-hand ports.

@@ -89,7 +89,7 @@ namespace FTLib
 
         public string _f340d_()
         {            
-            string des = _f340d_(connector != null ? connector._f2836_ : default(Domain));            
+            string des = _f340d_(connector != null ? connector.domain : default(Domain));            
             return (des);
         }
 
@@ -240,7 +240,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == Domain.Electric);
+                return (connector != null && connector.domain == Domain.Electric);
             }
         }
 
@@ -251,7 +251,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == Domain.ElectricSinglePole);
+                return (connector != null && connector.domain == Domain.ElectricSinglePole);
             }
         }
 
@@ -262,7 +262,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == Domain.Pneumatic);
+                return (connector != null && connector.domain == Domain.Pneumatic);
             }
         }
 
@@ -273,7 +273,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == Domain.Hydraulic);
+                return (connector != null && connector.domain == Domain.Hydraulic);
             }
         }
 
@@ -295,7 +295,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == Domain.Digital);
+                return (connector != null && connector.domain == Domain.Digital);
             }
         }
 
@@ -306,7 +306,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == Domain.Grafcet);
+                return (connector != null && connector.domain == Domain.Grafcet);
             }
         }
 
@@ -317,7 +317,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == Domain.Rotational);
+                return (connector != null && connector.domain == Domain.Rotational);
             }
         }
 
@@ -328,7 +328,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == Domain.Mechanical);
+                return (connector != null && connector.domain == Domain.Mechanical);
             }
         }
 
@@ -339,7 +339,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == Domain.Mechanical1d);
+                return (connector != null && connector.domain == Domain.Mechanical1d);
             }
         }
 
@@ -350,7 +350,7 @@ namespace FTLib
         {
             get
             {
-                return (connector != null && connector._f2836_ == Domain.ContactConnection);
+                return (connector != null && connector.domain == Domain.ContactConnection);
             }
         }
 
@@ -445,11 +445,11 @@ namespace FTLib
                     if (connector.component._f34ff_
                         && connector.connection.component._f34ff_) return false; //Grafcet::Terminate
 
-                    bool db = connector._f2836_ == Domain.Grafcet
+                    bool db = connector.domain == Domain.Grafcet
                         && (connector.component._f34f2_
                         || (connector.component.ObjType == ObjectType._e159_)); //mixer
 
-                    bool dc = connector.connection._f2836_ == Domain.Grafcet
+                    bool dc = connector.connection.domain == Domain.Grafcet
                         && (connector.connection.component._f34f3_
                         || (connector.connection.component.ObjType == ObjectType._e159_)); //mixer
 
@@ -489,11 +489,11 @@ namespace FTLib
                     if (connector.component._f34ff_
                         && connector.connection.component._f34ff_) return false; //Grafcet::Terminate
 
-                    bool dq = (connector._f2836_ == Domain.Grafcet
+                    bool dq = (connector.domain == Domain.Grafcet
                         && (connector.component._f34f3_
                         || (connector.component.ObjType == ObjectType._e159_))); //mixer
 
-                    bool dr = connector.connection._f2836_ == Domain.Grafcet
+                    bool dr = connector.connection.domain == Domain.Grafcet
                         && (connector.connection.component._f34f2_
                         || (connector.connection.component.ObjType == ObjectType._e159_)); //mixer
 
@@ -3017,10 +3017,10 @@ namespace FTLib
                 bool vertical = Math.Abs(p1.X - p2.X) < Math.Abs(p1.Y - p2.Y);
 
                 FTConnector first_con = connector, second_con = first_con.connection;
-                Domain type = first_con._f2836_;
+                Domain type = first_con.domain;
                 // If this end has no medium (NA), the type is taken from the other end.
                 if (type == Domain.NA)
-                    type = second_con._f2836_;
+                    type = second_con.domain;
                 FTComponent tri = new FTComponent(ObjectType._e159_, connector.component._f3891_, true);
                 tri.GraphProps.layer = _fd92_.DrawingLayers._f2da1_ ? GraphProps.layer : _fd92_.DrawingLayers.new_object_layer;
                 tri._f3406_.MoName = FTObject.GetMultiPinName(tri.ObjType, type);
@@ -3304,8 +3304,8 @@ namespace FTLib
                 }
                 FTConnector first_con = connector;
                 FTConnector second_con = first_con.connection;
-                FTObject.Domain type = first_con._f2836_;
-                if (type == FTObject.Domain.NA) type = second_con._f2836_;
+                FTObject.Domain type = first_con.domain;
+                if (type == FTObject.Domain.NA) type = second_con.domain;
                 double angle = 0;
                 double nx, ny;
                 if (vertical)

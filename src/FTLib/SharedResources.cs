@@ -277,7 +277,7 @@ namespace FTLib
 
 				foreach (FTConnector conn in term_comp.GetAllConnectors())
 				{
-					if (conn._f2836_ == FTObject.Domain.Pneumatic)
+					if (conn.domain == FTObject.Domain.Pneumatic)
 					{
 						double x = conn.GraphProps._f3997_.X;
 

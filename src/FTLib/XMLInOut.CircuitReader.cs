@@ -1503,7 +1503,7 @@ namespace FTLib
                         {
                             comp_add._f38d7_ = s.con;
 
-                            s.con._f39a7_ = comp_add;
+                            s.con.label_component = comp_add;
 
                             try
                             {
@@ -1705,9 +1705,9 @@ namespace FTLib
                                 // does the connector text take the rotation of its text label.
                                 if (FTCompare.IsZero(val) && FTCompare.IsZero(cc.GraphProps.text_rotation))
                                 {
-                                    if (cc._f39a7_ != null)
+                                    if (cc.label_component != null)
                                     {
-                                        FTComponent parent = cc._f39a7_;
+                                        FTComponent parent = cc.label_component;
                                         if (parent.ObjType == FTObject.ObjectType.Text)
                                         {
                                             cc.GraphProps.text_rotation = parent.GraphProps.rotation;
@@ -1885,7 +1885,7 @@ namespace FTLib
                                 FTConnector con_keep = null;
                                 foreach (FTConnector cc in loop_comp.GetAllConnectors(connectors))
                                 {
-                                    if (cc._f2836_ == FTObject.Domain.ElectricLabel)
+                                    if (cc.domain == FTObject.Domain.ElectricLabel)
                                     {
                                         if (cc.GraphProps.visible == false)
                                         {

@@ -242,8 +242,8 @@ public partial class XMLInOut
 
 		WriteStartElem (_f456f_);
 
-		WriteCompLibType (_f4576_, con._f2836_);
-		if (con._f2836_ == FTObject.Domain.ElectricSinglePole)
+		WriteCompLibType (_f4576_, con.domain);
+		if (con.domain == FTObject.Domain.ElectricSinglePole)
 			output.WriteAttributeString (_f4728_, _f4729_);
 
 		if (program_name == "Symbol Editor") {
@@ -274,7 +274,7 @@ public partial class XMLInOut
 				XMLWriteAttribute (_f4737_, con._f39ac_.Y);
 			}
 		}
-		if (con._f2836_ == FTObject.Domain.Pneumatic && con._f39aa_) //12.06.2009: Sichtbarmachen von Querverbindungen im Schaltplan 
+		if (con.domain == FTObject.Domain.Pneumatic && con._f39aa_) //12.06.2009: Sichtbarmachen von Querverbindungen im Schaltplan 
 			XMLWriteAttribute (_f46f2_, false);
 
 		if (!con.GraphProps.visible)
@@ -286,8 +286,8 @@ public partial class XMLInOut
 			XMLWriteAttribute (_f4630_, true);
 		}
 
-		if (con._f39a7_ != null)
-			output.WriteAttributeString (_f45d3_, "O" + con._f39a7_.ID.ToString ());
+		if (con.label_component != null)
+			output.WriteAttributeString (_f45d3_, "O" + con.label_component.ID.ToString ());
 
 		output.WriteEndElement ();
 	}

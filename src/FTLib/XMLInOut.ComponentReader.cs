@@ -324,7 +324,7 @@ namespace FTLib
                         {
                             bool is_n_pole = true;
                             for (int i = 0; i < 4; ++i)
-                                if (_f48f4_.GraphProps.Layers[0]._f36d1_[i]._f2836_ != FTObject.Domain.ElectricSinglePole)
+                                if (_f48f4_.GraphProps.Layers[0]._f36d1_[i].domain != FTObject.Domain.ElectricSinglePole)
                                 {
                                     is_n_pole = false;
                                     break;

@@ -589,7 +589,7 @@ namespace FTLib
                                 connector._f39a5_._f154a_ = subtype;
                             }
                         }
-                        if (connector._f2836_ == FTObject.Domain.Pneumatic)
+                        if (connector.domain == FTObject.Domain.Pneumatic)
                         {
                             // The stored attribute is inverted: a missing attribute reads as true,
                             // so _f39aa_ becomes false.

@@ -260,7 +260,7 @@ namespace FluidTools
         /// <summary>Routes a new line around the components from the last free connector to the first free one of another component.</summary>
         internal static FTLine Route(FTCircuit c)
         {
-            List<FTConnector> free = c.Components.SelectMany(k => k.GetAllConnectors()).Where(k => k._f39b3_).ToList();
+            List<FTConnector> free = c.Components.SelectMany(k => k.GetAllConnectors()).Where(k => k.IsFree).ToList();
             FTConnector a = free.Last(), b = free.First(k => k.component != a.component);
             List<PointD> path = FTFlow.RouteAlgorithm1(a.Center, b.Center, c._f3236_(a, true, false, 0), new List<PointD>(), 0);
             return a.Connect(b, path.Select(p => new PointD(p.X - a.Center.X, p.Y - a.Center.Y)).ToArray(), false, false);

@@ -148,7 +148,7 @@ namespace FTLib.ListAndTables
           }
           foreach (FTLine line in lines)
           {
-            if (line.connector != null && line.connector._f2836_ == domain)
+            if (line.connector != null && line.connector.domain == domain)
               yield return line;
           }
           break;
