@@ -412,9 +412,9 @@ namespace FTLib
                         return comps;
                     }
                     conSorter.Clear ();
-                    // The connector index picks the slot: index 0 uses _f3431_ and any later one
-                    // uses _f3432_. When _f2858_ is set, the start value is -1, so the first
-                    // connector also uses _f3432_.
+                    // The connector index picks the slot: index 0 uses FirstEnd and any later one
+                    // uses SecondEnd. When _f2858_ is set, the start value is -1, so the first
+                    // connector also uses SecondEnd.
                     int safety_level = 0;
                     if ( component.connlink._f2858_ ) {
                         safety_level = -1;

@@ -240,21 +240,21 @@ namespace FTLib {
                                                                     comp_r = comp_r._f38b0_();
                                                                 }
 
-                                                                // When the end's _f10db_ is listed in its own
+                                                                // When the end's target_id is listed in its own
                                                                 // _f342e_, that connector's component overrides the
                                                                 // end found above.
                                                                 bool b_1 = false;
-                                                                if (line.Wire._f3431_._f342e_ != null) {
-                                                                    foreach (long id in line.Wire._f3431_._f342e_) {
-                                                                        if (line.Wire._f3431_._f10db_ == id) {
+                                                                if (line.Wire.FirstEnd._f342e_ != null) {
+                                                                    foreach (long id in line.Wire.FirstEnd._f342e_) {
+                                                                        if (line.Wire.FirstEnd.target_id == id) {
                                                                             b_1 = true;
                                                                             break;
                                                                         }
                                                                     }
                                                                 }
                                                                 if (b_1) {
-                                                                    if (objects.ContainsKey(line.Wire._f3431_._f10db_) && objects[line.Wire._f3431_._f10db_] is FTConnector) {
-                                                                        comp_r = ((FTConnector)objects[line.Wire._f3431_._f10db_]).component;
+                                                                    if (objects.ContainsKey(line.Wire.FirstEnd.target_id) && objects[line.Wire.FirstEnd.target_id] is FTConnector) {
+                                                                        comp_r = ((FTConnector)objects[line.Wire.FirstEnd.target_id]).component;
                                                                         if (comp_r._f38b5_) {
                                                                             comp_r = comp_r._f38b0_();
                                                                         }
@@ -294,17 +294,17 @@ namespace FTLib {
                                                                 }
 
                                                                 bool b_2 = false;
-                                                                if (line.Wire._f3432_._f342e_ != null) {
-                                                                    foreach (long id in line.Wire._f3432_._f342e_) {
-                                                                        if (line.Wire._f3432_._f10db_ == id) {
+                                                                if (line.Wire.SecondEnd._f342e_ != null) {
+                                                                    foreach (long id in line.Wire.SecondEnd._f342e_) {
+                                                                        if (line.Wire.SecondEnd.target_id == id) {
                                                                             b_2 = true;
                                                                             break;
                                                                         }
                                                                     }
                                                                 }
                                                                 if (b_2) {
-                                                                    if (objects.ContainsKey(line.Wire._f3432_._f10db_) && objects[line.Wire._f3432_._f10db_] is FTConnector) {
-                                                                        comp_z1 = ((FTConnector)objects[line.Wire._f3432_._f10db_]).component;
+                                                                    if (objects.ContainsKey(line.Wire.SecondEnd.target_id) && objects[line.Wire.SecondEnd.target_id] is FTConnector) {
+                                                                        comp_z1 = ((FTConnector)objects[line.Wire.SecondEnd.target_id]).component;
                                                                         if (comp_z1._f38b5_) {
                                                                             comp_z1 = comp_z1._f38b0_();
                                                                         }

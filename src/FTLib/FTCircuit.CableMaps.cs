@@ -104,11 +104,11 @@ namespace FTLib
                                                         // or the one it connects to.
                                                         FTConnector _close = _ol.Wire._f2858_ ? _ol.connector : _ol.connector.connection;
 
-                                                        if (_ol.Wire._f3431_._f342e_ != null)
+                                                        if (_ol.Wire.FirstEnd._f342e_ != null)
                                                         {
-                                                            foreach (long _in in _ol.Wire._f3431_._f342e_)
+                                                            foreach (long _in in _ol.Wire.FirstEnd._f342e_)
                                                             {
-                                                                if (_ol.Wire._f3431_._f10db_ == _in)
+                                                                if (_ol.Wire.FirstEnd.target_id == _in)
                                                                 {
                                                                     x_bwire = true;
                                                                     break;
@@ -120,12 +120,12 @@ namespace FTLib
                                                         // circuit and then among all objects.
                                                         if (x_bwire)
                                                         {
-                                                            _close = ref_circ2._ff33_(_ol.Wire._f3431_._f10db_);
-                                                            if (_close == null && objects_by_id.ContainsKey(_ol.Wire._f3431_._f10db_))
+                                                            _close = ref_circ2._ff33_(_ol.Wire.FirstEnd.target_id);
+                                                            if (_close == null && objects_by_id.ContainsKey(_ol.Wire.FirstEnd.target_id))
                                                             {
-                                                                if (objects_by_id[_ol.Wire._f3431_._f10db_] is FTConnector)
+                                                                if (objects_by_id[_ol.Wire.FirstEnd.target_id] is FTConnector)
                                                                 {
-                                                                    _close = (FTConnector)objects_by_id[_ol.Wire._f3431_._f10db_];
+                                                                    _close = (FTConnector)objects_by_id[_ol.Wire.FirstEnd.target_id];
                                                                 }
                                                             }
                                                         }
@@ -163,7 +163,7 @@ namespace FTLib
                                                                     _xln_c = _xln_c._f38b0_();
                                                                 xln_comp_desc = _xln_c._f38af_();
                                                                 _conn_dsc = _f2fa3_(_xln_c, objects_by_id, translations);
-                                                                x_btarget = _ol.Wire._f3431_.target;
+                                                                x_btarget = _ol.Wire.FirstEnd.target;
                                                             }
                                                         }
 
@@ -182,11 +182,11 @@ namespace FTLib
                                                                     // lookup below.
                                                                     FTConnector _cl = _close != null ? _close.connection : null;
                                                                     {
-                                                                        if (_l2.Wire._f3432_._f342e_ != null)
+                                                                        if (_l2.Wire.SecondEnd._f342e_ != null)
                                                                         {
-                                                                            foreach (long _in in _l2.Wire._f3432_._f342e_)
+                                                                            foreach (long _in in _l2.Wire.SecondEnd._f342e_)
                                                                             {
-                                                                                if (_l2.Wire._f3432_._f10db_ == _in)
+                                                                                if (_l2.Wire.SecondEnd.target_id == _in)
                                                                                 {
                                                                                     _to1 = true;
                                                                                     break;
@@ -195,12 +195,12 @@ namespace FTLib
                                                                         }
                                                                         if (_to1)
                                                                         {
-                                                                            _cl = ref_circ2._ff33_(_l2.Wire._f3432_._f10db_);
-                                                                            if (_cl == null && objects_by_id.ContainsKey(_l2.Wire._f3432_._f10db_))
+                                                                            _cl = ref_circ2._ff33_(_l2.Wire.SecondEnd.target_id);
+                                                                            if (_cl == null && objects_by_id.ContainsKey(_l2.Wire.SecondEnd.target_id))
                                                                             {
-                                                                                if (objects_by_id[_l2.Wire._f3432_._f10db_] is FTConnector)
+                                                                                if (objects_by_id[_l2.Wire.SecondEnd.target_id] is FTConnector)
                                                                                 {
-                                                                                    _cl = (FTConnector)objects_by_id[_l2.Wire._f3432_._f10db_];
+                                                                                    _cl = (FTConnector)objects_by_id[_l2.Wire.SecondEnd.target_id];
                                                                                 }
                                                                             }
                                                                         }
@@ -230,7 +230,7 @@ namespace FTLib
                                                                                     _c2 = _c2._f38b0_();
                                                                                 _sdescr = _c2._f38af_();
                                                                                 _conn_d_sc = _f2fa3_(_c2, objects_by_id, translations);
-                                                                                x_atarget = _l2.Wire._f3432_.target;
+                                                                                x_atarget = _l2.Wire.SecondEnd.target;
                                                                             }
                                                                         }
                                                                         if (_ol.designation != null)

@@ -198,21 +198,21 @@ namespace FTLib {
                                     try {
                                         if (!isAttached && line.Wire != null) {
                                             bool found = false;
-                                            if (line.Wire._f3431_._f342e_ != null) {
+                                            if (line.Wire.FirstEnd._f342e_ != null) {
                                                 // The stored connector only takes over if it is
                                                 // among the wire end's listed ids; otherwise the
                                                 // drawn connection is kept.
-                                                foreach (long conn_id in line.Wire._f3431_._f342e_) {
-                                                    if (line.Wire._f3431_._f10db_ == conn_id) {
+                                                foreach (long conn_id in line.Wire.FirstEnd._f342e_) {
+                                                    if (line.Wire.FirstEnd.target_id == conn_id) {
                                                         found = true;
                                                         break;
                                                     }
                                                 }
                                             }
                                             if (found) {
-                                                var new_start_con = attached_circ._ff33_(line.Wire._f3431_._f10db_);
-                                                if (new_start_con == null && components.ContainsKey(line.Wire._f3431_._f10db_) && components[line.Wire._f3431_._f10db_] is FTConnector) {
-                                                    new_start_con = (FTConnector)components[line.Wire._f3431_._f10db_];
+                                                var new_start_con = attached_circ._ff33_(line.Wire.FirstEnd.target_id);
+                                                if (new_start_con == null && components.ContainsKey(line.Wire.FirstEnd.target_id) && components[line.Wire.FirstEnd.target_id] is FTConnector) {
+                                                    new_start_con = (FTConnector)components[line.Wire.FirstEnd.target_id];
                                                 }
                                                 if (new_start_con != null) {
                                                     start_con = new_start_con;
@@ -248,18 +248,18 @@ namespace FTLib {
                                     try {
                                         if (!isAttached && line.Wire != null) {
                                             bool found = false;
-                                            if (line.Wire._f3432_._f342e_ != null) {
-                                                foreach (long conn_id in line.Wire._f3432_._f342e_) {
-                                                    if (line.Wire._f3432_._f10db_ == conn_id) {
+                                            if (line.Wire.SecondEnd._f342e_ != null) {
+                                                foreach (long conn_id in line.Wire.SecondEnd._f342e_) {
+                                                    if (line.Wire.SecondEnd.target_id == conn_id) {
                                                         found = true;
                                                         break;
                                                     }
                                                 }
                                             }
                                             if (found) {
-                                                var new_end_con = attached_circ._ff33_(line.Wire._f3432_._f10db_);
-                                                if (new_end_con == null && components.ContainsKey(line.Wire._f3432_._f10db_) && components[line.Wire._f3432_._f10db_] is FTConnector) {
-                                                    new_end_con = (FTConnector)components[line.Wire._f3432_._f10db_];
+                                                var new_end_con = attached_circ._ff33_(line.Wire.SecondEnd.target_id);
+                                                if (new_end_con == null && components.ContainsKey(line.Wire.SecondEnd.target_id) && components[line.Wire.SecondEnd.target_id] is FTConnector) {
+                                                    new_end_con = (FTConnector)components[line.Wire.SecondEnd.target_id];
                                                 }
                                                 if (new_end_con != null) {
                                                     end_con = new_end_con;

@@ -812,7 +812,7 @@ namespace FTLib
                 {
                     foreach (FTConnector conn in c.GetAllConnectors(connectorList))
                     {
-                        if (conn._f39a5_ != null && conn._f39a5_._f10db_ == id)
+                        if (conn._f39a5_ != null && conn._f39a5_.target_id == id)
                             items.Add(conn);
                     }
                 }

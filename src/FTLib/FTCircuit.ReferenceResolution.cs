@@ -217,11 +217,11 @@ namespace FTLib
 											comp.Cable.main_wire = new FTComponent.WireGroup.WireGroupEntry();
 										comp.Cable.main_wire._f196b_ = outer_line.ID;
 										comp.Cable.main_wire._f3905_ = outer_line.connector._f39a5_ != null
-											&& outer_line.connector._f39a5_._f10db_ > 0 ? outer_line.connector._f39a5_._f10db_
+											&& outer_line.connector._f39a5_.target_id > 0 ? outer_line.connector._f39a5_.target_id
 													: outer_line.connector.ID;
 										FTConnector con2 = outer_line.connector.connection;
 										comp.Cable.main_wire._f3906_ = con2._f39a5_ != null
-											&& con2._f39a5_._f10db_ > 0 ? con2._f39a5_._f10db_ : con2.ID;
+											&& con2._f39a5_.target_id > 0 ? con2._f39a5_.target_id : con2.ID;
 										comp.Cable.main_wire._f3907_ = outer_line.designation;
 										found = true;
 										break;

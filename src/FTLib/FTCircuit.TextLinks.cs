@@ -769,13 +769,13 @@ namespace FTLib
                     {
                         // A connector whose partner ID is missing, unknown or not a connector is
                         // re-resolved through its stored partner name.
-                        if (connector._f39a5_._f10db_ <= 0 || !objectIds.ContainsKey(connector._f39a5_._f10db_) ||
-                            !(objectIds[connector._f39a5_._f10db_] is FTConnector))
+                        if (connector._f39a5_.target_id <= 0 || !objectIds.ContainsKey(connector._f39a5_.target_id) ||
+                            !(objectIds[connector._f39a5_.target_id] is FTConnector))
                         {
-                            if (!string.IsNullOrEmpty(connector._f39a5_._f342d_))
+                            if (!string.IsNullOrEmpty(connector._f39a5_.target_reference))
                             {
                                 System.Collections.Generic.Dictionary<long, string> candidates =
-                                    references.GetValue(connector._f39a5_._f342d_ + FTConst.DotObjectID);
+                                    references.GetValue(connector._f39a5_.target_reference + FTConst.DotObjectID);
                                 if (candidates != null && candidates.Count > 0)
                                 {
                                     foreach (long candidateId in candidates.Keys)
@@ -792,7 +792,7 @@ namespace FTLib
                                                 if (candidateConnector != null && _f3179_(candidateConnector, connector))
                                                 {
                                                     connector.component._f3388_ = SharedResources.NextGroupId;
-                                                    connector._f39a5_._f10db_ = candidateConnector.ID;
+                                                    connector._f39a5_.target_id = candidateConnector.ID;
                                                     connector._f39a5_._f3989_ = candidate.ID;
                                                 }
                                                 break;
@@ -808,10 +808,10 @@ namespace FTLib
                             // Display text is cleared first; if no partner resolves it stays null,
                             // which registers as a change when it held text.
                             connector._f39b0_ = null;
-                            if (objectIds.ContainsKey(connector._f39a5_._f10db_) &&
-                                objectIds[connector._f39a5_._f10db_] is FTConnector)
+                            if (objectIds.ContainsKey(connector._f39a5_.target_id) &&
+                                objectIds[connector._f39a5_.target_id] is FTConnector)
                             {
-                                FTConnector partner = (FTConnector)objectIds[connector._f39a5_._f10db_];
+                                FTConnector partner = (FTConnector)objectIds[connector._f39a5_.target_id];
                                 try
                                 {
                                     FTCircuit partnerCircuit = ref_circ;
@@ -824,12 +824,12 @@ namespace FTLib
                                     {
                                         // Inside a project the partner's own circuit is looked up
                                         // so the stored name can be made relative to this circuit.
-                                        FTObject partnerObject = prj._f2f34_(connector._f39a5_._f10db_, out partnerCircuit);
-                                        connector._f39a5_._f342d_ =
+                                        FTObject partnerObject = prj._f2f34_(connector._f39a5_.target_id, out partnerCircuit);
+                                        connector._f39a5_.target_reference =
                                             PrefixWithCircuitName(ref_circ, prj, partner.component, partnerCircuit, partnerName);
                                     }
                                     else
-                                        connector._f39a5_._f342d_ = partnerName;
+                                        connector._f39a5_.target_reference = partnerName;
 
                                     if (partner._f39a5_ != null && partner._f39a5_._f3986_ &&
                                         partner.component._f340c_ != null && partner.component._f340c_.blueprint_object)
@@ -935,16 +935,16 @@ namespace FTLib
                                     FTConnector linked = connectors[connector._f39a5_._f398a_];
                                     if (linked._f39a5_ == null)
                                         linked._f39a5_ = new FTConnector.ConnectorData();
-                                    long oldPartnerId = linked._f39a5_._f10db_;
-                                    if (linked._f39a5_._f10db_ < 1 ||
-                                        !objectIds.ContainsKey(linked._f39a5_._f10db_))
+                                    long oldPartnerId = linked._f39a5_.target_id;
+                                    if (linked._f39a5_.target_id < 1 ||
+                                        !objectIds.ContainsKey(linked._f39a5_.target_id))
                                     {
-                                        linked._f39a5_._f10db_ = connector.ID;
+                                        linked._f39a5_.target_id = connector.ID;
                                         linked._f39a5_._f3989_ = connector.component.ID;
                                     }
                                     // An existing valid partner is never overwritten, so only
                                     // newly filled links count as changes.
-                                    if (linked._f39a5_._f10db_ != oldPartnerId)
+                                    if (linked._f39a5_.target_id != oldPartnerId)
                                     {
                                         textLinksChanged = anyChanged = true;
                                     }
@@ -1373,13 +1373,13 @@ namespace FTLib
                                                                     // the connector's own display text is used.
                                                                     if (textComp._f38d7_ == null &&
                                                                         targetConnector._f39a5_ != null &&
-                                                                        targetConnector._f39a5_._f10db_ > 0 &&
+                                                                        targetConnector._f39a5_.target_id > 0 &&
                                                                         objectIds.ContainsKey(
-                                                                            targetConnector._f39a5_._f10db_))
+                                                                            targetConnector._f39a5_.target_id))
                                                                     {
                                                                         FTObject partnerObject =
                                                                             (FTObject)
-                                                                            objectIds[targetConnector._f39a5_._f10db_];
+                                                                            objectIds[targetConnector._f39a5_.target_id];
                                                                         if (partnerObject is FTConnector)
                                                                         {
                                                                             FTConnector partner =

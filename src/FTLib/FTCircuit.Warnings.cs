@@ -22,8 +22,8 @@ namespace FTLib
         // Builds a key for a line from the designations at both ends. A null designation counts as
         // an empty string.
         string LineKey(FTLine line) {
-            var f = line.Wire._f3431_.target ?? "";
-            var t = line.Wire._f3432_.target ?? "";
+            var f = line.Wire.FirstEnd.target ?? "";
+            var t = line.Wire.SecondEnd.target ?? "";
             // The smaller designation always comes first, so the key does not depend on direction.
             // A line from "A" to "B" and one from "B" to "A" both give "A:B".
             return f.CompareTo( t ) <= 0 ? f + ":" + t : t + ":" + f;

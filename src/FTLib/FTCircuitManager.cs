@@ -136,8 +136,8 @@ namespace FTLib
                 Dictionary<long, FTComponent> altered_connectors = new Dictionary<long, FTComponent>(comps.Values.Count);
                 foreach (FTComponent comp in comps.Values)
                     foreach (FTConnector conn in comp.GetAllConnectors(all_conns))
-                        if (conn._f39a5_ != null && conn._f39a5_._f10db_ > 0 && !altered_connectors.ContainsKey(conn._f39a5_._f10db_))
-                            altered_connectors.Add(conn._f39a5_._f10db_, comp);
+                        if (conn._f39a5_ != null && conn._f39a5_.target_id > 0 && !altered_connectors.ContainsKey(conn._f39a5_.target_id))
+                            altered_connectors.Add(conn._f39a5_.target_id, comp);
 
                 // Per component, in the sorted order: layer, fonts, selection, electric connector
                 // names, designation label, designation and sequence step.
@@ -225,14 +225,14 @@ namespace FTLib
                         int cnt = 0;
                         foreach (FTConnector conn in comp.GetSortedConnectors(all_conns))
                         {
-                            if (conn._f39a5_ != null && conn._f39a5_._f10db_ > 0 && altered_connectors.ContainsKey(conn._f39a5_._f10db_))
+                            if (conn._f39a5_ != null && conn._f39a5_.target_id > 0 && altered_connectors.ContainsKey(conn._f39a5_.target_id))
                             {
                                 // A key shared with an existing component is cleared together with
                                 // its related fields, so the new connector does not look connected
                                 // to the old one.
-                                conn._f39a5_._f10db_ = 0;
+                                conn._f39a5_.target_id = 0;
                                 conn._f39a5_._f3989_ = 0;
-                                conn._f39a5_._f342d_ = null;
+                                conn._f39a5_.target_reference = null;
                             }
                             try
                             {
@@ -694,9 +694,9 @@ namespace FTLib
                                         // data reset to -1 after a rename.
                                         if (comp_conn.domain == FTObject.Domain.ElectricLabel)
                                         {
-                                            comp_conn._f39a5_._f342d_ = null;
+                                            comp_conn._f39a5_.target_reference = null;
                                             comp_conn._f39a5_._f3989_ = -1;
-                                            comp_conn._f39a5_._f10db_ = -1;
+                                            comp_conn._f39a5_.target_id = -1;
                                         }
                                     }
                                 }

@@ -357,9 +357,9 @@ namespace FTLib
                     if(line != null)
                     {
                         // The reversal flag comes from graphics props or wire data, depending on
-                        // _f3437_. It is inverted again when the line belongs to this side's
+                        // IsFluid. It is inverted again when the line belongs to this side's
                         // connector, so both ownerships yield the same end.
-                        bool reversed = (line._f3437_ ?
+                        bool reversed = (line.IsFluid ?
                             line.GraphProps._f3452_ : line.Wire._f2858_);
                         if(connectors[0].line == line)
                         {

@@ -524,9 +524,9 @@ namespace FTLib
           if(GraphProps.tricon_style == tri_style_l)
           {
             bool is_inv = con2 == line_con;
-            // Lines flagged _f3437_ keep inversion in their graphics. Other lines keep it on their
+            // Lines flagged IsFluid keep inversion in their graphics. Other lines keep it on their
             // Wire.
-            if(line_con.line._f3437_)
+            if(line_con.line.IsFluid)
             {
               _f34e4_(line_con.line.GraphProps._f3452_ != is_inv, line_con.component, touched_circuits, circ, prj);
               line_con.line.GraphProps._f3452_ = is_inv;
@@ -540,7 +540,7 @@ namespace FTLib
           if(GraphProps.tricon_style == tri_style_r)
           {
             bool is_inv = con == line_con;
-            if(line_con.line._f3437_)
+            if(line_con.line.IsFluid)
             {
               _f34e4_(line_con.line.GraphProps._f3452_ != is_inv, line_con.component, touched_circuits, circ, prj);
               line_con.line.GraphProps._f3452_ = is_inv;

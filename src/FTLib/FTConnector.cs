@@ -25,10 +25,10 @@ namespace FTLib {
 			public bool _f3988_ = false;
 			public bool _f398b_ = true;
 			public bool _f398c_ = true;
-			public long _f10db_;	///<Catalog number of this connector
+			public long target_id;	///<Catalog number of this connector
 			public long _f3989_;	///<Technology code of this connector for components that don't support changes of this code
 			public long _f398a_;	///<Technology code of this connector for components that support changes of this code
-			public string _f342d_;	///<Sorting index that indicates the position of this term in the order of terms (pos. 2)
+			public string target_reference;	///<Sorting index that indicates the position of this term in the order of terms (pos. 2)
 			public ConnectorData Clone() {
 				// This is a shallow copy. Only value fields and string references are copied.
 				ConnectorData mem = (ConnectorData )this.MemberwiseClone();

@@ -778,7 +778,7 @@ namespace FTLib
                                     if (ftConnector2 != null)
                                     {
                                         ftConnector2._f39a5_._f3989_ = value2.ID;
-                                        ftConnector2._f39a5_._f10db_ = ftConnector.ID;
+                                        ftConnector2._f39a5_.target_id = ftConnector.ID;
                                     }
                                 }
                             }
@@ -854,7 +854,7 @@ namespace FTLib
                                     }
                                     ftConnector3._f39a5_._f154a_ = "universal-interface-target";
                                     ftConnector3._f39a5_._f3989_ = comp.ID;
-                                    ftConnector3._f39a5_._f10db_ = ftConnector4.ID;
+                                    ftConnector3._f39a5_.target_id = ftConnector4.ID;
                                 }
                             }
                             comp._f340c_.designation_id = value3.ID;

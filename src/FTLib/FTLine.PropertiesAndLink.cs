@@ -28,7 +28,7 @@ namespace FTLib
         /// </summary>
         public bool supports_flow_direction
         {
-            get { return (_f3435_ || _f3436_); }
+            get { return (IsPneumatic || IsHydraulic); }
         }
 
         /// <summary>

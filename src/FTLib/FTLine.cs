@@ -236,7 +236,7 @@ namespace FTLib
         /// <summary>
         /// true if connector and connection have an electric I/O
         /// </summary>
-        public bool _f3433_
+        public bool IsElectric
         {
             get
             {
@@ -247,7 +247,7 @@ namespace FTLib
         /// <summary>
         /// indicates single pole wireline
         /// </summary>
-        public bool _f3434_
+        public bool IsSinglePole
         {
             get
             {
@@ -258,7 +258,7 @@ namespace FTLib
         /// <summary>
         /// true if connector and connection have a pneumatic I/O
         /// </summary>
-        public bool _f3435_
+        public bool IsPneumatic
         {
             get
             {
@@ -269,7 +269,7 @@ namespace FTLib
         /// <summary>
         /// true if connector and connection have a hydraulic I/O
         /// </summary>        
-        public bool _f3436_
+        public bool IsHydraulic
         {
             get
             {
@@ -280,11 +280,11 @@ namespace FTLib
         /// <summary>
         /// true if connector and connection have fluidic I/Os
         /// </summary>
-        public bool _f3437_
+        public bool IsFluid
         {
             get
             {
-                return (_f3435_ || _f3436_);
+                return (IsPneumatic || IsHydraulic);
             }
         }
 
@@ -850,24 +850,24 @@ namespace FTLib
                 }
 
                 public string target;
-                public long _f10db_;
+                public long target_id;
                 public string _f342b_;
                 public string _f342c_;
-                public string _f342d_;
+                public string target_reference;
                 public long[] _f342e_;
             }
 
             private CableLineEnd first_end = new CableLineEnd();
             private CableLineEnd second_end = new CableLineEnd();
 
-            public CableLineEnd _f3431_
+            public CableLineEnd FirstEnd
             {
                 get
                 {
                     return (reversed ? second_end : first_end);
                 }
             }
-            public CableLineEnd _f3432_
+            public CableLineEnd SecondEnd
             {
                 get
                 {
@@ -3606,8 +3606,8 @@ namespace FTLib
             {
                 if (_f3188_ != null)
                 {
-                    if (_f3437_) return (_f3188_.flag_fluidic);
-                    if (_f3433_) return (_f3188_.flag_electric);
+                    if (IsFluid) return (_f3188_.flag_fluidic);
+                    if (IsElectric) return (_f3188_.flag_electric);
                     return (_f3188_.flag_free); //all others
                 }
             }

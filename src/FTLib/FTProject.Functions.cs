@@ -148,7 +148,7 @@ namespace FTLib
         /// <summary>
         /// For each wire line, works out which connectors its two ends lead to. It stores their
         /// IDs, the chosen target, a reference string, and the derived page values on the wire's
-        /// end data. The first connector of a line fills _f3432_ and the second fills _f3431_, or
+        /// end data. The first connector of a line fills SecondEnd and the second fills FirstEnd, or
         /// the other way round when the wire is reversed. Returns comps unchanged, and sets changed
         /// when a stored connector ID differs.
         /// </summary>
@@ -188,9 +188,9 @@ namespace FTLib
                         // written.
                         _ul_startEndCons.Add(_ul_startCon.connection);
 
-                        // side 0 writes _f3432_ and side 1 writes _f3431_. A reversed wire starts
-                        // at -1, which swaps the mapping: the start connector then writes _f3431_
-                        // and its partner, at side 0, writes _f3432_.
+                        // side 0 writes SecondEnd and side 1 writes FirstEnd. A reversed wire starts
+                        // at -1, which swaps the mapping: the start connector then writes FirstEnd
+                        // and its partner, at side 0, writes SecondEnd.
                         int side = 0;
                         bool reversed = l.Wire._f2858_;
                         if (reversed)
@@ -268,7 +268,7 @@ namespace FTLib
                                 // Direction is normalised only while neither end has a reference
                                 // string. This keeps a wire whose ends are already resolved from
                                 // being flipped.
-                                bool noTargets = l.Wire._f3431_._f342d_ == null && l.Wire._f3432_._f342d_ == null;
+                                bool noTargets = l.Wire.FirstEnd.target_reference == null && l.Wire.SecondEnd.target_reference == null;
                                 if (noTargets)
                                 {
                                     // The dominant axis between the two connector centres decides
@@ -301,26 +301,26 @@ namespace FTLib
                                     // matches the candidate count. Otherwise it is overwritten in
                                     // place, so changed is raised only for entries that really
                                     // differ.
-                                    bool resize = l.Wire._f3432_._f342e_ == null || !(l.Wire._f3432_._f342e_.Length == pot_adj.Count);
+                                    bool resize = l.Wire.SecondEnd._f342e_ == null || !(l.Wire.SecondEnd._f342e_.Length == pot_adj.Count);
                                     if (resize)
                                     {
-                                        l.Wire._f3432_._f342e_ = new long[pot_adj.Count];
+                                        l.Wire.SecondEnd._f342e_ = new long[pot_adj.Count];
                                     }
 
                                     FTConnector _ul_con = null;
 
-                                    for (int j = 0; j < l.Wire._f3432_._f342e_.Length; j++)
+                                    for (int j = 0; j < l.Wire.SecondEnd._f342e_.Length; j++)
                                     {
-                                        bool differs = !(l.Wire._f3432_._f342e_[j] == pot_adj[j].ID);
+                                        bool differs = !(l.Wire.SecondEnd._f342e_[j] == pot_adj[j].ID);
                                         if (differs)
                                         {
                                             changed = true;
-                                            l.Wire._f3432_._f342e_[j] = pot_adj[j].ID;
+                                            l.Wire.SecondEnd._f342e_[j] = pot_adj[j].ID;
                                         }
 
                                         // An earlier chosen target is kept whenever it is still
                                         // among the candidates.
-                                        bool isTarget = l.Wire._f3432_._f10db_ == pot_adj[j].ID;
+                                        bool isTarget = l.Wire.SecondEnd.target_id == pot_adj[j].ID;
                                         if (isTarget)
                                         {
                                             _ul_con = pot_adj[j];
@@ -336,24 +336,24 @@ namespace FTLib
 
                                     // With several candidates and no earlier match, the stored
                                     // reference string is resolved against the candidates.
-                                    bool lookup = _ul_con == null && !string.IsNullOrEmpty(l.Wire._f3432_._f342d_);
+                                    bool lookup = _ul_con == null && !string.IsNullOrEmpty(l.Wire.SecondEnd.target_reference);
                                     if (lookup)
                                     {
-                                        _ul_con = FTCircuit.FindReferencedConnector(objects, references, l.Wire._f3432_._f342d_, pot_adj);
+                                        _ul_con = FTCircuit.FindReferencedConnector(objects, references, l.Wire.SecondEnd.target_reference, pot_adj);
                                     }
 
                                     bool found = _ul_con != null;
                                     if (found)
                                     {
-                                        l.Wire._f3432_._f10db_ = _ul_con.ID;
-                                        l.Wire._f3432_.target = _ul_con.designation;
+                                        l.Wire.SecondEnd.target_id = _ul_con.ID;
+                                        l.Wire.SecondEnd.target = _ul_con.designation;
                                         // Components of type _e15a_ with their own _e15a_
                                         // designation show that designation in place of the
                                         // connector's.
                                         bool useComponentDesignation = _ul_con.component.ObjType == FTObject.ObjectType._e15a_ && _ul_con.component.connlink != null && !string.IsNullOrEmpty(_ul_con.component.connlink.designation);
                                         if (useComponentDesignation)
                                         {
-                                            l.Wire._f3432_.target = _ul_con.component.connlink.designation;
+                                            l.Wire.SecondEnd.target = _ul_con.component.connlink.designation;
                                         }
 
                                         // The reference and page data are refreshed only when the
@@ -369,38 +369,38 @@ namespace FTLib
                                                 // A connector in another circuit gets a project-wide
                                                 // path. One in the same circuit uses the short
                                                 // "O<component ID>.<number>" form.
-                                                l.Wire._f3432_._f342d_ = GetConnectorReference(prj, _ul_con, _ul_elcirc);
+                                                l.Wire.SecondEnd.target_reference = GetConnectorReference(prj, _ul_con, _ul_elcirc);
                                             }
                                             else
                                             {
-                                                l.Wire._f3432_._f342d_ = "O" + _ul_con.component.ID.ToString() + "." + _ul_con._f2d74_;
+                                                l.Wire.SecondEnd.target_reference = "O" + _ul_con.component.ID.ToString() + "." + _ul_con._f2d74_;
                                             }
-                                            l.Wire._f3432_._f342b_ = _f2fb7_(_ul_con.component, _ul_elcirc.PageDivision);
-                                            l.Wire._f3432_._f342c_ = _ul_elcirc._f2e25_;
+                                            l.Wire.SecondEnd._f342b_ = _f2fb7_(_ul_con.component, _ul_elcirc.PageDivision);
+                                            l.Wire.SecondEnd._f342c_ = _ul_elcirc._f2e25_;
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    // Same as the block above, for the _f3431_ end.
-                                    bool resize = l.Wire._f3431_._f342e_ == null || !(l.Wire._f3431_._f342e_.Length == pot_adj.Count);
+                                    // Same as the block above, for the FirstEnd end.
+                                    bool resize = l.Wire.FirstEnd._f342e_ == null || !(l.Wire.FirstEnd._f342e_.Length == pot_adj.Count);
                                     if (resize)
                                     {
-                                        l.Wire._f3431_._f342e_ = new long[pot_adj.Count];
+                                        l.Wire.FirstEnd._f342e_ = new long[pot_adj.Count];
                                     }
 
                                     FTConnector _ul_con = null;
 
-                                    for (int j = 0; j < l.Wire._f3431_._f342e_.Length; j++)
+                                    for (int j = 0; j < l.Wire.FirstEnd._f342e_.Length; j++)
                                     {
-                                        bool differs = !(l.Wire._f3431_._f342e_[j] == pot_adj[j].ID);
+                                        bool differs = !(l.Wire.FirstEnd._f342e_[j] == pot_adj[j].ID);
                                         if (differs)
                                         {
                                             changed = true;
-                                            l.Wire._f3431_._f342e_[j] = pot_adj[j].ID;
+                                            l.Wire.FirstEnd._f342e_[j] = pot_adj[j].ID;
                                         }
 
-                                        bool isTarget = l.Wire._f3431_._f10db_ == pot_adj[j].ID;
+                                        bool isTarget = l.Wire.FirstEnd.target_id == pot_adj[j].ID;
                                         if (isTarget)
                                         {
                                             _ul_con = pot_adj[j];
@@ -414,21 +414,21 @@ namespace FTLib
                                     }
 
                                     // The fallback lookup uses the reference stored on this end.
-                                    bool lookup = _ul_con == null && !string.IsNullOrEmpty(l.Wire._f3431_._f342d_);
+                                    bool lookup = _ul_con == null && !string.IsNullOrEmpty(l.Wire.FirstEnd.target_reference);
                                     if (lookup)
                                     {
-                                        _ul_con = FTCircuit.FindReferencedConnector(objects, references, l.Wire._f3431_._f342d_, pot_adj);
+                                        _ul_con = FTCircuit.FindReferencedConnector(objects, references, l.Wire.FirstEnd.target_reference, pot_adj);
                                     }
 
                                     bool found = _ul_con != null;
                                     if (found)
                                     {
-                                        l.Wire._f3431_._f10db_ = _ul_con.ID;
-                                        l.Wire._f3431_.target = _ul_con.designation;
+                                        l.Wire.FirstEnd.target_id = _ul_con.ID;
+                                        l.Wire.FirstEnd.target = _ul_con.designation;
                                         bool useComponentDesignation = _ul_con.component.ObjType == FTObject.ObjectType._e15a_ && _ul_con.component.connlink != null && !string.IsNullOrEmpty(_ul_con.component.connlink.designation);
                                         if (useComponentDesignation)
                                         {
-                                            l.Wire._f3431_.target = _ul_con.component.connlink.designation;
+                                            l.Wire.FirstEnd.target = _ul_con.component.connlink.designation;
                                         }
 
                                         bool hasCircuit = objects.ContainsKey(-_ul_con.ID) && objects[-_ul_con.ID] is FTCircuit;
@@ -438,14 +438,14 @@ namespace FTLib
                                             bool otherCircuit = _ul_elcirc != circ;
                                             if (otherCircuit)
                                             {
-                                                l.Wire._f3431_._f342d_ = GetConnectorReference(prj, _ul_con, _ul_elcirc);
+                                                l.Wire.FirstEnd.target_reference = GetConnectorReference(prj, _ul_con, _ul_elcirc);
                                             }
                                             else
                                             {
-                                                l.Wire._f3431_._f342d_ = "O" + _ul_con.component.ID.ToString() + "." + _ul_con._f2d74_;
+                                                l.Wire.FirstEnd.target_reference = "O" + _ul_con.component.ID.ToString() + "." + _ul_con._f2d74_;
                                             }
-                                            l.Wire._f3431_._f342b_ = _f2fb7_(_ul_con.component, _ul_elcirc.PageDivision);
-                                            l.Wire._f3431_._f342c_ = _ul_elcirc._f2e25_;
+                                            l.Wire.FirstEnd._f342b_ = _f2fb7_(_ul_con.component, _ul_elcirc.PageDivision);
+                                            l.Wire.FirstEnd._f342c_ = _ul_elcirc._f2e25_;
                                         }
                                     }
                                 }
@@ -453,18 +453,18 @@ namespace FTLib
                             else
                             {
                                 // With no adjacent connector, this end's candidate list and
-                                // display target are cleared. _f10db_ and the reference string are
+                                // display target are cleared. target_id and the reference string are
                                 // left as they were.
                                 bool isFirstSide = side == 0;
                                 if (isFirstSide)
                                 {
-                                    l.Wire._f3432_._f342e_ = null;
-                                    l.Wire._f3432_.target = null;
+                                    l.Wire.SecondEnd._f342e_ = null;
+                                    l.Wire.SecondEnd.target = null;
                                 }
                                 else
                                 {
-                                    l.Wire._f3431_._f342e_ = null;
-                                    l.Wire._f3431_.target = null;
+                                    l.Wire.FirstEnd._f342e_ = null;
+                                    l.Wire.FirstEnd.target = null;
                                 }
                             }
 
@@ -773,8 +773,8 @@ namespace FTLib
 
                                             FTConnector tcon = (FTConnector)objects[c._f2d01_];
                                             // A connector that already leads to a live object
-                                            // through _f10db_ cannot also anchor a circuit.
-                                            bool isLinked = tcon._f39a5_ != null && tcon._f39a5_._f10db_ > 0 && objects.ContainsKey(tcon._f39a5_._f10db_);
+                                            // through target_id cannot also anchor a circuit.
+                                            bool isLinked = tcon._f39a5_ != null && tcon._f39a5_.target_id > 0 && objects.ContainsKey(tcon._f39a5_.target_id);
                                             if (isLinked)
                                             {
                                                 c._f2d01_ = 0;
@@ -941,10 +941,10 @@ namespace FTLib
                                                 }
 
                                                 // When the referenced connector links back to this
-                                                // one through _f10db_, this side's _f398a_ is
+                                                // one through target_id, this side's _f398a_ is
                                                 // cleared. The pairing is then kept only on the
                                                 // other connector.
-                                                bool pointsBack = refcon._f39a5_._f10db_ == tcon.ID;
+                                                bool pointsBack = refcon._f39a5_.target_id == tcon.ID;
                                                 if (pointsBack)
                                                 {
                                                     tcon._f39a5_._f398a_ = 0;
@@ -1020,7 +1020,7 @@ namespace FTLib
                                                         // points nowhere valid and no circuit has claimed
                                                         // the connector. The same ID can be queued again on
                                                         // later calls.
-                                                        bool isMissing = (crc_con._f39a5_._f10db_ < 1 || !objects.ContainsKey(crc_con._f39a5_._f10db_)) && !_ul_conset.ContainsKey(crc_con.ID);
+                                                        bool isMissing = (crc_con._f39a5_.target_id < 1 || !objects.ContainsKey(crc_con._f39a5_.target_id)) && !_ul_conset.ContainsKey(crc_con.ID);
                                                         if (isMissing)
                                                         {
                                                             related_comps_to_be_added.Add(crc_con.ID);

@@ -1684,7 +1684,7 @@ namespace FTLib
                                             && cc.designation == cc1.designation)
                                         {
                                             cc._f39a5_._f3989_ = fix_parent.ID;
-                                            cc._f39a5_._f10db_ = cc1.ID;
+                                            cc._f39a5_.target_id = cc1.ID;
                                             break;
                                         }
                                     }
@@ -1693,7 +1693,7 @@ namespace FTLib
                                 {
                                     if (!_f4757_ && !_f4758_)
                                     {
-                                        cc._f39a5_._f3989_ = cc._f39a5_._f10db_ = 0;
+                                        cc._f39a5_._f3989_ = cc._f39a5_.target_id = 0;
                                     }
                                 }
                             }
@@ -2176,7 +2176,7 @@ namespace FTLib
                         {
                             FTLine wire_line = con.line;
 
-                            string start_reference = wire_line.Wire._f3431_._f342d_;
+                            string start_reference = wire_line.Wire.FirstEnd.target_reference;
                             if (!String.IsNullOrEmpty(start_reference))
                             {
                                 string[] parts = start_reference.Split('.');
@@ -2189,20 +2189,20 @@ namespace FTLib
                                         FTConnector target_con = target.FindConnectorByIdent(con_name);
                                         if (target_con != null)
                                         {
-                                            wire_line.Wire._f3431_._f10db_ = target_con.ID;
+                                            wire_line.Wire.FirstEnd.target_id = target_con.ID;
                                         }
                                     }
                                     else
                                     {
                                         if (!_f4757_ && !_f4758_)
                                         {
-                                            wire_line.Wire._f3431_._f10db_ = 0;
+                                            wire_line.Wire.FirstEnd.target_id = 0;
                                         }
                                     }
                                 }
                             }
 
-                            string end_reference = wire_line.Wire._f3432_._f342d_;
+                            string end_reference = wire_line.Wire.SecondEnd.target_reference;
                             if (!String.IsNullOrEmpty(end_reference))
                             {
                                 string[] parts = end_reference.Split('.');
@@ -2215,14 +2215,14 @@ namespace FTLib
                                         FTConnector target_con = target.FindConnectorByIdent(con_name);
                                         if (target_con != null)
                                         {
-                                            wire_line.Wire._f3432_._f10db_ = target_con.ID;
+                                            wire_line.Wire.SecondEnd.target_id = target_con.ID;
                                         }
                                     }
                                     else
                                     {
                                         if (!_f4757_ && !_f4758_)
                                         {
-                                            wire_line.Wire._f3432_._f10db_ = 0;
+                                            wire_line.Wire.SecondEnd.target_id = 0;
                                         }
                                     }
                                 }

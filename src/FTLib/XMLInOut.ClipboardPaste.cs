@@ -369,12 +369,12 @@ public partial class XMLInOut
 						XMLWriteAttribute (_f45e0_, con._f39a5_._f3987_);
 						output.WriteEndElement ();
 					}
-					if (con._f39a5_._f342d_ != null) {
+					if (con._f39a5_.target_reference != null) {
 						output.WriteStartElement (_f46cb_);
-						if (con._f39a5_._f342d_ != null)
-							output.WriteAttributeString (_f45e0_, con._f39a5_._f342d_);
-						if (con._f39a5_._f10db_ > 0)
-							XMLWriteAttribute (_f46c9_, con._f39a5_._f10db_);
+						if (con._f39a5_.target_reference != null)
+							output.WriteAttributeString (_f45e0_, con._f39a5_.target_reference);
+						if (con._f39a5_.target_id > 0)
+							XMLWriteAttribute (_f46c9_, con._f39a5_.target_id);
 						if (con._f39a5_._f3989_ > 0)
 							WriteStringAttribute (_f46cc_, "O" + con._f39a5_._f3989_.ToString ());
 
@@ -520,7 +520,7 @@ public partial class XMLInOut
 						output.WriteEndElement ();
 					}
 
-					if (line.Wire != null && (line.Wire._f2858_ || line.Wire._f3431_._f10db_ > 0 || line.Wire._f3432_._f10db_ > 0)) {
+					if (line.Wire != null && (line.Wire._f2858_ || line.Wire.FirstEnd.target_id > 0 || line.Wire.SecondEnd.target_id > 0)) {
 						WriteStartElem (_f465e_);
 						if (line.Wire._f2858_) {
 							output.WriteStartElement (_f46cd_);
@@ -528,15 +528,15 @@ public partial class XMLInOut
 							output.WriteEndElement ();
 						}
 
-						if (line.Wire._f3431_._f10db_ > 0) {
+						if (line.Wire.FirstEnd.target_id > 0) {
 							output.WriteStartElement (_f46c9_);
-							output.WriteAttributeString (_f45d4_, line.Wire._f3431_._f342d_);
+							output.WriteAttributeString (_f45d4_, line.Wire.FirstEnd.target_reference);
 							output.WriteEndElement ();
 						}
 
-						if (line.Wire._f3432_._f10db_ > 0) {
+						if (line.Wire.SecondEnd.target_id > 0) {
 							output.WriteStartElement (_f46ca_);
-							output.WriteAttributeString (_f45d4_, line.Wire._f3432_._f342d_);
+							output.WriteAttributeString (_f45d4_, line.Wire.SecondEnd.target_reference);
 							output.WriteEndElement ();
 						}
 

@@ -337,10 +337,10 @@ namespace FTLib
                     {
                         // The network name is stored even when empty, clearing any earlier name.
                         string network = ReadString(_f45e0_, "");
-                        con._f39a5_._f342d_ = network;
+                        con._f39a5_.target_reference = network;
                         if (_f4757_ || _f4758_)
                         {
-                            con._f39a5_._f10db_ = ReadLongAttribute(_f46c9_, 0L);
+                            con._f39a5_.target_id = ReadLongAttribute(_f46c9_, 0L);
                         }
                         string sidenr = ReadString(_f46cc_, "");
                         if (!string.IsNullOrEmpty(sidenr))

@@ -240,12 +240,12 @@ namespace FTLib
 					else if(input.Name == _f46c9_)
 					{
 						if(line.Wire != null)
-							line.Wire._f3431_._f342d_ = ReadString(_f45d4_, _f12f9_);
+							line.Wire.FirstEnd.target_reference = ReadString(_f45d4_, _f12f9_);
 					}
 					else if(input.Name == _f46ca_)
 					{
 						if(line.Wire != null)
-							line.Wire._f3432_._f342d_ = ReadString(_f45d4_, _f12f9_);
+							line.Wire.SecondEnd.target_reference = ReadString(_f45d4_, _f12f9_);
 					}
 					else if(input.Name == _f46cd_)
 					{
