@@ -54,13 +54,13 @@ namespace FTLib {
             if(!string.IsNullOrWhiteSpace(text[i])) {      // TSearch
               string match_str = text[i];
               bool value_found = false;
-              if(comp._f38d7_ != null && comp._f38d7_ is FTComponent) {
-                FTComponent other_comp = (FTComponent)comp._f38d7_;
+              if(comp.parent_object != null && comp.parent_object is FTComponent) {
+                FTComponent other_comp = (FTComponent)comp.parent_object;
                 // A linked designation is built with the title of the parent component's circuit
                 // when there is one, not the circuit passed in.
                 if(match_str.EndsWith(FTConst.DotObjectID)) {
-                  if(comp._f9c3_ > 0 && prj != null) {
-                    FTComponent top_comp = prj.FindComponent(comp._f9c3_, out FTCircuit top_circ);
+                  if(comp.master_device_id > 0 && prj != null) {
+                    FTComponent top_comp = prj.FindComponent(comp.master_device_id, out FTCircuit top_circ);
                     if(top_comp != null && top_circ != null) {
                       circuitTitle = top_circ.title;
                     }
@@ -88,8 +88,8 @@ namespace FTLib {
                     }
                   }
                 }
-              } else if(comp._f38d7_ != null && comp._f38d7_ is FTConnector) {
-                FTConnector conn = (FTConnector)comp._f38d7_;
+              } else if(comp.parent_object != null && comp.parent_object is FTConnector) {
+                FTConnector conn = (FTConnector)comp.parent_object;
                 if(conn.component != null) {
                   if(match_str.EndsWith(FTConst.DotObjectID)) {
                     result[i] = conn._f39b0_;
@@ -97,8 +97,8 @@ namespace FTLib {
                     value_found = true;
                   }
                 }
-              } else if(comp._f38d7_ != null && comp._f38d7_ is FTLine) {
-                FTLine other_line = (FTLine)comp._f38d7_;
+              } else if(comp.parent_object != null && comp.parent_object is FTLine) {
+                FTLine other_line = (FTLine)comp.parent_object;
                 if(match_str.EndsWith(FTConst.DotObjectID)) {
                   if(other_line._f340c_ != null && other_line._f340c_.AutoDesignation) {
                     result[i] = other_line._f341a_(format, designationPart1, designationPart2, designationPart3, circuitTitle);

@@ -144,7 +144,7 @@ public partial class FTCircuit
 			{
 				return result;
 			}
-			if (comp._f38d7_ is null && comp.designation is not null && !comp.IsPinAttribute)
+			if (comp.parent_object is null && comp.designation is not null && !comp.IsPinAttribute)
 			{
 				ex_comps.Add(comp);
 			}
@@ -244,9 +244,9 @@ public partial class FTCircuit
 			// call does with it is decided inside GetAllConnectors.
 			foreach (FTConnector conn in comp.GetAllConnectors(all_connectors))
 			{
-				// Only lines flagged _f1247_ become rows or columns; the layer filter matches the
+				// Only lines flagged display_in_parts_lists become rows or columns; the layer filter matches the
 				// one used for components.
-				if (conn.line is not null && conn.line._f1247_)
+				if (conn.line is not null && conn.line.display_in_parts_lists)
 				{
 					FTLine line = conn.line;
 					int layer = line.GraphProps.layer;
@@ -288,7 +288,7 @@ public partial class FTCircuit
 			}
 			foreach (FTConnector conn in comp.GetAllConnectors(all_connectors))
 			{
-				if (conn.line is not null && conn.line._f1247_ && conn.line.UserAttributes is not null && conn.line.UserAttributes.Count > 0)
+				if (conn.line is not null && conn.line.display_in_parts_lists && conn.line.UserAttributes is not null && conn.line.UserAttributes.Count > 0)
 				{
 					FTLine line = conn.line;
 					int layer = line.GraphProps.layer;

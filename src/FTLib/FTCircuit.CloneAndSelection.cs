@@ -94,7 +94,7 @@ namespace FTLib
 								{
 									ftconnector3.label_component = (FTComponent)ftconnector3.label_component._f34bf_;
 									this.SetOwnerId(ftconnector3.label_component, ftconnector3.ID);
-									ftconnector3.label_component._f38d7_ = ftconnector3;
+									ftconnector3.label_component.parent_object = ftconnector3;
 								}
 								else
 								{
@@ -113,7 +113,7 @@ namespace FTLib
 								{
 									line3._f3423_ = (FTComponent)line3._f3423_._f34bf_;
 									this.SetOwnerId(line3._f3423_, line3.ID);
-									line3._f3423_._f38d7_ = line3;
+									line3._f3423_.parent_object = line3;
 								}
 								else
 								{
@@ -133,7 +133,7 @@ namespace FTLib
 											{
 												componentAttribute._f3883_ = (FTComponent)componentAttribute._f3883_._f34bf_;
 												this.SetOwnerId(componentAttribute._f3883_, componentAttribute.ID);
-												componentAttribute._f3883_._f38d7_ = line3;
+												componentAttribute._f3883_.parent_object = line3;
 											}
 										}
 										else
@@ -155,7 +155,7 @@ namespace FTLib
 							if (ftcomponent7._f34bf_ != null)
 							{
 								list2.Add((FTComponent)ftcomponent7._f34bf_);
-								((FTComponent)ftcomponent7._f34bf_)._f38d7_ = ftcomponent3;
+								((FTComponent)ftcomponent7._f34bf_).parent_object = ftcomponent3;
 							}
 						}
 						ftcomponent3._f395a_ = list2;
@@ -192,7 +192,7 @@ namespace FTLib
 						{
 							ftcomponent3._f3423_ = (FTComponent)ftcomponent3._f3423_._f34bf_;
 							this.SetOwnerId(ftcomponent3._f3423_, ftcomponent3.ID);
-							ftcomponent3._f3423_._f38d7_ = ftcomponent3;
+							ftcomponent3._f3423_.parent_object = ftcomponent3;
 						}
 						else
 						{
@@ -252,7 +252,7 @@ namespace FTLib
 									{
 										componentAttribute2._f3883_ = (FTComponent)componentAttribute2._f3883_._f34bf_;
 										this.SetOwnerId(componentAttribute2._f3883_, componentAttribute2.ID);
-										componentAttribute2._f3883_._f38d7_ = ftcomponent3;
+										componentAttribute2._f3883_.parent_object = ftcomponent3;
 									}
 								}
 								else
@@ -1001,10 +1001,10 @@ namespace FTLib
 						{
 							// With the flag set, text owned by a connector whose component is
 							// already selected is skipped, so it is not handled twice.
-							bool flag4 = ftcomponent._f38d7_ != null && ftcomponent._f38d7_ is FTConnector;
+							bool flag4 = ftcomponent.parent_object != null && ftcomponent.parent_object is FTConnector;
 							if (flag4)
 							{
-								FTConnector ftconnector = (FTConnector)ftcomponent._f38d7_;
+								FTConnector ftconnector = (FTConnector)ftcomponent.parent_object;
 								bool flag5 = ftconnector.component != null && ftconnector.component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected;
 								if (flag5)
 								{

@@ -167,8 +167,8 @@ namespace FTLib
                 string key = _f2d33_(comp.designation);
                 if (comp._f340c_.blueprint_object)
                 {
-                    // Only components for which _f1247_ holds, or _f3529_ does not, are indexed.
-                    if ((comp._f1247_) || (!comp._f3529_))
+                    // Only components for which display_in_parts_lists holds, or _f3529_ does not, are indexed.
+                    if ((comp.display_in_parts_lists) || (!comp._f3529_))
                     {
                         if (!designations.ContainsKey(key))
                         {
@@ -583,25 +583,25 @@ namespace FTLib
                     // An owner that is a missing component, an orphaned connector, a connector on
                     // a missing component, or a missing line is cleared. The component is then
                     // marked for removal.
-                    if (comp._f38d7_ != null)
+                    if (comp.parent_object != null)
                     {
-                        if ((comp._f38d7_ is FTComponent) && (!componentSet.ContainsKey((FTComponent)comp._f38d7_)))
+                        if ((comp.parent_object is FTComponent) && (!componentSet.ContainsKey((FTComponent)comp.parent_object)))
                         {
-                            comp._f38d7_ = null;
+                            comp.parent_object = null;
                         }
-                        else if ((comp._f38d7_ is FTConnector) && (((FTConnector)comp._f38d7_).component == null))
+                        else if ((comp.parent_object is FTConnector) && (((FTConnector)comp.parent_object).component == null))
                         {
-                            comp._f38d7_ = null;
+                            comp.parent_object = null;
                         }
-                        else if ((comp._f38d7_ is FTConnector) && (!componentSet.ContainsKey(((FTConnector)comp._f38d7_).component)))
+                        else if ((comp.parent_object is FTConnector) && (!componentSet.ContainsKey(((FTConnector)comp.parent_object).component)))
                         {
-                            comp._f38d7_ = null;
+                            comp.parent_object = null;
                         }
-                        else if ((comp._f38d7_ is FTLine) && (!lineSet.ContainsKey((FTLine)comp._f38d7_)))
+                        else if ((comp.parent_object is FTLine) && (!lineSet.ContainsKey((FTLine)comp.parent_object)))
                         {
-                            comp._f38d7_ = null;
+                            comp.parent_object = null;
                         }
-                        if (comp._f38d7_ == null)
+                        if (comp.parent_object == null)
                         {
                             removeRef = true;
                         }
@@ -662,7 +662,7 @@ namespace FTLib
                     // Hidden components with no owner and no _f3891_ are removed. Terminal strips
                     // and type _e160_ are always kept by this branch.
                     if ((!comp.GraphProps.visible)
-                        && (comp._f38d7_ == null)
+                        && (comp.parent_object == null)
                         && (comp.ObjType != FTObject.ObjectType.TerminalStrip)
                         && (comp.ObjType != FTObject.ObjectType._e160_)
                         && (comp._f3891_ == null))

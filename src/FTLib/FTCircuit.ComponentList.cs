@@ -574,7 +574,7 @@ namespace FTLib
                                         vcmp.GraphProps.text_box.IsDialogElement = true;
                                     }
                                     if (vcmp.GetAttributeValue("Label") == null)
-                                        vcmp.SetAttribute("Label", comp._f34ed_, "");
+                                        vcmp.SetAttribute("Label", comp.external_reference, "");
                                 }
                                 if (tar != null)
                                 {
@@ -586,7 +586,7 @@ namespace FTLib
                                         tar.GraphProps.text_box.IsDialogElement = true;
                                     }
                                     if (tar.GetAttributeValue("Label") == null)
-                                        tar.SetAttribute("Label", comp._f34ed_, "");
+                                        tar.SetAttribute("Label", comp.external_reference, "");
                                 }
                             }
                             foreach (FTComponent cmp in comp._f388a_)
@@ -628,15 +628,15 @@ namespace FTLib
                                                 attrib._f3883_ = null;
                                                 composite.DKI = comp.DKI;
                                                 composite.UserAttributes = comp.UserAttributes;
-                                                composite._f1247_ = comp._f1247_;
+                                                composite.display_in_parts_lists = comp.display_in_parts_lists;
                                                 composite.designation = comp.designation;
                                                 if (composite.GraphProps.text_box.variableLines.Length == 1)
                                                     composite.GraphProps.text_box.variableLines[0] = composite.designation + FTConst.DotObjectID;
-                                                composite._f38d7_ = null;
+                                                composite.parent_object = null;
                                                 try
                                                 {
                                                     foreach (FTComponent member in comp._f38b4_)
-                                                        member._f1247_ = false;
+                                                        member.display_in_parts_lists = false;
                                                 }
                                                 catch { }
                                                 break;
@@ -688,7 +688,7 @@ namespace FTLib
 
         /// <summary>
         /// Follows a cylinder pressure chamber to the chamber stacked onto it, identified by
-        /// _f340c_._f14a5_, directly, through _f34ef_ components, or through terminated connectors
+        /// _f340c_._f14a5_, directly, through is_circuit_terminal components, or through terminated connectors
         /// on this or another page. Returns the last connector reached, or con itself when nothing
         /// stacks.
         /// </summary>
@@ -704,7 +704,7 @@ namespace FTLib
                     {
                         foreach (FTConnector candidate in cons)
                         {
-                            if (candidate.component.ID == componentId || candidate.component._f9c3_ == componentId)
+                            if (candidate.component.ID == componentId || candidate.component.master_device_id == componentId)
                                 return candidate;
                         }
                     }
@@ -739,7 +739,7 @@ namespace FTLib
                                     // then continues from the far side.
                                     return _f326d_(comps, conn.connection, pot_comps, prj, _f2ff8_);
                                 }
-                                if (conn.connection.component._f34ef_ && pot_comps != null)
+                                if (conn.connection.component.is_circuit_terminal && pot_comps != null)
                                 {
                                     FTConnector other = conn.connection;
                                     other = FTCircuit.GetLastConnector(comps, pot_comps, other, prj);

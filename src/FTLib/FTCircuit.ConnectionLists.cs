@@ -178,7 +178,7 @@ namespace FTLib {
                                     if (sourceComp._f38b5_) {
                                         sourceComp = sourceComp._f38b0_();
                                     }
-                                    if (sourceComp._f34ef_) {
+                                    if (sourceComp.is_circuit_terminal) {
                                         FollowPotentialLinks(nodes, ref start_con, ref sourceComp);
                                     }
                                     string circIDStart = "";
@@ -231,7 +231,7 @@ namespace FTLib {
                                     if (targetComp._f38b5_) {
                                         targetComp = targetComp._f38b0_();
                                     }
-                                    if (targetComp._f34ef_) {
+                                    if (targetComp.is_circuit_terminal) {
                                         FollowPotentialLinks(nodes, ref end_con, ref targetComp);
                                     }
                                     string circIDEnd = "";

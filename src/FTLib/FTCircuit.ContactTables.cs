@@ -87,7 +87,7 @@ namespace FTLib
 												// Links are set both ways, so the second pass can
 												// reach the component through the table's connector.
 												connector.label_component = ftcomponent2;
-												ftcomponent2._f38d7_ = connector;
+												ftcomponent2.parent_object = connector;
 											}
 										}
 									}
@@ -122,7 +122,7 @@ namespace FTLib
 									}
 									FTCircuit.SwitchingElementsTable st_swtbl = comp2.GraphProps.text_box.SwitchingElementsTable;
 									List<string> list = new List<string>();
-									object obj = comp2._f38d7_;
+									object obj = comp2.parent_object;
 									bool flag11 = obj is FTConnector;
 									if (flag11)
 									{

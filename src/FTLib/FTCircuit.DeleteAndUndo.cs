@@ -246,7 +246,7 @@ public partial class FTCircuit
                 l._f3423_ = line._f3423_;
                 if (l._f3423_ != null)
                 {
-                    l._f3423_._f38d7_ = l;
+                    l._f3423_.parent_object = l;
                 }
                 line._f3423_ = null;
                 line.connector.line = l;

@@ -298,9 +298,9 @@ namespace FTLib
 
 
 
-                            if (component._f38d7_ != null && component._f38d7_ is FTComponent)
+                            if (component.parent_object != null && component.parent_object is FTComponent)
                             {
-                              FTComponent hostComponent = (FTComponent)component._f38d7_;
+                              FTComponent hostComponent = (FTComponent)component.parent_object;
 
                               if (hostComponent.ObjType == FTObject.ObjectType._e15a_ && hostComponent.connlink != null)
                               {
@@ -339,7 +339,7 @@ namespace FTLib
                                   }
                                 }
                               }
-                              if (hostComponent.ObjType == FTObject.ObjectType._e159_ && hostComponent._f34ef_)
+                              if (hostComponent.ObjType == FTObject.ObjectType._e159_ && hostComponent.is_circuit_terminal)
                               {
                                 string szpos = hostComponent._f344c_(FTConst.PotentialTarget);
                                 if (string.IsNullOrEmpty(szpos) == false)
@@ -359,7 +359,7 @@ namespace FTLib
                                   }
                                 }
                               }
-                              if (!string.IsNullOrEmpty(hostComponent._f34ed_))
+                              if (!string.IsNullOrEmpty(hostComponent.external_reference))
                               {
                                 FTComponent[] matches = prj._f4252_._f2db_(true);
                                 // A tag shared by at least two devices links the text to another
@@ -367,19 +367,19 @@ namespace FTLib
                                 // one in the list wins.
                                 if (matches != null && matches.Length > 1)
                                 {
-                                  string host_tag = hostComponent._f34ed_;
+                                  string host_tag = hostComponent.external_reference;
                                   foreach (FTComponent other_device in matches)
                                   {
-                                    if (hostComponent != other_device && other_device._f34ed_ == host_tag && SharedResources.PDFObjectRefPages.ContainsKey(other_device.ID))
+                                    if (hostComponent != other_device && other_device.external_reference == host_tag && SharedResources.PDFObjectRefPages.ContainsKey(other_device.ID))
                                     {
                                       component.GraphProps.text_box._f35b1_ = SharedResources.PDFObjectRefPages[other_device.ID];
                                     }
                                   }
                                 }
                               }
-                              if (hostComponent._f9c3_ > 0 && SharedResources.PDFObjectRefPages.ContainsKey(hostComponent._f9c3_))
+                              if (hostComponent.master_device_id > 0 && SharedResources.PDFObjectRefPages.ContainsKey(hostComponent.master_device_id))
                               {
-                                component.GraphProps.text_box._f35b1_ = SharedResources.PDFObjectRefPages[hostComponent._f9c3_];
+                                component.GraphProps.text_box._f35b1_ = SharedResources.PDFObjectRefPages[hostComponent.master_device_id];
                               }
 
                               FTCircuit found_circuit = this;
@@ -401,9 +401,9 @@ namespace FTLib
                                 }
                               }
                             }
-                            if (component._f38d7_ != null && component._f38d7_ is FTConnector)
+                            if (component.parent_object != null && component.parent_object is FTConnector)
                             {
-                              FTConnector host_conn = (FTConnector)component._f38d7_;
+                              FTConnector host_conn = (FTConnector)component.parent_object;
 
                               if (host_conn._f39a5_ != null && host_conn._f39a5_._f3989_ > 0 && SharedResources.PDFObjectRefPages.ContainsKey(host_conn._f39a5_._f3989_))
                               {
@@ -415,15 +415,15 @@ namespace FTLib
                             // overrides every earlier link rule.
                             FTComponent root_component = component._f38b0_();
 
-                            if (!string.IsNullOrEmpty(root_component._f34ed_))
+                            if (!string.IsNullOrEmpty(root_component.external_reference))
                             {
                               FTComponent[] devices_snap = prj._f4252_._f2db_(true);
                               if (devices_snap != null && devices_snap.Length > 1)
                               {
-                                string root_tag = root_component._f34ed_;
+                                string root_tag = root_component.external_reference;
                                 foreach (FTComponent snap_device in devices_snap)
                                 {
-                                  if (root_component != snap_device && snap_device._f34ed_ == root_tag && SharedResources.PDFObjectRefPages.ContainsKey(snap_device.ID))
+                                  if (root_component != snap_device && snap_device.external_reference == root_tag && SharedResources.PDFObjectRefPages.ContainsKey(snap_device.ID))
                                   {
                                     component.GraphProps.text_box._f35b1_ = SharedResources.PDFObjectRefPages[snap_device.ID];
                                   }

@@ -86,7 +86,7 @@ namespace FTLib
                     {
                         // Members with this reference set are skipped and do not count toward
                         // agreement.
-                        if (c._f38d7_ != null)
+                        if (c.parent_object != null)
                             continue;
                         if (c._f340c_.blueprint_object && c._f340c_.designation_id > 0)
                         {
@@ -185,7 +185,7 @@ namespace FTLib
                                                 // extent marks the text for fresh auto-placement.
                                                 // The designation text of components with this flag
                                                 // set keeps its position.
-                                                if (t.attrib_name != FTConst.ObjectID || !comp._f34ef_)
+                                                if (t.attrib_name != FTConst.ObjectID || !comp.is_circuit_terminal)
                                                 {
                                                     txt.GraphProps.origin = new PointD(-1, -1);
                                                     txt.GraphProps.extent = new SizeD();
@@ -469,7 +469,7 @@ namespace FTLib
                         // Only cross-reference objects with this reference set are collected.
                         // Deletion happens after the loop because the list cannot change while it
                         // is being enumerated.
-                        if (v_comp._f38d7_ != null && v_comp.is_cross_reference_object)
+                        if (v_comp.parent_object != null && v_comp.is_cross_reference_object)
                             to_delete.Add(v_comp);
                         v_comp._f395a_ = null; // break connection to circuit
                     }
@@ -796,7 +796,7 @@ namespace FTLib
             var items = new List<FTComponent>();
             foreach (FTComponent c in Components)
             {
-                if (c._f9c3_ == id)
+                if (c.master_device_id == id)
                     items.Add(c);
             }
 
@@ -888,7 +888,7 @@ namespace FTLib
                 var items = new List<FTComponent>();
                 foreach (FTComponent v_comp in Components)
 
-                    if (v_comp._f35b6_ && v_comp._f38d7_ != null && v_comp.GraphProps.visible)
+                    if (v_comp._f35b6_ && v_comp.parent_object != null && v_comp.GraphProps.visible)
                     {
                         items.Add(v_comp);
                         v_comp.GraphProps.visible = false;

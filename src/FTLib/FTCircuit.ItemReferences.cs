@@ -101,7 +101,7 @@ namespace FTLib
 								// For these components the designation comes from an attribute
 								// instead, and the differing drawing and revision are only filled
 								// in on this path; otherwise both stay null.
-								if (comp._f34ef_)
+								if (comp.is_circuit_terminal)
 								{
 									main_desig = comp.GetAttributeValue(FTConst.PotentialDesignation);
 									comp._f352b_(out diff_drawing, out diff_revision);

@@ -982,8 +982,8 @@ namespace FTLib
                     component._f3423_ = null;
 
                 // If the component is lost its reference, then remove it
-                if (component._f38d7_ != null && !fast_ids.ContainsKey(component._f38d7_))
-                    component._f38d7_ = null;
+                if (component.parent_object != null && !fast_ids.ContainsKey(component.parent_object))
+                    component.parent_object = null;
 
                 // Get all the available connectors
                 foreach (FTConnector connector in component.GetAllConnectors(connectors))

@@ -238,7 +238,7 @@ public partial class FTCircuit
 
 			gen_cut.connlink = new FTComponent.TargetDesignation();
 			gen_cut._f3406_.MoName = FTObject.GetMultiPinName(gen_cut.ObjType, owner);
-			gen_cut._f1247_ = false;
+			gen_cut.display_in_parts_lists = false;
 
 			FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] gz = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[3];
 
@@ -531,8 +531,8 @@ public partial class FTCircuit
 
 					var org_circ = ref_circ;
 
-					var org_c = ref_circ.FindComponent(comp._f9c3_);
-					if (org_c == null && prj != null) org_c = prj.FindComponent(comp._f9c3_, out org_circ);
+					var org_c = ref_circ.FindComponent(comp.master_device_id);
+					if (org_c == null && prj != null) org_c = prj.FindComponent(comp.master_device_id, out org_circ);
 
 					if (org_c != null)
 						{
@@ -679,8 +679,8 @@ public partial class FTCircuit
 						{
 						var org_circ = ref_circ;
 
-						var org_c = ref_circ.FindComponent(comp._f9c3_);
-						if (org_c == null && prj != null) org_c = prj.FindComponent(comp._f9c3_, out org_circ);
+						var org_c = ref_circ.FindComponent(comp.master_device_id);
+						if (org_c == null && prj != null) org_c = prj.FindComponent(comp.master_device_id, out org_circ);
 
 						if (org_c != null)
 							{

@@ -348,11 +348,11 @@ namespace FTLib
 				    else
 					    if ((types & ComponentKinds.CrossReferences)==ComponentKinds.CrossReferences 
 						    && (comp.is_cross_reference_object
-						    || comp._f34ed_?.Any() == true)) // cross-ref. connection data
+						    || comp.external_reference?.Any() == true)) // cross-ref. connection data
 					    l.Add(comp);
 				    else
 					    if ((types & ComponentKinds.Interruptions)==ComponentKinds.Interruptions 
-						    && comp._f34ef_)
+						    && comp.is_circuit_terminal)
 					    l.Add(comp);
 				    else
 					    // component attribute link
@@ -598,7 +598,7 @@ namespace FTLib
                 var list = new List<FTComponent>();
                 foreach (FTComponent comp in Components)
                 {
-                    if (comp.is_cross_reference_object && comp._f34ed_ == label)
+                    if (comp.is_cross_reference_object && comp.external_reference == label)
                     {
                         if ( list == null ) list = new List<FTComponent>();
                         
@@ -640,7 +640,7 @@ namespace FTLib
                     var dict = default(Dictionary<string, List<FTComponent>>);
                     foreach (FTComponent comp in this.Components)
                     {
-                        if (comp.ObjType == FTObject.ObjectType._e159_ && comp._f34ef_)
+                        if (comp.ObjType == FTObject.ObjectType._e159_ && comp.is_circuit_terminal)
                         {
                             string text = comp._f344c_(FTConst.PotentialTarget);
                             if ( !string.IsNullOrEmpty(text) )

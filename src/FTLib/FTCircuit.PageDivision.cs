@@ -25,8 +25,8 @@ public partial class FTCircuit
       }
       foreach (FTComponent frameComp in frame_comps)
       {
-        // Only text boxes with _f35b6_ set and no _f38d7_ contribute attribute names.
-        if (frameComp.GraphProps.text_box != null && frameComp.GraphProps.text_box.IsDialogElement && frameComp._f38d7_ == null)
+        // Only text boxes with _f35b6_ set and no parent_object contribute attribute names.
+        if (frameComp.GraphProps.text_box != null && frameComp.GraphProps.text_box.IsDialogElement && frameComp.parent_object == null)
         {
           foreach (string attrib in frameComp.GraphProps.text_box.variableLines)
           {

@@ -865,9 +865,9 @@ namespace FTLib
                 try
                 {
                     if (com.GraphProps.layer == 0 && com.GraphProps.text_box != null && com.GraphProps.text_box.IsDialogElement &&
-                        com._f38d7_ != null & com._f38d7_ is FTComponent)
+                        com.parent_object != null & com.parent_object is FTComponent)
                     {
-                        var vat1 = (FTComponent)com._f38d7_;
+                        var vat1 = (FTComponent)com.parent_object;
                         if (vat1.GraphProps.layer == 0)
                         {
                             // Besitzer gefunden
@@ -880,7 +880,7 @@ namespace FTLib
                                     if (a._f3883_ == com && string.IsNullOrEmpty(a.value))
                                     {
                                         a._f3883_ = null;
-                                        com._f38d7_ = null;
+                                        com.parent_object = null;
                                         com.GraphProps.text_box.attributeIds = null;
                                         result = true;
                                         break;

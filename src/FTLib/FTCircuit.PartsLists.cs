@@ -530,7 +530,7 @@ namespace FTLib
 				if (Math.Abs(border_comp.GraphProps.extent.Width - border_extent.Width) > 5)
 					border_comp.GraphProps.extent.Width = border_extent.Width;
 				border_comp._f38aa_ = true;
-				border_comp._f1247_ = false;
+				border_comp.display_in_parts_lists = false;
 				// The component is resized to the border size divided by its scale, so once scaled
 				// it matches the border.
 				comp.GraphProps._f3571_(new RectangleD(

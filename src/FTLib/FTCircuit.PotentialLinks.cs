@@ -19,7 +19,7 @@ namespace FTLib
 
                 // Visited IDs stop cycles between link components. The loop ends when the current
                 // component is not a potential link or has been seen before.
-                while (comp._f34ef_ && !proc_comp.ContainsKey(comp.ID))
+                while (comp.is_circuit_terminal && !proc_comp.ContainsKey(comp.ID))
                 {
                     proc_comp.Add(comp.ID, comp);
 

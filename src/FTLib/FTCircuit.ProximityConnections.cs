@@ -663,7 +663,7 @@ namespace FTLib
 									//add new designation
 									ltexts.Add(ltext);
 									connector.label_component = ltext;
-									ltext._f38d7_ = connector;
+									ltext.parent_object = connector;
 								}
 							}
 
@@ -773,7 +773,7 @@ namespace FTLib
 								//add new designation
 								ltexts.Add(ltext);
 								comp._f3423_ = ltext;
-								ltext._f38d7_ = comp;
+								ltext.parent_object = comp;
 
 								//remove element from component list
 								prim_layer._f3721_(prim_layer._f36f4_[ind]);

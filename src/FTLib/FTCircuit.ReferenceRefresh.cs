@@ -21,7 +21,7 @@ namespace FTLib
                             return comps;
                         }	
                         // refresh contact designation
-                        long relation_id = comp._f9c3_;
+                        long relation_id = comp.master_device_id;
                         if ((relation_id > 0) && objectIds.ContainsKey(relation_id))
                         {
                             object objRelation = objectIds[relation_id];
@@ -69,7 +69,7 @@ namespace FTLib
                                             // Only the relation id is set here; the designation
                                             // itself is refined on a later pass, once this id is
                                             // found in objectIds.
-                                            comp._f9c3_ = othercoil.ID;
+                                            comp.master_device_id = othercoil.ID;
                                             // The first qualifying component wins, so with several
                                             // candidates the result depends on the key order of
                                             // refs.
@@ -769,7 +769,7 @@ namespace FTLib
                 // The capacity is only a size hint; the dictionary holds the connector ids already
                 // visited.
                 Dictionary<long, bool> lLastConnectors = new Dictionary<long, bool>(pot_comps.Count);
-                while (line_src_target_con.component._f34ef_)
+                while (line_src_target_con.component.is_circuit_terminal)
                 {
                     FTComponent comp = line_src_target_con.component;
                     string connectionBranchDesignation = comp._f344c_(FTConst.PotentialTarget);

@@ -281,7 +281,7 @@ namespace FTLib
 												&& comp.Cable._f390a_ > 0
 												&& !single_line_ids.Contains(outer_line.ID))
 											{
-												outer_line._f1247_ = false;
+												outer_line.display_in_parts_lists = false;
 											}
 											//es kann vorkommen, dass mehrfach auf dieselbe Linie
 											//zugegriffen wird -> nur einmal eintragen
@@ -362,7 +362,7 @@ namespace FTLib
 													compcoll.Add(label);
 
 												outer_line._f3423_ = label;
-												label._f38d7_ = outer_line;
+												label.parent_object = outer_line;
 											}
 										}
 										catch

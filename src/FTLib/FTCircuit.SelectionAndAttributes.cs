@@ -84,15 +84,15 @@ namespace FTLib
                     if (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && !component._f38b5_)
                     {
                         bool flag = false;
-                        if (component._f38d7_ == null)
+                        if (component.parent_object == null)
                         {
                             flag = true;
                         }
-                        else if (component._f38d7_ is FTComponent && ((FTComponent) component._f38d7_).GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component.parent_object is FTComponent && ((FTComponent) component.parent_object).GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
                         {
                             flag = true;
                         }
-                        else if (component._f38d7_ is FTConnector && ((FTConnector) component._f38d7_).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component._f38d7_).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component.parent_object is FTConnector && ((FTConnector) component.parent_object).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component.parent_object).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
                         {
                             flag = true;
                         }
@@ -129,15 +129,15 @@ namespace FTLib
                     if (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)
                     {
                         bool flag = false;
-                        if (component._f38d7_ == null)
+                        if (component.parent_object == null)
                         {
                             flag = true;
                         }
-                        else if (component._f38d7_ is FTComponent && ((FTComponent) component._f38d7_).GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component.parent_object is FTComponent && ((FTComponent) component.parent_object).GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
                         {
                             flag = true;
                         }
-                        else if (component._f38d7_ is FTConnector && ((FTConnector) component._f38d7_).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component._f38d7_).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component.parent_object is FTConnector && ((FTConnector) component.parent_object).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component.parent_object).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
                         {
                             flag = true;
                         }
@@ -172,15 +172,15 @@ namespace FTLib
                     if (component._f38b0_().GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)
                     {
                         bool flag = false;
-                        if (component._f38d7_ == null)
+                        if (component.parent_object == null)
                         {
                             flag = true;
                         }
-                        else if (component._f38d7_ is FTComponent && ((FTComponent) component._f38d7_).GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component.parent_object is FTComponent && ((FTComponent) component.parent_object).GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
                         {
                             flag = true;
                         }
-                        else if (component._f38d7_ is FTConnector && ((FTConnector) component._f38d7_).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component._f38d7_).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component.parent_object is FTConnector && ((FTConnector) component.parent_object).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component.parent_object).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
                         {
                             flag = true;
                         }
@@ -212,7 +212,7 @@ namespace FTLib
                 FTCircuit.ComponentList<FTComponent> lst = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
                 foreach (FTComponent component in this.Components)
                 {
-                    if ((((component._f38d7_ == null) && (component.ObjType != FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected))
+                    if ((((component.parent_object == null) && (component.ObjType != FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected))
                     {
                         lst.Add(component);
                         if ((max > 0) && (lst.Count >= max))
@@ -238,7 +238,7 @@ namespace FTLib
             FTCircuit.ComponentList<FTComponent> lst = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
             foreach (FTComponent component in this.Components)
             {
-                if (((((component._f38d7_ == null) || (component.ObjType == FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)))
+                if (((((component.parent_object == null) || (component.ObjType == FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)))
                 {
                     lst.Add(component);
                     if ((max > 0) && (lst.Count >= max))
@@ -291,10 +291,10 @@ namespace FTLib
             if (marked)
             {
                 component.SetAttribute(FTConst.PotentialDesignation, "", "");
-                component._f34ef_ = true;
+                component.is_circuit_terminal = true;
             }
             component._f3406_.MoName = FTObject.GetMultiPinName(component.ObjType, medium);
-            component._f1247_ = false;
+            component.display_in_parts_lists = false;
             this.Components.Add(component);
             // The 12 by 12 box is placed so its centre falls on the given point: for a centre of
             // (100, 50) the origin is (94, 44).
@@ -611,7 +611,7 @@ namespace FTLib
                                     // setting is on; otherwise it goes to the circuit's fixed
                                     // layer.
                                     component2.GraphProps.layer = this.DrawingLayers._f2da1_ ? layer : this.DrawingLayers.new_object_layer;
-                                    component2._f1247_ = false;
+                                    component2.display_in_parts_lists = false;
                                     component2.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { designation + "." + name }, FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18e_, 0.0, Color.Black, halign, valign, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
                                     component2.GraphProps.text_box.attributeIds = new long[] { attribute2.ID };
                                     // The value replaces the first text entry only when it is
@@ -639,7 +639,7 @@ namespace FTLib
                                     attribute2._f3883_ = component2;
                                     // The label is linked back to its owner, which the selection
                                     // methods use to decide whether a component is free.
-                                    component2._f38d7_ = obj;
+                                    component2.parent_object = obj;
                                     // This runs after the text box and extent are set, since it
                                     // works on those values.
                                     component2.GraphProps.GetTextBounds();
@@ -869,7 +869,7 @@ namespace FTLib
                                     }
                                     this.Components.Add(component2);
                                     attribute2._f3883_ = component2;
-                                    component2._f38d7_ = obj;
+                                    component2.parent_object = obj;
                                     component2.GraphProps.GetTextBounds();
                                 }
                             }

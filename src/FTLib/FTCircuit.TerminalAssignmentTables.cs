@@ -140,7 +140,7 @@ namespace FTLib
                                 else
                                 {
                                   int_comp_descr = int_comp.designation;
-                                  if (int_comp._f34ef_)
+                                  if (int_comp.is_circuit_terminal)
                                   {
                                     int_comp_descr = int_comp.GetAttributeValue(FTConst.PotentialDesignation);
                                   }
@@ -209,7 +209,7 @@ namespace FTLib
                                 else
                                 {
                                   ext_comp_descr = ext_comp.designation;
-                                  if (ext_comp._f34ef_)
+                                  if (ext_comp.is_circuit_terminal)
                                   {
                                     ext_comp_descr = ext_comp.GetAttributeValue(FTConst.PotentialDesignation);
                                   }

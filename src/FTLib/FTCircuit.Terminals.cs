@@ -11,7 +11,7 @@ namespace FTLib
 		/// <summary>
 		/// Records each designated tube or wire line into all_tubes or all_wires, keyed by line ID.
 		/// Dictionary.Add throws on a repeated ID. Components with at least one connection and
-		/// _f34ef_ set are grouped by their potential string, without duplicates.
+		/// is_circuit_terminal set are grouped by their potential string, without duplicates.
 		/// </summary>
 		private static void FillPotentialList
 		(
@@ -61,7 +61,7 @@ namespace FTLib
 						}
 					}
 				}
-				if( comp_has_connection && comp._f34ef_ )
+				if( comp_has_connection && comp.is_circuit_terminal )
 				{
 					string potential = comp._f344c_(FTConst.PotentialTarget);
 					if( !string.IsNullOrEmpty(potential) )
@@ -286,7 +286,7 @@ namespace FTLib
 		}
 
 		/// <summary>
-		/// Returns the _e159_ components other than comp_id that have _f34ef_ set. When type is NA
+		/// Returns the _e159_ components other than comp_id that have is_circuit_terminal set. When type is NA
 		/// they are all taken; otherwise they are filtered by type or by sharing comp_id's
 		/// potential. With only_free, any whose potential occurs on more than one candidate is
 		/// dropped. Returns null on failure.
@@ -318,7 +318,7 @@ namespace FTLib
 					{
 						if( comp.ID != comp_id && comp.ObjType == FTObject.ObjectType._e159_ )
 						{
-							if( comp._f34ef_ )
+							if( comp.is_circuit_terminal )
 							{
 								try
 								{
@@ -407,7 +407,7 @@ namespace FTLib
 								}
 
 								//add conductively potential-connected connectors
-								if( con.connection.component._f34ef_ && potentials != null )
+								if( con.connection.component.is_circuit_terminal && potentials != null )
 								{
 									try {
 										string potential = con.connection.component._f344c_(FTConst.PotentialTarget);
@@ -581,7 +581,7 @@ namespace FTLib
 				{
 					if( comp.GraphProps.text_box != null && comp.GraphProps.text_box.SwitchingElementsTable != null )
 					{
-						FTObject linked = comp._f38d7_;
+						FTObject linked = comp.parent_object;
 						if( linked != null && (linked is FTConnector) )
 						{
 							FTComponent connected_comp = ((FTConnector) linked).component;

@@ -38,7 +38,7 @@ namespace FTLib {
 			if (component == null) {
 				FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] c = null;
 				component = new FTComponent(FTObject.ObjectType.Component);
-				component._f1247_ = false;
+				component.display_in_parts_lists = false;
 				if (type == FTConnector.TerminatorType.BlindPlug) {
 					c = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[2];
 					component.GraphProps.extent = new SizeD(8, 5);
@@ -248,7 +248,7 @@ namespace FTLib {
 					component.GraphProps.ScaleGraphics(_fea7_, false, true);
 				}
 
-				component._f1247_ = false;
+				component.display_in_parts_lists = false;
 			}
 
 			return component;

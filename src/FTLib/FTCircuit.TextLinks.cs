@@ -505,9 +505,9 @@ namespace FTLib
                 {
                     // A component with a non-zero potential attribute is flagged as a potential
                     // component permanently; the flag is never cleared here.
-                    if (!comp._f34ef_ && comp._f344e_(FTConst.PotentialDesignation) > 0)
-                        comp._f34ef_ = true;
-                    if (comp._f34ef_)
+                    if (!comp.is_circuit_terminal && comp._f344e_(FTConst.PotentialDesignation) > 0)
+                        comp.is_circuit_terminal = true;
+                    if (comp.is_circuit_terminal)
                     {
                         string key = comp._f344c_(FTConst.PotentialTarget);
                         if (!string.IsNullOrEmpty(key))
@@ -525,7 +525,7 @@ namespace FTLib
                 {
                     if (worker != null && worker.CancellationPending)
                         return null;
-                    if (comp._f34ef_)
+                    if (comp.is_circuit_terminal)
                     {
                         FTComponent partnerComp = comp._f344d_(FTConst.PotentialTarget);
                         string key = comp._f344c_(FTConst.PotentialTarget);
@@ -571,11 +571,11 @@ namespace FTLib
                     // when inside a project.
                     foreach (FTComponent comp in crossRefComps)
                     {
-                        if (!string.IsNullOrEmpty(comp._f34ed_))
+                        if (!string.IsNullOrEmpty(comp.external_reference))
                         {
-                            if (!crossRefGroups.ContainsKey(comp._f34ed_))
-                                crossRefGroups.Add(comp._f34ed_, new FTCircuit.ComponentList<FTComponent>(1, comps._fea7_));
-                            FTCircuit.ComponentList<FTComponent> group = crossRefGroups[comp._f34ed_];
+                            if (!crossRefGroups.ContainsKey(comp.external_reference))
+                                crossRefGroups.Add(comp.external_reference, new FTCircuit.ComponentList<FTComponent>(1, comps._fea7_));
+                            FTCircuit.ComponentList<FTComponent> group = crossRefGroups[comp.external_reference];
                             group.Add(comp);
                         }
                     }
@@ -604,12 +604,12 @@ namespace FTLib
                                     labelComp.GraphProps.text_box.lines = new string[] { "" };
                                     labelComp.GraphProps.text_box.displayLines = null;
                                 }
-                                if (!string.IsNullOrEmpty(comp._f34ed_) && comp._f34ee_)  // only connected reference objects
+                                if (!string.IsNullOrEmpty(comp.external_reference) && comp._f34ee_)  // only connected reference objects
                                 {
-                                    if (crossRefGroups.ContainsKey(comp._f34ed_))
+                                    if (crossRefGroups.ContainsKey(comp.external_reference))
                                     {
                                         FTCircuit.ComponentList<FTComponent> group =
-                                            crossRefGroups[comp._f34ed_];
+                                            crossRefGroups[comp.external_reference];
                                         // A reference with no partner only counts as changed if
                                         // its label showed text and its source does not end with
                                         // the reference-marker constant.
@@ -1006,8 +1006,8 @@ namespace FTLib
 
                         // Texts bound to a dimension value are left to the resolver without
                         // precomputed values.
-                        if (textComp._f38d7_ != null &&
-                            textComp._f38d7_.ObjType == FTObject.ObjectType._e161_ &&
+                        if (textComp.parent_object != null &&
+                            textComp.parent_object.ObjType == FTObject.ObjectType._e161_ &&
                             textComp.GraphProps.text_box.variableLines.Length > 0 &&
                             textComp.GraphProps.text_box.variableLines[0].EndsWith(".~DimensionValueString"))
                         {
@@ -1019,7 +1019,7 @@ namespace FTLib
                             // When the per-line reference array is missing or out of length it is
                             // rebuilt: lines ending in the reference marker point at the bound
                             // object, others keep their old IDs by position.
-                            if (textComp._f38d7_ != null &&
+                            if (textComp.parent_object != null &&
                                 (textComp.GraphProps.text_box.attributeIds == null ||
                                  textComp.GraphProps.text_box.attributeIds.Length != textComp.GraphProps.text_box.variableLines.Length
                                 )
@@ -1031,7 +1031,7 @@ namespace FTLib
                                 for (int i = 0; i < textComp.GraphProps.text_box.attributeIds.Length; ++i)
                                 {
                                     if (textComp.GraphProps.text_box.variableLines[i].EndsWith(FTConst.DotObjectID))
-                                        textComp.GraphProps.text_box.attributeIds[i] = textComp._f38d7_.ID;
+                                        textComp.GraphProps.text_box.attributeIds[i] = textComp.parent_object.ID;
                                     else if (refs != null && i < refs.Length)
                                         textComp.GraphProps.text_box.attributeIds[i] = refs[i];
                                 }
@@ -1122,7 +1122,7 @@ namespace FTLib
                                                                         {
                                                                             string refName =
                                                                                 targetComp.designation;
-                                                                            if (targetComp._f34ef_)
+                                                                            if (targetComp.is_circuit_terminal)
                                                                             {
                                                                                 refName = targetComp.GetAttributeValue(
                                                                                     FTConst.PotentialDesignation);
@@ -1180,8 +1180,8 @@ namespace FTLib
                                                                         : false);
                                                                 try
                                                                 {
-                                                                    if (textComp._f38d7_ != null &&
-                                                                        textComp._f38d7_.ID == targetComp.ID)
+                                                                    if (textComp.parent_object != null &&
+                                                                        textComp.parent_object.ID == targetComp.ID)
                                                                     {
                                                                         showFull = targetComp._f340c_._f319f_;
                                                                     }
@@ -1371,7 +1371,7 @@ namespace FTLib
                                                                     // A connector link on an unbound text shows the
                                                                     // flagged partner's formatted designation; otherwise
                                                                     // the connector's own display text is used.
-                                                                    if (textComp._f38d7_ == null &&
+                                                                    if (textComp.parent_object == null &&
                                                                         targetConnector._f39a5_ != null &&
                                                                         targetConnector._f39a5_.target_id > 0 &&
                                                                         objectIds.ContainsKey(

@@ -91,14 +91,14 @@ namespace FTLib {
                     if (flag5) {
                         return false;
                     }
-                    // Components, cable tops and _f1247_ elements count as main components only
-                    // when they have no owner in _f38d7_; owned ones fall through to the later
+                    // Components, cable tops and display_in_parts_lists elements count as main components only
+                    // when they have no owner in parent_object; owned ones fall through to the later
                     // tests.
-                    bool flag6 = (ftcomponent.ObjType == FTObject.ObjectType.Component || ftcomponent.ObjType == FTObject.ObjectType.CabTop || ftcomponent._f1247_) && ftcomponent._f34d8_ && ftcomponent._f38d7_ == null;
+                    bool flag6 = (ftcomponent.ObjType == FTObject.ObjectType.Component || ftcomponent.ObjType == FTObject.ObjectType.CabTop || ftcomponent.display_in_parts_lists) && ftcomponent._f34d8_ && ftcomponent.parent_object == null;
                     if (flag6) {
                         return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.MainComponents);
                     }
-                    bool flag7 = ftcomponent.ObjType == FTObject.ObjectType.Group && ftcomponent._f38d7_ == null && ftcomponent._f38a6_;
+                    bool flag7 = ftcomponent.ObjType == FTObject.ObjectType.Group && ftcomponent.parent_object == null && ftcomponent._f38a6_;
                     if (flag7) {
                         return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.MainComponents);
                     }
@@ -138,21 +138,21 @@ namespace FTLib {
                     if (flag16) {
                         return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.Cables);
                     }
-                    bool flag17 = ftcomponent.ObjType == FTObject.ObjectType.Text && ftcomponent._f38d7_ == null;
+                    bool flag17 = ftcomponent.ObjType == FTObject.ObjectType.Text && ftcomponent.parent_object == null;
                     if (flag17) {
                         return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.TextBoxes);
                     }
                     // Only a linked text whose box holds exactly one non-empty reference string is
                     // classed by its owner; any other attached text falls through and ends as not
                     // selected.
-                    bool flag18 = ftcomponent.ObjType == FTObject.ObjectType.Text && !ftcomponent._f38aa_ && ftcomponent._f38d7_ != null && ftcomponent.GraphProps.text_box != null && ftcomponent.GraphProps.text_box.IsDialogElement && ftcomponent.GraphProps.text_box.variableLines != null && ftcomponent.GraphProps.text_box.variableLines.Length == 1 && !string.IsNullOrEmpty(ftcomponent.GraphProps.text_box.variableLines[0]);
+                    bool flag18 = ftcomponent.ObjType == FTObject.ObjectType.Text && !ftcomponent._f38aa_ && ftcomponent.parent_object != null && ftcomponent.GraphProps.text_box != null && ftcomponent.GraphProps.text_box.IsDialogElement && ftcomponent.GraphProps.text_box.variableLines != null && ftcomponent.GraphProps.text_box.variableLines.Length == 1 && !string.IsNullOrEmpty(ftcomponent.GraphProps.text_box.variableLines[0]);
                     if (flag18) {
                         // The three suffix tests classify a linked text by the ending of its
                         // single reference string, and they apply only when the owner is a
                         // component.
-                        bool flag19 = ftcomponent._f38d7_ is FTComponent && ftcomponent.GraphProps.text_box.variableLines[0].EndsWith(FTConst.ObjectID);
-                        bool flag20 = ftcomponent._f38d7_ is FTComponent && ftcomponent.GraphProps.text_box.variableLines[0].EndsWith(FTConst.CableBundleDesignation);
-                        bool flag21 = ftcomponent._f38d7_ is FTComponent && ftcomponent.GraphProps.text_box.variableLines[0].EndsWith(FTConst.PotentialDesignation);
+                        bool flag19 = ftcomponent.parent_object is FTComponent && ftcomponent.GraphProps.text_box.variableLines[0].EndsWith(FTConst.ObjectID);
+                        bool flag20 = ftcomponent.parent_object is FTComponent && ftcomponent.GraphProps.text_box.variableLines[0].EndsWith(FTConst.CableBundleDesignation);
+                        bool flag21 = ftcomponent.parent_object is FTComponent && ftcomponent.GraphProps.text_box.variableLines[0].EndsWith(FTConst.PotentialDesignation);
                         // Texts whose reference ends in either of the two component suffixes are
                         // treated as component designations.
                         bool flag22 = flag19 || flag21;
@@ -163,17 +163,17 @@ namespace FTLib {
                         if (flag23) {
                             return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.CableDesignations);
                         }
-                        bool flag24 = ftcomponent._f38d7_ is FTConnector;
+                        bool flag24 = ftcomponent.parent_object is FTConnector;
                         if (flag24) {
                             return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.ConnectorDesignations);
                         }
-                        bool flag25 = ftcomponent._f38d7_ is FTLine;
+                        bool flag25 = ftcomponent.parent_object is FTLine;
                         if (flag25) {
                             return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.LineDesignations);
                         }
                         // A component-owned text matching none of the three suffixes counts as an
                         // attribute link.
-                        bool flag26 = ftcomponent._f38d7_ is FTComponent && !flag19 && !flag20 && !flag21;
+                        bool flag26 = ftcomponent.parent_object is FTComponent && !flag19 && !flag20 && !flag21;
                         if (flag26) {
                             return FTCircuit.HasFlags(type, FTCircuit.ObjectTypes.AttributeLinks);
                         }
@@ -395,14 +395,14 @@ namespace FTLib {
                                             ftcomponent.DKI = ftcomponent2.DKI.Clone(true);
                                             ftcomponent.DKI.sym_name = sym_name;
                                         }
-                                        ftcomponent._f1247_ = ftcomponent2._f1247_;
+                                        ftcomponent.display_in_parts_lists = ftcomponent2.display_in_parts_lists;
                                         ftcomponent._f3423_ = ftcomponent2._f3423_;
                                         // The copied designation label is pointed at its new
                                         // owner, so it does not keep referring to the deleted
                                         // terminal.
                                         bool flag17 = ftcomponent._f3423_ != null;
                                         if (flag17) {
-                                            ftcomponent._f3423_._f38d7_ = ftcomponent;
+                                            ftcomponent._f3423_.parent_object = ftcomponent;
                                         }
                                         ftcomponent._f340c_ = ftcomponent2._f340c_;
                                         ftcomponent.designation = ftcomponent2.designation;
@@ -536,7 +536,7 @@ namespace FTLib {
                     flag2 = ftcomponent2 != null
                         && !ftcomponent2._f34d7_
                         && ftcomponent2.ObjType != FTObject.ObjectType.Component
-                        && (ftcomponent2.ObjType != FTObject.ObjectType.CabTop || ftcomponent2._f34ef_)
+                        && (ftcomponent2.ObjType != FTObject.ObjectType.CabTop || ftcomponent2.is_circuit_terminal)
                         && ftcomponent2.ObjType != FTObject.ObjectType.Text
                         && ftcomponent2.ObjType != FTObject.ObjectType.Group;
                 }
@@ -652,11 +652,11 @@ namespace FTLib {
                     }
                     bool flag21;
                     // An existing label keeps its position when requested, for lines, and for
-                    // components flagged _f34ef_. In all other cases it is repositioned below.
+                    // components flagged is_circuit_terminal. In all other cases it is repositioned below.
                     if (!keep_text_pos && !(obj is FTLine))
                     {
                         FTComponent ftcomponent8 = obj as FTComponent;
-                        flag21 = (ftcomponent8 != null && ftcomponent8._f34ef_);
+                        flag21 = (ftcomponent8 != null && ftcomponent8.is_circuit_terminal);
                     }
                     else
                     {
@@ -700,7 +700,7 @@ namespace FTLib {
                         bool flag27 = attrib_comp == ftcomponent10;
                         if (flag27)
                         {
-                            ftcomponent9._f38d7_ = ftcomponent10;
+                            ftcomponent9.parent_object = ftcomponent10;
                         }
                         else
                         {
@@ -777,7 +777,7 @@ namespace FTLib {
                         {
                             textStyle = FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18b_;
                             ftcomponent9 = ((ftcomponent7 != null) ? ftcomponent7 : new FTComponent(FTObject.ObjectType.Text, ftline3.connector.component._f3891_, false));
-                            ftcomponent9._f38d7_ = ftline3;
+                            ftcomponent9.parent_object = ftline3;
                             FTComponent.ComponentGraphics._f354f_ lineAlign;
                             double num2;
                             // Line labels follow the line, and their rotation comes from _f346f_.

@@ -337,10 +337,10 @@ namespace FTLib
                                 comp_des.GraphProps.text_box.FrameStyle = comp._f34b8_(fmt) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
                                 Components.Add(comp_des);
                                 // The two links point both ways: comp._f3423_ goes to the label
-                                // and comp_des._f38d7_ goes back to the component; both must be
+                                // and comp_des.parent_object goes back to the component; both must be
                                 // set.
                                 comp._f3423_ = comp_des;
-                                comp_des._f38d7_ = comp;
+                                comp_des.parent_object = comp;
                             }
                             // Any components returned here are added to the circuit even when the
                             // second label is disabled.

@@ -533,7 +533,7 @@ namespace FTLib
                     return _f3420_(FTConst.CableBundleDesignation);
                 else if (ObjType == ObjectType.connlink)
                     return _f3420_(FTConst.TerminalStripDesignation);
-                else if (ObjType == ObjectType._e159_ && _f34ef_)
+                else if (ObjType == ObjectType._e159_ && is_circuit_terminal)
                     return _f3420_(FTConst.PotentialDesignation);
             }
             catch
@@ -580,7 +580,7 @@ namespace FTLib
                     if (attr.name == name_str)
                     {
                         attr._f3883_ = text_comp;
-                        text_comp._f38d7_ = this;
+                        text_comp.parent_object = this;
                         return true;
                     }
                 }
@@ -741,7 +741,7 @@ namespace FTLib
                     _ret_.Add(_f3423_);
                     if (remove_relation)
                     {
-                        _f3423_._f38d7_ = null;
+                        _f3423_.parent_object = null;
                         _f3423_ = null;
                     }
                 }
@@ -751,7 +751,7 @@ namespace FTLib
                     {
                         _ret_.Add(supp);
                         if (remove_relation)
-                            supp._f38d7_ = null;
+                            supp.parent_object = null;
                     }
                     if (remove_relation)
                         _f395a_.Clear();
@@ -764,7 +764,7 @@ namespace FTLib
                         _ret_.Add(attr._f3883_);
                         if (remove_relation)
                         {
-                            attr._f3883_._f38d7_ = null;
+                            attr._f3883_.parent_object = null;
                             attr._f3883_ = null;
                         }
                     }
@@ -777,7 +777,7 @@ namespace FTLib
                         _ret_.Add(con.label_component);
                         if (remove_relation)
                         {
-                            con.label_component._f38d7_ = null;
+                            con.label_component.parent_object = null;
                             con.label_component = null;
                         }
                     }

@@ -595,7 +595,7 @@ namespace FTLib
 											if (con.label_component != null)
 											{
 												pre_conleft.label_component = con.label_component;
-												pre_conleft.label_component._f38d7_ = pre_conleft;
+												pre_conleft.label_component.parent_object = pre_conleft;
 												con.label_component = null;
 											}
 										} else if (lay._f36d1_.Length > 1 && con == lay._f36d1_ [1] && pre_conright != null)
@@ -619,7 +619,7 @@ namespace FTLib
 											if (con.label_component != null)
 											{
 												pre_conright.label_component = con.label_component;
-												pre_conright.label_component._f38d7_ = pre_conright;
+												pre_conright.label_component.parent_object = pre_conright;
 												con.label_component = null;
 											}
 										}

@@ -65,7 +65,7 @@ namespace FTLib
                     id = 0;
                     return connlink.display_label + "";
                 }
-                else if (_f34ef_)
+                else if (is_circuit_terminal)
                 {
                     return GetAttributeValue(FTConst.PotentialDesignation) + "";
                 }
@@ -254,9 +254,9 @@ namespace FTLib
                 {
                     double comp_center_x = comp.GraphProps.origin.X + comp.GraphProps.extent.Width / 2;
                     double comp_center_y = comp.GraphProps.origin.Y + comp.GraphProps.extent.Height / 2;
-                    // Children anchored through _f38d7_, and all children of a cross-reference
+                    // Children anchored through parent_object, and all children of a cross-reference
                     // object, are moved but neither scaled nor rotated.
-                    bool transform_child = c._f38d7_ == null && !is_cross_reference_object;
+                    bool transform_child = c.parent_object == null && !is_cross_reference_object;
                     c._f38b9_(comp, _ff82_, _ff83_, _ff89_, comp_center_x, comp_center_y, transform_child, transform_child);
                 }
         }
@@ -513,7 +513,7 @@ namespace FTLib
             // a connector of a grouped component, are skipped so they are not shifted twice.
             if (_f388a_ != null)
                 foreach (FTComponent fc in _f388a_)
-                    if (fc._f38d7_ == null || (fc._f38d7_ is FTComponent && !((FTComponent)fc._f38d7_)._f38b5_) || (fc._f38d7_ is FTConnector && ((FTConnector)fc._f38d7_).component.GroupParent == null))
+                    if (fc.parent_object == null || (fc.parent_object is FTComponent && !((FTComponent)fc.parent_object)._f38b5_) || (fc.parent_object is FTConnector && ((FTConnector)fc.parent_object).component.GroupParent == null))
                         fc._f38c7_(_fdcd_, _fdce_);
         }
         /// <summary>
@@ -527,7 +527,7 @@ namespace FTLib
             if (_f38a6_) _f38c3_(_ff82_, _ff83_, _ff89_, center_x, center_y, comps);
             foreach (FTComponent c in _f388a_)
             {
-                bool transform_child = c._f38d7_ == null;
+                bool transform_child = c.parent_object == null;
                 c._f38b9_(this, _ff82_, _ff83_, _ff89_, center_x, center_y, transform_child, transform_child);
                 c._f38c3_(_ff82_, _ff83_, _ff89_, center_x, center_y, comps);
             }

@@ -230,14 +230,14 @@ namespace FTLib
 		{
 			try
 			{
-				if (this._f9c3_ > 0L)
+				if (this.master_device_id > 0L)
 				{
-					if (visited.ContainsKey(this._f9c3_))
+					if (visited.ContainsKey(this.master_device_id))
 						return true;
 					FTCircuit target = ref_circ;
-					FTComponent ftComponent = ref_circ.FindComponent(this._f9c3_);
+					FTComponent ftComponent = ref_circ.FindComponent(this.master_device_id);
 					if (ftComponent == null && prj != null)
-						ftComponent = prj.FindComponent(this._f9c3_, out target);
+						ftComponent = prj.FindComponent(this.master_device_id, out target);
 					if (ftComponent != null)
 					{
 						visited.Add(ftComponent.ID, true);
@@ -266,14 +266,14 @@ namespace FTLib
 		{
 			try
 			{
-				if (this._f9c3_ > 0L)
+				if (this.master_device_id > 0L)
 				{
-					if (visited.ContainsKey(this._f9c3_))
+					if (visited.ContainsKey(this.master_device_id))
 						return true;
 					FTCircuit target = ref_circ;
-					FTComponent ftComponent = ref_circ.FindComponent(this._f9c3_);
+					FTComponent ftComponent = ref_circ.FindComponent(this.master_device_id);
 					if (ftComponent == null && prj != null)
-						ftComponent = prj.FindComponent(this._f9c3_, out target);
+						ftComponent = prj.FindComponent(this.master_device_id, out target);
 					if (ftComponent != null)
 					{
 						visited.Add(ftComponent.ID, true);
@@ -324,7 +324,7 @@ namespace FTLib
 						return this._f340c_.in_id;
 					// When a link id is set the link target wins over the reference id; a link
 					// back to itself is ignored so the lookup cannot recurse on this component.
-					long num = this._f9c3_ > 0L ? this._f9c3_ : this._f340c_.designation_id;
+					long num = this.master_device_id > 0L ? this.master_device_id : this._f340c_.designation_id;
 					if (num > 0L && num != this.ID)
 					{
 						FTCircuit target = ref_circ;
@@ -352,7 +352,7 @@ namespace FTLib
 				{
 					if (!this._f340c_.inherited_circ)
 						return this._f340c_.circ_id;
-					long num = this._f9c3_ > 0L ? this._f9c3_ : this._f340c_.designation_id;
+					long num = this.master_device_id > 0L ? this.master_device_id : this._f340c_.designation_id;
 					if (num > 0L && num != this.ID)
 					{
 						FTCircuit target = ref_circ;
@@ -380,7 +380,7 @@ namespace FTLib
 				{
 					if (!this._f340c_.inherited_loc)
 						return this._f340c_.loc_id;
-					long num = this._f9c3_ > 0L ? this._f9c3_ : this._f340c_.designation_id;
+					long num = this.master_device_id > 0L ? this.master_device_id : this._f340c_.designation_id;
 					if (num > 0L && num != this.ID)
 					{
 						FTCircuit target = ref_circ;
@@ -443,10 +443,10 @@ namespace FTLib
 				string prefix = src_circ.circuit_number;
 				// A linked component found in another circuit takes its prefix from that circuit,
 				// not from the source circuit.
-				if (this._f9c3_ > 0L && prj != null)
+				if (this.master_device_id > 0L && prj != null)
 				{
 					FTCircuit target;
-					FTComponent ftComponent = prj.FindComponent(this._f9c3_, out target);
+					FTComponent ftComponent = prj.FindComponent(this.master_device_id, out target);
 					if (ftComponent != null && target != null)
 						prefix = target.circuit_number;
 				}
@@ -504,7 +504,7 @@ namespace FTLib
 			return result;
 		}
 
-		public bool _f1247_
+		public bool display_in_parts_lists
 		{
 			get
 			{

@@ -63,9 +63,9 @@ namespace FTLib
         public bool suppressed = false;
 
         /// <summary>
-        /// A text that belongs to a pin: its owner is a connector (as FTCircuit.Drawing/.ComponentCleanup/.SelectionAndAttributes test _f38d7_).
+        /// A text that belongs to a pin: its owner is a connector (as FTCircuit.Drawing/.ComponentCleanup/.SelectionAndAttributes test parent_object).
         /// </summary>
-        public bool IsPinAttribute => _f38d7_ is FTConnector;
+        public bool IsPinAttribute => parent_object is FTConnector;
 
         /// <summary>
         /// The connectors of this component that carry wire data.

@@ -417,9 +417,9 @@ namespace FTLib
 				// offset from the connector point is first rotated back by the owner's other
 				// rotation value and flipped by the sign of its scale, and then rotated by the
 				// owner's rotation.
-				if ((_f38d7_ != null) && ((object)_f38d7_ is FTConnector))
+				if ((parent_object != null) && ((object)parent_object is FTConnector))
 				{
-					FTConnector connector = (FTConnector)((object)_f38d7_);
+					FTConnector connector = (FTConnector)((object)parent_object);
 					FTComponent owner = connector.component;
 					if (owner != null)
 					{
@@ -449,19 +449,19 @@ namespace FTLib
 		{
 			try
 			{
-				if ((_f38d7_ != null) && ((object)_f38d7_ is FTComponent))
+				if ((parent_object != null) && ((object)parent_object is FTComponent))
 				{
 					// Text owned by a component of another kind gets zero rotation.
-					if (!(_f38d7_.ObjType == ObjectType._e161_))
+					if (!(parent_object.ObjType == ObjectType._e161_))
 						return 0;
 
-					FTComponent owner = (FTComponent)((object)_f38d7_);
+					FTComponent owner = (FTComponent)((object)parent_object);
 					deg = owner.GraphProps.rotation;
 				}
 
-				if ((_f38d7_ != null) && ((object)_f38d7_ is FTConnector))
+				if ((parent_object != null) && ((object)parent_object is FTConnector))
 				{
-					FTConnector connector = (FTConnector)((object)_f38d7_);
+					FTConnector connector = (FTConnector)((object)parent_object);
 					FTComponent owner = connector.component;
 					if (owner != null)
 						deg = owner.GraphProps.rotation + connector.GraphProps._f3999_;
@@ -497,7 +497,7 @@ namespace FTLib
 			// Owned or cross-reference text keeps a readable angle unless the caller asks for the
 			// owned text to rotate with the component.
 			if ((GraphProps.text_box != null) && (!rotate_owned_text) &&
-				((_f38d7_ != null) || ((GroupParent != null) && GroupParent.is_cross_reference_object)))
+				((parent_object != null) || ((GroupParent != null) && GroupParent.is_cross_reference_object)))
 				GraphProps.rotation = _f3823_(GraphProps.rotation);
 
 			while (GraphProps.rotation >= 360)
@@ -517,9 +517,9 @@ namespace FTLib
 				// Text attached to a connector writes its angle back to the connector, but only
 				// while the connector's component is in the normal state.
 				if ((ObjType == ObjectType.Text) &&
-					(_f38d7_ != null) && ((object)_f38d7_ is FTConnector))
+					(parent_object != null) && ((object)parent_object is FTConnector))
 				{
-					FTConnector connector = (FTConnector)((object)_f38d7_);
+					FTConnector connector = (FTConnector)((object)parent_object);
 					if ((connector.component != null) && (connector.component.GraphProps.state == ComponentGraphics._f3548_.Normal) &&
 						FTCompare.IsZero(connector.component.GraphProps.NormalizedRotation))
 						connector.GraphProps._f3999_ = GraphProps.NormalizedRotation;
@@ -787,7 +787,7 @@ namespace FTLib
 						{
 							if (text.GraphProps.text_box.attributeIds[0] == ID)
 								return text;
-							else if ((text._f9c3_ == ID) && (text.GraphProps.text_box.variableLines != null) &&
+							else if ((text.master_device_id == ID) && (text.GraphProps.text_box.variableLines != null) &&
 								(text.GraphProps.text_box.variableLines.Length > 0) && text.GraphProps.text_box.variableLines[0].EndsWith(FTConst.ObjectID))
 								return text;
 						}

@@ -501,7 +501,7 @@ namespace FTLib
                         // Both directions of the link are set so the component and the label find
                         // each other later.
                         con.component._f3423_ = t;
-                        t._f38d7_ = con.component;
+                        t.parent_object = con.component;
 
                         // Default frame style is resolved here from the framed flag. It applies
                         // only to component labels; port labels keep their default frame.
@@ -530,7 +530,7 @@ namespace FTLib
                         }
 
                         con.label_component = t;
-                        t._f38d7_ = con;
+                        t.parent_object = con;
 
                     }
 
@@ -625,7 +625,7 @@ namespace FTLib
                                 connector_label.GraphProps.text_box = new ComponentGraphics.FTTextBox(label_text, ComponentGraphics.FTTextBox._f35b5_._e18c_, 0.0, Color.Black, h_align, v_align, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
 
                                 connector.label_component = connector_label;
-                                connector_label._f38d7_ = connector;
+                                connector_label.parent_object = connector;
 
                                 list.Add(connector_label);
                                 if (!custom_position)
@@ -683,7 +683,7 @@ namespace FTLib
                             {
                                 if (circ.IsVirtualObjects)
                                 {
-                                    attr_label._f9c3_ = insert_comp.ID;
+                                    attr_label.master_device_id = insert_comp.ID;
                                 }
                             }
                             return attr_label;
@@ -714,7 +714,7 @@ namespace FTLib
                 if (object.ReferenceEquals(insert_comp, this))
                 {
                     _f3423_ = label;
-                    label._f38d7_ = insert_comp;
+                    label.parent_object = insert_comp;
                 }
                 circ._f2f07_();
                 insert_comp.GraphProps._f3543_ = 0.0;

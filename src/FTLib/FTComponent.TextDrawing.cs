@@ -305,13 +305,13 @@ namespace FTLib
         }
 
         /// <summary>
-        /// True when _f9c3_ is positive or _f1ca5_ is set.
+        /// True when master_device_id is positive or _f1ca5_ is set.
         /// </summary>
         public bool _f3529_
         {
             get
             {
-                return (_f9c3_ > 0 || _f1ca5_ != null);
+                return (master_device_id > 0 || _f1ca5_ != null);
             }
         }
 

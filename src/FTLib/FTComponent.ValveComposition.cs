@@ -534,7 +534,7 @@ namespace FTLib
                                             if (c.label_component != null)
                                             {
                                                 my_label.label_component = c.label_component;
-                                                my_label.label_component._f38d7_ = my_label;
+                                                my_label.label_component.parent_object = my_label;
                                                 c.label_component = null;
                                             }
                                         }
@@ -579,7 +579,7 @@ namespace FTLib
                                             if (c.label_component != null)
                                             {
                                                 my_label.label_component = c.label_component;
-                                                my_label.label_component._f38d7_ = my_label;
+                                                my_label.label_component.parent_object = my_label;
 
                                                 c.label_component = null;
                                             }

@@ -26,7 +26,7 @@ namespace FTLib
     /// <summary>
     /// Values of 1 or more mark an instance. _f3388_ is read only in that case.
     /// </summary>
-    public long _f9c3_ = 0; // Set if this component is an instance and is bound to a master device
+    public long master_device_id = 0; // Set if this component is an instance and is bound to a master device
     public string _f1ca5_;
     private FTConnector[] _f3958_;
     private FTConnector[] _f3574_;
@@ -47,15 +47,15 @@ namespace FTLib
     }
     public bool _f34cd_ = false;
     private string _f34ce_ = null;
-    public string _f34ed_ = null; // External reference identifier
+    public string external_reference = null; // External reference identifier
     public bool _f34ee_ = false; // Helper for interpreters
-    public bool _f34ef_ = false;  // Is this a circuit terminal?
+    public bool is_circuit_terminal = false;  // Is this a circuit terminal?
     public TableInfo _f350c_ = null; // Circuit -> Delivery terminal assignments
     public string _f352a_ = null; // Link attribute name when this is a plug/socket
     /// <summary>
-    /// -1 means no target; the value is valid only while _f9c3_ &gt; 0.
+    /// -1 means no target; the value is valid only while master_device_id &gt; 0.
     /// </summary>
-    public long _f3388_ = -1; // Actual or Proposed index of component being pointed to (MasterDevice for an instance), valid if _f9c3_ > 0
+    public long _f3388_ = -1; // Actual or Proposed index of component being pointed to (MasterDevice for an instance), valid if master_device_id > 0
     public List<JumpLink> event_handlers = null;
     public FTCircuit.ComponentList<FTComponent> _f388a_ = null; // Used by stream
     public FTComponent GroupParent = null; // Parent object if this is a subcomponent (Connects items of a group with common electric connections)
@@ -75,7 +75,7 @@ namespace FTLib
     public bool _f38aa_ = false;
 
     // General paramters
-    public FTObject _f38d7_ = null;   // Parent object for symbol components in schemtop section or other formula containing a @ZF, if zoneRef is set
+    public FTObject parent_object = null;   // Parent object for symbol components in schemtop section or other formula containing a @ZF, if zoneRef is set
     private string _f3405_ = null;
     public DetailedDesignation _f340c_ = new DetailedDesignation();
     private bool _f38f7_ = true;
@@ -113,7 +113,7 @@ namespace FTLib
     public FTComponent(ObjectType type, FTComponent template, bool display_in_lists = true)
     {
       ObjType = type;
-      _f1247_ = display_in_lists;
+      display_in_parts_lists = display_in_lists;
       designation = "?" + ID.ToString();
       DKI = new DkiAttributes();
     }
@@ -183,21 +183,21 @@ namespace FTLib
       }
     }
     /// <summary>
-    /// Visible only when there is no zone parent (_f38d7_), the component is on a positive layer,
-    /// it is not a circuit terminal or cross reference, and _f1247_ allows it whenever _f35b6_ is
+    /// Visible only when there is no zone parent (parent_object), the component is on a positive layer,
+    /// it is not a circuit terminal or cross reference, and display_in_parts_lists allows it whenever _f35b6_ is
     /// set.
     /// </summary>
-    public bool _f34d6_ => _f38d7_ == null &&
-      GraphProps.visible && GraphProps.layer > 0 && !_f395b_ && !_f34ef_ && !_f38aa_ && (
+    public bool _f34d6_ => parent_object == null &&
+      GraphProps.visible && GraphProps.layer > 0 && !_f395b_ && !is_circuit_terminal && !_f38aa_ && (
       ObjType == ObjectType.Component || _f38a6_ || ObjType == ObjectType.Text ||
-      ObjType == ObjectType.Connector || _f34d7_) && (!_f35b6_ || _f1247_) && !is_cross_reference_object && !_f38b5_;
+      ObjType == ObjectType.Connector || _f34d7_) && (!_f35b6_ || display_in_parts_lists) && !is_cross_reference_object && !_f38b5_;
     public bool _f34d7_ => ObjType == ObjectType.Rectangle || ObjType == ObjectType.Ellipse || ObjType == ObjectType.Polygon || ObjType == ObjectType.ole || ObjType == ObjectType.Bitmap;
     /// <summary>
     /// Master devices and non-instance objects with no valid index must be shown even with an empty
     /// designation.
     /// </summary>
-    public bool _f34d8_ => _f9c3_ < 1 && (!_f340c_.blueprint_object || _f340c_.designation_id < 1) && _f34d6_; // If true, this component must be displayed even if its designation is empty
-    public bool _f34d9_ => _f34d6_ && _f3529_ && _f9c3_ > 0; // Actual device referenced by schematics device, master device
+    public bool _f34d8_ => master_device_id < 1 && (!_f340c_.blueprint_object || _f340c_.designation_id < 1) && _f34d6_; // If true, this component must be displayed even if its designation is empty
+    public bool _f34d9_ => _f34d6_ && _f3529_ && master_device_id > 0; // Actual device referenced by schematics device, master device
     public bool _f34da_ => _f34d6_ && _f340c_.blueprint_object && _f340c_.designation_id > 0; // Schematics device, virtual instance of master device
     /// <summary>
     /// Adds obj to this group with duplicates ignored, and points obj back to this component
@@ -349,7 +349,7 @@ namespace FTLib
       {
         foreach(FTComponent c in circ.Components)
         {
-          if(c._f38d7_ == null)
+          if(c.parent_object == null)
           {
             if(c.GraphProps.center.X > this.GraphProps.origin.X && c.GraphProps.center.X < this.GraphProps.origin.X + this.GraphProps.extent.Width)
             {
@@ -567,7 +567,7 @@ namespace FTLib
         if(visited_pots.ContainsKey(this))
           return;
         visited_pots[this] = true;
-        if(this._f34ef_)
+        if(this.is_circuit_terminal)
         {
           // First detect the line where it is connected
           foreach(var con in GetAllConnectors())

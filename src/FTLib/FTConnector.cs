@@ -291,7 +291,7 @@ namespace FTLib {
 					des.GraphProps.text_box.FrameStyle = term._f34b8_(circ.FindDesignationFormat(prj)) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
 					circ.Components.Add(des);
 					term._f3423_ = des;
-					des._f38d7_ = term;
+					des.parent_object = term;
 					// For a narrow text box (width < 11), the text lines are reset to the bare
 					// designation and the graphics are refreshed.
 					if(term._f3423_ != null && term._f3423_.GraphProps.extent.Width < 11) {

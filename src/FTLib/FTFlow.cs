@@ -25,7 +25,7 @@ namespace FTLib
 				List<FTComponent> components_moved = new List<FTComponent>(components.Count);
 				foreach (FTComponent component in components)
 				{
-					if (component.GroupParent == null && component._f38d7_ == null)
+					if (component.GroupParent == null && component.parent_object == null)
 					{
 						// Only components parked beyond X -10000 count as new; they are placed in
 						// a row from a left margin of 100, with a gap of 200 after each width.
@@ -306,7 +306,7 @@ namespace FTLib
 				// ID, or at the matching user attribute.
 				foreach (FTComponent text_comp in components)
 				{
-					FTComponent owner = text_comp._f38d7_ as FTComponent;
+					FTComponent owner = text_comp.parent_object as FTComponent;
 					if (owner != null && text_comp.ObjType == FTObject.ObjectType.Text && components_moved.Contains(owner))
 					{
 						if (text_comp.GraphProps.text_box.variableLines != null)
@@ -1292,7 +1292,7 @@ namespace FTLib
 					circuit.Components.Add(text_comp);
 					if (flow_info_text.attrib.EndsWith(FTConst.ObjectID))
 					{
-						text_comp._f38d7_ = fromdiff;
+						text_comp.parent_object = fromdiff;
 						fromdiff._f3423_ = text_comp;
 					}
 					else
@@ -1570,7 +1570,7 @@ namespace FTLib
 									circuit.Components.Add(text_comp);
 									if (flow_info_text.attrib.EndsWith(FTConst.ObjectID))
 									{
-										text_comp._f38d7_ = comp;
+										text_comp.parent_object = comp;
 										the_line._f3423_ = text_comp;
 									}
 									else
@@ -1911,7 +1911,7 @@ namespace FTLib
 				{
 					// Unrotated line labels move to the centre height of the first free room they
 					// overlap.
-					if (component.ObjType == FTObject.ObjectType.Text && component._f38d7_ != null && component._f38d7_ is FTLine)
+					if (component.ObjType == FTObject.ObjectType.Text && component.parent_object != null && component.parent_object is FTLine)
 					{
 						if (FTCompare.IsZero(component.GraphProps.rotation))
 						{

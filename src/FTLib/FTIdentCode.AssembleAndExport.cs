@@ -268,7 +268,7 @@ namespace FTLib
 				comp_.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
 				// Only the first component with no ident, not flagged _f38b5_, and not a build-2
 				// DKI gets the part data; ident_assigned blocks the rest.
-				if (comp_._f38d7_ == null && !comp_._f38b5_ && !ident_assigned && (comp_.DKI == null || comp_.DKI.build != 2))
+				if (comp_.parent_object == null && !comp_._f38b5_ && !ident_assigned && (comp_.DKI == null || comp_.DKI.build != 2))
 				{
 					ident_assigned = true;
 					XMLInOut.DkiDbStruct dki = _f1e08_(part_number);

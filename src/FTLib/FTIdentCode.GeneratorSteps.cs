@@ -74,7 +74,7 @@ namespace FTLib
                 FTComponent.ComponentGraphics._f354f_.Left, FTComponent.ComponentGraphics._f3550_.Top,
                 FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
             label.GraphProps.text_box.attributeIds = new long[] { comp.ID };
-            label._f38d7_ = comp;
+            label.parent_object = comp;
             list.Add(label);
             return Task.CompletedTask;
         }

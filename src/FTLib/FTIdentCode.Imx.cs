@@ -188,7 +188,7 @@ namespace FTLib
                     rpno.GraphProps.text_box.attributeIds = new long[] { attr.ID };
                     _fd40_.Add(rpno);
                     attr._f3883_ = rpno;
-                    rpno._f38d7_ = comp;
+                    rpno.parent_object = comp;
                 }
                 // A part number the component already carries is left as is; the lookup runs only
                 // when it is empty and a label attribute was found.

@@ -58,7 +58,7 @@ namespace FTLib
                 // Frame style is Once when a framed designation is asked for, otherwise None.
                 comp2.GraphProps.text_box.FrameStyle = frame_designation ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
                 comp._f3423_ = comp2;
-                comp2._f38d7_ = comp;
+                comp2.parent_object = comp;
                 all_inserted_comps_and_texts.Add(comp2);
             }
         }

@@ -59,7 +59,7 @@ namespace FTLib {
               foreach( var comp in circuit.Components ) {
                 bool is_symbol_1 =
                   comp._f38d5_ &&
-                  comp._f38d7_ == null &&
+                  comp.parent_object == null &&
                   !comp._f38a8_ &&
                   comp.ObjType != FTObject.ObjectType.Table &&
                   !comp._f38aa_;

@@ -336,22 +336,22 @@ namespace FTLib
                         {
                             owner.DKI = comp.DKI;
                             owner.UserAttributes = comp.UserAttributes;
-                            owner._f1247_ = comp._f1247_;
+                            owner.display_in_parts_lists = comp.display_in_parts_lists;
                             owner.designation = comp.designation;
                             owner._f340c_ = comp._f340c_;
                             owner._f340c_.blueprint_object = true;
                             owner._f340c_.cm_id = owner.GetDefaultDesignation();
                             owner._f340c_.designating_system = FTComponent.DesignatingSystem.Standard;
                         }
-                        attributeText._f38d7_ = null;
-                        attributeText._f1247_ = false;
+                        attributeText.parent_object = null;
+                        attributeText.display_in_parts_lists = false;
                         if (global_object != null)
                         {
                             attributeText._f340c_.designation_id = 0L;
                             attributeText._f340c_._f1ca4_ = null;
                             attributeText._f340c_.description = null;
                             attributeText._f340c_.inherited_object = null;
-                            attributeText._f9c3_ = global_object.ID;
+                            attributeText.master_device_id = global_object.ID;
                             attributeText._f34e9_(global_object, false);
                             try
                             {
@@ -387,18 +387,18 @@ namespace FTLib
                             idText.GraphProps.text_box.FrameStyle = comp._f34b8_(c_fmt)
                                 ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect
                                 : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
-                            idText._f1247_ = false;
+                            idText.display_in_parts_lists = false;
                             // When the owner is the attribute text itself, the label and the text
                             // are linked both ways. Otherwise the label refers to the global owner
                             // by its ID.
                             if (ReferenceEquals(owner, attributeText))
                             {
                                 attributeText._f3423_ = idText;
-                                idText._f38d7_ = attributeText;
+                                idText.parent_object = attributeText;
                             }
                             else
                             {
-                                idText._f9c3_ = owner.ID;
+                                idText.master_device_id = owner.ID;
                             }
                         }
                         if (comp._f388a_ != null && comp._f388a_.Count > 0)
@@ -408,14 +408,14 @@ namespace FTLib
                                 // Numbers members per base designation in sorted order. Example:
                                 // three members with base "K" become "K1", "K2" and "K3". Members
                                 // flagged _f3529_ are skipped here and then copy the number of the
-                                // member they refer to through _f9c3_.
+                                // member they refer to through master_device_id.
                                 Dictionary<string, int> counters = new Dictionary<string, int>();
                                 FTCircuit.ComponentList<FTComponent> members = new FTCircuit.ComponentList<FTComponent>(comp._f38b4_);
                                 members.Sort(new OriginXComparer());
                                 Dictionary<long, string> numbered = new Dictionary<long, string>();
                                 foreach (FTComponent member in members)
                                 {
-                                    member._f1247_ = false;
+                                    member.display_in_parts_lists = false;
                                     if (member._f340c_.designation_id < 1L)
                                     {
                                         // A member that is not yet bound to anything is bound to
@@ -437,9 +437,9 @@ namespace FTLib
                                 }
                                 foreach (FTComponent member in members)
                                 {
-                                    if (member._f3529_ && numbered.ContainsKey(member._f9c3_))
+                                    if (member._f3529_ && numbered.ContainsKey(member.master_device_id))
                                     {
-                                        member._f340c_.cm_id = numbered[member._f9c3_];
+                                        member._f340c_.cm_id = numbered[member.master_device_id];
                                     }
                                 }
                                 // After the group is distributed to its members, the component
@@ -487,7 +487,7 @@ namespace FTLib
                 foreach (FTComponent candidate in comp_copy)
                 {
                     if (candidate.ObjType == FTObject.ObjectType.Component
-                            && candidate._f38d7_ == null
+                            && candidate.parent_object == null
                             && !string.IsNullOrEmpty(candidate.designation))
                     {
                         designated.Add(candidate);
@@ -501,7 +501,7 @@ namespace FTLib
                         && (pendingComps[0]._f3423_ != null || id_text != null))
                 {
                     designated[0].DKI = pendingComps[0].DKI.Clone(true);
-                    designated[0]._f1247_ = pendingComps[0]._f1247_;
+                    designated[0].display_in_parts_lists = pendingComps[0].display_in_parts_lists;
                     if (pendingComps[0]._f3423_ != null)
                     {
                         all_inserted_comps_and_texts.Remove(pendingComps[0]._f3423_);
@@ -861,9 +861,9 @@ namespace FTLib
                         }
                         else
                         {
-                            // Without a connector part, the reference only sets _f9c3_ to the
+                            // Without a connector part, the reference only sets master_device_id to the
                             // target, not the binding ID.
-                            comp._f9c3_ = value3.ID;
+                            comp.master_device_id = value3.ID;
                         }
                     }
                     comp._f1ca5_ = null;

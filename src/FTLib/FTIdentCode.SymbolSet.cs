@@ -258,7 +258,7 @@ namespace FTLib
                                                         int snum = 0, dnum = 0;
                                                         foreach (var co in comp_set)
                                                         {
-                                                            if (co.ObjType == FTObject.ObjectType.Component && co._f38d7_ == null)
+                                                            if (co.ObjType == FTObject.ObjectType.Component && co.parent_object == null)
                                                             {
                                                                 snum++;
                                                                 if (!string.IsNullOrEmpty(co.designation)) dnum++;
@@ -401,7 +401,7 @@ namespace FTLib
                                                         {
                                                             foreach (FTComponent c in comp_set)
                                                             {
-                                                                if (c._f38d7_ == null && c.GroupParent == null)
+                                                                if (c.parent_object == null && c.GroupParent == null)
                                                                 {
                                                                     FTCircuit.ComponentList<FTComponent> fan_com = c._f3450_();
                                                                     fan_com.Add(c);

@@ -463,11 +463,11 @@ namespace FTLib
                                         comp._f340c_.designating_system = doctype.designating_system;
                                         comp._f340c_.blueprint_object = true;
 
-                                        // When _f3878_ is set from the spec, _f1247_ is always
+                                        // When _f3878_ is set from the spec, display_in_parts_lists is always
                                         // cleared.
                                         if (comp._f3878_)
                                         {
-                                            comp._f1247_ = false;
+                                            comp.display_in_parts_lists = false;
                                         }
 
                                         // These checks call EndsWith on _f526_, so a spec with a

@@ -16,7 +16,7 @@ namespace FTLib
                 pl = tlwl = false;
             }
 
-            _f1247_ = pl;
+            display_in_parts_lists = pl;
             display_in_tube_or_wiring_lists = tlwl;
             designation_str = "?" + ID.ToString();
             ObjType = ObjectType.Line;
@@ -177,13 +177,13 @@ namespace FTLib
                     string con_des1 = con1.designation;
                     string con_des2 = con2.designation;
 
-                    // Components with the _f34ef_ flag use the stored attribute value instead of a
+                    // Components with the is_circuit_terminal flag use the stored attribute value instead of a
                     // computed designation.
-                    if (cmp1._f34ef_)
+                    if (cmp1.is_circuit_terminal)
                     {
                         comp_des1 = cmp1.GetAttributeValue(FTConst.PotentialDesignation);
                     }
-                    if (cmp2._f34ef_)
+                    if (cmp2.is_circuit_terminal)
                     {
                         comp_des2 = cmp2.GetAttributeValue(FTConst.PotentialDesignation);
                     }                     
@@ -1038,7 +1038,7 @@ namespace FTLib
 
         public LineGraphics GraphProps = new LineGraphics();
 
-        public bool _f1247_ = false;
+        public bool display_in_parts_lists = false;
 
         public class _c19e_
         {
@@ -1383,7 +1383,7 @@ namespace FTLib
                     if (ca.name == name_str)
                     {
                         ca._f3883_ = text_comp;
-                        text_comp._f38d7_ = this;
+                        text_comp.parent_object = this;
                         return (true);
                     }
                 }
@@ -1452,7 +1452,7 @@ namespace FTLib
                     text_comp.GraphProps.text_box.attributeIdLists = new long[][] { new long[] { this.ID } };
                     circ.Components.Add(text_comp);
                     this._f3423_ = text_comp;
-                    text_comp._f38d7_ = this;
+                    text_comp.parent_object = this;
                     text_comp.GraphProps.rotation = rotation;
                 }
                 // Marks the line as turned (_f3452_) when a vertical connection runs upwards or a
@@ -3024,7 +3024,7 @@ namespace FTLib
                 FTComponent tri = new FTComponent(ObjectType._e159_, connector.component._f3891_, true);
                 tri.GraphProps.layer = _fd92_.DrawingLayers._f2da1_ ? GraphProps.layer : _fd92_.DrawingLayers.new_object_layer;
                 tri._f3406_.MoName = FTObject.GetMultiPinName(tri.ObjType, type);
-                tri._f1247_ = false;
+                tri.display_in_parts_lists = false;
                 if (make_detailed_id
                     && Options.ProgramOptions.AutoDesignationEnumPneumaticDistributors.Value)
                 {

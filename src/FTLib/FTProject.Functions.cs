@@ -11,8 +11,8 @@ namespace FTLib
     {
         /// <summary>
         /// Refreshes the clones in comps from newer data. A linked internal connector is refreshed
-        /// from the plug component stored under its _f9c3_ ID. Any other component is refreshed
-        /// from the newest power connector whose _f9c3_ points back to it. Returns the same
+        /// from the plug component stored under its master_device_id ID. Any other component is refreshed
+        /// from the newest power connector whose master_device_id points back to it. Returns the same
         /// collection, and sets changed only when an update reports a change.
         /// </summary>
         public static FTCircuit.ComponentList<FTComponent> AddRelatedOutgoingInterconnectComponents(FTCircuit.ComponentList<FTComponent> comps,
@@ -56,29 +56,29 @@ namespace FTLib
                                 return comps;
                             }
 
-                            // objects maps negative IDs to the owning circuit, so -_f9c3_ leads to
+                            // objects maps negative IDs to the owning circuit, so -master_device_id leads to
                             // the circuit of the component that comp points to. Only components
                             // whose target lies in ref_circ are gathered. A zero or negative
-                            // _f9c3_ is skipped.
-                            bool belongsToCircuit = comp._f9c3_ > 0 && objects.ContainsKey(-comp._f9c3_) && objects[-comp._f9c3_] == ref_circ;
+                            // master_device_id is skipped.
+                            bool belongsToCircuit = comp.master_device_id > 0 && objects.ContainsKey(-comp.master_device_id) && objects[-comp.master_device_id] == ref_circ;
                             if (belongsToCircuit)
                             {
                                 // The first match is kept as a clone, so later merges never touch
                                 // the live component.
-                                bool isNew = !_ul_pwrcons.ContainsKey(comp._f9c3_);
+                                bool isNew = !_ul_pwrcons.ContainsKey(comp.master_device_id);
                                 if (isNew)
                                 {
-                                    _ul_pwrcons[comp._f9c3_] = comp.Clone(true, true, true);
+                                    _ul_pwrcons[comp.master_device_id] = comp.Clone(true, true, true);
                                 }
                                 else
                                 {
                                     // When several components share a target, the clone keeps
                                     // whichever data has the highest _f3388_. For example, entries
                                     // with 3 then 7 leave the clone at 7.
-                                    bool isNewer = _ul_pwrcons[comp._f9c3_]._f3388_ < comp._f3388_;
+                                    bool isNewer = _ul_pwrcons[comp.master_device_id]._f3388_ < comp._f3388_;
                                     if (isNewer)
                                     {
-                                        _ul_pwrcons[comp._f9c3_]._f34e9_(comp, true);
+                                        _ul_pwrcons[comp.master_device_id]._f34e9_(comp, true);
                                     }
                                 }
                             }
@@ -98,13 +98,13 @@ namespace FTLib
                 {
                     // Internal components take their data from the object they reference. All
                     // others are looked up by their own ID among the gathered clones.
-                    bool isLinkedInternal = comp._f3529_ && comp._f9c3_ > 0;
+                    bool isLinkedInternal = comp._f3529_ && comp.master_device_id > 0;
                     if (isLinkedInternal)
                     {
-                        bool hasPlugComponent = objects.ContainsKey(comp._f9c3_) && objects[comp._f9c3_] is FTComponent;
+                        bool hasPlugComponent = objects.ContainsKey(comp.master_device_id) && objects[comp.master_device_id] is FTComponent;
                         if (hasPlugComponent)
                         {
-                            var _ul_plug_con = (FTComponent)objects[comp._f9c3_];
+                            var _ul_plug_con = (FTComponent)objects[comp.master_device_id];
                             // Data is copied only when the source's _f3388_ is strictly greater,
                             // so equal values never trigger a copy.
                             bool plugIsNewer = _ul_plug_con._f3388_ > comp._f3388_;

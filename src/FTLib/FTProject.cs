@@ -834,10 +834,10 @@ namespace FTLib
                     {
                         foreach (FTComponent comp in _f87f_)
                         {
-                            // Only components whose _f9c3_ is below 1 are renumbered. Their
+                            // Only components whose master_device_id is below 1 are renumbered. Their
                             // existing position attribute is blanked first, so the provider does
                             // not keep the old value.
-                            if (comp._f9c3_ < 1)
+                            if (comp.master_device_id < 1)
                             {
                                 ids.Add(comp.ID);
                                 if (!string.IsNullOrEmpty(pos_attribute) && !string.IsNullOrEmpty(comp.GetAttributeValue(pos_attribute)))
@@ -924,9 +924,9 @@ namespace FTLib
                                 bool has_duplicates = to_delete.Count > 0;
                                 foreach (FTComponent comp in circ.Components)
                                 {
-                                    // Components whose _f38d7_ is being deleted are removed with
+                                    // Components whose parent_object is being deleted are removed with
                                     // it.
-                                    if (comp._f38d7_ != null && to_delete.ContainsKey(comp._f38d7_.ID))
+                                    if (comp.parent_object != null && to_delete.ContainsKey(comp.parent_object.ID))
                                         to_delete[comp.ID] = comp;
                                 }
                                 foreach (FTComponent comp in circ.Components)
@@ -1898,7 +1898,7 @@ namespace FTLib
                                 FTComponent comp = components.ContainsKey(id) ? components[id] : FindComponent(id, out FTCircuit comp_circ);
                                 if (comp != null){
                                     // The component is stamped with the current _f3386_ value.
-                                    // GetDependentCircs compares this stamp through _f9c3_ links.
+                                    // GetDependentCircs compares this stamp through master_device_id links.
                                     comp._f3388_ = SharedResources.NextGroupId;
                                     FTComponent.ComponentAttribute old_ativutes = null;
                                     FTComponent.ComponentAttribute new_ativutes = null;
@@ -2157,12 +2157,12 @@ namespace FTLib
                         {
                             foreach (FTComponent comp in circ.Components)
                             {
-                                if (comp.changed && comp._f9c3_ > 0)
+                                if (comp.changed && comp.master_device_id > 0)
                                 {
-                                    // Maps each changed component's _f9c3_ target to its _f3388_
+                                    // Maps each changed component's master_device_id target to its _f3388_
                                     // stamp. Pages that hold the target component are compared
                                     // against it below.
-                                    ref_change_info[comp._f9c3_] = comp._f3388_;
+                                    ref_change_info[comp.master_device_id] = comp._f3388_;
                                 }
                                 if (comp.changed && comp.Cable != null && !string.IsNullOrEmpty(comp.Cable._f390c_))
                                 {
@@ -2177,9 +2177,9 @@ namespace FTLib
                         {
                             foreach (FTComponent comp in circ.Components)
                             {
-                                if (comp._f34ef_)
+                                if (comp.is_circuit_terminal)
                                 {
-                                    // Every component with _f34ef_ and a non-empty _f3eee_ comment
+                                    // Every component with is_circuit_terminal and a non-empty _f3eee_ comment
                                     // is added to changed_ids. The group check below therefore
                                     // marks every page holding such a component as dependent.
                                     string id = comp._f344c_(FTConst.PotentialTarget);
@@ -2472,9 +2472,9 @@ namespace FTLib
                                     }
                                     catch { }
 
-                                    if (comp._f9c3_ > 0) {
+                                    if (comp.master_device_id > 0) {
                                     
-                                        if (changed_ids.ContainsKey(comp._f9c3_)) {
+                                        if (changed_ids.ContainsKey(comp.master_device_id)) {
                                             dependent[c.ID] = true;
                                         }
                                     }
@@ -3468,14 +3468,14 @@ namespace FTLib
                         foreach (FTComponent comp in Components)
                         {
                             if (comp._f34da_){
-                                // Items are matched by link name, by _f9c3_, by cable designation
+                                // Items are matched by link name, by master_device_id, by cable designation
                                 // or by _f1050_ designation, depending on the component kind.
                                 FTComponent bkmkcomp = bookmarks_circ.FindComponent(comp._f340c_.designation_id);
                                 if (bkmkcomp != null)
                                     bookmarks.Add(bkmkcomp);
                             }
                             else if (comp._f3529_){
-                                FTComponent bkmkcomp = bookmarks_circ.FindComponent(comp._f9c3_);
+                                FTComponent bkmkcomp = bookmarks_circ.FindComponent(comp.master_device_id);
                                 if (bkmkcomp != null)
                                     bookmarks.Add(bkmkcomp);
                             }

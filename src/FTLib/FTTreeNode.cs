@@ -356,7 +356,7 @@ namespace FTLib
 				if (UserAttributes != null) { foreach (ComponentAttribute att in UserAttributes) { if (!existing_names.ContainsKey(att.name)) { existing_names.Add(att.name, true); } } }
 				foreach (FTComponent comp in frame_comps)
 				{
-					if (comp.GraphProps.text_box != null && comp.GraphProps.text_box.IsDialogElement && comp._f38d7_ == null)
+					if (comp.GraphProps.text_box != null && comp.GraphProps.text_box.IsDialogElement && comp.parent_object == null)
 					{
 						foreach (string name in comp.GraphProps.text_box.variableLines)
 						{
@@ -859,17 +859,17 @@ namespace FTLib
 				foreach ( FTComponent comp in circ.Components )
 				{
 
-					if ( comp._f38d7_ != null ) continue;
+					if ( comp.parent_object != null ) continue;
 					if ( !string.IsNullOrEmpty ( comp.designation ) && comp.designation.StartsWith ( "$DIV_RULER_COMP" ) ) continue;
 					// Without attribute links, components that have a designation and the first
 					// flag set, but not the pseudo flag, are skipped unless include_all_comps asks
 					// for them.
-					if ( (!add_attrib_links) && comp.designation != null && comp.designation.Length > 0 && !(include_all_comps) && ( comp._f3489_ ) && !(comp._f34ef_) ) continue;
+					if ( (!add_attrib_links) && comp.designation != null && comp.designation.Length > 0 && !(include_all_comps) && ( comp._f3489_ ) && !(comp.is_circuit_terminal) ) continue;
 					if ( (!add_attrib_links) && comp._f38b5_ ) continue;
 
 					FTProject.ReferenceTree comp_tree;
 					bool was_added_to_parent = false;
-					if ( !comp._f34ef_ )
+					if ( !comp.is_circuit_terminal )
 					{
 						// Only real components are registered for the hierarchy pass below; pseudo
 						// components take their name from an attribute, or from the designation
@@ -1452,7 +1452,7 @@ namespace FTLib
 			{
 				try
 				{
-					if (_f4205_) { Dictionary<string, List<FTComponent>> res = null; foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp.ObjType == FTObject.ObjectType._e159_ && comp._f34ef_) { string linked_comps = comp._f344c_( FTConst.PotentialTarget ); if ( !( string.IsNullOrEmpty ( linked_comps ) ) ) { List<FTComponent> linked_list = null; if ( res != null && res.ContainsKey ( linked_comps ) ) { linked_list = res[ linked_comps ]; } else { if ( res == null ) { res = new Dictionary<string, List<FTComponent>>(); } res.Add ( linked_comps, linked_list = new List<FTComponent> ( 1 ) ); } if ( !( linked_list.Contains ( comp ) ) ) { linked_list.Add ( comp ); } } } } } if ( res != null && res.Count > 0 ) { return res; } }
+					if (_f4205_) { Dictionary<string, List<FTComponent>> res = null; foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp.ObjType == FTObject.ObjectType._e159_ && comp.is_circuit_terminal) { string linked_comps = comp._f344c_( FTConst.PotentialTarget ); if ( !( string.IsNullOrEmpty ( linked_comps ) ) ) { List<FTComponent> linked_list = null; if ( res != null && res.ContainsKey ( linked_comps ) ) { linked_list = res[ linked_comps ]; } else { if ( res == null ) { res = new Dictionary<string, List<FTComponent>>(); } res.Add ( linked_comps, linked_list = new List<FTComponent> ( 1 ) ); } if ( !( linked_list.Contains ( comp ) ) ) { linked_list.Add ( comp ); } } } } } if ( res != null && res.Count > 0 ) { return res; } }
 				}
 				catch
 				{
@@ -1466,7 +1466,7 @@ namespace FTLib
 			lock (_traversalLock)
 			{
 				List<FTComponent> res = new List<FTComponent>();
-				try { if (_f4205_) { foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp.ObjType == FTObject.ObjectType._e159_ && comp._f34ef_) { res.Add(comp); } } } } }
+				try { if (_f4205_) { foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp.ObjType == FTObject.ObjectType._e159_ && comp.is_circuit_terminal) { res.Add(comp); } } } } }
 				catch { }
 				return res.ToArray();
 			}
@@ -1500,7 +1500,7 @@ namespace FTLib
 		public FTComponent[] _f423b_( long id )
 		{
 			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
-				foreach ( FTCircuit circ in this ) { if(circ._f2d04_ == false) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f9c3_ == id ) { res.Add ( comp ); } } } }
+				foreach ( FTCircuit circ in this ) { if(circ._f2d04_ == false) { foreach ( FTComponent comp in circ.Components ) { if ( comp.master_device_id == id ) { res.Add ( comp ); } } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }
 			return null;

@@ -1152,10 +1152,10 @@ namespace FTLib
 																		}
 
 																		line.transient = transient;
-																		line._f1247_ = ReadBoolAttribute(_f4645_, false);
+																		line.display_in_parts_lists = ReadBoolAttribute(_f4645_, false);
 																		// Whether the line shows in tube or wiring lists
 																		// defaults to its drawing-only flag.
-																		line.display_in_tube_or_wiring_lists = ReadBoolAttribute(_f4659_, line._f1247_);
+																		line.display_in_tube_or_wiring_lists = ReadBoolAttribute(_f4659_, line.display_in_parts_lists);
 																		line.GraphProps.color = ReadColorAttribute(_f4548_, Color.Black);
 																		line.GraphProps.show_flow_direction = ReadBoolAttribute(XMLATT_FLOW_DIRECTION, false);
 																		line.GraphProps.show_crossing = ReadBoolAttribute(XMLATT_CROSSING, false);
@@ -1449,7 +1449,7 @@ namespace FTLib
                             // An attribute label references "designation.id", or the attribute
                             // name when the id is empty; a plain component label references the
                             // designation plus LABEL_SUFFIX.
-                            comp_add._f38d7_ = o.comp;
+                            comp_add.parent_object = o.comp;
 
                             if (comp_add.GraphProps.text_box == null)
                             {
@@ -1501,7 +1501,7 @@ namespace FTLib
 
                         if (comp_add != null)
                         {
-                            comp_add._f38d7_ = s.con;
+                            comp_add.parent_object = s.con;
 
                             s.con.label_component = comp_add;
 
@@ -1533,7 +1533,7 @@ namespace FTLib
                         if (comp_add != null && list_lines.ContainsKey(o._f4802_))
                         {
                             FTLine line = list_lines[o._f4802_];
-                            comp_add._f38d7_ = line;
+                            comp_add.parent_object = line;
 
                             if (o.attrib != null)
                             {
@@ -1586,7 +1586,7 @@ namespace FTLib
 
                         if (comp_parent != null)
                         {
-                            comp_parent._f38d7_ = o.comp;
+                            comp_parent.parent_object = o.comp;
                             if (o.comp.labels == null)
                             {
                                 o.comp.labels = new List<FTComponent>();
@@ -2239,7 +2239,7 @@ namespace FTLib
                     // Hidden components without a label owner are dropped, except terminal strips
                     // and harnesses, which may be hidden yet needed.
                     if (!loop_comp.GraphProps.visible
-                        && loop_comp._f38d7_ == null
+                        && loop_comp.parent_object == null
                         && loop_comp.ObjType != FTObject.ObjectType.TerminalStrip
                         && loop_comp.ObjType != FTObject.ObjectType.Harness)
                     {
@@ -2624,7 +2624,7 @@ namespace FTLib
                                  && (
                                 comp_test.ObjType == FTObject.ObjectType.Component
                                  || comp_test.ObjType == FTObject.ObjectType.Macro)
-                                && comp_test._f38d7_ == null
+                                && comp_test.parent_object == null
                                 )
                             {
                                 if (host != null)
@@ -2726,7 +2726,7 @@ namespace FTLib
                     // Connector labels remember their stored visibility in saved_visible; the
                     // circuit's display mode decides what is shown (All shows all, Individual
                     // keeps the stored value, others hide).
-                    if (comp._f38d7_ != null && comp._f38d7_ is FTConnector)
+                    if (comp.parent_object != null && comp.parent_object is FTConnector)
                     {
                         comp.GraphProps.saved_visible = comp.GraphProps.visible;
                         comp.GraphProps.visible = (dim_show_draw == FTCircuit.DimensionDisplay.All ||
@@ -2775,16 +2775,16 @@ namespace FTLib
                 {
                     // Reference texts owned by comments are cut loose and become plain texts.
                     if (comp.IsReferenceText
-                        && comp._f38d7_ != null
-                        && (comp._f38d7_ is FTComponent)
-                        && ((FTComponent)comp._f38d7_).IsComment)
+                        && comp.parent_object != null
+                        && (comp.parent_object is FTComponent)
+                        && ((FTComponent)comp.parent_object).IsComment)
                     {
                         try
                         {
-                            ((FTComponent)comp._f38d7_)._f3423_ = null;
+                            ((FTComponent)comp.parent_object)._f3423_ = null;
                             comp.GraphProps.text_box.is_reference = false;
                             comp.GraphProps.text_box.references = null;
-                            comp._f38d7_ = null;
+                            comp.parent_object = null;
                         }
                         catch
                         {

@@ -581,8 +581,8 @@ public partial class XMLInOut
 
 					if (line.GraphProps._f3458_)
 						XMLWriteAttribute (_f46ce_, line.GraphProps._f3458_);
-					if (line._f1247_)
-						XMLWriteAttribute (_f4645_, line._f1247_);
+					if (line.display_in_parts_lists)
+						XMLWriteAttribute (_f4645_, line.display_in_parts_lists);
 					XMLWriteAttribute (_f4659_, line.display_in_tube_or_wiring_lists);
 					// Default values (black, standard style, layer 1, no end caps) are left out,
 					// so whoever reads the file must supply the same defaults.

@@ -186,7 +186,7 @@ namespace FTLib
                             {
                                 _f48f4_._f340c_.blueprint_object = true;
                                 _f48f4_._f1ca5_ = secondary_of_designation;
-                                _f48f4_._f1247_ = false;
+                                _f48f4_.display_in_parts_lists = false;
                             }
                         }
                         catch { }
@@ -239,11 +239,11 @@ namespace FTLib
                 // Enclosure regions always get false. A component with _f3529_ set keeps an
                 // existing false. All others take the attribute, which defaults to true.
                 if (_f48f4_.ObjType == FTObject.ObjectType.connlink)//Components.EnclosureRegion
-                    _f48f4_._f1247_ = false;
-                else if (_f48f4_._f3529_ && !_f48f4_._f1247_)
-                    _f48f4_._f1247_ = false;
+                    _f48f4_.display_in_parts_lists = false;
+                else if (_f48f4_._f3529_ && !_f48f4_.display_in_parts_lists)
+                    _f48f4_.display_in_parts_lists = false;
                 else
-                    _f48f4_._f1247_ = ReadBoolAttribute(_f4645_, true);
+                    _f48f4_.display_in_parts_lists = ReadBoolAttribute(_f4645_, true);
 
                 // Library-linked components are moved as a whole, so connectors and children
                 // follow the new origin. Otherwise only the origin values are set.
@@ -299,10 +299,10 @@ namespace FTLib
                 }
 
                 if (_f4757_ || _f4758_)
-                    _f48f4_._f9c3_ = ReadLongAttribute(_f45b0_, 0);
+                    _f48f4_.master_device_id = ReadLongAttribute(_f45b0_, 0);
 
-                _f48f4_._f34ed_ = ReadString(_f46a0_);
-                if (_f48f4_._f34ed_ != null)
+                _f48f4_.external_reference = ReadString(_f46a0_);
+                if (_f48f4_.external_reference != null)
                 {
                     _f48f4_.is_cross_reference_object = true;
                     _f48f4_._f34ee_ = ReadBoolAttribute(_f46a1_, false);

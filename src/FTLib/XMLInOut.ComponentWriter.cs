@@ -80,10 +80,10 @@ namespace FTLib
             this.XMLWriteAttribute(_f4544_, component.GraphProps.origin.Y);
             this.XMLWriteAttribute(_f4554_, component.GraphProps.extent.Width);
             this.XMLWriteAttribute(_f4555_, component.GraphProps.extent.Height);
-            // For a component whose _f38d7_ is a connector, visibility comes from _f3544_ instead
+            // For a component whose parent_object is a connector, visibility comes from _f3544_ instead
             // of visible. In both cases the attribute is written only when the value is false, so
             // its absence means visible.
-            if (component._f38d7_ != null && component._f38d7_ is FTConnector)
+            if (component.parent_object != null && component.parent_object is FTConnector)
             {
                 if (!component.GraphProps._f3544_) this.XMLWriteAttribute(_f462f_, false);
             }
@@ -100,7 +100,7 @@ namespace FTLib
             // same defaults when an attribute is missing.
             if (component.GraphProps.z_location != FTComponent.ComponentGraphics.ZLocation.Symbols) this.XMLWriteAttribute(_f4699_, component.GraphProps.z_location);
             if (component.GraphProps.z_order != 0) this.XMLWriteAttribute(_f46d3_, (int)component.GraphProps.z_order);
-            if (component._f9c3_ > 0) this.XMLWriteAttribute(_f45b0_, component._f9c3_);
+            if (component.master_device_id > 0) this.XMLWriteAttribute(_f45b0_, component.master_device_id);
             if (!string.IsNullOrEmpty(component._f1ca5_)) this.WriteStringAttribute(_f45af_, component._f1ca5_);
             // Terminals are stored by ID only, as an array built in list order. An empty list
             // still writes an empty array, and only null writes nothing.
@@ -114,7 +114,7 @@ namespace FTLib
             {
                 // A cross-reference object always gets this attribute, written as an empty string
                 // when there is no value. Its presence alone marks the object.
-                if (!string.IsNullOrEmpty(component._f34ed_)) this.WriteStringAttribute(_f46a0_, component._f34ed_);
+                if (!string.IsNullOrEmpty(component.external_reference)) this.WriteStringAttribute(_f46a0_, component.external_reference);
                 else this.WriteStringAttribute(_f46a0_, "");
                 if (component._f34ee_) this.XMLWriteAttribute(_f46a1_, true);
                 if(component._f38a9_) this.XMLWriteAttribute(_f46a2_, true);
@@ -176,7 +176,7 @@ namespace FTLib
             if (!this._f475a_)
             {
                 // This reuses the _f4645_ name as an attribute. It is written only when false.
-                if (!component._f1247_) this.XMLWriteAttribute(_f4645_, component._f1247_);
+                if (!component.display_in_parts_lists) this.XMLWriteAttribute(_f4645_, component.display_in_parts_lists);
                 if (component.ObjType == FTObject.ObjectType._e159_)
                 {
                     if(component.GraphProps.tricon_style != 0)this.XMLWriteAttribute(_f4550_, component.GraphProps.tricon_style);

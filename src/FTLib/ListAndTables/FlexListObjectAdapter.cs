@@ -53,7 +53,7 @@ namespace FTLib.ListAndTables
         case "location":
           return Value(comp != null ? comp._f3419_(circuit, project) : line._f3408_, propertyName);
         case "display-in-parts-list":
-          return FlexListPropertyValue.Create(comp != null ? comp._f1247_ : line._f1247_, item.ID, propertyName);
+          return FlexListPropertyValue.Create(comp != null ? comp.display_in_parts_lists : line.display_in_parts_lists, item.ID, propertyName);
         case "object-type":
           return Value(objectClass.DisplayName, propertyName);
       }
@@ -92,7 +92,7 @@ namespace FTLib.ListAndTables
 
     /// <summary>
     /// A main component's sub-components are the schematics devices bound to it: their master is
-    /// the link target (_f9c3_) or else the referenced designation (as FTComponent._f3419_ follows
+    /// the link target (master_device_id) or else the referenced designation (as FTComponent._f3419_ follows
     /// them).
     /// </summary>
     public IEnumerable<IFlexListObject> GetAllSubObjectsOf(FlexListObjectRequest selectParam)
@@ -102,7 +102,7 @@ namespace FTLib.ListAndTables
       return root.GetAllSubObjectsOf(selectParam).Where(sub =>
       {
         FTComponent comp = (FTComponent)sub.WrappedObject;
-        return (comp._f9c3_ > 0 ? comp._f9c3_ : comp._f340c_.designation_id) == item.ID;
+        return (comp.master_device_id > 0 ? comp.master_device_id : comp._f340c_.designation_id) == item.ID;
       });
     }
 

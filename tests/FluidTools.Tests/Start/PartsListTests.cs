@@ -18,7 +18,7 @@ namespace FluidTools.Tests.Start
             string[] partNumbers = { "P1", "P2", "P1", "P0" };
             for (int i = 0; i < partNumbers.Length; i++)
             {
-                var part = new FTComponent(FTObject.ObjectType.Component) { designation = "-V" + (i + 1), _f1247_ = true };
+                var part = new FTComponent(FTObject.ObjectType.Component) { designation = "-V" + (i + 1), display_in_parts_lists = true };
                 part.GraphProps.origin = new PointD(20 + 40 * i, 20);
                 part.GraphProps.extent = new SizeD(20, 20);
                 part.DKI.SetAttribute(FTConst.DKIPartNumber, FTConst.DKIPartNumber, partNumbers[i], "");
@@ -65,7 +65,7 @@ namespace FluidTools.Tests.Start
         {
             FTCircuit circuit = FourParts();
             var numbers = Numbers(ProjectOf(circuit), circuit);
-            var added = new FTComponent(FTObject.ObjectType.Component) { designation = "-V0", _f1247_ = true };
+            var added = new FTComponent(FTObject.ObjectType.Component) { designation = "-V0", display_in_parts_lists = true };
             added.DKI.SetAttribute(FTConst.DKIPartNumber, FTConst.DKIPartNumber, "A1", "");
             added.DKI.SetAttribute(FTConst.DKISupplier, FTConst.DKISupplier, "S", "");
             circuit.Components.Insert(0, added);
