@@ -48,7 +48,7 @@ namespace FTLib
 
 						foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in component.GraphProps.Layers)
 						{
-							if (!layer.visible || layer._f36f4_ == null || layer._f36f4_.Length == 0)
+							if (!layer.visible || layer.Primitives == null || layer.Primitives.Length == 0)
 								continue;
 
 							if (options.TextMappings != null)
@@ -64,7 +64,7 @@ namespace FTLib
 							double layerScaleX = layer._f247_;
 							double layerScaleY = layer._f248_;
 
-							foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer._f36f4_)
+							foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer.Primitives)
 							{
 								// Stroke width follows the global scale; a positive option value
 								// overrides every primitive's own thickness. The 0.01 floor keeps
@@ -86,7 +86,7 @@ namespace FTLib
 								double cap5 = (8d * options._fea7_ + 0.6) * capScale * 1.4 + thickness;
 								double cap6 = (4d * options._fea7_ + 0.6) * capScale * 1.4 + thickness;
 
-								switch (prim._f35f6_)
+								switch (prim.shape_type)
 								{
 									case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line:
 										{

@@ -31,7 +31,7 @@ namespace FTLib
 			// Every record starts with group code 0 and the entity type, then 8 for the layer and
 			// 62 for the color. Group 6 names the line type and is omitted for solid lines.
 			string s;
-			switch (prim._f35f6_)
+			switch (prim.shape_type)
 			{
 				case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line:
 					{

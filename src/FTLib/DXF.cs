@@ -771,7 +771,7 @@ namespace FTLib
 							{
 								foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in ftc.GraphProps.Layers)
 								{
-									if (layer.visible && layer._f36f4_ != null && layer._f36f4_.Length > 0)
+									if (layer.visible && layer.Primitives != null && layer.Primitives.Length > 0)
 									{
 										// TextMapping lives on the shared options object. It is
 										// reset to null when this layer has no entry, so a mapping
@@ -801,7 +801,7 @@ namespace FTLib
 											override_linestyle = circuit.DrawingLayers.Layers[layer_index].stroke_style;
 										}
 
-										foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive dg in layer._f36f4_)
+										foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive dg in layer.Primitives)
 										{
 											_f3ae8_(dg,
 												override_linestyle != LineStyle.STY_NO_VALUE ? override_linestyle : dg.style,
@@ -892,7 +892,7 @@ namespace FTLib
 					// A junction gets one of the shared TRICON blocks only when it has no drawn
 					// geometry of its own. Otherwise it falls through to its own B-prefixed block
 					// like any other component.
-					if(c.ObjType == FTObject.ObjectType._e159_ && (c.GraphProps.Layers.Length<1 || c.GraphProps.Layers[0]._f36f4_ == null))
+					if(c.ObjType == FTObject.ObjectType._e159_ && (c.GraphProps.Layers.Length<1 || c.GraphProps.Layers[0].Primitives == null))
 					{
 						// Junction - special case treated separately
 

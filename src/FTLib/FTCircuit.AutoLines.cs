@@ -437,7 +437,7 @@ namespace FTLib
                             }
                             if ( pot_tri_cons != null ) {
                                 foreach ( FTComponent pot_tri_con in pot_tri_cons ) {
-                                    string oem = pot_tri_con._f344c_ ( FTConst.PotentialTarget );
+                                    string oem = pot_tri_con.GetAttributeComment ( FTConst.PotentialTarget );
                                     if ( !string.IsNullOrEmpty ( oem ) ) {
                                         List<FTComponent> tri_cons = null;
                                         if ( tri_cons_by_oem.ContainsKey ( oem ) ) {

@@ -16,9 +16,9 @@ namespace FTLib
         /// </summary>
         private static void _f3201_(FTComponent comp, Dictionary<string, List<FTLine>> designations, List<FTConnector> connectorBuffer, HashSet<long> circ_lines = null)
         {
-            // Only visible components count, excluding type _e15b_ and any whose _f3960_ is zero
+            // Only visible components count, excluding type _e15b_ and any whose ConnectorCount is zero
             // or negative.
-            if ((comp.GraphProps.visible) && (comp.ObjType != FTObject.ObjectType._e15b_) && (comp._f3960_ > 0))
+            if ((comp.GraphProps.visible) && (comp.ObjType != FTObject.ObjectType._e15b_) && (comp.ConnectorCount > 0))
             {
                 foreach (FTConnector conn in comp.GetAllConnectors(connectorBuffer))
                 {

@@ -717,7 +717,7 @@ namespace FTLib
                 // only for (pneumatic) "Components.Cylinder" have stacking pressure chambers
                 FTComponent comp = con.component;
                 if (comp._f394c_ != null && comp._f394c_._f3877_ && comp._f340c_.blueprint_object
-                    && comp._f340c_.designation_id > 0 && comp._f3960_ == 2)
+                    && comp._f340c_.designation_id > 0 && comp.ConnectorCount == 2)
                 {
                     // The visited set stops cycles. Meeting a connector twice ends the chain at
                     // that connector instead of recursing forever.

@@ -71,12 +71,12 @@ namespace FTLib {
                 int h0 = 0;
                 int v0 = 0;
                 
-                // With a single component whose _f3960_ is 1, its _f3969_ pin at the current
+                // With a single component whose ConnectorCount is 1, its _f3969_ pin at the current
                 // offset becomes the reference origin (h0, v0). Otherwise the origin stays at 0,0
                 // and the intersection search below starts from the offset alone.
                 if (comp_list.Count == 1) {
                     FTComponent _source_cmp = comp_list[0];
-                    if (_source_cmp._f3960_ == 1) {
+                    if (_source_cmp.ConnectorCount == 1) {
                         FTConnector pin = _source_cmp._f3969_();
                         if (pin != null) {
                             PointD p = pin._f39c7_ + new SizeD(off_x, off_y);
@@ -153,16 +153,16 @@ namespace FTLib {
                         if (highlight != 0) {
                             // Gather border data for snapping H-cell and V-cell boundaries to components...
                             try {
-                                // Each branch indexes Layers[0] and _f36f4_[0] and may throw on
+                                // Each branch indexes Layers[0] and Primitives[0] and may throw on
                                 // empty data. The surrounding empty catch then drops the rest of
                                 // this component's snap targets without stopping the loop.
-                                if (comp.IsConnectionLine) _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], comp.GraphProps.Layers[0]._f36f4_[0]);
-                                if (comp.ObjType == FTObject.ObjectType._e15d_) _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], comp.GraphProps.Layers[0]._f36f4_[0]);
+                                if (comp.IsConnectionLine) _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], comp.GraphProps.Layers[0].Primitives[0]);
+                                if (comp.ObjType == FTObject.ObjectType._e15d_) _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], comp.GraphProps.Layers[0].Primitives[0]);
                                 if (comp.ObjType == FTObject.ObjectType._e161_) {
                                     if (comp.GraphProps.Layers[0].get_prim_count > 1 && (highlight & SnapModes.EndPoint) != 0) {
-                                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0].Primitives[0];
                                         _f2eeb_(comp, pr.x1, pr.y1, h_comp_pos, v_comp_pos, static_comp_points);
-                                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr2 = comp.GraphProps.Layers[0]._f36f4_[1];
+                                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr2 = comp.GraphProps.Layers[0].Primitives[1];
                                         _f2eeb_(comp, pr2.x1, pr2.y1, h_comp_pos, v_comp_pos, static_comp_points);
                                     }
                                 }
@@ -170,7 +170,7 @@ namespace FTLib {
                                 if (comp.ObjType == FTObject.ObjectType.Component && !comp._f38a8_) {
                                     foreach (FTComponent.ComponentGraphics.GraphicsLayer lyr in comp.GraphProps.Layers) {
                                         if (lyr.get_prim_count > 0) {
-                                            foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr in lyr._f36f4_) {
+                                            foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr in lyr.Primitives) {
                                                 if (pr._f35f7_) continue;
                                                 _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, lyr, pr);
                                             }
@@ -178,14 +178,14 @@ namespace FTLib {
                                     }
                                 }
                                 if (comp.ObjType == FTObject.ObjectType._e15c_ || comp.ObjType == FTObject.ObjectType.Bitmap) {
-                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0].Primitives[0];
                                     _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], pr);
                                 }
                                 if (comp.ObjType == FTObject.ObjectType.Text || comp.GraphProps.text_box!=null) {
                                     _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, null, new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive());
                                 }
                                 if (comp.ObjType == FTObject.ObjectType._e15e_) {
-                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0].Primitives[0];
                                     _f2eee_(highlight, h_comp_pos, v_comp_pos, static_comp_points, samples, comp, comp.GraphProps.Layers[0], pr);
                                 }
                             }
@@ -285,20 +285,20 @@ namespace FTLib {
                         else {
                             try {
                                 if (comp.IsConnectionLine) {
-                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0].Primitives[0];
                                     SnapShapePoint(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     SnapShapePoint(comp, pr.x2, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                 }
                                 if (comp.ObjType == FTObject.ObjectType._e161_) {
                                     if (comp.GraphProps.Layers[0].get_prim_count > 1) {
-                                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0].Primitives[0];
                                         SnapShapePoint(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
-                                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr2 = comp.GraphProps.Layers[0]._f36f4_[1];
+                                        FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr2 = comp.GraphProps.Layers[0].Primitives[1];
                                         SnapShapePoint(comp, pr2.x1, pr2.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     }
                                 }
                                 if (comp.ObjType == FTObject.ObjectType._e15c_ || comp.ObjType == FTObject.ObjectType.Bitmap) {
-                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0].Primitives[0];
                                     SnapShapePoint(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     SnapShapePoint(comp, pr.x2, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     SnapShapePoint(comp, pr.x1, pr.y2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
@@ -311,7 +311,7 @@ namespace FTLib {
                                     SnapShapePoint(comp, +comp.GraphProps.extent.Width / 2, -comp.GraphProps.extent.Height / 2, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                 }
                                 if (comp.ObjType == FTObject.ObjectType._e15e_) {
-                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0]._f36f4_[0];
+                                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive pr = comp.GraphProps.Layers[0].Primitives[0];
                                     SnapShapePoint(comp, pr.x1, pr.y1, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     SnapShapePoint(comp, pr.x1, pr.y1 + pr._f35f9_, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);
                                     SnapShapePoint(comp, pr.x1, pr.y1 - pr._f35f9_, off_x, off_y, g, h_pos_coords, v_pos_coords, ref minh, ref minv, ref off_h, ref off_v);

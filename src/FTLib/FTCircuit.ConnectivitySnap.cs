@@ -18,9 +18,9 @@ namespace FTLib
 		{
 			FTComponent.ComponentGraphics gp = comp.GraphProps;
 			PointD center = before_move ? gp.centerBeforeMove : gp.center;
-			double angle = before_move ? gp._f3543_ : gp.rotation;
-			double dx = x * (before_move ? gp._f353e_ : gp.scale_x);
-			double dy = y * (before_move ? gp._f353f_ : gp.scale_y);
+			double angle = before_move ? gp.rotationBeforeMove : gp.rotation;
+			double dx = x * (before_move ? gp.scaleXBeforeMove : gp.scale_x);
+			double dy = y * (before_move ? gp.scaleYBeforeMove : gp.scale_y);
 			if ((int)(angle * FTComponent.ComponentGraphics.PrecisionFactor) != 0)
 			{
 				double rx = FTObject.RotateCoordinate(1, angle, dx, dy);
@@ -98,7 +98,7 @@ namespace FTLib
 			}
 			else
 			{
-				switch (pr._f35f6_)
+				switch (pr.shape_type)
 				{
 					case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line:
 						points.Add(new PointD(pr.x1, pr.y1));

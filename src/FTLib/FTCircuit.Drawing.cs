@@ -185,7 +185,7 @@ namespace FTLib
                     // A component with no drawable graphic layers, no text box and none of the
                     // listed object types is drawn as a bare node marker, and only for _e159_
                     // objects.
-                    if ((component.GraphProps.Layers.Length < 1 || (component.GraphProps.Layers.Length < 2 && component.GraphProps.Layers[0]._f36f4_ == null)) &&
+                    if ((component.GraphProps.Layers.Length < 1 || (component.GraphProps.Layers.Length < 2 && component.GraphProps.Layers[0].Primitives == null)) &&
                         (component.GraphProps.text_box == null && component.ObjType != FTObject.ObjectType._e15b_ && component.ObjType != FTObject.ObjectType._ec8_) &&
                         !(component.ObjType == FTObject.ObjectType.Bitmap))
                     {
@@ -341,7 +341,7 @@ namespace FTLib
                               }
                               if (hostComponent.ObjType == FTObject.ObjectType._e159_ && hostComponent.is_circuit_terminal)
                               {
-                                string szpos = hostComponent._f344c_(FTConst.PotentialTarget);
+                                string szpos = hostComponent.GetAttributeComment(FTConst.PotentialTarget);
                                 if (string.IsNullOrEmpty(szpos) == false)
                                 {
                                   FTComponent[] matched_jumpers = _f1973_(FTObject.Domain.NA, false, hostComponent.ID, prj);
@@ -349,7 +349,7 @@ namespace FTLib
                                   {
                                     foreach (FTComponent jumper in matched_jumpers)
                                     {
-                                      string szpos2 = jumper._f344c_(FTConst.PotentialTarget);
+                                      string szpos2 = jumper.GetAttributeComment(FTConst.PotentialTarget);
 
                                       if (!string.IsNullOrEmpty(szpos2) && szpos == szpos2 && SharedResources.PDFObjectRefPages.ContainsKey(jumper.ID))
                                       {

@@ -516,8 +516,8 @@ namespace FTLib
             dummy.GraphProps.originBeforeMove = dummy.GraphProps.origin;
             dummy.GraphProps.extentBeforeMove = dummy.GraphProps.extent;
 
-            dummy.GraphProps._f353e_ = dummy.GraphProps.scale_x;
-            dummy.GraphProps._f353f_ = dummy.GraphProps.scale_y;
+            dummy.GraphProps.scaleXBeforeMove = dummy.GraphProps.scale_x;
+            dummy.GraphProps.scaleYBeforeMove = dummy.GraphProps.scale_y;
 
             // Pass a dummy component
             List<FTComponent> dummies = new List<FTComponent>(1);

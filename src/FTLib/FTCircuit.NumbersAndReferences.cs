@@ -642,7 +642,7 @@ namespace FTLib
                     {
                         if (comp.ObjType == FTObject.ObjectType._e159_ && comp.is_circuit_terminal)
                         {
-                            string text = comp._f344c_(FTConst.PotentialTarget);
+                            string text = comp.GetAttributeComment(FTConst.PotentialTarget);
                             if ( !string.IsNullOrEmpty(text) )
                             {
                                 if ( dict == null )

@@ -321,9 +321,9 @@ public partial class FTCircuit
               {
                 foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in comp.GraphProps.Layers)
                 {
-                  foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer._f36f4_)
+                  foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer.Primitives)
                   {
-                    if (prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line && FTCompare.IsEqual(prim.y1, prim.y2))
+                    if (prim.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line && FTCompare.IsEqual(prim.y1, prim.y2))
                     {
                       // Primitive coordinates are relative to the component centre plus the layer
                       // reference. Adding origin and half the extent turns them into drawing
@@ -351,9 +351,9 @@ public partial class FTCircuit
               {
                 foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in comp.GraphProps.Layers)
                 {
-                  foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer._f36f4_)
+                  foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer.Primitives)
                   {
-                    if (prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line && FTCompare.IsEqual(prim.x1, prim.x2))
+                    if (prim.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line && FTCompare.IsEqual(prim.x1, prim.x2))
                     {
                       double lineX = comp.GraphProps.origin.X + comp.GraphProps.extent.Width / 2.0 + layer.reference_x + prim.x1;
                       if (lineX > outerLeft + 5.0 && lineX < innerLeft)
@@ -417,9 +417,9 @@ public partial class FTCircuit
                       if (layer.get_prim_count > 0)
                       {
                         List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> removedPrims = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
-                        foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer._f36f4_)
+                        foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer.Primitives)
                         {
-                          if (prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line || prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
+                          if (prim.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line || prim.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
                           {
                             double y1 = comp.GraphProps.origin.Y + comp.GraphProps.extent.Height / 2.0 + layer.reference_y + prim.y1;
                             double y2 = comp.GraphProps.origin.Y + comp.GraphProps.extent.Height / 2.0 + layer.reference_y + prim.y2;
@@ -568,7 +568,7 @@ public partial class FTCircuit
               if (rulerCircuit != null && rulerCircuit.Components != null && rulerCircuit.Components.Count == 1)
               {
                 FTComponent source = rulerCircuit.Components[0];
-                rulerComp.GraphProps.Layers[0]._f36f7_(source.GraphProps.Layers[0]._f36f4_);
+                rulerComp.GraphProps.Layers[0]._f36f7_(source.GraphProps.Layers[0].Primitives);
                 rulerComp.GraphProps.extent = source.GraphProps.extent;
               }
               else

@@ -63,7 +63,7 @@ namespace FTLib
                             // Exceptions from one component's description are swallowed so that a
                             // bad entry does not stop the translation of the rest of the drawing.
                             complib.DKI.description = SharedResources.TransDoc(complib.DKI.description.Trim(), language, false);
-                            complib.SetAttribute(FTConst.DKIDescription, complib.DKI.description, complib._f344c_(FTConst.DKIDescription));
+                            complib.SetAttribute(FTConst.DKIDescription, complib.DKI.description, complib.GetAttributeComment(FTConst.DKIDescription));
                         }
                         catch
                         {
@@ -1259,7 +1259,7 @@ namespace FTLib
                         {
                             if (lc.ObjType == FTObject.ObjectType.tfNet)
                             {
-                                var vac = lc.GraphProps.Layers[0]._f36f4_;
+                                var vac = lc.GraphProps.Layers[0].Primitives;
                                 // Only the first element is examined, and only when layer 0 holds
                                 // exactly one element.
                                 if (vac != null && lc.GraphProps.Layers[0]._f36f2_ == 1)

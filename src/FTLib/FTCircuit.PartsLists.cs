@@ -520,9 +520,9 @@ namespace FTLib
 					// is moved and resized.
 					c.GraphProps.originBeforeMove = c.GraphProps.origin; // remind default-origin!
 					c.GraphProps.extentBeforeMove = c.GraphProps.extent;
-					c.GraphProps._f353e_ = c.GraphProps.scale_x;
-					c.GraphProps._f353f_ = c.GraphProps.scale_y;
-					c.GraphProps._f3543_ = c.GraphProps.rotation;
+					c.GraphProps.scaleXBeforeMove = c.GraphProps.scale_x;
+					c.GraphProps.scaleYBeforeMove = c.GraphProps.scale_y;
+					c.GraphProps.rotationBeforeMove = c.GraphProps.rotation;
 					c.GraphProps.layer = comp.GraphProps.layer;
 				}
 				RectangleD border_extent = border_comp.GraphProps.GetRealExtent();

@@ -23,7 +23,7 @@ namespace FTLib
                 {
                     proc_comp.Add(comp.ID, comp);
 
-                    string potential_name = comp._f344c_(FTConst.PotentialTarget);
+                    string potential_name = comp.GetAttributeComment(FTConst.PotentialTarget);
                     if (!string.IsNullOrEmpty(potential_name))
                     {
                         // Only a potential shared by exactly two components is followed. Otherwise

@@ -259,12 +259,12 @@ namespace FTLib
 					int ind = 0;
 
 					FTComponent.ComponentGraphics.GraphicsLayer layer_props = comp.GraphProps.Layers[layer];
-					FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = layer_props._f36f4_;
+					FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = layer_props.Primitives;
 					if (graphical_props != null && graphical_props.Length > 0)
 					{
 						foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive gp in graphical_props)
 						{
-							if (gp._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
+							if (gp.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
 							{
 								bool continue_flag = false;
 
@@ -421,14 +421,14 @@ namespace FTLib
 				for (int i = 0; i < comp_to_aling.GraphProps.Layers.Length; i++)
 				{
 					FTComponent.ComponentGraphics.GraphicsLayer mat = comp_to_aling.GraphProps.Layers[i];
-					FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] prims = mat._f36f4_;
+					FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] prims = mat.Primitives;
 					if (prims != null && prims.Length > 0)
 					{
 						List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> new_prims = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
 						foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in prims)
 						{
 							FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive new_prim = prim.Clone();
-							if (new_prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
+							if (new_prim.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
 							{
 								if (new_prim.text == "1" && new_prim._f35b3_ == FTComponent.ComponentGraphics._f354f_.Left)
 									new_prim._f35b3_ = FTComponent.ComponentGraphics._f354f_.Right;
@@ -449,7 +449,7 @@ namespace FTLib
 			for (int layer = 0; layer < comp.GraphProps.Layers.Length; layer++)
 			{
 				FTComponent.ComponentGraphics.GraphicsLayer layer_props = comp.GraphProps.Layers[layer];
-				FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = layer_props._f36f4_;
+				FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = layer_props.Primitives;
 				if (graphical_props != null && graphical_props.Length > 0)
 				{
 					List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> new_prims = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
@@ -457,7 +457,7 @@ namespace FTLib
 					{
 						FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive toAdd = gp.Clone();
 
-						if (toAdd._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
+						if (toAdd.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
 						{
 							toAdd.color = Color.LightGreen;
 						}
@@ -512,7 +512,7 @@ namespace FTLib
 								// same tag.
 								prims_done[layer][match] = true;
 								FTComponent.ComponentGraphics.GraphicsLayer layer_props = comp.GraphProps.Layers[layer];
-								FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = layer_props._f36f4_;
+								FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = layer_props.Primitives;
 								new_layers[layer].Add(graphical_props[match]);
 							}
 						}
@@ -616,7 +616,7 @@ namespace FTLib
 								{
 									prims_done[layer][match] = true;
 									FTComponent.ComponentGraphics.GraphicsLayer layer_props = comp.GraphProps.Layers[layer];
-									FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = layer_props._f36f4_;
+									FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = layer_props.Primitives;
 									new_layers[layer].Add(graphical_props[match]);
 									connector.designation = graphical_props[match].text;
 
@@ -709,12 +709,12 @@ namespace FTLib
 							// flagged text wins, and within that layer its first such text.
 							foreach (FTComponent.ComponentGraphics.GraphicsLayer l in comp.GraphProps.Layers) //find out if additional text is available
 							{
-								if (l._f36f4_ == null)
+								if (l.Primitives == null)
 									continue;
 								int match_i = 0;
-								foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive gp in l._f36f4_)
+								foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive gp in l.Primitives)
 								{
-									if (gp._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text && gp._f35fe_)
+									if (gp.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text && gp._f35fe_)
 									{
 										prim_layer = l;
 										ind = match_i;
@@ -727,7 +727,7 @@ namespace FTLib
 							if(ind >= 0) //optimize export list, create new symbol layers with reduced connection tags
 							{
 								//additional description found  mark it for USBOM						
-								FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = prim_layer._f36f4_;
+								FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graphical_props = prim_layer.Primitives;
 								double x = graphical_props[ind]._f1167_;
 								double y = graphical_props[ind]._f1175_;
 
@@ -776,7 +776,7 @@ namespace FTLib
 								ltext.parent_object = comp;
 
 								//remove element from component list
-								prim_layer._f3721_(prim_layer._f36f4_[ind]);
+								prim_layer._f3721_(prim_layer.Primitives[ind]);
 							}
 						}
 					}

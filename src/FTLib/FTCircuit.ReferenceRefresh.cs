@@ -772,7 +772,7 @@ namespace FTLib
                 while (line_src_target_con.component.is_circuit_terminal)
                 {
                     FTComponent comp = line_src_target_con.component;
-                    string connectionBranchDesignation = comp._f344c_(FTConst.PotentialTarget);
+                    string connectionBranchDesignation = comp.GetAttributeComment(FTConst.PotentialTarget);
                     if (!string.IsNullOrEmpty(connectionBranchDesignation) && pot_comps.ContainsKey(connectionBranchDesignation))
                     {
                         // The chain jumps to the first other component with the same branch

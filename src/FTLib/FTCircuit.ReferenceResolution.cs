@@ -188,7 +188,7 @@ namespace FTLib
 							// berücksichtige die Drehung in der Auswahl der Leitungen!
 							// erstelle zunächst den Cursor
 							List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> lines_cursor = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
-							FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive line = comp.GraphProps.Layers[0]._f36f4_[0];
+							FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive line = comp.GraphProps.Layers[0].Primitives[0];
 							lines_cursor.Add(line); // ORIGINAL!!!!! (nicht clonen!)
 							double degree = comp.GraphProps.rotation;
 							PointD cc = comp.GraphProps.center;

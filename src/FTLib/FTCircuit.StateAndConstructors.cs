@@ -749,7 +749,7 @@ namespace FTLib
 				int count = 0;
 				foreach (FTComponent comp in Components) {
 					if (comp.ObjType == FTObject.ObjectType.Component &&
-						comp._f3960_ > 0 &&
+						comp.ConnectorCount > 0 &&
 						(!comp._f340c_.blueprint_object || comp._f340c_.designation_id < 1)) {
 						res.Add(comp);
 						if (max_comps > 0 && ++count > max_comps) {

@@ -63,7 +63,7 @@ namespace FTLib
 				}
 				if( comp_has_connection && comp.is_circuit_terminal )
 				{
-					string potential = comp._f344c_(FTConst.PotentialTarget);
+					string potential = comp.GetAttributeComment(FTConst.PotentialTarget);
 					if( !string.IsNullOrEmpty(potential) )
 					{
 						if( !all_potentials.ContainsKey(potential) )
@@ -309,7 +309,7 @@ namespace FTLib
 					{
 						if( comp.ID == comp_id )
 						{
-							own_potential = comp._f344c_(FTConst.PotentialTarget);
+							own_potential = comp.GetAttributeComment(FTConst.PotentialTarget);
 							break;
 						}
 					}
@@ -324,13 +324,13 @@ namespace FTLib
 								{
 									// A failing _f3976_ or potential lookup just leaves this
 									// component out and does not stop the scan.
-									if( type == FTObject.Domain.NA || comp.GetFirstConnectorType() == type || (!string.IsNullOrEmpty(own_potential) && own_potential == comp._f344c_(FTConst.PotentialTarget)))
+									if( type == FTObject.Domain.NA || comp.GetFirstConnectorType() == type || (!string.IsNullOrEmpty(own_potential) && own_potential == comp.GetAttributeComment(FTConst.PotentialTarget)))
 										result.Add(comp);
 								}
 								catch {}
 								if( only_free )
 								{
-									string potential = comp._f344c_(FTConst.PotentialTarget);
+									string potential = comp.GetAttributeComment(FTConst.PotentialTarget);
 									if( !string.IsNullOrEmpty(potential) )
 									{
 										if( !potential_counts.ContainsKey(potential) )
@@ -351,7 +351,7 @@ namespace FTLib
 					// removed.
 					foreach( FTComponent comp in result.ToArray() )
 					{
-						string potential = comp._f344c_(FTConst.PotentialTarget);
+						string potential = comp.GetAttributeComment(FTConst.PotentialTarget);
 						if( !string.IsNullOrEmpty(potential) && potential_counts.ContainsKey(potential) && potential_counts[potential] > 1 )
 							result.Remove(comp);
 					}
@@ -410,7 +410,7 @@ namespace FTLib
 								if( con.connection.component.is_circuit_terminal && potentials != null )
 								{
 									try {
-										string potential = con.connection.component._f344c_(FTConst.PotentialTarget);
+										string potential = con.connection.component.GetAttributeComment(FTConst.PotentialTarget);
 										if( !string.IsNullOrEmpty(potential) && potentials.ContainsKey(potential) ) {
 											List<FTComponent> components = potentials[potential];
 											foreach( FTComponent connected_comp in components ) {
@@ -486,7 +486,7 @@ namespace FTLib
 
 								if( pot_tri_cons != null ) {
 									foreach( FTComponent pot_comp in pot_tri_cons ) {
-										string potential = pot_comp._f344c_(FTConst.PotentialTarget);
+										string potential = pot_comp.GetAttributeComment(FTConst.PotentialTarget);
 										if( !string.IsNullOrEmpty(potential) ) {
 											List<FTComponent> temp = null;
 											if( potentials.ContainsKey(potential) )

@@ -326,7 +326,7 @@ namespace FTLib {
 					if (item.ObjType == FTObject.ObjectType._e15c_ || item.ObjType == FTObject.ObjectType._e15e_) {
 						RectangleD realExtent = item.GraphProps.GetRealExtent();
 						if (item.ObjType == FTObject.ObjectType._e15e_) {
-							FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] lines = item.GraphProps.Layers[0]._f36f4_;
+							FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] lines = item.GraphProps.Layers[0].Primitives;
 							item.GraphProps.Layers[0]._f3721_(lines[0]);
 							double xDelta = item.GraphProps.origin.X + item.GraphProps.extent.Width / 2.0 - realExtent.Left - realExtent.Width / 2.0;
 							double yDelta = item.GraphProps.origin.Y + item.GraphProps.extent.Height / 2.0 - realExtent.Top - realExtent.Height / 2.0;

@@ -329,7 +329,7 @@ namespace FTLib
                                         changed = true;
                                     } else {
                                         for (int i = 0; i < trishape.Count; i++) {
-                                            if (!FTCompare.PrimitiveEqual(trishape[i], comp.GraphProps.Layers[0]._f36f4_[i])) {
+                                            if (!FTCompare.PrimitiveEqual(trishape[i], comp.GraphProps.Layers[0].Primitives[i])) {
                                                 changed = true;
                                                 break;
                                             }

@@ -509,7 +509,7 @@ namespace FTLib
                         comp.is_circuit_terminal = true;
                     if (comp.is_circuit_terminal)
                     {
-                        string key = comp._f344c_(FTConst.PotentialTarget);
+                        string key = comp.GetAttributeComment(FTConst.PotentialTarget);
                         if (!string.IsNullOrEmpty(key))
                         {
                             // Components sharing the same potential key are grouped; a group of
@@ -528,7 +528,7 @@ namespace FTLib
                     if (comp.is_circuit_terminal)
                     {
                         FTComponent partnerComp = comp._f344d_(FTConst.PotentialTarget);
-                        string key = comp._f344c_(FTConst.PotentialTarget);
+                        string key = comp.GetAttributeComment(FTConst.PotentialTarget);
                         string partnerText = "";
                         if (!string.IsNullOrEmpty(key) && potentialGroups.ContainsKey(key))
                         {

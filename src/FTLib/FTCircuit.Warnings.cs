@@ -702,17 +702,17 @@ namespace FTLib
                 }
                 else if ( comp.ObjType == FTObject.ObjectType.Bitmap )
                 {
-                  if ( comp.GraphProps.Layers[0].get_prim_count > 0 && comp.GraphProps.Layers[0]._f36f4_[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.FilledRectangle )
+                  if ( comp.GraphProps.Layers[0].get_prim_count > 0 && comp.GraphProps.Layers[0].Primitives[0].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.FilledRectangle )
                   {
-                    if ( comp.GraphProps.Layers[0]._f36f4_[0].image_link != null )
+                    if ( comp.GraphProps.Layers[0].Primitives[0].image_link != null )
                     {
-                      var image_path = comp.GraphProps.Layers[0]._f36f4_[0].image_link;
+                      var image_path = comp.GraphProps.Layers[0].Primitives[0].image_link;
                       // A path with a single leading backslash is relative to the install path, so
                       // "\img\a.bmp" becomes inst_path\img\a.bmp. A path starting with two
                       // backslashes is kept as it is.
                       if ( image_path != null && image_path.Length > 2 && image_path[0] == '\\' && image_path[1] != '\\' )
                       {
-                        image_path = Path.Combine( SharedResources.inst_path, comp.GraphProps.Layers[0]._f36f4_[0].image_link.Substring( 1 ) );
+                        image_path = Path.Combine( SharedResources.inst_path, comp.GraphProps.Layers[0].Primitives[0].image_link.Substring( 1 ) );
                       }
                       if ( !File.Exists( image_path ) )
                       {
@@ -1192,7 +1192,7 @@ namespace FTLib
 
             // Graphics and components without connectors neither carry lines nor count as coverers
             // here.
-            if ( comp.ObjType == FTObject.ObjectType.Graphic || comp._f3960_ <= 0 )
+            if ( comp.ObjType == FTObject.ObjectType.Graphic || comp.ConnectorCount <= 0 )
               continue;
 
             foreach ( FTConnector conn in comp.GetAllConnectors( all_connectors_on_branches ) )
@@ -1243,7 +1243,7 @@ namespace FTLib
                       if ( !coverer.GraphProps.visible )
                         continue;
 
-                      if ( coverer.ObjType == FTObject.ObjectType.Graphic || coverer._f3960_ <= 0 )
+                      if ( coverer.ObjType == FTObject.ObjectType.Graphic || coverer.ConnectorCount <= 0 )
                         continue;
 
                       if ( comp.GroupParent != coverer.GroupParent )

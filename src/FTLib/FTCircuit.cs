@@ -909,9 +909,9 @@ namespace FTLib {
                 ftcomponent.GraphProps.SaveBeforeMove();
                 // The symbol is first reset to rotation 0 and scale 1, and the label is then laid
                 // out against the centre of the symbol.
-                cable_symbol.GraphProps._f3543_ = 0.0;
-                cable_symbol.GraphProps._f353e_ = 1.0;
-                cable_symbol.GraphProps._f353f_ = 1.0;
+                cable_symbol.GraphProps.rotationBeforeMove = 0.0;
+                cable_symbol.GraphProps.scaleXBeforeMove = 1.0;
+                cable_symbol.GraphProps.scaleYBeforeMove = 1.0;
                 double num = cable_symbol.GraphProps.origin.X + cable_symbol.GraphProps.extent.Width / 2.0;
                 double num2 = cable_symbol.GraphProps.origin.Y + cable_symbol.GraphProps.extent.Height / 2.0;
                 ftcomponent._f38b9_(cable_symbol, cable_symbol.GraphProps.scale_x, cable_symbol.GraphProps.scale_y, cable_symbol.GraphProps.rotation, num, num2, false, false);

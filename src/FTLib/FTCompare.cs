@@ -486,7 +486,7 @@ namespace FTLib
         {
             try
             {
-                if (p1._f35f6_ != p2._f35f6_)
+                if (p1.shape_type != p2.shape_type)
                     return false;
                 if (p1._f35f7_ != p2._f35f7_)
                     return false;
@@ -1543,8 +1543,8 @@ namespace FTLib
                     // test first.
                     if (t1.GraphProps.Layers[i].get_prim_count != t2.GraphProps.Layers[i].get_prim_count)
                         return false;
-                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] p1s = t1.GraphProps.Layers[i]._f36f4_;
-                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] p2s = t2.GraphProps.Layers[i]._f36f4_;
+                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] p1s = t1.GraphProps.Layers[i].Primitives;
+                    FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] p2s = t2.GraphProps.Layers[i].Primitives;
                     if (!PrimitivesEqual(p1s, p2s))
                         return false;
                 }

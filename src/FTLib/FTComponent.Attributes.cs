@@ -14,24 +14,24 @@ namespace FTLib
             {
                 if (GraphProps.Layers != null && GraphProps.Layers.Length > 0)
                 {
-                    double scale_x = (GraphProps.scale_x) / (GraphProps._f353e_);
-                    double scale_y = (GraphProps.scale_y) / (GraphProps._f353f_);
+                    double scale_x = (GraphProps.scale_x) / (GraphProps.scaleXBeforeMove);
+                    double scale_y = (GraphProps.scale_y) / (GraphProps.scaleYBeforeMove);
 
                     double abs_diff_x = Math.Abs(scale_x);
                     double abs_diff_y = Math.Abs(scale_y);
 
                     GraphProps.Layers[0] = GraphProps.Layers[0].Clone(true, false);
-                    ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graph_prim = GraphProps.Layers[0]._f36f4_;
+                    ComponentGraphics.GraphicsLayer.GraphicPrimitive[] graph_prim = GraphProps.Layers[0].Primitives;
 
                     if (graph_prim.Length > 0)
                     {
                         int last_index = graph_prim.Length - 1;
 
-                        if (graph_prim[last_index]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc)
+                        if (graph_prim[last_index].shape_type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc)
                         {
                             double sign_y = Math.Sign(scale_y);
                             //new points
-                            if (graph_prim.Length > 1 && graph_prim[0]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line)
+                            if (graph_prim.Length > 1 && graph_prim[0].shape_type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line)
                             {
                                 //points
                                 graph_prim[0].x1 = graph_prim[0].x1 * scale_x;
@@ -39,7 +39,7 @@ namespace FTLib
                                 graph_prim[0].x2 = (graph_prim[0].x2 * scale_x);
                                 graph_prim[0].y2 = (graph_prim[0].y2 * scale_y);
                             }
-                            if (graph_prim.Length > 2 && graph_prim[1]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line)
+                            if (graph_prim.Length > 2 && graph_prim[1].shape_type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line)
                             {
                                 //points
                                 graph_prim[1].x1 = (graph_prim[1].x1 * scale_x);
@@ -98,7 +98,7 @@ namespace FTLib
                                 graph_prim[last_index]._f35f9_ = graph_prim[last_index]._f35f9_ * abs_diff_y;
                             }
                         }
-                        else if (graph_prim[2]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) //końcówki prefabrykowane
+                        else if (graph_prim[2].shape_type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) //końcówki prefabrykowane
                         {
                             {
                                 {
@@ -148,8 +148,8 @@ namespace FTLib
 
                         // The scale is now baked into the primitives, so the component's own
                         // factors are set to the reference values and must not be applied again.
-                        GraphProps.scale_x = GraphProps._f353e_;
-                        GraphProps.scale_y = GraphProps._f353f_;
+                        GraphProps.scale_x = GraphProps.scaleXBeforeMove;
+                        GraphProps.scale_y = GraphProps.scaleYBeforeMove;
                         GraphProps.Layers[0]._f359f_();
 
                         // The origin and extent from before rescaling are kept to reposition the
@@ -499,7 +499,7 @@ namespace FTLib
             return null;
         }
 
-        public string _f344c_(string name_str)
+        public string GetAttributeComment(string name_str)
         {
             if (UserAttributes != null)
             {
@@ -605,10 +605,10 @@ namespace FTLib
             double dx = 0.0, dy = 0.0;
             if (_ret_.GraphProps.Layers != null && _ret_.GraphProps.Layers.Length > 0)
             {
-                ComponentGraphics.GraphicsLayer.GraphicPrimitive[] prims = _ret_.GraphProps.Layers[0]._f36f4_;
+                ComponentGraphics.GraphicsLayer.GraphicPrimitive[] prims = _ret_.GraphProps.Layers[0].Primitives;
                 // This reads index 2 before the length check below; fewer than three primitives
                 // throws here.
-                if (prims[2]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line)
+                if (prims[2].shape_type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line)
                 {
                     dy = prims[2].y1 * _s_y;
                     if (prims.Length > 2 && prims[2].y1 < 0.0)
@@ -904,7 +904,7 @@ namespace FTLib
             return _result_;
         }
 
-        public int _f3960_
+        public int ConnectorCount
         {
             get
             {

@@ -423,7 +423,7 @@ namespace FTLib
             }
 
             // get the comment string of the attribute with the defined ID in the list
-            public string _f344c_(string _f52d_)
+            public string GetAttributeComment(string _f52d_)
             {
                 try
                 {

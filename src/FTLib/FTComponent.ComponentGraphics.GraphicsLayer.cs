@@ -294,9 +294,9 @@ namespace FTLib
                     {
                         List<GraphicPrimitive> prim_list = new List<GraphicPrimitive>(get_prim_count);
                         prim_list.AddRange(_f36cf_);
-                        foreach (GraphicPrimitive prim in _f36f4_)
+                        foreach (GraphicPrimitive prim in Primitives)
                         {
-                            if (prim._f35f6_ == GraphicPrimitive.ShapeType.Line && prim._f35f7_)
+                            if (prim.shape_type == GraphicPrimitive.ShapeType.Line && prim._f35f7_)
                             {
                                 prim_list.Remove(prim);
                             }
@@ -419,7 +419,7 @@ namespace FTLib
                     public static bool _f32bc_ { get { return SharedResources.OptionFlag6; } }
                     #region Properties
 
-                    public ShapeType _f35f6_ { get { return type; } }
+                    public ShapeType shape_type { get { return type; } }
 
                     public double x1 { get { return _f311d_; } set { _f311d_ = value; } }
 

@@ -198,7 +198,7 @@ namespace FTLib
 
         /// <summary>
         /// Repositions this object after comp has been scaled by _ff82_/_ff83_ and rotated by
-        /// _ff89_ about (_ff84_, _ff85_). It works from the saved originBeforeMove and _f3543_ values, so
+        /// _ff89_ about (_ff84_, _ff85_). It works from the saved originBeforeMove and rotationBeforeMove values, so
         /// repeated calls during one drag do not build on each other.
         /// </summary>
         public void _f38b9_(FTComponent comp, double _ff82_, double _ff83_, double _ff89_, double _ff84_, double _ff85_, bool scale_object, bool rotate_object)
@@ -210,13 +210,13 @@ namespace FTLib
 
             // The offset is taken into comp's unrotated frame with its old rotation, scaled, then
             // turned back with comp's current rotation.
-            double dx2 = RotateCoordinate(1, -comp.GraphProps._f3543_, dx, dy);
-            double dy2 = RotateCoordinate(0, -comp.GraphProps._f3543_, dx, dy);
+            double dx2 = RotateCoordinate(1, -comp.GraphProps.rotationBeforeMove, dx, dy);
+            double dy2 = RotateCoordinate(0, -comp.GraphProps.rotationBeforeMove, dx, dy);
 
             // Offset from the reference center is divided by the old scale and multiplied by the
-            // new one. For example, with _f353e_ 2 and _f247_ 3, an offset of 10 becomes 15.
-            double sin_rotation = dx2 / comp.GraphProps._f353e_;
-            double cos_rotation = dy2 / comp.GraphProps._f353f_;
+            // new one. For example, with scaleXBeforeMove 2 and _f247_ 3, an offset of 10 becomes 15.
+            double sin_rotation = dx2 / comp.GraphProps.scaleXBeforeMove;
+            double cos_rotation = dy2 / comp.GraphProps.scaleYBeforeMove;
 
             double dxx = sin_rotation * comp.GraphProps.scale_x;
             double dyy = cos_rotation * comp.GraphProps.scale_y;
@@ -229,8 +229,8 @@ namespace FTLib
             // only its position is moved by _f3820_ and its size is kept.
             if (scale_object)
             {
-                GraphProps.scale_x = GraphProps._f353e_ * _ff82_;
-                GraphProps.scale_y = GraphProps._f353f_ * _ff83_;
+                GraphProps.scale_x = GraphProps.scaleXBeforeMove * _ff82_;
+                GraphProps.scale_y = GraphProps.scaleYBeforeMove * _ff83_;
             }
             else
             {
@@ -242,9 +242,9 @@ namespace FTLib
             // With rotate_object false the angle is passed through _f3823_ and not applied
             // directly, so attached labels and texts are not turned the same way as the shape.
             if (rotate_object)
-                GraphProps.rotation = GraphProps._f3543_ + _ff89_;
+                GraphProps.rotation = GraphProps.rotationBeforeMove + _ff89_;
             else
-                GraphProps.rotation = _f3823_(GraphProps._f3543_ + _ff89_);
+                GraphProps.rotation = _f3823_(GraphProps.rotationBeforeMove + _ff89_);
 
             GraphProps.origin.X = _ff84_ - dx2 - GraphProps.extent.Width / 2;
             GraphProps.origin.Y = _ff85_ - dy2 - GraphProps.extent.Height / 2;
@@ -291,18 +291,18 @@ namespace FTLib
                         if ((!FTCompare.IsZero(old_extent.Width)) && (!FTCompare.IsZero(old_extent.Height)))
                         {
                             // Connector offsets are rescaled only when the group's size changed or
-                            // either scale factor flipped sign relative to _f353e_/_f353f_; an
+                            // either scale factor flipped sign relative to scaleXBeforeMove/scaleYBeforeMove; an
                             // unchanged group keeps its connectors as they are.
-                            bool rescale_connectors = GraphProps.Layers[0]._f36d1_ != null && (!FTCompare.IsEqual(GraphProps.extentBeforeMove, GraphProps.extent) || Math.Sign(GraphProps.scale_x) != Math.Sign(GraphProps._f353e_) || !(Math.Sign(GraphProps.scale_y) == Math.Sign(GraphProps._f353f_)));
+                            bool rescale_connectors = GraphProps.Layers[0]._f36d1_ != null && (!FTCompare.IsEqual(GraphProps.extentBeforeMove, GraphProps.extent) || Math.Sign(GraphProps.scale_x) != Math.Sign(GraphProps.scaleXBeforeMove) || !(Math.Sign(GraphProps.scale_y) == Math.Sign(GraphProps.scaleYBeforeMove)));
                             if (rescale_connectors)
                                 foreach (FTConnector c2 in GraphProps.Layers[0]._f36d1_)
                                 {
                                     // Offsets scale by new width over old width; a sign flip
                                     // mirrors the offset. For example, a width going from 20 to 40
                                     // with both signs positive doubles X, and a positive _f247_
-                                    // with a negative _f353e_ negates it.
-                                    c2.GraphProps._f3997_.X *= (components_rect.Width / old_extent.Width) * Math.Sign(GraphProps.scale_x) * Math.Sign(GraphProps._f353e_);
-                                    c2.GraphProps._f3997_.Y *= (components_rect.Height / old_extent.Height) * Math.Sign(GraphProps.scale_y) * Math.Sign(GraphProps._f353f_);
+                                    // with a negative scaleXBeforeMove negates it.
+                                    c2.GraphProps._f3997_.X *= (components_rect.Width / old_extent.Width) * Math.Sign(GraphProps.scale_x) * Math.Sign(GraphProps.scaleXBeforeMove);
+                                    c2.GraphProps._f3997_.Y *= (components_rect.Height / old_extent.Height) * Math.Sign(GraphProps.scale_y) * Math.Sign(GraphProps.scaleYBeforeMove);
                                 }
                         }
                     }
@@ -435,10 +435,10 @@ namespace FTLib
         public void _f38c4_(double _ff89_, double _ff84_, double _ff85_)
         {
             if (_f388b_ == null) return;
-            _f388b_.GraphProps.rotation = _f388b_.GraphProps._f3543_;
+            _f388b_.GraphProps.rotation = _f388b_.GraphProps.rotationBeforeMove;
             foreach (FTComponent c in _f388b_._f38b4_)
             {
-                c.GraphProps.rotation = c.GraphProps._f3543_;
+                c.GraphProps.rotation = c.GraphProps.rotationBeforeMove;
                 c.GraphProps.origin = c.GraphProps.originBeforeMove;
                 c.GraphProps.extent = c.GraphProps.extentBeforeMove;
             }
@@ -459,8 +459,8 @@ namespace FTLib
             {
                 if (!FTCompare.IsEqual(_f356f_, c.GraphProps.scale_x) || !FTCompare.IsEqual(_f3570_, c.GraphProps.scale_y))
                 {
-                    c.GraphProps.scale_x = Math.Sign(c.GraphProps._f353e_) * _f356f_;
-                    c.GraphProps.scale_y = Math.Sign(c.GraphProps._f353f_) * _f3570_;
+                    c.GraphProps.scale_x = Math.Sign(c.GraphProps.scaleXBeforeMove) * _f356f_;
+                    c.GraphProps.scale_y = Math.Sign(c.GraphProps.scaleYBeforeMove) * _f3570_;
                     double dx = c.GraphProps.center.X - GraphProps.center.X;
                     double dy = c.GraphProps.center.Y - GraphProps.center.Y;
                     double ndx = RotateCoordinate(1, -rotation, dx, dy) * _f356f_;
@@ -656,7 +656,7 @@ namespace FTLib
         {
             get
             {
-                if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
+                if (ObjType != FTObject.ObjectType._e15b_ && ConnectorCount > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
                         if (c.domain == Domain.ElectricLabel || c.domain == Domain.PropElectricLabel)
@@ -674,7 +674,7 @@ namespace FTLib
         {
             get
             {
-                if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
+                if (ObjType != FTObject.ObjectType._e15b_ && ConnectorCount > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
                         if (c.domain == Domain.RotationalLabel)
@@ -692,7 +692,7 @@ namespace FTLib
         {
             get
             {
-                if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
+                if (ObjType != FTObject.ObjectType._e15b_ && ConnectorCount > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
                         if (c.domain == Domain.Hydraulic)
@@ -710,7 +710,7 @@ namespace FTLib
         {
             get
             {
-                if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
+                if (ObjType != FTObject.ObjectType._e15b_ && ConnectorCount > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
                         if (c.domain == Domain.Pneumatic)
@@ -728,7 +728,7 @@ namespace FTLib
         {
             get
             {
-                if (ObjType != FTObject.ObjectType._e15b_ && _f3960_ > 0)
+                if (ObjType != FTObject.ObjectType._e15b_ && ConnectorCount > 0)
                 {
                     foreach (FTConnector c in GetAllConnectors())
                         if (c.domain == Domain.Pneumatic || c.domain == Domain.Hydraulic)

@@ -18,7 +18,7 @@ namespace FTLib
 				// Groups derive the answer from their members; plain components from their
 				// connectors. A component with no connectors counts as fluid only, as does an
 				// empty group.
-				if (this.ObjType != FTObject.ObjectType._e15b_ && this._f3960_ > 0)
+				if (this.ObjType != FTObject.ObjectType._e15b_ && this.ConnectorCount > 0)
 				{
 					foreach (FTConnector allConnector in this.GetAllConnectors())
 					{
@@ -44,7 +44,7 @@ namespace FTLib
 			{
 				// True if any connector, or any member of a group, is digital; a group without
 				// members is false.
-				if (this.ObjType != FTObject.ObjectType._e15b_ && this._f3960_ > 0)
+				if (this.ObjType != FTObject.ObjectType._e15b_ && this.ConnectorCount > 0)
 				{
 					foreach (FTConnector allConnector in this.GetAllConnectors())
 					{
@@ -70,7 +70,7 @@ namespace FTLib
 			{
 				try
 				{
-					if (this.ObjType != FTObject.ObjectType._e15b_ && this._f3960_ > 0)
+					if (this.ObjType != FTObject.ObjectType._e15b_ && this.ConnectorCount > 0)
 					{
 						foreach (FTConnector allConnector in this.GetAllConnectors())
 						{
@@ -102,7 +102,7 @@ namespace FTLib
 				{
 					// A non-zero connector count is enough; groups are searched recursively for
 					// any member that has one.
-					if (this._f3960_ > 0)
+					if (this.ConnectorCount > 0)
 						return true;
 					if (this.ObjType == FTObject.ObjectType._e15b_ && this._f388a_ != null)
 					{
@@ -628,12 +628,12 @@ namespace FTLib
 					double num2 = this.GraphProps.extent.Width * Math.Abs(this.GraphProps.scale_x);
 					if (this.GraphProps.Layers != null && this.GraphProps.Layers.Length != 0 && this.GraphProps.Layers[0].get_prim_count > 2)
 					{
-						FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive componentGraphics = this.GraphProps.Layers[0]._f36f4_[2];
-						if (componentGraphics._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle)
+						FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive componentGraphics = this.GraphProps.Layers[0].Primitives[2];
+						if (componentGraphics.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle)
 						{
 							double num3 = Math.Abs(this.GraphProps.scale_x);
 							double num4 = Math.Abs(this.GraphProps.scale_y);
-							FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive primitive = this.GraphProps.Layers[0]._f36f4_[0];
+							FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive primitive = this.GraphProps.Layers[0].Primitives[0];
 							num2 = FTCompare.Distance(new PointD(primitive.x1 * num3, primitive.y1 * num4), new PointD(primitive.x2 * num3, primitive.y2 * num4));
 						}
 					}
@@ -675,8 +675,8 @@ namespace FTLib
 				{
 					// The angle is read from the last primitive and only when it is an arc;
 					// otherwise the result stays 0.
-					FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive primitive = this.GraphProps.Layers[0]._f36f4_[this.GraphProps.Layers[0].get_prim_count - 1];
-					if (primitive._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc)
+					FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive primitive = this.GraphProps.Layers[0].Primitives[this.GraphProps.Layers[0].get_prim_count - 1];
+					if (primitive.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc)
 					{
 						double num2 = Math.Abs(this.GraphProps.scale_x);
 						double num3 = Math.Abs(this.GraphProps.scale_y);

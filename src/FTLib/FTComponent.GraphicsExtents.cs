@@ -26,10 +26,10 @@ namespace FTLib
         {
           var prims = new GraphicsLayer.GraphicPrimitive[l.get_prim_count];
           int n = 0;
-          foreach (GraphicsLayer.GraphicPrimitive p in l._f36f4_)
+          foreach (GraphicsLayer.GraphicPrimitive p in l.Primitives)
           {
             prims[n] = p.Clone();
-            switch (p._f35f6_)
+            switch (p.shape_type)
             {
               case GraphicsLayer.GraphicPrimitive.ShapeType.Line:
                 {
@@ -150,12 +150,12 @@ namespace FTLib
       public RectangleD _f357d_(double offsetX, double offsetY, double zoom)
       {
         RectangleD rect;
-        if (FTCompare.IsEqual(_f353e_, 1) && FTCompare.IsEqual(_f353f_, 1))
+        if (FTCompare.IsEqual(scaleXBeforeMove, 1) && FTCompare.IsEqual(scaleYBeforeMove, 1))
           rect = new RectangleD(originBeforeMove.X * zoom + offsetX, originBeforeMove.Y * zoom + offsetY, extentBeforeMove.Width * zoom, extentBeforeMove.Height * zoom);
         else
         {
-          double scalex = Math.Abs(_f353e_);
-          double scaley = Math.Abs(_f353f_);
+          double scalex = Math.Abs(scaleXBeforeMove);
+          double scaley = Math.Abs(scaleYBeforeMove);
           // The vertical centering term uses extent.Height, not extentBeforeMove.Height, while the width
           // terms use extentBeforeMove.
           rect = new RectangleD((originBeforeMove.X + (extentBeforeMove.Width - extentBeforeMove.Width * scalex) / 2) * zoom + offsetX,

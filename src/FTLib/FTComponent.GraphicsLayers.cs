@@ -466,10 +466,10 @@ namespace FTLib
                         if (found.Count > 0)
                             break;
 
-                        GraphicsLayer.GraphicPrimitive prim = layer._f36f4_[i];
+                        GraphicsLayer.GraphicPrimitive prim = layer.Primitives[i];
 
                         // single lines ending in a blind plug at the connector point
-                        if (prim._f35f6_ == line)
+                        if (prim.shape_type == line)
                         {
                             if (prim._f345b_ == LineEndCap.CAP_BLIND_PLUG0 || prim._f345b_ == LineEndCap.CAP_BLIND_PLUG1)
                             {
@@ -505,7 +505,7 @@ namespace FTLib
                             // polyline, three lines and a rectangle of 18 x 9 or 16 x 32
                             if (PrimitivesMatch(layer, i, poly, line, line, line, rect))
                             {
-                                GraphicsLayer.GraphicPrimitive box = layer._f36f4_[i + 4];
+                                GraphicsLayer.GraphicPrimitive box = layer.Primitives[i + 4];
                                 // The box must be 18 x 9 or 16 x 32 units within `tol`, and the
                                 // connector point must lie inside it grown by 2 on every side.
                                 bool sized = (Math.Abs(box.w - 18.0) < tol && Math.Abs(box.h - 9.0) < tol)
@@ -523,7 +523,7 @@ namespace FTLib
                             // polyline, three lines and an outline polyline of known size
                             if (PrimitivesMatch(layer, i, poly, line, line, line, poly))
                             {
-                                GraphicsLayer.GraphicPrimitive outline = layer._f36f4_[i + 4];
+                                GraphicsLayer.GraphicPrimitive outline = layer.Primitives[i + 4];
                                 if (prim._f3600_.Length > 1 && outline._f3600_.Length > 4)
                                 {
                                     bool sized = false;
@@ -569,10 +569,10 @@ namespace FTLib
 
                             // three lines followed by two polylines
                             if (PrimitivesMatch(layer, i, line, line, line, poly, poly)
-                                && Math.Abs(layer._f36f4_[i + 1].y1 - layer._f36f4_[i + 1].y2) - 6.0 < tol)
+                                && Math.Abs(layer.Primitives[i + 1].y1 - layer.Primitives[i + 1].y2) - 6.0 < tol)
                             {
-                                GraphicsLayer.GraphicPrimitive side = layer._f36f4_[i + 3];
-                                GraphicsLayer.GraphicPrimitive cap = layer._f36f4_[i + 4];
+                                GraphicsLayer.GraphicPrimitive side = layer.Primitives[i + 3];
+                                GraphicsLayer.GraphicPrimitive cap = layer.Primitives[i + 4];
                                 if (side._f3601_.Length > 1 && cap._f3600_.Length > 3
                                     && (Math.Abs(side._f3601_[1] - pt.Y) < tol || Math.Abs(cap._f3600_[3] - pt.X) < tol))
                                 {
@@ -587,9 +587,9 @@ namespace FTLib
 
                             // polyline, three lines and a polyline
                             if (PrimitivesMatch(layer, i, poly, line, line, line, poly)
-                                && Math.Abs(layer._f36f4_[i + 2].y1 - layer._f36f4_[i + 2].y2) - 6.0 < tol)
+                                && Math.Abs(layer.Primitives[i + 2].y1 - layer.Primitives[i + 2].y2) - 6.0 < tol)
                             {
-                                GraphicsLayer.GraphicPrimitive cap = layer._f36f4_[i + 4];
+                                GraphicsLayer.GraphicPrimitive cap = layer.Primitives[i + 4];
                                 if (prim._f3601_.Length > 1 && cap._f3600_.Length > 3
                                     && (Math.Abs(prim._f3601_[1] - pt.Y) < tol || Math.Abs(cap._f3600_[3] - pt.X) < tol))
                                 {
@@ -627,7 +627,7 @@ namespace FTLib
             private static bool PrimitivesMatch(GraphicsLayer layer, int start, params GraphicsLayer.GraphicPrimitive.ShapeType[] kinds)
             {
                 for (int k = 0; k < kinds.Length; k++)
-                    if (layer._f36f4_[start + k]._f35f6_ != kinds[k])
+                    if (layer.Primitives[start + k].shape_type != kinds[k])
                         return false;
                 return true;
             }
@@ -635,7 +635,7 @@ namespace FTLib
             private static void AddPrimitives(List<GraphicsLayer.GraphicPrimitive> found, GraphicsLayer layer, int start, int count)
             {
                 for (int k = 0; k < count; k++)
-                    found.Add(layer._f36f4_[start + k]);
+                    found.Add(layer.Primitives[start + k]);
             }
 
             /// <summary>
@@ -665,7 +665,7 @@ namespace FTLib
                         // set is in the target's coordinates.
                         item._f36ba_(item.reference_x - target.reference_x, item.reference_y - target.reference_y);
                         if (item.get_prim_count > 0)
-                            prims.AddRange(item._f36f4_);
+                            prims.AddRange(item.Primitives);
                         if (item._f36d1_ != null)
                         {
                             // Connectors are gathered from the property that is read here, while a

@@ -30,9 +30,9 @@ namespace FTLib
             public PointD originBeforeMove; // origin saved before movement
             public SizeD extent;
             public SizeD extentBeforeMove; // size saved before movement
-            public double _f353e_ = 1.0; // scale_x saved before movement
-            public double _f353f_ = 1.0; // scale_y saved before movement
-            public double _f3543_ = 0.0; // rotation saved before movement
+            public double scaleXBeforeMove = 1.0; // scale_x saved before movement
+            public double scaleYBeforeMove = 1.0; // scale_y saved before movement
+            public double rotationBeforeMove = 0.0; // rotation saved before movement
             private RectangleD elementBounds;
             public const int DefaultSize = 18;
             /// <summary>
@@ -108,10 +108,10 @@ namespace FTLib
             {
                 originBeforeMove = origin;
                 extentBeforeMove = extent;
-                _f353e_ = scale_x;
-                _f353f_ = scale_y;
+                scaleXBeforeMove = scale_x;
+                scaleYBeforeMove = scale_y;
                 _f3454_ = state;
-                _f3543_ = rotation;
+                rotationBeforeMove = rotation;
                 foreach (ComponentGraphics.GraphicsLayer layer in Layers)
                 {
                     layer._f36d3_ = layer.reference_x;
@@ -134,9 +134,9 @@ namespace FTLib
             {
                 extent = extentBeforeMove;
                 origin = originBeforeMove;
-                scale_x = _f353e_;
-                scale_y = _f353f_;
-                rotation = _f3543_;
+                scale_x = scaleXBeforeMove;
+                scale_y = scaleYBeforeMove;
+                rotation = rotationBeforeMove;
                 state = _f3454_;
                 foreach (ComponentGraphics.GraphicsLayer layer in Layers)
                 {

@@ -238,7 +238,7 @@ namespace FTLib {
                         for (int i = 0; i < _f36cf_.Length; i++) {
                             GraphicPrimitive prim1 = _f36cf_[i];
                             // Text parts never take part in intersection snapping.
-                            if (prim1._f35f6_ == GraphicPrimitive.ShapeType.Text)
+                            if (prim1.shape_type == GraphicPrimitive.ShapeType.Text)
                                 continue;
                             if (prim1._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y),
                                 rotation, _fdcd_, _fdce_, _f247_, _f248_, false,
@@ -251,7 +251,7 @@ namespace FTLib {
                                     // it is reset to prim1's hit before every pair.
                                     hit_point = temp_hit_point;
                                     GraphicPrimitive prim2 = _f36cf_[j];
-                                    if (prim2._f35f6_ == GraphicPrimitive.ShapeType.Text)
+                                    if (prim2.shape_type == GraphicPrimitive.ShapeType.Text)
                                         continue;
                                     PointD hit_point2 = point;
                                     if (!prim1.Equals(prim2) &&
@@ -261,8 +261,8 @@ namespace FTLib {
                                             out hit_point2, out dummy1, out index2, tolerance, options)) {
                                         // Two line parts with equal direction angles never give a
                                         // single crossing, so such pairs are skipped.
-                                        if (!((prim1._f35f6_ == GraphicPrimitive.ShapeType.Line) &&
-                                              (prim1._f35f6_ == prim2._f35f6_) &&
+                                        if (!((prim1.shape_type == GraphicPrimitive.ShapeType.Line) &&
+                                              (prim1.shape_type == prim2.shape_type) &&
                                               FTCompare.IsEqual(Math.Atan2(prim1.y1 - prim1.y2, prim1.x1 - prim1.x2),
                                                   Math.Atan2(prim2.y1 - prim2.y2, prim2.x1 - prim2.x2)))) {
                                             double d1 = FTCompare.Distance(hit_point, hit_point2);
@@ -493,7 +493,7 @@ namespace FTLib {
                                 out _, tolerance, options);
                             // Parts that are not of kind _e191_ are snapped even without a direct
                             // hit, starting from the pointer itself.
-                            if (hit || (prim._f35f6_ != GraphicPrimitive.ShapeType.Polyline)) {
+                            if (hit || (prim.shape_type != GraphicPrimitive.ShapeType.Polyline)) {
                                 if (!hit)
                                     hit_point = point;
                                 prim._f36a2_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y),
@@ -538,7 +538,7 @@ namespace FTLib {
                             bool hit = prim._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y), rotation,
                                 _fdcd_, _fdce_, _f247_, _f248_, false, out hit_point, out _,
                                 out index, tolerance, options);
-                            if (hit || (prim._f35f6_ != GraphicPrimitive.ShapeType.Polyline)) {
+                            if (hit || (prim.shape_type != GraphicPrimitive.ShapeType.Polyline)) {
                                 if (!hit)
                                     hit_point = point;
                                 prim._f36a3_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y),
@@ -601,7 +601,7 @@ namespace FTLib {
                             bool hit = prim._f368e_(point, new PointD(o.X + reference_x, o.Y + reference_y), rotation, _fdcd_,
                                 _fdce_, _f247_, _f248_, true, out hit_point, out _,
                                 out index, tolerance, options);
-                            if (hit || (prim._f35f6_ != GraphicPrimitive.ShapeType.Polyline)) {
+                            if (hit || (prim.shape_type != GraphicPrimitive.ShapeType.Polyline)) {
                                 if (!hit)
                                     hit_point = point;
                                 prim._f36a6_(hit_point, new PointD(o.X + reference_x, o.Y + reference_y),

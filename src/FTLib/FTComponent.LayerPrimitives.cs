@@ -65,11 +65,11 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 							return 1;
 
 						int count = 0;
-						foreach (GraphicPrimitive prim in _f36f4_)
+						foreach (GraphicPrimitive prim in Primitives)
 						{
 							// Counts every primitive except lines that have _f35f7_ set; a
 							// single-primitive layer counts as 1 whatever its kind.
-							if (prim._f35f6_ != GraphicPrimitive.ShapeType.Line || !prim._f35f7_)
+							if (prim.shape_type != GraphicPrimitive.ShapeType.Line || !prim._f35f7_)
 								count++;
 						}
 						return count;
@@ -132,7 +132,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				}
 
 
-				public GraphicPrimitive[] _f36f4_
+				public GraphicPrimitive[] Primitives
 				{
 					get
 					{
@@ -206,7 +206,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 								clone._f36cf_[i] = this._f36cf_[i].Clone();
 								if (textIDs != null && clone._f36cf_[i]._f3fc_ > 0)
 								{
-									if (!textIDs.ContainsKey(clone._f36cf_[i]._f3fc_) && clone._f36cf_[i]._f35f6_ == GraphicPrimitive.ShapeType.Text)
+									if (!textIDs.ContainsKey(clone._f36cf_[i]._f3fc_) && clone._f36cf_[i].shape_type == GraphicPrimitive.ShapeType.Text)
 										textIDs.Add(clone._f36cf_[i]._f3fc_, i);
 								}
 							}
@@ -300,7 +300,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 						// Only edits the points of the first primitive, and only when it is of
 						// kind _e191_; the new point goes right after index, so index 0 inserts
 						// between points 0 and 1.
-						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline)
+						if (this._f36cf_ != null && this._f36cf_[0].shape_type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline)
 						{
 							double[] x = this._f36cf_[0]._f3600_;
 							double[] y = this._f36cf_[0]._f3601_;
@@ -332,7 +332,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				{
 					try
 					{
-						if (this._f36cf_ != null && this._f36cf_[0]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline)
+						if (this._f36cf_ != null && this._f36cf_[0].shape_type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline)
 						{
 							double[] x = this._f36cf_[0]._f3600_;
 							double[] y = this._f36cf_[0]._f3601_;
@@ -539,7 +539,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 								// Markers are skipped entirely unless _f36e6_ is set; a skipped
 								// marker still leaves prim_vis false and so clears
 								// is_totally_visble.
-								if (!(!options._f36e6_ && this._f36cf_[i]._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Marker))
+								if (!(!options._f36e6_ && this._f36cf_[i].shape_type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Marker))
 								{
 									// The save, override and restore path is only taken when at
 									// least one override is active: a colour, a non-negative

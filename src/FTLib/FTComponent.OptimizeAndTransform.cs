@@ -58,15 +58,15 @@ namespace FTLib
 
 					if (layer.get_prim_count > 0)
 					{
-						foreach (ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer._f36f4_)
+						foreach (ComponentGraphics.GraphicsLayer.GraphicPrimitive prim in layer.Primitives)
 						{
 							// Markers are left out of the flattened graphics.
-							if (prim._f35f6_ != ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Marker)
+							if (prim.shape_type != ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Marker)
 							{
 								ComponentGraphics.GraphicsLayer.GraphicPrimitive copy = prim.Clone();
 								// Text's extent is also recorded, so a later primitive equal to
 								// that extent is treated as a duplicate.
-								if (copy._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
+								if (copy.shape_type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
 								{
 									copy._f10d9_ = prim._f10d9_;
 									copy._f35c9_ = prim._f35c9_;
@@ -101,7 +101,7 @@ namespace FTLib
 					Hashtable verticalLines = new Hashtable();
 					Hashtable horizontalLines = new Hashtable();
 					foreach (ComponentGraphics.GraphicsLayer.GraphicPrimitive item in new2Dlist)
-						if ((item._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) &&
+						if ((item.shape_type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) &&
 							(item._f345a_ == LineEndCap.CAP_NONE) && (item._f345b_ == LineEndCap.CAP_NONE))
 						{
 							// Coordinates are scaled by 10000 and rounded to whole numbers so
@@ -427,8 +427,8 @@ namespace FTLib
 						PointD c1 = GraphProps.center;
 						double dx = connectorPoint.X - c1.X;
 						double dy = connectorPoint.Y - c1.Y;
-						double localX = FTObject.RotateCoordinate(1, -owner.GraphProps._f3543_, dx, dy) * Math.Sign(owner.GraphProps._f353e_ * scaleX);
-						double localY = FTObject.RotateCoordinate(0, -owner.GraphProps._f3543_, dx, dy) * Math.Sign(owner.GraphProps._f353f_ * scaleY);
+						double localX = FTObject.RotateCoordinate(1, -owner.GraphProps.rotationBeforeMove, dx, dy) * Math.Sign(owner.GraphProps.scaleXBeforeMove * scaleX);
+						double localY = FTObject.RotateCoordinate(0, -owner.GraphProps.rotationBeforeMove, dx, dy) * Math.Sign(owner.GraphProps.scaleYBeforeMove * scaleY);
 						dx = FTObject.RotateCoordinate(1, owner.GraphProps.rotation, localX, localY);
 						dy = FTObject.RotateCoordinate(0, owner.GraphProps.rotation, localX, localY);
 						PointD center = connector.Center;

@@ -224,10 +224,10 @@ namespace FTLib
                 // collection is not changed while it is being enumerated.
                 ComponentGraphics.GraphicsLayer.GraphicPrimitive[] prims = new ComponentGraphics.GraphicsLayer.GraphicPrimitive[layer.get_prim_count];
                 int index = 0;
-                foreach (ComponentGraphics.GraphicsLayer.GraphicPrimitive current in layer._f36f4_)
+                foreach (ComponentGraphics.GraphicsLayer.GraphicPrimitive current in layer.Primitives)
                 {
                     prims[index] = current.Clone();
-                    if (current._f35f6_ == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line && FTCompare.IsEqual(prims[index].x1, prims[index].x2) && FTCompare.IsZero(prims[index].x1) && FTCompare.IsZero(prims[index].y1))
+                    if (current.shape_type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line && FTCompare.IsEqual(prims[index].x1, prims[index].x2) && FTCompare.IsZero(prims[index].x1) && FTCompare.IsZero(prims[index].y1))
                     {
                         prims[index].y2 /= act_xy_scal;
                     }
@@ -538,9 +538,9 @@ namespace FTLib
                     circ._f2f07_();
                     // These three calls reset the host's transform fields before _f38b9_ copies
                     // the host's scale and rotation to the label, pivoting on the host's center.
-                    con.component.GraphProps._f3543_ = 0.0;
-                    con.component.GraphProps._f353e_ = 1.0;
-                    con.component.GraphProps._f353f_ = 1.0;
+                    con.component.GraphProps.rotationBeforeMove = 0.0;
+                    con.component.GraphProps.scaleXBeforeMove = 1.0;
+                    con.component.GraphProps.scaleYBeforeMove = 1.0;
 
                     double centerX = con.component.GraphProps.origin.X + con.component.GraphProps.extent.Width / 2.0;
                     double centerY = con.component.GraphProps.origin.Y + con.component.GraphProps.extent.Height / 2.0;
@@ -634,9 +634,9 @@ namespace FTLib
                                     // the label follows the host's rotation and scale.
                                     GraphProps.SaveBeforeMove();
                                     connector_label.GraphProps.SaveBeforeMove();
-                                    GraphProps._f3543_ = 0.0;
-                                    GraphProps._f353e_ = 1.0;
-                                    GraphProps._f353f_ = 1.0;
+                                    GraphProps.rotationBeforeMove = 0.0;
+                                    GraphProps.scaleXBeforeMove = 1.0;
+                                    GraphProps.scaleYBeforeMove = 1.0;
 
                                     double centerX = GraphProps.origin.X + GraphProps.extent.Width / 2.0;
                                     double centerY = GraphProps.origin.Y + GraphProps.extent.Height / 2.0;
@@ -717,9 +717,9 @@ namespace FTLib
                     label.parent_object = insert_comp;
                 }
                 circ._f2f07_();
-                insert_comp.GraphProps._f3543_ = 0.0;
-                insert_comp.GraphProps._f353e_ = 1.0;
-                insert_comp.GraphProps._f353f_ = 1.0;
+                insert_comp.GraphProps.rotationBeforeMove = 0.0;
+                insert_comp.GraphProps.scaleXBeforeMove = 1.0;
+                insert_comp.GraphProps.scaleYBeforeMove = 1.0;
 
                 double centerX = insert_comp.GraphProps.origin.X + insert_comp.GraphProps.extent.Width / 2.0;
                 double centerY = insert_comp.GraphProps.origin.Y + insert_comp.GraphProps.extent.Height / 2.0;

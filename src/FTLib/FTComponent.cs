@@ -610,14 +610,14 @@ namespace FTLib
           if(GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTL || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTR || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTT || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTB)
           {
             // Now look for terminal twins -- the same symbol with different polarity
-            string my_dess = _f344c_(PotentialTarget);
+            string my_dess = GetAttributeComment(PotentialTarget);
             // Terminals without a designation have no twins and are skipped.
             if(!string.IsNullOrEmpty(my_dess) )
             {
               var opp_coombattans = all_pots;
               foreach(FTComponent coco in opp_coombattans)
               {
-                if(coco != this && my_dess == coco._f344c_(PotentialTarget))
+                if(coco != this && my_dess == coco.GetAttributeComment(PotentialTarget))
                 {
                   bool changed = false;
                   if((GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTL || GraphProps.tricon_style == ComponentGraphics.TriConStyle.INTR) &&

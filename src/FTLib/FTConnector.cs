@@ -338,7 +338,7 @@ namespace FTLib {
 		private bool FindLineEnd(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p, out double x, out double y, out double bx, out double by, out bool vertical, double bus) {
 			x = y = bx = by = 0; vertical = false;
 			try {
-				if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
+				if(p.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
 					PointD pos = GraphProps._f3997_;
 					// Only short lines, under 15×bus on both axes, are treated as connector stubs.
 					// bx and by are the stub's far end, and x or y is the ±6×bus step toward the
@@ -359,7 +359,7 @@ namespace FTLib {
 							if(FTCompare.IsEqual(p.x1, pos.X) && p.x1 > p.x2) {x = 6 * bus; bx = p.x2; return(true);}
 						} // if(FTCompare.IsEqual(p.y1, p.y2) && FTCompare.IsEqual(p.y1, pos.Y))
 					} // if(Math.Abs(p.x1 - p.x2) < 15 * bus && Math.Abs(p.y1 - p.y2) < 15 * bus)
-				} // if(p._f35f6_ == Line)
+				} // if(p.shape_type == Line)
 			} catch {
 			} // try
 			return(false);
@@ -373,38 +373,38 @@ namespace FTLib {
 				pt.Offset(dx, dy);
 				double top_margin = bus * 1.0;
 				double nb_margin = bus * 0.2;
-				if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
+				if(p.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
 					if(vertical && FTCompare.IsEqual(p.y1, p.y2) && Math.Abs(p.y1 - pt.Y) < nb_margin) {
 						if((p.x1 <= pt.X - top_margin && p.x2 >= pt.X + top_margin || p.x2 <= pt.X - top_margin && p.x1 >= pt.X + top_margin) && Math.Abs(p.x1 - p.x2) > 15 * bus) return(true);
 					} // if(vertical && ...)
 				} else {
-					if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle) {
+					if(p.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle) {
 						if(vertical && (Math.Abs(p.y1 - pt.Y) < nb_margin || Math.Abs(p.y1 + p.h - pt.Y) < nb_margin)) {
 							if((p.x1 <= pt.X - top_margin && p.x1 + p.w >= pt.X + top_margin || p.x1 + p.w <= pt.X - top_margin && p.x1 >= pt.X + top_margin) && Math.Abs(p.w) > 15 * bus) return(true);
 						} // if(vertical && ...)
-					} // if(p._f35f6_ == Rectangle)
-				} // if(p._f35f6_ == Line) else
-				if(!vertical && p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
+					} // if(p.shape_type == Rectangle)
+				} // if(p.shape_type == Line) else
+				if(!vertical && p.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
 					if(FTCompare.IsEqual(p.x1, p.x2) && Math.Abs(p.x1 - pt.X) < nb_margin) {
 						if((p.x1 <= pt.X - top_margin && p.x2 >= pt.X + top_margin || p.x2 <= pt.X - top_margin && p.x1 >= pt.X + top_margin) && Math.Abs(p.x1 - p.x2) > 15 * bus) return(true);
 					} // if(FTCompare.IsEqual(p.x1, p.x2) && ...)
 				} else {
-					if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle) {
+					if(p.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle) {
 						if(!vertical && (Math.Abs(p.x1 - pt.X) < nb_margin || Math.Abs(p.x1 + p.w - pt.X) < nb_margin)) {
 							if((p.y1 <= pt.Y - top_margin && p.y1 + p.h >= pt.Y + top_margin || p.y1 + p.h <= pt.Y - top_margin && p.y1 >= pt.Y + top_margin) && Math.Abs(p.h) > 15 * bus) return(true);
 						} // if(!vertical && ...)
-					} // if(p._f35f6_ == Rectangle)
-				} // if(!vertical && p._f35f6_ == Line) else
+					} // if(p.shape_type == Rectangle)
+				} // if(!vertical && p.shape_type == Line) else
 			} catch {
 			} // try
 			return(false);
 		} // private bool IsOnBus(...)
 		private bool TouchesPoint(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p, PointD pt) {
 			try {
-				if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
+				if(p.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
 					if(FTCompare.IsEqual(p.x1, pt.X) && FTCompare.IsEqual(p.y1, pt.Y)) return(true);
 					if(FTCompare.IsEqual(p.x2, pt.X) && FTCompare.IsEqual(p.y2, pt.Y)) return(true);
-				} // if(p._f35f6_ == Line)
+				} // if(p.shape_type == Line)
 			} catch {
 			}// try
 			return(false);
@@ -419,21 +419,21 @@ namespace FTLib {
 					foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers) {
 						if(l.get_prim_count > 0) {
 							List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
-							foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l._f36f4_) {
-								if(p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
+							foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l.Primitives) {
+								if(p.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
 									double x, y, bx, by;
 									bool vertical = false;
 									if(FindLineEnd(p, out x, out y, out bx, out by, out vertical, _fea7_)) {
 										foreach(FTComponent.ComponentGraphics.GraphicsLayer l2 in component.GraphProps.Layers) {
 											if(l2.get_prim_count > 0)
-												foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p2 in l2._f36f4_)
-													if(p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line || p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle)
+												foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p2 in l2.Primitives)
+													if(p2.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line || p2.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle)
 														if(IsOnBus(p2, new PointD(bx, by), l.reference_x - l2.reference_x, l.reference_y - l2.reference_y, vertical, _fea7_))
 															return(true);
 										} // foreach(FTComponent.ComponentGraphics.GraphicsLayer l2 in component.GraphProps.Layers)
 									} // if(FindLineEnd(...))
-								} // if(p._f35f6_ == Line)
-							} // foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l._f36f4_)
+								} // if(p.shape_type == Line)
+							} // foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l.Primitives)
 						} // if(l.get_prim_count > 0)
 					} // foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers)
 					return(false);
@@ -445,16 +445,16 @@ namespace FTLib {
 					foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers) {
 						if(l.get_prim_count > 0) {
 							List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
-							foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l._f36f4_) {
+							foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l.Primitives) {
 								FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive new_p = p;
-								if(!_f39aa_ && p._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
+								if(!_f39aa_ && p.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
 									double x, y, bx, by;
 									bool vertical = false;
 									if(FindLineEnd(p, out x, out y, out bx, out by, out vertical, _fea7_)) {
 										foreach(FTComponent.ComponentGraphics.GraphicsLayer l2 in component.GraphProps.Layers) {
 											if(l2.get_prim_count > 0)
-												foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p2 in l2._f36f4_)
-													if(p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line || p2._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle)
+												foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p2 in l2.Primitives)
+													if(p2.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line || p2.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle)
 														if(IsOnBus(p2, new PointD(bx, by), l.reference_x - l2.reference_x, l.reference_y - l2.reference_y, vertical, _fea7_)) {
 															terminator = TerminatorType.None;
 															_f39aa_ = true;
@@ -489,9 +489,9 @@ namespace FTLib {
 														}
 										} // foreach(FTComponent.ComponentGraphics.GraphicsLayer l2 in component.GraphProps.Layers)
 									} // if(FindLineEnd(...))
-								} // if(p._f35f6_ == Line)
+								} // if(p.shape_type == Line)
 								ret_lines.Add(new_p);
-							} // foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l._f36f4_)
+							} // foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l.Primitives)
 							// Only the first layer containing the stub is rewritten.
 							if(res) { //We assume the line must be on this layer
 								l._f36f7_(ret_lines);
@@ -513,7 +513,7 @@ namespace FTLib {
 					terminator = TerminatorType.None;
 					foreach(FTComponent.ComponentGraphics.GraphicsLayer l in component.GraphProps.Layers) {
 						List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> ret_lines = new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
-						foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l._f36f4_) {
+						foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l.Primitives) {
 							FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive new_p = p;
 							// The slanted lines (flag _f35fa_) at the current position and the
 							// lines at the stored original position are dropped, except for the
@@ -529,7 +529,7 @@ namespace FTLib {
 								} // if(new_p.color == Color.Transparent)
 							} //  if((p._f35fa_ && TouchesPoint(p, GraphProps._f3997_)) || TouchesPoint(p, GraphProps._f3998_))
 							ret_lines.Add(new_p);
-						} // foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l._f36f4_)
+						} // foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l.Primitives)
 						if(res) {
 							// The connector returns to its original position only if something was
 							// restored.
@@ -842,7 +842,7 @@ namespace FTLib {
 				if(!component._f3890_(other.component.GroupParent)) return(null);
 				// Connected components with several connectors are rejected unless they are
 				// fittings.
-				if(other.component._f3960_ != 1 && !FTCompare.ComponentGraphicsEqual(other.component, SharedResources.Fitting)) return(null); // The _f39d1_ function can't handle shifting for combined connections.
+				if(other.component.ConnectorCount != 1 && !FTCompare.ComponentGraphicsEqual(other.component, SharedResources.Fitting)) return(null); // The _f39d1_ function can't handle shifting for combined connections.
 				return(other.component);
 			} catch {
 			} // try
@@ -856,7 +856,7 @@ namespace FTLib {
 				if(comps == null || comps.Count != 1) return(null);
 				FTConnector other = comps[0];
 				if(!component._f3890_(other.component.GroupParent)) return(null);
-				if(other.component._f3960_ != 1 && !FTCompare.ComponentGraphicsEqual(other.component, SharedResources.Fitting)) return(null); // The _f39d1_ function can't handle shifting for combined connections.
+				if(other.component.ConnectorCount != 1 && !FTCompare.ComponentGraphicsEqual(other.component, SharedResources.Fitting)) return(null); // The _f39d1_ function can't handle shifting for combined connections.
 				return(other.component);
 			} catch {
 			} // try
@@ -1108,7 +1108,7 @@ namespace FTLib {
 		public PointD _f39c7_ {
 			get {
 				// This uses the previous rotation, scale and reference values.
-				return(_f39c4_(component.GraphProps._f3543_, layer.rotation, component.GraphProps._f353e_, component.GraphProps._f353f_, layer._f247_, layer._f248_, layer._f36d3_, layer.reference_y_before_move, layer._fdcd_, layer._fdce_, component.GraphProps._f357d_(0, 0, 1)));
+				return(_f39c4_(component.GraphProps.rotationBeforeMove, layer.rotation, component.GraphProps.scaleXBeforeMove, component.GraphProps.scaleYBeforeMove, layer._f247_, layer._f248_, layer._f36d3_, layer.reference_y_before_move, layer._fdcd_, layer._fdce_, component.GraphProps._f357d_(0, 0, 1)));
 			} // get
 		} // public PointD _f39c7_
 		/** Returns the absolute coordinate relative to the document's origin (~(0,0) top left corner). Uses values from previous rotation for vector comparison (used during symbol design interaction). */
@@ -1159,11 +1159,11 @@ namespace FTLib {
 			if(min_ == min_2) {
 				bool det_line = false;
 				if(b1_ || b2_)try {
-						if(component.GraphProps.Layers[0]._f36f4_ != null) {
+						if(component.GraphProps.Layers[0].Primitives != null) {
 							double x_ = GraphProps._f3997_.X;
-							foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive s in component.GraphProps.Layers[0]._f36f4_)
-								if(s._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line && FTCompare.IsEqual(s.y1, s.y2) && (FTCompare.IsEqual(s.x1, x_) || FTCompare.IsEqual(s.x2, x_))) det_line = true;
-						} // if(component.GraphProps.Layers[0]._f36f4_ != null)
+							foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive s in component.GraphProps.Layers[0].Primitives)
+								if(s.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line && FTCompare.IsEqual(s.y1, s.y2) && (FTCompare.IsEqual(s.x1, x_) || FTCompare.IsEqual(s.x2, x_))) det_line = true;
+						} // if(component.GraphProps.Layers[0].Primitives != null)
 					} catch {
 					} // try
 				if(det_line || (Math.Max(left, right) > Math.Max(top, bottom) && Math.Min(top, bottom) != 0)) {b3_ = b4_ = false;}

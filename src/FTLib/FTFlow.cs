@@ -1746,7 +1746,7 @@ namespace FTLib
 				{
 					// A small single-connector part under 13 wide that sits below its partner is
 					// moved onto the partner, and it joins the partner's group.
-					bool is_via = component.GroupParent == null && component._f3960_ == 1 && component.GraphProps.GetRealExtent().Width < 13.0;
+					bool is_via = component.GroupParent == null && component.ConnectorCount == 1 && component.GraphProps.GetRealExtent().Width < 13.0;
 					if (!is_via)
 					{
 						continue;

@@ -145,7 +145,7 @@ namespace FTLib
                 var attrName = _f1e16_;
                 var identValue = comp.DKI.GetAttributeValue(FTConst.DKIIdentCode1);
                 if (!string.IsNullOrEmpty(identValue))
-                    comp.DKI.SetAttribute(FTConst.DKIType, SharedResources.TransDoc(FTConst.DKIType, lang), identValue, comp.DKI._f344c_(FTConst.DKIType));
+                    comp.DKI.SetAttribute(FTConst.DKIType, SharedResources.TransDoc(FTConst.DKIType, lang), identValue, comp.DKI.GetAttributeComment(FTConst.DKIType));
                 // The label attribute falls back in a fixed order: the requested name, then
                 // _f3eb4_, _f3ebe_, _f3ebd_; _f3eb2_ is tried only if the chosen attribute is
                 // missing or empty.

@@ -23,7 +23,7 @@ namespace FTLib
                     // or a value below 1 wins; its attributes are cloned so the new component does
                     // not share the object with the child.
                     if ((comp2.ObjType == FTObject.ObjectType.Component) &&
-                        (comp2._f3960_ > 0) &&
+                        (comp2.ConnectorCount > 0) &&
                         ((comp2._f340c_.blueprint_object == false) || (comp2._f340c_.designation_id < 1)))
                     {
                         comp._f340c_ = comp2._f340c_.Clone();

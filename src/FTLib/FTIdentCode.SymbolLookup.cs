@@ -289,7 +289,7 @@ namespace FTLib
             foreach (FTComponent component in comp_copy)
             {
                 if (component.ObjType == FTObject.ObjectType.Component
-                        && component._f3960_ > 0
+                        && component.ConnectorCount > 0
                         && (!component._f340c_.blueprint_object || component._f340c_.designation_id < 1L))
                 {
                     if (component.DKI == null || component.DKI.build != 2)
@@ -624,10 +624,10 @@ namespace FTLib
                                 List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive> primClone =
                                     new List<FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive>();
 
-                                foreach (var prim in l._f36f4_)
+                                foreach (var prim in l.Primitives)
                                 {
                                     var cprim = prim.Clone();
-                                    if (prim._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
+                                    if (prim.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
                                     {
                                         FTConnector textConnection = null;
                                         var designation = prim.text;

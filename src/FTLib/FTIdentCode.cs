@@ -381,8 +381,8 @@ namespace FTLib
                                                             if (doctype.con_descr_pos == null)
                                                             {
                                                                 // The dictionary is created with the comparer taken
-                                                                // from comp._f3960_.
-                                                                doctype.con_descr_pos = new System.Collections.Generic.Dictionary<string, ConnectorTextPos>(comp._f3960_);
+                                                                // from comp.ConnectorCount.
+                                                                doctype.con_descr_pos = new System.Collections.Generic.Dictionary<string, ConnectorTextPos>(comp.ConnectorCount);
                                                             }
                                                             // Add throws on a duplicate upper-cased designation.
                                                             // The catch below then clears the whole dictionary,

@@ -692,7 +692,7 @@ namespace FTLib
             return (null);            
         }
 
-        public string _f344c_(string name_str)
+        public string GetAttributeComment(string name_str)
         {
             if (UserAttributes != null)
             {

@@ -54,7 +54,7 @@ namespace FTLib
                         if (i > 0)
                         {
                             var aname = ss.Substring(0, i);
-                            var atype = c != null ? c._f344c_(aname) : l._f344c_(aname);
+                            var atype = c != null ? c.GetAttributeComment(aname) : l.GetAttributeComment(aname);
                             // Only attributes whose type matches FTConst.UriPrefixUpper are read from the
                             // object itself. Any other type, or no type at all, falls through to
                             // the parts catalogue lookup.

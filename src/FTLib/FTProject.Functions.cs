@@ -231,7 +231,7 @@ namespace FTLib
                                         // Candidates are grouped by their _f3eee_ property value.
                                         // Components without that value are left out of the
                                         // grouping.
-                                        string triKey = cc._f344c_(FTConst.PotentialTarget);
+                                        string triKey = cc.GetAttributeComment(FTConst.PotentialTarget);
                                         bool hasTriKey = !string.IsNullOrEmpty(triKey);
                                         if (hasTriKey)
                                         {

@@ -1913,7 +1913,7 @@ namespace FTLib
                                         } else {
                                             // Only real differences in value or comment mark the
                                             // page as changed.
-                                            if (comp.GetAttributeValue(pnp.Name) != pnp.Value || comp._f344c_(pnp.Name) != pnp.Comment){
+                                            if (comp.GetAttributeValue(pnp.Name) != pnp.Value || comp.GetAttributeComment(pnp.Name) != pnp.Comment){
                                                 comp.SetAttribute(pnp.Name, pnp.Value, pnp.Comment);
                                                 changed_circ_ids.Add(circ.ID);
                                             }
@@ -1944,7 +1944,7 @@ namespace FTLib
                                                 if (line._f3449_(pnp.Name))
                                                     changed_circ_ids.Add(circ.ID);
                                             } else {
-                                                if (line.GetAttributeValue(pnp.Name) != pnp.Value || line._f344c_(pnp.Name) != pnp.Comment){
+                                                if (line.GetAttributeValue(pnp.Name) != pnp.Value || line.GetAttributeComment(pnp.Name) != pnp.Comment){
                                                     line.SetAttribute(pnp.Name, pnp.Value, pnp.Comment);
                                                     changed_circ_ids.Add(circ.ID);
                                                 }
@@ -2182,7 +2182,7 @@ namespace FTLib
                                     // Every component with is_circuit_terminal and a non-empty _f3eee_ comment
                                     // is added to changed_ids. The group check below therefore
                                     // marks every page holding such a component as dependent.
-                                    string id = comp._f344c_(FTConst.PotentialTarget);
+                                    string id = comp.GetAttributeComment(FTConst.PotentialTarget);
                                     if (!string.IsNullOrEmpty(id))
                                     {
                                         if (!matrix_id_dp_list.ContainsKey(id))

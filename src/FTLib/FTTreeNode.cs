@@ -1452,7 +1452,7 @@ namespace FTLib
 			{
 				try
 				{
-					if (_f4205_) { Dictionary<string, List<FTComponent>> res = null; foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp.ObjType == FTObject.ObjectType._e159_ && comp.is_circuit_terminal) { string linked_comps = comp._f344c_( FTConst.PotentialTarget ); if ( !( string.IsNullOrEmpty ( linked_comps ) ) ) { List<FTComponent> linked_list = null; if ( res != null && res.ContainsKey ( linked_comps ) ) { linked_list = res[ linked_comps ]; } else { if ( res == null ) { res = new Dictionary<string, List<FTComponent>>(); } res.Add ( linked_comps, linked_list = new List<FTComponent> ( 1 ) ); } if ( !( linked_list.Contains ( comp ) ) ) { linked_list.Add ( comp ); } } } } } if ( res != null && res.Count > 0 ) { return res; } }
+					if (_f4205_) { Dictionary<string, List<FTComponent>> res = null; foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp.ObjType == FTObject.ObjectType._e159_ && comp.is_circuit_terminal) { string linked_comps = comp.GetAttributeComment( FTConst.PotentialTarget ); if ( !( string.IsNullOrEmpty ( linked_comps ) ) ) { List<FTComponent> linked_list = null; if ( res != null && res.ContainsKey ( linked_comps ) ) { linked_list = res[ linked_comps ]; } else { if ( res == null ) { res = new Dictionary<string, List<FTComponent>>(); } res.Add ( linked_comps, linked_list = new List<FTComponent> ( 1 ) ); } if ( !( linked_list.Contains ( comp ) ) ) { linked_list.Add ( comp ); } } } } } if ( res != null && res.Count > 0 ) { return res; } }
 				}
 				catch
 				{

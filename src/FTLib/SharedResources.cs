@@ -138,7 +138,7 @@ namespace FTLib
 		}
 
 		/// <summary>
-		/// Returns a clone of the first component with _f3960_ &gt; 0, rotated to portrait, or null
+		/// Returns a clone of the first component with ConnectorCount &gt; 0, rotated to portrait, or null
 		/// on empty input or any failure.
 		/// </summary>
 		public static FTComponent CreateTerminalSymbol(FTCircuit term_circ)
@@ -150,7 +150,7 @@ namespace FTLib
 				{
 					foreach (FTComponent comp in term_circ.Components)
 					{
-						if (comp._f3960_ > 0)
+						if (comp.ConnectorCount > 0)
 						{
 							var clone = comp.Clone(true, true, true);
 
@@ -184,7 +184,7 @@ namespace FTLib
 		}
 
 		/// <summary>
-		/// Builds one part per variant from layers of the first component with _f3960_ &gt; 0. It
+		/// Builds one part per variant from layers of the first component with ConnectorCount &gt; 0. It
 		/// returns null if there are no variants, and an empty array if every variant fails.
 		/// </summary>
 		public static FTComponent[] CreateTerminalVariants(FTCircuit term_circ)
@@ -196,7 +196,7 @@ namespace FTLib
 				{
 					foreach (FTComponent comp in term_circ.Components)
 					{
-						if (comp._f3960_ > 0)
+						if (comp.ConnectorCount > 0)
 						{
 							var list = new List<FTComponent>();
 							// The clone result is discarded; the layers below are read from comp

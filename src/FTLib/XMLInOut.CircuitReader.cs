@@ -2317,7 +2317,7 @@ namespace FTLib
                             // ARROW2 caps remain, so later passes change nothing.
                             foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in loop_comp.GraphProps.Layers)
                             {
-                                FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] symbol = layer._f36f4_;
+                                FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] symbol = layer.Primitives;
                                 if (symbol != null && symbol.Length > 0)
                                 {
                                     FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] new_prim =
@@ -2329,8 +2329,8 @@ namespace FTLib
                                         new_prim[n] = symbol[n];
 
                                         if (
-                                             new_prim[n]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line ||
-                                             new_prim[n]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline)
+                                             new_prim[n].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line ||
+                                             new_prim[n].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline)
                                         {
                                             if (new_prim[n]._f345a_ == LineEndCap.CAP_ARROW2)
                                             {

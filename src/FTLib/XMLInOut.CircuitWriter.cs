@@ -278,9 +278,9 @@ namespace FTLib
                 foreach (FTComponent el in circuit.Components)
                     if (el.GraphProps.text_box == null)
                         foreach (FTComponent.ComponentGraphics.GraphicsLayer layer in el.GraphProps.Layers)
-                            if (layer._f36f4_ != null && layer._f36f4_.Length > 0)
-                                foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive tinfo in layer._f36f4_)
-                                    if (tinfo._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.FilledRectangle &&
+                            if (layer.Primitives != null && layer.Primitives.Length > 0)
+                                foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive tinfo in layer.Primitives)
+                                    if (tinfo.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.FilledRectangle &&
                                         !tinfo._f103e_)
                                     {
                                         string full_path = tinfo.image_link;

@@ -84,9 +84,9 @@ public partial class XMLInOut
 												FTConnector cn = cn1.Clone (true);
 
 												if (l.get_prim_count > 0) {
-													for (int i = 0; i < l._f36f4_.Length; i++) {
-														if (l._f36f4_[i]._f3fc_ == cn1.ID) {
-															l._f36f4_[i]._f3fc_ = cn.ID;
+													for (int i = 0; i < l.Primitives.Length; i++) {
+														if (l.Primitives[i]._f3fc_ == cn1.ID) {
+															l.Primitives[i]._f3fc_ = cn.ID;
 															break;
 														}
 													}
@@ -96,8 +96,8 @@ public partial class XMLInOut
 
 										if (l.name != "tmp$$$")
 											arrayList.Add (l);
-										if (l._f36f4_ != null)
-											arrayList.AddRange (l._f36f4_);
+										if (l.Primitives != null)
+											arrayList.AddRange (l.Primitives);
 
 										arrayList.AddRange (cns);
 									}

@@ -320,7 +320,7 @@ namespace FTLib
                 try
                 {
                     if (string.IsNullOrEmpty(_my_mo_name))
-                        if (_f48f4_.GraphProps.extent.Width == 12 && _f48f4_.GraphProps.extent.Height == 12 && _f48f4_.GraphProps != null && _f48f4_._f3960_ == 4)
+                        if (_f48f4_.GraphProps.extent.Width == 12 && _f48f4_.GraphProps.extent.Height == 12 && _f48f4_.GraphProps != null && _f48f4_.ConnectorCount == 4)
                         {
                             bool is_n_pole = true;
                             for (int i = 0; i < 4; ++i)
@@ -869,9 +869,9 @@ namespace FTLib
                     if (input.Name == _f4573_)
                     {
                         var l0 = _f48f4_.GraphProps.Layers[0];
-                        var gpp = l0._f36f4_;
+                        var gpp = l0.Primitives;
                         if (gpp != null)
-                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
+                            if (gpp[0].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
                             {
                                 var sub2d = gpp[0];
                                 // With a background image, the element becomes a bitmap filling
@@ -931,9 +931,9 @@ namespace FTLib
                     else if (input.Name == _f4645_)
                     {
                         var l0 = _f48f4_.GraphProps.Layers[0];
-                        var gpp = l0._f36f4_;
+                        var gpp = l0.Primitives;
                         if (gpp != null)
-                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
+                            if (gpp[0].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
                             {
                                 var sub2d = gpp[0];
                                 _f48f4_.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(sub2d._f2f81_, sub2d.font_name, sub2d._f10d9_, sub2d._f242_, sub2d._f35fb_, sub2d._f3292_, sub2d._f35b3_, sub2d._f35b4_, FTComponent.ComponentGraphics.FTTextBox.TextType._ec8_);
@@ -948,15 +948,15 @@ namespace FTLib
                     else if (input.Name == _f4646_)
                     {
                         var l0 = _f48f4_.GraphProps.Layers[0];
-                        var gpp = l0._f36f4_;
+                        var gpp = l0.Primitives;
                         if (gpp != null)
-                            if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
+                            if (gpp[0].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
                             {
                                 // The first non-null table in this fixed order decides the text
                                 // type. The assignment below follows the same order, so the type
                                 // and the attached table always match.
                                 var ctbp = FTComponent.ComponentGraphics.FTTextBox.TextType.Normal;
-                                if (gpp[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
+                                if (gpp[0].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Text)
                                 {
                                     if (_f4997_ != null)
                                         ctbp = FTComponent.ComponentGraphics.FTTextBox.TextType.TerminalAssignmentDiagram;

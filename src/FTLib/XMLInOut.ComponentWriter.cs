@@ -659,7 +659,7 @@ namespace FTLib
                 }
                 // A copy of the name map is passed to each connector write, so changes made during
                 // writing do not reach the component's own map.
-                Dictionary<string, FTConnector> connectors_by_name = new Dictionary<string, FTConnector>(component._f3960_);
+                Dictionary<string, FTConnector> connectors_by_name = new Dictionary<string, FTConnector>(component.ConnectorCount);
                 foreach (FTConnector connector in component.GetAllConnectors())
                 {
                     // Only connectors listed in connector_index_map are written. Their stored

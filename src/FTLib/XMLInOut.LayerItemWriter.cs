@@ -11,7 +11,7 @@ namespace FTLib
         // write an xml element for a graphics primitive, using the proper number formatting
         private void XMLWriteLayerItem(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive prim, Dictionary<string, int> bin_ref, Hashtable id_names)
         {
-            FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType type = prim._f35f6_;
+            FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType type = prim.shape_type;
             switch (type)
             {
                 case FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line:

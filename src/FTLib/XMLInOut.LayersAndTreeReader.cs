@@ -486,7 +486,7 @@ namespace FTLib
 				// convert component to LineEnd (no border,no fill,one point)
 				// these always
 				if( new_component.GraphProps.Layers != null && new_component.GraphProps.Layers.Length == 1 &&
-					new_component.GraphProps.Layers[0].get_prim_count < 1 && new_component._f3960_ == 2 )
+					new_component.GraphProps.Layers[0].get_prim_count < 1 && new_component.ConnectorCount == 2 )
 				{
 					new_component.ObjType = FTObject.ObjectType.LineEnd;
 				}
@@ -515,30 +515,30 @@ namespace FTLib
 						new_component.GraphProps.Layers[0]._f36f2_ == 1 )
 					{
 						FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[]
-							prims = new_component.GraphProps.Layers[0]._f36f4_;
+							prims = new_component.GraphProps.Layers[0].Primitives;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Circle)
+						if(	prims[0].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Circle)
 							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc)
+						if(	prims[0].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Arc)
 							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Ellipse)
+						if(	prims[0].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Ellipse)
 							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.EllipticArc)
+						if(	prims[0].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.EllipticArc)
 							new_component.ObjType = FTObject.ObjectType.Ellipse;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle)
+						if(	prims[0].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle)
 							new_component.ObjType = FTObject.ObjectType.Rectangle;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line)
+						if(	prims[0].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line)
 							new_component.ObjType = FTObject.ObjectType._e15f_;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline)
+						if(	prims[0].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline)
 							new_component.ObjType = FTObject.ObjectType.Polygon;
 
-						if(	prims[0]._f35f6_ == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.FilledRectangle)
+						if(	prims[0].shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.FilledRectangle)
 							new_component.ObjType = FTObject.ObjectType.Bitmap;
 					}
 					if(	!new_component._f38d5_ && new_component.GraphProps.Layers != null &&

@@ -231,7 +231,7 @@ namespace FTLib
 					number++;
 				}
 			}
-			if (layer._f36f4_ != null && layer._f36f4_.Length != 0)
+			if (layer.Primitives != null && layer.Primitives.Length != 0)
 			{
 				Hashtable variableTable = null;
 				if (only_symbol_graphics && layer._f36d1_ != null)
@@ -244,7 +244,7 @@ namespace FTLib
 						variableTable.Add(connector.ID, connector.name);
 					}
 				}
-				foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive elements in layer._f36f4_)
+				foreach (FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive elements in layer.Primitives)
 				{
 					XMLWriteLayerItem(elements, bin_ref, variableTable);
 				}

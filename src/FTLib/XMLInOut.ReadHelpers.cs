@@ -618,7 +618,7 @@ namespace FTLib
 
                     // Only elements that produced a primitive are collected; layer, connector and
                     // skipped elements leave s at N and add nothing.
-                    if (s._f35f6_ != FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.None)
+                    if (s.shape_type != FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.None)
                     {
                         _f4765_.Add(s);
                     }
@@ -653,7 +653,7 @@ namespace FTLib
                                 // because s stayed of kind N.
                                 if ((prim_index >= 0) && (prim_index < new_layer.get_prim_count))
                                 {
-                                    new_layer._f36f4_[prim_index]._f3fc_ = connector.ID; // relink to new ID
+                                    new_layer.Primitives[prim_index]._f3fc_ = connector.ID; // relink to new ID
                                 }
                             }
                         }

@@ -28,7 +28,7 @@ namespace FluidTools.Tests.Start
             {
                 RectangleD r = Extent(c);
                 Assert.True(r.Left >= 0 && r.Top >= 0 && r.Left + r.Width <= circuit._f2624_.WidthPx && r.Top + r.Height <= circuit._f2624_.HeightPx, r.ToString());
-                Assert.All(c.GraphProps.Layers[0]._f36f4_, p => Assert.NotEqual(Color.Transparent.A, p._f3292_.A));
+                Assert.All(c.GraphProps.Layers[0].Primitives, p => Assert.NotEqual(Color.Transparent.A, p._f3292_.A));
             }
         }
 
