@@ -250,7 +250,7 @@ namespace FTLib
                             // With both counts at 1 the rectangle is (-12, -24, 36, 48). It
                             // matches the 36x48 extent set above.
                             clayer._f3606_(new RectangleD(-18f * spoolsToMake + 6f, -24, 36f * bodiesToMake, 48), 0, Color.Black, Color.Transparent, LineStyle.STY_STDLINE);
-                            l._f36f7_(new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] { clayer });
+                            l.SetPrimitives(new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[] { clayer });
                         }
                         else
                         {

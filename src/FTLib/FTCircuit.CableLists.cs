@@ -235,9 +235,9 @@ namespace FTLib {
                                                                     }
                                                                 }
                                                                 // When _f38b5_ is set, the reported component is
-                                                                // whatever _f38b0_ returns.
+                                                                // whatever GetGroupRoot returns.
                                                                 if (comp_r._f38b5_) {
-                                                                    comp_r = comp_r._f38b0_();
+                                                                    comp_r = comp_r.GetGroupRoot();
                                                                 }
 
                                                                 // When the end's target_id is listed in its own
@@ -256,7 +256,7 @@ namespace FTLib {
                                                                     if (objects.ContainsKey(line.Wire.FirstEnd.target_id) && objects[line.Wire.FirstEnd.target_id] is FTConnector) {
                                                                         comp_r = ((FTConnector)objects[line.Wire.FirstEnd.target_id]).component;
                                                                         if (comp_r._f38b5_) {
-                                                                            comp_r = comp_r._f38b0_();
+                                                                            comp_r = comp_r.GetGroupRoot();
                                                                         }
                                                                     }
                                                                 }
@@ -290,7 +290,7 @@ namespace FTLib {
                                                                     }
                                                                 }
                                                                 if (comp_z1._f38b5_) {
-                                                                    comp_z1 = comp_z1._f38b0_();
+                                                                    comp_z1 = comp_z1.GetGroupRoot();
                                                                 }
 
                                                                 bool b_2 = false;
@@ -306,7 +306,7 @@ namespace FTLib {
                                                                     if (objects.ContainsKey(line.Wire.SecondEnd.target_id) && objects[line.Wire.SecondEnd.target_id] is FTConnector) {
                                                                         comp_z1 = ((FTConnector)objects[line.Wire.SecondEnd.target_id]).component;
                                                                         if (comp_z1._f38b5_) {
-                                                                            comp_z1 = comp_z1._f38b0_();
+                                                                            comp_z1 = comp_z1.GetGroupRoot();
                                                                         }
                                                                     }
                                                                 }

@@ -157,10 +157,10 @@ namespace FTLib
                                                             if (_xln_c != null)
                                                             {
                                                                 // Components flagged this way are replaced by the
-                                                                // component returned from _f38b0_ before their
+                                                                // component returned from GetGroupRoot before their
                                                                 // description is read.
                                                                 if (_xln_c._f38b5_)
-                                                                    _xln_c = _xln_c._f38b0_();
+                                                                    _xln_c = _xln_c.GetGroupRoot();
                                                                 xln_comp_desc = _xln_c._f38af_();
                                                                 _conn_dsc = _f2fa3_(_xln_c, objects_by_id, translations);
                                                                 x_btarget = _ol.Wire.FirstEnd.target;
@@ -227,7 +227,7 @@ namespace FTLib
                                                                             if (_c2 != null)
                                                                             {
                                                                                 if (_c2._f38b5_)
-                                                                                    _c2 = _c2._f38b0_();
+                                                                                    _c2 = _c2.GetGroupRoot();
                                                                                 _sdescr = _c2._f38af_();
                                                                                 _conn_d_sc = _f2fa3_(_c2, objects_by_id, translations);
                                                                                 x_atarget = _l2.Wire.SecondEnd.target;

@@ -106,18 +106,18 @@ namespace FTLib
 						if (line2 != null)
 						{
 							FTLine line3 = line2;
-							if (line3._f3423_ != null)
+							if (line3.label_component != null)
 							{
-								bool ftcomponent5 = dictionary.ContainsKey(line3._f3423_.ID);
+								bool ftcomponent5 = dictionary.ContainsKey(line3.label_component.ID);
 								if (ftcomponent5)
 								{
-									line3._f3423_ = (FTComponent)line3._f3423_._f34bf_;
-									this.SetOwnerId(line3._f3423_, line3.ID);
-									line3._f3423_.parent_object = line3;
+									line3.label_component = (FTComponent)line3.label_component._f34bf_;
+									this.SetOwnerId(line3.label_component, line3.ID);
+									line3.label_component.parent_object = line3;
 								}
 								else
 								{
-									line3._f3423_ = null;
+									line3.label_component = null;
 								}
 							}
 							if (copy_attributes)
@@ -184,19 +184,19 @@ namespace FTLib
 						}
 						ftcomponent3.cable_list = CArrayList3;
 					}
-					FTComponent clinked_to = ftcomponent3._f3423_;
+					FTComponent clinked_to = ftcomponent3.label_component;
 					if (clinked_to != null)
 					{
-						bool ftcomponent8 = dictionary.ContainsKey(ftcomponent3._f3423_.ID);
+						bool ftcomponent8 = dictionary.ContainsKey(ftcomponent3.label_component.ID);
 						if (ftcomponent8)
 						{
-							ftcomponent3._f3423_ = (FTComponent)ftcomponent3._f3423_._f34bf_;
-							this.SetOwnerId(ftcomponent3._f3423_, ftcomponent3.ID);
-							ftcomponent3._f3423_.parent_object = ftcomponent3;
+							ftcomponent3.label_component = (FTComponent)ftcomponent3.label_component._f34bf_;
+							this.SetOwnerId(ftcomponent3.label_component, ftcomponent3.ID);
+							ftcomponent3.label_component.parent_object = ftcomponent3;
 						}
 						else
 						{
-							ftcomponent3._f3423_ = null;
+							ftcomponent3.label_component = null;
 						}
 					}
 					FTComponent cparent_component = ftcomponent3.GroupParent;
@@ -585,7 +585,7 @@ namespace FTLib
 				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && ftcomponent.GroupParent != null;
 				if (flag)
 				{
-					ftcomponent._f38b0_()._f38c1_(FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.ObjectTypes.All, false, 0, false);
+					ftcomponent.GetGroupRoot()._f38c1_(FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.ObjectTypes.All, false, 0, false);
 				}
 			}
 		}

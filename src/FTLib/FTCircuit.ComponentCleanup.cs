@@ -625,9 +625,9 @@ namespace FTLib
                         }
                     }
 
-                    if ((comp._f3423_ != null) && (!componentSet.ContainsKey(comp._f3423_)))
+                    if ((comp.label_component != null) && (!componentSet.ContainsKey(comp.label_component)))
                     {
-                        comp._f3423_ = null;
+                        comp.label_component = null;
                     }
 
                     // Attribute texts that point at components no longer in comps are unlinked,

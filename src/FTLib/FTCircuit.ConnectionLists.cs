@@ -176,7 +176,7 @@ namespace FTLib {
                                     // Elbows are routing points; the identifier comes from the
                                     // graphic component they belong to.
                                     if (sourceComp._f38b5_) {
-                                        sourceComp = sourceComp._f38b0_();
+                                        sourceComp = sourceComp.GetGroupRoot();
                                     }
                                     if (sourceComp.is_circuit_terminal) {
                                         FollowPotentialLinks(nodes, ref start_con, ref sourceComp);
@@ -229,7 +229,7 @@ namespace FTLib {
                                     FTConnector end_con = start_con.connection;
                                     FTComponent targetComp = end_con.component;
                                     if (targetComp._f38b5_) {
-                                        targetComp = targetComp._f38b0_();
+                                        targetComp = targetComp.GetGroupRoot();
                                     }
                                     if (targetComp.is_circuit_terminal) {
                                         FollowPotentialLinks(nodes, ref end_con, ref targetComp);

@@ -229,7 +229,7 @@ public partial class FTCircuit
 
     /// <summary>
     /// A deleted line with the same endpoint key is reused: it takes the new line's ID, points,
-    /// connector and _f3423_, back-pointers are moved to it, and the passed line loses _f3423_.
+    /// connector and label_component, back-pointers are moved to it, and the passed line loses label_component.
     /// Without a match the passed line is returned unchanged.
     /// </summary>
     public FTLine RestoreDeletedLine(FTLine line)
@@ -243,12 +243,12 @@ public partial class FTCircuit
                 l.ID = line.ID;
                 l.GraphProps.point = line.GraphProps.point;
                 l.connector = line.connector;
-                l._f3423_ = line._f3423_;
-                if (l._f3423_ != null)
+                l.label_component = line.label_component;
+                if (l.label_component != null)
                 {
-                    l._f3423_.parent_object = l;
+                    l.label_component.parent_object = l;
                 }
-                line._f3423_ = null;
+                line.label_component = null;
                 line.connector.line = l;
 
                 return l;

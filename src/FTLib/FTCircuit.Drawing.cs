@@ -413,7 +413,7 @@ namespace FTLib
 
                             // The root component's tag rule runs last, so a tag match here
                             // overrides every earlier link rule.
-                            FTComponent root_component = component._f38b0_();
+                            FTComponent root_component = component.GetGroupRoot();
 
                             if (!string.IsNullOrEmpty(root_component.external_reference))
                             {

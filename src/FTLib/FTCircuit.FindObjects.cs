@@ -175,7 +175,7 @@ namespace FTLib
                                             else if (t.attrib_name == FTConst.ObjectID)
                                             {
                                                 if (v_grp == comp)
-                                                    txt = comp._f3423_;
+                                                    txt = comp.label_component;
                                                 else
                                                     txt = comp._f382a_(v_grp.ID);
                                             }
@@ -386,13 +386,13 @@ namespace FTLib
                                             frame_type = FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect;
                                         else frame_type = FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
                                     }
-                                    if (v._f3423_ != null)
+                                    if (v.label_component != null)
                                     {
                                         try
 
 
                                         {
-                                            FTComponent v_txt = v._f3423_;
+                                            FTComponent v_txt = v.label_component;
                                             if (t.show)
                                             {
                                                 v_txt.GraphProps.visible = true;

@@ -84,7 +84,7 @@ namespace FTLib
 					{
 						// Get original component.
 						if (comp._f38b5_)
-							comp = comp._f38b0_();
+							comp = comp.GetGroupRoot();
 
 						// Get item numbers.
 						if (comp._f2f1_ != null)

@@ -82,12 +82,12 @@ namespace FTLib
                                         if (copied_objects_ids[wire._f196b_] is FTLine)
                                         {
                                             FTLine line = (FTLine)copied_objects_ids[wire._f196b_];
-                                            if (line._f3423_ != null)
+                                            if (line.label_component != null)
                                             {
                                                 // The component that owns a cable's line is
                                                 // collected here and removed after the loop, so the
                                                 // line is cut along with the cable.
-                                                list_comps_to_remove_again.Add(line._f3423_);
+                                                list_comps_to_remove_again.Add(line.label_component);
                                             }
                                         }
                                     }

@@ -978,8 +978,8 @@ namespace FTLib
             foreach (FTComponent component in goners)
             {
                 // If the component is lost its reference, then remove it
-                if (component._f3423_ != null && !fast_ids.ContainsKey(component._f3423_))
-                    component._f3423_ = null;
+                if (component.label_component != null && !fast_ids.ContainsKey(component.label_component))
+                    component.label_component = null;
 
                 // If the component is lost its reference, then remove it
                 if (component.parent_object != null && !fast_ids.ContainsKey(component.parent_object))
@@ -1026,8 +1026,8 @@ namespace FTLib
                             {
 
                                 // If the line is lost it reference then set to NULL
-                                if (c_line._f3423_ != null && !fast_ids.ContainsKey(c_line._f3423_))
-                                    c_line._f3423_ = null;
+                                if (c_line.label_component != null && !fast_ids.ContainsKey(c_line.label_component))
+                                    c_line.label_component = null;
 
                                 // Check if there is an attribute
                                 foreach (FTComponent.ComponentAttribute attr in c_line._f344f_)

@@ -568,7 +568,7 @@ public partial class FTCircuit
               if (rulerCircuit != null && rulerCircuit.Components != null && rulerCircuit.Components.Count == 1)
               {
                 FTComponent source = rulerCircuit.Components[0];
-                rulerComp.GraphProps.Layers[0]._f36f7_(source.GraphProps.Layers[0].Primitives);
+                rulerComp.GraphProps.Layers[0].SetPrimitives(source.GraphProps.Layers[0].Primitives);
                 rulerComp.GraphProps.extent = source.GraphProps.extent;
               }
               else
@@ -592,7 +592,7 @@ public partial class FTCircuit
               FTCircuit.AddRowLabels(outerLeft, innerLeft, textHeight, outerLeft - rulerComp.GraphProps.extent.Width / 2.0, pageDivision, rulerComp, rulerPrims);
             if (hasRight)
               FTCircuit.AddRowLabels(innerRight, outerRight, textHeight, innerRight - rulerComp.GraphProps.extent.Width / 2.0, pageDivision, rulerComp, rulerPrims);
-            rulerLayer._f36f7_(rulerPrims);
+            rulerLayer.SetPrimitives(rulerPrims);
           }
           rulerComp._f2dae_();
           // Stores the division key checked at the top, so an unchanged grid is skipped on the

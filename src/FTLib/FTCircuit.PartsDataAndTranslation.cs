@@ -910,7 +910,7 @@ namespace FTLib
                     // Candidates are ungrouped boxes without a visible linked component, without
                     // attributes and DKI entries, and that are neither tables nor terminal strips.
                     if (lc.GroupParent == null && lc.GraphProps.text_box != null && 
-                        (lc._f3423_ == null || !lc._f3423_.GraphProps.visible) &&
+                        (lc.label_component == null || !lc.label_component.GraphProps.visible) &&
                         lc._f3957_ < 1 && lc.DKI._f3913_ < 1 &&
                         lc.ObjType != FTObject.ObjectType.Table && lc.ObjType != FTObject.ObjectType.TerminalStrip)
                     {

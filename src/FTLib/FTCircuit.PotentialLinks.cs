@@ -57,7 +57,7 @@ namespace FTLib
                                     // Proxies are replaced by their target, so the result is the
                                     // real component.
                                     if (comp._f38b5_)
-                                        comp = comp._f38b0_();
+                                        comp = comp.GetGroupRoot();
 
                                     break;
                                 }

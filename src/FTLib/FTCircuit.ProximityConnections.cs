@@ -436,7 +436,7 @@ namespace FTLib
 							new_prims.Add(new_prim);
 						}
 
-						mat._f36f7_(new_prims);
+						mat.SetPrimitives(new_prims);
 					}
 				}
 			}
@@ -464,7 +464,7 @@ namespace FTLib
 
 						new_prims.Add(toAdd);
 					}
-					layer_props._f36f7_(new_prims);
+					layer_props.SetPrimitives(new_prims);
 				}
 			}
 		}
@@ -772,7 +772,7 @@ namespace FTLib
 
 								//add new designation
 								ltexts.Add(ltext);
-								comp._f3423_ = ltext;
+								comp.label_component = ltext;
 								ltext.parent_object = comp;
 
 								//remove element from component list

@@ -302,7 +302,7 @@ namespace FTLib
 											PointD label_point = intersection_point;
 											PointD center = comp.GraphProps.center;
 											label_point.Offset(center.X, center.Y);
-											FTComponent near_comp = outer_line._f3423_;
+											FTComponent near_comp = outer_line.label_component;
 											if (near_comp != null)
 											{
 												if (comps.Contains(near_comp))
@@ -361,7 +361,7 @@ namespace FTLib
 												if (compcoll != null)
 													compcoll.Add(label);
 
-												outer_line._f3423_ = label;
+												outer_line.label_component = label;
 												label.parent_object = outer_line;
 											}
 										}
@@ -396,7 +396,7 @@ namespace FTLib
 							}
 
 							comp.GraphProps.Layers[0]._f36f6_();
-							comp.GraphProps.Layers[0]._f36f7_(lines_cursor);
+							comp.GraphProps.Layers[0].SetPrimitives(lines_cursor);
 							comp._f2dae_(); //aktualisiert die Position der Adern!!
 
 							List<FTComponent.WireGroup.WireGroupEntry> ordered_wire_line = new List<FTComponent.WireGroup.WireGroupEntry>(found_wires.Count);

@@ -169,7 +169,7 @@ namespace FTLib
             {
                 try
                 {
-                    if (component._f38b0_().GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)
+                    if (component.GetGroupRoot().GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)
                     {
                         bool flag = false;
                         if (component.parent_object == null)

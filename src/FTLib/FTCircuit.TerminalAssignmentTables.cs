@@ -115,7 +115,7 @@ namespace FTLib
                                 if (int_comp._f38b5_)
                                 {
                                   /* use parent component for groups */
-                                  int_comp = int_comp._f38b0_();
+                                  int_comp = int_comp.GetGroupRoot();
                                 }
 
                                 int_term_id = term_term_id.source.component;
@@ -187,7 +187,7 @@ namespace FTLib
                                 if (ext_comp._f38b5_)
                                 {
                                   /* use parent component for groups */
-                                  ext_comp = ext_comp._f38b0_();
+                                  ext_comp = ext_comp.GetGroupRoot();
                                 }
 
                                 ext_term_id = term_term_id.destination.component;

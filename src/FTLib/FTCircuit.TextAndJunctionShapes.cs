@@ -339,7 +339,7 @@ namespace FTLib
                                         // An empty shape list clears layer 0 instead of writing
                                         // nothing into it.
                                         if (trishape.Count > 0) {
-                                            comp.GraphProps.Layers[0]._f36f7_(trishape);
+                                            comp.GraphProps.Layers[0].SetPrimitives(trishape);
                                         } else {
                                             comp.GraphProps.Layers[0]._f36f6_();
                                         }

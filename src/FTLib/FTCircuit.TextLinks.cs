@@ -1104,7 +1104,7 @@ namespace FTLib
                                                             // are skipped.
                                                             if (attributeName == FTConst.RefLocation)
                                                             {
-                                                                FTComponent groupRoot = textComp._f38b0_();
+                                                                FTComponent groupRoot = textComp.GetGroupRoot();
                                                                 string potentialFrom = null;
                                                                 string potentialTo = null;
                                                                 values[i] = "";
@@ -1155,7 +1155,7 @@ namespace FTLib
                                                             }
                                                             else if (attributeName == FTConst.RefDescription)
                                                             {
-                                                                FTComponent groupRoot = textComp._f38b0_();
+                                                                FTComponent groupRoot = textComp.GetGroupRoot();
                                                                 values[i] = "";
                                                                 if (targetComp.DKI.description != null)
                                                                 {
@@ -1292,7 +1292,7 @@ namespace FTLib
                                                                 // attribute name for Reference and Target attributes
                                                                 // instead of a qualified path.
                                                                 if (!ownerComp.is_cross_reference_object &&
-                                                                    !ownerComp._f38b0_().is_cross_reference_object)
+                                                                    !ownerComp.GetGroupRoot().is_cross_reference_object)
                                                                 {
                                                                     FTCircuit ownerCircuit = (FTCircuit)objectIds[
                                                                         -ownerComp.ID];

@@ -829,7 +829,7 @@ namespace FTLib
                   {
                     // The top component is marked, so a part outside the page flags the whole
                     // assembly.
-                    comp._f38b0_().GraphProps.SetCompiled( warnings.OutsideDrawingArea.ComponentState );
+                    comp.GetGroupRoot().GraphProps.SetCompiled( warnings.OutsideDrawingArea.ComponentState );
                   }
                 }
               }
@@ -1076,7 +1076,7 @@ namespace FTLib
                         if ( intersects )
                         {
                           // Two parts of the same top component may overlap.
-                          if ( comp1.is_part && comp2.is_part && comp1._f38b0_() == comp2._f38b0_() ) continue;
+                          if ( comp1.is_part && comp2.is_part && comp1.GetGroupRoot() == comp2.GetGroupRoot() ) continue;
 
                           comp1.GraphProps.SetCompiled( warnings.SuperimposedObjects.ComponentState );
                           comp2.GraphProps.SetCompiled( warnings.SuperimposedObjects.ComponentState );

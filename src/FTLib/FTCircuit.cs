@@ -76,10 +76,10 @@ namespace FTLib {
                 if (flag2) {
                     FTComponent ftcomponent = (FTComponent)obj;
                     bool flag3 = ftcomponent.ObjType == FTObject.ObjectType.Group;
-                    // A group is judged through the object returned by _f38b0_, so the layer and
+                    // A group is judged through the object returned by GetGroupRoot, so the layer and
                     // visibility tests below read that object and not the group wrapper itself.
                     if (flag3) {
-                        ftcomponent = ftcomponent._f38b0_();
+                        ftcomponent = ftcomponent.GetGroupRoot();
                     }
                     // The layer restriction applies before visibility, so an element on another
                     // layer is rejected even when it is visible.
@@ -396,13 +396,13 @@ namespace FTLib {
                                             ftcomponent.DKI.sym_name = sym_name;
                                         }
                                         ftcomponent.display_in_parts_lists = ftcomponent2.display_in_parts_lists;
-                                        ftcomponent._f3423_ = ftcomponent2._f3423_;
+                                        ftcomponent.label_component = ftcomponent2.label_component;
                                         // The copied designation label is pointed at its new
                                         // owner, so it does not keep referring to the deleted
                                         // terminal.
-                                        bool flag17 = ftcomponent._f3423_ != null;
+                                        bool flag17 = ftcomponent.label_component != null;
                                         if (flag17) {
-                                            ftcomponent._f3423_.parent_object = ftcomponent;
+                                            ftcomponent.label_component.parent_object = ftcomponent;
                                         }
                                         ftcomponent._f340c_ = ftcomponent2._f340c_;
                                         ftcomponent.designation = ftcomponent2.designation;
@@ -601,7 +601,7 @@ namespace FTLib {
                         bool flag14 = attrib_comp == null || attrib_comp == ftcomponent5;
                         if (flag14)
                         {
-                            ftcomponent = ftcomponent5._f3423_;
+                            ftcomponent = ftcomponent5.label_component;
                         }
                         else
                         {
@@ -614,7 +614,7 @@ namespace FTLib {
                     if (flag15)
                     {
                         text = ftline.designation;
-                        ftcomponent = ftline._f3423_;
+                        ftcomponent = ftline.label_component;
                     }
                     
                     // An empty designation, or one starting with "?" when suppression is on, gives
@@ -761,7 +761,7 @@ namespace FTLib {
                         bool flag34 = attrib == null && attrib_comp == ftcomponent10;
                         if (flag34)
                         {
-                            ftcomponent10._f3423_ = ftcomponent9;
+                            ftcomponent10.label_component = ftcomponent9;
                         }
                         // The reference string is owner designation, a dot and then the attribute
                         // id or name. The selection check classifies label texts by this suffix.
@@ -788,7 +788,7 @@ namespace FTLib {
                             bool flag36 = attrib == null;
                             if (flag36)
                             {
-                                ftline3._f3423_ = ftcomponent9;
+                                ftline3.label_component = ftcomponent9;
                             }
                             array[0] = ftline3.designation + "." + name;
                             num = ftline3.GraphProps.layer;

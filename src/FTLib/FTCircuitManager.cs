@@ -153,8 +153,8 @@ namespace FTLib
                             if (comp_conn.line != null)
                                 comp_conn.line.GraphProps.layer = DrawingLayers.new_object_layer;
                     }
-                    if (show_hidden_designation_text && comp._f3423_ != null)
-                        comp._f3423_.GraphProps.visible = true;
+                    if (show_hidden_designation_text && comp.label_component != null)
+                        comp.label_component.GraphProps.visible = true;
 
 
                     #region Designation Format
@@ -179,14 +179,14 @@ namespace FTLib
                             // Fonts are applied only to labels that were inserted together with
                             // the component, so labels that already exist in the drawing keep
                             // their fonts.
-                            if (comp._f3423_ != null && new_comps.Contains(comp._f3423_))
-                                if (comp._f3423_ != null)
+                            if (comp.label_component != null && new_comps.Contains(comp.label_component))
+                                if (comp.label_component != null)
                                 {
-                                    comp._f3423_.GraphProps.text_box.font_name = FTLib.Options.Settings.ComponentIDFont.Value;
-                                    comp._f3423_.GraphProps.text_box.height = FTLib.Options.Settings.ComponentIDFontSize.Value;
-                                    comp._f3423_.GraphProps.text_box.font_style = (System.Drawing.FontStyle)FTLib.Options.Settings.ComponentIDFontStyle.Value;
-                                    if (comp._f3423_.GraphProps.text_box._f359d_)
-                                        comp._f3423_.GraphProps.GetTextBounds();
+                                    comp.label_component.GraphProps.text_box.font_name = FTLib.Options.Settings.ComponentIDFont.Value;
+                                    comp.label_component.GraphProps.text_box.height = FTLib.Options.Settings.ComponentIDFontSize.Value;
+                                    comp.label_component.GraphProps.text_box.font_style = (System.Drawing.FontStyle)FTLib.Options.Settings.ComponentIDFontStyle.Value;
+                                    if (comp.label_component.GraphProps.text_box._f359d_)
+                                        comp.label_component.GraphProps.GetTextBounds();
                                 }
                         }
                         catch { }
@@ -292,7 +292,7 @@ namespace FTLib
                     // The "?" label is only added for components with a designation, no existing
                     // label, no _f38b5_ flag and a type other than _e162_.
                     if (mark_undesignated && !string.IsNullOrEmpty(comp.designation) && !is_marked
-                        && comp._f3423_ == null && !comp._f38b5_ && comp.ObjType != FTObject.ObjectType._e162_)
+                        && comp.label_component == null && !comp._f38b5_ && comp.ObjType != FTObject.ObjectType._e162_)
                     {
                         if (comp._f340c_.designation_id < 1 || comp._f38cd_)
                         {
@@ -336,10 +336,10 @@ namespace FTLib
                                 comp_des.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { comp.designation + FTConst.DotObjectID }, FTComponent.ComponentGraphics.FTTextBox._f35b5_._f65d_, 0, Color.Black, direction, position, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
                                 comp_des.GraphProps.text_box.FrameStyle = comp._f34b8_(fmt) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
                                 Components.Add(comp_des);
-                                // The two links point both ways: comp._f3423_ goes to the label
+                                // The two links point both ways: comp.label_component goes to the label
                                 // and comp_des.parent_object goes back to the component; both must be
                                 // set.
-                                comp._f3423_ = comp_des;
+                                comp.label_component = comp_des;
                                 comp_des.parent_object = comp;
                             }
                             // Any components returned here are added to the circuit even when the
@@ -709,10 +709,10 @@ namespace FTLib
                         }
                     }
                     // Refreshes the text of small labels, below 11 wide, such as those made above.
-                    if (comp._f3423_ != null && comp._f3423_.GraphProps.extent.Width < 11)
+                    if (comp.label_component != null && comp.label_component.GraphProps.extent.Width < 11)
                     {
-                        comp._f3423_.GraphProps.text_box.lines = new string[] { comp.designation };
-                        comp._f3423_.GraphProps.GetTextBounds();
+                        comp.label_component.GraphProps.text_box.lines = new string[] { comp.designation };
+                        comp.label_component.GraphProps.GetTextBounds();
                     }
 
                     try

@@ -700,8 +700,8 @@ namespace FTLib
                 return; // dont select anchored texts
             else
             {
-                if (_f3423_ != null)
-                    _f3423_._f38c1_(new_state, sel_types, selection_active_layer_only, new_object_layer, false);     // supplements
+                if (label_component != null)
+                    label_component._f38c1_(new_state, sel_types, selection_active_layer_only, new_object_layer, false);     // supplements
 
                 if (_f395a_ != null)
                 {
@@ -736,13 +736,13 @@ namespace FTLib
             FTCircuit.ComponentList<FTComponent> _ret_ = new FTCircuit.ComponentList<FTComponent>();
             try
             {
-                if (_f3423_ != null)
+                if (label_component != null)
                 {
-                    _ret_.Add(_f3423_);
+                    _ret_.Add(label_component);
                     if (remove_relation)
                     {
-                        _f3423_.parent_object = null;
-                        _f3423_ = null;
+                        label_component.parent_object = null;
+                        label_component = null;
                     }
                 }
                 if (_f395a_ != null)
@@ -796,8 +796,8 @@ namespace FTLib
             FTCircuit.ComponentList<FTComponent> _ret_ = new FTCircuit.ComponentList<FTComponent>();
             try
             {
-                if (_f3423_ != null)
-                    _ret_.Add(_f3423_);
+                if (label_component != null)
+                    _ret_.Add(label_component);
 
                 if (_f395a_ != null)
                 {

@@ -252,7 +252,7 @@ namespace FTLib
                         GraphicPrimitive[] prims = new GraphicPrimitive[prim_list.Count];
                         prim_list.CopyTo(prims);
                         _f36f6_();
-                        _f36f7_(prims);
+                        SetPrimitives(prims);
                     }
 
                     return true;
@@ -277,7 +277,7 @@ namespace FTLib
                             new GraphicPrimitive[prim_list.Count];
                         prim_list.CopyTo(prims);
                         _f36f6_();
-                        _f36f7_(prims);
+                        SetPrimitives(prims);
                     }
 
                     return true;
@@ -305,7 +305,7 @@ namespace FTLib
                             new GraphicPrimitive[prim_list.Count];
                         prim_list.CopyTo(prims);
                         _f36f6_();
-                        _f36f7_(prims);
+                        SetPrimitives(prims);
                     }
 
                     return true;

@@ -84,10 +84,10 @@ namespace FTLib
             long id;
             return _f38af_(out id);
         }
-        public FTComponent _f38b0_()
+        public FTComponent GetGroupRoot()
         {
             if (GroupParent == null) return this;
-            else return GroupParent._f38b0_();
+            else return GroupParent.GetGroupRoot();
         }
         /// <summary>
         /// Returns the outermost ancestor that has _f38a6_ set, or comp itself when no ancestor has
@@ -386,14 +386,14 @@ namespace FTLib
         }
 
         /// <summary>
-        /// Carries along the objects tied to this component: the _f3423_ object, components on its
+        /// Carries along the objects tied to this component: the label_component object, components on its
         /// connectors that hold a text box, attribute components, and text objects in _f388c_. Each
         /// failing block is swallowed so that the remaining blocks still run.
         /// </summary>
         public void _f38c3_(double _ff82_, double _ff83_, double _ff89_, double _ff84_, double _ff85_, FTCircuit.ComponentList<FTComponent> comps)
         {
-            if (_f3423_ != null)
-                _f3423_._f38b9_(this, _ff82_, _ff83_, _ff89_, _ff84_, _ff85_, false, false);
+            if (label_component != null)
+                label_component._f38b9_(this, _ff82_, _ff83_, _ff89_, _ff84_, _ff85_, false, false);
             try
             {
                 foreach (FTConnector c in GetAllConnectors())
@@ -497,9 +497,9 @@ namespace FTLib
                         c.GraphProps.Offset(_f3928_, _f3929_);
                     }
                 }
-                if (_f3423_ != null)
+                if (label_component != null)
                 {
-                    _f3423_.GraphProps.Offset(_f3928_, _f3929_);
+                    label_component.GraphProps.Offset(_f3928_, _f3929_);
                 }
             }
             catch { }

@@ -46,8 +46,8 @@ namespace FTLib {
     /// through its conditions, so the result is never smaller than the element itself.
     /// </summary>
     public RectangleD _f37db_() {
-      RectangleD extent = _f38b0_().GraphProps.GetRealExtent();
-      foreach(FTComponent cond in _f38b0_()._f38b4_) {
+      RectangleD extent = GetGroupRoot().GraphProps.GetRealExtent();
+      foreach(FTComponent cond in GetGroupRoot()._f38b4_) {
         foreach(FTComponent lk in cond._f395f_()) {
           RectangleD r2 = lk.GraphProps.GetRealExtent();
           extent.Combine(r2);
@@ -351,7 +351,7 @@ namespace FTLib {
               FTComponent s = SharedResources.DefaultComponent5;
               if(s != null) {
                 var st = s.GraphProps.FindLayer("TRI");
-                if(st != null)  t._f36f7_(st.Clone(true, true).Primitives);
+                if(st != null)  t.SetPrimitives(st.Clone(true, true).Primitives);
               }
               // The copied symbol layer starts hidden and is turned on elsewhere.
               t.reference_x = -4;
@@ -361,7 +361,7 @@ namespace FTLib {
               FTComponent s = SharedResources.DefaultComponent5;
               if(s != null) {
                 var st = s.GraphProps.FindLayer("VOLM");
-                if(st != null)  t._f36f7_(st.Clone(true, true).Primitives);
+                if(st != null)  t.SetPrimitives(st.Clone(true, true).Primitives);
               }
               string m = this._f394d_("MEASURE_VOL");
               // The volume layer is visible only when "MEASURE_VOL" starts with T, in any letter
@@ -390,7 +390,7 @@ namespace FTLib {
                   dx = t.GraphProps.origin.X - t.GraphProps.extent.Width / 2 - c.GraphProps._f3997_.X;
                   dy = t.GraphProps.origin.Y - t.GraphProps.extent.Height / 2 - c.GraphProps._f3997_.Y;
                 }
-                ComponentGraphics.GraphicsLayer layer = t.GraphProps.Layers[0]; layer._f36ba_(-dx, -dy); GraphProps.Layers[0]._f36f7_(layer.Primitives);
+                ComponentGraphics.GraphicsLayer layer = t.GraphProps.Layers[0]; layer._f36ba_(-dx, -dy); GraphProps.Layers[0].SetPrimitives(layer.Primitives);
                 GraphProps.DisplayMode = ComponentGraphics._f354b_.Normal;
               }
             } else GraphProps.DisplayMode = ComponentGraphics._f354b_._e166_;
@@ -412,7 +412,7 @@ namespace FTLib {
                 FTComponent s = SharedResources.DefaultComponent5;
                 if(s != null) {
                   var st = s.GraphProps.FindLayer(symbol_layer);
-                  if(st != null)  t._f36f7_(st.Clone(true, true).Primitives);
+                  if(st != null)  t.SetPrimitives(st.Clone(true, true).Primitives);
                 }
                 t.reference_x = ref_x + ref_factor * t.GetRealExtent().Width;
                 t.visible = false;

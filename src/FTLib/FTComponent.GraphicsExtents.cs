@@ -293,7 +293,7 @@ namespace FTLib
         if (Layers[num] == null)
           Layers[num] = new GraphicsLayer();
 
-        // Adding to a layer that already holds primitives is refused; the _f36f7_ overloads clear
+        // Adding to a layer that already holds primitives is refused; the SetPrimitives overloads clear
         // the layer first to replace its content.
         if (Layers[num].get_prim_count > 0)
           return false;
@@ -305,7 +305,7 @@ namespace FTLib
           if (num > 0)
             Layers[num].name += num;
         }
-        return primitives.Length == add_count ? Layers[num]._f36f7_(primitives) : Layers[num]._f36f7_(primitives, add_count);
+        return primitives.Length == add_count ? Layers[num].SetPrimitives(primitives) : Layers[num].SetPrimitives(primitives, add_count);
       }
 
       public bool _f36f8_(GraphicsLayer.GraphicPrimitive[] primitives, int num)
@@ -313,14 +313,14 @@ namespace FTLib
         return _f36f8_(primitives, num, primitives.Length);
       }
 
-      public bool _f36f7_(GraphicsLayer.GraphicPrimitive[] primitives, int num)
+      public bool SetPrimitives(GraphicsLayer.GraphicPrimitive[] primitives, int num)
       {
         if (Layers.Length > num && Layers[num].get_prim_count > 0)
           Layers[num]._f36f6_();
         return _f36f8_(primitives, num, primitives.Length);
       }
 
-      public bool _f36f7_(GraphicsLayer.GraphicPrimitive[] primitives, int num, Color col, double thickness)
+      public bool SetPrimitives(GraphicsLayer.GraphicPrimitive[] primitives, int num, Color col, double thickness)
       {
         // Clones are recolored so the caller's primitives keep their own color and thickness.
         List<GraphicsLayer.GraphicPrimitive> list = new(primitives.Length);

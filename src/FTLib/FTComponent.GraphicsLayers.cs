@@ -678,7 +678,7 @@ namespace FTLib
                     // Every other layer is dropped, leaving the target as the only layer, and it
                     // then receives all primitives and connectors in layer order.
                     Layers = new GraphicsLayer[] { target };
-                    target._f36f7_(prims.ToArray());
+                    target.SetPrimitives(prims.ToArray());
                     target._f36d1_ = connectors.ToArray();
                     return target;
                 }

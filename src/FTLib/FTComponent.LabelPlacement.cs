@@ -115,11 +115,11 @@ namespace FTLib
                     rectangle.Offset(0.0, -rectangle.Height);
                 }
 
-                if (_f3423_ != null)
+                if (label_component != null)
                 {
-                    // realExtent is reused for the _f3423_ object here, so after the first pass it
+                    // realExtent is reused for the label_component object here, so after the first pass it
                     // no longer holds this component's extent.
-                    realExtent = _f3423_.GraphProps.GetRealExtent();
+                    realExtent = label_component.GraphProps.GetRealExtent();
                     if (realExtent.IntersectsWith(rectangle))
                     {
                         // On a hit the box jumps past the obstacle's far edge along each non-zero
@@ -178,7 +178,7 @@ namespace FTLib
         }
 
         /// <summary>
-        /// Same push rule as the inline _f3423_ check. ok is only ever set to false here, never
+        /// Same push rule as the inline label_component check. ok is only ever set to false here, never
         /// back to true, so the caller's pass result holds until the next pass starts.
         /// </summary>
         private static void MoveOutOfOverlap(double x_offset, double y_offset, int x_dir, int y_dir, ref double x, ref double y, ref bool ok, RectangleD rect, FTLib.FTComponent attrib_text)

@@ -233,7 +233,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 					}
 					return clone;
 				}
-				public bool _f36f7_(GraphicPrimitive[] _f3516_, int add_count)
+				public bool SetPrimitives(GraphicPrimitive[] _f3516_, int add_count)
 				{
 					// The existing array is reused only when its length equals add_count.
 					if (this._f36cf_ == null || this._f36cf_.Length != add_count)
@@ -249,7 +249,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				}
 
 
-				public bool _f36f7_(GraphicPrimitive[] _f3516_)
+				public bool SetPrimitives(GraphicPrimitive[] _f3516_)
 				{
 					if (_f3516_ != null && _f3516_.Length >= 0)
 					{
@@ -262,7 +262,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 
 
 
-				public bool _f36f7_(List<GraphicPrimitive> _f3b63_)
+				public bool SetPrimitives(List<GraphicPrimitive> _f3b63_)
 				{
 					if (_f3b63_ != null && _f3b63_.Count >= 0)
 					{
@@ -278,7 +278,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				public bool _f36f8_(GraphicPrimitive[] _f3516_)
 				{
 					if (this._f36cf_ == null || this._f36cf_.Length < 1)
-						return this._f36f7_(_f3516_);
+						return this.SetPrimitives(_f3516_);
 
 					// Appends after the current primitives. When the layer is empty the input
 					// array is copied instead of being joined.

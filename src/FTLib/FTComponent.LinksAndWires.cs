@@ -49,7 +49,7 @@ namespace FTLib
         public bool is_locked = false;
         public bool has_body = false;
         public bool is_collidable = true;        // takes part in the superimposed-objects check
-        public bool is_part = false;             // part of a top component (_f38b0_)
+        public bool is_part = false;             // part of a top component (GetGroupRoot)
         public PlugInfo plug = null;
         public FTCircuit.ComponentList<FTComponent> connector_list = null;
         public FTCircuit.ComponentList<FTComponent> cable_list = null;

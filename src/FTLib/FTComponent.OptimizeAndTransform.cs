@@ -306,7 +306,7 @@ namespace FTLib
 			component.GraphProps.extent = new SizeD(Math.Abs(r.Extent.Width), Math.Abs(r.Extent.Height));
 			component.GraphProps.Layers = null;
 			component.GraphProps.AddLayer("default");
-			component.GraphProps.Layers[0]._f36f7_(optimized);
+			component.GraphProps.Layers[0].SetPrimitives(optimized);
 			component.GraphProps.Layers[0]._f36d1_ = connectors.ToArray();
 			r = component.GraphProps.GetRealExtent();
 		}
@@ -833,7 +833,7 @@ namespace FTLib
 			{
 				PointD result = new PointD();
 
-				FTComponent root = _f38b0_();
+				FTComponent root = GetGroupRoot();
 				RectangleD extent = root.GraphProps._f357b_();
 
 				int balance = CountEdgeConnectors(extent.Top, extent.Bottom);

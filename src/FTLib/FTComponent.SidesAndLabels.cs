@@ -233,7 +233,7 @@ namespace FTLib
                     }
                     index++;
                 }
-                layer._f36f7_(prims);
+                layer.SetPrimitives(prims);
             }
         }
 
@@ -429,7 +429,7 @@ namespace FTLib
                 // A component label shows only the component designation; a port label shows
                 // "component.port".
                 bool is_component_label = (con._f39a5_ != null) && con._f39a5_._f3986_;
-                FTComponent t_orig = is_component_label ? con.component._f3423_ : con.label_component;
+                FTComponent t_orig = is_component_label ? con.component.label_component : con.label_component;
                 string[] label_text = new string[1];
 
                 if (is_component_label)
@@ -500,7 +500,7 @@ namespace FTLib
                         }
                         // Both directions of the link are set so the component and the label find
                         // each other later.
-                        con.component._f3423_ = t;
+                        con.component.label_component = t;
                         t.parent_object = con.component;
 
                         // Default frame style is resolved here from the framed flag. It applies
@@ -713,7 +713,7 @@ namespace FTLib
                 // for another component stays unlinked.
                 if (object.ReferenceEquals(insert_comp, this))
                 {
-                    _f3423_ = label;
+                    label_component = label;
                     label.parent_object = insert_comp;
                 }
                 circ._f2f07_();

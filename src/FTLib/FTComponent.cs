@@ -93,7 +93,7 @@ namespace FTLib
     public WireGroup Cable = null;
     public PictureColumnHeader _f3956_ = null;
     public List<ComponentAttribute> UserAttributes = null;
-    public FTComponent _f3423_ = null;
+    public FTComponent label_component = null;
     public List<FTComponent> _f395a_ = null;
 
     /// <summary>
@@ -339,12 +339,12 @@ namespace FTLib
     }
     /// <summary>
     /// Collects this component plus every top-level component whose center X lies strictly inside
-    /// this component's horizontal span. Entries are mapped through _f38b0_ and not repeated. The
+    /// this component's horizontal span. Entries are mapped through GetGroupRoot and not repeated. The
     /// result is always true, even after an exception.
     /// </summary>
     public bool _f34e3_(FTCircuit circ, List<FTComponent> comps)
     {
-      comps.Add(this._f38b0_());
+      comps.Add(this.GetGroupRoot());
       try
       {
         foreach(FTComponent c in circ.Components)
@@ -353,8 +353,8 @@ namespace FTLib
           {
             if(c.GraphProps.center.X > this.GraphProps.origin.X && c.GraphProps.center.X < this.GraphProps.origin.X + this.GraphProps.extent.Width)
             {
-              if(!comps.Contains(c._f38b0_()))
-                comps.Add(c._f38b0_());
+              if(!comps.Contains(c.GetGroupRoot()))
+                comps.Add(c.GetGroupRoot());
             }
           }
         }

@@ -266,9 +266,9 @@ namespace FTLib {
 		} // public void _f39b5_()
 		public void _f399c_(FTComponent term, FTCircuit circ, FTProject prj) {
 			try {
-				// A text designation is created only once per term (_f3423_ == null), and not for
+				// A text designation is created only once per term (label_component == null), and not for
 				// terms flagged _f3489_ or _f38b5_.
-				if(!string.IsNullOrEmpty(term.designation) && !term._f3489_ && term._f3423_ == null && !term._f38b5_) {
+				if(!string.IsNullOrEmpty(term.designation) && !term._f3489_ && term.label_component == null && !term._f38b5_) {
 					FTComponent des = new FTComponent(FTObject.ObjectType.Text, term._f3891_, false);
 					des.GraphProps.extent.Width = 10.0;
 					des.GraphProps.extent.Height = 10.0;
@@ -290,16 +290,16 @@ namespace FTLib {
 					des.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(tl, FTComponent.ComponentGraphics.FTTextBox._f35b5_._f65d_, 0, System.Drawing.Color.Black, text_alignment_horizontal, text_alignnment_vertical, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
 					des.GraphProps.text_box.FrameStyle = term._f34b8_(circ.FindDesignationFormat(prj)) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
 					circ.Components.Add(des);
-					term._f3423_ = des;
+					term.label_component = des;
 					des.parent_object = term;
 					// For a narrow text box (width < 11), the text lines are reset to the bare
 					// designation and the graphics are refreshed.
-					if(term._f3423_ != null && term._f3423_.GraphProps.extent.Width < 11) {
-						term._f3423_.GraphProps.text_box.lines = new string[] {term.designation};
-						term._f3423_.GraphProps.GetTextBounds();
-					} // if(term._f3423_ != null)
+					if(term.label_component != null && term.label_component.GraphProps.extent.Width < 11) {
+						term.label_component.GraphProps.text_box.lines = new string[] {term.designation};
+						term.label_component.GraphProps.GetTextBounds();
+					} // if(term.label_component != null)
 					des.GraphProps.visible = false;
-				} // if(!string.IsNullOrEmpty(term.designation) && !term._f3489_ && term._f3423_ == null && !term._f38b5_)
+				} // if(!string.IsNullOrEmpty(term.designation) && !term._f3489_ && term.label_component == null && !term._f38b5_)
 			} catch {
 			} // try
 		} // public void _f399c_(FTComponent term, FTCircuit circ)
@@ -494,7 +494,7 @@ namespace FTLib {
 							} // foreach(FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive p in l.Primitives)
 							// Only the first layer containing the stub is rewritten.
 							if(res) { //We assume the line must be on this layer
-								l._f36f7_(ret_lines);
+								l.SetPrimitives(ret_lines);
 								l._f359f_();
 								break; //stop iterating the cgg layer
 							} // if(res)
@@ -534,7 +534,7 @@ namespace FTLib {
 							// The connector returns to its original position only if something was
 							// restored.
 							GraphProps._f3997_ = GraphProps._f3998_;
-							l._f36f7_(ret_lines);
+							l.SetPrimitives(ret_lines);
 							l._f359f_();
 							break;
 						} // if(res)

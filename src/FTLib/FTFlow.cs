@@ -102,7 +102,7 @@ namespace FTLib
 										}
 										if (do_horiz_flow)
 										{
-											moved_component._f38b0_()._f38c7_(flow_dist - moved_component.GraphProps.origin.X, 0.0);
+											moved_component.GetGroupRoot()._f38c7_(flow_dist - moved_component.GraphProps.origin.X, 0.0);
 										}
 									}
 									// Only the first connector whose partner has a known position
@@ -273,7 +273,7 @@ namespace FTLib
 						if (!FTCompare.IsZero(overlaps[component].X) || !FTCompare.IsZero(overlaps[component].Y))
 						{
 							moved_any = true;
-							component._f38b0_()._f38c7_(overlaps[component].X, overlaps[component].Y);
+							component.GetGroupRoot()._f38c7_(overlaps[component].X, overlaps[component].Y);
 						}
 					}
 					if (!moved_any)
@@ -318,7 +318,7 @@ namespace FTLib
 								{
 									owner.ID
 								};
-								owner._f3423_ = text_comp;
+								owner.label_component = text_comp;
 							}
 							else if (owner.UserAttributes != null)
 							{
@@ -1072,7 +1072,7 @@ namespace FTLib
 						{
 							continue;
 						}
-						RectangleD overlap_extent = component._f38b0_().GraphProps.GetRealExtentWithMargins();
+						RectangleD overlap_extent = component.GetGroupRoot().GraphProps.GetRealExtentWithMargins();
 						if (overlap_extent.Bottom <= band.Top)
 						{
 							continue;
@@ -1293,7 +1293,7 @@ namespace FTLib
 					if (flow_info_text.attrib.EndsWith(FTConst.ObjectID))
 					{
 						text_comp.parent_object = fromdiff;
-						fromdiff._f3423_ = text_comp;
+						fromdiff.label_component = text_comp;
 					}
 					else
 					{
@@ -1355,7 +1355,7 @@ namespace FTLib
 						{
 							continue;
 						}
-						RectangleD overlap_extent = component._f38b0_().GraphProps.GetRealExtentWithMargins();
+						RectangleD overlap_extent = component.GetGroupRoot().GraphProps.GetRealExtentWithMargins();
 						if (overlap_extent.Right <= band.Left)
 						{
 							continue;
@@ -1501,7 +1501,7 @@ namespace FTLib
 											Dictionary<long, FTComponent> processed = new Dictionary<long, FTComponent>();
 											foreach (FTComponent comp in connected_comps)
 											{
-												FTComponent root_comp = comp._f38b0_();
+												FTComponent root_comp = comp.GetGroupRoot();
 												if (!processed.ContainsKey(root_comp.ID))
 												{
 													root_comp._f38c7_(x_offset, 0.0);
@@ -1571,7 +1571,7 @@ namespace FTLib
 									if (flow_info_text.attrib.EndsWith(FTConst.ObjectID))
 									{
 										text_comp.parent_object = comp;
-										the_line._f3423_ = text_comp;
+										the_line.label_component = text_comp;
 									}
 									else
 									{

@@ -33,7 +33,7 @@ namespace FTLib
             }
 
             // add designation text
-            if (comp._f3423_ == null)
+            if (comp.label_component == null)
             {
                 FTComponent.ComponentGraphics._f354f_ halign = FTComponent.ComponentGraphics._f354f_.Right;
                 FTComponent.ComponentGraphics._f3550_ valign = FTComponent.ComponentGraphics._f3550_.Bottom;
@@ -57,7 +57,7 @@ namespace FTLib
                 comp2.GraphProps.text_box.attributeIds = new long[] { comp.ID };
                 // Frame style is Once when a framed designation is asked for, otherwise None.
                 comp2.GraphProps.text_box.FrameStyle = frame_designation ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
-                comp._f3423_ = comp2;
+                comp.label_component = comp2;
                 comp2.parent_object = comp;
                 all_inserted_comps_and_texts.Add(comp2);
             }

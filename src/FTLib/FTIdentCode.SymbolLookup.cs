@@ -369,7 +369,7 @@ namespace FTLib
                         // A designation label is created only when the text has none yet. It is
                         // placed at the component's anchor point, shows the owner's designation,
                         // and is framed according to the designation format.
-                        if (attributeText._f3423_ == null)
+                        if (attributeText.label_component == null)
                         {
                             idText = new FTComponent(FTObject.ObjectType.Text, comp._f3891_, true);
                             idText.GraphProps.extent.Width = 10d;
@@ -393,7 +393,7 @@ namespace FTLib
                             // by its ID.
                             if (ReferenceEquals(owner, attributeText))
                             {
-                                attributeText._f3423_ = idText;
+                                attributeText.label_component = idText;
                                 idText.parent_object = attributeText;
                             }
                             else
@@ -498,13 +498,13 @@ namespace FTLib
                 // and its labels are removed.
                 if (designated.Count == 1 && pendingComps.Count == 1
                         && pendingComps[0].DKI != null && pendingComps[0].DKI._f3914_ != null
-                        && (pendingComps[0]._f3423_ != null || id_text != null))
+                        && (pendingComps[0].label_component != null || id_text != null))
                 {
                     designated[0].DKI = pendingComps[0].DKI.Clone(true);
                     designated[0].display_in_parts_lists = pendingComps[0].display_in_parts_lists;
-                    if (pendingComps[0]._f3423_ != null)
+                    if (pendingComps[0].label_component != null)
                     {
-                        all_inserted_comps_and_texts.Remove(pendingComps[0]._f3423_);
+                        all_inserted_comps_and_texts.Remove(pendingComps[0].label_component);
                     }
                     if (id_text != null)
                     {
@@ -565,9 +565,9 @@ namespace FTLib
                                 && SharedResources.SymbolSpecification.ContainsKey(comp.DKI.sym_name))
                         {
                             comp.designation = SharedResources.SymbolSpecification[comp.DKI.sym_name].designation;
-                            if (comp._f3423_ != null)
+                            if (comp.label_component != null)
                             {
-                                comp._f3423_.GraphProps.text_box.lines = new string[] { comp.designation };
+                                comp.label_component.GraphProps.text_box.lines = new string[] { comp.designation };
                             }
                         }
                     }
@@ -726,7 +726,7 @@ namespace FTLib
                                         primClone.Add(cprim);
                                     }
                                 }
-                                l._f36f7_(primClone.ToArray());
+                                l.SetPrimitives(primClone.ToArray());
                             }
                         }
                     }

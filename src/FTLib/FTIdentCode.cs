@@ -327,11 +327,11 @@ namespace FTLib
                                     SymbolSpec doctype = specs[design_number];
                                     try
                                     {
-                                        // The part of _f3423_ with a positive width is hidden.
+                                        // The part of label_component with a positive width is hidden.
                                         // Zero-width ones keep their current visibility.
-                                        if (comp._f3423_ != null && comp._f3423_.GraphProps.extent.Width > 0)
+                                        if (comp.label_component != null && comp.label_component.GraphProps.extent.Width > 0)
                                         {
-                                            comp._f3423_.GraphProps.visible = false;
+                                            comp.label_component.GraphProps.visible = false;
                                         }
 
                                     }

@@ -153,10 +153,10 @@ namespace FTLib
                 {                    
                     FTComponent cmp2 = con2.component;
                     
-                    // Components with the _f38b5_ flag are replaced by _f38b0_() before their
+                    // Components with the _f38b5_ flag are replaced by GetGroupRoot() before their
                     // designation is read.
-                    cmp1 = cmp1._f38b5_ ? cmp1._f38b0_() : cmp1;
-                    cmp2 = cmp2._f38b5_ ? cmp2._f38b0_() : cmp2;
+                    cmp1 = cmp1._f38b5_ ? cmp1.GetGroupRoot() : cmp1;
+                    cmp2 = cmp2._f38b5_ ? cmp2.GetGroupRoot() : cmp2;
 
                     FTCircuit con1_cir = circ;
                     FTCircuit con2_cir = circ;
@@ -770,9 +770,9 @@ namespace FTLib
             FTCircuit.ComponentList<FTComponent> ret = new FTCircuit.ComponentList<FTComponent>();
             try
             {
-                if (_f3423_ != null)
+                if (label_component != null)
                 {
-                    ret.Add(_f3423_);
+                    ret.Add(label_component);
                 }
                 foreach (FTComponent.ComponentAttribute ca in _f344f_)
                 {
@@ -1079,7 +1079,7 @@ namespace FTLib
         /// <summary>
         /// Bounding box & attributes display object
         /// </summary>
-        public FTComponent _f3423_ = null;
+        public FTComponent label_component = null;
 
         public class PointDirectionComparer : IComparer<Point>
         {
@@ -1451,7 +1451,7 @@ namespace FTLib
                     text_comp.GraphProps.text_box.attributeIds = new long[] { this.ID };
                     text_comp.GraphProps.text_box.attributeIdLists = new long[][] { new long[] { this.ID } };
                     circ.Components.Add(text_comp);
-                    this._f3423_ = text_comp;
+                    this.label_component = text_comp;
                     text_comp.parent_object = this;
                     text_comp.GraphProps.rotation = rotation;
                 }
@@ -1492,7 +1492,7 @@ namespace FTLib
         {
             try
             {
-                if (this._f3423_ != null)
+                if (this.label_component != null)
                 {
                     bool horizontal = false, vertical = false;
                     if (FTCompare.IsEqual(con.Center.Y, con.connection.Center.Y))
@@ -1505,7 +1505,7 @@ namespace FTLib
                     }
                     else
                     {
-                        PointD center = _f3423_.GraphProps.center;
+                        PointD center = label_component.GraphProps.center;
                         for (int i = 1; i < GraphProps.point.Count; i++)
                         {
                             LineSegmentD l = _f347e_(i);
@@ -1529,18 +1529,18 @@ namespace FTLib
                     }
                     if (horizontal || vertical)
                     {
-                        double rotation = _f3423_.GraphProps.rotation;
+                        double rotation = label_component.GraphProps.rotation;
                         if ((horizontal && (FTCompare.IsZero(rotation)
                             || FTCompare.IsEqual(rotation, 180f))))
                         {
-                            _f3423_.GraphProps.origin.Y -= _f3423_.GraphProps.extent.Height - 2;
+                            label_component.GraphProps.origin.Y -= label_component.GraphProps.extent.Height - 2;
                         }
                         else if ((vertical && (FTCompare.IsEqual(rotation, 90f)
                         || FTCompare.IsEqual(rotation, 270f))))
                         {
-                            _f3423_.GraphProps.origin.X -= _f3423_.GraphProps.extent.Height - 2;
+                            label_component.GraphProps.origin.X -= label_component.GraphProps.extent.Height - 2;
                         }
-                        _f3423_.GraphProps.text_box.valign = FTComponent.ComponentGraphics._f3550_.Bottom;
+                        label_component.GraphProps.text_box.valign = FTComponent.ComponentGraphics._f3550_.Bottom;
                     }
                 }
             }
@@ -1654,9 +1654,9 @@ namespace FTLib
             this.GraphProps.state = new_state;            
             FTComponent.ComponentGraphics._f3548_ comp_state = new_state == FTLine.LineGraphics.State.Selected ?
                 FTComponent.ComponentGraphics._f3548_.Selected : FTComponent.ComponentGraphics._f3548_.Normal;
-            if (_f3423_ != null)
+            if (label_component != null)
             {
-                _f3423_.GraphProps.state = comp_state;
+                label_component.GraphProps.state = comp_state;
             }            
             foreach (FTComponent.ComponentAttribute ca in _f344f_)
             {
@@ -1727,9 +1727,9 @@ namespace FTLib
                     while (!ok)
                     {
                         ok = true;
-                        if (_f3423_ != null)
+                        if (label_component != null)
                         {
-                            RectangleD rtmp = _f3423_.GraphProps.GetRealExtent();
+                            RectangleD rtmp = label_component.GraphProps.GetRealExtent();
                             if (rtmp.IntersectsWith(new RectangleD(x, y - 50, 30, 100)))
                             {
                                 x = rtmp.X + rtmp.Width + gap;
@@ -1757,9 +1757,9 @@ namespace FTLib
                     while (!ok)
                     {
                         ok = true;
-                        if (_f3423_ != null)
+                        if (label_component != null)
                         {
-                            RectangleD rtmp = _f3423_.GraphProps.GetRealExtent();
+                            RectangleD rtmp = label_component.GraphProps.GetRealExtent();
                             if (rtmp.IntersectsWith(new RectangleD(x - 50, y, 100, 30)))
                             {
                                 y = rtmp.Y + rtmp.Height + gap;
@@ -2107,7 +2107,7 @@ namespace FTLib
                 ret.ID = SharedResources.NextObjectId;
                 if (!keep_display_object)
                 {
-                    ret._f3423_ = null;
+                    ret.label_component = null;
                 }
             }
             // Route points are copied, so editing the copy's route leaves the original unchanged.
@@ -3115,14 +3115,14 @@ namespace FTLib
                 /////////////////////////////////////////////////
                 try
                 {
-                    if (_f3423_ != null)
+                    if (label_component != null)
                     {
                         // The display object is removed from the circuit only when _f2f30_ returns
                         // a result for this line's ID.
                         if (_fd92_._f2f30_(this.ID) != null)
                         {
-                            _fd92_.Components.Remove(_f3423_);
-                            _f3423_ = null;
+                            _fd92_.Components.Remove(label_component);
+                            label_component = null;
                         }
                     }
                 }
@@ -3145,7 +3145,7 @@ namespace FTLib
         /// <summary>
         /// Display objects whose nearest segment is one of the changed segments are detached and
         /// placed again on that segment. Owners are recorded first because the placement reads
-        /// _f344f_ and _f3423_, which must not see the object being moved.
+        /// _f344f_ and label_component, which must not see the object being moved.
         /// </summary>
         private void RepositionDisplayObjects(int first_segment, int second_segment = -1)
         {
@@ -3182,11 +3182,11 @@ namespace FTLib
                     return (false);
                 }
 
-                if (_f3423_ != null && IsOnChangedSegment(_f3423_))
+                if (label_component != null && IsOnChangedSegment(label_component))
                 {
-                    moved.Add(_f3423_);
-                    owners.Add(_f3423_, this);
-                    _f3423_ = null;
+                    moved.Add(label_component);
+                    owners.Add(label_component, this);
+                    label_component = null;
                 }
                 foreach (FTComponent.ComponentAttribute ca in _f344f_)
                 {
@@ -3215,7 +3215,7 @@ namespace FTLib
                         FTLine line = owner as FTLine;
                         if (line != null)
                         {
-                            line._f3423_ = comp;
+                            line.label_component = comp;
                             line._f3426_();
                         }
                         else
@@ -3445,12 +3445,12 @@ namespace FTLib
                 /////////////////////////////////////////////////
                 try
                 {
-                    if (_f3423_ != null)
+                    if (label_component != null)
                     {
                         if (_fd92_._f2f30_(this.ID) != null)
                         {
-                            _fd92_.Components.Remove(_f3423_);
-                            _f3423_ = null;
+                            _fd92_.Components.Remove(label_component);
+                            label_component = null;
                         }
                     }
                 }
@@ -3534,12 +3534,12 @@ namespace FTLib
                 con2.line._f34a1_();
                 try
                 {
-                    if (_f3423_ != null)
+                    if (label_component != null)
                     {
                         if (_fd92_._f2f30_(this.ID) != null)
                         {
-                            _fd92_.Components.Remove(_f3423_);
-                            _f3423_ = null;
+                            _fd92_.Components.Remove(label_component);
+                            label_component = null;
                         }
                     }
                 }

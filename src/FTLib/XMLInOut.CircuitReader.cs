@@ -1475,7 +1475,7 @@ namespace FTLib
                             }
                             else
                             {
-                                o.comp._f3423_ = comp_add;
+                                o.comp.label_component = comp_add;
                                 try
                                 {
                                     comp_add.GraphProps.text_box.references =
@@ -1554,7 +1554,7 @@ namespace FTLib
                             }
                             else
                             {
-                                line._f3423_ = comp_add;
+                                line.label_component = comp_add;
 
                                 try
                                 {
@@ -2347,7 +2347,7 @@ namespace FTLib
                                     }
                                     if (changed)
                                     {
-                                        layer._f36f7_(new_prim);
+                                        layer.SetPrimitives(new_prim);
                                     }
                                 }
                             }
@@ -2781,7 +2781,7 @@ namespace FTLib
                     {
                         try
                         {
-                            ((FTComponent)comp.parent_object)._f3423_ = null;
+                            ((FTComponent)comp.parent_object).label_component = null;
                             comp.GraphProps.text_box.is_reference = false;
                             comp.GraphProps.text_box.references = null;
                             comp.parent_object = null;

@@ -443,8 +443,8 @@ public partial class XMLInOut
 							if (line.designation != null) {
 								output.WriteAttributeString (_f45e0_, line.designation);
 							}
-							if (line._f3423_ != null)
-								output.WriteAttributeString (_f45d3_, "O" + line._f3423_.ID.ToString ());
+							if (line.label_component != null)
+								output.WriteAttributeString (_f45d3_, "O" + line.label_component.ID.ToString ());
 							// These designating-system attributes are written only when the
 							// FluidDraw 7 feature is available.
 							if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV7) ) { //Nur für Fluidraw 7 oder höher

@@ -154,7 +154,7 @@ namespace FTLib
                                     // origin. The move by the read origin further down is also
                                     // relative, so without an origin attribute the symbol stays
                                     // parked there.
-                                    _f48f4_._f38b0_()._f38c7_(-100000 - _f48f4_._f38b0_().GraphProps.origin.X, 0);
+                                    _f48f4_.GetGroupRoot()._f38c7_(-100000 - _f48f4_.GetGroupRoot().GraphProps.origin.X, 0);
                                     _f48f4_.DKI.sym_name = linked_symbol_ref;
                                     // The chosen symbol becomes this component, so it leaves the
                                     // list here. It is added back only at registration, and only
@@ -199,7 +199,7 @@ namespace FTLib
                             var py = -(((int)ver_pos) * 600 * 2 + (ver_pos - ((int)ver_pos)) * 1500.0 * 2);
                             // The shift is relative, so subtracting the current origin Y lands the
                             // origin exactly on the computed position.
-                            _f48f4_._f38b0_()._f38c7_(0, py - _f48f4_.GraphProps.origin.Y);
+                            _f48f4_.GetGroupRoot()._f38c7_(0, py - _f48f4_.GraphProps.origin.Y);
                         }
 
                         var page_break = ReadBoolAttribute("page-break");
@@ -249,7 +249,7 @@ namespace FTLib
                 // follow the new origin. Otherwise only the origin values are set.
                 if (legacy_format)
                 {
-                    _f48f4_._f38b0_()._f38c7_(ReadDoubleAttribute(_f4543_, _f48f4_.GraphProps.origin.X) - _f48f4_.GraphProps.origin.X, ReadDoubleAttribute(_f4544_, _f48f4_.GraphProps.origin.Y) - _f48f4_.GraphProps.origin.Y);
+                    _f48f4_.GetGroupRoot()._f38c7_(ReadDoubleAttribute(_f4543_, _f48f4_.GraphProps.origin.X) - _f48f4_.GraphProps.origin.X, ReadDoubleAttribute(_f4544_, _f48f4_.GraphProps.origin.Y) - _f48f4_.GraphProps.origin.Y);
                 }
                 else
                 {

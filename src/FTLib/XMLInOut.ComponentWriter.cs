@@ -277,8 +277,8 @@ namespace FTLib
                     {
                         this.output.WriteStartElement(_f45fe_);
                         this.output.WriteAttributeString(_f45e0_, component.designation);
-                        if (component._f3423_ != null)
-                            this.output.WriteAttributeString(_f45d3_, "O" + component._f3423_.ID.ToString());
+                        if (component.label_component != null)
+                            this.output.WriteAttributeString(_f45d3_, "O" + component.label_component.ID.ToString());
                         if (component._f340c_.cm_id != null)
                         {
                             if (component._f340c_.blueprint_object)

@@ -627,7 +627,7 @@ namespace FTLib
                 {
                     if (_f4765_.Count > 0)
                     {
-                        new_layer._f36f7_(_f4765_);
+                        new_layer.SetPrimitives(_f4765_);
                     }
                     _f4765_.Clear();
                     break;
@@ -636,7 +636,7 @@ namespace FTLib
 
             // Relinking runs after the loop so connectors declared after their text are also
             // found. It relies on the indices recorded into _f4765_ matching those of the layer's
-            // primitives after _f36f7_.
+            // primitives after SetPrimitives.
             if (connector_ids_to_prims.Count > 0) // if any sub_text in this layer
             {
                 if (new_layer._f36d1_ != null)

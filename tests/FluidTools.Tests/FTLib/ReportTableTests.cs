@@ -73,7 +73,7 @@ namespace FluidTools.Tests.FTLib
             cable.GraphProps.extent = new SizeD(10, 40);
             var stroke = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
             stroke.AddLine(0, -20, 0, 20, 0.5, Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
-            cable.GraphProps.AddLayer("cable")._f36f7_(new[] { stroke });
+            cable.GraphProps.AddLayer("cable").SetPrimitives(new[] { stroke });
             circuit.Components.Add(cable);
             bundle = new FTComponent(FTObject.ObjectType._e160_) { designation = "W1", _e160_ = new FTComponent.CableLinks { _f2450_ = 3 } };
             circuit.Components.Add(bundle);

@@ -26,7 +26,7 @@ namespace FluidTools.Tests.FTLib
             var prims = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive[2];
             prims[0]._f3605_(new double[] { 0, 20 }, new double[] { 0, 20 }, 1, Color.Black, Color.Transparent, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
             prims[1].AddText(new PointD(0, 0), "Arial", FontStyle.Regular, 5, FTComponent.ComponentGraphics._f354f_.Left, FTComponent.ComponentGraphics._f3550_.Center, 0, 1, 1, Color.Black, Color.Transparent, new[] { "Pump unit 1P1" }, 0);
-            pump.GraphProps.AddLayer("symbol")._f36f7_(prims);
+            pump.GraphProps.AddLayer("symbol").SetPrimitives(prims);
             circ.Components.Add(pump);
             string file = Path.Combine(FTLibTestData.TempDir(), "text.pdf");
             Assert.True(MainForm.ExportPdf(circ, file));
