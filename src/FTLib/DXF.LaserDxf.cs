@@ -70,8 +70,8 @@ namespace FTLib
 								// overrides every primitive's own thickness. The 0.01 floor keeps
 								// zero-width strokes from collapsing into empty polygons.
 								double thickness = prim.thickness * X_WEIGHT / 3d;
-								if (options._f36eb_ > 0d)
-									thickness = options._f36eb_ * X_WEIGHT / 3d;
+								if (options.LineThicknessOverride > 0d)
+									thickness = options.LineThicknessOverride * X_WEIGHT / 3d;
 								thickness = Math.Max(thickness, 0.01);
 
 								double capScale = Math.Max(line_cap_scal_x, line_cap_scal_y);

@@ -39,7 +39,7 @@ namespace FTLib
 			}
 			public string value;
 			public string comment;
-			public FTComponent _f3883_ = null;					// the attribute's owner
+			public FTComponent text_component = null;					// the attribute's owner
 
 			public override string ToString()
 			{

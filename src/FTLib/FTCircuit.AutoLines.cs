@@ -96,10 +96,10 @@ namespace FTLib
                             // This and the next test together require exactly one of the two
                             // components to be selected, so only selected parts are joined to
                             // unselected ones.
-                            if ( con1.component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected && con2.component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected ) {
+                            if ( con1.component.GraphProps.state != FTComponent.ComponentGraphics.HighlightState.Selected && con2.component.GraphProps.state != FTComponent.ComponentGraphics.HighlightState.Selected ) {
                                 continue;
                             }
-                            if ( con1.component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && con2.component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected ) {
+                            if ( con1.component.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected && con2.component.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected ) {
                                 continue;
                             }
                             // The vertical pass also rejects pairs for which _f3013_ returns true.
@@ -221,10 +221,10 @@ namespace FTLib
                             if ( con1.component._f3891_ != con2.component._f3891_ ) {
                                 continue;
                             }
-                            if ( con1.component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected && con2.component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected ) {
+                            if ( con1.component.GraphProps.state != FTComponent.ComponentGraphics.HighlightState.Selected && con2.component.GraphProps.state != FTComponent.ComponentGraphics.HighlightState.Selected ) {
                                 continue;
                             }
-                            if ( con1.component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && con2.component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected ) {
+                            if ( con1.component.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected && con2.component.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected ) {
                                 continue;
                             }
                             if ( con1.connection != null || con2.connection != null || con1.component == con2.component ) {

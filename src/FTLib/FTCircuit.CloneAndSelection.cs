@@ -124,21 +124,21 @@ namespace FTLib
 							{
 								foreach (FTComponent.ComponentAttribute componentAttribute in line3._f344f_)
 								{
-									if (componentAttribute._f3883_ != null)
+									if (componentAttribute.text_component != null)
 									{
-										bool ftcomponent6 = dictionary.ContainsKey(componentAttribute._f3883_.ID);
+										bool ftcomponent6 = dictionary.ContainsKey(componentAttribute.text_component.ID);
 										if (ftcomponent6)
 										{
-											if (componentAttribute._f3883_._f34bf_ != null)
+											if (componentAttribute.text_component._f34bf_ != null)
 											{
-												componentAttribute._f3883_ = (FTComponent)componentAttribute._f3883_._f34bf_;
-												this.SetOwnerId(componentAttribute._f3883_, componentAttribute.ID);
-												componentAttribute._f3883_.parent_object = line3;
+												componentAttribute.text_component = (FTComponent)componentAttribute.text_component._f34bf_;
+												this.SetOwnerId(componentAttribute.text_component, componentAttribute.ID);
+												componentAttribute.text_component.parent_object = line3;
 											}
 										}
 										else
 										{
-											componentAttribute._f3883_ = null;
+											componentAttribute.text_component = null;
 										}
 									}
 								}
@@ -243,21 +243,21 @@ namespace FTLib
 					{
 						foreach (FTComponent.ComponentAttribute componentAttribute2 in ftcomponent3._f344f_)
 						{
-							if (componentAttribute2._f3883_ != null)
+							if (componentAttribute2.text_component != null)
 							{
-								bool ftcomponent11 = dictionary.ContainsKey(componentAttribute2._f3883_.ID);
+								bool ftcomponent11 = dictionary.ContainsKey(componentAttribute2.text_component.ID);
 								if (ftcomponent11)
 								{
-									if (componentAttribute2._f3883_._f34bf_ != null)
+									if (componentAttribute2.text_component._f34bf_ != null)
 									{
-										componentAttribute2._f3883_ = (FTComponent)componentAttribute2._f3883_._f34bf_;
-										this.SetOwnerId(componentAttribute2._f3883_, componentAttribute2.ID);
-										componentAttribute2._f3883_.parent_object = ftcomponent3;
+										componentAttribute2.text_component = (FTComponent)componentAttribute2.text_component._f34bf_;
+										this.SetOwnerId(componentAttribute2.text_component, componentAttribute2.ID);
+										componentAttribute2.text_component.parent_object = ftcomponent3;
 									}
 								}
 								else
 								{
-									componentAttribute2._f3883_ = null;
+									componentAttribute2.text_component = null;
 								}
 							}
 						}
@@ -582,10 +582,10 @@ namespace FTLib
 		{
 			foreach (FTComponent ftcomponent in this.Components)
 			{
-				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && ftcomponent.GroupParent != null;
+				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected && ftcomponent.GroupParent != null;
 				if (flag)
 				{
-					ftcomponent.GetGroupRoot()._f38c1_(FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.ObjectTypes.All, false, 0, false);
+					ftcomponent.GetGroupRoot()._f38c1_(FTComponent.ComponentGraphics.HighlightState.Selected, FTCircuit.ObjectTypes.All, false, 0, false);
 				}
 			}
 		}
@@ -902,7 +902,7 @@ namespace FTLib
 			ComponentList<FTComponent> CArrayList = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
 			foreach (FTComponent ftcomponent in this.Components)
 			{
-				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected;
+				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected;
 				if (flag)
 				{
 					CArrayList.Add(ftcomponent);
@@ -926,7 +926,7 @@ namespace FTLib
 			ComponentList<FTComponent> CArrayList = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
 			foreach (FTComponent ftcomponent in this.Components)
 			{
-				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && !ftcomponent.hidden && !ftcomponent.suppressed;
+				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected && !ftcomponent.hidden && !ftcomponent.suppressed;
 				if (flag)
 				{
 					CArrayList.Add(ftcomponent);
@@ -950,7 +950,7 @@ namespace FTLib
 			ComponentList<FTComponent> CArrayList = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
 			foreach (FTComponent ftcomponent in this.Components)
 			{
-				bool flag = ftcomponent.ObjType == FTObject.ObjectType.Module && ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected;
+				bool flag = ftcomponent.ObjType == FTObject.ObjectType.Module && ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected;
 				if (flag)
 				{
 					CArrayList.Add(ftcomponent);
@@ -974,7 +974,7 @@ namespace FTLib
 			ArrayList arrayList = new ArrayList(this.Components.Count);
 			foreach (FTComponent ftcomponent in this.Components)
 			{
-				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && ftcomponent.event_handlers != null && ftcomponent.event_handlers.Count > 0;
+				bool flag = ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected && ftcomponent.event_handlers != null && ftcomponent.event_handlers.Count > 0;
 				if (flag)
 				{
 					arrayList.Add(ftcomponent);
@@ -992,7 +992,7 @@ namespace FTLib
 				{
 					// Only text boxes that follow their owner are included. They are included when
 					// selected themselves or when their parent component is selected.
-					bool flag = ftcomponent.GraphProps.text_box != null && ftcomponent.GraphProps.text_box.follows_owner && (ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected || (ftcomponent.GroupParent != null && ftcomponent.GroupParent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected));
+					bool flag = ftcomponent.GraphProps.text_box != null && ftcomponent.GraphProps.text_box.follows_owner && (ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected || (ftcomponent.GroupParent != null && ftcomponent.GroupParent.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected));
 					if (flag)
 					{
 						bool flag2 = true;
@@ -1005,7 +1005,7 @@ namespace FTLib
 							if (flag4)
 							{
 								FTConnector ftconnector = (FTConnector)ftcomponent.parent_object;
-								bool flag5 = ftconnector.component != null && ftconnector.component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected;
+								bool flag5 = ftconnector.component != null && ftconnector.component.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected;
 								if (flag5)
 								{
 									flag2 = false;
@@ -1041,7 +1041,7 @@ namespace FTLib
 				{
 					// Only top-level components are returned, so grouped members are represented
 					// by their root.
-					bool flag = ftcomponent.GroupParent == null && ftcomponent.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected;
+					bool flag = ftcomponent.GroupParent == null && ftcomponent.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected;
 					if (flag)
 					{
 						CArrayList.Add(ftcomponent);

@@ -634,9 +634,9 @@ namespace FTLib
                     // both on the component and on its connectors' lines.
                     foreach (FTComponent.ComponentAttribute attribTxt in comp._f344f_)
                     {
-                        if ((attribTxt._f3883_ != null) && (!componentSet.ContainsKey(attribTxt._f3883_)))
+                        if ((attribTxt.text_component != null) && (!componentSet.ContainsKey(attribTxt.text_component)))
                         {
-                            attribTxt._f3883_ = null;
+                            attribTxt.text_component = null;
                         }
                     }
 
@@ -651,9 +651,9 @@ namespace FTLib
                         {
                             foreach (FTComponent.ComponentAttribute attribTxt in conn.line._f344f_)
                             {
-                                if ((attribTxt._f3883_ != null) && (!componentSet.ContainsKey(attribTxt._f3883_)))
+                                if ((attribTxt.text_component != null) && (!componentSet.ContainsKey(attribTxt.text_component)))
                                 {
-                                    attribTxt._f3883_ = null;
+                                    attribTxt.text_component = null;
                                 }
                             }
                         }

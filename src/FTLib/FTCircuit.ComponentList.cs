@@ -616,16 +616,16 @@ namespace FTLib
                                 {
                                     foreach (FTComponent.ComponentAttribute attrib in comp.DKI)
                                     {
-                                        if (attrib != null && attrib._f3883_ != null)
+                                        if (attrib != null && attrib.text_component != null)
                                         {
-                                            FTComponent composite = attrib._f3883_;
+                                            FTComponent composite = attrib.text_component;
                                             if (composite.GraphProps.text_box != null)
                                             {
                                                 // Only the first attribute whose composite has a
                                                 // text box is restored, because of the break. The
                                                 // composite takes over the group's attributes and
                                                 // designation.
-                                                attrib._f3883_ = null;
+                                                attrib.text_component = null;
                                                 composite.DKI = comp.DKI;
                                                 composite.UserAttributes = comp.UserAttributes;
                                                 composite.display_in_parts_lists = comp.display_in_parts_lists;
@@ -672,7 +672,7 @@ namespace FTLib
             {
                 foreach (FTComponent comp in this.Components)
                 {
-                    if (comp.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)
+                    if (comp.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected)
                         AllSelectedObjectIDs.Add(comp.ID);
                     foreach (FTConnector connector in comp.GetAllConnectors())
                     {

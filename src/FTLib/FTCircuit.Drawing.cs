@@ -222,10 +222,10 @@ namespace FTLib
                     {
                       // Only a positive layer thickness overrides the default. Zero or a negative
                       // value resets the parameter to -1, which means no override.
-                      if (line_thickness_override > 0) default_draw_params._f36eb_ = line_thickness_override; else default_draw_params._f36eb_ = -1;
+                      if (line_thickness_override > 0) default_draw_params.LineThicknessOverride = line_thickness_override; else default_draw_params.LineThicknessOverride = -1;
 
                       default_draw_params._f2268_ = color_override;
-                      default_draw_params._f2267_ = line_style_override;
+                      default_draw_params.LineStyleOverride = line_style_override;
 
                       try
                       {
@@ -461,7 +461,7 @@ namespace FTLib
 
 
 
-                    if (show_selection && component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)
+                    if (show_selection && component.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected)
                     {
                       SolidBrush b = SharedResources.SelectionBrush;
                       Pen pen = SharedResources.SelectionPen;

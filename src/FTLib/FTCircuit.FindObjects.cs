@@ -168,7 +168,7 @@ namespace FTLib
                                             if (v_attr != null)
                                             {
                                                 if (v_grp == comp)
-                                                    txt = v_attr._f3883_;
+                                                    txt = v_attr.text_component;
                                                 else
                                                     txt = comp._f382a_(v_attr.ID);
                                             }
@@ -349,13 +349,13 @@ namespace FTLib
                                 var v_attr = t.is_user_attrib ? v._f3420_(t.attrib_name) : v.DKI?._f3919_(t.attrib_name);
                                 if (v_attr != null)
                                 {
-                                    if (v_attr._f3883_ != null)
+                                    if (v_attr.text_component != null)
                                     {
                                         try
 
 
                                         {
-                                            FTComponent v_txt = v_attr._f3883_;
+                                            FTComponent v_txt = v_attr.text_component;
                                             if (t.show)
                                             {
                                                 v_txt.GraphProps.visible = true;

@@ -31,7 +31,7 @@ namespace FTLib
                                 horiz_segs[con.line._f347e_(i)] = new LineSegmentRef(con.line, i);
                 }
                 foreach (FTComponent comp in Components) // Look for two-connector hinge component with the same connection type
-                    if (FTComponent.ComponentGraphics._f3548_.Selected == comp.GraphProps.state)
+                    if (FTComponent.ComponentGraphics.HighlightState.Selected == comp.GraphProps.state)
                     {
                         for (int v = 0; v < 2; ++v) // Go vertical, then horizontal
                         {
@@ -114,7 +114,7 @@ namespace FTLib
                     List<FTConnector> cons1 = new List<FTConnector>();
                     List<FTComponent> deletes = new List<FTComponent>();
                     foreach (FTComponent comp in Components)
-                        if (FTComponent.ComponentGraphics._f3548_.Selected == comp.GraphProps.state)
+                        if (FTComponent.ComponentGraphics.HighlightState.Selected == comp.GraphProps.state)
                         {
                            
                             foreach (FTConnector c in comp.GetAllConnectors(cons1))
@@ -128,7 +128,7 @@ namespace FTLib
                                         // the same connection type and is itself unselected. A
                                         // selected line end is being moved with the selection and
                                         // must stay in place.
-                                        if (c.domain == pipe.domain && FTObject.ObjectType.LineEnd == pipe.component.ObjType && FTComponent.ComponentGraphics._f3548_.Selected != pipe.component.GraphProps.state)
+                                        if (c.domain == pipe.domain && FTObject.ObjectType.LineEnd == pipe.component.ObjType && FTComponent.ComponentGraphics.HighlightState.Selected != pipe.component.GraphProps.state)
                                             // Find out the other connector of the pipe
                                         {// and if it is not selected
                                             // The far connector is linked straight to the

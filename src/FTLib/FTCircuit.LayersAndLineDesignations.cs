@@ -37,7 +37,7 @@ namespace FTLib
                 // connectors and attached lines.
                 if (not_editable)
                 {
-                    comp.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Normal;
+                    comp.GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Normal;
                     foreach (FTConnector cnt in comp.GetAllConnectors(connector_buffer))
                     {
                         cnt.GraphProps.state = FTConnector.ConnectorGraphics.State.Normal;

@@ -1033,8 +1033,8 @@ namespace FTLib
                                 foreach (FTComponent.ComponentAttribute attr in c_line._f344f_)
                                 {
                                     // If the connector is lost its reference, then remove it
-                                    if (attr._f3883_ != null && !fast_ids.ContainsKey(attr._f3883_))
-                                        attr._f3883_ = null;
+                                    if (attr.text_component != null && !fast_ids.ContainsKey(attr.text_component))
+                                        attr.text_component = null;
                                 }
                             }
                         }
@@ -1077,8 +1077,8 @@ namespace FTLib
                 foreach (FTComponent.ComponentAttribute attr in component._f344f_)
                 {
                     // If the connector is lost its reference, then remove it
-                    if (attr._f3883_ != null && !fast_ids.ContainsKey(attr._f3883_))
-                        attr._f3883_ = null;
+                    if (attr.text_component != null && !fast_ids.ContainsKey(attr.text_component))
+                        attr.text_component = null;
                 }
             }
 
@@ -1097,7 +1097,7 @@ namespace FTLib
             foreach (FTComponent component in Components)
             {
                 // Set the selection state
-                component.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Normal;
+                component.GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Normal;
 
                 // Reset all the connectors
                 foreach (FTConnector connector in component.GetAllConnectors(connectors))

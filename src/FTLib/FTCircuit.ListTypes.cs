@@ -76,7 +76,7 @@ namespace FTLib
 
 		public class Primitive
 		{
-			public FTComponent.ComponentGraphics._f3548_ state = FTComponent.ComponentGraphics._f3548_.Normal;
+			public FTComponent.ComponentGraphics.HighlightState state = FTComponent.ComponentGraphics.HighlightState.Normal;
 			public System.Drawing.Rectangle draw_rect;
 			public System.Drawing.Rectangle change_rect;
 			public Bitmap bmp = null;

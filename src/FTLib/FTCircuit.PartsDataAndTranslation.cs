@@ -877,9 +877,9 @@ namespace FTLib
                                 {
                                     // Only the attribute that points to this box and has an empty
                                     // value is unlinked; the first such attribute ends the search.
-                                    if (a._f3883_ == com && string.IsNullOrEmpty(a.value))
+                                    if (a.text_component == com && string.IsNullOrEmpty(a.value))
                                     {
-                                        a._f3883_ = null;
+                                        a.text_component = null;
                                         com.parent_object = null;
                                         com.GraphProps.text_box.attributeIds = null;
                                         result = true;

@@ -514,8 +514,8 @@ namespace FTLib
 				{
 					if (c.ObjType == FTObject.ObjectType.Text && c.GraphProps.text_box != null)
 						c.GraphProps.text_box.ellipsis = true;
-					if (comp.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)
-						c.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected; // select generated tables!
+					if (comp.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected)
+						c.GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Selected; // select generated tables!
 					// Origin, extent, scale and rotation are saved as defaults before the border
 					// is moved and resized.
 					c.GraphProps.originBeforeMove = c.GraphProps.origin; // remind default-origin!

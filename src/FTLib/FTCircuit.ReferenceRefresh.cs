@@ -667,11 +667,11 @@ namespace FTLib
                     cable.changed = bChanged = true;
                     foreach (FTComponent.ComponentAttribute removal in removals)
                     {
-                        if (removal._f3883_ != null)
+                        if (removal.text_component != null)
                         {
                             // The linked graphical element is hidden so the removed attribute no
                             // longer shows on the diagram.
-                            removal._f3883_.GraphProps.visible = false;
+                            removal.text_component.GraphProps.visible = false;
                         }
                         cable.UserAttributes.Remove(removal);
                     }

@@ -19,7 +19,7 @@ namespace FTLib
         {
             foreach (FTComponent component in Components)
             {
-                FTComponent.ComponentGraphics._f3548_ state = component.GraphProps.state;
+                FTComponent.ComponentGraphics.HighlightState state = component.GraphProps.state;
                 if (component.ObjType == FTObject.ObjectType._e15b_ && component._f388a_ != null)
                 {
                     foreach (FTComponent fc in component._f388a_)
@@ -48,7 +48,7 @@ namespace FTLib
             {
                 // The group type is checked inside this test, so a non-empty member list alone is
                 // not enough.
-                if ((!component._f38aa_ && component.GroupParent == null) && (((component._f388a_ != null) && (component._f388a_.Count > 0)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)))
+                if ((!component._f38aa_ && component.GroupParent == null) && (((component._f388a_ != null) && (component._f388a_.Count > 0)) && (component.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected)))
                 {
                     if (component.ObjType == FTObject.ObjectType._e15b_ && !component._f38ae_)
                     {
@@ -81,18 +81,18 @@ namespace FTLib
                 // A component that throws while being checked is skipped and the scan goes on.
                 try
                 {
-                    if (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected && !component._f38b5_)
+                    if (component.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected && !component._f38b5_)
                     {
                         bool flag = false;
                         if (component.parent_object == null)
                         {
                             flag = true;
                         }
-                        else if (component.parent_object is FTComponent && ((FTComponent) component.parent_object).GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component.parent_object is FTComponent && ((FTComponent) component.parent_object).GraphProps.state != FTComponent.ComponentGraphics.HighlightState.Selected)
                         {
                             flag = true;
                         }
-                        else if (component.parent_object is FTConnector && ((FTConnector) component.parent_object).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component.parent_object).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component.parent_object is FTConnector && ((FTConnector) component.parent_object).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component.parent_object).component.GraphProps.state != FTComponent.ComponentGraphics.HighlightState.Selected)
                         {
                             flag = true;
                         }
@@ -126,18 +126,18 @@ namespace FTLib
             {
                 try
                 {
-                    if (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)
+                    if (component.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected)
                     {
                         bool flag = false;
                         if (component.parent_object == null)
                         {
                             flag = true;
                         }
-                        else if (component.parent_object is FTComponent && ((FTComponent) component.parent_object).GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component.parent_object is FTComponent && ((FTComponent) component.parent_object).GraphProps.state != FTComponent.ComponentGraphics.HighlightState.Selected)
                         {
                             flag = true;
                         }
-                        else if (component.parent_object is FTConnector && ((FTConnector) component.parent_object).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component.parent_object).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component.parent_object is FTConnector && ((FTConnector) component.parent_object).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component.parent_object).component.GraphProps.state != FTComponent.ComponentGraphics.HighlightState.Selected)
                         {
                             flag = true;
                         }
@@ -169,18 +169,18 @@ namespace FTLib
             {
                 try
                 {
-                    if (component.GetGroupRoot().GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)
+                    if (component.GetGroupRoot().GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected)
                     {
                         bool flag = false;
                         if (component.parent_object == null)
                         {
                             flag = true;
                         }
-                        else if (component.parent_object is FTComponent && ((FTComponent) component.parent_object).GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component.parent_object is FTComponent && ((FTComponent) component.parent_object).GraphProps.state != FTComponent.ComponentGraphics.HighlightState.Selected)
                         {
                             flag = true;
                         }
-                        else if (component.parent_object is FTConnector && ((FTConnector) component.parent_object).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component.parent_object).component.GraphProps.state != FTComponent.ComponentGraphics._f3548_.Selected)
+                        else if (component.parent_object is FTConnector && ((FTConnector) component.parent_object).GraphProps.state != FTConnector.ConnectorGraphics.State.Selected && ((FTConnector) component.parent_object).component.GraphProps.state != FTComponent.ComponentGraphics.HighlightState.Selected)
                         {
                             flag = true;
                         }
@@ -212,7 +212,7 @@ namespace FTLib
                 FTCircuit.ComponentList<FTComponent> lst = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
                 foreach (FTComponent component in this.Components)
                 {
-                    if ((((component.parent_object == null) && (component.ObjType != FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected))
+                    if ((((component.parent_object == null) && (component.ObjType != FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected))
                     {
                         lst.Add(component);
                         if ((max > 0) && (lst.Count >= max))
@@ -238,7 +238,7 @@ namespace FTLib
             FTCircuit.ComponentList<FTComponent> lst = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
             foreach (FTComponent component in this.Components)
             {
-                if (((((component.parent_object == null) || (component.ObjType == FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected)))
+                if (((((component.parent_object == null) || (component.ObjType == FTObject.ObjectType.Table)) && ((component.GroupParent == null) && !component._f38aa_)) && (component.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected)))
                 {
                     lst.Add(component);
                     if ((max > 0) && (lst.Count >= max))
@@ -263,7 +263,7 @@ namespace FTLib
             FTCircuit.ComponentList<FTComponent> lst = new FTCircuit.ComponentList<FTComponent>(this.Components.Count, this._fea7_);
             foreach (FTComponent component in this.Components)
             {
-                if ((!component._f38aa_ && (component.GroupParent == null)) && (component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected))
+                if ((!component._f38aa_ && (component.GroupParent == null)) && (component.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected))
                 {
                     lst.Add(component);
                     if ((max > 0) && (lst.Count >= max))
@@ -480,13 +480,13 @@ namespace FTLib
                                     // if it can still be found in the circuit; otherwise a new
                                     // label is created below. A stale reference to a removed label
                                     // therefore leads to a new one.
-                                    if (tag._f3883_ != null)
+                                    if (tag.text_component != null)
                                     {
-                                        FTComponent labelComponent = this.FindComponent(tag._f3883_.ID);
+                                        FTComponent labelComponent = this.FindComponent(tag.text_component.ID);
                                         if (labelComponent != null)
                                         {
                                             labelComponent.GraphProps.visible = true;
-                                            attribute2._f3883_ = labelComponent;
+                                            attribute2.text_component = labelComponent;
                                             // The label text is rebuilt as designation plus name,
                                             // so a renamed attribute or component updates its
                                             // existing label.
@@ -503,12 +503,12 @@ namespace FTLib
                                         flag2 = true;
                                     }
                                 }
-                                else if (tag._f3883_ != null)
+                                else if (tag.text_component != null)
                                 {
-                                    FTComponent component3 = this.FindComponent(tag._f3883_.ID);
+                                    FTComponent component3 = this.FindComponent(tag.text_component.ID);
                                     if (component3 != null)
                                     {
-                                        attribute2._f3883_ = component3;
+                                        attribute2.text_component = component3;
                                         component3.GraphProps.visible = false;
                                     }
                                 }
@@ -636,7 +636,7 @@ namespace FTLib
                                         component2.GraphProps.extent.Height = 10.0;
                                     }
                                     this.Components.Add(component2);
-                                    attribute2._f3883_ = component2;
+                                    attribute2.text_component = component2;
                                     // The label is linked back to its owner, which the selection
                                     // methods use to decide whether a component is free.
                                     component2.parent_object = obj;
@@ -675,9 +675,9 @@ namespace FTLib
                         // after that loop.
                         foreach (FTComponent.ComponentAttribute attribute3 in attributeArray)
                         {
-                            if (!list2.Contains(attribute3.ID) && (attribute3._f3883_ != null))
+                            if (!list2.Contains(attribute3.ID) && (attribute3.text_component != null))
                             {
-                                this.Components.Remove(attribute3._f3883_);
+                                this.Components.Remove(attribute3.text_component);
                             }
                         }
                     }
@@ -751,9 +751,9 @@ namespace FTLib
                                 attribute2.value = str3;
                                 if (flag)
                                 {
-                                    if (attribute2._f3883_ != null)
+                                    if (attribute2.text_component != null)
                                     {
-                                        FTComponent label = this.FindComponent(attribute2._f3883_.ID);
+                                        FTComponent label = this.FindComponent(attribute2.text_component.ID);
                                         if (label != null)
                                         {
                                             label.GraphProps.visible = true;
@@ -772,9 +772,9 @@ namespace FTLib
                                         flag2 = true;
                                     }
                                 }
-                                else if (attribute2._f3883_ != null)
+                                else if (attribute2.text_component != null)
                                 {
-                                    FTComponent component3 = this.FindComponent(attribute2._f3883_.ID);
+                                    FTComponent component3 = this.FindComponent(attribute2.text_component.ID);
                                     if (component3 != null)
                                     {
                                         component3.GraphProps.visible = false;
@@ -868,7 +868,7 @@ namespace FTLib
                                         component2.GraphProps.extent.Height = 10.0;
                                     }
                                     this.Components.Add(component2);
-                                    attribute2._f3883_ = component2;
+                                    attribute2.text_component = component2;
                                     component2.parent_object = obj;
                                     component2.GraphProps.GetTextBounds();
                                 }
@@ -894,9 +894,9 @@ namespace FTLib
                             if (!list.Contains(attribute3.id))
                             {
                                 list4.Add(attribute3.id);
-                                if (attribute3._f3883_ != null)
+                                if (attribute3.text_component != null)
                                 {
-                                    this.Components.Remove(attribute3._f3883_);
+                                    this.Components.Remove(attribute3.text_component);
                                 }
                             }
                         }

@@ -1004,7 +1004,7 @@ namespace FTLib
 					// Clones are added, so the components passed in never become part of this
 					// circuit's collection.
 					foreach (FTComponent comp in temp_load.Clone(true, true, true)) {
-						comp.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Normal;
+						comp.GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Normal;
 						if (!keep_position) {
 							// Frame components are moved so the frame starts at 0,0 when the frame
 							// has a border attribute, or when its top-left lies within a quarter

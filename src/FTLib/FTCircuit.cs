@@ -575,7 +575,7 @@ namespace FTLib {
                     bool flag11 = attrib_comp == null || attrib_comp == obj;
                     if (flag11)
                     {
-                        ftcomponent = attrib._f3883_;
+                        ftcomponent = attrib.text_component;
                     }
                     else
                     {
@@ -688,7 +688,7 @@ namespace FTLib {
                     FTComponent ftcomponent9 = null;
                     string[] array = new string[1];
                     int num = this.DrawingLayers.new_object_layer;
-                    FTComponent.ComponentGraphics._f3548_ state = FTComponent.ComponentGraphics._f3548_.Normal;
+                    FTComponent.ComponentGraphics.HighlightState state = FTComponent.ComponentGraphics.HighlightState.Normal;
                     FTComponent.ComponentGraphics.FTTextBox._f35b5_ textStyle = FTComponent.ComponentGraphics.FTTextBox._f35b5_._f65d_;
                     FTComponent ftcomponent10 = obj as FTComponent;
                     bool flag26 = ftcomponent10 != null;
@@ -795,7 +795,7 @@ namespace FTLib {
                             bool flag37 = ftline3.GraphProps.state == FTLine.LineGraphics.State.Selected;
                             if (flag37)
                             {
-                                state = FTComponent.ComponentGraphics._f3548_.Selected;
+                                state = FTComponent.ComponentGraphics.HighlightState.Selected;
                             }
                         }
                     }
@@ -859,7 +859,7 @@ namespace FTLib {
                     bool flag44 = attrib != null && (attrib_comp == null || attrib_comp == obj);
                     if (flag44)
                     {
-                        attrib._f3883_ = ftcomponent9;
+                        attrib.text_component = ftcomponent9;
                     }
                     ftcomponent9.GraphProps.GetTextBounds();
                     return ftcomponent9;

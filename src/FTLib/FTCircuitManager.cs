@@ -215,7 +215,7 @@ namespace FTLib
                         // we select the component only if it is not already selected as a part of another one
                         && (comp._f3891_ == null || !new_comps.Contains(comp._f3891_)))
                         // select comp
-                        comp.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
+                        comp.GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Selected;
 
                     if (!comp._f3529_)
                     {
@@ -332,7 +332,7 @@ namespace FTLib
                                 // The label takes the component's layer and is selected together
                                 // with it, so both move as one when placed.
                                 comp_des.GraphProps.layer = comp.GraphProps.layer;
-                                comp_des.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
+                                comp_des.GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Selected;
                                 comp_des.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(new string[] { comp.designation + FTConst.DotObjectID }, FTComponent.ComponentGraphics.FTTextBox._f35b5_._f65d_, 0, Color.Black, direction, position, FTComponent.ComponentGraphics.FTTextBox.TextType._e186_);
                                 comp_des.GraphProps.text_box.FrameStyle = comp._f34b8_(fmt) ? FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Rect : FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.None;
                                 Components.Add(comp_des);

@@ -519,7 +519,7 @@ namespace FTLib
                 foreach (ComponentAttribute attr in UserAttributes)
                 {
                     if (attr.name == name_str)
-                        return attr._f3883_;
+                        return attr.text_component;
                 }
             }
             return null;
@@ -579,7 +579,7 @@ namespace FTLib
                 {
                     if (attr.name == name_str)
                     {
-                        attr._f3883_ = text_comp;
+                        attr.text_component = text_comp;
                         text_comp.parent_object = this;
                         return true;
                     }
@@ -693,7 +693,7 @@ namespace FTLib
         /// The state is set first, so an anchored text still changes state even though its linked
         /// objects are left alone.
         /// </summary>
-        public void _f346e_(ComponentGraphics._f3548_ new_state, FTCircuit.ObjectTypes sel_types, bool selection_active_layer_only, int new_object_layer, bool select_objects_of_anchored = false)
+        public void _f346e_(ComponentGraphics.HighlightState new_state, FTCircuit.ObjectTypes sel_types, bool selection_active_layer_only, int new_object_layer, bool select_objects_of_anchored = false)
         {
             GraphProps.state = new_state;
             if (!select_objects_of_anchored && ObjType == ObjectType.Text && _f388d_ > 0)
@@ -711,9 +711,9 @@ namespace FTLib
 
                 foreach (ComponentAttribute attr in _f344f_)
                 {
-                    if (attr._f3883_ != null)
+                    if (attr.text_component != null)
                     {
-                        attr._f3883_._f38c1_(new_state, sel_types, selection_active_layer_only, new_object_layer, false);
+                        attr.text_component._f38c1_(new_state, sel_types, selection_active_layer_only, new_object_layer, false);
                     }
                 }
 
@@ -759,13 +759,13 @@ namespace FTLib
 
                 foreach (ComponentAttribute attr in _f344f_)
                 {
-                    if (attr._f3883_ != null)
+                    if (attr.text_component != null)
                     {
-                        _ret_.Add(attr._f3883_);
+                        _ret_.Add(attr.text_component);
                         if (remove_relation)
                         {
-                            attr._f3883_.parent_object = null;
-                            attr._f3883_ = null;
+                            attr.text_component.parent_object = null;
+                            attr.text_component = null;
                         }
                     }
                 }
@@ -807,9 +807,9 @@ namespace FTLib
 
                 foreach (ComponentAttribute attr in _f344f_)
                 {
-                    if (attr._f3883_ != null)
+                    if (attr.text_component != null)
                     {
-                        _ret_.Add(attr._f3883_);
+                        _ret_.Add(attr.text_component);
                     }
                 }
 

@@ -314,11 +314,11 @@ public partial class  ComponentGraphics
 				index = 0;
 				// Each part of the component transform is switched on or off through options; a
 				// part that is off is replaced by its neutral value.
-				double compRot = options._f36e4_ ? rotation : 0d;
-				double scaleX = options._f36e3_ ? hScale : 1.0;
-				double scaleY = options._f36e3_ ? vScale : 1.0;
-				double extensionX = options._f36e5_ ? hx : 0d;
-				double extensionY = options._f36e5_ ? hy : 0d;
+				double compRot = options.ApplyRotation ? rotation : 0d;
+				double scaleX = options.ApplyScale ? hScale : 1.0;
+				double scaleY = options.ApplyScale ? vScale : 1.0;
+				double extensionX = options.ApplyOffset ? hx : 0d;
+				double extensionY = options.ApplyOffset ? hy : 0d;
 
 				hit_point = new PointD();
 

@@ -329,21 +329,21 @@ namespace FTLib
         /// Static objects never change state. Under FluidDrawV6, selecting an object that fails the
         /// type filter stops the whole call, including the cascade to its members.
         /// </summary>
-        public void _f38c1_(ComponentGraphics._f3548_ state, FTCircuit.ObjectTypes sel_types,bool selection_active_layer_only, int new_object_layer,bool select_objects_of_anchored = false)
+        public void _f38c1_(ComponentGraphics.HighlightState state, FTCircuit.ObjectTypes sel_types,bool selection_active_layer_only, int new_object_layer,bool select_objects_of_anchored = false)
         {
             if ((GraphProps.z_order & ComponentGraphics._f3551_.Static) == 0)
             {
 
                 // The type filter is applied before any state is written.
-                if ( SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6) && (state == ComponentGraphics._f3548_.Selected ||state == ComponentGraphics._f3548_._f12ab_) && !FTCircuit._f2d34_(this, sel_types, false,0)) return;
+                if ( SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6) && (state == ComponentGraphics.HighlightState.Selected ||state == ComponentGraphics.HighlightState._f12ab_) && !FTCircuit._f2d34_(this, sel_types, false,0)) return;
 
                 GraphProps.state = state;
 
-                if (state == ComponentGraphics._f3548_.Normal)
+                if (state == ComponentGraphics.HighlightState.Normal)
                     foreach (FTConnector c in GetAllConnectors())
                         c.GraphProps.state = FTConnector.ConnectorGraphics.State.Normal;
 
-                if (state == ComponentGraphics._f3548_._f12ac_)
+                if (state == ComponentGraphics.HighlightState._f12ac_)
                     foreach (FTConnector c in GetAllConnectors())
                         c.GraphProps.state = FTConnector.ConnectorGraphics.State._f12ac_;
                 _f346e_(state, sel_types, selection_active_layer_only, new_object_layer,select_objects_of_anchored);
@@ -366,7 +366,7 @@ namespace FTLib
 
         }
        
-        public void _f38c2_(ComponentGraphics._f3548_ state)
+        public void _f38c2_(ComponentGraphics.HighlightState state)
         {
             GraphProps.state = state;
             if (ObjType == ObjectType._e15b_ && _f388a_ != null)
@@ -380,7 +380,7 @@ namespace FTLib
             // Linked objects in _f388c_ are reset only by a non-Normal state, and go through the
             // full selection path with every type allowed.
             if (_f388c_ != null)
-                if (state != ComponentGraphics._f3548_.Normal)
+                if (state != ComponentGraphics.HighlightState.Normal)
                 foreach (FTComponent c in _f388c_)
                     c._f38c1_(state, FTCircuit.ObjectTypes.All, false,0);
         }
@@ -410,9 +410,9 @@ namespace FTLib
             {
                 foreach (ComponentAttribute a in _f344f_)
                 {
-                    if (a._f3883_ != null)
+                    if (a.text_component != null)
                     {
-                        FTComponent c = a._f3883_;
+                        FTComponent c = a.text_component;
                         c._f38b9_(this, _ff82_, _ff83_, _ff89_, _ff84_, _ff85_, false, false);
                     }
                 }
@@ -491,9 +491,9 @@ namespace FTLib
                 }
                 foreach (ComponentAttribute a in _f344f_)
                 {
-                    if (a._f3883_ != null)
+                    if (a.text_component != null)
                     {
-                        FTComponent c = a._f3883_;
+                        FTComponent c = a.text_component;
                         c.GraphProps.Offset(_f3928_, _f3929_);
                     }
                 }

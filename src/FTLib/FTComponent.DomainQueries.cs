@@ -599,7 +599,7 @@ namespace FTLib
 					ftCircuit.Components.AddRange(cmp._f391d_());
 				ftCircuit.Components = ftCircuit.Clone(true, true, true);
 				foreach (FTComponent ftComponent in ftCircuit.Components)
-					ftComponent.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
+					ftComponent.GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Selected;
 				ftCircuit.Components = ftCircuit._f2f0a_(false, false, false);
 				FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions extentOptions = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(true, true, true, true, true, true, true);
 				extentOptions._f36de_ = true;

@@ -367,7 +367,7 @@ namespace FTLib
       public bool _f3725_(Graphics g, GraphicsLayer layer, GraphicsLayer.GraphicPrimitive prim, Color color, double zoom, PointF offset, GraphicsLayer.DrawOptions options)
       {
         if (text_box != null)
-          text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, color, options._f36eb_, options._f36ec_);
+          text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, color, options.LineThicknessOverride, options._f36ec_);
         else
         {
           // The primitive's color is swapped only for the duration of the draw and then restored;
@@ -384,7 +384,7 @@ namespace FTLib
       public bool _f3726_(Graphics g, GraphicsLayer layer, double zoom, PointF offset, GraphicsLayer.DrawOptions options)
       {
         if (text_box != null)
-          text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, color, options._f36eb_, options._f36ec_);
+          text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, color, options.LineThicknessOverride, options._f36ec_);
         else
           layer.Draw(g, origin, new PointD(extent.Width / 2, extent.Height / 2), scale_x, scale_y, rotation, zoom, offset, options, color);
 
@@ -516,7 +516,7 @@ namespace FTLib
               fill_color = Color.White;
 
             // text_box overrides fill settings:
-            text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, fill_color, options._f36eb_, options._f36ec_);
+            text_box.Draw(g, origin, new SizeD(extent.Width, extent.Height), scale_x, scale_y, rotation, zoom, offset, fill_color, options.LineThicknessOverride, options._f36ec_);
           }
           else
           if (Layers != null)

@@ -72,8 +72,8 @@ namespace FTLib
             public int snap_bottom = 0;
 
 
-            private _f3548_ last_state = _f3548_.Normal;
-            public _f3548_ draw_state = _f3548_.Normal;
+            private HighlightState last_state = HighlightState.Normal;
+            public HighlightState draw_state = HighlightState.Normal;
 
             #region compiled flag variables
 

@@ -171,12 +171,12 @@ namespace FTLib
                 }
             }
 
-            private _f3548_ _f3549_ = _f3548_.Normal; // backing field of state (FTConnector's graphics has the same pair)
-            public _f3548_ _f3454_ = _f3548_.Normal; // state saved before movement
+            private HighlightState _f3549_ = HighlightState.Normal; // backing field of state (FTConnector's graphics has the same pair)
+            public HighlightState _f3454_ = HighlightState.Normal; // state saved before movement
             public bool _f3544_ = true;  // "visible" of a label owned by a connector (written instead of visible)
             public bool _f3ff_ = false;  // "show-contact-number"
 
-            public _f3548_ state
+            public HighlightState state
             {
                 get { return _f3549_; }
                 set { _f3549_ = value; }

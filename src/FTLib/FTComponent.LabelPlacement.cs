@@ -164,12 +164,12 @@ namespace FTLib
 
                 foreach (FTLib.FTComponent.ComponentAttribute componentAttribute in _f344f_)
                 {
-                    bool has_text = componentAttribute._f3883_ != null;
+                    bool has_text = componentAttribute.text_component != null;
                     if (has_text)
                     {
                         // Only attributes that have a text component are tested; the rest have
                         // nothing drawn to avoid.
-                        MoveOutOfOverlap(x_offset, y_offset, x_dir, y_dir, ref x, ref y, ref done, rectangle, componentAttribute._f3883_);
+                        MoveOutOfOverlap(x_offset, y_offset, x_dir, y_dir, ref x, ref y, ref done, rectangle, componentAttribute.text_component);
                     }
                 }
             }

@@ -59,11 +59,11 @@ namespace FTLib {
                             saved_offset_y = _fdce_;
                         // These fields are changed in place for the test, so they must be restored
                         // on every path. An exception inside the loop would leave them altered.
-                        if (!options._f36e5_)
+                        if (!options.ApplyOffset)
                             _fdcd_ = _fdce_ = 0;
-                        if (!options._f36e4_)
+                        if (!options.ApplyRotation)
                             rotation = 0;
-                        if (!options._f36e3_)
+                        if (!options.ApplyScale)
                             _f247_ = _f248_ = 1;
 
                         foreach (FTConnector connector in _f36d1_) {
@@ -94,9 +94,9 @@ namespace FTLib {
                     List<FTConnector> result = new List<FTConnector>();
                     if (_f36d1_ != null && visible) {
                         double saved_rotation = rotation, saved_scale_x = _f247_, saved_scale_y = _f248_, saved_offset_x = _fdcd_, saved_offset_y = _fdce_;
-                        if (!options._f36e5_) _fdcd_ = _fdce_ = 0;
-                        if (!options._f36e4_) rotation = 0;
-                        if (!options._f36e3_) _f247_ = _f248_ = 1;
+                        if (!options.ApplyOffset) _fdcd_ = _fdce_ = 0;
+                        if (!options.ApplyRotation) rotation = 0;
+                        if (!options.ApplyScale) _f247_ = _f248_ = 1;
                         foreach (FTConnector connector in _f36d1_) {
                             PointD center = new PointD(connector.Origin.X + connector.GraphProps.extent.Width / 2, connector.Origin.Y + connector.GraphProps.extent.Height / 2);
                             if ((center.X >= rect.X) && (center.X <= (rect.X + rect.Width)) && (center.Y >= rect.Y) && (center.Y <= (rect.Y + rect.Height)))

@@ -525,8 +525,8 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 
 							bool is_totally_visble = true;
 
-							double use_line_width = options._f36eb_;
-							LineStyle use_line_style = options._f2267_;
+							double use_line_width = options.LineThicknessOverride;
+							LineStyle use_line_style = options.LineStyleOverride;
 
 							if (!FTCompare.ColorEqual(options._f2268_, Color.Transparent))
 							{
@@ -582,7 +582,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 										if (!(use_line_style == LineStyle.STY_NO_VALUE))
 											this._f36cf_[i].style = use_line_style;
 
-										if (options._f36e5_ == true)
+										if (options.ApplyOffset == true)
 										{
 											prim_vis = this._f36cf_[i].Draw(g, new PointD(ori_point.X, ori_point.Y), ref_point,
 														new PointD(this.reference_x + this._fdcd_, this.reference_y + this._fdce_), _f14e2_, _f247_, _f14e3_, _f248_, c_rotation, rotation, zoom, _fe36_, options);
@@ -600,7 +600,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 										this._f36cf_[i].thickness = temp_thickness;
 										this._f36cf_[i].style = temp_style;
 									}
-									else if (options._f36e5_ == true)
+									else if (options.ApplyOffset == true)
 									{
 										prim_vis = this._f36cf_[i].Draw(g, new PointD(ori_point.X, ori_point.Y), ref_point,
 														new PointD(this.reference_x + this._fdcd_, this.reference_y + this._fdce_), _f14e2_, _f247_, _f14e3_, _f248_, c_rotation, rotation, zoom, _fe36_, options);
@@ -663,7 +663,7 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 				public bool Draw(Graphics g, GraphicPrimitive prim, PointD ori_point, PointD ref_point, double _f14e2_, double _f14e3_, double c_rotation, double zoom, System.Drawing.PointF _fe36_,
 					DrawOptions options)
 				{
-					if (options._f36e5_)
+					if (options.ApplyOffset)
 					{
 						prim.Draw(g, new PointD(ori_point.X + this._fdcd_, ori_point.Y + this._fdce_),
 								new PointD(ref_point.X + this.reference_x, ref_point.Y + this.reference_y),
@@ -680,9 +680,9 @@ public partial class FTComponent : FTObject, System.Collections.IEnumerable
 
 				public RectangleD GetRealExtent(DrawOptions options)
 				{
-					double c_rot = options._f36e4_ ? this.rotation : 0;
-					double c_scale_x = options._f36e3_ ? this._f247_ : 1;
-					double c_scale_y = options._f36e3_ ? this._f248_ : 1;
+					double c_rot = options.ApplyRotation ? this.rotation : 0;
+					double c_scale_x = options.ApplyScale ? this._f247_ : 1;
+					double c_scale_y = options.ApplyScale ? this._f248_ : 1;
 
 					// The cached extent is only valid for the rotation and scales it was computed
 					// with, so any change from the stored _f36d7_, _f36d8_ and _f36d9_ forces a

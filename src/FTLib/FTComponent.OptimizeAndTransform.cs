@@ -400,7 +400,7 @@ namespace FTLib
 
 		public void SelectObject()
 		{
-			GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
+			GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Selected;
 		}
 
 		public void _f381f_(double horizontal, double vertical,
@@ -520,7 +520,7 @@ namespace FTLib
 					(parent_object != null) && ((object)parent_object is FTConnector))
 				{
 					FTConnector connector = (FTConnector)((object)parent_object);
-					if ((connector.component != null) && (connector.component.GraphProps.state == ComponentGraphics._f3548_.Normal) &&
+					if ((connector.component != null) && (connector.component.GraphProps.state == ComponentGraphics.HighlightState.Normal) &&
 						FTCompare.IsZero(connector.component.GraphProps.NormalizedRotation))
 						connector.GraphProps._f3999_ = GraphProps.NormalizedRotation;
 				}

@@ -23,11 +23,11 @@ namespace FTLib
 						double pointY = point.Y;
 						var refX = pref.X;
 						var refY = pref.Y;
-						var activeRotation = options._f36e4_ ? rotation : 0.0;
-						var scaleX = options._f36e3_ ? _f247_ : 1.0;
-						var scaleY = options._f36e3_ ? _f248_ : 1.0;
-						var offsetX = options._f36e5_ ? _fdcd_ : 0.0;
-						var offsetY = options._f36e5_ ? _fdce_ : 0.0;
+						var activeRotation = options.ApplyRotation ? rotation : 0.0;
+						var scaleX = options.ApplyScale ? _f247_ : 1.0;
+						var scaleY = options.ApplyScale ? _f248_ : 1.0;
+						var offsetX = options.ApplyOffset ? _fdcd_ : 0.0;
+						var offsetY = options.ApplyOffset ? _fdce_ : 0.0;
 						// Both out values must be set before any return, so they are cleared up
 						// front.
 						_f368d_ = false;

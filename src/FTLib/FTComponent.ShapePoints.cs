@@ -26,11 +26,11 @@ namespace FTLib
                             double cx = pref.X, cy = pref.Y;
                             // Options that are off fall back to neutral values: angle 0, scale 1
                             // and offset 0.
-                            double angle = options._f36e4_ ? rotation : 0;
-                            double scale_x = options._f36e3_ ? factor_x : 1;
-                            double scale_y = options._f36e3_ ? factor_y : 1;
-                            double origin_x = options._f36e5_ ? offset_x : 0;
-                            double origin_y = options._f36e5_ ? offset_y : 0;
+                            double angle = options.ApplyRotation ? rotation : 0;
+                            double scale_x = options.ApplyScale ? factor_x : 1;
+                            double scale_y = options.ApplyScale ? factor_y : 1;
+                            double origin_x = options.ApplyOffset ? offset_x : 0;
+                            double origin_y = options.ApplyOffset ? offset_y : 0;
                             switch (type)
                             {
                                 case ShapeType.Line:
@@ -352,11 +352,11 @@ namespace FTLib
                     {
                         double px = point.X, py = point.Y;
                         double cx = pref.X, cy = pref.Y;
-                        double angle = options._f36e4_ ? rotation : 0;
-                        double scale_x = options._f36e3_ ? factor_x : 1;
-                        double scale_y = options._f36e3_ ? factor_y : 1;
-                        double origin_x = options._f36e5_ ? offset_x : 0;
-                        double origin_y = options._f36e5_ ? offset_y : 0;
+                        double angle = options.ApplyRotation ? rotation : 0;
+                        double scale_x = options.ApplyScale ? factor_x : 1;
+                        double scale_y = options.ApplyScale ? factor_y : 1;
+                        double origin_x = options.ApplyOffset ? offset_x : 0;
+                        double origin_y = options.ApplyOffset ? offset_y : 0;
                         switch (type)
                         {
                             case ShapeType.Line:
@@ -642,11 +642,11 @@ namespace FTLib
                     {
                         double px = point.X, py = point.Y;
                         double cx = pref.X, cy = pref.Y;
-                        double angle = options._f36e4_ ? rotation : 0;
-                        double scale_x = options._f36e3_ ? factor_x : 1;
-                        double scale_y = options._f36e3_ ? factor_y : 1;
-                        double origin_x = options._f36e5_ ? offset_x : 0;
-                        double origin_y = options._f36e5_ ? offset_y : 0;
+                        double angle = options.ApplyRotation ? rotation : 0;
+                        double scale_x = options.ApplyScale ? factor_x : 1;
+                        double scale_y = options.ApplyScale ? factor_y : 1;
+                        double origin_x = options.ApplyOffset ? offset_x : 0;
+                        double origin_y = options.ApplyOffset ? offset_y : 0;
                         switch (type)
                         {
                             case ShapeType.Marker:

@@ -23,11 +23,11 @@ namespace FTLib {
 						// Each option flag turns one part of the placement off: rotation becomes
 						// 0, scale becomes 1 and offset becomes 0, so a disabled option leaves the
 						// shape in its unplaced coordinates.
-						double theta = options._f36e4_ ? rotation : 0;
-						double scaleX = options._f36e3_ ? _f247_ : 1;
-						double scaleY = options._f36e3_ ? _f248_ : 1;
-						double offsetX = options._f36e5_ ? _fdcd_ : 0;
-						double offsetY = options._f36e5_ ? _fdce_ : 0;
+						double theta = options.ApplyRotation ? rotation : 0;
+						double scaleX = options.ApplyScale ? _f247_ : 1;
+						double scaleY = options.ApplyScale ? _f248_ : 1;
+						double offsetX = options.ApplyOffset ? _fdcd_ : 0;
+						double offsetY = options.ApplyOffset ? _fdce_ : 0;
 						switch (type) {
 						case ShapeType.Line:
 						case ShapeType.Polyline:
@@ -326,11 +326,11 @@ namespace FTLib {
 						double y = point.Y;
 						double refX = pref.X;
 						double refY = pref.Y;
-						double theta = options._f36e4_ ? rotation : 0;
-						double scaleX = options._f36e3_ ? _f247_ : 1;
-						double scaleY = options._f36e3_ ? _f248_ : 1;
-						double offsetX = options._f36e5_ ? _fdcd_ : 0;
-						double offsetY = options._f36e5_ ? _fdce_ : 0;
+						double theta = options.ApplyRotation ? rotation : 0;
+						double scaleX = options.ApplyScale ? _f247_ : 1;
+						double scaleY = options.ApplyScale ? _f248_ : 1;
+						double offsetX = options.ApplyOffset ? _fdcd_ : 0;
+						double offsetY = options.ApplyOffset ? _fdce_ : 0;
 						switch (type) {
 						case ShapeType.Circle:
 						case ShapeType.Arc:
@@ -436,11 +436,11 @@ namespace FTLib {
 						double y = point.Y;
 						double refX = pref.X;
 						double refY = pref.Y;
-						double theta = options._f36e4_ ? rotation : 0;
-						double scaleX = options._f36e3_ ? _f247_ : 1;
-						double scaleY = options._f36e3_ ? _f248_ : 1;
-						double offsetX = options._f36e5_ ? _fdcd_ : 0;
-						double offsetY = options._f36e5_ ? _fdce_ : 0;
+						double theta = options.ApplyRotation ? rotation : 0;
+						double scaleX = options.ApplyScale ? _f247_ : 1;
+						double scaleY = options.ApplyScale ? _f248_ : 1;
+						double offsetX = options.ApplyOffset ? _fdcd_ : 0;
+						double offsetY = options.ApplyOffset ? _fdce_ : 0;
 						switch (type) {
 						case ShapeType.Circle:
 						case ShapeType.Arc:

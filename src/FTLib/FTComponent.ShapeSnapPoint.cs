@@ -92,11 +92,11 @@ namespace FTLib
                         refY = pref.Y;
                         // Each transform applies only when its option flag is set. Otherwise it
                         // falls back to the identity: rotation 0, scale 1, offset 0.
-                        a = options._f36e4_ ? rotation : 0.0;
-                        b = options._f36e3_ ? scaleX : 1.0;
-                        c = options._f36e3_ ? scaleY : 1.0;
-                        d = options._f36e5_ ? offsetX : 0.0;
-                        e = options._f36e5_ ? offsetY : 0.0;
+                        a = options.ApplyRotation ? rotation : 0.0;
+                        b = options.ApplyScale ? scaleX : 1.0;
+                        c = options.ApplyScale ? scaleY : 1.0;
+                        d = options.ApplyOffset ? offsetX : 0.0;
+                        e = options.ApplyOffset ? offsetY : 0.0;
                         switch (type) {
                             case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line:
                             case ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Polyline: {

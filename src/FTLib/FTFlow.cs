@@ -331,7 +331,7 @@ namespace FTLib
 										{
 											attribute.ID
 										};
-										attribute._f3883_ = text_comp;
+										attribute.text_component = text_comp;
 										break;
 									}
 								}

@@ -49,12 +49,12 @@ namespace FTLib
 					//	Set to true to include the termiation style of the lines in the context
 					public bool _f36e2_ = true;
 					//	If set to true then artwork windows will be scaled by the 'Printscale'
-					public bool _f36e3_ = true;
+					public bool ApplyScale = true;
 					//	If set to true artwork designer ports will be drawn according to the current
 					//	tab sheet rotation direction setting (CW/CCW)
-					public bool _f36e4_ = true;
+					public bool ApplyRotation = true;
 					//	If set to true then printing will be done with the current views offset
-					public bool _f36e5_ = true;
+					public bool ApplyOffset = true;
 					//	If set to true lines will ''bound'' to terminals that are colinear.
 					public bool _f36e6_ = false;
 					//	If set to true then connections are drawn.
@@ -80,13 +80,13 @@ namespace FTLib
 					public double _fea7_ = 1;
 					//	Determines if a symnbol will draw pin labels. -1 indicates that the setting applies
 					//	to all objects 
-					public double _f36eb_ = -1;
+					public double LineThicknessOverride = -1;
 					//	The color to use when drawing all objects
 					public Color _f2268_ = Color.Transparent;
 					/// <summary>
 					/// STY_NO_VALUE is the default and marks that no override line style is set.
 					/// </summary>
-					public LineStyle _f2267_ = LineStyle.STY_NO_VALUE;
+					public LineStyle LineStyleOverride = LineStyle.STY_NO_VALUE;
 					//	If set to true and the text mapping is not empty then map text to locale 1.
 					public bool _f36ec_ = true;
 					//	Flag determines if we want to render menu headers
@@ -110,7 +110,7 @@ namespace FTLib
 
 				
 					/// <summary>
-					/// The scale, rotation and offset arguments set _f36e3_, _f36e4_ and _f36e5_
+					/// The scale, rotation and offset arguments set ApplyScale, ApplyRotation and ApplyOffset
 					/// respectively.
 					/// </summary>
 					public DrawOptions(bool use_line_color, bool use_font,bool line_caps, bool scale, 
@@ -119,9 +119,9 @@ namespace FTLib
 						_f36e1_ = use_line_color;
 						_f14dc_ = use_font;
 						this._f36e2_ = line_caps;
-						this._f36e3_ = scale;
-						this._f36e4_ = rotation;
-						this._f36e5_ = offset;
+						this.ApplyScale = scale;
+						this.ApplyRotation = rotation;
+						this.ApplyOffset = offset;
 						this._f36e8_ = offscreen_context;
 					}
 				}
@@ -231,7 +231,7 @@ namespace FTLib
 			/// </summary>
 			/// <remarks>The specified values are in order of priority highest to lowest
 			/// </remarks>
-			public enum _f3548_
+			public enum HighlightState
 			{
 				Normal,						// object is drawn normal
 				Selected,					// object is drawn internally highlighted

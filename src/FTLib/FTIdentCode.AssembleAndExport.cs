@@ -265,7 +265,7 @@ namespace FTLib
 			}
 			foreach (FTComponent comp_ in comps)
 			{
-				comp_.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
+				comp_.GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Selected;
 				// Only the first component with no ident, not flagged _f38b5_, and not a build-2
 				// DKI gets the part data; ident_assigned blocks the rest.
 				if (comp_.parent_object == null && !comp_._f38b5_ && !ident_assigned && (comp_.DKI == null || comp_.DKI.build != 2))

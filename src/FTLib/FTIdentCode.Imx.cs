@@ -167,7 +167,7 @@ namespace FTLib
                     rpno.GraphProps.extent.Width = 10;
                     rpno.GraphProps.extent.Height = 10f;
                     rpno.GraphProps.layer = layer;
-                    rpno.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
+                    rpno.GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Selected;
                     string[] text = { comp.designation + "." + attrName };
                     double offset = 0;
                     // A label anchored above the component's top is bottom-aligned and lifted 10
@@ -187,7 +187,7 @@ namespace FTLib
                     // reference each other so either can find the other.
                     rpno.GraphProps.text_box.attributeIds = new long[] { attr.ID };
                     _fd40_.Add(rpno);
-                    attr._f3883_ = rpno;
+                    attr.text_component = rpno;
                     rpno.parent_object = comp;
                 }
                 // A part number the component already carries is left as is; the lookup runs only

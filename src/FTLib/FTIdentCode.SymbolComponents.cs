@@ -47,7 +47,7 @@ namespace FTLib
                 comp2.GraphProps.origin = comp._f346f_(comp._f3954_);
                 comp2.GraphProps.origin.Offset(-comp2.GraphProps.extent.Width, -comp2.GraphProps.extent.Height);
                 comp2.GraphProps.layer = comp.GraphProps.layer;
-                comp2.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
+                comp2.GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Selected;
                 var essen = new string[] { comp.designation + FTConst.DotObjectID };
                 comp2.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(essen,
                     FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18e_, 0,

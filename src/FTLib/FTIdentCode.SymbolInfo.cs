@@ -154,7 +154,7 @@ namespace FTLib {
               // component is drawn on its own and no group object is built.
               if( (num_ets == 1) || ( build != 1 ) ) {
                 foreach( var comp in comp_list ) {
-                  comp._f38c1_( FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.ObjectTypes.All, false, 0, false );
+                  comp._f38c1_( FTComponent.ComponentGraphics.HighlightState.Selected, FTCircuit.ObjectTypes.All, false, 0, false );
                 }
               }
               else {
@@ -171,7 +171,7 @@ namespace FTLib {
                 // single one that is not already a group itself.
                 if( group_elements.Count > 1 || ( ( group_elements.Count > 0 ) && ( group_elements[0].ObjType != FTComponent.ObjectType._e15b_ ) ) ) {
                   gg._f388a_ = group_elements;
-                  gg._f38c1_( FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.ObjectTypes.All, false, 0, false );
+                  gg._f38c1_( FTComponent.ComponentGraphics.HighlightState.Selected, FTCircuit.ObjectTypes.All, false, 0, false );
                   // The group must be added to the list before _f3212_ runs on the list and before
                   // _f38bf_ and the origin shift are applied to it.
                   comp_list.Add( gg );

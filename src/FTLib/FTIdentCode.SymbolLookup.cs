@@ -316,18 +316,18 @@ namespace FTLib
                 {
                     foreach (FTComponent.ComponentAttribute attribute in comp.DKI)
                     {
-                        if (attribute == null || attribute._f3883_ == null)
+                        if (attribute == null || attribute.text_component == null)
                         {
                             continue;
                         }
-                        FTComponent attributeText = attribute._f3883_;
+                        FTComponent attributeText = attribute.text_component;
                         if (attributeText.GraphProps.text_box == null)
                         {
                             continue;
                         }
                         // Detaches the text from the attribute before it is reused as an owner or
                         // linked to the global object, so the attribute no longer refers to it.
-                        attribute._f3883_ = null;
+                        attribute.text_component = null;
                         FTComponent owner = global_object != null ? global_object : attributeText;
                         // A global object that is not yet designated takes over the component's
                         // designation data and becomes designated. Note that _f340c_ is shared by
@@ -376,7 +376,7 @@ namespace FTLib
                             idText.GraphProps.extent.Height = 10d;
                             idText.GraphProps.origin = comp._f346f_(comp._f3954_);
                             idText.GraphProps.layer = comp.GraphProps.layer;
-                            idText.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
+                            idText.GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Selected;
                             string[] lines = new string[] { owner.designation + FTConst.DotObjectID };
                             idText.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox(lines,
                                 FTComponent.ComponentGraphics.FTTextBox._f35b5_._e18e_, 0d, Color.Black,

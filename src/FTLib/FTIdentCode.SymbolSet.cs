@@ -713,7 +713,7 @@ namespace FTLib
                         {
                             foreach (FTComponent c in symbol_set)
                             {
-                                c._f38c1_(FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.ObjectTypes.All, false, 0, false);
+                                c._f38c1_(FTComponent.ComponentGraphics.HighlightState.Selected, FTCircuit.ObjectTypes.All, false, 0, false);
                                 if (set_used_layer_debug && layers.Length > 0) c.SetAttribute("Layers", layers.ToString(), "");
                             };
                         }
@@ -756,7 +756,7 @@ namespace FTLib
                             {
                                 // create designation composite
                                 comp._f388a_ = comps;
-                                comp._f38c1_(FTComponent.ComponentGraphics._f3548_.Selected, FTCircuit.ObjectTypes.All, false, 0, false);
+                                comp._f38c1_(FTComponent.ComponentGraphics.HighlightState.Selected, FTCircuit.ObjectTypes.All, false, 0, false);
                                 symbol_set.Add(comp);
                                 FTCircuit._f3212_(symbol_set);
                                 comp._f38bf_();

@@ -715,7 +715,7 @@ namespace FTLib
                 {
                     if (ca.name == name_str)
                     {
-                        return (ca._f3883_);
+                        return (ca.text_component);
                     }
                 }
             }
@@ -776,9 +776,9 @@ namespace FTLib
                 }
                 foreach (FTComponent.ComponentAttribute ca in _f344f_)
                 {
-                    if (ca._f3883_ != null)
+                    if (ca.text_component != null)
                     {
-                        ret.Add(ca._f3883_);
+                        ret.Add(ca.text_component);
                     }
                 }
             }
@@ -1268,10 +1268,10 @@ namespace FTLib
             {
                 foreach (FTComponent.ComponentAttribute ca in _f344f_)
                 {
-                    if (ca._f3883_ != null && ca._f3883_.GraphProps.visible)
+                    if (ca.text_component != null && ca.text_component.GraphProps.visible)
                     {
-                        FTComponent.ComponentGraphics._f354f_ adjX = ca._f3883_.GraphProps.text_box.halign;
-                        FTComponent.ComponentGraphics._f3550_ adjY = ca._f3883_.GraphProps.text_box.valign;
+                        FTComponent.ComponentGraphics._f354f_ adjX = ca.text_component.GraphProps.text_box.halign;
+                        FTComponent.ComponentGraphics._f3550_ adjY = ca.text_component.GraphProps.text_box.valign;
                         DesignationPos pos = DesignationPos.Default;
                         if (adjX == FTComponent.ComponentGraphics._f354f_.Left && adjY == FTComponent.ComponentGraphics._f3550_.Bottom)
                         {
@@ -1308,11 +1308,11 @@ namespace FTLib
                         FTCircuit.AttributeDisplay curr = null;
                         if (ca.id != null)
                         {
-                            curr = new FTCircuit.AttributeDisplay(true, ca.id, false, ca._f3883_.GraphProps.text_box.FrameStyle, pos);
+                            curr = new FTCircuit.AttributeDisplay(true, ca.id, false, ca.text_component.GraphProps.text_box.FrameStyle, pos);
                         }
                         else if (ca.name != null)
                         {
-                            curr = new FTCircuit.AttributeDisplay(true, ca.name, true, ca._f3883_.GraphProps.text_box.FrameStyle, pos);
+                            curr = new FTCircuit.AttributeDisplay(true, ca.name, true, ca.text_component.GraphProps.text_box.FrameStyle, pos);
                         }
 
 
@@ -1382,7 +1382,7 @@ namespace FTLib
                 {
                     if (ca.name == name_str)
                     {
-                        ca._f3883_ = text_comp;
+                        ca.text_component = text_comp;
                         text_comp.parent_object = this;
                         return (true);
                     }
@@ -1595,7 +1595,7 @@ namespace FTLib
                     foreach (FTConnector con in con_list)
                     {
                         FTComponent comp = con.component;
-                        comp.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
+                        comp.GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Selected;
                         if (tri_done.ContainsKey(comp))
                         {
                             tri_done[comp] = true;
@@ -1652,17 +1652,17 @@ namespace FTLib
         public void _f346e_(FTLine.LineGraphics.State new_state)
         {
             this.GraphProps.state = new_state;            
-            FTComponent.ComponentGraphics._f3548_ comp_state = new_state == FTLine.LineGraphics.State.Selected ?
-                FTComponent.ComponentGraphics._f3548_.Selected : FTComponent.ComponentGraphics._f3548_.Normal;
+            FTComponent.ComponentGraphics.HighlightState comp_state = new_state == FTLine.LineGraphics.State.Selected ?
+                FTComponent.ComponentGraphics.HighlightState.Selected : FTComponent.ComponentGraphics.HighlightState.Normal;
             if (label_component != null)
             {
                 label_component.GraphProps.state = comp_state;
             }            
             foreach (FTComponent.ComponentAttribute ca in _f344f_)
             {
-                if (ca._f3883_ != null)
+                if (ca.text_component != null)
                 {
-                    ca._f3883_.GraphProps.state = comp_state;
+                    ca.text_component.GraphProps.state = comp_state;
                 }
             }
         }
@@ -1738,9 +1738,9 @@ namespace FTLib
                         }
                         foreach (FTComponent.ComponentAttribute ca in _f344f_)
                         {
-                            if (ca._f3883_ != null)
+                            if (ca.text_component != null)
                             {
-                                RectangleD rtmp = ca._f3883_.GraphProps.GetRealExtent();
+                                RectangleD rtmp = ca.text_component.GraphProps.GetRealExtent();
                                 if (rtmp.IntersectsWith(new RectangleD(x, y - 50, 30, 100)))
                                 {
                                     x = rtmp.X + rtmp.Width + gap;
@@ -1768,9 +1768,9 @@ namespace FTLib
                         }
                         foreach (FTComponent.ComponentAttribute ca in _f344f_)
                         {
-                            if (ca._f3883_ != null)
+                            if (ca.text_component != null)
                             {
-                                RectangleD rtmp = ca._f3883_.GraphProps.GetRealExtent();
+                                RectangleD rtmp = ca.text_component.GraphProps.GetRealExtent();
                                 if (rtmp.IntersectsWith(new RectangleD(x - 50, y, 100, 30)))
                                 {
                                     y = rtmp.Y + rtmp.Height + gap;
@@ -2130,7 +2130,7 @@ namespace FTLib
                         {
                             foreach (FTComponent.ComponentAttribute ca in ret.DKI._f3914_)
                             {
-                                ca._f3883_ = null;
+                                ca.text_component = null;
                             }
                         }
                     }
@@ -2154,7 +2154,7 @@ namespace FTLib
                         {
                             foreach (FTComponent.ComponentAttribute ca in ret.UserAttributes)
                             {
-                                ca._f3883_ = null;
+                                ca.text_component = null;
                             }
                         }
                     }
@@ -3190,11 +3190,11 @@ namespace FTLib
                 }
                 foreach (FTComponent.ComponentAttribute ca in _f344f_)
                 {
-                    if (ca._f3883_ != null && IsOnChangedSegment(ca._f3883_))
+                    if (ca.text_component != null && IsOnChangedSegment(ca.text_component))
                     {
-                        moved.Add(ca._f3883_);
-                        owners.Add(ca._f3883_, ca);
-                        ca._f3883_ = null;
+                        moved.Add(ca.text_component);
+                        owners.Add(ca.text_component, ca);
+                        ca.text_component = null;
                     }
                 }
                 foreach (FTComponent comp in moved)
@@ -3223,7 +3223,7 @@ namespace FTLib
                             FTComponent.ComponentAttribute ca = owner as FTComponent.ComponentAttribute;
                             if (ca != null)
                             {
-                                ca._f3883_ = comp;
+                                ca.text_component = comp;
                             }
                         }
                     }

@@ -1905,7 +1905,7 @@ namespace FTLib
                                     foreach(StaticPosNoProvider.PosNoValue pnp in list){
                                         // A null value removes the attribute. The removed
                                         // attribute is kept, so a following set in the same list
-                                        // can reuse its ID and _f3883_.
+                                        // can reuse its ID and text_component.
                                         if (pnp.Value == null) {
                                             old_ativutes = comp._f3420_(pnp.Name);
                                             if (comp._f3449_(pnp.Name))
@@ -1922,12 +1922,12 @@ namespace FTLib
                                                 // The new attribute keeps the old one's ID, so links
                                                 // that point to the attribute stay valid.
                                                 new_ativutes.ID = old_ativutes.ID;
-                                                if (old_ativutes._f3883_ != null && new_ativutes != null && new_ativutes._f3883_ == null)
+                                                if (old_ativutes.text_component != null && new_ativutes != null && new_ativutes.text_component == null)
                                                 {
-                                                    // _f3883_ is moved, not copied, so it stays attached
+                                                    // text_component is moved, not copied, so it stays attached
                                                     // to one attribute only.
-                                                    new_ativutes._f3883_ = old_ativutes._f3883_;
-                                                    old_ativutes._f3883_ = null;
+                                                    new_ativutes.text_component = old_ativutes.text_component;
+                                                    old_ativutes.text_component = null;
                                                 }
                                             }
                                         }
@@ -1951,10 +1951,10 @@ namespace FTLib
                                                 new_ativutes = line._f3420_(pnp.Name);
                                                 if (old_ativutes != null){
                                                     new_ativutes.ID = old_ativutes.ID;
-                                                    if (old_ativutes._f3883_ != null && new_ativutes != null && new_ativutes._f3883_ == null)
+                                                    if (old_ativutes.text_component != null && new_ativutes != null && new_ativutes.text_component == null)
                                                     {
-                                                        new_ativutes._f3883_ = old_ativutes._f3883_;
-                                                        old_ativutes._f3883_ = null;
+                                                        new_ativutes.text_component = old_ativutes.text_component;
+                                                        old_ativutes.text_component = null;
                                                     }
                                                 }
                                             }

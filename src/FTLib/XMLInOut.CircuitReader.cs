@@ -1458,7 +1458,7 @@ namespace FTLib
 
                             if (o.attrib != null)
                             {
-                                o.attrib._f3883_ = comp_add;
+                                o.attrib.text_component = comp_add;
 
                                 try
                                 {
@@ -1537,7 +1537,7 @@ namespace FTLib
 
                             if (o.attrib != null)
                             {
-                                o.attrib._f3883_ = comp_add;
+                                o.attrib.text_component = comp_add;
 
                                 try
                                 {

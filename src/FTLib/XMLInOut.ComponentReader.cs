@@ -281,7 +281,7 @@ namespace FTLib
                 if (_f48f4_.ObjType == FTObject.ObjectType.TerminalStrip || _f48f4_.ObjType == FTObject.ObjectType._e160_)
                     _f48f4_.GraphProps.visible = false;
                 if (ReadBoolAttribute(_f4630_, false))
-                    _f48f4_.GraphProps.state = FTComponent.ComponentGraphics._f3548_.Selected;
+                    _f48f4_.GraphProps.state = FTComponent.ComponentGraphics.HighlightState.Selected;
                 _f48f4_.GraphProps.color = ReadColorAttribute(_f4548_, Color.Transparent);
                 _f48f4_.GraphProps.z_location = ReadCompZLocation(_f4699_, FTComponent.ComponentGraphics.ZLocation.Symbols);
                 _f48f4_.GraphProps.z_order = (FTComponent.ComponentGraphics._f3551_)ReadIntegerAttribute(_f46d3_, 0);

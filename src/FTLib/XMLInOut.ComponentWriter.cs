@@ -94,7 +94,7 @@ namespace FTLib
             if (component.GraphProps._f3ff_) this.XMLWriteAttribute(_f46f0_, true);
             // Selection state is saved only when the caller asks for it, so normal saves do not
             // store the selection.
-            if (save_selection_flag && component.GraphProps.state == FTComponent.ComponentGraphics._f3548_.Selected) this.XMLWriteAttribute(_f4630_, true);
+            if (save_selection_flag && component.GraphProps.state == FTComponent.ComponentGraphics.HighlightState.Selected) this.XMLWriteAttribute(_f4630_, true);
             // Attributes that hold their default value (Symbols z-location, 0, an empty string,
             // scale 1, rotation 0, transparent colour) are left out. The reader must apply the
             // same defaults when an attribute is missing.

@@ -554,10 +554,10 @@ namespace FTLib
                 if (!string.IsNullOrEmpty(attrib.comment))
                     output.WriteAttributeString(_f4624_, attrib.comment);
 
-                if (attrib._f3883_ != null) 
+                if (attrib.text_component != null) 
                 {
                     // The reference is written as "O" followed by the ID of the linked object.
-                    output.WriteAttributeString(_f45d3_, "O" + attrib._f3883_.ID.ToString());
+                    output.WriteAttributeString(_f45d3_, "O" + attrib.text_component.ID.ToString());
                 }        
 
                 // The attribute's own ID is always written, after every other attribute.
