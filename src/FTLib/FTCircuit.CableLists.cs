@@ -92,7 +92,7 @@ namespace FTLib {
                                             // Errors from a single page are ignored so one bad
                                             // page does not drop the others from the list.
                                             if (comp.GraphProps.text_box.CableList.covered_circuits.circuit_ids.Contains(circ.ID)) {
-                                                comp.GraphProps.text_box.CableList.covered_circuits.titles.Add(prj._f4252_._f4234_(circ));
+                                                comp.GraphProps.text_box.CableList.covered_circuits.titles.Add(prj._f4252_.GetDottedPagePath(circ));
                                             }
                                         } catch { }
                                     }
@@ -111,11 +111,11 @@ namespace FTLib {
                                     foreach (FTCircuit circ in prj._f4252_) {
                                         try {
                                             // A page matches on either of the two names produced
-                                            // by _f4234_ and _f4235_, so lists stored under either
+                                            // by GetDottedPagePath and GetDottedPath, so lists stored under either
                                             // form resolve.
-                                            if (comp.GraphProps.text_box.CableList.covered_circuits.titles.Contains(prj._f4252_._f4234_(circ))) {
+                                            if (comp.GraphProps.text_box.CableList.covered_circuits.titles.Contains(prj._f4252_.GetDottedPagePath(circ))) {
                                                 comp.GraphProps.text_box.CableList.covered_circuits.circuit_ids.Add(circ.ID);
-                                            } else if (comp.GraphProps.text_box.CableList.covered_circuits.titles.Contains(prj._f4252_._f4235_(circ))) {
+                                            } else if (comp.GraphProps.text_box.CableList.covered_circuits.titles.Contains(prj._f4252_.GetDottedPath(circ))) {
                                                 comp.GraphProps.text_box.CableList.covered_circuits.circuit_ids.Add(circ.ID);
                                             }
                                         } catch { }

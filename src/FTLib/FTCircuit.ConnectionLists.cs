@@ -78,7 +78,7 @@ namespace FTLib {
                                     foreach (FTCircuit circ in prj._f4252_) {
                                         try {
                                             if (comp.GraphProps.text_box.ConnectionList.covered_circuits.circuit_ids.Contains(circ.ID)) {
-                                                comp.GraphProps.text_box.ConnectionList.covered_circuits.titles.Add(prj._f4252_._f4234_(circ));
+                                                comp.GraphProps.text_box.ConnectionList.covered_circuits.titles.Add(prj._f4252_.GetDottedPagePath(circ));
                                             }
                                         } catch {
                                         }
@@ -98,10 +98,10 @@ namespace FTLib {
                                 if (prj != null && prj._f4252_ != null) {
                                     foreach (FTCircuit circ in prj._f4252_) {
                                         try {
-                                            if (comp.GraphProps.text_box.ConnectionList.covered_circuits.titles.Contains(prj._f4252_._f4234_(circ))) {
+                                            if (comp.GraphProps.text_box.ConnectionList.covered_circuits.titles.Contains(prj._f4252_.GetDottedPagePath(circ))) {
                                                 comp.GraphProps.text_box.ConnectionList.covered_circuits.circuit_ids.Add(circ.ID);
                                             }
-                                            else if (comp.GraphProps.text_box.ConnectionList.covered_circuits.titles.Contains(prj._f4252_._f4235_(circ))) {
+                                            else if (comp.GraphProps.text_box.ConnectionList.covered_circuits.titles.Contains(prj._f4252_.GetDottedPath(circ))) {
                                                 comp.GraphProps.text_box.ConnectionList.covered_circuits.circuit_ids.Add(circ.ID);
                                             }
                                         } catch {

@@ -361,7 +361,7 @@ namespace FTLib
                               }
                               if (!string.IsNullOrEmpty(hostComponent.external_reference))
                               {
-                                FTComponent[] matches = prj._f4252_._f2db_(true);
+                                FTComponent[] matches = prj._f4252_.GetTriconnectorComponents(true);
                                 // A tag shared by at least two devices links the text to another
                                 // device with the same tag. With several such devices, the last
                                 // one in the list wins.
@@ -417,7 +417,7 @@ namespace FTLib
 
                             if (!string.IsNullOrEmpty(root_component.external_reference))
                             {
-                              FTComponent[] devices_snap = prj._f4252_._f2db_(true);
+                              FTComponent[] devices_snap = prj._f4252_.GetTriconnectorComponents(true);
                               if (devices_snap != null && devices_snap.Length > 1)
                               {
                                 string root_tag = root_component.external_reference;

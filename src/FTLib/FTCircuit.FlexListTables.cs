@@ -188,7 +188,7 @@ namespace FTLib
                                             {
                                                 if (comp.GraphProps.text_box._f35ae_.flexList.circuit_ids.Contains(cs.ID))
                                                 {
-                                                    comp.GraphProps.text_box._f35ae_.flexList.titles.Add(prj._f4252_._f4234_((cs)));
+                                                    comp.GraphProps.text_box._f35ae_.flexList.titles.Add(prj._f4252_.GetDottedPagePath((cs)));
                                                 }
                                             }
                                             catch
@@ -224,11 +224,11 @@ namespace FTLib
                                             {
                                                 try
                                                 {
-                                                    if (comp.GraphProps.text_box._f35ae_.flexList.titles.Contains(prj._f4252_._f4234_((cs))))
+                                                    if (comp.GraphProps.text_box._f35ae_.flexList.titles.Contains(prj._f4252_.GetDottedPagePath((cs))))
                                                     {
                                                         comp.GraphProps.text_box._f35ae_.flexList.circuit_ids.Add(cs.ID);
                                                     }
-                                                    else if (comp.GraphProps.text_box._f35ae_.flexList.titles.Contains(prj._f4252_._f4235_(cs)))
+                                                    else if (comp.GraphProps.text_box._f35ae_.flexList.titles.Contains(prj._f4252_.GetDottedPath(cs)))
                                                     {
                                                         comp.GraphProps.text_box._f35ae_.flexList.circuit_ids.Add(cs.ID);
                                                     }

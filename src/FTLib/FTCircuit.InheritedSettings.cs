@@ -456,7 +456,7 @@ namespace FTLib
                 return this.DrawingLayers;
             if (null == prj || null == prj._f4252_)
                 return SharedResources.CircuitSettings;
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return SharedResources.CircuitSettings;
             return frprj._f421f_;
@@ -467,7 +467,7 @@ namespace FTLib
                 return this._f2273_;
             if (null == prj || null == prj._f4252_)
                 return SharedResources.CustomTemplateFileName2;
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return SharedResources.CustomTemplateFileName2;
             return frprj._f4220_;
@@ -478,7 +478,7 @@ namespace FTLib
                 return this._f24fb_;
             if (null == prj || null == prj._f4252_)
                 return SharedResources.InitialTemplateMode;
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return SharedResources.InitialTemplateMode;
             return frprj._f4221_;
@@ -499,7 +499,7 @@ namespace FTLib
                 return null;
             if (null == prj || null == prj._f4252_)
                 return null;
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return null;
             return frprj._f422a_();
@@ -510,7 +510,7 @@ namespace FTLib
                 return this._f2d23_;
             if (null == prj || null == prj._f4252_)
                 return new DesignationFormat(true);
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return new DesignationFormat(true);
             return frprj._f4222_;
@@ -521,7 +521,7 @@ namespace FTLib
                 return null;
             if (null == prj || null == prj._f4252_)
                 return null;
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return null;
             return frprj._f422b_();
@@ -534,7 +534,7 @@ namespace FTLib
                 return this._f2277_;
             if (null == prj || null == prj._f4252_)
                 return this._f2e3c_ ? SharedResources.UserValue4 : "";
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return this._f2e3c_ ? SharedResources.UserValue4 : "";
             return frprj._f4224_();
@@ -545,7 +545,7 @@ namespace FTLib
                 return this._f2276_;
             if (null == prj || null == prj._f4252_)
                 return this._f2e3c_ ? SharedResources.UserValue3 : "";
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return this._f2e3c_ ? SharedResources.UserValue3 : "";
             return frprj._f4225_();
@@ -556,7 +556,7 @@ namespace FTLib
                 return this._f2275_;
             if (null == prj || null == prj._f4252_)
                 return SharedResources.UserValue1;
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return SharedResources.UserValue1;
             return frprj._f4226_();
@@ -567,7 +567,7 @@ namespace FTLib
                 return this._f2d2e_;
             if (null == prj || null == prj._f4252_)
                 return this._f2d2e_;
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return this._f2d2e_;
             return frprj.FindNodeAutoAttributeDisplay();
@@ -578,7 +578,7 @@ namespace FTLib
                 return this._f2e39_;
             if (null == prj || null == prj._f4252_)
                 return this._f2e39_;
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return this._f2e39_;
             return frprj._f4227_();
@@ -587,7 +587,7 @@ namespace FTLib
         {
             if (!this._f2e3e_ || null == prj || null == prj._f4252_)
                 return this._fea7_;
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return this._fea7_;
             return frprj._f4228_();
@@ -598,7 +598,7 @@ namespace FTLib
                 return this._f125e_;
             if (null == prj || null == prj._f4252_)
                 return null;
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return null;
             return frprj._f422c_();
@@ -610,7 +610,7 @@ namespace FTLib
                 return this._f1260_;
             if (null == prj || null == prj._f4252_)
                 return null;
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return null;
             return frprj._f422d_();
@@ -622,7 +622,7 @@ namespace FTLib
                 return this._f125f_;
             if (null == prj || null == prj._f4252_)
                 return null;
-            FTTreeNode frprj = prj._f4252_._f2448_(this);
+            FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
             if (null == frprj)
                 return null;
             return frprj._f422e_();
@@ -638,7 +638,7 @@ namespace FTLib
                     return this._f2d26_;
                 if (null == prj || null == prj._f4252_)
                     return false;
-                FTTreeNode frprj = prj._f4252_._f2448_(this);
+                FTTreeNode frprj = prj._f4252_.FindCircuitNode(this);
                 if (null == frprj)
                     return false;
                 return frprj._f2e55_();

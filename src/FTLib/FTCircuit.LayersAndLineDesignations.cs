@@ -167,7 +167,7 @@ namespace FTLib
                     // project accepts this circuit.
                     if (consider_project && prj != null && prj._f4252_ != null && prj._f2dc7_(this))
                     {
-                        FTComponent[] all_project_members = prj._f4252_._f423a_();
+                        FTComponent[] all_project_members = prj._f4252_.GetAllComponents();
                         if (all_project_members != null)
                         {
                             foreach (FTComponent comp in all_project_members)

@@ -743,7 +743,7 @@ namespace FTLib
                         {
                             var xmlin = new XMLInOut(_f12fb_);
                             xmlin.program_name = SharedResources.LastFileName;
-                            xmlin._f4757_ = true;
+                            xmlin.read_ids = true;
                             FTCircuit cir = xmlin.Import_FT2(myFileName, null);
                             if (cir != null)
                                 History[level].Components = cir.Components;
@@ -787,7 +787,7 @@ namespace FTLib
                         if (myFileName != null && File.Exists(myFileName))
                         {
                             var myXMLInOut = new XMLInOut(_f12fb_);
-                            myXMLInOut._f4757_ = true;
+                            myXMLInOut.read_ids = true;
                             var prj = myXMLInOut.XMLReadProject(myFileName, null);
                             if (prj != null)
                             {

@@ -49,7 +49,7 @@ namespace FTLib
 									try
 									{
 										if (comp.GraphProps.text_box.PartsListSettings.circuit_ids.Contains(circ.ID))
-											comp.GraphProps.text_box.PartsListSettings.titles.Add(prj._f4252_._f4234_(circ));
+											comp.GraphProps.text_box.PartsListSettings.titles.Add(prj._f4252_.GetDottedPagePath(circ));
 									}
 									catch { }
 								}
@@ -67,7 +67,7 @@ namespace FTLib
 						else if (comp.GraphProps.text_box.PartsListSettings.titles != null)
 						{
 							// Only designations are stored, so ids are recovered by matching each
-							// circuit's designation or the alternate string from _f4235_.
+							// circuit's designation or the alternate string from GetDottedPath.
 							comp.GraphProps.text_box.PartsListSettings.circuit_ids = new List<long>();
 
 							if (prj != null && prj._f4252_ != null)
@@ -76,9 +76,9 @@ namespace FTLib
 								{
 									try
 									{
-										if (comp.GraphProps.text_box.PartsListSettings.titles.Contains(prj._f4252_._f4234_(circ)))
+										if (comp.GraphProps.text_box.PartsListSettings.titles.Contains(prj._f4252_.GetDottedPagePath(circ)))
 											comp.GraphProps.text_box.PartsListSettings.circuit_ids.Add(circ.ID);
-										else if (comp.GraphProps.text_box.PartsListSettings.titles.Contains(prj._f4252_._f4235_(circ)))
+										else if (comp.GraphProps.text_box.PartsListSettings.titles.Contains(prj._f4252_.GetDottedPath(circ)))
 											comp.GraphProps.text_box.PartsListSettings.circuit_ids.Add(circ.ID);
 									}
 									catch { }

@@ -53,7 +53,7 @@ namespace FTLib
                 return name;
             }
             else {
-                return prj._f4252_._f4235_(c_circ) + "." + name;
+                return prj._f4252_.GetDottedPath(c_circ) + "." + name;
             }
         }
         /// <summary>

@@ -49,7 +49,7 @@ namespace FTLib
             // links; it stays null when there is no project tree, so the text resolver must accept
             // a null prefix.
             if (prj != null && prj._f4252_ != null)
-                pathPrefix = prj._f4252_._f4235_(ref_circ) + ".";
+                pathPrefix = prj._f4252_.GetDottedPath(ref_circ) + ".";
             SharedResources.ReleaseTempFile("update dimension values", false);
             // Dimension components are refreshed first so that texts bound to dimension values
             // read the current figures later in this method.
@@ -559,7 +559,7 @@ namespace FTLib
             SharedResources.ReleaseTempFile("ross references", false);
             FTComponent[] crossRefComps = null;
             if (prj != null && prj._f4252_ != null && prj._f2dc7_(ref_circ))
-                crossRefComps = prj._f4252_._f2db_(worker != null);
+                crossRefComps = prj._f4252_.GetTriconnectorComponents(worker != null);
             else
                 crossRefComps = ref_circ.GetCrossReferenceObjects();
             if (crossRefComps != null && crossRefComps.Length > 0)
@@ -1330,7 +1330,7 @@ namespace FTLib
                                                                 }
                                                                 else
                                                                 {
-                                                                    string path = prj._f4252_._f4235_(ownerCircuit);
+                                                                    string path = prj._f4252_.GetDottedPath(ownerCircuit);
                                                                     if (!string.IsNullOrEmpty(path))
                                                                     {
                                                                         newLink = path + "." + attributeId;
@@ -1342,7 +1342,7 @@ namespace FTLib
                                                             {
                                                                 FTTreeNode ownerNode = (FTTreeNode)owner;
                                                                 string path =
-                                                                    prj._f4252_._f4235_(ownerNode);
+                                                                    prj._f4252_.GetDottedPath(ownerNode);
                                                                 if (!string.IsNullOrEmpty(path))
                                                                 {
                                                                     newLink = path + "." + attributeId;
@@ -1461,13 +1461,13 @@ namespace FTLib
                                                                 {
                                                                     newLink = Regex.Replace(link,
                                                                         @"^(.*?)\.(?<a>.*?)$",
-                                                                        prj._f4252_._f4235_(selectedCircuit) + ".${a}",
+                                                                        prj._f4252_.GetDottedPath(selectedCircuit) + ".${a}",
                                                                         RegexOptions.RightToLeft);
                                                                 }
                                                                 else
                                                                 {
                                                                     newLink =
-                                                                        prj._f4252_._f4235_(selectedCircuit) + "." +
+                                                                        prj._f4252_.GetDottedPath(selectedCircuit) + "." +
                                                                         link;
                                                                 }
                                                             }
@@ -1480,7 +1480,7 @@ namespace FTLib
                                                             {
                                                                 newLink = Regex.Replace(link,
                                                                     @"^(.*?)(?<a>\..*?)$",
-                                                                    prj._f4252_._f4235_(targetNode) + "${a}",
+                                                                    prj._f4252_.GetDottedPath(targetNode) + "${a}",
                                                                     RegexOptions.RightToLeft);
                                                             }
                                                         }

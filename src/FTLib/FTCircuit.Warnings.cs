@@ -361,7 +361,7 @@ namespace FTLib
                     }
                     if ( prj != null && prj._f4252_ != null )
                     {
-                      var extended_circ_list = prj._f4252_._f423a_( ref_circ.ID );
+                      var extended_circ_list = prj._f4252_.GetAllComponents( ref_circ.ID );
                       if ( extended_circ_list != null )
                         foreach ( FTComponent comp in extended_circ_list )
                         {
@@ -416,7 +416,7 @@ namespace FTLib
 
             if ( prj != null && prj._f4252_ != null )
             {
-              var extended_circ_list = prj._f4252_._f423a_();
+              var extended_circ_list = prj._f4252_.GetAllComponents();
               if ( extended_circ_list != null )
                 foreach ( FTComponent comp in extended_circ_list )
                 {
@@ -1098,7 +1098,7 @@ namespace FTLib
 
               if ( prj != null && prj._f4252_ != null )
               {
-                var extended_circ_list = prj._f4252_._f423a_( ref_circ.ID );
+                var extended_circ_list = prj._f4252_.GetAllComponents( ref_circ.ID );
                 if ( extended_circ_list != null )
                   foreach ( FTComponent comp in extended_circ_list )
                   {

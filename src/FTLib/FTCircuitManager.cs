@@ -111,7 +111,7 @@ namespace FTLib
                 {
                     // Components from the rest of the project are added only as occupied
                     // designations; they are never renamed here.
-                    FTComponent[] ex_comps = prj._f4252_._f423a_();
+                    FTComponent[] ex_comps = prj._f4252_.GetAllComponents();
                     if (ex_comps != null)
                         foreach (FTComponent ex_comp in ex_comps)
                             if (!ex_comp._f3878_ && !ex_comp._f3529_ && !comps.ContainsKey(ex_comp.designation))

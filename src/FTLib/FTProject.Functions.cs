@@ -493,7 +493,7 @@ namespace FTLib
                 bool hasProject = prj != null;
                 if (hasProject)
                 {
-                    string str = prj._f4252_._f4235_(elcirc) + "." + tcon.component.designation;
+                    string str = prj._f4252_.GetDottedPath(elcirc) + "." + tcon.component.designation;
                     bool addDesignation = tcon.component.connlink == null && !string.IsNullOrEmpty(tcon.designation);
                     if (addDesignation)
                     {

@@ -181,7 +181,7 @@ namespace FTLib
                 // The circuit itself goes first, then each ancestor folder. The list is reversed
                 // at the end so the root comes first, e.g. { "root:1", "folder:5", "page:42" }.
                 id_list.Add(circ._f2e24_ + ":" + circ.ID.ToString());
-                FTTreeNode parent = _f4252_._f2448_(circ);
+                FTTreeNode parent = _f4252_.FindCircuitNode(circ);
                 while (parent != null)
                 {
                     // A folder with no text is shown by its ID, giving "ID:ID".
@@ -1559,7 +1559,7 @@ namespace FTLib
                 int index;
                 // index is the circuit's position among its folder's pages. It is used to put the
                 // page back in the same place.
-                FTTreeNode parent = _f4252_._f2448_(circ, out index);
+                FTTreeNode parent = _f4252_.FindCircuitNode(circ, out index);
                 if (parent != null){
                     parent.Circuits.Remove(circ);
                     // Removes any other page with the target file name before reinserting, so the
@@ -1581,7 +1581,7 @@ namespace FTLib
             int index;
             // Replaces old_circ with the new circuit at the same position. The root is used
             // without a null check.
-            FTTreeNode parent = _f4252_._f2448_(old_circ, out index);
+            FTTreeNode parent = _f4252_.FindCircuitNode(old_circ, out index);
             if (parent != null)
             {
                 parent.Circuits.Remove(old_circ);
@@ -1601,7 +1601,7 @@ namespace FTLib
             {
                 if (_f1cb3_.ToUpperInvariant() == old_circ.file_name.ToUpperInvariant())
                 {
-                    FTTreeNode parent = _f4252_._f2448_(old_circ, out int index);
+                    FTTreeNode parent = _f4252_.FindCircuitNode(old_circ, out int index);
                     if (parent != null)
                     {
                         parent.Circuits.Remove(old_circ);
@@ -3311,7 +3311,7 @@ namespace FTLib
                         if (parts.Length == 2 && File.Exists(parts[0])){
                             FTProject tmp_proj = xin.XMLReadProject(parts[0], (FTCircuit[])null);
                             if (tmp_proj != null && tmp_proj._f4252_ != null && tmp_proj._f2dc7_(parts[1], false)){
-                                circ = tmp_proj._f4252_._f423e_(parts[1]);
+                                circ = tmp_proj._f4252_.FindCircuitByFileName(parts[1]);
                                 if (circ != null)
                                 {
                                     return circ;

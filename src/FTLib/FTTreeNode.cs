@@ -227,19 +227,19 @@ namespace FTLib
 			return false;
 		}
 
-		public bool _f4205_ { get { return _f4206_(this); } }
+		public bool HasPages { get { return ContainsPages(this); } }
 
 		/// <summary>
 		/// True if this node or any folder below holds at least one page; null and empty lists
 		/// count as no pages.
 		/// </summary>
-		public static bool _f4206_(FTTreeNode node)
+		public static bool ContainsPages(FTTreeNode node)
 		{
 			try
 			{
 				if ( node == null ) return false;
 				if ( node.Circuits != null && node.Circuits.Count > 0 ) return true;
-				if ( node.TreeNodes != null ) { foreach ( FTTreeNode child in node.TreeNodes ) { if ( _f4206_(child) ) return true; } }
+				if ( node.TreeNodes != null ) { foreach ( FTTreeNode child in node.TreeNodes ) { if ( ContainsPages(child) ) return true; } }
 			}
 			catch { }
 			return false;
@@ -737,7 +737,7 @@ namespace FTLib
 						// more "Parent". The second level gives "%ParentParentDescription", the
 						// third gives three. Levels with an empty display text add no key, but
 						// they still count toward the depth.
-						try { var circ_node = prj._f4252_._f2448_(circ); string prev_prefix = FTConst.TitleBlockParentDescription; int num = 1; while ( circ_node != null ) { if ( !string.IsNullOrEmpty ( circ_node._f2f6a_ ) ) { string prop_name = circ_name_path + prev_prefix; references.Add(prop_name, new FTObject.IdText(circ.ID, circ_node._f2f6a_)); if (includes_ref_circ && is_ref_circ) { references.Add(prev_prefix, new FTObject.IdText(circ.ID, circ_node._f2f6a_)); } } circ_node = circ_node.Parent; ++num; prev_prefix = "%"; for ( int i = 0; i < num; ++i ) { prev_prefix += "Parent"; } prev_prefix += "Description"; } } catch { } 
+						try { var circ_node = prj._f4252_.FindCircuitNode(circ); string prev_prefix = FTConst.TitleBlockParentDescription; int num = 1; while ( circ_node != null ) { if ( !string.IsNullOrEmpty ( circ_node._f2f6a_ ) ) { string prop_name = circ_name_path + prev_prefix; references.Add(prop_name, new FTObject.IdText(circ.ID, circ_node._f2f6a_)); if (includes_ref_circ && is_ref_circ) { references.Add(prev_prefix, new FTObject.IdText(circ.ID, circ_node._f2f6a_)); } } circ_node = circ_node.Parent; ++num; prev_prefix = "%"; for ( int i = 0; i < num; ++i ) { prev_prefix += "Parent"; } prev_prefix += "Description"; } } catch { } 
 						try { string prop_name = circ_name_path + FTConst.TitleBlockProjectDescription; if ( !string.IsNullOrEmpty ( prj._f4252_._f2f6a_ ) ) { references.Add(prop_name, new FTObject.IdText(circ.ID, prj._f4252_._f2f6a_)); if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockProjectDescription, new FTObject.IdText(circ.ID, prj._f4252_._f2f6a_)); } } } catch { } 
 					}
 					int countOfNonFramePages = 1;
@@ -1312,7 +1312,7 @@ namespace FTLib
 			}
 		}
 
-		public string _f4234_(FTCircuit c)
+		public string GetDottedPagePath(FTCircuit c)
 		{
 			if (Circuits != null)
 			{
@@ -1327,14 +1327,14 @@ namespace FTLib
 			{
 				foreach (FTTreeNode node in TreeNodes)
 				{
-					string ret = node._f4235_(c);
+					string ret = node.GetDottedPath(c);
 					if (ret != null) { return text + "." + ret; }
 				}
 			}
 			return null;
 		}
 
-		public string _f4235_(FTCircuit c)
+		public string GetDottedPath(FTCircuit c)
 		{
 			if (Circuits != null)
 			{
@@ -1347,14 +1347,14 @@ namespace FTLib
 			{
 				foreach (FTTreeNode node in TreeNodes)
 				{
-					string ret = node._f4235_(c);
+					string ret = node.GetDottedPath(c);
 					if (ret != null) { return text + "." + ret; }
 				}
 			}
 			return null;
 		}
 
-		public string _f4236_(FTCircuit c)
+		public string GetPageFolderPath(FTCircuit c)
 		{
 			if (Circuits != null)
 			{
@@ -1369,21 +1369,21 @@ namespace FTLib
 			{
 				foreach (FTTreeNode node in TreeNodes)
 				{
-					string ret = node._f4236_(c);
+					string ret = node.GetPageFolderPath(c);
 					if (ret != null) { string path = text; foreach ( char c0 in Path.GetInvalidPathChars() ) { path = path.Replace(c0, '_'); } path = path.Replace ( '/', '_' ); path = path.Replace ( '\\', '_' ); return path+Path.DirectorySeparatorChar+ret; }
 				}
 			}
 			return null;
 		}
 
-		public string _f4235_(FTTreeNode node)
+		public string GetDottedPath(FTTreeNode node)
 		{
 			if (node == this) return text;
 			if (TreeNodes != null)
 			{
 				foreach (FTTreeNode n in TreeNodes)
 				{
-					string ret = n._f4235_(node);
+					string ret = n.GetDottedPath(node);
 					if (ret != null) { return text + "." + ret; }
 				}
 			}
@@ -1393,7 +1393,7 @@ namespace FTLib
 		#region Change Tracking
 		public void SetChangedFlag()
 		{
-			if (_f4205_)
+			if (HasPages)
 			{
 				// Marks every page below, including pages in the placeholder folder.
 				foreach (FTCircuit it in this) it.SetChangedFlag();
@@ -1407,44 +1407,44 @@ namespace FTLib
 		{
 			lock(_traversalLock) {try
 			{
-				if ( _f4205_ )  foreach (FTCircuit circ in this) circ.GetMainComponentIDs(MainIDs);
+				if ( HasPages )  foreach (FTCircuit circ in this) circ.GetMainComponentIDs(MainIDs);
 			} catch {} }
 		}
 
 		#endregion
 
-		public FTComponent[] _f2db_(bool do_lock = true)
+		public FTComponent[] GetTriconnectorComponents(bool do_lock = true)
 		{
 			// The do_lock false path lets a caller that already holds the lock call in without
 			// locking a second time.
-			FTComponent[] getCrossReferenceComps() { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = null; foreach ( FTCircuit circ in this ) { FTComponent[] ress = circ.GetCrossReferenceObjects(); if ( ress != null ) { if ( res == null ) res = new FTCircuit.ComponentList<FTComponent>(); res.AddRange ( ress ); } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
+			FTComponent[] getCrossReferenceComps() { try { if ( HasPages ) { FTCircuit.ComponentList<FTComponent> res = null; foreach ( FTCircuit circ in this ) { FTComponent[] ress = circ.GetCrossReferenceObjects(); if ( ress != null ) { if ( res == null ) res = new FTCircuit.ComponentList<FTComponent>(); res.AddRange ( ress ); } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
 			if ( do_lock ) lock(_traversalLock) { return getCrossReferenceComps(); }
 			else return getCrossReferenceComps();
 		}
 
 		public Dictionary<FTComponent, FTCircuit> GetSwitchComps(bool do_lock = true)
 		{
-			Dictionary<FTComponent, FTCircuit> getSwitchComps() { try { if ( _f4205_ ) { Dictionary<FTComponent, FTCircuit> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f394c_ != null && comp._f394c_._f3879_ ) { if ( res == null ) res = new Dictionary<FTComponent, FTCircuit>(); res.Add ( comp, circ ); } } } if ( res != null && res.Count > 0 ) { return res; } } } catch { } return null; }
+			Dictionary<FTComponent, FTCircuit> getSwitchComps() { try { if ( HasPages ) { Dictionary<FTComponent, FTCircuit> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f394c_ != null && comp._f394c_._f3879_ ) { if ( res == null ) res = new Dictionary<FTComponent, FTCircuit>(); res.Add ( comp, circ ); } } } if ( res != null && res.Count > 0 ) { return res; } } } catch { } return null; }
 			if ( do_lock )	lock ( _traversalLock ) { return getSwitchComps(); }
 			else return getSwitchComps();
 		}
 
 		public FTComponent[] _f4237_(string strip_name = null, bool do_lock = true)
 		{
-			FTComponent[] getTerminalComps() { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType._e15a_ && ( strip_name == null || ( (comp.connlink != null) && ( comp.connlink.label == strip_name ) ) ) ) { if ( res == null ) res = new FTCircuit.ComponentList<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
+			FTComponent[] getTerminalComps() { try { if ( HasPages ) { FTCircuit.ComponentList<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType._e15a_ && ( strip_name == null || ( (comp.connlink != null) && ( comp.connlink.label == strip_name ) ) ) ) { if ( res == null ) res = new FTCircuit.ComponentList<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
 			if ( do_lock ) lock(_traversalLock) { return getTerminalComps(); }
 			else return getTerminalComps();
 		}
-		public FTComponent[] _f2fed_() { lock(_traversalLock) { try { if(_f4205_) { FTCircuit.ComponentList<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp.ObjType == FTObject.ObjectType.TerminalStrip) { if(res == null) res = new FTCircuit.ComponentList<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
-		public FTComponent[] _f2fef_() { lock(_traversalLock) { try { if(_f4205_) { FTCircuit.ComponentList<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp.ObjType == FTObject.ObjectType._e160_) { if(res == null) res = new FTCircuit.ComponentList<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
+		public FTComponent[] _f2fed_() { lock(_traversalLock) { try { if(HasPages) { FTCircuit.ComponentList<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp.ObjType == FTObject.ObjectType.TerminalStrip) { if(res == null) res = new FTCircuit.ComponentList<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
+		public FTComponent[] _f2fef_() { lock(_traversalLock) { try { if(HasPages) { FTCircuit.ComponentList<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp.ObjType == FTObject.ObjectType._e160_) { if(res == null) res = new FTCircuit.ComponentList<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
 
 		public FTComponent[] _f2ff0_(string cable_name = null, bool do_lock = true)
 		{
-			FTComponent[] getCableComps() { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType.Cable && ( cable_name == null || ( (comp.Cable != null) && ( comp.Cable._f390c_ == cable_name ) ) ) ) { if ( res == null ) res = new FTCircuit.ComponentList<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
+			FTComponent[] getCableComps() { try { if ( HasPages ) { FTCircuit.ComponentList<FTComponent> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType.Cable && ( cable_name == null || ( (comp.Cable != null) && ( comp.Cable._f390c_ == cable_name ) ) ) ) { if ( res == null ) res = new FTCircuit.ComponentList<FTComponent>(); res.Add ( comp ); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
 			if ( do_lock ) lock(_traversalLock) { return getCableComps(); }
 			else return getCableComps();
 		}
-		public FTComponent[] _f2ff1_() { lock(_traversalLock) { try { if(_f4205_) { FTCircuit.ComponentList<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp._f34f4_) { if(res == null) res = new FTCircuit.ComponentList<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
+		public FTComponent[] _f2ff1_() { lock(_traversalLock) { try { if(HasPages) { FTCircuit.ComponentList<FTComponent> res = null; foreach(FTCircuit circ in this) { foreach(FTComponent comp in circ.Components)	{ if(comp._f34f4_) { if(res == null) res = new FTCircuit.ComponentList<FTComponent>(); res.Add(comp); } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch {} } return null; }
 
 		public Dictionary<string, List<FTComponent>> GetPotentialComps()
 		{
@@ -1452,7 +1452,7 @@ namespace FTLib
 			{
 				try
 				{
-					if (_f4205_) { Dictionary<string, List<FTComponent>> res = null; foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp.ObjType == FTObject.ObjectType._e159_ && comp.is_circuit_terminal) { string linked_comps = comp.GetAttributeComment( FTConst.PotentialTarget ); if ( !( string.IsNullOrEmpty ( linked_comps ) ) ) { List<FTComponent> linked_list = null; if ( res != null && res.ContainsKey ( linked_comps ) ) { linked_list = res[ linked_comps ]; } else { if ( res == null ) { res = new Dictionary<string, List<FTComponent>>(); } res.Add ( linked_comps, linked_list = new List<FTComponent> ( 1 ) ); } if ( !( linked_list.Contains ( comp ) ) ) { linked_list.Add ( comp ); } } } } } if ( res != null && res.Count > 0 ) { return res; } }
+					if (HasPages) { Dictionary<string, List<FTComponent>> res = null; foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp.ObjType == FTObject.ObjectType._e159_ && comp.is_circuit_terminal) { string linked_comps = comp.GetAttributeComment( FTConst.PotentialTarget ); if ( !( string.IsNullOrEmpty ( linked_comps ) ) ) { List<FTComponent> linked_list = null; if ( res != null && res.ContainsKey ( linked_comps ) ) { linked_list = res[ linked_comps ]; } else { if ( res == null ) { res = new Dictionary<string, List<FTComponent>>(); } res.Add ( linked_comps, linked_list = new List<FTComponent> ( 1 ) ); } if ( !( linked_list.Contains ( comp ) ) ) { linked_list.Add ( comp ); } } } } } if ( res != null && res.Count > 0 ) { return res; } }
 				}
 				catch
 				{
@@ -1466,7 +1466,7 @@ namespace FTLib
 			lock (_traversalLock)
 			{
 				List<FTComponent> res = new List<FTComponent>();
-				try { if (_f4205_) { foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp.ObjType == FTObject.ObjectType._e159_ && comp.is_circuit_terminal) { res.Add(comp); } } } } }
+				try { if (HasPages) { foreach (FTCircuit circ in this) { foreach (FTComponent comp in circ.Components) { if (comp.ObjType == FTObject.ObjectType._e159_ && comp.is_circuit_terminal) { res.Add(comp); } } } } }
 				catch { }
 				return res.ToArray();
 			}
@@ -1474,24 +1474,24 @@ namespace FTLib
 
 		public FTComponent[] _f4239_(bool do_lock = true)
 		{
-			FTComponent[] getTriconnectorComps() { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = null; foreach ( FTCircuit circ in this ) { if ( circ._f2d04_ == false ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType._e159_ ) { if ( res == null ) res = new FTCircuit.ComponentList<FTComponent>(); res.Add ( comp ); } } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
+			FTComponent[] getTriconnectorComps() { try { if ( HasPages ) { FTCircuit.ComponentList<FTComponent> res = null; foreach ( FTCircuit circ in this ) { if ( circ._f2d04_ == false ) { foreach ( FTComponent comp in circ.Components ) { if ( comp.ObjType == FTObject.ObjectType._e159_ ) { if ( res == null ) res = new FTCircuit.ComponentList<FTComponent>(); res.Add ( comp ); } } } } if ( res != null && res.Count > 0 ) { return res.ToArray(); } } } catch { } return null; }
 			if ( do_lock ) lock(_traversalLock) { return getTriconnectorComps(); }
 			else return getTriconnectorComps();
 		}
 
-		public FTComponent[] _f423a_ ()
+		public FTComponent[] GetAllComponents ()
 		{
 			// Pages with the placed flag set are excluded; a result with no components gives null,
 			// not an empty array.
-			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
+			lock ( _traversalLock ) { try { if ( HasPages ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
 				foreach ( FTCircuit circ in this ) { if(circ._f2d04_ == false) { foreach ( FTComponent comp in circ.Components ) { res.Add ( comp ); } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }
 			return null;
 		}
-		public FTComponent[] _f423a_ ( long exclude_circ_id )
+		public FTComponent[] GetAllComponents ( long exclude_circ_id )
 		{
-			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
+			lock ( _traversalLock ) { try { if ( HasPages ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
 				foreach ( FTCircuit circ in this ) { if (circ.ID==exclude_circ_id) continue; if(circ._f2d04_ == false) { foreach ( FTComponent comp in circ.Components ) { res.Add ( comp ); } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }
@@ -1499,7 +1499,7 @@ namespace FTLib
 		}
 		public FTComponent[] _f423b_( long id )
 		{
-			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
+			lock ( _traversalLock ) { try { if ( HasPages ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
 				foreach ( FTCircuit circ in this ) { if(circ._f2d04_ == false) { foreach ( FTComponent comp in circ.Components ) { if ( comp.master_device_id == id ) { res.Add ( comp ); } } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }
@@ -1507,7 +1507,7 @@ namespace FTLib
 		}
 		public FTComponent[] _f423c_( long id )
 		{
-			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
+			lock ( _traversalLock ) { try { if ( HasPages ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
 				foreach ( FTCircuit circ in this ) { if(circ._f2d04_ == false) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f340c_ != null && comp._f340c_.blueprint_object && comp._f340c_.designation_id == id ) { res.Add ( comp ); } } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }
@@ -1516,17 +1516,17 @@ namespace FTLib
 
 		public FTConnector[] _f2d70_( FTConnector con, FTDomainTools.ConnectivityRules kb )
 		{
-			lock ( _traversalLock ) { try { if ( _f4205_ )
+			lock ( _traversalLock ) { try { if ( HasPages )
 				{
 					// Takes the node lock again in the inner call; this works because Monitor
 					// locks can be re-entered on the same thread.
-					return FTCircuit._f2d70_( _f423a_(), con.ID, kb );
+					return FTCircuit._f2d70_( GetAllComponents(), con.ID, kb );
 				} } catch { } }
 				return null;
 		}
 		public FTComponent[] _f301d_()
 		{
-			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
+			lock ( _traversalLock ) { try { if ( HasPages ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
 				foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f389f_ ) { res.Add ( comp ); } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }
@@ -1534,7 +1534,7 @@ namespace FTLib
 		}
 		public FTComponent[] _f423d_()
 		{
-			lock ( _traversalLock ) { try { if ( _f4205_ ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
+			lock ( _traversalLock ) { try { if ( HasPages ) { FTCircuit.ComponentList<FTComponent> res = new FTCircuit.ComponentList<FTComponent>();
 				foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f3896_ ) { res.Add ( comp ); } } }
 				if ( res.Count > 0 ) { return res.ToArray(); }
 				} } catch { } }
@@ -1546,7 +1546,7 @@ namespace FTLib
 			try
 			{
 				// With no pages anywhere below, the second page list is never searched either.
-				if (!_f4205_) return false;
+				if (!HasPages) return false;
 				foreach (FTCircuit circ1 in this) { if (circ1 == circ) return true; }
 			}
 			catch { }
@@ -1564,7 +1564,7 @@ namespace FTLib
 		{
 			try
 			{
-				if (!_f4205_) return false;
+				if (!HasPages) return false;
 				file_name = file_name.ToLowerInvariant(); string fnameonly = Path.GetFileName(file_name);
 				// Names are compared lowercase. With ends_with, a match on the file name alone
 				// also counts.
@@ -1575,15 +1575,15 @@ namespace FTLib
 			catch { }
 			return false;
 		}
-		public FTCircuit _f423e_(string file_name)
+		public FTCircuit FindCircuitByFileName(string file_name)
 		{
 			try
 			{
-				if (!_f4205_) return null;
+				if (!HasPages) return null;
 				file_name = file_name.ToLowerInvariant(); string fnameonly = Path.GetFileName(file_name);
 				try { foreach ( FTCircuit circ in Circuits ) { if ( circ.file_name.ToLowerInvariant() == file_name ) return circ; } } catch { }
 				try { if ( _f41f8_ != null ) { foreach ( FTCircuit circ in _f41f8_ ) { if ( circ.file_name.ToLowerInvariant() == file_name ) return circ; } } } catch { }
-				try { if ( TreeNodes != null ) { foreach ( FTTreeNode node in TreeNodes ) { FTCircuit fnd = node._f423e_ ( file_name ); if ( fnd != null ) return fnd; } } } catch { }
+				try { if ( TreeNodes != null ) { foreach ( FTTreeNode node in TreeNodes ) { FTCircuit fnd = node.FindCircuitByFileName ( file_name ); if ( fnd != null ) return fnd; } } } catch { }
 			}
 			catch { }
 			return null;
@@ -1592,7 +1592,7 @@ namespace FTLib
 		{
 			try
 			{
-				if (!_f4205_) return null;
+				if (!HasPages) return null;
 				file_name = file_name.ToLowerInvariant();
 				foreach (FTCircuit circ in this) { if (Path.GetFileName(circ.file_name).ToLowerInvariant() == file_name) return circ; }
 			}
@@ -1683,7 +1683,7 @@ namespace FTLib
 						var node = this; var root_node = node._f4200_;
 						// Calls the rename hook with path and description; that hook does nothing
 						// and gives false.
-						var path = root_node._f4235_(node); root_node._f2ea3_(path + "." + circ.description, circ.description);
+						var path = root_node.GetDottedPath(node); root_node._f2ea3_(path + "." + circ.description, circ.description);
 					}
 					catch
 					{
@@ -1802,7 +1802,7 @@ namespace FTLib
 			try
 			{
 				var node = this; var root_node = node._f4200_;
-				var path = root_node._f4235_(node);
+				var path = root_node.GetDottedPath(node);
 				if ( path != null ) { root_node._f2ea3_( circ.description, path + "." + circ.description ); }
 			}
 			catch
@@ -1942,7 +1942,7 @@ namespace FTLib
 			return true;
 		}
 
-		public FTTreeNode _f2448_(FTCircuit circ, out int index)
+		public FTTreeNode FindCircuitNode(FTCircuit circ, out int index)
 		{
 			try
 			{
@@ -1952,7 +1952,7 @@ namespace FTLib
 				{
 					foreach ( FTTreeNode node in TreeNodes )
 					{
-						FTTreeNode found_node = node._f2448_(circ, out index);
+						FTTreeNode found_node = node.FindCircuitNode(circ, out index);
 						if ( found_node != null )
 						{
 							return found_node;
@@ -1965,10 +1965,10 @@ namespace FTLib
 			index= -1; return null;
 		}
 
-		public FTTreeNode _f2448_(FTCircuit circ)
+		public FTTreeNode FindCircuitNode(FTCircuit circ)
 		{
 			int index;
-			return _f2448_(circ, out index);
+			return FindCircuitNode(circ, out index);
 		}
 
 		// path ist Komponente des Schaltungsrelativen Pfads des Dokumentes und start eine muss eine Komponente des Pfades vonder Seite zurück zur Wurzel sein

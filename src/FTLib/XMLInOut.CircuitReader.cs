@@ -209,7 +209,7 @@ namespace FTLib
 
 									// The stored next id is used only when ids are read as-is;
 									// otherwise it stays 0.
-									if (_f4757_)
+									if (read_ids)
 									{
 										next_id = ReadLongAttribute(XMLATT_NEXT_ID, next_id);
 									}
@@ -1146,7 +1146,7 @@ namespace FTLib
 																			}
 																		}
 
-																		if (_f4757_)
+																		if (read_ids)
 																		{
 																			line.ID = ReadLongAttribute(_f45d0_, line.ID);
 																		}
@@ -1691,7 +1691,7 @@ namespace FTLib
                                 }
                                 else
                                 {
-                                    if (!_f4757_ && !_f4758_)
+                                    if (!read_ids && !_f4758_)
                                     {
                                         cc._f39a5_._f3989_ = cc._f39a5_.target_id = 0;
                                     }
@@ -1796,7 +1796,7 @@ namespace FTLib
                             }
                             else
                             {
-                                if (!_f4757_ && !_f4758_)
+                                if (!read_ids && !_f4758_)
                                 {
                                     // A missing terminal component is made negative rather than
                                     // zero, which keeps the old id recoverable as its absolute
@@ -1831,7 +1831,7 @@ namespace FTLib
                             }
                             else
                             {
-                                if (!_f4757_ && !_f4758_)
+                                if (!read_ids && !_f4758_)
                                 {
                                     cd.component_id = 0;
                                 }
@@ -2155,7 +2155,7 @@ namespace FTLib
                             }
                             else
                             {
-                                if (!_f4757_ && !_f4758_)
+                                if (!read_ids && !_f4758_)
                                 {
                                     entry.component_id = -entry.component_id;
                                 }
@@ -2194,7 +2194,7 @@ namespace FTLib
                                     }
                                     else
                                     {
-                                        if (!_f4757_ && !_f4758_)
+                                        if (!read_ids && !_f4758_)
                                         {
                                             wire_line.Wire.FirstEnd.target_id = 0;
                                         }
@@ -2220,7 +2220,7 @@ namespace FTLib
                                     }
                                     else
                                     {
-                                        if (!_f4757_ && !_f4758_)
+                                        if (!read_ids && !_f4758_)
                                         {
                                             wire_line.Wire.SecondEnd.target_id = 0;
                                         }

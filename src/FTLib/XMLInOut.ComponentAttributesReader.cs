@@ -70,7 +70,7 @@ namespace FTLib
                             component._f340c_._f1ca4_ = beta;
                         // The numeric value is read only when one of these two reader flags is
                         // set; otherwise it keeps its current value.
-                        if (_f4757_ || _f4758_)
+                        if (read_ids || _f4758_)
                         {
                             component._f340c_.designation_id = ReadLongAttribute(_f45ad_, 0L);
                         }
@@ -156,7 +156,7 @@ namespace FTLib
                         }
                         // When neither branch above ran, ca is still null here and this code
                         // dereferences it.
-                        if (_f4757_)
+                        if (read_ids)
                         {
                             // With this flag set the file's ID is taken over directly, and the
                             // attribute's own ID is the default.
@@ -338,7 +338,7 @@ namespace FTLib
                         // The network name is stored even when empty, clearing any earlier name.
                         string network = ReadString(_f45e0_, "");
                         con._f39a5_.target_reference = network;
-                        if (_f4757_ || _f4758_)
+                        if (read_ids || _f4758_)
                         {
                             con._f39a5_.target_id = ReadLongAttribute(_f46c9_, 0L);
                         }

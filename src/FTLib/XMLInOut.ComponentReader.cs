@@ -60,7 +60,7 @@ namespace FTLib
                 long[][] thread_indices = null;
                 // Both formats read thread indices as well. An empty thread array is normalised to
                 // null so later checks only need a null test.
-                if (_f4757_ || _f4758_)
+                if (read_ids || _f4758_)
                 {
                     connector_indices = ReadLongArray(_f4590_);
                     thread_indices = _f47d9_(_f4738_);
@@ -69,7 +69,7 @@ namespace FTLib
                     // An index equal to this element's designation without its first character is
                     // redirected to the new component's ID. For example, designation "X42" turns
                     // index 42 into the component's ID.
-                    if (!_f4757_ && connector_indices != null && this_designation != null && this_designation.Length > 1)
+                    if (!read_ids && connector_indices != null && this_designation != null && this_designation.Length > 1)
                     {
                         for (int i = 0; i < connector_indices.Length; ++i)
                             if (connector_indices[i].ToString() == this_designation.Substring(1))
@@ -225,7 +225,7 @@ namespace FTLib
                     catch { }
                 }
 
-                if (_f4757_)
+                if (read_ids)
                 {
                     var link_part = ReadString(_f45cf_, "");
                     // The ID is the designation without its first character, for example "X17"
@@ -298,7 +298,7 @@ namespace FTLib
                     _f48f4_._f3388_--;
                 }
 
-                if (_f4757_ || _f4758_)
+                if (read_ids || _f4758_)
                     _f48f4_.master_device_id = ReadLongAttribute(_f45b0_, 0);
 
                 _f48f4_.external_reference = ReadString(_f46a0_);
@@ -578,43 +578,43 @@ namespace FTLib
                             {
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
-                                        _f4997_ = ReadComponentDefinition(_f4757_ || _f4758_);
+                                        _f4997_ = ReadComponentDefinition(read_ids || _f4758_);
                             }
                             else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4643_)
                             {
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
-                                        _f499c_ = ReadPlotDefinition(_f4757_ || _f4758_);
+                                        _f499c_ = ReadPlotDefinition(read_ids || _f4758_);
                             }
                             else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4657_)
                             {
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
-                                        _f4998_ = ReadDirectoryDefinition(_f4757_ || _f4758_);
+                                        _f4998_ = ReadDirectoryDefinition(read_ids || _f4758_);
                             }
                             else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4658_)
                             {
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
-                                        _f4999_ = ReadParameterDefinition(_f4757_ || _f4758_);
+                                        _f4999_ = ReadParameterDefinition(read_ids || _f4758_);
                             }
                             else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4659_)
                             {
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
-                                        _f499a_ = ReadValueDefinition(_f4757_ || _f4758_);
+                                        _f499a_ = ReadValueDefinition(read_ids || _f4758_);
                             }
                             else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f465a_)
                             {
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
-                                        _f499b_ = ReadValueDefinition(_f4757_ || _f4758_);
+                                        _f499b_ = ReadValueDefinition(read_ids || _f4758_);
                             }
                             else if (input.Name == _f459a_ && ReadString(_f4576_, "") == _f4701_)
                             {
                                 if (_f48f4_.ObjType == FTObject.ObjectType.Table)
                                 {
-                                    _f499d_ = ReadFlexListDefinition(flex_list_map, _f4757_ || _f4758_);
+                                    _f499d_ = ReadFlexListDefinition(flex_list_map, read_ids || _f4758_);
                                 }
                             }
                             else if (SharedResources.IsFeatureEnabled(SharedResources.Features.FluidDrawV6) && input.Name == _f459a_ && ReadString(_f4576_, "") == _f4708_)
@@ -622,7 +622,7 @@ namespace FTLib
                                 if (!input.IsEmptyElement)
                                     if (_f48f4_.ObjType == FTObject.ObjectType.Table)
                                     {
-                                        _f499e_ = ReadStaticTableDefinition(static_table_map, _f4757_ || _f4758_);
+                                        _f499e_ = ReadStaticTableDefinition(static_table_map, read_ids || _f4758_);
                                     }
                             }
                             else if (input.Name == _f4667_)

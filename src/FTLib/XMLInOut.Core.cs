@@ -55,13 +55,13 @@ namespace FTLib {
     /// Switches set by the callers before a read or write.
     /// </summary>
     public bool is_compressed;          // the file is written compressed
-    public bool _f4754_;                // the file read was gzip-compressed with the highest compression
+    public bool high_compression;                // the file read was gzip-compressed with the highest compression
     public bool output_binary_as_hex;   // with is_compressed: binary content (coordinates, images) goes as hex
     public bool frame_editor_mode;      // the drawing frame editor saves: its own creator text, no properties
     public bool skip_drawing_settings;
     public bool skip_page_division;
     public bool write_png_preview;
-    public bool _f4757_;
+    public bool read_ids;
     public bool _f4758_;
     public bool _f475a_;   // a component is written with its attributes only
     public bool _f475c_;
@@ -128,7 +128,7 @@ namespace FTLib {
     /// left behind the header, where the encrypted data begins. Otherwise it is set back to the
     /// start.
     /// </summary>
-    private static bool _f4767_(Stream stream) {
+    private static bool ReadEncryptedFileHeader(Stream stream) {
       byte[] header = SharedResources.EncryptedFileHeader;
       byte[] buffer = new byte[header.Length];
       long start = stream.Position;
@@ -148,7 +148,7 @@ namespace FTLib {
     /// True when the stream starts with the gzip magic number; the stream is set back to where
     /// it was.
     /// </summary>
-    private static bool _f497c_(Stream stream) {
+    private static bool IsGZipStream(Stream stream) {
       byte[] buffer = new byte[2];
       long start = stream.Position;
       int len = stream.Read(buffer, 0, 2);
@@ -163,7 +163,7 @@ namespace FTLib {
       try {
         if (filename != null && File.Exists(filename)) {
           using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read)) {
-            return _f4767_(fs);
+            return ReadEncryptedFileHeader(fs);
           }
         }
       }
@@ -178,7 +178,7 @@ namespace FTLib {
     private bool _f476d_(string filename, string password) {
       try {
         using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read)) {
-          if (!_f4767_(fs))
+          if (!ReadEncryptedFileHeader(fs))
             return false;
           using (AesCryptoHashStream cs = _f2cf5_(fs, password))
           using (GZipStream gzipstream = new GZipStream(cs.cs, CompressionMode.Decompress))

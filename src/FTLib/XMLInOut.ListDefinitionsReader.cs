@@ -939,7 +939,7 @@ namespace FTLib
                             {
                             // Files that are not gzip streams return null without being
                             // decompressed.
-                            if(!_f497c_(fillStream))
+                            if(!IsGZipStream(fillStream))
                                 return null;
                             using(gzStream = new System.IO.Compression.GZipStream(fillStream, System.IO.Compression.CompressionMode.Decompress))
                                 {

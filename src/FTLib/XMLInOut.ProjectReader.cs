@@ -176,17 +176,17 @@ namespace FTLib {
                     try {
                         if (project._f4252_ != null) {
                             // Rebuilds _f2dc3_ from the _f2dc4_ keys. A circuit is added when
-                            // either of its two keys, from _f4234_ or _f4235_, appears in the
+                            // either of its two keys, from GetDottedPagePath or GetDottedPath, appears in the
                             // list. A failing lookup skips only that circuit.
                             foreach (FTCircuit ct in project._f4252_) {
                                 if (ct.PartsListSettings.titles != null) {
                                     ct.PartsListSettings.circuit_ids = (new List<long>());
                                     foreach (FTCircuit ctx in project._f4252_) {
                                         try {
-                                            if (ct.PartsListSettings.titles.Contains(project._f4252_._f4234_(ctx))) {
+                                            if (ct.PartsListSettings.titles.Contains(project._f4252_.GetDottedPagePath(ctx))) {
                                                 ct.PartsListSettings.circuit_ids.Add(ctx.ID);
                                             }
-                                            else if (ct.PartsListSettings.titles.Contains(project._f4252_._f4235_(ctx))) {
+                                            else if (ct.PartsListSettings.titles.Contains(project._f4252_.GetDottedPath(ctx))) {
                                                 ct.PartsListSettings.circuit_ids.Add(ctx.ID);
                                             }
                                         }
@@ -203,7 +203,7 @@ namespace FTLib {
                                 try {
                                     // Computed once per circuit. It is the host name that text
                                     // variables in this circuit are rewritten to.
-                                    string filename_relative = project._f4252_._f4235_(hwlib);
+                                    string filename_relative = project._f4252_.GetDottedPath(hwlib);
                                     if (hwlib.UserAttributes != null && hwlib.UserAttributes.Count > 0) {
                                         // Ids and names share one set, so a text variable may
                                         // refer to an attribute by either.
@@ -342,21 +342,21 @@ namespace FTLib {
         /// </summary>
         void RemapImportedIds(FTCircuit circ) {
             // The attribute map is checked before the component map, so an old id found in both
-            // resolves to the attribute. Without _f4757_ or _f4758_, a hit counts only if the text
+            // resolves to the attribute. Without read_ids or _f4758_, a hit counts only if the text
             // entry contains the attribute's id (its name when id is null) or the component's
             // designation. An id found in neither map becomes -1 in that case, and otherwise keeps
             // its old value.
             long MapLinkedId(FTComponent comp, string str, long linked_id) {
                 try {
                     if (attrib_id_mapping.TryGetValue(linked_id, out FTComponent.ComponentAttribute attr)) {
-                        if (_f4757_ || _f4758_ || str.Contains(attr.id ?? attr.name)) {
+                        if (read_ids || _f4758_ || str.Contains(attr.id ?? attr.name)) {
                             return attr.ID;
                         }
                     } else if (comp_id_mapping.TryGetValue(linked_id, out FTComponent an_comp)) {
-                        if (_f4757_ || _f4758_ || str.Contains(an_comp.designation)) {
+                        if (read_ids || _f4758_ || str.Contains(an_comp.designation)) {
                             return an_comp.ID;
                         }
-                    } else if (!_f4757_ && !_f4758_) {
+                    } else if (!read_ids && !_f4758_) {
                         return -1L;
                     }
                 } catch {

@@ -603,10 +603,10 @@ namespace FTLib
                         {
                             connector.GraphProps.state = FTConnector.ConnectorGraphics.State.Selected;
                         }
-                        // The stored ID replaces the generated one only when _f4757_ is set;
+                        // The stored ID replaces the generated one only when read_ids is set;
                         // otherwise the connector keeps its new ID, which the relinking step then
                         // writes into the text.
-                        if (_f4757_)
+                        if (read_ids)
                             connector.ID = ReadLongAttribute(_f45d0_, connector.ID);
                     }
                     else

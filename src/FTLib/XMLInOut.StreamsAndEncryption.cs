@@ -61,11 +61,11 @@ namespace FTLib
 
                             FileStream filestream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
 
-                            if (!string.IsNullOrEmpty(ixio.password) && _f4767_(filestream)) {
+                            if (!string.IsNullOrEmpty(ixio.password) && ReadEncryptedFileHeader(filestream)) {
                                 cs = XMLInOut._f2cf5_(filestream, ixio.password);
                                 gzipstream = new GZipStream(cs.cs, CompressionMode.Decompress);
                             } else {
-                                if (!_f497c_(filestream)) {
+                                if (!IsGZipStream(filestream)) {
                                     filestream.Close();
                                     return null;
                                 }
@@ -152,7 +152,7 @@ namespace FTLib
                                     int BUFFSIZE = 1000000;
                                     long nBytesToDecompress = fs.Length;
                                     
-                                    if (password != null && password.Length > 0 && _f4767_(fs)) {
+                                    if (password != null && password.Length > 0 && ReadEncryptedFileHeader(fs)) {
 
                                         cs = XMLInOut._f2cf5_(fs, password);
                                         gzipstream = new GZipStream(cs.cs, CompressionMode.Decompress);
@@ -299,7 +299,7 @@ namespace FTLib
             if (filename != null && File.Exists(filename)) {
                 try {
 
-                    byte[] data = _f4779_(filename, password, out _f4754_);
+                    byte[] data = _f4779_(filename, password, out high_compression);
                     if (data != null && open_stream(data)) {
                         return true;
                     }
@@ -318,11 +318,11 @@ namespace FTLib
 
                         FileStream filestream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
 
-                        if (password != null && password.Length > 0 && _f4767_(filestream)) {
+                        if (password != null && password.Length > 0 && ReadEncryptedFileHeader(filestream)) {
                             cs = XMLInOut._f2cf5_(filestream, password);
                             gzipstream = new GZipStream(cs.cs, CompressionMode.Decompress);
                         } else {
-                            if (!_f497c_(filestream)) {
+                            if (!IsGZipStream(filestream)) {
                                 filestream.Close();
                                 return false;
                             }

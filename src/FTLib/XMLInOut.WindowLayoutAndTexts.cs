@@ -59,9 +59,9 @@ namespace FTLib
                 {
                     Stream st = fileStream;
                     bool compressed = false;
-                    // Compression is decided by _f497c_ on the raw file stream before any wrapper
+                    // Compression is decided by IsGZipStream on the raw file stream before any wrapper
                     // is created, so plain and compressed layouts share one loader.
-                    if (_f497c_(fileStream))
+                    if (IsGZipStream(fileStream))
                     {
                         compressed = true;
                     }
