@@ -337,10 +337,10 @@ namespace FTLib
                         domH = true;
                 }
 
-                if (comp._f3406_._f3870_("springL"))
+                if (comp._f3406_.GetBoolValue("springL"))
                     springL = true;
 
-                if (comp._f3406_._f3870_("springR"))
+                if (comp._f3406_.GetBoolValue("springR"))
                     springR = true;
 
                 // Spool bodies are taken in value-class order, up to four. Extra entries and
@@ -593,7 +593,7 @@ namespace FTLib
                 }
 
                 // The type tag is set last, so a failure in any earlier step leaves it unset.
-                comp._f394c_._f526_ = "directional-valve";
+                comp._f394c_.mo_class = "directional-valve";
             }
             catch (Exception ex)
             {

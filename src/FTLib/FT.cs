@@ -597,16 +597,16 @@ namespace FTLib
             {
                 if (ak > 0.0)
                 {
-                    c._f3406_._f3875_("d_piston", Math.Round(Math.Sqrt(ak / Math.PI) * 2.0, 5));
+                    c._f3406_.SetParameterValue("d_piston", Math.Round(Math.Sqrt(ak / Math.PI) * 2.0, 5));
                     if (ar > 0.0)
                     {
                         double d = ak - ar;
-                        c._f3406_._f3875_("d_rod", Math.Round(Math.Sqrt(d / Math.PI) * 2.0, 5));
+                        c._f3406_.SetParameterValue("d_rod", Math.Round(Math.Sqrt(d / Math.PI) * 2.0, 5));
                     }
                 }
                 else if (ak_r > 0.0)
                 {
-                    c._f3406_._f3875_("d_piston", Math.Round(Math.Sqrt(ak_r / Math.PI) * 2.0, 5));
+                    c._f3406_.SetParameterValue("d_piston", Math.Round(Math.Sqrt(ak_r / Math.PI) * 2.0, 5));
                     if (ar_l > 0.0)
                     {
                         double num = ak_r - ar_l;
@@ -614,7 +614,7 @@ namespace FTLib
                         {
                             num = ak_r - 1.22993;
                         }
-                        c._f3406_._f3875_("d_rod", Math.Round(Math.Sqrt(num / Math.PI) * 2.0, 5));
+                        c._f3406_.SetParameterValue("d_rod", Math.Round(Math.Sqrt(num / Math.PI) * 2.0, 5));
                     }
                 }
             }

@@ -60,7 +60,7 @@ namespace FTLib
 			/// returned. Dictionary order decides among duplicates. A null name throws inside the
 			/// try and yields null.
 			/// </summary>
-			public FTKB.FTClass.FTParameter _f1607_(string name)
+			public FTKB.FTClass.FTParameter FindParameter(string name)
 			{
 				try
 				{
@@ -75,7 +75,7 @@ namespace FTLib
 				return null;
 			}
 
-			public FTKB.FTClass.FTParameter _f386d_(string label)
+			public FTKB.FTClass.FTParameter FindByLabel(string label)
 			{
 				try
 				{
@@ -91,7 +91,7 @@ namespace FTLib
 				return null;
 			}
 
-			public FTKB.FTClass.FTParameter _f386e_(string code)
+			public FTKB.FTClass.FTParameter FindByShortName(string code)
 			{
 				try
 				{
@@ -107,7 +107,7 @@ namespace FTLib
 				return null;
 			}
 
-			public FTKB.FTClass.FTParameter _f386f_(string @alias)
+			public FTKB.FTClass.FTParameter FindByAlias(string @alias)
 			{
 				try
 				{
@@ -127,9 +127,9 @@ namespace FTLib
 			/// Returns false both when the value is false and when the parameter is missing or is
 			/// not a bool, so the two cases cannot be told apart.
 			/// </summary>
-			public bool _f3870_(string name) // fetch a boolean parameter by name
+			public bool GetBoolValue(string name) // fetch a boolean parameter by name
 			{
-				FTKB.FTClass.FTParameter p = _f1607_(name);
+				FTKB.FTClass.FTParameter p = FindParameter(name);
 				if (p != null && p is FTKB.FTClass.FTParameterBool)
 					return ((FTKB.FTClass.FTParameterBool)p).BoolValue;
 				else
@@ -140,9 +140,9 @@ namespace FTLib
 			/// The value comes from GetMoUnitValue; the result is false when the parameter is
 			/// missing or not real.
 			/// </summary>
-			public bool _f3871_(string name, out double val) // fetch a real parameter by name
+			public bool GetRealValue(string name, out double val) // fetch a real parameter by name
 			{
-				FTKB.FTClass.FTParameter p = _f1607_(name);
+				FTKB.FTClass.FTParameter p = FindParameter(name);
 				if (p != null && p is FTKB.FTClass.FTParameterReal)
 				{
 					val = ((FTKB.FTClass.FTParameterReal)p).GetMoUnitValue();
@@ -159,9 +159,9 @@ namespace FTLib
 			/// A string parameter is accepted as well, when its text has an entry in
 			/// mo_value_mapping; the mapped integer is returned.
 			/// </summary>
-			public bool _f3872_(string name, out int val) // fetch an integer parameter by name
+			public bool GetIntValue(string name, out int val) // fetch an integer parameter by name
 			{
-				FTKB.FTClass.FTParameter p = _f1607_(name);
+				FTKB.FTClass.FTParameter p = FindParameter(name);
 				if (p != null && p is FTKB.FTClass.FTParameterInt)
 				{
 					val = ((FTKB.FTClass.FTParameterInt)p).IntValue;
@@ -180,9 +180,9 @@ namespace FTLib
 				return false;
 			}
 
-			public string _f3873_(string name) // fetch a string parameter by name
+			public string GetStringValue(string name) // fetch a string parameter by name
 			{
-				FTKB.FTClass.FTParameter p = _f1607_(name);
+				FTKB.FTClass.FTParameter p = FindParameter(name);
 				if (p != null && p is FTKB.FTClass.FTParameterString)
 					return ((FTKB.FTClass.FTParameterString)p).StringValue;
 				else
@@ -194,7 +194,7 @@ namespace FTLib
 			/// real. The search then continues, and null is returned when no real parameter is
 			/// found.
 			/// </summary>
-			public FTKB.FTClass.FTParameterReal _f3874_(string name, bool val, double display_value) // update a real parameter by name
+			public FTKB.FTClass.FTParameterReal SetRealDisplayValue(string name, bool val, double display_value) // update a real parameter by name
 			{
 				if (Parameter != null)
 				{
@@ -232,7 +232,7 @@ namespace FTLib
 			/// Updates only bool parameters. A key match of another type falls through to the label
 			/// search, which can hit a different parameter.
 			/// </summary>
-			public FTKB.FTClass.FTParameter _f3875_(string name, bool val) // update a boolean parameter by name
+			public FTKB.FTClass.FTParameter SetParameterValue(string name, bool val) // update a boolean parameter by name
 			{
 				if (Parameter != null)
 				{
@@ -261,7 +261,7 @@ namespace FTLib
 				return null;
 			}
 
-			public FTKB.FTClass.FTParameter _f3875_(string name, int val) // update an integer parameter by name
+			public FTKB.FTClass.FTParameter SetParameterValue(string name, int val) // update an integer parameter by name
 			{
 				if (Parameter != null)
 				{
@@ -292,7 +292,7 @@ namespace FTLib
 				return null;
 			}
 
-			public FTKB.FTClass.FTParameter _f3875_(string name, double val) // update a real parameter by name
+			public FTKB.FTClass.FTParameter SetParameterValue(string name, double val) // update a real parameter by name
 			{
 				if (Parameter != null)
 				{
@@ -321,7 +321,7 @@ namespace FTLib
 				return null;
 			}
 
-			public FTKB.FTClass.FTParameter _f3875_(string name, string val) // update a string parameter by name
+			public FTKB.FTClass.FTParameter SetParameterValue(string name, string val) // update a string parameter by name
 			{
 				if (Parameter != null)
 				{
@@ -478,13 +478,13 @@ namespace FTLib
 			#endregion
 
 			#region Members and members as Properties
-			public string _f526_;	// modelica class name
+			public string mo_class;	// modelica class name
 
-			public bool _f3876_ = false; // was manually selected in the KB or custom symbol editor
-			public bool _f3877_ = false; // is a super class, maybe not used anymore
+			public bool manually_selected = false; // was manually selected in the KB or custom symbol editor
+			public bool is_super_class = false; // is a super class, maybe not used anymore
 
 			public bool _f3878_;
-			public bool _f3879_ // does it have relationships declared in the KB
+			public bool has_kb_relationships // does it have relationships declared in the KB
 			{
 				get
 				{
@@ -492,9 +492,9 @@ namespace FTLib
 					{
 						// The lookup key is the upper-cased class name, so matching ignores case.
 						// A spec that is present but has no relationship data still gives false.
-						if (_f526_ != null && SharedResources.SymbolSpecification != null && SharedResources.SymbolSpecification.ContainsKey(_f526_.ToUpper()))
+						if (mo_class != null && SharedResources.SymbolSpecification != null && SharedResources.SymbolSpecification.ContainsKey(mo_class.ToUpper()))
 						{
-							SymbolSpec ss = SharedResources.SymbolSpecification[_f526_.ToUpper()];
+							SymbolSpec ss = SharedResources.SymbolSpecification[mo_class.ToUpper()];
 							if (ss._f3d3a_ != null) return true;
 							return false;
 						}
@@ -504,7 +504,7 @@ namespace FTLib
 				}
 			}
 
-			public bool _f387a_
+			public bool user_placed
 			{
 				get
 				{
@@ -512,7 +512,7 @@ namespace FTLib
 					{
 						// The "solenoid-coil" class always counts as user-placed, whatever the
 						// manual-selection flag says.
-						return _f3876_ || (_f526_ != null && _f526_ == @"solenoid-coil");
+						return manually_selected || (mo_class != null && mo_class == @"solenoid-coil");
 					}
 					catch
 					{
@@ -520,10 +520,10 @@ namespace FTLib
 					}
 				}
 			} // is (partially) placed by the user
-			public List<SymbolRequirement> _f387b_; // list of relationships
+			public List<SymbolRequirement> symbol_requirements; // list of relationships
 
 			/// <summary>
-			/// Shallow copy: the relationship list _f387b_ is shared with the original.
+			/// Shallow copy: the relationship list symbol_requirements is shared with the original.
 			/// </summary>
 			public FTComponent.MORelationship Clone()
 			{

@@ -240,7 +240,7 @@ namespace FTLib
                             {
                                 if (comp._f3501_)
                                 {
-                                    string val = comp._f3406_._f3873_("name");
+                                    string val = comp._f3406_.GetStringValue("name");
                                     if (!string.IsNullOrEmpty(val))
                                     {
                                         if (!boxes.ContainsKey(val))
@@ -255,7 +255,7 @@ namespace FTLib
                             // class component
                             if (comp._f34fd_)
                             {
-                                string val = comp._f3406_._f3873_("name");
+                                string val = comp._f3406_.GetStringValue("name");
                                 if (!string.IsNullOrEmpty(val))
                                 {
                                     //  find parent grafcet box
@@ -284,7 +284,7 @@ namespace FTLib
                             }
                             else if (comp._f34fe_)
                             {
-                                string val = comp._f3406_._f3873_("var");
+                                string val = comp._f3406_.GetStringValue("var");
                                 if (!string.IsNullOrEmpty(val))
                                 {   
                                     if (!variables.ContainsKey(val))
@@ -295,7 +295,7 @@ namespace FTLib
                             }
                             else if (comp._f3501_)
                             {
-                                string val = comp._f3406_._f3873_("name");
+                                string val = comp._f3406_.GetStringValue("name");
                                 if (!string.IsNullOrEmpty(val))
                                 {
                                     // A box itself is listed as "XG<name>". It is skipped if a
@@ -355,7 +355,7 @@ namespace FTLib
                 {
                     if (comp._f3406_ != null && comp._f3406_.MoName != null && comp._f3406_.MoName.StartsWith("ET.PLC.GrafcetPLC_"))
                     {
-                        string relatedPages = comp._f3406_._f3873_("related_grafcet_pages");
+                        string relatedPages = comp._f3406_.GetStringValue("related_grafcet_pages");
                         if (!string.IsNullOrEmpty(relatedPages))
                         {
                             // Entries may be separated by comma, space or semicolon. Empty pieces
@@ -395,7 +395,7 @@ namespace FTLib
                             // action components
                             if (comp._f34fe_)
                             {
-                                string val = comp._f3406_._f3873_("var");
+                                string val = comp._f3406_.GetStringValue("var");
                                 if (!string.IsNullOrEmpty(val))
                                 {
                                     if (!variables.Contains(val))
@@ -469,7 +469,7 @@ namespace FTLib
                             {
                                 if (comp._f3501_)
                                 {
-                                    string val = comp._f3406_._f3873_("name");
+                                    string val = comp._f3406_.GetStringValue("name");
                                     if (!string.IsNullOrEmpty(val))
                                     {
                                         if (!boxes.ContainsKey(val))
@@ -502,7 +502,7 @@ namespace FTLib
                             // class component
                             if (comp._f34fd_)
                             {
-                                string val = comp._f3406_._f3873_("name");
+                                string val = comp._f3406_.GetStringValue("name");
                                 if (!string.IsNullOrEmpty(val))
                                 {
                                     // find parent grafcet box
@@ -716,7 +716,7 @@ namespace FTLib
             {
                 // only for (pneumatic) "Components.Cylinder" have stacking pressure chambers
                 FTComponent comp = con.component;
-                if (comp._f394c_ != null && comp._f394c_._f3877_ && comp._f340c_.blueprint_object
+                if (comp._f394c_ != null && comp._f394c_.is_super_class && comp._f340c_.blueprint_object
                     && comp._f340c_.designation_id > 0 && comp.ConnectorCount == 2)
                 {
                     // The visited set stops cycles. Meeting a connector twice ends the chain at

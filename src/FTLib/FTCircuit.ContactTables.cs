@@ -34,7 +34,7 @@ namespace FTLib
 								// First pass: attach a table to each label connector. New tables
 								// are only collected here and added to comps after this pass, so
 								// the list is never changed while it is being enumerated.
-								bool flag = comp._f394c_ != null && comp._f394c_._f387a_;
+								bool flag = comp._f394c_ != null && comp._f394c_.user_placed;
 								if (flag)
 								{
 									FTConnector connector = comp.FindVirtualConnector();

@@ -934,7 +934,7 @@ namespace FTLib
                         {
                             if (component._f3501_)
                             {
-                                string item = component._f3406_._f3873_("name");
+                                string item = component._f3406_.GetStringValue("name");
                                 if (!list.Contains(item))
                                 {
                                     list.Add(item);

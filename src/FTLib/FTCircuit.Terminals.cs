@@ -596,7 +596,7 @@ namespace FTLib
 									foreach( FTComponent comp_local in switch_comps_local )
 									{
 										bool is_negated = comp_local.DKI != null && comp_local.DKI.sym_name != null && comp_local.DKI.sym_name.EndsWith("_N");
-										string key = comp_local._f394c_._f526_;
+										string key = comp_local._f394c_.mo_class;
 										// A negated symbol, whose name ends in "_N", looks up its
 										// spec under key+"-n"; lookups are upper-case.
 										if( is_negated )

@@ -83,16 +83,16 @@ namespace FTLib
                         // to every step listed in its "enclosedSubs" parameter.
                         if (comp._f34fd_)
                         {
-                            string flags = comp._f3406_._f3873_("flags");
+                            string flags = comp._f3406_.GetStringValue("flags");
                             // A plain substring test, so any flags value containing "enclosing"
                             // counts, including longer words that contain it.
                             if (!string.IsNullOrEmpty(flags) && flags.Contains("enclosing"))
                             {
-                                string enclosedSubs = comp._f3406_._f3873_("enclosedSubs");
+                                string enclosedSubs = comp._f3406_.GetStringValue("enclosedSubs");
                                 if (!string.IsNullOrEmpty(enclosedSubs))
                                 {
-                                    string stepName = comp._f3406_._f3873_("name");
-                                    string subGrafcet = comp._f3406_._f3873_("subGrafcet");
+                                    string stepName = comp._f3406_.GetStringValue("name");
+                                    string subGrafcet = comp._f3406_.GetStringValue("subGrafcet");
                                     if (!string.IsNullOrEmpty(subGrafcet))
                                         stepName = "G" + subGrafcet + "." + stepName;
                                     // Comma, semicolon and space all separate names; empty entries
@@ -117,7 +117,7 @@ namespace FTLib
                             // longer enclosed ends up empty instead of keeping a stale list.
                             if (comp.Slots != null && comp.Slots.ContainsKey("ActivatedByStep"))
                                 comp.Slots["ActivatedByStep"] = "";
-                            string name = comp._f3406_._f3873_("name");
+                            string name = comp._f3406_.GetStringValue("name");
                             if (!string.IsNullOrEmpty(name))
                                 stepsByName[name] = comp;
                         }
@@ -207,7 +207,7 @@ namespace FTLib
                 switchComps = new Dictionary<FTComponent, FTCircuit>();
                 foreach (FTComponent comp in comps)
                 {
-                    if (comp._f394c_ != null && comp._f394c_._f3879_)
+                    if (comp._f394c_ != null && comp._f394c_.has_kb_relationships)
                         switchComps.Add(comp, ref_circ);
                 }
             }
@@ -1213,7 +1213,7 @@ namespace FTLib
                                                                             targetComp._f3406_.Parameter != null)
                                                                         {
                                                                             string number =
-                                                                                targetComp._f3406_._f3873_("number");
+                                                                                targetComp._f3406_.GetStringValue("number");
                                                                             if (!string.IsNullOrEmpty(number))
                                                                                 values[i] += "-" + number;
                                                                         }

@@ -728,7 +728,7 @@ namespace FTLib
                                     foreach (FTComponent comp2 in Components)
                                         if (comp2._f34fd_)
                                         {
-                                            string ind = comp2._f3406_._f3873_("name");
+                                            string ind = comp2._f3406_.GetStringValue("name");
                                             int refnum;
                                             if (int.TryParse(ind, out refnum) && refnum >= serial)
                                                 serial = refnum + 1;
@@ -737,7 +737,7 @@ namespace FTLib
                                     while (occupied_suffix.Contains(serial))
                                         ++serial;
                                     // درج آدرس جدید, یادآوری آدرس آزاد استفاده شده
-                                    comp._f3406_._f3875_("name", serial.ToString());
+                                    comp._f3406_.SetParameterValue("name", serial.ToString());
                                     occupied_suffix.Add(serial);
                                 }
                         }

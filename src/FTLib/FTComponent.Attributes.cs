@@ -392,7 +392,7 @@ namespace FTLib
                     {
                         if (param.popup != null && (param.popup == "slider" || param.popup == "wheel" || param.popup == "scope") && param is FTKB.FTClass.FTParameterReal)
                         {
-                            if (!_f3406_.Parameter.ContainsKey("use_F_const") || _f3406_._f3870_("use_F_const"))
+                            if (!_f3406_.Parameter.ContainsKey("use_F_const") || _f3406_.GetBoolValue("use_F_const"))
                                 return true;
                         }
                     }

@@ -258,14 +258,14 @@ namespace FTLib
 								if (g._f36d1_ [0].domain == FTObject.Domain.Pneumatic)
 								{
 									_f3406_.MoName = "Pneu.Actuator.CYL_CONF";
-									FTAssert.Verify (_f3406_._f3875_ ("connector_left", conleft) != null);
-									FTAssert.Verify (_f3406_._f3875_ ("connector_right", conright) != null);
+									FTAssert.Verify (_f3406_.SetParameterValue ("connector_left", conleft) != null);
+									FTAssert.Verify (_f3406_.SetParameterValue ("connector_right", conright) != null);
 								}
 								else if (g._f36d1_ [0].domain == FTObject.Domain.Hydraulic)
 								{
 									_f3406_.MoName = "Hyd.Actuator.CYL_CONF";
-									FTAssert.Verify (_f3406_._f3875_ ("connector_left", conleft) != null);
-									FTAssert.Verify (_f3406_._f3875_ ("connector_right", conright) != null);
+									FTAssert.Verify (_f3406_.SetParameterValue ("connector_left", conleft) != null);
+									FTAssert.Verify (_f3406_.SetParameterValue ("connector_right", conright) != null);
 								}
 							}
 
@@ -283,7 +283,7 @@ namespace FTLib
 							new_list.Add (g);
 						}
 
-						FTAssert.Verify (_f3406_._f3875_ ("cylNumber", is_tandem ? 2 : 1) != null);
+						FTAssert.Verify (_f3406_.SetParameterValue ("cylNumber", is_tandem ? 2 : 1) != null);
 
 						if (piston != null)		// Das Kolbenlayer
 						{
@@ -336,8 +336,8 @@ namespace FTLib
 							new_list.Add (g);
 						}
 
-						FTAssert.Verify (_f3406_._f3875_ ("damping_left", cc != null) != null);
-						FTAssert.Verify (_f3406_._f3875_ ("damping_right", cc != null) != null);
+						FTAssert.Verify (_f3406_.SetParameterValue ("damping_left", cc != null) != null);
+						FTAssert.Verify (_f3406_.SetParameterValue ("damping_right", cc != null) != null);
 
 						if (piston_rod != null)		// Die Staebe
 						{
@@ -443,8 +443,8 @@ namespace FTLib
 							new_list.Add (g);
 						}
 
-						FTAssert.Verify (_f3406_._f3875_ ("rod_right", piston_rod != null) != null);
-						FTAssert.Verify (_f3406_._f3875_ ("rod_left", piston_rod != null & is_double) != null);
+						FTAssert.Verify (_f3406_.SetParameterValue ("rod_right", piston_rod != null) != null);
+						FTAssert.Verify (_f3406_.SetParameterValue ("rod_left", piston_rod != null & is_double) != null);
 
 						if (ls != null)		// Feder links
 						{
@@ -470,7 +470,7 @@ namespace FTLib
 							new_list.Add (g);
 						}
 
-						FTAssert.Verify (_f3406_._f3875_ ("spring_left", ls != null) != null);
+						FTAssert.Verify (_f3406_.SetParameterValue ("spring_left", ls != null) != null);
 
 						if (cu != null)		// Feder rechts
 						{
@@ -496,7 +496,7 @@ namespace FTLib
 							new_list.Add (g);
 						}
 
-						FTAssert.Verify (_f3406_._f3875_ ("spring_right", cu != null) != null);
+						FTAssert.Verify (_f3406_.SetParameterValue ("spring_right", cu != null) != null);
 
 						if (new_list.Count > 0)
 						{

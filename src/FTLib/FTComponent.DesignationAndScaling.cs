@@ -36,9 +36,9 @@ namespace FTLib
         public bool _f389d_ { get { bool result = _f3406_.MoName != null && _f3406_.MoName.StartsWith("Pneu.DirectionalValve"); return result; } }
         public bool _f389e_ { get { bool result = _f3406_.MoName != null && _f3406_.MoName.StartsWith("Hyd.DirectionalValve"); return result; } }
         public bool _f389f_ { get { bool result = _f3406_.MoName != null && _f3406_.MoName.StartsWith("Mech.FS3.DistanceRule"); return result; } }
-        public bool _f38a0_ { get { bool result = _f3406_.MoName != null && _f394c_ != null && _f394c_._f526_ == "position-sensor-target"; return result; } }
+        public bool _f38a0_ { get { bool result = _f3406_.MoName != null && _f394c_ != null && _f394c_.mo_class == "position-sensor-target"; return result; } }
         public bool _f38a1_ { get { bool result = _f3406_.MoName != null && (_f3406_.MoName.StartsWith("ET.Source.WaveformGenerator")); return result; } }
-        public bool _f38a2_ { get { bool result = false; try { result = _f3878_ && _f394c_ != null && !_f394c_._f3879_ && (_f394c_._f526_.Contains("pressure")) && FindVirtualConnector() != null; } catch { } return result; } }
+        public bool _f38a2_ { get { bool result = false; try { result = _f3878_ && _f394c_ != null && !_f394c_.has_kb_relationships && (_f394c_.mo_class.Contains("pressure")) && FindVirtualConnector() != null; } catch { } return result; } }
         public bool _f38a3_ { get { bool result = _f3406_.MoName != null && _f3406_.MoName.Contains("ET.Switch.") && _f3406_.MoName.Contains("SwitchManual"); return result; } }
         public bool _f38a4_ { get { bool result = _f3406_.MoName != null && _f3406_.MoName.Contains("ET.Switch.") && _f3406_.MoName.Contains("ProximitySwitch"); return result; } }
         public bool _f38a5_ { get { bool result = _f3406_.MoName != null && _f3406_.MoName.Contains("ET.Switch.") && _f3406_.MoName.Contains("SwitchManual") && _f3406_.MoName.Contains("NoDetent"); return result; } }

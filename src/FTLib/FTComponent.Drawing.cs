@@ -74,9 +74,9 @@ namespace FTLib {
           if(_f34fe_) {
             // A missing "actionType" or "active" attribute leaves the value at 0, which matches
             // none of the action marks below and gives the default pen colour.
-            int actionType = 0;_f3406_._f3872_("actionType", out actionType);
+            int actionType = 0;_f3406_.GetIntValue("actionType", out actionType);
             int active = 0;
-            _f3406_._f3872_("active", out active);
+            _f3406_.GetIntValue("active", out active);
             Pen pen = SharedResources.GetPen(_f372f_(active, Color.Black), SharedResources.StandardLineWidth * zoom);
             double rotation = GraphProps.rotation;
             double scale_x = GraphProps.scale_x;
@@ -149,26 +149,26 @@ namespace FTLib {
             }
             // Only types 5 and 1 show a condition text above the element's left edge.
             if(actionType == 5 || actionType == 1) {
-              string condition = _f3406_._f3873_("condition");
-              bool has_cond_descr = gfc_display == FTCircuit.MasterDescription.Description && !string.IsNullOrEmpty(_f3406_._f3873_("cond-descr"));
+              string condition = _f3406_.GetStringValue("condition");
+              bool has_cond_descr = gfc_display == FTCircuit.MasterDescription.Description && !string.IsNullOrEmpty(_f3406_.GetStringValue("cond-descr"));
               // The description is shown either when the display mode asks for descriptions and
               // one exists, or when the element sets "show-cond-descr" and the mode is not the one
               // that suppresses it.
-              if(!has_cond_descr && gfc_display != FTCircuit.MasterDescription.LikeProduct && _f3406_._f3870_("show-cond-descr")) has_cond_descr = true;
-              if(has_cond_descr) condition = _f3406_._f3873_("cond-descr");
+              if(!has_cond_descr && gfc_display != FTCircuit.MasterDescription.LikeProduct && _f3406_.GetBoolValue("show-cond-descr")) has_cond_descr = true;
+              if(has_cond_descr) condition = _f3406_.GetStringValue("cond-descr");
               if(!string.IsNullOrEmpty(condition)) {
                 _f3730_(g, _fe7c_, zoom, _f1c62_, _fe36_, condition, 
                   new PointD(-GraphProps.extent.Width / 2 + 10 / Math.Abs(scale_x), -GraphProps.extent.Height / 2 - 4 / Math.Abs(scale_y))
                   , ComponentGraphics._f354f_.Left, ComponentGraphics._f3550_.Bottom, Color.Transparent, false, true);
               }
             }
-            string variable = _f3406_._f3873_("allocation");
-            bool has_alloc_descr = gfc_display == FTCircuit.MasterDescription.Description && !string.IsNullOrEmpty(_f3406_._f3873_("alloc-descr"));
-            if(!has_alloc_descr && gfc_display != FTCircuit.MasterDescription.LikeProduct && _f3406_._f3870_("show-alloc-descr")) has_alloc_descr = true;
-            if(has_alloc_descr) variable = _f3406_._f3873_("alloc-descr");
-            else if(actionType == 6) variable = "G" + _f3406_._f3873_("sub-grafcet") + " { " + _f3406_._f3873_("steps") + " }";
+            string variable = _f3406_.GetStringValue("allocation");
+            bool has_alloc_descr = gfc_display == FTCircuit.MasterDescription.Description && !string.IsNullOrEmpty(_f3406_.GetStringValue("alloc-descr"));
+            if(!has_alloc_descr && gfc_display != FTCircuit.MasterDescription.LikeProduct && _f3406_.GetBoolValue("show-alloc-descr")) has_alloc_descr = true;
+            if(has_alloc_descr) variable = _f3406_.GetStringValue("alloc-descr");
+            else if(actionType == 6) variable = "G" + _f3406_.GetStringValue("sub-grafcet") + " { " + _f3406_.GetStringValue("steps") + " }";
             else {
-              string var_name = _f3406_._f3873_("VAR");
+              string var_name = _f3406_.GetStringValue("VAR");
               // Assigning types show "VAR := allocation"; other types show only the variable name.
               if(actionType == 2 || actionType == 3 || actionType == 4 || actionType == 5)
                 var_name += " := " + variable;
@@ -176,7 +176,7 @@ namespace FTLib {
             }
             if(_ff21_) {
               double value;
-              if(_f3406_._f3871_("value", out value)) {
+              if(_f3406_.GetRealValue("value", out value)) {
                 string suffix = "";
                 // In live mode the current value is appended, marked FALSE at 0 and TRUE at 1,
                 // e.g. 1 becomes " (1 / TRUE)".
@@ -194,7 +194,7 @@ namespace FTLib {
           }
           if(_f34fd_) {
             int active = 0;
-            _f3406_._f3872_("active", out active);
+            _f3406_.GetIntValue("active", out active);
             Pen pen = SharedResources.GetPen(_f372f_(active, Color.Black), SharedResources.StandardLineWidth * zoom);
             double rotation = GraphProps.rotation;
             double scale_x = GraphProps.scale_x;
@@ -203,11 +203,11 @@ namespace FTLib {
             double center_y = b.Center.Y;
             bool use_transform = !FTCompare.IsZero(rotation);
 
-            string symbol = _f3406_._f3873_("name");
+            string symbol = _f3406_.GetStringValue("name");
             // Null name and flags are turned into empty strings so the Contains checks and the
             // prefix below cannot throw.
             if(symbol == null)  symbol = "";
-            string flags = _f3406_._f3873_("flags");
+            string flags = _f3406_.GetStringValue("flags");
             if(flags == null)  flags = "";
             // Only one prefix applies; "mentry" wins over "mexit", which wins over "macro".
             if(flags.Contains("mentry"))  symbol = "E" + symbol;
@@ -250,7 +250,7 @@ namespace FTLib {
             }
           }
           if(_f34ff_) {
-            string symbol = _f3406_._f3873_("name");
+            string symbol = _f3406_.GetStringValue("name");
             if(!string.IsNullOrEmpty(symbol)) {
               // Existing brackets are stripped first so the label always has exactly one pair,
               // e.g. "(T1)" and "T1" both show as "(T1)".
@@ -260,17 +260,17 @@ namespace FTLib {
                 , ComponentGraphics._f354f_.Right, ComponentGraphics._f3550_.Center, Color.Transparent, true, false
                 );
             }
-            string cond = _f3406_._f3873_("condition");
-            bool has_cond_descr = gfc_display == FTCircuit.MasterDescription.Description && !string.IsNullOrEmpty(_f3406_._f3873_("cond-descr"));
-            if(!has_cond_descr && gfc_display != FTCircuit.MasterDescription.LikeProduct && _f3406_._f3870_("show-cond-descr")) has_cond_descr = true;
-            if(has_cond_descr) cond = _f3406_._f3873_("cond-descr");
+            string cond = _f3406_.GetStringValue("condition");
+            bool has_cond_descr = gfc_display == FTCircuit.MasterDescription.Description && !string.IsNullOrEmpty(_f3406_.GetStringValue("cond-descr"));
+            if(!has_cond_descr && gfc_display != FTCircuit.MasterDescription.LikeProduct && _f3406_.GetBoolValue("show-cond-descr")) has_cond_descr = true;
+            if(has_cond_descr) cond = _f3406_.GetStringValue("cond-descr");
             if(!string.IsNullOrEmpty(cond)) {
               _f3730_(g, _fe7c_, zoom, _f1c62_, _fe36_, cond, 
                 new PointD(GraphProps.extent.Width / 2 + 4, 0)
                 , ComponentGraphics._f354f_.Left, ComponentGraphics._f3550_.Center, Color.Transparent, true, true
                 );
             }
-            string target = _f3406_._f3873_("target-info");
+            string target = _f3406_.GetStringValue("target-info");
             if(!string.IsNullOrEmpty(target)) {
               _f3730_(g, _fe7c_, zoom, _f1c62_, _fe36_, target, 
                 new PointD(0, GraphProps.extent.Height / 2 + 8)
@@ -279,7 +279,7 @@ namespace FTLib {
             }
           }
           if(_f3501_) {
-            string phase = _f3406_._f3873_("name");
+            string phase = _f3406_.GetStringValue("name");
             if(!string.IsNullOrEmpty(phase)) {
               _f3730_(g, _fe7c_, zoom, _f1c62_, _fe36_, " G" + phase + " ", 
                 new PointD(-GraphProps.extent.Width / 2 + 10, GraphProps.extent.Height / 2)
@@ -310,7 +310,7 @@ namespace FTLib {
         // A component needs at least one layer because later steps write into layer 0.
         if(GraphProps.Layers.Length < 1)  GraphProps.AddLayer("default");
 
-        string picture = _f3406_._f3873_("picture");
+        string picture = _f3406_.GetStringValue("picture");
 
         if(_ff21_ && picture != null) {
           // In live mode the picture is reloaded only when the "picture" attribute changed,
@@ -330,17 +330,17 @@ namespace FTLib {
               // pneumatic actuator pictures depend on parameter values
             if(_f3406_.MoName != null && _f3406_.MoName == "Pneu.ValveGroup.TAA_FS4") {
               int id;
-              if((_f3406_._f3872_("initialPosNo", out id) && id == 1))  picture = "pg1b.pic";
+              if((_f3406_.GetIntValue("initialPosNo", out id) && id == 1))  picture = "pg1b.pic";
               else  picture = "pg1.pic";
             } else if(_f3406_.MoName != null && _f3406_.MoName == "Pneu.ValveGroup.TAB_FS4") {
               int id;
-              if((_f3406_._f3872_("initialPosNo", out id) && id == 2))  picture = "pg2b.pic";
+              if((_f3406_.GetIntValue("initialPosNo", out id) && id == 2))  picture = "pg2b.pic";
               else  picture = "pg2.pic";
             } else if(_f3406_.MoName != null && _f3406_.MoName == "Pneu.Actuator.SemiRotaryMotor2") {
               double start_in;
-              if(_f3406_._f3871_("motor.xStartIn", out start_in)) {
+              if(_f3406_.GetRealValue("motor.xStartIn", out start_in)) {
                 double max_in;
-                if(_f3406_._f3871_("motor.xMaxIn", out max_in)) {
+                if(_f3406_.GetRealValue("motor.xMaxIn", out max_in)) {
                   // Picture depends on whether the start position lies in the lower half of
                   // travel; e.g. start 10 with max 40 gives "par1o.pic".
                   if(start_in < max_in / 2)  picture = "par1o.pic"; else  picture = "par1u.pic";
@@ -397,7 +397,7 @@ namespace FTLib {
             if(GraphProps.Layers != null && GraphProps.Layers.Length > 0) {
               // The actuation symbol is added only once; an existing "CAM" layer stops a second
               // copy.
-              if(_f3406_._f1607_("actuated") != null && GraphProps.FindLayer("CAM") == null) {
+              if(_f3406_.FindParameter("actuated") != null && GraphProps.FindLayer("CAM") == null) {
                 double ref_x = -GraphProps.extent.Width / 2;
                 double ref_factor = -0.5;
                 string symbol_layer = "ARROW";

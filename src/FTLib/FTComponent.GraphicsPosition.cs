@@ -649,7 +649,7 @@ namespace FTLib
                         var m2 = new FTConnector(Domain.ContactConnection);
                         bodyg.AddConnector(m1);
                         bodyg.AddConnector(m2);
-                        if (this._f394c_ != null && this._f394c_._f387a_)
+                        if (this._f394c_ != null && this._f394c_.user_placed)
                         {
                             // The ports sit at the left and right edges of the extent. They are
                             // offset by the layer reference so they are placed relative to the

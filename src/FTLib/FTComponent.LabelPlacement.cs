@@ -594,7 +594,7 @@ namespace FTLib
                 for (int i = 1; i <= 6; i++)
                 {
                     string label_key = "label" + i.ToString();
-                    string label_text = this._f3406_._f3873_(label_key);
+                    string label_text = this._f3406_.GetStringValue(label_key);
                     if (!string.IsNullOrEmpty(label_text))
                     {
                         string left_key = "x" + i.ToString() + "1";
@@ -604,7 +604,7 @@ namespace FTLib
                         double left = 0.0;
                         double right = 0.0;
                         FTLib.FTUnitLength unit_length = FTLib.FTUnitLength.Unit_mm;
-                        FTLib.FTKB.FTClass.FTParameter left_param = this._f3406_._f1607_(left_key);
+                        FTLib.FTKB.FTClass.FTParameter left_param = this._f3406_.FindParameter(left_key);
                         if (left_param != null && left_param is FTLib.FTKB.FTClass.FTParameterReal)
                         {
                             if (mo_units)
@@ -617,7 +617,7 @@ namespace FTLib
                                 left = ((FTLib.FTKB.FTClass.FTParameterReal)left_param).GetValue(left_param.unit.GetUnitString());
                                 unit_length = FTConvert.GetFTUnitLength(left_param.unit.GetUnitString());
                             }
-                            FTLib.FTKB.FTClass.FTParameter right_param = this._f3406_._f1607_(right_key);
+                            FTLib.FTKB.FTClass.FTParameter right_param = this._f3406_.FindParameter(right_key);
                             if (right_param != null && right_param is FTLib.FTKB.FTClass.FTParameterReal)
                             {
                                 right = ((FTLib.FTKB.FTClass.FTParameterReal)right_param).GetValue(FTConvert.GetUnitLengthStr(unit_length));
@@ -743,7 +743,7 @@ namespace FTLib
                 for (int i = 1; ; i++)
                 {
                     string label_key = "label" + i.ToString();
-                    if (this._f3406_._f1607_(label_key) != null)
+                    if (this._f3406_.FindParameter(label_key) != null)
                     {
                         result = i;
                     }
@@ -778,7 +778,7 @@ namespace FTLib
                 for (int i = 1; i <= this._f383b_(); i++)
                 {
                     string label_key = "label" + i.ToString();
-                    string label_text = this._f3406_._f3873_(label_key);
+                    string label_text = this._f3406_.GetStringValue(label_key);
                     if (!string.IsNullOrEmpty(label_text))
                     {
                         string left_key = "x" + i.ToString() + "1";
@@ -786,7 +786,7 @@ namespace FTLib
                         double left = 0.0;
                         double right = 0.0;
                         FTLib.FTUnitAngle unit = FTLib.FTUnitAngle.Unit_deg;
-                        FTLib.FTKB.FTClass.FTParameter left_param = this._f3406_._f1607_(left_key);
+                        FTLib.FTKB.FTClass.FTParameter left_param = this._f3406_.FindParameter(left_key);
                         if (left_param != null && left_param is FTLib.FTKB.FTClass.FTParameterReal)
                         {
                             if (mo_units)
@@ -799,7 +799,7 @@ namespace FTLib
                                 left = ((FTLib.FTKB.FTClass.FTParameterReal)left_param).GetValue(left_param.unit.GetUnitString());
                                 unit = FTConvert.GetFTUnitAngle(left_param.unit.GetUnitString());
                             }
-                            FTLib.FTKB.FTClass.FTParameter right_param = this._f3406_._f1607_(right_key);
+                            FTLib.FTKB.FTClass.FTParameter right_param = this._f3406_.FindParameter(right_key);
                             if (right_param != null && right_param is FTLib.FTKB.FTClass.FTParameterReal)
                             {
                                 right = ((FTLib.FTKB.FTClass.FTParameterReal)right_param).GetValue(FTConvert.GetUnitAngleStr(unit));
@@ -841,7 +841,7 @@ namespace FTLib
                 for (int i = 1; i <= this._f383b_(); i++)
                 {
                     string label_key = "label" + i.ToString();
-                    string label_text = this._f3406_._f3873_(label_key);
+                    string label_text = this._f3406_.GetStringValue(label_key);
                     if (!string.IsNullOrEmpty(label_text))
                     {
                         string left_key = "x" + i.ToString() + "1";
@@ -849,7 +849,7 @@ namespace FTLib
                         double left = 0.0;
                         double right = 0.0;
                         FTLib.FTUnitLength unit_length = FTLib.FTUnitLength.Unit_mm;
-                        FTLib.FTKB.FTClass.FTParameter left_param = this._f3406_._f1607_(left_key);
+                        FTLib.FTKB.FTClass.FTParameter left_param = this._f3406_.FindParameter(left_key);
                         if (left_param != null && left_param is FTLib.FTKB.FTClass.FTParameterReal)
                         {
                             if (mo_units)
@@ -862,7 +862,7 @@ namespace FTLib
                                 left = ((FTLib.FTKB.FTClass.FTParameterReal)left_param).GetValue(left_param.unit.GetUnitString());
                                 unit_length = FTConvert.GetFTUnitLength(left_param.unit.GetUnitString());
                             }
-                            FTLib.FTKB.FTClass.FTParameter right_param = this._f3406_._f1607_(right_key);
+                            FTLib.FTKB.FTClass.FTParameter right_param = this._f3406_.FindParameter(right_key);
                             if (right_param != null && right_param is FTLib.FTKB.FTClass.FTParameterReal)
                             {
                                 right = ((FTLib.FTKB.FTClass.FTParameterReal)right_param).GetValue(FTConvert.GetUnitLengthStr(unit_length));
@@ -956,7 +956,7 @@ namespace FTLib
                 {
                     if (this._f3406_ != null && this._f3406_.MoName != null && (this._f3406_.MoName.Contains("Digital.Logo.Switch") || this._f3406_.MoName.Contains("Digital.Logo.OutputQ")))
                     {
-                        this._f3406_._f3875_("location", (value != null) ? 1 : 0);
+                        this._f3406_.SetParameterValue("location", (value != null) ? 1 : 0);
                     }
                 }
                 catch

@@ -415,7 +415,7 @@ namespace FTLib
             try
             {
                 // The property value is read as a packed ARGB integer.
-                if(_f3406_._f3872_("color" + enabled.ToString(), out argb))
+                if(_f3406_.GetIntValue("color" + enabled.ToString(), out argb))
                 {
                     return Color.FromArgb(argb);
                 }
@@ -758,7 +758,7 @@ namespace FTLib
                 {
                     textColor = foreColor;
                     enabledState = 0;
-                    if(_f3406_._f3872_("enabled", out enabledState))
+                    if(_f3406_.GetIntValue("enabled", out enabledState))
                     {
                         textColor = _f372f_(enabledState, textColor);
                     }

@@ -208,25 +208,25 @@ namespace FTLib
                     if (contact1) totalL = 1; else if (contact3) totalL = 3;
                     if (supplyL) totalL++;
 
-                    FTAssert.Verify(_f3406_._f3875_("pilotL", totalL) != null);
+                    FTAssert.Verify(_f3406_.SetParameterValue("pilotL", totalL) != null);
 
                     int totalR = 0;
                     if (contact2) totalR = 1; else if (contact4) totalR = 3;
                     if (supplyR) totalR++;
 
-                    FTAssert.Verify(_f3406_._f3875_("pilotR", totalR) != null);
+                    FTAssert.Verify(_f3406_.SetParameterValue("pilotR", totalR) != null);
 
                     // A spring is drawn on a side only when that side has a body and neither
                     // manual actuator has a detent. A detent on either side removes both springs.
-                    FTAssert.Verify(_f3406_._f3875_("springL", !(bodyL == null || HasDetent(symLeftManualAct_selected_comp) || HasDetent(symRightManualAct_selected_comp))) != null);
-                    FTAssert.Verify(_f3406_._f3875_("springR", !(bodyR == null || HasDetent(symLeftManualAct_selected_comp) || HasDetent(symRightManualAct_selected_comp))) != null);
+                    FTAssert.Verify(_f3406_.SetParameterValue("springL", !(bodyL == null || HasDetent(symLeftManualAct_selected_comp) || HasDetent(symRightManualAct_selected_comp))) != null);
+                    FTAssert.Verify(_f3406_.SetParameterValue("springR", !(bodyR == null || HasDetent(symLeftManualAct_selected_comp) || HasDetent(symRightManualAct_selected_comp))) != null);
 
-                    _f3406_._f3875_("dirL", GroupSpoolSideIndex(symLeftMechAct_selected_comp));
-                    _f3406_._f3875_("dirR", GroupSpoolSideIndex(symRightMechAct_selected_comp));
+                    _f3406_.SetParameterValue("dirL", GroupSpoolSideIndex(symLeftMechAct_selected_comp));
+                    _f3406_.SetParameterValue("dirR", GroupSpoolSideIndex(symRightMechAct_selected_comp));
                     // aFL reacts to the right dome flag and aFR to the left one. The value drops
                     // from 10 to 5 when the opposite dome is present.
-                    _f3406_._f3875_("aFL", dome && domeR ? 5 : 10);
-                    _f3406_._f3875_("aFR", dome && domeL ? 5 : 10);
+                    _f3406_.SetParameterValue("aFL", dome && domeR ? 5 : 10);
+                    _f3406_.SetParameterValue("aFR", dome && domeL ? 5 : 10);
 
                     List<FTComponent.ComponentGraphics.GraphicsLayer> layers = new List<ComponentGraphics.GraphicsLayer>();
                     double x_aligned = 0;

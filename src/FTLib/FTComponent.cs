@@ -291,7 +291,7 @@ namespace FTLib
     }
     /// <summary>
     /// Decides whether the part is treated as a single contact. Only parts whose first connector is
-    /// electric qualify. Relays, parts with _f3879_ and connlinks always qualify.
+    /// electric qualify. Relays, parts with has_kb_relationships and connlinks always qualify.
     /// </summary>
     public bool _f34e0_(bool reversed)
     {
@@ -302,7 +302,7 @@ namespace FTLib
         List<FTConnector> all_cons = my_comp.GetConnectedConnectors();
         if(all_cons != null && all_cons.Count > 0 && all_cons[0].domain == Domain.Electric)
         {
-          if((my_comp._f394c_ != null && my_comp._f394c_._f3879_) || (my_comp._f3406_ != null && my_comp._f3406_.MoName != null && my_comp._f3406_.MoName.StartsWith("ET.Relay.")))
+          if((my_comp._f394c_ != null && my_comp._f394c_.has_kb_relationships) || (my_comp._f3406_ != null && my_comp._f3406_.MoName != null && my_comp._f3406_.MoName.StartsWith("ET.Relay.")))
             single_contact = true;
           else if(my_comp.ObjType == ObjectType.connlink)
             single_contact = true;

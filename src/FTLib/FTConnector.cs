@@ -177,12 +177,12 @@ namespace FTLib {
 			get {
 				// This property throws if component is null.
 				if(component.ObjType == FTObject.ObjectType._e159_ || component.ObjType == FTObject.ObjectType.connlink) return("A");
-				if(component._f394c_ != null && component._f394c_._f526_ == "directional-valve") {
+				if(component._f394c_ != null && component._f394c_.mo_class == "directional-valve") {
 					if(_f2d74_ == "Y1") return("EL");
 					if(_f2d74_ == "Y2") return("ER");
 				} else if(component._f3500_) {
 					return("A");
-				} // if(component._f394c_ != null && component._f394c_._f526_ == "directional-valve") else
+				} // if(component._f394c_ != null && component._f394c_.mo_class == "directional-valve") else
 				return(_f2d74_);
 			} // get
 		} // public string MoGateMapping
@@ -645,7 +645,7 @@ namespace FTLib {
 				try {
 					if(FTLib.Options.ProgramOptions.SkipSubObjectsForAutoLineDesignation.Value && term._f395b_) {
 						if(term._f394c_ == null) term._f394c_ = new FTComponent.MORelationship();
-						term._f394c_._f3877_ = true;
+						term._f394c_.is_super_class = true;
 					} // if(FTLib.Options.ProgramOptions.SkipSubObjectsForAutoLineDesignation.Value && term._f395b_)
 				} catch {
 				}

@@ -827,21 +827,21 @@ namespace FTLib
                                     {
                                         comp._f394c_ = new FTComponent.MORelationship();
                                     }
-                                    comp._f394c_._f526_ = "universal-interface";
+                                    comp._f394c_.mo_class = "universal-interface";
                                     if (value3._f394c_ == null)
                                     {
                                         value3._f394c_ = new FTComponent.MORelationship();
                                     }
-                                    if (value3._f394c_._f387b_ == null)
+                                    if (value3._f394c_.symbol_requirements == null)
                                     {
-                                        value3._f394c_._f387b_ = new List<SymbolRequirement>();
+                                        value3._f394c_.symbol_requirements = new List<SymbolRequirement>();
                                     }
-                                    value3._f394c_._f387b_.Add(new SymbolRequirement
+                                    value3._f394c_.symbol_requirements.Add(new SymbolRequirement
                                     {
                                         symbol = comp.DKI.sym_name,
                                         connector = ftConnector3._f2d74_,
                                         count = 1,
-                                        _f526_ = "universal-interface"
+                                        mo_class = "universal-interface"
                                     });
                                     ftConnector5._f39a5_.description = "~ElectricContact";
                                     ftConnector4 = comp.FindVirtualConnector();

@@ -200,7 +200,7 @@ namespace FTLib
                                         SymbolSpec doctype = specs[design_number];
                                         try
                                         {
-                                            if (string.IsNullOrEmpty(doctype._f526_))
+                                            if (string.IsNullOrEmpty(doctype.mo_class))
                                             {
                                                 foreach (FTConnector con in comp.GetAllConnectors(connectorList))
                                                 {
@@ -261,9 +261,9 @@ namespace FTLib
                                 {
                                     if (specs.TryGetValue(sub_doc.SymbolName, out SymbolSpec doctype))
                                     {
-                                        if (string.IsNullOrEmpty(doctype._f526_))
+                                        if (string.IsNullOrEmpty(doctype.mo_class))
                                         {
-                                            doctype._f526_ = "universal-interface";
+                                            doctype.mo_class = "universal-interface";
                                         }
 
                                     }
@@ -278,7 +278,7 @@ namespace FTLib
                 }
 
                 // Main pass. It has to run after the type promotion above, because the type checks
-                // further down read _f526_.
+                // further down read mo_class.
                 foreach (FTCircuit scm in prj._f4252_)
                 {
                     System.Collections.Generic.List<FTComponent> to_remove = new System.Collections.Generic.List<FTComponent>();
@@ -444,10 +444,10 @@ namespace FTLib
                                     }
 
                                     {
-                                        if (!string.IsNullOrEmpty(doctype._f526_))
+                                        if (!string.IsNullOrEmpty(doctype.mo_class))
                                         {
                                             comp._f394c_ = new FTComponent.MORelationship();
-                                            comp._f394c_._f526_ = doctype._f526_;
+                                            comp._f394c_.mo_class = doctype.mo_class;
                                         }
 
                                         // The fields below are copied for every matched component,
@@ -470,13 +470,13 @@ namespace FTLib
                                             comp.display_in_parts_lists = false;
                                         }
 
-                                        // These checks call EndsWith on _f526_, so a spec with a
+                                        // These checks call EndsWith on mo_class, so a spec with a
                                         // null type throws here. The exception is caught by the
                                         // per-component handler and the rest of this block is
                                         // skipped for that component.
-                                        if (doctype._f526_.EndsWith("-contact") || doctype._f526_.EndsWith("-interface") || doctype._f526_.EndsWith("solenoid-coil") || doctype._f526_.EndsWith("2d-socket") || doctype._f526_.EndsWith("solenoid-valve-coil"))
+                                        if (doctype.mo_class.EndsWith("-contact") || doctype.mo_class.EndsWith("-interface") || doctype.mo_class.EndsWith("solenoid-coil") || doctype.mo_class.EndsWith("2d-socket") || doctype.mo_class.EndsWith("solenoid-valve-coil"))
                                         {
-                                            if (doctype._f526_.EndsWith("-contact"))
+                                            if (doctype.mo_class.EndsWith("-contact"))
                                             {
                                                 // Contact connectors are renumbered A1, A2, … in the
                                                 // order GetAllConnectors returns them. Any earlier
@@ -529,7 +529,7 @@ namespace FTLib
                                                 }
                                             }
                                         }
-                                        if (doctype._f526_.Equals("2d-object"))
+                                        if (doctype.mo_class.Equals("2d-object"))
                                         {
                                             foreach (FTConnector con in comp.GetAllConnectors())
                                             {
@@ -551,9 +551,9 @@ namespace FTLib
                                         // here, along with untyped "Q"/"QM" specs that have
                                         // requirements. Each electric connector gets its target
                                         // role, and the pneumatic ports are counted per side.
-                                        if (doctype._f526_.EndsWith("-valve") || doctype._f526_.StartsWith("motor-controller") || doctype._f526_.EndsWith("-motor") ||
+                                        if (doctype.mo_class.EndsWith("-valve") || doctype.mo_class.StartsWith("motor-controller") || doctype.mo_class.EndsWith("-motor") ||
                                                 (
-                                                    String.IsNullOrEmpty(doctype._f526_) && (doctype.designation == "Q" || doctype.designation == "QM") && doctype.requirements != null && doctype.requirements.Count > 0)
+                                                    String.IsNullOrEmpty(doctype.mo_class) && (doctype.designation == "Q" || doctype.designation == "QM") && doctype.requirements != null && doctype.requirements.Count > 0)
                                                 )
                                         {
                                             int left_conns = 0;
@@ -562,7 +562,7 @@ namespace FTLib
                                             {
                                                 try
                                                 {
-                                                    if (con.domain == FTObject.Domain.ElectricLabel && (doctype._f526_.EndsWith("-valve") || con.component._f38d1_ == true))
+                                                    if (con.domain == FTObject.Domain.ElectricLabel && (doctype.mo_class.EndsWith("-valve") || con.component._f38d1_ == true))
                                                     {
                                                         con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "solenoid-valve-coil-target";
@@ -622,22 +622,22 @@ namespace FTLib
                                                             error_list += _exe.Message + " | ";
                                                         }
                                                     }
-                                                    else if (con.domain == FTObject.Domain.ElectricLabel && doctype._f526_.StartsWith("motor-controller"))
+                                                    else if (con.domain == FTObject.Domain.ElectricLabel && doctype.mo_class.StartsWith("motor-controller"))
                                                     {
                                                         con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "controller-interface-target";
                                                     }
-                                                    else if (con.domain == FTObject.Domain.ElectricSinglePole && doctype._f526_.StartsWith("motor-controller"))
+                                                    else if (con.domain == FTObject.Domain.ElectricSinglePole && doctype.mo_class.StartsWith("motor-controller"))
                                                     {
                                                         con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "controller-interface-target";
                                                     }
-                                                    else if (con.domain == FTObject.Domain.ElectricLabel && doctype._f526_.EndsWith("-motor"))
+                                                    else if (con.domain == FTObject.Domain.ElectricLabel && doctype.mo_class.EndsWith("-motor"))
                                                     {
                                                         con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "motor-interface-target";
                                                     }
-                                                    else if (con.domain == FTObject.Domain.ElectricSinglePole && doctype._f526_.EndsWith("-motor"))
+                                                    else if (con.domain == FTObject.Domain.ElectricSinglePole && doctype.mo_class.EndsWith("-motor"))
                                                     {
                                                         con._f39a5_ = new FTConnector.ConnectorData();
                                                         con._f39a5_._f154a_ = "motor-interface-target";

@@ -973,11 +973,11 @@ namespace FTLib
                                     SymbolSpec comp_req = null;
                                     // Requirements on the component itself override the shared
                                     // spec for its symbol. Spec keys are upper-case symbol names.
-                                    bool hasOwnRequirements = kv._f394c_ != null && kv._f394c_._f387b_ != null;
+                                    bool hasOwnRequirements = kv._f394c_ != null && kv._f394c_.symbol_requirements != null;
                                     if (hasOwnRequirements)
                                     {
                                         comp_req = new SymbolSpec();
-                                        comp_req.requirements = kv._f394c_._f387b_;
+                                        comp_req.requirements = kv._f394c_.symbol_requirements;
                                     }
                                     else
                                     {

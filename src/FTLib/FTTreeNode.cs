@@ -1424,7 +1424,7 @@ namespace FTLib
 
 		public Dictionary<FTComponent, FTCircuit> GetSwitchComps(bool do_lock = true)
 		{
-			Dictionary<FTComponent, FTCircuit> getSwitchComps() { try { if ( HasPages ) { Dictionary<FTComponent, FTCircuit> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f394c_ != null && comp._f394c_._f3879_ ) { if ( res == null ) res = new Dictionary<FTComponent, FTCircuit>(); res.Add ( comp, circ ); } } } if ( res != null && res.Count > 0 ) { return res; } } } catch { } return null; }
+			Dictionary<FTComponent, FTCircuit> getSwitchComps() { try { if ( HasPages ) { Dictionary<FTComponent, FTCircuit> res = null; foreach ( FTCircuit circ in this ) { foreach ( FTComponent comp in circ.Components ) { if ( comp._f394c_ != null && comp._f394c_.has_kb_relationships ) { if ( res == null ) res = new Dictionary<FTComponent, FTCircuit>(); res.Add ( comp, circ ); } } } if ( res != null && res.Count > 0 ) { return res; } } } catch { } return null; }
 			if ( do_lock )	lock ( _traversalLock ) { return getSwitchComps(); }
 			else return getSwitchComps();
 		}

@@ -16,7 +16,7 @@ namespace FTLib
 
         public string name;
         public FTComponent.DesignatingSystem designating_system;
-        public string _f526_;
+        public string mo_class;
         public string designation;
         public string _f16b7_;
         public string _f3d38_;
@@ -36,7 +36,7 @@ namespace FTLib
     /// </summary>
     public class SymbolRequirement
     {
-        public string _f526_;
+        public string mo_class;
         public string symbol;
         public string connector;
         public int count;

@@ -884,7 +884,7 @@ namespace FTLib
 																	{
 																		FTLine line = Get_Or_Create_Line(line_hash, tag, line_type);
 																		string param_name = ReadString(_f45cf_, "");
-																		FTKB.FTClass.FTParameter param = line._f3406_._f1607_(param_name);
+																		FTKB.FTClass.FTParameter param = line._f3406_.FindParameter(param_name);
 																		if (param != null)
 																		{
 																			string variable = ReadString(_f4584_, null);
@@ -2080,8 +2080,8 @@ namespace FTLib
                                         try
                                         {
                                             FTKB.FTClass.FTParameter found = target_comp != null
-                                                ? target_comp._f3406_._f1607_(setting.ident)
-                                                : target_line._f3406_._f1607_(setting.ident);
+                                                ? target_comp._f3406_.FindParameter(setting.ident)
+                                                : target_line._f3406_.FindParameter(setting.ident);
 
                                             if (found != null)
                                             {
@@ -2377,16 +2377,16 @@ namespace FTLib
                         try
                         {
                             double piston_diameter;
-                            if (comp._f3406_._f3871_("d_piston",
+                            if (comp._f3406_.GetRealValue("d_piston",
                                 out piston_diameter)
-                                && comp._f3406_._f3871_("d_rod",
+                                && comp._f3406_.GetRealValue("d_rod",
                                 out double d))
                             {
                                 double piston_area = piston_diameter * piston_diameter / 4 * Math.PI;
                                 double rod_area = d * d / 4 * Math.PI;
 
-                                comp._f3406_._f3875_("A_piston", piston_area);
-                                comp._f3406_._f3875_("A_ring", piston_area - rod_area);
+                                comp._f3406_.SetParameterValue("A_piston", piston_area);
+                                comp._f3406_.SetParameterValue("A_ring", piston_area - rod_area);
                             }
                         }
                         catch

@@ -175,10 +175,10 @@ public partial class XMLInOut
 				if (info != null) {
 					WriteStartElem (_f4570_);
 					XMLWriteAttribute (_f45d0_, cmp.ID);
-					if (info._f3876_)
+					if (info.manually_selected)
 						WriteStringAttribute (_f4576_, @"solenoid-coil");
-					else if (!string.IsNullOrEmpty (info._f526_))
-						WriteStringAttribute (_f4576_, info._f526_);
+					else if (!string.IsNullOrEmpty (info.mo_class))
+						WriteStringAttribute (_f4576_, info.mo_class);
 					else
 						WriteStringAttribute (_f4576_, @"_unknown");
 					if (!string.IsNullOrEmpty (cmp.designation))

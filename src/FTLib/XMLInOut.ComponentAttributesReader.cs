@@ -207,7 +207,7 @@ namespace FTLib
                         if (input.HasAttributes)
                         {
                             SymbolRequirement variation = new SymbolRequirement();
-                            variation._f526_ = ReadString(_f460f_, null);
+                            variation.mo_class = ReadString(_f460f_, null);
                             variation.symbol = ReadString(_f45ee_, "");
                             variation.connector = ReadString(_f456f_, "");
                             // A missing count defaults to 1.
@@ -240,7 +240,7 @@ namespace FTLib
                     if (input.Name == _f4576_)
                     {
                         if (input.HasAttributes)
-                            component._f394c_._f526_ = ReadString(_f45e0_, "");
+                            component._f394c_.mo_class = ReadString(_f45e0_, "");
                     }
                     else if (input.Name == _f460c_)
                     {
@@ -250,19 +250,19 @@ namespace FTLib
                     else if (input.Name == _f460d_)
                     {
                         if (input.HasAttributes)
-                            component._f394c_._f3876_ = ReadBoolAttribute(_f45e0_, false);
+                            component._f394c_.manually_selected = ReadBoolAttribute(_f45e0_, false);
                     }
                     else if (input.Name == _f4750_)
                     {
                         if (input.HasAttributes)
-                            component._f394c_._f3877_ = ReadBoolAttribute(_f45e0_, false);
+                            component._f394c_.is_super_class = ReadBoolAttribute(_f45e0_, false);
                     }
                     else if (input.Name == _f4744_)
                     {
                         // An empty element leaves the current variant list in place instead of
                         // replacing it with an empty one.
                         if (!input.IsEmptyElement)
-                            component._f394c_._f387b_ = _f481d_();
+                            component._f394c_.symbol_requirements = _f481d_();
                     }
                     else
                     {

@@ -640,7 +640,7 @@ namespace FTLib
                                 var par_des = ReadString(_f45cf_, "");
                                 // The parameter is found by designation. Unknown designations are
                                 // skipped without error.
-                                var kbpar = _f48f4_._f3406_._f1607_(par_des);
+                                var kbpar = _f48f4_._f3406_.FindParameter(par_des);
                                 if (kbpar != null)
                                 {
                                     var opc_server_name = ReadString("opc-server-name");

@@ -348,10 +348,10 @@ namespace FTLib
                 if (component._f394c_ != null)
                 {
                     this.WriteStartElem(_f460b_);
-                    if (component._f394c_._f526_ != null)
+                    if (component._f394c_.mo_class != null)
                     {
                         this.output.WriteStartElement(_f4576_);
-                        this.WriteStringAttribute(_f45e0_, component._f394c_._f526_);
+                        this.WriteStringAttribute(_f45e0_, component._f394c_.mo_class);
                         this.output.WriteEndElement();
                     }
                     if (component._f394c_._f3878_)
@@ -360,22 +360,22 @@ namespace FTLib
                         this.XMLWriteAttribute(_f45e0_, component._f394c_._f3878_);
                         this.output.WriteEndElement();
                     }
-                    if (component._f394c_._f3876_)
+                    if (component._f394c_.manually_selected)
                     {
                         this.output.WriteStartElement(_f460d_);
-                        this.XMLWriteAttribute(_f45e0_, component._f394c_._f3876_);
+                        this.XMLWriteAttribute(_f45e0_, component._f394c_.manually_selected);
                         this.output.WriteEndElement();
                     }
-                    if (component._f394c_._f3877_)
+                    if (component._f394c_.is_super_class)
                     {
                         this.output.WriteStartElement(_f4750_);
-                        this.XMLWriteAttribute(_f45e0_, component._f394c_._f3877_);
+                        this.XMLWriteAttribute(_f45e0_, component._f394c_.is_super_class);
                         this.output.WriteEndElement();
                     }
-                    if (component._f394c_._f387b_ != null && component._f394c_._f387b_.Count > 0)
+                    if (component._f394c_.symbol_requirements != null && component._f394c_.symbol_requirements.Count > 0)
                     {
                         this.output.WriteStartElement(_f4744_);
-                        this._f48b6_(component._f394c_._f387b_);
+                        this._f48b6_(component._f394c_.symbol_requirements);
                         this.output.WriteEndElement();
                     }
                     this.output.WriteEndElement();

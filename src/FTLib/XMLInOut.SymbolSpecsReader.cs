@@ -78,7 +78,7 @@ namespace FTLib
                                                                     row.designating_system = DesignatingSystem.Electric;
                                                                 if (ds == "A")
                                                                     row.designating_system = DesignatingSystem.UserDefined;
-                                                                row._f526_ = ReadString(_f460f_, "");
+                                                                row.mo_class = ReadString(_f460f_, "");
                                                                 // designation and _f16b7_ start with the same value
                                                                 // read from the file.
                                                                 row.designation = row._f16b7_ = ReadString(_f45fe_, "");
@@ -491,7 +491,7 @@ namespace FTLib
                         WriteStringXAttribute(_f45f3_, "E");
                     else if (symbol_info.designating_system == DesignatingSystem.UserDefined)
                         WriteStringXAttribute(_f45f3_, "A");
-                    WriteStringXAttribute(_f460f_, symbol_info._f526_);
+                    WriteStringXAttribute(_f460f_, symbol_info.mo_class);
                     WriteStringXAttribute(_f45fe_, symbol_info.designation);
                     // NW and false are the reader defaults, so these attributes are written only
                     // when they differ from them.
@@ -585,7 +585,7 @@ namespace FTLib
                 foreach (SymbolRequirement requirement in requirements)
                 {
                     output.WriteStartElement(_f457a_);
-                    WriteStringAttribute(_f460f_, requirement._f526_);
+                    WriteStringAttribute(_f460f_, requirement.mo_class);
                     WriteStringAttribute(_f45ee_, requirement.symbol);
                     WriteStringAttribute(_f456f_, requirement.connector);
                     // A count of 1 is left out, because the reader defaults the count to 1.

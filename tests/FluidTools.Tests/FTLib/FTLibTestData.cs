@@ -27,7 +27,7 @@ namespace FluidTools.Tests.FTLib
         {
             var comp = new FTComponent(FTObject.ObjectType.Component);
             comp.designation = designation;
-            comp._f394c_ = new FTComponent.MORelationship { _f526_ = moClass };
+            comp._f394c_ = new FTComponent.MORelationship { mo_class = moClass };
             comp.GraphProps.origin = new PointD(10, 10);
             comp.GraphProps.extent = new SizeD(20, 20);
             var layer = comp.GraphProps.AddLayer("connectors");
