@@ -1197,13 +1197,13 @@ namespace FTLib
                                     // before invariant-style parsing, so "1,5" becomes 1.5.
                                     // Unparsable values fall back to 1 for factor, -1 for price,
                                     // and 0 for the other numeric fields.
-                                    try { item._f1e97_ = double.Parse(value.Replace(',', '.'), numberFormat); }
-                                    catch { item._f1e97_ = 1; }
+                                    try { item.packaging_unit = double.Parse(value.Replace(',', '.'), numberFormat); }
+                                    catch { item.packaging_unit = 1; }
                                 }
                                 else if (col == 4)
                                 {
-                                    try { item._f4883_ = double.Parse(value.Replace(',', '.'), numberFormat); }
-                                    catch { item._f4883_ = -1; }
+                                    try { item.list_price = double.Parse(value.Replace(',', '.'), numberFormat); }
+                                    catch { item.list_price = -1; }
                                 }
                                 else if (col == 5)
                                 {
@@ -1211,15 +1211,15 @@ namespace FTLib
                                 }
                                 else if (col == 6)
                                 {
-                                    item._f1e95_ = value;
+                                    item.article_designation = value;
                                 }
                                 else if (col == 7)
                                 {
-                                    item._f1e96_ = value;
+                                    item.other_info = value;
                                 }
                                 else if (col == 8)
                                 {
-                                    item._f1e98_ = value;
+                                    item.quantity_unit = value;
                                 }
                                 else if (col == 9)
                                 {
@@ -1262,11 +1262,11 @@ namespace FTLib
 
                                         // Repeated subset ids for a part are stored once. A value
                                         // that is not an integer is ignored.
-                                        if (item._f48a0_ == null || !item._f48a0_.Contains(subset))
+                                        if (item.subset_ids == null || !item.subset_ids.Contains(subset))
                                         {
-                                            if (item._f48a0_ == null) item._f48a0_ = new List<int>();
+                                            if (item.subset_ids == null) item.subset_ids = new List<int>();
 
-                                            item._f48a0_.Add(subset);
+                                            item.subset_ids.Add(subset);
                                         }
                                     }
                                     catch
@@ -1398,7 +1398,7 @@ namespace FTLib
 							// is finished here.
 							if (item != null && subpartnos.Count > 0)
 							{
-								item._f1e98_ = "STK";
+								item.quantity_unit = "STK";
 
 								// Sorting makes the signature independent of row order. For
 								// example, {Y,X} and {X,Y} both give "X;Y".
@@ -1438,7 +1438,7 @@ namespace FTLib
 					// after the reader ends.
 					if (item != null && subpartnos.Count > 0)
 					{
-						item._f1e98_ = "STK";
+						item.quantity_unit = "STK";
 
 						subpartnos.Sort();
 						string sig = String.Join(";", subpartnos.ToArray());

@@ -319,17 +319,17 @@ namespace FTLib
                     }
 
                     if (dki.GetAttribute(FTConst.DKIListPriceUnitEUR) != null)
-                        dki._f3915_(FTConst.DKIListPriceUnitEUR, SharedResources.TransDoc(FTConst.DKIListPriceUnitEUR, language, false), FloatFormat.Price(newdkirec._f4883_, SharedResources.TransDoc("~DKIOnRequest", language, false)), "");
+                        dki._f3915_(FTConst.DKIListPriceUnitEUR, SharedResources.TransDoc(FTConst.DKIListPriceUnitEUR, language, false), FloatFormat.Price(newdkirec.list_price, SharedResources.TransDoc("~DKIOnRequest", language, false)), "");
                     var ltxt = dki.GetAttributeValue(FTConst.DKIIdentCode1);
                     var typeName = newdkirec.type;
                     // When the shared flag is set and the existing value of the field read just
                     // above is not empty, that value is kept as the type text instead of the
                     // parts-list type.
                     dki._f3915_(FTConst.DKIType, SharedResources.TransDoc(FTConst.DKIType, language, false), SharedResources.OptionFlag18 && !string.IsNullOrEmpty(ltxt) ? ltxt : typeName, "");
-                    dki._f3915_(FTConst.DKIPackagingUnit, SharedResources.TransDoc(FTConst.DKIPackagingUnit, language, false), newdkirec._f4891_, "");
-                    dki._f3915_(FTConst.DKIArticleDesignation, SharedResources.TransDoc(FTConst.DKIArticleDesignation, language, false), newdkirec._f1e95_, "");
-                    dki._f3915_(FTConst.DKIOther, SharedResources.TransDoc(FTConst.DKIOther, language, false), newdkirec._f1e96_, "");
-                    dki._f3915_(FTConst.DKIUnit, SharedResources.TransDoc(FTConst.DKIUnit, language, false), newdkirec._f1e98_, "");
+                    dki._f3915_(FTConst.DKIPackagingUnit, SharedResources.TransDoc(FTConst.DKIPackagingUnit, language, false), newdkirec.packaging_unit_text, "");
+                    dki._f3915_(FTConst.DKIArticleDesignation, SharedResources.TransDoc(FTConst.DKIArticleDesignation, language, false), newdkirec.article_designation, "");
+                    dki._f3915_(FTConst.DKIOther, SharedResources.TransDoc(FTConst.DKIOther, language, false), newdkirec.other_info, "");
+                    dki._f3915_(FTConst.DKIUnit, SharedResources.TransDoc(FTConst.DKIUnit, language, false), newdkirec.quantity_unit, "");
                     // These last two fields only get their labels translated; their values are not
                     // taken from the parts list.
                     dki._f3916_(FTConst.DKIIdentCode1, SharedResources.TransDoc(FTConst.DKIIdentCode1, language, false));

@@ -619,7 +619,7 @@ namespace FTLib
 
 				if (withPrice)
 					component.DKI.SetAttribute(FTConst.DKIListPriceUnitEUR, SharedResources.TransDoc(FTConst.DKIListPriceUnitEUR, lang, false),
-						FloatFormat.Price(dbs._f4883_, SharedResources.TransDoc("~DKIOnRequest", lang, false)), "");
+						FloatFormat.Price(dbs.list_price, SharedResources.TransDoc("~DKIOnRequest", lang, false)), "");
 
 				// If the global flag is set, no catalogue value is given and ident1 is present,
 				// ident1 takes the place of the type.
@@ -629,13 +629,13 @@ namespace FTLib
 				if (!string.IsNullOrEmpty(dbs.type)) component._f3449_(FTConst.DKIType);
 
 				component.DKI.SetAttribute(FTConst.DKIPackagingUnit, SharedResources.TransDoc(FTConst.DKIPackagingUnit, lang, false),
-					dbs._f4891_, "");
+					dbs.packaging_unit_text, "");
 				component.DKI.SetAttribute(FTConst.DKIArticleDesignation, SharedResources.TransDoc(FTConst.DKIArticleDesignation, lang, false),
-					dbs._f1e95_, "");
+					dbs.article_designation, "");
 				component.DKI.SetAttribute(FTConst.DKIOther, SharedResources.TransDoc(FTConst.DKIOther, lang, false),
-					dbs._f1e96_, "");
+					dbs.other_info, "");
 				component.DKI.SetAttribute(FTConst.DKIUnit, SharedResources.TransDoc(FTConst.DKIUnit, lang, false),
-					dbs._f1e98_, "");
+					dbs.quantity_unit, "");
 				if ((dbs._f18c8_ != null) && (dbs._f18c8_.Length > 0))
 					component.DKI.SetAttribute(FTConst.DKIxStroke, SharedResources.TransDoc(FTConst.DKIxStroke, lang, false), dbs._f18c8_, "");
 

@@ -543,14 +543,14 @@ namespace FTLib
             }
             if (_f2278_)
             {
-                line.DKI.SetAttribute(FTConst.DKIListPriceUnitEUR, SharedResources.TransDoc(FTConst.DKIListPriceUnitEUR, lang, false), FloatFormat.Price(dbs._f4883_, SharedResources.TransDoc("~DKIOnRequest", lang, false)), "");
+                line.DKI.SetAttribute(FTConst.DKIListPriceUnitEUR, SharedResources.TransDoc(FTConst.DKIListPriceUnitEUR, lang, false), FloatFormat.Price(dbs.list_price, SharedResources.TransDoc("~DKIOnRequest", lang, false)), "");
             }
             line.DKI.SetAttribute(FTConst.DKIType, SharedResources.TransDoc(FTConst.DKIType, lang, false), dbs.type, "");
             if (!string.IsNullOrEmpty(dbs.type)) line._f3449_(FTConst.DKIType);
 
 
-            line.DKI.SetAttribute(FTConst.DKIArticleDesignation, SharedResources.TransDoc(FTConst.DKIArticleDesignation, lang, false), dbs._f1e95_, "");
-            line.DKI.SetAttribute(FTConst.DKIOther, SharedResources.TransDoc(FTConst.DKIOther, lang, false), dbs._f1e96_, "");
+            line.DKI.SetAttribute(FTConst.DKIArticleDesignation, SharedResources.TransDoc(FTConst.DKIArticleDesignation, lang, false), dbs.article_designation, "");
+            line.DKI.SetAttribute(FTConst.DKIOther, SharedResources.TransDoc(FTConst.DKIOther, lang, false), dbs.other_info, "");
 
             if (line.DKI._f1c1c_ == null)
             {

@@ -149,7 +149,7 @@ namespace FTLib
                     return _f488d_;
                 }
             }
-			public double _f1e97_
+			public double packaging_unit
             {
                 get
                 {
@@ -162,7 +162,7 @@ namespace FTLib
 					_f4890_ = value.ToString();
 				}
             }
-			public string _f4891_
+			public string packaging_unit_text
 			{
 				get
 				{
@@ -170,7 +170,7 @@ namespace FTLib
 				}
 			}
 			private string _f4895_ = null;
-			public string _f1e95_
+			public string article_designation
             {
                 get
                 {
@@ -201,7 +201,7 @@ namespace FTLib
                 }
             }
 			private string _f489a_ = null;
-			public string _f1e96_
+			public string other_info
             {
                 get
                 {
@@ -236,16 +236,16 @@ namespace FTLib
 			public void Init()
             {
 				// The chained assignment runs right to left, so every listed member ends up as ""
-				// and the setters of sym, type, _f1e95_ and _f1e96_ also set their uppercase
+				// and the setters of sym, type, article_designation and other_info also set their uppercase
 				// copies to "".
-				partno = sym = _f4885_ = _f4886_ = _f488a_ = type = _f1e95_ = _f1e96_ = _f1e98_ = _f18c8_ = ident1 = ident2 = _f48a1_ = info_id_s = "";
+				partno = sym = _f4885_ = _f4886_ = _f488a_ = type = article_designation = other_info = quantity_unit = _f18c8_ = ident1 = ident2 = _f48a1_ = info_id_s = "";
 				_f16f7_ = null;
 				_f1e91_ = true;
-				_f4883_ = -1;
+				list_price = -1;
 				_f489f_ = 0;
 				_f489d_ = 1;
-				_f1e97_ = 1;
-				_f48a0_ = null;
+				packaging_unit = 1;
+				subset_ids = null;
 				image = null;
 				accessory_part_nos = null;
 				_f1e99_ = null;

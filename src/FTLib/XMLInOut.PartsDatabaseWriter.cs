@@ -70,8 +70,8 @@ namespace FTLib
 							// Defaults are left out to keep the file small: -1, 0, false, 1, "STK"
 							// and empty strings are not written. A reader must supply the same
 							// defaults when an attribute is absent.
-							if (entry._f4883_ != -1)
-								XMLWriteAttribute(_f468c_, entry._f4883_);
+							if (entry.list_price != -1)
+								XMLWriteAttribute(_f468c_, entry.list_price);
 							if (entry._f489c_)
 								XMLWriteAttribute(_f46e5_, entry._f489c_);
 							if (entry._f4884_ != 0)
@@ -91,17 +91,17 @@ namespace FTLib
 								WriteStringAttribute(_f4576_, entry.type);
 							if (entry.ident1 != null && entry.ident1.Length > 0)
 								WriteStringAttribute(_f45cf_, entry.ident1);
-							if (entry._f1e97_ != 1)
-								XMLWriteAttribute(_f468e_, entry._f1e97_);
+							if (entry.packaging_unit != 1)
+								XMLWriteAttribute(_f468e_, entry.packaging_unit);
 
-							if (entry._f1e95_ != null && entry._f1e95_.Length > 0)
-								WriteStringAttribute(_f45fe_, entry._f1e95_);
-							if (entry._f1e96_ != null && entry._f1e96_.Length > 0)
-								WriteStringAttribute(_f4612_, entry._f1e96_);
+							if (entry.article_designation != null && entry.article_designation.Length > 0)
+								WriteStringAttribute(_f45fe_, entry.article_designation);
+							if (entry.other_info != null && entry.other_info.Length > 0)
+								WriteStringAttribute(_f4612_, entry.other_info);
 
 							// A null value also differs from "STK" and reaches XMLWriteAttribute.
-							if (entry._f1e98_ != "STK")
-								WriteStringAttribute(_f4685_, entry._f1e98_);
+							if (entry.quantity_unit != "STK")
+								WriteStringAttribute(_f4685_, entry.quantity_unit);
 
 							if (!string.IsNullOrEmpty(entry.image))
 								WriteStringAttribute(_f46a6_, entry.image);
@@ -115,11 +115,11 @@ namespace FTLib
 							// single non-zero value. A list with exactly one zero is left out. An
 							// empty list reaches index 0 and throws, which the outer catch turns
 							// into a false result.
-							if (entry._f48a0_ != null && (entry._f48a0_.Count > 1 || entry._f48a0_[0] != 0))
+							if (entry.subset_ids != null && (entry.subset_ids.Count > 1 || entry.subset_ids[0] != 0))
 							{
-								string[] strs = new string[entry._f48a0_.Count];
+								string[] strs = new string[entry.subset_ids.Count];
 								int i = 0;
-								foreach (int val in entry._f48a0_)
+								foreach (int val in entry.subset_ids)
 									strs[i++] = val.ToString();
 								// Values are joined with semicolons, for example 3, 0 and 7 give
 								// "3;0;7".
@@ -254,8 +254,8 @@ namespace FTLib
 							WriteStringAttribute(_f45fc_, entry.partno);
 							if (entry.sym != null && entry.sym.Length > 0)
 								WriteStringAttribute(_f45fd_, entry.sym);
-							if (entry._f4883_ != -1)
-								XMLWriteAttribute(_f468c_, entry._f4883_);
+							if (entry.list_price != -1)
+								XMLWriteAttribute(_f468c_, entry.list_price);
 							if (entry._f489c_)
 								XMLWriteAttribute(_f46e5_, entry._f489c_);
 							if (entry._f4884_ != 0)
@@ -275,8 +275,8 @@ namespace FTLib
 								WriteStringAttribute(_f4576_, entry.type);
 							if (entry.ident1 != null && entry.ident1.Length > 0)
 								WriteStringAttribute(_f45cf_, entry.ident1);
-							if (entry._f1e97_ != 1)
-								XMLWriteAttribute(_f468e_, entry._f1e97_);
+							if (entry.packaging_unit != 1)
+								XMLWriteAttribute(_f468e_, entry.packaging_unit);
 
 							if (!string.IsNullOrEmpty(entry.image))
 								WriteStringAttribute(_f46a6_, entry.image);
@@ -284,11 +284,11 @@ namespace FTLib
 							if (!entry._f1e91_)
 								XMLWriteAttribute(_f4621_, entry._f1e91_);
 
-							if (entry._f48a0_ != null && (entry._f48a0_.Count > 1 || entry._f48a0_[0] != 0))
+							if (entry.subset_ids != null && (entry.subset_ids.Count > 1 || entry.subset_ids[0] != 0))
 							{
-								string[] strs = new string[entry._f48a0_.Count];
+								string[] strs = new string[entry.subset_ids.Count];
 								int i = 0;
-								foreach (int val in entry._f48a0_)
+								foreach (int val in entry.subset_ids)
 									strs[i++] = val.ToString();
 								WriteStringAttribute(_f4622_, string.Join(";", strs));
 							}
@@ -409,13 +409,13 @@ namespace FTLib
 						{
 							WriteStartElem(_f468d_);
 							WriteStringAttribute(_f45fc_, entry.partno);
-							if (entry._f1e95_ != null && entry._f1e95_.Length > 0)
-								WriteStringAttribute(_f45fe_, entry._f1e95_);
-							if (entry._f1e96_ != null && entry._f1e96_.Length > 0)
-								WriteStringAttribute(_f4612_, entry._f1e96_);
+							if (entry.article_designation != null && entry.article_designation.Length > 0)
+								WriteStringAttribute(_f45fe_, entry.article_designation);
+							if (entry.other_info != null && entry.other_info.Length > 0)
+								WriteStringAttribute(_f4612_, entry.other_info);
 
-							if (entry._f1e98_ != "STK")
-								WriteStringAttribute(_f4685_, entry._f1e98_);
+							if (entry.quantity_unit != "STK")
+								WriteStringAttribute(_f4685_, entry.quantity_unit);
 							output.WriteEndElement();
 						}
 					}

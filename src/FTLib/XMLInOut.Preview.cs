@@ -862,7 +862,7 @@ public static string[] stat_str = new string[]{
 
             private string _f4880_;
 
-            public double _f4883_,
+            public double list_price,
                           _f4884_;
             public string _f4885_;
             public string _f4886_;
@@ -884,7 +884,7 @@ public static string[] stat_str = new string[]{
 
             private string _f4897_;
             private string _f4898_;
-            public string _f1e98_;
+            public string quantity_unit;
             public bool _f1e91_;
             public bool _f489c_;
             public uint _f489d_;
@@ -897,7 +897,7 @@ public static string[] stat_str = new string[]{
             public double _f489e_;
             public int _f489f_;
             public string image;
-            public List<int> _f48a0_;
+            public List<int> subset_ids;
             public string accessory_part_nos;
             public List<string[]> _f1e99_;
             public Color color;

@@ -548,7 +548,7 @@ namespace FTLib
                                                     // Fields read with a fixed default, such as the -1
                                                     // here and "STK" below, are always overwritten.
                                                     item.sym = this.ReadString(_f45fd_, item.sym);
-                                                    item._f4883_ = this.ReadDoubleAttribute(_f468c_, -1);
+                                                    item.list_price = this.ReadDoubleAttribute(_f468c_, -1);
                                                     item._f489c_ = this.ReadBoolAttribute(_f46e5_, item._f489c_);
                                                     item._f4886_ = this.ReadString(_f4697_, item._f4886_);
                                                     item._f4884_ = this.ReadDoubleAttribute(_f4693_, item._f4884_);
@@ -557,10 +557,10 @@ namespace FTLib
                                                     item._f4889_ = this.ReadDoubleAttribute(_f4696_, item._f4889_);
                                                     item._f488a_ = this.ReadString(_f4698_, item._f488a_);
                                                     item.type = this.ReadString(_f4576_, item.type);
-                                                    item._f1e97_ = this.ReadDoubleAttribute(_f468e_, item._f1e97_);
-                                                    item._f1e95_ = this.ReadString(_f45fe_, item._f1e95_);
-                                                    item._f1e96_ = this.ReadString(_f4612_, item._f1e96_);
-                                                    item._f1e98_ = this.ReadString(_f4685_, "STK");
+                                                    item.packaging_unit = this.ReadDoubleAttribute(_f468e_, item.packaging_unit);
+                                                    item.article_designation = this.ReadString(_f45fe_, item.article_designation);
+                                                    item.other_info = this.ReadString(_f4612_, item.other_info);
+                                                    item.quantity_unit = this.ReadString(_f4685_, "STK");
                                                     item._f1e91_ = this.ReadBoolAttribute(_f4621_, item._f1e91_);
                                                     item.image = this.ReadString(_f46a6_, item.image);
                                                     item.ident1 = this.ReadString(_f45cf_, item.ident1);
@@ -581,14 +581,14 @@ namespace FTLib
                                                     var str = this.ReadString(_f4622_, default_sub_id);
                                                     if (str != null && str.Length > 0)
                                                     {
-                                                        item._f48a0_ = new List<int>();
+                                                        item.subset_ids = new List<int>();
                                                         foreach (string s in str.Split(new[] { ';' }))
                                                         {
                                                             try
                                                             {
                                                                 if (int.TryParse(s, out int i))
                                                                 {
-                                                                    item._f48a0_.Add(i);
+                                                                    item.subset_ids.Add(i);
                                                                 }
                                                             }
                                                             catch { }

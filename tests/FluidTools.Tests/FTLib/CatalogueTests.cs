@@ -18,8 +18,8 @@ namespace FluidTools.Tests.FTLib
             return part;
         }
 
-        static string Fields(XMLInOut.DkiDbStruct p) => string.Join("|", p.partno, p.sym, p.type, p.ident1, p._f4883_, p._f4884_,
-            p._f1e97_, p._f1e95_, p._f1e98_, p._f1e91_, p.image, p._f48a0_ == null ? "" : string.Join(";", p._f48a0_), p.accessory_part_nos,
+        static string Fields(XMLInOut.DkiDbStruct p) => string.Join("|", p.partno, p.sym, p.type, p.ident1, p.list_price, p._f4884_,
+            p.packaging_unit, p.article_designation, p.quantity_unit, p._f1e91_, p.image, p.subset_ids == null ? "" : string.Join(";", p.subset_ids), p.accessory_part_nos,
             p._f1e99_ == null ? "" : string.Join(";", p._f1e99_.Select(a => a[0] + "=" + a[1])),
             p._f16f7_ == null ? "" : string.Join(";", p._f16f7_.Select(a => a._f4874_ + "=" + a._f4875_ + "/" + a.ident1 + "/" + a.ident2)));
 
@@ -28,12 +28,12 @@ namespace FluidTools.Tests.FTLib
         {
             var valve = Part("1001", "valve_4_3", "4/3 valve");
             valve.ident1 = "V43";
-            valve._f4883_ = 12.5;
-            valve._f1e97_ = 2;
-            valve._f1e98_ = "M";
+            valve.list_price = 12.5;
+            valve.packaging_unit = 2;
+            valve.quantity_unit = "M";
             valve._f1e91_ = false;
             valve.image = "valve.png";
-            valve._f48a0_ = new List<int> { 3, 0, 7 };
+            valve.subset_ids = new List<int> { 3, 0, 7 };
             valve.accessory_part_nos = "2001;2002";
             valve._f1e99_ = new List<string[]> { new[] { "DN6", "size 6" }, new[] { "DN10", "size 10" } };
             valve._f16f7_ = new List<XMLInOut.DkiDbStruct._c274_> { new XMLInOut.DkiDbStruct._c274_("p", "pressure", "A", "B") };
