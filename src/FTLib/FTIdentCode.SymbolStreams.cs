@@ -72,7 +72,7 @@ namespace FTLib
                 _f3bf6_(circ);
 
                 circ.file_name = "sym.circ";
-                circ._f2e2d_._f33c3_ = true; // dirty
+                circ._f2e2d_.is_inherited = true; // dirty
 
                 string shead = SharedResources.GetTempFileName();
                 // Only the extension of the temp name changes, so the project path stays unique.
@@ -162,7 +162,7 @@ namespace FTLib
                             }
                         }
                     }
-                    circ._f2e2d_._f33c3_ = true;
+                    circ._f2e2d_.is_inherited = true;
                 }
                 proj._f4252_._f4247_(circ);
 

@@ -15,18 +15,18 @@ namespace FTLib
 		/// </summary>
 		public class JumpLink
 		{
-			public _f387c_ _f387e_;
+			public JumpTrigger jump_trigger;
 			public string obj;
-			public _f387d_ _f51c_;
+			public JumpAction jump_action;
 
-			public JumpLink(_f387c_ t, string o, _f387d_ a)
+			public JumpLink(JumpTrigger t, string o, JumpAction a)
 			{
-				_f387e_ = t;
-				_f51c_ = a;
+				jump_trigger = t;
+				jump_action = a;
 				obj = o;
 			}
 
-			public enum _f387c_
+			public enum JumpTrigger
 			{
 				None = 0,
 				_e194_,
@@ -36,14 +36,14 @@ namespace FTLib
 				_e198_
 			}
 
-			public enum _f387d_
+			public enum JumpAction
 			{
 				None = 0,
-				_e199_,
-				_e19a_,
-				_e19b_,
-				_e19c_,
-				_e19d_
+				GotoObject,
+				GotoPage,
+				ObjectProperties,
+				PageProperties,
+				DisplayToolTip
 			}
 
 			/// <summary>
@@ -51,17 +51,17 @@ namespace FTLib
 			/// </summary>
 			public override string ToString()
 			{
-				switch (_f51c_)
+				switch (jump_action)
 				{
-					case _f387d_._e199_:
+					case JumpAction.GotoObject:
 						return @"Goto Object";
-					case _f387d_._e19a_:
+					case JumpAction.GotoPage:
 						return @"Goto Page";
-					case _f387d_._e19b_:
+					case JumpAction.ObjectProperties:
 						return @"Object Properties...";
-					case _f387d_._e19c_:
+					case JumpAction.PageProperties:
 						return @"Page Properties...";
-					case _f387d_._e19d_:
+					case JumpAction.DisplayToolTip:
 						return @"Display Tool Tip";
 				}
 				return @"";

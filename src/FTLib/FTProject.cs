@@ -3225,7 +3225,7 @@ namespace FTLib
             try{
                 if (node.Circuits != null){
                     foreach (FTCircuit circ in node.Circuits){
-                        if (circ._f2e2d_._f33c3_){
+                        if (circ._f2e2d_.is_inherited){
                             // reset circuit drawing and upate listsw  for 1x or 2x drawings
                             RectangleD fd_rect = circ.SetDrawingFrameComponents(components, fd.layout_options);
 
@@ -3242,7 +3242,7 @@ namespace FTLib
                 }
                 if (node.TreeNodes != null){
                     foreach (FTTreeNode node2 in node.TreeNodes){
-                        if (node2._f2e2d_._f33c3_)
+                        if (node2._f2e2d_.is_inherited)
                             _f4297_(node2, components, pd, fd);
                     }
                 }
@@ -3255,14 +3255,14 @@ namespace FTLib
         private void _f4298_(FTTreeNode node){
             if (node.Circuits != null){
                 foreach (FTCircuit circ in node.Circuits){
-                    if (circ._f2e2d_._f33c3_){
+                    if (circ._f2e2d_.is_inherited){
                         circ._f2ea0_(0);
                     }
                 }
             }
             if (node.TreeNodes != null){
                 foreach (FTTreeNode node2 in node.TreeNodes){
-                    if (node2._f2e2d_._f33c3_)
+                    if (node2._f2e2d_.is_inherited)
                         _f4298_(node2);
                 }
             }
@@ -3350,9 +3350,9 @@ namespace FTLib
                     {
                         foreach (FTTreeNode node2 in node.TreeNodes)
                         {
-                            // Child folders with _f33c3_ set were already handled by the recursion
+                            // Child folders with is_inherited set were already handled by the recursion
                             // above, so only the others are processed here, one level deep.
-                            if (!node2._f2e2d_._f33c3_)
+                            if (!node2._f2e2d_.is_inherited)
                                 _f4297_(node2, _f12fb_);
                         }
                     }

@@ -204,7 +204,7 @@ namespace FTLib
 				if ( node == null ) return null;
 				// The second test reads the node's own setting object, so a null there throws and
 				// the catch below returns null.
-				if ( node.Parent == null || !node._f2e2d_._f33c3_ ) return node;
+				if ( node.Parent == null || !node._f2e2d_.is_inherited ) return node;
 				if ( node.Parent != null ) return _f22f9_(node.Parent);
 			}
 			catch { }
@@ -1114,7 +1114,7 @@ namespace FTLib
 
 
 		public LayoutData _f2e2d_ = new LayoutData();
-		public LayoutData _f4223_ { get { if ( !_f2e2d_._f33c3_ ) return _f2e2d_; if ( Parent != null ) return Parent._f4223_; return null; } }
+		public LayoutData _f4223_ { get { if ( !_f2e2d_.is_inherited ) return _f2e2d_; if ( Parent != null ) return Parent._f4223_; return null; } }
 
 
 

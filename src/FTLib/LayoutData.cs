@@ -49,7 +49,7 @@ namespace FTLib
 
 		public bool use_border_margin = false;
 
-		public bool _f33c3_ = false;   // taken from the parent node (read with the inherit attribute)
+		public bool is_inherited = false;   // taken from the parent node (read with the inherit attribute)
 
 		public string xml_content = null;   // the frame's raw section XML as read (XMLInOut.CircuitReader) and written back (XMLInOut.CircuitWriter)
 

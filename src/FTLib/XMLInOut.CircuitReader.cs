@@ -330,7 +330,7 @@ namespace FTLib
                                                 {
                                                 }
 
-                                                parts_list._f33c3_ = ReadBoolAttribute(_f4626_, false);
+                                                parts_list.is_inherited = ReadBoolAttribute(_f4626_, false);
 
                                                 if (!input.IsEmptyElement)
                                                 {

@@ -446,12 +446,12 @@ namespace FTLib
                         }
 
                         if (circuit._f2e2d_ != null &&
-                            (!String.IsNullOrEmpty(circuit._f2e2d_.file_name) || circuit._f2e2d_._f33c3_))
+                            (!String.IsNullOrEmpty(circuit._f2e2d_.file_name) || circuit._f2e2d_.is_inherited))
                         {
                             WriteStartElem(_f4619_);
                             if (!String.IsNullOrEmpty(circuit._f2e2d_.file_name))
                                 WriteStringAttribute(_f459d_, _f4911_(circuit._f2e2d_.file_name, relative_path != null ? relative_path : Path.GetDirectoryName(circuit.file_name)));
-                            if (circuit._f2e2d_._f33c3_)
+                            if (circuit._f2e2d_.is_inherited)
                                 XMLWriteAttribute(_f4626_, true);
                             output.WriteEndElement();
                         }
@@ -519,7 +519,7 @@ namespace FTLib
                             {
                                 // Inherited attributes are left out only when the template is
                                 // inherited. This reads circuit.template without a null check.
-                                if (!attribute.inherited || !circuit._f2e2d_._f33c3_)
+                                if (!attribute.inherited || !circuit._f2e2d_.is_inherited)
                                     XMLWriteUserAttribute(attribute, save_selection_flag);
                             }
                             output.WriteEndElement();

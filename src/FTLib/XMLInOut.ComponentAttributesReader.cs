@@ -397,33 +397,33 @@ namespace FTLib
                             if (mouseEvent != null && mouseBtn != null && functionName != null)
                             {
                                 // define the trigger for the eventlistener to start
-                                FTComponent.JumpLink._f387c_ btnEvent = FTComponent.JumpLink._f387c_.None;
+                                FTComponent.JumpLink.JumpTrigger btnEvent = FTComponent.JumpLink.JumpTrigger.None;
                                 if (mouseEvent == _f466b_)
-                                    btnEvent = FTComponent.JumpLink._f387c_._e194_;
+                                    btnEvent = FTComponent.JumpLink.JumpTrigger._e194_;
                                 else if (mouseEvent == _f466c_)
-                                    btnEvent = FTComponent.JumpLink._f387c_._e195_;
+                                    btnEvent = FTComponent.JumpLink.JumpTrigger._e195_;
                                 else if (mouseEvent == _f466d_)
-                                    btnEvent = FTComponent.JumpLink._f387c_._e196_;
+                                    btnEvent = FTComponent.JumpLink.JumpTrigger._e196_;
                                 else if (mouseEvent == _f466e_)
-                                    btnEvent = FTComponent.JumpLink._f387c_._e197_;
+                                    btnEvent = FTComponent.JumpLink.JumpTrigger._e197_;
                                 else if (mouseEvent == _f466f_)
-                                    btnEvent = FTComponent.JumpLink._f387c_._e198_;
+                                    btnEvent = FTComponent.JumpLink.JumpTrigger._e198_;
 
                                 // Event and button strings that match none of the known values
                                 // stay None, and the entry is then dropped below.
-                                FTComponent.JumpLink._f387d_ btnFunction = FTComponent.JumpLink._f387d_.None;
+                                FTComponent.JumpLink.JumpAction btnFunction = FTComponent.JumpLink.JumpAction.None;
                                 if (mouseBtn == _f4670_)
-                                    btnFunction = FTComponent.JumpLink._f387d_._e199_;
+                                    btnFunction = FTComponent.JumpLink.JumpAction.GotoObject;
                                 else if (mouseBtn == _f4671_)
-                                    btnFunction = FTComponent.JumpLink._f387d_._e19a_;
+                                    btnFunction = FTComponent.JumpLink.JumpAction.GotoPage;
                                 else if (mouseBtn == _f4672_)
-                                    btnFunction = FTComponent.JumpLink._f387d_._e19b_;
+                                    btnFunction = FTComponent.JumpLink.JumpAction.ObjectProperties;
                                 else if (mouseBtn == _f4673_)
-                                    btnFunction = FTComponent.JumpLink._f387d_._e19c_;
+                                    btnFunction = FTComponent.JumpLink.JumpAction.PageProperties;
                                 else if (mouseBtn == _f4674_)
-                                    btnFunction = FTComponent.JumpLink._f387d_._e19d_;
+                                    btnFunction = FTComponent.JumpLink.JumpAction.DisplayToolTip;
 
-                                if (btnEvent != FTComponent.JumpLink._f387c_.None && btnFunction != FTComponent.JumpLink._f387d_.None && functionName != null)
+                                if (btnEvent != FTComponent.JumpLink.JumpTrigger.None && btnFunction != FTComponent.JumpLink.JumpAction.None && functionName != null)
                                 {
                                     // setup the new eventlistener and add it to the components eventlistener collection
                                     FTComponent.JumpLink evHandler = new FTComponent.JumpLink(btnEvent, functionName, btnFunction);

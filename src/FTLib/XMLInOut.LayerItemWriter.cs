@@ -471,45 +471,45 @@ namespace FTLib
             output.WriteStartElement(_f466a_);
 
             // Kinds that are not listed write no kind attribute, but the element is still written.
-            switch (ev._f387e_)
+            switch (ev.jump_trigger)
             {
-                case FTComponent.JumpLink._f387c_._e194_:
+                case FTComponent.JumpLink.JumpTrigger._e194_:
                     output.WriteAttributeString(_f4576_, _f466b_);
                     break;
-                case FTComponent.JumpLink._f387c_._e195_:
+                case FTComponent.JumpLink.JumpTrigger._e195_:
                     output.WriteAttributeString(_f4576_, _f466c_);
                     break;
-                case FTComponent.JumpLink._f387c_._e196_:
+                case FTComponent.JumpLink.JumpTrigger._e196_:
                     output.WriteAttributeString(_f4576_, _f466d_);
                     break;
-                case FTComponent.JumpLink._f387c_._e197_:
+                case FTComponent.JumpLink.JumpTrigger._e197_:
                     output.WriteAttributeString(_f4576_, _f466e_);
                     break;
-                case FTComponent.JumpLink._f387c_._e198_:
+                case FTComponent.JumpLink.JumpTrigger._e198_:
                     output.WriteAttributeString(_f4576_, _f466f_);
                     break;
             }
 
             // handle the different actions on the target
-            switch (ev._f51c_)
+            switch (ev.jump_action)
             {
-                case FTComponent.JumpLink._f387d_._e199_:
+                case FTComponent.JumpLink.JumpAction.GotoObject:
                     output.WriteAttributeString(_f467a_, _f4670_);
                     output.WriteAttributeString(_f45d2_, ev.obj);
                     break;
-                case FTComponent.JumpLink._f387d_._e19a_:
+                case FTComponent.JumpLink.JumpAction.GotoPage:
                     output.WriteAttributeString(_f467a_, _f4671_);
                     output.WriteAttributeString(_f4678_, ev.obj);
                     break;
-                case FTComponent.JumpLink._f387d_._e19b_:
+                case FTComponent.JumpLink.JumpAction.ObjectProperties:
                     output.WriteAttributeString(_f467a_, _f4672_);
                     output.WriteAttributeString(_f45d2_, ev.obj);
                     break;
-                case FTComponent.JumpLink._f387d_._e19c_:
+                case FTComponent.JumpLink.JumpAction.PageProperties:
                     output.WriteAttributeString(_f467a_, _f4673_);
                     output.WriteAttributeString(_f4678_, ev.obj);
                     break;
-                case FTComponent.JumpLink._f387d_._e19d_:
+                case FTComponent.JumpLink.JumpAction.DisplayToolTip:
                     output.WriteAttributeString(_f467a_, _f4674_);
                     output.WriteAttributeString(_f45d2_, ev.obj);
                     break;

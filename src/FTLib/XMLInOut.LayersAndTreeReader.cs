@@ -693,7 +693,7 @@ namespace FTLib
 						{
 							// 3.2.0 only !
 							tn._f2e2d_.file_name = GetAbsPath(ReadString(_f459d_, _f12f9_), base_dir);
-							tn._f2e2d_._f33c3_ = ReadBoolAttribute(_f4626_, false);
+							tn._f2e2d_.is_inherited = ReadBoolAttribute(_f4626_, false);
 							if(!input.IsEmptyElement)
 								Parse_Attributes(tn._f2e2d_);
 						}

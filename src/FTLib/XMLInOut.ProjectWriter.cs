@@ -380,14 +380,14 @@ namespace FTLib
 						}
 						output.WriteEndElement();
 					}
-					if (tree._f2e2d_ != null && (!string.IsNullOrEmpty(tree._f2e2d_.file_name) || tree._f2e2d_._f33c3_))
+					if (tree._f2e2d_ != null && (!string.IsNullOrEmpty(tree._f2e2d_.file_name) || tree._f2e2d_.is_inherited))
 					{
 						WriteStartElem(_f4619_);
 						if (!string.IsNullOrEmpty(tree._f2e2d_.file_name))
 						{
 							WriteStringAttribute(_f459d_, _f4911_(tree._f2e2d_.file_name, basePath));
 						}
-						if (tree._f2e2d_._f33c3_)
+						if (tree._f2e2d_.is_inherited)
 						{
 							XMLWriteAttribute(_f4626_, value: true);
 						}
