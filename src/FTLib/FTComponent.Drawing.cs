@@ -391,9 +391,9 @@ namespace FTLib {
                   dy = t.GraphProps.origin.Y - t.GraphProps.extent.Height / 2 - c.GraphProps._f3997_.Y;
                 }
                 ComponentGraphics.GraphicsLayer layer = t.GraphProps.Layers[0]; layer._f36ba_(-dx, -dy); GraphProps.Layers[0].SetPrimitives(layer.Primitives);
-                GraphProps.DisplayMode = ComponentGraphics._f354b_.Normal;
+                GraphProps.DisplayMode = ComponentGraphics.SignalHighlight.Normal;
               }
-            } else GraphProps.DisplayMode = ComponentGraphics._f354b_._e166_;
+            } else GraphProps.DisplayMode = ComponentGraphics.SignalHighlight.BinaryInput;
             if(GraphProps.Layers != null && GraphProps.Layers.Length > 0) {
               // The actuation symbol is added only once; an existing "CAM" layer stops a second
               // copy.
@@ -419,10 +419,10 @@ namespace FTLib {
               }
             }
           }
-        } else GraphProps.DisplayMode = ComponentGraphics._f354b_._e166_;
+        } else GraphProps.DisplayMode = ComponentGraphics.SignalHighlight.BinaryInput;
       } catch {
         // Any failure while loading the picture leaves the component in the fallback drawing mode.
-        GraphProps.DisplayMode = ComponentGraphics._f354b_._e166_;
+        GraphProps.DisplayMode = ComponentGraphics.SignalHighlight.BinaryInput;
       }
     }
   }

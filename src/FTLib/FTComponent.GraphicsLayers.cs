@@ -54,7 +54,7 @@ namespace FTLib
             #endregion TriCon collections/properties
 
             #region connector graphics data
-            private _f354b_ connector_mode = _f354b_.Normal;
+            private SignalHighlight connector_mode = SignalHighlight.Normal;
             public int repick_index = 0;
 
             #region Graphic layering (z-axis) data

@@ -182,7 +182,7 @@ namespace FTLib
                 set { _f3549_ = value; }
             }
 
-            public _f354b_ DisplayMode
+            public SignalHighlight DisplayMode
             {
                 get { return connector_mode; }
                 set
@@ -191,7 +191,7 @@ namespace FTLib
                     {
                         connector_mode = value;
                         // Layers are refreshed only on a change into this one mode.
-                        if (connector_mode == _f354b_._e167_)
+                        if (connector_mode == SignalHighlight.BinaryOutput)
                             if (Layers != null && Layers.Length > 0)
                                 foreach (GraphicsLayer layer in Layers)
                                    layer._f359f_();

@@ -123,10 +123,10 @@ namespace FTLib
 							// would change the drawn ends.
 							if (minX == maxX)
 							{
-								List<_c1ac_> line_brs_list = (List<_c1ac_>)verticalLines[minX];
+								List<LineSpan> line_brs_list = (List<LineSpan>)verticalLines[minX];
 								if (line_brs_list == null)
 								{
-									line_brs_list = new List<_c1ac_>();
+									line_brs_list = new List<LineSpan>();
 									verticalLines.Add(minX, line_brs_list);
 								}
 
@@ -136,7 +136,7 @@ namespace FTLib
 								{
 									restart = false;
 									untouched = true;
-									foreach (_c1ac_ existing in line_brs_list)
+									foreach (LineSpan existing in line_brs_list)
 									{
 										// Segments merge only when thickness (scaled the same
 										// way), style and colour all match; otherwise they stay
@@ -195,16 +195,16 @@ namespace FTLib
 								while (restart);
 
 								if (untouched)
-									line_brs_list.Add(new _c1ac_(minY, maxY,
+									line_brs_list.Add(new LineSpan(minY, maxY,
 										(long)(Math.Round(item.thickness * mult)), item.color, item.style));
 							}
 							else
 								if (minY == maxY)
 							{
-								List<_c1ac_> line_brs_list = (List<_c1ac_>)horizontalLines[minY];
+								List<LineSpan> line_brs_list = (List<LineSpan>)horizontalLines[minY];
 								if (line_brs_list == null)
 								{
-									line_brs_list = new List<_c1ac_>();
+									line_brs_list = new List<LineSpan>();
 									horizontalLines.Add(minY, line_brs_list);
 								}
 
@@ -214,7 +214,7 @@ namespace FTLib
 								{
 									restart = false;
 									untouched = true;
-									foreach (_c1ac_ existing in line_brs_list)
+									foreach (LineSpan existing in line_brs_list)
 									{
 										if ((long)(Math.Round(item.thickness * mult)) == existing._f3811_ &&
 											item.style == existing.style && FTCompare.ColorEqual(item.color, existing.color))
@@ -255,7 +255,7 @@ namespace FTLib
 								while (restart);
 
 								if (untouched)
-									line_brs_list.Add(new _c1ac_(minX, maxX,
+									line_brs_list.Add(new LineSpan(minX, maxX,
 										(long)(Math.Round(item.thickness * mult)), item.color, item.style));
 							}
 							else
@@ -266,8 +266,8 @@ namespace FTLib
 
 					foreach (long x in verticalLines.Keys)
 					{
-						List<_c1ac_> segments = (List<_c1ac_>)verticalLines[x];
-						foreach (_c1ac_ existing in segments)
+						List<LineSpan> segments = (List<LineSpan>)verticalLines[x];
+						foreach (LineSpan existing in segments)
 						{
 							ComponentGraphics.GraphicsLayer.GraphicPrimitive line = new ComponentGraphics.GraphicsLayer.GraphicPrimitive();
 							// Merged segments are turned back into capless lines by dividing the
@@ -280,8 +280,8 @@ namespace FTLib
 
 					foreach (long y in horizontalLines.Keys)
 					{
-						List<_c1ac_> segments = (List<_c1ac_>)horizontalLines[y];
-						foreach (_c1ac_ existing in segments)
+						List<LineSpan> segments = (List<LineSpan>)horizontalLines[y];
+						foreach (LineSpan existing in segments)
 						{
 							ComponentGraphics.GraphicsLayer.GraphicPrimitive line = new ComponentGraphics.GraphicsLayer.GraphicPrimitive();
 							line.AddLine(existing._f2eef_ / mult, y / mult, existing.end / mult, y / mult,

@@ -244,11 +244,11 @@ namespace FTLib
 			/// </summary>
 			/// <remarks>The specified values are in order of priority highest to lowest
 			/// </remarks>
-			public enum _f354b_
+			public enum SignalHighlight
 			{
 				Normal,				// object is drawn normal
-				_e166_,			// object is drawn highlighted as a binary input
-				_e167_			// object is drawn highlighted as a binary output
+				BinaryInput,			// object is drawn highlighted as a binary input
+				BinaryOutput			// object is drawn highlighted as a binary output
 			}
 
 			/// <summary>
@@ -290,7 +290,7 @@ namespace FTLib
 		/// <summary>
 		/// A span from begin to end with a width, colour and line style.
 		/// </summary>
-		private class _c1ac_
+		private class LineSpan
 		{
 			public long _f2eef_;
 			public long end;
@@ -298,7 +298,7 @@ namespace FTLib
 			public Color color;
 			public LineStyle style;
 
-			public _c1ac_(long begin, long end, long width, Color color, LineStyle style)
+			public LineSpan(long begin, long end, long width, Color color, LineStyle style)
 			{
 				this._f2eef_ = begin;
 				this.end = end;

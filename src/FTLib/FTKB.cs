@@ -916,15 +916,15 @@ public partial class FTKB
 			// unset), "stepwise-control" (1 when set) and the OPC block (null when the file has none).
 			public string _f161d_ = null;
 			public string _f1619_ = null;
-			public double _f3ca8_ = double.NaN;
-			public double _f3ca9_ = double.NaN;
-			public int _f3ca7_ = 0;
-			public OpcData _f3ca1_ = null;
+			public double controller_min = double.NaN;
+			public double controller_max = double.NaN;
+			public int stepwise_control = 0;
+			public OpcData opc_data = null;
 			public class OpcData
 			{
-				public string _f66b_;	// "opc-server-name"
-				public string _f66c_;	// "opc-server-url"
-				public string _f3ca5_;	// "opc-var"
+				public string server_name;	// "opc-server-name"
+				public string server_url;	// "opc-server-url"
+				public string variable_name;	// "opc-var"
 				public double factor = 1.0;
 				public double offset = 0.0;
 				public bool active = true;

@@ -891,11 +891,11 @@ namespace FTLib
 																			if (!String.IsNullOrWhiteSpace(variable))
 																			{
 																				param._f161d_ = variable;
-																				param._f3ca8_ = ReadDoubleAttribute(_f45ea_, double.NaN);
-																				param._f3ca9_ = ReadDoubleAttribute(_f45eb_, double.NaN);
+																				param.controller_min = ReadDoubleAttribute(_f45ea_, double.NaN);
+																				param.controller_max = ReadDoubleAttribute(_f45eb_, double.NaN);
 																				// variable_type is 1 for an integer variable and 0
 																				// otherwise.
-																				param._f3ca7_ = ReadBoolAttribute(_f46f1_, false) ? 1 : 0;
+																				param.stepwise_control = ReadBoolAttribute(_f46f1_, false) ? 1 : 0;
 																			}
 
 																			string formula = ReadString(_f4539_, null);

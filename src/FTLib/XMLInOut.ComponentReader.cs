@@ -652,13 +652,13 @@ namespace FTLib
                                     if (!string.IsNullOrWhiteSpace(opc_server_name) || !string.IsNullOrWhiteSpace(opc_server_url))
                                     {
                                         var opcd = new FTKB.FTClass.FTParameter.OpcData();
-                                        opcd._f66b_ = opc_server_name;
-                                        opcd._f66c_ = opc_server_url;
-                                        opcd._f3ca5_ = ReadString("opc-var");
+                                        opcd.server_name = opc_server_name;
+                                        opcd.server_url = opc_server_url;
+                                        opcd.variable_name = ReadString("opc-var");
                                         opcd.factor = ReadDoubleAttribute("opc-factor", 1.0);
                                         opcd.offset = ReadDoubleAttribute("opc-offset", 0.0);
                                         opcd.active = ReadBoolAttribute("opc-active", true);
-                                        kbpar._f3ca1_ = opcd;
+                                        kbpar.opc_data = opcd;
                                     }
 
                                     var link_to_catalog = ReadString(_f4584_);
@@ -666,9 +666,9 @@ namespace FTLib
                                     {
                                         kbpar._f161d_ = link_to_catalog;
                                         // Catalog bounds default to NaN when absent.
-                                        kbpar._f3ca8_ = ReadDoubleAttribute(_f45ea_, double.NaN);
-                                        kbpar._f3ca9_ = ReadDoubleAttribute(_f45eb_, double.NaN);
-                                        kbpar._f3ca7_ = ReadBoolAttribute(_f46f1_) ? 1 : 0;
+                                        kbpar.controller_min = ReadDoubleAttribute(_f45ea_, double.NaN);
+                                        kbpar.controller_max = ReadDoubleAttribute(_f45eb_, double.NaN);
+                                        kbpar.stepwise_control = ReadBoolAttribute(_f46f1_) ? 1 : 0;
                                     }
 
                                     var editable_from_panel = ReadString(_f45e9_);

@@ -331,7 +331,7 @@ namespace FTLib
             // produce no element.
             if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Static)
             {
-                if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output || param._f3ca1_ != null
+                if (param.Kind != FTKB.FTClass.FTParameter.ParameterKind.Output || param.opc_data != null
                     || !string.IsNullOrEmpty(param._f161d_) || !string.IsNullOrEmpty(param.unit.GetUnitString()) || !string.IsNullOrEmpty(param._f1619_))
                 {
                     output.WriteStartElement(param.GetKindString());
@@ -417,28 +417,28 @@ namespace FTLib
                     if (!string.IsNullOrEmpty(param._f1619_))
                         output.WriteAttributeString(_f45e9_, param._f1619_);
                     // NaN means unset here, so only real numbers get a limit attribute.
-                    if (!double.IsNaN(param._f3ca8_))
-                        XMLWriteAttribute(_f45ea_, param._f3ca8_);
-                    if (!double.IsNaN(param._f3ca9_))
-                        XMLWriteAttribute(_f45eb_, param._f3ca9_);
-                    if (param._f3ca7_ > 0)
+                    if (!double.IsNaN(param.controller_min))
+                        XMLWriteAttribute(_f45ea_, param.controller_min);
+                    if (!double.IsNaN(param.controller_max))
+                        XMLWriteAttribute(_f45eb_, param.controller_max);
+                    if (param.stepwise_control > 0)
                         XMLWriteAttribute(_f46f1_, true);
-                    if (param._f3ca1_ != null)
+                    if (param.opc_data != null)
                     {
                         // store the OPC block information
-                        if (!string.IsNullOrWhiteSpace(param._f3ca1_._f66b_))
-                            output.WriteAttributeString("opc-server-name", param._f3ca1_._f66b_);
-                        if (!string.IsNullOrWhiteSpace(param._f3ca1_._f66c_))
-                            output.WriteAttributeString("opc-server-url", param._f3ca1_._f66c_);
-                        if (!string.IsNullOrWhiteSpace(param._f3ca1_._f3ca5_))
-                            output.WriteAttributeString("opc-var", param._f3ca1_._f3ca5_);
+                        if (!string.IsNullOrWhiteSpace(param.opc_data.server_name))
+                            output.WriteAttributeString("opc-server-name", param.opc_data.server_name);
+                        if (!string.IsNullOrWhiteSpace(param.opc_data.server_url))
+                            output.WriteAttributeString("opc-server-url", param.opc_data.server_url);
+                        if (!string.IsNullOrWhiteSpace(param.opc_data.variable_name))
+                            output.WriteAttributeString("opc-var", param.opc_data.variable_name);
                         // The OPC factor is omitted at 1 and the offset at 0. A reader must
                         // default to these values.
-                        if (param._f3ca1_.factor != 1d)
-                            XMLWriteAttribute("opc-factor", param._f3ca1_.factor);
-                        if (param._f3ca1_.offset != 0d)
-                            XMLWriteAttribute("opc-offset", param._f3ca1_.offset);
-                        if (param._f3ca1_.active == false)
+                        if (param.opc_data.factor != 1d)
+                            XMLWriteAttribute("opc-factor", param.opc_data.factor);
+                        if (param.opc_data.offset != 0d)
+                            XMLWriteAttribute("opc-offset", param.opc_data.offset);
+                        if (param.opc_data.active == false)
                             XMLWriteAttribute("opc-active", false);
                     }
                     if (param.HasDisplayValue)
