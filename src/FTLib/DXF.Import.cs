@@ -241,8 +241,8 @@ namespace FTLib
                                     // STY_NOLINE means "by layer": the style comes from the LAYER
                                     // entry of that name in the TABLES block. So layers have to be
                                     // read before the entities that use them.
-                                    if (lineStyle == LineStyle.STY_NOLINE && _f3b5a_(layer) != null) // by layer definition
-                                        lineStyle = _f3b5a_(layer).LineStyle;
+                                    if (lineStyle == LineStyle.STY_NOLINE && FindDxfLayer(layer) != null) // by layer definition
+                                        lineStyle = FindDxfLayer(layer).LineStyle;
                                     o.LineStyle = lineStyle;
                                     o.layer = layer;
                                     cur_block.objs.Add(o);
@@ -261,8 +261,8 @@ namespace FTLib
                                     o.z[0] = 0;
                                     o.z[1] = 360;
                                     o.color = color;
-                                    if (lineStyle == LineStyle.STY_NOLINE && _f3b5a_(layer) != null) // by layer definition
-                                        lineStyle = _f3b5a_(layer).LineStyle;
+                                    if (lineStyle == LineStyle.STY_NOLINE && FindDxfLayer(layer) != null) // by layer definition
+                                        lineStyle = FindDxfLayer(layer).LineStyle;
                                     o.LineStyle = lineStyle;
                                     o.layer = layer;
                                     cur_block.objs.Add(o);
@@ -281,8 +281,8 @@ namespace FTLib
                                     o.z[0] = angles[0];
                                     o.z[1] = angles[1];
                                     o.color = color;
-                                    if (lineStyle == LineStyle.STY_NOLINE && _f3b5a_(layer) != null) // by layer definition
-                                        lineStyle = _f3b5a_(layer).LineStyle;
+                                    if (lineStyle == LineStyle.STY_NOLINE && FindDxfLayer(layer) != null) // by layer definition
+                                        lineStyle = FindDxfLayer(layer).LineStyle;
                                     o.LineStyle = lineStyle;
                                     o.layer = layer;
                                     cur_block.objs.Add(o);
@@ -319,8 +319,8 @@ namespace FTLib
                                     // closing segment.
                                     if ((flags[0] & 1) == 1) countB++;
                                     o.color = color;
-                                    if (lineStyle == LineStyle.STY_NOLINE && _f3b5a_(layer) != null) // by layer definition
-                                        lineStyle = _f3b5a_(layer).LineStyle;
+                                    if (lineStyle == LineStyle.STY_NOLINE && FindDxfLayer(layer) != null) // by layer definition
+                                        lineStyle = FindDxfLayer(layer).LineStyle;
                                     o.LineStyle = lineStyle;
                                     o.layer = layer;
                                     cur_block.objs.Add(o);
@@ -357,8 +357,8 @@ namespace FTLib
                                     o.flags[0] = flags[0];
                                     if ((flags[0] & 1) == 1) countB++;
                                     o.color = color;
-                                    if (lineStyle == LineStyle.STY_NOLINE && _f3b5a_(layer) != null) // by layer definition
-                                        lineStyle = _f3b5a_(layer).LineStyle;
+                                    if (lineStyle == LineStyle.STY_NOLINE && FindDxfLayer(layer) != null) // by layer definition
+                                        lineStyle = FindDxfLayer(layer).LineStyle;
                                     o.LineStyle = lineStyle;
                                     o.layer = layer;
                                     cur_block.objs.Add(o);
@@ -594,7 +594,7 @@ namespace FTLib
         /// Layers are searched only in the block named "TABLES". A null name or a missing TABLES
         /// block returns null. With duplicate layer names, the first one wins.
         /// </summary>
-        private id_object _f3b5a_(string name) {
+        private id_object FindDxfLayer(string name) {
             id_block block = _f3b59_("TABLES");
             if (name != null && block != null)
                 foreach (id_object o in block.objs) {

@@ -152,7 +152,7 @@ namespace FTLib
         /// colour (code 62). The points and the offsets ox and oy are scaled by X_WEIGHT, and Y is
         /// flipped against MAX_Y before the offset is applied.
         /// </summary>
-        private void _f3b21_(List<PointD> points, LineStyle style, string layer, string pen, double ox, double oy)
+        private void WritePolyline(List<PointD> points, LineStyle style, string layer, string pen, double ox, double oy)
         {
             ox *= this.X_WEIGHT;
             oy *= this.X_WEIGHT;

@@ -101,7 +101,7 @@ namespace FTLib
 						points.Add(p5);
 
 						if (black)
-							_f3b21_(points, prim.style, layer, pen, 0, MAX_Y);
+							WritePolyline(points, prim.style, layer, pen, 0, MAX_Y);
 						else
 						{
 							// The fill is written as two SOLID triangles: corners 0,1,2 and 2,3,0.
@@ -127,7 +127,7 @@ namespace FTLib
 									prim._f3600_[i] * sx + ox,
 									prim._f3601_[i] * sy + oy));
 
-							_f3b21_(points, prim.style, layer, pen, 0, MAX_Y);
+							WritePolyline(points, prim.style, layer, pen, 0, MAX_Y);
 						}
 						else
 						{
@@ -320,7 +320,7 @@ namespace FTLib
 						}
 						else
 						{
-							_f3af6_(par_x, par_y, par_rx, par_rx, par_start, par_end, 0,
+							WriteEllipsePolyline(par_x, par_y, par_rx, par_rx, par_start, par_end, 0,
 							   style, layer, pen, real_ox, real_oy, !black | has_hatching, !black,
 							   prim._f35fc_);
 						}
@@ -377,7 +377,7 @@ namespace FTLib
 						double par_rx = prim.r1 * X_WEIGHT;
 						double par_ry = prim._f35f9_ * X_WEIGHT;
 
-						_f3af6_(par_x, par_y, par_rx, par_ry, 0, 360, 0,
+						WriteEllipsePolyline(par_x, par_y, par_rx, par_ry, 0, 360, 0,
 							style, layer, pen, real_ox, real_oy, false, !black, prim._f35fc_);
 					} break;
 
@@ -391,7 +391,7 @@ namespace FTLib
 						double par_end = prim.end;
 						double par_rot = prim._f35fb_;
 
-						_f3af6_(par_x, par_y, par_rx, par_ry, par_start, par_end, par_rot,
+						WriteEllipsePolyline(par_x, par_y, par_rx, par_ry, par_start, par_end, par_rot,
 							style, layer, pen, real_ox, real_oy, !black | has_hatching, !black,
 							prim._f35fc_);
 
@@ -676,7 +676,7 @@ namespace FTLib
 			output.Add(s);
 		}
 
-		private void _f3af6_(
+		private void WriteEllipsePolyline(
 			double x1, double y1, double rx, double ry,
 			double startAngle, double end, double rotation,
 			LineStyle style, string layer, string pen,

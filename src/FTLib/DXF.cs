@@ -564,7 +564,7 @@ namespace FTLib
 										PointD p5 = p1;
 										lp.Add(p5);
 
-										_f3b21_(lp, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
+										WritePolyline(lp, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
 									}
 
 									double dh = Math.Abs(xmax - xmin);
@@ -584,9 +584,9 @@ namespace FTLib
 										// 8·X_WEIGHT or half the shorter side.
 										if (ftc.GraphProps.text_box.IsStyledText) radius = Math.Min(radius, 8 * X_WEIGHT);
 
-										// The y values are negated for _f3af6_, unlike the point
+										// The y values are negated for WriteEllipsePolyline, unlike the point
 										// lists, which are passed with MAX_Y.
-										_f3af6_(xmin + radius,
+										WriteEllipsePolyline(xmin + radius,
 											-(ymax - radius),
 											radius,
 											radius,
@@ -600,7 +600,7 @@ namespace FTLib
 											false,
 											false);
 
-										_f3af6_(xmin + radius,
+										WriteEllipsePolyline(xmin + radius,
 											-(ymin + radius),
 											radius,
 											radius,
@@ -614,7 +614,7 @@ namespace FTLib
 											false,
 											false);
 
-										_f3af6_(xmax - radius,
+										WriteEllipsePolyline(xmax - radius,
 											-(ymax - radius),
 											radius,
 											radius,
@@ -628,7 +628,7 @@ namespace FTLib
 											false,
 											false);
 
-										_f3af6_(xmax - radius,
+										WriteEllipsePolyline(xmax - radius,
 											-(ymin + radius),
 											radius,
 											radius,
@@ -653,7 +653,7 @@ namespace FTLib
 										PointD p2 = new PointD(xmax * ts - radius * ts, ymax * ts2);
 										lp.Add(p2);
 
-										_f3b21_(lp, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
+										WritePolyline(lp, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
 
 										List<PointD> lp1 = new List<PointD>(2);
 
@@ -662,7 +662,7 @@ namespace FTLib
 										PointD p4 = new PointD(xmax * ts - radius * ts, ymin * ts2);
 										lp1.Add(p4);
 
-										_f3b21_(lp1, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
+										WritePolyline(lp1, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
 
 										List<PointD> lp2 = new List<PointD>(2);
 										PointD p5 = new PointD(xmin * ts, ymax * ts2 - radius * ts2);
@@ -670,7 +670,7 @@ namespace FTLib
 										PointD p6 = new PointD(xmin * ts, ymin * ts2 + radius * ts2);
 										lp2.Add(p6);
 
-										_f3b21_(lp2, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
+										WritePolyline(lp2, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
 
 										List<PointD> lp3 = new List<PointD>(2);
 										PointD p7 = new PointD(xmax * ts, ymax * ts2 - radius * ts2);
@@ -678,7 +678,7 @@ namespace FTLib
 										PointD p8 = new PointD(xmax * ts, ymin * ts2 + radius * ts2);
 										lp3.Add(p8);
 
-										_f3b21_(lp3, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
+										WritePolyline(lp3, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
 
 									}
 									else
@@ -690,7 +690,7 @@ namespace FTLib
 
 											double radius = dv / 2;
 
-											_f3af6_(xmin + radius,
+											WriteEllipsePolyline(xmin + radius,
 												-(ymax - radius),
 												radius,
 												radius,
@@ -704,7 +704,7 @@ namespace FTLib
 												false,
 												false);
 
-											_f3af6_(xmax - radius,
+											WriteEllipsePolyline(xmax - radius,
 												-(ymax - radius),
 												radius,
 												radius,
@@ -730,7 +730,7 @@ namespace FTLib
 											PointD p2 = new PointD(xmax * ts - radius * ts, ymax * ts2);
 											lp.Add(p2);
 
-											_f3b21_(lp, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
+											WritePolyline(lp, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
 
 											List<PointD> lp1 = new List<PointD>(2);
 
@@ -739,7 +739,7 @@ namespace FTLib
 											PointD p4 = new PointD(xmax * ts - radius * ts, ymin * ts2);
 											lp1.Add(p4);
 
-											_f3b21_(lp1, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
+											WritePolyline(lp1, LineStyle.STY_STDLINE, cur_layer, "7", 0, MAX_Y);
 
 										}
 									}
@@ -748,7 +748,7 @@ namespace FTLib
 
 									if (ftc.GraphProps.text_box.FrameStyle == FTComponent.ComponentGraphics.FTTextBox.TextFrameStyle.Ellipse)
 									{
-										_f3af6_(xmin + dh / 2,
+										WriteEllipsePolyline(xmin + dh / 2,
 											-(ymax - dv / 2),
 											dh / 2,
 											dv / 2,
@@ -1077,7 +1077,7 @@ namespace FTLib
 										a = current_layer[layer_index];
 										// The connector centre is passed as the reference point
 										// for the line.
-										_f3b21_(con.line.GraphProps.point, con.line.GraphProps.style, a, "7", con.Origin.X + con.GraphProps.extent.Width / 2, con.Origin.Y + con.GraphProps.extent.Height / 2);
+										WritePolyline(con.line.GraphProps.point, con.line.GraphProps.style, a, "7", con.Origin.X + con.GraphProps.extent.Width / 2, con.Origin.Y + con.GraphProps.extent.Height / 2);
 									}
 								}
 							}

@@ -662,7 +662,7 @@ namespace FTLib
 						string prop_name = circ_name_path + FTConst.TitleBlockPageInstallation;
 						references.Add(prop_name, new FTObject.IdText(circ.ID, var));
 						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageInstallation, new FTObject.IdText(circ.ID, var)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageInstallation, var);	}
+						if(add_attributes) { AddPageVariable(circ_tree, circ.ID, FTConst.TitleBlockPageInstallation, var);	}
 					}
 					string caption = circ._f2e53_ ( prj );
 					if ( !( string.IsNullOrEmpty ( caption ) ) )
@@ -677,7 +677,7 @@ namespace FTLib
 						string prop_name = circ_name_path + FTConst.TitleBlockPageCircuit;
 						references.Add(prop_name, new FTObject.IdText(circ.ID, caption));
 						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageCircuit, new FTObject.IdText(circ.ID, caption)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageCircuit, caption);	}
+						if(add_attributes) { AddPageVariable(circ_tree, circ.ID, FTConst.TitleBlockPageCircuit, caption);	}
 					}
 					string cp = circ._f2e54_ ( prj );
 					if ( !( string.IsNullOrEmpty ( cp ) ) )
@@ -692,7 +692,7 @@ namespace FTLib
 						string prop_name = circ_name_path + FTConst.TitleBlockPageLocation;
 						references.Add(prop_name, new FTObject.IdText(circ.ID, cp));
 						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageLocation, new FTObject.IdText(circ.ID, cp)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageLocation, cp);	}
+						if(add_attributes) { AddPageVariable(circ_tree, circ.ID, FTConst.TitleBlockPageLocation, cp);	}
 					}
 				}
 				catch { }
@@ -707,30 +707,30 @@ namespace FTLib
 						string prop_name = circ_name_path + FTConst.TitleBlockPageNumber;
 						references.Add(prop_name, new FTObject.IdText(circ.ID, def));
 						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageNumber, new FTObject.IdText(circ.ID, def)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageNumber, def);	}
+						if(add_attributes) { AddPageVariable(circ_tree, circ.ID, FTConst.TitleBlockPageNumber, def);	}
 					}
 					if ( !( string.IsNullOrEmpty ( circ.description ) ) )
 					{
 						string prop_name = circ_name_path + FTConst.TitleBlockPageDescription;
 						references.Add(prop_name, new FTObject.IdText(circ.ID, circ.description));
 						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageDescription, new FTObject.IdText(circ.ID, circ.description)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageDescription, circ.description);	}
+						if(add_attributes) { AddPageVariable(circ_tree, circ.ID, FTConst.TitleBlockPageDescription, circ.description);	}
 					}
 					if ( !( string.IsNullOrEmpty ( System.Environment.UserName ) ) )
 					{
 						string prop_name = circ_name_path + FTConst.TitleBlockUserName;
 						references.Add(prop_name, new FTObject.IdText(circ.ID, System.Environment.UserName));
 						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockUserName, new FTObject.IdText(circ.ID, System.Environment.UserName)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockUserName, System.Environment.UserName);	}
+						if(add_attributes) { AddPageVariable(circ_tree, circ.ID, FTConst.TitleBlockUserName, System.Environment.UserName);	}
 					}
 					if ( !( string.IsNullOrEmpty ( circ.file_name ) ) )
 					{
 						// If the file name has a character that is not allowed in a path, the name
 						// is stored unshortened as the fallback.
 						string prop_name = circ_name_path + FTConst.TitleBlockPageFileName; try { references.Add(prop_name, new FTObject.IdText(circ.ID, Path.GetFileNameWithoutExtension( circ.file_name ) )); } catch { references.Add(prop_name, new FTObject.IdText(circ.ID, circ.file_name)); }
-						if (includes_ref_circ && is_ref_circ) { try { references.Add(FTConst.TitleBlockPageFileName, new FTObject.IdText(circ.ID, Path.GetFileNameWithoutExtension( circ.file_name ) )); if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageFileName, Path.GetFileNameWithoutExtension( circ.file_name ) );	} } catch { references.Add(FTConst.TitleBlockPageFileName, new FTObject.IdText(circ.ID, circ.file_name)); } }
+						if (includes_ref_circ && is_ref_circ) { try { references.Add(FTConst.TitleBlockPageFileName, new FTObject.IdText(circ.ID, Path.GetFileNameWithoutExtension( circ.file_name ) )); if(add_attributes) { AddPageVariable(circ_tree, circ.ID, FTConst.TitleBlockPageFileName, Path.GetFileNameWithoutExtension( circ.file_name ) );	} } catch { references.Add(FTConst.TitleBlockPageFileName, new FTObject.IdText(circ.ID, circ.file_name)); } }
 					}
-					if ( !( string.IsNullOrEmpty ( circ.file_name ) ) ) { try { string prop_name = circ_name_path + FTConst.TitleBlockPageFullFilePath; references.Add(prop_name, new FTObject.IdText(circ.ID, circ.file_name)); if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageFullFilePath, new FTObject.IdText(circ.ID, circ.file_name)); } if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageFullFilePath, circ.file_name);	} } catch { } }
+					if ( !( string.IsNullOrEmpty ( circ.file_name ) ) ) { try { string prop_name = circ_name_path + FTConst.TitleBlockPageFullFilePath; references.Add(prop_name, new FTObject.IdText(circ.ID, circ.file_name)); if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageFullFilePath, new FTObject.IdText(circ.ID, circ.file_name)); } if(add_attributes) { AddPageVariable(circ_tree, circ.ID, FTConst.TitleBlockPageFullFilePath, circ.file_name);	} } catch { } }
 					if ( prj != null && !string.IsNullOrEmpty(prj.file_name) && prj._f4252_ != null && prj._f2dc7_(circ) ) {
 						try { string prop_name = circ_name_path + FTConst.TitleBlockProjectFullFilePath; references.Add(prop_name, new FTObject.IdText(circ.ID, prj.file_name)); if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockProjectFullFilePath, new FTObject.IdText(circ.ID, prj.file_name)); } } catch { } 
 						// The first key comes from the named constant; each level up then adds one
@@ -771,7 +771,7 @@ namespace FTLib
 							references.Add(prop_name, new FTObject.IdText(circ.ID, val_as_str));
 							if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageFileDateTime, new FTObject.IdText(circ.ID, val_as_str)); }
 						try{
-							if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageFileDateTime, val_as_str);	}
+							if(add_attributes) { AddPageVariable(circ_tree, circ.ID, FTConst.TitleBlockPageFileDateTime, val_as_str);	}
 						} catch { }
 					}
 					val_as_str = lastwrite.ToShortDateString();
@@ -779,14 +779,14 @@ namespace FTLib
 						string prop_name = circ_name_path + FTConst.TitleBlockPageFileDate;
 						references.Add(prop_name, new FTObject.IdText(circ.ID, val_as_str));
 						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageFileDate, new FTObject.IdText(circ.ID, val_as_str)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageFileDate, val_as_str);	}
+						if(add_attributes) { AddPageVariable(circ_tree, circ.ID, FTConst.TitleBlockPageFileDate, val_as_str);	}
 					}
 					val_as_str = lastwrite.ToShortTimeString();
 					{
 						string prop_name = circ_name_path + FTConst.TitleBlockPageFileTime;
 						references.Add(prop_name, new FTObject.IdText(circ.ID, val_as_str));
 						if (includes_ref_circ && is_ref_circ) { references.Add(FTConst.TitleBlockPageFileTime, new FTObject.IdText(circ.ID, val_as_str)); }
-						if(add_attributes) { _f421e_(circ_tree, circ.ID, FTConst.TitleBlockPageFileTime, val_as_str);	}
+						if(add_attributes) { AddPageVariable(circ_tree, circ.ID, FTConst.TitleBlockPageFileTime, val_as_str);	}
 					}
 					SharedResources.ReleaseTempFile( "GetLastWriteTime end", false );
 				} }
@@ -1056,7 +1056,7 @@ namespace FTLib
 		/// Adds a page variable to the tree as an attribute with a fixed comment, under the page
 		/// ID; failures are ignored.
 		/// </summary>
-		private static void _f421e_(FTProject.ReferenceTree circ_tree, long ID, string varPage, string val)
+		private static void AddPageVariable(FTProject.ReferenceTree circ_tree, long ID, string varPage, string val)
 		{
 			try { ComponentAttribute attrib = new ComponentAttribute(varPage, val, "PredefVar"); attrib.ID = ID; circ_tree.Attributes.Add(attrib); } catch { }
 		}
