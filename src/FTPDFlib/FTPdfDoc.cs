@@ -808,7 +808,7 @@ namespace FTPDFlib
 
 			// Only the text between the brackets and the text after "] " are read. Anything before
 			// the opening bracket is ignored.
-			System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("\\[(?<pat>.+)\\] (?<offset>.*)", System.Text.RegularExpressions.RegexOptions.Singleline);
+			System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("\\[(?<pat>.*)\\] (?<offset>.*)", System.Text.RegularExpressions.RegexOptions.Singleline);
 
 			System.Text.RegularExpressions.Match m = regex.Match(dashStyle);
 
@@ -817,7 +817,7 @@ namespace FTPDFlib
 			{
 				return false;
 			}
-			else if (pattern == "[] 0")
+			else if (pattern == "")
 			{
 				SetLineDash(System.Drawing.Drawing2D.DashStyle.Solid);
 			}

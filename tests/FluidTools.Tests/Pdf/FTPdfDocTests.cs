@@ -27,6 +27,9 @@ namespace FluidTools.Tests.Pdf
             pdf.DrawLine(50, 50, 400, 50);
             pdf.SetCustomLineDash("[6 3] 0");
             pdf.DrawPolyline(new double[] { 50, 80, 150, 150, 250, 80 });
+            // An empty pattern resets the pen to solid.
+            Assert.True(pdf.SetCustomLineDash("[] 0"));
+            Assert.Equal(PdfSharp.Drawing.XDashStyle.Solid, pdf.CurrentPen.DashStyle);
             pdf.SetLineDash(System.Drawing.Drawing2D.DashStyle.Solid);
             pdf.SetFillColor(Color.Yellow);
             pdf.DrawPolygon(new double[] { 300, 80, 400, 80, 350, 160 });
