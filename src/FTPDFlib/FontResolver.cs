@@ -166,7 +166,7 @@ namespace FTPDFlib
                 }
 
                 if (!string.IsNullOrEmpty(fontsDir))
-                    pinfo.Arguments+= " \"" + fontsDir + "\"";
+                    pinfo.Arguments+= " " + QuoteArgument(fontsDir);
 
                 // Created owned so the helper cannot take the exit mutex until the data is copied
                 // or the fallback is taken.
