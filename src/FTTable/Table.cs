@@ -1320,7 +1320,7 @@ namespace FTTable
 			// Same wrapping as row moves. Column cells are removed bottom-up, then reinserted
 			// top-down with a stride of Columns.
 			int columnTo = (columnFrom + offset + Columns) % Columns;
-			if(columnTo == columnFrom) return 0;
+			if(columnTo == columnFrom) { attachRowProperties(rp); return 0; }
 
 			List<Cell> tmp = getColumnCells(columnFrom);
 

@@ -200,6 +200,22 @@ namespace FluidTools.Tests.Table
         }
 
         [Fact]
+        public void ColumnMovedOntoItselfKeepsRowProperties()
+        {
+            // With one column every move wraps back to that column.
+            const string xml =
+                "<fluidtools><section type='styles'><style name='s' font='Arial' height='10'/></section>" +
+                "<section type='tables'><table width='100' style='s'>" +
+                "<columns><column width='r1'/></columns><rows>" +
+                "<row height='20'><cell><text>A</text></cell></row>" +
+                "<row height='20' visible='false'><cell><text>B</text></cell></row>" +
+                "</rows></table></section></fluidtools>";
+            FTTable.Table table = FTTable.Table.ReadFrom(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
+            table._f6645_(0, 1, true);
+            Assert.False(table.GetRowProperties(1).Visible);
+        }
+
+        [Fact]
         public void SchemaRejectsAnUnknownElement()
         {
             var bad = new MemoryStream(Encoding.UTF8.GetBytes("<fluidtools><section type='x'><polygon/></section></fluidtools>"));
