@@ -121,10 +121,10 @@ namespace ValdeVan.FluidTools.Table.Base
 
       IUndoableCommand top = (IUndoableCommand)m_UndoStack.Pop();
 
-      // The command moves to the redo stack before Undo runs, so it stays redoable even if its
-      // Undo throws.
-      m_RedoStack.Push(top);
+      // The command moves to the redo stack only after its Undo has run, so an Undo that throws
+      // leaves nothing for Redo to apply a second time.
       top.Undo();
+      m_RedoStack.Push(top);
       OnCommandExecuted();
     }
 
