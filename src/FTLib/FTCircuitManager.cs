@@ -374,7 +374,7 @@ namespace FTLib
                             string designation;
                             // these are already Designated
                             bool designated = comp._f340c_.blueprint_object
-                                && (comp.ObjType != FTObject.ObjectType.Text || !comp._f340c_.cm_id.StartsWith("?"));
+                                && (comp.ObjType != FTObject.ObjectType.Text || comp._f340c_.cm_id?.StartsWith("?") != true);
                             if (designated)
                             {
                                 #region Designate Already
@@ -387,7 +387,7 @@ namespace FTLib
                                     comp._f340c_.circ_id = pr_base;
                                 if (comp._f340c_.inherited_loc)
                                     comp._f340c_.loc_id = co_base;
-                                if (mark_undesignated && !do_auto_designation && !comp._f340c_.cm_id.StartsWith("?"))
+                                if (mark_undesignated && !do_auto_designation && comp._f340c_.cm_id?.StartsWith("?") != true)
                                     comp._f340c_.cm_id = "?" + comp._f340c_.cm_id;
                                 // format of designation
                                 string modified_designation = comp._f340c_.cm_id;

@@ -35,5 +35,27 @@ namespace FluidTools.Tests.FTLib
             Assert.Equal(-1, circ.RedoLevel(2));
             Assert.Empty(circ.Components);
         }
+
+        [Fact]
+        public void InsertedComponentsAreMarkedWhenOneHasAnEmptyDetailedDesignation()
+        {
+            // Marking on, auto designation off: the designated part without a detailed designation is
+            // marked "?", and the batch goes on to mark the free part after it.
+            var circ = new FTCircuit((FTKB)null);
+            var designated = FTLibTestData.Component("K1", "relay");
+            designated._f340c_.blueprint_object = true;
+            var free = FTLibTestData.Component("K2", "relay");
+            global::FTLib.Options.Settings.AddQuotationMarkForFreeInput.Value = true;
+            try
+            {
+                circ._f2f14_(new FTCircuit.ComponentList<FTComponent> { designated, free }, true, false, false, false, false, null, false);
+            }
+            finally
+            {
+                global::FTLib.Options.Settings.AddQuotationMarkForFreeInput.Value = false;
+            }
+            Assert.StartsWith("?", designated._f340c_.cm_id);
+            Assert.Equal("?K2", free.designation);
+        }
     }
 }
