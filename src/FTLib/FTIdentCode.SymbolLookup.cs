@@ -208,7 +208,7 @@ namespace FTLib
                             }
                             // Case-insensitive fallback, matching the lower-cased keys used in
                             // SymNameCache.
-                            if (Path.GetFileNameWithoutExtension(circ.file_name).ToLower() == symbolName.ToLower())
+                            if (Path.GetFileNameWithoutExtension(circ.file_name)?.ToLower() == symbolName.ToLower())
                             {
                                 return circ;
                             }
