@@ -703,7 +703,7 @@ namespace FTLib
                                     System.Text.StringBuilder measure_list = new System.Text.StringBuilder();
                                     foreach (FTConnector con in comp.GetConnectorsInOrder(true, true, false))
                                     {
-                                        if (doctype.con_descr_pos.ContainsKey(con._f2d74_.ToUpper()))
+                                        if (con._f2d74_ != null && doctype.con_descr_pos.ContainsKey(con._f2d74_.ToUpper()))
                                         {
                                             ConnectorTextPos descr = doctype.con_descr_pos[con._f2d74_.ToUpper()];
                                             // Numbers are rounded to one decimal and written with

@@ -8,7 +8,7 @@ namespace FluidTools.Tests.FTLib
     public class IdentCodeTests
     {
         [Fact]
-        public void SymbolSearchPassesOverSheetsWithoutNames()
+        public void SymbolSearchAndSheetPreparationPassOverPartsWithoutNames()
         {
             // A sheet without a file name (as one read from a stream) ahead of the sheet sought is passed over.
             var unnamed = new FTCircuit((FTKB)null) { file_name = null };
@@ -16,6 +16,14 @@ namespace FluidTools.Tests.FTLib
             var project = new FTProject(new FTTreeNode(null) { Circuits = new List<FTCircuit> { unnamed, valve } });
             var lookup = new FTIdentCode(null, new List<FTProject> { project }, new List<XMLInOut.DkiDbStruct>(), false);
             Assert.Same(valve, lookup._f1359_("VALVE_4_3"));
+
+            // A connector without a name does not stop the preparation: every spec is also kept under its "_N" key.
+            FTComponent part = FTLibTestData.Component("V1", "valve", "A", null);
+            part.DKI.sym_name = "valve_4_3";
+            valve.Components.Add(part);
+            var specs = new Dictionary<string, SymbolSpec> { ["VALVE_4_3"] = new SymbolSpec { con_descr_pos = new Dictionary<string, ConnectorTextPos> { ["A"] = new ConnectorTextPos() } } };
+            FTIdentCode._f130c_(new FTProject(new FTTreeNode(null) { Circuits = new List<FTCircuit> { valve } }), specs);
+            Assert.Same(specs["VALVE_4_3"], specs["VALVE_4_3_N"]);
         }
     }
 }
