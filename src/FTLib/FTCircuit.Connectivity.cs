@@ -71,15 +71,15 @@ namespace FTLib {
                 int h0 = 0;
                 int v0 = 0;
                 
-                // With a single component whose ConnectorCount is 1, its _f3969_ pin at the current
-                // offset becomes the reference origin (h0, v0). Otherwise the origin stays at 0,0
-                // and the intersection search below starts from the offset alone.
+                // With a single component whose ConnectorCount is 1, its _f3969_ pin without the
+                // offset becomes the reference origin (h0, v0); its uses below add the offset.
+                // Otherwise the origin stays at 0,0 and the search starts from the offset alone.
                 if (comp_list.Count == 1) {
                     FTComponent _source_cmp = comp_list[0];
                     if (_source_cmp.ConnectorCount == 1) {
                         FTConnector pin = _source_cmp._f3969_();
                         if (pin != null) {
-                            PointD p = pin._f39c7_ + new SizeD(off_x, off_y);
+                            PointD p = pin._f39c7_;
                             int p1 = (int)(p.X * 10000.0);
                             int p2 = (int)(p.Y * 10000.0);
                             h0 = p1;

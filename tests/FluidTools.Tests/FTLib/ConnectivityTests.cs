@@ -69,6 +69,24 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void DraggedPinLandingOnAConnectorIsOnGrid()
+        {
+            // a single one-pin component dragged so that its pin lands on a placed connector
+            var circ = new FTCircuit((FTKB)null);
+            var placed = FTLibTestData.Component("A1", "cyl", "A");
+            placed.GraphProps.origin = new PointD(100, 50);
+            var moved = FTLibTestData.Component("P1", "pump", "P");
+            circ.Components.Add(placed);
+            circ.Components.Add(moved);
+            PointD target = FTLibTestData.Con(placed, 0).Origin, pin = FTLibTestData.Con(moved, 0)._f39c7_;
+            double off_x = target.X - pin.X, off_y = target.Y - pin.Y;
+
+            Assert.True(circ.FindConnectivity(new List<FTComponent> { moved }, ref off_x, ref off_y, out _, out _, 1.0, 2.0,
+                out bool onGrid, FTCircuit.SnapModes.Connector, 0));
+            Assert.True(onGrid);
+        }
+
+        [Fact]
         public void DomainRulesCheckTheCircuitsComponentStream()
         {
             const string rules = "<fluidtools><section type='permitted-links'>" +
