@@ -82,20 +82,20 @@ namespace FTLib {
 						case ShapeType.FilledRectangle:
 						case ShapeType.Text:
 							{
-								// The shape's own rotation _f35fb_ is undone first about the pivot
-								// _f1167_, _f1175_, then the placement rotation theta about pref,
+								// The placement rotation theta is undone first about pref, then the
+								// shape's own rotation _f35fb_ about the pivot _f1167_, _f1175_,
 								// which reverses the order in which they were applied.
-								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
-									var rotX = FTObject.RotateCoordinate(1, -_f35fb_, x - refX - _f1167_ - offsetX, y - refY - _f1175_ - offsetY);
-									var rotY = FTObject.RotateCoordinate(0, -_f35fb_, x - refX - _f1167_ - offsetX, y - refY - _f1175_ - offsetY);
-									x = rotX + refX + _f1167_ + offsetX;
-									y = rotY + refY + _f1175_ + offsetY;
-								}
 								if ((int)(theta * PrecisionFactor) != 0) {
 									var rotX = FTObject.RotateCoordinate(1, -theta, x - refX - offsetX, y - refY - offsetY);
 									var rotY = FTObject.RotateCoordinate(0, -theta, x - refX - offsetX, y - refY - offsetY);
 									x = rotX + refX + offsetX;
 									y = rotY + refY + offsetY;
+								}
+								if ((int)(_f35fb_ * PrecisionFactor) != 0) {
+									var rotX = FTObject.RotateCoordinate(1, -_f35fb_, x - refX - _f1167_ - offsetX, y - refY - _f1175_ - offsetY);
+									var rotY = FTObject.RotateCoordinate(0, -_f35fb_, x - refX - _f1167_ - offsetX, y - refY - _f1175_ - offsetY);
+									x = rotX + refX + _f1167_ + offsetX;
+									y = rotY + refY + _f1175_ + offsetY;
 								}
 								double x1 = refX + this.x1 * scaleX + offsetX;
 								double y1 = refY + this.y1 * scaleY + offsetY;

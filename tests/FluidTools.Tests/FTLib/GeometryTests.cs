@@ -38,6 +38,26 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void TurnedBoxInATurnedLayerIsFoundWhereItIsDrawn()
+        {
+            // a 20 x 10 box at (10, 0) turned by 90 degrees about its corner, in a layer turned by 90:
+            // drawn, a local point q goes to R90(P + R90(q - P)) with P = (10, 0)
+            var box = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
+            box._f3606_(new PointD(10, 0), new SizeD(20, 10), 0, System.Drawing.Color.Black, System.Drawing.Color.Transparent, LineStyle.STY_STDLINE);
+            box._f35fb_ = 90;
+            var all = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(false, false, false, true, true, true, false);
+            Func<double, double, PointD> drawn = (x, y) =>
+            {
+                double tx = 10 + FTObject.RotateCoordinate(1, 90, x - 10, y), ty = FTObject.RotateCoordinate(0, 90, x - 10, y);
+                return new PointD(FTObject.RotateCoordinate(1, 90, tx, ty), FTObject.RotateCoordinate(0, 90, tx, ty));
+            };
+            var origin = new PointD(0, 0);
+
+            // snapping to the box centre (20, 5)
+            Assert.True(box._f36a3_(drawn(20, 5), origin, 90, 0, 0, 1, 1, false, out _, new List<PointD>(), 0, 1, all));
+        }
+
+        [Fact]
         public void PolynomialRootAtAStartingPointIsFound()
         {
             // (x + 0.125)(x - 1): the root -0.125 is one of the solver's two starting points
