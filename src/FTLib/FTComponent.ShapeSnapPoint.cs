@@ -166,8 +166,15 @@ namespace FTLib
                                 double ty = tp.Y;
                                 double ax;
                                 double ay;
-                                // The shape's own rotation _f35fb_ is removed from both the cursor
-                                // and the target, so the edges below are axis-aligned.
+                                // The caller's rotation is removed from the cursor first, then the
+                                // shape's own rotation _f35fb_ from both the cursor and the target,
+                                // so the edges below are axis-aligned.
+                                if ((int)(a * PrecisionFactor) != 0) {
+                                    double ax1 = FTObject.RotateCoordinate(1, -a, i - refX - d, j - refY - e) + refX + d;
+                                    double ay2 = FTObject.RotateCoordinate(0, -a, i - refX - d, j - refY - e) + refY + e;
+                                    i = ax1;
+                                    j = ay2;
+                                }
                                 if ((int)(_f35fb_ * PrecisionFactor) != 0) {
                                     ax = FTObject.RotateCoordinate(1, -_f35fb_, i - refX - _f1167_ - d, j - refY - _f1175_ - e) + refX + _f1167_ + d;
                                     ay = FTObject.RotateCoordinate(0, -_f35fb_, i - refX - _f1167_ - d, j - refY - _f1175_ - e) + refY + _f1175_ + e;
@@ -179,12 +186,6 @@ namespace FTLib
                                     ay4 = FTObject.RotateCoordinate(0, -_f35fb_, tx - refX - _f1167_ - d, ty - refY - _f1175_ - e) + refY + _f1175_ + e;
                                     tx = ax4;
                                     ty = ay4;
-                                }
-                                if ((int)(a * PrecisionFactor) != 0) {
-                                    double ax1 = FTObject.RotateCoordinate(1, -a, i - refX - d, j - refY - e) + refX + d;
-                                    double ay2 = FTObject.RotateCoordinate(0, -a, i - refX - d, j - refY - e) + refY + e;
-                                    i = ax1;
-                                    j = ay2;
                                 }
                                 double left = refX + x1 * b + d;
                                 double top = refY + y1 * c + e;

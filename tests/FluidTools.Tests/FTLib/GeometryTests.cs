@@ -46,15 +46,18 @@ namespace FluidTools.Tests.FTLib
             box._f3606_(new PointD(10, 0), new SizeD(20, 10), 0, System.Drawing.Color.Black, System.Drawing.Color.Transparent, LineStyle.STY_STDLINE);
             box._f35fb_ = 90;
             var all = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(false, false, false, true, true, true, false);
+            Func<double, double, PointD> turned = (x, y) => new PointD(10 + FTObject.RotateCoordinate(1, 90, x - 10, y), FTObject.RotateCoordinate(0, 90, x - 10, y));
             Func<double, double, PointD> drawn = (x, y) =>
             {
-                double tx = 10 + FTObject.RotateCoordinate(1, 90, x - 10, y), ty = FTObject.RotateCoordinate(0, 90, x - 10, y);
-                return new PointD(FTObject.RotateCoordinate(1, 90, tx, ty), FTObject.RotateCoordinate(0, 90, tx, ty));
+                PointD t = turned(x, y);
+                return new PointD(FTObject.RotateCoordinate(1, 90, t.X, t.Y), FTObject.RotateCoordinate(0, 90, t.X, t.Y));
             };
             var origin = new PointD(0, 0);
 
             // snapping to the box centre (20, 5)
             Assert.True(box._f36a3_(drawn(20, 5), origin, 90, 0, 0, 1, 1, false, out _, new List<PointD>(), 0, 1, all));
+            // snapping a target (given in the layer, before its turn) to the top edge, near (20, 0)
+            Assert.True(box.FindSnapPoint(drawn(20, 0), turned(20, 3), origin, 90, 0, 0, 1, 1, false, out _, new List<PointD>(), 0, 1, all));
         }
 
         [Fact]
