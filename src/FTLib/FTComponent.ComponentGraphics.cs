@@ -427,9 +427,21 @@ public partial class  ComponentGraphics
 					case ShapeType.FilledRectangle:
 					case ShapeType.Text:
 						{
-							// The axis rotation is undone first and the component rotation second,
+							// The component rotation is undone first and the axis rotation second,
 							// which is the reverse of the order in which they are applied to the
 							// shape. _f1167_ and _f1175_ offset the rotation centre.
+							if ((int)(compRot * PrecisionFactor) != 0)
+							{
+								double new_x1A = FTObject.RotateCoordinate(1, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_x + extensionX;
+								double new_y1A = FTObject.RotateCoordinate(0, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_y + extensionY;
+								double new_x2A = FTObject.RotateCoordinate(1, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_x + extensionX;
+								double new_y2A = FTObject.RotateCoordinate(0, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_y + extensionY;
+
+								lineX1 = new_x1A;
+								lineY1 = new_y1A;
+								lineX2 = new_x2A;
+								lineY2 = new_y2A;
+							}
 							if ((int)(_f35fb_ * PrecisionFactor) != 0)
 							{
 								double new_x1A = FTObject.RotateCoordinate(1, -_f35fb_, lineX1 - ref_x - _f1167_ - extensionX, lineY1 - ref_y - _f1175_ - extensionY) + ref_x + _f1167_ + extensionX;
@@ -437,18 +449,6 @@ public partial class  ComponentGraphics
 								double new_x2A = FTObject.RotateCoordinate(1, -_f35fb_, lineX2 - ref_x - _f1167_ - extensionX, lineY2 - ref_y - _f1175_ - extensionY) + ref_x + _f1167_ + extensionX;
 								double new_y2A = FTObject.RotateCoordinate(0, -_f35fb_, lineX2 - ref_x - _f1167_ - extensionX, lineY2 - ref_y - _f1175_ - extensionY) + ref_y + _f1175_ + extensionY;
 
-
-								lineX1 = new_x1A;
-								lineY1 = new_y1A;
-								lineX2 = new_x2A;
-								lineY2 = new_y2A;
-							}
-							if ((int)(compRot * PrecisionFactor) != 0)
-							{
-								double new_x1A = FTObject.RotateCoordinate(1, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_x + extensionX;
-								double new_y1A = FTObject.RotateCoordinate(0, -compRot, lineX1 - ref_x - extensionX, lineY1 - ref_y - extensionY) + ref_y + extensionY;
-								double new_x2A = FTObject.RotateCoordinate(1, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_x + extensionX;
-								double new_y2A = FTObject.RotateCoordinate(0, -compRot, lineX2 - ref_x - extensionX, lineY2 - ref_y - extensionY) + ref_y + extensionY;
 
 								lineX1 = new_x1A;
 								lineY1 = new_y1A;

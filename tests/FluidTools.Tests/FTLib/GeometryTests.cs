@@ -58,6 +58,8 @@ namespace FluidTools.Tests.FTLib
             Assert.True(box._f36a3_(drawn(20, 5), origin, 90, 0, 0, 1, 1, false, out _, new List<PointD>(), 0, 1, all));
             // snapping a target (given in the layer, before its turn) to the top edge, near (20, 0)
             Assert.True(box.FindSnapPoint(drawn(20, 0), turned(20, 3), origin, 90, 0, 0, 1, 1, false, out _, new List<PointD>(), 0, 1, all));
+            // a short segment across the top edge at (20, 0)
+            Assert.True(box.HitTest(new LineSegmentD(drawn(20, -1), drawn(20, 1)), origin, 90, 0, 0, 1, 1, out _, out _, false, 0, 1, all));
         }
 
         [Fact]
