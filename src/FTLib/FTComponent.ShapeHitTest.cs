@@ -184,21 +184,21 @@ namespace FTLib
 							case ShapeType.Text:
 							{
 								// The shape's own rotation _f35fb_ is undone about its origin
-								// (_f1167_, _f1175_) before the shared rotation. Below, the hit is
+								// (_f1167_, _f1175_) after the shared rotation. Below, the hit is
 								// rotated forward about originX/originY.
-								if ((int)(_f35fb_ * PrecisionFactor) != 0)
-								{
-									double unrotatedX = RotateCoordinate(1, -_f35fb_, pointX - refX - _f1167_ - offsetX, pointY - refY - _f1175_ - offsetY) + refX + _f1167_ + offsetX;
-									double unrotatedY = RotateCoordinate(0, -_f35fb_, pointX - refX - _f1167_ - offsetX, pointY - refY - _f1175_ - offsetY) + refY + _f1175_ + offsetY;
-									pointX = unrotatedX;
-									pointY = unrotatedY;
-								}
 								if ((int)(activeRotation * PrecisionFactor) != 0)
 								{
 									double rotatedX = RotateCoordinate(1, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refX + offsetX;
 									double rotatedY = RotateCoordinate(0, -activeRotation, pointX - refX - offsetX, pointY - refY - offsetY) + refY + offsetY;
 									pointX = rotatedX;
 									pointY = rotatedY;
+								}
+								if ((int)(_f35fb_ * PrecisionFactor) != 0)
+								{
+									double unrotatedX = RotateCoordinate(1, -_f35fb_, pointX - refX - _f1167_ - offsetX, pointY - refY - _f1175_ - offsetY) + refX + _f1167_ + offsetX;
+									double unrotatedY = RotateCoordinate(0, -_f35fb_, pointX - refX - _f1167_ - offsetX, pointY - refY - _f1175_ - offsetY) + refY + _f1175_ + offsetY;
+									pointX = unrotatedX;
+									pointY = unrotatedY;
 								}
 								double left = refX + x1 * scaleX + offsetX;
 								double top = refY + y1 * scaleY + offsetY;

@@ -419,21 +419,21 @@ namespace FTLib
                             case ShapeType.FilledRectangle:
                             case ShapeType.Text:
                                 {
-                                    // The cursor is first moved by the negated _f35fb_ about the
-                                    // pivot given by _f1167_ and _f1175_, then by the negated
-                                    // angle about the reference point, so that corners can be
+                                    // The cursor is first moved by the negated angle about the
+                                    // reference point, then by the negated _f35fb_ about the
+                                    // pivot given by _f1167_ and _f1175_, so that corners can be
                                     // picked on the unrotated box.
-                                    if ((int)(_f35fb_ * PrecisionFactor) != 0)
-                                    {
-                                        double temp_px = FTObject.RotateCoordinate(1, -_f35fb_, px - cx - _f1167_ - origin_x, py - cy - _f1175_ - origin_y) + cx + _f1167_ + origin_x;
-                                        double temp_py = FTObject.RotateCoordinate(0, -_f35fb_, px - cx - _f1167_ - origin_x, py - cy - _f1175_ - origin_y) + cy + _f1175_ + origin_y;
-                                        px = temp_px;
-                                        py = temp_py;
-                                    }
                                     if ((int)(angle * PrecisionFactor) != 0)
                                     {
                                         double temp_px = FTObject.RotateCoordinate(1, -angle, px - cx - origin_x, py - cy - origin_y) + cx + origin_x;
                                         double temp_py = FTObject.RotateCoordinate(0, -angle, px - cx - origin_x, py - cy - origin_y) + cy + origin_y;
+                                        px = temp_px;
+                                        py = temp_py;
+                                    }
+                                    if ((int)(_f35fb_ * PrecisionFactor) != 0)
+                                    {
+                                        double temp_px = FTObject.RotateCoordinate(1, -_f35fb_, px - cx - _f1167_ - origin_x, py - cy - _f1175_ - origin_y) + cx + _f1167_ + origin_x;
+                                        double temp_py = FTObject.RotateCoordinate(0, -_f35fb_, px - cx - _f1167_ - origin_x, py - cy - _f1175_ - origin_y) + cy + _f1175_ + origin_y;
                                         px = temp_px;
                                         py = temp_py;
                                     }

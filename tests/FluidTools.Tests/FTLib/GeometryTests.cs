@@ -54,6 +54,10 @@ namespace FluidTools.Tests.FTLib
             };
             var origin = new PointD(0, 0);
 
+            // hit on the top edge, and the corner (10, 0), given back before the layer's turn
+            Assert.True(box._f368e_(drawn(20, 0), origin, 90, 0, 0, 1, 1, false, out _, out _, out _, 1, all));
+            Assert.True(box._f36a0_(drawn(10, 0), origin, 90, 0, 0, 1, 1, false, out PointD corner, new List<PointD>(), 0, 1, all));
+            Assert.Equal(turned(10, 0), corner);
             // snapping to the box centre (20, 5)
             Assert.True(box._f36a3_(drawn(20, 5), origin, 90, 0, 0, 1, 1, false, out _, new List<PointD>(), 0, 1, all));
             // snapping a target (given in the layer, before its turn) to the top edge, near (20, 0)
