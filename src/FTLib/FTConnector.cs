@@ -353,8 +353,8 @@ namespace FTLib {
 						} // if(FTCompare.IsEqual(p.x1, p.x2) && FTCompare.IsEqual(p.x1, pos.X))
 						if(FTCompare.IsEqual(p.y1, p.y2) && FTCompare.IsEqual(p.y1, pos.Y)) {
 							by = p.y1;
-							if(FTCompare.IsEqual(p.x2, pos.X) && p.y1 < p.x2) {x = 6 * bus; bx = p.x1; return(true);}
-							if(FTCompare.IsEqual(p.x2, pos.X) && p.y1 > p.x2) {x = -6 * bus; bx = p.x1; return(true);}
+							if(FTCompare.IsEqual(p.x2, pos.X) && p.x1 < p.x2) {x = 6 * bus; bx = p.x1; return(true);}
+							if(FTCompare.IsEqual(p.x2, pos.X) && p.x1 > p.x2) {x = -6 * bus; bx = p.x1; return(true);}
 							if(FTCompare.IsEqual(p.x1, pos.X) && p.x1 < p.x2) {x = -6 * bus; bx = p.x2; return(true);}
 							if(FTCompare.IsEqual(p.x1, pos.X) && p.x1 > p.x2) {x = 6 * bus; bx = p.x2; return(true);}
 						} // if(FTCompare.IsEqual(p.y1, p.y2) && FTCompare.IsEqual(p.y1, pos.Y))
@@ -386,7 +386,7 @@ namespace FTLib {
 				} // if(p.shape_type == Line) else
 				if(!vertical && p.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line) {
 					if(FTCompare.IsEqual(p.x1, p.x2) && Math.Abs(p.x1 - pt.X) < nb_margin) {
-						if((p.x1 <= pt.X - top_margin && p.x2 >= pt.X + top_margin || p.x2 <= pt.X - top_margin && p.x1 >= pt.X + top_margin) && Math.Abs(p.x1 - p.x2) > 15 * bus) return(true);
+						if((p.y1 <= pt.Y - top_margin && p.y2 >= pt.Y + top_margin || p.y2 <= pt.Y - top_margin && p.y1 >= pt.Y + top_margin) && Math.Abs(p.y1 - p.y2) > 15 * bus) return(true);
 					} // if(FTCompare.IsEqual(p.x1, p.x2) && ...)
 				} else {
 					if(p.shape_type == FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Rectangle) {

@@ -87,6 +87,24 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void HorizontalStubMovesItsConnectorOntoTheBus()
+        {
+            // a stub from a vertical bus at x = 14 to the connector at (20, 30)
+            var valve = FTLibTestData.Component("V1", "valve", "P");
+            FTConnector con = FTLibTestData.Con(valve, 0);
+            con.GraphProps._f3997_ = new PointD(20, 30);
+            var stub = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
+            stub.AddLine(14, 30, 20, 30, 0, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+            var bus = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
+            bus.AddLine(14, 0, 14, 60, 0, System.Drawing.Color.Black, LineStyle.STY_STDLINE, LineEndCap.CAP_NONE, LineEndCap.CAP_NONE);
+            valve.GraphProps.Layers[0].SetPrimitives(new[] { stub, bus });
+
+            Assert.True(con._f39a2_(1, false));
+            // the wedge runs from the bus 6 units towards the connector's side
+            Assert.Equal(new PointD(20, 30), con.GraphProps._f3997_);
+        }
+
+        [Fact]
         public void DomainRulesCheckTheCircuitsComponentStream()
         {
             const string rules = "<fluidtools><section type='permitted-links'>" +
