@@ -70,9 +70,9 @@ namespace FTLib
                 // calculate cross product of the two direction vectors
                 double denominator = b.Y * d.X - b.X * d.Y;
 
-                // This threshold is absolute and not scaled by segment length, so very short
-                // segments can count as parallel.
-                if (Math.Abs(denominator) < 0.01)
+                // b is as long as the segment, so the threshold is scaled by that length: as in
+                // FTHatchingLine, lines within about 0.57 degrees count as parallel.
+                if (Math.Abs(denominator) < 0.01 * b.Length)
                 {
                     // lines are parallel
                     // calculate cross product of line's direction vector with connection of the two points

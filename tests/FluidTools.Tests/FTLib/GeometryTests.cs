@@ -117,6 +117,10 @@ namespace FluidTools.Tests.FTLib
             for (int i = 1; i < ys.Length; i++)
                 Assert.Equal(2.0, ys[i] - ys[i - 1], 6);
             Assert.Empty(new Hatching().CreateHatching(sym, 0, 0, false));
+
+            // the outline's short edge (0, 4.004)-(-0.004, 3.996) is crossed by the line y = 4
+            const string notched = "<s><symbol-layer ident=\"default\"><polyline points=\"0,0 10,0 10,10 0,10 0,4.004 -0.004,3.996\"/></symbol-layer></s>";
+            Assert.Contains(new Hatching().CreateHatching(notched, 0, 2, false), l => Math.Abs(Math.Abs(l.p1.Y) - 4) < 1e-6 && Math.Abs(Math.Abs(l.p2.X - l.p1.X) - 10.002) < 1e-6);
         }
     }
 }
