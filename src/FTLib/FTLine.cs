@@ -1460,7 +1460,7 @@ namespace FTLib
                 // the reference ends.
                 if (rotation > 1) //vertical connection
                 {
-                    if (this.connector.Center.Y < connector.connection.Center.Y - 1)
+                    if (this.connector.Center.Y > connector.connection.Center.Y + 1)
                     {
                         GraphProps._f3452_ = true;
                     }

@@ -71,6 +71,25 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void LineTextTurnsAnUpwardLineOnly()
+        {
+            // a vertical line drawn from the upper pump down to the cylinder, and one drawn upwards
+            var circ = new FTCircuit((FTKB)null);
+            var pump = FTLibTestData.Component("P1", "pump", "P", "T");
+            var cyl = FTLibTestData.Component("A1", "cyl", "A", "B");
+            cyl.GraphProps.origin = new PointD(10, 100);
+            circ.Components.Add(pump);
+            circ.Components.Add(cyl);
+            FTLine down = FTLibTestData.Con(pump, 0).Connect(FTLibTestData.Con(cyl, 0), new[] { new PointD(0, 0), new PointD(0, 90) }, false, false);
+            FTLine up = FTLibTestData.Con(cyl, 1).Connect(FTLibTestData.Con(pump, 1), new[] { new PointD(0, 0), new PointD(0, -90) }, false, false);
+
+            down._f3425_(circ, false, null, false);
+            up._f3425_(circ, false, null, false);
+            Assert.False(down.GraphProps._f3452_);
+            Assert.True(up.GraphProps._f3452_);
+        }
+
+        [Fact]
         public void LegacyConnectorLineKeepsItsUserData()
         {
             FTKB kb = FTLibTestData.KnowledgeBase();
