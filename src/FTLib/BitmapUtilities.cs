@@ -148,8 +148,10 @@ namespace FTLib
         {
             try
             {
-                //assure that the byte count matches the dimensions/pixel format
-                if ((pixels.Length * 8) == (width * height * SharedResources.GetBitsPerPixel(pixel_format)))
+                //assure that the byte count matches the dimensions/pixel format, with rows packed
+                //or padded to four bytes as GetBytes gives them
+                int row = (width * SharedResources.GetBitsPerPixel(pixel_format) + 7) / 8;
+                if (pixels.Length == row * height || pixels.Length == ((row + 3) & ~3) * height)
                 {
                     Bitmap bitmap = new Bitmap(width, height, pixel_format);
 
@@ -158,8 +160,9 @@ namespace FTLib
                     IntPtr ptr = new IntPtr(Environment.Is64BitProcess ?
                         data.Scan0.ToInt64() : data.Scan0.ToInt32());
 
-                    //copy the buffer
-                    Marshal.Copy(pixels, 0, ptr, pixels.Length);
+                    //copy the buffer row by row, as the bitmap's rows are its stride apart
+                    for (int y = 0; y < height; y++)
+                        Marshal.Copy(pixels, y * (pixels.Length / height), ptr + y * data.Stride, row);
                     bitmap.UnlockBits(data);
                     return bitmap;
                 }

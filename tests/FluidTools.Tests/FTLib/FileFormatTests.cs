@@ -1,3 +1,5 @@
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using FTLib;
@@ -81,6 +83,28 @@ namespace FluidTools.Tests.FTLib
 
             FTCircuit read = new XMLInOut(kb).Import_FT2(file, Path.GetDirectoryName(file));
             Assert.Equal(2, read.Components.Count(c => c.ObjType == FTObject.ObjectType.MultiPin));
+        }
+
+        [Fact]
+        public void PixelsOfAnOddWidthComeBackUnsheared()
+        {
+            // 5 pixels of 3 bytes: each row is padded from 15 to 16 bytes.
+            using (var image = new Bitmap(5, 3, PixelFormat.Format24bppRgb))
+            {
+                for (int x = 0; x < 5; x++)
+                    for (int y = 0; y < 3; y++)
+                        image.SetPixel(x, y, Color.FromArgb(40 * x, 80 * y, 10));
+                byte[] padded = BitmapUtilities.GetBytes(image);
+                byte[] rows = Enumerable.Range(0, 3).SelectMany(y => padded.Skip(16 * y).Take(15)).ToArray();
+                foreach (byte[] pixels in new[] { padded, rows })
+                    using (Bitmap read = BitmapUtilities.GetBitmap(pixels, 5, 3, PixelFormat.Format24bppRgb))
+                    {
+                        Assert.NotNull(read);
+                        for (int x = 0; x < 5; x++)
+                            for (int y = 0; y < 3; y++)
+                                Assert.Equal(image.GetPixel(x, y), read.GetPixel(x, y));
+                    }
+            }
         }
 
         [Fact]
