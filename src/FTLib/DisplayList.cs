@@ -1406,11 +1406,11 @@ public class DisplayList : IDisposable
 		            double width = l.w * SharedResources.ExportScaleX;
 		            double height = l.h * SharedResources.ExportScaleX;
 					// The path starts at the angle start and ends at start+sweep; the variable
-					// names are the other way round. The large-arc flag is 1 whenever the sweep is
-					// positive, and the sweep flag is always 0.
+					// names are the other way round. The large-arc flag is 1 for a sweep beyond 180
+					// degrees either way, and the sweep flag is 1 for a positive (clockwise) sweep.
 					PointD startPoint = PointOnEllipse(x1 + left + width / 2, y1 + top + height / 2, width / 2, height / 2, start + sweep);
 					PointD endPoint = PointOnEllipse(x1 + left + width / 2, y1 + top + height / 2, width / 2, height / 2, start);
-					SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<path d=\"M {0} {1} A {2} {3} 0 {4} 0 {5} {6}\" stroke=\"{7}\" fill=\"none\" {8}{9}/>", endPoint.X, endPoint.Y, width / 2, height / 2, sweep > 0 ? 1 : 0, startPoint.X, startPoint.Y, SvgColor(col), SvgStrokeWidth((double)l.pen.Width, false), SvgDashArray(l.pen)));
+					SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<path d=\"M {0} {1} A {2} {3} 0 {4} {10} {5} {6}\" stroke=\"{7}\" fill=\"none\" {8}{9}/>", endPoint.X, endPoint.Y, width / 2, height / 2, Math.Abs(sweep) > 180 ? 1 : 0, startPoint.X, startPoint.Y, SvgColor(col), SvgStrokeWidth((double)l.pen.Width, false), SvgDashArray(l.pen), sweep > 0 ? 1 : 0));
                 }
                 else if (o is LineData)	// line
                 {

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using FTLib;
 using Xunit;
 
@@ -98,6 +101,29 @@ namespace FluidTools.Tests.FTLib
             List<PointD[]> tris = DXF.CircuitImportGeom.CallPoly(outline);
             Assert.NotNull(tris);
             Assert.Single(tris);
+        }
+
+        [Theory]
+        [InlineData(90, "0 1")]
+        [InlineData(270, "1 1")]
+        [InlineData(-90, "0 0")]
+        public void SvgArcFollowsItsRecordedSweep(double sweep, string flags)
+        {
+            // Large-arc and sweep flags of the arc from 0 degrees, y growing downward as in GDI+.
+            var list = new DisplayList();
+            list.AddArc(Pens.Black, 0, 0, 100, 100, 0, sweep);
+            SharedResources.SVG = new StringBuilder();
+            try
+            {
+                using (var bitmap = new Bitmap(10, 10))
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    list.Draw(g, 0, 0);
+                Assert.Equal(flags, Regex.Match(SharedResources.SVG.ToString(), @"A 50 50 0 (\d \d) ").Groups[1].Value);
+            }
+            finally
+            {
+                SharedResources.SVG = null;
+            }
         }
 
         [Fact]
