@@ -498,7 +498,7 @@ namespace FTLib
                                 {
                                     continue;
                                 }
-                                int num3 = (int)Math.Sqrt((double)(num2 / 4));
+                                int num3 = (int)Math.Sqrt((double)(num2 / 3));
                                 int num4 = num3;
                                 byte[] array4 = new byte[num3 * num4 * 3];
                                 for (int i = 0; i < num4; i++)
