@@ -2995,9 +2995,9 @@ namespace FTLib
 					}
 
 					// With a fixed width the dashes are divided by the ratio of actual to
-					// requested width. The zero width from the short overloads gives an infinite
-					// ratio, which the try block absorbs.
-					if (FixedPenWidth > 0)
+					// requested width. The zero width from the short overloads requests none, so
+					// its dashes are left as they are.
+					if (FixedPenWidth > 0 && line_width > 0)
 					{
 						try
 						{

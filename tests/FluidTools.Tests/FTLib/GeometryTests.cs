@@ -127,6 +127,21 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void DashedPenOfAShortOverloadKeepsItsDashesAtAFixedWidth()
+        {
+            SharedResources.FixedPenWidth = 0.5;
+            try
+            {
+                // {12, 3} at the fixed width 0.5; the overload asks for no width of its own.
+                Assert.Equal(new[] { 6f, 1.5f }, SharedResources.GetPen(Color.Blue, LineStyle.STY_DASH).DashPattern);
+            }
+            finally
+            {
+                SharedResources.FixedPenWidth = -1;
+            }
+        }
+
+        [Fact]
         public void HatchingFillsARectangleWithParallelLines()
         {
             const string sym = "<s><symbol-layer ident=\"default\"><rect x1=\"0\" y1=\"0\" width=\"10\" height=\"10\"/></symbol-layer></s>";
