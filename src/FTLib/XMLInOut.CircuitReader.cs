@@ -2603,11 +2603,11 @@ namespace FTLib
                 //recover from file with missing device data
                 try
                 {
-                    // Only for a caller-supplied reader: when the description carries a symbol-job
-                    // prefix and there is exactly one top-level unlabelled component or macro
-                    // without a symbol name, the description after "~" becomes its symbol name.
-                    if (filename == null
-                        && c.description != null
+                    // For a file or a caller-supplied reader: when the description carries a
+                    // symbol-job prefix (a Symbol Editor file's is "~" and its file name) and there
+                    // is exactly one top-level unlabelled component or macro without a symbol
+                    // name, the description after "~" becomes its symbol name.
+                    if (c.description != null
                         && (
                            c.description.StartsWith("~0099")
                            || c.description.StartsWith("~EN_")

@@ -86,6 +86,19 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void SymbolEditorFileGivesItsHostTheFileNameAsSymbolName()
+        {
+            FTKB kb = FTLibTestData.KnowledgeBase();
+            string file = Path.Combine(FTLibTestData.TempDir(), "EN_Valve.circ");
+            var circ = new FTCircuit(kb) { description = "EN_Valve" };   // the file's own name: not stored
+            circ.Components.Add(FTLibTestData.Component("V1", "valve", "P"));
+            Assert.True(new XMLInOut(kb) { program_name = "Symbol Editor", file_version = "1.7" }.writefile(file, circ, Path.GetDirectoryName(file), false, false, false, null));
+
+            FTComponent host = new XMLInOut(kb).Import_FT2(file, Path.GetDirectoryName(file)).Components.Single();
+            Assert.Equal("EN_Valve", host.DKI.sym_name);
+        }
+
+        [Fact]
         public void PixelsOfAnOddWidthComeBackUnsheared()
         {
             // 5 pixels of 3 bytes: each row is padded from 15 to 16 bytes.
