@@ -154,8 +154,10 @@ namespace FTLib
                             ca._f3884_ = ReadBoolAttribute(_f4625_, false);
                             component.UserAttributes.Add(ca);
                         }
-                        // When neither branch above ran, ca is still null here and this code
-                        // dereferences it.
+                        // When neither branch above ran, the attribute is dropped together with
+                        // its ID and identity reference.
+                        if (ca == null)
+                            continue;
                         if (read_ids)
                         {
                             // With this flag set the file's ID is taken over directly, and the

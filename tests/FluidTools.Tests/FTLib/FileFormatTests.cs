@@ -98,6 +98,26 @@ namespace FluidTools.Tests.FTLib
             Assert.Equal("EN_Valve", host.DKI.sym_name);
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void UnnamedReservedAttributeIsDroppedWithItsId(bool read_ids)
+        {
+            FTKB kb = FTLibTestData.KnowledgeBase();
+            string file = Path.Combine(FTLibTestData.TempDir(), "attributes.circ");
+            FTCircuit circ = SmallCircuit(kb);
+            FTComponent pump = circ.Components.Single(c => c.designation == "P1");
+            pump.SetAttribute(FTConst.RefLocation, "1/A", "");
+            pump.SetAttribute("Hose", "DN10", "");
+            Assert.True(new XMLInOut(kb).writefile(file, circ, Path.GetDirectoryName(file), false, false, false, null));
+
+            var xio = new XMLInOut(kb) { read_ids = read_ids };
+            FTCircuit read = xio.Import_FT2(file, Path.GetDirectoryName(file));
+            AssertSameCircuit(circ, read);
+            Assert.Equal("DN10", read.Components.Single(c => c.designation == "P1").UserAttributes.Single().value);
+            Assert.DoesNotContain(null, xio.attrib_id_mapping.Values);
+        }
+
         [Fact]
         public void PixelsOfAnOddWidthComeBackUnsheared()
         {
