@@ -1857,7 +1857,8 @@ public class cOPCDAReadWrite : IDisposable
                 // We need to store the value in the puffer
                 if (hasChanged == true)
                 {
-                    _valuePuffer.Add(current);
+                    // A copy is stored, as every read reuses the object it returns.
+                    _valuePuffer.Add(current.Clone());
                     // Sorting by timestamp keeps the list in time order even when reads finish out
                     // of order.
                     _valuePuffer.Sort(new TimestampComparer());

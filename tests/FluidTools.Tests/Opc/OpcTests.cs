@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Softing.OPCToolbox;
 using Softing.OPCToolbox.Client;
@@ -70,6 +71,24 @@ namespace FluidTools.Tests.Opc
             Assert.Equal("7", synchronous.GetValue(false));
             synchronous.Dispose();
             Assert.False(cOPCDAReadWrite.ConnectionCache.ContainsKey("opcda:///Test.Shared|Speed|SC"));
+        }
+
+        [Fact]
+        public void AutoReadingRecordsEachChangedValue()
+        {
+            ItemStore.AddItem("Test.Recorded", "Level", 0, EnumAccessRights.READWRITEABLE);
+            using (var level = new cOPCDAReadWrite("Test.Recorded", "Level", false))
+            {
+                level.ReadIntervalMs = 10;
+                level.AutoReadEnabled = true;
+                foreach (string value in new[] { "1", "2" })
+                {
+                    level.SetValueActive(value, true);
+                    SpinWait.SpinUntil(() => level.BufferedValues != null && level.BufferedValues.Any(v => v.Value == value), 5000);
+                }
+                level.AutoReadEnabled = false;
+                Assert.Equal(new[] { "1", "2" }, level.BufferedValues.Select(v => v.Value).Where(v => v != "0"));
+            }
         }
 
         [Fact]
