@@ -433,6 +433,14 @@ public class cOPCDAReadWrite : IDisposable
                 _DaItems = existing.ItemArray;
                 _ExecutionOptions = existing.ExecOptions;
                 IsConnected = existing.IsConnected;
+                // This instance's own handlers, as Connect attached the first instance's.
+                _DaItems[0].ValueChanged += new ValueChangedEventHandler(daItem_ValueChanged);
+                _DaSubscription.DataChanged += new DataChangedEventHandler(m_daSubscription_DataChanged);
+                if (asynchronous)
+                {
+                    _DaSubscription.ReadCompleted += new SubscriptionReadEventHandler(m_daSubscription_ReadCompleted);
+                    _DaSubscription.WriteCompleted += new SubscriptionWriteEventHandler(m_daSubscription_WriteCompleted);
+                }
                 if (_ConnectionCount.ContainsKey(key))
                 {
                     int openConnections = (int)_ConnectionCount[key];

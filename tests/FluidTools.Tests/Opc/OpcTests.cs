@@ -74,6 +74,20 @@ namespace FluidTools.Tests.Opc
         }
 
         [Fact]
+        public void SecondInstanceOnASharedConnectionRaisesItsOwnEvents()
+        {
+            ItemStore.AddItem("Test.SecondEvents", "Level", 0, EnumAccessRights.READWRITEABLE);
+            using (var first = new cOPCDAReadWrite("Test.SecondEvents", "Level", false))
+            using (var second = new cOPCDAReadWrite("Test.SecondEvents", "Level", false))
+            {
+                string changed = null;
+                second.EventDataChanged += (sender, e) => changed = e.Item.Value;
+                second.SetValueActive("4", true);
+                Assert.Equal("4", changed);
+            }
+        }
+
+        [Fact]
         public void AutoReadingRecordsEachChangedValue()
         {
             ItemStore.AddItem("Test.Recorded", "Level", 0, EnumAccessRights.READWRITEABLE);
