@@ -598,7 +598,7 @@ namespace FTLib {
 				if(term == null || component == null) return;
 				// If the term was already numbered against this component, it is not numbered
 				// again.
-				if(component._f340c_.blueprint_object && component._f340c_.designation_id == term.ID) return; // Already exists!
+				if(term._f340c_.blueprint_object && term._f340c_.designation_id == component.ID) return; // Already exists!
 				if(!component._f340c_.blueprint_object
 						|| (component._f340c_.designating_system != FTComponent.DesignatingSystem.Standard
 						&& (component._f340c_.designating_system != FTComponent.DesignatingSystem.UserDefined))) {

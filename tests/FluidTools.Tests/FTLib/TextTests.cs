@@ -108,6 +108,18 @@ namespace FluidTools.Tests.FTLib
             Assert.Equal("DN10", con.UserAttributes.Single(a => a.name == "Hose").value);
         }
 
+        [Fact]
+        public void TermIsNumberedOnceAgainstItsComponent()
+        {
+            FTComponent valve = FTLibTestData.Component("V1", "valve", "A");
+            valve._f340c_.blueprint_object = true;
+            FTComponent term = FTLibTestData.Component("X", "terminal");
+            var comps = new FTCircuit.ComponentList<FTComponent> { valve, term };
+            FTLibTestData.Con(valve, 0)._f39b4_(term, comps, false);
+            FTLibTestData.Con(valve, 0)._f39b4_(term, comps, false);
+            Assert.Equal("X1", term._f340c_.cm_id);
+        }
+
         /// <summary>The text the page shows, glyph by glyph through its fonts' ToUnicode maps; inside tells
         /// whether each glyph's baseline and font height lie within the page.</summary>
         static string ShownText(PdfPage page, out bool inside)
