@@ -482,7 +482,7 @@ namespace FTLib
         {
             try
             {
-                long previousId = global_object.ID;
+                long? previousId = global_object?.ID;
                 List<FTComponent> designated = new List<FTComponent>();
                 foreach (FTComponent candidate in comp_copy)
                 {

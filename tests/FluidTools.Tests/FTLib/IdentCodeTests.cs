@@ -25,5 +25,19 @@ namespace FluidTools.Tests.FTLib
             FTIdentCode._f130c_(new FTProject(new FTTreeNode(null) { Circuits = new List<FTCircuit> { valve } }), specs);
             Assert.Same(specs["VALVE_4_3"], specs["VALVE_4_3_N"]);
         }
+
+        [Fact]
+        public void LabelListMovesPendingDataWithoutAGlobalObject()
+        {
+            FTComponent valve = FTLibTestData.Component("V1", "valve", "A");
+            var pending = new FTComponent(FTObject.ObjectType.Component) { DKI = new FTComponent.DkiAttributes { _f3914_ = new List<FTComponent.ComponentAttribute>() } };
+            var idText = new FTComponent(FTObject.ObjectType.Text);
+            var inserted = new FTCircuit.ComponentList<FTComponent> { valve, idText };
+            FTComponent global = null;
+            double x = 0, y = 0;
+            new FTIdentCode(null, new List<FTProject>(), new List<XMLInOut.DkiDbStruct>(), false)
+                ._f212b_(ref x, inserted, ref global, idText, "ID", new FTCircuit.ComponentList<FTComponent> { valve }, ref y, new FTCircuit.ComponentList<FTComponent> { pending }, "en", 1);
+            Assert.DoesNotContain(idText, inserted);
+        }
     }
 }
