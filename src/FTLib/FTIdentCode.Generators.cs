@@ -261,6 +261,7 @@ namespace FTLib
 
                         bool b = SharedResources.PdfDocument.Save(sfilename, false);
                         SharedResources.PdfDocument = null;
+                        if (!b) return (null, null, null, "Internal error while saving PDF file.");
 
                         return (sfilename, circuit, prj, result.ErrorMessage);
                     }
