@@ -2248,7 +2248,7 @@ namespace FTLib
                 {
                     // True when the name is missing or still a "?" placeholder, in whichever
                     // designation mode is active.
-                    if (!_f340c_.blueprint_object && (string.IsNullOrEmpty(designation) || designation.StartsWith("?")))
+                    if ((_f340c_ == null || !_f340c_.blueprint_object) && (string.IsNullOrEmpty(designation) || designation.StartsWith("?")))
                     {
                         return (true);
                     }
