@@ -603,11 +603,10 @@ namespace FTLib
             double middle_y = _ret_.GraphProps.origin.Y + _ret_.GraphProps.extent.Height / 2.0;
             double _s_y = Math.Sign(_ret_.GraphProps.scale_y);
             double dx = 0.0, dy = 0.0;
-            if (_ret_.GraphProps.Layers != null && _ret_.GraphProps.Layers.Length > 0)
+            // The offset is read from the third primitive; with fewer the label stays at the middle.
+            if (_ret_.GraphProps.Layers != null && _ret_.GraphProps.Layers.Length > 0 && _ret_.GraphProps.Layers[0].get_prim_count > 2)
             {
                 ComponentGraphics.GraphicsLayer.GraphicPrimitive[] prims = _ret_.GraphProps.Layers[0].Primitives;
-                // This reads index 2 before the length check below; fewer than three primitives
-                // throws here.
                 if (prims[2].shape_type == ComponentGraphics.GraphicsLayer.GraphicPrimitive.ShapeType.Line)
                 {
                     dy = prims[2].y1 * _s_y;

@@ -127,6 +127,18 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void DimensionLabelIsMadeForASymbolWithTwoPrimitives()
+        {
+            var comp = new FTComponent(FTObject.ObjectType.Component);
+            comp.GraphProps.origin = new PointD(10, 10);
+            comp.GraphProps.extent = new SizeD(20, 20);
+            var line = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
+            line._f3606_(new PointD(0, 0), new SizeD(20, 20), 0, Color.Black, Color.Transparent, LineStyle.STY_STDLINE);
+            comp.GraphProps.AddLayer("default")._f36f8_(new[] { line, line });
+            Assert.NotNull(comp._f395e_());
+        }
+
+        [Fact]
         public void DashedPenOfAShortOverloadKeepsItsDashesAtAFixedWidth()
         {
             SharedResources.FixedPenWidth = 0.5;
