@@ -1351,16 +1351,16 @@ public class DisplayList : IDisposable
 		            {
 						double radiusX = width / 2;
 						double radiusY = height / 2;
-						double centerX = x1 + left + radiusX;
-				        double centerY = y1 + top + radiusY;
+						double centerX = x1 * SharedResources.ExportScaleX + left + radiusX;
+				        double centerY = y1 * SharedResources.ExportScaleX + top + radiusY;
 						SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<circle cx=\"{0}\" cy=\"{1}\" r=\"{2}\" stroke=\"{3}\" fill=\"{4}\" stroke-width=\"0\" />", centerX, centerY, radiusX, SvgColor(col), SvgColor(col)));
 					}
 					else
 					{
 						double radiusX = width / 2;
 						double radiusY = height / 2;
-						double centerX = x1 + left + radiusX;
-		        		double centerY = y1 + top + radiusY;
+						double centerX = x1 * SharedResources.ExportScaleX + left + radiusX;
+		        		double centerY = y1 * SharedResources.ExportScaleX + top + radiusY;
 						SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<ellipse cx=\"{0}\" cy=\"{1}\" rx=\"{2}\" ry=\"{3}\" stroke=\"{4}\" fill=\"{5}\" stroke-width=\"0\" />", centerX, centerY, radiusX, radiusY, SvgColor(col), SvgColor(col)));
 					}
                 }
@@ -1382,16 +1382,16 @@ public class DisplayList : IDisposable
 		            {
 						double radiusX = width / 2;
 						double radiusY = height / 2;
-						double centerX = x1 + left + radiusX;
-				        double centerY = y1 + top + radiusY;
+						double centerX = x1 * SharedResources.ExportScaleX + left + radiusX;
+				        double centerY = y1 * SharedResources.ExportScaleX + top + radiusY;
 						SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<circle cx=\"{0}\" cy=\"{1}\" r=\"{2}\" stroke=\"{3}\" fill=\"none\" {4}{5}/>", centerX, centerY, radiusX, SvgColor(col), SvgStrokeWidth((double)l.pen.Width, false), SvgDashArray(l.pen)));
 					}
 					else
 					{
 						double radiusX = width / 2;
 						double radiusY = height / 2;
-						double centerX = x1 + left + radiusX;
-		        		double centerY = y1 + top + radiusY;
+						double centerX = x1 * SharedResources.ExportScaleX + left + radiusX;
+		        		double centerY = y1 * SharedResources.ExportScaleX + top + radiusY;
 						SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<ellipse cx=\"{0}\" cy=\"{1}\" rx=\"{2}\" ry=\"{3}\" stroke=\"{4}\" fill=\"none\" {5}{6}/>", centerX, centerY, radiusX, radiusY, SvgColor(col), SvgStrokeWidth((double)l.pen.Width, false), SvgDashArray(l.pen)));
 					}
                 }
@@ -1408,8 +1408,8 @@ public class DisplayList : IDisposable
 					// The path starts at the angle start and ends at start+sweep; the variable
 					// names are the other way round. The large-arc flag is 1 for a sweep beyond 180
 					// degrees either way, and the sweep flag is 1 for a positive (clockwise) sweep.
-					PointD startPoint = PointOnEllipse(x1 + left + width / 2, y1 + top + height / 2, width / 2, height / 2, start + sweep);
-					PointD endPoint = PointOnEllipse(x1 + left + width / 2, y1 + top + height / 2, width / 2, height / 2, start);
+					PointD startPoint = PointOnEllipse(x1 * SharedResources.ExportScaleX + left + width / 2, y1 * SharedResources.ExportScaleX + top + height / 2, width / 2, height / 2, start + sweep);
+					PointD endPoint = PointOnEllipse(x1 * SharedResources.ExportScaleX + left + width / 2, y1 * SharedResources.ExportScaleX + top + height / 2, width / 2, height / 2, start);
 					SharedResources.SVG.AppendLine(string.Format(SharedResources.NumberFormat, "<path d=\"M {0} {1} A {2} {3} 0 {4} {10} {5} {6}\" stroke=\"{7}\" fill=\"none\" {8}{9}/>", endPoint.X, endPoint.Y, width / 2, height / 2, Math.Abs(sweep) > 180 ? 1 : 0, startPoint.X, startPoint.Y, SvgColor(col), SvgStrokeWidth((double)l.pen.Width, false), SvgDashArray(l.pen), sweep > 0 ? 1 : 0));
                 }
                 else if (o is LineData)	// line

@@ -127,6 +127,29 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void SvgEllipsesAreScaledWithTheirOffset()
+        {
+            // A 10 x 20 ellipse at (0, 0), drawn at (100, 100) at half scale: centre (52.5, 55).
+            var list = new DisplayList();
+            list.AddFilledEllipse(new SolidBrush(Color.Black), 0, 0, 10, 20);
+            list.AddEllipse(Pens.Black, 0, 0, 10, 20);
+            SharedResources.SVG = new StringBuilder();
+            SharedResources.ExportScaleX = 0.5;
+            try
+            {
+                using (var bitmap = new Bitmap(10, 10))
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    list.Draw(g, 100, 100);
+                Assert.Equal(2, Regex.Matches(SharedResources.SVG.ToString(), "cx=\"52.5\" cy=\"55\"").Count);
+            }
+            finally
+            {
+                SharedResources.SVG = null;
+                SharedResources.ExportScaleX = 1.0;
+            }
+        }
+
+        [Fact]
         public void DimensionLabelIsMadeForASymbolWithTwoPrimitives()
         {
             var comp = new FTComponent(FTObject.ObjectType.Component);
