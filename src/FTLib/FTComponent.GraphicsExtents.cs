@@ -156,10 +156,8 @@ namespace FTLib
         {
           double scalex = Math.Abs(scaleXBeforeMove);
           double scaley = Math.Abs(scaleYBeforeMove);
-          // The vertical centering term uses extent.Height, not extentBeforeMove.Height, while the width
-          // terms use extentBeforeMove.
           rect = new RectangleD((originBeforeMove.X + (extentBeforeMove.Width - extentBeforeMove.Width * scalex) / 2) * zoom + offsetX,
-                                (originBeforeMove.Y + (extent.Height - extent.Height * scaley) / 2) * zoom + offsetY, extentBeforeMove.Width * scalex * zoom, extentBeforeMove.Height * scaley * zoom);
+                                (originBeforeMove.Y + (extentBeforeMove.Height - extentBeforeMove.Height * scaley) / 2) * zoom + offsetY, extentBeforeMove.Width * scalex * zoom, extentBeforeMove.Height * scaley * zoom);
         }
 
         return rect;

@@ -162,6 +162,17 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void ScaledBoxBeforeAMoveIsCentredOnItsOwnHeight()
+        {
+            var graphics = new FTComponent(FTObject.ObjectType.Component).GraphProps;
+            graphics.extentBeforeMove = new SizeD(20, 20);
+            graphics.extent = new SizeD(40, 40);
+            graphics.scaleXBeforeMove = graphics.scaleYBeforeMove = 0.5;
+            // 20 high at half scale: 10 high, starting 5 down
+            Assert.Equal(5.0, graphics._f357d_(0, 0, 1).Top, 9);
+        }
+
+        [Fact]
         public void DashedPenOfAShortOverloadKeepsItsDashesAtAFixedWidth()
         {
             SharedResources.FixedPenWidth = 0.5;
