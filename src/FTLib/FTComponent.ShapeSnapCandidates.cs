@@ -365,10 +365,9 @@ namespace FTLib {
 									Y = rotY;
 								}
 								_f2ef6_.Add(new PointD(centerX + X, centerY + Y));
-								// The distance test uses the unrotated corner against the raw
-								// point while the list gets the rotated corner, so with a nonzero
-								// _f35fb_ the point tested is not the point shown.
-								if (FTCompare.Distance(point, new PointD(centerX + a, centerY + b)) < _f2edf_) {
+								// The cursor turned back (x, y) is tested against the unturned
+								// corner, while the list gets the turned corner that is shown.
+								if (FTCompare.Distance(new PointD(x, y), new PointD(centerX + a, centerY + b)) < _f2edf_) {
 									snapX = X;
 									snapY = Y;
 									found = true;
@@ -382,7 +381,7 @@ namespace FTLib {
 									Y = rotY;
 								}
 								_f2ef6_.Add(new PointD(centerX + X, centerY + Y));
-								if (FTCompare.Distance(point, new PointD(centerX + a, centerY - b)) < _f2edf_) {
+								if (FTCompare.Distance(new PointD(x, y), new PointD(centerX + a, centerY - b)) < _f2edf_) {
 									snapX = X;
 									snapY = Y;
 									found = true;
@@ -396,7 +395,7 @@ namespace FTLib {
 									Y = rotY;
 								}
 								_f2ef6_.Add(new PointD(centerX + X, centerY + Y));
-								if (FTCompare.Distance(point, new PointD(centerX - a, centerY + b)) < _f2edf_) {
+								if (FTCompare.Distance(new PointD(x, y), new PointD(centerX - a, centerY + b)) < _f2edf_) {
 									snapX = X;
 									snapY = Y;
 									found = true;
@@ -410,7 +409,7 @@ namespace FTLib {
 									Y = rotY;
 								}
 								_f2ef6_.Add(new PointD(centerX + X, centerY + Y));
-								if (FTCompare.Distance(point, new PointD(centerX - a, centerY - b)) < _f2edf_) {
+								if (FTCompare.Distance(new PointD(x, y), new PointD(centerX - a, centerY - b)) < _f2edf_) {
 									snapX = X;
 									snapY = Y;
 									found = true;

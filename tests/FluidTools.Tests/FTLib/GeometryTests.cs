@@ -173,6 +173,17 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void TurnedEllipseSnapsToTheCornerItShows()
+        {
+            // a 40 x 20 ellipse at the origin turned by 90 degrees: (20, 10) shows at (10, -20)
+            var ellipse = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
+            ellipse._f3609_(new PointD(0, 0), 20, 10, 90, 0, Color.Black, Color.Transparent, LineStyle.STY_STDLINE);
+            var all = new FTComponent.ComponentGraphics.GraphicsLayer.DrawOptions(false, false, false, true, true, true, false);
+            Assert.True(ellipse._f36a6_(new PointD(10, -20), new PointD(0, 0), 0, 0, 0, 1, 1, out PointD corner, new List<PointD>(), 0, 1, all));
+            Assert.Equal(new PointD(10, -20), corner);
+        }
+
+        [Fact]
         public void DashedPenOfAShortOverloadKeepsItsDashesAtAFixedWidth()
         {
             SharedResources.FixedPenWidth = 0.5;
