@@ -136,7 +136,9 @@ namespace FTLib
                 // calculate cross product of the two direction vectors
                 double denominator = b.Y * d.X - b.X * d.Y;
 
-                if (Math.Abs(denominator) < 0.01)
+                // b and d are as long as the segments, so the threshold is scaled by both lengths:
+                // as in FTHatchingLine, lines within about 0.57 degrees count as parallel.
+                if (Math.Abs(denominator) < 0.01 * b.Length * d.Length)
                 {
                     // lines are parallel
                     // calculate cross product of line's direction vector with connection of the two points

@@ -219,6 +219,11 @@ namespace FluidTools.Tests.FTLib
             // the outline's short edge (0, 4.004)-(-0.004, 3.996) is crossed by the line y = 4
             const string notched = "<s><symbol-layer ident=\"default\"><polyline points=\"0,0 10,0 10,10 0,10 0,4.004 -0.004,3.996\"/></symbol-layer></s>";
             Assert.Contains(new Hatching().CreateHatching(notched, 0, 2, false), l => Math.Abs(Math.Abs(l.p1.Y) - 4) < 1e-6 && Math.Abs(Math.Abs(l.p2.X - l.p1.X) - 10.002) < 1e-6);
+
+            // two edges 0.08 long crossing at right angles meet at (0.04, 0)
+            var crossing = new List<Vector3D>();
+            new FTHatchingLineSegment(new Vector3D(0, 0), new Vector3D(0.08, 0)).CalculateIntersectionPoints(new FTHatchingLineSegment(new Vector3D(0.04, -0.04), new Vector3D(0.04, 0.04)), crossing);
+            Assert.Single(crossing);
         }
     }
 }
