@@ -141,6 +141,8 @@ namespace FluidTools.Tests.FlexList
             Assert.False(filter.MeetsCriteria(new Item("valve", 5, "type", "y", "size", "10", "name", "b")));
             // Text criteria ignore case, "contains" too.
             Assert.True(filter.MeetsCriteria(new Item("valve", 6, "type", "x", "size", "2", "name", "AB")));
+            // Without logic the criteria are ANDed, so this filter differs.
+            Assert.False(filter.IsEqualTo(new Filter(null, criteria)));
 
             var error = Assert.Throws<ParseException>(() => new FilterParser(new FilterScanner().Scan("1 AND (2"), criteria).Parse());
             Assert.Contains("MissingClosingParenthesis", error.Message);

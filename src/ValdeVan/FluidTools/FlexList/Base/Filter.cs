@@ -157,10 +157,10 @@ namespace ValdeVan.FluidTools.FlexList.Base
                     return true;
 
                 // special case for logic
-                if (!string.IsNullOrEmpty(Logic) && !string.IsNullOrEmpty(other.Logic))
+                if (!string.IsNullOrEmpty(Logic) || !string.IsNullOrEmpty(other.Logic))
                 {
-                    // Logic is compared only when both sides have it. If either is null or empty,
-                    // the criteria alone decide.
+                    // Null and empty logic are the same (AND across all criteria); otherwise the
+                    // logic texts must match.
                     if (!string.Equals(Logic, other.Logic, StringComparison.Ordinal))
                         return false;
                 }
