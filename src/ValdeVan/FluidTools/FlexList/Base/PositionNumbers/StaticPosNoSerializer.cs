@@ -166,8 +166,8 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
         }
 
         /// <summary>
-        /// Exceptions from the append steps are traced and swallowed. The section written so far is
-        /// still returned, so a caller may receive a section that is missing its later children.
+        /// Exceptions from the append steps are traced and passed on, so that no caller writes a
+        /// section that is missing its later children.
         /// </summary>
         private XmlElement CreatePositionNumberSection(XmlDocument doc,
                                                        StaticPosNoProvider provider)
@@ -196,6 +196,7 @@ namespace ValdeVan.FluidTools.FlexList.Base.PositionNumbers
             catch (Exception exc)
             {
                 Trace.WriteLine($"Exception in StaticPosNoSerializer.CreatePositionNumberSection: {exc.Message}");
+                throw;
             }
             return positionNumberNode;
         }
