@@ -485,7 +485,10 @@ namespace FTLib
                             // find grafcet
                             FTComponent gComponent = circuit.FindComponent(_f23e_);
                             if (gComponent == null)
+                            {
+                                circuit.ClearHighlighted();
                                 return variables;
+                            }
                             // find parent grafcet box
                             foreach (string boxName in boxes.Keys)
                             {

@@ -105,6 +105,15 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void GrafcetVariableScanOfAMissingGrafcetClosesItsScan()
+        {
+            var circ = new FTCircuit((FTKB)null);
+            circ.Components.Add(FTLibTestData.Component("P1", "pump", "P"));
+            Assert.Empty(circ._f519_(12345, null, false));
+            Assert.False(circ._f2e98_);
+        }
+
+        [Fact]
         public void DomainRulesCheckTheCircuitsComponentStream()
         {
             const string rules = "<fluidtools><section type='permitted-links'>" +
