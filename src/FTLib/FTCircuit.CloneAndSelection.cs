@@ -644,11 +644,8 @@ namespace FTLib
 									this.Components.Remove(ftcomponent2);
 									flag3 = true;
 									flag4 = true;
+									break;
 								}
-								// The break also happens when the line end is grouped and not
-								// removed. The remaining components are then skipped for this pass
-								// and no rescan is started.
-								break;
 							}
 							bool flag8 = ftcomponent2._f324c_(ftconnector2, ftconnector3);
 							if (flag8)
@@ -659,8 +656,8 @@ namespace FTLib
 									this.Components.Remove(ftcomponent2);
 									flag3 = true;
 									flag4 = true;
+									break;
 								}
-								break;
 							}
 						}
 						catch
@@ -671,8 +668,8 @@ namespace FTLib
 								this.Components.Remove(ftcomponent2);
 								flag3 = true;
 								flag4 = true;
+								break;
 							}
-							break;
 						}
 					}
 					// Line ends that are kept also fall through to this step.

@@ -114,6 +114,20 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void FreeLineEndsAfterAGroupedOneAreRemoved()
+        {
+            var circ = new FTCircuit((FTKB)null);
+            var grouped = FTLibTestData.Component("E1", "end", "P", "P");
+            grouped.GroupParent = FTLibTestData.Component("G1", "group");
+            var free = FTLibTestData.Component("E2", "end", "P", "P");
+            grouped.ObjType = free.ObjType = FTObject.ObjectType.LineEnd;
+            circ.Components.Add(grouped);
+            circ.Components.Add(free);
+            Assert.True(circ.RemoveUnnecessaryObjects());
+            Assert.Equal(new[] { grouped }, circ.Components);
+        }
+
+        [Fact]
         public void DomainRulesCheckTheCircuitsComponentStream()
         {
             const string rules = "<fluidtools><section type='permitted-links'>" +
