@@ -711,7 +711,7 @@ namespace FTLib
         FTComponent term,
         FTProject prj,
         bool autoNumber,
-        string nextName,
+        ref string nextName,
         int showNumber,
         int showInfo,
         int showLevel,
@@ -798,6 +798,8 @@ namespace FTLib
 
                                 term.connlink.designation = link_comp.TerminalStrip.terminals[pos].label;
                             }
+                            else
+                                term.connlink.designation = nextName;
 
                             link_comp.TerminalStrip.terminals[pos].enabled = false;
                             
@@ -805,9 +807,8 @@ namespace FTLib
                         }
                         if (autoNumber)
                         {
-                            // Increments the last number in nextName, e.g. "X12" becomes "X13".
-                            // nextName is a by-value parameter, so the caller does not see the new
-                            // value.
+                            // The last number in nextName is incremented for the caller's next
+                            // terminal, e.g. "X12" becomes "X13".
                             var reg = System.Text.RegularExpressions.Regex.Match(nextName, @"(.*\D*)(\d+)(\D*.*)");
 
                             if (reg.Success && reg.Groups.Count > 2)

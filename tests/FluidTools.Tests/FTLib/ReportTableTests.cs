@@ -51,6 +51,21 @@ namespace FluidTools.Tests.FTLib
             Assert.Equal(new[] { "X1", "1", "2", "3" }, UpdatedTableTexts(circuit, "terminals.circ"));
         }
 
+        [Fact]
+        public void AutoNumberedTerminalTakesTheNextName()
+        {
+            var circuit = new FTCircuit(Program.Kb);
+            var strip = new FTComponent(FTObject.ObjectType.TerminalStrip) { designation = "X1" };
+            strip.TerminalStrip = new FTComponent.Symbol { terminals = new[] { new FTComponent.Symbol.Terminal() } };
+            var terminal = new FTComponent(FTObject.ObjectType._e15a_) { connlink = new FTComponent.TargetDesignation() };
+            circuit.Components.Add(strip);
+            circuit.Components.Add(terminal);
+            string next = "7";
+            circuit.SetTerminalReference("X1", terminal, null, true, ref next, -1, -1, -1, null);
+            Assert.Equal("7", terminal.connlink.designation);
+            Assert.Equal("8", next);
+        }
+
         /// <summary>K1 wired to A1, A2 and A3 (connectors 14, 24, 34 to X1), the three lines crossed by a stroke of cable W1, and the cable bundle W1 of three cores.</summary>
         static FTCircuit CircuitWithCable(out FTComponent bundle)
         {
