@@ -554,7 +554,8 @@ namespace FTLib
                                     {
                                         // A component that does not own its designation, and whose
                                         // owner was inserted in the same batch, is renamed under
-                                        // that owner using cf plus i-1.
+                                        // that owner using cf plus i-1 (i-1 first when numbers come
+                                        // first).
                                         if (!is_own_designation && comps_by_id.TryGetValue(comp._f340c_.designation_id, out FTComponent fam))
                                         {
                                             comp._f340c_.inherited_object = fam._f340c_;
@@ -564,7 +565,7 @@ namespace FTLib
                                                 comp._f340c_.description,
                                                 comp._f340c_.inherited_object,
                                                 comp._f340c_.cm_pre,
-                                                modified_designation = cf + (i - 1),
+                                                modified_designation = numbers_first ? (i - 1) + cf : cf + (i - 1),
                                                 comp._f340c_.cm_post,
                                                 comp._f340c_.loc_id
                                                 , null,

@@ -57,5 +57,19 @@ namespace FluidTools.Tests.FTLib
             Assert.StartsWith("?", designated._f340c_.cm_id);
             Assert.Equal("?K2", free.designation);
         }
+
+        [Fact]
+        public void PartUnderAnOwnerInTheSameBatchIsNumberedFirstWhenNumbersComeFirst()
+        {
+            var circ = new FTCircuit((FTKB)null);
+            circ._f2d23_ = new DesignationFormat("%CM%", "%CM%", "%CM%", false, false, true, false, true);
+            var owner = FTLibTestData.Component("K1", "relay");
+            var part = FTLibTestData.Component("K", "relay");
+            part._f340c_.blueprint_object = true;
+            part._f340c_.cm_id = "K";
+            part._f340c_.designation_id = owner.ID;
+            circ._f2f14_(new FTCircuit.ComponentList<FTComponent> { owner, part }, false, true, false, false, false, null, false);
+            Assert.Equal("1K", part._f340c_.cm_id);
+        }
     }
 }
