@@ -518,8 +518,8 @@ namespace FTLib
                             foreach (FTComponent.ComponentAttribute attribute in circuit.UserAttributes)
                             {
                                 // Inherited attributes are left out only when the template is
-                                // inherited. This reads circuit.template without a null check.
-                                if (!attribute.inherited || !circuit._f2e2d_.is_inherited)
+                                // inherited; without a template they are written.
+                                if (!attribute.inherited || circuit._f2e2d_ == null || !circuit._f2e2d_.is_inherited)
                                     XMLWriteUserAttribute(attribute, save_selection_flag);
                             }
                             output.WriteEndElement();

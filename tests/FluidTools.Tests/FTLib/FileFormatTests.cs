@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -116,6 +117,17 @@ namespace FluidTools.Tests.FTLib
             AssertSameCircuit(circ, read);
             Assert.Equal("DN10", read.Components.Single(c => c.designation == "P1").UserAttributes.Single().value);
             Assert.DoesNotContain(null, xio.attrib_id_mapping.Values);
+        }
+
+        [Fact]
+        public void InheritedCircuitAttributeIsSavedWithoutATemplate()
+        {
+            FTKB kb = FTLibTestData.KnowledgeBase();
+            string file = Path.Combine(FTLibTestData.TempDir(), "inherited.circ");
+            FTCircuit circ = SmallCircuit(kb);
+            circ._f2e2d_ = null;
+            circ.UserAttributes = new List<FTComponent.ComponentAttribute> { new FTComponent.ComponentAttribute("Plant", "North", "") { inherited = true } };
+            Assert.True(new XMLInOut(kb).writefile(file, circ, Path.GetDirectoryName(file), false, false, false, null));
         }
 
         [Fact]
