@@ -83,16 +83,16 @@ namespace FTLib
             this.is_compressed  = compress_file;
             XmlWriterSettings oDoc = new XmlWriterSettings();
             oDoc.Indent = true;
+            FileStream fo = null;
+            // These streams are kept outside the open block so they can be closed in order
+            // after the XML is finished, or in the catch below when a step fails.
+            XMLInOut.AesCryptoHashStream aesCrypto = null;
+            GZipStream zout = null;
             try
             {
                 BinaryRefMapper bin_collect = new BinaryRefMapper();
 
                 //Check to see if the file is read only.
-                FileStream fo = null;
-                // These streams are kept outside the open block so they can be closed in order
-                // after the XML is finished.
-                XMLInOut.AesCryptoHashStream aesCrypto = null;
-                GZipStream zout = null;
                 if (filename != null)
                 {
                     // A read-only file ends the save without writing. The attempt to reset
@@ -974,6 +974,15 @@ namespace FTLib
             }
             catch
             {
+                // A failed save closes what it opened, from the inside out, so the file is not
+                // left open and locked.
+                if (filename != null)
+                {
+                    try { output?.Close(); } catch { }
+                    try { zout?.Close(); } catch { }
+                    aesCrypto?.Close();
+                    try { fo?.Close(); } catch { }
+                }
                 return false;
             }
 

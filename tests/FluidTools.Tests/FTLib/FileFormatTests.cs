@@ -120,6 +120,17 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void FailedSaveLeavesTheFileClosed()
+        {
+            FTKB kb = FTLibTestData.KnowledgeBase();
+            string file = Path.Combine(FTLibTestData.TempDir(), "failed.circ");
+            FTCircuit circ = SmallCircuit(kb);
+            circ.title = "Plant\vNorth";   // a line break pasted from a word processor: no XML character
+            Assert.False(new XMLInOut(kb).writefile(file, circ, Path.GetDirectoryName(file), false, true, false, null));
+            new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        }
+
+        [Fact]
         public void InheritedCircuitAttributeIsSavedWithoutATemplate()
         {
             FTKB kb = FTLibTestData.KnowledgeBase();
