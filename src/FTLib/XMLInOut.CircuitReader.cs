@@ -1559,8 +1559,8 @@ namespace FTLib
                                 try
                                 {
                                     comp_add.GraphProps.text_box.references =
-                                        new string[] { o.line.designation + FTConst.DotObjectID };
-                                    comp_add.GraphProps.text_box.attributeIds = new long[] { o.line.ID };
+                                        new string[] { line.designation + FTConst.DotObjectID };
+                                    comp_add.GraphProps.text_box.attributeIds = new long[] { line.ID };
                                 }
                                 catch
                                 {

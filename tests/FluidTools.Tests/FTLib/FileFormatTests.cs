@@ -142,6 +142,25 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void LineLabelPointsAtTheLineReadBack()
+        {
+            FTKB kb = FTLibTestData.KnowledgeBase();
+            string file = Path.Combine(FTLibTestData.TempDir(), "linelabel.circ");
+            FTCircuit circ = SmallCircuit(kb);
+            FTLine line = FTLibTestData.Con(circ.Components[0], 0).line;
+            var label = new FTComponent(FTObject.ObjectType.Text);
+            label.GraphProps.text_box = new FTComponent.ComponentGraphics.FTTextBox { lines = new[] { "L1" } };
+            circ.Components.Add(label);
+            line.designation = "L1";
+            line.label_component = label;
+            Assert.True(new XMLInOut(kb).writefile(file, circ, Path.GetDirectoryName(file), false, false, false, null));
+
+            FTConnector con = new XMLInOut(kb).Import_FT2(file, Path.GetDirectoryName(file)).Components.Single(c => c.designation == "P1").GetAllConnectors().Single();
+            FTLine read = con.line ?? con.connection.line;
+            Assert.Equal(new[] { read.ID }, read.label_component.GraphProps.text_box.attributeIds);
+        }
+
+        [Fact]
         public void PixelsOfAnOddWidthComeBackUnsheared()
         {
             // 5 pixels of 3 bytes: each row is padded from 15 to 16 bytes.
