@@ -294,8 +294,8 @@ namespace FTLib {
                                     }
 
                                     // A row is kept if at least one end has an identifier. The
-                                    // counter only advances for kept rows, so positions stay
-                                    // contiguous and match attrbuteLists indices.
+                                    // counter only advances for rows added to both lists, so
+                                    // positions stay contiguous and match attrbuteLists indices.
                                     if (!string.IsNullOrEmpty(compIDStart) || !string.IsNullOrEmpty(compIDEnd)) {
                                         // Eight-digit zero padding keeps the numeric order under
                                         // string sorting, for example 00000009 before 00000010;
@@ -313,10 +313,10 @@ namespace FTLib {
                                 else {
                                     string s = "-";
                                     // Rows for lines with no designation get a key starting with
-                                    // "zz" so that an ordinal sort puts them after the zero-padded
-                                    // numbered rows. They carry only two fields, so later cell
-                                    // filling treats them as short rows.
-                                    connList.Add(string.Format("zz{0:D8}", 99999999) + "\t" + s); // empty table cell with no desig.
+                                    // "zz" before their position so that an ordinal sort puts them
+                                    // after the zero-padded numbered rows. They carry only two
+                                    // fields, so later cell filling treats them as short rows.
+                                    connList.Add(string.Format("zz{0:D8}", node_counter++) + "\t" + s); // empty table cell with no desig.
                                     attrbuteLists.Add(attributes);
                                 }
                             }
@@ -333,11 +333,9 @@ namespace FTLib {
                                     var sa = connList[n].Split("\t".ToCharArray());
                                     // The leading field is the 1-based position assigned when the
                                     // row was built, so it indexes back into attrbuteLists after
-                                    // sorting. Rows added as "zz99999999" have no such position;
-                                    // int.Parse succeeds but idx - 1 is far past the list end,
-                                    // which throws and drops to the plain string sort below,
-                                    // leaving attributes in the unsorted order.
-                                    int idx = int.Parse(sa[0]);
+                                    // sorting; the "zz" of rows without a designation is trimmed
+                                    // off first.
+                                    int idx = int.Parse(sa[0].TrimStart('z'));
                                     sortedAttributes.Add(attrbuteLists[idx - 1]);
                                     sa[0] = string.Format("{0:D8}", n + 1);
                                     sortedList.Add(string.Join("\t", sa));
