@@ -28,18 +28,17 @@ namespace FTLib
             public ComponentList(IEnumerable<FTComponent> collection)
                 : base(collection)
             {
-                // The ID index is only rebuilt when the source is another ComponentList<FTComponent>;
-                // from any other collection the list is filled but ComponentDic stays empty, so
-                // Contains returns false for every item until they are added again.
+                // The scale is only taken over when the source is another ComponentList<FTComponent>;
+                // the ID index is built from any collection.
                 if (collection is FTCircuit.ComponentList<FTComponent>)
                 {
                     _fea7_ = (collection as FTCircuit.ComponentList<FTComponent>)._fea7_;
-                    foreach (FTComponent comp in collection)
-                    {
-                        // Later entries with the same ID replace earlier ones in the index, while
-                        // the list keeps every duplicate.
-                        ComponentDic[comp.ID] = comp;
-                    }
+                }
+                foreach (FTComponent comp in collection)
+                {
+                    // Later entries with the same ID replace earlier ones in the index, while
+                    // the list keeps every duplicate.
+                    ComponentDic[comp.ID] = comp;
                 }
             }
             public void Add(FTComponent comp)
