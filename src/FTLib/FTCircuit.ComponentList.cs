@@ -94,12 +94,14 @@ namespace FTLib
             }
             public new void RemoveRange(int index, int count)
             {
-                // IDs are logged only when index is not 0 and the range fits, so removing from the
-                // start of the list logs nothing. The base call still validates and throws for a
-                // bad range.
-                if (index != 0 && index < this.Count && !(index + count > this.Count))
+                // IDs are logged and taken out of the index only when the range fits. The base
+                // call still validates and throws for a bad range.
+                if (index >= 0 && index < this.Count && !(index + count > this.Count))
                     for (int i = index; i < index + count; i++)
+                    {
                         deleted_ids.Add(this[i].ID);
+                        ComponentDic.Remove(this[i].ID);
+                    }
                 base.RemoveRange(index, count);
             }
         }
