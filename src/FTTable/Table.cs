@@ -2834,7 +2834,8 @@ namespace FTTable
 					{
 						writer.WriteAttributeString("style", style.Name);
 					}
-					writer.WriteAttributeString("height", FTools.Tools.Double2String(GetRowHeight(row)));
+					// The stored height, as GetRowHeight gives 0 for a hidden row.
+					writer.WriteAttributeString("height", FTools.Tools.Double2String(m_succs[row * m_columns].m_height));
 					if (template != null)
 					{
 						writer.WriteAttributeString("template", template);

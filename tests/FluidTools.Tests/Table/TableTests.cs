@@ -215,6 +215,24 @@ namespace FluidTools.Tests.Table
             Assert.False(table.GetRowProperties(1).Visible);
         }
 
+        private static FTTable.Table SavedAndReloaded(string rows)
+        {
+            string xml = "<fluidtools><section type='styles'><style name='s' font='Arial' height='10'/></section>" +
+                "<section type='tables'><table width='100' style='s'><columns><column width='r1'/></columns><rows>" +
+                rows + "</rows></table></section></fluidtools>";
+            var saved = new MemoryStream();
+            FTTable.Table.ReadFrom(new MemoryStream(Encoding.UTF8.GetBytes(xml)))._f66a7_(saved);
+            return FTTable.Table.ReadFrom(new MemoryStream(saved.ToArray()));
+        }
+
+        [Fact]
+        public void HiddenRowKeepsItsHeightOnSaveAndReload()
+        {
+            FTTable.Table table = SavedAndReloaded("<row height='35' visible='false'><cell><text>A</text></cell></row>");
+            Assert.False(table.GetRowProperties(0).Visible);
+            Assert.Equal(35, table.GetCell(0, 0).Height);
+        }
+
         [Fact]
         public void SchemaRejectsAnUnknownElement()
         {
