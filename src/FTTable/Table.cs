@@ -2947,10 +2947,7 @@ namespace FTTable
 							}
 							if (tb.LinkTarget != null)
 							{
-								// The background image is written as "bg-image", while
-								// readTextCell reads "background-image", so it is not read back
-								// from this output.
-								writer.WriteAttributeString("bg-image", tb.LinkTarget);
+								writer.WriteAttributeString("background-image", tb.LinkTarget);
 							}
 								writer.WriteValue(tb.Text);
 

@@ -234,6 +234,13 @@ namespace FluidTools.Tests.Table
         }
 
         [Fact]
+        public void TextCellKeepsItsBackgroundImageOnSaveAndReload()
+        {
+            FTTable.Table table = SavedAndReloaded("<row height='20'><cell><text background-image='logo.png'>A</text></cell></row>");
+            Assert.Equal("logo.png", ((FTTable.TextBoxCell)table.GetCell(0, 0)).LinkTarget);
+        }
+
+        [Fact]
         public void SchemaRejectsAnUnknownElement()
         {
             var bad = new MemoryStream(Encoding.UTF8.GetBytes("<fluidtools><section type='x'><polygon/></section></fluidtools>"));
