@@ -1002,9 +1002,11 @@ public class cOPCDAReadWrite : IDisposable
                     }
                     catch (Exception ex) { ERROR(ex, "Dispose_BackgroundWorkerCancelAsync"); }
 
-                    // Shutdown connection if no open instaces available anmore
+                    // Shutdown connection if no open instaces available anmore. An instance whose
+                    // own connect failed holds another session and was never counted.
                     string key = CreateKey(_urlServerConvert, _itemName, _useAsynchPolling);
-                    if (_CurrentConnections != null && _CurrentConnections.ContainsKey(key))
+                    if (_CurrentConnections != null && _CurrentConnections.ContainsKey(key)
+                        && ((cOPCDAReadWrite)_CurrentConnections[key]).Session == _DaSession)
                     {
                         cOPCDAReadWrite _old = (cOPCDAReadWrite)_CurrentConnections[key];
 

@@ -74,6 +74,20 @@ namespace FluidTools.Tests.Opc
         }
 
         [Fact]
+        public void DisposingAnInstanceWhoseConnectFailedLeavesTheLaterSessionCached()
+        {
+            var failed = new cOPCDAReadWrite("Test.Late", "Level", false);
+            ItemStore.AddItem("Test.Late", "Level", 0, EnumAccessRights.READWRITEABLE);
+            using (var live = new cOPCDAReadWrite("Test.Late", "Level", false))
+            {
+                failed.Dispose();
+                Assert.True(cOPCDAReadWrite.ConnectionCache.ContainsKey("opcda:///Test.Late|Level|SC"));
+                Assert.Equal("3", live.SetValueActive("3", true).Value);
+            }
+            Assert.False(cOPCDAReadWrite.ConnectionCache.ContainsKey("opcda:///Test.Late|Level|SC"));
+        }
+
+        [Fact]
         public void SecondInstanceOnASharedConnectionRaisesItsOwnEvents()
         {
             ItemStore.AddItem("Test.SecondEvents", "Level", 0, EnumAccessRights.READWRITEABLE);
