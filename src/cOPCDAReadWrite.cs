@@ -174,8 +174,8 @@ public class cOPCDAReadWrite : IDisposable
             this._startAutoReading = value;
             if (value)
             {
-                // The timer is created once and then only started and stopped, so ReadIntervalMs
-                // changes reach it directly.
+                // The timer is created once and then only started and stopped until Dispose
+                // releases it, so ReadIntervalMs changes reach it directly.
                 if (_RecodingTimer == null)
                 {
                     _RecodingTimer = new System.Timers.Timer(_autoReadingRate);
@@ -975,6 +975,7 @@ public class cOPCDAReadWrite : IDisposable
                 if (disposing)
                 {
                     _DisposeIsSet = true;
+                    if (_RecodingTimer != null) _RecodingTimer.Dispose();
 
                     // Anhalten write/read-loop if running
                     try

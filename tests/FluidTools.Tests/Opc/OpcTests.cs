@@ -120,6 +120,21 @@ namespace FluidTools.Tests.Opc
         }
 
         [Fact]
+        public void AutoReadingStopsWhenDisposed()
+        {
+            ItemStore.AddItem("Test.AutoDisposed", "Level", 0, EnumAccessRights.READWRITEABLE);
+            var level = new cOPCDAReadWrite("Test.AutoDisposed", "Level", false);
+            level.ReadIntervalMs = 10;
+            level.AutoReadEnabled = true;
+            level.Dispose();
+            Thread.Sleep(50);
+            int errors = 0;
+            level.EventError += (sender, e) => Interlocked.Increment(ref errors);
+            Thread.Sleep(200);
+            Assert.Equal(0, errors);
+        }
+
+        [Fact]
         public void NormalizeServerUrlDropsTheClassIdAndAddsOrRemovesThePrefixOnce()
         {
             Assert.Equal("opcda:///Demo.Server.1", cOPCDAReadWrite.NormalizeServerUrl("Demo.Server.1/{6E6170F0-FF2D-11D2-8087-00105AA8F840}", true));
