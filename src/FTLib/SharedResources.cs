@@ -2873,25 +2873,20 @@ namespace FTLib
 					return Pens.Black;
 			}
 
-			// The cache is searched only while FixedPenWidth is negative. A new pen is still added
-			// when it is positive.
-			if (FixedPenWidth < 0)
+			// The requested width is part of the key, as a fixed width divides the dashes by it.
+			foreach (var finfo in pen_cache)
 			{
 
-				foreach (var finfo in pen_cache)
+				// Width is matched in hundredths, truncated, so 1.234 and 1.239 share the key
+				// 123.
+				if (finfo.color == color && finfo.width == (int)(width * 100)
+									 && finfo.style == orig_style
+									 && finfo.fixed_width == (int)(FixedPenWidth * 100)
+									 && finfo.line_width == (int)(line_width * 100))
 				{
 
-					// Width is matched in hundredths, truncated, so 1.234 and 1.239 share the key
-					// 123.
-					if (finfo.color == color && finfo.width == (int)(width * 100)
-										 && finfo.style == orig_style
-										 && finfo.fixed_width == (int)(FixedPenWidth * 100))
-					{
-
-						return finfo.pen;
-					}
+					return finfo.pen;
 				}
-
 			}
 
 			Pen pen = new Pen(color, width);
@@ -3018,6 +3013,7 @@ namespace FTLib
 			finfo2.color = color;
 			finfo2.width = (int)(width * 100);
 			finfo2.fixed_width = (int)(FixedPenWidth * 100);
+			finfo2.line_width = (int)(line_width * 100);
 			finfo2.style = orig_style;
 			pen_cache.Add(finfo2);
 
@@ -3030,6 +3026,7 @@ namespace FTLib
 			public Color color;
 			public int width;
 			public int fixed_width;
+			public int line_width;
 			public LineStyle style;
 		}
 		private static List<PenCacheEntry> pen_cache = new List<PenCacheEntry>();

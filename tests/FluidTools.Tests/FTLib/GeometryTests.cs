@@ -199,6 +199,22 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void FixedWidthPenIsTakenFromTheCacheOnTheNextDraw()
+        {
+            SharedResources.FixedPenWidth = 0.5;
+            try
+            {
+                Assert.Same(SharedResources.GetPen(Color.Teal, 2, LineStyle.STY_DASH), SharedResources.GetPen(Color.Teal, 2, LineStyle.STY_DASH));
+                // Another requested width keeps dashes of its own: {12, 3} at 0.5 for none.
+                Assert.Equal(new[] { 6f, 1.5f }, SharedResources.GetPen(Color.Teal, LineStyle.STY_DASH).DashPattern);
+            }
+            finally
+            {
+                SharedResources.FixedPenWidth = -1;
+            }
+        }
+
+        [Fact]
         public void HatchingFillsARectangleWithParallelLines()
         {
             const string sym = "<s><symbol-layer ident=\"default\"><rect x1=\"0\" y1=\"0\" width=\"10\" height=\"10\"/></symbol-layer></s>";
