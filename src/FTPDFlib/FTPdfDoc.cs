@@ -1566,9 +1566,8 @@ namespace FTPDFlib
 			{
 				using (PdfSharp.Drawing.XImage image = FromGdiPlusImage(metafile))
 				{
-					// x and y are passed without the 72 / OldDPI conversion used by the other
-					// drawing methods.
-					gxf.DrawImage(image, x, y, wmfWidth, wmfHeight);
+					// x and y are converted by 72 / OldDPI like in the other drawing methods.
+					gxf.DrawImage(image, x * 72.0 / OldDPI, y * 72.0 / OldDPI, wmfWidth, wmfHeight);
 				}
 			}
 			finally

@@ -63,6 +63,21 @@ namespace FluidTools.Tests.Pdf
             Assert.Single(read.Pages[0].Resources.Elements.GetDictionary("/XObject").Elements);
         }
 
+        [Fact]
+        public void MetafileIsPlacedInPointsLikeTheOtherShapes()
+        {
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FTPdfDocTests.png");
+            using (var bitmap = new Bitmap(30, 30))
+                bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+            // At the default 300 DPI, (300, 300) is one inch, 72 pt, from the top left corner.
+            var pdf = new FTPdfDoc(29.7, 21.0, true, "FluidTools.Tests", "Metafile");
+            Assert.True(pdf.AddPage(new[] { "Circuit" }));
+            Assert.True(pdf.DrawMetafile(path, 300, 300, 1, 1));
+            Assert.True(pdf.Save(Path.ChangeExtension(path, ".pdf"), false));
+            // 30 pixels are 7.2 pt; the page is 595.2756 pt high and PDF counts y from the bottom.
+            Assert.Contains("7.2 0 0 7.2 72 516.0756 cm", Content(PdfReader.Open(Path.ChangeExtension(path, ".pdf"), PdfDocumentOpenMode.Import).Pages[0]));
+        }
+
         /// <summary>The strings of the page's text operators, with the glyph ids mapped back through
         /// the ToUnicode maps of the page's fonts.</summary>
         static string[] ShownText(PdfPage page)
