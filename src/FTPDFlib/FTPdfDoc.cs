@@ -1553,8 +1553,11 @@ namespace FTPDFlib
 				throw new System.IO.FileNotFoundException("A file with the given name does not exist.", filename);
 			}
 
-			System.Drawing.Image m = System.Drawing.Image.FromFile(filename);
-			System.Drawing.Bitmap metafile = new System.Drawing.Bitmap(m);
+			System.Drawing.Bitmap metafile;
+			using (System.Drawing.Image m = System.Drawing.Image.FromFile(filename))
+			{
+				metafile = new System.Drawing.Bitmap(m);
+			}
 			// The size comes from the pixel count of the rendered bitmap, scaled to points and
 			// then by scaleX and scaleY. At 300 DPI with scale 1, 300 pixels become 72 pt.
 			double wmfWidth = metafile.Width * 72 / OldDPI * scaleX;
@@ -1573,6 +1576,7 @@ namespace FTPDFlib
 			finally
 			{
 				gxf.Restore(gs);
+				metafile.Dispose();
 			}
 
 			return true;
