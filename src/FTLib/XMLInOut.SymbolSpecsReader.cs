@@ -1,6 +1,7 @@
 using System.IO;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using static FTLib.FTComponent;
 namespace FTLib
@@ -493,6 +494,10 @@ namespace FTLib
                         WriteStringXAttribute(_f45f3_, "A");
                     WriteStringXAttribute(_f460f_, symbol_info.mo_class);
                     WriteStringXAttribute(_f45fe_, symbol_info.designation);
+                    WriteStringXAttribute("designation_us", symbol_info._f3d38_);
+                    // The mapping goes back into the "1:P;2:T" form the reader splits.
+                    if (symbol_info.connector_mapping != null)
+                        WriteStringXAttribute("rule", string.Join(";", symbol_info.connector_mapping.Select(m => m.Key + ":" + m.Value)));
                     // NW and false are the reader defaults, so these attributes are written only
                     // when they differ from them.
                     if (symbol_info._f3954_ != DesignationPos.NW)

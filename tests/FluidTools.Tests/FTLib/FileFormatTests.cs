@@ -183,6 +183,24 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void SymbolRuleAndUsDesignationAreWrittenAndReadBack()
+        {
+            string file = Path.Combine(FTLibTestData.TempDir(), "symbols.xml");
+            var spec = new SymbolSpec { designation = "V", _f3d38_ = "SV", connector_mapping = new Dictionary<string, string> { { "1", "P" }, { "2", "T" } } };
+            Dictionary<string, SymbolSpec> before = SharedResources.SymbolSpecification;
+            SharedResources.SymbolSpecification = new Dictionary<string, SymbolSpec> { { "TEST_RULE_VALVE", spec } };
+            try { Assert.True(new XMLInOut()._f48b5_(file)); }
+            finally { SharedResources.SymbolSpecification = before; }
+
+            using (var stream = File.OpenRead(file))
+            {
+                SymbolSpec read = new XMLInOut().XMLReadSymbolSpecs(stream, null, null)["TEST_RULE_VALVE"];
+                Assert.Equal("SV", read._f3d38_);
+                Assert.Equal(spec.connector_mapping, read.connector_mapping);
+            }
+        }
+
+        [Fact]
         public void BadFileGivesNull()
         {
             FTKB kb = FTLibTestData.KnowledgeBase();
