@@ -112,10 +112,9 @@ namespace FTLib
 								XMLWriteAttribute(_f4621_, entry._f1e91_);
 
 							// The list is written only when it holds more than one value or a
-							// single non-zero value. A list with exactly one zero is left out. An
-							// empty list reaches index 0 and throws, which the outer catch turns
-							// into a false result.
-							if (entry.subset_ids != null && (entry.subset_ids.Count > 1 || entry.subset_ids[0] != 0))
+							// single non-zero value. A list with exactly one zero, or an empty
+							// list, is left out.
+							if (entry.subset_ids != null && (entry.subset_ids.Count > 1 || entry.subset_ids.Count == 1 && entry.subset_ids[0] != 0))
 							{
 								string[] strs = new string[entry.subset_ids.Count];
 								int i = 0;

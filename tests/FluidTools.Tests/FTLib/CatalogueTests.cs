@@ -47,6 +47,18 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void PartWithAnEmptySubsetListIsSaved()
+        {
+            var valve = Part("1001", "valve_4_3", "4/3 valve");
+            valve.subset_ids = new List<int>();
+            var parts = new List<XMLInOut.DkiDbStruct> { valve };
+
+            string file = Path.Combine(FTLibTestData.TempDir(), "parts.db");
+            Assert.True(new XMLInOut()._f48a8_(parts, "2024", file));
+            Assert.Equal(parts.Select(Fields), new XMLInOut().XMLReadDkiDb(file, false, false).Select(Fields));
+        }
+
+        [Fact]
         public void OlderClassIsSkippedWithItsChildren()
         {
             string file = Path.Combine(FTLibTestData.TempDir(), "fluidtools.xml");
