@@ -283,7 +283,7 @@ namespace FTLib
 							if (!entry._f1e91_)
 								XMLWriteAttribute(_f4621_, entry._f1e91_);
 
-							if (entry.subset_ids != null && (entry.subset_ids.Count > 1 || entry.subset_ids[0] != 0))
+							if (entry.subset_ids != null && (entry.subset_ids.Count > 1 || entry.subset_ids.Count == 1 && entry.subset_ids[0] != 0))
 							{
 								string[] strs = new string[entry.subset_ids.Count];
 								int i = 0;

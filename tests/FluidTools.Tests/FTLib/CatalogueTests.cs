@@ -53,9 +53,11 @@ namespace FluidTools.Tests.FTLib
             valve.subset_ids = new List<int>();
             var parts = new List<XMLInOut.DkiDbStruct> { valve };
 
-            string file = Path.Combine(FTLibTestData.TempDir(), "parts.db");
+            string file = Path.Combine(FTLibTestData.TempDir(), "parts_DE.db");
             Assert.True(new XMLInOut()._f48a8_(parts, "2024", file));
             Assert.Equal(parts.Select(Fields), new XMLInOut().XMLReadDkiDb(file, false, false).Select(Fields));
+            new XMLInOut()._f48a8_(parts, "2024", file, true);   // also writes the copy without language data
+            Assert.Equal("1001", new XMLInOut().XMLReadDkiDb(file.Replace("_DE.", "_xx."), false, false).Single().partno);
         }
 
         [Fact]
