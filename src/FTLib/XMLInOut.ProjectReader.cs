@@ -317,6 +317,7 @@ namespace FTLib {
                     }
                 }
                 catch {
+                    return null;
                 }
                 finally {
                     //! close file

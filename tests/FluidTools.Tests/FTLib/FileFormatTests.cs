@@ -210,5 +210,19 @@ namespace FluidTools.Tests.FTLib
             Assert.Null(new XMLInOut(kb).Import_FT2(file, dir));
             Assert.Null(new XMLInOut(kb).Import_FT2(Path.Combine(dir, "missing.circ"), dir));
         }
+
+        [Fact]
+        public void TruncatedProjectGivesNull()
+        {
+            FTKB kb = FTLibTestData.KnowledgeBase();
+            string file = Path.Combine(FTLibTestData.TempDir(), "cut.fdprj");
+            var project = new FTProject(new FTTreeNode(null) { text = "P", Circuits = new List<FTCircuit> { SmallCircuit(kb) } });
+            Assert.True(new XMLInOut(kb)._f495c_(file, project, false, null));
+            Assert.NotNull(new XMLInOut(kb).XMLReadProject(file, null));
+
+            byte[] data = File.ReadAllBytes(file);
+            File.WriteAllBytes(file, data.Take(data.Length - 4).ToArray());   // the root's end tag broken off
+            Assert.Null(new XMLInOut(kb).XMLReadProject(file, null));
+        }
     }
 }
