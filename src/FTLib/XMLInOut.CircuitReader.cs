@@ -1388,6 +1388,13 @@ namespace FTLib
 				}
 				catch
 				{
+					// A failed parse reads as failed, as a cancelled one does.
+					if (filename != null)
+					{
+						input.Close();
+						input = null;
+					}
+					return null;
 				}
 
 				if (filename != null)

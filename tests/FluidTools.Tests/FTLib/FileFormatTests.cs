@@ -224,5 +224,16 @@ namespace FluidTools.Tests.FTLib
             File.WriteAllBytes(file, data.Take(data.Length - 4).ToArray());   // the root's end tag broken off
             Assert.Null(new XMLInOut(kb).XMLReadProject(file, null));
         }
+
+        [Fact]
+        public void FileCutShortGivesNull()
+        {
+            FTKB kb = FTLibTestData.KnowledgeBase();
+            string file = Path.Combine(FTLibTestData.TempDir(), "cut.circ");
+            Assert.True(new XMLInOut(kb).writefile(file, SmallCircuit(kb), Path.GetDirectoryName(file), false, false, false, null));
+            string text = File.ReadAllText(file);
+            File.WriteAllText(file, text.Substring(0, text.IndexOf("A1")));   // broken off in the second component
+            Assert.Null(new XMLInOut(kb).Import_FT2(file, Path.GetDirectoryName(file)));
+        }
     }
 }
