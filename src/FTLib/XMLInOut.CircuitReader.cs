@@ -673,7 +673,7 @@ namespace FTLib
 																			if (input.HasAttributes)
 																			{
 																				FTCircuit.SymbolDefinition.Variant variant = new FTCircuit.SymbolDefinition.Variant();
-																				variant.name = ReadString(_f4612_, null);
+																				variant.name = ReadString(_f4612_, "");
 																				variant.scale_x = ReadZeroDoubleAttribute(_f4588_, 1.0);
 																				variant.scale_y = ReadZeroDoubleAttribute(_f4589_, 1.0);
 																				variant.rotation = ReadDoubleAttribute(_f4564_, 0.0);
@@ -712,9 +712,7 @@ namespace FTLib
 																					}
 																				}
 
-																				// A variant with no description has a null name, and
-																				// a null key throws here; the surrounding catch then
-																				// drops the whole symbol definition.
+																				// A variant with no description has the empty name.
 																				if (!variant_names.ContainsKey(variant.name))
 																				{
 																					variant_names.Add(variant.name, true);

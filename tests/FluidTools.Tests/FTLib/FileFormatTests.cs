@@ -235,5 +235,18 @@ namespace FluidTools.Tests.FTLib
             File.WriteAllText(file, text.Substring(0, text.IndexOf("A1")));   // broken off in the second component
             Assert.Null(new XMLInOut(kb).Import_FT2(file, Path.GetDirectoryName(file)));
         }
+
+        [Fact]
+        public void SymbolDefinitionWithAVariantWithoutDescriptionIsRead()
+        {
+            FTKB kb = FTLibTestData.KnowledgeBase();
+            string file = Path.Combine(FTLibTestData.TempDir(), "definitions.circ");
+            Assert.True(new XMLInOut(kb).writefile(file, SmallCircuit(kb), Path.GetDirectoryName(file), false, false, false, null));
+            string text = File.ReadAllText(file), section = XMLInOut._f459a_;
+            File.WriteAllText(file, text.Insert(text.LastIndexOf("</"), $"<{section} {XMLInOut._f4576_}=\"symbol-definitions\">" +
+                $"<symbol-definition {XMLInOut._f45ee_}=\"D1\"><variant x=\"1\" /></symbol-definition><symbol-definition {XMLInOut._f45ee_}=\"D2\" /></{section}>"));
+            FTCircuit read = new XMLInOut(kb).Import_FT2(file, Path.GetDirectoryName(file));
+            Assert.Equal(new[] { "D1", "D2" }, read.symbol_definitions.Select(d => d.name));
+        }
     }
 }
