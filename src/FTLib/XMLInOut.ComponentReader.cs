@@ -309,9 +309,9 @@ namespace FTLib
                     _f48f4_._f38a9_ = ReadBoolAttribute(_f46a2_, false);
                 }
 
-                // This overwrites any printable part number set earlier, and becomes null when the
-                // attribute is absent.
-                _f48f4_.Name = ReadString("fs4-name");
+                // This overwrites any printable part number set earlier; without the attribute
+                // that number stays.
+                _f48f4_.Name = ReadString("fs4-name", _f48f4_.Name);
 
                 // The parameter set is fetched before the model name is known. It is fetched again
                 // below only if this first call returned null.

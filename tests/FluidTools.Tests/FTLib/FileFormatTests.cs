@@ -248,5 +248,19 @@ namespace FluidTools.Tests.FTLib
             FTCircuit read = new XMLInOut(kb).Import_FT2(file, Path.GetDirectoryName(file));
             Assert.Equal(new[] { "D1", "D2" }, read.symbol_definitions.Select(d => d.name));
         }
+
+        [Fact]
+        public void PrintablePartNumberIsReadWithoutAName()
+        {
+            FTKB kb = FTLibTestData.KnowledgeBase();
+            string file = Path.Combine(FTLibTestData.TempDir(), "partnumber.circ");
+            FTCircuit circ = SmallCircuit(kb);
+            circ.Components.Single(c => c.designation == "P1").Name = "PN-7";
+            Assert.True(new XMLInOut(kb).writefile(file, circ, Path.GetDirectoryName(file), false, false, false, null));
+            File.WriteAllText(file, File.ReadAllText(file).Replace("fs4-name=", XMLInOut._f46a6_ + "="));
+
+            FTCircuit read = new XMLInOut(kb) { _f475a_ = true }.Import_FT2(file, Path.GetDirectoryName(file));
+            Assert.Equal("PN-7", read.Components.Single(c => c.designation == "P1").Name);
+        }
     }
 }
