@@ -869,7 +869,7 @@ namespace FTLib {
 			double new_rot = self.GraphProps.rotation;
 			FTConnector.Pos dir = con_pos;
 			FTConnector connected = term._f3969_();
-			FTConnector.Pos dir2 = connected._f39d0_(false);
+			FTConnector.Pos dir2 = connected != null ? connected._f39d0_(false) : FTConnector.Pos.Bottom;
 			// The added rotation turns the new component so that its connector's side (dir2) faces
 			// this connector's side (dir). For example, if both are Top, the component is rotated
 			// by 180.
@@ -933,7 +933,7 @@ namespace FTLib {
 				double new_rot = self.GraphProps.rotation;
 				FTConnector.Pos dir = con_pos;
 				FTConnector connected = term._f3969_();
-				FTConnector.Pos dir2 = connected._f39d0_(false);
+				FTConnector.Pos dir2 = connected != null ? connected._f39d0_(false) : FTConnector.Pos.Bottom;
 				if(dir == FTConnector.Pos.Top) {
 					if(dir2 == FTConnector.Pos.Top) new_rot += 180;
 					else if(dir2 == FTConnector.Pos.Left) new_rot += 90;

@@ -120,6 +120,17 @@ namespace FluidTools.Tests.FTLib
             Assert.Equal("X1", term._f340c_.cm_id);
         }
 
+        [Fact]
+        public void TermWithoutAFreeConnectorIsStillAttached()
+        {
+            FTComponent valve = FTLibTestData.Component("V1", "valve", "A");
+            FTComponent term = FTLibTestData.Component("X", "terminal");
+            var comps = new FTCircuit.ComponentList<FTComponent>();
+            FTLibTestData.Con(valve, 0)._f39be_(comps, term, FTConnector.Pos.Top);
+            Assert.Contains(term, comps);
+            Assert.Same(valve.GroupParent, term.GroupParent);
+        }
+
         /// <summary>The text the page shows, glyph by glyph through its fonts' ToUnicode maps; inside tells
         /// whether each glyph's baseline and font height lie within the page.</summary>
         static string ShownText(PdfPage page, out bool inside)
