@@ -813,7 +813,7 @@ namespace FTLib
                                 {
                                     FTConnector ftConnector5 = null;
                                     ftConnector5 = comp.FindConnectorByIdent("E");
-                                    if (ftConnector5 == null || ftConnector3.domain != FTObject.Domain.ElectricLabel || ftConnector3._f39a5_ != null)
+                                    if (ftConnector5 == null || ftConnector5.domain != FTObject.Domain.ElectricLabel || ftConnector5._f39a5_ != null)
                                     {
                                         ftConnector5 = new FTConnector(FTObject.Domain.ElectricLabel);
                                         ftConnector5._f2d74_ = "E";

@@ -39,5 +39,18 @@ namespace FluidTools.Tests.FTLib
                 ._f212b_(ref x, inserted, ref global, idText, "ID", new FTCircuit.ComponentList<FTComponent> { valve }, ref y, new FTCircuit.ComponentList<FTComponent> { pending }, "en", 1);
             Assert.DoesNotContain(idText, inserted);
         }
+
+        [Fact]
+        public void BoundLabelReusesItsHiddenElectricConnector()
+        {
+            FTComponent relay = FTLibTestData.Component("K1", "relay", "A");
+            relay._f352a_ = "K1";
+            FTComponent label = FTLibTestData.Component("L1", "label");
+            var e = new FTConnector(FTObject.Domain.ElectricLabel) { _f2d74_ = "E" };
+            label.AddConnector(label.GraphProps.Layers[0], e);
+            label._f1ca5_ = "K1.A";
+            Assert.True(FTIdentCode._f13a9_(new FTCircuit.ComponentList<FTComponent> { relay, label }));
+            Assert.Same(e, label.FindVirtualConnector());
+        }
     }
 }
