@@ -313,7 +313,7 @@ namespace FTLib
 
       public bool SetPrimitives(GraphicsLayer.GraphicPrimitive[] primitives, int num)
       {
-        if (Layers.Length > num && Layers[num].get_prim_count > 0)
+        if (Layers != null && Layers.Length > num && Layers[num] != null && Layers[num].get_prim_count > 0)
           Layers[num]._f36f6_();
         return _f36f8_(primitives, num, primitives.Length);
       }
@@ -330,7 +330,7 @@ namespace FTLib
           list.Add(copy);
         }
 
-        if (Layers.Length > num && Layers[num].get_prim_count > 0)
+        if (Layers != null && Layers.Length > num && Layers[num] != null && Layers[num].get_prim_count > 0)
           Layers[num]._f36f6_();
         return _f36f8_(list.ToArray(), num, primitives.Length);
       }

@@ -162,6 +162,18 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void PrimitivesAreSetInALayerSlotLeftEmpty()
+        {
+            // setting layer 1 first leaves slot 0 empty
+            var graphics = new FTComponent(FTObject.ObjectType.Component).GraphProps;
+            var line = new FTComponent.ComponentGraphics.GraphicsLayer.GraphicPrimitive();
+            line._f3606_(new PointD(0, 0), new SizeD(20, 20), 0, Color.Black, Color.Transparent, LineStyle.STY_STDLINE);
+            Assert.True(graphics.SetPrimitives(new[] { line }, 1));
+            Assert.True(graphics.SetPrimitives(new[] { line }, 0));
+            Assert.Equal(1, graphics.Layers[0].get_prim_count);
+        }
+
+        [Fact]
         public void ScaledBoxBeforeAMoveIsCentredOnItsOwnHeight()
         {
             var graphics = new FTComponent(FTObject.ObjectType.Component).GraphProps;
