@@ -202,12 +202,14 @@ namespace FTLib
 
       public void _f3581_()
       {
+        double savedRotation = rotation, savedScaleX = scale_x, savedScaleY = scale_y;
+        SizeD savedExtent = extent;
+        PointD savedOrigin = origin;
         try
         {
           // Rotation and both scale factors are cleared so the layers and GetRealExtent work in
           // the unscaled, unrotated frame; they are restored before the anchor arithmetic below,
           // which uses the real scale.
-          double savedRotation = rotation, savedScaleX = scale_x, savedScaleY = scale_y;
           rotation = 0.0;
           scale_x = 1.0;
           scale_y = 1.0;
@@ -240,8 +242,8 @@ namespace FTLib
           origin = new PointD(r.X + dx, r.Y + dy);
 
           // When the shape is rotated and the rebuild moved its center, the origin is shifted by
-          // the rotated center offset so the rotated picture does not jump. Any exception leaves
-          // the graphics partly updated and is swallowed.
+          // the rotated center offset so the rotated picture does not jump. Any exception puts
+          // the saved rotation, scales, extent and origin back and is swallowed.
           if (!FTCompare.IsZero(rotation) && !FTCompare.IsEqual(p, center))
           {
             double dx1 = center.X - p.X, dy1 = center.Y - p.Y;
@@ -254,6 +256,11 @@ namespace FTLib
         }
         catch
         {
+          rotation = savedRotation;
+          scale_x = savedScaleX;
+          scale_y = savedScaleY;
+          extent = savedExtent;
+          origin = savedOrigin;
         }
       }
 

@@ -174,6 +174,16 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void FailedExtentRebuildLeavesTheGraphicsAsTheyWere()
+        {
+            // without a layer the rebuild stops, after the extent was taken from the empty picture
+            var graphics = new FTComponent(FTObject.ObjectType.Component).GraphProps;
+            graphics.extent = new SizeD(20, 20);
+            graphics._f3581_();
+            Assert.Equal(20.0, graphics.extent.Width);
+        }
+
+        [Fact]
         public void ScaledBoxBeforeAMoveIsCentredOnItsOwnHeight()
         {
             var graphics = new FTComponent(FTObject.ObjectType.Component).GraphProps;
