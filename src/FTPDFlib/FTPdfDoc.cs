@@ -1886,8 +1886,28 @@ namespace FTPDFlib
 					strikeout = CurrentFont.Strikeout ? 1 : 0;
 				}
 			}
+			else
+			{
+				// For the general font, each -1 keeps the style of the current general font.
+				if (bold < 0)
+				{
+					bold = CurrentFont.Bold ? 1 : 0;
+				}
+				if (italic < 0)
+				{
+					italic = CurrentFont.Italic ? 1 : 0;
+				}
+				if (underline < 0)
+				{
+					underline = CurrentFont.Underline ? 1 : 0;
+				}
+				if (strikeout < 0)
+				{
+					strikeout = CurrentFont.Strikeout ? 1 : 0;
+				}
+			}
 
-			// Only the value 1 turns a style on, so 0 or -1 leave it off for the general font.
+			// Only the value 1 turns a style on; -1 has already been replaced by the old value.
 			var style = PdfSharp.Drawing.XFontStyleEx.Regular;
 			if (bold == 1)
 			{

@@ -78,6 +78,15 @@ namespace FluidTools.Tests.Pdf
             Assert.Contains("7.2 0 0 7.2 72 516.0756 cm", Content(PdfReader.Open(Path.ChangeExtension(path, ".pdf"), PdfDocumentOpenMode.Import).Pages[0]));
         }
 
+        [Fact]
+        public void FontStyleOfMinusOneKeepsTheOldStyle()
+        {
+            var pdf = new FTPdfDoc(29.7, 21.0, true, "FluidTools.Tests", "Font");
+            pdf.UseFont("Arial", 12, 1, 1, 0, 0);
+            pdf.UseFont("Arial", 14, -1, -1, -1, -1);
+            Assert.True(pdf.CurrentFont.Bold && pdf.CurrentFont.Italic);
+        }
+
         /// <summary>The strings of the page's text operators, with the glyph ids mapped back through
         /// the ToUnicode maps of the page's fonts.</summary>
         static string[] ShownText(PdfPage page)
