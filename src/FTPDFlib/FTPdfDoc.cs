@@ -1660,9 +1660,9 @@ namespace FTPDFlib
 			try
 			{
 				// The translation is applied to a context that already holds CurrentMatrix, so the
-				// captured Transform is the old matrix followed by this step. x and y are used as
-				// they are, with no OldDPI conversion.
-				gr.TranslateTransform(x, y);
+				// captured Transform is the old matrix followed by this step. x and y are converted
+				// from 1/OldDPI inch to points, like the translation of SetTransformationMatrix.
+				gr.TranslateTransform(x * 72.0 / OldDPI, y * 72.0 / OldDPI);
 				CurrentMatrix = gr.Transform;
 			}
 			finally

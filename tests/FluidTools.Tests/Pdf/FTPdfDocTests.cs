@@ -87,6 +87,16 @@ namespace FluidTools.Tests.Pdf
             Assert.True(pdf.CurrentFont.Bold && pdf.CurrentFont.Italic);
         }
 
+        [Fact]
+        public void TranslateShiftsInDocumentUnitsLikeTheMatrixSetter()
+        {
+            // At the default 300 DPI, a shift of (300, 600) is (72, 144) pt, as SetTransformationMatrix gives it.
+            var pdf = new FTPdfDoc(29.7, 21.0, true, "FluidTools.Tests", "Translate");
+            Assert.True(pdf.AddPage(new[] { "Circuit" }));
+            Assert.True(pdf.Translate(300, 600));
+            Assert.Equal(new PdfSharp.Drawing.XMatrix(1, 0, 0, 1, 72, 144), pdf.CurrentMatrix);
+        }
+
         /// <summary>The strings of the page's text operators, with the glyph ids mapped back through
         /// the ToUnicode maps of the page's fonts.</summary>
         static string[] ShownText(PdfPage page)
