@@ -1528,7 +1528,7 @@ public class cOPCDAReadWrite : IDisposable
         // failure, so a changed value is retried on the next pass.
         string last = "";
         int sameValue = 0;
-        while (!m_bkWorkerSet.CancellationPending)
+        while (!((System.ComponentModel.BackgroundWorker)sender).CancellationPending)
         {
             try
             {
@@ -1562,7 +1562,8 @@ public class cOPCDAReadWrite : IDisposable
     {
         try
         {
-            m_bkWorkerSet = null;
+            if (m_bkWorkerSet == sender)
+                m_bkWorkerSet = null;
             _activeThreadAsync--;
             if (_activeThreadAsync < 1 && _DisposeIsSet)
             {

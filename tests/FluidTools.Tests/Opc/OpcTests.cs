@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Softing.OPCToolbox;
 using Softing.OPCToolbox.Client;
@@ -98,6 +99,23 @@ namespace FluidTools.Tests.Opc
                 second.EventDataChanged += (sender, e) => changed = e.Item.Value;
                 second.SetValueActive("4", true);
                 Assert.Equal("4", changed);
+            }
+        }
+
+        [Fact]
+        public void AutoWritingRestartedAfterAnActiveWriteKeepsOnlyTheNewWorker()
+        {
+            ItemStore.AddItem("Test.Restarted", "Level", 0, EnumAccessRights.READWRITEABLE);
+            using (var level = new cOPCDAReadWrite("Test.Restarted", "Level", false))
+            {
+                var worker = typeof(cOPCDAReadWrite).GetField("m_bkWorkerSet", BindingFlags.NonPublic | BindingFlags.Instance);
+                var workers = typeof(cOPCDAReadWrite).GetField("_activeThreadAsync", BindingFlags.NonPublic | BindingFlags.Instance);
+                level.AutoWriteSleepMs = 100;
+                level.SetValue("1", true);
+                level.SetValue("2", false);
+                level.SetValue("3", true);
+                Assert.True(SpinWait.SpinUntil(() => (int)workers.GetValue(level) == 1, 2000));
+                Assert.NotNull(worker.GetValue(level));
             }
         }
 
