@@ -717,6 +717,7 @@ public class cOPCDAReadWrite : IDisposable
                     case "String":
                         return value;
                     case "BOOL":
+                    case "Bool":
                     case "Boolean":
                         // Boolean.Parse accepts only "true" or "false", in any case. "1" fails and
                         // returns null.

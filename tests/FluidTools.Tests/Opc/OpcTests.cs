@@ -44,6 +44,8 @@ namespace FluidTools.Tests.Opc
                 Assert.Equal("3", level.SetValueActive("3.0", true).Value);
                 Assert.Equal("True", running.SetValueActive("true", true).Value);
                 Assert.Equal("True", running.GetValue(false));
+                running.ForcedDataType = cOPCDAReadWrite.DataType.Bool;
+                Assert.Equal("False", running.SetValueActive("false", true).Value);
             }
         }
 
