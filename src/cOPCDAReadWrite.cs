@@ -1899,7 +1899,7 @@ public class cOPCDAReadWrite : IDisposable
     }
 
     /// <summary>
-    /// Browses only the local machine and returns only the first ProgId found.
+    /// Browses only the local machine and returns only the first ProgId found, or none.
     /// </summary>
     public static String[] BrowseServerProgIds()
     {
@@ -1909,7 +1909,7 @@ public class cOPCDAReadWrite : IDisposable
         Softing.OPCToolbox.Client.ServerBrowserData[] ses = null;
 
         browser.Browse(Softing.OPCToolbox.EnumOPCSpecification.DA30, Softing.OPCToolbox.Client.EnumServerBrowserData.PROGID, out ses, ex);
-        String[] opcServerNames = { ses[0].ProgId };
+        String[] opcServerNames = (ses != null && ses.Length > 0) ? new String[] { ses[0].ProgId } : new String[0];
 
         return opcServerNames;
     }
