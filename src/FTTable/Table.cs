@@ -2567,9 +2567,8 @@ namespace FTTable
 			{
 				reader = XmlReader.Create(stream);
 
-				// Any exception while reading yields null. A nonzero return code from readDocument
-				// is not checked, so a partly read table still goes through layout.
-				table.readDocument(reader);
+				// Any exception while reading, or a nonzero return code from readDocument, yields null.
+				if (table.readDocument(reader) != 0) return null;
 				table.fixTable(false);
 				table.expandContacts();
 			}

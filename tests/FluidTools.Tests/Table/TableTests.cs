@@ -241,6 +241,16 @@ namespace FluidTools.Tests.Table
         }
 
         [Fact]
+        public void TableWithAMalformedRowIsNotRead()
+        {
+            // A row element must hold cells; the rows after it would be lost.
+            FTTable.Table table = FTTable.Table.ReadFrom(new MemoryStream(Encoding.UTF8.GetBytes(
+                "<fluidtools><section type='tables'><table width='100'><columns><column width='r1'/></columns><rows>" +
+                "<row height='20'><cell><text>A</text></cell></row><row/><row height='20'><cell/></row></rows></table></section></fluidtools>")));
+            Assert.Null(table);
+        }
+
+        [Fact]
         public void SchemaRejectsAnUnknownElement()
         {
             var bad = new MemoryStream(Encoding.UTF8.GetBytes("<fluidtools><section type='x'><polygon/></section></fluidtools>"));
