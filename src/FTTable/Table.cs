@@ -3009,7 +3009,7 @@ namespace FTTable
 
 				writer.Close();
 			}
-			catch {}
+			catch { result = -1; }
 			finally
 			{
 				if (writer != null) writer.Close();

@@ -251,6 +251,14 @@ namespace FluidTools.Tests.Table
         }
 
         [Fact]
+        public void WritingToAFullStreamFails()
+        {
+            FTTable.Table table = SavedAndReloaded("<row height='20'><cell><text>A</text></cell></row>");
+            // Room for the byte order mark only.
+            Assert.Equal(-1, table._f66a7_(new MemoryStream(new byte[3])));
+        }
+
+        [Fact]
         public void SchemaRejectsAnUnknownElement()
         {
             var bad = new MemoryStream(Encoding.UTF8.GetBytes("<fluidtools><section type='x'><polygon/></section></fluidtools>"));
