@@ -3159,6 +3159,7 @@ namespace FTTable
 		{
 			int ret = 0;
 			XmlWriter writer = null;
+			double oldX = X, oldY = Y;
 			try
 			{
 				UnselectAll();
@@ -3175,9 +3176,8 @@ namespace FTTable
 				writer.WriteAttributeString("type", "symbol-graphics");
 
 				//first, calculate symbols from root, start with zero offset
-				double oldX = X, oldY = Y;
 				// The root is moved temporarily to (0,0) so that its own X and Y do not shift the
-				// accumulated offsets. The position is restored after the writer is closed.
+				// accumulated offsets. The position is restored after the writer is closed, or on an error.
 				X = Y = 0;
 
 				writeSymbolStart(writer, Width, Height, "sym0");
@@ -3251,7 +3251,8 @@ namespace FTTable
 			}
 			catch
 			{
-
+				ret = -1;
+				X = oldX; Y = oldY;
 			}
 			finally
 			{

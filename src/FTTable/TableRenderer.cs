@@ -84,7 +84,8 @@ namespace FTTable
           tblResult = new MemoryStream(100000);
           if (tblResult != null)
           {
-            myTable.WriteTo(tblResult, false);
+            if (myTable.WriteTo(tblResult, false) != 0)
+              return null;
             // Rewound so the caller reads from the start.
             tblResult.Position = 0;
           }

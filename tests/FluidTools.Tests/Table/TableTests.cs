@@ -256,6 +256,9 @@ namespace FluidTools.Tests.Table
             FTTable.Table table = SavedAndReloaded("<row height='20'><cell><text>A</text></cell></row>");
             // Room for the byte order mark only.
             Assert.Equal(-1, table._f66a7_(new MemoryStream(new byte[3])));
+            table.X = 5;
+            Assert.Equal(-1, table.WriteTo(new MemoryStream(new byte[3])));
+            Assert.Equal(5, table.X);
         }
 
         [Fact]
