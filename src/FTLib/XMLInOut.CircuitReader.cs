@@ -148,9 +148,13 @@ namespace FTLib
                 try
                 {
                     // The top level holds several sibling FT elements, each told apart by its
-                    // save-type attribute; one loop dispatches on that value.
-                    while (input.Read())
+                    // save-type attribute; one loop dispatches on that value. A read that
+                    // already leaves the reader on the next node sets at_next_node, so that node
+                    // is not read past.
+                    bool at_next_node = false;
+                    while (at_next_node || input.Read())
                     {
+                        at_next_node = false;
                         // Cancellation is checked per node and again after each costly parse; the
                         // reader is closed only when this method opened it.
                         if (worker != null && worker.CancellationPending)
@@ -535,8 +539,9 @@ namespace FTLib
 							{
 								if (!input.IsEmptyElement)
 								{
-									while (input.Read())
+									while (at_next_node || input.Read())
 									{
+										at_next_node = false;
 										if (input.NodeType == XmlNodeType.Element)
 										{
 											if (input.Name == _f46ff_)
@@ -547,6 +552,7 @@ namespace FTLib
 													// The definition is kept as raw XML and parsed later
 													// per component; a repeated name keeps the last one.
 													list_symbol_definitions[tag] = input.ReadOuterXml();
+													at_next_node = true;
 												}
 											}
 											else SkipElement();
@@ -562,8 +568,9 @@ namespace FTLib
 							{
 								if (!input.IsEmptyElement)
 								{
-									while (input.Read())
+									while (at_next_node || input.Read())
 									{
+										at_next_node = false;
 										if (input.NodeType == XmlNodeType.Element)
 										{
 											if (input.Name == _f4709_)
@@ -572,6 +579,7 @@ namespace FTLib
 												{
 													string tag = ReadString(_f45cf_, "");
 													list_subcircuit_definitions[tag] = input.ReadOuterXml();
+													at_next_node = true;
 												}
 											}
 											else SkipElement();
@@ -1319,6 +1327,7 @@ namespace FTLib
 							{
 								// The evaluation section is kept as raw inner XML.
 								evaluation_xml = input.ReadInnerXml();
+								at_next_node = true;
 							}
 							else if (IsFT2Tag())
 							{
