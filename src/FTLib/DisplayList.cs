@@ -1277,7 +1277,7 @@ public class DisplayList : IDisposable
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 
         // This shares the lock with Clear so items cannot change during a replay. Any exception
-        // ends the whole replay silently.
+        // in the SVG or PDF output ends the whole replay silently.
         lock (SharedResources.DrawLock)
         {
         try
@@ -1867,6 +1867,10 @@ public class DisplayList : IDisposable
 				foreach(Object o in items)
 				{
                     Type t = o.GetType();
+                    // A failing item, for example a zero-size gradient rectangle or a disposed
+                    // brush, skips only itself, so the rest is drawn and the clip is reset.
+                    try
+                    {
                     if (t == typeof(LineData))
                     {   // lines
                         LineData l = (LineData)o;
@@ -2027,6 +2031,10 @@ public class DisplayList : IDisposable
                             else
                                 g.DrawImage(f.bmp, x1 + f.x, y1 + f.y, f.w, f.h);
 					        f.bmp.SetResolution(dpiX, dpiY);
+                    }
+                    }
+                    catch
+                    {
                     }
 				    }
 				    if (clip)

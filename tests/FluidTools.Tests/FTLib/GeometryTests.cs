@@ -150,6 +150,21 @@ namespace FluidTools.Tests.FTLib
         }
 
         [Fact]
+        public void ScreenReplayDrawsPastAFailingItemAndResetsTheClip()
+        {
+            var list = new DisplayList();
+            list.AddGradientRectangle(Color.Red, Color.Blue, System.Drawing.Drawing2D.LinearGradientMode.Horizontal, new Rectangle(0, 0, 0, 5));   // no width: the brush throws
+            list.AddRectangle(Pens.Black, 2, 2, 8, 8);
+            using (var bitmap = new Bitmap(10, 10))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                list.Draw(g, 0, 0, new RectangleD(0, 0, 10, 10));
+                Assert.True(g.Clip.IsInfinite(g));
+                Assert.Equal(Color.Black.ToArgb(), bitmap.GetPixel(2, 5).ToArgb());
+            }
+        }
+
+        [Fact]
         public void DimensionLabelIsMadeForASymbolWithTwoPrimitives()
         {
             var comp = new FTComponent(FTObject.ObjectType.Component);
