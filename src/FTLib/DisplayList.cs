@@ -865,8 +865,14 @@ public class DisplayList : IDisposable
                   ((List<FilledRectangleData>)l).Clear();
               else if (l is List<FilledPolygonData>)    // filled polygon list
                   ((List<FilledPolygonData>)l).Clear();
+              else if (l is List<GradientRectangleData>)    // gradient rectangle list
+                  ((List<GradientRectangleData>)l).Clear();
+              else if (l is List<GradientPolygonData>)    // gradient polygon list
+                  ((List<GradientPolygonData>)l).Clear();
               else if (l is List<EllipseData>)    // ellipse list
                   ((List<EllipseData>)l).Clear();
+              else if (l is List<ArcData>)    // arc list
+                  ((List<ArcData>)l).Clear();
               else if (l is List<FilledEllipseData>)    // filled ellipse list
                   ((List<FilledEllipseData>)l).Clear();
               else if (l is List<TextData>)    // string list
