@@ -428,8 +428,9 @@ namespace FTLib
 							{
 								if (!input.IsEmptyElement)
 								{
-									while (input.Read())
+									while (at_next_node || input.Read())
 									{
+										at_next_node = false;
 										if (input.NodeType == XmlNodeType.Element)
 										{
 											if (input.Name == _f467e_)
@@ -443,6 +444,7 @@ namespace FTLib
 														// identical bytes already cached reuse the cached
 														// file, so the same image is not written twice.
 														byte[] drawing = _f47e7_();
+														at_next_node = drawing != null;
 														if (drawing != null && drawing.Length != 0)
 														{
 															try
@@ -595,8 +597,9 @@ namespace FTLib
 							{
 								if (!input.IsEmptyElement)
 								{
-									while (input.Read())
+									while (at_next_node || input.Read())
 									{
+										at_next_node = false;
 										if (input.NodeType == XmlNodeType.Element)
 										{
 											if (input.Name == _f46f4_)
@@ -609,6 +612,7 @@ namespace FTLib
 													if (file != null && file.Length > 0)
 													{
 														byte[] data = _f47e7_();
+														at_next_node = data != null;
 														if (worker != null && worker.CancellationPending)
 														{
 															if (filename != null)

@@ -227,7 +227,8 @@ namespace FTLib
         /// <summary>
         /// Reads the element content as Base64 or BinHex, by the type attribute, into the declared
         /// byte count. It returns null if the count is zero or less, the type is unknown, fewer
-        /// bytes arrive, or reading throws.
+        /// bytes arrive, or reading throws. Once the content is read, the reader is on the node after
+        /// the element.
         /// </summary>
         private byte[] _f47e7_()
         {
@@ -246,6 +247,8 @@ namespace FTLib
                         {
                             m = null;
                         }
+                        // Reading on to the end leaves the reader after the element, as a short read does.
+                        else while (input.ReadElementContentAsBase64(new byte[1], 0, 1) > 0) { }
                     }
                     else if (type == _f4683_)
                     {
@@ -253,6 +256,7 @@ namespace FTLib
                         {
                             m = null;
                         }
+                        else while (input.ReadElementContentAsBinHex(new byte[1], 0, 1) > 0) { }
                     }
                     else
                     {

@@ -257,9 +257,10 @@ namespace FluidTools.Tests.FTLib
             FTCircuit circ = SmallCircuit(kb);
             Assert.True(new XMLInOut(kb).writefile(file, circ, Path.GetDirectoryName(file), false, false, false, null));
             string text = File.ReadAllText(file), section = XMLInOut._f459a_, type = XMLInOut._f4576_, list = XMLInOut._f46ff_;
-            // A list definition and an evaluation, each with no whitespace before the next tag.
+            // A list definition, an embedded graphic and an evaluation, each with no whitespace before the next tag.
             File.WriteAllText(file, text.Insert(text.IndexOf($"<{section} {type}=\"{XMLInOut._f4591_}\""),
-                $"<{section} {type}=\"{XMLInOut._f46fe_}\"><{list} {XMLInOut._f45cf_}=\"list1\"><x /></{list}></{section}><{section} {type}=\"evaluation\"><e /></{section}>"));
+                $"<{section} {type}=\"{XMLInOut._f46fe_}\"><{list} {XMLInOut._f45cf_}=\"list1\"><x /></{list}></{section}><{section} {type}=\"evaluation\"><e /></{section}>"
+                + $"<{section} {type}=\"{XMLInOut._f467c_}\"><{XMLInOut._f467e_} {XMLInOut._f45cf_}=\"g1\" {XMLInOut._f4681_}=\"3\">AQID</{XMLInOut._f467e_}></{section}>"));
             AssertSameCircuit(circ, new XMLInOut(kb).Import_FT2(file, Path.GetDirectoryName(file)));
         }
 
